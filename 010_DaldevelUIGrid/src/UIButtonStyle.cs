@@ -1,0 +1,11 @@
+namespace Daldevel.UIGrid
+{
+    /// <summary>
+    /// Shape options for buttons.
+    /// </summary>
+    public enum UIButtonStyle
+    {
+        Rectangle,
+        Rounded
+    }
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{ 
+    /// <summary>
+    /// Whether and how templates are offered when adding an entry.
+    /// </summary>
+    [SharedModel]
+    public enum AddEntryMode
+    {
+        Default,
+        TemplateListWithBlank,
+        TemplateListOnly,
+        NoTemplate,
+    }
+}

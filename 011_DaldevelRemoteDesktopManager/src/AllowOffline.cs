@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    [SharedModel]
+    public enum AllowOffline
+    {
+        Default,
+        True,
+        False,
+        Inherited
+    }
+}

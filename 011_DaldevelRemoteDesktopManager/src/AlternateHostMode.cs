@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum AlternateHostMode
+    {
+        Default,
+        Ping,
+        Prompt,
+        Manual,
+        PortScan
+    }
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Define the application type
+    /// </summary>
+    public enum ApplicationType
+    {
+        RemoteDesktopManager,
+        Vault,
+        Agent,
+        BRAROVANConsole,
+        All,
+    }
+}

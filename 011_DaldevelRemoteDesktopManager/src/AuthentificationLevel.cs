@@ -1,0 +1,23 @@
+using System.ComponentModel;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Enumeration that define the user control level accepted while connecting to a connection
+    /// </summary>
+    [SharedModel]
+    public enum AuthentificationLevel
+    {
+        /// <summary>
+        /// The descriptions give the text shown for each level.
+        /// </summary>
+        [Description("Connect, Don't warn me")]
+        ConnectDontWarnMe,
+
+        [Description("Don't connect")]
+        DontConnect,
+
+        [Description("Warn me")]
+        WarnMe,
+    }
+}

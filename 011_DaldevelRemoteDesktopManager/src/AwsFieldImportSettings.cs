@@ -1,0 +1,26 @@
+using Amazon;
+using System;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Source field used when mapping imported AWS instance data.
+    /// </summary>
+    public enum AwsFieldImportSettings
+    {
+        Default,
+        InstanceName,
+        InstanceId,
+        Platform,
+        Type,
+        State,
+        GroupId,
+        KeyName,
+        DnsName,
+        PrivateDnsName,
+        IPAddress,
+        PrivateIPAddress,
+        Tags,
+        Custom,
+    }
+}

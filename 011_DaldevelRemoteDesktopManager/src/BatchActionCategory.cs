@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum BatchActionCategory
+    {
+        General,
+        Web,
+        ConvertTo,
+        Extractors,
+        Template,
+    }
+}

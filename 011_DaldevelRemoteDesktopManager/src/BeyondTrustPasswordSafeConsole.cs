@@ -1,0 +1,30 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.Cryptography;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// State of an access request made to the console.
+    /// </summary>
+    public enum BeyondTrustPasswordSafeConsoleRequestStatus
+    {
+        Unknown,
+        NotApproved,
+        Approved,
+        SessionHasBeenLocked,        
+    }
+
+    public enum BeyondTrustPasswordSafeConsoleSessionType
+    {
+        Default,
+        RDP,
+        SSH,
+    }
+
+    public enum BeyondTrustPasswordSafeConsoleConnectionMode
+    {
+        Default,
+        Proxy,
+        Direct
+    }
+}

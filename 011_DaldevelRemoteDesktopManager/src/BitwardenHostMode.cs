@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum BitwardenHostMode
+    {
+        Default = 0,
+        Custom = 1,
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    public class BlockchainLookupResult
+    {
+        public class TransactionResult
+
+        {
+            public string Hash { get; set; }
+            public System.DateTime Date { get; set; }
+            public string Address { get; set; }
+            public double Amount { get; set; }
+        }
+
+        public double Balance { get; set; }
+        /// <summary>
+        /// Not initialized here, so it stays null until assigned.
+        /// </summary>
+        public List<TransactionResult> Transactions { get; set; }
+        public double USDMultiplier { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    [SharedModel]
+    public enum BrowserExtensionLinkerCompareType
+    {
+        Default,
+        RegexDomain,
+        RegexURL
+    }
+}

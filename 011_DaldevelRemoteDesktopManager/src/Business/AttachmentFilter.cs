@@ -1,0 +1,19 @@
+using System;
+using System.Xml.Serialization;
+using Daldevel.RemoteDesktopManager.Attributes;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    [XmlSerializerAssemblyAttribute("Core.XmlSerializers")]
+	[Serializable(), SmartLocalize]
+	public class AttachmentFilter
+    {
+        public AttachmentFilter()
+	    {
+            
+	    }     
+
+        public string ConnectionID { get; set; }
+        public string PrivateSubType {get; set;}
+    }
+}

@@ -1,0 +1,81 @@
+using Azure;
+using Azure.Identity;
+using Azure.Security.KeyVault.Secrets;
+using Daldevel.RemoteDesktopManager.Managers;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public static class AzureKeyVaultManager
+    {
+        /// <summary>
+        /// Returns the secret and true, or null and false when there is no client or the lookup
+        /// throws; failures are logged and never rethrown.
+        /// </summary>
+        public static async Task<(KeyVaultSecret secret, bool success)> GetSecret(SecretClient client, string name)
+        {
+            if (client is null)
+            {
+                return (null, false);
+            }
+
+            try
+            {
+                Response<KeyVaultSecret> response = await client.GetSecretAsync(name);
+                
+                // The returned Response converts implicitly to its KeyVaultSecret value.
+                return (response, true);
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogDebugErrorWithoutErrorHandling(ex);
+
+                return (null, false);
+            }
+        }
+
+        /// <summary>
+        /// On a failure partway through paging, the secrets read so far are still returned with
+        /// false, so a partial list never comes back flagged as success.
+        /// </summary>
+        public static async Task<(List<SecretProperties> secretProperties, bool success)> GetSecretProperties(SecretClient client)
+        {
+            if (client is null)
+            {
+                return (null, false);
+            }
+
+            List<SecretProperties> secretPropertiesList = new List<SecretProperties>();
+
+            try
+            {
+                await foreach (SecretProperties secretProperties in client.GetPropertiesOfSecretsAsync())
+                {
+                    secretPropertiesList.Add(secretProperties);
+                }
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogDebugErrorWithoutErrorHandling(ex);
+
+                return (secretPropertiesList, false);
+            }
+
+            return (secretPropertiesList, true);
+        }
+
+        /// <summary>
+        /// Throws for a malformed vaultUrl; the credentials themselves are only used on the first
+        /// request, so bad ones surface later as failed lookups.
+        /// </summary>
+        public static SecretClient InitializeClient(string vaultUrl, string tenantID, string clientID, string clientSecret)
+        {
+            Uri uri = new Uri(vaultUrl);
+            ClientSecretCredential credential = new ClientSecretCredential(tenantID, clientID, clientSecret);
+
+            return new SecretClient(uri, credential);
+        }
+    }
+}

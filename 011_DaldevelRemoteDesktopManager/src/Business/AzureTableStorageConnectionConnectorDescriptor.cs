@@ -1,0 +1,11 @@
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Uses the base connector behaviour without changes.
+    /// </summary>
+    public class AzureTableStorageConnectionConnectorDescriptor : ConnectionConnectorDescriptor
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Adds the target connection type for this conversion to the shared batch parameters.
+    /// </summary>
+    public class BatchActionConvertPuttyRebexToDaldevelTerminalParameter : BatchActionParameter
+    {
+        public BatchActionDaldevelTerminalConnectionType ConnectionType { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Uses the base connector behaviour without changes.
+    /// </summary>
+    public class CommandLineConnectionConnectorDescriptor : ConnectionConnectorDescriptor
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources;
+
+public class CustomImageSubDataSource : GlobalSubDataSource
+{
+}

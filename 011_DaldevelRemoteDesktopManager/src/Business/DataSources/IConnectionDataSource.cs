@@ -1,0 +1,26 @@
+using System;
+using Daldevel.DataSource.Database;
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    /// <summary>
+    /// A source of connections to be used in RDM.
+    /// </summary>
+    public interface IConnectionDataSource
+    {
+		/// <summary>
+		/// Identifies the data source; Name is its label.
+		/// </summary>
+		Guid ID { get; set; }
+		string Name { get; set; }
+
+		Connection[] GetConnections();
+
+		/// <summary>
+		/// Nullable result: true, false or null, so callers must handle all three.
+		/// </summary>
+		bool? SaveConnection(Connection connection);
+
+        bool DeleteConnection(Connection connection);
+    }
+}

@@ -1,0 +1,16 @@
+using System.Data.Common;
+using System.Data.SQLite;
+using Daldevel.RemoteDesktopManager.Business.Logs;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Utils;
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources
+{
+    /// <summary>
+    /// All handbook behavior comes from DatabaseHandbookSubDataSource; this type only binds it to
+    /// the MySQL back end.
+    /// </summary>
+    public class MySQLHandbookSubDataSource : DatabaseHandbookSubDataSource
+    {
+    }
+}

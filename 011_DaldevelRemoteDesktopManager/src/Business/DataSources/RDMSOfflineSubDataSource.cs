@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources;
+
+public class RDMSOfflineSubDataSource : OfflineSubDataSource
+{
+    // Properties
+    public override bool ClearOfflineOnLoad => Parent.IsLogged;
+}

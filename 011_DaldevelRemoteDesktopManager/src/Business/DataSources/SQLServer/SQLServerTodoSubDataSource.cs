@@ -1,0 +1,8 @@
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLServer
+{
+    public class SQLServerTodoSubDataSource : DatabaseTodoSubDataSource
+    {
+    }
+}

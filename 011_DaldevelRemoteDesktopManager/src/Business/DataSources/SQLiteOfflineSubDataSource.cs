@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.DataSources;
+
+public class SQLiteOfflineSubDataSource : OfflineSubDataSource
+{
+    // Properties
+    public override bool ClearOfflineOnLoad => false;
+}

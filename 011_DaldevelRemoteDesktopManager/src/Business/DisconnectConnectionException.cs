@@ -1,0 +1,19 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// This exception will be thrown when we want to disconnect rdm
+    /// </summary>
+    public class DisconnectConnectionException : UserCancelConnectionException
+    {
+        
+        /// <summary>
+        /// Value is set only here and can be null. It cannot be changed after construction.
+        /// </summary>
+        public DisconnectConnectionException(string message, object value) : base(message)
+        {
+            this.Value = value;
+        }
+        
+        public object Value { get; private set; }
+    }
+}

@@ -1,0 +1,314 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using Daldevel.Utils;
+
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+	/// <summary>
+	/// One change-history row for a connection entry. It is filled by FromDataRow and gives the
+	/// history view its display labels.
+	/// </summary>
+	public class ConnectionHistoryEntity
+	{
+		private static string DALDEVEL_NAMESPACE;
+
+		private static string[] rdmoConnectionMetaDataProperties;
+
+		private RDMOConnectionMetaData metaData;
+
+		private static readonly object rdmoConnectionMetaDataPropertiesLock;
+
+		public Guid ConnectionID { get; set; }
+
+		[DefaultValue("")]
+		public string ConnectionMasterSubType { get; set; }
+
+		[DefaultValue("")]
+		public string ConnectionSubType { get; set; }
+
+		/// <summary>
+		/// With no subtype, the label comes from the ConnectionType enum. With a subtype, it is
+		/// looked up through the current Session, and it is empty when there is no session.
+		/// ConnectionType must hold a value here, or .Value throws.
+		/// </summary>
+		public string ConnectionTypeDescription
+		{
+			get
+			{
+				ConnectionType value = (ConnectionType)this.ConnectionType.Value;
+				if (string.IsNullOrEmpty(this.ConnectionSubType))
+				{
+					return Handler<ConnectionType>.GetConnectionTypeDescription(value);
+				}
+				if (Session.Instance == null)
+				{
+					return string.Empty;
+				}
+				return Session.Instance.GetSubConnectionDefinition(this.ConnectionSubType);
+			}
+		}
+
+		public int? ConnectionType { get; set; }
+
+		public DateTime? CreationDate { get; set; }
+
+		[DefaultValue("")]
+		public string Data { get; set; }
+
+		[DefaultValue("")]
+		public string Description { get; set; }
+
+		[DefaultValue(false)]
+		public bool EventProcessed { get; set; }
+
+		public DateTime? Expiration { get; set; }
+
+		[DefaultValue("")]
+		public string GroupName { get; set; }
+
+		[DefaultValue("")]
+		public string Groups { get; set; }
+
+		[DefaultValue("")]
+		public string HistoryType { get; set; }
+
+		/// <summary>
+		/// Maps the stored history kind to a localized label. Matching ignores case. Any other
+		/// value, including empty, gives null, so callers must handle a missing label.
+		/// </summary>
+		public string HistoryTypeDescription
+		{
+			get
+			{
+				string text = this.HistoryType.ToLower();
+				if (text != null)
+				{
+					if (!(text == "update"))
+					{
+						if (text == "insert")
+						{
+							return LanguageHandler.Instance.Current.lblInsert;
+						}
+						if (text == "delete")
+						{
+							return LanguageHandler.Instance.Current.lblDelete;
+						}
+						if (text == "resurrect")
+						{
+							return LanguageHandler.Instance.Current.lblResurrect;
+						}
+						if (text == "moverepository")
+						{
+							return LanguageHandler.Instance.Current.lblMoveRepository;
+						}
+					}
+					else
+					{
+						return LanguageHandler.Instance.Current.lblUpdate;
+					}
+				}
+				return null;
+			}
+		}
+
+		[DefaultValue(0)]
+		public int ID { get; set; }
+
+		public byte[] Image { get; set; }
+
+		public bool? IsSubConnection { get; set; }
+
+		public bool? IsTemplate { get; set; }
+
+		[DefaultValue("")]
+		public string Keywords { get; set; }
+
+		[DefaultValue("")]
+		public string MetaData { get; set; }
+
+		/// <summary>
+		/// Parsed lazily and cached in the metaData field. A later change to MetaData does not
+		/// reach this property once a parse has succeeded. An empty MetaData gives null and is
+		/// tried again on each read.
+		/// </summary>
+		public RDMOConnectionMetaData MetaDataObject
+		{
+			get
+			{
+				if (this.metaData != null)
+				{
+					return this.metaData;
+				}
+				if (string.IsNullOrEmpty(this.MetaData))
+				{
+					return null;
+				}
+				this.metaData = ConnectionHistoryEntity.GetMetaDataFromString(this.MetaData);
+				return this.metaData;
+			}
+		}
+
+		public DateTime ModifiedDate { get; set; }
+
+		[DefaultValue("")]
+		public string ModifiedLoggedUserName { get; set; }
+
+		[DefaultValue("")]
+		public string ModifiedUsername { get; set; }
+
+		[DefaultValue("")]
+		public string Name { get; set; }
+
+		/// <summary>
+		/// Falls back in this order: own Name, then empty for non-templates, then the metadata
+		/// Name, then a bracketed database-template label, such as "&lt;" + label + "&gt;".
+		/// </summary>
+		public string NameFull
+		{
+			get
+			{
+				string text = this.Name;
+				if (!string.IsNullOrEmpty(text))
+				{
+					return text;
+				}
+				if (!this.SharedTemplate)
+				{
+					return string.Empty;
+				}
+				if (this.MetaDataObject == null || string.IsNullOrEmpty(this.MetaDataObject.Name))
+				{
+					return "<" + LanguageHandler.Instance.Current.gbDatabaseTemplate + ">";
+				}
+				return this.MetaDataObject.Name;
+			}
+		}
+
+		public Guid? OriginalRepositoryID { get; set; }
+
+		public Guid? PermissionCacheID { get; set; }
+
+		public Guid? RepositoryID { get; set; }
+
+		public Guid? SecurityGroup { get; set; }
+
+		/// <summary>
+		/// True when Name is empty even with no metadata, so a nameless row always counts as a
+		/// shared template. Otherwise the metadata flag decides.
+		/// </summary>
+		public bool SharedTemplate
+		{
+			get
+			{
+				if (this.MetaDataObject != null)
+				{
+					return this.MetaDataObject.SharedTemplate || string.IsNullOrEmpty(this.Name);
+				}
+				return string.IsNullOrEmpty(this.Name);
+			}
+		}
+
+		public int? SortPriority { get; set; }
+
+		[DefaultValue("")]
+		public string Status { get; set; }
+
+		[DefaultValue("")]
+		public string StatusMessage { get; set; }
+
+		[DefaultValue("")]
+		public string UrlLink { get; set; }
+
+		public byte[] Version { get; set; }
+
+		static ConnectionHistoryEntity()
+		{
+			rdmoConnectionMetaDataPropertiesLock = new object();
+		}
+
+		/// <summary>
+		/// Every string property starts empty rather than null. This matches the [DefaultValue("")]
+		/// attributes and lets the getters call string methods before any row is loaded.
+		/// </summary>
+		public ConnectionHistoryEntity()
+		{
+			this.ConnectionMasterSubType = string.Empty;
+			this.ConnectionSubType = string.Empty;
+			this.Data = string.Empty;
+			this.Description = string.Empty;
+			this.GroupName = string.Empty;
+			this.Groups = string.Empty;
+			this.HistoryType = string.Empty;
+			this.Keywords = string.Empty;
+			this.MetaData = string.Empty;
+			this.ModifiedLoggedUserName = string.Empty;
+			this.ModifiedUsername = string.Empty;
+			this.Name = string.Empty;
+			this.Status = string.Empty;
+			this.StatusMessage = string.Empty;
+			this.UrlLink = string.Empty;
+		}
+
+		/// <summary>
+		/// Returns null for null input. Otherwise it hands the rewritten string to
+		/// RDMXMLUtils.NodeParse.
+		/// </summary>
+		public static RDMOConnectionMetaData GetMetaDataFromString(string value)
+		{
+			string result = value;
+			if (result == null)
+			{
+				return null;
+			}
+			// Double-checked lazy init. The property list is built once per process under the
+			// lock, so concurrent first calls share a single reflection pass.
+			if (ConnectionHistoryEntity.rdmoConnectionMetaDataProperties == null)
+			{
+				lock (ConnectionHistoryEntity.rdmoConnectionMetaDataPropertiesLock)
+				{
+					if (ConnectionHistoryEntity.rdmoConnectionMetaDataProperties == null)
+					{
+						ConnectionHistoryEntity.rdmoConnectionMetaDataProperties = ReflectionUtils.GetProperties<RDMOConnectionMetaData>();
+					}
+				}
+			}
+			IEnumerable<string> properties = ConnectionHistoryEntity.rdmoConnectionMetaDataProperties;
+			// Each metadata property name is put through two chained Replace calls on the whole
+			// string before it is parsed as XML.
+			ExtensionUtils.ForEach<string>(properties, new Action<string>(property =>
+			{
+				result = result.Replace(string.Format("", property), string.Format("", property, "")).Replace(string.Format("", property), string.Format("", property, ""));
+			}));
+			return RDMXMLUtils.NodeParse<RDMOConnectionMetaData>(result, false);
+		}
+
+		/// <summary>
+		/// A null row leaves the entity unchanged. ID and ConnectionType fall back to 0 when the
+		/// column gives no value.
+		/// </summary>
+		public void FromDataRow(DataRow row)
+		{
+			if (row == null)
+			{
+				return;
+			}
+			this.ID = DataRowUtils.GetColumnValue<int>(row, "ID", 0);
+			this.HistoryType = DataRowUtils.GetColumnValue<string>(row, "HistoryType");
+			this.ConnectionID = DataRowUtils.GetColumnValue<Guid>(row, "ConnectionID");
+			this.SecurityGroup = DataRowUtils.GetColumnValue<Guid?>(row, "SecurityGroup");
+			this.ConnectionType = (int?)DataRowUtils.GetColumnValue<int>(row, "ConnectionType", 0);
+			this.ConnectionSubType = DataRowUtils.GetColumnValue<string>(row, "ConnectionSubType");
+			this.GroupName = DataRowUtils.GetColumnValue<string>(row, "GroupName");
+			this.Name = DataRowUtils.GetColumnValue<string>(row, "Name");
+			this.CreationDate = (DateTime?)DataRowUtils.GetColumnValue<DateTime>(row, "CreationDate");
+			this.Description = DataRowUtils.GetColumnValue<string>(row, "CreationDate");
+			this.ModifiedDate = DataRowUtils.GetColumnValue<DateTime>(row, "ModifiedDate");
+			this.ModifiedUsername = DataRowUtils.GetColumnValue<string>(row, "ModifiedUsername");
+			this.ModifiedLoggedUserName = DataRowUtils.GetColumnValue<string>(row, "ModifiedLoggedUserName");
+			this.MetaData = DataRowUtils.GetColumnValue<string>(row, "MetaData");
+			this.Data = DataRowUtils.GetColumnValue<string>(row, "Data");
+		}
+	}
+}

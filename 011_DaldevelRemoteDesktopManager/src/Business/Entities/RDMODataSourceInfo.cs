@@ -1,0 +1,26 @@
+using System;
+using System.Xml.Serialization;
+using Daldevel.RemoteDesktopManager.Data.Business;
+
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    /// <summary>
+    /// RDMO Data source info 
+    /// </summary>
+    [Serializable]    
+    [XmlSerializerAssembly("Core.XmlSerializers")]
+    [RDMOLoginParameters]
+    public class RDMODataSourceInfo : DataSourceInfoEntity
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RDMODataSourceInfo"/> class.
+        /// </summary>
+        public RDMODataSourceInfo()
+        {
+        }
+
+        #endregion
+    }
+}

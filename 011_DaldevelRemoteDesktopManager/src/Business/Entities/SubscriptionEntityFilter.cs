@@ -1,0 +1,36 @@
+using Daldevel.RemoteDesktopManager.Business.Entities.Database.SubscriptionFilter;
+using Daldevel.Utils;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    /// <summary>
+    /// Subscription filter kept as XML.
+    /// </summary>
+    public class SubscriptionEntityFilter
+    {
+        public SubscriptionEntityFilter()
+        {
+        }
+
+        /// <summary>
+        /// Null means no group names are set.
+        /// </summary>
+        [DefaultValue(null)]
+        public string[] GroupNames { get; set; }
+
+        /// <summary>
+        /// Builds the filter back from the XML that ToXml writes.
+        /// </summary>
+        public static SubscriptionEntityFilter FromXml(string xml)
+        {
+            return SerializationUtils.DeserializeFromXml<SubscriptionEntityFilter>(xml, true);
+        }
+
+        public string ToXml()
+        {
+            return SerializationUtils.SerializeToXml(this);
+        }
+    }
+}

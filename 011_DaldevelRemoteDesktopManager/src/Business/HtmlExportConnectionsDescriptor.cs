@@ -1,0 +1,21 @@
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public class HtmlExportConnectionsDescriptor : ReportDescriptor
+    {
+        public HtmlExportConnectionsDescriptor()
+        {
+            this.ReportID = Guid.Parse("{66079BB7-D174-4E0A-895B-CC9025F52975}");
+            this.ReportType = ReportType.Export;
+            this.Name = BusinessResources.ReportType_HtmlExportConnection;
+            this.SvgName = SvgNames.Session;
+            this.Category = ReportCategory.Export;
+            // Embedded resource name of the stylesheet used for the export; it must match the
+            // resource path exactly.
+            this.CssName = "Daldevel.RemoteDesktopManager.Resources.CSS.ExportHtmlStyle.css";
+        }
+    }
+}

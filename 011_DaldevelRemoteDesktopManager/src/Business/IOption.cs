@@ -1,0 +1,486 @@
+using System;
+using System.Collections.Generic;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Options;
+using Daldevel.RemoteDesktopManager.Business.Security;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Settings contract shared by user and machine option stores. Get-only collection members can
+    /// still be changed in place by callers, but this interface never lets them be replaced with a
+    /// new instance.
+    /// </summary>
+    public interface IOption
+    {
+        bool AddAttachmentWithPrompt { get; set; }
+        int AgentConnectionTimeOut { get; set; }
+        bool AllowMultipleConnectionPerSession { get; set; }
+        bool AllowMultiInstance { get; set; }
+        bool AllowNonUpgradedDataSource { get; set; }
+        bool AlwaysEmbedAssetsInHtml { get; set; }
+        bool AlwaysRetrieveNewRegistration { get; set; }
+        bool ApplicationPasswordEncrypt { get; set; }
+        bool AutoFocusTabOnItemSelect { get; set; }
+        bool AutomaticallyOpenFileLocationAfterSessionRecording { get; set; }
+
+        bool AutoRefreshTodo { get; set; }
+
+        int BatchOpenWaitInterval { get; set; }
+
+        bool CaseSensitiveFilter { get; set; }
+
+        bool ClearFilterOnOpenConnection { get; set; }
+
+        bool CollapseOnClearFilter { get; set; }
+
+        /// <summary>
+        /// Get-only: callers add or remove IDs on the returned list itself, because the list
+        /// instance cannot be reassigned here.
+        /// </summary>
+        List<string> ConsultedFeedbackIDList { get; }
+        DateTime CreationDate { get; set; }
+        string CustomRegex { get; set; }
+        string CurrentLanguage { get; set; }
+        string DashlaneDeviceUKI { get; set; }
+
+        /// <summary>
+        /// List of sources
+        /// </summary>
+        SortableBindingList<BaseConnectionDataSource> DataSourceList { get; }
+
+        /// <summary>
+        /// This is the scure version of the options(User + Machine)
+        /// </summary>
+        /// <remarks>
+        /// This property is only used for the manual serialize of the options
+        /// This will be remove when the serializer dependent option will be remove
+        /// </remarks>
+        BaseConnectionDataSource[] DataSourcesLegacy { get; }
+
+        /// <summary>
+        /// Stored as a plain int, while IsDebugLevel takes the DebugLevel type. Any conversion
+        /// between the two happens in the implementation.
+        /// </summary>
+        int DebugLevel { get; set; }
+
+        bool DebugRegistration { get; set; }
+
+        DefaultEntryAction DefaultCredentialEntryAction { get; set; }
+
+        FtpApplication DefaultFtpApplication { get; set; }
+
+        DefaultEntryAction DefaultGroupEntryAction { get; set; }
+
+        WebBrowserApplication DefaultLogMeInApplication { get; set; }
+
+        string DefaultMailToBody { get; set; }
+
+        string DefaultMailToSubject { get; set; }
+
+        string DefaultMD5Hash { get; set; }
+
+        bool DefaultOpenEmbedded { get; set; }
+
+        DefaultBoolean DefaultRDPNetworkLevelAuthentication { get; set; }
+
+        string DefaultSaveAsDocumentPath { get; set; }
+
+        string DefaultTerminalEmulator { get; set; }
+
+        VNCType DefaultVNCApplication { get; set; }
+
+        ProxySettings DefaultProxy { get; set; }
+
+        /// <summary>
+        /// List of files to be remove at startup
+        /// </summary>
+        List<string> DeleteOnStartUp { get; set; }
+        /// <summary>
+        /// Plain string, unlike OfflinePassword, which is a SecureString.
+        /// </summary>
+        string DaldevelAccountApplicationPassword { get; set; }
+        int DaldevelAccountConnectionTimeout { get; set; }
+        string DaldevelAccountUsername { get; set; }
+        bool DisableAllGravatar { get; set; }
+
+        bool DisableAnalytics { get; set; }
+
+        bool DisableAutoFocusRDMAfterLogin { get; set; }
+        bool DisableBackgroundRefresh { get; set; }
+
+        bool DisableLicensesWarnings { get; set; }
+        bool DisableHttpLinker { get; set; }
+        bool DisableReadOnlyModeFromMajorVersionMismatch { get; set; }
+        bool DisableResilientDatabaseConnectionHandling { get; set; }
+        bool DisableSendingAnalytics { get; set; }
+
+        /// <summary>
+        /// Will disable any call what tried to get the Stack Trace of Exception
+        /// </summary>
+        bool DisableStackTrace { get; set; }
+
+        bool DisableUserGravatar { get; set; }
+        string RoboFormDevideId { get; set; }
+        bool DisableDnsCachingForAuthentication { get; set; }
+        bool DisableHttpLinkerPrivateVault { get; set; }
+        bool DisableMultiThreadLoading { get; set; }
+        bool DisableOfflineMultiThread { get; set; }
+        bool DontShowSubscriptionExpired { get; set; }
+        string DuplicateEntryStartAtFormat { get; set; }
+
+        /// <summary>
+        /// Should come with DuplicateEntrySuffixMethod
+        /// </summary>
+        string DuplicateEntrySuffix { get; set; }
+        DuplicateEntrySuffixMethod DuplicateEntrySuffixMethod { get; set; }
+
+        EmptyUserVaultSearchPromptForCredentials EmptyUserVaultSearchPromptForCredentials { get; set; }
+        EnableMalwareScanning EnableAntiMalwareScanning { get; set; }
+        bool EnableOfflineReadWriteLocks { get; set; }
+
+        bool ExcludeDisabled { get; set; }
+        bool ExcludeExpired { get; set; }
+        /// <summary>
+        /// Disabled, expired and archived exclusions are separate flags. ExcludeDisabledAndExpired
+        /// below is a fourth, independent property on this contract.
+        /// </summary>
+        bool ExcludeArchived { get; set; }
+
+        bool ExcludeDisabledAndExpired { get; set; }
+
+        bool EmbedDatasourceWebInterface { get; set; }
+        string EncryptionInfo { get; set; }
+        /// <summary>
+        /// Default information of the organization to be sued when we send an error message
+        /// </summary>
+        string ErrorCompany { get; set; }
+        /// <summary>
+        /// Default email in the error report form
+        /// </summary>
+        string ErrorEmail { get; set; }
+        /// <summary>
+        /// Include the dianostic as default in the error report form
+        /// </summary>
+        bool ErrorIncludeDiagnostic { get; set; }
+        /// <summary>
+        /// Default Name of the account to be use in the report form
+        /// </summary>
+        string ErrorName { get; set; }
+
+        bool FilterIgnoreDiacriticalMarks { get; set; }
+
+        /// <summary>
+        /// Where to filter the tree: Navigation or Favorites
+        /// </summary>
+        FilterLocation FilterLocation { get; set; }
+
+        /// <summary>
+        /// maxmimum item to searchs in the result is any
+        /// </summary>
+        int FilterMaxItem { get; set; }
+
+        NavigationFilterMode FilterMode { get; set; }
+
+        /// <summary>
+        /// Do we keep secure filtering?
+        /// </summary>
+        /// <remarks>Secure filter is the same method as in the password list</remarks>
+        bool FilterResolveVariables { get; set; }
+
+        DefaultBoolean ForceLocalhostWithDynamicPort { get; set; }
+
+        string GoogleAuthenticatorAccountNameOverride { get; set; }
+
+        /// <summary>
+        /// When showing the Progress bar while loading data sources will flush the update of the UI improving performance,
+        /// may hide the animated version
+        /// </summary>
+        bool HideLoadingDataSourcesProgressBar { get; set; }
+
+        bool IgnoreApplicationCertificateErrors { get; set; }
+
+        /// <summary>
+        /// In the new UI it's possible to use any filter in the Favorite tab. All filter could be disabled using this option.
+        /// </summary>
+        /// <remarks>
+        /// Filter by tags will always be enabled, can't be changed
+        /// </remarks>
+        bool IgnoreFilterInFavoriteTab { get; set; }
+
+        bool IncludeAddressInFilter { get; set; }
+        bool IncludeAllVaultsInFilter { get; set; }
+        bool IncludeCellInFilter { get; set; }
+        bool IncludeCityInFilter { get; set; }
+        bool IncludeCompanyInFilter { get; set; }
+        bool IncludeContactNameInFilter { get; set; }
+        bool IncludeContactReferenceInFilter { get; set; }
+        bool IncludeContactsInFilter { get; set; }
+        bool IncludeCountryInFilter { get; set; }
+        bool IncludeCredentialsInFilter { get; set; }
+        bool IncludeCustomerNumberInFilter { get; set; }
+        bool IncludeCustomInFilter { get; set; }
+        bool IncludeDataEntryInFilter { get; set; }
+        bool IncludeDescriptionInFilter { get; set; }
+        bool IncludeDescriptionInFilterAllVaults { get; set; }
+        bool IncludeDocumentsInFilter { get; set; }
+        bool IncludeDomainInFilter { get; set; }
+        bool IncludeEmailInFilter { get; set; }
+        bool IncludeExpiredEntryInReport { get; set; }
+        bool IncludeExpiredPassportInReport { get; set; }
+        bool IncludeExpiredSoftwareRenewalInReport { get; set; }
+        bool IncludeExpiredWarrantyInReport { get; set; }
+        bool IncludeExpiringEntryInReport { get; set; }
+        bool IncludeExpiringPassportInReport { get; set; }
+        bool IncludeExpiringSoftwareRenewalInReport { get; set; }
+        bool IncludeExpiringWarrantyInReport { get; set; }
+        bool IncludeFaxInFilter { get; set; }
+        bool IncludeGroupContentInFilter { get; set; }
+
+        /// <summary>
+        /// For using filter by tabgroup
+        /// </summary>
+        /// <remarks>
+        /// For when this filtering was split from obsolete directpassword management system. 
+        /// This is legacy and any new filters are not going to check this flag.
+        /// </remarks>
+        bool IncludeGroupInFilter { get; set; }
+
+        /// <summary>
+        /// Is to filter by host from the password list
+        /// </summary>
+        bool IncludeHostFromPasswordList { get; set; }
+
+        bool IncludeHostInFilter { get; set; }
+        bool IncludeInformationDomainInFilter { get; set; }
+        bool IncludeInformationIPInFilter { get; set; }
+        bool IncludeInformationNotesInFilter { get; set; }
+        bool IncludeInformationSiteInFilter { get; set; }
+        bool IncludeInformationSoftwareInFilter { get; set; }
+        bool IncludeInformationVersionInFilter { get; set; }
+        bool IncludeKeywordInFilter { get; set; }
+        bool IncludeMACAddressInFilter { get; set; }
+        bool IncludeManufacturerInFilter { get; set; }
+        bool IncludeModelInformationInFilter { get; set; }
+        bool IncludeOnlyFavoriteOnlyInFilter { get; set; }
+        bool IncludePhoneInFilter { get; set; }
+        bool IncludePortInFilter { get; set; }
+        bool IncludeAlternateHostInFilter { get; set; }
+        bool IncludeSerialInFilter { get; set; }
+        bool IncludeServiceTagInFilter { get; set; }
+        bool IncludeSessionsInFilter { get; set; }
+        bool IncludeSessionToolsInFilter { get; set; }
+        bool IncludeShortcutsInFilter { get; set; }
+        bool IncludeStateInFilter { get; set; }
+        bool IncludeStatusMessageInFilter { get; set; }
+        bool IncludeStatusMessageInReport { get; set; }
+        bool IncludeSubConnectionsInFilter { get; set; }
+        bool IncludeSubConnectionsOnlyInFilter { get; set; }
+        bool IncludeSyncInFilter { get; set; }
+        bool IncludeTabGroupInFilter { get; set; }
+        bool IncludeTypeInFilter { get; set; }
+        bool IncludeUrlInFilter { get; set; }
+        bool IncludeUrlInFilterAllVaults { get; set; }
+        bool IncludeUserNameInFilter { get; set; }
+        bool IncludeUsernameInFilterAllVaults { get; set; }
+        bool IncludeVPNInFilter { get; set; }
+        bool IncludeWorkPhoneInFilter { get; set; }
+        bool IncludeZipCodeInFilter { get; set; }
+
+        InventoryOption Inventory { get; set; }
+
+        /// <summary>
+        /// The KeePass, Keeper and CyberArk settings from here on are get-only, so this interface
+        /// can read them but offers no way to change them.
+        /// </summary>
+        TriStateBoolean KeePassFileChecking { get; }
+
+        KeePassListPromptBehavior KeePassListPromptBehavior { get; }
+        KeePassNameFilteringMode KeePassNameFilteringMode { get; }
+        DefaultBoolean KeePassNameFilteringCaseSensitive { get; }
+        bool KeePassUseCustomCredentials { get; }
+
+        KeeperCacheMode KeeperCacheMode { get; }
+
+        bool CyberArkKeepAuthenticatedSessionsAlive { get; }
+
+        bool LegacyOnlineDriveApi { get; set; }
+
+        LastPassTwoFactorAuthenticationTrustMode LastPassTwoFactorTrustMode { get; set; }
+
+        LocalLogRecordType LocalLogRecord { get; set; }
+
+        LogConnectionType LogConnection { get; set; }
+
+        int SELROVIAMaxItem { get; set; }
+        /// <summary>
+        /// Read-only, unlike SELROVIAMaxItem above, which callers can set.
+        /// </summary>
+        int SELROVIAPasswordPatternMaxItem { get; }
+
+        bool MultiOpenConnectionWarning { get; set; }
+
+        /// <summary>
+        /// How many connection open simultaneously can be open without a warning message
+        /// </summary>
+        int MultiOpenConnectionWarningCount { get; set; }
+
+        /// <summary>
+        /// Read-only: code using this interface can test it but cannot switch offline behaviour
+        /// through it.
+        /// </summary>
+        bool NoInternetConnection { get; }
+
+        bool NotificationDontShowExpiredAfter { get; set; }
+        int NotificationDontShowExpiredAfterCount { get; set; }
+        int NotificationExpiringDays { get; set; }
+        int NotificationExpiringPassportDays { get; set; }
+        int NotificationExpiringSoftwareRenewalDays { get; set; }
+        int NotificationExpiringWarrantyDays { get; set; }
+        int NotificationTodoDueDays { get; set; }
+
+        OfflineEngineType OfflineEngineType { get; set; }
+
+        /// <summary>
+        /// Password used to encrypt the offline database cache
+        /// </summary>
+        System.Security.SecureString OfflinePassword { get; set; }
+
+        OfflineSecurity OfflineSecurity { get; set; }
+
+        /// <summary>
+        /// Unlike the get-only lists, this one can be replaced outright by assigning a new list.
+        /// </summary>
+        List<PasswordConfiguration> PasswordConfigurationTemplates { get; set; }
+
+        /// <summary>
+        /// How the method to Ping a connection
+        /// </summary>
+        PingConnectionMethod PingConnectionMethod { get; set; }
+
+        int PingTimeout { get; set; }
+
+        /// <summary>
+        /// During playlist execution, should we issue a prompt to warn about how many connections will be open.
+        /// </summary>
+        bool PlayListDisableCountWarningOnOpen { get; set; }
+
+        /// <summary>
+        /// Only for the private vault. This is the old bahavior pre-16.0
+        /// </summary>
+        bool PromptForCredentialsOnEmptyPrivateVaultSearchResult { get; set; }
+        bool PromptForOfflineAccess { get; set; }
+        bool PromptOnboardingOnStartUp { get; set; }
+        string RDMOUrl { get; set; }
+        string RDMOUserName { get; set; }
+        AuthentificationLevel RDPAuthenticationLevel { get; set; }
+        ConnectionDisplayMode RDPDisplayMode { get; set; }
+        DisplayMonitor RDPDisplayMonitor { get; set; }
+        bool RDPOpenPromptCredentialHandleByHost { get; set; }
+        bool RedirectLicenseToStaging { get; set; }
+        bool RibbonExpanded { get; set; }
+
+        /// <summary>
+        /// Is a collection of SearchItemParameters from an advanced search ran previously by the end-user.
+        /// </summary>
+        List<SearchItemParameters> SavedSearchItemParametersList { get; }
+        /// <summary>
+        /// This is the legacy option
+        /// </summary>
+        SearchItemParameters[] SavedSearchItemParametersArray { get; }
+
+        bool SearchBasedOnSelectionFilter { get; set; }
+
+        /// <summary>
+        /// Only in the private vault and basically only if SearchForSimilar is true. This is the new behavior post-16.0
+        /// </summary>
+        bool SearchForSimilarCredentialsOnEmptyPrivateVaultSearchResult { get; set; }
+
+        SecretServerVersion SecretServerVersion { get; set; }
+
+        /// <summary>
+        /// Qualify whether to consider the SecureNote's 'PlainTextContents' as HTML on render.
+        /// Old Behavior will be to not render as HTML, which would require the 'HTML' Checkbox to toggle between'PlainTextContents'
+        /// and 'FormattedPlainTextContents'. Checking this option will consider 'PlainTextContents' as HTML and omit
+        /// the 'HTML' Checkbox, because it is already set to always be rendered as HTML.
+        /// </summary>
+        bool SecureNoteRenderHtmlInPlaintext { get; set; }
+
+        ScreenSize SessionRecordingResolution { get; set; }
+        bool ShareUsageData { get; set; }
+        DefaultBoolean SFTPPreserveTimestamps { get; set; }
+        bool ShowDeprecatedDataSource { get; set; }
+        int StartupDelay { get; set; }
+
+        /// <summary>
+        /// Get-only binding list: templates are added or removed on this instance, which cannot be
+        /// swapped through this interface.
+        /// </summary>
+        SortableBindingList<Connection> Templates { get; }
+
+
+        TerminalOption Terminal { get; set; }
+
+        /// <summary>
+        /// Settable array, so assigning replaces the whole set of variables. Changing an element
+        /// changes whatever array the implementation currently holds.
+        /// </summary>
+        OptionVariable[] VariablesArray { get; set; }
+
+        /// <summary>
+        /// Used at Recording
+        /// </summary>
+        int VideoQuality { get; set; }
+
+        bool UseDefaultSort { get; set; }
+        UsageProfile UsageProfile { get; set; }
+        bool UseZipCryptoCompression { get; set; }
+        bool WakeOnLanAutoCloseMessage { get; set; }
+        int WakeOnLanAutoCloseMessageSeconds { get; set; }
+
+        /// <summary>
+        /// When to use a private session for web browser session
+        /// </summary>
+        WebPrivateSessionMode WebPrivateSessionMode { get; set; }
+
+        /// <summary>
+        /// Tokens are stored per user, and the same user name is the only key
+        /// RemoveLucidRefreshToken takes. This contract does not say what happens when a user
+        /// already has a token.
+        /// </summary>
+        void AddLucidRefreshToken(string user, string refreshtoken);
+
+        /// <summary>
+        /// Looks a session tool up by its string id. What comes back for an unknown id depends on
+        /// the implementation.
+        /// </summary>
+        OptionSessionTool FindSessionTool(string id);
+        /// <summary>
+        /// Gets the list of refresh tokens for this option
+        /// </summary>
+        List<string> GetAllLucidRefreshTokens();
+
+        /// <summary>
+        /// Checked one safe name at a time. The list of excluded safes is not exposed on this
+        /// interface.
+        /// </summary>
+        bool IsCyberArkExcludedSafe(string safe);
+        /// <summary>
+        /// Here the parameter type is the DebugLevel type. In a type position C# only looks up
+        /// types, so the int DebugLevel property on this interface does not shadow it.
+        /// </summary>
+        bool IsDebugLevel(DebugLevel level);
+        /// <summary>
+        /// The id is a string, so callers pass the type id in whatever form the implementation
+        /// compares against.
+        /// </summary>
+        bool IsExludedType(string id);
+        bool IsProfilerLevel(ProfilerLevel level);
+        /// <summary>
+        /// Removal is keyed by user alone, so it needs the same user string that was passed to
+        /// AddLucidRefreshToken.
+        /// </summary>
+        void RemoveLucidRefreshToken(string user);
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using Daldevel.RemoteDesktopManager.Business.Credentials.InMemory;
+using Daldevel.RemoteDesktopManager.Business.Credentials.Prompt;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Types;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// One session-only password field. Its GUID identifies the entered value and has to stay
+    /// stable.
+    /// </summary>
+    public class KasperskyInMemoryCredentials : BaseInMemoryCredentials
+    {
+        public override Dictionary<Guid, (string placeholder, bool isPassword)> Fields
+        {
+            get
+            {
+                // A new dictionary is created on every read. The boolean requests masked input.
+                return new Dictionary<Guid, (string placeholder, bool isPassword)>
+                {
+                    {
+                        new Guid("72A39EEF-D0E1-45E9-AA4B-A56B97DE28D5"), (UIResources.lblPassword, true)
+                    },
+                };
+            }
+        }
+
+        /// <summary>
+        /// The title is built from resource strings, so it follows the UI localization.
+        /// </summary>
+        public override string Title
+        {
+            get { return string.Format(UIResources.gbXInMemory, UIResources.gbMyAccountSettings + " - " + StaticResources.KasperskyPasswordManager); }
+        }
+    }
+}

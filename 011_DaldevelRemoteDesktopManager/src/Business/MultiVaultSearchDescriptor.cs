@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Only records which search item type applies across vaults.
+    /// </summary>
+    public class MultiVaultSearchDescriptor
+    {
+        public SearchItemType SearchItemType { get; set; }
+    }
+}

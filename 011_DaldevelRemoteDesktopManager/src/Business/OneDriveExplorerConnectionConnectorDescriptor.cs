@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Adds no overrides; all behaviour comes from ConnectionConnectorDescriptor.
+    /// </summary>
+    public class OneDriveExplorerConnectionConnectorDescriptor : ConnectionConnectorDescriptor
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// This adds nothing to the base class. It exists only as a distinct type for password rows
+    /// shown in view mode.
+    /// </summary>
+    public class OverviewRowViewPassword : OverviewRowPassword
+    {
+        public OverviewRowViewPassword(string label, string value, System.Security.SecureString password, bool allowReveal, ActionButton[] actionButtons = null) : base(label, value, password, allowReveal, actionButtons) { }
+    }
+}

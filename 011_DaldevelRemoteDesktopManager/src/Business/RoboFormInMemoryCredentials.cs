@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using Daldevel.RemoteDesktopManager.Business.Credentials.InMemory;
+using Daldevel.RemoteDesktopManager.Business.Credentials.Prompt;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Types;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// A single in-memory password field. The GUID has to stay constant to identify the value.
+    /// </summary>
+    public class RoboFormInMemoryCredentials : BaseInMemoryCredentials
+    {
+        public override Dictionary<Guid, (string placeholder, bool isPassword)> Fields
+        {
+            get
+            {
+                // A new dictionary is created on every read. The true flag masks the input.
+                return new Dictionary<Guid, (string placeholder, bool isPassword)>
+                {
+                    {
+                        new Guid("74693B1E-27AD-4BD5-8389-517EE30BF344"), (UIResources.lblPassword, true)
+                    },
+                };
+            }
+        }
+
+        /// <summary>
+        /// The title is formatted from localized resources plus the product name.
+        /// </summary>
+        public override string Title
+        {
+            get { return string.Format(UIResources.gbXInMemory, UIResources.gbMyAccountSettings + " - " +StaticResources.RoboForm); }
+        }
+    }
+}

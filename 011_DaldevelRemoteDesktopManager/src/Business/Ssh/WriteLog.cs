@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business.Ssh
+{
+    /// <summary>
+    /// Receives one log message per call from the SSH layer.
+    /// </summary>
+    public delegate void WriteLogHandler(string message);
+}

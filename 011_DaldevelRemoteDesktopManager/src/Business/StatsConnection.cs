@@ -1,0 +1,66 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    using System;
+    using System.ComponentModel;
+
+    /// <summary>
+    /// Per-entry counters; a freshly constructed instance is empty because all counts default to
+    /// zero.
+    /// </summary>
+    [Serializable]
+    public class StatsConnection : BaseConnection
+    {
+        public StatsConnection()
+        {
+        }
+
+        [DefaultValue(0)]
+        public int AttachmentCount
+        {
+            get;
+            set;
+        }
+
+        [DefaultValue(0)]
+        public int AttachmentPrivateCount
+        {
+            get;
+            set;
+        }
+
+        [DefaultValue(0)]
+        public int TodoOpenCount
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Zero and negative counts both count as nothing, so a negative value never makes the
+        /// stats look non-empty.
+        /// </summary>
+        public bool IsEmpty
+        {
+            get
+            {
+                return AttachmentCount <= 0
+                    && AttachmentPrivateCount <= 0
+                    && TodoOpenCount <= 0
+                    && HandbookCount <= 0;
+            }
+        }
+
+        [DefaultValue(0)]
+        public int HandbookCount
+        {
+            get;
+            set;
+        }
+
+        public StatsConnection Clone()
+        {
+            var connection = this.MemberwiseClone() as StatsConnection;
+            return connection;
+        }
+    }
+}

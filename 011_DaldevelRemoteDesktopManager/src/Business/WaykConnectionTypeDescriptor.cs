@@ -1,0 +1,27 @@
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Describes the retired Wayk session type. It is still registered so that existing entries
+    /// keep loading and running.
+    /// </summary>
+    public class WaykConnectionTypeDescriptor : ConnectionTypeDescriptor
+    {
+        public WaykConnectionTypeDescriptor() : base(BusinessResources.ConnectionType_Wayk, ConnectionType.Wayk, SvgNames.Wayk)
+        {
+            SupportEmbedded = true;
+            SupportFullscreen = false;
+            SupportBuiltIn = true;
+            SupportConnectionOverrides = true;
+            ConnectionCategory = ConnectionCategory.Remote;
+            IsGeneral = true;
+            SupportSessionRecording = true;
+            SupportHostRepository = HostTypeManager.IsRepositorySupported;
+
+            // Marks the type as retired while leaving all of its support flags set.
+            IsDeprecated = true;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Adds nothing to the base descriptor, so the default connector creation applies.
+    /// </summary>
+    public class WindowsVirtualPCConnectionConnectorDescriptor : ConnectionConnectorDescriptor
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    [SharedModel]
+    public enum ChromeProxyType
+    {
+        Default,
+        None,
+        Http,
+        Https,
+        Socks4,
+        Socks4a,
+        Socks5
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum CitrixColorDepth
+    {
+        Color16,
+        Color256,
+        Color16Bit,
+        Color24Bit
+    }
+}

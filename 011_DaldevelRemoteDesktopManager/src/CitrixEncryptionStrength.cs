@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum CitrixEncryptionStrength
+    {
+        Basic,
+        E128BitLogonOnly,
+        E40Bit,
+        E56Bit,
+        E128Bit
+    }
+}

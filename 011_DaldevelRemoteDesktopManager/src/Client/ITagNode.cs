@@ -1,0 +1,10 @@
+namespace Client
+{
+	/// <summary>
+	/// Holds an arbitrary object attached to a node.
+	/// </summary>
+	public interface ITagNode
+	{
+		object Tag { get; set; }
+	}
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Define the action possible when closing all connections
+    /// </summary>
+    public enum CloseAllConnectionAction
+    {
+        None,
+        DisconnectAll,
+        LogOffAll,
+        Cancel,
+        Default
+    }
+}

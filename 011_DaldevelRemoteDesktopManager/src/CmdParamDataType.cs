@@ -1,0 +1,16 @@
+using System.Xml.Schema;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [SharedModel]
+    public enum CmdParamDataType
+    {
+        /// <summary>
+        /// Data kind of a command parameter; Secured marks values to be kept hidden.
+        /// </summary>
+        Unused,
+        Text,
+        Secured,
+    }
+}

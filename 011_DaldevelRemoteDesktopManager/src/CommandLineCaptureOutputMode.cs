@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    [SharedModel]
+    public enum CommandLineCaptureOutputMode
+    {
+        Default,
+        File
+    }
+}

@@ -1,0 +1,19 @@
+using Daldevel.RemoteDesktopManager.Business;
+using System.ComponentModel;
+using Daldevel.RemoteDesktopManager.Utils;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ConnectionDataSourceDestination
+    {
+        /// <summary>
+        /// Descriptions are localization keys.
+        /// </summary>
+        [Description("!!!DIALOG_MIGRATIONWIZARD_CONNECTIONSELECTPAGE_COMBOBOX_DATASOURCE_ALL_DESTINATION_DEFAULT")]
+        Default,
+        [Description("!!!DIALOG_MIGRATIONWIZARD_CONNECTIONSELECTPAGE_COMBOBOX_DATASOURCE_ALL_DESTINATION_DATASOURCE")]
+        DataSource,
+        [Description("!!!DIALOG_MIGRATIONWIZARD_CONNECTIONSELECTPAGE_COMBOBOX_DATASOURCE_ALL_DESTINATION_PRIVATEVAULT")]
+        PrivateVault,
+    }
+}

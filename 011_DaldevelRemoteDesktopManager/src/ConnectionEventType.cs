@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ConnectionEventType
+    {
+        None,
+        Script,
+        CommandLine,
+        PromptMessage,
+        MacroScript,
+        PowerShell,
+        CopyToClipboard,
+    }
+}

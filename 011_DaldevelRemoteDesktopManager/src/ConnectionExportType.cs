@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{ 
+    public enum ConnectionExportType
+    {
+        Csv,
+        Html,
+        Xls,
+        Xml
+    }
+}

@@ -1,0 +1,47 @@
+using Daldevel.RemoteDesktopManager.Update;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Default is 0. The members after it are sequential, so new ones go at the end.
+	/// </summary>
+	[ProductFeatureTarget]
+	public enum DocumentConnectionType
+	{
+		Default = 0,
+		Word,
+		Excel,
+		PowerPoint,
+		Image,
+		Visio,
+		OneNote,
+		PDF,
+		Certificate,
+		Text,
+		PhoneBook,
+		PrivateKey,
+		Email,
+		Spreadsheet,
+		RichText,
+		Video,
+		Html,
+        HtmlEditor,
+
+        DataSourceConfiguration,
+
+        TextPlain,
+        TextEditor
+    }
+
+	/// <summary>
+	/// Link is 0, so an unset value means the document is linked rather than embedded.
+	/// </summary>
+	[ProductFeatureTarget]
+	public enum DocumentDataMode
+	{
+		Link = 0,
+		EmbeddedInConnection,
+		EmbeddedInAttachment,
+		Url
+	}
+}

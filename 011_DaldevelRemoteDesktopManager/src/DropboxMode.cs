@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Unknown is 0, so an unset mode is distinct from a real choice.
+	/// </summary>
+	public enum DropboxMode
+	{
+		Unknown = 0,
+
+		Account,
+
+		Local,
+	}
+}

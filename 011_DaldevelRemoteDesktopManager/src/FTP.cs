@@ -1,0 +1,105 @@
+using System;
+using Daldevel.RemoteDesktopManager.Update;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	public enum FtpLoggingLevel
+	{
+		Info = 0,
+		Debug,
+		Verbose,
+		ErrorOnly
+	}
+
+	/// <summary>
+	/// Default is int.MaxValue so that it can never collide with a real codec level number.
+	/// </summary>
+	public enum FreeRDPCodecLevel
+	{
+		Level6 = 6,
+		Level7 = 7,
+		Level8 = 8,
+		Default = int.MaxValue,
+	}
+
+	/// <summary>
+	/// Http | RPC = 3 = Auto, so Auto means both transports are allowed. Default (0) means no bits
+	/// are set.
+	/// </summary>
+	[Flags]
+	public enum FreeRDPGatewayTransport
+	{
+		Default = 0,
+		Http = 1,
+		RPC = 2,
+		Auto = 3
+	}
+
+	public enum FtpApplication
+	{
+		Default = 0,
+		Filezilla = 1,
+		WinSCP = 2,
+		Configured = 3
+	}
+
+	public enum FtpEncryption
+	{
+		NoEncryption = 0,
+		ImplicitEncryption,
+		ExplicitSSLEncryption,
+		ExplicitTLSEncryption,
+	}
+
+	[ProductFeatureTarget]
+	public enum FtpSecurityType
+	{
+		NoSecurity = 0,
+		ExplicitTLSorSSL,
+		ImplicitTLSorSSL,
+	}
+
+	[ProductFeatureTarget]
+	public enum FtpAllowedSuite
+	{
+		AllCiphers = 0,
+		SecureOnly,
+	}
+
+	public enum FtpTransferType
+	{
+		Ascii,
+		Binary,
+	}
+
+	/// <summary>
+	/// The values are explicit, so members can be reordered without changing what a stored number
+	/// means.
+	/// </summary>
+	public enum FtpProtocol
+	{
+		Ftp = 0,
+		SFtp = 1,
+		SCP = 2,
+		Ftps = 3,
+		Ftpes = 4,
+        Session = 5,
+        Http = 6,
+        Https = 7,
+	}
+
+	/// <summary>
+	/// These are fixed codes from Socks4 = 0 to FtpOpen = 6.
+	/// </summary>
+	[ProductFeatureTarget]
+	public enum FtpProxyType
+	{
+		Socks4 = 0,
+		Socks4a = 1,
+		Socks5 = 2,
+		HttpConnect = 3,
+		FtpSite = 4,
+		FtpUser = 5,
+		FtpOpen = 6,
+	}
+}

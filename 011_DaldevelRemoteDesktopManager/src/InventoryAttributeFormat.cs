@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum InventoryAttributeFormat
+    {
+        Default = 0,
+        Size = 1,
+        Date = 2
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Archived is the only status defined.
+    /// </summary>
+    public enum InventoryDeviceStatus
+    {
+        Archived = 1
+    }
+}

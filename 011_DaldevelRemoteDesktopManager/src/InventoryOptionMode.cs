@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum InventoryOptionMode
+    {
+        Default = 0,
+        Custom = 1,
+        LastUsed = 2
+    }
+}

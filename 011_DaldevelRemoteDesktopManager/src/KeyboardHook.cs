@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// OnTheLocalComputer is 0 and is what an unset value reads as.
+	/// </summary>
+	public enum KeyboardHook
+	{
+		OnTheLocalComputer,
+		OnTheRemoteComputer,
+		InFullScreenMode
+	}
+}

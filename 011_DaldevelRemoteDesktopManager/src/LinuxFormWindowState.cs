@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum LinuxFormWindowState
+    {
+        Normal,
+        Minimized,
+        Maximized,
+        Fullscreen
+    }
+}

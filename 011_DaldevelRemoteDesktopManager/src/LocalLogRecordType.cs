@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Both is 0, so an unset value records to both database and file.
+	/// </summary>
+	public enum LocalLogRecordType
+	{
+		Both,
+		Database,
+		File
+	}
+}

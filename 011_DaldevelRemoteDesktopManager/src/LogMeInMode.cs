@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// DesktopShortcut is 0 and is the default.
+	/// </summary>
+	public enum LogMeInMode
+	{
+		DesktopShortcut,
+		DashboardHost
+	}
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Security.Cryptography.X509Certificates;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Facade exposing ApplicationService state and lifecycle calls; the event accessors forward
+    /// subscriptions so handlers are stored on the service.
+    /// </summary>
+    internal static class ApplicationManager
+    {
+        internal static event EventHandler ApplicationClosing
+        {
+            add => ApplicationService.ApplicationClosing += value;
+            remove => ApplicationService.ApplicationClosing -= value;
+        }
+
+        internal static string ApplicationName => ApplicationService.ApplicationName;
+        internal static IApplicationDescriptor Descriptor => ApplicationService.Descriptor;
+        internal static bool DesignMode => ApplicationService.DesignMode;
+        internal static bool Is64Bit => ApplicationService.Is64Bit;
+        internal static bool IsBRAROVANConsole => ApplicationService.IsBRAROVANConsole;
+        internal static bool IsExiting => ApplicationService.IsExiting;
+        internal static bool IsLauncher => ApplicationService.IsLauncher;
+        internal static bool IsMac => ApplicationService.IsMac;
+        internal static bool IsRemoteDesktopManager => ApplicationService.IsRemoteDesktopManager;
+        internal static string Version => ApplicationService.Version;
+
+        internal static void DoEvents()
+        {
+            ApplicationService.DoEvents();
+        }
+
+        internal static void Exit()
+        {
+            ApplicationService.Exit();
+        }
+
+        /// <summary>
+        /// The defaults exit the application and save both opened connections and options unless
+        /// the caller opts out.
+        /// </summary>
+        internal static bool ForceExit(bool doExit = true, bool unattended = false, bool saveOpenedConnections = true, bool saveOptions = true)
+        {
+            return ApplicationService.ForceExit(doExit, unattended, saveOpenedConnections, saveOptions);
+        }
+        
+        internal static bool ShowCertificatePrompt(X509Certificate2 cert, X509Chain chain)
+        {
+            return ApplicationService.ShowCertificatePrompt(cert, chain);
+        }
+
+        internal static bool ValidateCertificate(X509Certificate certificate, X509Chain chain, bool prompt = true)
+        {
+            return ApplicationService.ValidateCertificate(certificate, chain, prompt);
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Static facade over ContactTypeService for contact descriptors, display names and type IDs.
+    /// </summary>
+    internal static class ContactTypeManager
+    {
+        internal static ContactTypeDescriptor[] Descriptors => ContactTypeService.Descriptors;
+
+        /// <summary>
+        /// Overloads: one formats a name from a contact ID, the other from the contact connection
+        /// itself.
+        /// </summary>
+        internal static string FormatContactName(string contactID)
+        {
+            return ContactTypeService.FormatContactName(contactID);
+        }
+
+        internal static string FormatContactName(Connection contactConnection)
+        {
+            return ContactTypeService.FormatContactName(contactConnection);
+        }
+
+        /// <summary>
+        /// Takes ContactConnectionType, not ConnectionType, so it builds contact type IDs only.
+        /// </summary>
+        internal static string GetTypeID(ContactConnectionType connectionType, string connectionSubType)
+        {
+            return ContactTypeService.GetTypeID(connectionType, connectionSubType);
+        }
+    }
+}

@@ -1,0 +1,429 @@
+using System;
+using System.Collections.Generic;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Forwards every ISecurityManager member to the shared managers of the active data source, so
+    /// each call reflects whichever data source is current at the time of the call rather than when
+    /// this object was created.
+    /// </summary>
+    public class CurrentDataSourceSecurityManager : ISecurityManager
+    {
+        #region Implementation of ISecurityManager
+
+        public bool CanUserSaveAzureADUser => SecurityManager.CanUserSaveAzureADUser;
+
+        public DataSourceType DataSourceType => ConnectionManager.DataSource.DataSourceType;
+
+        public TwoFactorAuthenticationType DefaultTwoFactorAuthentication =>
+            EngineCurrencyManager.DataSourceEngine.DataSourceSettings.DefaultTwoFactorAuthentication;
+
+        public bool IsActiveDirectoryRoleSupported => SecurityManager.IsActiveDirectoryRoleSupported;
+
+        /// <summary>
+        /// Exposed under a different name than the underlying flag it reads.
+        /// </summary>
+        public bool IsApplicationAccessSupported => SecurityManager.IsHasAccessSupported;
+
+        public bool IsBusinessUnitSupported => RepositoryManager.IsBusinessUnitSupported;
+
+        public bool IsContainedDatabaseUserSupported => SecurityManager.IsContainedDatabaseUserSupported;
+
+        public bool IsCreateDatabaseLoginSupported => SecurityManager.IsCreateDatabaseLoginSupported;
+
+        public bool IsCustomRoleSupported => SecurityManager.IsCustomRoleSupported;
+
+        public bool IsDataSourceExpired => SecurityManager.IsDataSourceExpired;
+
+        /// <summary>
+        /// Read from the data source itself, not from its security sub-object like most
+        /// neighbouring flags.
+        /// </summary>
+        public bool IsDisableSqlUserManagementSupported => ConnectionManager.DataSource.IsDisableSqlUserManagementSupported;
+
+        public bool IsDisableUserSupported => SecurityManager.IsDisableUserSupported;
+
+        public bool IsEntryExpiringNotificationSupported => SecurityManager.IsEntryExpiringNotificationSupported;
+
+        public bool IsFixSqlLoginSupported => SecurityManager.IsFixSqlLoginSupported;
+
+        public bool IsGetRepositoryNameSupported => RepositoryManager.IsGetRepositoryNameSupported;
+
+        /// <summary>
+        /// Exposed under a different name than the underlying user-profile flag.
+        /// </summary>
+        public bool IsJobTitleSupported => SecurityManager.IsUserProfileJobTitleSupported;
+
+        public bool IsLicensesSupported => ConnectionManager.DataSource.Security.IsLicensesSupported;
+
+        public bool IsLinkedAccountSupported => ConnectionManager.DataSource.Security.IsLinkedAccountSupported;
+
+        public bool IsLoginEmailSupported => SecurityManager.IsLoginEmailSupported;
+
+        public bool IsMaximumUserReached => SecurityManager.IsMaximumUserReached;
+
+        public bool IsRepositoryManagementSupported => RepositoryManager.IsManagementSupported;
+
+        public bool IsRepositorySecurityProviderSupported => SecurityManager.IsRepositorySecurityProviderSupported;
+
+        public bool IsRepositorySupported => RepositoryManager.IsSupported;
+
+        public bool IsResetPasswordAllowed => SecurityManager.IsResetPasswordAllowed;
+
+        public bool IsRoleSupported => SecurityManager.IsRoleSupported;
+
+        public bool IsSecurityHistorySupported => SecurityManager.IsSecurityHistorySupported;
+
+        public bool IsSQLPermissionsForUserSupported => SecurityManager.IsSQLPermissionsForUserSupported;
+
+        public bool IsSQLWindowsAuthenticationSupported => SecurityManager.IsSQLWindowsAuthenticationSupported;
+
+        public bool IsTlsOptionSupported => SecurityManager.IsTlsOptionSupported;
+
+        public bool IsTwoFactorSupported => SecurityManager.IsTwoFactorSupported;
+
+        public bool IsUnlockUsersSupported => SecurityManager.IsUnlockUsersSupported;
+
+        public bool IsUserEmailInviteSupported => SecurityManager.IsUserEmailInviteSupported;
+
+        public bool IsUserEmailRequired => SecurityManager.IsUserEmailRequired;
+
+        public bool IsUserLicenceTypeModeSupported => SecurityManager.IsUserLicenceTypeModeSupported;
+
+        public bool IsUserMustChangePasswordAtNextLogonSupported => SecurityManager.IsUserMustChangePasswordAtNextLogonSupported;
+
+        public bool IsUserProfilePhoneNumbersSupported => SecurityManager.IsUserProfilePhoneNumbersSupported;
+
+        public bool IsUserProfileSupported => SecurityManager.IsUserProfileSupported;
+
+        public bool IsUserRenameSupported => SecurityManager.IsUserRenameSupported;
+
+        public bool IsUserSupported => SecurityManager.IsUserSupported;
+
+        public bool IsWindowsAuthenticationSupported => SecurityManager.IsWindowsAuthenticationSupported;
+
+        /// <summary>
+        /// Always false for this implementation.
+        /// </summary>
+        public bool IsDPSConsole => false;
+
+        public bool DeleteBusinessUnit(Guid id)
+        {
+            return RepositoryManager.DeleteBusinessUnit(id);
+        }
+
+        public bool DeleteLicense(Business.DataSourceLicense license)
+        {
+            return SecurityManager.DeleteLicense(license);
+        }
+
+        public bool DeleteRepository(Guid repositoryID, Guid? newRepositoryID)
+        {
+            return RepositoryManager.DeleteRepository(repositoryID, newRepositoryID);
+        }
+
+        public bool DeleteRole(Business.Entities.RoleEntity role)
+        {
+            return RoleManager.DeleteRole(role);
+        }
+
+        public bool DeleteUser(Business.Entities.UserEntity user)
+        {
+            return UserManager.DeleteUser(user);
+        }
+
+        public bool FixSqlLogin(Business.Entities.UserEntity user)
+        {
+            return SecurityManager.FixSqlLogin(user);
+        }
+
+        public Business.Entities.RepositoryEntity[] GetAllRepositories()
+        {
+            return RepositoryManager.GetAllRepositories(true);
+        }
+
+        /// <summary>
+        /// Only getAllRoleInformation is passed on; checkWithDomain has no effect here.
+        /// </summary>
+        public Business.Entities.RoleEntity[] GetAllRoles(bool checkWithDomain = false, bool getAllRoleInformation = true)
+        {
+            return RoleManager.GetAllRoles(getAllRoleInformation);
+        }
+
+        public Business.Entities.UserEntity[] GetAllUsers(bool useCache = true)
+        {
+            return UserManager.GetAllUsers(useCache);
+        }
+
+        /// <summary>
+        /// Refreshes the business units before reading them, so the returned array is the one the
+        /// refresh just left in place.
+        /// </summary>
+        public Business.Entities.BusinessUnitEntity[] GetBusinessUnits()
+        {
+            RepositoryManager.RefreshBusinessUnits(false);
+            return RepositoryManager.BusinessUnits;
+        }
+
+        public Business.Entities.LicenseAssignmentEntity[] GetLicenseUsers(string serial)
+        {
+            return UserManager.GetLicenseUsers(serial);
+        }
+
+        /// <summary>
+        /// Refreshes first for the same reason; the result is the manager's repository list after
+        /// that refresh.
+        /// </summary>
+        public Business.Entities.RepositoryEntity[] GetMyRepositories()
+        {
+            RepositoryManager.Refresh(false);
+            return RepositoryManager.Repositories;
+        }
+
+        public Business.Entities.RepositoryAssignmentEntity[] GetRepositoryRoles(Guid repositoryId)
+        {
+            return SecurityManager.GetRepositoryRoles(repositoryId);
+        }
+
+        public Business.Entities.RepositoryAssignmentEntity[] GetRepositoryUsers(Guid repositoryId)
+        {
+            return SecurityManager.GetRepositoryUsers(repositoryId);
+        }
+
+        public Business.Entities.RoleAssignment[] GetRoleAssignments(Guid roleId)
+        {
+            return SecurityManager.GetRoleAssignments(roleId);
+        }
+
+        public SQLPermissionEntity GetSQLPermissionsForUser(string username)
+        {
+            return SecurityManager.GetSQLPermissionsForUser(username);
+        }
+
+        public Business.TwoFactorInfo GetTwoFactorInfo(Guid userInfoID)
+        {
+            return SecurityManager.GetTwoFactorInfo(userInfoID);
+        }
+
+        public IEnumerable<Business.Models.UserListItem> GetUsersList(bool useCache = true)
+        {
+            return UserManager.GetUsersList(useCache);
+        }
+
+        public string[] GetUsersLocked()
+        {
+            return SecurityManager.GetUsersLocked();
+        }
+
+        public Guid[] GetUsersWithSubscription(bool useCache = true)
+        {
+            return UserManager.GetUsersWithSubscription(useCache);
+        }
+
+        public Business.UserInfoTemplate[] GetUserTemplates()
+        {
+            return ConnectionManager.DataSource.Security.GetUserTemplates();
+        }
+
+        public bool IsRepositoryEmpty(Guid repositoryID)
+        {
+            return RepositoryManager.IsRepositoryEmpty(repositoryID);
+        }
+
+        public void LogBusinessUnitAdded(Business.Entities.BusinessUnitEntity businessUnit)
+        {
+            LogManager.LogBusinessUnitAdded(businessUnit);
+        }
+
+        public void LogBusinessUnitDeleted(Business.Entities.BusinessUnitEntity businessUnit)
+        {
+            LogManager.LogBusinessUnitDeleted(businessUnit);
+        }
+
+        public void LogBusinessUnitEdited(Business.Entities.BusinessUnitEntity businessUnit)
+        {
+            LogManager.LogBusinessUnitEdited(businessUnit);
+        }
+
+        public void LogLicenseAdded(Business.DataSourceLicense license)
+        {
+            LogManager.LogLicenseAdded(license);
+        }
+
+        public void LogLicenseDeleted(Business.DataSourceLicense license)
+        {
+            LogManager.LogLicenseDeleted(license);
+        }
+
+        public void LogLicenseEdited(Business.DataSourceLicense license)
+        {
+            LogManager.LogLicenseEdited(license);
+        }
+
+        public void LogRepositoryAdded(Business.Entities.RepositoryEntity repository)
+        {
+            LogManager.LogRepositoryAdded(repository);
+        }
+
+        public void LogRepositoryDeleted(Business.Entities.RepositoryEntity repository)
+        {
+            LogManager.LogRepositoryDeleted(repository);
+        }
+
+        public void LogRepositoryEdited(Business.Entities.RepositoryEntity repository)
+        {
+            LogManager.LogRepositoryEdited(repository);
+        }
+
+        public void LogRoleAdded(Business.Entities.RoleEntity role)
+        {
+            LogManager.LogRoleAdded(role);
+        }
+
+        public void LogRoleDeleted(Business.Entities.RoleEntity role)
+        {
+            LogManager.LogRoleDeleted(role);
+        }
+
+        public void LogRoleEdited(Business.Entities.RoleEntity role)
+        {
+            LogManager.LogRoleEdited(role);
+        }
+
+        public void LogUserAdded(Business.Entities.UserEntity user, string? details = null)
+        {
+            LogManager.LogUserAdded(user, details);
+        }
+
+        public void LogUserDeleted(Business.Entities.UserEntity user)
+        {
+            LogManager.LogUserDeleted(user);
+        }
+
+        public void LogUserEdited(Business.Entities.UserEntity user)
+        {
+            LogManager.LogUserEdited(user);
+        }
+
+        /// <summary>
+        /// The audit entry is written only when the reset succeeds, so a failed reset leaves no MFA
+        /// log entry.
+        /// </summary>
+        public bool ResetMFA(Business.Entities.UserEntity user)
+        {
+            if (SecurityManager.ResetMFA(user))
+            {
+                LogManager.LogUserResetMFA(user);
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Unlike ResetMFA, the password reset is logged whether or not it succeeded; callers must
+        /// read the returned flag to know the outcome.
+        /// </summary>
+        public bool ResetPassword(Business.Entities.UserEntity user, string newPassword)
+        {
+            bool returnVal = SecurityManager.ResetPassword(user, newPassword);
+            LogManager.LogUserResetPassword(user);
+            return returnVal;
+        }
+
+        public SaveDataRowResult SaveBusinessUnit(Business.Entities.BusinessUnitEntity businessUnit)
+        {
+            return RepositoryManager.SaveBusinessUnit(businessUnit);
+        }
+
+        public SaveDataRowResult SaveLicense(Business.DataSourceLicense license)
+        {
+            return SecurityManager.SaveLicense(license);
+        }
+
+        public SaveDataRowResult SaveRepository(Business.Entities.RepositoryEntity repository, Business.Connection? template = null)
+        {
+            return RepositoryManager.SaveRepository(repository, template);
+        }
+
+        public SaveDataRowResult SaveRole(Business.Entities.RoleEntity role, SaveRoleElement saveElement)
+        {
+            return RoleManager.SaveRole(role, saveElement);
+        }
+
+        /// <summary>
+        /// A null info is treated as nothing to save and reports success without touching the data
+        /// source.
+        /// </summary>
+        public bool SaveTwoFactorInfo(Guid userInfoID, Business.TwoFactorInfo? info)
+        {
+            if (info == null)
+            {
+                return true;
+            }
+            // The user id is passed on as its string form.
+            return SecurityManager.SaveTwoFactorInfo(userInfoID.ToString(), info);
+        }
+
+        public SaveDataRowResult SaveUser(Business.Entities.UserEntity user, 
+            bool editMode, 
+            string? password, 
+            Business.DataSources.SecuritySubDataSource.SaveUserInfoCustomData? customData,
+            SaveUserElement saveElement)
+        {
+            return UserManager.SaveUser(user, editMode, password, customData, saveElement);
+        }
+
+        public void SetResetTwoFactor(string userID, bool resetTwoFactor)
+        {
+            SecurityManager.SetResetTwoFactor(userID, resetTwoFactor);
+        }
+
+        public ServerUserType[] SupportedServerUserTypes()
+        {
+            return SecurityManager.SupportedServerUserTypes();
+        }
+
+        public SaveDataRowResult UnlockUsers(string[] users)
+        {
+            return SecurityManager.UnlockUsers(users);
+        }
+
+        public void UpdateBusinessUnitRepositories(Business.Entities.BusinessUnitEntity businessUnit, Business.Entities.RepositoryEntity[] repositories)
+        {
+            SecurityManager.UpdateBusinessUnitRepositories(businessUnit, repositories);
+        }
+
+        public void UpdateLicenseUsers(string serial, Business.Entities.LicenseAssignmentEntity[] itemList)
+        {
+            SecurityManager.UpdateLicenseUsers(serial, itemList);
+        }
+
+        public void UpdateRepositoryRoles(Guid repositoryId, IEnumerable<Business.Entities.RepositoryAssignmentEntity> itemList)
+        {
+            SecurityManager.UpdateRepositoryRoles(repositoryId, itemList);
+        }
+
+        public void UpdateRepositoryUsers(Guid repositoryId, IEnumerable<Business.Entities.RepositoryAssignmentEntity> itemList)
+        {
+            SecurityManager.UpdateRepositoryUsers(repositoryId, itemList);
+        }
+
+        public void UpdateRoleUsers(Guid roleId, IEnumerable<Business.Entities.RoleAssignment> itemList)
+        {
+            SecurityManager.UpdateRoleUsers(roleId, itemList);
+        }
+
+        public bool UpdateUserName(Business.Entities.UserEntity user)
+        {
+            return SecurityManager.UpdateUserName(user);
+        }
+
+        public bool ValidateUserName(string userName, bool isWindowsAuthentication, bool isNew)
+        {
+            return SecurityManager.ValidateUserName(userName, isWindowsAuthentication, isNew);
+        }
+
+        #endregion
+    }
+}

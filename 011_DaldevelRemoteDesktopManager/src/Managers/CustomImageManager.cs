@@ -1,0 +1,34 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.Drawing;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Facade over CustomImageService for saving and loading custom connection images.
+    /// </summary>
+    internal static class CustomImageManager
+    {
+        /// <summary>
+        /// With cacheOnly set, the flag is passed on so the service can limit the save to its
+        /// cache.
+        /// </summary>
+        internal static void SaveImage(Connection connection,bool cacheOnly = false)
+        {
+            CustomImageService.SaveImage(connection, cacheOnly);
+        }
+
+        /// <summary>
+        /// Large and small images are loaded by separate calls that take the same image name.
+        /// </summary>
+        internal static Image LoadCustomLargeImage(string imageName)
+        {
+            return CustomImageService.LoadCustomLargeImage(imageName);
+        }
+
+        internal static Image LoadCustomSmallImage(string imageName)
+        {
+            return CustomImageService.LoadCustomSmallImage(imageName);
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Facade over DocumentTypeService for document descriptors and type detection from a file
+    /// name.
+    /// </summary>
+    internal static class DocumentTypeManager
+    {
+        internal static DocumentTypeDescriptor[] Descriptors => DocumentTypeService.Descriptors;
+
+        /// <summary>
+        /// Looks up the descriptor from a file name; the type comes from the name, not the file
+        /// contents.
+        /// </summary>
+        internal static DocumentTypeDescriptor Find(string fileName)
+        {
+            return DocumentTypeService.Find(fileName);
+        }
+
+        /// <summary>
+        /// Only the extension of the file name is used, so the file itself need not exist.
+        /// </summary>
+        internal static DocumentConnectionType GetDocumentTypeFromExtension(string fileName)
+        {
+            return DocumentTypeService.GetDocumentTypeFromExtension(fileName);
+        }
+
+        internal static bool IsEditor(Connection connection)
+        {
+            return DocumentTypeService.IsEditor(connection);
+        }
+
+        internal static string GetTypeID(DocumentConnectionType connectionType, string subType)
+        {
+            return DocumentTypeService.GetTypeID(connectionType, subType);
+        }
+    }
+}

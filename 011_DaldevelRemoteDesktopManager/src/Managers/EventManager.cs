@@ -1,0 +1,49 @@
+using Newtonsoft.Json;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Facade over EventService for connection event scripts and their security checks.
+    /// </summary>
+    internal static class EventManager
+    {
+        internal static void CheckEventSecurityWarning(Connection connection)
+        {
+            EventService.CheckEventSecurityWarning(connection);
+        }
+
+        /// <summary>
+        /// Separate from CheckEventSecurityWarning: this only returns whether a risky event is
+        /// present.
+        /// </summary>
+        internal static bool ContainsRiskyEvent(Connection connection)
+        {
+            return EventService.ContainsRiskyEvent(connection);
+        }
+
+        /// <summary>
+        /// The before-connect, after-connect and init runners each return the service's result;
+        /// callers decide whether a false result stops the connection.
+        /// </summary>
+        internal static bool ExecuteOnAfterConnect(Connection connection, ConnectionEngine engine)
+        {
+            return EventService.ExecuteOnAfterConnect(connection, engine);
+        }
+
+        /// <summary>
+        /// The prompt is passed on so the before-connect event can use it.
+        /// </summary>
+        internal static bool ExecuteOnBeforeConnect(Connection connection, OpenSessionComment prompt)
+        {
+            return EventService.ExecuteOnBeforeConnect(connection, prompt);
+        }
+
+        internal static bool ExecuteOnConnectionInit(Connection connection)
+        {
+            return EventService.ExecuteOnConnectionInit(connection);
+        }
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Embedded session view state.
+    /// </summary>
+    public interface IBaseEmbeddedView
+    {
+        bool Connected { get; }
+
+        bool IsRDP { get; }
+    }
+}

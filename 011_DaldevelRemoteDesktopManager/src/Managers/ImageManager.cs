@@ -1,0 +1,47 @@
+using Daldevel.Drawing;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Gateway to the image service for entry icons.
+    /// </summary>
+    static class ImageManager
+    {
+        /// <summary>
+        /// A null deviceDPI is passed through, so the service picks the scaling.
+        /// </summary>
+        public static Image GetImageFromImageBytes(byte[] imageBytes, int size, int? deviceDPI = null) => Kernel.ImageService.GetImageFromImageBytes(imageBytes, size, deviceDPI);
+
+        /// <summary>
+        /// Two overloads: one resolves the palette from an entry, the other from a bare connection
+        /// type.
+        /// </summary>
+        public static ImagePaletteType GetImagePaletteType(Connection connection) => Kernel.ImageService.GetImagePaletteType(connection);
+
+        public static ImagePaletteType GetImagePaletteType(ConnectionType connectionType) => Kernel.ImageService.GetImagePaletteType(connectionType);
+
+        public static Image GetImageByConnectionID(string connectionID, int? deviceDpi) => Kernel.ImageService.GetImageByConnectionID(connectionID);
+        
+        internal static Image GetLargeImage(Connection connection) => Kernel.ImageService.GetLargeImage(connection);
+
+        internal static Image GetSmallImage(Connection connection) => Kernel.ImageService.GetSmallImage(connection);
+
+        internal static Image GetDefaultLargeImage(ConnectionType connectionType, string connectionSubType) => Kernel.ImageService.GetDefaultLargeImage(connectionType, connectionSubType);
+
+        internal static Image GetDefaultSmallImage(ConnectionType connectionType, string connectionSubType) => Kernel.ImageService.GetDefaultSmallImage(connectionType, connectionSubType);
+
+        /// <summary>
+        /// Resolves the default SVG name from type, sub type and master sub type, with no entry
+        /// needed.
+        /// </summary>
+        internal static string GetDefaultSvgName(ConnectionType connectionType, string connectionSubType, string connectionMasterSubType) => Kernel.ImageService.GetDefaultSvgName(connectionType, connectionSubType, connectionMasterSubType);
+
+        internal static string GetSvgName(Connection connection) => Kernel.ImageService.GetSvgName(connection);
+
+        /// <summary>
+        /// Loads the entry images through the service; it has no parameters and returns nothing.
+        /// </summary>
+        internal static void LoadConnectionImages() => Kernel.ImageService.LoadConnectionImages();
+    }
+}

@@ -1,0 +1,40 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Gateway for reading and writing RDM files and for parsing RDP content.
+    /// </summary>
+    static class ImportExportManager
+    {
+        /// <summary>
+        /// Builds an entry from raw RDP text; the flag decides whether the application's default
+        /// options are applied on top.
+        /// </summary>
+        public static Connection BuildRDPConnection(string rdpContent, bool applyRDMDefaultOptions) => Kernel.ImportExportService.BuildRDPConnection(rdpContent, applyRDMDefaultOptions);
+
+        /// <summary>
+        /// The master key is optional and null by default; it is forwarded unchanged.
+        /// </summary>
+        public static RDMExport DeserializeRDMFile(string fileName, string? masterkey = null) => Kernel.ImportExportService.DeserializeRDMFile(fileName, masterkey);
+
+        /// <summary>
+        /// A wait progress is shown unless the caller passes false.
+        /// </summary>
+        internal static string ExportToRDMString(Connection[] connections, ConnectionExportSettings connectionExportSettings, bool showWaitProgress = true) => Kernel.ImportExportService.ExportToRDMString(connections, connectionExportSettings, showWaitProgress);
+
+        internal static void ExportToRDMFile(string fileName,
+            Connection[] connections,
+            ConnectionExportSettings exportSettings)
+        {
+            Kernel.ImportExportService.ExportToRDMFile(fileName, connections, exportSettings);
+        }
+
+        internal static Connection[] ReadConnectionsFromRDMFile(string fileName,  string? masterkey = null) => Kernel.ImportExportService.ReadConnectionsFromRDMFile(fileName, masterkey);
+
+        /// <summary>
+        /// Reverses protection of content with the given master key; both are forwarded unchanged.
+        /// </summary>
+        internal static string Unprotect(string content, string masterKey) => Kernel.ImportExportService.Unprotect(content, masterKey);
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+	/// <summary>
+	/// Gateway for tracking open sessions. The arrays are read from the service on each access.
+	/// </summary>
+	static class OpenedConnectionManager
+	{
+		internal static ConnectionWatcher[] ConnectionWatchers => Kernel.OpenedConnectionService.ConnectionWatchers;
+
+		internal static OpenedConnection[] OpenedConnections => Kernel.OpenedConnectionService.OpenedConnections;
+
+		internal static void AddOpenedConnection(ConnectionWatcher connectionWatcher) => Kernel.OpenedConnectionService.AddOpenedConnection(connectionWatcher);
+
+		/// <summary>
+		/// Sessions are identified by the entry Guid.
+		/// </summary>
+		internal static void Close(Guid connectionId) => Kernel.OpenedConnectionService.Close(connectionId);
+
+		internal static ConnectionWatcher Find(Guid id) => Kernel.OpenedConnectionService.Find(id);
+
+		/// <summary>
+		/// Looks a session up by entry id together with connection type.
+		/// </summary>
+		internal static ConnectionWatcher FindByConnectionType(Guid connectionID, ConnectionType connectionType) => Kernel.OpenedConnectionService.FindByConnectionType(connectionID, connectionType);
+
+		/// <summary>
+		/// Returns the service's result for the focus attempt.
+		/// </summary>
+		internal static bool Focus(Guid id, ConnectionType connectionType, string groupName) => Kernel.OpenedConnectionService.Focus(id, connectionType, groupName);
+
+		/// <summary>
+		/// Matching on connection type is off by default.
+		/// </summary>
+		internal static bool IsOpened(Connection connection, bool checkForConnectionType = false) => Kernel.OpenedConnectionService.IsOpened(connection, checkForConnectionType);
+
+		internal static void UpdateConnectionInfo(Connection connection) => Kernel.OpenedConnectionService.UpdateConnectionInfo(connection);
+	}
+}

@@ -1,0 +1,59 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Hub;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.RDMOProxy;
+using Daldevel.RemoteDesktopManager.Schema;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Thin internal facade: every member forwards straight to RDMOService, so state and behavior
+    /// live there and callers here see the same values.
+    /// </summary>
+    internal static class RDMOManager
+    {
+        #region Internal
+        internal static bool IsLogged { get { return RDMOService.IsLogged; } }
+
+        internal static bool DisableGoOfflineFromLucidLogin { get { return RDMOService.DisableGoOfflineFromLucidLogin; } }
+
+        internal static IRDMOClient WebProxy { get { return RDMOService.WebProxy; } }
+
+        internal static string LoggedUserName { get { return RDMOService.LoggedUserName; } }
+
+        internal static string DEFAULT_SERVER { get { return RDMOService.DEFAULT_SERVER; } }
+        /// <summary>
+        /// Both flags are passed through unchanged; their meaning is decided by RDMOService.Login.
+        /// </summary>
+        internal static bool Login(bool forcePromptLucid, bool isFirstLogin)
+        {
+            return RDMOService.Login(forcePromptLucid, isFirstLogin);
+        }
+
+        internal static void ProcessMessages(RDMOLoginEntity rdmoLoginInfo)
+        {
+            RDMOService.ProcessMessages(rdmoLoginInfo);
+        }
+
+        internal static void Logout(bool reset)
+        {
+            RDMOService.Logout(reset);
+        }
+
+        internal static void ShowSaveResultError(SaveResult result, string details)
+        {
+            RDMOService.ShowSaveResultError(result, details);
+        }
+        #endregion
+
+        /// <summary>
+        /// Body defaults to null when omitted, and that null goes to RDMOService unchanged.
+        /// </summary>
+        internal static bool SendSchemaMessage(string xml, string body = null)
+        {
+            return RDMOService.SendSchemaMessage(xml, body);
+        }
+    }
+}

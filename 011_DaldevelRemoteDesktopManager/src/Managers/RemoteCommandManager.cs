@@ -1,0 +1,23 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public static class RemoteCommandManager
+    {
+        /// <summary>
+        /// An empty command name returns default(T) without dispatching.
+        /// </summary>
+        public static T Execute<T, U>(Connection connection, string commandName, ConnectionContext context, U parameter)
+        {
+            return string.IsNullOrEmpty(commandName)
+                ? default
+                : RemoteCommandDispatcher.ExecuteCommand<T, U>(commandName, context, parameter, true);
+        }
+
+        public static void ExecuteRemoteCommands(Connection connection, RemoteCommandBatchContext batch)
+        {
+            // A null batch runs nothing.
+            batch?.ExecuteAll(true);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Gateway to report templates and embedded resources.
+    /// </summary>
+    static class ReportManager
+    {
+        /// <summary>
+        /// Each template property reads from the service on every access.
+        /// </summary>
+        internal static string ConnectionExpiredEntryReportTemplate => Kernel.ReportService.ConnectionExpiredEntryReportTemplate;
+
+        internal static string ConnectionExpiredPassportReportTemplate => Kernel.ReportService.ConnectionExpiredPassportReportTemplate;
+
+        internal static string ConnectionExpiredWarantyReportTemplate => Kernel.ReportService.ConnectionExpiredWarantyReportTemplate;
+
+        internal static string ConnectionStatusReportTemplate => Kernel.ReportService.ConnectionStatusReportTemplate;
+
+        internal static string DashboardTemplate => Kernel.ReportService.DashboardTemplate;
+
+        internal static string DataSourceSecurityReportTemplate => Kernel.ReportService.DataSourceSecurityReportTemplate;
+
+        internal static string SharedConnectionLogReportTemplate => Kernel.ReportService.SharedConnectionLogReportTemplate;
+
+        /// <summary>
+        /// Looks up a Handlebars partial template by its name.
+        /// </summary>
+        internal static string GetHandlebarPartialTemplateByName(string partialName) => Kernel.ReportService.GetHandlebarPartialTemplateByName(partialName);
+
+        /// <summary>
+        /// Returns the content of a resource looked up by name.
+        /// </summary>
+        internal static string GetResourceContent(string resourceName) => Kernel.ReportService.GetResourceContent(resourceName);
+    }
+}

@@ -1,0 +1,22 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Linq = System.Linq.Enumerable;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public static class RootConnectionManager
+    {
+        public static readonly string DEFAULT_ROOT_NAME = "[Root]";
+
+        /// <summary>
+        /// Creates a root whose permissions hold one entry per data-source right, and no right is
+        /// overridden.
+        /// </summary>
+        public static Connection CreateNoneRootConnection()
+        {
+            var rootDataSource = Connection.CreateRoot();
+            // Adding a value to SecurityRoleDataSourceRight adds a matching entry here.
+            rootDataSource.Root.Permissions = Linq.ToArray(Linq.Select(Linq.Cast<SecurityRoleDataSourceRight>(System.Enum.GetValues(typeof(SecurityRoleDataSourceRight))), roleRight => new DataSourcePermission { Right = roleRight, Override = SecurityRoleOverride.None }));
+            return rootDataSource;
+        }
+    }
+}

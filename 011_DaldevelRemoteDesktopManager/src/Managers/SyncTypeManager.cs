@@ -1,0 +1,30 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Static facade over SyncTypeService; every member forwards unchanged, so any behaviour lives
+    /// in the service.
+    /// </summary>
+    internal static class SyncTypeManager
+    {
+
+        internal static SyncTypeDescriptor[] Descriptors { get { return SyncTypeService.Descriptors; } }
+
+        internal static Connection[] SyncConnections { get { return SyncTypeService.SyncConnections; } }
+        
+        /// <summary>
+        /// Result comes straight from the service for the pair of connection type and sub type.
+        /// </summary>
+        public static string GetTypeID(SyncConnectionType connectionType, string subType)
+        {
+            return SyncTypeService.GetTypeID(connectionType, subType);
+        }       
+
+        internal static void Reset()
+        {
+            SyncTypeService.Reset();
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Static facade over TemplateService; a few wrappers fix arguments the service takes, noted on
+    /// each.
+    /// </summary>
+    internal static class TemplateManager
+    {
+        internal static bool IsLocalTemplateSupported { get { return TemplateService.IsLocalTemplateSupported; } }
+
+        internal static Connection[] LocalTemplates { get { return TemplateService.LocalTemplates; } }
+
+        /// <summary>
+        /// The VPN and custom image parts default to off, unlike the other parts, so callers must
+        /// opt in to copy them.
+        /// </summary>
+        internal static void ApplySpecificSettingsToTemplate(Connection destination, Connection source, bool applyHost = true,
+            bool applyUsername = true, bool applyDomain = true, bool applyPassword = true, bool applyDescription = true,
+            bool applyGroup = true, bool applyVPN = false, bool applyInformation = true, bool applyCustomImage = false)
+        {
+            // The last four service arguments are always passed as true, true, true, false;
+            // callers of this wrapper cannot change them.
+            TemplateService.ApplySpecificSettingsToTemplate(destination, source, applyHost, applyUsername, applyDomain,
+            applyPassword, applyDescription, applyGroup, applyVPN, applyInformation, applyCustomImage, true, true, true, false);
+        }
+
+        internal static Connection CreateDefaultTypeTemplate(ConnectionType connectionType, string connectionSubType, bool allowNull, string currentGroup, ConnectionEngine engine)
+        {
+            return TemplateService.CreateDefaultTypeTemplate(connectionType, connectionSubType, allowNull, currentGroup, engine);
+        }
+
+        internal static Connection CreateDefaultTypeTemplate(GroupConnectionType connectionType, string connectionSubType, bool allowNull, string currentGroup)
+        {
+            return TemplateService.CreateDefaultTypeTemplate(connectionType, connectionSubType, allowNull, currentGroup);
+        }
+
+        /// <summary>
+        /// The engine argument is never forwarded; the service always receives null here whatever
+        /// the caller passes.
+        /// </summary>
+        internal static Connection CreateFromTemplate(string id, bool allowEmpty = true, ConnectionType defaultType = ConnectionType.RDPConfigured, ConnectionEngine engine = null)
+        {
+            return TemplateService.CreateFromTemplate(id, allowEmpty, defaultType, null);
+        }
+
+        internal static Connection CreateMyPersonalCredentials(bool allowNull = false)
+        {
+            return TemplateService.CreateMyPersonalCredentials(allowNull);
+        }
+
+        internal static Connection CreateMyPersonalPrivateKey(bool allowNull = false)
+        {
+            return TemplateService.CreateMyPersonalPrivateKey(allowNull);
+        }
+
+        internal static Connection CreateMyPrivilegedAccount(bool allowNull = false)
+        {
+            return TemplateService.CreateMyPrivilegedAccount(allowNull);
+        }
+
+        /// <summary>
+        /// Always passes false as the second service argument.
+        /// </summary>
+        internal static Connection FindTemplate(string id)
+        {
+            return TemplateService.FindTemplate(id, false);
+        }
+
+        internal static Connection FindTemplateByName(string templateName)
+        {
+            return TemplateService.FindTemplateByName(templateName);
+        }
+
+        internal static void InitializeTemplateInstance(Connection connection, bool resetId = true)
+        {
+            TemplateService.InitializeTemplateInstance(connection, resetId);
+        }
+
+
+        internal static void LegacyAddTemplate(Connection connection, bool b)
+        {
+            TemplateService.LegacyAddTemplate(connection, b);
+        }
+
+        /// <summary>
+        /// Always passes null as the second service argument.
+        /// </summary>
+        internal static CredentialMyPersonalCredentialResolver ResolveMyDefaultCredentials(ConnectionEngine engine)
+        {
+            return TemplateService.ResolveMyDefaultCredentials(engine, null);
+        }
+
+        /// <summary>
+        /// Always passes null as the second service argument, as in ResolveMyDefaultCredentials.
+        /// </summary>
+        internal static CredentialMyPrivilegedAccountResolver ResolveMyPrivilegedAccount(ConnectionEngine engine)
+        {
+            return TemplateService.ResolveMyPrivilegedAccount(engine, null);
+        }
+
+        internal static void SaveMyPersonalCredentialTypeTemplate(Connection myPersonalCredentials, ConnectionEngine engine)
+        {
+            TemplateService.SaveMyPersonalCredentialTypeTemplate(myPersonalCredentials, engine);
+        }
+
+        internal static Connection SelectAddEntryTemplate(bool isOpenWithParameter = false)
+        {
+            return TemplateService.SelectAddEntryTemplate(isOpenWithParameter);
+        }
+
+        internal static Connection SelectHostConnectorTemplate(Guid[] templatesID, bool allowLocalTemplates)
+        {
+            return TemplateService.SelectHostConnectorTemplate(templatesID, allowLocalTemplates);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Default is 0. Custom is 1.
+	/// </summary>
+	public enum PassPortalHostMode
+	{
+		Default,
+		Custom
+	}
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Never is 0, so an unset value never prompts.
+	/// </summary>
+	public enum PromptForOfflinePassword
+	{
+		Never,
+		AlwaysPrompt,
+		PromptIfAskForPassword,
+		PromptOnOpenOffline,
+		PromptOnOpenOfflineIfAskForPassword
+	}
+}

@@ -1,0 +1,29 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Values are positions, not digit counts: Six is 0 and Eight is 1.
+	/// </summary>
+	public enum OTPCodeSize
+	{
+		Six,
+		Eight
+	}
+	public enum OTPCredentialSourceMode
+	{
+		Default,
+		CredentialRepository,
+		PrivateVault,
+		PrivateVaultSearch
+
+	}
+
+	/// <summary>
+	/// Explicit values 0 to 2. SHA1 is the zero default.
+	/// </summary>
+	public enum OTPHashAlgorithm
+	{
+		SHA1 =0,
+		SHA256=1,
+		SHA512=2
+	}
+}

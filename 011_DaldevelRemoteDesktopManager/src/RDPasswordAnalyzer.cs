@@ -1,0 +1,72 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// All is 0. The other categories take positions 1 to 3.
+	/// </summary>
+	public enum PasswordAnalyzerExportCategory
+	{
+		All,
+		Session,
+		DataEntry,
+		Credential
+	}
+
+	/// <summary>
+	/// CredentialRedirection is 0.
+	/// </summary>
+	public enum PasswordBoxModeType
+	{
+		CredentialRedirection,
+		Integrated
+	}
+
+	/// <summary>
+	/// All is 0. CustomComplexity is 4.
+	/// </summary>
+	public enum PasswordComplexityReportType
+	{
+		All,
+		AllComplexities,
+		SpecificComplexity,
+		NoComplexity,
+		CustomComplexity
+	}
+
+	/// <summary>
+	/// Default is 0, and None is 5, the last value. Unset therefore means Default, not None.
+	/// </summary>
+	public enum PasswordComplexityTemplateUsage
+	{
+		Default,
+		Inherited,
+		DataSourceSettings,
+		List,
+		Custom,
+		None
+	}
+
+	/// <summary>
+	/// Default is 0 and None is 1. The order differs from PasswordComplexityValidation.
+	/// </summary>
+	public enum PasswordComplexityUsage
+	{
+		Default,
+		None,
+		Enabled,
+		EnabledWarning,
+		Inherited
+	}
+
+	/// <summary>
+	/// None is 0 and Default is 1, the reverse of PasswordComplexityUsage. Casting between the two
+	/// does not preserve meaning.
+	/// </summary>
+	public enum PasswordComplexityValidation
+	{
+		None,
+		Default,
+		Warn,
+		Required,
+		Inherited
+	}
+}

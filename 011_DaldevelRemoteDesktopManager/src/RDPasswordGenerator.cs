@@ -1,0 +1,240 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Default is 0. Strong is 5.
+	/// </summary>
+	public enum PasswordGeneratorMode
+	{
+		Default,
+		SpecifiedSettings,
+		HumanReadable,
+		Pattern,
+		Pronounceable,
+		Strong
+	}
+
+	/// <summary>
+	/// Default is 0. Description is 2.
+	/// </summary>
+	public enum PasswordListSortPriority
+	{
+		Default,
+		User,
+		Description
+	}
+
+	/// <summary>
+	/// Default is 0. Both is 3, its own value and not a flag combination.
+	/// </summary>
+	public enum PasswordManagerProFilterMode
+	{
+		Default,
+		Accounts,
+		Resources,
+		Both
+	}
+
+	/// <summary>
+	/// Default is 0 and None is 1, so unset does not mean disabled.
+	/// </summary>
+	public enum PasswordPwnedUsage
+	{
+		Default,
+		None,
+		Enabled,
+		Inherited
+	}
+
+	/// <summary>
+	/// Edit is 0 and is the default result.
+	/// </summary>
+	public enum PasswordPwnedValidationResult
+	{
+		Edit,
+		Ignore,
+		IgnoreAlways
+	}
+
+	/// <summary>
+	/// Ordered from worst (None 0) to best (Perfect 8), so ratings can be compared numerically.
+	/// </summary>
+	public enum PasswordQualityEstimator
+	{
+		None,
+		PopularPassword,
+		Forbidden,
+		VeryWeak,
+		Weak,
+		Good,
+		Strong,
+		VeryStrong,
+		Perfect
+	}
+
+	/// <summary>
+	/// LoginAccount is 0.
+	/// </summary>
+	public enum PasswordSafeDeImportMode
+	{
+		LoginAccount,
+		CredentialUsernamePassword
+	}
+
+	/// <summary>
+	/// Standard is 0.
+	/// </summary>
+	public enum PasswordStateApiMode
+	{
+		Standard,
+		WindowsIntegrated
+	}
+
+	/// <summary>
+	/// Default is 0. KeePass is 3.
+	/// </summary>
+	public enum PasswordStrengthCalculator
+	{
+		Default,
+		Legacy,
+		Zxcvbn,
+		KeePass
+	}
+
+	/// <summary>
+	/// Ordered from slowest (Modem288 0) to LAN 3. Custom is 4.
+	/// </summary>
+	public enum PerformanceSettings
+	{
+		Modem288,
+		Modem566,
+		Broadband,
+		LAN,
+		Custom
+	}
+
+	/// <summary>
+	/// Default is 0, and None is 3. Unset therefore means Default, not None.
+	/// </summary>
+	public enum PermissionRightValue
+	{
+		Default,
+		Denied,
+		Allow,
+		None
+	}
+
+	/// <summary>
+	/// Default is 0. Linked is 3.
+	/// </summary>
+	public enum PhonebookTypeList
+	{
+		Default,
+		FileSpecific,
+		Embedded,
+		Linked
+	}
+
+	/// <summary>
+	/// Default is 0. PortScan is 2.
+	/// </summary>
+	public enum PingConnectionMethod
+	{
+		Default,
+		Ping,
+		PortScan
+	}
+
+	/// <summary>
+	/// Default is 0, separate from Off (1) and On (2).
+	/// </summary>
+	public enum PingConnectionMode
+	{
+		Default,
+		Off,
+		On
+	}
+
+	/// <summary>
+	/// Ping is 0. There is no Default member here.
+	/// </summary>
+	public enum PingMode
+	{
+		Ping,
+		TraceRoute,
+		PortScan
+	}
+
+	/// <summary>
+	/// None is 0. WebRequest is 3.
+	/// </summary>
+	public enum PingOnlineMethod
+	{
+		None,
+		Ping,
+		PortScan,
+		WebRequest
+	}
+
+	/// <summary>
+	/// SelectInNavigationPane is 0.
+	/// </summary>
+	public enum PlayListActionType
+	{
+		SelectInNavigationPane,
+		OpenEmbedded,
+		Open
+	}
+
+	/// <summary>
+	/// Default is 0, so Local is 1 here but 0 in PlayListSaveLocation. The two do not share
+	/// numbers.
+	/// </summary>
+	public enum PlayListLocation
+	{
+		Default,
+		Local,
+		Shared,
+		PrivateVault
+	}
+
+	/// <summary>
+	/// There is no Default member. Local is 0.
+	/// </summary>
+	public enum PlayListSaveLocation
+	{
+		Local,
+		Shared,
+		PrivateVault
+	}
+
+	/// <summary>
+	/// NoSelection is 0.
+	/// </summary>
+	public enum PlayListSelectionType
+	{
+		NoSelection,
+		SelectedEntries,
+		OpennedTabs
+	}
+
+	/// <summary>
+	/// Numbered by position from ApplicationCurrentUser 0 to PolicyLocalMachine 3.
+	/// </summary>
+	public enum PolicyLocation
+	{
+		ApplicationCurrentUser,
+		ApplicationLocalMachine,
+		PolicyCurrentUser,
+		PolicyLocalMachine
+	}
+
+	/// <summary>
+	/// All is 0. Disabled is 2.
+	/// </summary>
+	public enum PopupLicenseExpirationType
+	{
+		All,
+		Admin,
+		Disabled
+	}
+}

@@ -1,0 +1,13 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Resources;
+
+namespace RemoteDesktopManager.Business.Shared.Dashboard
+{
+    /// <summary>
+    /// Base for dashboard widgets that render as a pie chart card.
+    /// </summary>
+    public abstract class DashboardWidgetGraphDescriptor : DashboardWidgetCoreDescriptor
+    {
+        public abstract DashboardPieChartCard GenerateGraph(DashboardWidgetData data);
+    }
+}

@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Values follow declaration order, so adding members mid-list renumbers those after.
+    /// </summary>
+    public enum SectionGroup
+    {
+        Common,
+        Connection,
+        Security,
+        View,
+        ManagementTools,
+        Advanced
+    }
+}

@@ -1,0 +1,36 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    using System;
+    using Business;
+
+    /// <summary>
+    /// Classifies entries by type and reads their host and URL.
+    /// </summary>
+    public interface IConnectionDefinitionService : IService
+    {
+        Guid DefaultRepositoryID { get; }
+
+        BrowserExtensionMetaData GetBrowserExtensionMetaData(Connection connection);
+
+        string GetHost(Connection connection);
+
+        string GetUrl(Connection connection);
+
+        bool IsContactType(Connection connection, bool checkForTemplate);
+
+        bool IsCredentialType(Connection connection, bool checkForTemplate);
+
+        bool IsDataEntryType(Connection connection, bool checkForTemplate);
+
+        bool IsDocumentType(Connection connection, bool checkForTemplate);
+
+        /// <summary>
+        /// checkForTemplate defaults to false only for the group check.
+        /// </summary>
+        bool IsGroupType(Connection connection, bool checkForTemplate = false);
+
+        bool IsSessionScriptToolType(Connection connection, bool checkForTemplate);
+
+        bool IsSessionType(Connection connection, bool checkForTemplate);
+    }
+}

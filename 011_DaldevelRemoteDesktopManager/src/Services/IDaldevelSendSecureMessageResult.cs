@@ -1,0 +1,14 @@
+using Daldevel.RemoteDesktopManager.Business.Messages;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    public interface IDaldevelSendSecureMessageResult
+    {
+        /// <summary>
+        /// When Cancel is true, Message and Recipients are not meaningful.
+        /// </summary>
+        bool Cancel { get; }
+        DataSourceMessage Message { get; }
+        string[] Recipients { get; }
+    }
+}

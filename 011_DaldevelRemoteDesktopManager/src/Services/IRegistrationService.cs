@@ -1,0 +1,45 @@
+using System;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// Licensing contract; the trial and expiration values are read-only views of the registration
+    /// state.
+    /// </summary>
+    public interface IRegistrationService : IService
+    {
+        bool IsBeta { get; }
+
+        bool IsTrial { get; }
+
+        string Serial { get; set; }
+
+        int TrialRemainingDays { get; }
+
+        DateTime? UpgradeExpiration { get; }
+
+        void Buy();
+
+        RegistrationStatus CheckRegistration();
+
+        string GetExpirationLabel();
+
+        /// <summary>
+        /// Overload that formats a given date; a null date must be handled by the implementation.
+        /// </summary>
+        string GetExpirationLabel(DateTime? date, bool isSubscription);
+
+        /// <summary>
+        /// engine is optional and defaults to null.
+        /// </summary>
+        bool IsReady(ConnectionEngine engine = null);
+
+        bool IsValidLicense(string serial);
+
+        void RequestTrial();
+
+        bool ValidateEnterprise();
+    }
+}

@@ -1,0 +1,11 @@
+namespace Avalonia.Controls;
+
+public enum PdfShapeSubtypeMode
+{
+    /// <summary>
+    /// Auto is 0 and is the default.
+    /// </summary>
+    Auto,
+    Standard,
+    Strict
+}

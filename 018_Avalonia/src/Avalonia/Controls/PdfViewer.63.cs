@@ -1,0 +1,118 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Avalonia.Controls.Pdf.Core;
+using Avalonia.Controls.Primitives;
+using Avalonia.Threading;
+
+namespace Avalonia.Controls
+{
+    public partial class PdfViewer : TemplatedControl
+    {
+        /// <summary>
+        /// Renders the spread for CurrentPage away from the interface thread, then hands pages,
+        /// bitmaps and overlays to the interface thread through the context. Returns early without
+        /// rendering when detached, there is no document, the left page is out of range or isBusy2
+        /// is set.
+        /// </summary>
+        private async Task RenderCurrentSpreadAsync(IPdfAdapterWithBitmapRendering bitmapAdapter, int animationDirection, CancellationToken ct)
+        {
+            var context = new PageRenderContext3();
+            context.cancellationToken3 = ct;
+            context.owner = this;
+            context.animationDirection = animationDirection;
+
+            IPdfDocument document3 = document2;
+            if (isDetached || document3 == null)
+                return;
+
+            // Page numbers are 1-based and indexes are 0-based. A right page number of 0 or less
+            // means a single page, so rightIndex becomes -1.
+            var (leftPage, rightPageNumber) = GetSpreadPages(CurrentPage);
+            context.leftIndex = leftPage - 1;
+            context.rightIndex = rightPageNumber > 0 ? rightPageNumber - 1 : -1;
+            if (context.leftIndex < 0 || context.leftIndex >= document3.PageCount)
+                return;
+            if (isBusy2)
+                return;
+
+            double renderScale = ComputeRenderScale();
+
+            // The left page is loaded before the try block, so a cancellation thrown here leaves
+            // nothing to free. Any failure after this point must dispose page1.
+            context.page1 = await LoadPageFromDocumentAsync(document3, context.leftIndex, context.cancellationToken3);
+            context.pdfiumPage1 = context.page1 as PdfiumPage;
+            context.cancellationToken3.ThrowIfCancellationRequested();
+            try
+            {
+                if (bitmapAdapter is PdfiumAdapter pdfiumAdapter)
+                {
+                    var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(context.page1, ZoomLevel, renderScale, context.cancellationToken3);
+                    context.bitmap1 = bitmap;
+                    context.overlayAnnotations1 = overlayAnnotations;
+                }
+                else
+                {
+                    context.bitmap1 = await bitmapAdapter.RenderPageAsync(context.page1, ZoomLevel, renderScale, context.cancellationToken3);
+                    context.overlayAnnotations1 = Array.Empty<AnnotationInfo>();
+                }
+                context.cancellationToken3.ThrowIfCancellationRequested();
+            }
+            catch
+            {
+                context.page1.Dispose();
+                throw;
+            }
+
+            // These are reset so the detach cleanup and the interface-thread step see a
+            // single-page spread when no valid right page exists.
+            context.pdfiumPage2 = null;
+            context.bitmap2 = null;
+            context.overlayAnnotations2 = Array.Empty<AnnotationInfo>();
+            if (context.rightIndex >= 0 && context.rightIndex < document3.PageCount)
+            {
+                IPdfPage rightPage = await LoadPageFromDocumentAsync(document3, context.rightIndex, context.cancellationToken3);
+                context.pdfiumPage2 = rightPage as PdfiumPage;
+                context.cancellationToken3.ThrowIfCancellationRequested();
+                try
+                {
+                    if (bitmapAdapter is PdfiumAdapter pdfiumAdapter)
+                    {
+                        var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(rightPage, ZoomLevel, renderScale, context.cancellationToken3);
+                        context.bitmap2 = bitmap;
+                        context.overlayAnnotations2 = overlayAnnotations;
+                    }
+                    else
+                    {
+                        context.bitmap2 = await bitmapAdapter.RenderPageAsync(rightPage, ZoomLevel, renderScale, context.cancellationToken3);
+                        context.overlayAnnotations2 = Array.Empty<AnnotationInfo>();
+                    }
+                    context.cancellationToken3.ThrowIfCancellationRequested();
+                }
+                catch
+                {
+                    rightPage.Dispose();
+                    // A failure on the right page also frees the left page and its bitmap, so
+                    // nothing leaks when the exception propagates.
+                    context.bitmap1.Dispose();
+                    context.page1.Dispose();
+                    throw;
+                }
+            }
+
+            // The viewer may have been detached while rendering. The results are dropped and freed
+            // instead of being posted to the interface thread.
+            if (isDetached)
+            {
+                context.bitmap1.Dispose();
+                context.page1.Dispose();
+                context.bitmap2?.Dispose();
+                context.pdfiumPage2?.Dispose();
+                return;
+            }
+
+            context.scale = ZoomLevel;
+            await Dispatcher.UIThread.InvokeAsync(new Func<Task>(context.RenderPageAsync));
+        }
+    }
+}

@@ -1,0 +1,9 @@
+#nullable enable
+
+static class ExpirationLimits
+{
+    /// <summary>
+    /// A Unix-seconds value.
+    /// </summary>
+    public const long ExpiryCutoff = 1789344000;
+}

@@ -1,0 +1,47 @@
+using Foundation;
+
+using AppKit;
+
+using MJLib.MacBuilder;
+using System;
+
+namespace Client
+{
+	/// <summary>
+	/// Root view of the traffic policies panel, cast from base.View by its controller.
+	/// </summary>
+	[Register("AwsTrafficPoliciesView")]
+	public class AwsTrafficPoliciesView : BaseView
+	{
+        #region Properties
+
+
+        #endregion
+
+        #region Constructor
+
+        /// <summary>
+        /// Used when the native object already exists and only the managed peer is created.
+        /// </summary>
+        public AwsTrafficPoliciesView(IntPtr handle) : base(handle)
+        {
+        }
+
+        [Export("initWithCoder:")]
+        public AwsTrafficPoliciesView(NSCoder coder) : base(coder)
+        {
+        }
+
+        #endregion
+
+        #region Private Methods
+
+
+        #endregion
+
+        #region Public Methods
+
+
+        #endregion
+    }
+}

@@ -1,0 +1,43 @@
+using AppKit;
+using CoreGraphics;
+using Client.Helpers;
+using Client.Localization;
+using Client.Scaffolds;
+using Daldevel.Graphics;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Languages;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.UI.macOS;
+using Daldevel.RemoteDesktopManager.Utils;
+using Foundation;
+
+namespace Client
+{
+    [Foundation.Register("ConnectionModelToImageTransformer")]
+    public class ConnectionModelToImageTransformer : NSValueTransformer
+    {
+        public ConnectionModelToImageTransformer()
+        {
+        }
+
+        /// <summary>
+        /// Maps a ConnectionModel to the large image for its connection. Non-models, null, and
+        /// connections without an image all fall back to the large dashboard home image.
+        /// </summary>
+        public override NSObject TransformedValue(NSObject value)
+        {
+            var connection = value as ConnectionModel;
+            if (connection != null)
+            {
+                var nativeImage = ImageService.GetLargeImage(connection.Connection);
+                if (nativeImage != null)
+                {
+                    return nativeImage.NativeImage;
+                }
+            }
+
+            return (NSImage)ImageResources.DashboardHomeLarge;
+        }
+    }
+}

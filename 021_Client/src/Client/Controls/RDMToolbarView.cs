@@ -1,0 +1,35 @@
+namespace Client.Controls
+{
+	/// <summary>
+	/// Left is the zero value, so items with no alignment set are treated as Left.
+	/// </summary>
+	public enum RDMToolbarItemAlign
+	{
+		Left,
+		Right
+	}
+
+	public enum RDMToolbarButtonImageTemplate
+	{
+		Plain,
+		Add,
+		Remove,
+		QuickLook,
+		Action,
+		Share,
+		IconView,
+		ListView,
+		LockLocked,
+		LockUnlocked,
+		GoRight,
+		GoLeft,
+		StopProgress,
+		Refresh
+	}
+
+	public enum RDMToolbarContentAlign
+	{
+		ItemDirected,
+		Centered
+	}
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Text;
+using System.Web;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Gtk;
+using DropTargets = Daldevel.RemoteDesktopManager.Managers.DropTargets;
+
+namespace Client.Helpers
+{
+    public class ImportExportHelper
+    {
+        public static void ImportDropppedFiles(ConnectionEngine engine, object sender, DragDataReceivedArgs args)
+        {
+            UIManager.ShowWaitProgress(MsgResources.Importing);
+
+            // Import files. Updated to work with MacOS. The selecton data do not contain \r.
+            var files = HttpUtility.UrlDecode(Encoding.UTF8.GetString(args.SelectionData.Data)).Split('\n');
+            var cFiles = new string[files.Length - 1];
+
+            for (var c = 0; c < files.Length - 1; c++)
+            {
+                var str = files[c];
+                cFiles[c] = str.Remove(str.IndexOf("file://", StringComparison.Ordinal), "file://".Length).TrimEnd('\r');
+            }
+            
+            if (AttachmentManager.IsAttachmentFiles(cFiles))
+            {
+                if (!engine.DataSource.Attachment.IsSupported)
+                {
+                    UIService.HideWaitProgress();
+                    return;
+                }
+
+                AttachmentManager.AddAttachment(engine, UIService.FrmMain.CurrentFocusedConnection, cFiles);
+                return;
+            }
+            else
+            {
+                string opt = ImportExportManager.GetCurrentGroupUserChoice();
+
+                ImportExportManager.ImportOrLinkFiles(engine, cFiles, opt);
+            }
+
+            UIService.HideWaitProgress();
+
+            UIService.RefreshView();
+        }
+    }
+}

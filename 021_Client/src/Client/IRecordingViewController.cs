@@ -1,0 +1,15 @@
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Client
+{
+    /// <summary>
+    /// Implemented by view controllers that expose an embedded connection's result and container.
+    /// </summary>
+    public interface IRecordingViewController
+    {
+        EmbeddedConnectionResult ConnectionResult { get; set; }
+
+        IFormConnectionContainer EmbeddedContainer { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+using Daldevel.RemoteDesktopManager.Business.Recording;
+
+namespace Client
+{
+    #region [SEC-1388]
+
+    /// <summary>
+    /// Contract for recording one session; starting returns a StartRecordingResult for the caller
+    /// to check.
+    /// </summary>
+    public interface ISessionRecorder
+    {
+        int Height { get; }
+        bool IsExternalRecording { get; }
+        RecorderTimer Timer { get; }
+        int Width { get; }
+
+        void RecordData(object data);
+        void EndRecording();
+        StartRecordingResult StartRecording(string recordingUrl);
+
+        void UpdateRecordingTime();
+    }
+
+    #endregion
+}

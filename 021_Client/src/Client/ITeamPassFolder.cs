@@ -1,0 +1,10 @@
+namespace Client
+{
+	public interface ITeamPassFolder
+	{
+		/// <summary>
+		/// The TeamPass folder this view represents.
+		/// </summary>
+		TeamPassManagement.TeamPassFolder Folder { get; set; }
+	}
+}

@@ -1,0 +1,40 @@
+using System;
+using Android.Runtime;
+using Android.Views;
+using AndroidX.Core.View;
+using Client.Listeners;
+
+namespace Client.Interfaces.Implementations;
+
+/// <summary>
+/// Adapts AndroidX IMenuProvider to the app callback, forwarding each call unchanged.
+/// </summary>
+public class MenuProviderListener : Java.Lang.Object, IMenuProvider
+{
+    private readonly IOnMenuProviderCallback bs;
+
+    public MenuProviderListener(IOnMenuProviderCallback onMenuProviderCallback)
+    {
+        bs = onMenuProviderCallback;
+    }
+
+    public void OnCreateMenu(IMenu p0, MenuInflater p1)
+    {
+        bs.OnCreateMenu(p0, p1);
+    }
+
+    public bool OnMenuItemSelected(IMenuItem p0)
+    {
+        return bs.OnMenuItemSelected(p0);
+    }
+
+    public void OnPrepareMenu(IMenu menu)
+    {
+        bs.OnPrepareMenu(menu);
+    }
+
+    public void OnMenuClosed(IMenu menu)
+    {
+        bs.OnMenuClosed(menu);
+    }
+}

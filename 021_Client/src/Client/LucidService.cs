@@ -1,0 +1,46 @@
+using Daldevel.IdentityModel;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
+using Client.Views.Login;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Client;
+
+/// <summary>
+/// Holds no state; every token and device-key call goes unchanged to LucidManager.
+/// </summary>
+public class LucidService : ILucidService
+{
+	public string ServiceName => "LucidService";
+
+	public void AddRefreshToken(string username, string refreshToken)
+	{
+		LucidManager.AddRefreshToken(username, refreshToken);
+	}
+
+	public IDaldevelAuthenticationBrowser GetLucidAuthenticationWindow()
+	{
+		// A new view is built on every call, so no two callers share one window.
+		return new LucidAuthenticationView();
+	}
+
+	public string GetRefreshToken(string username)
+	{
+		return LucidManager.GetRefreshToken(username);
+	}
+	
+	public void RemoveRefreshToken(string username)
+	{
+		LucidManager.RemoveRefreshToken(username);
+	}
+	
+	public LucidDeviceKey GetDeviceKey()
+	{
+		return LucidManager.GetDeviceKey();
+	}
+	
+	public LucidDeviceKey GetOrSetDeviceKey()
+	{
+		return LucidManager.GetOrSetDeviceKey();
+	}
+}

@@ -1,0 +1,56 @@
+using System;
+using Android.OS;
+using Daldevel.Utils.Android;
+
+namespace Client.Model
+{
+    public class BaseViewDataEngineInjector
+    {
+
+        public const String TYPE = "BUNDLE_KEY_CLASS_TYPE";
+
+
+
+        /// <summary>
+        /// Rebuilds the concrete injector from the assembly-qualified type name that SetBundle
+        /// stored; a null bundle or a missing key yields null.
+        /// </summary>
+        public static BaseViewDataEngineInjector GetViewDataEngineInjector(Bundle bundle)
+        {
+            string type = bundle != null ? bundle.GetStringSafe(TYPE, null) : null;
+            if (type == null)
+            {
+                return null;
+            }
+            // The stored type must have a public parameterless constructor, or CreateInstance
+            // throws.
+            var cInjector = Activator.CreateInstance(Type.GetType(type));
+            return ((BaseViewDataEngineInjector)cInjector).GetDataInjector(bundle);
+        }
+
+        public virtual Bundle CreateBundle(Bundle existingBundle)
+        {
+            return SetBundle(existingBundle ?? new Bundle());
+        }
+
+
+        protected virtual BaseViewDataEngineInjector GetDataInjector(Bundle bundle)
+        {
+            return this;
+        }
+
+        /// <summary>
+        /// nameof(property) is always the literal "property", so the key depends only on the
+        /// runtime class name, not on the value passed.
+        /// </summary>
+        protected string Key<T>(T property) => GetType().Name + nameof(property);
+
+        private Bundle SetBundle(Bundle bundle)
+        {
+            // The assembly-qualified name is what GetViewDataEngineInjector needs to find the type
+            // again through Type.GetType.
+            bundle.PutString(TYPE, GetType().AssemblyQualifiedName);
+            return bundle;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Runtime.InteropServices;
+using AppKit;
+using CoreGraphics;
+
+namespace Client
+{
+	internal class NSGraphics
+	{
+		/// <summary>
+		/// Calls the AppKit C function, which fills the rectangle in the current graphics context
+		/// using the given compositing operation.
+		/// </summary>
+		[DllImport ("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSRectFillUsingOperation")]
+		public extern static void RectFillUsingOperation (CGRect rect, NSCompositingOperation op);
+	}
+}

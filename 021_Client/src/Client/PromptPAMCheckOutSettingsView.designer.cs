@@ -1,0 +1,9 @@
+using Foundation;
+
+namespace Client
+{
+    [Register ("PromptPAMCheckOutSettingsView")]
+    partial class PromptPAMCheckOutSettingsView
+    {
+    }
+}

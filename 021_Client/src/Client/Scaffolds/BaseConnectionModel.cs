@@ -1,0 +1,43 @@
+using System.ComponentModel;
+
+using Foundation;
+using ObjCRuntime;
+
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Client.Scaffolds
+{
+    /// <summary>
+    /// Holds a BaseConnection for bindings; it has no exported properties of its own.
+    /// </summary>
+    public class BaseConnectionModel : NSObject
+    {
+        public event PropertyChangedEventHandler? PropertyChanged;
+        protected void OnPropertyChanged(string name)
+        {
+            var handler = PropertyChanged;
+            handler?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+        /// <summary>
+        /// A native-handle construction gets a fresh connection from the factory so the wrapper
+        /// never starts empty.
+        /// </summary>
+        public BaseConnectionModel(NativeHandle handle) : base(handle)
+        {
+            baseConnection = BaseConnection.CreateBaseConnection();
+        }
+
+        protected BaseConnection baseConnection { get; set; }
+
+        private readonly ConnectionEngine engine;
+
+        public BaseConnectionModel(ConnectionEngine engine, BaseConnection baseConnection) {
+            this.baseConnection = baseConnection;
+            this.engine = engine;
+        }
+
+        protected BaseConnectionModel() {
+        }
+    }
+}

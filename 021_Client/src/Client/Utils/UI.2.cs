@@ -1,0 +1,6 @@
+using Gtk;
+
+namespace Client.Utils;
+
+// ReSharper disable once InconsistentNaming
+public class UI : Builder.ObjectAttribute;

@@ -1,0 +1,21 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using Gtk;
+using Client.Views.Connections.ConnectionSettings;
+
+namespace Client.Views.Connections
+{
+    /// <summary>
+    /// Events panel for a connection entry, shown through the shared Avalonia connection panel base
+    /// view.
+    /// </summary>
+    public class ConnectionEventsSettingsAvaloniaView : BaseAvaloniaConnectionPanelView<ConnectionEventsPanelViewModel>
+    {
+        public ConnectionEventsSettingsAvaloniaView(ConnectionEngine engine, Connection connection, ConnectionEditMethod connectionEditMethod)
+            : base(engine, connection, connectionEditMethod, new ConnectionEventsPanelViewModel(engine))
+        {
+        }
+    }
+}

@@ -1,0 +1,224 @@
+using Client.Utils;
+using Gdk;
+using Gtk;
+using System;
+using System.Collections.Generic;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Client.Views.Connections
+{
+    public partial class ConnectionSessionLogSettingsView : BaseConnectionSettingsView
+    {
+        /// <summary>
+        /// Column of the combo model that holds the LogsMode value. The Current*LogsMode getters
+        /// cast it directly, so the model must store the enum there.
+        /// </summary>
+        private const int COMBO_BOX_VALUE = 1;
+
+#pragma warning disable CS0649
+        [Builder.Object] private readonly Box boxOpenLogs;
+        [Builder.Object] private readonly Box boxCloseLogs;
+        [Builder.Object] private readonly Label lblWarnIfAlreadyOpenedNotSupported;
+        [Builder.Object] private readonly CheckButton chkWarnIfAlreadyOpened;
+
+        [Builder.Object] private readonly CheckButton chkOpenCommentPrompt;
+        [Builder.Object] private readonly CheckButton chkOpenCommentIsRequired;
+        [Builder.Object] private readonly CheckButton chkOpenTicketNumberIsRequired;
+
+        [Builder.Object] private readonly CheckButton chkCloseCommentPrompt;
+        [Builder.Object] private readonly CheckButton chkCloseCommentIsRequired;
+        [Builder.Object] private readonly CheckButton chkCloseTicketNumberIsRequired;
+
+        [Builder.Object] private readonly CheckButton chkPromptForCommentOnCredentialsViewed;
+        [Builder.Object] private readonly CheckButton chkCredentialsViewedCommentIsRequired;
+        [Builder.Object] private readonly CheckButton chkCredentialsViewedTicketNumberIsRequired;
+
+        [Builder.Object] private readonly ComboBox cbOpenLogsMode;
+        [Builder.Object] private readonly ComboBox cbCloseLogsMode;
+        [Builder.Object] private readonly ComboBox cbViewLogsMode;
+
+        [Builder.Object] private readonly SizeGroup sgOpenLogs;
+        [Builder.Object] private readonly SizeGroup sgCloseLogs;
+        [Builder.Object] private readonly SizeGroup sgViewLogs;
+#pragma warning restore CS0649
+        /// <summary>
+        /// The base view is always built with ConnectionEditMode.New.
+        /// </summary>
+        public ConnectionSessionLogSettingsView(ConnectionEngine engine, Connection connection) : base(engine, connection, ConnectionEditMode.New)
+        {
+            LoadSettings();
+        }
+
+        #region Properties
+
+        /// <summary>
+        /// Open, close and view each read their own combo. All three getters share the same column
+        /// and the same Inherited fallback.
+        /// </summary>
+        private LogsMode CurrentOpenLogsMode
+        {
+            get
+            {
+                // With no active row, the mode falls back to Inherited, so an empty combo saves as
+                // Inherited and clears the open prompt flags.
+                if (!cbOpenLogsMode.GetActiveIter(out Gtk.TreeIter iter))
+                    return LogsMode.Inherited;
+                else
+                    return (LogsMode)cbOpenLogsMode.Model.GetValue(iter, COMBO_BOX_VALUE);
+            }
+        }
+
+        private LogsMode CurrentCloseLogsMode
+        {
+            get
+            {
+                if (!cbCloseLogsMode.GetActiveIter(out Gtk.TreeIter iter))
+                    return LogsMode.Inherited;
+                else
+                    return (LogsMode)cbCloseLogsMode.Model.GetValue(iter, COMBO_BOX_VALUE);
+            }
+        }
+
+        private LogsMode CurrentViewLogsMode
+        {
+            get
+            {
+                if (!cbViewLogsMode.GetActiveIter(out Gtk.TreeIter iter))
+                    return LogsMode.Inherited;
+                else
+                    return (LogsMode)cbViewLogsMode.Model.GetValue(iter, COMBO_BOX_VALUE);
+            }
+        }
+
+        #endregion
+
+        #region Methods
+
+        public override bool SaveInConnection(Connection connectionToSave)
+        {
+            connectionToSave.Events.WarnIfAlreadyOpened = chkWarnIfAlreadyOpened.Active;
+
+            Connection.Events.OpenLogsMode = CurrentOpenLogsMode;
+
+            // Inherited clears all three prompt flags so no local requirement lingers under an
+            // inherited mode. LoadSettings relies on this: a true prompt flag would show the combo
+            // as Always.
+            if (Connection.Events.OpenLogsMode == LogsMode.Inherited)
+            {
+                Connection.Events.OpenCommentPrompt = false;
+                Connection.Events.OpenCommentIsRequired = false;
+                Connection.Events.TicketNumberIsRequiredOnOpen = false;
+            }
+            else
+            {
+                Connection.Events.OpenCommentPrompt = chkOpenCommentPrompt.Active;
+                // A box that is checked but insensitive is saved as false, so a requirement greyed
+                // out in the UI never reaches the connection.
+                Connection.Events.OpenCommentIsRequired = (chkOpenCommentIsRequired.Active) && chkOpenCommentIsRequired.Sensitive;
+                Connection.Events.TicketNumberIsRequiredOnOpen = (chkOpenTicketNumberIsRequired.Active) && chkOpenTicketNumberIsRequired.Sensitive;
+            }
+
+            Connection.Events.CloseLogsMode = CurrentCloseLogsMode;
+
+            if (Connection.Events.CloseLogsMode == LogsMode.Inherited)
+            {
+                Connection.Events.CloseCommentPrompt = false;
+                Connection.Events.CloseCommentIsRequired = false;
+                Connection.Events.TicketNumberIsRequiredOnClose = false;
+            }
+            else
+            {
+                Connection.Events.CloseCommentPrompt = chkCloseCommentPrompt.Active;
+                Connection.Events.CloseCommentIsRequired = (chkCloseCommentIsRequired.Active) && chkCloseCommentIsRequired.Sensitive;
+                Connection.Events.TicketNumberIsRequiredOnClose = (chkCloseTicketNumberIsRequired.Active) && chkCloseTicketNumberIsRequired.Sensitive;
+            }
+
+            Connection.Events.ViewLogsMode = CurrentViewLogsMode;
+
+            if (Connection.Events.ViewLogsMode == LogsMode.Inherited)
+            {
+                Connection.Events.CredentialViewedPrompt = false;
+                Connection.Events.CredentialViewedCommentIsRequired = false;
+                Connection.Events.TicketNumberIsRequiredOnCredentialViewed = false;
+            }
+            else
+            {
+                Connection.Events.CredentialViewedPrompt = chkPromptForCommentOnCredentialsViewed.Active;
+                // Unlike open and close, these two depend on the prompt box being checked, not on
+                // sensitivity. Without the prompt, neither the comment nor the ticket number is
+                // stored as required.
+                Connection.Events.CredentialViewedCommentIsRequired = chkCredentialsViewedCommentIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
+                Connection.Events.TicketNumberIsRequiredOnCredentialViewed = chkCredentialsViewedTicketNumberIsRequired.Active && chkPromptForCommentOnCredentialsViewed.Active;
+            }
+
+            return true;
+        }
+
+        private void LoadSettings()
+        {
+            // Only Inherited gets a localized label override here. The other modes use what
+            // PopulateLocalized supplies.
+            var localization = new Dictionary<LogsMode, string>()
+            {
+                { LogsMode.Inherited, Daldevel.RemoteDesktopManager.Properties.UIResources.lblInherited },
+            };
+
+            // All check boxes and combos are filled before SetControlStates runs, so enabled
+            // states are computed from the loaded values.
+            chkWarnIfAlreadyOpened.Active = Connection.Events.WarnIfAlreadyOpened;
+
+            chkOpenCommentPrompt.Active = Connection.Events.OpenCommentPrompt;
+            chkOpenCommentIsRequired.Active = Connection.Events.OpenCommentIsRequired;
+            chkOpenTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnOpen;
+
+            // If a comment prompt was saved, the combo shows Always whatever mode is stored, since
+            // prompting only applies outside Inherited. For example, OpenCommentPrompt true with
+            // OpenLogsMode Inherited loads as Always.
+            cbOpenLogsMode.PopulateLocalized<LogsMode>(openLogsMode => openLogsMode == (Connection.Events.OpenCommentPrompt ? LogsMode.Always : Connection.Events.OpenLogsMode), null, localization);
+
+            chkCloseCommentPrompt.Active = Connection.Events.CloseCommentPrompt;
+            chkCloseCommentIsRequired.Active = Connection.Events.CloseCommentIsRequired;
+            chkCloseTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnClose;
+            cbCloseLogsMode.PopulateLocalized<LogsMode>(closeLogsMode => closeLogsMode == (Connection.Events.CloseCommentPrompt ? LogsMode.Always : Connection.Events.CloseLogsMode), null, localization);
+
+
+            chkPromptForCommentOnCredentialsViewed.Active = Connection.Events.CredentialViewedPrompt;
+            chkCredentialsViewedCommentIsRequired.Active = Connection.Events.CredentialViewedCommentIsRequired;
+            chkCredentialsViewedTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnCredentialViewed;
+            cbViewLogsMode.PopulateLocalized<LogsMode>(viewLogsMode => viewLogsMode == (Connection.Events.CredentialViewedPrompt ? LogsMode.Always : Connection.Events.ViewLogsMode), null, localization);
+
+            // Must stay last, because it reads the check boxes and combos set above.
+            SetControlStates();
+        }
+
+        #endregion
+
+        #region Events
+        /// <summary>
+        /// Every toggle and mode change recomputes all control states, not just the ones in its own
+        /// section.
+        /// </summary>
+        private void OnPromptOpenToggle(object sender, EventArgs args)
+        {
+            SetControlStates();
+        }
+
+        private void OnPromptCloseToggle(object sender, EventArgs args)
+        {
+            SetControlStates();
+        }
+
+        private void OnPromptCredentialsViewedToggle(object sender, EventArgs args)
+        {
+            SetControlStates();
+        }
+
+        private void OnLogsModeChanged(object sender, EventArgs args)
+        {
+            SetControlStates();
+        }
+        #endregion
+    }
+}

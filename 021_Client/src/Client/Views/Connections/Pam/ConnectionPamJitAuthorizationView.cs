@@ -1,0 +1,22 @@
+using Client.Views.Connections.Pam.Controls;
+using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
+using Daldevel.RemoteDesktopManager.Managers;
+using Gtk;
+using Client.Views.Connections.ConnectionSettings;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Managers;
+using Client.Views.Connections.DocumentSettings;
+
+namespace Client.Views.Connections.Pam;
+
+/// <summary>
+/// Just-in-time authorization tab; each view gets its own new view model, so no state is shared
+/// between tabs.
+/// </summary>
+public class ConnectionPamJitAuthorizationView : BaseAvaloniaConnectionPanelView<ConnectionJitAuthorizationViewModel>
+{
+    public ConnectionPamJitAuthorizationView(ConnectionEngine engine, Connection connection, ConnectionEditMethod connectionEditMethod)
+        : base(engine, connection, connectionEditMethod, new ConnectionJitAuthorizationViewModel())
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using System.Runtime.CompilerServices;
+using Client.Helpers;
+
+namespace Client.Views.Controls;
+
+public class CustomWindow : Gtk.Window
+{
+    /// <summary>
+    /// The layout file is chosen from the derived class's source path.
+    /// </summary>
+    protected CustomWindow([CallerFilePath] string path = null) : this(BuilderHelper.CreateBuilder(path), path)
+    {
+    }
+
+    private CustomWindow(Gtk.Builder builder, string path = null) : base(BuilderHelper.GetRootWidget(builder, path))
+    {
+        // Autoconnect comes first so the bound fields are set before Translate runs.
+        builder.Autoconnect(this);
+        BuilderHelper.Translate(this);
+        Builder = builder;
+    }
+
+    protected Gtk.Builder Builder { get; init; }
+}

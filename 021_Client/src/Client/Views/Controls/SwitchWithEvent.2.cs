@@ -1,0 +1,19 @@
+using System;
+
+namespace Client.Views.Controls
+{
+    public class SwitchWithEvent: Gtk.Switch
+    {
+        /// <summary>
+        /// Toggled fires before the base handler applies the new state.
+        /// </summary>
+        protected override bool OnStateSet(bool state)
+        {
+            Toggled?.Invoke(this, EventArgs.Empty);
+
+            return base.OnStateSet(state);
+        }
+
+        public Action<object, EventArgs> Toggled { get; set; }
+    }
+}

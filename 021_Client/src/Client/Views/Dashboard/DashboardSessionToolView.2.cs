@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using Client.Enums;
+
+namespace Client.Views.Dashboard;
+
+/// <summary>
+/// Dashboard definition for session tool entries: only these actions are offered and only these
+/// panels are shown.
+/// </summary>
+public class DashboardSessionToolView: IBaseDashoardView
+{
+    /// <summary>
+    /// Expression-bodied, so every read builds a new list; changes made to the returned list are
+    /// not kept.
+    /// </summary>
+    public override List<DashboardActionType> AllowedActions =>
+    [
+        DashboardActionType.VIEW_SCRIPT,
+        DashboardActionType.EXECUTE,
+        DashboardActionType.COPY_CUSTOM_FIELD_1,
+        DashboardActionType.COPY_CUSTOM_FIELD_2,
+        DashboardActionType.COPY_CUSTOM_FIELD_3,
+        DashboardActionType.ADD_ENTRY,
+        DashboardActionType.PROPERTIES,
+        DashboardActionType.SWITCH_TO_CONNECTON_REPOSITORY,
+        DashboardActionType.SELECT_CONNECTION_VAULT,
+        DashboardActionType.SELECT_AND_OPEN
+    ];
+    public override List<DashboardViewsOption> AllowedDashboards { get; } =
+    [
+        DashboardViewsOption.OVERVIEW,
+        DashboardViewsOption.DOCUMENTATION,
+        DashboardViewsOption.ATTACHMENTS,
+        DashboardViewsOption.LOGS
+    ];
+}

@@ -1,0 +1,11 @@
+using Foundation;
+
+namespace Client
+{
+    partial class WaykCustomCellView
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Gdk;
+
+namespace Client
+{
+    /// <summary>
+    /// Wraps a Gdk window so that core code can hold it as an IWindow.
+    /// </summary>
+    public class Window : Core.IWindow
+    {
+        public Window(Gdk.Window window)
+        {
+            this.NativeWindow = window;
+        }
+
+        public Gdk.Window NativeWindow { get; }
+    }
+}

@@ -1,0 +1,224 @@
+using System;
+using GLib;
+using Gtk;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Services;
+using Client.Helpers;
+using Client.Managers;
+
+namespace Client.Windows.Select
+{
+    /// <summary>
+    /// Modal picker for KeePass entries, built as a tree from backslash-separated entry names whose
+    /// first segment is the top-level node.
+    /// </summary>
+    public class SelectKeePassEntryWindow : BaseModalDialog
+    {
+#pragma warning disable CS0649
+
+        [Builder.Object] private readonly TreeStore credentialStore;
+        [Builder.Object] private readonly TreeView tvCredentials;
+        [Builder.Object] private readonly SearchEntry txtSearch;
+#pragma warning restore CS0649
+        
+        private KeePassAccount[] Accounts { get; set; }
+        private KeePassSettings Settings { get; set; }
+
+        /// <summary>
+        /// Column 2 holds the KeePassAccount, or null for folder rows.
+        /// </summary>
+        public KeePassAccount SelectedAccount => credentialStore.GetValue(SelectedIter, 2) as KeePassAccount;
+        
+        private TreeIter SelectedIter
+        {
+            get
+            {
+                tvCredentials.Selection.GetSelected(out TreeIter iter);
+                return iter;
+            }
+        }
+
+        public SelectKeePassEntryWindow(KeePassSettings settings) :
+            this(settings, BuilderHelper.CreateBuilder())
+        {
+        }
+
+        private SelectKeePassEntryWindow(KeePassSettings settings, Builder builder) : base(builder.GetRawOwnedObject(nameof(SelectKeePassEntryWindow)))
+        {
+            builder.Autoconnect(this);
+            this.Translate();
+
+            Settings = settings;
+            // A prefiltered list from the settings takes priority over reading entries directly.
+            Accounts = Settings.FilteredAccountList ?? KeePassManager.GetEntriesDirect(Settings);
+
+            LoadTreeView();
+        }
+
+        private void LoadTreeView()
+        {
+            credentialStore.Clear();
+
+            foreach (var account in Accounts)
+            {
+                // For "Corp\\Servers\\web" the top node is "Corp"; a name without a backslash
+                // becomes its own top node.
+                var domain = account.Name.Split('\\')[0];
+
+                TreeIter parent;
+
+                // GetNode searches the whole store, so an existing folder with this name at any
+                // depth is reused as the top node.
+                if (!NodeExist(domain))
+                {
+                    parent = AddNode(domain);
+                }
+                else
+                {
+                    parent = GetNode(domain);
+                }
+                
+                tvCredentials.ExpandToPath(TreePath.NewFirst());
+
+                // Runs after the top node is added, so an empty name still leaves an empty
+                // top-level node.
+                if (string.IsNullOrEmpty(account.Name))
+                    continue;
+
+                // For "Corp\\Servers\\web", path becomes "Servers\\web"; when the name has no
+                // backslash, path is the whole name.
+                string path = domain.Length < account.Name.Length
+                    ? account.Name.Substring(domain.Length + 1)
+                    : account.Name;
+                string fileName = FileManager.GetFileName(path);
+                bool search = !string.IsNullOrEmpty(txtSearch.Text);
+
+                // Only the last path segment is searched, so folder names never match the search
+                // text.
+                if (search && !fileName.ToLowerInvariant().Contains(txtSearch.Text.ToLowerInvariant()))
+                    continue;
+
+                foreach (string s in path.Split('\\'))
+                {
+                    // Stops at the first segment equal to the leaf name, so a folder with that
+                    // same name ends the folder chain early.
+                    if (s == fileName) // if 's' is the last element
+                        break;
+
+                    // Folder lookup is by name across the whole tree, so equal folder names under
+                    // different parents end up merged into one node.
+                    parent = FindOrAddNode(parent, s);
+                }
+                AddNode(parent, fileName, account);
+
+                if (search)
+                {
+                    tvCredentials.ExpandAll();
+                }
+            }
+        }
+
+        private TreeIter FindOrAddNode(TreeIter parent, string nodeName, KeePassAccount account = null)
+        {
+            // The existing node is returned wherever it sits, even when it is not under the given
+            // parent.
+            return NodeExist(nodeName, account) ? GetNode(nodeName) : AddNode(parent, nodeName, account);
+        }
+
+        private TreeIter GetNode(string nodeName, KeePassAccount account = null)
+        {
+            TreeIter node = TreeIter.Zero; ;
+
+            credentialStore.Foreach(delegate (ITreeModel model, TreePath path, TreeIter iter)
+            {
+                var currentAccount = (KeePassAccount) credentialStore.GetValue(iter, 2);
+
+                if ((string) credentialStore.GetValue(iter, 1) != nodeName)
+                    return false;
+
+                // Without an account only folder rows match; with one, only the row holding an
+                // equal account.
+                if (account == null && currentAccount != null)
+                    return false;
+
+                if (account != null && !account.Equals(currentAccount))
+                    return false;
+                
+                node = iter;
+
+                return true;
+            });
+            
+            return node;
+        }
+
+        private TreeIter AddNode(TreeIter parent, string name, KeePassAccount account = null)
+        {
+            return credentialStore.AppendValues(parent,
+                account == null
+                    ? ImageResources.GroupRootSmall.ToPixbuf()
+                    : ImageResources.CredentialDefaultSmall.ToPixbuf(), name,
+                account);
+        }
+
+        private TreeIter AddNode(string name)
+        {
+            return credentialStore.AppendValues(ImageResources.GroupRootSmall.ToPixbuf(), name, null);
+        }
+
+        private bool NodeExist(string nodeName, KeePassAccount account = null)
+        {
+            // TreeIter.Zero is the "not found" value returned by GetNode.
+            return !GetNode(nodeName, account).Equals(TreeIter.Zero);
+        }
+
+        private void OnClickedExpandAll(object sender, EventArgs args)
+        {
+            tvCredentials.ExpandAll();
+        }
+
+        private void OnClickedCollapseAll(object sender, EventArgs args)
+        {
+            tvCredentials.CollapseAll();
+        }
+
+        private void OnOk(object sender, EventArgs args)
+        {
+            this.Respond(ResponseType.Ok);
+            this.Hide();
+        }
+
+        private void OnSearch(object sender, EventArgs args)
+        {
+            LoadTreeView();
+        }
+
+        /// <summary>
+        /// Activating a folder row toggles it; activating an entry row accepts the dialog.
+        /// </summary>
+        private void OnActivatedRow(object sender, RowActivatedArgs args)
+        {
+            if (SelectedAccount == null)
+            {
+                var path = tvCredentials.Model.GetPath(SelectedIter);
+
+                if (tvCredentials.GetRowExpanded(path))
+                {
+                    tvCredentials.CollapseRow(path);
+                }
+                else
+                {
+                    tvCredentials.ExpandRow(path, false);
+                }
+            }
+            else
+            {
+                OnOk(null, null);
+            }
+        }
+
+    }
+}

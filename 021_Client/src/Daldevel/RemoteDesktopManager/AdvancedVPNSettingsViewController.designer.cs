@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	[global::Foundation.Register ("AdvancedVPNSettingsViewController")]
+	partial class AdvancedVPNSettingsViewController
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

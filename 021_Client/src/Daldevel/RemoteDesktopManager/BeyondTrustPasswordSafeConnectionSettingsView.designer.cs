@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register ("BeyondTrustPasswordSafeConnectionSettingsView")]
+	partial class BeyondTrustPasswordSafeConnectionSettingsView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

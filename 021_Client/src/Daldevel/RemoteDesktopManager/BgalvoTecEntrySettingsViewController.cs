@@ -1,0 +1,35 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Foundation;
+using System;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Registered under this name so Objective-C and nib loading can find the class.
+    /// </summary>
+    [Register("BgalvoTecEntrySettingsViewController")]
+    public abstract class BgalvoTecEntrySettingsViewController : BaseSettingsViewController
+    {
+        #region Constructors
+
+        public BgalvoTecEntrySettingsViewController(IntPtr handle) : base(handle)
+        {
+        }
+
+        /// <summary>
+        /// Needed when the controller is created from a nib or storyboard archive.
+        /// </summary>
+        [Export("initWithCoder:")]
+        public BgalvoTecEntrySettingsViewController(NSCoder coder) : base(coder)
+        {
+        }
+
+        /// <summary>
+        /// Passes the descriptor, nib name and bundle unchanged to the base controller.
+        /// </summary>
+        public BgalvoTecEntrySettingsViewController(IConnectionTypeDescriptor descriptor, string nibName, NSBundle bundle) : base(descriptor, nibName, bundle)
+        {}
+
+        #endregion
+    }
+}

@@ -1,0 +1,20 @@
+using Client;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Business.Connectors;
+
+[ConnectorForConnectionTypeDescriptor(typeof(BeyondTrustAdminSessionConnectionTypeDescriptor), false)]
+public class BeyondTrustAdminSessionConnector : BaseCoreConnector
+{
+	public BeyondTrustAdminSessionConnector(ConnectionEngine engine) : base(engine)
+	{
+	}
+
+	public override ConnectionResult Connect(Connection connection, OpenConnectionParameter parameter)
+	{
+		// Always returns null; there is no connect step for this type.
+		return null;
+	}
+}

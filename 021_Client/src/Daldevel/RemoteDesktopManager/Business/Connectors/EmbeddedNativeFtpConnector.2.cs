@@ -1,0 +1,29 @@
+using Client;
+using Client.Interfaces;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Client.Views.Embedded;
+
+namespace Daldevel.RemoteDesktopManager.Business.Connectors
+{
+    
+    /// <summary>
+    /// Registered under both flag values of the descriptor attribute, so either registration
+    /// resolves to this connector.
+    /// </summary>
+    [ConnectorForConnectionTypeDescriptor(typeof(NativeFtpConnectionTypeDescriptor), false)]
+    [ConnectorForConnectionTypeDescriptor(typeof(NativeFtpConnectionTypeDescriptor), true)]
+    public class EmbeddedNativeFtpConnector : EmbeddedConnector
+    {
+        protected override IEmbeddedView CreateFrame(EmbeddedConnectionResult connectionResult)
+        {
+            // A result without a connection yields no view; callers must handle null.
+            if (connectionResult.Connection == null)
+            {
+                return null;
+            }
+
+            return new EmbeddedNativeFtpView(connectionResult);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using Client;
+using Client.Interfaces;
+using Client.Views;
+using Client.Views.Embedded;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Business.Connectors
+{
+  /// <summary>
+  /// Registered under both flag values.
+  /// </summary>
+  [ConnectorForConnectionTypeDescriptor(typeof(NativeFtpConnectionTypeDescriptor), false)]
+  [ConnectorForConnectionTypeDescriptor(typeof(NativeFtpConnectionTypeDescriptor), true)]
+  public class EmbeddedNativeFtpConnector : EmbeddedConnector
+  {
+    public EmbeddedNativeFtpConnector(ConnectionEngine engine)
+      : base(engine)
+    {
+
+    }
+
+    protected override IEmbeddedView CreateFrame(ConnectionEngine engine, EmbeddedConnectionResult connectionResult)
+    {
+      // An entry without a Connection gets null, so the view is never built with a null
+      // connection.
+      if (connectionResult.Connection == null)
+        return null;
+      return new EmbeddedNativeFtpView(connectionResult);
+    }
+  }
+}

@@ -1,0 +1,23 @@
+using Client;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Business.Connectors
+{
+    /// <summary>
+    /// Non-embedded iDRAC entries open the board URL in the browser the entry selects.
+    /// </summary>
+    [ConnectorForConnectionTypeDescriptor(typeof(IDracConnectionTypeDescriptor), false)]
+    public class IDracConnector : WebBrowserConnector
+    {
+        public IDracConnector()
+        {
+        }
+
+        public override ConnectionResult Connect(Connection connection, OpenConnectionMode openConnectionMode)
+        {
+            return WebBrowserService.OpenBrowser(connection, connection.IDrac, connection.IDrac.Url, connection.IDrac.WebBrowserApplication, openConnectionMode);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Client;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
+
+namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
+{
+    /// <summary>
+    /// Same existing-session logic, reported as the ExistingSSH type.
+    /// </summary>
+    [OpenerForVPNTypeDescriptor(typeof(ExistingSSHVPNTypeDescriptor))]
+    public class VPNExistingSSHSessionOpener : VPNExistingSessionOpener
+    {
+        public override VPNApplication Application => VPNApplication.ExistingSSH;
+    }
+}

@@ -1,0 +1,26 @@
+// WARNING
+//
+// This file has been generated automatically by Visual Studio to store outlets and
+// actions made in the UI designer. If it is removed, they will be lost.
+// Manual changes to this file may not be handled correctly.
+//
+using AppKit;
+using Client.Controls;
+using Foundation;
+using System.CodeDom.Compiler;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register ("ConnectionMetaInfoSoftwareViewController")]
+	partial class ConnectionMetaInfoSoftwareViewController
+	{
+		[Outlet]
+		ActionBar abActions { get; set; }
+
+		[Outlet]
+		NSArrayController acServerRoles { get; set; }
+
+		[Outlet]
+		NSTableView tvServerRoles { get; set; }
+	}
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	using Foundation;
+
+	[Register ("ConnectionRootSettingsViewController")]
+	partial class ConnectionRootSettingsViewController
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

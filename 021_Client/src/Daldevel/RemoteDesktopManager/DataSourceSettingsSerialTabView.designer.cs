@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    partial class DataSourceSettingsSerialTabView
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register ("DeleteLogView")]
+	partial class DeleteLogView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

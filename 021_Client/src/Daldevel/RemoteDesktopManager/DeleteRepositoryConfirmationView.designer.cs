@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register("DeleteRepositoryConfirmationView")]
+    partial class DeleteRepositoryConfirmationView
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register ("EmbeddedViewLogFileView")]
+	partial class EmbeddedViewLogFileView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

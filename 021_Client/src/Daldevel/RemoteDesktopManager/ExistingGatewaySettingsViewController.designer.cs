@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    partial class ExistingGatewaySettingsViewController
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	[global::Foundation.Register ("ExistingVPNSettingsViewController")]
+	partial class ExistingVPNSettingsViewController
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

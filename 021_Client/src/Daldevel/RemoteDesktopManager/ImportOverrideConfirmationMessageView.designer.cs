@@ -1,0 +1,13 @@
+using System.CodeDom.Compiler;
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register ("ImportOverrideConfirmationMessageView")]
+    partial class ImportOverrideConfirmationMessageView
+    {
+        private void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register ("LastPassCredentialSettingsView")]
+    partial class LastPassCredentialSettingsView
+    {
+        void ReleaseDesignerOutlets ()
+        {
+        }
+    }
+}

@@ -1,0 +1,145 @@
+using System;
+using AppKit;
+using Client;
+using Daldevel.UIGrid;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Exceptions;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Utilities;
+using Daldevel.RemoteDesktopManager.ViewControllers;
+using Foundation;
+using ObjCRuntime;
+using RemoteDesktopManager.DotNet;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Settings form for the local SSH provider, picked by the editor attribute for its type
+	/// descriptor; it adds host, port, timeout and credential rows under the base sections.
+	/// </summary>
+	[EditorForTypeDescriptor(typeof(LocalSSHPamProviderTypeDescriptor))]
+	public class LocalSSHPamProviderConnectionSettingsViewController : BasePamProviderConnectionSettingsViewController
+	{
+		#region Constructors
+
+		// Called when created from unmanaged code
+		public LocalSSHPamProviderConnectionSettingsViewController(NativeHandle handle) : base(handle) { }
+
+		// Called when created directly from a XIB file
+		[Export("initWithCoder:")]
+		public LocalSSHPamProviderConnectionSettingsViewController(NSCoder coder) : base(coder) { }
+
+		public LocalSSHPamProviderConnectionSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor) { }
+		#endregion
+
+		public override bool OnBeforeOKClick()
+		{
+			// The base checks run first; if they fail, no provider error is shown on top of
+			// theirs.
+			if (!base.OnBeforeOKClick())
+			{
+				return false;
+			}
+
+			// With no provider object there is nothing to validate here, so saving is allowed to
+			// go on.
+			if (ConnectionModel?.Connection?.PAMProvider == null)
+			{
+				return true;
+			}
+
+			if (string.IsNullOrWhiteSpace(ConnectionModel.Connection.PAMProvider.IpAddress))
+			{
+				UIManager.ShowErrorMessage(MsgResources.TheComputerIsRequired);
+				return false;
+			}
+
+			// Username and password are only checked when the credential source mode is 0; any
+			// other mode, or a null mode value, skips both checks.
+			if (ConnectionModel.CredentialSourceModeValue?.Value == 0)
+			{
+				if (string.IsNullOrWhiteSpace(ConnectionModel.Connection.PAMProvider.Username))
+				{
+					UIManager.ShowErrorMessage(MsgResources.TheUserNameIsRequired);
+					return false;
+				}
+
+				// An existing provider may leave the password blank, so only a new entry must
+				// supply one.
+				if (IsNew && string.IsNullOrWhiteSpace(ConnectionModel.Connection.PAMProvider.Password))
+				{
+					UIManager.ShowErrorMessage(MsgResources.ThePasswordIsRequired);
+					return false;
+				}
+			}
+
+			return true;
+		}
+
+		protected override void AddProviderSpecificSections(UIBox box)
+		{
+			var bindingOptions = new BindingOptions { ContinuouslyUpdatesValue = true };
+
+			var hostTextFieldCell = new UITextFieldCell(300);
+			hostTextFieldCell.NativeTextField.Bind("value", this, "self.connectionModel.pamProvider.ipAddress", bindingOptions);
+			box.CreateStandardRow(new UILabelCell(UIResources.lblHost, 160, true), hostTextFieldCell);
+
+			var portSelectorCell = new UIPortSelectorViewCell(100);
+			// Port 22 is the value shown and used when the field is left at its default.
+			portSelectorCell.NativePortSelectorView.DefaultPort = 22;
+			portSelectorCell.NativePortSelectorView.DefaultPortLabel = 22;
+			// The port binding has no continuous-update options, unlike the text fields, which
+			// push every keystroke to the model.
+			portSelectorCell.NativePortSelectorView.Bind("port", this, "self.connectionModel.pamProvider.port");
+			box.CreateStandardRow(new UILabelCell(UIResources.lblPort, 160, true), portSelectorCell);
+
+			// The timeout field accepts 0 to 3600; 30 is set before binding, so a bound model
+			// value replaces it.
+			var timeoutNumFieldCell = new UINumFieldCell(100, 0, 3600);
+			timeoutNumFieldCell.NativeTextField.IntValue = 30;
+			timeoutNumFieldCell.NativeTextField.Bind("value", this, "self.connectionModel.pamProvider.timeout", bindingOptions);
+			box.CreateStandardRow(new UILabelCell(UIResources.lblTimeout, 160, true), timeoutNumFieldCell);
+
+			var usernameTextFieldCell = new UITextFieldCell(300);
+			usernameTextFieldCell.NativeTextField.Bind("value", this, "self.connectionModel.pamProvider.username", bindingOptions);
+			box.CreateStandardRow(new UILabelCell(UIResources.lblUserName, 160, true), usernameTextFieldCell);
+
+			var passwordViewCell = new UIPasswordViewCell(Engine, 350);
+			passwordViewCell.NativePasswordView.ShowOptionButton = true;
+			passwordViewCell.NativePasswordView.ShowToggleButton = true;
+			passwordViewCell.NativePasswordView.TextField.Bind("value", this, "self.connectionModel.pamProvider.password", bindingOptions);
+			box.CreateStandardRow(new UILabelCell(UIResources.lblPassword, 160, true), passwordViewCell);
+
+			var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, UIButtonStyle.PushButton);
+			// Subscribing through the handler registry pairs the add with a remove, so the
+			// button's handler can be detached later.
+			EventSubscriptionHandler.RegisterEventHandler(TestConnection, handler => testConnectionButton.NativeButton.Activated += handler, handler => testConnectionButton.NativeButton.Activated -= handler);
+			box.CreateStandardRow(new UISpaceCell(160), testConnectionButton);
+		}
+
+		private void TestConnection(object sender, EventArgs e)
+		{
+			// The callback copies the entered values into the connection that is tested; returning
+			// false stops the test after the error is shown.
+			TestProviderConnection(PamConnectionType.Ssh, (connection) =>
+			{
+				if (string.IsNullOrWhiteSpace(ConnectionModel?.Connection?.PAMProvider?.IpAddress))
+				{
+					UIManager.ShowErrorMessage(MsgResources.TheComputerIsRequired);
+					return false;
+				}
+
+				connection.PAMProvider.IpAddress = ConnectionModel.Connection.PAMProvider.IpAddress;
+				connection.PAMProvider.Port = ConnectionModel.Connection.PAMProvider.Port;
+				connection.PAMProvider.Timeout = ConnectionModel.Connection.PAMProvider.Timeout;
+				// Null credentials become empty strings so the test connection never receives a
+				// null username, password or credential ID.
+				connection.PAMProvider.Username = ConnectionModel.Connection.PAMProvider.Username ?? string.Empty;
+				connection.PAMProvider.Password = ConnectionModel.Connection.PAMProvider.Password ?? string.Empty;
+				connection.PAMProvider.CredentialConnectionID = ConnectionModel.Connection.PAMProvider.CredentialConnectionID ?? string.Empty;
+				return true;
+			});
+		}
+	}
+}

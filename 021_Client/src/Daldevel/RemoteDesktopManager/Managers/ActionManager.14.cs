@@ -1,0 +1,347 @@
+using Daldevel.Images;
+using Daldevel.Licensing;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Results;
+using Daldevel.RemoteDesktopManager.Extensions;
+using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Services.Transport.Models.Messages;
+using Daldevel.Utils;
+using Daldevel.Utils.BrowserUtils;
+using Daldevel.Utils.UrlUtils;
+using Gtk;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Client.Managers;
+using Client.Views.Embedded;
+using Client.Windows;
+using Client.Windows.ConnectionSettings;
+using Client.Windows.DaldevelSend;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+	public static partial class ActionManager
+    {
+        private static MessageListWindow secureMessageWindow;
+
+        private static readonly List<Action> actions = new List<Action>();
+
+        public static void ViewPamConnectionPendingCheckouts(ConnectionEngine engine, Connection connection)
+        {
+            if (connection == null)
+            {
+                return;
+            }
+            
+            using (PamConnectionPendingCheckoutsWindow frmPamConnectionPendingCheckouts = new PamConnectionPendingCheckoutsWindow(engine, connection))
+            {
+                frmPamConnectionPendingCheckouts.Run();
+            }
+        }
+
+        /// <summary>
+        /// Keeps a single message list window. Later calls bring the open one to the front, and
+        /// closing it clears the field so the next call builds a new one.
+        /// </summary>
+        public static void ShowMessages()
+		{
+			if (secureMessageWindow != null)
+			{
+				secureMessageWindow.Present();
+				return;
+			}
+			
+			secureMessageWindow = new MessageListWindow();
+			secureMessageWindow.DeleteEvent += (_ , _) => {
+				secureMessageWindow = null;
+			};
+			secureMessageWindow.Show();
+		}
+		
+		/// <summary>
+		/// Array.Reverse reorders the caller's array in place, so the caller sees its connections
+		/// reversed after this returns.
+		/// </summary>
+		public static void SendViaMessage(ConnectionEngine engine, Connection[] connections)
+        {
+            using (SendSecureMessageWindow frm = new SendSecureMessageWindow(engine, null))
+            {
+                //Reverse the connections to have the connections added to the message in the same order they were for users' sanity.
+                Array.Reverse(connections);
+                frm.LoadConnections(engine, connections);
+                
+                // -5 is GTK's ResponseType.Ok; any other response, such as cancel or closing the
+                // dialog, sends nothing.
+                if (frm.Run() == -5)
+                {
+                    UIManager.ShowWaitProgress(MsgResources.SendingMessage);
+                    {
+                        if (engine.DataSource.IsBrarovan)
+                        {
+                            // All users and user groups go in a single send. A recipient id that
+                            // does not parse as a GUID becomes Guid.Empty rather than being
+                            // skipped.
+                            frm.Message.ToUserId = frm.Recipients.Select(id => Guid.TryParse(id, out Guid guid) ? guid : Guid.Empty ).ToArray();
+                            frm.Message.ToUserGroupId = frm.UserGroups.Select(id => Guid.TryParse(id, out Guid guid) ? guid : Guid.Empty).ToArray();
+                            DataSourceMessageManager.SendMessage(engine, frm.Message);
+                        }
+                        else
+                        {
+                            // One send per recipient, reusing the same Message with only ToUserId
+                            // overwritten each time. User groups are not sent on this path.
+                            foreach (string destId in frm.Recipients)
+                            {
+                                frm.Message.ToUserId = new []{destId.ToGuid()};
+                                DataSourceMessageManager.SendMessage(engine, frm.Message);
+                            }
+                        }
+                    }
+                    UIManager.HideWaitProgress();
+                    UIManager.ShowValidationMessage(MsgResources.MessageSent);
+                }
+            }
+        }
+        
+        public static Connection AddPrivateKey(ConnectionEngine engine, string privateKey, string publicKey)
+        {
+            Connection kvClient = ConnectionManager.CreateNewConnection(engine, null, string.Empty, ConnectionType.SSHKey);
+            // The key entry is placed in the folder currently selected in the main window.
+            kvClient.Group = UIManager.FrmMain.CurrentGroup;
+            kvClient.Credentials.CredentialType = CredentialResolverConnectionType.SSHKey;
+            kvClient.Credentials.PrivateKeyType = PrivateKeyType.OpenSSH;
+            kvClient.Credentials.PrivateKeyData = privateKey;
+            kvClient.Credentials.PublicKey = publicKey;
+
+            ConnectionEditorParameters ep = new ConnectionEditorParameters
+            {
+                Connection = kvClient,
+                ConnectionEditMode = ConnectionEditMode.Edit,
+                ConnectionEditMethod = ConnectionEditMethod.OpenAuthorizedKeys
+            };
+
+            using (BaseConnectionSettingsWindow editor = ConnectionEditorManager.GetEditor(engine, ep))
+            {
+                // On cancel nothing is stored and null is returned.
+                if (editor.Run() != (int)ReturnValue.OK)
+                    return null;
+
+                ConnectionManager.AddConnection(engine, kvClient);
+                AfterAddRefresh(engine, kvClient);
+                return kvClient;
+            }
+        }
+
+        public static void DoSyncAllVaults(ConnectionEngine engine, VaultSyncMode mode)
+        {
+            if (engine.IsOffline)
+            {
+                return;
+            }
+            // Offline engines return before anything is queued, so no background work starts.
+            ThreadManager.Invoke(() => { SyncAllVaults(engine, mode); }, false);
+        }
+        
+        /// <summary>
+        /// Each guard returns silently, so a skipped sync gives the caller no signal.
+        /// </summary>
+        public static void SyncAllVaults(ConnectionEngine engine, VaultSyncMode mode = VaultSyncMode.Last30Days)
+        {
+            EngineCurrencyManager.AssertNotNull(ref engine);
+            BaseConnectionDataSource ds = engine.DataSource;
+            
+            if (!ds.IsReady)
+            {
+                return;
+            }
+
+            if (!ds.IsSyncVaultsSupported)
+            {
+                return;
+            }
+
+            if (ds.ResolvedVaultSyncMode == VaultSyncMode.Never)
+            {
+                return;
+            }
+            
+            // Policy takes precedence. Allowed syncs even if the data source setting is off,
+            // Denied never syncs, and any other value falls back to the data source setting.
+            switch (PolicyManager.Policy.AllowSyncAllVaultsBackground)
+            {
+                case PolicySettingEnum.Allowed:
+                    break;
+                case PolicySettingEnum.Denied:
+                    return;
+                default:
+                {
+                    if (!engine.Context.DataSourceSettings.AllowSyncAllVaults)
+                    {
+                        return;
+                    }
+                    break;
+                }
+            }
+
+            Daldevel.RemoteDesktopManager.Business.Entities.RepositoryEntity[] repositories = engine.Context.Repositories;
+            if (repositories.IsNullOrEmpty())
+            {
+                return;
+            }
+
+            OfflineManager.BackgroundSyncVaults(engine, repositories, mode);
+        }
+		
+		public static void ShowChangeHistory()
+		{
+			UpdateManager.ShowLatestVersionInfo();
+		}
+
+		public static void ShowProductInsights()
+		{
+			WebBrowserManager.OpenExternal("https://redirection.vendor.example/blog-products");
+		}
+
+		public static void ShowWhatsNew(ConnectionEngine engine, bool force = false)
+		{
+			WhatsNewManager.CheckForNewVersion(engine, force);
+		}
+
+		public static void ShowPrivilegedSessionMonitoring(ConnectionEngine engine)
+		{
+			EngineCurrencyManager.AssertNotNull(ref engine);
+			AnalyticsManager.AddFeatureEvent(FeatureType.PrivilegedSessionMonitoring, FeatureTypeMetadataAction.Open, "");
+			
+			try
+			{
+				UIManager.ShowWaitProgress(MsgResources.Processing);
+
+				EmbeddedPrivilegedSessionMonitoring view = new EmbeddedPrivilegedSessionMonitoring(engine);
+				EmbeddedViewManager.Open(engine, null, view, false, OpenConnectionMode.ReplaceCurrentSession, false, ImageResources.GetRibbonSmall(SvgNames.PrivilegedAccount), true);
+			}
+			finally
+			{
+				UIManager.HideWaitProgress();
+			}
+		}
+
+		/// <summary>
+		/// Group holds ';'-separated folder paths using '\' between levels. A path equal to an old
+		/// group becomes the new group. A path that only contains the first old group gets its
+		/// leading levels overwritten by the new group's levels, e.g. "A\B\C" moved from "A\B" to
+		/// "X\Y" becomes "X\Y\C". Any other path is dropped. When no old groups are found, only the
+		/// final clean-up runs.
+		/// </summary>
+		internal static Connection UpdateConnectionGroup(Connection newConnection, string group, string oldGroup)
+        {
+			var oldGroupArray = oldGroup == null ? GetSelectedOldGroups(newConnection, group) : oldGroup.ToSingleArray();
+
+			var currentGroupTab = newConnection.Group.Split(';');
+
+			for (int i = 0; i < currentGroupTab.Length; i++)
+			{
+				if (oldGroupArray != null)
+				{
+					if (oldGroupArray.Contains(currentGroupTab[i]))
+					{
+						if (newConnection.GroupMain == currentGroupTab[i])
+						{
+							// Keeps the main group pointing at the path being renamed.
+							newConnection.ResetGroupMain(group);
+						}
+						currentGroupTab[i] = group;
+					}
+					else
+					{
+						var names = currentGroupTab[i].Split('\\');
+						
+						if (!currentGroupTab[i].Contains(oldGroupArray[0]))
+						{
+							currentGroupTab[i] = string.Empty;
+						}
+						else
+						{
+                            var groupNames = group.Split('\\');
+                            for (int j = 0; j < groupNames.Length; j++)
+                            {
+                                names[j] = groupNames[j];
+                            }
+							// Distinct also merges repeated level names, so "X\Y\X" collapses to
+							// "X\Y".
+							currentGroupTab[i] = string.Join("\\", names.Distinct());
+						}
+					}
+				}
+			}
+
+			// Removes blank and duplicate paths left by the loop.
+			newConnection.Group = string.Join(";", currentGroupTab.Where(g => !string.IsNullOrWhiteSpace(g)).Distinct());
+			return newConnection;
+        }
+
+		internal static string[] GetSelectedOldGroups(Connection connection, string groupName)
+        {
+            var selectedNodes = UIManager.CurrentTreeConnectionSource?.CurrentSelectedNodes;
+
+			// A sub-connection's folder is its grandparent node; for other entries it is the
+			// parent node. Only nodes whose folder tag equals groupName are returned, and the
+			// result is null when there is no tree source.
+			if (connection.IsSubConnection)
+            {
+                return selectedNodes?
+                    .Where(x => x.ParentNode?.Tag != null && !string.IsNullOrWhiteSpace(x.ParentNode.ParentNode?.Tag as string) && (x.ParentNode?.ParentNode?.Tag as string)!.Equals(groupName))
+                    .Select(x =>  x.ParentNode?.ParentNode?.Tag ?? string.Empty)
+                    .OfType<string>()
+                    .ToArray();
+            }
+
+            return selectedNodes?
+				.Where(x => x.ParentNode?.Tag is not null && !string.IsNullOrWhiteSpace(x.ParentNode.Tag as string) && (x.ParentNode?.Tag as string)!.Equals(groupName))
+				.Select(x => ((ITagNode)x.ParentNode)?.Tag ?? string.Empty)
+				.OfType<string>()
+				.ToArray();
+        }
+
+        internal static Connection DuplicateFolder(ConnectionEngine engine, Connection currentConnection, IConnectionSource connectionSource)
+        {
+            Connection conn = ConnectionManager.CloneConnection(currentConnection);
+
+            if (!string.IsNullOrEmpty(conn.Group))
+            {
+				var tempGroups = GroupConnectionManager.SplitGroup(conn.Group, false).ToList();
+
+				// Drops the last level so the copy sits beside the original, e.g. "A\B\C" becomes
+				// "A\B". A single level becomes empty, which puts the copy at the root.
+				tempGroups.RemoveAt(tempGroups.Count - 1);
+				conn.Group = tempGroups.Count == 0 ? string.Empty : tempGroups.Aggregate((current, next) => current + "\\" + next);
+
+            }
+            
+            conn.Name = ConnectionManager.FormatCopyName(engine, conn, conn.Group);
+            
+            // Links the copy back to the folder it was made from.
+            conn.OriginalId = currentConnection.ID;
+            
+            using (BaseConnectionSettingsWindow editor = ConnectionEditorManager.GetEditor(engine, conn, showPowerShell: false,
+                       editMode: ConnectionEditMode.Edit, editMethod: ConnectionEditMethod.DuplicateConnection,
+                       noErrorSaving: true))
+            {
+                LogManager.LogConnectionPropertiesViewed(engine, currentConnection);
+
+                if (editor.Run() != (int)Gtk.ResponseType.Accept)
+                    return null;
+
+                engine.DataSource.DuplicateFolder(engine, conn);
+                // The view is refreshed and reloaded before selecting, so the new node exists when
+                // SelectConnection looks for it.
+                connectionSource.RefreshView(false);
+                UIManager.FrmMain.LoadAllConnectionView();
+                connectionSource.SelectConnection(conn);
+            }
+            return conn;
+        }
+    }
+}

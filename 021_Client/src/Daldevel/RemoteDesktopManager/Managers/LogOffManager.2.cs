@@ -1,0 +1,132 @@
+using Client.Forms;
+using Client.Interfaces;
+using Client.Views.Embedded;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Business.Connectors;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.UI;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public class LogOffManager
+    {
+        #region Static Method
+
+        public static void LogOff(Connection[] connections)
+        {
+            var connectionWatchers = OpenedConnectionManager.GetOpenedConnectionsFromConnections(connections);
+
+            //if no opened connections for given sessions, abort
+            if (connectionWatchers.Length == 0)
+                return;
+
+            //Not show confirmation message if the option is enabled
+            if (!OptionManager.Options.DisableLogoffConfirmationMessage)
+            {
+                string msg = string.Format(MsgResources.LogOffX, connectionWatchers[0].ConnectionResult.Connection.HostUserName);
+                if (connectionWatchers.Length > 1)
+                    msg = string.Format(MsgResources.LogOffFromXSessions, connectionWatchers.Length);
+
+                if (UIService.ShowYesNoQuestionMessage(msg) == System.Windows.Forms.DialogResult.No)
+                    return;
+            }
+
+            //All opened connections are logged off
+            foreach (ConnectionWatcher connectionWatcher in connectionWatchers)
+            {
+                LogOffConnection(connectionWatcher.ConnectionResult.Connection, true);
+            }
+        }
+
+        public static void LogOffConnection(Connection connection)
+        {
+            LogOffConnection(connection, false);
+        }
+        /// <summary>
+        /// Logoff a connection by sending the corresponding key combination if supported
+        /// </summary>
+        /// <param name="connection">the connection that needs to be logged out</param>
+        /// <param name="forceDisableMessage">Force the message to be disabled</param>
+        public static void LogOffConnection(Connection connection, bool forceDisableMessage, BaseEmbeddedView view)
+        {
+            if (connection == null)
+                return;
+
+            if (!forceDisableMessage && !OptionManager.Options.DisableLogoffConfirmationMessage)
+            {
+                string msg = string.Format(MsgResources.LogOffX, connection.HostUserName);
+
+                if (UIService.ShowYesNoQuestionMessage(msg) == System.Windows.Forms.DialogResult.No)
+                    return;
+            }
+
+            var logoffMethod = connection.RDP.RDPLogOffMethod;
+
+            if (logoffMethod == RDPLogOffMethod.Inherited)
+            {
+                logoffMethod = OptionManager.Options.RDPLogOffMethod;
+            }
+
+            if (view is IJumpView jumpView)
+            {
+                if ((logoffMethod == RDPLogOffMethod.Always || logoffMethod == RDPLogOffMethod.AgentOnly) && jumpView.IsAgentLogOffAvailable)
+                {
+                    jumpView.LogOff();
+                    return;
+                }
+            }
+
+            if (logoffMethod == RDPLogOffMethod.Always || logoffMethod == RDPLogOffMethod.MacroOnly)
+            {
+                view.LogOffMacro();
+                return;
+            }
+        }
+
+        public static void LogOffConnection(Connection connection, bool forceDisableMessage)
+        {
+            if (connection == null)
+                return;
+
+            if (!forceDisableMessage && !OptionManager.Options.DisableLogoffConfirmationMessage)
+            {
+                string msg = string.Format(MsgResources.LogOffX, connection.HostUserName);
+
+                if (UIService.ShowYesNoQuestionMessage(msg) == System.Windows.Forms.DialogResult.No)
+                    return;
+            }
+
+
+            var embeddedView = EmbeddedViewService.GetEmbeddedView(connection) as BaseEmbeddedView;
+
+            var logoffMethod = connection.RDP.RDPLogOffMethod;
+
+            if (logoffMethod == RDPLogOffMethod.Inherited)
+            {
+                logoffMethod = OptionManager.Options.RDPLogOffMethod;
+            }
+
+            if (embeddedView is IJumpView jumpView)
+            {
+                if ((logoffMethod == RDPLogOffMethod.Always || logoffMethod == RDPLogOffMethod.AgentOnly) && jumpView.IsAgentLogOffAvailable)
+                {
+                    jumpView.LogOff();
+                    return;
+                }
+            }
+
+            if (logoffMethod == RDPLogOffMethod.Always || logoffMethod == RDPLogOffMethod.MacroOnly)
+            {
+                embeddedView?.LogOffMacro();
+                return;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public partial class SessionMenuManager
+    {
+    }
+}

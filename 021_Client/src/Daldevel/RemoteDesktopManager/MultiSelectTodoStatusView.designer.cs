@@ -1,0 +1,13 @@
+using Foundation;
+using ObjCRuntime;
+using AppKit;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	partial class MultiSelectTodoStatusView
+	{
+		private void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

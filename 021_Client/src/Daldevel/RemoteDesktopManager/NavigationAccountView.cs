@@ -1,0 +1,16 @@
+namespace Daldevel.RemoteDesktopManager;
+
+/// <summary>
+/// Root view class for NavigationAccountViewController, registered so the nib can instantiate it.
+/// </summary>
+[Register("NavigationAccountView")]
+public class NavigationAccountView : BaseView
+{
+	public NavigationAccountView(NativeHandle handle) : base(handle)
+	{}
+
+	[System.Runtime.Versioning.SupportedOSPlatform("macos")]
+	[Export("initWithCoder:")]
+	public NavigationAccountView(NSCoder coder) : base(coder)
+	{}
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register("OTPSettingsView")]
+	partial class OTPSettingsView
+	{
+		void ReleaseDesignerOutlets()
+		{
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using Foundation;
+using AppKit;
+using CoreGraphics;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	public static class ObjectHelper
+	{
+		/// <summary>
+		/// These fields are not readonly, so any assignment replaces the shared value for every
+		/// user.
+		/// </summary>
+		public static CGRect NSZeroRect = new CGRect(0, 0, 0, 0);
+
+		public static CGSize NSZeroSize = new CGSize(0, 0);
+
+		/// <summary>
+		/// Both sizes and all four margins are flexible, letting the view resize with its
+		/// superview.
+		/// </summary>
+		public static NSViewResizingMask NSViewResizingMaskFill = NSViewResizingMask.WidthSizable | NSViewResizingMask.MaxXMargin | NSViewResizingMask.MinXMargin | NSViewResizingMask.MinYMargin | NSViewResizingMask.MaxYMargin | NSViewResizingMask.HeightSizable;
+
+		public static NSDictionary NSDictionaryEmpty = new NSDictionary();
+	}
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register ("PackDataSourceView")]
+	partial class PackDataSourceView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using AppKit;
+using CoreGraphics;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Client;
+using Daldevel.RemoteDesktopManager.Client.Scaffolds;
+using Foundation;
+using DevoTabControl;
+using Daldevel.NativeHelper;
+using Daldevel.RemoteDesktopManager.Client.Scaffolds.Button;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// View registered under the name the nib and the controller's nib lookup use; it adds no
+    /// behaviour over BaseView.
+    /// </summary>
+    [Register("PreviewInfoView")]
+    public class PreviewInfoView : BaseView
+    {
+        public PreviewInfoView(ObjCRuntime.NativeHandle handle) : base(handle)
+        {
+        }
+        [Export ("initWithCoder:")]
+        public PreviewInfoView (NSCoder coder) : base (coder)
+		{
+        }
+        private void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

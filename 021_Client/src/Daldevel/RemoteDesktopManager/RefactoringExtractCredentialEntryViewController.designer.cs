@@ -1,0 +1,26 @@
+// WARNING
+//
+// This file has been generated automatically by Visual Studio from the outlets and
+// actions declared in your storyboard file.
+// Manual changes to this file will not be maintained.
+//
+using Foundation;
+using System.CodeDom.Compiler;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	partial class RefactoringExtractCredentialEntryViewController
+	{
+		[Outlet]
+		Client.HeaderView headerView { get; set; }
+
+		[GeneratedCode ("iOS Designer", "1.0")]
+		void ReleaseDesignerOutlets ()
+		{
+			if (headerView != null) {
+				headerView.Dispose ();
+				headerView = null;
+			}
+		}
+	}
+}

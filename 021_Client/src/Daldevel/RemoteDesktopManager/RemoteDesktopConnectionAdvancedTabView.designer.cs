@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register ("RemoteDesktopConnectionAdvancedTabView")]
+    partial class RemoteDesktopConnectionAdvancedTabView
+    {
+        void ReleaseDesignerOutlets ()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register ("RemoteDesktopConnectionConnectionTabView")]
+    partial class RemoteDesktopConnectionConnectionTabView
+    {
+        void ReleaseDesignerOutlets ()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register ("RemoteDesktopConnectionDisplayTabView")]
+    partial class RemoteDesktopConnectionDisplayTabView
+    {
+        void ReleaseDesignerOutlets ()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register ("RemoteDesktopConnectionResourcesTabView")]
+    partial class RemoteDesktopConnectionResourcesTabView
+    {
+        void ReleaseDesignerOutlets ()
+        {
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+
+using AppKit;
+using Foundation;
+using Client;
+
+namespace Daldevel.RemoteDesktopManager
+{	
+	[Register("SFTPProxySettingsTabView")]
+	public class SFTPProxySettingsTabView : BaseView
+	{
+		public SFTPProxySettingsTabView (IntPtr handle) : base (handle)
+		{
+			
+		}
+
+		/// <summary>
+		/// Used when the view is loaded from a nib archive.
+		/// </summary>
+		[Export("initWithCoder:")]
+		public SFTPProxySettingsTabView (NSCoder coder) : base (coder)
+		{
+
+		}
+	}
+}

@@ -1,0 +1,24 @@
+// WARNING
+//
+// This file has been generated automatically by Visual Studio to store outlets and
+// actions made in the UI designer. If it is removed, they will be lost.
+// Manual changes to this file may not be handled correctly.
+//
+using Foundation;
+using System.CodeDom.Compiler;
+namespace Daldevel.RemoteDesktopManager
+{
+	partial class SSHNativeVPNSettingsViewController
+	{
+		[Outlet]
+		AppKit.NSTabView tvVPN { get; set; }
+
+		void ReleaseDesignerOutlets ()
+		{
+			if (tvVPN != null) {
+				tvVPN.Dispose ();
+				tvVPN = null;
+			}
+		}
+	}
+}

@@ -1,0 +1,135 @@
+using System;
+using System.Linq;
+using AppKit;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.UIGrid;
+using Daldevel.UIGrid.Category;
+using Daldevel.UIGrid.Misc;
+using Foundation;
+using ObjCRuntime;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	/// <summary>
+	/// Editor for script dashboard entries: picks which shared, system and user vault scripts
+	/// appear and how each set is chosen.
+	/// </summary>
+	[EditorForTypeDescriptor(typeof(ScriptDashboardConnectionTypeDescriptor))]
+	public class ScriptDashboardConnectionSettingsViewController : BaseSettingsViewController
+	{
+		private UIButtonCell browseSharedEntries;
+		private UIButtonCell browseSystemEntries;
+
+		public ScriptDashboardConnectionSettingsViewController(NativeHandle handle) : base(handle)
+		{
+		}
+		
+		public ScriptDashboardConnectionSettingsViewController(NSCoder coder) : base(coder)
+		{
+		}	
+
+		public ScriptDashboardConnectionSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor)
+		{
+		}
+
+		public override void LoadView()
+		{
+			base.LoadView();
+
+			UIGrid grid = new UIGrid(Class.Name);
+			UIBox scriptModeBox = grid.CreateBox(false);
+
+			UICheckBoxCell includeSharedVaultEntriesCell = new UICheckBoxCell(UIResources.lblIncludeSharedVaultEntries, BaseWidth);
+			includeSharedVaultEntriesCell.NativeButton.Bind("value", this, "self.connectionModel.scriptDashboard.includeSharedVaultEntries");
+			includeSharedVaultEntriesCell.TopPadding = BaseSpacing;
+
+			UIPopUpButtonCell sharedScriptModeCell = new UIPopUpButtonCell(200);
+			sharedScriptModeCell.NativeButton.Bind("content", this, "self.connectionModel.scriptDashboard.availableScriptModes");
+			sharedScriptModeCell.NativeButton.Bind("contentValues", this, "self.connectionModel.scriptDashboard.availableScriptModes.text");
+			sharedScriptModeCell.NativeButton.Bind("selectedObject", this, "self.connectionModel.scriptDashboard.sharedScriptMode");
+			// The mode pop-up and browse button follow the include checkbox, so both are dead
+			// while shared entries are excluded.
+			sharedScriptModeCell.NativeButton.Bind("enabled", this, "self.connectionModel.scriptDashboard.includeSharedVaultEntries");
+
+			browseSharedEntries = new UIButtonCell(NSImage.ImageNamed(NSImageName.ActionTemplate));
+			browseSharedEntries.NativeButton.Bind("enabled", this, "self.connectionModel.scriptDashboard.includeSharedVaultEntries");
+			// Subscribed through EventSubscriptionHandler, which is given both the add and remove
+			// lambdas.
+			EventSubscriptionHandler.RegisterEventHandler(BrowseSharedEntries, handler => browseSharedEntries.NativeButton.Activated += handler, handler => browseSharedEntries.NativeButton.Activated -= handler);
+
+			scriptModeBox.CreateStandardRow(includeSharedVaultEntriesCell, sharedScriptModeCell, browseSharedEntries);
+
+			UICheckBoxCell includeSystemVaultEntriesCell = new UICheckBoxCell(UIResources.lblIncludeSystemVaultEntries, BaseWidth);
+			includeSystemVaultEntriesCell.NativeButton.Bind("value", this, "self.connectionModel.scriptDashboard.includeSystemVaultEntries");
+			includeSystemVaultEntriesCell.TopPadding = BaseSpacing;
+
+			UIPopUpButtonCell systemScriptModeCell = new UIPopUpButtonCell(200);
+			systemScriptModeCell.NativeButton.Bind("content", this, "self.connectionModel.scriptDashboard.availableScriptModes");
+			systemScriptModeCell.NativeButton.Bind("contentValues", this, "self.connectionModel.scriptDashboard.availableScriptModes.text");
+			systemScriptModeCell.NativeButton.Bind("selectedObject", this, "self.connectionModel.scriptDashboard.systemScriptMode");
+			systemScriptModeCell.NativeButton.Bind("enabled", this, "self.connectionModel.scriptDashboard.includeSystemVaultEntries");
+
+			browseSystemEntries = new UIButtonCell(NSImage.ImageNamed(NSImageName.ActionTemplate));
+			browseSystemEntries.NativeButton.Bind("enabled", this, "self.connectionModel.scriptDashboard.includeSystemVaultEntries");
+			EventSubscriptionHandler.RegisterEventHandler(BrowseSystemEntries, handler => browseSystemEntries.NativeButton.Activated += handler, handler => browseSystemEntries.NativeButton.Activated -= handler);
+
+			scriptModeBox.CreateStandardRow(includeSystemVaultEntriesCell, systemScriptModeCell, browseSystemEntries);
+
+			UICheckBoxCell includeUserVaultEntriesCell = new UICheckBoxCell(UIResources.lblIncludeUserVaultEntries, BaseWidth);
+			includeUserVaultEntriesCell.NativeButton.Bind("value", this, "self.connectionModel.scriptDashboard.includeUserVaultEntries");
+
+			scriptModeBox.CreateCheckboxRow(includeUserVaultEntriesCell);
+
+			View.PreferredSize = grid.GetMinimumSize(false, false);
+			grid.EmbedUnder(View, null, null);
+
+			// Run once before observing, because the observers start with New only and would not
+			// set the initial state.
+			SetControlStates();
+
+			// Recomputes the browse buttons whenever a script mode changes, since only File mode
+			// uses a hand-picked list.
+			ObservingHandler.StartObserving(this, "self.connectionModel.scriptDashboard.sharedScriptMode", NSKeyValueObservingOptions.New, SetControlStates);
+			ObservingHandler.StartObserving(this, "self.connectionModel.scriptDashboard.systemScriptMode", NSKeyValueObservingOptions.New, SetControlStates);
+		}
+
+		private void BrowseSharedEntries(object sender, EventArgs e)
+		{
+			var engine = Engine;
+			// Shared scripts come from this controller's Engine, and the current IDs pre-check the
+			// list.
+			SelectConnectionsWithCheckBoxViewController fileNameController = new SelectConnectionsWithCheckBoxViewController(engine, EmbeddedScriptDashboardViewController.GetScripts(engine), ConnectionModel.Connection.ScriptDashboard.SharedScriptsIDs);
+
+			// Any result other than OK, including cancel, leaves the stored IDs unchanged.
+			if (fileNameController.ShowDialog(null) != System.Windows.Forms.DialogResult.OK)
+				return;			
+
+			// Replaces the whole list with the checked IDs as strings; checking nothing stores an
+			// empty array.
+			ConnectionModel.Connection.ScriptDashboard.SharedScriptsIDs = fileNameController.CheckedConnections.Select(c => c.ID.ToString()).ToArray();
+		}
+
+		private void BrowseSystemEntries(object sender, EventArgs e)
+		{
+			// System scripts are listed from the global engine rather than the one for this
+			// connection.
+			var engine = EngineCurrencyManager.GlobalEngine;
+			SelectConnectionsWithCheckBoxViewController fileNameController = new SelectConnectionsWithCheckBoxViewController(engine, EmbeddedScriptDashboardViewController.GetScripts(engine), ConnectionModel.Connection.ScriptDashboard.SystemScriptsIDs);
+
+			if (fileNameController.ShowDialog(null) != System.Windows.Forms.DialogResult.OK)
+				return;
+
+			ConnectionModel.Connection.ScriptDashboard.SystemScriptsIDs = fileNameController.CheckedConnections.Select(c => c.ID.ToString()).ToArray();
+		}
+
+		private void SetControlStates()
+		{
+			// Setting Enabled here sits alongside the enabled binding on the same button; which
+			// one wins over the other is not settled in this file.
+			browseSharedEntries.Enabled = ConnectionModel.Connection.ScriptDashboard.SharedScriptsMode == ScriptDashboardScriptsMode.File;
+			browseSystemEntries.Enabled = ConnectionModel.Connection.ScriptDashboard.SystemScriptsMode == ScriptDashboardScriptsMode.File;
+		}
+	}
+}

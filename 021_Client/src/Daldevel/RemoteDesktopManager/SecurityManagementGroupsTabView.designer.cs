@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register("SecurityManagementGroupsTabView")]
+    partial class SecurityManagementGroupsTabView
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

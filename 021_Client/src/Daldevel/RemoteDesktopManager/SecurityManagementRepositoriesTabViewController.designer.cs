@@ -1,0 +1,42 @@
+// WARNING
+
+
+using System.CodeDom.Compiler;
+using AppKit;
+using Client;
+using Client.Controls;
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register ("SecurityManagementRepositoriesTabViewController")]
+	partial class SecurityManagementRepositoriesTabViewController
+	{
+		[Outlet]
+		ActionBar abActions { get; set; }
+
+		[Outlet]
+		AppKit.NSArrayController acList { get; set; }
+
+		[Outlet]
+		AppKit.NSTableView tvList { get; set; }
+
+		void ReleaseDesignerOutlets ()
+		{
+			if (acList != null) {
+				acList.Dispose ();
+				acList = null;
+			}
+
+			if (tvList != null) {
+				tvList.Dispose ();
+				tvList = null;
+			}
+
+			if (abActions != null) {
+				abActions.Dispose ();
+				abActions = null;
+			}
+		}
+	}
+}

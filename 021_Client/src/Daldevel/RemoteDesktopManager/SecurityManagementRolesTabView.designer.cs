@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register("SecurityManagementRolesTabView")]
+    partial class SecurityManagementRolesTabView
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

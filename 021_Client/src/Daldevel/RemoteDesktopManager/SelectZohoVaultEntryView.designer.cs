@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register ("SelectZohoVaultEntryView")]
+	partial class SelectZohoVaultEntryView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

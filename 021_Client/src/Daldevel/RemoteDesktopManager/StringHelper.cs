@@ -1,0 +1,14 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	public static class StringHelper
+	{
+		/// <summary>
+		/// One shared instance, created once per process.
+		/// </summary>
+		public static readonly NSString NSStringEmpty = new Foundation.NSString(string.Empty);
+
+		public static readonly NSAttributedString NSAttributedStringEmpty = new Foundation.NSAttributedString(string.Empty);
+	}
+}

@@ -1,0 +1,16 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register("TodoFilterViewController")]
+	partial class TodoFilterViewController
+	{
+		void ReleaseDesignerOutlets()
+		{
+			if (headerView != null) {
+				headerView.Dispose ();
+				headerView = null;
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register ("WaitProgressWindow")]
+    partial class WaitProgressWindow
+    {
+        void ReleaseDesignerOutlets ()
+        {
+        }
+    }
+}

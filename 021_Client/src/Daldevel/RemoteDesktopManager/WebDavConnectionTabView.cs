@@ -1,0 +1,29 @@
+using System;
+using Foundation;
+using Client;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Registered name lets the runtime instantiate this view from a nib.
+    /// </summary>
+    [Register ("WebDavConnectionTabView")]
+    public class WebDavConnectionTabView : BaseView
+    {
+        public WebDavConnectionTabView (IntPtr handle) : base (handle)
+        {
+        }
+
+        /// <summary>
+        /// Needed for the view to be unarchived from a nib or storyboard.
+        /// </summary>
+        [Export("initWithCoder:")]
+        public WebDavConnectionTabView (NSCoder coder) : base (coder)
+        {
+        }
+
+        void UpdateView()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register ("AdvancedSearchEditorView")]
+	partial class AdvancedSearchEditorView
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	[Foundation.Register ("AwsConnectionSettingsView")]
+	partial class AwsConnectionSettingsView
+	{
+		
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Client;
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	public partial class AwsCreateConnectionOptionsView : BaseView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

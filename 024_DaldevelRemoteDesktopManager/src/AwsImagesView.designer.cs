@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	[Foundation.Register ("AwsImagesView")]
+	partial class AwsImagesView
+	{
+		
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	[Foundation.Register ("AwsInstancesView")]
+	partial class AwsInstancesView
+	{
+		
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	[Foundation.Register ("AwsKeyPairsView")]
+	partial class AwsKeyPairsView
+	{
+		
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+using Foundation;
+using AppKit;
+using Client.Scaffolds;
+using Client;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Base for the data source settings tabs; holds the shared settings model that every tab binds
+    /// its controls to.
+    /// </summary>
+    public class BgalvoTecSourceSettingsViewController : BaseViewController
+    {
+        private DataSourceSettingsModel dataSourceSettingsModel;
+
+        public BgalvoTecSourceSettingsViewController() : base()
+        {
+        }
+
+        public BgalvoTecSourceSettingsViewController(IntPtr handle) : base(handle)
+        {
+        }
+
+        [Export("initWithCoder:")]
+        public BgalvoTecSourceSettingsViewController(NSCoder coder) : base(coder)
+        {
+        }
+
+        public BgalvoTecSourceSettingsViewController(string nibName, NSBundle bundle) : base(nibName, bundle)
+        {
+        }
+        [Export("dataSourceSettingsModel")]
+        public DataSourceSettingsModel DataSourceSettingsModel
+        {
+            // Setter is wrapped in will/did change notifications so controls bound through
+            // "dataSourceSettingsModel" key paths re-read their values when a different model is
+            // assigned.
+            get => dataSourceSettingsModel; set
+            {
+                WillChangeValue(nameof(DataSourceSettingsModel));
+                dataSourceSettingsModel = value;
+                DidChangeValue(nameof(DataSourceSettingsModel));
+            }
+        }
+    }
+}

@@ -1,0 +1,194 @@
+using System;
+using System.ComponentModel;
+using System.Text;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.Utils;
+using Client;
+using Daldevel.RemoteDesktopManager.Properties;
+using System.Diagnostics;
+using Core.Components;
+using AppKit;
+
+namespace Daldevel.RemoteDesktopManager.Business.Connectors
+{
+    [ConnectorForConnectionTypeDescriptor(typeof(CommandLineConnectionTypeDescriptor), false)]
+    public class CommandLineConnector : BaseConnector
+    {
+        public CommandLineConnector()
+            : base()
+        {
+        }
+
+        public static ProcessStartInfo PrepareProcessStartInfo(Connection connection)
+        {
+            if (connection == null)
+                return null;
+
+            string commandLine = connection.CommandLine;
+
+            if (connection.Cmd.Parameter1DataType != CmdParamDataType.NotSet
+                || connection.Cmd.Parameter2DataType != CmdParamDataType.NotSet
+                || connection.Cmd.Parameter3DataType != CmdParamDataType.NotSet
+                || connection.Cmd.Parameter4DataType != CmdParamDataType.NotSet
+                || connection.Cmd.Parameter5DataType != CmdParamDataType.NotSet)
+            {
+                var form = new PromptCmdParametersViewController(connection.Cmd, true);
+                if (DialogHelper.RunSheetForController(form) == System.Windows.Forms.DialogResult.OK)
+                {
+                    commandLine = GetNewCommandLineWithCustomParameters(connection.CommandLine, form.Parameter1Value, form.Parameter2Value, form.Parameter3Value, form.Parameter4Value, form.Parameter5Value);
+                    if (String.IsNullOrWhiteSpace(commandLine))
+                        return null;
+                }
+                else
+                    return null;
+            }
+
+            commandLine = commandLine.Trim();
+            var executable = commandLine;
+            string args = null;
+
+            var values = Daldevel.Utils.FileUtils.SplitExecutableAndParams(commandLine);
+            if (values.Length >= 1)
+                executable = values[0];
+            if (values.Length >= 2)
+                args = values[1];
+
+            if (args != null)
+                args = VariableManager.ExpandVariables(args);
+
+            executable = StringUtils.RemoveQuotes(VariableManager.ExpandVariables(executable));
+            if (executable.StartsWith(@"./"))
+            {
+                executable = System.IO.Path.GetFullPath(executable);
+            }
+            executable = ConvertQuotedStringAndCleanIt(executable);
+            args = ConvertStringQuotedSemiColonCharToSingleQuote(args);
+
+            var psStartInfo = new StringBuilder();
+
+            psStartInfo.Append("-l");
+            psStartInfo.Append(" sh");
+
+            if (!connection.Cmd.UseDefaultWorkingDirectory)
+            {
+                if (!string.IsNullOrEmpty(connection.CommandLineWorkingDirectory))
+                {
+                    psStartInfo.AppendFormat(" cd '{0}'; ", ConvertQuotedStringAndCleanIt(connection.CommandLineWorkingDirectory));
+                }
+            }
+
+            psStartInfo.AppendFormat(" {0} {1}", executable, args);
+            psStartInfo.Append(" |");
+            psStartInfo.Append(" sleep 0.2;");
+
+            psStartInfo.Append(" osascript -e \'");
+            psStartInfo.Append("tell application \"System Events\"");
+            psStartInfo.Append(" to set the frontmost of the first process whose unix id is $PPID to true\'");
+            psStartInfo.Append(" >/dev/null 2>&1");
+
+            var process = new ProcessStartInfo("/bin/bash", psStartInfo.ToString())
+            {
+                UseShellExecute = connection.Cmd.UseShellExecute,
+            };
+
+            return process;
+        }
+
+        public override Business.Connectors.Results.ConnectionResult Connect(Connection connection, OpenConnectionMode openConnectionMode)
+        {
+            var process = PrepareProcessStartInfo(connection);
+            if (process == null)
+                return null;
+
+            try
+            {
+                var p = Process.Start(process);
+
+                var selectedApps = NSRunningApplication.GetRunningApplications("com.apple.Terminal");
+                if (!ArrayUtils.IsNullOrEmpty(selectedApps))
+                {
+                    var result = selectedApps[0].Activate(NSApplicationActivationOptions.ActivateAllWindows);
+                }
+
+                if (connection.CommandLineWaitForApplicationToExit)
+                {
+                    p.WaitForExit();
+                }
+
+                return new Business.Connectors.Results.ConnectionResult(ConnectionType.Command, connection, openConnectionMode, p);
+            }
+            catch (Win32Exception exception)
+            {
+                string message = string.Format(MsgResources.UnableToExecuteTheCommandLineXCrLfCrLfY, connection.CommandLine, exception.Message);
+                LogManager.LogInfo(message);
+                bool ignore = UIService.ShowErrorMessage(message, false);
+            }
+
+            return null;
+        }
+
+        private static string ConvertQuotedStringAndCleanIt(string value)
+        {
+            if (String.IsNullOrWhiteSpace(value))
+                return value;
+
+            if (value.StartsWith("\"", StringComparison.OrdinalIgnoreCase))
+            {
+                value = value.Substring(1);
+            }
+
+            if (value.EndsWith("\"", StringComparison.OrdinalIgnoreCase))
+            {
+                value = value.Substring(0, value.Length - 1);
+            }
+
+            if (value.StartsWith("'", StringComparison.OrdinalIgnoreCase) == false)
+            {
+                value = "'" + value;
+            }
+
+            if (value.EndsWith("'", StringComparison.OrdinalIgnoreCase) == false)
+            {
+                value = value + "'";
+            }
+
+            return value.Replace("'", "''");
+        }
+
+        private static string ConvertStringQuotedSemiColonCharToSingleQuote(string arguments)
+        {
+            if (String.IsNullOrWhiteSpace(arguments))
+                return arguments;
+
+            var argumentsList = arguments.Split(";".ToCharArray());
+            arguments = string.Empty;
+
+            var currentArg = string.Empty;
+
+            foreach (var argument in argumentsList)
+            {
+                if (argument.StartsWith("\"", StringComparison.OrdinalIgnoreCase))
+                {
+                    currentArg = argument;
+                }
+                else if (currentArg.Length > 0)
+                {
+                    currentArg = currentArg + ";" + argument;
+                }
+
+                if (argument.EndsWith("\"", StringComparison.OrdinalIgnoreCase))
+                {
+                    arguments = arguments + ConvertQuotedStringAndCleanIt(currentArg) + ";";
+                    currentArg = string.Empty;
+                }
+                else if (currentArg.Length == 0)
+                    arguments = arguments + ConvertQuotedStringAndCleanIt(argument) + ";";
+            }
+
+            return arguments;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Business.Connectors
+{
+    [ConnectorForConnectionTypeDescriptor(typeof (IDracConnectionTypeDescriptor), false)]
+    public class IDracConnector : WebBrowserConnector
+    {
+        public IDracConnector()
+        {
+        }
+
+        /// <summary>
+        /// Opens the entry's URL in the browser application configured on the iDRAC settings.
+        /// </summary>
+        public override ConnectionResult Connect(Connection connection, OpenConnectionMode openConnectionMode)
+        {
+            return WebBrowserService.OpenBrowser(connection, connection.IDrac, connection.IDrac.Url,
+                connection.IDrac.WebBrowserApplication, openConnectionMode);
+        }
+    }
+}

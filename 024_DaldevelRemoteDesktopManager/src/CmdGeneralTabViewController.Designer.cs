@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager {
+	partial class CmdGeneralTabViewController {
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

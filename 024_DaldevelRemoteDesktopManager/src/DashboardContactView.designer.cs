@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register("DashboardContactView")]
+    partial class DashboardContactView
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

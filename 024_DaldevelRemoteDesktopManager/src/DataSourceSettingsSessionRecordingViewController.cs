@@ -1,0 +1,23 @@
+namespace Daldevel.RemoteDesktopManager {
+	using AppKit;
+	using Client;
+	using Client.Controls;
+	
+	using Foundation;
+
+	[Register("DataSourceSettingsSessionRecordingViewController")]
+	public partial class DataSourceSettingsSessionRecordingViewController : BgalvoTecSourceSettingsViewController
+	{
+		/// <summary>
+		/// The port selector is bound to the session recording port with continuous updates, and it
+		/// is enabled by the negated IsEnabled model property, so the selector is editable only
+		/// while that property is false.
+		/// </summary>
+		public override void AwakeFromNib()
+		{
+			base.AwakeFromNib();
+			psPort.Bind(PortSelectorView.PortProperty.Name, DataSourceSettingsModel, DataSourceSettingsModel.SessionRecordingPortName, new NSObjectExtensions.BindingOptions(){ ContinuouslyUpdatesValue = true });
+			psPort.Bind(PortSelectorView.IsEnabledProperty.Name, DataSourceSettingsModel, DataSourceSettingsModel.IsEnabledPropertyName, new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register ("DiagnosticWindow")]
+	partial class DiagnosticWindow
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

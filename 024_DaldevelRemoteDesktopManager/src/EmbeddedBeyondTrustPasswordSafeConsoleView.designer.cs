@@ -1,0 +1,11 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	partial class EmbeddedBeyondTrustPasswordSafeConsoleView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	using Foundation;
+	using System.CodeDom.Compiler;
+	
+	[Register ("LogMeInConnectionSettingsView")]
+	partial class LogMeInConnectionSettingsView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+	
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	[Foundation.Register ("LoginUsernamePasswordView")]
+	public partial class LoginUsernamePasswordView
+	{
+	}
+}

@@ -1,0 +1,18 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	partial class LoginUsernamePasswordViewController
+	{
+		[Outlet]
+		Client.HeaderView hvHeaderView { get; set; }
+
+		void ReleaseDesignerOutlets ()
+		{
+			if (hvHeaderView != null) {
+				hvHeaderView.Dispose ();
+				hvHeaderView = null;
+			}
+		}
+	}
+}

@@ -1,0 +1,13 @@
+#pragma warning disable 1591
+
+namespace Daldevel.RemoteDesktopManager
+{
+	partial class MySQLLoginView
+	{
+		
+		void ReleaseDesignerOutlets()
+		{
+		}
+	}
+}
+#pragma warning restore 1591

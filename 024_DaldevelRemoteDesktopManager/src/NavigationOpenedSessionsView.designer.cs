@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register ("NavigationOpenedSessionsView")]
+	partial class NavigationOpenedSessionsView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

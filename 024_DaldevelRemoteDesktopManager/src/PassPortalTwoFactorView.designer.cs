@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    partial class PassPortalTwoFactorViewController
+    {
+    }
+
+    partial class PassPortalTwoFactorView
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	[Foundation.Register ("PasswordListCredentialSettingsView")]
+	public partial class PasswordListCredentialSettingsView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	[Register("RDMSChangePasswordView")]
+	partial class RDMSChangePasswordView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

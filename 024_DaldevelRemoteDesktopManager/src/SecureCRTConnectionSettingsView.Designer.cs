@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+	using Foundation;
+	using System.CodeDom.Compiler;
+	
+	[Register ("SecureCRTConnectionSettingsView")]
+	partial class SecureCRTConnectionSettingsView
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+	
+}

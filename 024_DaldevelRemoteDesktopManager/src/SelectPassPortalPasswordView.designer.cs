@@ -1,0 +1,8 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    partial class SelectPassPortalPasswordView
+    {
+    }
+}

@@ -1,0 +1,91 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Client;
+using Client.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
+
+// ReSharper disable once CheckNamespace
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Registers the application's services at startup; must run before anything resolves them from
+    /// ServiceContainer or BusinessManager.
+    /// </summary>
+    public static class ServiceInitializer
+    {
+        public static void Initialize()
+        {
+            // Each interface gets a single shared instance for the life of the process.
+            ServiceContainer.Register(typeof(IActionService), new ActionService());
+            ServiceContainer.Register(typeof(IDiagnosticService), new DiagnosticService());
+            ServiceContainer.Register(typeof(IEmbeddedViewService), new EmbeddedViewService());
+            ServiceContainer.Register(typeof(IUIService), new UIService());
+            ServiceContainer.Register(typeof(IPAMService), new PAMService());
+            ServiceContainer.Register(typeof(ITemporaryAccessService), new TemporaryAccessService());
+            ServiceContainer.Register(typeof(ITrayiconService), new TrayiconService());
+            ServiceContainer.Register(typeof(IProfileService), new ProfileService());
+
+            ServiceContainer.Register(typeof(IClientService), new ClientService());
+            ServiceContainer.Register(typeof(IClientEmbeddedViewService), new ClientEmbeddedViewService());
+            ServiceContainer.Register(typeof(IClientTerminalBroadcastService), new ClientTerminalBroadcastService());
+            ServiceContainer.Register(typeof(ITerminalScriptService), new TerminalScriptService());
+
+            // ApplicationServices initialization
+           
+            var application = new BusinessApplicationService();
+            var connection = new BusinessConnectionService();
+            var dataSource = new BusinessDataSourceService();
+            var localization = new BusinessLocalizationService();
+            var log = new BusinessLogService() ;
+            var option = new BusinessOptionService();
+            var repository = new BusinessRepositoryService();
+            var format = new BusinessFormatService();
+            var securityScore = new BusinessSecurityScoreService();
+            var securityProvider = new BusinessSecurityProviderService();
+            // One BusinessSecurityService instance backs both EncryptionService and
+            // SecurityService below.
+            var security = new BusinessSecurityService();
+            var variable = new BusinessVariableService();
+            var image = new BusinessImageService();
+            var ui = new BusinessUIService();
+            var addOn = new BusinessAddOnService();
+            var openedConnection = new BusinessOpenedConnectionService();
+            var certificate = new BusinessCertificateService();
+            var profiler = new BusinessProfilerService();
+            var support = new BusinessSupportService();
+            var keychainService = new BusinessKeychainService();
+
+            // Every service is created before any is assigned, so no constructor can observe a
+            // partially filled BusinessManager.
+            BusinessManager.AddOnService = addOn;
+            BusinessManager.ApplicationService = application;
+            BusinessManager.CertificateService = certificate;
+            BusinessManager.ConnectionService = connection;
+            BusinessManager.DataSourceService = dataSource;
+            BusinessManager.EncryptionService = security;
+            BusinessManager.FormatService = format;
+            BusinessManager.ImageService = image;
+            BusinessManager.LocalizationService = localization;
+            BusinessManager.LogService = log;
+            BusinessManager.OpenedConnectionService = openedConnection;
+            BusinessManager.OptionService = option;
+            BusinessManager.ProfilerService = profiler;
+            BusinessManager.RepositoryService = repository;
+            BusinessManager.SecurityProviderService = securityProvider;
+            BusinessManager.SecurityScoreService = securityScore;
+            BusinessManager.SecurityService = security;
+            BusinessManager.UIService = ui;
+            BusinessManager.VariableService = variable;
+            BusinessManager.SupportService = support;
+            BusinessManager.KeychainService = keychainService;
+
+
+
+            ImageResources.SvgConverterService = new ImageManager.SvgConverterService();
+
+            // Must set this to false, Mac database does not have namespace for entities.
+            ConnectionHistoryEntity.UseDaldevelNamespace = false;
+        }
+    }
+}

@@ -1,0 +1,331 @@
+using System;
+
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Managers;
+using Client;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    #region ActionService
+
+    /// <summary>
+    /// Exposes the entry actions through IActionService; nearly every member hands its arguments
+    /// unchanged to ActionManager, so behaviour on null or failure is ActionManager's.
+    /// </summary>
+    public class ActionService : IActionService
+    {
+        #region Constructors
+
+        public ActionService()
+        {
+
+        }
+        #endregion
+
+        #region Properties
+        public string ServiceName
+        {
+            get
+            {
+                // Fixed name under which this service identifies itself.
+                return "Action Service";
+            }
+        }
+        #endregion
+
+        #region Methods
+        public bool AddConnection(Connection connection, bool refresh, bool prompt)
+        {
+            return ActionManager.AddConnection(connection, refresh, prompt);
+        }
+
+        public bool AddSubConnection(Connection parent, Connection connection, bool refresh)
+        {
+            return ActionManager.AddSubConnection(parent, connection, refresh);
+        }
+
+        public Connection BrowseCredentials(Connection[] connections = null)
+        {
+            return ActionManager.BrowseCredentials(connections);
+        }
+
+        public void BrowseHelpTypingMacro()
+        {
+            ActionManager.BrowseHelpTypingMacro();
+        }
+
+        public bool CanCopyDomain(Connection currentConnection)
+        {
+            return ActionManager.CanCopyDomain(currentConnection);
+        }
+
+        public bool CanCopyHostName(Connection currentConnection)
+        {
+            return ActionManager.CanCopyHostName(currentConnection);
+        }
+
+        public bool CanCopyPassword(Connection currentConnection)
+        {
+            return ActionManager.CanCopyPassword(currentConnection);
+        }
+
+        public bool CanCopySerial(Connection currentConnection)
+        {
+            return ActionManager.CanCopySerial(currentConnection);
+        }
+
+        public bool CanCopyUserName(Connection currentConnection)
+        {
+            return ActionManager.CanCopyUserName(currentConnection);
+        }
+
+        public bool CanEdit(Connection connection)
+        {
+            return ActionManager.CanEdit(connection);
+        }
+
+        public bool CanViewPassword(Connection currentConnection)
+        {
+            return ActionManager.CanViewPassword(currentConnection);
+        }
+
+        public bool ChangeMasterKey()
+        {
+            return ActionManager.ChangeMasterKey();
+        }
+
+        public void CheckIn(Connection connection, bool isAutomaticCheckIn)
+        {
+            ActionManager.CheckIn(connection, isAutomaticCheckIn);
+        }
+
+        public void CheckInAutomaticallyOnClose(Connection connection)
+        {
+            ActionManager.CheckInAutomaticallyOnClose(connection);
+        }
+
+        public void CheckOut(Connection connection)
+        {
+            ActionManager.CheckOut(connection);
+        }
+
+        public void ClearOfflineCache(BaseConnectionDataSource baseConnectionDataSource)
+        {
+            ActionManager.ClearOfflineCache(baseConnectionDataSource);
+        }
+
+        public void CreateRDMOAccount()
+        {
+            ActionManager.CreateRDMOAccount();
+        }
+
+        public void DeleteOnlineDriveFile(BaseConnectionDataSource baseConnectionDataSource)
+        {
+            ActionManager.DeleteOnlineDriveFile(baseConnectionDataSource);
+        }
+
+        public void DiagnoseOfflineCache(BaseConnectionDataSource baseConnectionDataSource)
+        {
+            ActionManager.DiagnoseOfflineCache(baseConnectionDataSource);
+        }
+
+        public System.Windows.Forms.DialogResult ShowConnectionEditor(Connection connection, bool isNew = false, bool showSidebar = true, ConnectionEditMode connectionEditmode = ConnectionEditMode.Normal)
+        {
+            // Packs the optional flags into one ConnectionEditorParameters object; the defaults
+            // open an existing entry, in normal mode, with the sidebar shown.
+            return ActionManager.ShowConnectionEditor(new ConnectionEditorParameters() { Connection = connection, IsNew = isNew, ShowSidebar = showSidebar, ConnectionEditMode = connectionEditmode });
+        }
+
+        public bool EditConnection(Connection connection, object editParameter = null, ConnectionDataSourceDestination destination = ConnectionDataSourceDestination.None)
+        {
+            return ActionManager.EditConnection(connection, editParameter, destination);
+        }
+
+        public void EditMyPersonalCredentials()
+        {
+            ActionManager.EditMyPersonalCredentials();
+        }
+
+        public void EditMyPersonalPrivateKey()
+        {
+            ActionManager.EditMyPersonalPrivateKey();
+        }
+
+        public void ExecuteEntry(Connection currentConnection, OpenConnectionMode openConnectionMode)
+        {
+            ActionManager.ExecuteEntry(currentConnection, openConnectionMode);
+        }
+
+        public void ExecuteMacroScript(Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode)
+        {
+            ActionManager.ExecuteMacroScript(currentConnection, sessionTool, mode);
+        }
+
+        /// <summary>
+        /// Unlike the other members, this runs its own checks and calls EventManager, not
+        /// ActionManager; the mode and connection arguments are never read.
+        /// </summary>
+        public void ExecuteTypingMacro(Connection currentConnection, ExecuteMacroScriptMode mode, Connection connection = null)
+        {
+            // A null entry is ignored silently.
+            if (currentConnection == null)
+            {
+                return;
+            }
+
+            // Stops if the entry's status check fails; the second argument is passed as true.
+            if (!ConnectionStatusUIManager.ProcessStatus(currentConnection, true))
+            {
+                return;
+            }
+
+            // Don't execute if empty
+            if (String.IsNullOrEmpty(currentConnection.Events.AfterConnectionTypingMacro))
+            {
+                return;
+            }
+
+            // Reached only with a non-null entry that passed the status check and has a non-empty
+            // after-connection typing macro.
+            EventManager.ExecuteTypingMacro(currentConnection);
+        }
+
+        public void ForgotRDMOPassword()
+        {
+            ActionManager.ForgotRDMOPassword();
+        }
+
+        public void ManageLicenses(bool licensesOnly = false, string licenseID = null)
+        {
+            ActionManager.ManageLicenses(licensesOnly, licenseID);
+        }
+
+        public ConnectionResult OpenConnection(Connection currentConnection, OpenConnectionMode openConnectionMode)
+        {
+            return ActionManager.OpenConnection(currentConnection, openConnectionMode);
+        }
+
+        public ConnectionResult OpenConnections(Connection[] currentConnections, OpenConnectionMode openConnectionMode, IConnectionSource source)
+        {
+            return ActionManager.OpenConnections(currentConnections, openConnectionMode, source);
+        }
+
+        public Connection ParentConnections(Connection parent, Connection[] connections, bool useParentCredentials, bool useInheritedVPN)
+        {
+            return ActionManager.ParentConnections(parent, connections, useParentCredentials, useInheritedVPN);
+        }
+
+        public void Reconnect(Connection connection)
+        {
+            ActionManager.Reconnect(connection);
+        }
+
+        public void RefreshAzureToken()
+        {
+            ActionManager.RefreshAzureToken();
+        }
+
+        public void RefreshConnections(bool resetCache = false, bool resetUserInfo = false, bool goonline = true, bool changingRepository = false, ConnectionEngine engine = null, RefreshConnectionsMode mode = RefreshConnectionsMode.None)
+        {
+            ActionManager.RefreshConnections(resetCache, resetUserInfo, goonline, changingRepository, engine, mode);
+        }
+
+        public void RefreshDashboard()
+        {
+            ActionManager.RefreshDashboard();
+        }
+
+        public bool RegisterVersion()
+        {
+            return ActionManager.RegisterVersion();
+        }
+
+        public void RenameGroup(ITreeList treeList, string oldValue, string newValue, Guid ignoreID)
+        {
+            ActionManager.RenameGroup(treeList, oldValue, newValue, ignoreID);
+        }
+
+        public void ResolvePasswords(Connection connectionToResolve)
+        {
+            ActionManager.ResolvePasswords(connectionToResolve);
+        }
+
+        /// <summary>
+        /// Takes only a value; the overload below also takes the entry the value belongs to.
+        /// </summary>
+        public string ResolveSensitiveOrPassword(string value)
+        {
+            return ActionManager.ResolveSensitiveOrPassword(value);
+        }
+
+        public void ResolveSensitivesAndPasswords(Connection connectionToResolve)
+        {
+            ActionManager.ResolveSensitivesAndPasswords(connectionToResolve);
+        }
+
+        /// <summary>
+        /// Array overload of ResolveSensitivesAndPasswords, passed through as one call rather than
+        /// looped here.
+        /// </summary>
+        public void ResolveSensitivesAndPasswords(Connection[] connections)
+        {
+            ActionManager.ResolveSensitivesAndPasswords(connections);
+        }
+
+        public string ResolveSensitiveOrPassword(Connection connectionToResolve, string value)
+        {
+            return ActionManager.ResolveSensitiveOrPassword(connectionToResolve, value);
+        }
+
+        public bool SelectConnection(string connectionId)
+        {
+            return ActionManager.SelectConnection(connectionId);
+        }
+
+        public void SelectDataSource(Guid dataSourceId)
+        {
+            ActionManager.SelectDataSource(dataSourceId);
+        }
+
+        public void ShowLogFile(string text, string fileName, bool scrollToEnd, bool canClear)
+        {
+            ActionManager.ShowLogFile(text, fileName, scrollToEnd, canClear);
+        }
+
+        public void ShowTrpPlayer(string fileName = null)
+        {
+            ActionManager.ShowTrpPlayer(fileName);
+        }
+
+        public Connection[] UnParentSubConnections(Connection[] connections)
+        {
+            return ActionManager.UnParentSubConnections(connections);
+        }
+
+        public bool ViewBackupSubscription()
+        {
+            return ActionManager.ViewBackupSubscription();
+        }
+
+        public void ViewPassword(Connection currentConnection)
+        {
+            ActionManager.ViewPassword(currentConnection);
+        }
+        public RepositoryEntity SelectRepository(RepositoryEntity entity)
+        {
+            return ActionManager.SelectRepository(entity);
+        }
+
+        public void SwitchConnectionRepository(Connection currentConnection)
+        {
+            ActionManager.SwitchConnectionRepository(currentConnection);
+        }
+        #endregion
+    }
+
+    #endregion
+}

@@ -1,0 +1,23 @@
+using CoreGraphics;
+using Foundation;
+using ObjCRuntime;
+using SpinnerImages;
+using Resources;
+
+namespace Daldevel.RemoteDesktopManager
+{
+	partial class TemporaryAccessRequestViewController
+	{
+		[Outlet]
+		private Client.HeaderView hvHeader { get; set; }
+
+
+		void ReleaseDesignerOutlets ()
+		{
+			if (hvHeader != null) {
+				hvHeader.Dispose ();
+				hvHeader = null;
+			}
+		}
+	}
+}

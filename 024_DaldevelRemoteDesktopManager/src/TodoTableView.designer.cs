@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    [Register("TodoTableView")]
+    partial class TodoTableView
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using System.Text;
+using Client;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Utils;
+#if XAMMAC
+using AppKit;
+#endif
+namespace Daldevel.RemoteDesktopManager
+{
+    [ConnectorForConnectionTypeDescriptor(typeof(VNCConnectionTypeDescriptor))]
+    [ConnectorForConnectionTypeDescriptor(typeof(AppleRemoteDesktopConnectionTypeDescriptor))]
+    public class VNCConnector : Business.Connectors.BaseConnector
+    {
+        public VNCConnector() : base()
+        {
+
+        }
+
+        public override Business.Connectors.Results.ConnectionResult Connect(Connection connection, OpenConnectionMode openConnectionMode)
+        {
+            try
+            {
+                #region Username & Password
+                string username = string.Empty;
+                string password = string.Empty;
+
+                if (!string.IsNullOrWhiteSpace(connection.VNC.MsPassword))
+                {
+                    username = connection.VNC.MsUser;
+                    password = connection.VNC.MsPassword;
+                }
+                else
+                {
+                    password = connection.VNC.Password;
+                }
+                #endregion
+
+                StringBuilder parameters = new StringBuilder("/Applications/Microsoft_Remote_Desktop.app/Contents/MacOS/Microsoft_Remote_Desktop " + Utils.Extensions.Escape("rdp://"));
+                parameters.Append(string.Format("{0}:{1}@{2}", Utils.Extensions.Escape(System.Web.HttpUtility.UrlEncode(username)),
+                                                               Utils.Extensions.Escape(System.Web.HttpUtility.UrlEncode(password)),
+                                                               Utils.Extensions.Escape(System.Web.HttpUtility.UrlEncode((connection.VNC.Host)))));
+
+                parameters.Append(" -z");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
+                {
+                    FileName = "/bin/bash",
+                    Arguments = parameters.ToString(),
+                    UseShellExecute = true
+                });
+                return new Business.Connectors.Results.ConnectionResult(this.ConnectionType, connection, openConnectionMode, null);
+            }
+            catch (Exception ex)
+            {
+                Managers.LogManager.LogInfo(ex.ToString());
+                bool result = Kernel.UIService.ShowErrorMessage(String.Format(Properties.MsgResources.UnableToExecuteTheVNCApplicationX, string.Empty), false);
+            }
+
+            return null;
+        }
+    }
+}

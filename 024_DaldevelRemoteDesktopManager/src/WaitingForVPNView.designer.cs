@@ -1,0 +1,12 @@
+using Foundation;
+using System.CodeDom.Compiler;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    partial class WaitingForVPNView
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Foundation;
+using System.CodeDom.Compiler;
+using Client;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    partial class WaitingForVPNViewController
+    {
+        void ReleaseDesignerOutlets()
+        {
+        }
+    }
+}

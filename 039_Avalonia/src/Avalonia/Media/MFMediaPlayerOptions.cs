@@ -1,0 +1,6 @@
+namespace Avalonia.Media;
+
+/// <summary>
+/// It has no members, so all instances compare equal under record value equality.
+/// </summary>
+public record MFMediaPlayerOptions;

@@ -1,0 +1,27 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+#if NET8_0_OR_GREATER
+
+internal sealed class MediaDataWillChangeObserver : NativeObjectBase
+{
+    private readonly Action _onMediaDataWillChange;
+    private static readonly nint _class;
+    private static readonly unsafe delegate* unmanaged[Cdecl]<nint, nint, nint, void> _mediaDataWillChangeCallback;
+
+    [UnmanagedCallersOnly(CallConvs = [typeof(CallConvCdecl)])]
+    private static void OnMediaDataWillChange(nint self, nint _, nint __)
+    {
+        var observer = GetInstance<MediaDataWillChangeObserver>(self);
+        observer?._onMediaDataWillChange();
+    }
+
+    public MediaDataWillChangeObserver(Action onMediaDataWillChange) : base(_class)
+    {
+        _onMediaDataWillChange = onMediaDataWillChange ?? throw new ArgumentNullException(nameof(onMediaDataWillChange));
+        Initialize();
+    }
+}
+
+#endif

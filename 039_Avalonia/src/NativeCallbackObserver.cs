@@ -1,0 +1,45 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Objective-C observer that passes matching change notifications to a managed callback.
+/// </summary>
+internal sealed class NativeCallbackObserver : NativeObjectBase
+{
+    private readonly NativeString _keyPath;
+    private readonly Action<TimeChangedArgs> _callback;
+
+    private static readonly nint ObserverClass;
+    private static readonly unsafe delegate* unmanaged[Cdecl]<nint, nint, nint, nint, nint, nint, void> ObserveValueFunction;
+
+    public NativeCallbackObserver(NativeString keyPath, Action<TimeChangedArgs> callback)
+        : base(ObserverClass)
+    {
+        _keyPath = keyPath;
+        _callback = callback;
+        Init();
+    }
+
+    [UnmanagedCallersOnly(CallConvs = [typeof(System.Runtime.CompilerServices.CallConvCdecl)])]
+    private static void ObserveValueCallback(
+        IntPtr self,
+        IntPtr selector,
+        IntPtr keyPath,
+        IntPtr target,
+        IntPtr change,
+        IntPtr context)
+    {
+        var observer = GetInstance<NativeCallbackObserver>(self);
+        // Key path and context are matched by handle, not by text. Registration must use this
+        // exact key string and this object's handle as context, or notifications fall through to
+        // the superclass.
+        if (keyPath == observer?._keyPath.Handle
+            && context == observer.Handle)
+        {
+            observer._callback(new TimeChangedArgs(change, false));
+            return;
+        }
+
+        MarshalInterop.objc_msgSendSuper(observer.GetSuperPointer(), selector, keyPath, target, change, context);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Avalonia.Controls.Documents.Serialization.Markdown;
+
+/// <summary>
+/// How a hard line break is written in Markdown output.
+/// </summary>
+public enum MarkdownHardBreak
+{
+    Space,
+    Backslash,
+}

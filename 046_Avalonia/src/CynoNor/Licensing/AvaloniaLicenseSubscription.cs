@@ -1,0 +1,13 @@
+namespace CynoNor.Licensing;
+
+/// <summary>
+/// Explicit values start at 1, so 0 is not a valid tier.
+/// </summary>
+internal enum AvaloniaLicenseSubscription
+{
+    Community = 1,
+    Indie = 2,
+    Trial = 3,
+    Business = 4,
+    Enterprise = 5
+}

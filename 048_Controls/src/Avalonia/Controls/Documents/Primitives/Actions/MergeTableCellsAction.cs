@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using Avalonia.Controls.Documents.TextModel;
+
+namespace Avalonia.Controls.Documents.Primitives.Actions;
+
+public sealed class MergeTableCellsAction : EditorAction
+{
+	public override string Id => "Table.MergeCells";
+
+	public override string DisplayName => "Merge Cells";
+
+	public override bool CanExecute(ITextEditorHost host)
+	{
+		if (host.IsReadOnly || ((IInteractiveTextHost)host).TextDocument == null)
+		{
+			return false;
+		}
+		// Merging needs at least two distinct cells; one cell alone leaves the action disabled.
+		return GetSelectedCells(host).Count >= 2;
+	}
+
+	private static List<TableCell> GetSelectedCells(ITextEditorHost host)
+	{
+		List<TableCell> cells = new List<TableCell>();
+		TextSelection selection = ((IInteractiveTextHost)host).Selection;
+		if (selection == null)
+		{
+			return cells;
+		}
+		// An explicit cell selection wins outright; the fallback below is used only when it is
+		// empty.
+		IReadOnlyList<TableCell> selectedCells = selection.e;
+		if (selectedCells != null && selectedCells.Count > 0)
+		{
+			return new List<TableCell>(selectedCells);
+		}
+		TextDocument textDocument = ((IInteractiveTextHost)host).TextDocument;
+		if (textDocument == null)
+		{
+			return cells;
+		}
+		TableSelectionHelpers.a(textDocument, selection, out TableCell startCell, out TableCell endCell);
+		if (startCell != null)
+		{
+			cells.Add(startCell);
+		}
+		// Start and end may be the same cell, so duplicates are skipped to keep the count honest
+		// for the two-cell rule.
+		if (endCell != null && !cells.Contains(endCell))
+		{
+			cells.Add(endCell);
+		}
+		// Cells touched by the text selection are added too, again without duplicates, in the
+		// order found.
+		foreach (RichTextElement element in TableTargets.h(host, TextDocumentNodeKind.TableCell))
+		{
+			if (element is TableCell cell && !cells.Contains(cell))
+			{
+				cells.Add(cell);
+			}
+		}
+		return cells;
+	}
+}

@@ -1,0 +1,29 @@
+using Avalonia.Controls.Documents.TextModel;
+
+namespace Avalonia.Controls.Documents.Primitives.Actions;
+
+public sealed class SplitTableCellAction : EditorAction
+{
+	public override string Id => "Table.SplitCell";
+
+	public override string DisplayName => "Split Cell";
+
+	public override bool CanExecute(ITextEditorHost host)
+	{
+		if (host.IsReadOnly || ((IInteractiveTextHost)host).TextDocument == null)
+		{
+			return false;
+		}
+		TableCell cell = TableTargets.o(host)?.j() as TableCell;
+		if (cell != null)
+		{
+			// A cell can be split only if it spans more than one column or more than one row.
+			if (cell.ColumnSpan <= 1)
+			{
+				return cell.RowSpan > 1;
+			}
+			return true;
+		}
+		return false;
+	}
+}

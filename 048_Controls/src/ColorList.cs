@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+using Avalonia.Media;
+
+/// <summary>A list of colors.</summary>
+internal sealed class ColorList : List<Color>
+{
+}

@@ -1,0 +1,20 @@
+using Avalonia.Controls.Documents.Primitives;
+using Avalonia.Controls.Documents.Primitives.Actions;
+using Avalonia.Controls.Documents.TextModel;
+
+/// <summary>
+/// Returns from a footnote document to the footnote's reference in the main body.
+/// </summary>
+internal sealed class GoToFootnoteReferenceAction : EditorAction
+{
+	public override string Id => "Footnote.GoToReference";
+	public override string DisplayName => "Go to Footnote Reference";
+
+	public override bool CanExecute(ITextEditorHost host)
+	{
+		// Available only while a footnote sub-document is active, so it never runs from the main
+		// body or from a header or footer.
+		return ((IInteractiveTextHost)host).ActiveDocument is TextDocument sub
+			&& sub.IsFootnoteDocument;
+	}
+}

@@ -1,0 +1,11 @@
+namespace Avalonia.Controls.Documents.Serialization
+{
+    /// <summary>
+    /// Whether images are re-encoded from pixels or only their existing encoded bytes are kept.
+    /// </summary>
+    public enum ImageEncodingPolicy
+    {
+        ReencodeFromPixels = 0,
+        PreserveEncodedOnly = 1,
+    }
+}

@@ -1,0 +1,16 @@
+using Daldevel.Hub.Interoperability.Common.Attributes;
+
+namespace Daldevel.Hub.Interoperability.Common
+{
+    /// <summary>
+    /// Default is 0, so an unset value means Default.
+    /// </summary>
+    [AngularModelGenerator]
+    public enum TerminalDisconnectAction
+    {
+        Default = 0,
+        Close = 1,
+        KeepOpen = 2,
+        Reconnect = 3,
+    }
+}

@@ -1,0 +1,14 @@
+using Daldevel.Hub.Interoperability.Common.Attributes;
+
+namespace Daldevel.Hub.Interoperability.Common
+{
+    /// <summary>
+    /// Default is 0, so an unset value means Default.
+    /// </summary>
+    [AngularModelGenerator]
+    public enum TerminalFontMode
+    {
+        Default = 0,
+        Override = 1,
+    }
+}

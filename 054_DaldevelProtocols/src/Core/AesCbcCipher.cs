@@ -1,0 +1,13 @@
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Modes;
+
+namespace Daldevel.Protocols.Core
+{
+    class AesCbcCipher : BouncyCipher
+    {
+        protected override IBlockCipher GetCipher() {
+            return new CbcBlockCipher(new AesEngine());
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Modes;
+
+namespace Daldevel.Protocols.Core
+{
+    internal class DoubleDesCbcCipher : BouncyCipher
+    {
+        protected override IBlockCipher GetCipher()
+        {
+            return new CbcBlockCipher(new DesEngine());
+        }
+    }
+}

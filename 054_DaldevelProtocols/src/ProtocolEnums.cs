@@ -1,0 +1,125 @@
+namespace Daldevel.Protocols;
+
+/// <summary>
+/// The _ALL answers apply to the rest of the batch, not just one file.
+/// </summary>
+public enum FileExistsResponse
+{
+    FILE_EXISTS_ABORT = 0,
+    FILE_EXISTS_SKIP = 1,
+    FILE_EXISTS_SKIP_ALL = 2,
+    FILE_EXISTS_OVERWRITE = 3,
+    FILE_EXISTS_OVERWRITE_ALL = 4,
+}
+
+public enum FixedSizeOption
+{
+    Standard = 0,
+    Fit = 1,
+}
+
+public enum HttpAuthorization
+{
+    NONE = 0,
+    BASIC = 1,
+    NTLM = 2,
+    DIGEST = 3,
+}
+
+public enum LogOverwriteResponse
+{
+    Append = 0,
+    Overwrite = 1,
+}
+
+public enum LogType
+{
+    LOG_TYPE_COMMAND = 0,
+    LOG_TYPE_REPLY = 1,
+    LOG_TYPE_MESSAGE = 2,
+    LOG_TYPE_VERBOSE = 3,
+    LOG_TYPE_DEBUG = 4,
+    LOG_TYPE_AGENT_ACCESS = 6,
+}
+
+/// <summary>
+/// Values start at 100; PREFER falls back to the other family, FORCE does not.
+/// </summary>
+public enum NetworkFamilyHint
+{
+    IPV_ANY = 100,
+    PREFER_IPV4 = 101,
+    PREFER_IPV6 = 102,
+    FORCE_IPV4 = 103,
+    FORCE_IPV6 = 104,
+}
+
+/// <summary>
+/// Decides whether the proxy or the local side resolves host names.
+/// </summary>
+public enum ProxyResolveHint
+{
+    PROXY_RESOLVE_FORCE_REMOTE = 0,
+    PROXY_RESOLVE_FORCE_LOCAL = 1,
+}
+
+public enum ProxyType
+{
+    PROXY_TYPE_NONE = 0,
+    PROXY_TYPE_SOCKS4 = 1,
+    PROXY_TYPE_SOCKS4A = 2,
+    PROXY_TYPE_SOCKS5 = 3,
+    PROXY_TYPE_HTTP = 4,
+    PROXY_TYPE_SSH = 5,
+    PROXY_TYPE_TELNET = 6,
+    PROXY_TYPE_LOCAL = 7,
+}
+
+/// <summary>
+/// Serial handshake, either software or by hardware lines.
+/// </summary>
+public enum SerialFlowControl
+{
+    None = 0,
+    XonXoff = 1,
+    RtsCts = 2,
+    DsrDtr = 3,
+}
+
+public enum SerialParity
+{
+    None = 0,
+    Odd = 1,
+    Even = 2,
+    Mark = 3,
+    Space = 4,
+}
+
+public enum ServerType
+{
+    AUTO = 0,
+    NONE = 1,
+    UNIX = 2,
+    WINDOWS = 3,
+    POWERSHELL = 4,
+}
+
+/// <summary>
+/// Numbered 0 to 12 here, not by the usual POSIX signal numbers.
+/// </summary>
+public enum Signal
+{
+    SIGABRT = 0,
+    SIGALRM = 1,
+    SIGFPE = 2,
+    SIGHUP = 3,
+    SIGILL = 4,
+    SIGINT = 5,
+    SIGKILL = 6,
+    SIGPIPE = 7,
+    SIGQUIT = 8,
+    SIGSEGV = 9,
+    SIGTERM = 10,
+    SIGUSR1 = 11,
+    SIGUSR2 = 12,
+}

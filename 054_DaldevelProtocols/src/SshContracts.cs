@@ -1,0 +1,29 @@
+namespace Daldevel.Protocols
+{
+    /// <summary>
+    /// Which agent protocol to use; DUAL stands for both.
+    /// </summary>
+    public enum SshAgentType
+    {
+        PAGEANT = 0,
+        OPENSSH = 1,
+        DUAL = 2
+    }
+
+    public enum SshFingerprintType
+    {
+        MD5 = 0,
+        SHA1 = 1,
+        SHA256 = 2
+    }
+
+    /// <summary>
+    /// Where a smart card certificate is read from; AUTO picks one.
+    /// </summary>
+    public enum SetSmartCardCertificateMethod
+    {
+        CAPI = 0,
+        PKCS = 1,
+        AUTO = 2
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.Protocols;
+
+/// <summary>
+/// Which hop a transport serves: main, proxy or jump.
+/// </summary>
+internal enum SshTransport
+{
+    Main,
+    Proxy,
+    Jump
+}
