@@ -1,0 +1,105 @@
+using System.Collections.Concurrent;
+using Daldevel.Sessions;
+using Daldevel.Sessions.Logging;
+using Daldevel.Sessions.Rendering;
+
+namespace Daldevel.Sessions.Tests;
+
+public class UpdateProcessSessionTests
+{
+    private sealed class Settings : ISessionSettings { }
+
+    /// <summary>Ticks until told to stop, or throws when asked to.</summary>
+    private sealed class TickSession : UpdateProcessSession
+    {
+        public volatile bool TickResult = true;
+        public volatile bool Throw;
+        public int Connects;
+
+        public TickSession() : base(null) { }
+
+        public override ISessionSettings Settings { get; } = new Settings();
+
+        protected override bool ConnectCore(bool reconnecting)
+        {
+            this.Connects++;
+            this.IsConnected = true;
+            return true;
+        }
+
+        protected override void DisconnectCore(bool reconnecting) { }
+
+        protected override bool UpdateProcessTick()
+        {
+            if (this.Throw) throw new InvalidOperationException("tick failed");
+            Thread.Sleep(1);
+            return this.TickResult;
+        }
+    }
+
+    private static BlockingCollection<bool> Watch(Session session)
+    {
+        var events = new BlockingCollection<bool>();
+        session.OnDisconnection += (_, user) => events.Add(user);
+        return events;
+    }
+
+    [Fact]
+    public void DisconnectByTheUserIsReportedAsSuch()
+    {
+        using var session = new TickSession();
+        var events = Watch(session);
+
+        Assert.True(session.Connect());
+        session.Disconnect(true);
+
+        Assert.True(events.TryTake(out var user, 5000));
+        Assert.True(user);
+        Assert.False(session.IsConnected);
+    }
+
+    [Fact]
+    public void FailedTickOrExceptionEndsTheLoopAsNotByTheUser()
+    {
+        using var session = new TickSession();
+        var events = Watch(session);
+        var logged = new ConcurrentQueue<LogEntry>();
+        session.Logger.OnLog += (_, e) => logged.Enqueue(e);
+
+        session.Connect();
+        session.TickResult = false;
+        Assert.True(events.TryTake(out var user, 5000));
+        Assert.False(user);
+
+        session.TickResult = true;
+        session.Connect();
+        session.Throw = true;
+        Assert.True(events.TryTake(out user, 5000));
+        Assert.False(user);
+        Assert.Contains(logged, e => e.Level == LogLevel.Error && e.Message == "tick failed");
+    }
+
+    [Fact]
+    public void ReconnectHidesTheTransientDrop()
+    {
+        using var session = new TickSession();
+        var events = Watch(session);
+
+        session.Connect();
+        Assert.True(session.Reconnect());
+        Assert.Equal(2, session.Connects);
+        Assert.False(events.TryTake(out _, 200));
+
+        session.Disconnect(true);
+        Assert.True(events.TryTake(out _, 5000));
+    }
+
+    [Fact]
+    public void AFailingLogHandlerDoesNotReachTheCaller()
+    {
+        using var logger = new Logger("test");
+        logger.OnLog += (_, _) => throw new Exception("handler");
+
+        logger.Error("message");
+    }
+}
