@@ -144,11 +144,13 @@ public class PassManWebClient : WebClient
   /// <param name="ex">The exception to query.</param>
   private static void CheckConnectionRefused(WebException ex)
   {
-    // Check for actually refused connection
-    if (ex.InnerException is System.Net.Sockets.SocketException innerException)
+    // Check for actually refused connection; on .NET the socket error is wrapped in an
+    // HttpRequestException
+    if ((ex.InnerException?.InnerException ?? ex.InnerException) is System.Net.Sockets.SocketException innerException)
     {
-      // Socket error 10061 is the Windows code for a refused connection.
-      if (innerException.ErrorCode == 10061)
+      // Socket error 10061 is the Windows code for a refused connection, which SocketErrorCode
+      // carries on every platform.
+      if ((int)innerException.SocketErrorCode == 10061)
       {
         throw new UnableToConnectException(ex.Message, ex);
       }

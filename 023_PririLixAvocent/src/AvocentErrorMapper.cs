@@ -24,8 +24,8 @@ internal static class AvocentErrorMapper
     private static bool IsAuthenticatedButRefused(byte rawLoginStatus)
     {
         var status = (AvspLoginStatus)rawLoginStatus;
-        return status is not AvspLoginStatus.InvalidLogin
-            and not AvspLoginStatus.SessionInvalid;
+        return status is not AvspLoginStatus.InvalidUser
+            and not AvspLoginStatus.InvalidPassword;
     }
 
     /// <summary>

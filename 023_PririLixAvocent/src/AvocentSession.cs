@@ -136,7 +136,7 @@ public sealed class AvocentSession : ISession, IDisposable
             try { await CleanupConnectionAsync().ConfigureAwait(false); }
             catch (Exception cleanupError) { settings.Log?.Invoke("cleanup after failed Avocent connection failed: " + cleanupError.Message); }
             State = SessionState.Error;
-            var mapped = AvocentErrorMapper.FromException(error, connectedBeforeFailure: true, consoleEstablished: consoleEstablished);
+            var mapped = AvocentErrorMapper.FromException(error, isFatal: true, established: consoleEstablished);
             ErrorOccurred?.Invoke(this, mapped);
             throw new SessionException(mapped);
         }
@@ -287,7 +287,7 @@ public sealed class AvocentSession : ISession, IDisposable
         if (failure is not null && !requested)
         {
             State = SessionState.Error;
-            var mapped = AvocentErrorMapper.FromException(failure, connectedBeforeFailure: true, consoleEstablished: true);
+            var mapped = AvocentErrorMapper.FromException(failure, isFatal: true, established: true);
             ErrorOccurred?.Invoke(this, mapped);
         }
         else State = SessionState.Disconnected;
@@ -446,7 +446,7 @@ public sealed class AvocentSession : ISession, IDisposable
             // or the next key sends it, so the send rate is at most one move per
             // PointerCoalesceInterval.
             pendingMoveMessage = AvspMouseCodec.BuildRequest(
-                mouseButtonMask, (ushort)clampedX, (ushort)clampedY, wheelDelta: 0);
+                mouseButtonMask, (ushort)clampedX, (ushort)clampedY, wheel: 0);
         }
     }
 

@@ -17,7 +17,14 @@ public enum PixelFormat
     RGB24,
 
     /// <summary>24 bits per pixel, 8 bits per channel, B G R order in little-endian.</summary>
-    BGR24
+    BGR24,
+
+    // Names other processors use for the same formats.
+    Bgra32 = BGRA32,
+    Rgba32 = RGBA32,
+    Rgba8888 = RGBA32,
+    Rgb24 = RGB24,
+    Bgr24 = BGR24
 }
 
 /// <summary>

@@ -21,7 +21,7 @@ public interface ISession : IDisposable
 
     /// <summary>Remote display resized; <c>width</c>/<c>height</c> already reflect the
     /// new size when it fires.</summary>
-    event EventHandler<(int width, int height)>? DisplaySizeChanged;
+    event EventHandler<(int Width, int Height)>? DisplaySizeChanged;
 
     /// <summary>
     /// Failures can be reported through ErrorOccurred with a kind, and the state moves through

@@ -13,7 +13,7 @@ public sealed class SessionError
     public SessionError(
         SessionErrorKind kind,
         string detail,
-        bool isFatal,
+        bool isFatal = false,
         Exception? exception = null)
     {
         Kind = kind;

@@ -87,5 +87,65 @@ public enum SessionErrorKind
     /// <summary>A failure while transferring a remote file to or from the host — the file
     /// reached the host but could not be written or created there, or reading it
     /// locally failed.</summary>
-    FileTransferError
+    FileTransferError,
+
+    /// <summary>An operation was requested in a session state that does not allow it
+    /// (e.g. connecting twice, sending while disconnected).</summary>
+    InvalidState,
+
+    /// <summary>A write to the connection failed, or the connection no longer accepts writes.</summary>
+    WriteFailed,
+
+    /// <summary>The server does not support the requested write (e.g. a clipboard request).</summary>
+    WriteNotSupported,
+
+    /// <summary>Sending on an established transport failed without ending the session.</summary>
+    TransportFailure,
+
+    /// <summary>The protocol handshake could not be completed.</summary>
+    HandshakeFailed,
+
+    /// <summary>The negotiated security type could not be layered over the transport.</summary>
+    TransportUpgradeFailed,
+
+    /// <summary>The server ended the session, or accepted the login but refused a session.</summary>
+    SessionTerminated,
+
+    /// <summary>The server asked the client to reconnect.</summary>
+    Reconnect,
+
+    /// <summary>The server is busy or has no free connection.</summary>
+    ServerUnavailable,
+
+    // Names other processors use for the categories above.
+    Unspecified = Unknown,
+    Connection = NetworkUnreachable,
+    ConnectionFailed = NetworkUnreachable,
+    ConnectionFailure = NetworkUnreachable,
+    ConnectionRefused = NetworkUnreachable,
+    Network = ConnectionLost,
+    ConnectionClosed = ConnectionLost,
+    Cancelled = Canceled,
+    Authentication = AuthenticationFailed,
+    AuthenticationError = AuthenticationFailed,
+    SecurityNegotiation = SecurityNegotiationFailed,
+    Tls = SecurityNegotiationFailed,
+    TlsHandshake = SecurityNegotiationFailed,
+    TlsFailed = SecurityNegotiationFailed,
+    TlsAuthenticationFailure = CertificateRejected,
+    Protocol = ProtocolError,
+    ProtocolViolation = ProtocolError,
+    Unsupported = UnsupportedFeature,
+    NotSupported = UnsupportedFeature,
+    TransportNotSupported = UnsupportedFeature,
+    UnsupportedHypervisorVersion = UnsupportedFeature,
+    Configuration = ConfigurationError,
+    ResourceLimit = ConfigurationError,
+    RenderingFailed = DisplayError,
+    ClipboardFailed = ClipboardError,
+    InternalError = Internal,
+    Unauthorized = AccessDenied,
+    NotAuthorized = AccessDenied,
+    Forbidden = AccessDenied,
+    FileTransferFailed = FileTransferError
 }

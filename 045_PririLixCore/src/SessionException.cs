@@ -7,6 +7,12 @@ namespace PririLix.Core;
 /// </summary>
 public sealed class SessionException : Exception
 {
+    public SessionException(SessionError error)
+        : base(error.Detail.Length > 0 ? error.Detail : error.Kind.ToString(), error.Exception)
+    {
+        Error = error;
+    }
+
     /// <summary>Full error information.</summary>
     public SessionError Error { get; }
 }

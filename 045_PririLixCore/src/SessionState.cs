@@ -13,5 +13,10 @@ public enum SessionState
     /// <summary>
     /// Separate from Disconnected so a UI can tell a failed session from a cleanly closed one.
     /// </summary>
-    Error
+    Error,
+
+    // Names other processors use for the same states.
+    Idle = Disconnected,
+    Errored = Error,
+    FailedToConnect = Error
 }

@@ -1,4 +1,3 @@
-using PririLix.Avocent.Media;
 using PririLix.Avocent.Protocol;
 using PririLix.Avocent.Protocol.Apcp;
 using PririLix.Avocent.Protocol.Avsp;

@@ -230,7 +230,7 @@ internal static class AvocentConnector
                 throw new AvocentProtocolException(
                     AvocentProtocolError.LoginRejected,
                     $"Avocent login was rejected with status {login.RawStatus}",
-                    rawStatus: login.RawStatus
+                    rawLoginStatus: login.RawStatus
                 );
             }
             // Only a separate video channel is supported. The secondary channel opened later
@@ -297,7 +297,7 @@ internal static class AvocentConnector
                 AvocentPrimaryState.MetadataComplete
             );
             return new PrimaryResult(
-                primary.Capabilities,
+                primary.Capabilities.GetValueOrDefault(),
                 sessionId,
                 clientRandom,
                 login.ApplianceRandom,

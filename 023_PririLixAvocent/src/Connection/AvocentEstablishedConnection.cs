@@ -237,8 +237,8 @@ internal sealed class AvocentEstablishedConnection : IAsyncDisposable
                 .ConfigureAwait(false);
             AvocentFrame frame = AvocentFrameCodec.ReadRequired(message);
 
-            if (frame.Family == AvocentProtocolFamily.Heartbeat &&
-                frame.MessageType == ApcpHeartbeatCodec.ResponseMessageType)
+            if (frame.Family == AvocentProtocolFamily.Apcp &&
+                frame.MessageType == ApcpHeartbeatCodec.ResponseType)
             {
                 // Parsed only to validate the response. Heartbeats carry no state back into the
                 // session.

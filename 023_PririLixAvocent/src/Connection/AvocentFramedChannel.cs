@@ -1,3 +1,4 @@
+using PririLix.Core;
 using PririLix.Avocent.Protocol;
 using PririLix.Avocent.Protocol.Apcp;
 using PririLix.Avocent.Protocol.Avsp;

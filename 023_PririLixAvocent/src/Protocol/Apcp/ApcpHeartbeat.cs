@@ -26,7 +26,7 @@ internal static class ApcpHeartbeatCodec
     internal static ApcpHeartbeatResponse ParseResponse(ReadOnlySpan<byte> source)
     {
         AvocentFrame frame = AvocentFrameCodec.ReadRequired(source);
-        if (frame.Family != AvocentFrameFamily.Apcp)
+        if (frame.Family != AvocentProtocolFamily.Apcp)
         {
             throw new AvocentProtocolException(AvocentProtocolError.UnexpectedFamily, "expected an APCP heartbeat response");
         }

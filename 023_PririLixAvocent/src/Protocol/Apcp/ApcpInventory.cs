@@ -41,7 +41,7 @@ internal static class ApcpInventoryCodec
     internal static ApcpInventoryResponse ParseResponse(ReadOnlySpan<byte> source)
     {
         AvocentFrame frame = AvocentFrameCodec.ReadRequired(source);
-        if (frame.Family != AvocentFrameFamily.Apcp)
+        if (frame.Family != AvocentProtocolFamily.Apcp)
         {
             throw new AvocentProtocolException(AvocentProtocolError.UnexpectedFamily, "expected an APCP inventory response");
         }

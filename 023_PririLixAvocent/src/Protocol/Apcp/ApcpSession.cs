@@ -26,7 +26,7 @@ internal static class ApcpSessionIdCodec
     internal static ApcpSessionIdResponse ParseResponse(ReadOnlySpan<byte> source)
     {
         AvocentFrame frame = AvocentFrameCodec.ReadRequired(source);
-        if (frame.Family != AvocentFrameFamily.Apcp)
+        if (frame.Family != AvocentProtocolFamily.Apcp)
         {
             throw new AvocentProtocolException(AvocentProtocolError.UnexpectedFamily, "expected an APCP session ID response");
         }

@@ -50,7 +50,7 @@ internal static class ApcpSessionSetupCodec
     internal static ApcpSessionSetupResponse ParseResponse(ReadOnlySpan<byte> source)
     {
         AvocentFrame frame = AvocentFrameCodec.ReadRequired(source);
-        if (frame.Family != AvocentFrameFamily.Apcp)
+        if (frame.Family != AvocentProtocolFamily.Apcp)
         {
             throw new AvocentProtocolException(AvocentProtocolError.UnexpectedFamily, "expected an APCP session setup response");
         }

@@ -108,9 +108,9 @@ internal static class AvspControlCodec
         if (width == 0 || height == 0)
             throw new AvocentProtocolException(AvocentProtocolError.InvalidVideoDimensions, "AVSP resolution must be non-zero");
         var platform = BinaryPrimitives.ReadUInt16BigEndian(source[12..]);
-        // Unknown platform values become None instead of failing, so a new platform code still
+        // Unknown platform values become Unknown instead of failing, so a new platform code still
         // yields a usable resolution.
-        var kind = Enum.IsDefined((AvspPlatformType)platform) ? (AvspPlatformType)platform : AvspPlatformType.None;
+        var kind = Enum.IsDefined((AvspPlatformType)platform) ? (AvspPlatformType)platform : AvspPlatformType.Unknown;
         return new AvspResolutionResponse(width, height, kind);
     }
 
