@@ -27,6 +27,14 @@ namespace Daldevel.Hub.Interoperability.Common
         /// <summary>
         /// From a credential repository.
         /// </summary>
-        CredentialRepository = 3
+        CredentialRepository = 3,
+
+        // The client's names: the element's own fields, and a link to another (credential) entry.
+        Specific = Default,
+        InternalFields = Default,
+        Entry = CredentialRepository,
+        EntrySource = CredentialRepository,
+        CredentialLink = CredentialRepository,
+        External = CredentialRepository
     }
 }

@@ -99,6 +99,35 @@ namespace Daldevel.Hub.Interoperability.Common
         CommandLineExecutionMode = 4391682,
         CommandLineRunAsCredentialSource = 4457218,
         CustomFieldValueType = 4522754,
-        MatchDetectionType = 4588418
+        MatchDetectionType = 4588418,
+
+        // Flags the client adds to a type.
+        RequireOneValue = 8,
+        UpdateOnKeyUp = 16,
+        Adapt = 32,
+        // Masked values are shown hidden, and kept as secrets.
+        Masked = 64 | Sensitive,
+
+        // Names the client uses for the types above.
+        Secret = SensitiveString,
+        Password = SensitiveString,
+        Number = Integer,
+        RatioNumber = IntegerEnumeration,
+        SelectorInteger = IntegerEnumeration,
+        DateOnly = Date,
+        DateTime = Date,
+        Host = Hostname,
+        Port = HostPort,
+        ConnectionProxyTypeIndex = TelnetTerminalProxyType,
+        ConnectionProxyDnsResolutionIndex = TelnetTerminalDnsLookupType,
+        UrlMatchDtcTypeIndex = MatchDetectionType,
+        PropertyString = String,
+        PropertyInteger = Integer,
+        PropertyNumber = Integer,
+        PropertyBoolean = Boolean,
+        PropertyPassword = SensitiveString,
+        PropertyConstant = IntegerEnumeration,
+        PropertyEnumeration = IntegerEnumeration,
+        PropertyProxyType = TelnetTerminalProxyType
     }
 }

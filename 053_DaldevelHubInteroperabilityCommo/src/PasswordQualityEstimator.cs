@@ -17,5 +17,6 @@ namespace Daldevel.Hub.Interoperability.Common
         Strong = 6,
         VeryStrong = 7,
         Perfect = 8,
+        Fair = 9,
     }
 }

@@ -12,6 +12,9 @@ namespace Daldevel.Hub.Interoperability.Common
         None = 1,
         Inherited = 2,
         DataSource = 3,
-        Custom = 4
+        Custom = 4,
+
+        // The client's name for a template chosen by its ID.
+        UseSpecificDefinedTemplate = Custom
     }
 }

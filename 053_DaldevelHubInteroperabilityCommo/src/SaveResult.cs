@@ -19,6 +19,13 @@ namespace Daldevel.Hub.Interoperability.Common
         Unknown = 8,
         TwoFactorTypeNotConfigured = 9,
         WebApiRedirectToLogin = 10,
-        DuplicateLoginEmail = 11
+        DuplicateLoginEmail = 11,
+        InvalidMasterKey = 12,
+        TechnicalError = 13,
+
+        // Names the client uses for the same results.
+        Ok = Success,
+        Save = Success,
+        UnknownError = Unknown
     }
 }

@@ -12,7 +12,11 @@ namespace Daldevel.Hub.Interoperability.Common
         Custom = 1,
         Inherited = 2,
         Everyone = 3,
-        Never = 4
+        Never = 4,
+
+        // Names the client uses for the same choices.
+        InheritFromParent = Inherited,
+        Override = Custom
     }
 
 }

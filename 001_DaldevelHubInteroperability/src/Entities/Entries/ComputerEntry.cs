@@ -71,8 +71,8 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
                 Domain = Credential.Domain,
                 PasswordQuality = Credential.PasswordQuality,
                 PasswordTemplate = new AssetPasswordTemplateSummary { ID = Credential.PasswordTemplateID },
-                PasswordTemplateEnforcement = Credential.passwordTemplateEnforcementEnum,
-                PasswordTemplateSelection = Credential.PasswrodTemplateSelectionEnum
+                PasswordTemplateEnforcement = (AssetPasswordTemplateEnforcement)Credential.passwordTemplateEnforcementEnum,
+                PasswordTemplateSelection = (AssetPasswordTemplateSelection)Credential.PasswrodTemplateSelectionEnum
             };
 
             // An empty SourceCredentialID means the login is stored on this entry; any other value

@@ -32,8 +32,8 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
                 Password = assetEntry.Credentials.Password,
                 Username = assetEntry.Credentials.Username,
                 PasswordQuality = assetEntry.Credentials.PasswordQuality,
-                passwordTemplateEnforcementEnum = assetEntry.Credentials.PasswordTemplateEnforcement,
-                PasswrodTemplateSelectionEnum = assetEntry.Credentials.PasswordTemplateSelection,
+                passwordTemplateEnforcementEnum = (PasswordTemplateEnforcementEnum)assetEntry.Credentials.PasswordTemplateEnforcement,
+                PasswrodTemplateSelectionEnum = (PasswordTemplateSelectionEnum)assetEntry.Credentials.PasswordTemplateSelection,
             };
 
             if (assetEntry.Credentials.PasswordTemplate != null)
@@ -157,8 +157,8 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
             assetEntryToUpdate.SecurityRightKeys = SecurityRight;
 
             //Add PasswordTemplateSelection
-            assetEntryToUpdate.Credentials.PasswordTemplateSelection = Credential.PasswrodTemplateSelectionEnum;
-            assetEntryToUpdate.Credentials.PasswordTemplateEnforcement = Credential.passwordTemplateEnforcementEnum;
+            assetEntryToUpdate.Credentials.PasswordTemplateSelection = (AssetPasswordTemplateSelection)Credential.PasswrodTemplateSelectionEnum;
+            assetEntryToUpdate.Credentials.PasswordTemplateEnforcement = (AssetPasswordTemplateEnforcement)Credential.passwordTemplateEnforcementEnum;
             if (Credential.PasswrodTemplateSelectionEnum == PasswordTemplateSelectionEnum.UseSpecificDefinedTemplate && Credential.PasswordTemplateID != Guid.Empty)
                 assetEntryToUpdate.Credentials.PasswordTemplate = new AssetPasswordTemplateSummary
                 {

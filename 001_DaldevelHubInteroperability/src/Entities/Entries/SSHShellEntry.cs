@@ -194,74 +194,74 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
             res.Properties = new List<AssetProperty>
             {
                 new AssetProperty
-                    {PropertyDefinitionKey = "!Host", PropertyType = AssetPropertyType.PropertyString, StringValues = new[] {Host}},
+                    {PropertyDefinitionKey = "!Host", PropertyTypeID = AssetPropertyType.PropertyString, StringValues = new[] {Host}},
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!HostPort", PropertyType = AssetPropertyType.PropertyInteger,
+                    PropertyDefinitionKey = "!HostPort", PropertyTypeID = AssetPropertyType.PropertyInteger,
                     IntegerValues = new[] {HostPort}
                 },
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!AlwaysAskForPas", PropertyType = AssetPropertyType.PropertyBoolean,
+                    PropertyDefinitionKey = "!AlwaysAskForPas", PropertyTypeID = AssetPropertyType.PropertyBoolean,
                     BooleanValues = new[] {AlwaysAskForPassword}
                 },
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!ProxyMode", PropertyType = AssetPropertyType.PropertyConstant,
+                    PropertyDefinitionKey = "!ProxyMode", PropertyTypeID = AssetPropertyType.PropertyConstant,
                     IntegerValues = new[] {ProxyMode}
                 },
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!ProxyType", PropertyType = AssetPropertyType.PropertyProxyType,
+                    PropertyDefinitionKey = "!ProxyType", PropertyTypeID = AssetPropertyType.PropertyProxyType,
                     IntegerValues = new[] {ProxyType}
                 },
                 new AssetProperty
-                    {PropertyDefinitionKey = "!ProxyHost", PropertyType = AssetPropertyType.PropertyString, StringValues = new[] {ProxyHost}},
+                    {PropertyDefinitionKey = "!ProxyHost", PropertyTypeID = AssetPropertyType.PropertyString, StringValues = new[] {ProxyHost}},
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!ProxyHostPort", PropertyType = AssetPropertyType.PropertyNumber, IntegerValues = new[] {ProxyHostPort}
+                    PropertyDefinitionKey = "!ProxyHostPort", PropertyTypeID = AssetPropertyType.PropertyNumber, IntegerValues = new[] {ProxyHostPort}
                 },
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!ProxyUserName", PropertyType = AssetPropertyType.PropertyString,
+                    PropertyDefinitionKey = "!ProxyUserName", PropertyTypeID = AssetPropertyType.PropertyString,
                     StringValues = new[] {ProxyUsername}
                 },
                 new AssetProperty
-                    {PropertyDefinitionKey = "!ProxyPwd", PropertyType = AssetPropertyType.PropertyPassword, StringValues = new[] {ProxyPassword}},
+                    {PropertyDefinitionKey = "!ProxyPwd", PropertyTypeID = AssetPropertyType.PropertyPassword, StringValues = new[] {ProxyPassword}},
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!ProxyExcludedHo", PropertyType = AssetPropertyType.PropertyString,
+                    PropertyDefinitionKey = "!ProxyExcludedHo", PropertyTypeID = AssetPropertyType.PropertyString,
                     StringValues = new[] {ProxyExcludedHosts}
                 },
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!ProxyLocalHostC", PropertyType = AssetPropertyType.PropertyBoolean,
+                    PropertyDefinitionKey = "!ProxyLocalHostC", PropertyTypeID = AssetPropertyType.PropertyBoolean,
                     BooleanValues = new[] {ProxyIncludeLocaleHostConnection}
                 },
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!ProxyDnsLookupT", PropertyType = AssetPropertyType.PropertyEnumeration,
+                    PropertyDefinitionKey = "!ProxyDnsLookupT", PropertyTypeID = AssetPropertyType.PropertyEnumeration,
                     IntegerValues = new[] {ProxyDnsLookup}
                 },
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!ProxyTelnetComm", PropertyType = AssetPropertyType.PropertyString,
+                    PropertyDefinitionKey = "!ProxyTelnetComm", PropertyTypeID = AssetPropertyType.PropertyString,
                     StringValues = new[] {ProxyCommand}
                 },
                 new AssetProperty
-                    {PropertyDefinitionKey = "!PKData", PropertyType = AssetPropertyType.PropertyPassword, StringValues = new[] {PrivateKeyData}},
+                    {PropertyDefinitionKey = "!PKData", PropertyTypeID = AssetPropertyType.PropertyPassword, StringValues = new[] {PrivateKeyData}},
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!PKPP", PropertyType = AssetPropertyType.PropertyPassword,
+                    PropertyDefinitionKey = "!PKPP", PropertyTypeID = AssetPropertyType.PropertyPassword,
                     StringValues = new[] {PrivateKeyPassPhrase}
                 },
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!PKPromptForPP", PropertyType = AssetPropertyType.PropertyBoolean,
+                    PropertyDefinitionKey = "!PKPromptForPP", PropertyTypeID = AssetPropertyType.PropertyBoolean,
                     BooleanValues = new[] {PrivateKeyPromptForPassPhrase}
                 },
                 new AssetProperty
-                    {PropertyDefinitionKey = "!PKType", PropertyType = AssetPropertyType.PropertyNumber, IntegerValues = new[] {PrivateKeyType}}
+                    {PropertyDefinitionKey = "!PKType", PropertyTypeID = AssetPropertyType.PropertyNumber, IntegerValues = new[] {PrivateKeyType}}
             }.ToArray();
 
             return res;

@@ -130,32 +130,32 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
             res.Properties = new List<AssetProperty>
             {
                 new AssetProperty
-                    {PropertyDefinitionKey = "!Host", PropertyType = AssetPropertyType.PropertyString, StringValues = new[] {Host}},
+                    {PropertyDefinitionKey = "!Host", PropertyTypeID = AssetPropertyType.PropertyString, StringValues = new[] {Host}},
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!HostPort", PropertyType = AssetPropertyType.PropertyInteger,
+                    PropertyDefinitionKey = "!HostPort", PropertyTypeID = AssetPropertyType.PropertyInteger,
                     IntegerValues = new[] {HostPort}
                 },
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!AlwaysAskForPas", PropertyType = AssetPropertyType.PropertyBoolean,
+                    PropertyDefinitionKey = "!AlwaysAskForPas", PropertyTypeID = AssetPropertyType.PropertyBoolean,
                     BooleanValues = new[] {AlwaysAskForPassword}
                 },
                 new AssetProperty {PropertyDefinitionKey = "!PortForward", Entries = new[] {portForward}},
                 new AssetProperty
-                    {PropertyDefinitionKey = "!PKData", PropertyType = AssetPropertyType.PropertyString, StringValues = new[] {PrivateKeyData}},
+                    {PropertyDefinitionKey = "!PKData", PropertyTypeID = AssetPropertyType.PropertyString, StringValues = new[] {PrivateKeyData}},
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!PKPP", PropertyType = AssetPropertyType.PropertyPassword,
+                    PropertyDefinitionKey = "!PKPP", PropertyTypeID = AssetPropertyType.PropertyPassword,
                     StringValues = new[] {PrivateKeyPassPhrase}
                 },
                 new AssetProperty
                 {
-                    PropertyDefinitionKey = "!PKPromptForPP", PropertyType = AssetPropertyType.PropertyBoolean,
+                    PropertyDefinitionKey = "!PKPromptForPP", PropertyTypeID = AssetPropertyType.PropertyBoolean,
                     BooleanValues = new[] {PrivateKeyPromptForPassPhrase}
                 },
                 new AssetProperty
-                    {PropertyDefinitionKey = "!PKType", PropertyType = AssetPropertyType.PropertyNumber, IntegerValues = new[] {PrivateKeyType}}
+                    {PropertyDefinitionKey = "!PKType", PropertyTypeID = AssetPropertyType.PropertyNumber, IntegerValues = new[] {PrivateKeyType}}
             }.ToArray();
 
             return res;
