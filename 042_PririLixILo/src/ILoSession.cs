@@ -181,7 +181,7 @@ public partial class ILoSession : ISession
             {
             await this.CleanupConnectionAsync().ConfigureAwait(false);
             State = SessionState.Errored;
-            var error = ILoErrorMapper.FromException(ex, recoverable: true, consoleEstablished);
+            var error = ILoErrorMapper.FromException(ex, isFatal: true, consoleEstablished);
             ErrorOccurred?.Invoke(this, error);
             throw;
             }
