@@ -68,7 +68,7 @@ public class VncSession : ISession, IDisposable
     private ReadyToProcess? _readyToProcess;
     private bool _isArd;
     private VncSecurityType? _negotiatedSecurityType;
-    private long _lastStageMs;
+    private long _lastStageMs = -MinStageIntervalMs;
     /// <summary>
     /// The union of dirty regions not yet rendered, with exclusive right and bottom edges. It is
     /// meaningful only while _coalDirty is set.
@@ -1015,7 +1015,7 @@ public class VncSession : ISession, IDisposable
         }
         catch (Exception ex)
         {
-            var error = VncErrorMapper.FromException(ex, isHandshakeError: true, _transportEstablished);
+            var error = VncErrorMapper.FromException(ex, isFatal: true, _transportEstablished);
 
             // An owner-requested disconnect already publishes Disconnecting and later
             // Disconnected.
@@ -1235,7 +1235,7 @@ public class VncSession : ISession, IDisposable
             // An authentication selection error takes precedence over the mapped exception, and
             // the exception is then rewrapped around it.
             var error = authentication.SelectionError
-                ?? VncErrorMapper.FromException(ex, isHandshakeError: true, _transportEstablished);
+                ?? VncErrorMapper.FromException(ex, isFatal: true, _transportEstablished);
             await CleanupAsync().ConfigureAwait(false);
             if (ex is SessionException && authentication.SelectionError is null)
             {
@@ -2685,8 +2685,8 @@ public class VncSession : ISession, IDisposable
 
     private static Daldevel.IronVnc.ResolutionQuality ToIronVncQuality(VncResolutionQuality quality)
     {
-        // Every value other than Fast maps to Balanced.
-        return quality != VncResolutionQuality.Fast
+        // Every value other than Low maps to Balanced.
+        return quality != VncResolutionQuality.Low
             ? Daldevel.IronVnc.ResolutionQuality.Balanced
             : Daldevel.IronVnc.ResolutionQuality.Fast;
     }
@@ -4226,7 +4226,7 @@ public class VncSession : ISession, IDisposable
                 PointerMotionModeChanged?.Invoke(
                     this,
                     qemuEvent.PointerMotionMode == QemuPointerMotionMode.ServerDecides
-                        ? VncPointerMotionMode.ServerDecides
+                        ? VncPointerMotionMode.Absolute
                         : VncPointerMotionMode.Relative);
                 break;
 

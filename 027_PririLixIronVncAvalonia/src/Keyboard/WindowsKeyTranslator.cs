@@ -493,7 +493,7 @@ internal class WindowsKeyTranslator
 
     private uint MapSpecialKey(uint vk, bool extended)
     {
-        var keysym = vk switch
+        uint keysym = vk switch
         {
             0x08 => 0xFF08, // VK_BACK -> XK_BackSpace
             0x09 => 0xFF09, // VK_TAB -> XK_Tab
