@@ -112,6 +112,7 @@ namespace Daldevel.Wayk.Native
         Nfr = 4,
         Subscription = 8,
         Server = 16,
+        TYPE_SERVER = Server,
     }
 
     public enum LicoriceProduct : byte
@@ -123,6 +124,7 @@ namespace Daldevel.Wayk.Native
         PasswordServerCal = 5,
         WaykNow = 20,
         WaykDen = 21,
+        WAYK_NOW = WaykNow,
     }
 
     public enum LicoriceTime : uint

@@ -283,6 +283,7 @@ namespace Daldevel.Wayk.Native
     public enum NowDenError
     {
         NOW_DEN_ERROR_SUCCESS = 0,
+        NOW_DEN_NO_ERROR = NOW_DEN_ERROR_SUCCESS,
         NOW_DEN_ERROR_INTERNAL = 1,
         NOW_DEN_ERROR_VERSION = 2,
         NOW_DEN_ERROR_TIMEOUT = 3,
