@@ -41,7 +41,7 @@ internal static class AnnotationConverter
     /// if it isn't one of the recognised shapes.</summary>
     internal static PdfDictionary? ConvertStampAnnotation(PdfDictionary dict, bool convertAnnotationsWithContents = true)
     {
-        if (dict.Get("Subtype") is not PdfName { Start: "Stamp" })
+        if (dict.Get("Subtype") is not PdfName { Value: "Stamp" })
             return null;
 
         var sh = GetName(dict, "SH");
@@ -51,14 +51,14 @@ internal static class AnnotationConverter
         // subtype is kept, and no other conversion is tried.
         if (sh is null && st is null && dict.Get("Name") is PdfString nameValue)
         {
-            var renamed = new List<KeyValuePair<string, PdfObject>>(dict.Start.Count);
-            foreach (var entry in dict.Start)
+            var renamed = new List<KeyValuePair<string, PdfObject>>(dict.Pairs.Count);
+            foreach (var entry in dict.Pairs)
             {
                 renamed.Add(entry.Key == "Name"
-                    ? new KeyValuePair<string, PdfObject>("Name", new PdfName { Start = nameValue.ToText() })
+                    ? new KeyValuePair<string, PdfObject>("Name", new PdfName { Value = nameValue.ToText() })
                     : entry);
             }
-            return new PdfDictionary { Start = renamed };
+            return new PdfDictionary { Pairs = renamed };
         }
 
         // FreeText is converted before the Contents check, so it is converted even when
@@ -106,13 +106,13 @@ internal static class AnnotationConverter
     {
         // The width is read before BS is dropped below, so the original border still decides it.
         var widthValue = GetBorderWidth(dict);
-        var entries = new List<KeyValuePair<string, PdfObject>>(dict.Start.Count + 3);
-        foreach (var entry in dict.Start)
+        var entries = new List<KeyValuePair<string, PdfObject>>(dict.Pairs.Count + 3);
+        foreach (var entry in dict.Pairs)
         {
             switch (entry.Key)
             {
                 case "Subtype":
-                    entries.Add(new KeyValuePair<string, PdfObject>("Subtype", new PdfName { Start = newSubtype }));
+                    entries.Add(new KeyValuePair<string, PdfObject>("Subtype", new PdfName { Value = newSubtype }));
                     break;
                 // C is kept only when the border width is positive. A zero width drops both the
                 // colour and BS.
@@ -136,12 +136,12 @@ internal static class AnnotationConverter
         if (widthValue > 0)
             entries.Add(new KeyValuePair<string, PdfObject>("BS", new PdfDictionary
             {
-                Start = [new KeyValuePair<string, PdfObject>("W", new PdfReal { Start = widthValue })],
+                Pairs = [new KeyValuePair<string, PdfObject>("W", new PdfReal { Value = widthValue })],
             }));
 
         fixup?.Invoke(entries);
 
-        return new PdfDictionary { Start = entries };
+        return new PdfDictionary { Pairs = entries };
     }
 
     private static void AddTextAlignment(List<KeyValuePair<string, PdfObject>> entries)
@@ -158,7 +158,7 @@ internal static class AnnotationConverter
                 alignment = q;
         }
 
-        entries.Add(new KeyValuePair<string, PdfObject>("Q", new PdfInteger { Start = alignment }));
+        entries.Add(new KeyValuePair<string, PdfObject>("Q", new PdfInteger { Value = alignment }));
     }
 
     private static void PopulateLine(PdfDictionary original, List<KeyValuePair<string, PdfObject>> entries, double[] vertices)
@@ -169,7 +169,7 @@ internal static class AnnotationConverter
         {
             entries.Add(new KeyValuePair<string, PdfObject>("LE", new PdfArray
             {
-                Start = [new PdfName { Start = "None" }, new PdfName { Start = "ClosedArrow" }],
+                Items = [new PdfName { Value = "None" }, new PdfName { Value = "ClosedArrow" }],
             }));
 
             // For an arrow, the interior colour copies C unless IC already exists.
@@ -197,8 +197,8 @@ internal static class AnnotationConverter
         // Any non-numeric value counts as 0.
         return value switch
         {
-            PdfInteger integer => integer.Start,
-            PdfReal real => real.Start,
+            PdfInteger integer => integer.Value,
+            PdfReal real => real.Value,
             _ => 0,
         };
     }
@@ -212,8 +212,8 @@ internal static class AnnotationConverter
         if (dict.Get("BS") is PdfDictionary borderStyle &&
             borderStyle.Get("W") is { } width)
             return GetNumber(width);
-        if (dict.Get("Border") is PdfArray border && border.Start.Count >= 3)
-            return GetNumber(border.Start[2]);
+        if (dict.Get("Border") is PdfArray border && border.Items.Count >= 3)
+            return GetNumber(border.Items[2]);
         return 1;
     }
 
@@ -241,8 +241,8 @@ internal static class AnnotationConverter
     {
         var items = new List<PdfObject>(vertices.Length);
         foreach (var v in vertices)
-            items.Add(new PdfReal { Start = v });
-        return new PdfArray { Start = items };
+            items.Add(new PdfReal { Value = v });
+        return new PdfArray { Items = items };
     }
 
     /// <summary>
@@ -261,7 +261,7 @@ internal static class AnnotationConverter
 
         if (crossReference.Trailer.Get("Root") is not PdfReference catalogRef)
             throw new PdfException2("Trailer has no /Root reference");
-        if (reader.GetObject(catalogRef.Start).Item1 is not PdfDictionary catalog)
+        if (reader.GetObject(catalogRef.Number).Item1 is not PdfDictionary catalog)
             throw new PdfException2("/Root does not resolve to a dictionary");
         if (catalog.Get("Pages") is not PdfReference pagesRef)
             throw new PdfException2("Catalog has no /Pages reference");
@@ -275,15 +275,15 @@ internal static class AnnotationConverter
 
     private static void WalkPagesTree(ObjectResolver reader, PdfReference pageRef, int depth, HashSet<int> visited, List<PendingObject> replacements, bool convertAnnotationsWithContents)
     {
-        if (depth > MaxDepth || !visited.Add(pageRef.Start))
+        if (depth > MaxDepth || !visited.Add(pageRef.Number))
             return; // cycle or absurd depth — stop rather than hang on a malformed document
 
-        if (reader.GetObject(pageRef.Start).Item1 is not PdfDictionary dict)
+        if (reader.GetObject(pageRef.Number).Item1 is not PdfDictionary dict)
             return;
 
         if (dict.Get("Kids") is PdfArray kids)
         {
-            foreach (var kid in kids.Start)
+            foreach (var kid in kids.Items)
                 if (kid is PdfReference kidRef)
                     WalkPagesTree(reader, kidRef, depth + 1, visited, replacements, convertAnnotationsWithContents);
             // A node with Kids is treated only as an intermediate node, so any /Annots it holds is
@@ -303,7 +303,7 @@ internal static class AnnotationConverter
         // individually by CollectArrayReplacements.
         if (annots is PdfReference annotsRef)
         {
-            if (reader.GetObject(annotsRef.Start).Item1 is not PdfArray resolvedArray)
+            if (reader.GetObject(annotsRef.Number).Item1 is not PdfArray resolvedArray)
                 return;
 
             var items = CollectArrayReplacements(reader, resolvedArray, replacements, convertAnnotationsWithContents, out var changed);
@@ -311,9 +311,9 @@ internal static class AnnotationConverter
             {
                 replacements.Add(new PendingObject
                 {
-                    ObjectNumber = annotsRef.Start,
-                    GenerationNumber = annotsRef.End,
-                    Value = new PdfArray { Start = items },
+                    ObjectNumber = annotsRef.Number,
+                    GenerationNumber = annotsRef.Gen,
+                    Value = new PdfArray { Items = items },
                 });
             }
             return;
@@ -327,15 +327,15 @@ internal static class AnnotationConverter
             return;
 
         // Key order is preserved, and only the /Annots value is swapped.
-        var pageEntries = new List<KeyValuePair<string, PdfObject>>(pageDict.Start.Count);
-        foreach (var e in pageDict.Start)
-            pageEntries.Add(e.Key == "Annots" ? new KeyValuePair<string, PdfObject>("Annots", new PdfArray { Start = updatedItems }) : e);
+        var pageEntries = new List<KeyValuePair<string, PdfObject>>(pageDict.Pairs.Count);
+        foreach (var e in pageDict.Pairs)
+            pageEntries.Add(e.Key == "Annots" ? new KeyValuePair<string, PdfObject>("Annots", new PdfArray { Items = updatedItems }) : e);
 
         replacements.Add(new PendingObject
         {
-            ObjectNumber = pageRef.Start,
-            GenerationNumber = pageRef.End,
-            Value = new PdfDictionary { Start = pageEntries },
+            ObjectNumber = pageRef.Number,
+            GenerationNumber = pageRef.Gen,
+            Value = new PdfDictionary { Pairs = pageEntries },
         });
     }
 
@@ -345,20 +345,20 @@ internal static class AnnotationConverter
     private static List<PdfObject> CollectArrayReplacements(ObjectResolver reader, PdfArray array, List<PendingObject> replacements, bool convertAnnotationsWithContents, out bool changed)
     {
         changed = false;
-        var updatedItems = new List<PdfObject>(array.Start.Count);
-        foreach (var item in array.Start)
+        var updatedItems = new List<PdfObject>(array.Items.Count);
+        foreach (var item in array.Items)
         {
             if (item is PdfReference itemRef)
             {
-                if (reader.GetObject(itemRef.Start).Item1 is PdfDictionary annotDict)
+                if (reader.GetObject(itemRef.Number).Item1 is PdfDictionary annotDict)
                 {
                     var mapped = ConvertStampAnnotation(annotDict, convertAnnotationsWithContents);
                     if (mapped is not null)
                     {
                         replacements.Add(new PendingObject
                         {
-                            ObjectNumber = itemRef.Start,
-                            GenerationNumber = itemRef.End,
+                            ObjectNumber = itemRef.Number,
+                            GenerationNumber = itemRef.Gen,
                             Value = mapped,
                         });
                     }

@@ -10,8 +10,8 @@ internal sealed class AnnotationInfo
     /// <summary>
     /// Stores every value as given, with no validation. Lists are kept by reference, and a null
     /// list or point means the annotation has none. Only pageIndex through borderWidth are
-    /// required. The optional values default to no rotation, a 0.5 opacity (half transparent, not
-    /// opaque), Classic stamp style, left alignment and visible.
+    /// required. The optional values default to no rotation, a 0.5 inner ratio, Classic stamp
+    /// style, left alignment and editing allowed.
     /// </summary>
     public AnnotationInfo(
         int pageIndex,
@@ -50,7 +50,7 @@ internal sealed class AnnotationInfo
         PageIndex = pageIndex;
         AnnotationIndex = annotationIndex;
         AnnotationType = annotationType;
-        Appearance = appearance;
+        Flags = appearance;
         Bounds = bounds;
         Color = color;
         InteriorColor = interiorColor;
@@ -65,34 +65,34 @@ internal sealed class AnnotationInfo
         ArrowTip = arrowTip;
         Rotation = rotation;
         Sides = sides;
-        Offset = offset;
-        Opacity = opacity;
+        CornerRadius = offset;
+        InnerRatio = opacity;
         IsStar = isStar;
         FontName = fontName;
         FontSize = fontSize;
         FontStyle = fontStyle;
         TextAlignment = textAlignment;
-        BackgroundColor = backgroundColor;
+        TextColor = backgroundColor;
         Vertices = vertices;
-        Caption = caption;
+        StampLabel = caption;
         StampStyle = stampStyle;
-        Name = name;
-        Attributes = attributes;
-        IsVisible = isVisible;
+        StampDetail = name;
+        ExtraStrings = attributes;
+        AllowsEdit = isVisible;
     }
 
     public int PageIndex { get; }
-    public IReadOnlyDictionary<string, string>? Attributes { get; }
-    public bool IsVisible { get; }
-    public string? Caption { get; }
+    public IReadOnlyDictionary<string, string>? ExtraStrings { get; }
+    public bool AllowsEdit { get; }
+    public string? StampLabel { get; }
     public PdfStampStyle StampStyle { get; }
-    public string? Name { get; }
+    public string? StampDetail { get; }
     /// <summary>
     /// Zero-based position of the annotation within its page, used together with PageIndex.
     /// </summary>
     public int AnnotationIndex { get; }
     public OperationCode AnnotationType { get; }
-    public OptionFlags Appearance { get; }
+    public OptionFlags Flags { get; }
     public FloatRect Bounds { get; }
     public PdfAnnotationColor? Color { get; }
     public PdfAnnotationColor? InteriorColor { get; }
@@ -107,13 +107,13 @@ internal sealed class AnnotationInfo
     public FloatExtent? ArrowTip { get; }
     public double Rotation { get; }
     public int? Sides { get; }
-    public double Offset { get; }
-    public double Opacity { get; }
+    public double CornerRadius { get; }
+    public double InnerRatio { get; }
     public bool IsStar { get; }
     public string? FontName { get; }
     public float FontSize { get; }
     public FontAttributes FontStyle { get; }
     public TextAnnotationAlignment TextAlignment { get; }
-    public PdfAnnotationColor? BackgroundColor { get; }
+    public PdfAnnotationColor? TextColor { get; }
     public IReadOnlyList<FloatExtent>? Vertices { get; }
 }

@@ -81,11 +81,11 @@ internal sealed partial class AnnotationOverlay : Control
         {
             var item = items[i];
             // Annotations are matched by their own Index, not by their position in the list.
-            if (item.Index == hiddenIndex)
+            if (item.AnnotationIndex == hiddenIndex)
             {
                 continue;
             }
-            switch (item.Kind)
+            switch (item.AnnotationType)
             {
                 case OperationCode.Code4:
                     RenderLine(dc, item);
@@ -124,23 +124,23 @@ internal sealed partial class AnnotationOverlay : Control
         var (x0, y0) = page.PageToDevicePoint(item.Bounds.Left, item.Bounds.Top, scale);
         var (x1, y1) = page.PageToDevicePoint(item.Bounds.Right, item.Bounds.Bottom, scale);
         var screenRect = new Rect(Math.Min(x0, x1), Math.Min(y0, y1), Math.Abs(x1 - x0), Math.Abs(y1 - y0));
-        var stroke = item.StrokeColor ?? item.FillColor ?? new PdfAnnotationColor(200, 30, 30, 255);
+        var stroke = item.Color ?? item.InteriorColor ?? new PdfAnnotationColor(200, 30, 30, 255);
         using (ApplyRotation(dc, screenRect.Center, item.Rotation))
         {
-            StampRenderer.DrawStamp(dc, screenRect, item.StampStyle, stroke, item.Text ?? item.StampLabel ?? string.Empty, item.StampDetail);
+            StampRenderer.DrawStamp(dc, screenRect, item.StampStyle, stroke, item.Contents ?? item.StampLabel ?? string.Empty, item.StampDetail);
         }
     }
 
     private void RenderRectangle(DrawingContext dc, AnnotationInfo item)
     {
-        Pen? pen = CreatePen(item.StrokeColor, item.Thickness ?? 2f, PenLineCap.Flat, PenLineJoin.Miter);
-        IBrush? brush = CreateBrush(item.FillColor);
+        Pen? pen = CreatePen(item.Color, item.BorderWidth ?? 2f, PenLineCap.Flat, PenLineJoin.Miter);
+        IBrush? brush = CreateBrush(item.InteriorColor);
         if (pen == null && brush == null)
         {
             return;
         }
         // Shift the visible stroke inward by half its width so it matches the committed appearance stream's stroke band.
-        var strokeWidth = item.Thickness ?? 2f;
+        var strokeWidth = item.BorderWidth ?? 2f;
         // Example: a 4pt stroke moves each edge 2pt inward, so the outer edge of the stroke lands
         // exactly on Bounds.
         var insetPt = strokeWidth / 2f;
@@ -173,7 +173,7 @@ internal sealed partial class AnnotationOverlay : Control
 
     private void RenderLine(DrawingContext dc, AnnotationInfo item)
     {
-        Pen? pen = CreatePen(item.StrokeColor, item.Thickness ?? 2f, PenLineCap.Flat, PenLineJoin.Miter);
+        Pen? pen = CreatePen(item.Color, item.BorderWidth ?? 2f, PenLineCap.Flat, PenLineJoin.Miter);
         if (pen == null)
         {
             return;
@@ -199,7 +199,7 @@ internal sealed partial class AnnotationOverlay : Control
             end = new Point(x1, y1);
         }
         dc.DrawLine(pen, start, end);
-        if (item.HasArrow)
+        if (item.HasArrowHead)
         {
             DrawArrowhead(dc, pen, start, end);
         }
@@ -251,13 +251,13 @@ internal sealed partial class AnnotationOverlay : Control
 
     private void RenderEllipse(DrawingContext dc, AnnotationInfo item)
     {
-        Pen? pen = CreatePen(item.StrokeColor, item.Thickness ?? 2f, PenLineCap.Flat, PenLineJoin.Miter);
-        IBrush? brush = CreateBrush(item.FillColor);
+        Pen? pen = CreatePen(item.Color, item.BorderWidth ?? 2f, PenLineCap.Flat, PenLineJoin.Miter);
+        IBrush? brush = CreateBrush(item.InteriorColor);
         if (pen == null && brush == null)
         {
             return;
         }
-        var inset = (item.Thickness ?? 2f) / 2f;
+        var inset = (item.BorderWidth ?? 2f) / 2f;
         var left = (float)item.Bounds.Left + inset;
         var bottom = (float)item.Bounds.Bottom + inset;
         var right = (float)item.Bounds.Right - inset;
@@ -280,13 +280,13 @@ internal sealed partial class AnnotationOverlay : Control
     // is inscribed in the annotation bounds.
     private void RenderPolygon(DrawingContext dc, AnnotationInfo item)
     {
-        Pen? pen = CreatePen(item.StrokeColor, item.Thickness ?? 2f, PenLineCap.Flat, PenLineJoin.Miter);
-        IBrush? brush = CreateBrush(item.FillColor);
+        Pen? pen = CreatePen(item.Color, item.BorderWidth ?? 2f, PenLineCap.Flat, PenLineJoin.Miter);
+        IBrush? brush = CreateBrush(item.InteriorColor);
         if (pen == null && brush == null)
         {
             return;
         }
-        var inset = (item.Thickness ?? 2f) / 2f;
+        var inset = (item.BorderWidth ?? 2f) / 2f;
         var left = (float)item.Bounds.Left + inset;
         var bottom = (float)item.Bounds.Bottom + inset;
         var right = (float)item.Bounds.Right - inset;
@@ -317,12 +317,12 @@ internal sealed partial class AnnotationOverlay : Control
         }
         else if (item.IsStar)
         {
-            geometry = ShapeGeometry.CreateRoundedStar(screenRect, item.PointCount ?? 5, item.StarInnerRatio, item.CornerRadius, 0d);
+            geometry = ShapeGeometry.CreateRoundedStar(screenRect, item.Sides ?? 5, item.InnerRatio, item.CornerRadius, 0d);
         }
         else
         {
             // With no point count a triangle is drawn, and a star defaults to five points.
-            geometry = ShapeGeometry.CreateStar(screenRect, item.PointCount ?? 3, item.CornerRadius, 0d);
+            geometry = ShapeGeometry.CreateStar(screenRect, item.Sides ?? 3, item.CornerRadius, 0d);
         }
         using (ApplyRotation(dc, screenRect.Center, item.Rotation))
         {
@@ -350,7 +350,7 @@ internal sealed partial class AnnotationOverlay : Control
         Rect screenRect;
         // While this box is being resized the host supplies the screen rect directly, so the box
         // follows the pointer before its bounds are committed.
-        if (liveRectIndex == item.Index)
+        if (liveRectIndex == item.AnnotationIndex)
         {
             screenRect = liveRect;
         }
@@ -364,10 +364,10 @@ internal sealed partial class AnnotationOverlay : Control
         {
             // The border only takes up space when a stroke colour exists; otherwise the padding
             // below ignores Thickness.
-            var borderWidthScreen = item.StrokeColor.HasValue ? (item.Thickness ?? 0f) * scale : 0d;
+            var borderWidthScreen = item.Color.HasValue ? (item.BorderWidth ?? 0f) * scale : 0d;
             var halfBorder = borderWidthScreen / 2.0;
-            var borderPen = CreatePen(item.StrokeColor, item.Thickness ?? 0f, PenLineCap.Flat, PenLineJoin.Miter);
-            var fill = CreateBrush(item.FillColor);
+            var borderPen = CreatePen(item.Color, item.BorderWidth ?? 0f, PenLineCap.Flat, PenLineJoin.Miter);
+            var fill = CreateBrush(item.InteriorColor);
             if (borderPen != null || fill != null)
             {
                 // Deflating by half the border keeps the whole stroke inside screenRect, which is
@@ -377,11 +377,11 @@ internal sealed partial class AnnotationOverlay : Control
             }
             // The box and border are still drawn when the text is hidden, so only the text
             // disappears while the host edits it.
-            if (item.Index == hiddenTextIndex)
+            if (item.AnnotationIndex == hiddenTextIndex)
             {
                 return;
             }
-            if (string.IsNullOrEmpty(item.Text) || item.FontSize <= 0)
+            if (string.IsNullOrEmpty(item.Contents) || item.FontSize <= 0)
             {
                 return;
             }
@@ -393,22 +393,22 @@ internal sealed partial class AnnotationOverlay : Control
             {
                 return;
             }
-            var fontWeight = item.TextStyle.HasFlag(FontAttributes.Bold)
+            var fontWeight = item.FontStyle.HasFlag(FontAttributes.Bold)
                 ? FontWeight.Bold : FontWeight.Normal;
-            var fontStyle = item.TextStyle.HasFlag(FontAttributes.Italic)
+            var fontStyle = item.FontStyle.HasFlag(FontAttributes.Italic)
                 ? FontStyle.Italic : FontStyle.Normal;
-            var typeface = new Typeface(item.FontFamily ?? "Helvetica", fontStyle, fontWeight);
+            var typeface = new Typeface(item.FontName ?? "Helvetica", fontStyle, fontWeight);
             var textColor = item.TextColor ?? new PdfAnnotationColor(0, 0, 0, 255);
             var textBrush = new SolidColorBrush(Color.FromArgb(textColor.A, textColor.R, textColor.G, textColor.B));
             var fontSizeScreen = item.FontSize * scale;
-            var alignment = item.Alignment switch
+            var alignment = item.TextAlignment switch
             {
                 TextAnnotationAlignment.Center    => TextAlignment.Center,
                 TextAnnotationAlignment.Right     => TextAlignment.Right,
                 TextAnnotationAlignment.Justified => TextAlignment.Justify,
                 _                                 => TextAlignment.Left,
             };
-            var formatted = new FormattedText(item.Text, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, fontSizeScreen, textBrush)
+            var formatted = new FormattedText(item.Contents, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, fontSizeScreen, textBrush)
             {
                 MaxTextWidth = inner.Width,
                 TextAlignment = alignment,
@@ -421,9 +421,9 @@ internal sealed partial class AnnotationOverlay : Control
             {
                 var origin = new Point(inner.X, inner.Y);
                 dc.DrawText(formatted, origin);
-                if (item.TextStyle.HasFlag(FontAttributes.Underline))
+                if (item.FontStyle.HasFlag(FontAttributes.Underline))
                 {
-                    DrawUnderline(dc, item.Text!, typeface, fontSizeScreen, textBrush, inner, origin.Y, alignment);
+                    DrawUnderline(dc, item.Contents!, typeface, fontSizeScreen, textBrush, inner, origin.Y, alignment);
                 }
             }
         }
@@ -468,41 +468,41 @@ internal sealed partial class AnnotationOverlay : Control
     /// Skipped for annotations without text or whose text is hidden.</summary>
     private void RenderTextContents(DrawingContext dc, AnnotationInfo item, Rect screenRect)
     {
-        if (string.IsNullOrEmpty(item.Text) || item.FontSize <= 0)
+        if (string.IsNullOrEmpty(item.Contents) || item.FontSize <= 0)
         {
             return;
         }
-        if (item.Index == hiddenTextIndex)
+        if (item.AnnotationIndex == hiddenTextIndex)
         {
             return;
         }
         // The caption is inset by the clamped stroke width converted to screen pixels, so it stays
         // clear of the border.
-        var padding = PdfAnnotationHelper.ClampMinFontSize(item.Thickness ?? 2f) * scale;
+        var padding = PdfAnnotationHelper.ClampMinFontSize(item.BorderWidth ?? 2f) * scale;
         var inner = screenRect.Deflate(new Thickness(padding));
         if (inner.Width <= 0 || inner.Height <= 0)
         {
             return;
         }
-        var fontWeight = item.TextStyle.HasFlag(FontAttributes.Bold)
+        var fontWeight = item.FontStyle.HasFlag(FontAttributes.Bold)
             ? FontWeight.Bold : FontWeight.Normal;
-        var fontStyle = item.TextStyle.HasFlag(FontAttributes.Italic)
+        var fontStyle = item.FontStyle.HasFlag(FontAttributes.Italic)
             ? FontStyle.Italic : FontStyle.Normal;
         var typeface = new Typeface(
-            item.FontFamily ?? "Helvetica",
+            item.FontName ?? "Helvetica",
             fontStyle,
             fontWeight);
         var textColor = item.TextColor ?? new PdfAnnotationColor(0, 0, 0, 255);
         var textBrush = new SolidColorBrush(Color.FromArgb(textColor.A, textColor.R, textColor.G, textColor.B));
         var fontSizeScreen = item.FontSize * scale;
-        var alignment = item.Alignment switch
+        var alignment = item.TextAlignment switch
         {
             TextAnnotationAlignment.Center => TextAlignment.Center,
             TextAnnotationAlignment.Right => TextAlignment.Right,
             TextAnnotationAlignment.Justified => TextAlignment.Justify,
             _ => TextAlignment.Left,
         };
-        var formatted = new FormattedText(item.Text, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, fontSizeScreen, textBrush)
+        var formatted = new FormattedText(item.Contents, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, fontSizeScreen, textBrush)
         {
             MaxTextWidth = inner.Width,
             MaxTextHeight = inner.Height,
@@ -516,9 +516,9 @@ internal sealed partial class AnnotationOverlay : Control
         var origin = new Point(inner.X, inner.Y + topOfLine);
         // No clip: the text may overflow the annotation bounds.
         dc.DrawText(formatted, origin);
-        if (item.TextStyle.HasFlag(FontAttributes.Underline))
+        if (item.FontStyle.HasFlag(FontAttributes.Underline))
         {
-            DrawUnderline(dc, item.Text!, typeface, fontSizeScreen, textBrush, inner, origin.Y, alignment);
+            DrawUnderline(dc, item.Contents!, typeface, fontSizeScreen, textBrush, inner, origin.Y, alignment);
         }
     }
 

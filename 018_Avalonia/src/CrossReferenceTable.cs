@@ -57,10 +57,10 @@ internal sealed class CrossReferenceTable
             }
 
             if (!isXrefStreamSection
-                && trailerOfThisSection.Get(string.Empty) is PdfInteger s0
-                && visitedOffset.Add((int)s0.Start))
+                && trailerOfThisSection.Get("XRefStm") is PdfInteger s0
+                && visitedOffset.Add((int)s0.Value))
             {
-                ParseXrefStreamSection(pdf, (int)s0.Start, offsetByObject, objectStreamRef);
+                ParseXrefStreamSection(pdf, (int)s0.Value, offsetByObject, objectStreamRef);
             }
 
             if (trailerOfThisSection.Get("Prev") is not PdfInteger prev)
@@ -68,7 +68,7 @@ internal sealed class CrossReferenceTable
                 break;
             }
 
-            offset = (int)prev.Start;
+            offset = (int)prev.Value;
         }
 
         return new CrossReferenceTable(trailer!, startXref, first, offsetByObject, objectStreamRef);
@@ -92,8 +92,8 @@ internal sealed class CrossReferenceTable
             throw new PdfException2($"Expected a cross-reference stream at offset {offset}");
         }
 
-        PdfDictionary dict = xrefStream.Start;
-        if (dict.Get("W") is not PdfArray wArray || wArray.Start.Count < 3)
+        PdfDictionary dict = xrefStream.Dict;
+        if (dict.Get("W") is not PdfArray wArray || wArray.Items.Count < 3)
         {
             throw new PdfException2("Cross-reference stream has no /W");
         }
@@ -101,23 +101,23 @@ internal sealed class CrossReferenceTable
         int[] widths = new int[3];
         for (int i = 0; i < 3; i++)
         {
-            widths[i] = wArray.Start[i] is PdfInteger widthInt
-                ? (int)widthInt.Start
+            widths[i] = wArray.Items[i] is PdfInteger widthInt
+                ? (int)widthInt.Value
                 : throw new PdfException2("Bad /W entry");
         }
 
         PdfInteger? sizeObject = dict.Get("Size") as PdfInteger;
-        int size = sizeObject != null ? (int)sizeObject.Start : 0;
+        int size = sizeObject != null ? (int)sizeObject.Value : 0;
 
         List<(int First, int Count)> subs = new();
         if (dict.Get("Index") is PdfArray idxArray)
         {
-            IReadOnlyList<PdfObject> idx = idxArray.Start;
+            IReadOnlyList<PdfObject> idx = idxArray.Items;
             for (int i = 0; i + 1 < idx.Count; i += 2)
             {
                 if (idx[i] is PdfInteger p0 && idx[i + 1] is PdfInteger p1)
                 {
-                    subs.Add(((int)p0.Start, (int)p1.Start));
+                    subs.Add(((int)p0.Value, (int)p1.Value));
                 }
             }
         }

@@ -118,7 +118,7 @@ internal sealed class InkAnnotationControl : Control {
 		using (var ctx = geometry.Open()) {
 			ctx.BeginFigure(_points[0], isFilled: false);
 			for (int i = 1; i < _points.Count; i++) {
-				ctx.LineTo(_points[i], isSmoothJoin: true);
+				ctx.LineTo(_points[i]);
 			}
 			ctx.EndFigure(isClosed: false);
 		}
@@ -156,7 +156,7 @@ internal sealed class InkAnnotationControl : Control {
 				var first = ScalePoint(path[0], scaleX, scaleY);
 				ctx.BeginFigure(first, isFilled: false);
 				for (int i = 1; i < path.Count; i++) {
-					ctx.LineTo(ScalePoint(path[i], scaleX, scaleY), isSmoothJoin: true);
+					ctx.LineTo(ScalePoint(path[i], scaleX, scaleY));
 				}
 				ctx.EndFigure(isClosed: false);
 			}

@@ -52,8 +52,8 @@ internal sealed class ObjectResolver(ReadOnlyMemory<byte> data, CrossReferenceTa
 
             byte[] raw = StreamDecoder.DecodeStream(data, stream);
             // A missing /N or /First counts as 0, which gives an empty index.
-            int n = (int) ((stream.Start.Get("N") as PdfInteger)?.Start ?? 0);
-            int first = (int) ((stream.Start.Get("First") as PdfInteger)?.Start ?? 0);
+            int n = (int) ((stream.Dict.Get("N") as PdfInteger)?.Value ?? 0);
+            int first = (int) ((stream.Dict.Get("First") as PdfInteger)?.Value ?? 0);
             // Every index entry takes at least two bytes ("num offset" pairs), so the count
             // can never exceed half the decoded length.
             if (n < 0 || n > raw.Length / 2)
@@ -111,37 +111,37 @@ internal sealed class ObjectResolver(ReadOnlyMemory<byte> data, CrossReferenceTa
                 break;
 
             case PdfBoolean boolean:
-                copy = new PdfBoolean { Start = boolean.Start };
+                copy = new PdfBoolean { Value = boolean.Value };
                 break;
 
             case PdfInteger integer:
-                copy = new PdfInteger { Start = integer.Start };
+                copy = new PdfInteger { Value = integer.Value };
                 break;
 
             case PdfReal real:
-                copy = new PdfReal { Start = real.Start };
+                copy = new PdfReal { Value = real.Value };
                 break;
 
             case PdfName name:
-                copy = new PdfName { Start = name.Start };
+                copy = new PdfName { Value = name.Value };
                 break;
 
             case PdfString text:
-                copy = new PdfString { Start = text.Start, End = text.End };
+                copy = new PdfString { Bytes = text.Bytes, IsHex = text.IsHex };
                 break;
 
             case PdfReference reference:
-                copy = new PdfReference { Start = reference.Start, End = reference.End };
+                copy = new PdfReference { Number = reference.Number, Gen = reference.Gen };
                 break;
 
             case PdfArray array:
-                copy = new PdfArray { Start = array.Start.ConvertAll(Detach) };
+                copy = new PdfArray { Items = array.Items.ConvertAll(Detach) };
                 break;
 
             case PdfDictionary dictionary:
                 copy = new PdfDictionary
                 {
-                    Start = dictionary.Start.ConvertAll(e => new KeyValuePair<string, PdfObject>(e.Key, Detach(e.Value)))
+                    Pairs = dictionary.Pairs.ConvertAll(e => new KeyValuePair<string, PdfObject>(e.Key, Detach(e.Value)))
                 };
                 break;
 

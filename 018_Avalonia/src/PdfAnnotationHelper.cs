@@ -678,7 +678,7 @@ internal static class PdfAnnotationHelper
             TrueTypeFont? font = FallbackFonts.FindFontForText(sample, bold, italic);
             // The cache is given the full sample, so the font it returns covers every character of
             // all lines that share it.
-            nint fontHandle = font == null ? IntPtr.Zero : page.Document.FontCache.GetFontHandle(page.DocumentHandle, font, sample);
+            nint fontHandle = font == null ? IntPtr.Zero : page.Document.FontCache.CreateSubsetFont(page.DocumentHandle, font, sample);
             if (fontHandle != IntPtr.Zero)
             {
                 nint textObject = NativeApi.FPDFPageObj_CreateTextObj(page.DocumentHandle, fontHandle, fontSize);
@@ -1160,13 +1160,11 @@ internal static class PdfAnnotationHelper
                     byte alpha = (byte)Math.Round(opacity * 255f);
                     if (color is { A: 255 } opaqueColor)
                     {
-                        opaqueColor.A = alpha;
-                        color = opaqueColor;
+                        color = opaqueColor with { A = alpha };
                     }
                     if (interiorColor is { A: 255 } opaqueInterior)
                     {
-                        opaqueInterior.A = alpha;
-                        interiorColor = opaqueInterior;
+                        interiorColor = opaqueInterior with { A = alpha };
                     }
                 }
 

@@ -1,10 +1,10 @@
 internal sealed class PdfDictionary : PdfObject
 {
-    public required List<KeyValuePair<string, PdfObject>> Start { get; init; }
+    public required List<KeyValuePair<string, PdfObject>> Pairs { get; init; }
 
     public PdfObject? Get(string key)
     {
-        foreach (KeyValuePair<string, PdfObject> entry in Start)
+        foreach (KeyValuePair<string, PdfObject> entry in Pairs)
         {
             if (entry.Key == key)
             {
@@ -17,7 +17,7 @@ internal sealed class PdfDictionary : PdfObject
 
     public bool HasKey(string key)
     {
-        foreach (KeyValuePair<string, PdfObject> entry in Start)
+        foreach (KeyValuePair<string, PdfObject> entry in Pairs)
         {
             if (entry.Key == key)
             {

@@ -24,7 +24,7 @@ internal static class PdfExportHelper
                 cancellationToken.ThrowIfCancellationRequested();
 
                 using var memoryStream = new MemoryStream();
-                pdfiumDocument.Save(memoryStream);
+                pdfiumDocument.SaveToStream(memoryStream);
                 return memoryStream.ToArray();
             }, cancellationToken).ConfigureAwait(false);
         }

@@ -19,6 +19,21 @@ internal sealed class PdfFileAccessor : IDisposable
 	/// Native read callback; exceptions must not escape into unmanaged code, so every failure
 	/// returns 0.
 	/// </summary>
+	/// <summary>
+	/// Opens the file for reading; PDFium pulls blocks from it through ReadBlockCallback.
+	/// </summary>
+	public unsafe PdfFileAccessor(string path)
+	{
+		fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
+		selfHandle = GCHandle.Alloc(this);
+		Document = new NativeHandleRecord
+		{
+			Size = new CULong((nuint)fileStream.Length),
+			Handle = (nint)(delegate* unmanaged[Cdecl]<nint, CULong, nint, CULong, int>)&ReadBlockCallback,
+			Context = GCHandle.ToIntPtr(selfHandle)
+		};
+	}
+
 	[UnmanagedCallersOnly(CallConvs = new Type[] { typeof(CallConvCdecl) })]
 	private static int ReadBlockCallback(nint userData, CULong position, nint destination, CULong size)
 	{

@@ -4,8 +4,8 @@ using System.Text;
 /// <summary>Base for all parsed PDF objects; Start/End delimit the object's source text.</summary>
 internal abstract class PdfObject
 {
-    public int Start { get; init; } // offset of the first byte of the object's text
-    public int End { get; init; }   // the end (exclusive) of its text
+    public int Start { get; set; } // offset of the first byte of the object's text
+    public int End { get; set; }   // the end (exclusive) of its text
 }
 
 internal sealed class PdfNull : PdfObject { public static readonly PdfNull Instance = new PdfNull(); }

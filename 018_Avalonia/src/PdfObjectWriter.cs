@@ -30,22 +30,22 @@ internal sealed class PdfObjectWriter(Stream stream, ReadOnlyMemory<byte> origin
                 _stream.Write("null"u8);
                 break;
             case PdfBoolean b:
-                _stream.Write(b.Start ? "true"u8 : "false"u8);
+                _stream.Write(b.Value ? "true"u8 : "false"u8);
                 break;
             case PdfInteger n:
-                WriteAscii(n.Start.ToString(CultureInfo.InvariantCulture));
+                WriteAscii(n.Value.ToString(CultureInfo.InvariantCulture));
                 break;
             case PdfReal real:
-                WriteReal(real.Start);
+                WriteReal(real.Value);
                 break;
             case PdfName n:
-                WriteName(n.Start);
+                WriteName(n.Value);
                 break;
             case PdfString s:
-                WriteString(s.Start);
+                WriteString(s.Bytes);
                 break;
             case PdfReference r:
-                WriteAscii(r.Start.ToString(CultureInfo.InvariantCulture) + " " + r.End.ToString(CultureInfo.InvariantCulture) + " R");
+                WriteAscii(r.Number.ToString(CultureInfo.InvariantCulture) + " " + r.Gen.ToString(CultureInfo.InvariantCulture) + " R");
                 break;
             case PdfArray array:
                 WriteArray(array);
@@ -64,7 +64,7 @@ internal sealed class PdfObjectWriter(Stream stream, ReadOnlyMemory<byte> origin
     public void WriteDictionary(PdfDictionary dict)
     {
         _stream.Write("<<"u8);
-        foreach (var (k, v) in dict.Start)
+        foreach (var (k, v) in dict.Pairs)
         {
             _stream.Write(" "u8);
             WriteName(k);
@@ -77,11 +77,11 @@ internal sealed class PdfObjectWriter(Stream stream, ReadOnlyMemory<byte> origin
     public void WriteArray(PdfArray array)
     {
         _stream.Write("["u8);
-        for (int i = 0; i < array.Start.Count; ++i)
+        for (int i = 0; i < array.Items.Count; ++i)
         {
             if (i > 0)
                 _stream.Write(" "u8);
-            WriteValue(array.Start[i], true);
+            WriteValue(array.Items[i], true);
         }
         _stream.Write("]"u8);
     }

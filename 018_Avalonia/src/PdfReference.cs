@@ -1,6 +1,6 @@
 internal sealed class PdfReference : PdfObject
 {
-    public int Start { get; init; }
+    public int Number { get; init; }
 
-    public int End { get; init; }
+    public int Gen { get; init; }
 }

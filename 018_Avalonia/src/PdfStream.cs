@@ -1,8 +1,8 @@
 internal sealed class PdfStream : PdfObject
 {
-    public required PdfDictionary Start { get; init; }
+    public required PdfDictionary Dict { get; init; }
 
-    public int End { get; init; }
+    public int ContentStart { get; init; }
 
     public int StreamEnd { get; init; }
 }

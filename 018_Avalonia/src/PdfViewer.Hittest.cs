@@ -19,7 +19,7 @@ internal static class AnnotationHitTester
 {
     public static bool HitTest(AnnotationInfo annotation, double x, double y, double tolerance)
     {
-        return annotation.Kind switch
+        return annotation.AnnotationType switch
         {
             OperationCode.Code5 => HitTestRectangle(annotation, x, y, tolerance),
             OperationCode.Code6 => HitTestEllipse(annotation, x, y, tolerance),
@@ -34,8 +34,8 @@ internal static class AnnotationHitTester
 
     static bool HasFill(AnnotationInfo annotation)
     {
-        // A fill counts when its color has non-zero alpha or when a named fill color is set.
-        return (annotation.FillColor.HasValue && annotation.FillColor.Value.A > 0) || !string.IsNullOrEmpty(annotation.FillColorName);
+        // A fill counts when its color has non-zero alpha.
+        return (annotation.InteriorColor.HasValue && annotation.InteriorColor.Value.A > 0);
     }
     static (double Cx, double Cy, double Hw, double Hh) GetCenterAndHalfSize(FloatRect rect)
     {
@@ -147,7 +147,7 @@ internal static class AnnotationHitTester
         {
             // Without explicit vertices the outline is rebuilt from the side count, defaulting to
             // 4.
-            var sides = annotation.SideCount ?? 4;
+            var sides = annotation.Sides ?? 4;
             var rect = new Rect(Math.Min(bounds.Left, bounds.Right), Math.Min(bounds.Top, bounds.Bottom), Math.Abs(bounds.Right - bounds.Left), Math.Abs(bounds.Bottom - bounds.Top));
             if (annotation.IsStar)
             {
@@ -175,17 +175,17 @@ internal static class AnnotationHitTester
 
     static bool HitTestLine(AnnotationInfo annotation, double x, double y, double tolerance)
     {
-        var paths = annotation.InkPaths;
+        var paths = annotation.InkStrokes;
         // Lines carrying ink paths are tested along those paths and the start and end points are
         // ignored.
         if (paths != null && paths.Count > 0)
         {
-            return IsNearAnyPath(x, y, annotation.InkPaths, tolerance);
+            return IsNearAnyPath(x, y, annotation.InkStrokes, tolerance);
         }
-        if (annotation.StartPoint.HasValue && annotation.EndPoint.HasValue)
+        if (annotation.LineStart.HasValue && annotation.LineEnd.HasValue)
         {
-            var start = annotation.StartPoint.Value;
-            var end = annotation.EndPoint.Value;
+            var start = annotation.LineStart.Value;
+            var end = annotation.LineEnd.Value;
             return DistanceToSegment(x, y, start.Width, start.Height, end.Width, end.Height) <= tolerance;
         }
         return false;
@@ -193,10 +193,10 @@ internal static class AnnotationHitTester
 
     static bool HitTestInk(AnnotationInfo annotation, double x, double y, double tolerance)
     {
-        var paths = annotation.InkPaths;
+        var paths = annotation.InkStrokes;
         if (paths != null && paths.Count > 0)
         {
-            return IsNearAnyPath(x, y, annotation.InkPaths, tolerance);
+            return IsNearAnyPath(x, y, annotation.InkStrokes, tolerance);
         }
         return false;
     }

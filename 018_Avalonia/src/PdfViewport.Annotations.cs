@@ -132,14 +132,14 @@ internal sealed class AnnotationCanvas : Canvas
         foreach (var annotation in _annotations)
         {
             // Only annotations of kind Code1 get a marker; all others are skipped.
-            if (annotation.Kind != OperationCode.Code1)
+            if (annotation.AnnotationType != OperationCode.Code1)
             {
                 continue;
             }
 
             var pageIndex = annotation.PageIndex;
             var annotationIndex = annotation.AnnotationIndex;
-            var color = annotation.StickyIconColor ?? NoteColors[0].Color;
+            var color = annotation.Color ?? NoteColors[0].Color;
             var content = annotation.Contents ?? string.Empty;
             var overlay = new StickyNote(pageIndex, annotationIndex, color, content);
 

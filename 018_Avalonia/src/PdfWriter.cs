@@ -123,15 +123,15 @@ internal sealed class PdfWriter
         // /Size is one more than the highest object number, taking both the old trailer and the
         // appended objects into account.
         long size = GetNextObjectNumber(xref, appendedObjects);
-        var newTrailer = new PdfDictionary { Start = new List<KeyValuePair<string, PdfObject>>() };
-        newTrailer.Start.Add(new KeyValuePair<string, PdfObject>("Size", new PdfInteger { Start = size }));
+        var newTrailer = new PdfDictionary { Pairs = new List<KeyValuePair<string, PdfObject>>() };
+        newTrailer.Pairs.Add(new KeyValuePair<string, PdfObject>("Size", new PdfInteger { Value = size }));
         CopyTrailerEntry("Root");
         CopyTrailerEntry("Info");
         CopyTrailerEntry("ID");
         CopyTrailerEntry("Encrypt");
         // /Prev points to the previous revision's cross-reference section, so objects that were
         // not rewritten stay reachable.
-        newTrailer.Start.Add(new KeyValuePair<string, PdfObject>("Prev", new PdfInteger { Start = xref.FirstXrefOffset }));
+        newTrailer.Pairs.Add(new KeyValuePair<string, PdfObject>("Prev", new PdfInteger { Value = xref.FirstXrefOffset }));
 
         output.Write("trailer\n"u8);
         // "trailer\n" is 8 bytes.
@@ -149,7 +149,7 @@ internal sealed class PdfWriter
         {
             PdfObject? value = xref.Trailer.Get(key);
             if (value != null)
-                newTrailer.Start.Add(new KeyValuePair<string, PdfObject>(key, value));
+                newTrailer.Pairs.Add(new KeyValuePair<string, PdfObject>(key, value));
         }
     }
 
@@ -176,8 +176,8 @@ internal sealed class PdfWriter
             int end = i + 1;
             while (end < sortedNumbers.Count && sortedNumbers[end] == sortedNumbers[end - 1] + 1)
                 end++;
-            indexPairs.Add(new PdfInteger { Start = start });
-            indexPairs.Add(new PdfInteger { Start = end - i });
+            indexPairs.Add(new PdfInteger { Value = start });
+            indexPairs.Add(new PdfInteger { Value = end - i });
             for (int k = i; k < end; k++)
             {
                 var (offset, generation) = entries[sortedNumbers[k]];
@@ -193,21 +193,21 @@ internal sealed class PdfWriter
             i = end;
         }
 
-        var streamDict = new PdfDictionary { Start = new List<KeyValuePair<string, PdfObject>>() };
-        streamDict.Start.Add(new KeyValuePair<string, PdfObject>("Type", new PdfName { Start = "XRef" }));
-        streamDict.Start.Add(new KeyValuePair<string, PdfObject>("Size", new PdfInteger { Start = size }));
-        streamDict.Start.Add(new KeyValuePair<string, PdfObject>("W",
-            new PdfArray { Start = [new PdfInteger { Start = 1 }, new PdfInteger { Start = 8 }, new PdfInteger { Start = 2 }] }));
-        streamDict.Start.Add(new KeyValuePair<string, PdfObject>("Index", new PdfArray { Start = indexPairs }));
+        var streamDict = new PdfDictionary { Pairs = new List<KeyValuePair<string, PdfObject>>() };
+        streamDict.Pairs.Add(new KeyValuePair<string, PdfObject>("Type", new PdfName { Value = "XRef" }));
+        streamDict.Pairs.Add(new KeyValuePair<string, PdfObject>("Size", new PdfInteger { Value = size }));
+        streamDict.Pairs.Add(new KeyValuePair<string, PdfObject>("W",
+            new PdfArray { Items = [new PdfInteger { Value = 1 }, new PdfInteger { Value = 8 }, new PdfInteger { Value = 2 }] }));
+        streamDict.Pairs.Add(new KeyValuePair<string, PdfObject>("Index", new PdfArray { Items = indexPairs }));
         foreach (string key in new[] { "Root", "Info", "ID", "Encrypt" })
         {
             PdfObject? value = xref.Trailer.Get(key);
             if (value != null)
-                streamDict.Start.Add(new KeyValuePair<string, PdfObject>(key, value));
+                streamDict.Pairs.Add(new KeyValuePair<string, PdfObject>(key, value));
         }
-        streamDict.Start.Add(new KeyValuePair<string, PdfObject>("Prev", new PdfInteger { Start = xref.FirstXrefOffset }));
+        streamDict.Pairs.Add(new KeyValuePair<string, PdfObject>("Prev", new PdfInteger { Value = xref.FirstXrefOffset }));
         // /Length is the raw, unfiltered row bytes, because no /Filter is added.
-        streamDict.Start.Add(new KeyValuePair<string, PdfObject>("Length", new PdfInteger { Start = rows.Length }));
+        streamDict.Pairs.Add(new KeyValuePair<string, PdfObject>("Length", new PdfInteger { Value = rows.Length }));
 
         output.Write(Encoding.ASCII.GetBytes($"{streamObjectNumber} 0 obj\n"));
         new PdfObjectWriter(output, original).WriteDictionary(streamDict);
@@ -228,7 +228,7 @@ internal sealed class PdfWriter
     {
         long size = 0;
         if (xref.Trailer.Get("Size") is PdfInteger existing)
-            size = existing.Start;
+            size = existing.Value;
         foreach (PendingObject pending in appendedObjects)
             if (pending.ObjectNumber + 1 > size)
                 size = pending.ObjectNumber + 1;

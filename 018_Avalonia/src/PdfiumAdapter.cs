@@ -347,7 +347,7 @@ internal sealed class PdfiumAdapter : IPdfAdapter, IDisposable, IPdfAdapterWithB
                 var clickableAnnotations = new List<AnnotationInfo>();
                 foreach (var r in allAnnotations)
                 {
-                    if (s_hiddenSubtypes.Contains(r.Subtype) || r.Url != null)
+                    if (s_hiddenSubtypes.Contains(r.AnnotationType) || pdfiumPage.GetAnnotationUri(r.AnnotationIndex) != null)
                         clickableAnnotations.Add(r);
                 }
                 var bitmap = pdfiumPage.RenderPageScaled(scale, dpiScale, clickableAnnotations);

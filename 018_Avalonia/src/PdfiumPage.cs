@@ -430,7 +430,7 @@ internal sealed class PdfiumPage : IPdfPage, IDisposable
 
     private void DrawFormFields(IntPtr bitmap, IntPtr page, int x, int y, int width, int height, int flags)
     {
-        var formHandle = _owner.AnnotationStore?.FormHandle ?? IntPtr.Zero;
+        var formHandle = _owner.FormHandler?.FormHandle ?? IntPtr.Zero;
         if (formHandle != IntPtr.Zero)
         {
             NativeApi.FPDF_FFLDraw(formHandle, bitmap, page, x, y, width, height, 0, flags);
@@ -451,7 +451,7 @@ internal sealed class PdfiumPage : IPdfPage, IDisposable
         var saved = new List<(int Index, int Flags)>(annotations.Count);
         foreach (var annotation in annotations)
         {
-            var annot = NativeApi.FPDFPage_GetAnnot(page, annotation.Index);
+            var annot = NativeApi.FPDFPage_GetAnnot(page, annotation.AnnotationIndex);
             if (annot == IntPtr.Zero)
             {
                 continue;
@@ -462,7 +462,7 @@ internal sealed class PdfiumPage : IPdfPage, IDisposable
                 var flags = NativeApi.FPDFAnnot_GetFlags(annot);
                 // 2 = hidden
                 NativeApi.FPDFAnnot_SetFlags(annot, flags | 2);
-                saved.Add((annotation.Index, flags));
+                saved.Add((annotation.AnnotationIndex, flags));
             }
             finally
             {

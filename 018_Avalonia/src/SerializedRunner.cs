@@ -11,20 +11,20 @@ internal static class SerializedRunner
     /// </summary>
     public static void RunSerialized(Action action)
     {
-        if (PdfiumAdapter.NativeGate.IsHeldByCurrentThread)
+        if (PdfiumAdapter.NativeGate.IsHeld)
         {
             action();
             return;
         }
 
-        PdfiumAdapter.NativeGate.Enter();
+        PdfiumAdapter.NativeGate.Acquire();
         try
         {
             action();
         }
         finally
         {
-            PdfiumAdapter.NativeGate.Exit();
+            PdfiumAdapter.NativeGate.Release();
         }
     }
 }

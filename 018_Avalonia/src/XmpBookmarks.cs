@@ -82,7 +82,7 @@ internal static class XmpBookmarks
 
         ObjectResolver resolver = new(original, document);
         PdfReference? rootRef = document.Trailer.Get("Root") as PdfReference ?? throw new PdfException2("Trailer has no /Root reference");
-        PdfDictionary rootDict = resolver.GetObject(rootRef.Start).Item1 is PdfDictionary d ? d : throw new PdfException2("/Root does not resolve to a dictionary");
+        PdfDictionary rootDict = resolver.GetObject(rootRef.Number).Item1 is PdfDictionary d ? d : throw new PdfException2("/Root does not resolve to a dictionary");
 
         int metadataObj;
         int metadataGen;
@@ -90,9 +90,9 @@ internal static class XmpBookmarks
         bool newStub = false;
         if (rootDict.Get("Metadata") is PdfReference metadataRef)
         {
-            metadataObj = metadataRef.Start;
-            metadataGen = metadataRef.End;
-            if (resolver.GetObject(metadataRef.Start).Item1 is PdfStream existingStream)
+            metadataObj = metadataRef.Number;
+            metadataGen = metadataRef.Gen;
+            if (resolver.GetObject(metadataRef.Number).Item1 is PdfStream existingStream)
             {
                 existingXml = ReadXmpStreamText(original, existingStream);
             }
@@ -117,11 +117,11 @@ internal static class XmpBookmarks
         byte[] xmlBytes = System.Text.Encoding.UTF8.GetBytes(xml);
         PdfDictionary metaDict = new()
         {
-            Start = new()
+            Pairs = new()
             {
-                new KeyValuePair<string, PdfObject>("Type", new PdfName { Start = "Metadata" }),
-                new KeyValuePair<string, PdfObject>("Subtype", new PdfName { Start = "XML" }),
-                new KeyValuePair<string, PdfObject>("Length", new PdfInteger { Start = xmlBytes.Length })
+                new KeyValuePair<string, PdfObject>("Type", new PdfName { Value = "Metadata" }),
+                new KeyValuePair<string, PdfObject>("Subtype", new PdfName { Value = "XML" }),
+                new KeyValuePair<string, PdfObject>("Length", new PdfInteger { Value = xmlBytes.Length })
             }
         };
 
@@ -138,20 +138,20 @@ internal static class XmpBookmarks
 
         if (newStub)
         {
-            List<KeyValuePair<string, PdfObject>> updatedCat = new(rootDict.Start);
+            List<KeyValuePair<string, PdfObject>> updatedCat = new(rootDict.Pairs);
             updatedCat.Add(new KeyValuePair<string, PdfObject>(
                 "Metadata",
                 new PdfReference
                 {
-                    Start = metadataObj,
-                    End = 0
+                    Number = metadataObj,
+                    Gen = 0
                 }));
 
             sections.Add(new PendingObject
             {
-                ObjectNumber = rootRef.Start,
-                GenerationNumber = rootRef.End,
-                Value = new PdfDictionary { Start = updatedCat }
+                ObjectNumber = rootRef.Number,
+                GenerationNumber = rootRef.Gen,
+                Value = new PdfDictionary { Pairs = updatedCat }
             });
         }
 
@@ -163,7 +163,7 @@ internal static class XmpBookmarks
         int nextGuess = 0;
         if (document.Trailer.Get("Size") is PdfInteger s)
         {
-            nextGuess = (int)s.Start;
+            nextGuess = (int)s.Value;
         }
 
         foreach (int k in document.ObjectOffsets.Keys)
@@ -232,7 +232,7 @@ internal static class XmpBookmarks
             return null;
         }
 
-        PdfDictionary? catalog = resolver.GetObject(rootRef.Start).Item1 is PdfDictionary d ? d : null;
+        PdfDictionary? catalog = resolver.GetObject(rootRef.Number).Item1 is PdfDictionary d ? d : null;
         if (catalog == null)
         {
             return null;
@@ -244,7 +244,7 @@ internal static class XmpBookmarks
             return null;
         }
 
-        PdfStream? metaStream = resolver.GetObject(metaRef.Start).Item1 as PdfStream;
+        PdfStream? metaStream = resolver.GetObject(metaRef.Number).Item1 as PdfStream;
         if (metaStream == null)
         {
             return null;
@@ -255,9 +255,9 @@ internal static class XmpBookmarks
 
     private static string? ReadXmpStreamText(ReadOnlyMemory<byte> pdf, PdfStream range)
     {
-        ReadOnlyMemory<byte> rawSpan = pdf.Slice(range.End, range.StreamEnd - range.End);
+        ReadOnlyMemory<byte> rawSpan = pdf.Slice(range.ContentStart, range.StreamEnd - range.ContentStart);
 
-        if (StreamUsesFlateDecode(range.Start))
+        if (StreamUsesFlateDecode(range.Dict))
         {
             try
             {
@@ -297,7 +297,7 @@ internal static class XmpBookmarks
         PdfObject? filter = dict.Get("Filter");
         return filter switch
         {
-            PdfName n => n.Start == "FlateDecode",
+            PdfName n => n.Value == "FlateDecode",
             PdfArray arr => ArrayContainsFlateDecode(arr),
             _ => false
         };
@@ -305,9 +305,9 @@ internal static class XmpBookmarks
 
     private static bool ArrayContainsFlateDecode(PdfArray arr)
     {
-        foreach (PdfObject item in arr.Start)
+        foreach (PdfObject item in arr.Items)
         {
-            if (item is PdfName n && n.Start == "FlateDecode")
+            if (item is PdfName n && n.Value == "FlateDecode")
             {
                 return true;
             }

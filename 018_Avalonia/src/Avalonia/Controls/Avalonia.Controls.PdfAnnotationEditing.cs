@@ -29,14 +29,14 @@ public partial class PdfViewer : TemplatedControl
 			document2 = document;
 			// The previous document is released only under the native gate, so its disposal cannot
 			// overlap other native calls.
-			PdfiumAdapter.NativeGate.Enter();
+			PdfiumAdapter.NativeGate.Acquire();
 			try
 			{
 				previous?.Dispose();
 			}
 			finally
 			{
-				PdfiumAdapter.NativeGate.Exit();
+				PdfiumAdapter.NativeGate.Release();
 			}
 		}
 	}

@@ -17,7 +17,7 @@ namespace Avalonia.Controls
         {
             if (IsUndoSuspended)
                 return;
-            var _fh2 = (document2 as PdfDocumentAdapter)?.FormStore;
+            var _fh2 = (document2 as PdfDocumentAdapter)?.FormHandler;
             if (_fh2 == null)
                 return;
             var _fidx = _fh2.GetFieldIndexAt(page.PageHandle, pdfX, pdfY);
@@ -51,7 +51,7 @@ namespace Avalonia.Controls
             activeAnnotationGroup = null;
             if (_pend == null || IsUndoSuspended)
                 return;
-            var _fh3 = (document2 as PdfDocumentAdapter)?.FormStore;
+            var _fh3 = (document2 as PdfDocumentAdapter)?.FormHandler;
             if (_fh3 == null)
                 return;
             var _page = FindPageByIndex(_pend.PageIndex)?.Page;

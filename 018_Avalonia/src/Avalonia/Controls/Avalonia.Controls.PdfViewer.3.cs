@@ -121,9 +121,9 @@ private async Task PasteAnnotationAsync()
                 // rebuilt from the copied source with the new page and index.
                 AnnotationAdded?.Invoke(this, new PdfAnnotationEventArgs(created ?? new global::AnnotationInfo(
                     pageIndex, annotationIndex,
-                    source.Kind, source.Bounds, source.Color, source.Contents, source.Quads, source.InkPoints,
+                    source.AnnotationType, source.Bounds, source.Color, source.Contents, source.Paths, source.InkStrokes,
                     null, null,
-                    source.StrokeColor, source.FillColor,
+                    source.Color, source.InteriorColor,
                     null, null, false, null, 0d, null, 0d, 0.5, false, null, 0f,
                     FontAttributes.None, TextAnnotationAlignment.Left, null, null, null,
                     PdfStampStyle.Classic, null, null, true)));

@@ -62,15 +62,15 @@ public partial class PdfViewer : TemplatedControl
 
     private int CreateAnnotation(PdfiumPage page, int pageIndex, AnnotationInfo annotation, float offsetX, float offsetY)
     {
-        PdfAnnotationColor? strokeColor = annotation.StrokeColor;
-        PdfAnnotationColor? fillColor = annotation.FillColor;
+        PdfAnnotationColor? strokeColor = annotation.Color;
+        PdfAnnotationColor? fillColor = annotation.InteriorColor;
         // A missing stroke width becomes 2, and that value also sets the inset applied to the
         // shape box below.
-        float strokeWidth = annotation.StrokeWidth.GetValueOrDefault(2f);
+        float strokeWidth = annotation.BorderWidth.GetValueOrDefault(2f);
 
         // Only Code15 annotations carry strokes worth checking for a line shape; for every other
         // kind this stays null and the line branch is skipped.
-        IReadOnlyList<IReadOnlyList<FloatExtent>>? strokes = annotation.Kind == OperationCode.Code15 ? annotation.Strokes : null;
+        IReadOnlyList<IReadOnlyList<FloatExtent>>? strokes = annotation.AnnotationType == OperationCode.Code15 ? annotation.InkStrokes : null;
         // A first stroke of exactly two points is treated as a straight line and three points as a
         // curved line whose middle point is the control point; a stroke of any other length falls
         // through to the switch below.
@@ -86,15 +86,15 @@ public partial class PdfViewer : TemplatedControl
             return page.AddLineAnnotation(start, end, strokeColor, strokeWidth, annotation.HasArrowHead, control, 0d);
         }
 
-        string? stampName = annotation.StampName;
+        string? stampName = annotation.StampLabel;
         if (stampName != null)
         {
             return PdfAnnotationHelper.CreateStampAnnotation(
                 page,
-                OffsetRect(annotation.Rect, offsetX, offsetY),
+                OffsetRect(annotation.Bounds, offsetX, offsetY),
                 0d,
                 0d,
-                annotation.Text ?? stampName,
+                annotation.Contents ?? stampName,
                 stampName,
                 strokeColor ?? DefaultStampColorFor(stampName),
                 annotation.Rotation,
@@ -104,8 +104,8 @@ public partial class PdfViewer : TemplatedControl
 
         // The box is inset by the stroke width before drawing rectangles, ellipses and paths, so
         // the stroke stays inside the original bounds rather than growing the shape on each copy.
-        FloatRect box = InsetRect(OffsetRect(annotation.Rect, offsetX, offsetY), strokeWidth);
-        switch (annotation.Kind)
+        FloatRect box = InsetRect(OffsetRect(annotation.Bounds, offsetX, offsetY), strokeWidth);
+        switch (annotation.AnnotationType)
         {
             case OperationCode.Code5:
                 return page.AddRectangleAnnotation(box, strokeColor, fillColor, strokeWidth, annotation.CornerRadius, annotation.Rotation);
@@ -115,20 +115,20 @@ public partial class PdfViewer : TemplatedControl
             {
                 // Stars default to 5 points and plain polygons to 3 sides when no point count is
                 // stored.
-                int sides = annotation.IsStar ? annotation.PointCount.GetValueOrDefault(5) : annotation.PointCount.GetValueOrDefault(3);
-                return page.AddPathAnnotation(box, strokeColor, fillColor, strokeWidth, sides, annotation.CornerRadius, annotation.IsStar, annotation.PointCount.GetValueOrDefault(5), annotation.StarInnerRatio, annotation.Rotation);
+                int sides = annotation.IsStar ? annotation.Sides.GetValueOrDefault(5) : annotation.Sides.GetValueOrDefault(3);
+                return page.AddPathAnnotation(box, strokeColor, fillColor, strokeWidth, sides, annotation.CornerRadius, annotation.IsStar, annotation.Sides.GetValueOrDefault(5), annotation.InnerRatio, annotation.Rotation);
             }
             case OperationCode.Code3:
             {
                 // Free text uses the plain offset rectangle without the stroke inset, so the text
                 // area keeps its original size.
-                FloatRect textRect = OffsetRect(annotation.Rect, offsetX, offsetY);
-                int index = PdfAnnotationHelper.CreateFreeTextAnnotation(page.PageHandle, pageIndex, textRect, annotation.Text, annotation.FontName, annotation.FontSize, annotation.FontAttributes, annotation.TextColor, strokeColor, fillColor, strokeWidth, annotation.TextAlignment, annotation.Rotation);
+                FloatRect textRect = OffsetRect(annotation.Bounds, offsetX, offsetY);
+                int index = PdfAnnotationHelper.CreateFreeTextAnnotation(page.PageHandle, pageIndex, textRect, annotation.Contents, annotation.FontName, annotation.FontSize, annotation.FontStyle, annotation.TextColor, strokeColor, fillColor, strokeWidth, annotation.TextAlignment, annotation.Rotation);
                 // A negative index means creation failed, so the wrapped text layer is only added
                 // for an annotation that exists.
                 if (index >= 0)
                 {
-                    this.AddWrappedTextAnnotation(page, index, textRect, annotation.Text, annotation.FontName, annotation.FontSize, annotation.FontAttributes, annotation.TextAlignment, annotation.TextColor, strokeColor, fillColor, strokeWidth);
+                    this.AddWrappedTextAnnotation(page, index, textRect, annotation.Contents, annotation.FontName, annotation.FontSize, annotation.FontStyle, annotation.TextAlignment, annotation.TextColor, strokeColor, fillColor, strokeWidth);
                 }
 
                 return index;
@@ -137,13 +137,13 @@ public partial class PdfViewer : TemplatedControl
             {
                 // An ink annotation with no stored strokes cannot be rebuilt and is reported as
                 // failed with -1, the same as an unknown kind.
-                if (annotation.Strokes == null)
+                if (annotation.InkStrokes == null)
                 {
                     return -1;
                 }
 
-                IReadOnlyList<IReadOnlyList<FloatExtent>> offsetStrokes = OffsetPages(annotation.Strokes, offsetX, offsetY);
-                FloatRect bounds = OffsetRect(annotation.Rect, offsetX, offsetY);
+                IReadOnlyList<IReadOnlyList<FloatExtent>> offsetStrokes = OffsetPages(annotation.InkStrokes, offsetX, offsetY);
+                FloatRect bounds = OffsetRect(annotation.Bounds, offsetX, offsetY);
                 // Ink without a stroke color is drawn in opaque black: 0, 0, 0 with alpha 255.
                 return page.AddInkAnnotation(offsetStrokes, strokeColor ?? new PdfAnnotationColor(0, 0, 0, 255), strokeWidth, false, annotation.Rotation, bounds);
             }

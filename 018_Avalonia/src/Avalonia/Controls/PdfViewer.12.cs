@@ -72,9 +72,9 @@ public partial class PdfViewer
     {
         IReadOnlyList<IReadOnlyList<FloatExtent>>? pointLists = null;
         var usePoints = false;
-        if (annotation.Kind == OperationCode.Code15)
+        if (annotation.AnnotationType == OperationCode.Code15)
         {
-            pointLists = annotation.PointLists;
+            pointLists = annotation.InkStrokes;
             usePoints = pointLists != null && pointLists.Count >= 1;
         }
 

@@ -55,7 +55,7 @@ public partial class PdfViewer : TemplatedControl
 
             // The store exists only when the document is a PdfDocumentAdapter; otherwise there is
             // no form focus to leave.
-            var store = (document2 as PdfDocumentAdapter)?.Store;
+            var store = (document2 as PdfDocumentAdapter)?.FormHandler;
             if (store != null)
             {
                 LeaveFormFocus(store);
@@ -88,7 +88,7 @@ public partial class PdfViewer : TemplatedControl
             var page = currentPage2;
             if (page != null && !page.IsDisposed)
             {
-                var store = (document2 as PdfDocumentAdapter)?.Store;
+                var store = (document2 as PdfDocumentAdapter)?.FormHandler;
                 if (store != null)
                 {
                     if (e.Key == Key.Escape)

@@ -155,7 +155,7 @@ public partial class PdfViewer : TemplatedControl
         foreach (var annotation in annotations)
         {
             // A canvas is only built when at least one annotation is a note; other pages get null.
-            if (annotation.Kind == OperationCode.Code1)
+            if (annotation.AnnotationType == OperationCode.Code1)
             {
                 hasNotes = true;
                 break;

@@ -250,7 +250,7 @@ public partial class PdfViewer : TemplatedControl
             var (pdfX, pdfY) = selectionPage.Page.DeviceToPagePoint(selectionControlPoint.X, selectionControlPoint.Y, selectionPage.Scale);
             // Form fields are considered only when form editing is allowed and the document is a
             // PdfDocumentAdapter.
-            var formStore = CanEditForms ? (document2 as PdfDocumentAdapter)?.FormStore : null;
+            var formStore = CanEditForms ? (document2 as PdfDocumentAdapter)?.FormHandler : null;
             if (formStore is not null)
             {
                 var fieldIndex = formStore.HitTestFormField(selectionPage.Page.PageHandle, pdfX, pdfY);

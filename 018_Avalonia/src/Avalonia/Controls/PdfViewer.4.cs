@@ -190,7 +190,7 @@ public partial class PdfViewer : TemplatedControl
             var page = pageCanvas.Page;
             // The native gate is held for the whole enumeration and hit test, and the finally
             // releases it even when ShowEditingAnnotation throws or the loop returns early.
-            PdfiumAdapter.NativeGate.Enter();
+            PdfiumAdapter.NativeGate.Acquire();
             try
             {
                 var annotations = page.GetAnnotations();
@@ -199,7 +199,7 @@ public partial class PdfViewer : TemplatedControl
                 for (var i = annotations.Count - 1; i >= 0; i--)
                 {
                     var annotation = annotations[i];
-                    if (!hitTestableKinds.Contains(annotation.Kind))
+                    if (!hitTestableKinds.Contains(annotation.AnnotationType))
                     {
                         continue;
                     }
@@ -222,7 +222,7 @@ public partial class PdfViewer : TemplatedControl
             }
             finally
             {
-                PdfiumAdapter.NativeGate.Exit();
+                PdfiumAdapter.NativeGate.Release();
             }
         }
         catch (Exception ex)
@@ -246,7 +246,7 @@ public partial class PdfViewer : TemplatedControl
 
         // TryEnter(0) never waits. When another operation holds the native gate, this check
         // reports no annotation instead of blocking the UI thread.
-        if (!PdfiumAdapter.NativeGate.TryEnter(0))
+        if (!PdfiumAdapter.NativeGate.TryAcquire(0))
         {
             return false;
         }
@@ -257,7 +257,7 @@ public partial class PdfViewer : TemplatedControl
             for (var i = annotations.Count - 1; i >= 0; i--)
             {
                 var annotation = annotations[i];
-                if (!hitTestableKinds.Contains(annotation.Kind))
+                if (!hitTestableKinds.Contains(annotation.AnnotationType))
                 {
                     continue;
                 }
@@ -275,7 +275,7 @@ public partial class PdfViewer : TemplatedControl
         }
         finally
         {
-            PdfiumAdapter.NativeGate.Exit();
+            PdfiumAdapter.NativeGate.Release();
         }
 
         return false;
@@ -302,30 +302,30 @@ public partial class PdfViewer : TemplatedControl
         }
 
         CurrentPageIndex = annotation.PageIndex;
-        activeAnnotationIndex = annotation.Index;
-        annotationMode = annotation.Kind;
+        activeAnnotationIndex = annotation.AnnotationIndex;
+        annotationMode = annotation.AnnotationType;
         currentPage = pageCanvas;
-        strokeColor2 = annotation.StrokeColor;
-        fillColor3 = annotation.FillColor;
+        strokeColor2 = annotation.Color;
+        fillColor3 = annotation.InteriorColor;
         // When no border width is stored, Code3 annotations fall back to the toolbar's text stroke
         // width and every other kind falls back to 2.
-        strokeWidth = annotation.BorderWidth ?? (annotation.Kind == OperationCode.Code3 ? TextAnnotationStrokeWidth : 2f);
-        pathPoints = annotation.InkPaths;
-        annotationRect = annotation.Rect;
-        annotationText = annotation.Text;
+        strokeWidth = annotation.BorderWidth ?? (annotation.AnnotationType == OperationCode.Code3 ? TextAnnotationStrokeWidth : 2f);
+        pathPoints = annotation.InkStrokes;
+        annotationRect = annotation.Bounds;
+        annotationText = annotation.Contents;
         allowsEdit = annotation.AllowsEdit;
-        blockingMessage = annotation.StampText;
+        blockingMessage = annotation.StampLabel;
         stampStyle = annotation.StampStyle;
-        stampDate = annotation.StampDate;
-        editorFontFamily = annotation.FontFamily;
+        stampDate = annotation.StampDetail;
+        editorFontFamily = annotation.FontName;
         fontSizeOverride = annotation.FontSize;
-        fontAttributesOverride = annotation.FontAttributes;
-        textAlignment = annotation.TextAlign;
+        fontAttributesOverride = annotation.FontStyle;
+        textAlignment = annotation.TextAlignment;
         textColor = annotation.TextColor;
 
         // Only Code15 annotations are edited as a line, and only when their first path has 2
         // points (straight) or 3 points (the middle one is the curve's control point).
-        var linePaths = annotation.Kind == OperationCode.Code15 ? annotation.InkPaths : null;
+        var linePaths = annotation.AnnotationType == OperationCode.Code15 ? annotation.InkStrokes : null;
         isEditorBusy = linePaths != null
             && linePaths.Count >= 1
             && linePaths[0].Count is 2 or 3;
@@ -338,12 +338,12 @@ public partial class PdfViewer : TemplatedControl
         {
             // Star annotations default to 5 points and Code7 annotations to 3, which matches the
             // values ResetAnnotationState restores.
-            defaultPenWidth = annotation.PointCount ?? 5;
+            defaultPenWidth = annotation.Sides ?? 5;
             dashFraction = annotation.InnerRatio;
         }
-        else if (annotation.Kind == OperationCode.Code7)
+        else if (annotation.AnnotationType == OperationCode.Code7)
         {
-            highlightThickness = annotation.PointCount ?? 3;
+            highlightThickness = annotation.Sides ?? 3;
         }
 
         // Sync the annotation's values into the toolbar preview properties
@@ -373,7 +373,7 @@ public partial class PdfViewer : TemplatedControl
         // Lines and arrows get endpoint handles instead of a resize frame.
         if (isEditorBusy)
         {
-            var paths = annotation.InkPaths;
+            var paths = annotation.InkStrokes;
             if (paths != null && paths.Count >= 1)
             {
                 var path = paths[0];
@@ -412,8 +412,8 @@ public partial class PdfViewer : TemplatedControl
         // The rectangle's Left/Bottom and Right/Top corners are converted because page space and
         // device space have opposite Y directions. Min and Abs then normalise the result, so the
         // frame stays valid whichever way the page maps.
-        var (topLeftX, topLeftY) = pageCanvas.Page.PageToDevicePoint(annotation.Rect.Left, annotation.Rect.Bottom, pageCanvas.Scale);
-        var (bottomRightX, bottomRightY) = pageCanvas.Page.PageToDevicePoint(annotation.Rect.Right, annotation.Rect.Top, pageCanvas.Scale);
+        var (topLeftX, topLeftY) = pageCanvas.Page.PageToDevicePoint(annotation.Bounds.Left, annotation.Bounds.Bottom, pageCanvas.Scale);
+        var (bottomRightX, bottomRightY) = pageCanvas.Page.PageToDevicePoint(annotation.Bounds.Right, annotation.Bounds.Top, pageCanvas.Scale);
         var frameBounds = new Rect(
             Math.Min(topLeftX, bottomRightX),
             Math.Min(topLeftY, bottomRightY),
@@ -424,15 +424,15 @@ public partial class PdfViewer : TemplatedControl
         {
             ShapeBounds = frameBounds,
             Rotation = annotation.Rotation,
-            Shape = GetShapeTypeForKind(annotation.Kind),
+            Shape = GetShapeTypeForKind(annotation.AnnotationType),
             PointCount = isTextSelecting ? defaultPenWidth : highlightThickness,
             InnerRatio = dashFraction,
             CornerRadiusRatio = cornerRadius,
-            SideHandlesOnly = annotation.Kind == OperationCode.Code3,
-            SnapToAspectRatio = annotation.StampText != null,
+            SideHandlesOnly = annotation.AnnotationType == OperationCode.Code3,
+            SnapToAspectRatio = annotation.StampLabel != null,
             HideRotateHandle = !annotation.AllowsEdit
-                && annotation.Kind is OperationCode.Code5 or OperationCode.Code6 or OperationCode.Code7,
-            IsLocked = !UsesFillColor(annotation.Kind)
+                && annotation.AnnotationType is OperationCode.Code5 or OperationCode.Code6 or OperationCode.Code7,
+            IsLocked = !UsesFillColor(annotation.AnnotationType)
         };
         // The annotation's rotation is stored here as the baseline for the frame's later rotation
         // changes.

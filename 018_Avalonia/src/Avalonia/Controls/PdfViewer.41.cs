@@ -23,7 +23,7 @@ public partial class PdfViewer
     {
         // Returns quietly when there is no adapter, no annotation store, or the index is outside
         // 0..PageCount-1, so a stale index never reaches the native page.
-        if (!(this.document2 is global::PdfDocumentAdapter adapter) || adapter.z is not global::AnnotationStore store || pageIndex < 0 || pageIndex >= adapter.PageCount) return;
+        if (!(this.document2 is global::PdfDocumentAdapter adapter) || adapter.FormHandler is not global::AnnotationStore store || pageIndex < 0 || pageIndex >= adapter.PageCount) return;
 
         activeAnnotationGroup = null; // Clear any previous selection
         if (IsFormFocused) LeaveFormFocus(store);

@@ -91,7 +91,7 @@ public partial class PdfViewer : TemplatedControl
                     return;
                 }
 
-                annotationKind = info.Kind;
+                annotationKind = info.AnnotationType;
                 (float originX, float originY) = GetPageDimensions(info);
                 // New position is relative to the annotation's own origin. For example, a drop at
                 // page point (200, 300) with origin (20, 30) gives (180, 270).

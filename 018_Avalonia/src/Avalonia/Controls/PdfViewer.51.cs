@@ -15,7 +15,7 @@ namespace Avalonia.Controls
             IsDirty = false;
             UpdateAnnotationPermissions();
             ClearSelectionIfNotPreserved();
-            (document as PdfDocumentAdapter)?.h();
+            (document as PdfDocumentAdapter)?.RunOpenActions();
             PageCount = document.PageCount;
             ResetToFirstPage();
             ApplyZoomMode2();

@@ -147,7 +147,7 @@ public partial class PdfViewer
             var formPage = currentPage2;
             if (formPage is not null && !formPage.IsDisposed)
             {
-                var store = (document2 as PdfDocumentAdapter)?.Annotations;
+                var store = (document2 as PdfDocumentAdapter)?.FormHandler;
                 if (store is not null)
                 {
                     try
@@ -241,7 +241,7 @@ public partial class PdfViewer
             }
             else
             {
-                var store = (document2 as PdfDocumentAdapter)?.Annotations;
+                var store = (document2 as PdfDocumentAdapter)?.FormHandler;
                 // -1 stands for "no store" as well as "nothing under the pointer"; only
                 // non-negative kinds forward the move to the store.
                 var cursorKind = store?.GetCursorKind(pageView.Page.PageHandle, pdfX, pdfY) ?? -1;

@@ -142,7 +142,7 @@ public partial class PdfViewer
         var pg = pageView.Page;
         if (pg == null) { ClearLinkHighlight(); return false; }
 
-        if (!PdfiumAdapter.NativeGate.TryEnter(0)) return false;
+        if (!PdfiumAdapter.NativeGate.TryAcquire(0)) return false;
 
         int pageIndex;
         FloatRect? hitRect;
@@ -152,7 +152,7 @@ public partial class PdfViewer
             hitRect = FindLinkBounds(pg, x, y);
         }
         catch (ObjectDisposedException) { return false; }
-        finally { PdfiumAdapter.NativeGate.Exit(); }
+        finally { PdfiumAdapter.NativeGate.Release(); }
         if (hitRect == null) { ClearLinkHighlight(); return false; }
 
         // Re-hovering the same link on the same page keeps the existing highlight instead of
@@ -203,7 +203,7 @@ public partial class PdfViewer
         if (pg == null)
             return null;
 
-        PdfiumAdapter.NativeGate.Enter();
+        PdfiumAdapter.NativeGate.Acquire();
         try
         {
             var annotations = pg.GetAnnotations();
@@ -211,12 +211,12 @@ public partial class PdfViewer
             for (int i = annotations.Count - 1; i >= 0; i--)
             {
                 var annot = annotations[i];
-                if (annot.Kind != OperationCode.Code2 || !ContainsPoint(annot.Bounds, x, y))
+                if (annot.AnnotationType != OperationCode.Code2 || !ContainsPoint(annot.Bounds, x, y))
                     continue;
 
-                var destination = pg.GetAnnotationDestination(annot.Index);
+                var destination = pg.GetAnnotationDestination(annot.AnnotationIndex);
                 var uri = destination is PdfLinkDestination.UriDestination uriDestination ? uriDestination.Uri : string.Empty;
-                return (annot.Index, annot.Bounds, uri, destination);
+                return (annot.AnnotationIndex, annot.Bounds, uri, destination);
             }
 
             return null;
@@ -227,7 +227,7 @@ public partial class PdfViewer
         }
         finally
         {
-            PdfiumAdapter.NativeGate.Exit();
+            PdfiumAdapter.NativeGate.Release();
         }
     }
 
@@ -237,14 +237,14 @@ public partial class PdfViewer
         for (int i = annotations.Count - 1; i >= 0; i--)
         {
             var annot = annotations[i];
-            if (annot.Kind != OperationCode.Code2)
+            if (annot.AnnotationType != OperationCode.Code2)
                 continue;
 
             if (ContainsPoint(annot.Bounds, x, y))
             {
                 // If the topmost link under the point has a disallowed destination, null is
                 // returned rather than checking links beneath it.
-                if (!IsLinkDestinationAllowed(pg.GetAnnotationDestination(annot.Index)))
+                if (!IsLinkDestinationAllowed(pg.GetAnnotationDestination(annot.AnnotationIndex)))
                     return null;
                 return annot.Bounds;
             }

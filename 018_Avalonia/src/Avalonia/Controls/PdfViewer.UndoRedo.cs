@@ -17,30 +17,30 @@ public partial class PdfViewer
     {
         int index;
         AnnotationInfo model = memento.Model;
-        if (TransientKinds.Contains(model.Kind))
+        if (TransientKinds.Contains(model.AnnotationType))
         {
-            var quads = model.QuadPoints;
+            var quads = model.Paths;
             // Markup kinds need at least one quad to place. With none, nothing is added and -1 is
             // returned, so callers comparing with zero treat this as a failure.
             if (quads == null || quads.Count <= 0)
             {
                 return -1;
             }
-            index = page.AddMarkupAnnotation(model.Kind, quads, model.Color ?? GetColorForKind(model.Kind));
+            index = page.AddMarkupAnnotation(model.AnnotationType, quads, model.Color ?? GetColorForKind(model.AnnotationType));
         }
-        else if (model.Kind == OperationCode.Code1)
+        else if (model.AnnotationType == OperationCode.Code1)
         {
-            index = page.AddTextAnnotation(model.Rect, model.Contents ?? string.Empty, model.Color);
+            index = page.AddTextAnnotation(model.Bounds, model.Contents ?? string.Empty, model.Color);
         }
-        else if (model.Kind == OperationCode.Code2)
+        else if (model.AnnotationType == OperationCode.Code2)
         {
-            index = page.AddStickyNoteAnnotation(model.Rect, memento.Uri ?? string.Empty);
+            index = page.AddStickyNoteAnnotation(model.Bounds, memento.Uri ?? string.Empty);
         }
-        else if (model.Kind == OperationCode.Code13 && model.StampText is { } stampText)
+        else if (model.AnnotationType == OperationCode.Code13 && model.StampLabel is { } stampText)
         {
             index = PdfAnnotationHelper.CreateStampAnnotation(
                 page,
-                model.Rect,
+                model.Bounds,
                 0d,
                 0d,
                 model.Contents ?? stampText,
@@ -70,11 +70,11 @@ public partial class PdfViewer
         var result = new List<AnnotationMemento>();
         foreach (AnnotationInfo info in page.LoadAnnotations())
         {
-            if (info.Kind == kind && info.QuadPoints is { Count: > 0 })
+            if (info.AnnotationType == kind && info.Paths is { Count: > 0 })
             {
                 // The id is fetched or assigned here, so every collected memento carries a name
                 // that a later restore can reuse.
-                string name = GetOrCreateAnnotationId(page, info.Index);
+                string name = GetOrCreateAnnotationId(page, info.AnnotationIndex);
                 result.Add(new AnnotationMemento(pageIndex, name, info, null));
             }
         }
@@ -314,7 +314,7 @@ public partial class PdfViewer
     {
         // While a form field has focus, leaving the focus takes the place of committing the
         // pending edit, and the method returns early.
-        if (IsFormFocused && (document2 as PdfDocumentAdapter)?.AnnotationStore is { } store)
+        if (IsFormFocused && (document2 as PdfDocumentAdapter)?.FormHandler is { } store)
         {
             LeaveFormFocus(store);
             return;
@@ -379,7 +379,7 @@ public partial class PdfViewer
     internal void UpdateHoverAnnotation(PdfiumPage page)
     {
         // Hover tracking is skipped during replay and when the document has no annotation store.
-        if (IsUndoSuspended || (document2 as PdfDocumentAdapter)?.AnnotationStore is not { } store)
+        if (IsUndoSuspended || (document2 as PdfDocumentAdapter)?.FormHandler is not { } store)
         {
             return;
         }

@@ -160,7 +160,6 @@ namespace Avalonia.Controls
     public partial class PdfViewer : TemplatedControl
     {
         private bool isBusy;
-        private static readonly TimeSpan ScrollStepInterval;
         private DispatcherTimer? renderTimer;
         private bool isScrollPending;
         private bool isAnnotationDrawing;
@@ -270,48 +269,14 @@ namespace Avalonia.Controls
         // Being a const, this value is compiled into every call site that uses it, so a change
         // takes effect only where code is rebuilt.
         internal const double DefaultOverlayInset = 5.0;
-        // The reference is readonly but the set itself can still be changed, and because it is
-        // static every PdfViewer instance shares the same contents.
-        private static readonly HashSet<OperationCode> hitTestableKinds;
-        public static readonly StyledProperty<bool> IsHighlightToolVisibleProperty;
-        public static readonly StyledProperty<bool> IsUnderlineToolVisibleProperty;
-        public static readonly StyledProperty<bool> IsSquigglyToolVisibleProperty;
-        public static readonly StyledProperty<bool> IsStrikethroughToolVisibleProperty;
-        public static readonly StyledProperty<bool> IsDrawToolVisibleProperty;
-        public static readonly StyledProperty<bool> IsTextToolVisibleProperty;
-        public static readonly StyledProperty<bool> IsShapeToolVisibleProperty;
-        public static readonly StyledProperty<bool> IsNoteToolVisibleProperty;
-        public static readonly StyledProperty<bool> IsLinkToolVisibleProperty;
-        public static readonly StyledProperty<bool> IsRedactToolVisibleProperty;
-        public static readonly StyledProperty<object> DocumentSourceProperty;
-        public static readonly StyledProperty<PdfZoomMode> ZoomModeProperty;
-        public static readonly StyledProperty<double> MinZoomProperty;
-        public static readonly StyledProperty<double> MaxZoomProperty;
         // A public const is copied into consuming assemblies when they compile, so those
         // assemblies keep the old value until they are rebuilt.
         public const double MaxZoomLimit = 100.0;
-        public static readonly StyledProperty<double> ZoomStepProperty;
-        public static readonly StyledProperty<bool> IsReadOnlyProperty;
-        public static readonly StyledProperty<bool> AllowTextSelectionProperty;
-        public static readonly StyledProperty<bool> AllowAnnotationEditingProperty;
-        public static readonly StyledProperty<bool> AllowFormEditingProperty;
-        public static readonly StyledProperty<bool> AllowDocumentSavingProperty;
-        public static readonly StyledProperty<bool> EnableKeyboardShortcutsProperty;
-        public static readonly StyledProperty<bool> IsArrowKeyNudgeEnabledProperty;
-        public static readonly StyledProperty<PdfShapeSubtypeMode> ShapeSubtypeModeProperty;
-        public static readonly StyledProperty<bool> RedactionRemovesHiddenInformationProperty;
-        public static readonly StyledProperty<bool> RespectDocumentPermissionsProperty;
-        // A DirectProperty has no storage of its own; isDirtyState on the next line holds the
-        // value.
-        public static readonly DirectProperty<PdfViewer, bool> IsDirtyProperty;
         // This is the storage behind IsDirtyProperty. Writing it directly does not raise a change
         // notification for the property.
         private bool isDirtyState;
-        public static readonly DirectProperty<PdfViewer, bool> CanEditAnnotationsProperty;
-        public static readonly StyledProperty<IPrintService> PrintServiceProperty;
         private IPrintService? printService;
         private bool isPrintAvailable;
-        public static readonly StyledProperty<IShareService> ShareServiceProperty;
         private IShareService? shareService;
         private bool isShareAvailable;
         // This is static, so one file type instance is shared by every viewer.
@@ -319,13 +284,6 @@ namespace Avalonia.Controls
         private bool isFileDialogOpen;
         private bool isSavePending;
         private int selectedSearchIndex;
-        public static readonly DirectProperty<PdfViewer, bool> HasSelectionProperty;
-        public static readonly DirectProperty<PdfViewer, int> SearchResultCountProperty;
-        public static readonly DirectProperty<PdfViewer, int> CurrentSearchResultIndexProperty;
-        public static readonly StyledProperty<bool> ShowBookmarkIndicatorsProperty;
-        // This is a static mutable set, so a change made through any instance is seen by all
-        // viewers.
-        private static readonly HashSet<OperationCode> PermanentKinds;
         private AnnotationInfo? copiedAnnotation;
         private RelayCommand? printAction;
         private RelayCommand? pageNavigator;
@@ -355,19 +313,6 @@ namespace Avalonia.Controls
         private int flyoutSerial;
         private bool isFlyoutHiding;
         private const int defaultItemLimit = 100;
-        // This is static readonly, so it is set once per process and shared by all instances.
-        private static readonly Thickness defaultPageMargin;
-        private static readonly Geometry highlightIcon;
-        private static readonly Geometry textFormatIcon;
-        private static readonly Geometry deleteIcon;
-        private static readonly Geometry strikethroughIcon;
-        private static readonly Geometry drawIcon;
-        private static readonly Geometry textIcon;
-        private static readonly Geometry shapeIcon;
-        private static readonly Geometry noteIcon;
-        private static readonly Geometry linkIcon;
-        private static readonly Geometry copyIcon;
-        private static readonly Geometry PasteIcon;
         private const double DefaultSidebarInset = 30.0;
         private Vector dragOffset;
         private SelectionHighlightCanvas? dragOverlay;
@@ -382,64 +327,12 @@ namespace Avalonia.Controls
         // This is a separate constant from collapseThreshold, even though both are 500. Changing
         // one does not change the other.
         private const double resizeThreshold = 500.0;
-        // The array reference is readonly but its elements can still be written, and because it is
-        // static every instance shares the same array.
-        private static readonly double[] ZoomSteps;
-        // This is a static shared array, so writing an element affects every viewer.
-        private static readonly double[] zoomPresetValues;
-        public static readonly StyledProperty<string> SourceProperty;
-        public static readonly StyledProperty<string> PasswordProperty;
-        public static readonly DirectProperty<PdfViewer, int> PageCountProperty;
-        public static readonly StyledProperty<int> CurrentPageProperty;
-        public static readonly StyledProperty<double> ZoomLevelProperty;
-        public static readonly DirectProperty<PdfViewer, bool> IsLoadingProperty;
-        public static readonly StyledProperty<SidebarMode> SidebarModeProperty;
-        public static readonly DirectProperty<PdfViewer, bool> IsSidebarOpenProperty;
-        public static readonly StyledProperty<double> SidebarWidthProperty;
-        public static readonly StyledProperty<bool> IsToolbarVisibleProperty;
-        public static readonly StyledProperty<bool> IsSidebarVisibleProperty;
-        // This is a static readonly field, so its value is fixed for the life of the process and
-        // applies to all instances.
-        private static readonly bool ForceMobileLayout;
-        public static readonly StyledProperty<bool> IsMobileLayoutProperty;
-        public static readonly StyledProperty<PdfToolbarLayoutMode> ToolbarLayoutModeProperty;
-        public static readonly DirectProperty<PdfViewer, bool> HasOutlineProperty;
-        public static readonly DirectProperty<PdfViewer, bool> HasBookmarksProperty;
-        public static readonly DirectProperty<PdfViewer, bool> HasDocumentProperty;
-        public static readonly DirectProperty<PdfViewer, string> ErrorMessageProperty;
-        public static readonly StyledProperty<string> SearchQueryProperty;
-        public static readonly DirectProperty<PdfViewer, IReadOnlyList<PdfSearchResult>> SearchResultsProperty;
-        public static readonly StyledProperty<PdfViewMode> ViewModeProperty;
         // This is a public const, compiled into consumers. It is half of MaxPageRetentionBuffer
         // (10 against 20).
         public const int MaxPageRenderBuffer = 10;
         // This is a public const, compiled into consumers. It is kept at twice
         // MaxPageRenderBuffer.
         public const int MaxPageRetentionBuffer = 20;
-        public static readonly StyledProperty<int> PageRenderBufferProperty;
-        public static readonly StyledProperty<int> PageRetentionBufferProperty;
-        public static readonly DirectProperty<PdfViewer, string> SelectedTextProperty;
-        public static readonly StyledProperty<bool> AutoSaveProperty;
-        public static readonly StyledProperty<AnnotationMode> AnnotationModeProperty;
-        public static readonly StyledProperty<ShapeType> SelectedShapeTypeProperty;
-        public static readonly StyledProperty<PdfAnnotationColor> HighlightColorProperty;
-        public static readonly StyledProperty<PdfAnnotationColor> UnderlineColorProperty;
-        public static readonly StyledProperty<PdfAnnotationColor> StrikeoutColorProperty;
-        public static readonly StyledProperty<PdfAnnotationColor> SquigglyColorProperty;
-        public static readonly StyledProperty<PdfAnnotationColor?> ShapeFillColorProperty;
-        public static readonly StyledProperty<PdfAnnotationColor?> ShapeStrokeColorProperty;
-        public static readonly StyledProperty<float> ShapeStrokeWidthProperty;
-        public static readonly StyledProperty<PdfAnnotationColor> NoteColorProperty;
-        public static readonly StyledProperty<PdfAnnotationColor> DrawStrokeColorProperty;
-        public static readonly StyledProperty<float> DrawStrokeWidthProperty;
-        public static readonly StyledProperty<PdfAnnotationColor?> TextAnnotationFillColorProperty;
-        public static readonly StyledProperty<PdfAnnotationColor?> TextAnnotationStrokeColorProperty;
-        public static readonly StyledProperty<float> TextAnnotationStrokeWidthProperty;
-        public static readonly StyledProperty<PdfAnnotationColor> TextAnnotationTextColorProperty;
-        public static readonly StyledProperty<string> TextAnnotationFontProperty;
-        public static readonly StyledProperty<float> TextAnnotationFontSizeProperty;
-        public static readonly StyledProperty<FontAttributes> TextAnnotationFontAttributesProperty;
-        public static readonly StyledProperty<TextAnnotationAlignment> TextAnnotationTextAlignProperty;
         private IPdfAdapter? pdfAdapter;
         private IPdfDocument? document2;
         private CancellationTokenSource? loadCancellation;
@@ -455,12 +348,6 @@ namespace Avalonia.Controls
         private bool isLayoutPending;
         private string? passwordAttempt;
         private bool isPasswordRequired;
-        public static readonly StyledProperty<bool> IsMoreOptionsVisibleProperty;
-        public static readonly StyledProperty<bool> IsPrintVisibleProperty;
-        public static readonly StyledProperty<bool> IsShareVisibleProperty;
-        public static readonly StyledProperty<bool> IsOpenVisibleProperty;
-        public static readonly StyledProperty<bool> IsSaveVisibleProperty;
-        public static readonly StyledProperty<bool> IsSaveAsVisibleProperty;
         private TextBlock? pageCountLabel;
         private TextBox? pageNumberBox;
         private Button? previousButton;
@@ -507,7 +394,6 @@ namespace Avalonia.Controls
         private FloatRect activeSearch;
         private string? annotationContent;
         private Panel? dialogOverlay;
-        public static readonly StyledProperty<PdfViewerStrings> StringsProperty;
         private DropDownButton? moreOptionsButton;
         private Button? openMenuItem;
         private Button? saveMenuItem;
@@ -562,11 +448,8 @@ namespace Avalonia.Controls
         private SelectionHighlightCanvas? activePage;
         private AnnotationOverlay? focusedPage;
         private AnnotationCanvas? selectedAnnotationItem;
-        public static readonly StyledProperty<double> MaxRenderScaleProperty;
         private CancellationTokenSource? pageRenderCancellation;
         private DispatcherTimer? searchDebounceTimer;
-        public static readonly StyledProperty<bool> SearchMatchCaseProperty;
-        public static readonly StyledProperty<bool> SearchMatchWholeWordProperty;
         private TextBlock? searchResultCountText;
         private Button? searchClearButton;
         private Button? searchNextButton;
@@ -580,10 +463,6 @@ namespace Avalonia.Controls
         private StackPanel? rightCluster;
         private TreeView? outlineTree;
         private ListBox? bookmarksList;
-        public static readonly StyledProperty<IBrush> SidebarSelectionBrushProperty;
-        public static readonly StyledProperty<bool> IsTableOfContentsEnabledProperty;
-        public static readonly StyledProperty<bool> IsBookmarksEnabledProperty;
-        public static readonly StyledProperty<SidebarPlacement> SidebarPlacementProperty;
         private bool isSidebarLoaded;
         private CancellationTokenSource? searchCancellation;
         private CancellationTokenSource? bookmarkCancellation;
@@ -605,17 +484,10 @@ namespace Avalonia.Controls
         private DispatcherTimer? scrollDebounceTimer;
         private const int stampColumnCount = 4;
         private const int stampLabelLimit = 12;
-        public static readonly IReadOnlyList<string> DefaultStampLabels;
         // This is a .NET custom format string. "MMM" produces the abbreviated month name of the
         // current culture, so the output text varies by culture. The value is compiled into
         // consumers because it is a public const.
         public const string DefaultStampDateFormat = "dd MMM yyyy";
-        public static readonly StyledProperty<bool> IsStampToolVisibleProperty;
-        public static readonly StyledProperty<IReadOnlyList<string>> StampLabelsProperty;
-        public static readonly StyledProperty<PdfAnnotationColor?> StampColorProperty;
-        public static readonly StyledProperty<PdfStampStyle> StampStyleProperty;
-        public static readonly StyledProperty<bool> IncludeStampDateProperty;
-        public static readonly StyledProperty<string> StampDateFormatProperty;
         // This cursor is static, so a single instance is shared by every viewer.
         private static Cursor? dragCursor;
         // This is Avalonia path markup. Any edit must keep the string valid path syntax, or
@@ -645,14 +517,6 @@ namespace Avalonia.Controls
         // This is the three paths rectangleIconPath, squareIconPath and arrowIconPath joined in
         // that order. It must be updated whenever any one of them changes.
         private const string shapeIconPath = "M13 0V6.51472C13 8.10602 12.3679 9.63214 11.2426 10.7574L10.7574 11.2426C9.63214 12.3679 8.10602 13 6.51472 13H0V0H13ZM11.6 1.4H1.4V11.6H6.5H6.5H11.6V1.4ZM11.4932 7.50037L7.5 7.5L7.50037 11.4932C8.2742 11.3234 8.99564 10.9555 9.59085 10.4202L9.76741 10.2527L10.2527 9.76741C10.8165 9.2036 11.2188 8.50851 11.4299 7.75398L11.4932 7.50037Z";
-        // This is a static readonly array with writable elements, shared by all viewers.
-        private static readonly Color[] colorSwatches;
-        // This array is shared across instances, and its tuple elements can be replaced.
-        private static readonly (Color, Color)[] colorPairSwatches;
-        // This array is shared across instances, and its elements are writable.
-        private static readonly (Color, Color)[] textColorPairs;
-        private static readonly IBrush defaultBorderBrush;
-        private static readonly IBrush previewBorderBrush;
         private bool holdActive;
         private SelectionHighlightCanvas? editingPage;
         // This is a nullable tuple, so test HasValue before reading its items.
@@ -678,33 +542,20 @@ namespace Avalonia.Controls
         private const int toolbarRowCount = 2;
         private const double minToolbarWidth = 80.0;
         private PopupFlyoutBase? OpenFlyout;
-        private static readonly Geometry DropDownArrowGeometry;
-        public static readonly StyledProperty<PdfViewerTool> ActiveToolProperty;
         private bool IsUpdatingActiveTool;
         private bool IsApplyingTool;
         private bool NoteToolArmed;
         private bool hasPendingSelection;
         private (int, int)? pendingNoteKey;
-        // This is a static mutable set shared by every viewer instance.
-        private static readonly HashSet<OperationCode> TransientKinds;
         private const int defaultHistoryCap = 100;
         private UndoRedoHistory? redactionHistory;
         private const int undoStepBatch = 10;
         // This is a public const, so consumers compile in the value 100.
         public const int MaxRedactionUndoStepsLimit = 100;
-        public static readonly StyledProperty<int> MaxRedactionUndoStepsProperty;
-        public static readonly StyledProperty<bool> IsRedactionUndoEnabledProperty;
         // This is a public const, so consumers compile in the value 1000. It is ten times
         // MaxRedactionUndoStepsLimit.
         public const int MaxUndoStepsLimit = 1000;
-        public static readonly StyledProperty<int> MaxUndoStepsProperty;
-        // This is backed by the canUndo field. Set the value through the property so that
-        // listeners are notified.
-        public static readonly DirectProperty<PdfViewer, bool> CanUndoProperty;
         private bool canUndo;
-        // This is backed by the canRedo field. Set the value through the property so that
-        // listeners are notified.
-        public static readonly DirectProperty<PdfViewer, bool> CanRedoProperty;
         private bool canRedo;
         private AnnotationGroup? activeAnnotationGroup;
         private DropDownButton? annotationDropDown;
