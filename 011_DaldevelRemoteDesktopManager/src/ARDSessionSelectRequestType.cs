@@ -5,6 +5,21 @@ namespace Daldevel.RemoteDesktopManager
     {
         AskToShare,
         Share,
-        Virtual
+        Virtual,
+        PromptOtherUser,
+        ShareTheVirtualScreen,
+        CreateVirtualScreen,
+        AskOtherLoginToShareDisplay,
+        ShareTheDisplay,
+        ConnectToVirtualDisplay,
+        GNOME,
+        MACOS,
+        AskUser,
+        NoUserPermissionNeeded,
+        StartNewDesktop,
+        Ask,
+        AskToShareDisplay,
+        ShareDisplay,
+        VirtualDisplay,
     }
 }

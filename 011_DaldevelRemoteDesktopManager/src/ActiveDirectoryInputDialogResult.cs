@@ -9,7 +9,18 @@ namespace Daldevel.RemoteDesktopManager
     {
         Custom = 0,
         LDAP = 1,
-        MyDomain = 2
+        MyDomain = 2,
+        LDAPConnectionString,
+        MachineDomain,
+        Auto,
+        ManualMyDomain,
+        ManualFQDN,
+        Manual,
+        Domain,
+        Specific,
+        SelectDomain,
+        LocalDomain,
+        NotSupportedByLinux,
     }
 
     
@@ -17,6 +28,10 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default = 0,
         Custom = 1,
+        Back,
+        None,
+        LdapQuery,
+        Include,
     }
 
     
@@ -24,6 +39,7 @@ namespace Daldevel.RemoteDesktopManager
     {
         All = 0,
         Server = 1,
+        None,
     }
 
     
@@ -42,6 +58,11 @@ namespace Daldevel.RemoteDesktopManager
     {
         Root = 0,
         DestinationGroup = 1,
+        GroupSession,
+        ActiveDirectoryGroupEntry,
+        Folder,
+        Group,
+        Global,
     }
 
     
@@ -52,5 +73,7 @@ namespace Daldevel.RemoteDesktopManager
     {
         OneLevel = 0,
         Subtree = 1,
+        SingleLevel,
+        Onelevel,
     }
 }

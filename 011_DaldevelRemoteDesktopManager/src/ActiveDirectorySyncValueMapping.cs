@@ -11,6 +11,16 @@ namespace Daldevel.RemoteDesktopManager
         SameAsSessionName = 0,
         CommonName = 1,
         DNSHostNameFQDN = 2,
-        SameAsTemplateHost = 3
+        SameAsTemplateHost = 3,
+        DNSHostName,
+        MachineNameAndDescription,
+        MachineName,
+        ConnectionHost,
+        None,
+        AttributeCn,
+        AttributeDnsHostName,
+        TemplateHostOrSessionName,
+        CombinationOfAllAttributes,
+        Default,
     }
 }

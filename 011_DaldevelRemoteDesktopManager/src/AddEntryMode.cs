@@ -10,5 +10,11 @@ namespace Daldevel.RemoteDesktopManager
         TemplateListWithBlank,
         TemplateListOnly,
         NoTemplate,
+        CurrentRootFolder,
+        CreateNew,
+        Direct,
+        AskWhenMultiple,
+        Application,
+        UserPreferenceMode,
     }
 }

@@ -4,6 +4,8 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         Link,
-        Embedded
+        Embedded,
+        Manual,
+        Linked,
     }
 }

@@ -6,6 +6,22 @@ namespace Daldevel.RemoteDesktopManager
         Default,
         True,
         False,
-        Inherited
+        Inherited,
+        OnlyMyConnection,
+        Yes,
+        No,
+        Inherit,
+        LookInParents,
+        Enabled,
+        Disabled,
+        AllowsOffline,
+        NotAllowOffline,
+        Forbidden,
+        Allow,
+        Unsupported,
+        Connection,
+        ReadWrite,
+        Prohibited,
+        Always,
     }
 }

@@ -3,6 +3,9 @@ namespace Daldevel.RemoteDesktopManager
     public enum AppleVPNMethod
     {
         AppleScript,
-        Terminal
+        Terminal,
+        ApplePrivateAPI,
+        Prompt,
+        ApiManager,
     }
 }

@@ -7,6 +7,20 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         InProcess,
-        OutProcess
+        OutProcess,
+        Isolated,
+        None,
+        AtStartupAndPeriodicToolWindows,
+        NoSandboxing,
+        Sandboxing,
+        SessionPopupWindow,
+        AlwaysExternal,
+        AlwaysInternal,
+        AvoidNesting,
+        AllowNesting,
+        ApplicationWindow,
+        FreeRDP,
+        Sandboxed,
+        Sandbox,
     }
 }

@@ -14,6 +14,8 @@ namespace Daldevel.RemoteDesktopManager
         Mac,
         Android,
         IOS,
-        Linux
+        Linux,
+        Unkown,
+        CrossPlatform,
     }
 }

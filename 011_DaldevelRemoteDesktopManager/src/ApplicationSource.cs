@@ -33,6 +33,7 @@ namespace Daldevel.RemoteDesktopManager
         Scripting,
         Powershell,
         Launcher,
-        Cli
+        Cli,
+        Unknown,
     }
 }

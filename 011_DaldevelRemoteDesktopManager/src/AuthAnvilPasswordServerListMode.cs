@@ -4,6 +4,8 @@ namespace Daldevel.RemoteDesktopManager
     {
         All,
         Public,
-        Private
+        Private,
+        Personal,
+        Unknown,
     }
 }

@@ -7,7 +7,25 @@ namespace Daldevel.RemoteDesktopManager
         None,
         File,
         Html,
-        Online
+        Online,
+        Single,
+        ServerBackup,
+        FileExport,
+        DaldevelCloud,
+        DaldevelServer,
+        Unknown,
+        undefined,
+        DaldevelAccount,
+        FileSystem,
+        Local,
+        URL,
+        RDMOBackup,
+        Default,
+        LocalBackup,
+        OnlineBackup,
+        Undefined,
+        RDMO,
+        Wallix,
     }
 
     /// <summary>
@@ -19,6 +37,13 @@ namespace Daldevel.RemoteDesktopManager
         MajorOnly,
         All,
         Beta,
-        OnceAMonth
+        OnceAMonth,
+        AutoDownload,
+        AutoDownloadAndInstall,
+        StableReleaseOnly,
+        DailyBetaReleaseOnly,
+        NotificationOnly,
+        DownloadAndInstall,
+        ZAlwaysUpdate,
     }
 }

@@ -17,6 +17,10 @@ namespace Daldevel.RemoteDesktopManager
         PublicDNS,
         PrivateDNS,
         PublicIP,
-        PrivateIP
+        PrivateIP,
+        PUBLIC_NAME,
+        PRIVATE_NAME,
+        PUBLIC_IP,
+        PRIVATE_IP,
     }
 }

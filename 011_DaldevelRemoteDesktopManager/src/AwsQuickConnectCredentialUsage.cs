@@ -3,6 +3,8 @@ namespace Daldevel.RemoteDesktopManager
     public enum AwsQuickConnectCredentialUsage
     {
         AskOnQuickConnect,
-        StoredCredentials
+        StoredCredentials,
+        Custom,
+        Direct,
     }
 }

@@ -8,7 +8,9 @@ namespace Daldevel.RemoteDesktopManager
 	public enum AzureInteractiveMode
 	{
 		Default = 0,
-		Shared = 1
+		Shared = 1,
+		WindowsDefault,
+		ExternalDefaultBrowser,
 	}
 	public enum MatchDetectionType
 	{
@@ -48,6 +50,12 @@ namespace Daldevel.RemoteDesktopManager
         TabTitle = 1,
         Both = 2,
         None = 3,
+        Picture,
+        TitleAndPicture,
+        Title,
+        TitleBarAndThumbnail,
+        ThumbnailOnly,
+        TitleBarOnly,
     }
 	/// <summary>
 	/// Emergency 0 through Debug 7 follow syslog severity numbering. Inserting or reordering
@@ -124,7 +132,22 @@ namespace Daldevel.RemoteDesktopManager
 		Success,
 		Failure,
 		Timeout,
-		UnknownError
+		UnknownError,
+		Good,
+		Pwned,
+		ErrorWithKeepPasswordChoice,
+		ErrorWithDiscardPasswordChoice,
+		Unknown,
+		Error,
+		NotChecked,
+		Exception,
+		InvalidResponse,
+		Safe,
+		Disabled,
+		UnableToCheck,
+		Valid,
+		CantConnect,
+		TimedOut,
 	}
 	public enum TabColoringMode
 	{
@@ -137,12 +160,16 @@ namespace Daldevel.RemoteDesktopManager
 	public enum VMWareConsoleCategory
 	{
 		Embedded,
-		External
+		External,
+		RequiredLicensed,
+		NonUpdatable,
+		VMRC,
 	}
 	public enum WaykAuthenticationMode
 	{
 		Host,
-		UniqueID
+		UniqueID,
+		Basic,
 	}
 	public enum ChromeDownloadAction
 	{
@@ -162,7 +189,8 @@ namespace Daldevel.RemoteDesktopManager
 	public enum DataSourceVPNType
 	{
 		Default,
-		OnFirstConnect
+		OnFirstConnect,
+		None,
 	}
 	public enum ReportDisplayType
 	{
@@ -195,6 +223,18 @@ namespace Daldevel.RemoteDesktopManager
         Default,
         Inherited,
         Custom,
-        Root
+        Root,
+        CustomDirectory,
+        PortableGroup,
+        SessionManager,
+        Inherit,
+        UserCustomPath,
+        CustomPath,
+        ActiveMacro,
+        UseCustomParameters,
+        New,
+        Override,
+        NewOrInherited,
+        OverrideOrInherited,
     }
 }

@@ -25,5 +25,8 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         Sms,
         PhoneCall,
+        Text,
+        OneWayVoiceOffice,
+        ServiceComponent,
     }
 }

@@ -7,5 +7,16 @@ namespace Daldevel.RemoteDesktopManager
         ConvertTo,
         Extractors,
         Template,
+        Edit,
+        Workflow,
+        Tools,
+        Conversion,
+        Refactoring,
+        EditSelection,
+        Host,
+        Connection,
+        Misc,
+        Global,
+        Default,
     }
 }

@@ -9,6 +9,9 @@ namespace Daldevel.RemoteDesktopManager
         SSHShell = 1,
         SSHTunnel = 2,
         Telnet = 3,
-        PortForward = 4
+        PortForward = 4,
+        Ssh,
+        Default,
+        SSH,
     }
 }

@@ -5,6 +5,8 @@ namespace Daldevel.RemoteDesktopManager
         SSHShell = 0,
         SSHTunnel = 1,
         Telnet = 2,
-        Putty = 3
+        Putty = 3,
+        RebexAdvanced,
+        PuttySSH,
     }
 }

@@ -4,6 +4,11 @@ namespace Daldevel.RemoteDesktopManager
     {
         Unknown,
         Success,
-        Error
+        Error,
+        Skipped,
+        Failure,
+        SkippedNotApplicable,
+        Failed,
+        Skip,
     }
 }

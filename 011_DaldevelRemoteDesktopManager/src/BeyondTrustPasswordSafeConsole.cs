@@ -11,7 +11,13 @@ namespace Daldevel.RemoteDesktopManager
         Unknown,
         NotApproved,
         Approved,
-        SessionHasBeenLocked,        
+        SessionHasBeenLocked,
+        NotFound,
+        Released,
+        Pending,
+        Locked,
+        None,
+        PasswordExpired,
     }
 
     public enum BeyondTrustPasswordSafeConsoleSessionType
@@ -19,12 +25,16 @@ namespace Daldevel.RemoteDesktopManager
         Default,
         RDP,
         SSH,
+        SSHShellViaPuTTY,
+        Ssh,
     }
 
     public enum BeyondTrustPasswordSafeConsoleConnectionMode
     {
         Default,
         Proxy,
-        Direct
+        Direct,
+        UseRDMSettings,
+        Credential,
     }
 }

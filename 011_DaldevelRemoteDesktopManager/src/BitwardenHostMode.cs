@@ -4,5 +4,13 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default = 0,
         Custom = 1,
+        CustomUrl,
+        OnPrem,
+        USA,
+        Europe,
+        Vaultwarden,
+        UseOfficialUrl,
+        UseCustomUrl,
+        Cloud,
     }
 }

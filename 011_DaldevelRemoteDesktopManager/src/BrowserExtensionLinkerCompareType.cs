@@ -5,6 +5,27 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         RegexDomain,
-        RegexURL
+        RegexURL,
+        Domain,
+        Exact,
+        RegexHost,
+        RegexUrl,
+        HostAndPort,
+        StartsWith,
+        Equal,
+        None,
+        Base,
+        RegularExpression,
+        RegularExpressionAscii,
+        MatchRegEx,
+        ContainRegEx,
+        Regex,
+        RegexStartsWith,
+        MatchHostname,
+        RegexUrlAndUsername,
+        ContainedRegex,
+        FullRegex,
+        NoValidation,
+        RegexAndRequestUrl,
     }
 }

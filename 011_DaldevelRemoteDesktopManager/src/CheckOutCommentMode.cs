@@ -15,5 +15,17 @@ namespace Daldevel.RemoteDesktopManager
         [Description("Not required")]
         False,
         Inherited,
+        NoCheckedOutAlert,
+        Required,
+        Optional,
+        InheritNone,
+        InheritCustom,
+        VariableRequired,
+        Disabled,
+        Inherit,
+        Unsupported,
+        NotUsed,
+        NoPrompt,
+        Local,
     }
 }

@@ -9,6 +9,10 @@ namespace Daldevel.RemoteDesktopManager
         Https,
         Socks4,
         Socks4a,
-        Socks5
+        Socks5,
+        TCP,
+        SOCKS5,
+        ProxySettings,
+        FixedServer,
     }
 }

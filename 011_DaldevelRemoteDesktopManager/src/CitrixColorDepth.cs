@@ -5,6 +5,10 @@ namespace Daldevel.RemoteDesktopManager
         Color16,
         Color256,
         Color16Bit,
-        Color24Bit
+        Color24Bit,
+        Screen16Colors,
+        Screen256Colors,
+        ScreenHighColor65K,
+        Screen16MillionColors,
     }
 }

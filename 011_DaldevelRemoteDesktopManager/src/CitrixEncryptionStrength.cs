@@ -6,6 +6,9 @@ namespace Daldevel.RemoteDesktopManager
         E128BitLogonOnly,
         E40Bit,
         E56Bit,
-        E128Bit
+        E128Bit,
+        Bit128Login,
+        Bit40,
+        Bit56,
     }
 }

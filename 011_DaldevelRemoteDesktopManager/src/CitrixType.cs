@@ -4,6 +4,7 @@ namespace Daldevel.RemoteDesktopManager
     {
         ConfigFileName,
         Custom,
-        EmbeddedFileData
+        EmbeddedFileData,
+        IcaFile,
     }
 }

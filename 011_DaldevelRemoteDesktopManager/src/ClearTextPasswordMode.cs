@@ -16,6 +16,13 @@ namespace Daldevel.RemoteDesktopManager
         ClearText,
 
         [Description("Custom")]
-        Custom
+        Custom,
+        Clear,
+        Disable,
+        AlwaysSaveClearText,
+        UseExternalSource,
+        Hide,
+        ClearTextRecomputed,
+        ClearTextFromSource,
     }
 }

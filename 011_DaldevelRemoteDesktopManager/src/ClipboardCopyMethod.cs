@@ -4,6 +4,12 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         Legacy,
-        PasteOnce
+        PasteOnce,
+        OnlyWithCtrlIlwaysWithMenu,
+        ShowMe,
+        Undefined,
+        Auto,
+        TwoRDM2,
+        Human,
     }
 }

@@ -9,6 +9,10 @@ namespace Daldevel.RemoteDesktopManager
         DisconnectAll,
         LogOffAll,
         Cancel,
-        Default
+        Default,
+        AskConfirmation,
+        LogOff,
+        Ask,
+        Close,
     }
 }

@@ -18,5 +18,6 @@ namespace Daldevel.RemoteDesktopManager
         VBScript,
         [Description("CSS")]
         CSS,
+        Powershell,
     }
 }

@@ -14,6 +14,7 @@ namespace Daldevel.RemoteDesktopManager
         TenUsers,
         FifteenUsers,
         FiftyUsers,
-        MoreThanFiftyUsers
+        MoreThanFiftyUsers,
+        Unset,
     }
 }

@@ -26,6 +26,7 @@ namespace Daldevel.RemoteDesktopManager
         RDP61,
 
         [Description("RDP 8.0")]
-        RDP8
+        RDP8,
+        Optimal,
     }
 }

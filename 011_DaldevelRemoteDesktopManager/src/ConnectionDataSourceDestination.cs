@@ -15,5 +15,23 @@ namespace Daldevel.RemoteDesktopManager
         DataSource,
         [Description("!!!DIALOG_MIGRATIONWIZARD_CONNECTIONSELECTPAGE_COMBOBOX_DATASOURCE_ALL_DESTINATION_PRIVATEVAULT")]
         PrivateVault,
+        None,
+        DefaultVault,
+        GlobalVault,
+        Database,
+        Vault,
+        UserVaultMode,
+        Private,
+        UseConnectionDataSource,
+        Undefined,
+        All,
+        Shared,
+        Active,
+        Auto,
+        Identical,
+        Self,
+        Any,
+        Current,
+        MetaData,
     }
 }

@@ -8,7 +8,8 @@ namespace Daldevel.RemoteDesktopManager
     public enum ConnectionForeColorStyle
     {
         Status,
-        Custom
+        Custom,
+        ChangeText,
     }
 
     /// <summary>
@@ -19,7 +20,9 @@ namespace Daldevel.RemoteDesktopManager
         Undefined = 0,
         Online = 1,
         Offline = 2,
-        Unavailable = 3
+        Unavailable = 3,
+        Disabled,
+        NotChecked,
     }
 
 }

@@ -22,7 +22,8 @@ namespace Daldevel.RemoteDesktopManager
         Default,
         MachineName,
         CustomDomain,
-        UpnUsername
+        UpnUsername,
+        UseGroupDomain,
     }
 
     public enum DomainAuthenticationResult
@@ -79,5 +80,9 @@ namespace Daldevel.RemoteDesktopManager
 		Before,
 		Between,
 		After,
+		Today,
+		AllLogs,
+		Custom,
+		On,
 	}
 }

@@ -7,6 +7,23 @@ namespace Daldevel.RemoteDesktopManager
     {
         Sessions,
         Credentials,
-        SessionTools
+        SessionTools,
+        None,
+        Credential,
+        SessionTool,
+        SessionTreeNode,
+        SessionsGlobal,
+        Connections,
+        ConnectionTree,
+        Unknows,
+        Default,
+        Local,
+        All,
+        Group,
+        Regular,
+        Pam,
+        Mixed,
+        My,
+        Normal,
     }
 }

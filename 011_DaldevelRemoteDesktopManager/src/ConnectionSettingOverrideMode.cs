@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager
         None,
         Local,
         User,
-        Both
+        Both,
+        LocalUser,
     }
 }

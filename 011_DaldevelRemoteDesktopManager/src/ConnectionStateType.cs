@@ -11,6 +11,14 @@ namespace Daldevel.RemoteDesktopManager
         [Description("Opened For Editing")]
         LockEdit,
         [Description("Running")]
-        Running
+        Running,
+        RUNNING,
+        TAKEN,
+        EDITING,
+        Open,
+        CheckIn,
+        EditByUser,
+        EditInProgress,
+        EditLock,
     }
 }

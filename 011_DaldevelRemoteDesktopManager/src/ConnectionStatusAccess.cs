@@ -17,6 +17,25 @@ namespace Daldevel.RemoteDesktopManager
 		Warning,
 
 		Expired,
+		None,
+		Active,
+		Deleted,
+		NotResponding,
+		Error,
+		Offline,
+		Empty,
+		ConnectedIsIP,
+		UnableToConnect,
+		Unknown,
+		SSLIssue,
+		RunningElsewhereLocally,
+		LockExternal,
+		RunningElsewhereSession,
+		Jump,
+		Loading,
+		Down,
+		Broken,
+		Maintenance,
 	}
 
     public enum ConnectionStatusBehaviorLog

@@ -12,7 +12,17 @@ namespace Daldevel.RemoteDesktopManager
         OracleDataProvider,
         OleDBDataProvider,
         OdbcDataProvider,
-        SqlCeDataProvider
+        SqlCeDataProvider,
+        Undefined,
+        Npgsql,
+        OdbcDsn,
+        Odbc,
+        MicrosoftSql,
+        Unknown,
+        SqlClient,
+        OleDb,
+        Inherit,
+        None,
     }
 
     [ProductFeatureTarget(Includes = new int[] { 0 })]
@@ -23,7 +33,23 @@ namespace Daldevel.RemoteDesktopManager
         OracleDataSource,
         AccessDataSource,
         OdbcDataSource,
-        SqlCeDataSource
+        SqlCeDataSource,
+        Undefined,
+        LocalConnection,
+        IBMDb2,
+        MicrosoftSQLServer,
+        Oracle,
+        MySql,
+        Sybase,
+        Genexus,
+        MicrosoftSql,
+        Excel,
+        SybaseAse,
+        MicrosoftSqlServer,
+        Inherit,
+        Database,
+        MySQL,
+        None,
     }
 
     public enum ConnectionStringMode
@@ -31,7 +57,9 @@ namespace Daldevel.RemoteDesktopManager
         Default,
         CredentialEntry,
         Inherited,
-        Prompt
+        Prompt,
+        CredentialRepositoryUsername,
+        Local,
     }
 
 	public enum DatabaseQueryExpectedResultType

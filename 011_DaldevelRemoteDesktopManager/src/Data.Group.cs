@@ -29,6 +29,9 @@ namespace Daldevel.RemoteDesktopManager
 		Credentials,
 
 		SessionTool,
+		IsCredentialOnly,
+		IsSessionToolOnly,
+		None,
 	}
 
 	public enum GroupDashboardDisplayMode
@@ -36,6 +39,12 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		FirstLevel,
 		All,
+		Auto,
+		Group,
+		GroupAndAllSubGroup,
+		Automatic,
+		CurrentConnection,
+		Simple,
 	}
 
 	public enum GroupTabRememberSelectionType
@@ -73,6 +82,32 @@ namespace Daldevel.RemoteDesktopManager
 
 		Domain = 10,
 
-        Software = 11
+        Software = 11,
+		Standard,
+		GroupFilterADUser,
+		Host,
+		Normal,
+		MacroScriptTools,
+		Team,
+		Credentials,
+		ESXi,
+		Hyperv,
+		ActiveDirectory,
+		VirtualGroup,
+		Default,
+		Location,
+		Contact,
+		RemoteDesktopFolder,
+		PasswordList,
+		KeyStore,
+		CompanyGroup,
+		FolderGroup,
+		MacGroup,
+		TeamGroup,
+		SiteGroup,
+		ActiveDirectoryDomain,
+		Computer,
+		Firm,
+		Empty,
 	}
 }

@@ -13,13 +13,20 @@ namespace Daldevel.RemoteDesktopManager
     {
         SubConnectionToLaunch,
         Template,
+        OpenHostConnection,
+        OpenHostConnectionUsingTemplates,
+        LaunchConnection,
+        LaunchTemplate,
     }
 
 	public enum HyperVHostType
 	{
 		Default = 0,
 		HyperVHost = 1,
-		VirtualMachineIP = 2
+		VirtualMachineIP = 2,
+		Local,
+		VMBus,
+		IpAddress,
 	}
 
 	public enum HyperVVersion
@@ -27,6 +34,8 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		V1,
 		V2,
+		None,
+		Auto,
 	}
 
 	public enum HpRGSAudio
@@ -54,6 +63,8 @@ namespace Daldevel.RemoteDesktopManager
 		Version2,
 		Version4,
 		Version5,
+		iLO5,
+		ILO5,
 	}
 
 	public enum CustomInstallerSearchType

@@ -4,7 +4,24 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Individual,
 
-		Team
+		Team,
+		Xml,
+		SimpleWithAccount,
+		Local,
+		FileSystem,
+		Database,
+		OnlineStorage,
+		File,
+		FTP,
+		Simple,
+		External,
+		Online,
+		HUB,
+		Free,
+		RDM,
+		SmallTeam,
+		Enterprise,
+		Shared,
 	}
 
 	public enum DataSourceCategoryDetail
@@ -17,7 +34,13 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		UseDefaultDatasource,
 		OpenLastUsedDatasource,
-		PromptForDatasource
+		PromptForDatasource,
+		ReOpenLastConnection,
+		PromptDataSource,
+		UseDefaultDataSource,
+		ReOpenLast,
+		Prompt,
+		UseSpecific,
 	}
 
 	/// <summary>
@@ -61,6 +84,80 @@ namespace Daldevel.RemoteDesktopManager
 		ICloud,
 
 		GoogleDrive,
+		Brarovan,
+		RDMHubCloud,
+		RDMHubPersonalCloud,
+		RDMHubPersonalOnPremises,
+		PrivateVaultDataSource,
+		CyberArk,
+		DaldevelOnline,
+		SqlServer,
+		MySql,
+		Database,
+		Dropbox,
+		Virtual,
+		HubPersonalLegacy,
+		DODatabase,
+		SFTP,
+		HTTP,
+		WebDAV,
+		Hub,
+		AzureTable,
+		USERLOCAL,
+		RemoteDesktopManagerServer,
+		DaldevelHubPersonal,
+		DaldevelHubPersonalLegacy,
+		DaldevelHubBusiness,
+		DPS,
+		RDMServer,
+		DaldevelServer,
+		Undefined,
+		Invalid,
+		DevolutionOnlineDrives,
+		HubConnection,
+		HubPersonal,
+		HubPersonalV2,
+		HubPersonalConnection,
+		HubPersonalKeyRing,
+		RDMSOnline,
+		XMLConnections,
+		DatabaseSQL,
+		CSVFile,
+		EncryptionFile,
+		File,
+		LocalSettings,
+		Lab,
+		None,
+		Local,
+		Rdms,
+		DaldevelHub,
+		DaldevelHubPreview,
+		RemoteDesktopManagerOnline,
+		GatewayHub,
+		Folder,
+		Sql,
+		Ssh,
+		RDMSDataSource,
+		Server,
+		SecureInternetTextFile,
+		LucidDb,
+		RDM_HTTP_JSON,
+		OneDrive,
+		MetaDataSource,
+		RemoteWebApi,
+		Browser,
+		ThirdParty,
+		Cloud,
+		DeprecatedDataSource,
+		BRAROVAN,
+		SQLServerConnection,
+		DaldevelServerOnline,
+		DeviceSync,
+		Offline,
+		RemoteDesktopServicesManager,
+		Online,
+		IcesFile,
+		Delinea,
 	}
 
 
@@ -72,6 +169,21 @@ namespace Daldevel.RemoteDesktopManager
 		Free = 0,
 
 		Enterprise = 1,
+		SecretVault,
+		DesktopFile,
+		Manual,
+		SinglePersonal,
+		Default,
+		Personal,
+		Private,
+		Standard,
+		Shared,
+		Jump,
+		Unlimited,
+		Normal,
+		Todo,
+		Global,
+		UserConfiguration,
 	}
 
 	public enum DataSourceLocation
@@ -81,6 +193,17 @@ namespace Daldevel.RemoteDesktopManager
 		NavigationPanelBottom,
 		NavigationPanelTop,
 		None,
+		AboveTabs,
+		Hidden,
+		UnderTabs,
+		Top,
+		TopAlternate,
+		Files,
+		Local,
+		CurrentUser,
+		LocalSqlite,
+		Bottom,
+		Down,
 	}
 
 	public enum DataSourceInfoUnitDisplayType
@@ -90,12 +213,24 @@ namespace Daldevel.RemoteDesktopManager
 		PercentageAndBytes,
 		None,
 		Unlimited,
+		Percent,
+		All,
+		Size,
+		NumberOnly,
+		Kb,
+		PercentAndUnit,
+		Unit,
+		Number,
+		Expiring,
+		NoUnit,
+		SizeBytes,
 	}
 
 	public enum DataSourceConnectionSource
 	{
 		Default,
 		PrivateVault,
+		CurrentDataSource,
 	}
 
 	public enum FilterLocation
@@ -104,6 +239,9 @@ namespace Daldevel.RemoteDesktopManager
 		NavigationPanelBottom,
 		NavigationPanelTop,
 		None,
+		Bottom,
+		TopBar,
+		Prompt,
 	}
 
 	public enum DataSourceTabPageType

@@ -9,6 +9,11 @@ namespace Daldevel.RemoteDesktopManager
 
         Default = 1,
 
-        Editor = 2
+        Editor = 2,
+        Unknown,
+        Message,
+        Document,
+        Other,
+        Text,
     }
 }

@@ -10,5 +10,10 @@ namespace Daldevel.RemoteDesktopManager
 		Account,
 
 		Local,
+		Online,
+		LocalDirectory,
+		LocalPath,
+		Email,
+		Browser,
 	}
 }

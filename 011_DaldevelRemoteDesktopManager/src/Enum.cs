@@ -11,7 +11,25 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         V9,
-        V10
+        V10,
+        V9_10,
+        CyberArkAim,
+        CyberArkPrivileged,
+        Version_10,
+        RestV10,
+        RestV9,
+        Invalid,
+        V96,
+        Auto,
+        Latest,
+        CyberArkPrivilegeVault,
+        PrivilegeCloud,
+        CyberArkPrivilegeCloud,
+        PrivilegeCloudShared,
+        WebServices,
+        Latest1000691,
+        Legacy,
+        Version9,
     }
 
     public enum CyberArkAuthenticationMode
@@ -19,7 +37,22 @@ namespace Daldevel.RemoteDesktopManager
         CyberArk,
         Windows,
         Ldap,
-        Radius
+        Radius,
+        CyberArkSso,
+        WebAccess,
+        LDAP,
+        Certificate,
+        AWSIAMRole,
+        Cyberark,
+        WindowsNT,
+        RADIUS,
+        SAML,
+        PKI,
+        Invalid,
+        Push,
+        Sql,
+        Native,
+        Password,
     }
 
     public enum CyberArkDomainField
@@ -28,14 +61,32 @@ namespace Daldevel.RemoteDesktopManager
         Address,
         Domain,
         LogonDomain,
-        Custom
+        Custom,
+        Name,
+        UserDefinedCustomField,
+        RemoteMachine,
+        CustomField,
+        CustomField4,
+        Invalid,
+        OtherFieldName,
     }
 
     public enum CyberArkDomainSearchMethod
     {
         Default,
         None,
-        Field
+        Field,
+        Name,
+        Connector,
+        Disable,
+        OtherField,
+        ByCustomField,
+        Invalid,
+        SamAccountType,
+        Custom,
+        UsingCustomCode,
+        CyberArkDomainField,
+        CustomFields,
     }
 
     public enum IntelAMTAuthMethodType
@@ -50,7 +101,11 @@ namespace Daldevel.RemoteDesktopManager
         Default,
         NoRedirection,
         TCPRedirection,
-        TLSRedirection
+        TLSRedirection,
+        Direct,
+        SecureUsb,
+        WebSocket,
+        RFBOverTLS,
     }
 
     /// <summary>
@@ -76,7 +131,25 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         PrivateVault,
-        Favorites
+        Favorites,
+        Normal,
+        Vault,
+        Connection,
+        Private,
+        Favorite,
+        ConnectionSelection,
+        FavoriteCustomFolder,
+        Global,
+        File,
+        PAM,
+        SelectDirectory,
+        Candidate,
+        Lazy,
+        Personal,
+        SingleSelect,
+        PasswordList,
+        PrivateVaultPasswordList,
+        AddSavedSessionSelector,
     }
 
     public enum ConnectionViewMode
@@ -85,7 +158,44 @@ namespace Daldevel.RemoteDesktopManager
         Custom,
         Running,
         Favorites,
-        PrivateVault
+        PrivateVault,
+        Private,
+        All,
+        Global,
+        FilteredView,
+        Folder,
+        Default,
+        Group,
+        List,
+        Raw,
+        Normal,
+        Search,
+        CustomFolder,
+        ConnectionPicker,
+        Vault,
+        Standard,
+        PrivateConnection,
+        GlobalVault,
+        SystemVault,
+        Credential,
+        PowerShell,
+        Tree,
+        Dashboard,
+        Favorite,
+        RawConnectionList,
+        AllSessions,
+        None,
+        ConnectionTree,
+        Directory,
+        Disabled,
+        Folders,
+        Chronological,
+        Full,
+        General,
+        DataSource,
+        Mixed,
+        Unknown,
+        Name,
     }
 
     public enum ConnectionWatch
@@ -109,13 +219,29 @@ namespace Daldevel.RemoteDesktopManager
         Company,
         Supplier,
         Familly,
-        Support
+        Support,
+        Standard,
+        Remote,
+        Site,
+        Team,
+        None,
+        PresenceTeam,
+        ContactOrAll,
+        Web,
+        WindowsRDP,
+        Document,
+        Image,
+        Video,
+        Generic,
+        RDP,
+        Contact,
     }
 
     public enum ContactMode
     {
         Default,
-        Link
+        Link,
+        Dynamic,
     }
 
     /// <summary>
@@ -127,7 +253,9 @@ namespace Daldevel.RemoteDesktopManager
         CustomField2,
         CustomField3,
         CustomField4,
-        CustomField5
+        CustomField5,
+        Custom1,
+        Count,
     }
 
     [ProductFeatureTarget]
@@ -194,7 +322,27 @@ namespace Daldevel.RemoteDesktopManager
     public enum DataEntryCategory
     {
         General,
-        Other
+        Other,
+        Misc,
+        Emergency,
+        Credentials,
+        Identity,
+        Any,
+        None,
+        Web,
+        Personal,
+        Bank,
+        Account,
+        Security,
+        Miscellaneous,
+        Common,
+        IT,
+        Network,
+        Internet,
+        HasValue,
+        Value,
+        ItAssetManagement,
+        ITAssetManagement,
     }
 
     [ProductFeatureTarget]
@@ -220,7 +368,116 @@ namespace Daldevel.RemoteDesktopManager
         DriverLicense,
         SocialSecurityNumber,
         Membership,
-        DoorEntryCode
+        DoorEntryCode,
+        None,
+        SerialNumber,
+        Login,
+        Bank,
+        Account,
+        Other,
+        DoorCode,
+        FireArm,
+        IPList,
+        ITAsset,
+        InsuranceNumber,
+        Vehicle,
+        SecureNotes,
+        WebLogin,
+        Software,
+        RemoteDesktop,
+        OTP,
+        Credentials,
+        WebCredentials,
+        Server,
+        Computer,
+        Browser,
+        Email,
+        Router,
+        BankCard,
+        ApplicationAutomation,
+        SafeDeposit,
+        SendKeys,
+        SendKey,
+        Inherit,
+        DoorAccess,
+        Others,
+        LinkedConnection,
+        LinkedSendKeys,
+        AlarmInformation,
+        OtherInformation,
+        ApplicationEmbedded,
+        WebBrowser,
+        WalletKir,
+        WalletOnePassword,
+        WalletGeneric,
+        RTF,
+        SerialKey,
+        OnlineWebPage,
+        HealthInsurance,
+        SoftwareLicense,
+        Ssn,
+        WifiPassword,
+        DatabaseConnection,
+        Command,
+        Script,
+        Url,
+        SSH,
+        Note,
+        File,
+        LoginAccount,
+        PassKey,
+        KeyPair,
+        KBDLayout,
+        FormFiller,
+        CommandCopy,
+        ShellExecution,
+        URLCopy,
+        KeeperRecord,
+        BitwardenItem,
+        KeeperFile,
+        OnePassWordFile,
+        OnePassWordSshKey,
+        Executable,
+        ExecutableWithDPISettings,
+        ExecutableWithAdministratorOptions,
+        OfflineDataEntry,
+        TeleportOffline,
+        SocialSecurity,
+        Website,
+        Browsing,
+        Password,
+        LoginValue,
+        PrivateKey,
+        CryptoKey,
+        AdvancedCredentials,
+        Template,
+        AlarmSettings,
+        Standard,
+        GenericUserPass,
+        Simple,
+        BitcoinWallet,
+        Notes,
+        WebSite,
+        WirelessNetwork,
+        EmailMessage,
+        LoginWebpage,
+        Secret,
+        TravelInformation,
+        OneLine,
+        BitcoinCold,
+        EmailSendEmail,
+        DaldevelDataSource,
+        WebPassword,
+        WiFiSetting,
+        License,
+        DataEntry,
+        MacKeyChain,
+        OnePasswordGeneric,
+        Empty,
+        Json,
+        TravelInsurance,
+        DriverLicence,
+        WalletSocialSecurity,
     }
 
     public enum DataEntryLoginType
@@ -248,7 +505,10 @@ namespace Daldevel.RemoteDesktopManager
     {
         DriverLicense,
         SocialSecurityNumber,
-        Membership
+        Membership,
+        Kir,
+        OnePassword,
+        Generic,
     }
 
     public enum DataReportParamDataType
@@ -285,7 +545,9 @@ namespace Daldevel.RemoteDesktopManager
         Thursday = 8,
         Friday = 16,
         Saturday = 32,
-        Sunday = 64
+        Sunday = 64,
+        None = 128,
+        Never = 256,
     }
 
     /// <summary>
@@ -310,7 +572,57 @@ namespace Daldevel.RemoteDesktopManager
         DaldevelOnlineDrive = 4096,
         ActiveDirectory = 8192,
         Documentation = 16384,
-        NativeMessaging = 32768
+        NativeMessaging = 32768,
+        Error = 65536,
+        Off = 65537,
+        Critical = 65538,
+        Warning = 65539,
+        Low = 65540,
+        All = 65541,
+        Info = 65542,
+        DataSourceCPU = 65543,
+        DataSource = 65544,
+        Database = 65545,
+        Verbose = 65546,
+        Detail = 65547,
+        High = 65548,
+        Default = 65549,
+        SlowProcess = 65550,
+        Authentication = 65551,
+        Debug_1 = 65552,
+        Information = 65553,
+        BrarovanSdk = 65554,
+        _A = 65555,
+        WebRequest = 65556,
+        WebApi = 65557,
+        Application_NetworkTraffic = 65558,
+        Basic = 65559,
+        BrowserExtension = 65560,
+        Normal = 65561,
+        Medium = 65562,
+        Trace = 65563,
+        Middle = 65564,
+        Max = 65565,
+        Standard = 65566,
+        Plugin = 65567,
+        Profiler = 65568,
+        Silent = 65569,
+        Offline = 65570,
+        Connection = 65571,
+        Server = 65572,
+        Context = 65573,
+        TreeView = 65574,
+        Diagnostic = 65575,
+        Full = 65576,
+        ApiCallTrace = 65577,
+        ApiIndepthTrace = 65578,
+        DebugDbLevel = 65579,
+        None = 65580,
+        Profiling = 65581,
+        File = 65582,
+        Fatal = 65583,
+        EnableAll = 65584,
+        Another = 65585,
     }
 
     /// <summary>
@@ -354,7 +666,10 @@ namespace Daldevel.RemoteDesktopManager
         Text,
         RTF,
         Url,
-        Html
+        Html,
+        None,
+        Rtf,
+        RichText,
     }
 
     public enum DirectoryServicesResultStatus
@@ -370,14 +685,30 @@ namespace Daldevel.RemoteDesktopManager
     public enum DoubleClickActions
     {
         SelectTemplate,
-        SelectSubConnection
+        SelectSubConnection,
+        ReconnectWithSelectedTemplate,
+        ReconnectWithForm,
+        defaut,
+        templates,
+        PromptForConnection,
+        LaunchInternalConnection,
+        Browse,
+        Connect,
+        OpenSubConnection,
+        OpenDefaultTemplate,
+        SelectOpenInSubConnection,
+        OpenUsingTemplate,
     }
 
     public enum DuoAuthenticationStatus
     {
         Allow,
         Deny,
-        Waiting
+        Waiting,
+        Pending,
+        WaitingForAnswer,
+        Authenticated,
+        Exception,
     }
 
     public enum DuoAuthenticationStatusAttempt
@@ -392,7 +723,9 @@ namespace Daldevel.RemoteDesktopManager
         Bypass,
         Deny,
         LockedOut,
-        Sent
+        Sent,
+        ExceedTries,
+        InvalidTXID,
     }
 
     public enum DuoAuthenticatorFactor
@@ -413,7 +746,14 @@ namespace Daldevel.RemoteDesktopManager
         None,
         Push,
         Phone,
-        Sms
+        Sms,
+        SMS,
+        Call,
+        Passcode,
+        Null,
+        push,
+        phone,
+        sms,
     }
 
     public enum DuoEnrollStatus
@@ -438,7 +778,9 @@ namespace Daldevel.RemoteDesktopManager
         InvalidOrMissingParameters,
         InvalidOrMissingParametersOrUsernameAlreadyExists,
         AuthorizationAndOrDateHeadersWereMissingOrInvalid,
-        Error
+        Error,
+        Success,
+        Ok,
     }
 
     public enum DuplicateEntryReportComparisonType
@@ -466,7 +808,11 @@ namespace Daldevel.RemoteDesktopManager
     public enum ExecuteActionLogMode
     {
         LogSilent,
-        LogDebug
+        LogDebug,
+        ErrorHandling,
+        Debug,
+        LogSilentErrorWithoutErrorHandling,
+        Log,
     }
 
     public enum ExecuteMacroScriptMode
@@ -474,21 +820,55 @@ namespace Daldevel.RemoteDesktopManager
         Default,
         InPreviousWindow,
         InTabPage,
-        ExecuteAgainstOpened
+        ExecuteAgainstOpened,
+        Embedded,
+        AsEmbeddedPanel,
+        ScriptWindow,
+        EmbeddedTerminal,
+        CurrentTabPage,
+        UserAction,
+        ConnectionAndTerminal,
+        Execute,
+        ForceExecuteInDesktopWindow,
+        ExecuteInConnection,
+        ExistingWindowIfAvailable,
+        NewConnectionTab,
+        Pick,
+        Edit,
+        Login,
+        CurrentInterface,
+        CurrentTab,
+        PreviousWindow,
+        ExecuteMacro,
+        ExecuteScripInCurrentTab,
+        UI,
+        Shared,
+        ExecuteWaitingForSessionConnect,
+        ConnectTool,
+        Native,
     }
 
     public enum ExportDocumentResult
     {
         Canceled,
         Skipped,
-        Saved
+        Saved,
+        FailedUnknown,
+        Success,
+        NotSupported,
+        Cancel,
+        Failure,
+        Failed,
     }
 
     public enum ExtensionStatus
     {
         NotInstalled,
         Installed,
-        OutOfDate
+        OutOfDate,
+        None,
+        Obsolete,
+        Updated,
     }
 
     public enum FileViewStyle

@@ -1,5 +1,3 @@
-using Android.Content.PM;
-using Android.Media;
 using Daldevel.Picky;
 
 namespace Daldevel.RemoteDesktopManager
@@ -74,7 +72,8 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		SameAsDevice,
 		Dark,
-		Light
+		Light,
+		System,
 	}
 
 	public enum DefaultSection

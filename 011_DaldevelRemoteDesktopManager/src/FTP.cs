@@ -20,6 +20,16 @@ namespace Daldevel.RemoteDesktopManager
 		Level7 = 7,
 		Level8 = 8,
 		Default = int.MaxValue,
+		Auto,
+		AV1,
+		H264,
+		Broadcast,
+		Remote,
+		Low,
+		High,
+		Unspecified,
+		Quality,
+		OSDefault,
 	}
 
 	/// <summary>
@@ -32,7 +42,10 @@ namespace Daldevel.RemoteDesktopManager
 		Default = 0,
 		Http = 1,
 		RPC = 2,
-		Auto = 3
+		Auto = 3,
+		None = 4,
+		Rpc = 8,
+		OSDefault = 16,
 	}
 
 	public enum FtpApplication
@@ -40,7 +53,19 @@ namespace Daldevel.RemoteDesktopManager
 		Default = 0,
 		Filezilla = 1,
 		WinSCP = 2,
-		Configured = 3
+		Configured = 3,
+		FileZilla = 4,
+		Internal = 8,
+		Native = 16,
+		Integrated = 32,
+		Explorer = 64,
+		FileExplorer = 128,
+		CommandLine = 256,
+		XCmd = 512,
+		InternetExplorer = 1024,
+		NotSet = 2048,
+		WebInBrowser = 4096,
+		FileTransferProtocol = 8192,
 	}
 
 	public enum FtpEncryption
@@ -57,6 +82,13 @@ namespace Daldevel.RemoteDesktopManager
 		NoSecurity = 0,
 		ExplicitTLSorSSL,
 		ImplicitTLSorSSL,
+		None,
+		ExplicitTLS,
+		ImplicitTLS,
+		FtpOverSSL,
+		FtpOverTLS,
+		Implicit,
+		Explicit,
 	}
 
 	[ProductFeatureTarget]
@@ -70,6 +102,7 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Ascii,
 		Binary,
+		ASCII,
 	}
 
 	/// <summary>
@@ -86,6 +119,13 @@ namespace Daldevel.RemoteDesktopManager
         Session = 5,
         Http = 6,
         Https = 7,
+		Sftp,
+		SessionFtp,
+		Scp,
+		LocalShell,
+		Custom,
+		SerialRemoteShell,
+		Putty,
 	}
 
 	/// <summary>
@@ -101,5 +141,20 @@ namespace Daldevel.RemoteDesktopManager
 		FtpSite = 4,
 		FtpUser = 5,
 		FtpOpen = 6,
+		Http,
+		UsingHost,
+		HttpProxy,
+		HTTP,
+		SOCKS4,
+		SOCKS4A,
+		SOCKS5,
+		SOCKS4a,
+		None,
+		ProxySocks,
+		HttpProxyWithConnect,
+		FtpProxy,
+		NoProxyConfigured,
+		HTTPS,
+		Custom,
 	}
 }

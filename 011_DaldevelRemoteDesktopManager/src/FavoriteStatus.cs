@@ -24,6 +24,12 @@ namespace Daldevel.RemoteDesktopManager
         /// The connection is part of both favorites type
         /// </summary>
         Both = 3,
+        Off,
+        NotDefined,
+        No,
+        LocalFavorite,
+        SharedFavorite,
+        MergedFavorite,
     }
 
     /// <summary>
@@ -36,5 +42,15 @@ namespace Daldevel.RemoteDesktopManager
         Shared = 1,
         LocalLegacy = 2,
         Local = 3,
+        All,
+        Favorites,
+        Favorite,
+        QuickConnect,
+        MergedBoth,
+        Tile,
+        Tree,
+        List,
+        Trayicon,
+        Connection,
     }
 }

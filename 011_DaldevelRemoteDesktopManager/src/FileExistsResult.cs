@@ -13,6 +13,7 @@ namespace Daldevel.RemoteDesktopManager
         SkipAll,
         Rename,
         Cancel,
-        Retry
+        Retry,
+        OverwriteIfSizeDiffers,
     }
 }

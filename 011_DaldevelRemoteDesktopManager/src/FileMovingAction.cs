@@ -8,5 +8,6 @@ namespace Daldevel.RemoteDesktopManager
 		Skip = 0,
 		Stop = 1,
 		Replace = 2,
+		Cancel,
 	}
 }

@@ -15,6 +15,13 @@ namespace Daldevel.RemoteDesktopManager
 		Enabled,
 
 		Inherited,
+		UserSpecified,
+		Disabled,
+		Discourage,
+		Allow,
+		UserDefined,
+		Custom,
+		PasswordAndUserName,
 	}
 
 	[ProductFeatureTarget]
@@ -23,5 +30,7 @@ namespace Daldevel.RemoteDesktopManager
 		Contains,
 
 		Equals,
+		Exact,
+		AlreadyUsed,
 	}
 }

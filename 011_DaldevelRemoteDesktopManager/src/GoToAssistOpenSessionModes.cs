@@ -7,6 +7,10 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		NewSession = 0,
 		PromptComputerList = 1,
-		UseSpecificComputer = 2
+		UseSpecificComputer = 2,
+		GoToAssistUnattendedAccess,
+		StartSessionWithMachine,
+		Classic,
+		Filtered,
 	}
 }

@@ -13,6 +13,23 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         Classic,
-        Overview
+        Overview,
+        Dataview,
+        Link,
+        Intranet,
+        Terminal,
+        Export,
+        Web,
+        Generate,
+        Interactive,
+        NoCrypto,
+        Crypto,
+        Application,
+        DaldevelSend,
+        Full,
+        big,
+        Html,
+        Normal,
+        Wiki,
     }
 }

@@ -10,6 +10,13 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Tutorial = 0,
 		Empty = 1,
-		Custom = 2
+		Custom = 2,
+		BuiltIn,
+		CustomTemplate,
+		Template,
+		Default,
+		WithNone,
+		WithLastUsed,
+		CustomStyle,
 	}
 }

@@ -31,5 +31,7 @@ namespace Daldevel.RemoteDesktopManager
         /// Suspended.
         /// </summary>
         Suspended = 32769,
+        ShutDown,
+        Reserved_32769,
     }
 }

@@ -57,5 +57,7 @@ namespace Daldevel.RemoteDesktopManager
         /// Incorrect data type.
         /// </summary>
         IncorrectDataType = 0x8008,
+        Success,
+        OperationFailedOrWasMalformed,
     }
 }

@@ -9,6 +9,14 @@ namespace Daldevel.RemoteDesktopManager
     public enum IntelligentCacheAction
     {
         AddUpdate,
-        Delete
+        Delete,
+        None,
+        Normal,
+        Remove,
+        Ignore,
+        Force,
+        Reset,
+        Null,
+        Disable,
     }
 }

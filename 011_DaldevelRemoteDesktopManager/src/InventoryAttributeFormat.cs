@@ -4,6 +4,8 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default = 0,
         Size = 1,
-        Date = 2
+        Date = 2,
+        DiskSpace,
+        DateTime,
     }
 }

@@ -4,6 +4,7 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default = 0,
         Custom = 1,
-        LastUsed = 2
+        LastUsed = 2,
+        CustomDefault,
     }
 }

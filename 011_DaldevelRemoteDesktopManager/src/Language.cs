@@ -6,6 +6,9 @@ namespace Daldevel.RemoteDesktopManager
 	public enum Language
 	{
 		En,
-		Fr
+		Fr,
+		Root,
+		_Undefined,
+		_TrialVersion,
 	}
 }

@@ -7,6 +7,8 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Default,
 		PrivateVault,
-		UserSpecificSettings
+		UserSpecificSettings,
+		Override,
+		Direct,
 	}
 }

@@ -5,6 +5,8 @@ namespace Daldevel.RemoteDesktopManager
         Normal,
         Minimized,
         Maximized,
-        Fullscreen
+        Fullscreen,
+        Iconified,
+        FullScreen,
     }
 }

@@ -8,6 +8,7 @@ namespace Daldevel.RemoteDesktopManager
         Light = 0,
         Dark = 1,
         System = 2,
-        SystemDark = 3
+        SystemDark = 3,
+        Classic,
     }
 }

@@ -7,6 +7,16 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Both,
 		Database,
-		File
+		File,
+		FileOnly,
+		All,
+		DBOnly,
+		Notepad,
+		TextEditor,
+		Notepadpp,
+		Enable,
+		LogAndEventException,
+		LogOnly,
+		DatabaseOnly,
 	}
 }

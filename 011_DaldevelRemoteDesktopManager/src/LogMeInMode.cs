@@ -6,6 +6,11 @@ namespace Daldevel.RemoteDesktopManager
 	public enum LogMeInMode
 	{
 		DesktopShortcut,
-		DashboardHost
+		DashboardHost,
+		LogMeInDashboard,
+		CustomURL,
+		Console,
+		Default,
+		CloudConnected,
 	}
 }

@@ -5,7 +5,9 @@ namespace Daldevel.RemoteDesktopManager
     public enum ImportMode
     {
         Paste,
-        Import
+        Import,
+        Value,
+        Add,
     }
 
     /// <summary>
@@ -67,6 +69,7 @@ namespace Daldevel.RemoteDesktopManager
     {
         CSV,
         ScreenConnect,
+        Csv,
     }
 
 }

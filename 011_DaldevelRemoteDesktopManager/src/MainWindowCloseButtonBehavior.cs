@@ -6,6 +6,10 @@ namespace Daldevel.RemoteDesktopManager
 	public enum MainWindowCloseButtonBehavior
 	{
 		QuitApplication,
-		CloseWindow
+		CloseWindow,
+		Hide,
+		HideMainWindow,
+		ExitApplication,
+		MinimizeToTray,
 	}
 }

@@ -17,6 +17,7 @@ namespace Daldevel.RemoteDesktopManager
 		PublicAdministration,
 		Technology,
 		Transportation,
-		Other
+		Other,
+		Unset,
 	}
 }

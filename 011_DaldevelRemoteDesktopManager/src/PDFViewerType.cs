@@ -10,6 +10,10 @@ namespace Daldevel.RemoteDesktopManager
 		PDFXViewer,
 		PDFXViewerPro,
 		EmbeddedFireFox,
-		Native
+		Native,
+		BuiltIn,
+		Embedded,
+		External,
+		Remote,
 	}
 }

@@ -6,6 +6,15 @@ namespace Daldevel.RemoteDesktopManager
 	public enum PassPortalHostMode
 	{
 		Default,
-		Custom
+		Custom,
+		Public,
+		Private,
+		Endpoint,
+		Url,
+		Standard,
+		Server,
+		Cloud,
+		AzureGateway,
+		CustomUrl,
 	}
 }

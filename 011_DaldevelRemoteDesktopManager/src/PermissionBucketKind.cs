@@ -8,5 +8,7 @@ namespace Daldevel.RemoteDesktopManager
         Default,
         User,
         Role,
+        Security,
+        Macro,
     }
 }

@@ -15,6 +15,14 @@ namespace Daldevel.RemoteDesktopManager
         GrantedInherited,
         DeniedInherited,
         GrantedDefault,
-        DeniedDefault
+        DeniedDefault,
+        Allowed,
+        AllowedInherited,
+        AllowedDefaultValue,
+        DisallowedDefaultValue,
+        AllowedCustom,
+        DisallowedCustom,
+        DisallowedInherited,
+        DisallowedExplicit,
     }
 }

@@ -9,6 +9,15 @@ namespace Daldevel.RemoteDesktopManager
 		AlwaysPrompt,
 		PromptIfAskForPassword,
 		PromptOnOpenOffline,
-		PromptOnOpenOfflineIfAskForPassword
+		PromptOnOpenOfflineIfAskForPassword,
+		Always,
+		ShowPassword,
+		No,
+		Yes,
+		True,
+		False,
+		Enabled,
+		Disabled,
+		OneOfMany,
 	}
 }

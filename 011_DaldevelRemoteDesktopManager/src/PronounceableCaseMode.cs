@@ -9,6 +9,9 @@ namespace Daldevel.RemoteDesktopManager
 		UpperCase,
 		MixedCase,
 		RandomCase,
-		RandomMixedCase
+		RandomMixedCase,
+		WordsCapitalized,
+		CapitalizeFirst,
+		None,
 	}
 }

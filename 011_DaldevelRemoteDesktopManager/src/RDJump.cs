@@ -13,7 +13,8 @@ namespace Daldevel.RemoteDesktopManager
 	public enum JumpDesktopProtocol
 	{
 		RDP,
-		VNC
+		VNC,
+		RemoteDesktop,
 	}
 
 	public enum JumpDisplayClue
@@ -21,7 +22,21 @@ namespace Daldevel.RemoteDesktopManager
 		All,
 		IconOverlay,
 		Text,
-		None
+		None,
+		TreeFont,
+		TreeFontAndMenu,
+		Permanent,
+		Unknown,
+		OnlyWhenConnected,
+		Always,
+		ToAll,
+		ToConnectionToJump,
+		LauncherFirstAuthentication,
+		IconFirstAuthentication,
+		ConnectToClue,
+		ModifyDialogClue,
+		AllJumpConnection,
+		OnlyJumpState,
 	}
 
 	/// <summary>
@@ -31,7 +46,8 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Open,
 		Close,
-		Expired
+		Expired,
+		Connection,
 	}
 
 	/// <summary>
@@ -49,7 +65,16 @@ namespace Daldevel.RemoteDesktopManager
 		QuickScript,
 		Session,
 		SessionClose,
-		Text
+		Text,
+		JumpMessageSolveRequest,
+		Notification,
+		LogInformation,
+		QuickScriptExecution,
+		ControlMessage,
+		LogMessage,
+		ConnectionStopped,
+		AgentLogoff,
+		Logoff,
 	}
 
 	/// <summary>
@@ -60,6 +85,23 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		ParentConnection,
 		Inherited,
-		LinkedConnection
+		LinkedConnection,
+		Off,
+		Manual,
+		SpecificVaultManual,
+		SpecificVaultSearch,
+		Inherit,
+		Connection,
+		Disabled,
+		None,
+		ExistingSession,
+		PrivateVault,
+		PrivateVaultSearch,
+		InheritedFromGroup,
+		Host,
+		LocalEntry,
+		RemoteSession,
+		Raw,
+		All,
 	}
 }

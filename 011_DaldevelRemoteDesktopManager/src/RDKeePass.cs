@@ -6,21 +6,33 @@ namespace Daldevel.RemoteDesktopManager
 	public enum KeePassListPromptBehavior
 	{
 		Default,
-		LegacyContinue
+		LegacyContinue,
+		ReturnFalse,
 	}
 
 	public enum KeePassMethod
 	{
 		Default,
 		NameFilter,
-		AlwaysPrompt
+		AlwaysPrompt,
+		Prompt,
+		NameFiltering,
+		Uuid,
+		LastItemOfDatabase,
+		Undefined,
+		EntryUuid,
+		KeePassEntry,
+		ServerEntry,
 	}
 
 	public enum KeePassNameFilteringMode
 	{
 		Default,
 		Contains,
-		ExactMatch
+		ExactMatch,
+		Identical,
+		Custom,
+		Partial,
 	}
 
 	/// <summary>

@@ -6,7 +6,14 @@ namespace Daldevel.RemoteDesktopManager
   public enum LastPassModeType
   {
 	CredentialRedirection,
-	Integrated
+	Integrated,
+	None,
+	RestAPI,
+	HidePassword,
+	WebBrowser,
+	WebFiller,
+	Manual,
+	Custom,
   }
 
   /// <summary>

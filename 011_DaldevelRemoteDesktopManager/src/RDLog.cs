@@ -9,7 +9,9 @@ namespace Daldevel.RemoteDesktopManager
 		Debug,
 		Error,
 		ErrorSilent,
-		Info
+		Info,
+		Information,
+		Client,
 	}
 
 	/// <summary>
@@ -44,7 +46,9 @@ namespace Daldevel.RemoteDesktopManager
 		Office365Sync = 24,
 		SlackIntegration = 25,
 		DomainCache = 26,
-		ExpiringNotification = 27
+		ExpiringNotification = 27,
+		BRAROVAN,
+		ExternalApp,
 	}
 
 	/// <summary>
@@ -57,6 +61,7 @@ namespace Daldevel.RemoteDesktopManager
 		Debug = 3,
 		Error = 4,
 		ErrorSilent = 5,
-		Validation = 6
+		Validation = 6,
+		ValidationError,
 	}
 }

@@ -7,7 +7,10 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Default,
 		Manual,
-		ApplicationClose
+		ApplicationClose,
+		ClosedNormally,
+		None,
+		ClosedManually,
 	}
 
 	/// <summary>
@@ -20,7 +23,12 @@ namespace Daldevel.RemoteDesktopManager
 		Html,
 		Csv,
 		Xls,
-		Dcl
+		Dcl,
+		JSON,
+		XML,
+		LEGACYRDM,
+		Json,
+		Rdm,
 	}
 
 	/// <summary>
@@ -49,6 +57,7 @@ namespace Daldevel.RemoteDesktopManager
 	public enum LogConnectionType
 	{
 		None,
-		File
+		File,
+		FileOnly,
 	}
 }

@@ -5,5 +5,7 @@ namespace Daldevel.RemoteDesktopManager
         Default = 0,
         ValidateOfflinePassword = 1,
         Unlock = 2,
+        GoOffline,
+        Offline,
     }
 }

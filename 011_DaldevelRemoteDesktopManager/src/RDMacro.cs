@@ -14,7 +14,9 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Macro,
 		Script,
-		Tool
+		Tool,
+		Programming,
+		PowerShell,
 	}
 
 	/// <summary>
@@ -29,6 +31,19 @@ namespace Daldevel.RemoteDesktopManager
 		WindowsOnly,
 		MacOnly,
 		LinuxOnly,
-		WindowsOrMac
+		WindowsOrMac,
+		MENU_AND_SHORTCUT_AND_RIBBON,
+		Session,
+		Visible,
+		Unknown,
+		VisibleWindows,
+		VisibleMac,
+		VisibleLinux,
+		VisibleMacWindows,
+		Dissimulated,
+		Submenu,
+		Toolbar,
+		DataSourceGroupHidden,
+		EntryHidden,
 	}
 }

@@ -13,6 +13,7 @@ namespace Daldevel.RemoteDesktopManager
 	public enum MissingRightsAction
 	{
 		Skip,
-		SkipAll
+		SkipAll,
+		ContinueWithAvailableRights,
 	}
 }

@@ -7,7 +7,9 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Default,
 		TreatSpaceAsAnd,
-		TreatSpaceAsOr
+		TreatSpaceAsOr,
+		And,
+		Or,
 	}
 
 	/// <summary>
@@ -27,6 +29,8 @@ namespace Daldevel.RemoteDesktopManager
 	public enum NavigationToggleLocation
 	{
 		ToolbarRight,
-		ToolbarLeft
+		ToolbarLeft,
+		Right,
+		RightOfSearch,
 	}
 }

@@ -18,7 +18,10 @@ namespace Daldevel.RemoteDesktopManager
 		Information = 0,
 		Warning = 1,
 		Important = 2,
-		Critical = 3
+		Critical = 3,
+		Error,
+		ActionRequired,
+		Info,
 	}
 
 	/// <summary>
@@ -31,7 +34,14 @@ namespace Daldevel.RemoteDesktopManager
 		Alert = 2,
 		Expiration = 3,
 		Error = 4, 
-		Todo = 5
+		Todo = 5,
+		LoadFailed,
+		Trial,
+		Warning,
+		Information,
+		BrokenEntry,
+		NotificationCenter,
+		ExpiredEntry,
 	}
 	
 	/// <summary>

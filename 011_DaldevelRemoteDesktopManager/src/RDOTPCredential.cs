@@ -6,15 +6,31 @@ namespace Daldevel.RemoteDesktopManager
 	public enum OTPCodeSize
 	{
 		Six,
-		Eight
+		Eight,
+		Ultimate_Otp,
+		Otp,
+		Default,
+		CodeSize6Digits,
+		SixDigit,
+		Minimal,
+		Size6,
+		SixDigits,
+		SIX,
+		Unknown,
 	}
 	public enum OTPCredentialSourceMode
 	{
 		Default,
 		CredentialRepository,
 		PrivateVault,
-		PrivateVaultSearch
-
+		PrivateVaultSearch,
+		Credential,
+		PrivateCredential,
+		None,
+		PrivateVaultDaldevel,
+		PrivateVaultKeepass,
+		Private,
+		Public,
 	}
 
 	/// <summary>
@@ -24,6 +40,11 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		SHA1 =0,
 		SHA256=1,
-		SHA512=2
+		SHA512=2,
+		Sha1,
+		Sha256,
+		Sha512,
+		Default,
+		Unknown,
 	}
 }

@@ -10,7 +10,19 @@ namespace Daldevel.RemoteDesktopManager
 		None,
 		Add,
 		Edit,
-		Delete
+		Delete,
+		Disabled,
+		RecoverDeleted,
+		New,
+		Modified,
+		Removed,
+		Deleted,
+		Unset,
+		IgnoreOffline,
+		Remove,
+		Update,
+		NotSet,
+		Auto,
 	}
 
 	/// <summary>
@@ -21,7 +33,14 @@ namespace Daldevel.RemoteDesktopManager
 		Default = 0,
 		SQLite = 1,
 		OpenMCDF = 2,
-		OpenMCDFv2 = 3
+		OpenMCDFv2 = 3,
+		None,
+		CloudMemory,
+		Mcdf,
+		RdpCore11,
+		LiteDB,
+		UseSystemCache,
+		Vault,
 	}
 
 	/// <summary>
@@ -43,6 +62,15 @@ namespace Daldevel.RemoteDesktopManager
 	public enum OfflineSecurity
 	{
 		Default,
-		Enhanced
+		Enhanced,
+		Compatible = 1,
+		Secure = 2,
+		None = 4,
+		Password = 8,
+		Classic = 16,
+		EnhancedSecurity = 32,
+		DefaultSecurity = 64,
+		EnchancedSecurity = 128,
+		Normal = 256,
 	}
 }

@@ -7,7 +7,17 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		CredentialRedirection,
 		Integrated,
-		Web
+		Web,
+		OnePasswordForWeb,
+		OPConnect,
+		HidePassword,
+		Manual,
+		LocalCLI,
+		IntegratedCLI,
+		WebHost,
+		Local,
+		Database,
+		Default,
 	}
 
 	/// <summary>
@@ -18,7 +28,8 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		Global,
 		Canada,
-		Europe
+		Europe,
+		Standard,
 	}
 
 	/// <summary>
@@ -27,6 +38,12 @@ namespace Daldevel.RemoteDesktopManager
 	public enum OnePasswordWebHostMode
 	{
 		Default,
-		Custom
+		Custom,
+		URL,
+		Standard,
+		Cloud,
+		EntireURL,
+		Predefined,
+		Manual,
 	}
 }

@@ -17,7 +17,8 @@ namespace Daldevel.RemoteDesktopManager
 	public enum PasswordBoxModeType
 	{
 		CredentialRedirection,
-		Integrated
+		Integrated,
+		Advanced,
 	}
 
 	/// <summary>
@@ -42,7 +43,40 @@ namespace Daldevel.RemoteDesktopManager
 		DataSourceSettings,
 		List,
 		Custom,
-		None
+		None,
+		UseCustomSettings,
+		UseDatabaseSettings,
+		PreDefinedTemplate,
+		InUsePasswordConfigurationTemplates,
+		NoRestriction,
+		UseTemplate,
+		CompliantWithAnAzureTenantPasswordPolicy,
+		PasswordGenerator,
+		PredefinedTemplate,
+		Constraints,
+		RDM,
+		UserDefined,
+		Inherit,
+		Template,
+		CustomUser,
+		UseCheckupReport,
+		Disabled,
+		Enabled,
+		DefaultTemplate,
+		Manual,
+		XKCD,
+		NoPolicy,
+		Predefined,
+		CreateDynamic,
+		Anonymous,
+		ServerDefault,
+		PasswordConfiguration,
+		CustomPasswordConfiguration,
+		SpecificTemplate,
+		Select,
+		ExistingTemplate,
+		NoTemplate,
+		Configured,
 	}
 
 	/// <summary>
@@ -54,7 +88,30 @@ namespace Daldevel.RemoteDesktopManager
 		None,
 		Enabled,
 		EnabledWarning,
-		Inherited
+		Inherited,
+		Unchanged,
+		PasswordNotUsed,
+		WarningPasswordUnsecure,
+		RecommendedComplexPassword,
+		RequiredComplexPassword,
+		UseDataSourceDefault,
+		Obfuscation,
+		Enforcement,
+		Validation,
+		Inherit,
+		Disabled,
+		Required,
+		CustomRegex,
+		AllowDefaultPassword,
+		UseCustomSettings,
+		OptionDefault,
+		InheritedMode,
+		Warn,
+		Allow,
+		RDM,
+		MeetWindowsSecurityPolicy,
+		Authentification,
+		AuthenticationWarning,
 	}
 
 	/// <summary>
@@ -67,6 +124,20 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		Warn,
 		Required,
-		Inherited
+		Inherited,
+		ValidateNone,
+		Any,
+		HighlyRecommendedComplexPassword,
+		NeverLogInUnsecurePassword,
+		Enforcement,
+		Validation,
+		Obfuscation,
+		Disabled,
+		CustomRegex,
+		AllowDefaultPassword,
+		SettingsDefault,
+		Warning,
+		Question,
+		Forbidden,
 	}
 }

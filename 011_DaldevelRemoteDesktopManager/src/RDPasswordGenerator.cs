@@ -10,7 +10,19 @@ namespace Daldevel.RemoteDesktopManager
 		HumanReadable,
 		Pattern,
 		Pronounceable,
-		Strong
+		Strong,
+		DiceWeb,
+		Passphrase,
+		Simple,
+		SimpleWithConstraints,
+		Custom,
+		Advanced,
+		Readable,
+		Memorable,
+		Complexity,
+		Random,
+		Syllables,
+		RuleBase,
 	}
 
 	/// <summary>
@@ -20,7 +32,15 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Default,
 		User,
-		Description
+		Description,
+		Name,
+		UserName,
+		ExpirationDate,
+		Host,
+		None,
+		Manual,
+		List,
+		Value,
 	}
 
 	/// <summary>
@@ -31,7 +51,15 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		Accounts,
 		Resources,
-		Both
+		Both,
+		All,
+		EntriesOnly,
+		FolderOnly,
+		EntriesInFolders,
+		ShowAll,
+		Resource,
+		Account,
+		ShowBoth,
 	}
 
 	/// <summary>
@@ -42,7 +70,33 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		None,
 		Enabled,
-		Inherited
+		Inherited,
+		Read,
+		Validation,
+		UseCustomSettings,
+		UseDatabaseSettings,
+		OptionDefault,
+		InheritedMode,
+		Disabled,
+		Warn,
+		Required,
+		Discourage,
+		Allow,
+		Forbid,
+		RDMValidateOnly,
+		UserDefined,
+		Custom,
+		Inherit,
+		DisableVerification,
+		Warning,
+		Pwned,
+		Prevent,
+		WarningIgnored,
+		Error,
+		Block,
+		Completely,
+		OnlyOffline,
+		UsedForConfigurationPassword,
 	}
 
 	/// <summary>
@@ -86,7 +140,14 @@ namespace Daldevel.RemoteDesktopManager
 	public enum PasswordStateApiMode
 	{
 		Standard,
-		WindowsIntegrated
+		WindowsIntegrated,
+		Rest,
+		Database,
+		WindowsApi,
+		ApiKey,
+		WinLogon,
+		APIKey,
+		WindowsIntegration,
 	}
 
 	/// <summary>
@@ -97,7 +158,25 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		Legacy,
 		Zxcvbn,
-		KeePass
+		KeePass,
+		PopularPasswords,
+		Advanced,
+		Basic,
+		ZxcvbnUpdate,
+		Google,
+		Native,
+		TipzorJs,
+		Shannon,
+		None,
+		Zxcvbn1,
+		Zxcvbn2,
+		HaveIBeenPwned,
+		ZXCVBN,
+		Entropy,
+		deprecated,
+		ZxcvbnWithBruteForce,
+		PasswordScoreTxt,
+		ZxcvbnWithWordList,
 	}
 
 	/// <summary>
@@ -120,7 +199,23 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		Denied,
 		Allow,
-		None
+		None,
+		Undefined,
+		Inherited,
+		Deny,
+		No,
+		Yes,
+		Never,
+		Custom,
+		ReadOnly,
+		Disable,
+		Enable,
+		AskToUse,
+		Hide,
+		Show,
+		Warn,
+		NoAccess,
+		HasAccess,
 	}
 
 	/// <summary>
@@ -131,7 +226,8 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		FileSpecific,
 		Embedded,
-		Linked
+		Linked,
+		File,
 	}
 
 	/// <summary>
@@ -141,7 +237,11 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Default,
 		Ping,
-		PortScan
+		PortScan,
+		Connect,
+		Traceroute,
+		Icmp,
+		TcpConnection,
 	}
 
 	/// <summary>
@@ -161,7 +261,8 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Ping,
 		TraceRoute,
-		PortScan
+		PortScan,
+		Tracert,
 	}
 
 	/// <summary>
@@ -172,7 +273,19 @@ namespace Daldevel.RemoteDesktopManager
 		None,
 		Ping,
 		PortScan,
-		WebRequest
+		WebRequest,
+		Default,
+		Disabled,
+		ConnectAndTraceroute,
+		NoPing,
+		PortBool,
+		Tcp,
+		Unknown,
+		TCP,
+		ICMP,
+		DoNotCheck,
+		TcpOpenSocket,
+		UsePing,
 	}
 
 	/// <summary>
@@ -194,7 +307,8 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		Local,
 		Shared,
-		PrivateVault
+		PrivateVault,
+		Invalid,
 	}
 
 	/// <summary>
@@ -214,7 +328,13 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		NoSelection,
 		SelectedEntries,
-		OpennedTabs
+		OpennedTabs,
+		None,
+		OpenedTabs,
+		DataSourceAll,
+		Open,
+		OpenedTab,
+		Selection,
 	}
 
 	/// <summary>
@@ -235,6 +355,9 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		All,
 		Admin,
-		Disabled
+		Disabled,
+		Yes,
+		No,
+		IgnoreWarningAdmin,
 	}
 }

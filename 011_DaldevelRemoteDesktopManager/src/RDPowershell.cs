@@ -8,7 +8,17 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		Command,
 		EncodedCommand,
-		Automation
+		Automation,
+		External,
+		Node,
+		ConsoleApplication,
+		BetterScriptedMode,
+		Undefined,
+		LegacyScriptedMode,
+		NamedPipe,
+		EncodedScript,
+		Encoded,
+		Runspace,
 	}
 
 	/// <summary>
@@ -22,7 +32,8 @@ namespace Daldevel.RemoteDesktopManager
 		AllSigned,
 		Restricted,
 		Bypass,
-		Undefined
+		Undefined,
+		Unspecified,
 	}
 
 	/// <summary>
@@ -31,7 +42,8 @@ namespace Daldevel.RemoteDesktopManager
 	public enum PowerShellInputFormat
 	{
 		Text,
-		XML
+		XML,
+		Undefined,
 	}
 
 	/// <summary>
@@ -41,7 +53,8 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Default,
 		Module,
-		SnapIn
+		SnapIn,
+		PowerShell6Classic,
 	}
 
 	/// <summary>
@@ -52,7 +65,28 @@ namespace Daldevel.RemoteDesktopManager
 		ComputerName,
 		ConnectionUri,
 		VMName,
-		VMId
+		VMId,
+		ssh,
+		Gui,
+		OpenSSHClient,
+		PSRemoting,
+		WSMan,
+		Enter,
+		EnterVMName,
+		EnterVMId,
+		Invoke,
+		HyperV,
+		HyperVGuid,
+		PSSession,
+		SecureShell,
+		IpEndpoint,
+		VirtualMachineName,
+		VirtualMachineGuid,
+		SSH,
+		Remote,
+		Uri,
+		VM,
+		VMGUID,
 	}
 
 	/// <summary>
@@ -61,6 +95,16 @@ namespace Daldevel.RemoteDesktopManager
 	public enum PowerShellVersion
 	{
 		Default,
-		V2
+		V2,
+		Version2,
+		Version6,
+		V7,
+		V5,
+		Core,
+		WinPS70,
+		PowerShell,
+		PowerShell6,
+		PowerShell7,
+		PowerShell7x,
 	}
 }

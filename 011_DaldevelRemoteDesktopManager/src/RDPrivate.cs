@@ -8,7 +8,18 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		Inventory,
 		Handbook,
-		Recording
+		Recording,
+		DocumentationData,
+		OfflineDocumentation,
+		Nothing,
+		None,
+		Embedded,
+		Image,
+		HandbookImage,
+		OfflineData,
+		EmbeddedDocument,
+		ImageInline,
+		Markdown,
 	}
 
 	/// <summary>
@@ -31,7 +42,34 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Default,
 		None,
-		OnlineDrive
+		OnlineDrive,
+		DataSource,
+		XML,
+		SharedPasswordTemplate,
+		New,
+		Undefined,
+		OnlineDrive_Google,
+		OnlineDrive_DaldevelOnline,
+		LocalFile,
+		DPSBackup,
+		Credentials,
+		Local,
+		Sql,
+		File,
+		DropBox,
+		OneDrive,
+		Replicate,
+		SingleConnection,
+		RDM,
+		SpecificFile,
+		UserPrivateVault,
+		Disable,
+		Cloud,
+		Http,
+		ProtectedGlobal,
+		AdminOnly,
+		Disabled,
+		UserDrive,
 	}
 
 	/// <summary>

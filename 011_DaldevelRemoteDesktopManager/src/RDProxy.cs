@@ -26,7 +26,14 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Default,
 		NoProxy,
-		Custom
+		Custom,
+		None,
+		Internet,
+		System,
+		Manual,
+		Disabled,
+		CustomProxy,
+		SystemProxy,
 	}
 
 	/// <summary>
@@ -37,6 +44,24 @@ namespace Daldevel.RemoteDesktopManager
 		Http,
 		Socks4,
 		Socks4A,
-		Socks5
+		Socks5,
+		HTTP,
+		Socks5bis,
+		HttpConnection,
+		TunnelLite,
+		Https,
+		Wrap,
+		SOCKS4,
+		SOCKS5,
+		None,
+		Local,
+		ProxyTunnelTypeNone,
+		Socks4a,
+		HTTPS,
+		Socks5dnsRemote,
+		Socks5dnsLocal,
+		HttpTunnel,
+		Direct,
+		Tcp,
 	}
 }

@@ -21,6 +21,11 @@ namespace Daldevel.RemoteDesktopManager
 		Telnet,
 		RLogin,
 		RAW,
-		Serial
+		Serial,
+		mosh,
+		telnet,
+		Ssh,
+		Auto,
+		Local,
 	}
 }

@@ -10,7 +10,11 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		None,
 		Available,
-		Execute = Available | 2
+		Execute = Available | 2,
+		Hidden = 1,
+		Disabled = 2,
+		Terminal = 4,
+		Authorized = 8,
 	}
 
 	/// <summary>

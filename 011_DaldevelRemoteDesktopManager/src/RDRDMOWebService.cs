@@ -11,7 +11,15 @@ namespace Daldevel.RemoteDesktopManager
 		Expired,
 		Error,
 		TrialNotValid,
-		MaximumReached
+		MaximumReached,
+		UnableToCommunicate,
+		InvalidLicenseKey,
+		CloudAccountConflict,
+		IsExpired,
+		InvalidSubscriptionKey,
+		Ok,
+		AlreadyInUse,
+		SubscriptionExpired,
 	}
 
 	/// <summary>
@@ -78,7 +86,15 @@ namespace Daldevel.RemoteDesktopManager
 		Success = 1,
 		NotFound = 2,
 		AccessDenied = 3,
-		InvalidData = 4
+		InvalidData = 4,
+		Unknown,
+		Failure,
+		AlreadyExist,
+		AuthFailure,
+		Busy,
+		OverReplicationQuota,
+		OverSizeLimit,
+		OverStorageQuota,
 	}
 
 	/// <summary>
@@ -110,7 +126,12 @@ namespace Daldevel.RemoteDesktopManager
 		DisabledUser,
 		UserNotFound,
 		LockedUser,
-		NotApprovedUser
+		NotApprovedUser,
+		UserDoesNotExists,
+		NoSubscription,
+		InvalideDS,
+		Logged,
+		Failed,
 	}
 
 	/// <summary>
@@ -173,7 +194,11 @@ namespace Daldevel.RemoteDesktopManager
 		Error,
 		Success,
 		Canceled,
-		Expired
+		Expired,
+		Invalid,
+		Fail,
+		AuthFailure,
+		Failure,
 	}
 
 	/// <summary>
@@ -200,7 +225,10 @@ namespace Daldevel.RemoteDesktopManager
 		None,
 		Basic,
 		Pro,
-		Enterprise
+		Enterprise,
+		EssentialsUpgrade,
+		Essentials,
+		Premium,
 	}
 
 	/// <summary>

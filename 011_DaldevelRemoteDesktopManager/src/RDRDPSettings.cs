@@ -15,7 +15,8 @@ namespace Daldevel.RemoteDesktopManager
 	public enum RDPAudioCaptureRedirectionMode
 	{
 		DoNotRecord,
-		RecordFromThisComputer
+		RecordFromThisComputer,
+		Enable,
 	}
 
 	/// <summary>
@@ -48,7 +49,8 @@ namespace Daldevel.RemoteDesktopManager
 		V2,
 		V3,
 		V4,
-		V5
+		V5,
+		Modern,
 	}
 
 	/// <summary>
@@ -92,7 +94,14 @@ namespace Daldevel.RemoteDesktopManager
 		Shift = 0x00020000,
 		Control = 0x00040000,
 		Alternate = 0x00080000,
-		Windows = 0x00100000
+		Windows = 0x00100000,
+		AlternateKeyMask,
+		ControlKeyMask,
+		CommandKeyMask,
+		ShiftKeyMask,
+		Ctrl,
+		Alt,
+		WinKey,
 	}
 
 	/// <summary>
@@ -103,7 +112,22 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		Shutdown,
 		ShutdownForce,
-		Logoff
+		Logoff,
+		BothApp,
+		LogOff,
+		ForceLogOff,
+		WindowsSignOut,
+		TypeOut,
+		FocusTaskbar,
+		ShutDown,
+		RestartComputer,
+		LogOffUser,
+		LSuperClick,
+		RSuperClick,
+		WinKeyR,
+		Left,
+		Right,
+		Down,
 	}
 
 	/// <summary>
@@ -129,7 +153,29 @@ namespace Daldevel.RemoteDesktopManager
 		Satellite,
 		HighSpeedBroadband,
 		WAN,
-		LAN
+		LAN,
+		LowBandwidth,
+		BroadbandLow,
+		BroadbandHigh,
+		T1,
+		Isdn,
+		None,
+		LowSpeedBroadbandUpto128Kbps,
+		SatelliteLinkUpto512Kbps,
+		HighSpeedBrodbandUpto2Mbps,
+		LowSpeedLANUpto10Mbps,
+		HighSpeedLANGreaterThan10Mbps,
+		Unknown,
+		BroadbandLow_200Kbps_50_0_2Mbs,
+		BroadbandHigh_2_10Mbs,
+		WANRTTAbove_25ms_2_10Mbps,
+		LANsAbove_10Mbps,
+		AutoSelect_DetectBandwidth,
+		BBandHighListedInWindows7Experi_10Mbs,
+		Broadband,
+		SecondaryBroadband,
+		CableOrDSL,
+		ModemDial,
 	}
 
 	/// <summary>
@@ -178,6 +224,7 @@ namespace Daldevel.RemoteDesktopManager
 	public enum RDPVideoPlaybackMode
 	{
 		Disabled,
-		Default
+		Default,
+		Disable,
 	}
 }

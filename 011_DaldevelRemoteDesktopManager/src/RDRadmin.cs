@@ -27,7 +27,8 @@ namespace Daldevel.RemoteDesktopManager
 		Chat = 5,
 		Voice = 6,
 		Message = 7,
-		PromptForSelection = 8
+		PromptForSelection = 8,
+		Connect,
 	}
 
 	/// <summary>

@@ -11,6 +11,14 @@ namespace Daldevel.RemoteDesktopManager
         REG_EXPAND_SZ = 2,
         REG_MULTI_SZ = 7,
         REG_QWORD = 11,
-        REG_SZ = 1
+        REG_SZ = 1,
+        Binary,
+        DWord,
+        MultiString,
+        QWord,
+        ExpandString,
+        String,
+        DWORD,
+        QWORD,
     }
 }

@@ -34,6 +34,16 @@ namespace Daldevel.RemoteDesktopManager
         HomePage,
         RemoteTools,
         Spiceworks,
-        WakeOnLAN
+        WakeOnLAN,
+        Tags,
+        View,
+        VpnTunnelGateway,
+        Security,
+        Local,
+        UI,
+        Tunnels,
+        Margin,
+        PageSize,
+        _id,
     }
 }

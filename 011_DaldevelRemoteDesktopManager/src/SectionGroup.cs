@@ -10,6 +10,8 @@ namespace Daldevel.RemoteDesktopManager
         Security,
         View,
         ManagementTools,
-        Advanced
+        Advanced,
+        Logs,
+        General,
     }
 }

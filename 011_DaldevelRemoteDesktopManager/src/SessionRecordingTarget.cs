@@ -32,7 +32,25 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// Applies to all session except console sessions
         /// </summary>
-        Root
-
+        Root,
+        DaldevelGateway,
+        CustomConfiguration,
+        SessionManager,
+        PortableGroup,
+        Inherit,
+        RemoteDesktopGateway,
+        Automatic,
+        Localhost,
+        WebBrowser,
+        RemoteServer,
+        Off,
+        PlayBackOnly,
+        Disable,
+        TRP,
+        Server,
+        RemoteManaged,
+        RecordingServer,
+        LocalAndDistant,
+        RDM,
     }
 }

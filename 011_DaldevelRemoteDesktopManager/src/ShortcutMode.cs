@@ -7,7 +7,8 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         Custom,
-        None
+        None,
+        System,
     }
 
     /// <summary>

@@ -146,7 +146,12 @@ namespace Daldevel.RemoteDesktopManager
         seconds,
         minutes,
         hours,
-        days
+        days,
+        Minute,
+        HOURS,
+        SECONDS,
+        MINUTES,
+        DAYS,
     }
 
     /// <summary>

@@ -6,6 +6,7 @@ namespace Daldevel.RemoteDesktopManager
     public enum TerminalApplication
     {
         Terminal,
-        iTerm2
+        iTerm2,
+        ITerm,
     }
 }

@@ -1,5 +1,3 @@
-using Android.Graphics;
-using Android.Media;
 using Daldevel.Picky;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.DaldevelProtocols.Terminal;

@@ -6,6 +6,7 @@ namespace Daldevel.RemoteDesktopManager
         /// Default is value 0 and is used when nothing is set.
         /// </summary>
         Default,
-        PlainText
+        PlainText,
+        CopyTerminalTextBuffer,
     }
 }

@@ -7,5 +7,6 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         Light = 0,
         Dark = 1,
+        Black,
     }
 }

@@ -10,7 +10,14 @@ namespace Daldevel.RemoteDesktopManager
     {
         New=0,
         Edit=1,
-        User=2
+        User=2,
+        None,
+        Add,
+        Assign,
+        Assignment,
+        General,
+        Modification,
+        Undo,
     }
 }
 

@@ -15,5 +15,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         AzureCLI = 4,
         AzurePowerShell = 8,
         InteractiveBrowser = 16,
+        OAuth = 32,
+        Client = 64,
+        ClientSecret = 128,
     }
 }

@@ -1,6 +1,6 @@
 using Azure.Security.KeyVault.Secrets;
 using System.Threading.Tasks;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

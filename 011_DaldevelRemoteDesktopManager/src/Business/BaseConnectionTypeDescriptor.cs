@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Core.Graphics;
-using Daldevel.RemoteDesktopManager.DataSource;
-using Daldevel.RemoteDesktopManager.Resources;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
@@ -43,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <param name="connectionType">Type of the connection.</param>
         /// <param name="smallImage">The connection image.</param>
         /// <param name="largeImage">The connection large image.</param>
-        protected BaseConnectionTypeDescriptor(string name, object connectionType, IImage smallImage, IImage largeImage)
+        protected BaseConnectionTypeDescriptor(string name, object connectionType, Drawing.Image smallImage, Drawing.Image largeImage)
         {
             Name = name;
             TypeValue = connectionType;
@@ -52,6 +51,17 @@ namespace Daldevel.RemoteDesktopManager.Business
             SubType = string.Empty;
 
             Initialize(smallImage, largeImage);
+        }
+
+        /// <summary>
+        /// Descriptor drawn from an SVG: its images are that SVG in the descriptor's palette.
+        /// </summary>
+        protected BaseConnectionTypeDescriptor(string name, object connectionType, string svgName)
+        {
+            Name = name;
+            TypeValue = connectionType;
+            SubType = string.Empty;
+            SvgName = svgName;
         }
 
         #endregion //Constructors
@@ -107,9 +117,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             protected set { _dashboardXLargeImage = value; }
         }
 
-        public virtual IImage DefaultLargeImage { get; private set; }
+        public virtual Drawing.Image DefaultLargeImage { get; private set; }
 
-        public virtual IImage DefaultSmallImage { get; private set; }
+        public virtual Drawing.Image DefaultSmallImage { get; private set; }
 
         /// <summary>
         /// Gets the installation path infos.
@@ -242,6 +252,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             protected set { _typeValue = value; }
         }
 
+        public virtual ImagePaletteType ImagePaletteType => ImagePaletteType.ConnectionType;
+
+        public string SvgName { get; protected set; }
+
         #endregion // Properties
 
         #region Methods (16) 
@@ -291,14 +305,24 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The subtype is ignored here, so every subtype shares the default image unless an
         /// inheritor overrides this.
         /// </summary>
-        public virtual IImage GetLargeImage(string subType)
+        public virtual Drawing.Image GetLargeImage(string subType)
         {
-            return DefaultLargeImage;
+            return DefaultLargeImage ?? ImageResources.GetSvgLargeImage(GetSvgName(subType), ImagePaletteType);
         }
 
-        public virtual IImage GetSmallImage(string subType)
+        public virtual Drawing.Image GetSmallImage(string subType)
         {
-            return DefaultSmallImage;
+            return DefaultSmallImage ?? ImageResources.GetSvgSmallImage(GetSvgName(subType), ImagePaletteType);
+        }
+
+        public virtual object GetConnectionType()
+        {
+            return TypeValue;
+        }
+
+        public virtual string GetSvgName(string connectionSubType)
+        {
+            return SvgName;
         }
 
         public virtual string[] GetSubModes()
@@ -311,6 +335,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             // The base never matches any type; each inheritor must override this to be found by
             // type.
             return false;
+        }
+
+        public virtual string ToCategoryText()
+        {
+            return string.Empty;
         }
 
         public override string ToString()
@@ -349,7 +378,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The default images have private setters, so this is the only place they are assigned;
         /// inheritors change images by overriding the getters instead.
         /// </summary>
-        private void Initialize(IImage smallImage, IImage largeImage)
+        private void Initialize(Drawing.Image smallImage, Drawing.Image largeImage)
         {
             DefaultSmallImage = smallImage;
             DefaultLargeImage = largeImage;

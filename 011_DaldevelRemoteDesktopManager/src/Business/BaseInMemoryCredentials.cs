@@ -38,6 +38,7 @@ public abstract class BaseInMemoryCredentials
         /// <summary>
         /// Satisfied when any single id in RequiredFields has a value.
         /// </summary>
-        AtLeastOne
+        AtLeastOne,
+        Any,
     }
 }

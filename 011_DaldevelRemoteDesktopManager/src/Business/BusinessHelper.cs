@@ -10,7 +10,7 @@ using System.Web;
 using Daldevel.Compression;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.DotNet;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopMobile.Shared.Usages;

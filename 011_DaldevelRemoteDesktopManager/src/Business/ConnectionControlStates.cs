@@ -4,7 +4,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.DataSources.Feature;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Daldevel.RemoteDesktopManager.FilenameResolvers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.PamDashboard;
 using Daldevel.Utils;

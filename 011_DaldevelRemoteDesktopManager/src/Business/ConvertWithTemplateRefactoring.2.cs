@@ -1,5 +1,5 @@
 using Daldevel.Image;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.Themes;
 using Daldevel.RemoteDesktopManager.Properties;

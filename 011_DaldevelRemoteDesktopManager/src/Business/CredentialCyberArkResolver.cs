@@ -1,7 +1,7 @@
 using System;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,5 +1,5 @@
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,6 +1,6 @@
 using Daldevel.RemoteDesktopManager.Managers;
 using System.Linq;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,5 +1,5 @@
 using RemoteDesktopManager.AddOn;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Newtonsoft.Json;
 

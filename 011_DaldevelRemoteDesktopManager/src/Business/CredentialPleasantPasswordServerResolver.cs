@@ -1,6 +1,6 @@
 using System;
 using System.Security;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using PassMan.Client.ServiceModels;
 

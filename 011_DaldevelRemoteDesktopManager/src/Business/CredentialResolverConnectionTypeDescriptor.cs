@@ -2,7 +2,7 @@ using System;
 using Daldevel.RemoteDesktopManager.Interfaces;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Presentation;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Presentation.MyAccountSettingsDialog;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

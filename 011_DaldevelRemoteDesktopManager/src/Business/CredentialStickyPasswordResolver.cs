@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Daldevel.Hub.Framework.ApiClient.Models;
 using Daldevel.Hub.Framework.Core.Pedm;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

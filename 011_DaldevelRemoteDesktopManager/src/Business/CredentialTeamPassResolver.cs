@@ -1,6 +1,6 @@
 using Daldevel.Hub.Framework.ApiClient.Models;
 using Daldevel.Hub.Framework.Core.Pedm;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 

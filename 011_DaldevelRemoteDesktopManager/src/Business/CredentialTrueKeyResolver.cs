@@ -4,7 +4,7 @@ using Daldevel.Hub.Framework.ApiClient.Models;
 using Daldevel.Hub.Framework.Core.Pedm;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -2,7 +2,7 @@ using System;
 using Daldevel;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.DotNet;
 using Daldevel.RemoteDesktopManager.Data;
 

@@ -19,7 +19,7 @@ using DataLibrary.Services;
 using DataLibrary.Services.HostTypeService.Wmi;
 using DataLibrary.Utilities;
 using Daldevel.Cryptography;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

@@ -1,6 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business.Helpers;
 using Newtonsoft.Json;
-using Daldevel.Core.Graphics;
+using Core.Graphics;
 namespace Daldevel.RemoteDesktopManager.Business
 {
 	/// <summary>
@@ -9,9 +9,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 	/// </summary>
 	public interface IConnectionTypeDescriptor : ITypeDescriptor
 	{
-		IImage DefaultSmallImage { get; }
+		Drawing.Image DefaultSmallImage { get; }
 
-		IImage DefaultLargeImage { get; }
+		Drawing.Image DefaultLargeImage { get; }
 
 		string ConnectionTypeName { get; }
 
@@ -30,9 +30,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		void CultureChanged();
 
-		IImage GetSmallImage(string connectionSubType);
+		Drawing.Image GetSmallImage(string connectionSubType);
 
-		IImage GetLargeImage(string connectionSubType);
+		Drawing.Image GetLargeImage(string connectionSubType);
 
 		/// <summary>
 		/// Matches on the connection type value and sub-type pair, so both must be passed.

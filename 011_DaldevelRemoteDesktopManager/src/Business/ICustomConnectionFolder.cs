@@ -1,4 +1,4 @@
-using Daldevel.Core.Graphics;
+using Core.Graphics;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -84,7 +84,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 			// An empty array rather than null lets callers enumerate forwardings without a null
 			// check; PortForwardingsSpecified keeps it out of the XML.
-			this.PortForwardings = ArrayUtils.Empty<string>();
+			this.PortForwardings = ArrayUtils.Empty;
 
 			this.PrivateKeyType = PrivateKeyType.NoKey;
 			this.PrivateKeyFileName = string.Empty;

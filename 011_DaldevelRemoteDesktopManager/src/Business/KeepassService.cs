@@ -3,7 +3,7 @@ using System.Net.Http;
 using System.Collections.Concurrent;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.DotNet;
 using Newtonsoft.Json;
 using Daldevel;

@@ -1,8 +1,4 @@
-using Android.Content;
-using Android.Graphics;
-using Android.Net.Wifi;
-using Android.Provider;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

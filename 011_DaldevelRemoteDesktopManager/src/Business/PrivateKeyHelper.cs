@@ -3,7 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using Android.Net;
 using Android.Widget;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -110,7 +110,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             Training = 8,
             WaykNow = 20,
             WaykDen = 21,
-            ProductNameCount
+            ProductNameCount,
+            EnterpriseCredentials,
+            Vault,
+            BRAROVAN,
+            RDMFree,
+            RDMProfessional,
+            RDMEnterprise,
         }
         [AngularModelGenerator(Includes = new[] { SetupStep.CSharp, SetupStep.TypeScript })]
         public enum ProductTypes
@@ -128,7 +134,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             Site = 10,
             Country = 11,
             Global = 12,
-            ProductTypeCount
+            ProductTypeCount,
+            Advanced,
+            ModuleCyberArkCredentialResolver,
+            PAM,
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Daldevel.Drawing;
 using RemoteDesktopManager.AddOn;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Database;

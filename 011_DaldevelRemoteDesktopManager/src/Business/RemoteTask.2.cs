@@ -15,6 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         Exec,
         SendEmail,
         ShowMessage,
+        Executable,
     }
 
     /// <summary>

@@ -94,7 +94,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			Status = string.Empty;
 			// Starts empty rather than null so that Equals can call SequenceEqual on it without a
 			// null check.
-			InstalledDisplayDrivers = ArrayUtils.Empty<string>();
+			InstalledDisplayDrivers = ArrayUtils.Empty;
 		}
 
 		// Shallow copy: both objects share the InstalledDisplayDrivers array, so changing an

@@ -7,7 +7,7 @@ using System.Security;
 using System.Threading;
 using System.Xml;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using System.Data.SQLite;

@@ -20,7 +20,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using AndroidX.Core.App;
 using Daldevel.Protocols;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 using Daldevel.Utils.Android;
 using Uri = Android.Net.Uri;

@@ -2,7 +2,7 @@ namespace Daldevel.RemoteDesktopManager.Business;
 
 using System;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

@@ -5,7 +5,7 @@ using System.Net;
 using System.Web.Services.Protocols;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
 using Daldevel.RemoteDesktopManager.SSWinAuthWebService82.SSWindAuthWebService82;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -1,7 +1,7 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
     using System;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     /// <summary>
     /// Shows the indicator on construction, so a using block hides it when the scope ends.
     /// </summary>

@@ -3,7 +3,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using System;
 
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Threading.Tasks;

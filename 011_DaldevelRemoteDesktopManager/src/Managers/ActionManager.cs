@@ -4,7 +4,7 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using ExecuteParam = Daldevel.RemoteDesktopManager.Business.OpenConnectionParameter;
 
 namespace Daldevel.RemoteDesktopManager.Managers

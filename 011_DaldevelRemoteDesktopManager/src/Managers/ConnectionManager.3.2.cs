@@ -27,7 +27,7 @@ using Daldevel.RemoteDesktopManager.Forms.BulkForms;
 using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Helpers.Logs;
 using Daldevel.RemoteDesktopManager.Helpers.Network;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.Attributes;
 using Daldevel.RemoteDesktopManager.Kernel.Helpers;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -19,7 +19,7 @@ using Daldevel.RemoteDesktopManager.Forms.Connection_Editor.Others;
 using Daldevel.RemoteDesktopManager.Forms.QuickConnect;
 using Daldevel.RemoteDesktopManager.Forms.Repair___Recover;
 using Daldevel.RemoteDesktopManager.Helpers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Server.ApiWrapper.Model;
 using Daldevel.Server.ApiWrapper.Structures;

@@ -15,7 +15,7 @@ using Business.Interfaces;
 using Core;
 using Core.Client;
 using Core.Hydra;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Extensions;

@@ -1,5 +1,5 @@
 using Hub.Core.Services;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Business.Descriptors;
 using Daldevel.RemoteDesktopManager.Business.Globalization;
 using Daldevel.RemoteDesktopManager.Business.Logging.Information;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Properties.Logging;
 using Daldevel.RemoteDesktopManager.Services.Ssh;

@@ -4,8 +4,7 @@ using System.Collections.Concurrent;
 using Daldevel.Utils;
 using Daldevel;
 using System.Timers;
-using Android.Net;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

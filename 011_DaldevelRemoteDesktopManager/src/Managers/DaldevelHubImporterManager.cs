@@ -8,7 +8,7 @@ using Daldevel.Hub.Core;
 using Daldevel.Hub.Core.Authentication;
 using Daldevel.Hub.Core.Entities;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Version = System.Version;
 

@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     using Daldevel.Drawing;
     using Daldevel.Protocols;
     using Daldevel.RemoteDesktopManager.Business;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.Utils;
     using global::RemoteDesktopManager.AddOn;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -2,7 +2,7 @@ using System;
 using System.Data.SQLite;
 using Daldevel.RemoteDesktopManager.Business.Network.Services;
 using Daldevel.RemoteDesktopManager.Business.QuickConnect;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

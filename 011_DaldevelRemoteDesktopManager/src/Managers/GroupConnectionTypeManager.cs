@@ -7,7 +7,7 @@ using System.Web;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Provider.Daldevel;
 using Daldevel.RemoteDesktopManager.Engine;

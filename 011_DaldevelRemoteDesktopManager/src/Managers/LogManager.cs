@@ -14,7 +14,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Filters;
 using Daldevel.RemoteDesktopManager.Business.ProductLicense;
 using Daldevel.RemoteDesktopManager.Entities;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business.UserSecurity;
 using Daldevel.RemoteDesktopManager.Kernel.Containers;

@@ -1,6 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Android.Webkit;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Managers

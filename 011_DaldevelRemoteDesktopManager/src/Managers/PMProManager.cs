@@ -5,7 +5,7 @@ using System.Linq;
 using Daldevel.Pleasant.Attributes;
 using Daldevel.Pleasant.Connectors;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.RDMFeatures;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

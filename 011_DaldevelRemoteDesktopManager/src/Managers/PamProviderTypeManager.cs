@@ -4,7 +4,7 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Newtonsoft.Json;
 using Daldevel.Utils;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.NetworkManagement;
 using Daldevel.Server.Models.Shared.Pam;

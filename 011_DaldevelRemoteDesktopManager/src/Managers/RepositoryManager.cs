@@ -7,7 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Daldevel.Cryptography;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 using Daldevel.Drawing;
 

@@ -2,7 +2,7 @@ using System;
 using System.Timers;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Engine;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Managers

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 using System.IO.Compression;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Runtime;

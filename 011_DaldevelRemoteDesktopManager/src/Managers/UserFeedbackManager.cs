@@ -3,7 +3,7 @@
 using RemoteDesktopManager.Business.Shared.UserFeedback;
 using System;
 using System.Net.Http;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Managers

@@ -3,8 +3,6 @@ using System.Data;
 using System.Data.Common;
 using System.IO;
 using System.Security;
-using Android.Graphics;
-using Android.Webkit;
 using Core;
 using Daldevel.Drawing;
 using Daldevel.Protocols;

@@ -1,6 +1,6 @@
 using System.IO;
 using System.Text;
-using Daldevel.Core.Graphics;
+using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Events;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -1,5 +1,5 @@
 using System.Net;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Server.ApiWrapper;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources

@@ -10,7 +10,7 @@ using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Core;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources

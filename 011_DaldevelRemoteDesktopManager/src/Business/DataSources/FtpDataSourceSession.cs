@@ -1,9 +1,8 @@
 using System.Collections.Concurrent;
-using Android.Accounts;
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.DaldevelProtocols.ClientBuilders;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.Preferences;
 using Daldevel.RemoteDesktopManager.Messages;

@@ -11,7 +11,7 @@ using System.IdentityModel.Tokens.Jwt;
 using Newtonsoft.Json;
 using Daldevel.RemoteDesktopManager.Managers;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources

@@ -2,7 +2,7 @@ using Android.Accounts;
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.DaldevelProtocols.ClientBuilders;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Messages;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -6,7 +6,7 @@ using System.IO;
 using Newtonsoft.Json;
 
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business.Importers.VisionApp;
 using Daldevel.Utils;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Security;
 using System.Windows.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Newtonsoft.Json.Linq;

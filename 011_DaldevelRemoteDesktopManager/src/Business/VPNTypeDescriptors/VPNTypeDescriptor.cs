@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Controls;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.WaykDen.Credentials;
 using Environment = System.Environment;
 

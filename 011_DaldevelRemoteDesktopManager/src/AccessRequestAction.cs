@@ -1,0 +1,38 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum AccessRequestAction
+    {
+        None,
+        Unknown,
+        AccessEntry,
+        Action,
+        Allow,
+        Any,
+        Block,
+        CheckoutPassword,
+        Connect,
+        Connection,
+        ConnectionOpen,
+        CredentialEntry,
+        CredentialView,
+        Delegate,
+        DelegateWithCredentials,
+        Delete,
+        Edit,
+        EditEntry,
+        GetCredentialsFromVaultAndEdit,
+        OpenConnection,
+        Other,
+        Override,
+        PermissionSet,
+        RdpShadow,
+        Requested,
+        RequestPermission,
+        Script,
+        SetupCustomSession,
+        Simple,
+        Use,
+        View,
+        ViewPassword,
+    }
+}

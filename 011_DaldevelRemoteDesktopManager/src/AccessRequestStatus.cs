@@ -1,0 +1,31 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum AccessRequestStatus
+    {
+        Unknown,
+        ACCEPTED,
+        Accepted,
+        All,
+        Any,
+        Approved,
+        Authorized,
+        Cancelled,
+        Closed,
+        Completed,
+        DecisionMade,
+        Denied,
+        Expired,
+        Granted,
+        History,
+        Invalid,
+        New,
+        Pending,
+        PENDING,
+        Refused,
+        Request,
+        Requested,
+        Revoked,
+        Sent,
+        View,
+    }
+}

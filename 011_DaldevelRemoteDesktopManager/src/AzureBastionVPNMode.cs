@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum AzureBastionVPNMode
+    {
+        Elevated,
+        Global,
+        Native,
+        NativeClient,
+        PortForwarding,
+        ProvideInformationForVPNTunnelCreation,
+        RemoteAccess,
+        RemoteDesktop,
+        Tunnel,
+    }
+}

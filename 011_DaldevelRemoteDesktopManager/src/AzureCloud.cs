@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum AzureCloud
+    {
+        Azure,
+        China,
+        General,
+        GermanCloud,
+        Global,
+        International,
+        UsGovermentCloud,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum BackupCleanUpOptions
+    {
+        Backup,
+        Cleanup,
+        DeleteAll,
+        EraseEntries,
+        MoveToNextRange,
+        UploadToCloud,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum AWSCredentialMode
+    {
+        Iam,
+    }
+}

@@ -1,0 +1,167 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// A user's or a vault's override of an entry's settings (credentials, gateway, VPN, tool,
+    /// private key, screen, resources): each Override flag says which group replaces the entry's.
+    /// </summary>
+    public class BaseConnectionOverride
+    {
+        public Guid ConnectionID { get; set; }
+
+        public DateTime CreationDateTime { get; set; }
+
+        public DateTime ModifiedDateTime { get; set; }
+
+        public int CustomHeight { get; set; }
+
+        public int CustomWidth { get; set; }
+
+        public DisplayMonitor DisplayMonitor { get; set; }
+
+        public PrivateKeyType PrivateKeyType { get; set; }
+
+        public string[] RedirectedDrives { get; set; }
+
+        public string[] RedirectedDrivesMac { get; set; }
+
+        public WebBrowserApplication WebBrowserApplication { get; set; }
+
+        public WebBrowserSubApplication WebBrowserSubApplication { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public string CredentialConnectionGroup { get; set; }
+
+        public string CredentialConnectionID { get; set; }
+
+        public string CredentialDynamicDescription { get; set; }
+
+        public string CredentialDynamicValue { get; set; }
+
+        public string CustomField1Value { get; set; }
+
+        public string CustomField2Value { get; set; }
+
+        public string CustomField3Value { get; set; }
+
+        public string CustomField4Value { get; set; }
+
+        public string CustomField5Value { get; set; }
+
+        public string Domain { get; set; }
+
+        public string GatewayCredentialConnectionGroup { get; set; }
+
+        public string GatewayCredentialConnectionID { get; set; }
+
+        public string GatewayCredentialDynamicDescription { get; set; }
+
+        public string GatewayCredentialDynamicValue { get; set; }
+
+        public string GatewayDomain { get; set; }
+
+        public string GatewayPassword { get; set; }
+
+        public string GatewayPersonalConnectionID { get; set; }
+
+        public string GatewayUserName { get; set; }
+
+        public string ModifiedBy { get; set; }
+
+        public string Password { get; set; }
+
+        public string PersonalCredentialConnectionID { get; set; }
+
+        public string PrivateKeyConnectionID { get; set; }
+
+        public string PrivateKeyData { get; set; }
+
+        public string PrivateKeyFileName { get; set; }
+
+        public string PrivateKeyOverrideUsername { get; set; }
+
+        public string PrivateKeyPassPhrase { get; set; }
+
+        public string ToolCredentialConnectionGroup { get; set; }
+
+        public string ToolCredentialConnectionID { get; set; }
+
+        public string ToolCredentialDynamicDescription { get; set; }
+
+        public string ToolCredentialDynamicValue { get; set; }
+
+        public string ToolDomain { get; set; }
+
+        public string ToolPassword { get; set; }
+
+        public string ToolPersonalConnectionID { get; set; }
+
+        public string ToolUserName { get; set; }
+
+        public string UserName { get; set; }
+
+        public string VPNCredentialConnectionGroup { get; set; }
+
+        public string VPNCredentialConnectionID { get; set; }
+
+        public string VPNCredentialDynamicDescription { get; set; }
+
+        public string VPNCredentialDynamicValue { get; set; }
+
+        public string VPNDomain { get; set; }
+
+        public string VPNPassword { get; set; }
+
+        public string VPNPersonalConnectionID { get; set; }
+
+        public string VPNUserName { get; set; }
+
+        public bool CustomField1Hidden { get; set; }
+
+        public bool CustomField2Hidden { get; set; }
+
+        public bool CustomField3Hidden { get; set; }
+
+        public bool CustomField4Hidden { get; set; }
+
+        public bool CustomField5Hidden { get; set; }
+
+        public bool OverrideCredential { get; set; }
+
+        public bool OverrideCustomFields { get; set; }
+
+        public bool OverrideGateway { get; set; }
+
+        public bool OverrideJump { get; set; }
+
+        public bool OverrideKeyboardHook { get; set; }
+
+        public bool OverridePrinters { get; set; }
+
+        public bool OverridePrivateKey { get; set; }
+
+        public bool OverrideResources { get; set; }
+
+        public bool OverrideScreenSize { get; set; }
+
+        public bool OverrideToolCredential { get; set; }
+
+        public bool OverrideVPNCredential { get; set; }
+
+        public bool OverrideWebBrowserApplication { get; set; }
+
+        public bool PrivateKeyPromptForPassPhrase { get; set; }
+
+        public bool RedirectDrivesMac { get; set; }
+
+        public bool RedirectHomeMac { get; set; }
+
+        public bool RedirectRootMac { get; set; }
+
+        public bool UsesHardDrives { get; set; }
+
+        public bool UsesPrinters { get; set; }
+    }
+}

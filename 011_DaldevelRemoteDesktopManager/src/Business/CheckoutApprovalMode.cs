@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum CheckoutApprovalMode
+    {
+        Default,
+        Disabled,
+        NoApproval,
+        Required,
+    }
+}

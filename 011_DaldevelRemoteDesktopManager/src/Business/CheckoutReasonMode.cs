@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum CheckoutReasonMode
+    {
+        Default,
+        Disabled,
+        Optional,
+        Required,
+    }
+}

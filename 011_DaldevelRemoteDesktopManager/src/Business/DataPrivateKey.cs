@@ -1,0 +1,27 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// A private key as an entry or a credential hands it to a session: inline data or a file,
+    /// with its pass phrase, or a credential entry that holds it.
+    /// </summary>
+    public class DataPrivateKey
+    {
+        public string PrivateKeyConnectionID { get; set; }
+
+        public string PrivateKeyData { get; set; }
+
+        public string PrivateKeyFileName { get; set; }
+
+        public string PrivateKeyOverrideDomain { get; set; }
+
+        public string PrivateKeyOverridePassword { get; set; }
+
+        public string PrivateKeyOverrideUsername { get; set; }
+
+        public string PrivateKeyPassPhrase { get; set; }
+
+        public bool PrivateKeyPromptForPassPhrase { get; set; }
+
+        public PrivateKeyType PrivateKeyType { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum HostSourceMode
+    {
+        None,
+        Undefined,
+        All,
+        Connection,
+        ConnectionInfo,
+        CurrentUser,
+        DataSource,
+        Datasource,
+        DBSources,
+        Dynamic,
+        Embedded,
+        Entry,
+        ExistingHost,
+        Global,
+        HostRepository,
+        Inherit,
+        Inheritance,
+        Inherited,
+        LoggedHost,
+        PAMAccountSelector,
+        RecordingVNC,
+        Repository,
+        Repository_QuickAccess,
+        Select,
+        Session,
+        Stand_alone,
+        Value,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum PamResetPasswordFrequencyUnit
+    {
+        Days,
+        Hours,
+        Minutes,
+        Months,
+        Weeks,
+    }
+}

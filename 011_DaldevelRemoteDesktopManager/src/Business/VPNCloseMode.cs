@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum VPNCloseMode
+    {
+        None,
+        ApplicationGroupName,
+        Ignore,
+        KeepOriginal,
+        Never,
+        No,
+        OnConnectionCloseOnly,
+        OnDisconnect,
+        VPNDisconnect,
+    }
+}

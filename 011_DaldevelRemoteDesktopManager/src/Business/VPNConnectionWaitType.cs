@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum VPNConnectionWaitType
+    {
+        Default,
+        AdapterNotMonitored,
+        Batch,
+        Time,
+    }
+}

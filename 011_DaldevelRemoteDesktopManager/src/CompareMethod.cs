@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum CompareMethod
+    {
+        BeginWith,
+        Contain,
+        EndWith,
+        Equal,
+    }
+}

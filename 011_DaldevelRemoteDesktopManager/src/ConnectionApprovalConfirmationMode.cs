@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ConnectionApprovalConfirmationMode
+    {
+        Default,
+        Always,
+        Inherit,
+        Never,
+        Required,
+    }
+}

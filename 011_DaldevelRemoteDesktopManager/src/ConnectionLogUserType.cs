@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ConnectionLogUserType
+    {
+        CurrentDataSourceUser,
+        RDM,
+        VaultUser,
+        WindowsUser,
+        WindowsUser_and_VaultUser,
+    }
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum CustomFieldType
+    {
+        Plain,
+        PlainText,
+        RegularEscaped,
+        Secret,
+        Sensitive,
+        String,
+        Text,
+        Visible,
+    }
+}

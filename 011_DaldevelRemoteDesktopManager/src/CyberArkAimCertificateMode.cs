@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum CyberArkAimCertificateMode
+    {
+        None,
+        Automatic,
+        Certificate,
+        ClientCertificate,
+        FromStore,
+        Manual,
+        Store,
+        Thumbprint,
+    }
+}

@@ -1,0 +1,17 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum CyberArkDashboardAuthenticationMode
+    {
+        Aam,
+        AAM,
+        AAMConnector,
+        AAMUserVault,
+        Custom,
+        Invalid,
+        Linked,
+        MyAccountSettings,
+        NoCredentials,
+        PSM,
+        UsernameAndPassword,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DPSMethod
+    {
+        ExplicitFilter,
+        Filter,
+        Filtered,
+        Fixed,
+        NameFiltering,
+        Password,
+        WildcardFilter,
+    }
+}

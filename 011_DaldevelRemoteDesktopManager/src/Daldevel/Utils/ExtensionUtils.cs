@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Daldevel.Utils
+{
+    /// <summary>
+    /// Extension methods: conversions of text to Guids and enums (an empty, null or malformed text
+    /// gives Guid.Empty, or null for the nullable forms) and sequence helpers.
+    /// </summary>
+    public static class ExtensionUtils
+    {
+        public static bool IsEmpty<T>(this IEnumerable<T> values)
+        {
+            return values == null || !values.Any();
+        }
+
+        public static void ForEach<T>(this IEnumerable<T> values, Action<T> action)
+        {
+            foreach (var value in values)
+                action(value);
+        }
+
+        public static Guid ToGuid(this string value)
+        {
+            return Guid.TryParse(value, out var result) ? result : Guid.Empty;
+        }
+
+        public static Guid ToGuid(this Guid value)
+        {
+            return value;
+        }
+
+        public static Guid? ToGuidNullable(this string value)
+        {
+            return Guid.TryParse(value, out var result) ? result : null;
+        }
+
+        public static bool IsGuid(this string value)
+        {
+            return Guid.TryParse(value, out _);
+        }
+
+        /// <summary>
+        /// Parses the enum name (case ignored) or number; anything else gives defaultValue.
+        /// </summary>
+        public static T ToEnum<T>(this string value, T defaultValue = default) where T : struct, Enum
+        {
+            return Enum.TryParse(value, true, out T result) ? result : defaultValue;
+        }
+    }
+}

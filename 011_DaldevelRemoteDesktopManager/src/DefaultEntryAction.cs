@@ -1,0 +1,36 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DefaultEntryAction
+    {
+        Clipboard,
+        Clipboard_FollowDataEntryKey,
+        Connect,
+        ConnectDefaultProtocol,
+        ConnectResolve,
+        ConnectResolveAny,
+        ConnectShell,
+        ConnectShellAsAdministrator,
+        Copy,
+        CopyPassword,
+        CopyToClipboard,
+        CopyUserName,
+        DoNothing,
+        Edit,
+        ExecuteAction,
+        Inherit,
+        Modify,
+        Open,
+        OpenLoggedInLocation,
+        OpenUri,
+        Prompt,
+        Save,
+        SendToClipboard,
+        SendToKeyboard,
+        SendToScreen,
+        Show,
+        ShowNotes,
+        ShowPassword,
+        ShowResolve,
+        WebPortal,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum DuplicateEntrySuffixMethod
+    {
+        Advanced,
+        Append,
+        Increment,
+        IncrementalValue,
+    }
+}

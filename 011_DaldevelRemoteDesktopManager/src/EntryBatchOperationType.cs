@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum EntryBatchOperationType
+    {
+        Create,
+        DELETE,
+        Delete,
+        Edit,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum EventMessagePromptMode
+    {
+        None,
+        ConnectionPasscode,
+        ConnectionVariableValue,
+        PromptVariable,
+        Question,
+        Variable,
+    }
+}

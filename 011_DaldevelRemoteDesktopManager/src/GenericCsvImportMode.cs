@@ -1,0 +1,25 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum GenericCsvImportMode
+    {
+        CreateLogin,
+        Credential,
+        CsvTemplate,
+        Custom,
+        Generic,
+        GenericFull,
+        GenericLogin,
+        Host,
+        Note,
+        Password,
+        SecureGateway,
+        SshKey,
+        Template,
+        Typical,
+        Username,
+        UsernameTunnel,
+        UsernameTunnelAuthentificationCode,
+        UseTemplate,
+        Website,
+    }
+}

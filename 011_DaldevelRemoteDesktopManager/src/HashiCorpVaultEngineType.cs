@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum HashiCorpVaultEngineType
+    {
+        KeyValue1,
+        KeyValue2,
+        KeyValueVersion2,
+        KVV2,
+        KvV2,
+    }
+}

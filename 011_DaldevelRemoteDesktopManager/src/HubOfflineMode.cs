@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum HubOfflineMode
+    {
+        AutoDetect,
+        Disabled,
+        Enabled,
+        Forced,
+    }
+}

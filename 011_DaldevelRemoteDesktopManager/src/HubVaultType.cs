@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum HubVaultType
+    {
+        Pam,
+        Personal,
+        SharedCloud,
+        SharedPending,
+        SharedTenant,
+    }
+}

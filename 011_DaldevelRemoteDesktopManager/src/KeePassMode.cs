@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum KeePassMode
+    {
+        Database,
+        Direct,
+        Plugin,
+        SSO,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum KeeperLoginType
+    {
+        Default,
+        Enterprise,
+        Persistent,
+        Sso,
+        Standard,
+    }
+}

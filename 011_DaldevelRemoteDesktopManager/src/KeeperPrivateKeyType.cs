@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum KeeperPrivateKeyType
+    {
+        None,
+        CustomField,
+        Retrieve,
+        UsePrivateKeyCredential,
+    }
+}

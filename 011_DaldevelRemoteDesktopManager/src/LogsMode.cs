@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum LogsMode
+    {
+        Always,
+        Inherit,
+        Inherited,
+        Mandatory,
+        Yes,
+    }
+}

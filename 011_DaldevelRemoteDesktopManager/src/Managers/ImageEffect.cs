@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public enum ImageEffect
+    {
+        None,
+        Default,
+        Neutral,
+        Normal,
+        Original,
+    }
+}

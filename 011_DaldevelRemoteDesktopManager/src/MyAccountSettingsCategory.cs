@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum MyAccountSettingsCategory
+    {
+        None,
+        Cloud,
+        CloudStorage,
+        Documentation,
+        PAM,
+        Service,
+    }
+}

@@ -1,0 +1,29 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum OTPResultStatus
+    {
+        Cancel,
+        Error,
+        ErrorOccured,
+        GenericError,
+        HasExpired,
+        Invalid,
+        InvalidKey,
+        InvalidOTPParameters,
+        KeyInvalid,
+        KeyParsingError,
+        NoOTP,
+        NoPassphraseAccess,
+        OK,
+        OTPAttachmentNotFound,
+        OTPGenerationError,
+        ParseDataFailed,
+        PromptCanceledByUser,
+        Reset,
+        SecureGateInputBiometricCodeNotFound,
+        Success,
+        UnableToFindOTPStatus,
+        UserCancel,
+        Valid,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum PamScriptCommandType
+    {
+        CredentialTest,
+        Logoff,
+        Logon,
+        Reacquire,
+    }
+}

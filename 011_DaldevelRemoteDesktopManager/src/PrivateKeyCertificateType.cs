@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum PrivateKeyCertificateType
+    {
+        None,
+        Data,
+        File,
+        Local,
+    }
+}

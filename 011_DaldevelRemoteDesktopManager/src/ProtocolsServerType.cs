@@ -1,0 +1,26 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ProtocolsServerType
+    {
+        None,
+        Box,
+        DefaultUtf8,
+        DefaultWindows1252,
+        FileZillaCS,
+        Ftp,
+        Linux,
+        Microsoft,
+        OpenSSH,
+        Other,
+        ProtocolServerMicrosoft,
+        ProtocolServerWayk,
+        SCP,
+        SerNet,
+        SFTP,
+        Sftp,
+        TightVNC,
+        UnixServer,
+        WellConnectum,
+        WindowsServer,
+    }
+}

@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum RDMExportVersion
+    {
+        LATEST,
+        LegacyRDM,
+        RDM2015,
+        RDM_v2,
+        RDMV1,
+        RDMv2,
+        RDMV2,
+        UriLink,
+        V2,
+    }
+}

@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum RenderingEngine
+    {
+        Undefined,
+        Default,
+        CoreAnimation,
+        CoreGraphics,
+        DefaultLowest,
+        Gdi,
+        Metal,
+        OpenGl,
+        OpenGL,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum S3ProviderType
+    {
+        AmazonAws,
+        AWS,
+        CreditCloud,
+        GreenQloud,
+        HostEurope,
+    }
+}

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SMBTaskType
+    {
+        Copy,
+        CreateDirectory,
+        Delete,
+        Download,
+        List,
+        Move,
+        Rename,
+        Upload,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SSHGatewayMode
+    {
+        None,
+        Custom,
+        Linked,
+        List,
+        Token,
+    }
+}

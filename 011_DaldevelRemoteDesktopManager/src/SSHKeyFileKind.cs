@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SSHKeyFileKind
+    {
+        None,
+        Unknown,
+        Primary,
+        PrivateKey,
+        Public,
+        PublicKey,
+    }
+}

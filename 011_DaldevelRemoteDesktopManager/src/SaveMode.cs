@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SaveMode
+    {
+        None,
+        Add,
+        Delete,
+        Edit,
+        Edition,
+        Modify,
+        Move,
+        New,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SaveUserElement
+    {
+        All,
+        Roles,
+        Serials,
+        User,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ScreenConnectConnectionType
+    {
+        Browser,
+        ConnectToMachine,
+        Guest,
+        Host,
+        Sessions,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ScreenConnectSessionType
+    {
+        Access,
+        Code,
+        Existing,
+        New,
+        Support,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ScriptDashboardScriptsMode
+    {
+        AllEntries,
+        AllScripts,
+        File,
+        NoScript,
+        UseSelectedScript,
+    }
+}

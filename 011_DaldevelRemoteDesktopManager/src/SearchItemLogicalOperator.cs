@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SearchItemLogicalOperator
+    {
+        None,
+        All,
+        And,
+        One,
+        Or,
+    }
+}

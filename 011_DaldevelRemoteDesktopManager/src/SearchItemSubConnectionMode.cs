@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SearchItemSubConnectionMode
+    {
+        AnyMatch,
+        ConnectionOnly,
+        Exclude,
+        IncludeSubConnections,
+        SearchInMainConnectionAndIgnoreSubConnections,
+    }
+}

@@ -1,0 +1,18 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecretServerAPICode
+    {
+        ApprovalRequestComment,
+        CheckOut,
+        CheckoutReasonComment,
+        ConfigurePassword,
+        DoubleLockPassword,
+        ExtendCheckOut,
+        RequestPassword,
+        SecretAccessApprovalDenied,
+        SecretAccessDoubleLock,
+        SecurityPromptApproval,
+        SecurityPromptPassword,
+        ValidateSecretAccessCommentRequired,
+    }
+}

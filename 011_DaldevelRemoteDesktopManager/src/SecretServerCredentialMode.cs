@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecretServerCredentialMode
+    {
+        Credential,
+        Password,
+        PrivateKey,
+        Standard,
+        UsePrivateKeyCredential,
+        UserNameAndPassword,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecureMessagePermission
+    {
+        AllUser,
+        CanSendMessagesWithAttachments,
+        CanSendMessagesWithoutAttachments,
+        SendMessagesWithAttachment,
+        SendMessagesWithoutAttachment,
+    }
+}

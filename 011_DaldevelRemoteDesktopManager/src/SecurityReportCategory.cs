@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecurityReportCategory
+    {
+        ApplicationConfiguration,
+        Client,
+        DataSource,
+        GeneralSecurity,
+        RepositoryConfiguration,
+        ServerConfiguration,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SerialParityMode
+    {
+        None,
+        Default,
+        Even,
+        Mark,
+        Odd,
+        Space,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SeverityLevel
+    {
+        Critical,
+        High,
+        Low,
+        Medium,
+        Moderate,
+        Recommendation,
+        Warning,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SubscriptionProductType
+    {
+        Basic,
+        Enterprise,
+        Premium,
+        Professional,
+        Standard,
+    }
+}

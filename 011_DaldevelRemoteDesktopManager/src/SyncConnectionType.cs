@@ -1,0 +1,25 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SyncConnectionType
+    {
+        None,
+        ActiveDirectory,
+        AzureVMs,
+        Bitwarden,
+        BuiltIn,
+        CSV,
+        EC2,
+        HyperV,
+        Jamf,
+        KeePassXML,
+        KeePassXml,
+        Lansweeper,
+        NetBox,
+        Proxmox,
+        RDM,
+        RDMFile,
+        ScreenConnect,
+        Spiceworks,
+        VMWare,
+    }
+}

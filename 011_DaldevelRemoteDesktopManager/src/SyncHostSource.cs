@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SyncHostSource
+    {
+        Default,
+        CommonName,
+        DNS,
+        DnsHostName,
+        IPAddress,
+        Name,
+        PrimaryIpAddress,
+        SourceConnection,
+        TemplateHostOrSessionName,
+    }
+}

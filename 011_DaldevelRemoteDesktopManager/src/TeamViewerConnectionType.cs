@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TeamViewerConnectionType
+    {
+        FileTransfer,
+        Presentation,
+        PresentationMode,
+        RemoteControl,
+        VoipSession,
+        VPN,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TelnetCursorKeyMode
+    {
+        Default,
+        Application,
+        Normal,
+        Off,
+        TerminalDecides,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TelnetHomeEndKeysMode
+    {
+        Default,
+        Normal,
+        Rxvt,
+        RXVT,
+        Standard,
+        TerminalDecides,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TelnetNewLineSequence
+    {
+        Default,
+        ASCII,
+        Auto,
+        CR,
+    }
+}

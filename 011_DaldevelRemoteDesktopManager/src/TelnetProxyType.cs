@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TelnetProxyType
+    {
+        None,
+        Http,
+        HTTPConnect,
+        ProxyHttp,
+        Socks4,
+        Socks5,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TerminalBoldText
+    {
+        None,
+        Default,
+        AsStylesControl,
+        DisplayedInWhite,
+        TriggersBrightColor,
+    }
+}

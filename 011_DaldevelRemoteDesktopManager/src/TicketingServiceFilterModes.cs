@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TicketingServiceFilterModes
+    {
+        Default,
+        All,
+        Change,
+        ChangeRequest,
+        Incident,
+        Incidents,
+        Problem,
+        Problems,
+    }
+}

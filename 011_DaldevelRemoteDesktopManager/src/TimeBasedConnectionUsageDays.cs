@@ -1,0 +1,34 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TimeBasedConnectionUsageDays
+    {
+        None,
+        Default,
+        All,
+        AllWeek,
+        Always,
+        AnyDay,
+        Custom,
+        CustomDate,
+        CustomDays,
+        Datasource,
+        DaysOfWeekOnly,
+        Everyday,
+        EveryDay,
+        False,
+        Inherit,
+        Inherited,
+        Never,
+        SelectedDays,
+        Specific,
+        True,
+        WeekDays,
+        Weekdays,
+        Weekend,
+        WeekEnds,
+        Weekends,
+        WeekendsOnly,
+        WeeklySelectedDays,
+        WorkingDays,
+    }
+}

@@ -1,0 +1,32 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TimeBasedConnectionUsageHours
+    {
+        None,
+        Default,
+        All,
+        Always,
+        AlwaysAllow,
+        AlwaysAvailable,
+        AnyTime,
+        BusinessHours,
+        BusinessHoursOnly,
+        Custom,
+        CustomHours,
+        Datasource,
+        EveryHour,
+        False,
+        FullDay,
+        Inherit,
+        Inherited,
+        Never,
+        NonBusinessHoursOnly,
+        NonOfficeHours,
+        OfficeHours,
+        OutsideBusinessHours,
+        SelectedHours,
+        Specific,
+        SpecificHours,
+        True,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TlsOption
+    {
+        None,
+        NotSpecified,
+        OptionalUnchecked,
+        Recommended,
+    }
+}

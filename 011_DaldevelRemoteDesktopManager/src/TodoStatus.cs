@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TodoStatus
+    {
+        None,
+        Complete,
+        Deleted,
+        NotStarted,
+        Open,
+        UnDefined,
+    }
+}

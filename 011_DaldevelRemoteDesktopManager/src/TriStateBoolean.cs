@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TriStateBoolean
+    {
+        Default,
+        Disable,
+        Mandatory,
+        Off,
+        On,
+        True,
+        Unset,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum TwoFactorUsageMode
+    {
+        DataSource,
+        DataSourceMode,
+        DuoMobileApp,
+        DuoSecurity,
+        ServerMode,
+        Wak,
+        WithSSOIfAvailable,
+    }
+}

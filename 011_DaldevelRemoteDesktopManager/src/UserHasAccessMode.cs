@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum UserHasAccessMode
+    {
+        FullAccess,
+        Launcher,
+        Normal,
+        RDM,
+        RunningExecutableLocally,
+        Web,
+        WebLogin,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum UserLicenceTypeMode
+    {
+        Default,
+        Auto,
+        ConnectionManagement,
+    }
+}

@@ -1,0 +1,33 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum UserType
+    {
+        Admin,
+        Administrator,
+        App,
+        Application,
+        Auditor,
+        Centralized,
+        Custom,
+        Database,
+        IntegratedSecurity,
+        Limited,
+        LimitedUser,
+        Manage,
+        Manager,
+        Normal,
+        Offline,
+        Owner,
+        Power,
+        PowerUser,
+        ReadOnly,
+        ReadOnlyUser,
+        Restricted,
+        Role,
+        Shadow,
+        Standard,
+        User,
+        View,
+        WindowsUserGroup,
+    }
+}

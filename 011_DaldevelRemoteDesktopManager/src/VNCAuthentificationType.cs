@@ -1,0 +1,29 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum VNCAuthentificationType
+    {
+        Default,
+        AppleDiffieHellman,
+        AppleDirectSrp,
+        AppleKerberos,
+        ARD,
+        Ard,
+        ARDVNC,
+        Certificate,
+        Mikey,
+        MsLogon2,
+        MSLogonII,
+        NotSet,
+        Password,
+        Plain,
+        RSAAES,
+        SSH,
+        StandardVNCType,
+        UltraVnc,
+        Unencrypted,
+        UserPassword,
+        Vnc,
+        VNC,
+        VNCAuthentication,
+    }
+}

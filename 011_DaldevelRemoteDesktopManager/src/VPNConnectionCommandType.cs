@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum VPNConnectionCommandType
+    {
+        AdminShell,
+        Delay,
+        NonAdminShell,
+        Route,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum VPNTypeCategory
+    {
+        BuiltIn,
+        Cloud,
+        DedicatedApplication,
+        Existing,
+        External,
+        NativeVPN,
+    }
+}

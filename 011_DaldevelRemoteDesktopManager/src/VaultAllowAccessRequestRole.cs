@@ -1,0 +1,18 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum VaultAllowAccessRequestRole
+    {
+        None,
+        All,
+        Collaborator,
+        Everyone,
+        Guest,
+        Limited,
+        Public,
+        Reader,
+        Session,
+        Team,
+        Unspecified,
+        Viewer,
+    }
+}

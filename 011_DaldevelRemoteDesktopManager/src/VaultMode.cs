@@ -1,0 +1,33 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum VaultMode
+    {
+        None,
+        Default,
+        Context,
+        Credentials,
+        DataSource,
+        Embedded,
+        Global,
+        GlobalVault,
+        Independent,
+        Linked,
+        LocalTransientVault,
+        Macro,
+        Main,
+        Manage,
+        Normal,
+        Personal,
+        Private,
+        PrivateVault,
+        Repository,
+        Root,
+        Shared,
+        Standard,
+        SynchronizedPrivateVault,
+        User,
+        UserSecurity,
+        UserVault,
+        Vault,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum VaultVisibility
+    {
+        Disabled,
+        Public,
+        PublicAllowingAccessRequests,
+        Reader,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum VirtualMachineToolsStatus
+    {
+        toolsNotInstalled,
+        toolsNotRunning,
+        toolsOk,
+        toolsOld,
+    }
+}

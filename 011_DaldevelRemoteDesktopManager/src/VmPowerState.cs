@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum VmPowerState
+    {
+        POWERED_OFF,
+        POWERED_ON,
+        SUSPENDED,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum WaitProgressMode
+    {
+        Busy,
+        Full,
+        MarQuee,
+        Statusbar,
+        Subtitle,
+        TextOnly,
+        WaitingBackground,
+    }
+}

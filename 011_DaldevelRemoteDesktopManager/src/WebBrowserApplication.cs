@@ -1,0 +1,37 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum WebBrowserApplication
+    {
+        None,
+        Undefined,
+        Default,
+        Automatic,
+        Chrome,
+        ChromeApp,
+        ChromeForTesting,
+        Chromium,
+        ChromiumForTesting,
+        DefaultBrowser,
+        Edge,
+        EdgeApp,
+        Embedded,
+        EmbeddedChrome,
+        External,
+        ExternalBrowser,
+        Firefox,
+        FireFox,
+        FireFoxMozNetControl,
+        GoogleChrome,
+        IE,
+        IExplore,
+        Integrated,
+        Internal,
+        InternalEdge,
+        InternetExplorer,
+        MicrosoftEdge,
+        Opera,
+        Safari,
+        WebView2,
+        WebWindow,
+    }
+}

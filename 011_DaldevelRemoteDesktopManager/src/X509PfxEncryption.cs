@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum X509PfxEncryption
+    {
+        AES256SHA256,
+        TripleDesSha1,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum XmlTransferType
+    {
+        Credential,
+        CredentialSync,
+        DataEntry,
+        WebBrowser,
+        Website,
+    }
+}
