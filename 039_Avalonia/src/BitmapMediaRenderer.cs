@@ -15,7 +15,7 @@ internal class BitmapMediaRenderer : MediaRenderer
     private Action _wakeup;
     private bool _step = false;
     private bool _stepPerform = false;
-    private FramePool<WriteableBitmap, Size>.FrameConsumer _consumer;
+    private FramePool<WriteableBitmap, Size>.IFrameConsumer _consumer;
     private readonly object _lock = new object();
     private Rect? _consumerRect = null;
     private bool _shouldClear = false;
@@ -36,24 +36,24 @@ internal class BitmapMediaRenderer : MediaRenderer
 
     public override void OnMessage(object message)
     {
-        if (message is not HandlerMessage hmsg)
+        if (message is not DrawPayload2 hmsg)
             return;
 
         // A clear request lasts only until the next message. Any command other than Clear or
         // Dispose cancels a pending clear.
         _shouldClear = false;
-        switch(hmsg.type)
+        switch(hmsg.Command)
         {
             case HandlerCommand.Update:
             {
                 // An Update message without a consumer leaves the current consumer in place. A new
                 // consumer replaces the old one, which is disposed.
-                if (hmsg.comsumer == null)
+                if (hmsg.Consumer == null)
                     break;
 
                 _consumer?.Dispose();
-                _consumerRect = hmsg.rect;
-                _consumer = hmsg.comsumer;
+                _consumerRect = hmsg.DisplaySize;
+                _consumer = hmsg.Consumer;
                 break;
             }
             case HandlerCommand.Start:
@@ -125,7 +125,7 @@ internal class BitmapMediaRenderer : MediaRenderer
 
         if (_consumer != null)
         {
-            if (_consumer.ShouldRender() || _stepPerform)
+            if (_consumer.TryAdvance() || _stepPerform)
             {
                 DoInvalidate();
             }
@@ -153,7 +153,7 @@ internal class BitmapMediaRenderer : MediaRenderer
             if (_disposed || _consumer == null || _consumerRect == null)
                 return;
 
-            var bitmap = _consumer.Bitmap;
+            var bitmap = _consumer.Current;
             if (bitmap == null)
                 return;
 

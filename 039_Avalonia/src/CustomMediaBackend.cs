@@ -57,7 +57,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
         openSession = openAsync ?? throw new ArgumentNullException(nameof(openAsync));
     }
 
-    public override event EventHandler<NaturalSizeChangedEventArgs>? NaturalSizeChanged3;
+    public override event EventHandler<NaturalSizeChangedEventArgs>? NaturalSizeChanged;
 
     public override MediaSource? Source { get { return currentSource; } }
 
@@ -118,7 +118,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
         }
     }
 
-    public override Boolean IsLooping { get { return isLooping; } set { SetField(ref isLooping, value, PropertyArgs.IsLoopingEnabledArgs); } }
+    public override Boolean IsLoopingEnabled { get { return isLooping; } set { SetField(ref isLooping, value, PropertyArgs.IsLoopingEnabledArgs); } }
 
     protected override MediaOperation CreateRenderer(Action invalidate, Action release) { return new(invalidate, release); }
     protected override MediaOperation CreateExplicitRenderer() { return new(); }
@@ -164,10 +164,10 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
 
         void Apply()
         {
-            SendRendererMessage(new RendererMessage(HandlerCommand.Clear, null));
+            SendRendererMessage(new DrawPayload(HandlerCommand.Clear, null));
 
             // Publish the new chain before any frame can arrive.
-            SendRendererMessage(new RendererMessage(HandlerCommand.Update, frames.Output));
+            SendRendererMessage(new DrawPayload(HandlerCommand.Update, frames.Consumer));
             PublishState(default, false);
 
             // The outgoing source is disposed on the UI thread in the same step that publishes its
@@ -178,7 +178,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
 
         // The old pool is disposed only after the renderer has been switched to the new chain's
         // output.
-        previous?.Pool.Dispose();
+        previous?.Producer.Dispose();
         // Replacing the slot makes every older slot fail IsCurrent, so late callbacks, commands
         // and state updates from the previous session are dropped.
         Volatile.Write(ref currentSlot, new SessionSlot(operationToken));
@@ -277,7 +277,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
         await ReleaseSlotAsync();
         await InvokeActionOnUIThreadAsync(() =>
         {
-            SendRendererMessage(new RendererMessage(HandlerCommand.Clear, null));
+            SendRendererMessage(new DrawPayload(HandlerCommand.Clear, null));
             PublishState(default, false);
         });
         await SetStateAsync(PlayerState.Initialized);
@@ -289,14 +289,14 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
         await ReleaseSlotAsync();
         await InvokeActionOnUIThreadAsync(() =>
         {
-            SendRendererMessage(new RendererMessage(HandlerCommand.Dispose, null));
+            SendRendererMessage(new DrawPayload(HandlerCommand.Dispose, null));
             PublishState(default, false);
             currentSource?.Dispose();
             SetField(ref currentSource, null, PropertyArgs.SourceArgs);
         });
         // After uninitialization, source instances used before may be accepted again.
         usedSources.Clear();
-        frameChain?.Pool.Dispose();
+        frameChain?.Producer.Dispose();
         frameChain = null;
         await SetStateAsync(PlayerState.Closing);
     }
@@ -314,17 +314,17 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
 
         if (Renderer2 is null) InitRenderer();
         AttachCustomVisual();
-        SendRendererMessage(new RendererMessage(HandlerCommand.Update, frameChain.Output));
+        SendRendererMessage(new DrawPayload(HandlerCommand.Update, frameChain.Consumer));
 
         // A renderer attached late is given the command for the current playback state, so it
         // matches playback without waiting for a change.
         var command = MapPlaybackState(GetState().PlaybackState).Command;
-        SendRendererMessage(new RendererMessage(command, null));
+        SendRendererMessage(new DrawPayload(command, null));
     }
 
     private async Task AttachSessionAsync(SessionSlot slot, ICustomMediaBackendSession session)
     {
-        var pool = frameChain?.Pool;
+        var pool = frameChain?.Producer;
         if (pool is null) throw new InvalidOperationException("The frame chain is not initialized.");
 
         // Frame allocation wakes the renderer through this slot, so frames from a replaced session
@@ -333,7 +333,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
 
         var sink = new CustomMediaBackendFrameSinkFactory(
             new CustomMediaBackendFrameBufferChain(
-                new FrameBufferAllocator(pool, wakeUi).Allocate));
+                new FrameBufferAllocator(pool, wakeUi).CreateFrameBuffer));
 
         // The session is stored before subscribing so that a state notification raised during
         // subscription finds it attached.
@@ -366,7 +366,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
         }
 
         session.StateChanged += stateChanged;
-        return DisposableAction.Create(() => session.StateChanged -= stateChanged);
+        return DelegateDisposable.CreateDisposable(() => session.StateChanged -= stateChanged);
     }
 
     private async Task ReleaseSlotAsync()
@@ -406,10 +406,10 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
             throw new ArgumentOutOfRangeException("BufferProgress");
         // Failed without an error, or an error with any other playback state, is rejected, so a
         // Releasing state always has an error to report.
-        if ((state.PlaybackState == CustomMediaBackendPlaybackState.Failed) != (state.Error is not null))
+        if ((state.PlaybackState == CustomMediaBackendPlaybackState.Error) != (state.Error is not null))
             throw new InvalidOperationException("Error state and exception must be reported together.");
 
-        if (state.PlaybackState == CustomMediaBackendPlaybackState.Ended)
+        if (state.PlaybackState == CustomMediaBackendPlaybackState.PlaybackCompleted)
         {
             // An Ended report is only published while playing, or for the start command, which may
             // finish at once on short media; otherwise it is marked applied and dropped.
@@ -453,7 +453,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
                 // The restarted state is read back and applied as a new update, so its sequence is
                 // above the Ended update already recorded.
                 var state = slot.session2!.State;
-                if (state.PlaybackState == CustomMediaBackendPlaybackState.Ended) throw new InvalidOperationException("The session did not publish its restarted state.");
+                if (state.PlaybackState == CustomMediaBackendPlaybackState.PlaybackCompleted) throw new InvalidOperationException("The session did not publish its restarted state.");
                 await ApplyUpdateAsync(slot, slot.NextUpdate(state));
             },
             "The custom media backend could not restart looping playback.",
@@ -494,13 +494,13 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
         // HasVideo is raised only when video appears or disappears, while NaturalSizeChanged fires
         // on any size change.
         if (previous.NaturalSize.HasValue != state.NaturalSize.HasValue) RaisePropertyChanged(PropertyArgs.HasVideoArgs);
-        if (previous.NaturalSize != state.NaturalSize) NaturalSizeChanged3?.Invoke(this, new(state.NaturalSize));
+        if (previous.NaturalSize != state.NaturalSize) NaturalSizeChanged?.Invoke(this, new(state.NaturalSize));
 
         // Steady state publishes no redundant command.
         if (!publishPlayback || previous.PlaybackState == state.PlaybackState) return;
 
         var (first, wire) = MapPlaybackState(state.PlaybackState);
-        SendRendererMessage(new RendererMessage(wire, null));
+        SendRendererMessage(new DrawPayload(wire, null));
         State = first;
 
         // Failed maps to Releasing, and the session's error message is raised, or a generic one if
@@ -522,9 +522,9 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
                 return (PlayerState.Paused, HandlerCommand.Pause);
             case CustomMediaBackendPlaybackState.Stopped:
                 return (PlayerState.Stopped, HandlerCommand.Clear);
-            case CustomMediaBackendPlaybackState.Ended:
+            case CustomMediaBackendPlaybackState.PlaybackCompleted:
                 return (PlayerState.Closed, HandlerCommand.Clear);
-            case CustomMediaBackendPlaybackState.Failed:
+            case CustomMediaBackendPlaybackState.Error:
                 return (PlayerState.Releasing, HandlerCommand.Clear);
             default:
                 throw new ArgumentOutOfRangeException(nameof(playbackState));
@@ -544,7 +544,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
         {
             try
             {
-                if (IsCurrent(slot)) SendRendererMessage(new RendererMessage(HandlerCommand.Wake, null));
+                if (IsCurrent(slot)) SendRendererMessage(new DrawPayload(HandlerCommand.Wake, null));
             }
             finally { Interlocked.Exchange(ref slot.busy, 0); }
         }
@@ -559,7 +559,7 @@ internal sealed class CustomMediaBackend : MediaBackend<MediaOperation>
             // A failure from a replaced slot is dropped, so it cannot tear down the playback of a
             // newer source.
             if (slot is not null && !IsCurrent(slot)) return false;
-            SendRendererMessage(new RendererMessage(HandlerCommand.Clear, null));
+            SendRendererMessage(new DrawPayload(HandlerCommand.Clear, null));
             State = PlayerState.Releasing;
             return true;
         });

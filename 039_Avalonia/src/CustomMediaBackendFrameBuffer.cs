@@ -22,7 +22,7 @@ internal sealed class FrameBuffer(WriteableBitmap bitmap)
         // Replacing a pending presentation reports the earlier one as Dropped, so a reused buffer
         // never leaves a producer waiting on a frame that was overwritten.
         Interlocked.Exchange(ref _currentPresentation, presentation)
-            ?.SetResult(CustomMediaBackendFrameBuffer.PresentationResult.Dropped);
+            ?.SetResult(CustomMediaBackendFrameBuffer.PresentationResult.Discarded);
         return presentation;
     }
 
@@ -32,7 +32,7 @@ internal sealed class FrameBuffer(WriteableBitmap bitmap)
 
     public void CompletePresentation() =>
         Interlocked.Exchange(ref _currentPresentation, null)
-            ?.SetResult(CustomMediaBackendFrameBuffer.PresentationResult.Dropped);
+            ?.SetResult(CustomMediaBackendFrameBuffer.PresentationResult.Discarded);
 
     public void ReleasePresentation(FramePresentation presentation)
     {
@@ -41,7 +41,7 @@ internal sealed class FrameBuffer(WriteableBitmap bitmap)
         if (ReferenceEquals(
                 Interlocked.CompareExchange(ref _currentPresentation, null, presentation),
                 presentation))
-            presentation.SetResult(CustomMediaBackendFrameBuffer.PresentationResult.Dropped);
+            presentation.SetResult(CustomMediaBackendFrameBuffer.PresentationResult.Discarded);
     }
 
     internal sealed class FramePresentation

@@ -50,14 +50,14 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
             // Gives a fixed state after release instead of calling native code with a null handle.
             if (NativeHandle == null)
             {
-                return MediaState.a;
+                return MediaState.NothingSpecial;
             }
 
             NativeState state = NativeLogBinder.hv(NativeHandle);
 
             // On this state the native error text is captured into LastError. It stays there until
             // the next such state overwrites it.
-            if (state == NativeState.h)
+            if (state == NativeState.Error)
             {
                 LastError = NativeLogBinder.b();
             }
@@ -163,7 +163,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     {
         _owner = owner.Owner;
         NativeHandle = handle;
-        MediaRegistry.b(this);
+        MediaRegistry.Register(this);
         Resource = new MediaEventManager(this, NativeLogBinder.hy(NativeHandle));
         SubscribeEvents();
     }
@@ -191,7 +191,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
         // Native creation comes before setting the owner and registering, so a failed create
         // throws without touching the registry.
-        var ptr = NativeLogBinder.hk(library.d, _openCallback, _readCallback, _seekCallback, _closeCallback, null);
+        var ptr = NativeLogBinder.hk(library.Handle, _openCallback, _readCallback, _seekCallback, _closeCallback, null);
         if (ptr == null)
         {
             throw new MediaException("Fail to create media.");
@@ -199,7 +199,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
         _owner = library.Owner;
         NativeHandle = ptr;
-        MediaRegistry.b(this);
+        MediaRegistry.Register(this);
         Resource = new MediaEventManager(this, NativeLogBinder.hy(NativeHandle));
         SubscribeEvents();
     }
@@ -342,43 +342,43 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
                     // The handler is copied to a local so an unsubscribe between the check and the
                     // call cannot cause a null invoke.
                     EventHandler<MetaChangedEventArgs>? metaChanged = MetaChanged;
-                    metaChanged?.Invoke(this, new MetaChangedEventArgs((MetaType)message->Data.bno.a));
+                    metaChanged?.Invoke(this, new MetaChangedEventArgs((MetaType)message->Data.AsRender.Item));
                     break;
                 }
             case KeyCode.KeyB:
                 {
                     EventHandler<SubItemEventArgs>? itemAdded = SubItemAdded;
-                    itemAdded?.Invoke(this, new SubItemEventArgs(message->Data.bnp.a));
+                    itemAdded?.Invoke(this, new SubItemEventArgs(message->Data.AsPointer.Target));
                     break;
                 }
             case KeyCode.KeyC:
                 {
                     EventHandler<DurationChangedEventArgs>? durationChanged = DurationChanged;
-                    durationChanged?.Invoke(this, new DurationChangedEventArgs(DurationConverter.a(message->Data.bnq.a)));
+                    durationChanged?.Invoke(this, new DurationChangedEventArgs(DurationConverter.FromMilliseconds(message->Data.AsKey.Value)));
                     break;
                 }
             case KeyCode.KeyD:
                 {
                     EventHandler<ParseEventArgs>? parsedChanged = ParsedChanged;
-                    parsedChanged?.Invoke(this, new ParseEventArgs((Priority)message->Data.bnr.a));
+                    parsedChanged?.Invoke(this, new ParseEventArgs((Priority)message->Data.AsScroll.Value));
                     break;
                 }
             case KeyCode.KeyE:
                 {
                     EventHandler<FreedEventArgs>? freed = Freed;
-                    freed?.Invoke(this, new FreedEventArgs(message->Data.bns.a));
+                    freed?.Invoke(this, new FreedEventArgs(message->Data.AsResize.Target));
                     break;
                 }
             case KeyCode.KeyF:
                 {
                     EventHandler<MediaEventArgs>? stateChanged = StateChanged;
-                    stateChanged?.Invoke(this, new MediaEventArgs((MediaState)message->Data.bnt.a));
+                    stateChanged?.Invoke(this, new MediaEventArgs((MediaState)message->Data.AsFocus.Value));
                     break;
                 }
             case KeyCode.KeyG:
                 {
                     EventHandler<SubItemEventArgs>? subItemTreeAdded = SubItemTreeAdded;
-                    subItemTreeAdded?.Invoke(this, new SubItemEventArgs(message->Data.bnu.a));
+                    subItemTreeAdded?.Invoke(this, new SubItemEventArgs(message->Data.AsText.Target));
                     break;
                 }
             default:
@@ -402,7 +402,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
     public static Media2 FromLocation(MediaLibrary library, string location)
     {
-        var ptr = NativeLogBinder.hl(library.d, location);
+        var ptr = NativeLogBinder.hl(library.Handle, location);
 
         if (ptr == null)
         {
@@ -414,7 +414,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
     public static Media2 FromPath(MediaLibrary library, string path)
     {
-        var ptr = NativeLogBinder.hh(library.d, path);
+        var ptr = NativeLogBinder.hh(library.Handle, path);
 
         if (ptr == null)
         {
@@ -431,7 +431,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
 
     public static Media2 AsNode(MediaLibrary library, string name)
     {
-        var ptr = NativeLogBinder.hi(library.d, name);
+        var ptr = NativeLogBinder.hi(library.Handle, name);
 
         if (ptr == null)
         {
@@ -520,7 +520,7 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     /// </summary>
     private void Release()
     {
-        MediaRegistry.c(this);
+        MediaRegistry.Unregister(this);
         if (Resource is not null)
         {
             // The callback is detached before disposing, so no events reach this object while it

@@ -1,8 +1,8 @@
 using System.ComponentModel;
 using Avalonia.Media;
 
-internal abstract partial class MediaBackend<TRenderer> : IVisualHost, IRenderSource, INotifyPropertyChanged
-    where TRenderer : MediaRenderer
+internal abstract partial class MediaBackend<T> : IVisualHost, IRenderSource, INotifyPropertyChanged
+    where T : MediaRenderer
 {
     /// <summary>
     /// Passes composition callbacks to one renderer and forwards its invalidate and animation-frame

@@ -983,14 +983,14 @@ internal abstract partial class MediaBackend<T> : IVisualHost,
     }
 
     /// <summary>
-    /// Called back by the renderer. It resumes or suspends only a RenderBinding handler, and other
-    /// handler types are left as they are.
+    /// Called back by the renderer. It asks only a RenderBinding handler to invalidate or to update
+    /// on the next frame, and other handler types are left as they are.
     /// </summary>
     private void OnRendererReady()
     {
         if (CustomHandler is RenderBinding<T> binding)
         {
-            binding.Resume();
+            binding.RequestInvalidate();
         }
     }
 
@@ -998,7 +998,7 @@ internal abstract partial class MediaBackend<T> : IVisualHost,
     {
         if (CustomHandler is RenderBinding<T> binding)
         {
-            binding.Suspend();
+            binding.RequestAnimationFrameUpdate();
         }
     }
 

@@ -90,22 +90,22 @@ internal unsafe class MediaLibrary : IDisposable, IHandle, IOwnedHandle
 
     public Media2 Load(string url)
     {
-        return Media2.h(this, url);
+        return Media2.FromLocation(this, url);
     }
 
     public Media2 LoadFile(string path)
     {
-        return Media2.i(this, path);
+        return Media2.FromPath(this, path);
     }
 
     public Media2 LoadText(string path)
     {
-        return Media2.k(this, path);
+        return Media2.AsNode(this, path);
     }
 
     public Media2 LoadStream(Stream Stream)
     {
-        return Media2.j(this, Stream);
+        return Media2.FromStream(this, Stream);
     }
 
     public MediaListView CreateSession()

@@ -98,7 +98,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
                 "--no-sub-autodetect-file"];
         }
 
-        var vlcOptions = MediaPlayerConfiguration.Current?.VlcOptions;
+        var vlcOptions = IMediaBackendProvider.Options?.VlcOptions;
         // A positive verbosity enables VLC's verbose output at that level. Zero, a negative value
         // or missing options selects quiet mode.
         if (vlcOptions is { LogVerbosity: > 0 and var logVerbosity })
@@ -106,7 +106,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
         else
             result.Add("--quiet");
 
-        vlcOptions = MediaPlayerConfiguration.Current?.VlcOptions;
+        vlcOptions = IMediaBackendProvider.Options?.VlcOptions;
         if (vlcOptions?.AdditionalArgs is { Length: > 0 } additionalArgs)
             result.AddRange(additionalArgs);
         return result.ToArray();
@@ -116,7 +116,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
     #region Avalonia Static Media Options
     static unsafe VlcMediaPlayerBackend()
     {
-        if (!VlcLoader.IsInitialized)
+        if (!VlcLoader.Initialized)
             VlcLoader.Initialize();
 
         // The same arguments are also added as options to every media in AttachMedia.
@@ -125,7 +125,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
         RenderEventHandler = new IDispatchCallback(LogNativeMessage);
         // Native log output is routed through LogNativeMessage for the whole process. The delegate
         // is kept in a static field so it stays reachable while the native side holds it.
-        NativeLogBinder.SetLogCallback(_libVlc.NativeHandle, RenderEventHandler, null);
+        NativeLogBinder.SetLogCallback(_libVlc.Handle, RenderEventHandler, null);
     }
 
     private static unsafe void LogNativeMessage(void* data, Phase2 level, NativeLogContext* context, byte* format, void* args)
@@ -198,7 +198,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
     #endregion
 
     #region Avalonia Properties Implementation
-    public override event EventHandler<NaturalSizeChangedEventArgs>? NaturalSizeChanged2;
+    public override event EventHandler<NaturalSizeChangedEventArgs>? NaturalSizeChanged;
 
     MediaSource? _mediaSource;
     public override MediaSource? Source => _mediaSource;
@@ -216,10 +216,10 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
     public override TimeSpan? Duration => _totalTime;
 
     bool _canSeek;
-    public override bool CanSeek => _canSeek;
+    public override bool IsSeekable => _canSeek;
 
     volatile bool _loopingAllowed;
-    public override bool IsBuffering
+    public override bool IsLoopingEnabled
     {
         get => _loopingAllowed;
         set
@@ -241,10 +241,10 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
     public override bool HasVideo => _hasMedia;
 
     bool _canPause;
-    public override bool CanPause => _canPause;
+    public override bool IsBuffering => _canPause;
 
     double? _bufferingProgress;
-    public override double? BufferingProgress => _bufferingProgress;
+    public override double? BufferProgress => _bufferingProgress;
 
     private double _volume = 1.0;
 
@@ -317,13 +317,16 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
         try
         {
             if (!_mediaPlayerPool.TryTake(out _vlcMediaPlayer))
-                _vlcMediaPlayer = _libVlc.CreatePlayer();
+                _vlcMediaPlayer = _libVlc.CreateSession();
 
-            _lockCallback = new IResolveCallback(LockCallback);
-            _unlockCallback = new IVisitCallback(UnlockCallback);
-            _displayCallback = new ICallbackPair(DisplayCallback);
-            _formatCallback = new IQueryPairCallback(VideoFormatCallback);
-            _cleanupCallback = new ICallbackPtr(VideoCleanupCallback);
+            unsafe
+            {
+                _lockCallback = new IResolveCallback(LockCallback);
+                _unlockCallback = new IVisitCallback(UnlockCallback);
+                _displayCallback = new ICallbackPair(DisplayCallback);
+                _formatCallback = new IQueryPairCallback(VideoFormatCallback);
+                _cleanupCallback = new ICallbackPtr(VideoCleanupCallback);
+            }
 
             // The native player keeps only raw function pointers, so each delegate is pinned by a
             // handle. Otherwise the GC could collect it while VLC still calls it. The handles are
@@ -447,7 +450,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
         // size notification.
         if (_target is not null && !_surfaceHandlerCreated)
         {
-            _customVisual?.SendHandlerMessage(new VideoSurfaceData(HandlerCommand.Update, _target.PresentationContext, new Rect(_desiredSize.Value)));
+            _customVisual?.SendHandlerMessage(new VideoSurfaceData(HandlerCommand.Update, _target.Consumer, new Rect(_desiredSize.Value)));
             _surfaceHandlerCreated = true;
         }
 
@@ -509,7 +512,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
 
                 await SetStateAsync(PlayerState.Ready);
 
-                if (LoadedBehavior == MediaPlayerLoadedBehavior.Manual)
+                if (LoadedBehavior == MediaPlayerLoadedBehavior.AutoPlay)
                     await PlayCoreAsync();
                 break;
             default:
@@ -627,7 +630,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
         _lockedFrameBuffer = null;
         _writeContext?.Dispose();
         _writeContext = null;
-        _target?.Worker.Dispose();
+        _target?.Producer.Dispose();
         _target = null;
         // Resetting this flag forces TargetVisualChanged to send the Update message for the new
         // sink once a size is known.
@@ -652,28 +655,28 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
             var storageMedia = inSource as StorageFileSource;
             if (media is not null)
             {
-                newMedia = _vlcMediaPlayer!.Owner.CreateMedia(media.Source.ToString());
+                newMedia = _vlcMediaPlayer!.Owner.Load(media.Source.ToString());
             }
             else if (streamMedia is not null)
             {
-                newMedia = _vlcMediaPlayer!.Owner.CreateMediaFromStream(streamMedia.TargetStream);
+                newMedia = _vlcMediaPlayer!.Owner.LoadStream(streamMedia.TargetStream);
             }
             else if (storageMedia is not null)
             {
                 // Loose priority opens the file as a stream. Otherwise the file's absolute URI is
                 // handed to VLC, and an empty path is reported as an error.
-                if (storageMedia.Priority == StorageFileSourcePriority.Loose)
+                if (storageMedia.Priority == StorageFileSourcePriority.StreamFirst)
                 {
                     var owner = _vlcMediaPlayer!.Owner;
                     var srcstream = await storageMedia.Source.OpenReadAsync();
-                    newMedia = owner.CreateMediaFromStream(srcstream);
+                    newMedia = owner.LoadStream(srcstream);
                 }
                 else
                 {
                     string? path = storageMedia.Source.Path?.AbsoluteUri;
                     if (!string.IsNullOrWhiteSpace(path))
                     {
-                        newMedia = _vlcMediaPlayer!.Owner.CreateMedia(path);
+                        newMedia = _vlcMediaPlayer!.Owner.Load(path);
                     }
                     else
                     {
@@ -695,7 +698,11 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
 
             await SendMessageAsync(new VideoSurfaceData(HandlerCommand.Clear, null, default));
 
-            await InvokeActionOnUIThreadAsync(() => SetMediaSource(inSource));
+            await InvokeActionOnUIThreadAsync(() =>
+            {
+                State = PlayerState.Preparing;
+                SetMediaSource(inSource);
+            });
         }
         catch (System.Exception e)
         {
@@ -749,7 +756,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
 
         var owner = _vlcMediaPlayer.Owner;
         var stream = await storageFileSource.Source.OpenReadAsync();
-        var newMedia = owner.CreateMediaFromStream(stream);
+        var newMedia = owner.LoadStream(stream);
         AttachMedia(newMedia);
     }
 
@@ -815,7 +822,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
                         _cleanupCallbackHandle.Free();
                     _lockedFrameBuffer?.Dispose();
                     _lockedFrameBuffer = null;
-                    _target?.Worker.Dispose();
+                    _target?.Producer.Dispose();
                     _target = null;
                     _surface = null;
                 }
@@ -849,14 +856,14 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
     {
         Dispatcher.UIThread.Post(() =>
         {
-            if (e.State == MediaState.Error)
+            if (e.Outcome == MediaState.Error)
                 RaiseError("The media source raised an error event.", null, null);
         });
     }
 
     private void OnParsedChanged(object? sender, ParseEventArgs e)
     {
-        switch (e.Status)
+        switch (e.Details)
         {
             case Priority.Level1:
                 RaiseError("Media was skipped while parsing.", null, null);
@@ -923,7 +930,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
 
         try
         {
-            lockContext = target.Worker.BorrowWriteContext(surface.CreatedSize, out var bitmap);
+            lockContext = target.Producer.BeginFrame(surface.Size, out var bitmap);
             frameBuffer = bitmap.Lock();
             _lockedFrameBuffer = frameBuffer;
             _writeContext = lockContext;
@@ -951,7 +958,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
         _writeContext?.Dispose();
         _writeContext = null;
 
-        _target?.Worker.EndWriteContext();
+        _target?.Producer.Publish();
     }
 
     /// <summary>
@@ -1024,21 +1031,21 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
                 {
                     // When the existing surface already matches this display size, it is reused
                     // and only the UI is told to refresh. No new surface or sink is created.
-                    if ((int)nDisplayWidth == surface.RenderSize.Width &&
-                        (int)nDisplayHeight == surface.RenderSize.Height)
+                    if ((int)nDisplayWidth == surface.TargetSize.Width &&
+                        (int)nDisplayHeight == surface.TargetSize.Height)
                     {
                         chromaPointer[0] = (byte)'B';
                         chromaPointer[1] = (byte)'G';
                         chromaPointer[2] = (byte)'R';
                         chromaPointer[3] = (byte)'A';
 
-                        *width = (uint)surface.CreatedSize.Width;
-                        *height = (uint)surface.CreatedSize.Height;
-                        *pitches = (uint)surface.Pitch;
-                        *lines = (uint)surface.CreatedSize.Height;
+                        *width = (uint)surface.Size.Width;
+                        *height = (uint)surface.Size.Height;
+                        *pitches = (uint)surface.Stride;
+                        *lines = (uint)surface.Size.Height;
 
                         PostToUIThread(UpdateSurface);
-                        return (uint)surface.FrameBufferSize;
+                        return (uint)surface.BufferSize;
                     }
                 }
 
@@ -1056,7 +1063,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
         // across format changes keeps the handler registration valid.
         if (_target is null)
         {
-            _target = new FrameSink(_surface.PresentationContext);
+            _target = new FrameSink(_surface.Format);
             _surfaceHandlerCreated = false;
         }
 
@@ -1065,17 +1072,17 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
         chromaPointer[2] = (byte)'R';
         chromaPointer[3] = (byte)'A';
 
-        *width = (uint)_surface.CreatedSize.Width;
-        *height = (uint)_surface.CreatedSize.Height;
-        *pitches = (uint)_surface.Pitch;
-        *lines = (uint)_surface.CreatedSize.Height;
+        *width = (uint)_surface.Size.Width;
+        *height = (uint)_surface.Size.Height;
+        *pitches = (uint)_surface.Stride;
+        *lines = (uint)_surface.Size.Height;
 
         // Setting the desired size and posting OnVisualAttached lets TargetVisualChanged attach
         // the visual and send the sink to the renderer on the UI thread.
         _desiredSize = new Size(nDisplayWidth, nDisplayHeight);
         SetField(ref _hasMedia, true, PropertyArgs.HasVideoArgs);
         OnVisualAttached();
-        return (uint)_surface.FrameBufferSize;
+        return (uint)_surface.BufferSize;
     }
 
     #endregion
@@ -1084,7 +1091,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
 
     private void OnBuffering(object? sender, ProgressEventArgs e)
     {
-        float progress = e.Progress;
+        float progress = e.Scale;
         var capturedGeneration = Volatile.Read(ref _backendGeneration);
         EnqueueFireAndForget(() =>
         {
@@ -1226,7 +1233,7 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
                 _cleanupCallbackHandle.Free();
             _lockedFrameBuffer?.Dispose();
             _lockedFrameBuffer = null;
-            _target?.Worker.Dispose();
+            _target?.Producer.Dispose();
             _target = null;
             _surface = null;
         }

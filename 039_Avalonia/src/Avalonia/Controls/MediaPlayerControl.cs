@@ -26,8 +26,8 @@ namespace Avalonia.Controls;
 public class MediaPlayerControl : TemplatedControl
 {
     /// <inheritdoc />
-    public static readonly DirectProperty<MediaPlayerControl, MediaPlayer?> PlayerProperty =
-        AvaloniaProperty.RegisterDirect<MediaPlayerControl, MediaPlayer?>(nameof(Player),
+    public static readonly DirectProperty<MediaPlayerControl, Avalonia.Media.MediaPlayer?> PlayerProperty =
+        AvaloniaProperty.RegisterDirect<MediaPlayerControl, Avalonia.Media.MediaPlayer?>(nameof(Player),
             static o => o.Player);
 
     /// <inheritdoc />
@@ -170,7 +170,7 @@ public class MediaPlayerControl : TemplatedControl
     /// </summary>
     private MediaSource? _requestedSource;
 
-    private MediaPlayer? _player;
+    private Avalonia.Media.MediaPlayer? _player;
     private TimeSpan? _duration;
     private bool _isBuffering;
     private double? _bufferProgress;
@@ -183,15 +183,39 @@ public class MediaPlayerControl : TemplatedControl
     private bool _hasVideo;
     private bool _isSeekable;
 
+    /// <summary>
+    /// Creates the player, starts its initialization, mirrors its events into the control's state and
+    /// builds the commands the template binds to.
+    /// </summary>
     public MediaPlayerControl()
     {
+        Player = new Avalonia.Media.MediaPlayer();
+        Player.PropertyChanged += PlayerOnPropertyChanged;
+        Player.ErrorOccurred += PlayerOnErrorOccurred;
+        Player.NaturalSizeChanged += PlayerOnNaturalSizeChanged;
+        Player.MediaStarted += PlayerOnMediaStarted;
+        Player.MediaPaused += PlayerOnMediaPaused;
+        Player.MediaStopped += PlayerOnMediaStopped;
+        Player.MediaPlaybackCompleted += PlayerMediaPlaybackCompleted;
+        // Queued before any source request, so the backend is initialized when the source arrives.
+        _ = Player.InitializeAsync();
+
+        _idleTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+        _idleTimer.Start();
+
+        PlayPauseCommand = new InteractiveCommand(DoPlayPause, CanExecutePlayPause, this);
+        StopCommand = new InteractiveCommand(DoStop, CanExecuteStop, this);
+        MuteCommand = new InteractiveCommand(DoMute, CanExecuteMute, this);
+        SkipForwardCommand = new InteractiveCommand(DoSkipForward, CanExecuteSkipForward, this);
+        SkipBackwardCommand = new InteractiveCommand(DoSkipBackward, CanExecuteSkipBackward, this);
+        IsLoopingEnabledCommand = new InteractiveCommand(DoIsLoopingEnabled, CanExecuteIsLoopingEnabled, this);
     }
     
     /// <inheritdoc />
     public event EventHandler<MediaPlayerControlErrorEventArgs>? ErrorOccurred;
 
     /// <inheritdoc />
-    public MediaPlayer? Player
+    public Avalonia.Media.MediaPlayer? Player
     {
         get => _player;
         private set => SetAndRaise(PlayerProperty, ref _player, value);
@@ -612,28 +636,28 @@ public class MediaPlayerControl : TemplatedControl
         _ignorePropChange = true;
         switch (propName)
         {
-            case nameof(MediaPlayer.Position):
+            case nameof(Avalonia.Media.MediaPlayer.Position):
                 SetCurrentValue(PositionProperty, Player!.Position);
                 break;
-            case nameof(MediaPlayer.Volume):
+            case nameof(Avalonia.Media.MediaPlayer.Volume):
                 SetCurrentValue(VolumeProperty, Player!.Volume);
                 break;
-            case nameof(MediaPlayer.IsLoopingEnabled):
+            case nameof(Avalonia.Media.MediaPlayer.IsLoopingEnabled):
                 SetCurrentValue(IsLoopingEnabledProperty, Player!.IsLoopingEnabled);
                 break;
-            case nameof(MediaPlayer.Duration):
+            case nameof(Avalonia.Media.MediaPlayer.Duration):
                 Duration = Player.Duration;
                 break;
-            case nameof(MediaPlayer.IsSeekable):
+            case nameof(Avalonia.Media.MediaPlayer.IsSeekable):
                 IsSeekable = Player.IsSeekable;
                 break;
-            case nameof(MediaPlayer.HasVideo):
+            case nameof(Avalonia.Media.MediaPlayer.HasVideo):
                 HasVideo = Player.HasVideo;
                 break;
-            case nameof(MediaPlayer.IsBuffering):
+            case nameof(Avalonia.Media.MediaPlayer.IsBuffering):
                 IsBuffering = Player.IsBuffering;
                 break;
-            case nameof(MediaPlayer.BufferProgress):
+            case nameof(Avalonia.Media.MediaPlayer.BufferProgress):
                 BufferProgress = Player.BufferProgress;
                 break;
         }

@@ -1,0 +1,125 @@
+using System;
+
+/// <summary>
+/// One libvlc media player. Its events arrive on libvlc's threads; handlers must not call back into
+/// the player synchronously from there.
+/// </summary>
+internal unsafe class MediaListView
+{
+    private readonly NativePlayer* _handle;
+    private readonly MediaEventManager _events;
+    private Media2? _media;
+
+    private MediaListView(MediaLibrary owner, NativePlayer* handle)
+    {
+        if (handle == null)
+            throw new NativeException(NativeLogBinder.b());
+
+        Owner = owner;
+        _handle = handle;
+        _events = new MediaEventManager(owner, NativeLogBinder.PlayerEventManager(handle));
+        foreach (var type in new[]
+                 {
+                     KeyCode.Code257, KeyCode.Code258, KeyCode.Code259, KeyCode.Code260, KeyCode.Code261,
+                     KeyCode.Code262, KeyCode.Code265, KeyCode.Code266, KeyCode.Code267, KeyCode.Code268,
+                     KeyCode.Code269, KeyCode.Code273
+                 })
+            _events.a(type);
+        _events.bih = OnEvent;
+    }
+
+    /// <summary>
+    /// Creates an empty player of the library.
+    /// </summary>
+    public static MediaListView d(MediaLibrary library) => new(library, NativeLogBinder.PlayerNew(library.Handle));
+
+    /// <summary>
+    /// Creates a player that already holds the media.
+    /// </summary>
+    public static MediaListView e(Media2 media) => new(media.Owner, NativeLogBinder.PlayerNewFromMedia(media.NativeHandle)) { _media = media };
+
+    public MediaLibrary Owner { get; }
+
+    public Media2? Media
+    {
+        get => _media;
+        set
+        {
+            NativeLogBinder.PlayerSetMedia(_handle, value is null ? null : value.NativeHandle);
+            _media = value;
+        }
+    }
+
+    public MediaState State => (MediaState)NativeLogBinder.PlayerState(_handle);
+
+    /// <summary>
+    /// Audio volume in percent, 0 to 100.
+    /// </summary>
+    public int Volume
+    {
+        get => NativeLogBinder.PlayerGetVolume(_handle);
+        set => NativeLogBinder.PlayerSetVolume(_handle, value);
+    }
+
+    public void Play()
+    {
+        if (NativeLogBinder.PlayerPlay(_handle) != 0)
+            throw new NativeException(NativeLogBinder.b());
+    }
+
+    public void Pause() => NativeLogBinder.PlayerSetPause(_handle, 1);
+
+    public void Stop() => NativeLogBinder.PlayerStop(_handle);
+
+    public void SeekTo(TimeSpan position) => NativeLogBinder.PlayerSetTime(_handle, (long)position.TotalMilliseconds);
+
+    public void SetVideoCallbacks(IResolveCallback? lockCallback, IVisitCallback? unlockCallback, ICallbackPair? displayCallback, IntPtr opaque)
+        => NativeLogBinder.SetVideoCallbacks(_handle, lockCallback, unlockCallback, displayCallback, opaque);
+
+    public void SetVideoFormatCallbacks(IQueryPairCallback? formatCallback, ICallbackPtr? cleanupCallback)
+        => NativeLogBinder.SetVideoFormatCallbacks(_handle, formatCallback, cleanupCallback);
+
+    public event EventHandler<MediaEventArgs>? StateChanged;
+
+    public event EventHandler<ValueEventArgs<float>>? PositionChanged;
+
+    /// <summary>
+    /// libvlc has no statistics event; the counters move with playback time, so this follows
+    /// TimeChanged.
+    /// </summary>
+    public event EventHandler<EventArgs>? StatisticsUpdated;
+
+    public event EventHandler<ValueEventArgs<TimeSpan>>? TimeChanged;
+
+    public event EventHandler<ValueEventArgs<bool>>? SeekableChanged;
+
+    public event EventHandler<ValueEventArgs<TimeSpan>>? LengthChanged;
+
+    public event EventHandler<ProgressEventArgs>? Buffering;
+
+    private void OnEvent(KeyCode type, EventMessage* message)
+    {
+        switch (type)
+        {
+            case KeyCode.Code259:
+                Buffering?.Invoke(this, new ProgressEventArgs(message->Data.AsTimer.Value));
+                break;
+            case KeyCode.Code267:
+                TimeChanged?.Invoke(this, new ValueEventArgs<TimeSpan>(DurationConverter.FromMilliseconds(message->Data.AsGesture.Value)));
+                StatisticsUpdated?.Invoke(this, EventArgs.Empty);
+                break;
+            case KeyCode.Code268:
+                PositionChanged?.Invoke(this, new ValueEventArgs<float>(message->Data.AsTouch.Value));
+                break;
+            case KeyCode.Code269:
+                SeekableChanged?.Invoke(this, new ValueEventArgs<bool>(message->Data.AsMenu.Value != 0));
+                break;
+            case KeyCode.Code273:
+                LengthChanged?.Invoke(this, new ValueEventArgs<TimeSpan>(DurationConverter.FromMilliseconds(message->Data.AsStyle.Value)));
+                break;
+            default:
+                StateChanged?.Invoke(this, new MediaEventArgs(State));
+                break;
+        }
+    }
+}
