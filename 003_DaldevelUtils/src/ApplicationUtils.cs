@@ -3,7 +3,6 @@ using System;
 using Foundation;
 using AppKit;
 
-using Daldevel.Images;
 
 namespace Daldevel.Utils
 {

@@ -19,7 +19,7 @@ namespace Daldevel.NativeHelper {
 		/// <summary>
 		/// Makes the runtime use the native DataStoreHelper class for instances of this type.
 		/// </summary>
-		public override NativeHandle ClassHandle { get { return class_ptr; } }
+		public override IntPtr ClassHandle { get { return class_ptr; } }
 		[BindingImpl (BindingImplOptions.GeneratedCode | BindingImplOptions.Optimizable)]
 		static readonly nint selDataStoreForIdentifier_ = Selector.GetHandle ("dataStoreForIdentifier:");
 

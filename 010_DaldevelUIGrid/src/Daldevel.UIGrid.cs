@@ -565,7 +565,7 @@ namespace Daldevel.UIGrid {
         /// This removes only the constraints held by the cell's own view; constraints stored on a
         /// superview are left in place.
         /// </summary>
-        public void Reinitialize ()
+        public virtual void Reinitialize ()
         {
             NativeView.RemoveConstraints (NativeView.Constraints);
         }
@@ -794,7 +794,7 @@ namespace Daldevel.UIGrid {
                 this.HeightConstraint.Constant = Visible ? GetHeight () : 0;
         }
 
-        private float GetHeight()
+        internal float GetHeight()
         {
             // Hidden rows add nothing. For example, two visible standard rows in a titled box give
             // 15 * 2 + 32 + 32 + 10 = 104.
@@ -813,7 +813,7 @@ namespace Daldevel.UIGrid {
         }
     }
 
-    public class UIGrid {
+    public class UIGrid : BaseUIContainer {
         private const float PADDING = 20f;
         private const float SPACING = 8f;
 
@@ -838,7 +838,7 @@ namespace Daldevel.UIGrid {
         /// The grid fills parentView horizontally. Vertically it runs between topView's bottom and
         /// bottomView's top, or between the parent's own edges when those views are null.
         /// </summary>
-        public NSScrollView EmbedUnder(NSView parentView, NSView topView = null, NSView bottomView = null)
+        public override NSScrollView EmbedUnder(NSView parentView, NSView topView = null, NSView bottomView = null)
         {
             // Each call builds a new scroll view and reloads every box.
             var view = this.GetView();
@@ -926,6 +926,33 @@ namespace Daldevel.UIGrid {
                 contentView.AddConstraint (NSLayoutConstraint.Create (previousView, NSLayoutAttribute.Top, NSLayoutRelation.Equal, contentView, NSLayoutAttribute.Top, 1, previousBox.Bordered ? PADDING : 0));
 
             return scrollView;
+        }
+
+        /// <summary>
+        /// The size GetView lays the boxes out in: the widest box, with the PADDING on each side of
+        /// a bordered box unless excludeWidthPadding; the heights of the visible boxes (all boxes with
+        /// includeHeightOfHidden), SPACING between them, and PADDING above the top and below the
+        /// bottom box when those are bordered.
+        /// </summary>
+        public override CGSize GetMinimumSize(bool excludeWidthPadding = false, bool includeHeightOfHidden = false)
+        {
+            var width = 0f;
+            var height = 0f;
+            for (var i = 0; i < this.boxes.Count; i++) {
+                var box = this.boxes[i];
+                if (!box.Visible && !includeHeightOfHidden)
+                    continue;
+
+                var boxWidth = box.GetMinimumWidth () + (excludeWidthPadding || !box.Bordered ? 0 : 2 * PADDING);
+                if (width < boxWidth)
+                    width = boxWidth;
+
+                height += box.GetHeight () + (i == this.boxes.Count - 1 ? box.Bordered ? PADDING : 0 : SPACING);
+                if (i == 0 && box.Bordered)
+                    height += PADDING;
+            }
+
+            return new CGSize (width, height);
         }
 
         private float GetMinimumWidth()

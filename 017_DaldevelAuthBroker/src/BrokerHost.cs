@@ -462,7 +462,7 @@ internal sealed class BrokerHost
         string payload = string.Empty;
         // On success, TryUnwrap writes the unwrapped body into payload. A missing or wrong nonce
         // stops the message before any hook sees it.
-        if (!AuthBrokerWebMessage.TryUnwrap(this.request.MessageNonce, body, ref payload))
+        if (!AuthBrokerWebMessage.TryUnwrap(this.request.MessageNonce, body, out payload))
         {
             Program.EmitEventStatic(new AuthBrokerEvent
             {

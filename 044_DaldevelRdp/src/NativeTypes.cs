@@ -1,9 +1,15 @@
-namespace Daldevel.Rdp
+namespace Daldevel.Rdp.Native
 {
+	/// <summary>
+	/// How Credentials.Parse splits a user name; Disabled and ParseMstsc are the names the
+	/// sessions use.
+	/// </summary>
 	public enum CredentialParsingBehaviour
 	{
 		None,
-		Mstsc
+		Mstsc,
+		Disabled = None,
+		ParseMstsc = Mstsc
 	}
 }
 

@@ -2,7 +2,6 @@ namespace Daldevel.RemoteConnections
 {
     using System;
     using System.IO;
-    using GLib;
 
     /// <summary>
     /// Wraps a child process started through GLib's Task type and reports when it exits.
@@ -45,7 +44,7 @@ namespace Daldevel.RemoteConnections
 
             try
             {
-                processID = this.externalProcess.Start();
+                processID = this.externalProcess.Start(false);
             }
             catch
             {

@@ -193,7 +193,7 @@ namespace Daldevel.RemoteConnections
 				// not used for this.
 				IMemoryBuffer buffer = SharedMemoryBuffer.NewInstanceRead(id.ToString(), w * h * 4);
 
-				NewCursorCallback(id, buffer.Handle, x, y, w, h, hotX, hotY);
+				NewCursorCallback(id, buffer.Handle, (uint)x, (uint)y, (uint)w, (uint)h, (uint)hotX, (uint)hotY);
 			}
 		}
 
@@ -203,7 +203,7 @@ namespace Daldevel.RemoteConnections
 			// The returned handle is handed back to the native side as a 64-bit integer.
 			if (FreeCursorCallback != null)
 			{
-				IntPtr cursor = FreeCursorCallback(id);
+				IntPtr cursor = (IntPtr)FreeCursorCallback(id);
 
 				// A zero handle and a missing callback both come back as 0L, so the native side
 				// cannot tell them apart.

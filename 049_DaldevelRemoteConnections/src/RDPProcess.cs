@@ -165,7 +165,7 @@ namespace Daldevel.RemoteConnections
                 this.process.Stop();
             }
 
-            Task.Delay(3000)
+            System.Threading.Tasks.Task.Delay(3000)
                 .ContinueWith(task =>
                 {
                     if (this.processID == -1)

@@ -28,6 +28,7 @@ namespace Daldevel.RemoteConnections
 		public object Lock { get; private set; }
 		public string Name { get; private set; }
 		public int Size { get; private set; }
+		public bool SurfaceBacked => false;
 
 		#endregion
 
@@ -45,7 +46,7 @@ namespace Daldevel.RemoteConnections
 
 			// The native library creates and sizes the object first; this side then opens it by
 			// name and maps it.
-			if(NativeRdp.CreateSharedBuffer(instance.Name, instance.Size) == IntPtr.Zero)
+			if(!NativeRdp.CreateSharedBuffer(instance.Name, instance.Size))
 			{
 				return null;
 			}

@@ -27,6 +27,14 @@ public static class AuthBrokerLocator
 
     public static string? FindBrokerPath()
     {
+        // The override names the broker outright, ahead of the probe; AuthBrokerClient still checks
+        // its signature on macOS.
+        var overridePath = Environment.GetEnvironmentVariable(EnvironmentVariable);
+        if (!string.IsNullOrEmpty(overridePath) && File.Exists(overridePath))
+        {
+            return overridePath;
+        }
+
         return CachedBrokerPath.Value;
     }
 

@@ -13,7 +13,7 @@ namespace Daldevel.Rdp.Native
     /// native function table at Handle and sends client messages through the function pointers read
     /// from the same table.
     /// </summary>
-    public abstract class Cliprdr : IDisposable
+    public abstract partial class Cliprdr : IDisposable
     {
         [Flags]
         protected enum GeneralCapabilities : short
@@ -461,7 +461,7 @@ namespace Daldevel.Rdp.Native
             {
                 capabilitySetType = (short)CliprdrCapabilities.CB_CAPSTYPE_GENERAL,
                 capabilitySetLength = 12,
-                version = CB_CAPS_VERSION_2,
+                version = (uint)CB_CAPS_VERSION_2,
                 generalFlags = (uint)(short)ClientCapabilities,
             };
 

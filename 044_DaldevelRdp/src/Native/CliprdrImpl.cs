@@ -115,12 +115,12 @@ namespace Daldevel.Rdp.Native
         {
             ServerFormats = formatList.ToArray();
 
-            if (ServerFormats.Any(x => x.FormatId == (uint)CF.CF_UNICODETEXT))
+            if (ServerFormats.Any(x => x.FormatId == (uint)CliprdrFormatID.CF_UNICODETEXT))
             {
                 // RequestedFormatId is set only after the request is sent. A response that arrives
                 // synchronously during the send would still see the previous id.
-                SendFormatDataRequest((uint)CF.CF_UNICODETEXT);
-                RequestedFormatId = (uint)CF.CF_UNICODETEXT;
+                SendFormatDataRequest((uint)CliprdrFormatID.CF_UNICODETEXT);
+                RequestedFormatId = (uint)CliprdrFormatID.CF_UNICODETEXT;
             }
         }
     }

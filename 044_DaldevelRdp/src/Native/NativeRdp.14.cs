@@ -5,9 +5,6 @@ using System.IO;
 using System.Net.WebSockets;
 using System.Text.Json;
 using System.Threading;
-using Stty = Daldevel.Rdp.Native.TerminalApp.Stty;
-using Daldevel.Rdp.Native.Pipes.Native;
-using Daldevel.Pipes.Protocol;
 using Serilog;
 
 namespace Daldevel.Rdp.Native

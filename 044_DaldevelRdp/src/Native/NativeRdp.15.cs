@@ -19,7 +19,10 @@ GW_AUTH_RDG=4,
 GW_AUTH_RPC=5,
 AUTH_SMARTCARD_PIN=6,
 AUTH_RDSTLS=7,
-AUTH_FIDO_PIN=8}[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
+AUTH_FIDO_PIN=8,
+SmartcardPin=AUTH_SMARTCARD_PIN,
+Server=AUTH_NLA,
+BrokerRedirect=AUTH_RDSTLS}[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
 public delegate uint  AuthenticateCallback(nint  context,nint  pszUsername,int cchUsername,nint  pszPassword,int cchPassword,nint  pDomain,int cchDomain,int reason);public delegate bool AuthenticateEventHandler(ref string username,ref string password,ref string domain,ref Daldevel.Rdp.Native.CredentialParsingBehaviour parsingBehaviour,Daldevel.Rdp.Native.NativeRdp.AuthReason reason);public enum BaseErrors:uint
 {SUCCESS=0,
 /// <summary>

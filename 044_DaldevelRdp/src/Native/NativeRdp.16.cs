@@ -14,7 +14,7 @@ public partial class NativeRdp : IDisposable
     /// only the native side holds it, the delegate can be collected and the next callback will jump
     /// into freed memory.
     /// </summary>
-    internal static class Ffi
+    internal static partial class Ffi
     {
         // RDPEDISP topology constants
         // DISPLAY_CONTROL_MONITOR_PRIMARY

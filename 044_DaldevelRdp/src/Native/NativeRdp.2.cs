@@ -627,7 +627,7 @@ namespace Daldevel.Rdp.Native
         /// The temporary native name is disposed when the method returns. Only the returned key is
         /// kept.
         /// </summary>
-        internal static IntPtr GetKeyForName(string name)
+        internal IntPtr GetKeyForName(string name)
         {
             using var cstr = (CString)name;
             return Ffi.freerdp_settings_get_key_for_name((nint)cstr);

@@ -1,7 +1,6 @@
 using System.Buffers;
 using System.Buffers.Binary;
 using System.Text.Json;
-using Daldevel.Rdp.Native.Keyboard;
 using Microsoft.Win32.SafeHandles;
 
 namespace Daldevel.Rdp.Native;

@@ -1,7 +1,5 @@
 using System;
 using System.Text.Json;
-using Daldevel.Rdp.Native.RdpDr.Cliprdr;
-using Daldevel.Rdp.Native.RdpDr.Device;
 
 namespace Daldevel.Rdp.Native;
 

@@ -625,7 +625,7 @@ public partial class NativeRdp : IDisposable
         using var nativeUsername = (CString)parsedCredentials.Username;
         // The password is built with fips: true while the username and domain are built through
         // the plain conversion. Keep this split when changing how the values are encoded.
-        using var nativePassword = new CString(c_password, fips: true);
+        using var nativePassword = new CString(c_password, zeroOnDispose: true);
         using var nativeDomain = (CString)parsedCredentials.Domain;
         // Each length check adds one for the terminating zero byte, so a 255-byte string needs a
         // buffer of at least 256. If any one of the three values does not fit, all three buffers
@@ -674,7 +674,7 @@ public partial class NativeRdp : IDisposable
         bool result = OnPinRequest?.Invoke(ref pin) ?? false;
 
         pin ??= string.Empty;
-        using var nativePin = new CString(pin, fips: true);
+        using var nativePin = new CString(pin, zeroOnDispose: true);
         if (nativePin.Length + 1 > cchPassword)
         {
             Marshal.WriteByte(pszPassword, 0);

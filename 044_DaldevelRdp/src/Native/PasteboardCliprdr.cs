@@ -913,7 +913,7 @@ namespace Daldevel.Rdp.Native
 
         protected override ChannelError OnServerFormatDataResponse(CLIPRDR_FORMAT_DATA_RESPONSE formatDataResponse)
         {
-            if (formatDataResponse.common.msgFlags == (ushort)Cliprdr.MessageFlags.ResponseOK)
+            if (formatDataResponse.common.msgFlags == (ushort)Cliprdr.MessageFlags.ResponseOk)
             {
                 renderData = ClipboardBuffer.CopyFrom(formatDataResponse.requestedFormatData, formatDataResponse.common.dataLen);
             }
@@ -926,7 +926,7 @@ namespace Daldevel.Rdp.Native
         {
             currentServerFiles?.Dispose();
             currentServerFiles = null;
-            serverFormats = Array.Empty<ClipboardFormatterKey>();
+            this.serverFormats = Array.Empty<ClipboardFormatterKey>();
 
             var serverFormats = new List<ClipboardFormatterKey>();
             
@@ -1098,15 +1098,15 @@ namespace Daldevel.Rdp.Native
             {
                 common = new()
                 {
-                    msgType = (ushort)Cliprdr.MessageType.CB_FILECONTENTS_RESPONSE,
-                    msgFlags = (ushort)Cliprdr.MessageFlags.ResponseOK,
+                    msgType = (short)Cliprdr.MessageType.CB_FILECONTENTS_RESPONSE,
+                    msgFlags = (short)Cliprdr.MessageFlags.ResponseOk,
                 },
                 streamId = fileContentsRequest.streamId,
             };
 
             using (var manager = NSFileManager.DefaultManager)
             {
-                if ((fileContentsRequest.dwFlags & (uint)CliprdrFileContentsFlag.FILECONTENTS_SIZE) == (uint)CliprdrFileContentsFlag.FILECONTENTS_SIZE)
+                if ((fileContentsRequest.dwFlags & (uint)CLIPRDR_FILECONTENTS_FLAG.FILECONTENTS_SIZE) == (uint)CLIPRDR_FILECONTENTS_FLAG.FILECONTENTS_SIZE)
                 {
                     var attributes = manager.GetAttributes(filename, out var error);
                     if (error != null)
@@ -1130,7 +1130,7 @@ namespace Daldevel.Rdp.Native
                     }
                 }
 
-                if ((fileContentsRequest.dwFlags & (uint)CliprdrFileContentsFlag.FILECONTENTS_RANGE) == (uint)CliprdrFileContentsFlag.FILECONTENTS_RANGE)
+                if ((fileContentsRequest.dwFlags & (uint)CLIPRDR_FILECONTENTS_FLAG.FILECONTENTS_RANGE) == (uint)CLIPRDR_FILECONTENTS_FLAG.FILECONTENTS_RANGE)
                 {
                     using (var handle = NSFileHandle.OpenRead(filename))
                     {

@@ -12,6 +12,8 @@ namespace Daldevel.Rdp.Native
             this.Height = height;
         }
 
+        public static RegionRect Empty => default;
+
         public int X { get; }
 
         public int Y { get; }

@@ -24,6 +24,12 @@ namespace Daldevel.Rdp.Native
             Syslog = Log.Ffi.WLOG_APPENDER_SYSLOG,
             JournalD = Log.Ffi.WLOG_APPENDER_JOURNALD,
             Udp = Log.Ffi.WLOG_APPENDER_UDP,
+            FILE = File,
+            /// <summary>
+            /// No appender of the caller's own: the engine's default, the console, kept quiet by
+            /// the level the caller sets with it.
+            /// </summary>
+            NONE = Console,
         }
 
         private static class Ffi

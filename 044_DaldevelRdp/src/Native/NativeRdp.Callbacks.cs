@@ -1,0 +1,204 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography.X509Certificates;
+
+namespace Daldevel.Rdp.Native;
+
+/// <summary>
+/// The callbacks the engine calls (cdecl, with raw pointers; bools cross as one byte) and the
+/// managed events NativeRdp raises from them, with the error and notification values they carry.
+/// </summary>
+public partial class NativeRdp
+{
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate nint FreeCursorCallback(nint context, nint id);
+    public delegate nint FreeCursorEventHandler(nint id);
+
+    public delegate bool GatewayMessageEventHandler(uint type, bool isDisplayMandatory, bool isConsentMandatory, string message);
+
+    /// <summary>
+    /// The engine's info error codes, under the ERRINFO_ constants' names without the prefix.
+    /// </summary>
+    public enum InfoErrors : uint
+    {
+        SUCCESS = ERRINFO_SUCCESS,
+        NONE = ERRINFO_NONE,
+        RPC_INITIATED_DISCONNECT = ERRINFO_RPC_INITIATED_DISCONNECT,
+        RPC_INITIATED_LOGOFF = ERRINFO_RPC_INITIATED_LOGOFF,
+        IDLE_TIMEOUT = ERRINFO_IDLE_TIMEOUT,
+        LOGON_TIMEOUT = ERRINFO_LOGON_TIMEOUT,
+        DISCONNECTED_BY_OTHER_CONNECTION = ERRINFO_DISCONNECTED_BY_OTHER_CONNECTION,
+        OUT_OF_MEMORY = ERRINFO_OUT_OF_MEMORY,
+        SERVER_DENIED_CONNECTION = ERRINFO_SERVER_DENIED_CONNECTION,
+        SERVER_INSUFFICIENT_PRIVILEGES = ERRINFO_SERVER_INSUFFICIENT_PRIVILEGES,
+        SERVER_FRESH_CREDENTIALS_REQUIRED = ERRINFO_SERVER_FRESH_CREDENTIALS_REQUIRED,
+        RPC_INITIATED_DISCONNECT_BY_USER = ERRINFO_RPC_INITIATED_DISCONNECT_BY_USER,
+        LOGOFF_BY_USER = ERRINFO_LOGOFF_BY_USER,
+        CLOSE_STACK_ON_DRIVER_NOT_READY = ERRINFO_CLOSE_STACK_ON_DRIVER_NOT_READY,
+        SERVER_DWM_CRASH = ERRINFO_SERVER_DWM_CRASH,
+        CLOSE_STACK_ON_DRIVER_FAILURE = ERRINFO_CLOSE_STACK_ON_DRIVER_FAILURE,
+        CLOSE_STACK_ON_DRIVER_IFACE_FAILURE = ERRINFO_CLOSE_STACK_ON_DRIVER_IFACE_FAILURE,
+        SERVER_WINLOGON_CRASH = ERRINFO_SERVER_WINLOGON_CRASH,
+        SERVER_CSRSS_CRASH = ERRINFO_SERVER_CSRSS_CRASH,
+        LICENSE_INTERNAL = ERRINFO_LICENSE_INTERNAL,
+        LICENSE_NO_LICENSE_SERVER = ERRINFO_LICENSE_NO_LICENSE_SERVER,
+        LICENSE_NO_LICENSE = ERRINFO_LICENSE_NO_LICENSE,
+        LICENSE_BAD_CLIENT_MSG = ERRINFO_LICENSE_BAD_CLIENT_MSG,
+        LICENSE_HWID_DOESNT_MATCH_LICENSE = ERRINFO_LICENSE_HWID_DOESNT_MATCH_LICENSE,
+        LICENSE_BAD_CLIENT_LICENSE = ERRINFO_LICENSE_BAD_CLIENT_LICENSE,
+        LICENSE_CANT_FINISH_PROTOCOL = ERRINFO_LICENSE_CANT_FINISH_PROTOCOL,
+        LICENSE_CLIENT_ENDED_PROTOCOL = ERRINFO_LICENSE_CLIENT_ENDED_PROTOCOL,
+        LICENSE_BAD_CLIENT_ENCRYPTION = ERRINFO_LICENSE_BAD_CLIENT_ENCRYPTION,
+        LICENSE_CANT_UPGRADE_LICENSE = ERRINFO_LICENSE_CANT_UPGRADE_LICENSE,
+        LICENSE_NO_REMOTE_CONNECTIONS = ERRINFO_LICENSE_NO_REMOTE_CONNECTIONS,
+        CB_DESTINATION_NOT_FOUND = ERRINFO_CB_DESTINATION_NOT_FOUND,
+        CB_LOADING_DESTINATION = ERRINFO_CB_LOADING_DESTINATION,
+        CB_REDIRECTING_TO_DESTINATION = ERRINFO_CB_REDIRECTING_TO_DESTINATION,
+        CB_SESSION_ONLINE_VM_WAKE = ERRINFO_CB_SESSION_ONLINE_VM_WAKE,
+        CB_SESSION_ONLINE_VM_BOOT = ERRINFO_CB_SESSION_ONLINE_VM_BOOT,
+        CB_SESSION_ONLINE_VM_NO_DNS = ERRINFO_CB_SESSION_ONLINE_VM_NO_DNS,
+        CB_DESTINATION_POOL_NOT_FREE = ERRINFO_CB_DESTINATION_POOL_NOT_FREE,
+        CB_CONNECTION_CANCELLED = ERRINFO_CB_CONNECTION_CANCELLED,
+        CB_CONNECTION_ERROR_INVALID_SETTINGS = ERRINFO_CB_CONNECTION_ERROR_INVALID_SETTINGS,
+        CB_SESSION_ONLINE_VM_BOOT_TIMEOUT = ERRINFO_CB_SESSION_ONLINE_VM_BOOT_TIMEOUT,
+        CB_SESSION_ONLINE_VM_SESSMON_FAILED = ERRINFO_CB_SESSION_ONLINE_VM_SESSMON_FAILED,
+        UNKNOWN_DATA_PDU_TYPE = ERRINFO_UNKNOWN_DATA_PDU_TYPE,
+        UNKNOWN_PDU_TYPE = ERRINFO_UNKNOWN_PDU_TYPE,
+        DATA_PDU_SEQUENCE = ERRINFO_DATA_PDU_SEQUENCE,
+        CONTROL_PDU_SEQUENCE = ERRINFO_CONTROL_PDU_SEQUENCE,
+        INVALID_CONTROL_PDU_ACTION = ERRINFO_INVALID_CONTROL_PDU_ACTION,
+        INVALID_INPUT_PDU_TYPE = ERRINFO_INVALID_INPUT_PDU_TYPE,
+        INVALID_INPUT_PDU_MOUSE = ERRINFO_INVALID_INPUT_PDU_MOUSE,
+        INVALID_REFRESH_RECT_PDU = ERRINFO_INVALID_REFRESH_RECT_PDU,
+        CREATE_USER_DATA_FAILED = ERRINFO_CREATE_USER_DATA_FAILED,
+        CONNECT_FAILED = ERRINFO_CONNECT_FAILED,
+        CONFIRM_ACTIVE_HAS_WRONG_SHAREID = ERRINFO_CONFIRM_ACTIVE_HAS_WRONG_SHAREID,
+        CONFIRM_ACTIVE_HAS_WRONG_ORIGINATOR = ERRINFO_CONFIRM_ACTIVE_HAS_WRONG_ORIGINATOR,
+        PERSISTENT_KEY_PDU_BAD_LENGTH = ERRINFO_PERSISTENT_KEY_PDU_BAD_LENGTH,
+        PERSISTENT_KEY_PDU_ILLEGAL_FIRST = ERRINFO_PERSISTENT_KEY_PDU_ILLEGAL_FIRST,
+        PERSISTENT_KEY_PDU_TOO_MANY_TOTAL_KEYS = ERRINFO_PERSISTENT_KEY_PDU_TOO_MANY_TOTAL_KEYS,
+        PERSISTENT_KEY_PDU_TOO_MANY_CACHE_KEYS = ERRINFO_PERSISTENT_KEY_PDU_TOO_MANY_CACHE_KEYS,
+        INPUT_PDU_BAD_LENGTH = ERRINFO_INPUT_PDU_BAD_LENGTH,
+        BITMAP_CACHE_ERROR_PDU_BAD_LENGTH = ERRINFO_BITMAP_CACHE_ERROR_PDU_BAD_LENGTH,
+        SECURITY_DATA_TOO_SHORT = ERRINFO_SECURITY_DATA_TOO_SHORT,
+        VCHANNEL_DATA_TOO_SHORT = ERRINFO_VCHANNEL_DATA_TOO_SHORT,
+        SHARE_DATA_TOO_SHORT = ERRINFO_SHARE_DATA_TOO_SHORT,
+        BAD_SUPPRESS_OUTPUT_PDU = ERRINFO_BAD_SUPPRESS_OUTPUT_PDU,
+        CONFIRM_ACTIVE_PDU_TOO_SHORT = ERRINFO_CONFIRM_ACTIVE_PDU_TOO_SHORT,
+        CAPABILITY_SET_TOO_SMALL = ERRINFO_CAPABILITY_SET_TOO_SMALL,
+        CAPABILITY_SET_TOO_LARGE = ERRINFO_CAPABILITY_SET_TOO_LARGE,
+        NO_CURSOR_CACHE = ERRINFO_NO_CURSOR_CACHE,
+        BAD_CAPABILITIES = ERRINFO_BAD_CAPABILITIES,
+        VIRTUAL_CHANNEL_DECOMPRESSION = ERRINFO_VIRTUAL_CHANNEL_DECOMPRESSION,
+        INVALID_VC_COMPRESSION_TYPE = ERRINFO_INVALID_VC_COMPRESSION_TYPE,
+        INVALID_CHANNEL_ID = ERRINFO_INVALID_CHANNEL_ID,
+        VCHANNELS_TOO_MANY = ERRINFO_VCHANNELS_TOO_MANY,
+        REMOTEAPP_NOT_ENABLED = ERRINFO_REMOTEAPP_NOT_ENABLED,
+        CACHE_CAP_NOT_SET = ERRINFO_CACHE_CAP_NOT_SET,
+        BITMAP_CACHE_ERROR_PDU_BAD_LENGTH2 = ERRINFO_BITMAP_CACHE_ERROR_PDU_BAD_LENGTH2,
+        OFFSCREEN_CACHE_ERROR_PDU_BAD_LENGTH = ERRINFO_OFFSCREEN_CACHE_ERROR_PDU_BAD_LENGTH,
+        DRAWNINEGRID_CACHE_ERROR_PDU_BAD_LENGTH = ERRINFO_DRAWNINEGRID_CACHE_ERROR_PDU_BAD_LENGTH,
+        GDIPLUS_PDU_BAD_LENGTH = ERRINFO_GDIPLUS_PDU_BAD_LENGTH,
+        SECURITY_DATA_TOO_SHORT2 = ERRINFO_SECURITY_DATA_TOO_SHORT2,
+        SECURITY_DATA_TOO_SHORT3 = ERRINFO_SECURITY_DATA_TOO_SHORT3,
+        SECURITY_DATA_TOO_SHORT4 = ERRINFO_SECURITY_DATA_TOO_SHORT4,
+        SECURITY_DATA_TOO_SHORT5 = ERRINFO_SECURITY_DATA_TOO_SHORT5,
+        SECURITY_DATA_TOO_SHORT6 = ERRINFO_SECURITY_DATA_TOO_SHORT6,
+        SECURITY_DATA_TOO_SHORT7 = ERRINFO_SECURITY_DATA_TOO_SHORT7,
+        SECURITY_DATA_TOO_SHORT8 = ERRINFO_SECURITY_DATA_TOO_SHORT8,
+        SECURITY_DATA_TOO_SHORT9 = ERRINFO_SECURITY_DATA_TOO_SHORT9,
+        SECURITY_DATA_TOO_SHORT10 = ERRINFO_SECURITY_DATA_TOO_SHORT10,
+        SECURITY_DATA_TOO_SHORT11 = ERRINFO_SECURITY_DATA_TOO_SHORT11,
+        SECURITY_DATA_TOO_SHORT12 = ERRINFO_SECURITY_DATA_TOO_SHORT12,
+        SECURITY_DATA_TOO_SHORT13 = ERRINFO_SECURITY_DATA_TOO_SHORT13,
+        SECURITY_DATA_TOO_SHORT14 = ERRINFO_SECURITY_DATA_TOO_SHORT14,
+        SECURITY_DATA_TOO_SHORT15 = ERRINFO_SECURITY_DATA_TOO_SHORT15,
+        SECURITY_DATA_TOO_SHORT16 = ERRINFO_SECURITY_DATA_TOO_SHORT16,
+        SECURITY_DATA_TOO_SHORT17 = ERRINFO_SECURITY_DATA_TOO_SHORT17,
+        SECURITY_DATA_TOO_SHORT18 = ERRINFO_SECURITY_DATA_TOO_SHORT18,
+        SECURITY_DATA_TOO_SHORT19 = ERRINFO_SECURITY_DATA_TOO_SHORT19,
+        SECURITY_DATA_TOO_SHORT20 = ERRINFO_SECURITY_DATA_TOO_SHORT20,
+        SECURITY_DATA_TOO_SHORT21 = ERRINFO_SECURITY_DATA_TOO_SHORT21,
+        SECURITY_DATA_TOO_SHORT22 = ERRINFO_SECURITY_DATA_TOO_SHORT22,
+        SECURITY_DATA_TOO_SHORT23 = ERRINFO_SECURITY_DATA_TOO_SHORT23,
+        BAD_MONITOR_DATA = ERRINFO_BAD_MONITOR_DATA,
+        VC_DECOMPRESSED_REASSEMBLE_FAILED = ERRINFO_VC_DECOMPRESSED_REASSEMBLE_FAILED,
+        VC_DATA_TOO_LONG = ERRINFO_VC_DATA_TOO_LONG,
+        BAD_FRAME_ACK_DATA = ERRINFO_BAD_FRAME_ACK_DATA,
+        GRAPHICS_MODE_NOT_SUPPORTED = ERRINFO_GRAPHICS_MODE_NOT_SUPPORTED,
+        GRAPHICS_SUBSYSTEM_RESET_FAILED = ERRINFO_GRAPHICS_SUBSYSTEM_RESET_FAILED,
+        GRAPHICS_SUBSYSTEM_FAILED = ERRINFO_GRAPHICS_SUBSYSTEM_FAILED,
+        TIMEZONE_KEY_NAME_LENGTH_TOO_SHORT = ERRINFO_TIMEZONE_KEY_NAME_LENGTH_TOO_SHORT,
+        TIMEZONE_KEY_NAME_LENGTH_TOO_LONG = ERRINFO_TIMEZONE_KEY_NAME_LENGTH_TOO_LONG,
+        DYNAMIC_DST_DISABLED_FIELD_MISSING = ERRINFO_DYNAMIC_DST_DISABLED_FIELD_MISSING,
+        VC_DECODING_ERROR = ERRINFO_VC_DECODING_ERROR,
+        VIRTUALDESKTOPTOOLARGE = ERRINFO_VIRTUALDESKTOPTOOLARGE,
+        MONITORGEOMETRYVALIDATIONFAILED = ERRINFO_MONITORGEOMETRYVALIDATIONFAILED,
+        INVALIDMONITORCOUNT = ERRINFO_INVALIDMONITORCOUNT,
+        UPDATE_SESSION_KEY_FAILED = ERRINFO_UPDATE_SESSION_KEY_FAILED,
+        DECRYPT_FAILED = ERRINFO_DECRYPT_FAILED,
+        ENCRYPT_FAILED = ERRINFO_ENCRYPT_FAILED,
+        ENCRYPTION_PACKAGE_MISMATCH = ERRINFO_ENCRYPTION_PACKAGE_MISMATCH,
+        DECRYPT_FAILED2 = ERRINFO_DECRYPT_FAILED2,
+        PEER_DISCONNECTED = ERRINFO_PEER_DISCONNECTED,
+    }
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public delegate bool LogCallback(nint message);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate int LogonErrorInfoCallback(nint context, uint data, uint type);
+    public delegate int LogonErrorInfoEventHandler(uint data, uint type);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void NewCursorCallback(nint context, nint id, nint data, uint x, uint y, uint w, uint h, uint hotX, uint hotY);
+    public delegate void NewCursorEventHandler(nint id, nint data, uint x, uint y, uint w, uint h, uint hotX, uint hotY);
+
+    public delegate bool PinRequestEventHandler(ref string pin);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate uint PreConnectCallback(nint context);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public delegate bool PresentGatewayMessageCallback(nint context, uint type, [MarshalAs(UnmanagedType.U1)] bool isDisplayMandatory,
+        [MarshalAs(UnmanagedType.U1)] bool isConsentMandatory, nuint length, nint message);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void RegionUpdatedCallback(nint context, int x, int y, int width, int height);
+    public delegate void RegionUpdatedEventHandler(int x, int y, int width, int height);
+
+    public delegate void SessionErrorEventHandler(RdpError error);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void SetCursorCallback(nint context, nint id);
+    public delegate void SetCursorEventHandler(nint id);
+
+    public delegate void SettingChangedEventHandler(object sender, string settingName);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    public delegate void UserNotificationCallback(nint context, ulong correlationId, uint cancel, nint message, uint timeoutMs);
+    public delegate void UserNotificationEventHandler(ulong correlationId, bool cancel, string message, uint timeoutMs, UserNotificationMessage notificationMessage);
+
+    public enum UserNotificationMessage
+    {
+        Unknown,
+        Fido2TouchKey
+    }
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public delegate bool VerifyCertificateCallback(nint context, nint host, short port, nint commonName, nint subject, nint issuer, nint fingerprint, uint flags);
+    public delegate bool VerifyCertificateEventHandler(string host, short port, string commonName, string subject, string issuer, string fingerprint, uint flags);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    [return: MarshalAs(UnmanagedType.U1)]
+    public delegate bool VerifyX509CertificateCallback(nint context, nint data, nuint length, nint hostname, short port, uint flags);
+    public delegate bool VerifyX509CertificateEventHandler(X509Certificate certificate, string hostname, short port, uint flags);
+
+    /// <summary>
+    /// Receives the certificate as the text the engine passes.
+    /// </summary>
+    public delegate bool VerifyX509CertificateRawEventHandler(string certificate, string hostname, short port, uint flags);
+}

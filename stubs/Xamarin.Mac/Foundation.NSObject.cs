@@ -1,0 +1,177 @@
+// Stand-in for macOS's Foundation.NSObject and the binding attributes (Register, Export, Outlet,
+// Action, Connect). macOS can't run here: an NSObject keeps a handle (a fresh number when it is
+// created from managed code) and nothing reaches an Objective-C runtime.
+using System.Threading;
+using ObjCRuntime;
+
+namespace Foundation
+{
+	public enum NSObjectFlag { Empty }
+
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
+	public sealed class RegisterAttribute : Attribute
+	{
+		public RegisterAttribute() { }
+		public RegisterAttribute(string name) { Name = name; }
+		public RegisterAttribute(string name, bool isWrapper) { Name = name; IsWrapper = isWrapper; }
+		public string Name { get; set; }
+		public bool IsWrapper { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property | AttributeTargets.Event)]
+	public class ExportAttribute : Attribute
+	{
+		public ExportAttribute() { }
+		public ExportAttribute(string selector) { Selector = selector; }
+		public ExportAttribute(string selector, ArgumentSemantic semantic) { Selector = selector; ArgumentSemantic = semantic; }
+		public string Selector { get; set; }
+		public ArgumentSemantic ArgumentSemantic { get; set; }
+	}
+
+	public enum ArgumentSemantic { None = -1, Assign = 0, Copy = 1, Retain = 2, Weak = 3, Strong = Retain, UnsafeUnretained = Assign }
+
+	[AttributeUsage(AttributeTargets.Property)]
+	public sealed class OutletAttribute : ExportAttribute
+	{
+		public OutletAttribute() { }
+		public OutletAttribute(string name) : base(name) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class ActionAttribute : ExportAttribute
+	{
+		public ActionAttribute() { }
+		public ActionAttribute(string selector) : base(selector) { }
+	}
+
+	[AttributeUsage(AttributeTargets.Property)]
+	public sealed class ConnectAttribute : Attribute
+	{
+		public ConnectAttribute() { }
+		public ConnectAttribute(string name) { Name = name; }
+		public string Name { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.All)]
+	public sealed class PreserveAttribute : Attribute
+	{
+		public bool AllMembers;
+		public bool Conditional;
+	}
+
+	[AttributeUsage(AttributeTargets.Constructor)]
+	public sealed class DesignatedInitializerAttribute : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
+	public sealed class ModelAttribute : Attribute { }
+
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
+	public sealed class ProtocolAttribute : Attribute
+	{
+		public string Name { get; set; }
+	}
+
+	[Flags]
+	public enum NSKeyValueObservingOptions : ulong { None = 0, New = 1, Old = 2, OldNew = 3, Initial = 4, Prior = 8 }
+
+	public enum NSKeyValueChange : ulong { Setting = 1, Insertion, Removal, Replacement }
+
+	public class NSObject : INativeObject, IDisposable, IEquatable<NSObject>
+	{
+		static long lastHandle;
+		IntPtr handle;
+
+		public NSObject() { handle = (IntPtr)Interlocked.Increment(ref lastHandle); Runtime.Register(this); }
+		public NSObject(IntPtr handle) { this.handle = handle; Runtime.Register(this); }
+		public NSObject(NativeHandle handle) : this(handle.Handle) { }
+		protected NSObject(IntPtr handle, bool alloced) : this(handle) { }
+		protected NSObject(NSObjectFlag x) : this() { }
+		public NSObject(NSCoder coder) : this() { }
+
+		public IntPtr Handle { get => handle; set => handle = value; }
+		public IntPtr SuperHandle => handle;
+		public virtual IntPtr ClassHandle => Class.GetHandle(GetType());
+		public Class Class => new Class(GetType());
+		protected bool IsDirectBinding { get; set; }
+		protected void InitializeHandle(IntPtr handle) { if (handle != IntPtr.Zero) this.handle = handle; }
+		protected void InitializeHandle(IntPtr handle, string initSelector) => InitializeHandle(handle);
+		public virtual string Description => GetType().Name;
+		public override string ToString() => Description;
+
+		public virtual void AwakeFromNib() { }
+		public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
+		protected virtual void Dispose(bool disposing) { Runtime.Unregister(this); }
+		public void Release() { }
+		public NSObject Retain() => this;
+		public void DangerousRelease() { }
+		public NSObject DangerousRetain() => this;
+		public virtual NSObject Copy() => this;
+		public virtual NSObject Copy(NSZone zone) => Copy();
+		public NSObject DangerousAutorelease() => this;
+		public virtual NSObject MutableCopy() => this;
+		public virtual bool IsEqual(NSObject anObject) => Equals(anObject);
+		public bool Equals(NSObject other) => Equals((object)other);
+		public virtual bool RespondsToSelector(Selector sel) => sel != null && GetType().GetMethods().Any(m => m.GetCustomAttributes(typeof(ExportAttribute), true).OfType<ExportAttribute>().Any(e => e.Selector == sel.Name));
+
+		// Key-value coding and observing: there is no runtime to observe, so nothing is recorded.
+		public virtual void WillChangeValue(string forKey) { }
+		public virtual void DidChangeValue(string forKey) { }
+		public virtual void ObserveValue(NSString keyPath, NSObject ofObject, NSDictionary change, IntPtr context) { }
+		public void AddObserver(NSObject observer, NSString keyPath, NSKeyValueObservingOptions options, IntPtr context) { }
+		public void AddObserver(NSObject observer, string keyPath, NSKeyValueObservingOptions options, IntPtr context) { }
+		public IDisposable AddObserver(string key, NSKeyValueObservingOptions options, Action<NSObservedChange> observer) => new NSObject();
+		public IDisposable AddObserver(NSString key, NSKeyValueObservingOptions options, Action<NSObservedChange> observer) => new NSObject();
+		public void RemoveObserver(NSObject observer, NSString keyPath) { }
+		public void RemoveObserver(NSObject observer, string keyPath) { }
+		public void RemoveObserver(NSObject observer, NSString keyPath, IntPtr context) { }
+		public void RemoveObserver(NSObject observer, string keyPath, IntPtr context) { }
+		public virtual NSObject ValueForKey(NSString key) => GetType().GetProperty(key)?.GetValue(this) as NSObject;
+		public virtual void SetValueForKey(NSObject value, NSString key) { }
+		public virtual NSObject ValueForKeyPath(NSString keyPath) => ValueForKey(keyPath);
+		public virtual void SetValueForKeyPath(NSObject value, NSString keyPath) { }
+		public virtual NSObject ValueForUndefinedKey(NSString key) => null;
+		public virtual void SetValueForUndefinedKey(NSObject value, NSString undefinedKey) { }
+		public void SetNullValueForKeyPath(NSString keyPath, bool value) { }
+		public virtual void Bind(NSString binding, NSObject observable, string keyPath, NSDictionary options) { }
+		public virtual void Bind(string binding, NSObject observable, string keyPath, NSDictionary options) => Bind((NSString)binding, observable, keyPath, options);
+		public virtual void Unbind(NSString binding) { }
+		public virtual void Unbind(string binding) => Unbind((NSString)binding);
+		public virtual NSDictionary GetBindingInfo(NSString binding) => null;
+
+		// No run loop turns here: what is sent to the main thread runs at once.
+		public void InvokeOnMainThread(Action action) => action();
+		public void BeginInvokeOnMainThread(Action action) => action();
+		public void InvokeOnMainThread(Selector sel, NSObject obj) => PerformSelector(sel, obj, 0);
+		public void BeginInvokeOnMainThread(Selector sel, NSObject obj) => PerformSelector(sel, obj, 0);
+		public virtual void PerformSelector(Selector selector, NSObject withObject, double afterDelay)
+		{
+			var method = GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+				.FirstOrDefault(m => m.GetCustomAttributes(typeof(ExportAttribute), true).OfType<ExportAttribute>().Any(e => e.Selector == selector.Name));
+			method?.Invoke(this, method.GetParameters().Length == 0 ? null : new object[] { withObject });
+		}
+		public void PerformSelector(Selector selector, NSObject withObject, double delay, NSString[] nsRunLoopModes) => PerformSelector(selector, withObject, delay);
+		public NSObject PerformSelector(Selector selector) { PerformSelector(selector, null, 0); return null; }
+		public NSObject PerformSelector(Selector selector, NSObject withObject) { PerformSelector(selector, withObject, 0); return null; }
+		public static NSObject FromObject(object obj) => obj switch
+		{
+			null => NSNull.Null,
+			NSObject o => o,
+			string s => new NSString(s),
+			bool b => NSNumber.FromBoolean(b),
+			int or long or short or byte or uint or ulong or ushort or sbyte or float or double or nint or nuint => new NSNumber(Convert.ToDouble(obj)),
+			_ => new NSObject(),
+		};
+		public static bool AutomaticallyNotifiesObserversForKey(string key) => true;
+		public static NSSet GetKeyPathsForValuesAffecting(NSString key) => new NSSet();
+		public static readonly NSString ChangeNewKey = new NSString("new");
+		public static readonly NSString ChangeOldKey = new NSString("old");
+	}
+
+	public class NSObservedChange
+	{
+		public NSObservedChange(NSObject source, NSString keyPath, NSDictionary change) { Change = change; }
+		NSDictionary Change { get; }
+		public NSObject NewValue => Change?[NSObject.ChangeNewKey];
+		public NSObject OldValue => Change?[NSObject.ChangeOldKey];
+	}
+}
