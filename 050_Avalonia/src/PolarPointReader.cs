@@ -22,14 +22,14 @@ internal sealed class PolarPointReader<T>(PolarLineSeries series, object source)
     /// </summary>
     private readonly string exceptionOperation = $"reading polar point from '{typeof(T).Name}'";
 
-    public bool IsValid => (readOnlyList != null || list != null) && angleReader != null && radiusReader != null;
+    public override bool IsValid => (readOnlyList != null || list != null) && angleReader != null && radiusReader != null;
 
     /// <summary>
     /// Count is 0 when the source is neither list type, so the index loop in callers does not run.
     /// </summary>
-    public int Count => readOnlyList?.Count ?? list?.Count ?? 0;
+    public override int Count => readOnlyList?.Count ?? list?.Count ?? 0;
 
-    public bool TryGetPoint(int index, out Point point)
+    public override bool TryGetPoint(int index, out Point point)
     {
         if (angleReader == null || radiusReader == null || !TryGetItem(index, out var item))
         {

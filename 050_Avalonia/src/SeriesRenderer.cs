@@ -2143,7 +2143,7 @@ internal static partial class SeriesRenderer
         if (TryGetIndexedItems(in context, series, false, out var items, out int firstIndex, out int lastIndex, out int itemCount))
         {
             usedIndexedItems = true;
-            series.b(items[firstIndex], out ValueReader minReader, out ValueReader q1Reader, out ValueReader medianReader, out ValueReader q3Reader, out ValueReader maxReader);
+            series.ReadBoxScaledValues(items[firstIndex], out ValueReader minReader, out ValueReader q1Reader, out ValueReader medianReader, out ValueReader q3Reader, out ValueReader maxReader);
             for (int index = firstIndex; index <= lastIndex; index++)
             {
                 object item = items[index];

@@ -159,7 +159,7 @@ public class BollingerBandsIndicator : ChartTechnicalIndicator
         }
 
         CacheStatus refreshKind = DetermineAppendRefreshKind(values);
-        if (refreshKind == CacheStatus.FullRecalculation)
+        if (refreshKind == CacheStatus.FullRecompute)
         {
             MarkDataDirty();
             return true;
@@ -168,7 +168,7 @@ public class BollingerBandsIndicator : ChartTechnicalIndicator
         // The rolling update, or the lack of any change, has already left the buffers current, so
         // the snapshot is stamped as computed and a redundant Compute is avoided.
         MarkComputed(ref computeSnapshotVersion);
-        if (refreshKind == CacheStatus.RenderCacheOnly)
+        if (refreshKind == CacheStatus.Incremental)
         {
             isRenderCacheValid = false;
             return true;
@@ -247,7 +247,7 @@ public class BollingerBandsIndicator : ChartTechnicalIndicator
             return;
         }
 
-        if (refreshKind == CacheStatus.RenderCacheOnly)
+        if (refreshKind == CacheStatus.Incremental)
         {
             isRenderCacheValid = false;
             return;
@@ -259,7 +259,7 @@ public class BollingerBandsIndicator : ChartTechnicalIndicator
         ComputeBandSeriesFromItems(values, Period, StandardDeviations, simpleMovingAverageBuffer, upperBandBuffer, lowerBandBuffer);
         // The snapshot is the baseline the next DetectAppendedValues compares against. It must be
         // taken after the buffers are filled so that both describe the same data.
-        SourceCache.CopySnapshot(values, computeCategoryCacheBuffer);
+        SourceCache.CopyIntoTarget(values, computeCategoryCacheBuffer);
         incrementalPeriod = Period;
         incrementalStandardDeviations = StandardDeviations;
         // Indicator points are built eagerly only for small series. Larger ones are left invalid
@@ -280,13 +280,13 @@ public class BollingerBandsIndicator : ChartTechnicalIndicator
             || !StandardDeviations.Equals(incrementalStandardDeviations)
             || computeCategoryCacheBuffer.Count != values.Count)
         {
-            return CacheStatus.FullRecalculation;
+            return CacheStatus.FullRecompute;
         }
 
-        CacheCheckResult delta = SourceCache.DetectAppendedValues(values, computeCategoryCacheBuffer);
-        if (delta.RequiresFullRecalculation)
+        CacheCheckResult delta = SourceCache.UpdateAndDiff(values, computeCategoryCacheBuffer);
+        if (delta.RequiresFullRecompute)
         {
-            return CacheStatus.FullRecalculation;
+            return CacheStatus.FullRecompute;
         }
 
         if (!delta.HasChanges)
@@ -295,7 +295,7 @@ public class BollingerBandsIndicator : ChartTechnicalIndicator
         }
 
         RecalculateRolling(values, delta.FirstChangedIndex, delta.LastChangedIndex);
-        return CacheStatus.RenderCacheOnly;
+        return CacheStatus.Incremental;
     }
 
     /// <summary>

@@ -354,7 +354,7 @@ public partial class CartesianChart : AxisGridPlotAreaChartBase
                 return false;
             }
 
-            series.TryGetRawBox(item, out var minimumWhisker, out var lower, out var median, out var upper, out var maximumWhisker);
+            series.ReadBoxValues(item, out var minimumWhisker, out var lower, out var median, out var upper, out var maximumWhisker);
             if (!double.IsFinite(minimumWhisker) ||
                 !double.IsFinite(lower) ||
                 !double.IsFinite(median) ||

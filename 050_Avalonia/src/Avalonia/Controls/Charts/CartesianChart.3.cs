@@ -535,7 +535,7 @@ namespace Avalonia.Controls.Charts
         
 		protected override AutomationPeer OnCreateAutomationPeer()
 		{
-			return new CartesianChartAutomationPeer(this);
+			return new ChartAutomationPeer(this);
 		}
         
         /// <summary>

@@ -341,7 +341,7 @@ public partial class CartesianChart : AxisGridPlotAreaChartBase
     /// </summary>
     public override void Render(DrawingContext context)
     {
-        using var _ = BeginRenderBackendScope(context);
+        using var _ = BeginRenderDiagnosticsScope(context);
 
         base.Render(context);
 

@@ -5,7 +5,6 @@ using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.VisualTree;
 using System.Globalization;
-using Cursors = Avalonia.Input.Cursors;
 
 namespace Avalonia.Controls.Charts
 {
@@ -530,7 +529,7 @@ namespace Avalonia.Controls.Charts
                 AddLegendHitRegion(new Rect(legendX, legendY, itemWidth, itemHeight), item, i);
 
                 // Draw legend marker symbol
-                LegendMarkerRenderer.DrawLegendSymbol(context, new Rect(legendX, legendY, 12, 12), item, legendColor, opacity);
+                LegendMarkerRenderer.DrawMarker(context, new Rect(legendX, legendY, 12, 12), item, legendColor, opacity);
 
                 // Draw text
                 var textElement = FormattedTextCache.GetFormattedText(
@@ -643,7 +642,7 @@ namespace Avalonia.Controls.Charts
                 padding = Math.Max(padding, labelPadding);
             }
 
-            if (series.IsSelectionEnabled && series.SelectionMode != Controls.Charts.SelectionMode.None)
+            if (series.IsSelectionEnabled && series.SelectionMode != ChartSelectionMode.None)
             {
                 var selectionPadding = (GetMarkerSize(series) / 2.0) +
                                        (System.Math.Max(0, series.SelectionStrokeThickness) / 2.0);

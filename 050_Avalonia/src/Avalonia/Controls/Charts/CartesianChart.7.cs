@@ -607,7 +607,7 @@ namespace Avalonia.Controls.Charts
                 using var highlightOpacityState = highlightDimOpacity < 0.999
                     ? context.PushOpacity(highlightDimOpacity)
                     : default(DrawingContext.PushedState);
-                using IDisposable? clipScope = hasRangeOverride ? PushClipScope(plotArea) : null;
+                using IDisposable? clipScope = hasRangeOverride ? context.PushClip(plotArea) : null;
 
                 var renderContext = new SeriesRenderContext(context, plotArea, categories, categoryIndexMap,
                     seriesMinY, seriesMaxY, seriesFill, seriesStroke,

@@ -374,7 +374,7 @@ public partial class CartesianChart : AxisGridPlotAreaChartBase
 
         var axisRange = xAxisMaximum - xAxisMinimum;
         if (axisRange <= 0)
-            axisRange = Math.Max(1, this.GetPointCount(bounds.Items, bounds.Padding));
+            axisRange = Math.Max(1, GetPointCount(bounds.Items, bounds.Padding));
 
         if (axisRange <= 0)
             return 1d;

@@ -500,7 +500,7 @@ namespace Avalonia.Controls.Charts
                         brush = Stroke ?? Brushes.Gray;
                     }
 
-                    FormattedText formattedText = new FormattedText(label, fontSize, brush, ChartAnnotation.DefaultTypeface);
+                    FormattedText formattedText = FormattedTextCache.GetFormattedText(label, fontSize, brush, ChartAnnotation.DefaultTypeface);
                     // The label is centred within the mapped rectangle.
                     context.DrawText(formattedText, new Point(rect.Center.X - formattedText.Width / 2.0, rect.Center.Y - formattedText.Height / 2.0));
                 }

@@ -113,7 +113,7 @@ public class DotPlotSeries : CartesianSeries
 
             if (ShowMarkers)
             {
-                context.Chart.DrawSeriesMarker(context.DrawingContext, position, this, fillBrush, Stroke ?? context.FillBrush, DotSize, strokeDashStyle: dashStyle, markerShape: MarkerShape);
+                context.Chart.DrawSeriesMarker(context.DrawingContext, position, this, fillBrush, Stroke ?? context.FillBrush, DotSize, dashStyle: dashStyle, markerShape: MarkerShape);
             }
 
             if (ShowLabels)

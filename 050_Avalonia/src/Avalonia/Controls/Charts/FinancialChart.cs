@@ -1567,7 +1567,7 @@ namespace Avalonia.Controls.Charts
                     series,
                     bodyBrush,
                     wickBrush,
-                    dataItem: point.DataItem,
+                    pointData: point.DataItem,
                     dashStyle: dashStyle);
 
                 if (series.ShowLabels)
@@ -1798,7 +1798,7 @@ namespace Avalonia.Controls.Charts
                     series,
                     brush,
                     brush,
-                    dataItem: point.DataItem,
+                    pointData: point.DataItem,
                     dashStyle: dashStyle);
 
                 if (series.ShowLabels)

@@ -77,7 +77,7 @@ public class FlowChart : GridLineChartBase
     }
 
     protected override AutomationPeer OnCreateAutomationPeer() 
-        => new FlowChartAutomationPeer(this);
+        => new ChartAutomationPeer(this);
 
     /// <inheritdoc />
     protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)

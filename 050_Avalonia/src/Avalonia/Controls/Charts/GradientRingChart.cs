@@ -227,7 +227,7 @@ public class GradientRingChart : ChartBase
 
     protected override AutomationPeer OnCreateAutomationPeer()
     {
-        return new GradientRingChartAutomationPeer(this);
+        return new GradientRingChartPeer(this);
     }
 
     protected override void InvalidateRenderCache()

@@ -435,6 +435,21 @@ public partial class KagiChart : ChartBase
         return segments;
     }
 
+    /// <summary>The prices of the items, in source order.</summary>
+    private List<double> GetPrices()
+    {
+        var prices = new List<double>();
+        if (ItemsSource != null)
+        {
+            foreach (var item in ItemsSource)
+            {
+                prices.Add(GetDoubleValue(item, ValuePath));
+            }
+        }
+
+        return prices;
+    }
+
     private double GetDoubleValue(object? item, string path)
     {
         // Boxed double and int items are used directly and ValuePath is ignored for them.

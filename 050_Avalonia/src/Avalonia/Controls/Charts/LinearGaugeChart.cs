@@ -511,7 +511,7 @@ namespace Avalonia.Controls.Charts
         /// </summary>
         public override void Render(DrawingContext context)
         {
-            using var __lvcProfile = BeginRenderProfile(context);
+            using var __lvcProfile = BeginRenderDiagnosticsScope(context);
             base.Render(context);
 
             var bounds = new Rect(Bounds.Size);

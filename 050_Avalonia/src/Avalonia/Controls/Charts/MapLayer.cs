@@ -32,7 +32,12 @@ public enum MapLayerInvalidationKind
     /// <summary>
     /// Invalidates hit-testing state.
     /// </summary>
-    HitTest = 1 << 3
+    HitTest = 1 << 3,
+
+    /// <summary>
+    /// Invalidates data cached from the layer's items.
+    /// </summary>
+    Data = 1 << 4
 }
 
 /// <summary>

@@ -351,7 +351,7 @@ public class MatrixChart : HighlightableChartBase
     /// <inheritdoc />
     public override void Render(DrawingContext context)
     {
-        using var drawingScope = BeginDrawingScope(context);
+        using var drawingScope = BeginRenderDiagnosticsScope(context);
         RecordRenderSourceDataPoints(ItemsSource);
         base.Render(context);
 
@@ -477,7 +477,7 @@ public class MatrixChart : HighlightableChartBase
 
         // Clear hit regions
         HitRegions.Clear();
-        var emitHitRegions = ShouldCreateHitRegions();
+        var emitHitRegions = IsInteractive();
 
         // Visible-rect culling: only the rows and columns that intersect the plot bounds are drawn.
         var visibleColStart = 0;

@@ -110,7 +110,7 @@ public class MovingAverageSeries : CartesianSeries, IFinancialChartOverlaySeries
     {
         // Non-finite averages are dropped here, so the result can be shorter than the input and
         // indices do not line up with sourceData.
-        var values = MovingAverageMath.Calculate(sourceData.Select(point => point.Value).ToList(), Period, MovingAverageType);
+        var values = MovingAverageCalculator.Calculate(sourceData.Select(point => point.Value).ToList(), Period, MovingAverageType);
         var points = new List<MovingAveragePoint>();
 
         for (var index = 0; index < values.Count; index++)
@@ -175,7 +175,7 @@ public class MovingAverageSeries : CartesianSeries, IFinancialChartOverlaySeries
         if (cachedData != null)
             return cachedData;
 
-        var values = MovingAverageMath.Calculate(
+        var values = MovingAverageCalculator.Calculate(
             sourcePoints.Select(point => point.Value).ToList(),
             Period,
             MovingAverageType);
@@ -263,11 +263,11 @@ public class MovingAverageSeries : CartesianSeries, IFinancialChartOverlaySeries
         }
 
         var refreshMode = DetermineFinancialRefreshMode(source);
-        if (refreshMode == CacheStatus.Invalidated)
+        if (refreshMode == CacheStatus.FullRecompute)
         {
             FullFinancialRefresh(source);
         }
-        else if (refreshMode == CacheStatus.Updated)
+        else if (refreshMode == CacheStatus.Incremental)
         {
             // Derived point lists are dropped after an in-place update so GetCachedData rebuilds
             // them. The financial buffers themselves stay valid.
@@ -288,39 +288,37 @@ public class MovingAverageSeries : CartesianSeries, IFinancialChartOverlaySeries
             _cachedPeriod != Period ||
             _cachedMovingAverageType != MovingAverageType)
         {
-            return CacheStatus.Invalidated;
+            return CacheStatus.FullRecompute;
         }
 
         // Only Simple and Weighted have range-recalculation helpers. Other kinds fall back to a
         // full rebuild on any change, because one changed input can alter every later output.
         if (MovingAverageType is not (MovingAverageType.Simple or MovingAverageType.Weighted))
         {
-            if (!SourceCache.HasChanged(source, _financialAuxiliaryBuffer))
-                return CacheStatus.Unchanged;
+            if (!SourceCache.ListDiffers(source, _financialAuxiliaryBuffer))
+                return CacheStatus.None;
 
-            return CacheStatus.Invalidated;
+            return CacheStatus.FullRecompute;
         }
 
-        // FindChangedRange compares the current source with the snapshot. A change it cannot
-        // express as a single range asks for a full refresh.
-        var changes = SourceCache.FindChangedRange(source, _financialAuxiliaryBuffer);
-        if (changes.RequiresFullRefresh)
-            return CacheStatus.Invalidated;
+        // UpdateAndDiff compares the current source with the snapshot and writes the changed
+        // entries into it. A change it cannot express as a single range asks for a full refresh.
+        var changes = SourceCache.UpdateAndDiff(source, _financialAuxiliaryBuffer);
+        if (changes.RequiresFullRecompute)
+            return CacheStatus.FullRecompute;
 
         if (!changes.HasChanges)
-            return CacheStatus.Unchanged;
+            return CacheStatus.None;
 
-        // Only the changed range is recomputed in place in _financialDoubleBuffer. The snapshot
-        // buffer is not refreshed here, because the shown code only copies it in
-        // FullFinancialRefresh.
+        // Only the changed range is recomputed in place in _financialDoubleBuffer.
         if (MovingAverageType == MovingAverageType.Simple)
         {
-            MovingAverageMath.RecalculateSimpleRange(source, Period, changes.FirstChangedIndex, changes.LastChangedIndex, _financialDoubleBuffer);
-            return CacheStatus.Updated;
+            MovingAverageCalculator.ComputeSimpleRange(source, Period, changes.FirstChangedIndex, changes.LastChangedIndex, _financialDoubleBuffer);
+            return CacheStatus.Incremental;
         }
 
-        MovingAverageMath.RecalculateWeightedRange(source, Period, changes.FirstChangedIndex, changes.LastChangedIndex, _financialDoubleBuffer);
-        return CacheStatus.Updated;
+        MovingAverageCalculator.ComputeWeightedRange(source, Period, changes.FirstChangedIndex, changes.LastChangedIndex, _financialDoubleBuffer);
+        return CacheStatus.Incremental;
     }
 
     /// <summary>
@@ -329,8 +327,8 @@ public class MovingAverageSeries : CartesianSeries, IFinancialChartOverlaySeries
     /// </summary>
     private void FullFinancialRefresh(IList source)
     {
-        MovingAverageMath.Calculate(source, Period, MovingAverageType, _financialDoubleBuffer);
-        SourceCache.Copy(source, _financialAuxiliaryBuffer);
+        MovingAverageCalculator.CalculateFromSeries(source, Period, MovingAverageType, _financialDoubleBuffer);
+        SourceCache.CopyIntoTarget(source, _financialAuxiliaryBuffer);
         _cachedPeriod = Period;
         _cachedMovingAverageType = MovingAverageType;
         _hasCachedData = true;

@@ -291,7 +291,7 @@ public class OrganizationChart : ChartBase
 
         var rect = new Rect(node.X + currentX, node.Y + currentY, currentWidth, currentHeight);
 
-        var backgroundBrush = IsDarkMode() ? SolidBrushCache.GetSolidBrush(NodeBackgroundColor, 1.0) : Brushes.White;
+        IBrush backgroundBrush = IsDarkMode() ? SolidBrushCache.GetSolidBrush(NodeBackgroundColor, 1.0) : Brushes.White;
         context.DrawRectangle(
             backgroundBrush,
             PenCache.GetPen(GetForegroundBrush(), 1.0 / scale, null, PenLineCap.Flat, PenLineJoin.Miter),

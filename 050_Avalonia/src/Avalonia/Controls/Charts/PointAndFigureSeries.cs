@@ -802,7 +802,7 @@ namespace Avalonia.Controls.Charts
                         drawBrush,
                         drawBrush,
                         size: null,
-                        dataItem: box.DataItem,
+                        pointData: box.DataItem,
                         dashStyle: StrokeDashStyle);
 
                     if (col.Markers != null && col.Markers.TryGetValue(box.BoxIndex, out char m))

@@ -63,7 +63,7 @@ public partial class RenkoChart : ChartBase
     {
         base.OnLiveCollectionSubscriptionsAttached();
         // There is no old collection on attach; only the current ItemsSource is subscribed.
-        UpdateCollectionChangedSubscription(oldCollection: null, ItemsSource, OnCollectionChanged);
+        UpdateCollectionChangedSubscription(oldValue: null, ItemsSource, OnCollectionChanged);
         ReplayAnimation();
         InvalidateVisual();
     }
@@ -72,7 +72,7 @@ public partial class RenkoChart : ChartBase
     {
         // Unsubscribing before the base detach keeps the handler off a collection that could
         // outlive the control.
-        UpdateCollectionChangedSubscription(ItemsSource, newCollection: null, OnCollectionChanged);
+        UpdateCollectionChangedSubscription(ItemsSource, newValue: null, OnCollectionChanged);
         base.OnLiveCollectionSubscriptionsDetached();
     }
 
@@ -234,6 +234,35 @@ public partial class RenkoChart : ChartBase
     /// needs two. Leftover moves smaller than a brick carry to the next close. Empty input gives no
     /// bricks.
     /// </summary>
+    /// <summary>
+    /// The closes of the items in source order: double and int items as they are, other items
+    /// through ValuePath; items without a finite value are skipped.
+    /// </summary>
+    private List<double> ExtractValues()
+    {
+        var closes = new List<double>();
+        if (ItemsSource == null)
+        {
+            return closes;
+        }
+
+        foreach (var item in ItemsSource)
+        {
+            var value = item switch
+            {
+                double d => d,
+                int i => i,
+                _ => string.IsNullOrEmpty(ValuePath) ? double.NaN : PropertyAccessor.GetDoubleValue(item, ValuePath)
+            };
+            if (double.IsFinite(value))
+            {
+                closes.Add(value);
+            }
+        }
+
+        return closes;
+    }
+
     private List<Brick> GenerateBricks(List<double> closes)
     {
         var bricks = new List<Brick>();

@@ -129,7 +129,7 @@ public class SplineAreaSeries : CartesianSeries
 			{
 				// A fixed 30 by 30 pixel square centred on the point, independent of MarkerSize.
 				Rect rect = new Rect(point.X - 15.0, point.Y - 15.0, 30.0, 30.0);
-				state.chart.HitRegions.Add(new DataPointHitRegion(rect, this, visibleResolvedPoint.RawValue, visibleResolvedPoint.YValue, visibleResolvedPoint.Category, visibleResolvedPoint.Item));
+				state.chart.HitRegions.Add(new DataPointHitRegion(rect, this, visibleResolvedPoint.Index, visibleResolvedPoint.Category, visibleResolvedPoint.Value, visibleResolvedPoint.Item));
 			}
 		}
 	}
@@ -182,7 +182,7 @@ public class SplineAreaSeries : CartesianSeries
 				Point control2 = new Point(end.X - (next.X - start.X) * tension, end.Y - (next.Y - start.Y) * tension);
 				IBrush startFillBrush = SolidBrushCache.GetBrushWithOpacity(state.chart.GetSegmentPointBrush(state.geometryResolvedPoints[i].Item, PointBrushPath, state.fillBrush), FillOpacity);
 				IBrush endFillBrush = SolidBrushCache.GetBrushWithOpacity(state.chart.GetSegmentPointBrush(state.geometryResolvedPoints[i + 1].Item, PointBrushPath, state.fillBrush), FillOpacity);
-				CartesianChart.SplineSegment segment = new CartesianChart.SplineSegment(start, control1, control2, end);
+				CartesianChart.BezierSegment segment = new CartesianChart.BezierSegment(start, control1, control2, end);
 				// When the two end brushes differ, the curve is split so that each half takes the
 				// colour of its nearer point. The bottom edge is split at the same x, so the fill
 				// stays under the curve.
@@ -289,7 +289,7 @@ public class SplineAreaSeries : CartesianSeries
 			{
 				if (IsFinite(visibleResolvedPoint2.Point))
 				{
-					state.chart.DrawValueLabel(state.dc, visibleResolvedPoint2.Point, visibleResolvedPoint2.YValue, visibleResolvedPoint2.Category, this);
+					state.chart.DrawValueLabel(state.dc, visibleResolvedPoint2.Point, visibleResolvedPoint2.Category, visibleResolvedPoint2.Value, this);
 				}
 			}
 		}
@@ -315,7 +315,7 @@ public class SplineAreaSeries : CartesianSeries
 	/// Consecutive segments with an equal brush share one geometry. A brush change flushes the run,
 	/// so the number of draw calls follows the number of colour changes, not the number of points.
 	/// </summary>
-	private void AppendMultiColoredFillSegment(IBrush brush, CartesianChart.SplineSegment segment, Point bottomStart, Point bottomEnd, ref SplineAreaRenderState state, ref AreaGeometryState geometryState)
+	private void AppendMultiColoredFillSegment(IBrush brush, CartesianChart.BezierSegment segment, Point bottomStart, Point bottomEnd, ref SplineAreaRenderState state, ref AreaGeometryState geometryState)
 	{
 		if (geometryState.currentFillBrush == null || !CartesianChart.AreBrushesEqual(geometryState.currentFillBrush, brush))
 		{
@@ -344,7 +344,7 @@ public class SplineAreaSeries : CartesianSeries
 	/// Works the same way as the fill batching, but for strokes. The pen is built at flush time
 	/// from the run's brush.
 	/// </summary>
-	private void AppendMultiColoredSplineSegment(IBrush brush, CartesianChart.SplineSegment segment, ref SplineAreaRenderState state, ref AreaGeometryState geometryState)
+	private void AppendMultiColoredSplineSegment(IBrush brush, CartesianChart.BezierSegment segment, ref SplineAreaRenderState state, ref AreaGeometryState geometryState)
 	{
 		if (geometryState.currentStrokeBrush == null || !CartesianChart.AreBrushesEqual(geometryState.currentStrokeBrush, brush))
 		{

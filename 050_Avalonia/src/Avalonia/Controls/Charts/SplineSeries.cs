@@ -135,14 +135,14 @@ public class SplineSeries : CartesianSeries
 				}
 				if (drawLabels)
 				{
-					state.chart.DrawValueLabel(state.dc, point, item.YValue, item.Category, this);
+					state.chart.DrawValueLabel(state.dc, point, item.Category, item.Value, this);
 				}
 				if (buildHitRegions)
 				{
 					// The hit square grows with large markers but is never smaller than 30 pixels.
 					double hitSize = Math.Max(30.0, MarkerSize);
 					Rect rect = new Rect(point.X - hitSize / 2.0, point.Y - hitSize / 2.0, hitSize, hitSize);
-					state.chart.HitRegions.Add(new DataPointHitRegion(rect, this, item.RawValue, item.YValue, item.Category, item.Item));
+					state.chart.HitRegions.Add(new DataPointHitRegion(rect, this, item.Index, item.Category, item.Value, item.Item));
 				}
 			}
 		}

@@ -281,7 +281,7 @@ public class StackedAreaSeries : CartesianSeries
                 var (cat, val, item) = hitData[i];
                 // Labels are centred vertically within this series' band, not at its top.
                 var lp = new Point(points[i].X, (points[i].Y + bottomPoints[i].Y) / 2);
-                chart.DrawDataLabel(dc, lp, cat, val, this, HorizontalAlignment.Center, VerticalAlignment.Center);
+                chart.DrawAlignedLabel(dc, lp, cat, val, this, HorizontalAlignment.Center, VerticalAlignment.Center);
             }
         }
 

@@ -138,7 +138,7 @@ public class StepLineSeries : CartesianSeries
 
                 if (ShowMarkers)
                 {
-                    chart.DrawSeriesMarker(dc, p, this, strokeBrush, strokeBrush, resolvedItem: resolvedPoint.DataItem, dashStyle: dashStyle);
+                    chart.DrawSeriesMarker(dc, p, this, strokeBrush, strokeBrush, pointData: resolvedPoint.DataItem, dashStyle: dashStyle);
                 }
 
                 if (renderLabels)

@@ -167,15 +167,14 @@ namespace Avalonia.Controls.Charts
                     segmentStartTop, segmentEndTop,
                     segmentEndBottom, segmentStartBottom);
                 
-                // The reported value is YEnd, the top of this layer's stacked band, rather than
-                // the layer's own increment.
+                // The region reports the point's own index, category, value and item.
                 chart.HitRegions.Add(new DataPointHitRegion(
                     bounds,
                     this,
-                    stackingData[i].SeriesIndex,
-                    stackingData[i].PointIndex,
-                    stackingData[i].XValue,
-                    stackingData[i].YEnd,
+                    stackingData[i].Index,
+                    stackingData[i].Category,
+                    stackingData[i].Value,
+                    stackingData[i].Item,
                     segmentGeometry
                 ));
             }
@@ -207,10 +206,10 @@ namespace Avalonia.Controls.Charts
             chart.HitRegions.Add(new DataPointHitRegion(
                 bounds,
                 this,
-                stackData.SeriesIndex,
-                stackData.PointIndex,
-                stackData.XValue,
-                stackData.YEnd,
+                stackData.Index,
+                stackData.Category,
+                stackData.Value,
+                stackData.Item,
                 null  // No detailed geometry for degenerate case
             ));
         }

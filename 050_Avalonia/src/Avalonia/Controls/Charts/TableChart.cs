@@ -516,7 +516,7 @@ public class TableChart : GridLineChartBase
     /// <inheritdoc />
     public override void Render(DrawingContext context)
     {
-        using var averageFrameScope = BeginAverageFrameScope(context);
+        using var averageFrameScope = BeginRenderDiagnosticsScope(context);
         RecordRenderSourceDataPoints(ItemsSource);
         base.Render(context);
 
@@ -600,7 +600,7 @@ public class TableChart : GridLineChartBase
         // cells are hit-testable.
         HitRegions.Clear();
 
-        var addHitRegions = ShouldCollectHitRegions();
+        var addHitRegions = IsInteractive();
 
         Func<object?, string>? rowLabelReader = null;
         Func<object?, object?>?[] compiledColumnReaders = new Func<object?, object?>?[Columns.Count];

@@ -66,6 +66,27 @@ public partial class VennDiagramChart : SelectablePlotAreaBackgroundChartBase
         InvalidateVisual();
     }
 
+    /// <summary>
+    /// Keeps the items that can be drawn: a finite, non-negative value and sets that all have
+    /// visible names.
+    /// </summary>
+    private void NormalizeItems()
+    {
+        normalizedItems.Clear();
+        if (ItemsSource == null)
+        {
+            return;
+        }
+
+        foreach (var item in ItemsSource)
+        {
+            if (item != null && double.IsFinite(item.Value) && item.Value >= 0 && AreRegionTopicsMeaningful(item.Sets))
+            {
+                normalizedItems.Add(item);
+            }
+        }
+    }
+
     private static bool AreRegionTopicsMeaningful(IList<string> topics)
     {
         // A topic list counts only if it is non-empty and every entry has visible text.

@@ -1,0 +1,10 @@
+namespace Avalonia.Controls.Charts;
+
+/// <summary>
+/// How dendrogram branches are drawn.
+/// </summary>
+public enum DendrogramLinkStyle
+{
+    Elbow,
+    Straight
+}

@@ -1,0 +1,14 @@
+namespace Avalonia.Controls.Charts;
+
+/// <summary>
+/// The shape of a flow chart node.
+/// </summary>
+public enum FlowShape
+{
+    Rectangle,
+    RoundedRect,
+    Circle,
+    Diamond,
+    Parallelogram,
+    Icon
+}

@@ -1,0 +1,10 @@
+namespace Avalonia.Controls.Charts;
+
+/// <summary>
+/// How a pictorial bar fills its bar with the symbol.
+/// </summary>
+public enum PictorialRenderMode
+{
+    Stretch,
+    Clip
+}

@@ -1,0 +1,10 @@
+namespace Avalonia.Controls.Charts;
+
+/// <summary>
+/// How trackball values are shown.
+/// </summary>
+public enum TrackballDisplayMode
+{
+    AllSeries,
+    FloatAllPoints
+}

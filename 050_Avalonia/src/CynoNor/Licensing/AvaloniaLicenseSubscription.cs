@@ -1,0 +1,14 @@
+namespace CynoNor.Licensing
+{
+    /// <summary>
+    /// Numbering starts at 1, so a zero value matches no subscription.
+    /// </summary>
+    internal enum AvaloniaLicenseSubscription
+    {
+        Community = 1,
+        Indie = 2,
+        Trial = 3,
+        Business = 4,
+        Enterprise = 5,
+    }
+}

@@ -1,0 +1,250 @@
+using System.Runtime.InteropServices;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.Media;
+
+namespace Avalonia.Controls.Charts.Tests;
+
+public class ChartJobTests
+{
+    public record Sale(string Month, double Amount);
+
+    public record Candle(DateTime Date, double Open, double High, double Low, double Close);
+
+    public record Region(string Code, double Value);
+
+    private const string TwoSquares = """
+        {"type":"FeatureCollection","features":[
+         {"type":"Feature","id":"A","properties":{"name":"Alpha"},"geometry":{"type":"Polygon","coordinates":[[[0,0],[10,0],[10,10],[0,10],[0,0]]]}},
+         {"type":"Feature","id":"B","properties":{"name":"Beta"},"geometry":{"type":"Polygon","coordinates":[[[10,0],[20,0],[20,10],[10,10],[10,0]]]}}]}
+        """;
+
+    private static readonly Sale[] Sales = [new("Jan", 3), new("Feb", 7)];
+
+    private static Window Show(Control chart)
+    {
+        var window = new Window { Width = 400, Height = 300, Content = chart, Background = Brushes.White };
+        window.Show();
+        // Rendering the frame runs the charts' Render, which records their hit regions.
+        window.CaptureRenderedFrame()?.Dispose();
+        return window;
+    }
+
+    private static (byte R, byte G, byte B)[,] Capture(Window window)
+    {
+        using var frame = window.CaptureRenderedFrame()!;
+        using var pixels = frame.Lock();
+        var bgra = pixels.Format == Avalonia.Platform.PixelFormat.Bgra8888;
+        var row = new byte[pixels.RowBytes];
+        var image = new (byte, byte, byte)[pixels.Size.Width, pixels.Size.Height];
+        for (var y = 0; y < pixels.Size.Height; y++)
+        {
+            Marshal.Copy(pixels.Address + y * pixels.RowBytes, row, 0, row.Length);
+            for (var x = 0; x < pixels.Size.Width; x++)
+                image[x, y] = (row[x * 4 + (bgra ? 2 : 0)], row[x * 4 + 1], row[x * 4 + (bgra ? 0 : 2)]);
+        }
+
+        return image;
+    }
+
+    private static int CountPixels(Window window, Color color, int tolerance = 40)
+    {
+        var image = Capture(window);
+        var count = 0;
+        foreach (var (r, g, b) in image)
+        {
+            if (Math.Abs(r - color.R) + Math.Abs(g - color.G) + Math.Abs(b - color.B) <= tolerance)
+                count++;
+        }
+
+        return count;
+    }
+
+    private static PieChart Pie(PieSeries series)
+    {
+        var pie = new PieChart { IsAnimationEnabled = false };
+        pie.Series.Add(series);
+        return pie;
+    }
+
+    [AvaloniaFact]
+    public void LineChartDrawsItsSeries()
+    {
+        var chart = new CartesianChart { IsAnimationEnabled = false };
+        chart.Series.Add(new LineSeries { ItemsSource = Sales, CategoryPath = "Month", ValuePath = "Amount", Stroke = Brushes.Red, StrokeThickness = 3 });
+
+        Assert.True(CountPixels(Show(chart), Colors.Red) > 50);
+    }
+
+    [AvaloniaFact]
+    public void BarChartDrawsOneBarPerCategoryAsHighAsItsValue()
+    {
+        var chart = new CartesianChart { IsAnimationEnabled = false };
+        chart.Series.Add(new BarSeries { ItemsSource = Sales, CategoryPath = "Month", ValuePath = "Amount", Fill = Brushes.Blue });
+        var window = Show(chart);
+
+        var series = (BarSeries)chart.Series[0];
+        var bars = chart.HitRegions.Where(r => r.Source == series).OrderBy(r => r.DataPointIndex).ToList();
+        Assert.Equal(2, bars.Count);
+        Assert.Equal(7.0 / 3.0, bars[1].Bounds.Height / bars[0].Bounds.Height, 1);
+        Assert.True(CountPixels(window, Colors.Blue) > 5000);
+    }
+
+    [AvaloniaFact]
+    public void PieChartDrawsASlicePerValueAndTheHoveredSliceIsReported()
+    {
+        var series = new PieSeries { ItemsSource = Sales, ValuePath = "Amount" };
+        var pie = Pie(series);
+        var window = Show(pie);
+        var hovered = new List<DataPointHoveredEventArgs>();
+        pie.DataPointHovered += (_, e) => hovered.Add(e);
+
+        // The first slice (30%) runs clockwise from 12 o'clock; the left half belongs to the second.
+        window.MouseMove(new Point(130, 110));
+
+        var hit = pie.HitTest(new Point(130, 110));
+        Assert.NotNull(hit);
+        Assert.Same(series, hit.Value.Source);
+        Assert.Equal(1, hit.Value.DataPointIndex);
+        Assert.Equal(7, hit.Value.Value);
+        var e = Assert.Single(hovered);
+        Assert.Same(series, e.Source);
+        Assert.Equal(1, e.DataPointIndex);
+        Assert.Null(pie.HitTest(new Point(5, 5)));
+    }
+
+    [AvaloniaFact]
+    public void ClickingASliceSelectsItWhenSelectionIsEnabled()
+    {
+        var series = new PieSeries { ItemsSource = Sales, ValuePath = "Amount", IsSelectionEnabled = true, SelectionMode = ChartSelectionMode.SingleDeselect };
+        var window = Show(Pie(series));
+        var changes = 0;
+        series.SelectionChanged += (_, _) => changes++;
+
+        window.MouseDown(new Point(130, 110), MouseButton.Left);
+        window.MouseUp(new Point(130, 110), MouseButton.Left);
+        Assert.Equal(1, series.SelectedIndex);
+        Assert.True(series.IsDataPointSelected(1));
+
+        window.MouseDown(new Point(130, 110), MouseButton.Left);
+        window.MouseUp(new Point(130, 110), MouseButton.Left);
+        Assert.Equal(-1, series.SelectedIndex);
+        Assert.Equal(2, changes);
+    }
+
+    [AvaloniaFact]
+    public void ClickingALegendEntryHidesItsSeries()
+    {
+        var chart = new CartesianChart { IsAnimationEnabled = false };
+        var series = new LineSeries { ItemsSource = Sales, CategoryPath = "Month", ValuePath = "Amount", Title = "Sales" };
+        chart.Series.Add(series);
+        var window = Show(chart);
+        LegendItemClickedEventArgs? clicked = null;
+        chart.LegendItemClicked += (_, e) => clicked = e;
+        var entry = chart.HitRegions.Single(r => r.Category is "LEGEND_ITEM").Bounds.Center;
+
+        window.MouseDown(entry, MouseButton.Left);
+
+        Assert.False(series.IsVisible);
+        Assert.NotNull(clicked);
+        Assert.Equal("Sales", clicked.Item.Text);
+        Assert.False(clicked.IsNowVisible);
+    }
+
+    [AvaloniaFact]
+    public void FinancialChartDrawsRisingAndFallingCandles()
+    {
+        var chart = new FinancialChart { IsAnimationEnabled = false };
+        var day = new DateTime(2024, 1, 1);
+        chart.Series.Add(new CandlestickSeries { ItemsSource = new[] { new Candle(day, 10, 15, 8, 14), new Candle(day.AddDays(1), 14, 16, 9, 10) } });
+        var window = Show(chart);
+
+        Assert.True(CountPixels(window, Color.Parse("#4CAF50")) > 1000);
+        Assert.True(CountPixels(window, Color.Parse("#F44336")) > 1000);
+        Assert.Equal(2, chart.HitRegions.Count(r => r.Category is not "LEGEND_ITEM"));
+    }
+
+    [AvaloniaFact]
+    public void MapDrawsEachGeoJsonShapeInTheColourOfItsValue()
+    {
+        var map = new ShapeMap { IsAnimationEnabled = false };
+        map.Layers!.Add(new ShapeLayer
+        {
+            GeoJson = TwoSquares,
+            ItemsSource = new[] { new Region("A", 1), new Region("B", 9) },
+            RegionPath = "Code",
+            ValuePath = "Value",
+            MinValue = 0,
+            MaxValue = 10,
+            LowBrush = Brushes.White,
+            HighBrush = Brushes.Black,
+        });
+        var image = Capture(Show(map));
+
+        var left = image[100, 150];
+        var right = image[300, 150];
+        Assert.True(left.R > 200, $"low value drawn light, got {left}");
+        Assert.True(right.R < 60, $"high value drawn dark, got {right}");
+    }
+
+    [AvaloniaFact]
+    public void GaugeFillsItsTrackUpToTheValue()
+    {
+        var gauge = new LinearGaugeChart { IsAnimationEnabled = false, Value = 70, ValueBrush = Brushes.Blue };
+        var window = Show(gauge);
+        var at70 = CountPixels(window, Colors.Blue);
+
+        gauge.Value = 20;
+        var at20 = CountPixels(window, Colors.Blue);
+
+        Assert.True(at20 > 0);
+        Assert.InRange(at70 / (double)at20, 2.5, 4.5);
+    }
+
+    [AvaloniaFact]
+    public async Task ExportWritesAPngAndRaisesItsResultEvent()
+    {
+        var pie = Pie(new PieSeries { ItemsSource = Sales, ValuePath = "Amount" });
+        Show(pie);
+        var path = Path.Combine(Path.GetTempPath(), $"chart-{Guid.NewGuid():N}.png");
+        ChartExportCompletedEventArgs? completed = null;
+        pie.ExportCompleted += (_, e) => completed = e;
+
+        try
+        {
+            var result = await pie.ExportToPngAsync(path);
+
+            Assert.True(result.Succeeded);
+            Assert.NotNull(completed);
+            Assert.Equal(path, completed.Target);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(path)[..4]);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task ExportToAnUnwritablePathRaisesTheFailure()
+    {
+        var pie = Pie(new PieSeries { ItemsSource = Sales, ValuePath = "Amount" });
+        Show(pie);
+        var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "missing", "chart.png");
+        ChartExportFailedEventArgs? failed = null;
+        var completed = false;
+        pie.ExportFailed += (_, e) => failed = e;
+        pie.ExportCompleted += (_, _) => completed = true;
+
+        var result = await pie.ExportToPngAsync(path);
+
+        Assert.False(result.Succeeded);
+        Assert.IsType<DirectoryNotFoundException>(result.Exception);
+        Assert.NotNull(failed);
+        Assert.Equal(path, failed.Target);
+        Assert.False(completed);
+    }
+}
