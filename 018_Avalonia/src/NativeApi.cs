@@ -560,4 +560,78 @@ internal static class NativeApi
 
     [DllImport(Lib, ExactSpelling = true)]
     public static extern void FORM_DoDocumentOpenAction(nint form);
+
+    // ---- Form fill: the focused field's input and editing ------------------
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_OnMouseMove(nint form, nint page, int modifier, double pageX, double pageY);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_OnLButtonDown(nint form, nint page, int modifier, double pageX, double pageY);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_OnLButtonUp(nint form, nint page, int modifier, double pageX, double pageY);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_OnKeyDown(nint form, nint page, int keyCode, int modifier);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_OnChar(nint form, nint page, int charCode, int modifier);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern uint FORM_GetSelectedText(nint form, nint page, byte[]? buffer, uint length);
+
+    [DllImport(Lib, ExactSpelling = true, CharSet = CharSet.Unicode)]
+    public static extern void FORM_ReplaceSelection(nint form, nint page, string text);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_SelectAllText(nint form, nint page);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_CanUndo(nint form, nint page);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_CanRedo(nint form, nint page);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_Undo(nint form, nint page);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_Redo(nint form, nint page);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_ForceToKillFocus(nint form);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_GetFocusedAnnot(nint form, out int pageIndex, out nint annotation);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_SetFocusedAnnot(nint form, nint annotation);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FORM_SetIndexSelected(nint form, nint page, int index, bool selected);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern int FPDFPage_HasFormFieldAtPoint(nint form, nint page, double pageX, double pageY);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern nint FPDFAnnot_GetFormFieldAtPoint(nint form, nint page, ref FloatExtent point);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern int FPDFAnnot_GetFormFieldType(nint form, nint annotation);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern uint FPDFAnnot_GetFormFieldName(nint form, nint annotation, byte[]? buffer, uint length);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern uint FPDFAnnot_GetFormFieldValue(nint form, nint annotation, byte[]? buffer, uint length);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FPDFAnnot_IsChecked(nint form, nint annotation);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern int FPDFAnnot_GetOptionCount(nint form, nint annotation);
+
+    [DllImport(Lib, ExactSpelling = true)]
+    public static extern bool FPDFAnnot_IsOptionSelected(nint form, nint annotation, int index);
 }

@@ -132,7 +132,9 @@ internal enum OperationCode
     Code25,
     Code26,
     Code27,
-    Code28
+    Code28,
+    /// <summary>Not a PDF subtype: the viewer's text-selection tool among its active kinds.</summary>
+    TextSelect
 }
 
 /// <summary>

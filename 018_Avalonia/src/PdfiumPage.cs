@@ -335,9 +335,19 @@ internal sealed class PdfiumPage : IPdfPage, IDisposable
         return scale * factor;
     }
 
+    /// <summary>
+    /// Renders the page again, off the UI thread and under the native gate, at the scale and
+    /// density of its last render: the form-field refresh redraws what is on screen.
+    /// </summary>
+    internal Task<Bitmap?> RenderPageToBitmapAsync() =>
+        Task.Run(() => (Bitmap?)PdfiumAdapter.RunGated(() => RenderPageScaled(_lastScale, _lastDensity, null)));
+
+    private double _lastScale = 1d, _lastDensity = 1d;
+
     internal Bitmap RenderPageScaled(double scale, double pixelDensity, IReadOnlyList<AnnotationInfo>? hiddenAnnotations)
     {
         ThrowIfDisposed();
+        (_lastScale, _lastDensity) = (scale, pixelDensity);
         // Pixel density is folded in before capping, so high-density displays are held to the same
         // bitmap limits.
         var effectiveScale = ComputeScale(Width, Height, scale * pixelDensity);

@@ -1,4 +1,4 @@
-namespace Avalonia.Controls.PdfViewer.Tests;
+namespace Avalonia.Controls.Pdf.Tests;
 
 /// <summary>
 /// The licence check that guards the viewer: no key is installed here, and a key that is present

@@ -4,7 +4,7 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Media.Imaging;
 using Avalonia.Platform;
 
-namespace Avalonia.Controls.PdfViewer.Tests;
+namespace Avalonia.Controls.Pdf.Tests;
 
 /// <summary>
 /// The jobs beneath the viewer, through the adapter the viewer creates (PdfAdapterFactory) and the

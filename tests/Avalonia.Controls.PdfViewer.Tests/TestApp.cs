@@ -2,9 +2,9 @@ using Avalonia;
 using Avalonia.Headless;
 using Avalonia.Themes.Simple;
 
-[assembly: AvaloniaTestApplication(typeof(Avalonia.Controls.PdfViewer.Tests.TestApp))]
+[assembly: AvaloniaTestApplication(typeof(Avalonia.Controls.Pdf.Tests.TestApp))]
 
-namespace Avalonia.Controls.PdfViewer.Tests;
+namespace Avalonia.Controls.Pdf.Tests;
 
 /// <summary>A headless application that draws with Skia, so rendered pages are real bitmaps.</summary>
 public class TestApp : Application

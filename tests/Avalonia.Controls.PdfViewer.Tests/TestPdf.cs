@@ -1,9 +1,9 @@
 using System.Globalization;
 using System.Text;
 
-namespace Avalonia.Controls.PdfViewer.Tests;
+namespace Avalonia.Controls.Pdf.Tests;
 
-/// <summary>Writes a small PDF: pages of Helvetica text lines and a black square, with a title.</summary>
+/// <summary>Writes small PDFs: pages of Helvetica text lines and a black square, with a title, or a form.</summary>
 internal static class TestPdf
 {
     public static byte[] Create(params string[][] pages)
@@ -23,7 +23,25 @@ internal static class TestPdf
             objects.Add($"<< /Length {content.Length} >>\nstream\n{content}endstream");
         }
         objects.Add("<< /Title (Test document) >>");
+        return Write(objects);
+    }
 
+    /// <summary>A one-page form: a text field "name" at (100, 700)-(300, 720) and a check box "agree" at (100, 650)-(115, 665).</summary>
+    public static byte[] CreateForm() => Write(
+    [
+        "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R 5 0 R] /DA (/Helv 12 Tf 0 g) /DR << /Font << /Helv 6 0 R >> >> >> >>",
+        "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+        "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Annots [4 0 R 5 0 R] >>",
+        "<< /Type /Annot /Subtype /Widget /FT /Tx /T (name) /V () /Rect [100 700 300 720] /P 3 0 R /F 4 /DA (/Helv 12 Tf 0 g) >>",
+        "<< /Type /Annot /Subtype /Widget /FT /Btn /T (agree) /V /Off /AS /Off /Rect [100 650 115 665] /P 3 0 R /F 4 /AP << /N << /Yes 7 0 R /Off 8 0 R >> >> >>",
+        "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
+        "<< /Type /XObject /Subtype /Form /BBox [0 0 15 15] /Length 19 >>\nstream\n0 0 15 15 re f\nendstream",
+        "<< /Type /XObject /Subtype /Form /BBox [0 0 15 15] /Length 0 >>\nstream\n\nendstream",
+        "<< /Title (Form) >>",
+    ]);
+
+    private static byte[] Write(List<string> objects)
+    {
         var pdf = new StringBuilder("%PDF-1.7\n");
         var offsets = new List<int>();
         for (var i = 0; i < objects.Count; i++)

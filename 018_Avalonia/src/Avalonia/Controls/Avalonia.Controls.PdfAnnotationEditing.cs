@@ -48,7 +48,7 @@ public partial class PdfViewer : TemplatedControl
 			return;
 		}
 		// Returns without action when no document is open.
-		await ReloadPageAsync(pageIndex);
+		await RenderPageAsync(pageIndex);
 		await LoadDocumentAsync2(original);
 		await ScrollAndRenderAsync(0);
 		if (AutoSave)

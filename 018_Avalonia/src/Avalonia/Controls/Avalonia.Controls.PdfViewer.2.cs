@@ -117,8 +117,8 @@ namespace Avalonia.Controls
             if (IsUndoSuspended)
                 return;
             RecordUndoEntry(new UndoableAction("Edit form field",
-                () => ApplyFieldSnapshotsAsync(pageIndex, before),
-                () => ApplyFieldSnapshotsAsync(pageIndex, after),
+                () => RestoreAnnotationSnapshotsAsync(pageIndex, before),
+                () => RestoreAnnotationSnapshotsAsync(pageIndex, after),
                 false));
         }
 
@@ -134,7 +134,7 @@ namespace Avalonia.Controls
             IReadOnlyList<FloatQuad> _areas = result.Areas;
             RecordUndoEntry(new UndoableAction("Redact",
                 () => RestoreRedactionAsync(pageIndex, _original),
-                () => ReapplyRedactionAsync(pageIndex, _areas, color),
+                () => ApplyRedactionAsync(pageIndex, _areas, color),
                 true));
         }
 

@@ -115,18 +115,13 @@ private async Task PasteAnnotationAsync()
 
                 var canvas = FindPageByIndex(pageIndex);
                 if (canvas != null && created != null)
-                    SelectAnnotation(canvas, created);
+                    ShowEditingAnnotation(canvas, created);
 
                 // If the created annotation could not be read back, listeners still get an info
                 // rebuilt from the copied source with the new page and index.
                 AnnotationAdded?.Invoke(this, new PdfAnnotationEventArgs(created ?? new global::AnnotationInfo(
-                    pageIndex, annotationIndex,
-                    source.AnnotationType, source.Bounds, source.Color, source.Contents, source.Paths, source.InkStrokes,
-                    null, null,
-                    source.Color, source.InteriorColor,
-                    null, null, false, null, 0d, null, 0d, 0.5, false, null, 0f,
-                    FontAttributes.None, TextAnnotationAlignment.Left, null, null, null,
-                    PdfStampStyle.Classic, null, null, true)));
+                    pageIndex, annotationIndex, source.AnnotationType, source.Flags, source.Bounds, source.Color,
+                    source.InteriorColor, source.Contents, null, source.Paths, source.InkStrokes, source.BorderWidth)));
 
                 if (AutoSave)
                     await SaveIfAutoSaveAsync();

@@ -146,7 +146,7 @@ public partial class PdfViewer
         {
             List<ContextMenuItem> items = new()
             {
-                new ContextMenuItem { Label = Strings.Paste, Icon = PasteIcon, Command = () => TaskExtensions.ObserveTaskFaults(this.CopyAnnotationAsync(), "TryShowContextMenuForPoint") }
+                new ContextMenuItem { Label = Strings.Paste, Icon = PasteIcon, Command = () => TaskExtensions.ObserveTaskFaults(this.PasteAnnotationAsync(), "TryShowContextMenuForPoint") }
             };
             this.ShowContextMenu(items, true);
             return true;

@@ -16,7 +16,7 @@ public partial class PdfViewer : TemplatedControl
 		{
 			return;
 		}
-		int annotIndex = await AddStampAsync(pageIndex, stampLabel, pdfX, pdfY, null, null, null);
+		int annotIndex = await AddStampAsync(pageIndex, pdfX, pdfY, stampLabel, null, null, null);
 		// The stamp choice is cleared even when adding fails, so each selection places at most one
 		// stamp.
 		ClearStampLabelSelection();
@@ -41,7 +41,7 @@ public partial class PdfViewer : TemplatedControl
 		StickyNote note = FindStickyNote(pageIndex, annotIndex);
 		if (note != null)
 		{
-			GetStickyNoteEditor().BeginEdit(note);
+			GetStickyNoteEditor().Show(note);
 		}
 	}
 

@@ -128,7 +128,7 @@ public partial class PdfViewer : TemplatedControl
                 // for an annotation that exists.
                 if (index >= 0)
                 {
-                    this.AddWrappedTextAnnotation(page, index, textRect, annotation.Contents, annotation.FontName, annotation.FontSize, annotation.FontStyle, annotation.TextAlignment, annotation.TextColor, strokeColor, fillColor, strokeWidth);
+                    AddWrappedTextAnnotation(page, index, textRect, annotation.Contents, annotation.FontName, annotation.FontSize, annotation.FontStyle, annotation.TextAlignment, annotation.TextColor, strokeColor, fillColor, strokeWidth);
                 }
 
                 return index;

@@ -62,7 +62,7 @@ public partial class PdfViewer : TemplatedControl
 
     private void ShowSelectedTextContextMenu()
     {
-        TaskExtensions.ObserveTaskFaults(ShowSelectedTextContextMenuAsync(), "ShowSelectedTextContextMenu");
+        TaskExtensions.ObserveTaskFaults(ShowContextMenuToolsAsync(), "ShowSelectedTextContextMenu");
     }
 
     private void ShowAnnotationContextMenu(OperationCode kind)
@@ -123,7 +123,7 @@ public partial class PdfViewer : TemplatedControl
             {
                 Label = Strings.Paste,
                 Icon = PasteIcon,
-                Command = () => TaskExtensions.ObserveTaskFaults(CopyAnnotationAsync(), "ShowShapeContextMenu"),
+                Command = () => TaskExtensions.ObserveTaskFaults(PasteAnnotationAsync(), "ShowShapeContextMenu"),
             });
         }
         // The delete label follows the kind: note, then stamp, then Code3 text, else shape.
@@ -237,7 +237,7 @@ public partial class PdfViewer : TemplatedControl
             Label = Strings.DeleteNote,
             Icon = deleteIcon,
             IsEnabled = true,
-            Command = () => DeleteAnnotationAsync(note.AnnotationIndex, note.PageIndex),
+            Command = () => RemoveAnnotationAtAsync(note.AnnotationIndex, note.PageIndex),
         });
         ShowContextMenu(items, true);
     }
@@ -261,7 +261,7 @@ public partial class PdfViewer : TemplatedControl
                     // trimmed before it is saved.
                     if (!string.IsNullOrWhiteSpace(newUrl))
                     {
-                        await UpdateAnnotationUrlAsync(annotIndex, newUrl.Trim());
+                        await UpdateLinkUrlAsync(annotIndex, newUrl.Trim());
                     }
                 }),
             },
@@ -275,7 +275,7 @@ public partial class PdfViewer : TemplatedControl
             {
                 Name = Strings.DeleteLink,
                 IsEnabled = true,
-                Command = () => RemoveAnnotationAsync(annotIndex),
+                Command = () => DeleteSelectedLinkAsync(annotIndex),
             },
         };
         ShowContextMenu(items, false);
@@ -297,7 +297,7 @@ public partial class PdfViewer : TemplatedControl
 
     private void HandlePointerMoved(PointerEventArgs e)
     {
-        bool isPagedMode = ViewMode is PdfViewMode.SinglePage or PdfViewMode.TwoPageSpread or PdfViewMode.Presentation;
+        bool isPagedMode = ViewMode is PdfViewMode.SinglePage or PdfViewMode.TwoPages;
         // The cross-page cue applies only in paged view modes and only for annotation modes in
         // PermanentKinds; otherwise any existing adorner is removed.
         if (!isPagedMode || !PermanentKinds.Contains(annotationMode))

@@ -58,22 +58,6 @@ public enum PdfViewerTool
 }
 
 /// <summary>
-/// Paragraph alignment of a free-text annotation. Numeric values match the PDF <c>/Q</c> entry
-/// (<c>0</c> = left, <c>1</c> = center, <c>2</c> = right).
-/// </summary>
-public enum TextAnnotationAlignment
-{
-    /// <summary>Left-aligned text (<c>/Q 0</c>).</summary>
-    Left = 0,
-
-    /// <summary>Centered text (<c>/Q 1</c>).</summary>
-    Center = 1,
-
-    /// <summary>Right-aligned text (<c>/Q 2</c>).</summary>
-    Right = 2,
-}
-
-/// <summary>
 /// A flexible PDF viewer with rendering, navigation, interaction, and optional bookmarks/outlines.
 /// </summary>
 [PseudoClasses(
@@ -518,10 +502,10 @@ public partial class PdfViewer : TemplatedControl
     // -- SidebarMode --------------------------------------------------------
 
     /// <summary>Defines the <see cref="SidebarMode"/> property.</summary>
-    public static readonly StyledProperty<Controls.SidebarMode> SidebarModeProperty =
-        AvaloniaProperty.Register<PdfViewer, Controls.SidebarMode>(
+    public static readonly StyledProperty<SidebarMode> SidebarModeProperty =
+        AvaloniaProperty.Register<PdfViewer, SidebarMode>(
             nameof(SidebarMode),
-            defaultValue: Controls.SidebarMode.Thumbnails);
+            defaultValue: SidebarMode.Thumbnails);
 
     // -- IsSidebarOpen ------------------------------------------------------
 
@@ -673,7 +657,7 @@ public partial class PdfViewer : TemplatedControl
     /// <summary>Defines the <see cref="AnnotationMode"/> property.</summary>
     public static readonly StyledProperty<AnnotationMode> AnnotationModeProperty =
         AvaloniaProperty.Register<PdfViewer, AnnotationMode>(
-            nameof(AnnotationMode), defaultValue: Controls.AnnotationMode.None);
+            nameof(AnnotationMode), defaultValue: AnnotationMode.None);
 
     /// <summary>Defines the <see cref="SelectedShapeType"/> property.</summary>
     public static readonly StyledProperty<ShapeType> SelectedShapeTypeProperty =

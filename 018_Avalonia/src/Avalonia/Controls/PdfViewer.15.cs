@@ -172,7 +172,7 @@ public partial class PdfViewer : TemplatedControl
                 // Only URIs that pass IsSafeUri are opened. Faults from the asynchronous open are
                 // observed rather than left unobserved.
                 if (IsSafeUri(uri.Uri))
-                    global::TaskExtensions.ObserveTaskFaults(OpenLinkUriAsync(uri.Uri), nameof(OnLinkClicked));
+                    global::TaskExtensions.ObserveTaskFaults(OpenLinkAsync(uri.Uri), nameof(OnLinkClicked));
                 break;
         }
     }
@@ -362,7 +362,7 @@ public partial class PdfViewer : TemplatedControl
             customZoomOverlay.IsVisible = false;
         // Dropping the held bytes here means a later submit cannot retry a document from an
         // earlier password prompt.
-        _lastPasswordPdfBytes = null;
+        documentData = null;
     }
 
     private void OnPasswordDialogCloseClick(object? sender, Avalonia.Interactivity.RoutedEventArgs e)
@@ -412,9 +412,9 @@ public partial class PdfViewer : TemplatedControl
         // Retry the in-memory document with the new Password. The field is cleared before loading
         // starts, so a second submit during the load cannot start a duplicate load of the same
         // bytes.
-        if (_lastPasswordPdfBytes is { } bytes)
+        if (documentData is { } bytes)
         {
-            _lastPasswordPdfBytes = null;
+            documentData = null;
             customZoomOverlay!.IsVisible = false;
             global::TaskExtensions.ObserveTaskFaults(LoadDocumentWithDataAsync(bytes), nameof(SubmitPassword));
             return;

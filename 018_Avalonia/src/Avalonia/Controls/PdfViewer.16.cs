@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Avalonia.Controls.Primitives;
 using Avalonia.Input;
+using Avalonia.Input.Platform;
 using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Media.Imaging;
@@ -172,22 +173,19 @@ public partial class PdfViewer : TemplatedControl
         if (string.IsNullOrEmpty(text))
             return;
 
-        if (CreateContextMenu() is not ContextMenu menu)
-            return;
-
-        await menu.CopyTextToClipboardAsync(text);
+        await CopyTextToClipboardAsync(text);
     }
 
     private async Task SelectAllTextAsync(AnnotationStore formHandler, PdfiumPage page)
     {
-        if (CreateContextMenu() is not ContextMenu menu)
+        if (TopLevel.GetTopLevel(this)?.Clipboard is not { } clipboard)
             return;
 
         try
         {
             // Despite its name this method pastes: clipboard text replaces the field's selection.
             // An empty clipboard changes nothing.
-            var text = await menu.ReadTextFromClipboardAsync();
+            var text = await clipboard.TryGetTextAsync();
             if (string.IsNullOrEmpty(text))
                 return;
 

@@ -216,7 +216,7 @@ public partial class PdfViewer : TemplatedControl
         }
         else if (onlyAccent && e.Key == Key.V && HasSelectedAnnotation2 && CanEditAnnotations)
         {
-            TaskExtensions.ObserveTaskFaults(CopyAnnotationAsync(), "OnKeyDown");
+            TaskExtensions.ObserveTaskFaults(PasteAnnotationAsync(), "OnKeyDown");
             e.Handled = true;
         }
         else if (onlyAccent && e.Key == Key.A && HasDocument)

@@ -50,7 +50,7 @@ public partial class PdfViewer : global::Avalonia.Controls.Primitives.TemplatedC
             // If the point cannot be translated into page coordinates, the container point is used
             // unchanged.
             Point local = this.TranslatePoint(e.Position, page) ?? e.Position;
-            (double x, double y) = page.Page.ScreenPointToPdfPoint(local.X, local.Y, page.Scale);
+            (double x, double y) = page.Page.DeviceToPagePoint(local.X, local.Y, page.Scale);
 
             // A context request takes priority over starting a selection and discards any pending
             // hold.

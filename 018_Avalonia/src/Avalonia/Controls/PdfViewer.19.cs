@@ -397,7 +397,7 @@ namespace Avalonia.Controls
             // change test compare against the previous page. A value of 0 means there was no
             // previous page, so zoom is not reset.
             var scrollDirection = CurrentPage > oldValue ? 1 : -1;
-            var isSinglePageOrTwoPages = ViewMode == PdfViewMode.Single || ViewMode == PdfViewMode.TwoPages;
+            var isSinglePageOrTwoPages = ViewMode == PdfViewMode.SinglePage || ViewMode == PdfViewMode.TwoPages;
             var shouldResetZoom = oldValue > 0 && oldValue != CurrentPage && isSinglePageOrTwoPages;
             activeSidebarTab = CurrentPage;
 
@@ -416,7 +416,7 @@ namespace Avalonia.Controls
                 ResetAnnotationState();
             }
 
-            if (ViewMode == PdfViewMode.Single)
+            if (ViewMode == PdfViewMode.SinglePage)
             {
                 TaskExtensions.ObserveTaskFaults(ScrollAndRenderAsync(shouldResetZoom ? scrollDirection : 0), "OnCurrentPageChanged");
             }

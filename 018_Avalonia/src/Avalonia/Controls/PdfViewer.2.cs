@@ -34,7 +34,7 @@ public partial class PdfViewer
 
         if (annotationMode == OperationCode.Code3)
         {
-            ShowAlternateTextEditContextMenu(textBox);
+            ShowTextEditContextMenu(textBox);
         }
         else
         {
@@ -109,7 +109,7 @@ public partial class PdfViewer
         }
 
         ClearPageHighlight();
-        FindAnnotationPage()?.RemoveTextEdit();
+        FindAnnotationPage()?.ClearHover();
         annotationLayer = null;
         IsAnnotating = false;
     }
@@ -157,7 +157,7 @@ public partial class PdfViewer
             activeFrame.ShapeBounds = rect;
         }
 
-        FindAnnotationPage()?.PositionTextEdit(CurrentPageIndex, rect);
+        FindAnnotationPage()?.SetHover(CurrentPageIndex, rect);
     }
 
     /// <summary>

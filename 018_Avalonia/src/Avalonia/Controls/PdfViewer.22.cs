@@ -310,14 +310,8 @@ public partial class PdfViewer : TemplatedControl
             return Array.Empty<PdfSearchResult>();
         }
 
-        var config = SearchOptions.Normalize(options ?? new SearchOptions
-        {
-            CaseSensitive = SearchMatchCase,
-            WholeWord = SearchMatchWholeWord
-        });
-
-        var searcher = new PdfContentSearcher(document2, _textExtractor);
-        return await searcher.SearchAllAsync(query, config, progress: progress, cancellationToken: cancellationToken);
+        var config = options ?? new SearchOptions { MatchCase = SearchMatchCase, MatchWholeWord = SearchMatchWholeWord };
+        return await SearchInternalAsync(query, config, progress, cancellationToken);
     }
 
     private void ApplySearchResults(string query, IReadOnlyList<PdfSearchResult> results)

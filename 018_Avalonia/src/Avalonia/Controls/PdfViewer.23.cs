@@ -183,7 +183,7 @@ public partial class PdfViewer : TemplatedControl
         // Snippet loading starts only after ItemsSource is set, and its faults are observed so the
         // work is not left unawaited.
         if (pending.Count > 0)
-            global::TaskExtensions.ObserveTaskFaults(LoadBookmarkTextAsync(pending), "PopulateUserBookmarks");
+            global::TaskExtensions.ObserveTaskFaults(LoadBookmarkTextsAsync(pending), "PopulateUserBookmarks");
     }
 
     private static string TruncateText(string text)
@@ -296,7 +296,7 @@ public partial class PdfViewer : TemplatedControl
             scrollDebounceTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(100), DispatcherPriority.Background, (_, _) =>
             {
                 scrollDebounceTimer.Stop();
-                saveTask = RefreshVisibleThumbnailsAsync();
+                saveTask = RefreshSidebarThumbnails();
             });
         }
 

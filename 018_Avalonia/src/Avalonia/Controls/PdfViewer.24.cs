@@ -87,30 +87,6 @@ namespace Avalonia.Controls
             overlayHost2 = null;
         }
 
-        public async Task<int> AddStampAsync(int pageIndex, string label, double pdfX, double pdfY,
-            PdfAnnotationColor? color = null, PdfStampStyle? style = null, bool? includeDate = null)
-        {
-            // History is recorded before the document changes, so undo restores the state without
-            // the stamp.
-            await RecordHistoryAsync(HistoryKind.AddStamp);
-            int index = await WithDocumentAsync(doc =>
-            {
-                var stampColor = color ?? PdfAnnotationColor.Default(SignatureType.Stamp);
-                return doc.AddStampAnnotation(pageIndex, label, pdfX, pdfY, stampColor,
-                    style ?? StampStyle, includeDate ?? IncludeStampDate);
-            });
-            var pageView = FindPageView(pageIndex);
-            // Overlays, the sidebar and the dirty flag are refreshed only when a view for that
-            // page currently exists.
-            if (pageView != null)
-            {
-                await pageView.RenderOverlaysAndFormFieldsAsync();
-                UpdateSidebarList();
-                MarkDirty();
-            }
-            return index;
-        }
-
         private static IBrush InkBrush =>
             FindThemeBrush("PdfCursorInk", new SolidColorBrush(Color.FromRgb(28, 28, 28)));
 
@@ -198,20 +174,6 @@ namespace Avalonia.Controls
         private void HandleStickyNoteHide(StickyNote n)
         {
             documentSession?.RefreshAnchor(n);
-        }
-
-        private async Task MoveStickyNoteAsync(int pageIndex, int annotIndex, double pdfX, double pdfY)
-        {
-            // The document is captured before any await, so the move applies to the document that
-            // was active when it was requested.
-            var doc = activeDocument;
-            if (doc == null) return;
-
-            await RecordHistoryAsync(HistoryKind.MoveStickyNote);
-            // The document edit runs off the UI thread.
-            await Task.Run(() => { doc.MoveNoteAnnotation(pageIndex, annotIndex, pdfX, pdfY); });
-            InvalidateUpTo(pageIndex);
-            global::TaskExtensions.ObserveTaskFaults(RenderAllCachedAsync(), nameof(MoveStickyNoteAsync));
         }
 
         private StickyNote? FindStickyNote(int pageIndex, int annotIndex)

@@ -71,7 +71,7 @@ public partial class PdfViewer : TemplatedControl
                 if (hasShapeStroke)
                 {
                     defaultStrokeColor = ShapeStrokeColor;
-                    defaultStrokeWidth = ShapeStrokeWidth;
+                    savedLineStrokeWidth = ShapeStrokeWidth;
                 }
                 else
                 {
@@ -88,7 +88,7 @@ public partial class PdfViewer : TemplatedControl
                     // Lines and arrows have no interior, so no fill is shown while they are
                     // active.
                     ShapeFillColor = null;
-                    ShapeStrokeWidth = defaultStrokeWidth;
+                    ShapeStrokeWidth = savedLineStrokeWidth;
                 }
                 else
                 {

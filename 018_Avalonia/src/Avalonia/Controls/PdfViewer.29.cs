@@ -19,7 +19,7 @@ public partial class PdfViewer
 
         // Format is restored only for Single or Multiple states; other states keep the current
         // format.
-        if (state == AnnotationStateSlot.Single || state == AnnotationStateSlot.Multiple)
+        if (state == AnnotationStateSlot.Single || state == AnnotationStateSlot.Double)
         {
             RestoreTextFormatFromSlot(state);
         }

@@ -313,7 +313,7 @@ public partial class PdfViewer
         UpdatePseudoClasses();
         DisposeHandlers();
         if (!holdActive)
-            SyncAnnotationsAsync();
+            SyncAnnotationTogglesToSelection();
     }
 
     #endregion

@@ -149,7 +149,7 @@ public partial class PdfViewer : TemplatedControl
                     var (stampPdfX, stampPdfY) = stampPage.Page.DeviceToPagePoint(stampPoint.X, stampPoint.Y, stampPage.Scale);
                     // The stamp is placed asynchronously; faults are observed under the given tag
                     // instead of being raised here.
-                    global::TaskExtensions.ObserveTaskFaults(PlaceStampOnPageAsync(stampPage.Page.Index, stampPdfX, stampPdfY), "OnTextSelectionPointerPressed");
+                    global::TaskExtensions.ObserveTaskFaults(PlaceSelectedStampAsync(stampPage.Page.Index, stampPdfX, stampPdfY), "OnTextSelectionPointerPressed");
                     e.Handled = true;
                 }
                 catch (ObjectDisposedException)
@@ -177,7 +177,7 @@ public partial class PdfViewer : TemplatedControl
                 {
                     var notePoint = e.GetPosition(notePage);
                     var (notePdfX, notePdfY) = notePage.Page.DeviceToPagePoint(notePoint.X, notePoint.Y, notePage.Scale);
-                    global::TaskExtensions.ObserveTaskFaults(CommitStampOverlayAsync(notePage, notePdfX, notePdfY), "OnTextSelectionPointerPressed");
+                    global::TaskExtensions.ObserveTaskFaults(AddStickyNoteAtOverlayAsync(notePage, notePdfX, notePdfY), "OnTextSelectionPointerPressed");
                     e.Handled = true;
                 }
                 catch (ObjectDisposedException)

@@ -91,6 +91,7 @@ public partial class PdfViewer : TemplatedControl
 
     public PdfViewer()
     {
+        pdfAdapter = PdfAdapterFactory.CreateAdapter();
     }
 
     private void OnViewerLoaded(object sender, EventArgs e)
@@ -112,9 +113,9 @@ public partial class PdfViewer : TemplatedControl
         RefreshOverlaysAsync();
     }
 
-    private void ApplyFormFieldAccelerator(ref FormFieldAcceleratorArgs args)
+    private void ApplyFormFieldAccelerator(PdfiumPage page)
     {
-        UpdateHoverAnnotation(args.page);
+        UpdateHoverAnnotation(page);
         // The reload is not awaited; ObserveTaskFaults is handed the task so a failure is reported
         // under the given label instead of going unobserved.
         TaskExtensions.ObserveTaskFaults(ReloadFormStateAsync(), "HandleFormFieldAccelerator");

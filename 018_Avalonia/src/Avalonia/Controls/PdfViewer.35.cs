@@ -26,7 +26,6 @@ using Avalonia.Media;
 using Avalonia.Media.Imaging;
 using Avalonia.VisualTree;
 
-using AvPixelSize = Avalonia.Controls.Pdf.Models.PixelSize;
 
 namespace Avalonia.Controls
 {
@@ -250,7 +249,7 @@ namespace Avalonia.Controls
                         return;
                     }
 
-                    await RenderPageAsync();
+                    await TransitionAsync();
                 }
                 finally
                 {

@@ -56,7 +56,7 @@ namespace Avalonia.Controls
                         return;
                     }
 
-                    await RenderPagesAsync();
+                    await owner.AnimateContentChangeAsync(animationDirection, page1, scale, bitmap1, pdfiumPage1, overlayAnnotations1, leftIndex, bitmap2, pdfiumPage2, overlayAnnotations2, rightIndex);
                 }
                 finally
                 {

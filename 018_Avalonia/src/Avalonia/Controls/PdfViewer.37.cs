@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls.Pdf.Controls;
+using Avalonia.Controls.Pdf.Core;
 using Avalonia.Controls.Primitives;
 using Avalonia.Controls.Pdf.Serialization;
 using Avalonia.Data.Converters;
@@ -34,11 +35,11 @@ namespace Avalonia.Controls
             double scale,
             Bitmap bitmap1,
             PdfiumPage pdfiumPage1,
-            IReadOnlyList<PdfAnnotation> overlayAnnotations1,
+            IReadOnlyList<AnnotationInfo> overlayAnnotations1,
             int leftIndex,
             Bitmap? bitmap2,
             PdfiumPage? pdfiumPage2,
-            IReadOnlyList<PdfAnnotation>? overlayAnnotations2,
+            IReadOnlyList<AnnotationInfo>? overlayAnnotations2,
             int rightIndex)
         {
             // Animate only when a direction is given and there is already something on screen to
@@ -236,11 +237,6 @@ namespace Avalonia.Controls
                 renderedBitmaps.Add(bitmap2);
 
             ScheduleScrollRestore();
-        }
-
-        private void ApplyScale(double scale)
-        {
-            RebuildPages(scale);
         }
 
         private (int RenderStart, int RenderEnd, int KeepStart, int KeepEnd, int CurrentIndex, double Zoom, double RenderScale) ComputeRenderWindow()

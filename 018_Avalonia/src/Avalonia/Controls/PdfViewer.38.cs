@@ -151,7 +151,7 @@ public partial class PdfViewer : TemplatedControl
                 {
                     // The replaced page is closed asynchronously, and any fault is observed so it
                     // does not surface as an unobserved task exception.
-                    global::TaskExtensions.ObserveTaskFaults(PdfViewer.DisposePageImagesAsync(new List<global::PdfiumPage> { pageToClose }), "RenderPageInContinuousAsync");
+                    global::TaskExtensions.ObserveTaskFaults(PdfViewer.DisposePagesAsync(new List<global::PdfiumPage> { pageToClose }), "RenderPageInContinuousAsync");
                 }
             }
             if (Owner.IsLoading)

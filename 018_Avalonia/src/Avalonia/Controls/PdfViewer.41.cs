@@ -73,7 +73,7 @@ public partial class PdfViewer
     /// Mutates an existing annotation on the given page: applies the mutation,
     /// refreshes the overlay, and auto-saves if enabled.
     /// </summary>
-    private async Task ApplyAnnotationMutationAsync(int pageIndex, Func<global::PdfiumPage, bool> mutate)
+    private async Task MutatePageAsync(int pageIndex, Func<global::PdfiumPage, bool> mutate)
     {
         if (document2 == null || pageIndex < 0 || pageIndex >= document2.PageCount) return;
 

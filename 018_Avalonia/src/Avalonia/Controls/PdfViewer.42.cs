@@ -14,7 +14,7 @@ public partial class PdfViewer : Avalonia.Controls.Primitives.TemplatedControl
     /// Takes the toolbar's current text formatting, applies it to the annotation at its
     /// placed slot and renders the page again.
     /// </summary>
-    private async void HandleTextAnnotationAccepted()
+    private async void RefreshAsync()
     {
         if (CurrentPageIndex < 0)
         {
@@ -144,7 +144,7 @@ public partial class PdfViewer : Avalonia.Controls.Primitives.TemplatedControl
     /// Captures the annotation at the given index for undo, or returns null when undo is
     /// suspended, the index is negative or the page is not a native page.
     /// </summary>
-    private async Task<AnnotationMemento?> CaptureAnnotationMementoAsync(IPdfPage page, int pageIndex, int annotIndex)
+    private async Task<AnnotationMemento?> CreateAnnotationAsync(IPdfPage page, int pageIndex, int annotIndex)
     {
         if (IsUndoSuspended || annotIndex < 0 || page is not PdfiumPage documentPage)
         {

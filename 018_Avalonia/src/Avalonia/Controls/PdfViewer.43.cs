@@ -23,7 +23,7 @@ namespace Avalonia.Controls;
 
 public partial class PdfViewer : TemplatedControl
 {
-    private async Task CreateSelectionAnnotationsAsync()
+    private async Task RefreshOverlaysAsync()
     {
         if (!selection.HasText)
         {

@@ -39,7 +39,7 @@ public partial class PdfViewer : TemplatedControl
             return;
         }
 
-        foreach (var pageIndex in EnumeratePageRange(anchor, start, end))
+        foreach (var pageIndex in EnumerateNeighborIndices(anchor, start, end))
         {
             var options = new LayoutOptions();
             options.rangeContext = layout;
@@ -59,13 +59,13 @@ public partial class PdfViewer : TemplatedControl
                 continue;
             }
 
-            await RenderPageImageAsync(options.pageIndex, options.rangeContext.scale, outputScale, cancellationToken);
+            await RenderSinglePageAsync(options.pageIndex, cancellationToken, options.rangeContext.scale, outputScale);
         }
 
         // Stale pages are gathered only after rendering, so images still in range are never freed
         // before their replacements exist.
         var stalePages = await Dispatcher.UIThread.InvokeAsync(() => layout.GetPagesInRange());
-        await DisposePageImagesAsync(stalePages);
+        await DisposePagesAsync(stalePages);
     }
 
     /// <summary>

@@ -18,6 +18,7 @@ namespace Avalonia.Controls
             (document as PdfDocumentAdapter)?.RunOpenActions();
             PageCount = document.PageCount;
             ResetToFirstPage();
+            if (ViewMode == PdfViewMode.Continuous) RebuildPages(ZoomLevel);
             ApplyZoomMode2();
 
             // Reset zoom cache state for new document

@@ -19,7 +19,7 @@ public partial class PdfViewer : TemplatedControl
         // cannot overwrite this document.
         loadCancellation?.Cancel();
         loadCancellation = new CancellationTokenSource();
-        await ClearViewAsync();
+        await ClearDocumentAsync();
 
         try
         {
@@ -58,7 +58,7 @@ public partial class PdfViewer : TemplatedControl
             Password = null;
             // The retry data is kept so the dialog can reopen the same bytes after the user types
             // a password.
-            _pendingRetryData = retryData;
+            documentData = retryData;
             ShowPasswordDialog(hadTypedPassword);
         }
         catch (Exception ex)

@@ -10,7 +10,7 @@ namespace Avalonia.Controls
         /// one arms it, unchecked disarms it. The panel is rebuilt afterwards on every path that
         /// gets past the early returns.
         /// </summary>
-        private async void OnAnnotationToggleClick(object? sender, RoutedEventArgs e)
+        private async void OnToolClicked(object? sender, RoutedEventArgs e)
         {
             // Skips clicks raised while toggles are being set from code, so syncing does not
             // re-enter this handler.

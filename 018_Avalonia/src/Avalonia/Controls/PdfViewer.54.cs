@@ -9,7 +9,7 @@ public partial class PdfViewer
     /// Runs as async void, so every failure is caught below and reported instead of escaping. The
     /// outer finally always clears isBusy, even on an early return.
     /// </summary>
-    private async void OnLineEndpointsMoved(LineEndpointsEventArgs e)
+    private async void HandleDocumentEventAsync(object? sender, LineEndpointsEventArgs e)
     {
         if (document2 == null || pdfAdapter is not PdfiumAdapter || CurrentPageIndex < 0)
             return;

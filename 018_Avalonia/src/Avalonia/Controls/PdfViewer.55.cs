@@ -22,7 +22,7 @@ namespace Avalonia.Controls;
 
 public partial class PdfViewer
 {
-    private async void OnLinkResized(PdfLinkAnnotationViewModel link, ShapeResizedEventArgs e)
+    private async void OnAnnotationShapeChanged(object? link, ShapeResizedEventArgs e)
     {
         // Without a document, a page, or link-editing mode, the handles are simply dropped and
         // nothing is written.

@@ -29,7 +29,7 @@ namespace Avalonia.Controls;
 
 public partial class PdfViewer : TemplatedControl
 {
-    private async void OnShapeResized(ShapeResizedEventArgs e)
+    private async void OnOverlayChangedAsync(object? sender, ShapeResizedEventArgs e)
     {
         // The previous value must be read before it is overwritten, because the ink branch needs
         // it to undo the old rotation.

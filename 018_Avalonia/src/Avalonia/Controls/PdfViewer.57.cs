@@ -25,7 +25,7 @@ namespace Avalonia.Controls
         /// adorner with the given colors and border width. Returns without doing anything if the
         /// page cannot be found, CurrentPageIndex is negative or there is no document.
         /// </summary>
-        private async Task RestoreSelectionAdornerAsync(Int32 pageIndex, global::OperationCode annotSubtype, Avalonia.Controls.Pdf.Core.PdfAnnotationColor? strokeColor, Avalonia.Controls.Pdf.Core.PdfAnnotationColor? fillColor, Single borderWidth)
+        private async Task AddAnnotationAsync(Int32 pageIndex, global::OperationCode annotSubtype, Avalonia.Controls.Pdf.Core.PdfAnnotationColor? strokeColor, Avalonia.Controls.Pdf.Core.PdfAnnotationColor? fillColor, Single borderWidth)
         {
             var document = FindPageByIndex(pageIndex);
             if (document == null || CurrentPageIndex < 0 || document2 == null)
@@ -89,7 +89,7 @@ namespace Avalonia.Controls
                     updated.d, updated.e,
                     updated.f, null,
                     true);
-                bx(document, adjusted);
+                ShowEditingAnnotation(document, adjusted);
             }
         }
 
@@ -103,7 +103,7 @@ namespace Avalonia.Controls
             if (pdfAdapter is global::PdfiumAdapter anctxadapter && pageIndex >= 0 && pageIndex < document2.PageCount)
             {
                 // The page is reloaded before the quads are redacted.
-                await ReloadPageAsync(pageIndex);
+                await RenderPageAsync(pageIndex);
                 var adapter = anctxadapter;
                 global::RedactionResult result;
                 using (var page = await LoadPageAsync(pageIndex))

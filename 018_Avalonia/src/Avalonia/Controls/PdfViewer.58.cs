@@ -166,7 +166,7 @@ public partial class PdfViewer : TemplatedControl
     // Re-renders one page in place after an edit, at the current zoom and display scale. Falls
     // back to a full scroll-and-render pass whenever there is no existing image to swap, so
     // callers can invoke it for any page without checking the view first.
-    private async Task RefreshPageAsync(int pageIndex)
+    private async Task RenderPageAsync(int pageIndex)
     {
         // The context carries the page index, target image and render results across the await
         // points and into the UI-thread update.

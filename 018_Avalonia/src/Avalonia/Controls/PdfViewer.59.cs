@@ -16,7 +16,7 @@ public partial class PdfViewer : TemplatedControl
     /// parts of each mark that lie outside the selection as new marks with the same properties.
     /// Undo gets one before/after pair, so the whole operation reverts as a single step.
     /// </summary>
-    private async Task RemoveMarkupInSelectionAsync(OperationCode subtype)
+    private async Task CreateAnnotationAsync(OperationCode subtype)
     {
         if (document2 == null || !selection.j)
             return;

@@ -57,7 +57,7 @@ public partial class PdfViewer : TemplatedControl
         await Dispatcher.UIThread.InvokeAsync(job.ApplyRenderedPage);
     }
 
-    private async Task RerenderPagesAsync(int animationDirection)
+    private async Task AnimateScrollAsync(int animationDirection)
     {
         if (isDetached)
         {
@@ -87,15 +87,15 @@ public partial class PdfViewer : TemplatedControl
         {
             if (ViewMode == PdfViewMode.SinglePage)
             {
-                await RenderBitmapAsync(bitmapAdapter, token, animationDirection);
+                await RenderCurrentPageAsync(bitmapAdapter, animationDirection, token);
             }
             else if (ViewMode == PdfViewMode.TwoPages)
             {
-                await RenderPageAsync(bitmapAdapter, token, animationDirection);
+                await RenderCurrentSpreadAsync(bitmapAdapter, animationDirection, token);
             }
             else
             {
-                await RunContinuousRenderAsync(token);
+                await RenderVisiblePagesAsync(token);
             }
         }
         catch (OperationCanceledException)

@@ -215,7 +215,7 @@ namespace Avalonia.Controls
 
             // Pages come in the order EnumeratePageRange yields them from the focus index within
             // start and end, so the pages near the current one are done first.
-            foreach (var pageIndex in EnumeratePageRange(focusIndex, start, end))
+            foreach (var pageIndex in EnumerateNeighborIndices(focusIndex, start, end))
             {
                 var request = new PageRenderRequest();
                 request.Context = keepRange;

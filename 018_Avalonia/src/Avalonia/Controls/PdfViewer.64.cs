@@ -8,7 +8,7 @@ namespace Avalonia.Controls
 {
     public partial class PdfViewer : TemplatedControl
     {
-        private async Task SaveInPlaceInternalAsync(bool reportOnly)
+        private async Task SaveChangesAsync(bool reportOnly)
         {
             if (!IsSavingAllowed) return;
             ExitFormFocusIfActive();
@@ -78,7 +78,7 @@ namespace Avalonia.Controls
             if (CanEditAnnotations)
             {
                 var styles = new AnnotationToggleHandler { Viewer = this };
-                var colors = await CollectEditablePagesAsync();
+                var colors = await CollectMarkupSubtypesInSelectionRectAsync();
                 styles.hasHighlight = colors.Contains(OperationCode.Code9);
                 styles.hasUnderline = colors.Contains(OperationCode.Code10);
                 styles.hasSquiggly = colors.Contains(OperationCode.Code11);
@@ -135,7 +135,7 @@ namespace Avalonia.Controls
                 }
             }
 
-            ShowRightClickMenu(items, true);
+            ShowContextMenu(items, true);
         }
 
         private async Task ClearDocumentAsync()

@@ -15,7 +15,7 @@ public partial class PdfViewer
     /// dispatches to the per-kind selection handler with null. Subtypes other than the four markup
     /// codes do nothing here.
     /// </summary>
-    private async Task ApplyMarkupToSelectionAsync(OperationCode subtype, bool isPresent)
+    private async Task SetPageSubtypeAsync(OperationCode subtype, bool isPresent)
     {
         if (isPresent)
         {

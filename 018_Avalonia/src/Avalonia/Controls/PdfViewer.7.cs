@@ -206,7 +206,7 @@ namespace Avalonia.Controls
             {
                 Title = "Open PDF",
                 AllowMultiple = false,
-                FileTypeFilter = new[] { any },
+                FileTypeFilter = new[] { pdfFileType },
             });
             if (files.Count == 0)
                 return;
@@ -286,7 +286,7 @@ namespace Avalonia.Controls
                 SuggestedFileName = suggestedFileName,
                 DefaultExtension = "pdf",
                 ShowOverwritePrompt = true,
-                FileTypeChoices = new[] { any },
+                FileTypeChoices = new[] { pdfFileType },
             });
             if (file is null)
                 return; // cancelled: nothing written, nothing to reload

@@ -7,7 +7,7 @@ namespace Avalonia.Controls
 {
 	public partial class PdfViewer
 	{
-		private async void OnShapeParametersChanged(ShapeParametersChangedEventArgs e)
+		private async void HandleSurfaceEventAsync(object? sender, ShapeParametersChangedEventArgs e)
 		{
 			if (isTextSelecting)
 			{

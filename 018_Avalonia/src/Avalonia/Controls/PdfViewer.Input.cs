@@ -291,7 +291,7 @@ public partial class PdfViewer
             if (HasSelectedPage)
             {
                 // Faults of the un-awaited task are observed so they are not lost.
-                global::TaskExtensions.ObserveTaskFaults(LoadDocumentAsync3(), "OnTextSelectionPointerReleased");
+                global::TaskExtensions.ObserveTaskFaults(MoveAnnotationAcrossPagesAsync(), "OnTextSelectionPointerReleased");
                 e.Pointer.Capture(null);
                 return;
             }
@@ -334,7 +334,7 @@ public partial class PdfViewer
             e.Pointer.Capture(null);
             RefreshSelectedText();
             RefreshPagesAsync();
-            SyncAnnotationsAsync();
+            SyncAnnotationTogglesToSelection();
             e.Handled = true;
             return;
         }

@@ -132,7 +132,7 @@ public partial class PdfViewer
         if (annotation == null)
             return false;
 
-        SelectAnnotation(canvas, annotation);
+        ShowEditingAnnotation(canvas, annotation);
         // Reports whether selection actually took effect, since SelectAnnotation may decline.
         return HasSelectedAnnotation;
     }
@@ -387,7 +387,7 @@ public partial class PdfViewer
             // The points are copied because strokePoints is cleared below while the render is
             // still running.
             var pdfPoints = new List<FloatExtent>(strokePoints);
-            TaskExtensions.ObserveTaskFaults(RenderStrokesAsync(pageIndex, pdfPoints), "OnDrawPointerReleased");
+            TaskExtensions.ObserveTaskFaults(AddInkAnnotationAsync(pageIndex, pdfPoints), "OnDrawPointerReleased");
         }
         else
         {

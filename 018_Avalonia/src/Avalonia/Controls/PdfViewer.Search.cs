@@ -116,7 +116,7 @@ public partial class PdfViewer
                 {
                     ClearSelection2();
                     if (!string.IsNullOrWhiteSpace(url))
-                        await AddLinkAnnotationAsync(pageIndex, rect, url.Trim());
+                        await AddLinkAsync(pageIndex, rect, url.Trim());
                 });
             }
             else

@@ -158,7 +158,7 @@ public partial class PdfViewer
                 int pageIndex = dragPage.Page.Index;
                 SelectionHighlightCanvas page = dragPage;
                 global::TaskExtensions.ObserveTaskFaults(
-                    AddShapeAnnotationAsync(pageIndex, dragStartPoint, endPoint, page),
+                    DrawShapeOnPageAsync(pageIndex, dragStartPoint, endPoint),
                     "OnShapePointerReleased");
             }
             else
@@ -354,7 +354,7 @@ public partial class PdfViewer
         SetPageHighlight(CurrentPageIndex);
         if (isFreeText)
         {
-            FindAnnotationPage()?.SetEditorBounds(CurrentPageIndex, activeFrame.ShapeBounds);
+            FindAnnotationPage()?.SetHover(CurrentPageIndex, activeFrame.ShapeBounds);
         }
 
         textEditor.Focus();

@@ -5,6 +5,7 @@ using Avalonia.Controls.Pdf.Services;
 using Avalonia.Controls.Metadata;
 using Avalonia.Controls.Primitives;
 using Avalonia.Controls.Shapes;
+using Path = Avalonia.Controls.Shapes.Path;
 using Avalonia.Input;
 using Avalonia.Layout;
 using Avalonia.Logging;
@@ -280,7 +281,7 @@ namespace Avalonia.Controls
         private IShareService? shareService;
         private bool isShareAvailable;
         // This is static, so one file type instance is shared by every viewer.
-        private static readonly FilePickerFileType pdfFileType;
+        private static readonly FilePickerFileType pdfFileType = new("PDF") { Patterns = ["*.pdf"], MimeTypes = ["application/pdf"], AppleUniformTypeIdentifiers = ["com.adobe.pdf"] };
         private bool isFileDialogOpen;
         private bool isSavePending;
         private int selectedSearchIndex;
