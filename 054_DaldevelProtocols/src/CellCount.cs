@@ -7,4 +7,10 @@ public struct CellCount
 {
     public int W;
     public int H;
+
+    public readonly void Deconstruct(out int w, out int h)
+    {
+        w = W;
+        h = H;
+    }
 }

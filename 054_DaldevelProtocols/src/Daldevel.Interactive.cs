@@ -30,6 +30,14 @@ namespace Daldevel.Protocols
             ON_TERMINAL = 4
         }
 
+        /// <summary>
+        /// Keys of the answers a session asks for by prompt.
+        /// </summary>
+        internal enum Message
+        {
+            AUTH_PIN = Daldevel.Protocols.StringId.PIN,
+        }
+
         internal enum ResponseType
         {
             Ignored = 0,

@@ -16,7 +16,7 @@ public static class DaldevelProtocolsHelper
     /// Returns the configured proxy type, or PROXY_TYPE_NONE when no proxy is set, no host is set,
     /// or the host matches a bypass rule.
     /// </summary>
-    internal static ProxyType GetProxyType(Core.Upper upper)
+    internal static ProxyType GetProxyType(this Core.Upper upper)
     {
         // Wildcard match over the whole host: '*' matches any run, '?' one character, everything
         // else literally and case-sensitively.

@@ -42,7 +42,8 @@ namespace Daldevel.Protocols
          * LF End-Of-Line
          */
         LF = 0,
-        RT_LF = 1
+        RT_LF = 1,
+        CRLF = RT_LF
     };
 
     /// <summary>

@@ -29,7 +29,7 @@ namespace Daldevel.Protocols
 			NotFound = true;
 		}
 
-		public ItemType(bool isDirectory, string target)
+		public ItemType(bool isDirectory, string target = null)
 		{
 			NotFound = false;
 			IsFile = !isDirectory;

@@ -10,6 +10,10 @@ public enum FileExistsResponse
     FILE_EXISTS_SKIP_ALL = 2,
     FILE_EXISTS_OVERWRITE = 3,
     FILE_EXISTS_OVERWRITE_ALL = 4,
+    // The names the clients answer with when no handler is attached: all overwrite.
+    OVERWRITE = FILE_EXISTS_OVERWRITE,
+    OVERWRITE_YES = FILE_EXISTS_OVERWRITE,
+    FILE_EXISTS_DEFAULT = FILE_EXISTS_OVERWRITE,
 }
 
 public enum FixedSizeOption
@@ -52,6 +56,7 @@ public enum NetworkFamilyHint
     PREFER_IPV6 = 102,
     FORCE_IPV4 = 103,
     FORCE_IPV6 = 104,
+    IPV4_ONLY = FORCE_IPV4,
 }
 
 /// <summary>
@@ -66,6 +71,9 @@ public enum ProxyResolveHint
 public enum ProxyType
 {
     PROXY_TYPE_NONE = 0,
+    PROXY_NONE = PROXY_TYPE_NONE,
+    // No proxy configured: the terminal connects with a plain TCP connection.
+    PROXY_TYPE_IE = PROXY_TYPE_NONE,
     PROXY_TYPE_SOCKS4 = 1,
     PROXY_TYPE_SOCKS4A = 2,
     PROXY_TYPE_SOCKS5 = 3,

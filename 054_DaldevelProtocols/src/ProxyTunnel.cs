@@ -259,6 +259,8 @@ namespace Daldevel.Protocols
         private void Setup(Upper upper)
         {
             upper.Clear();
+            // The SSH proxy negotiates from the default algorithm lists, as the other clients do.
+            upper.SetSshAlgorithms(new SshAlgorithms());
             upper.SetString(2, Host);
             upper.SetString(11, LocalHost);
             upper.SetString(5, ProxyHost);
@@ -266,8 +268,8 @@ namespace Daldevel.Protocols
             upper.SetString(59, SshCertificateData);
             upper.SetString(22, SshKeyData);
             upper.SetString(6, ProxyUser);
-            upper.SetString(10, SshKeyPassword);
-            upper.SetString(9, SshKeyPath);
+            upper.SetString(24, SshKeyPassword);
+            upper.SetString(23, SshKeyPath);
             upper.SetString(1, User);
             upper.SetValue(15, LocalPort);
             upper.SetValue(1, Port);

@@ -22,7 +22,12 @@ namespace Daldevel.Protocols
         SSH_SERVER_AUTHENTICATION_REMEMBER = 6,
         AuthorizeOneTime = 5,
         AuthorizeAndRemember = 6,
-        CancelConnection = 4
+        CancelConnection = 4,
+        // The names the clients answer with when no handler is attached: all abort.
+        SSH_SERVER_AUTHENTICATION_NO = 4,
+        REJECT_HOST = 4,
+        NO = 4,
+        DENY = 4
     }
 
     /// <summary>
@@ -48,7 +53,12 @@ namespace Daldevel.Protocols
     {
         SSL_CERTIFICATE_ABORT = 4,
         SSL_CERTIFICATE_ONE_TIME = 5,
-        SSL_CERTIFICATE_REMEMBER = 6
+        SSL_CERTIFICATE_REMEMBER = 6,
+        // The names the clients answer with when no handler is attached: all abort.
+        DENY_ONCE = 4,
+        REJECT = 4,
+        NO = 4,
+        DENY = 4
     }
 
     public delegate SslCertificateVerifyResponse SslCertificateVerifyHandler(object sender, SslCertificateVerifyCode code, X509Certificate certificate);

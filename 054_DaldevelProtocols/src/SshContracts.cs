@@ -7,7 +7,9 @@ namespace Daldevel.Protocols
     {
         PAGEANT = 0,
         OPENSSH = 1,
-        DUAL = 2
+        DUAL = 2,
+        // Pageant alone on Windows, OpenSSH elsewhere.
+        AUTO = PAGEANT
     }
 
     public enum SshFingerprintType

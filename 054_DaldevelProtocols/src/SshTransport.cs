@@ -7,5 +7,7 @@ internal enum SshTransport
 {
     Main,
     Proxy,
-    Jump
+    Jump,
+    PROXY_SSH = Proxy,
+    PROXY_JUMP = Jump
 }

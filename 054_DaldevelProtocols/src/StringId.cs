@@ -78,6 +78,8 @@ namespace Daldevel.Protocols
         public const int SYSTEM_LANG = 67;
         public const int HOST_ADDRESS = 68;
         public const int AGENT_SOCKET = 69;
+        public const int GATEWAY_HOST = 70;
+        public const int GATEWAY_ASSOCIATION_TOKEN = 71;
     }
 
     /// <summary>
@@ -220,7 +222,8 @@ namespace Daldevel.Protocols
     public enum SymbolicLinkAction
     {
         FOLLOW,
-        PRESERVE
+        PRESERVE,
+        SYMLINK_ACTION_TARGET = FOLLOW
     }
 
     public enum TextSearchDirection

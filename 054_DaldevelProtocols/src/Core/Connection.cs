@@ -17,6 +17,6 @@ namespace Daldevel.Protocols.Core
         public abstract Task ConnectAsync(EndPoint address, CancellationToken cancellationToken);
         public abstract EndPoint? GetPeerEndpoint();
         public abstract Socket? GetSocket();
-        public abstract Task SendEofAsync(CancellationToken cancellationToken);
+        public abstract Task SendEofAsync(CancellationToken cancellationToken = default);
     }
 }

@@ -31,7 +31,7 @@ internal class EcdsaKey : PublicKey
     public override string AlgoName => TypeName;
     public override string AlgoSignatureName => TypeName;
     internal override PublicKey BaseKey => this;
-    public override Cred.Certificate Cert => Cred.Certificate.Empty;
+    public override Certificate Cert => Certificate.Empty;
     public override bool IsCert => false;
     /// <summary>
     /// Reports SHA-1 although signing uses the curve's hash from GetHash; the MakeSha methods below

@@ -10,7 +10,7 @@ internal class Ed25519Cert : Ed25519Key
 
     public override string AlgoName => "ssh-ed25519-cert-v01@openssh.com";
     public override string AlgoSignatureName => "ssh-ed25519-cert-v01@openssh.com";
-    public override Cred.Certificate Cert => certificate;
+    public override Certificate Cert => certificate;
     public override bool IsCert => true;
 
     public Ed25519Cert(Ed25519Key key, Certificate cert) : base(key)

@@ -128,9 +128,15 @@ internal class FtpChannel
                 var arg = upper.String(4, 0);
                 await SendRequestAsync("ACCT", arg ?? string.Empty, connection);
             }
-            else if (!owner.logCommandReply && replyLength > 4)
+            else
             {
-                upper.LogMessage(text ?? string.Empty);
+                // Any other reply ends the login; it is logged here unless the reply log has
+                // shown it already.
+                if (!owner.logCommandReply && replyLength > 4)
+                {
+                    upper.LogMessage(text ?? string.Empty);
+                }
+
                 throw new AuthenticationException("FTP login failed");
             }
         }
@@ -504,7 +510,7 @@ internal class FtpChannel
     /// creates the shared tunnel, and every other connection is built from it, so channel 0 must
     /// connect first.
     /// </summary>
-    public Connection GetConnection(bool isData)
+    public Connection GetConnection(bool isData = false)
     {
         Connection connection;
         switch (owner.proxyType)

@@ -6,10 +6,6 @@ using System.Threading.Tasks;
 
 using Org.BouncyCastle.Crypto.Parameters;
 
-using Daldevel.Protocols.Ssh;
-using Daldevel.Protocols.Ssh.Logging;
-using Daldevel.Protocols.Ssh.Model;
-using Daldevel.Protocols.Ssh.Protocol;
 
 namespace Daldevel.Protocols.Core
 {

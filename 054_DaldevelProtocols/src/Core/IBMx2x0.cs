@@ -7,7 +7,6 @@ using System.Buffers;
 using System.Reflection.PortableExecutable;
 using SkiaSharp;
 using Avalonia.Controls;
-using SkiaSharp.Views.Mac;
 using System.Collections.Frozen;
 using System.Collections.Generic;
 using System.Numerics;

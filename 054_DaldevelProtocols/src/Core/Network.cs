@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace Daldevel.Protocols.Core;
 
-class TcpListener : Listener
+partial class TcpListener : Listener
 {
     /// <summary>
     /// Connected reports only whether a listening socket is held, not whether any peer is attached;
@@ -63,7 +63,11 @@ class TcpListener : Listener
     public override void Listen(EndPoint endpoint)
     {
         Socket socket = new Socket(endpoint.AddressFamily, SocketType.Stream, ProtocolType.IP);
-        socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.IpTimeToLive, true);
+        // Socket-level option 4 is address reuse, which a Unix domain socket refuses.
+        if (endpoint is IPEndPoint)
+        {
+            socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.IpTimeToLive, true);
+        }
         socket.Bind(endpoint);
         socket.Listen();
 

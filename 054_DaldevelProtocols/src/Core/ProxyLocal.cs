@@ -233,7 +233,7 @@ internal class ProxyLocal : Connection
             }
             catch ( Exception exception )
             {
-                upper.LogException(exception, methodName: nameof(StandardErrorLoopAsync));
+                upper.LogException(exception, caller: nameof(StandardErrorLoopAsync));
             }
         }
 

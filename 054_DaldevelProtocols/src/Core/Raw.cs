@@ -144,9 +144,9 @@ namespace Daldevel.Protocols.Core
             return proxyType switch
             {
                 ProxyType.PROXY_TYPE_SOCKS4 =>
-                new ProxySocks4(new TcpConnection(), this.upper, v4a: false),
+                new ProxySocks4(new TcpConnection(), this.upper, is4A: false),
                 ProxyType.PROXY_TYPE_SOCKS4A =>
-                new ProxySocks4(new TcpConnection(), this.upper, v4a: true),
+                new ProxySocks4(new TcpConnection(), this.upper, is4A: true),
                 ProxyType.PROXY_TYPE_SOCKS5 =>
                 new ProxySocks5(new TcpConnection(), this.upper),
                 ProxyType.PROXY_TYPE_HTTP =>

@@ -19,7 +19,7 @@ class SkEcdsaCert : SkEcdsaKey
 
     override public string AlgoName {
         get {
-            if (curveType == CurveType.P256) {
+            if (curveType == EcdsaKey.Curve.P256) {
                 return "sk-ecdsa-sha2-nistp256-cert-v01@openssh.com";
             } else {
                 throw new Exception();

@@ -72,7 +72,7 @@ namespace Daldevel.Protocols.Core
             cancel = null;
         }
 
-        public async Task<ReadOnlyMemory<byte>> ExecuteCommandAsync(WorkBuffer command, WorkBuffer input)
+        public async Task<ReadOnlyMemory<byte>> ExecuteCommandAsync(WorkBuffer command, WorkBuffer input = null)
         {
             await ExecuteCommandAsync(command, input, false, false);
             if (upper.VerboseLevel > 0)

@@ -161,12 +161,8 @@ namespace Daldevel.Protocols.Core
         public static int IndexOfLastSeparator(this string text, bool isRemote)
         {
             char separator = isRemote ? '/' : System.IO.Path.DirectorySeparatorChar;
-            var lastSeparator = text.LastIndexOf(separator);
-            if (lastSeparator < 0)
-            {
-                return 0;
-            }
-            return lastSeparator;
+            // -1 when there is none, so the whole text is the last component.
+            return text.LastIndexOf(separator);
         }
 
         public static string LastPathComponent(this string text, bool isRemote)
@@ -207,13 +203,8 @@ namespace Daldevel.Protocols.Core
         public static (string path, string last) SplitLastComponent(this string text, bool isRemote)
         {
             var lastSeparator = IndexOfLastSeparator(text, isRemote);
-            // This never holds, since the index is below Length. With no separator the result is
-            // ("", text minus its first character).
-            if (lastSeparator + 1 > text.Length)
-            {
-                return (text, string.Empty);
-            }
-            return (text.Substring(0, lastSeparator), text.Substring(lastSeparator + 1));
+            // With no separator the result is ("", text).
+            return (text.Substring(0, Math.Max(0, lastSeparator)), text.Substring(lastSeparator + 1));
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace Daldevel.Protocols.Core;
 /// <summary>
 /// TFTP client: one UDP session that runs queued transfers one at a time, in queue order.
 /// </summary>
-internal class Tftp
+internal partial class Tftp
 {
     public Tftp(Upper upper)
     {
@@ -157,8 +157,9 @@ internal class Tftp
             int port = (int)this.upper.Value(Upper.PacketField.FIELD_CONNECTION_PORT, 0);
 
             UdpClient connection = new();
-            // Connect fixes the remote end, so later SendAsync calls need no endpoint.
-            connection.Connect(host, port);
+            // The server answers each request from a port of its own, so the socket is connected
+            // to that port once the first answer arrives (see SendRequestAsync).
+            this.server = await ResolveAsync(host, port);
 
             // Started before Connected is signalled, so the loop is already dequeuing when callers
             // learn that the session is up.
@@ -275,7 +276,7 @@ internal class Tftp
         data.AppendUtf8("0");
         data.AppendByte(0);
 
-        await connection.SendAsync(data.Memory, this.upper.Cancel.Token);
+        connection = await this.SendRequestAsync(data.Memory);
 
         // Stays at the requested size unless the OACK returns another value. 1468 data bytes plus
         // the 4-byte header make a 1472-byte datagram.
@@ -285,6 +286,7 @@ internal class Tftp
         while (true)
         {
             var receiveResult = await connection.ReceiveAsync(this.upper.Cancel.Token);
+            ConnectToTransferPort(connection, receiveResult);
 
             Span<byte> response = receiveResult.Buffer;
             if (response.Length < 2)
@@ -459,7 +461,7 @@ internal class Tftp
         data.AppendUtf8(item.size.ToString());
         data.AppendByte(0);
 
-        await connection.SendAsync(data.Memory, this.upper.Cancel.Token);
+        connection = await this.SendRequestAsync(data.Memory);
 
         int blockSize = 1468;
         // Block 0 matches the server's first ACK to the WRQ. An OACK reply instead moves straight
@@ -470,6 +472,7 @@ internal class Tftp
         while (true)
         {
             var result = await connection.ReceiveAsync(this.upper.Cancel.Token);
+            ConnectToTransferPort(connection, result);
 
             Span<byte> response = result.Buffer;
             if (response.Length < 2)

@@ -9,7 +9,7 @@ namespace Daldevel.Protocols.Core
     /// to the captured synchronization context or, for blocking prompts, run on a worker thread,
     /// before reaching the host delegate.
     /// </summary>
-    internal class Upper
+    internal partial class Upper
     {
         public CancellationTokenSource Cancel { get; private set; } = new ();
 

@@ -1,0 +1,136 @@
+namespace Daldevel.Protocols.Tests;
+
+/// <summary>
+/// Job 6: KeyConverter reads and writes OpenSSH and PuTTY keys as ssh-keygen and puttygen read
+/// and write them, and SshAgent serves a key to an OpenSSH login.
+/// </summary>
+public class KeyTests(Servers servers)
+{
+    private string NewFile(string name) => Path.Combine(servers.Dir, Guid.NewGuid().ToString("N") + name);
+
+    private static string PublicPart(string publicText) => string.Join(' ', publicText.Split(' ').Take(2)).Trim();
+
+    [Fact]
+    public void OpenSshKeyBecomesPuttyKeyThatPuttygenReads()
+    {
+        using KeyConverter converter = new();
+        Assert.Equal(CompletionCode.SUCCESS, converter.Set(File.ReadAllText(servers.KeyPath), null));
+        Assert.Equal(SshKeyType.ED25519, converter.GetKeyType());
+        Assert.Equal("test-key", converter.GetCommentText());
+        string fingerprint = Servers.Output("ssh-keygen", $"-l -E sha256 -f {servers.KeyPath}").Split(' ')[1];
+        Assert.Equal(fingerprint, "SHA256:" + converter.GetFingerprintText(SshFingerprintType.SHA256));
+
+        Assert.Equal(CompletionCode.SUCCESS, converter.MakePuttyText(new SecretString("putty-pass")));
+        string ppk = NewFile(".ppk");
+        File.WriteAllText(ppk, converter.GetKeyText());
+        string pass = NewFile(".pass");
+        File.WriteAllText(pass, "putty-pass\n");
+        string fromPuttygen = Servers.Output("puttygen", $"{ppk} --old-passphrase {pass} -O public-openssh -o /dev/stdout");
+        Assert.Equal(PublicPart(File.ReadAllText(servers.KeyPath + ".pub")), PublicPart(fromPuttygen));
+    }
+
+    [Fact]
+    public void EncryptedOpenSshKeyNeedsItsPassword()
+    {
+        string key = NewFile("id_rsa");
+        Servers.Run("ssh-keygen", $"-q -t rsa -b 2048 -N key-pass -C rsa-key -f {key}");
+        string text = File.ReadAllText(key);
+        using KeyConverter converter = new();
+        Assert.Equal(CompletionCode.FAIL_NEED_PASSWORD, converter.Set(text, null));
+        Assert.Equal(CompletionCode.FAIL_PERMISSION_DENIED, converter.Set(text, new SecretString("wrong")));
+        Assert.Equal(CompletionCode.SUCCESS, converter.Set(text, new SecretString("key-pass")));
+        Assert.True(converter.GetIsCrypted());
+        Assert.Equal(2048, converter.GetBitCount());
+
+        // Written again with another password, ssh-keygen reads it back to the same public key.
+        Assert.Equal(CompletionCode.SUCCESS, converter.MakeOpenSshText(new SecretString("new-pass"), 16));
+        string copy = NewFile("id_rsa");
+        File.WriteAllText(copy, converter.GetKeyText());
+        Servers.Run("chmod", "600 " + copy);
+        string fromKeygen = Servers.Output("ssh-keygen", $"-y -P new-pass -f {copy}");
+        Assert.Equal(PublicPart(File.ReadAllText(key + ".pub")), PublicPart(fromKeygen));
+    }
+
+    [Fact]
+    public void PuttygenKeyIsReadWithItsPassword()
+    {
+        string ppk = NewFile(".ppk");
+        string pass = NewFile(".pass");
+        File.WriteAllText(pass, "ppk-pass\n");
+        Servers.Run("puttygen", $"-q -t ecdsa -b 256 -C ppk-key --new-passphrase {pass} -o {ppk}");
+        using KeyConverter converter = new();
+        Assert.Equal(CompletionCode.FAIL_NEED_PASSWORD, converter.Set(File.ReadAllText(ppk), null));
+        Assert.Equal(CompletionCode.SUCCESS, converter.Set(File.ReadAllText(ppk), new SecretString("ppk-pass")));
+        Assert.Equal(CompletionCode.SUCCESS, converter.MakePublicOpenSshText());
+        string fromPuttygen = Servers.Output("puttygen", $"{ppk} --old-passphrase {pass} -O public-openssh -o /dev/stdout");
+        Assert.Equal(PublicPart(fromPuttygen), PublicPart(converter.GetKeyText()));
+        Assert.Equal("ppk-key", converter.GetCommentText());
+    }
+
+    [Fact]
+    public async Task SshAgentServesKeyToOpenSshLogin()
+    {
+        string key = NewFile("id_rsa");
+        Servers.Run("ssh-keygen", $"-q -t rsa -b 2048 -N \"\" -C agent-key -f {key}");
+        File.AppendAllText(Path.Combine(servers.Dir, "authorized_keys"), File.ReadAllText(key + ".pub"));
+
+        SshAgent agent = new();
+        agent.AddKey(File.ReadAllText(key), null, null);
+        string socket = NewFile(".sock");
+        agent.Open(socket);
+        for (int i = 0; i < 50 && !File.Exists(socket); i++)
+        {
+            await Task.Delay(50);
+        }
+
+        var start = new System.Diagnostics.ProcessStartInfo("ssh",
+            $"-F none -o BatchMode=yes -o IdentityFile=none -o StrictHostKeyChecking=no -o UserKnownHostsFile=/dev/null -p {servers.SshPort} {Servers.User}@127.0.0.1 echo agent-$((40+2))")
+        {
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        start.Environment["SSH_AUTH_SOCK"] = socket;
+        using var ssh = System.Diagnostics.Process.Start(start)!;
+        string output = await ssh.StandardOutput.ReadToEndAsync();
+        await ssh.WaitForExitAsync();
+        agent.Close();
+        Assert.Equal("agent-42", output.Trim());
+    }
+
+    [Fact]
+    public async Task DAgentLoadsKeyIntoOpenSshAgent()
+    {
+        string socket = NewFile(".agent");
+        servers.Start("ssh-agent", $"-D -a {socket}");
+        for (int i = 0; i < 50 && !File.Exists(socket); i++)
+        {
+            await Task.Delay(50);
+        }
+
+        string key = NewFile("id_ed25519");
+        Servers.Run("ssh-keygen", $"-q -t ed25519 -N dagent-pass -C dagent-key -f {key}");
+        Environment.SetEnvironmentVariable("SSH_AUTH_SOCK", socket);
+        DAgent.Start();
+        try
+        {
+            Assert.True(DAgent.IsRunning);
+            Assert.Throws<NeedPasswordException>(() => DAgent.AddKeyFromTextOrThrow(File.ReadAllText(key), "info"));
+            DAgent.AddKeyFromTextOrThrow(File.ReadAllText(key), "info", new SecretString("dagent-pass"));
+            Assert.Throws<DuplicateKeyException>(() => DAgent.AddKeyFromTextOrThrow(File.ReadAllText(key), "info", new SecretString("dagent-pass")));
+
+            // The agent itself now lists the key, as ssh-add shows it.
+            string listed = Servers.Output("ssh-add", "-L");
+            Assert.Equal(PublicPart(File.ReadAllText(key + ".pub")), PublicPart(listed));
+            DAgent.Key loaded = Assert.Single(DAgent.GetKeyList());
+            Assert.False(loaded.IsExternal);
+
+            DAgent.RemoveKey(loaded);
+            Assert.Empty(DAgent.GetKeyList());
+        }
+        finally
+        {
+            DAgent.Stop();
+            Environment.SetEnvironmentVariable("SSH_AUTH_SOCK", null);
+        }
+    }
+}
