@@ -1,6 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business;
 using System.ComponentModel;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager
 {

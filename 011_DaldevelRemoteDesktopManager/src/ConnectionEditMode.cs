@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager
 {

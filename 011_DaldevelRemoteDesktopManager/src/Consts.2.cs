@@ -76,5 +76,34 @@ namespace Daldevel.RemoteDesktopManager
         /// readonly protects only the reference, so writing an element changes it for every user.
         /// </summary>
         public static readonly int[] RDP_SCREEN_WIDTH = { 0, 0, 640, 800, 1024, 1152, 1280, 1280, 1440, 1400, 1600, 1600, 1600, 1680, 1900, 1920, 2048, 2560, 3200, 3840, 0, 0, 0 };    
+
+        public static class Terminal
+        {
+            public const string DefaultFont = "Menlo";
+        }
+
+        /// <summary>
+        /// A new terminal entry's colours, "#RRGGBB"; the bold ones are the bright versions.
+        /// </summary>
+        public static class SSH
+        {
+            public const string DefaultForegroundColor = "#BBBBBB";
+            public const string DefaultBoldForegroundColor = "#FFFFFF";
+            public const string DefaultBackgroundColor = "#000000";
+            public const string DefaultBoldBackgroundColor = "#555555";
+            public const string DefaultCursorColor = "#00FF00";
+            public const string DefaultANSIRedColor = "#BB0000";
+            public const string DefaultANSIBoldRedColor = "#FF5555";
+            public const string DefaultANSIGreenColor = "#00BB00";
+            public const string DefaultANSIBoldGreenColor = "#55FF55";
+            public const string DefaultANSIYellowColor = "#BBBB00";
+            public const string DefaultANSIBoldYellowColor = "#FFFF55";
+            public const string DefaultANSIBlueColor = "#0000BB";
+            public const string DefaultANSIBoldBlueColor = "#5555FF";
+            public const string DefaultANSIMagentaColor = "#BB00BB";
+            public const string DefaultANSIBoldMagentaColor = "#FF55FF";
+            public const string DefaultANSICyanColor = "#00BBBB";
+            public const string DefaultANSIBoldCyanColor = "#55FFFF";
+        }
     }
 }

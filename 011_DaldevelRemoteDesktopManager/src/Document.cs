@@ -30,7 +30,19 @@ namespace Daldevel.RemoteDesktopManager
         DataSourceConfiguration,
 
         TextPlain,
-        TextEditor
+        TextEditor,
+        Blob,
+        Documentation,
+        DocumentationAttachment,
+        HtmlString,
+        None,
+        Pdf,
+        Phonebook,
+        RDD,
+        Standard,
+        Template,
+        WebPage,
+        Xml,
     }
 
 	/// <summary>

@@ -55,9 +55,9 @@ namespace Daldevel.RemoteDesktopManager
         public static FingerprintInfo GetFingerprintInfo(string publicKey)
         {
             var keyData = PreparePublicKey(publicKey);
-            var md5Hash = UnsafeEncryptionManager.CreateHashMD5(keyData);
-            var sha1Hash = UnsafeEncryptionManager.CreateHashSHA1(keyData);
-            var sha256Hash = UnsafeEncryptionManager.CreateHashSHA256(keyData);
+            var md5Hash = Managers.EncryptionManager.CreateHashMD5(keyData);
+            var sha1Hash = Managers.EncryptionManager.CreateHashSHA1(keyData);
+            var sha256Hash = Managers.EncryptionManager.CreateHashSHA256(keyData);
 
             var comment = GetComment(publicKey);
 

@@ -1,6 +1,5 @@
 using Daldevel.Picky;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.DaldevelProtocols.Terminal;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager

@@ -3,7 +3,6 @@ using System.Security;
 using System.Text.Encodings.Web;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Managers.Report;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 

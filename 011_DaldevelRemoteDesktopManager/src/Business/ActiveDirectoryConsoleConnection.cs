@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Business.ManagersWrapper;
-using Daldevel.RemoteDesktopManager.Business.ThreadWrapper;
 using Daldevel.RemoteDesktopManager.Properties;
 
 
@@ -156,7 +154,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(this.SafePassword))
                     return string.Empty;
                 
-                return EntryConnection.PasswordManager.Decrypt(this.SafePassword, _PasswordKEY);
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, _PasswordKEY);
             }
             set
             {
@@ -164,7 +162,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(value))
                     this.SafePassword = string.Empty;
                 else
-                    this.SafePassword = EntryConnection.PasswordManager.Encrypt(value, _PasswordKEY);
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, _PasswordKEY);
             }
         }
 

@@ -114,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             if (!string.IsNullOrEmpty(str) && !IsNotXml(str))
             {
-                return CompressionUtils.CompressStringBase64(str, CompressionUtilsMode.Deprecated);
+                return CompressionUtils.CompressStringBase64(str, CompressionUtilsMode.DotNetGZipStream);
             }
             return str;
         }
@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 try
                 {
-                    return CompressionUtils.DecompressBase64AsString(str, CompressionUtilsMode.Deprecated);
+                    return CompressionUtils.DecompressBase64AsString(str, CompressionUtilsMode.DotNetGZipStream);
                 }
                 catch
                 {
@@ -161,7 +161,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         static bool IsNotXml(string str)
         {
-            return !SerializationUtils.IsXml(str);
+            return !Managers.SerializationManager.IsXml(str);
         }
         # endregion            
     }

@@ -1,6 +1,5 @@
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Engine.Pam.Core;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,7 +1,6 @@
 using Daldevel.Platform;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Providers;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Attributes;
-using Daldevel.RemoteDesktopManager.Interfaces;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Attributes;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Attributes;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Interfaces;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -62,7 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (String.IsNullOrEmpty(this.SafeSecretAccessKey))
                     return string.Empty;
 
-                return RemoteDesktopManagerCore.Cryptography.Decrypt(this.SafeSecretAccessKey, this.cryptoKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeSecretAccessKey, this.cryptoKey());
             }
             set
             {
@@ -70,7 +70,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // string and never null.
                 if (String.IsNullOrEmpty(value))
                     this.SafeSecretAccessKey = string.Empty;
-                else this.SafeSecretAccessKey = RemoteDesktopManagerCore.Cryptography.Encrypt(value, this.cryptoKey());
+                else this.SafeSecretAccessKey = Managers.EncryptionManager.EncryptBasic(value, this.cryptoKey());
             }
         }
 
@@ -89,13 +89,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (String.IsNullOrEmpty(this.SafeQuickConnectPassword))
                     return string.Empty;
 
-                return RemoteDesktopManagerCore.Cryptography.Decrypt(this.SafeQuickConnectPassword, this.cryptoKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeQuickConnectPassword, this.cryptoKey());
             }
             set
             {
                 if (String.IsNullOrEmpty(value))
                     this.SafeQuickConnectPassword = string.Empty;
-                else this.SafeQuickConnectPassword = RemoteDesktopManagerCore.Cryptography.Encrypt(value, this.cryptoKey());
+                else this.SafeQuickConnectPassword = Managers.EncryptionManager.EncryptBasic(value, this.cryptoKey());
             }
         }
 
@@ -293,13 +293,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (String.IsNullOrEmpty(this.SafeQuickConnectPrivateKeyData))
                     return string.Empty;
 
-                return RemoteDesktopManagerCore.Cryptography.Decrypt(this.SafeQuickConnectPrivateKeyData, this.cryptoKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeQuickConnectPrivateKeyData, this.cryptoKey());
             }
             set
             {
                 if (String.IsNullOrEmpty(value))
                     this.SafeQuickConnectPrivateKeyData = string.Empty;
-                else this.SafeQuickConnectPrivateKeyData = RemoteDesktopManagerCore.Cryptography.Encrypt(value, this.cryptoKey());
+                else this.SafeQuickConnectPrivateKeyData = Managers.EncryptionManager.EncryptBasic(value, this.cryptoKey());
             }
         }
 
@@ -314,13 +314,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (String.IsNullOrEmpty(this.SafeQuickConnectPrivateKeyPassPhrase))
                     return string.Empty;
 
-                return RemoteDesktopManagerCore.Cryptography.Decrypt(this.SafeQuickConnectPrivateKeyPassPhrase, this.cryptoKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeQuickConnectPrivateKeyPassPhrase, this.cryptoKey());
             }
             set
             {
                 if (String.IsNullOrEmpty(value))
                     this.SafeQuickConnectPrivateKeyPassPhrase = string.Empty;
-                else this.SafeQuickConnectPrivateKeyPassPhrase = RemoteDesktopManagerCore.Cryptography.Encrypt(value, this.cryptoKey());
+                else this.SafeQuickConnectPrivateKeyPassPhrase = Managers.EncryptionManager.EncryptBasic(value, this.cryptoKey());
             }
         }
 

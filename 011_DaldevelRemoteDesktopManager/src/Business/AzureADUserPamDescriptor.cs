@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Engine.Pam.Core;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

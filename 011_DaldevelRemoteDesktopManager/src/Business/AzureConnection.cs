@@ -1,5 +1,4 @@
 using System;
-using Daldevel.RemoteDesktopManager.Business.JSON;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

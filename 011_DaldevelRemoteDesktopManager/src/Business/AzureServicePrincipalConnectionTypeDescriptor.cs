@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Business.Documents;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

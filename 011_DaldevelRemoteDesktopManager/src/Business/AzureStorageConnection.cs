@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (String.IsNullOrEmpty(this.SafeAccountSharedKey))
                     return string.Empty;
 
-                return RemoteDesktopManagerCore.Cryptography.Decrypt(this.SafeAccountSharedKey, this.cryptoKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeAccountSharedKey, this.cryptoKey());
             }
             set
             {
@@ -50,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // key.
                 if (String.IsNullOrEmpty(value))
                     this.SafeAccountSharedKey = string.Empty; 
-                else this.SafeAccountSharedKey = RemoteDesktopManagerCore.Cryptography.Encrypt(value, this.cryptoKey());
+                else this.SafeAccountSharedKey = Managers.EncryptionManager.EncryptBasic(value, this.cryptoKey());
             }
         }
 

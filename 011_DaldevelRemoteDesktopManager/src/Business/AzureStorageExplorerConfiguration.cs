@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             get
             {
                 // An empty stored value reads as empty and never reaches Decrypt.
-                return string.IsNullOrEmpty(SafeAccountSharedKey) ? string.Empty : SafeAccountSharedKey.Decrypt(Key());
+                return string.IsNullOrEmpty(SafeAccountSharedKey) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeAccountSharedKey, Key());
             }
             set
             {
@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     this.SafeAccountSharedKey = string.Empty;
                     return;
                 }
-                this.SafeAccountSharedKey = value.Encrypt(Key());
+                this.SafeAccountSharedKey = Managers.EncryptionManager.EncryptBasic(value, Key());
             }
         }
 

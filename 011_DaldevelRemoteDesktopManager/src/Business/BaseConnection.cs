@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -9,6 +10,40 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public abstract class BaseConnection
     {
+        /// <summary>
+        /// The ID of the entry that holds these settings; the entry sets it when it creates or re-identifies them.
+        /// </summary>
+        [XmlIgnore]
+        public Guid Cid { get; set; }
+
+        /// <summary>
+        /// A member-by-member copy: lists and other objects the settings hold are shared with the copy.
+        /// </summary>
+        protected internal BaseConnection MemberwiseCopy() => (BaseConnection)MemberwiseClone();
+
+        /// <summary>
+        /// True while every settable property holds its type's default, an empty text counting as unset.
+        /// </summary>
+        protected bool HasOnlyDefaultValues()
+        {
+            foreach (var property in GetType().GetProperties())
+            {
+                if (property.Name == nameof(Cid) || !property.CanWrite || !property.CanRead || property.GetIndexParameters().Length > 0)
+                {
+                    continue;
+                }
+
+                object value = property.GetValue(this);
+                object empty = property.PropertyType.IsValueType ? Activator.CreateInstance(property.PropertyType) : null;
+                if (!(Equals(value, empty) || value is string text && text.Length == 0 || value is Array array && array.Length == 0))
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
         /// <summary>
         /// Whether a user name can be set on the entry: any value but null can.
         /// </summary>
@@ -54,6 +89,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         protected internal virtual bool GetCustomDomain(Connection serverConnection, ConnectionType connectionType, string serverConnectionGroupForSession, string domain) => false;
         protected internal virtual bool GetCustomDomainPassword(Connection serverConnection, ConnectionType connectionType, string serverConnectionGroupForSession, string password) => false;
         protected internal virtual bool GetCustomDomainUserName(Connection serverConnection, ConnectionType connectionType, string serverConnectionGroupForSession, string userName) => false;
+        protected internal virtual bool IsCredentialValid(Connection connection, ConnectionType connectionType, string control, string credential) => false;
+        protected internal virtual bool IsUserNameValid(Connection connection, ConnectionType connectionType, string control, string credential) => false;
+        protected internal virtual bool SetUserName(Connection connection, ConnectionType connectionType, string cryptoKey, string value) => false;
         protected internal virtual bool HandleCredentialPassword(Connection connection, ConnectionType conType, string baseUrl, string pwd) => false;
         protected internal virtual bool HandleCredentialUsername(Connection connection, ConnectionType conType, string baseUrl, string username) => false;
         public virtual void InitCredentialsConnection() { }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Common.Data.Import.Helpers;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

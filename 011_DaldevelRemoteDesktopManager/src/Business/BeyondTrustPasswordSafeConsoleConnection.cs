@@ -34,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             get
             {
                 if (string.IsNullOrEmpty(SafeApplicationAPIKey)) return string.Empty;
-                return Utility.PasswordManager.Instance.Decrypt(SafeApplicationAPIKey, DeviceOnlyPassword());
+                return Managers.EncryptionManager.DecryptBasic(SafeApplicationAPIKey, DeviceOnlyPassword());
             }
             set
             {
@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return;
                 }
 
-                SafeApplicationAPIKey = Utility.PasswordManager.Instance.Encrypt(value, DeviceOnlyPassword());
+                SafeApplicationAPIKey = Managers.EncryptionManager.EncryptBasic(value, DeviceOnlyPassword());
             }
         }
 

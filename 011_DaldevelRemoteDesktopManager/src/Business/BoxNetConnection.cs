@@ -1,11 +1,8 @@
 using System;
-using Daldevel.RemoteDesktopManager.Attributes;
 using System.ComponentModel;
 using Daldevel.RemoteDesktopManager.Controls;
-using Daldevel.RemoteDesktopManager.Controls.UI;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Forms.ConfigurationChooser;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -67,14 +64,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(this.SafePassword))
                     return string.Empty;
 
-                return Daldevel.Security.Cryptography.Decrypt(this.SafePassword, GetKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, GetKey());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     this.SafePassword = string.Empty;
                 else
-                    this.SafePassword = Daldevel.Security.Cryptography.Encrypt(value, GetKey());
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetKey());
             }
         }
 

@@ -9,7 +9,6 @@ using System.Text;
 using System.Web;
 using Daldevel.Compression;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.DotNet;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

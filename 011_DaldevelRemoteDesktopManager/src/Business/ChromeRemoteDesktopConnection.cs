@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             get
             {
                 if (string.IsNullOrEmpty(SafePassword)) return string.Empty;
-                return Utility.PasswordManager.Instance.Decrypt(SafePassword, DeviceOnlyPassword());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, DeviceOnlyPassword());
             }
             set
             {
@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return;
                 }
 
-                SafePassword = Utility.PasswordManager.Instance.Encrypt(value, DeviceOnlyPassword());
+                SafePassword = Managers.EncryptionManager.EncryptBasic(value, DeviceOnlyPassword());
             }
         }
 
@@ -56,7 +56,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             get
             {
                 if (string.IsNullOrEmpty(SafePIN)) return string.Empty;
-                return Utility.PasswordManager.Instance.Decrypt(SafePIN, DeviceOnlyPassword());
+                return Managers.EncryptionManager.DecryptBasic(SafePIN, DeviceOnlyPassword());
             }
             set
             {
@@ -66,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return;
                 }
 
-                SafePIN = Utility.PasswordManager.Instance.Encrypt(value, DeviceOnlyPassword());
+                SafePIN = Managers.EncryptionManager.EncryptBasic(value, DeviceOnlyPassword());
             }
         }
 

@@ -93,13 +93,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             get
             {
                 // An empty stored value maps to an empty password without calling the decryptor.
-                return string.IsNullOrEmpty(SafePassword) ? string.Empty : Cryptography.AesDecrypt(SafePassword, GetCitrixKey());
+                return string.IsNullOrEmpty(SafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePassword, GetCitrixKey());
             }
             set
             {
                 // Null or empty clears SafePassword to an empty string instead of encrypting it,
                 // so a cleared password round-trips as empty.
-                SafePassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.AesEncrypt(value, GetCitrixKey());
+                SafePassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCitrixKey());
             }
         }
 

@@ -1,11 +1,8 @@
 using System;
-using Daldevel.RemoteDesktopManager.Attributes;
 using System.ComponentModel;
 using Daldevel.RemoteDesktopManager.Controls;
-using Daldevel.RemoteDesktopManager.Controls.UI;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Forms.ConfigurationChooser;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -28,14 +25,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(this.SafeLink))
                     return string.Empty;
 
-                return Daldevel.Security.Cryptography.Decrypt(this.SafeLink, GetKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeLink, GetKey());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     this.SafeLink = string.Empty;
                 else
-                this.SafeLink = Daldevel.Security.Cryptography.Encrypt(value, GetKey());
+                this.SafeLink = Managers.EncryptionManager.EncryptBasic(value, GetKey());
             }
         }
 

@@ -57,11 +57,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeParam1Default) ? string.Empty : Cryptography.AesDecrypt(SafeParam1Default, GetKey());
+                return string.IsNullOrEmpty(SafeParam1Default) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeParam1Default, GetKey());
             }
             set
             {
-                SafeParam1Default = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.AesEncrypt(value, GetKey());
+                SafeParam1Default = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetKey());
             }
         }
 
@@ -76,11 +76,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeParam2Default) ? string.Empty : Cryptography.AesDecrypt(SafeParam2Default, GetKey());
+                return string.IsNullOrEmpty(SafeParam2Default) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeParam2Default, GetKey());
             }
             set
             {
-                SafeParam2Default = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.AesEncrypt(value, GetKey());
+                SafeParam2Default = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetKey());
             }
         }
 
@@ -95,11 +95,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeParam3Default) ? string.Empty : Cryptography.AesDecrypt(SafeParam3Default, GetKey());
+                return string.IsNullOrEmpty(SafeParam3Default) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeParam3Default, GetKey());
             }
             set
             {
-                SafeParam3Default = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.AesEncrypt(value, GetKey());
+                SafeParam3Default = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetKey());
             }
         }
 
@@ -114,11 +114,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeParam4Default) ? string.Empty : Cryptography.AesDecrypt(SafeParam4Default, GetKey());
+                return string.IsNullOrEmpty(SafeParam4Default) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeParam4Default, GetKey());
             }
             set
             {
-                SafeParam4Default = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.AesEncrypt(value, GetKey());
+                SafeParam4Default = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetKey());
             }
         }
 
@@ -133,11 +133,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeParam5Default) ? string.Empty : Cryptography.AesDecrypt(SafeParam5Default, GetKey());
+                return string.IsNullOrEmpty(SafeParam5Default) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeParam5Default, GetKey());
             }
             set
             {
-                SafeParam5Default = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.AesEncrypt(value, GetKey());
+                SafeParam5Default = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetKey());
             }
         }
 
@@ -152,11 +152,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafePassword) ? string.Empty : Cryptography.AesDecrypt(SafePassword, GetKey());
+                return string.IsNullOrEmpty(SafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePassword, GetKey());
             }
             set
             {
-                SafePassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.AesEncrypt(value, GetKey());
+                SafePassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetKey());
             }
         }
 

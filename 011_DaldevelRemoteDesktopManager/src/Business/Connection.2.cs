@@ -15,17 +15,10 @@ using System.ComponentModel;
 using System.IO;
 using System.IO.Compression;
 using Daldevel.Utils;
-using Daldevel.Utils.IO;
-using Daldevel.Utils.Cryptography;
 
-using Daldevel.RemoteDesktopManager.SessionManager;
-using Daldevel.RemoteDesktopManager.Cryptography;
-using Daldevel.RemoteDesktopManager.FileOperations;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Daldevel.RemoteDesktopManager.Cryptography.Business.Key;
-using Daldevel.RemoteDesktopManager.Cryptography.Business;
 
 
 namespace Daldevel.RemoteDesktopManager.Business
@@ -220,12 +213,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else if (!string.IsNullOrEmpty(this.ImageName))
                 {
-                    this.imageMd5 = HashUtility.GetMd5Hash(Encoding.UTF8.GetBytes(this.ImageName));
+                    this.imageMd5 = Managers.EncryptionManager.CalculateMD5(Encoding.UTF8.GetBytes(this.ImageName));
                     return this.imageMd5;
                 }
                 else if (!ArrayUtils.IsNullOrEmpty(this.Image))
                 {
-                    this.imageMd5 = HashUtility.GetMd5Hash(this.Image);
+                    this.imageMd5 = Managers.EncryptionManager.CalculateMD5(this.Image);
                     return this.imageMd5;
                 }
 
@@ -1027,8 +1020,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // The entries are decompressed and deserialized on every read, so each call
                 // returns a new array. Changes to that array persist only if it is assigned back
                 // through the setter.
-                string compressedXml = CompressionUtils.DecompressAsString(this.TemplateGroupData, CompressionUtilsMode.FireDAC);
-                return (Connection[])XmlTools.XmlStringToObject(compressedXml, typeof(Connection[]), false, null);
+                string compressedXml = CompressionUtils.DecompressAsString(this.TemplateGroupData, CompressionUtilsMode.DotNetGZipStream);
+                return (Connection[])Managers.SerializationManager.LoadObjectFromString(compressedXml, typeof(Connection[]), false, null);
             }
             set
             {
@@ -1041,8 +1034,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return;
                 }
 
-                string xml = XmlTools.ObjectToStringXml(value);
-                this.TemplateGroupData = CompressionUtils.CompressString(xml, CompressionUtilsMode.FireDAC);
+                string xml = Managers.SerializationManager.SaveObjectToString(value);
+                this.TemplateGroupData = CompressionUtils.CompressString(xml, CompressionUtilsMode.DotNetGZipStream);
             }
         }
 
@@ -1298,7 +1291,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // includes any forced https prefix that was in effect when it was first read.
                 if (this.webBrowserUrlMain == null)
                 {
-                    this.webBrowserUrlMain = SecurityUtility.GetMainUrl(this.WebBrowserUrl);
+                    this.webBrowserUrlMain = UrlUtils.GetUrlMain(this.WebBrowserUrl);
                 }
 
                 return this.webBrowserUrlMain;

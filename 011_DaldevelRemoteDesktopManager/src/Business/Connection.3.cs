@@ -8,15 +8,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Xml.Serialization;
-using Daldevel.Reflection;
-using Daldevel.Reflection.Resolvers;
-using Daldevel.RemoteDesktopManager.Business.Objects;
 using Daldevel.Utils;
-using Daldevel.Utils.Helpers;
-using Daldevel.Utils.Objects;
-using Daldevel.Windows;
 using RemoteDesktopManager.AddOn;
-using Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -190,7 +183,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return this.DataEntry;
             }
 
-            this.Web.SetUrl(WebBrowserUrl);
+            this.Web.SetWebBrowserUrl(WebBrowserUrl);
             return this.Web;
         }
 
@@ -357,27 +350,27 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (dataEntry != null)
             {
-                dataEntry.DisposeDataEntry();
+                dataEntry.Dispose();
             }
 
             if (ftp != null)
             {
-                ftp.DisposeDataEntry();
+                ftp.Dispose();
             }
 
             if (security != null)
             {
-                security.DisposeDataEntry();
+                security.Dispose();
             }
 
             if (tools != null)
             {
-                tools.DisposeDataEntry();
+                tools.Dispose();
             }
 
             if (web != null)
             {
-                web.DisposeDataEntry();
+                web.Dispose();
             }
 
             this.DisposeDataEntry();

@@ -5,23 +5,10 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Business.Settings;
-using Daldevel.RemoteDesktopManager.DataSource;
 using Daldevel.Cryptography;
 using System.Security.Cryptography;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.Attributes;
-using Daldevel.RemoteDesktopManager.i18n;
-using Daldevel.RemoteDesktopManager.Tunnel;
-using Daldevel.Helpers;
-using Daldevel.RemoteDesktopManager.DataSource.Business;
-using Daldevel.RemoteDesktopManager.PerformanceMonitoring;
-using System.Web.Services.Description;
 using System.Net.Sockets;
-using Daldevel.RemoteDesktopManager.Logging;
-using Daldevel.RemoteDesktopManager.RemoteCommand;
 using RemoteDesktopManager.AddOn;
-using Daldevel.RemoteDesktopManager.Business.Converters;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

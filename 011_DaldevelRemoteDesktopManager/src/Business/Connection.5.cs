@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using RemoteDesktopManager.AddOn;
-using RemoteDesktopManager.AddOns;
 using Daldevel.RemoteDesktopManager;
 using RemoteDesktopManager;
 using Daldevel.Utils;

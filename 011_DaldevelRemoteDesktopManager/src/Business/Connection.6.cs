@@ -3,6 +3,8 @@ using System.Xml.Serialization;
 using Daldevel.Utils;
 using System.Globalization;
 using RemoteDesktopManager.AddOn;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -132,7 +134,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 					// Hidden or empty values give an empty label; placeholders in visible values
 					// are replaced before display.
 					cf1v = (!string.IsNullOrEmpty(MetaInformation.CustomField1Value) && !this.MetaInformation.CustomField1Hidden) ? this.MetaInformation.CustomField1Value : string.Empty;
-					cf1v = AddOnManagerWrapperRDM.PasswordReplacer.PasswordReplacement(cf1v, false, this);
+					cf1v = VariableManager.FormatAddhoc(cf1v, false, this);
 				}
 				return cf1v;
 			}
@@ -151,7 +153,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 					// Same rule as custom field 1: hidden or empty gives an empty label, otherwise
 					// placeholders are replaced.
 					cf2v = (!string.IsNullOrEmpty(MetaInformation.CustomField2Value) && !this.MetaInformation.CustomField2Hidden) ? this.MetaInformation.CustomField2Value : string.Empty;
-					cf2v = AddOnManagerWrapperRDM.PasswordReplacer.PasswordReplacement(cf2v, false, this);
+					cf2v = VariableManager.FormatAddhoc(cf2v, false, this);
 				}
 				return cf2v;
 			}
@@ -170,7 +172,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 					// Same rule as custom field 1: hidden or empty gives an empty label, otherwise
 					// placeholders are replaced.
 					cf3v = (!string.IsNullOrEmpty(MetaInformation.CustomField3Value) && !this.MetaInformation.CustomField3Hidden) ? this.MetaInformation.CustomField3Value : string.Empty;
-					cf3v = AddOnManagerWrapperRDM.PasswordReplacer.PasswordReplacement(cf3v, false, this);
+					cf3v = VariableManager.FormatAddhoc(cf3v, false, this);
 				}
 				return cf3v;
 			}
@@ -355,7 +357,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				if (this.hostLabel == null)
 				{
 					// Second argument false is passed the same way as for the custom field labels.
-					hostLabel = AddOnManagerWrapperRDM.PasswordReplacer.PasswordReplacement(this.Host, false, this);
+					hostLabel = VariableManager.FormatAddhoc(this.Host, false, this);
 				}
 				return this.hostLabel;
 			}
@@ -477,7 +479,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				{
 					return this.MetaInformation.VirtualMachineName;
 				}
-				return Localization.Strings.lblVM;
+				return UIResources.lblVM;
 			}
 		}
 

@@ -4,13 +4,9 @@ using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 using System.Xml;
-using Daldevel.RemoteDesktopManager.Business.ConnectionImages;
 using RemoteDesktopManager.AddOn;
-using RemoteDesktopManager.BaseLibrary;
-using Daldevel.RemoteDesktopManager.Cryptography;
-using Daldevel.RemoteDesktopManager.Launchers;
-using Daldevel.RemoteDesktopManager.WorkspaceManagement;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -26,11 +22,11 @@ namespace Daldevel.RemoteDesktopManager.Business
                     case ConnectionSettingOverrideMode.None :
 	                    return string.Empty;
 	                case ConnectionSettingOverrideMode.Local:
-                        return Localization.ConnectionSettingOverrideMode_Local;
+                        return UIResources.ConnectionSettingOverrideMode_Local;
                     case ConnectionSettingOverrideMode.User:
-                        return Localization.ConnectionSettingOverrideMode_User;
+                        return UIResources.ConnectionSettingOverrideMode_User;
                     case ConnectionSettingOverrideMode.Both:
-                        return Localization.ConnectionSettingOverrideMode_Both;
+                        return UIResources.ConnectionSettingOverrideMode_Both;
 	            }
 
 	            return string.Empty;

@@ -1,8 +1,6 @@
 using System.Xml.Serialization;
 using RemoteDesktopManager.AddOn;
-using Daldevel.RemoteDesktopManager.PluginApi;
 #if !MAC
-using Daldevel.RemoteDesktopManager.Plugin.Protocols.GatewayConnect;
 #endif
 
 namespace Daldevel.RemoteDesktopManager.Business

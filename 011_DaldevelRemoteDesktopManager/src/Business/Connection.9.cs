@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             entry.Credentials = credentials == null ? null : credentials.Clone();
             entry.Customer = customer == null ? null : customer.Clone();
             entry.Dameware = dameware == null ? null : dameware.Clone();
-            entry.DataEntry = dataEntry == null ? null : dataEntry.Clone();
+            entry.DataEntry = dataEntry == null ? null : dataEntry.DeepClone();
             entry.DataReport = dataReport == null ? null : dataReport.Clone();
             entry.Document = document == null ? null : document.Clone();
             entry.DropBox = dropBox == null ? null : dropBox.Clone();
@@ -82,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             entry.scp = scp == null ? null : scp.Clone();
             entry.ScreenConnect = screenConnect == null ? null : screenConnect.Clone();
             entry.Script = script == null ? null : script.Clone();
-            entry.Security = security == null ? null : security.Clone();
+            entry.Security = security == null ? null : security.CloneSecurityConnection();
             entry.Shortcut = shortcut == null ? null : shortcut.Clone();
             entry.SkyDrive = skyDrive == null ? null : skyDrive.Clone();
             entry.SNMPReport = snmpReport == null ? null : snmpReport.Clone();

@@ -6,15 +6,9 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Business.Settings;
-using Daldevel.RemoteDesktopManager.CloudServices;
-using Daldevel.Secrets.Models;
 using Daldevel.Utils;
-using Daldevel.Win.Forms;
 using ICSharpCode.SharpZipLib.Zip;
-using ImageFormatter;
 using Newtonsoft.Json;
-using OtpSharp;
 using RemoteDesktopManager.AddOn;
 
 namespace Daldevel.RemoteDesktopManager.Business

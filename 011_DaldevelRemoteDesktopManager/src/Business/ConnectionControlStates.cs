@@ -1,9 +1,6 @@
 using System;
-using Daldevel.RemoteDesktopManager.Business.Attributes;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.DataSources.Feature;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
-using Daldevel.RemoteDesktopManager.FilenameResolvers;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.PamDashboard;

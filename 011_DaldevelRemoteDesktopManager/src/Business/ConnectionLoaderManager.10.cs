@@ -1,6 +1,5 @@
 using System.Xml;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,5 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.XmlConnections;
-using Daldevel.RemoteDesktopManager.Business.XmlEntry;
 using System;
 using System.Linq;
 using System.Xml;

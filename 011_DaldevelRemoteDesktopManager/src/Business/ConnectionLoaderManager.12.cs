@@ -1,5 +1,3 @@
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Data.Interface;
 using Daldevel.RemoteDesktopManagerBll;
 using Daldevel.RemoteDesktopManagerBll.Business;
 using RemoteDesktopManager.Business.Helper.Various;

@@ -1,6 +1,3 @@
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Data.Conversion;
-using Daldevel.RemoteDesktopManager.Utils;
 using System;
 using System.Diagnostics;
 using System.Globalization;

@@ -4,10 +4,6 @@ namespace Daldevel.RemoteDesktopManager.Business
     using Daldevel.CPCLib;
     using Daldevel.CPCPluginForVSSLib;
     using Daldevel.RDM.CoreClient;
-    using Daldevel.RemoteDesktopManager.Business.Settings;
-    using Daldevel.RemoteDesktopManager.CSPlugInLib;
-    using Daldevel.RemoteDesktopManager.Data;
-    using Daldevel.RemoteDesktopManager.WPlugInLib;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using System;

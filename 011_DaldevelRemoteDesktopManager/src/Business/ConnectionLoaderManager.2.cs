@@ -1,6 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Interactive;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.ConnectionLoader;
-using Daldevel.RemoteDesktopManager.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -7,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using RemoteDesktopManager.BusinessLayer;
-using Daldevel.RemoteDesktopManager.Exceptions.Business;
 using Daldevel.RemoteDesktopManager.Business.Connection;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -2,8 +2,6 @@ using System;
 using System.Xml;
 using System.Security;
 using Daldevel.Images;
-using Daldevel.RemoteDesktopManager.Common;
-using Daldevel.RemoteDesktopManager.Data;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Data.Common;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Daldevel.RemoteDesktopManager.LLConnectionFactory.Loader;
 using System.Drawing;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,5 +1,4 @@
 using System.Xml;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -8,8 +8,6 @@ using System.Xml.XPath;
 using System.Security.Cryptography;
 using System.Xml.Schema;
 
-using Daldevel.RemoteDesktopManager.Business.WebServices;
-using Daldevel.RemoteDesktopManager.Business.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

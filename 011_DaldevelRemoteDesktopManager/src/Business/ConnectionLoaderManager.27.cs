@@ -1,13 +1,5 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    using Daldevel.RemoteDesktopManager.AccessControl;
-    using Daldevel.RemoteDesktopManager.Business.Settings;
-    using Daldevel.RemoteDesktopManager.Data;
-    using Daldevel.RemoteDesktopManager.Data.Connections;
-    using Daldevel.RemoteDesktopManager.Data.Settings;
-    using Daldevel.RemoteDesktopManager.Database;
-    using Daldevel.RemoteDesktopManager.DataProvider;
-    using Daldevel.RemoteDesktopManager.Utils;
     using Newtonsoft.Json.Linq;
     using Org.BouncyCastle.Ocsp;
     using RestSharp.Extensions;

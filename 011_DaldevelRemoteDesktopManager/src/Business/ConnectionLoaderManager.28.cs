@@ -4,10 +4,7 @@ using System.Linq;
 using System.Security;
 using System.Xml;
 using Daldevel.Dotnet.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.UI;
 
-using Daldevel.RemoteDesktopManager.Common.Business.ConnectionExport;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -5,8 +5,6 @@ using System.Security;
 using System.Windows.Forms;
 using System.Xml;
 
-using Daldevel.RemoteDesktopManager.Tools;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -1,7 +1,5 @@
 namespace Daldevel.RemoteDesktopManager.Business
 {
-    using Daldevel.RemoteDesktopManager.Manager;
-    using Daldevel.RemoteDesktopManager.Presentation.SshTunnel;
     using System.Xml;
 
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

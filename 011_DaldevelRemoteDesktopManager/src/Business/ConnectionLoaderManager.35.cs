@@ -1,8 +1,6 @@
 using System;
-using Daldevel.RemoteDesktopManager.DotNet;
 using View = Daldevel.RemoteDesktopManager.DotNet.View;
 using Images = Daldevel.RemoteDesktopManager.DotNet.Images;
-using Daldevel.RemoteDesktopManager.DotNet.HostProvider;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -1,9 +1,5 @@
 using System;
 using System.Security.Principal;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Data.Adapters;
-using Daldevel.RemoteDesktopManager.Data.Adapters.TSCP;
-using Daldevel.RemoteDesktopManager.Data.DAO;
 using MamSettings = Daldevel.RemoteDesktopManager.Data.Adapters.Mam.MamSettings;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,28 +1,9 @@
 using System;
 using System.Data.SqlClient;
-using Daldevel.RemoteDesktopManager.Data.DataModel;
-using Daldevel.RemoteDesktopManager.DataSource.DataModel;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.DataSource;
-using Daldevel.RemoteDesktopManager.Database.Business;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.DataSource.Business;
-using Daldevel.RemoteDesktopManager.Data.DataModel.ExtraTypes;
 using System.Runtime.InteropServices;
-using Daldevel.RemoteDesktopManager.Data.DataModel.SpecialData;
-using Daldevel.RemoteDesktopManager.Data.DataModel.SpecialData.RemoteDesktop;
-using Daldevel.RemoteDesktopManager.DataSource.DataModel.SpecialData.FtpS3;
-using Daldevel.RemoteDesktopManager.Resources.Properties;
-using Daldevel.RemoteDesktopManager.SourceArchive.Business;
-using Daldevel.RemoteDesktopManager.DataSource.DataModel.SpecialData;
 using System.Windows;
-using Daldevel.RemoteDesktopManager.DataSource.DataModel.SpecialData.Serial;
 using System.Security.Cryptography;
-using Daldevel.RemoteDesktopManager.DataSource.Utils;
-using Daldevel.RemoteDesktopManager.Business.Terminal;
-using Daldevel.RemoteDesktopManager.DataSource.DataModel.ExtraTypes;
-using Daldevel.RemoteDesktopManager.Data.DataModel.SpecialData.Terminal;
-using Daldevel.RemoteDesktopManager.CloudPrint;
 using Device = Daldevel.RemoteDesktopManager.Data.DataModel.Device;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,6 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Loader;
-using Daldevel.RemoteDesktopManager.Business.Loader.Data;
-using Daldevel.RemoteDesktopManager.Data;
 using System;
 using System.Drawing;
 

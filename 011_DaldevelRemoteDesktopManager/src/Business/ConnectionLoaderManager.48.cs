@@ -1,9 +1,5 @@
 using System;
 using System.Xml.Schema;
-using Daldevel.RemoteDesktopManager.Business.Properties;
-using Daldevel.RemoteDesktopManager.UtilityCore;
-using Daldevel.RemoteDesktopManager.UtilityCore.ExtensionMethods;
-using Daldevel.RemoteDesktopManager.UtilityCore.Localization;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

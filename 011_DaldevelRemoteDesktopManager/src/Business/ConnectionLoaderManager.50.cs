@@ -1,27 +1,10 @@
 using System;
 using System.Runtime.Remoting;
 using Daldevel.DatabaseUpgrade.DataAccess.Interfaces;
-using Daldevel.RemoteDesktopManager.Business.Database;
-using Daldevel.RemoteDesktopManager.DataAccess;
-using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.Resources.Library;
-using Daldevel.RemoteDesktopManager.UI;
-using Daldevel.RemoteDesktopManager.Business.Cache;
-using Daldevel.RemoteDesktopManager.Business.ConnectionImport.Multiline;
-using Daldevel.RemoteDesktopManager.DataAccess.Interfaces;
-using Daldevel.RemoteDesktopManager.Patterns;
-using Daldevel.RemoteDesktopManager.Business.Manager;
-using Daldevel.RemoteDesktopManager.Business.Settings.WebPlayer;
 using Daldevel.PasswordManagement;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Notification;
 using Daldevel.RemoteDesktopManager.Services;
 using io = System.IO;
-using Daldevel.RemoteDesktopManager.Data.ImportExport.Json;
-using Daldevel.RemoteDesktopManager.Business.ConnectionImport;
-using Daldevel.RemoteDesktopManager.ConnectionDataFilters;
-using Daldevel.RemoteDesktopManager.Business.Data;
-using Daldevel.RemoteDesktopManager.Data.ImportExport.Protobuf;
 using Daldevel.Utils;
 using Newtonsoft.Json;
 

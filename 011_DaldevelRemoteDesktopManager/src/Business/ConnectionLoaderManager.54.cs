@@ -1,6 +1,4 @@
 using System;
-using Daldevel.RemoteDesktopManager.DataStructures.ConnectionLoader;
-using Daldevel.RemoteDesktopManager.SharedResources;
 using Daldevel.Resources;
 using Newtonsoft.Json.Linq;
 

@@ -1,6 +1,4 @@
 using System;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using Daldevel.RemoteDesktopManager.Business.CredentialsManagers;
-using Daldevel.RemoteDesktopManager.Business.UserConfig;
 using Newtonsoft.Json;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using Daldevel.RemoteDesktopManager.Business.Properties;
 using Newtonsoft.Json;
-using Daldevel.RemoteDesktopManager.Business.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -3,17 +3,6 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using System.Xml;
 using Daldevel.Analytics.Sdk;
-using Daldevel.RemoteDesktopManager.Business.Adapters;
-using Daldevel.RemoteDesktopManager.Business.Plugins;
-using Daldevel.RemoteDesktopManager.Business.Properties;
-using Daldevel.RemoteDesktopManager.Business.Settings;
-using Daldevel.RemoteDesktopManager.Business.Update;
-using Daldevel.RemoteDesktopManager.Business.Vault;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Service;
-using Daldevel.RemoteDesktopManager.Service.Contract;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.Utils.Extensions;
 using Newtonsoft.Json;
 
 namespace Daldevel.RemoteDesktopManager.Business

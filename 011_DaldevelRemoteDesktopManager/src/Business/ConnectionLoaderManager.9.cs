@@ -1,8 +1,4 @@
 using Daldevel.DatabaseUpgrade;
-using Daldevel.RemoteDesktopManager.Cryptography;
-using Daldevel.RemoteDesktopManager.Business.Search;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Utils;
 using Newtonsoft.Json.Linq;
 using System.Xml;
 using System.Xml.XPath;

@@ -1,15 +1,6 @@
 using System.Text;
-using Daldevel.RemoteDesktopManager.Business.ConnectionLoading;
-using Daldevel.RemoteDesktopManager.Business.ConnectionLoadStrategies;
 using System.Xml;
 using Daldevel.RemoteDesktopManager.Business.Connections;
-using Daldevel.RemoteDesktopManager.Business.Connections.VDI;
-using Daldevel.RemoteDesktopManager.Common;
-using Daldevel.RemoteDesktopManager.Common.Bwp;
-using Daldevel.RemoteDesktopManager.Common.Connections;
-using Daldevel.RemoteDesktopManager.Engines;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.Utils.Domain;
 using Newtonsoft.Json;
 
 namespace Daldevel.RemoteDesktopManager.Business

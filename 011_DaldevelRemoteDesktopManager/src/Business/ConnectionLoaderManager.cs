@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Resources;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Daldevel.RemoteDesktopManager.Business.Managers;
 using System.Xml;
 
 namespace Daldevel.RemoteDesktopManager.Business

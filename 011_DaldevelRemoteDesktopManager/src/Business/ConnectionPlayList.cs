@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Daldevel.RemoteDesktopManager.Business.ThreadWrapper;
-using Daldevel.RemoteDesktopManager.Business.ManagersWrapper;
 using System.Xml.Serialization;
 using Daldevel.Utils;
 using System.ComponentModel;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.Connections;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

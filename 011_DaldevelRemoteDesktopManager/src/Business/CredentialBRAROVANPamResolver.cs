@@ -3,7 +3,6 @@ using System;
 using System.Windows.Forms;
 using Core;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Helpers.Tracing.Wrapper;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

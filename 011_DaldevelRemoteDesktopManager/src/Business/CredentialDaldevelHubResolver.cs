@@ -4,7 +4,6 @@ using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using static Daldevel.RemoteDesktopManager.Kernel;
 

@@ -1,7 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Security;
 using Daldevel.RemoteDesktopManager.Services;
 using System;
 

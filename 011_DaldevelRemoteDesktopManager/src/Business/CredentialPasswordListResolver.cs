@@ -2,8 +2,6 @@ using System;
 using Daldevel.RemoteDesktopManager.Managers;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Exceptions;
-using Daldevel.RemoteDesktopManager.Helpers;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 

@@ -1,9 +1,6 @@
 using System;
-using Daldevel.RemoteDesktopManager.Interfaces;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presentation;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Presentation.MyAccountSettingsDialog;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 

@@ -265,7 +265,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return  CryptoHelper.DecryptString(SafeAuthAnvilPasswordServerPassword, passphrase);
+                return  Managers.EncryptionManager.DecryptBasic(SafeAuthAnvilPasswordServerPassword, passphrase);
             }
             set
             {
@@ -275,7 +275,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeAuthAnvilPasswordServerPassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafeAuthAnvilPasswordServerPassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -292,7 +292,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeAuthAnvilPasswordServerPrivateVaultKey, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeAuthAnvilPasswordServerPrivateVaultKey, passphrase);
             }
             set
             {
@@ -302,7 +302,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeAuthAnvilPasswordServerPrivateVaultKey = CryptoHelper.EncryptString(value, passphrase);
+                    SafeAuthAnvilPasswordServerPrivateVaultKey = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -343,7 +343,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeBitwardenPassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeBitwardenPassword, passphrase);
             }
             set
             {
@@ -353,7 +353,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeBitwardenPassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafeBitwardenPassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -373,7 +373,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeConnectionString, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeConnectionString, passphrase);
             }
             set
             {
@@ -383,7 +383,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeConnectionString = CryptoHelper.EncryptString(value, passphrase);
+                    SafeConnectionString = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -430,7 +430,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(CyberArkAimSafeApplicationId, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(CyberArkAimSafeApplicationId, passphrase);
             }
             set
             {
@@ -440,7 +440,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    CyberArkAimSafeApplicationId = CryptoHelper.EncryptString(value, passphrase);
+                    CyberArkAimSafeApplicationId = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -496,7 +496,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(CyberArkSafePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(CyberArkSafePassword, passphrase);
             }
             set
             {
@@ -506,7 +506,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    CyberArkSafePassword = CryptoHelper.EncryptString(value, passphrase);
+                    CyberArkSafePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -547,7 +547,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeDashlanePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeDashlanePassword, passphrase);
             }
             set
             {
@@ -557,7 +557,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeDashlanePassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafeDashlanePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -571,7 +571,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeDashlaneUKI, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeDashlaneUKI, passphrase);
             }
             set
             {
@@ -581,7 +581,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeDashlaneUKI = CryptoHelper.EncryptString(value, passphrase);
+                    SafeDashlaneUKI = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -622,7 +622,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(DaldevelHubSafePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(DaldevelHubSafePassword, passphrase);
             }
             set
             {
@@ -632,7 +632,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    DaldevelHubSafePassword = CryptoHelper.EncryptString(value, passphrase);
+                    DaldevelHubSafePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -679,7 +679,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(DPSSafePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(DPSSafePassword, passphrase);
             }
             set
             {
@@ -689,7 +689,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    DPSSafePassword = CryptoHelper.EncryptString(value, passphrase);
+                    DPSSafePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -770,7 +770,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(HubSafePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(HubSafePassword, passphrase);
             }
             set
             {
@@ -780,7 +780,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    HubSafePassword = CryptoHelper.EncryptString(value, passphrase);
+                    HubSafePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -856,7 +856,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(LastPassSafePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(LastPassSafePassword, passphrase);
             }
             set
             {
@@ -866,7 +866,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    LastPassSafePassword = CryptoHelper.EncryptString(value, passphrase);
+                    LastPassSafePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -904,7 +904,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeMatesoPasswordSafePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeMatesoPasswordSafePassword, passphrase);
             }
             set
             {
@@ -914,7 +914,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeMatesoPasswordSafePassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafeMatesoPasswordSafePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -955,7 +955,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(OnePasswordDatabaseSafePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(OnePasswordDatabaseSafePassword, passphrase);
             }
             set
             {
@@ -965,7 +965,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    OnePasswordDatabaseSafePassword = CryptoHelper.EncryptString(value, passphrase);
+                    OnePasswordDatabaseSafePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -991,7 +991,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(OnePasswordSafeSecretKey, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(OnePasswordSafeSecretKey, passphrase);
             }
             set
             {
@@ -1001,7 +1001,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    OnePasswordSafeSecretKey = CryptoHelper.EncryptString(value, passphrase);
+                    OnePasswordSafeSecretKey = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1042,7 +1042,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeOTPKey, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeOTPKey, passphrase);
             }
             set
             {
@@ -1052,7 +1052,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeOTPKey = CryptoHelper.EncryptString(value, passphrase);
+                    SafeOTPKey = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1075,7 +1075,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafePassPortalOrganizationPassphrase, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafePassPortalOrganizationPassphrase, passphrase);
             }
             set
             {
@@ -1085,7 +1085,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePassPortalOrganizationPassphrase = CryptoHelper.EncryptString(value, passphrase);
+                    SafePassPortalOrganizationPassphrase = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1099,7 +1099,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafePassPortalPassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafePassPortalPassword, passphrase);
             }
             set
             {
@@ -1109,7 +1109,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePassPortalPassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafePassPortalPassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1153,7 +1153,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, passphrase);
             }
             set
             {
@@ -1163,7 +1163,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1192,7 +1192,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(PasswordBoxSafePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(PasswordBoxSafePassword, passphrase);
             }
             set
             {
@@ -1202,7 +1202,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    PasswordBoxSafePassword = CryptoHelper.EncryptString(value, passphrase);
+                    PasswordBoxSafePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1245,7 +1245,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafePasswordstateAPIKey, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafePasswordstateAPIKey, passphrase);
             }
             set
             {
@@ -1255,7 +1255,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePasswordstateAPIKey = CryptoHelper.EncryptString(value, passphrase);
+                    SafePasswordstateAPIKey = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1278,7 +1278,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafePasswordstatePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafePasswordstatePassword, passphrase);
             }
             set
             {
@@ -1288,7 +1288,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePasswordstatePassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafePasswordstatePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1353,7 +1353,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafePleasantPasswordServerPassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafePleasantPasswordServerPassword, passphrase);
             }
             set
             {
@@ -1363,7 +1363,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePleasantPasswordServerPassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafePleasantPasswordServerPassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1416,7 +1416,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafePrivateKeyData, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafePrivateKeyData, passphrase);
             }
             set
             {
@@ -1426,7 +1426,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePrivateKeyData = CryptoHelper.EncryptString(value, passphrase);
+                    SafePrivateKeyData = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1443,7 +1443,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafePrivateKeyOverridePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafePrivateKeyOverridePassword, passphrase);
             }
             set
             {
@@ -1453,7 +1453,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePrivateKeyOverridePassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafePrivateKeyOverridePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1470,7 +1470,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafePrivateKeyPassPhrase, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafePrivateKeyPassPhrase, passphrase);
             }
             set
             {
@@ -1480,7 +1480,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePrivateKeyPassPhrase = CryptoHelper.EncryptString(value, passphrase);
+                    SafePrivateKeyPassPhrase = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1521,7 +1521,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeRoboFormPassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeRoboFormPassword, passphrase);
             }
             set
             {
@@ -1531,7 +1531,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeRoboFormPassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafeRoboFormPassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1644,7 +1644,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeSecretServerPrivateKeyModePassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeSecretServerPrivateKeyModePassword, passphrase);
             }
             set
             {
@@ -1654,7 +1654,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeSecretServerPrivateKeyModePassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafeSecretServerPrivateKeyModePassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1707,7 +1707,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeStickyPasswordPassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeStickyPasswordPassword, passphrase);
             }
             set
             {
@@ -1717,7 +1717,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeStickyPasswordPassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafeStickyPasswordPassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1767,7 +1767,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeTrueKeyPassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeTrueKeyPassword, passphrase);
             }
             set
             {
@@ -1777,7 +1777,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeTrueKeyPassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafeTrueKeyPassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1818,7 +1818,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeZohoVaultPassphrase, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeZohoVaultPassphrase, passphrase);
             }
             set
             {
@@ -1828,7 +1828,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeZohoVaultPassphrase = CryptoHelper.EncryptString(value, passphrase);
+                    SafeZohoVaultPassphrase = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }
@@ -1842,7 +1842,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return CryptoHelper.DecryptString(SafeZohoVaultPassword, passphrase);
+                return Managers.EncryptionManager.DecryptBasic(SafeZohoVaultPassword, passphrase);
             }
             set
             {
@@ -1852,7 +1852,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeZohoVaultPassword = CryptoHelper.EncryptString(value, passphrase);
+                    SafeZohoVaultPassword = Managers.EncryptionManager.EncryptBasic(value, passphrase);
                 }
             }
         }

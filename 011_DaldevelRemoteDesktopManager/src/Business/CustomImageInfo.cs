@@ -3,8 +3,6 @@ using Daldevel;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.DotNet;
-using Daldevel.RemoteDesktopManager.Data;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

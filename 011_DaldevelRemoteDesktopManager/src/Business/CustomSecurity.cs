@@ -1,8 +1,6 @@
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Interfaces;
 using System;
 using System.ComponentModel;
-using Daldevel.RemoteDesktopManager.Attributes;
 using Daldevel.Utils;
 using Newtonsoft.Json;
 

@@ -1,7 +1,4 @@
-using Daldevel.RemoteDesktopManager.Attributes;
 using Daldevel.RemoteDesktopManager.Controls;
-using Daldevel.RemoteDesktopManager.Controls.UI;
-using Daldevel.RemoteDesktopManager.Forms.ConfigurationChooser;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using System;
@@ -65,14 +62,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(this.SafePassword))
                     return string.Empty;
 
-                return Daldevel.Security.Cryptography.Decrypt(this.SafePassword, GetKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, GetKey());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     this.SafePassword = string.Empty;
                 else
-                    this.SafePassword = Daldevel.Security.Cryptography.Encrypt(value, GetKey());
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetKey());
             }
         }
 

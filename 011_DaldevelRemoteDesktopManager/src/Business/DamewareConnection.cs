@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     // An empty stored value is never passed to Decrypt; it reads back as an empty
                     // password instead.
-                    return CryptographyCore.Instance.Decrypt(this.SafePassword, CryptographySalt);
+                    return Managers.EncryptionManager.DecryptBasic(this.SafePassword, CryptographySalt);
                 }
             }
             set
@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafePassword = CryptographyCore.Instance.Encrypt(value, CryptographySalt);
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, CryptographySalt);
                 }
             }
         }
@@ -90,7 +90,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    return CryptographyCore.Instance.Decrypt(this.SafeSharedSecret, DamewareConnection.CryptographySalt);
+                    return Managers.EncryptionManager.DecryptBasic(this.SafeSharedSecret, DamewareConnection.CryptographySalt);
                 }
             }
             set
@@ -101,7 +101,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafeSharedSecret = CryptographyCore.Instance.Encrypt(value, DamewareConnection.CryptographySalt);
+                    this.SafeSharedSecret = Managers.EncryptionManager.EncryptBasic(value, DamewareConnection.CryptographySalt);
                 }
             }
         }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -243,8 +243,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string BankPin
         {
-            get { return string.IsNullOrEmpty(SafeBankPin) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeBankPin, cipherPassphrase()); }
-            set { SafeBankPin = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeBankPin) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeBankPin, cipherPassphrase()); }
+            set { SafeBankPin = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue("")]
@@ -375,8 +375,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string CreditCardNumber
         {
-            get { return string.IsNullOrEmpty(SafeCreditCard) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeCreditCard, cipherPassphrase()); }
-            set { SafeCreditCard = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeCreditCard) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeCreditCard, cipherPassphrase()); }
+            set { SafeCreditCard = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue("")]
@@ -385,30 +385,30 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string CreditCardPassword
         {
-            get { return string.IsNullOrEmpty(SafeCreditCardPassword) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeCreditCardPassword, cipherPassphrase()); }
-            set { SafeCreditCardPassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeCreditCardPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeCreditCardPassword, cipherPassphrase()); }
+            set { SafeCreditCardPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
 		[XmlElement("CreditCardPinSecure")]
 		[XmlIgnore]
 		public string CreditCardPin
         {
-             get { return !string.IsNullOrEmpty(UnsafeCreditCardPin) ? UnsafeCreditCardPin : (string.IsNullOrEmpty(SafeCreditCardPin) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeCreditCardPin, cipherPassphrase())); }
-             set { SafeCreditCardPin = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+             get { return !string.IsNullOrEmpty(UnsafeCreditCardPin) ? UnsafeCreditCardPin : (string.IsNullOrEmpty(SafeCreditCardPin) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeCreditCardPin, cipherPassphrase())); }
+             set { SafeCreditCardPin = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
 		[XmlIgnore]
 		public string CreditCardSecureCode
         {
-            get { return string.IsNullOrEmpty(SafeCreditCardSecureCode) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeCreditCardSecureCode, cipherPassphrase()); }
-            set { SafeCreditCardSecureCode = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeCreditCardSecureCode) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeCreditCardSecureCode, cipherPassphrase()); }
+            set { SafeCreditCardSecureCode = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
 		[XmlIgnore]
 		public string CreditCardSecurity
         {
-            get { return string.IsNullOrEmpty(SafeCreditCardSC) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeCreditCardSC, cipherPassphrase()); }
-            set { SafeCreditCardSC = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeCreditCardSC) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeCreditCardSC, cipherPassphrase()); }
+            set { SafeCreditCardSC = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue("")]
@@ -458,8 +458,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string CreditCardVerifiedBy
         {
-            get { return string.IsNullOrEmpty(SafeCreditCardVerifiedBy) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeCreditCardVerifiedBy, cipherPassphrase()); }
-            set { SafeCreditCardVerifiedBy = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeCreditCardVerifiedBy) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeCreditCardVerifiedBy, cipherPassphrase()); }
+            set { SafeCreditCardVerifiedBy = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         public WebCustomAutoFillHtmlItem[] CustomAutoFillHtmlItems
@@ -525,8 +525,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string EmailIMAPPassword
         {
-            get { return string.IsNullOrEmpty(EmailIMAPEncryptedPassword) ? string.Empty : Cryptography.xorDecryptFromBase64(EmailIMAPEncryptedPassword, cipherPassphrase()); }
-            set { EmailIMAPEncryptedPassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(EmailIMAPEncryptedPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(EmailIMAPEncryptedPassword, cipherPassphrase()); }
+            set { EmailIMAPEncryptedPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue(143)]
@@ -550,8 +550,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string EmailPOP3Password
         {
-            get { return string.IsNullOrEmpty(EmailPOP3EncryptedPassword) ? string.Empty : Cryptography.xorDecryptFromBase64(EmailPOP3EncryptedPassword, cipherPassphrase()); }
-            set { EmailPOP3EncryptedPassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(EmailPOP3EncryptedPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(EmailPOP3EncryptedPassword, cipherPassphrase()); }
+            set { EmailPOP3EncryptedPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue(110)]
@@ -578,8 +578,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string EmailSMTPPassword
         {
-            get { return string.IsNullOrEmpty(EmailSMTPEncryptedPassword) ? string.Empty : Cryptography.xorDecryptFromBase64(EmailSMTPEncryptedPassword, cipherPassphrase()); }
-            set { EmailSMTPEncryptedPassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(EmailSMTPEncryptedPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(EmailSMTPEncryptedPassword, cipherPassphrase()); }
+            set { EmailSMTPEncryptedPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue(25)]
@@ -652,7 +652,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return;
                 }
-                connectionTypeInfo.Data = GenericXmlConverter.XmlSerialize(value);
+                connectionTypeInfo.Data = Managers.SerializationManager.SaveObjectToString(value);
             }
         }
 
@@ -681,15 +681,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string PassportNumber
         {
-            get { return string.IsNullOrEmpty(SafePassportNumber) ? string.Empty : Cryptography.xorDecryptFromBase64(SafePassportNumber, cipherPassphrase()); }
-            set { SafePassportNumber = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafePassportNumber) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePassportNumber, cipherPassphrase()); }
+            set { SafePassportNumber = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [XmlIgnore]
         public string Password
         {
-            get { return string.IsNullOrEmpty(SafePassword) ? string.Empty : Cryptography.xorDecryptFromBase64(SafePassword, cipherPassphrase()); }
-            set { SafePassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePassword, cipherPassphrase()); }
+            set { SafePassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue(false)]
@@ -740,8 +740,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string SafeDepositBoxNumber
         {
-            get { return string.IsNullOrEmpty(SafeSafeDepositBoxNumber) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeSafeDepositBoxNumber, cipherPassphrase()); }
-            set { SafeSafeDepositBoxNumber = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeSafeDepositBoxNumber) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSafeDepositBoxNumber, cipherPassphrase()); }
+            set { SafeSafeDepositBoxNumber = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue("")]
@@ -753,8 +753,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string SafeDepositPasscode
         {
-            get { return string.IsNullOrEmpty(SafeSafeDepositPasscode) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeSafeDepositPasscode, cipherPassphrase()); }
-            set { SafeSafeDepositPasscode = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeSafeDepositPasscode) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSafeDepositPasscode, cipherPassphrase()); }
+            set { SafeSafeDepositPasscode = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
         
         [DefaultValue("")]
@@ -814,8 +814,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string SecureNoteRtf
         {
-            get { return string.IsNullOrEmpty(EncryptedSecureNote) ? string.Empty : Cryptography.xorDecryptFromBase64(EncryptedSecureNote, cipherPassphrase()); }
-            set { EncryptedSecureNote = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(EncryptedSecureNote) ? string.Empty : Managers.EncryptionManager.DecryptBasic(EncryptedSecureNote, cipherPassphrase()); }
+            set { EncryptedSecureNote = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue(SecureNoteType.Markdown)]
@@ -824,36 +824,36 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string SecurityAnswer1
         {
-            get { return string.IsNullOrEmpty(SafeSecurityAnswer1) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeSecurityAnswer1, cipherPassphrase()); }
-            set { SafeSecurityAnswer1 = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeSecurityAnswer1) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSecurityAnswer1, cipherPassphrase()); }
+            set { SafeSecurityAnswer1 = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [XmlIgnore]
         public string SecurityAnswer2
         {
-            get { return string.IsNullOrEmpty(SafeSecurityAnswer2) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeSecurityAnswer2, cipherPassphrase()); }
-            set { SafeSecurityAnswer2 = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeSecurityAnswer2) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSecurityAnswer2, cipherPassphrase()); }
+            set { SafeSecurityAnswer2 = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [XmlIgnore]
         public string SecurityAnswer3
         {
-            get { return string.IsNullOrEmpty(SafeSecurityAnswer3) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeSecurityAnswer3, cipherPassphrase()); }
-            set { SafeSecurityAnswer3 = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeSecurityAnswer3) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSecurityAnswer3, cipherPassphrase()); }
+            set { SafeSecurityAnswer3 = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [XmlIgnore]
         public string SecurityAnswer4
         {
-            get { return string.IsNullOrEmpty(SafeSecurityAnswer4) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeSecurityAnswer4, cipherPassphrase()); }
-            set { SafeSecurityAnswer4 = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeSecurityAnswer4) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSecurityAnswer4, cipherPassphrase()); }
+            set { SafeSecurityAnswer4 = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [XmlIgnore]
         public string SecurityAnswer5
         {
-            get { return string.IsNullOrEmpty(SafeSecurityAnswer5) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeSecurityAnswer5, cipherPassphrase()); }
-            set { SafeSecurityAnswer5 = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeSecurityAnswer5) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSecurityAnswer5, cipherPassphrase()); }
+            set { SafeSecurityAnswer5 = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue("")]
@@ -1044,8 +1044,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string WalletDriverLicense
         {
-            get { return string.IsNullOrEmpty(SafeWalletDriverLicense) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeWalletDriverLicense, cipherPassphrase()); }
-            set { SafeWalletDriverLicense = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeWalletDriverLicense) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeWalletDriverLicense, cipherPassphrase()); }
+            set { SafeWalletDriverLicense = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue("")]
@@ -1054,8 +1054,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string WalletSocialSecurityNumber
         {
-            get { return string.IsNullOrEmpty(SafeWalletSocialSecurityNumber) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeWalletSocialSecurityNumber, cipherPassphrase()); }
-            set { SafeWalletSocialSecurityNumber = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeWalletSocialSecurityNumber) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeWalletSocialSecurityNumber, cipherPassphrase()); }
+            set { SafeWalletSocialSecurityNumber = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue(DataEntryWalletType.DriverLicense)]
@@ -1091,8 +1091,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string WebOTPKey
         {
-            get { return string.IsNullOrEmpty(SafeWebOTPKey) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeWebOTPKey, cipherPassphrase()); }
-            set { SafeWebOTPKey = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeWebOTPKey) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeWebOTPKey, cipherPassphrase()); }
+            set { SafeWebOTPKey = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue(30)]
@@ -1101,8 +1101,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string WebPassword
         {
-            get { return string.IsNullOrEmpty(SafeWebPassword) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeWebPassword, cipherPassphrase()); }
-            set { SafeWebPassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeWebPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeWebPassword, cipherPassphrase()); }
+            set { SafeWebPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue(false)]
@@ -1150,8 +1150,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string WifiAttachedStoragePassword
         {
-            get { return string.IsNullOrEmpty(SafeWifiAttachedStoragePassword) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeWifiAttachedStoragePassword, cipherPassphrase()); }
-            set { SafeWifiAttachedStoragePassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeWifiAttachedStoragePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeWifiAttachedStoragePassword, cipherPassphrase()); }
+            set { SafeWifiAttachedStoragePassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue("")]
@@ -1160,8 +1160,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string WifiBaseStationPassword
         {
-            get { return string.IsNullOrEmpty(SafeWifiBaseStationPassword) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeWifiBaseStationPassword, cipherPassphrase()); }
-            set { SafeWifiBaseStationPassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeWifiBaseStationPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeWifiBaseStationPassword, cipherPassphrase()); }
+            set { SafeWifiBaseStationPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue("")]
@@ -1176,8 +1176,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string WifiWirelessNetworkPassword
         {
-            get { return string.IsNullOrEmpty(SafeWifiWirelessNetworkPassword) ? string.Empty : Cryptography.xorDecryptFromBase64(SafeWifiWirelessNetworkPassword, cipherPassphrase()); }
-            set { SafeWifiWirelessNetworkPassword = string.IsNullOrEmpty(value) ? string.Empty : Cryptography.xorEncryptToBase64(value, cipherPassphrase()); }
+            get { return string.IsNullOrEmpty(SafeWifiWirelessNetworkPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeWifiWirelessNetworkPassword, cipherPassphrase()); }
+            set { SafeWifiWirelessNetworkPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, cipherPassphrase()); }
         }
 
         [DefaultValue(WifiSecurity.None)]
@@ -1322,7 +1322,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DataEntryOtherValue[] GetDataEntryOtherValues(DataEntryConnectionTypeInfo connectionTypeInfo)
         {
-            var result = GenericXmlConverter.XmlDeserialize(connectionTypeInfo.Data, typeof(DataEntryOtherValue[]), false, null) as DataEntryOtherValue[];
+            var result = Managers.SerializationManager.LoadObjectFromString(connectionTypeInfo.Data, typeof(DataEntryOtherValue[]), false, null) as DataEntryOtherValue[];
             if (result == null)
             {
                 return new DataEntryOtherValue[0];

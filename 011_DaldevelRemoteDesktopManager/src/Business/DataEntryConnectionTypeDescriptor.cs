@@ -6,7 +6,6 @@ using RemoteDesktopManager.AddOn;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Daldevel.RemoteDesktopManager.Crypto;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Models.DataEntry;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using RemoteDesktopManager.AddOn;

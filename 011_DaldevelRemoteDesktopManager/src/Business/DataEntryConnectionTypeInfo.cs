@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Security;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -41,7 +40,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return SafeData.TryDecrypt(EncryptionKey);
+                return Managers.EncryptionManager.DecryptBasic(SafeData, EncryptionKey);
             }
             set
             {
@@ -50,7 +49,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     SafeData = string.Empty;
                     return;
                 }
-                SafeData = value.Encrypt(EncryptionKey);
+                SafeData = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
         public DataEntryConnectionType DataEntryConnectionType { get; set; }

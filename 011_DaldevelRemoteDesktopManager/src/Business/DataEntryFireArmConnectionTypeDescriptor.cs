@@ -1,6 +1,4 @@
-using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;

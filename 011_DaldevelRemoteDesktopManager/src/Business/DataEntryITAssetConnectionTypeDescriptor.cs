@@ -1,5 +1,4 @@
 using Daldevel.Drawing;
-using Daldevel.RemoteDesktopManager.Business.Searchers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Daldevel.RemoteDesktopManager.Business.Searchers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Newtonsoft.Json;

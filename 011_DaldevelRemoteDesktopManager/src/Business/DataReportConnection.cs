@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				{
 					return string.Empty;
 				}
-				return ServiceLocator.TripleDES.DecryptString(this.SafeConnectionString, GetTdesKey());
+				return Managers.EncryptionManager.DecryptBasic(this.SafeConnectionString, GetTdesKey());
             }
             set
             {
@@ -44,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     this.SafeConnectionString = string.Empty;
                     return;
                 }
-                this.SafeConnectionString = ServiceLocator.TripleDES.EncryptString(value, GetTdesKey());
+                this.SafeConnectionString = Managers.EncryptionManager.EncryptBasic(value, GetTdesKey());
             }
         }
 
@@ -122,7 +122,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				{
 					return string.Empty;
 				}
-				return ServiceLocator.TripleDES.DecryptString(this.SafePassword, GetTdesKey());
+				return Managers.EncryptionManager.DecryptBasic(this.SafePassword, GetTdesKey());
             }
             set
             {
@@ -138,7 +138,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 					return;
 				}
 				this.ConnectionString = filteredConnectionString;
-				this.SafePassword = ServiceLocator.TripleDES.EncryptString(value, GetTdesKey());
+				this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetTdesKey());
             }
         }
 

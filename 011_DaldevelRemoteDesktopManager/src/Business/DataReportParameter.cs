@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(this.SafeParamDefault))
                     return string.Empty;
                 else
-                    return Crypto.AES.Decrypt(this.SafeParamDefault, GetPasswordHashKey());
+                    return Managers.EncryptionManager.DecryptBasic(this.SafeParamDefault, GetPasswordHashKey());
             }
             set
             {
@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafeParamDefault = Crypto.AES.Encrypt(value, GetPasswordHashKey());
+                    this.SafeParamDefault = Managers.EncryptionManager.EncryptBasic(value, GetPasswordHashKey());
                 }
             }
         }

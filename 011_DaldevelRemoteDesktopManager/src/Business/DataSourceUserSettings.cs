@@ -137,7 +137,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(this.SafeAuthAnvilPasswordServerPassword))
 				{
-					return StrongBox.Decrypt(this.SafeAuthAnvilPasswordServerPassword, DataSourceUserSettings.GetSalt());
+					return Managers.EncryptionManager.DecryptBasic(this.SafeAuthAnvilPasswordServerPassword, DataSourceUserSettings.GetSalt());
 				}
 				return string.Empty;
 			}
@@ -145,7 +145,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(value))
 				{
-					this.SafeAuthAnvilPasswordServerPassword = StrongBox.Encrypt(value, DataSourceUserSettings.GetSalt());
+					this.SafeAuthAnvilPasswordServerPassword = Managers.EncryptionManager.EncryptBasic(value, DataSourceUserSettings.GetSalt());
 				}
 				else
 				{
@@ -162,7 +162,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(this.SafeAuthAnvilPasswordServerPrivateVaultKey))
 				{
-					return StrongBox.Decrypt(this.SafeAuthAnvilPasswordServerPrivateVaultKey, DataSourceUserSettings.GetSalt());
+					return Managers.EncryptionManager.DecryptBasic(this.SafeAuthAnvilPasswordServerPrivateVaultKey, DataSourceUserSettings.GetSalt());
 				}
 				return string.Empty;
 			}
@@ -170,7 +170,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(value))
 				{
-					this.SafeAuthAnvilPasswordServerPrivateVaultKey = StrongBox.Encrypt(value, DataSourceUserSettings.GetSalt());
+					this.SafeAuthAnvilPasswordServerPrivateVaultKey = Managers.EncryptionManager.EncryptBasic(value, DataSourceUserSettings.GetSalt());
 				}
 				else
 				{
@@ -193,7 +193,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(this.BoxNetSafePassword))
 				{
-					return StrongBox.Decrypt(this.BoxNetSafePassword, DataSourceUserSettings.GetSalt());
+					return Managers.EncryptionManager.DecryptBasic(this.BoxNetSafePassword, DataSourceUserSettings.GetSalt());
 				}
 				return string.Empty;
 			}
@@ -201,7 +201,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(value))
 				{
-					this.BoxNetSafePassword = StrongBox.Encrypt(value, DataSourceUserSettings.GetSalt());
+					this.BoxNetSafePassword = Managers.EncryptionManager.EncryptBasic(value, DataSourceUserSettings.GetSalt());
 				}
 				else
 				{
@@ -230,7 +230,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(this.SafeCyberArkPassword))
 				{
-					return StrongBox.Decrypt(this.SafeCyberArkPassword, DataSourceUserSettings.GetSalt());
+					return Managers.EncryptionManager.DecryptBasic(this.SafeCyberArkPassword, DataSourceUserSettings.GetSalt());
 				}
 				return string.Empty;
 			}
@@ -238,7 +238,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(value))
 				{
-					this.SafeCyberArkPassword = StrongBox.Encrypt(value, DataSourceUserSettings.GetSalt());
+					this.SafeCyberArkPassword = Managers.EncryptionManager.EncryptBasic(value, DataSourceUserSettings.GetSalt());
 				}
 				else
 				{
@@ -257,7 +257,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(this.GoogleCloudSafeRefreshToken))
 				{
-					return StrongBox.Decrypt(this.GoogleCloudSafeRefreshToken, DataSourceUserSettings.GetSalt());
+					return Managers.EncryptionManager.DecryptBasic(this.GoogleCloudSafeRefreshToken, DataSourceUserSettings.GetSalt());
 				}
 				return string.Empty;
 			}
@@ -265,7 +265,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(value))
 				{
-					this.GoogleCloudSafeRefreshToken = StrongBox.Encrypt(value, DataSourceUserSettings.GetSalt());
+					this.GoogleCloudSafeRefreshToken = Managers.EncryptionManager.EncryptBasic(value, DataSourceUserSettings.GetSalt());
 				}
 				else
 				{
@@ -287,7 +287,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(this.GoogleDriveSafeRefreshToken))
 				{
-					return StrongBox.Decrypt(this.GoogleDriveSafeRefreshToken, DataSourceUserSettings.GetSalt());
+					return Managers.EncryptionManager.DecryptBasic(this.GoogleDriveSafeRefreshToken, DataSourceUserSettings.GetSalt());
 				}
 				return string.Empty;
 			}
@@ -295,7 +295,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(value))
 				{
-					this.GoogleDriveSafeRefreshToken = StrongBox.Encrypt(value, DataSourceUserSettings.GetSalt());
+					this.GoogleDriveSafeRefreshToken = Managers.EncryptionManager.EncryptBasic(value, DataSourceUserSettings.GetSalt());
 				}
 				else
 				{
@@ -342,7 +342,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(this.SafePasswordstatePassword))
 				{
-					return StrongBox.Decrypt(this.SafePasswordstatePassword, DataSourceUserSettings.GetSalt());
+					return Managers.EncryptionManager.DecryptBasic(this.SafePasswordstatePassword, DataSourceUserSettings.GetSalt());
 				}
 				return string.Empty;
 			}
@@ -350,7 +350,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(value))
 				{
-					this.SafePasswordstatePassword = StrongBox.Encrypt(value, DataSourceUserSettings.GetSalt());
+					this.SafePasswordstatePassword = Managers.EncryptionManager.EncryptBasic(value, DataSourceUserSettings.GetSalt());
 				}
 				else
 				{
@@ -370,7 +370,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(this.SafePleasantPasswordServerPassword))
 				{
-					return StrongBox.Decrypt(this.SafePleasantPasswordServerPassword, DataSourceUserSettings.GetSalt());
+					return Managers.EncryptionManager.DecryptBasic(this.SafePleasantPasswordServerPassword, DataSourceUserSettings.GetSalt());
 				}
 				return string.Empty;
 			}
@@ -378,7 +378,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(value))
 				{
-					this.SafePleasantPasswordServerPassword = StrongBox.Encrypt(value, DataSourceUserSettings.GetSalt());
+					this.SafePleasantPasswordServerPassword = Managers.EncryptionManager.EncryptBasic(value, DataSourceUserSettings.GetSalt());
 				}
 				else
 				{
@@ -460,7 +460,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(this.SafeTeamPassApiKey))
 				{
-					return StrongBox.Decrypt(this.SafeTeamPassApiKey, DataSourceUserSettings.GetSalt());
+					return Managers.EncryptionManager.DecryptBasic(this.SafeTeamPassApiKey, DataSourceUserSettings.GetSalt());
 				}
 				return string.Empty;
 			}
@@ -468,7 +468,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(value))
 				{
-					this.SafeTeamPassApiKey = StrongBox.Encrypt(value, DataSourceUserSettings.GetSalt());
+					this.SafeTeamPassApiKey = Managers.EncryptionManager.EncryptBasic(value, DataSourceUserSettings.GetSalt());
 				}
 				else
 				{

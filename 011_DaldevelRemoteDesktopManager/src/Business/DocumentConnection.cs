@@ -99,7 +99,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				}
 				else
 				{
-					return CryptoUtils.DecryptString(this.SafePassword, GetPasswordStorageKey());
+					return Managers.EncryptionManager.DecryptBasic(this.SafePassword, GetPasswordStorageKey());
 				}
 			}
 			set
@@ -112,7 +112,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				}
 				else
 				{
-					this.SafePassword = CryptoUtils.EncryptString(value, GetPasswordStorageKey());
+					this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetPasswordStorageKey());
 				}
 			}
 		}

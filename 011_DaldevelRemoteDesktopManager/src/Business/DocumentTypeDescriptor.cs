@@ -1,7 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business.Connectors;
-using Daldevel.RemoteDesktopManager.CredentialsProviders;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Model;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using System;

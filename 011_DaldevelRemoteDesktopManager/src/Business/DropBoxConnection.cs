@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return ServiceLocator.TripleDES.DecryptString(this.SafeUserSecret, GetTdesKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeUserSecret, GetTdesKey());
             }
             set
             {
@@ -118,7 +118,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafeUserSecret = ServiceLocator.TripleDES.EncryptString(value, GetTdesKey());
+                    this.SafeUserSecret = Managers.EncryptionManager.EncryptBasic(value, GetTdesKey());
                 }
             }
         }
@@ -132,7 +132,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return ServiceLocator.TripleDES.DecryptString(this.SafeUserToken, GetTdesKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeUserToken, GetTdesKey());
             }
             set
             {
@@ -142,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafeUserToken = ServiceLocator.TripleDES.EncryptString(value, GetTdesKey());
+                    this.SafeUserToken = Managers.EncryptionManager.EncryptBasic(value, GetTdesKey());
                 }
             }
         }

@@ -1,5 +1,4 @@
 using System;
-using Daldevel.RemoteDesktopManager.Business.Favorite;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -4,7 +4,6 @@ using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Web.Rdmcloud.Business.Models;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

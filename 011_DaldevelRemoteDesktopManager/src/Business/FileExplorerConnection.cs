@@ -39,7 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Password
         {
             // An empty SafePassword reads as empty without calling Decrypt.
-            get { return string.IsNullOrEmpty(SafePassword) ? string.Empty : SafePassword.Decrypt(EncryptionKey); }
+            get { return string.IsNullOrEmpty(SafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePassword, EncryptionKey); }
             set
             {
                 if (string.IsNullOrEmpty(value))
@@ -47,7 +47,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     this.SafePassword = string.Empty;
                     return;
                 }
-                this.SafePassword = value.Encrypt(EncryptionKey);
+                this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
         

@@ -454,7 +454,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public override byte[] ProtectBackup(string data, string masterKey)
         {
-            return !string.IsNullOrEmpty(masterKey) ? Convert.FromBase64String(UnsafeEncryptionManager.EncryptWithSalt(data, masterKey, GuidExtensions.EmptyGuidString)) : System.Text.Encoding.UTF8.GetBytes(data);
+            return !string.IsNullOrEmpty(masterKey) ? Convert.FromBase64String(Managers.EncryptionManager.EncryptWithSalt(data, masterKey, GuidExtensions.EmptyGuidString)) : System.Text.Encoding.UTF8.GetBytes(data);
         }
 
         public override Connection[] Restore(BackupHistory backupHistory, bool promptInvalidMasterKey = true)
@@ -518,7 +518,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 byte[] result;
                 try
                 {
-                    result = string.IsNullOrEmpty(masterKey) ? protectedData : System.Text.Encoding.UTF8.GetBytes(UnsafeEncryptionManager.DecryptWithSalt(Convert.ToBase64String(protectedData), masterKey, GuidExtensions.EmptyGuidString));
+                    result = string.IsNullOrEmpty(masterKey) ? protectedData : System.Text.Encoding.UTF8.GetBytes(Managers.EncryptionManager.DecryptWithSalt(Convert.ToBase64String(protectedData), masterKey, GuidExtensions.EmptyGuidString));
                 }
                 catch
                 {

@@ -240,14 +240,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(this.SafePassword))
                     return string.Empty;
 
-                return CryptoHelper.Decrypt(this.SafePassword, FtpConnection.GetFtpConnectionKey16Chars());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, FtpConnection.GetFtpConnectionKey16Chars());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     this.SafePassword = string.Empty;
                 else
-                    this.SafePassword = CryptoHelper.Encrypt(value, FtpConnection.GetFtpConnectionKey16Chars());
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, FtpConnection.GetFtpConnectionKey16Chars());
             }
         }
 
@@ -343,14 +343,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(this.SafePrivateKeyData))
                     return string.Empty;
 
-                return CryptoHelper.Decrypt(this.SafePrivateKeyData, FtpConnection.GetFtpConnectionKey16Chars());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePrivateKeyData, FtpConnection.GetFtpConnectionKey16Chars());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     this.SafePrivateKeyData = string.Empty;
                 else
-                    this.SafePrivateKeyData = CryptoHelper.Encrypt(value, FtpConnection.GetFtpConnectionKey16Chars());
+                    this.SafePrivateKeyData = Managers.EncryptionManager.EncryptBasic(value, FtpConnection.GetFtpConnectionKey16Chars());
             }
         }
 
@@ -370,14 +370,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 				if (string.IsNullOrEmpty(this.SafePrivateKeyPassPhrase))
 					return string.Empty;
 
-				return CryptoHelper.Decrypt(this.SafePrivateKeyPassPhrase, FtpConnection.GetFtpConnectionKey16Chars());
+				return Managers.EncryptionManager.DecryptBasic(this.SafePrivateKeyPassPhrase, FtpConnection.GetFtpConnectionKey16Chars());
 			}
 			set
 			{
 				if (string.IsNullOrEmpty(value))
 					this.SafePrivateKeyPassPhrase = string.Empty;
 				else
-					this.SafePrivateKeyPassPhrase = CryptoHelper.Encrypt(value, FtpConnection.GetFtpConnectionKey16Chars());
+					this.SafePrivateKeyPassPhrase = Managers.EncryptionManager.EncryptBasic(value, FtpConnection.GetFtpConnectionKey16Chars());
 			}
 		}
 
@@ -400,14 +400,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 				if (string.IsNullOrEmpty(this.SafePrivateKeyOverridePassword))
 					return string.Empty;
 
-				return CryptoHelper.Decrypt(this.SafePrivateKeyOverridePassword, FtpConnection.GetFtpConnectionKey16Chars());
+				return Managers.EncryptionManager.DecryptBasic(this.SafePrivateKeyOverridePassword, FtpConnection.GetFtpConnectionKey16Chars());
 			}
 			set
 			{
 				if (string.IsNullOrEmpty(value))
 					this.SafePrivateKeyOverridePassword = string.Empty;
 				else
-					this.SafePrivateKeyOverridePassword = CryptoHelper.Encrypt(value, FtpConnection.GetFtpConnectionKey16Chars());
+					this.SafePrivateKeyOverridePassword = Managers.EncryptionManager.EncryptBasic(value, FtpConnection.GetFtpConnectionKey16Chars());
 			}
 		}
 
@@ -431,14 +431,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 				if (string.IsNullOrEmpty(this.SafeFtpSshPassword))
 					return string.Empty;
 
-				return CryptoHelper.Decrypt(this.SafeFtpSshPassword, FtpConnection.GetFtpConnectionKey16Chars());
+				return Managers.EncryptionManager.DecryptBasic(this.SafeFtpSshPassword, FtpConnection.GetFtpConnectionKey16Chars());
 			}
 			set
 			{
 				if (string.IsNullOrEmpty(value))
 					this.SafeFtpSshPassword = string.Empty;
 				else
-					this.SafeFtpSshPassword = CryptoHelper.Encrypt(value, FtpConnection.GetFtpConnectionKey16Chars());
+					this.SafeFtpSshPassword = Managers.EncryptionManager.EncryptBasic(value, FtpConnection.GetFtpConnectionKey16Chars());
 			}
 		}
 
@@ -512,14 +512,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(this.SafeProxyPassword))
                     return string.Empty;
 
-                return CryptoHelper.Decrypt(this.SafeProxyPassword, FtpConnection.GetFtpConnectionKey16Chars());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeProxyPassword, FtpConnection.GetFtpConnectionKey16Chars());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     this.SafeProxyPassword = string.Empty;
                 else
-                    this.SafeProxyPassword = CryptoHelper.Encrypt(value, FtpConnection.GetFtpConnectionKey16Chars());
+                    this.SafeProxyPassword = Managers.EncryptionManager.EncryptBasic(value, FtpConnection.GetFtpConnectionKey16Chars());
             }
         }
 

@@ -34,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public string Password {
 			get {
 				if (string.IsNullOrEmpty(this.SafePassword) == true) { return string.Empty; }
-				return Cypher.Decipher(this.SafePassword, Key());
+				return Managers.EncryptionManager.DecryptBasic(this.SafePassword, Key());
 			}
 			set {
 				if (string.IsNullOrEmpty(value) == true) {
@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 					return;
 				}
 
-				this.SafePassword = Cypher.Cypher_(value, Key());
+				this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
 			}
 		}
 

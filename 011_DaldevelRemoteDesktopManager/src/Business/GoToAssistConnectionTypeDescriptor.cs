@@ -1,6 +1,5 @@
 using Daldevel.Platform;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Providers;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -79,11 +79,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafePassword) ? string.Empty : RemoteDesktopManager.Crypt.SecureString.Deobfuscate(this.SafePassword, "UILabel.ElasticPassword");
+                return string.IsNullOrEmpty(SafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(this.SafePassword, "UILabel.ElasticPassword");
             }
             set
             {
-                this.SafePassword = string.IsNullOrEmpty(value) ? string.Empty : RemoteDesktopManager.Crypt.SecureString.Obfuscate(value, "UILabel.ElasticPassword");
+                this.SafePassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, "UILabel.ElasticPassword");
             }
         }
         [DefaultValue(ProxyAuthenticationType.Basic)]
@@ -104,11 +104,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-				return string.IsNullOrEmpty(SafeProxyPassword) ? string.Empty : RemoteDesktopManager.Crypt.SecureString.Deobfuscate(this.SafeProxyPassword, "UILabel.ElasticPassword");
+				return string.IsNullOrEmpty(SafeProxyPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(this.SafeProxyPassword, "UILabel.ElasticPassword");
             }
             set
             {
-                this.SafeProxyPassword = string.IsNullOrEmpty(value) ? string.Empty : RemoteDesktopManager.Crypt.SecureString.Obfuscate(value, "UILabel.ElasticPassword");
+                this.SafeProxyPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, "UILabel.ElasticPassword");
             }
         }
         [DefaultValue(0)]
@@ -124,11 +124,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeRefreshToken) ? string.Empty : RemoteDesktopManager.Crypt.SecureString.Deobfuscate(this.SafeRefreshToken, "UILabel.ElasticPassword");
+                return string.IsNullOrEmpty(SafeRefreshToken) ? string.Empty : Managers.EncryptionManager.DecryptBasic(this.SafeRefreshToken, "UILabel.ElasticPassword");
             }
             set
             {
-                this.SafeRefreshToken = string.IsNullOrEmpty(value) ? string.Empty : RemoteDesktopManager.Crypt.SecureString.Obfuscate(value, "UILabel.ElasticPassword");
+                this.SafeRefreshToken = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, "UILabel.ElasticPassword");
             }
         }
         /// <summary>
@@ -140,11 +140,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeRefreshTokenAndroid) ? string.Empty : RemoteDesktopManager.Crypt.SecureString.Deobfuscate(this.SafeRefreshTokenAndroid, "UILabel.ElasticPassword");
+                return string.IsNullOrEmpty(SafeRefreshTokenAndroid) ? string.Empty : Managers.EncryptionManager.DecryptBasic(this.SafeRefreshTokenAndroid, "UILabel.ElasticPassword");
             }
             set
             {
-                this.SafeRefreshTokenAndroid = string.IsNullOrEmpty(value) ? string.Empty : RemoteDesktopManager.Crypt.SecureString.Obfuscate(value, "UILabel.ElasticPassword");
+                this.SafeRefreshTokenAndroid = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, "UILabel.ElasticPassword");
             }
         }
 

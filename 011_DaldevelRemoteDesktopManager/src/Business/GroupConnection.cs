@@ -142,14 +142,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 				if (string.IsNullOrEmpty(this.SafePassword))
 					return string.Empty;
 
-				return CryptoHelper.Decrypt(this.SafePassword, GroupConnection.GetGroupConnectionKey16Chars());
+				return Managers.EncryptionManager.DecryptBasic(this.SafePassword, GroupConnection.GetGroupConnectionKey16Chars());
 			}
 			set
 			{
 				if (string.IsNullOrEmpty(value))
 					this.SafePassword = string.Empty;
 				else
-					this.SafePassword = CryptoHelper.Encrypt(value, GroupConnection.GetGroupConnectionKey16Chars());
+					this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GroupConnection.GetGroupConnectionKey16Chars());
 			}
 		}
 
@@ -177,14 +177,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(this.SafeConnectionString))
                     return string.Empty;
 
-                return CryptoHelper.Decrypt(this.SafeConnectionString, GroupConnection.GetGroupConnectionKey16Chars());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeConnectionString, GroupConnection.GetGroupConnectionKey16Chars());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     this.SafeConnectionString = string.Empty;
                 else
-                    this.SafeConnectionString = CryptoHelper.Encrypt(value, GroupConnection.GetGroupConnectionKey16Chars());
+                    this.SafeConnectionString = Managers.EncryptionManager.EncryptBasic(value, GroupConnection.GetGroupConnectionKey16Chars());
 			}
 		}
 

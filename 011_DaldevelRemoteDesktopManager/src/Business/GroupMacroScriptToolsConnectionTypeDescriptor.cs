@@ -1,9 +1,7 @@
 using System.Data.Common;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Business.Utils;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -50,14 +50,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 // An empty stored value reads back as empty without calling Decrypt.
                 if (string.IsNullOrEmpty(SafePassword)){ return string.Empty; };
-                return Security.SecurityBase64.Decrypt(SafePassword, salt());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, salt());
             }
             set
             {
                 // Null or empty input clears the stored value instead of encrypting it, so it
                 // keeps matching its "" default.
                 if (string.IsNullOrEmpty(value)) { SafePassword = string.Empty; return; }
-                SafePassword = Security.SecurityBase64.Encrypt(value, salt());
+                SafePassword = Managers.EncryptionManager.EncryptBasic(value, salt());
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Daldevel.Utils;
 using System.ComponentModel;
-using Security;
 using System.Xml.Serialization;
 
 namespace Daldevel.RemoteDesktopManager.Business
@@ -117,8 +116,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string Password
         {
-            get { return SecurityBase64.Decrypt(EncryptedPassword, salt()); }
-            set { EncryptedPassword = SecurityBase64.Encrypt(value, salt()); }
+            get { return Managers.EncryptionManager.DecryptBasic(EncryptedPassword, salt()); }
+            set { EncryptedPassword = Managers.EncryptionManager.EncryptBasic(value, salt()); }
         }
 
         [DefaultValue(42966)]

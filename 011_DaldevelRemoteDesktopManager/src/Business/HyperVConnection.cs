@@ -1,7 +1,6 @@
 using System;
 using Daldevel.Utils;
 using System.ComponentModel;
-using Security;
 using System.Xml.Serialization;
 
 namespace Daldevel.RemoteDesktopManager.Business
@@ -57,12 +56,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             get
             {
                 if (string.IsNullOrEmpty(SafePassword)) { return string.Empty; };
-                return SecurityBase64.Decrypt(SafePassword, salt());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, salt());
             }
             set
             {
                 if (string.IsNullOrEmpty(value)) { SafePassword = string.Empty; return; }
-                SafePassword = SecurityBase64.Encrypt(value, salt());
+                SafePassword = Managers.EncryptionManager.EncryptBasic(value, salt());
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using Daldevel.ResourcesData;
-using Daldevel.RemoteDesktopManager.Tools.Helper.Attributes;
 using Daldevel.RemoteDesktopManager.Business;
 using ProductLicense;
 

@@ -292,7 +292,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				}
 				else
 				{
-					return CryptoUtils.DecryptString(this.SafePassword, GetPasswordStorageKey());
+					return Managers.EncryptionManager.DecryptBasic(this.SafePassword, GetPasswordStorageKey());
 				}
 			}
 			set
@@ -305,7 +305,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				}
 				else
 				{
-					this.SafePassword = CryptoUtils.EncryptString(value, GetPasswordStorageKey());
+					this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetPasswordStorageKey());
 				}
 			}
 		}
@@ -337,7 +337,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				}
 				else
 				{
-					return CryptoUtils.DecryptString(this.SafePrivateKeyPassPhrase, GetPasswordStorageKey());
+					return Managers.EncryptionManager.DecryptBasic(this.SafePrivateKeyPassPhrase, GetPasswordStorageKey());
 				}
 			}
 			set
@@ -348,7 +348,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				}
 				else
 				{
-					this.SafePrivateKeyPassPhrase = CryptoUtils.EncryptString(value, GetPasswordStorageKey());
+					this.SafePrivateKeyPassPhrase = Managers.EncryptionManager.EncryptBasic(value, GetPasswordStorageKey());
 				}
 			}
 		}

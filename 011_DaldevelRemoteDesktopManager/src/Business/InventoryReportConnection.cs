@@ -52,11 +52,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafePassword) ? string.Empty : SafePassword.Unobfuscate(Key);
+                return string.IsNullOrEmpty(SafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePassword, Key);
             }
             set
             {
-                SafePassword = value == string.Empty ? string.Empty : value.Obfuscate(Key);
+                SafePassword = value == string.Empty ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Key);
             }
         }
 

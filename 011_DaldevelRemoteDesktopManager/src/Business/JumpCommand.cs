@@ -4,7 +4,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 	using System.ComponentModel;
 	using System.Xml.Serialization;
 
-	using Daldevel.RemoteDesktopManager.Data;
 	using Daldevel.Utils;
 
 	[Serializable()]

@@ -42,14 +42,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // An empty or null SafePassword returns an empty string without calling
                 // DecryptString.
                 if (string.IsNullOrEmpty(this.SafePassword)) return string.Empty;
-                return EncryptionUtil.DecryptString(this.SafePassword, GetCryptKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, GetCryptKey());
             }
             set
             { 
                 // A null or empty value clears SafePassword instead of encrypting an empty string,
                 // which keeps the default element out of the XML.
                 if (string.IsNullOrEmpty(value)) this.SafePassword = string.Empty;
-                else this.SafePassword = EncryptionUtil.EncryptString(value, GetCryptKey());
+                else this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetCryptKey());
             } 
         }
 

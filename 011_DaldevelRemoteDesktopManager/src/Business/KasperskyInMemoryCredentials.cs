@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Daldevel.RemoteDesktopManager.Business.Credentials.InMemory;
-using Daldevel.RemoteDesktopManager.Business.Credentials.Prompt;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Types;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Importers;
-using Daldevel.RemoteDesktopManager.Common;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.Import;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 

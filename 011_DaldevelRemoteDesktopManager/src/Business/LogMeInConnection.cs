@@ -49,11 +49,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafePasswordDashboard) ? string.Empty : SafePasswordDashboard.Unobfuscate(Key);
+                return string.IsNullOrEmpty(SafePasswordDashboard) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePasswordDashboard, Key);
             }
             set
             {
-                SafePasswordDashboard = string.IsNullOrEmpty(value) ? string.Empty : value.Obfuscate(Key);
+                SafePasswordDashboard = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Key);
             }
         }
 
@@ -79,11 +79,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeRssUrl) ? string.Empty : SafeRssUrl.Unobfuscate(Key);
+                return string.IsNullOrEmpty(SafeRssUrl) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeRssUrl, Key);
             }
             set
             {
-                SafeRssUrl = string.IsNullOrEmpty(value) ? string.Empty : value.Obfuscate(Key);
+                SafeRssUrl = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Key);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.SharedControls.ViewersAndGrids;
 
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -4,7 +4,6 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using System;
 using System.IO;
-using Daldevel.RemoteDesktopManager.AddOn.Tools;
 using RemoteDesktopManager.AddOn;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,8 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business.Repository;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Tools.Connect;
-using Daldevel.RemoteDesktopManager.Tools.Keychain;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

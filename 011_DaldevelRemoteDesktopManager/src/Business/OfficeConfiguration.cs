@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Attributes;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

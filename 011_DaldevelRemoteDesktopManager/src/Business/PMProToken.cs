@@ -39,7 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return this.SafeToken.Decrypt(Key());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeToken, Key());
             }
 
             set
@@ -50,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafeToken = value.Encrypt(Key());
+                    this.SafeToken = Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }

@@ -3,7 +3,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using System.Collections.Generic;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Engine.Pam.Core;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Server.Models.Shared.Pam;
 using Daldevel.Utils;

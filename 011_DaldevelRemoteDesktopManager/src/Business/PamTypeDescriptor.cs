@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Engine.Pam.Core;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Crypt;
 using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
@@ -34,11 +33,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeValue) ? string.Empty : Crypt.SecureString.Deobfuscate(this.SafeValue, _C_Nonce);
+                return string.IsNullOrEmpty(SafeValue) ? string.Empty : Managers.EncryptionManager.DecryptBasic(this.SafeValue, _C_Nonce);
             }
             set
             {
-                this.SafeValue = string.IsNullOrEmpty(value) ? string.Empty : Crypt.SecureString.Obfuscate(value, _C_Nonce);
+                this.SafeValue = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, _C_Nonce);
             }
         }
     }

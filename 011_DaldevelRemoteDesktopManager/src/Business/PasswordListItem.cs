@@ -60,7 +60,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return SafePassword.Decrypt(Key());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, Key());
             }
 
             set
@@ -71,7 +71,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePassword = value.Encrypt(Key());
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Zxcvbn;
 using Daldevel.RemoteDesktopManager.Managers;
 using System;
 using System.Collections.Generic;

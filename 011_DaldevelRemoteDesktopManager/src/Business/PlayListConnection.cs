@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
 
-using Daldevel.RemoteDesktopManager.Business.ManagersWrapper;
-using Daldevel.RemoteDesktopManager.Business.ThreadWrapper;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Security;
 using System;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -30,14 +30,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return CompressionUtils.DecompressAsString(EmbeddedScriptCompressed, CompressionUtilsMode.Compress);
+                return CompressionUtils.DecompressAsString(EmbeddedScriptCompressed, CompressionUtilsMode.DotNetGZipStream);
             }
             set
             {
                 bool bCompressed;
                 // The flag telling whether compression happened is not kept, because the getter
                 // decompresses with the same mode either way.
-                EmbeddedScriptCompressed = CompressionUtils.CompressString(value, 0, CompressionUtilsMode.Compress, out bCompressed);
+                EmbeddedScriptCompressed = CompressionUtils.CompressString(value, 0, CompressionUtilsMode.DotNetGZipStream, out bCompressed);
             }
         }
 
@@ -120,11 +120,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafePassword) ? string.Empty : SafePassword.Unobfuscate(Key);
+                return string.IsNullOrEmpty(SafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePassword, Key);
             }
             set
             {
-                SafePassword = string.IsNullOrEmpty(value) ? string.Empty : value.Obfuscate(Key);
+                SafePassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Key);
             }
         }
 

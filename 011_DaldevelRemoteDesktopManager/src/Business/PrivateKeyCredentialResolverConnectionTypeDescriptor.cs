@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Tools;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

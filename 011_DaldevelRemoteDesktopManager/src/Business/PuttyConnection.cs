@@ -230,7 +230,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return EncryptionUtils.DecryptString(SafePassword, MasterPasswordValue());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, MasterPasswordValue());
             }
             set
             {
@@ -240,7 +240,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePassword = EncryptionUtils.EncryptString(value, MasterPasswordValue());
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, MasterPasswordValue());
                 }
             }
         }
@@ -303,7 +303,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return EncryptionUtils.DecryptString(SafePrivateKeyData, MasterPasswordValue());
+                return Managers.EncryptionManager.DecryptBasic(SafePrivateKeyData, MasterPasswordValue());
             }
             set
             {
@@ -313,7 +313,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePrivateKeyData = EncryptionUtils.EncryptString(value, MasterPasswordValue());
+                    SafePrivateKeyData = Managers.EncryptionManager.EncryptBasic(value, MasterPasswordValue());
                 }
             }
         }
@@ -329,7 +329,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return EncryptionUtils.DecryptString(SafePrivateKeyPassPhrase, MasterPasswordValue());
+                return Managers.EncryptionManager.DecryptBasic(SafePrivateKeyPassPhrase, MasterPasswordValue());
             }
             set
             {
@@ -339,7 +339,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePrivateKeyPassPhrase = EncryptionUtils.EncryptString(value, MasterPasswordValue());
+                    SafePrivateKeyPassPhrase = Managers.EncryptionManager.EncryptBasic(value, MasterPasswordValue());
                 }
             }
         }
@@ -371,7 +371,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return EncryptionUtils.DecryptString(SafeProxyPassword, MasterPasswordValue());
+                return Managers.EncryptionManager.DecryptBasic(SafeProxyPassword, MasterPasswordValue());
             }
             set
             {
@@ -381,7 +381,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeProxyPassword = EncryptionUtils.EncryptString(value, MasterPasswordValue());
+                    SafeProxyPassword = Managers.EncryptionManager.EncryptBasic(value, MasterPasswordValue());
                 }
             }
         }
@@ -485,7 +485,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return EncryptionUtils.DecryptString(SafeSessionPassword, MasterPasswordValue());
+                return Managers.EncryptionManager.DecryptBasic(SafeSessionPassword, MasterPasswordValue());
             }
             set
             {
@@ -495,7 +495,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeSessionPassword = EncryptionUtils.EncryptString(value, MasterPasswordValue());
+                    SafeSessionPassword = Managers.EncryptionManager.EncryptBasic(value, MasterPasswordValue());
                 }
             }
         }
@@ -552,7 +552,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return EncryptionUtils.DecryptString(SafeSSHGatewayPassword, MasterPasswordValue());
+                return Managers.EncryptionManager.DecryptBasic(SafeSSHGatewayPassword, MasterPasswordValue());
             }
             set
             {
@@ -562,7 +562,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeSSHGatewayPassword = EncryptionUtils.EncryptString(value, MasterPasswordValue());
+                    SafeSSHGatewayPassword = Managers.EncryptionManager.EncryptBasic(value, MasterPasswordValue());
                 }
             }
         }
@@ -582,7 +582,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return EncryptionUtils.DecryptString(SafeSSHGatewayPrivateKeyData, MasterPasswordValue());
+                return Managers.EncryptionManager.DecryptBasic(SafeSSHGatewayPrivateKeyData, MasterPasswordValue());
             }
             set
             {
@@ -592,7 +592,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeSSHGatewayPrivateKeyData = EncryptionUtils.EncryptString(value, MasterPasswordValue());
+                    SafeSSHGatewayPrivateKeyData = Managers.EncryptionManager.EncryptBasic(value, MasterPasswordValue());
                 }
             }
         }
@@ -608,7 +608,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return EncryptionUtils.DecryptString(SafeSSHGatewayPrivateKeyPassPhrase, MasterPasswordValue());
+                return Managers.EncryptionManager.DecryptBasic(SafeSSHGatewayPrivateKeyPassPhrase, MasterPasswordValue());
             }
             set
             {
@@ -618,7 +618,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafeSSHGatewayPrivateKeyPassPhrase = EncryptionUtils.EncryptString(value, MasterPasswordValue());
+                    SafeSSHGatewayPrivateKeyPassPhrase = Managers.EncryptionManager.EncryptBasic(value, MasterPasswordValue());
                 }
             }
         }

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Security;
 using System;
 using System.Xml.Serialization;
 

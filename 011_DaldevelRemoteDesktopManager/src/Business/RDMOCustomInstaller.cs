@@ -1,15 +1,12 @@
-using Daldevel.RemoteDesktopManager.DataSources;
 
 
 using System.Runtime.Serialization.Json;
 
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.DAL;
 namespace Daldevel.RemoteDesktopManager.Business {
     using System;
     using Newtonsoft.Json;
     using System.ComponentModel;
-    using Daldevel.RemoteDesktopManager.Security;
 
     /// <summary>
     /// A custom installer request and the state of its build.

@@ -1,7 +1,6 @@
 using System;
 
 using System.ComponentModel;
-using Daldevel.RemoteDesktopManager.Security;
 using System.Runtime.Serialization.Json;
 using System.Xml.Serialization;
 

@@ -1,5 +1,4 @@
 using System;
-using Daldevel.RemoteDesktopManager.Security;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>

@@ -1,5 +1,3 @@
-using Daldevel.RemoteDesktopManager.DAL;
-using Daldevel.RemoteDesktopManager.Security;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 

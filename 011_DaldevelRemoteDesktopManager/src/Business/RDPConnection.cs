@@ -236,14 +236,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(GatewaySafePassword))
                     return string.Empty;
 
-                return Simple3Des.DecryptDataFromBase64String(GatewaySafePassword, GetEncryptionKey());
+                return Managers.EncryptionManager.DecryptBasic(GatewaySafePassword, GetEncryptionKey());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     GatewaySafePassword = string.Empty;
                 else
-                    GatewaySafePassword = Simple3Des.EncryptDataToBase64String(value, GetEncryptionKey());
+                    GatewaySafePassword = Managers.EncryptionManager.EncryptBasic(value, GetEncryptionKey());
             }
         }
 
@@ -331,14 +331,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(SafePassword))
                     return string.Empty;
 
-                return Simple3Des.DecryptDataFromBase64String(SafePassword, GetEncryptionKey());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, GetEncryptionKey());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     SafePassword = string.Empty;
                 else
-                    SafePassword = Simple3Des.EncryptDataToBase64String(value, GetEncryptionKey());
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetEncryptionKey());
             }
         }
 

@@ -25,14 +25,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(SafePassword))
                     return string.Empty;
 
-                return Simple3Des.DecryptDataFromBase64String(SafePassword, GetEncryptionKey());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, GetEncryptionKey());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     SafePassword = string.Empty;
                 else
-                    SafePassword = Simple3Des.EncryptDataToBase64String(value, GetEncryptionKey());
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetEncryptionKey());
             }
         }
 

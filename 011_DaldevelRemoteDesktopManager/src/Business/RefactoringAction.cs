@@ -5,7 +5,6 @@ using RemoteDesktopManager.AddOn;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
-using Daldevel.RemoteDesktopManager.Database;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

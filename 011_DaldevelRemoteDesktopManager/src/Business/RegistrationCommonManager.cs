@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Licenses;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using Daldevel.Utils;

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -23,11 +24,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             ScriptParameter5 = string.Empty;
             // Labels come from CustomReportTool at construction time, and DefaultValue decides
             // whether they are written to the XML.
-            Parameter1Label = CustomReportTool.lblParameter1;
-            Parameter2Label = CustomReportTool.lblParameter2;
-            Parameter3Label = CustomReportTool.lblParameter3;
-            Parameter4Label = CustomReportTool.lblParameter4;
-            Parameter5Label = CustomReportTool.lblParameter5;
+            Parameter1Label = UIResources.lblParameter1;
+            Parameter2Label = UIResources.lblParameter2;
+            Parameter3Label = UIResources.lblParameter3;
+            Parameter4Label = UIResources.lblParameter4;
+            Parameter5Label = UIResources.lblParameter5;
             Timeout = 0;
             // Starts as an empty array, so the headers are omitted from the XML until something is
             // added.

@@ -2,7 +2,6 @@ using Daldevel.Cryptography;
 using System;
 using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Utils;
 using Newtonsoft.Json;
 
 namespace Daldevel.RemoteDesktopManager.Business

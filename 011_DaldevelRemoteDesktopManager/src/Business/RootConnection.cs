@@ -165,7 +165,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(this.SafePassword))
 				{
-					return StrongBox.Decrypt(this.SafePassword, RootConnection.GetSalt());
+					return Managers.EncryptionManager.DecryptBasic(this.SafePassword, RootConnection.GetSalt());
 				}
 				return string.Empty;
 			}
@@ -173,7 +173,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				if (!string.IsNullOrEmpty(value))
 				{
-					this.SafePassword = StrongBox.Encrypt(value, RootConnection.GetSalt());
+					this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, RootConnection.GetSalt());
 				}
 				else
 				{

@@ -62,7 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return this.SafePassword.Decrypt(Key());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, Key());
             }
 
             set
@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafePassword = value.Encrypt(Key());
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }

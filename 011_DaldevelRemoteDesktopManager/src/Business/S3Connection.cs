@@ -70,7 +70,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (string.IsNullOrEmpty(this.SafeSecretAccessKeyID)) return string.Empty;
 
-                return EncryptionUtils.GetDecryptedString(this.SafeSecretAccessKeyID, PasswordEncryptionKey);
+                return Managers.EncryptionManager.DecryptBasic(this.SafeSecretAccessKeyID, PasswordEncryptionKey);
             }
             set
             {
@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafeSecretAccessKeyID = EncryptionUtils.GetEncryptedString(value, PasswordEncryptionKey);
+                    this.SafeSecretAccessKeyID = Managers.EncryptionManager.EncryptBasic(value, PasswordEncryptionKey);
                 }
             }
         }

@@ -46,12 +46,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return this.SafeAuthenticationPassphrase.Decrypt(Key());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeAuthenticationPassphrase, Key());
             }
 
             set
             {
-                this.SafeAuthenticationPassphrase = value.Encrypt(Key());
+                this.SafeAuthenticationPassphrase = Managers.EncryptionManager.EncryptBasic(value, Key());
             }
         }
 
@@ -82,14 +82,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return "public";
                 }
-                return this.SafeCommunity.Decrypt(Key());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeCommunity, Key());
             }
 
             // An empty value is encrypted as-is, so SafeCommunity becomes non-empty and the getter
             // then returns the decrypted empty string instead of "public".
             set
             {
-                this.SafeCommunity = value.Encrypt(Key());
+                this.SafeCommunity = Managers.EncryptionManager.EncryptBasic(value, Key());
             }
         }
 
@@ -144,12 +144,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return this.SafePrivacyPassphrase.Decrypt(Key());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePrivacyPassphrase, Key());
             }
 
             set
             {
-                this.SafePrivacyPassphrase = value.Encrypt(Key());
+                this.SafePrivacyPassphrase = Managers.EncryptionManager.EncryptBasic(value, Key());
             }
         }
 

@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string Password
         {
-            get { return string.IsNullOrEmpty(SafePassword) ? string.Empty : SafePassword.Decrypt(EncryptionKey); }
+            get { return string.IsNullOrEmpty(SafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePassword, EncryptionKey); }
             set
             {
                 if (string.IsNullOrEmpty(value))
@@ -110,7 +110,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     this.SafePassword = string.Empty;
                     return;
                 }
-                this.SafePassword = value.Encrypt(EncryptionKey);
+                this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
 
@@ -123,7 +123,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string PrivateKeyData
         {
-            get { return string.IsNullOrEmpty(SafePrivateKeyData) ? string.Empty : SafePrivateKeyData.Decrypt(EncryptionKey); }
+            get { return string.IsNullOrEmpty(SafePrivateKeyData) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePrivateKeyData, EncryptionKey); }
             set
             {
                 if (string.IsNullOrEmpty(value))
@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     this.SafePrivateKeyData = string.Empty;
                     return;
                 }
-                this.SafePrivateKeyData = value.Encrypt(EncryptionKey);
+                this.SafePrivateKeyData = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
 
@@ -146,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafePrivateKeyOverridePassword) ? string.Empty : SafePrivateKeyOverridePassword.Decrypt(EncryptionKey);
+                return string.IsNullOrEmpty(SafePrivateKeyOverridePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePrivateKeyOverridePassword, EncryptionKey);
             }
             set
             {
@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     this.SafePrivateKeyOverridePassword = string.Empty;
                     return;
                 }
-                this.SafePrivateKeyOverridePassword = value.Encrypt(EncryptionKey);
+                this.SafePrivateKeyOverridePassword = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
 
@@ -168,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string PrivateKeyPassPhrase
         {
-            get { return string.IsNullOrEmpty(SafePrivateKeyPassPhrase) ? string.Empty : SafePrivateKeyPassPhrase.Decrypt(EncryptionKey); }
+            get { return string.IsNullOrEmpty(SafePrivateKeyPassPhrase) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePrivateKeyPassPhrase, EncryptionKey); }
             set
             {
                 if (string.IsNullOrEmpty(value))
@@ -176,7 +176,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     this.SafePrivateKeyPassPhrase = string.Empty;
                     return;
                 }
-                this.SafePrivateKeyPassPhrase = value.Encrypt(EncryptionKey);
+                this.SafePrivateKeyPassPhrase = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
 
@@ -204,7 +204,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string ProxyPassword
         {
-            get { return string.IsNullOrEmpty(SafeProxyPassword) ? string.Empty : SafeProxyPassword.Decrypt(EncryptionKey); }
+            get { return string.IsNullOrEmpty(SafeProxyPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeProxyPassword, EncryptionKey); }
             set
             {
                 if (string.IsNullOrEmpty(value))
@@ -212,7 +212,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     this.SafeProxyPassword = string.Empty;
                     return;
                 }
-                this.SafeProxyPassword = value.Encrypt(EncryptionKey);
+                this.SafeProxyPassword = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
 

@@ -72,11 +72,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return EncryptionUtils.GetDecryptedString(this.SafePassword, PasswordEncryptionKey);
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, PasswordEncryptionKey);
             }
             set
             {
-                this.SafePassword = EncryptionUtils.GetEncryptedString(value, PasswordEncryptionKey);
+                this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, PasswordEncryptionKey);
             }
         }
 

@@ -2,7 +2,6 @@ using System.Web;
 using Daldevel.Platform;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Providers;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

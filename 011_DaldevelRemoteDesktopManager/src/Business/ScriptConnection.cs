@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                 return CompressionUtils.DecompressAsString(this.EmbeddedScriptCompressed, CompressionUtilsMode.Zip);
+                 return CompressionUtils.DecompressAsString(this.EmbeddedScriptCompressed, CompressionUtilsMode.DotNetGZipStream);
             }
 
             set
@@ -51,7 +51,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // The success flag from CompressString is not checked, so a failed compression is
                 // not reported by this setter.
                 bool result;
-                this.EmbeddedScriptCompressed = CompressionUtils.CompressString(value, default(CompressionUtilsLevel), CompressionUtilsMode.Zip, out result);
+                this.EmbeddedScriptCompressed = CompressionUtils.CompressString(value, 0, CompressionUtilsMode.DotNetGZipStream, out result);
             }
         }
 
@@ -95,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (string.IsNullOrEmpty(this.SafePassword)) return string.Empty;
 
-                return EncryptionUtils.GetDecryptedString(this.SafePassword, PasswordEncryptionKey);
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, PasswordEncryptionKey);
             }
             set
             {
@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafePassword = EncryptionUtils.GetEncryptedString(value, PasswordEncryptionKey);
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, PasswordEncryptionKey);
                 }
             }
         }

@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.ShellIntegration;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Managers.Report;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

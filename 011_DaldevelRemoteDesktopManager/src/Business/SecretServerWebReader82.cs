@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer;
-using Daldevel.RemoteDesktopManager.SSWebService82.SSWebService82;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

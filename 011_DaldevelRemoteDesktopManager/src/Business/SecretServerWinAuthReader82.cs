@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Web.Services.Protocols;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
-using Daldevel.RemoteDesktopManager.SSWinAuthWebService82.SSWindAuthWebService82;
 using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Managers.Report;
 using Daldevel.RemoteDesktopManager.Managers;
 using System;
 using System.Linq;

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Crypt;
 using System;
 using System.ComponentModel;
 using System.Data.SQLite;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data.SQLite;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Crypt;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

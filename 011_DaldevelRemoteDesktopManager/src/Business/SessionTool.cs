@@ -1,7 +1,6 @@
 using System;
 using Daldevel.RemoteDesktopManager.Managers;
 
-using Daldevel.RemoteDesktopManager.Business.SchemaAdapter;
 
 using Convert = System.Convert;
 using Daldevel.RemoteDesktopManager;

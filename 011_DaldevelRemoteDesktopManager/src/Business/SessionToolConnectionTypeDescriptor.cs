@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Plugins;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Security;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

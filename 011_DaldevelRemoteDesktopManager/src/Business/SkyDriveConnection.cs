@@ -1,6 +1,4 @@
 using System;
-using Daldevel.RemoteDesktopManager.Business.ThreadWrapper;
-using Daldevel.RemoteDesktopManager.Business.ManagersWrapper;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Xml.Serialization;
 using System.ComponentModel;
@@ -113,7 +111,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(this.SafePassword))
                     return string.Empty;
                 
-                return EntryConnection.PasswordManager.Decrypt(this.SafePassword, _PasswordKEY);
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, _PasswordKEY);
             }
             set
             {
@@ -121,7 +119,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(value))
                     this.SafePassword = string.Empty;
                 else
-                    this.SafePassword = EntryConnection.PasswordManager.Encrypt(value, _PasswordKEY);
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, _PasswordKEY);
             }
         }
 

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using Daldevel;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Security;
 using Newtonsoft.Json;
 using static Daldevel.RemoteDesktopManager.Kernel;
 

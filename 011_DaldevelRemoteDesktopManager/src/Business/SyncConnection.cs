@@ -349,7 +349,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return this.SafePassword.Decrypt(Key());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, Key());
             }
 
             set
@@ -360,7 +360,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafePassword = value.Encrypt(Key());
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }

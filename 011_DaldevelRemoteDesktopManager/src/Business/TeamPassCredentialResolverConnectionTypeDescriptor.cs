@@ -1,6 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.ManageCredentials;
-using Daldevel.RemoteDesktopManager.Business.Providers;
-using Daldevel.RemoteDesktopManager.Logging;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

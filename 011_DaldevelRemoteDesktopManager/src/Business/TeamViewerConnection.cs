@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (string.IsNullOrEmpty(this.SafePassword)) return string.Empty;
 
-                return EncryptionUtils.GetDecryptedString(this.SafePassword, PasswordEncryptionKey);
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, PasswordEncryptionKey);
             }
             set
             {
@@ -51,7 +51,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafePassword = EncryptionUtils.GetEncryptedString(value, PasswordEncryptionKey);
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, PasswordEncryptionKey);
                 }
             }
         }

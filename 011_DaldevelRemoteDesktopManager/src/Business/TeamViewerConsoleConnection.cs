@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             get
             {
                 if (string.IsNullOrEmpty(SafeTeamViewerPassword)) return string.Empty;
-                return Utility.PasswordManager.Instance.Decrypt(SafeTeamViewerPassword, DeviceOnlyPassword());
+                return Managers.EncryptionManager.DecryptBasic(SafeTeamViewerPassword, DeviceOnlyPassword());
             }
             set
             {
@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return;
                 }
 
-                SafeTeamViewerPassword = Utility.PasswordManager.Instance.Encrypt(value, DeviceOnlyPassword());
+                SafeTeamViewerPassword = Managers.EncryptionManager.EncryptBasic(value, DeviceOnlyPassword());
             }
         }
 

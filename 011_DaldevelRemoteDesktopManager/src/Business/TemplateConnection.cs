@@ -2,10 +2,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
   using System;
   using System.ComponentModel;
-  using Daldevel.Ica.Utils;
 
-  using Daldevel.Svn;
-  using Daldevel.RemoteDesktopManager.Utils;
 
   [Serializable()]
   public class TemplateConnection : BaseConnection

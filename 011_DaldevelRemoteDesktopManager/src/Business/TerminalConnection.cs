@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Business.ConnectionTypes;
-using Daldevel.RemoteDesktopManager.Business.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
@@ -47,36 +44,36 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             Font = String.Empty;
             FontSize = 10;
-            FontMac = Const.Terminal.DefaultFont;
+            FontMac = Consts.Terminal.DefaultFont;
             FontSizeMac = 11;
 
-            ColorDefaultForeground = Const.SSH.DefaultForegroundColor;
-            ColorDefaultBoldForeground = Const.SSH.DefaultBoldForegroundColor;
-            ColorDefaultBackground = Const.SSH.DefaultBackgroundColor;
-            ColorDefaultBoldBackground = Const.SSH.DefaultBoldBackgroundColor;
+            ColorDefaultForeground = Consts.SSH.DefaultForegroundColor;
+            ColorDefaultBoldForeground = Consts.SSH.DefaultBoldForegroundColor;
+            ColorDefaultBackground = Consts.SSH.DefaultBackgroundColor;
+            ColorDefaultBoldBackground = Consts.SSH.DefaultBoldBackgroundColor;
             // The cursor text takes the background colour so that text under the cursor shows in
             // reverse against the cursor colour.
-            ColorCursorText = Const.SSH.DefaultBackgroundColor;
-            ColorCursorColor = Const.SSH.DefaultCursorColor;
+            ColorCursorText = Consts.SSH.DefaultBackgroundColor;
+            ColorCursorColor = Consts.SSH.DefaultCursorColor;
 
             // ANSI black and white reuse the default background and foreground constants, so the
             // palette and the default colours agree on a fresh session.
-            ColorANSIBlack = Const.SSH.DefaultBackgroundColor;
-            ColorANSIBlackBold = Const.SSH.DefaultBoldBackgroundColor;
-            ColorANSIRed = Const.SSH.DefaultANSIRedColor;
-            ColorANSIRedBold = Const.SSH.DefaultANSIBoldRedColor;
-            ColorANSIGreen = Const.SSH.DefaultANSIGreenColor;
-            ColorANSIGreenBold = Const.SSH.DefaultANSIBoldGreenColor;
-            ColorANSIYellow = Const.SSH.DefaultANSIYellowColor;
-            ColorANSIYellowBold = Const.SSH.DefaultANSIBoldYellowColor;
-            ColorANSIBlue = Const.SSH.DefaultANSIBlueColor;
-            ColorANSIBlueBold = Const.SSH.DefaultANSIBoldBlueColor;
-            ColorANSIMagenta = Const.SSH.DefaultANSIMagentaColor;
-            ColorANSIMagentaBold = Const.SSH.DefaultANSIBoldMagentaColor;
-            ColorANSICyan = Const.SSH.DefaultANSICyanColor;
-            ColorANSICyanBold = Const.SSH.DefaultANSIBoldCyanColor;
-            ColorANSIWhite = Const.SSH.DefaultForegroundColor;
-            ColorANSIWhiteBold = Const.SSH.DefaultBoldForegroundColor;
+            ColorANSIBlack = Consts.SSH.DefaultBackgroundColor;
+            ColorANSIBlackBold = Consts.SSH.DefaultBoldBackgroundColor;
+            ColorANSIRed = Consts.SSH.DefaultANSIRedColor;
+            ColorANSIRedBold = Consts.SSH.DefaultANSIBoldRedColor;
+            ColorANSIGreen = Consts.SSH.DefaultANSIGreenColor;
+            ColorANSIGreenBold = Consts.SSH.DefaultANSIBoldGreenColor;
+            ColorANSIYellow = Consts.SSH.DefaultANSIYellowColor;
+            ColorANSIYellowBold = Consts.SSH.DefaultANSIBoldYellowColor;
+            ColorANSIBlue = Consts.SSH.DefaultANSIBlueColor;
+            ColorANSIBlueBold = Consts.SSH.DefaultANSIBoldBlueColor;
+            ColorANSIMagenta = Consts.SSH.DefaultANSIMagentaColor;
+            ColorANSIMagentaBold = Consts.SSH.DefaultANSIBoldMagentaColor;
+            ColorANSICyan = Consts.SSH.DefaultANSICyanColor;
+            ColorANSICyanBold = Consts.SSH.DefaultANSIBoldCyanColor;
+            ColorANSIWhite = Consts.SSH.DefaultForegroundColor;
+            ColorANSIWhiteBold = Consts.SSH.DefaultBoldForegroundColor;
 
             PrivateKeyType = PrivateKeyType.NoKey;
             PrivateKeyFileName = String.Empty;
@@ -470,8 +467,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             // Every read decrypts again, so callers that read this in a loop pay the cipher cost
             // each time.
-            get => (String.IsNullOrEmpty(SafePassword)) ? String.Empty : HashCipher.Decrypt(SafePassword, GetCipherKey());
-            set => SafePassword = (String.IsNullOrEmpty(value)) ? String.Empty : HashCipher.Encrypt(value, GetCipherKey());
+            get => (String.IsNullOrEmpty(SafePassword)) ? String.Empty : Managers.EncryptionManager.DecryptBasic(SafePassword, GetCipherKey());
+            set => SafePassword = (String.IsNullOrEmpty(value)) ? String.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCipherKey());
         }
 
         [DefaultValue(1000)]
@@ -489,8 +486,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string PrivateKeyData
         {
-            get => (String.IsNullOrEmpty(SafePrivateKeyData)) ? String.Empty : HashCipher.Decrypt(SafePrivateKeyData, GetCipherKey());
-            set => SafePrivateKeyData = (String.IsNullOrEmpty(value)) ? String.Empty : HashCipher.Encrypt(value, GetCipherKey());
+            get => (String.IsNullOrEmpty(SafePrivateKeyData)) ? String.Empty : Managers.EncryptionManager.DecryptBasic(SafePrivateKeyData, GetCipherKey());
+            set => SafePrivateKeyData = (String.IsNullOrEmpty(value)) ? String.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCipherKey());
         }
 
         [DefaultValue("")]
@@ -502,8 +499,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string PrivateKeyPassPhrase
         {
-            get => (String.IsNullOrEmpty(SafePrivateKeyPassPhrase)) ? String.Empty : HashCipher.Decrypt(SafePrivateKeyPassPhrase, GetCipherKey());
-            set => SafePrivateKeyPassPhrase = (String.IsNullOrEmpty(value)) ? String.Empty : HashCipher.Encrypt(value, GetCipherKey());
+            get => (String.IsNullOrEmpty(SafePrivateKeyPassPhrase)) ? String.Empty : Managers.EncryptionManager.DecryptBasic(SafePrivateKeyPassPhrase, GetCipherKey());
+            set => SafePrivateKeyPassPhrase = (String.IsNullOrEmpty(value)) ? String.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCipherKey());
         }
 
         [DefaultValue(1000)]
@@ -545,8 +542,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string ProxyPassword
         {
-            get => (String.IsNullOrEmpty(SafeProxyPassword)) ? String.Empty : HashCipher.Decrypt(SafeProxyPassword, GetCipherKey());
-            set => SafeProxyPassword = (String.IsNullOrEmpty(value)) ? String.Empty : HashCipher.Encrypt(value, GetCipherKey());
+            get => (String.IsNullOrEmpty(SafeProxyPassword)) ? String.Empty : Managers.EncryptionManager.DecryptBasic(SafeProxyPassword, GetCipherKey());
+            set => SafeProxyPassword = (String.IsNullOrEmpty(value)) ? String.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCipherKey());
         }
 
         [DefaultValue(false)]
@@ -652,8 +649,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string SSHGatewayPassword
         {
-            get => (String.IsNullOrEmpty(SafeSSHGatewayPassword)) ? String.Empty : HashCipher.Decrypt(SafeSSHGatewayPassword, GetCipherKey());
-            set => SafeSSHGatewayPassword = (String.IsNullOrEmpty(value)) ? String.Empty : HashCipher.Encrypt(value, GetCipherKey());
+            get => (String.IsNullOrEmpty(SafeSSHGatewayPassword)) ? String.Empty : Managers.EncryptionManager.DecryptBasic(SafeSSHGatewayPassword, GetCipherKey());
+            set => SafeSSHGatewayPassword = (String.IsNullOrEmpty(value)) ? String.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCipherKey());
         }
 
         [DefaultValue(0)]
@@ -668,8 +665,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string SSHGatewayPrivateKeyData
         {
-            get => (String.IsNullOrEmpty(SafeSSHGatewayPrivateKeyData)) ? String.Empty : HashCipher.Decrypt(SafeSSHGatewayPrivateKeyData, GetCipherKey());
-            set => SafeSSHGatewayPrivateKeyData = (String.IsNullOrEmpty(value)) ? String.Empty : HashCipher.Encrypt(value, GetCipherKey());
+            get => (String.IsNullOrEmpty(SafeSSHGatewayPrivateKeyData)) ? String.Empty : Managers.EncryptionManager.DecryptBasic(SafeSSHGatewayPrivateKeyData, GetCipherKey());
+            set => SafeSSHGatewayPrivateKeyData = (String.IsNullOrEmpty(value)) ? String.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCipherKey());
         }
 
         [DefaultValue("")]
@@ -681,8 +678,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore]
         public string SSHGatewayPrivateKeyPassPhrase
         {
-            get => (String.IsNullOrEmpty(SafeSSHGatewayPrivateKeyPassPhrase)) ? String.Empty : HashCipher.Decrypt(SafeSSHGatewayPrivateKeyPassPhrase, GetCipherKey());
-            set => SafeSSHGatewayPrivateKeyPassPhrase = (String.IsNullOrEmpty(value)) ? String.Empty : HashCipher.Encrypt(value, GetCipherKey());
+            get => (String.IsNullOrEmpty(SafeSSHGatewayPrivateKeyPassPhrase)) ? String.Empty : Managers.EncryptionManager.DecryptBasic(SafeSSHGatewayPrivateKeyPassPhrase, GetCipherKey());
+            set => SafeSSHGatewayPrivateKeyPassPhrase = (String.IsNullOrEmpty(value)) ? String.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCipherKey());
         }
 
         [DefaultValue(true)]

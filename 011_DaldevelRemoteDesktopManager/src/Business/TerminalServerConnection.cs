@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             get
             {
                 if (string.IsNullOrEmpty(SafePassword)) return string.Empty;
-                return Utility.PasswordManager.Instance.Decrypt(SafePassword, DeviceOnlyPassword());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, DeviceOnlyPassword());
             }
             set
             {
@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return;
                 }
 
-                SafePassword = Utility.PasswordManager.Instance.Encrypt(value, DeviceOnlyPassword());
+                SafePassword = Managers.EncryptionManager.EncryptBasic(value, DeviceOnlyPassword());
             }
         }
 

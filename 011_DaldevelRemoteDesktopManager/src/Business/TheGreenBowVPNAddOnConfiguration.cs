@@ -1,7 +1,6 @@
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Attributes;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -40,8 +39,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[XmlIgnore]
 		public string Password
 		{
-			get	{ return Daldevel.Security.Cryptography.Decrypt(this.EncryptedPassword, this.Key()); }
-			set { this.EncryptedPassword = Daldevel.Security.Cryptography.Encrypt(value, this.Key()); }
+			get	{ return Managers.EncryptionManager.DecryptBasic(this.EncryptedPassword, this.Key()); }
+			set { this.EncryptedPassword = Managers.EncryptionManager.EncryptBasic(value, this.Key()); }
 		}
 		
 		public bool StoreConfig { get; set; }

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.StringLiterals;
 using System;
 using System.ComponentModel;
 
@@ -275,7 +274,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return SecurePassword.ToUnsecure(this.IntelAMTKVMSafePassword, GetPasswordEncryptionKey());
+                return Managers.EncryptionManager.DecryptBasic(this.IntelAMTKVMSafePassword, GetPasswordEncryptionKey());
             }
             set
             {
@@ -285,7 +284,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return;
                 }
 
-                this.IntelAMTKVMSafePassword = SecurePassword.ToSecure(value, GetPasswordEncryptionKey());
+                this.IntelAMTKVMSafePassword = Managers.EncryptionManager.EncryptBasic(value, GetPasswordEncryptionKey());
             }
         }
 
@@ -320,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return SecurePassword.ToUnsecure(this.IntelAMTSafePassword, GetPasswordEncryptionKey());
+                return Managers.EncryptionManager.DecryptBasic(this.IntelAMTSafePassword, GetPasswordEncryptionKey());
             }
             set
             {
@@ -330,7 +329,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return;
                 }
 
-                this.IntelAMTSafePassword = SecurePassword.ToSecure(value, GetPasswordEncryptionKey());
+                this.IntelAMTSafePassword = Managers.EncryptionManager.EncryptBasic(value, GetPasswordEncryptionKey());
             }
         }
 
@@ -409,7 +408,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return SecurePassword.ToUnsecure(this.SafePassword, GetPasswordEncryptionKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, GetPasswordEncryptionKey());
             }
             set
             {
@@ -419,7 +418,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return;
                 }
 
-                this.SafePassword = SecurePassword.ToSecure(value, GetPasswordEncryptionKey());
+                this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetPasswordEncryptionKey());
             }
         }
 

@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Security;
 using Daldevel.Utils;
 using System;
 using System.ComponentModel;
@@ -369,7 +368,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (SafeAlternateBackupCodes != null)
                 {
-                    alternateBackupCodes = SafeAlternateBackupCodes.Select(x => x.Decrypt(SecretKey())).ToArray();
+                    alternateBackupCodes = SafeAlternateBackupCodes.Select(x => Managers.EncryptionManager.DecryptBasic(x, SecretKey())).ToArray();
                 }
             }
 
@@ -403,7 +402,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
             else
             {
-                SafeAlternateBackupCodes = alternateBackupCodes.Select(x => x.Encrypt(SecretKey())).ToArray();
+                SafeAlternateBackupCodes = alternateBackupCodes.Select(x => Managers.EncryptionManager.EncryptBasic(x, SecretKey())).ToArray();
             }
         }
 

@@ -44,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return Utils.Security.Cryptography.Decrypt(this.SafePassword, GetEncryptionKey());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, GetEncryptionKey());
             }
             set
             {
@@ -56,7 +56,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafePassword = Utils.Security.Cryptography.Encrypt(value, GetEncryptionKey());
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetEncryptionKey());
                 }
             }
         }

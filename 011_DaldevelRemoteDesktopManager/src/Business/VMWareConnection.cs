@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return Utils.Security.Cryptography.Decrypt(SafePassword, GetEncryptionKey());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, GetEncryptionKey());
             }
             set
             {
@@ -66,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePassword = Utils.Security.Cryptography.Encrypt(value, GetEncryptionKey());
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetEncryptionKey());
                 }
             }
         }

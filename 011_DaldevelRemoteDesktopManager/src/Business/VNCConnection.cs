@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel;
-using Daldevel.RemoteDesktopManager.Business.VNC;
 using Daldevel.RemoteDesktopManager.Business;
 using System.Xml.Serialization;
-using Daldevel.Remoting;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -138,7 +136,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return Utils.Security.Cryptography.Decrypt(MsSafePassword, GetEncryptionKey());
+                return Managers.EncryptionManager.DecryptBasic(MsSafePassword, GetEncryptionKey());
             }
             set
             {
@@ -150,7 +148,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    MsSafePassword = Utils.Security.Cryptography.Encrypt(value, GetEncryptionKey());
+                    MsSafePassword = Managers.EncryptionManager.EncryptBasic(value, GetEncryptionKey());
                 }
             }
         }
@@ -181,7 +179,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return string.Empty;
                 }
 
-                return Utils.Security.Cryptography.Decrypt(SafePassword, GetEncryptionKey());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, GetEncryptionKey());
             }
             set
             {
@@ -191,7 +189,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    SafePassword = Utils.Security.Cryptography.Encrypt(value, GetEncryptionKey());
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetEncryptionKey());
                 }
             }
         }

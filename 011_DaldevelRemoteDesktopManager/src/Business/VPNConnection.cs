@@ -177,11 +177,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(VPNSafePassword) ? string.Empty : StringEncryption.Decrypt(VPNSafePassword, Hash());
+                return string.IsNullOrEmpty(VPNSafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(VPNSafePassword, Hash());
             }
             set
             {
-                VPNSafePassword = string.IsNullOrEmpty(value) ? string.Empty : StringEncryption.Encrypt(value, Hash());
+                VPNSafePassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Hash());
             }
         }
         
@@ -480,11 +480,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeSonicPassword) ? string.Empty : StringEncryption.Decrypt(SafeSonicPassword, Hash());
+                return string.IsNullOrEmpty(SafeSonicPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSonicPassword, Hash());
             }
             set
             {
-                SafeSonicPassword = string.IsNullOrEmpty(value) ? string.Empty : StringEncryption.Encrypt(value, Hash());
+                SafeSonicPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Hash());
             }
         }
 
@@ -496,11 +496,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(CiscoSafePassword) ? string.Empty : StringEncryption.Decrypt(CiscoSafePassword, Hash());
+                return string.IsNullOrEmpty(CiscoSafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(CiscoSafePassword, Hash());
             }
             set
             {
-                CiscoSafePassword = string.IsNullOrEmpty(value) ? string.Empty : StringEncryption.Encrypt(value, Hash());
+                CiscoSafePassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Hash());
             }
         }
 
@@ -544,11 +544,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return string.IsNullOrEmpty(SafeSecret) ? string.Empty : StringEncryption.Decrypt(SafeSecret, Hash());
+                return string.IsNullOrEmpty(SafeSecret) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSecret, Hash());
             }
             set
             {
-                SafeSecret = string.IsNullOrEmpty(value) ? string.Empty : StringEncryption.Encrypt(value, Hash());
+                SafeSecret = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Hash());
             }
         }
 

@@ -1,9 +1,7 @@
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
-using Daldevel.RemoteDesktopManager.DotNet.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Collections.Concurrent;
 

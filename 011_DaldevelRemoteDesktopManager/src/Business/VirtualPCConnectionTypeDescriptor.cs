@@ -1,6 +1,5 @@
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.VirtualMachines;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Attributes;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Attributes;
 using Daldevel.Utils;
 using Daldevel.Utils.net35;
 
@@ -43,11 +42,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 			get
 			{
 				if (string.IsNullOrEmpty(this.SafePassword)) return this.SafePassword; 
-				return Daldevel.Security.Cryptography.Decrypt(this.SafePassword, Key());
+				return Managers.EncryptionManager.DecryptBasic(this.SafePassword, Key());
 			}
 			set
 			{
-				this.SafePassword = Daldevel.Security.Cryptography.Encrypt(value, Key());
+				this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
 			}
 		}
 		

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Core;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Interface;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -57,7 +56,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				{
 					return string.Empty;
 				}
-				return CryptoHelper.PasswordCipher.Decrypt(SafePassword, GetEncryptionKey());
+				return Managers.EncryptionManager.DecryptBasic(SafePassword, GetEncryptionKey());
 			}
 			set
 			{
@@ -67,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				}
 				else
 				{
-					this.SafePassword = CryptoHelper.PasswordCipher.Encrypt(value, GetEncryptionKey());
+					this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetEncryptionKey());
 				}
 			}
 		}

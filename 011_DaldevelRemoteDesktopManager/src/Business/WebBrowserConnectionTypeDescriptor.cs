@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Managers.Helpers;
 using Daldevel.Drawing;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Security;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
@@ -263,7 +262,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return SafeOTPKey.TryDecrypt(EncryptionKey);
+                return Managers.EncryptionManager.DecryptBasic(SafeOTPKey, EncryptionKey);
             }
             set
             {
@@ -272,7 +271,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     SafeOTPKey = string.Empty;
                     return;
                 }
-                SafeOTPKey = value.Encrypt(EncryptionKey);
+                SafeOTPKey = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
         [DefaultValue("")]
@@ -294,7 +293,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return SafePassword.TryDecrypt(EncryptionKey);
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, EncryptionKey);
             }
             set
             {
@@ -303,7 +302,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     SafePassword = string.Empty;
                     return;
                 }
-                SafePassword = value.Encrypt(EncryptionKey);
+                SafePassword = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
 
@@ -345,7 +344,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return SafeProxyPassword.TryDecrypt(EncryptionKey);
+                return Managers.EncryptionManager.DecryptBasic(SafeProxyPassword, EncryptionKey);
             }
             set
             {
@@ -354,7 +353,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     SafeProxyPassword = string.Empty;
                     return;
                 }
-                SafeProxyPassword = value.Encrypt(EncryptionKey);
+                SafeProxyPassword = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
         [DefaultValue(0)]
@@ -592,6 +591,31 @@ namespace Daldevel.RemoteDesktopManager.Business
                 UseRegularExpression = this.UseRegularExpression
             };
         }
+
+        /// <summary>
+        /// Forgets the login values (user name and domain); the password stays, ResetPassword clears it.
+        /// </summary>
+        public virtual void ResetData()
+        {
+            UserName = string.Empty;
+            Domain = string.Empty;
+        }
+
+        public virtual void ResetPassword()
+        {
+            Password = string.Empty;
+        }
+
+        public virtual void ResetAuthentication() => ResetData();
+
+        public virtual void ResetCredentials() => ResetPassword();
+
+        /// <summary>
+        /// Whether the login form is filled in for the user.
+        /// </summary>
+        public virtual bool IsAutoFillSupported() => AutoFillLogin;
+
+        protected virtual bool IsValidAutoFillPassword() => !string.IsNullOrEmpty(Password);
 
         internal void SetWebBrowserUrl(string url)
         {

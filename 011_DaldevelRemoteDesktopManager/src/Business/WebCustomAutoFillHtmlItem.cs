@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Daldevel.Cryptography;
-using Daldevel.RemoteDesktopManager.Utils;
 using Newtonsoft.Json;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -217,7 +217,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(SafePassword))
                     return string.Empty;
                 else
-                    return Crypto.AES.Decrypt(SafePassword, GetPasswordHashKey());
+                    return Managers.EncryptionManager.DecryptBasic(SafePassword, GetPasswordHashKey());
             }
             set
             {
@@ -229,7 +229,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafePassword = Crypto.AES.Encrypt(value, GetPasswordHashKey());
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetPasswordHashKey());
                 }
             }
         }
@@ -254,7 +254,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(SafePrivateKeyData))
                     return string.Empty;
                 else
-                    return Crypto.AES.Decrypt(SafePrivateKeyData, GetPasswordHashKey());
+                    return Managers.EncryptionManager.DecryptBasic(SafePrivateKeyData, GetPasswordHashKey());
             }
             set
             {
@@ -264,7 +264,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafePrivateKeyData = Crypto.AES.Encrypt(value, GetPasswordHashKey());
+                    this.SafePrivateKeyData = Managers.EncryptionManager.EncryptBasic(value, GetPasswordHashKey());
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(SafePrivateKeyOverridePassword))
                     return string.Empty;
                 else
-                    return Crypto.AES.Decrypt(SafePrivateKeyOverridePassword, GetPasswordHashKey());
+                    return Managers.EncryptionManager.DecryptBasic(SafePrivateKeyOverridePassword, GetPasswordHashKey());
             }
             set
             {
@@ -299,7 +299,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafePrivateKeyOverridePassword = Crypto.AES.Encrypt(value, GetPasswordHashKey());
+                    this.SafePrivateKeyOverridePassword = Managers.EncryptionManager.EncryptBasic(value, GetPasswordHashKey());
                 }
             }
         }
@@ -325,7 +325,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(SafePrivateKeyPassPhrase))
                     return string.Empty;
                 else
-                    return Crypto.AES.Decrypt(SafePrivateKeyPassPhrase, GetPasswordHashKey());
+                    return Managers.EncryptionManager.DecryptBasic(SafePrivateKeyPassPhrase, GetPasswordHashKey());
             }
             set
             {
@@ -335,7 +335,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafePrivateKeyPassPhrase = Crypto.AES.Encrypt(value, GetPasswordHashKey());
+                    this.SafePrivateKeyPassPhrase = Managers.EncryptionManager.EncryptBasic(value, GetPasswordHashKey());
                 }
             }
         }
@@ -402,7 +402,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(SafeProxyPassword))
                     return string.Empty;
                 else
-                    return Crypto.AES.Decrypt(SafeProxyPassword, GetPasswordHashKey());
+                    return Managers.EncryptionManager.DecryptBasic(SafeProxyPassword, GetPasswordHashKey());
             }
             set
             {
@@ -412,7 +412,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafeProxyPassword = Crypto.AES.Encrypt(value, GetPasswordHashKey());
+                    this.SafeProxyPassword = Managers.EncryptionManager.EncryptBasic(value, GetPasswordHashKey());
                 }
             }
         }
@@ -528,7 +528,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(SafeSshPassword))
                     return string.Empty;
                 else
-                    return Crypto.AES.Decrypt(SafeSshPassword, GetPasswordHashKey());
+                    return Managers.EncryptionManager.DecryptBasic(SafeSshPassword, GetPasswordHashKey());
             }
             set
             {
@@ -538,7 +538,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else
                 {
-                    this.SafeSshPassword = Crypto.AES.Encrypt(value, GetPasswordHashKey());
+                    this.SafeSshPassword = Managers.EncryptionManager.EncryptBasic(value, GetPasswordHashKey());
                 }
             }
         }

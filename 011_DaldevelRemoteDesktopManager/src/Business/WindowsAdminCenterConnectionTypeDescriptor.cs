@@ -1,6 +1,5 @@
 using System;
 using Daldevel.Platform;
-using Daldevel.RemoteDesktopManager.Providers;
 
 using PR = Daldevel.RemoteDesktopManager.Properties.Resources;
 using BR = Daldevel.RemoteDesktopManager.Properties.BusinessResources;

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Security;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -36,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     return string.Empty;
                 }
-                return SafePassword.TryDecrypt(EncryptionKey);
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, EncryptionKey);
             }
             set
             {
@@ -45,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     SafePassword = string.Empty;
                     return;
                 }
-                SafePassword = value.Encrypt(EncryptionKey);
+                SafePassword = Managers.EncryptionManager.EncryptBasic(value, EncryptionKey);
             }
         }
         [DefaultValue(80)]

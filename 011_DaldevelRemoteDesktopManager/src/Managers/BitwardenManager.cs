@@ -166,7 +166,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 						string[] t = item.Split(new[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
 						if (t.Length == 2)
 						{
-							string value = ObfuscationUtils.Deobfuscate(t[1], BitwardenManager.encryptionKey);
+							string value = Managers.EncryptionManager.DecryptBasic(t[1], BitwardenManager.encryptionKey);
 							return value;
 						}
 					}
@@ -187,12 +187,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					string item = rememberMeList[index];
 					if (item.StartsWith(prefix, StringComparison.Ordinal))
 					{
-						rememberMeList[index] = prefix + "|" + value.Obfuscate(BitwardenManager.encryptionKey);
+						rememberMeList[index] = prefix + "|" + Managers.EncryptionManager.EncryptBasic(value, BitwardenManager.encryptionKey);
 						return;
 					}
 				}
 
-				rememberMeList.Add(prefix + "|" + value.Obfuscate(BitwardenManager.encryptionKey));
+				rememberMeList.Add(prefix + "|" + Managers.EncryptionManager.EncryptBasic(value, BitwardenManager.encryptionKey));
 			}
 		}
 

@@ -6,7 +6,6 @@ using System.Text;
 using System.Data.Common;
 using System.Linq;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;

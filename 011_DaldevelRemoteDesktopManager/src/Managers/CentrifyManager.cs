@@ -1,7 +1,6 @@
 #region
 
 	using Daldevel.RemoteDesktopManager.Business;
-	using Daldevel.RemoteDesktopManager.Data;
 	using Daldevel.RemoteDesktopManager.Properties;
 	using System;
 	using System.Collections;

@@ -8,25 +8,10 @@ using System.Xml.Serialization;
 using Newtonsoft.Json;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.AccountManagers;
-using Daldevel.RemoteDesktopManager.Business.Configurations;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.Documents;
-using Daldevel.RemoteDesktopManager.Business.EventArguments;
-using Daldevel.RemoteDesktopManager.Business.Licensing;
-using Daldevel.RemoteDesktopManager.Business.Objects;
-using Daldevel.RemoteDesktopManager.Business.ObjectTransferModels;
-using Daldevel.RemoteDesktopManager.Business.PasswordList;
-using Daldevel.RemoteDesktopManager.Business.Security;
-using Daldevel.RemoteDesktopManager.Business.Tools;
-using Daldevel.RemoteDesktopManager.Business.Utils;
-using Daldevel.RemoteDesktopManager.Business.Webclient;
-using Daldevel.RemoteDesktopManager.Core.Business.Web;
 using Hub.Core.Clients.Models;
 using Center.Shared.Entity;
 using Daldevel.Hub.Clients;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Classes.Enums.DataSource;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

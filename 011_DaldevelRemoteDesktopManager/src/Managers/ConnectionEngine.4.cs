@@ -1,12 +1,7 @@
 using Daldevel.ModelGenerator.Resources.Models.Secrets.Daldevel.Business;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.CredentialLink;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.DynamicVaultDataSource;
 using Daldevel.RemoteDesktopManager.Business.Exceptions;
-using Daldevel.RemoteDesktopManager.Business.LogModels;
-using Daldevel.RemoteDesktopManager.Business.RemotingManager;
-using Daldevel.RemoteDesktopManager.UserControl;
 using Daldevel.Utils;
 using System;
 using System.Collections.Generic;
@@ -16,9 +11,6 @@ using System.Collections.Concurrent;
 using Daldevel.Hub.Clients;
 using Daldevel.Hub.Clients.Connections;
 using Daldevel.ModelGenerator.Resources.Models.Types;
-using Daldevel.RemoteDesktopManager.Business.Network;
-using Daldevel.RemoteDesktopManager.Business.RemotingManager.OpenSSH;
-using Daldevel.RemoteDesktopManager.Business.StarControlLink;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

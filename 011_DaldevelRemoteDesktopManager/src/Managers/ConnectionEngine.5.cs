@@ -6,12 +6,10 @@ using System.Text.RegularExpressions;
 using Daldevel.Net.Business;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Managers.Backup;
 using Daldevel.Security;
 using Daldevel.Utils;
 using Newtonsoft.Json;
 using RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.Vault;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     public sealed partial class ConnectionEngine : IConnectionEngine

@@ -6,8 +6,6 @@ using System.Runtime.ExceptionServices;
 using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

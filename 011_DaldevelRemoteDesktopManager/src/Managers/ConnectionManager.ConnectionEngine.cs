@@ -5,14 +5,10 @@ using Daldevel.Picky;
 using Daldevel.ProInterop;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.DataSources.ConnectionInformation;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Properties;
 #if __ANDROID__
 #else
-using Daldevel.RemoteDesktopManager.QuickConnect;
 #endif
-using Daldevel.RemoteDesktopManager.UtilsCrossPlatform;
 using Daldevel.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,16 +1,9 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Api;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.Descriptors;
-using Daldevel.RemoteDesktopManager.Business.Globalization;
-using Daldevel.RemoteDesktopManager.Business.Logging.Information;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Properties.Logging;
-using Daldevel.RemoteDesktopManager.Services.Ssh;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using RemoteDesktopManager.AddOn;
 using System;

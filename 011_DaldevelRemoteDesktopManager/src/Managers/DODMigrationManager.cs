@@ -3,7 +3,6 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Managers

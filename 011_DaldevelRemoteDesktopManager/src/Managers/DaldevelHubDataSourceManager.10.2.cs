@@ -12,7 +12,6 @@ using Daldevel.RemoteDesktopManager.Business.LucidAuthentication;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Business.Results;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Tools;
 
 #nullable enable
 

@@ -9,16 +9,12 @@ using Daldevel.Server.Models.Shared.Pam.Dto;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Errors;
 using Daldevel.RemoteDesktopManager.Business.Helpers;
 using Daldevel.RemoteDesktopManager.Business.Results;
-using Daldevel.RemoteDesktopManager.Business.Serializers;
-using Daldevel.RemoteDesktopManager.Managers.DataSources;
 using Daldevel.Utils;
 using Newtonsoft.Json;
 using Daldevel.Hub.Clients.UserPreferences;
 using Daldevel.Server.ApiWrapper;
-using Daldevel.RemoteDesktopManager.DotNet;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -8,7 +8,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Hub;
-using Daldevel.RemoteDesktopManager.Business.Utils;
 using Daldevel.Server.Managers.Pam.Enums;
 using Daldevel.Server.Models.Shared.Pam;
 using Daldevel.Server.Models.Shared.Pam.Dto;

@@ -18,7 +18,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Hub;
-using Daldevel.RemoteDesktopManager.Business.Licenses;
 using Daldevel.Server.ApiWrapper;
 using Daldevel.Utils;
 using Newtonsoft.Json;

@@ -6,7 +6,6 @@ using Daldevel.Hub.Http.Sdk.GraphQL;
 using Daldevel.Hub.Lucid.Clients;
 using Daldevel.Picky;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Hub;

@@ -1,7 +1,6 @@
 using Daldevel.Cryptography;
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Engine;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Hub;
 using System;

@@ -5,7 +5,6 @@ using Daldevel.Hub.Clients;
 using Daldevel.Hub.Lucid.Clients;
 using Daldevel.Picky;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Hub;

@@ -7,7 +7,6 @@ using Daldevel.Cryptography;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Hub;
-using Daldevel.RemoteDesktopManager.Events;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Newtonsoft.Json;

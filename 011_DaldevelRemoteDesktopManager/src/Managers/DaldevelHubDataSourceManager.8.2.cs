@@ -6,7 +6,6 @@ using Daldevel.Hub.Clients;
 using Newtonsoft.Json;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Hub;
-using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
 using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 

@@ -3,12 +3,7 @@ using System.Linq;
 using Daldevel.Cryptography;
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
 using Daldevel.RemoteDesktopManager.Business.Hub;
-using Daldevel.RemoteDesktopManager.Business.Log;
-using Daldevel.RemoteDesktopManager.Business.Settings;
-using Daldevel.RemoteDesktopManager.Core.Templating;
-using Daldevel.RemoteDesktopManager.Httpd.Services;
 using Daldevel.Utils;
 using System.Collections.Generic;
 

@@ -4,11 +4,8 @@ using System.Linq;
 using Daldevel.Cryptography;
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
 using Daldevel.RemoteDesktopManager.Business.Hub;
-using Daldevel.RemoteDesktopManager.DataSources;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using RemoteDesktopManager.Business.Shared.Models;
 

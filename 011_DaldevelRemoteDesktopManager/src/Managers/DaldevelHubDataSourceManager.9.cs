@@ -1,9 +1,6 @@
 using Daldevel.Cryptography;
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
-using Daldevel.RemoteDesktopManager.Business.DataSource;
-using Daldevel.RemoteDesktopManager.Business.Messages;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using RemoteDesktopManager.Business.Shared.Models;

@@ -5,7 +5,6 @@ using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.Meta;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 using RemoteDesktopManager.Business.Shared.Dashboard;

@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.SystemTray;
 using Daldevel.Utils;
 using System;
 using System.IO;

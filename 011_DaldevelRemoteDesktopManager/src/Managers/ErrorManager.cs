@@ -1,7 +1,5 @@
 using System;
 using System.Data.SQLite;
-using Daldevel.RemoteDesktopManager.Business.Network.Services;
-using Daldevel.RemoteDesktopManager.Business.QuickConnect;
 using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers

@@ -7,10 +7,7 @@ using Image = Daldevel.Drawing.Image;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Models;
-using Daldevel.RemoteDesktopManager.Forms.Dialogs;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Resources;
-using Daldevel.RemoteDesktopManager.TaskScheduler;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -5,17 +5,10 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.IO;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Data.Attributes;
-using Daldevel.RemoteDesktopManager.Exceptions;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Security;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.Utils.Html;
-using Daldevel.RemoteDesktopManager.Validators;
 using Newtonsoft.Json;
 
 using RestSharp;

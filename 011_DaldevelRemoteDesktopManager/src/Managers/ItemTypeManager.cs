@@ -1,6 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Helpers;
-using Daldevel.RemoteDesktopManager.Helpers.TDE;
 using Daldevel.RemoteDesktopManager.Properties;
 
 using Newtonsoft.Json;

@@ -6,7 +6,6 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Shared;
 using Daldevel.UI.Controls;
 using Daldevel.Utils;
 using Newtonsoft.Json;

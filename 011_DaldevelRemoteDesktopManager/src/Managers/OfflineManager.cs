@@ -15,7 +15,6 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Daldevel.Utils.RdmIs;
@@ -289,7 +288,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // From here on, offlinePassword holds the CreateHash result, because the stored
                 // option holds a hash and the comparison below is hash against hash.
-                offlinePassword = UnsafeEncryptionManager.CreateHash(offlinePassword);
+                offlinePassword = Managers.EncryptionManager.CreateHash(offlinePassword);
                 OptionManager.Options.PromptForOfflineAccess = promptForPassword;
                 if (OptionManager.OptionSensitive.OfflineSecurity != offlineSecurity || StringUtils.FromSecureString(OptionManager.OptionSensitive.OfflinePassword) != offlinePassword)
                 {
@@ -561,7 +560,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The stored offline password is the CreateHash value, so the entered password is
             // hashed the same way and compared as ordinal strings. An empty stored value never
             // equals a hash of any input.
-            String hash = UnsafeEncryptionManager.CreateHash(StringUtils.FromSecureString(password));
+            String hash = Managers.EncryptionManager.CreateHash(StringUtils.FromSecureString(password));
             String original = StringUtils.FromSecureString(OptionManager.OptionSensitive.OfflinePassword);
 
             if (hash == original)
@@ -1482,7 +1481,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (offlineEngine?.SecurityInfoObject is not { } securityInfo)
                 return;
 
-            String hash = UnsafeEncryptionManager.CreateHash(StringUtils.FromSecureString(password));
+            String hash = Managers.EncryptionManager.CreateHash(StringUtils.FromSecureString(password));
             securityInfo.OfflineHash = hash;
 
             offlineEngine.SecurityInfoObject = securityInfo;
@@ -2102,7 +2101,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             // A file that cannot be decrypted into OfflineData is left on disk. A file with an
             // unknown log type is still deleted after the switch.
-            if (UnsafeEncryptionManager.LoadObjectFromEncryptedFile<OfflineData>(file) is not { } offlineData)
+            if (Managers.EncryptionManager.LoadObjectFromEncryptedFile<OfflineData>(file) is not { } offlineData)
             {
                 return;
             }
@@ -2287,7 +2286,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 Directory.CreateDirectory(FileManager.OfflineDataDirectory);
             }
 
-            UnsafeEncryptionManager.SaveObjectToEncryptedFile(file, offlineData, Path.GetFileName(file));
+            Managers.EncryptionManager.SaveObjectToEncryptedFile(file, offlineData, Path.GetFileName(file));
         }
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (ArrayUtils.IsNullOrEmpty(backup))
                 return;
 
-            var data = UnsafeEncryptionManager.Deobfuscate(backup, BACKUP_KEY);
+            var data = Managers.EncryptionManager.DecryptBasic(backup, BACKUP_KEY);
 
             if (data == null)
                 return;
@@ -198,7 +198,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var key = Cryptography.Managed.DeriveKey(Encoding.UTF8.GetBytes(pw), parameters);
 
             // Compresses before encrypting, because ciphertext does not compress.
-            var encryptedData = Cryptography.Managed.Encrypt(data.CompressString(CompressionUtilsMode.LZMA), key);
+            var encryptedData = Cryptography.Managed.Encrypt(data.CompressString(CompressionUtilsMode.DotNetGZipStream), key);
 
             var result = new EncryptionResult
             {
@@ -262,7 +262,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return data;
 
             //removing legacy obfuscation since new versions are properly encrypting backups
-            var deobfuscatedData = UnsafeEncryptionManager.Deobfuscate(data, BACKUP_KEY);
+            var deobfuscatedData = Managers.EncryptionManager.DecryptBasic(data, BACKUP_KEY);
             if (null != deobfuscatedData)
             {
                 using (var msCompressed = new MemoryStream(deobfuscatedData))
@@ -297,7 +297,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     var decryptedData = Cryptography.Managed.Decrypt(Convert.FromBase64String(encryptionResult.Data), key);
 
-                    return decryptedData.Decompress(CompressionUtilsMode.LZMA);
+                    return decryptedData.Decompress(CompressionUtilsMode.DotNetGZipStream);
                 }
                 catch
                 {

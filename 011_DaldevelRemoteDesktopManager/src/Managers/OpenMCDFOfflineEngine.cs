@@ -30,7 +30,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
     /// </summary>
     private const CFSVersion CFS_VERSION = CFSVersion.Ver_4;
     private const bool COMPRESS = true;
-    private const CompressionUtilsMode COMPRESSION_UTILS_MODE = CompressionUtilsMode.GZip;
+    private const CompressionUtilsMode COMPRESSION_UTILS_MODE = CompressionUtilsMode.DotNetGZipStream;
     private const bool ENCRYPT = true;
     private const string META = "Meta";
 
@@ -759,7 +759,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
     private byte[] ReadFromSecuredBytes(byte[] data, string password = null)
     {
         password ??= Key;
-        data = ObfuscationUtils.Deobfuscate(data, password);
+        data = Managers.EncryptionManager.DecryptBasic(data, password);
         data = CompressionUtils.Decompress(data, COMPRESSION_UTILS_MODE);
         return data;
     }

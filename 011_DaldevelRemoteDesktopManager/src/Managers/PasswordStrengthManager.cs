@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Client;
 
 using Daldevel.RemoteDesktopManager.Properties;
 

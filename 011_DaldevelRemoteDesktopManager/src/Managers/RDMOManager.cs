@@ -1,10 +1,8 @@
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Hub;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.RDMOProxy;
-using Daldevel.RemoteDesktopManager.Schema;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Management.Automation;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Managers.DataStore;
-using Daldevel.RemoteDesktopManager.Managers.Tabs;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Managers

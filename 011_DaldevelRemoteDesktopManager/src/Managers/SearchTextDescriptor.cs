@@ -4,7 +4,6 @@ using System;
 using Daldevel.RemoteDesktopManager.Services;
     using System.Text.RegularExpressions;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Data.Ct;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Managers;

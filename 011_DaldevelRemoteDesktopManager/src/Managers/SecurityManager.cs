@@ -1,7 +1,6 @@
 using System;
 using System.Timers;
 using System.Windows.Forms;
-using Daldevel.RemoteDesktopManager.Engine;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 

@@ -2,7 +2,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Models;
-using Daldevel.RemoteDesktopManager.DotNet.Managers;
 using System;
 using System.Collections.Generic;
 

@@ -326,6 +326,9 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string CommonNo => ResourceManager.GetString(nameof(CommonNo), Culture);
         public static string CommonYes => ResourceManager.GetString(nameof(CommonYes), Culture);
         public static string ConnectionsCountSpace => ResourceManager.GetString(nameof(ConnectionsCountSpace), Culture);
+        public static string ConnectionSettingOverrideMode_Both => ResourceManager.GetString(nameof(ConnectionSettingOverrideMode_Both), Culture);
+        public static string ConnectionSettingOverrideMode_Local => ResourceManager.GetString(nameof(ConnectionSettingOverrideMode_Local), Culture);
+        public static string ConnectionSettingOverrideMode_User => ResourceManager.GetString(nameof(ConnectionSettingOverrideMode_User), Culture);
         public static string Copy => ResourceManager.GetString(nameof(Copy), Culture);
         public static string Currentuser => ResourceManager.GetString(nameof(Currentuser), Culture);
         public static string Decision_Accept => ResourceManager.GetString(nameof(Decision_Accept), Culture);
@@ -2155,6 +2158,11 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string lblPAMVault => ResourceManager.GetString(nameof(lblPAMVault), Culture);
         public static string lblPanels => ResourceManager.GetString(nameof(lblPanels), Culture);
         public static string lblParameter => ResourceManager.GetString(nameof(lblParameter), Culture);
+        public static string lblParameter1 => ResourceManager.GetString(nameof(lblParameter1), Culture);
+        public static string lblParameter2 => ResourceManager.GetString(nameof(lblParameter2), Culture);
+        public static string lblParameter3 => ResourceManager.GetString(nameof(lblParameter3), Culture);
+        public static string lblParameter4 => ResourceManager.GetString(nameof(lblParameter4), Culture);
+        public static string lblParameter5 => ResourceManager.GetString(nameof(lblParameter5), Culture);
         public static string lblParent => ResourceManager.GetString(nameof(lblParent), Culture);
         public static string lblParentConnection => ResourceManager.GetString(nameof(lblParentConnection), Culture);
         public static string lblParentVariables => ResourceManager.GetString(nameof(lblParentVariables), Culture);
@@ -2727,6 +2735,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string lblVirtualDesktop => ResourceManager.GetString(nameof(lblVirtualDesktop), Culture);
         public static string lblVisible => ResourceManager.GetString(nameof(lblVisible), Culture);
         public static string lblVlanID => ResourceManager.GetString(nameof(lblVlanID), Culture);
+        public static string lblVM => ResourceManager.GetString(nameof(lblVM), Culture);
         public static string lblVMId => ResourceManager.GetString(nameof(lblVMId), Culture);
         public static string lblVMName => ResourceManager.GetString(nameof(lblVMName), Culture);
         public static string lblVNC => ResourceManager.GetString(nameof(lblVNC), Culture);

@@ -383,7 +383,7 @@ namespace Daldevel.RemoteDesktopManager.RDMOProxy
 
         private static string Encrypt(string text)
         {
-            return ObfuscationUtils.Obfuscate(text, StringUtils.Reverse(KeyC) + KeyB + StringUtils.Reverse(KeyD) + KeyA);
+            return Managers.EncryptionManager.EncryptBasic(text, StringUtils.Reverse(KeyC) + KeyB + StringUtils.Reverse(KeyD) + KeyA);
         }
 
         private static string GetKey()

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Common.Services;
 using Daldevel.RemoteDesktopManager.Managers;
 using System;
 using System.Security.Cryptography.X509Certificates;

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Messages;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Business;
 using System.Windows.Forms;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Business.Connectors.Arguments;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Data.RemoteDataSource;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using RestSharp;
 

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Data.Managers;
 using PasswordManagerAccess.LastPass;
 using System.Collections.Generic;
 

@@ -3,7 +3,6 @@ using System.Security;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Localizations;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Business.Connectors.Arguments;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 
 namespace Daldevel.RemoteDesktopManager.Services

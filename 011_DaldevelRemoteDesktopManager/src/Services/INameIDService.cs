@@ -1,7 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Localizations;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Business.Connectors.Arguments;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 
 namespace Daldevel.RemoteDesktopManager.Services

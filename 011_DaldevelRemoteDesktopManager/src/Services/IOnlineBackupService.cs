@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Connectors.Arguments;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 
 

@@ -8,8 +8,6 @@ using Daldevel.Hub.Interoperability;
 using Daldevel.IdentityModel;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.HubInteroperability;
-using Daldevel.RemoteDesktopManager.Interop;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

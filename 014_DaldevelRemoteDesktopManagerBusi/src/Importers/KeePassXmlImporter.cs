@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Importers.KeePass;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
@@ -101,7 +100,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                     // decompressed. The position of each one in this list is what
                                     // entry references resolve against.
                                     attachments.Add(CompressionUtils.Decompress(Convert.FromBase64String(binary.Binary),
-                                        CompressionUtilsMode.Gzip));
+                                        CompressionUtilsMode.DotNetGZipStream));
                                 }
                             }
                         }

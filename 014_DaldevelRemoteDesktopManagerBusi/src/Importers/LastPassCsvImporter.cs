@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business.Otp;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business.Importers

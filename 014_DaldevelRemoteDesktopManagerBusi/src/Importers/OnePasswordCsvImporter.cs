@@ -1,6 +1,5 @@
 using System.Web;
 using Daldevel.RemoteDesktopManager.Business.Otp;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business.Importers

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Properties;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using CsvHelper;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Utilities;
-using Daldevel.RemoteDesktopManager.Business.Vault;
 using Daldevel.RemoteDesktopManager.Properties;
 using PasswordManagerAccess.Bitwarden;
 using Daldevel.Utils;

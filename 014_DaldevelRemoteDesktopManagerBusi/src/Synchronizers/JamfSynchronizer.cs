@@ -1,8 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Importers;
 using Daldevel.RemoteDesktopManager.Business.Jamf;
-using Daldevel.RemoteDesktopManager.Business.Messaging;
-using Daldevel.RemoteDesktopManager.Managers.Messaging;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using System;

@@ -1,7 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Importers;
-using Daldevel.RemoteDesktopManager.Business.Messaging;
-using Daldevel.RemoteDesktopManager.Managers.Messaging;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using System;

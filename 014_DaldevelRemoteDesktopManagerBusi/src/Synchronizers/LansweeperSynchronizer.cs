@@ -1,6 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.Messaging;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Synchronizers.Synchronizers.Lansweeper;
 using Daldevel.Utils;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Daldevel.RemoteDesktopManager.Business.Utils.JsonObjects;
 
 namespace Daldevel.RemoteDesktopManager.Business.Synchronizers;
 

@@ -6,7 +6,6 @@ using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business.VMware;
-using Daldevel.RemoteDesktopManager.Business.WebServices.VMWare;
 using Daldevel.Utils;
 using Daldevel.VMwareManagement;
 using Daldevel.VimApi;

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connections
 {
@@ -40,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connections
 		public string DisplayName {
 			get
 			{
-				if (this.Name == "@@HOME@@") { this.Name = Localization.CoreRes.lblHome; }
+				if (this.Name == "@@HOME@@") { this.Name = UIResources.lblHome; }
 				return this.Name;
 			}
 		}

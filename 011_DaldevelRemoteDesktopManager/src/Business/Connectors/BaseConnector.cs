@@ -2,7 +2,6 @@ using System.IO;
 using System.Text;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Events;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -10,7 +9,6 @@ using Daldevel.Utils;
 using System;
 using System.Security.AccessControl;
 using System.Security.Principal;
-using Daldevel.RemoteDesktopManager.Helpers;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

@@ -166,7 +166,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources;
         {
             try
             {
-                return UnsafeEncryptionManager.DecryptWithSalt(bytes, AttachmentSubDataSource.Key(), attachmentItem.IDString.ToUpper());
+                return Managers.EncryptionManager.DecryptWithSalt(bytes, AttachmentSubDataSource.Key(), attachmentItem.IDString.ToUpper());
             }
             catch (System.Security.Cryptography.CryptographicException ex)
             {
@@ -178,7 +178,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources;
         protected virtual byte[] EncryptAttachment(AttachmentItem attachmentItem,
           byte[] bytes)
         {
-            return UnsafeEncryptionManager.EncryptWithSalt(bytes, AttachmentSubDataSource.Key(), attachmentItem.IDString.ToUpper());
+            return Managers.EncryptionManager.EncryptWithSalt(bytes, AttachmentSubDataSource.Key(), attachmentItem.IDString.ToUpper());
         }
 
         protected virtual byte[] GetDeletedDocumentImpl(AttachmentItem attachmentItem)

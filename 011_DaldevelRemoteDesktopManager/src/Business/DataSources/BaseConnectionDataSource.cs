@@ -14,13 +14,9 @@ using Daldevel.Drawing;
 using Daldevel.Server.ApiWrapper.Models;
 using Daldevel.Server.Managers.Pam.Enums;
 using Daldevel.Utils;
-using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Interfaces;
-using Daldevel.RemoteDesktopManager.Business.Messages;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Daldevel.RemoteDesktopManager.Controls;
-using Daldevel.RemoteDesktopManager.Localization;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using RemoteDesktopManager.Business.Shared.Models;
@@ -534,7 +530,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             // the two groups.
             get => string.IsNullOrEmpty(this.SafeBeforeConnectVPNPassword)
                 ? string.Empty
-                : UnsafeEncryptionManager.Deobfuscate(this.SafeBeforeConnectVPNPassword, Key());
+                : Managers.EncryptionManager.DecryptBasic(this.SafeBeforeConnectVPNPassword, Key());
             set
             {
                 if (string.IsNullOrEmpty(value))
@@ -544,7 +540,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 else
                 {
                     this.SafeBeforeConnectVPNPassword =
-                        UnsafeEncryptionManager.Obfuscate(value, Key());
+                        Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }
@@ -1466,7 +1462,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             get => string.IsNullOrEmpty(this.SafePrivateVaultMasterKeyPassword)
                 ? string.Empty
-                : UnsafeEncryptionManager.Deobfuscate(this.SafePrivateVaultMasterKeyPassword, Key());
+                : Managers.EncryptionManager.DecryptBasic(this.SafePrivateVaultMasterKeyPassword, Key());
             set
             {
                 if (string.IsNullOrEmpty(value))
@@ -1476,7 +1472,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 else
                 {
                     this.SafePrivateVaultMasterKeyPassword =
-                        UnsafeEncryptionManager.Obfuscate(value, Key());
+                        Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }

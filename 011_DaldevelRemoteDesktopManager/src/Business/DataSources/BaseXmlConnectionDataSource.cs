@@ -57,7 +57,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 {
                     return string.Empty;
                 }
-                return UnsafeEncryptionManager.Deobfuscate(SafeMasterKeyPassword, Key());
+                return Managers.EncryptionManager.DecryptBasic(SafeMasterKeyPassword, Key());
             }
             set
             {
@@ -66,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     SafeMasterKeyPassword = string.Empty;
                     return;
                 }
-                SafeMasterKeyPassword = UnsafeEncryptionManager.Obfuscate(value, Key());
+                SafeMasterKeyPassword = Managers.EncryptionManager.EncryptBasic(value, Key());
             }
         }
 
@@ -130,7 +130,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return value;
             }
 
-            return CompressionUtils.CompressStringBase64(value, CompressionUtilsMode.RDM);
+            return CompressionUtils.CompressStringBase64(value, CompressionUtilsMode.DotNetGZipStream);
         }
 
         protected virtual string Decompress(string value)
@@ -140,7 +140,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return value;
             }
 
-            return CompressionUtils.DecompressBase64AsString(value, CompressionUtilsMode.RDM);
+            return CompressionUtils.DecompressBase64AsString(value, CompressionUtilsMode.DotNetGZipStream);
         }
 
         protected virtual bool IsCompressed(string content)
@@ -232,7 +232,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             if (string.IsNullOrEmpty(plainText))
             {
-                return UnsafeEncryptionManager.DecryptWithSalt(ciphertext, key, GuidExtensions.EmptyGuidString);
+                return Managers.EncryptionManager.DecryptWithSalt(ciphertext, key, GuidExtensions.EmptyGuidString);
             }
 
             return plainText;

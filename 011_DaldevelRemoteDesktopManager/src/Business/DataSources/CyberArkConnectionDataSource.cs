@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Repositories;
 using Daldevel.Utils;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -412,7 +411,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return null;
             }
 
-            return CompressionUtils.DecompressBase64AsString(ObfuscationUtils.Deobfuscate(items.Aggregate((p, n) => p + n), KEY));
+            return CompressionUtils.DecompressBase64AsString(Managers.EncryptionManager.DecryptBasic(items.Aggregate((p, n) => p + n), KEY));
         }
 
         private static void MergeElements(XElement target, XElement source)

@@ -530,7 +530,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return value;
             }
 
-            return UnsafeEncryptionManager.DecryptWithSalt(value, UploadKey(), GuidExtensions.EmptyGuidString);
+            return Managers.EncryptionManager.DecryptWithSalt(value, UploadKey(), GuidExtensions.EmptyGuidString);
         }
 
         protected override string SecondPassEncrypt(string value)
@@ -540,7 +540,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return value;
             }
 
-            return UnsafeEncryptionManager.EncryptWithSalt(value, UploadKey(), GuidExtensions.EmptyGuidString);
+            return Managers.EncryptionManager.EncryptWithSalt(value, UploadKey(), GuidExtensions.EmptyGuidString);
         }
 
         private static string ReadFileName(string filename)
@@ -566,7 +566,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 if (string.IsNullOrEmpty(decrypted))
                 {
-                    UnsafeEncryptionManager.DecryptWithSalt(content, password, GuidExtensions.EmptyGuidString);
+                    Managers.EncryptionManager.DecryptWithSalt(content, password, GuidExtensions.EmptyGuidString);
                 }
 
                 return true;

@@ -384,7 +384,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			{
 				return string.Empty;
 			}
-			return ObfuscationUtils.Obfuscate(password, engine.DataSourceSettings.ConnectionUnsafePassword);
+			return Managers.EncryptionManager.EncryptBasic(password, engine.DataSourceSettings.ConnectionUnsafePassword);
 		}
 	}
 }

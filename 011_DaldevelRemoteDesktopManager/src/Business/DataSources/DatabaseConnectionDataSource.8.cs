@@ -307,12 +307,12 @@ $"{UIResources.lblDatabaseUpgradeRequired}\n\n{UIResources.lblDataSourceName}: {
         {
             get
             {
-                return string.IsNullOrEmpty(SafeDBLoginPassword) ? string.Empty : UnsafeEncryptionManager.Deobfuscate(SafeDBLoginPassword, Key());
+                return string.IsNullOrEmpty(SafeDBLoginPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeDBLoginPassword, Key());
             }
 
             set
             {
-                SafeDBLoginPassword = string.IsNullOrEmpty(value) ? string.Empty : UnsafeEncryptionManager.Obfuscate(value, Key()); ;
+                SafeDBLoginPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Key()); ;
             }
         }
 

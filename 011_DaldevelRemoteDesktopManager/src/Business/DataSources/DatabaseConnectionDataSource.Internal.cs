@@ -500,7 +500,7 @@ end;";
                 return string.Empty;
             }
 
-            return ObfuscationUtils.Obfuscate(password, engine.DataSourceSettings.ConnectionUnsafePassword );
+            return Managers.EncryptionManager.EncryptBasic(password, engine.DataSourceSettings.ConnectionUnsafePassword );
         }
     }
 }

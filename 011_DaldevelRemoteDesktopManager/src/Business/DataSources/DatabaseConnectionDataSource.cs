@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Business.Interfaces.DataSources;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 using Microsoft.Data.SqlClient;
@@ -141,14 +140,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 if (string.IsNullOrEmpty(this.SafeDBLoginPassword))
                     return string.Empty;
 
-                return UnsafeEncryptionManager.Deobfuscate(this.SafeDBLoginPassword, this.Key());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeDBLoginPassword, this.Key());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     this.SafeDBLoginPassword = string.Empty;
                 else
-                    this.SafeDBLoginPassword = UnsafeEncryptionManager.Obfuscate(value, this.Key());
+                    this.SafeDBLoginPassword = Managers.EncryptionManager.EncryptBasic(value, this.Key());
             }
         }
 

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using RemoteDesktopManager.Business.Shared.Dashboard;

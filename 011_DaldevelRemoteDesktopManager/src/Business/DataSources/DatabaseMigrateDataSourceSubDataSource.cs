@@ -1,6 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Data.QueryParameterProviders;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 

@@ -116,7 +116,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     return string.Empty;
                 }
 
-                return UnsafeEncryptionManager.Deobfuscate(SafePassword, Key());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, Key());
             }
             set
             {
@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 else
                 {
                     // Only the Safe* form is serialized; the plain property is XmlIgnore.
-                    SafePassword = UnsafeEncryptionManager.Obfuscate(value, Key());
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }
@@ -174,7 +174,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     return string.Empty;
                 }
 
-                return UnsafeEncryptionManager.Deobfuscate(SafeUserSecret, Key());
+                return Managers.EncryptionManager.DecryptBasic(SafeUserSecret, Key());
             }
             set
             {
@@ -184,7 +184,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
                 else
                 {
-                    SafeUserSecret = UnsafeEncryptionManager.Obfuscate(value, Key());
+                    SafeUserSecret = Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }
@@ -199,7 +199,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     return string.Empty;
                 }
 
-                return UnsafeEncryptionManager.Deobfuscate(SafeUserToken, Key());
+                return Managers.EncryptionManager.DecryptBasic(SafeUserToken, Key());
             }
             set
             {
@@ -209,7 +209,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
                 else
                 {
-                    SafeUserToken = UnsafeEncryptionManager.Obfuscate(value, Key());
+                    SafeUserToken = Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }

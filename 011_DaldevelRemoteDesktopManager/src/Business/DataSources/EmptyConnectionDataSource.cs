@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Tools;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

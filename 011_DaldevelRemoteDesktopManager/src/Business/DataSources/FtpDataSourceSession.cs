@@ -4,8 +4,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.DaldevelProtocols.ClientBuilders;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.Preferences;
-using Daldevel.RemoteDesktopManager.Messages;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Debug = System.Diagnostics.Debug;

@@ -5,7 +5,6 @@ using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Hub;
-using Daldevel.RemoteDesktopManager.DataSource.HubConnectionConfig.Models;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using LogManager = Daldevel.RemoteDesktopManager.Managers.LogManager;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business.Hub;
-using Daldevel.RemoteDesktopManager.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

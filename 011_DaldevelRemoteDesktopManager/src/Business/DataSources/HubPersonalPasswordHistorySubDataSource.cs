@@ -1,6 +1,5 @@
 using Daldevel.HubPersonal.Clients;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Enums;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using System;

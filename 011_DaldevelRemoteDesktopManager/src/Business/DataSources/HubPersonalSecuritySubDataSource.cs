@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -1,7 +1,5 @@
 using Daldevel.Cryptography;
 using Daldevel.HubPersonal.Clients;
-using Daldevel.RemoteDesktopManager.Business.WebAuthentication;
-using Daldevel.RemoteDesktopManager.Enums;
 using Daldevel.RemoteDesktopManager.Managers;
 using Hub.Core;
 using Newtonsoft.Json;

@@ -4,7 +4,6 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Hub;
 using Daldevel.RemoteDesktopManager.Business.Models;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using Daldevel.RemoteDesktopManager.Business.Messages;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -1,5 +1,3 @@
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Enums;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using MySqlConnector;

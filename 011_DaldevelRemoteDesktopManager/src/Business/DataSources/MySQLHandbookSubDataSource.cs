@@ -1,8 +1,6 @@
 using System.Data.Common;
 using System.Data.SQLite;
-using Daldevel.RemoteDesktopManager.Business.Logs;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

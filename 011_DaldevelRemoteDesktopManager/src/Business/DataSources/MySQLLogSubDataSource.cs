@@ -1,5 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Logs;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Cryptography;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.HubClients.HttpClient;
-using Daldevel.RemoteDesktopManager.Business.HubClient;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (string.IsNullOrEmpty(content) || !SecurityManager.UserInfoID.HasValue)
                 return null;
 
-            content = UnsafeEncryptionManager.EncryptWithSalt(content, SecurityManager.UserInfoID.Value.ToString().ToLowerInvariant(), SecurityManager.UserInfoID.Value.ToString().ToLowerInvariant());
+            content = Managers.EncryptionManager.EncryptWithSalt(content, SecurityManager.UserInfoID.Value.ToString().ToLowerInvariant(), SecurityManager.UserInfoID.Value.ToString().ToLowerInvariant());
 
             return content;
         }
@@ -147,14 +147,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             try
             {
                 var idStr = userInfoId.ToString().ToLowerInvariant();
-                content = UnsafeEncryptionManager.DecryptWithSalt(content, idStr, idStr);
+                content = Managers.EncryptionManager.DecryptWithSalt(content, idStr, idStr);
             }
             catch (CryptographicException ex)
             {
                 var idStr = userInfoId.ToString().ToUpperInvariant();
                 try
                 {
-                    content = UnsafeEncryptionManager.DecryptWithSalt(content, idStr, idStr);
+                    content = Managers.EncryptionManager.DecryptWithSalt(content, idStr, idStr);
                 }
                 catch
                 {

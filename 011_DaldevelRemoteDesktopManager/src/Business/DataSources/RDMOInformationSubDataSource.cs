@@ -1,36 +1,21 @@
 using System.Text;
-using Daldevel.RemoteDesktopManager.Presentation;
 using System;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.DataSources;
-using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Templates;
 using System.Net.Http;
 using System.Web;
 using System.Drawing;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.DataSources.Helpers;
-using Daldevel.RemoteDesktopManager.DrawingProgressBar;
-using Daldevel.RemoteDesktopManager.DataSources.WaykDenDataSource.Entities;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
-using Daldevel.RemoteDesktopManager.Business.ExtensionMethods;
-using Daldevel.RemoteDesktopManager.Deploy;
-using Daldevel.RemoteDesktopManager.Device;
-using Daldevel.RemoteDesktopManager.Events;
-using Daldevel.RemoteDesktopManager.UserControls;
 using System.Drawing.Imaging;
-using Daldevel.RemoteDesktopManager.Business.ModelFactoryExtensions;
-using Daldevel.RemoteDesktopManager.DataSources.HubDataSources.DataSourceInfoEntities;
 using Daldevel.Utils;
 using DaldevelImages;
 
 
 using System.Linq;
 
-using Daldevel.RemoteDesktopManager.Tools;
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     /// <summary>

@@ -1,11 +1,9 @@
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Interfaces;
 using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Security.Cryptography;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager;
 using System.IdentityModel.Tokens.Jwt;
 using Newtonsoft.Json;
@@ -390,7 +388,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 // The typed password is hashed and compared with the stored OfflineHash, so both
                 // must come from the same CreateHash.
-                string offlinePasswordHash = UnsafeEncryptionManager.CreateHash(loginResult.Password);
+                string offlinePasswordHash = Managers.EncryptionManager.CreateHash(loginResult.Password);
 
                 if (securityInfo.OfflineHash == offlinePasswordHash)
                 {

@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         return null;
 
                     string content = ReadStreamToEnd(respStream);
-                    if (SerializationUtils.IsXml(content))
+                    if (SerializationManager.IsXml(content))
                         return SerializationUtils.LoadObjectFromString<WebServerInfo>(content, false);
                 }
             } catch (Exception ex)

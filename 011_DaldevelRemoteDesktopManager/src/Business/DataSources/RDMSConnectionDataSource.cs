@@ -12,9 +12,7 @@ using System.Xml.Serialization;
 using Daldevel.Analytics.EventInfos.DataSource;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Interfaces;
 using Daldevel.RemoteDesktopManager.Business.Models.DPS;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -529,7 +527,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 if (!string.IsNullOrEmpty(this.SafePassword))
                 {
-                    return UnsafeEncryptionManager.Deobfuscate(this.SafePassword, Key());
+                    return Managers.EncryptionManager.DecryptBasic(this.SafePassword, Key());
                 }
                 return string.Empty;
             }
@@ -540,7 +538,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     this.SafePassword = string.Empty;
                     return;
                 }
-                this.SafePassword = UnsafeEncryptionManager.Obfuscate(value, Key());
+                this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
             }
         }
 
@@ -1057,7 +1055,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private string CreateOfflineHash(string password)
         {
-            return UnsafeEncryptionManager.CreateHash(password);
+            return Managers.EncryptionManager.CreateHash(password);
         }
 
         private void DecryptAndDesrializeConnections(List<ConnectionInfoThread> connectionInfos, List<Connection> result)

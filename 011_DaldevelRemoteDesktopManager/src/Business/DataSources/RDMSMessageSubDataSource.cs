@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Messages;
-using Daldevel.RemoteDesktopManager.Commons.Extensions;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Server.Models.Shared.Models.SecureMessage;

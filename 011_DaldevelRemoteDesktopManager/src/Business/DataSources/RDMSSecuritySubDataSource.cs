@@ -5,7 +5,6 @@ using Daldevel.RemoteDesktopManager.Business.Models;
 using Daldevel.RemoteDesktopManager.Business.Models.DPS;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.PowerShell;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using System;

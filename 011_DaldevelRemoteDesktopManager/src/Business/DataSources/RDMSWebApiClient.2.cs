@@ -1,4 +1,3 @@
- using Daldevel.RemoteDesktopManager.Business.Attributes;
 using System.ComponentModel.DataAnnotations;
 using System.Xml.Serialization;
 using System;
@@ -13,7 +12,6 @@ using Daldevel.Server.ApiWrapper.Models;
 using Daldevel.Server.ApiWrapper.Parameters;
 using Daldevel.Server.Pam.Dto;
 using Daldevel.RemoteDesktopManager.Business.Results;
-using Daldevel.RemoteDesktopManager.Business.Users;
 using Daldevel.Server.ApiWrapper.Models.Gateway;
 using System.Threading;
 using Daldevel.Server.ApiWrapper.Models.Server;

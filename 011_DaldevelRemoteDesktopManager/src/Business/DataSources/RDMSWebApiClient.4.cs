@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Security;
-using Daldevel.RemoteDesktopManager.Business.BrokeringSearch;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Server.ApiWrapper.Models;

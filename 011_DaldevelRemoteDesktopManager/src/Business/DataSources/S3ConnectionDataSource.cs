@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Attributes;
 using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -73,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     return string.Empty;
                 }
 
-                return UnsafeEncryptionManager.Deobfuscate(SafeSecretAccessKey, Key());
+                return Managers.EncryptionManager.DecryptBasic(SafeSecretAccessKey, Key());
             }
             set
             {
@@ -85,7 +84,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     return;
                 }
 
-                SafeSecretAccessKey = UnsafeEncryptionManager.Obfuscate(value, Key());
+                SafeSecretAccessKey = Managers.EncryptionManager.EncryptBasic(value, Key());
             }
         }
 

@@ -4,7 +4,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.DaldevelProtocols.ClientBuilders;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Messages;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using DialogResult = System.Windows.Forms.DialogResult;

@@ -439,7 +439,7 @@ IF @ConstraintName IS NOT NULL EXEC('alter table dbo.{0} drop constraint ' + @Co
                 {
                     return string.Empty;
                 }
-                return UnsafeEncryptionManager.Deobfuscate(SafeForceConnectionString, Key());
+                return Managers.EncryptionManager.DecryptBasic(SafeForceConnectionString, Key());
             }
             set
             {
@@ -449,7 +449,7 @@ IF @ConstraintName IS NOT NULL EXEC('alter table dbo.{0} drop constraint ' + @Co
                     return;
                 }
 
-                SafeForceConnectionString = UnsafeEncryptionManager.Obfuscate(value, Key());
+                SafeForceConnectionString = Managers.EncryptionManager.EncryptBasic(value, Key());
             }
         }
 
@@ -659,7 +659,7 @@ IF @ConstraintName IS NOT NULL EXEC('alter table dbo.{0} drop constraint ' + @Co
                 {
                     return string.Empty;
                 }
-                return UnsafeEncryptionManager.Deobfuscate(SafePassword, Key());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, Key());
             }
             set
             {
@@ -669,7 +669,7 @@ IF @ConstraintName IS NOT NULL EXEC('alter table dbo.{0} drop constraint ' + @Co
                     return;
                 }
 
-                SafePassword = UnsafeEncryptionManager.Obfuscate(value, Key());
+                SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
             }
         }
 
@@ -1245,7 +1245,7 @@ IF @ConstraintName IS NOT NULL EXEC('alter table dbo.{0} drop constraint ' + @Co
                 }
             }
 
-            OfflineEngine.OfflineHash = UnsafeEncryptionManager.CreateHash(ConnectionPassword.FromSecureString());
+            OfflineEngine.OfflineHash = Managers.EncryptionManager.CreateHash(ConnectionPassword.FromSecureString());
             OfflineEngine.OfflineUserName = ConnectionUserName;
 
             if (!sqlCrendentialsAreValid)

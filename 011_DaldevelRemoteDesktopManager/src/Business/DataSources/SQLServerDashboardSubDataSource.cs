@@ -1,5 +1,4 @@
 using System.Security;
-using Daldevel.RemoteDesktopManager.Business.DataSources.Enums;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.SQLServer;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Data.Common;
 using System.Data.SqlClient;

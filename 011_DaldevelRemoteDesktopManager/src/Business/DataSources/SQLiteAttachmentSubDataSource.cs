@@ -1,5 +1,3 @@
-using Daldevel.RemoteDesktopManager.Annotations;
-using Daldevel.RemoteDesktopManager.Business.SQLite;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

@@ -9,9 +9,7 @@ using System.Xml.Serialization;
 using Daldevel.Cryptography;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Annotations;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.SQLite;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -431,7 +429,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             get
             {
-                return string.IsNullOrEmpty(SafePassword) ? string.Empty : UnsafeEncryptionManager.Deobfuscate(SafePassword, Key());
+                return string.IsNullOrEmpty(SafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePassword, Key());
             }
             set
             {
@@ -441,7 +439,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
                 else
                 {
-                    SafePassword = UnsafeEncryptionManager.Obfuscate(value, Key());
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }

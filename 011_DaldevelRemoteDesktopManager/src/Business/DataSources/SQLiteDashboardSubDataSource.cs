@@ -2,7 +2,6 @@ using System.Data.Common;
 using System.Data.SQLite;
 using System.Security;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Business.DataSources.Enums;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

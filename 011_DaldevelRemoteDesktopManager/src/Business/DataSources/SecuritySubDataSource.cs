@@ -977,7 +977,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			{
 				// The password is hashed and compared to the stored hash as text, so the stored
 				// value must come from the same CreateHash.
-				return offlineHash == UnsafeEncryptionManager.CreateHash(password);
+				return offlineHash == Managers.EncryptionManager.CreateHash(password);
 			}
 		}
 

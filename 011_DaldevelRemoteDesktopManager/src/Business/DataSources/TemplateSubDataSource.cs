@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -1,12 +1,10 @@
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Misc;
 using Daldevel.RemoteDesktopManager.Properties;
 using System;
 using System.Data.Common;
 using System.Xml.Serialization;
 using System.Net;
-using Daldevel.RemoteDesktopManager.Managers.SQL;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
@@ -64,7 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 if (string.IsNullOrEmpty(this.SafePassword))
                     return string.Empty;
 
-                return UnsafeEncryptionManager.Deobfuscate(this.SafePassword, Key());
+                return Managers.EncryptionManager.DecryptBasic(this.SafePassword, Key());
             }
             set
             {
@@ -74,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
                 else
                 {
-                    this.SafePassword = UnsafeEncryptionManager.Obfuscate(value, Key());
+                    this.SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }

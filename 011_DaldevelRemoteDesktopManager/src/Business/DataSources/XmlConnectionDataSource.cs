@@ -8,8 +8,6 @@ using Daldevel.RemoteDesktopManager.Business.Importers;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.DataSource;
 using Daldevel.Utils;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Managers;

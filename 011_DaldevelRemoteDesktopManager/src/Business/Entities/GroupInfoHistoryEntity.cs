@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Localization;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {

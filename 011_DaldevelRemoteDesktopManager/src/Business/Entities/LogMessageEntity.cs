@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.ComponentModel;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {

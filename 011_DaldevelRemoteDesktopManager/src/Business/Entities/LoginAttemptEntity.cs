@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Data;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {

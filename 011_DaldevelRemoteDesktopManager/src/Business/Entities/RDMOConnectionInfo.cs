@@ -1,5 +1,3 @@
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using Newtonsoft.Json;
 using System;

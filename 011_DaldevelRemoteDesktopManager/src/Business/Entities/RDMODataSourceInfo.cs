@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Data.Business;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Utils;
 using System;
 using System.ComponentModel;
 using System.Data;

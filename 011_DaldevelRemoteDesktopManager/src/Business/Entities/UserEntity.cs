@@ -1,8 +1,6 @@
 using Daldevel.Common;
 using Daldevel.Common.Security;
-using Daldevel.RemoteDesktopManager.DAL;
 using System.Linq;
-using Daldevel.RemoteDesktopManager.Security;
 using Daldevel.Utils;
 using Newtonsoft.Json;
 using System;

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using Newtonsoft.Json;
 using System;

@@ -87,7 +87,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                         foreach (var b in fileMeta.Binaries)
                         {
                             if(b.Binary != null)
-                                attachments.Add( CompressionUtils.Decompress(Convert.FromBase64String(b.Binary), CompressionUtilsMode.GZip));
+                                attachments.Add( CompressionUtils.Decompress(Convert.FromBase64String(b.Binary), CompressionUtilsMode.DotNetGZipStream));
                         }
                     }
                 }

@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Business.Importers.RoyalTS;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

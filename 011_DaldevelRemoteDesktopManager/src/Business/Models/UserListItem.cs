@@ -1,7 +1,5 @@
 using System;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Enum.Business;
-using Daldevel.RemoteDesktopManager.Business.Enum.Security;
 
 namespace Daldevel.RemoteDesktopManager.Business.Models
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using Daldevel.RemoteDesktopManager.Managers.RDMServer;
 
 namespace Daldevel.RemoteDesktopManager.Business.ProxyServer
 {

@@ -1,5 +1,4 @@
 using Daldevel.ModelGenerator.Attributes;
-using Daldevel.RemoteDesktopManager.Business.Network;
 using System;
 using System.ComponentModel;
 using System.Xml;

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Utils;
 using RestSharp.Authenticators;
 
 namespace Daldevel.RemoteDesktopManager.Business.SecretServer

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.VPNHandler;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners

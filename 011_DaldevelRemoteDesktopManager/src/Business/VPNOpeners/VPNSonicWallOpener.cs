@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Daldevel.RemoteDesktopManager.Business.VPNHandler;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Diagnostics;

@@ -1,9 +1,4 @@
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Configuration;
-using Daldevel.RemoteDesktopManager.Constants;
-using Daldevel.RemoteDesktopManager.Classes;
-using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Forms.AdvancedControls;
 using Daldevel.RemoteDesktopManager.Managers;
 using System.Diagnostics;
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using Daldevel.IdentityModel;
-using Daldevel.RemoteDesktopManager.Business.WebAuthentication;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.WaykDen.Credentials;
 

@@ -46,5 +46,13 @@ namespace Daldevel.Utils
         {
             return array == null ? -1 : System.Array.IndexOf(array, value);
         }
+
+        /// <summary>
+        /// The bytes as lower-case hexadecimal, two digits each.
+        /// </summary>
+        public static string BytesToString(this byte[] bytes)
+        {
+            return System.Convert.ToHexString(bytes).ToLowerInvariant();
+        }
     }
 }

@@ -48,5 +48,13 @@ namespace Daldevel.Utils
         {
             return Enum.TryParse(value, true, out T result) ? result : defaultValue;
         }
+
+        /// <summary>
+        /// The value as it is shown and stored: its name.
+        /// </summary>
+        public static string ToValueString(this Enum value)
+        {
+            return value.ToString();
+        }
     }
 }

@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Windows.Forms;
 
 namespace Daldevel.RemoteDesktopManager.Managers.Migrate
 {

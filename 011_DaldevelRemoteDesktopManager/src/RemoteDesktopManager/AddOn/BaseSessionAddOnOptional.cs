@@ -1,6 +1,4 @@
 using Daldevel.Drawing;
-using Daldevel.RemoteDesktopManager.Entities.Connections;
-using Daldevel.RemoteDesktopManager.Information;
 using Daldevel.RemoteDesktopManager.Managers;
 using System.Diagnostics;
 

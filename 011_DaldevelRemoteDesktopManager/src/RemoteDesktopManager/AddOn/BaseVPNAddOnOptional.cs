@@ -1,5 +1,4 @@
 using Daldevel.Drawing;
-using Daldevel.RemoteDesktopManager.Information;
 using Daldevel.RemoteDesktopManager.Managers;
 using RemoteDesktopManager.AddOn;
 

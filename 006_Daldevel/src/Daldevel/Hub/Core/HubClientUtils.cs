@@ -30,9 +30,7 @@ using DaldevelEnvironment = Daldevel.RemoteDesktopManager.DaldevelEnvironment;
 using DefaultBoolean = Daldevel.RemoteDesktopManager.DefaultBoolean;
 using TwoFactorAuthenticationType = Daldevel.RemoteDesktopManager.TwoFactorAuthenticationType;
 using System.Net;
-using Daldevel.RemoteDesktopManager.Business.BRAROVAN.Pam.Entities.Jit;
 using Daldevel.RemoteDesktopManager.Business.Options;
-using Daldevel.RemoteDesktopManager.DotNet;
 
 using Daldevel.Hub.Core.Entities;
 using Daldevel.Hub.Core.Helpers;

@@ -1,7 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Engines;
 using System;
-using Daldevel.RemoteDesktopManager.Business.Connectors.Configs;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
 {

@@ -1,7 +1,5 @@
 using System.Xml.Serialization;
-using Daldevel.RemoteDesktopManager.Business.Logs;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.SQL;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources.SQLServer
 {

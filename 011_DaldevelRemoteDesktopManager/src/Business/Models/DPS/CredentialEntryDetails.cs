@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Enum.Business;
 
 namespace Daldevel.RemoteDesktopManager.Business.Models.DPS
 {

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Security;
 
 namespace Daldevel.RemoteDesktopManager.Business.Models.DPS
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Enum.Business;
 using Newtonsoft.Json;
 
 namespace Daldevel.RemoteDesktopManager.Business.Models.DPS

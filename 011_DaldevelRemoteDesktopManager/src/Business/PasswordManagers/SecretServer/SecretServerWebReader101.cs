@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Web.Services;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
-using Daldevel.RemoteDesktopManager.Data;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -27,10 +27,10 @@ namespace RemoteDesktopManager.AddOn.SecureCRTAddOn
 		[XmlIgnore]
 		public string Password { 
 			get { 
-				var d = Cypher.Decipher(this.SafePassword, Key());
+				var d = Daldevel.RemoteDesktopManager.Managers.EncryptionManager.DecryptBasic(this.SafePassword, Key());
 				return d == null ? LegacyCypher.Decipher(this.SafePassword, Key()) : d;
 			} 
-			set { this.SafePassword = Cypher.Cypher_(value, Key()); } 
+			set { this.SafePassword = Daldevel.RemoteDesktopManager.Managers.EncryptionManager.EncryptBasic(value, Key()); } 
 		}
 		[DefaultValue("")]
 		public string SafePassword { get; set; }

@@ -73,9 +73,9 @@ namespace RemoteDesktopManager.AddOn.VPNAddOn
 		public bool LegacyKillMethod { get; set; }
 
 		[XmlIgnore]
-		public string Password { get { return Cypher.Decipher(this.SafePassword, Key()); } set { this.SafePassword = Cypher.Cypher_(value, Key()); } }
+		public string Password { get { return Daldevel.RemoteDesktopManager.Managers.EncryptionManager.DecryptBasic(this.SafePassword, Key()); } set { this.SafePassword = Daldevel.RemoteDesktopManager.Managers.EncryptionManager.EncryptBasic(value, Key()); } }
 		[XmlIgnore]
-		public string Pin { get { return Cypher.Decipher(this.SafePin, Key()); } set { this.SafePin = Cypher.Cypher_(value, Key()); } }
+		public string Pin { get { return Daldevel.RemoteDesktopManager.Managers.EncryptionManager.DecryptBasic(this.SafePin, Key()); } set { this.SafePin = Daldevel.RemoteDesktopManager.Managers.EncryptionManager.EncryptBasic(value, Key()); } }
 		[DefaultValue("")]
 		public string SafePassword { get; set; }
 		[DefaultValue("")]

@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Resources;
 
 namespace RemoteDesktopManager.Business.Shared.Dashboard
 {

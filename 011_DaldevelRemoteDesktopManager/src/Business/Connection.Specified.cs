@@ -1,0 +1,124 @@
+using System;
+using Daldevel.Utils;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Whether each element of the entry is written (the XxxSpecified properties ask these): a kind's settings
+    /// once they exist, other values when they differ from their default.
+    /// </summary>
+    public partial class Connection
+    {
+        private bool ShouldSerializeActiveDirectoryConsole() => activeDirectoryConsole != null;
+        private bool ShouldSerializeAddOn() => addOn != null;
+        private bool ShouldSerializeAgent() => agent != null;
+        private bool ShouldSerializeAws() => aws != null;
+        private bool ShouldSerializeAzure() => azure != null;
+        private bool ShouldSerializeAzureStorage() => azureStorage != null;
+        private bool ShouldSerializeBeyondTrustPasswordSafeConsole() => beyondTrustPasswordSafeConsole != null;
+        private bool ShouldSerializeBoxNet() => boxNet != null;
+        private bool ShouldSerializeChildren() => children != null && children.Count > 0;
+        private bool ShouldSerializeChromeRemoteDesktop() => chromeRemoteDesktop != null;
+        private bool ShouldSerializeCitrix() => citrix != null;
+        private bool ShouldSerializeCloudBerryRemoteAssistant() => cloudBerryRemoteAssistant != null;
+        private bool ShouldSerializeCmd() => cmd != null;
+        private bool ShouldSerializeControlUp() => controlUp != null;
+        private bool ShouldSerializeCreationDateTime() => !string.IsNullOrEmpty(CreationDateTimeString);
+        private bool ShouldSerializeCredentials() => credentials != null;
+        private bool ShouldSerializeCustomer() => customer != null;
+        private bool ShouldSerializeCyberArkPSM() => cyberArkPSM != null;
+        private bool ShouldSerializeDameware() => dameware != null;
+        private bool ShouldSerializeDataEntry() => dataEntry != null;
+        private bool ShouldSerializeDataReport() => dataReport != null;
+        private bool ShouldSerializeDescriptionRtf() => !string.IsNullOrEmpty(DescriptionRtf);
+        private bool ShouldSerializeDeskRoll() => deskRoll != null;
+        private bool IsDocumentSpecified() => document != null;
+        private bool IsDropBoxSpecified() => dropBox != null;
+        private bool IsEncryptSpecified() => encrypt;
+        private bool IsEventsSpecified() => events != null;
+        private bool IsFileExplorerSpecified() => fileExplorer != null;
+        private bool IsFtpSpecified() => ftp != null;
+        private bool IsGoogleCloudSpecified() => googleCloud != null;
+        private bool IsGoogleDriveSpecified() => googleDrive != null;
+        private bool IsGotoAssistSpecified() => gotoassist != null;
+        private bool IsGroupDetailsSpecified() => groupDetails != null;
+        private bool IsHostDetailsSpecified() => hostDetails != null;
+        private bool IsHpRGSSpecified() => hprgs != null;
+        private bool IsHyperVSpecified() => hyperV != null;
+        private bool IsIDracSpecified() => idrac != null;
+        private bool IsILOSpecified() => ilo != null;
+        private bool IsITermSpecified() => iterm != null;
+        private bool IsImageMD5Specified() => !string.IsNullOrEmpty(imageMd5);
+        private bool IsIntelSpecified() => intel != null;
+        private bool IsIntelligentCacheActionSpecified() => IntelligentCacheAction != IntelligentCacheAction.AddUpdate;
+        private bool IsInventoryReportSpecified() => inventoryReport != null;
+        private bool IsJumpSpecified() => jump != null;
+        private bool IsJumpCommandSpecified() => jumpCommand != null;
+        private bool IsJumpConnectionIDSpecified() => JumpConnectionID != Guid.Empty;
+        private bool IsJumpDesktopSpecified() => jumpDesktop != null;
+        private bool IsJumpTypeSpecified() => JumpType != JumpType.Default;
+        private bool IsLogMeInSpecified() => logMeIn != null;
+        private bool IsMatesoPasswordSafeSpecified() => false;
+        private bool IsMetaInformationSpecified() => metaInformation != null;
+        private bool IsOfflineActionSpecified() => OfflineAction != default(OfflineAction);
+        private bool IsOfflineOriginalDataSpecified() => !string.IsNullOrEmpty(OfflineOriginalData);
+        private bool IsOpenEmbeddedSpecified() => OpenEmbedded;
+        private bool IsPCAnywhereSpecified() => pcanywhere != null;
+        private bool IsPlayListSpecified() => playList != null;
+        private bool IsPowerShellSpecified() => powerShell != null;
+        private bool IsProxyServerSpecified() => proxyServer != null;
+        private bool IsProxyTunnelSpecified() => proxyTunnel != null;
+        private bool IsProxyTunnelMacSpecified() => proxyTunnelMac != null;
+        private bool IsPuttySpecified() => putty != null;
+        private bool IsRDCommanderSpecified() => rdcommander != null;
+        private bool IsRDPSpecified() => rdp != null;
+        private bool IsRadminSpecified() => radmin != null;
+        private bool IsRecordingSpecified() => recording != null;
+        private bool IsRemoteAssistanceSpecified() => remoteAssistance != null;
+        private bool IsRemoteCommandSpecified() => remoteCommand != null;
+        private bool IsReportToolSpecified() => reportTool != null;
+        private bool IsRootSpecified() => root != null;
+        private bool IsRunAsConnectionSpecified() => runAsConnection != null;
+        private bool IsS3Specified() => s3 != null;
+        private bool IsSNMPReportSpecified() => snmpReport != null;
+        private bool IsScpSpecified() => scp != null;
+        private bool IsScreenConnectSpecified() => screenConnect != null;
+        private bool IsScriptSpecified() => script != null;
+        private bool IsSecuritySpecified() => security != null;
+        private bool IsSecurityGroupSpecified() => SecurityGroup != Guid.Empty;
+        private bool IsShortcutSpecified() => shortcut != null;
+        private bool IsShowInTrayIconSpecified() => !ShowInTrayIcon;
+        private bool IsSkyDriveSpecified() => skyDrive != null;
+        private bool IsSmartFolderSpecified() => smartFolder != null;
+        private bool IsSpiceworksSpecified() => spiceworks != null;
+        private bool IsSplunkSpecified() => splunk != null;
+        private bool IsStampSpecified() => !string.IsNullOrEmpty(stamp);
+        private bool IsStatsSpecified() => stats != null;
+        private bool IsSyncSpecified() => sync != null;
+        private bool IsTeamViewerSpecified() => teamViewer != null;
+        private bool IsTeamViewerConsoleSpecified() => teamViewerConsole != null;
+        private bool IsTemplateSpecified() => template != null;
+        private bool IsTemplateGroupDataSpecified() => !ArrayUtils.IsNullOrEmpty(TemplateGroupData);
+        private bool IsTerminalSpecified() => terminal != null;
+        private bool IsTerminalConsoleSpecified() => terminalConsole != null;
+        private bool IsTerminalMacSpecified() => terminalMac != null;
+        private bool IsToolsSpecified() => tools != null;
+        private bool IsUpdateDateTimeSpecified() => !string.IsNullOrEmpty(UpdateDateTimeString);
+        private bool IsUpdatedBySpecified() => !string.IsNullOrEmpty(updatedBy);
+        private bool IsUsesSerialPortsSpecified() => !UsesSerialPorts;
+        private bool IsVMRCSpecified() => vmrc != null;
+        private bool IsVMWareSpecified() => vmware != null;
+        private bool IsVNCSpecified() => vnc != null;
+        private bool IsVNCTypeSpecified() => VNCType != VNCType.RealVNC;
+        private bool IsVPNSpecified() => vpn != null;
+        private bool IsVPNMacSpecified() => vpnMac != null;
+        private bool IsVirtualBoxSpecified() => virtualBox != null;
+        private bool IsVirtualPCSpecified() => virtualPC != null;
+        private bool IsWaykSpecified() => wayk != null;
+        private bool IsWebSpecified() => web != null;
+        private bool IsWebDavSpecified() => webDav != null;
+        private bool IsWindowsVirtualPCSpecified() => windowsVirtualPC != null;
+        private bool IsXWindowSpecified() => xwindow != null;
+        private bool IsXenServerSpecified() => xenServer != null;
+    }
+}

@@ -1,0 +1,181 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// What an entry records about what it points at: contact details, asset and inventory data, custom fields,
+    /// expiration, server roles and the password history.
+    /// </summary>
+    [Serializable]
+    public class ConnectionMetaInformation : BaseConnection
+    {
+        public string AccountingNumber { get; set; }
+        public string Address { get; set; }
+        public DefaultBoolean AllowMultipleConnections { get; set; }
+        public string Architecture { get; set; }
+        public string AssetTag { get; set; }
+        public string AssociatedEmail { get; set; }
+        public string BirthdayDateTimeString { get; set; }
+        public string Blade { get; set; }
+        public string BladeDetails { get; set; }
+        public string Cell { get; set; }
+        public string ChatLabel { get; set; }
+        public string City { get; set; }
+        public string Company { get; set; }
+        public string CompanyLinkID { get; set; }
+        public string ConnectionSubType { get; set; }
+        public string ContactDomain { get; set; }
+        public string ContactLinkID { get; set; }
+        public string ContactPassword { get; set; }
+        public ContactConnectionType ContactType { get; set; }
+        public string ContactUsername { get; set; }
+        public string Country { get; set; }
+        public string Cpu { get; set; }
+        public string CustomerNumber { get; set; }
+        public string CustomerNumberLabel { get; set; }
+        public bool CustomField1Hidden { get; set; }
+        public string CustomField1Title { get; set; }
+        public string CustomField1Value { get; set; }
+        public string CustomField1ValueSensitive { get; set; }
+        public bool CustomField2Hidden { get; set; }
+        public string CustomField2Title { get; set; }
+        public string CustomField2Value { get; set; }
+        public string CustomField2ValueSensitive { get; set; }
+        public bool CustomField3Hidden { get; set; }
+        public string CustomField3Title { get; set; }
+        public string CustomField3Value { get; set; }
+        public string CustomField3ValueSensitive { get; set; }
+        public bool CustomField4Hidden { get; set; }
+        public string CustomField4Title { get; set; }
+        public string CustomField4Value { get; set; }
+        public string CustomField4ValueSensitive { get; set; }
+        public bool CustomField5Hidden { get; set; }
+        public string CustomField5Title { get; set; }
+        public string CustomField5Value { get; set; }
+        public string CustomField5ValueSensitive { get; set; }
+        public string[] CustomServerFeatureRoles { get; set; }
+        public string DeviceType { get; set; }
+        public string Domain { get; set; }
+        public string Drives { get; set; }
+        public string Email { get; set; }
+        public DateTime? Expiration { get; set; }
+        public string Fax { get; set; }
+        public string FirstName { get; set; }
+        public Gender Gender { get; set; }
+        public string Hardware { get; set; }
+        public string HypervisorParentID { get; set; }
+        public string HypervisorParentName { get; set; }
+        public InventoryManagementType InventoryManagementType { get; set; }
+        public string InventoryManagementUrl { get; set; }
+        public string InvoiceNumber { get; set; }
+        public string IP { get; set; }
+        public bool IsHyperVServer { get; set; }
+        public bool IsJumpHost { get; set; }
+        public bool IsTerminalServer { get; set; }
+        public bool IsVirtualMachine { get; set; }
+        public bool IsVMwareServer { get; set; }
+        public bool IsXenServer { get; set; }
+        public string Keywords { get; set; }
+        public DateTime? LastLoadFromInventoryDate { get; set; }
+        public string LastName { get; set; }
+        public string MAC { get; set; }
+        public string MachineName { get; set; }
+        public string Manufacturer { get; set; }
+        public string Memory { get; set; }
+        public string MiddleName { get; set; }
+        public string ModelInformation { get; set; }
+        public string Monitors { get; set; }
+        public string NameLabel { get; set; }
+        public string Notes { get; set; }
+        public string OS { get; set; }
+        public string OTPRecoveryCodes { get; set; }
+        public PasswordHistory[] PasswordHistory { get; set; }
+        public string Phone { get; set; }
+        public string PONumber { get; set; }
+        public string Prefix { get; set; }
+        public DateTime? PurchaseDate { get; set; }
+        public string Rack { get; set; }
+        public string Role { get; set; }
+        public string Room { get; set; }
+        public string SafeContactPassword { get; set; }
+        public string SafeCustomField1ValueSensitive { get; set; }
+        public string SafeCustomField2ValueSensitive { get; set; }
+        public string SafeCustomField3ValueSensitive { get; set; }
+        public string SafeCustomField4ValueSensitive { get; set; }
+        public string SafeCustomField5ValueSensitive { get; set; }
+        public string SafePasswordHistory { get; set; }
+        public string SerialNumber { get; set; }
+        public string[] ServerFeatureRoles { get; set; }
+        public string ServerHomePageUrl { get; set; }
+        public string ServerRemoteManagementUrl { get; set; }
+        public string ServerRemoteManagementUrlLabelOverride { get; set; }
+        public string ServiceTag { get; set; }
+        public string Site { get; set; }
+        public string SiteLinkID { get; set; }
+        public string Skype { get; set; }
+        public string Softwares { get; set; }
+        public string State { get; set; }
+        public string SupportServiceLevel { get; set; }
+        public string TeamLinkID { get; set; }
+        public string Title { get; set; }
+        public string UPN { get; set; }
+        public string Vendor { get; set; }
+        public string VendorLinkID { get; set; }
+        public string Version { get; set; }
+        public string VirtualMachineName { get; set; }
+        public string VirtualMachineType { get; set; }
+        public DateTime? Warranty { get; set; }
+        public string Website { get; set; }
+        public string WorkPhone { get; set; }
+        public string ZipCode { get; set; }
+
+        [XmlIgnore]
+        public bool HasContact => !string.IsNullOrEmpty(ContactLinkID);
+
+        [XmlIgnore]
+        public bool IsEmpty => HasOnlyDefaultValues();
+
+        [XmlIgnore]
+        public bool IsExpired => Expiration.HasValue && Expiration.Value < DateTime.Now;
+
+        /// <summary>
+        /// Not yet expired, but within the next 30 days.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsExpiring => Expiration.HasValue && !IsExpired && Expiration.Value < DateTime.Now.AddDays(ExpiringDays);
+
+        [XmlIgnore]
+        public bool IsExpiredWarranty => Warranty.HasValue && Warranty.Value < DateTime.Now;
+
+        [XmlIgnore]
+        public bool IsExpiringWarranty => Warranty.HasValue && !IsExpiredWarranty && Warranty.Value < DateTime.Now.AddDays(ExpiringDays);
+
+        private const int ExpiringDays = 30;
+
+        /// <summary>
+        /// Forgets what was read from the host: its addresses, name, system and hardware.
+        /// </summary>
+        public void ClearHost()
+        {
+            IP = string.Empty;
+            MAC = string.Empty;
+            MachineName = string.Empty;
+            OS = string.Empty;
+            Architecture = string.Empty;
+            Cpu = string.Empty;
+            Memory = string.Empty;
+            Drives = string.Empty;
+        }
+
+        /// <summary>
+        /// Gives the list values their empty form, so a template's meta information is never read as null.
+        /// </summary>
+        public void InitializeSegoe()
+        {
+            ServerFeatureRoles ??= [];
+            CustomServerFeatureRoles ??= [];
+            PasswordHistory ??= [];
+        }
+    }
+}

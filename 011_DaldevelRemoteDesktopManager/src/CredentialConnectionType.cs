@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum CredentialConnectionType
+    {
+        ActiveDirectory,
+        IntegratedSecurity,
+        Standard,
+    }
+}

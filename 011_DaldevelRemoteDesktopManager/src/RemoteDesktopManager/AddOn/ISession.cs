@@ -1,0 +1,9 @@
+namespace RemoteDesktopManager.AddOn
+{
+    /// <summary>
+    /// An entry as the add-ons see it.
+    /// </summary>
+    public interface ISession
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum ScreenConnectSessionGroup
+    {
+        None,
+        Guest,
+        Host,
+        Unattended,
+        UserSessions,
+    }
+}

@@ -1,0 +1,16 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SpiceworksMode
+    {
+        assignment,
+        Dashboard,
+        device,
+        Device,
+        group,
+        Group,
+        HelpDesk,
+        Inventory,
+        user,
+        Wall,
+    }
+}

@@ -1,0 +1,15 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SyncActionEntryMismatch
+    {
+        None,
+        Delete,
+        Expire,
+        ExpireConnection,
+        MakeExpired,
+        Move,
+        MoveToSubfolder,
+        MoveToSyncGroup,
+        Nothing,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum VMWareSyncConnectionType
+    {
+        Default,
+        OpenConnect,
+        OpenInRDM,
+        OpenWithRDMRemoteControl,
+    }
+}
