@@ -15,7 +15,7 @@ using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using Daldevel.Utils.Extensions;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using RemoteDesktopManager.Business.Managers;
 using RemoteDesktopManager.Domain.Enums;
 using Shared.Extension;

@@ -10,7 +10,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Client.ViewControllers;
 using Client.Views;
 using CoreGraphics;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.Timers;
 
 

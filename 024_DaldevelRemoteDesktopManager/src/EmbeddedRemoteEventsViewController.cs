@@ -14,7 +14,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Timer = System.Timers.Timer;
 
 namespace Daldevel.RemoteDesktopManager

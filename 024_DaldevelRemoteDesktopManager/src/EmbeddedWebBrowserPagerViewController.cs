@@ -5,7 +5,7 @@ using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Frames.Embedded;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Foundation;
 using WebKit;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;

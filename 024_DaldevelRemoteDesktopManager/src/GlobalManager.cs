@@ -15,7 +15,7 @@ using RemoteDesktopManager.Business;
 using RemoteDesktopManager.Mac;
 
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Client;
 using Daldevel.RemoteDesktopManager.Services;
 using System.Runtime.InteropServices;

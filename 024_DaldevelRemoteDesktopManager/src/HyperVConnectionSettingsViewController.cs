@@ -6,7 +6,7 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.UI;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.Dynamic;
 using Foundation;
 using Client.Scaffolds;

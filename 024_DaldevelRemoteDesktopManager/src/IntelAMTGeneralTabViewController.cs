@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Presentation;
 using Client;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Properties;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.Runtime.CompilerServices;
 
 namespace Daldevel.RemoteDesktopManager

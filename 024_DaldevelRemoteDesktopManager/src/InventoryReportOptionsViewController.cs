@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.UI.Helpers;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System;
 using System.Dynamic;
 

@@ -5,7 +5,7 @@ using Client.Controls;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.IO;
 
 namespace Daldevel.RemoteDesktopManager

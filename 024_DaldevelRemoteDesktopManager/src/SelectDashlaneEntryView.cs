@@ -3,7 +3,7 @@ using System.Dynamic;
 using AppKit;
 using Client;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.ControlManager;
 using Daldevel.RemoteDesktopManager.Business;
 

@@ -11,7 +11,7 @@ using Daldevel.Utils;
 using Client;
 using static Client.SourceListView;
 using Core;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -5,7 +5,7 @@ using AppKit;
 using Daldevel.RemoteDesktopManager.Presentation;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Daldevel.RemoteDesktopManager.PresentationModels;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager

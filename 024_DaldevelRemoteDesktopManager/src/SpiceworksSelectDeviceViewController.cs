@@ -3,7 +3,7 @@ using System.Linq;
 using AppKit;
 using Foundation;
 using Core;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.SpiceworksManagement;
 using Daldevel.SpiceworksManagement.Business;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager
     using Client.Scaffolds;
     using CoreGraphics;
     using Foundation;
-    using Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Managers;
     using Properties;
     using System;

@@ -14,7 +14,7 @@ using Daldevel.Utils;
 using Daldevel.Utils.Mac;
 using Foundation;
 using AppKit;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Core.Graphics;
 using LocalizationManager = Daldevel.RemoteDesktopManager.Managers.LocalizationManager;
 

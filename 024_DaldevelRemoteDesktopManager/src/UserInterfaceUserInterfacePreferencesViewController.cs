@@ -9,7 +9,7 @@ using Daldevel.UIGrid;
 using Daldevel.Utils;
 using static Client.AppkitConstants;
 
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -7,7 +7,7 @@ using Foundation;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Controls;
 using Client;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -5,7 +5,7 @@ using Client;
 using Core;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -162,21 +162,21 @@ internal sealed class DocumentXmlWriter
     {
         switch (node.Kind)
         {
-            case TextDocumentNodeKind.Paragraph:
+            case TextDocumentNodeKind kParagraph when kParagraph == TextDocumentNodeKind.Paragraph:
                 WriteParagraph(node, cancellationToken);
                 break;
-            case TextDocumentNodeKind.Section:
+            case TextDocumentNodeKind kSection when kSection == TextDocumentNodeKind.Section:
                 WriteSection(node, cancellationToken);
                 break;
-            case TextDocumentNodeKind.List:
+            case TextDocumentNodeKind kList when kList == TextDocumentNodeKind.List:
                 WriteList(node, cancellationToken);
                 break;
-            case TextDocumentNodeKind.Table:
+            case TextDocumentNodeKind kTable when kTable == TextDocumentNodeKind.Table:
                 WriteTable(node, cancellationToken);
                 break;
             // Hosted UI content is not serialized; only an empty placeholder element keeps the
             // block's position.
-            case TextDocumentNodeKind.BlockUIContainer:
+            case TextDocumentNodeKind kBlockUIContainer when kBlockUIContainer == TextDocumentNodeKind.BlockUIContainer:
                 _writer.WriteStartElement("BlockUIContainer");
                 _writer.WriteEndElement();
                 break;
@@ -228,39 +228,39 @@ internal sealed class DocumentXmlWriter
     {
         switch (node.Kind)
         {
-            case TextDocumentNodeKind.Run:
+            case TextDocumentNodeKind kRun when kRun == TextDocumentNodeKind.Run:
                 WriteRun(node);
                 break;
-            case TextDocumentNodeKind.Bold:
+            case TextDocumentNodeKind kBold when kBold == TextDocumentNodeKind.Bold:
                 WriteStyledInline("RichBold", node, cancellationToken);
                 break;
-            case TextDocumentNodeKind.Italic:
+            case TextDocumentNodeKind kItalic when kItalic == TextDocumentNodeKind.Italic:
                 WriteStyledInline("RichItalic", node, cancellationToken);
                 break;
-            case TextDocumentNodeKind.Underline:
+            case TextDocumentNodeKind kUnderline when kUnderline == TextDocumentNodeKind.Underline:
                 WriteStyledInline("RichUnderline", node, cancellationToken);
                 break;
-            case TextDocumentNodeKind.Superscript:
+            case TextDocumentNodeKind kSuperscript when kSuperscript == TextDocumentNodeKind.Superscript:
                 WriteStyledInline("RichSuperscript", node, cancellationToken);
                 break;
-            case TextDocumentNodeKind.Subscript:
+            case TextDocumentNodeKind kSubscript when kSubscript == TextDocumentNodeKind.Subscript:
                 WriteStyledInline("RichSubscript", node, cancellationToken);
                 break;
-            case TextDocumentNodeKind.Span:
+            case TextDocumentNodeKind kSpan when kSpan == TextDocumentNodeKind.Span:
                 WriteSpan(node, cancellationToken);
                 break;
-            case TextDocumentNodeKind.Hyperlink:
+            case TextDocumentNodeKind kHyperlink when kHyperlink == TextDocumentNodeKind.Hyperlink:
                 WriteHyperlink(node, cancellationToken);
                 break;
-            case TextDocumentNodeKind.LineBreak:
+            case TextDocumentNodeKind kLineBreak when kLineBreak == TextDocumentNodeKind.LineBreak:
                 _writer.WriteStartElement("RichLineBreak");
                 _writer.WriteEndElement();
                 break;
-            case TextDocumentNodeKind.InlineUIContainer:
+            case TextDocumentNodeKind kInlineUIContainer when kInlineUIContainer == TextDocumentNodeKind.InlineUIContainer:
                 _writer.WriteStartElement("RichInlineUIContainer");
                 _writer.WriteEndElement();
                 break;
-            case TextDocumentNodeKind.Image:
+            case TextDocumentNodeKind kImage when kImage == TextDocumentNodeKind.Image:
                 WriteImage(node);
                 break;
             // Page-number fields and footnote references have no dedicated kind, so they are

@@ -49,6 +49,13 @@ private readonly List<object> _traces;
                                     );
     }
 
+    /// <summary>
+    /// A writer event: the stage, the node kind, the node's metadata, the formatting state and the
+    /// text emitted.
+    /// </summary>
+    public void Log(string stage, string nodeKind, object metadata, TraceDetail? state, string emitted) =>
+        AddRtfTrace(stage, nodeKind, metadata, state, emitted);
+
     public void AddRtfTrace(string stage, string emittedText = null, object metadata = null, TraceDetail? snapshot=default, string detail = null)
     {
         if(!this.Enabled)

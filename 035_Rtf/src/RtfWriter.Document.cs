@@ -277,7 +277,7 @@ internal sealed partial class RtfWriter
     }
 
     private static bool IsBlockLevelKind(TextDocumentNodeKind k) =>
-        k is TextDocumentNodeKind.Paragraph or TextDocumentNodeKind.List or TextDocumentNodeKind.Table;
+        k == TextDocumentNodeKind.Paragraph || k == TextDocumentNodeKind.List || k == TextDocumentNodeKind.Table;
 
     private static bool HasTopLevelSections(SnapshotNode root)
     {

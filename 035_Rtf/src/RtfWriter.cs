@@ -2061,6 +2061,42 @@ internal sealed partial class RtfWriter
         }
     }
 
+    private static readonly ImageEncodeMode[] s_rtfImageFormats = [ImageEncodeMode.Png, ImageEncodeMode.Jpeg];
+
+    /// <summary>
+    /// Writes an image as a \pict group of PNG or JPEG data, with its display size in twips when
+    /// the image has one. An image that cannot be had in either format is left out.
+    /// </summary>
+    private void WriteImageElement(ImageSnapshotNode image)
+    {
+        if (!ImageExportHelper.TryGetImageBytes(image, s_rtfImageFormats, ImageEncodeMode.Png, _options, out var data, out var format))
+            return;
+
+        _writer.Write(format == ImageEncodeMode.Jpeg ? "{\\pict\\jpegblip" : "{\\pict\\pngblip");
+        if (ImageFormatDetector.TryGetDimensions(data.Span, out var pixelWidth, out var pixelHeight))
+        {
+            _writer.Write("\\picw");
+            WriteNum(pixelWidth);
+            _writer.Write("\\pich");
+            WriteNum(pixelHeight);
+        }
+
+        if (double.IsFinite(image.Width) && image.Width > 0)
+        {
+            _writer.Write("\\picwgoal");
+            WriteNum(RtfFormatHelpers.PixelsToTwips(image.Width));
+        }
+
+        if (double.IsFinite(image.Height) && image.Height > 0)
+        {
+            _writer.Write("\\pichgoal");
+            WriteNum(RtfFormatHelpers.PixelsToTwips(image.Height));
+        }
+
+        WriteBinaryData(data.Span);
+        _writer.Write('}');
+    }
+
     private void WriteBinaryData(ReadOnlySpan<byte> data)
     {
         for (int i = 0; i < data.Length; i++)

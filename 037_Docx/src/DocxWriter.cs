@@ -885,13 +885,13 @@ internal sealed partial class DocxWriter
     {
         switch (node.Kind)
         {
-            case TextDocumentNodeKind.List:
+            case TextDocumentNodeKind kList when kList == TextDocumentNodeKind.List:
                 WriteList(snapshot, node);
                 break;
-            case TextDocumentNodeKind.Table:
+            case TextDocumentNodeKind kTable when kTable == TextDocumentNodeKind.Table:
                 WriteTable(snapshot, node);
                 break;
-            case TextDocumentNodeKind.Paragraph:
+            case TextDocumentNodeKind kParagraph when kParagraph == TextDocumentNodeKind.Paragraph:
                 WriteParagraph(snapshot, node);
                 break;
             default:
@@ -1402,7 +1402,7 @@ internal sealed partial class DocxWriter
         var listFormatting = listNode.ListFormatting;
         var markerStyle = listFormatting.MarkerStyle ?? TextMarkerStyle.Disc;
         var startIndex = listFormatting.StartIndex ?? 1;
-        var metadata = node.FormatMetadata as ListMetadata;
+        var metadata = node.FormatMetadata as DocxListMetadata;
         var numberingId = CreateNumberingInstance(markerStyle, startIndex, metadata);
 
         // Record the numbering instance this list was written with.
@@ -1410,11 +1410,11 @@ internal sealed partial class DocxWriter
         {
             // The metadata is replaced with the numbering id actually used, so callers can match
             // list and numbering instance after the write.
-            node.FormatMetadata = new ListMetadata { NumberingId = numberingId };
+            node.FormatMetadata = new DocxListMetadata { NumberingId = numberingId };
         }
         else
         {
-            node.FormatMetadata = new ListMetadata
+            node.FormatMetadata = new DocxListMetadata
             {
                 SourceId = metadata.SourceId,
                 NumberingId = numberingId,
@@ -1536,7 +1536,7 @@ internal sealed partial class DocxWriter
     /// Each list gets its own abstract definition and instance, so numbering never continues across
     /// lists; abstract ids start at 0 and num ids at 1.
     /// </summary>
-    private int CreateNumberingInstance(TextMarkerStyle markerStyle, int startIndex, ListMetadata? metadata)
+    private int CreateNumberingInstance(TextMarkerStyle markerStyle, int startIndex, DocxListMetadata? metadata)
     {
         EnsureNumberingPart();
         var abstractNumId = _nextAbstractNumId++;
@@ -1831,7 +1831,7 @@ internal sealed partial class DocxWriter
         var columnCount = tableFmt.Columns?.Length ?? 0;
         // The placement grid tracks cells covered by row spans; without column definitions cells
         // are written one after another without merges.
-        var rowSpanGrid = columnCount > 0 ? TableLayout.BuildGrid(node, columnCount) : null;
+        var rowSpanGrid = columnCount > 0 ? TableGridBuilder.BuildGrid(node, columnCount) : null;
 
         WriteTableRows(snapshot, node, table, resolvedGridTwips, rowSpanGrid);
 

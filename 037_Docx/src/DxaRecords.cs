@@ -1,119 +1,145 @@
+// The DOCX reader attaches these records as format metadata, so the writer can put back what the
+// document model itself doesn't hold (raw twip values, style ids, numbering ids). The reader
+// builds them under the names on the left, the writer reads them under the names on the right.
+global using WriteFootnotesPart = BodySectionMetadata;
+global using CreateBandPart = SectionMetadata;
+global using GetEmptyBandId = RunMetadata;
+global using AddTitlePage = TableMetadata;
+global using WriteChildren = DocxListMetadata;
+
 using Avalonia.Controls.Documents.Serialization.Docx;
 
 /// <summary>
-/// Base for the records below. Each redeclares Tags with new and its own type, so code holding an
-/// ElementBase reference reads this string array, not the derived value, and the two are stored
-/// independently.
+/// Page geometry of a w:sectPr in twips; a null value was absent in the document.
 /// </summary>
-internal abstract class ElementBase
+internal abstract class SectionGeometryMetadata
 {
-    public string[]? Tags { get; init; }
-}
-
-internal sealed class WriteFootnotesPart : ElementBase
-{
-    /// <summary>
-    /// Hides the inherited array; an initializer on this type sets only this int, leaving the base
-    /// Tags null.
-    /// </summary>
-    public new int? Tags { get; init; }
+    public int? PageWidthTwips { get; init; }
+    public int? PageHeightTwips { get; init; }
+    public int? Top { get; init; }
     public int? Bottom { get; init; }
     public int? Left { get; init; }
     public int? Right { get; init; }
     public int? Header { get; init; }
     public int? Footer { get; init; }
     public int? Gutter { get; init; }
-    public int? Width { get; init; }
-    public int? Height { get; init; }
-    public bool? Landscape { get; init; }
+    public bool? OrientLandscape { get; init; }
+
+    public int? Width => PageWidthTwips;
+    public int? Height => PageHeightTwips;
+    public bool? Orient => OrientLandscape;
 }
 
-internal sealed class CreateBandPart : ElementBase
+/// <summary>
+/// The body's final w:sectPr, kept on the document root.
+/// </summary>
+internal sealed class BodySectionMetadata : SectionGeometryMetadata
 {
-    public new int? Tags { get; init; }
-    public int? ColumnCount { get; init; }
-    public int? CellSpacing { get; init; }
-    public int? CellPadding { get; init; }
-    public int? BorderWidth { get; init; }
-    public int? BorderSpacing { get; init; }
-    public int? MarginTop { get; init; }
-    public int? MarginBottom { get; init; }
-    public int? MarginLeft { get; init; }
-    public bool? Bordered { get; init; }
 }
 
-internal sealed class GetEmptyBandId : ElementBase
+/// <summary>
+/// The w:sectPr of one section.
+/// </summary>
+internal sealed class SectionMetadata : SectionGeometryMetadata
 {
-    /// <summary>
-    /// A single string here hides the base array; which Tags is read depends on the static type of
-    /// the reference.
-    /// </summary>
-    public new string? Tags { get; init; }
-    public string? AltFontFamily { get; init; }
-    public byte? Charset { get; init; }
-    public byte? Pitch { get; init; }
-    public int? Size { get; init; }
-    public int? Spacing { get; init; }
-    public string? ColorHex { get; init; }
-    public int? Kerning { get; init; }
+}
+
+/// <summary>
+/// Run attributes with no equivalent in the document's formatting: the named highlight colour,
+/// the language and the kerning threshold (half-points).
+/// </summary>
+internal sealed class RunMetadata
+{
     public string? HighlightColor { get; init; }
     public string? Language { get; init; }
+    public int? Kerning { get; init; }
 }
 
-internal sealed class ParagraphFormatMetadata : ElementBase
+/// <summary>
+/// Paragraph attributes kept as written: style id, spacing in twips or hundredths of a line,
+/// the line rule, flags, shading fill and indents in hundredths of a character.
+/// </summary>
+internal sealed class ParagraphFormatMetadata
 {
-    public new string? Tags { get; init; }
-    public int? LeftIndent { get; init; }
-    public int? RightIndent { get; init; }
-    public int? FirstLineIndent { get; init; }
-    public string? StyleName { get; init; }
-    public int? SpacingBefore { get; init; }
-    public int? SpacingAfter { get; init; }
-    public int? LineSpacing { get; init; }
+    public string? StyleId { get; init; }
+    public int? SpacingBeforeLines { get; init; }
+    public int? SpacingAfterLines { get; init; }
+    public int? SpacingBeforeTwips { get; init; }
+    public int? SpacingAfterTwips { get; init; }
+    public string? LineSpacingRule { get; init; }
+    public int? LineSpacingTwips { get; init; }
+    public bool? BeforeAutospacing { get; init; }
+    public bool? AfterAutospacing { get; init; }
+    public bool? ContextualSpacing { get; init; }
+    public bool? SuppressAutoHyphens { get; init; }
+    public bool? MirrorIndents { get; init; }
+    public bool? SnapToGrid { get; init; }
     public int? OutlineLevel { get; init; }
-    public int? NumberingId { get; init; }
-    public int? FontSize { get; init; }
-    public bool? Bold { get; init; }
-    public bool? Italic { get; init; }
-    public bool? Underline { get; init; }
-    public bool? Strike { get; init; }
-    public bool? Hidden { get; init; }
-    public DocxTabStop[]? TabStops { get; init; }
+    public bool? AdjustRightIndent { get; init; }
+    public bool? SuppressLineNumbers { get; init; }
+    public string? ShadingFill { get; init; }
+    public int? LeftIndentChars { get; init; }
+    public int? RightIndentChars { get; init; }
+    public int? FirstLineIndentChars { get; init; }
+    public int? HangingIndentChars { get; init; }
+
     /// <summary>
-    /// Unlike the signed indents and spacings above, these page values are unsigned and cannot hold
-    /// a negative number.
+    /// Left and right indents in twips.
     /// </summary>
-    public uint? PageWidth { get; init; }
-    public uint? PageHeight { get; init; }
-    public uint? MarginTop { get; init; }
-    public uint? MarginBottom { get; init; }
+    public int? LeftMargin { get; init; }
+    public int? RightMargin { get; init; }
 }
 
-internal sealed class AddTitlePage : ElementBase
+/// <summary>
+/// Table attributes kept as written: style id, width and its unit, layout, grid and cell spacing
+/// and margins in twips.
+/// </summary>
+internal sealed class TableMetadata
 {
-    public new string? Tags { get; init; }
-    public int? Order { get; init; }
-    public string? Alias { get; init; }
-    public string? Title { get; init; }
-    public int[]? Columns { get; init; }
-    public int? Count { get; init; }
-    public int[]? Widths { get; init; }
-    public bool? IsHeader { get; init; }
+    public string? StyleId { get; init; }
+    public int? TableWidth { get; init; }
+    public string? TableWidthType { get; init; }
+    public string? TableLayout { get; init; }
+    public int[]? GridColumnTwips { get; init; }
+    public int? CellSpacing { get; init; }
+    public int[]? CellMarginTwips { get; init; }
+
+    public int? WidthValue => TableWidth;
+    public string? WidthType => TableWidthType;
+    public string? GridLayout => TableLayout;
+    public int[]? ColumnWidthsTwips => GridColumnTwips;
 }
 
-internal sealed class WriteSettings : ElementBase
+/// <summary>
+/// A cell's width (value and unit) and vertical alignment as written.
+/// </summary>
+internal sealed class TableCellMetadata
 {
-    public new int? Tags { get; init; }
-    public string? Url { get; init; }
-    public string? Target { get; init; }
-    public int? Level { get; init; }
-    public string? Tooltip { get; init; }
+    public int? WidthValue { get; init; }
+    public string? WidthType { get; init; }
+    public string? VerticalAlignment { get; init; }
 }
 
-internal sealed class WriteChildren : ElementBase
+/// <summary>
+/// A list's numbering: the abstract definition, the instance id, its levels and overrides.
+/// </summary>
+internal sealed class DocxListMetadata
 {
-    public new int? Tags { get; init; }
-    public int? Id { get; init; }
+    public int? AbstractNumberId { get; init; }
+    public int? NumberingId { get; init; }
     public DocxNumberingLevelDefinition[]? Levels { get; init; }
-    public DocxLevelOverride[]? Overrides { get; init; }
+    public DocxLevelOverride[]? LevelOverrides { get; init; }
+    public string? StyleName { get; init; }
+
+    public int? SourceId
+    {
+        get => AbstractNumberId;
+        init => AbstractNumberId = value;
+    }
+
+    public DocxNumberingLevelDefinition[]? LevelDefinitions
+    {
+        get => Levels;
+        init => Levels = value;
+    }
 }

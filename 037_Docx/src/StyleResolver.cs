@@ -384,7 +384,7 @@ internal sealed class StyleResolver
             if (ind.Hanging != null && int.TryParse(ind.Hanging, out var hg)) indentHanging = hg;
         }
 
-        var align = pProps.GetFirstChild<Justification>();
+        var align = pProps.GetFirstChild<DocumentFormat.OpenXml.Wordprocessing.Justification>();
         string? alignment = null;
         if (align?.Val != null)
             alignment = align.Val.InnerText;

@@ -1,4 +1,10 @@
 /// <summary>
 /// Keeps an image's URL, title and alt text together.
 /// </summary>
-internal sealed record ImageData(string Url, string Title, string Alt);
+internal sealed record ImageData(string Url, string? Title, string Alt)
+{
+    /// <summary>
+    /// The image source, which is its URL.
+    /// </summary>
+    public string Source => Url;
+}

@@ -227,7 +227,7 @@ internal sealed partial class DocumentLayoutBuilder
                     TextMarkerStyle.Box => ListMarkerShapeKind.Box,
                     _ => ListMarkerShapeKind.Disc,
                 };
-                _markerShapes.Add(new ListMarker(kind, new Rect(markerX, markerY, size, size), argb, strokeThickness));
+                _markerShapes.Add(new PdfListMarker(kind, new Rect(markerX, markerY, size, size), argb, strokeThickness));
             }
             else
             {

@@ -59,7 +59,7 @@ internal sealed partial class DocumentLayoutBuilder
     private readonly List<AnchoredShape> _shapes = new();
     private readonly List<HyperlinkRegion> _links = new();
     private readonly List<LineLayout> _markerLines = new();
-    private readonly List<ListMarker> _markerShapes = new();
+    private readonly List<PdfListMarker> _markerShapes = new();
     /// <summary>
     /// Indices into _lines before which the pager must start a new page.
     /// </summary>

@@ -9,7 +9,7 @@ using CynoNor.Licensing;
 /// <summary>
 /// Information carried by a license key.
 /// </summary>
-internal class LicenseRecord
+internal partial class LicenseRecord
 {
     /// <summary>
     /// Reads AppContext entries RuntimeKey_0, RuntimeKey_1, … and stops at the first missing,

@@ -57,7 +57,7 @@ internal sealed class PageSlice
 
     public List<LineLayout> KeptLines { get; } = new();
 
-    public List<ListMarker> Decorations { get; } = new();
+    public List<PdfListMarker> Decorations { get; } = new();
 
     /// <summary>The height reserved at the bottom of the page for footnotes.</summary>
     public double Offset { get; set; }

@@ -35,7 +35,7 @@ internal sealed class ContentFlow
     public List<AnchoredShape> Boxes { get; }
     public List<HyperlinkRegion> Links { get; }
     public List<LineLayout> PendingLines { get; } = new();
-    public List<ListMarker> Markers { get; } = new();
+    public List<PdfListMarker> Markers { get; } = new();
     public HashSet<int> VisitedIds { get; } = new();
     public Dictionary<int, (double, double)> Offsets { get; } = new();
     public List<BlockKeepInfo> Spans { get; } = new();
@@ -53,7 +53,7 @@ internal sealed class BandBlock
     public double Height { get; set; }
     public List<LineLayout> Lines { get; } = new();
     public List<LineLayout> PendingLines { get; } = new();
-    public List<ListMarker> Markers { get; } = new();
+    public List<PdfListMarker> Markers { get; } = new();
     public List<AnchoredShape> Boxes { get; } = new();
     public List<HyperlinkRegion> Links { get; } = new();
 }
@@ -83,7 +83,7 @@ internal readonly record struct HyperlinkRegion(Rect Rect, string Uri);
 /// <summary>
 /// A geometric list-marker shape (bullet or checkbox) recorded during layout.
 /// </summary>
-internal readonly record struct ListMarker(
+internal readonly record struct PdfListMarker(
     ListMarkerShapeKind Kind, Rect Rect, uint Argb, double StrokeThickness);
 
 /// <summary>

@@ -4,7 +4,7 @@ using CynoNor.Licensing;
 /// <summary>
 /// Represents a product or feature enabled by a license.
 /// </summary>
-internal class LicenseEntitlement
+internal partial class LicenseEntitlement
 {
     /// <summary>
     /// Avalonia Developer Tools

@@ -177,7 +177,7 @@ internal sealed class ResourceWriter
         sb.Append("Q\n");
     }
 
-    private void WriteListMarker(StringBuilder sb, ListMarker node, double offsetYPixels)
+    private void WriteListMarker(StringBuilder sb, PdfListMarker node, double offsetYPixels)
     {
         var b = node.Rect;
 

@@ -9,11 +9,11 @@ internal readonly record struct CapturedText
     /// Holds a store node reference and a range rather than the characters; the text is read only
     /// when GetMemory is called.
     /// </summary>
-    private readonly TextStore.TextStore? _node;
+    private readonly TextStore.RopeNode? _node;
     private readonly int _start;
     private readonly int _length;
 
-    internal CapturedText(TextStore.TextStore? node, int start, int length)
+    internal CapturedText(TextStore.RopeNode? node, int start, int length)
     {
         _node = node;
         _start = start;
@@ -51,5 +51,29 @@ internal readonly record struct CapturedText
 
     public override string ToString() => GetMemory().ToString();
 
-    internal TextStore.TextStore? GetSegment() => _node;
+    internal TextStore.RopeNode? GetSegment() => _node;
+
+    public int Count => _length;
+
+    /// <summary>The captured characters, for an undo unit to keep.</summary>
+    public ReadOnlyMemory<char> CreateIdl() => GetMemory();
+
+    public string ToText() => GetMemory().ToString();
+
+    public ReadOnlyMemory<char> GetContent() => GetMemory();
+
+    public ReadOnlyMemory<char> ToChars() => GetMemory();
+
+    public ReadOnlyMemory<char> b() => GetMemory();
+
+    public ReadOnlyMemory<char> a() => GetMemory();
+
+}
+
+internal static class CapturedTextExtensions
+{
+    /// <summary>
+    /// Rope nodes are never changed in place, so a capture is shared as it is.
+    /// </summary>
+    public static CapturedText Clone(this CapturedText text) => text;
 }

@@ -30,6 +30,13 @@ internal sealed class ChangeBatch
         set => _undoUnit = value;
     }
 
+    /// <summary>The origin under the name the text model records it by.</summary>
+    public ChangeOrigin UndoState
+    {
+        get => _origin;
+        set => _origin = value;
+    }
+
     public void Add(TextChangeEventArgs change) => _changes.Add(change);
 
     /// <summary>

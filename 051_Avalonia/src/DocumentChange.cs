@@ -29,6 +29,9 @@ internal readonly struct DocumentChange : IEquatable<DocumentChange>
 
     public int LeafIndex => _leafIndex;
 
+    /// <summary>The length of the text the change put in, which the third argument carries.</summary>
+    public int InsertedLength => _leafIndex;
+
     public TextNode Node => _node;
 
     public DocumentChangeKind Kind => _kind;

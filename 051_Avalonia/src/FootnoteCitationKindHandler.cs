@@ -24,7 +24,7 @@ internal sealed class FootnoteCitationKindHandler : InlineNodeKindHandler
     protected override SnapshotNode CreateInlineSnapshot(
         TextDocumentNodeKind kind, int startOffset, int length,
         InlineFormatting formatting, SnapshotNodeChildren children,
-        TextElementFormatting? elemFormatting,
+        TextElementFormatting elemFormatting,
         RichTextElement? element, SnapshotNode? sourceNode)
     {
         // The live element's number wins; if there is no element, the source snapshot's number is

@@ -21,7 +21,7 @@ internal sealed class FootnoteReferenceKindHandler : InlineNodeKindHandler
     protected override SnapshotNode CreateInlineSnapshot(
         TextDocumentNodeKind kind, int startOffset, int length,
         InlineFormatting formatting, SnapshotNodeChildren children,
-        TextElementFormatting? elemFormatting,
+        TextElementFormatting elemFormatting,
         RichTextElement? element, SnapshotNode? sourceNode)
     {
         // Same order as for citations: live element, then source snapshot, then 0.

@@ -32,6 +32,19 @@ internal sealed class FormatState
     /// <summary>Kind of the captured node.</summary>
     public TextDocumentNodeKind Kind { get; }
 
+    // The other names the undo units read these values by.
+    public CapturedText Content => Span;
+
+    public int CharIndex => StartOffset;
+
+    public SnapshotNode Snapshot => Node;
+
+    public SnapshotNode Root => Node;
+
+    public SnapshotNode a => Node;
+
+    public CapturedText b => Span;
+
     public static FormatState Capture(TextDocument document, TextNode node)
     {
         if (document == null)

@@ -21,7 +21,7 @@ internal sealed class HyperlinkKindHandler : InlineNodeKindHandler
     protected override SnapshotNode CreateInlineSnapshot(
         TextDocumentNodeKind kind, int startOffset, int length,
         InlineFormatting formatting, SnapshotNodeChildren children,
-        TextElementFormatting? elemFormatting,
+        TextElementFormatting elemFormatting,
         RichTextElement? element, SnapshotNode? sourceNode)
     {
         string? uri = null;

@@ -10,4 +10,12 @@ internal enum ImageEncodeMode
     Fast = 3,
     Maximum = 4,
     Custom = 5,
+
+    // The formats each value stands for, under the names the serializers use.
+    Png = Default,
+    Jpeg = Lossless,
+    Gif = Lossy,
+    Bmp = Fast,
+    Tiff = Maximum,
+    Webp = Custom,
 }

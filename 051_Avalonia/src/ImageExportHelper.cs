@@ -123,4 +123,16 @@ internal static class ImageExportHelper
         "image/webp" => ImageEncodeMode.Custom,
         _ => null
     };
+
+    /// <summary>
+    /// The name the DOCX writer uses for <see cref="TryGetImageBytes"/>.
+    /// </summary>
+    public static bool TryEncode(
+        ImageSnapshotNode img,
+        IReadOnlyCollection<ImageEncodeMode> supportedFormats,
+        ImageEncodeMode fallbackEncodingFormat,
+        DocumentSerializerOptions options,
+        out ReadOnlyMemory<byte> outEncodedData,
+        out ImageEncodeMode outFormat) =>
+        TryGetImageBytes(img, supportedFormats, fallbackEncodingFormat, options, out outEncodedData, out outFormat);
 }

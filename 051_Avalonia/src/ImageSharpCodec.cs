@@ -55,8 +55,8 @@ internal sealed class ImageSharpCodec : IImageCodec
         // header.
         try
         {
-            var info = Image.Identify(imageData.Span);
-            var format = MapSource(info.Metadata.DecodedImageFormat);
+            var info = Image.Identify(imageData.ToArray(), out var decodedFormat);
+            var format = MapSource(decodedFormat);
             PixelAlphaRepresentation? alphaRepresentation = info.PixelType.AlphaRepresentation;
             // A null alpha representation counts as no alpha.
             var hasAlpha = alphaRepresentation.GetValueOrDefault() != PixelAlphaRepresentation.None;

@@ -66,6 +66,29 @@ internal class RowNode : ContainerNode
     /// so that every cell aligns with the shared column grid. This handles merged cells
     /// and any per-row variation in node widths caused by differing text wrapping.
     /// </summary>
+    /// <summary>
+    /// Each cell is measured at the width of the columns it spans. The row is as tall as its
+    /// tallest cell that spans no other row, or as the height the table gave it, if larger.
+    /// </summary>
+    protected override Size MeasureContent(Size availableSize)
+    {
+        TableLayoutNode? table = Table;
+        double width = 0;
+        double height = 0;
+
+        foreach (var child in ChildNodes)
+        {
+            var cellNode = (TableCellNode)child;
+            double cellWidth = table is null ? availableSize.Width : GetNodeSpanWidth(table, cellNode);
+            cellNode.Measure(new Size(cellWidth, double.PositiveInfinity));
+            width += cellWidth;
+            if (table is null || !IsRowSpan(table, cellNode))
+                height = Math.Max(height, cellNode.DesiredSize.Height);
+        }
+
+        return new Size(width, Math.Max(height, _verticalOffset));
+    }
+
     protected override void ArrangeContent(Rect finalRect)
     {
         // Table is only found when this row sits two levels below a TableLayoutNode. Without it

@@ -9,6 +9,12 @@ using Avalonia.Controls.Documents;
 /// </summary>
 internal readonly record struct MergeRegion(int RowStart, int ColumnStart, int RowEndExclusive, int ColumnEndExclusive)
 {
+    // The region's edges under the names the merge reads them by.
+    internal int Left => ColumnStart;
+    internal int Right => ColumnEndExclusive;
+    internal int Top => RowStart;
+    internal int Bottom => RowEndExclusive;
+
     internal bool Contains(CellSpan placement)
     {
         return placement.Row >= RowStart &&
@@ -95,6 +101,10 @@ internal static class TableLayoutHelper
     /// merge never cuts a spanning cell in half. With an empty list it returns int.MaxValue starts
     /// and zero ends, a region that contains nothing.
     /// </summary>
+    internal static MergeRegion GetMergeRegion(
+        IReadOnlyDictionary<TableCell, CellSpan> placements,
+        IReadOnlyList<CellSpan> cells) => ComputeBoundingRectangle(placements, cells);
+
     internal static MergeRegion ComputeBoundingRectangle(
         IReadOnlyDictionary<TableCell, CellSpan> placements,
         IReadOnlyList<CellSpan> cells)

@@ -529,6 +529,18 @@ internal partial class TableLayoutNode : StackLayoutNode
     /// Rounds a position to the nearest device pixel. At scale 1.5, 10.2 becomes round(15.3) / 1.5
     /// = 10.
     /// </summary>
+    /// <summary>
+    /// Rounds the column widths to whole device pixels, so column edges fall on pixel boundaries.
+    /// </summary>
+    private void z(double[] widths)
+    {
+        double scale = VisualRoot?.GetPresentationSource()?.RenderScaling ?? 1;
+        if (scale <= 0)
+            scale = 1;
+        for (int i = 0; i < widths.Length; i++)
+            widths[i] = System.Math.Max(1 / scale, SnapToDevice(widths[i], scale));
+    }
+
     private static double SnapToDevice(double value, double scale)
     {
         return System.Math.Round(value * scale) / scale;

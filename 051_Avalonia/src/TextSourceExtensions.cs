@@ -138,6 +138,8 @@ internal sealed class ParagraphTextSource2 : ITextSource
         return new TextCharacters(memory, runProps);
     }
 
+    internal static ReadOnlyMemory<char> l(ReadOnlyMemory<char> memory) => EnsureOwnedMemory(memory);
+
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal static ReadOnlyMemory<char> EnsureOwnedMemory(ReadOnlyMemory<char> memory)
     {
@@ -335,6 +337,18 @@ internal static class TextLayoutFactory
     {
         return new ParagraphTextSource2(document, paragraphNode, defaultProperties, availableSize, addVisual, resolvePageNumberField);
     }
+
+    /// <summary>
+    /// The text source of a paragraph whose runs default to the given properties.
+    /// </summary>
+    internal static ITextSource Create(
+        TextDocument document,
+        TextNode paragraphNode,
+        TextRunProperties defaultProperties,
+        Size? availableSize = null,
+        Action<Control>? addVisual = null,
+        Func<PageNumberFieldKind, int?>? resolvePageNumberField = null) =>
+        CreateTextSource(document, paragraphNode, defaultProperties, availableSize, addVisual, resolvePageNumberField);
 
     /// <summary>
     /// Unlike CreateTextSource, this takes no page number resolver.

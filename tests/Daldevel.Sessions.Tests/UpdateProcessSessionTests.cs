@@ -15,6 +15,15 @@ public class UpdateProcessSessionTests
         public volatile bool TickResult = true;
         public volatile bool Throw;
         public int Connects;
+        public readonly SemaphoreSlim Ticked = new(0);
+
+        /// <summary>Connects and waits for the loop's first tick: a disconnect before the loop has made its
+        /// cancellation source is not seen by it (UpdateProcessThreadMain says so).</summary>
+        public void ConnectAndWait()
+        {
+            Assert.True(this.Connect());
+            Assert.True(this.Ticked.Wait(5000));
+        }
 
         public TickSession() : base(null) { }
 
@@ -33,6 +42,7 @@ public class UpdateProcessSessionTests
         {
             if (this.Throw) throw new InvalidOperationException("tick failed");
             Thread.Sleep(1);
+            if (this.Ticked.CurrentCount == 0) this.Ticked.Release();
             return this.TickResult;
         }
     }
@@ -50,7 +60,7 @@ public class UpdateProcessSessionTests
         using var session = new TickSession();
         var events = Watch(session);
 
-        Assert.True(session.Connect());
+        session.ConnectAndWait();
         session.Disconnect(true);
 
         Assert.True(events.TryTake(out var user, 5000));
@@ -66,13 +76,13 @@ public class UpdateProcessSessionTests
         var logged = new ConcurrentQueue<LogEntry>();
         session.Logger.OnLog += (_, e) => logged.Enqueue(e);
 
-        session.Connect();
+        session.ConnectAndWait();
         session.TickResult = false;
         Assert.True(events.TryTake(out var user, 5000));
         Assert.False(user);
 
         session.TickResult = true;
-        session.Connect();
+        session.ConnectAndWait();
         session.Throw = true;
         Assert.True(events.TryTake(out user, 5000));
         Assert.False(user);
@@ -85,11 +95,13 @@ public class UpdateProcessSessionTests
         using var session = new TickSession();
         var events = Watch(session);
 
-        session.Connect();
+        session.ConnectAndWait();
         Assert.True(session.Reconnect());
         Assert.Equal(2, session.Connects);
         Assert.False(events.TryTake(out _, 200));
 
+        while (session.Ticked.Wait(0)) { }
+        Assert.True(session.Ticked.Wait(5000));
         session.Disconnect(true);
         Assert.True(events.TryTake(out _, 5000));
     }

@@ -12,7 +12,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Services.Helpers;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 using ConfigurationManager = Daldevel.RemoteDesktopManager.Managers.ConfigurationManager;

@@ -19,7 +19,7 @@ namespace Client
     using Gtk;
 
     using Services.Managers;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
 
     /// <summary>
     /// Base for Linux clients. Startup goes through Initialize, exactly once per instance.

@@ -14,7 +14,7 @@ using AndroidX.Lifecycle;
 using AndroidX.RecyclerView.Widget;
 using Client.CustomComponents;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client

@@ -3,7 +3,7 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.UIGrid;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Addins.SecurityTools;
 using Foundation;

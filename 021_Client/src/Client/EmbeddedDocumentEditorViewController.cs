@@ -7,7 +7,7 @@ using AppKit;
 using System.Diagnostics;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using System.IO;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

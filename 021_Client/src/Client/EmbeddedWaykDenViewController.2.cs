@@ -6,7 +6,7 @@ namespace Client
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
     using Daldevel.RemoteDesktopManager.Business.WaykDen;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Services;
     using Daldevel.WaykDen.Credentials;

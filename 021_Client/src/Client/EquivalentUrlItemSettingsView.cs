@@ -4,7 +4,7 @@ using Client.Scaffolds;
 using CoreGraphics;
 using Foundation;
 
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Business;

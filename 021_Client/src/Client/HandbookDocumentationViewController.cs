@@ -13,7 +13,7 @@ using Daldevel.RemoteDesktopManager.Resources.Html;
 using Client.Controls;
 using System.Linq;
 using Newtonsoft.Json;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 
 namespace Client

@@ -6,7 +6,7 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Cloud.ApiWrapper.EntityModel;
 using Daldevel.RemoteDesktopManager.Business.TreeModel;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.Common.Properties.FilterModel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

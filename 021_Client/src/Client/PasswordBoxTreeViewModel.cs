@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Core.Graphics;
 using Daldevel.PasswordBoxManagement;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client

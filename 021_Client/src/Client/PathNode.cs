@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using AppKit;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 

@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using AppKit;
 using Foundation;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.UIGrid;
 
 namespace Client

@@ -4,7 +4,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Server;
 using Daldevel.Utils;
 using Foundation;

@@ -10,7 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using System.Linq;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.Windows.Forms;
 
 namespace Client

@@ -5,7 +5,7 @@ using System.Linq;
 
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;

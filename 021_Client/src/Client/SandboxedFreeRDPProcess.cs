@@ -1,4 +1,4 @@
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Foundation;
 
 namespace Client

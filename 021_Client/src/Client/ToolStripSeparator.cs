@@ -10,7 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.UI.macOS;
 using Daldevel.RemoteDesktopManager.Commands;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Utils;
 using Color = AppKit.NSColor;

@@ -10,7 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business;
 using System.Collections;
 using Daldevel.RemoteDesktopManager.Localizations;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager;
 using Client.Scaffolds;
 using Daldevel.Utils.Mac;

@@ -2,7 +2,7 @@ using System;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using System.IO;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace RemoteDesktopManager
 {

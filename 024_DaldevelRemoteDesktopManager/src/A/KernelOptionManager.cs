@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Text;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace A
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.IO;
 using Daldevel.Hub.Clients;
 using Daldevel.Hub.Framework.Interoperability;

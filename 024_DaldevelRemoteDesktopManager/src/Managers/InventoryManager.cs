@@ -1,6 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business;
 using Client;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using System;
 using System.Collections;

@@ -3,7 +3,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     using System.Windows.Forms;
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Properties;
 
     public class LogOffManager

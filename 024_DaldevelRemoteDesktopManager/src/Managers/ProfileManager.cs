@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     using AppKit;
 
     using Daldevel.RemoteDesktopManager;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Business;
 
     public static class ProfileManager

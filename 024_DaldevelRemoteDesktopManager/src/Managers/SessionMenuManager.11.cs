@@ -2,7 +2,7 @@ using AppKit;
 using Client;
 using Daldevel.Images;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 using Foundation;
 using System;

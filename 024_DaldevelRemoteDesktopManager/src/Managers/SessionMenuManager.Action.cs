@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.ActiveDirectory;
 using Daldevel.RemoteDesktopManager.ConnectionProviders;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;
 using Daldevel.RemoteDesktopManager.Business.Tag;

@@ -7,7 +7,7 @@ using RemoteDesktopManager.Business.Client.Utils;
 using Daldevel.RemoteDesktopManager;
 using Client.Scripting;
 using System.Linq;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Data.DataSources;
 using Daldevel.RemoteDesktopManager.Native.MacOS.Utils;

@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Data.DataSources;
 using Daldevel.RemoteDesktopManager.Enums;
 using Daldevel.RemoteDesktopManager.Exceptions;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Localization;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Native;
@@ -72,7 +72,7 @@ namespace RemoteDesktopManager
         protected override void OnRegisterServices()
         {
             Daldevel.RemoteDesktopManager.Services.ServiceInitializer.Initialize();
-            global::Client.ServiceInitializer.Initialize();
+            global::Client.ServiceStack.ServiceInitializer.Initialize();
             Daldevel.RemoteDesktopManager.ServiceInitializer.Initialize();
 
             // The three initializers run before the base registration, and the free-edition flag

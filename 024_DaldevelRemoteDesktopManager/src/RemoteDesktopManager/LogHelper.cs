@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace RemoteDesktopManager

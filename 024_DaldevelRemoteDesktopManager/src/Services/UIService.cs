@@ -17,7 +17,7 @@ using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Decorators;
 using Daldevel.RemoteDesktopManager.Decorators.TreeListDecorator;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Presenters;
 using Daldevel.RemoteDesktopManager.Privilege;

@@ -1,6 +1,6 @@
 using AppKit;
 
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 
 using Foundation;

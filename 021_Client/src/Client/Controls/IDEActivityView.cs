@@ -11,7 +11,7 @@ using Foundation.RemoteDesktopManager;
 using Foundation.RemoteDesktopManager.Data;
 using Foundation.RemoteDesktopManager.IDE;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Client.Controls
 {

@@ -6,7 +6,7 @@ using CoreAnimation;
 using CoreText;
 using ImageIO;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Core;
 

@@ -2,7 +2,7 @@ using AppKit;
 using Client.Scaffolds;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using System;

@@ -1,6 +1,6 @@
 using AppKit;
 using CoreGraphics;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Foundation;
 using Foundation.RemoteDesktopManager;
 using ObjCRuntime;

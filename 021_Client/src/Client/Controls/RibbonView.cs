@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AppKit;
 using CoreGraphics;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Foundation;
 
 namespace Client.Controls

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using Client.Utils;
 using Client.Views.Controls;
 using Daldevel.Drawing;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;

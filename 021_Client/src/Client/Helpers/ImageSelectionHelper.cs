@@ -2,7 +2,7 @@ namespace Client.Helpers;
 
 using System;
 using Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Managers;
 using Windows.ImageManagement;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Client.Helpers

@@ -2,7 +2,7 @@ using System;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using System.Data;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.IO;
 using Daldevel.RemoteDesktopManager.Managers.CredsAndSecurity;
 using System.Web;

@@ -8,7 +8,7 @@ using RemoteDesktopManager.Business.Entities;
 using RemoteDesktopManager.Business.Ticket;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.Configuration;
 using Daldevel.RemoteDesktopManager.Business.Repositories;
 using Daldevel.RemoteDesktopManager.Plugin;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.ComponentModel;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.SDK.Security;
 using Foundation;
 using Client.Business;

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using AppKit;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Managers;
 using System.Linq;

@@ -1,6 +1,6 @@
 using System;
 using Client.Helpers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using GLib;

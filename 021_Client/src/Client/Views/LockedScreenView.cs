@@ -1,5 +1,5 @@
 using Client.Helpers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;

@@ -1,7 +1,7 @@
 namespace Client.Views;
 
 using System;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Protocols;
 using Client.Utils;

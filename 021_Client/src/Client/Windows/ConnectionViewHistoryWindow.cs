@@ -16,7 +16,7 @@ using Daldevel.RemoteDesktopManager.Business.Accounting;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Utils = Daldevel.Utils;
 
 namespace Client.Windows {

@@ -4,7 +4,7 @@ using Client.Utils;
 using Client.Views.DataSourcesPermissions;
 using Client.Views.Connections;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;

@@ -5,7 +5,7 @@ using Client.Managers;
 using Client.Utils;
 using Client.Views.Controls;
 using RemoteDesktopManager.Business.Shared.UserFeedback;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;

@@ -16,7 +16,7 @@ using KeeperSecurity.Configuration;
 using VaultOnline = KeeperSecurity.Vault.VaultOnline;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Client.Windows

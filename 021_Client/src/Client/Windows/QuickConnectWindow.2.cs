@@ -3,7 +3,7 @@ using System.Linq;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;

@@ -3,7 +3,7 @@ using Client.Views.Controls;
 using Daldevel.Cryptography;
 using Daldevel.Cryptography.Argon2;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using System;

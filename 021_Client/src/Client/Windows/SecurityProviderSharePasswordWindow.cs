@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Daldevel.Cryptography;
 using Daldevel.Cryptography.Argon2;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;

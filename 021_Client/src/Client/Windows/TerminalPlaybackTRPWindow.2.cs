@@ -3,7 +3,7 @@ using Client.Helpers;
 using Client.Utils;
 using Client.Views;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.UI.Controls;
 using Daldevel.Utils;
 using Gtk;

@@ -7,7 +7,7 @@ using Client.Utils;
 using Client.Views.Controls.WebBrowser;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using HtmlAgilityPack;

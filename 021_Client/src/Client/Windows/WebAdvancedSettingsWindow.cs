@@ -11,7 +11,7 @@ using Client.Controls;
 using Client.Views.Controls.WebBrowser;
 using Daldevel.RemoteDesktopManager;
 using System.Timers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Client.Windows
 {

@@ -15,7 +15,7 @@ using Client.Controls;
 using Client.Scaffolds;
 using Foundation;
 using AppKit;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using WebKit;
 
 namespace Daldevel.RemoteDesktopManager

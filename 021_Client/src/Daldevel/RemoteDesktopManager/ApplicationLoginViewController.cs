@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Tasks;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using PasswordManagerAccess;
 using RemoteDesktopManager.Business;
 using RemoteDesktopManager.DotNet.Business;

@@ -10,7 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Daldevel.Utils;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Client;
 using Client.Scaffolds;
 using System.Windows.Forms;

@@ -1,7 +1,7 @@
 using AppKit;
 using Foundation;
 using System;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager
 {

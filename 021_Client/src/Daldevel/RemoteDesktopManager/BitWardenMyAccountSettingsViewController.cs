@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -19,7 +19,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 
 using Foundation;
 
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 using RemoteDesktopManager;
 

@@ -12,7 +12,7 @@ using Daldevel.Send.Dotnet;
 using Daldevel.UIGrid;
 using Daldevel.Utils;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.IO.MemoryMappedFiles;
 
 namespace Daldevel.RemoteDesktopManager

@@ -10,7 +10,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Client;
 using Daldevel.RemoteConnections;
 

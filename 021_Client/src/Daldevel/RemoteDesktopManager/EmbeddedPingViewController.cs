@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager
     using Client.Scaffolds;
     using Core;
     using Foundation;
-    using Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Managers;
     using ObjCRuntime;
 

@@ -21,7 +21,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Frames.Embedded;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Network;
 using Task = System.Threading.Tasks.Task;
 using Timer = System.Timers.Timer;

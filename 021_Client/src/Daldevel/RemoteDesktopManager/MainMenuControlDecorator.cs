@@ -12,7 +12,7 @@ using Daldevel.UIGrid.Services;
 using Daldevel.Utils;
 using Daldevel.Utils.Mac;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager

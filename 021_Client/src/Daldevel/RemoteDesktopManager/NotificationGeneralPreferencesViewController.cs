@@ -7,7 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using AppKit;
 using Client;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

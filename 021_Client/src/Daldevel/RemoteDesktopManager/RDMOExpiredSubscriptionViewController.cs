@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.Windows.Forms;
 using WebKit;
 using Client;

@@ -7,7 +7,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils.Mac;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using WebKit;
 using System.Windows.Forms;
 using Client;

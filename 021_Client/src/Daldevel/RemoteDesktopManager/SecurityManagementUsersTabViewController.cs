@@ -14,7 +14,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Plugins;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Action = System.Action;
 using DialogResult = System.Windows.Forms.DialogResult;
 

@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager
 	using Daldevel.RemoteDesktopManager.Plugins;
 	using Daldevel.RemoteDesktopManager.Properties;
 	using Foundation;
-	using Kernel;
+	using static Daldevel.RemoteDesktopManager.Kernel;
 	using Action = System.Action;
 
 	[Register ("SecurityManagementUsersTabViewController")]

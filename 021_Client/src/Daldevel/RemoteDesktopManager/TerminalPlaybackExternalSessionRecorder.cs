@@ -9,7 +9,7 @@ using Timer = System.Timers.Timer;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using System.Threading;
 using Client;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.Recording;
 using System.Threading.Tasks;
 using Daldevel.Utils;

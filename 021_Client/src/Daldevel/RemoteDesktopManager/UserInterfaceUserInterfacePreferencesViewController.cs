@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Daldevel.Utils;
 using Foundation;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager
 {

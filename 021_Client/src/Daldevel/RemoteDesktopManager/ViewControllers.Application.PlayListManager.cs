@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Client;
 using Client.Controls;
 using Core.Graphics;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Client.Scaffolds;
 using MacImage = Daldevel.Drawing.Image;
 using MacImageList = Core.Graphics.ImageList;

@@ -10,7 +10,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using RemoteDesktopManager.AddOn;
 using CoreGraphics;
 using ObjCRuntime;

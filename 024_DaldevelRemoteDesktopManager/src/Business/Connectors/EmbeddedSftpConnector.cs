@@ -4,7 +4,7 @@ using Client;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.Protocols;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors

@@ -6,7 +6,7 @@ using System.Diagnostics;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using System.Text;

@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using Client;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 

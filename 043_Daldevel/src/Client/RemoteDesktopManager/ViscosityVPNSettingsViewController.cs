@@ -10,7 +10,7 @@ using RemoteDesktopManager.AddOn;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Client.RemoteDesktopManager

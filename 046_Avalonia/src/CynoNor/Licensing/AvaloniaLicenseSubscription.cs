@@ -5,6 +5,8 @@ namespace CynoNor.Licensing;
 /// </summary>
 internal enum AvaloniaLicenseSubscription
 {
+    /// <summary>No subscription: the value a license without one reports.</summary>
+    None = 0,
     Community = 1,
     Indie = 2,
     Trial = 3,

@@ -6,7 +6,7 @@ namespace CynoNor.Licensing
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
-    internal static class Strings
+    internal static partial class Strings
     {
         private static global::System.Resources.ResourceManager resourceMan;
 

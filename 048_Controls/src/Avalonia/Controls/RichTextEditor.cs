@@ -136,7 +136,7 @@ public partial class RichTextEditor : TemplatedControl, ITextEditorHost, IIntera
             .OrderByDescending(l => l.IssuedAt ?? DateTimeOffset.MinValue)
             .FirstOrDefault(l => l.Products.Any(product => product.Name == p));
         if (license == null)
-            throw new LicenseException(global::CynoNor.Licensing.Strings.ProductNotLicensed(p));
+            throw new LicenseException(global::CynoNor.Licensing.Strings.FormatProductNotLicensed(p));
         license.ValidateBuildDate(buildDate);
         license.ValidateProduct(p);
         license.Validate(true, false);

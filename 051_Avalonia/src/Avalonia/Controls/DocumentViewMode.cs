@@ -7,5 +7,9 @@ namespace Avalonia.Controls
     {
         Continuous = 0,
         PageLayout = 1,
+
+        // The editor's names for the page layout.
+        Paged = PageLayout,
+        Paginated = PageLayout,
     }
 }

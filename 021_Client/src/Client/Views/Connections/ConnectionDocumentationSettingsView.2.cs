@@ -8,7 +8,7 @@ namespace Client.Views.Connections
     using Daldevel.RemoteDesktopManager;
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Business.Entities;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Kernel.Http;
     using Daldevel.RemoteDesktopManager.Managers;
     using Gtk;

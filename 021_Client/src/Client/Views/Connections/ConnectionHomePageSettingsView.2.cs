@@ -2,7 +2,7 @@ namespace Client.Views.Connections
 {
     using Client.Utils;
     using Daldevel.RemoteDesktopManager.Business;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Gtk;
 

@@ -4,7 +4,7 @@ using Client.Views;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using KeyEventArgs = Client.Helpers.KeyEventArgs;

@@ -3,7 +3,7 @@ using Client.Services;
 using Client.Services.Interfaces;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.RemoteDesktopManager.Services;

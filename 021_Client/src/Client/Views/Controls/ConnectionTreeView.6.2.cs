@@ -12,7 +12,7 @@ namespace Client.Views.Controls
     using Daldevel.RemoteDesktopManager;
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Forms;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Kernel.Services;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;

@@ -14,7 +14,7 @@ using Daldevel.RemoteDesktopManager.Business.Configurations.DwmLiveConfiguration
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Business.Terminals;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

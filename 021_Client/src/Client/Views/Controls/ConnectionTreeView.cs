@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Gdk;

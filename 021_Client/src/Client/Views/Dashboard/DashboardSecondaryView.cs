@@ -28,7 +28,7 @@ using Microsoft.Win32;
 using Action = System.Action;
 using Notebook = Gtk.Notebook;
 using Thread = System.Threading.Thread;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 
 

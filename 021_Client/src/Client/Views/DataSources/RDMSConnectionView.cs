@@ -9,7 +9,7 @@ using Gtk;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services;
 
 namespace Client.Views.DataSources

@@ -18,7 +18,7 @@ namespace Client.Views.DetailViews
     using Client.Helpers;
     using Client.Windows.Handbook;
     using Daldevel.RemoteDesktopManager;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Properties;
     using Key = Gdk.Key;
     using Process = System.Diagnostics.Process;

@@ -14,7 +14,7 @@ using Gdk;
 using Gtk;
 using Daldevel.RemoteDesktopManager.Interfaces;
 using Client.Interfaces;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Utils = Daldevel.RemoteDesktopManager.Utils;

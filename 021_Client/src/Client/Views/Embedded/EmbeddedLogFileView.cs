@@ -13,7 +13,7 @@ namespace Client.Views.Embedded
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Business.DataSources.Filters;
     using Daldevel.RemoteDesktopManager.Business.Entities;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;
     using Windows;

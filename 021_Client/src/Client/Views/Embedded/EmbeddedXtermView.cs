@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Core.Utils;
 using Daldevel.RemoteDesktopManager.Core.Helpers;
 using Daldevel.RemoteDesktopManager.Exceptions;
 using Daldevel.RemoteDesktopManager.Extensions;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Utils;

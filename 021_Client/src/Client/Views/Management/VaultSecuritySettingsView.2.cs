@@ -8,7 +8,7 @@ using Client.Views.Controls;
 using Client.Windows;
 using Daldevel.Cryptography;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.Security;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -3,7 +3,7 @@ using Client.Helpers;
 using Client.Views.Controls;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Gtk;
 
 namespace Client.Windows.Login

@@ -6,7 +6,7 @@ using System;
 using Client.Helpers;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Req = Daldevel.RemoteDesktopManager.Business.Attributes.RequiresAttribute;

@@ -12,7 +12,7 @@ using System.Timers;
 using Gtk;
 using Task = System.Threading.Tasks.Task;
 using System.Linq;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Client.Windows.Onboarding;
 

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.StringHelpers;
 using Daldevel.Utils;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using System;

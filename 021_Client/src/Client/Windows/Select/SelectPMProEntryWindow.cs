@@ -5,7 +5,7 @@ namespace Client.Windows.Select
     using Client.Helpers;
     using Client.Utils;
     using Daldevel.RemoteDesktopManager;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.RemoteDesktopManager.Services;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using Client.Helpers;

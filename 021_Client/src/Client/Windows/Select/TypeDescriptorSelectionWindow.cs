@@ -1,5 +1,5 @@
 using System;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers.OpenScripting;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;

@@ -5,7 +5,7 @@ namespace Client.Windows.TwoFactorAuthentication
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Business.DataSources;
     using Daldevel.RemoteDesktopManager.Business.Entities;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.RemoteDesktopManager.View.Helpers;

@@ -13,7 +13,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Vault;
 using Daldevel.RemoteDesktopManager.Business.Vault.VaultProvider;
 using Daldevel.RemoteDesktopManager.Excel;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.KpiTracker;
 using Daldevel.RemoteDesktopManager.Licensing;
 using Daldevel.RemoteDesktopManager.Managers.UserPopupManagers;

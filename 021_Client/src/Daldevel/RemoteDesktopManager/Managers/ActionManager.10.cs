@@ -32,7 +32,7 @@ using Daldevel.RemoteDesktopManager.Business.Trash;
 using Daldevel.RemoteDesktopManager.Business.VPN.Models;
 using Daldevel.RemoteDesktopManager.Connectors.Basic;
 using Daldevel.RemoteDesktopManager.Connectors.RDP;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Server;

@@ -44,7 +44,7 @@ using Daldevel.RemoteDesktopManager.Client.Windows.Tunnels;
 using Daldevel.RemoteDesktopManager.ConnectionShare;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Helpers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.Replay;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Resources;

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Results;
 using Daldevel.RemoteDesktopManager.Extensions;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Services.Transport.Models.Messages;

@@ -13,7 +13,7 @@ using Daldevel.RemoteDesktopManager.Client.Windows.ConnectionSettings;
 using Daldevel.RemoteDesktopManager.Client.Windows.Import;
 using Daldevel.RemoteDesktopManager.Client.Windows.Select;
 using Daldevel.RemoteDesktopManager.Client.Windows.ConnectionSettings.Passwords;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Rdp.Client;
 using Daldevel.RemoteDesktopManager.ConnectionSettings;

@@ -27,7 +27,7 @@ using Client.Entities;
 using static Daldevel.RemoteDesktopManager.Managers.EngineCurrencyManager;
 using static Daldevel.RemoteDesktopManager.Business.OpenSessionViewer;
 using static Daldevel.RemoteDesktopManager.ProcessRelayParameters;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Microsoft.Win32;
 using Client.Accessibility;
 using Client.Windows;

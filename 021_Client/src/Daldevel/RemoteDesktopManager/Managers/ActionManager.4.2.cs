@@ -12,7 +12,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Data.DataSources;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Intl;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Pipes;
 using Daldevel.RemoteDesktopManager.Pipes.Messaging;
 using Daldevel.RemoteDesktopManager.Properties;

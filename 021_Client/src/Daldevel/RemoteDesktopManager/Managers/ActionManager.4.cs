@@ -6,7 +6,7 @@ using Client.Windows.Result;
 using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using MessageBox = Client.Windows.MessageBox;
 using System;

@@ -12,7 +12,7 @@ using Client.Windows;
 using Client.Windows.ConnectionSettings;
 using Client.Windows.Export;
 using Client.Windows.Result;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using GLib;

@@ -17,7 +17,7 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Handlers;
 using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.HostAgent.ModuleProxies;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Manager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Proxies;

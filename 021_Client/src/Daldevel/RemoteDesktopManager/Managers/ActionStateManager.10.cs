@@ -3,7 +3,7 @@ using Daldevel.Cloud.ApiWrapper.Flurl;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Infrastructure.Services.Data.SecretTemplate;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Presentation;
 using Daldevel.RemoteDesktopManager.View.Service.Web.Model;
 using Daldevel.RemoteDesktopManager.View.Service.Web.Requests;

@@ -13,7 +13,7 @@ using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Data.Adaptation;
 using Daldevel.RemoteDesktopManager.Events;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.Events;
 using Daldevel.RemoteDesktopManager.Kernel.PasswordAnalyzer;
 using Daldevel.RemoteDesktopManager.Network;

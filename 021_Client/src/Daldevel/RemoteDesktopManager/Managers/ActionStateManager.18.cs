@@ -13,7 +13,7 @@ using Daldevel.RemoteDesktopManager.Business.Refactoring;
 using Daldevel.RemoteDesktopManager.Business.Results;
 using Daldevel.RemoteDesktopManager.Business.Import;
 using Daldevel.RemoteDesktopManager.Business.Sync;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client.CynoNor;
 using Client.CynoNor.Pages;

@@ -8,7 +8,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Infrastructure;
 using Daldevel.RemoteDesktopManager.Infrastructure.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.Extensions;
 using Daldevel.RemoteDesktopManager.Kernel.SessionInterface;
 using Daldevel.RemoteDesktopManager.Kernel.Task.Tropes;

@@ -1,7 +1,7 @@
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Shell.Kernel;
 using DaldevelLegacy.Forms.Styles;
 

@@ -2,7 +2,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using System.Runtime.CompilerServices;
 using Client;
 using Daldevel.Hub.Clients;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Utils;
 using Client.Views.Controls;
 

@@ -23,7 +23,7 @@ using Daldevel.RemoteDesktopManager.Utils;
 using Client.ViewModels;
 using Client.Windows.DataSourceManagers;
 using Client.Windows.Sharing;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -1,6 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Avalonia.Controls;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -1,7 +1,7 @@
 using Avalonia.Controls;
 using Client.Views.Controls.Decorators;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers;
 

@@ -8,7 +8,7 @@ using System.Text;
 using Daldevel.RemoteDesktopManager.Business;
 using Client;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Resources;
 using Daldevel.Utils;

@@ -12,7 +12,7 @@ using Daldevel.RemoteDesktopManager.Business.PasswordManager;
 using Daldevel.RemoteDesktopManager.Business.Rdm;
 using Daldevel.RemoteDesktopManager.Business.Shared.Dashboard;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using System;

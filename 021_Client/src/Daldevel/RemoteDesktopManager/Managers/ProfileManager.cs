@@ -4,7 +4,7 @@ using AppKit;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 
 

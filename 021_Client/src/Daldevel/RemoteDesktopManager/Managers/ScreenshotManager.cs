@@ -2,7 +2,7 @@ using System;
 using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Public;
 using Daldevel.RemoteDesktopManager.DataSources;
 using Daldevel.RemoteDesktopManager.Managers.Connections;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Cloud.ApiWrapper;
 using Daldevel.Protocols.HostSession.Serialization;
 using Daldevel.RemoteDesktopManager.RPC;

@@ -13,7 +13,7 @@ using Client.Windows;
 using Client.Windows.Import;
 using Client.Windows.Result;
 using Client.Windows.Select;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -39,7 +39,7 @@ using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Components;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Xml;

@@ -30,7 +30,7 @@ using Daldevel.RemoteDesktopManager.Client.Windows.Select;
 using Daldevel.RemoteDesktopManager.Client.Windows.TwoFactorAuthentication;
 using Daldevel.RemoteDesktopManager.Core;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.EventArguments;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;

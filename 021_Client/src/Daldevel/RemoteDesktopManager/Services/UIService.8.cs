@@ -35,7 +35,7 @@ using Daldevel.RemoteDesktopManager.Business.ProductLicense;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
 using Daldevel.RemoteDesktopManager.Business.TwoFactorAuthentication;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.OAuth;
 using Daldevel.RemoteDesktopManager.Properties;

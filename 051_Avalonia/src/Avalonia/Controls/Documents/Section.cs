@@ -162,6 +162,23 @@ namespace Avalonia.Controls.Documents
         /// <summary>
         ///     The page-band cross-references still waiting to be resolved against a document.
         /// </summary>
+        /// <summary>
+        ///     The page-band cross-references a loaded section carries, kept until they are
+        ///     resolved against the owning document.
+        /// </summary>
+        internal PageBandReferences PageBandReferences
+        {
+            get => _pendingPageBandRefs ?? GetPageBandReferences();
+            set => _pendingPageBandRefs = value;
+        }
+
+        internal void ResolveLayoutBands(FlowDocument document) => ApplyPendingPageBands(document);
+
+        internal static void RestorePageBandReferences(AvaloniaObject section, PageBandReferences references, FlowDocument document) =>
+            ResolvePageBands(section, references, document);
+
+        internal static bool h(AvaloniaProperty property) => IsPageBandProperty(property);
+
         internal PageBandReferences? PendingPageBandReferences
         {
             get => _pendingPageBandRefs;

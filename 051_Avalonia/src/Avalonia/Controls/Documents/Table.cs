@@ -138,6 +138,15 @@ namespace Avalonia.Controls.Documents
 
         /// <summary>The text length of the <see cref="RowGroups"/> sub-tree.</summary>
         internal override int GetTextLength() => _rowGroups?.GetTotalLength() ?? 0;
+
+        /// <summary>
+        /// A column's width changed: the table is laid out again.
+        /// </summary>
+        internal void OnColumnWidthChanged(AvaloniaPropertyChangedEventArgs e)
+        {
+            if (TextDocument is { } document && Model is { } node)
+                document.RaiseNodeContentChanged(node);
+        }
         /// <inheritdoc />
         protected override void MaterializePendingChildren() => RowGroups.SyncToDocument();
     }

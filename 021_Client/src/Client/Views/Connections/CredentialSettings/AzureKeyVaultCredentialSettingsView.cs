@@ -1,7 +1,7 @@
 using System;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager;

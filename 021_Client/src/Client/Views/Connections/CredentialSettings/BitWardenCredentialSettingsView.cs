@@ -15,7 +15,7 @@ using Client.Utils;
 using Daldevel.RemoteDesktopManager.Business.SecretServers;
 using Gtk;
 using Action = System.Action;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using BinaryFileOptions = Daldevel.RemoteDesktopManager.Business.BinaryFileOptions;
 using Daldevel.RemoteDesktopManager.Presentation;
 

@@ -10,7 +10,7 @@ using Localization;
 using System;
 using Client.Utils;
 using Client.Windows.Select;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Integration;

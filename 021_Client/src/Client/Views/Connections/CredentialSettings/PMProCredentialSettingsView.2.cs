@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Gtk;
 using Gdk;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client.Utils;
 using Client.Views.SSH;

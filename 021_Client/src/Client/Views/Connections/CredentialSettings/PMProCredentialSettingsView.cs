@@ -7,7 +7,7 @@ using Daldevel.Utils;
 using Client.Utils;
 using Gtk;
 using System;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Client.Services;
 
 namespace Client.Views.Connections.CredentialSettings

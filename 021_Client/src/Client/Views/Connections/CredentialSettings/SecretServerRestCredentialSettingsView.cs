@@ -5,7 +5,7 @@ using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Utils;
 using Client.Views.Controls;

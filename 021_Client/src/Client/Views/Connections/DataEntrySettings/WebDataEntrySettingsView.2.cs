@@ -19,7 +19,7 @@ using Daldevel.RemoteDesktopManager.BrowserExtensionLinkerValidators.Services;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Cadeau;
 using Daldevel.RemoteDesktopManager.FormBuilderService;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.Messages;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.Cadeau;

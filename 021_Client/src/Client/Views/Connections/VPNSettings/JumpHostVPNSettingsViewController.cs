@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Client.Scaffolds;
 using Daldevel.UIGrid;
 using Daldevel.Utils;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.Linq;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Properties;

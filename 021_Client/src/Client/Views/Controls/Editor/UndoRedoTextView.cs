@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 using Gtk;
 

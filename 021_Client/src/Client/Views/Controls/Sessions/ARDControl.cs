@@ -4,7 +4,7 @@ using Core;
 using Daldevel.NativeSessions;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Daldevel.Vnc;

@@ -7,7 +7,7 @@ namespace Client.Views.DataSourceSettings.AdvancedDataSourceSettings
     using Daldevel.RemoteDesktopManager;
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.DataSources;
-    using Daldevel.RemoteDesktopManager.Kernel;
+    using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Gtk;
     using RemoteDesktopManager.Business.Shared.Ticketing;

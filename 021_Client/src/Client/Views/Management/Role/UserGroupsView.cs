@@ -13,7 +13,7 @@ using Gtk;
 using Daldevel.Utils;
 using Client.Windows.Management.Role;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.SecurityManagementViewHelpers;

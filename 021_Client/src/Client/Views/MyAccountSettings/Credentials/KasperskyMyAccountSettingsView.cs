@@ -3,7 +3,7 @@ using Client.Views.MyAccountSettings.General;
 using Daldevel.RemoteDesktopManager;
 using System;
 using Client.Views.Controls;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

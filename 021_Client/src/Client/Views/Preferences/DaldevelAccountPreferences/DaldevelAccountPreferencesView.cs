@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.ApplicationCache;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Client.Views.Preferences.DaldevelAccountPreferences {
     public partial class DaldevelAccountPreferencesView : BasePreferencesView, ISettingPage {

@@ -4,7 +4,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager;
 using Client.Controls;
 using Client.Utils;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Client.Views.Controls;
 using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager.Business.Options;

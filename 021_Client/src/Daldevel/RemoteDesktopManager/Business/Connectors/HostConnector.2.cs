@@ -3,7 +3,7 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 
 using Daldevel.RemoteDesktopManager.ConnectionTypeDescriptors;

@@ -1,6 +1,6 @@
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.ConnectionTypeDescriptors;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.CommonDataService;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Client;

@@ -16,7 +16,7 @@ using System.Text;
 using System.IO;
 using System.IO.Pipes;
 using Daldevel.Utils;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Client;
 using Client.Windows;
 using Client.Views.Preferences.SessionTypePreferences;

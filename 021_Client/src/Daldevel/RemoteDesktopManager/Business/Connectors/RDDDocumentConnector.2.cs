@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors

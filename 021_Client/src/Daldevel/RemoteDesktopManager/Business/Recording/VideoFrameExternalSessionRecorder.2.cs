@@ -7,7 +7,7 @@ using Client.Interfaces;
 using Client.Utils;
 using Daldevel.Cadeau;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Gdk;

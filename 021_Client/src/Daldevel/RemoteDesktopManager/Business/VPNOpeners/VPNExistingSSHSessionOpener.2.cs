@@ -1,6 +1,6 @@
 using Client;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 
 namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners

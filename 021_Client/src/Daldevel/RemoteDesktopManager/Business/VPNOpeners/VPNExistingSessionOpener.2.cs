@@ -2,7 +2,7 @@ using Client;
 using System;
 using System.Diagnostics;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 
 namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners

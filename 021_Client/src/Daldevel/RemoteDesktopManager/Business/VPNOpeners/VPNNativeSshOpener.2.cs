@@ -1,5 +1,5 @@
 using Client;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 
 namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners

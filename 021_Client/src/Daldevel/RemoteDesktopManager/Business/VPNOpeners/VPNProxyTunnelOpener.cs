@@ -3,7 +3,7 @@ using System;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 {

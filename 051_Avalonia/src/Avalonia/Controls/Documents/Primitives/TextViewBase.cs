@@ -3074,7 +3074,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
         if (ancestor is null)
             return false;
 
-        for (var current = visual.VisualParent; current is not null; current = current.VisualParent)
+        for (var current = Avalonia.VisualTree.VisualExtensions.GetVisualParent(visual); current is not null; current = Avalonia.VisualTree.VisualExtensions.GetVisualParent(current))
         {
             if (current == ancestor)
                 return true;

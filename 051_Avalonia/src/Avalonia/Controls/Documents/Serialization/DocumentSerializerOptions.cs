@@ -37,4 +37,18 @@ public sealed class DocumentSerializerOptions
     /// value.
     /// </summary>
     internal bool IsNotPortableExport => ExportMode != DocumentExportMode.Portable;
+
+    // The names the writers read these by: any mode but the strict round trip writes canonical
+    // output, only the strict round trip keeps formatting the format cannot map, and only a
+    // portable export turns padding into something else.
+    internal bool IsCanonical => UsesNonZeroExportMode;
+    internal bool PreserveUnmappedFormatting => !UsesNonZeroExportMode;
+    internal bool PreservePadding => IsNotPortableExport;
+
+    /// <summary>
+    /// When true, the DOCX reader reads the empty paragraph that carries the final section's
+    /// properties as an ordinary paragraph; when false (the default) that paragraph only marks the
+    /// section.
+    /// </summary>
+    public bool IncludeFinalSectionMarkContent { get; set; }
 }

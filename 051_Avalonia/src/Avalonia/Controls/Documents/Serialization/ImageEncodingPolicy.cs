@@ -7,5 +7,8 @@ namespace Avalonia.Controls.Documents.Serialization
     {
         ReencodeFromPixels = 0,
         PreserveEncodedOnly = 1,
+
+        /// <summary>Keeps encoded bytes the writer accepts and re-encodes the others.</summary>
+        PreserveOrTranscode = ReencodeFromPixels,
     }
 }

@@ -21,5 +21,12 @@ namespace Avalonia.Controls.Documents.TextModel
         RemoveWhenChildless = 32,
         Leaf = 64,
         Root = 128,
+
+        // Other names the Markdown kinds are registered with.
+        HasInlineChildren = InlineContainer,
+        HasElementChildren = BlockContainer,
+
+        /// <summary>The node's children belong to it and go with it when it moves.</summary>
+        OwnsChildren = 256,
     }
 }

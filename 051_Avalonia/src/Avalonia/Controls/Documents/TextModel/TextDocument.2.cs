@@ -116,7 +116,7 @@ namespace Avalonia.Controls.Documents.TextModel
             // The stamp starts at 1. Pointers carry the stamp they were created at, and the cached
             // content pointers are compared against it.
             modificationStamp = 1;
-            changeBatch = new ChangeBatch();
+            changeBatch = new global::ChangeBatch();
             this.rootNode = rootNode ?? throw new ArgumentNullException(nameof(rootNode));
             textBuffer = textStore ?? throw new ArgumentNullException(nameof(textStore));
             // The root is attached last, after the text store and change batch exist, so the
@@ -436,7 +436,7 @@ namespace Avalonia.Controls.Documents.TextModel
             // count 5 read 3 characters.
             count = Math.Min(count, Length - offset);
 
-            return TextBuffer.GetText(offset, count);
+            return TextBuffer.GetString(offset, count);
         }
 
         internal ReadOnlyMemory<char> GetTextMemory(int offset, int count)

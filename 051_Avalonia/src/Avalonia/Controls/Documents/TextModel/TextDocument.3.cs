@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Avalonia.Controls.Documents.Serialization.Base;
 using Avalonia.Controls.Documents.Serialization.Snapshot;
 using Avalonia.Controls.Documents.TextModel.Formatting;
 using Avalonia.Controls.Documents.Undo;

@@ -507,6 +507,27 @@ namespace Avalonia.Controls.Documents.TextModel
         {
             private ref bool flagRef;
             private readonly bool isSet;
+
+            /// <summary>
+            /// Raises the flag for the scope's lifetime; a scope opened while the flag is already up
+            /// leaves it up when it ends.
+            /// </summary>
+            public ChangeScope(ref bool flag)
+            {
+                flagRef = ref flag;
+                isSet = !flag;
+                flag = true;
+            }
+
+            public void Dispose()
+            {
+                if (isSet && !System.Runtime.CompilerServices.Unsafe.IsNullRef(ref flagRef))
+                    flagRef = false;
+            }
+
+            public void End() => Dispose();
+
+            public void Complete() => Dispose();
         }
     }
 }

@@ -542,7 +542,7 @@ public sealed partial class TextDocument
         FormatState? snapshot = null;
         if (textAfterSplit > 0)
         {
-            snapshot = FormatState.a(this, blockNode);
+            snapshot = FormatState.Capture(this, blockNode);
         }
 
         // Delete text after split position

@@ -55,6 +55,15 @@ namespace Avalonia.Controls.Documents.TextModel
 
         internal object? Tag { get; set; }
 
+        /// <summary>The <see cref="Documents.Footnote"/> that wraps this note, if any.</summary>
+        internal object? NativeNote => Tag;
+
+        internal object? Footnote
+        {
+            get => Tag;
+            set => Tag = value;
+        }
+
         private void RaiseChanged()
         {
             Changed?.Invoke(this, EventArgs.Empty);

@@ -37,6 +37,31 @@ namespace Avalonia.Controls.Documents.TextModel
 
         public RichTextElement? Element => Node.Owner as RichTextElement;
 
+        // Other names the text model reads the pointer's state by.
+        internal long version => _version;
+
+        /// <summary>The node at the pointer, re-resolved first when the pointer is stale.</summary>
+        internal TextNode AdjacentNode
+        {
+            get
+            {
+                Refresh();
+                return _cache;
+            }
+        }
+
+        internal TextNode d => AdjacentNode;
+
+        /// <summary>
+        /// Moves the pointer to <paramref name="offset"/> without checking it; the cached node is
+        /// re-resolved on next use.
+        /// </summary>
+        internal void ForceOffsetUnsafe(int offset)
+        {
+            Offset = offset;
+            _version = -1;
+        }
+
         internal TextPointer(TextDocument document, int offset, LogicalDirection logicalDirection, TextNode cache, long version)
         {
             _document = document;

@@ -179,6 +179,8 @@ public class UndoManager : IUndoManager, IDisposable, IUndoHistory
 
     internal IUndoUnit? CurrentUnit => _currentUnit;
 
+    internal ChangeOrigin State => CurrentOrigin;
+
     internal ChangeOrigin CurrentOrigin
     {
         get

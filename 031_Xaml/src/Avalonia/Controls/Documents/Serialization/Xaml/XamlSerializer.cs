@@ -41,7 +41,7 @@ namespace Avalonia.Controls.Documents.Serialization.Xaml
                 .FirstOrDefault(candidate => candidate.Products.Any(item => item.Name == product));
             if (license == null)
             {
-                throw new LicenseException(Strings.ProductNotLicensed(product));
+                throw new LicenseException(Strings.FormatProductNotLicensed(product));
             }
 
             // Checks the chosen licence against the fixed build timestamp rather than the current

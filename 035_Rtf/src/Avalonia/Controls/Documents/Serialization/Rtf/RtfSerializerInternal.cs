@@ -451,6 +451,32 @@ internal sealed partial class RtfTokenizer : IDisposable
         };
     }
 
+    /// <summary>
+    /// Reads a control word's numeric parameter: an optional minus sign and up to ten digits.
+    /// A value past the range of an int is clamped to it.
+    /// </summary>
+    private int ReadParameter()
+    {
+        bool negative = false;
+        if (PeekChar() == '-')
+        {
+            ReadChar();
+            negative = true;
+        }
+
+        long value = 0;
+        int digits = 0;
+        while (digits < 10 && PeekChar() is >= '0' and <= '9')
+        {
+            value = value * 10 + (ReadChar() - '0');
+            digits++;
+        }
+
+        if (negative)
+            value = -value;
+        return (int)Math.Clamp(value, int.MinValue, int.MaxValue);
+    }
+
     private RtfToken ReadControlWord()
     {
         Span<char> buf = stackalloc char[MaxControlWordLength];

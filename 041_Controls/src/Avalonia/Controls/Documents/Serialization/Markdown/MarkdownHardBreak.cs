@@ -7,4 +7,9 @@ public enum MarkdownHardBreak
 {
     Space,
     Backslash,
+
+    /// <summary>
+    /// Two trailing spaces; the same as <see cref="Space"/>.
+    /// </summary>
+    TwoSpaces = Space,
 }

@@ -25,5 +25,14 @@ namespace Avalonia.Controls.Documents.Primitives.Adorners
         /// Holds the same bits as CaretAreas.
         /// </summary>
         All = Text | Block | Table | List | Image,
+
+        // The areas under the names the editor's toolbar and tools use.
+        CharacterFormatting = Text,
+        ParagraphFormatting = Block,
+        Structure = Table | List,
+        Clipboard = All,
+        SelectionSelectedText = Text,
+        EditorText = Text,
+        EditorAny = All,
     }
 }

@@ -9,6 +9,7 @@ using Avalonia.Controls.Documents.Serialization;
 using Avalonia.Controls.Documents.Serialization.Snapshot;
 using Avalonia.Input;
 using Avalonia.Input.Platform;
+using PlainText = Avalonia.Controls.Documents.Serialization.PlainText;
 
 namespace Avalonia.Controls.Documents.Primitives.Components
 {

@@ -402,7 +402,7 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
                             {
                                 foreach (var decoration in textDecorations)
                                 {
-                                    decoration.Draw(context, shapedTextRunFg.GlyphRun, shapedTextRunFg.TextMetrics,
+                                    TextDecorationRenderer.Draw(decoration, context, shapedTextRunFg.GlyphRun, shapedTextRunFg.TextMetrics,
                                         foregroundBrush);
                                 }
                             }

@@ -15,5 +15,9 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
         LowerLatin = 7,
         UpperLatin = 8,
         Decimal = 9,
+
+        // The editor's names for the lettered styles.
+        LowerAlpha = LowerLatin,
+        UpperAlpha = UpperLatin,
     }
 }

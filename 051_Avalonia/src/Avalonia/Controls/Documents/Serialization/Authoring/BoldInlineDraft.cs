@@ -7,7 +7,7 @@ namespace Avalonia.Controls.Documents.Serialization.Authoring;
 /// <summary>
 /// Inline draft that creates bold text.
 /// </summary>
-public sealed class BoldInlineDraft : InlineDraft
+public sealed class BoldInlineDraft : ContainerInlineDraft
 {
     /// <summary>
     /// No text is supplied; the draft only applies a bold font weight to the content it wraps.

@@ -176,7 +176,7 @@ public sealed class PlainTextSerializer : IDocumentSerializer
 
         var breaker = new LineBreakEnumerator(text.AsSpan());
         int paragraphStart = 0;
-        while (breaker.MoveNext(out LineBreak lineBreak))
+        while (breaker.MoveNext(out Avalonia.Media.TextFormatting.Unicode.LineBreak lineBreak))
         {
             // Only mandatory breaks such as newlines split paragraphs; wrap opportunities between
             // words are ignored.
@@ -262,15 +262,15 @@ public sealed class PlainTextSerializer : IDocumentSerializer
 
             switch (block.Kind)
             {
-                case TextDocumentNodeKind.List:
+                case TextDocumentNodeKind kList when kList == TextDocumentNodeKind.List:
                     WriteList(scope, block, output, ref prevWasCellContent);
                     hadAnyBlock = true;
                     break;
-                case TextDocumentNodeKind.Table:
+                case TextDocumentNodeKind kTable when kTable == TextDocumentNodeKind.Table:
                     WriteTable(scope, block, output, ref prevWasCellContent);
                     hadAnyBlock = true;
                     break;
-                case TextDocumentNodeKind.Paragraph:
+                case TextDocumentNodeKind kParagraph when kParagraph == TextDocumentNodeKind.Paragraph:
                     WriteParagraph(scope, block, output, ref prevWasCellContent);
                     hadAnyBlock = true;
                     break;

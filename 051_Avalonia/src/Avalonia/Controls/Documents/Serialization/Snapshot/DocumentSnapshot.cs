@@ -121,7 +121,7 @@ public sealed class DocumentSnapshot
                 Root.Length,
                 (Root as BlockSnapshotNode)?.BlockFormatting ?? global::Avalonia.Controls.Documents.TextModel.Formatting.BlockFormatting.Default,
                 Root.Children,
-                document.DefaultTextFormatting)
+                document.DefaultTextFormatting ?? default)
             {
                 FormatMetadata = Root.FormatMetadata,
                 CustomData = Root.CustomData,

@@ -213,7 +213,7 @@ public sealed class DocumentSnapshotBuilder
                 : _kind == TextDocumentNodeKind.Table
                 ? new TableSnapshotNode(_startOffset, length, _formatting, _tableFormatting, children, _textElementFormatting)
                 : _kind == TextDocumentNodeKind.Section
-                ? new SectionSnapshotNode(_startOffset, length, _formatting, SectionPageSetup, children, _textElementFormatting, PageBandReferences)
+                ? new SectionSnapshotNode(_startOffset, length, _formatting, SectionPageSetup, children, _textElementFormatting, PageBandReferences ?? default)
                 : new BlockSnapshotNode(_kind, _startOffset, length, _formatting, children, _textElementFormatting);
             if (FormatMetadata is not null)
             {
@@ -498,6 +498,51 @@ public sealed class DocumentSnapshotBuilder
 
         return this;
     }
+
+    /// <summary>
+    /// Appends a formatted run to the last opened paragraph, inside the given layers of inline
+    /// formatting (outermost first). The text is copied into the backing builder.
+    /// </summary>
+    public DocumentSnapshotBuilder AddRun(
+        ReadOnlyMemory<char> text,
+        InlineFormatting formatting,
+        TextElementFormatting elementFormatting = default,
+        ReadOnlySpan<InlineWrapper> wrappers = default,
+        object? metadata = null)
+    {
+        if (wrappers.IsEmpty)
+        {
+            EnsureParagraph();
+            var start = _textLength;
+            AppendTextToArena(text);
+            var run = new RunSnapshotNode(start, text.Length, formatting, elementFormatting);
+            if (metadata is not null)
+            {
+                run.FormatMetadata = metadata;
+            }
+
+            _current!.AddChild(run);
+            return this;
+        }
+
+        InlineDraft inline = new RunInlineDraft(text.ToString(), formatting, elementFormatting) { FormatMetadata = metadata };
+        for (var index = wrappers.Length - 1; index >= 0; index--)
+        {
+            var layer = wrappers[index].CreateDraft();
+            layer.Inlines.Add(inline);
+            inline = layer;
+        }
+
+        return AddInline(inline);
+    }
+
+    public DocumentSnapshotBuilder AddRun(string text, InlineFormatting formatting, TextElementFormatting elementFormatting = default) =>
+        AddRun(text.AsMemory(), formatting, elementFormatting);
+
+    // Other names the readers use for the table column setters.
+    internal DocumentSnapshotBuilder g(IReadOnlyList<TableColumnWidth>? widths) => ApplyTableColumns(widths);
+
+    internal DocumentSnapshotBuilder SetTableColumnWidths(IReadOnlyList<TableColumnWidth>? widths) => ApplyTableColumns(widths);
 
     /// <summary>
     /// Adds plain text to the last opened paragraph.
@@ -786,7 +831,7 @@ public sealed class DocumentSnapshotBuilder
     {
         // Only a Section frame takes page setup. A container frame opened with StartContainer
         // ignores it.
-        if (_activeSectionFrame is { Kind: TextDocumentNodeKind.Section })
+        if (_activeSectionFrame?.Kind == TextDocumentNodeKind.Section)
         {
             _activeSectionFrame.SectionPageSetup = pageSetup;
         }
@@ -798,7 +843,7 @@ public sealed class DocumentSnapshotBuilder
     /// </summary>
     public DocumentSnapshotBuilder SetSectionPageBandReferences(PageBandReferences? references)
     {
-        if (_activeSectionFrame is { Kind: TextDocumentNodeKind.Section })
+        if (_activeSectionFrame?.Kind == TextDocumentNodeKind.Section)
         {
             _activeSectionFrame.PageBandReferences = references;
         }
@@ -925,7 +970,7 @@ public sealed class DocumentSnapshotBuilder
     /// </summary>
     public DocumentSnapshotBuilder SetSectionFormatMetadata(object? metadata)
     {
-        if (_activeSectionFrame is { Kind: TextDocumentNodeKind.Section })
+        if (_activeSectionFrame?.Kind == TextDocumentNodeKind.Section)
         {
             _activeSectionFrame.FormatMetadata = metadata;
         }

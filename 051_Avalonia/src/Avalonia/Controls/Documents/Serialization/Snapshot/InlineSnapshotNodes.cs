@@ -16,6 +16,19 @@ public class InlineSnapshotNode(
     TextElementFormatting textElementFormatting = default)
     : SnapshotNode(kind, startOffset, length, children, textElementFormatting)
 {
+    /// <summary>
+    /// A childless inline, such as a line break.
+    /// </summary>
+    internal InlineSnapshotNode(
+        TextDocumentNodeKind kind,
+        int startOffset,
+        int length,
+        InlineFormatting inlineFormatting,
+        TextElementFormatting elementFormatting = default)
+        : this(kind, startOffset, length, inlineFormatting, SnapshotNode.EmptyChildren, elementFormatting)
+    {
+    }
+
     public InlineFormatting InlineFormatting { get; } = inlineFormatting;
 }
 
@@ -32,6 +45,18 @@ public sealed class RunSnapshotNode : InlineSnapshotNode
         TextElementFormatting textElementFormatting = default)
         : base(TextDocumentNodeKind.Run, startOffset, length, inlineFormatting, children,
             textElementFormatting)
+    {
+    }
+
+    /// <summary>
+    /// A run has no children.
+    /// </summary>
+    internal RunSnapshotNode(
+        int startOffset,
+        int length,
+        InlineFormatting inlineFormatting,
+        TextElementFormatting elementFormatting = default)
+        : this(startOffset, length, inlineFormatting, SnapshotNode.EmptyChildren, elementFormatting)
     {
     }
 }

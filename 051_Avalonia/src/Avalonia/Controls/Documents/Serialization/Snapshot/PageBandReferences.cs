@@ -19,6 +19,9 @@ public readonly partial record struct PageBandReferences
     /// <summary>True when no band slot carries an id.</summary>
     public bool IsEmpty => Header == null && Footer == null && FirstPageHeader == null && FirstPageFooter == null;
 
+    /// <summary>True when the section names a first-page header or footer.</summary>
+    public bool HasFirstPage => FirstPageHeader != null || FirstPageFooter != null;
+
     // (Default header, Default footer, FirstPage header, FirstPage footer).
     public static readonly (PageBandRole Role, PageBandRule Rule)[] Slots =
     {

@@ -13,6 +13,11 @@ public abstract class SnapshotNode
 {
     internal static readonly SnapshotNodeChildren EmptyChildren = SnapshotNodeChildren.Empty;
 
+    // Other names the text model uses for the empty child list.
+    internal static SnapshotNodeChildren Empty => EmptyChildren;
+
+    internal static SnapshotNodeChildren a => EmptyChildren;
+
     protected SnapshotNode(
         TextDocumentNodeKind kind,
         int startOffset,

@@ -7,48 +7,48 @@ namespace Avalonia.Controls.Documents.TextModel.Formatting;
 /// Every property is nullable so that null means unset rather than zero or false. Default leaves
 /// all of them null.
 /// </summary>
-public readonly record struct BlockFormatting
+public record struct BlockFormatting
 {
     public TextAlignment? TextAlignment
     {
         get => _textAlignment;
-        init => _textAlignment = value;
+        set => _textAlignment = value;
     }
 
     public double? LineHeight
     {
         get => _lineHeight;
-        init => _lineHeight = value;
+        set => _lineHeight = value;
     }
 
     public double? TextIndent
     {
         get => _textIndent;
-        init => _textIndent = value;
+        set => _textIndent = value;
     }
 
     public Thickness? Margin
     {
         get => _margin;
-        init => _margin = value;
+        set => _margin = value;
     }
 
     public Thickness? Padding
     {
         get => _padding;
-        init => _padding = value;
+        set => _padding = value;
     }
 
     public Thickness? BorderThickness
     {
         get => _borderThickness;
-        init => _borderThickness = value;
+        set => _borderThickness = value;
     }
 
     public FlowDirection? FlowDirection
     {
         get => _flowDirection;
-        init => _flowDirection = value;
+        set => _flowDirection = value;
     }
 
     /// <summary>
@@ -59,31 +59,31 @@ public readonly record struct BlockFormatting
     public double[]? TabStopPositions
     {
         get => _tabStopPositions;
-        init => _tabStopPositions = value;
+        set => _tabStopPositions = value;
     }
 
     public uint? BorderBrushArgb
     {
         get => _borderBrushArgb;
-        init => _borderBrushArgb = value;
+        set => _borderBrushArgb = value;
     }
 
     public CornerRadius? CornerRadius
     {
         get => _cornerRadius;
-        init => _cornerRadius = value;
+        set => _cornerRadius = value;
     }
 
     public VerticalAlignment? VerticalAlignment
     {
         get => _verticalAlignment;
-        init => _verticalAlignment = value;
+        set => _verticalAlignment = value;
     }
 
     public double? MinHeight
     {
         get => _minHeight;
-        init => _minHeight = value;
+        set => _minHeight = value;
     }
 
     /// <summary>
@@ -93,57 +93,57 @@ public readonly record struct BlockFormatting
     public int? ColumnSpan
     {
         get => _columnSpan;
-        init => _columnSpan = value;
+        set => _columnSpan = value;
     }
 
     public int? RowSpan
     {
         get => _rowSpan;
-        init => _rowSpan = value;
+        set => _rowSpan = value;
     }
 
     public bool? PageBreakBefore
     {
         get => _pageBreakBefore;
-        init => _pageBreakBefore = value;
+        set => _pageBreakBefore = value;
     }
 
     public bool? KeepTogether
     {
         get => _keepTogether;
-        init => _keepTogether = value;
+        set => _keepTogether = value;
     }
 
     public bool? KeepWithNext
     {
         get => _keepWithNext;
-        init => _keepWithNext = value;
+        set => _keepWithNext = value;
     }
 
     public bool? WidowControl
     {
         get => _widowControl;
-        init => _widowControl = value;
+        set => _widowControl = value;
     }
 
     public static BlockFormatting Default => default;
 
-    private readonly TextAlignment? _textAlignment;
-    private readonly double? _lineHeight;
-    private readonly double? _textIndent;
-    private readonly Thickness? _margin;
-    private readonly Thickness? _padding;
-    private readonly Thickness? _borderThickness;
-    private readonly FlowDirection? _flowDirection;
-    private readonly double[]? _tabStopPositions;
-    private readonly uint? _borderBrushArgb;
-    private readonly CornerRadius? _cornerRadius;
-    private readonly VerticalAlignment? _verticalAlignment;
-    private readonly double? _minHeight;
-    private readonly int? _columnSpan;
-    private readonly int? _rowSpan;
-    private readonly bool? _pageBreakBefore;
-    private readonly bool? _keepTogether;
-    private readonly bool? _keepWithNext;
-    private readonly bool? _widowControl;
+    private TextAlignment? _textAlignment;
+    private double? _lineHeight;
+    private double? _textIndent;
+    private Thickness? _margin;
+    private Thickness? _padding;
+    private Thickness? _borderThickness;
+    private FlowDirection? _flowDirection;
+    private double[]? _tabStopPositions;
+    private uint? _borderBrushArgb;
+    private CornerRadius? _cornerRadius;
+    private VerticalAlignment? _verticalAlignment;
+    private double? _minHeight;
+    private int? _columnSpan;
+    private int? _rowSpan;
+    private bool? _pageBreakBefore;
+    private bool? _keepTogether;
+    private bool? _keepWithNext;
+    private bool? _widowControl;
 }

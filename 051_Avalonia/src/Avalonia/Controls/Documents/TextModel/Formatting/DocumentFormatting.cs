@@ -3,18 +3,18 @@ using Avalonia.Controls.Documents.Primitives.DocumentNodes;
 
 namespace Avalonia.Controls.Documents.TextModel.Formatting;
 
-public readonly record struct DocumentFormatting
+public record struct DocumentFormatting
 {
     public Thickness? PagePadding
     {
         get => _pagePadding;
-        init => _pagePadding = value;
+        set => _pagePadding = value;
     }
 
     public double? PageWidth
     {
         get => _pageWidth;
-        init => _pageWidth = value;
+        set => _pageWidth = value;
     }
 
     /// <summary>
@@ -24,25 +24,25 @@ public readonly record struct DocumentFormatting
     public bool IsPageWidthFixed
     {
         get => _isPageWidthFixed;
-        init => _isPageWidthFixed = value;
+        set => _isPageWidthFixed = value;
     }
 
     public double? PageHeight
     {
         get => _pageHeight;
-        init => _pageHeight = value;
+        set => _pageHeight = value;
     }
 
     public bool IsPageHeightFixed
     {
         get => _isPageHeightFixed;
-        init => _isPageHeightFixed = value;
+        set => _isPageHeightFixed = value;
     }
 
     public double? PageBandDistance
     {
         get => _pageBandDistance;
-        init => _pageBandDistance = value;
+        set => _pageBandDistance = value;
     }
 
     /// <summary>
@@ -51,16 +51,16 @@ public readonly record struct DocumentFormatting
     public FootnoteNumberFormat FootnoteNumberFormat
     {
         get => _footnoteNumberFormat;
-        init => _footnoteNumberFormat = value;
+        set => _footnoteNumberFormat = value;
     }
 
     public static DocumentFormatting Default => default;
 
-    private readonly Thickness? _pagePadding;
-    private readonly double? _pageWidth;
-    private readonly bool _isPageWidthFixed;
-    private readonly double? _pageHeight;
-    private readonly bool _isPageHeightFixed;
-    private readonly double? _pageBandDistance;
-    private readonly FootnoteNumberFormat _footnoteNumberFormat;
+    private Thickness? _pagePadding;
+    private double? _pageWidth;
+    private bool _isPageWidthFixed;
+    private double? _pageHeight;
+    private bool _isPageHeightFixed;
+    private double? _pageBandDistance;
+    private FootnoteNumberFormat _footnoteNumberFormat;
 }

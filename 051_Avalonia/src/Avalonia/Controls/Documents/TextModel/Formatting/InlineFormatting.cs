@@ -3,24 +3,24 @@ using Avalonia.Media;
 
 namespace Avalonia.Controls.Documents.TextModel.Formatting;
 
-public readonly record struct InlineFormatting
+public record struct InlineFormatting
 {
     public TextDecorationFlags? TextDecorations
     {
         get => _textDecorations;
-        init => _textDecorations = value;
+        set => _textDecorations = value;
     }
 
     public UnderlineStyle? UnderlineStyle
     {
         get => _underlineStyle;
-        init => _underlineStyle = value;
+        set => _underlineStyle = value;
     }
 
     public BaselineAlignment? BaselineAlignment
     {
         get => _baselineAlignment;
-        init => _baselineAlignment = value;
+        set => _baselineAlignment = value;
     }
 
     /// <summary>
@@ -30,13 +30,13 @@ public readonly record struct InlineFormatting
     public bool IsSuperscript
     {
         get => _isSuperscript;
-        init => _isSuperscript = value;
+        set => _isSuperscript = value;
     }
 
     public bool IsSubscript
     {
         get => _isSubscript;
-        init => _isSubscript = value;
+        set => _isSubscript = value;
     }
 
     /// <summary>
@@ -59,9 +59,9 @@ public readonly record struct InlineFormatting
 
     public static InlineFormatting Default => default;
 
-    private readonly TextDecorationFlags? _textDecorations;
-    private readonly UnderlineStyle? _underlineStyle;
-    private readonly BaselineAlignment? _baselineAlignment;
-    private readonly bool _isSuperscript;
-    private readonly bool _isSubscript;
+    private TextDecorationFlags? _textDecorations;
+    private UnderlineStyle? _underlineStyle;
+    private BaselineAlignment? _baselineAlignment;
+    private bool _isSuperscript;
+    private bool _isSubscript;
 }

@@ -1,11 +1,11 @@
 namespace Avalonia.Controls.Documents.TextModel.Formatting;
 
 #pragma warning disable CA1815 // struct identity semantics not needed
-public readonly record struct SectionPageSetup
+public record struct SectionPageSetup
 {
-    public double? PageWidth { get; init; }
-    public double? PageHeight { get; init; }
-    public Thickness? PagePadding { get; init; }
+    public double? PageWidth { get; set; }
+    public double? PageHeight { get; set; }
+    public Thickness? PagePadding { get; set; }
 
     /// <summary>
     /// True only when no field is set, which is the state of Default and of new().

@@ -11,6 +11,7 @@ namespace Avalonia.Controls.Documents.TextModel.Formatting
         None = 0,
         Underline = 1,
         Strikethrough = 2,
+        Strike = Strikethrough,
         Overline = 4,
     }
 }

@@ -3,20 +3,20 @@ using Avalonia.Media;
 namespace Avalonia.Controls.Documents.TextModel.Formatting;
 
 #pragma warning disable CA1815 // struct identity semantics not needed
-public readonly record struct TextElementFormatting
+public record struct TextElementFormatting
 {
     /// <summary>
     /// Every property is nullable, and null means unset. Default has every property unset.
     /// </summary>
-    public FontWeight? FontWeight { get; init; }
-    public FontStyle? FontStyle { get; init; }
-    public FontStretch? FontStretch { get; init; }
-    public double? FontSize { get; init; }
-    public string? FontFamily { get; init; }
-    public uint? ForegroundArgb { get; init; }
-    public uint? BackgroundArgb { get; init; }
-    public double? LetterSpacing { get; init; }
-    public FontFeature[]? FontFeatures { get; init; }
+    public FontWeight? FontWeight { get; set; }
+    public FontStyle? FontStyle { get; set; }
+    public FontStretch? FontStretch { get; set; }
+    public double? FontSize { get; set; }
+    public string? FontFamily { get; set; }
+    public uint? ForegroundArgb { get; set; }
+    public uint? BackgroundArgb { get; set; }
+    public double? LetterSpacing { get; set; }
+    public FontFeature[]? FontFeatures { get; set; }
 
     public bool HasForeground => ForegroundArgb.HasValue;
     public bool HasBackground => BackgroundArgb.HasValue;

@@ -15,5 +15,14 @@ namespace Avalonia.Controls.Documents.TextModel.Formatting
         Thick = 7,
         Wave = 8,
         Word = 9,
+
+        // Other names the HTML reader uses for the same styles.
+        Automatic = Single,
+        Solid = Single,
+        Dash = Dashed,
+        Wavy = Wave,
+        DashDotted = DashDot,
+        DashDotDotted = DashDotDot,
+        Words = Word,
     }
 }

@@ -1,0 +1,25 @@
+using System;
+using AppKit;
+using Daldevel.RemoteDesktopManager.Managers;
+using Foundation;
+
+namespace Client
+{
+	/// <summary>
+	/// The controllers that work on one data source keep its engine.
+	/// </summary>
+	public partial class BaseViewController
+	{
+		public BaseViewController(ConnectionEngine engine) : this()
+		{
+			Engine = engine;
+		}
+
+		public BaseViewController(ConnectionEngine engine, string nibName, NSBundle bundle) : this(nibName, bundle)
+		{
+			Engine = engine;
+		}
+
+		public ConnectionEngine Engine { get; set; }
+	}
+}

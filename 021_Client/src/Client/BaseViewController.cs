@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using AppKit;
+using CoreGraphics;
+using Foundation;
+using ObjCRuntime;
+
+namespace Client
+{
+	/// <summary>
+	/// Base of the front end's view controllers. Each constructor runs Initialize, as the macOS
+	/// templates do, so nib-loaded and code-created controllers are set up the same way. A dialog
+	/// that hosts the controller (DialogHost) asks it before closing: OnBeforeOKClick,
+	/// OnBeforeCancelClick and OnBeforeOtherClick answer whether the dialog may close. Release frees
+	/// what the controller holds once: the first call answers true, later ones false.
+	/// </summary>
+	[Register("BaseViewController")]
+	public partial class BaseViewController : NSViewController
+	{
+		private bool released;
+
+		public BaseViewController()
+		{
+			Initialize();
+		}
+
+		public BaseViewController(IntPtr handle) : base(handle)
+		{
+			Initialize();
+		}
+
+		public BaseViewController(NativeHandle handle) : base(handle)
+		{
+			Initialize();
+		}
+
+		[Export("initWithCoder:")]
+		public BaseViewController(NSCoder coder) : base(coder)
+		{
+			Initialize();
+		}
+
+		public BaseViewController(string nibName) : this(nibName, NSBundle.MainBundle)
+		{
+		}
+
+		public BaseViewController(string nibName, NSBundle bundle) : base(nibName, bundle)
+		{
+			Initialize();
+		}
+
+		/// <summary>
+		/// The dialog showing this controller, set by DialogHelper while it runs.
+		/// </summary>
+		public IDialogHost DialogHost { get; set; }
+
+		/// <summary>
+		/// Controls the dialog shows beside its own buttons.
+		/// </summary>
+		public virtual IEnumerable<NSControl> AdditionalDialogControls => null;
+
+		protected virtual void Initialize()
+		{
+		}
+
+		public virtual bool OnBeforeOKClick()
+		{
+			return true;
+		}
+
+		protected virtual bool OnBeforeCancelClick()
+		{
+			return true;
+		}
+
+		public virtual bool OnBeforeOtherClick()
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// Called by the dialog when it closes.
+		/// </summary>
+		public virtual void OnClose()
+		{
+		}
+
+		internal bool CanCancel() => OnBeforeCancelClick();
+
+		public virtual bool Release()
+		{
+			if (released)
+			{
+				return false;
+			}
+
+			released = true;
+			return true;
+		}
+	}
+}
