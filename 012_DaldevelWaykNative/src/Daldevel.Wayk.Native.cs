@@ -83,7 +83,12 @@ namespace Daldevel.Wayk.Native
         None = 0,
         Pfp = 1,
         Srp = 2,
-        Srd = 8
+        Srd = 8,
+        // The names the viewer uses. PFP is Pfp; the values of PASSWORD (a password alone) and TASKIN
+        // (a username and a password) appear nowhere: they are taken as Srp and Srd.
+        NOW_AUTH_TYPE_PFP = Pfp,
+        NOW_AUTH_TYPE_PASSWORD = Srp,
+        NOW_AUTH_TYPE_TASKIN = Srd
     }
 
     /// <summary>

@@ -42,9 +42,9 @@ namespace FreeRDPSandboxed
 			this.rdpSession.OnVerifyCertificate = VerifyCertificateCallback;
 			this.rdpSession.OnVerifyX509Certificate = VerifyX509CertificateCallback;
 
-			this.rdpSession.OnNewCursor = OnNewCursor;
-			this.rdpSession.OnFreeCursor = OnFreeCursor;
-			this.rdpSession.OnSetCursor = OnSetCursor;
+			this.rdpSession.OnNewCursor = (id, data, x, y, w, h, hotX, hotY) => OnNewCursor ((uint)id, (IntPtr)data, (int)x, (int)y, (int)w, (int)h, (int)hotX, (int)hotY);
+			this.rdpSession.OnFreeCursor = id => OnFreeCursor ((uint)id);
+			this.rdpSession.OnSetCursor = id => OnSetCursor ((uint)id);
 			this.rdpSession.OnDefaultCursor = OnDefaultCursor;
 		}
 
@@ -268,7 +268,7 @@ namespace FreeRDPSandboxed
 
 			set {
 				this.WillChangeValue ("height");
-				rdpSession.Height = value;
+				rdpSession.Settings.Height = value;
 				this.DidChangeValue ("height");
 			}
 		}
@@ -553,7 +553,7 @@ namespace FreeRDPSandboxed
 
 			set {
 				WillChangeValue ("width");
-				rdpSession.Width = value;
+				rdpSession.Settings.Width = value;
 				DidChangeValue ("width");
 			}
 		}
@@ -678,7 +678,7 @@ namespace FreeRDPSandboxed
 		[Export ("connect")]
 		public int Connect ()
 		{
-			return rdpSession.Connect ();
+			return (int)rdpSession.Connect ();
 		}
 
 		[Export ("disconnect")]
@@ -846,7 +846,7 @@ namespace FreeRDPSandboxed
 				RDPCursor cursor = cursors [id];
 
 				cursor.buffer.Dispose ();
-				data = cursor.data;
+				data = (IntPtr)cursor.data;
 
 				cursors.Remove (id);
 			}

@@ -4,7 +4,7 @@ using Foundation;
 
 namespace Daldevel.RemoteConnections
 {
-    public class RDPSession : NSObject, IRDPSession , IDisposable
+    public partial class RDPSession : NSObject, IRDPSession , IDisposable
     {
         private readonly Dictionary<string, string> redirectedDrives = new Dictionary<string, string>();
 
@@ -253,7 +253,7 @@ namespace Daldevel.RemoteConnections
 
             // Four bytes per pixel at the pre-negotiated size; this is the buffer handed to the
             // native side as InitialBuffer.
-            MemoryBuffer = UnmanagedMemoryBuffer.NewInstance(Width * Height * 4);
+            MemoryBuffer = NewFrameBuffer(Width * Height * 4);
 
             if (settings.UseUnifiedMemory)
             {
@@ -459,6 +459,7 @@ namespace Daldevel.RemoteConnections
             Rdp.OnGatewayMessage += OnGatewayMessageCallback;
             Rdp.OnUserNotification += OnUserNotificationCallback;
             Rdp.OnPinRequest += OnPinRequestCallback;
+            OpenJumpChannels();
 
 
             if (!string.IsNullOrEmpty(settings.GatewayHostname))
@@ -755,7 +756,7 @@ namespace Daldevel.RemoteConnections
                 Height = height;
                 // Assigning through the property disposes the previous buffer, which is why the
                 // swap happens under desktopSizeLock.
-                MemoryBuffer = UnmanagedMemoryBuffer.NewInstance(width * height * 4);
+                MemoryBuffer = NewFrameBuffer(width * height * 4);
 
                 if (settings.UseUnifiedMemory)
                     GPUBuffer = UnifiedMemoryBuffer.Create(width, height, 4);

@@ -62,6 +62,17 @@ internal sealed class Decoder:
     private    System.TimeSpan?      preparedDurationTimeSpan;
     private    System.Threading.Tasks.TaskCompletionSource<MediaInfo>? prepareTcs;
 
+    static unsafe Decoder()
+    {
+        // The key paths the player is observed on, the seek completion block's function and the
+        // item's end-of-playback notification name (AVFoundation's exported constant).
+        StatusKey = NativeString.FromString("status");
+        CurrentItemKey = NativeString.FromString("currentItem");
+        SeekCompletedCallback = (nint)(delegate* unmanaged[Cdecl]<nint, byte, void>)&OnSeekCompleted;
+        PlayedToEndNotification = DynamicLibrary.ReadObjectFromLibrary(
+            "/System/Library/Frameworks/AVFoundation.framework/AVFoundation", "AVPlayerItemDidPlayToEndTimeNotification");
+    }
+
     public Decoder(System.Action<System.Action> marshalToOwner)
     {
         this.marshalToOwner = marshalToOwner ?? throw new System.ArgumentNullException(nameof(marshalToOwner));
@@ -79,7 +90,7 @@ internal sealed class Decoder:
         DisposeBitmapCache();
     }
 
-    public void SetPauseOnEnd(bool value)
+    public void SetLooping(bool value)
     {
         loop = value;
     }
@@ -94,6 +105,20 @@ internal sealed class Decoder:
 
         // Clamped to 0..1, so 1.5 becomes 1 and -0.2 becomes 0.
         player.Volume = (float)Math.Clamp(value, 0, 1);
+    }
+
+    /// <summary>
+    /// Applies while playing; a paused player keeps its rate of zero.
+    /// </summary>
+    public void SetRate(double value)
+    {
+        var player = this.player;
+        if (player is null || !playing)
+        {
+            return;
+        }
+
+        player.Rate = (float)value;
     }
 
     public void SetMuted(bool value)
@@ -156,7 +181,7 @@ internal sealed class Decoder:
         throw new System.InvalidOperationException("Source is not set.");
     }
 
-    public void Pause()
+    public void Play()
     {
         var player = this.player;
         if (player is null)
@@ -168,7 +193,7 @@ internal sealed class Decoder:
         player.Play();
     }
 
-    public void Play()
+    public void Pause()
     {
         var player = this.player;
         if (player is null)
@@ -314,9 +339,9 @@ internal sealed class Decoder:
                     var dst = lockedBitmap.Address;
                     if (src != System.IntPtr.Zero && dst != System.IntPtr.Zero)
                     {
-                        var srcBytesPerRow = pixelBuffer.PixelFormat;
+                        var srcBytesPerRow = pixelBuffer.BytesPerRow;
                         var dstBytesPerRow = lockedBitmap.RowBytes;
-                        var height = Math.Min(pixelBuffer.Width, lockedBitmap.Size.Height);
+                        var height = Math.Min(pixelBuffer.Height, lockedBitmap.Size.Height);
                         // A zero value leaves the copy undone and wrote false.
                         if (srcBytesPerRow > 0 && dstBytesPerRow > 0 && height > 0)
                         {

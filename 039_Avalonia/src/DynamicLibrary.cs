@@ -102,7 +102,7 @@ internal static partial class DynamicLibrary
         // A null string stores a null pointer in the slot. Otherwise a newly created NSString
         // handle is stored there.
         if (address != nint.Zero)
-            Marshal.WriteIntPtr(address, value == null ? nint.Zero : NSString.Create(value).Handle);
+            Marshal.WriteIntPtr(address, value == null ? nint.Zero : NativeString.FromString(value).Handle);
     }
 
     public static nint ReadPointerSymbol(nint handle, string symbol)

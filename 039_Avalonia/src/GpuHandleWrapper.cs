@@ -1,11 +1,12 @@
 using Avalonia.Platform;
 
 /// <summary>
-/// Adapts a GpuHandle to the BaseFarme frame type without adding any behaviour.
+/// The decoder's video output: a PixelBufferOutput made from pixel buffer attributes, without
+/// adding any behaviour.
 /// </summary>
-internal class GpuHandleWrapper : BaseFarme
+internal class GpuHandleWrapper : PixelBufferOutput
 {
-    public GpuHandleWrapper(GpuHandle pb) : base(pb)
+    public GpuHandleWrapper(NativeDictionary pb) : base(pb)
     {
     }
 }

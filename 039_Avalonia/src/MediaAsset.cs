@@ -11,6 +11,17 @@ internal class MediaAsset : NativeObject
     private static readonly IntPtr SelectStatusOfValue;
     private static readonly IntPtr SelectUrlAssetWithUrl;
 
+    static unsafe MediaAsset()
+    {
+        AssetClass = NativeClassLookup.GetClass("AVURLAsset");
+        SelectLoadValuesAsync = MarshalInterop.sel_registerName("loadValuesAsynchronouslyForKeys:completionHandler:");
+        CompletionCallback = (IntPtr)(delegate* unmanaged[Cdecl]<IntPtr, void>)&CompletionNativeCallback;
+        SelectDuration = MarshalInterop.sel_registerName("duration");
+        SelectTracks = MarshalInterop.sel_registerName("tracks");
+        SelectStatusOfValue = MarshalInterop.sel_registerName("statusOfValueForKey:error:");
+        SelectUrlAssetWithUrl = MarshalInterop.sel_registerName("URLAssetWithURL:options:");
+    }
+
     public MediaAsset(IntPtr instance, bool ownsInstance)
         : base(instance, ownsInstance)
     {

@@ -17,6 +17,13 @@ internal sealed class MediaDataWillChangeObserver : NativeObjectBase
         observer?._onMediaDataWillChange();
     }
 
+    static unsafe MediaDataWillChangeObserver()
+    {
+        // The video output's delegate: the class answers outputMediaDataWillChange:.
+        _mediaDataWillChangeCallback = &OnMediaDataWillChange;
+        _class = RegisterClass("AvaloniaMediaDataWillChangeObserver", MarshalInterop.sel_registerName("outputMediaDataWillChange:"), (nint)_mediaDataWillChangeCallback, "v@:@");
+    }
+
     public MediaDataWillChangeObserver(Action onMediaDataWillChange) : base(_class)
     {
         _onMediaDataWillChange = onMediaDataWillChange ?? throw new ArgumentNullException(nameof(onMediaDataWillChange));

@@ -5,6 +5,8 @@ using Avalonia;
 using Avalonia.Media;
 using Avalonia.Rendering.Composition;
 using Avalonia.Threading;
+// The bitmap renderer's message, under the name this backend gives it.
+using RendererCommand = DrawPayload2;
 
 internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
 {
@@ -17,6 +19,7 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
     TimeSpan? _duration;
     readonly double? _frameRate;
     bool _isMuted;
+    double _volume = 1d;
     bool _canPause = true;
     double _speed = 1d;
     CmTime? _cmDuration;
@@ -34,7 +37,7 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
     }
 
     /// <inheritdoc />
-    public override event EventHandler<NaturalSizeChangedEventArgs>? NaturalSizeChanged4;
+    public override event EventHandler<NaturalSizeChangedEventArgs>? NaturalSizeChanged;
 
     /// <inheritdoc />
     protected override BitmapMediaRenderer CreateRenderer(Action attached, Action detached)
@@ -57,19 +60,25 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
     public override TimeSpan? Duration => _duration;
 
     /// <inheritdoc />
-    public override bool CanPause => _canPause;
+    public override bool IsSeekable => _canPause;
 
     /// <inheritdoc />
-    public override bool IsLive => false;
+    public override bool IsBuffering => false;
 
     /// <inheritdoc />
-    public override double? FrameRate => _frameRate;
+    public override double? BufferProgress => null;
+
+    /// <inheritdoc />
+    public bool IsLive => false;
+
+    /// <inheritdoc />
+    public double? FrameRate => _frameRate;
 
     /// <inheritdoc />
     public override bool HasVideo => _hasVideo;
 
     /// <inheritdoc />
-    public override double Speed
+    public double Speed
     {
         get => _speed;
         set
@@ -101,12 +110,24 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
                 return;
             _isMuted = value;
             EnqueueAction(() => _decoder?.SetMuted(value));
-            RaisePropertyChanged(PropertyArgs.IsLoopingEnabledArgs);
+            RaisePropertyChanged(PropertyArgs.IsMutedArgs);
         }
     }
 
     /// <inheritdoc />
-    public override bool IsLooping
+    public override double Volume
+    {
+        get => _volume;
+        set
+        {
+            _volume = value;
+            EnqueueAction(() => _decoder?.SetVolume(value));
+            RaisePropertyChanged(PropertyArgs.VolumeArgs);
+        }
+    }
+
+    /// <inheritdoc />
+    public override bool IsLoopingEnabled
     {
         get => _isLooping;
         set
@@ -144,8 +165,8 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
                 if (_decoder == null)
                     return;
 
-                var result = _decoder.DecodeNextFrame();
-                if (result.PositionChanged)
+                var result = _decoder.PumpFrame();
+                if (result.HasDuration)
                 {
                     SetPosition(result.Position);
                     AddPendingFlags(PendingFlags.Render);
@@ -154,7 +175,7 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
                 // A frame was decoded but nothing drew it, so the UI thread is asked to step the
                 // bitmap renderer; StepIfPaused acts only while paused and only on the bitmap
                 // path.
-                if (result.FrameReady && !result.FramePresented)
+                if (result.WroteFrame && !result.IsPlaying)
                     PostToUIThread(StepIfPaused);
             }
             catch (Exception ex)
@@ -180,6 +201,21 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
 
             SetField(ref _position, GetPosition(), PropertyArgs.PositionArgs);
         }
+    }
+
+    /// <summary>
+    /// Seeks only while a media is ready, playing or paused; the decoder runs the seek and the new
+    /// position is published at once.
+    /// </summary>
+    protected override Task SeekCoreAsync(TimeSpan position)
+    {
+        if (_decoder == null || State is not (PlayerState.Ready or PlayerState.Playing or PlayerState.Paused))
+            return Task.CompletedTask;
+
+        _decoder.Seek(CmTime.FromTimeSpan(position));
+        SetPosition(position);
+        AddPendingFlags(PendingFlags.Render);
+        return Task.CompletedTask;
     }
 
     /// <inheritdoc />
@@ -211,8 +247,8 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
             _decoder = new Decoder(EnqueueAction);
             // End of playback is handled by CloseAsync on the backend's own queue rather than on
             // the decoder's callback thread.
-            _decoder.PlaybackEnded += () => EnqueueAsync(CloseAsync);
-            _decoder.FrameAvailable += () =>
+            _decoder.PlaybackFinished += () => EnqueueAsync(CloseAsync);
+            _decoder.CompositionRequested += () =>
             {
                 // With the GPU surface, a new frame triggers a decode directly; with the bitmap
                 // renderer, the renderer is woken on the UI thread and pulls the frame itself.
@@ -289,7 +325,7 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
         // The decoder is detached from any frame target first, so no frame is delivered into a
         // surface or bitmap that is about to be cleared.
         _decoder?.SetFrameCallback(null);
-        _decoder?.SetFrameTarget(null, null);
+        _decoder?.SetBitmapTarget(null, null);
         _naturalSize = null;
         _cmDuration = null;
         SetPosition(TimeSpan.Zero);
@@ -347,7 +383,7 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
             // Preparation is given 30 seconds. On timeout an error is raised, but the decoder task
             // is not cancelled and the state stays Prepared.
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));
-            var prepareTask = _decoder.PrepareAsync();
+            var prepareTask = _decoder.GetPreparationTask();
             // Task.Delay(-1, token) waits indefinitely and completes only when the token fires, so
             // it acts purely as the timeout signal.
             if (await Task.WhenAny(prepareTask, Task.Delay(-1, timeout.Token)) != prepareTask)
@@ -357,7 +393,7 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
             }
 
             var info = await prepareTask;
-            _naturalSize = info.NaturalSize;
+            _naturalSize = info.VideoSize;
             _cmDuration = info.Duration;
             // The duration is converted through whole seconds as reported by CmTime; media with no
             // known duration leave Duration null.
@@ -485,9 +521,9 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
                 return;
             }
 
-            // Speed, looping and mute values stored while no source was open are applied here on
+            // Volume, mute and looping values stored while no source was open are applied here on
             // open.
-            _decoder.Open(uri, _speed, _isLooping, _isMuted);
+            _decoder.Open(uri, _volume, _isMuted, _isLooping);
             // Source is published only after the decoder accepted the URI; if an error occurs
             // earlier, the previous source stays reported.
             await InvokeActionOnUIThreadAsync(() => SetSource(source));
@@ -579,13 +615,13 @@ internal class MediaPlayerBackend : MediaBackend<BitmapMediaRenderer>
             }
 
             var update = new VisualUpdate(_naturalSize.Value);
-            _decoder?.SetFrameTarget(update.Target, _naturalSize.Value);
-            await SendMessageAsync(new RendererCommand(HandlerCommand.Update, update.Content, new Rect(_naturalSize.Value)));
+            _decoder?.SetBitmapTarget(update.Producer, _naturalSize.Value);
+            await SendMessageAsync(new RendererCommand(HandlerCommand.Update, update.Consumer, new Rect(_naturalSize.Value)));
         }
 
         await InvokeActionOnUIThreadAsync(() =>
         {
-            NaturalSizeChanged4?.Invoke(this, new NaturalSizeChangedEventArgs(_naturalSize.Value));
+            NaturalSizeChanged?.Invoke(this, new NaturalSizeChangedEventArgs(_naturalSize.Value));
 
             // After the visual is rebuilt, the renderer resumes if playing; if paused, it steps
             // once so a still frame is shown.

@@ -12,6 +12,13 @@ internal sealed class NativeCallbackObserver : NativeObjectBase
     private static readonly nint ObserverClass;
     private static readonly unsafe delegate* unmanaged[Cdecl]<nint, nint, nint, nint, nint, nint, void> ObserveValueFunction;
 
+    static unsafe NativeCallbackObserver()
+    {
+        // The key-value observer: the class answers observeValueForKeyPath:ofObject:change:context:.
+        ObserveValueFunction = &ObserveValueCallback;
+        ObserverClass = RegisterClass("AvaloniaMediaValueObserver", MarshalInterop.sel_registerName("observeValueForKeyPath:ofObject:change:context:"), (nint)ObserveValueFunction, "v@:@@@^v");
+    }
+
     public NativeCallbackObserver(NativeString keyPath, Action<TimeChangedArgs> callback)
         : base(ObserverClass)
     {

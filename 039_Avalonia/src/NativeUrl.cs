@@ -1,6 +1,6 @@
 internal class NativeUrl : NativeObject
 {
-    private static readonly IntPtr NSUrlClass = ObjCInterop.GetClass("NSURL");
+    private static readonly IntPtr NSUrlClass = NativeClassLookup.GetClass("NSURL");
     private static readonly IntPtr SelectUrlWithString = MarshalInterop.sel_registerName("URLWithString:");
     private static readonly IntPtr SelectAbsoluteString = MarshalInterop.sel_registerName("absoluteString");
 

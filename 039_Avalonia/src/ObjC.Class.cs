@@ -22,7 +22,7 @@ internal static class ObjCInterop
         {
         }
         public nint Sender => ObjCRuntime.objc_msgSend(Handle, s_objectCacheSel);
-        public string Name => NSString.GetString(ObjCRuntime.objc_msgSend(Handle, s_nameCacheSel))!;
+        public string Name => NativeString.ReadString(ObjCRuntime.objc_msgSend(Handle, s_nameCacheSel))!;
 
         private static readonly nint s_objectCacheSel = ObjCRuntime.RegisterName("object");
         private static readonly nint s_nameCacheSel = ObjCRuntime.RegisterName("name");
@@ -63,7 +63,7 @@ internal static class ObjCInterop
                 name.Handle,
                 obj is not null ? obj.Handle : nint.Zero);
 
-            return Disposable.Create(() =>
+            return DelegateDisposable.CreateDisposable(() =>
             {
                 ObjCRuntime.objc_msgSend_void_ptr(Handle, s_removeObserver, observer.Handle);
                 observer.Dispose();
@@ -71,14 +71,22 @@ internal static class ObjCInterop
         }
     }
 
-    internal sealed class NotificationObserver : DelegatedNSObject
+    internal sealed class NotificationObserver : NativeObjectBase
     {
         readonly Action<NotificationData> callback;
+
+        static unsafe NotificationObserver()
+        {
+            // The observer class has one method, under the selector the notification center is given.
+            callNativeSignalPtr = &callNativeSignal;
+            callbackPointer = ObjCRuntime.RegisterName("callNativeSignal:");
+            native_class = RegisterClass("AvaloniaMediaNotificationObserver", callbackPointer, (nint)callNativeSignalPtr, "v@:@");
+        }
 
         public NotificationObserver(Action<NotificationData> callback) : base(native_class)
         {
             this.callback = callback ?? throw new ArgumentNullException(nameof(callback));
-            RegisterInstance();
+            Init();
         }
 
         [UnmanagedCallersOnly(CallConvs = [typeof(CallConvCdecl)])]
@@ -86,7 +94,7 @@ internal static class ObjCInterop
         {
             // The target is resolved from the native self pointer. Nothing is called if no
             // registered instance is found.
-            var target = GetTarget<NotificationObserver>(self);
+            var target = GetInstance<NotificationObserver>(self);
             target?.callback(new NotificationData(notification, false));
         }
         private static readonly unsafe delegate* unmanaged[Cdecl]<nint, nint, nint, void> callNativeSignalPtr;

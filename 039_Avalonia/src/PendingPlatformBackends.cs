@@ -1,12 +1,9 @@
 using System;
 using Avalonia.Media;
 
-// Not compiling yet: the macOS backend (MediaPlayerBackend.cs and the AVFoundation interop) and the
-// Windows backend (MediaFoundationPlayer.cs, Direct3D and Vulkan interop) are out of the build, as the
-// csproj and README say. MediaPlayer names both classes in its platform choice, so until their files
-// compile these two declarations stand in for them and refuse to start. Delete this file then.
-internal sealed class MediaPlayerBackend() : PendingPlatformBackend("The macOS media backend is not in this build.");
-
+// Not compiling yet: the Windows backend (MediaFoundationPlayer.cs, Direct3D and Vulkan interop) is out
+// of the build, as the csproj and README say. MediaPlayer names the class in its platform choice, so until
+// its files compile this declaration stands in for it and refuses to start. Delete this file then.
 internal sealed class MediaFoundationPlayer() : PendingPlatformBackend("The Windows media backend is not in this build.");
 
 internal abstract class PendingPlatformBackend : MediaBackend<PlayerOperation>

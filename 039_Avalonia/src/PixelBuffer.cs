@@ -47,7 +47,7 @@ internal partial class PixelBuffer : IDisposable
     {
         // The option keys are the framework's exported constants, read once when the type is first
         // used.
-        var libraryHandle = DynamicLibrary.Dlopen("/System/Library/Frameworks/CoreVideo.framework/CoreVideo", 0);
+        var libraryHandle = DynamicLibrary.OpenLibrary("/System/Library/Frameworks/CoreVideo.framework/CoreVideo", 0);
         PixelFormatTypeKey = DynamicLibrary.ReadObjectSymbol(libraryHandle, "kCVPixelBufferPixelFormatTypeKey");
         IOSurfacePropertiesKey = DynamicLibrary.ReadObjectSymbol(libraryHandle, "kCVPixelBufferIOSurfacePropertiesKey");
         MetalCompatibilityKey = DynamicLibrary.ReadObjectSymbol(libraryHandle, "kCVPixelBufferMetalCompatibilityKey");

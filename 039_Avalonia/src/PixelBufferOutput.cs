@@ -15,12 +15,12 @@ internal class PixelBufferOutput : NativeWrapper
         ObjCMessage.SendMessage_WithPointer(Handle, _selInitWithPixelBufferAttributes, pixelBufferAttributes.Handle);
     }
 
-    public void SetDelegate(NativeObject? @delegate, NativeObject? queue)
+    public void Attach(NativeObject? @delegate, NativeObject? queue)
     {
         ObjCMessage.SendMessage_Void_TwoPointers(Handle, _selSetDelegate, @delegate != null ? @delegate.Handle : 0, queue != null ? queue.Handle : 0);
     }
 
-    public bool HasNewPixelBuffer(CmTime itemTime)
+    public bool HasNewPixelBufferForItemTime(CmTime itemTime)
     {
         return ObjCMessage.SendMessage_Bool_Time(Handle, _selHasNewPixelBufferForItemTime, itemTime) == 1;
     }
@@ -30,7 +30,7 @@ internal class PixelBufferOutput : NativeWrapper
         return ObjCMessage.SendMessage_Struct(Handle, _selCopyPixelBufferForItemTime, itemTime, out itemTimeForDisplay);
     }
 
-    public PixelBuffer? CopyPixelBuffer(CmTime itemTime, ref CmTime itemTimeForDisplay)
+    public PixelBuffer? CopyPixelBufferForItemTime(CmTime itemTime, ref CmTime itemTimeForDisplay)
     {
         var handle = CopyPixelBufferNative(itemTime, ref itemTimeForDisplay);
         return handle != 0 ? new(handle, true) : null;

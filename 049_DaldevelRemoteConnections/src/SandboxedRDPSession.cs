@@ -2,6 +2,8 @@ namespace Daldevel.RemoteConnections
 {
     using System;
     using Daldevel.FreeRDP.Wrapper;
+    using Daldevel.Rdp;
+    using Daldevel.Rdp.Native;
 
     /// <summary>
     /// Session that runs FreeRDP in a separate helper process; settings and input go to the helper
@@ -376,7 +378,7 @@ namespace Daldevel.RemoteConnections
         /// Raised from ConnectionStatusChanged when the helper exits without Disconnect having been
         /// called; it is not forwarded to the helper.
         /// </summary>
-        public OnUnexpectedTermination OnUnexpectedTermination { get; set; }
+        public UnexpectedTerminationHandler OnUnexpectedTermination { get; set; }
 
         public OnDisconnectionCompleted OnDisconnectionCompleted
         {
@@ -832,6 +834,7 @@ namespace Daldevel.RemoteConnections
         public int Connect()
         {
             int status = this.process.RDPProxy.Connect();
+            this.connectStatus = status;
 
             if (status == 0)
             {
@@ -891,6 +894,96 @@ namespace Daldevel.RemoteConnections
         {
             this.process.RDPProxy.StartUpdateProcess();
         }
+
+        #region IRDPSession (the newer session interface)
+
+        /// <summary>
+        /// The helper's link back to the client carries no gateway message, PIN, pre-authentication
+        /// or user notification callback: these are kept but never raised.
+        /// </summary>
+        public OnGatewayMessage OnGatewayMessage { get; set; }
+        public OnPinRequest OnPinRequest { get; set; }
+        public OnPreAuthentication OnPreAuthentication { get; set; }
+        public OnUserNotification OnUserNotification { get; set; }
+
+        /// <summary>
+        /// Status of the last Connect; non-zero is its error.
+        /// </summary>
+        private int connectStatus;
+
+        uint IRDPSession.Connect() => (uint)Connect();
+
+        public IMemoryBuffer GetBuffer() => this.MemoryBuffer;
+
+        public RdpError GetConnectionError() => connectStatus == 0 ? null : new RdpError((uint)connectStatus, null);
+
+        public void SendClipboard(string text) => SendClipboard(text, text.Length);
+
+        void IRDPSession.SendUnicodeKeyboardInput(int unicode) => SendUnicodeKeyboardInput((char)unicode);
+
+        /// <summary>
+        /// The helper has no focus, synchronize or monitor layout request: nothing is sent.
+        /// </summary>
+        public bool SendFocusInEvent(short toggleStates) => false;
+        public bool SendSynchronizeEvent(uint flags) => false;
+        public bool SendMonitorLayout(uint width, uint height, uint desktopScaleFactor, uint deviceScaleFactor) => false;
+
+        /// <summary>
+        /// Hands the settings the helper knows to it; the performance flags become its switches.
+        /// </summary>
+        public void SetSettings(RDPSettings settings)
+        {
+            AlternateShell = settings.AlternateShell;
+            CodecLevel = settings.CodecLevel;
+            ColorDepth = settings.ColorDepth;
+            ConsoleMode = settings.ConsoleMode;
+            DesktopScaleFactor = settings.DesktopScaleFactor;
+            DeviceScaleFactor = settings.DeviceScaleFactor;
+            Domain = settings.Domain;
+            GatewayBypassLocal = settings.GatewayBypassLocal;
+            GatewayDomain = settings.GatewayDomain;
+            GatewayHostname = settings.GatewayHostname;
+            GatewayHttpTransport = settings.GatewayHttpTransport;
+            GatewayPassword = settings.GatewayPassword;
+            GatewayPort = settings.GatewayPort;
+            GatewayRPCTransport = settings.GatewayRPCTransport;
+            GatewayUsername = settings.GatewayUsername;
+            Height = settings.Height;
+            Host = settings.Host;
+            KeyboardLayout = (int)settings.KeyboardLayout;
+            LoadBalanceInfo = settings.LoadBalanceInfo;
+            LogFileName = settings.LogFileName;
+            LogFilePath = settings.LogFilePath;
+            UseNLA = settings.UseNLA;
+            UseTLS = settings.UseTLS;
+            Password = settings.Password;
+            Port = settings.Port;
+            PreConnectionBlob = settings.PreConnectionBlob;
+            RedirectAllDrives = settings.RedirectAllDrives;
+            RedirectClipboard = settings.RedirectClipboard;
+            RedirectHomeDrive = settings.RedirectHomeDrive;
+            RedirectAudio = settings.RedirectAudio;
+            RedirectCapture = settings.RedirectCapture;
+            RedirectPrinters = settings.RedirectPrinters;
+            RedirectSmartcards = settings.RedirectSmartcards;
+            RestrictedAdminMode = settings.RestrictedAdminMode;
+            ShellWorkingDirectory = settings.ShellWorkingDirectory;
+            SmartSizing = settings.SmartSizing;
+            Username = settings.Username;
+            Width = settings.Width;
+
+            uint flags = settings.PerformanceFlags;
+            DisableWallpaper = (flags & NativeRdp.PERF_DISABLE_WALLPAPER) != 0;
+            DisableFullWindowDrag = (flags & NativeRdp.PERF_DISABLE_FULLWINDOWDRAG) != 0;
+            DisableMenuAnims = (flags & NativeRdp.PERF_DISABLE_MENUANIMATIONS) != 0;
+            DisableThemes = (flags & NativeRdp.PERF_DISABLE_THEMING) != 0;
+            AllowFontSmoothing = (flags & NativeRdp.PERF_ENABLE_FONT_SMOOTHING) != 0;
+            AllowDesktopComposition = (flags & NativeRdp.PERF_ENABLE_DESKTOP_COMPOSITION) != 0;
+        }
+
+        public void Dispose() => Close();
+
+        #endregion
 
         /// <summary>
         /// Called when the helper exits; it stays silent if the helper is still running or the exit

@@ -59,6 +59,9 @@ namespace Daldevel.Wayk.Native
         [DllImport(Lib, CallingConvention = Cdecl)] public static extern void NowApp_SetDownloadPath(IntPtr app, IntPtr path);
 
         // Authentication and password-free pairing
+        public const byte NOW_AUTH_TYPE_PFP = (byte)NowAuthType.NOW_AUTH_TYPE_PFP;
+        public const byte NOW_AUTH_TYPE_PASSWORD = (byte)NowAuthType.NOW_AUTH_TYPE_PASSWORD;
+        public const byte NOW_AUTH_TYPE_TASKIN = (byte)NowAuthType.NOW_AUTH_TYPE_TASKIN;
         public static void NowAuth_Free(IntPtr auth) => NativeNowAuth.Free(auth);
         [DllImport(Lib, CallingConvention = Cdecl)] public static extern bool NowAuth_GetAutomaticLogin(IntPtr auth);
         [DllImport(Lib, CallingConvention = Cdecl)] public static extern IntPtr NowAuth_GetPassword(IntPtr auth);

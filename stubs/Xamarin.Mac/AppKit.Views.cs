@@ -61,6 +61,7 @@ namespace AppKit
 		public NSView Superview { get; private set; }
 		public virtual NSWindow Window => Superview?.Window ?? window;
 		internal NSWindow window;
+		public virtual bool CanDraw() => Window != null;
 		public virtual void AddSubview(NSView aView) { if (aView == null) return; aView.RemoveFromSuperview(); subviews.Add(aView); aView.Superview = this; }
 		public virtual void AddSubview(NSView aView, NSWindowOrderingMode place, NSView otherView) => AddSubview(aView);
 		public virtual void RemoveFromSuperview() { Superview?.subviews.Remove(this); Superview = null; }
@@ -699,9 +700,8 @@ namespace AppKit
 		public NSOpenGLView(NSCoder coder) : base(coder) { }
 		protected NSOpenGLView(NSObjectFlag t) : base(t) { }
 		public NSOpenGLView(CGRect frameRect) : base(frameRect) { }
-		public NSOpenGLView(CGRect frameRect, NSOpenGLPixelFormat format) : base(frameRect) { PixelFormat = format; }
+		public NSOpenGLView(CGRect frameRect, NSOpenGLPixelFormat format) : base(frameRect) { }
 		public virtual NSOpenGLContext OpenGLContext { get; set; }
-		public virtual NSOpenGLPixelFormat PixelFormat { get; set; }
 		public virtual void PrepareOpenGL() { }
 		public virtual void Update() { }
 	}

@@ -221,6 +221,7 @@ namespace Security
 	{
 		public SecIdentity(IntPtr handle) : base(handle) { }
 		public SecIdentity(IntPtr handle, bool owns) : base(handle) { }
+		public new NativeHandle Handle => base.Handle;
 		public SecCertificate Certificate { get; set; }
 	}
 

@@ -96,6 +96,7 @@ namespace Foundation
 		public static NSArray FromStrings(params string[] items) => new NSArray((items ?? Array.Empty<string>()).Select(s => (NSObject)new NSString(s)));
 		public static NSArray FromStrings(IReadOnlyList<string> items) => FromStrings(items?.ToArray());
 		public static NSArray FromIntPtrs(IntPtr[] vals) => new NSArray(vals.Select(Runtime.GetNSObject));
+		public static NSArray FromIntPtrs(NativeHandle[] vals) => new NSArray(vals.Select(h => Runtime.GetNSObject(h)));
 		public static T[] ArrayFromHandle<T>(IntPtr handle) where T : class, INativeObject => (Runtime.GetNSObject(handle) as NSArray)?.items.OfType<T>().ToArray();
 		public static T[] FromArray<T>(NSArray weakArray) where T : NSObject => weakArray?.items.OfType<T>().ToArray();
 	}

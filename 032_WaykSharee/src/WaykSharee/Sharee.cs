@@ -103,7 +103,7 @@ namespace WaykSharee
         {
             State = ShareeState.Initializing;
             LastResult = Initialize();
-            State = LastResult.Succeeded ? ShareeState.Initialized : ShareeState.InitializeFailed;
+            State = LastResult.Succeeded ? ShareeState.Initialized : ShareeState.InitializationFailed;
             return LastResult;
         }
 
@@ -111,7 +111,7 @@ namespace WaykSharee
         {
             State = ShareeState.Connecting;
             LastResult = Connect();
-            State = LastResult.Succeeded ? ShareeState.Connected : ShareeState.ConnectFailed;
+            State = LastResult.Succeeded ? ShareeState.Connected : ShareeState.ConnectionFailed;
             return LastResult;
         }
 
@@ -135,7 +135,7 @@ namespace WaykSharee
         {
             State = ShareeState.Disconnecting;
             LastResult = Disconnect();
-            State = LastResult.Succeeded ? ShareeState.Disconnected : ShareeState.DisconnectFailed;
+            State = LastResult.Succeeded ? ShareeState.Disconnected : ShareeState.DisconnectionFailed;
             return LastResult;
         }
 
@@ -143,7 +143,7 @@ namespace WaykSharee
         {
             State = ShareeState.Uninitializing;
             LastResult = Uninitialize();
-            State = LastResult.Succeeded ? ShareeState.Uninitialized : ShareeState.UninitializeFailed;
+            State = LastResult.Succeeded ? ShareeState.Uninitialized : ShareeState.UninitializationFailed;
             return LastResult;
         }
 

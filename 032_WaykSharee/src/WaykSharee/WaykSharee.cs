@@ -762,39 +762,39 @@ namespace WaykSharee
       /// </summary>
       public bool SendCommand(string command)
       {
-         return nowExec.Execute(ExecStyle.NOW_EXEC_STYLE_CMD, 0, command, null, null);
+         return nowExec.Execute(ExecStyle.Cmd, 0, command, null, null, false, null);
       }
 
       public bool SendRun(string command)
       {
-         return nowExec.Execute(ExecStyle.NOW_EXEC_STYLE_DETACHED, 0, command, null, null);
+         return nowExec.Execute(ExecStyle.Run, 0, command, null, null, false, null);
       }
 
       public bool SendShell(string content, string shell)
       {
-         return nowExec.Execute(ExecStyle.NOW_EXEC_STYLE_SHELL, 0, content, null, null);
+         return nowExec.Execute(ExecStyle.Shell, 0, content, null, null, false, null);
       }
 
       public bool SendBatch(string content)
       {
-         return nowExec.Execute(ExecStyle.NOW_EXEC_STYLE_BATCH, 0, content, null, null);
+         return nowExec.Execute(ExecStyle.Batch, 0, content, null, null, false, null);
       }
 
       public bool SendPowerShell(string content)
       {
-         return nowExec.Execute(ExecStyle.NOW_EXEC_STYLE_POWERSHELL, 0, content, null, null);
+         return nowExec.Execute(ExecStyle.Powershell, 0, content, null, null, false, null);
       }
 
       public bool SendStartProcess(string filename, string parameters, string directory)
       {
          // Only this style passes parameters and a working directory. The others pass null for
          // both.
-         return nowExec.Execute(ExecStyle.NOW_EXEC_STYLE_PROCESS, 0, filename, parameters, directory);
+         return nowExec.Execute(ExecStyle.Process, 0, filename, parameters, directory, false, null);
       }
 
       public bool SendAppleScript(string content)
       {
-         return nowExec.Execute(ExecStyle.NOW_EXEC_STYLE_APPLESCRIPT, 0, content, null, null);
+         return nowExec.Execute(ExecStyle.AppleScript, 0, content, null, null, false, null);
       }
 
       public IntPtr GetCertStore()

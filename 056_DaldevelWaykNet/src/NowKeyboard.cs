@@ -3,9 +3,9 @@ using Daldevel.Wayk.Net;
 using Daldevel.Wayk.Native;
 
 
-namespace WaykSharee
+namespace Daldevel.Wayk.Net
 {
-    internal class NowKeyboard : NowObject
+    public class NowKeyboard : NowObject
     {
         /// <summary>
         /// Creates its own native keyboard, which must be released with Free.
@@ -26,7 +26,23 @@ namespace WaykSharee
             // The flags go in bits 16 to 23 and the code in the low 16 bits. For example, flags
             // 0x01 and code 0x001E combine to 0x0001001E.
             int combined = (flags << 16) | (code);
-            return NativeNow.NowKeyboard_Input(NowPointer, (UInt32)combined);
+            return NativeNow.NowKeyboard_Input(Context, (UInt32)combined);
+        }
+
+        /// <summary>
+        /// Sends an input already combined as flags in bits 16 to 23 and the code in the low 16 bits.
+        /// </summary>
+        public int Input(UInt32 input)
+        {
+            return NativeNow.NowKeyboard_Input(Context, input);
+        }
+
+        /// <summary>
+        /// Translate a key code to a virtual key code
+        /// </summary>
+        public uint GetVirtualKeyCodeFromKeyCode(uint keyCode, uint flags)
+        {
+            return NativeNow.NowTie_GetVirtualKeyCodeFromKeyCode(keyCode, flags);
         }
 
         /// <summary>
@@ -37,13 +53,13 @@ namespace WaykSharee
         public void RegisterCallback(String name, Delegate function)
         {
             using (NativeUtf8String ptr = new NativeUtf8String(name))
-                NativeNow.NowKeyboard_RegisterCallback(NowPointer, ptr, WaykMarshaller.GetDelegateAddress(function), NowPointer);
+                NativeNow.NowKeyboard_RegisterCallback(Context, ptr, WaykMarshaller.GetDelegateAddress(function), Context);
         }
 
 
         public void Free()
         {
-            NativeNow.NowKeyboard_Free(NowPointer);
+            NativeNow.NowKeyboard_Free(Context);
         }
     }
 }
