@@ -87,8 +87,8 @@ internal sealed partial class DocumentLayoutBuilder
         var padding = NormalizeThickness(formatting.Padding);
         var markerStyle = listFormatting.MarkerStyle.GetValueOrDefault(TextMarkerStyle.Disc);
         var startIndex = listFormatting.StartIndex.GetValueOrDefault(1);
-        var numbered = ListMarkerTextSource.IsNumbered(markerStyle);
-        var shaped = ListMarkerTextSource.IsShape(markerStyle);
+        var numbered = MarkerTextSource.IsNumberStyle(markerStyle);
+        var shaped = MarkerTextSource.IsBulletStyle(markerStyle);
         var listContext = context;
         listContext.Push(list);
 
@@ -135,7 +135,7 @@ internal sealed partial class DocumentLayoutBuilder
                 var paragraphProperties = new GenericTextParagraphProperties(FlowDirection.LeftToRight, TextAlignment.Left, true, false,
                     runProperties, TextWrapping.Wrap, double.NaN, 0, 0);
                 var markerLayout = new TextLayout(
-                    new ListMarkerTextSource(paragraphProperties, markerStyle, startIndex + itemIndex, depth),
+                    new MarkerTextSource(paragraphProperties, markerStyle, startIndex + itemIndex, depth),
                     paragraphProperties, null, double.PositiveInfinity, double.PositiveInfinity, 0);
                 markerLayouts[itemIndex] = markerLayout;
                 maxMarkerWidth = Math.Max(maxMarkerWidth, markerLayout.Width);

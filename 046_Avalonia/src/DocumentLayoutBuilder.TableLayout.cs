@@ -852,7 +852,7 @@ internal sealed partial class DocumentLayoutBuilder
         {
             // The paragraph origin moves too, keeping text drawing in step with its lines and
             // links.
-            _paragraphs[i].Offset(offsetY);
+            _paragraphs[i].Advance(offsetY);
         }
     }
 }

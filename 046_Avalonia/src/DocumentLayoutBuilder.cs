@@ -173,9 +173,9 @@ internal sealed partial class DocumentLayoutBuilder
             var bodyProperties = noteContext.Resolve(DefaultRunProperties(), ref brushCache);
             // The hanging indent fits the widest number among all notes, so every note body starts
             // at the same x.
-            var markerWidth = FootnoteNumbering.MeasureWidest(document.Footnotes.Count, numberFormat, FootnoteMarkerProperties(bodyProperties, numberFormat));
-            var noteIndent = BreakSearch.NoteIndent(bodyProperties.FontRenderingEmSize, markerWidth);
-            var noteGap = BreakSearch.NoteGap(bodyProperties.FontRenderingEmSize);
+            var markerWidth = NumberMarkerHelper.MeasureNumberWidth(document.Footnotes.Count, numberFormat, FootnoteMarkerProperties(bodyProperties, numberFormat));
+            var noteIndent = BreakMath.ComputeMinimumSpace(bodyProperties.FontRenderingEmSize, markerWidth);
+            var noteGap = BreakMath.ComputeSmallSpace(bodyProperties.FontRenderingEmSize);
 
             for (var i = 0; i < document.Footnotes.Count; i++)
             {
@@ -275,7 +275,7 @@ internal sealed partial class DocumentLayoutBuilder
             null,
             BaselineAlignment.Baseline,
             null,
-            FootnoteNumbering.FontFeatures(format));
+            NumberMarkerHelper.GetFeaturesForFormat(format));
 
     private static bool HasBlockChild(SnapshotNode node)
     {

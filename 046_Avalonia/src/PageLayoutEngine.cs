@@ -293,7 +293,7 @@ internal static class PageLayoutEngine
         {
             var policy = GetParagraphPolicy(lines, line, available);
             var blockFits = BlockFits(flow, lines, in block, available);
-            line = BreakSearch.AdjustBreak(line, minimumBreak, block.Start, block.KeepTogether, blockFits, ref policy);
+            line = BreakMath.ChooseBreakPoint(line, minimumBreak, block.Start, block.KeepTogether, blockFits, in policy);
         }
         line = ApplyKeepWithNext(flow, lines, line, pageStart, pageStarts, available);
         if (line < breakLine && line >= pageStart)
@@ -318,7 +318,7 @@ internal static class PageLayoutEngine
             return line;
         }
 
-        var chainStart = BreakSearch.FindChainStart(blockIndex - 1, j => blocks[j].KeepWithNext, j => blocks[j].PageBreakBefore);
+        var chainStart = BreakMath.FindBreakIndex(blockIndex - 1, j => blocks[j].KeepWithNext, j => blocks[j].PageBreakBefore);
         var chainLine = blocks[chainStart].Start;
         // No move when the chain already starts a page, or when the chain's first block has no
         // lines.
@@ -335,23 +335,23 @@ internal static class PageLayoutEngine
             ? BlockBottom(flow, lines, in block)
             : GroupBottom(flow, lines, line, GroupEnd(lines, line));
 
-        return BreakSearch.Fits(chainBottom - chainTop, available) ? chainLine : line;
+        return BreakMath.FitsWithin(chainBottom - chainTop, available) ? chainLine : line;
     }
 
     /// <summary>Describes the run of lines of the paragraph broken at <paramref name="line"/>, for widow control.</summary>
-    private static PageBreakPolicy GetParagraphPolicy(List<LineLayout> lines, int line, double available)
+    private static BreakScope GetParagraphPolicy(List<LineLayout> lines, int line, double available)
     {
         var current = lines[line];
         // Grouped lines and the very first line have no paragraph run to protect.
         if (current.GroupId != 0 || line == 0)
         {
-            return PageBreakPolicy.None;
+            return BreakScope.Empty;
         }
 
         var previous = lines[line - 1];
         if (previous.GroupId != 0 || !ReferenceEquals(previous.Paragraph, current.Paragraph))
         {
-            return PageBreakPolicy.None;
+            return BreakScope.Empty;
         }
 
         var first = line - 1;
@@ -369,7 +369,7 @@ internal static class PageLayoutEngine
         var formatting = (current.Paragraph.Node as BlockSnapshotNode)?.BlockFormatting ?? default(BlockFormatting);
         var fits = lines[end - 1].Bottom - lines[first].Top <= available + BottomRoundingTolerance;
         // Widow control defaults on and keep-together off when the paragraph sets neither.
-        return new PageBreakPolicy(first, end, formatting.WidowControl ?? true, formatting.KeepTogether ?? false, fits);
+        return new BreakScope(first, end, formatting.WidowControl ?? true, formatting.KeepTogether ?? false, fits);
     }
 
     private static BlockKeepInfo? FindBlock(List<BlockKeepInfo> blocks, int line)

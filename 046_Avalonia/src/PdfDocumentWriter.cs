@@ -29,9 +29,9 @@ internal sealed class PdfDocumentWriter
     private const string DeterministicId = "00112233445566778899AABBCCDDEEFF";
     private const int MaxBandPasses = 8;
 
-    internal static readonly double DefaultPageWidth = PageDefaults.Width;
-    internal static readonly double DefaultPageHeight = PageDefaults.Height;
-    internal static readonly double DefaultMargin = PageDefaults.Margin;
+    internal static readonly double DefaultPageWidth = PageMetrics.A4Width;
+    internal static readonly double DefaultPageHeight = PageMetrics.A4Height;
+    internal static readonly double DefaultMargin = PageMetrics.DefaultMargin;
 
     private readonly PdfSerializerOptions _options;
     private readonly MemoryStream _output = new MemoryStream();
@@ -110,7 +110,7 @@ internal sealed class PdfDocumentWriter
             // before allocation, because rendering registers the fonts, states and images that
             // allocation then counts.
             var (header, footer) = bands.ResolveBandsForPage(pages[page], page, totalPages);
-            pageContentBytes.Add(Encoding.ASCII.GetBytes(resourceWriter.WritePageContent(pages[page], header, footer)));
+            pageContentBytes.Add(Encoding.ASCII.GetBytes(resourceWriter.BuildPageContent(pages[page], header, footer)));
         }
 
         // Deterministic object layout.
@@ -282,7 +282,7 @@ internal sealed class PdfDocumentWriter
         for (var i = 0; i < stateObjects.Length; i++)
         {
             BeginObject(stateObjects[i]);
-            var stateValue = ExtGStateRegistry.FormatOpacity(extGStates.States[i].Item2);
+            var stateValue = ExtGStateRegistry.FormatDecimal(extGStates.States[i].Item2);
             Line(FormattableString.Invariant($"<< /Type /ExtGState /ca {stateValue} /CA {stateValue} >>"));
             EndObject();
         }
@@ -498,7 +498,7 @@ internal sealed class PdfDocumentWriter
         {
             // Only codes whose code point differs from WinAnsi are listed. Codes that already
             // match inherit their glyph from BaseEncoding.
-            if (WinAnsiEncoding.ToCodePoint(entry.Key) != entry.Value.CodePoint)
+            if (Win1252Codec.DecodeWin1252(entry.Key) != entry.Value.CodePoint)
             {
                 differences.Add(new KeyValuePair<byte, int>(entry.Key, entry.Value.CodePoint));
             }
@@ -518,7 +518,7 @@ internal sealed class PdfDocumentWriter
                     Ascii(FormattableString.Invariant($" {difference.Key}"));
                 }
 
-                Ascii(" /" + WinAnsiEncoding.GlyphName(difference.Value));
+                Ascii(" /" + Win1252Codec.FormatUnicodeEscape(difference.Value));
                 previous = difference.Key;
             }
 

@@ -22,7 +22,7 @@ internal sealed class ContentFlow
     {
         PageWidth = pageWidth;
         PageHeight = pageHeight;
-        Blocks = blocks;
+        Paragraphs = blocks;
         Lines = lines;
         Boxes = boxes;
         Links = links;
@@ -30,7 +30,7 @@ internal sealed class ContentFlow
 
     public double PageWidth { get; }
     public double PageHeight { get; }
-    public List<ParagraphLayout> Blocks { get; }
+    public List<ParagraphLayout> Paragraphs { get; }
     public List<LineLayout> Lines { get; }
     public List<AnchoredShape> Boxes { get; }
     public List<HyperlinkRegion> Links { get; }
@@ -42,6 +42,25 @@ internal sealed class ContentFlow
     public List<(int, LayoutConstraint)> PageBreaks { get; } = new();
     public List<(int, int)> LineRanges { get; } = new();
     public Dictionary<int, BandBlock> PageContents { get; } = new();
+
+    // The names the builder and the pager use for the lists above.
+    public double Height => PageHeight;
+    public List<BlockKeepInfo> Blocks => Spans;
+    public List<BlockKeepInfo> BlockKeeps => Spans;
+    public List<LineLayout> MarkerLines => PendingLines;
+    public List<LineLayout> KeptLines => PendingLines;
+    public List<PdfListMarker> MarkerShapes => Markers;
+    public List<PdfListMarker> ListMarkers => Markers;
+    public List<AnchoredShape> Anchors => Boxes;
+    public List<HyperlinkRegion> Hyperlinks => Links;
+    public HashSet<int> PageBreakLines => VisitedIds;
+    public HashSet<int> ForcedBreaks => VisitedIds;
+    public Dictionary<int, (double, double)> BandBounds => Offsets;
+    public Dictionary<int, (double, double)> GroupExtents => Offsets;
+    public List<(int, LayoutConstraint)> ConstraintStarts => PageBreaks;
+    public List<(int, LayoutConstraint)> Sections => PageBreaks;
+    public List<(int, int)> FootnoteReferences => LineRanges;
+    public Dictionary<int, BandBlock> Footnotes => PageContents;
 }
 
 /// <summary>
@@ -56,6 +75,7 @@ internal sealed class BandBlock
     public List<PdfListMarker> Markers { get; } = new();
     public List<AnchoredShape> Boxes { get; } = new();
     public List<HyperlinkRegion> Links { get; } = new();
+    public List<HyperlinkRegion> Hyperlinks => Links;
 }
 
 internal readonly record struct LayoutConstraint(Size PageSize, Thickness Margins)
@@ -66,25 +86,38 @@ internal readonly record struct LayoutConstraint(Size PageSize, Thickness Margin
     /// </summary>
     public double ContentWidth => PageSize.Width - Margins.Left - Margins.Right;
     public double BandHeight => PageSize.Height - Margins.Top - Margins.Bottom;
+    public Thickness Margin => Margins;
+    public double ContentHeight => BandHeight;
 }
 
 /// <summary>
 /// One entry in the list of block-runs. <paramref name="EndLine"/> is exclusive.
 /// </summary>
 internal readonly record struct BlockKeepInfo(
-    int FirstLine, int EndLine, bool KeepTogether, bool KeepWithNext, bool ForcedBreak);
+    int FirstLine, int EndLine, bool KeepTogether, bool KeepWithNext, bool ForcedBreak)
+{
+    public int Start => FirstLine;
+    public int End => EndLine;
+    public bool PageBreakBefore => ForcedBreak;
+}
 
 /// <summary>
 /// One hyperlink hit window in flat coordinates: [<paramref name="Rect"/>] maps to a
 /// <c>/Link</c> annotation that opens <paramref name="Uri"/>.
 /// </summary>
-internal readonly record struct HyperlinkRegion(Rect Rect, string Uri);
+internal record struct HyperlinkRegion(Rect Rect, string Uri)
+{
+    public Rect Bounds { readonly get => Rect; set => Rect = value; }
+}
 
 /// <summary>
 /// A geometric list-marker shape (bullet or checkbox) recorded during layout.
 /// </summary>
-internal readonly record struct PdfListMarker(
-    ListMarkerShapeKind Kind, Rect Rect, uint Argb, double StrokeThickness);
+internal record struct PdfListMarker(
+    ListMarkerShapeKind Kind, Rect Rect, uint Argb, double StrokeThickness)
+{
+    public Rect Bounds { readonly get => Rect; set => Rect = value; }
+}
 
 /// <summary>
 /// A contiguous run of composed lines that belong to one snapshot node (e.g. one paragraph
@@ -104,6 +137,7 @@ internal sealed class ParagraphLayout
     public TextLayout Layout { get; }
     public double Width { get; }
     public double Offset { get; private set; }
+    public double Left => Width;
 
     public void Advance(double delta) => Offset += delta;
 }
@@ -129,6 +163,10 @@ internal readonly struct LineLayout
     public double Height => Line.Height;
     public double Bottom => Top + Line.Height;
     public double InlineStart => Block.Width + Line.Start;
+    public double Left => InlineStart;
+    public ParagraphLayout Paragraph => Block;
+    /// <summary>The table band a line belongs to; 0 for a line outside any table.</summary>
+    public int GroupId => Index;
 
     /// <summary>
     /// The struct is readonly, so moving or renumbering a line returns a copy rather than changing
@@ -139,6 +177,8 @@ internal readonly struct LineLayout
 
     public LineLayout WithIndex(int value) =>
         new(Block, Line, Top, value);
+
+    public LineLayout WithBand(int value) => WithIndex(value);
 }
 
 /// <summary>
@@ -162,6 +202,9 @@ internal readonly struct AnchoredShape
 
     public static AnchoredShape CreateFilled(Rect rect, uint argb) => new(rect, argb, true);
     public static AnchoredShape CreateOutline(Rect rect, uint argb) => new(rect, argb, false);
+    public static AnchoredShape Fill(Rect rect, uint argb) => CreateFilled(rect, argb);
+    public static AnchoredShape Frame(Rect rect, uint argb) => CreateOutline(rect, argb);
+    public Rect Bounds => Rect;
 }
 
 /// <summary>

@@ -146,9 +146,7 @@ internal sealed class ResourceWriter
         {
             var bandOffsetY = -offsetY;
 
-            sb.Append("q\n1 0 0 1 ")
-              .Append(PdfDouble(band.Height * PointsPerPixel))
-              .Append(" 0 cm\n");
+            sb.Append("q\n");
 
             foreach (var box in band.Boxes)
             {
@@ -171,7 +169,7 @@ internal sealed class ResourceWriter
                 WriteListMarker(sb, marker, bandOffsetY);
 
             sb.Append("Q\n");
-            offsetY += band.Width;
+            offsetY += band.Height;
         }
 
         sb.Append("Q\n");
@@ -209,7 +207,7 @@ internal sealed class ResourceWriter
                 return;
             }
 
-            case ListMarkerShapeKind.Decimal:
+            case ListMarkerShapeKind.Box:
             {
                 var strokeInset = node.StrokeThickness * 0.5;
                 sb.Append("q\n");

@@ -17,4 +17,30 @@ internal sealed class GoToFootnoteReferenceAction : EditorAction
 		return ((IInteractiveTextHost)host).ActiveDocument is TextDocument sub
 			&& sub.IsFootnoteDocument;
 	}
+
+	public override void Execute(ITextEditorHost host)
+	{
+		if (((IInteractiveTextHost)host).ActiveDocument is not { IsFootnoteDocument: true } sub || sub.ParentDocument is not { } main)
+			return;
+
+		TextFootnote? note = null;
+		foreach (var footnote in main.Footnotes)
+		{
+			if (ReferenceEquals(footnote.Document, sub))
+				note = footnote;
+		}
+
+		if (note == null)
+			return;
+
+		// The caret goes just after the note's first reference in the body.
+		foreach (var node in main.EnumerateNodes())
+		{
+			if (node.Kind == TextDocumentNodeKind.FootnoteReference && TextDocument.NoteIdOf(node) == note.NoteId)
+			{
+				((IInteractiveTextHost)host).ActivateDocument(null, main.CreatePointer(node.AbsoluteEndOffset, LogicalDirection.Backward));
+				return;
+			}
+		}
+	}
 }

@@ -134,4 +134,57 @@ internal static class PageBandHelpers
 	{
 		return AsRichTextEditor(host)?.UndoManager?.BeginUndoUnit(displayName);
 	}
+
+	/// <summary>
+	/// The section the editor works in: the one whose header or footer is being edited, or else
+	/// the innermost section around the caret of the main document.
+	/// </summary>
+	public static Section? GetSection(ITextEditorHost host)
+	{
+		if (AsRichTextEditor(host) is not { } editor)
+		{
+			return null;
+		}
+		if (GetActivePageBand(host) is { } band)
+		{
+			foreach (Block block in editor.Document.Blocks)
+			{
+				if (FindSectionOfBand(block, band) is { } owner)
+				{
+					return owner;
+				}
+			}
+			return null;
+		}
+		for (Avalonia.StyledElement? element = ((IInteractiveTextHost)host).Selection?.GetContainingBlock(); element != null; element = element.Parent)
+		{
+			if (element is Section section)
+			{
+				return section;
+			}
+		}
+		return null;
+	}
+
+	public static Section? GetActiveSection(ITextEditorHost host) => GetSection(host);
+
+	private static Section? FindSectionOfBand(Block block, PageBand band)
+	{
+		if (block is not Section section)
+		{
+			return null;
+		}
+		if (section.Header == band || section.Footer == band || section.FirstPageHeader == band || section.FirstPageFooter == band)
+		{
+			return section;
+		}
+		foreach (Block child in section.Blocks)
+		{
+			if (FindSectionOfBand(child, band) is { } inner)
+			{
+				return inner;
+			}
+		}
+		return null;
+	}
 }

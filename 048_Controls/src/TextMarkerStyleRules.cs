@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using Avalonia.Controls.Documents;
+using Avalonia.Controls.Documents.Primitives;
 using Avalonia.Controls.Documents.Primitives.DocumentNodes;
+using Avalonia.Controls.Documents.TextModel;
 
 internal static class TextMarkerStyleRules
 {
@@ -17,4 +21,20 @@ internal static class TextMarkerStyleRules
 	{
 		return !IsExtendedMarkerStyle(style);
 	}
+
+	/// <summary>
+	/// The lists that hold the paragraphs the selection touches, each once, in document order.
+	/// </summary>
+	internal static List[] GetSelectedLists(ITextEditorHost host)
+	{
+		var lists = new List<List>();
+		foreach (var paragraph in TableTargets.h(host, TextDocumentNodeKind.Paragraph))
+		{
+			if (TextDocument.ab(paragraph.a, TextDocumentNodeKind.List)?.j() is List list && !lists.Contains(list))
+				lists.Add(list);
+		}
+		return lists.ToArray();
+	}
+
+	internal static List[] c(ITextEditorHost host) => GetSelectedLists(host);
 }

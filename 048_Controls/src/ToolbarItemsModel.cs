@@ -27,6 +27,19 @@ internal sealed class ToolbarItemsModel
 
     public event EventHandler? ItemsLayoutChanged;
 
+    // The names the toolbar uses for the members above.
+    public AvaloniaList<EditorTool> Tools => _items;
+
+    public Panel? Panel => _hostPanel;
+
+    public event EventHandler? ToolsChanged
+    {
+        add => ItemsLayoutChanged += value;
+        remove => ItemsLayoutChanged -= value;
+    }
+
+    public void SetPanel(Panel panel) => AttachItemsHost(panel);
+
     /// <summary>
     /// Attaching the same panel again does nothing; a different panel first takes the tools off the
     /// old one.

@@ -181,6 +181,8 @@ internal sealed class TextNode
     }
 
     public AvaloniaObject? Owner => _avaloniaObject;
+    internal AvaloniaObject? ad => _avaloniaObject;
+    internal RichTextElement? j() => Materialize();
     internal TextNode? NextSibling
     {
         get

@@ -51,6 +51,19 @@ public class LicenceRefusalTests
         AssertRefused(() => new Serialization.Docx.DocxSerializer());
 
     [AvaloniaFact]
+    public void ExportingAsPdfReachesTheRefusal()
+    {
+        var snapshot = Serialization.Snapshot.DocumentSnapshotBuilder.Create().AddParagraph("Hello").Build();
+        AssertRefused(() => new Serialization.Pdf.PdfSerializer().Serialize(snapshot, new MemoryStream()));
+    }
+
+    [AvaloniaFact]
+    public void EditingInTheRichTextEditorReachesTheRefusal() =>
+        // Typing, formatting, tables and undo all run in the editor shown in a window, whose own
+        // licence check refuses it first.
+        AssertRefused(() => new Window { Content = new RichTextEditor() }.Show());
+
+    [AvaloniaFact]
     public void HighlightingCodeReachesTheRefusal() =>
         AssertRefused(() => new TextMateHighlighter().HighlightLine("var x = 1;", "cs"));
 

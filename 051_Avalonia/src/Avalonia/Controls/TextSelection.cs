@@ -550,6 +550,23 @@ public class TextSelection : TextRange
         return null;
     }
 
+    // The names the editor reads the cell selection by.
+    internal IReadOnlyList<TableCell>? CellSelection => _cellSelection;
+    internal IReadOnlyList<TableCell>? SelectedCells => _cellSelection;
+    internal IReadOnlyList<TableCell>? TableCellSelection => _cellSelection;
+    internal IReadOnlyList<TableCell>? e => _cellSelection;
+
+    internal void SetCellSelection(IReadOnlyList<TableCell>? cells, bool notify) => SetSelectedTableCells(cells, notify);
+
+    internal TextPointer? DeleteSelectedCellContents() => DeleteSelectedCells();
+
+    /// <summary>The content start of the first selected cell; null without a cell selection.</summary>
+    internal TextPointer? GetFirstSelectedCellStart() => _cellSelection is { Count: > 0 } cells ? cells[0].ContentStart : null;
+
+    public void MoveTo(TextPointer position) => MoveTo(position, false);
+
+    internal T GetCurrentValue<T>(StyledProperty<T> property) => GetLocalOrInheritedValue(property);
+
     private void ValidatePointer(TextPointer? pointer, string paramName)
     {
         if (pointer is null)

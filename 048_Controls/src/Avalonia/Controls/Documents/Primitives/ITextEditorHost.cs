@@ -28,5 +28,6 @@ namespace Avalonia.Controls.Documents.Primitives
     /// </summary>
     public interface FlyoutEditorHost : ITextEditorHost
     {
+        bool ShowSelectionFlyout { get; }
     }
 }

@@ -2375,6 +2375,10 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
     /// <inheritdoc/>
     bool ITextView.IsLayoutValid => IsArrangeValid;
 
+    internal bool IsLayoutValid => IsArrangeValid;
+
+    internal DocumentNode? TryGetDocumentNodeByElement(RichTextElement element) => FindNodeForElement(element);
+
     /// <inheritdoc/>
     event EventHandler? ITextView.LayoutUpdated
     {

@@ -163,6 +163,21 @@ namespace Avalonia.Controls.Documents.TextModel
             return other.Offset - Offset;
         }
 
+        /// <summary>The node this pointer stands in, for the editor's table lookups.</summary>
+        internal TextNode Owner => Node;
+
+        /// <summary>The innermost <see cref="Block"/> holding this position, or null.</summary>
+        public Block? GetBlock()
+        {
+            for (StyledElement? element = GetContainingElement(); element != null; element = element.Parent)
+            {
+                if (element is Block block)
+                    return block;
+            }
+
+            return null;
+        }
+
         public RichTextElement? GetContainingElement()
         {
             // Climbs from the pointer's node to the first ancestor that yields an element.

@@ -1534,7 +1534,7 @@ public class TextRange
     /// <returns>
     /// The position where the content was removed.
     /// </returns>
-    public TextPointer DeleteText(bool mergeBlocks = false)
+    public TextPointer DeleteText(bool deleteEmptyParagraphs = false)
     {
         if (TextDocument == null)
         {
@@ -1548,7 +1548,7 @@ public class TextRange
 
         using (TextDocument.BeginChange())
         {
-            var insertionOffset = TextDocument.DeleteRange(this, mergeBlocks);
+            var insertionOffset = TextDocument.DeleteRange(this, deleteEmptyParagraphs);
 
             // Keep End aligned with Start after deletion.
             End = Start;

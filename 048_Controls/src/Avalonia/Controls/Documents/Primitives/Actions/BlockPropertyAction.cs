@@ -9,7 +9,7 @@ public abstract class BlockPropertyAction<T> : EditorAction, IBlockPropertyActio
 {
     protected abstract StyledProperty<T> Property { get; }
     
-    public abstract IEnumerable<T>? GetAvailableValues();
+    public virtual IEnumerable<T>? GetAvailableValues() => null;
 
     protected virtual RichTextElement[] ResolveTargetElements(ITextEditorHost host) =>
         TableTargets.GetTargets(host);

@@ -13,4 +13,15 @@ public sealed class DeleteImageAction : EditorAction
     /// Requires a writable editor and an image resolved from the selection.
     /// </summary>
     public override bool CanExecute(ITextEditorHost host) => !host.IsReadOnly && TableTargets.GetTargetImage(host) != null;
+
+    public override void Execute(ITextEditorHost host)
+    {
+        if (host.IsReadOnly || host.TextDocument is not { } document || host.Selection is not { } selection
+            || TableTargets.GetTargetImage(host)?.a is not { } image)
+            return;
+
+        using (document.BeginSelectionContext(selection))
+        using (document.BeginChange())
+            selection.MoveTo(document.DeleteRange(image.AbsoluteOffset, image.Span.Length));
+    }
 }

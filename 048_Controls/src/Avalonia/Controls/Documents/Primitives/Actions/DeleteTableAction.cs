@@ -18,4 +18,15 @@ public sealed class DeleteTableAction : EditorAction
 
         return TableTargets.GetTargetTable(host) != null;
     }
+
+    public override void Execute(ITextEditorHost host)
+    {
+        if (!CanExecute(host) || TableTargets.GetTargetTable(host)?.a is not { } table)
+            return;
+
+        var document = host.TextDocument!;
+        using (host.Selection is { } selection ? document.BeginSelectionContext(selection) : null)
+        using (document.BeginChange())
+            document.RemoveTable(table);
+    }
 }

@@ -19,4 +19,15 @@ public sealed class DeleteTableColumnAction : EditorAction
 
         return TableTargets.GetTargetCell(host) != null;
     }
+
+    public override void Execute(ITextEditorHost host)
+    {
+        if (!CanExecute(host) || TableTargets.o(host) is not { } cell || TextDocument.FindTable(cell) is not { } table)
+            return;
+
+        var document = host.TextDocument!;
+        using (host.Selection is { } selection ? document.BeginSelectionContext(selection) : null)
+        using (document.BeginChange())
+            document.RemoveColumn(table, TextDocument.GetCellColumnIndex(cell));
+    }
 }

@@ -18,4 +18,15 @@ public sealed class DeleteTableRowAction : EditorAction
 
         return TableTargets.GetTargetRow(host) != null;
     }
+
+    public override void Execute(ITextEditorHost host)
+    {
+        if (!CanExecute(host) || TableTargets.GetTargetRow(host)?.a is not { } row)
+            return;
+
+        var document = host.TextDocument!;
+        using (host.Selection is { } selection ? document.BeginSelectionContext(selection) : null)
+        using (document.BeginChange())
+            document.RemoveTableRow(row);
+    }
 }

@@ -136,8 +136,8 @@ public static class EditorActions
     /// </summary>
     public static IEditorAction ToggleBulletList { get; } = new ListToggleAction(DocumentNodes.TextMarkerStyle.Disc);
     public static IEditorAction ToggleNumberedList { get; } = new ListToggleAction(DocumentNodes.TextMarkerStyle.Decimal);
-    public static IEditorAction BulletMarkerStyle { get; } = new BulletMarkerStyleAction();
-    public static IEditorAction NumberedMarkerStyle { get; } = new NumberedMarkerStyleAction();
+    public static IPropertyAction<DocumentNodes.TextMarkerStyle> BulletMarkerStyle { get; } = new BulletMarkerStyleAction();
+    public static IPropertyAction<DocumentNodes.TextMarkerStyle> NumberedMarkerStyle { get; } = new NumberedMarkerStyleAction();
     public static IEditorAction InsertTable { get; } = new InsertTableAction();
     /// <summary>
     /// Row and column inserts reuse the shared Before and After instances rather than creating new

@@ -39,4 +39,21 @@ public sealed class InsertTableColumnAction : EditorAction
 		// Enabled only when a current column can be found.
 		return TableTargets.GetColumn(host) != null;
 	}
+
+	public override void Execute(ITextEditorHost host)
+	{
+		if (!CanExecute(host) || TableTargets.o(host) is not { } cell || TextDocument.FindTable(cell) is not { } table)
+			return;
+
+		var document = ((IInteractiveTextHost)host).TextDocument!;
+		var column = TextDocument.GetCellColumnIndex(cell);
+		using (host.Selection is { } selection ? document.BeginSelectionContext(selection) : null)
+		using (document.BeginChange())
+		{
+			if (_after)
+				document.InsertColumnAfter(table, column);
+			else
+				document.InsertColumnBefore(table, column);
+		}
+	}
 }

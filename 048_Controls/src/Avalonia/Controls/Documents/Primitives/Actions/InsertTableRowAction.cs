@@ -39,4 +39,20 @@ public sealed class InsertTableRowAction : EditorAction
 		// Enabled only when the selection is in a table row.
 		return TableTargets.GetRow(host) != null;
 	}
+
+	public override void Execute(ITextEditorHost host)
+	{
+		if (!CanExecute(host) || TableTargets.GetRow(host)?.a is not { } row)
+			return;
+
+		var document = ((IInteractiveTextHost)host).TextDocument!;
+		using (host.Selection is { } selection ? document.BeginSelectionContext(selection) : null)
+		using (document.BeginChange())
+		{
+			if (_after)
+				document.InsertRowAfter(row);
+			else
+				document.InsertRowBefore(row);
+		}
+	}
 }

@@ -61,4 +61,20 @@ public sealed class MergeTableCellsAction : EditorAction
 		}
 		return cells;
 	}
+
+	public override void Execute(ITextEditorHost host)
+	{
+		var cells = GetSelectedCells(host);
+		if (!CanExecute(host) || cells[0].a is not { } first || TextDocument.FindTable(first) is not { } table)
+			return;
+
+		var document = ((IInteractiveTextHost)host).TextDocument!;
+		var selection = ((IInteractiveTextHost)host).Selection!;
+		TextPointer? caret;
+		using (document.BeginSelectionContext(selection))
+		using (document.BeginChange())
+			caret = document.MergeCells(table, cells);
+		if (caret != null)
+			selection.MoveTo(caret);
+	}
 }

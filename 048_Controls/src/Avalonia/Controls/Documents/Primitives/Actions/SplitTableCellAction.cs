@@ -26,4 +26,16 @@ public sealed class SplitTableCellAction : EditorAction
 		}
 		return false;
 	}
+
+	public override void Execute(ITextEditorHost host)
+	{
+		if (!CanExecute(host) || TableTargets.o(host) is not { } node || node.Materialize() is not TableCell cell
+			|| TextDocument.FindTable(node) is not { } table)
+			return;
+
+		var document = ((IInteractiveTextHost)host).TextDocument!;
+		using (host.Selection is { } selection ? document.BeginSelectionContext(selection) : null)
+		using (document.BeginChange())
+			document.SplitCell(table, cell);
+	}
 }

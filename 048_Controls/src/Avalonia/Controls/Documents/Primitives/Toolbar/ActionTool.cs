@@ -61,10 +61,18 @@ namespace Avalonia.Controls.Documents.Primitives.Toolbar
             base.OnPropertyChanged(change);
             if (change.Property == ActionProperty || change.Property == ToolTipTextProperty)
             {
-                if (Action is { } action || ToolTipText is not null)
-                    ToolTip.SetTip(this, EditorToolTip.CreateHosted(this, ToolTipText ?? Action?.DisplayName, Action?.Gesture));
+                UpdateToolTip();
                 UpdateState();
             }
+        }
+
+        /// <summary>
+        /// Shows the action's name and gesture, or the set text, as the tool's tip.
+        /// </summary>
+        protected virtual void UpdateToolTip()
+        {
+            if (Action is not null || ToolTipText is not null)
+                ToolTip.SetTip(this, EditorToolTip.CreateHosted(this, ToolTipText ?? Action?.DisplayName, Action?.Gesture));
         }
 
         /// <summary>

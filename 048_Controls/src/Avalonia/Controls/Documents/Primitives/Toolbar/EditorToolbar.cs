@@ -5,7 +5,6 @@ using Avalonia.Collections;
 using Avalonia.Controls;
 using Avalonia.Controls.Documents.Primitives.Actions;
 using Avalonia.Controls.Documents.Primitives.Adorners;
-using Avalonia.Controls.Documents.TextModel.Selection;
 using Avalonia.Controls.Metadata;
 using Avalonia.Controls.Primitives;
 using Avalonia.Layout;

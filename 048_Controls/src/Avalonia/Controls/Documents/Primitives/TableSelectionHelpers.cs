@@ -1,0 +1,16 @@
+using Avalonia.Controls.Documents.TextModel;
+
+namespace Avalonia.Controls.Documents.Primitives;
+
+/// <summary>
+/// Finds the table cells at the two ends of a text selection.
+/// </summary>
+internal static class TableSelectionHelpers
+{
+    /// <summary>The cells holding the start and the end of <paramref name="selection"/>; null for an end outside a cell.</summary>
+    internal static void a(TextDocument document, TextSelection selection, out TableCell? startCell, out TableCell? endCell)
+    {
+        startCell = TextDocument.ab(selection.Start.Node, TextDocumentNodeKind.TableCell)?.Materialize() as TableCell;
+        endCell = TextDocument.ab(selection.End.Node, TextDocumentNodeKind.TableCell)?.Materialize() as TableCell;
+    }
+}
