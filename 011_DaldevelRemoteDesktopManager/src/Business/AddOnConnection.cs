@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using Daldevel.Utils;
 using RemoteDesktopManager.AddOn;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -47,6 +48,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return !string.IsNullOrEmpty(this.AddOnVersion);
         }
+
+        public bool HasData()
+        {
+            return !string.IsNullOrEmpty(this.Properties);
+        }
         #endregion
         /// <summary>
         /// Returns false and leaves Properties alone when the entry is not an add-on, the domain is
@@ -55,7 +61,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         protected internal override bool SetCredentialDomain(Connection connection, ConnectionType type, string addonid, string domain)
         {
             if (type != ConnectionType.AddOn || domain == null) return false;
-            var addOn = RemoteDesktopManagerCore.AddOnManager.GetAddOn(addonid);
+            var addOn = AddOnManager.GetAddOn(addonid);
             if (addOn == null || !addOn.SupportCredentials || addOn.SessionAddOn3 == null) return false;
             // The add-on rewrites its own settings text; assigning through Properties recompresses
             // it and resets the cache.
@@ -66,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         protected internal override bool SetCredentialPassword(Connection connection, ConnectionType type, string addonid, string password)
         {
             if (type != ConnectionType.AddOn || password == null) return false;
-            var addOn = RemoteDesktopManagerCore.AddOnManager.GetAddOn(addonid);
+            var addOn = AddOnManager.GetAddOn(addonid);
             if (addOn == null || !addOn.SupportCredentials || addOn.SessionAddOn3 == null) return false;
             this.Properties = addOn.SessionAddOn3.SetPassword(this.Properties, password);
             return true;
@@ -75,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         protected internal override bool SetCredentialUsername(Connection connection, ConnectionType type, string addonid, string username)
         {
             if (type != ConnectionType.AddOn || username == null) return false;
-            var addOn = RemoteDesktopManagerCore.AddOnManager.GetAddOn(addonid);
+            var addOn = AddOnManager.GetAddOn(addonid);
             if (addOn == null || !addOn.SupportCredentials || addOn.SessionAddOn3 == null) return false;
             this.Properties = addOn.SessionAddOn3.SetUserName(this.Properties, username);
             return true;
@@ -119,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             return str;
         }
 
-        [DataMember("Properties")]
+        [DataMember(Name = "Properties")]
         [XmlIgnore]
         public string Properties
         {

@@ -149,7 +149,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 Password = QuickConnectPassword,
                 UserName = QuickConnectUsername,
-                CredentialSource = QuickConnectCredentialSource.ConvertToCoreToolCredentialSourceType(),
+                CredentialSource = QuickConnectCredentialSource.ToCredentialSource(),
                 PromptForCredentials = QuickConnectPromptForCredentials,
                 CredentialDynamicValue = QuickConnectCredentialDynamicValue,
                 CredentialConnectionID = QuickConnectCredentialConnectionID,
@@ -168,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (credential == null)
                 return;
             
-            this.QuickConnectCredentialSource = credential.CredentialSource.ConvertToToolCredentialSource();
+            this.QuickConnectCredentialSource = credential.CredentialSource.ToToolCredentialSource();
             this.QuickConnectUsername = credential.UserName;
             this.QuickConnectPassword = credential.Password;
             this.QuickConnectPromptForCredentials = credential.PromptForCredentials;

@@ -53,6 +53,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         protected bool CanSetPassword(Connection connection, ConnectionType connectionType, string connectionSubType, string password) => password != null;
 
+        protected bool CanSetCredentials(Connection connection, ConnectionType connectionType, string connectionSubType, string userName, string password, string domain) => userName != null || password != null || domain != null;
+
+        /// <summary>
+        /// A password that breaks the entry's policy is set only when forced.
+        /// </summary>
+        protected bool CanSetPasswordViolation(Connection connection, ConnectionType connectionType, string connectionSubType, bool force) => force;
+
         public virtual void AfterDeserialization() { }
         protected internal virtual void ApplyConnectionOverrideSettings(Connection connection, BaseConnectionOverride connectionOverride, bool useGatewayAsCredentials) { }
         protected internal virtual void ApplyOverride(Connection connection, BaseConnectionOverride connectionOverride, bool overrideCredentials) { }

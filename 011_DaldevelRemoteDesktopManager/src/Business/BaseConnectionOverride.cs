@@ -163,5 +163,24 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool UsesHardDrives { get; set; }
 
         public bool UsesPrinters { get; set; }
+
+        public CredentialsConnection Credentials { get; set; }
+
+        /// <summary>
+        /// The credential entry the override points to, when it has one.
+        /// </summary>
+        public Connection CredentialsConnection { get; set; }
+
+        public ConnectionDisplayMode Display { get; set; }
+
+        public JumpConnection Jump { get; set; }
+
+        public KeyboardHook KeyboardHook { get; set; }
+
+        public DefaultBoolean PinEmbeddedMode { get; set; }
+
+        public RDPScreenSizingMode RDPScreenSizingMode { get; set; }
+
+        public ScreenSize ScreenSize { get; set; }
     }
 }

@@ -15,6 +15,7 @@ using System.ComponentModel;
 using System.IO;
 using System.IO.Compression;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Managers;
 
 
 using Newtonsoft.Json;
@@ -476,7 +477,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                     try
                     {
-                        this.expandedName = Cryptography.CryptographyHelper.fct_EXPAND_MACRO(this.Name, false, this);
+                        this.expandedName = VariableManager.FormatAddhoc(this.Name, false, this);
                     }
                     finally
                     {
@@ -519,15 +520,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                     
                     try
                     {
-                        this.formattedName = Cryptography.CryptographyHelper.fct_EXPAND_MACRO(this.Name, false, this);
-
-                        this.formattedName = this.HighlightSearch(this.formattedName);
+                        this.formattedName = VariableManager.FormatAddhoc(this.Name, false, this);
 
                         this.expandedName = this.formattedName;
 
-                        if (!this.Status.FctStatusIsNull())
+                        if (!ConnectionStatusManager.IsDefault(this.Status))
                         {
-                            string status = this.Status.MaterialStatus();
+                            string status = ConnectionStatusManager.GetConnectionStatusText(this.Status);
 
                             if (!string.IsNullOrEmpty(status))
                             {
@@ -710,7 +709,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // Custom reads the RDP settings instead.
                 if (this.ScreenSize != ScreenSize.Custom)
                 {
-                    return RDPConnection.ScreenSize_Height[(int)this.ScreenSize];
+                    return RDPConnection.VertRes[(int)this.ScreenSize];
                 }
                 else
                 {
@@ -725,7 +724,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (this.ScreenSize != ScreenSize.Custom)
                 {
-                    return RDPConnection.ScreenSize_Width[(int)this.ScreenSize];
+                    return RDPConnection.HorzRes[(int)this.ScreenSize];
                 }
                 else
                 {
@@ -766,7 +765,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // string is kept as it is.
                 if (this.repositoryId == null)
                 {
-                    this.repositoryId = BackupManager.DefaultRepositoryID;
+                    this.repositoryId = ConnectionDefinitionManager.DefaultRepositoryID.ToString();
                 }
 
                 return this.repositoryId;
@@ -1102,11 +1101,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 // The date is persisted only as its string form, which serializes under the
                 // element name UpdateDateTime, so this typed view is excluded from XML.
-                return this.FromUpdateDateTimeString(this.UpdateDateTimeString);
+                return GetDateTimeFromString(this.UpdateDateTimeString);
             }
             set
             {
-                this.UpdateDateTimeString = this.ToUpdateDateTimeString(value);
+                this.UpdateDateTimeString = GetDateTimeString(value);
             }
         }
 
@@ -1117,7 +1116,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return this.FctNotEmpty(this.updateDateTimeString);
+                return StringUtils.NullToEmpty(this.updateDateTimeString);
             }
             set
             {

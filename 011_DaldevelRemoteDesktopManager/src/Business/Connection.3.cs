@@ -9,6 +9,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Xml.Serialization;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Managers;
 using RemoteDesktopManager.AddOn;
 
 namespace Daldevel.RemoteDesktopManager.Business
@@ -24,7 +25,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 ID = Guid.NewGuid(),
                 ConnectionType = ConnectionType.Root,
-                Name = Language.Root
+                Name = Properties.UIResources.lblRoot
             };
         }
 
@@ -148,7 +149,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public void AddConnection(Connection con)
         {
-            CheckConnectionExists();
+            InitializeChildren();
 
             children.Add(con);
         }
@@ -158,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             // Direct enum cast: this relies on both enums sharing numeric values. A kind that is
             // already listed is not added twice.
             DataEntryConnectionType dataEntryConnectionType = (DataEntryConnectionType)kind;
-            if (DataEntry.ContainsConnectionType(dataEntryConnectionType))
+            if (DataEntry.HasConnectionType(dataEntryConnectionType))
             {
                 return;
             }
@@ -169,14 +170,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         public void BackwardCompatibilityConnection(
             BaseConnectionOverride connectionOverrideEntity, bool legacy)
         {
-            ApplyBackwardCompatibility(this, connectionOverrideEntity, legacy);
+            OverridePropertyIfExists(this, connectionOverrideEntity, legacy);
         }
 
         /// <summary>
         /// Every type except DataEntry gets the Web part, with its URL synced from WebBrowserUrl
         /// first.
         /// </summary>
-        public DataEntryConnection GetDataEntryConnection()
+        public BaseConnection GetDataEntryConnection()
         {
             if (this.ConnectionType == ConnectionType.DataEntry)
             {
@@ -280,7 +281,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         Connection.ResetID(copy);
                     }
 
-                    CopyCommonProperties(copy);
+                    Populate(copy);
 
                     copy.children = null;
                     if (deep)
@@ -345,7 +346,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (children != null)
             {
                 ClearChildren();
-                children.ListChanged -= Children_ListChanged;
+                children.ListChanged -= OnChildrenChanged;
             }
 
             if (dataEntry != null)
@@ -373,7 +374,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 web.Dispose();
             }
 
-            this.DisposeDataEntry();
+            base.Dispose();
         }
 
         public object GetDataEntryProperty(string propertyName)
@@ -402,7 +403,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
             }
 
-            return this.GetReflectionProperty(containerName, propertyName);
+            return BusinessHelper.GetProperty(this, containerName, propertyName);
         }
 
         public SessionToolsCredential GetToolsCredential()
@@ -415,7 +416,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             // Tokens are resolved on a shallow copy that keeps the ID and has no children, so this
             // entry is not changed. Returns null when tools may not receive credentials.
             Connection connection = this.Clone(true, false);
-            ConnectionDataHelper.PrepareDynamicTokens(connection);
+            SessionToolManager.PrepareCredentials(connection);
 
             return new SessionToolsCredential()
             {
@@ -446,7 +447,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (string.IsNullOrEmpty(CredentialConnectionID))
                 {
-                    OldPassword = ConnectionDataHelper.GetPassword(this, false);
+                    OldPassword = ConnectionDefinitionManager.GetHostPassword(this);
                 }
             }
         }
@@ -571,7 +572,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             // one just before it. Only neighbours are compared, so a repeat further down the list
             // stays. Because the seed is empty, the first path is always joined to it, for example
             // "A;B" becomes ";A;B".
-            Group = split.Aggregate((x, y) => x.ToLower() == y.ToLower() ? x : $"{x};{y}", string.Empty);
+            Group = split.Aggregate(string.Empty, (x, y) => x.ToLower() == y.ToLower() ? x : $"{x};{y}");
             return oldGroup != Group;
         }
 
@@ -612,7 +613,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool SetProperty(string path, string propertyName, object value)
         {
-            return this.SetReflectionProperty(path, propertyName, value);
+            return BusinessHelper.SetProperty(this, path, propertyName, value);
         }
 
         public void SetUrl(string url, bool forceVaultUrl = false)
@@ -694,16 +695,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsBoxNet()
         {
             return this.ConnectionType == ConnectionType.BoxNet;
-        }
-
-        public bool IsChild()
-        {
-            if (children == null)
-            {
-                return false;
-            }
-
-            return children.Count > 0;
         }
 
         public bool IsChromeRemoteDesktop()

@@ -10,6 +10,7 @@ using System.Security.Cryptography;
 using System.Net.Sockets;
 using RemoteDesktopManager.AddOn;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -17,8 +18,6 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// Class that hold a connection. 
     /// </summary>
     /// 
-    [Serializable]
-    [XmlSerializerAssembly("Core.XmlSerializers")]
     public partial class Connection : BaseConnection, ISessionDataEntry, IDisposable, ISession2, ISession
     {
         #region public methods
@@ -233,28 +232,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             return (!string.IsNullOrEmpty(MetaInformation.MAC) || !string.IsNullOrEmpty(MetaInformation.Keywords) || !string.IsNullOrEmpty(MetaInformation.CustomField1Value) || !MetaInformation.IsEmpty);
         }
 
-        /// <summary>
-        /// Determines whether [is offline not clear].
-        /// </summary>
-        /// <returns>
-        /// 	<c>true</c> if [is offline not clear]; otherwise, <c>false</c>.
-        /// </returns>
-        public bool IsOfflineNotClear()
-        {
-			// This shares its exact condition with IsOfflineNotStore.
-			return OfflineAction != OfflineAction.Disabled && RuntimeContext.Security.OfflineStorePassword;
-        }
 
-        /// <summary>
-        /// Determines whether [is offline not store].
-        /// </summary>
-        /// <returns>
-        /// 	<c>true</c> if [is offline not store]; otherwise, <c>false</c>.
-        /// </returns>
-        public bool IsOfflineNotStore()
-        {
-			return OfflineAction != OfflineAction.Disabled && RuntimeContext.Security.OfflineStorePassword;
-        }
 
         /// <summary>
         /// Determines whether [is open embedded connection].
@@ -412,11 +390,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 			return SerializationMode != default(SerializationMode) && SecurityGroup != Guid.Empty;
         }
 
-        public bool IsShortcut()
-        {
-			return shortcut != null && !string.IsNullOrEmpty(Shortcut.SourceID);
-        }
-
         public bool IsShowInTrayIconWork()
         {
 			if (ConnectionType == ConnectionType.SessionTool)
@@ -502,7 +475,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             // then false.
             SessionToolConnectionType? st = tools == null ? (SessionToolConnectionType?)null : Tools.ConnectionType;
             bool isTerminal = st == SessionToolConnectionType.SSHCommandLine;
-            if (TerminalConnection.IsTerminalConnectionType(ConnectionType) || VPN.Application == VPNApplication.SSHNative || ConnectionType == ConnectionType.SessionTool && isTerminal)
+            if (TerminalConnection.IsNeedToShowAlwaysAcceptFingerprintOption(ConnectionType) || VPN.Application == VPNApplication.SSHNative || ConnectionType == ConnectionType.SessionTool && isTerminal)
                 return true;
 
 			return false;
@@ -515,7 +488,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             SessionToolConnectionType? st = tools == null ? (SessionToolConnectionType?)null : Tools.ConnectionType;
             bool isTerminal = st == SessionToolConnectionType.SSHCommandLine;
-            if (TerminalConnection.IsTerminalConnectionType(ConnectionType) || VPN.Application == VPNApplication.SSHNative || ConnectionType == ConnectionType.SessionTool && isTerminal)
+            if (TerminalConnection.IsNeedToShowAlwaysAcceptFingerprintOption(ConnectionType) || VPN.Application == VPNApplication.SSHNative || ConnectionType == ConnectionType.SessionTool && isTerminal)
                 return true;
 
             return false;
@@ -637,16 +610,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// kind. For example, a scan port of 0 and a host port of 3390 probes 3390, and if both are
         /// 0 the default port is used.
         /// </summary>
-        public PingConnection GeneratePingFields()
+        public IsOnlineParameter ToIsOnlineParameter(Func<Connection, int> getDefaultPort, Func<string, string> trimPort, Func<Connection, string> resolveHost)
         {
             // The resolved host is turned from null into an empty string, so the Contains check
             // below never sees null.
-            string ip = StringUtils.NullToEmpty(RuntimeContext.Hosts.Resolve(Host));
+            string ip = StringUtils.NullToEmpty(resolveHost(this));
 
             // A resolved value that carries a scheme is cut down to its host part, so the
             // reachability check never gets a full URL.
             if (ip.Contains("://"))
-                ip = RuntimeContext.UrlParser.GetHost(ip, false, this);
+                ip = UrlUtils.GetHost(ip);
+            ip = trimPort(ip);
 
             // Any value below 1 counts as unset, which covers zero and negative ports alike.
             int port = PingConnectionScanPort;
@@ -654,13 +628,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 port = HostPort;
                 if (port < 1)
-                    port = RuntimeContext.Ports.GetDefaultPort(this);
+                    port = getDefaultPort(this);
             }
 
-            return new PingConnection(ip)
+            return new IsOnlineParameter(ip, port)
             {
-                Port = port,
-                PingConnectionMethod = PingConnectionMethod
+                Method = PingConnectionMethod
             };
         }
 
@@ -683,7 +656,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             connectionMetaData.Group = this.Group;
             connectionMetaData.Image = this.Image;
             connectionMetaData.ImageName = this.ImageName;
-            connectionMetaData.Url = this.GeneratePublicUrl();
+            connectionMetaData.Url = ProtocolHandlerManager.GenerateUri(this, ProtocolHandlerAction.Open);
             connectionMetaData.SharedTemplate = this.SharedTemplate;
             // Security is exported first and then has its empty values filled on the exported
             // copy, so this order must be kept.
@@ -693,7 +666,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             connectionMetaData.StatusMessage = StatusMessage;
             connectionMetaData.Expiration = this.MetaInformation.Expiration;
             connectionMetaData.Keywords = this.MetaInformation.Keywords;
-            connectionMetaData.BrowserExtensionMetaData = this.GetBrowserExtensionMetaData();
+            connectionMetaData.BrowserExtensionMetaData = ConnectionDefinitionManager.GetBrowserExtensionMetaData(this);
 
             connectionMetaData.Security.FillEmptyValues();
 
@@ -725,7 +698,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             connectionMetaData.Group = this.Group;
             connectionMetaData.Image = this.Image;
             connectionMetaData.ImageName = this.ImageName;
-            connectionMetaData.Url = this.GeneratePublicUrl();
+            connectionMetaData.Url = ProtocolHandlerManager.GenerateUri(this, ProtocolHandlerAction.Open);
             connectionMetaData.SharedTemplate = this.SharedTemplate;
             connectionMetaData.Security = this.Security.Export();
             connectionMetaData.SortPriority = this.SortPriority;
@@ -733,7 +706,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             connectionMetaData.StatusMessage = StatusMessage;
             connectionMetaData.Expiration = this.MetaInformation.Expiration;
             connectionMetaData.Keywords = this.MetaInformation.Keywords;
-            connectionMetaData.BrowserExtensionMetaData = this.GetBrowserExtensionMetaData();
+            connectionMetaData.BrowserExtensionMetaData = ConnectionDefinitionManager.GetBrowserExtensionMetaData(this);
 
             connectionMetaData.Security.FillEmptyValues();
 

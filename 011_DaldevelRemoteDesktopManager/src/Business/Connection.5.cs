@@ -293,13 +293,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         #endregion
 
         /// <summary>
-        /// A Connection always answers false to these three kind checks.
+        /// A Connection always answers false to these kind checks.
         /// </summary>
-        public bool IsTemplate()
-        {
-            return false;
-        }
-
         public bool IsVirtualFolder()
         {
             return false;
@@ -326,7 +321,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                         if (SetCredentials(pConnectionOverride.UserName, pConnectionOverride.Password, pConnectionOverride.Domain))
                         {
-                            bool credentialsUpdated = UpdateCredentialsState(false);
+                            bool credentialsUpdated = true;
                         }
 
                         // Any explicit user name, password or domain clears the dynamic credential
@@ -347,7 +342,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         // A credential link that equals this entry's own id, in the "D" format,
                         // means the entry carries its own credentials. Those are copied from the
                         // override, and the dynamic value is cleared again.
-                        if (DataEntry.CredentialConnectionID == ConnectionId.ToString("D"))
+                        if (DataEntry.CredentialConnectionID == ID.ToString("D"))
                         {
                             Credentials = pConnectionOverride.Credentials;
                             CredentialDynamicValue = String.Empty;
@@ -364,7 +359,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         CredentialDynamicDescription = pConnectionOverride.CredentialDynamicDescription;
 
 
-                        if (CredentialConnectionID == ConnectionId.ToString("D"))
+                        if (CredentialConnectionID == ID.ToString("D"))
                         {
                             Credentials = pConnectionOverride.Credentials;
                             CredentialDynamicValue = String.Empty;

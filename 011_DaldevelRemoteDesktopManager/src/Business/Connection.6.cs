@@ -5,6 +5,7 @@ using System.Globalization;
 using RemoteDesktopManager.AddOn;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.Drawing;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -47,7 +48,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				{
 					case ConnectionType.DataEntry:
 						{
-							DataEntryConnectionType type = this.DataEntry.GetDataEntryType();
+							DataEntryConnectionType type = this.DataEntry.GetConnectionType();
 							return (type == DataEntryConnectionType.None) ? string.Empty : type.ToString();
 						}
 					case ConnectionType.Group:
@@ -61,9 +62,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 						}
 						return (this.MetaInformation.ContactType == ContactConnectionType.Standard) ? string.Empty : this.MetaInformation.ContactType.ToString();
 					case ConnectionType.SessionTool:
-						return (this.Tools.ConnectionType == ToolConnectionType.Standard) ? string.Empty : this.Tools.ConnectionType.ToString();
+						return (this.Tools.ConnectionType == SessionToolConnectionType.None) ? string.Empty : this.Tools.ConnectionType.ToString();
 					case ConnectionType.Credential:
-						return (this.Credentials.CredentialType == CredentialConnectionType.Standard) ? string.Empty : this.Credentials.CredentialType.ToString();
+						return (this.Credentials.CredentialType == CredentialResolverConnectionType.Default) ? string.Empty : this.Credentials.CredentialType.ToString();
 					case ConnectionType.Document:
 						return (this.Document.DocumentType == DocumentConnectionType.Standard) ? string.Empty : this.Document.DocumentType.ToString();
 					case ConnectionType.Sync:
@@ -83,7 +84,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		{
 			get
 			{
-				return AddOnManagerWrapperRDM.Instance.ConnectionTypeLabel(this);
+				return Kernel.ConnectionTypeService.GetTypeName(this);
 			}
 		}
 
@@ -106,7 +107,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				// scans the data source again.
 				if (string.IsNullOrEmpty(this.contactReference) && !string.IsNullOrEmpty(join))
 				{
-					foreach (Connection c in AddOnManagerWrapperRDM.Instance.DataSourceConnections)
+					foreach (Connection c in ConnectionManager.Connections.OrEmpty())
 					{
 						// IDs are compared as strings, so the link ID must use the same text form
 						// that ID.ToString() produces.
@@ -205,7 +206,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				// The RTF-to-plain conversion runs once per instance and the result is cached.
 				if (this.descriptionRtfPlain == null)
 				{
-					this.descriptionRtfPlain = AddOnManagerWrapperRDM.Instance.RTFToPlainText(this.DescriptionRtf);
+					this.descriptionRtfPlain = RtfHelper.ToText(this.DescriptionRtf);
 				}
 				return this.descriptionRtfPlain;
 			}
@@ -222,14 +223,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 				{
 					return string.Empty;
 				}
-				return AddOnManagerWrapperRDM.DateTimeFormatter.LocalizedRelativeDateTime(this.MetaInformation.Expiration);
+				return HtmlExportManager.GetRowValueDateAgo(this.MetaInformation.Expiration);
 			}
 		}
 
 		/// <summary>
 		/// Gets the favorite image.
 		/// </summary>
-		public DesaturableImage FavoriteImage
+		public Image FavoriteImage
 		{
 			get
 			{
@@ -238,16 +239,16 @@ namespace Daldevel.RemoteDesktopManager.Business
 				// Both, including None, gets the transparent image so the column keeps its size.
 				if (status == FavoriteStatus.Local)
 				{
-					return DesaturableImageFactory.GetImage(ColorPalette.FavoriteLocalOverlaySmall);
+					return (ImageResources.FavoriteLocalOverlaySmall);
 				}
 				switch (status)
 				{
 					case FavoriteStatus.Shared:
-						return DesaturableImageFactory.GetImage(ColorPalette.FavoriteOverlaySmall);
+						return (ImageResources.FavoriteOverlaySmall);
 					case FavoriteStatus.Both:
-						return DesaturableImageFactory.GetImage(ColorPalette.FavoriteBothOverlaySmall);
+						return (ImageResources.FavoriteBothOverlaySmall);
 				}
-				return DesaturableImageFactory.GetImage(ColorPalette.TransparentSmall);
+				return (ImageResources.TransparentSmall);
 			}
 		}
 
@@ -263,8 +264,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 				// favoriteStatus is reset to null.
 				if (!favoriteStatus.HasValue)
 				{
-					bool shared = AddOnManagerWrapperRDM.Instance.HasFavoriteSharedTag(this);
-					bool local = AddOnManagerWrapperRDM.Instance.HasFavoriteLocalTag(this);
+					bool shared = FavoriteManager.IsSharedFavorite(this);
+					bool local = FavoriteManager.IsLocalFavorite(this);
 
 					// Shared and local tags together map to Both, so one overlay can show both
 					// states.
@@ -325,9 +326,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 				// is cached instead.
 				if (this.hostIP == null)
 				{
-					if (AddOnManagerWrapperRDM.Instance != null)
+					if (Kernel.PingService != null)
 					{
-						this.hostIP = AddOnManagerWrapperRDM.Instance.GetHostIP(Host);
+						this.hostIP = Kernel.PingService.ResolveHostIP(Host);
 					}
 					else
 					{
@@ -403,7 +404,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				}
 				else
 				{
-					isCrossDepartment = AddOnManagerWrapperRDM.Instance.IsCrossDepartment(this.Group);
+					isCrossDepartment = GroupConnectionTypeManager.IsCrossDepartment(this.Group);
 					// The null test keeps a null answer from IsCrossDepartment from throwing; such
 					// an answer reads as false and stays cached as null, so the check runs again
 					// on the next read.
@@ -486,14 +487,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// <summary>
 		/// Gets the large icons image.
 		/// </summary>
-		public DesaturableImage LargeImage
+		public Image LargeImage
 		{
 			get
 			{
 				// The image is fetched once and cached until largeImage is reset.
 				if (this.largeImage == null)
 				{
-					largeImage = AddOnManagerWrapperRDM.ImageProvider.FetchImage(this);
+					largeImage = ImageManager.GetLargeImage(this);
 				}
 
 				return this.largeImage;
@@ -541,7 +542,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				// The override mode is computed once and cached for this instance.
 				if (!this.overrideMode.HasValue)
-					this.overrideMode = AddOnManagerWrapperRDM.Instance.OverrideMode(this);
+					this.overrideMode = Kernel.ConnectionOverrideService.GetOverrideMode(this);
 				return overrideMode.Value;
 			}
 		}

@@ -37,7 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             // The resolved connection string is trimmed and cached. A null result caches an empty
             // string, so the string is resolved only once per instance.
-            get { return parameter ?? (parameter = (this.GetResolvedConnectionString() ?? string.Empty).Trim()); }
+            get { return parameter ?? (parameter = (Kernel.ConnectionTypeService.GetParameterValue(this) ?? string.Empty).Trim()); }
         }
 
         public string ParentGroupName
@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // meta information or an empty history gives an empty string.
                 if (metaInformation == null) return string.Empty;
                 else if (metaInformation.PasswordHistory.Length == 0) return string.Empty;
-	            else return ((DateTime?)metaInformation.PasswordHistory[0].ModifiedDateTime).When();
+	            else return Managers.HtmlExportManager.GetRowValueDateAgo(metaInformation.PasswordHistory[0].ModifiedDateTime);
 	        }
 	    }
 
@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 // With no data source no label is built and nothing is cached, so the label is
                 // computed once a data source exists.
-                if (RemoteDesktopManager.DataSource == null) return string.Empty;
+                if (Managers.ConnectionManager.DataSource == null) return string.Empty;
 
                 if (permissionLabel == null)
                 {
@@ -89,16 +89,16 @@ namespace Daldevel.RemoteDesktopManager.Business
                                     permissionLabel = string.Empty;
                                     break;
                                 case SecurityRoleOverride.Custom:
-                                    // Without a user data manager the role names cannot be
+                                    // Without a loaded context the role names cannot be
                                     // resolved, so the generic "custom" value string is shown
                                     // instead.
-                                    if (RemoteDesktopManager.UserDataManager == null)
+                                    if (Managers.ConnectionManager.DataSource.Context?.Role == null)
                                     {
                                         permissionLabel = SecurityRoleOverride.Custom.ToValueString();
                                     }
                                     else
                                     {
-                                        permissionLabel = RemoteDesktopManager.UserDataManager.GetSecurityRoleLabel(Security.ViewRoles);
+                                        permissionLabel = Managers.ConnectionManager.DataSource.Context.Role.FormatRoles(Security.ViewRoles);
                                     }
 
                                     break;
@@ -121,9 +121,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		{
 			get
 			{
-                // The group name lookup assumes there is a user data manager with an active user
-                // whenever a security group is set.
-                return SecurityGroup == Guid.Empty ? string.Empty : RemoteDesktopManager.UserDataManager.GetGroupResourceName(SecurityGroup, RemoteDesktopManager.UserDataManager.ActiveUser.CultureInfo);
+                return SecurityGroup == Guid.Empty ? string.Empty : Managers.GroupInfoManager.GetAllGroupInfos().FirstOrDefault(g => g.ID == SecurityGroup)?.Name ?? string.Empty;
 			}
 		}
 
@@ -193,11 +191,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 	    }
 
 
-	    public DisposableImage SmallImage
+	    public Daldevel.Drawing.Image SmallImage
 	    {
 	        // Created once through the icon manager and cached. SetConnected replaces or clears
 	        // this cache.
-	        get { return smallImage ?? (smallImage = ConnectionIconManager.GetConnectionImage(this)); }
+	        get { return smallImage ?? (smallImage = Managers.ImageManager.GetSmallImage(this)); }
 	    }
 
 
@@ -206,7 +204,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 	        get
 	        {
 	            // A status of None shows as blank. Any other status uses its value string.
-	            var status = this.DetectStatusBehavior();
+	            var status = Managers.ConnectionStatusManager.GetConnectionStatusBehavior(this);
 
 	            if (status == ConnectionStatusBehavior.None) return string.Empty;
 
@@ -321,23 +319,17 @@ namespace Daldevel.RemoteDesktopManager.Business
 	        parameter = string.Empty;
 	    }
 
-	    /// <summary>
-	    /// The connected flag is set even when no image resource is loaded. In that case the cached
-	    /// images are left as they are.
-	    /// </summary>
-	    public void SetConnected(bool value)
+	    public void SetConnectedState(bool value, Func<Daldevel.Drawing.Image> connectedIcon, Func<Daldevel.Drawing.Image> connectedImage)
         {
             this.IsConnected = value;
-
-            if (ConnectionIconManager.ImageResource == null) return;
 
             // When connected, the shared connected icons replace the cached images. When
             // disconnected, the cache is cleared so the normal icon is loaded again on the next
             // read.
             if (value)
             {
-                smallImage = ConnectionIconManager.ImageResource.ConnectedIcon;
-                largeImage = ConnectionIconManager.ImageResource.ConnectedImage;
+                smallImage = connectedIcon();
+                largeImage = connectedImage();
             }
             else
             {
@@ -387,6 +379,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// This is a static property, so the value is shared by every Connection instance.
         /// </summary>
+        private static ConnectionConstructorType connectionConstructorType;
+
         public static ConnectionConstructorType ConnectionConstructorType
         {
             get { return connectionConstructorType; }

@@ -41,8 +41,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             entry.HostDetails = hostDetails == null ? null : hostDetails.Clone();
             entry.HpRGS = hprgs == null ? null : hprgs.Clone();
             entry.HyperV = hyperV == null ? null : hyperV.Clone();
-            entry.IDrac = idrac == null ? null : idrac.Clone();
-            entry.ILO = ilo == null ? null : ilo.Clone();
+            entry.IDrac = idrac == null ? null : (IDracConnection)idrac.Clone();
+            entry.ILO = ilo == null ? null : (ILOConnection)ilo.Clone();
             entry.Intel = intel == null ? null : intel.Clone();
             entry.InventoryReport = inventoryReport == null ? null : inventoryReport.Clone();
             entry.ITerm = iterm == null ? null : iterm.Clone();

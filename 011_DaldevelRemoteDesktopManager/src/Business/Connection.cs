@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Drawing;
+using Daldevel.Drawing;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -195,7 +195,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			CreationDateTimeString = string.Empty;
 			UpdateDateTimeString = string.Empty;
 
-			SetDefaultConstructor();
+			InitForUpfrontConstructor();
 
 			// These assignments run after SetDefaultConstructor, so they overwrite any value it
 			// gives to the same properties.
@@ -377,7 +377,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 					return;
 				}
 
-				CreateChildren();
+				InitializeChildren();
 				foreach (var connection in value)
 				{
 					children.Add(connection);
@@ -460,11 +460,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				// This is a view over CreationDateTimeString; only the string is serialized, under
 				// the element name CreationDateTime.
-				return DaldevelDateTimeConverter.ToDateTime(CreationDateTimeString);
+				return GetDateTimeFromString(CreationDateTimeString);
 			}
 			set
 			{
-				CreationDateTimeString = DaldevelDateTimeConverter.ToString(value);
+				CreationDateTimeString = GetDateTimeString(value);
 			}
 		}
 

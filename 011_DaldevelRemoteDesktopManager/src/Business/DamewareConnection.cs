@@ -122,7 +122,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Password and shared secret share this salt, so changing it makes every saved
         /// SafePassword and SafeSharedSecret unreadable.
         /// </summary>
-        private static string CryptographySalt { get { return Resources.Constants.DamewareConnectionCryptographySalt; } }
+        private static string CryptographySalt { get { return Properties.Resources.Constants.DamewareConnectionCryptographySalt; } }
 
         public override void ClearCredential()
         {

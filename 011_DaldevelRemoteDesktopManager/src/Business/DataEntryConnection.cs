@@ -1437,13 +1437,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return false;
                 }
 
-                if (ApplicationSettings.CheckPassportExpirationValue < 1)
+                if (Managers.OptionManager.Options.NotificationExpiringPassportDays < 1)
                 {
                     return false;
                 }
 
                 int days = GetExpirationDays(PassportExpiration);
-                return days >= 0 && days <= ApplicationSettings.CheckPassportExpirationValue;
+                return days >= 0 && days <= Managers.OptionManager.Options.NotificationExpiringPassportDays;
             }
         }
 
@@ -1460,13 +1460,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return false;
                 }
 
-                if (ApplicationSettings.CheckSoftwareRenewalExpirationValue < 1)
+                if (Managers.OptionManager.Options.NotificationExpiringSoftwareRenewalDays < 1)
                 {
                     return false;
                 }
 
                 int days = GetExpirationDays(this.SoftwareExpiration);
-                return days >= 0 && days <= ApplicationSettings.CheckSoftwareRenewalExpirationValue;
+                return days >= 0 && days <= Managers.OptionManager.Options.NotificationExpiringSoftwareRenewalDays;
             }
         }
 
@@ -1602,7 +1602,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             List<DataEntryConnectionTypeInfo> connectionTypes = new List<DataEntryConnectionTypeInfo>();
             foreach (DataEntryConnectionTypeInfo connectionTypeInfo in ConnectionTypes)
             {
-                connectionTypes.Add(connectionTypeInfo.DeepClone());
+                connectionTypes.Add(connectionTypeInfo.Clone());
             }
             return connectionTypes;
         }
@@ -1612,7 +1612,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             List<WebCustomAutoFillHtmlItem> webCustomAutoFillHtmlItemsList = new List<WebCustomAutoFillHtmlItem>();
             foreach (WebCustomAutoFillHtmlItem webCustomAutoFillHtmlItem in CustomAutoFillHtmlItemsList)
             {
-                webCustomAutoFillHtmlItemsList.Add(webCustomAutoFillHtmlItem.DeepClone());
+                webCustomAutoFillHtmlItemsList.Add(webCustomAutoFillHtmlItem.Duplicate());
             }
             return webCustomAutoFillHtmlItemsList;
         }

@@ -158,7 +158,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Applies only to the Ftp, FtpNative and Sftp types. A null password leaves the field
         /// unchanged and returns false. An empty string is accepted and clears the stored password.
         /// </summary>
-        protected internal override bool SetConnectionFieldPassword(Connection connection, Business.ConnectionType joinedType, string joinedName, string password)
+        protected internal override bool SetConnectionFieldPassword(Connection connection, ConnectionType joinedType, string joinedName, string password)
         {
             if ((joinedType == ConnectionType.Ftp ||
                 joinedType == ConnectionType.FtpNative ||
@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// Uses the same type filter and null rule as SetConnectionFieldPassword.
         /// </summary>
-        protected internal override bool SetConnectionFieldUsername(Connection connection, Business.ConnectionType joinedType, string joinedName, string username)
+        protected internal override bool SetConnectionFieldUsername(Connection connection, ConnectionType joinedType, string joinedName, string username)
         {
             if ((joinedType == ConnectionType.Ftp ||
                     joinedType == ConnectionType.FtpNative ||

@@ -78,7 +78,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// Applies only to Group-type joins. A null domain leaves the field unchanged and returns
 		/// false, while an empty string clears it.
 		/// </summary>
-		protected internal override bool SetConnectionFieldDomain(Connection connection, Business.ConnectionType joinedType, string joinedName,string domain)
+		protected internal override bool SetConnectionFieldDomain(Connection connection, ConnectionType joinedType, string joinedName,string domain)
 		{
 		    if (joinedType != ConnectionType.Group)
 		        return false;
@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// Follows the same Group-only and null rules as SetConnectionFieldDomain. The value is
 		/// stored encrypted.
 		/// </summary>
-		protected internal override bool SetConnectionFieldPassword(Connection connection, Business.ConnectionType joinedType, string joinedName, string password)
+		protected internal override bool SetConnectionFieldPassword(Connection connection, ConnectionType joinedType, string joinedName, string password)
 		{
 			if (joinedType != ConnectionType.Group)
 				return false;
@@ -106,7 +106,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// <summary>
 		/// Follows the same Group-only and null rules as SetConnectionFieldDomain.
 		/// </summary>
-		protected internal override bool SetConnectionFieldUsername(Connection connection, Business.ConnectionType joinedType, string joinedName, string username)
+		protected internal override bool SetConnectionFieldUsername(Connection connection, ConnectionType joinedType, string joinedName, string username)
 		{
 			if (joinedType != ConnectionType.Group)
 				return false;

@@ -176,6 +176,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Key material for Encrypt and Decrypt; changing it would make passwords already stored
         /// unreadable.
         /// </summary>
+        private static readonly System.Security.SecureString _p22 = StringUtils.ToSecureString("22");
+
         private static string salt() { return StringUtils.UnSecureStringToString(_p22); }
 
         private List<Guid> _cloneTemplateIdList()

@@ -252,6 +252,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// Key material for the stored password; changing it would break passwords already saved.
         /// </summary>
+        private static readonly System.Security.SecureString _p76 = StringUtils.ToSecureString("76");
+
         private static string salt() { return StringUtils.UnSecureStringToString(_p76); }
         [DefaultValue(true)]
         public bool IsAutoMenubarEnabled { get; set; }

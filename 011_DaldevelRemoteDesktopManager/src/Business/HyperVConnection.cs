@@ -128,6 +128,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Key material for SafePassword; changing it breaks decryption of passwords already
         /// stored.
         /// </summary>
+        private static readonly System.Security.SecureString _p95 = StringUtils.ToSecureString("95");
+
         private static string salt() { return StringUtils.UnSecureStringToString(_p95); }
     }
 }

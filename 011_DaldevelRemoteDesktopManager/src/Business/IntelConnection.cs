@@ -243,6 +243,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// Key material for SafePassword; changing it makes passwords already stored unreadable.
         /// </summary>
+        private static readonly System.Security.SecureString _p97 = StringUtils.ToSecureString("97");
+
         private static string salt() { return StringUtils.UnSecureStringToString(_p97); }
     }
     #endregion

@@ -161,7 +161,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// the lookup returns null, the user name and password stay unset. Without a link, the
         /// stored dashboard email and password are used.
         /// </summary>
-        public AutoFillLoginInfo GetAutoFillLoginInfo(Connection cn)
+        public WebConnection GetAutoFillLoginInfo(Connection cn)
         {
             var autoFillInfo = new WebConnection();
             autoFillInfo.UserNameControlId = "input-username";
@@ -179,7 +179,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (!string.IsNullOrEmpty(this.DashboardCredentialConnectionID) && cn != null)
             {
-                var creds = cn.GetCredentialFrom(DashboardCredentialConnectionID, CredentialRepositoryDestination.LogMeIn);
+                var creds = Managers.CredentialTypeManager.GetCredentialResolved(cn, DashboardCredentialConnectionID, CredentialRepositoryDestination.LogMeIn);
                 if (creds != null)
                 {
                     autoFillInfo.UserName = creds.UserName;

@@ -70,6 +70,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[DefaultValue(false)]
 		[Description("Disable My Personal Credentials", "Security", true, true)]
         public bool DisableMyPersonalCredentials { get; set; }
+
+		[DefaultValue(false)]
+		[Description("Disable My Account Settings", "Security", true, true)]
+        public bool DisableMyAccountSettings { get; set; }
         
 		/// <summary>
 		/// DisableOffline, DisableCaching and DisableReadWriteOffline all feed OfflineMode, so

@@ -719,7 +719,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 Password = SSHGatewayPassword,
                 UserName = SSHGatewayUsername,
-                CredentialSource = SSHGatewayCredentialSource.EnumParse<CredentialSource>(),
+                CredentialSource = SSHGatewayCredentialSource.ToCredentialSource(),
                 PromptForCredentials = SSHGatewayPromptForCredentials,
                 CredentialDynamicValue = SSHGatewayCredentialDynamicValue,
                 CredentialConnectionID = SSHGatewayCredentialConnectionID,
@@ -748,7 +748,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             if (c == null) return;
 
-            SSHGatewayCredentialSource = c.CredentialSource.EnumParse<ToolCredentialSource>();
+            SSHGatewayCredentialSource = c.CredentialSource.ToToolCredentialSource();
             SSHGatewayUsername = c.UserName;
             SSHGatewayPassword = c.Password;
             SSHGatewayPromptForCredentials = c.PromptForCredentials;

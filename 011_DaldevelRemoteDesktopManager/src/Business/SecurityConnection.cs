@@ -175,6 +175,29 @@ namespace Daldevel.RemoteDesktopManager.Business
             return connection;
         }
 
+        /// <summary>
+        /// The copy that a shared summary carries; FillEmptyValues then completes it.
+        /// </summary>
+        public SecurityConnection Export()
+        {
+            return CloneSecurityConnection();
+        }
+
+        /// <summary>
+        /// Gives every text and list that is null its empty value, so a reader of the summary meets none.
+        /// </summary>
+        public void FillEmptyValues()
+        {
+            ViewRoles ??= ArrayUtils.Empty;
+            PasswordComplexityId ??= string.Empty;
+            TimeBasedUsageStartTime ??= string.Empty;
+            TimeBasedUsageEndTime ??= string.Empty;
+            foreach (var permission in permissions)
+            {
+                permission.Roles ??= ArrayUtils.Empty;
+            }
+        }
+
         private List<ConnectionPermission> CloneConnectionPermissions()
         {
             var result = new List<ConnectionPermission>();
@@ -184,7 +207,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (permission == null)
                     continue;
 
-                result.Add(permission.CloneConnectionPermission());
+                result.Add(permission.Clone());
             }
 
             return result;
@@ -371,7 +394,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 for (var i = 0; i < source.Length; i++)
                 {
-                    permissions[i] = source[i].CloneConnectionPermission();
+                    permissions[i] = source[i].Clone();
                     Array.Sort(permissions[i].Roles);
                 }
 

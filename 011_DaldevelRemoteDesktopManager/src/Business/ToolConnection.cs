@@ -90,7 +90,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.WMIQuery = string.Empty;
             // Must stay equal to the "root\\cimv2" in the DefaultValue on WMINamespace, or XML
             // output of a default instance stops matching.
-            this.WMINamespace = Tools.WMINamespace;
+            this.WMINamespace = "root\\cimv2";
         }
 
         [DefaultValue(false)]
@@ -524,8 +524,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.IntelAMTCredentialConnectionGroup = string.Empty;
 
             // Goes through the property getter, so a null field is first created and then cleared.
-            this.SpiceworksCredentials.Clear();
-            this.ILOCredentials.Clear();
+            this.SpiceworksCredentials.ClearCredential();
+            this.ILOCredentials.ClearCredential();
         }
 
         /// <summary>
@@ -630,7 +630,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public bool IsILOCredentialsSpecified()
         {
-            return this.ILOIsSupported && !this.ILOCredentials.IsDefault();
+            return this.ILOIsSupported && !this.ILOCredentials.IsEmpty();
         }
 
         public bool IsRDCommanderSpecified()
@@ -645,7 +645,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool IsSpiceworksCredentialsSpecified()
         {
-            return this.SpiceworksIsSupported && !this.SpiceworksCredentials.IsDefault();
+            return this.SpiceworksIsSupported && !this.SpiceworksCredentials.IsEmpty();
         }
 
         /// <summary>
@@ -704,7 +704,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         private static string GetPasswordEncryptionKey()
         {
-            return Tools.PasswordInMemoryEncryptionStr;
+            return "<password-in-memory-encryption>";
         }
 
         /// <summary>

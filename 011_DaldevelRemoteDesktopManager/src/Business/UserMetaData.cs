@@ -218,7 +218,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// </summary>
 		public static UserMetaData FromXml(string xml)
 		{
-			return xml.XmlDeserializeFromString<UserMetaData>(true);
+			return Managers.SerializationManager.LoadObjectFromString<UserMetaData>(xml, true);
 		}
 
 		/// <summary>
@@ -242,7 +242,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		public string ToXml()
 		{
-			return this.XmlSerializeToString();
+			return Managers.SerializationManager.SaveObjectToString(this);
 		}
 	}
 
@@ -408,7 +408,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string ToXml()
         {
-            return this.XmlSerializeToString();
+            return Managers.SerializationManager.SaveObjectToString(this);
         }
 
         private static string SecretKey()

@@ -133,7 +133,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     case VPNApplication.ExistingProxyTunnel:
                         // The lookup is done on every read, so the name follows renames of the
                         // linked entry.
-                        Connection c = Core.Instance.Connections.GetConnectionByID(ExistingSessionID);
+                        Connection c = Managers.EngineCurrencyManager.DataSourceEngine.FindConnection(ExistingSessionID);
                         return c != null ? c.Name : string.Empty;
                     case VPNApplication.Apple:
                         return AppleVPNName;
@@ -731,7 +731,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // Application and ApplicationSubType, because each vendor keeps them in its own
                 // fields. When no provider matches, the credential IDs above are still copied but
                 // these three values are dropped.
-                var provider = ProviderFactory.NewProviderFromVPNConnectionType(Application, ApplicationSubType);
+                var provider = Managers.VPNManager.Find(Application, ApplicationSubType);
                 if (provider != null)
                 {
                     provider.SetUserName(overrideConnection, overrideData.VPNUserName);
@@ -759,7 +759,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return false;
             }
 
-            var provider = ProviderFactory.NewProviderFromVPNConnectionType(Application, ApplicationSubType);
+            var provider = Managers.VPNManager.Find(Application, ApplicationSubType);
             if (provider != null)
             {
                 provider.SetDomain(connection, newDomain);
@@ -782,7 +782,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return false;
             }
 
-            var provider = ProviderFactory.NewProviderFromVPNConnectionType(Application, ApplicationSubType);
+            var provider = Managers.VPNManager.Find(Application, ApplicationSubType);
             if (provider != null)
             {
                 provider.SetPassword(connection, oldPassword);
@@ -804,7 +804,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return false;
             }
 
-            var provider = ProviderFactory.NewProviderFromVPNConnectionType(Application, ApplicationSubType);
+            var provider = Managers.VPNManager.Find(Application, ApplicationSubType);
             if (provider != null)
             {
                 provider.SetUserName(connection, newUserName);

@@ -539,7 +539,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             foreach (var item in this.CustomAutoFillHtmlItemsList)
             {
-                customAutoFillHtmlItems.Add(item.Clone());
+                customAutoFillHtmlItems.Add(item.Duplicate());
             }
             return customAutoFillHtmlItems;
         }

@@ -7,6 +7,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     internal static class AddOnManager
     {
+        /// <summary>
+        /// The add-on registered as an entry kind under that id, or null.
+        /// </summary>
+        public static global::RemoteDesktopManager.AddOn.IAddOnDescriptor GetAddOn(string addOnID)
+        {
+            return ConnectionTypeManager.Find(ConnectionType.AddOn, addOnID) as global::RemoteDesktopManager.AddOn.IAddOnDescriptor;
+        }
+
         public static string AddOnName(string addOnID)
         {
             return AddOnService.AddOnName(addOnID);

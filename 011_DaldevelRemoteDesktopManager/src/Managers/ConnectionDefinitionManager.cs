@@ -147,13 +147,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             switch (connection.ConnectionType)
             {
                 case ConnectionType.WebBrowser:
-                    return connection.Web.ToBrowserExtensionMetaData();
+                    return connection.Web.GetBrowserExtensionMetaData();
                 case ConnectionType.DataEntry:
-                    return connection.DataEntry.ToBrowserExtensionMetaData();
+                    return connection.DataEntry.GetBrowserExtensionMetaData();
                 case ConnectionType.IDrac:
-                    return connection.IDrac.ToBrowserExtensionMetaData();
+                    return connection.IDrac.GetBrowserExtensionMetaData();
                 case ConnectionType.Ilo:
-                    return connection.ILO.ToBrowserExtensionMetaData();
+                    return connection.ILO.GetBrowserExtensionMetaData();
             }
             return meta;
 

@@ -216,6 +216,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Image FavoriteBothOverlaySmall => Named(nameof(FavoriteBothOverlaySmall));
         public static Image FavoriteLocalOverlaySmall => Named(nameof(FavoriteLocalOverlaySmall));
         public static Image FavoriteOverlaySmall => Named(nameof(FavoriteOverlaySmall));
+        public static Image TransparentSmall => Named(nameof(TransparentSmall));
         public static Image GroupFolderLarge => Named(nameof(GroupFolderLarge));
         public static Image GroupFolderSmall => Named(nameof(GroupFolderSmall));
         public static Image GroupRootSmall => Named(nameof(GroupRootSmall));

@@ -115,5 +115,13 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string KeyAccessToSecretValuesMain => ResourceManager.GetString(nameof(KeyAccessToSecretValuesMain), Culture);
         public static string VPNService_CloseVPNConnection => ResourceManager.GetString(nameof(VPNService_CloseVPNConnection), Culture);
         public static string VPNService_OpenVPNConnection => ResourceManager.GetString(nameof(VPNService_OpenVPNConnection), Culture);
+
+        /// <summary>
+        /// The constants kept with the resources (key material): each value is its own name, as above.
+        /// </summary>
+        public static class Constants
+        {
+            public static string DamewareConnectionCryptographySalt => ResourceManager.GetString(nameof(DamewareConnectionCryptographySalt), Culture);
+        }
     }
 }

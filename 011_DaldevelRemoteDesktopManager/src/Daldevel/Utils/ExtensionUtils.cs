@@ -15,6 +15,13 @@ namespace Daldevel.Utils
             return values == null || !values.Any();
         }
 
+        /// <summary>
+        /// The values, or none when null.
+        /// </summary>
+        public static T[] OrEmpty<T>(this T[] values) => values ?? Array.Empty<T>();
+
+        public static IEnumerable<T> OrEmpty<T>(this IEnumerable<T> values) => values ?? Enumerable.Empty<T>();
+
         public static void ForEach<T>(this IEnumerable<T> values, Action<T> action)
         {
             foreach (var value in values)
