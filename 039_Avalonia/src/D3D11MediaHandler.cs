@@ -15,7 +15,7 @@ internal class SurfaceBuffer(PixelSize size, GraphicsDevice device) : FramePool<
         return new SurfaceFrame(frameSize, device);
     }
 
-    protected override void DisposeResource(SurfaceFrame frame)
+    protected override void ReleaseResource(SurfaceFrame frame)
     {
         frame.Dispose();
     }
@@ -36,7 +36,7 @@ internal class SurfaceBufferAlt(PixelSize size, GraphicsDevice device) : FramePo
         return new SharedTextureFrame(device, frameSize);
     }
 
-    protected override void DisposeResource(SharedTextureFrame frame)
+    protected override void ReleaseResource(SharedTextureFrame frame)
     {
         frame?.Dispose();
     }

@@ -5,7 +5,7 @@ using Avalonia.Media;
 /// slot the other is not touching. A slot's resource is created per key and recreated when the key
 /// changes.
 /// </summary>
-internal abstract class FramePool<T0, T1> : IFrameChain
+internal abstract partial class FramePool<T0, T1> : IFrameChain
     where T0 : class
     where T1 : struct, IEquatable<T1>
 {

@@ -5,7 +5,7 @@ using static TerraFX.Interop.Vulkan.Vulkan;
 /// Holds two semaphores. Each Wait or Signal call submits an empty command buffer that uses one of
 /// them.
 /// </summary>
-internal class KeyedMutex : System.IDisposable
+internal partial class KeyedMutex : System.IDisposable
 {
 	public VkSemaphore Semaphore1 { get; private set; }
 	public VkSemaphore Semaphore2 { get; private set; }

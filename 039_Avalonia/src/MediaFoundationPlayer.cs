@@ -71,13 +71,13 @@ internal partial class MediaFoundationPlayer : MediaBackend<MediaPlayerRenderer>
 	public override TimeSpan? Duration => _naturalDuration;
 
 	/// <inheritdoc/>
-	public override bool CanSeek => _mediaEngine?.CanSeek ?? false;
+	public override bool IsSeekable => _mediaEngine?.CanSeek ?? false;
 
 	/// <inheritdoc/>
-	public override bool CanPause => _mediaEngine?.IsBuffering ?? false;
+	public override bool IsBuffering => _mediaEngine?.IsBuffering ?? false;
 
 	/// <inheritdoc/>
-	public override double? BufferingProgress => _mediaEngine?.BufferedFraction ?? 0d;
+	public override double? BufferProgress => _mediaEngine?.BufferedFraction ?? 0d;
 
 	/// <inheritdoc/>
 	public override double Volume
@@ -105,7 +105,7 @@ internal partial class MediaFoundationPlayer : MediaBackend<MediaPlayerRenderer>
 	}
 
 	/// <inheritdoc/>
-	public override bool IsLooping
+	public override bool IsLoopingEnabled
 	{
 		get => _loopEnabled;
 		set
@@ -156,7 +156,7 @@ internal partial class MediaFoundationPlayer : MediaBackend<MediaPlayerRenderer>
 	/// <inheritdoc/>
 	public override MediaStatistics? Statistics => _mediaEngine?.Statistics;
 
-	public override event EventHandler<NaturalSizeChangedEventArgs>? NaturalSizeChanged2;
+	public override event EventHandler<NaturalSizeChangedEventArgs>? NaturalSizeChanged;
 
 	/// <inheritdoc/>
 	async protected override Task InitializeCoreAsync()

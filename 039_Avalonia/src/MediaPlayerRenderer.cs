@@ -9,6 +9,8 @@ using Avalonia.Skia;
 using SkiaSharp;
 using System;
 using System.Linq;
+// The software frame, under the name this renderer gives it.
+using SoftwareFrame = SurfaceFrame;
 
 /// <summary>
 /// Draws frames from ContentSource on the render thread; the first Render call only picks the
@@ -318,7 +320,7 @@ class MediaPlayerRenderer : MediaRenderer
                 {
                     ImageTiling = (uint)image.Tiling,
                     Format = (uint)image.Format,
-                    ImageLayout = (uint)image.Layout,
+                    ImageLayout = (uint)image.CurrentLayout,
                     SampleCount = 1,
                     LevelCount = image.MipLevels,
                     Image = image.Image.Value,
@@ -327,7 +329,7 @@ class MediaPlayerRenderer : MediaRenderer
                     Alloc = new GRVkAlloc
                     {
                         Memory = image.Memory.Value,
-                        Size = image.MemorySize
+                        Size = image.Size
                     },
                     Protected = false
                 };

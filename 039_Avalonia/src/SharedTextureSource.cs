@@ -31,7 +31,7 @@ internal unsafe class SharedTextureSource : IDisposable
             handleTypes = VkExternalMemoryHandleTypeFlags.VK_EXTERNAL_MEMORY_HANDLE_TYPE_OPAQUE_WIN32_BIT
         };
 
-        Image = ImportedImage.CreateTexture(
+        Image = ImportedImage.Create(
             size.Width,
             size.Height,
             default(VkImportMemoryWin32HandleInfoKHR),
@@ -109,7 +109,7 @@ internal unsafe class SharedTextureSource : IDisposable
         {
             // The copy is skipped when no binding or target exists, but the access flag is still
             // cleared whenever an image exists.
-            Binding?.Target?.CopyFrom(Image, MemoryMutex);
+            Binding?.Target?.CopyTo(Image, MemoryMutex);
             _externalAccess = false;
         }
     }
@@ -120,14 +120,14 @@ internal unsafe class SharedTextureSource : IDisposable
         // resets the mutex.
         if (_externalAccess)
         {
-            return Disposable.Create(() => { });
+            return DelegateDisposable.CreateDisposable(() => { });
         }
 
         MemoryMutex?.Signal();
         
         _externalAccess = true;
         // The flag stays set after this handle is disposed; only Submit clears it.
-        return Disposable.Create(() =>
+        return DelegateDisposable.CreateDisposable(() =>
         {
             MemoryMutex?.Reset();
         });

@@ -12,7 +12,7 @@ internal class SurfaceHandle(PixelSize size, GraphicsDevice device) : FramePool<
         return new SharedTextureSource(device, frameSize);
     }
 
-    protected override void DisposeResource(SharedTextureSource source)
+    protected override void ReleaseResource(SharedTextureSource source)
     {
         source?.Dispose();
     }
