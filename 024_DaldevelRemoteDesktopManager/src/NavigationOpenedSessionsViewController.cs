@@ -242,7 +242,7 @@ namespace Daldevel.RemoteDesktopManager
 
                         var sel = acListGlobal.SelectionIndexes;
                         var list = new List<ConnectionLogEntity>();
-                        for (var i = 0; i < sel.Count; i++)
+                        for (var i = 0; i < (int)sel.Count; i++)
                         {
                             list.Add(((ConnectionLogEntityModel)acListGlobal.ArrangedObjects()[(int)sel.ElementAt(i)]).ConnectionLogEntity);
                         }
@@ -645,7 +645,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 var sel = acListGlobal.SelectionIndexes;
 
-                for (var i = 0; i < sel.Count; i++)
+                for (var i = 0; i < (int)sel.Count; i++)
                 {
                     currentSelection.Add((ConnectionLogEntityModel)acListGlobal.ArrangedObjects()[(int)sel.ElementAt(i)]);
                 }
@@ -696,7 +696,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 var sel = hiddenArrayController.SelectionIndexes;
 
-                for (var i = 0; i < sel.Count; i++)
+                for (var i = 0; i < (int)sel.Count; i++)
                 {
                     currentSelection.Add((OpenedConnectionModel)hiddenArrayController.ArrangedObjects()[(int)sel.ElementAt(i)]);
                 }

@@ -133,7 +133,7 @@ namespace Daldevel.RemoteDesktopManager
 						btnMoveUp.Enabled = false;
 						btnMoveDown.Enabled = true;
 					}
-					else if (acHighlightingItems.SelectionIndex == acHighlightingItems.ArrangedObjects().Length - 1)
+					else if ((nint)acHighlightingItems.SelectionIndex == acHighlightingItems.ArrangedObjects().Length - 1)
 					{
 						btnMoveUp.Enabled = true;
 						btnMoveDown.Enabled = false;
@@ -296,7 +296,7 @@ namespace Daldevel.RemoteDesktopManager
 		void OnMoveDownClicked (object sender, EventArgs e)
 		{
 			if(this.Selected != null)
-				if (acHighlightingItems.SelectionIndex < (acHighlightingItems.ArrangedObjects().Length-1))
+				if ((nint)acHighlightingItems.SelectionIndex < (acHighlightingItems.ArrangedObjects().Length-1))
 				{
 					
 					// Selection index matches the position in _items because Bind adds one row per
@@ -317,7 +317,7 @@ namespace Daldevel.RemoteDesktopManager
 		void OnMoveUpClicked (object sender, EventArgs e)
 		{
 			if (this.Selected != null)
-				if (acHighlightingItems.SelectionIndex <= (acHighlightingItems.ArrangedObjects().Length- 1))
+				if ((nint)acHighlightingItems.SelectionIndex <= (acHighlightingItems.ArrangedObjects().Length- 1))
 				{
 					var idx = (int)acHighlightingItems.SelectionIndex - 1;
 

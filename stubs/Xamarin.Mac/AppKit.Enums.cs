@@ -26,7 +26,7 @@ namespace AppKit
 	public enum NSFocusRingType : ulong { None = 0, Default = 1 }
 	[Flags] public enum NSFontSymbolicTraits : uint { ItalicTrait = 1, BoldTrait = 2, MonoSpaceTrait = 1024 }
 	[Flags] public enum NSFontTraitMask : ulong { Bold = 1 }
-	public enum NSFunctionKey : ulong { UpArrow = 1, DownArrow = 2, RightArrow = 3, LeftArrow = 4, Delete = 5, PageUp = 6, PageDown = 7, Home = 8, End = 9, F1 = 10, F2 = 11, F3 = 12, F4 = 13, F5 = 14, F6 = 15, F7 = 16, F8 = 17, F9 = 18, F10 = 19, F11 = 20, F12 = 21 }
+	public enum NSFunctionKey : ulong { UpArrow = 0xF700, DownArrow = 0xF701, LeftArrow = 0xF702, RightArrow = 0xF703, F1 = 0xF704, F2 = 0xF705, F3 = 0xF706, F4 = 0xF707, F5 = 0xF708, F6 = 0xF709, F7 = 0xF70A, F8 = 0xF70B, F9 = 0xF70C, F10 = 0xF70D, F11 = 0xF70E, F12 = 0xF70F, Delete = 0xF728, Home = 0xF729, End = 0xF72B, PageUp = 0xF72C, PageDown = 0xF72D }
 	public enum NSImageAlignment : ulong { Center = 1 }
 	public enum NSImageFrameStyle : ulong { None = 0 }
 	public enum NSImageName : long { ActionTemplate = 1, AddTemplate = 2, RemoveTemplate = 3, RefreshTemplate = 4, Folder = 5, StatusAvailable = 6, StopProgressFreestandingTemplate = 7, Network = 8, StatusNone = 9, StatusUnavailable = 10, StopProgressTemplate = 11, FolderSmart = 12, InvalidDataFreestandingTemplate = 13, RefreshFreestandingTemplate = 14, Refresh = 15, Go = 16, BookmarksTemplate = 17, QuickLookTemplate = 18, TouchBarTagIcon = 19, StatusPartiallyAvailable = 20, GoUpTemplate = 21, GoDownTemplate = 22, Path = 23, GoRightTemplate = 24, Everyone = 25, LeftFacingTriangleTemplate = 26, RightFacingTriangleTemplate = 27, ListViewTemplate = 28 }

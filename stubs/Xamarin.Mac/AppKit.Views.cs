@@ -32,6 +32,7 @@ namespace AppKit
 		public virtual void OtherMouseUp(NSEvent theEvent) { }
 		public virtual void OtherMouseDragged(NSEvent theEvent) { }
 		public virtual void ScrollWheel(NSEvent theEvent) { }
+		public virtual void MagnifyWithEvent(NSEvent theEvent) { }
 		public virtual void KeyDown(NSEvent theEvent) { }
 		public virtual void KeyUp(NSEvent theEvent) { }
 		public virtual void FlagsChanged(NSEvent theEvent) { }
@@ -56,6 +57,11 @@ namespace AppKit
 		public NSView(CGRect frameRect) { frame = frameRect; }
 
 		public virtual CGRect Frame { get => frame; set => frame = value; }
+		CGSize preferredSize;
+		/// <summary>The size the view asks its window or dialog for; a change is announced.</summary>
+		public virtual CGSize PreferredSize { get => preferredSize; set { preferredSize = value; PreferredSizeChanged?.Invoke(value); } }
+		public event Action<CGSize> PreferredSizeChanged;
+		public virtual bool InLiveResize => false;
 		public virtual CGRect Bounds { get => new CGRect(CGPoint.Empty, Frame.Size); set { } }
 		public NSView[] Subviews { get => subviews.ToArray(); set { subviews.Clear(); foreach (var v in value ?? Array.Empty<NSView>()) AddSubview(v); } }
 		public NSView Superview { get; private set; }
@@ -190,6 +196,7 @@ namespace AppKit
 		public NSButton(NativeHandle handle) : base(handle) { }
 		public NSButton(NSCoder coder) : base(coder) { }
 		protected NSButton(NSObjectFlag t) : base(t) { }
+		public virtual bool Transparent { get; set; }
 		public NSButton(CGRect frameRect) : base(frameRect) { }
 		public new NSButtonCell Cell { get => base.Cell as NSButtonCell ?? (NSButtonCell)(base.Cell = new NSButtonCell()); set => base.Cell = value; }
 		public virtual string Title { get; set; } = "";
@@ -313,6 +320,7 @@ namespace AppKit
 		public NSComboBox(NativeHandle handle) : base(handle) { }
 		public NSComboBox(NSCoder coder) : base(coder) { }
 		protected NSComboBox(NSObjectFlag t) : base(t) { }
+		public event EventHandler WillPopUp;
 		public NSComboBox(CGRect frameRect) : base(frameRect) { }
 		public event EventHandler SelectionChanged;
 		public virtual nint Count => values.Count;
@@ -538,6 +546,7 @@ namespace AppKit
 		public virtual bool IsVertical { get; set; }
 		public virtual NSSplitViewDividerStyle DividerStyle { get; set; }
 		public virtual nfloat DividerThickness => 1;
+		public virtual nfloat MinPositionOfDivider(nint dividerIndex) => 0;
 		public virtual NSColor DividerColor => NSColor.Separator;
 		public virtual string AutosaveName { get; set; }
 		public virtual NSView[] ArrangedSubviews => arranged.ToArray();

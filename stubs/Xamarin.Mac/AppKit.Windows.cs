@@ -68,6 +68,7 @@ namespace AppKit
 		public virtual NSEvent NextEvent(NSEventMask mask, NSDate expiration, NSRunLoopMode mode, bool deqFlag) => null;
 	}
 
+	public enum NSAlertButtonReturn : long { First = 1000, Second = 1001, Third = 1002 }
 	public enum NSModalResponse : long { Cancel = 0, OK = 1, Stop = -1000, Abort = -1001, Continue = -1002 }
 	public enum NSRequestUserAttentionType : ulong { CriticalRequest = 0, InformationalRequest = 10 }
 	public enum NSApplicationTerminateReply : ulong { Cancel, Now, Later }
@@ -135,6 +136,10 @@ namespace AppKit
 		public NSWindow(NativeHandle handle) : base(handle) { }
 		public NSWindow(NSCoder coder) : base(coder) { }
 		protected NSWindow(NSObjectFlag t) : base(t) { }
+		public virtual nint WindowNumber => Handle;
+		public virtual NSDictionary Animations { get; set; }
+		public virtual void RecalculateKeyViewLoop() { }
+		public virtual nfloat ContentBorderThicknessForEdge(NSRectEdge edge) => 0;
 		public NSWindow(CGRect contentRect, NSWindowStyle aStyle, NSBackingStore bufferingType, bool deferCreation) { frame = contentRect; StyleMask = aStyle; }
 		public NSWindow(CGRect contentRect, NSWindowStyle aStyle, NSBackingStore bufferingType, bool deferCreation, NSScreen screen) : this(contentRect, aStyle, bufferingType, deferCreation) { }
 		public static readonly NSString DidBecomeKeyNotification = new NSString("NSWindowDidBecomeKeyNotification");
@@ -370,6 +375,7 @@ namespace AppKit
 		public virtual NSAlertStyle AlertStyle { get; set; }
 		public virtual NSImage Icon { get; set; }
 		public virtual NSView AccessoryView { get; set; }
+		public virtual bool ShowsSuppressionButton { get; set; }
 		public virtual NSButton[] Buttons => buttons.ToArray();
 		public virtual NSWindow Window { get; } = new NSPanel();
 		public virtual NSButton AddButton(string title) { var b = new NSButton { Title = title, Tag = 1000 + buttons.Count }; buttons.Add(b); return b; }

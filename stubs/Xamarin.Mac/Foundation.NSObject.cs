@@ -113,22 +113,63 @@ namespace Foundation
 		public bool Equals(NSObject other) => Equals((object)other);
 		public virtual bool RespondsToSelector(Selector sel) => sel != null && GetType().GetMethods().Any(m => m.GetCustomAttributes(typeof(ExportAttribute), true).OfType<ExportAttribute>().Any(e => e.Selector == sel.Name));
 
-		// Key-value coding and observing: there is no runtime to observe, so nothing is recorded.
+		// Key-value observing kept in memory: an observer added for a key path hears DidChangeValue of
+		// its last key (at once too, with Initial), with the new value read through ValueForKeyPath.
+		List<(NSObject observer, string keyPath, NSKeyValueObservingOptions options, IntPtr context)> observers;
 		public virtual void WillChangeValue(string forKey) { }
-		public virtual void DidChangeValue(string forKey) { }
+		public virtual void DidChangeValue(string forKey)
+		{
+			foreach (var o in observers?.Where(o => o.keyPath == forKey || o.keyPath.EndsWith("." + forKey)).ToList() ?? new())
+				Notify(o.observer, o.keyPath, o.options, o.context);
+		}
+		public void WillChange(NSKeyValueChange changeKind, NSIndexSet indexes, NSString forKey) => WillChangeValue(forKey);
+		public void DidChange(NSKeyValueChange changeKind, NSIndexSet indexes, NSString forKey) => DidChangeValue(forKey);
+		void Notify(NSObject observer, string keyPath, NSKeyValueObservingOptions options, IntPtr context)
+		{
+			var change = new NSDictionary();
+			if (options.HasFlag(NSKeyValueObservingOptions.New)) change[ChangeNewKey] = ValueForKeyPath(new NSString(keyPath)) ?? NSNull.Null;
+			observer.ObserveValue(new NSString(keyPath), this, change, context);
+		}
 		public virtual void ObserveValue(NSString keyPath, NSObject ofObject, NSDictionary change, IntPtr context) { }
-		public void AddObserver(NSObject observer, NSString keyPath, NSKeyValueObservingOptions options, IntPtr context) { }
-		public void AddObserver(NSObject observer, string keyPath, NSKeyValueObservingOptions options, IntPtr context) { }
+		public void AddObserver(NSObject observer, NSString keyPath, NSKeyValueObservingOptions options, IntPtr context) => AddObserver(observer, (string)keyPath, options, context);
+		public void AddObserver(NSObject observer, string keyPath, NSKeyValueObservingOptions options, IntPtr context)
+		{
+			(observers ??= new()).Add((observer, keyPath, options, context));
+			if (options.HasFlag(NSKeyValueObservingOptions.Initial)) Notify(observer, keyPath, options, context);
+		}
 		public IDisposable AddObserver(string key, NSKeyValueObservingOptions options, Action<NSObservedChange> observer) => new NSObject();
 		public IDisposable AddObserver(NSString key, NSKeyValueObservingOptions options, Action<NSObservedChange> observer) => new NSObject();
-		public void RemoveObserver(NSObject observer, NSString keyPath) { }
-		public void RemoveObserver(NSObject observer, string keyPath) { }
-		public void RemoveObserver(NSObject observer, NSString keyPath, IntPtr context) { }
-		public void RemoveObserver(NSObject observer, string keyPath, IntPtr context) { }
-		public virtual NSObject ValueForKey(NSString key) => GetType().GetProperty(key)?.GetValue(this) as NSObject;
-		public virtual void SetValueForKey(NSObject value, NSString key) { }
-		public virtual NSObject ValueForKeyPath(NSString keyPath) => ValueForKey(keyPath);
-		public virtual void SetValueForKeyPath(NSObject value, NSString keyPath) { }
+		public void RemoveObserver(NSObject observer, NSString keyPath) => RemoveObserver(observer, (string)keyPath);
+		public void RemoveObserver(NSObject observer, string keyPath) => observers?.RemoveAll(o => o.observer == observer && o.keyPath == keyPath);
+		public void RemoveObserver(NSObject observer, NSString keyPath, IntPtr context) => RemoveObserver(observer, (string)keyPath, context);
+		public void RemoveObserver(NSObject observer, string keyPath, IntPtr context) => observers?.RemoveAll(o => o.observer == observer && o.keyPath == keyPath && o.context == context);
+		// Key-value coding over the properties: a key names the property's export or its own name.
+		System.Reflection.PropertyInfo KeyProperty(string key)
+		{
+			var all = GetType().GetProperties(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			return all.FirstOrDefault(p => p.GetCustomAttributes(typeof(ExportAttribute), true).OfType<ExportAttribute>().Any(e => e.Selector == key)) ?? all.FirstOrDefault(p => p.Name == key);
+		}
+		public virtual NSObject ValueForKey(NSString key) => KeyProperty(key) is { CanRead: true } p ? FromObject(p.GetValue(this)) is var v && v != NSNull.Null ? v : null : ValueForUndefinedKey(key);
+		public virtual void SetValueForKey(NSObject value, NSString key)
+		{
+			if (KeyProperty(key) is not { CanWrite: true } p) { SetValueForUndefinedKey(value, key); return; }
+			var type = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
+			p.SetValue(this, value is null || value is NSNull ? null : type.IsInstanceOfType(value) ? value : value is NSNumber n ? Convert.ChangeType(n.DoubleValue, type) : type == typeof(string) ? value.ToString() : value);
+		}
+		public virtual NSObject ValueForKeyPath(NSString keyPath)
+		{
+			var keys = ((string)keyPath).Split('.').SkipWhile(k => k == "self").ToArray();
+			NSObject o = this;
+			foreach (var k in keys) o = o?.ValueForKey(new NSString(k));
+			return keys.Length == 0 ? this : o;
+		}
+		public virtual void SetValueForKeyPath(NSObject value, NSString keyPath)
+		{
+			var keys = ((string)keyPath).Split('.').SkipWhile(k => k == "self").ToArray();
+			NSObject o = this;
+			foreach (var k in keys.SkipLast(1)) o = o?.ValueForKey(new NSString(k));
+			o?.SetValueForKey(value, new NSString(keys[^1]));
+		}
 		public virtual NSObject ValueForUndefinedKey(NSString key) => null;
 		public virtual void SetValueForUndefinedKey(NSObject value, NSString undefinedKey) { }
 		public void SetNullValueForKeyPath(NSString keyPath, bool value) { }

@@ -445,6 +445,7 @@ namespace Foundation
 		public virtual void DrawString(CoreGraphics.CGRect rect) { }
 		public virtual void DrawString(CoreGraphics.CGRect rect, NSStringDrawingOptions options) { }
 		public virtual NSData GetRtf(NSRange range, NSDictionary options) => NSData.FromString(Value);
+		public NSData GetRtf(NSRange range, NSAttributedStringDocumentAttributes options) => GetRtf(range, options?.Dictionary);
 		public virtual string ExportToString() => Value;
 		public override string ToString() => Value;
 		internal static CoreGraphics.CGSize TextSize(string text, NSDictionary attributes)

@@ -14,6 +14,7 @@ namespace Foundation
 		readonly string value;
 		public NSString() { value = ""; }
 		public NSString(string value) { this.value = value ?? ""; }
+		public NSString ExpandTildeInPath() => new NSString(value.StartsWith("~") ? Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + value.Substring(1) : value);
 		public NSString(IntPtr handle) : base(handle) { value = ""; }
 		public NSString(NativeHandle handle) : base(handle) { value = ""; }
 		public NSString(NSCoder coder) : base(coder) { value = ""; }
@@ -172,6 +173,7 @@ namespace Foundation
 	{
 		public NSMutableDictionary() { }
 		public NSMutableDictionary(IntPtr handle) : base(handle) { }
+		public NSMutableDictionary(NSDictionary other) { foreach (var kv in other.items) items[kv.Key] = kv.Value; }
 		public void Add(NSObject key, NSObject value) => items[key] = value;
 		public void SetValueForKey(NSObject value, NSObject key) => items[key] = value;
 		public void Remove(NSObject key) => items.Remove(key);
@@ -307,6 +309,7 @@ namespace Foundation
 		public double SecondsSinceReferenceDate { get; private set; }
 		public double SecondsSinceNow => SecondsSinceReferenceDate - (DateTime.UtcNow - reference).TotalSeconds;
 		public static NSDate Now => new NSDate();
+		public NSDate AddSeconds(double secs) => FromTimeIntervalSinceReferenceDate(SecondsSinceReferenceDate + secs);
 		public static NSDate DistantPast => FromTimeIntervalSinceReferenceDate(-63114076800);
 		public static NSDate FromTimeIntervalSinceNow(double secs) => new NSDate { SecondsSinceReferenceDate = (DateTime.UtcNow - reference).TotalSeconds + secs };
 		public static NSDate FromTimeIntervalSinceReferenceDate(double secs) => new NSDate { SecondsSinceReferenceDate = secs };

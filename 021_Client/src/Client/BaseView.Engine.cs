@@ -10,6 +10,7 @@ namespace Client
 		public BaseView(ConnectionEngine engine)
 		{
 			Engine = engine;
+			Initialize();
 		}
 
 		public ConnectionEngine Engine { get; set; }

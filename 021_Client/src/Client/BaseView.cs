@@ -7,9 +7,9 @@ using ObjCRuntime;
 namespace Client
 {
 	/// <summary>
-	/// Base of the front end's views. Release frees what the view holds once: the first call
-	/// answers true, later ones false, so an override frees its own resources only after the base
-	/// answered true.
+	/// Base of the front end's views. Each constructor runs Initialize. Release frees what the view
+	/// holds once: the first call answers true, later ones false, so an override frees its own
+	/// resources only after the base answered true.
 	/// </summary>
 	[Register("BaseView")]
 	public partial class BaseView : NSView
@@ -18,24 +18,62 @@ namespace Client
 
 		public BaseView()
 		{
+			Initialize();
 		}
 
 		public BaseView(IntPtr handle) : base(handle)
 		{
+			Initialize();
 		}
 
 		public BaseView(NativeHandle handle) : base(handle)
 		{
+			Initialize();
 		}
 
 		[Export("initWithCoder:")]
 		public BaseView(NSCoder coder) : base(coder)
 		{
+			Initialize();
 		}
 
 		public BaseView(CGRect frameRect) : base(frameRect)
 		{
+			Initialize();
 		}
+
+		/// <summary>
+		/// Raised once the view is in a window, and when a live resize ends.
+		/// </summary>
+		public event Action DidMoveToWindow;
+
+		public event Action DidEndLiveResize;
+
+		protected virtual void Initialize()
+		{
+		}
+
+		public override void ViewDidMoveToWindow()
+		{
+			base.ViewDidMoveToWindow();
+			DidMoveToWindow?.Invoke();
+		}
+
+		public override void ViewDidEndLiveResize()
+		{
+			base.ViewDidEndLiveResize();
+			DidEndLiveResize?.Invoke();
+		}
+
+		/// <summary>
+		/// The observations this view makes; Release ends them.
+		/// </summary>
+		public ObservingHandler ObservingHandler { get; } = new ObservingHandler();
+
+		/// <summary>
+		/// The event handlers this view subscribes; Release unsubscribes them.
+		/// </summary>
+		public EventSubscriptionHandler EventSubscriptionHandler { get; } = new EventSubscriptionHandler();
 
 		public virtual bool Release()
 		{
@@ -45,6 +83,8 @@ namespace Client
 			}
 
 			released = true;
+			ObservingHandler.Clear();
+			EventSubscriptionHandler.Clear();
 			return true;
 		}
 	}

@@ -10,6 +10,8 @@ namespace Client
 	/// </summary>
 	public partial class BaseViewController
 	{
+		private ConnectionEngine engine;
+
 		public BaseViewController(ConnectionEngine engine) : this()
 		{
 			Engine = engine;
@@ -20,6 +22,21 @@ namespace Client
 			Engine = engine;
 		}
 
-		public ConnectionEngine Engine { get; set; }
+		public ConnectionEngine Engine
+		{
+			get { return engine; }
+			set
+			{
+				engine = value;
+				OnEngineChanged();
+			}
+		}
+
+		/// <summary>
+		/// Called each time the controller is given an engine.
+		/// </summary>
+		public virtual void OnEngineChanged()
+		{
+		}
 	}
 }

@@ -87,6 +87,16 @@ namespace Client
 
 		internal bool CanCancel() => OnBeforeCancelClick();
 
+		/// <summary>
+		/// The observations this controller makes; Release ends them.
+		/// </summary>
+		public ObservingHandler ObservingHandler { get; } = new ObservingHandler();
+
+		/// <summary>
+		/// The event handlers this controller subscribes; Release unsubscribes them.
+		/// </summary>
+		public EventSubscriptionHandler EventSubscriptionHandler { get; } = new EventSubscriptionHandler();
+
 		public virtual bool Release()
 		{
 			if (released)
@@ -95,6 +105,8 @@ namespace Client
 			}
 
 			released = true;
+			ObservingHandler.Clear();
+			EventSubscriptionHandler.Clear();
 			return true;
 		}
 	}

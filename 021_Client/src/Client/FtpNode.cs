@@ -289,7 +289,7 @@ namespace Client
                 for (int i = 0; i < nodes.Length; i++)
                 {
                     FtpNode node = nodes[i];
-                    FtpNode child = children.Count > 0 && children.Count > i ? children.GetItem<FtpNode>((nuint) i) : null;
+                    FtpNode child = children.Count > 0 && (int)children.Count > i ? children.GetItem<FtpNode>((nuint) i) : null;
 
                     if (child != null)
                     {

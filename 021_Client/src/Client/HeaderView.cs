@@ -63,6 +63,24 @@ namespace Client
         }
 
         /// <summary>
+        /// Places the header across the top of parentView, 75 points high, as the settings views
+        /// lay it out; the views embedded under it then take their top from its bottom.
+        /// </summary>
+        public void EmbedUnder(NSView parentView)
+        {
+            TranslatesAutoresizingMaskIntoConstraints = false;
+            parentView.AddSubview(this);
+
+            AddConstraint(NSLayoutConstraint.Create(this, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, 75));
+            parentView.AddConstraints(new[]
+            {
+                NSLayoutConstraint.Create(this, NSLayoutAttribute.Left, NSLayoutRelation.Equal, parentView, NSLayoutAttribute.Left, 1, 0),
+                NSLayoutConstraint.Create(this, NSLayoutAttribute.Top, NSLayoutRelation.Equal, parentView, NSLayoutAttribute.Top, 1, 0),
+                NSLayoutConstraint.Create(this, NSLayoutAttribute.Right, NSLayoutRelation.Equal, parentView, NSLayoutAttribute.Right, 1, 0),
+            });
+        }
+
+        /// <summary>
         /// Only the size is copied from this view's current frame. The controller's view is then
         /// embedded as a subview, once per constructed instance.
         /// </summary>

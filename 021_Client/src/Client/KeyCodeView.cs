@@ -97,7 +97,7 @@ namespace Client
                 do
                 {
                     expectedEventHandler = tmpEventHandler;
-                    var newFlags = (FlagsChangedEventHandler)Delegate.Combine(expectedEventHandler, value);
+                    var newFlags = (FlagsChangedEventHandler)System.Delegate.Combine(expectedEventHandler, value);
                     tmpEventHandler = System.Threading.Interlocked.CompareExchange(ref flagsDidChange, newFlags, expectedEventHandler);
                 } while (!ReferenceEquals(tmpEventHandler, expectedEventHandler));
             }
@@ -110,7 +110,7 @@ namespace Client
                 do
                 {
                     expectedEventHandler = tmpEventHandler;
-                    var newFlags = (FlagsChangedEventHandler)Delegate.Remove(expectedEventHandler, value);
+                    var newFlags = (FlagsChangedEventHandler)System.Delegate.Remove(expectedEventHandler, value);
                     tmpEventHandler = System.Threading.Interlocked.CompareExchange(ref flagsDidChange, newFlags, expectedEventHandler);
                 } while (!ReferenceEquals(tmpEventHandler, expectedEventHandler));
             }

@@ -25,7 +25,6 @@ using Client.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Wizard.WebBrowser;
 using Core.Windows;
 using Client.UserGuides;
-using UIKit;
 using Daldevel.RemoteDesktopManager.ImportAssistant;
 
 #endif

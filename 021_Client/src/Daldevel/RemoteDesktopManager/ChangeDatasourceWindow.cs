@@ -522,7 +522,7 @@ namespace Daldevel.RemoteDesktopManager
             // The plain table style is only set on Big Sur and later.
             if (SystemHelper.GetOSXVersion() >= SystemHelper.MacOSBigSur)
             {
-                listView.Style = NSTableViewStyle.Plain;
+                listView.Style = AppKit.NSTableViewStyle.Plain;
             }
 
             listView.DoubleClick += ListViewDoubleClick;

@@ -51,7 +51,7 @@ namespace Daldevel.RemoteDesktopManager
             set
             {
                 // Indexes outside the visible list are ignored and the selection is left as it is.
-                if (value.FirstIndex >= 0 && value.FirstIndex < Categories.Length)
+                if (value.FirstIndex >= 0 && value.FirstIndex < (nuint)Categories.Length)
                 {
                     SelectedCategory = Categories[value.FirstIndex];
                 }

@@ -11,7 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Foundation;
-using DialogHelper = Client.DialogHelper;
+using DialogHelper = Daldevel.RemoteDesktopManager.DialogHelper;
 using DialogResult = System.Windows.Forms.DialogResult;
 using NSApplication = AppKit.NSApplication;
 using NSApplicationActivationPolicy = AppKit.NSApplicationActivationPolicy;

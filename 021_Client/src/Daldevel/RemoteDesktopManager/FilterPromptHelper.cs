@@ -3,7 +3,6 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;
-using UIKit;
 using Newtonsoft.Json;
 using Daldevel.RemoteDesktopManager.Enums;
 

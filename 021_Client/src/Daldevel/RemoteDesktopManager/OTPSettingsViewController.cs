@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // Picks the instance held in the combo list so the popup selects it by identity. A
                 // value with no matching item leaves the current selection untouched.
-                for (int i = 0; i < comboOTPCodeSize.Count; i++)
+                for (int i = 0; i < (int)comboOTPCodeSize.Count; i++)
                 {
                     var item = comboOTPCodeSize.GetItem<EnumValueModel>((nuint)i);
                     if (item.Value == (int)value)
@@ -379,7 +379,7 @@ namespace Daldevel.RemoteDesktopManager
             set
             {
                 // Same lookup as OTPCodeSize: an unmatched value keeps the current item.
-                for (int i = 0; i < comboOTPHashAlgoritm.Count; i++)
+                for (int i = 0; i < (int)comboOTPHashAlgoritm.Count; i++)
                 {
                     var item = comboOTPHashAlgoritm.GetItem<EnumValueModel>((nuint)i);
                     if (item.Value == (int)value)

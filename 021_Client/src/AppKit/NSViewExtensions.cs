@@ -1,0 +1,21 @@
+namespace AppKit
+{
+	public static class NSViewExtensions
+	{
+		/// <summary>
+		/// Lays a view already added to container over all of it, following its size.
+		/// </summary>
+		public static void ResetConstraintsForEmbedding(this NSView view, NSView container)
+		{
+			view.TranslatesAutoresizingMaskIntoConstraints = false;
+			view.RemoveConstraints(view.Constraints);
+			container.AddConstraints(new[]
+			{
+				NSLayoutConstraint.Create(view, NSLayoutAttribute.Left, NSLayoutRelation.Equal, container, NSLayoutAttribute.Left, 1, 0),
+				NSLayoutConstraint.Create(view, NSLayoutAttribute.Top, NSLayoutRelation.Equal, container, NSLayoutAttribute.Top, 1, 0),
+				NSLayoutConstraint.Create(view, NSLayoutAttribute.Right, NSLayoutRelation.Equal, container, NSLayoutAttribute.Right, 1, 0),
+				NSLayoutConstraint.Create(view, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, container, NSLayoutAttribute.Bottom, 1, 0),
+			});
+		}
+	}
+}
