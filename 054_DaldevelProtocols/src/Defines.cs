@@ -29,6 +29,7 @@ namespace Daldevel.Protocols
     public enum CursorType
     {
         Block = 0,
+        BlockType = Block,
         Underline = 1,
         VerticalLine = 2
     };

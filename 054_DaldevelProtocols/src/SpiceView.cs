@@ -67,6 +67,25 @@ public class SpiceView : Control
             _destRect = destRect;
         }
 
+        public Rect Bounds => _destRect;
+
+        public bool HitTest(Point p) => _destRect.Contains(p);
+
+        public void Render(ImmediateDrawingContext context)
+        {
+            var lease = context.TryGetFeature<ISkiaSharpApiLeaseFeature>()?.Lease();
+            if (lease == null)
+                return;
+
+            using (lease)
+            {
+                _paint ??= new SKPaint();
+                var info = new SKImageInfo(_frame.Width, _frame.Height, SKColorType.Bgra8888, SKAlphaType.Opaque);
+                using var image = SKImage.FromPixelCopy(info, _frame.Pixels, _frame.Stride);
+                lease.SkCanvas.DrawImage(image, new SKRect((float)_destRect.X, (float)_destRect.Y, (float)_destRect.Right, (float)_destRect.Bottom), new SKSamplingOptions(SKFilterMode.Linear), _paint);
+            }
+        }
+
         public bool Equals(ICustomDrawOperation? other) => false;
 
         public void Dispose() { }

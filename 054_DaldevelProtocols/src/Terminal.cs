@@ -69,6 +69,10 @@ namespace Daldevel.Protocols
         TERMINAL_KEY_DELETE = 1,
         TERMINAL_KEY_ESCAPE = 2,
         TERMINAL_KEY_ENTER = 3,
+        /// <summary>
+        /// No key (an unset key map entry).
+        /// </summary>
+        TERMINAL_KEY_NONE = 4,
         TERMINAL_KEY_UP = 5,
         TERMINAL_KEY_DOWN = 6,
         TERMINAL_KEY_RIGHT = 7,

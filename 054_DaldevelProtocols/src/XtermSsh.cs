@@ -207,7 +207,7 @@ namespace Daldevel.Protocols
             }
             else
             {
-                return ssh.ExecuteAsync(command, codePage:null, interactive:false);
+                return ssh.ExecuteAsync(command, null, false);
             }
         }
 
@@ -253,7 +253,7 @@ namespace Daldevel.Protocols
             }
 
             // Transfers are aborted only while the client is not already disconnected.
-            if (linkedSftp.State != SftpState.Disconnected)
+            if (linkedSftp.State != ConnectionState.Disconnected)
             {
                 linkedSftp.AbortAll();
             }

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using Daldevel.Protocols.Core;
-using Daldevel.Protocols.Core.IBMCommun;
+using static Daldevel.Protocols.Core.IBMCommun;
 
 namespace Daldevel.Protocols
 {

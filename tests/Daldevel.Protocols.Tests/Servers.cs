@@ -40,6 +40,18 @@ public sealed class Servers : IAsyncLifetime
 
     public string KeyPath { get; private set; }
 
+    /// <summary>
+    /// A QEMU machine with no disk (its firmware screen) served over SPICE, with this ticket.
+    /// </summary>
+    public int SpicePort { get; private set; }
+
+    public string SpicePassword { get; } = "Sp-" + Guid.NewGuid().ToString("N")[..8];
+
+    /// <summary>
+    /// Hercules' console server, which shows its logo screen to a TN3270 terminal.
+    /// </summary>
+    public int Tn3270Port { get; private set; }
+
     public string KnownHostsPath { get; private set; }
 
     public async ValueTask InitializeAsync()
@@ -67,6 +79,24 @@ public sealed class Servers : IAsyncLifetime
         await StartVsftpdAsync();
         await StartTftpdAsync();
         await StartLighttpdAsync();
+        await StartQemuAsync();
+        await StartHerculesAsync();
+    }
+
+    private async Task StartHerculesAsync()
+    {
+        Tn3270Port = FreePort();
+        string config = Path.Combine(Dir, "hercules.cnf");
+        File.WriteAllText(config, $"CPUSERIAL 000611\nCPUMODEL 3090\nMAINSIZE 16\nCNSLPORT 127.0.0.1:{Tn3270Port}\n0700 3270\n");
+        Start("hercules", $"-d -f {config}");
+        await WaitPortAsync(Tn3270Port);
+    }
+
+    private async Task StartQemuAsync()
+    {
+        SpicePort = FreePort();
+        Start("qemu-system-x86_64", $"-nodefaults -display none -vga qxl -m 64 -object secret,id=spice,data={SpicePassword} -spice port={SpicePort},addr=127.0.0.1,password-secret=spice");
+        await WaitPortAsync(SpicePort);
     }
 
     private async Task StartVsftpdAsync()

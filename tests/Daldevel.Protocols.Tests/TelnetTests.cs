@@ -61,7 +61,7 @@ public class TelnetTests(Servers servers)
             await Task.Delay(100);
             lock (terminal.Buffer)
             {
-                text = terminal.Buffer.Text;
+                text = Wait.Screen(terminal);
             }
         }
 

@@ -6,6 +6,15 @@ namespace Daldevel.Protocols.Tests;
 /// </summary>
 internal static class Wait
 {
+    /// <summary>
+    /// The terminal's text: its lines, scrollback included, one per line.
+    /// </summary>
+    public static string Screen(Core.Terminal terminal)
+    {
+        var text = terminal.Buffer.Text;
+        return text.GetData(0, text.Count).ToString();
+    }
+
     public static async Task ConnectedAsync(IDaldevelProtocolsClient client, Func<CompletionCode> connect)
     {
         TaskCompletionSource connected = new(TaskCreationOptions.RunContinuationsAsynchronously);

@@ -288,8 +288,9 @@ namespace Daldevel.Protocols.Core
             }
 
             isQuit.Set(true);
-            mConnexion.Close();
+            // The stream is reached before Close, which forgets it.
             mConnexion.Stream.Dispose();
+            mConnexion.Close();
         }
     }
 }

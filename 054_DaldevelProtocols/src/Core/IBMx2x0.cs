@@ -254,9 +254,11 @@ namespace Daldevel.Protocols.Core
                 // runs in a static initializer, that failure would surface as a type
                 // initialization error.
                 d[$"{basePid}"] = Enum.Parse<IBMCommun.eToucheMac>($"F{f}");
-                d[$"{basePid};2"] = Enum.Parse<IBMCommun.eToucheMac>($"ShiftF{f}");
-                d[$"{basePid};3"] = Enum.Parse<IBMCommun.eToucheMac>($"OptionF{f}");
-                d[$"{basePid};5"] = Enum.Parse<IBMCommun.eToucheMac>($"OptionF{f}");
+                // eToucheMac names F1 to F8 with the modifier after the key (F1Shift), F9 up
+                // with it before (ShiftF9).
+                d[$"{basePid};2"] = Enum.Parse<IBMCommun.eToucheMac>(f <= 8 ? $"F{f}Shift" : $"ShiftF{f}");
+                d[$"{basePid};3"] = Enum.Parse<IBMCommun.eToucheMac>(f <= 8 ? $"F{f}Option" : $"OptionF{f}");
+                d[$"{basePid};5"] = Enum.Parse<IBMCommun.eToucheMac>(f <= 8 ? $"F{f}Option" : $"OptionF{f}");
             }
 
 
@@ -551,7 +553,7 @@ namespace Daldevel.Protocols.Core
             }
         }
 
-        // From the server stream;0 = success
+        // From the server stream;0 = success, -1 when the server closed it
         public int TelnetMEF()
         {
             var l = Recevoir();
@@ -644,14 +646,230 @@ namespace Daldevel.Protocols.Core
 
                         mMEFTelnet = (int)eTelnetMEF.cMefData;
                     }
+                    else if (TELNET_SB == mMEFTelnet)
+                    {
+                        // A subnegotiation is skipped up to its IAC SE; the answers it asks for
+                        // (such as the terminal type) go out with the WILL.
+                        if (TELNET_IAC == bc)
+                        {
+                            mMEFTelnet = (int)eTelnetMEF.cMefSbIac;
+                        }
+                    }
+                    else if ((int)eTelnetMEF.cMefSbIac == mMEFTelnet)
+                    {
+                        mMEFTelnet = TELNET_SE == bc ? (byte)eTelnetMEF.cMefData : (byte)TELNET_SB;
+                    }
+                    else
+                    {
+                        // DONT and WONT need no answer.
+                        mMEFTelnet = (int)eTelnetMEF.cMefData;
+                    }
 
                   
                 }
                 
             }
 
-            return 0;
+            // The end of the stream reads nothing.
+            return 0 < l ? 0 : -1;
         }
+
+        #region Session and keys
+
+        /// <summary>
+        /// Starts the session once the connection is open: the keys typed on the terminal come
+        /// back through a pipe (StreamVt100), and the host's stream is read until it ends.
+        /// </summary>
+        protected void StartSession()
+        {
+            StreamingPipe = new Pipe();
+            StreamVt100 = StreamingPipe.Writer.AsStream();
+            Terminal.SetServer(StreamVt100, null);
+            System.Threading.Tasks.Task.Factory.StartNew(ReceiveLoop, System.Threading.Tasks.TaskCreationOptions.LongRunning);
+            _ = KeyboardLoopAsync();
+            Upper.Connected();
+        }
+
+        private void ReceiveLoop()
+        {
+            try
+            {
+                while (mQuit == 0 && TelnetMEF() == 0)
+                {
+                }
+            }
+            catch (Exception e) when (e is IOException or ObjectDisposedException or InvalidOperationException)
+            {
+                Upper.LogException(e);
+            }
+
+            mQuit = 1;
+            Terminal.SetServer(null, null);
+            StreamingPipe.Writer.Complete();
+            Upper.Disconnected();
+        }
+
+        private async System.Threading.Tasks.Task KeyboardLoopAsync()
+        {
+            var decoder = Encoding.UTF8.GetDecoder();
+            while (mQuit == 0)
+            {
+                var result = await StreamingPipe.Reader.ReadAsync();
+                var bytes = result.Buffer.ToArray();
+                StreamingPipe.Reader.AdvanceTo(result.Buffer.End);
+                var chars = new char[decoder.GetCharCount(bytes, 0, bytes.Length)];
+                decoder.GetChars(bytes, 0, bytes.Length, chars, 0);
+                lock (CriticalRegion)
+                {
+                    ParseKeys(new string(chars));
+                    ScreenUpDate();
+                    if (0 != IsBeepNeeded)
+                    {
+                        Bip();
+                        IsBeepNeeded = 0;
+                    }
+                }
+
+                if (result.IsCompleted)
+                {
+                    break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A key the terminal sent as an escape sequence, Enter, Tab or Backspace.
+        /// </summary>
+        protected abstract void PerformKey(IBMCommun.eToucheMac key);
+
+        /// <summary>
+        /// A character typed on the terminal.
+        /// </summary>
+        protected abstract void PerformCharacter(char c);
+
+        /// <summary>
+        /// Turns the terminal's VT sequences back into keys: "ESC [ n ~" through fnMap, cursor
+        /// keys with their modifier (";2" Shift, ";3" Option, ";5" Control), "ESC O P" to "S" for
+        /// F1 to F4, "ESC [ Z" for Shift Tab.
+        /// </summary>
+        private void ParseKeys(string text)
+        {
+            for (int i = 0; i < text.Length; i++)
+            {
+                char c = text[i];
+                if (c == '\x1b' && i + 2 < text.Length && (text[i + 1] == '[' || text[i + 1] == 'O'))
+                {
+                    int end = i + 2;
+                    while (end < text.Length && (char.IsDigit(text[end]) || text[end] == ';'))
+                    {
+                        end++;
+                    }
+
+                    if (end == text.Length)
+                    {
+                        break;
+                    }
+
+                    string parameters = text.Substring(i + 2, end - i - 2);
+                    string modifier = parameters.Contains(';') ? parameters.Substring(parameters.IndexOf(';') + 1) : "1";
+                    string suffix = modifier switch { "2" => "Shift", "3" => "Option", "5" => "Control", _ => "" };
+                    i = end;
+                    switch (text[end])
+                    {
+                        case '~':
+                            if (fnMap.TryGetValue(parameters, out var key))
+                            {
+                                PerformKey(key);
+                            }
+
+                            break;
+                        case 'A':
+                        case 'B':
+                        case 'C':
+                        case 'D':
+                            PerformKey(Enum.Parse<IBMCommun.eToucheMac>((text[end] switch { 'A' => "ArrowUp", 'B' => "ArrowDown", 'C' => "ArrowRigth", _ => "ArrowLeft" }) + suffix));
+                            break;
+                        case 'P':
+                        case 'Q':
+                        case 'R':
+                        case 'S':
+                            string f = "F" + (text[end] - 'P' + 1);
+                            PerformKey(Enum.Parse<IBMCommun.eToucheMac>(suffix == "Control" ? f + "Control" : f + suffix));
+                            break;
+                        case 'H':
+                            PerformKey(IBMCommun.eToucheMac.Home);
+                            break;
+                        case 'F':
+                            PerformKey(IBMCommun.eToucheMac.End);
+                            break;
+                        case 'E':
+                            PerformKey(IBMCommun.eToucheMac.Begin);
+                            break;
+                        case 'Z':
+                            PerformKey(IBMCommun.eToucheMac.TabShift);
+                            break;
+                    }
+                }
+                else if (c == '\x1b')
+                {
+                    PerformKey(IBMCommun.eToucheMac.Esc);
+                }
+                else if (c == '\r')
+                {
+                    PerformKey(IBMCommun.eToucheMac.Enter);
+                }
+                else if (c == '\n')
+                {
+                    PerformKey(IBMCommun.eToucheMac.EnterShift);
+                }
+                else if (c == '\t')
+                {
+                    PerformKey(IBMCommun.eToucheMac.Tab);
+                }
+                else if (c == '\b' || c == '\x7f')
+                {
+                    PerformKey(IBMCommun.eToucheMac.Backspace);
+                }
+                else if (c >= ' ')
+                {
+                    PerformCharacter(c);
+                }
+            }
+        }
+
+        /// <summary>
+        /// IAC SB TERMINAL-TYPE IS name IAC SE.
+        /// </summary>
+        protected void SendTerminalType(string name)
+        {
+            var bloc = new WorkBuffer(32);
+            bloc.Append(new byte[] { TELNET_IAC, TELNET_SB, TELNET_TERMINAL_TYPE, TELNET_IS });
+            bloc.Append(Encoding.ASCII.GetBytes(name));
+            bloc.Append(new byte[] { TELNET_IAC, TELNET_SE });
+            envoyerBlocTelnet(bloc);
+        }
+
+        /// <summary>
+        /// Sends a record to the host: IAC doubled, IAC EOR at the end.
+        /// </summary>
+        protected void SendRecord(ReadOnlySpan<byte> record)
+        {
+            var bloc = new WorkBuffer(record.Length + 16);
+            foreach (var b in record)
+            {
+                bloc.AppendByte(b);
+                if (b == TELNET_IAC)
+                {
+                    bloc.AppendByte(b);
+                }
+            }
+
+            bloc.AppendByte(TELNET_IAC);
+            bloc.AppendByte(TELNET_EOR);
+            envoyerBlocTelnet(bloc);
+        }
+
+        #endregion
 
         // From the server stream SIMD version
         protected int TelnetMEF_SIMD()

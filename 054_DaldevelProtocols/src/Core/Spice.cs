@@ -769,15 +769,14 @@ internal class Spice
             throw;
         }
         
-        byte[] authMsg = new byte[8 + 128]; // num_common_caps (4) + num_channel_caps (4) + encrypted (128)
-        // num_common_caps = 0, num_channel_caps = 0 (déjà dans common_caps et channel_caps de LINK_MESS)
-        Array.Fill(authMsg, (byte)0, 0, 8);
-        Array.Copy(encrypted, 0, authMsg, 8, 128);
+        // Le ticket chiffré (128 octets) est envoyé seul: les capacités sont déjà dans LINK_MESS.
+        byte[] authMsg = new byte[128];
+        Array.Copy(encrypted, 0, authMsg, 0, 128);
         
         await stream.WriteAsync(authMsg, ct ?? cancelSource.Token);
         
         // Recevoir ACK/NACK
-        byte[] authReply = new byte[0xA]; // 10 octets (error 4 + used_caps 4 + caps_offset 2)
+        byte[] authReply = new byte[4]; // error (4)
         await ReadExactAsync(stream, authReply, ct ?? cancelSource.Token);
         
         uint authError = BinaryPrimitives.ReadUInt32LittleEndian(authReply);
@@ -2487,6 +2486,11 @@ internal class Spice
     }
     
     // ====== Types ======
+
+    // Audio sample format and data modes of the playback and record channels.
+    internal const ushort SPICE_AUDIO_FMT_S16 = 1;
+    internal const ushort SPICE_AUDIO_DATA_MODE_RAW = 1;
+    internal const ushort SPICE_AUDIO_DATA_MODE_OPUS = 3;
     
     private enum SpiceChannel
     {

@@ -456,27 +456,27 @@ internal partial class SpiceCodecs
         if (data.Length < 28)
             return null;
 
-        // Lire l'en-tête de l'image compressée
+        // Lire l'en-tête de l'image compressée (mots big-endian)
         int pos = 0;
-        uint magic = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(pos));
+        uint magic = BinaryPrimitives.ReadUInt32BigEndian(data.Slice(pos));
         pos += 4;
 
-        uint version = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(pos));
+        uint version = BinaryPrimitives.ReadUInt32BigEndian(data.Slice(pos));
         pos += 4;
 
-        uint type = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(pos));
+        uint type = BinaryPrimitives.ReadUInt32BigEndian(data.Slice(pos));
         pos += 4;
 
-        uint w = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(pos));
+        uint w = BinaryPrimitives.ReadUInt32BigEndian(data.Slice(pos));
         pos += 4;
 
-        uint h = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(pos));
+        uint h = BinaryPrimitives.ReadUInt32BigEndian(data.Slice(pos));
         pos += 4;
 
-        uint stride = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(pos));
+        uint stride = BinaryPrimitives.ReadUInt32BigEndian(data.Slice(pos));
         pos += 4;
 
-        uint topDown = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(pos));
+        uint topDown = BinaryPrimitives.ReadUInt32BigEndian(data.Slice(pos));
         pos += 4;
 
         // Données compressées

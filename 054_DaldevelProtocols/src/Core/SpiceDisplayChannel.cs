@@ -8,6 +8,9 @@ namespace Daldevel.Protocols.Core;
 /// </summary>
 internal class SpiceDisplayChannel
 {
+    /// <summary>Codec of a video stream that the client decodes (the others are dropped).</summary>
+    internal const uint SPICE_VIDEO_CODEC_TYPE_MJPEG = 1;
+
     private readonly Spice spice;
     private readonly SpiceCodecs codecs = new SpiceCodecs();
     internal SpiceCodecs Codecs => codecs;
@@ -91,7 +94,7 @@ internal class SpiceDisplayChannel
         SKBitmap? bitmap = type switch
         {
             0 => codecs.DecodeBitmap(pixelData, (int)width, (int)height, preserveAlpha), // BITMAP
-            101 => codecs.DecodeLzRgb(pixelData, (int)width, (int)height),  // LZ_RGB
+            101 => codecs.DecodeLzRgb(pixelData[4..], (int)width, (int)height),  // LZ_RGB (after its data_size)
             102 => codecs.DecodeLzRgb(pixelData, (int)width, (int)height),  // GLZ_RGB (same format que LZ_RGB after decode GLZ)
             107 => codecs.DecodeZlibGlzRgb(pixelData, (int)width, (int)height), // ZLIB_GLZ_RGB
             1 => codecs.DecodeQuic(pixelData, (int)width, (int)height),  // QUIC
@@ -659,6 +662,12 @@ internal class SpiceDisplayChannel
     #endregion
 
     #region New DRAW commands
+
+    /// <summary>
+    /// Handle SPICE_MSG_DISPLAY_DRAW_COPY: same layout as DRAW_BLEND (source image, source area,
+    /// rop, scale mode, mask), drawn the same way.
+    /// </summary>
+    public void ProcessDrawCopy(ReadOnlySpan<byte> data) => ProcessDrawBlend(data);
 
     /// <summary>
     /// Handle SPICE_MSG_DISPLAY_DRAW_OPAQUE — draws the source image like DRAW_COPY; the brush is not rendered.

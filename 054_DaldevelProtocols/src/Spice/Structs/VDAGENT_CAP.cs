@@ -1,0 +1,19 @@
+namespace Daldevel.Protocols.Spice.Structs;
+
+/// <summary>
+/// Capability bits of the guest agent.
+/// </summary>
+internal enum VDAGENT_CAP
+{
+    VD_AGENT_CAP_MOUSE_STATE = 0,
+    VD_AGENT_CAP_MONITORS_CONFIG = 1,
+    VD_AGENT_CAP_REPLY = 2,
+    VD_AGENT_CAP_CLIPBOARD = 3,
+    VD_AGENT_CAP_DISPLAY_CONFIG = 4,
+    VD_AGENT_CAP_CLIPBOARD_BY_DEMAND = 5,
+    VD_AGENT_CAP_CLIPBOARD_SELECTION = 6,
+    VD_AGENT_CAP_SPARSE_MONITORS_CONFIG = 7,
+    VD_AGENT_CAP_GUEST_LINEEND_LF = 8,
+    VD_AGENT_CAP_GUEST_LINEEND_CRLF = 9,
+    VD_AGENT_CAP_MAX_CLIPBOARD = 10,
+}
