@@ -12,5 +12,10 @@ namespace Daldevel.RemoteDesktopManager
         Unused,
         Text,
         Secured,
+        String = Text,
+        TextPassword = Secured,
+        PasswordValue = TextPassword,
+        Protected = TextPassword,
+        SecurelyStored = TextPassword,
     }
 }

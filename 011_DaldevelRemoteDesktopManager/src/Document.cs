@@ -54,6 +54,8 @@ namespace Daldevel.RemoteDesktopManager
 		Link = 0,
 		EmbeddedInConnection,
 		EmbeddedInAttachment,
-		Url
+		Url,
+		Database,
+		Embedded,
 	}
 }

@@ -634,7 +634,11 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         True,
-        False
+        False,
+        Unspecified = Default,
+        Null = Default,
+        DefaultConstant = Default,
+        Yes = True,
     }
 
     /// <summary>

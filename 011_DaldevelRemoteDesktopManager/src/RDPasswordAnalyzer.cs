@@ -19,6 +19,7 @@ namespace Daldevel.RemoteDesktopManager
 		CredentialRedirection,
 		Integrated,
 		Advanced,
+		Web,
 	}
 
 	/// <summary>

@@ -35,6 +35,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             Serial = String.Empty;
         }
 
+        public UserSerial(string serial)
+        {
+            Serial = serial ?? String.Empty;
+        }
+
         [DefaultValue("")]
         public string Serial { get; set; }
     }

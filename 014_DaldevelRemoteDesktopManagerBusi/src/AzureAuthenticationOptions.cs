@@ -1,7 +1,15 @@
 namespace Daldevel.RemoteDesktopManager.Business;
 
 /// <summary>
-/// Each flag adds one authentication type in AzureAuthenticator.Create, and LoginHint is passed to
-/// sign-in.
+/// How the user signs in to Azure: the account hinted and the sign-in methods allowed.
 /// </summary>
-public record AzureAuthenticationOptions(string LoginHint, bool CliAuth, bool InteractiveAuth, bool PowerShellAuth);
+public sealed class AzureAuthenticationOptions
+{
+    public string LoginHint { get; set; }
+
+    public bool PowerShellAuth { get; set; }
+
+    public bool CliAuth { get; set; }
+
+    public bool InteractiveAuth { get; set; }
+}

@@ -6,6 +6,11 @@ namespace Daldevel.Hub.Interoperability.Common
     public enum CmdParamDataType : int
     {
         Unused = 0,
-        Text = 1
+        Text = 1,
+        String = Text,
+        TextPassword = 2,
+        PasswordValue = TextPassword,
+        Protected = TextPassword,
+        SecurelyStored = TextPassword,
     }
 }

@@ -26,6 +26,26 @@ namespace Daldevel.Hub.Interoperability.Common
         // Names the client uses for the same results.
         Ok = Success,
         Save = Success,
-        UnknownError = Unknown
+        UnknownError = Unknown,
+        Saved = Success,
+        OK = Success,
+        SUCCESS = Success,
+        Successful = Success,
+        Sucess = Success,
+        AlreadyExist = AlreadyExists,
+        AuthFailure = 24,
+        Unauthorized = AccessDenied,
+        InvalidRequest = InvalidData,
+        FatalError = TechnicalError,
+        Busy = 14,
+        ConcurrencyFailure = 15,
+        FileChanged = 16,
+        MaxSizeAttachmentReached = 17,
+        OverReplicationQuota = 18,
+        OverSizeLimit = 19,
+        OverStorageQuota = 20,
+        New = 21,
+        NotSupported = 22,
+        VersionInvalid = 23,
     }
 }

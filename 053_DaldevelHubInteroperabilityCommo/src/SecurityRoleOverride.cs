@@ -16,7 +16,33 @@ namespace Daldevel.Hub.Interoperability.Common
 
         // Names the client uses for the same choices.
         InheritFromParent = Inherited,
-        Override = Custom
+        Override = Custom,
+        None = 18,
+        Inherit = Inherited,
+        Allow = Everyone,
+        Allowed = Everyone,
+        Yes = Everyone,
+        Granted = Everyone,
+        Enabled = Everyone,
+        Disable = Never,
+        Disallowed = Never,
+        No = Never,
+        Blocked = Never,
+        Role = Custom,
+        AdministratorOnly = 5,
+        OwnerOnly = 6,
+        Read = 7,
+        Total = 8,
+        TotalLockdown = Total,
+        WriteOwner = 9,
+        CustomAndInherited = 10,
+        WarnRole = 11,
+        Strict = 12,
+        ParentRestricted = 13,
+        ParentGrantedLeaf = 14,
+        RoleAllows = 15,
+        AllowInheritance = 16,
+        DenyAndNoInheritance = 17,
     }
 
 }

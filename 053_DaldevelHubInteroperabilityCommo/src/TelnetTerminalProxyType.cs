@@ -14,5 +14,9 @@ namespace Daldevel.Hub.Interoperability.Common
         Http = 3,
         Telnet = 4,
         Local = 5,
+        Disabled = None,
+        HttpConnect = Http,
+        HTTPS = 6,
+        Wrap = 7,
     }
 }

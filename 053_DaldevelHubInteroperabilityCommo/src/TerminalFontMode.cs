@@ -10,5 +10,7 @@ namespace Daldevel.Hub.Interoperability.Common
     {
         Default = 0,
         Override = 1,
+        DefaultFont = Default,
+        ConnectionFont = Override,
     }
 }

@@ -19,5 +19,12 @@ namespace Daldevel.Hub.Interoperability.Common
         Inherited = 7,
         Prompt = 8,
         SpecifyAtExecution = 9,
+        CredentialConnection = CredentialRepository,
+        HostConnection = CurrentSession,
+        MyDefaultCredentials = MyDefault,
+        MyPersonalCredentials = Personal,
+        PersonalCredential = Personal,
+        MyPrivilegedAccount = 10,
+        SelectedEntry = 11,
     }
 }

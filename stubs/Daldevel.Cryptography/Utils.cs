@@ -32,5 +32,22 @@ namespace Daldevel.Cryptography
             var base64 = value.Replace('-', '+').Replace('_', '/');
             return Convert.FromBase64String(base64.PadRight(base64.Length + (4 - base64.Length % 4) % 4, '='));
         }
-    }
+    
+        /// <summary>True when the data starts with the cipher-text signature, whatever it holds.</summary>
+        public static bool ValidateSignature(byte[] data, DataType type) =>
+            data != null && data.Length >= Managed.HeaderSize && data[0] == Managed.Signature1 && data[1] == Managed.Signature2;
+
+        /// <summary>True when the data is cipher text of this kind.</summary>
+        public static bool ValidateHeader(byte[] data, DataType type) => ValidateSignature(data, type) && data[2] == (byte)type;
+
+        /// <summary>The same for Base64 text; text that isn't Base64 gives false.</summary>
+        public static bool ValidateHeaderFromBase64(this string data, DataType type)
+        {
+            if (string.IsNullOrEmpty(data))
+                return false;
+
+            var bytes = new byte[data.Length];
+            return Convert.TryFromBase64String(data, bytes, out var length) && ValidateHeader(bytes[..length], type);
+        }
+}
 }

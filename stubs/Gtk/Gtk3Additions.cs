@@ -88,6 +88,11 @@ public static class Gtk3Additions
         public int FontSize => gtk_font_chooser_get_font_size(button.Handle);
     }
 
+    extension(Grid grid)
+    {
+        public Widget GetChildAt(int left, int top) => GLib.Object.GetObject(gtk_grid_get_child_at(grid.Handle, left, top)) as Widget;
+    }
+
     extension(Label label)
     {
         public int Lines
@@ -171,6 +176,7 @@ public static class Gtk3Additions
     [DllImport(Gtk3)] private static extern IntPtr gtk_font_chooser_get_font(IntPtr raw);
     [DllImport(Gtk3)] private static extern void gtk_font_chooser_set_font(IntPtr raw, string font);
     [DllImport(Gtk3)] private static extern int gtk_font_chooser_get_font_size(IntPtr raw);
+    [DllImport(Gtk3)] private static extern IntPtr gtk_grid_get_child_at(IntPtr raw, int left, int top);
     [DllImport(Gtk3)] private static extern int gtk_label_get_lines(IntPtr raw);
     [DllImport(Gtk3)] private static extern void gtk_label_set_lines(IntPtr raw, int lines);
     [DllImport(Gtk3)] private static extern void gtk_menu_popup_at_rect(IntPtr raw, IntPtr window, in Gdk.Rectangle rect, Gdk.Gravity rectAnchor, Gdk.Gravity menuAnchor, IntPtr triggerEvent);

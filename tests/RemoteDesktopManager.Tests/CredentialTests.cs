@@ -15,7 +15,8 @@ public class CredentialTests
         Assert.Equal(ToolCredentialSource.Custom, CredentialSourceMode.SessionSpecific.ToToolCredentialSource());
         Assert.Equal(ToolCredentialSource.Inherited, CredentialSourceMode.Parent.ToToolCredentialSource());
         Assert.Equal(ToolCredentialSource.None, CredentialSourceMode.PrivateVaultSearch.ToToolCredentialSource());
-        foreach (var source in Enum.GetValues<ToolCredentialSource>())
+        // the sources the converter maps (MyPrivilegedAccount and SelectedEntry have no entry source)
+        foreach (var source in Enum.GetValues<ToolCredentialSource>().Where(s => s <= ToolCredentialSource.SpecifyAtExecution))
         {
             Assert.Equal(source, source.ToCredentialSource().ToToolCredentialSource());
         }

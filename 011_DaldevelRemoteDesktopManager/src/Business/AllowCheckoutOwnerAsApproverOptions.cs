@@ -1,4 +1,4 @@
-namespace Daldevel.RemoteDesktopManager.Business
+namespace Daldevel.RemoteDesktopManager
 {
     public enum AllowCheckoutOwnerAsApproverOptions
     {

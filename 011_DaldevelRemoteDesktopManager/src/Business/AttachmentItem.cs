@@ -61,6 +61,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DocumentConnection Document { get; set; }
 
+        /// <summary>The file's bytes while they are being saved; not serialized with the item.</summary>
+        [XmlIgnore]
+        [JsonIgnore]
+        public byte[] AttachmentData { get; set; }
+
         public AttachmentItem()
         {
             ID = Guid.NewGuid();

@@ -3,7 +3,7 @@ using System;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     [Serializable]
-    public class BeyondTrustPasswordSafeConsoleConnection : WebConnection
+    public partial class BeyondTrustPasswordSafeConsoleConnection : WebConnection
     {
         public BeyondTrustPasswordSafeConsoleConnection()
         {

@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     #region CitrixConnection
 
     [Serializable]
-    public class CitrixConnection : WebConnection
+    public partial class CitrixConnection : WebConnection
     {
         #region Properties
 

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// encrypted Safe* forms.
     /// </summary>
     [Serializable]
-    public class CmdConnection : BaseConnection
+    public partial class CmdConnection : BaseConnection
     {
         [DefaultValue("")]
         public string Arguments { get; set; }

@@ -1,6 +1,11 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Xml.Serialization;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -48,5 +53,256 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return Decompress(data);
         }
+
+        /// <summary>
+        /// The kinds of vault an entry can stand in.
+        /// </summary>
+        public enum RepositoryType
+        {
+            Default,
+            Private,
+            Global,
+            Favorite,
+        }
+
+        /// <summary>
+        /// The static credential IDs: an entry's own credentials, inherited ones and the user's
+        /// personal ones are set by these fixed IDs rather than by another entry's ID.
+        /// </summary>
+        private static readonly string[] staticCredentialIDs =
+        {
+            "88E4BE76-4C5B-4694-AA9C-D53B7E0FE0DC", "9F3C3BCF-068A-4927-B996-CA52154CAE3B", "4B8A0DD6-4DD8-4C0E-B3E2-4D2D85F1C3FB",
+        };
+
+        [DefaultValue(false)]
+        public bool ConnectedThroughAzureBastion { get; set; }
+
+        [XmlIgnore]
+        public bool ConnectedThroughDaldevelGateway { get; set; }
+
+        public VaultContentType ContentType { get; set; }
+
+        [DefaultValue("")]
+        public string CredentialRepositoryID { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string CustomImageID { get; set; } = string.Empty;
+
+        public DisplayVirtualDesktop DisplayVirtualDesktop { get; set; }
+
+        [DefaultValue(0L)]
+        public long DocumentSize { get; set; }
+
+        public DocumentationType DocumentationType { get; set; }
+
+        public DocumentationVariableSupport DocumentationVariables { get; set; }
+
+        [XmlIgnore]
+        public DocumentDataMode DocumentDataMode => ConnectionType == ConnectionType.Document ? Document.DocumentDataMode : DocumentDataMode.Link;
+
+        /// <summary>
+        /// The earliest date the entry or its data expires on: its own expiration, its warranty, a
+        /// credit card, a passport or a software licence.
+        /// </summary>
+        [XmlIgnore]
+        public DateTime? ExpirationAny
+        {
+            get
+            {
+                DateTime?[] dates =
+                {
+                    HasMetaInformation ? MetaInformation.Expiration : null,
+                    HasMetaInformation ? MetaInformation.Warranty : null,
+                    HasDataEntry ? DataEntry.CreditCardExpirationDate : null,
+                    HasDataEntry && DataEntry.PassportExpiration != DateTime.MinValue ? DataEntry.PassportExpiration : null,
+                    HasDataEntry ? DataEntry.SoftwareExpiration : null,
+                };
+
+                return dates.Where(d => d.HasValue).OrderBy(d => d.Value).FirstOrDefault();
+            }
+        }
+
+        [XmlIgnore]
+        public bool HasAttachedDocument => DocumentDataMode is DocumentDataMode.EmbeddedInAttachment or DocumentDataMode.Database;
+
+        [XmlIgnore]
+        public bool HasDataEntry => dataEntry != null;
+
+        [XmlIgnore]
+        public bool HasMetaInformation => metaInformation != null;
+
+        [XmlIgnore]
+        public bool HasPAM => pam != null;
+
+        [XmlIgnore]
+        public bool HasTools => tools != null;
+
+        [XmlIgnore]
+        public bool HasVPN => vpn != null;
+
+        [DefaultValue("")]
+        public string HostConnectionID { get; set; } = string.Empty;
+
+        public HostSourceMode HostSourceMode { get; set; }
+
+        [XmlIgnore]
+        public bool IsCyberArkPVWAConnection { get; set; }
+
+        [XmlIgnore]
+        public bool IsExpiredPassport => HasDataEntry && DataEntry.PassportExpiration != DateTime.MinValue && DataEntry.PassportExpiration < DateTime.Now;
+
+        [XmlIgnore]
+        public bool IsExpiredSoftwareRenewal => HasDataEntry && DataEntry.SoftwareExpiration < DateTime.Now;
+
+        [XmlIgnore]
+        public bool IsExpiringSoftwareRenewal => HasDataEntry && !IsExpiredSoftwareRenewal && DataEntry.SoftwareExpiration < DateTime.Now.AddDays(30);
+
+        [XmlIgnore]
+        public bool IsGlobal => RepositoryConsts.IsGlobalRepositoryID(RepositoryID);
+
+        [XmlIgnore]
+        public bool IsPrepared { get; set; }
+
+        [XmlIgnore]
+        public bool IsReadOnly { get; set; }
+
+        [XmlIgnore]
+        public bool IsRepositoryIDSet => repositoryId != null;
+
+        /// <summary>
+        /// A sub-entry: an entry of its own that belongs to another (ParentID), unlike the
+        /// embedded children of the older model.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsSubConnection => !string.IsNullOrEmpty(ParentID);
+
+        [XmlIgnore]
+        public bool IsTemplateGroup => IsTemplate && !ArrayUtils.IsNullOrEmpty(TemplateGroupData);
+
+        /// <summary>
+        /// The ID the entry had before it was copied into another vault or data source.
+        /// </summary>
+        public Guid? OriginalId { get; set; }
+
+        [DefaultValue("")]
+        public string PamCredentialID { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string PamCredentialName { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string PamCredentialVaultID { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The ID of the entry this sub-entry belongs to.
+        /// </summary>
+        [DefaultValue("")]
+        public string ParentID { get; set; } = string.Empty;
+
+        [XmlIgnore]
+        public string PermissionCacheID { get; set; }
+
+        [DefaultValue("")]
+        public string PrivateKeySearchString { get; set; } = string.Empty;
+
+        public SealState SealState { get; set; }
+
+        public SecurityRoleOverride ShowDocumentationTab { get; set; }
+
+        /// <summary>
+        /// Where a synchronizer put the entry, and the ID of the item it came from.
+        /// </summary>
+        [DefaultValue("")]
+        public string SyncedDestination { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string SynchronizedItemID { get; set; } = string.Empty;
+
+        [XmlIgnore]
+        public string UserSpecifiedServerName { get; set; }
+
+        public static Connection CreateRoot(Guid? id = null)
+        {
+            return new Connection { ConnectionType = ConnectionType.Root, ID = id ?? Guid.NewGuid() };
+        }
+
+        public static bool IsStaticCredentialID(string credentialConnectionID)
+        {
+            return staticCredentialIDs.Any(id => string.Equals(id, credentialConnectionID, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// Each folder along a path, from the top: "A\B\C" gives "A", "A\B" and "A\B\C".
+        /// </summary>
+        public static string[] SplitGroup(string group)
+        {
+            if (string.IsNullOrEmpty(group))
+            {
+                return Array.Empty<string>();
+            }
+
+            var parts = group.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            return parts.Select((p, i) => string.Join("\\", parts.Take(i + 1))).ToArray();
+        }
+
+        public static string[] SplitGroups(string group) => SplitGroup(group);
+
+        /// <summary>
+        /// A copy of the entry as another kind: the same settings, the kind changed.
+        /// </summary>
+        public Connection CloneToOtherType(bool cloneId, bool deep, ConnectionType connectionType)
+        {
+            var copy = Clone(cloneId, deep);
+            copy.ConnectionType = connectionType;
+            return copy;
+        }
+
+        public int CompareTo(Connection other)
+        {
+            return other == null ? 1 : string.Compare(GroupMain + "\\" + Name, other.GroupMain + "\\" + other.Name, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public string GetHostPassword(CredentialResolveMode mode = CredentialResolveMode.Full)
+        {
+            return ConnectionTypeManager.GetHostPassword(this);
+        }
+
+        public object GetPropertyValue(string propertyName) => BusinessHelper.GetProperty(this, null, propertyName);
+
+        public void SetPropertyValue(string propertyName, object value) => BusinessHelper.SetProperty(this, propertyName, value);
+
+        public bool IsPamType() => ConnectionType == ConnectionType.PAM;
+
+        /// <summary>
+        /// Replaces the folder oldGroup (and its sub-folders) by newGroup in the entry's folder.
+        /// </summary>
+        public void ReplaceGroup(string oldGroup, string newGroup)
+        {
+            if (string.Equals(Group, oldGroup, StringComparison.OrdinalIgnoreCase))
+            {
+                Group = newGroup;
+            }
+            else if (Group != null && Group.StartsWith(oldGroup + "\\", StringComparison.OrdinalIgnoreCase))
+            {
+                Group = newGroup + Group.Substring(oldGroup.Length);
+            }
+        }
+
+        /// <summary>
+        /// Trims the folder's trailing backslash.
+        /// </summary>
+        public void NormalizeGroup()
+        {
+            Group = StringUtils.RemoveTraillingSlash(Group);
+        }
+
+        public void ResetVPN() => vpn = null;
+
+        public void SetHost(string host) => Host = host;
+
+        public Connection[] ToSingleArray() => new[] { this };
+
+        public bool ShouldSerializeMetaInformation() => HasMetaInformation;
+
     }
 }

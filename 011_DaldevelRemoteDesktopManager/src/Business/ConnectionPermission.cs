@@ -1,5 +1,6 @@
 using Daldevel.Utils;
 using System;
+using System.Security;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;

@@ -80,9 +80,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool SupportKeepTabOpenedOnDisconnect { get; set; }
 
-        public bool SupportLogCloseEmbedded { get; set; }
+        public global::RemoteDesktopManager.AddOn.ConnectionLogCloseMode SupportLogCloseEmbedded { get; set; }
 
-        public bool SupportLogCloseExternal { get; set; }
+        public global::RemoteDesktopManager.AddOn.ConnectionLogCloseMode SupportLogCloseExternal { get; set; }
 
         public bool SupportLogoff { get; set; }
 

@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// Web console entry; the pane, view and search text are stored as given and default to empty.
     /// </summary>
     [Serializable]
-    public class ControlUpConnection : WebConnection
+    public partial class ControlUpConnection : WebConnection
     {
         public ControlUpConnection()
         {

@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public override CredentialResolver CreateResolver(CredentialsConnection credentialsConnection)
         {
-            if (credentialsConnection.PasswordBoxMode == CredentialsConnection.PasswordBoxAccess.Web)
+            if (credentialsConnection.PasswordBoxMode == PasswordBoxModeType.Web)
             {
                 return base.CreateResolver(credentialsConnection);
             }

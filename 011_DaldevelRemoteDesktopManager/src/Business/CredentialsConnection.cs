@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     using System.Xml.Serialization;
     using System.Linq;
     [System.SerializableAttribute()]
-    public class CredentialsConnection : BaseConnection
+    public partial class CredentialsConnection : BaseConnection
     {
         private CredentialHostResolvingSource hostCredentialSource;
         private CredentialHostResolvingSource hostSource;

@@ -49,7 +49,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (userSettingInstance == null)
                 {
-                    userSettingInstance = DataSourceHelpers.FromXml<DataSourceUserSettings>(this.UserSettingsValue, true);
+                    userSettingInstance = Managers.SerializationManager.LoadObjectFromString<DataSourceUserSettings>(this.UserSettingsValue, true);
                 }
 
                 return userSettingInstance;
@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public CustomSecurity Clone()
         {
-            return DataSourceHelpers.FromXml<CustomSecurity>(this.ToXml(), false);
+            return Managers.SerializationManager.LoadObjectFromString<CustomSecurity>(this.ToXml(), false);
         }
 
         public void SetAsAdministrator()
@@ -137,7 +137,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string ToXml()
         {
-            return DataSourceHelpers.ToXml(this);
+            return Managers.SerializationManager.SaveObjectToString(this);
         }
 
   

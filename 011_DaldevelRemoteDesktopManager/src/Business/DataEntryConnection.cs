@@ -7,7 +7,7 @@ using Daldevel.Utils;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     [Serializable]
-    public class DataEntryConnection : BaseConnection, IDataEntryConnectionBase
+    public partial class DataEntryConnection : BaseConnection, IDataEntryConnectionBase
     {
         private int applicationSendKeyDelay;
 

@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 	/// </summary>
 	[Serializable]
 	[XmlSerializerAssembly("Core.XmlSerializers")]
-	public class DataSourceUserSettings
+	public partial class DataSourceUserSettings
 	{
 		/// <summary>
 		/// String defaults are empty to match their [DefaultValue("")] attributes. PassPortalUserId

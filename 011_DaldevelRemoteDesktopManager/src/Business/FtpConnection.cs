@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     [Serializable]
-    public class FtpConnection : BaseConnection
+    public partial class FtpConnection : BaseConnection
     {
 		#region Members
 		/// <summary>

@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     [Serializable]
-	public class GroupConnection : BaseConnection
+	public partial class GroupConnection : BaseConnection
     {
 		#region Members
 		/// <summary>

@@ -1,7 +1,9 @@
-namespace Daldevel.RemoteDesktopManager.Business
+namespace Daldevel.RemoteDesktopManager
 {
     public enum HeartbeatScheduleMode
     {
+        Default,
+        Disabled,
         Custom,
     }
 }

@@ -4,7 +4,7 @@ using System.ComponentModel;
 namespace Daldevel.RemoteDesktopManager.Business
 {
 	[Serializable]
-	public class IDracConnection : WebConnection
+	public partial class IDracConnection : WebConnection
 	{
 		public IDracConnection()
 		{

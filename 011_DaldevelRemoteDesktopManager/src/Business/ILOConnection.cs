@@ -4,7 +4,7 @@ using System.ComponentModel;
 namespace Daldevel.RemoteDesktopManager.Business
 {
 	[Serializable]
-	public class ILOConnection : WebConnection
+	public partial class ILOConnection : WebConnection
 	{
 		public ILOConnection()
 		{

@@ -1,4 +1,4 @@
-using Daldevel.RemoteDesktopManager.Business.Repository;
+using static Daldevel.RemoteDesktopManager.Business.Repository;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Win32;

@@ -5,7 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     using global::RemoteDesktopManager.AddOn;
 
     [Serializable]
-    public class LogMeInConnection : WebConnection
+    public partial class LogMeInConnection : WebConnection
     {
         /// <summary>
         /// The constructor values match the DefaultValue attributes, so fresh entries serialize

@@ -43,6 +43,22 @@ namespace Daldevel.RemoteDesktopManager.Business
             set;
         }
 
+        /// <summary>The comment and ticket number the user gave when opening, logged with the session.</summary>
+        public string Comment { get; set; }
+
+        public string TicketNumber { get; set; }
+
+        /// <summary>True when the entry is opened before its data source finished loading.</summary>
+        public bool IsBeforeDataSourceLoad { get; set; }
+
+        /// <summary>The entry and message the activity log records instead of the opened ones.</summary>
+        public Connection LogConnectionOverride { get; set; }
+
+        public string LogMessageOverride { get; set; }
+
+        /// <summary>The privileged account, folder and gateway a PAM session opens with.</summary>
+        public PamOpenParameters PamOpenParameters { get; set; }
+
 
         /// <summary>
         /// Jump is cloned separately so the copy does not share the jump connection with the

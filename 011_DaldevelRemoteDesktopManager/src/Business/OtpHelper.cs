@@ -4,7 +4,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using QRCoder;
-using QRCoder.PayloadGenerator;
+using static QRCoder.PayloadGenerator;
 using RemoteDesktopManager.AddOn;
 using System;
 using System.Collections.Specialized;

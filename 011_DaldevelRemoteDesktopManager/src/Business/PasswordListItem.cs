@@ -47,6 +47,21 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string Id { get; set; }
 
+        public string Name { get; set; }
+
+        /// <summary>The one-time password settings of the item.</summary>
+        public OTPCodeSize OTPCodeSize { get; set; }
+
+        public OTPHashAlgorithm OTPHashAlgorithm { get; set; }
+
+        public string OTPKey { get; set; }
+
+        public string OTPQRCodeAccountName { get; set; }
+
+        public string OTPQRCodeApplicationName { get; set; }
+
+        public int OTPTimeStep { get; set; }
+
         /// <summary>
         /// Password in plain text.
         /// </summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.ComponentModel;
+using DescriptionAttribute = Daldevel.RemoteDesktopManager.Business.PolicyDefinitionAttribute;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -5,7 +5,7 @@ using Daldevel.Utils;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     [Serializable]
-    public class PowerShellConnection : BaseConnection
+    public partial class PowerShellConnection : BaseConnection
     {
         [System.ComponentModel.DefaultValue("")]
         public string Arguments { get; set; }

@@ -117,6 +117,18 @@ namespace Daldevel.RemoteDesktopManager.Business
             RDMFree,
             RDMProfessional,
             RDMEnterprise,
+            PAM,
+            CredentialResolver,
+            CyberArk,
+            CyberArkPSM,
+            RCTools,
+            RDM,
+            RDMS,
+            RDPro,
+            RemoteDesktopManagerAndSecretServer,
+            RemoteDesktopManagerMac,
+            RemoteDesktopManagerOffline,
+            SecretServer,
         }
         [AngularModelGenerator(Includes = new[] { SetupStep.CSharp, SetupStep.TypeScript })]
         public enum ProductTypes
@@ -138,6 +150,19 @@ namespace Daldevel.RemoteDesktopManager.Business
             Advanced,
             ModuleCyberArkCredentialResolver,
             PAM,
+            AdvancedCredentialResolver,
+            BeyondTrustPasswordSafe,
+            BeyondTrustPasswordSafeIntegration,
+            ConnectionType,
+            CyberArk,
+            CyberArkAccessGroup,
+            CyberArkPSM,
+            Dashboard,
+            Password,
+            QVaultAccessGroup,
+            RDM_RDG,
+            SecretServerCredentialsResolver,
+            SecretServerREST,
         }
 
         /// <summary>

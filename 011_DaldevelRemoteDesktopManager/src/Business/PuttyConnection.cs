@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// Connection to a Telnet or SSH server through the Putty program.
     /// </summary>
     [Serializable]
-    public class PuttyConnection : BaseConnection
+    public partial class PuttyConnection : BaseConnection
     {
         public PuttyConnection()
         {

@@ -1,5 +1,6 @@
 
 
+using System.Reflection;
 using System.Runtime.Serialization.Json;
 
 using System.Xml.Serialization;

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 

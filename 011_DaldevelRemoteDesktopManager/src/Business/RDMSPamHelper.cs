@@ -620,7 +620,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     RequestDateTime = brarovanCheckout.RequestDateTime,
                     RequestEndTime = brarovanCheckout.RequestEndTime,
                     ResolvedPermissions = ConvertToPamPermissions(brarovanCheckout.ResolvedPermissions),
-                    Status = brarovanCheckout.Status.Value,
+                    Status = (PamCheckoutStatus)brarovanCheckout.Status.Value,
                     TicketNumber = brarovanCheckout.TicketNumber,
                     TicketsSelection = brarovanCheckout.TicketsSelection?.Select(ConvertToPamTicket).ToArray(),
                     UserID = brarovanCheckout.UserID ?? Guid.Empty,

@@ -1,5 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using System;
+using BaseResultEntity = Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -5,7 +5,7 @@ using Daldevel.Utils;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     [Serializable]
-    public class RDPConnection : BaseConnection
+    public partial class RDPConnection : BaseConnection
     {
         public readonly static int[] VertRes = { 0, 0, 480, 600, 768, 864, 800, 1024, 900, 1050, 1024, 1200, 1280, 1050, 1200, 1200, 1536, 2048, 2400, 2400, 0, 0, 0 };
         public readonly static int[] HorzRes = { 0, 0, 640, 800, 1024, 1152, 1280, 1280, 1440, 1400, 1600, 1600, 1600, 1680, 1900, 1920, 2048, 2560, 3200, 3840, 0, 0, 0 };

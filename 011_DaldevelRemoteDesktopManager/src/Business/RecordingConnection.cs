@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// Serializable session recording settings for a connection.
     /// </summary>
     [Serializable]
-    public class RecordingConnection : BaseConnection
+    public partial class RecordingConnection : BaseConnection
     {
         public RecordingConnection()
         {

@@ -486,6 +486,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <returns>
         ///   <c>true</c> if the specified serial is black listed; otherwise, <c>false</c>.
         /// </returns>
+        /// <summary>
+        /// The licences a token carries. Its signature can't be verified here (the key is not part
+        /// of this source), so a token gives one licence that is not valid; an empty token none.
+        /// </summary>
+        public static JwtLicense[] GetLicenseJwtModels(string token)
+        {
+            return string.IsNullOrEmpty(token) ? new JwtLicense[0] : new[] { new JwtLicense(token) };
+        }
+
         public static bool IsBlackListed(string serial)
         {
             // Linear scan over every entry and every serial it holds. The cost grows with the list

@@ -22,6 +22,46 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public QuickAddEntry[] QuickAddEntries { get; set; }
 
+        /// <summary>Set when the settings changed and the next save of the vault must write them.</summary>
+        [XmlIgnore, JsonIgnore]
+        public bool AllowSave { get; set; }
+
+        public string SecurityProviderName { get; set; }
+
+        public string SecurityProviderSettings { get; set; }
+
+        public VaultType VaultType { get; set; }
+
+        public VaultContentType VaultContentType { get; set; }
+
+        public VaultAllowAccessRequestRole VaultAllowAccessRequestRole { get; set; }
+
+        public string[] VaultOwnerUsersAndRolesIDs { get; set; }
+
+        /// <summary>The settings as the XML the vault's row stores.</summary>
+        public string ToXML() => Managers.SerializationManager.SaveObjectToString(this);
+
+        /// <summary>Takes the settings of a vault row's XML; null or empty text changes nothing.</summary>
+        public void ImportAutomaticSetting(string xml)
+        {
+            if (string.IsNullOrEmpty(xml))
+                return;
+            var settings = Managers.SerializationManager.LoadObjectFromString<RepositorySettings>(xml, true);
+            if (settings != null)
+                CopyFrom(settings);
+        }
+
+        private void CopyFrom(RepositorySettings settings)
+        {
+            this.QuickAddEntries = settings.QuickAddEntries;
+            this.SecurityProviderName = settings.SecurityProviderName;
+            this.SecurityProviderSettings = settings.SecurityProviderSettings;
+            this.VaultType = settings.VaultType;
+            this.VaultContentType = settings.VaultContentType;
+            this.VaultAllowAccessRequestRole = settings.VaultAllowAccessRequestRole;
+            this.VaultOwnerUsersAndRolesIDs = settings.VaultOwnerUsersAndRolesIDs;
+        }
+
 
         /// <summary>
         /// Produces the compressed text form that Populate reads back.
@@ -43,9 +83,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             RepositorySettings repositorySettings = Daldevel.RemoteDesktopManager.Data.Add.DataBlockMarshaller.GetGZip<RepositorySettings>(compressedData, true);
-            // Only QuickAddEntries is copied; any new property must be added here too or it will
-            // be lost when loading.
-            this.QuickAddEntries = repositorySettings.QuickAddEntries;
+            // Every stored property is copied; a new one must be added to CopyFrom or it is lost
+            // when loading.
+            this.CopyFrom(repositorySettings);
         }
     }
 

@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 	/// serialization, and the plain-text Password property is derived from it on every access.
 	/// </summary>
 	[Serializable]
-	public class RootConnection : BaseConnection
+	public partial class RootConnection : BaseConnection
 	{
 		/// <summary>
 		/// Strings start empty rather than null so the [DefaultValue("")] attributes match and the

@@ -16,7 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.SupportExternal = false;
             this.SupportEmbedded = true;
             this.SupportBatchEdit = true;
-            this.SupportLogCloseExternal = RemoteDesktopManager.ConnectionLogCloseMode.WarningIfDataNotting;
+            this.SupportLogCloseExternal = global::RemoteDesktopManager.AddOn.ConnectionLogCloseMode.WarningIfDataNotting;
             this.SupportBuiltIn = true;
             this.SupportConnectionOverrides = true;
             this.SupportCredentialRepository = true;

@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     [Serializable]
     [XmlSerializerAssembly("Core.XmlSerializers")]
-    public class ScpConnection : BaseConnection
+    public partial class ScpConnection : BaseConnection
     {
         /// <summary>
         /// Each value set here must match its DefaultValue attribute, otherwise a fresh entry would

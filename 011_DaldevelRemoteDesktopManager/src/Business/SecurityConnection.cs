@@ -13,7 +13,7 @@ using System.Xml.Serialization;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     [Serializable]
-    public class SecurityConnection : BaseConnection
+    public partial class SecurityConnection : BaseConnection
     {
         private List<ConnectionPermission> permissions = new List<ConnectionPermission>();
 

@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// sources are simply left at their defaults.
     /// </summary>
     [Serializable]
-    public class SyncConnection : BaseConnection
+    public partial class SyncConnection : BaseConnection
     {
         /// <summary>
         /// Each string is initialised to empty so that DefaultValue("") matches and untouched

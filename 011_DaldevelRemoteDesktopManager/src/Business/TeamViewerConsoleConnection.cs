@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// for the web login.
     /// </summary>
     [Serializable]
-    public class TeamViewerConsoleConnection : WebConnection
+    public partial class TeamViewerConsoleConnection : WebConnection
     {
         public TeamViewerConsoleConnection()
         {

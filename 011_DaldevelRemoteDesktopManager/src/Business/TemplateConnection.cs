@@ -5,7 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 
   [Serializable()]
-  public class TemplateConnection : BaseConnection
+  public partial class TemplateConnection : BaseConnection
   {
     public TemplateConnection()
     {

@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// DefaultValue, and on load the property keeps whatever the constructor assigned.
     /// </summary>
     [Serializable]
-    public class TerminalConnection : BaseConnection
+    public partial class TerminalConnection : BaseConnection
     {
         /// <summary>
         /// Every string starts as String.Empty and every array as an empty array, not null. This

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// serialized.
     /// </summary>
     [Serializable()]
-    public class ToolConnection : BaseConnection
+    public partial class ToolConnection : BaseConnection
     {
         /// <summary>
         /// Every string starts as empty rather than null so that it matches its [DefaultValue("")]

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// decrypting view over it.
     /// </summary>
     [Serializable()]
-    public class VMRCConnection : BaseConnection
+    public partial class VMRCConnection : BaseConnection
     {
         /// <summary>
         /// Strings start empty, not null, so they match their DefaultValue("") and the clear and

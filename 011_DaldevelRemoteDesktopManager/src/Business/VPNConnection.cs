@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 
     [System.Serializable()]
-    public class VPNConnection : BaseConnection
+    public partial class VPNConnection : BaseConnection
     {
         #region Constructors
 

@@ -8,7 +8,7 @@ using Daldevel.RemoteDesktopManager.Business;
 namespace Daldevel.RemoteDesktopManager.Business
 {
 	[System.SerializableAttribute()]
-	public class WaykConnection : BaseConnection
+	public partial class WaykConnection : BaseConnection
 	{
 		[System.ComponentModel.DefaultValueAttribute("")]
 		public string Host { get; set; }

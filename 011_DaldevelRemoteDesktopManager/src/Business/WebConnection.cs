@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// Safe* properties, and the plain-text Password, ProxyPassword and OTPKey wrap them.
     /// </summary>
     [Serializable]
-    public class WebConnection : BaseConnection, IAutoFillConnection
+    public partial class WebConnection : BaseConnection, IAutoFillConnection
     {
         private List<WebCustomAutoFillHtmlItem> customAutoFillHtmlItemsList;
         private string webBrowserUrl;

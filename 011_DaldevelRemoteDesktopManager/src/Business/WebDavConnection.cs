@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     [Serializable]
     [XmlSerializerAssembly("Core.XmlSerializers")]
-    public class WebDavConnection : BaseConnection
+    public partial class WebDavConnection : BaseConnection
     {
         /// <summary>
         /// Initializes a new instance of the WebDavConnection object.

@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     using System.ComponentModel;
   
     [Serializable()]
-    public class WindowsAdminCenterConnection : WebConnection
+    public partial class WindowsAdminCenterConnection : WebConnection
     {
         /// <summary>
         /// The constructor turns on AutoFillLogin and starts the URL and credentials as empty

@@ -67,7 +67,7 @@ namespace Core
         /// </summary>
         public static SimpleHelpConfiguration FromXml(string parameters)
         {
-            return SerializationUtils.LoadObjectFromString<SimpleHelpConfiguration>(parameters, true);
+            return Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromString<SimpleHelpConfiguration>(parameters, true);
         }
 
         /// <summary>

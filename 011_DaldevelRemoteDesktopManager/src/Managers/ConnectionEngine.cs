@@ -65,6 +65,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		public bool AllowOfflineEdit => AllowOffline(OfflineMode.SharedVaultEdit);
 
+		/// <summary>
+		/// True when every flag of <paramref name="offlineMode"/> is allowed (<see cref="GetOfflineMode"/>). Before
+		/// the data source settings are loaded, the mode last known for the data source limits the answer; when
+		/// none is known the answer is <paramref name="acceptUnknownLastKnownOfflineMode"/>.
+		/// </summary>
+		public bool AllowOffline(OfflineMode offlineMode = OfflineMode.AllowOffline, bool acceptUnknownLastKnownOfflineMode = false, bool useLastKnownOfflineMode = true)
+		{
+			var allowed = GetOfflineMode();
+			if (useLastKnownOfflineMode && DataSource != null && !Context.IsDataSourceSettingsLoaded)
+			{
+				if (DataSource.LastKnownOfflineMode == OfflineMode.Default)
+					return acceptUnknownLastKnownOfflineMode;
+				allowed &= DataSource.LastKnownOfflineMode;
+			}
+			return (allowed & offlineMode) == offlineMode;
+		}
+
 		public OfflineMode GetOfflineMode()
 		{
 			BaseConnectionDataSource dataSource = DataSource;

@@ -18,7 +18,7 @@ using Core.Hydra;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
-using Extensions;
+using static Extensions;
 using Localization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -30,38 +30,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private const int MAX_NESTED_FOLDERS = 20;
         private const int TRANSACTION_STATES_MIN_OFFSET_MS = 1000;    // 1 second
 
-        /// <summary>
-        /// Per-data-source caches. The vault-keyed caches (connections, vaults) hold one value per
-        /// vault within a data source, and the connection-keyed ones hold one value per entry.
-        /// </summary>
-        private static readonly HubVaultCache<Dictionary<Guid, Business.Connection>> connectionsCache;
-        private static readonly HubCache<ICollection<Group>> groupsCache;
-        private static readonly HubCache<HubClient> hubClients;
-        private static readonly HubCache<byte[]> hubKeys;
-        private static readonly HubCache<Version> hubVersions;
-        private static readonly HubConnectionCache<EntryPassword> passwordKeys;
-        private static readonly HubConnectionCache<EntrySensitive> sensitiveKeys;
-        private static readonly TimestampTransactionStates timestampTransactionStates;
-        private static readonly HubCache<TransactionStates> transactionStatesCache;
-        private static readonly HubCache<List<BaseConnectionOverride>> userConnectionOverrideCache;
-        private static readonly HubCache<Dictionary<Guid, UserHistory>> userHistoryCache;
-        private static readonly HubCache<AuthenticatedUser> usersCache;
-        private static readonly HubVaultCache<Vault> vaultsCache;
-
-        public static readonly Guid EntryContributorsPredefinedRole;
-        public static readonly Guid EntryManagersPredefinedRole;
-        public static readonly Guid EntryOperatorsPredefinedRole;
-        public static readonly Guid EntryPrivilegedOperatorsPredefinedRole;
-        public static readonly Guid EntryPrivilegedReadersPredefinedRole;
-        public static readonly Guid EntryReadersPredefinedRole;
-        public static readonly Guid VaultContributorsPredefinedRole;
-        public static readonly Guid VaultManagersPredefinedRole;
-        public static readonly Guid VaultOperatorsPredefinedRole;
-        public static readonly Guid VaultPrivilegedOperatorsPredefinedRole;
-        public static readonly Guid VaultPrivilegedReadersPredefinedRole;
-        public static readonly Guid VaultReadersPredefinedRole;
-        public static readonly Guid VaultRestrictedPredefinedRole;
-
         #region PAM
 
         /// <summary>

@@ -23,6 +23,7 @@ using Daldevel.Utils;
 using Newtonsoft.Json;
 using RemoteDesktopManager.Business.Shared.Entities;
 using BaseCloudApiWrapper = Daldevel.Cloud.ApiWrapper.BaseAPI;
+using ProductLicense = Daldevel.Hub.Clients.ProductLicense;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -13,7 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     public static partial class DaldevelHubDataSourceManager
     {
-        public static Business.Messages.DataSourceMessage[] GetCurrentUserMessages(Guid dataSourceID)
+        public static Business.DataSourceMessage[] GetCurrentUserMessages(Guid dataSourceID)
         {
             var hubKey = GetHubKey(dataSourceID);
             var hubClient = GetClient(dataSourceID);
@@ -37,7 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static void SendMessage(Guid dataSourceID, Business.Messages.DataSourceMessage message,
+        public static void SendMessage(Guid dataSourceID, Business.DataSourceMessage message,
             bool includesPassword, Connection connection = null)
         {
             var hubKey = GetHubKey(dataSourceID);
@@ -62,7 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static void UpdateMessage(Guid dataSourceID, Business.Messages.DataSourceMessage message)
+        public static void UpdateMessage(Guid dataSourceID, Business.DataSourceMessage message)
         {
             var hubClient = GetClient(dataSourceID);
             var hubMessage = ConvertToHubMessage(message);
@@ -125,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return hubAlerts.ToArray();
         }
 
-        private static Message ConvertToHubMessage(Business.Messages.DataSourceMessage dataSourceMessage)
+        private static Message ConvertToHubMessage(Business.DataSourceMessage dataSourceMessage)
         {
             var hubMessage = new Message()
             {
@@ -136,7 +136,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         private static Message ConvertToNewHubMessage(Guid dataSourceID,
-            Business.Messages.DataSourceMessage dataSourceMessage, byte[] hubKey)
+            Business.DataSourceMessage dataSourceMessage, byte[] hubKey)
         {
             // IsTemporary alone marks expiry. Without ExpiresOn, ExpirationDate still gets the
             // current local time. Entries are sorted with OrderBy on a bool, and false sorts
@@ -161,7 +161,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return hubMessage;
         }
 
-        private static Business.Messages.DataSourceMessage ConvertToRDMMessage(Guid dataSourceID, Message hubMessage,
+        private static Business.DataSourceMessage ConvertToRDMMessage(Guid dataSourceID, Message hubMessage,
             byte[] hubKey, Dictionary<Guid, UserHistory> userHistories)
         {
             var entryList = hubMessage.Entries.ToList();
@@ -171,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var entries = hubMessage.Entries.Select(e => e.Entry).OrderByDescending( //materialize enumerable
                 entry => entry.Metadata.ParentId == null).ToList();
 
-            var dataSourceMessage = new Business.Messages.DataSourceMessage()
+            var dataSourceMessage = new Business.DataSourceMessage()
             {
                 ID = hubMessage.Id,
                 Subject = Cryptography.Managed.DecryptWithKeyAsUtf8String(hubMessage.Title, hubKey),

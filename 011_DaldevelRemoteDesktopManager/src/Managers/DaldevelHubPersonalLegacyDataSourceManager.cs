@@ -152,8 +152,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				// Two-stage unwrap. The device key decrypts the device-encrypted private key from
 				// the encryption context. That private key then asymmetrically decrypts the user's
 				// data key, which comes in standard Base64 rather than Base64Url.
-				var clearPrivateKey = Managed.Decrypt(Utils.DecodeFromBase64Url(ctx.DeviceEncryptedPrivateKey), Utils.DecodeFromBase64Url(OptionManager.OptionSensitive.DeviceKey.Key));
-				privateKey = Managed.DecryptAsymmetric(Utils.DecodeFromBase64(user.DkPrivateKey), clearPrivateKey);
+				var clearPrivateKey = Managed.Decrypt(Cryptography.Utils.DecodeFromBase64Url(ctx.DeviceEncryptedPrivateKey), Cryptography.Utils.DecodeFromBase64Url(OptionManager.OptionSensitive.DeviceKey.Key));
+				privateKey = Managed.DecryptAsymmetric(Cryptography.Utils.DecodeFromBase64(user.DkPrivateKey), clearPrivateKey);
 			}
 			catch (Exception e)
 			{
@@ -205,8 +205,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			{
 				// This unwraps the key the same way as ConnectFromDeviceKey, but with a user and
 				// context already fetched by the caller. On success, only the data key is updated.
-				var clearPrivateKey = Managed.Decrypt(Utils.DecodeFromBase64Url(ctx.DeviceEncryptedPrivateKey), Utils.DecodeFromBase64Url(deviceKeyManager.Key));
-				privateKey = Managed.DecryptAsymmetric(Utils.DecodeFromBase64(user.DkPrivateKey), clearPrivateKey);
+				var clearPrivateKey = Managed.Decrypt(Cryptography.Utils.DecodeFromBase64Url(ctx.DeviceEncryptedPrivateKey), Cryptography.Utils.DecodeFromBase64Url(deviceKeyManager.Key));
+				privateKey = Managed.DecryptAsymmetric(Cryptography.Utils.DecodeFromBase64(user.DkPrivateKey), clearPrivateKey);
 			}
 			catch (Exception e)
 			{
@@ -804,12 +804,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		static string EncryptDataAsBase64String(Guid dataSourceID, byte[] data)
 		{
-			return Utils.EncodeToBase64String(EncryptData(dataSourceID, data));
+			return Cryptography.Utils.EncodeToBase64String(EncryptData(dataSourceID, data));
 		}
 
 		static string EncryptJSONStringDataAsBase64String(Guid dataSourceID, string jsonStringData)
 		{
-			return Utils.EncodeToBase64String(EncryptData(dataSourceID, jsonStringData));
+			return Cryptography.Utils.EncodeToBase64String(EncryptData(dataSourceID, jsonStringData));
 		}
 
 		static HubPersonalClient GetClient(Guid dataSourceID)

@@ -15,6 +15,8 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Entry = Daldevel.HubPersonal.Clients.Entry;
+using User = Daldevel.HubPersonal.Clients.User;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -1,5 +1,6 @@
 namespace Daldevel.RemoteDesktopManager.Managers;
 
+using Daldevel.RemoteDesktopManager.Business;
 using System;
 using System.Security;
 using Business;

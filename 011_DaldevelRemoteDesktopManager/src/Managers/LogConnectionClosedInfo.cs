@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.JumpMessage;
+using static Daldevel.RemoteDesktopManager.Business.JumpMessage;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

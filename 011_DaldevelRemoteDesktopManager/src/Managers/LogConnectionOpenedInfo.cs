@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.JumpMessage;
+using static Daldevel.RemoteDesktopManager.Business.JumpMessage;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Managers

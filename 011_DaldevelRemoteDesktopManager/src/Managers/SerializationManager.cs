@@ -247,7 +247,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             if (IsEmptyXml(str))
             {
-                return createAnInstanceIfNotExists ? SerializationUtils.CreateInstance(type) : null;
+                return createAnInstanceIfNotExists ? Activator.CreateInstance(type) : null;
             }
 
             // Connection and Connection[] are handed to ConnectionLoaderManager when this flag is

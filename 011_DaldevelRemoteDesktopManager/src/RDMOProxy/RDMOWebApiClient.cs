@@ -10,6 +10,8 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using Daldevel.Utils;
+using BaseResultEntity = Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity;
+using SaveInfoEntity = Daldevel.RemoteDesktopManager.Business.Entities.SaveInfoEntity;
 
 namespace Daldevel.RemoteDesktopManager.RDMOProxy
 {

@@ -19,6 +19,7 @@ namespace Client
     using Gtk;
 
     using Services.Managers;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
     using static Daldevel.RemoteDesktopManager.Kernel;
 
     /// <summary>
@@ -160,5 +161,13 @@ namespace Client
 
         protected virtual void OnRegisterServices()
         { }
+
+        /// <summary>
+        /// Ends GTK's main loop, which the start runs.
+        /// </summary>
+        public override void Shutdown()
+        {
+            Gtk.Application.Quit();
+        }
     }
 }

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using RestSharp;
 using WebKit;
+using WebView = WebKit.WebView;
 
 namespace Client
 {

@@ -4,6 +4,7 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
+using RecorderManager = Daldevel.RemoteDesktopManager.RecorderManager;
 
 namespace Client
 {

@@ -6,9 +6,9 @@ namespace Client
     /// <summary>
     /// Wraps a Gdk window so that core code can hold it as an IWindow.
     /// </summary>
-    public class Window : Core.IWindow
+    public class GdkWindowWrapper : Core.IWindow
     {
-        public Window(Gdk.Window window)
+        public GdkWindowWrapper(Gdk.Window window)
         {
             this.NativeWindow = window;
         }

@@ -51,7 +51,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connections
             get {
 				// The stored name "Home" is swapped for the localized label.
 				if (this.Name == @"Home") {
-					return RDMStrings.lblHome;
+					return Properties.UIResources.lblHome;
 				} else if (this.Name.EndsWith(".rdm")) {
                     return this.Name.Substring(0, this.Name.Length - 5);
                 } else {
@@ -73,13 +73,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Connections
                 // throw here.
                 switch (this.HistoryType.ToLower()) {
 					case "u":
-						return RDMStrings.lblUpdate;
+						return Properties.UIResources.lblUpdate;
 	                case "i":
-		                return RDMStrings.lblInsert;
+		                return Properties.UIResources.lblInsert;
 	                case "d":
-		                return RDMStrings.lblDelete;
+		                return Properties.UIResources.lblDelete;
 	                case "r":
-		                return RDMStrings.lblResurrect;
+		                return Properties.UIResources.lblResurrect;
 	                default:
 						return null;
                 }

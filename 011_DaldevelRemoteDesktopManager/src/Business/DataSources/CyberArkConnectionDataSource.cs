@@ -282,7 +282,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             var data = MergeDecryptDecompress(account.PlatformProperties.Where(kv => kv.Key.StartsWith("Data", StringComparison.Ordinal)).OrderBy(kv => Convert.ToInt16(kv.Key.Substring(4, kv.Key.Length - 4))).Select(t => t.Value).ToArray());
             if (!string.IsNullOrEmpty(data))
             {
-                dataSourceSettings = SerializationUtils.LoadObjectFromString<DataSourceSettings>(data);
+                dataSourceSettings = Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromString<DataSourceSettings>(data);
             }
 
             if (dataSourceSettings == null)
@@ -345,7 +345,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             dataSourceSettings = settings;
             var account = GetDataSourceSettingAccount();
 
-            var list = CompressEncryptSplit(SerializationUtils.SaveObjectToString(settings));
+            var list = CompressEncryptSplit(Daldevel.RemoteDesktopManager.Managers.SerializationManager.SaveObjectToString(settings));
             for (var i = 0; i < 60; i++)
             {
                 var data = list.Length > i ? list[i] : string.Empty;
@@ -478,14 +478,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return dashboardConnection;
             }
 
-            var source = XDocument.Parse(SerializationUtils.SaveObjectToString(GetDataSourceSettings().CyberArk.Connection));
-            var target = XDocument.Parse(SerializationUtils.SaveObjectToString(Connection));
+            var source = XDocument.Parse(Daldevel.RemoteDesktopManager.Managers.SerializationManager.SaveObjectToString(GetDataSourceSettings().CyberArk.Connection));
+            var target = XDocument.Parse(Daldevel.RemoteDesktopManager.Managers.SerializationManager.SaveObjectToString(Connection));
 
             MergeElements(source.Root, target.Root);
 
             var merge = source.ToString();
 
-            return dashboardConnection = SerializationUtils.LoadObjectFromString<Connection>(merge);
+            return dashboardConnection = Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromString<Connection>(merge);
         }
 
         private CyberArkAccountV10 GetDataSourceSettingAccount()

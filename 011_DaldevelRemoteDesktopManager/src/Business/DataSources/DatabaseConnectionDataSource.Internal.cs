@@ -11,48 +11,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     public abstract partial class DatabaseConnectionDataSource : BaseConnectionDataSource, IDatabaseConnectionDataSource, IDatabaseUpdater
     {
-        protected virtual byte[] GetMaxSessionVersion(ConnectionEngine engine)
-        {
-            var dbParameters = new[]
-            {
-                CreateParameter("@RepositoryID", GetGuidDBValue(engine.RepositoryID, ConnectionDefinitionManager.DefaultRepositoryID))
-            };
-            
-            using (IDbConnection conn = CreateDbConnection())
-            {
-                OpenConnection(conn);
-
-                IDataReader reader = ExecuteReader(SQLMaxVersion, conn, dbParameters);
-                
-                while (reader.Read())
-                {
-                    byte[] localVersion = ConvertVersionToBytes(reader[0]);
-                    
-                    // If the local version is zero, a data reset was probably performed.
-                    if (localVersion == null)
-                    {
-                        return ConnectionEngine.MinVersion;
-                    }
-                    byte[] maxGlobalVersion = ConvertVersionToBytes(reader[1]);
-
-                    // A negative result means the global maximum is behind the local version,
-                    // which the database should never allow.
-                    if (0 > ByteArrayComparer.CompareArray(maxGlobalVersion, localVersion))
-                    {
-                        throw new DisconnectConnectionException(
-                            SupportResetConnectionHistorySQL
-                                ? MsgResources.YourUnderlyingDatabaseHasInconsistencyIssuesFixIT
-                                : MsgResources.YourUnderlyingDatabaseHasInconsistencyIssues, this, true);
-                    }
-                    
-                    return localVersion;
-                }
-
-                // No row behaves like a reset and starts from the minimum version.
-                return ConnectionEngine.MinVersion;
-            }
-        }
-
         /// <summary>
         /// Merges key=value parts, keeping the first value of each key. The connection string wins
         /// over AdvancedParameters, and key comparison is case-sensitive. Example:

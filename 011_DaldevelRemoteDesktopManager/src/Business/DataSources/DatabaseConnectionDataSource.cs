@@ -710,11 +710,6 @@ WHERE ID = @ID;";
             return this.ExecuteNonQuery(sql, null);
         }
 
-        public int ExecuteNonQuery(string sql, IDbDataParameter[] parameters)
-        {
-            return this.ExecuteNonQuery(sql, parameters, -1);
-        }
-        
         public bool DatabaseBreakingChangeScriptsPrompt()
         {
             return UIManager.ShowConfirmationMessage(MsgResources.RunDatabaseBreakingChangeScripts, icon: MessageBoxIcon.Question);

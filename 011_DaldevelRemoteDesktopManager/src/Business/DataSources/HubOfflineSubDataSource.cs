@@ -11,13 +11,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     /// Transaction state whose timestamp is set at construction, with an empty system state and no
     /// vaults yet.
     /// </summary>
-    public class TimestampTransactionStates : Hub.Clients.TransactionStates
+    public class TimestampTransactionStates : Daldevel.Hub.Clients.TransactionStates
     {
         public TimestampTransactionStates()
         {
             this.UpdatedOn = DateTime.Now;
-            this.System = new Hub.Clients.HubTransactionState();
-            this.Vaults = new Dictionary<string, Hub.Clients.VaultTransactionState>();
+            this.System = new Daldevel.Hub.Clients.HubTransactionState();
+            this.Vaults = new Dictionary<string, Daldevel.Hub.Clients.VaultTransactionState>();
         }
 
         public DateTime UpdatedOn { get; set; }
@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// Returns at once when already logged in; throws UserCancelConnectionException whenever a
         /// login path fails or is cancelled.
         /// </summary>
-        public void Login(Hub.Clients.ServerConfiguration serverConfiguration)
+        public void Login(Daldevel.Hub.Clients.ServerConfiguration serverConfiguration)
         {
             if (dataSource.IsLogged)
                 return;
@@ -63,7 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             // failure here never falls back to interactive login.
             if (PowerShellManager.IsPowerShell && !string.IsNullOrEmpty(dataSource.ScriptingApplicationPassword))
             {
-                var key = Utils.DecodeFromBase64(dataSource.ScriptingApplicationPassword);
+                var key = Cryptography.Utils.DecodeFromBase64(dataSource.ScriptingApplicationPassword);
                 if (!DaldevelHubDataSourceManager.ConnectWithApplicationPassword(dataSource, dataSource.ScriptingTenantID, key))
                     throw new UserCancelConnectionException();
 
@@ -82,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             // A new key pair per interactive login; its public half is sent and its private half
             // is passed to Connect with the returned user key.
             var keys = Managed.GenerateKeyPair();
-            var publicKeyB64Url = Utils.EncodeToBase64UrlString(keys.PublicKey);
+            var publicKeyB64Url = Cryptography.Utils.EncodeToBase64UrlString(keys.PublicKey);
             Dictionary<string, string> extraAuthenticationParams = new Dictionary<string, string>();
 
             lucidAuthenticationParams.PublicKey = publicKeyB64Url;

@@ -361,7 +361,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
-        public override bool SaveConnectionsFromMessage(Connection[] connections, Guid repositoryID, Messages.DataSourceMessage message, string selectedGroupName, ConnectionEngine engine)
+        public override bool SaveConnectionsFromMessage(Connection[] connections, Guid repositoryID, DataSourceMessage message, string selectedGroupName, ConnectionEngine engine)
         {
             return Parent.SaveConnectionsFromMessage(connections, repositoryID, message, selectedGroupName, engine);
         }

@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                     string content = ReadStreamToEnd(respStream);
                     if (SerializationManager.IsXml(content))
-                        return SerializationUtils.LoadObjectFromString<WebServerInfo>(content, false);
+                        return Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromString<WebServerInfo>(content, false);
                 }
             } catch (Exception ex)
             {

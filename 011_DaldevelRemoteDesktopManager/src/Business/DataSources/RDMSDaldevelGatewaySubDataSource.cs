@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override (DaldevelGatewayToken token, string errorMessage) GenerateNetScanToken(Guid gatewayId)
         {
-            InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.TokenContainer> tokenInfo =
+            Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.TokenContainer> tokenInfo =
                 DataSource.Client.GenerateNetScanToken(gatewayId);
 
             if (tokenInfo is { Result: SaveResult.OK })
@@ -59,7 +59,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override (DaldevelRecordingToken token, string errorMessage) GenerateRecordingToken(Connection connection, Guid sessionId)
         {
-            InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.RecordingTokenContainer> tokenInfo =
+            Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.RecordingTokenContainer> tokenInfo =
                 DataSource.Client.GenerateRecordingToken(connection.ID, sessionId);
 
             if (tokenInfo is { Result: SaveResult.OK })
@@ -79,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override (DaldevelGatewayToken token, string errorMessage) GenerateToken(Connection connection, string alternateHost)
         {
-            InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.TokenContainer> tokenInfo =
+            Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.TokenContainer> tokenInfo =
                 DataSource.Client.GenerateGatewayToken(connection.ID, alternateHost);
 
             if (tokenInfo is { Result: SaveResult.OK })
@@ -98,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override (DaldevelGatewayToken token, string errorMessage) GenerateToken(Connection connection, Guid gatewayId, string alternateHost, ApplicationProtocols applicationProtocol)
         {
-            InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.TokenContainer> tokenInfo =
+            Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.TokenContainer> tokenInfo =
                 DataSource.Client.GenerateGatewayToken(connection.ID, gatewayId, alternateHost, applicationProtocol);
 
             if (tokenInfo is { Result: SaveResult.OK })

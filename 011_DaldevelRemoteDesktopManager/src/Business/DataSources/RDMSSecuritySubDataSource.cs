@@ -10,6 +10,7 @@ using Daldevel.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BaseResultEntity = Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources;
 

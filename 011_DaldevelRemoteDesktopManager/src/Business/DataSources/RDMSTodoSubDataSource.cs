@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.Utils;
+using BaseResultEntity = Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

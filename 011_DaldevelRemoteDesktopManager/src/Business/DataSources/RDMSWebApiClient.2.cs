@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// Returns the whole InfoDataEntity, so callers must check its Result before using the link
         /// in Data.
         /// </summary>
-        public InfoDataEntity<string> DaldevelSendCreateLink(DaldevelSendMessage message)
+        public Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<string> DaldevelSendCreateLink(DaldevelSendMessage message)
         {
             using (DebugStopwatchManager.Create(nameof(DaldevelSendCreateLink), true, ProfilerLevel.WARNING, false, false, DEBUG_PREFIX))
             {

@@ -138,7 +138,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return null;
             }
             
-            InfoDataEntity<DataSourceSettingsEntity> result;
+            Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<DataSourceSettingsEntity> result;
             // The full GetData call is used for any vault whose id parses as a GUID, is not the
             // global repository, and is not Personal. If GetRepository returns null, the VaultType
             // comparison is against null and not Personal, so an unknown repository also takes

@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UniversalBrokerLib;
 using Daldevel.Utils;
+using BaseResultEntity = Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity;
 
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
@@ -145,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
 
-        private T ExecuteActionData<T>(ExecuteActionDelegate<InfoDataEntity<T>> action)
+        private T ExecuteActionData<T>(ExecuteActionDelegate<Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<T>> action)
         {
             var actionResult = ExecuteAction(action);
 
@@ -158,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return actionResult.Data;
         }
 
-        private T[] ExecuteActionMultipleData<T>(ExecuteActionDelegate<InfoMultipleDataEntity<T>> action)
+        private T[] ExecuteActionMultipleData<T>(ExecuteActionDelegate<Daldevel.RemoteDesktopManager.Business.Entities.InfoMultipleDataEntity<T>> action)
         {
             var actionResult = ExecuteAction(action);
 
@@ -322,7 +323,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             where T : BaseResultEntity;
 
 
-        InfoDataEntity<BrarovanPamCheckout[]> IBrarovanPamWebApiClient.GetActivePendingPamCheckouts()
+        Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<BrarovanPamCheckout[]> IBrarovanPamWebApiClient.GetActivePendingPamCheckouts()
         {
             return WebClient.GetActivePendingPamCheckouts();
         }

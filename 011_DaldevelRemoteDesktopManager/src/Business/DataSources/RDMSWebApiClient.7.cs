@@ -16,6 +16,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
 using System.Threading;
+using BaseResultEntity = Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources;
 

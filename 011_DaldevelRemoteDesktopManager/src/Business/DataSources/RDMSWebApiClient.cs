@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using System;
 using System.IO;
 using Newtonsoft.Json;
+using BaseResultEntity = Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -194,7 +195,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             };
         }
 
-        public InfoDataEntity<CustomImage> AddCustomImage(CustomImage customImage)
+        public Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<CustomImage> AddCustomImage(CustomImage customImage)
         {
             // The profiler is disposed when the method returns, so the timing includes the login
             // done by the WebClient getter.
@@ -262,7 +263,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             using var profiler = DebugStopwatchManager.Create("CancelCheckoutRequest", true, ProfilerLevel.LowLevel, false, false, DEBUG_PREFIX);
 
-            var result = ExecuteAction<InfoDataEntity<BrarovanPamCheckout>>(delegate
+            var result = ExecuteAction<Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<BrarovanPamCheckout>>(delegate
             {
                 return WebClient.CancelCheckoutRequest(checkoutId);
             });

@@ -5,6 +5,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     public class SubDataSource : BaseSubDataSource
     {
         public ContextSubDataSource Context => Parent.Context;
+
+        /// <summary>The parent data source's entry with this ID, or null.</summary>
+        protected Connection GetConnectionFromID(Guid connectionID) => Parent.Engine.FindConnection(connectionID);
         
         protected static object ToDBGuid(string value)
         {

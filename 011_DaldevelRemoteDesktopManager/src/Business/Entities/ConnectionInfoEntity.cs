@@ -11,6 +11,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
   [JsonPartial]
   public class ConnectionInfoEntity
   {
+    /// <summary>True for an entry of the user's private vault.</summary>
+    public bool IsPrivate { get; set; }
+
+    /// <summary>The ID the entry had before it was copied or moved.</summary>
+    public Guid OriginalId { get; set; }
+
+    /// <summary>The ID of the entry's parent, as text.</summary>
+    public string ParentID { get; set; }
+
+    public ConnectionInfoEntity[] ToSingleArray() => new[] { this };
+
     #region Variables
 
     /// <summary>

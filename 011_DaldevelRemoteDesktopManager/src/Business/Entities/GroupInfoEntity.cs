@@ -114,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                     xml = xml.Replace(" Add=\"1\"", " Add=\"true\"");
                 }
 
-                return Daldevel.RemoteDesktopManager.Business.SerializationUtils.Deserialize<GroupInfoEntity>(xml, true);
+                return Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromString<GroupInfoEntity>(xml, true);
             }
             catch
             {
@@ -164,7 +164,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string ToXml()
         {
-            return Daldevel.RemoteDesktopManager.Business.SerializationUtils.Serialize(this);
+            return Daldevel.RemoteDesktopManager.Managers.SerializationManager.SaveObjectToString(this);
         }
 
         private string name;

@@ -1,5 +1,6 @@
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
+    using Daldevel.Utils;
     using System;
     using System.ComponentModel;
     using System.Data;

@@ -1,5 +1,6 @@
 #region usings
 
+using Daldevel.Utils;
 using System;
 using System.ComponentModel;
 using System.Data;

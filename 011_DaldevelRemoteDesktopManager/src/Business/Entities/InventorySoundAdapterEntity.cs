@@ -1,3 +1,4 @@
+using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Business.Entities.Database;
 using System.Data;
 using System.ComponentModel;

@@ -1,3 +1,4 @@
+using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using System;
 using System.Data;

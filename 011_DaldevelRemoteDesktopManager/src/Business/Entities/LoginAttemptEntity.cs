@@ -1,3 +1,4 @@
+using Daldevel.Utils;
 using System;
 using System.ComponentModel;
 using System.Data;

@@ -1005,7 +1005,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             {
                 AllowOfflineMode = AllowOfflineMode,
                 ConnectionCacheID = ConnectionCacheID,
-                Connections = Connections.ToConnectionInfoEntity(),
+                Connections = Connections.ToEntities(),
                 IncludeConnections = IncludeConnections,
                 IntelligentCacheID = IntelligentCacheID,
                 IsConnectionCached = IsConnectionCached,

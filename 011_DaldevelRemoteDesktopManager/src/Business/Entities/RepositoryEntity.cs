@@ -14,6 +14,29 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     [DataBaseLocation]
     public class RepositoryEntity :  ISelectRow
     {
+        /// <summary>The business unit the vault belongs to (its ID as text), if any.</summary>
+        public string BusinessUnitID { get; set; }
+
+        /// <summary>The vault's name as shown to the user.</summary>
+        [XmlIgnore]
+        public string DisplayName => this.Name;
+
+        /// <summary>True when the vault has its own security provider.</summary>
+        [XmlIgnore]
+        public bool HasSecurityProvider => !string.IsNullOrEmpty(this.RepositorySettings?.SecurityProviderName);
+
+        /// <summary>The vault's settings as stored XML.</summary>
+        [XmlIgnore]
+        public string RepositorySettingsValue
+        {
+            get => this.RepositorySettings.ToXML();
+            set => this.RepositorySettings.ImportAutomaticSetting(value);
+        }
+
+        /// <summary>The object the vault was read from (a Hub vault, for instance).</summary>
+        [XmlIgnore, Newtonsoft.Json.JsonIgnore]
+        public object Tag { get; set; }
+
         /// <summary>
         /// The backing field stays null until first read, when the getter creates it.
         /// </summary>

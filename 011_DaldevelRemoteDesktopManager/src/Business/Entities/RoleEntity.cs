@@ -1,3 +1,4 @@
+using System.Reflection;
 using Newtonsoft.Json;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities

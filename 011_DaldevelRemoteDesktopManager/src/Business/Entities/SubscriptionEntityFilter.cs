@@ -25,12 +25,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         /// </summary>
         public static SubscriptionEntityFilter FromXml(string xml)
         {
-            return SerializationUtils.DeserializeFromXml<SubscriptionEntityFilter>(xml, true);
+            return Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromString<SubscriptionEntityFilter>(xml, true);
         }
 
         public string ToXml()
         {
-            return SerializationUtils.SerializeToXml(this);
+            return Daldevel.RemoteDesktopManager.Managers.SerializationManager.SaveObjectToString(this);
         }
     }
 }

@@ -1,3 +1,4 @@
+using Daldevel.Utils;
 using System;
 using System.ComponentModel;
 using System.Data;
@@ -10,6 +11,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     [Obfuscation(Exclude = true, ApplyToMembers = true)]
 	public class UserAccountEntity
 	{
+		/// <summary>The user's entry overrides: in the old storage and in the current one.</summary>
+		public string ConnectionOverridesLegacy { get; set; }
+
+		public string ConnectionOverridesSafe { get; set; }
+
+		public DateTime? LastPasswordChangedDate { get; set; }
+
         private string safePassword;
 
 		public UserAccountEntity()

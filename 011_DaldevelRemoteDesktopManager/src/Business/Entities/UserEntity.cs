@@ -1,3 +1,4 @@
+using System.Reflection;
 using Daldevel.Common;
 using Daldevel.Common.Security;
 using System.Linq;
@@ -63,6 +64,19 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             this.UserSecurity.ID = this.UserAccount.ID; 
             this.UserProfile.UserID = this.UserAccount.ID;
             this.UserProfile.ID = Guid.NewGuid();
+        }
+
+        /// <summary>
+        /// A new user whose account, security and profile parts carry the given ID (a new one when null).
+        /// </summary>
+        public UserEntity(Guid? id) : this()
+        {
+            if (id.HasValue)
+            {
+                this.UserAccount.ID = id.Value;
+                this.UserSecurity.ID = id.Value;
+                this.UserProfile.UserID = id.Value;
+            }
         }
 
 		public static UserEntity Create()
@@ -294,6 +308,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         }
 
         public string[] Groups { get; set; }
+
+        /// <summary>
+        /// The user's ID, the same as <see cref="Key"/>.
+        /// </summary>
+        [XmlIgnore, JsonIgnore]
+        public Guid ID => this.Key;
 
         public Guid Key
         {

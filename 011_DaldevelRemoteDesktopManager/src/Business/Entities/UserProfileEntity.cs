@@ -1,3 +1,4 @@
+using Daldevel.Utils;
 using System;
 using System.ComponentModel;
 using System.Data;
@@ -6,6 +7,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
 	public class UserProfileEntity
 	{
+		/// <summary>The settings the user shares with the data source's other users.</summary>
+		[System.Xml.Serialization.XmlIgnore]
+		public SharedSetting[] SharedSettingEntities { get; set; } = Array.Empty<SharedSetting>();
+
+		/// <summary>The shared settings as the JSON the profile's row stores; empty text for none.</summary>
+		public string SharedSettings
+		{
+			get => SharedSettingEntities == null || SharedSettingEntities.Length == 0 ? string.Empty : Newtonsoft.Json.JsonConvert.SerializeObject(SharedSettingEntities);
+			set => SharedSettingEntities = string.IsNullOrWhiteSpace(value) ? Array.Empty<SharedSetting>() : Newtonsoft.Json.JsonConvert.DeserializeObject<SharedSetting[]>(value) ?? Array.Empty<SharedSetting>();
+		}
+
 		/// <summary>
 		/// Every string starts empty so callers can concatenate or compare without null checks. ID
 		/// is new per instance. UserID stays Guid.Empty and CreationDate stays DateTime.MinValue

@@ -16,6 +16,46 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     /// </summary>
     public class UserSecurityEntity
     {
+        private Guid? linkedAccountIDRaw;
+
+        /// <summary>The serials of the licences assigned to the user, ';'-separated as the row stores them.</summary>
+        public string Assigned { get; set; }
+
+        /// <summary>The account this one is linked with: the one it links to, or the one linking to it.</summary>
+        public Guid? LinkedAccountID { get; set; }
+
+        /// <summary>True when another account links to this one (this one links to none).</summary>
+        [XmlIgnore]
+        public bool IsPrimaryLinkedAccountID => LinkedAccountID.HasValue && !linkedAccountIDRaw.HasValue;
+
+        /// <summary>True when the row the user was read from carried the linked-account columns.</summary>
+        [XmlIgnore]
+        public bool LinkedAccountIDWasReadFromTheDataSource { get; private set; }
+
+        public bool HasUserVaultAccess { get; set; } = true;
+
+        public bool HasAccessScripting { get; set; } = true;
+
+        public UserSerial[] GetSerials()
+        {
+            if (string.IsNullOrEmpty(Assigned))
+                return Array.Empty<UserSerial>();
+            return Assigned.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(s => new UserSerial(s)).ToArray();
+        }
+
+        /// <summary>Stores the serials (none for null), protected with the user's ID when asked.</summary>
+        public void SaveSerials(UserSerial[] serials, bool protect)
+        {
+            var value = serials == null ? string.Empty : string.Join(";", serials.Where(s => !string.IsNullOrEmpty(s?.Serial)).Select(s => s.Serial).Distinct());
+            Assigned = protect ? ProtectUserInformation(ID, value) : value;
+        }
+
+        /// <summary>Protects a value stored with the user, as <see cref="ProtectCustomSecurity"/> does.</summary>
+        public static string ProtectUserInformation(Guid id, string value)
+        {
+            return ProtectCustomSecurity(id.ToString(), value);
+        }
+
         private string repositoryNames;
         private string roleNames;
 
@@ -491,6 +531,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             this.HasAccessWeb = row.BoolOrDefault("fldHasAccessWeb", true);
             this.HasAccessWebLogin = row.BoolOrDefault("fldHasAccessWebLogin", true);
             this.HasAccessLauncher = row.BoolOrDefault("fldHasAccessLauncher", true);
+            this.HasUserVaultAccess = row.BoolOrDefault("HasUserVaultAccess", true);
+            this.Assigned = row.StringOrEmpty("Assigned");
+            this.LinkedAccountIDWasReadFromTheDataSource = row.Table.Columns.Contains("LinkedAccountID");
+            if (this.LinkedAccountIDWasReadFromTheDataSource)
+            {
+                this.LinkedAccountID = row.GetValueEx<Guid?>("LinkedAccountID");
+                this.linkedAccountIDRaw = row.GetValueEx<Guid?>("LinkedAccountIDRaw");
+            }
             
             // These columns may be absent from the table, so they are checked before reading to
             // avoid a missing-column lookup.

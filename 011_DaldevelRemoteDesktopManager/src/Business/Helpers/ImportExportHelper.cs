@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Helpers
 
                     // Only content carrying the encrypted signature goes through the managed
                     // decryption; anything else takes the legacy salted path.
-                    if (Utils.ValidateSignature(bytes, DataType.Encrypted))
+                    if (Cryptography.Utils.ValidateSignature(bytes, DataType.Encrypted))
                     {
                         var masterkeyBytes = Utils.Decode(masterkey);
 

@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Hub
 		/// </summary>
 		public static byte[] ToPasswordKeyBytes(this EntryPassword entryPassword)
 		{
-			return Utils.DecodeFromBase64(entryPassword.PasswordKey);
+			return Cryptography.Utils.DecodeFromBase64(entryPassword.PasswordKey);
 		}
 	}
 
@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Hub
 		/// </summary>
 		public static byte[] ToSensitiveKeyBytes(this EntrySensitive entrySensitive)
 		{
-			return Utils.DecodeFromBase64(entrySensitive.SensitiveKey);
+			return Cryptography.Utils.DecodeFromBase64(entrySensitive.SensitiveKey);
 		}
 	}
 

@@ -482,7 +482,7 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
 
                 var deviceKey = GetOrSetDeviceKey();
 
-                byte[] deviceKeyBytes = Utils.DecodeFromBase64Url(deviceKey.Key);
+                byte[] deviceKeyBytes = Cryptography.Utils.DecodeFromBase64Url(deviceKey.Key);
 
                 byte[] encryptedKey = Managed.Encrypt(privateKey, deviceKeyBytes);
 
@@ -492,7 +492,7 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
                     Content = new StringContent(JsonConvert.SerializeObject(new Dictionary<string, string>
                     {
                         { "deviceKeyId", deviceKey.Id},
-                        { "reEncryptedPrivateKey", Utils.EncodeToBase64UrlString(encryptedKey) }
+                        { "reEncryptedPrivateKey", Cryptography.Utils.EncodeToBase64UrlString(encryptedKey) }
                     }))
                 };
 

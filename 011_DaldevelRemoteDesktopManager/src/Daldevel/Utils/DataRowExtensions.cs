@@ -9,7 +9,7 @@ namespace Daldevel.Utils
     /// (older database schemas lack newer columns), gives the default value; a value that can't be
     /// converted to the type asked for throws.
     /// </summary>
-    public static class DataRowExtensions
+    public static class DataRowUtils
     {
         public static T GetValueEx<T>(this DataRow row, string columnName, T defaultValue = default)
         {
@@ -18,6 +18,12 @@ namespace Daldevel.Utils
         }
 
         public static T Get<T>(this DataRow row, string columnName) => row.GetValueEx<T>(columnName);
+
+        public static T GetColumnValue<T>(this DataRow row, string columnName, T defaultValue = default) => row.GetValueEx(columnName, defaultValue);
+
+        public static bool GetBoolean(this DataRow row, string columnName, bool defaultValue = false) => row.GetValueEx(columnName, defaultValue);
+
+        public static byte[] GetBytes(this DataRow row, string columnName) => row.GetValueEx<byte[]>(columnName);
 
         public static string Get(this DataRow row, string columnName) => row.GetValueEx<string>(columnName);
 

@@ -84,6 +84,42 @@ namespace RemoteDesktopManager.AddOn
         public int PrivateKeyType { get; set; }
 
         public string UserName { get; set; }
+
+        public string AssociatedEmail { get; set; }
+
+        public string UPN { get; set; }
+
+        /// <summary>What the user may do with the password; all allowed unless the source restricts it.</summary>
+        public bool CanCopyPassword { get; set; } = true;
+
+        public bool CanUsePassword { get; set; } = true;
+
+        public bool CanViewPassword { get; set; } = true;
+
+        public bool IsCertificate { get; set; }
+
+        public string PrivateKeyOverrideDomain { get; set; }
+
+        public string UserVaultCredentialSearchString { get; set; }
+
+        /// <summary>The one-time password settings: key, period in seconds, digits and hash name.</summary>
+        public string OTPKey { get; set; }
+
+        public int OTPTimeStep { get; set; }
+
+        public int OTPCodeSize { get; set; }
+
+        public string OTPHashAlgorithm { get; set; }
+
+        public string OTPAccountName { get; set; }
+
+        public string OTPApplicationName { get; set; }
+
+        public string OTPCode { get; set; }
+
+        public string OTPRecoveryCodes { get; set; }
+
+        public bool IsOTPEmpty => string.IsNullOrEmpty(OTPKey);
         
         /// <summary>
         /// A null argument counts as equal only when this instance is empty.

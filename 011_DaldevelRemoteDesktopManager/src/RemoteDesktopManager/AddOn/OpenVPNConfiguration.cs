@@ -217,7 +217,7 @@ namespace RemoteDesktopManager.AddOn
         /// </summary>
         public static OpenVPNConfiguration FromXml(string parameters)
         {
-            return SerializationUtils.LoadObjectFromString<OpenVPNConfiguration>(parameters, true);
+            return Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromString<OpenVPNConfiguration>(parameters, true);
         }
 
         /// <summary>

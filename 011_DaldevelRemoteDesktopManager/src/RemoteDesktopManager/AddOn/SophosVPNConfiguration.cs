@@ -198,7 +198,7 @@ namespace RemoteDesktopManager.AddOn
 
         public static SophosVPNConfiguration FromXml(string parameters)
         {
-            return SerializationUtils.LoadObjectFromString<SophosVPNConfiguration>(parameters, true);
+            return Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromString<SophosVPNConfiguration>(parameters, true);
         }
 
         public string ToXml()

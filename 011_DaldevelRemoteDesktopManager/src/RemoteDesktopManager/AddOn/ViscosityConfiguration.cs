@@ -33,7 +33,7 @@ namespace RemoteDesktopManager.AddOn
 
         public static ViscosityConfiguration FromXml(string parameters)
         {
-            return SerializationUtils.LoadObjectFromString<ViscosityConfiguration>(parameters, true);
+            return Daldevel.RemoteDesktopManager.Managers.SerializationManager.LoadObjectFromString<ViscosityConfiguration>(parameters, true);
         }
 
         public string ToXml()

@@ -53,14 +53,14 @@ namespace Client.Controls
         public Daldevel.RemoteDesktopManager.ImportProperty ImportProperty
         {
             get => this.cbImportProperty.GetSelectedValue<Daldevel.RemoteDesktopManager.ImportProperty>();
-            set => this.cbImportProperty.SetValue<Daldevel.RemoteDesktopManager.ImportProperty>(value);
+            set => this.cbImportProperty.SelectValue<Daldevel.RemoteDesktopManager.ImportProperty>(value);
         }
 
         public string MappingField
         {
             // Reads and writes the field name through column 0 of the shared store.
             get => this.cbMappingField.GetSelectedValue<string>(0);
-            set => this.cbMappingField.SetValue<string>(value, 0);
+            set => this.cbMappingField.SelectValue<string>(value, 0);
         }
     }
 }

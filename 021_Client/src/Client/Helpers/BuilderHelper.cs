@@ -12,6 +12,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using MsgResources = Daldevel.RemoteDesktopManager.Properties.MsgResources;
+using Action = System.Action;
+using Image = Gtk.Image;
 
 namespace Client.Helpers;
 
@@ -55,6 +57,14 @@ public static class BuilderHelper
     /// The caller's source path picks the resource, so ".../LoginView.cs" loads "LoginView.glade"
     /// with the "rdm" translation domain.
     /// </summary>
+    /// <summary>
+    /// The source path of the calling file, for CreateBuilder when a constructor chains to another.
+    /// </summary>
+    public static string GetCallingFile([CallerFilePath] string path = "")
+    {
+        return path;
+    }
+
     public static Builder CreateBuilder([CallerFilePath] string path = "")
     {
         return new Builder(ResourceHelper.GetFullResourceNameFromPath(path), "rdm");

@@ -107,5 +107,13 @@ namespace Client.Helpers
             }
             return strings.ToArray();
         }
+
+        /// <summary>
+        /// Fills the combo box with the localized values of T (see WidgetUtils.PopulateLocalized).
+        /// </summary>
+        public static void PopulateLocalized<T>(Gtk.ComboBox comboBox, Predicate<T> isDefault = null, IList<T> excludedValues = null)
+        {
+            Client.Utils.WidgetUtils.PopulateLocalized(comboBox, isDefault, excludedValues);
+        }
     }
 }

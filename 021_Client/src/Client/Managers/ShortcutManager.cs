@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using Gtk;
+using Key = Gdk.Key;
 
 namespace Client.Managers
 {

@@ -13,6 +13,8 @@ using Daldevel.RemoteDesktopManager.Business;
 using Client.Windows;
 using Task = System.Threading.Tasks.Task;
 using Daldevel.RemoteDesktopManager;
+using ActionButton = Client.Views.Controls.ActionButton;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Client.Menus;
 

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager;
+using ActionButton = Client.Views.Controls.ActionButton;
 
 namespace Client.Menus
 {

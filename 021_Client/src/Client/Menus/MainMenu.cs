@@ -18,6 +18,7 @@ using MenuButton = Gtk.MenuButton;
 using Separator = Gtk.Separator;
 using UI = Gtk.Builder.ObjectAttribute;
 using Widget = Gtk.Widget;
+using ActionButton = Client.Views.Controls.ActionButton;
 
 namespace Client.Menus
 {

@@ -32,6 +32,7 @@ using Menu = Gtk.Menu;
 using Orientation = Gtk.Orientation;
 using StaticResources = Daldevel.RemoteDesktopManager.Properties.StaticResources;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using ActionButton = Client.Views.Controls.ActionButton;
 
 namespace Client.Menus
 {

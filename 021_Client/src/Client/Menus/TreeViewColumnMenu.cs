@@ -8,6 +8,7 @@ using Daldevel.Utils;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Menus;
 

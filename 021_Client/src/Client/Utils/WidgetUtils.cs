@@ -1397,6 +1397,31 @@ namespace Client.Utils
             });
         }
 
+        /// <summary>
+        /// Runs the action on each value of the store that passes the filter, and redraws its row.
+        /// </summary>
+        public static void ForEachItem<T>(this TreeView tv, Action<T> action, ITreeModel store, int valueIndex, Predicate<T> filter = null)
+        {
+            store.Foreach((model, path, titer) =>
+            {
+                if (model.GetValue(titer, valueIndex) is T value && (filter == null || filter(value)))
+                {
+                    action(value);
+                    model.EmitRowChanged(path, titer);
+                }
+
+                return false;
+            });
+        }
+
+        public static void Foreach(this SizeGroup sizeGroup, Action<Widget> action)
+        {
+            foreach (var widget in sizeGroup.Widgets)
+            {
+                action(widget);
+            }
+        }
+
         public static IEnumerable<T> Where<T>(this ITreeModel model, Predicate<T> predicate, int valueIndex = 1)
         {
             var list = new List<T>();

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using System;
 using System.Linq;
+using Button = Gtk.Button;
 
 namespace Client.Views
 {

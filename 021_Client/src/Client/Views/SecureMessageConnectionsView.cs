@@ -12,6 +12,7 @@ using Gtk;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Action = System.Action;
 
 namespace Client.Views
 {

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
+using Action = System.Action;
 
 namespace Client.Windows;
 

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
 using Window = Gtk.Window;
+using WindowType = Gtk.WindowType;
 
 namespace Client.Windows
 {

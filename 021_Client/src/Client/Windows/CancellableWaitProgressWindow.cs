@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
+using Action = System.Action;
 
 namespace Client.Windows
 {

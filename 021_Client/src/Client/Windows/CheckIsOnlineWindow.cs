@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using Gtk;
 using Timer = System.Timers.Timer;
+using Monitor = System.Threading.Monitor;
 
 namespace Client.Windows
 {

@@ -7,6 +7,7 @@ using GLib;
 using Gtk;
 
 using Object = GLib.Object;
+using DateTime = System.DateTime;
 
 namespace Client.Windows
 {

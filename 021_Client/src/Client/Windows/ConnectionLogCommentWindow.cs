@@ -10,6 +10,7 @@ using GLib;
 using Gtk;
 
 using Object = GLib.Object;
+using DateTime = System.DateTime;
 
 namespace Client.Windows
 {

@@ -19,6 +19,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 
 public partial class DataSourceDiagnosticsWindow : BaseWindow

@@ -11,6 +11,7 @@ using Client.Objects;
 using Client.Helpers;
 using Client.Utils;
 using Object = Gtk.Builder.ObjectAttribute;
+using Key = Gdk.Key;
 
 namespace Client.Windows
 {

@@ -8,6 +8,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
+using Gtk;
 using Enum = System.Enum;
 using Image = Gtk.Image;
 namespace Client.Windows;

@@ -4,6 +4,7 @@ using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
+using Gtk;
 
 namespace Client.Windows;
 

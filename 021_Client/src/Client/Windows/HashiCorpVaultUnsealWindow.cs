@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using VaultSharp.V1.SystemBackend;
+using Gtk;
 
 namespace Client.Windows;
 

@@ -7,6 +7,7 @@ using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
+using Gtk;
 
 namespace Client.Windows;
 

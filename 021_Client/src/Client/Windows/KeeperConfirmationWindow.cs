@@ -5,6 +5,7 @@ using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using KeeperSecurity.Authentication;
+using Gtk;
 
 namespace Client.Windows;
 

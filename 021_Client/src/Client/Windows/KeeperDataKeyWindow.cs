@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using KeeperSecurity.Authentication;
+using Gtk;
 
 namespace Client.Windows;
 

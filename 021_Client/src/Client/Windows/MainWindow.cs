@@ -21,12 +21,16 @@ using Daldevel.RemoteDesktopManager.Services.Managers;
 using Gdk;
 using Gtk;
 using GLib;
-using GUI.GtkSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Timers;
 using Action = System.Action;
+using ActionButton = Client.Views.Controls.ActionButton;
+using Drag = Gtk.Drag;
+using NavigationAccountView = Client.Views.Navigation.NavigationAccountView;
+using NavigationOpenedSessionsView = Client.Views.Navigation.NavigationOpenedSessionsView;
+using TrayiconManager = Client.Managers.TrayiconManager;
 
 namespace Client.Windows
 {

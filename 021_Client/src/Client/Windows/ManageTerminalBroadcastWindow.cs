@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using System.Collections.Generic;
 using UI = Client.Utils.UIAttribute;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Client.Windows
 {

@@ -285,7 +285,7 @@ namespace Client.Windows
             {
                 // The match is by ID because the refresh returns new message objects, so reference
                 // equality would fail.
-                tvMessages.SetValue<DataSourceMessage>(message => message.ID.Equals(currentMessage.ID), -1);
+                tvMessages.SelectValue<DataSourceMessage>(message => message.ID.Equals(currentMessage.ID), -1);
                 // Scrolling waits for the next draw because row positions are not known until the
                 // tree view has laid out the new rows.
                 tvMessages.DoAfterNextDraw(_ =>

@@ -10,7 +10,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Core = Daldevel.RemoteDesktopManager;
 using Task = System.Threading.Tasks.Task;
 using File = System.IO.File;
 

@@ -130,7 +130,7 @@ namespace Client.Windows
             // the combo rows.
             if (!string.IsNullOrEmpty(this.jumpConnnectionId))
             {
-                this.cbJumpSession.SetValue<Connection>(c => c.ID.ToString() == this.jumpConnnectionId);
+                this.cbJumpSession.SelectValue<Connection>(c => c.ID.ToString() == this.jumpConnnectionId);
             }
         }
 
@@ -150,7 +150,7 @@ namespace Client.Windows
                 return;
             }
 
-            this.cbJumpSession.SetValue<Connection>(c => c.ID == selectedConnection.ID);
+            this.cbJumpSession.SelectValue<Connection>(c => c.ID == selectedConnection.ID);
         }
 
         private void OnOk(object sender, EventArgs e)

@@ -18,6 +18,7 @@ using Daldevel.Utils;
 using GLib;
 using Gtk;
 using Action = System.Action;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Windows
 {

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.RemoteDesktopManager.Services;
 using WebKit;
+using WebView = WebKit.WebView;
 
 namespace Daldevel.RemoteDesktopManager
 {

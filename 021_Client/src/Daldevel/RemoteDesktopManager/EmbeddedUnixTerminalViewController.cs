@@ -17,6 +17,7 @@ using System.Windows.Forms;
 using Daldevel.Drawing;
 using Daldevel.Utils;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using BaseView = Client.BaseView;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -58,6 +58,35 @@ public static class Extensions
         }
     }
 
+    /// <summary>
+    /// The core's image as a pixbuf: its encoded bytes decoded, or, for art known only by name, a
+    /// blank (transparent) placeholder of its size.
+    /// </summary>
+    public static Gdk.Pixbuf ToPixbuf(this Daldevel.Drawing.Image image)
+    {
+        if (image == null)
+        {
+            return null;
+        }
+
+        if (image.Data != null)
+        {
+            return new Gdk.Pixbuf(image.Data);
+        }
+
+        var pixbuf = new Gdk.Pixbuf(Gdk.Colorspace.Rgb, true, 8, Math.Max(image.Width, 1), Math.Max(image.Height, 1));
+        pixbuf.Fill(0);
+        return pixbuf;
+    }
+
+    /// <summary>
+    /// The pixbuf as a core image holding its PNG encoding.
+    /// </summary>
+    public static Daldevel.Drawing.Image ToImage(this Gdk.Pixbuf pixbuf)
+    {
+        return pixbuf == null ? null : new Daldevel.Drawing.Image(pixbuf.SaveToBuffer("png"));
+    }
+
     public static string ToHexColor(this Gdk.RGBA rgba)
     {
         //RGBA to Hex
@@ -71,7 +100,7 @@ public static class Extensions
 
     public static Core.IWindow ToIWindow(this Gdk.Window window)
     {
-        return new Client.Window(window);
+        return new Client.GdkWindowWrapper(window);
     }
 
     public static string ToText(this DateTime? dateTime, bool showTime = false)

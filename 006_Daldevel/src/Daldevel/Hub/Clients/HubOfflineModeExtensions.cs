@@ -1,4 +1,5 @@
 using Daldevel.RemoteDesktopManager;
+using OfflineMode = Daldevel.RemoteDesktopManager.OfflineMode;
 
 namespace Daldevel.Hub.Clients;
 

@@ -553,7 +553,7 @@ public static class HubClientUtils
                 urlsResponseStr = await reader.ReadToEndAsync();
             }
 
-            var services = JsonConvert.DeserializeObject<InfoMultipleDataEntity<UserService>>(urlsResponseStr)?.Data;
+            var services = JsonConvert.DeserializeObject<Daldevel.RemoteDesktopManager.Business.Entities.InfoMultipleDataEntity<UserService>>(urlsResponseStr)?.Data;
 
             return (services, null);
         }

@@ -13,6 +13,7 @@ using Action = System.Action;
 using ClientManager = Daldevel.RemoteDesktopManager.Managers.ClientManager;
 using Menu = Gtk.Menu;
 using MenuItem = Gtk.MenuItem;
+using ActionButton = Client.Views.Controls.ActionButton;
 
 
 

@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using UI = Gtk.Builder.ObjectAttribute;
+using AdvancedVPNSettingsView = Client.Views.Connections.VPNSettings.AdvancedVPNSettingsView;
 
 namespace Client.Views.Connections
 {

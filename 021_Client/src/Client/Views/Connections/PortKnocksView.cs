@@ -1,3 +1,4 @@
+using Gtk;
 namespace Client.Views.Connections;
 
 /// <summary>

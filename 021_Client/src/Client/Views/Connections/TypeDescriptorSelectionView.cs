@@ -3,6 +3,7 @@
 using ITypeDescriptor = Daldevel.RemoteDesktopManager.Business.ITypeDescriptor;
 using IConnectionTypeDescriptor = Daldevel.RemoteDesktopManager.Business.IConnectionTypeDescriptor;
 using Image = Daldevel.Drawing.Image;
+using Gtk;
 
 namespace Client.Views.Connections;
 

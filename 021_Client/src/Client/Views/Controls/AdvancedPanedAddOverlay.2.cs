@@ -3,6 +3,7 @@ using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
+using Drag = Gtk.Drag;
 
 namespace Client.Views.Controls;
 

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Gtk;
 using IO = System.IO;
+using Action = System.Action;
 
 namespace Client.Views.Controls
 {

@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using UI=Gtk.Builder.ObjectAttribute;
+using Action = System.Action;
 
 namespace Client.Views.Controls
 {

@@ -102,7 +102,7 @@ namespace Client.Views.Controls
 
                 // Matches IDs as strings ignoring case; a miss warns the user that the linked
                 // setting will be lost.
-                if (!cbCredentialSession.SetValue<Connection>(connection => string.Equals(connection.ID.ToString(), value, StringComparison.CurrentCultureIgnoreCase)))
+                if (!cbCredentialSession.SelectValue<Connection>(connection => string.Equals(connection.ID.ToString(), value, StringComparison.CurrentCultureIgnoreCase)))
                 {
                     UIService.ShowValidationMessage(MsgResources.UnableToFindTheCredentialsSessionForTheToolsThisSettingWillBeLost);
                 }
@@ -229,7 +229,7 @@ namespace Client.Views.Controls
         private void ButCredentialSessionClicked(object sender, EventArgs args)
         {
             Connection selectedConnection = ActionManager.BrowseCredentials(null);
-            cbCredentialSession.SetValue<Connection>(conn => conn.ID.Equals(selectedConnection.ID));
+            cbCredentialSession.SelectValue<Connection>(conn => conn.ID.Equals(selectedConnection.ID));
         }
 
         private void ButMyCredentialsClicked(object sender, EventArgs args)

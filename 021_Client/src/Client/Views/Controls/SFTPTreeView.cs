@@ -31,6 +31,7 @@ using MsgResources = Daldevel.RemoteDesktopManager.Properties.MsgResources;
 using Task = System.Threading.Tasks.Task;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 using WForms = System.Windows.Forms;
+using Drag = Gtk.Drag;
 
 namespace Client.Views.Controls
 {

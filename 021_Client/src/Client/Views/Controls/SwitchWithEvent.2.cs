@@ -5,13 +5,11 @@ namespace Client.Views.Controls
     public class SwitchWithEvent: Gtk.Switch
     {
         /// <summary>
-        /// Toggled fires before the base handler applies the new state.
+        /// Toggled fires on the state-set signal, before the base handler applies the new state.
         /// </summary>
-        protected override bool OnStateSet(bool state)
+        public SwitchWithEvent()
         {
-            Toggled?.Invoke(this, EventArgs.Empty);
-
-            return base.OnStateSet(state);
+            AddSignalHandler("state-set", new EventHandler((o, args) => Toggled?.Invoke(this, EventArgs.Empty)));
         }
 
         public Action<object, EventArgs> Toggled { get; set; }

@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using System;
 using System.Collections.Generic;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Client.Views.Controls
 {

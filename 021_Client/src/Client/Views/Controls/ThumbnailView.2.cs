@@ -4,6 +4,7 @@ using Client.Interfaces;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Client.Views.Controls
 {

@@ -28,6 +28,9 @@ using Microsoft.Win32;
 using Action = System.Action;
 using Notebook = Gtk.Notebook;
 using Thread = System.Threading.Thread;
+using AttachmentListView = Client.Views.DetailViews.AttachmentListView;
+using ConnectionHandbookView = Client.Views.DetailViews.ConnectionHandbookView;
+using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 
 

@@ -25,6 +25,7 @@ namespace Client.Views.DetailViews
     using WebView = Controls.WebView;
     using Window = Gtk.Window;
     using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     public partial class ConnectionHandbookView : Container
     {

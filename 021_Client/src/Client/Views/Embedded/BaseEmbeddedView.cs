@@ -16,6 +16,8 @@ using Gtk;
 using static Client.Utils.WidgetUtils;
 using EventMask = Gdk.EventMask;
 using Image = Gdk.Pixbuf;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
+using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
 namespace Client.Views.Embedded;
 #nullable enable

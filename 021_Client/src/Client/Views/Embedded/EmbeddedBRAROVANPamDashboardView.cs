@@ -26,6 +26,7 @@ using Daldevel.Utils;
 using Gtk;
 
 using RemoteDesktopManager.AddOn;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 #endregion
 

@@ -8,7 +8,6 @@ using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Enumerations;
 using Daldevel.RemoteDesktopManager.Managers;
-using GtkSharp = Gtk;
 
 namespace Client.Views.Embedded;
 
@@ -16,14 +15,14 @@ namespace Client.Views.Embedded;
 /// Hosts the Avalonia connection editor as an embedded document, with a
 /// Gtk-hosted fallback.
 /// </summary>
-public sealed class EmbeddedConnectionEditorAvaloniaView : GtkSharp.Box, IEmbeddedAvaloniaDocumentView
+public sealed class EmbeddedConnectionEditorAvaloniaView : Gtk.Box, IEmbeddedAvaloniaDocumentView
 {
     private readonly ConnectionEditorViewModel viewModel;
     private AvaloniaWidget<ConnectionEditorViewModel>? avaloniaWidget;
     private Control? documentContent;
 
     public EmbeddedConnectionEditorAvaloniaView(ConnectionEngine engine, ConnectionEditorViewModel viewModel)
-        : base(GtkSharp.Orientation.Vertical, 0)
+        : base(Gtk.Orientation.Vertical, 0)
     {
         this.viewModel = viewModel;
         // Hosted as a document tab, the editor shows no footer.

@@ -19,6 +19,8 @@ using Client.Windows.Select;
 using Key = Gdk.Key;
 using TreeIter = Gtk.TreeIter;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using Menu = Gtk.Menu;
+using MenuItem = Gtk.MenuItem;
 
 namespace Client.Views.Embedded
 {

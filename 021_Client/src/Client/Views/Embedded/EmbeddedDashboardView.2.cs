@@ -9,6 +9,8 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Gdk;
+using DashboardCredentialView = Client.Views.Dashboard.DashboardCredentialView;
+using DashboardDataEntryView = Client.Views.Dashboard.DashboardDataEntryView;
 
 namespace Client.Views.Embedded
 {

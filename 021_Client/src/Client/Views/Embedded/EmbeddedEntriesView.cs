@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using System.Linq;
+using ConnectionListView = Client.Views.Controls.ConnectionListView;
 
 namespace Client.Views.Embedded;
 

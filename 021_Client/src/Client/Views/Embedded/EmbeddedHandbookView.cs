@@ -7,6 +7,7 @@ namespace Client.Views.Embedded
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;
     using DetailViews;
+    using ConnectionHandbookView = Client.Views.DetailViews.ConnectionHandbookView;
 
     /// <summary>
     /// Embedded view that hosts a connection's handbook editor and keeps the dashboard

@@ -20,6 +20,7 @@ namespace Client.Views.Embedded
     using Gtk;
     using Helpers;
     using Utils;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     /// <summary>
     /// Panel that filters the local application log and shows the selected entry in full along with

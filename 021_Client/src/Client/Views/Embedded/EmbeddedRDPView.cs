@@ -24,6 +24,7 @@ using Client.Views.DetailViews;
 
 using IObject = Daldevel.RemoteDesktopManager.Business.IObject;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
 namespace Client.Views.Embedded
 {

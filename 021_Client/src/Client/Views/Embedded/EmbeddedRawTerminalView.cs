@@ -21,6 +21,8 @@ using System.IO;
 using System.Windows.Forms;
 using Action = System.Action;
 using Orientation = Gtk.Orientation;
+using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
+using MenuItem = Gtk.MenuItem;
 
 namespace Client.Views.Embedded
 {

@@ -21,6 +21,7 @@ using Daldevel.RemoteDesktopManager.SDK;
 using Daldevel.Utils;
 using Gtk;
 using Task = System.Threading.Tasks.Task;
+using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
 namespace Client.Views.Embedded
 {

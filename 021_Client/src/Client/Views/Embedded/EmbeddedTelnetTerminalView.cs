@@ -9,6 +9,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
+using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
 namespace Client.Views.Embedded;
 

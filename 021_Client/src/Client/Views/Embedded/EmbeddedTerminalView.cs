@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using Gtk;
 using GLib;
+using Key = Gdk.Key;
 
 namespace Client.Views.Embedded;
 

@@ -9,6 +9,7 @@ using Timer = System.Timers.Timer;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Client.Views.Embedded
 {

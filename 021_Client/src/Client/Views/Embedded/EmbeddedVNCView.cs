@@ -7,6 +7,8 @@ using Gtk;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using MenuItem = Gtk.MenuItem;
+using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
 namespace Client.Views.Embedded
 {

@@ -18,6 +18,7 @@ using Gtk;
 using Newtonsoft.Json;
 using Application=Gtk.Application;
 using Key=Gdk.Key;
+using DateTime = System.DateTime;
 
 namespace Client.Views.Embedded
 {

@@ -29,6 +29,8 @@ using TerminalLogOverwriteMode = Daldevel.RemoteDesktopManager.TerminalLogOverwr
 using TerminalLogMode = Daldevel.RemoteDesktopManager.TerminalLogMode;
 using XtermSsh = Daldevel.Protocols.XtermSsh;
 using XtermTelnet = Daldevel.Protocols.XtermTelnet;
+using Key = Gdk.Key;
+using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
 namespace Client.Views.Embedded
 {

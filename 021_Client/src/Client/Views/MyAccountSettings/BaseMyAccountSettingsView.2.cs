@@ -2,6 +2,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using Action = System.Action;
 
 namespace Client.Views.MyAccountSettings
 {

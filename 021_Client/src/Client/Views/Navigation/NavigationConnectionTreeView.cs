@@ -12,6 +12,7 @@ using Client.Utils;
 using Client.Views.Controls;
 using Gtk;
 using GLib;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Views.Navigation
 {

@@ -10,6 +10,8 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using GLib;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
+using Menu = Gtk.Menu;
 
 namespace Client.Views.Navigation
 {

@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Type = System.Type;
 using TreeIter = Gtk.TreeIter;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Views.Navigation
 {

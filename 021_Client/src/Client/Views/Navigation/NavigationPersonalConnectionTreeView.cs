@@ -6,6 +6,7 @@ using Gtk;
 using System.Collections.Generic;
 using System.Linq;
 using Client.Views.Controls;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Views.Navigation
 {

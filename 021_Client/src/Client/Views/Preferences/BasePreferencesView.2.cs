@@ -43,5 +43,13 @@ namespace Client.Views.Preferences {
         public virtual void Cancel()
         {
         }
+
+        /// <summary>
+        /// Fills the combo box with the localized values of T (see WidgetUtils.PopulateLocalized).
+        /// </summary>
+        protected void PopulateLocalized<T>(ComboBox comboBox, Predicate<T> isDefault = null, T[] excludedValues = null)
+        {
+            Client.Utils.WidgetUtils.PopulateLocalized(comboBox, isDefault, excludedValues);
+        }
     }
 }

@@ -10,6 +10,7 @@ namespace Client.Windows.AdvancedSearch
     using Gtk;
 
     using UI = Gtk.Builder.ObjectAttribute;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     /// <summary>
     /// Creates a new saved search or edits an existing one, using a name and a description.

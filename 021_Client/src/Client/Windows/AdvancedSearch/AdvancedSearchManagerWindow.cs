@@ -11,6 +11,7 @@ namespace Client.Windows.AdvancedSearch
     using Client.Helpers;
 
     using UI = Gtk.Builder.ObjectAttribute;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     /// <summary>
     /// Lists saved searches and lets the user load, edit, delete, import or export them; the one

@@ -25,6 +25,7 @@ using Client.UserInterface;
 using Window = Gtk.Window;
 using Action = System.Action;
 using Point = Avalonia.Point;
+using ConnectionSecuritySettingsView = Client.Views.Connections.ConnectionSecuritySettingsView;
 
 namespace Client.Windows.BatchEdit
 {

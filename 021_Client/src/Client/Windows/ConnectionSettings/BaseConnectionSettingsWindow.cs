@@ -19,6 +19,9 @@ using Builder = Gtk.Builder;
 using Extensions = Daldevel.RemoteDesktopManager.Services.Extensions;
 using Type = System.Type;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using ConnectionRootSettingsView = Client.Views.Connections.ConnectionRootSettingsView;
+using ConnectionSecuritySettingsView = Client.Views.Connections.ConnectionSecuritySettingsView;
+using TypeDescriptorSelectionView = Client.Views.Connections.TypeDescriptorSelectionView;
 
 namespace Client.Windows.ConnectionSettings
 {

@@ -93,8 +93,8 @@ public sealed class ConnectionVPNSettingsWindow : BaseConnectionSettingsWindow
             base.Visible = true;
             base.Sensitive = true;
             base.BorderWidth = 10;
-            base.MarginStart = 15;
-            base.MarginEnd = 15;
+            this.MarginStart = 15;
+            this.MarginEnd = 15;
         }
 
         public Connection Connection { get; set; }

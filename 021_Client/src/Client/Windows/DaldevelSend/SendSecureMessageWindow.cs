@@ -17,6 +17,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Pango;
 using Task = System.Threading.Tasks.Task;
+using WrapMode = Pango.WrapMode;
 
 namespace Client.Windows.DaldevelSend
 {

@@ -71,7 +71,7 @@ namespace Client.Windows.ImageManagement
             // Reads the combo's entry text, so a folder name typed by hand is returned even if it
             // is not in the list.
             get => this.cbFolder.Entry.Text;
-            set => this.cbFolder.SetValue<string>(value, CBFOLDER_COLUMN_NAME);
+            set => this.cbFolder.SelectValue<string>(value, CBFOLDER_COLUMN_NAME);
         }
 
         #region Private Methods

@@ -9,6 +9,7 @@ namespace Client.Windows.Management {
     using Gtk;
     using System;
     using UI = Gtk.Builder.ObjectAttribute;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
     
     
     /// <summary>

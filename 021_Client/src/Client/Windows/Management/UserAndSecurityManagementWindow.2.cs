@@ -23,6 +23,7 @@ using Daldevel.RemoteDesktopManager.Presenters.Widgets;
 using Gdk;
 
 using Gtk;
+using SecurityManagementView = Client.Views.Management.SecurityManagementView;
 
 namespace Client.Windows.Management
 {

@@ -12,6 +12,18 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using Gtk;
+using AzureKeyVaultMyAccountSettingsView = Client.Views.MyAccountSettings.AzureKeyVaultMyAccountSettingsView;
+using CyberArkAimMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.CyberArkAimMyAccountSettingsView;
+using CyberArkMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.CyberArkMyAccountSettingsView;
+using DashlaneMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.DashlaneMyAccountSettingsView;
+using GoogleDriveMyAccountSettingsView = Client.Views.MyAccountSettings.Connections.GoogleDriveMyAccountSettingsView;
+using KeePassMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.KeePassMyAccountSettingsView;
+using PMProMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.PMProMyAccountSettingsView;
+using PasswordStateMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.PasswordStateMyAccountSettingsView;
+using PleasantPasswordServerMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.PleasantPasswordServerMyAccountSettingsView;
+using RSASecurIDMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.RSASecurIDMyAccountSettingsView;
+using SecretServerMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.SecretServerMyAccountSettingsView;
+using TeamPassMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.TeamPassMyAccountSettingsView;
 
 namespace Client.Windows.MyAccountSettings
 {

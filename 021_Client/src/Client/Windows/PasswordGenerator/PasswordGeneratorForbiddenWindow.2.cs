@@ -16,6 +16,7 @@ namespace Client.Windows.PasswordGenerator
 
     using Client.Helpers;
     using Client.Windows;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     /// <summary>
     /// Modal editor for the forbidden-password list: one password per line in the text buffer,

@@ -15,6 +15,11 @@ using Daldevel.RemoteDesktopManager.Properties;
 using GLib;
 using Gtk;
 using Object = GLib.Object;
+using ConnectionListView = Client.Views.Controls.ConnectionListView;
+using SearchItemBoolView = Client.Views.Controls.SearchItemTypes.SearchItemBoolView;
+using SearchItemDateTimeView = Client.Views.Controls.SearchItemTypes.SearchItemDateTimeView;
+using SearchItemKeywordView = Client.Views.Controls.SearchItemTypes.SearchItemKeywordView;
+using SearchItemTextView = Client.Views.Controls.SearchItemTypes.SearchItemTextView;
 
 namespace Client.Windows.Search
 {

@@ -16,6 +16,11 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using ConnectionListView = Client.Views.Controls.ConnectionListView;
+using SearchItemBoolView = Client.Views.Controls.SearchItemTypes.SearchItemBoolView;
+using SearchItemDateTimeView = Client.Views.Controls.SearchItemTypes.SearchItemDateTimeView;
+using SearchItemKeywordView = Client.Views.Controls.SearchItemTypes.SearchItemKeywordView;
+using SearchItemTextView = Client.Views.Controls.SearchItemTypes.SearchItemTextView;
 
 namespace Client.Windows.Search
 {

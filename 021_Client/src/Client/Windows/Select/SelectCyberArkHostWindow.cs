@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Key = Gdk.Key;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Windows.Select
 {

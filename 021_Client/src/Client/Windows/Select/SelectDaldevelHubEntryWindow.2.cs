@@ -12,6 +12,7 @@ using Gtk;
 using Client.Windows.Select;
 using Button = Gtk.Button;
 using UI = Gtk.Builder.ObjectAttribute;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Windows.Select
 {

@@ -12,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
 using Gtk;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Windows.Select
 {

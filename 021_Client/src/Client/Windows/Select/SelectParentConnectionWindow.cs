@@ -12,6 +12,7 @@ using System;
 using Application = Gtk.Application;
 using UI = Gtk.Builder.ObjectAttribute;
 using Window = Gtk.Window;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Windows.Select
 {

@@ -12,6 +12,7 @@ using Daldevel.Utils;
 using Client.Utils;
 using Client.Views.Controls;
 using Client.Helpers;
+using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Windows.Select
 {

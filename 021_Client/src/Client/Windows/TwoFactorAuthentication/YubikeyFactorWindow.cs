@@ -6,6 +6,7 @@ namespace Client.Windows.TwoFactorAuthentication
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;
     using Gtk;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     public class YubikeyFactorWindow : TwoFactorWindow
     {

@@ -3,6 +3,7 @@ using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.ConnectionRemoteDesktop;
 using Gdk;
+using Rectangle = Gdk.Rectangle;
 
 namespace Daldevel.RemoteDesktopManager.Renderers
 {

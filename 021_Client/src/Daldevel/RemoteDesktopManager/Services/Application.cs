@@ -14,6 +14,14 @@ namespace Daldevel.RemoteDesktopManager.Services
 		{
 		}
 
+		/// <summary>
+		/// The Linux client calls it once its services are registered and the client is pushed;
+		/// the start then opens the main window and runs GTK's loop.
+		/// </summary>
+		public static void Run()
+		{
+		}
+
 		public static void PushClient(BaseClient client)
 		{
 			Client = client ?? throw new ArgumentNullException(nameof(client));

@@ -10,6 +10,7 @@ namespace Client.Views.Connections.AssetSettings
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;
     using Gtk;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
     
     /// <summary>
     /// Edit page for the network part of the connection's MetaInformation: host, address, MAC, OS,

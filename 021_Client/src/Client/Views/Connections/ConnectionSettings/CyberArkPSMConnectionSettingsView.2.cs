@@ -113,7 +113,7 @@ namespace Client.Views.Connections.ConnectionSettings
                 return c.ConnectionType == ConnectionType.CyberArkPSM;
             }).ToArray());
 
-            cbPSMServer.SetValue<Connection>((conn) =>
+            cbPSMServer.SelectValue<Connection>((conn) =>
             {
                 // The jump server is stored as the connection ID in text form, so the match is an
                 // exact ordinal string comparison; an empty or unknown ID leaves nothing selected.

@@ -24,6 +24,7 @@ using Daldevel.Utils;
 using Daldevel.Utils.Shared.Interfaces;
 
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 /// <summary>
 /// Editor for native telnet connections. It fills the widgets from Connection.Terminal, writes them

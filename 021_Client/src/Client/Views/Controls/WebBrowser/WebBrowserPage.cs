@@ -509,11 +509,11 @@ namespace Client.Views.Controls.WebBrowser
             switch (args.Event.Direction)
             {
                 case ScrollDirection.Up:
-                case ScrollDirection.Smooth when args.Event.DeltaY < 0:
+                case (ScrollDirection)4 when args.Event.DeltaY < 0:
                     ZoomIn();
                     break;
                 case ScrollDirection.Down:
-                case ScrollDirection.Smooth when args.Event.DeltaY > 0:
+                case (ScrollDirection)4 when args.Event.DeltaY > 0:
                     ZoomOut();
                     break;
                 default:

@@ -13,6 +13,7 @@ namespace Client.Views.DataSourceSettings.AdvancedDataSourceSettings
     using RemoteDesktopManager.Business.Shared.Ticketing;
     using Daldevel.RemoteDesktopManager.Business.DataSources;
     using Daldevel.RemoteDesktopManager.Properties;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     public partial class TicketingServiceDataSourceSettingsView : BgalvoTecSourceSettingsView
     {

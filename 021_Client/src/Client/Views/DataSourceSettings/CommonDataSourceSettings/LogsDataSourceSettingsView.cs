@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using Client.Utils;
 using Builder = Gtk.Builder;
 
 namespace Client.Views.DataSourceSettings.CommonDataSourceSettings

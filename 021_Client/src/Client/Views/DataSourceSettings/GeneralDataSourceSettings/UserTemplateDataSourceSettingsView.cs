@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager;
 using Client.Helpers;
 using Client.Interfaces;
 using Client.Windows.Select;
+using Client.Utils;
 
 namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
 {

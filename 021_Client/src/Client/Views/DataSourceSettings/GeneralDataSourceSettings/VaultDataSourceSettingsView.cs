@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager;
 
 using Client.Helpers;
+using Client.Utils;
 
 namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
 {

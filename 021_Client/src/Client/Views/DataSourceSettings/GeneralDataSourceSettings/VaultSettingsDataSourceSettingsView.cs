@@ -12,6 +12,7 @@ using Gtk;
 using Builder = Gtk.Builder;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Daldevel.RemoteDesktopManager;
+using Client.Utils;
 
 namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
 {

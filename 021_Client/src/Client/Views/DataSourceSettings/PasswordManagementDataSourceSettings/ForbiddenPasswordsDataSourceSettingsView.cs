@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Client.Utils;
 using Builder = Gtk.Builder;
 
 namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings

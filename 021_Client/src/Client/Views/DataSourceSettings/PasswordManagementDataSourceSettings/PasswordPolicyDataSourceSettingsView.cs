@@ -3,6 +3,7 @@ using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Client.Utils;
 using Builder = Gtk.Builder;
 
 namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings

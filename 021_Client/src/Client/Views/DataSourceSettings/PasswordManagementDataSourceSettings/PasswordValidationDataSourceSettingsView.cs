@@ -2,6 +2,7 @@ using Client.Helpers;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Client.Utils;
 using Builder = Gtk.Builder;
 
 namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings

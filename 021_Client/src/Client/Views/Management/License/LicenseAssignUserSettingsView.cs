@@ -252,7 +252,7 @@ namespace Client.Views.Management.License
                     {
                         // Linked partners of users who are already assigned are synced before
                         // every row is set as a member.
-                        var assignedUser = tvUsersList.GetAllData<LicenseAssignmentEntity>(MODEL_ITEM_COLUMN_ID).Where(u => u.IsAssigned()).ToArray();
+                        var assignedUser = tvUsersList.GetValues<LicenseAssignmentEntity>(MODEL_ITEM_COLUMN_ID).Where(u => u.IsAssigned()).ToArray();
                         foreach (var u in assignedUser)
                         {
                             SynchronizeLinkedAccountChange(u);

@@ -10,6 +10,7 @@ using Gdk;
 using Gtk;
 using System;
 using System.Linq;
+using Client.Utils;
 
 namespace Client.Views.Management.Role
 {

@@ -156,7 +156,7 @@ namespace Client.Views.Preferences.GeneralPreferences
             if(proxySettings == null)
                 return;
 
-            cbProxyMode.SetValue<ProxySettingType>(proxySettings.ProxySettingType);
+            cbProxyMode.SelectValue<ProxySettingType>(proxySettings.ProxySettingType);
             txtAddress.Text = proxySettings.Address;
             sbPort.Value = proxySettings.Port;
             chkBypassProxyServerForLocalAddresses.Active= proxySettings.BypassOnLocal;

@@ -14,7 +14,6 @@ using Daldevel.Utils;
 using Gtk;
 using System;
 using System.IO;
-using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 
 namespace Client.Views.Preferences.SecurityPreferences

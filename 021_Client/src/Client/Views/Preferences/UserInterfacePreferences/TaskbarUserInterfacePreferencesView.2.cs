@@ -6,6 +6,7 @@ using Client.Interfaces;
 using Client.Utils;
 using Gtk;
 using Client.Managers;
+using TrayiconManager = Client.Managers.TrayiconManager;
 
 namespace Client.Views.Preferences.UserInterfacePreferences
 {

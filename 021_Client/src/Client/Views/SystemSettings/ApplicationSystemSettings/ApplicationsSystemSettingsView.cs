@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
+using Gtk;
 
 namespace Client.Views.SystemSettings.ApplicationSystemSettings
 {

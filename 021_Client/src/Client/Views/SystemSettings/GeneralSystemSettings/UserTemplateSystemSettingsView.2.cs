@@ -13,6 +13,7 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Business.Entities;
     using Daldevel.RemoteDesktopManager.Managers;
+    using Gtk;
     using static Client.Application;
     using Business = Daldevel.RemoteDesktopManager.Business;
 

@@ -13,8 +13,10 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.RemoteDesktopManager.Services;
     using Daldevel.Utils;
+    using Gtk;
     using static Client.Application;
     using Res = Daldevel.RemoteDesktopManager.Properties.Resources;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     public partial class VaultSettingsSystemSettingsView : BaseSystemSettingsView
     {

@@ -10,6 +10,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

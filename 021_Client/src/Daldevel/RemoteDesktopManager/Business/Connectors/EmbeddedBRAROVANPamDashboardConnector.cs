@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.WinAPI.Enums;
 using System;
 using System.Reflection;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

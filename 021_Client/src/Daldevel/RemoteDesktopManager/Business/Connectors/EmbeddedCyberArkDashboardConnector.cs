@@ -6,6 +6,8 @@ using Daldevel.Licensing.Enums;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
+using EmbeddedCyberArkDashboardView = Client.Views.Embedded.EmbeddedCyberArkDashboardView;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

@@ -4,6 +4,8 @@ using Client.Views.Embedded;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using EmbeddedDaldevelGatewayTunnelView = Client.Views.Embedded.EmbeddedDaldevelGatewayTunnelView;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {	

@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

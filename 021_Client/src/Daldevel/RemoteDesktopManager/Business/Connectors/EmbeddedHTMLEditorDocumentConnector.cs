@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using System;
 using Client.Interfaces;
 using Client.Views.Embedded;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

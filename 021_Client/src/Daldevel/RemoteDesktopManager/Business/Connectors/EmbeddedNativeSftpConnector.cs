@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
+using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

@@ -1,0 +1,33 @@
+using System.Globalization;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Accessors of the strings this code reads by number (A.Z, A.StringTable.Get and the nested
+    /// accessor class). Their table is not part of this source, so each number gives itself as its
+    /// string (each stays distinct); nothing is decoded.
+    /// </summary>
+    internal static class A
+    {
+        public static string Z(int id)
+        {
+            return id.ToString(CultureInfo.InvariantCulture);
+        }
+
+        internal static class StringTable
+        {
+            public static string Get(int id)
+            {
+                return Z(id);
+            }
+        }
+
+        internal static class c67b90ba0f74c5c010e1349bc35cb2671
+        {
+            public static string cdb4e4dafdd283303a7a2ae4ad7df810c(int id)
+            {
+                return Z(id);
+            }
+        }
+    }
+}

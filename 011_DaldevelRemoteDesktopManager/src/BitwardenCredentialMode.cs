@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Which Bitwarden credentials a folder list is read with.
+    /// </summary>
+    public enum BitwardenCredentialMode
+    {
+    }
+}

@@ -1,0 +1,33 @@
+using System.Reflection;
+
+namespace Daldevel.RemoteDesktopManager.Business.Connections.Attributes
+{
+    /// <summary>
+    /// One protected value of an entry: the settings object and property that hold it, with the
+    /// value read as a SensitiveProperty.
+    /// </summary>
+    public class SensitivePropertyInstance
+    {
+        public SensitivePropertyInstance(object owner, PropertyInfo info, SensitiveProperty property)
+        {
+            this.Owner = owner;
+            this.Info = info;
+            this.Property = property;
+        }
+
+        public PropertyInfo Info { get; }
+
+        public object Owner { get; }
+
+        public SensitiveProperty Property { get; }
+
+        /// <summary>
+        /// Encrypted with the keys of another entry, the one it was copied from.
+        /// </summary>
+        public bool IsForeign(Connection connection)
+        {
+            return this.Property.IsEncrypted() && !string.IsNullOrEmpty(this.Property.SourceConnectionId)
+                && !string.Equals(this.Property.SourceConnectionId, connection.ID.ToString(), System.StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}

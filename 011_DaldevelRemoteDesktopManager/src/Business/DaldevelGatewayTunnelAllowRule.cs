@@ -1,0 +1,18 @@
+using System;
+using System.ComponentModel;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// A target ("host:port") that a gateway tunnel's listeners without their own target may reach.
+    /// </summary>
+    [Serializable]
+    public class DaldevelGatewayTunnelAllowRule
+    {
+        [DefaultValue("")]
+        public string TargetFilter { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string Description { get; set; } = string.Empty;
+    }
+}

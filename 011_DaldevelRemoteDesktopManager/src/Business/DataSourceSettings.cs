@@ -1,0 +1,292 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Xml.Serialization;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The settings an administrator sets for a whole data source (policies, versions, offline,
+    /// logs, ticketing, licenses, permissions). The web service's RDMODataSourceSettings carries the
+    /// same policy fields, so this class builds on it and adds the ones only the client reads.
+    /// </summary>
+    [Serializable]
+    public class DataSourceSettings : RDMODataSourceSettings
+    {
+        private DataSourceLicense[] licenses = Array.Empty<DataSourceLicense>();
+        private DataSourcePermission[] permissions = Array.Empty<DataSourcePermission>();
+        private ConnectionPermission[] vaultPermissions = Array.Empty<ConnectionPermission>();
+        private TimeZoneInfo selectedTimeZone;
+
+        /// <summary>
+        /// The settings in use while no data source gave its own.
+        /// </summary>
+        public static DataSourceSettings EmptyDataSourceSettings { get; } = new DataSourceSettings();
+
+        public Guid ID { get; set; }
+
+        [DefaultValue(true)]
+        public bool AllowAccessDWL { get; set; } = true;
+
+        [DefaultValue(true)]
+        public bool AllowEmbeddedCredentialSourceMode { get; set; } = true;
+
+        public bool AllowGlobalVaultInUserVault { get; set; }
+
+        public bool AllowHostOverride { get; set; }
+
+        [DefaultValue(true)]
+        public bool AllowLocalPasswordTemplates { get; set; } = true;
+
+        public bool AllowMacroScriptToolUsageFromPrivateVault { get; set; }
+
+        [DefaultValue(true)]
+        public bool AllowSharedPasswordTemplates { get; set; } = true;
+
+        public DefaultBoolean AllowSubConnection { get; set; }
+
+        public bool AllowVirtualGroups { get; set; }
+
+        public DefaultBoolean AutoLockGoOfflineIfAvailable { get; set; }
+
+        public DefaultBoolean AutoLockOnGoOffline { get; set; }
+
+        public bool CheckMaximalVersionLinux { get; set; }
+
+        public bool CheckMinimalVersionLinux { get; set; }
+
+        public bool CloseCommentIsRequired { get; set; }
+
+        public bool CloseCommentPrompt { get; set; }
+
+        public ConnectionLogUserType ConnectionLogUserType { get; set; }
+
+        public bool CredentialViewedCommentIsRequired { get; set; }
+
+        public bool CredentialViewedPrompt { get; set; }
+
+        [DefaultValue("")]
+        public string CustomCallProtocolHandler { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string CustomChatProtocolHandler { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string CustomEmailProtocolHandler { get; set; } = string.Empty;
+
+        public CyberArkDataSourceSettings CyberArk { get; set; } = new CyberArkDataSourceSettings();
+
+        [DefaultValue("")]
+        public string DefaultPasswordTemplate { get; set; } = string.Empty;
+
+        public string[] DefaultTags { get; set; }
+
+        public TwoFactorAuthenticationType DefaultTwoFactorAuthentication { get; set; }
+
+        public bool DisableGlobalVault { get; set; }
+
+        public bool DisableLocalFavorites { get; set; }
+
+        public bool DisableSendMessageInDashboard { get; set; }
+
+        [DefaultValue("")]
+        public string DuoAPIHostname { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string DuoIntegrationKey { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string DuoSecretKey { get; set; } = string.Empty;
+
+        public bool EnableDaldevelSend { get; set; }
+
+        public bool FlagAsClosedAutomatically { get; set; }
+
+        public int FlagAsClosedAutomaticallyDays { get; set; }
+
+        public bool ForceDataSourceTwoFactor { get; set; }
+
+        public bool ForceUserSpecificSettingsMigration { get; set; }
+
+        public bool IsLockedDownByDefault { get; set; }
+
+        public DataSourceLicense[] Licenses
+        {
+            get => this.licenses;
+            set => this.licenses = value ?? Array.Empty<DataSourceLicense>();
+        }
+
+        /// <summary>
+        /// Zero or less means no limit.
+        /// </summary>
+        public int LimitEntriesLaunchInSingleAction { get; set; }
+
+        public MajorVersionMismatchMode MajorVersionMismatchMode { get; set; }
+
+        public OfflineMode OfflineMode { get; set; }
+
+        /// <summary>
+        /// In MB: larger documents are not synchronized for offline use.
+        /// </summary>
+        public int OfflineModeDocumentSyncMaximumFileSize { get; set; }
+
+        /// <summary>
+        /// Days before the offline expiration from which the user is warned.
+        /// </summary>
+        public int OfflineModeExpirationNotification { get; set; }
+
+        public bool OpenCommentIsRequired { get; set; }
+
+        public bool OpenCommentPrompt { get; set; }
+
+        public PasswordComplexityUsage PasswordComplexityUsage { get; set; }
+
+        public PasswordPwnedUsage PasswordPwnedUsage { get; set; }
+
+        public Daldevel.RemoteDesktopManager.PasswordStrengthCalculator PasswordStrengthMethod { get; set; }
+
+        public DataSourcePermission[] Permissions
+        {
+            get => this.permissions;
+            set => this.permissions = value ?? Array.Empty<DataSourcePermission>();
+        }
+
+        public bool PromptForTwoFactorBeforeGoingOffline { get; set; }
+
+        [DefaultValue("")]
+        public string PVMMaximalVersionMac { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string RDMMaximalVersionLinux { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string RDMMinimalVersionLinux { get; set; } = string.Empty;
+
+        public SessionRecordingStorageType RecordingStorageType { get; set; }
+
+        public SecureMessagePermission SecureMessagePermission { get; set; }
+
+        /// <summary>
+        /// Saved as its ID (SelectedTimeZoneID); the local zone while none is set or the ID is
+        /// unknown on this machine.
+        /// </summary>
+        [XmlIgnore]
+        public TimeZoneInfo SelectedTimeZone
+        {
+            get
+            {
+                if (this.selectedTimeZone == null)
+                {
+                    this.selectedTimeZone = string.IsNullOrEmpty(this.SelectedTimeZoneID) || !TimeZoneInfo.TryFindSystemTimeZoneById(this.SelectedTimeZoneID, out var zone) ? TimeZoneInfo.Local : zone;
+                }
+
+                return this.selectedTimeZone;
+            }
+            set
+            {
+                this.selectedTimeZone = value;
+                this.SelectedTimeZoneID = value?.Id;
+            }
+        }
+
+        public string SelectedTimeZoneID { get; set; }
+
+        public SessionRecordingType SSHSessionRecordingType { get; set; }
+
+        public SyntaxHighlightingProfile[] SyntaxHighlightingProfileArray { get; set; } = Array.Empty<SyntaxHighlightingProfile>();
+
+        [DefaultValue("")]
+        public string SyntaxhighlightingDefaultProfileID { get; set; } = string.Empty;
+
+        public bool TicketNumberIsRequiredOnClose { get; set; }
+
+        public bool TicketNumberIsRequiredOnCredentialViewed { get; set; }
+
+        public bool TicketNumberIsRequiredOnOpen { get; set; }
+
+        [DefaultValue("")]
+        public string TicketingServicePassword { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string TicketingServiceServerUri { get; set; } = string.Empty;
+
+        public TicketingServiceType TicketingServiceType { get; set; }
+
+        [DefaultValue("")]
+        public string TicketingServiceUsername { get; set; } = string.Empty;
+
+        public bool UseCustomEmailProtocolHandler { get; set; }
+
+        public UserInfoTemplate[] UserTemplatesArray { get; set; } = Array.Empty<UserInfoTemplate>();
+
+        public VaultAllowAccessRequestRole VaultAllowAccessRequestRole { get; set; }
+
+        public ConnectionPermission[] VaultPermissions
+        {
+            get => this.vaultPermissions;
+            set => this.vaultPermissions = value ?? Array.Empty<ConnectionPermission>();
+        }
+
+        public bool VersionManagementSetToAutomatic { get; set; }
+
+        public DataSourceSettings Clone()
+        {
+            return SerializationManager.LoadObjectFromString<DataSourceSettings>(this.ToXml(SerializationMode.Full), true);
+        }
+
+        public PermissionDataSourceSecurityRoleInfo GetPermissions(SecurityRoleDataSourceRight right)
+        {
+            var permission = this.Permissions.FirstOrDefault(p => p.Right == right);
+            return new PermissionDataSourceSecurityRoleInfo(right)
+            {
+                Override = permission?.Override ?? SecurityRoleOverride.Default,
+                Roles = permission?.Roles
+            };
+        }
+
+        public PermissionSecurityRoleInfo GetVaultPermissions(SecurityRoleRight right)
+        {
+            var roleInfo = new PermissionSecurityRoleInfo(right);
+            roleInfo.FromPermission(this.VaultPermissions.FirstOrDefault(p => p.Right == right));
+            return roleInfo;
+        }
+
+        public bool IsExcludedType(string typeID)
+        {
+            return this.ExcludedTypes.Contains(typeID, StringComparer.OrdinalIgnoreCase);
+        }
+
+        public DataSourceSettingsEntity ToDataSourceSettingsEntity()
+        {
+            return RDMSBusinessHelper.ToDataSourceSettingsEntity(this);
+        }
+
+        public TimeBasedUsageSettings ToTimeBasedUsageSettings()
+        {
+            return new TimeBasedUsageSettings
+            {
+                SelectedDayOfWeek = this.SelectedDayOfWeek,
+                TimeBasedUsageDays = this.TimeBasedUsageDays,
+                TimeBasedUsageEndTime = this.TimeBasedUsageEndTime,
+                TimeBasedUsageHours = this.TimeBasedUsageHours,
+                TimeBasedUsageStartTime = this.TimeBasedUsageStartTime
+            };
+        }
+
+        public string ToXml(SerializationMode mode = SerializationMode.Default)
+        {
+            return SerializationManager.SaveObjectToString(this);
+        }
+
+        /// <summary>
+        /// Duo two-factor needs its host, integration key and secret key.
+        /// </summary>
+        public bool ValidateDuoSettings()
+        {
+            return !string.IsNullOrWhiteSpace(this.DuoAPIHostname) && !string.IsNullOrWhiteSpace(this.DuoIntegrationKey) && !string.IsNullOrWhiteSpace(this.DuoSecretKey);
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    /// <summary>A request to be given access to a vault, and its decision.</summary>
+    public class RepositoryAccessRequestEntity
+    {
+        public string ID { get; set; }
+
+        public string RepositoryID { get; set; }
+
+        public string VaultName { get; set; }
+
+        public RepositoryAccessRequestType AccessRequestType { get; set; }
+
+        public VaultType AccessRequestVaultType { get; set; }
+
+        public DateTime CreationDate { get; set; }
+
+        public AccessRequestStatus Status { get; set; }
+
+        public string RequestMessage { get; set; }
+
+        public DateTime? RequestedDate { get; set; }
+
+        public DateTime? RequestedExpirationDate { get; set; }
+
+        public int RequestedDuration { get; set; }
+
+        public string RequestedUserID { get; set; }
+
+        public string RequestedUserName { get; set; }
+
+        public string RequestedLoggedUserName { get; set; }
+
+        public string AuthorizationMessage { get; set; }
+
+        public DateTime? AuthorizationDate { get; set; }
+
+        public DateTime? AuthorizationExpirationDate { get; set; }
+
+        public string AuthorizedUserID { get; set; }
+
+        /// <summary>The Hub's vault rights asked for or granted.</summary>
+        public HubVaultPermission HubVaultPermission { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace Daldevel.RemoteDesktopManager.Business.Entities
+{
+    /// <summary>
+    /// Whether a user or role is a member of a vault, with what the assignment list shows of them.
+    /// </summary>
+    public class RepositoryAssignmentEntity
+    {
+        public Guid RepositoryId { get; set; }
+
+        public Guid UserId { get; set; }
+
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+
+        public string Email { get; set; }
+
+        public string GravatarEmail { get; set; }
+
+        public bool IsAdministrator { get; set; }
+
+        public bool IsMember { get; set; }
+
+        public bool IsRole { get; set; }
+    }
+}

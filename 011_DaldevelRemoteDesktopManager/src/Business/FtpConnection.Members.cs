@@ -1,0 +1,36 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The members of the kind its callers use that the class's first part doesn't hold.
+    /// </summary>
+    public partial class FtpConnection
+    {
+        [DefaultValue("")]
+        public string PreConnectionBlob { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string ServerCommand { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string StartingLocation { get; set; } = string.Empty;
+
+        public bool UseSSHGateway { get; set; }
+
+        public SSHGateway[] SSHGateways { get; set; } = Array.Empty<SSHGateway>();
+
+        public DefaultBoolean PreserveTimestamps { get; set; }
+
+        public FtpServerType ServerType { get; set; }
+
+        public bool ProxyAlwaysAskForPassword { get; set; }
+
+        public DataPrivateKey ToPrivateKey() => this.WorkingPrivateKey();
+
+        public void SetPrivateKey(DataPrivateKey privateKey) => this.CopyDataPrivateKey(privateKey);
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>A user's or group's rights on a Hub entry (RoleId names the role they come from).</summary>
+    public class HubEntryPermission
+    {
+        public Guid RoleId { get; set; }
+
+        public string UserOrGroupID { get; set; }
+
+        public bool ViewEntries { get; set; }
+
+        public bool AddEntries { get; set; }
+
+        public bool EditEntries { get; set; }
+
+        public bool DeleteEntries { get; set; }
+
+        public bool ExecuteEntries { get; set; }
+
+        public bool ViewPassword { get; set; }
+
+        public bool ViewSensitive { get; set; }
+
+        public bool ViewPasswordHistory { get; set; }
+
+        public bool ViewSensitiveHistory { get; set; }
+
+        public bool ManageAttachments { get; set; }
+
+        public bool ManageDocumentation { get; set; }
+
+        public bool ViewEntryLogs { get; set; }
+
+        public bool ViewEntryHistory { get; set; }
+
+        public bool ForceCheckin { get; set; }
+
+        public bool ApproveCheckout { get; set; }
+
+        public bool TemporaryAccessApprover { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    public enum PamCategoryType
+    {
+        General,
+        BuiltIn,
+        Custom,
+        Group,
+        VerifiedPlaying,
+    }
+}

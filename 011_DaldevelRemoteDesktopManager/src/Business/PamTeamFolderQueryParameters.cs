@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>The page, filter and order of a PAM vault list.</summary>
+    public class PamTeamFolderQueryParameters
+    {
+        public string Filter { get; set; }
+
+        public int PageNumber { get; set; } = 1;
+
+        public int PageSize { get; set; } = 50;
+
+        public string SortField { get; set; }
+
+        public string SortOrder { get; set; }
+
+        public Daldevel.Server.Pam.Dto.BrarovanPamTeamFolderQueryParameters ConvertToBrarovanPamTeamFolderQueryParameters() => RDMSPamHelper.ConvertToBrarovanPamTeamFolderQueryParameters(this);
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>A named set of entry rights a temporary access request can ask for; Permissions lists the rights it grants.</summary>
+    public class PermissionSet
+    {
+        public string ID { get; set; }
+
+        public string Name { get; set; }
+
+        public string DisplayName => Name;
+
+        public bool View { get; set; }
+
+        public bool Add { get; set; }
+
+        public bool Edit { get; set; }
+
+        public bool Delete { get; set; }
+
+        public bool Execute { get; set; }
+
+        public bool Attachment { get; set; }
+
+        public bool EditAttachment { get; set; }
+
+        public bool Handbook { get; set; }
+
+        public bool EditHandbook { get; set; }
+
+        public bool DeleteHandbook { get; set; }
+
+        public bool ConnectionHistory { get; set; }
+
+        public bool ViewPassword { get; set; }
+
+        public bool ViewSensitiveInformation { get; set; }
+
+        public bool ReadLogs { get; set; }
+
+        public bool ForceCheckin { get; set; }
+
+        public bool ResetPassword { get; set; }
+
+        public bool Checkout { get; set; }
+
+        public SecurityRoleRight[] Permissions
+        {
+            get
+            {
+                var rights = new List<SecurityRoleRight>();
+                void AddIf(bool granted, SecurityRoleRight right)
+                {
+                    if (granted)
+                        rights.Add(right);
+                }
+
+                AddIf(View, SecurityRoleRight.View);
+                AddIf(Add, SecurityRoleRight.Add);
+                AddIf(Edit, SecurityRoleRight.Edit);
+                AddIf(Delete, SecurityRoleRight.Delete);
+                AddIf(Execute, SecurityRoleRight.Execute);
+                AddIf(Attachment, SecurityRoleRight.Attachment);
+                AddIf(EditAttachment, SecurityRoleRight.EditAttachment);
+                AddIf(Handbook, SecurityRoleRight.Handbook);
+                AddIf(EditHandbook, SecurityRoleRight.EditHandbook);
+                AddIf(DeleteHandbook, SecurityRoleRight.DeleteHandbook);
+                AddIf(ConnectionHistory, SecurityRoleRight.ConnectionHistory);
+                AddIf(ViewPassword, SecurityRoleRight.ViewPassword);
+                AddIf(ViewSensitiveInformation, SecurityRoleRight.ViewSensitiveInformation);
+                AddIf(ReadLogs, SecurityRoleRight.ViewLogs);
+                AddIf(ForceCheckin, SecurityRoleRight.ForceCheckIn);
+                AddIf(ResetPassword, SecurityRoleRight.ChangePassword);
+                AddIf(Checkout, SecurityRoleRight.CheckoutLockout);
+                return rights.ToArray();
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The members of the kind its callers use that the class's first part doesn't hold.
+    /// </summary>
+    public partial class PowerShellConnection
+    {
+        public CustomParameters CustomParameters { get; set; } = new CustomParameters();
+
+        [DefaultValue("")]
+        public string PreConnectionBlob { get; set; } = string.Empty;
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The members of the kind its callers use that the class's first part doesn't hold.
+    /// </summary>
+    public partial class TemplateConnection
+    {
+        [DefaultValue("")]
+        public string EntryName { get; set; } = string.Empty;
+
+        public bool KeepTemplateNameOnUse { get; set; }
+
+        public double ExpirationDays { get; set; }
+
+        public int ExpirationMonths { get; set; }
+
+        public TemplateExpirationMode ExpirationMode { get; set; }
+    }
+}

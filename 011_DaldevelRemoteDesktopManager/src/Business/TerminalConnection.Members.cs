@@ -1,0 +1,53 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The members of the kind its callers use that the class's first part doesn't hold.
+    /// </summary>
+    public partial class TerminalConnection
+    {
+        public int VerboseLevel { get; set; }
+
+        public bool SkipEnvironmentVariableSetup { get; set; }
+
+        public int Rows { get; set; }
+
+        public int Columns { get; set; }
+
+        public SSHGateway[] SSHGateways { get; set; } = Array.Empty<SSHGateway>();
+
+        [DefaultValue("")]
+        public string PreConnectionBlob { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string Account { get; set; } = string.Empty;
+
+        public DefaultBoolean IgnoreSubstituteCharacter { get; set; }
+
+        public DefaultBoolean Compression { get; set; }
+
+        public bool UseSftpForFileTransfer { get; set; }
+
+        public TerminalMacro[] AfterConnectTerminalMacros { get; set; } = Array.Empty<TerminalMacro>();
+
+        [DefaultValue("")]
+        public string SSHGatewayPublicKeyComment { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string SafeSSHGatewayPublicKeyValue { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string SafePublicKeyValue { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string PublicKeyComment { get; set; } = string.Empty;
+
+        public DataPrivateKey ToPrivateKey() => this.GetPrivateKey();
+
+        public void SetPrivateKey(DataPrivateKey privateKey) => this.CopyDataPrivateKey(privateKey);
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The members of the kind its callers use that the class's first part doesn't hold.
+    /// </summary>
+    public partial class VPNConnection
+    {
+        public bool UseOverSecureGateway { get; set; }
+
+        [DefaultValue("")]
+        public string MicrosoftVPNServerAddress { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string DaldevelGatewayID { get; set; } = string.Empty;
+
+        public MicrosoftVPNType MicrosoftVPNType { get; set; }
+
+        [DefaultValue("")]
+        public string FortiClientIPsecUserName { get; set; } = string.Empty;
+
+        [XmlIgnore]
+        public string FortiClientIPsecPassword
+        {
+            get => string.IsNullOrEmpty(this.SafeFortiClientIPsecPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(this.SafeFortiClientIPsecPassword, nameof(VPNConnection));
+            set => this.SafeFortiClientIPsecPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, nameof(VPNConnection));
+        }
+
+        [DefaultValue("")]
+        public string SafeFortiClientIPsecPassword { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string JumpPrivateVaultSearchString { get; set; } = string.Empty;
+
+        public JumpType JumpType { get; set; }
+
+        [DefaultValue("")]
+        public string SecureGatewayOpenedConnectionID { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string VPNSafePassphrase { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string TunnelblickConfiguration { get; set; } = string.Empty;
+
+        public bool UseTaskkillToClose { get; set; }
+
+        public bool AutofillPassphrase { get; set; }
+
+        public bool AutofillCredentials { get; set; }
+
+        public AzureResourceInfo AzureResourceInfo { get; set; } = new AzureResourceInfo();
+
+        [XmlIgnore]
+        public VPNTypeDescriptor VPNTypeDescriptor => Managers.VPNManager.Find(this.Application, this.ApplicationSubType);
+    }
+}

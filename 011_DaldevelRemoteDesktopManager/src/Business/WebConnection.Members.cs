@@ -1,0 +1,60 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The members of the kind its callers use that the class's first part doesn't hold.
+    /// </summary>
+    public partial class WebConnection
+    {
+        [DefaultValue("")]
+        public string OTPApplication { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string OTPAccount { get; set; } = string.Empty;
+
+        public WebBrowserApplication WebBrowserApplication { get; set; }
+
+        public bool AllowAnyAdditionalHosts { get; set; }
+
+        public bool ProxyEnabled { get; set; }
+
+        [DefaultValue("")]
+        public string DefaultDownloadPath { get; set; } = string.Empty;
+
+        public ChromeDownloadAction DefaultDownloadAction { get; set; }
+
+        public bool OverrideDefaultDownloadPath { get; set; }
+
+        public bool OpenInNewWindow { get; set; }
+
+        public bool DisableSameOriginPolicy { get; set; }
+
+        public bool DisableLoadingMessages { get; set; }
+
+        public bool DisableAutoFillOnNewTab { get; set; }
+
+        public bool ClearCache { get; set; }
+
+        private readonly System.Collections.Generic.List<EquivalentUrlItem> equivalentUrlItems = new System.Collections.Generic.List<EquivalentUrlItem>();
+
+        /// <summary>
+        /// The other addresses the site is also known by.
+        /// </summary>
+        [XmlIgnore]
+        public System.Collections.Generic.List<EquivalentUrlItem> EquivalentUrlItemsList => this.equivalentUrlItems;
+
+        public EquivalentUrlItem[] EquivalentUrlItems
+        {
+            get => this.equivalentUrlItems.ToArray();
+            set
+            {
+                this.equivalentUrlItems.Clear();
+                this.equivalentUrlItems.AddRange(value ?? Array.Empty<EquivalentUrlItem>());
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Daldevel.Server.Managers.Pam.Enums
+{
+    public enum AccountLifecyclePolicyMode
+    {
+        Default,
+        Custom,
+    }
+}

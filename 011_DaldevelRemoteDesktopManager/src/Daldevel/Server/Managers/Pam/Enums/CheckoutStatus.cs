@@ -1,0 +1,11 @@
+namespace Daldevel.Server.Managers.Pam.Enums
+{
+    public enum CheckoutStatus
+    {
+        Pending,
+        Approved,
+        Active,
+        Denied,
+        CheckedIn,
+    }
+}

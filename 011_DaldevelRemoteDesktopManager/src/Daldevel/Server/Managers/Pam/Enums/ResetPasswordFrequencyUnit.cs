@@ -1,0 +1,11 @@
+namespace Daldevel.Server.Managers.Pam.Enums
+{
+    public enum ResetPasswordFrequencyUnit
+    {
+        Minutes,
+        Hours,
+        Days,
+        Weeks,
+        Months,
+    }
+}

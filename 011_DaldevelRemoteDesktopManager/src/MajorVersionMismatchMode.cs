@@ -1,0 +1,8 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum MajorVersionMismatchMode
+    {
+        Default,
+        ReadOnly,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// How a Proxmox synchronizer signs in.
+    /// </summary>
+    public enum ProxmoxAuthenticationMode
+    {
+        Password,
+        ApiToken,
+    }
+}

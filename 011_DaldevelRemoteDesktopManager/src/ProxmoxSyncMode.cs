@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Which Proxmox nodes a synchronizer reads.
+    /// </summary>
+    public enum ProxmoxSyncMode
+    {
+        ClusterWide,
+        SingleNode,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Which Proxmox resources a synchronizer imports.
+    /// </summary>
+    public enum ProxmoxSyncResourceType
+    {
+        VirtualMachine,
+        Container,
+        All,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum RegistrationStatus
+    {
+        IsRegistered,
+        WillExpire,
+        Expired,
+        SerialNotValid,
+        InvalidVerification,
+        AlreadyRegistered,
+    }
+}

@@ -1,0 +1,25 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecureAttachmentType
+    {
+        File,
+        Password,
+        Connection,
+        Connections,
+        ConnectionObjects,
+        Credential,
+        Document,
+        Attachment,
+        BigFile,
+        FileAttachment,
+        FileTransfer,
+        MultiEntryConnection,
+        PrivateConnectionAttachment,
+        PwdEntry,
+        RdmFile,
+        RemotePlatform,
+        StandardEntry,
+        TemporaryAccess,
+        UsernamePasswordAttachment,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecureMessagePriority
+    {
+        None,
+        Normal,
+        High,
+        Onboarding,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// How a file synchronizer finds its files.
+    /// </summary>
+    public enum SynchronizationMode
+    {
+        Folder,
+        FileToFolder,
+        SpecifyFile,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Which VMware API a synchronizer talks to.
+    /// </summary>
+    public enum VMWareApiMode
+    {
+        Rest,
+        Soap,
+    }
+}
