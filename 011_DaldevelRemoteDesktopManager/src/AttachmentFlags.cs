@@ -12,5 +12,6 @@ namespace Daldevel.RemoteDesktopManager
         Encrypted = 1,
         CompressedEncrypted = 2,
         EncryptedWithCustomKey = 3,
+        Stored = 4,
     }
 }

@@ -1,4 +1,3 @@
-using Microsoft.IdentityManagement.WebService.MultiFactorAuthenticationCore;
 
 namespace Daldevel.RemoteDesktopManager
 {

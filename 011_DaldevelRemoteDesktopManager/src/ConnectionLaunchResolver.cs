@@ -73,6 +73,23 @@ namespace Daldevel.RemoteDesktopManager
 		Last60Days = 9,
 
 		Last90Days = 10,
+
+		Last3Days = 11,
+
+		Last24Hours = 12,
+
+		Last30to60Days = 13,
+
+		Last60to90Days = 14,
+
+		Last90Plus = 15,
+
+		PrevMonth = LastMonth,
+
+		CurrMonth = CurrentMonth,
+
+		// A range between BeginDate and EndDate.
+		Between = Custom,
 	}
 
 	public enum DateRangeSelectionType

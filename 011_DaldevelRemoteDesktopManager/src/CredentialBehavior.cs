@@ -29,6 +29,8 @@ namespace Daldevel.RemoteDesktopManager
         SharingTool,
         Repository,
         TextFile,
+        OSNative,
+        SecretManagement,
     }
 
     public enum CredentialCopyOptionMode
@@ -386,6 +388,7 @@ namespace Daldevel.RemoteDesktopManager
         ReadingPwdManager2,
         TOTP,
         OnePasswordManagement2,
+        ApiKey,
     }
 
     /// <summary>

@@ -57,5 +57,7 @@ namespace Daldevel.RemoteDesktopManager
 		Url,
 		Database,
 		Embedded,
+		File,
+		AttachedFilePath,
 	}
 }

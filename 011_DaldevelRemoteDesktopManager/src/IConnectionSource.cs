@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager
 
         void NotifyCurrentConnectionListChanged();
 
-        void RefreshView(bool checkOnline);
+        void RefreshView(bool checkOnline = false);
 
         void RefreshViewChangeRepository(bool checkOnline);
 
@@ -83,6 +83,12 @@ namespace Daldevel.RemoteDesktopManager
         /// Unlike SelectConnection, this has no extendSelection flag.
         /// </summary>
         void SelectConnections(Business.Connection[] connections);
+
+        /// <summary>
+        /// With includeGroups the entries' folders are selected too; a source that cannot do that selects
+        /// the entries alone.
+        /// </summary>
+        void SelectConnections(Business.Connection[] connections, bool includeGroups) => SelectConnections(connections);
 
         void SelectGroup(string groupName, ConnectionRootType connectionRootType);
     }

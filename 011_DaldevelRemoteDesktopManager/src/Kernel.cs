@@ -226,6 +226,11 @@ namespace Daldevel.RemoteDesktopManager
             get { return ServiceContainer.Resolve<IInstallationPathService>(); }
         }
 
+        public static IKeychainService KeychainService
+        {
+            get { return ServiceContainer.Resolve<IKeychainService>(); }
+        }
+
         public static IKeywordsService KeywordsService
         {
             get { return ServiceContainer.Resolve<IKeywordsService>(); }
@@ -239,6 +244,11 @@ namespace Daldevel.RemoteDesktopManager
         public static ILocalizationService LocalizationService
         {
             get { return ServiceContainer.Resolve<ILocalizationService>(); }
+        }
+
+        public static ILogService LogService
+        {
+            get { return ServiceContainer.Resolve<ILogService>(); }
         }
 
         public static ILockService LockService
@@ -365,6 +375,11 @@ namespace Daldevel.RemoteDesktopManager
         public static IReportService ReportService
         {
             get { return ServiceContainer.Resolve<IReportService>(); }
+        }
+
+        public static Core.Graphics.IImageFactory ImageFactory
+        {
+            get { return ServiceContainer.Resolve<Core.Graphics.IImageFactory>(); }
         }
 
         public static IRtfHelperService RtfHelperService
@@ -506,5 +521,18 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         #endregion Components
+
+        #region Constants
+
+        /// <summary>
+        /// The text a shared passphrase encrypts into its validation stamp, and the text of the stamp's hash. The
+        /// values of the shipped program are not part of the source: these stand in for them (stamps made with other
+        /// values don't validate here).
+        /// </summary>
+        public const string PassphraseValidationRootString = "PASSPHRASE_VALIDATION_ROOT_STRING_PLACEHOLDER";
+
+        public const string VersionKeyString = "VERSION_KEY_STRING_PLACEHOLDER";
+
+        #endregion Constants
     }
 }

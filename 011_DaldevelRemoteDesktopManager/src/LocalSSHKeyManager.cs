@@ -55,9 +55,9 @@ namespace Daldevel.RemoteDesktopManager
         public static FingerprintInfo GetFingerprintInfo(string publicKey)
         {
             var keyData = PreparePublicKey(publicKey);
-            var md5Hash = Managers.EncryptionManager.CreateHashMD5(keyData);
-            var sha1Hash = Managers.EncryptionManager.CreateHashSHA1(keyData);
-            var sha256Hash = Managers.EncryptionManager.CreateHashSHA256(keyData);
+            var md5Hash = System.Security.Cryptography.MD5.HashData(keyData);
+            var sha1Hash = System.Security.Cryptography.SHA1.HashData(keyData);
+            var sha256Hash = System.Security.Cryptography.SHA256.HashData(keyData);
 
             var comment = GetComment(publicKey);
 
@@ -217,7 +217,7 @@ namespace Daldevel.RemoteDesktopManager
 
             foreach (var sshKeyInformation in result)
             {
-                var inputFileFormat = Protocols.KeyConverter.FileFormat.Unknown;
+                var inputFileFormat = Protocols.KeyConverter.FileFormat.UNKNOWN;
                 try
                 {
                     // The public file is preferred for format detection; any exception leaves the
@@ -230,23 +230,23 @@ namespace Daldevel.RemoteDesktopManager
 
                 switch (inputFileFormat)
                 {
-                    case Protocols.KeyConverter.FileFormat.OpenSshPublic:
-                    case Protocols.KeyConverter.FileFormat.SecsPublic:
+                    case Protocols.KeyConverter.FileFormat.PUBLIC_OPEN_SSH:
+                    case Protocols.KeyConverter.FileFormat.PUBLIC:
                         sshKeyInformation.KeyFormat = SSHKeyFormat.OpenSSH;
                         break;
 
-                    case Protocols.KeyConverter.FileFormat.PemPublic:
-                    case Protocols.KeyConverter.FileFormat.IetfPublic:
+                    case Protocols.KeyConverter.FileFormat.PUBLIC_PKCS1_PEM:
+                    case Protocols.KeyConverter.FileFormat.PUBLIC_PKCS8_PEM:
                         sshKeyInformation.KeyFormat = SSHKeyFormat.RFC4716;
                         break;
 
-                    case Protocols.KeyConverter.FileFormat.PuttyPrivateV2:
-                    case Protocols.KeyConverter.FileFormat.OpenSshPrivateV1:
+                    case Protocols.KeyConverter.FileFormat.PUTTY:
+                    case Protocols.KeyConverter.FileFormat.PKCS1_PEM:
+                    case Protocols.KeyConverter.FileFormat.PKCS8_PEM:
                         sshKeyInformation.KeyFormat = SSHKeyFormat.Putty;
                         break;
 
-                    case Protocols.KeyConverter.FileFormat.PuttyPrivateV3:
-                    case Protocols.KeyConverter.FileFormat.OpenSshPrivateV2:
+                    case Protocols.KeyConverter.FileFormat.OPEN_SSH:
                         sshKeyInformation.KeyFormat = SSHKeyFormat.ED25519;
                         break;
 
@@ -336,7 +336,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 Protocols.SshKeyType.DSA => SSHKeyType.DSA,
                 Protocols.SshKeyType.ECDSA => SSHKeyType.ECDSA,
-                Protocols.SshKeyType.Ed25519 => SSHKeyType.ED25519,
+                Protocols.SshKeyType.ED25519 => SSHKeyType.ED25519,
                 Protocols.SshKeyType.RSA => SSHKeyType.RSA,
                 _ => SSHKeyType.Unknown,
             };

@@ -345,5 +345,6 @@ namespace Daldevel.RemoteDesktopManager
 		WebSite,
 		WindowsRemoteDesktop,
 		WindowsTerminal,
+		Image,
 	}
 }

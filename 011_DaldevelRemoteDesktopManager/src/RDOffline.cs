@@ -41,6 +41,7 @@ namespace Daldevel.RemoteDesktopManager
 		LiteDB,
 		UseSystemCache,
 		Vault,
+		Redis,
 	}
 
 	/// <summary>

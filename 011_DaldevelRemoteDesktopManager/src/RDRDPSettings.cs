@@ -83,7 +83,12 @@ namespace Daldevel.RemoteDesktopManager
 		ModeDirect,
 		ProxyModeDetect,
 		ProxyModeDefault,
-		NoneDetect
+		NoneDetect,
+		// The entry settings' names for the same modes.
+		DoNotUse = ProxyModeNoneDirect,
+		Always = ModeDirect,
+		UseRDGateway = ModeDirect,
+		BypassRoutersOnLocal = ProxyModeDetect,
 	}
 
 	/// <summary>
@@ -188,7 +193,9 @@ namespace Daldevel.RemoteDesktopManager
 		FitToWindow,
 		Server,
 		None,
-		Scrollbar
+		Scrollbar,
+		SmartSizing,
+		SmartReconnect
 	}
 
 	/// <summary>

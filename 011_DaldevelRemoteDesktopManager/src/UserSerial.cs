@@ -111,6 +111,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public string Name { get; set; }
         public string Serial { get; set; }
         public Guid UserId { get; set; }
+        public Guid? LinkedUserId { get; set; }
+        public bool IsPrimaryLinkedAccountID { get; set; }
+        public Daldevel.Drawing.Image SmallImage { get; set; }
+
+        /// <summary>
+        /// Whether the user holds this licence.
+        /// </summary>
+        public bool IsAssigned() => IsMember;
     }
 
     public class SysLogSettings
@@ -126,5 +134,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         /// </summary>
         public int SyslogServerPort { get; set; }
         public SyslogSenderProtocol SyslogServerProtocol { get; set; }
+    }
+
+    public enum SyslogSenderProtocol
+    {
+        Udp,
+        Tcp,
     }
 }

@@ -27,5 +27,6 @@ namespace Daldevel.RemoteDesktopManager
         SystemBackup,
         UserVault,
         VaultUsers,
+        PAM,
     }
 }

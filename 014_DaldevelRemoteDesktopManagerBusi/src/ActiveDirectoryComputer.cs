@@ -1,5 +1,4 @@
 using System.DirectoryServices;
-using Daldevel.NetworkManagement.LDAP;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business;

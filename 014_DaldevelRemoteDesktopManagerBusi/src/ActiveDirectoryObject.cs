@@ -18,6 +18,9 @@ public class ActiveDirectoryObject : IDisposable
     }
 
     public string AccountName { get; set; }
+
+    /// <summary>The icon lists show for the object; a kind replaces the default one.</summary>
+    public Daldevel.Drawing.Image ObjectImage { get; set; } = Managers.ImageResources.GetSvgSmallImage(Managers.SvgNames.AddOn, Managers.ImagePaletteType.BiColor);
     public ActiveDirectoryObject[] Children { get; set; }
 
     public string CommonName { get; set; } = string.Empty;

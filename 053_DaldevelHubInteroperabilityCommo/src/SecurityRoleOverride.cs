@@ -43,6 +43,8 @@ namespace Daldevel.Hub.Interoperability.Common
         RoleAllows = 15,
         AllowInheritance = 16,
         DenyAndNoInheritance = 17,
+        // No override stored at all (the Hub keeps the field empty).
+        Null = 19,
     }
 
 }

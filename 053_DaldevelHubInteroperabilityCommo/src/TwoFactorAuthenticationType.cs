@@ -19,5 +19,11 @@ namespace Daldevel.Hub.Interoperability.Common
         AzureMFA = 8,
         Radius = 9,
         VascoSoap = 10,
+        MDDC = 11,
+
+        // Names the Hub's sign-in factors map to.
+        Google = GoogleAuthenticator,
+        Lucid = 11,
+        Fido2 = 12,
     }
 }

@@ -10,5 +10,7 @@ namespace Daldevel.Hub.Interoperability.Common
     {
         Default = 0,
         UltraVNC = 1,
+        // The application's own embedded VNC client, the default SetDefaultOptions gives new entries.
+        Embedded = 2,
     }
 }

@@ -55,6 +55,12 @@ public enum CompletionCode
     SSH_FAIL_KEY_DUPLICATE = -3004,
     SSH_FAIL_NO_ALGO = -3005,
     SSH_FAIL_NO_MATCH = -3006,
+    // The names the core's data sources test the results with.
+    Success = SUCCESS,
+    Failure = FAIL,
+    Timeout = FAIL_TIMEOUT,
+    ProtocolError = FAIL_PROTOCOL_ERROR,
+    ConnectionFailed = FAIL_NOT_CONNECTED,
 }
 
 /// <summary>

@@ -81,6 +81,16 @@ public enum ProxyType
     PROXY_TYPE_SSH = 5,
     PROXY_TYPE_TELNET = 6,
     PROXY_TYPE_LOCAL = 7,
+    // The names the core's FTP, SFTP and WebDAV data sources configure their clients with; a
+    // transparent proxy needs nothing from the client.
+    Socks4 = PROXY_TYPE_SOCKS4,
+    Socks4A = PROXY_TYPE_SOCKS4A,
+    Socks5 = PROXY_TYPE_SOCKS5,
+    Socks5bis = PROXY_TYPE_SOCKS5,
+    Http = PROXY_TYPE_HTTP,
+    Ssh2 = PROXY_TYPE_SSH,
+    SshAgent = PROXY_TYPE_SSH,
+    SocksTransparent = PROXY_TYPE_NONE,
 }
 
 /// <summary>

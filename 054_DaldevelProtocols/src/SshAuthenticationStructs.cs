@@ -27,7 +27,17 @@ namespace Daldevel.Protocols
         SSH_SERVER_AUTHENTICATION_NO = 4,
         REJECT_HOST = 4,
         NO = 4,
-        DENY = 4
+        DENY = 4,
+        // The names of the core's data sources' host key prompts.
+        Accept = 5,
+        AcceptOnce = 5,
+        Resume = 5,
+        Remember = 6,
+        AcceptAndRemember = 6,
+        ResumeAndSave = 6,
+        Cancel = 4,
+        Exit = 4,
+        RefuseOnceAndClose = 4
     }
 
     /// <summary>
@@ -43,7 +53,12 @@ namespace Daldevel.Protocols
         SSL_CERTIFICATE_HOST_CHANGED = 1,
         SSL_CERTIFICATE_NOT_KNOWN = 2,
         SSL_CERTIFICATE_REVOCATION_ERROR = 7,
-        SSL_CERTIFICATE_SELF_SIGNED = 8
+        SSL_CERTIFICATE_SELF_SIGNED = 8,
+        // The names of the core's WebDAV data source's certificate prompt.
+        ChangedFailedValidation = SSL_CERTIFICATE_HOST_CHANGED,
+        FailedValidation = SSL_CERTIFICATE_NOT_KNOWN,
+        RevocationError = SSL_CERTIFICATE_REVOCATION_ERROR,
+        SelfSigned = SSL_CERTIFICATE_SELF_SIGNED
     }
 
     /// <summary>
@@ -58,7 +73,11 @@ namespace Daldevel.Protocols
         DENY_ONCE = 4,
         REJECT = 4,
         NO = 4,
-        DENY = 4
+        DENY = 4,
+        // The names of the core's WebDAV data source's certificate prompt.
+        Exit = 4,
+        Resume = 5,
+        ResumeAndSave = 6
     }
 
     public delegate SslCertificateVerifyResponse SslCertificateVerifyHandler(object sender, SslCertificateVerifyCode code, X509Certificate certificate);

@@ -29,7 +29,7 @@ namespace Daldevel.Cryptography
 
         public static byte[] Encrypt(string data, byte[] key) => Encrypt(Encoding.UTF8.GetBytes(data), key);
 
-        public static byte[] Decrypt(byte[] data, byte[] key, byte[] aad = null)
+        public static byte[] Decrypt(this byte[] data, byte[] key, byte[] aad = null)
         {
             CheckHeader(data, DataType.Ciphertext, 0);
             return Open(data, HeaderSize, SHA256.HashData(key), aad);
@@ -112,6 +112,9 @@ namespace Daldevel.Cryptography
             var hash = Rfc2898DeriveBytes.Pbkdf2(password, salt, iterations, HashAlgorithmName.SHA256, 32);
             return $"{iterations}.{Convert.ToBase64String(salt)}.{Convert.ToBase64String(hash)}";
         }
+
+        /// <summary>The same for a hash kept as its UTF-8 bytes; no hash gives false.</summary>
+        public static bool VerifyPassword(byte[] password, byte[] hash) => hash != null && VerifyPassword(password, Encoding.UTF8.GetString(hash));
 
         /// <summary>True when the password gives the hash HashPassword made; a malformed hash gives false.</summary>
         public static bool VerifyPassword(byte[] password, string hash)

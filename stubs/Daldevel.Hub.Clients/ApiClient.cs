@@ -26,6 +26,20 @@ namespace Daldevel.Hub.Clients
         public override string ToString() => $"HTTP Response: \n\n{Response}\n\n{base.ToString()}";
     }
 
+    /// <summary>A response whose body is not read: its status code and headers.</summary>
+    public class ApiResponse
+    {
+        public ApiResponse(int statusCode, IReadOnlyDictionary<string, IEnumerable<string>> headers)
+        {
+            StatusCode = statusCode;
+            Headers = headers;
+        }
+
+        public int StatusCode { get; }
+
+        public IReadOnlyDictionary<string, IEnumerable<string>> Headers { get; }
+    }
+
     /// <summary>A response whose body is kept as a stream.</summary>
     public class FileResponse : IDisposable
     {
@@ -122,6 +136,12 @@ namespace Daldevel.Hub.Clients
         }
 
         protected void Send(HttpMethod method, string path, object body = null, byte[] content = null) => SendRaw(method, path, body, content).Dispose();
+
+        protected ApiResponse SendForStatus(HttpMethod method, string path, object body = null)
+        {
+            using var response = SendRaw(method, path, body);
+            return new ApiResponse((int)response.StatusCode, Headers(response));
+        }
 
         protected FileResponse SendFile(HttpMethod method, string path, object body = null)
         {

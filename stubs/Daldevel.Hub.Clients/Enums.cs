@@ -40,6 +40,11 @@ namespace Daldevel.Hub.Clients
 
     public enum PAMCheckoutPolicy { Default, Enable, Disable, Inherit, Require }
 
+    public enum PAMSystemCheckoutPolicy { Disable, Enable, Require }
+
+    /// <summary>The client platform a request names in its hub-platform header.</summary>
+    public enum Platform { WINDOWS = 2 }
+
     public enum PAMTaskStatus { Pending, Running, Complete, Failed, Canceled }
 
     public enum GatewaySessionStatus { Unknown, ACTIVE, Closed }

@@ -56,7 +56,7 @@ namespace Daldevel.Hub.Clients
         public ICollection<Entry> ImportEntriesFromMessage(Guid vaultId, Guid lastEntryId, Guid messageId, object body) =>
             Send<List<Entry>>(Post, V(vaultId) + $"/entries/import/{messageId}" + Query(Q("lastEntryId", lastEntryId)), body);
         public ICollection<DeletedEntry> GetDeletedEntries(Guid vaultId) => Send<List<DeletedEntry>>(Get, V(vaultId) + "/deleted-entries");
-        public void RestoreDeletedEntry(Guid vaultId, Guid entryId) => Send(Post, V(vaultId) + $"/deleted-entries/{entryId}/restore");
+        public ApiResponse RestoreDeletedEntry(Guid vaultId, Guid entryId) => SendForStatus(Post, V(vaultId) + $"/deleted-entries/{entryId}/restore");
         public void DeleteAllEntriesPermanently(Guid vaultId) => Send(Delete, V(vaultId) + "/deleted-entries");
         public ICollection<EntryHistory> GetEntryHistory(Guid vaultId, Guid entryId) => Send<List<EntryHistory>>(Get, E(vaultId, entryId) + "/history");
         public Entry GetEntryHistoryVersion(Guid vaultId, Guid entryId, int version) => Send<Entry>(Get, E(vaultId, entryId) + $"/history/{version}");

@@ -97,9 +97,12 @@ namespace Daldevel.HubPersonal.Clients
     public class FavoriteEntry { public Guid Id { get; set; } public string Data { get; set; } }
 
     /// <summary>An entry; Data is the entry encrypted with the user's data key.</summary>
-    public class Entry { public Guid Id { get; set; } public string Data { get; set; } public DateTime? ModificationDate { get; set; } }
+    /// <summary>A row as the service's table storage returns it, with the time it was last written.</summary>
+    public class FromJsonTableEntity { public DateTime Timestamp { get; set; } }
 
-    public class EntryHistory { public Guid Id { get; set; } public string Data { get; set; } public DateTime ModificationDate { get; set; } public string Type { get; set; } }
+    public class Entry : FromJsonTableEntity { public Guid Id { get; set; } public string Data { get; set; } public DateTime? ModificationDate { get; set; } }
+
+    public class EntryHistory { public Guid Id { get; set; } public Entry Data { get; set; } public DateTime ModificationDate { get; set; } public string Type { get; set; } }
 
     public class SaveEntriesRequest { public Guid EntryId { get; set; } public string Data { get; set; } public bool AddToRecentlyUsed { get; set; } }
 

@@ -3,6 +3,12 @@ namespace Daldevel.Hub.Clients
 {
     public class Healthz { public string Version { get; set; } public string Status { get; set; } }
 
+    /// <summary>An invitation to a Hub: the Hub key, encrypted with the invitation's own key.</summary>
+    public class Invitation { public string InvitationKey { get; set; } public string EncryptedHubKey { get; set; } }
+
+    /// <summary>A second sign-in factor the user has set up.</summary>
+    public class ConfiguredMfaMethodDto { public string MfaId { get; set; } public string MfaType { get; set; } public bool IsDefault { get; set; } public string MaskedValue { get; set; } }
+
     public class Audit
     {
         public Guid CreatedBy { get; set; }
@@ -36,6 +42,7 @@ namespace Daldevel.Hub.Clients
         public int Version { get; set; }
         public string SensitiveKey { get; set; }
         public string PasswordKey { get; set; }
+        public bool ProtectPermissions { get; set; }
     }
 
     public class EntryPassword { public string PasswordKey { get; set; } public string SensitiveKey { get; set; } public int Version { get; set; } }
@@ -181,7 +188,7 @@ namespace Daldevel.Hub.Clients
         public Dictionary<string, VaultPermissionRole> Groups { get; set; } = new();
     }
 
-    public class VaultPamConfigurations { public PAMCheckoutPolicy VaultCheckoutPolicy { get; set; } public PamCheckoutPolicy PamCheckoutPolicy { get; set; } }
+    public class VaultPamConfigurations { public PAMCheckoutPolicy VaultCheckoutPolicy { get; set; } public PAMSystemCheckoutPolicy PamCheckoutPolicy { get; set; } }
 
     public class UserHistory { public Guid Id { get; set; } public string Name { get; set; } public string Email { get; set; } }
 
@@ -204,7 +211,7 @@ namespace Daldevel.Hub.Clients
     {
         public Guid VaultId { get; set; }
         public ICollection<Group> Groups { get; set; } = new List<Group>();
-        public Dictionary<string, ProductLicense> ProductLicenses { get; set; } = new();
+        public List<ProductLicense> ProductLicenses { get; set; } = new();
         public VaultPermission SystemPermission { get; set; }
         public bool IsEnabled { get; set; }
         public bool HasValidPamLicense { get; set; }
@@ -227,7 +234,7 @@ namespace Daldevel.Hub.Clients
 
     public class ProductLicense { public string Key { get; set; } public bool IsPAMLicense { get; set; } public ProductLicenseMetadata Metadata { get; set; } = new(); }
 
-    public class ProductLicenseMetadata { public bool IsPermanent { get; set; } }
+    public class ProductLicenseMetadata { public bool IsPermanent { get; set; } public string RawToken { get; set; } }
 
     public class ProductLicenses { public Dictionary<string, ProductLicense> ProductLicensesByKey { get; set; } = new(); }
 

@@ -86,6 +86,25 @@ namespace Daldevel.Hub.Clients
 
     public class HubScriptInfo { public Guid Id { get; set; } public string Data { get; set; } }
 
+    /// <summary>What an account discovery scan looks for; the domain containers are kept encrypted.</summary>
+    public class PAMAccountDiscoveryConfiguration
+    {
+        public List<string> Groups { get; set; }
+        public List<string> Roles { get; set; }
+        public AzureSearchMode AzureSearchMode { get; set; }
+        public AWSCredentialMode AwsCredentialMode { get; set; }
+        public List<string> EncryptedDomainContainers { get; set; }
+        public bool IgnoreSystemUsers { get; set; }
+    }
+
+    public enum AzureSearchMode { All }
+
+    public enum AWSCredentialMode { Iam }
+
+    public class HubPamAnyIdentityTemplate { public Guid Id { get; set; } public string Name { get; set; } public string Data { get; set; } }
+
+    public class HubPamScriptTemplate { public Guid Id { get; set; } public string Name { get; set; } public string Data { get; set; } }
+
     /// <summary>The PAM part of an entry's metadata.</summary>
     public class PamEntryMetadata
     {

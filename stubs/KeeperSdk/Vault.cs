@@ -1,7 +1,9 @@
 // Stand-in for the Keeper Security SDK's vault objects (package Keeper.Sdk, not served by NuGet): the
 // records, folders and vault the core and the front end read. Keeper's service can't be reached from
 // here, so no vault is ever loaded.
+using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace KeeperSecurity.Vault
 {
@@ -11,6 +13,15 @@ namespace KeeperSecurity.Vault
         public FolderNode RootFolder { get; } = new FolderNode();
 
         public IEnumerable<FolderNode> Folders { get; } = new List<FolderNode>();
+
+        /// <summary>The vault's records: PasswordRecord and TypedRecord objects.</summary>
+        public IEnumerable<object> KeeperRecords { get; } = new List<object>();
+
+        /// <summary>Tells Keeper's service that a record was opened; it can't be reached from here.</summary>
+        public Task AuditLogRecordOpen(string recordUid)
+        {
+            return Task.FromException(new Exception("Keeper is not reachable: this build has no Keeper client."));
+        }
     }
 
     public enum FolderType
@@ -29,6 +40,9 @@ namespace KeeperSecurity.Vault
         public string Name { get; set; }
 
         public FolderType FolderType { get; set; }
+
+        /// <summary>The UIDs of the records the folder holds.</summary>
+        public ICollection<string> Records { get; } = new HashSet<string>();
     }
 
     /// <summary>A record of the legacy (version 2) kind.</summary>

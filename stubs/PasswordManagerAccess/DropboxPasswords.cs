@@ -1,7 +1,21 @@
 // Stand-in for PasswordManagerAccess.DropboxPasswords (not served by NuGet): the accounts of a Dropbox
-// Passwords vault, which can't be opened from here.
+// Passwords vault, which can't be opened from here: opening one fails as not reachable.
+using System;
+using PasswordManagerAccess.Common;
+
 namespace PasswordManagerAccess.DropboxPasswords
 {
+    public class Vault
+    {
+        public Account[] Accounts { get; } = Array.Empty<Account>();
+
+        /// <summary>Opens the vault of that Dropbox account (the library runs its sign-in).</summary>
+        public static Vault Open(string username)
+        {
+            throw Service.NotReachable("Dropbox Passwords");
+        }
+    }
+
     public class Account
     {
         public string Id { get; set; }

@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public const uint GROUP_TYPE_SECURITY = 0x80000000;
 
-        public ActiveDirectoryGroup(DirectoryEntry directoryEntry, string descriptionAttributeOverride) : base(directoryEntry, descriptionAttributeOverride)
+        public ActiveDirectoryGroup(DirectoryEntry directoryEntry, string descriptionAttributeOverride, Action<Exception> errorLogger) : base(directoryEntry, descriptionAttributeOverride, errorLogger)
         {
             // Runs after the base constructors, replacing the default icon.
             ObjectImage = ImageResources.GetSvgSmallImage(SvgNames.UserGroups, ImagePaletteType.BiColor);

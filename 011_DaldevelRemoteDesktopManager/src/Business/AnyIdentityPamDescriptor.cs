@@ -23,7 +23,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         #region Properties
         public AnyIdentityPamProviderTypeDescriptor AnyIdentityPamProviderDescriptor { get; }
-        public override string AnyIdentityTemplateID => AnyIdentityPamProviderDescriptor?.PamProviderTemplate.Id?.ToString();
+        public override string AnyIdentityTemplateID => AnyIdentityPamProviderDescriptor?.PamProviderTemplate.Id.ToString();
         /// <summary>
         /// Suffixing the provider descriptor ID keeps one distinct ID per template, since every
         /// instance shares this type name.
@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             connection.PAM.PamType = PamConnectionType.AnyIdentity;
             // Id is nullable here, so a template without one leaves the template ID null and the
             // entry falls back to a plain AnyIdentity match.
-            connection.PAM.AnyIdentityTemplateID = AnyIdentityPamProviderDescriptor.PamProviderTemplate.Id?.ToString();
+            connection.PAM.AnyIdentityTemplateID = AnyIdentityPamProviderDescriptor.PamProviderTemplate.Id.ToString();
             connection.Image = AnyIdentityPamProviderDescriptor.PamProviderTemplate.ImageBytes;
             connection.ImageName = AnyIdentityPamProviderDescriptor.PamProviderTemplate.ImageName;
         }

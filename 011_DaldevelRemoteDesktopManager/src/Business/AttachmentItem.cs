@@ -50,6 +50,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DateTime CreationDateTime { get; set; }
 
+        // The SQL attachment table keeps CreationDate beside CreationDateTime, and a modification date.
+        public DateTime CreationDate { get; set; }
+
+        public DateTime? ModifiedDate { get; set; }
+
         [DefaultValue(ConnectionDisplayMode.External)] 
         public ConnectionDisplayMode DisplayMode { get; set; }
 
@@ -92,7 +97,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (!string.IsNullOrEmpty(SafePassword))
                 {
-                    return CryptoUtils.Decrypt(this.SafePassword, GetAESKey());
+                    return Managers.EncryptionManager.DecryptBasic(this.SafePassword, GetAESKey());
                 }
                 return string.Empty;
             }
@@ -101,7 +106,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (!string.IsNullOrEmpty(value))
                 {
-                    SafePassword = CryptoUtils.Encrypt(value, GetAESKey());
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, GetAESKey());
                     return;
                 }
 
@@ -116,7 +121,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string FormattedSize
         {
-            get { return StringsUtils.ConvertBytesToFormattedSize(this.Size); }
+            get { return Managers.FormatManager.FormatByteToString(this.Size); }
         }
 
         public DateTime LocalCreationDate { get { return CreationDateTime.ToLocalTime(); } }
@@ -125,6 +130,18 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return "Attachment";
         }
+
+        [XmlIgnore]
+        [JsonIgnore]
+        public string IDString => this.ID.ToString();
+
+        [XmlIgnore]
+        [JsonIgnore]
+        public string ConnectionIDString => this.ConnectionID.ToString();
+
+        public string ModifiedUsername { get; set; }
+
+        public string ModifiedLoggedUsername { get; set; }
 
         public bool HasConnectionID()
         {

@@ -61,6 +61,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool UseXLargeImageForRoot { get; set; }
 
         [DefaultValue(false)]
+        public bool ForceNodeRefresh { get; set; }
+
+        [DefaultValue(false)]
         public bool ShowFilesInTreeView { get; set; }
 
         [DefaultValue(true)]

@@ -124,6 +124,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             return null;
         }
 
+        /// <summary>
+        /// The history as items read when first used; by default each item of GetBackupHistory, already read.
+        /// </summary>
+        public virtual Lazy<BackupHistory>[] GetBackupHistoryLazy()
+        {
+            return GetBackupHistory()?.Select(history => new Lazy<BackupHistory>(() => history)).ToArray();
+        }
+
         public virtual bool ImportFrom(BackupDescriptor fromDescriptor)
         {
             return false;

@@ -10,6 +10,14 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public Guid ConnectionID { get; set; }
 
+        /// <summary>The vault of the overridden entry.</summary>
+        public string RepositoryID { get; set; }
+
+        /// <summary>True when no group is overridden, so the override changes nothing.</summary>
+        public bool IsEmpty => !(this.OverrideCredential || this.OverrideCustomFields || this.OverrideGateway || this.OverrideJump
+            || this.OverrideKeyboardHook || this.OverridePrinters || this.OverridePrivateKey || this.OverrideResources
+            || this.OverrideScreenSize || this.OverrideToolCredential || this.OverrideVPNCredential || this.OverrideWebBrowserApplication);
+
         public DateTime CreationDateTime { get; set; }
 
         public DateTime ModifiedDateTime { get; set; }
@@ -73,6 +81,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Password { get; set; }
 
         public string PersonalCredentialConnectionID { get; set; }
+
+        public string PamCredentialId { get; set; }
+
+        public string PamCredentialName { get; set; }
+
+        public string PamCredentialVaultId { get; set; }
 
         public string PrivateKeyConnectionID { get; set; }
 
@@ -182,5 +196,20 @@ namespace Daldevel.RemoteDesktopManager.Business
         public RDPScreenSizingMode RDPScreenSizingMode { get; set; }
 
         public ScreenSize ScreenSize { get; set; }
+
+        /// <summary>
+        /// Keeps the identity and creation stamp of the override this one replaces (none when
+        /// previous is null), so an edited override stays the same record.
+        /// </summary>
+        public void AssignProperties(BaseConnectionOverride previous)
+        {
+            if (previous == null)
+                return;
+
+            ConnectionID = previous.ConnectionID;
+            RepositoryID = previous.RepositoryID;
+            CreatedBy = previous.CreatedBy;
+            CreationDateTime = previous.CreationDateTime;
+        }
     }
 }

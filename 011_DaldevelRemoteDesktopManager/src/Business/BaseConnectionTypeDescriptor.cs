@@ -155,6 +155,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             protected set { _isDeprecated = value; }
         }
 
+        public bool IsRemoved { get; set; }
+
         /// <summary>
         /// Gets a value indicating whether this instance is excluded from free version.
         /// </summary>
@@ -263,6 +265,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// Compares this descriptor with another one by name.
         /// </summary>
+        /// <summary>
+        /// A copy of the registered descriptor, so what a caller sets on it (its engine) stays its own.
+        /// </summary>
+        public BaseConnectionTypeDescriptor NewInstance() => (BaseConnectionTypeDescriptor)MemberwiseClone();
+
         public virtual int CompareTo(object obj)
         {
             // Any object that is not a BaseConnectionTypeDescriptor, including null, sorts before
@@ -299,6 +306,27 @@ namespace Daldevel.RemoteDesktopManager.Business
         public virtual string GetCustomClipboardText(Connection connection, int index)
         {
             return null;
+        }
+
+        /// <summary>
+        /// Whether the custom clipboard action at that index copies a secret.
+        /// </summary>
+        public virtual bool GetCustomClipboardIsPassword(Connection connection, int index)
+        {
+            return false;
+        }
+
+        public virtual string GetCustomClipboardSvgName(Connection connection, int index)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// How many CSV rows the entry exports (GetCsvValues's rowIndex runs below it): one unless a kind holds a list.
+        /// </summary>
+        public virtual int GetCsvRowCount(Connection connection)
+        {
+            return 1;
         }
 
         /// <summary>

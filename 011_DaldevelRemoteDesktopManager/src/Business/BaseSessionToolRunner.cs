@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.AddOn;
-using Daldevel.Forms.Model;
 using Daldevel.RemoteDesktopManager.Managers;
 using RemoteDesktopManager.AddOn;
 

@@ -14,6 +14,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         private readonly Queue<T> _queue = new Queue<T>();
         private volatile bool _stopped;
 
+        public int Count
+        {
+            get
+            {
+                lock (this._queue)
+                {
+                    return this._queue.Count;
+                }
+            }
+        }
+
         public bool HasItems
         {
             get

@@ -2,17 +2,16 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Management;
+using System.Management.Automation;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using System.Web;
-using Daldevel.Compression;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopMobile.Shared.Usages;
 using Daldevel.Utils;
 
 // ReSharper disable LocalizableElement
@@ -541,7 +540,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             string result;
             if (url.ToLower().EndsWith(".zip", StringComparison.Ordinal))
             {
-                var stream = StreamUtils.ReadFileStreamFromWeb(url);
+                var stream = StreamUtils.ReadFileStreamFromWeb(url, false);
                 var filename = url.ToLower().Replace(".zip", ".xml");
                 filename = Path.GetFileName(filename);
                 result =  ZipHelper.GetFileInZipStream(stream, filename);

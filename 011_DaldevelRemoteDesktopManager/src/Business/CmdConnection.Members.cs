@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public partial class CmdConnection
     {
-        public CmdExtraParameterData[] ExtraParametersData { get; set; } = Array.Empty<CmdExtraParameterData>();
+        public ParameterData[] ExtraParametersData { get; set; } = Array.Empty<ParameterData>();
 
         public CustomParameters CustomParameters { get; set; } = new CustomParameters();
 

@@ -257,6 +257,22 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// Clone(cloneId, deep); with resetModifiedId the copy also drops the stamps of its last
+        /// update, so it reads as unmodified.
+        /// </summary>
+        public Connection Clone(bool resetModifiedId, bool cloneId = true, bool deep = false)
+        {
+            var copy = this.Clone(cloneId, deep);
+            if (resetModifiedId && copy != null)
+            {
+                copy.UpdatedBy = string.Empty;
+                copy.UpdateDateTime = null;
+            }
+
+            return copy;
+        }
+
+        /// <summary>
         /// Copies the entry while AllowPasswordVariable is forced off, and the finally block puts
         /// it back on this instance even if copying throws. RepositoryID is saved first and written
         /// back last, so any change made to it while copying never sticks to the source.

@@ -125,11 +125,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             set => hub = value;
         }
 
-        private OTPInfo otp;
+        private ConnectionOTP otp;
 
-        public OTPInfo OTP
+        public ConnectionOTP OTP
         {
-            get => otp ??= new OTPInfo();
+            get => otp ??= new ConnectionOTP();
             set => otp = value;
         }
 

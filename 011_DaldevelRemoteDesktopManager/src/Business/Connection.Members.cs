@@ -17,6 +17,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string IDString => ID.ToString();
 
         /// <summary>
+        /// The web settings of the entry's kind: IDrac and ILO hold their own; the other kinds give the Web part, its
+        /// URL synced first (null for a data entry).
+        /// </summary>
+        public IWebConnection AsWebConnection() => ConnectionType switch
+        {
+            ConnectionType.IDrac => IDrac,
+            ConnectionType.ILO => ILO,
+            _ => GetDataEntryConnection() as IWebConnection,
+        };
+
+        /// <summary>
         /// Applies a user's or vault's override: the entry's own settings first, then those its RDP, tool and VPN
         /// settings take from it. Credentials are replaced only when applyCredentials is set.
         /// </summary>
@@ -274,19 +285,62 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsPamType() => ConnectionType == ConnectionType.PAM;
 
         /// <summary>
-        /// Replaces the folder oldGroup (and its sub-folders) by newGroup in the entry's folder.
+        /// Replaces the folder oldGroup (and its sub-folders) by newGroup in the entry's folder; true
+        /// when the entry's folder changed.
         /// </summary>
-        public void ReplaceGroup(string oldGroup, string newGroup)
+        public bool ReplaceGroup(string oldGroup, string newGroup)
         {
             if (string.Equals(Group, oldGroup, StringComparison.OrdinalIgnoreCase))
             {
                 Group = newGroup;
+                return true;
             }
-            else if (Group != null && Group.StartsWith(oldGroup + "\\", StringComparison.OrdinalIgnoreCase))
+
+            if (Group != null && Group.StartsWith(oldGroup + "\\", StringComparison.OrdinalIgnoreCase))
             {
                 Group = newGroup + Group.Substring(oldGroup.Length);
+                return true;
             }
+
+            return false;
         }
+
+        public bool SetUserName(string userName) => CanSetUserName(userName);
+
+        /// <summary>
+        /// Drops the cached expanded and formatted names, so the next read builds them again.
+        /// </summary>
+        public void ResetNameFormatted()
+        {
+            formattedName = null;
+            expandedName = null;
+        }
+
+        public bool IsGlobalCustomImage() => ConnectionDefinitionManager.IsGlobalCustomImage(this);
+
+        /// <summary>
+        /// Whether the entry has no status of its own.
+        /// </summary>
+        public bool IsDefault() => ConnectionStatusManager.IsDefault(this);
+
+        /// <summary>
+        /// Makes a loaded entry ready for use: its list of children exists.
+        /// </summary>
+        public void Initialize() => InitializeChildren();
+
+        /// <summary>
+        /// Forgets the previous passwords kept with the entry.
+        /// </summary>
+        public void ClearPasswordHistory()
+        {
+            MetaInformation.PasswordHistory = Array.Empty<PasswordHistory>();
+            MetaInformation.SafePasswordHistory = string.Empty;
+        }
+
+        /// <summary>The account lifecycle policy the entry's PAM provider settings name.</summary>
+        public PamAccountLifecyclePolicyInfo GetPamAccountLifecyclePolicy() => PAMProvider.AccountLifecyclePolicy ??= new PamAccountLifecyclePolicyInfo();
+
+        public bool SetDomain(string domain) => CanSetDomain(domain);
 
         /// <summary>
         /// Trims the folder's trailing backslash.

@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Core;
 
 namespace Daldevel.RemoteDesktopManager.Business;
 
@@ -47,7 +48,7 @@ public class ConnectionConnectorDescriptor : IConnectionConnectorDescriptor
 		{
 			return credentialInfo;
 		}
-		credentialInfo.UserName = Kernel.ConnectionTypeService.GetHostUserName(connection, substitueVariables: false);
+		credentialInfo.UserName = Kernel.ConnectionTypeService.GetHostUserName(connection, false);
 		credentialInfo.Domain = Kernel.ConnectionTypeService.GetHostDomain(connection, false, null);
 		// This can prompt the user when no password is found.
 		credentialInfo.Password = Kernel.ConnectionTypeService.GetHostPassword(connection, CredentialResolveMode.PromptWhenNotFound);

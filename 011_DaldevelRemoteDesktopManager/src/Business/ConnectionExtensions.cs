@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public static string GetNameFormatted(this Connection connection)
 		{
 			// The status text is added only when the status is not the default one.
-			return connection.GetNameFormatted(() => ConnectionManager.IsReadyOrOffline((Stage?)null), c => !ConnectionStatusManager.IsDefault(c.Status), c => VariableManager.FormatAddhoc(c.Name, false, c), c => ConnectionStatusManager.GetConnectionStatusText(c.Status));
+			return connection.GetNameFormatted(() => ConnectionManager.IsReadyOrOffline(), c => !ConnectionStatusManager.IsDefault(c.Status), c => VariableManager.FormatAddhoc(c.Name, false, c), c => ConnectionStatusManager.GetConnectionStatusText(c.Status));
 		}
 
 		public static string GetNameFull(this Connection connection)
@@ -125,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		{
 			// Unlike GetNameFormatted, this passes the status check without negation, so the flag
 			// is true for the default status.
-			return connection.GetNameWithParent(() => ConnectionManager.IsReadyOrOffline((Stage?)null), c => ConnectionStatusManager.IsDefault(c.Status), c => VariableManager.FormatAddhoc(c.Name, false, c), c => ConnectionStatusManager.GetConnectionStatusText(c.Status));
+			return connection.GetNameWithParent(() => ConnectionManager.IsReadyOrOffline(), c => ConnectionStatusManager.IsDefault(c.Status), c => VariableManager.FormatAddhoc(c.Name, false, c), c => ConnectionStatusManager.GetConnectionStatusText(c.Status));
 		}
 
 		public static string GetPermissionLabel(this Connection connection)

@@ -632,7 +632,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 // The end-tag name must match the element this method is called on. LoadPlayGroup
                 // only calls it for elements named "Connections".
-                LoadPlaylist(reader, connectionPlayList, "Connections");
+                ReadConnectionPlayList(reader, connectionPlayList, "Connections");
             }
 
             return connectionPlayList;

@@ -185,7 +185,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				{
 					case XmlNodeType.Element:
 						var obj = new ConnectionPlayListItem();
-						ReadConnectionPlayListItem(reader, obj, "ConnectionPlayListItem");
+						ReaderPlayListItemsReadXml(reader, obj, "ConnectionPlayListItem");
 						list.Add(obj);
 						break;
 					

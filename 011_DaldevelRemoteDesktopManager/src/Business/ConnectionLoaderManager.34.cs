@@ -63,7 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 ReadXmlElementString(conn, reader);
                                 break;
                             default:
-                                Logger.Warning("Unknow data " + reader.Name);
+                                Managers.LogManager.LogDebug("Unknow data " + reader.Name);
                                 // Skip moves the reader past the whole subtree of the unhandled
                                 // element. Without it, the child elements would be looked up and
                                 // dispatched as if they were fields of the item.

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace Daldevel.RemoteDesktopManager.Business
@@ -27,6 +28,16 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string ConnectionSubType { get; set; }
         public string ContactDomain { get; set; }
         public string ContactLinkID { get; set; }
+
+        /// <summary>
+        /// The entry's contacts besides the main one.
+        /// </summary>
+        public ContactLinkItem[] OtherContactLinkList { get; set; } = [];
+
+        /// <summary>
+        /// The entry's custom fields beyond the five numbered ones.
+        /// </summary>
+        public CustomFieldEntity[] CustomFieldEntities { get; set; } = [];
         public string ContactPassword { get; set; }
         public ContactConnectionType ContactType { get; set; }
         public string ContactUsername { get; set; }
@@ -177,5 +188,46 @@ namespace Daldevel.RemoteDesktopManager.Business
             CustomServerFeatureRoles ??= [];
             PasswordHistory ??= [];
         }
+
+        /// <summary>
+        /// Stores the value of a custom field in its protected form when the field is hidden, in
+        /// its plain form otherwise.
+        /// </summary>
+        /// <summary>
+        /// Adds a password to the history, unless it is empty or the same as the last one kept. The
+        /// previous password (isOldPassword) has no known date of change, so it is kept undated.
+        /// ModifiedBy is the system user and LoggedModifiedBy the data source user.
+        /// </summary>
+        public void SavePasswordHistory(string password, bool isOldPassword, string windowsUserName, string userName, string itemID = null)
+        {
+            var history = PasswordHistory ?? [];
+            if (string.IsNullOrEmpty(password) || history.LastOrDefault(h => h.ItemID == itemID)?.Password == password)
+                return;
+
+            var item = new PasswordHistory { ItemID = itemID, ModifiedBy = windowsUserName, LoggedModifiedBy = userName, Password = password };
+            if (!isOldPassword)
+                item.ModifiedDateTime = DateTime.Now;
+
+            PasswordHistory = [.. history, item];
+        }
+
+        /// <summary>
+        /// A password list keeps the history of each of its items, under the item's ID.
+        /// </summary>
+        public void SavePasswordHistory(PasswordListItem[] passwordList, string windowsUserName, string userName)
+        {
+            foreach (var listItem in passwordList ?? [])
+                SavePasswordHistory(listItem.Password, false, windowsUserName, userName, listItem.Id);
+        }
+
+        public void SetCustomField1ValueOrSensitive(string value) { if (CustomField1Hidden) CustomField1ValueSensitive = value; else CustomField1Value = value; }
+
+        public void SetCustomField2ValueOrSensitive(string value) { if (CustomField2Hidden) CustomField2ValueSensitive = value; else CustomField2Value = value; }
+
+        public void SetCustomField3ValueOrSensitive(string value) { if (CustomField3Hidden) CustomField3ValueSensitive = value; else CustomField3Value = value; }
+
+        public void SetCustomField4ValueOrSensitive(string value) { if (CustomField4Hidden) CustomField4ValueSensitive = value; else CustomField4Value = value; }
+
+        public void SetCustomField5ValueOrSensitive(string value) { if (CustomField5Hidden) CustomField5ValueSensitive = value; else CustomField5Value = value; }
     }
 }

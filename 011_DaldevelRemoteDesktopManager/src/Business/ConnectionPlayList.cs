@@ -154,7 +154,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // A cached value is kept even if Image is replaced later, so DeleteImage or an
                 // explicit set must clear it.
                 if (imageMd5.IsNullOrEmpty())
-                    this.imageMd5 = this.Image.GetDeterministicHashCodeString();
+                    this.imageMd5 = Managers.EncryptionManager.CalculateMD5(this.Image);
 
                 return this.imageMd5;
             }

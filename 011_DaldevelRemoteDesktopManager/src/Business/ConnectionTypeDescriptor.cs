@@ -36,8 +36,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public ConnectionUniversalCategory UniversalCategory { get; set; }
 
-        public bool IsRemoved { get; set; }
-
         public bool SupportAfterDisconnectEvent { get; set; }
 
         public bool SupportAllowBatchExecute { get; set; }
@@ -215,8 +213,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         public virtual bool SupportLinkableVPNDaldevelGatewayTunnel(Connection connection) => false;
 
         public virtual OpenedConnection[] GetOpenedConnections(Process[] processesCached = null) => [];
-
-        public virtual string GetCustomClipboardSvgName(Connection connection, int index) => null;
 
         public virtual string ExportToXml(Connection connection, bool allowPassword) => null;
 

@@ -86,13 +86,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                     // The async fetch is blocked on with Task.Run(...).Result; any fault surfaces
                     // here and is caught by the outer handler.
                     var getSecret = System.Threading.Tasks.Task.Run(async () => await AzureKeyVaultManager.GetSecret(result.Client, result.SelectedItem.Name)).Result;
-                    if (!getSecret.Success)
+                    if (!getSecret.success)
                     {
                         UIManager.ShowErrorMessage(MsgResources.ThereWasAnErrorFetchingTheSecret);
                         return false;
                     }
 
-                    this.Password = getSecret.ksv.Value;
+                    this.Password = getSecret.secret.Value;
                     return true;
                 }
 
@@ -100,19 +100,19 @@ namespace Daldevel.RemoteDesktopManager.Business
                 var client = AzureKeyVaultManager.InitializeClient(vaultURL, tenantId, clientId, clientSecret);
 
                 var result2 = System.Threading.Tasks.Task.Run(async () => await AzureKeyVaultManager.GetSecret(client, credentialConnection.AzureKeyVaultSecretName)).Result;
-                if (!result2.Success)
+                if (!result2.success)
                 {
                     UIManager.ShowErrorMessage(MsgResources.ThereWasAnErrorFetchingTheSecret);
                     return false;
                 }
 
                 // A successful fetch with no secret value is treated as a cancel, not as an error.
-                if (result2.ksv == null)
+                if (result2.secret == null)
                 {
                     throw new UserCancelConnectionException();
                 }
 
-                this.Password = result2.ksv.Value;
+                this.Password = result2.secret.Value;
                 return true;
             }
             catch (Exception ex) when (ex is not UserCancelConnectionException)

@@ -201,7 +201,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 if (credentials.KeePassMethod == KeePassMethod.Prompt)
                 {
-                    KeePassCredentialSelectionResult selectionResult = KeePassManager.SelectKeePassCredential(keePassSettings);
+                    Core.ISelectKeePassEntry selectionResult = KeePassManager.SelectKeePassCredential(keePassSettings);
 
                     if (selectionResult == null)
                     {
@@ -332,7 +332,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     {
                         keePassSettings.Filter = credentials.KeepassFilter;
                         keePassSettings.FilteredAccountList = filteredAccountList.ToArray();
-                        KeePassCredentialSelectionResult selectionResult = KeePassManager.SelectKeePassCredential(keePassSettings);
+                        Core.ISelectKeePassEntry selectionResult = KeePassManager.SelectKeePassCredential(keePassSettings);
 
                         if (selectionResult == null)
                         {

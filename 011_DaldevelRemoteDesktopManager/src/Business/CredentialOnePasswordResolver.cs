@@ -171,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				return false;
 			}
 
-			if (!credentialConnection.SupportCredentialDynamicValue())
+			if (!CredentialTypeManager.SupportCredentialDynamicValue(credentialConnection))
 			{
 				return false;
 			}
@@ -325,7 +325,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 			// A random device uuid is generated when none is stored, so each such run signs in as
 			// a new device.
-			string uuid = String.IsNullOrWhiteSpace(credentialConnection.OnePasswordUuid) ? Client.GenerateRandomUuid() : credentialConnection.OnePasswordUuid;
+			string uuid = String.IsNullOrWhiteSpace(credentialConnection.OnePasswordUuid) ? PasswordManagerAccess.OnePassword.Client.GenerateRandomUuid() : credentialConnection.OnePasswordUuid;
 
 			OnePasswordWebEndpoint endPoint = credentialConnection.OnePasswordWebEndpoint;
 			string url = credentialConnection.OnePasswordWebUrl;
@@ -396,7 +396,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				{
 					if (string.IsNullOrEmpty(credentialConnection.OnePasswordVaultID) || vault.Id == credentialConnection.OnePasswordVaultID)
 					{
-						var account = Client.OpenVault(vault, session).Accounts.FirstOrDefault(x => x.Id == credentialConnection.OnePasswordAccountId);
+						var account = PasswordManagerAccess.OnePassword.Client.OpenVault(vault, session).Accounts.FirstOrDefault(x => x.Id == credentialConnection.OnePasswordAccountId);
 						if (account != null)
 						{
 							UserName = account.Username;

@@ -121,10 +121,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (dynamicValues.Length != 6)
                 return false;
 
-            var passPortalPasswordId = dynamicValues[0];
+            var passPortalPasswordId = int.TryParse(dynamicValues[0], out var passwordId) ? passwordId : -1;
             var passPortalPasswordUserName = dynamicValues[1];
             var passPortalPasswordDescription = dynamicValues[2];
-            var passPortalPasswordClientId = dynamicValues[3];
+            var passPortalPasswordClientId = int.TryParse(dynamicValues[3], out var clientId) ? clientId : -1;
             var passPortalPasswordClientName = dynamicValues[4];
             var passPortalCredentialName = dynamicValues[5];
 

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.CredentialResolver.RSASecurID;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;

@@ -34,6 +34,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual CredentialCategory Category => CredentialCategory.Other;
 
+        /// <summary>
+        /// The category the kind is listed under among all kinds, as ConnectionTypeDescriptor has it.
+        /// </summary>
+        public ConnectionUniversalCategory UniversalCategory { get; protected set; }
+
         public CredentialResolverConnectionType ConnectionType
         {
             get => (CredentialResolverConnectionType)TypeValue;

@@ -1,13 +1,10 @@
 using System;
-using Daldevel.Hub.Framework.ApiClient.Models;
-using Daldevel.Hub.Framework.Core.Pedm;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
-using ProductLicense;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

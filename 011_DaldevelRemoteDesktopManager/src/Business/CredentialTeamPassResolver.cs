@@ -1,5 +1,3 @@
-using Daldevel.Hub.Framework.ApiClient.Models;
-using Daldevel.Hub.Framework.Core.Pedm;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;

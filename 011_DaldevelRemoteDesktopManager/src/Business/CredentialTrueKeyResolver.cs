@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Daldevel.Hub.Framework.ApiClient.Models;
-using Daldevel.Hub.Framework.Core.Pedm;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using static Daldevel.RemoteDesktopManager.Kernel;

@@ -1,5 +1,4 @@
 using PasswordManagerAccess.ZohoVault;
-using Core = PasswordManagerAccess.Core;
 
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Properties;

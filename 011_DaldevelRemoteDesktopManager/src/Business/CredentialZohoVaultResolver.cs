@@ -1,6 +1,5 @@
 using System;
 using PasswordManagerAccess.ZohoVault;
-using Core = PasswordManagerAccess.Core;
 
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Properties;

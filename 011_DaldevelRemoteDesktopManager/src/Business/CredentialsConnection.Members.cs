@@ -226,7 +226,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public SecretServerAuthenticationMode SecretServerAuthenticationMode { get; set; }
 
-        public ?? SecretServerPassword { get; set; }
+        [XmlIgnore]
+        public string SecretServerPassword
+        {
+            get => string.IsNullOrEmpty(this.SafeSecretServerPassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(this.SafeSecretServerPassword, passphrase);
+            set => this.SafeSecretServerPassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, passphrase);
+        }
+
+        [DefaultValue("")]
+        public string SafeSecretServerPassword { get; set; } = string.Empty;
 
         public bool PassPortalUseMyAccountSettings { get; set; }
 
@@ -330,7 +338,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string BeyondTrustPasswordSafeEntryRequestId { get; set; } = string.Empty;
 
-        public ?? BeyondTrustPasswordSafeApplicationAPIKey { get; set; }
+        [XmlIgnore]
+        public string BeyondTrustPasswordSafeApplicationAPIKey
+        {
+            get => string.IsNullOrEmpty(this.SafeBeyondTrustPasswordSafeApplicationAPIKey) ? string.Empty : Managers.EncryptionManager.DecryptBasic(this.SafeBeyondTrustPasswordSafeApplicationAPIKey, passphrase);
+            set => this.SafeBeyondTrustPasswordSafeApplicationAPIKey = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, passphrase);
+        }
+
+        [DefaultValue("")]
+        public string SafeBeyondTrustPasswordSafeApplicationAPIKey { get; set; } = string.Empty;
 
         [DefaultValue("")]
         public string BeyondTrustPasswordSafeHost { get; set; } = string.Empty;

@@ -598,8 +598,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [System.ComponentModel.DefaultValueAttribute(ConnectionStringDataSourceType.SqlDataSource)]
         public ConnectionStringDataSourceType DataSourceType { get; set; }
 
-        [System.ComponentModel.DefaultValueAttribute(CredentialEntryAction.Default)]
-        public CredentialEntryAction DefaultAction { get; set; }
+        [System.ComponentModel.DefaultValueAttribute(DefaultEntryAction.Inherit)]
+        public DefaultEntryAction DefaultAction { get; set; } = DefaultEntryAction.Inherit;
 
         [System.ComponentModel.DefaultValueAttribute(false)]
         public bool DaldevelHubAlwaysAskForPassword { get; set; }

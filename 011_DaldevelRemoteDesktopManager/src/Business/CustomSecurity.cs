@@ -54,6 +54,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 return userSettingInstance;
             }
+            set
+            {
+                // The stored text follows the object, so the next save writes it.
+                userSettingInstance = value;
+                UserSettingsValue = value == null ? string.Empty : value.ToXml();
+            }
         }
 
         public bool IsSimplifiedSecurity

@@ -95,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     // The vault is looked up by the ID from the stored auth information; a missing
                     // vault shows an error and ends the browse.
-                    var vaultId = DaldevelHubCredentialManager.GetHubAuthInformation(server, username).VaultID;
+                    var vaultId = DaldevelHubCredentialManager.GetHubAuthInformation(server, username).Item5;
                     var vault = DaldevelHubCredentialManager.GetVault(server, username, vaultId);
 
                     if (vault == null)

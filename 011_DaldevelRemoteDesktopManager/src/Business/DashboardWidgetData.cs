@@ -2,7 +2,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using System.Diagnostics.CodeAnalysis;
-using static DotNetDevelopment.Extensions.Extension;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -138,7 +140,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DefaultBoolean SoftwareHidden { get; set; }
 
-        public DataEntryContactLinkItem[] SoftwareContacts { get; set; } = Array.Empty<DataEntryContactLinkItem>();
+        public SoftwareContactItem[] SoftwareContacts { get; set; } = Array.Empty<SoftwareContactItem>();
+
+        [XmlIgnore]
+        public List<SoftwareContactItem> SoftwareContactsList
+        {
+            get => SoftwareContacts.OrEmpty().ToList();
+            set => SoftwareContacts = value?.ToArray() ?? Array.Empty<SoftwareContactItem>();
+        }
 
         [DefaultValue("")]
         public string ApplicationSendKeyHost { get; set; } = string.Empty;

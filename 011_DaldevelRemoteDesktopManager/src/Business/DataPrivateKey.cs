@@ -23,5 +23,19 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool PrivateKeyPromptForPassPhrase { get; set; }
 
         public PrivateKeyType PrivateKeyType { get; set; }
+
+        /// <summary>
+        /// True when both keys hold the same values (two nulls are equal).
+        /// </summary>
+        public static bool IsEqual(DataPrivateKey x, DataPrivateKey y)
+        {
+            if (x is null || y is null)
+                return x is null && y is null;
+
+            return x.PrivateKeyConnectionID == y.PrivateKeyConnectionID && x.PrivateKeyData == y.PrivateKeyData && x.PrivateKeyFileName == y.PrivateKeyFileName
+                && x.PrivateKeyOverrideDomain == y.PrivateKeyOverrideDomain && x.PrivateKeyOverridePassword == y.PrivateKeyOverridePassword
+                && x.PrivateKeyOverrideUsername == y.PrivateKeyOverrideUsername && x.PrivateKeyPassPhrase == y.PrivateKeyPassPhrase
+                && x.PrivateKeyPromptForPassPhrase == y.PrivateKeyPromptForPassPhrase && x.PrivateKeyType == y.PrivateKeyType;
+        }
     }
 }

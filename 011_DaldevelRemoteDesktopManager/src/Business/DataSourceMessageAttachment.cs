@@ -10,5 +10,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Name { get; set; }
 
         public SecureAttachmentType Type { get; set; }
+
+        /// <summary>A file attachment's size and bytes, when it is being sent.</summary>
+        public long Size { get; set; }
+
+        public byte[] Data { get; set; }
+
+        /// <summary>A password attachment's credentials, when it is being sent.</summary>
+        public string Username { get; set; }
+
+        public string Password { get; set; }
     }
 }

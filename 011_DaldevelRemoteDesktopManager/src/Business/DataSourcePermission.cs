@@ -32,6 +32,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue((SecurityRoleDataSourceRight.User))]
         public SecurityRoleDataSourceRight Right { get; set; }
 
+        [DefaultValue(false)]
+        public bool DataSourcePermissionDefaultValue { get; set; }
+
+        [DefaultValue((SecurityRoleOverride.Default))]
+        public SecurityRoleOverride DataSourcePermissionValue { get; set; }
+
         [XmlIgnore]
         public string[] Roles { get; set; }
 

@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// same policy fields, so this class builds on it and adds the ones only the client reads.
     /// </summary>
     [Serializable]
-    public class DataSourceSettings : RDMODataSourceSettings
+    public class DataSourceSettings : RDMODataSourceSettings, IPermissionsProvider
     {
         private DataSourceLicense[] licenses = Array.Empty<DataSourceLicense>();
         private DataSourcePermission[] permissions = Array.Empty<DataSourcePermission>();
@@ -36,6 +36,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool AllowGlobalVaultInUserVault { get; set; }
 
+        public bool AllowLocalTemplates { get; set; }
+
         public bool AllowHostOverride { get; set; }
 
         [DefaultValue(true)]
@@ -49,6 +51,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DefaultBoolean AllowSubConnection { get; set; }
 
         public bool AllowVirtualGroups { get; set; }
+
+        public bool AllowShortcuts { get; set; } = true;
 
         public DefaultBoolean AutoLockGoOfflineIfAvailable { get; set; }
 
@@ -81,8 +85,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue("")]
         public string DefaultPasswordTemplate { get; set; } = string.Empty;
-
-        public string[] DefaultTags { get; set; }
 
         public TwoFactorAuthenticationType DefaultTwoFactorAuthentication { get; set; }
 
@@ -124,6 +126,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public int LimitEntriesLaunchInSingleAction { get; set; }
 
+        /// <summary>
+        /// Days after which a password expires.
+        /// </summary>
+        public int PasswordExpirationTime { get; set; }
+
         public MajorVersionMismatchMode MajorVersionMismatchMode { get; set; }
 
         public OfflineMode OfflineMode { get; set; }
@@ -132,6 +139,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// In MB: larger documents are not synchronized for offline use.
         /// </summary>
         public int OfflineModeDocumentSyncMaximumFileSize { get; set; }
+
+        /// <summary>
+        /// In MB: the largest file that may be attached to an entry (the vault settings' file size).
+        /// </summary>
+        public int MaxFileSizeMByte { get; set; } = 50;
+
+        [XmlIgnore]
+        public long MaxFileSizeByte => MaxFileSizeMByte * 1024L * 1024L;
 
         /// <summary>
         /// Days before the offline expiration from which the user is warned.
@@ -153,6 +168,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             get => this.permissions;
             set => this.permissions = value ?? Array.Empty<DataSourcePermission>();
         }
+
+        public PermissionSet[] PermissionSets { get; set; } = Array.Empty<PermissionSet>();
 
         public bool PromptForTwoFactorBeforeGoingOffline { get; set; }
 

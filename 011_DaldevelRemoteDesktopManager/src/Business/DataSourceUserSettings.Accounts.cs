@@ -306,6 +306,82 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		public TwoFactorInfo TwoFactorInfo { get; set; } = new TwoFactorInfo();
 
+		public CyberArkAimCertificateMode CyberArkAimCertificateMode { get; set; }
+
+		[DefaultValue("")]
+		public string DPSPamUsername { get; set; } = string.Empty;
+
+		[DefaultValue("")]
+		public string DPSUsername { get; set; } = string.Empty;
+
+		public HashiCorpVaultAuthenticationMethod HashiCorpVaultAuthenticationMethod { get; set; }
+
+		[DefaultValue("")]
+		public string HashiCorpVaultMountPoint { get; set; } = string.Empty;
+
+		[XmlIgnore]
+		public string HashiCorpVaultPassword
+		{
+			get => Decrypt(this.SafeHashiCorpVaultPassword);
+			set => this.SafeHashiCorpVaultPassword = Encrypt(value);
+		}
+
+		[DefaultValue("")]
+		public string SafeHashiCorpVaultPassword { get; set; } = string.Empty;
+
+		[XmlIgnore]
+		public string HashiCorpVaultToken
+		{
+			get => Decrypt(this.SafeHashiCorpVaultToken);
+			set => this.SafeHashiCorpVaultToken = Encrypt(value);
+		}
+
+		[DefaultValue("")]
+		public string SafeHashiCorpVaultToken { get; set; } = string.Empty;
+
+		[DefaultValue("")]
+		public string HashiCorpVaultUsername { get; set; } = string.Empty;
+
+		[DefaultValue("")]
+		public string HubUsername { get; set; } = string.Empty;
+
+		public bool OnePasswordKeepPasswordInMemory { get; set; }
+
+		public OnePasswordLoginMethod OnePasswordLoginMethod { get; set; }
+
+		[XmlIgnore]
+		public string OnePasswordPassword
+		{
+			get => Decrypt(this.SafeOnePasswordPassword);
+			set => this.SafeOnePasswordPassword = Encrypt(value);
+		}
+
+		[DefaultValue("")]
+		public string SafeOnePasswordPassword { get; set; } = string.Empty;
+
+		[XmlIgnore]
+		public string OnePasswordSecretKey
+		{
+			get => Decrypt(this.SafeOnePasswordSecretKey);
+			set => this.SafeOnePasswordSecretKey = Encrypt(value);
+		}
+
+		[DefaultValue("")]
+		public string SafeOnePasswordSecretKey { get; set; } = string.Empty;
+
+		[XmlIgnore]
+		public string OnePasswordServiceAccountToken
+		{
+			get => Decrypt(this.SafeOnePasswordServiceAccountToken);
+			set => this.SafeOnePasswordServiceAccountToken = Encrypt(value);
+		}
+
+		[DefaultValue("")]
+		public string SafeOnePasswordServiceAccountToken { get; set; } = string.Empty;
+
+		[DefaultValue("")]
+		public string OnePasswordUsername { get; set; } = string.Empty;
+
 		public string ToXml()
 		{
 			return Managers.SerializationManager.SaveObjectToString(this);

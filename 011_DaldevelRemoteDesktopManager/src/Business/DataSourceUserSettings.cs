@@ -498,12 +498,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 		}
 
 		/// <summary>
-		/// The JSON form is whatever UserSettingsSerializerHelper produces, with the [JsonIgnore]
-		/// members left out.
+		/// The JSON form, with the [JsonIgnore] members left out.
 		/// </summary>
 		public string ToJSON()
 		{
-			return UserSettingsSerializerHelper.Serialize(this);
+			return Newtonsoft.Json.JsonConvert.SerializeObject(this);
 		}
 
 		private static string GetSalt()

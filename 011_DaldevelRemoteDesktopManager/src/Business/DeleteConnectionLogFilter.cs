@@ -22,5 +22,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue(false)]
         public bool IncludeAdministrationLogs { get; set; }
+
+        /// <summary>Which vaults' logs are deleted.</summary>
+        public Entities.DeleteHistoryScope Scope { get; set; }
     }
 }

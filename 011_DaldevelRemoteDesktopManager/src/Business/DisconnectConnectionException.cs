@@ -14,6 +14,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.Value = value;
         }
         
+        /// <summary>
+        /// canFix tells whether the error screen can offer to repair the data source (Value).
+        /// </summary>
+        public DisconnectConnectionException(string message, object value, bool canFix) : this(message, value)
+        {
+            this.CanFix = canFix;
+        }
+
         public object Value { get; private set; }
+
+        public bool CanFix { get; private set; }
     }
 }

@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// member and must be filled in by the caller.
     /// </summary>
     [DataContract]
-    internal sealed class DuoPingJson : BaseResponseJson
+    internal sealed class DuoPingJson : BaseDuoJson
     {
         public HttpStatusCode HttpStatusCode { get; set; }
         [DataMember(Name="response")]
@@ -28,7 +28,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     }
 
     [DataContract]
-    internal sealed class DuoPreauthJson : BaseResponseJson
+    internal sealed class DuoPreauthJson : BaseDuoJson
     {
         public HttpStatusCode HttpStatusCode { get; set; }
         [DataMember(Name="response")]

@@ -57,7 +57,7 @@ namespace Daldevel.RemoteDesktopManager.Business
    }
 
    [DataContract]
-   sealed class DuoAuthenticationJson : ResponseContent
+   sealed class DuoAuthenticationJson : BaseDuoJson
    {
       [DataMember(Name = "response")]
       public DuoAuthenticationResponse Response { get; set; }
@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager.Business
    }
 
    [DataContract]
-   sealed class DuoAuthenticationStatusJson : ResponseContent
+   sealed class DuoAuthenticationStatusJson : BaseDuoJson
    {
       [DataMember(Name = "response")]
       public DuoAuthenticationStatusResponse Response { get; set; }
@@ -169,7 +169,7 @@ namespace Daldevel.RemoteDesktopManager.Business
    }
 
    [DataContract]
-   sealed class DuoCheckJson : ResponseContent
+   sealed class DuoCheckJson : BaseDuoJson
    {
       [DataMember(Name = "response")]
       public DuoCheckResponse Response { get; set; }
@@ -264,7 +264,7 @@ namespace Daldevel.RemoteDesktopManager.Business
    }
 
    [DataContract]
-   sealed class DuoEnrollJson : ResponseContent
+   sealed class DuoEnrollJson : BaseDuoJson
    {
       [DataMember(Name = "response")]
       public DuoEnrollResponse Response { get; set; }
@@ -299,7 +299,7 @@ namespace Daldevel.RemoteDesktopManager.Business
    }
 
    [DataContract]
-   sealed class DuoEnrollStatusJson : ResponseContent
+   sealed class DuoEnrollStatusJson : BaseDuoJson
    {
       /// <summary>
       /// The enrollment status arrives as a bare string, unlike the other wrappers, which hold an

@@ -211,6 +211,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             return array.ToArray();
         }
 
+        /// <summary>The log entries the include test accepts (all of them when it is null).</summary>
+        public static ConnectionLogEntity[] ToConnectionLogEntities(DataTable dataTable, Func<ConnectionLogEntity, bool> include)
+        {
+            return include == null ? ToConnectionLogEntities(dataTable) : ToConnectionLogEntities(dataTable).Where(include).ToArray();
+        }
+
         public static ConnectionLastUsageEntity[] ToConnectionLastUsageEntities(DataTable dataTable)
         {
             if (dataTable == null)

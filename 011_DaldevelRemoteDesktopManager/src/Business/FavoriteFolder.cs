@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     [Serializable]
     [XmlSerializerAssemblyAttribute(AssemblyName = "Core.XmlSerializers")]
-    public class FavoriteFolder : ValidatableBusinessEntity {
+    public class FavoriteFolder : ValidatableBusinessEntity, ICustomConnectionFolder {
         public FavoriteFolder() {
 
         }

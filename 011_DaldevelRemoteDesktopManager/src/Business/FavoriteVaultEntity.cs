@@ -47,7 +47,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // The none repository never shows a favorite toggle, whatever IsFavorite says.
                 if (IsNoneRepository)
                 {
-                    return Resources.Blank;
+                    return ImageResources.Blank;
                 }
 
                 if (IsFavorite)

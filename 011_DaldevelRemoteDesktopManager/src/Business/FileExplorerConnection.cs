@@ -55,6 +55,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string SafePassword { get; set; }
 
         [DefaultValue(false)]
+        public bool RunAsAdmin { get; set; }
+
+        [DefaultValue(false)]
         public bool ShowHiddenFiles { get; set; }
        
         [DefaultValue(false)]

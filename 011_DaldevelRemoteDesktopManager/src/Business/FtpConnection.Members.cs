@@ -25,12 +25,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DefaultBoolean PreserveTimestamps { get; set; }
 
-        public FtpServerType ServerType { get; set; }
+        public ProtocolsServerType ServerType { get; set; }
 
         public bool ProxyAlwaysAskForPassword { get; set; }
 
         public DataPrivateKey ToPrivateKey() => this.WorkingPrivateKey();
 
-        public void SetPrivateKey(DataPrivateKey privateKey) => this.CopyDataPrivateKey(privateKey);
+        public void SetPrivateKey(DataPrivateKey privateKey) => this.SetPrivateKeyInformations(privateKey);
     }
 }

@@ -19,6 +19,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static string ClientID;
         public static string ClientSecret;
 
+        /// <summary>Sets the OAuth application (shared) the Google Drive data sources sign in with.</summary>
+        public void SetCredentials(string clientId, string clientSecret)
+        {
+            ClientID = clientId;
+            ClientSecret = clientSecret;
+        }
+
         /// <summary>
         /// Every string setting starts as empty rather than null, so readers of a fresh instance
         /// never need a null check.

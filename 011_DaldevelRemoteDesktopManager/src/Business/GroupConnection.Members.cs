@@ -10,8 +10,8 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public partial class GroupConnection
     {
-        public DataConnectionString ToDataConnectionString() => this.Credentials.ToDataConnectionString();
+        public DataConnectionString ToDataConnectionString() => this.WorkingConnectionString();
 
-        public void SetConnectionString(DataConnectionString connectionString) => this.Credentials.CopyDataConnectionString(connectionString);
+        public void SetConnectionString(DataConnectionString connectionString) => this.SetDataConnectionString(connectionString);
     }
 }

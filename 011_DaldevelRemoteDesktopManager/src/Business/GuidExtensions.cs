@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// Guid.Empty as a string, used as the salt when no other one is given.
         /// </summary>
-        public static readonly string EmptyGuidString = Guid.Empty.ToString();
+        public const string EmptyGuidString = "00000000-0000-0000-0000-000000000000";
 
         public static bool IsNoneRepositoryID(this Guid repositoryID)
         {

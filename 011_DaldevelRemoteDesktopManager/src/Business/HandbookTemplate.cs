@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
 
-using Daldevel.Localization;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -115,6 +115,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(false)]
         public bool UseTemplateHost { get; set; }
 
+        [DefaultValue(false)]
+        public bool UseTemplateInformation { get; set; }
+
         /// <summary>
         /// Domain is cleared along with the user name; the password is left for
         /// ClearPasswordOnPolicy.

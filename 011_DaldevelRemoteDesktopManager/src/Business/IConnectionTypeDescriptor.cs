@@ -25,6 +25,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		bool IsSupported { get; }
 
+		/// <summary>
+		/// A kind no longer offered; only its name, type value and icon are kept.
+		/// </summary>
+		bool IsRemoved => false;
+
 		bool IsSystem { get; }
 		string[] Keywords { get; }
 

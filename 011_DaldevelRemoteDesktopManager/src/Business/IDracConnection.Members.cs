@@ -12,6 +12,8 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public EquivalentUrlItem[] EquivalentUrlItems { get; set; } = Array.Empty<EquivalentUrlItem>();
 
+        protected override string GetWebBrowserUrl() => this.Url;
+
         [DefaultValue("")]
         public string DefaultDownloadPath { get; set; } = string.Empty;
 

@@ -12,6 +12,8 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public EquivalentUrlItem[] EquivalentUrlItems { get; set; } = Array.Empty<EquivalentUrlItem>();
 
+        protected override string GetWebBrowserUrl() => this.Url;
+
         public ChromeDownloadAction DefaultDownloadAction { get; set; }
 
         public bool OverrideDefaultDownloadPath { get; set; }

@@ -443,6 +443,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         WebPrivateSessionMode WebPrivateSessionMode { get; set; }
 
+        bool TreeViewHideArchivedEntries { get; set; }
+        bool TreeViewHideDisabledEntries { get; set; }
+        bool TreeViewHideExpiredEntries { get; set; }
+        int WebBrowserExtensionMode { get; set; }
+        int PamAutoCheckIn { get; set; }
+
         /// <summary>
         /// Tokens are stored per user, and the same user name is the only key
         /// RemoveLucidRefreshToken takes. This contract does not say what happens when a user

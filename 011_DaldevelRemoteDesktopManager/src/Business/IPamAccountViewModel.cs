@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// <summary>A PAM account as the PAM views show it: its identity, folder, rotation state, checkouts and the user's rights.</summary>
     public interface IPamAccountViewModel
     {
-        Guid Id { get; }
+        Guid? Id { get; }
 
         string Label { get; }
 
@@ -14,9 +14,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         string Description { get; }
 
-        PamCredentialType CredentialType { get; }
+        PamConnectionType? CredentialType { get; }
 
-        Guid PamVaultId { get; }
+        Guid? PamVaultId { get; }
 
         Guid? FolderId { get; }
 
@@ -40,7 +40,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         DateTime? LastHeartbeatDateTime { get; }
 
-        bool? LastHeartbeatSuccessful { get; }
+        bool LastHeartbeatSuccessful { get; }
 
         int? ScheduleFrequency { get; }
 

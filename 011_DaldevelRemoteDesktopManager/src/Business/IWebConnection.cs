@@ -70,6 +70,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		string OTPKey { get; }
 
+		string OTPAccount { get; }
+
+		string OTPApplication { get; }
+
+		string OTPPrivateVaultSearchString { get; }
+
 		int OTPTimeStep { get; }
 
 		string PasswordControlId { get; }

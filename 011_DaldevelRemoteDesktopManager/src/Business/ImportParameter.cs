@@ -1,4 +1,3 @@
-using Definitions;
 using Newtonsoft.Json;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -40,20 +40,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             var jetsocatPath = Path.Combine(NativeHelper.GetRuntimesDirectory(), "jetsocat");
 
-            // One free loopback port is reserved per listener up front, even for listeners with a
-            // fixed port; only entries whose BindAddrPort is 0 use theirs.
-            var freeTcpPorts = FindFreeTcpPort(this.listeners.Count);
-
-            var actualListeners = new JetsocatListener[this.listeners.Count];
-            for (var i = 0; i < this.listeners.Count; i++)
-            {
-                // Listeners are cloned so the resolved bind address is stored on the copies and
-                // the configured list keeps port 0, letting a later run pick fresh ports.
-                actualListeners[i] = this.listeners[i].Clone();
-
-                var bindAddrPort = this.listeners[i].BindAddrPort == 0 ? freeTcpPorts[i] : this.listeners[i].BindAddrPort;
-                actualListeners[i].BindAddr = $"{this.listeners[i].BindAddrHost}:{bindAddrPort}";
-            }
+            var actualListeners = InitListeners(this.listeners.ToArray());
 
             var jetsocatArgs = new List<string>
             {
@@ -200,6 +187,30 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.gatewayId = authToken.GatewayID;
             this.primaryDestination = authToken.PrimaryDestination;
             return this;
+        }
+
+        /// <summary>
+        /// Copies of the listeners with their bind addresses resolved: a listener on port 0 gets a free
+        /// loopback port. The given listeners keep port 0, letting a later run pick fresh ports.
+        /// </summary>
+        public static JetsocatListener[] InitListeners(JetsocatListener[] listeners)
+        {
+            listeners ??= Array.Empty<JetsocatListener>();
+
+            // One free loopback port is reserved per listener up front, even for listeners with a
+            // fixed port; only entries whose BindAddrPort is 0 use theirs.
+            var freeTcpPorts = FindFreeTcpPort(listeners.Length);
+
+            var actualListeners = new JetsocatListener[listeners.Length];
+            for (var i = 0; i < listeners.Length; i++)
+            {
+                actualListeners[i] = listeners[i].Clone();
+
+                var bindAddrPort = listeners[i].BindAddrPort == 0 ? freeTcpPorts[i] : listeners[i].BindAddrPort;
+                actualListeners[i].BindAddr = $"{listeners[i].BindAddrHost}:{bindAddrPort}";
+            }
+
+            return actualListeners;
         }
 
         /// <summary>

@@ -24,6 +24,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(JumpType.Default)]
         public JumpType JumpType { get; set; }
 
+        /// <summary>
+        /// The name the jump host is looked up by in the user vault (jump type SpecificVaultSearch).
+        /// </summary>
+        public string PrivateVaultSearchString { get; set; }
+
         public bool ShouldSerializeJumpConnectionID()
         {
             return this.JumpType == JumpType.LinkedConnection && this.ConnectionID != Guid.Empty;

@@ -10,12 +10,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class KasperskyInMemoryCredentials : BaseInMemoryCredentials
     {
-        public override Dictionary<Guid, (string placeholder, bool isPassword)> Fields
+        public override Dictionary<Guid, (string name, bool isSensitive)> Fields
         {
             get
             {
                 // A new dictionary is created on every read. The boolean requests masked input.
-                return new Dictionary<Guid, (string placeholder, bool isPassword)>
+                return new Dictionary<Guid, (string name, bool isSensitive)>
                 {
                     {
                         new Guid("72A39EEF-D0E1-45E9-AA4B-A56B97DE28D5"), (UIResources.lblPassword, true)

@@ -5,12 +5,8 @@ using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Newtonsoft.Json;
 using Daldevel;
-using Daldevel.PowerShellCore;
 using System.Security;
 using Daldevel.Utils;
-using Hub.Core.Services.Credentials;
-using Hub.Core.Services.Security;
-using Hub.Core.Services.Log;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

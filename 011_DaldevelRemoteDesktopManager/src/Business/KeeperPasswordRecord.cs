@@ -30,9 +30,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 var customFields = new List<string>();
 
-                foreach (var field in record.Custom)
+                foreach (var customField in record.Custom)
                 {
-                    customFields.Add(field.Value);
+                    customFields.Add(customField.Value);
                 }
 
                 return customFields.ToArray();

@@ -37,9 +37,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 var customFields = new List<string>();
 
-                foreach (var field in record.Custom)
+                foreach (var customField in record.Custom)
                 {
-                    customFields.Add(field.ObjectValue as string);
+                    customFields.Add(customField.ObjectValue as string);
                 }
 
                 return customFields.ToArray();

@@ -29,6 +29,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(true)]
         public bool IncludePrivateVault { get; set; }
 
+        /// <summary>Searches the system vault too (where the data source lets it be edited).</summary>
+        public bool IncludeSystemVault { get; set; }
+
         public string Name { get; set; }
 
         public SearchItemSubConnectionMode SubConnectionMode { get; set; }

@@ -45,9 +45,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Looked up on each read from the current store and never serialized; yields whatever the
         /// store returns for ConnectionID.
         /// </summary>
-        public Connection Connection { get { return DataStore.Getby(x => x.ID, ConnectionID); } }
+        public Connection Connection { get { return Managers.EngineCurrencyManager.DataSourceEngine?.FindConnection(ConnectionID); } }
         [DefaultValue("")]
         public string ConnectionID { get; set; }
+        [DefaultValue("")]
+        public string ConnectionUsername { get; set; }
+        [DefaultValue(null)]
+        public int? ProcessExitCode { get; set; }
         [DefaultValue("")]
         public string DataSourceID { get; set; }
         [DefaultValue("")]

@@ -417,6 +417,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             return null;
         }
 
+        /// <summary>
+        /// The entry's own OTP information, the resolution's status coming out (null on success).
+        /// </summary>
+        public static OTPInfo? GetOTPInfo(Connection connection, out OTPResultStatus? resolveConfirmOTPResult)
+        {
+            return GetOTPInfo(connection, null, out resolveConfirmOTPResult);
+        }
+
         // Returns the OTPInfo or null if it could not be resolved
         public static OTPInfo? GetOTPInfo(Connection connection, Connection? owner, out OTPResultStatus? status,
             bool requiresSessionSpecific = false, CredentialResolveParameters? resolveParameters = null)

@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             Username = pam.Username;
-            CredentialType = Enum.TryParse(pam.PamType.ToString(), out PamCredentialType credentialType) ? credentialType : default;
+            CredentialType = pam.PamType;
             ProviderId = pam.ProviderId;
             ProviderName = pam.ProviderName;
             ScheduleFrequency = pam.ScheduleFrequency;
@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             Permissions = pam.Permissions;
         }
 
-        public Guid Id { get; set; }
+        public Guid? Id { get; set; }
 
         public string Label { get; set; }
 
@@ -54,9 +54,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string Description { get; set; }
 
-        public PamCredentialType CredentialType { get; set; }
+        public PamConnectionType? CredentialType { get; set; }
 
-        public Guid PamVaultId { get; set; }
+        public Guid? PamVaultId { get; set; }
 
         public Guid? FolderId { get; set; }
 
@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DateTime? LastHeartbeatDateTime { get; set; }
 
-        public bool? LastHeartbeatSuccessful { get; set; }
+        public bool LastHeartbeatSuccessful { get; set; }
 
         public int? ScheduleFrequency { get; set; }
 

@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
         }
 
-        public PamHeartbeatResult(bool isSuccessful, string error)
+        public PamHeartbeatResult(bool isSuccessful, string error = null)
         {
             IsSuccessful = isSuccessful;
             Error = error;

@@ -39,6 +39,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public PamHeartbeatInfo Heartbeat { get; set; } = new PamHeartbeatInfo();
 
+        public PamAccountLifecyclePolicyInfo AccountLifecyclePolicy { get; set; } = new PamAccountLifecyclePolicyInfo();
+
         public SerializableKeyValuePair<string, string>[] CustomProperties { get; set; }
 
         /// <summary>

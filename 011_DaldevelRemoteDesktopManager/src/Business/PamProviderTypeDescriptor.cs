@@ -145,7 +145,22 @@ namespace Daldevel.RemoteDesktopManager.Business
         private static string GetCustomProperty(Connection connection, Guid id)
         {
             // Null when the property list is null or no key matches.
-            return (connection.PAMProvider.CustomProperties?.FirstOrDefault(x => x.Key == id))?.Value;
+            return (connection.PAMProvider.CustomProperties?.FirstOrDefault(x => x.Key.ToGuid() == id))?.Value;
+        }
+
+        /// <summary>
+        /// The counterpart of GetCustomProperty: replaces the property's value, or adds the property.
+        /// </summary>
+        private static void SetCustomProperty(Connection connection, Guid id, string value)
+        {
+            var property = connection.PAMProvider.CustomProperties?.FirstOrDefault(x => x.Key.ToGuid() == id);
+            if (property != null)
+            {
+                property.Value = value;
+                return;
+            }
+
+            connection.PAMProvider.CustomProperties = [.. connection.PAMProvider.CustomProperties ?? [], new SerializableKeyValuePair<string, string>(id.ToString(), value)];
         }
         #endregion
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>A user as the PAM approver and reader lists show it.</summary>
-    public class PamUserSummary
+    public partial class PamUserSummary
     {
         public Guid ID { get; set; }
 

@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string PasswordId
         {
-            get { return credentialConnection.PassPortalPasswordID; }
+            get { return credentialConnection.PassPortalPasswordID.ToString(); }
         }
 
         public bool PromptForOrganizationPassPhrase
@@ -124,10 +124,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public PassPortalPassword GetPassPortalPassword()
         {
             return new PassPortalPassword(
-                credentialConnection.PassPortalPasswordID,
+                credentialConnection.PassPortalPasswordID.ToString(),
                 credentialConnection.PassPortalPasswordUserName,
                 credentialConnection.PassPortalPasswordDescription,
-                credentialConnection.PassPortalPasswordClientID,
+                credentialConnection.PassPortalPasswordClientID.ToString(),
                 credentialConnection.PassPortalPasswordClientName,
                 credentialConnection.PassPortalPasswordCredentialName,
                 credentialConnection.PassPortalPasswordFolderID);
@@ -189,6 +189,36 @@ namespace Daldevel.RemoteDesktopManager.Business
             return null;
         }
 
+        /// <summary>
+        /// Runs request_user once per user name (the result is shared by the readers through userResultCache) and
+        /// keeps it for this reader. False when it fails: a server rejection is shown to the user, a null result logged.
+        /// </summary>
+        public bool CacheRequestUserResult()
+        {
+            if (!userResultCache.TryGetValue(this.Username ?? string.Empty, out this.requestUserResultCache))
+            {
+                this.requestUserResultCache = PassPortalHelper.RequestUser(this.Url, Username, Password, OrganizationPassphrase, DuoMFABypassCode);
+                if (this.requestUserResultCache?.Response == true)
+                {
+                    userResultCache[this.Username ?? string.Empty] = this.requestUserResultCache;
+                }
+            }
+
+            if (this.requestUserResultCache == null)
+            {
+                LogManager.LogDebug("CacheRequestUserResult: requestUserResult is null.");
+                return false;
+            }
+
+            if (!this.requestUserResultCache.Response)
+            {
+                UIService.ShowErrorMessage(this.requestUserResultCache.Message);
+                return false;
+            }
+
+            return true;
+        }
+
         public string GetUserName()
         {
             return credentialConnection.PassPortalPasswordUserName;
@@ -226,10 +256,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 return false;
             }
-            credentialConnection.PassPortalPasswordID = result.ID;
+            credentialConnection.PassPortalPasswordID = int.TryParse(result.ID, out var passwordID) ? passwordID : -1;
             credentialConnection.PassPortalPasswordUserName = result.Username;
             credentialConnection.PassPortalPasswordDescription = result.Description;
-            credentialConnection.PassPortalPasswordClientID = result.ClientID;
+            credentialConnection.PassPortalPasswordClientID = int.TryParse(result.ClientID, out var clientID) ? clientID : -1;
             credentialConnection.PassPortalPasswordClientName = result.ClientName;
             credentialConnection.PassPortalPasswordCredentialName = result.CredentialName;
 

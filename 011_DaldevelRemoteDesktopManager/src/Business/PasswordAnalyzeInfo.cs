@@ -25,6 +25,19 @@ namespace Daldevel.RemoteDesktopManager.Business
             Connection = connection;
         }
 
+        /// <summary>
+        /// Shown under the given name, the strength rated by the given evaluator (with its strength method) instead
+        /// of the security service.
+        /// </summary>
+        public PasswordAnalyzeInfo(Connection connection, string name, IBusinessPasswordEvaluator evaluator) : this(connection)
+        {
+            _name = name;
+            _evaluator = evaluator;
+        }
+
+        private readonly string _name;
+        private readonly IBusinessPasswordEvaluator _evaluator;
+
         public PasswordAnalyzeInfo(Connection connection, SecureString password, Dictionary<int, int> passOccurance) : this(connection)
         {
             if (StringUtils.IsNullOrEmpty(password))
@@ -37,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             _passwordModificationDateDic = passOccurance;
         }
 
-        public string Ago => FormatManager.ToAgoString(Date);
+        public string Ago => Date.HasValue ? FormatManager.ToAgoString(Date.Value) : string.Empty;
 
         public int? Appearance
         {
@@ -193,7 +206,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return null;
                 }
 
-                return Connection.NameFormatted;
+                return _name ?? Connection.NameFormatted;
             }
         }
 
@@ -206,7 +219,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return null;
                 }
 
-                return BusinessManager.SecurityService.GetPasswordQualityString(PasswordStrengthValue.Value);
+                return _evaluator?.GetPasswordQualityString(PasswordStrengthValue.Value) ?? BusinessManager.SecurityService.GetPasswordQualityString(PasswordStrengthValue.Value);
             }
         }
 
@@ -219,7 +232,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return _passwordStrength.Value;
                 }
 
-                _passwordStrength = BusinessManager.SecurityService.EstimatePasswordWithGoogleMethod(StringUtils.FromSecureString(_passwordSecureString));
+                _passwordStrength = _evaluator != null
+                    ? _evaluator.GetPasswordStrength(StringUtils.FromSecureString(_passwordSecureString))
+                    : BusinessManager.SecurityService.EstimatePasswordWithGoogleMethod(StringUtils.FromSecureString(_passwordSecureString));
                 return _passwordStrength.Value;
             }
         }

@@ -28,6 +28,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string ModifiedDateTimeString { get; set; }
 
         /// <summary>
+        /// Whole days since the password was changed.
+        /// </summary>
+        [XmlIgnore]
+        public int PasswordAge => (int)(DateTime.Now - ModifiedDateTime).TotalDays;
+
+        /// <summary>
         /// A view over SafePassword, which is what is stored (encrypted).
         /// </summary>
         [XmlIgnore]

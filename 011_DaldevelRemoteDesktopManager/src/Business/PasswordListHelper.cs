@@ -1,6 +1,5 @@
 using Daldevel.RemoteDesktopManager;
 using RemoteDesktopManager.Business;
-using RemoteDesktopManager.DotNet;
 using RestSharp;
 using System.Linq;
 

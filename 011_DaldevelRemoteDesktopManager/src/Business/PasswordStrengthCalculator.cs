@@ -110,7 +110,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// Zxcvbn core engine
         /// </summary>
-        private static readonly Daldevel.RemoteDesktopManager.Business.Zxcvbn.Zxcvbn ZxcvbnEngine = new Zxcvbn.Zxcvbn();
+        private static readonly global::Zxcvbn.Zxcvbn ZxcvbnEngine = new global::Zxcvbn.Zxcvbn();
         /// <summary>
         /// These options carry the administrator-defined keywords and how they are matched.
         /// IsCaseSensitive selects exact-case comparison, and VerificationMode chooses between a

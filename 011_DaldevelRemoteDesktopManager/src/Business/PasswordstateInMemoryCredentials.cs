@@ -10,13 +10,13 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class PasswordstateInMemoryCredentials : BaseInMemoryCredentials
     {
-        public override Dictionary<Guid, (string placeholder, bool isPassword)> Fields
+        public override Dictionary<Guid, (string name, bool isSensitive)> Fields
         {
             get
             {
                 // A fresh instance is returned on every access. The true flag marks the field as
                 // masked input.
-                return new Dictionary<Guid, (string placeholder, bool isPassword)>
+                return new Dictionary<Guid, (string name, bool isSensitive)>
                 {
                     {
                         new Guid("C6DE5524-0B2C-4506-A41E-55F213A49BF3"), (UIResources.lblPassword, true)

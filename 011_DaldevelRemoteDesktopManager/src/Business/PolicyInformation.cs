@@ -234,5 +234,53 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(false)]
         [Description("Only allow the creation of credentials when inside the private vault", "Sessions", true, true)]
         public bool OnlyAllowCredentialsInPrivateVault { get; set; }
+
+		[DefaultValue(0)]
+		[Description("Confirm before opening more sessions at once than this count (0: the user option decides)", "Sessions", true, true)]
+		public int ConfirmSessionsOpenOnCountGreaterThan { get; set; }
+
+		[DefaultValue(0)]
+		[Description("Focus the tab of an item selected in the dashboard (1: never, 2: always, other: the user option decides)", "UI", true, true)]
+		public int DashboardAutoFocusTabOnItemSelect { get; set; }
+
+		[DefaultValue(false)]
+		[Description("Disable the CyberArk password retrieval", "Security", true, true)]
+		public bool DisableCyberArkPasswordRetrieval { get; set; }
+
+		[DefaultValue(false)]
+		[Description("Disable the execution of scripts in a terminal", "Sessions", true, true)]
+		public bool DisableExecuteScriptsViaTerminal { get; set; }
+
+		[DefaultValue(false)]
+		[Description("Disable the global vault in the user vault", "Security", true, true)]
+		public bool DisableGlobalVaultInUserVault { get; set; }
+
+		[DefaultValue(false)]
+		[Description("Disable the licence expiration message", "UI", true, true)]
+		public bool DisableLicenseExpirationMessage { get; set; }
+
+		[DefaultValue(false)]
+		[Description("Disable the send message buttons in the dashboard", "UI", true, true)]
+		public bool DisableSendMessageInDashboard { get; set; }
+
+		[DefaultValue(false)]
+		[Description("Disable the session recording", "Sessions", true, true)]
+		public bool DisableSessionRecording { get; set; }
+
+		[DefaultValue(false)]
+		[Description("Hide passwords from administrators too", "Security", true, true)]
+		public bool ForceHidePasswordForAdministrators { get; set; }
+
+		[DefaultValue(false)]
+		[Description("Force the migration of the user specific settings", "General", true, true)]
+		public bool ForceUserSpecificSettingsMigration { get; set; }
+
+		[DefaultValue(0)]
+		[Description("Limit the number of entries launched in a single action (0: no limit)", "Sessions", true, true)]
+		public int LimitEntriesLaunchedInASingleAction { get; set; }
+
+		[DefaultValue("")]
+		[Description("The default folder of new SQLite data sources", "General", true, true)]
+		public string SQLiteDefaultLocation { get; set; } = string.Empty;
 	}
 }

@@ -32,6 +32,18 @@ namespace Daldevel.RemoteDesktopManager.Business
 			this.Mode = mode;
 		}
 
+		/// <summary>
+		/// The same, with a description of the forward (an importer reads it from its file).
+		/// </summary>
+		public PortForward(string source, int sourcePort, string destination, int destinationPort, PortForwardMode mode, string description)
+			: this(source, sourcePort, destination, destinationPort, mode)
+		{
+			this.Description = description;
+		}
+
+		[System.ComponentModel.DefaultValue("")]
+		public string Description { get; set; }
+
 		[System.ComponentModel.DefaultValue("")]
 		public string Destination { get; set; }
 

@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             // An entry checked out automatically is checked back in once the copy has run.
             if (ConnectionStateManager.IsAutomaticCheckOut(connection) && ConnectionStateManager.IsCheckedOut(connection))
             {
-                ActionManager.CheckIn(connection);
+                ActionManager.CheckIn(connection, true);
             }
         }
 

@@ -12,6 +12,6 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public DataPrivateKey ToPrivateKey() => this.GetPrivateKey();
 
-        public void SetPrivateKey(DataPrivateKey privateKey) => this.CopyDataPrivateKey(privateKey);
+        public void SetPrivateKey(DataPrivateKey privateKey) => this.LoadCredentialModePrivateKey(privateKey);
     }
 }

@@ -8,29 +8,15 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     [Serializable]
     [XmlSerializerAssembly("Core.XmlSerializers")]
-    public class RDMOBackupHistory
+    public class RDMOBackupHistory : BackupHistory
     {
         public RDMOBackupHistory()
         {
 
         }
 
-        public int EntryCount { get; set; }
-
         public int ID { get; set; }
 
-        public int ItemCount { get; set; }
-
-        public string MachineName { get; set; }
-
-        public bool ManualBackup { get; set; }
-
-        public string Note { get; set; }
-
-        public bool Star { get; set; }
-
-        public string UserName { get; set; }
-
-        public DateTime UtcDate { get; set; }
+        public override string IDString => ID.ToString();
     }
 }

@@ -26,13 +26,20 @@ namespace Daldevel.RemoteDesktopManager.Business
         [XmlIgnore, JsonIgnore]
         public bool AllowSave { get; set; }
 
+        /// <summary>The hash of the vault's master password; null or empty when the vault has none.</summary>
+        public byte[] MasterPasswordHash { get; set; }
+
         public string SecurityProviderName { get; set; }
+
+        /// <summary>Vaults with a higher priority are listed first.</summary>
+        public int SortPriority { get; set; }
 
         public string SecurityProviderSettings { get; set; }
 
         public VaultType VaultType { get; set; }
 
-        public VaultContentType VaultContentType { get; set; }
+        /// <summary>What the vault holds; null when it was never set (read as Everything).</summary>
+        public VaultContentType? VaultContentType { get; set; }
 
         public VaultAllowAccessRequestRole VaultAllowAccessRequestRole { get; set; }
 
@@ -54,6 +61,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         private void CopyFrom(RepositorySettings settings)
         {
             this.QuickAddEntries = settings.QuickAddEntries;
+            this.MasterPasswordHash = settings.MasterPasswordHash;
+            this.SortPriority = settings.SortPriority;
             this.SecurityProviderName = settings.SecurityProviderName;
             this.SecurityProviderSettings = settings.SecurityProviderSettings;
             this.VaultType = settings.VaultType;
@@ -68,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public string GetCompressedAndFormatedString()
         {
-            return Daldevel.RemoteDesktopManager.Data.Add.DataBlockMarshaller.AddGZip(this);
+            return Daldevel.Hub.Interoperability.Common.CompressionUtils.CompressStringBase64(this.ToXML(), Daldevel.Hub.Interoperability.Common.CompressionUtilsMode.DotNetGZipStream);
         }
 
 
@@ -82,7 +91,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
             }
 
-            RepositorySettings repositorySettings = Daldevel.RemoteDesktopManager.Data.Add.DataBlockMarshaller.GetGZip<RepositorySettings>(compressedData, true);
+            RepositorySettings repositorySettings = Managers.SerializationManager.LoadObjectFromString<RepositorySettings>(
+                Daldevel.Hub.Interoperability.Common.CompressionUtils.DecompressBase64AsString(compressedData, Daldevel.Hub.Interoperability.Common.CompressionUtilsMode.DotNetGZipStream), true);
             // Every stored property is copied; a new one must be added to CopyFrom or it is lost
             // when loading.
             this.CopyFrom(repositorySettings);

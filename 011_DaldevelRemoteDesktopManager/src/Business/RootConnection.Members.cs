@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public DataSourceLicense[] Licenses { get; set; }
 
-        public VariableInfo[] Variables { get; set; }
+        public VaultVariable[] Variables { get; set; }
 
         public bool AllowVPNChaining { get; set; }
 

@@ -89,14 +89,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (this.Connection is null)
                 {
-                    return Resources.Blank;
+                    return ImageResources.Blank;
                 }
 
                 // A repository badge is shown only for private vault or external repository
                 // entries. All others get the blank image.
                 if (!this.Connection.IsExternalRepository && !this.Connection.IsPrivate)
                 {
-                    return Resources.Blank;
+                    return ImageResources.Blank;
                 }
 
                 if (this.repositoryImage is null)

@@ -15,6 +15,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DataPrivateKey ToPrivateKey() => this.ToDataPrivateKey();
 
-        public void SetPrivateKey(DataPrivateKey privateKey) => this.CopyDataPrivateKey(privateKey);
+        public void SetPrivateKey(DataPrivateKey privateKey) => this.InitializeFromPrivateKeyConnection(privateKey);
     }
 }

@@ -60,7 +60,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Returns null when copying is not allowed. Constructors strip these nulls out with
         /// TrimNullAction.
         /// </summary>
-        public static ActionButton CreateCopyButton(bool allowCopy, ProtocolHandlerExecuteAction action)
+        public static ActionButton CreateCopyButton(bool allowCopy, ProtocolHandlerExecuteAction action = ProtocolHandlerExecuteAction.Copy)
         {
             return allowCopy
                 ? CreateButton(SvgNames.Copy2, action)
@@ -159,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string EncryptedData;
         public string ID;
 
-        public OverviewRowPassword(string label, string value, SecureString password, bool allowReveal, ActionButton[] actionButtons)
+        public OverviewRowPassword(string label, string value, SecureString password, bool allowReveal, params ActionButton[] actionButtons)
         {
             ClassName = "Password";
             Label = label;

@@ -9,12 +9,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class SecretServerRestInMemoryCredentials : BaseInMemoryCredentials
     {
-        public override Dictionary<Guid, (string placeholder, bool isPassword)> Fields
+        public override Dictionary<Guid, (string name, bool isSensitive)> Fields
         {
             get
             {
                 // A fresh dictionary is created per access, so no state is shared between callers.
-                return new Dictionary<Guid, (string placeholder, bool isPassword)>
+                return new Dictionary<Guid, (string name, bool isSensitive)>
                 {
                     {
                         new Guid("3C58FCA4-B11D-4865-8F2F-B2B3AF036BB9"), (UIResources.lblPassword, true)

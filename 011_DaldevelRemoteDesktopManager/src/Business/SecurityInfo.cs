@@ -75,6 +75,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsChangePasswordAllowed { get; set; }
 
         /// <summary>
+        /// Whether the user owns the current vault, kept with the rest for offline use.
+        /// </summary>
+        public bool IsVaultOwner { get; set; }
+
+        /// <summary>
         /// Gets or sets the offline hash.
         /// </summary>
         /// <value>The offline hash.</value>

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Data.SQLite;
 using System.Xml.Serialization;
@@ -74,6 +76,69 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// A null source leaves this instance unchanged. HashValue is copied by reference, so both
         /// objects share the array.
         /// </summary>
+        /// <summary>
+        /// A copy of info, its attributes included.
+        /// </summary>
+        public SessionRecordingInfo(SessionRecordingInfo info) : this()
+        {
+            CopyFrom(info);
+            RepositoryID = info.RepositoryID;
+            Host = info.Host;
+            LocalDataFileName = info.LocalDataFileName;
+            LocalInfoFileName = info.LocalInfoFileName;
+            Attributes = info.Attributes.Select(a => new SessionRecordingAttribute { Name = a.Name, Value = a.Value }).ToList();
+        }
+
+        /// <summary>
+        /// The values without a property of their own (storage type, destination, flags...).
+        /// </summary>
+        public List<SessionRecordingAttribute> Attributes { get; set; } = new List<SessionRecordingAttribute>();
+
+        [DefaultValue("")]
+        public string Host { get; set; }
+
+        /// <summary>
+        /// A value by name as text: a property of that name (HashValue in Base64, enums as their
+        /// number), else the stored attribute; null when neither exists.
+        /// </summary>
+        public string GetAttribute(string name)
+        {
+            var property = typeof(SessionRecordingInfo).GetProperty(name);
+            if (property == null || property.Name == nameof(Attributes))
+                return Attributes.FirstOrDefault(a => a.Name == name)?.Value;
+
+            var value = property.GetValue(this);
+            return value switch
+            {
+                null => null,
+                byte[] bytes => Convert.ToBase64String(bytes),
+                Enum enumValue => Convert.ToInt32(enumValue).ToString(),
+                _ => Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture),
+            };
+        }
+
+        /// <summary>
+        /// Sets a value by name from its text, the reverse of GetAttribute.
+        /// </summary>
+        public void SetAttribute(string name, string value)
+        {
+            var property = typeof(SessionRecordingInfo).GetProperty(name);
+            if (property == null || !property.CanWrite || property.Name == nameof(Attributes))
+            {
+                Attributes.RemoveAll(a => a.Name == name);
+                Attributes.Add(new SessionRecordingAttribute { Name = name, Value = value });
+                return;
+            }
+
+            var type = property.PropertyType;
+            object converted = type == typeof(string) ? value
+                : string.IsNullOrEmpty(value) ? null
+                : type == typeof(byte[]) ? Convert.FromBase64String(value)
+                : type.IsEnum ? Enum.Parse(type, value)
+                : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+            property.SetValue(this, converted ?? (type.IsValueType ? Activator.CreateInstance(type) : null));
+        }
+
         public void CopyFrom(SessionRecordingInfo info)
         {
             if (info == null)
@@ -88,5 +153,17 @@ namespace Daldevel.RemoteDesktopManager.Business
             RecordingType = info.RecordingType;
             StartTime = info.StartTime;
         }
+    }
+
+    /// <summary>
+    /// A named value of a session recording's info.
+    /// </summary>
+    public class SessionRecordingAttribute
+    {
+        [XmlAttribute]
+        public string Name { get; set; }
+
+        [XmlAttribute]
+        public string Value { get; set; }
     }
 }

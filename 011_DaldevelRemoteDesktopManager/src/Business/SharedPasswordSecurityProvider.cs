@@ -14,6 +14,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class SharedPasswordSecurityProvider : BaseSecurityProvider
     {
         /// <summary>
+        /// What the passphrase protects (the user vault, for instance), for the prompts to name it.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public string SourceName { get; set; }
+
+        /// <summary>
         /// Holds the cached passphrase in encrypted form; only EncryptedKey is serialized, Key is
         /// computed on each access.
         /// </summary>
@@ -247,7 +253,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         private static string GetBasicKey()
         {
-            return $"{Environment.MachineName}{ConvertEx.ToString(Environment.ProcessorCount)}{Environment.UserName}";
+            return $"{Environment.MachineName}{Convert.ToString(Environment.ProcessorCount, System.Globalization.CultureInfo.InvariantCulture)}{Environment.UserName}";
         }
 
         private static String GetKeychainPath(IConnectionDataSource dataSource)

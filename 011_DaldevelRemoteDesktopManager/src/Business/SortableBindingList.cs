@@ -32,6 +32,15 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
+        /// <summary>
+        /// Reorders the items with the comparison and tells the bound views.
+        /// </summary>
+        public void Sort(Comparison<T> comparison)
+        {
+            ((List<T>)Items).Sort(comparison);
+            OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
+        }
+
         protected override bool SupportsSortingCore => true;
 
         protected override bool IsSortedCore => isSorted;

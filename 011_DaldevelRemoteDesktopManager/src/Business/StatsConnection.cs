@@ -50,12 +50,18 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
+        private int? handbookCount;
+
         [DefaultValue(0)]
         public int HandbookCount
         {
-            get;
-            set;
+            get => this.handbookCount ?? 0;
+            set => this.handbookCount = value;
         }
+
+        /// <summary>True once HandbookCount has been set (fetched), even to zero.</summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public bool HandbookCountHasValue => this.handbookCount.HasValue;
 
         public StatsConnection Clone()
         {

@@ -248,7 +248,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             var syncActions = GetSyncResults(engine, connection, connections);
-            result.CompleteTask(new SyncConnectionAction(connection, syncActions.NewConnections, syncActions.DeletedConnections.ToArray(),
+            result.CompleteTask(new SyncConnectionAction(connection, syncActions.FoundConnections, syncActions.NewConnections, syncActions.DeletedConnections.ToArray(),
                 syncActions.ExpiredConnections.ToArray(), syncActions.MovedConnections.ToArray(), syncActions.UpdatedConnections.ToArray(),
                 syncActions.AddedItemIDConnections.ToArray()));
 

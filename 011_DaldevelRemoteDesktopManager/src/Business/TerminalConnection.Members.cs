@@ -47,7 +47,5 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PublicKeyComment { get; set; } = string.Empty;
 
         public DataPrivateKey ToPrivateKey() => this.GetPrivateKey();
-
-        public void SetPrivateKey(DataPrivateKey privateKey) => this.CopyDataPrivateKey(privateKey);
     }
 }

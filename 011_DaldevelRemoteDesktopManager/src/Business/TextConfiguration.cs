@@ -22,6 +22,16 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public string Rtf { get; set; }
 		public string Title { get; set; }
 
+		/// <summary>
+		/// The first migration phase of a text entry: its settings stay in the add-on block; the entry is
+		/// migrated when that block holds settings that read as a text configuration.
+		/// </summary>
+		public static bool ToAddConnection(AddOnConnection addOn)
+		{
+			try { return addOn != null && addOn.HasData() && FromXml(addOn.Properties) != null; }
+			catch (System.InvalidOperationException) { return false; }
+		}
+
     #region I/O
 		private static XmlSerializer Serializer {
 			get {

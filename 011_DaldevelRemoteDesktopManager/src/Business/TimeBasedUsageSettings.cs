@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 
-using Daldevel.Localization;
 
 using D = System.Diagnostics;
 

@@ -19,5 +19,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public UserCancelConnectionException(string message, Exception innerException) : base(message, innerException)
         {
         }
+
+        /// <summary>The cancellation reported by an inner operation, with its message.</summary>
+        public UserCancelConnectionException(Exception innerException) : base(innerException?.Message, innerException)
+        {
+        }
     }
 }

@@ -1,3 +1,5 @@
+using Daldevel.Utils;
+
 namespace Daldevel.RemoteDesktopManager.Business
 {
     using System;
@@ -24,6 +26,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public UserInfoTemplate()
         {
+            this.HasUserVaultAccess = true;
             // Matches the DefaultValue on UserType, so a new template starts at the declared
             // default.
             this.UserType = UserType.User;
@@ -85,5 +88,18 @@ namespace Daldevel.RemoteDesktopManager.Business
                        || xml.Contains(@"<UserInfoTemplate UserLicenceType=""Default"" UserType=""User"">");
             }
         }
+
+        /// <summary>
+        /// Whether users made from the template get a user vault (as UserSecurityEntity, true by default).
+        /// </summary>
+        [DefaultValue(true)]
+        public bool HasUserVaultAccess { get; set; }
+
+        public UsageProfile UsageProfile { get; set; }
+
+        /// <summary>
+        /// The vaults users made from the template are given access to.
+        /// </summary>
+        public Guid[] UserDefaultVaultIDs { get; set; }
     }
 }

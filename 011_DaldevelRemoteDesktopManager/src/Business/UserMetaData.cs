@@ -294,6 +294,20 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue("")]
         public string DuoTrustedDevicesToken { get; set; }
+        [DefaultValue("")]
+        public string DuoApiHostname { get; set; }
+        [DefaultValue("")]
+        public string DuoIntegrationKey { get; set; }
+        [DefaultValue("")]
+        public string DuoSecretKey { get; set; }
+        [DefaultValue("")]
+        public string DuoUsername { get; set; }
+        /// <summary>
+        /// Nothing to save: no method chosen or configured and no Duo keys.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsEmpty => AuthenticationType == TwoFactorAuthenticationType.None && !IsConfigured
+            && string.IsNullOrEmpty(DuoIntegrationKey) && string.IsNullOrEmpty(DuoSecretKey) && string.IsNullOrEmpty(DuoApiHostname);
 
         /// <summary>
         /// Derived, read-only: any type other than None counts as available.

@@ -95,6 +95,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string EmbeddedConfiguration { get; set; }
 
+        /// <summary>
+        /// The Daldevel Gateway token sent before the VNC handshake when the session goes through the gateway.
+        /// </summary>
+        [DefaultValue("")]
+        public string PreConnectionBlob { get; set; } = string.Empty;
+
         [DefaultValue(-1)]
         public int EmbeddedDelayx64Only { get; set; }
 

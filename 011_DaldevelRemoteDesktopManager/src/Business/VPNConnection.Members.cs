@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
+using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using System.Xml.Serialization;
 using Daldevel.Utils;
-using Daldevel.Utils.net35;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -8,8 +8,24 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// <summary>
     /// The members of the kind its callers use that the class's first part doesn't hold.
     /// </summary>
-    public partial class WebConnection
+    public partial class WebConnection : IWebConnection
     {
+        string IWebConnection.WebBrowserDomain => Domain;
+
+        string IWebConnection.WebBrowserPassword => Password;
+
+        string IWebConnection.WebBrowserUrl => this.GetWebBrowserUrl();
+
+        string IWebConnection.WebBrowserUserName => UserName;
+
+        BrowserExtensionMetaData IWebConnection.ToBrowserExtensionMetaData() => GetBrowserExtensionMetaData();
+
+        /// <summary>
+        /// The address the web view opens: like IAutoFillConnection.Url, the one set through SetWebBrowserUrl; the
+        /// kinds with their own address field (iDRAC, iLO) give that one.
+        /// </summary>
+        protected virtual string GetWebBrowserUrl() => this.webBrowserUrl;
+
         [DefaultValue("")]
         public string OTPApplication { get; set; } = string.Empty;
 

@@ -93,6 +93,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         [DefaultValue(false)]
+        public bool RunAsAdmin
+        {
+            get;
+            set;
+        }
+
+        [DefaultValue(false)]
         public bool ShowHiddenFiles
         {
             get;

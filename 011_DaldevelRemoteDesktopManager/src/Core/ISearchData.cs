@@ -1,4 +1,5 @@
 using Daldevel.RemoteDesktopManager;
+using DateFilter = Daldevel.RemoteDesktopManager.DateFilter;
 
 namespace Core
 {

@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         internal static void ExecuteMacroScriptTool(Connection currentConnection, Connection sessionTool,
-            ExecuteMacroScriptMode mode, bool waitForExit = false)
+            ExecuteMacroScriptMode mode = ExecuteMacroScriptMode.Default, bool waitForExit = false)
         {
             ActionService.ExecuteMacroScriptTool(currentConnection, sessionTool, mode, waitForExit);
         }

@@ -96,7 +96,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var derivedKey = rfc2898.GetBytes(KeyLength);
             var passwordSalt = rfc2898.Salt;
 
-            var encryptedData = EncryptionUtils.AesWithIVEncrypt(data, derivedKey);
+            var encryptedData = Daldevel.Hub.Interoperability.Cryptography.EncryptionUtils.AesWithIVEncrypt(data, derivedKey);
 
             var encryptedDataVersion = BitConverter.GetBytes(1);
             var iterationSaltedData = BitConverter.GetBytes(iterationCount);
@@ -137,7 +137,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (data == null)
                 return null;
 
-            var cipherData = EncryptionUtils.AesWithIVEncrypt(data, key);
+            var cipherData = Daldevel.Hub.Interoperability.Cryptography.EncryptionUtils.AesWithIVEncrypt(data, key);
 
             var encryptedDataVersion = BitConverter.GetBytes(2);
 
@@ -438,18 +438,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     var derivedBytes = new Rfc2898DeriveBytes(password, salt, iterations);
                     var derivedKey = derivedBytes.GetBytes(KeyLength);
 
-                    plainData = EncryptionUtils.AesWithIVDecrypt(encryptedData, derivedKey);
+                    plainData = Daldevel.Hub.Interoperability.Cryptography.EncryptionUtils.AesWithIVDecrypt(encryptedData, derivedKey);
 
                     break;
                 case 2:
                     var cipherData = new byte[data.Length - versionBytes.Length];
                     Buffer.BlockCopy(data, versionBytes.Length, cipherData, 0, cipherData.Length);
 
-                    plainData = EncryptionUtils.AesWithIVDecrypt(cipherData, key);
+                    plainData = Daldevel.Hub.Interoperability.Cryptography.EncryptionUtils.AesWithIVDecrypt(cipherData, key);
 
                     break;
                 default:
-                    plainData = EncryptionUtils.AesWithIVDecrypt(data, key);
+                    plainData = Daldevel.Hub.Interoperability.Cryptography.EncryptionUtils.AesWithIVDecrypt(data, key);
                     break;
             }
 

@@ -763,7 +763,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             string message = string.Format(MsgResources.TheNameXAlreadyExistsDoYouWantToOverrideIt, searchItemParameter.Name);
 
-            switch (UIService.ShowYesNoCancelMessage(ImageResources.GetSvgLargeImage(SvgNames.Warning, paletteType: ImagePaletteType.Red), message, UIResources.lblNo,
+            switch (UIService.ShowYesNoCancelMessage(ImageResources.GetSvgLargeImage(SvgNames.Warning, imagePaletteType: ImagePaletteType.Red), message, UIResources.lblNo,
                 UIResources.butYesToAll, UIResources.lblYes))
             {
                 case System.Windows.Forms.DialogResult.Cancel:

@@ -9,7 +9,6 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Data;
-using Daldevel.Crypto;
 
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -129,7 +128,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			// edit rights are required.
 			if (!engine.Role.IsSupported)
 			{
-				return !engine.DataSource.IsLimitedMode();
+				return !engine.DataSource.IsLimitedMode;
 			}
 
 			if (!CanView(connection, engine))
@@ -137,7 +136,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				return false;
 			}
 
-			return engine.Role.HasAccess(connection, SecurityRoleRight.Edit) && !engine.DataSource.IsLimitedMode();
+			return engine.Role.HasAccess(connection, SecurityRoleRight.Edit) && !engine.DataSource.IsLimitedMode;
 		}
 
 		public static bool CanView(Connection connection, ConnectionEngine engine = null)
@@ -568,7 +567,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			conn.Undocked = item.DisplayMode == ConnectionDisplayMode.Undocked;
 			conn.IsDynamic = true;
 
-			ConnectionManager.OpenConnection(conn);
+			ConnectionManager.OpenConnection(conn, new OpenConnectionParameter());
 		}
 
 		private static string[] OpenFiles()

@@ -97,7 +97,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return result;
             }
 
-            var groups = Business.GroupConnectionTypeManager.GetInheritedGroups(connection, true);
+            var groups = GroupConnectionTypeManager.GetInheritedGroups(connection, true);
             // Groups are walked from the last index down to the first, so whichever group is
             // visited first fills a field and the rest can no longer change it.
             for (int i = groups.Length - 1; i > -1; i--)
@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool UseDynamicPort(Daldevel.RemoteDesktopManager.Business.Connection connection, Daldevel.RemoteDesktopManager.Business.VPNConnection vpnConnection)
         {
 
-            var vpnTypeDescriptor = Business.VPNManager.Find(vpnConnection.Application, vpnConnection.ApplicationSubType);
+            var vpnTypeDescriptor = VPNManager.Find(vpnConnection.Application, vpnConnection.ApplicationSubType);
             var azureBastion = default(Daldevel.RemoteDesktopManager.Business.AzureBastionConnection);
 
             // For an existing Bastion session, the Bastion settings come from the referenced
@@ -141,7 +141,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return false;
                 }
 
-                var existingSession = Business.EngineCurrencyManager.DataSourceEngine.FindConnection(vpnConnection.ExistingSessionID);
+                var existingSession = EngineCurrencyManager.DataSourceEngine.FindConnection(vpnConnection.ExistingSessionID);
                 azureBastion = existingSession?.AzureBastion;
             }
             else if (vpnTypeDescriptor is Business.VPNTypeDescriptors.AzureBastionVPNTypeDescriptor)

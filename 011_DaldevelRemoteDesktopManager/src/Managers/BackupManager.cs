@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using System.Xml;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -521,10 +522,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             backupPassword = UIService.ShowLoginPassword(UIResources.gbDataSourceBackup, dataSource.ImageLarge, UIResources.lblMasterKey, enableDontAskAgain: true);
 
             // The entered key is stored on the data source even when it is blank, and options are
-            // saved without sensitive options.
+            // saved.
             dataSource.BackupMasterkey = backupPassword;
 
-            OptionManager.SaveOptions(saveSensitiveOptions: false);
+            OptionManager.SaveOptions();
 
             return backupPassword;
         }
@@ -601,7 +602,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var result = false;
             // The result is only true if the callback ran with a file name before ShowSavePanel
             // returned; a cancelled panel leaves it false.
-            UIService.ShowSavePanel(ApplicationManager.Descriptor.DefaultFilter, defaultFileName, toSelrovia: false, passToChosenFile: true, fileName =>
+            UIService.ShowSavePanel(ApplicationManager.Descriptor.DefaultFilter, defaultFileName, false, true, fileName =>
             {
                 if (string.IsNullOrEmpty(fileName))
                 {
@@ -676,7 +677,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     var result = UIService.ShowXYZCancelMessage(ImageResources.ErrorLarge,
                         string.Format(MsgResources.TheCurrentBackupMethodXIsDeprecatedPleaseSwitchToAnAlternativeMethod, descriptor.Name), UIResources.lblDontAskAgain, UIResources.lblEdit, UIResources.butContinue);
 
-                    switch (result.buttonClicked)
+                    switch (result.Item2)
                     {
                         case 0: // Edit
                         ActionManager.ViewBackupConfiguration();

@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             get
             {
-                return businessUnits ?? (businessUnits = SerializationManager.LoadObjectFromString<BusinessUnitEntity[]>(GetProperty(BUSINESS_UNIT), false));
+                return businessUnits ?? (businessUnits = (BusinessUnitEntity[])SerializationManager.LoadObjectFromString(GetProperty(BUSINESS_UNIT), typeof(BusinessUnitEntity[])));
             }
             internal set
             {
@@ -190,7 +190,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public string[] FavoriteVaults
         {
-            get { return favoriteVaults ?? (favoriteVaults = SerializationManager.LoadObjectFromString<string[]>(GetProperty(FAVORITE_VAULT), false)); }
+            get { return favoriteVaults ?? (favoriteVaults = (string[])SerializationManager.LoadObjectFromString(GetProperty(FAVORITE_VAULT), typeof(string[]))); }
             internal set
             {
                 if (value == null)
@@ -961,7 +961,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             using (var loadStopwatch = DebugStopwatchManager.Create("LoadConnectionsFromOfflineFile", true, ProfilerLevel.Basic, false, false, ""))
             {
-                using (var readFromOffline = DebugStopwatchManager.Create("ReadFromOffline", loadStopwatch, false, false, ProfilerLevel.Basic, false))
+                using (var readFromOffline = DebugStopwatchManager.Create("ReadFromOffline", loadStopwatch, false, false, ProfilerLevel.Basic))
                 {
                     try
                     {

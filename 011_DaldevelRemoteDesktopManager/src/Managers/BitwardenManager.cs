@@ -11,6 +11,7 @@ using PasswordManagerAccess.Bitwarden;
 using PasswordManagerAccess.Bitwarden.Ui;
 using PasswordManagerAccess.Common;
 using PasswordManagerAccess.Duo;
+using DuoDevice = PasswordManagerAccess.Duo.DuoDevice;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -500,6 +500,39 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ConnectionTypeManager.GetHostCredentialInfo(connection, null, default(CredentialRepositoryDestination), CredentialTypeManager.IsResolving(resolveMode), openConnectionParameters, null);
         }
 
+        /// <summary>
+        /// True when the target answers: the VPN settings' custom ping host (and port, when set), or
+        /// else the entry itself. No VPN is opened here, so vpnResult is left as the caller holds it.
+        /// </summary>
+        private static bool PingForVPN(Connection connection, ref VpnResult vpnResult)
+        {
+            var vpn = connection.VPN;
+            var parameter = string.IsNullOrEmpty(vpn.PingCustomHost)
+                ? connection.ToIsOnlineParameter()
+                : vpn.PingCustomPort > 0 ? new IsOnlineParameter(vpn.PingCustomHost, vpn.PingCustomPort) : new IsOnlineParameter(vpn.PingCustomHost);
+
+            return PingService.IsOnline(parameter);
+        }
+
+        /// <summary>
+        /// Queues the automatic backup of the engine's data source after a change; the backup manager
+        /// writes it shortly after, once for a burst of changes.
+        /// </summary>
+        private static void DoBackup(ConnectionEngine engine)
+        {
+            BackupManager.Backup(engine.DataSource);
+        }
+
+        /// <summary>
+        /// A prepared copy of the entry with its credentials resolved, to read one value out of it (host,
+        /// URL, connection string...). Prepare resolves through the entry's own data source, so the
+        /// callers' engine argument needs no further use.
+        /// </summary>
+        private static Connection ExtractData(Connection connection, bool applyAlternate, bool applyVPN, CredentialResolveParameters resolveParameters, CredentialResolveMode resolveMode, OpenConnectionParameter openConnectionParameters = null, ConnectionEngine engine = null)
+        {
+            return Prepare(connection, true, applyAlternate, applyVPN, credentialResolveMode: resolveMode, resolveParameters: resolveParameters, openConnectionParameters: openConnectionParameters);
+        }
+
         public static DataConnectionString ExtractDataConnectionString(Connection connection, bool applyCredentials, ConnectionEngine engine)
         {
             if (connection is null)

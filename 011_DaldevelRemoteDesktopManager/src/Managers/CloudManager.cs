@@ -113,7 +113,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Logs in only when needed, then refreshes the main window's control states. On a failed
         /// or declined login the states are left untouched.
         /// </summary>
-        public static bool EnsureLogged(bool forcePromptLucid)
+        public static bool EnsureLogged(bool forcePromptLucid = false)
         {
             if (!IsLogged)
             {
@@ -458,12 +458,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             // Reads the live GDK modifier state, so the result reflects the keys held when the
             // send command runs.
-            return (Gdk.Keymap.Default.ModifierState & Gdk.ModifierType.ControlMask) != 0;
+            return (Gdk.Keymap.Default.ModifierState & (uint)Gdk.ModifierType.ControlMask) != 0;
         }
 
         private static bool IsShiftDown()
         {
-            return (Gdk.Keymap.Default.ModifierState & Gdk.ModifierType.ShiftMask) != 0;
+            return (Gdk.Keymap.Default.ModifierState & (uint)Gdk.ModifierType.ShiftMask) != 0;
         }
         private static bool OpenTicket(ref EmailInfo emailInfo, out List<RDMOEmailAttachment> attachments)
         {

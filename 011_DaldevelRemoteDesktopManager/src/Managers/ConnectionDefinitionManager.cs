@@ -327,7 +327,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// With checkForTemplate set, a shared template is never reported as an application tool,
         /// whatever its type. The other Is...Type checks follow the same rule.
         /// </summary>
-        public static bool IsApplicationTool(Connection connection, bool checkForTemplate)
+        public static bool IsApplicationTool(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;
 
@@ -378,7 +378,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return false;
         }
 
-        public static bool IsContactType(Connection connection, bool checkForTemplate)
+        public static bool IsContactType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;
 
@@ -390,7 +390,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ConnectionType == ConnectionType.Contact;
         }
 
-        public static bool IsCredentialType(Connection connection, bool checkForTemplate)
+        public static bool IsCredentialType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;
 
@@ -402,7 +402,47 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ConnectionType == ConnectionType.Credential;
         }
 
-        public static bool IsDataEntryType(Connection connection, bool checkForTemplate)
+        /// <summary>
+        /// A credential entry that takes its credentials from a Hub.
+        /// </summary>
+        public static bool IsHubCredentialType(Connection connection)
+        {
+            return IsCredentialType(connection) && connection.Credentials.CredentialType == CredentialResolverConnectionType.Hub;
+        }
+
+        public static bool IsPamType(Connection connection, bool checkForTemplate = false)
+        {
+            if (connection == null) return false;
+
+            if (checkForTemplate)
+            {
+                if (connection.SharedTemplate) return false;
+            }
+
+            return connection.ConnectionType == ConnectionType.PAM;
+        }
+
+        public static bool IsPamProviderType(Connection connection, bool checkForTemplate = false)
+        {
+            if (connection == null) return false;
+
+            if (checkForTemplate)
+            {
+                if (connection.SharedTemplate) return false;
+            }
+
+            return connection.ConnectionType == ConnectionType.PAMProvider;
+        }
+
+        /// <summary>
+        /// A credential entry of the password list kind.
+        /// </summary>
+        public static bool IsPasswordListCredentialType(Connection connection)
+        {
+            return IsCredentialType(connection) && connection.Credentials.CredentialType == CredentialResolverConnectionType.PasswordList;
+        }
+
+        public static bool IsDataEntryType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;
 
@@ -414,7 +454,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ConnectionType == ConnectionType.DataEntry;
         }
 
-        public static bool IsDocumentType(Connection connection, bool checkForTemplate)
+        /// <summary>A PAM entry whose account is a certificate.</summary>
+        public static bool IsPamCertificateType(Connection connection, bool checkForTemplate = false)
+        {
+            if (connection == null) return false;
+
+            if (checkForTemplate)
+            {
+                if (connection.SharedTemplate) return false;
+            }
+
+            return connection.ConnectionType == ConnectionType.PAM && connection.PAM?.PamType == PamConnectionType.Certificate;
+        }
+
+        public static bool IsDocumentType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;
 
@@ -426,7 +479,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ConnectionType == ConnectionType.Document;
         }
 
-        public static bool IsGroupType(Connection connection, bool checkForTemplate)
+        public static bool IsGroupType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;
 
@@ -438,7 +491,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ConnectionType == ConnectionType.Group;
         }
 
-        public static bool IsPlaylistType(Connection connection, bool checkForTemplate)
+        public static bool IsPlaylistType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;
 
@@ -450,7 +503,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ConnectionType == ConnectionType.PlayList; 
         }
 
-        public static bool IsSessionScriptToolType(Connection connection, bool checkForTemplate)
+        public static bool IsSessionScriptToolType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;
 
@@ -462,7 +515,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ConnectionType == ConnectionType.SessionTool;
         }
 
-        public static bool IsSessionType(Connection connection, bool checkForTemplate)
+        public static bool IsSessionType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;
 
@@ -496,7 +549,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return true;
         }
 
-        public static bool IsSyncType(Connection connection, bool checkForTemplate)
+        public static bool IsSyncType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;
 
@@ -522,6 +575,43 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return connection.ConnectionType == ConnectionType.VPN;
+        }
+
+        #endregion
+
+        #region Global vault
+
+        public static bool IsGlobalRepository(Connection connection)
+        {
+            return connection != null && RepositoryConsts.IsGlobalRepositoryID(connection.RepositoryID);
+        }
+
+        public static bool IsGlobalContact(Connection connection)
+        {
+            return IsGlobalRepository(connection) && IsContactType(connection, true);
+        }
+
+        public static bool IsGlobalCustomImage(Connection connection)
+        {
+            return IsGlobalRepository(connection) && connection.ConnectionType == ConnectionType.Image;
+        }
+
+        public static bool IsGlobalMacroScriptTool(Connection connection)
+        {
+            return SessionToolManager.IsGlobalMacroScriptTool(connection);
+        }
+
+        public static bool IsGlobalVPNType(Connection connection)
+        {
+            return IsGlobalRepository(connection) && IsVPNType(connection);
+        }
+
+        /// <summary>
+        /// A shared template kept in the global vault.
+        /// </summary>
+        public static bool IsSharedTemplateType(Connection connection)
+        {
+            return IsGlobalRepository(connection) && connection.SharedTemplate;
         }
 
         #endregion

@@ -9,8 +9,6 @@ using Newtonsoft.Json;
 
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Hub.Core.Clients.Models;
-using Center.Shared.Entity;
 using Daldevel.Hub.Clients;
 
 namespace Daldevel.RemoteDesktopManager.Managers

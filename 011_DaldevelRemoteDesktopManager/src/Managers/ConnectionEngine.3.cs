@@ -472,7 +472,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return false;
                 }
 
-                Context.Role.CurrentRoles = user.Roles.Concat(Context.Role.GetRoleNames(Context.CustomSecurity.CustomRoles));
+                Context.Role.CurrentRoles = user.Roles.Concat(Context.Role.GetRoleNames(Context.CustomSecurity.CustomRoles)).ToArray();
                 Context.UserRepositoryInfos = user.UserSecurity.GetRepositories();
                 Context.RefreshRepositories();
                 // Vault ownership must be computed before the Allow flags, since vault owners get
@@ -736,7 +736,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 Context.User.AutoAssignLicensesToUser(entity);
 
-                var result = security.SaveUser(entity, parameters: parameters);
+                var result = security.SaveUser(entity, false, null, parameters, SaveUserElement.All);
 
                 if (result == SaveDataRowResult.NothingSaved)
                 {

@@ -1,4 +1,3 @@
-using Daldevel.ModelGenerator.Resources.Models.Secrets.Daldevel.Business;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Exceptions;
@@ -9,8 +8,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Collections.Concurrent;
 using Daldevel.Hub.Clients;
-using Daldevel.Hub.Clients.Connections;
-using Daldevel.ModelGenerator.Resources.Models.Types;
+using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -41,8 +40,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // Ids are compared ordinally and ignoring case, so ids that differ only in letter
                 // case count as the same entry.
-                if (originalConnectionId.EqualsOrdinalIgnoreCase(connectionOverride.CredentialConnectionID) ||
-                    originalConnectionId.EqualsOrdinalIgnoreCase(connectionOverride.PersonalCredentialConnectionID))
+                if (originalConnectionId.AreCaseInsensitiveEquals(connectionOverride.CredentialConnectionID) ||
+                    originalConnectionId.AreCaseInsensitiveEquals(connectionOverride.PersonalCredentialConnectionID))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedConnection, LinkedConnectionInfoOrigin.Override));
                     return;
@@ -51,10 +50,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // These are the entry's own link fields. They are used only when no active credential
             // override matched.
-            if (originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.CredentialConnectionID) ||
-                originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.PrivateKeyConnectionID) ||
-                originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.PersonalConnectionID) ||
-                originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.HostConnectionID))
+            if (originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.CredentialConnectionID) ||
+                originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.PrivateKeyConnectionID) ||
+                originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.PersonalConnectionID) ||
+                originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.HostConnectionID))
             {
                 connectionInfoList.Add(new LinkedConnectionInfo(linkedConnection, LinkedConnectionInfoOrigin.Direct));
                 return;
@@ -64,11 +63,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // reports it is present.
             if (linkedConnection.HasMetaInformation)
             {
-                if (originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.MetaInformation.CompanyLinkID) ||
-                    originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.MetaInformation.ContactLinkID) ||
-                    originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.MetaInformation.VendorLinkID) ||
-                    originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.MetaInformation.SiteLinkID) ||
-                    originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.MetaInformation.TeamLinkID))
+                if (originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.MetaInformation.CompanyLinkID) ||
+                    originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.MetaInformation.ContactLinkID) ||
+                    originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.MetaInformation.VendorLinkID) ||
+                    originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.MetaInformation.SiteLinkID) ||
+                    originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.MetaInformation.TeamLinkID))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedConnection, LinkedConnectionInfoOrigin.Direct));
                     return;
@@ -76,7 +75,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // Besides the single contact fields, any entry in the extra contact list also
                 // counts as a link.
-                if (linkedConnection.MetaInformation.OtherContactLinkList.Any(contactLinkItem => originalConnectionId.EqualsOrdinalIgnoreCase(contactLinkItem.ContactLinkID)))
+                if (linkedConnection.MetaInformation.OtherContactLinkList.Any(contactLinkItem => originalConnectionId.AreCaseInsensitiveEquals(contactLinkItem.ContactLinkID)))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedConnection, LinkedConnectionInfoOrigin.Direct));
                     return;
@@ -87,16 +86,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // a data entry.
             if (linkedConnection.HasDataEntry)
             {
-                if (originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.DataEntry.CreditCardOwnerLinkID) ||
-                    originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.DataEntry.InsuranceAgentNameOwnerLinkID) ||
-                    originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.DataEntry.InsuranceCompanyOwnerLinkID) ||
-                    originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.DataEntry.VehicleOwnerLinkID))
+                if (originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.DataEntry.CreditCardOwnerLinkID) ||
+                    originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.DataEntry.InsuranceAgentNameOwnerLinkID) ||
+                    originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.DataEntry.InsuranceCompanyOwnerLinkID) ||
+                    originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.DataEntry.VehicleOwnerLinkID))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedConnection, LinkedConnectionInfoOrigin.Direct));
                     return;
                 }
 
-                if (linkedConnection.DataEntry.SoftwareContacts.Any(contactLinkItem => originalConnectionId.EqualsOrdinalIgnoreCase(contactLinkItem.ContactID)))
+                if (linkedConnection.DataEntry.SoftwareContacts.Any(contactLinkItem => originalConnectionId.AreCaseInsensitiveEquals(contactLinkItem.ContactID)))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedConnection, LinkedConnectionInfoOrigin.Direct));
                     return;
@@ -108,11 +107,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // to the end of the method.
             if (linkedConnection.HasTools)
             {
-                if (originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.Tools.CredentialConnectionID)
-                    || originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.Tools.IntelAMTCredentialConnectionID)
-                    || originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.Tools.IntelAMTKVMCredentialConnectionID)
-                    || originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.Tools.ILOCredentials.CredentialConnectionID)
-                    || originalConnectionId.EqualsOrdinalIgnoreCase(linkedConnection.Tools.SpiceworksCredentials.CredentialConnectionID))
+                if (originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.Tools.CredentialConnectionID)
+                    || originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.Tools.IntelAMTCredentialConnectionID)
+                    || originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.Tools.IntelAMTKVMCredentialConnectionID)
+                    || originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.Tools.ILOCredentials.CredentialConnectionID)
+                    || originalConnectionId.AreCaseInsensitiveEquals(linkedConnection.Tools.SpiceworksCredentials.CredentialConnectionID))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedConnection, LinkedConnectionInfoOrigin.Direct));
                 }
@@ -138,8 +137,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (connectionOverride != null && connectionOverride.OverrideCredential == true)
             {
 
-                if (linkedConnectionId.EqualsOrdinalIgnoreCase(connectionOverride.CredentialConnectionID) ||
-                    linkedConnectionId.EqualsOrdinalIgnoreCase(connectionOverride.PersonalCredentialConnectionID))
+                if (linkedConnectionId.AreCaseInsensitiveEquals(connectionOverride.CredentialConnectionID) ||
+                    linkedConnectionId.AreCaseInsensitiveEquals(connectionOverride.PersonalCredentialConnectionID))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(originalConnection, LinkedConnectionInfoOrigin.Override));
                     return;
@@ -148,10 +147,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // These are the original entry's own link fields. They are only consulted when no
             // active credential override matched.
-            if (linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.CredentialConnectionID) ||
-                linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.PrivateKeyConnectionID) ||
-                linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.PersonalConnectionID) ||
-                linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.HostConnectionID))
+            if (linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.CredentialConnectionID) ||
+                linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.PrivateKeyConnectionID) ||
+                linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.PersonalConnectionID) ||
+                linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.HostConnectionID))
             {
                 connectionInfoList.Add(new LinkedConnectionInfo(linkedToConnection, LinkedConnectionInfoOrigin.Direct));
                 return;
@@ -159,18 +158,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (originalConnection.HasMetaInformation)
             {
-                if (linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.MetaInformation.CompanyLinkID) ||
-                    linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.MetaInformation.ContactLinkID) ||
-                    linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.MetaInformation.VendorLinkID) ||
-                    linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.MetaInformation.SiteLinkID) ||
-                    linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.MetaInformation.TeamLinkID))
+                if (linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.MetaInformation.CompanyLinkID) ||
+                    linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.MetaInformation.ContactLinkID) ||
+                    linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.MetaInformation.VendorLinkID) ||
+                    linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.MetaInformation.SiteLinkID) ||
+                    linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.MetaInformation.TeamLinkID))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedToConnection, LinkedConnectionInfoOrigin.Direct));
                     return;
                 }
 
                 // A match anywhere in the original entry's extra contact list counts as a link.
-                if (originalConnection.MetaInformation.OtherContactLinkList.Any(contactLinkItem => linkedConnectionId.EqualsOrdinalIgnoreCase(contactLinkItem.ContactLinkID)))
+                if (originalConnection.MetaInformation.OtherContactLinkList.Any(contactLinkItem => linkedConnectionId.AreCaseInsensitiveEquals(contactLinkItem.ContactLinkID)))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedToConnection, LinkedConnectionInfoOrigin.Direct));
                     return;
@@ -179,10 +178,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (originalConnection.HasDataEntry)
             {
-                if (linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.DataEntry.CreditCardOwnerLinkID) ||
-                    linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.DataEntry.InsuranceAgentNameOwnerLinkID) ||
-                    linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.DataEntry.InsuranceCompanyOwnerLinkID) ||
-                    linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.DataEntry.VehicleOwnerLinkID))
+                if (linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.DataEntry.CreditCardOwnerLinkID) ||
+                    linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.DataEntry.InsuranceAgentNameOwnerLinkID) ||
+                    linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.DataEntry.InsuranceCompanyOwnerLinkID) ||
+                    linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.DataEntry.VehicleOwnerLinkID))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedToConnection, LinkedConnectionInfoOrigin.Direct));
                     return;
@@ -190,7 +189,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // Software contacts are matched on ContactID, whereas meta contact items are
                 // matched on ContactLinkID.
-                if (originalConnection.DataEntry.SoftwareContacts.Any(contactLinkItem => linkedConnectionId.EqualsOrdinalIgnoreCase(contactLinkItem.ContactID)))
+                if (originalConnection.DataEntry.SoftwareContacts.Any(contactLinkItem => linkedConnectionId.AreCaseInsensitiveEquals(contactLinkItem.ContactID)))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedToConnection, LinkedConnectionInfoOrigin.Direct));
                     return;
@@ -200,11 +199,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The tool credential links come last, and a match here adds one Direct entry.
             if (originalConnection.HasTools)
             {
-                if (linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.Tools.CredentialConnectionID)
-                    || linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.Tools.IntelAMTCredentialConnectionID)
-                    || linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.Tools.IntelAMTKVMCredentialConnectionID)
-                    || linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.Tools.ILOCredentials.CredentialConnectionID)
-                    || linkedConnectionId.EqualsOrdinalIgnoreCase(originalConnection.Tools.SpiceworksCredentials.CredentialConnectionID))
+                if (linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.Tools.CredentialConnectionID)
+                    || linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.Tools.IntelAMTCredentialConnectionID)
+                    || linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.Tools.IntelAMTKVMCredentialConnectionID)
+                    || linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.Tools.ILOCredentials.CredentialConnectionID)
+                    || linkedConnectionId.AreCaseInsensitiveEquals(originalConnection.Tools.SpiceworksCredentials.CredentialConnectionID))
                 {
                     connectionInfoList.Add(new LinkedConnectionInfo(linkedToConnection, LinkedConnectionInfoOrigin.Direct));
                 }

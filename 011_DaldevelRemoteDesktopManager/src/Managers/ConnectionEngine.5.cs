@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Daldevel.Net.Business;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.Security;
 using Daldevel.Utils;
 using Newtonsoft.Json;
-using RemoteDesktopManager.Managers;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     public sealed partial class ConnectionEngine : IConnectionEngine
@@ -22,6 +20,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             /// </summary>
             /// <param name="connection"></param>
             /// <returns></returns>
+            /// <summary>
+            /// Whether the user may copy the one-time password of the entry, in this engine.
+            /// </summary>
+            public bool CanCopyOTP(Connection connection) => ActionManager.CanCopyOTP(connection, Engine);
+
             public bool CanCopyPassword(Connection connection)
             {
                 // Cannot copy password of NULL connection

@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				}
 				else
 				{
-					return ConnectionDefinitionManager.IsDataEntryType(connection, allowEntryFromEntries: true) || string.IsNullOrEmpty(connection.CredentialConnectionID);
+					return ConnectionDefinitionManager.IsDataEntryType(connection) || string.IsNullOrEmpty(connection.CredentialConnectionID);
 				}
 
 				// Reached for any other static ID, or when every inherited group was null or

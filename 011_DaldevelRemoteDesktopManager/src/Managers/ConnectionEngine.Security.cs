@@ -100,7 +100,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // per-entry checks out of the profiler log.
                     if (connectionListCountBefore != 1 || connectionListCountAfter != 1)
                     {
-                        ProfileManager.LogDebug($"SecurityRoleManager.FilterSecurity([{connectionListCountBefore}]) => [{connectionListCountAfter}]".IndentMessage(), ProfilerLevel.SecurityFiltering);
+                        ProfileManager.LogDebug(DebugStopwatchManager.IndentMessage($"SecurityRoleManager.FilterSecurity([{connectionListCountBefore}]) => [{connectionListCountAfter}]"), ProfilerLevel.SecurityFiltering);
                     }
                 }
 

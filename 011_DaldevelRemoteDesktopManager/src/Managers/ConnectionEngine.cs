@@ -536,7 +536,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			}
 
 			List<Connection> lst = globalCustomImages.ToList();
-			lst.Remove(c => c.ID == connection.ID);
+			lst.RemoveAll(c => c.ID == connection.ID);
 
 			globalCustomImages = lst.ToArray();
 		}
@@ -581,7 +581,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // copy ends up last.
             List<Connection> lst = templates?.ToList() ?? new List<Connection>();
 
-            lst.Remove(c => c.ID == connection.ID);
+            lst.RemoveAll(c => c.ID == connection.ID);
             lst.Add(connection);
 
             templates = lst.ToArray();
@@ -716,7 +716,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 List<Connection> lst = globalCustomImages.ToList();
 
-                lst.Remove(c => c.ID == connection.ID);
+                lst.RemoveAll(c => c.ID == connection.ID);
                 lst.Add(connection);
 
                 globalCustomImages = lst.ToArray();
@@ -788,7 +788,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Every saved template is marked shared and moved to the global repository ID,
             // whatever vault it came from.
             connection.SharedTemplate = true;
-            connection.RepositoryID = ConnectionDefinitionManager.GlobalRepositoryID.ToString();
+            connection.RepositoryID = RepositoryManager.GlobalRepositoryID.ToString();
 
             if (FindConnection(connection.ID) != null)
             {

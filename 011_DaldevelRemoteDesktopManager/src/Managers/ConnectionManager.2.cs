@@ -50,6 +50,30 @@ namespace Daldevel.RemoteDesktopManager.Managers
       return name;
     }
 
+    /// <summary>
+    /// The advanced copy name: the name with its number raised by one, keeping its width ("Server09"
+    /// gives "Server10"). The number is the first group of customRegex when that matches, else the last
+    /// run of digits; a name without one is the first of its kind, so the copy gets " 2".
+    /// </summary>
+    private static string NextIncrementalName(string name, string customRegex)
+    {
+      var match = string.IsNullOrEmpty(customRegex) ? null : System.Text.RegularExpressions.Regex.Match(name, customRegex);
+      var number = match is { Success: true } && match.Groups.Count > 1 && match.Groups[1].Success ? match.Groups[1] : null;
+      if (number == null || !long.TryParse(number.Value, out _))
+      {
+        var digits = System.Text.RegularExpressions.Regex.Match(name, @"\d+(?!.*\d)");
+        if (!digits.Success)
+          return name + " 2";
+        number = digits;
+      }
+
+      if (!long.TryParse(number.Value, out var value) || value == long.MaxValue)
+        return name + " 2";
+
+      var next = (value + 1).ToString().PadLeft(number.Length, '0');
+      return name.Substring(0, number.Index) + next + name.Substring(number.Index + number.Length);
+    }
+
     public static string FormatCopyName(Connection connection, string destinationGroup, ConnectionEngine engine = null)
     {
       return FormatCopyName(connection.Name, connection.ConnectionType, destinationGroup, engine);
@@ -458,7 +482,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
       return true;
     }
 
-    public static bool IsSupportedByDaldevelGateway(ConnectionType connectionType)
+    public static bool IsSupportedByDaldevelGateway(this ConnectionType connectionType)
     {
       return supportedByGateway.Contains(connectionType);
     }

@@ -1,9 +1,5 @@
 using Daldevel.Analytics;
-using Daldevel.CommandLineParser;
 using Daldevel.Hub.Clients;
-using Daldevel.Hub.Framework;
-using Daldevel.Hub.Framework.Exceptions;
-using Daldevel.Hub.Framework.Services;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
@@ -12,12 +8,8 @@ using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.Server.ApiWrapper.Model;
-using Daldevel.Server.ApiWrapper.Structures;
-using Daldevel.Server.ApiWrapper.Structures.Password;
 using Daldevel.Utils;
 using Newtonsoft.Json;
-using RemoteDesktopManager.DotNet.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -27,8 +19,6 @@ using System.Linq.Expressions;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using static Daldevel.RemoteDesktopManager.Managers.EvoluraManager;
-using static Daldevel.RemoteDesktopManager.Managers.MacroConditionManager;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -115,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 UIManager.FrmMain.Filter = string.Empty;
                 UIManager.FrmMain.ApplyFilter();
 
-                var autoFocusOverride = PolicyManager.Policy.DashboardAutoFocusTabOnItemSelect;
+                var autoFocusOverride = (PolicyPropertyOverride)PolicyManager.Policy.DashboardAutoFocusTabOnItemSelect;
                 // The policy overrides the user option. Enabled forces selection, Disabled
                 // prevents it, and any other value defers to AutoFocusTabOnItemSelect.
                 if ((OptionManager.Options.AutoFocusTabOnItemSelect || autoFocusOverride == PolicyPropertyOverride.Enabled) && autoFocusOverride != PolicyPropertyOverride.Disabled)
@@ -219,16 +209,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Filled in by Prepare and later handed to the ConnectionWatcher.
             CredentialsResult credentialResult = new CredentialsResult();
             // This Line is very important this is where credential are override
+            // (The built Prepare applies no pre/post connection events and resolves no offline token
+            // credentials, which this call turns off.)
             connection = Prepare(connection,
                 applyCredentials: true, // need to be always on since connector need resolved user / domain
-                applyAlternateHost: !connection.AlternalteHostVPNBefore,
+                applyAlternate: !connection.AlternalteHostVPNBefore,
                 applyVPN: (parameter.Mode != OpenConnectionMode.Document), // must be avoided since VPN must not be apply if OpenConnectionMode.Document
-                applyPrePostConnectionEvents: false, // must be avoided since,must not be apply if OpenConnection, EventManager.ProcessEvent do the job
                 applyOverrideCredentials: !IsPromptMode(parameter.Mode),
-                resolveOfflineTokenCredentials: false,
                 credentialResolveMode: CredentialResolveMode.ForcePromptOffline, // Prompt offline should not take place before this stage.
-                credentialParameters: null,
-                openConnectionParameter: parameter,
+                resolveParameters: null,
+                openConnectionParameters: parameter,
                 credentialsResult: credentialResult);
 
             // A null from Prepare aborts the open.
@@ -274,7 +264,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // replaces the connection and every change made since this point is dropped.
             var noVPNConnection = connection.Clone(true, true);
             bool? promptVPNResult = null;
-            VPNResult vpnResult = null;
+            VpnResult vpnResult = null;
             //---------
             if (parameter.Mode != OpenConnectionMode.Document && !isJumpConnection && CheckOpenVPN(connection, ref vpnResult))
             {
@@ -456,7 +446,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ActionManager.ResolveSensitivesAndPasswords(connection);
 
             ConnectionResult result = jumpableConnectionResult;
-            IConnector connector = connectorDescriptor.CreateConnector(connection, parameter.Mode);
+            BaseConnector connector = connectorDescriptor.CreateConnector(connection, parameter.Mode);
 
             // A jump connection may have no connector and uses jumpableConnectionResult instead.
             // Every non-jump path past this point therefore has a non-null connector.
@@ -558,7 +548,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
 
                     info.OpenConnectionMode = parameter.Mode;
-                    info.SupportClose = (SupportLogClose(connection, result) != SupportLogClose.None);
+                    info.SupportClose = (SupportLogClose(connection, result) != ConnectionLogCloseMode.None);
                     // An entry counts as embedded when it opens embedded and is not forced full,
                     // or whenever ForceEmbedded is used.
                     if ((connection.OpenEmbedded && parameter.Mode != OpenConnectionMode.ForceFull) || parameter.Mode == OpenConnectionMode.ForceEmbedded)
@@ -611,6 +601,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             result?.AfterConnect();
 
             return result;
+        }
+
+        /// <summary>
+        /// The entry as its kind opens it: a kind may put another entry in its place (a vault account
+        /// becomes a session on its host), or give null to cancel the open.
+        /// </summary>
+        public static Connection TransformConnection(Connection connection)
+        {
+            var descriptor = ConnectionTypeManager.Find(connection);
+            return descriptor == null ? connection : descriptor.TransformBeforeConnect(connection);
         }
 
         public static ConnectionResult OpenConnections(Connection[] connectionList, OpenConnectionParameter parameter, bool isPlaylist = false)
@@ -674,7 +674,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // to parameter.Mode and stores the parameter in result.OpeningParameters. With a
                 // shared parameter, a DefaultAction resolved for the first entry would carry over
                 // to the rest.
-                OpenConnectionParameter parameterLocal = parameter.Clone();
+                OpenConnectionParameter parameterLocal = parameter.CloneConnection();
                 result = OpenConnection(connection, parameterLocal);
 
                 if (connectionList.Length > 1)

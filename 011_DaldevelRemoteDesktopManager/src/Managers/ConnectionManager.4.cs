@@ -4,7 +4,6 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Exceptions;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Daldevel.Web;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -23,6 +22,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// null for a null input or when the alternate host cannot be prepared. Throws
         /// UserCancelConnectionException when the OTP prompt is cancelled or reset.
         /// </summary>
+        /// <summary>
+        /// A prepared copy of the entry with its credentials resolved silently, without the alternate
+        /// host and VPN steps (what a caller needs to read the entry's credentials or key).
+        /// </summary>
+        public static Connection Prepare(Connection connection) => Prepare(connection, true, false, false);
+
         public static Connection Prepare(Connection connection, bool applyCredentials, bool applyAlternate, bool applyVPN, bool copy = true,  bool applyOverrideCredentials = true,  bool isOverrideCredentials = false, CredentialResolveMode credentialResolveMode = CredentialResolveMode.Silent  , CredentialResolveParameters resolveParameters = null, OpenConnectionParameter openConnectionParameters = null, CredentialsResult credentialsResult = null, bool isClosing = false)
         {
 
@@ -205,7 +210,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				}
 				else
 				{
-					(gatewayToken, errorMessage) = dataSource.DaldevelGateway.GenerateToken(connection, windowsUserDelegationGatewayId: pamOpenParameters.GatewayID.Value, associationToken: associationToken, applicationProtocol: pamOpenParameters.ApplicationProtocol.Convert());
+					(gatewayToken, errorMessage) = dataSource.DaldevelGateway.GenerateToken(connection, pamOpenParameters.GatewayID.Value, associationToken, pamOpenParameters.ApplicationProtocol.Convert());
 				}
 				
 			    if (gatewayToken is null)
@@ -358,7 +363,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// The bool value returned is used to determine if it's a template refresh, we refresh only if changes occured.
         /// </summary>
         /// <returns>True if any changes has been made and we need to refresh templates</returns>
-        private static bool LoadConnections(BaseConnectionDataSource dataSource, ref ConnectionEngine engine)
+        internal static bool LoadConnections(BaseConnectionDataSource dataSource, ref ConnectionEngine engine)
         {
             // Loads, and if migrating a root connection changed data, loads again. The returned
             // flag is that of the last load.
@@ -388,6 +393,28 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                 }
             }
+
+            return hasChanged;
+        }
+
+        /// <summary>
+        /// Loads the engine from its data source, reading the entries again only when the data source's
+        /// cache ID differs from the one of the last load (a cleared engine ID is a fresh GUID, so it always
+        /// reads them, as does a data source without cache ID).
+        /// Returns whether the entries were read.
+        /// </summary>
+        internal static bool LoadConnections(ref ConnectionEngine engine)
+        {
+            if (engine?.DataSource == null)
+                return false;
+
+            var cacheID = engine.GetConnectionCacheID();
+            var hasChanged = string.IsNullOrEmpty(cacheID) || cacheID != engine.ConnectionCacheID;
+
+            LoadConnectionsFromDataSource(ref engine, hasChanged);
+
+            if (hasChanged && engine != null)
+                engine.ConnectionCacheID = cacheID;
 
             return hasChanged;
         }
@@ -622,14 +649,74 @@ namespace Daldevel.RemoteDesktopManager.Managers
             DataSource.RestoreConnections(newConnections);
         }
 
-        public static void SaveConnection(BaseConnectionDataSource dataSource, Connection connection, Connection original = null, bool refreshTreeWhenOffline = true, bool doSaveAttachment = true)
+        /// <summary>
+        /// Writes the host user name in the entry's chosen form, DOMAIN\user, user@domain or the user
+        /// alone, and then clears the domain. The default format, an empty user name or domain, and a
+        /// user name that already holds a domain change nothing.
+        /// </summary>
+        private static void PrepareUserNameFormat(Connection connection)
         {
-            SaveConnection(dataSource.Engine, connection, original, refreshTreeWhenOffline, doSaveAttachment);
+            var format = connection.UserNameFormat;
+            if (format is not (ConnectionUserNameFormat.DomainBackslashUser or ConnectionUserNameFormat.UserAtDomain or ConnectionUserNameFormat.User))
+                return;
+
+            var userName = ConnectionTypeManager.GetHostUserName(connection, false);
+            var domain = ConnectionTypeManager.GetHostDomain(connection, false);
+            if (string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(domain) || userName.Contains('\\') || userName.Contains('@'))
+                return;
+
+            ConnectionTypeManager.SetHostUserName(connection, format switch
+            {
+                ConnectionUserNameFormat.DomainBackslashUser => domain + "\\" + userName,
+                ConnectionUserNameFormat.UserAtDomain => userName + "@" + domain,
+                _ => userName
+            });
+            ConnectionTypeManager.SetHostDomain(connection, string.Empty);
         }
 
-        public static void SaveConnection(ConnectionEngine engine, Connection connection, Connection original = null, bool refreshTreeWhenOffline = true, bool doSaveAttachment = true)
+        /// <summary>
+        /// Puts the private key the entry points to into the entry itself, so the prepared copy carries it.
+        /// </summary>
+        private static void PreparePrivateKey(Connection connection)
         {
-            if (connection == null)
+            PrivateKeyManager.ApplyPrivateKey(connection);
+        }
+
+        /// <summary>
+        /// Saves an edit made offline, when offline editing is allowed (otherwise nothing changes): the
+        /// change is stamped, marked as an offline edit (an entry added offline stays an add) and written
+        /// to the offline copy, the engine keeps the edited entry, and the tree is refreshed when asked.
+        /// </summary>
+        private static void SaveOfflineEdit(ConnectionEngine engine, Connection connection, bool refreshTree)
+        {
+            if (engine.AllowOfflineEdit is not true)
+                return;
+
+            connection.UpdatedBy = engine.Context.User.FormatConnectionLogUser(engine.Context.DataSourceSettings.ConnectionLogUserType);
+            connection.UpdateDateTime = DateTime.UtcNow;
+            if (connection.OfflineAction != OfflineAction.Add)
+                connection.OfflineAction = OfflineAction.Edit;
+
+            OfflineManager.SynchronizeToOffline(engine, connection);
+            engine.InternalConnectionList.RemoveByID(connection);
+            engine.InternalConnectionList.Add(connection);
+
+            if (refreshTree)
+                UIManager.FrmMain.RefreshView(false);
+        }
+
+        /// <remarks>
+        /// validateModify saves only what the user may edit. pushSnapshot changes nothing: this version keeps
+        /// no entry snapshots beside the saved entry and its offline copy.
+        /// </remarks>
+        public static void SaveConnection(BaseConnectionDataSource dataSource, Connection connection, Connection original = null, bool refreshTreeWhenOffline = true, bool doSaveAttachment = true, bool validateModify = false, bool pushSnapshot = false)
+        {
+            SaveConnection(dataSource.Engine, connection, original, refreshTreeWhenOffline, doSaveAttachment, validateModify);
+        }
+
+        public static void SaveConnection(ConnectionEngine engine, Connection connection, Connection original = null, bool refreshTreeWhenOffline = true, bool doSaveAttachment = true, bool validateModify = false)
+        {
+            if (connection == null || validateModify && !engine.Security.EnableEdit(connection))
             {
                 return;
             }

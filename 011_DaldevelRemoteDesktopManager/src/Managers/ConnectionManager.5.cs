@@ -6,12 +6,8 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using Daldevel.ModelGenerator.Extensions;
-using Daldevel.Net.Framework.Extensions;
 using KoenZomers.OneDrive.Api.Entities;
 using RemoteDesktopManager.AddOn;
-using Daldevel.Net.Framework;
-using Daldevel.Net.Framework.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
@@ -19,14 +15,9 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.Crypto;
-using Daldevel.Crypto.Extensions;
-using Daldevel.Net.Framework.Net.Core.Extensions;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
-using static Daldevel.RemoteDesktopManager.BusinessResources.Logger;
 using static Daldevel.RemoteDesktopManager.Managers.UIManager;
-using Helper = Daldevel.RemoteDesktopManager.GatewaySdk.Helper;
 
 // ReSharper disable RedundantJumpStatement
 // ReSharper disable InconsistentNaming
@@ -55,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Failures while querying the process are logged and treated as None.
             try
             {
-                if (connectionResult.Process != null && !connectionResult.Process.HasExited() && connectionResult.Process.Id != SystemManager.Process.Id)
+                if (connectionResult.Process != null && !connectionResult.Process.HasExited && connectionResult.Process.Id != SystemManager.Process.Id)
                 {
                     return ConnectionTypeManager.SupportLogCloseExternal(connection.ConnectionType, connection.ConnectionSubType);
                 }
@@ -148,6 +139,57 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Replaces the engine's entries with the list, without the cache merge: null entries are
+        /// skipped, an attached-file entry becomes the engine's root as in the merge, and the whole
+        /// list is written to the offline copy.
+        /// </summary>
+        private static void DoSetConnections(ConnectionEngine engine, Connection[] connectionList)
+        {
+            var connections = connectionList?.Where(c => c != null).ToArray() ?? [];
+
+            engine.InternalConnectionList.Clear();
+            foreach (var root in connections.Where(c => c.ConnectionType == ConnectionType.AttachedFile))
+                engine.RootConnection = root;
+
+            engine.InternalConnectionList.AddRange(connections.Where(c => c.ConnectionType != ConnectionType.AttachedFile).ToArray());
+            OfflineManager.SynchronizeToOffline(engine, connections);
+        }
+
+        /// <summary>
+        /// Merges one entry read through the intelligent cache into the engine's list. The first copy of
+        /// an ID in the batch (replaceExisting) removes the entries of that ID the engine held, taken from
+        /// existingByID when the caller grouped them; later copies of the ID (the entry shown in other
+        /// groups) are added beside it. An entry the data source reports deleted is only removed. With
+        /// mergeToOffline the offline copy follows.
+        /// </summary>
+        private static void MergeWithList(ConnectionEngine engine, Connection connection, bool mergeToOffline, bool replaceExisting = false, Dictionary<Guid, List<Connection>> existingByID = null)
+        {
+            if (replaceExisting)
+            {
+                var existing = existingByID == null
+                    ? engine.InternalConnectionList.List.Where(c => c != null && c.ID == connection.ID).ToList()
+                    : existingByID.GetValueOrDefault(connection.ID) ?? [];
+
+                foreach (var previous in existing)
+                    engine.InternalConnectionList.RemoveByReference(previous);
+            }
+
+            if (connection.IntelligentCacheAction is not (IntelligentCacheAction.Delete or IntelligentCacheAction.Remove))
+                engine.InternalConnectionList.Add(connection);
+
+            if (mergeToOffline)
+                OfflineManager.SynchronizeToOffline(engine, connection);
+        }
+
+        /// <summary>
+        /// Sorts the current engine's entries again, after a save changed a name or a group.
+        /// </summary>
+        private static void ReSortConnections()
+        {
+            DataSource?.Engine?.InternalConnectionList.Sort(true);
         }
 
         internal static void DoMergeConnections(ConnectionEngine engine, Connection[] connectionList, bool mergeToOffline = true)

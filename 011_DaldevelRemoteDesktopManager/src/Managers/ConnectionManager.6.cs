@@ -300,6 +300,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		}
 
 		/// <summary>
+		/// True on the first load of a data source's overrides and whenever the stored overrides differ
+		/// from the ones held; the data source then counts as the loaded one.
+		/// </summary>
+		private static bool HasConnectionOverridesChanged(BaseConnectionDataSource dataSource)
+		{
+			var changed = !IsLoadedDataSource(dataSource) || dataSource.Security.GetConnectionOverrides() != dataSource.Context.UserOverride.ConnectionUserOverridesSaverString;
+			LoadedDataSourceID = dataSource.ID;
+			return changed;
+		}
+
+		/// <summary>
 		/// Returns true only when the overrides were reloaded. Every entry's override mode is reset
 		/// so it is recomputed. Null entries are skipped.
 		/// </summary>
@@ -405,6 +416,27 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				if (!DataSourceManager.ApplyPolicies(engine.DataSourceSettings, true))
 					throw new UserCancelConnectionException();
 			}
+		}
+
+		/// <summary>
+		/// Fills the engine with the entries of its offline copy, when it holds none yet or force is set
+		/// (after an offline change); nothing changes when the copy cannot be read. As in a load, an
+		/// attached-file entry becomes the engine's root.
+		/// </summary>
+		private static void LoadConnectionsFromOffline(ConnectionEngine engine, Boolean force = false)
+		{
+			if (engine == null || (!force && engine.InternalConnectionList.Any()))
+				return;
+
+			var connections = engine.OfflineEngine?.LoadConnectionsFromOfflineFile()?.Where(c => c != null).ToArray();
+			if (connections == null)
+				return;
+
+			engine.InternalConnectionList.Clear();
+			foreach (var root in connections.Where(c => c.ConnectionType == ConnectionType.AttachedFile))
+				engine.RootConnection = root;
+
+			engine.InternalConnectionList.AddRange(connections.Where(c => c.ConnectionType != ConnectionType.AttachedFile).ToArray());
 		}
 
 		/// <summary>
@@ -520,6 +552,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			if (!result)
 				return false;
 
+			return true;
+		}
+
+		/// <summary>
+		/// The policies of freshly loaded data source settings, applied before the user's security is
+		/// loaded; false stops the load (the same step an unchanged data source runs on its cached settings).
+		/// </summary>
+		private static Boolean ProcessDataSourceSettingsPart1(ConnectionEngine engine, Boolean isLoadDataSourceSettings)
+		{
+			return DataSourceManager.ApplyPolicies(engine.DataSourceSettings, isLoadDataSourceSettings);
+		}
+
+		/// <summary>
+		/// The policies that need the user's security, once it is loaded (the My Account settings
+		/// migration among them).
+		/// </summary>
+		private static Boolean ProcessDataSourceSettingsPart2(ConnectionEngine engine, Boolean doMyAccountSettingsMigration)
+		{
+			DataSourceManager.ProcessDataSourceSettingsPolicies(engine, doMyAccountSettingsMigration);
 			return true;
 		}
 

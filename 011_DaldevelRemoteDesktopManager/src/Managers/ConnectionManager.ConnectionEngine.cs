@@ -1,8 +1,5 @@
 using Daldevel.Analytics;
-using Daldevel.Dump;
-using Daldevel.MVVM;
 using Daldevel.Picky;
-using Daldevel.ProInterop;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -533,7 +530,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
 
                 Connection[] groups = GroupConnectionTypeManager.GetInheritedGroups(connection);
-                if (groups.IsNotNullOrEmpty())
+                if (!groups.IsNullOrEmpty())
                 {
                     return groups.Reverse().Skip(1).FirstOrDefault();
                 }
@@ -585,13 +582,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return ConnectionWithSubConnections
                 .Where(c => c.HasVPN &&
-                            (connectionId.EqualsOrdinalIgnoreCase(c.VPN.ExistingSessionID) ||
-                             connectionId.EqualsOrdinalIgnoreCase(c.VPN.VPNLinkWindowsID) ||
-                             connectionId.EqualsOrdinalIgnoreCase(c.VPN.VPNLinkMacID))
+                            (connectionId.AreCaseInsensitiveEquals(c.VPN.ExistingSessionID) ||
+                             connectionId.AreCaseInsensitiveEquals(c.VPN.VPNLinkWindowsID) ||
+                             connectionId.AreCaseInsensitiveEquals(c.VPN.VPNLinkMacID))
                 ).ToArray();
         }
 
-        public Connection[] GetInheritedGroups(Connection connection, Boolean includeParent)
+        public Connection[] GetInheritedGroups(Connection connection, Boolean includeParent = true)
         {
             if (connection == null)
             {
@@ -625,7 +622,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            var groups = GroupConnectionManager.SplitInGroupConnections(this, groupMain, excludeCurrentGroup: false);
+            var groups = GroupConnectionManager.SplitInGroupConnections(this, groupMain, false);
 
             result.AddRange(groups);
 

@@ -8,28 +8,18 @@ using System.Text.RegularExpressions;
 using System.Timers;
 using Business;
 using Business.DataSources;
-using Business.Dialogs;
 using Business.Entities;
 using Business.Importers;
-using Business.Interfaces;
 using Core;
-using Core.Client;
-using Core.Hydra;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using static Extensions;
-using Localization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Player;
 using Properties;
-using Remote;
 using Security;
-using Support;
 using Utils;
-using ViewModels;
-using Views;
 
 /// <summary>
 /// Connection main functions.
@@ -112,7 +102,16 @@ public static partial class ConnectionManager
 
     private static readonly string[] requiresGateway;
 
-    private static readonly ConnectionType[] supportedByGateway;
+    /// <summary>
+    /// The kinds PrepareDaldevelGatewayVPN routes through the gateway (it hands each its token).
+    /// </summary>
+    private static readonly ConnectionType[] supportedByGateway =
+    [
+        ConnectionType.RemoteDesktop, ConnectionType.RDPConfigured, ConnectionType.VNC, ConnectionType.VNCMACOS, ConnectionType.WebConnection,
+        ConnectionType.PowerShell, ConnectionType.ExternalConnection, ConnectionType.GatewayTunnel, ConnectionType.TelnetConnection,
+        ConnectionType.SSHShellConnection, ConnectionType.Serial, ConnectionType.VSphereShell, ConnectionType.MOSHShellConnection,
+        ConnectionType.FTP, ConnectionType.SCP
+    ];
 
     /// <summary>
     /// Occurs when the current connection has changed.
@@ -122,6 +121,12 @@ public static partial class ConnectionManager
     private static Business.DataSources.BaseConnectionDataSource currentDataSource;
 
     private static Guid currentDataSourceID;
+
+    /// <summary>
+    /// The data source whose entry overrides were loaded last; ResetCache gives it a fresh GUID, which
+    /// matches no data source, so the next load reads them again.
+    /// </summary>
+    private static Guid LoadedDataSourceID;
 
     private static string currentVaultID;
 
@@ -829,9 +834,9 @@ public static partial class ConnectionManager
         {
             foreach (var item in rdmImport.AttachmentItems)
             {
-                if (!idMapping.TryGetValue(item.IDString, out var newId))
+                if (!idMapping.TryGetValue(item.ID.ToString(), out var newId))
                 {
-                    idMapping.Add(item.IDString, Guid.NewGuid().ToString());
+                    idMapping.Add(item.ID.ToString(), Guid.NewGuid().ToString());
                 }
 
                 // HistoryID is mapped alongside the item ID, so both kinds of reference are
@@ -988,7 +993,7 @@ public static partial class ConnectionManager
         return false;
     }
 
-    private static bool TryPromptEnumValue<T>(out T resultValue, string headerTitle, string labelText, T defaultValue, T[] excluded = null)
+    private static bool TryPromptEnumValue<T>(out T resultValue, string headerTitle, string labelText, T defaultValue, params T[] excluded)
     {
         resultValue = default;
         return true;
@@ -1081,6 +1086,152 @@ public static partial class ConnectionManager
 
     private static void UpdateAnalyzerReport()
     {
+    }
+
+    /// <summary>
+    /// The oldest application version the data source accepts (its Linux setting): an older one is shown
+    /// the data source's message and refused.
+    /// </summary>
+    private static bool ValidateMinimalVersion(ConnectionEngine engine)
+    {
+        var settings = engine.DataSourceSettings;
+        if (settings?.CheckMinimalVersionLinux != true || !Version.TryParse(settings.RDMMinimalVersionLinux, out var minimal)
+            || !Version.TryParse(SystemManager.AssemblyVersion, out var current) || current >= minimal)
+        {
+            return true;
+        }
+
+        UIManager.ShowErrorMessage(string.IsNullOrEmpty(settings.MinimalVersionMessage) ? MsgResources.AccessToTheDataSourceRefusedPleaseContactYourAdministrator : settings.MinimalVersionMessage);
+        return false;
+    }
+
+    /// <summary>
+    /// The newest application version the data source accepts (its Linux setting): a newer one is shown
+    /// the data source's message and refused.
+    /// </summary>
+    private static bool ValidateMaximalVersion(ConnectionEngine engine)
+    {
+        var settings = engine.DataSourceSettings;
+        if (settings?.CheckMaximalVersionLinux != true || !Version.TryParse(settings.RDMMaximalVersionLinux, out var maximal)
+            || !Version.TryParse(SystemManager.AssemblyVersion, out var current) || current <= maximal)
+        {
+            return true;
+        }
+
+        UIManager.ShowErrorMessage(string.IsNullOrEmpty(settings.MaximalVersionMessage) ? MsgResources.AccessToTheDataSourceRefusedPleaseContactYourAdministrator : settings.MaximalVersionMessage);
+        return false;
+    }
+
+    /// <summary>
+    /// Keeps the embedded document of an entry added offline with the entry, as its offline data, so the
+    /// offline copy carries the document until the entry reaches the data source.
+    /// </summary>
+    private static void PrepareConnectionPrivateAttachment(Business.Connection connection)
+    {
+        var data = connection.EmbeddedDataInfo;
+        if (data == null || !ConnectionTypeManager.SupportAttachedDocument(connection))
+        {
+            return;
+        }
+
+        connection.OfflineEmbeddedDataInfo ??= new OfflineEmbeddedDataInfo();
+        connection.OfflineEmbeddedDataInfo.Data = data.Data;
+        connection.OfflineEmbeddedDataInfo.Path = data.Path;
+        connection.OfflineEmbeddedDataInfo.SubType = data.SubType;
+        connection.OfflineEmbeddedDataInfo.IsEmptyBytes = data.Data is { Length: 0 };
+    }
+
+    /// <summary>
+    /// Stores the entry's embedded document as its private attachment, from the bytes of data or else from
+    /// the file at its path (the counterpart of AttachmentManager.ExportEmbeddedAttachment). An entry that
+    /// already has one (not isNew) gets it updated. False when there is nothing to store or the data source
+    /// keeps no private attachments.
+    /// </summary>
+    private static bool DoSaveConnectionPrivateAttachment(ConnectionEngine engine, Business.Connection connection, global::RemoteDesktopManager.AddOn.EmbeddedDataInfo data, bool isNew = false)
+    {
+        var attachments = engine.DataSource.Attachment;
+        if (data == null || !attachments.IsPrivateAttachmentSupported || (data.Data == null && string.IsNullOrEmpty(data.Path)))
+        {
+            return false;
+        }
+
+        var existing = isNew ? null : AttachmentManager.GetEmbeddedAttachment(engine, connection.IDString, data.SubType);
+        if (existing != null)
+        {
+            attachments.UpdateAttachment(existing, FileManager.ReduceFileNameToSizeX(data.Path ?? existing.Filename), data.Data, data.Data == null ? data.Path : null);
+            return true;
+        }
+
+        var item = new AttachmentItem
+        {
+            ID = Guid.NewGuid(),
+            ConnectionID = connection.ID,
+            IsPrivate = true,
+            PrivateSubType = data.SubType,
+            Title = connection.Name,
+            CreatedBy = engine.Context.User.FormatConnectionLogUser(engine.Context.DataSourceSettings.ConnectionLogUserType),
+            CreationDateTime = DateTime.UtcNow
+        };
+
+        if (data.Data != null)
+        {
+            item.Filename = FileManager.ReduceFileNameToSizeX(data.Path ?? connection.Name);
+            item.Size = data.Data.Length;
+            attachments.SaveAttachment(item, data.Data);
+        }
+        else
+        {
+            attachments.SaveAttachment(item, data.Path, out var size);
+            item.Size = (int)size;
+        }
+
+        return true;
+    }
+
+    /// <summary>
+    /// Writes one entry to the engine's data source. The caller keeps the engine's list and the offline
+    /// copy in step; a data source that cannot save throws, so the caller's list stays as it was.
+    /// originalConnection, the entry as it was loaded, is part of the callers' form; the data source
+    /// saves the entry whole.
+    /// </summary>
+    private static void DoSaveConnection(ConnectionEngine engine, Business.Connection connection, Business.Connection originalConnection = null)
+    {
+        engine.DataSource.SaveConnection(connection, engine);
+    }
+
+    /// <summary>
+    /// Writes entries to the engine's data source in one call; an empty list writes nothing.
+    /// </summary>
+    private static void DoSaveConnections(ConnectionEngine engine, List<Business.Connection> connections)
+    {
+        if (connections.Count > 0)
+        {
+            engine.DataSource.SaveConnections(connections.ToArray());
+        }
+    }
+
+    /// <summary>
+    /// A GUID as the serialized entries write it, to find the IDs a copy must renew.
+    /// </summary>
+    private static Regex ChangeIDRegex() => changeIDRegex;
+
+    private static readonly Regex changeIDRegex = new Regex("[0-9A-Fa-f]{8}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{12}", RegexOptions.Compiled);
+
+    /// <summary>
+    /// The open modes that ask the user for the credentials, so the override credentials are not applied.
+    /// </summary>
+    private static bool IsPromptMode(OpenConnectionMode mode)
+    {
+        return mode is OpenConnectionMode.PromptCredentialLogon or OpenConnectionMode.ConsolePromptCredentialLogon
+            or OpenConnectionMode.NoConsolePromptCredentialLogon or OpenConnectionMode.NoThumbnailClearUserNameAndPasswordThenPromptCredential;
+    }
+
+    /// <summary>
+    /// Saves the expanded and selected states of the main window's entry tree.
+    /// </summary>
+    private static void SaveStates(bool force)
+    {
+        UIManager.FrmMain?.CurrentAllConnectionViewFrame?.SaveStates(force);
     }
     #endregion  Private functions
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Daldevel.IconPackagesManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Kernel;
@@ -439,7 +438,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // view.
             if (!engine.IsOffline)
             {
-                ActionManager.RefreshConnections(false, localIconRefresh: false, showProgress: true, runOnOwner: false, dataSrc: engine, refreshMode: RefreshConnectionsMode.Normal);
+                ActionManager.RefreshConnections(false, engine: engine, mode: RefreshConnectionsMode.Normal);
             }
             else
             {

@@ -773,7 +773,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void RefreshConnectionStates(ConnectionEngine engine = null)
         {
-            using (DebugStopwatchManager.Create("Connection States: Refresh", logStartEndDebug: true, level: ProfilerLevel.Development))
+            using (DebugStopwatchManager.Create("Connection States: Refresh", writeStartMessage: true, level: ProfilerLevel.Development))
             {
                 if (engine == null)
                     engine = EngineCurrencyManager.DataSourceEngine;

@@ -38,12 +38,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			connectionStatusDecriptors = new List<ConnectionStatusDescriptor>();
 
 			logStatusDecriptors = new List<LogStatusDescriptor>();
-			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusManager.LogStatusDefaultID, BusinessResources.ConnectionStatusBehaviorLog_Default));
-			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusManager.LogStatusToBillID, BusinessResources.ConnectionStatusBehaviorLog_ToBill));
-			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusManager.LogStatusPaidID, BusinessResources.ConnectionStatusBehaviorLog_Paid));
-			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusManager.LogStatusToVerifyID, BusinessResources.ConnectionStatusBehaviorLog_ToVerify));
-			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusManager.LogStatusNoChargeID, BusinessResources.ConnectionStatusBehaviorLog_NoCharge));
-			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusManager.LogStatusStarredID, BusinessResources.ConnectionStatusBehaviorLog_Starred));
+			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusDefaultID, BusinessResources.ConnectionStatusBehaviorLog_Default));
+			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusToBillID, BusinessResources.ConnectionStatusBehaviorLog_ToBill));
+			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusPaidID, BusinessResources.ConnectionStatusBehaviorLog_Paid));
+			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusToVerifyID, BusinessResources.ConnectionStatusBehaviorLog_ToVerify));
+			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusNoChargeID, BusinessResources.ConnectionStatusBehaviorLog_NoCharge));
+			logStatusDecriptors.Add(new LogStatusDescriptor(LogStatusStarredID, BusinessResources.ConnectionStatusBehaviorLog_Starred));
 
 			// Must not change behavior and id
 			defaultConnectionStatus = new ConnectionStatusDescriptor(ConnectionStatusDefaultID, BusinessResources.ConnectionStatusBehavior_Default, ConnectionStatusBehavior.Default, null, ImageResources.StatusDefaultSmall, ImageResources.StatusDefaultLarge, StatusResources.ConnectionStatusBehavior_Default);
@@ -165,7 +165,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					desciptor = defaultConnectionStatus;
 			}
 
-			return desciptor.LargeImage;
+			return ToPlatformImage(desciptor.LargeImage);
 		}
 
 		/// <summary>
@@ -186,7 +186,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					desciptor = defaultConnectionStatus;
 			}
 
-			return desciptor.SmallImage;
+			return ToPlatformImage(desciptor.SmallImage);
+		}
+
+		/// <summary>
+		/// The front end's image for a status image: the platform image it wraps, or the one of the same name.
+		/// </summary>
+		private static Core.Graphics.IImage ToPlatformImage(Daldevel.Drawing.Image image)
+		{
+			return image == null ? null : image.Source ?? Core.Graphics.Image.ImageNamed(image.Name);
 		}
 
 		/// <summary>
@@ -211,7 +219,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		/// </summary>
 		public static string GetLogStatusText(string status)
 		{
-			if (string.IsNullOrEmpty(status) || status == LogStatusManager.LogStatusDefaultID)
+			if (string.IsNullOrEmpty(status) || status == LogStatusDefaultID)
 				return string.Empty;
 
 			LogStatusDescriptor descriptor = FindLogStatusDescriptor(status);

@@ -5,7 +5,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Results;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Kernel.Extensions;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using StringUtils = Daldevel.Utils.StringUtils;
@@ -490,7 +489,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
 
                 connection.StatusMessage = statusMessage;
-                ConnectionManager.SaveConnection(dataSource, connection, saveOnlyConnectionFile: true);
+                ConnectionManager.SaveConnection(dataSource, connection, doSaveAttachment: false);
             }
 
             UIManager.RefreshView();

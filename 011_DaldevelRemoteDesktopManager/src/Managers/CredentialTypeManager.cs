@@ -678,8 +678,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                     result.OTPApplicationName = futureOtp.QRCodeApplicationName;
                                     result.OTPKey = futureOtp.Key;
                                     result.OTPTimeStep = futureOtp.TimeStep;
-                                    result.OTPCodeSize = futureOtp.CodeSize.FromOTPCodeSize();
-                                    result.OTPHashAlgorithm = futureOtp.HashAlgorithm.FromOTPHashAlgorithm();
+                                    result.OTPCodeSize = OtpHelper.FromOTPCodeSize(futureOtp.CodeSize);
+                                    result.OTPHashAlgorithm = OtpHelper.FromOTPHashAlgorithm(futureOtp.HashAlgorithm);
 
                                     // for unattended and connection, the credential connection credential option
                                     // can be both chosen (prompt for password & prompt for credential)
@@ -758,8 +758,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     result.OTPAccountName = resolver.OTPInfo.QRCodeAccountName;
                     result.OTPApplicationName = resolver.OTPInfo.QRCodeApplicationName;
                     result.OTPTimeStep = resolver.OTPInfo.TimeStep;
-                    result.OTPCodeSize = resolver.OTPInfo.CodeSize.GetIntFromOTPCodeSize();
-                    result.OTPHashAlgorithm = resolver.OTPInfo.HashAlgorithm.GetStringFromOTPHashAlgorithm();
+                    result.OTPCodeSize = OtpHelper.GetIntFromOTPCodeSize(resolver.OTPInfo.CodeSize);
+                    result.OTPHashAlgorithm = OtpHelper.GetStringFromOTPHashAlgorithm(resolver.OTPInfo.HashAlgorithm);
                 }
 
                 // The caller gets a clone of the credential entry used, or of the opened entry
@@ -1018,7 +1018,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     CredentialResolverConnectionTypeDescriptor descriptor = Find(credential.Credentials.CredentialType, credential.Credentials.ConnectionSubType);
 
-                    if (descriptor == null || descriptor.Category != CredentialResolverConnectionTypeCategory.Common)
+                    if (descriptor == null || descriptor.Category != CredentialCategory.Standard)
                     {
                         return finalResult;
                     }
@@ -1072,7 +1072,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     CredentialResolverConnectionTypeDescriptor descriptor = Find(credential.Credentials.CredentialType, credential.Credentials.ConnectionSubType);
 
-                    if (descriptor == null || descriptor.Category != CredentialResolverConnectionTypeCategory.Common)
+                    if (descriptor == null || descriptor.Category != CredentialCategory.Standard)
                     {
                         return finalResult;
                     }
@@ -1088,7 +1088,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // If none api will be called with the user entries if the dynamic value is empty
                     CredentialResolverConnectionTypeDescriptor descriptor = Find(childConnection.Credentials.CredentialType, childConnection.Credentials.ConnectionSubType);
 
-                    if (descriptor == null || descriptor.Category != CredentialResolverConnectionTypeCategory.Common)
+                    if (descriptor == null || descriptor.Category != CredentialCategory.Standard)
                     {
                         return finalResult;
                     }
@@ -1120,7 +1120,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         {
                             CredentialResolverConnectionTypeDescriptor descriptor = Find(credential.Credentials.CredentialType, credential.Credentials.ConnectionSubType);
 
-                            if (descriptor == null || descriptor.Category != CredentialResolverConnectionTypeCategory.Common)
+                            if (descriptor == null || descriptor.Category != CredentialCategory.Standard)
                             {
                                 return finalResult;
                             }
@@ -1170,7 +1170,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         {
                             CredentialResolverConnectionTypeDescriptor descriptor = Find(credential.Credentials.CredentialType, credential.Credentials.ConnectionSubType);
 
-                            if (descriptor == null || descriptor.Category != CredentialResolverConnectionTypeCategory.Common)
+                            if (descriptor == null || descriptor.Category != CredentialCategory.Standard)
                             {
                                 return finalResult;
                             }
@@ -1192,7 +1192,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // This is reached when no group decides, and uses the entry's own descriptor and
                 // host fields.
-                if (descriptor == null || descriptor.Category != CredentialResolverConnectionTypeCategory.Common)
+                if (descriptor == null || descriptor.Category != CredentialCategory.Standard)
                 {
                     return finalResult;
                 }
@@ -1447,8 +1447,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     connection.HostOTP = new OTPInfo()
                     {
                         Key = result.OTPKey,
-                        CodeSize = result.OTPCodeSize.ToOTPCodeSize(),
-                        HashAlgorithm = result.OTPHashAlgorithm.ToOTPHashAlgorithm(),
+                        CodeSize = OtpHelper.ToOTPCodeSize(result.OTPCodeSize),
+                        HashAlgorithm = OtpHelper.ToOTPHashAlgorithm(result.OTPHashAlgorithm),
                         QRCodeAccountName = result.OTPAccountName,
                         QRCodeApplicationName = result.OTPApplicationName,
                         TimeStep = result.OTPTimeStep,

@@ -138,6 +138,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return SecurityManager.FixSqlLogin(user);
         }
 
+        public Business.Entities.GroupInfoEntity[] GetAllGroupInfos()
+        {
+            return GroupInfoManager.GetAllGroupInfos();
+        }
+
         public Business.Entities.RepositoryEntity[] GetAllRepositories()
         {
             return RepositoryManager.GetAllRepositories(true);

@@ -1,7 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Daldevel.Utils.Extensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -733,7 +732,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         x.ConnectionType == ConnectionType.Credential && x.Credentials.CredentialType == CredentialResolverConnectionType.CyberArkRSASecurID)
                         .ToArray();
 
-                var dialogConnection = Kernel.UIService.SelectCredential(filteredConnections, showFavorite: false, allowCreate: false, addHostCredential: false, addNewCredential: true, addNone: true, addCancelIfNone: false, filterType : false);
+                var dialogConnection = Kernel.UIService.SelectCredential(filteredConnections);
                 rsaConnection = dialogConnection;
                 return true;
             }
@@ -1039,7 +1038,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// failure. These three results must stay distinct for callers. The reason, ticket and
         /// machine values are sent as given, and the body asks to show the password, not to use it.
         /// </summary>
-        public static string GetAccountPassword(CyberArkContext context, string accountId, string reason, string ticketingSystemName, string ticketId, string machine)
+        public static string GetAccountPassword(CyberArkContext context, string accountId, string reason, string ticketingSystemName, string ticketId, string machine = "")
         {
             if(PolicyManager.Policy.DisableCyberArkPasswordRetrieval)
                 return string.Empty;
@@ -1134,7 +1133,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Asks which prerequisites a connection needs, such as a reason or ticket, optionally for
         /// one connection component. Any failure returns null.
         /// </summary>
-        public static CyberArkPrerequisites GetAccountPrerequisites(CyberArkContext context, CyberArkAccountV10 account, string connectionComponent)
+        public static CyberArkPrerequisites GetAccountPrerequisites(CyberArkContext context, CyberArkAccountV10 account, string connectionComponent = null)
         {
             var tryLogin = true;
             while (true)
@@ -3218,9 +3217,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 string? token = null;
                 var samlRes = Kernel.UIService.ShowCyberArkSSOLogin(uri.ToString());
 
-                samlResponse = samlRes.samlResponse;
-                token = samlRes.token;
-                var cookies = samlRes.cookies;
+                samlResponse = samlRes.Item1;
+                token = samlRes.Item2;
+                var cookies = samlRes.Item3;
 
                 // Cookies gathered in the browser dialog are added before anything else, so the
                 // follow-up post and later API calls send the identity-provider session.

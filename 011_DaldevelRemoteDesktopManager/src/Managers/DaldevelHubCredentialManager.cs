@@ -327,9 +327,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return null;
             }
 
-            // Both calls take the server version so the vault request can depend on it. On error,
-            // this returns null after showing the message.
-            var (vaults, resultEx) = isPam ? HubClientUtils.GetPamVaults(client, version) : HubClientUtils.GetVaults(client, version);
+            // On error, this returns null after showing the message.
+            var (vaults, resultEx) = isPam ? HubClientUtils.GetPamVaults(client) : HubClientUtils.GetVaults(client, version);
 
             if (resultEx != null)
             {

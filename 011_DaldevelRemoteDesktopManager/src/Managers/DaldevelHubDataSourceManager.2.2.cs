@@ -87,7 +87,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var vaults =
                 (IsSupportedByServerSince(dataSourceId, new Version(2024, 3)) ? client.GetVaults() : client.GetVaultsObsolete())
-                .Where(v => v.Type == VaultType.Sharing && v.State == VaultState.Active);
+                .Where(v => v.Type == HubVaultType.Pam && v.State == VaultState.Active);
 
             var pamTeams = new List<PamTeamFolderViewModel>();
             foreach (var team in vaults)
@@ -311,7 +311,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             foreach (var vault in vaults)
             {
                 // IsShared() decides which vault types qualify here. This is a separate check from
-                // the Sharing-only filter in GetPamVaults.
+                // the PAM-only filter in GetPamVaults.
                 if (vault.Type.IsShared() && vault.State == VaultState.Active)
                 {
                     // Each active shared vault is cached as a side effect. Later calls to

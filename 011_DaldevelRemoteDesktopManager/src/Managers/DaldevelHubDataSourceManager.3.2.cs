@@ -2,16 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using DevExpress.Utils.Extensions;
 using Daldevel.Analytics;
-using Daldevel.Cloud.ApiWrapper.Azure;
-using Daldevel.Cloud.ApiWrapper.Cloudflare;
-using Daldevel.Cloud.ApiWrapper.Delinea;
-using Daldevel.Cloud.ApiWrapper.Dropbox;
-using Daldevel.Cloud.ApiWrapper.Google;
-using Daldevel.Cloud.ApiWrapper.OneDrive;
-using Daldevel.Cloud.ApiWrapper.S3;
-using Daldevel.Cloud.ApiWrapper.ServiceNow;
 using Daldevel.Cryptography;
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business;
@@ -21,8 +12,6 @@ using Daldevel.RemoteDesktopManager.Business.Hub;
 using Daldevel.Server.ApiWrapper;
 using Daldevel.Utils;
 using Newtonsoft.Json;
-using RemoteDesktopManager.Business.Shared.Entities;
-using BaseCloudApiWrapper = Daldevel.Cloud.ApiWrapper.BaseAPI;
 using ProductLicense = Daldevel.Hub.Clients.ProductLicense;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -50,7 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             newRepo.RepositorySettings.VaultAllowAccessRequestRole = ConvertVaultVisibilityToVaultAllowAccessRequestRole(vault.Visibility);
 
             // The gateway is never a content type (can add Gateway content type to the enum and update the image if necessary).
-            newRepo.RepositorySettings.VaultContentType = vault.Type == VaultType.Gateway ? VaultContentType.VaultUsers : vault.VaultContentType switch
+            newRepo.RepositorySettings.VaultContentType = newRepo.RepositorySettings.VaultType == VaultType.Gateway ? VaultContentType.VaultUsers : vault.VaultContentType switch
             {
                 Hub.Clients.VaultContentType.Passwords => VaultContentType.Passwords,
                 Hub.Clients.VaultContentType.Documents => VaultContentType.Documents,
@@ -136,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static void SetVaultOwners(Vault vault, Dictionary<Guid, User> users, Dictionary<Guid, Group> groups, RepositoryEntity repository, string[] systemVaultManagersIds)
         {
             var vaultOwners = new HashSet<string>();
-            vaultOwners.AddRange(systemVaultManagersIds);
+            vaultOwners.UnionWith(systemVaultManagersIds);
 
             foreach (var userPermissionPair in vault.VaultPermissions.Users)
             {
@@ -319,7 +308,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static IEnumerable<UserEntity> GetUsersWithoutAppUsers(Guid dataSourceID)
         {
-            return GetUsers(dataSourceID).Where(u => u.UserType != UserType.App).Select(u => ConvertUserToUserEntity(u, dataSourceID));
+            return GetUsers(dataSourceID).Where(u => u.UserType != HubUserType.App).Select(u => ConvertUserToUserEntity(u, dataSourceID));
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using Daldevel.Analytics;
 using Daldevel.Cryptography;
 using Daldevel.Hub.Clients;
-using Daldevel.Hub.Clients.Sdk;
-using Daldevel.Hub.Http.Sdk.GraphQL;
 using Daldevel.Hub.Lucid.Clients;
 using Daldevel.Picky;
 using Daldevel.RemoteDesktopManager.Business;
@@ -64,7 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Decrypt the gateway data and build a gateway from it
         /// </summary>
         /// <param name="gateway"></param>
-        public static DaldevelGateway ConvertToDaldevelGateway(Guid dataSourceID, Gateway gateway)
+        public static DaldevelGateway ConvertToDaldevelGateway(Guid dataSourceID, Hub.Clients.Gateway gateway)
         {
             var dataKey = GetHubKey(dataSourceID);
             var decryptedData = gateway.Data.DecryptWithKeyAsUtf8String(dataKey);
@@ -112,7 +110,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <param name="connection"></param>
         /// <param name="gateway"></param>
         /// <returns></returns>
-        public static bool CurrentUserCanUseGateway(Guid dataSourceID, Connection connection, Gateway gateway)
+        public static bool CurrentUserCanUseGateway(Guid dataSourceID, Connection connection, Hub.Clients.Gateway gateway)
         {
             var user = GetAuthenticatedUser(dataSourceID, false);
             if (user.IsAdministrator)
@@ -159,7 +157,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return PrivateKey.FromPem(Pem.Parse(privateKey.EncryptedPrivateKey.DecryptWithKeyAsUtf8String(dataKey)));
         }
 
-        public static Gateway GetGatewayRaw(Guid dataSourceID, Guid gatewayID)
+        public static Hub.Clients.Gateway GetGatewayRaw(Guid dataSourceID, Guid gatewayID)
         {
             var client = GetClient(dataSourceID);
 

@@ -113,11 +113,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             .ModifiedDate
                             .ToUniversalTime(),
                         Password =
-                            ConnectionManager.ExtractPassword(
-                                connection: con,
-                                credentialResolveMode: CredentialResolveMode.Static,
-                                decrypt: false,
-                                key: null)
+                            ConnectionManager.ExtractPassword(con, CredentialResolveMode.Static)
                     };
                 })
                 .ToArray();
@@ -135,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             long repositoryVersion,
             bool isHubPersonal = false)
         {
-            using (var stopwatch = DebugStopwatchManager.Create("HB -> GetConnections", performance: ProfilerLevel.Critical, logTrace: true))
+            using (var stopwatch = DebugStopwatchManager.Create("HB -> GetConnections", level: ProfilerLevel.Critical, writeStartMessage: true))
             {
                 var client = GetClient(dataSourceID);
 
@@ -248,9 +244,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
 
                 SetEntryShortcutsToConnections(
-                    shortcutEntriesByConnectionEntryId: shortcutEntriesByConnectionEntryId,
-                    connectionsByEntriesId: connectionsByEntriesId,
-                    entriesByEntriesId: entriesById,
+                    shortcutEntriesByConnectionEntryId,
+                    connectionsByEntriesId,
+                    entriesById,
                     userHistory,
                     user);
 
@@ -378,7 +374,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 entriesByEntriesId,
                 userHistory,
                 user,
-                forExport: true);
+                isExport: true);
 
             return connectionsByEntriesId.Values.ToList();
         }

@@ -10,7 +10,6 @@ using Daldevel.RemoteDesktopManager.Business.Hub;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Newtonsoft.Json;
-using Org.BouncyCastle.Asn1.Req;
 using PasswordManagerAccess;
 using Connection = Daldevel.RemoteDesktopManager.Business.Connection;
 using ConnectionType = Daldevel.RemoteDesktopManager.ConnectionType;
@@ -290,7 +289,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Build a group wrapped between connections + connection group attribute <br/>
         /// It will basically result in appended group like "HubGroup\HubGroup\Myconnection"
         /// </summary>
-        private static string BuildConnectionGroup(IReadOnlyDictionary<Guid, Connection> connections, Entry entry, string originalGroup)
+        private static string BuildConnectionGroup(IReadOnlyDictionary<Guid, Connection> connections, Entry entry, string originalGroup = null)
         {
             // Vaults at version 1 or lower keep the group stored on the connection.
             if ((int)entry.Metadata.VaultVersion <= 1) return originalGroup;
@@ -481,7 +480,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connectionHistoryEntity;
         }
 
-        private static Entry ConvertConnectionToEntry(Guid dataSourceID, Guid repositoryID, Connection connection, bool excludeSensitivesOrPasswords, Connection[] currentConnections)
+        private static Entry ConvertConnectionToEntry(Guid dataSourceID, Guid repositoryID, Connection connection, bool excludeSensitivesOrPasswords = false, Connection[] currentConnections = null)
             => ConvertConnectionToEntryForTransfer(dataSourceID, repositoryID, null, connection, excludeSensitivesOrPasswords, currentConnections);
 
         #endregion

@@ -86,10 +86,10 @@ public static partial class DaldevelHubDataSourceManager
 
     private static ConnectionEngine GetConnectionEngine(Guid dataSourceID, Guid repositoryID)
     {
-        // Looks first for a data source with this ID, then for an open data source whose user
+        // Looks first for a data source with this ID, then for a signed-in data source whose user
         // vault has this ID, so user-vault calls resolve to that nested source.
         var dataSource = DataSourceManager.DataSources.FirstOrDefault(d => d.ID.Equals(dataSourceID))
-                         ?? DataSourceManager.DataSources.FirstOrDefault(d => d.IsOpen && dataSourceID.Equals(d.UserVaultDataSource?.ID))?.UserVaultDataSource;
+                         ?? DataSourceManager.DataSources.FirstOrDefault(d => d.IsLogged && dataSourceID.Equals(d.UserVaultDataSource?.ID))?.UserVaultDataSource;
 
         if (dataSource is null)
         {

@@ -68,7 +68,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var hubMessage = ConvertToHubMessage(message);
             // Only Id and IsRead are sent, so an update can change the read state but never the
             // subject, body or entries.
-            hubClient.PutMessage(message.ID, hubMessage);
+            hubClient.PutMessage(message.ID.GetValueOrDefault(), hubMessage);
         }
 
         private static PortableEntry ConvertConnectionToPortableEntry(Connection connection, Guid repID,
@@ -129,7 +129,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             var hubMessage = new Message()
             {
-                Id = dataSourceMessage.ID,
+                Id = dataSourceMessage.ID.GetValueOrDefault(),
                 IsRead = dataSourceMessage.IsRead,
             };
             return hubMessage;
@@ -307,7 +307,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 ExcludedChars = configuration.CustomExcludeCharacters,
             };
 
-            if (template.PasswordGeneratorMode == PasswordGeneratorMode.DiceWeb)
+            if ((PasswordGeneratorMode)template.PasswordGeneratorMode == PasswordGeneratorMode.DiceWeb)
             {
                 template.PassphraseConfiguration = new PassphraseGeneratorConfiguration()
                 {

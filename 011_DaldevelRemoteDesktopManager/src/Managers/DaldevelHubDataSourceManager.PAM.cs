@@ -203,7 +203,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             foreach (var recipient in info.Recipients)
             {
                 // One log is posted per recipient, so an empty recipient list posts nothing.
-                var hubLog = ConvertLogConnectionInfoToDaldeVelendLogs(dataSourceId, info, recipient, vaultId, RemoteDesktopManager.ConnectionLogMessage.LogDaldevelSendSentByEmail);
+                var hubLog = ConvertLogConnectionInfoToDaldeVelendLogs(dataSourceId, info, recipient, vaultId, RemoteDesktopManager.ConnectionLogMessage.DaldevelSendEmailSent);
                 client.PostEntryDaldevelSendLogs(vaultId, entryId, hubLog);
             }
         }
@@ -214,7 +214,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var vaultId = info.Connection.RepositoryID.ToGuid();
             var entryId = info.Connection.ID;
             // A link share has no recipient, so the email field is sent as an empty string.
-            var hubLog = ConvertLogConnectionInfoToDaldeVelendLogs(dataSourceId, info, string.Empty, vaultId, RemoteDesktopManager.ConnectionLogMessage.LogDaldevelSendLinkCreated);
+            var hubLog = ConvertLogConnectionInfoToDaldeVelendLogs(dataSourceId, info, string.Empty, vaultId, RemoteDesktopManager.ConnectionLogMessage.DaldevelSendLinkCreated);
             client.PostEntryDaldevelSendLogs(vaultId, entryId, hubLog);
         }
 
@@ -226,7 +226,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 SenderId = hubUser.Id,
                 SenderName = hubUser.Name,
                 RecipientEmail = recipient,
-                ShareMethod = connectionLogMessage == RemoteDesktopManager.ConnectionLogMessage.LogDaldevelSendSentByEmail ? DaldevelSendShareMethod.Outlook : DaldevelSendShareMethod.Link,
+                ShareMethod = connectionLogMessage == RemoteDesktopManager.ConnectionLogMessage.DaldevelSendEmailSent ? DaldevelSendShareMethod.Email : DaldevelSendShareMethod.Link,
                 VaultId = vaultId,
                 EntryId = info.Connection.ID,
             };
@@ -352,6 +352,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // are filtered out.
             var checkouts = client.GetCheckoutAppprovalRequests(vaultId).Where(r => r.Status == CheckoutApprovalRequestStatus.Approved || r.Status == CheckoutApprovalRequestStatus.Pending);
             return checkouts.Select(r => ConvertCheckoutApprovalRequestToPamCheckout(r, users, null)).ToArray();
+        }
+
+        /// <summary>
+        /// The PAM accounts among a vault's entries.
+        /// </summary>
+        public static Connection[] GetPamConnections(Guid dataSourceId, Guid vaultId)
+        {
+            var entries = GetVaultEntries(GetClient(dataSourceId), GetCurrentUserFromCache(dataSourceId, false), vaultId).ToDictionary(e => e.Id, e => e);
+            return entries.Values
+                .Select(e => ConvertEntryToConnection(dataSourceId, vaultId, e, entries))
+                .Where(c => c != null && c.ConnectionType == ConnectionType.PAM)
+                .ToArray();
         }
 
         public static List<IPamAccountViewModel> GetAllPrivilegedAccounts(Guid dataSourceId, Guid vaultId)

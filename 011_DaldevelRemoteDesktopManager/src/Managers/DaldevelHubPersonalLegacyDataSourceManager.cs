@@ -393,7 +393,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					ConnectionHandbookPageID = handbookPageID.ToString(),
 					Name = handbookPage.Name,
 
-					HistoryType = history.Type == HandbookPageHistoryType.Create ? "i" : "u",
+					HistoryType = history.Type == HandbookPageHistoryType.Created ? "i" : "u",
 					IsRevertable = true,
 					ModifiedDate = history.ModificationDate,
 					ModifiedUsername = handbookPage.ModifiedUsername,
@@ -422,7 +422,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		public static Hub.Lucid.Clients.EncryptionContext GetLucidEncryptionContext(HubPersonalConnectionDataSource dataSource)
 		{
 			var httpClient = new HttpClient(new HubPersonalLegacyClientDelegate(dataSource.WebAuthentication));
-			var lucidClient = new Hub.Lucid.Clients.LucidClient(LucidAuthentication.LucidAuthenticationConstants.GetAuthority(!dataSource.IsProd), httpClient);
+			var lucidClient = new Hub.Lucid.Clients.LucidClient(Business.LucidAuthentication.LucidAuthenticationConstants.GetAuthority(!dataSource.IsProd), httpClient);
 			// Sending the device key ID, or null when there is none, lets the server return the
 			// private key wrapped for this device.
 			return lucidClient.ApiV1AccountEncryptionContext(OptionManager.OptionSensitive.DeviceKey?.Id);
@@ -791,7 +791,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		static byte[] EncryptData(Guid dataSourceID, string jsonStringData)
 		{
-			var data = Utils.StringToUtf8ByteArray(jsonStringData);
+			var data = System.Text.Encoding.UTF8.GetBytes(jsonStringData);
 			return EncryptData(dataSourceID, data);
 		}
 

@@ -24,7 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         private static DialogResult ShowUpdatedHubPersonal() =>
             UIManager.ShowYesNoQuestionMessage(
-                image: ImageResources.GetSvgImage(SvgNames.HubPersonal),
+                image: ImageResources.GetSvgLargeImage(SvgNames.HubPersonal),
                 message: $"{MsgResources.WeHaveUpdatedHubPersonal}\n\n" +
                             $"{MsgResources.InOrderToProvideYouWithTheBestExperienceWithOurEcosystemWeUpdatedOurPlatformSoYouCanBenefitMoreQuicklyFromOurFeatures}\n\n" +
                             $"{MsgResources.ThisVersionOfDataSourceIsNowReadOnly}",
@@ -37,8 +37,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             WebBrowserService.OpenBrowser(
                                 connection: null,
                                 webConnection: null,
-                                openedURL: url,
-                                wa: WebBrowserApplication.Integrated,
+                                url: url,
+                                webBrowserApplication: WebBrowserApplication.Integrated,
                                 openConnectionMode: OpenConnectionMode.NewPopupWindow
                             );
         }

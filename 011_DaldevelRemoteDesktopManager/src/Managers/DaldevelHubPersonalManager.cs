@@ -116,7 +116,7 @@ public static class DaldevelHubPersonalManager
     /// </summary>
     public static string? DecryptDataAsUTF8String(Guid dataSourceId, string base64Data)
     {
-        var dataKey = DaldevelHubPersonalDataSourceManager.GetDataKey(dataSourceId);
+        var dataKey = DaldevelHubPersonalLegacyDataSourceManager.GetDataKey(dataSourceId);
         return Daldevel.Cryptography.Utils.ByteArrayToUtf8String(DecryptData(dataKey, base64Data));
     }
     

@@ -209,7 +209,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             // Logged as viewed even when the user later cancels the send dialog.
-            LogManager.LogConnectionViewed(connection, BusinessResources.ConnectionLogMessage_PasswordViewed);
+            LogManager.LogConnectionViewed(connection, BusinessResources.ConnectionLogMessage_PasswordViewed, null, ConnectionLogMessage.PasswordViewed);
 
             switch (option)
             {

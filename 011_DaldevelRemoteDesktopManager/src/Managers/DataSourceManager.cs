@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Services;
 using static Daldevel.RemoteDesktopManager.Kernel;
+using DataSources = Daldevel.RemoteDesktopManager.Business.DataSources;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -199,7 +200,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// doMyAccountSettingsMigration is passed on unchanged.
         /// </summary>
-        internal static void ProcessDataSourceSettingsPolicies(ConnectionEngine engine, bool doMyAccountSettingsMigration)
+        internal static void ProcessDataSourceSettingsPolicies(ConnectionEngine engine, bool doMyAccountSettingsMigration = true)
         {
             DataSourceService.ProcessDataSourceSettingsPolicies(engine, doMyAccountSettingsMigration);            
         }

@@ -53,6 +53,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         #region Properties
 
         public int Count { get; set; }
+        /// <summary>Written to the debug file even when the stopwatch debug level is off.</summary>
+        public bool ForceOutput { get; set; }
         public int Indent { get; set; }
         public string Name { get; private set; }
         public DebugStopwatch Parent { get; set; }
@@ -151,7 +153,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 result = string.Format("{0} ✖{1}", result, Count);
             }
-            Kernel.LogService.LogDebug(DebugStopwatchManager.AppendThreadId(result), DebugLevel.StopWatch);
+            LogManager.LogDebug(DebugStopwatchManager.AppendThreadId(result), DebugLevel.StopWatch, ForceOutput);
         }
 
         #endregion
@@ -161,6 +163,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private readonly Stopwatch _stopwatch;
         private int _runCount;
         private bool _showRunCount;
+
+        public bool ShowRunCount
+        {
+            get { return _showRunCount; }
+            set { _showRunCount = value; }
+        }
 
         private bool _startMessage;
     }

@@ -59,7 +59,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return string.Format("Thread {0} : {1}", Thread.CurrentThread.ManagedThreadId, message);
         }
 
-        public static DebugStopwatch Create(string name, bool start = true, ProfilerLevel level = ProfilerLevel.Debug)
+        /// <summary>
+        /// Without a name, the calling member's name is used; a prefix is put before the name.
+        /// </summary>
+        public static DebugStopwatch Create([CallerMemberName] string name = null, bool start = true, ProfilerLevel level = ProfilerLevel.Debug,
+            bool writeStartMessage = false, bool showRunCount = false, string prefix = null)
         {
             // When profiling is off or the level is filtered out, a disabled stopwatch is returned
             // so callers can still use it in a using block without null checks.
@@ -84,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // The depth is the stack size before the add: the first watch on a thread gets indent
             // 0, a watch nested two deep gets indent 2.
-            DebugStopwatch watch = new DebugStopwatch(name, false, start, count);
+            DebugStopwatch watch = new DebugStopwatch(prefix + name, writeStartMessage, start, count, null, showRunCount);
             watch.Disposing += Remove;
             myStopwatches.Add(watch);
             return watch;
@@ -107,6 +111,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Child watches are never pushed on the thread stack and get no Disposing handler, so
             // IndentMessage ignores them.
             return new DebugStopwatch(name, false, start, parent.Indent + 1, parent, showRunCount);
+        }
+
+        /// <summary>
+        /// Pauses the stopwatch, or with null every open stopwatch of this thread, while the user answers
+        /// a prompt, so the wait is not timed.
+        /// </summary>
+        public static void Suspend(DebugStopwatch stopwatch)
+        {
+            foreach (var watch in stopwatch != null ? new[] { stopwatch } : _myStopwatch.ToArray())
+                watch.Pause();
+        }
+
+        /// <summary>
+        /// Runs again what Suspend paused.
+        /// </summary>
+        public static void Resume(DebugStopwatch stopwatch)
+        {
+            foreach (var watch in stopwatch != null ? new[] { stopwatch } : _myStopwatch.ToArray())
+                watch.Run();
         }
 
         public static string IndentMessage(string message)

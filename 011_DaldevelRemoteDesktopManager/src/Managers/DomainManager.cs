@@ -107,6 +107,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return string.Format(format, domain, username);
         }
 
+        /// <summary>
+        /// As ReplaceDomain, with the formats that use the user's email address or principal name
+        /// instead; either falls back to the plain user name when unknown.
+        /// </summary>
+        public static string ReplaceDomain(string userName, string domain, string email, string upn, ConnectionUserNameFormat usernameFormat)
+        {
+            switch (usernameFormat)
+            {
+                case ConnectionUserNameFormat.UPN:
+                case ConnectionUserNameFormat.UserPrincipalDomain:
+                    return String.IsNullOrEmpty(upn) ? userName : upn;
+                case ConnectionUserNameFormat.UsernameAtAddress:
+                    return String.IsNullOrEmpty(email) ? userName : email;
+                default:
+                    return ReplaceDomain(userName, domain, usernameFormat);
+            }
+        }
+
         public static bool SplitDomainAndUserName(string userName, out string splitUserName, out string splitDomain)
         {
             if (String.IsNullOrEmpty(userName))

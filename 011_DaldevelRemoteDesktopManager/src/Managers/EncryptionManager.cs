@@ -180,6 +180,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        public static byte[] EncryptBasic(byte[] data, string passPhrase)
+        {
+            return EncryptionUtils.Encrypt(data, passPhrase);
+        }
+
         public static string EncryptBasic(string plainText, string passPhrase)
         {
             return EncryptionUtils.Encrypt(plainText, passPhrase);

@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// T is constrained to Exception; messages is a params array, so it may be empty.
         /// </summary>
-        internal static T AsException<T>(Exception exception, params string[] messages) where T : Exception
+        internal static T AsException<T>(this Exception exception, params string[] messages) where T : Exception
         {
             return ErrorService.AsException<T>(exception, messages);
         }
@@ -33,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Matching on type T and on the optional messages is done by the service.
         /// </summary>
-        internal static bool IsException<T>(Exception exception, params string[] messages) where T : Exception
+        internal static bool IsException<T>(this Exception exception, params string[] messages) where T : Exception
         {
             return ErrorService.IsException<T>(exception, messages);
         }

@@ -9,7 +9,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using DebugStopwatchManager = Daldevel.RemoteDesktopManager.Managers.ApplicationProfilerManager.DebugStopwatchManager;
 
 namespace Daldevel.RemoteDesktopManager.Managers;
 
@@ -322,14 +321,14 @@ public static class FavoriteManager
             return;
         }
 
-        using (DebugStopwatchManager.Create("FavoriteManager.LoadFolders", true, log: false))
+        using (DebugStopwatchManager.Create("FavoriteManager.LoadFolders", true, writeStartMessage: false))
         {
             var cacheFilename = FileService.GetCurrentFavoriteFolderListFileName(dataSource);
             var usingLocalCache = false;
 
             if (File.Exists(cacheFilename))
             {
-                folderContainer = SerializationManager.LoadObjectFromFile<FavoriteFolderContainer>(FileService.GetCurrentFavoriteFolderListFileName(dataSource), ignoreSaveProtectionCheck: true);
+                folderContainer = SerializationManager.LoadObjectFromFile<FavoriteFolderContainer>(FileService.GetCurrentFavoriteFolderListFileName(dataSource), false);
                 usingLocalCache = true;
             }
 
@@ -654,7 +653,7 @@ public static class FavoriteManager
         // folders. IDs with no resolvable connection are skipped.
         foreach (var cid in folder.IDs)
         {
-            var connection = folder.GetConnection(cid);
+            var connection = folder.CreateFromPayload(cid);
             if (connection != null)
             {
                 parentFolder.Add(connection);
@@ -665,7 +664,7 @@ public static class FavoriteManager
         {
             foreach (var cid in subFolder.IDs)
             {
-                var connection = subFolder.GetConnection(cid);
+                var connection = subFolder.CreateFromPayload(cid);
                 if (connection != null)
                 {
                     parentFolder.Add(connection);

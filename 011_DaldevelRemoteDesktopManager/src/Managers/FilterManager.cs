@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
-using DevExpress.Utils.Extensions;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
 
@@ -149,7 +148,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (item.ConnectionType == ConnectionType.Group)
                 {
-                    connections.AddRange(GroupConnectionTypeManager.GetFolderConnections(item));
+                    connections.UnionWith(GroupConnectionTypeManager.GetFolderConnections(item));
                 }
                 else
                 {
@@ -194,7 +193,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            if (OptionManager.Options.IncludeOnlyFavoriteOnlyInFilter && !FavoriteManager.IsFavorite(connection))
+            if (OptionManager.Options.IncludeOnlyFavoriteOnlyInFilter && !FavoriteManager.IsFavorite(connection, FavoriteView.Favorites))
             {
                 return false;
             }
@@ -466,7 +465,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
                 else
                 {
-                    if(PrepareConnectionValue(ConnectionManager.ExtractUserName(connection), connection).Contains(filter))
+                    if(PrepareConnectionValue(ConnectionManager.ExtractUserName(connection, false), connection).Contains(filter))
                     {
                         return true;
                     }
@@ -490,7 +489,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
                 else
                 {
-                    if (PrepareConnectionValue(ConnectionManager.ExtractDomain(connection), connection).Contains(filter))
+                    if (PrepareConnectionValue(ConnectionManager.ExtractDomain(connection, false), connection).Contains(filter))
                     {
                         return true;
                     }

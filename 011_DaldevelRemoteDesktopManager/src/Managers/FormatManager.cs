@@ -33,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string FormatDateTime(DateTime? date, bool longFormat = false) => date?.ToString(GetDateTimeFormat(longFormat)) ?? string.Empty;
 
         /// <summary>A size with the largest unit that keeps it above 1: 1536 gives "1.5 KB" (bits and "b" units when asked).</summary>
-        public static string FormatByteToString(long size, bool inBits = false, bool withDecimals = true)
+        public static string FormatByteToString(this long size, bool inBits = false, bool withDecimals = true)
         {
             double value = inBits ? size * 8d : size;
             int unit = 0;
@@ -58,6 +58,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>The time between the two dates; an open end counts up to now.</summary>
         public static string GetDurationText(DateTime start, DateTime? end) => FormatTimeSpan((end ?? DateTime.Now) - start);
+
+        /// <summary>A duration given in seconds.</summary>
+        public static string FormatTimeSpan(int seconds) => FormatTimeSpan(TimeSpan.FromSeconds(seconds));
+
+        /// <summary>As above; a session with no start gives an empty text.</summary>
+        public static string GetDurationText(DateTime? start, DateTime? end) => start == null ? string.Empty : GetDurationText(start.Value, end);
 
         /// <summary>The days left until the date ("5 days"), or Expired once it has passed.</summary>
         public static string GetRemaining(DateTime date, bool withTime = false)

@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         private static bool loading;
 
-        public static Guid GlobalRepositoryID => ConnectionDefinitionManager.GlobalRepositoryID;
+        public static Guid GlobalRepositoryID => RepositoryConsts.GlobalRepositoryID;
         public static BaseConnectionDataSource GlobalVaultDataSource => ConnectionManager.DataSource.GlobalVaultDataSource;
 
         /// <summary>

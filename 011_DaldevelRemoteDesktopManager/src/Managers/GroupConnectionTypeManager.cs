@@ -13,15 +13,10 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Security;
 using Newtonsoft.Json;
 using Daldevel.Hub.Clients;
-using Daldevel.Hub.Clients.Session;
-using Daldevel.Hub.Clients.External;
-using Daldevel.RemoteDesktopManager.Kernel.SecureServer;
-using Daldevel.JetBrains.Annotations;
+using JetBrains.Annotations;
 using Daldevel.Utils;
 using Microsoft.VisualStudio.Threading;
 using Newtonsoft.Json.Linq;
-using DaldevelRibbonControl.Ribbon;
-using VSCommandDispatcher = Daldevel.RemoteDesktopManager.UI.ConnectionTab.VSCommandDispatcher;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -173,7 +168,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return OpenConnectionMode.ConnectShell;
             }
 
-            DefaultEntryAction defaultAction = connection.GroupDetails.DefaultAction;
+            // The folder stores its own action enum: Default means inherit, the others map by name.
+            var groupAction = connection.GroupDetails.DefaultAction;
+            if (groupAction == GroupEntryAction.Default || !Enum.TryParse(groupAction.ToString(), out DefaultEntryAction defaultAction))
+            {
+                defaultAction = groupAction == GroupEntryAction.Default ? DefaultEntryAction.Inherit : DefaultEntryAction.ConnectShell;
+            }
 
             // The option is read only for Inherit, so an explicit folder setting always overrides
             // it.
@@ -313,7 +313,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// A null entry gives an empty array, never null. Without an engine, the one owning the
         /// entry is used.
         /// </summary>
-        public static Connection[] GetInheritedGroups(Connection connection, bool includeParent, ConnectionEngine engine = null)
+        public static Connection[] GetInheritedGroups(Connection connection, bool includeMe = true, ConnectionEngine engine = null)
         {
             if (connection == null)
             {
@@ -325,7 +325,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 engine = EngineCurrencyManager.FromConnection(connection);
             }
 
-            return engine.GetInheritedGroups(connection, includeParent);
+            return engine.GetInheritedGroups(connection, includeMe);
         }
 
         /// <summary>

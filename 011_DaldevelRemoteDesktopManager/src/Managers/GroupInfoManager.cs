@@ -44,12 +44,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             get
             {
-                if (ConnectionService.DataSource == null)
+                if (ConnectionManager.DataSource == null)
                 {
                     return null;
                 }
 
-                return ConnectionService.DataSource.Security;
+                return ConnectionManager.DataSource.Security;
             }
         }
 
@@ -93,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // An empty ConnectionCacheID disables cache hits, so every online call fetches
                 // again.
-                if (getGroupInfosCache != null && !string.IsNullOrEmpty(ConnectionService.DataSource.ConnectionCacheID) && getGroupInfosCacheID == ConnectionService.DataSource.ConnectionCacheID)
+                if (getGroupInfosCache != null && !string.IsNullOrEmpty(ConnectionManager.DataSource.Engine.ConnectionCacheID) && getGroupInfosCacheID == ConnectionManager.DataSource.Engine.ConnectionCacheID)
                 {
                     // Callers get clones, so changes they make never reach the cached entities.
                     return getGroupInfosCache.Select(t => t.Clone() as GroupInfoEntity).ToArray();
@@ -124,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return null;
                 }
 
-                getGroupInfosCacheID = ConnectionService.DataSource.ConnectionCacheID;
+                getGroupInfosCacheID = ConnectionManager.DataSource.Engine.ConnectionCacheID;
 
                 return getGroupInfosCache.Select(t => t.Clone() as GroupInfoEntity).ToArray();
             }
@@ -141,7 +141,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Any data source other than a hub connection gives an empty array, never null.
             if (ConnectionManager.DataSource is HubConnectionDataSource hubDS)
             {
-                return hubDS.GetGroupsForEntryPermissions();
+                return hubDS.GetGroupsForEntryPermissions().Select(g => new GroupInfoEntity { ID = g.Id, Name = g.Name }).ToArray();
             }
 
             return Array.Empty<GroupInfoEntity>();
@@ -201,13 +201,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return all.Where(g => Exists(GroupInfoRole, g.ID)).ToArray();
             }
 
-            if (getGroupInfosByUserCache != null && !string.IsNullOrEmpty(ConnectionService.DataSource.ConnectionCacheID) && getGroupInfosByUserCacheID == ConnectionService.DataSource.ConnectionCacheID)
+            if (getGroupInfosByUserCache != null && !string.IsNullOrEmpty(ConnectionManager.DataSource.Engine.ConnectionCacheID) && getGroupInfosByUserCacheID == ConnectionManager.DataSource.Engine.ConnectionCacheID)
             {
                 return getGroupInfosByUserCache.Select(t => t.Clone() as GroupInfoEntity).ToArray();
             }
 
             getGroupInfosByUserCache = SecurityDataSource.GetGroupInfos(userInfoID);
-            getGroupInfosByUserCacheID = ConnectionService.DataSource.ConnectionCacheID;
+            getGroupInfosByUserCacheID = ConnectionManager.DataSource.Engine.ConnectionCacheID;
 
             return getGroupInfosByUserCache.Select(t => t.Clone() as GroupInfoEntity).ToArray();
         }

@@ -118,6 +118,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         bool FixSqlLogin(UserEntity user);
 
+        GroupInfoEntity[] GetAllGroupInfos();
+
         RepositoryEntity[] GetAllRepositories();
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ImagePaletteType GetImagePaletteType(ConnectionType connectionType) => Kernel.ImageService.GetImagePaletteType(connectionType);
 
-        public static Image GetImageByConnectionID(string connectionID, int? deviceDpi) => Kernel.ImageService.GetImageByConnectionID(connectionID);
+        public static Image GetImageByConnectionID(string connectionID, int? deviceDpi = null) => Kernel.ImageService.GetImageByConnectionID(connectionID);
         
         internal static Image GetLargeImage(Connection connection) => Kernel.ImageService.GetLargeImage(connection);
 

@@ -77,6 +77,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Image ApplicationRDMLarge => Named(nameof(ApplicationRDMLarge));
         public static Image ApplicationSmall => Named(nameof(ApplicationSmall));
         public static Image ApplicationVaultLarge => Named(nameof(ApplicationVaultLarge));
+        public static Image Blank => Named(nameof(Blank));
         public static Image CheckOutGreenOverlaySmall => Named(nameof(CheckOutGreenOverlaySmall));
         public static Image CheckOutRedOverlaySmall => Named(nameof(CheckOutRedOverlaySmall));
         public static Image Clipboard => Named(nameof(Clipboard));

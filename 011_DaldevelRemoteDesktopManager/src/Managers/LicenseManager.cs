@@ -6,10 +6,10 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.UI.Controls;
 using Daldevel.Utils;
 using Newtonsoft.Json;
 using Daldevel.Hub.Clients;
+using ProductLicense = Daldevel.RemoteDesktopManager.Business.ProductLicense;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -319,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // The product is computed in integer arithmetic before conversion, so it
                     // truncates: 7 max users at 80 percent gives 560 / 100 = 5, not 5.6.
-                    float percentageUsage = (maxUsers * percent / 100).Value;
+                    float percentageUsage = maxUsers * percent / 100;
                     // One seat left always counts as nearing the limit, whatever the percentage;
                     // with 2 max users and 1 active this returns true even at a 100 percent
                     // threshold.

@@ -37,7 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		{
 			get
 			{
-				if (SystemUtils.RunningInX86)
+				if (!Environment.Is64BitProcess)
 				{
 					return "32-bit";
 				}
@@ -142,14 +142,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				count++;
 				if (count == 99)
 				{
-					string whereClause = string.Format("ID IN ({0})", StringUtils.Concat(listIDInteger.ToArray(), ", "));
+					string whereClause = string.Format("ID IN ({0})", StringUtils.Concat(parameters.ToArray(), ", "));
 					SQLiteHelper.Delete(ConnectionString, "LogMessage", whereClause, sqLiteParameters.ToArray());
 					count = 0;
 					parameters.Clear();
 				}
 			}
 
-			string whereClause2 = string.Format("ID IN ({0})", StringUtils.Concat(listIDInteger.ToArray(), ", "));
+			string whereClause2 = string.Format("ID IN ({0})", StringUtils.Concat(parameters.ToArray(), ", "));
 			SQLiteHelper.Delete(ConnectionString, "LogMessage", whereClause2, sqLiteParameters.ToArray());
 		}
 		public static string GetEnumTypeText(int type)

@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public class LogAdministrationAuditInfo : LogAuditInfo
     {
-        public LogAdministrationAuditInfo(string dataSourceId, ConnectionLogMessage logMessage, string name, string message) : base(dataSourceId)
+        public LogAdministrationAuditInfo(string dataSourceId, ConnectionLogMessage logMessage, string name, string message = null) : base(dataSourceId)
         {
             this.LogMessage = logMessage;
             this.Name = name;
@@ -16,5 +16,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public ConnectionLogMessage LogMessage { get; set; }
 
         public string Name { get; set; }
+
+        /// <summary>The vault the action was done in, when it concerns one.</summary>
+        public string RepositoryID { get; set; }
     }
 }

@@ -2,7 +2,7 @@ using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
-    public class LogConnectionDaldevelSendLinkCreatedInfo : LogConnectionInfo
+    public class LogConnectionDaldevelSendLinkCreatedInfo : LogConnectionDaldevelSendBase
     {
         public LogConnectionDaldevelSendLinkCreatedInfo(Connection connection, string dataSourceId, string repositoryId) : base(connection, dataSourceId, repositoryId)
         {

@@ -16,6 +16,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public Connection Connection { get; set; }
 
+        /// <summary>
+        /// The ID of the logged entry as text; null without an entry.
+        /// </summary>
+        public string ConnectionID => Connection?.IDString;
+
         public string ConnectionUserName { get; set; }
 
         public DateTime? EndDateTime { get; set; }

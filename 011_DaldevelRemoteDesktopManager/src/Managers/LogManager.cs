@@ -14,13 +14,10 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using static Daldevel.RemoteDesktopManager.Business.ProductLicense;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Kernel.Containers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.SpiceworksManagement;
 using Microsoft.Data.SqlClient;
-using Daldevel.SSH;
 using Daldevel.Utils;
-using Release = Daldevel.RemoteDesktopManager.Port.Release;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -987,7 +984,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (ProfileManager.Viewer?.Visible != true)
                 return;
 
-            if (DebugStopwatchManager.IsDisabled)
+            if (!DebugStopwatchManager.IsProfilingEnabled)
                 return;
             // Trace messages reach the profiler only at the Advanced profiler level, while
             // Profiler-level messages always do.
@@ -997,8 +994,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 ProfileManager.Viewer.LogProfiler(text = text ?? getText());
         }
 
-        public static bool LogDebug(Exception exception, bool handleError = false, bool showPrompt = true)
+        /// <summary>
+        /// An exception whose message may hold secrets (isSensible) is written by its type only, unless
+        /// forceUseException asks for the exception itself.
+        /// </summary>
+        public static bool LogDebug(Exception exception, bool handleError = false, bool showPrompt = true, bool isSensible = false, bool forceUseException = false)
         {
+            if (isSensible && !forceUseException)
+            {
+                LogDebug(exception?.GetType().FullName);
+                return false;
+            }
+
             // Prompts are always suppressed while the application is exiting.
             showPrompt &= !ApplicationManager.IsExiting;
 
@@ -1073,7 +1080,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             string error = e.Message;
             // The message alone is logged unless stack traces are enabled, in which case the
             // extended trace is appended.
-            if (DebugHelper.ShowStackTrace)
+            if (!OptionService.Options.DisableStackTrace)
                 error = e.ToStringExtendedStackTrace();
 
             if (e is SqlException sqlEx)
@@ -1989,7 +1996,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             string error = e.ToString();
 
-            if (DebugHelper.ShowStackTrace == false)
+            if (OptionService.Options.DisableStackTrace)
                 error = e.Message;
 
             // Subscribers are notified before the text is written, and they get the exception
@@ -2029,7 +2036,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     string error = t.Exception.ToString();
 
-                    if (DebugHelper.ShowStackTrace == false)
+                    if (OptionService.Options.DisableStackTrace)
                         error = t.Exception.Message;
 
                     LogDebug(error, DebugLevel.Error, false);

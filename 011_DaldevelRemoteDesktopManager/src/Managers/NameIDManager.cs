@@ -81,6 +81,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return "Session" + connectionType + connectionSubType;
         }
 
+        public static string GetNameID(ConnectionType connectionType, PamConnectionType pamConnectionType, string connectionSubType, string anyIdentityTemplateID)
+        {
+            return GetNameID(connectionType, string.Empty) + pamConnectionType + connectionSubType + anyIdentityTemplateID;
+        }
+
+        public static string GetNameID(VPNApplication application, string applicationSubType)
+        {
+            return "VPN" + application + applicationSubType;
+        }
+
         #endregion 
     }
 }

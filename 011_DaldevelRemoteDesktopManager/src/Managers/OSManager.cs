@@ -131,6 +131,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.MetaInformation.OS.ToUpper().Contains("UNIX");
         }
 
+        /// <summary>As IsWindows and GetOSType, with the entry's default OS (the fallback when no OS is recorded) taken from getDefaultOS.</summary>
+        public static bool IsWindows(Connection connection, Func<Connection, string> getDefaultOS)
+        {
+            connection?.GetDefaultOS(getDefaultOS);
+            return IsWindows(connection);
+        }
+
+        public static OSType GetOSType(Connection connection, Func<Connection, string> getDefaultOS)
+        {
+            connection?.GetDefaultOS(getDefaultOS);
+            return GetOSType(connection);
+        }
+
         public static bool IsWindows(Connection connection)
         {
             if (connection == null)

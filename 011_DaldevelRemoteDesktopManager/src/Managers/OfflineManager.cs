@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
 using System.Diagnostics.CodeAnalysis;
-using Daldevel.MCDFLibrary;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -17,7 +16,6 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Daldevel.Utils.RdmIs;
 using System.Xml.Serialization;
 using System.Collections;
 using System.Runtime;
@@ -589,7 +587,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     ShowDiagnoseSQLiteOfflineCache(dataSource, true);
                     break;
 
-                case RemoteDesktopManager.OfflineEngineType.MCDFv2:
+                case RemoteDesktopManager.OfflineEngineType.OpenMCDFv2:
                     ShowDiagnoseMCDFOfflineCache(dataSource);
                     break;
             }
@@ -764,7 +762,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (syncDocumentationMode == SynchronizeDocumentationToOfflineMode.Inherit)
             {
-                Connection[] groups = engine.GetInheritedGroups(connection);
+                Connection[] groups = engine.GetInheritedGroups(connection, true);
                 // Walks the inherited groups from the last element backwards and takes the first
                 // setting that is not Inherit. When every group inherits, the root setting
                 // applies.
@@ -836,7 +834,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (syncDocumentMode == SynchronizeDocumentToOfflineMode.Inherit)
             {
-                Connection[] groups = engine.GetInheritedGroups(connection);
+                Connection[] groups = engine.GetInheritedGroups(connection, true);
 
                 for (Int32 i = groups.Length - 1; i > -1; i--)
                 {
@@ -1009,7 +1007,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Boolean IsManageCacheSupported(BaseConnectionDataSource dataSource)
         {
             OfflineEngineType engineType = OfflineEngineType(dataSource);
-            return engineType is RemoteDesktopManager.OfflineEngineType.MCDFv2 or RemoteDesktopManager.OfflineEngineType.SQLite;
+            return engineType is RemoteDesktopManager.OfflineEngineType.OpenMCDFv2 or RemoteDesktopManager.OfflineEngineType.SQLite;
         }
 
         public static Boolean LoadSecurity(ConnectionEngine engine)
@@ -1192,12 +1190,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             OfflineEngineType engineType = OptionManager.Options.OfflineEngineType;
-            if (engineType != RemoteDesktopManager.OfflineEngineType.Undefined)
+            if (engineType != RemoteDesktopManager.OfflineEngineType.Default)
             {
                 return engineType;
             }
 
-            return RemoteDesktopManager.OfflineEngineType.MCDFv2;
+            return RemoteDesktopManager.OfflineEngineType.OpenMCDFv2;
         }
 
         public static String OfflineFileName(ConnectionEngine engine)
@@ -1840,10 +1838,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             switch (engineType)
             {
-                case RemoteDesktopManager.OfflineEngineType.MCDF:
+                case RemoteDesktopManager.OfflineEngineType.OpenMCDF:
                     return new OpenMCDFOfflineEngine(engine);
 
-                case RemoteDesktopManager.OfflineEngineType.MCDFv2:
+                case RemoteDesktopManager.OfflineEngineType.OpenMCDFv2:
                     return new OpenMCDFv2OfflineEngine(engine);
 
                 case RemoteDesktopManager.OfflineEngineType.SQLite:
@@ -1933,7 +1931,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // When only a data source is given, a new ConnectionEngine is built on the default
                 // repository ID. The engine type is chosen from the data source when one is given,
                 // otherwise from the engine's data source.
-                ConnectionEngine newEngine = engine ?? new ConnectionEngine(dataSource, RepositoryManager.DefaultRepositoryID.ToString());
+                ConnectionEngine newEngine = engine ?? new ConnectionEngine(dataSource, RepositoryManager.DefaultRepositoryID.ToString(), null);
 
                 BaseOfflineEngine retVal2 = GetOfflineEngine(newEngine, OfflineEngineType(dataSource ?? engine.DataSource));
                 retVal2.IsMeta = isMeta;
@@ -2101,7 +2099,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             // A file that cannot be decrypted into OfflineData is left on disk. A file with an
             // unknown log type is still deleted after the switch.
-            if (Managers.EncryptionManager.LoadObjectFromEncryptedFile<OfflineData>(file) is not { } offlineData)
+            if (Managers.EncryptionManager.LoadObjectFromEncryptedFile<OfflineData>(file, false) is not { } offlineData)
             {
                 return;
             }
@@ -2286,7 +2284,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 Directory.CreateDirectory(FileManager.OfflineDataDirectory);
             }
 
-            Managers.EncryptionManager.SaveObjectToEncryptedFile(file, offlineData, Path.GetFileName(file));
+            Managers.EncryptionManager.SaveObjectToEncryptedFile(file, offlineData, Path.GetFileName(file), false);
         }
 
         /// <summary>
@@ -2758,9 +2756,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                 }
 
                                 // Retrieve the document stored LOCALLY.
-                                var result = AttachmentManager.ExportEmbeddedAttachment(engine, d.IDString, PrivateAttachmentType.Embedded, true);
-                                var bytes = result.bytes;
-                                var fileMetaInformation = result.attachmentItem;
+                                var (bytes, fileMetaInformation) = AttachmentManager.ExportEmbeddedAttachment(engine, d.IDString, PrivateAttachmentType.Embedded, true);
 
                                 if (bytes is null)
                                 {
@@ -3489,7 +3485,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // to the file are included.
                     var changes = GetOfflineEdits(dataSource.Engine);
                     SyncOfflineChanges(dataSource, changes);
-                    UIService.FrmMain.LoadAllConnectionView();
+                    UIService.FrmMain.LoadAllConnectionView(true);
 
                     UIService.FrmMain.RefreshDataSources();
                 }
@@ -3752,7 +3748,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static Boolean ShowOfflinePassword(out SecureString password)
         {
-            IOfflinePasswordResult result = UIService.ShowOfflinePassword(String.Empty);
+            IOfflinePasswordResult result = UIService.ShowOfflinePassword(String.Empty, false);
             if (result.Canceled)
             {
                 password = null;

@@ -21,20 +21,19 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
     internal const string ORIGINAL = "Original";
     internal const string VERSION = "Version";
     /// <summary>
-    /// SectorRecycle lets rewritten streams reuse freed sectors. EraseFreeSectors zeroes freed
-    /// sectors, so removed entries do not linger in the file.
+    /// Writes go straight to the file (not transacted); OpenMcdf reuses freed sectors itself.
     /// </summary>
-    private const CFSConfiguration CFS_CONFIGURATION = CFSConfiguration.SectorRecycle | CFSConfiguration.EraseFreeSectors;
+    private const StorageModeFlags CFS_CONFIGURATION = StorageModeFlags.None;
     /// <summary>
     /// Version 4 compound files use 4096-byte sectors.
     /// </summary>
-    private const CFSVersion CFS_VERSION = CFSVersion.Ver_4;
+    private const OpenMcdf.Version CFS_VERSION = OpenMcdf.Version.V4;
     private const bool COMPRESS = true;
     private const CompressionUtilsMode COMPRESSION_UTILS_MODE = CompressionUtilsMode.DotNetGZipStream;
     private const bool ENCRYPT = true;
     private const string META = "Meta";
 
-    private CompoundFile compoundFile;
+    private RootStorage compoundFile;
     private string key;
     private CompoundFileForceMode loadedFileForceMode;
     private string loadedFileName;
@@ -55,21 +54,21 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
         {
             lock (fileLock)
             {
-                CompoundFile file = CompoundFile();
-                CFStorage storageDelta = GetStorage(DELTA, file.RootStorage);
+                RootStorage file = CompoundFile();
+                Storage storageDelta = GetStorage(DELTA, file);
                 bool found = false;
-                storageDelta.VisitEntries(i =>
+                foreach (EntryInfo i in storageDelta.EnumerateEntries())
                 {
                     if (found)
                     {
-                        return;
+                        break;
                     }
 
-                    if (i.IsStream)
+                    if (i.Type == EntryType.Stream)
                     {
                         found = true;
                     }
-                }, false);
+                }
 
                 return found;
             }
@@ -129,11 +128,11 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
     {
         lock (fileLock)
         {
-            CompoundFile file = CompoundFile(CompoundFileForceMode.Write);
-            CFStorage storageConnection = GetStorage(CONNECTION, file.RootStorage);
-            CFStorage storageDelta = GetStorage(DELTA, file.RootStorage);
+            RootStorage file = CompoundFile(CompoundFileForceMode.Write);
+            Storage storageConnection = GetStorage(CONNECTION, file);
+            Storage storageDelta = GetStorage(DELTA, file);
             AddOrUpdateConnection(connection, originalData, storageDelta, storageConnection);
-            file.Commit();
+            file.Flush();
         }
     }
 
@@ -177,7 +176,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
         DataSource.IsOfflineInitialized = true;
     }
 
-    public void DoSetProperty(string propertyName, string value, CompoundFile file)
+    public void DoSetProperty(string propertyName, string value, RootStorage file)
     {
         // Null and empty values are both stored as zero bytes.
         byte[] bytes = string.IsNullOrEmpty(value) ? Array.Empty<byte>() : System.Text.Encoding.UTF8.GetBytes(value);
@@ -214,11 +213,11 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
     {
         lock (fileLock)
         {
-            CompoundFile file = CompoundFile(CompoundFileForceMode.Write);
-            CFStorage storageConnection = GetStorage(CONNECTION, file.RootStorage);
-            CFStorage storageDelta = GetStorage(DELTA, file.RootStorage);
+            RootStorage file = CompoundFile(CompoundFileForceMode.Write);
+            Storage storageConnection = GetStorage(CONNECTION, file);
+            Storage storageDelta = GetStorage(DELTA, file);
             connections.ForEach(c => AddOrUpdateConnection(c, null, storageDelta, storageConnection));
-            file.Commit();
+            file.Flush();
         }
     }
 
@@ -257,10 +256,10 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
 
         lock (fileLock)
         {
-            CompoundFile file = CompoundFile();
-            CFStorage storageDelta = GetStorage(DELTA, file.RootStorage);
+            RootStorage file = CompoundFile();
+            Storage storageDelta = GetStorage(DELTA, file);
 
-            if (GetStorage(ORIGINAL, storageDelta).TryGetStream(GuidToName(connection.ID), out CFStream streamOriginal))
+            if (GetStorage(ORIGINAL, storageDelta).TryOpenStream(GuidToName(connection.ID), out CfbStream streamOriginal))
             {
                 result = ReadFromSecuredStream(streamOriginal);
             }
@@ -270,9 +269,9 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
                 return result;
             }
 
-            CFStorage storageConnection = GetStorage(CONNECTION, file.RootStorage);
+            Storage storageConnection = GetStorage(CONNECTION, file);
 
-            if (storageConnection.TryGetStream(connectionName, out CFStream streamConnection))
+            if (storageConnection.TryOpenStream(connectionName, out CfbStream streamConnection))
             {
                 result = ReadFromSecuredStream(streamConnection);
             }
@@ -294,39 +293,39 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
             lock (fileLock)
             {
                 readFromOffline.Run(false);
-                CompoundFile file = CompoundFile(CompoundFileForceMode.ReadOnly);
-                CFStorage storageConnection = GetStorage(CONNECTION, file.RootStorage);
-                CFStorage storageDelta = GetStorage(DELTA, file.RootStorage);
+                RootStorage file = CompoundFile(CompoundFileForceMode.ReadOnly);
+                Storage storageConnection = GetStorage(CONNECTION, file);
+                Storage storageDelta = GetStorage(DELTA, file);
 
-                storageConnection.VisitEntries(i =>
+                foreach (EntryInfo i in storageConnection.EnumerateEntries())
                 {
-                    if (!i.IsStream)
+                    if (i.Type != EntryType.Stream)
                     {
-                        return;
+                        continue;
                     }
 
                     DatabaseConnectionInformation connectionInfo = new DatabaseConnectionInformation
                     {
-                        Data = ReadFromSecuredStream(storageConnection.GetStream(i.Name))
+                        Data = ReadFromSecuredStream(storageConnection.OpenStream(i.Name))
                     };
 
                     results.Add(connectionInfo);
-                }, false);
+                }
 
-                storageDelta.VisitEntries(i =>
+                foreach (EntryInfo i in storageDelta.EnumerateEntries())
                 {
-                    if (!i.IsStream)
+                    if (i.Type != EntryType.Stream)
                     {
-                        return;
+                        continue;
                     }
 
                     DatabaseConnectionInformation connectionInfo = new DatabaseConnectionInformation
                     {
-                        Data = ReadFromSecuredStream(storageDelta.GetStream(i.Name))
+                        Data = ReadFromSecuredStream(storageDelta.OpenStream(i.Name))
                     };
 
                     results.Add(connectionInfo);
-                }, false);
+                }
 
                 // Meta is loaded from the same read-only open, so no second open is needed.
                 LoadMeta(file);
@@ -346,9 +345,9 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
     {
         lock (fileLock)
         {
-            CompoundFile file = CompoundFile(CompoundFileForceMode.Write);
-            CFStorage storageConnection = GetStorage(CONNECTION, file.RootStorage);
-            CFStorage storageDelta = GetStorage(DELTA, file.RootStorage);
+            RootStorage file = CompoundFile(CompoundFileForceMode.Write);
+            Storage storageConnection = GetStorage(CONNECTION, file);
+            Storage storageDelta = GetStorage(DELTA, file);
             string name = GuidToName(connection.ID);
             DeleteStream(storageConnection, name);
             DeleteStream(storageDelta, name);
@@ -369,24 +368,24 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
         {
             lock (fileLock)
             {
-                CompoundFile file = CompoundFile();
-                CFStorage storageDelta = GetStorage(DELTA, file.RootStorage);
+                RootStorage file = CompoundFile();
+                Storage storageDelta = GetStorage(DELTA, file);
                 List<DatabaseConnectionInformation> results = new List<DatabaseConnectionInformation>();
 
-                storageDelta.VisitEntries(i =>
+                foreach (EntryInfo i in storageDelta.EnumerateEntries())
                 {
-                    if (!i.IsStream)
+                    if (i.Type != EntryType.Stream)
                     {
-                        return;
+                        continue;
                     }
 
                     DatabaseConnectionInformation connectionInfo = new DatabaseConnectionInformation
                     {
-                        Data = ReadFromSecuredStream(storageDelta.GetStream(i.Name))
+                        Data = ReadFromSecuredStream(storageDelta.OpenStream(i.Name))
                     };
 
                     results.Add(connectionInfo);
-                }, false);
+                }
 
                 return DatabaseConnectionInformation.DeserializeData(results)
                     .Where(c => c != null)
@@ -411,7 +410,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
         {
             if (compoundFile != null)
             {
-                compoundFile.Close();
+                compoundFile.Dispose();
                 compoundFile = null;
             }
 
@@ -446,14 +445,14 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
         InitMeta();
     }
 
-    private static void DeleteStream(CFStorage storage, string name)
+    private static void DeleteStream(Storage storage, string name)
     {
         if (storage == null)
         {
             return;
         }
 
-        if (storage.TryGetStream(name, out CFStream _))
+        if (storage.TryOpenStream(name, out CfbStream _))
         {
             storage.Delete(name);
         }
@@ -492,24 +491,39 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
         return FileUtils.Combine(directoryName, $"{fileNameWithoutExtension}{index + 1:D2}{extension}");
     }
 
-    private static CFStorage GetStorage(string name, CFStorage storage)
+    private static Storage GetStorage(string name, Storage storage)
     {
-        if (!storage.TryGetStorage(name, out CFStorage result))
+        if (!storage.TryOpenStorage(name, out Storage result))
         {
-            return storage.AddStorage(name);
+            return storage.CreateStorage(name);
         }
 
         return result;
     }
 
-    private static CFStream GetStream(string name, CFStorage storage)
+    private static CfbStream GetStream(string name, Storage storage)
     {
-        if (!storage.TryGetStream(name, out CFStream result))
+        if (!storage.TryOpenStream(name, out CfbStream result))
         {
-            return storage.AddStream(name);
+            return storage.CreateStream(name);
         }
 
         return result;
+    }
+
+    private static byte[] GetData(CfbStream stream)
+    {
+        var data = new byte[stream.Length];
+        stream.Position = 0;
+        stream.ReadExactly(data);
+        return data;
+    }
+
+    private static void SetData(CfbStream stream, byte[] data)
+    {
+        stream.SetLength(0);
+        stream.Write(data, 0, data?.Length ?? 0);
+        stream.Flush();
     }
 
     /// <summary>
@@ -527,16 +541,16 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
     /// so the delta copy and its saved original are removed. Any other action moves the entry out
     /// of Connection into Delta.
     /// </summary>
-    private void AddOrUpdateConnection(Connection connection, string originalData, CFStorage storageDelta, CFStorage storageConnection)
+    private void AddOrUpdateConnection(Connection connection, string originalData, Storage storageDelta, Storage storageConnection)
     {
         string name = GuidToName(connection.ID);
-        CFStream stream;
+        CfbStream stream;
 
         if (connection.OfflineAction == OfflineAction.NotSet)
         {
             DeleteStream(storageDelta, name);
 
-            if (storageDelta.TryGetStorage(ORIGINAL, out CFStorage original))
+            if (storageDelta.TryOpenStorage(ORIGINAL, out Storage original))
             {
                 DeleteStream(original, name);
             }
@@ -551,7 +565,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
 
         string xmlData = SerializeConnection(connection);
         byte[] data = WriteToSecuredBytes(xmlData);
-        stream.SetData(data);
+        SetData(stream, data);
 
         // Without new original data, an original already stored for this entry is kept.
         if (string.IsNullOrEmpty(originalData))
@@ -559,11 +573,11 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
             return;
         }
 
-        CFStorage storageOriginal = GetStorage(ORIGINAL, storageDelta);
-        CFStream streamOriginal = GetStream(name, storageOriginal);
+        Storage storageOriginal = GetStorage(ORIGINAL, storageDelta);
+        CfbStream streamOriginal = GetStream(name, storageOriginal);
 
         data = WriteToSecuredBytes(originalData);
-        streamOriginal.SetData(data);
+        SetData(streamOriginal, data);
     }
 
     /// <summary>
@@ -571,7 +585,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
     /// changes. A None request reuses whatever is open, and when nothing is open it opens
     /// read-only. Reopening clears the key so it is read again from the file now open.
     /// </summary>
-    private CompoundFile CompoundFile(CompoundFileForceMode forceMode = CompoundFileForceMode.None)
+    private RootStorage CompoundFile(CompoundFileForceMode forceMode = CompoundFileForceMode.None)
     {
         lock (fileLock)
         {
@@ -587,7 +601,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
 
             if (compoundFile != null)
             {
-                compoundFile.Close();
+                compoundFile.Dispose();
                 compoundFile = null;
                 key = null;
             }
@@ -608,9 +622,9 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
 
                 try
                 {
-                    compoundFile = new CompoundFile(offlineFileName, loadedFileForceMode == CompoundFileForceMode.ReadOnly
-                        ? CFSUpdateMode.ReadOnly
-                        : CFSUpdateMode.Update, CFS_CONFIGURATION);
+                    compoundFile = RootStorage.Open(offlineFileName, FileMode.Open, loadedFileForceMode == CompoundFileForceMode.ReadOnly
+                        ? FileAccess.Read
+                        : FileAccess.ReadWrite, CFS_CONFIGURATION);
 
                     key = null;
                     return compoundFile;
@@ -645,7 +659,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
             }
 
             // A freshly recreated file is opened for update whatever mode was requested.
-            compoundFile = new CompoundFile(offlineFileName, CFSUpdateMode.Update, CFS_CONFIGURATION);
+            compoundFile = RootStorage.Open(offlineFileName, FileMode.Open, FileAccess.ReadWrite, CFS_CONFIGURATION);
             key = null;
             return compoundFile;
         }
@@ -657,9 +671,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
         {
             // Writes an empty file to disk so it can be opened by name. No file is left open
             // afterwards.
-            compoundFile = new CompoundFile(CFS_VERSION, CFS_CONFIGURATION);
-            compoundFile.SaveAs(fileName);
-            compoundFile.Close();
+            RootStorage.Create(fileName, CFS_VERSION, CFS_CONFIGURATION).Dispose();
             compoundFile = null;
             key = null;
         }
@@ -673,9 +685,9 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
     {
         lock (fileLock)
         {
-            CompoundFile file = CompoundFile();
-            CFStorage storageMeta = GetStorage(META, file.RootStorage);
-            CFStream stream = GetStream(KEY, storageMeta);
+            RootStorage file = CompoundFile();
+            Storage storageMeta = GetStorage(META, file);
+            CfbStream stream = GetStream(KEY, storageMeta);
 
             if (stream == null)
             {
@@ -687,7 +699,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
         }
     }
 
-    private byte[] GetMetaValue(string name, CompoundFile file = null)
+    private byte[] GetMetaValue(string name, RootStorage file = null)
     {
         lock (fileLock)
         {
@@ -696,19 +708,19 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
                 file = CompoundFile();
             }
 
-            CFStorage storageMeta = GetStorage(META, file.RootStorage);
-            CFStream stream = GetStream(name, storageMeta);
+            Storage storageMeta = GetStorage(META, file);
+            CfbStream stream = GetStream(name, storageMeta);
 
             if (stream == null)
             {
                 return null;
             }
 
-            return ReadFromSecuredBytes(stream.GetData());
+            return ReadFromSecuredBytes(GetData(stream));
         }
     }
 
-    private byte[] GetVersion(CompoundFile file)
+    private byte[] GetVersion(RootStorage file)
     {
         lock (fileLock)
         {
@@ -731,7 +743,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
 
         lock (fileLock)
         {
-            CompoundFile file = CompoundFile(CompoundFileForceMode.ReadOnly);
+            RootStorage file = CompoundFile(CompoundFileForceMode.ReadOnly);
             LoadMeta(file);
         }
     }
@@ -740,7 +752,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
     /// CacheID must be exactly 16 bytes for the Guid constructor. An empty value maps to
     /// Guid.Empty.
     /// </summary>
-    private void LoadMeta(CompoundFile file)
+    private void LoadMeta(RootStorage file)
     {
         metaLoaded = true;
         Version = GetVersion(file);
@@ -764,9 +776,9 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
         return data;
     }
 
-    private string ReadFromSecuredStream(CFStream stream, string password = null)
+    private string ReadFromSecuredStream(CfbStream stream, string password = null)
     {
-        byte[] data = stream.GetData();
+        byte[] data = GetData(stream);
         data = ReadFromSecuredBytes(data, password);
         return System.Text.Encoding.UTF8.GetString(data);
     }
@@ -792,15 +804,15 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
 
         lock (fileLock)
         {
-            CompoundFile file = CompoundFile(CompoundFileForceMode.Write);
-            CFStorage storageMeta = GetStorage(META, file.RootStorage);
-            CFStream stream = GetStream(KEY, storageMeta);
-            stream.SetData(bytes);
-            file.Commit();
+            RootStorage file = CompoundFile(CompoundFileForceMode.Write);
+            Storage storageMeta = GetStorage(META, file);
+            CfbStream stream = GetStream(KEY, storageMeta);
+            SetData(stream, bytes);
+            file.Flush();
         }
     }
 
-    private void SetMetaValue(string name, byte[] bytes, CompoundFile file = null)
+    private void SetMetaValue(string name, byte[] bytes, RootStorage file = null)
     {
         lock (fileLock)
         {
@@ -809,11 +821,11 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
                 file = CompoundFile(CompoundFileForceMode.Write);
             }
 
-            CFStorage storageMeta = GetStorage(META, file.RootStorage);
-            CFStream stream = GetStream(name, storageMeta);
+            Storage storageMeta = GetStorage(META, file);
+            CfbStream stream = GetStream(name, storageMeta);
             bytes = WriteToSecuredBytes(bytes);
-            stream.SetData(bytes);
-            file.Commit();
+            SetData(stream, bytes);
+            file.Flush();
         }
     }
 
@@ -832,7 +844,7 @@ public class OpenMCDFOfflineEngine : BaseOfflineEngine
         }
 
         bytes = CompressionUtils.CompressBytes(bytes, COMPRESSION_UTILS_MODE);
-        bytes = ObfuscationUtils.ObfuscateInternal(bytes, password);
+        bytes = Managers.EncryptionManager.EncryptBasic(bytes, password);
         return bytes;
     }
 

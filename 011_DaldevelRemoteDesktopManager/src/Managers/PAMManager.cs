@@ -61,7 +61,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         private static int ShowCancelSelection(ConnectionEngine engine)
         {
-            var result = Kernel.UIService.ShowDontAskAgainYesNoQuestion(UIResources.lblCheckin, ImageResources.GetSvgLargeImage(SvgNames.CheckIn, iconColor: ImagePaletteType.Original), MsgResources.DoYouWantToCheckInThePAMAccountUsedForThisEntry);
+            var result = Kernel.UIService.ShowDontAskAgainYesNoQuestion(UIResources.lblCheckin, ImageResources.GetSvgLargeImage(SvgNames.CheckIn, ImagePaletteType.Original), MsgResources.DoYouWantToCheckInThePAMAccountUsedForThisEntry);
 
             if (result.DontAskAgain)
             {
@@ -756,7 +756,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Returns empty strings when nothing is chosen or the choice is cancelled. The repository
         /// ID is filled only on the vault path.
         /// </summary>
-        public static (string entryID, string entryName, string repositoryID) SelectPAMCredentialFromPrompt(BaseConnectionDataSource dataSource, bool isBRAROVANCredentialMode)
+        public static (string entryID, string entryName, string repositoryID) SelectPAMCredentialFromPrompt(BaseConnectionDataSource dataSource, bool isBRAROVANCredentialMode = false)
         {
             if (dataSource?.Pam == null)
             {

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Daldevel.Pleasant.Attributes;
-using Daldevel.Pleasant.Connectors;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Kernel.RDMFeatures;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
+using Newtonsoft.Json.Linq;
 using RestSharp;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -68,6 +66,27 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (connection == null)
                 return null;
             return GetAccounts(StringUtils.AddPortToURL(connection.PMProWebUrl, connection.PMProPort), connection.PMProResourceID, connection.PMProAuthToken);
+        }
+
+        /// <summary>
+        /// The accounts of a resource on the Password Manager Pro server at url, as account ID and
+        /// account name; empty when the server answers with anything but a success.
+        /// </summary>
+        public static KeyValuePair<string, string>[] GetAccounts(string url, string resourceID, string authToken)
+        {
+            var client = new RestClient(url);
+            var response = client.Execute(GetResourceAccountListRequest(resourceID, authToken));
+            if (!response.IsSuccessful || string.IsNullOrEmpty(response.Content))
+                return Array.Empty<KeyValuePair<string, string>>();
+
+            var operation = JObject.Parse(response.Content)["operation"];
+            if (!string.Equals((string)operation?["result"]?["status"], "Success", StringComparison.OrdinalIgnoreCase))
+                return Array.Empty<KeyValuePair<string, string>>();
+
+            var accounts = operation["Details"]?["ACCOUNT LIST"] as JArray;
+            return accounts == null
+                ? Array.Empty<KeyValuePair<string, string>>()
+                : accounts.Select(a => new KeyValuePair<string, string>((string)a["ACCOUNT ID"], (string)a["ACCOUNT NAME"])).ToArray();
         }
 
         /// <summary>

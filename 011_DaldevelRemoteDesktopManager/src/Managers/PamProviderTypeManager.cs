@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Daldevel.Utils;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.NetworkManagement;
 using Daldevel.Server.Models.Shared.Pam;
 
 namespace Daldevel.RemoteDesktopManager.Managers

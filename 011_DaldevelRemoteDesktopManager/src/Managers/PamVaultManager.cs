@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Daldevel.Drawing;
+using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Helpers;
@@ -486,7 +487,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // Recent activity covers the last 10 log rows of the current vault. It is not
                     // fetched on a hub, and GenerateEntriesCards also skips it there.
-                    vaultLogs = dsb.Pam.GetPamLogs(new LogQueryParams { PamVaultId = CurrentTeamFolder.Id.ToString(), RowCount = 10 });
+                    vaultLogs = dsb.Pam.GetPamLogs(new LogQueryParams { PamVaultId = CurrentTeamFolder.Id, RowCount = 10 });
                 }
             }
 
@@ -504,7 +505,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 EntriesCards = GenerateEntriesCards(pamCheckouts, vaultLogs).ToArray()
             };
 
-            string css = ThemeManager.Theme == WindowsUITheme.VisualStudioDark ? MarkdownHelper.GetResourceContent("Daldevel.RemoteDesktopManager.Resources.CSS.black.dashboard.min.css") : MarkdownHelper.GetResourceContent("Daldevel.RemoteDesktopManager.Resources.CSS.dashboard.min.css");
+            string css = ThemeManager.Theme == WindowsUITheme.VisualStudioDark ? ReportManager.GetResourceContent("Daldevel.RemoteDesktopManager.Resources.CSS.black.dashboard.min.css") : ReportManager.GetResourceContent("Daldevel.RemoteDesktopManager.Resources.CSS.dashboard.min.css");
             string cssText = $"<style>\n{css}\n</style>";
 
             // The template is rendered under the invariant culture so numbers and dates format the
@@ -827,8 +828,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 credentialInfo.OTPKey = otpInfo.OTPInfo.Key;
                 credentialInfo.OTPAccountName = otpInfo.OTPInfo.QRCodeAccountName;
                 credentialInfo.OTPApplicationName = otpInfo.OTPInfo.QRCodeApplicationName;
-                credentialInfo.OTPCodeSize = otpInfo.OTPInfo.CodeSize.GetIntFromOTPCodeSize();
-                credentialInfo.OTPHashAlgorithm = otpInfo.OTPInfo.HashAlgorithm.GetStringFromOTPHashAlgorithm();
+                credentialInfo.OTPCodeSize = OtpHelper.GetIntFromOTPCodeSize(otpInfo.OTPInfo.CodeSize);
+                credentialInfo.OTPHashAlgorithm = OtpHelper.GetStringFromOTPHashAlgorithm(otpInfo.OTPInfo.HashAlgorithm);
                 credentialInfo.OTPTimeStep = otpInfo.OTPInfo.TimeStep;
             }
 
@@ -857,7 +858,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static IEnumerable<DashboardInfoCard> GenerateInfoCards(int? accountsCount)
         {
-            var color = Color.FromArgb(31, 133, 235).ToHexColor();
+            var color = ImagePaletteManager.ToHexColor(Color.FromArgb(31, 133, 235));
 
             // A null or zero count gives no accounts card at all.
             if (accountsCount > 0)
@@ -893,7 +894,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     Title = logEntry.Credential?.Name,
                     Status = new DashboardEntryItemStatus
                     {
-                        Name = logEntry.MessageType.GetEnumText(),
+                        Name = logEntry.MessageType.HasValue ? ((ConnectionLogMessage)logEntry.MessageType.Value).GetEnumText() : string.Empty,
                         Date = HtmlExportManager.GetRowValueDate(logEntry.DateTime),
                         DateAgo = HtmlExportManager.GetRowValueDateAgo(logEntry.DateTime),
                         SVGData = ImageResources.GetSvgRaw(SvgNames.Log),

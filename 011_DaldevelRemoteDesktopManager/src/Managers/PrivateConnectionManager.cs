@@ -344,7 +344,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // A connection chosen in the Never case keeps its empty ID here and yields null. The
             // lookup goes through the data source engine, not the private vault engine, so the ID
             // must resolve there.
-            return connID is string.Empty or GuidExtensions.EmptyGuidString ? null : EngineCurrencyManager.DataSourceEngine.FindConnection(connID);
+            return connID is "" or GuidExtensions.EmptyGuidString ? null : EngineCurrencyManager.DataSourceEngine.FindConnection(connID);
         }
 
         public static BaseConnectionDataSource GetPrivateDataSource(BaseConnectionDataSource dataSource)

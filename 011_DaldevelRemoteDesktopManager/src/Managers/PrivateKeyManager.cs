@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // The user is prompted only when no passphrase was supplied and the key was
                 // rejected for its passphrase; a wrong supplied passphrase is never re-asked.
-                if (promptForPassPhrase && completionCode == CompletionCode.KE_INVALID_PASSPHRASE && string.IsNullOrEmpty(passPhrase))
+                if (promptForPassPhrase && completionCode == CompletionCode.FAIL_NEED_PASSWORD && string.IsNullOrEmpty(passPhrase))
                 {
                     var result = UIService.ShowPrivateKeyPassphrase(privateKey);
 
@@ -96,14 +96,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     completionCode = converter.Set(privateKey, passphraseSecret);
                 }
 
-                if (completionCode != CompletionCode.OK)
+                if (completionCode != CompletionCode.SUCCESS)
                 {
                     LogManager.LogDebug(@"GetPublicKeyFromPrivateKey - Set converter failed with completetion code : " + completionCode, DebugLevel.Error);
                     return string.Empty;
                 }
 
                 completionCode = converter.MakePublicText();
-                if (completionCode != CompletionCode.OK)
+                if (completionCode != CompletionCode.SUCCESS)
                 {
                     LogManager.LogDebug(@"GetPublicKeyFromPrivateKey - Get public key from private key failed with completetion code : " + completionCode, DebugLevel.Error);
                     return string.Empty;
@@ -132,7 +132,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return connection.ConnectionType == ConnectionType.PrivateKey && 
                    (((connection.Credentials.CredentialType == CredentialResolverConnectionType.SecretServer || connection.Credentials.CredentialType == CredentialResolverConnectionType.DaldevelPasswordHub ) && connection.Credentials.SecretServerCredentialMode == SecretServerCredentialMode.Password) ||
-                    (connection.Credentials.CredentialType == CredentialResolverConnectionType.KeeperSecretsManager && connection.Credentials.KeeperPrivateKeyType != PrivateKeyType.None));
+                    (connection.Credentials.CredentialType == CredentialResolverConnectionType.KeeperSecretsManager && connection.Credentials.KeeperPrivateKeyType != KeeperPrivateKeyType.None));
         }
 
         /// <summary>

@@ -10,6 +10,8 @@ using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
 using Daldevel.Drawing;
+using DataSources = Daldevel.RemoteDesktopManager.Business.DataSources;
+using Entities = Daldevel.RemoteDesktopManager.Business.Entities;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -8,6 +8,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static readonly string DEFAULT_ROOT_NAME = "[Root]";
 
         /// <summary>
+        /// Whether the current data source's engine has its root entry.
+        /// </summary>
+        public static bool HasRootConnection => EngineCurrencyManager.DataSourceEngine?.HasRootConnection ?? false;
+
+        /// <summary>
+        /// The current data source's root entry, or null when it has none.
+        /// </summary>
+        public static Connection RootConnection => HasRootConnection ? EngineCurrencyManager.DataSourceEngine.RootConnection : null;
+
+        /// <summary>
         /// Creates a root whose permissions hold one entry per data-source right, and no right is
         /// overridden.
         /// </summary>

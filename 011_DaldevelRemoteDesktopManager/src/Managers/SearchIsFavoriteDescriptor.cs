@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         protected override bool GetBool(Connection connection)
         {
-            return FavoriteManager.IsFavorite(connection);
+            return FavoriteManager.IsFavorite(connection, FavoriteView.Favorites);
         }
     }
     #endregion

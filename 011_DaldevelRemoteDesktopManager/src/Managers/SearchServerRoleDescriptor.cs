@@ -44,8 +44,8 @@ public partial class SearchServerRoleDescriptor : SearchTextDescriptor
             featureRolesLocalized
                 .Concat(hypervisorRolesLocalized)
                 .Concat(customFeatures)
-                .ToArray()
-                .SortStringArray();
+                .OrderBy(role => role, StringComparer.CurrentCulture)
+                .ToArray();
     }
 
     /// <summary>
@@ -97,9 +97,25 @@ public partial class SearchServerRoleDescriptor : SearchTextDescriptor
         var result = featureRolesLocalized
             .Concat(hypervisorRolesLocalized)
             .Concat(customRoles)
-            .ToArray()
-            .SortStringArray();
+            .OrderBy(role => role, StringComparer.CurrentCulture)
+            .ToArray();
 
         return string.Join("\n", result);
+    }
+
+    private static readonly ServerFeatureRole[] HypervisorRoles =
+    {
+        ServerFeatureRole.HyperV, ServerFeatureRole.HyperVServer, ServerFeatureRole.VMware, ServerFeatureRole.Vmware, ServerFeatureRole.VMwareESXi,
+        ServerFeatureRole.VMwareESXServer, ServerFeatureRole.VMwareServer, ServerFeatureRole.Xen, ServerFeatureRole.XenServer,
+    };
+
+    /// <summary>
+    /// The localized names of the roles, once each: the hypervisor roles apart from the others.
+    /// </summary>
+    private static void GetLocalizedRoles(IEnumerable<ServerFeatureRole> roles, out string[] featureRolesLocalized, out string[] hypervisorRolesLocalized)
+    {
+        var distinct = roles.Distinct().ToArray();
+        featureRolesLocalized = distinct.Where(r => !HypervisorRoles.Contains(r)).Select(r => r.GetEnumText()).ToArray();
+        hypervisorRolesLocalized = distinct.Where(r => HypervisorRoles.Contains(r)).Select(r => r.GetEnumText()).ToArray();
     }
 }

@@ -153,6 +153,34 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return true;
         }
 
+        /// <summary>
+        /// The reply's JSON object, or null and why not: no content (the transport's error), an HTML page (its
+        /// title), or text that isn't a JSON object (logged with the context).
+        /// </summary>
+        public static (JObject? json, string message) TryParseContent(RestSharp.RestResponse response, string context)
+        {
+            var content = response?.Content;
+            if (string.IsNullOrEmpty(content))
+            {
+                return (null, response?.ErrorMessage ?? response?.StatusDescription ?? string.Empty);
+            }
+
+            if (IsContentHTML(content, out var title))
+            {
+                return (null, title ?? string.Empty);
+            }
+
+            try
+            {
+                return (JObject.Parse(content), string.Empty);
+            }
+            catch (Newtonsoft.Json.JsonReaderException ex)
+            {
+                LogManager.LogDebug($"{context}: the reply is not a JSON object ({ex.Message})");
+                return (null, content);
+            }
+        }
+
         public static string NormalizePath(string? path)
         {
             if (string.IsNullOrEmpty(path))

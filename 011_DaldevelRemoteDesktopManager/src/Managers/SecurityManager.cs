@@ -408,7 +408,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (twoFactor != null)
             {
                 // Correction if datasource no member of a group
-                if (twoFactor.AuthenticationType == TwoFactorAuthenticationType.Disabled)
+                if (twoFactor.AuthenticationType == TwoFactorAuthenticationType.None)
                 {
                     twoFactor.IsConfigured = false;
                     twoFactor.IsPreConfigured = false;
@@ -419,7 +419,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // It's possible to have null TwoFactorInfo If member of group with two factor enabled
             twoFactor = new Business.TwoFactorInfo();
-            twoFactor.AuthenticationType = TwoFactorAuthenticationType.Disabled;
+            twoFactor.AuthenticationType = TwoFactorAuthenticationType.None;
             twoFactor.IsConfigured = false;
             return twoFactor;
         }

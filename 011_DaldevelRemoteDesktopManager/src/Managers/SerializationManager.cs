@@ -243,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return LoadObjectFromString<T>(ConvertXmlEncodingToUTF8(encodingName, data), createAnInstanceIfNotExists);
         }
 
-        public static object LoadObjectFromString(string str, Type type, bool createAnInstanceIfNotExists, string nameSpace = null)
+        public static object LoadObjectFromString(string str, Type type, bool createAnInstanceIfNotExists = false, string nameSpace = null)
         {
             if (IsEmptyXml(str))
             {
@@ -288,6 +288,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// With resolveSensitive, a loaded entry gets its sensitive values from the current data source
+        /// when that data source keeps them apart.
+        /// </summary>
+        public static T LoadObjectFromString<T>(string str, bool createAnInstanceIfNotExists = false, bool resolveSensitive = false) where T : new()
+        {
+            var value = LoadObjectFromString<T>(str, createAnInstanceIfNotExists);
+            if (resolveSensitive && value is Connection connection && ConnectionManager.DataSource?.MustResolveSensitiveProperties == true)
+            {
+                ConnectionManager.DataSource.ResolveSensitives(connection);
+            }
+
+            return value;
+        }
+
+        /// <summary>
         ///      <para>
         ///          Deserializes an object.
         ///      </para>
@@ -307,7 +322,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <returns>
         ///     A deserialized value.
         /// </returns>
-        public static T LoadObjectFromString<T>(string str, bool createAnInstanceIfNotExists = false) where T : new()
+        public static T LoadObjectFromString<T>(string str, bool createAnInstanceIfNotExists) where T : new()
         {
             // This check runs before the emptiness test here, unlike the non-generic overload. An
             // empty string for a Connection goes straight to ConnectionLoaderManager.
@@ -413,7 +428,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             using (DebugStopwatch retrieveWatch = DebugStopwatchManager.Create("RetrieveData", stopwatch, false, false, ProfilerLevel.Debug))
                             {
                                 prepareWatch.Run(false);
-                                var batchList = dataList.Batch(1000000).Select((batch, index) => new { item = batch, index }).ToList();
+                                var batchList = dataList.Chunk(1000000).Select((batch, index) => new { item = batch, index }).ToList();
 
                                 prepareWatch.Pause();
                                 // One slot per batch, indexed by batch position, so the results

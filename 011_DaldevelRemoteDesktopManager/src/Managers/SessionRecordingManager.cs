@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Recording;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
@@ -1095,7 +1096,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void RemoveBackgroundSessionRecording(SessionRecordingInfo info)
         {
-            SessionRecordingsUploading.Remove(x => x == info);
+            SessionRecordingsUploading.RemoveAll(x => x == info);
             SessionRecordingsUploadingListChanged?.Invoke(null, EventArgs.Empty);
         }
 

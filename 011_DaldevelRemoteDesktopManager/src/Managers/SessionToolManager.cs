@@ -388,7 +388,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            CredentialTypeManager.PrepareCredentialsDomainOnly(connection, connection.CredentialConnectionID);
+            CredentialTypeManager.PrepareCredentialsDomainOnly(connection, connection.CredentialConnectionID, CredentialRepositoryDestination.Session);
             // no need to clone if using template
             var cnn = connection.HostDetails.UseTemplateHost
                         || connection.HostDetails.UseTemplateCredentials
@@ -440,7 +440,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // host are skipped.
             foreach (Connection connection in source.CurrentConnections)
             {
-                CredentialTypeManager.PrepareCredentialsDomainOnly(connection, connection.CredentialConnectionID);
+                CredentialTypeManager.PrepareCredentialsDomainOnly(connection, connection.CredentialConnectionID, CredentialRepositoryDestination.Session);
                 Connection cnn = PrepareConnection(connection, false);
                 if (cnn != null && !String.IsNullOrEmpty(connection.Host))
                 {
@@ -469,7 +469,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            if (connection.Cmd.ExecutionMode == CommandLineExecutionMode.Shell)
+            if (connection.Cmd.ExecutionMode == CommandLineExecutionMode.KeepOpen)
             {
                 // Adding the prefix is not idempotent. Each call puts another "cmd /k" in front,
                 // so call this once per prepared entry. /k keeps the cmd window open after the
@@ -680,7 +680,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         if (!string.IsNullOrEmpty(originalConnectionID))
                         {
                             BaseConnectionOverride conn = Kernel.ConnectionOverrideService.GetConnectionOverride((EngineCurrencyManager.DataSourceEngine.FindConnection(originalConnectionID)), OverrideMode.DoNotApplyInheritanceSwitches);
-                            hostConnection.ApplyOverride(conn);
+                            hostConnection.ApplyOverride(conn, true);
                         }
                         else
                         {
@@ -925,7 +925,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             connection.InventoryReport.ParentConnectionID = parentConnectionID;
             connection.InventoryReport.PromptForOptions = Kernel.OptionService.Options.Inventory.PromptForOptions;
 
-            Daldevel.RemoteDesktopManager.Business.Options.InventoryOption options = Kernel.OptionService.Options.Inventory;
+            var options = Kernel.OptionService.Options.Inventory;
             // Modes with no case here keep the report flags the new instance was created with.
             switch (Kernel.OptionService.Options.Inventory.Mode)
             {
@@ -956,7 +956,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     break;
             }
 
-            ConnectionManager.OpenConnection(connection);
+            ConnectionManager.OpenConnection(connection, OpenConnectionMode.Default);
         }
 
         public static void WakeOnLan(IConnectionSource source)

@@ -574,5 +574,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string XML => ResourceManager.GetString(nameof(XML), Culture);
         public static string XWindow => ResourceManager.GetString(nameof(XWindow), Culture);
         public static string Yubikey => ResourceManager.GetString(nameof(Yubikey), Culture);
+        public static string FolderWorkstation => ResourceManager.GetString(nameof(FolderWorkstation), Culture);
+        public static string Workstation => ResourceManager.GetString(nameof(Workstation), Culture);
+        public static string FolderServer => ResourceManager.GetString(nameof(FolderServer), Culture);
+        public static string Server => ResourceManager.GetString(nameof(Server), Culture);
+        public static string FolderSite => ResourceManager.GetString(nameof(FolderSite), Culture);
+        public static string FolderDevice => ResourceManager.GetString(nameof(FolderDevice), Culture);
+        public static string Device => ResourceManager.GetString(nameof(Device), Culture);
+        public static string FolderCustomer => ResourceManager.GetString(nameof(FolderCustomer), Culture);
+        public static string Customer => ResourceManager.GetString(nameof(Customer), Culture);
+        public static string FolderCompany => ResourceManager.GetString(nameof(FolderCompany), Culture);
+        public static string FolderDatabase => ResourceManager.GetString(nameof(FolderDatabase), Culture);
+        public static string FolderIdentity => ResourceManager.GetString(nameof(FolderIdentity), Culture);
+        public static string Identity => ResourceManager.GetString(nameof(Identity), Culture);
+        public static string ApiKey => ResourceManager.GetString(nameof(ApiKey), Culture);
+        public static string ITPortal => ResourceManager.GetString(nameof(ITPortal), Culture);
+        public static string TrueKey => ResourceManager.GetString(nameof(TrueKey), Culture);
+        public static string ZohoVault => ResourceManager.GetString(nameof(ZohoVault), Culture);
     }
 }

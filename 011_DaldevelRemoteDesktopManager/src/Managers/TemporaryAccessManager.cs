@@ -58,12 +58,12 @@ public static class TemporaryAccessManager
             // the lock.
             if (request == null) return false;
 
-            dataSource.ApproveAccessRequest(requestID.ToGuid(), Daldevel.RemoteDesktopManager.SecurityManager.CurrentWindowsUserName, request);
+            dataSource.ApproveAccessRequest(requestID.ToGuid(), SecurityManager.CurrentWindowsUserName, request);
         }
         catch (System.Exception ex)
         {
             Daldevel.RemoteDesktopManager.Kernel.UIService.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.AnErrorOccuredWhileApprovingTheRequest);
-            Daldevel.RemoteDesktopManager.LogManager.LogSilentError(ex);
+            LogManager.LogSilentError(ex);
 
             return false;
         }
@@ -76,7 +76,7 @@ public static class TemporaryAccessManager
 
         Daldevel.RemoteDesktopManager.Kernel.UIService.ShowMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.TheRequestHasBeenApproved);
 
-        Daldevel.RemoteDesktopManager.LogManager.LogTemporaryAccessRequestApproved(request, dataSource);
+        LogManager.LogTemporaryAccessRequestApproved(request, dataSource);
 
         return true;
     }
@@ -106,7 +106,7 @@ public static class TemporaryAccessManager
         catch (System.Exception ex)
         {
             Daldevel.RemoteDesktopManager.Kernel.UIService.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.AnErrorOccuredWhileCancellingTheRequest);
-            Daldevel.RemoteDesktopManager.LogManager.LogSilentError(ex);
+            LogManager.LogSilentError(ex);
 
             return;
         }
@@ -117,7 +117,7 @@ public static class TemporaryAccessManager
 
         Daldevel.RemoteDesktopManager.Kernel.UIService.ShowMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.TheRequestHasBeenCancelled);
 
-        Daldevel.RemoteDesktopManager.LogManager.LogTemporaryAccessRequestCancelled(request, dataSource);
+        LogManager.LogTemporaryAccessRequestCancelled(request, dataSource);
     }
 
     public static bool CanGrantTemporaryAccess(Daldevel.RemoteDesktopManager.Business.Connection? connection, ConnectionEngine? engine)
@@ -210,7 +210,7 @@ public static class TemporaryAccessManager
         catch (System.Exception ex)
         {
             Daldevel.RemoteDesktopManager.Kernel.UIService.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.AnErrorOccuredWhileSendingTheRequest);
-            Daldevel.RemoteDesktopManager.LogManager.LogSilentErrorWithoutErrorHandling(ex);
+            LogManager.LogSilentErrorWithoutErrorHandling(ex);
             return false;
         }
 
@@ -246,12 +246,12 @@ public static class TemporaryAccessManager
         {
             if (request == null) return false;
 
-            dataSource.DenyAccessRequest(requestID.ToGuid(), Daldevel.RemoteDesktopManager.SecurityManager.CurrentWindowsUserName, request);
+            dataSource.DenyAccessRequest(requestID.ToGuid(), SecurityManager.CurrentWindowsUserName, request);
         }
         catch (System.Exception ex)
         {
             Daldevel.RemoteDesktopManager.Kernel.UIService.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.AnErrorOccuredWhileDenyingTheRequest);
-            Daldevel.RemoteDesktopManager.LogManager.LogSilentErrorWithoutErrorHandling(ex);
+            LogManager.LogSilentErrorWithoutErrorHandling(ex);
             return false;
         }
         finally
@@ -261,7 +261,7 @@ public static class TemporaryAccessManager
 
         Daldevel.RemoteDesktopManager.Kernel.UIService.ShowMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.TheRequestHasBeenDenied);
 
-        Daldevel.RemoteDesktopManager.LogManager.LogTemporaryAccessRequestDenied(request, dataSource);
+        LogManager.LogTemporaryAccessRequestDenied(request, dataSource);
 
         return true;
     }
@@ -293,7 +293,7 @@ public static class TemporaryAccessManager
         }
         catch (System.Exception ex)
         {
-            Daldevel.RemoteDesktopManager.LogManager.LogSilentErrorWithoutErrorHandling(ex);
+            LogManager.LogSilentErrorWithoutErrorHandling(ex);
         }
     }
 
@@ -305,7 +305,7 @@ public static class TemporaryAccessManager
         }
         catch (System.Exception ex)
         {
-            Daldevel.RemoteDesktopManager.LogManager.LogSilentError(ex);
+            LogManager.LogSilentError(ex);
             return null;
         }
     }
@@ -464,7 +464,7 @@ public static class TemporaryAccessManager
 
         // Lookups above may return null when nothing is linked, so nulls are removed before
         // recursing.
-        allLinkedConnections = allLinkedConnections.FilterOutNull().ToList();
+        allLinkedConnections = ArrayUtils.FilterOutNull(allLinkedConnections).ToList();
 
         // Iterates over a snapshot so the list can grow inside the loop. Results are de-duplicated
         // by ID at the end.
@@ -688,7 +688,7 @@ public static class TemporaryAccessManager
 		}
 		catch (System.Exception ex)
 		{
-			Daldevel.RemoteDesktopManager.LogManager.LogSilentError(ex);
+			LogManager.LogSilentError(ex);
 			return null;
 		}
 	}
@@ -714,7 +714,7 @@ public static class TemporaryAccessManager
             var connectionMain = engine.FindConnectionGroup(variableConnection);
             if (connectionMain != null)
             {
-                variableConnection = Daldevel.RemoteDesktopManager.VariableManager.ReplaceVariables(variableConnection, connectionMain, 0, true);
+                variableConnection = VariableManager.ReplaceVariables(variableConnection, connectionMain, 0, true);
             }
         }
 
@@ -766,7 +766,7 @@ public static class TemporaryAccessManager
 			        var connectionMain = engine.FindConnectionGroup(variableConnection);
 			        if (connectionMain != null)
 			        {
-				        variableConnection = Daldevel.RemoteDesktopManager.VariableManager.ReplaceVariables(variableConnection, connectionMain, 0, true);
+				        variableConnection = VariableManager.ReplaceVariables(variableConnection, connectionMain, 0, true);
 			        }
 		        }
 
@@ -973,7 +973,7 @@ public static class TemporaryAccessManager
         }
         catch (System.Exception ex)
         {
-            Daldevel.RemoteDesktopManager.LogManager.LogSilentError(ex);
+            LogManager.LogSilentError(ex);
         }
     }
 
@@ -1006,13 +1006,15 @@ public static class TemporaryAccessManager
             // Each fetched request is checked for expiry and may be marked Expired on the data
             // source as a side effect of caching. The cache is kept newest RequestedDate first.
             // RequestPreviouslyDenied and other callers see that order.
-            AccessRequestsCache = engine.DataSource.GetAccessRequests().ForEach(c => EnsureRequestNotExpired(c, engine.DataSource)).OrderByDescending(x => x.RequestedDate).ToArray();
+            var accessRequests = engine.DataSource.GetAccessRequests();
+            accessRequests.ForEach(c => EnsureRequestNotExpired(c, engine.DataSource));
+            AccessRequestsCache = accessRequests.OrderByDescending(x => x.RequestedDate).ToArray();
 
             return true;
         }
         catch (System.Exception ex)
         {
-            Daldevel.RemoteDesktopManager.LogManager.LogSilentErrorWithoutErrorHandling(ex);
+            LogManager.LogSilentErrorWithoutErrorHandling(ex);
             return false;
         }
         finally
@@ -1125,7 +1127,7 @@ public static class TemporaryAccessManager
         }
         catch (System.Exception ex)
         {
-            Daldevel.RemoteDesktopManager.LogManager.LogSilentError(ex);
+            LogManager.LogSilentError(ex);
         }
     }
 

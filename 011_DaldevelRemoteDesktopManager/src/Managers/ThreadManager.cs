@@ -1,5 +1,4 @@
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RSAT.Kernel;
 using Daldevel.Utils;
 using System;
 using System.Collections.Generic;
@@ -156,6 +155,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         /// <param name="action"></param>
         /// <param name="delay"></param>
+        /// <summary>
+        /// As Push(action); the origin only tells where the call comes from.
+        /// </summary>
+        public static void Push(Action action, PushThreadOrigin origin)
+        {
+            Push(action);
+        }
+
         public static void Push(Action action, int delay = 100)
         {
             // Every call adds a separate entry, so each action passed in runs once, when its own

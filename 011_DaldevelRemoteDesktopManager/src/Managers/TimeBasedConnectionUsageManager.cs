@@ -5,12 +5,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     public static class TimeBasedConnectionUsageManager
     {
-        public static bool HasAccess(TimeBasedUsageSettings connectionSettings, TimeBasedUsageSettings dataSourceSettings, DateTime currentUtcTime, bool isOffline)
+        /// <summary>
+        /// Whether the entry may be used now, and whether it is refused only because its time rule can't be
+        /// checked offline.
+        /// </summary>
+        public static (bool hasAccess, bool isOfflineRestricted) HasAccess(TimeBasedUsageSettings connectionSettings, TimeBasedUsageSettings dataSourceSettings, DateTime currentUtcTime, bool isOffline)
         {
             var localSetting = connectionSettings;
             var timeSetting = connectionSettings;
 
-            if (connectionSettings == null) { return true; }
+            if (connectionSettings == null) { return (true, false); }
             
             var days = connectionSettings.TimeBasedUsageDays;
             var hours = connectionSettings.TimeBasedUsageHours;
@@ -18,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (((days != TimeBasedConnectionUsageDays.AnyDay) && isOffline) || 
                 ((hours != TimeBasedConnectionUsageHours.AnyTime) && isOffline))
             {
-                return false;
+                return (false, true);
             }
 
             bool daysOK = true;
@@ -126,7 +130,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     break;
             }
 
-            return daysOK && hoursOK;
+            return (daysOK && hoursOK, false);
         }
 
         public static string TimeSpanToString(TimeSpan timeSpan)

@@ -1,4 +1,5 @@
 using System;
+using Client;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Linq;
@@ -106,6 +107,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// openWithDetails is taken but never forwarded; the service always receives false.
         /// </summary>
+        internal static bool ShowErrorMessage(string message, bool direct)
+        {
+            return UIService.ShowErrorMessage(message, direct);
+        }
+
         internal static bool ShowErrorMessage(string message, string informativeText = null, bool openWithDetails = false, Core.IWindow inWindow = null)
         {
             // A null window chooses the service overload that has no owner window.
@@ -219,9 +225,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return UIService.ShowYesNoQuestionMessage(message);
         }
 
-        internal static DialogResult ShowYesNoQuestionMessage(Drawing.Image imageName, string message, string yes, string no)
+        internal static DialogResult ShowYesNoQuestionMessage(Drawing.Image image, string message, string yesCaption, string noCaption)
         {
-            return UIService.ShowYesNoQuestionMessage(imageName, message, yes, no);
+            return UIService.ShowYesNoQuestionMessage(image, message, yesCaption, noCaption);
         }
 
         internal static DialogResult ShowYesNoWarningMessage(string message)

@@ -22,6 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public const string UserNameVariable = "$USERNAME$";
         public const string DomainVariable = "$DOMAIN$";
         public const string CurrentUserVariable = "$CURRENT_USER$";
+        public const string DynamicPortVariable = "$DYNAMIC_PORT$";
 
         private static readonly Regex VariablePattern = new Regex(@"\$[A-Z][A-Z0-9_]*\$", RegexOptions.Compiled);
 
@@ -32,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// The global and environment variables; entry variables are left as written.
         /// </summary>
-        public static string ExpandVariables(string value)
+        public static string ExpandVariables(this string value)
         {
             if (string.IsNullOrEmpty(value))
             {
@@ -54,7 +55,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static string FormatAddhoc(string value, bool isUri, Connection connection) => ReplaceVariables(value, isUri, true, connection);
 
+        /// <summary>The entry's variables in a link (a URL field): the values are escaped for it.</summary>
+        public static string FormatUri(string value, Connection connection) => FormatAddhoc(value, true, connection);
+
         public static string ReplaceVariables(string value, Connection connection) => ReplaceVariables(value, false, false, connection);
+
+        /// <summary>
+        /// The form the managers call: without an entry, the global and environment variables only; with
+        /// replaceConnectionVariables false, the entry's variables are left as written. The variables of this
+        /// version hold no password and no clipboard form, so includePassword and toClipboard change nothing.
+        /// </summary>
+        public static string ReplaceVariables(string value, Connection connection = null, int level = 0, bool includePassword = false, ConnectionEngine engine = null,
+            ConnectionEngine sessionDataResolver = null, bool toClipboard = false, bool replaceConnectionVariables = true)
+            => ReplaceVariables(value, false, false, replaceConnectionVariables ? connection : null, engine ?? sessionDataResolver);
 
         /// <summary>
         /// The entry's, the global and the environment variables. The host of an entry whose host is itself
@@ -77,6 +90,131 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return ExpandEnvironmentVariables(Replace(value, variables, isUri));
+        }
+
+        public static Connection ApplyVariables(Connection connection, int level = 0, bool includePassword = false)
+            => ApplyVariables(false, false, connection, level, includePassword);
+
+        /// <summary>
+        /// The entry with the variables of its text fields and of its kind's settings expanded: a deep copy
+        /// (same ID), or the entry itself with inPlace. Password fields are expanded only with includePassword.
+        /// </summary>
+        public static Connection ApplyVariables(bool toClipboard, bool inPlace, Connection connection, int level = 0, bool includePassword = false,
+            bool replaceConnectionVariables = true, ConnectionEngine engine = null, ConnectionEngine sessionDataResolver = null)
+        {
+            if (connection == null)
+            {
+                return null;
+            }
+
+            var source = inPlace ? connection : connection.Clone(true, true);
+            var variablesSource = replaceConnectionVariables ? connection : null;
+            ApplyVariables(source, variablesSource, includePassword, engine ?? sessionDataResolver);
+            foreach (var property in typeof(Connection).GetProperties())
+            {
+                if (typeof(BaseConnection).IsAssignableFrom(property.PropertyType) && property.GetIndexParameters().Length == 0 && property.CanRead)
+                {
+                    ApplyVariables(property.GetValue(source), variablesSource, includePassword, engine ?? sessionDataResolver);
+                }
+            }
+
+            return source;
+        }
+
+        private static void ApplyVariables(object target, Connection variablesSource, bool includePassword, ConnectionEngine engine)
+        {
+            if (target == null)
+            {
+                return;
+            }
+
+            foreach (var property in target.GetType().GetProperties())
+            {
+                if (property.PropertyType != typeof(string) || !property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0
+                    || property.GetSetMethod() == null || !includePassword && property.Name.Contains("Password", StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
+
+                var value = (string)property.GetValue(target);
+                var replaced = ReplaceVariables(value, false, false, variablesSource, engine);
+                if (!string.Equals(value, replaced, StringComparison.Ordinal))
+                {
+                    property.SetValue(target, replaced);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The credentials an entry takes from another (linked) entry, with the variables written in them
+        /// ("$HOST$\admin") read from the entry that uses them, the owner.
+        /// </summary>
+        public static CredentialsConnection ResolveLinkedOwnerVariables(CredentialsConnection credentials, Connection owner)
+        {
+            if (credentials != null && owner != null)
+                ApplyVariables(credentials, owner, false, null);
+
+            return credentials;
+        }
+
+        /// <summary>
+        /// After the credentials of a linked credential entry were put on the entry: its user name and
+        /// domain with the entry's variables expanded. An entry with its own credentials is returned as is.
+        /// </summary>
+        public static Connection ResolveLinkedCredentialVariables(Connection connection, Business.Connectors.Results.CredentialsResult credentialsResult)
+        {
+            if (connection == null || credentialsResult?.CredentialsConnection == null)
+                return connection;
+
+            var userName = ConnectionTypeManager.GetHostUserName(connection, false);
+            var resolvedUserName = ReplaceVariables(userName, connection);
+            if (resolvedUserName != userName)
+                ConnectionTypeManager.SetHostUserName(connection, resolvedUserName);
+
+            var domain = ConnectionTypeManager.GetHostDomain(connection, false);
+            var resolvedDomain = ReplaceVariables(domain, connection);
+            if (resolvedDomain != domain)
+                ConnectionTypeManager.SetHostDomain(connection, resolvedDomain);
+
+            return connection;
+        }
+
+        /// <summary>
+        /// The entry (changed in place) with $DYNAMIC_PORT$ in its fields replaced by the port the VPN step
+        /// gave it (HostPort).
+        /// </summary>
+        public static Connection ResolveDynamicPortVariable(Connection connection)
+        {
+            if (connection == null)
+                return null;
+
+            var variables = new Dictionary<string, string>(StringComparer.Ordinal) { [DynamicPortVariable] = connection.HostPort.ToString() };
+            ReplaceInFields(connection, variables);
+            foreach (var property in typeof(Connection).GetProperties())
+            {
+                if (typeof(BaseConnection).IsAssignableFrom(property.PropertyType) && property.GetIndexParameters().Length == 0 && property.CanRead)
+                    ReplaceInFields(property.GetValue(connection), variables);
+            }
+
+            return connection;
+        }
+
+        private static void ReplaceInFields(object target, Dictionary<string, string> variables)
+        {
+            if (target == null)
+                return;
+
+            foreach (var property in target.GetType().GetProperties())
+            {
+                if (property.PropertyType != typeof(string) || !property.CanRead || property.GetSetMethod() == null || property.GetIndexParameters().Length > 0)
+                    continue;
+
+                var value = (string)property.GetValue(target);
+                if (string.IsNullOrEmpty(value) || !value.Contains(DynamicPortVariable, StringComparison.Ordinal))
+                    continue;
+
+                property.SetValue(target, Replace(value, variables, false));
+            }
         }
 
         /// <summary>

@@ -14,12 +14,30 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     public static partial class DaldevelHubDataSourceManager
     {
+        /// <summary>
+        /// The PAM part of an entry's Hub metadata: its account kind and, for an any-identity account,
+        /// the provider template it follows; null for an entry that is no PAM account.
+        /// </summary>
+        internal static PamEntryMetadata ToPAMEntryMetada(this Connection connection)
+        {
+            if (connection?.ConnectionType != ConnectionType.PAM)
+            {
+                return null;
+            }
+
+            return new PamEntryMetadata
+            {
+                PamType = (int)connection.PAM.PamType,
+                AnyIdentityTemplateId = Guid.TryParse(connection.PAM.AnyIdentityTemplateID, out var templateId) ? templateId : null,
+            };
+        }
+
         private static Entry ConvertConnectionToEntryForMessage(Guid dataSourceID, Guid destinationRepositoryId, Connection connection, Connection[] currentConnections)
         {
             // The clone is taken with advanced settings and credentials so the caller's connection
             // is never changed here. The transfer variant below edits the passed connection in
             // place instead.
-            Connection connectionToConvert = connection.Clone(copyAdvanced: true, copyCredentials: true);
+            Connection connectionToConvert = connection.Clone(true, true);
             connectionToConvert.RepositoryID = destinationRepositoryId.ToString();
 
             SanitizeConnectionForHub(connectionToConvert);
@@ -80,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return entry;
         }
 
-        private static Entry ConvertConnectionToEntryForTransfer(Guid dataSourceID, Guid sourceRepositoryID, Guid? destinationRepositoryId, Connection connection, bool excludeSensitivesOrPasswords, Connection[] currentConnections)
+        private static Entry ConvertConnectionToEntryForTransfer(Guid dataSourceID, Guid sourceRepositoryID, Guid? destinationRepositoryId = null, Connection connection = null, bool excludeSensitivesOrPasswords = false, Connection[] currentConnections = null)
         {       
             // The source repository is set first. Line 109 may swap in the destination before the
             // key cache is read, so the cache lookup at 131 uses the destination vault when one is

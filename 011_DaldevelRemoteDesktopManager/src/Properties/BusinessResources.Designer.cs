@@ -568,5 +568,21 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string WebPrivateSessionMode_Default => ResourceManager.GetString(nameof(WebPrivateSessionMode_Default), Culture);
         public static string WorkspaceLaunchLocation_MainWindow => ResourceManager.GetString(nameof(WorkspaceLaunchLocation_MainWindow), Culture);
         public static string WorkspaceLaunchLocation_NewWindow => ResourceManager.GetString(nameof(WorkspaceLaunchLocation_NewWindow), Culture);
+        public static string GroupConnectionType_Workstation => ResourceManager.GetString(nameof(GroupConnectionType_Workstation), Culture);
+        public static string GroupConnectionType_Server => ResourceManager.GetString(nameof(GroupConnectionType_Server), Culture);
+        public static string GroupConnectionType_Site => ResourceManager.GetString(nameof(GroupConnectionType_Site), Culture);
+        public static string GroupConnectionType_Device => ResourceManager.GetString(nameof(GroupConnectionType_Device), Culture);
+        public static string GroupConnectionType_Customer => ResourceManager.GetString(nameof(GroupConnectionType_Customer), Culture);
+        public static string GroupConnectionType_Company => ResourceManager.GetString(nameof(GroupConnectionType_Company), Culture);
+        public static string GroupConnectionType_Database => ResourceManager.GetString(nameof(GroupConnectionType_Database), Culture);
+        public static string GroupConnectionType_Identity => ResourceManager.GetString(nameof(GroupConnectionType_Identity), Culture);
+        public static string CredentialResolverConnectionType_ConnectionString => ResourceManager.GetString(nameof(CredentialResolverConnectionType_ConnectionString), Culture);
+        public static string CredentialResolverConnectionType_ApiKey => ResourceManager.GetString(nameof(CredentialResolverConnectionType_ApiKey), Culture);
+        public static string CredentialResolverConnectionType_GoogleChrome => ResourceManager.GetString(nameof(CredentialResolverConnectionType_GoogleChrome), Culture);
+        public static string CredentialResolverConnectionType_ITPortal => ResourceManager.GetString(nameof(CredentialResolverConnectionType_ITPortal), Culture);
+        public static string CredentialResolverConnectionType_PleasantPasswordServer => ResourceManager.GetString(nameof(CredentialResolverConnectionType_PleasantPasswordServer), Culture);
+        public static string CredentialResolverConnectionType_RSASecurID => ResourceManager.GetString(nameof(CredentialResolverConnectionType_RSASecurID), Culture);
+        public static string CredentialResolverConnectionType_TrueKey => ResourceManager.GetString(nameof(CredentialResolverConnectionType_TrueKey), Culture);
+        public static string CredentialResolverConnectionType_ZohoVault => ResourceManager.GetString(nameof(CredentialResolverConnectionType_ZohoVault), Culture);
     }
 }

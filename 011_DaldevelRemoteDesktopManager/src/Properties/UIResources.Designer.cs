@@ -696,6 +696,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string gbDatabaseDiagnostics => ResourceManager.GetString(nameof(gbDatabaseDiagnostics), Culture);
         public static string gbDatabaseLogin => ResourceManager.GetString(nameof(gbDatabaseLogin), Culture);
         public static string gbDatabaseName => ResourceManager.GetString(nameof(gbDatabaseName), Culture);
+        public static string gbDatabaseTemplate => ResourceManager.GetString(nameof(gbDatabaseTemplate), Culture);
         public static string gbDatabaseUsername => ResourceManager.GetString(nameof(gbDatabaseUsername), Culture);
         public static string gbDatabaseVariables => ResourceManager.GetString(nameof(gbDatabaseVariables), Culture);
         public static string gbDataEntry => ResourceManager.GetString(nameof(gbDataEntry), Culture);
@@ -1095,6 +1096,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string label_No => ResourceManager.GetString(nameof(label_No), Culture);
         public static string label_Yes => ResourceManager.GetString(nameof(label_Yes), Culture);
         public static string lbl2FARequiredMessage => ResourceManager.GetString(nameof(lbl2FARequiredMessage), Culture);
+        public static string lblMoveRepository => ResourceManager.GetString(nameof(lblMoveRepository), Culture);
         public static string lbl_AllFavorites => ResourceManager.GetString(nameof(lbl_AllFavorites), Culture);
         public static string lblAbort => ResourceManager.GetString(nameof(lblAbort), Culture);
         public static string lblAbortTheConnection => ResourceManager.GetString(nameof(lblAbortTheConnection), Culture);

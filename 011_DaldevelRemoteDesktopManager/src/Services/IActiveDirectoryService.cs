@@ -1,12 +1,9 @@
 using System.Net.Sockets;
 using System.Security;
 using System.Text;
-using Core.Objects;
-using Daldevel.Loc;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
-using Daldevel.IcodeFramework;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Services;

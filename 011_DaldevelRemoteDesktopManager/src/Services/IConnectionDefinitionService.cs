@@ -16,21 +16,18 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         string GetUrl(Connection connection);
 
-        bool IsContactType(Connection connection, bool checkForTemplate);
+        bool IsContactType(Connection connection, bool checkForTemplate = false);
 
-        bool IsCredentialType(Connection connection, bool checkForTemplate);
+        bool IsCredentialType(Connection connection, bool checkForTemplate = false);
 
-        bool IsDataEntryType(Connection connection, bool checkForTemplate);
+        bool IsDataEntryType(Connection connection, bool checkForTemplate = false);
 
-        bool IsDocumentType(Connection connection, bool checkForTemplate);
+        bool IsDocumentType(Connection connection, bool checkForTemplate = false);
 
-        /// <summary>
-        /// checkForTemplate defaults to false only for the group check.
-        /// </summary>
         bool IsGroupType(Connection connection, bool checkForTemplate = false);
 
-        bool IsSessionScriptToolType(Connection connection, bool checkForTemplate);
+        bool IsSessionScriptToolType(Connection connection, bool checkForTemplate = false);
 
-        bool IsSessionType(Connection connection, bool checkForTemplate);
+        bool IsSessionType(Connection connection, bool checkForTemplate = false);
     }
 }

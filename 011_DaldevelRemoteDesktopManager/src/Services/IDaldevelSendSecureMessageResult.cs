@@ -1,4 +1,4 @@
-
+using Daldevel.RemoteDesktopManager.Business;
 namespace Daldevel.RemoteDesktopManager.Services
 {
     public interface IDaldevelSendSecureMessageResult

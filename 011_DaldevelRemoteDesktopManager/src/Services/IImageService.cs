@@ -2,6 +2,7 @@ using Core.Graphics;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Image = Daldevel.Drawing.Image;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {

@@ -52,13 +52,13 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// <summary>
         /// currentGroup names the folder that receives the imported entries.
         /// </summary>
-        Managers.ImportResult ImportFromRDMFile(string currentGroup, string fileName, ImportParameter parameters = null);
+        ImportResult ImportFromRDMFile(string currentGroup, string fileName, ImportParameter parameters = null);
 
         /// <summary>
         /// callBeforeImportFromFile, true by default, runs the pre-import step used for file
         /// imports.
         /// </summary>
-        Managers.ImportResult ImportFromRDMFile(string currentGroup, RDMExport export, bool callBeforeImportFromFile = true, ImportParameter parameters = null);
+        ImportResult ImportFromRDMFile(string currentGroup, RDMExport export, bool callBeforeImportFromFile = true, ImportParameter parameters = null);
 
         bool ImportFromRDPBytes(Connection connection, byte[] bytes);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -76,11 +77,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         void LogConnectionCheckedOut(Business.Connection connection, string comment, DateTime? expirationDate);
 
-        void LogConnectionClosed(Managers.LogConnectionClosedInfo logConnectionClosedInfo);
+        void LogConnectionClosed(LogConnectionClosedInfo logConnectionClosedInfo);
 
         void LogConnectionInformation(Business.Connection connection, string message);
 
-        void LogConnectionOpened(Managers.LogConnectionOpenedInfo logConnectionOpenedInfo);
+        void LogConnectionOpened(LogConnectionOpenedInfo logConnectionOpenedInfo);
 
 
         void LogConnectionShortcutAdded(Business.Connection connection);
@@ -111,7 +112,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         void LogMacroScriptToolExecution(Business.Connection connection, Business.Connection scriptConnection, bool viaAgent = false);
 
-        void LogMacroScriptToolExecution(Managers.LogMacroScriptToolExecutionInfo logMacroScriptToolExecutionInfo);
+        void LogMacroScriptToolExecution(LogMacroScriptToolExecutionInfo logMacroScriptToolExecutionInfo);
 
         void LogRepositoryAdded(Business.Entities.RepositoryEntity repository);
 
@@ -148,9 +149,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void LogUserEdited(Business.Entities.UserEntity user);
 
-        void LogVPNClosed(Managers.LogVPNClosedInfo logVPNClosedInfo);
+        void LogVPNClosed(LogVPNClosedInfo logVPNClosedInfo);
 
-        void LogVPNOpened(Managers.LogVPNOpenedInfo logVpnOpenedInfo);
+        void LogVPNOpened(LogVPNOpenedInfo logVpnOpenedInfo);
 
         void ViewLogClosePrompt(Business.Entities.ConnectionLogEntity connectionLog);
 

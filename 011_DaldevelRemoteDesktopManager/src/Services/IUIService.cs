@@ -1,4 +1,3 @@
-using Handlebars;
 using RemoteDesktopManager.AddOn;
 using VaultSharp.V1.SystemBackend;
 using PasswordManagerAccess.Bitwarden.Ui;
@@ -20,9 +19,9 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Server.ApiWrapper;
-using Daldevel.Cloud.ApiWrapper;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using ProductLicense = Daldevel.RemoteDesktopManager.Business.ProductLicense;
 using KeeperSecurity.Authentication;
 using KeeperSecurity.Vault;
 using Newtonsoft.Json;
@@ -117,6 +116,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         string GetBatchActionCustomAppleScript();
 
+        ColorWrapper GetColorFromRGBA(float red, float blue, float green, float alpha);
+
         string GetSecretServerCommentary();
 
         void HideBackgroundWaitProgress();
@@ -158,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         IRepositoryAccessRequestEntityResult ShowRepositoryAccessResponse(RepositoryAccessRequestEntity request, AccessRequestStatus status);
 
-        void RefreshAllConnectionView(bool saveState, bool checkOnline);
+        void RefreshAllConnectionView(bool saveState, bool checkOnline = false);
 
         void RefreshDataSources();
 
@@ -367,7 +368,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         IPasscodeResult ShowPasswordManagerAccessOOB2FA(string title);
 
-        string ShowLoginPassword(string title = null, Image icon = null, string passwordLabel = null, string host = null, bool isHideResponse = true);
+        string ShowLoginPassword(string title = null, Image icon = null, string passwordLabel = null, string host = null, bool isHideResponse = true, bool isMasterPassword = false, bool silentOnStartup = false, bool promptForSecurityToken = false, bool enableDontAskAgain = false);
 
         void ShowUserSpecificSettingsList();
 

@@ -38,6 +38,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connections
 		[DefaultValue(false)]
 		public bool Default { get; set; }
 
+		/// <summary>The format of Data.</summary>
+		public DocumentationType DocumentationType { get; set; }
+
 		public string DisplayName {
 			get
 			{

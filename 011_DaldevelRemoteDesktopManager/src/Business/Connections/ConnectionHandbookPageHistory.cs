@@ -97,6 +97,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Connections
         }
 
         /// <summary>
+        /// The revision of the page this record holds; revision 1 is the page's creation.
+        /// </summary>
+        public int Version {
+            get;
+            set;
+        }
+
+        /// <summary>
         /// Converts the stored date to local time for display; ModifiedDate itself is not changed.
         /// </summary>
         public DateTime LocalModifiedDate {
@@ -106,6 +114,27 @@ namespace Daldevel.RemoteDesktopManager.Business.Connections
         }
 
         public DateTime ModifiedDate {
+            get;
+            set;
+        }
+
+        public DateTime CreationDate {
+            get;
+            set;
+        }
+
+        public string CreationUsername {
+            get;
+            set;
+        }
+
+        public string CreationLoggedUserName {
+            get;
+            set;
+        }
+
+        /// <summary>The format of Data.</summary>
+        public DocumentationType DocumentationType {
             get;
             set;
         }

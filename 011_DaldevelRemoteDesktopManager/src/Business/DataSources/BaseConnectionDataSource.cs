@@ -20,6 +20,8 @@ using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using RemoteDesktopManager.Business.Shared.Models;
+using BaseResultEntity = Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity;
+using SaveInfoEntity = Daldevel.RemoteDesktopManager.Business.Entities.SaveInfoEntity;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -141,6 +143,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public abstract Connection[] GetConnections(ConnectionEngine engine = null);
 
         public abstract bool? SaveConnection(Connection connection, ConnectionEngine engine = null);
+
+        /// <summary>
+        /// Saves this data source's own definition: it replaces the one with its ID in the data source
+        /// list, which OptionManager.SaveOptions writes.
+        /// </summary>
+        public void SaveConnection() => OptionManager.OptionSensitive.AddOrUpdateDataSource(this);
 
         [XmlIgnore]
         public virtual Daldevel.Drawing.Image DashboardImageLarge =>
@@ -1374,7 +1382,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                             // so the result depends on no user input and changes when either of
                             // these changes.
                             this.connectionPassword =
-                                UnsafeEncryptionManager
+                                EncryptionManager
                                     .CreateHash(this.DefaultSecurity)
                                     .ToSecureString();
                             break;
@@ -1383,7 +1391,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                             // machine and ID string before hashing, so the key also changes when
                             // that password changes.
                             this.connectionPassword =
-                                UnsafeEncryptionManager
+                                EncryptionManager
                                     .CreateHash(
                                         OfflineManager.Password.FromSecureString() + this.DefaultSecurity
                                     )
@@ -1853,6 +1861,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// <inheritdoc />
         IConnectionEngine IConnectionDataSource.Engine => this.Engine;
 
+        Connection[] IConnectionDataSource.GetConnections() => this.GetConnections();
+
+        bool? IConnectionDataSource.SaveConnection(Connection connection) => this.SaveConnection(connection);
+
         protected string DefaultLargeImageFileName => FileManager.GetImageNameFromDefaultDirectory(
             this.NameID + "Large.png"
         );
@@ -1876,7 +1888,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 // An existing license with the same ID is replaced. The replacement is appended at
                 // the end, so the license order can change.
-                licenseList.Remove(l => l.ID == license.ID);
+                licenseList.RemoveAll(l => l.ID == license.ID);
             }
 
             licenseList.Add(license);
@@ -1939,12 +1951,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return connectionList;
             }
 
-            if (this.Filters.IsEmpty)
+            if (!this.Filters.HasFilters)
             {
                 return connectionList;
             }
 
-            return connectionList.Where(c => this.Filters.Include(c)).ToArray();
+            return connectionList.Where(c => this.Filters.Validate(c)).ToArray();
         }
 
         public virtual void ApproveAccessRequest(
@@ -2038,6 +2050,25 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// <summary>
         /// Clone all datasource fields.
         /// </summary>
+        /// <summary>
+        /// Copies the settings this class declares (its public read/write properties that are
+        /// saved, i.e. not [XmlIgnore]) to dataSource; subclasses copy their own after calling it.
+        /// </summary>
+        public virtual void Assign(BaseConnectionDataSource dataSource)
+        {
+            if (dataSource == null)
+                return;
+
+            foreach (var property in typeof(BaseConnectionDataSource).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
+            {
+                if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0
+                    && property.GetSetMethod() != null && !Attribute.IsDefined(property, typeof(XmlIgnoreAttribute)))
+                {
+                    property.SetValue(dataSource, property.GetValue(this));
+                }
+            }
+        }
+
         public BaseConnectionDataSource Clone()
         {
             // Concrete types must work with Create. The default uses Activator and so needs a
@@ -2220,7 +2251,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return ProtocolHandlerManager.GenerateUri(connection, ProtocolHandlerAction.DownloadTRP);
             }
 
-            return ProtocolHandlerManager.GenerateUri(connection);
+            return ProtocolHandlerManager.GenerateUri(connection, ProtocolHandlerAction.Open);
         }
 
         /// <summary>

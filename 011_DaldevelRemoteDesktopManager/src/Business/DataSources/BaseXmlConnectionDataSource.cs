@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return Array.Empty<Connection>();
             }
 
-            var array = (Connection[])SerializationManager.LoadObjectFromString(content, typeof(Connection[]));
+            var array = (Connection[])SerializationManager.LoadObjectFromString(content, typeof(Connection[]), false);
             Loaded = true;
             return array;
         }

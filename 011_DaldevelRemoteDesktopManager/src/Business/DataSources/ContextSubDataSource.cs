@@ -744,7 +744,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
             }
 
-            public BaseConnectionOverride GetConnectionOverride(Connection connection, OverrideMode mode)
+            public BaseConnectionOverride GetConnectionOverride(Connection connection, OverrideMode mode = OverrideMode.User)
             {
                 if (connection == null)
                     return null;
@@ -1506,7 +1506,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             /// </summary>
             /// <param name="hasAccessMode">What needs to be checked.</param>
             /// <returns>True if the user has access</returns>
-            public bool UserHasAccess(UserHasAccessMode hasAccessMode)
+            public bool UserHasAccess(UserHasAccessMode hasAccessMode = UserHasAccessMode.RDM)
             {
                 var userEntity = UserEntity;
 

@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.Server.Models.Shared.Enums;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources;
 

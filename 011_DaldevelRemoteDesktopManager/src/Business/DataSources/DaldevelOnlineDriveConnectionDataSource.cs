@@ -1037,7 +1037,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 {
                     try
                     {
-                        result = Managed.DecryptWithKeyAsUtf8String(this.SafeApplicationPassword, UnsafeAdvancedEncryptionManager.Masterkey);
+                        result = Managed.DecryptWithKeyAsUtf8String(this.SafeApplicationPassword, AdvancedEncryptionManager.Masterkey);
                     }
                     catch (Exception e)
                     {
@@ -1063,7 +1063,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 {
                     try
                     {
-                        this.SafeApplicationPassword = Managed.EncryptWithKeyAsBase64String(value, UnsafeAdvancedEncryptionManager.Masterkey);
+                        this.SafeApplicationPassword = Managed.EncryptWithKeyAsBase64String(value, AdvancedEncryptionManager.Masterkey);
                     }
                     catch (Exception e)
                     {

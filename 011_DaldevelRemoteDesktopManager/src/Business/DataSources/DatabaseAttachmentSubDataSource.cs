@@ -188,7 +188,7 @@ WHERE c.RepositoryID = @{1} AND a.PrivateSubType = @PrivateSubType;";
             var dbParameters = new[]
             {
                 DataSource.CreateParameter("@ConnectionID", DataSource.GetGuidDBValue(connectionID)),
-                DataSource.CreateParameter("@PrivateSubType", privateSubType.ToPrivateAttachmentTypeString()),
+                DataSource.CreateParameter("@PrivateSubType", AttachmentManager.ToPrivateAttachmentTypeString(privateSubType)),
             };
             var result = DataSource.ExecuteScalar<string>(string.Format(sqlString, DataSource.SQLTablePrefix, DataSource.SQLTop(1), DataSource.SQLLimit(1)), dbParameters);
 
@@ -229,7 +229,7 @@ WHERE c.RepositoryID = @{1} AND a.PrivateSubType = @PrivateSubType;";
             var dbParameters = new[]
             {
                 DataSource.CreateParameter("@ConnectionID", DataSource.GetGuidDBValue(connection.ID)),
-                DataSource.CreateParameter("@PrivateSubType", privateSubType.ToPrivateAttachmentTypeString()),
+                DataSource.CreateParameter("@PrivateSubType", AttachmentManager.ToPrivateAttachmentTypeString(privateSubType)),
             };
 
             return DoGetAttachments(string.Format(sql, DataSource.SQLTablePrefix), dbParameters);
@@ -368,7 +368,7 @@ WHERE c.RepositoryID = @{1} AND a.PrivateSubType = @PrivateSubType;";
             sql = string.Format(sql, DataSource.SQLTablePrefix, IsAttachmentHistorySupported ? ", ModifiedDate=?, ModifiedUsername=?, ModifiedLoggedUserName=?" : ", UserName=?"); 
 
             if (nullableBytes == null)
-                nullableBytes = EncryptAttachment(attachmentItem, Utils.FileUtils.ReadAllBytes(attachmentPath));
+                nullableBytes = EncryptAttachment(attachmentItem, FileUtils.ReadAllBytes(attachmentPath));
 
             // Size here is the stored byte count, which in the file-reading case is the encrypted
             // length.

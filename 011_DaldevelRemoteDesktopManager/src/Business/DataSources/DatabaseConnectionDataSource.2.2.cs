@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Exception = System.Exception;
-using IDatabaseConnectionDataSource = Daldevel.RemoteDesktopManager.Business.IDatabaseConnectionDataSource;
+using IDatabaseConnectionDataSource = Daldevel.RemoteDesktopManager.Business.DataSources.IDatabaseConnectionDataSource;
 
 #pragma warning disable 1591 
 
@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     public abstract partial class DatabaseConnectionDataSource : BaseConnectionDataSource, IDatabaseConnectionDataSource, IDatabaseUpdater
     {
-        public int ExecuteNonQuery(string sql, IDbDataParameter[] parameters)
+        public int ExecuteNonQuery(string sql, params IDbDataParameter[] parameters)
         {
             return ExecuteNonQuery(sql, parameters, -1);
         }
@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
-        public int ExecuteNonQuery(string sql, IDbConnection dbConnection, IDbDataParameter[] parameters,
+        public int ExecuteNonQuery(string sql, IDbConnection dbConnection, IDbDataParameter[] parameters = null,
             int commandTimeout = -1)
         {
             using (DebugStopwatchManager.Create(FormatLogSQL(sql), true, ProfilerLevel.Level2))
@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// must stay open until reading ends. The profiler scope covers only execution, not the
         /// reading.
         /// </summary>
-        public virtual IDataReader ExecuteReader(string sql, IDbConnection dbConnection, IDbDataParameter[] parameters)
+        public virtual IDataReader ExecuteReader(string sql, IDbConnection dbConnection, IDbDataParameter[] parameters = null)
         {
             using (DebugStopwatchManager.Create(FormatLogSQL(sql), true, ProfilerLevel.Level2))
             {
@@ -162,6 +162,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
+        public int ExecuteScalar(string sql) => this.ExecuteScalar(sql, (IDbDataParameter[])null);
+
         public int ExecuteScalar(string sql, IDbDataParameter[] parameters)
         {
             using (DebugStopwatchManager.Create(FormatLogSQL(sql), true, ProfilerLevel.Level2))
@@ -179,7 +181,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
 
-        public int ExecuteScalar(string sql, IDbConnection dbConnection, IDbDataParameter[] parameters)
+        public int ExecuteScalar(string sql, IDbConnection dbConnection, IDbDataParameter[] parameters = null)
         {
             using (DebugStopwatchManager.Create(FormatLogSQL(sql), true, ProfilerLevel.Level2))
             {

@@ -330,9 +330,9 @@ public abstract partial class DatabaseConnectionDataSource : BaseConnectionDataS
     public override DataSourceSettings GetDataSourceSettings() =>
         GetDataSourceSettings(null);
 
-    public string[] GetDataStrings(string sql, IDbDataParameter[] parameters)
+    public string[] GetDataStrings(string sql, IDbDataParameter[] parameters = null)
     {
-        using var sw = DebugStopwatchManager.Create(this.FormatLogSQL(sql), true, ProfilerLevel.ReadActionOnly);
+        using var sw = DebugStopwatchManager.Create(FormatLogSQL(sql), true, ProfilerLevel.ReadActionOnly);
         using var dbConnection = CreateDbConnection();
         OpenConnection(dbConnection);
         

@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             else
             {
                 var decryptedLicenses = BusinessManager.EncryptionService.DecryptBasic(license, Key());
-                dataSourceSettings.Licenses = SerializationManager.LoadArrayFromString<DataSourceLicense>(decryptedLicenses, true);
+                dataSourceSettings.Licenses = (DataSourceLicense[])SerializationManager.LoadObjectFromString(decryptedLicenses, typeof(DataSourceLicense[]), true);
             }
         }
 

@@ -6,6 +6,8 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
+using BaseResultEntity = Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity;
+using SaveInfoEntity = Daldevel.RemoteDesktopManager.Business.Entities.SaveInfoEntity;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -94,7 +96,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             // The mode is set before Encrypt so the payload is serialized with it.
             connection.SerializationMode = SerializationMode.WEMPassword;
-            string data = provider.Encrypt(this, connection.ID, connection);
+            string data = provider.Encrypt(this, connection);
 
             // An empty payload means nothing is written, and the caller gets no signal.
             if (string.IsNullOrEmpty(data))
@@ -337,7 +339,7 @@ VALUES
             ISecurityProvider provider)
         {
             connection.SerializationMode = SerializationMode.WEMPassword;
-            string data = provider.Encrypt(this, connection.ID, connection);
+            string data = provider.Encrypt(this, connection);
 
             if (string.IsNullOrEmpty(data))
             {

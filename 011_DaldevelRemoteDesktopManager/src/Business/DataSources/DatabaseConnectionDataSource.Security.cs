@@ -440,7 +440,7 @@ WHERE ID > @HistoryID AND UserInfoID = @UserID;";
             }
         }
 
-        public override (BusinessUnitEntity[] BusinessUnits, string CacheID) GetBusinessUnits()
+        public override (BusinessUnitEntity[] businessUnits, string cacheID) GetBusinessUnits()
         {
             if (!this.IsBusinessUnitSupported)
                 return base.GetBusinessUnits();
@@ -517,7 +517,7 @@ WHERE ID > @HistoryID AND UserInfoID = @UserID;";
         /// The default vault is filtered out unless includeDefault is set. When vaults are
         /// unsupported, both parts are null.
         /// </summary>
-        public override (RepositoryEntity[] Repositories, string CacheID) GetRepositories(bool includeDefault = false)
+        public override (RepositoryEntity[] repositories, string cacheID) GetRepositories(bool includeDefault = false)
         {
             if (!this.IsRepositorySupported)
                 return (null, null);
@@ -758,11 +758,11 @@ WHERE s.UserType = 0
                 return false;
 
             // save the customer only if something change
-            var backup = securityObject.UserSettings.ToXml(OfflineManager.IsOffline);
+            var backup = securityObject.UserSettings.ToXml();
 
             securityObject.UserSettings.TwoFactorInfo = null;
 
-            var current = securityObject.UserSettings.ToXml(OfflineManager.IsOffline);
+            var current = securityObject.UserSettings.ToXml();
             if (backup != current)
                 DataSource.Security.SaveUserSettings(user, current);
 

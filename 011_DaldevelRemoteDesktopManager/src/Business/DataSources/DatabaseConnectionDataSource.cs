@@ -140,14 +140,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 if (string.IsNullOrEmpty(this.SafeDBLoginPassword))
                     return string.Empty;
 
-                return Managers.EncryptionManager.DecryptBasic(this.SafeDBLoginPassword, this.Key());
+                return Managers.EncryptionManager.DecryptBasic(this.SafeDBLoginPassword, Key());
             }
             set
             {
                 if (string.IsNullOrEmpty(value))
                     this.SafeDBLoginPassword = string.Empty;
                 else
-                    this.SafeDBLoginPassword = Managers.EncryptionManager.EncryptBasic(value, this.Key());
+                    this.SafeDBLoginPassword = Managers.EncryptionManager.EncryptBasic(value, Key());
             }
         }
 
@@ -592,7 +592,7 @@ WHERE ID = @ID;";
                 dbCommand.CommandTimeout = commandTimeout;
 
             if (!ArrayUtils.IsNullOrEmpty(parameters))
-                this.AddParameters(dbCommand, parameters);
+                AddParameters(dbCommand, parameters);
 
             if (prepareCommand)
                 this.PrepareDbCommand(dbCommand);
@@ -707,12 +707,12 @@ WHERE ID = @ID;";
 
         public int ExecuteNonQuery(string sql)
         {
-            return this.ExecuteNonQuery(sql, null);
+            return this.ExecuteNonQuery(sql, (IDbDataParameter[])null);
         }
 
         public bool DatabaseBreakingChangeScriptsPrompt()
         {
-            return UIManager.ShowConfirmationMessage(MsgResources.RunDatabaseBreakingChangeScripts, icon: MessageBoxIcon.Question);
+            return UIManager.ShowConfirmationMessage(MsgResources.RunDatabaseBreakingChangeScripts, messageBoxIcon: MessageBoxIcon.Question);
         }
         
         public void HideWaitProgress()
@@ -763,7 +763,7 @@ WHERE ID = @ID;";
 
         public bool UpgradeConfirmationPrompt()
         {
-            return UIService.ShowConfirmationMessage($"{UIResources.lblDatabaseUpgradeRequired}\n\n{UIResources.lblDataSourceName}: {Name}\n{UIResources.lblCurrentVersion}: {DatabaseVersion}\n{UIResources.lblTargetVersion}: {Upgrader.UpgradeActionCount}", icon: MessageBoxIcon.Warning);
+            return UIService.ShowConfirmationMessage($"{UIResources.lblDatabaseUpgradeRequired}\n\n{UIResources.lblDataSourceName}: {Name}\n{UIResources.lblCurrentVersion}: {DatabaseVersion}\n{UIResources.lblTargetVersion}: {Upgrader.UpgradeActionCount}", messageBoxIcon: MessageBoxIcon.Warning);
         }
 
         public virtual bool ValidateDatabase(Action<string> logInfo, IWindow parentWindow, bool showUpgrade)

@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 {
                     // Entries load one at a time. The first failure abandons the batch path and
                     // falls back to per-entry loading below, which rebuilds result.
-                    var conns = SerializationManager.LoadObjectFromString<Connection>(new[] { connectionInfo.Data }, ref localSuccess, true);
+                    var conns = SerializationManager.LoadObjectFromString<Connection>(new[] { connectionInfo.Data }, out localSuccess, true);
                     
                     if (!localSuccess)
                     {
@@ -224,10 +224,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 connections.ForEach((c) => c.DeserializeData());
             }
 
-            result = connections.Where(c => c.Connection != null).ForEach(c =>
+            result = connections.Where(c => c.Connection != null).Select(c =>
             {
                 c.Connection.RepositoryID = c.RepositoryID;
-            }).Select(c => c.Connection).ToList();
+                return c.Connection;
+            }).ToList();
 
             debugStopwatch.Count = result.Count;
 

@@ -590,7 +590,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     return Importers.RoyalTSImporter.ImportFromFileContent(content);
                 case ".rtsx":
                     IsReadOnly = true;
-                    return Importers.RoyalTSV2Importer.ImportFromFileContent(content);
+                    return Importers.RoyalTSV3Importer.ImportFromFileContent(content);
                 case ".rtsz":
                     IsReadOnly = true;
                     return Importers.RoyalTSV3Importer.ImportFromFileContent(content);
@@ -638,7 +638,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 case ".rts":
                     return Importers.RoyalTSImporter.Import(path);
                 case ".rtsx":
-                    return Importers.RoyalTSV2Importer.Import(path);
+                    return Importers.RoyalTSV3Importer.Import(path);
                 case ".rtsz":
                     return Importers.RoyalTSV3Importer.Import(path);
                 default:

@@ -267,7 +267,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 {
                     // No stored refresh token, so one is requested through account validation. An
                     // empty result is treated as the user cancelling.
-                    refreshToken = GoogleDriveManager.ValidateGoogleDriveAccount(this.GoogleDriveConnection.ClientID, this.GoogleDriveConnection.ClientSecret, RestrictApplicationData, null);
+                    refreshToken = GoogleDriveManager.ValidateGoogleDriveAccount(GoogleDriveConnection.ClientID, GoogleDriveConnection.ClientSecret, RestrictApplicationData, null);
                 }
 
                 if (string.IsNullOrEmpty(refreshToken))
@@ -278,8 +278,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 {
                     try
                 {
-                    var client_id = this.GoogleDriveConnection.ClientID;
-                    var client_secret = this.GoogleDriveConnection.ClientSecret;
+                    var client_id = GoogleDriveConnection.ClientID;
+                    var client_secret = GoogleDriveConnection.ClientSecret;
                     var clientSecrets = new ClientSecrets { ClientId = client_id };
                     // The client secret is optional and set only when present.
                     if (!string.IsNullOrEmpty(client_secret))

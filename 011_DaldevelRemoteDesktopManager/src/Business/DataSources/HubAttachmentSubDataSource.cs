@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

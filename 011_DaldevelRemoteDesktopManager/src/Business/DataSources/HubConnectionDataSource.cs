@@ -18,10 +18,25 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     [Serializable]
     public class HubConnectionDataSource : BaseConnectionDataSource, IHubExceptionHandler
     {
+        /// <summary>
+        /// The personal Hub server a credential entry uses when it names none.
+        /// </summary>
+        public const string HubPersonalServer = "https://hub-server.example";
+
         public HubConnectionDataSource()
         {
             // Built here and excluded from XML, so a deserialized instance gets one bound to itself.
             WebAuthentication = new HubWebAuthentication(this);
+        }
+
+        /// <summary>
+        /// With isHubPersonal, a data source of the personal Hub, at the personal Hub server.
+        /// </summary>
+        public HubConnectionDataSource(bool isHubPersonal) : this()
+        {
+            IsHubPersonal = isHubPersonal;
+            if (isHubPersonal)
+                HubHost = HubPersonalServer;
         }
 
         [XmlIgnore]

@@ -604,7 +604,7 @@ public class HubDaldevelGatewaySubDataSource : DaldevelGatewaySubDataSource
 
         var gateways = GetGateways().ToList();
 
-        var defaultGateway = gateways.FirstOrDefault((DaldevelGateway g) => g.IsDefault.GetValueOrDefault(false));
+        var defaultGateway = gateways.FirstOrDefault((DaldevelGateway g) => g.IsDefault);
         if (defaultGateway != null)
         {
             return defaultGateway.ID;

@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 ConnectionHistoryEntity connectionHistoryEntity = DaldevelHubDataSourceManager
                     .GetConnectionHistory(sourceId, repositoryId, connectionID, historyID);
-                Connection connectionFromHistory = (Connection)SerializationManager.LoadObjectFromString(connectionHistoryEntity.Data, typeof(Connection));
+                Connection connectionFromHistory = (Connection)SerializationManager.LoadObjectFromString(connectionHistoryEntity.Data, typeof(Connection), false);
                 // The vault from the history record replaces whatever the serialized data holds.
                 connectionFromHistory.RepositoryID = connectionHistoryEntity.RepositoryID.ToString();
                 return connectionFromHistory;

@@ -260,13 +260,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
         public override LogsWithCount GetPamLogs(LogQueryParams parameters, bool includeConnectionLogs = true)
         {
-            if (!PamEnabled || Parent.IsOffline || !Parent.IsLogged || string.IsNullOrEmpty(parameters.PamVaultId))
+            if (!PamEnabled || Parent.IsOffline || !Parent.IsLogged || parameters.PamVaultId == null)
                 return new LogsWithCount();
 
             try
             {
-                // An unparsable vault id throws here and ends in an empty result.
-                Guid vaultId = Guid.Parse(parameters.PamVaultId);
+                Guid vaultId = parameters.PamVaultId.Value;
                 
                 // PamEntryLogs
                 if (parameters.CredentialID != null && parameters.CredentialID != Guid.Empty)
@@ -276,7 +275,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
             
                 // PamVaultLogs
-                if (!string.IsNullOrEmpty(parameters.PamVaultId))
+                if (parameters.PamVaultId != null)
                 {
                     return DaldevelHubDataSourceManager.GetPamVaultLogs(dataSourceId, vaultId);
                 }
@@ -517,7 +516,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
         }
         
-        public override (bool success, string newPassword) ResetPamCredentialPassword(Connection connection)
+        public override (bool succeeded, string errorMessage) ResetPamCredentialPassword(Connection connection)
         {
             if (!PamEnabled || Parent.IsOffline || !Parent.IsLogged) return (false, string.Empty);
             

@@ -16,7 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			// Offline use needs a personal hub parent and a successful offline connect; otherwise
 			// the source is disconnected and locked.
 			if (!(Parent is HubPersonalConnectionDataSource dataSource) ||
-			    !DaldevelHubPersonalDataSourceManager.ConnectOffline(dataSource))
+			    !DaldevelHubPersonalLegacyDataSourceManager.ConnectOffline(dataSource))
 			{
 				this.OfflineNotAvailable();
 			}
@@ -27,14 +27,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			//This is used to unlock the connection if required.
 			IsLocked = false;
 			// Going online drops the offline connection so the vault must be unlocked again.
-			DaldevelHubPersonalDataSourceManager.Disconnect(Parent.ID);
+			DaldevelHubPersonalLegacyDataSourceManager.Disconnect(Parent.ID);
 		}
 
 		public override void PrepareConnections(List<Connection> connections)
 		{
 			// Without the vault's data key nothing can be decrypted, so all entries are discarded
 			// rather than shown encrypted.
-			if (!DaldevelHubPersonalDataSourceManager.HasDataKey(this.Parent.ID))
+			if (!DaldevelHubPersonalLegacyDataSourceManager.HasDataKey(this.Parent.ID))
 			{
 				connections.Clear();
 				return;
@@ -44,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 			foreach (Connection conn in connections)
 			{
-				var k = DaldevelHubPersonalDataSourceManager.GetDataKey(sourceId);
+				var k = DaldevelHubPersonalLegacyDataSourceManager.GetDataKey(sourceId);
 				conn.DecryptSensitives(k);
 				conn.DecryptPasswords(k, null);
 			}
@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 		private void OfflineNotAvailable()
 		{
-			DaldevelHubPersonalDataSourceManager.Disconnect(this.Parent.ID);
+			DaldevelHubPersonalLegacyDataSourceManager.Disconnect(this.Parent.ID);
 			this.IsLocked = true;
 			// Throws after locking, so callers never see a half-offline source.
 			throw new DisconnectConnectionException(MsgResources.OfflineNotAvailable, Parent, false);

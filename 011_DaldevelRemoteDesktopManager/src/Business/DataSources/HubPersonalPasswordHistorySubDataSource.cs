@@ -23,7 +23,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return GetHistories(connection, (history) => {
                 PasswordHistory item = new PasswordHistory();
-                Connection connectionHistory = DaldevelHubPersonalManager.ConvertEntryToConnection(DaldevelHubPersonalDataSourceManager.GetDataKey(Parent.ID), history.Data);
+                Connection connectionHistory = DaldevelHubPersonalManager.ConvertEntryToConnection(DaldevelHubPersonalLegacyDataSourceManager.GetDataKey(Parent.ID), history.Data);
                 // If the version cannot be converted, the empty item has a null Password, so
                 // GetHistories drops it.
                 if (connectionHistory == null) { return item; }
@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             return GetHistories(connection, (history) => {
                 PasswordHistory item = new PasswordHistory();
-                Connection connectionHistory = DaldevelHubPersonalManager.ConvertEntryToConnection(DaldevelHubPersonalDataSourceManager.GetDataKey(Parent.ID), history.Data);
+                Connection connectionHistory = DaldevelHubPersonalManager.ConvertEntryToConnection(DaldevelHubPersonalLegacyDataSourceManager.GetDataKey(Parent.ID), history.Data);
                 if (connectionHistory == null) { return item; }
 
                 // Matched by Id. If this version has no such list item, Password stays null and
@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             List<PasswordHistory> histories = new List<PasswordHistory>();
             try
             {
-                EntryHistory[] historyEntries = DaldevelHubPersonalDataSourceManager.GetConnectionHistory(Parent.ID, connection.ID);
+                EntryHistory[] historyEntries = DaldevelHubPersonalLegacyDataSourceManager.GetConnectionHistory(Parent.ID, connection.ID);
                 foreach (EntryHistory history in historyEntries)
                 {
                     PasswordHistory item = convert(history);

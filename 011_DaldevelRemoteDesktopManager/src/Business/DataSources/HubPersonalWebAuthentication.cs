@@ -96,7 +96,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             // A forced prompt skips the device-key path and asks the server for a fresh login.
-            if (!forcePrompt && DaldevelHubPersonalDataSourceManager.ConnectFromDeviceKey(this.dataSource))
+            if (!forcePrompt && DaldevelHubPersonalLegacyDataSourceManager.ConnectFromDeviceKey(this.dataSource))
             {
                 this.AuthenticatedUserId = webAuth.GetUserIDFromUsername(this.dataSource.UserName);
                 return;
@@ -121,7 +121,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 throw new UserCancelConnectionException();
             }
-            if (DaldevelHubPersonalDataSourceManager.Connect(this.dataSource, user.PrivateKeyBase64Url, pair.PrivateKey))
+            if (DaldevelHubPersonalLegacyDataSourceManager.Connect(this.dataSource, user.PrivateKeyBase64Url, pair.PrivateKey))
             {
                 AuthenticatedUserId = user.UserId;
                 return;
@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual void Logoff()
         {
-            DaldevelHubPersonalDataSourceManager.Disconnect(this.dataSource.ID);
+            DaldevelHubPersonalLegacyDataSourceManager.Disconnect(this.dataSource.ID);
         }
 
         public virtual void ReEncryptWithDeviceKey(byte[] privateKey)

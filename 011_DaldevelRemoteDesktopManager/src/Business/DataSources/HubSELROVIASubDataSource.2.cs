@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             Guid vaultId = Guid.Parse(connection.RepositoryID);
             try
             {
-                DaldevelHubDataSourceManager.AddRecentlyUsed(dataSourceId, vaultId, userId, connection.Clone(true, copyIdOnLocal: true));
+                DaldevelHubDataSourceManager.AddRecentlyUsed(dataSourceId, vaultId, userId, connection.Clone(true, true));
             }
             catch (Exception e)
             {

@@ -8,7 +8,6 @@ using Daldevel.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Daldevel.Hub.Clients.UserApi;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources;
 
@@ -142,9 +141,9 @@ public class HubSecuritySubDataSource : SecuritySubDataSource
     }
 
     /// <summary>
-    /// includeDefault is not read here, and defaultRepoId is always null.
+    /// includeDefault is not read here, and cacheID is always null.
     /// </summary>
-    public override (RepositoryEntity[] vaults, string defaultRepoId) GetRepositories(bool includeDefault = false)
+    public override (RepositoryEntity[] repositories, string cacheID) GetRepositories(bool includeDefault = false)
     {
         if (!Parent.IsLogged)
         {

@@ -5,6 +5,8 @@ using Daldevel.Server.ApiWrapper.Models.Gateway;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources;
 
+using Gateway = Daldevel.Server.ApiWrapper.Models.Gateway.Gateway;
+
 /// <summary>
 /// Contract for the privileged-access web client, covering checkouts, accounts, logs, gateways and
 /// brokering for a PAM data source.

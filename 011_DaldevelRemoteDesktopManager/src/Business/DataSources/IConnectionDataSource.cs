@@ -1,5 +1,5 @@
 using System;
-using Daldevel.DataSource.Database;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -13,6 +13,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 		/// </summary>
 		Guid ID { get; set; }
 		string Name { get; set; }
+
+		/// <summary>The data source's entry store.</summary>
+		IConnectionEngine Engine { get; }
 
 		Connection[] GetConnections();
 

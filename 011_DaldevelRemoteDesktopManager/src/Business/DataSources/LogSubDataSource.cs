@@ -62,6 +62,25 @@ public class LogSubDataSource : SubDataSource, ILogMessageManager
         return false;
     }
 
+    // The forms without an engine read the data source's own engine.
+    public virtual string[] GetGroupNames() => this.GetGroupNames(this.Parent?.Engine);
+
+    public virtual ConnectionHistoryEntity[] GetHistoryDeleted() => this.GetHistoryDeleted(this.Parent?.Engine);
+
+    public virtual string[] GetMachineNames() => this.GetMachineNames(this.Parent?.Engine);
+
+    public virtual ConnectionLogEntity[] GetOpenedConnectionInfo(Guid connectionID) => this.GetOpenedConnectionInfo(this.Parent?.Engine, connectionID);
+
+    public virtual ConnectionLogEntity[] GetOpenedConnections() => this.GetOpenedConnections(this.Parent?.Engine);
+
+    public virtual string[] GetUserNames() => this.GetUserNames(this.Parent?.Engine);
+
+    /// <summary>Deletes the history the filter selects in the data source's own engine.</summary>
+    public virtual bool DeleteHistory(DeleteHistoryFilter filter)
+    {
+        return this.DeleteHistory(this.Parent?.Engine, filter);
+    }
+
     public virtual void DeleteHistoryLegacy()
     {
     }

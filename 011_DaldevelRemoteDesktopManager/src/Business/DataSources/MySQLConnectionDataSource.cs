@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Drawing;
+using DataTable = System.Data.DataTable;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.HubClients.HttpClient;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.Server.ApiWrapper.Models;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
@@ -41,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             // Only Data is encrypted. The fields copied below are sent as plain values beside it.
-            var encryptedData = securityProvider.Encrypt(dataSource, connection.ID, connection);
+            var encryptedData = securityProvider.Encrypt(dataSource, connection);
 
             return new ConnectionInfoEntity
             {
@@ -49,8 +50,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 ConnectionType = connection.ConnectionType,
                 Data = encryptedData,
                 IsPrivate = connection.IsPrivate,
-                Name = connection.Name,
-                Group = connection.Group,
+                MetaData = { Name = connection.Name, Group = connection.Group },
                 OriginalId = connection.OriginalId ?? Guid.Empty,
                 GroupMain = connection.GroupMain,
                 RepositoryID = connection.RepositoryID.ToGuid(),
@@ -88,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// Either argument may be null. The fields from a missing part keep their defaults, and the
         /// two parts fill separate fields, so their order does not matter.
         /// </summary>
-        public static WebServerInfo ToWebServerInfo(PublicWebInstanceInfo publicWebInstanceInfo, PrivateWebInstanceInfo privateWebInstanceInfo)
+        public static WebServerInfo ToWebServerInfo(this PublicWebInstanceInfo publicWebInstanceInfo, PrivateWebInstanceInfo privateWebInstanceInfo)
         {
             var entity = new WebServerInfo();
             if (publicWebInstanceInfo != null)

@@ -1303,7 +1303,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             if (this.oauthConnector.Login(currentRefreshToken, username, this.UseWindowsAuthentication))
             {
-                LoginInfo = LoginResponseTreatment();
+                LoginInfo = Client.GetLoginInfo();
 
                 if (LoginInfo?.User != null && LoginInfo?.Result == ServerLoginResult.Success)
                 {
@@ -1536,7 +1536,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             var existingMessage = FindIgnoredSystemMessageInfo(dbID, expirationDate.Value, true);
 
-            var message = UnsafeEncryptionUtils.CreateSHAHash(dbID + expirationDate.Value.ToString("yyyMMdd"));
+            var message = EncryptionUtils.CreateSHAHash(dbID + expirationDate.Value.ToString("yyyMMdd"));
             // A matching hash means the user already chose not to see the warning for this
             // expiration date.
             if (existingMessage != null && existingMessage.Message == message)
@@ -1987,7 +1987,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 return string.Empty;
             }
-            return cacheValue.CacheID;
+            return cacheValue.ConnectionCacheID;
         }
 
         public override Connection[] GetConnections(ConnectionEngine engine = null)
@@ -2009,7 +2009,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             // Reuses the entries already fetched by GetDataSourceSettings(string) for the shared
             // vault, which saves a second request. The array is not cleared here, so later calls
             // reuse it until that method runs again.
-            if (engine.IsCurrentSharedVault(state: null) && !dataSourceSettingsConnectionData.IsNullOrEmpty())
+            if (engine.IsCurrentSharedVault(dataSource: null) && !dataSourceSettingsConnectionData.IsNullOrEmpty())
             {
                 result = ExtractConnectionFromConnectionInfo(dataSourceSettingsConnectionData);
             }
@@ -2192,7 +2192,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return new PermissionProvider(this.Client.GetDataSourcePermissions());
         }
 
-        public ValueTuple<string, Server.Models.Shared.Enums.RecordingSessionType> GetRecordingUrl(Guid recordingID)
+        public ValueTuple<string, RecordingSessionType> GetRecordingUrl(Guid recordingID)
         {
             return this.Client.GetRecordingUrl(recordingID);
         }
@@ -2311,7 +2311,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             // making its own request.
             lastCurrentMaxVersion = cacheValue.Version;
 
-            if (!string.Equals(engine.ConnectionCacheID, cacheValue.CacheID, StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(engine.ConnectionCacheID, cacheValue.ConnectionCacheID, StringComparison.OrdinalIgnoreCase))
             {
                 return true;
             }

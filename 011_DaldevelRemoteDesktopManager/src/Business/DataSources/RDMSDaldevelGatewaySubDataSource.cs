@@ -9,11 +9,11 @@ using Daldevel.Server.ApiWrapper.Models.Gateway;
 using System.Collections.Immutable;
 using System.IdentityModel.Tokens.Jwt;
 using System.Text;
-using Daldevel.Server.Models.Shared.Enums;
-using Gateway = Daldevel.Server.ApiWrapper.Models.Gateway.Gateway;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
+    using Gateway = Daldevel.Server.ApiWrapper.Models.Gateway.Gateway;
+
     /// <summary>
     /// Server-backed gateway source: each call goes to the server client and maps the wire models
     /// into the app's gateway types.
@@ -33,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return ConvertToDaldevelGatewayHealth(DataSource.Client.CheckGatewayHealth(gatewayID));
         }
 
-        public override (DaldevelGatewayToken token, string errorMessage) GenerateNetScanToken(Guid gatewayId)
+        public override (DaldevelGatewayToken token, string server) GenerateNetScanToken(Guid gatewayId)
         {
             Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.TokenContainer> tokenInfo =
                 DataSource.Client.GenerateNetScanToken(gatewayId);
@@ -57,7 +57,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return (null, string.Format(errorMessage));
         }
 
-        public override (DaldevelRecordingToken token, string errorMessage) GenerateRecordingToken(Connection connection, Guid sessionId)
+        public override (DaldevelRecordingToken token, string server) GenerateRecordingToken(Connection connection, Guid sessionId)
         {
             Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.RecordingTokenContainer> tokenInfo =
                 DataSource.Client.GenerateRecordingToken(connection.ID, sessionId);
@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return (null, string.Format(errorMessage, connection.Host));
         }
 
-        public override (DaldevelGatewayToken token, string errorMessage) GenerateToken(Connection connection, string alternateHost)
+        public override (DaldevelGatewayToken token, string server) GenerateToken(Connection connection, string alternateHost)
         {
             Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.TokenContainer> tokenInfo =
                 DataSource.Client.GenerateGatewayToken(connection.ID, alternateHost);
@@ -96,7 +96,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return (null, string.Format(errorMessage, connection.Host));
         }
 
-        public override (DaldevelGatewayToken token, string errorMessage) GenerateToken(Connection connection, Guid gatewayId, string alternateHost, ApplicationProtocols applicationProtocol)
+        public override (DaldevelGatewayToken token, string server) GenerateToken(Connection connection, Guid gatewayId, string alternateHost, ApplicationProtocols applicationProtocol)
         {
             Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<Daldevel.Server.ApiWrapper.Models.Gateway.TokenContainer> tokenInfo =
                 DataSource.Client.GenerateGatewayToken(connection.ID, gatewayId, alternateHost, applicationProtocol);

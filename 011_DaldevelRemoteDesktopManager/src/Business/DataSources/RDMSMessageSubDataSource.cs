@@ -10,6 +10,7 @@ using Daldevel.Server.Models.Shared.Models.SecureMessage;
 using Daldevel.Server.Models.Shared.Models.SecureMessage.Attachment;
 using Daldevel.Server.Models.Shared.Models.SecureMessage.Content;
 using Daldevel.Utils;
+using Microsoft.AspNetCore.StaticFiles;
 using SecureAttachmentType = Daldevel.RemoteDesktopManager.SecureAttachmentType;
 using SecureMessagePermission = Daldevel.RemoteDesktopManager.SecureMessagePermission;
 

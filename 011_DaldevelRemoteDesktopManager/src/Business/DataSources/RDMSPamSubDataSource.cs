@@ -134,7 +134,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             try {
                 // Dereferences Parent and Parent.Client without a check, unlike the other members.
                 using (RDMSConnectionDataSource.GetConnectionsStopwatch()) {
-                    var ret = Parent.ExtractConnectionFromConnectionInfo(Parent.Client.GetData(vaultId: vaultId.Value.ToString())?.Connections);
+                    var ret = Parent.ExtractConnectionFromConnectionInfo(Parent.Client.GetData(null, null, vaultId.Value.ToString())?.Connections);
                     RDMSConnectionDataSource.LogGetConnections(ret);
                     return ret;
                 }

@@ -477,7 +477,7 @@ public class RDMSSecuritySubDataSource : SecuritySubDataSource
                 ConnectionManager.Logoff();
                 try
                 {
-                    if (DataSource.Login() == ServerLoginResult.Valid)
+                    if (DataSource.Login(useCredentials: true) == ServerLoginResult.Valid)
                     {
                         return true;
                     }

@@ -9,20 +9,17 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Server.ApiWrapper;
 using Daldevel.Server.ApiWrapper.Models;
-using Daldevel.Server.ApiWrapper.Parameters;
 using Daldevel.Server.Pam.Dto;
 using Daldevel.RemoteDesktopManager.Business.Results;
 using Daldevel.Server.ApiWrapper.Models.Gateway;
 using System.Threading;
-using Daldevel.Server.ApiWrapper.Models.Server;
-using Daldevel.Server.Pam.Core.Sdk.FileProcessing;
-using Daldevel.Server.Pam.Dto.PamDashboard;
 using Daldevel.Utils;
-using Integration;
 using Daldevel.RemoteDesktopManager.Forms;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
+    using Gateway = Daldevel.Server.ApiWrapper.Models.Gateway.Gateway;
+
     public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     {
         /// <summary>
@@ -171,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// The name passed to the timing scope is the same for both overloads, so their timings are
         /// logged under one name.
         /// </summary>
-        public Entities.InfoDataEntity<TokenContainer> GenerateGatewayToken(Guid connectionId, Guid gatewayId, string alternateHost, Server.Models.Shared.Enums.ApplicationProtocols applicationProtocol)
+        public Entities.InfoDataEntity<TokenContainer> GenerateGatewayToken(Guid connectionId, Guid gatewayId, string alternateHost, ApplicationProtocols applicationProtocol)
         {
             using (DebugStopwatchManager.Create(nameof(GenerateGatewayToken), true, ProfilerLevel.WARNING, false, false, DEBUG_PREFIX))
             {
@@ -380,7 +377,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 // The cache version is logged as hexadecimal with a 0x prefix.
                 ProfileManager.LogDebug("Version: 0x" + (cacheData?.Version).ByteArrayToHexString());
-                ProfileManager.LogDebug("CacheID: " + cacheData?.CacheID);
+                ProfileManager.LogDebug("CacheID: " + cacheData?.ConnectionCacheID);
 
                 return cacheData;
             }

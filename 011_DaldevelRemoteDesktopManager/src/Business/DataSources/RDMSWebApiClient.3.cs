@@ -17,43 +17,45 @@ using RemoteDesktopManager.Business.Shared.Dashboard;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
+    using Gateway = Daldevel.Server.ApiWrapper.Models.Gateway.Gateway;
+
     public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     {
         public ConnectionHandbookPage GetConnectionHandbookPage(Guid connectionId, Guid pageId)
         {
             // The stopwatch is disposed when the method returns, so the timing covers the whole
             // server call. Every getter below follows the same pattern.
-            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionHandbookPage), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionHandbookPage), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetConnectionHandbookPage(connectionId, pageId));
         }
 
         public ConnectionHandbookPage[] GetConnectionHandbookPages(Guid connectionID)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionHandbookPages), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionHandbookPages), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetConnectionHandbookPages(connectionID));
         }
         
         public ConnectionHandbookPageHistory[] GetConnectionHandbookPagesHistory(Guid connectionID)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionHandbookPagesHistory), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionHandbookPagesHistory), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetConnectionHandbookPagesHistory(connectionID));
         }
 
         public string GetConnectionOverridesHash()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionOverridesHash), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionOverridesHash), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetConnectionOverridesHash());
         }
 
         public ConnectionInfoEntity[] GetConnectionsWithMultiVaultFilter(Guid[] repositoryIDs, MultiVaultSearchItemParameters searchParameters)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionsWithMultiVaultFilter), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionsWithMultiVaultFilter), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetConnectionsWithMultiVaultFilter(repositoryIDs, searchParameters));
         }
 
         public ConnectionType[] GetConnectionTypes(Guid[] repositoryIDs)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionTypes), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetConnectionTypes), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetConnectionTypes(repositoryIDs));
         }
 
@@ -63,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// </summary>
         public CredentialEntryDetails GetCredentialEntryDetails(Guid connectionId)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetCredentialEntryDetails), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetCredentialEntryDetails), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             var json = ExecuteActionData(() => WebClient.GetCredentialEntryDetails(connectionId));
             if (json == null)
             {
@@ -95,13 +97,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public EntrySummary GetCredentialsTree(Guid repositoryId)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetCredentialsTree), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetCredentialsTree), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetCredentialTree(repositoryId));
         }
 
         public UserEntity GetCurrentUser(string password)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetCurrentUser), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetCurrentUser), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             // Besides the password, the local machine name and the current Windows user name are
             // sent with the request.
             var @params = new LoginParameters { Password = password, LocalMachineName = Environment.MachineName, LocalUserName = SecurityManager.CurrentWindowsUserName };
@@ -110,7 +112,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public DashboardWidgetVaultLayout GetDashboardWidgetLayout(Guid vaultLayoutId, Guid userId, Guid vaultId)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetDashboardWidgetLayout), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetDashboardWidgetLayout), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetCustomDashboardLayout(vaultLayoutId, userId, vaultId));
         }
 
@@ -123,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             // The stopwatch is kept in a named variable so its Count can be set once the data
             // arrives. It also uses the Datasource profiler level rather than DatasourceGet.
-            using var stopwatch = DebugStopwatchManager.Create(nameof(GetData), true, ProfilerLevel.Datasource, prefixe: DEBUG_PREFIX);
+            using var stopwatch = DebugStopwatchManager.Create(nameof(GetData), true, ProfilerLevel.Datasource, prefix: DEBUG_PREFIX);
             var options = new DataOptionsEntity
             {
                 ConnectionCacheID = proxyConnectionCacheID,
@@ -180,43 +182,43 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public DataSourceInfoEntity GetDataSourceInfo()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourceInfo), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourceInfo), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetDataSourceInfo());
         }
 
         public DataSourceLicense[] GetDataSourceLicenses()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourceLicenses), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourceLicenses), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetDataSourceLicenses());
         }
 
         public DataSourcePermissionModel GetDataSourcePermissions()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourcePermissions), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourcePermissions), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetDataSourcePermissions());
         }
 
         public DataSourceSettingHistoryEntity[] GetDataSourceSettingHistories()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourceSettingHistories), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourceSettingHistories), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetDataSourceSettingHistories());
         }
 
         public string GetDataSourceSettingHistoryData(int historyData)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourceSettingHistoryData), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourceSettingHistoryData), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetDataSourceSettingHistoryData(historyData));
         }
 
         public DataSourceSettings GetDataSourceSettings()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourceSettings), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetDataSourceSettings), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetDataSourceSettings(false));
         }
 
         public Gateway[] GetDaldevelGateways()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetDaldevelGateways), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetDaldevelGateways), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             // Gateways that belong to a gateway farm are dropped, leaving only those with no
             // GatewayFarmId.
             return ExecuteActionMultipleData(() => WebClient.GetDaldevelGateways()).Where(g => !g.GatewayFarmId.HasValue).ToArray();
@@ -224,7 +226,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public DataSourceSettings GetEditDataSourceSettings()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetEditDataSourceSettings), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetEditDataSourceSettings), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             // This is the same server call as GetDataSourceSettings; only the boolean argument
             // differs, true here and false there.
             return ExecuteActionData(() => WebClient.GetDataSourceSettings(true));
@@ -232,7 +234,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public string GetEmbeddedAttachment(string connectionID, PrivateAttachmentType privateAttachmentType, bool offlineCacheSync)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetEmbeddedAttachment), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetEmbeddedAttachment), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             // The attachment type is sent as its string form, produced by AttachmentManager,
             // rather than as the enum value.
             return ExecuteActionData(() => WebClient.GetEmbeddedAttachment(connectionID, AttachmentManager.ToPrivateAttachmentTypeString(privateAttachmentType), offlineCacheSync));
@@ -240,7 +242,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public ConnectionInfoEntity GetEntrySensitive(Guid entryId)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetEntrySensitive), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetEntrySensitive), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             // ExecuteAction returns a result wrapper, and a null wrapper yields null instead of
             // throwing.
             var res = ExecuteAction(() => WebClient.GetEntrySensitive(entryId));
@@ -249,50 +251,50 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public Gateway GetGateway(Guid gatewayId)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetGateway), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetGateway), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetGateway(gatewayId));
         }
 
         public string[] GetGroupNames()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetGroupNames), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetGroupNames), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetGroupNames());
         }
 
         public ConnectionHandbookPage[] GetHandbookPagesWithFilter(string filter)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetHandbookPagesWithFilter), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetHandbookPagesWithFilter), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetHandbookPagesWithFilter(filter, null, null));
         }
 
         public ConnectionHistoryEntity[] GetHistory(Guid connectionID)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetHistory), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetHistory), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetHistory(connectionID));
         }
 
         public ConnectionHistoryEntity[] GetHistoryDeleted(Guid repositoryID)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetHistoryDeleted), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetHistoryDeleted), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetHistoryDeleted(repositoryID));
         }
 
         public ConnectionStateInformationDetail GetLockEdit(Guid connectionID)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetLockEdit), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetLockEdit), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetLockEdit(connectionID));
         }
 
         public ConnectionLogEntity[] GetLogEntries(LogFilterEntity logFilter)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetLogEntries), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetLogEntries), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             // The coalesce guarantees callers receive an array, empty when there is no data.
             return ExecuteActionMultipleData(() => WebClient.GetLogEntries(logFilter)) ?? Array.Empty<ConnectionLogEntity>();
         }
 
         public LoginAttemptEntity[] GetLoginAttempt(LoginAttemptFilterEntity filter)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetLoginAttempt), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetLoginAttempt), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetLoginAttempt(filter));
         }
 
@@ -309,25 +311,25 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
         public LogMessageEntity[] GetLogMessages(LogServerFilter filter)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetLogMessages), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetLogMessages), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetLogMessages(filter));
         }
 
         public string[] GetLogProfilers()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetLogProfilers), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetLogProfilers), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetLogProfilers());
         }
 
         public string[] GetMachineNames()
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetMachineNames), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetMachineNames), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionMultipleData(() => WebClient.GetMachineNames());
         }
 
         public byte[] GetMaxSessionVersion(string repositoryID)
         {
-            using var _ = DebugStopwatchManager.Create(nameof(GetMaxSessionVersion), true, ProfilerLevel.DatasourceGet, prefixe: DEBUG_PREFIX);
+            using var _ = DebugStopwatchManager.Create(nameof(GetMaxSessionVersion), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
             return ExecuteActionData(() => WebClient.GetMaxSessionVersion(repositoryID));
         }
     }

@@ -4,29 +4,12 @@ using System.Security;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Server.ApiWrapper.Models;
-using Daldevel.Server.ApiWrapper.Models.Enums;
-using Daldevel.Server.ApiWrapper.Models.ExportImport;
-using Daldevel.Server.ApiWrapper.Models.Exposures;
-using Daldevel.Server.ApiWrapper.Models.Observability;
-using Daldevel.Server.ApiWrapper.Models.PublicClients;
-using Daldevel.Server.ApiWrapper.Models.SecureMessages;
-using Daldevel.Server.ApiWrapper.Models.SodiumSecretsShareInfo;
 using Daldevel.Server.EntryNextAction;
-using Daldevel.Server.Models.Shared.Enums;
-using Daldevel.Server.Models.Shared.Inputs;
 using Daldevel.Server.Models.Shared.Models;
 using Daldevel.Server.Models.Shared.Models.SecureMessage.Attachment;
-using Daldevel.Server.Models.Shared.Models.Tag;
-using Daldevel.Server.Pam.Dto.Accesses;
 using Daldevel.Server.Pam.Dto.Log;
 using Daldevel.Utils;
-using Daldevel.Server.Models.Shared.Models.CredentialSecurity;
-using Daldevel.Server.Models.Shared.Models.Daldevel;
-using Daldevel.Server.Models.Shared.Models.EmergencyAccess;
-using Daldevel.Server.Models.Shared.Models.MobilePush;
-using Daldevel.Server.Models.Shared.Models.WebClient;
 using Daldevel.Server.Models.Shared.Pam;
-using Daldevel.Server.Pam.Dto.PamDashboard;
 using SecureMessage = Daldevel.Server.Models.Shared.Models.SecureMessage.SecureMessage;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
@@ -210,6 +193,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 // This goes through GetWebClient() rather than the WebClient property that the
                 // other methods use.
                 return ExecuteActionData(() => GetWebClient().GetPrivateWebInstanceInformation());
+            }
+        }
+
+        /// <summary>
+        /// What the server tells before sign-in; like GetPrivateWebInstanceInformation it goes through GetWebClient().
+        /// </summary>
+        public PublicWebInstanceInfo GetPublicWebInstanceInformation()
+        {
+            using (DebugStopwatchManager.Create(nameof(GetPublicWebInstanceInformation), true, prefix: DEBUG_PREFIX))
+            {
+                return ExecuteActionData(() => GetWebClient().GetPublicWebInstanceInformation());
             }
         }
 

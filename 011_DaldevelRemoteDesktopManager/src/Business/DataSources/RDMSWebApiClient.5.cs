@@ -12,7 +12,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 {
     public DateTime? GetServerTime()
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetServerTime), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetServerTime), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             try
             {
@@ -58,7 +58,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public byte[][] GetServerVersions()
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetServerVersions), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetServerVersions), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             try
             {
@@ -77,11 +77,11 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>A paged result of team folders</returns>
     public PamPagedResult<PamTeamFolderViewModel> GetTeamFolders(PamTeamFolderQueryParameters parameters)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetTeamFolders), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetTeamFolders), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // The query parameters are converted to the server's query type before the call, and
             // the reply is converted into a paged result.
-            return this.ExecuteActionData(() => WebClient.GetTeamFolders(parameters.ConvertToBrarovanPamTeamFolderQueryParameters())).ConvertToPageResult();
+            return RDMSPamHelper.ConvertToPageResult<PamTeamFolderViewModel>(this.ExecuteActionData(() => WebClient.GetTeamFolders(RDMSPamHelper.ConvertToBrarovanPamTeamFolderQueryParameters(parameters))));
         }
     }
 
@@ -96,7 +96,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
         // rather than null.
         if (!DataSource.IsLogged) return Array.Empty<TodoEntity>();
 
-        using (Managers.DebugStopwatchManager.Create(nameof(GetTodoData), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetTodoData), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return ExecuteActionMultipleData(() => WebClient.GetTodoData(todoFilter));
         }
@@ -104,7 +104,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public TwoFactorInfo GetTwoFactorInfo(string userSecurityEntityID)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetTwoFactorInfo), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetTwoFactorInfo), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // Guid.Parse runs before any request. A null or non-GUID id throws here and is not
             // caught by this method.
@@ -118,7 +118,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>An array of RepositoryEntity available for the connected user</returns>
     public RepositoryEntity[] GetUnassignedAvailableRepositories()
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetUnassignedAvailableRepositories), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetUnassignedAvailableRepositories), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // The null-conditional makes the lambda yield null instead of throwing when WebClient
             // is null.
@@ -133,7 +133,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The user with details</returns>
     public UserEntity GetUser(Guid userId)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetUser), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetUser), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             var result = this.ExecuteActionData(() => WebClient.GetUser(userId));
             return result;
@@ -146,7 +146,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>An array of available user names</returns>
     public string[] GetUserNames()
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetUserNames), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetUserNames), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionMultipleData(() => WebClient.GetUserNames());
         }
@@ -160,7 +160,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The user roaming settings if found otherwise null</returns>
     public Server.Models.UserRoamingSettingModel GetUserRoamingSettings(UserRoamingSettingType settingType, string cacheId)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetUserRoamingSettings), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetUserRoamingSettings), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionData(() => WebClient.GetUserRoamingSettings(settingType, cacheId));
         }
@@ -168,7 +168,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public UserEntity[] GetUsers()
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetUsers), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetUsers), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return ExecuteActionMultipleData(() => WebClient.GetUsers());
         }
@@ -176,7 +176,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public UserListItem[] GetUsersList()
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetUsersList), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetUsersList), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return ExecuteActionMultipleData(() => WebClient.GetUsersList());
         }
@@ -188,7 +188,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>An array of RepositoryAccessRequestEntity available for the connected user</returns>
     public RepositoryAccessRequestEntity[] GetUsersPendingVaultAccessRequests(Guid userID)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetUsersPendingVaultAccessRequests), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetUsersPendingVaultAccessRequests), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionMultipleData(() => WebClient.GetUserPendingRepositoryAccessRequests());
         }
@@ -200,7 +200,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>An array of user ID available for the connected user</returns>
     public Guid[] GetUsersWithSubscription()
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetUsersWithSubscription), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetUsersWithSubscription), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return ExecuteActionMultipleData(() => WebClient.GetUsersWithSubscription());
         }
@@ -211,7 +211,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// </summary>
     public EntrySummary GetUserVaultCredentialsTree()
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetUserVaultCredentialsTree), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetUserVaultCredentialsTree), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionData(() => WebClient.GetUserVaultCredentialTree());
         }
@@ -225,7 +225,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>An instance of RepositoryAccessRequestEntity matching the id</returns>
     public RepositoryAccessRequestEntity GetVaultAccessRequest(Guid id)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetVaultAccessRequest), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetVaultAccessRequest), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionData(() => WebClient.GetRepositoryAccessRequestByID(id));
         }
@@ -237,7 +237,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>An array of RepositoryAccessRequestEntity available for the connected user</returns>
     public RepositoryAccessRequestEntity[] GetVaultAccessRequests()
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GetVaultAccessRequests), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GetVaultAccessRequests), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionMultipleData(() => WebClient.GetRepositoryAccessRequests());
         }
@@ -257,7 +257,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>True if the save is a success</returns>
     public bool GrantTemporaryAccess(AccessRequestEntity accessRequest, AccessRequestEntity[] linkedRequests = null)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(GrantTemporaryAccess), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(GrantTemporaryAccess), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             var result = ExecuteAction(() => WebClient.GrantTemporaryAccess(accessRequest, linkedRequests));
 
@@ -273,7 +273,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>True if the repository is encrypted</returns>
     public bool IsPasswordProtected(Guid repositoryId)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(IsPasswordProtected), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(IsPasswordProtected), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionData(() => WebClient.IsPasswordProtected(repositoryId));
         }
@@ -285,7 +285,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <param name="id">The access request ID</param>
     public void LockAccessRequest(Guid id)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(LockAccessRequest), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(LockAccessRequest), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // The server's answer is discarded, so the caller learns nothing about the lock
             // outcome from this method.
@@ -300,7 +300,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The result of the operation</returns>
     public BaseResultEntity LockEdit(Guid connectionID)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(LockEdit), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(LockEdit), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionResult(() => this.WebClient.LockEdit(connectionID));
         }
@@ -309,7 +309,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public void LockVaultAccessRequest(Guid requestId, Guid lockedByID)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(LockVaultAccessRequest), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(LockVaultAccessRequest), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // The server's answer is discarded, so the caller learns nothing about the lock
             // outcome from this method.
@@ -319,7 +319,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public RDMSLoginInfo Login(string userName, Server.ApiWrapper.Models.LoginParameters parameters, CancellationToken? cancellationToken = null)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(Login), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(Login), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             var serverInfo = this.DataSource.ServerInfo;
 
@@ -351,7 +351,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
             // The server's login data is converted into the client-side login info before it is
             // returned.
-            return this.ToRDMSLogin(result.Data);
+            return ToRDMSLogin(result.Data);
         }
     }
 
@@ -360,7 +360,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// </summary>
     public void LogOff(bool clearAuthContext = true)
     {
-        using (Managers.DebugStopwatchManager.Create($"{nameof(LogOff)} {nameof(clearAuthContext)}: {clearAuthContext}", profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create($"{nameof(LogOff)} {nameof(clearAuthContext)}: {clearAuthContext}", true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // With no client ever created there is no session to end, so no request is made.
             if (this.webClient == null) return;
@@ -389,7 +389,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The result of the operation</returns>
     public BaseResultEntity MarkAsClosed(Guid connectionID)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(MarkAsClosed), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(MarkAsClosed), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionResult(() => this.WebClient.MarkAsClosed(connectionID));
         }
@@ -402,7 +402,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The result of the operation</returns>
     public BaseResultEntity MarkAsClosedRunnings(Guid connectionID)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(MarkAsClosedRunnings), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(MarkAsClosedRunnings), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionResult(() => this.WebClient.MarkAsClosedRunnings(connectionID));
         }
@@ -415,7 +415,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The result of the operation</returns>
     public BaseResultEntity ReleaseLockEdit(Guid connectionID)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(ReleaseLockEdit), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(ReleaseLockEdit), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionResult(() => this.WebClient.ReleaseLockEdit(connectionID));
         }
@@ -428,7 +428,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The result of the operation</returns>
     public BaseResultEntity ReportAnIssue(Issue issue)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(ReportAnIssue), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(ReportAnIssue), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionResult(() => this.WebClient.ReportAnIssue(issue));
         }
@@ -436,7 +436,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public BaseResultEntity ResetPamCredentialPassword(Guid id)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(ResetPamCredentialPassword), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(ResetPamCredentialPassword), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // The result type is named explicitly for ExecuteActionResult here, unlike the other
             // result-returning calls in this file.
@@ -446,7 +446,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public void ResetServerCache(ServerCacheElement cacheElement)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(ResetServerCache), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(ResetServerCache), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // This call is not wrapped in an ExecuteAction helper, so exceptions from
             // InvalidateCacheElement reach the caller directly.
@@ -456,7 +456,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public void ResetWebClient()
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(ResetWebClient), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(ResetWebClient), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // The dropped client is not logged out here, and the next GetWebClient call builds a
             // new one. UserCanceled is cleared as well, so a fresh client starts without a pending
@@ -472,7 +472,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <param name="accessRequest">The request to change</param>
     public void SaveAccessRequest(AccessRequestEntity accessRequest, AccessRequestEntity[] linkedRequests = null)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(SaveAccessRequest), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(SaveAccessRequest), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // The server's answer is discarded, and the method returns nothing.
             _ = this.ExecuteAction(() => this.WebClient.SaveAccessRequest(accessRequest, linkedRequests));
@@ -481,7 +481,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public BaseResultEntity SaveAccount(UserProfileModel accountInfo)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(SaveAccount), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(SaveAccount), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionResult(() => this.WebClient.SaveAccount(accountInfo));
         }
@@ -489,7 +489,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
 
     public BaseResultEntity SaveAttachment(AttachmentItem attachment, CancellationToken? cancellationToken = null)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(SaveAttachment), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(SaveAttachment), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // The cancellation token is forwarded to the web client, so an upload can be cancelled
             // by the caller.
@@ -504,7 +504,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The result of the operation</returns>
     public BaseResultEntity SaveConnection(ConnectionInfoEntity connection)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(SaveConnection), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(SaveConnection), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // This uses ExecuteAction rather than ExecuteActionResult. The value it returns is
             // handed back to the caller unchanged.
@@ -519,7 +519,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The result of the operation</returns>
     public BaseResultEntity SaveConnectionOverride(ConnectionOverrideInfoEntity connectionOverride)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(SaveConnectionOverride), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(SaveConnectionOverride), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionResult(() => this.WebClient.SaveConnectionOverride(connectionOverride));
         }
@@ -532,7 +532,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The result of the operation</returns>
     public BaseResultEntity SaveConnections(ConnectionInfoEntity[] connectionInfos)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(SaveConnections), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(SaveConnections), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // This uses ExecuteAction rather than ExecuteActionResult. The value it returns is
             // handed back to the caller unchanged.
@@ -547,7 +547,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <param name="layout">The dashboard layout to save</param>
     public void SaveDashboardWidgetLayout(Guid userId, DashboardWidgetVaultLayout layout)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(SaveDashboardWidgetLayout), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(SaveDashboardWidgetLayout), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             // The arguments are passed to the server in the order layout, then user ID, which is
             // the reverse of this method's parameters.
@@ -562,7 +562,7 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
     /// <returns>The result of the operation</returns>
     public BaseResultEntity SaveDataSourceSettings(DataSourceSettingsEntity dataSourceSettings)
     {
-        using (Managers.DebugStopwatchManager.Create(nameof(SaveDataSourceSettings), profilerLevel: ProfilerLevel.RepositoryContent, prefixMessage: DEBUG_PREFIX))
+        using (Managers.DebugStopwatchManager.Create(nameof(SaveDataSourceSettings), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
         {
             return this.ExecuteActionResult(() => this.WebClient.SaveDataSourceSettings(dataSourceSettings));
         }

@@ -9,11 +9,9 @@ using System;
 using System.Net.Http.Headers;
 using System.Threading;
 using Daldevel.Cloud.ApiWrapper;
-using Daldevel.PasswordVaultManager;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.UniversalBrokerLib;
 using Daldevel.Utils;
 using BaseResultEntity = Daldevel.RemoteDesktopManager.Business.Entities.BaseResultEntity;
 
@@ -217,7 +215,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     doThrow = LogManager.LogSilentErrorWithoutErrorHandling(exception);
                     break;
                 case ExecuteActionLogMode.LogDebug:
-                    doThrow = LogManager.LogDebug(exception, forceDoThrow: true);
+                    doThrow = LogManager.LogDebug(exception, handleError: true);
                     break;
             }
 
@@ -321,11 +319,5 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// </summary>
         private delegate T ExecuteActionDelegate<out T>()
             where T : BaseResultEntity;
-
-
-        Daldevel.RemoteDesktopManager.Business.Entities.InfoDataEntity<BrarovanPamCheckout[]> IBrarovanPamWebApiClient.GetActivePendingPamCheckouts()
-        {
-            return WebClient.GetActivePendingPamCheckouts();
-        }
     }
 }

@@ -173,7 +173,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return [];
             }
 
-            return (Connection[])SerializationManager.LoadObjectFromString(connections, typeof(Connection[]));
+            return (Connection[])SerializationManager.LoadObjectFromString(connections, typeof(Connection[]), false);
         }
 
         public override string GetDataSourceFileName()

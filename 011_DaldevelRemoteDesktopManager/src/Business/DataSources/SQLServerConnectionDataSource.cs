@@ -22,6 +22,8 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using global::RemoteDesktopManager.Business.Shared.Models;
 using Microsoft.Data.SqlClient;
+using LicenseManager = Daldevel.RemoteDesktopManager.Managers.LicenseManager;
+using SecurityManager = Daldevel.RemoteDesktopManager.Managers.SecurityManager;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
@@ -1484,7 +1486,7 @@ WHERE name = @databaseName";
         public override string GetSchemaXml()
         {
             string counts = SqlClientUtils.GetDataSet(DIAGNOS_ROW_COUNT_SQL, ConnectionString).Tables[0]
-                .AsEnumerable().Select(dr => dr[0].ToString()).Aggregate((c, n) => c + " union all " + n);
+                .Rows.Cast<System.Data.DataRow>().Select(dr => dr[0].ToString()).Aggregate((c, n) => c + " union all " + n);
 
             var parameters = new[]
             {
@@ -2731,8 +2733,7 @@ where o.Name in ('Attachment' ,'ConnectionGroup' ,'ConnectionHistory' ,'Connecti
             {
                 return;
             }
-            Compression.ZipHelper.CreateZipFileFromFolder(folderName + "temp", folderName + fileZipName,
-                string.Empty, OptionManager.OptionSensitive.UseZipCryptoCompression);
+            ZipHelper.CreateZipFileFromFolder(folderName + "temp", folderName + fileZipName);
         }
 
         public static BackupJobEntity ToBackupJobEntity(DataRow dataRow)
@@ -3027,7 +3028,7 @@ where o.Name in ('Attachment' ,'ConnectionGroup' ,'ConnectionHistory' ,'Connecti
             {
                 var title = ex.GetType().Name + " - " + ex.Message;
                 var message = BuildErrorMessage(ex);
-                Log.LogToServer(new LogServerInfo(title, message, LogMessageCategory.BRAROVAN, LogMessageType.Error));
+                Log.LogToServer(new LogServerInfo(title, message, LogMessageCategory.BRAROVAN, LogMessageType.Error, null));
             }
 
             return null;

@@ -19,6 +19,7 @@ using Newtonsoft.Json.Linq;
 using System.Data.SQLite;
 using System.Security.Cryptography.X509Certificates;
 using Daldevel.Protocols;
+using LicenseManager = Daldevel.RemoteDesktopManager.Managers.LicenseManager;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {

@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     return null;
 
                 history = DataSource.Engine.SecurityProvider.Current.Decrypt(this.Parent, connectionID, history);
-                return (Connection)SerializationManager.LoadObjectFromString(history, typeof(Connection));
+                return (Connection)SerializationManager.LoadObjectFromString(history, typeof(Connection), false);
             }
             catch (Exception ex)
             {

@@ -657,6 +657,29 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			return SaveDataRowResult.Failed;
 		}
 
+		/// <summary>
+		/// User groups: none where the data source has no groups of its own.
+		/// </summary>
+		public virtual GroupInfoEntity[] GetGroupInfos()
+		{
+			return Array.Empty<GroupInfoEntity>();
+		}
+
+		public virtual GroupInfoEntity[] GetGroupInfos(Guid userInfoId)
+		{
+			return Array.Empty<GroupInfoEntity>();
+		}
+
+		public virtual bool DeleteGroupInfo(Guid groupInfoId)
+		{
+			return false;
+		}
+
+		public virtual SaveDataRowResult SaveGroupInfo(GroupInfoEntity groupInfo)
+		{
+			return SaveDataRowResult.Failed;
+		}
+
 		public virtual bool SavePersonalConnections(string content)
 		{
 			return false;

@@ -138,7 +138,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             this.IsReady = true;
 
-            return string.IsNullOrEmpty(content) ? null : (Connection[])SerializationManager.LoadObjectFromString(content, typeof(Connection[]));
+            return string.IsNullOrEmpty(content) ? null : (Connection[])SerializationManager.LoadObjectFromString(content, typeof(Connection[]), false);
         }
 
         public override string GetDataSourceFileName()

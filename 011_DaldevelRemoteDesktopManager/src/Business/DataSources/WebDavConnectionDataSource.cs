@@ -169,7 +169,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
                 catch (Exception ex)
                 {
-                    LogManager.LogDebug(ex, printStackTrace: false, showInLogWindow: true);
+                    LogManager.LogDebug(ex, false, true);
                     // When Host cannot be parsed as a URL, the directory comes only from Filename.
                     // For example, "sub\\list.xml" gives "sub".
                     return StringUtils.NullToEmpty(Path.GetDirectoryName(Filename)).Replace('\\', '/');
@@ -329,7 +329,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             // The download buffer is sized from the size in the listing. A missing file or a zero
             // size gives an empty result without any download.
-            var communicationData = new byte[item?.Size ?? 0];
+            var communicationData = new byte[item.Size];
             if (communicationData.Length == 0)
             {
                 return [];

@@ -451,7 +451,7 @@ public class XmlConnectionDataSource : BaseXmlConnectionDataSource
             case ".rts":
                 return RoyalTSImporter.Import(FullFileName);
             case ".rtsx":
-                return RoyalTSV2Importer.Import(FullFileName);
+                return RoyalTSV3Importer.Import(FullFileName);
             case ".rtsz":
                 return RoyalTSV3Importer.Import(FullFileName);
         }

@@ -9,6 +9,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     /// </summary>
     public class AccessRequestEntity
     {
+        /// <summary>A member-by-member copy (one request per linked entry).</summary>
+        public AccessRequestEntity Clone() => (AccessRequestEntity)this.MemberwiseClone();
+
         public string ID { get; set; }
 
         public string RepositoryID { get; set; }

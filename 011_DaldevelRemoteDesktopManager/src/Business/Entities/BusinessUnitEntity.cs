@@ -14,6 +14,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string IDString => ID.ToString();
 
+        /// <summary>A copy of the business unit (its cached list stays unchanged by edits to the copy).</summary>
+        public BusinessUnitEntity Clone() => (BusinessUnitEntity)this.MemberwiseClone();
+
         public string Name { get; set; } = string.Empty;
 
         public string Description { get; set; } = string.Empty;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
@@ -30,24 +32,35 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
 		/// <summary>
 		/// With no subtype, the label comes from the ConnectionType enum. With a subtype, it is
-		/// looked up through the current Session, and it is empty when there is no session.
+		/// the name of the add-on that subtype names.
 		/// ConnectionType must hold a value here, or .Value throws.
 		/// </summary>
 		public string ConnectionTypeDescription
 		{
 			get
 			{
-				ConnectionType value = (ConnectionType)this.ConnectionType.Value;
-				if (string.IsNullOrEmpty(this.ConnectionSubType))
-				{
-					return Handler<ConnectionType>.GetConnectionTypeDescription(value);
-				}
-				if (Session.Instance == null)
-				{
-					return string.Empty;
-				}
-				return Session.Instance.GetSubConnectionDefinition(this.ConnectionSubType);
+				return GetConnectionTypeDescription(AddOnManager.AddOnName);
 			}
+		}
+
+		public string GetConnectionTypeDescription(Func<string, string> getAddOnName)
+		{
+			ConnectionType value = (ConnectionType)this.ConnectionType.Value;
+			if (string.IsNullOrEmpty(this.ConnectionSubType))
+			{
+				return LocalizationManager.GetEnumText(value);
+			}
+			return getAddOnName(this.ConnectionSubType);
+		}
+
+		public ImagePaletteType GetImagePaletteType(Func<ConnectionType, ImagePaletteType> getImagePaletteType)
+		{
+			return getImagePaletteType((ConnectionType)this.ConnectionType.GetValueOrDefault());
+		}
+
+		public string GetSvgName(Func<ConnectionType, string, string, string> getDefaultSvgName)
+		{
+			return getDefaultSvgName((ConnectionType)this.ConnectionType.GetValueOrDefault(), this.ConnectionSubType, this.ConnectionMasterSubType);
 		}
 
 		public int? ConnectionType { get; set; }
@@ -71,6 +84,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 		[DefaultValue("")]
 		public string Groups { get; set; }
 
+		/// <summary>
+		/// The entry's parent (a sub-entry's owner) when the version was recorded; null for none.
+		/// </summary>
+		public Guid? ParentID { get; set; }
+
+		/// <summary>The Hub's id of this history record.</summary>
+		public Guid Uuid { get; set; }
+
 		[DefaultValue("")]
 		public string HistoryType { get; set; }
 
@@ -89,24 +110,24 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 					{
 						if (text == "insert")
 						{
-							return LanguageHandler.Instance.Current.lblInsert;
+							return UIResources.lblInsert;
 						}
 						if (text == "delete")
 						{
-							return LanguageHandler.Instance.Current.lblDelete;
+							return UIResources.lblDelete;
 						}
 						if (text == "resurrect")
 						{
-							return LanguageHandler.Instance.Current.lblResurrect;
+							return UIResources.lblResurrect;
 						}
 						if (text == "moverepository")
 						{
-							return LanguageHandler.Instance.Current.lblMoveRepository;
+							return UIResources.lblMoveRepository;
 						}
 					}
 					else
 					{
-						return LanguageHandler.Instance.Current.lblUpdate;
+						return UIResources.lblUpdate;
 					}
 				}
 				return null;
@@ -180,7 +201,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 				}
 				if (this.MetaDataObject == null || string.IsNullOrEmpty(this.MetaDataObject.Name))
 				{
-					return "<" + LanguageHandler.Instance.Current.gbDatabaseTemplate + ">";
+					return "<" + UIResources.gbDatabaseTemplate + ">";
 				}
 				return this.MetaDataObject.Name;
 			}
@@ -253,7 +274,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
 		/// <summary>
 		/// Returns null for null input. Otherwise it hands the rewritten string to
-		/// RDMXMLUtils.NodeParse.
+		/// SerializationManager.LoadObjectFromString.
 		/// </summary>
 		public static RDMOConnectionMetaData GetMetaDataFromString(string value)
 		{
@@ -281,7 +302,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 			{
 				result = result.Replace(string.Format("", property), string.Format("", property, "")).Replace(string.Format("", property), string.Format("", property, ""));
 			}));
-			return RDMXMLUtils.NodeParse<RDMOConnectionMetaData>(result, false);
+			return SerializationManager.LoadObjectFromString<RDMOConnectionMetaData>(result, false);
 		}
 
 		/// <summary>

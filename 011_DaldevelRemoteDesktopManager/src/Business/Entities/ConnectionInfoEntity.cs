@@ -6,7 +6,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
   using Newtonsoft.Json;
   using Daldevel.RemoteDesktopManager;
   using Daldevel.Utils;
-  using A;
 
   [JsonPartial]
   public class ConnectionInfoEntity
@@ -199,7 +198,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         // Empty metadata serializes to null rather than to an empty XML document.
         if (this.MetaData.IsEmpty)
           return null;
-        return Serializer.XmlSerializeToString(this.MetaData);
+        return Managers.SerializationManager.SaveObjectToString(this.MetaData);
       }
       set
       {
@@ -209,7 +208,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
           this.MetaData = new ConnectionMetaDataEntity();
           return;
         }
-        this.MetaData = Serializer.XmlDeserializeFromString<ConnectionMetaDataEntity>(value, false);
+        this.MetaData = Managers.SerializationManager.LoadObjectFromString<ConnectionMetaDataEntity>(value, false);
       }
     }
 

@@ -2,8 +2,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
   using System;
   using System.Data;
-  using A;
-  using Daldevel.License;
   using Daldevel.RemoteDesktopManager.Business.Entities.Database;
   using Daldevel.Utils;
 

@@ -156,6 +156,26 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         [DefaultValue("")]
         public string Version { get; set; }
 
+        public string TargetName { get; set; }
+
+        public Guid? TargetID { get; set; }
+
+        public int? ProcessExitCode { get; set; }
+
+        public Guid? DaldevelGatewayId { get; set; }
+
+        public Guid? DaldevelGatewayFarmId { get; set; }
+
+        public Guid? DaldevelGatewaySessionId { get; set; }
+
+        /// <summary>False when the data source doesn't let the user edit or close this entry.</summary>
+        public bool CanModify { get; set; } = true;
+
+        /// <summary>The vault's name as the data source gave it, read by RepositoryName instead of the lookup.</summary>
+        public void SetVaultName(string name) => vaultName = name;
+
+        private string vaultName;
+
         // Formatted once and cached; later changes to ActiveTime are not reflected because the
         // cache is never cleared.
         public string ActiveTimeText
@@ -168,7 +188,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                     return string.Empty;
                 if (activeTimeText == null)
                 {
-                    activeTimeText = Daldevel.RemoteDesktopManager.Business.ApplicationModel.TimeFormatter.FormatActiveTime(this.ActiveTime.GetValueOrDefault());
+                    activeTimeText = Managers.FormatManager.FormatTimeSpan(this.ActiveTime.GetValueOrDefault());
                 }
 
                 return activeTimeText;
@@ -193,18 +213,20 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             get
             {
-                return Daldevel.RemoteDesktopManager.Business.ApplicationModel.TimeFormatter.FormatDuration(this.StartDateTime, this.EndDateTime);
+                return Managers.FormatManager.GetDurationText(this.StartDateTime, this.EndDateTime);
             }
         }
 
-        // Looked up on every read; nothing is cached here.
+        // Looked up on every read unless the data source set the vault name.
         public string RepositoryName
         {
             get
             {
+                if (vaultName != null)
+                    return vaultName;
                 if (!this.RepositoryID.HasValue)
                     return string.Empty;
-                return Daldevel.RemoteDesktopManager.Business.Repositories.Repository.GetRepositoryName(this.RepositoryID.ToString());
+                return Managers.RepositoryManager.GetRepositoryName(this.RepositoryID.ToString());
             }
         }
 
@@ -218,51 +240,51 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             if (row == null)
                 return;
 
-            this.ActiveTime = DBSqLite.Utils.DBUtils.GetNullableInt(row, "ActiveTime");
-            this.ActivityDuration = DBSqLite.Utils.DBUtils.GetNullableInt(row, "ActivityDuration");
-            this.Application = DBSqLite.Utils.DBUtils.GetString(row, "Application");
-            this.CloseMode = DBSqLite.Utils.DBUtils.GetNullableInt(row, "CloseMode");
-            this.ClosePrompt = DBSqLite.Utils.DBUtils.GetString(row, "ClosePrompt");
-            this.Comment = DBSqLite.Utils.DBUtils.GetString(row, "Comment");
-            this.ConnectionID = DBSqLite.Utils.DBUtils.GetNullableGuid(row, "ConnectionID");
-            this.ConnectionName = DBSqLite.Utils.DBUtils.GetString(row, "ConnectionName");
-            this.ConnectionTypeName = DBSqLite.Utils.DBUtils.GetString(row, "ConnectionTypeName");
-            this.ConnectionUsername = DBSqLite.Utils.DBUtils.GetString(row, "ConnectionUsername");
-            this.Cost = DBSqLite.Utils.DBUtils.GetNullableDecimal(row, "Cost");
-            this.CreationDate = DBSqLite.Utils.DBUtils.GetDateTime(row, "CreationDate");
-            this.CredentialConnectionID = DBSqLite.Utils.DBUtils.GetNullableGuid(row, "CredentialConnectionID");
-            this.CustomField1 = DBSqLite.Utils.DBUtils.GetString(row, "CustomField1");
-            this.CustomField2 = DBSqLite.Utils.DBUtils.GetString(row, "CustomField2");
-            this.CustomField3 = DBSqLite.Utils.DBUtils.GetString(row, "CustomField3");
-            this.Data = DBSqLite.Utils.DBUtils.GetString(row, "Data");
-            this.EndDateTime = DBSqLite.Utils.DBUtils.GetNullableDateTime(row, "EndDateTime");
-            this.EndDateTimeUTC = DBSqLite.Utils.DBUtils.GetNullableDateTime(row, "EndDateTimeUTC");
-            this.GroupName = DBSqLite.Utils.DBUtils.GetString(row, "GroupName");
-            this.HostName = DBSqLite.Utils.DBUtils.GetString(row, "HostName");
+            this.ActiveTime = DataRowHelper.GetNullableIntField(row, "ActiveTime");
+            this.ActivityDuration = DataRowHelper.GetNullableIntField(row, "ActivityDuration");
+            this.Application = DataRowHelper.GetStringField(row, "Application");
+            this.CloseMode = DataRowHelper.GetNullableIntField(row, "CloseMode");
+            this.ClosePrompt = DataRowHelper.GetStringField(row, "ClosePrompt");
+            this.Comment = DataRowHelper.GetStringField(row, "Comment");
+            this.ConnectionID = DataRowHelper.GetNullableGuidField(row, "ConnectionID");
+            this.ConnectionName = DataRowHelper.GetStringField(row, "ConnectionName");
+            this.ConnectionTypeName = DataRowHelper.GetStringField(row, "ConnectionTypeName");
+            this.ConnectionUsername = DataRowHelper.GetStringField(row, "ConnectionUsername");
+            this.Cost = DataRowHelper.GetNullableDecimalField(row, "Cost");
+            this.CreationDate = DataRowHelper.GetDateTimeField(row, "CreationDate");
+            this.CredentialConnectionID = DataRowHelper.GetNullableGuidField(row, "CredentialConnectionID");
+            this.CustomField1 = DataRowHelper.GetStringField(row, "CustomField1");
+            this.CustomField2 = DataRowHelper.GetStringField(row, "CustomField2");
+            this.CustomField3 = DataRowHelper.GetStringField(row, "CustomField3");
+            this.Data = DataRowHelper.GetStringField(row, "Data");
+            this.EndDateTime = DataRowHelper.GetNullableDateTimeField(row, "EndDateTime");
+            this.EndDateTimeUTC = DataRowHelper.GetNullableDateTimeField(row, "EndDateTimeUTC");
+            this.GroupName = DataRowHelper.GetStringField(row, "GroupName");
+            this.HostName = DataRowHelper.GetStringField(row, "HostName");
             // The database ID replaces the Guid made in the constructor.
-            this.ID = DBSqLite.Utils.DBUtils.GetGuid(row, "ID");
-            this.IsEmbedded = DBSqLite.Utils.DBUtils.GetNullableBool(row, "IsEmbedded");
+            this.ID = DataRowHelper.GetGuidField(row, "ID");
+            this.IsEmbedded = DataRowHelper.GetNullableBoolField(row, "IsEmbedded");
             // A missing or null IsPrivate reads as false, matching its DefaultValue.
-            this.IsPrivate = DBSqLite.Utils.DBUtils.GetBool(row, "IsPrivate", false);
-            this.LoggedUserName = DBSqLite.Utils.DBUtils.GetString(row, "LoggedUserName");
-            this.MachineName = DBSqLite.Utils.DBUtils.GetString(row, "MachineName");
-            this.ManualClosedBy = DBSqLite.Utils.DBUtils.GetString(row, "ManualClosedBy");
-            this.ManualEndDateTime = DBSqLite.Utils.DBUtils.GetNullableDateTime(row, "ManualEndDateTime");
-            this.Message = DBSqLite.Utils.DBUtils.GetString(row, "Message");
-            this.MessageType = DBSqLite.Utils.DBUtils.GetNullableInt(row, "MessageType");
-            this.OpenMode = DBSqLite.Utils.DBUtils.GetNullableInt(row, "OpenMode");
-            this.PrivateUserID = DBSqLite.Utils.DBUtils.GetNullableGuid(row, "PrivateUserID");
-            this.Prompt = DBSqLite.Utils.DBUtils.GetString(row, "Prompt");
-            this.RepositoryID = DBSqLite.Utils.DBUtils.GetNullableGuid(row, "RepositoryID");
-            this.SecurityGroup = DBSqLite.Utils.DBUtils.GetNullableGuid(row, "SecurityGroup");
-            this.StartDateTime = DBSqLite.Utils.DBUtils.GetNullableDateTime(row, "StartDateTime");
-            this.StartDateTimeUTC = DBSqLite.Utils.DBUtils.GetNullableDateTime(row, "StartDateTimeUTC");
-            this.Status = DBSqLite.Utils.DBUtils.GetString(row, "Status");
-            this.SupportClose = DBSqLite.Utils.DBUtils.GetNullableBool(row, "SupportClose");
-            this.UserInfoID = DBSqLite.Utils.DBUtils.GetNullableGuid(row, "UserInfoID");
-            this.Username = DBSqLite.Utils.DBUtils.GetString(row, "Username");
-            this.TicketNumber = DBSqLite.Utils.DBUtils.GetString(row, "TicketNumber");
-            this.Version = DBSqLite.Utils.DBUtils.GetString(row, "Version");
+            this.IsPrivate = DataRowHelper.GetBoolField(row, "IsPrivate", false);
+            this.LoggedUserName = DataRowHelper.GetStringField(row, "LoggedUserName");
+            this.MachineName = DataRowHelper.GetStringField(row, "MachineName");
+            this.ManualClosedBy = DataRowHelper.GetStringField(row, "ManualClosedBy");
+            this.ManualEndDateTime = DataRowHelper.GetNullableDateTimeField(row, "ManualEndDateTime");
+            this.Message = DataRowHelper.GetStringField(row, "Message");
+            this.MessageType = DataRowHelper.GetNullableIntField(row, "MessageType");
+            this.OpenMode = DataRowHelper.GetNullableIntField(row, "OpenMode");
+            this.PrivateUserID = DataRowHelper.GetNullableGuidField(row, "PrivateUserID");
+            this.Prompt = DataRowHelper.GetStringField(row, "Prompt");
+            this.RepositoryID = DataRowHelper.GetNullableGuidField(row, "RepositoryID");
+            this.SecurityGroup = DataRowHelper.GetNullableGuidField(row, "SecurityGroup");
+            this.StartDateTime = DataRowHelper.GetNullableDateTimeField(row, "StartDateTime");
+            this.StartDateTimeUTC = DataRowHelper.GetNullableDateTimeField(row, "StartDateTimeUTC");
+            this.Status = DataRowHelper.GetStringField(row, "Status");
+            this.SupportClose = DataRowHelper.GetNullableBoolField(row, "SupportClose");
+            this.UserInfoID = DataRowHelper.GetNullableGuidField(row, "UserInfoID");
+            this.Username = DataRowHelper.GetStringField(row, "Username");
+            this.TicketNumber = DataRowHelper.GetStringField(row, "TicketNumber");
+            this.Version = DataRowHelper.GetStringField(row, "Version");
         }
     }
 }

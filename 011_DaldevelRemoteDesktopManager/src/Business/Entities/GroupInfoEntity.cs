@@ -134,21 +134,21 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                 return null;
 
             var entity = new GroupInfoEntity();
-            entity.ID = new Guid(DBSqLite.Utils.DBUtils.GetString(row, "ID"));
-            var creationDate = DBSqLite.Utils.DBUtils.GetNullableDateTime(row, "CreationDate");
+            entity.ID = new Guid(DataRowHelper.GetStringField(row, "ID"));
+            var creationDate = DataRowHelper.GetNullableDateTimeField(row, "CreationDate");
             // A null date keeps the default, which the ShouldSerialize methods then omit from XML.
             if (creationDate.HasValue)
                 entity.CreationDate = creationDate.Value;
-            entity.CreatedByLoggedUserName = DBSqLite.Utils.DBUtils.GetSafeString(row, "CreatedByLoggedUserName");
-            entity.CreatedByUserName = DBSqLite.Utils.DBUtils.GetSafeString(row, "CreatedByUserName");
-            entity.Description = DBSqLite.Utils.DBUtils.GetString(row, "Description");
-            var modifiedDate = DBSqLite.Utils.DBUtils.GetNullableDateTime(row, "ModifiedDate");
+            entity.CreatedByLoggedUserName = (DataRowHelper.GetStringField(row, "CreatedByLoggedUserName") ?? string.Empty);
+            entity.CreatedByUserName = (DataRowHelper.GetStringField(row, "CreatedByUserName") ?? string.Empty);
+            entity.Description = DataRowHelper.GetStringField(row, "Description");
+            var modifiedDate = DataRowHelper.GetNullableDateTimeField(row, "ModifiedDate");
             if (modifiedDate.HasValue)
                 entity.ModifiedDate = modifiedDate.Value;
-            entity.ModifiedLoggedUserName = DBSqLite.Utils.DBUtils.GetSafeString(row, "ModifiedLoggedUserName");
-            entity.ModifiedUserName = DBSqLite.Utils.DBUtils.GetSafeString(row, "ModifiedUserName");
+            entity.ModifiedLoggedUserName = (DataRowHelper.GetStringField(row, "ModifiedLoggedUserName") ?? string.Empty);
+            entity.ModifiedUserName = (DataRowHelper.GetStringField(row, "ModifiedUserName") ?? string.Empty);
             // Set last, onto an empty name, so loading never records an OriginalName.
-            entity.Name = DBSqLite.Utils.DBUtils.GetString(row, "Name");
+            entity.Name = DataRowHelper.GetStringField(row, "Name");
 
             return entity;
         }

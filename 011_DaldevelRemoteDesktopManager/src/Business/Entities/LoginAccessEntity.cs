@@ -1,4 +1,3 @@
-using Daldevel.Localization;
 using Daldevel.Utils;
 
 using D = System.Diagnostics;

@@ -87,6 +87,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         [DefaultValue(true)]
         public bool AllowAccessMacPVM { get; set; }
 
+        public string[] DefaultTags { get; set; }
+
         /// <summary>
         /// Gets or sets a value indicating whether [allow access mac RDM].
         /// </summary>

@@ -185,7 +185,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         /// <summary>
         /// Copies version, client and platform onto the given object; a null argument is ignored.
         /// </summary>
-        public void LoadClientApplicationInfo(ClientApplicationInfoEntity clientApplicationInfo)
+        public void LoadClientApplicationInfo(ClientApplicationInfo clientApplicationInfo)
         {
             if (clientApplicationInfo == null)
                 return;

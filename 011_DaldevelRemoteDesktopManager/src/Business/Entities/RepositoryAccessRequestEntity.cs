@@ -13,7 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public RepositoryAccessRequestType AccessRequestType { get; set; }
 
-        public VaultType AccessRequestVaultType { get; set; }
+        public RepositoryAccessRequestVaultType AccessRequestVaultType { get; set; }
 
         public DateTime CreationDate { get; set; }
 

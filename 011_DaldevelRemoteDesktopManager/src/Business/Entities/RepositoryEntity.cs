@@ -149,9 +149,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             string id = DataRowUtils.GetString(row, "ID");
             // new Guid throws if the ID column is null, empty or not a GUID string.
             this.ID = new Guid(id);
-            this.CreationDate = DataRowUtils.GetDateTime(row, "DATECREATED");
+            this.CreationDate = DataRowUtils.GetDateTime(row, "DATECREATED").GetValueOrDefault();
             this.Description = DataRowUtils.GetString(row, "DESCRIPTION");
-            this.ModifiedDate = DataRowUtils.GetDateTime(row, "DATEMODIFIED");
+            this.ModifiedDate = DataRowUtils.GetDateTime(row, "DATEMODIFIED").GetValueOrDefault();
             this.ModifiedLoggedUserName = DataRowUtils.GetString(row, "MODIFIEDLOGGEDUSERNAME");
             this.ModifiedUserName = DataRowUtils.GetString(row, "MODIFIEDUSERNAME");
             this.Name = DataRowUtils.GetString(row, "NAME");
@@ -200,6 +200,41 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         [DefaultValue("")]
         public String ImageName { get; set; }
+
+        /// <summary>
+        /// A copy that can be changed without changing this one; the settings are copied through their XML.
+        /// </summary>
+        public RepositoryEntity Clone()
+        {
+            var clone = (RepositoryEntity)this.MemberwiseClone();
+            clone.repositorySettings = null;
+            clone.RepositorySettingsValue = this.RepositorySettingsValue;
+            return clone;
+        }
+
+        /// <summary>
+        /// The vault's image: a named custom image first, then the stored bytes, else the vault type's own.
+        /// </summary>
+        [XmlIgnore]
+        public Daldevel.Drawing.Image LargeImage => GetImage(true);
+
+        [XmlIgnore]
+        public Daldevel.Drawing.Image SmallImage => GetImage(false);
+
+        private Daldevel.Drawing.Image GetImage(bool large)
+        {
+            if (!string.IsNullOrEmpty(this.ImageName))
+            {
+                return large ? Managers.CustomImageManager.LoadCustomLargeImage(this.ImageName) : Managers.CustomImageManager.LoadCustomSmallImage(this.ImageName);
+            }
+
+            if (this.ImageBytes != null && this.ImageBytes.Length > 0)
+            {
+                return Managers.ImageManager.GetImageFromImageBytes(this.ImageBytes, large ? 64 : 32);
+            }
+
+            return large ? Managers.ImageResources.GetSvgLargeImage(Managers.SvgNames.Repository) : Managers.ImageResources.GetSvgSmallImage(Managers.SvgNames.Repository);
+        }
 
         [DefaultValue(true)]
         public Boolean IsAllowedOffline { get; set; }

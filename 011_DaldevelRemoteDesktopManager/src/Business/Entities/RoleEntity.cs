@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             var reMetaData = base.GetMetaData();
             reMetaData.Description = this.UserAccount.FullName;
-            reMetaData.UserType = (int)UserManagement.LDAPUserType.Roles;
+            reMetaData.UserType = ((int)UserManagement.LDAPUserType.Roles).ToString();
             return reMetaData;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Business;
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
@@ -28,7 +29,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             var metadata = base.GetMetaData();
             metadata.Description = this.Description;
-            metadata.UserType = UserType.Role;
+            // The text form UserInfoEntity gives ("User"), for a role.
+            metadata.UserType = "Role";
             return metadata;
         }
 

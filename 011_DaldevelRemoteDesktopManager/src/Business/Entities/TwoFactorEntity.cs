@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Daldevel.Demo;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {

@@ -20,5 +20,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public DateTime DateTime { get; set; }
         public string UserName { get; set; }
         public int? ActiveTime { get; set; }
+        public bool HasSessionRecording { get; set; }
+        public int? ProcessExitCode { get; set; }
+        public string TicketNumber { get; set; }
     }
 }

@@ -138,7 +138,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
                 // Decrypted on every read with the same fixed key Encrypt uses; nothing decrypted
                 // is cached, so each get decrypts again.
-                return Crypto.Decrypt(SafePassword, Key());
+                return Managers.EncryptionManager.DecryptBasic(SafePassword, Key());
             }
 
             set
@@ -151,7 +151,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                 }
                 else
                 {
-                    SafePassword = Crypto.Encrypt(value, Key());
+                    SafePassword = Managers.EncryptionManager.EncryptBasic(value, Key());
                 }
             }
         }
@@ -293,7 +293,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 			ConnectionOverrides = row.GetString("ConnectionOverrides");
 			CreatedByLoggedUserName = row.GetString("CreatedByLoggedUserName");
 			CreatedByUserName = row.GetString("CreatedByUserName");
-			CreationDate = row.GetDateTime("CreationDate");
+			CreationDate = row.GetDateTime("CreationDate").GetValueOrDefault();
 			Data = row.GetString("Data");
 			Email = row.GetString("Email");
 			FullName = row.GetString("FullName");

@@ -1,6 +1,4 @@
 using System.Reflection;
-using Daldevel.Common;
-using Daldevel.Common.Security;
 using System.Linq;
 using Daldevel.Utils;
 using Newtonsoft.Json;
@@ -215,21 +213,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 		{
             if (ArrayUtils.IsNullOrEmpty(this.Groups))
             {
-                var dt = DataSourceManager.Current.GetGroupInfos();
+                // The current data source's groups of this user (its UserSecurity ID).
+                var groupInfos = Managers.DataSourceManager.CurrentUIDataSource?.Security?.GetGroupInfos(this.UserSecurity.ID);
 
                 // Without group data an empty array is returned and nothing is cached.
-                if (dt == null)
+                if (groupInfos == null)
                     return new string[0];
 
-                var groups = new List<string>();
-                foreach (DataRow dr in dt.Rows)
-                {
-                    // Ids are compared as upper-case strings so letter case does not matter.
-                    if (dr["global_group_id"].ToString().ToUpper() == this.UserSecurity.ID.ToString().ToUpper())
-                    {
-                        groups.Add(dr["global_group_name"].ToString());
-                    }
-                }
+                var groups = groupInfos.Select(g => g.Name).ToList();
 
                 // An empty result is stored too, so the lookup runs again on the next call.
                 this.Groups = groups.ToArray();
@@ -262,7 +253,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 				Groups = this.Groups,
 				SecurityKey = this.UserAccount.SecurityKey,
 				Roles = this.Roles,
-				UserType = (int)Daldevel.RemoteDesktopManager.Business.UserManagement.LDAPUserType.Users,
+				UserType = ((int)Daldevel.RemoteDesktopManager.Business.UserManagement.LDAPUserType.Users).ToString(),
 				HasAccessRDM = this.UserSecurity.HasAccessRDM,
 				HasAccessPVM = this.UserSecurity.HasAccessPVM,
 				HasAccessWeb = this.UserSecurity.HasAccessWeb,
@@ -351,5 +342,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
 		[XmlElement]
 		public UserSecurityEntity UserSecurity { get; set; }
+
+		/// <summary>
+		/// The image lists show for the user.
+		/// </summary>
+		[XmlIgnore, JsonIgnore]
+		public Daldevel.Drawing.Image SmallImage => Managers.ImageResources.GetSvgSmallImage(Managers.SvgNames.User);
 	}
 }

@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                 // it.
                 if (customSecurityValue == null)
                 {
-                    customSecurityValue = CustomSecurity.XmlDeserializeFromString<CustomSecurity>(true);
+                    customSecurityValue = CustomSecurity.FromXml<CustomSecurity>(true);
                     // Administrators always get drag and drop, export, import and view rights in
                     // the parsed object, whatever the stored XML says.
                     if (IsAdministrator)
@@ -361,6 +361,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public BaseResultEntity()
         {
         }
+
+        /// <summary>
+        /// The server's profiler lines sent with the result.
+        /// </summary>
+        public System.Collections.Generic.List<string> ProfilerLogs { get; set; }
 
         [DefaultValue(null)]
         public int? DetailedErrorID

@@ -46,13 +46,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 				switch (HistoryType.ToLower())
 				{
 					case "update":
-					    return Daldevel.RemoteDesktopManager.Business.Res.lblUpdate;
+					    return Daldevel.RemoteDesktopManager.Properties.UIResources.lblUpdate;
                     case "insert":
-					    return Daldevel.RemoteDesktopManager.Business.Res.lblInsert;
+					    return Daldevel.RemoteDesktopManager.Properties.UIResources.lblInsert;
                     case "delete":
-					    return Daldevel.RemoteDesktopManager.Business.Res.lblDelete;
+					    return Daldevel.RemoteDesktopManager.Properties.UIResources.lblDelete;
                     case "resurrect":
-						return Daldevel.RemoteDesktopManager.Business.Res.lblResurrect;
+						return Daldevel.RemoteDesktopManager.Properties.UIResources.lblResurrect;
 					default:
 						return null;
 				}

@@ -47,6 +47,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 		[DefaultValue("")]
 		public string Address { get; set; }
 
+		public UsageProfile UsageProfile { get; set; }
+
 		[DefaultValue("")]
 		public string CellPhone { get; set; }
 
@@ -215,7 +217,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 				this.CountryCode = row.TryGetString("country");
 				this.CountryName = row.TryGetString("CountryName");
 				this.GravatarEmail = row.TryGetString("GravatarEmail");
-				this.CreationDate = row.TryGetDateTime("SignupDate");
+				this.CreationDate = row.TryGetDateTime("SignupDate").GetValueOrDefault();
 				this.SubscribeToNewsletter = row.TryGetBool("newsletters", false);
 				this.Culture = row.TryGetStringIfDBNull("Culture");
 

@@ -34,6 +34,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public bool HasUserVaultAccess { get; set; } = true;
 
+        /// <summary>The user's tags (system tags set by the server).</summary>
+        public UserTags Tags { get; set; }
+
         public bool HasAccessScripting { get; set; } = true;
 
         public UserSerial[] GetSerials()
@@ -312,10 +315,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                 {
                     // With no provider every repository is skipped, so the cached result is an
                     // empty string for the rest of this instance's life.
-                    if (Manager.Instance.Provider == null)
+                    if (Managers.ConnectionManager.DataSource == null)
                         continue;
 
-                    string name = Manager.Instance.Provider.GetRepositoryName(r.ID.ToString());
+                    string name = Managers.RepositoryManager.GetRepositoryName(r.ID.ToString());
 
                     // Repositories the provider cannot name are left out rather than shown blank.
                     if (!String.IsNullOrEmpty(name))
@@ -355,7 +358,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                 {
                     // Unlike RepositoryNames there is no provider check here, so a missing
                     // provider reaches this call for every role.
-                    string roleName = Manager.Instance.Provider.GetRoleName(role);
+                    string roleName = Managers.ConnectionManager.DataSource.Context.Role.GetRoleName(role);
 
                     if (!String.IsNullOrEmpty(roleName))
                     {
@@ -391,7 +394,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             get
             {
                 // Returns null when no resources are loaded.
-                return Manager.Instance.Resources?.GetEnumValue(this.ServerUserType);
+                return Kernel.LocalizationService?.GetEnumText(this.ServerUserType);
             }
         }
 
@@ -408,12 +411,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             get
             {
-                if (Manager.Instance.Resources == null)
+                if (Kernel.LocalizationService == null)
                     return null;
 
                 // Administrator wins over every other flag.
                 if (this.IsAdministrator)
-                    return Manager.Instance.Resources.GetEnumValue(Daldevel.RemoteDesktopManager.UserType.Admin);
+                    return Kernel.LocalizationService.GetEnumText(Daldevel.RemoteDesktopManager.UserType.Admin);
                 // Full User needs all three of add, edit and delete. The custom security must also
                 // allow moving and must not deny adding in the root. Anything short of that falls
                 // through.
@@ -422,15 +425,15 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                     var customSecurity = GetCustomSecurityObject();
                     if (!customSecurity.DenyAddInRoot && customSecurity.CanMove)
                     {
-                        return Manager.Instance.Resources.GetEnumValue(Daldevel.RemoteDesktopManager.UserType.User);
+                        return Kernel.LocalizationService.GetEnumText(Daldevel.RemoteDesktopManager.UserType.User);
                     }
                 }
                 // ReadOnly only when none of the three rights is held. Any mix, or all three
                 // without the custom-security conditions, is Restricted.
                 if (!this.CanAdd && !this.CanDelete && !this.CanEdit)
-                    return Manager.Instance.Resources.GetEnumValue(Daldevel.RemoteDesktopManager.UserType.ReadOnly);
+                    return Kernel.LocalizationService.GetEnumText(Daldevel.RemoteDesktopManager.UserType.ReadOnly);
 
-                return Manager.Instance.Resources.GetEnumValue(Daldevel.RemoteDesktopManager.UserType.Restricted);
+                return Kernel.LocalizationService.GetEnumText(Daldevel.RemoteDesktopManager.UserType.Restricted);
             }
         }
 
@@ -568,7 +571,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                     // Otherwise the domain part of Name decides. The local machine name means a
                     // local Windows account. Any other domain means a domain account. No domain
                     // means a SQL Server login.
-                    var domainName = Crypts.GetDomainName(this.Name);
+                    var domainName = Managers.DomainManager.GetDomain(this.Name);
                     if(domainName.AreCaseInsensitiveEquals(Environment.MachineName))
                         this.ServerUserType = ServerUserType.LocalWindows;
                     else if(!String.IsNullOrEmpty(domainName))
@@ -681,16 +684,16 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
             // No stored XML means the default data source only.
             if (string.IsNullOrEmpty(this.Repositories))
-                return new[] { new Repository(DataStore.DefaultConnectionDataSourceID) };
+                return new[] { new Repository(RepositoryConsts.DefaultRepositoryID) };
 
             // The default data source is toggled rather than just added. Stored [A] reads back as
             // [A, default], and stored [A, default] reads back as [A]. This mirrors
             // SaveRepositories, so a save followed by a read returns the original list.
             var ss = ((Repository[])this.Repositories.FromXml(typeof(Repository[]), true, null)).ToList();
-            var def = ss.FirstOrDefault(r => r.ID == DataStore.DefaultConnectionDataSourceID);
+            var def = ss.FirstOrDefault(r => r.ID == RepositoryConsts.DefaultRepositoryID);
 
             if (def == null)
-                ss.Add(new Repository(DataStore.DefaultConnectionDataSourceID));
+                ss.Add(new Repository(RepositoryConsts.DefaultRepositoryID));
             else
                 ss.Remove(def);
 
@@ -734,10 +737,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             // back as an empty list, not the default. Saving [A] stores [A, default].
             var ss = repositories.ToList();
 
-            var def = ss.FirstOrDefault(r => r.ID == DataStore.DefaultConnectionDataSourceID);
+            var def = ss.FirstOrDefault(r => r.ID == RepositoryConsts.DefaultRepositoryID);
 
             if (def == null)
-                ss.Add(new Repository(DataStore.DefaultConnectionDataSourceID));
+                ss.Add(new Repository(RepositoryConsts.DefaultRepositoryID));
             else
                 ss.Remove(def);
 
@@ -777,7 +780,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             List<Repository> repositories = new List<Repository>();
             foreach (var role in roles)
             {
-                repositories.AddRange(Manager.Instance.Provider.GetRoleRepository(role));
+                repositories.AddRange(Managers.ConnectionManager.DataSource.Context.Role.GetRole(role)?.UserSecurity.GetRepositories() ?? new Repository[0]);
             }
 
             // One role's repositories may overlap another's; duplicates by ID are dropped, keeping

@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using Daldevel.Server.ApiWrapper.Models;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
@@ -43,6 +44,24 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public AddEntryMode AddEntryMode { get; set; }
         public bool AllowBrowserExtension { get; set; }
+        public AuthenticationDetails[] AuthenticationsDetails { get; set; }
+        public bool DaldevelGatewayEnabled { get; set; }
+        public bool EnableDaldevelSend { get; set; }
+        public bool EnableEmergencyLogin { get; set; }
+        public bool EnableGravatar { get; set; }
+        public bool EnableInternetAccess { get; set; }
+        public bool EnablePwned { get; set; }
+        public bool HasLicense { get; set; }
+        public bool IsExpired { get; set; }
+        public bool IsLimitedMode { get; set; }
+        public PamAvailableApplicationContext[] PamUsageAvailableApplications { get; set; }
+        public PamUsageAvailableType[] PamUsageAvailableTypes { get; set; }
+        public bool PamUsagePoliciesEnabled { get; set; }
+        public string ServerLogoLarge { get; set; }
+        public string ServerLogoSmall { get; set; }
+        public bool SupportsDwlApiV2 { get; set; }
+        public bool SupportsPartialSensitives { get; set; }
+        public bool SupportsSealedEntries { get; set; }
         public bool AuthenticationMultiDomain { get; set; }
         public string AuthenticationTrustedDomains { get; set; }
         public bool AuthenticationWithAzureAD { get; set; }

@@ -101,7 +101,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             if (IsTrue(connectionTS.AutoExpand))
             {
                 result.ScreenSize = ScreenSize.FullScreen;
-                result.RDP.ScreenSizingMode = RDPScreenSizingMode.Smart;
+                result.RDP.ScreenSizingMode = RDPScreenSizingMode.SmartReconnect;
             }
             else
             {
@@ -110,9 +110,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                 result.RDP.CustomHeight = ToInt(connectionTS.DesktopHeight);
             }
 
-            // This runs after the AutoExpand branch, so SmartSize true replaces the Smart mode set
-            // there with Fit.
-            result.RDP.ScreenSizingMode = IsTrue(connectionTS.SmartSize) ? RDPScreenSizingMode.Fit : result.RDP.ScreenSizingMode;
+            // This runs after the AutoExpand branch, so SmartSize true replaces the SmartReconnect mode
+            // set there with SmartSizing.
+            result.RDP.ScreenSizingMode = IsTrue(connectionTS.SmartSize) ? RDPScreenSizingMode.SmartSizing : result.RDP.ScreenSizingMode;
             
             result.OpenEmbedded = !IsTrue(connectionTS.ExternalWindow);
             result.DisableBitmapCache = !IsTrue(connectionTS.BitmapCaching);
@@ -126,11 +126,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
 
             if (IsTrue(connectionTS.EnableWindowsKeys))
             {
-                result.KeyboardHook = KeyboardHook.RemoteSession;
+                result.KeyboardHook = KeyboardHook.OnTheRemoteComputer;
             }
             else
             {
-                result.KeyboardHook = KeyboardHook.None;
+                result.KeyboardHook = KeyboardHook.OnTheLocalComputer;
             }
 
             result.DisableWallpaper = !IsTrue(connectionTS.AllowWallpaper);
@@ -250,27 +250,27 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
         {
             switch (depth)
             {
-                case "BPP8_256Colors": return ScreenColor.BPP8_256Colors;
-                case "BPP15_HighColor": return ScreenColor.BPP15_HighColor;
-                case "BPP16_HighColor": return ScreenColor.BPP16_HighColor;
-                case "BPP24_TrueColor": return ScreenColor.BPP24_TrueColor;
-                case "BPP32_TrueColor": return ScreenColor.BPP32_TrueColor;
+                case "BPP8_256Colors": return ScreenColor.C256;
+                case "BPP15_HighColor": return ScreenColor.C15Bits;
+                case "BPP16_HighColor": return ScreenColor.C16Bits;
+                case "BPP24_TrueColor": return ScreenColor.C24Bits;
+                case "BPP32_TrueColor": return ScreenColor.C32Bits;
             }
             // An unrecognised or missing depth falls back to 16-bit colour.
-            return ScreenColor.BPP16_HighColor;
+            return ScreenColor.C16Bits;
         }
         
         private static SoundHook ToSoundHook(string setting)
         {
             switch (setting)
             {
-                case "PlayOnClient": return SoundHook.PlayOnClient;
-                case "PlayNoSound": return SoundHook.None;
-                case "PlayOnRemote": return SoundHook.PlayRemotely;
+                case "PlayOnClient": return SoundHook.BringToThisComputer;
+                case "PlayNoSound": return SoundHook.DoNotPlay;
+                case "PlayOnRemote": return SoundHook.LeaveAtRemoteComputer;
             }
             
             // An unrecognised or missing audio setting plays sound on the client.
-            return SoundHook.PlayOnClient;
+            return SoundHook.BringToThisComputer;
         }
     }
 }

@@ -304,11 +304,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
 
             if (rdsConnection.EnableWindowsKey.ToBool())
             {
-                connection.KeyboardHook = KeyboardHook.WithInFullScreenMode;
+                connection.KeyboardHook = KeyboardHook.InFullScreenMode;
             }
             else
             {
-                connection.KeyboardHook = KeyboardHook.Disable;
+                connection.KeyboardHook = KeyboardHook.OnTheLocalComputer;
             }
 
             connection.DisableWallpaper = !rdsConnection.AllowWallpaper.ToBool();
@@ -851,22 +851,22 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             switch (depth)
             {
                 case "8":
-                    return ScreenColor.BPP8;
+                    return ScreenColor.C256;
 
                 case "15":
-                    return ScreenColor.BPP15;
+                    return ScreenColor.C15Bits;
 
                 case "16":
-                    return ScreenColor.BPP16;
+                    return ScreenColor.C16Bits;
 
                 case "24":
-                    return ScreenColor.BPP24;
+                    return ScreenColor.C24Bits;
 
                 case "32":
-                    return ScreenColor.BPP32;
+                    return ScreenColor.C32Bits;
             }
 
-            return ScreenColor.BPP16;
+            return ScreenColor.C16Bits;
         }
 
         /// <summary>
@@ -880,7 +880,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                     return SoundHook.BringToThisComputer;
 
                 case 2:
-                    return SoundHook.Disable;
+                    return SoundHook.DoNotPlay;
 
                 case 1:
                     return SoundHook.LeaveAtRemoteComputer;

@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Info
 		
 		public string Serialize()
 		{
-			return Core.SerializationHelper.Serialize(this);
+			return Managers.SerializationManager.SaveObjectToString(this);
 		}
 	}
 }

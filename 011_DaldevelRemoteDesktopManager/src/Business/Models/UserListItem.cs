@@ -96,5 +96,21 @@ namespace Daldevel.RemoteDesktopManager.Business.Models
 			userListItem2.Email = user.UserAccount.Email;
 			return userListItem2;
 		}
+
+		/// <summary>The user entity this row stands for, with the fields the row holds.</summary>
+		public UserEntity ToEntity()
+		{
+			UserEntity user = UserEntity.Create();
+			user.UserSecurity.ID = ID;
+			user.UserSecurity.Name = Name;
+			user.UserSecurity.IsAdministrator = IsAdministrator;
+			user.UserSecurity.IsEnabled = IsEnabled;
+			user.UserSecurity.ServerUserType = AuthenticationType;
+			user.UserAccount.FullName = FullName;
+			user.UserAccount.Email = Email;
+			user.UserAccount.LastLoginDate = LastLogindate;
+			user.UserAccount.ResetTwoFactor = Reset2fa;
+			return user;
+		}
 	}
 }

@@ -6,6 +6,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Newtonsoft.Json.Linq;
+using RestSharp;
 
 namespace Daldevel.RemoteDesktopManager.Business.SecretServer
 {

@@ -346,7 +346,8 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors
 
         public override void SetUserName(Connection connection, string userName)
         {
-            connection.SetUserName(userName);
+            // CanSetUserName sets the name, as SetPassword does through CanSetPassword.
+            connection.CanSetUserName(userName);
         }
     }
 

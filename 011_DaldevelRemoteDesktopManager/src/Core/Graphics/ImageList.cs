@@ -13,7 +13,7 @@ namespace Core.Graphics
         /// An index past the end returns null instead of throwing, but a negative index still
         /// throws.
         /// </summary>
-        public Image this[int index] => index > (Images.Count - 1) ? null : Images[index];
+        public Daldevel.Drawing.Image this[int index] => index > (Images.Count - 1) ? null : Images[index];
         public ImageCollection Images { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace Daldevel.Drawing
     /// image, the encoded bytes read from a stream, or only the name and size of a piece of art
     /// (the front end maps the name to its art; art it lacks is drawn blank).
     /// </summary>
-    public class Image : IDisposable
+    public class Image : IDisposable, IImage
     {
         public Image(IImage source)
         {
@@ -33,11 +33,11 @@ namespace Daldevel.Drawing
 
         public byte[] Data { get; }
 
-        public string Name { get; }
+        public string Name { get; private set; }
 
         public int Width { get; }
 
-        public int Height { get; }
+        public int Height { get; private set; }
 
         public static Image FromIImage(IImage image)
         {
@@ -50,6 +50,17 @@ namespace Daldevel.Drawing
             stream.CopyTo(memory);
             return new Image(memory.ToArray());
         }
+
+        string IImage.ImageName
+        {
+            get => Name;
+            set => Name = value;
+        }
+
+        /// <summary>
+        /// A copy of the same kind: of the platform image, of the bytes, or of the name and size.
+        /// </summary>
+        IImage IImage.Copy() => Source != null ? new Image(Source.Copy()) : Data != null ? new Image((byte[])Data.Clone()) : new Image(Name, Width) { Height = Height };
 
         public void Dispose()
         {

@@ -85,9 +85,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         VPNTypeDescriptor GetInheritedVPNDescriptor(Connection connection, bool isApplicationInherited, bool isConnectModeInherited, VPNTypeDescriptor originalTypeDescriptor);
 
-        Connection GetInheritedVPNConnection(Connection connection, Connection[] inheritedGroups = null, Managers.ConnectionEngine engine = null);
+        Connection GetInheritedVPNConnection(Connection connection, Connection[] inheritedGroups = null, Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine = null);
 
-        Connection GetInheritedVPNCredentialConnection(Connection connection, Connection[] inheritedGroups = null, Managers.ConnectionEngine engine = null);
+        Connection GetInheritedVPNCredentialConnection(Connection connection, Connection[] inheritedGroups = null, Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine = null);
 
         VPNMode GetInheritedVPNMode(Connection connection);
 

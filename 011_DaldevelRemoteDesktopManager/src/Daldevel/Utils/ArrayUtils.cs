@@ -14,6 +14,14 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
+        /// The values joined with the separator ("a;b"); a null array gives an empty string.
+        /// </summary>
+        public static string Concat(this string[] values, string separator)
+        {
+            return values == null ? string.Empty : string.Join(separator, values);
+        }
+
+        /// <summary>
         /// An empty string array, shared: an empty array can't be changed.
         /// </summary>
         public static string[] Empty { get; } = [];
@@ -21,7 +29,7 @@ namespace Daldevel.Utils
         /// <summary>
         /// Returns a new array with the item appended; a null array gives a one-item array.
         /// </summary>
-        public static T[] AddToArray<T>(T[] array, T item)
+        public static T[] AddToArray<T>(this T[] array, T item)
         {
             return [.. array ?? [], item];
         }
@@ -34,7 +42,44 @@ namespace Daldevel.Utils
             return arrays.Where(a => a != null).SelectMany(a => a).ToArray();
         }
 
-        public static T[] FilterOutNull<T>(IEnumerable<T> values) where T : class
+        /// <summary>
+        /// The items of both arrays, in order; null arrays count as empty.
+        /// </summary>
+        public static T[] Merge<T>(this T[] array, T[] other)
+        {
+            return Concat(array, other);
+        }
+
+        /// <summary>
+        /// True when the array holds an item equal to value (false for a null array).
+        /// </summary>
+        public static bool Exists<T>(this T[] array, T value)
+        {
+            return IndexOf(array, value) >= 0;
+        }
+
+        public static T[] NullToEmpty<T>(this T[] array)
+        {
+            return array ?? [];
+        }
+
+        /// <summary>
+        /// Returns a new array with the item appended unless the array already holds it.
+        /// </summary>
+        public static T[] AddToArrayDistinct<T>(this T[] array, T item)
+        {
+            return Exists(array, item) ? array : AddToArray(array, item);
+        }
+
+        /// <summary>
+        /// Returns a new array without the items equal to item (an empty array for a null one).
+        /// </summary>
+        public static T[] Remove<T>(this T[] array, T item)
+        {
+            return array?.Where(v => !EqualityComparer<T>.Default.Equals(v, item)).ToArray() ?? [];
+        }
+
+        public static T[] FilterOutNull<T>(this IEnumerable<T> values) where T : class
         {
             return values?.Where(v => v != null).ToArray() ?? [];
         }
@@ -45,6 +90,14 @@ namespace Daldevel.Utils
         public static int IndexOf<T>(T[] array, T value)
         {
             return array == null ? -1 : System.Array.IndexOf(array, value);
+        }
+
+        /// <summary>
+        /// The bytes as upper-case hexadecimal, two digits each, after "0x" when prefix is set.
+        /// </summary>
+        public static string ToHex(this byte[] bytes, bool prefix = false)
+        {
+            return (prefix ? "0x" : string.Empty) + (bytes == null ? string.Empty : System.Convert.ToHexString(bytes));
         }
 
         /// <summary>

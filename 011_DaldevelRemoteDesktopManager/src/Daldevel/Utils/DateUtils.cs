@@ -41,7 +41,7 @@ namespace Daldevel.Utils
             return GetStartOfMonth(date).AddTicks(-1);
         }
 
-        public static DateTime? ConvertUtcToLocalTime(DateTime? utc)
+        public static DateTime? ConvertUtcToLocalTime(this DateTime? utc)
         {
             return utc.HasValue ? ConvertUtcToLocalTime(utc.Value) : null;
         }
@@ -52,6 +52,22 @@ namespace Daldevel.Utils
         public static DateTime ConvertUtcToLocalTime(DateTime utc)
         {
             return utc.Kind == DateTimeKind.Local ? utc : DateTime.SpecifyKind(utc, DateTimeKind.Utc).ToLocalTime();
+        }
+
+        /// <summary>
+        /// The date in the current culture's short date pattern.
+        /// </summary>
+        public static string FormatDate(this DateTime value)
+        {
+            return value.ToString("d");
+        }
+
+        /// <summary>
+        /// The time of day in the current culture's long time pattern (with seconds).
+        /// </summary>
+        public static string FormatTime(this DateTime value)
+        {
+            return value.ToString("T");
         }
 
         public static DateTime? ConvertLocalTimeToUtc(DateTime? local)
@@ -70,6 +86,22 @@ namespace Daldevel.Utils
         public static string FormatMilliseconds(TimeSpan duration)
         {
             return $"{(int)duration.TotalHours}:{duration:mm\\:ss\\.fff}";
+        }
+
+        /// <summary>
+        /// The date a text written by ToStringNullable holds; empty or unreadable text gives null.
+        /// </summary>
+        public static DateTime? ToNullableDateTime(this string value)
+        {
+            return DateTime.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind, out var date) ? date : null;
+        }
+
+        /// <summary>
+        /// The date as invariant round-trip text ("o"), or an empty string for null.
+        /// </summary>
+        public static string ToStringNullable(this DateTime? value)
+        {
+            return value?.ToString("o", System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty;
         }
     }
 }

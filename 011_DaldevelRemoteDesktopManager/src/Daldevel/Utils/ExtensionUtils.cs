@@ -20,7 +20,15 @@ namespace Daldevel.Utils
         /// </summary>
         public static T[] OrEmpty<T>(this T[] values) => values ?? Array.Empty<T>();
 
+        /// <summary>A one-item array holding the value.</summary>
+        public static T[] ToSingleArray<T>(this T value) => new[] { value };
+
         public static IEnumerable<T> OrEmpty<T>(this IEnumerable<T> values) => values ?? Enumerable.Empty<T>();
+
+        /// <summary>
+        /// Removes every item that matches; true when one was removed.
+        /// </summary>
+        public static bool Remove<T>(this List<T> list, Predicate<T> match) => list.RemoveAll(match) > 0;
 
         public static void ForEach<T>(this IEnumerable<T> values, Action<T> action)
         {

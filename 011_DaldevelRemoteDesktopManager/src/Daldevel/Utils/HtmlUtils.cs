@@ -9,6 +9,11 @@ namespace Daldevel.Utils
     {
         public static string UrlEncode(string value) => WebUtility.UrlEncode(value);
 
+        /// <summary>
+        /// The text with HTML's special characters written as entities.
+        /// </summary>
+        public static string HtmlEncode(this string value) => WebUtility.HtmlEncode(value);
+
         public static string UrlDecode(string value) => WebUtility.UrlDecode(value);
     }
 }

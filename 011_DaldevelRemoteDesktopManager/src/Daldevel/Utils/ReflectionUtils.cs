@@ -46,7 +46,7 @@ namespace Daldevel.Utils
         public static string[] GetProperties<T>() => typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance).Select(p => p.Name).ToArray();
 
         /// <summary>The name of the method a delegate calls; for a lambda, the method it was written in.</summary>
-        public static string ExtractDelegateMethodName(Delegate action)
+        public static string ExtractDelegateMethodName(this Delegate action)
         {
             var name = action?.Method.Name ?? string.Empty;
             int start = name.IndexOf('<'), end = name.IndexOf('>');

@@ -16,12 +16,25 @@ namespace Daldevel.Utils
     /// </summary>
     public static class StringUtils
     {
+        /// <summary>
+        /// The value with its URL escapes (%XX and +) decoded.
+        /// </summary>
+        public static string UrlDecode(this string value) => System.Net.WebUtility.UrlDecode(value);
+
         public static SecureString EmptySecureString => ToSecureString(string.Empty);
 
         public static string NullToEmpty(this string value)
         {
             return value ?? string.Empty;
         }
+
+        public static bool IsNullOrEmptyTrim(this string value) => string.IsNullOrWhiteSpace(value);
+
+        /// <summary>The text as a number, or defaultValue when it isn't one.</summary>
+        public static int ToInt(this string value, int defaultValue) => int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : defaultValue;
+
+        /// <summary>True when the text names an existing file (false for empty or malformed paths).</summary>
+        public static bool FileIsValid(this string fileName) => !string.IsNullOrWhiteSpace(fileName) && fileName.IndexOfAny(System.IO.Path.GetInvalidPathChars()) < 0 && System.IO.File.Exists(fileName);
 
         public static bool AreCaseInsensitiveEquals(this string value1, string value2)
         {
@@ -46,9 +59,9 @@ namespace Daldevel.Utils
             return bytes == null ? null : Convert.ToBase64String(bytes);
         }
 
-        public static string DecodeBase64(string value)
+        public static byte[] DecodeBase64(string value)
         {
-            return string.IsNullOrEmpty(value) ? value : Encoding.UTF8.GetString(Convert.FromBase64String(value));
+            return string.IsNullOrEmpty(value) ? [] : Convert.FromBase64String(value);
         }
 
         public static byte[] ToBytes(string value)
@@ -103,10 +116,21 @@ namespace Daldevel.Utils
         /// Wraps the value in double quotes unless it is already quoted. With always false, only
         /// a value holding a space is quoted.
         /// </summary>
-        public static string EnsureQuote(string value, bool always = true)
+        public static string EnsureQuote(this string value, bool always = true)
         {
             if (string.IsNullOrEmpty(value) || (value.Length > 1 && value[0] == '"' && value[^1] == '"')) return value;
             return always || value.Contains(' ') ? $"\"{value}\"" : value;
+        }
+
+        /// <summary>
+        /// Every index where the text is found, overlaps included ("a::b" has ':' at 1 and 2).
+        /// </summary>
+        public static int[] IndexOfAll(this string value, string text)
+        {
+            var result = new List<int>();
+            for (int index = value.IndexOf(text, StringComparison.Ordinal); index >= 0; index = value.IndexOf(text, index + 1, StringComparison.Ordinal))
+                result.Add(index);
+            return result.ToArray();
         }
 
         /// <summary>
@@ -176,12 +200,12 @@ namespace Daldevel.Utils
             return ellipsis && length > 3 ? value.Substring(0, length - 3) + "..." : value.Substring(0, length);
         }
 
-        public static string TrimStart(string value, string prefix)
+        public static string TrimStart(this string value, string prefix)
         {
             return value != null && !string.IsNullOrEmpty(prefix) && value.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? value.Substring(prefix.Length) : value;
         }
 
-        public static string TrimEnd(string value, string suffix)
+        public static string TrimEnd(this string value, string suffix)
         {
             return value != null && !string.IsNullOrEmpty(suffix) && value.EndsWith(suffix, StringComparison.OrdinalIgnoreCase) ? value.Substring(0, value.Length - suffix.Length) : value;
         }
@@ -245,7 +269,7 @@ namespace Daldevel.Utils
         /// A 32-bit hash of the text that stays the same across runs and platforms (FNV-1a over
         /// its UTF-8 bytes), unlike string.GetHashCode.
         /// </summary>
-        public static int GetHashCode32(string value)
+        public static int GetHashCode32(this string value)
         {
             unchecked
             {
@@ -266,9 +290,33 @@ namespace Daldevel.Utils
             return Guid.TryParseExact(value, "N", out var result) ? result : Guid.Empty;
         }
 
-        public static byte[] HexStringToByteArray(string value)
+        public static byte[] HexStringToByteArray(this string value)
         {
             return string.IsNullOrEmpty(value) ? [] : Convert.FromHexString(value);
+        }
+
+        /// <summary>
+        /// Upper-case hexadecimal, two digits a byte; the reverse of HexStringToByteArray.
+        /// </summary>
+        public static string ByteArrayToHexString(this byte[] value)
+        {
+            return value == null ? string.Empty : Convert.ToHexString(value);
+        }
+
+        /// <summary>
+        /// The value between double quotes, as a command line takes a path with spaces.
+        /// </summary>
+        public static string QuoteString(this string value)
+        {
+            return value == null ? null : "\"" + value + "\"";
+        }
+
+        /// <summary>
+        /// The text with its HTML special characters encoded, for a message shown as HTML.
+        /// </summary>
+        public static string StringToHtml(this string value)
+        {
+            return System.Net.WebUtility.HtmlEncode(value);
         }
 
         public static SecureString ToSecureString(this string value)

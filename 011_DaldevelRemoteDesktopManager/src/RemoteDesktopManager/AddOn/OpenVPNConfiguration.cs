@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Managers;
+using RemoteDesktopManager.AddOn.OpenVPNAddOn;
 
 
 namespace RemoteDesktopManager.AddOn

@@ -1,10 +1,7 @@
 using Daldevel.Server.Models.Shared.Pam.Dto;
-using Daldevel.Server.Models.Shared.Widgets.Dto;
 using Daldevel.Server.Powershell.Entities;
-using Daldevel.Server.ApiWrapper.Models.Resolver;
 using Daldevel.Server.Mfa.Dto;
 using Daldevel.Hub.Clients;
-using Daldevel.Hub.Core.Authentication;
 using Daldevel.Cloud.ApiWrapper.Models;
 using Daldevel.Cryptography;
 using Daldevel.Pam.Core;
@@ -24,16 +21,13 @@ using PamPasswordResetInfo = Daldevel.Pam.Core.PamPasswordResetInfo;
 using PamCheckoutPolicy = Daldevel.Server.Pam.Dto.PamCheckoutPolicy;
 using PamScriptTemplate = Daldevel.Server.Pam.Dto.PamScriptTemplate;
 using ScanConfigurationDto = Daldevel.Server.NetworkDiscovery.Dto.ScanConfigurationDto;
-using SecurityRoleOverride = Daldevel.RemoteDesktopManager.SecurityRoleOverride;
+using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
 using ConnectionType = Daldevel.RemoteDesktopManager.ConnectionType;
-using DaldevelEnvironment = Daldevel.RemoteDesktopManager.DaldevelEnvironment;
 using DefaultBoolean = Daldevel.RemoteDesktopManager.DefaultBoolean;
-using TwoFactorAuthenticationType = Daldevel.RemoteDesktopManager.TwoFactorAuthenticationType;
+using TwoFactorAuthenticationType = Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType;
 using System.Net;
 using Daldevel.RemoteDesktopManager.Business.Options;
 
-using Daldevel.Hub.Core.Entities;
-using Daldevel.Hub.Core.Helpers;
 
 namespace Daldevel.Hub.Core;
 
@@ -169,7 +163,7 @@ public static class HubClientUtils
         if (entry.Metadata.Type == EntryType.CredentialEntry)
         {
             // Only credential entries carry the PAM provider id in their metadata.
-            entry.Metadata.ProviderId = connection.PAM.ProviderId.ToNullableGuid();
+            entry.Metadata.ProviderId = connection.PAM.ProviderId;
         }
 
         entry.Metadata.Pam = connection.ToPAMEntryMetada();
@@ -177,7 +171,7 @@ public static class HubClientUtils
         // Sets up variable specific to PAM entries
         if (entry.Metadata.Type == EntryType.PamAccount && entry.Metadata.Pam != null)
         {
-            entry.Metadata.Pam.AnyIdentityTemplateId = connection.PAMProvider.AnyIdentityTemplateID;
+            entry.Metadata.Pam.AnyIdentityTemplateId = connection.PAMProvider.AnyIdentityTemplateID.ToGuidNullable();
             entry.Metadata.Pam.PamType = (int)connection.PAMProvider.PamType;
         }
 
@@ -295,7 +289,7 @@ public static class HubClientUtils
 
         var entry = new HubPamScriptTemplate
         {
-            Id = template.Id ?? Guid.NewGuid(),
+            Id = template.Id == Guid.Empty ? Guid.NewGuid() : template.Id,
             Name = template.Name,
             Data = Managed.EncryptWithKeyAsBase64String(jsonString, hubKey)
         };
@@ -505,19 +499,19 @@ public static class HubClientUtils
     }
 
     /// <summary>
-    /// Exchanges the access token for a token id, then reads the user's services; with no token,
-    /// given or cached for that username, it returns (null, null) without making any request.
+    /// Exchanges the access token for a token id at the online account's address, then reads the user's services; with no
+    /// token, given or of that signed-in user, it returns (null, null) without making any request.
     /// </summary>
-    public static async Task<(UserService[], Exception)> GetPasswordHubUrls(string username, DaldevelEnvironment daldevelEnvironment, string accessToken = null)
+    public static async Task<(UserService[] urls, Exception exception)> GetPasswordHubUrls(string cloudUrl, string username, string accessToken = null)
     {
         try
         {
             if (accessToken is null)
             {
-                var authenticationInfo = LucidAuthenticationManager.LucidAuthenticationInformations
-                    .FirstOrDefault(a => a.CurrentUserEmail == username);
+                var authenticationInfo = Daldevel.RemoteDesktopManager.Business.LucidAuthentication.LucidAuthentication
+                    .GetConnectedUserByUsername(username, !cloudUrl.Contains("cloud.daldevel.net"));
 
-                accessToken = authenticationInfo?.AccessToken;
+                accessToken = authenticationInfo?.BearerToken;
             }
 
             if (accessToken is null)
@@ -530,7 +524,7 @@ public static class HubClientUtils
                 AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate,
             });
 
-            var cloudApiUri = $"https://cloud.daldevel.{daldevelEnvironment.GetCloudDomainSuffix()}/api/";
+            var cloudApiUri = $"{cloudUrl.TrimEnd('/')}/api/";
 
             httpClient.BaseAddress = new Uri(cloudApiUri);
 
@@ -784,7 +778,7 @@ public static class HubClientUtils
 
         if (policy.Data.IsBuiltIn)
         {
-            string value =  ResourcesResolver.GetValueFromKey(policy.Name);
+            string value =  Daldevel.RemoteDesktopManager.Properties.UIResources.ResourceManager.GetString(policy.Data.Name);
 
             if (!string.IsNullOrEmpty(value))
             {

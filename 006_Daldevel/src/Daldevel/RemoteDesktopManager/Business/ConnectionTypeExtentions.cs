@@ -33,17 +33,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// Connection types with no hub counterpart map to EntryType.Unknown instead of throwing.
         /// </summary>
-        public static Hub.Clients.EntryType ToEntryType(this ConnectionType connectionType)
+        public static Daldevel.Hub.Clients.EntryType ToEntryType(this ConnectionType connectionType)
         {
             return connectionType switch
             {
-                ConnectionType.UsernamePassword => Hub.Clients.EntryType.Credential,
-                ConnectionType.PamCredentialEntry => Hub.Clients.EntryType.PamCredential,
-                ConnectionType.PrivateKey => Hub.Clients.EntryType.PrivateKey,
-                ConnectionType.PamCertificate => Hub.Clients.EntryType.Certificate,
-                ConnectionType.PamConnection => Hub.Clients.EntryType.Connection,
-                ConnectionType.PamDatasource => Hub.Clients.EntryType.DataSource,
-                _ => Hub.Clients.EntryType.Unknown
+                ConnectionType.UsernamePassword => Daldevel.Hub.Clients.EntryType.Credential,
+                ConnectionType.PamCredentialEntry => Daldevel.Hub.Clients.EntryType.PamCredential,
+                ConnectionType.PrivateKey => Daldevel.Hub.Clients.EntryType.PrivateKey,
+                ConnectionType.PamCertificate => Daldevel.Hub.Clients.EntryType.Certificate,
+                ConnectionType.PamConnection => Daldevel.Hub.Clients.EntryType.Connection,
+                ConnectionType.PamDatasource => Daldevel.Hub.Clients.EntryType.DataSource,
+                _ => Daldevel.Hub.Clients.EntryType.Unknown
             };
         }
 

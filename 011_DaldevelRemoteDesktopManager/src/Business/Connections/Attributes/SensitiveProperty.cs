@@ -10,6 +10,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connections.Attributes
     {
         public string Data { get; set; }
 
+        /// <summary>For a value taken from another entry: the path of the property it is read from there.</summary>
+        public string PropertyName { get; set; }
+
         public string SourceConnectionId { get; set; }
 
         public string SourceRepositoryId { get; set; }

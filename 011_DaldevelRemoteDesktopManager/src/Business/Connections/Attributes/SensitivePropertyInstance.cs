@@ -21,6 +21,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Connections.Attributes
 
         public SensitiveProperty Property { get; }
 
+        /// <summary>Writes a plain value into the property that holds this protected value.</summary>
+        public void SetValue(string value)
+        {
+            this.Info.SetValue(this.Owner, value);
+        }
+
         /// <summary>
         /// Encrypted with the keys of another entry, the one it was copied from.
         /// </summary>

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Services;
 
 #pragma warning disable 1591
 namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
@@ -55,7 +56,15 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
         {
         }
 
-        public ConnectionResult(Guid id,ConnectionType connectionType, string connectionSubType, Connection connection, OpenConnectionMode openConnectionMode, Process process)
+        /// <summary>
+        /// The session recording is resolved through the given parameters instead of the connection service.
+        /// </summary>
+        public ConnectionResult(ConnectionType connectionType, Connection connection, OpenConnectionMode openConnectionMode, Process process, IBusinessSessionRecordingParameters recordingParameters)
+            : this(Guid.NewGuid(), connectionType, null, connection, openConnectionMode, process, recordingParameters)
+        {
+        }
+
+        public ConnectionResult(Guid id,ConnectionType connectionType, string connectionSubType, Connection connection, OpenConnectionMode openConnectionMode, Process process, IBusinessSessionRecordingParameters recordingParameters = null)
         {
             this.Process = process;
             this.ConnectionType = connectionType;
@@ -83,18 +92,18 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
             this._originalConnectionID = String.Empty;
             if (connection != null)
             {
-                if (BusinessManager.ConnectionService != null)
+                if (recordingParameters != null || BusinessManager.ConnectionService != null)
                 {
                     // Recording is only resolved when the service supports it for this connection;
                     // otherwise HasSessionRecording stays false and the mode keeps its default
                     // value.
-                    if (BusinessManager.ConnectionService.SupportSessionRecording(connection))
+                    if (recordingParameters?.IsSessionRecordingSupported(connection) ?? BusinessManager.ConnectionService.SupportSessionRecording(connection))
                     {
                         // By default, we assume that the session will not be recorded.
                         var hasSessionRecording = false;
 
                         // We resolve the session recording mode for this connection.
-                        this._sessionRecordingMode = BusinessManager.ConnectionService.ResolveSessionRecordingMode(connection);
+                        this._sessionRecordingMode = recordingParameters?.ResolveSessionRecordingMode(connection) ?? BusinessManager.ConnectionService.ResolveSessionRecordingMode(connection);
 
                         // Any mode other than Enabled or Required leaves recording off without
                         // asking the user.
@@ -111,6 +120,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
                         }
 
                         this._hasSessionRecording = hasSessionRecording;
+                        if (hasSessionRecording && recordingParameters != null)
+                            this.SessionRecordingTarget = recordingParameters.ResolveSessionRecordingTarget(connection);
 
                         // If we don't have session recording, we are done.
                         if (!hasSessionRecording)
@@ -130,7 +141,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
 
                         // The recording type is passed so the service can pick the file for that
                         // format.
-                        StartRecordingResult startRecordingResult = BusinessManager.ConnectionService.ResolveSessionRecordingFileName(connection.ID.ToString(), this._sessionRecordingID, sessionRecordingType, this._sessionRecordingMode);
+                        StartRecordingResult startRecordingResult;
+                        if (recordingParameters == null)
+                            startRecordingResult = BusinessManager.ConnectionService.ResolveSessionRecordingFileName(connection.ID.ToString(), this._sessionRecordingID, sessionRecordingType, this._sessionRecordingMode);
+                        else
+                        {
+                            var fileNameResult = recordingParameters.ResolveSessionRecordingFileName(connection, this._sessionRecordingID, sessionRecordingType, this._sessionRecordingMode);
+                            startRecordingResult = new StartRecordingResult(fileNameResult.FileName, fileNameResult.CanStartRecording, fileNameResult.IsCancelled);
+                        }
                         
                         // Cancelling here also stops the connection from opening, not only the
                         // recording.
@@ -266,6 +284,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
                 return false;
             }
         }
+
+        /// <summary>The parameters the session was opened with.</summary>
+        public OpenConnectionParameter OpeningParameters { get; set; }
+
+        /// <summary>The gateway and gateway session that record the session, when a gateway does.</summary>
+        public Guid? RecordingDaldevelGatewayId { get; set; }
+
+        public Guid? RecordingDaldevelGatewaySessionId { get; set; }
+
+        /// <summary>Where the session is recorded, resolved with the recording parameters.</summary>
+        public SessionRecordingTarget SessionRecordingTarget { get; set; }
 
         public OpenConnectionMode OpenConnectionMode
         {

@@ -56,3 +56,76 @@ public class RoyalDocument : RoyalBase
     /// </summary>
     public override bool HasPassword => !string.IsNullOrWhiteSpace(this.PasswordHash);
 }
+
+public class RoyalCredential : RoyalBase
+{
+    public string Password { get; set; }
+    public string UserName { get; set; }
+}
+
+public class RoyalFolder : RoyalBase
+{
+    public string Description { get; set; }
+}
+
+public class RoyalRDSConnection : RoyalBase
+{
+    public string AllowDesktopComposition { get; set; }
+    public string AllowFontSmoothing { get; set; }
+    public string AllowThemes { get; set; }
+    public string AllowWallpaper { get; set; }
+    public string AudioRedirectionMode { get; set; }
+    public string BitmapPersistence { get; set; }
+    public string ColorDepth { get; set; }
+    public string ConnectToAdministerOrConsole { get; set; }
+    public string Description { get; set; }
+    public string DesktopHeight { get; set; }
+    public string DesktopWidth { get; set; }
+    public string DisplayMode { get; set; }
+    public string Drives { get; set; }
+    public string EnableWindowsKey { get; set; }
+    public string PhysicalAddress { get; set; }
+    public string RDPPort { get; set; }
+    public string RedirectClipboard { get; set; }
+    public string RedirectDevices { get; set; }
+    public string RedirectDrives { get; set; }
+    public string RedirectPorts { get; set; }
+    public string RedirectPrinters { get; set; }
+    public string RedirectSmartCards { get; set; }
+    public string SmartSizing { get; set; }
+    public string StartProgram { get; set; }
+    public string URI { get; set; }
+    public string WorkDir { get; set; }
+}
+
+public class RoyalSecureGateway : RoyalBase
+{
+    public string Description { get; set; }
+    public string SecureGatewayHost { get; set; }
+    public string SecureGatewayPassword { get; set; }
+    public string SecureGatewayPort { get; set; }
+    public string SecureGatewayUsername { get; set; }
+}
+
+public class RoyalSSHConnection : RoyalBase
+{
+    public string Description { get; set; }
+    public string IsTelnetConnection { get; set; }
+    public string Port { get; set; }
+    public string URI { get; set; }
+}
+
+public class RoyalVNCConnection : RoyalBase
+{
+    public string Port { get; set; }
+    public string SwapMouseButtons { get; set; }
+    public string URI { get; set; }
+    public string ViewOnly { get; set; }
+}
+
+public class RoyalWebConnection : RoyalBase
+{
+    public string AutoFillMapping { get; set; }
+    public string Description { get; set; }
+    public string URI { get; set; }
+}

@@ -1519,7 +1519,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             };
         }
         
-        public string ShowLoginPassword(string title = null, Image icon = null, string passwordLabel = null, string host = null, bool isHideResponse = true)
+        public string ShowLoginPassword(string title = null, Image icon = null, string passwordLabel = null, string host = null, bool isHideResponse = true, bool isMasterPassword = false, bool silentOnStartup = false, bool promptForSecurityToken = false, bool enableDontAskAgain = false)
         {
             return UIManager.ShowLoginPassword(title, icon, passwordLabel, host, isHideResponse);
         }

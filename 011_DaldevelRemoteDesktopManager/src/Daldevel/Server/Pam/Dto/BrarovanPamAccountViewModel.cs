@@ -14,7 +14,7 @@ namespace Daldevel.Server.Pam.Dto
 
         public string Description { get; set; }
 
-        public Daldevel.Server.Managers.Pam.Enums.PamCredentialType CredentialType { get; set; }
+        public Daldevel.RemoteDesktopManager.PamConnectionType? CredentialType { get; set; }
 
         public Guid PamVaultId { get; set; }
 
@@ -52,7 +52,7 @@ namespace Daldevel.Server.Pam.Dto
 
         public DateTime? LastHeartbeatDateTime { get; set; }
 
-        public bool? LastHeartbeatSuccessful { get; set; }
+        public bool LastHeartbeatSuccessful { get; set; }
 
         public int? ScheduleFrequency { get; set; }
 

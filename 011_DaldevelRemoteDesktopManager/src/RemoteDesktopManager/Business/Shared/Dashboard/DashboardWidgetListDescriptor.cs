@@ -33,7 +33,7 @@ namespace RemoteDesktopManager.Business.Shared.Dashboard
         /// &lt;= x yield an empty string. Example: x = 5 with 12 items gives " " plus XofY
         /// formatted with 5 and 12.
         /// </summary>
-        protected static string GetXOfY(Connection[] items, int x)
+        protected static string GetXOfY(Connection[] items, int x = 50)
         {
             if (ArrayUtils.IsNullOrEmpty(items))
             {

@@ -1,0 +1,30 @@
+using System;
+using System.ComponentModel;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// One line of an IP list entry.
+    /// </summary>
+    [Serializable]
+    public class DataEntryIPListItem
+    {
+        [DefaultValue("")]
+        public string Description { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string Gateway { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string Host { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string IPRange { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string Name { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string Subnet { get; set; } = string.Empty;
+    }
+}

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager.Business.Options
+{
+    /// <summary>
+    /// The user's local settings kept beside the options: lists the application remembers (favorites,
+    /// filters, hidden warnings, ignored messages and notifications), tokens and keys of the
+    /// integrations, and the security dashboard's sort order.
+    /// </summary>
+    [Serializable]
+    public class OptionExtension
+    {
+        private int saveStatesDisabledCount;
+
+        public string BitwardenDeviceId { get; set; }
+
+        public List<string> BitwardenRememberMeList { get; set; } = new List<string>();
+
+        /// <summary>
+        /// False while an operation has disabled saving the views' states (calls nest).
+        /// </summary>
+        [XmlIgnore]
+        public bool CanSaveStates => saveStatesDisabledCount == 0;
+
+        public string ConnectionLocalOverrides { get; set; }
+
+        public List<(string Host, string AccountID)> CyberArkDashboardFavoritesList { get; set; } = new List<(string Host, string AccountID)>();
+
+        public List<string> DisabledDODMigrationPromptsList { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Password hashes of the license IDs whose notifications are not shown.
+        /// </summary>
+        public List<string> ExcludedLicenseNotifications { get; set; } = new List<string>();
+
+        public List<string> Filters { get; set; } = new List<string>();
+
+        /// <summary>
+        /// A copy is replaced on each change, so callers may remove warnings while going through it.
+        /// </summary>
+        public string[] HiddenWarnings { get; set; } = Array.Empty<string>();
+
+        public string HttpBrowserLinkerApplicationKey { get; set; }
+
+        public List<string> IgnoredNotificationList { get; set; } = new List<string>();
+
+        public List<IgnoredSystemMessageInfo> IgnoredSystemMessageList { get; set; } = new List<IgnoredSystemMessageInfo>();
+
+        public string KeeperJsonConfiguration { get; set; }
+
+        public SecurityDashboardSortOrder SecurityDashboardSortOrder { get; set; }
+
+        public List<Guid> UserFavorites { get; set; } = new List<Guid>();
+
+        public List<WaykDenRefreshToken> WaykDenRefreshTokens { get; set; } = new List<WaykDenRefreshToken>();
+
+        public void AddHiddenWarning(string warningId)
+        {
+            if (!HiddenWarnings.Contains(warningId))
+            {
+                HiddenWarnings = HiddenWarnings.Append(warningId).ToArray();
+            }
+        }
+
+        public void RemoveHiddenWarning(string warningId)
+        {
+            HiddenWarnings = HiddenWarnings.Where(x => x != warningId).ToArray();
+        }
+
+        public void DisableSaveStates()
+        {
+            saveStatesDisabledCount++;
+        }
+
+        public void EnableSaveStates()
+        {
+            saveStatesDisabledCount = Math.Max(0, saveStatesDisabledCount - 1);
+        }
+
+        /// <summary>
+        /// One token per context: a new token replaces the context's previous one.
+        /// </summary>
+        public void AddWaykDenRefreshToken(Guid context, string token)
+        {
+            DeleteWaykDenRefreshTokens(context);
+            WaykDenRefreshTokens.Add(new WaykDenRefreshToken { Context = context, Token = token });
+        }
+
+        public void DeleteWaykDenRefreshTokens(Guid context)
+        {
+            WaykDenRefreshTokens.RemoveAll(x => x.Context == context);
+        }
+
+        public string GetWaykDenRefreshToken(Guid context)
+        {
+            return WaykDenRefreshTokens.FirstOrDefault(x => x.Context == context)?.Token;
+        }
+
+        [Serializable]
+        public class WaykDenRefreshToken
+        {
+            public Guid Context { get; set; }
+
+            public string Token { get; set; }
+        }
+    }
+}

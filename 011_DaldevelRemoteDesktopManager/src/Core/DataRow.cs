@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+namespace Core
+{
+    /// <summary>
+    /// One row of a portable DataTable: its values by column name (a missing column reads as null).
+    /// </summary>
+    public class DataRow
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        internal DataRow(RowCollection rows)
+        {
+            this.Rows = rows;
+        }
+
+        public RowCollection Rows { get; }
+
+        public object this[string columnName]
+        {
+            get => this.values.TryGetValue(columnName, out var value) ? value : null;
+            set => this.values[columnName] = value;
+        }
+    }
+}

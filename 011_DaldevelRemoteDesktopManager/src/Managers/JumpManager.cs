@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Daldevel.RemoteDesktopManager.Business;
+using Newtonsoft.Json;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The virtual channels a jump host's agent has opened on each jump client: the agent announces a
+    /// channel with a ChannelOpen message and withdraws it with ChannelClose (JSON JumpMessage).
+    /// </summary>
+    public static class JumpManager
+    {
+        private static readonly ConditionalWeakTable<IJumpClient, HashSet<string>> openChannels = new();
+
+        /// <summary>
+        /// Whether the named channel is open on the client; an empty name asks for any channel.
+        /// </summary>
+        public static bool IsChannelOpened(IJumpClient client, string channelName)
+        {
+            if (client == null || !openChannels.TryGetValue(client, out var channels))
+                return false;
+
+            lock (channels)
+                return string.IsNullOrEmpty(channelName) ? channels.Count > 0 : channels.Contains(channelName);
+        }
+
+        /// <summary>
+        /// Records the channel state a message from the agent announces, on the channel it came on.
+        /// </summary>
+        public static void OnJumpMessageReceived(IJumpClient client, string data, string channelName)
+        {
+            if (client == null || string.IsNullOrEmpty(data))
+                return;
+
+            JumpMessage message;
+            try
+            {
+                message = JsonConvert.DeserializeObject<JumpMessage>(data);
+            }
+            catch (JsonException ex)
+            {
+                LogManager.LogSilentError(ex, true);
+                return;
+            }
+
+            var channels = openChannels.GetOrCreateValue(client);
+            lock (channels)
+            {
+                if (message?.Type == JumpMessageType.ChannelOpen)
+                    channels.Add(channelName ?? string.Empty);
+                else if (message?.Type == JumpMessageType.ChannelClose)
+                    channels.Remove(channelName ?? string.Empty);
+            }
+        }
+    }
+}

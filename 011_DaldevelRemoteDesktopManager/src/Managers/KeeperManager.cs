@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Daldevel.RemoteDesktopManager.Business;
+using KeeperSecurity.Vault;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Loads a Keeper vault through the front end's sign-in window and lists its records for the
+    /// credential entries.
+    /// </summary>
+    public static class KeeperManager
+    {
+        // The protection that guards Keeper's stored device configuration; the key is the one
+        // KeeperJsonConfigurationLoader uses.
+        private const string ProtectionName = "aes-v2";
+        private const string EncryptionKey = "<ENCRYPTION_KEY_PLACEHOLDER>";
+
+        /// <summary>
+        /// Signs in and loads the vault. A cancelled sign-in throws UserCancelConnectionException;
+        /// a failed one throws its error.
+        /// </summary>
+        public static (VaultOnline vault, IKeeperRecord[] records) GetAccounts(KeeperLoginType loginType, string username, string password, bool useAlternatePassword, Connection connection)
+        {
+            var (result, vault, exception) = Kernel.UIService.ShowKeeperResolving(loginType, ProtectionName, EncryptionKey, username, password, useAlternatePassword, connection);
+            if (exception != null)
+                throw exception;
+
+            if (result != DialogResult.OK || vault == null)
+                throw new UserCancelConnectionException();
+
+            return (vault, GetRecords(vault));
+        }
+
+        /// <summary>
+        /// Password records and typed records, each with the folder that holds it (the root when
+        /// none does).
+        /// </summary>
+        public static IKeeperRecord[] GetRecords(VaultOnline vault)
+        {
+            var records = new List<IKeeperRecord>();
+            foreach (var item in vault.KeeperRecords)
+            {
+                IKeeperRecord record = item switch
+                {
+                    PasswordRecord passwordRecord => new KeeperPasswordRecord(passwordRecord),
+                    TypedRecord typedRecord => new KeeperLoginRecord(typedRecord),
+                    _ => null,
+                };
+
+                if (record == null)
+                    continue;
+
+                record.Folder = vault.Folders.FirstOrDefault(f => f.Records.Contains(record.Uid)) ?? vault.RootFolder;
+                records.Add(record);
+            }
+
+            return records.ToArray();
+        }
+
+        /// <summary>
+        /// Tells Keeper that the record was opened. A failure is only logged: the credential is
+        /// already resolved.
+        /// </summary>
+        public static void AuditLogRecordOpen(VaultOnline vault, string recordUid)
+        {
+            try
+            {
+                vault.AuditLogRecordOpen(recordUid).GetAwaiter().GetResult();
+            }
+            catch (Exception e)
+            {
+                LogManager.LogDebug(e);
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Linq;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The built-in side of the permission rules: what a right is worth when no permission on the
+    /// data source, the vault or a folder decides it, and which entry rights a permission can set.
+    /// </summary>
+    public static class SecurityRoleManager
+    {
+        /// <summary>
+        /// Every entry right but None.
+        /// </summary>
+        public static SecurityRoleRight[] RightsSupported { get; } = Enum.GetValues<SecurityRoleRight>().Where(r => r != SecurityRoleRight.None).ToArray();
+
+        /// <summary>
+        /// A right no permission sets is granted, as on a data source without security, where every
+        /// check falls back to this value.
+        /// </summary>
+        public static bool GetDefaultValue(SecurityRoleRight right) => right != SecurityRoleRight.None;
+
+        public static bool GetDefaultValue(SecurityRoleDataSourceRight right) => right != SecurityRoleDataSourceRight.None;
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Net.Mail;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// Checks the form of values: email addresses and links.
+    /// </summary>
+    public static class ValidationHelper
+    {
+        public static bool IsValidEmail(string value)
+        {
+            return !string.IsNullOrWhiteSpace(value) && MailAddress.TryCreate(value, out var address) && address.Address == value.Trim();
+        }
+
+        /// <summary>
+        /// A well-formed link of the given kind, its reserved characters escaped (any scheme: the
+        /// protocol handler checks its own links with it).
+        /// </summary>
+        public static bool IsValidWebUrl(string value, UriKind uriKind)
+        {
+            return !string.IsNullOrEmpty(value) && Uri.IsWellFormedUriString(value, uriKind);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum OpenVPNOTPSource
+    {
+        None,
+        Manual,
+        Entry,
+        Fixed,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum OpenVPNTwoFactorAuthenticatorType
+    {
+        Off,
+        None,
+        OTP,
+        Soft,
+    }
+}

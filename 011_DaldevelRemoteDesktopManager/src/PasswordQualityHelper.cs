@@ -1,0 +1,27 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// The vault's password rating by its configured calculator, on the 0~100 scale of
+    /// Business.PasswordStrengthCalculator (-1 empty, 1 popular, 2 forbidden). Hub's own helper of
+    /// the same name (053) rates by Zxcvbn alone.
+    /// </summary>
+    public static class PasswordQualityHelper
+    {
+        public static int EstimatePassword(string password, PasswordStrengthCalculator calculator)
+        {
+            switch (calculator)
+            {
+                case PasswordStrengthCalculator.Zxcvbn:
+                case PasswordStrengthCalculator.ZxcvbnUpdate:
+                case PasswordStrengthCalculator.Zxcvbn1:
+                case PasswordStrengthCalculator.Zxcvbn2:
+                case PasswordStrengthCalculator.ZXCVBN:
+                case PasswordStrengthCalculator.ZxcvbnWithBruteForce:
+                case PasswordStrengthCalculator.ZxcvbnWithWordList:
+                    return Business.PasswordStrengthCalculator.GetPasswordStrengthScoreBasedOnZxcvbn(password);
+                default:
+                    return Business.PasswordStrengthCalculator.GetPasswordStrengthScoreBasedOnGoogle(password);
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Daldevel.RemoteDesktopManager;
+
+namespace RemoteDesktopManager.Business.Shared.Dashboard
+{
+    public class DashboardWidgetUpcomingTodosListDefinition : DashboardWidgetDefinition
+    {
+        public DashboardWidgetUpcomingTodosListDefinition()
+            : base(DashboardWidgetType.List, defaultVisibility: DashboardWidgetVisibility.OnlyWhenNotZero)
+        {
+        }
+    }
+}

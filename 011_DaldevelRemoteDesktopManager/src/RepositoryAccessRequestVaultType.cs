@@ -1,0 +1,10 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum RepositoryAccessRequestVaultType
+    {
+        Standard,
+        Pam,
+        PasswordAccess,
+        SERVER,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    public enum SecurityDashboardSortOrder
+    {
+        Name,
+        Score,
+        ScoreDescending,
+        Severity,
+        Category,
+        SeverityDescending,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// The business layer's application service, reached through BusinessManager.ApplicationService.
+    /// </summary>
+    public class BusinessApplicationService
+    {
+    }
+}

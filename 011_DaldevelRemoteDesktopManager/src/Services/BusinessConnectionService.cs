@@ -1,0 +1,39 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using RemoteDesktopManager.AddOn;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// The business layer's entry operations, reached through BusinessManager.ConnectionService.
+    /// </summary>
+    public class BusinessConnectionService
+    {
+        public void AfterConnect(Connection connection) => Kernel.ConnectionTypeService.AfterConnect(connection);
+
+        public CredentialInfo GetCredentialResolved(Connection connection, string credentialConnectionID, CredentialRepositoryDestination destination) => CredentialTypeManager.GetCredentialResolved(connection, credentialConnectionID, destination);
+
+        /// <summary>
+        /// The entry's password; resolve says whether a credential source may be asked for it, else the
+        /// stored one is read.
+        /// </summary>
+        public string GetHostPassword(Connection connection, bool resolve) => ConnectionTypeManager.GetHostPassword(connection, resolve ? CredentialResolveMode.Resolve : CredentialResolveMode.NotResolve);
+
+        public string ResolveHostIP(string host) => Kernel.PingService.ResolveHostIP(host);
+
+        /// <summary>
+        /// The recording file of a session of the entry (found by its ID in the data source's engine),
+        /// in the folder of the session's log ID.
+        /// </summary>
+        public StartRecordingResult ResolveSessionRecordingFileName(string connectionID, string sessionRecordingID, SessionRecordingType recordingType, SessionRecordingMode sessionRecordingMode)
+        {
+            var connection = EngineCurrencyManager.DataSourceEngine.FindConnection(connectionID);
+            var result = BusinessSessionRecordingParameters.Get().ResolveSessionRecordingFileName(connection, sessionRecordingID, recordingType, sessionRecordingMode);
+            return new StartRecordingResult(result.FileName, result.CanStartRecording, result.IsCancelled);
+        }
+
+        public SessionRecordingMode ResolveSessionRecordingMode(Connection connection) => SessionRecordingManager.ResolveSessionRecordingMode(connection, null);
+
+        public bool SupportSessionRecording(Connection connection) => ConnectionTypeManager.SupportSessionRecording(connection.ConnectionType, connection.ConnectionSubType);
+    }
+}

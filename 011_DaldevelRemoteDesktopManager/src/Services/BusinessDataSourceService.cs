@@ -1,0 +1,19 @@
+using System;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+    /// <summary>
+    /// The business layer's view of the current data source, reached through
+    /// BusinessManager.DataSourceService.
+    /// </summary>
+    public class BusinessDataSourceService
+    {
+        public Guid? DataSourceID => ConnectionManager.DataSourceIDGuid;
+
+        public DataSourceSettings DataSourceSettings => ConnectionManager.DataSourceSettings;
+
+        public string RepositoryID => RepositoryManager.RepositoryID;
+    }
+}
