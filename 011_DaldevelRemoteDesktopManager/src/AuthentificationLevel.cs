@@ -19,5 +19,11 @@ namespace Daldevel.RemoteDesktopManager
 
         [Description("Warn me")]
         WarnMe,
+
+        [Description("Client compatible encryption")]
+        EncryptionClientCompatible,
+
+        [Description("Server authentication required")]
+        ServerAuthenticationRequired,
     }
 }

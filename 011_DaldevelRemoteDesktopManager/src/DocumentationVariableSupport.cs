@@ -1,7 +1,7 @@
 namespace Daldevel.RemoteDesktopManager
 {
     /// <summary>
-    /// Whether variables are replaced in documentation; Default (Inherited) takes the parent's choice.
+    /// Whether variables are replaced in documentation; Default and Inherited take the parent's choice.
     /// </summary>
     public enum DocumentationVariableSupport
     {
@@ -9,6 +9,6 @@ namespace Daldevel.RemoteDesktopManager
         Yes,
         No,
         None = No,
-        Inherited = Default,
+        Inherited,
     }
 }

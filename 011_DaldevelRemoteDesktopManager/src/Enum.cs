@@ -889,7 +889,8 @@ namespace Daldevel.RemoteDesktopManager
     {
         Unspecified,
         Male,
-        Female
+        Female,
+        None = Unspecified,
     }
 
     /// <summary>

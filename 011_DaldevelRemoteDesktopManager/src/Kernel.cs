@@ -99,6 +99,11 @@ namespace Daldevel.RemoteDesktopManager
             get { return ServiceContainer.Resolve<IConsoleService>(); }
         }
 
+        public static IDNSService DNSService
+        {
+            get { return ServiceContainer.Resolve<IDNSService>(); }
+        }
+
         public static IContactTypeService ContactTypeService
         {
             get { return ServiceContainer.Resolve<IContactTypeService>(); }
@@ -327,6 +332,9 @@ namespace Daldevel.RemoteDesktopManager
         {
             get { return ServiceContainer.Resolve<IPMProService>(); }
         }
+
+        /// <summary>The business connection service, the same instance BusinessManager hands out.</summary>
+        public static Services.BusinessConnectionService ConnectionService => Managers.BusinessManager.ConnectionService;
 
         public static IPortService PortService
         {

@@ -37,6 +37,13 @@ namespace Daldevel.RemoteDesktopManager
         public int[] Includes { get; set; } = Array.Empty<int>();
     }
 
+    /// <summary>Marks a class stored in a database table; Includes lists the entity classes whose columns it shares.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class DataTableAttribute : Attribute
+    {
+        public Type[] Includes { get; set; } = Type.EmptyTypes;
+    }
+
     public enum Tables
     {
         InventoryGenericEntity,

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Properties;
 

@@ -54,6 +54,14 @@ namespace Daldevel.RemoteDesktopManager
                 chars.Add(c);
         }
 
+        /// <summary>The set used when no class is chosen: upper and lower case letters and digits.</summary>
+        public void AddDefaults()
+        {
+            Add(UpperChars);
+            Add(LowerChars);
+            Add(DigitChars);
+        }
+
         public void Add(string characters)
         {
             if (characters == null)

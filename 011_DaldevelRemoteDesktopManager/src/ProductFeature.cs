@@ -346,5 +346,6 @@ namespace Daldevel.RemoteDesktopManager
 		WindowsRemoteDesktop,
 		WindowsTerminal,
 		Image,
+		AwsEC2,
 	}
 }

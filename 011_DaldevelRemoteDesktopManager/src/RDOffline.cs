@@ -93,6 +93,9 @@ namespace Daldevel.RemoteDesktopManager
 		BlockConnectionModifications = 64,
 		Modified = 128,
 		UsePolicy = 256,
+		Enabled = Enable,
+		AutoDetect = Auto,
+		Forced = AlwaysOffline,
 	}
 
 	/// <summary>

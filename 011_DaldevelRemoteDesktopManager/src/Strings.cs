@@ -17,5 +17,14 @@ namespace Daldevel.RemoteDesktopManager
         {
             return id.ToString(CultureInfo.InvariantCulture);
         }
+
+        // History kinds, named labels of the UI resources.
+        public static string lblUpdate => Properties.UIResources.lblUpdate;
+
+        public static string lblInsert => Properties.UIResources.lblInsert;
+
+        public static string lblDelete => Properties.UIResources.lblDelete;
+
+        public static string lblResurrect => Properties.UIResources.lblResurrect;
     }
 }

@@ -3,6 +3,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Importers;
 using Daldevel.RemoteDesktopManager.Business.Synchronizers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business;
 
@@ -27,7 +28,7 @@ public class AzureVMsSynchronizer : SynchronizerBase
 
     protected override string DebugHeader => "AzureVMsSyncDescriptor";
 
-    public override (Connection[] Sessions, bool HadError) CreateConnections(Connection syncConnection)
+    public override (Connection[], bool) CreateConnections(Connection syncConnection)
     {
         // The progress display is hidden in the finally block on every path.
         Context.ShowWaitProgress(string.Format(MsgResources.FetchingX, UIResources.lblRemoteMachines.ToInlineLower()), WaitProgressMode.MarQuee);

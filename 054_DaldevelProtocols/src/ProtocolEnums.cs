@@ -91,6 +91,14 @@ public enum ProxyType
     Ssh2 = PROXY_TYPE_SSH,
     SshAgent = PROXY_TYPE_SSH,
     SocksTransparent = PROXY_TYPE_NONE,
+    // The names the core's native FTP and SFTP client builders use; an SSH tunnel through an HTTP
+    // proxy is an HTTP CONNECT proxy.
+    SSH = PROXY_TYPE_SSH,
+    HTTP = PROXY_TYPE_HTTP,
+    SOCKS4 = PROXY_TYPE_SOCKS4,
+    SOCKS4A = PROXY_TYPE_SOCKS4A,
+    SOCKS5 = PROXY_TYPE_SOCKS5,
+    SSHTunnelHttpConnect = PROXY_TYPE_HTTP,
 }
 
 /// <summary>

@@ -87,6 +87,9 @@ namespace Daldevel.Cryptography
         public static string EncryptWithPasswordAsBase64String(string data, string password, int iterations = DefaultIterations, byte[] aad = null, CipherTextVersion version = CipherTextVersion.Version2) =>
             data == null ? null : Convert.ToBase64String(EncryptWithPassword(DataType.Text, Encoding.UTF8.GetBytes(data), password, iterations, aad));
 
+        public static string EncryptWithPasswordAsBase64String(byte[] data, string password, int iterations = DefaultIterations, byte[] aad = null) =>
+            data == null ? null : Convert.ToBase64String(EncryptWithPassword(DataType.EncryptedDataWithPassword, data, password, iterations, aad));
+
         public static byte[] DecryptWithPassword(byte[] data, string password, byte[] aad = null)
         {
             CheckHeader(data, null, SaltSize + 4);
@@ -96,8 +99,8 @@ namespace Daldevel.Cryptography
             return Open(data, HeaderSize + SaltSize + 4, key, aad);
         }
 
-        /// <summary>The text sealed as Base64 with this password.</summary>
-        public static string DecryptWithPassword(string data, string password) => Encoding.UTF8.GetString(DecryptWithPassword(Convert.FromBase64String(data), password));
+        /// <summary>The data sealed as Base64 with this password.</summary>
+        public static byte[] DecryptWithPassword(string data, string password) => DecryptWithPassword(Convert.FromBase64String(data), password);
 
         public static string DecryptWithPasswordAsString(byte[] data, string password) => Encoding.UTF8.GetString(DecryptWithPassword(data, password));
 

@@ -159,6 +159,9 @@ namespace PasswordManagerAccess.Bitwarden
 
     public static class Client
     {
+        /// <summary>A new device id, as Bitwarden expects one: a random UUID.</summary>
+        public static string GenerateRandomDeviceId() => Vault.GenerateRandomDeviceId();
+
         public static Task<Session> LogIn(ClientInfoApi clientInfo, IAsyncSecureStorage storage, CancellationToken cancellationToken)
         {
             return Task.FromException<Session>(Service.NotReachable("Bitwarden"));

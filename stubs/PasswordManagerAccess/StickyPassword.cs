@@ -14,5 +14,14 @@ namespace PasswordManagerAccess.StickyPassword
         public long Id { get; set; }
 
         public string Name { get; set; }
+
+        public Credential[] Credentials { get; set; } = Array.Empty<Credential>();
+    }
+
+    public class Credential
+    {
+        public string Username { get; set; }
+
+        public string Password { get; set; }
     }
 }

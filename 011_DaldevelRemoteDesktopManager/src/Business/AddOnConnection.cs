@@ -53,6 +53,16 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return !string.IsNullOrEmpty(this.Properties);
         }
+
+        /// <summary>
+        /// A field of the add-on's settings: the text of the root's child element of that name (the add-on
+        /// configurations serialize each property as one), or defaultValue when the settings hold none.
+        /// </summary>
+        public string GetStringField(string name, string defaultValue)
+        {
+            if (!this.HasData() || IsNotXml(this.Properties)) return defaultValue;
+            return System.Xml.Linq.XDocument.Parse(this.Properties).Root?.Element(name)?.Value ?? defaultValue;
+        }
         #endregion
         /// <summary>
         /// Returns false and leaves Properties alone when the entry is not an add-on, the domain is
@@ -94,6 +104,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue("")]
         public string AddOnVersion { get; set; }
+
+        [XmlIgnore]
+        public string UserName => this.GetStringField("UserName", string.Empty);
 
         [DefaultValue("")]
         [XmlElement("Properties")]

@@ -196,7 +196,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <value>
         /// true if this instance is supported; otherwise, false.
         /// </value>
-        public bool IsSupported
+        public virtual bool IsSupported
         {
             get
             {

@@ -37,6 +37,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             return false;
         }
 
+        /// <summary>
+        /// Configures the method for a user of a server, through its security manager; by default as Configure(info).
+        /// </summary>
+        public virtual bool Configure(TwoFactorInfo info, ISecurityManager manager, Guid userID)
+        {
+            return Configure(info);
+        }
+
         public virtual void InitializeDataSourceMode(TwoFactorInfo info) { }
 
         /// <summary>
@@ -45,6 +53,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         public virtual void InitializeServerMode(string userInfoID, TwoFactorInfo info)
         {
             this.CanConfigureLater = true;
+        }
+
+        /// <summary>
+        /// Server mode for a method configured through the server's security manager; by default as the two-argument form.
+        /// </summary>
+        public virtual void InitializeServerMode(string userName, TwoFactorInfo info, ISecurityManager manager)
+        {
+            InitializeServerMode(userName, info);
         }
 
         public virtual bool ValidateApplicationMode()

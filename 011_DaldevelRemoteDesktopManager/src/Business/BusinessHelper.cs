@@ -511,6 +511,25 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// Whether the process has ended: a missing process, or one whose state can't be read, counts as ended.
+        /// </summary>
+        public static bool HasExited(System.Diagnostics.Process process)
+        {
+            if (process == null)
+                return true;
+
+            try
+            {
+                process.Refresh();
+                return process.HasExited;
+            }
+            catch (Exception)
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
         /// Rules apply in order. An empty domain returns username as it is, an empty username
         /// returns an empty string, and a username that already has a backslash is kept. Example:
         /// "CORP" and "bob" give "CORP\bob".

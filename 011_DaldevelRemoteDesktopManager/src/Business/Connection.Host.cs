@@ -14,6 +14,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public string GetHost() => Url;
 
+        /// <summary>
+        /// The host as the kind shows it, with its variables resolved when <paramref name="resolve"/> is set.
+        /// </summary>
+        public string GetHost(bool resolve, Managers.ConnectionEngine engine) => ConnectionTypeService.GetHost(this, resolve);
+
         private string _HostExtended() => ConnectionTypeService.GetHostExtended(this);
 
         private string _HostFull() => ConnectionTypeService.GetHostFull(this);

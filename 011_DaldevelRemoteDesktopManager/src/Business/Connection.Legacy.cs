@@ -24,6 +24,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public void ClearChildrenLegacy() => ClearChildren();
 
+        public void RemoveChildLegacy(Connection child) => RemoveConnection(child);
+
         public Connection Copy(CloneOptions options = null) => CloneFastCopy(options);
 
         public Connection CloneConnection(bool deep) => Clone(deep);

@@ -17,6 +17,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string IDString => ID.ToString();
 
         /// <summary>
+        /// The data source marks an entry the server reports broken with this status.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsBroken => Status == "{3B07FDA8-FF2A-428B-8D96-24D77365A47E}";
+
+        /// <summary>
         /// The web settings of the entry's kind: IDrac and ILO hold their own; the other kinds give the Web part, its
         /// URL synced first (null for a data entry).
         /// </summary>

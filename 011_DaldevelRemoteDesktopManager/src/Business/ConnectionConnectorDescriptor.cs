@@ -81,6 +81,21 @@ public class ConnectionConnectorDescriptor : IConnectionConnectorDescriptor
 		return connectorFactory.ConnectorForConnectionTypeDescriptor(Descriptor, openConnectionMode == OpenConnectionMode.AdaptiveEmbedded || (connection.OpenEmbedded && openConnectionMode != OpenConnectionMode.NoEmbedded));
 	}
 
+	/// <summary>
+	/// The entry's rows in the HTML export: its host (a launch link unless it is a sub-connection), then the
+	/// kind's own rows. Empty, never null, without a connection or parameters.
+	/// </summary>
+	public virtual OverviewRow[] ExportToHtml(Connection connection, HtmlExportParameters parameters, bool isSubConnection = false)
+	{
+		if (connection == null || parameters == null)
+		{
+			return Array.Empty<OverviewRow>();
+		}
+		var rows = new System.Collections.Generic.List<OverviewRow> { CreateHostOverviewRow(Kernel.ConnectionTypeService.GetHost(connection), null, connection, isSubConnection) };
+		rows.AddRange(ExportToHtmlCustom(connection, parameters));
+		return rows.ToArray();
+	}
+
 	protected virtual OverviewRow[] ExportToHtmlCustom(Connection connection, HtmlExportParameters parameters)
 	{
 		return Array.Empty<OverviewRow>();

@@ -73,6 +73,56 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
+        private static void GoogleDriveConnectionBoolTreatment(Daldevel.RemoteDesktopManager.Business.GoogleDriveConnection conn, System.Xml.XmlReader reader)
+        {
+            string elementName = reader.Name;
+            bool elementValue = ToBool(reader.ReadElementContentAsString());
+            switch (elementName)
+            {
+                case "AllowCopy": conn.AllowCopy = elementValue; break;
+                case "Anonymous": conn.Anonymous = elementValue; break;
+                case "AutoSubmit": conn.AutoSubmit = elementValue; break;
+                case "ClearCommandChannel": conn.ClearCommandChannel = elementValue; break;
+                case "CommandReplyLogEnabled": conn.CommandReplyLogEnabled = elementValue; break;
+                case "FirstSave": conn.FirstSave = elementValue; break;
+                case "LogToFile": conn.LogToFile = elementValue; break;
+                case "ProxyBypassOnLocal": conn.ProxyBypassOnLocal = elementValue; break;
+                case "ProxyUseCredentialRepository": conn.ProxyUseCredentialRepository = elementValue; break;
+                case "SecureTransfers": conn.SecureTransfers = elementValue; break;
+                case "SharedWithMe": conn.SharedWithMe = elementValue; break;
+                case "ShowFilesInTreeView": conn.ShowFilesInTreeView = elementValue; break;
+                case "ShowLocalFiles": conn.ShowLocalFiles = elementValue; break;
+                case "UseCredentialRepository": conn.UseCredentialRepository = elementValue; break;
+                case "UseMyAccountSettings": conn.UseMyAccountSettings = elementValue; break;
+                case "UseProxy": conn.UseProxy = elementValue; break;
+                default: LogMissingTag(elementName); break;
+            }
+        }
+
+        private static void GoogleDriveConnectionEnumTreatment(Daldevel.RemoteDesktopManager.Business.GoogleDriveConnection conn, System.Xml.XmlReader reader)
+        {
+            string elementName = reader.Name;
+            string elementValue = reader.ReadElementContentAsString();
+            switch (elementName)
+            {
+                case "ProxyAuthentication": conn.ProxyAuthentication = ToEnum<ProxyAuthenticationType>(elementValue); break;
+                case "ProxyType": conn.ProxyType = ToEnum<ProxyTunnelType>(elementValue); break;
+                default: LogMissingTag(elementName); break;
+            }
+        }
+
+        private static void GoogleDriveConnectionIntTreatment(Daldevel.RemoteDesktopManager.Business.GoogleDriveConnection conn, System.Xml.XmlReader reader)
+        {
+            string elementName = reader.Name;
+            int elementValue = ToInt(reader.ReadElementContentAsString());
+            switch (elementName)
+            {
+                case "ProxyPort": conn.ProxyPort = elementValue; break;
+                case "VerboseLevel": conn.VerboseLevel = elementValue; break;
+                default: LogMissingTag(elementName); break;
+            }
+        }
+
         /// <summary>
         /// Fills a GoogleDriveConnection from the children of its element. The reader is expected
         /// to be positioned on that element's start tag. Each child is routed by the category that

@@ -273,7 +273,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 						// A new item is made for every child element whatever its name; the item
 						// loader decides what to read from it.
 						WebCustomAutoFillHtmlItem item = new WebCustomAutoFillHtmlItem();
-						WebConnectionLoader_WebCustomAutoFillHtmlItem(xmlReader, item);
+						ReadWebCustomAutoFillHtmlItem(xmlReader, item);
 
 						listAutoFillItem.Add(item);
 

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Xml;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

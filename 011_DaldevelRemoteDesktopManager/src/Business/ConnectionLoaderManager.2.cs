@@ -143,7 +143,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         WebCustomAutoFillHtmlItem item = new WebCustomAutoFillHtmlItem();
                         // This relies on the item loader consuming through the item's own end tag.
                         // Otherwise that end tag would be mistaken for the end of the list.
-                        LoadSettingsBeyondtrustObsolete(xmlReader, item, "WebCustomAutoFillHtmlItem");
+                        ReadWebCustomAutoFillHtmlItem(xmlReader, item, "WebCustomAutoFillHtmlItem");
                         items.Add(item);
                         break;
 

@@ -294,22 +294,22 @@ namespace Daldevel.RemoteDesktopManager.Business
 			string key = reader.Name;
 			if (key == A.StringTable.Get(169163))
 			{
-				conn.AfterConnectTerminalMacros = ReadTerminalMacros(reader);
+				conn.AfterConnectTerminalMacros = ParseTerminalMacros(reader);
 			}
 			else if (key == A.StringTable.Get(169216))
 			{
-				conn.PortForwards = ReadPortForwards(reader);
+				conn.PortForwards = ParsePortForwards(reader);
 			}
 		}
 
 		/// <summary>
-		/// The name is captured before ReadXmlStringArray, which is expected to move the reader. An
+		/// The name is captured before ReadMultivaluedString, which is expected to move the reader. An
 		/// unknown name still has its array read and then thrown away.
 		/// </summary>
 		private static void LoadNodeTerminalConnectionArray(TerminalConnection conn, XmlReader reader)
 		{
 			var key = reader.Name;
-			var value = ReadXmlStringArray(reader);
+			var value = ReadMultivaluedString(reader);
 
 			if (key == A.StringTable.Get(168983))
 			{

@@ -5,6 +5,28 @@ namespace Daldevel.RemoteDesktopManager.Business
 {
     public static partial class ConnectionLoaderManager
     {
+        private static void Load_VirtualPC_Bool(VirtualPCConnection connection, XmlReader reader)
+        {
+            string name = reader.Name;
+            bool value = ToBool(reader.ReadElementContentAsString());
+            switch (name)
+            {
+                case "Fullscreen": connection.Fullscreen = value; break;
+                case "SinglePC": connection.SinglePC = value; break;
+                default: UnknowElement(name); break;
+            }
+        }
+
+        private static void Load_VirtualPC_String(VirtualPCConnection connection, XmlReader reader)
+        {
+            string name = reader.Name;
+            string value = reader.ReadElementContentAsString();
+            if (name == "MachineName")
+                connection.MachineName = value;
+            else
+                UnknowElement(name);
+        }
+
         private static void LoadVirtualPCConnection(XmlReader reader, VirtualPCConnection connection, string endString = "VirtualPCConnection")
         {
 			//To save time ;)

@@ -289,9 +289,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             switch (lName)
             {
                 case "VerboseLevel":
-                    // The integer is cast straight to the enum, so a number outside the defined
-                    // levels is stored as is without an error.
-                    pConnection.VerboseLevel = (BoxNetConnectionVerboseLevel)CInt(lValue);
+                    // The level is stored as its number, so one outside the known levels is kept
+                    // as is without an error.
+                    pConnection.VerboseLevel = CInt(lValue);
                     break;
 
                 default:
@@ -496,7 +496,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         // is added after its properties are read.
                         WebCustomAutoFillHtmlItem lItem = new WebCustomAutoFillHtmlItem();
 
-                        ReadWebCustomAutoFillHtmlItemItemPropertyValue(pXmlReader, lItem, nameof(WebCustomAutoFillHtmlItem));
+                        ReadWebCustomAutoFillHtmlItem(pXmlReader, lItem, nameof(WebCustomAutoFillHtmlItem));
                         lArray.Add(lItem);
                         break;
 

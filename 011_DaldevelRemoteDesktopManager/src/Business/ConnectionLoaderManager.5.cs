@@ -632,7 +632,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     // to the item loader with the expected name CustomAutoFillHtmlItem.
                     case XmlNodeType.Element:
                         var val = new WebCustomAutoFillHtmlItem();
-                        LoadWebCustomAutoFillHtmlItem(r, val, "CustomAutoFillHtmlItem");
+                        ReadWebCustomAutoFillHtmlItem(r, val, "CustomAutoFillHtmlItem");
                         list.Add(val);
                         break;
                     // The first end tag seen here is treated as the list's own closing tag. This

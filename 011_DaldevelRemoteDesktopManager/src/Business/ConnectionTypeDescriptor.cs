@@ -118,6 +118,19 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual ConnectionSubTemplateDescriptor[] SubTemplateDescriptors => [];
 
+        /// <summary>Applies the sub-template of this type whose ID is given; an unknown ID changes nothing.</summary>
+        public void ApplySubTemplate(Connection connection, string subTemplateId)
+        {
+            foreach (var subTemplate in SubTemplateDescriptors)
+            {
+                if (string.Equals(subTemplate.SubTemplateID, subTemplateId, StringComparison.OrdinalIgnoreCase))
+                {
+                    subTemplate.Apply(connection);
+                    return;
+                }
+            }
+        }
+
         public override string NameID => NameIDManager.GetNameID(ConnectionType, SubType);
 
         public override string TypeID => ConnectionTypeManager.GetTypeID(ConnectionType, SubType);
@@ -214,7 +227,34 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual OpenedConnection[] GetOpenedConnections(Process[] processesCached = null) => [];
 
+        protected OpenedConnection[] GetOpenedConnectionsFromProcess(string processName, Process[] processesCached, Func<ConnectionType, string, Drawing.Image> smallImage, Func<ConnectionType, string, Drawing.Image> largeImage)
+            => GetOpenedConnectionsFromProcess(new[] { processName }, processesCached, smallImage, largeImage);
+
+        /// <summary>
+        /// The running external clients of this kind, found by process name; they belong to no entry. Their icon is
+        /// the kind's default one, which OpenedConnection.Image reads from the image service.
+        /// </summary>
+        protected OpenedConnection[] GetOpenedConnectionsFromProcess(string[] processNames, Process[] processesCached, Func<ConnectionType, string, Drawing.Image> smallImage, Func<ConnectionType, string, Drawing.Image> largeImage)
+        {
+            var result = new List<OpenedConnection>();
+            foreach (var process in processesCached ?? Process.GetProcesses())
+            {
+                if (Array.FindIndex(processNames, n => string.Equals(n, process.ProcessName, StringComparison.OrdinalIgnoreCase)) < 0) continue;
+                DateTime start;
+                try { start = process.StartTime; } catch (Exception) { continue; }
+                result.Add(new OpenedConnectionProcess(Guid.Empty, ConnectionType, SubType, process.MainWindowTitle, OpenedMode.External, start, process));
+            }
+            return result.ToArray();
+        }
+
         public virtual string ExportToXml(Connection connection, bool allowPassword) => null;
+
+        /// <summary>
+        /// The kind's own nodes, appended after the common ones of an XML export; none by default.
+        /// </summary>
+        protected virtual void ExportToXmlCustom(Connection connection, System.Text.StringBuilder builder)
+        {
+        }
 
         public virtual string[] GetCsvColumns(Connection connection)
         {

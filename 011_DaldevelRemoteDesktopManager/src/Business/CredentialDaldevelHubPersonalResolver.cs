@@ -26,13 +26,14 @@ public class CredentialDaldevelHubPersonalResolver : CredentialResolver
         credentialConnection.DaldevelHubPersonalAlwaysPromptWithList = false;
     }
 
-    public override bool Execute(Connection credConnection, Connection owner, CredentialRepositoryDestination destination)
+    public override bool Execute(Connection credConnection, Connection owner, CredentialRepositoryDestination destination,
+        ConnectionEngine engine, CredentialResolveParameters resolveParameters = null, OpenConnectionParameter openConnectionParameters = null)
     {
         // Ignore mode never touches the vault.
         if (CredentialResolveMode == CredentialResolveMode.Ignore)
             return false;
 
-        base.Execute(credConnection, owner, destination);
+        base.Execute(credConnection, owner, destination, engine, resolveParameters, openConnectionParameters);
 
         var credentialConnection = credConnection.Credentials;
         string username;
@@ -41,7 +42,7 @@ public class CredentialDaldevelHubPersonalResolver : CredentialResolver
         // username stored on the entry applies.
         if (credentialConnection.DaldevelHubPersonalUseMyAccountSettings && !PolicyManager.Policy.DisableMyAccountSettings)
         {
-            var usersSettings = MyAccountSettingsManager.GetUserSettings(DataSourceManager.UserSettings.HubPersonalSaveLocation);
+            var usersSettings = MyAccountSettingsManager.GetUserSettings(DataSourceManager.UserSettings.HubPersonalSaveLocation, engine);
 
             if (string.IsNullOrEmpty(usersSettings.HubPersonalUsername))
             {
@@ -49,7 +50,7 @@ public class CredentialDaldevelHubPersonalResolver : CredentialResolver
                 if (CredentialResolveMode != CredentialResolveMode.Full)
                     return false;
                 
-                if (!UIService.ShowMyAccountSettings(MyAccountSettingsType.HubPersonalEntry))
+                if (!UIService.ShowMyAccountSettings(MyAccountSettingsType.HubPersonalEntry, engine))
                 {
                     throw new UserCancelConnectionException();
                 }
@@ -97,7 +98,7 @@ public class CredentialDaldevelHubPersonalResolver : CredentialResolver
             else
             {
                 // The list prompt picks the entry each time, and the stored entry id is ignored.
-                var ret = UIService.ShowSelectDaldevelHubEntry(server, username, null, true);
+                var ret = UIService.ShowSelectDaldevelHubEntry(server, username, null, true, false);
                 if (ret.Canceled)
                     throw new UserCancelConnectionException();
 
@@ -124,7 +125,7 @@ public class CredentialDaldevelHubPersonalResolver : CredentialResolver
         {
             // Any other error is logged and treated as unresolved, so the caller can continue
             // without credentials.
-            LogManager.LogDebug(ex, projectName: false);
+            LogManager.LogDebug(ex, false);
             return false;
         }
 
@@ -142,7 +143,7 @@ public class CredentialDaldevelHubPersonalResolver : CredentialResolver
         return credentialsConnection.DaldevelHubPersonalAlwaysPromptWithList;
     }
 
-    public override bool InjectDynamicValue(CredentialsConnection credentialConnection, Connection owner, CredentialRepositoryDestination destination)
+    public override bool InjectDynamicValue(Connection credentialConnection, Connection owner, CredentialRepositoryDestination destination)
     {
         var credentialDynamicValue = GetCredentialDynamicValue(owner, destination);
 
@@ -153,7 +154,7 @@ public class CredentialDaldevelHubPersonalResolver : CredentialResolver
             return false;
         }
 
-        credentialConnection.DaldevelHubPersonalEntryID = credentialDynamicValue;
+        credentialConnection.Credentials.DaldevelHubPersonalEntryID = credentialDynamicValue;
         return true;
     }
 }

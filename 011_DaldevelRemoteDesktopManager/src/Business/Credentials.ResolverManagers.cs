@@ -294,7 +294,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
             catch (Exception ex) when (ex is not UserCancelConnectionException)
             {
-                LogManager.LogDebug(ex, displayErrorMessage: true);
+                LogManager.LogDebug(ex, showPrompt: true);
                 UIManager.ShowErrorMessage(MsgResources.AnUnexpectedErrorHasOccuredPleaseCheckTheExecutionLog);
                 return false;
             }

@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                             {
                                 currentGroup = group;
                             }
-                            else if (connection.ConnectionType == ConnectionType.Group)
+                            else if (connection.ConnectionType == Daldevel.RemoteDesktopManager.ConnectionType.Group)
                             {
                                 currentGroup += "\\" + group + "\\" + connection.Name;
                             }
@@ -70,7 +70,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 // so a folder the CSV already provides is not duplicated.
                                 groupConnection = connections.FirstOrDefault(c =>
                                 {
-                                    if (c.ConnectionType != ConnectionType.Group)
+                                    if (c.ConnectionType != Daldevel.RemoteDesktopManager.ConnectionType.Group)
                                     {
                                         return false;
                                     }
@@ -216,7 +216,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             reader.Read();
             reader.ReadHeader();
 
-            var mappings = GenericLoginCsvImporter.GenerateMapping(reader.HeaderRecord, includeExtended: true)
+            // The importer builds the shared mapping type; the import here takes its own.
+            var mappings = GenericLoginCsvImporter.GenerateMapping(reader.HeaderRecord, true)
+                .Select(m => new CsvImportManager.CsvImportMapping { ImportProperty = m.ImportProperty.GetValueOrDefault(), MappingField = m.MappingField })
                 .ToArray();
             foreach (var mapping in mappings)
             {

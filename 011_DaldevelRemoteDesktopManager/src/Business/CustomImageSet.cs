@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 					return string.Empty;
 				}
 
-				return ImageName + Resources.Ex_ImageLarge_FileExtension;
+				return ImageName + Properties.Resources.Ex_ImageLarge_FileExtension;
 			}
 		}
 
@@ -63,7 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 					return string.Empty;
 				}
 
-				return ImageName + Resources.Ex_ImageSmall_FileExtension;
+				return ImageName + Properties.Resources.Ex_ImageSmall_FileExtension;
 			}
 		}
 

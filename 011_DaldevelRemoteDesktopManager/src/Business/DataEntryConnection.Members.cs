@@ -64,8 +64,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public VehicleType VehicleType { get; set; }
 
-        [DefaultValue("")]
-        public string VehicleYear { get; set; } = string.Empty;
+        [DefaultValue(0)]
+        public int VehicleYear { get; set; }
 
         public DateTime? FireArmPurchaseDate { get; set; }
 
@@ -197,7 +197,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DataEntryIPListItem[] GetDataEntryIPItemValues() => this.IPList ?? this.GetStoredValues<DataEntryIPListItem>(DataEntryConnectionType.IPList);
 
-        public string GetEquivalentUrlDescription(EquivalentUrlItem[] items) => string.Join(Environment.NewLine, (items ?? Array.Empty<EquivalentUrlItem>()).Select(i => i.Url));
+        // The custom entry's name/value pairs, stored under the Custom type info.
+        public DataEntryOtherValue[] GetDataEntryOtherValues() => this.OtherValues;
+
+        public static string GetEquivalentUrlDescription(EquivalentUrlItem[] items) => string.Join(Environment.NewLine, (items ?? Array.Empty<EquivalentUrlItem>()).Select(i => i.Url));
 
         private T[] GetStoredValues<T>(DataEntryConnectionType dataEntryConnectionType)
         {

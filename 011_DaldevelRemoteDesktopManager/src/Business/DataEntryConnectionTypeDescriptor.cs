@@ -23,6 +23,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual DataEntryCategory Category => DataEntryCategory.None;
 
+        public ConnectionUniversalCategory UniversalCategory { get; protected set; }
+
         public ConnectionCustomAction[] ClipboardCustomActions => ClipboardCustomActionList.ToArray();
 
         public DataEntryConnectionType ConnectionType

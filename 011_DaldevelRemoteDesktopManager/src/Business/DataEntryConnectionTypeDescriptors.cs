@@ -342,7 +342,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             // Reveal, copy and send all hinge on CanViewPassword for data entries, and
             // sub-connections never get them.
-            bool allowReveal = engine.Security.CanViewPassword(connection, isDataEntry: true) && !isSubConnection;
+            bool allowReveal = engine.Security.CanViewPassword(connection, false, true) && !isSubConnection;
             bool allowDaldevelSend = parameters.Mode == HtmlExportMode.Interactive &&
                                         engine.DataSourceSettings.EnableDaldevelSend &&
                                         allowReveal;

@@ -5,7 +5,6 @@ using System.Text;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Daldevel.XmlUtils;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

@@ -186,15 +186,15 @@ public class DataEntryInsuranceNumberConnectionTypeDescriptor : DataEntryConnect
     {
         return
         [
-            nameof(DataEntry) + "." + nameof(connection.DataEntry.InsuranceType),
-            nameof(DataEntry) + "." + nameof(connection.DataEntry.InsuranceNumberValue),
-            nameof(DataEntry) + "." + nameof(connection.DataEntry.InsurancePolicyHolderName),
-            nameof(DataEntry) + "." + nameof(connection.DataEntry.InsuranceNameValue),
-            nameof(DataEntry) + "." + nameof(connection.DataEntry.InsuranceCompanyOwner),
-            nameof(DataEntry) + "." + nameof(connection.DataEntry.InsuranceDeliveryDate),
-            nameof(DataEntry) + "." + nameof(connection.DataEntry.InsuranceEndDate),
-            nameof(DataEntry) + "." + nameof(connection.DataEntry.InsuranceAgentNameOwner),
-            nameof(DataEntry) + "." + nameof(connection.DataEntry.InsuranceCoverageAmount)
+            nameof(connection.DataEntry) + "." + nameof(connection.DataEntry.InsuranceType),
+            nameof(connection.DataEntry) + "." + nameof(connection.DataEntry.InsuranceNumberValue),
+            nameof(connection.DataEntry) + "." + nameof(connection.DataEntry.InsurancePolicyHolderName),
+            nameof(connection.DataEntry) + "." + nameof(connection.DataEntry.InsuranceNameValue),
+            nameof(connection.DataEntry) + "." + nameof(connection.DataEntry.InsuranceCompanyOwner),
+            nameof(connection.DataEntry) + "." + nameof(connection.DataEntry.InsuranceDeliveryDate),
+            nameof(connection.DataEntry) + "." + nameof(connection.DataEntry.InsuranceEndDate),
+            nameof(connection.DataEntry) + "." + nameof(connection.DataEntry.InsuranceAgentNameOwner),
+            nameof(connection.DataEntry) + "." + nameof(connection.DataEntry.InsuranceCoverageAmount)
         ];
     }
 

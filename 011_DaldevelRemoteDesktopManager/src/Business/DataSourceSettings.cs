@@ -78,6 +78,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string CustomChatProtocolHandler { get; set; } = string.Empty;
 
+        /// <summary>Phone links go through the custom call handler when one is set, else "tel:".</summary>
+        [XmlIgnore]
+        public bool UseCustomCallProtocolHandler => !string.IsNullOrEmpty(CustomCallProtocolHandler);
+
+        /// <summary>Chat links go through the custom chat handler when one is set, else "callto:".</summary>
+        [XmlIgnore]
+        public bool UseCustomChatProtocolHandler => !string.IsNullOrEmpty(CustomChatProtocolHandler);
+
         [DefaultValue("")]
         public string CustomEmailProtocolHandler { get; set; } = string.Empty;
 
@@ -223,6 +231,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool TicketNumberIsRequiredOnCredentialViewed { get; set; }
 
         public bool TicketNumberIsRequiredOnOpen { get; set; }
+
+        public TicketingServiceFilterModes TicketingServiceFilterMode { get; set; }
+
+        [DefaultValue("")]
+        public string TicketingServiceNowClientId { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string TicketingServiceNowClientSecret { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string TicketingServiceNowServerUri { get; set; } = string.Empty;
 
         [DefaultValue("")]
         public string TicketingServicePassword { get; set; } = string.Empty;

@@ -95,6 +95,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public string DashlaneUsername { get; set; } = string.Empty;
 
 		[DefaultValue("")]
+		public string KasperskyEmail { get; set; } = string.Empty;
+
+		[DefaultValue("")]
 		public string DropBoxUsername { get; set; } = string.Empty;
 
 		[DefaultValue("")]
@@ -219,6 +222,26 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		[DefaultValue("")]
 		public string SafeDashlanePassword { get; set; } = string.Empty;
+
+		[XmlIgnore]
+		public string KasperskyPassword
+		{
+			get => Decrypt(this.SafeKasperskyPassword);
+			set => this.SafeKasperskyPassword = Encrypt(value);
+		}
+
+		[DefaultValue("")]
+		public string SafeKasperskyPassword { get; set; } = string.Empty;
+
+		[XmlIgnore]
+		public string KasperskyMasterPassword
+		{
+			get => Decrypt(this.SafeKasperskyMasterPassword);
+			set => this.SafeKasperskyMasterPassword = Encrypt(value);
+		}
+
+		[DefaultValue("")]
+		public string SafeKasperskyMasterPassword { get; set; } = string.Empty;
 
 		[XmlIgnore]
 		public string KeePassPassword

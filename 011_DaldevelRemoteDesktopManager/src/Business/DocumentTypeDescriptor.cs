@@ -12,6 +12,8 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public abstract string DefaultExtension { get; }
 
+        public ConnectionUniversalCategory UniversalCategory { get; protected set; }
+
         /// <summary>
         /// The base version ignores the entry and the open mode and returns the factory's connector
         /// for this descriptor.

@@ -76,7 +76,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 // Only segments after the first are joined. For AwsEC2 entries the
                                 // entry's own name is appended too, e.g. "A\B" for entry "vm1"
                                 // gives "A\B\vm1".
-                                if (connection.ConnectionType == ConnectionType.AwsEC2)
+                                if (connection.ConnectionType == Daldevel.RemoteDesktopManager.ConnectionType.AwsEC2)
                                     currentFolder = $"{currentFolder}\\{cle}\\{connection.Name}";
                                 else
                                     currentFolder = $"{currentFolder}\\{cle}";
@@ -220,7 +220,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         private Connection GetConnectionFromInstance(AwsInstance awsInstance, Connection syncConnection)
         {
-            var connection = SyncTypeDescriptor.CreateTemplate(syncConnection, true, ConnectionType.RDPConfigured);
+            var connection = SyncTypeDescriptor.CreateTemplate(syncConnection, true, Daldevel.RemoteDesktopManager.ConnectionType.RDPConfigured);
             var fieldsToSync = GetFieldsToSynchronize(syncConnection.Sync.Fields);
 
             if (connection == null)
@@ -229,10 +229,10 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // through Putty on port 22, with "ec2-user" as the default login name. Any other
                 // platform that is not "windows" (in any letter case) is logged and the instance
                 // is skipped by returning null.
-                connection = ConnectionManager.CreateConnectionInstance(awsInstance.Platform == "" ? ConnectionType.Putty : ConnectionType.RDPConfigured, true, true);
+                connection = ConnectionManager.CreateConnectionInstance(awsInstance.Platform == "" ? Daldevel.RemoteDesktopManager.ConnectionType.Putty : Daldevel.RemoteDesktopManager.ConnectionType.RDPConfigured, true, true);
                 if (awsInstance.Platform == null)
                 {
-                    connection.ConnectionType = ConnectionType.Putty;
+                    connection.ConnectionType = Daldevel.RemoteDesktopManager.ConnectionType.Putty;
                     connection.SubMode = 2;
                     connection.HostPort = 22;
 

@@ -385,11 +385,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
     public static class ConnectionBusinessHelper
     {
-        public static string BuildHost(string host, int port) => BusinessHelper.BuildHost(host, port);
+        public static string BuildHost(this string host, int port) => BusinessHelper.BuildHost(host, port);
 
-        public static int ExtractPort(string address, int defaultValue = -1) => BusinessHelper.ExtractPort(address, defaultValue);
+        public static int ExtractPort(this string address, int defaultValue = -1) => BusinessHelper.ExtractPort(address, defaultValue);
 
-        public static string TrimPort(string address) => BusinessHelper.TrimPort(address);
+        public static string TrimPort(this string address) => BusinessHelper.TrimPort(address);
 
         /// <summary>
         /// The listed resolver types return their own stored password as is, which may be null.

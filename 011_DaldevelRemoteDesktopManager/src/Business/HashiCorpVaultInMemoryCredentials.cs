@@ -10,12 +10,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class HashiCorpVaultInMemoryCredentials : BaseInMemoryCredentials
     {
-        public override Dictionary<Guid, (string placeholder, bool isPassword)> Fields
+        public override Dictionary<Guid, (string name, bool isSensitive)> Fields
         {
             get
             {
                 // A fresh dictionary is built per access. The true flag makes the field masked.
-                return new Dictionary<Guid, (string placeholder, bool isPassword)>
+                return new Dictionary<Guid, (string name, bool isSensitive)>
                 {
                     {
                         new Guid("086F7278-A71D-4C0E-97F5-6B6155DB7582"), (UIResources.lblPassword, true)

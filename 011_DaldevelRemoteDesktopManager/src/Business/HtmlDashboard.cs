@@ -104,7 +104,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// A null color defaults to RGB (31, 133, 235). Approve and deny links are shown only if
         /// the panel's ShowApprovalLinks is set.
         /// </summary>
-        public HtmlDashboardListValue(string title, string value = null, string details = null, string url = null, string image = null, Color color = null,
+        public HtmlDashboardListValue(string title, string value = null, string details = null, string url = null, string image = null, Color? color = null,
             string approveImage = null, string denyImage = null, string approveUrl = null, string denyUrl = null, string dropDown = null)
         {
             Title = title;
@@ -152,7 +152,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The value is stringified once here, so a null value stays null rather than becoming "".
         /// A null color falls back to the same default accent.
         /// </summary>
-        public HtmlDashboardSimplePanel(string title, string svgIconName, object value, Color color = null, string url = null, string details = "")
+        public HtmlDashboardSimplePanel(string title, string svgIconName, object value, Color? color = null, string url = null, string details = "")
             : base(title, true, url)
         {
             Value = value != null ? value.ToString() : null;

@@ -1,7 +1,6 @@
 using static Daldevel.RemoteDesktopManager.Business.Repository;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.Win32;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {

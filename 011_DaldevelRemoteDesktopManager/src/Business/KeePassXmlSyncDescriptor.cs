@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             try
             {
-                var fieldsToSynchronize = SyncTypeDescriptor.GetFieldsToSynchronize(syncConnection.Sync.Fields);
+                var fieldsToSynchronize = GetFieldsToSynchronize(syncConnection.Sync.Fields);
 
                 var temporaryConnections = new List<Connection>();
                 var connections = KeePassXmlImporter.Import(fileName,
@@ -101,7 +101,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         // Nests the entry's own group under the destination, e.g. "Dest" and
                         // "Work" give "Dest\Work".
                         var group = FileUtils.Combine(syncConnection.Sync.DestinationGroup, tmpConnection.Group);
-                        if (tmpConnection.ConnectionType == ConnectionType.Group)
+                        if (tmpConnection.ConnectionType == Daldevel.RemoteDesktopManager.ConnectionType.Group)
                         {
                             // A group entry's path includes its own name, e.g.
                             // "Dest\Work\Servers".

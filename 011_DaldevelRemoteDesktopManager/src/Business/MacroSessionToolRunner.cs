@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using System;
 using System.Linq;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using RemoteDesktopManager.AddOn;
 
 namespace Daldevel.RemoteDesktopManager.Business

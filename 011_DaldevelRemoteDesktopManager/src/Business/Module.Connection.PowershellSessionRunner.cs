@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             // A GUID file name keeps concurrent runs from overwriting each other's script.
             var name = Guid.NewGuid().ToString();
 
-            name = Daldevel.Utils.FileUtils.Combine(FileService.TempDirectory, name);
+            name = Daldevel.Hub.Interoperability.Common.FileUtils.Combine(FileService.TempDirectory, name);
             
             string innerScript;
             if (sessionToolConnection.PowerShell.IsEmbeddedScript)

@@ -228,7 +228,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         }
                     case Daldevel.RemoteDesktopManager.NotificationInfoType.Todo:
                         {
-                            SvgNames svgName = SvgNames.Todo;
+                            string svgName = SvgNames.Todo;
                             ImagePaletteType imagePaletteType = ImagePaletteType.Red;
                             // Unlike Trial, a to-do starts red and turns purple only when action
                             // is required.

@@ -8,6 +8,10 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class NotificationInfoDescriptor
     {
         #region Constructor
+        public NotificationInfoDescriptor(string descriptorID) : this(descriptorID, null, null)
+        {
+        }
+
         public NotificationInfoDescriptor(string descriptorID, Image smallImage, Image largeImage)
         {
             ID = descriptorID;

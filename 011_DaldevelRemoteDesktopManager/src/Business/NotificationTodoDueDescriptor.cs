@@ -68,5 +68,27 @@ namespace Daldevel.RemoteDesktopManager.Business
 			}
 			return array;
 		}
+
+		/// <summary>
+		/// One notice for each open to-do of the engine due before <paramref name="dueDate"/>: an
+		/// overdue one requires action, the others warn with their days left.
+		/// </summary>
+		private void Process(ConnectionEngine engine, ConnectionDataSourceDestination destination, DateTime dueDate, List<NotificationInfo> result)
+		{
+			foreach (var todo in TodoManager.GetTodos(new Daldevel.RemoteDesktopManager.Business.DataSources.TodoFilter { DueEndDateTime = dueDate }, engine))
+			{
+				if (todo.DueDate == null || todo.StatusValue == TodoStatus.Complete)
+				{
+					continue;
+				}
+				bool overdue = TodoManager.IsOverdue(todo);
+				var ni = this.CreateNotificationInfo(todo.Name, NotificationInfoType.Todo, overdue ? NotificationInfoLevel.ActionRequired : NotificationInfoLevel.Warning, SvgNames.Todo);
+				ni.Date = todo.DueDate;
+				ni.Days = TodoManager.GetExpirationDays(todo);
+				ni.TodoID = todo.ID.ToString();
+				ni.SourceDestination = destination;
+				result.Add(ni);
+			}
+		}
 	}
 }

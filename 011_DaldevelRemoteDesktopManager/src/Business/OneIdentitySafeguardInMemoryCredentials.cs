@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// A new dictionary is built on each read. It holds one masked password field, keyed by a
         /// fixed Guid.
         /// </summary>
-        public override Dictionary<Guid, (string title, bool masked)> Fields => new Dictionary<Guid, (string title, bool masked)>
+        public override Dictionary<Guid, (string name, bool isSensitive)> Fields => new Dictionary<Guid, (string name, bool isSensitive)>
         {
             { new Guid("EF63342E-8659-440D-9C9E-E5A99BABD84B"), (UIResources.lblPassword, true) },
         };

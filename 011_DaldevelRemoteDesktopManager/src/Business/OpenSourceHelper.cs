@@ -41,8 +41,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public static string OpenMCDFVersion()
         {
-            // CFItem stands for the OpenMcdf assembly here.
-            return typeof(CFItem).Assembly.GetName().Version.ToString();
+            // RootStorage stands for the OpenMcdf assembly here (the served 3.x has no CFItem).
+            return typeof(RootStorage).Assembly.GetName().Version.ToString();
         }
 
         public static string QRCoderVersion()

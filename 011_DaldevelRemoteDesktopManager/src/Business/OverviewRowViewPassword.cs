@@ -6,6 +6,6 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class OverviewRowViewPassword : OverviewRowPassword
     {
-        public OverviewRowViewPassword(string label, string value, System.Security.SecureString password, bool allowReveal, ActionButton[] actionButtons = null) : base(label, value, password, allowReveal, actionButtons) { }
+        public OverviewRowViewPassword(string label, string value, System.Security.SecureString password, bool allowReveal, params ActionButton[] actionButtons) : base(label, value, password, allowReveal, actionButtons) { }
     }
 }

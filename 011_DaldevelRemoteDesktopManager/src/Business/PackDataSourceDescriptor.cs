@@ -1,5 +1,4 @@
 using Core.Graphics;
-using Daldevel.IdentityModel.Common;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -132,6 +132,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             };
         }
 
+        /// <summary>
+        /// A copy to change without touching this one (every member is a value or a string).
+        /// </summary>
+        public PasswordComplexity Clone()
+        {
+            return (PasswordComplexity)this.MemberwiseClone();
+        }
+
         public override string ToString()
         {
             return this.Name;

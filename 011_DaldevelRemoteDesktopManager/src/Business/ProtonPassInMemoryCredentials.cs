@@ -13,11 +13,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// A new dictionary is built on each read, so callers cannot change the shared definition.
         /// </summary>
-        public override Dictionary<Guid, (string placeholder, bool isPassword)> Fields
+        public override Dictionary<Guid, (string name, bool isSensitive)> Fields
         {
             get
             {
-                return new Dictionary<Guid, (string placeholder, bool isPassword)>
+                return new Dictionary<Guid, (string name, bool isSensitive)>
                 {
                     {
                         new Guid("03CD87A3-9194-4BB5-850E-69EAD9579A8A"), (UIResources.lblPassword, true)

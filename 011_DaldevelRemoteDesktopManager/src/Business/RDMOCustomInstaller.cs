@@ -1,4 +1,4 @@
-
+using Daldevel.Drawing;
 
 using System.Reflection;
 using System.Runtime.Serialization.Json;

@@ -9,12 +9,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class RSASecurIDInMemoryCredentials : BaseInMemoryCredentials
     {
-        public override Dictionary<Guid, (string placeholder, bool isPassword)> Fields
+        public override Dictionary<Guid, (string name, bool isSensitive)> Fields
         {
             get
             {
                 // A new dictionary is built per read, so changes made by a caller do not persist.
-                return new Dictionary<Guid, (string placeholder, bool isPassword)>
+                return new Dictionary<Guid, (string name, bool isSensitive)>
                 {
                     {
                         new Guid("DF926230-B4B1-4E79-87F5-35B7ED71F6BB"), (UIResources.lblPassword, true)

@@ -91,7 +91,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
-        public override (Connection[] Connections, bool HasErrors) CreateConnections(ConnectionEngine engine, Connection syncConnection)
+        public override (Connection[] connections, bool error) CreateConnections(ConnectionEngine engine, Connection syncConnection)
         {
             if (engine == null || syncConnection == null)
             {

@@ -1,7 +1,5 @@
-using Daldevel.Crypto;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.Vault;
 #if __DESKTOP__ || __MACOS__
 using Daldevel.RemoteDesktopManager.UI.Forms;
 #endif

@@ -1,6 +1,4 @@
 using System;
-using Daldevel.UITools;
-using Daldevel.Image;
 using System.Xml.Serialization;
 using Daldevel.Utils;
 

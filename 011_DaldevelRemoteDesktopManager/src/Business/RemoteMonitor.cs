@@ -1,4 +1,3 @@
-using Daldevel.UITools;
 using System;
 using System.ComponentModel;
 using System.Xml.Serialization;

@@ -1,4 +1,3 @@
-using Daldevel.UITools;
 using Daldevel.Utils;
 using System;
 using System.Xml.Serialization;

@@ -24,6 +24,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string SvgName { get; protected set; }
         public string CssName { get; protected set; }
         public virtual string Title => Name;
+        /// <summary>Whether the report relies on the data source's security; set by reports that need it.</summary>
+        public bool IsSecuritySupported { get; protected set; }
+
+        private ConnectionEngine currentEngine;
+
+        /// <summary>The engine the report reads: the one it was run with, else the UI's current one.</summary>
+        public ConnectionEngine CurrentEngine { get => currentEngine ?? EngineCurrencyManager.CurrentUIEngine; set => currentEngine = value; }
 
         public virtual bool IsVisible() => true;
 
@@ -34,6 +41,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public virtual bool Execute(bool undocked = false, ConnectionEngine engine = null)
         {
+            if (engine != null)
+                CurrentEngine = engine;
             var parameter = new ReportParameterInfo();
             var result = Generate(GetData(parameter), parameter);
             if (result == null)

@@ -43,6 +43,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public VaultAllowAccessRequestRole VaultAllowAccessRequestRole { get; set; }
 
+        /// <summary>The names of the vault's owners (users and roles), beside their IDs.</summary>
+        public string[] VaultOwnerUsersAndRoles { get; set; }
+
         public string[] VaultOwnerUsersAndRolesIDs { get; set; }
 
         /// <summary>The settings as the XML the vault's row stores.</summary>
@@ -68,6 +71,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.VaultType = settings.VaultType;
             this.VaultContentType = settings.VaultContentType;
             this.VaultAllowAccessRequestRole = settings.VaultAllowAccessRequestRole;
+            this.VaultOwnerUsersAndRoles = settings.VaultOwnerUsersAndRoles;
             this.VaultOwnerUsersAndRolesIDs = settings.VaultOwnerUsersAndRolesIDs;
         }
 

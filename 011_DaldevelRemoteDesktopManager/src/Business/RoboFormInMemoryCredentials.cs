@@ -9,12 +9,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public class RoboFormInMemoryCredentials : BaseInMemoryCredentials
     {
-        public override Dictionary<Guid, (string placeholder, bool isPassword)> Fields
+        public override Dictionary<Guid, (string name, bool isSensitive)> Fields
         {
             get
             {
                 // A new dictionary is created on every read. The true flag masks the input.
-                return new Dictionary<Guid, (string placeholder, bool isPassword)>
+                return new Dictionary<Guid, (string name, bool isSensitive)>
                 {
                     {
                         new Guid("74693B1E-27AD-4BD5-8389-517EE30BF344"), (UIResources.lblPassword, true)

@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			return connection.Terminal.Host;
 		}
 
-		public override string GetHostPassword(Connection connection)
+		public override string GetHostPassword(Connection connection, CredentialResolveMode resolving = CredentialResolveMode.Default)
 		{
 			return connection.Terminal.Password;
 		}

@@ -1,5 +1,4 @@
 using System.Web;
-using Daldevel.Platform;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

@@ -242,12 +242,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// Only the Advanced and Basic engines pass; any other calculator scores 0.
         /// </summary>
-        public SecurityWeaknessPasswordStrengthEngine(PasswordStrengthCalculator strengthCalculator) : base(
+        public SecurityWeaknessPasswordStrengthEngine(Daldevel.RemoteDesktopManager.PasswordStrengthCalculator strengthCalculator) : base(
             SecurityDashboardWeakness.PasswordStrengthEngine,
-            strengthCalculator == PasswordStrengthCalculator.Advanced || strengthCalculator == PasswordStrengthCalculator.Basic ? SECURITY_DASHBOARD_SCORE_LOW : 0,
+            strengthCalculator == Daldevel.RemoteDesktopManager.PasswordStrengthCalculator.Advanced || strengthCalculator == Daldevel.RemoteDesktopManager.PasswordStrengthCalculator.Basic ? SECURITY_DASHBOARD_SCORE_LOW : 0,
             SECURITY_DASHBOARD_SCORE_LOW,
             SeverityLevel.Low,
-            strengthCalculator == PasswordStrengthCalculator.Advanced || strengthCalculator == PasswordStrengthCalculator.Basic,
+            strengthCalculator == Daldevel.RemoteDesktopManager.PasswordStrengthCalculator.Advanced || strengthCalculator == Daldevel.RemoteDesktopManager.PasswordStrengthCalculator.Basic,
             MsgResources.SecurityWeakness_PasswordStrengthAnalyzer,
             "NIST SP 800-53r5 (CM-6)") 
         { }

@@ -35,6 +35,26 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public bool SupportHostSessionTool { get; protected set; }
 
+        /// <summary>
+        /// Whether the tool can run on its own, outside a session.
+        /// </summary>
+        public bool CanExecuteStandalone { get; protected set; } = true;
+
+        /// <summary>
+        /// The options a tool's entry offers (batch, agent, target connection, prompts); on unless the kind turns them off.
+        /// </summary>
+        public bool SupportAllowBatchExecute { get; protected set; } = true;
+
+        public bool SupportAllowRunViaAgent { get; protected set; } = true;
+
+        public bool SupportAutomaticallyOpenTargetConnection { get; protected set; } = true;
+
+        public bool SupportCloseTargetConnectionAfterExecution { get; protected set; } = true;
+
+        public bool SupportPromptForConfirmation { get; protected set; } = true;
+
+        public bool SupportPromptForHost { get; protected set; } = true;
+
         public override string TypeID => SessionToolTypeManager.GetTypeID(this.ConnectionType, this.SubType);
 
         /// <summary>

@@ -201,6 +201,24 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// Opens the provider with a passphrase already prepared (PreparePassphrase) and the stored configuration,
+        /// without asking anyone; false when either is missing or the passphrase doesn't open it.
+        /// </summary>
+        public bool Initialize(string passphrase, string configuration)
+        {
+            Reset();
+
+            if (String.IsNullOrEmpty(configuration) || passphrase == null)
+            {
+                return false;
+            }
+
+            SharedPasswordSecurityProviderConfiguration config = SerializationManager.LoadObjectFromString<SharedPasswordSecurityProviderConfiguration>(configuration);
+            IsRegistry = config.IsRegistry;
+            return Validate(config, passphrase.ToSecureString()) == true;
+        }
+
+        /// <summary>
         /// Succeeds only when the passphrase decrypts the master key and its checksum matches; only
         /// then is Masterkey set.
         /// </summary>

@@ -25,6 +25,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PowerShellCommand { get; set; }
         [DefaultValue(SmartFolderSearchMode.Default)]
         public SmartFolderSearchMode SmartFolderSearchMode { get; set; }
+        [DefaultValue(false)]
+        public bool RequireAllTags { get; set; }
+        [DefaultValue(true)]
+        public bool ShowSubConnections { get; set; } = true;
         /// <summary>
         /// The setter passes every value through StringUtils.ReplaceXmlLine before storing it, so
         /// reads return the transformed text, not the raw input.

@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         protected override string DebugHeader => "SpiceworksSyncDescriptor";
 
-        public override (Connection[] Connections, bool HasErrors) CreateConnections(ConnectionEngine engine, Connection syncConnection)
+        public override (Connection[] connections, bool error) CreateConnections(ConnectionEngine engine, Connection syncConnection)
         {
             SpiceworksLoginResult loginResult = SpiceworksManager.Login(syncConnection.Sync.Host, syncConnection.Sync.UserName, syncConnection.Sync.Password);
 
@@ -93,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 // Web entries get their own subgroup, named after the template entry, under the
                 // destination group.
-                if (matchingConnection.ConnectionType == ConnectionType.Web)
+                if (matchingConnection.ConnectionType == Daldevel.RemoteDesktopManager.ConnectionType.Web)
                 {
                     destinationGroup = destinationGroup + "\\" + matchingConnection.Name;
                 }

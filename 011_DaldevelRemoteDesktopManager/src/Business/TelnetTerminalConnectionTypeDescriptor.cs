@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             return connection.Terminal.HostPort;
         }
 
-        public override string GetHostPassword(Connection connection)
+        public override string GetHostPassword(Connection connection, CredentialResolveMode resolving = CredentialResolveMode.Default)
         {
             return connection.Terminal.Password;
         }

@@ -1,4 +1,3 @@
-using Daldevel.Platform;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business

@@ -31,4 +31,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             set { m_Uri = value; }
         }
     }
+
+    /// <summary>
+    /// The error a Twilio response carries instead of its resource.
+    /// </summary>
+    public class RestException
+    {
+        public string Message { get; set; }
+    }
 }

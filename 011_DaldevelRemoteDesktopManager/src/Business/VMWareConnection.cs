@@ -90,6 +90,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(VMWareConsoleType.Default)]
         public VMWareConsoleType VMWareRemoteConsoleMode { get; set; }
 
+        /// <summary>How the console opens: embedded, external, or one of the remote console kinds.</summary>
+        [DefaultValue(VMWareConsoleCategory.Embedded)]
+        public VMWareConsoleCategory VMWareCategory { get; set; }
+
         /// <summary>
         /// Removes user name and domain after the base class has done its own clearing.
         /// </summary>

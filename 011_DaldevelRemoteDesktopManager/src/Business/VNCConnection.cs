@@ -80,6 +80,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string ConfigFileName { get; set; }
 
+        /// <summary>The file the viewer writes its log to; empty for none.</summary>
+        [DefaultValue("")]
+        public string LogPath { get; set; } = string.Empty;
+
         [DefaultValue(VNCKeySymbol.ControlKey)]
         public VNCKeySymbol CtrlKeySymbol { get; set; }
 

@@ -80,6 +80,29 @@ namespace Daldevel.RemoteDesktopManager.Business
 
     }
 
+    /// <summary>
+    /// A split of the window: its children side by side, or one above the other when vertical.
+    /// </summary>
+    [Serializable]
+    [XmlSerializerAssembly("Core.XmlSerializers")]
+    public class WorkspaceSplitItem : BaseWorkspaceItem
+    {
+        public WorkspaceSplitItem()
+        {
+        }
+
+        public WorkspaceSplitItem(float width, float height, bool isVertical, BaseWorkspaceItem[] children) : base(width, height)
+        {
+            this.IsVertical = isVertical;
+            this.Children = children;
+        }
+
+        public BaseWorkspaceItem[] Children { get; set; }
+
+        [DefaultValue(false)]
+        public bool IsVertical { get; set; }
+    }
+
     [Serializable]
     [XmlSerializerAssembly("Core.XmlSerializers")]
     public class WorkspaceTabItem : BaseWorkspaceItem

@@ -27,7 +27,7 @@ namespace Core
         /// <summary>
         /// Only the title is required. The other texts stay null unless they are given.
         /// </summary>
-        public HtmlDashboardListValue(string title, string value = null, string details = null, string url = null, string image = null, Color color = null)
+        public HtmlDashboardListValue(string title, string value = null, string details = null, string url = null, string image = null, Color? color = null)
         {
             Title = title;
             Value = value;

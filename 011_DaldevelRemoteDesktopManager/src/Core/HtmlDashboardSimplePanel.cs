@@ -8,7 +8,7 @@ namespace Core
         public string SvgIconName { get; set; }
         public Color Color { get; set; }
 
-        public HtmlDashboardSimplePanel(string title, string svgIconName, object value, Color color = null, string url = null) : base(title, true, url)
+        public HtmlDashboardSimplePanel(string title, string svgIconName, object value, Color? color = null, string url = null) : base(title, true, url)
         {
             // The value is turned into text once, here. A null value leaves Value null.
             Value = value?.ToString();

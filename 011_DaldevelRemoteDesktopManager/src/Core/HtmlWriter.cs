@@ -48,6 +48,15 @@ namespace Core
             return new IndentScope(this, end);
         }
 
+        /// <summary>
+        /// Indents one level, with no opening or closing line, until the returned scope is disposed.
+        /// </summary>
+        public IDisposable PushIndent(string indent)
+        {
+            _indentLevel++;
+            return new IndentScope(this, null);
+        }
+
         public IDisposable PushTag(string tag, string attributes = null, string @class = null)
         {
             if (attributes == null)
@@ -139,7 +148,8 @@ namespace Core
 
                 // Outdents first so the closing line lines up with its opening line.
                 _writer.DecreaseIndentLevel();
-                _writer.WriteLine(_end);
+                if (_end != null)
+                    _writer.WriteLine(_end);
                 _writer = null;
             }
         }

@@ -38,12 +38,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Gets the End Date
         /// </summary>
-        private static DateTime? EndDate => ConnectionBusinessHelper.GetEndDate(DateFilter.Today);
+        private static DateTime? EndDate => BusinessHelper.GetEndDate(DateFilter.Today);
 
         /// <summary>
         /// Gets the Start Date
         /// </summary>
-        private static DateTime? StartDate => ConnectionBusinessHelper.GetStartDate(DateFilter.OverTheLast, null);
+        private static DateTime? StartDate => BusinessHelper.GetStartDate(DateFilter.OverTheLast, null);
 
         /// <summary>
         /// Generates the Dashboard Html Raw

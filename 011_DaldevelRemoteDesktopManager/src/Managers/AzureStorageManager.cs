@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return true;
         }
 
-        public static void CreateContainer(AccountInfo accountInfo, string container, PublicAccessType publicAccessType = PublicAccessType.None)
+        public static void CreateContainer(AccountInfo accountInfo, string container, Azure.Storage.Blobs.Models.PublicAccessType publicAccessType = Azure.Storage.Blobs.Models.PublicAccessType.None)
         {
             var blobContainer = GetBlobContainerClient(accountInfo, container);
             blobContainer?.CreateIfNotExists(publicAccessType);
@@ -207,7 +207,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var items = new List<BlobItem>();
 
-            var blobItems = container.GetBlobs(prefix: StringUtils.NullToEmpty(directory));
+            var blobItems = container.GetBlobs(BlobTraits.None, BlobStates.None, StringUtils.NullToEmpty(directory), default);
 
             foreach (var blob in blobItems)
             {

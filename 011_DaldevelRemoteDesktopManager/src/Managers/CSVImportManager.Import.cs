@@ -8,7 +8,6 @@ using CsvHelper.Configuration;
 using CsvHelper.TypeConversion;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
-using Daldevel.Utils.Interfaces;
 using Newtonsoft.Json.Linq;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Text.RegularExpressions;
@@ -274,7 +273,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 					if (!string.IsNullOrEmpty(accountCategory))
 					{
-						ConnectionTypeManager.GetDescriptor(newConnection)?.SetConnectionSubType(newConnection, accountCategory);
+						(ConnectionTypeManager.GetDescriptor(newConnection) as ConnectionTypeDescriptor)?.SetConnectionSubType(newConnection, accountCategory);
 					}
 
 					break;

@@ -1,4 +1,3 @@
-using Hub.Core.Services;
 using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers

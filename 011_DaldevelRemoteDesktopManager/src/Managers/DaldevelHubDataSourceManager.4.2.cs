@@ -516,7 +516,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     Authorization = new AuthenticationHeaderValue("AppUser", applicationKey)
                 }
             };
-            httpClient.DefaultRequestHeaders.Add("hub-platform", ((int)Platform.WINDOWS).ToString());
+            httpClient.DefaultRequestHeaders.Add("hub-platform", ((int)Daldevel.Hub.Clients.Platform.WINDOWS).ToString());
             httpClient.DefaultRequestHeaders.UserAgent.Clear();
             httpClient.DefaultRequestHeaders.UserAgent.Add(new ProductInfoHeaderValue(StaticResources.RDM, ApplicationManager.Version));
 

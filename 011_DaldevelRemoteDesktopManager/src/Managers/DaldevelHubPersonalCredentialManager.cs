@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             var connectResult = DaldevelHubPersonalManager.Connect(webAuthentication, server, privateKeyBase64Url, privateKeyBytes);
 
-            if (!connectResult.success)
+            if (!connectResult.Result)
             {
                 // On failure nothing is cached and the username comes back empty.
                 return (false, string.Empty);
@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Entries are never replaced, so connecting twice adds a duplicate, and lookups take
             // the first one.
-            HubPersonalClients.Add((connectResult.privateKeyBytes, server, username, connectResult.client));
+            HubPersonalClients.Add((connectResult.PrivateKey, server, username, connectResult.HubPersonalClient));
 
             return (true, username);
         }

@@ -6,5 +6,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static class DpiManager
     {
         public static bool IsHDPI { get; set; }
+
+        /// <summary>
+        /// A size in standard pixels, in the screen's pixels: a high-density screen counts double.
+        /// </summary>
+        public static int ScaleSize(int size) => IsHDPI ? size * 2 : size;
     }
 }

@@ -62,6 +62,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return BlankSvg(svgName);
         }
 
+        public static string GetCustomSvgRaw(string svgName, string color)
+        {
+            return BlankSvg(svgName);
+        }
+
         private static string BlankSvg(string svgName)
         {
             return $"<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"{SmallSize}\" height=\"{SmallSize}\" data-name=\"{svgName}\"/>";

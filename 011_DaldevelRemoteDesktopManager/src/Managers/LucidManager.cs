@@ -1,4 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.LucidAuthentication;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

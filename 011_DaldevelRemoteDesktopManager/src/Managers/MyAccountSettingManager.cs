@@ -111,17 +111,17 @@ public static class MyAccountSettingManager
     /// </summary>
     private static void RegisterDescriptor(string svgName, string text, MyAccountSettingsType myAccountSettingsType, SyncConnectionType connectionType, MyAccountSettingsCategory myAccountSettingsCategory = MyAccountSettingsCategory.None)
     {
-        RegisterDescriptor(svgName, text, myAccountSettingsType, myAccountSettingsCategory).ExcludedTypeID = SyncTypeManager.GetTypeID(connectionType);
+        RegisterDescriptor(svgName, text, myAccountSettingsType, myAccountSettingsCategory).ExcludedTypeID = SyncTypeManager.GetTypeID(connectionType, string.Empty);
     }
 
     private static void RegisterDescriptor(string svgName, string text, MyAccountSettingsType myAccountSettingsType, ConnectionType connectionType, MyAccountSettingsCategory myAccountSettingsCategory = MyAccountSettingsCategory.None)
     {
-        RegisterDescriptor(svgName, text, myAccountSettingsType, myAccountSettingsCategory).ExcludedTypeID = ConnectionTypeManager.GetTypeID(connectionType);
+        RegisterDescriptor(svgName, text, myAccountSettingsType, myAccountSettingsCategory).ExcludedTypeID = ConnectionTypeManager.GetTypeID(connectionType, string.Empty);
     }
 
     private static void RegisterDescriptor(string svgName, string text, MyAccountSettingsType myAccountSettingsType, CredentialResolverConnectionType credentialResolverConnectionType, MyAccountSettingsCategory myAccountSettingsCategory = MyAccountSettingsCategory.None)
     {
-        RegisterDescriptor(svgName, text, myAccountSettingsType, myAccountSettingsCategory).ExcludedTypeID = CredentialTypeManager.GetTypeID(credentialResolverConnectionType);
+        RegisterDescriptor(svgName, text, myAccountSettingsType, myAccountSettingsCategory).ExcludedTypeID = CredentialTypeManager.GetTypeID(credentialResolverConnectionType, string.Empty);
     }
 
     /// <summary>

@@ -28,14 +28,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// CloseOnDisconnect forces CloseTerminal; a Default action defers to the global terminal
+        /// CloseOnDisconnect forces Close; a Default action defers to the global terminal
         /// option.
         /// </summary>
         public static TerminalDisconnectAction GetDisconnectAction(Connection connection)
         {
             if (connection.Terminal.CloseOnDisconnect)
             {
-                return TerminalDisconnectAction.CloseTerminal;
+                return TerminalDisconnectAction.Close;
             }
 
             if (connection.Terminal.DisconnectAction == TerminalDisconnectAction.Default)

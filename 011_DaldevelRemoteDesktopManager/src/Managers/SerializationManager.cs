@@ -287,6 +287,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>LoadObjectFromString that never answers null: what can't be read gives a new T.</summary>
+        public static T LoadObjectFromStringNotNull<T>(string str) where T : new() => LoadObjectFromString<T>(str, true) ?? new T();
+
         /// <summary>
         /// With resolveSensitive, a loaded entry gets its sensitive values from the current data source
         /// when that data source keeps them apart.

@@ -15,9 +15,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// isCredentials defaults to false and is handed to the service unchanged.
         /// </summary>
-        internal static void ShowStatusToolTip(string title, string message, Daldevel.Drawing.Image image, bool isCredentials = false)
+        internal static void ShowStatusToolTip(string title, string message, Daldevel.Drawing.Image imageTrayIcon, bool isCredentials = false)
         {
-            TrayNotifierService.ShowStatusToolTip(title, message, image, isCredentials);
+            TrayNotifierService.ShowStatusToolTip(title, message, imageTrayIcon, isCredentials);
         }
     }
 }

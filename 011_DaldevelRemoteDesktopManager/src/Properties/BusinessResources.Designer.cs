@@ -160,6 +160,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string ConnectionType_Wayk => ResourceManager.GetString(nameof(ConnectionType_Wayk), Culture);
         public static string ConnectionType_WaykDen => ResourceManager.GetString(nameof(ConnectionType_WaykDen), Culture);
         public static string ConnectionType_WebBrowser => ResourceManager.GetString(nameof(ConnectionType_WebBrowser), Culture);
+        public static string ConnectionType_WindowsAdminCenter => ResourceManager.GetString(nameof(ConnectionType_WindowsAdminCenter), Culture);
         public static string ConnectionType_WindowsTerminal => ResourceManager.GetString(nameof(ConnectionType_WindowsTerminal), Culture);
         public static string ConnectionType_WindowsVirtualPC => ResourceManager.GetString(nameof(ConnectionType_WindowsVirtualPC), Culture);
         public static string ConnectionType_XenServer => ResourceManager.GetString(nameof(ConnectionType_XenServer), Culture);

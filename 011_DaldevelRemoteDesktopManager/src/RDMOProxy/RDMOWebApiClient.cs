@@ -15,7 +15,7 @@ using SaveInfoEntity = Daldevel.RemoteDesktopManager.Business.Entities.SaveInfoE
 
 namespace Daldevel.RemoteDesktopManager.RDMOProxy
 {
-    public sealed class RDMOWebApiClient
+    public sealed class RDMOWebApiClient : IRDMOClient
     {
         private const string ApiRoute = "/api/";
         private const string KeyA = "KEY_A_PLACEHOLDER";

@@ -28,4 +28,22 @@ namespace Daldevel.RemoteDesktopManager.SSWebService {
             }
         }
     }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn:thesecretserver.com")]
+    public partial class Group {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public int DomainId { get; set; }
+        public string DomainName { get; set; }
+    }
+
+    /// <summary>
+    /// Base of the results that carry only the server's error messages.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn:thesecretserver.com")]
+    public partial class GenericResult {
+        public string[] Errors { get; set; }
+    }
 }

@@ -235,4 +235,28 @@ namespace Daldevel.RemoteDesktopManager.SSWebService101 {
             }
         }
     }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn:thesecretserver.com")]
+    public enum DbType {
+        AnsiString, Binary, Byte, Boolean, Currency, Date, DateTime, Decimal, Double, Guid, Int16, Int32, Int64, Object, SByte,
+        Single, String, Time, UInt16, UInt32, UInt64, VarNumeric, AnsiStringFixedLength, StringFixedLength, Xml, DateTime2, DateTimeOffset,
+    }
+
+    /// <summary>
+    /// A dependency's extra settings as the server sends them; nothing reads its content.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn:thesecretserver.com")]
+    public partial class AdditionalDependencyInfoJson {
+    }
+
+    /// <summary>
+    /// Base of the results that carry only the server's error messages.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn:thesecretserver.com")]
+    public partial class GenericResult {
+        public string[] Errors { get; set; }
+    }
 }

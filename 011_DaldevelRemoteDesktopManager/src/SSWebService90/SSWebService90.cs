@@ -1156,4 +1156,23 @@ namespace Daldevel.RemoteDesktopManager.SSWebService90
         }
     }
 
+    /// <summary>
+    /// Base of the results that carry only the server's error messages.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "urn:thesecretserver.com")]
+    [System.Xml.Serialization.XmlIncludeAttribute(typeof(RequestApprovalResult))]
+    public partial class GenericResult
+    {
+        public string[] Errors { get; set; }
+    }
+
+    /// <summary>
+    /// A dependency's extra settings as the server sends them; nothing reads its content.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "urn:thesecretserver.com")]
+    public partial class AdditionalDependencyInfoJson
+    {
+    }
 }

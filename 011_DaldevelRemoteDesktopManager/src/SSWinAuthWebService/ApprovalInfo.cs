@@ -12,4 +12,22 @@ namespace Daldevel.RemoteDesktopManager.SSWinAuthWebService {
         [System.Xml.Serialization.XmlElement(IsNullable = true)]
         public System.Nullable<System.DateTime> ExpirationDate { get; set; }
     }
+
+    [System.Serializable]
+    [System.Xml.Serialization.XmlType(Namespace = "urn:thesecretserver.com")]
+    public enum SecretAccessRequestStatus {
+        Pending,
+        Approved,
+        Denied,
+        Canceled,
+    }
+
+    /// <summary>
+    /// Base of the results that carry only the server's error messages.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="urn:thesecretserver.com")]
+    public partial class GenericResult {
+        public string[] Errors { get; set; }
+    }
 }

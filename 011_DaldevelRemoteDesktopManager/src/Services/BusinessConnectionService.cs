@@ -11,6 +11,8 @@ namespace Daldevel.RemoteDesktopManager.Services
     {
         public void AfterConnect(Connection connection) => Kernel.ConnectionTypeService.AfterConnect(connection);
 
+        public Connection FindConnection(Guid? connectionID) => EngineCurrencyManager.DataSourceEngine.FindConnection(connectionID);
+
         public CredentialInfo GetCredentialResolved(Connection connection, string credentialConnectionID, CredentialRepositoryDestination destination) => CredentialTypeManager.GetCredentialResolved(connection, credentialConnectionID, destination);
 
         /// <summary>

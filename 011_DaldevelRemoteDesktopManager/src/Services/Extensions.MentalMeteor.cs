@@ -89,12 +89,12 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             Core.DataTable portableDataTable = new Core.DataTable();
 
-            foreach (DataColumn dataColumn in dataTable.Columns)
+            foreach (System.Data.DataColumn dataColumn in dataTable.Columns)
             {
                 portableDataTable.Columns.Add(dataColumn.ColumnName, dataColumn.DataType);
             }
 
-            foreach (DataRow dataRow in dataTable.Rows)
+            foreach (System.Data.DataRow dataRow in dataTable.Rows)
             {
                 // ItemArray is positional, so it depends on the columns above being added in
                 // source order.
@@ -108,11 +108,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             switch (proxyType)
             {
-                case ProxyTunnelType.HTTP: return ProxyType.HTTP;
-                case ProxyTunnelType.SOCKS4: return ProxyType.SOCKS4;
-                case ProxyTunnelType.SOCKS5: return ProxyType.SOCKS5;
-                // Any other tunnel type maps to ProxyType.None.
-                default: return ProxyType.None;
+                case ProxyTunnelType.HTTP: return ProxyType.PROXY_TYPE_HTTP;
+                case ProxyTunnelType.SOCKS4: return ProxyType.PROXY_TYPE_SOCKS4;
+                case ProxyTunnelType.SOCKS5: return ProxyType.PROXY_TYPE_SOCKS5;
+                // Any other tunnel type maps to no proxy.
+                default: return ProxyType.PROXY_TYPE_NONE;
             }
         }
 

@@ -2,7 +2,7 @@ using System;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.RDMOProxy;
 using Daldevel.Hub.Interoperability.Entities.Entries;
-using Daldevel.Hub.Interoperability.Entries;
+using Daldevel.Hub.Interoperability.Entities;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {

@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 		/// <summary>
 		/// The name check takes existingID and a security manager as well as the name.
 		/// </summary>
-		bool DuplicateExists(string name, Guid existingID, Managers.ISecurityManager manager);
+		bool DuplicateExists(string name, Guid existingID, Daldevel.RemoteDesktopManager.Managers.ISecurityManager manager);
 
 		Business.Entities.GroupInfoEntity[] GetAllGroupInfos();
 

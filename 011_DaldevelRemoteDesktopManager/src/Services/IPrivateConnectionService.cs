@@ -27,6 +27,11 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		PrivateSearchStringResult FindConnectionIDByName(PrivateVaultSearchParameter parameters);
 
+		/// <summary>
+		/// The private vault's entry with this ID, or null.
+		/// </summary>
+		Connection FindConnection(string connectionID) => Engine?.FindConnection(connectionID);
+
 		BaseConnectionDataSource GetPrivateDataSource(BaseConnectionDataSource dataSource);
 
 		/// <summary>

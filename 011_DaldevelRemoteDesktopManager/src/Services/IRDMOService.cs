@@ -38,6 +38,16 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool Login(bool forcePromptLucid, bool isFirstLogin);
 
         /// <summary>
+        /// Shows the messages the cloud service sent with a login.
+        /// </summary>
+        void ProcessMessages(RDMOLoginEntity rdmoLoginInfo);
+
+        /// <summary>
+        /// Tells the user why a save to the cloud failed.
+        /// </summary>
+        void ShowSaveResultError(SaveResult result, string details);
+
+        /// <summary>
         /// reset controls whether stored login state is cleared on logout.
         /// </summary>
         void Logout(bool reset);

@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
         /// empty array is returned.
         /// </summary>
         public Connection[] Import(string fileName, XmlTransferType xmlTransferType,
-            Entities.SyncField[] fieldsToSynchronize, bool importAttachments)
+            Entities.SyncField[] fieldsToSynchronize, bool importAttachments = false)
         {
             if (!File.Exists(fileName))
             {

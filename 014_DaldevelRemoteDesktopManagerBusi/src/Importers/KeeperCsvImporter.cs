@@ -133,7 +133,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                 }
                 else if (!string.IsNullOrEmpty(label) && !string.IsNullOrEmpty(value))
                 {
-                    record.AddCustomField(label, value);
+                    record.AddCustomField(label, value, false);
                 }
             }
 

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Business.Otp;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business.Importers

@@ -1,5 +1,4 @@
 using System.Web;
-using Daldevel.RemoteDesktopManager.Business.Otp;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business.Importers

@@ -30,6 +30,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                 nameFieldName: "Version",
                 urlFieldName: "RegistrationName",
                 userNameFieldName: "Serial",
+                domainFieldName: string.Empty,
+                passwordFieldName: string.Empty,
                 descriptionFieldName: null);
         }
     }

@@ -30,6 +30,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                 nameFieldName: "Url",
                 urlFieldName: "UserName",
                 userNameFieldName: "Password",
+                domainFieldName: string.Empty,
+                passwordFieldName: string.Empty,
                 descriptionFieldName: null);
         }
     }

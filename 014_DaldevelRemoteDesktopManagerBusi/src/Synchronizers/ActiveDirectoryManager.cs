@@ -1,5 +1,3 @@
-using DaldevelRemoteDesktopManager.Business.Objects;
-using DaldevelRemoteDesktopManagerBusiness.EntryModel.Connections;
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices;

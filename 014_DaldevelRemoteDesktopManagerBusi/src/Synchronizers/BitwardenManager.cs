@@ -13,6 +13,9 @@ using System.Threading.Tasks;
 
 namespace Daldevel.RemoteDesktopManager.Business.Synchronizers;
 
+// The core has a global namespace named Client, which would hide the Bitwarden client class.
+using Client = PasswordManagerAccess.Bitwarden.Client;
+
 /// <summary>
 /// Wraps the Bitwarden client. Vault holds the snapshot loaded by InitializeAPIKey; GetAccount and
 /// GetSshKey instead log in for one item and log out again.

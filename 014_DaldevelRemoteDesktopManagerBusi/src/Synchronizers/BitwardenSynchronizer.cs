@@ -308,7 +308,7 @@ public class BitwardenSynchronizer : SynchronizerBase
             {
                 // Spaces are stripped from the extracted secret and a 30-second time step is
                 // assumed.
-                this.SetOTPInformation(connection, fieldsToSynchronize, new OTPInfo() { Key = otp.Replace(" ", ""), TimeStep = 30 });
+                SetOTPInformation(connection, fieldsToSynchronize, new OTPInfo() { Key = otp.Replace(" ", ""), TimeStep = 30 });
             }
 
             SetUrl(connection, fieldsToSynchronize, account.Url);

@@ -1,5 +1,6 @@
 using CsvHelper;
 using CsvHelper.Configuration.Attributes;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Importers;
 
 namespace Daldevel.RemoteDesktopManager.Business.Synchronizers;

@@ -148,7 +148,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
 
             var connectionHost = string.Empty;
             var connectionHyperVInstanceID = string.Empty;
-            var connectionRDPType = RDPType.Admin;
+            var connectionRDPType = RDPType.Normal;
 
             if (connection != null)
             {
@@ -188,18 +188,18 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
                 // Create a connection from scratch
                 connection = Context.CreateConnectionInstance(ConnectionType.RDPConfigured);
 
-                // Without a template, a resolved IP means a direct Admin RDP connection; otherwise
+                // Without a template, a resolved IP means a direct (Normal) RDP connection; otherwise
                 // the entry goes through the Hyper-V host in enhanced mode.
                 if (syncConnection.Sync.HyperVHostType == HyperVHostType.IpAddress && !string.IsNullOrEmpty(virtualMachine.ResolvedIp))
                 {
                     connectionHost = virtualMachine.ResolvedIp;
-                    connectionRDPType = RDPType.Admin;
+                    connectionRDPType = RDPType.Normal;
                 }
                 else
                 {
                     connectionHyperVInstanceID = virtualMachine.Name;
                     connectionHost = syncConnection.Sync.Host;
-                    connectionRDPType = RDPType.EnhancedMode;
+                    connectionRDPType = RDPType.HyperV;
                 }
             }
 

@@ -3,7 +3,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
     /// <summary>
     /// Host services the Active Directory synchronizer uses (those of every synchronizer).
     /// </summary>
-    public interface IActiveDirectorySynchronizerExecutionContext : ISynchronizerExecutionContext
+    public interface IActiveDirectorySynchronizerExecutionContext : ISynchronizerExecutionContext, IActiveDirectoryManagerExecutionContext
     {
     }
 }

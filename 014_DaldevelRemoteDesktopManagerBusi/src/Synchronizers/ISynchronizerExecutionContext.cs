@@ -40,7 +40,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
         void SaveConnections(Connection[] connectionsToSave);
         bool ShowMatchingDialog(List<SyncMatchEntry> entries, out List<SyncMatchEntry> selectedEntries);
         void ShowProgress(string message, int current, int total);
-        void ShowWaitProgress(string v, WaitProgressMode statusbar);
+        void ShowWaitProgress(string v, WaitProgressMode statusbar = default);
         string[] SplitGroupPath(string groupPath);
         void UnParentSubConnections(Connection[] connections);
 

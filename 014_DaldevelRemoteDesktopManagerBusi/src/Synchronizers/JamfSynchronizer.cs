@@ -37,7 +37,7 @@ public class JamfSynchronizer : SynchronizerBase
     /// A fetch failure yields an empty array with MustContinue set to true, while success returns
     /// MustContinue false; the progress indicator is hidden on both paths.
     /// </summary>
-    public override (Connection[], bool MustContinue) CreateConnections(Connection syncConnection)
+    public override (Connection[], bool) CreateConnections(Connection syncConnection)
     {
         Context.ShowWaitProgress(string.Format(MsgResources.FetchingX, UIResources.lblData.ToInlineLower()), WaitProgressMode.Busy);
 

@@ -44,7 +44,7 @@ public class KeePassXmlSynchronizer : SynchronizerBase
                && string.Equals(checkAgainstConnection.HostPassword, connectionToCheck.HostPassword, StringComparison.Ordinal);
     }
 
-    public override (Connection[], bool MustContinue) CreateConnections(Connection syncConnection)
+    public override (Connection[], bool) CreateConnections(Connection syncConnection)
     {
         LogDebug(nameof(CreateConnections), "Creating connections");
         // Environment variables in the configured path are expanded before the file is read;

@@ -51,7 +51,7 @@ public class LansweeperSynchronizer : SynchronizerBase
         return string.Equals(connectionToCheck.MetaInformation.InventoryManagementUrl, checkAgainstConnection.MetaInformation.InventoryManagementUrl, StringComparison.OrdinalIgnoreCase);
     }
 
-    public override (Connection[], bool MustContinue) CreateConnections(Connection syncConnection)
+    public override (Connection[], bool) CreateConnections(Connection syncConnection)
     {
         Context.ShowWaitProgress(string.Format(MsgResources.FetchingX, UIResources.lblAsset.ToInlineLower()), WaitProgressMode.Busy);
 

@@ -5,6 +5,7 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.NetBox;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
 {
@@ -40,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
         /// the flag set when anything throws while fetching or building, so a failed fetch can be
         /// told apart from an inventory that simply has no devices.
         /// </summary>
-        public override (Connection[] allConnections, bool fetchError) CreateConnections(Connection syncConnection)
+        public override (Connection[], bool) CreateConnections(Connection syncConnection)
         {
             Context.ShowWaitProgress(string.Format(MsgResources.FetchingX, UIResources.lblRemoteMachines.ToInlineLower()), WaitProgressMode.TextOnly);
 
@@ -326,7 +327,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
 
                 // With no template, a fresh RDP connection is created and set below to open
                 // embedded. A template clone keeps its own setting for this.
-                var connection = template?.Clone(generateNewID: false, generateGroupName: true) ?? Context.CreateConnectionInstance(ConnectionType.RDPConfigured);
+                var connection = template?.Clone(false, true) ?? Context.CreateConnectionInstance(ConnectionType.RDPConfigured);
 
                 if (connection is null)
                 {

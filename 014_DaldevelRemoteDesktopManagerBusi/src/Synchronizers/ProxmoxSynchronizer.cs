@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.Synchronizers;
 
@@ -75,7 +76,7 @@ public class ProxmoxSynchronizer : SynchronizerBase
         return HasSameProxmoxIdentity(connectionToCheck, checkAgainstConnection);
     }
 
-    public override (Connection[] Connections, bool HasErrors) CreateConnections(Connection syncConnection)
+    public override (Connection[], bool) CreateConnections(Connection syncConnection)
     {
         this.Context.ShowWaitProgress(string.Format(MsgResources.FetchingX, UIResources.lblRemoteMachines.ToInlineLower()));
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.Synchronizers.Entities;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.Synchronizers;
@@ -23,7 +22,7 @@ public class RDMSynchronizer : SynchronizerBase
     /// In SpecifyFile mode the one file is imported and then left in place; the after-sync move or
     /// delete applies only to folder mode.
     /// </summary>
-    public override (Connection[] Connections, bool HasErrors) CreateConnections(Connection syncConnection)
+    public override (Connection[], bool) CreateConnections(Connection syncConnection)
     {
         var createdConnections = new List<Connection>();
 

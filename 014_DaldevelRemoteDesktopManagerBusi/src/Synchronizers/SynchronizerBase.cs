@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Daldevel.NetworkManagement;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Importers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
-using OTPInfo = Daldevel.NetworkManagement.OTPInfo;
+using OTPInfo = Daldevel.RemoteDesktopManager.Business.OTPInfo;
 
 namespace Daldevel.RemoteDesktopManager.Business.Synchronizers;
 
@@ -88,7 +87,7 @@ public abstract class SynchronizerBase : ISynchronizer
 		return result;
 	}
 
-	public virtual void ExecuteAfterMismatchAction(Connection syncConnection, (Connection, Connection) connectionFromCreationSource, List<Connection> result)
+	public virtual void ExecuteAfterMismatchAction(Connection syncConnection, (Connection Source, Connection Destination) connectionFromCreationSource, List<Connection> result)
 	{
 	}
 

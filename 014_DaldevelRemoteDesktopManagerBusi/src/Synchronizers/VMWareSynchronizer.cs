@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
         /// </summary>
         /// <param name="connection">The synchronization connection configuration.</param>
         /// <returns>A tuple containing the created connections array and a boolean indicating if the operation was canceled.</returns>
-        public override (Connection[] connections, bool cancel) CreateConnections(Connection connection)
+        public override (Connection[], bool) CreateConnections(Connection connection)
         {
             IVMwareClient vmwareClient;
 

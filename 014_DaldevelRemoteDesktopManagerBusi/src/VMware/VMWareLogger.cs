@@ -1,5 +1,4 @@
 using System;
-using Daldevel.VMwareManagement;
 
 namespace Daldevel.RemoteDesktopManager.Business.VMware
 {

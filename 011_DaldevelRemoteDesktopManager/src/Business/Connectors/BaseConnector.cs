@@ -36,6 +36,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
         }
         public abstract ConnectionResult Connect(Connection connection, OpenConnectionMode openConnectionMode);
 
+        /// <summary>Opens the connection the normal way.</summary>
+        public ConnectionResult Connect(Connection connection) => Connect(connection, OpenConnectionMode.Normal);
+
         /// <summary>
         /// The undocked window is ignored unless a subclass overrides this.
         /// </summary>

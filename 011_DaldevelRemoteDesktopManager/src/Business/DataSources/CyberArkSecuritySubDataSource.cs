@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private CyberArkConnectionDataSource DataSource => Parent as CyberArkConnectionDataSource;
 
-        public override (RepositoryEntity[] Repositories, string Error) GetRepositories(bool includeDefault = false)
+        public override (RepositoryEntity[] repositories, string cacheID) GetRepositories(bool includeDefault = false)
         {
             using var profiler = DebugStopwatchManager.Create("CyberArk - GetRepositories");
 
@@ -65,12 +65,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
 
                 int offset = 0;
+                int total;
 
                 do
                 {
                     // Safes are fetched in pages of 4000 starting at offset; total reports the
                     // count, or -1 when it is unknown.
-                    var display = CyberArkManager.GetFirstDisplayedSafes(dataSource.CyberArkContext, 4000, offset, out var total);
+                    var display = CyberArkManager.GetFirstDisplayedSafes(dataSource.CyberArkContext, 4000, offset, out total);
                     // A null page is treated as an expired token: the token is refreshed once and
                     // the same page is requested again.
                     if (display == null)
@@ -125,7 +126,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
             }
 
-            return GetRepositories().Repositories.FirstOrDefault(t => t.ID == id);
+            return GetRepositories().repositories.FirstOrDefault(t => t.ID == id);
         }
 
         /// <summary>

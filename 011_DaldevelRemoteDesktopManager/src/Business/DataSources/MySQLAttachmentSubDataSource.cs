@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             if (!IsAttachmentHistorySupported) return;
             if (ArrayUtils.IsNullOrEmpty(connectionIDs)) return;
-            using (var connection = (MySqlConnection)this.DataSource.CreateDbConnection(null))
+            using (var connection = (MySqlConnection)this.DataSource.CreateDbConnection(connectTimeout: null))
             {
                 this.DataSource.OpenConnection(connection);
                 MySqlTransaction transaction = connection.BeginTransaction();

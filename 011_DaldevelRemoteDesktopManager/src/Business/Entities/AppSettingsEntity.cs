@@ -2,7 +2,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
   using System;
   using System.ComponentModel;
-  using Daldevel.License;
   using Daldevel.RemoteDesktopManager.Business.Entities.Database;
   using Daldevel.Utils;
 

@@ -2,7 +2,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
   using System;
   using System.Xml.Serialization;
-  using A;
+  using global::A;
 
   [Serializable]
   [XmlSerializerAssembly("Core.XmlSerializers")]

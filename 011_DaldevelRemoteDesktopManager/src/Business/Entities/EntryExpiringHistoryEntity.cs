@@ -4,7 +4,6 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
   using System.Data;
   using System.Security;
   using System.Security.Cryptography.X509Certificates;
-  using Daldevel.License;
   using Daldevel.RemoteDesktopManager.Business.Entities.Database;
   using Daldevel.Svn;
   using Daldevel.Utils;

@@ -1,6 +1,5 @@
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
-  using Daldevel.License;
   using Daldevel.RemoteDesktopManager.Business.Entities.Database;
   using System;
   using System.ComponentModel;

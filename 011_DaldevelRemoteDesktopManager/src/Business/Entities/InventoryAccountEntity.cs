@@ -4,8 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
   using System.ComponentModel;
   using System.Data;
   using System.Collections.Generic;
-  using A;
-  using Daldevel.License;
+  using global::A;
   using Daldevel.RemoteDesktopManager.Business.Entities.Database;
   using Daldevel.Utils;
 

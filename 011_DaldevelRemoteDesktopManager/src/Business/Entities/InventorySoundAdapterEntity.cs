@@ -62,9 +62,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         }
 
-        public Daldevel.RemoteDesktopManager.Data.RemoteSound ToRemoteSound()
+        public Daldevel.RemoteDesktopManager.Business.RemoteSound ToRemoteSound()
         {
-            var remSound = new Daldevel.RemoteDesktopManager.Data.RemoteSound()
+            var remSound = new Daldevel.RemoteDesktopManager.Business.RemoteSound()
             {
                 DMABufferSize = this.DMABufferSize,
                 Manufacturer = this.Manufacturer,
@@ -98,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         /// </summary>
         public override void FromSource(object source)
         {
-            var remoteSound = source as Daldevel.RemoteDesktopManager.Data.RemoteSound;
+            var remoteSound = source as Daldevel.RemoteDesktopManager.Business.RemoteSound;
             if (remoteSound == null)
             {
                 // Any source that is not a RemoteSound is rejected.

@@ -69,9 +69,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 		/// <summary>
 		/// Needs InstalledDrivers to be set, since InstalledDriversToString enumerates it.
 		/// </summary>
-		public Daldevel.RemoteDesktopManager.Data.RemoteVideo ToRemoteVideo()
+		public Daldevel.RemoteDesktopManager.Business.RemoteVideo ToRemoteVideo()
 		{
-			var remVideo = new Daldevel.RemoteDesktopManager.Data.RemoteVideo()
+			var remVideo = new Daldevel.RemoteDesktopManager.Business.RemoteVideo()
 			{
 				AdapterCompatibility = this.AdapterCompatibility,
 				AdapterDACType = this.AdapterDACType,
@@ -114,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 		/// </summary>
 		public override void FromSource(object source)
 		{
-			var remoteVideo = source as Daldevel.RemoteDesktopManager.Data.RemoteVideo;
+			var remoteVideo = source as Daldevel.RemoteDesktopManager.Business.RemoteVideo;
 			if (remoteVideo == null)
 			{
 				throw new InvalidInventoryParameterException();

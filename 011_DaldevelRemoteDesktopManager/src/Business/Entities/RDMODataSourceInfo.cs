@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     /// </summary>
     [Serializable]    
     [XmlSerializerAssembly("Core.XmlSerializers")]
-    [RDMOLoginParameters]
+    [Daldevel.RemoteDesktopManager.Data.Business.RDMOLoginParameters]
     public class RDMODataSourceInfo : DataSourceInfoEntity
     {
         #region Constructors

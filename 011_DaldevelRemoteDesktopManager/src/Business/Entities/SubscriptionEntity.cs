@@ -56,7 +56,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
                     case EventSubscriptionType.Connection:
                         return Filter.Deserialize<EntityFilter>();
                     case EventSubscriptionType.EntryExpiring:
-                        return Filter.Deserialize<FilterOptions>();
+                        return Filter.Deserialize<ExpiringNotificationFilter>();
                     default:
                         return null;
                 }

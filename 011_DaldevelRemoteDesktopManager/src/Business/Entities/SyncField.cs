@@ -37,6 +37,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string FieldOverride { get; set; }
 
+        /// <summary>The value a synchronizer that can filter at its source (NetBox) keeps entries by; empty keeps all.</summary>
+        public string FilterValue { get; set; }
+
         /// <summary>The entry property path of <see cref="MatchingField"/>: "Putty.LoginName" for Putty_LoginName.</summary>
         [XmlIgnore]
         public string MatchingFieldName => MatchingField switch

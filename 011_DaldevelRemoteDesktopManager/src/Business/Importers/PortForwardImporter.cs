@@ -90,7 +90,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.SSHShell, false);
 
             conn.Name = "SSH PortForward";
-            var csv = Csv.LoadFromFile(fileName, true);
+            var (csv, _) = Csv.LoadFromFile(fileName, true);
             if (csv == null)
                 return Array.Empty<Connection>();
 
@@ -173,7 +173,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             }
             
             List<PortForward> imports = new List<PortForward>();
-            var csv = Csv.LoadFromFile(fileName, true);
+            var (csv, _) = Csv.LoadFromFile(fileName, true);
             if (csv == null)
                 return new List<PortForward>();
 

@@ -58,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager.Business.TicketingSystems
         {
             string query = "active=true";
             
-            foreach(var sortClause in SortClauses)
+            foreach(TicketingSortClause sortClause in SortClauses)
             {
                 if (sortClause.IsAscending)
                 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 {
@@ -187,7 +188,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             {
                 if (OptionService.IsDebugLevel(DebugLevel.Trace))
                 {
-                    LogManager.LogInfo(String.Format(Resources.VPNService_CloseVPNConnection, process.FileName, process.Arguments));
+                    LogManager.LogInfo(String.Format(Properties.Resources.VPNService_CloseVPNConnection, process.FileName, process.Arguments));
                 }
 
                 Kernel.UIService.ShowWaitProgress(MsgResources.ClosingVPNConnection, delegate ()
@@ -238,7 +239,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     {
                         // Arguments can hold the password and shared secret, so they are masked
                         // before logging.
-                        LogManager.LogInfo(String.Format(Resources.VPNService_OpenVPNConnection, process.FileName, HideSecrets(process.Arguments, vpnConnection)));
+                        LogManager.LogInfo(String.Format(Properties.Resources.VPNService_OpenVPNConnection, process.FileName, HideSecrets(process.Arguments, vpnConnection)));
                     }
 
                     helper.WaitForExit = 30000;

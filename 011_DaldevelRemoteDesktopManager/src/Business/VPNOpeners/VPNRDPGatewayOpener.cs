@@ -17,7 +17,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
         /// <summary>
         /// Always returns null; callers must handle a null result.
         /// </summary>
-        public override VpnResult Open(Connection connection, OpenConnectionParameter parameter = null, Managers.ConnectionEngine engine = null)
+        public override VpnResult Open(Connection connection, OpenConnectionParameter parameter = null)
         {
             return null;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using System.Diagnostics;
 
 namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
@@ -37,7 +38,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
                 if (OptionService.IsDebugLevel(DebugLevel.Trace))
                 {
-                    LogManager.LogInfo(String.Format(Resources.VPNService_CloseVPNConnection, process.FileName, process.Arguments));
+                    LogManager.LogInfo(String.Format(Properties.Resources.VPNService_CloseVPNConnection, process.FileName, process.Arguments));
                 }
 
                 Process.Start(process);
@@ -138,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
                 if (OptionService.IsDebugLevel(DebugLevel.Trace))
                 {
-                    var log = string.Format(Resources.VPNService_OpenVPNConnection, process.FileName, process.Arguments);
+                    var log = string.Format(Properties.Resources.VPNService_OpenVPNConnection, process.FileName, process.Arguments);
                     if (!string.IsNullOrEmpty(vpnConnection.SonicPassword))
                     {
                         // The arguments hold the escaped URI, so the password is matched in its

@@ -19,6 +19,15 @@ namespace Daldevel.Utils
 
         public static T Get<T>(this DataRow row, string columnName) => row.GetValueEx<T>(columnName);
 
+        public static T Get<T>(this DataRow row, string columnName, T defaultValue) => row.GetValueEx(columnName, defaultValue);
+
+        /// <summary>
+        /// The value, or null when the row holds none; without a type argument the column is read as a number.
+        /// </summary>
+        public static T? NullableGet<T>(this DataRow row, string columnName) where T : struct => row.GetValueEx<T?>(columnName);
+
+        public static int? NullableGet(this DataRow row, string columnName) => row.GetValueEx<int?>(columnName);
+
         public static T GetColumnValue<T>(this DataRow row, string columnName, T defaultValue = default) => row.GetValueEx(columnName, defaultValue);
 
         public static bool GetBoolean(this DataRow row, string columnName, bool defaultValue = false) => row.GetValueEx(columnName, defaultValue);
@@ -32,6 +41,17 @@ namespace Daldevel.Utils
         public static T GetDBValue<T>(this DataRow row, string columnName, T defaultValue) => row.GetValueEx(columnName, defaultValue);
 
         public static string GetString(this DataRow row, string columnName) => row.GetValueEx<string>(columnName);
+
+        public static string ToString(this DataRow row, string columnName) => row.GetValueEx<string>(columnName);
+
+        public static Guid ToGuid(this DataRow row, string columnName) => row.GetValueEx<Guid>(columnName);
+
+        public static DateTime ToDateTime(this DataRow row, string columnName) => row.GetValueEx<DateTime>(columnName);
+
+        /// <summary>
+        /// The raw value, or null for DBNull or a missing column.
+        /// </summary>
+        public static object GetDBValue(this DataRow row, string columnName) => row.GetValueEx<object>(columnName);
 
         public static string TryGetString(this DataRow row, string columnName) => row.GetValueEx<string>(columnName);
 

@@ -70,7 +70,7 @@ namespace Daldevel.Utils
             return value.ToString("T");
         }
 
-        public static DateTime? ConvertLocalTimeToUtc(DateTime? local)
+        public static DateTime? ConvertLocalTimeToUtc(this DateTime? local)
         {
             return local?.Kind == DateTimeKind.Utc ? local : local?.ToUniversalTime();
         }

@@ -32,5 +32,13 @@ namespace Daldevel.Utils
             var cipherText = aes.EncryptCbc(Encoding.UTF8.GetBytes(plainText), keyAndIv[32..], PaddingMode.PKCS7);
             return Convert.ToBase64String(Encoding.ASCII.GetBytes("Salted__").Concat(salt).Concat(cipherText).ToArray());
         }
+
+        /// <summary>
+        /// SHA-1 of the UTF-8 text, in Base64: a key for lookups, not for protecting anything.
+        /// </summary>
+        public static string CreateSHAHash(string value)
+        {
+            return Convert.ToBase64String(SHA1.HashData(Encoding.UTF8.GetBytes(value ?? string.Empty)));
+        }
     }
 }

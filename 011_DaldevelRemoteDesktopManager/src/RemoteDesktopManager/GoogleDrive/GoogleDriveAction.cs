@@ -1,5 +1,6 @@
 using System.Threading;
 using Google.Apis.Drive.v3.Data;
+using File = Google.Apis.Drive.v3.Data.File;
 
 namespace RemoteDesktopManager.GoogleDrive
 {

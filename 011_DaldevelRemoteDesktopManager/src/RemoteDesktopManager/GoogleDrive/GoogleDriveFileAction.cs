@@ -1,4 +1,5 @@
 using Google.Apis.Drive.v3.Data;
+using File = Google.Apis.Drive.v3.Data.File;
 
 namespace RemoteDesktopManager.GoogleDrive
 {

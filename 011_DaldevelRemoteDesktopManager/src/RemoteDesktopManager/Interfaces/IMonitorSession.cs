@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Daldevel.Sessions.Input;
 
 namespace RemoteDesktopManager.Interfaces
 {

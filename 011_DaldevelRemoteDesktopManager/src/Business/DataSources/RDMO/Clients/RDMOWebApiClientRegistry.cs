@@ -39,7 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources.RDMO.Clients
                 // session.
                 var client = GetRdmOWebApiClient();
                 // Need to login to acquire a session
-                var result = client.Login(null, null, true, UIResources.lblApplication, "");
+                var result = client.Login(null, true, UIResources.lblApplication, "");
 
                 _registry.Add(id, client);
                 return client;

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// How a PuTTY entry opens natively (its SubMode): as its protocol type and ports say, or always as an SSH shell,
+    /// an SSH tunnel or Telnet.
+    /// </summary>
+    public enum SubModeMacAddress
+    {
+        ProtocolType,
+        SSHShell,
+        SSHTunnel,
+        Telnet,
+    }
+}
