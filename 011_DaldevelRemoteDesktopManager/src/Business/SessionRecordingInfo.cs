@@ -73,10 +73,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         public int StartTime { get; set; }
       
         /// <summary>
-        /// A null source leaves this instance unchanged. HashValue is copied by reference, so both
-        /// objects share the array.
-        /// </summary>
-        /// <summary>
         /// A copy of info, its attributes included.
         /// </summary>
         public SessionRecordingInfo(SessionRecordingInfo info) : this()
@@ -139,6 +135,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             property.SetValue(this, converted ?? (type.IsValueType ? Activator.CreateInstance(type) : null));
         }
 
+        /// <summary>
+        /// A null source leaves this instance unchanged. HashValue is copied by reference, so both
+        /// objects share the array.
+        /// </summary>
         public void CopyFrom(SessionRecordingInfo info)
         {
             if (info == null)
@@ -153,17 +153,5 @@ namespace Daldevel.RemoteDesktopManager.Business
             RecordingType = info.RecordingType;
             StartTime = info.StartTime;
         }
-    }
-
-    /// <summary>
-    /// A named value of a session recording's info.
-    /// </summary>
-    public class SessionRecordingAttribute
-    {
-        [XmlAttribute]
-        public string Name { get; set; }
-
-        [XmlAttribute]
-        public string Value { get; set; }
     }
 }
