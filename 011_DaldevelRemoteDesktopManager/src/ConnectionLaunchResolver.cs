@@ -90,6 +90,11 @@ namespace Daldevel.RemoteDesktopManager
 
 		// A range between BeginDate and EndDate.
 		Between = Custom,
+
+		CustomDate = Custom,
+
+		// No date criterion.
+		All = 16,
 	}
 
 	public enum DateRangeSelectionType

@@ -59,5 +59,9 @@ namespace Daldevel.RemoteDesktopManager
 		Embedded,
 		File,
 		AttachedFilePath,
+		// The text document's modes that the macOS document editor offers, and its "no mode chosen".
+		Text,
+		EmbeddedText,
+		None,
 	}
 }

@@ -484,6 +484,11 @@ namespace Daldevel.RemoteDesktopManager
             get { return ServiceContainer.Resolve<IUpdateService>(); }
         }
 
+        public static IUserNotificationService UserNotificationService
+        {
+            get { return ServiceContainer.Resolve<IUserNotificationService>(); }
+        }
+
         public static IVPNService VPNService
         {
             get { return ServiceContainer.Resolve<IVPNService>(); }

@@ -23,5 +23,15 @@ namespace Daldevel.RemoteDesktopManager
                     return Business.PasswordStrengthCalculator.GetPasswordStrengthScoreBasedOnGoogle(password);
             }
         }
+
+        public static int EstimatePasswordWithGoogleMethod(string password)
+        {
+            return Business.PasswordStrengthCalculator.GetPasswordStrengthScoreBasedOnGoogle(password);
+        }
+
+        public static int EstimatePasswordWithZxcvbnMethod(string password)
+        {
+            return Business.PasswordStrengthCalculator.GetPasswordStrengthScoreBasedOnZxcvbn(password);
+        }
     }
 }

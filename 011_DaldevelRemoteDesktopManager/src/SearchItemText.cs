@@ -12,6 +12,7 @@ namespace Daldevel.RemoteDesktopManager
         NotContained,
         RegularExpression,
         Contained = Contains,
+        Contain = Contains,
         Like = Contains,
         StartsWith = StartWith,
         Starts = StartWith,

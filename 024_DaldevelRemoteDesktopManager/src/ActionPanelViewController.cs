@@ -5,7 +5,6 @@ using Client;
 using Daldevel.RemoteDesktopManager;
 using Foundation;
 using AppKit;
-using Daldevel.Mac.UI;
 
 using LocalizationRdm = Daldevel.RemoteDesktopManager.Business.Localization.LocalizationRdm;
 

@@ -3,7 +3,6 @@ using AppKit;
 using Client;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Utils;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -5,13 +5,13 @@ using AppKit;
 using Client;
 using Client.Controls;
 using Client.Scaffolds;
-using Client.Scaffolds.Controllers;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;
 using WebKit;
+using WebView = WebKit.WebView;
 using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager
@@ -21,6 +21,11 @@ namespace Daldevel.RemoteDesktopManager
 		bool isDarkMode;
 
 		protected readonly WebView overviewPanelView = new WebView();
+
+		/// <summary>
+		/// The application's main menu, whose commands the dashboards' action panels show.
+		/// </summary>
+		protected static MainMenuManager MainMenuManager => Kernel.MainMenuManager;
 
 		public BaseDashboardViewController(IntPtr handle) : base(handle)
 		{

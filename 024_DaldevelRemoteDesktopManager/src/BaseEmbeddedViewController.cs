@@ -3,7 +3,7 @@ using CoreGraphics;
 
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Xamarin;
+using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 using ObjCRuntime;
 
@@ -41,7 +41,9 @@ namespace  Daldevel.RemoteDesktopManager
         {
             // A null connection result leaves both containers null.
             EmbeddedContainingWindow = (AppUIEditorTabControllerItem)connectionResult?.EmbeddedContainingWindow;
-            EmbeddedContainer = connectionResult?.EmbeddedContainer;
+            EmbeddedContainer = connectionResult?.EmbeddedContainer as IFormConnectionContainer;
+            ConnectionResult = connectionResult;
+            Connection = connectionResult?.Connection;
             LoadView();
         }
 

@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Foundation;
-using Core.Tasks;
 using CoreGraphics;
 using Client;
 

@@ -1,6 +1,5 @@
 using System;
 using AppKit;
-using Core.Tasks;
 using Foundation;
 using CoreGraphics;
 using Client;

@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager
     using CoreGraphics;
     using Client;
     using Client.Scaffolds;
-    using Client.SourceListView;
+    using static Client.SourceListView;
     using AppKit;
     using Core.Graphics;
     using Daldevel.RemoteDesktopManager.Business;

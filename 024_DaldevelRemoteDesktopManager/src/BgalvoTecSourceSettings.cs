@@ -3,7 +3,6 @@ using System.IO;
 using AppKit;
 using Client;
 using Daldevel.MMTabBar;
-using Daldevel.RemoteDesktopManager.Business.Settings;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
@@ -59,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private NSView InitUI()
         {
-            var uiGrid = new Daldevel.UIGrid.UIGrid();
+            var uiGrid = new Daldevel.UIGrid.UIGrid(string.Empty);
             Daldevel.UIGrid.UIRow row = uiGrid.CreateBox(null).CreateRow(32, null);
 
 
@@ -140,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager
             // the three prompt checkboxes below use it for their "enabled" bindings.
             NSObjectExtensions.BindingOptions negativeBool = new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName };
 
-            Daldevel.UIGrid.UIGrid uiGrid = new Daldevel.UIGrid.UIGrid();
+            Daldevel.UIGrid.UIGrid uiGrid = new Daldevel.UIGrid.UIGrid(string.Empty);
             UIBox uiBox = uiGrid.CreateBox(null);
 
             var row1 = uiBox.CreateRow(32, null);
@@ -291,7 +290,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             NSObjectExtensions.BindingOptions bindingsOptions = new NSObjectExtensions.BindingOptions{ ContinuouslyUpdatesValue = true };
 
-            Daldevel.UIGrid.UIGrid uiGrid = new Daldevel.UIGrid.UIGrid();
+            Daldevel.UIGrid.UIGrid uiGrid = new Daldevel.UIGrid.UIGrid(string.Empty);
             Daldevel.UIGrid.UIRow row = uiGrid.CreateBox(null).CreateRow(32, null);
             UILabelCell labelCell = new UILabelCell(UIResources.lblDefaultTemplates, 200, true);
             row.AddCell(labelCell);
@@ -378,7 +377,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private NSView InitUI()
         {
-            Daldevel.UIGrid.UIGrid uiGrid = new Daldevel.UIGrid.UIGrid();
+            Daldevel.UIGrid.UIGrid uiGrid = new Daldevel.UIGrid.UIGrid(string.Empty);
             // The two boxes are created in this order, so type settings appear above
             // synchronizers.
             UIBox typeSettingsuiBox = uiGrid.CreateBox(UIResources.gbTypeSettings);

@@ -30,6 +30,11 @@ namespace Daldevel.RemoteDesktopManager
         public BgalvoTecSourceSettingsViewController(string nibName, NSBundle bundle) : base(nibName, bundle)
         {
         }
+        /// <summary>
+        /// The settings model under the short name the tabs build their key paths from.
+        /// </summary>
+        protected DataSourceSettingsModel Model => DataSourceSettingsModel;
+
         [Export("dataSourceSettingsModel")]
         public DataSourceSettingsModel DataSourceSettingsModel
         {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using AppKit;
 using Client;
 using Client.Controls;
-using Core.Data;
-using Core.Environments;
 using Foundation;
 using RemoteDesktopManager.Business;
 
@@ -115,13 +113,13 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				if (string.IsNullOrEmpty (this.Email))
 				{
-					MessageBoxHelper.Show (Properties.MsgResources.TheEmailIsRequired, null, null);
+					DialogHelper.ShowMessage(Properties.MsgResources.TheEmailIsRequired);
 					return false;
 				}
 
 				if (string.IsNullOrEmpty (this.MasterPassword))
 				{
-					MessageBoxHelper.Show (Properties.MsgResources.ThePasswordIsRequired, null, null);
+					DialogHelper.ShowMessage(Properties.MsgResources.ThePasswordIsRequired);
 					return false;
 				}
 			}

@@ -1,10 +1,7 @@
 using System;
 using AppKit;
 using Client;
-using Client.Forms;
-using Client.Presenters;
 using Client.Scaffolds;
-using Client.UIService;
 using Core;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;

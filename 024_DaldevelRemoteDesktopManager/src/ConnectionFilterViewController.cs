@@ -271,27 +271,27 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Does nothing until the main form exists; edits made before then are picked up on the
             // next sync.
-            if (!SetupBase.MainFormCreated)
+            if (!UIManager.MainFormCreated)
             {
                 return;
             }
 
-            if (SetupBase.MainForm.Filter != Filter)
+            if (UIManager.FrmMain.Filter != Filter)
             {
-                SetupBase.MainForm.Filter = Filter;
+                UIManager.FrmMain.Filter = Filter;
             }
 
             // Captured before ApplyFilter, which may change the current selection, so it can be
             // restored after clearing.
-            var csource = SetupBase.MainForm.CurrentConnectionWithGroup;
+            var csource = UIManager.FrmMain.CurrentConnectionWithGroup;
 
-            SetupBase.MainForm.ApplyFilter();
+            UIManager.FrmMain.ApplyFilter();
 
             if (string.IsNullOrWhiteSpace(Filter))
             {
                 if (OptionManager.Options.KeepSelectionOnClearFilter)
                 {
-                    SetupBase.MainForm.SelectConnection(csource);
+                    UIManager.FrmMain.SelectConnection(csource);
                 }
             }
             FilterManager.IsFiltering = false;

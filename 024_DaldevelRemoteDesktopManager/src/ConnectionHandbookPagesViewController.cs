@@ -187,7 +187,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The page starts from the connection's default page for the chosen template type.
             // Only a Custom template with a non-null Template replaces its Data.
-            ConnectionHandbookPage currentPage = Managers.HandbookManager.GetConnectionDefaultPage(connection, viewController.TemplateType);
+            ConnectionHandbookPage currentPage = Managers.HandbookManager.GetConnectionDefaultPage(connection, viewController.TemplateType, Engine);
             currentPage.Name = viewController.PageName;
 
             if (viewController.TemplateType == HandbookTemplateType.Custom)
@@ -212,7 +212,7 @@ namespace Daldevel.RemoteDesktopManager
         void btnDelete_Clicked(NSObject sender)
         {
             ConnectionHandbookViewController.ConnectionHandbookPageMacWrapper pageToRemove = SelectedItem;
-            if (MessageBoxHelper.ShowYesNo(string.Format(MsgResources.AreYouSureYouWantToDelete, pageToRemove.Page.DisplayName)))
+            if (DialogHelper.ShowQuestion(string.Format(MsgResources.AreYouSureYouWantToDelete, pageToRemove.Page.DisplayName)))
             {
                 // Matches by reference against the current wrappers, so only the selected entry
                 // goes, even if another page shares its name.

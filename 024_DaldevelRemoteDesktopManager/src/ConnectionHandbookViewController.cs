@@ -275,7 +275,7 @@ namespace Daldevel.RemoteDesktopManager
         [Action("butDeleteAllClick:")]
         private void OnDeleteAllClick(NSObject sender)
         {
-            if (!MsgBoxHelper.IsOperationConfirmed(string.Format(MsgResources.DoYouReallyWantToDeleteXY, UIResources.lblAll.ToLower(), string.Empty)))
+            if (!DialogHelper.ShowQuestion(string.Format(MsgResources.DoYouReallyWantToDeleteXY, UIResources.lblAll.ToLower(), string.Empty)))
                 return;
 
             // Every history entry currently listed is deleted, which is only the selected page's
@@ -296,7 +296,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
 
             var history = ((ConnectionHandbookPageHistoryWrapper)acHistory.SelectedObjects[0]).History;
-            if (!MsgBoxHelper.IsOperationConfirmed(string.Format(MsgResources.DoYouReallyWantToDeleteX, history.DisplayName)))
+            if (!DialogHelper.ShowQuestion(string.Format(MsgResources.DoYouReallyWantToDeleteX, history.DisplayName)))
                 return;
 
             // The item is removed from the bound array before the data source delete, so the table
@@ -439,11 +439,11 @@ namespace Daldevel.RemoteDesktopManager
             // same name.
             if(m_lstHandbookPages.Any(page => page.DisplayName.ToUpper() == dialog.PageName.ToUpper()))
             {
-                MsgBoxHelper.Alert(MsgResources.ThisNameAlreadyExists);
+                DialogHelper.ShowMessage(MsgResources.ThisNameAlreadyExists);
                 return;
             }
 
-            ConnectionHandbookPage newPage = HandbookManager.GetConnectionDefaultPage(m_connection, dialog.TemplateType);
+            ConnectionHandbookPage newPage = HandbookManager.GetConnectionDefaultPage(m_connection, dialog.TemplateType, Engine);
             newPage.Name = dialog.PageName;
 
             // A custom template with no selected template keeps the default page content made for
@@ -727,7 +727,7 @@ namespace Daldevel.RemoteDesktopManager
             try
             {
                 HandbookTemplateType templateType = RootConnectionManager.RootConnection.Root.HandbookTemplateType;
-                ConnectionHandbookPage defaultPage = HandbookManager.GetConnectionDefaultPage(m_connection, templateType);
+                ConnectionHandbookPage defaultPage = HandbookManager.GetConnectionDefaultPage(m_connection, templateType, Engine);
 
                 if (templateType == HandbookTemplateType.Custom)
                 {
@@ -756,7 +756,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (Changed)
             {
-                if (MsgBoxHelper.IsOperationConfirmed(MsgResources.DoYouWantToSaveYourChanges))
+                if (DialogHelper.ShowQuestion(MsgResources.DoYouWantToSaveYourChanges))
                 {
                     Save();
                 }
@@ -940,7 +940,7 @@ namespace Daldevel.RemoteDesktopManager
                     var connection = EngineCurrencyManager.DataSourceEngine.FindConnection(connectionID);
                     if (connection != null)
                     {
-                        ConnectionManager.OpenConnection(connection);
+                        ConnectionManager.OpenConnection(connection, new OpenConnectionParameter());
                         return true;
                     }
                 }

@@ -3,7 +3,6 @@ using System;
 using Foundation;
 using AppKit;
 
-using Daldevel.RemoteDesktopManager.Windows.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
@@ -265,7 +264,7 @@ namespace Daldevel.RemoteDesktopManager
 				this.btnLockIcon.Hidden = !ConnectionStateManager.IsLockEditElsewhere (connection);
 				this.btnLockIcon.ToolTip = ConnectionStateManager.GetLockEditToolTip (connection);
 				this.btnRunningIcon.Hidden = !ConnectionStateManager.IsRunningElsewhere(connection);
-				this.btnRunningIcon.ToolTip = ConnectionStateManager.GetRunningToolTip(connection);
+				this.btnRunningIcon.ToolTip = ConnectionStateManager.GetRunningToolTip(connection, Engine);
 				
 				// The false argument is passed through to the checked-out test unchanged.
 				this.btnCheckOutIcon.Hidden = !ConnectionStateManager.IsCheckedOut(connection, false);

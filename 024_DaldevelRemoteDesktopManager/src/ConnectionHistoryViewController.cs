@@ -630,7 +630,7 @@ namespace Daldevel.RemoteDesktopManager
 
 				// Saving the historical connection is what makes it the current version of the
 				// entry.
-				Managers.ConnectionManager.SaveConnection(source, lConnection, null, ConnectionDataSourceDestination.Auto, true);
+				Kernel.ConnectionService.SaveConnection(source, lConnection, null, ConnectionDataSourceDestination.Auto, true);
 				Utils.AppKitUtils.ShowMessage(MsgResources.TheSessionHasBeenReverted);
 				RefreshData();
 				// NeedRefresh tells the caller the entry changed and its views must reload.

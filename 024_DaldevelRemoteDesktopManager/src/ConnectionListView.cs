@@ -5,7 +5,6 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Windows.Controls.Connection;
 using CoreGraphics;
 
 namespace Daldevel.RemoteDesktopManager

@@ -4,14 +4,11 @@ using Foundation;
 using AppKit;
 
 using Client;
-using Client.Properties;
 using Client.Scaffolds;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Settings;
 using Daldevel.RemoteDesktopManager.Managers;
 
-using Daldevel.RemoteDesktopManager.Utilities;
 
 namespace Daldevel.RemoteDesktopManager
 {

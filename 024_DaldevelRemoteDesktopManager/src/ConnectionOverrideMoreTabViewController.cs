@@ -1,16 +1,12 @@
 using System;
 using Client;
 using Client.Controls;
-using OverrideItem = Kernel.Business.ConnectionVariableOverrideModel.OverrideItem;
-using OverrideOptions = Kernel.Business.ConnectionVariableOverrideModel.OverrideOptions;
 using System.Dynamic;
 using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Properties;
-using Client.Caching;
 using Daldevel.RemoteDesktopManager.Business;
 using CoreGraphics;
-using Daldevel.RemoteDesktopManager.UI;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -64,19 +64,19 @@ namespace Daldevel.RemoteDesktopManager
             cvActionPanelContainer.AddSubview(_actionPanel.View);
             _actionPanel.View.ResetConstraintsForEmbedding(cvActionPanelContainer);
 
-            // Each tab loads its content lazily on first display, so tabs the user never opens
-            // cost nothing at startup.
-            tabView.AddTabPage(overviewPanelView, UIResources.gbOverview, Resources.DescriptionTemplate, ColorConstants.DashboardBoxBorder, willFirstDisplay: delegate { LoadConnectionOverview(true); });
+            // Each tab loads its content when it is selected, so tabs the user never opens cost
+            // nothing at startup.
+            tabView.AddTabPage(overviewPanelView, UIResources.gbOverview, Resources.DescriptionTemplate, ColorConstants.DashboardBoxBorder, onSelected: delegate { LoadConnectionOverview(true); });
             // The handbook tab's visibility is evaluated through ShouldShowHandbook, so it can
             // appear or disappear as the connection changes.
-            tabView.AddTabPage(_connectionHandbookViewController.View, UIResources.gbHandbook, Resources.HandbookTemplate, NSColor.Clear, isVisible: () => ShouldShowHandbook(), willFirstDisplay: delegate { _connectionHandbookViewController.LoadConnectionInControls(ConnectionModel?.Connection); });
-            tabView.AddTabPage(_sessionToolsPanel.View, UIResources.gbMacroScriptTool, Resources.ScriptTemplate, NSColor.Clear, willFirstDisplay: delegate { LoadSessionTools();});
-            tabView.AddTabPage(_remoteToolsPanel.View, UIResources.gbRemoteTools, Resources.ToolsTemplate, NSColor.Clear, willFirstDisplay: delegate { LoadRemoteTools();});
+            tabView.AddTabPage(_connectionHandbookViewController.View, UIResources.gbHandbook, Resources.HandbookTemplate, NSColor.Clear, visible: () => ShouldShowHandbook(), onSelected: delegate { _connectionHandbookViewController.LoadConnectionInControls(ConnectionModel?.Connection); });
+            tabView.AddTabPage(_sessionToolsPanel.View, UIResources.gbMacroScriptTool, Resources.ScriptTemplate, NSColor.Clear, onSelected: delegate { LoadSessionTools();});
+            tabView.AddTabPage(_remoteToolsPanel.View, UIResources.gbRemoteTools, Resources.ToolsTemplate, NSColor.Clear, onSelected: delegate { LoadRemoteTools();});
             tabView.AddTabPage(_connectionMetaInformationViewController.View, UIResources.gbInformation, Resources.InformationTemplate, ColorConstants.DashboardBoxBorder);
             // The logs tab exists only in the enterprise edition, which changes the tab count, and
             // a saved tab index is range-checked against it.
             if (RegistrationManager.IsEnterpriseEdition)
-                tabView.AddTabPage(_connectionLogListViewController.View, UIResources.gbLogs, Resources.LogsTemplate, NSColor.Clear, willFirstDisplay: delegate { _connectionLogListViewController.LoadConnectionInControls(ConnectionModel?.Connection); });
+                tabView.AddTabPage(_connectionLogListViewController.View, UIResources.gbLogs, Resources.LogsTemplate, NSColor.Clear, onSelected: delegate { _connectionLogListViewController.LoadConnectionInControls(ConnectionModel?.Connection); });
             // Buttons are refreshed after every tab page is added so visibility predicates such as
             // the handbook one take effect.
             tabView.RefreshButtons();
@@ -238,7 +238,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The handbook needs support, the Handbook security right, an online data source and a
             // non-private connection; any one failing hides the tab.
-            if (HandbookManager.IsSupported
+            if (HandbookManager.IsSupported()
                 && SecurityRoleManager.HasAccess(ConnectionModel.Connection, SecurityRoleRight.Handbook)
                 && !DataSourceManager.DataSource.IsOffline
                 && !PrivateConnectionManager.IsPrivateConnection(ConnectionModel.Connection))
@@ -255,6 +255,11 @@ namespace Daldevel.RemoteDesktopManager
         {
             tabView.RefreshButtons();
         }
+
+        /// <summary>
+        /// Whether the dashboard shows an entry (the model holds one).
+        /// </summary>
+        private bool IsConnectionSelected => ConnectionModel?.Connection != null;
 
         protected override void ConnectionDidChange()
         {

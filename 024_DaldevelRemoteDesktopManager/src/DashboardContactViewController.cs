@@ -3,15 +3,10 @@ using System.Linq;
 using AppKit;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Client;
-using Daldevel.RemoteDesktopManager.Helpers;
-using Daldevel.RemoteDesktopManager.Localization.Csv;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.OptionManager;
+using static Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.Visitors;
 using Daldevel.Resources;
 
 using MobileCoreServices;
@@ -134,7 +129,7 @@ namespace Daldevel.RemoteDesktopManager
             if (ConnectionModel.Connection == null)
                 return false;
 
-            if (!HandbookManager.IsSupported)
+            if (!HandbookManager.IsSupported())
                 return false;
             if (!SecurityRoleManager.HasAccess(ConnectionModel.Connection, SecurityRoleRight.Read))
                 return false;

@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager
 		AppKit.NSView svActionsPane { get; set; }
 
 		[Outlet]
-		Daldevel.RemoteDesktopManager.Client.DashboardTabView tabView { get; set; }
+		global::Client.DashboardTabView tabView { get; set; }
 		
 		void ReleaseDesignerOutlets ()
 		{

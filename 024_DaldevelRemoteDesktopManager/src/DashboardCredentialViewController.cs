@@ -6,19 +6,15 @@ using AppKit;
 using Foundation;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Client;
-using Daldevel.RemoteDesktopManager.Helpers;
-using Daldevel.RemoteDesktopManager.Localization.Csv;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.OptionManager;
+using static Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.Visitors;
 using Daldevel.Resources;
 
 using MobileCoreServices;
 
+using Client;
 using Client.Controls;
 
 namespace Daldevel.RemoteDesktopManager
@@ -197,7 +193,7 @@ namespace Daldevel.RemoteDesktopManager
             if (ConnectionModel.Connection == null)
                 return false;
 
-            if (!HandbookManager.IsSupported)
+            if (!HandbookManager.IsSupported())
                 return false;
             if (!SecurityRoleManager.HasAccess(ConnectionModel.Connection, SecurityRoleRight.Read))
                 return false;
@@ -222,6 +218,11 @@ namespace Daldevel.RemoteDesktopManager
 
             tabView.RefreshButtons();
         }
+
+        /// <summary>
+        /// Whether the dashboard shows a credential entry (the model holds one).
+        /// </summary>
+        private bool IsCredentialSelected => ConnectionModel?.Connection != null;
 
         protected override void ConnectionDidChange()
         {

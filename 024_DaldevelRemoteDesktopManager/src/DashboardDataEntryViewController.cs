@@ -145,7 +145,7 @@ namespace Daldevel.RemoteDesktopManager
             // Pins the embedded action panel to its container after AddSubview; constraints need
             // the view to be in the hierarchy first.
             _actionPanelViewController.View.ResetConstraintsForEmbedding(cvActionPanelContainer);
-            Dashboard.ApplyGroupBoxStyle(boxActions);
+            boxActions.CreateTitledBox();
             var btnCheckOut = _actionPanelViewController.Add(Program.MainMenuManager.EditMenuManager.MnuCheckOut);
             var btnCheckIn = _actionPanelViewController.Add(Program.MainMenuManager.EditMenuManager.MnuCheckIn);
             var btnAddDataEntry = _actionPanelViewController.Add(Program.MainMenuManager.EditMenuManager.MnuAddDataEntry);
@@ -239,7 +239,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            if(HandbookManager.IsSupported && SecurityRoleManager.HasAccess(this.ConnectionModel.Connection, SecurityRoleRight.ReadTax) && !DataSourceManager.DataSource.IsOffline && !PrivateConnectionManager.IsPrivateConnection(this.ConnectionModel.Connection))
+            if(HandbookManager.IsSupported() && SecurityRoleManager.HasAccess(this.ConnectionModel.Connection, SecurityRoleRight.ReadTax) && !DataSourceManager.DataSource.IsOffline && !PrivateConnectionManager.IsPrivateConnection(this.ConnectionModel.Connection))
             {
                 return true;
             }

@@ -7,7 +7,6 @@ using System.CodeDom.Compiler;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Constants = Client.Constants;
 
 namespace Daldevel.RemoteDesktopManager
 {

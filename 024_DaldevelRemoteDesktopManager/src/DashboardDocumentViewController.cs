@@ -3,12 +3,10 @@ using Client;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utilities.Mac;
 using Foundation;
 using System;
 using Client.Controls;
 using ObjCRuntime;
-using Daldevel.RemoteDesktopManager.Utilities.CommandLine;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -139,7 +137,7 @@ namespace Daldevel.RemoteDesktopManager
             // container.
             this._actionPanelViewController.View.ResetConstraintsForEmbedding(this.cvActionPanelContainer);
 
-            Dashboard.ApplyGroupBoxStyle(this.boxActions);
+            this.boxActions.CreateTitledBox();
 
             var btnOpen = this._actionPanelViewController.Add(Program.MainMenuManager.EditMenuManager.MnuOpenConnection);
             var btnCheckOut = this._actionPanelViewController.Add(Program.MainMenuManager.EditMenuManager.MnuCheckOut);
@@ -211,7 +209,7 @@ namespace Daldevel.RemoteDesktopManager
 	            return false;
 	        }
 
-	        if (HandbookManager.IsSupported && SecurityRoleManager.HasAccess(this.ConnectionModel.Connection, SecurityRoleRight.ReadTax) && !DataSourceManager.DataSource.IsOffline && !PrivateConnectionManager.IsPrivateConnection(this.ConnectionModel.Connection))
+	        if (HandbookManager.IsSupported() && SecurityRoleManager.HasAccess(this.ConnectionModel.Connection, SecurityRoleRight.ReadTax) && !DataSourceManager.DataSource.IsOffline && !PrivateConnectionManager.IsPrivateConnection(this.ConnectionModel.Connection))
 	        {
                 return true;
             }

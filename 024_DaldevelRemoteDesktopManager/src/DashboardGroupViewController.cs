@@ -4,7 +4,7 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.OptionManager;
+using static Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using System;
@@ -112,7 +112,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            return HandbookManager.IsSupported
+            return HandbookManager.IsSupported()
                   && SecurityRoleManager.HasAccess(connection, SecurityRoleRight.Update)
                   && !DataSourceManager.DataSource.IsOffline
                   && !PrivateConnectionManager.IsPrivateConnection(connection);

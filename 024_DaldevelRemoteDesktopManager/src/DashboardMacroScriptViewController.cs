@@ -4,7 +4,7 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 using System;
-using Daldevel.RemoteDesktopManager.Managers.OptionManager;
+using static Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager
@@ -96,7 +96,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            return HandbookManager.IsSupported
+            return HandbookManager.IsSupported()
                   && SecurityRoleManager.HasAccess(connection, SecurityRoleRight.Update)
                   && !DataSourceManager.DataSource.IsOffline
                   && !PrivateConnectionManager.IsPrivateConnection(connection);

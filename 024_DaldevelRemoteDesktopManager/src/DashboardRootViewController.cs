@@ -20,6 +20,11 @@ namespace Daldevel.RemoteDesktopManager
     [Register("DashboardRootViewController")]
     public class DashboardRootViewController : ConnectionModelViewController
     {
+        /// <summary>
+        /// The application's main menu, whose commands the action panel shows.
+        /// </summary>
+        private static MainMenuManager MainMenuManager => Kernel.MainMenuManager;
+
         bool supportAdministation;
 
         /// <summary>

@@ -8,7 +8,7 @@ using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.OptionManager;
+using static Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Foundation;
@@ -133,10 +133,10 @@ namespace Daldevel.RemoteDesktopManager
 			var btnEntryAdd = actionPanel.Add(MainMenuManager.EditMenuManager.MnuAddEntry);
 			var btnEntryProperties = actionPanel.Add(MainMenuManager.EditMenuManager.MnuProperties);
 
-			tabView.AddTabPage(connectionList.View, UIResources.gbEntries, Resources.NavAllTemplate.WithColor(ColorConstants.DashboardBoxBorder),
+			tabView.AddTabPage(connectionList.View, UIResources.gbEntries, Resources.NavAllTemplate.Tint(ColorConstants.DashboardBoxBorder),
 				ColorConstants.DashboardBoxBorder, null, () => ReloadConnections());
 
-			tabView.AddTabPage(overviewPanelView, UIResources.gbOverview, Resources.DescriptionTemplate.WithColor(ColorConstants.DashboardBoxBorder),
+			tabView.AddTabPage(overviewPanelView, UIResources.gbOverview, Resources.DescriptionTemplate.Tint(ColorConstants.DashboardBoxBorder),
 				ColorConstants.DashboardBoxBorder, null,
 				() => LoadConnectionOverview(true));
 

@@ -203,7 +203,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             if (this.ConnectionModel.Connection == null)
                 return false;
-            if (HandbookManager.IsSupported)
+            if (HandbookManager.IsSupported())
                 if (SecurityRoleManager.HasAccess(this.ConnectionModel.Connection, SecurityRoleRight.Read))
                     if (!DataSourceManager.DataSource.IsOffline)
                         return !PrivateConnectionManager.IsPrivateConnection(this.ConnectionModel.Connection);

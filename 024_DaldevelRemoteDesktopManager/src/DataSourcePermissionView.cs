@@ -1,4 +1,5 @@
 using System;
+using Client;
 using Foundation;
 using AppKit;
 

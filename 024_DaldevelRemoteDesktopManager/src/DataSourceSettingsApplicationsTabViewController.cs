@@ -1,12 +1,10 @@
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Macintosh.Presentation.Controllers;
 using Client;
 using Daldevel.UIGrid;
 using System;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
-using Client.MacMasterDetail;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -52,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private NSView GetContentControl()
         {
-            var grid = new UIGrid("ApplicationTabView");
+            var grid = new UIGrid.UIGrid("ApplicationTabView");
             var gbAllowAccess                 = grid.CreateBox(UIResources.gbAllowAccess);
             var gbGeneral                     = grid.CreateBox(UIResources.gbGeneral);
             var gbPassword                    = grid.CreateBox(UIResources.gbPassword);

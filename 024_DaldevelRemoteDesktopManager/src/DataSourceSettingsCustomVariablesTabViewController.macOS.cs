@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using AppKit;
 using Foundation;
-using Core.Extensions;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager

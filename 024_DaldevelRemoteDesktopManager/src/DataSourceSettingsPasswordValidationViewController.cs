@@ -6,9 +6,6 @@ using CoreGraphics;
 using Daldevel.UIGrid;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Settings;
-using Daldevel.RemoteDesktopManager.Business.ApiService;
-using Daldevel.RemoteDesktopManager.Business.Settings.Enums;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager
@@ -48,37 +45,37 @@ namespace Daldevel.RemoteDesktopManager
             View.AddConstraints(new[]
             {
                                     NSLayoutConstraint.Create(
-                        item: contentView,
-                        attribute: NSLayoutAttribute.Left,
-                        relatedBy: NSLayoutRelation.Equal,
-                        toItem: View,
-                        attribute: NSLayoutAttribute.Left,
-                        multiplier: 1,
-                        constant: 0),
+                        contentView,
+                        NSLayoutAttribute.Left,
+                        NSLayoutRelation.Equal,
+                        View,
+                        NSLayoutAttribute.Left,
+                        1,
+                        0),
                     NSLayoutConstraint.Create(
-                        item: contentView,
-                        attribute: NSLayoutAttribute.Top,
-                        relatedBy: NSLayoutRelation.Equal,
-                        toItem: View,
-                        attribute: NSLayoutAttribute.Top,
-                        multiplier: 1,
-                        constant: 0),
+                        contentView,
+                        NSLayoutAttribute.Top,
+                        NSLayoutRelation.Equal,
+                        View,
+                        NSLayoutAttribute.Top,
+                        1,
+                        0),
                     NSLayoutConstraint.Create(
-                        item: contentView,
-                        attribute: NSLayoutAttribute.Right,
-                        relatedBy: NSLayoutRelation.Equal,
-                        toItem: View,
-                        attribute: NSLayoutAttribute.Right,
-                        multiplier: 1,
-                        constant: 0),
+                        contentView,
+                        NSLayoutAttribute.Right,
+                        NSLayoutRelation.Equal,
+                        View,
+                        NSLayoutAttribute.Right,
+                        1,
+                        0),
                     NSLayoutConstraint.Create(
-                        item: contentView,
-                        attribute: NSLayoutAttribute.Bottom,
-                        relatedBy: NSLayoutRelation.Equal,
-                        toItem: View,
-                        attribute: NSLayoutAttribute.Bottom,
-                        multiplier: 1,
-                        constant: 0),
+                        contentView,
+                        NSLayoutAttribute.Bottom,
+                        NSLayoutRelation.Equal,
+                        View,
+                        NSLayoutAttribute.Bottom,
+                        1,
+                        0),
             });
 
             View.AddSubview(contentView);
@@ -92,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         private NSView BuildMainView()
         {
-            var grid = new UIGrid("general");
+            var grid = new UIGrid.UIGrid("general");
             var box = grid.CreateBox(null);
 
             var row1 = box.CreateRow(32, null);

@@ -53,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager
         private NSView CreateUIGrid()
         {
             // The grid's name comes from the variable name.
-            var uiGridView = new UIGrid.UIGrid(name:nameof(uiGridView));
+            var uiGridView = new UIGrid.UIGrid("uiGridView");
 
             // Four empty checkbox rows are created first and filled below in the same order; the
             // cell added to each row sets its position on the page.

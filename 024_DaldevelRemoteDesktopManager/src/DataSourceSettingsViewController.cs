@@ -12,8 +12,7 @@ using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Decorators;
 using Client;
 using Client.Scaffolds;
-using Client.SourceListView;
-using Client.Wizards.DataSource;
+using static Client.SourceListView;
 
 namespace Daldevel.RemoteDesktopManager
 {

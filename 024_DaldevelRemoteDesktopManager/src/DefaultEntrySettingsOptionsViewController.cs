@@ -4,7 +4,6 @@ using System.Linq;
 using AppKit;
 using Client;
 using CoreGraphics;
-using Daldevel.IconLibrary;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

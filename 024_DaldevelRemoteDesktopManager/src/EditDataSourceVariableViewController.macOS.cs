@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using AppKit;
 using Foundation;
-using Core.Extensions;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -3,7 +3,6 @@ using System;
 using AppKit;
 using Foundation;
 
-using Daldevel.Mac;
 
 using Client;
 using Client.Controls;

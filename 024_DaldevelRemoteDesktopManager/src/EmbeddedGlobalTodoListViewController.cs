@@ -4,8 +4,6 @@ using Foundation;
 using AppKit;
 
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Logging;
-using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -510,7 +510,7 @@ namespace Daldevel.RemoteDesktopManager
 				bool isErrorSilent = LogManager.LogSilentError(ex);
 
 				if (!IsSilent)
-					MessageService.ShowError(string.Format(@MsgResources.UnableToConnectToHostX, _host) + @"       " + ex.Message);
+					DialogHelper.ShowErrorMessage(string.Format(@MsgResources.UnableToConnectToHostX, _host) + @"       " + ex.Message);
 			}
 
 			// Cancellation is checked only after the remote call returns; the call itself is not
@@ -683,7 +683,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			if (null != strError)
 			{
-				MessageService.ShowError(sProcessName + " - " + sWindowMessage + ": " + strError);
+				DialogHelper.ShowErrorMessage(sProcessName + " - " + sWindowMessage + ": " + strError);
 			}
 		}		
 

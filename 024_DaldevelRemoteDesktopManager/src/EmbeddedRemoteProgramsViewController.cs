@@ -394,7 +394,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // The connection is copied before it is prepared, so the credentials resolved here
                 // do not change the caller's object.
-                this.Connection = SessionToolManager.PrepareConnection(connection.Copy());
+                this.Connection = SessionToolManager.PrepareConnection(connection.Copy(), true);
                 this.UserName = this.Connection.HostUserName;
                 this.Domain = this.Connection.HostDomain;
                 this.Password = StringUtils.ToSecureString(this.Connection.HostPassword);
@@ -437,7 +437,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Tool credentials override the host credentials only when a prepared user name is
             // present.
-            this.Connection = SessionToolManager.PrepareConnection(this.Connection);
+            this.Connection = SessionToolManager.PrepareConnection(this.Connection, true);
 
             if (!string.IsNullOrEmpty(this.Connection.Tools.PreparedUserName))
             {
@@ -830,7 +830,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                var result = ConnectionManager.OpenConnection(this.Connection);
+                var result = ConnectionManager.OpenConnection(this.Connection, new OpenConnectionParameter());
             }
         }
 

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Timers;
 using AppKit;
 using Client;
-using Client.Properties;
 using Client.Scaffolds;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
@@ -16,8 +15,6 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Foundation;
-using ServiceProxy;
-using Daldevel.RemoteDesktopManager.View.Tools;
 
 namespace Daldevel.RemoteDesktopManager
 {

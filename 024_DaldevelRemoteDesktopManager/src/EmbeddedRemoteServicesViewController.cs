@@ -15,7 +15,6 @@ using Daldevel.RemoteDesktopManager.Properties;
 using ObjCRuntime;
 using Client.Controls;
 using Core;
-using Daldevel.Utils.Mac;
 using System.Timers;
 
 namespace Daldevel.RemoteDesktopManager
@@ -400,8 +399,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // The controller works on a prepared copy, so the saved connection is not changed
                 // by preparation.
-                Connection = connection.Copy()
-                    .PrepareConnection(true);
+                Connection = SessionToolManager.PrepareConnection(connection.Copy(), true);
                     UserName = Connection.HostUserName;
                     Domain = Connection.HostDomain;
                     Password = Connection.HostPassword.ToSecureString();
@@ -451,7 +449,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // This is re-prepared on every refresh so that credentials resolved at that point
             // replace the ones captured in Initialize.
-            Connection = Connection.PrepareConnection(true);
+            Connection = SessionToolManager.PrepareConnection(Connection, true);
 
             if (!string.IsNullOrEmpty(Connection.Tools.PreparedUserName))
             {
@@ -505,14 +503,14 @@ namespace Daldevel.RemoteDesktopManager
             CanStartService = canStart;
             CanStopService = canStop;
             SupportOpen = Kernel.ConnectionTypeService.SupportOpen(Connection.ConnectionType, Connection.ConnectionSubType);
-            CanCloseConnection = Connection.CanCloseConnection();
+            CanCloseConnection = ConnectionManager.CanCloseConnection(Connection);
         }
 
         private void LoadingWorkerOnDoWork(object sender, DoWorkEventArgs e)
         {
             try
             {
-                _services = Connection.Execute<RemoteService[], object>(RemoteCommands.RemoteServiceGetList, PrepareContext(), null);
+                _services = RemoteCommandManager.Execute<RemoteService[], object>(Connection, RemoteCommands.RemoteServiceGetList, PrepareContext(), null);
             }
             catch (Exception ex)
             {
@@ -523,7 +521,7 @@ namespace Daldevel.RemoteDesktopManager
                 // load.
                 if (!IsSilent)
                 {
-                    MessageBoxHelper.ShowErrorOnUIThread(string.Format(MsgResources.UnableToConnectToHostX, _host) + "\n\n" + ex.Message);
+                    ThreadManager.Invoke(() => DialogHelper.ShowErrorMessage(string.Format(MsgResources.UnableToConnectToHostX, _host) + "\n\n" + ex.Message));
                 }
             }
 
@@ -693,7 +691,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (msg != null)
             {
-                MessageBoxHelper.ShowError(fmt + ": " + serviceName + "\n\n" + msg);
+                DialogHelper.ShowErrorMessage(fmt + ": " + serviceName + "\n\n" + msg);
             }
         }
 
@@ -738,7 +736,7 @@ namespace Daldevel.RemoteDesktopManager
                         }
                     }
 
-                    var error = Connection.Execute<uint, string>(RemoteCommands.RemoteServiceStart, PrepareContext(), remoteService.Name);
+                    var error = RemoteCommandManager.Execute<uint, string>(Connection, RemoteCommands.RemoteServiceStart, PrepareContext(), remoteService.Name);
 
                     ServiceCommandHandler(error, MsgResources.UnableToStartService, remoteService.Name);
 
@@ -794,7 +792,7 @@ namespace Daldevel.RemoteDesktopManager
                         }
                     }
 
-                    var error = Connection.Execute<uint, string>(RemoteCommands.RemoteServiceStop, PrepareContext(), remoteService.Name);
+                    var error = RemoteCommandManager.Execute<uint, string>(Connection, RemoteCommands.RemoteServiceStop, PrepareContext(), remoteService.Name);
 
                     ServiceCommandHandler(error, MsgResources.UnableToStopService, remoteService.Name);
 
@@ -828,7 +826,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private void CloseConnectionClick(object sender, EventArgs eventArgs)
         {
-            if (Connection.CanCloseConnection())
+            if (ConnectionManager.CanCloseConnection(Connection))
                 Connection.CloseConnection();
         }
 

@@ -469,7 +469,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 LogManager.LogSilentError(ex);
                 if (!IsSilent)
-                    MessageHelper.ShowConnectionError(
+                    DialogHelper.ShowErrorMessage(
                         string.Format(MsgResources.UnableToConnectToHostX, _host) + "\n\n" + ex.Message);
             }
 
@@ -781,7 +781,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             if (error != null)
-                MessageHelper.ShowCommandError(message + " " + object_ + "\n" + error);
+                DialogHelper.ShowErrorMessage(message + " " + object_ + "\n" + error);
         }
 
         private void butCreateNewShareClick(object sender, System.EventArgs e)

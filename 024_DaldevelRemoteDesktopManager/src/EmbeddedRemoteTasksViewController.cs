@@ -596,7 +596,7 @@ namespace Daldevel.RemoteDesktopManager
             catch (Exception exception)
             {
                 LogManager.LogSilentError(exception);
-                CMessageBox.Show($"{MsgResources.CouldntCreateTaskAnErrorOccured}\n{exception.Message}");
+                DialogHelper.ShowMessage($"{MsgResources.CouldntCreateTaskAnErrorOccured}\n{exception.Message}");
             }
         }
 
@@ -650,7 +650,7 @@ namespace Daldevel.RemoteDesktopManager
             catch (Exception exception)
             {
                 LogManager.LogSilentError(exception);
-                CMessageBox.Show($"{MsgResources.CouldntDeleteTaskAnErrorOccurred}\n{exception.Message}");
+                DialogHelper.ShowMessage($"{MsgResources.CouldntDeleteTaskAnErrorOccurred}\n{exception.Message}");
             }
             finally
             {
@@ -693,7 +693,7 @@ namespace Daldevel.RemoteDesktopManager
             catch (Exception exception)
             {
                 LogManager.LogSilentError(exception);
-                CMessageBox.Show($"{MsgResources.CouldntEditTaskAnErrorOccured}\n{exception.Message}");
+                DialogHelper.ShowMessage($"{MsgResources.CouldntEditTaskAnErrorOccured}\n{exception.Message}");
             }
         }
 
@@ -906,7 +906,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                ConnectionManager.OpenConnection(Connection);
+                ConnectionManager.OpenConnection(Connection, new OpenConnectionParameter());
             }
         }
 

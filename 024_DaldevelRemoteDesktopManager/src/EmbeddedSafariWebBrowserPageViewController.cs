@@ -6,14 +6,12 @@ using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Business.Wrappers;
-using Daldevel.RemoteDesktopManager.Frames.Embedded;
-using Daldevel.RemoteDesktopManager.Frames.WebBrowsers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;
 using WebKit;
+using WebView = WebKit.WebView;
 using System.Timers;
 
 namespace Daldevel.RemoteDesktopManager
@@ -24,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager
     /// RefreshPage.
     /// </summary>
     [Register("EmbeddedSafariWebBrowserPageViewController")]
-    public class EmbeddedSafariWebBrowserPageViewController : EmbeddedWebBrowserPageViewController, Daldevel.RemoteDesktopManager.Frames.Embedded.IWebBrowserToolbarController
+    public class EmbeddedSafariWebBrowserPageViewController : EmbeddedWebBrowserPageViewController, Client.Interfaces.IWebBrowserToolbarController
     {
         private WebKit.WebView m_webBrowser;
 
@@ -143,7 +141,7 @@ namespace Daldevel.RemoteDesktopManager
                     {
                         NSUrl nsUrl = new NSUrl(Url);
                         m_wsHostFilter = nsUrl.Host;
-                        m_wsPortFilter = nsUrl.Port;
+                        m_wsPortFilter = nsUrl.Port?.Int32Value ?? 0;
                     }
 #pragma warning disable CS0618 // Type or member is obsolete
                     // Routes requests for this page's host and port through the configured proxy;
@@ -227,6 +225,25 @@ namespace Daldevel.RemoteDesktopManager
         public void Navigate()
         {
             webBrowser.Navigate(m_toolBar.Url);
+        }
+
+        /// <summary>
+        /// Goes back to the address the page was opened with.
+        /// </summary>
+        public void NavigateHome()
+        {
+            webBrowser.Navigate(this.Url);
+        }
+
+        // The legacy web view offers no find bar and no zoom here.
+        public bool CanFind => false;
+
+        public void Find()
+        {
+        }
+
+        public void Zoom(double factor)
+        {
         }
 
         public void RefreshPage()
@@ -414,42 +431,42 @@ namespace Daldevel.RemoteDesktopManager
             public override void UIRunJavaScriptAlertPanel(WebView sender, string message)
             {
                 #pragma warning disable CS0618 // Type or member is obsolete
-                InvokeMessageBox.ShowDialog(message);
+                UIManager.ShowMessage(message);
                 #pragma warning restore CS0618 // Type or member is obsolete
             }
 
             public override void UIRunJavaScriptAlertPanelMessage(WebView sender, string withMessage, WebFrame initiatedByFrame)
             {
                 #pragma warning disable CS0618 // Type or member is obsolete
-                InvokeMessageBox.ShowDialog(withMessage);
+                UIManager.ShowMessage(withMessage);
                 #pragma warning restore CS0618 // Type or member is obsolete
             }
 
             public override bool UIRunJavaScriptConfirmPanel(WebView sender, string message)
             {
                 #pragma warning disable CS0618 // Type or member is obsolete
-                return InvokeMessageBox.ShowDialog(message, StaticString.Alert, MessageBoxButtons.OKCancel) == DialogResult.OK;
+                return UIManager.ShowOKCancelConfirmationMessage(message);
                 #pragma warning restore CS0618 // Type or member is obsolete
             }
 
             public override bool UIRunJavaScriptConfirmationPanel(WebView sender, string withMessage, WebFrame initiatedByFrame)
             {
                 #pragma warning disable CS0618 // Type or member is obsolete
-                return InvokeMessageBox.ShowDialog(withMessage, StaticString.Alert, MessageBoxButtons.OKCancel) == DialogResult.OK;
+                return UIManager.ShowOKCancelConfirmationMessage(withMessage);
                 #pragma warning restore CS0618 // Type or member is obsolete
             }
 
             public override string UIRunJavaScriptTextInputPanel(WebView sender, string prompt, string defaultText)
             {
                 #pragma warning disable CS0618 // Type or member is obsolete
-                return InvokeMessageBox.ShowInputDialog(prompt, defaultText, UIResources.lblValue + ": ", null);
+                return UIManager.ShowTextFieldDialog(prompt, defaultText, UIResources.lblValue + ": ");
                 #pragma warning restore CS0618 // Type or member is obsolete
             }
 
             public override string UIRunJavaScriptTextInputPanelWithFrame(WebView sender, string prompt, string defaultText, WebFrame initiatedByFrame)
             {
                 #pragma warning disable CS0618 // Type or member is obsolete
-                return InvokeMessageBox.ShowInputDialog(prompt, defaultText, UIResources.lblValue + ": ", null);
+                return UIManager.ShowTextFieldDialog(prompt, defaultText, UIResources.lblValue + ": ");
                 #pragma warning restore CS0618 // Type or member is obsolete
             }
 
@@ -480,7 +497,7 @@ namespace Daldevel.RemoteDesktopManager
                 undockedConnection.Name = UIResources.lblNewTab;
                 undockedConnection.Web.UseWebPageTitle = DefaultBoolean.True;
 
-                BaseConnectionResult baseResult = WebBrowserConnector.OpenEmbeddedBrowser(undockedConnection, OpenConnectionMode.NewTab | OpenConnectionMode.Embedded);
+                ConnectionResult baseResult = WebBrowserConnector.OpenEmbeddedBrowser(undockedConnection, OpenConnectionMode.NewTab | OpenConnectionMode.Embedded);
                 // The casts assume the connector returns an embedded result with a pager view; any
                 // other result throws InvalidCastException.
                 return ((EmbeddedWebBrowserPagerViewController)((EmbeddedContainerViewController)((EmbeddedConnectionResult)baseResult).EmbeddedContainer).EmbeddedView).WebBrowser;

@@ -75,7 +75,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (refreshViewLockCount == 0)
             {
-                UIService.RefreshView(forceRefreshView);
+                Kernel.UIService.RefreshView(forceRefreshView);
             }
         }
         #endregion
@@ -383,7 +383,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             InvokeMessage(() =>
             {
-                if (UIService.ShowYesNoCancelMessage(ImageResources.RibbonRDMOLarge, message, UIResources.butContinue, UIResources.butVisitRDMOWebSite, UIResources.butCancel, string.Empty) == DialogResult.No)
+                if (Kernel.UIService.ShowYesNoCancelMessage(ImageResources.RibbonRDMOLarge, message, UIResources.butContinue, UIResources.butVisitRDMOWebSite, UIResources.butCancel, string.Empty) == DialogResult.No)
                 {
                     TrackingManager.OpenUrl("", TrackingManager.CampaignRDMO);
                 }
@@ -641,7 +641,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // With no main form, it is reported as minimised.
                 if (MainForm != null)
-                    return MainForm.IsMinimised;
+                    return MainForm.IsMiniaturized;
 
                 return true;
             }
@@ -954,7 +954,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 Thread.Sleep(1000);
 
-                if (ApplicationManager.IsClosing)
+                if (ApplicationManager.IsExiting)
                     return;
             }
         }

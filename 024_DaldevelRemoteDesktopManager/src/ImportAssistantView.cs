@@ -2,8 +2,6 @@ using System;
 using AppKit;
 using Client;
 using Core.Graphics;
-using Daldevel.RemoteDesktopManager.Connectors;
-using Daldevel.RemoteDesktopManager.Frames;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

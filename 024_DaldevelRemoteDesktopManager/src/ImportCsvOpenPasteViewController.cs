@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Client;
-using Core.Resources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 using Core;

@@ -1,5 +1,6 @@
 using Client;
-using Daldevel.RemoteDesktopManager.Managers.CsvImportManager;
+using static Daldevel.RemoteDesktopManager.Managers.CsvImportManager;
+using CsvImportMapping = Daldevel.RemoteDesktopManager.Managers.CsvImportManager.CsvImportMapping;
 using System;
 using System.Linq;
 using System.Reflection;

@@ -15,7 +15,9 @@ using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Importers;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.CsvImportManager;
+using static Daldevel.RemoteDesktopManager.Managers.CsvImportManager;
+using CsvImportMapping = Daldevel.RemoteDesktopManager.Managers.CsvImportManager.CsvImportMapping;
+using CsvImportSettings = Daldevel.RemoteDesktopManager.Managers.CsvImportManager.CsvImportSettings;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager
@@ -91,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager
         [Export("delimiterOption")]
         EnumValueModel DelimiterOption
         {
-            get => Extensions.ToManagedArray<EnumValueModel>(AvailableDelimiterOptions).FirstOrDefault(x => x.Value == (int)_delimiterOption);
+            get => AvailableDelimiterOptions.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)_delimiterOption);
             set
             {
                 WillChangeValue("delimiterOption");
@@ -128,7 +130,7 @@ namespace Daldevel.RemoteDesktopManager
         [Export("importMode")]
         EnumValueModel ImportMode
         {
-            get => Extensions.ToManagedArray<EnumValueModel>(AvailableImportModes).FirstOrDefault(x => x.Value == (int)_importMode);
+            get => AvailableImportModes.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)_importMode);
             set
             {
                 WillChangeValue("importMode");
@@ -434,23 +436,26 @@ namespace Daldevel.RemoteDesktopManager
             try
             {
                 var isRowError = false;
-                using (var sr = !IsFile ? new StringReader(_csvText) : (TextReader)new StreamReader(_filename))
-                using (var csv = new CsvReader(sr, Thread.CurrentThread.CurrentCulture))
+                var configuration = new CsvConfiguration(Thread.CurrentThread.CurrentCulture)
                 {
-                    csv.Configuration.Delimiter = GetDelimiterValue(_delimiterOption);
+                    Delimiter = GetDelimiterValue(_delimiterOption),
                     // The callback only raises a flag; the loop below reads it after Read and
                     // skips that record.
-                    csv.Configuration.BadDataFound = x =>
+                    BadDataFound = x =>
                     {
                         isRowError = true;
-                    };
+                    },
+                };
+                using (var sr = !IsFile ? new StringReader(_csvText) : (TextReader)new StreamReader(_filename))
+                using (var csv = new CsvReader(sr, configuration))
+                {
                     // With headers on, the first record supplies the column titles and is not
                     // counted among the preview rows.
                     if (HasHeaders)
                     {
                         csv.Read();
                         csv.ReadHeader();
-                        GenerateColumns(csv.Context.HeaderRecord);
+                        GenerateColumns(csv.HeaderRecord);
                     }
 
                     // The preview shows at most 10 data rows, and bad rows still count toward the
@@ -472,7 +477,7 @@ namespace Daldevel.RemoteDesktopManager
                         // 4-field row gives "Column 1" to "Column 4".
                         if (previewTableView.ColumnCount == 0)
                         {
-                            var columnNames = new string[csv.Context.Record.Length];
+                            var columnNames = new string[csv.Parser.Record.Length];
                             for (var j = 0; j < columnNames.Length; j++)
                             {
                                 columnNames[j] = string.Format("Column {0}", j + 1);
@@ -480,7 +485,7 @@ namespace Daldevel.RemoteDesktopManager
                             GenerateColumns(columnNames);
                         }
 
-                        AddRowToDataModel(csv.Context.Record);
+                        AddRowToDataModel(csv.Parser.Record);
                     }
 
                     Model = new DataTableModel(_dataTable);
@@ -523,7 +528,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (HasHeaders)
             {
-                foreach (var mapping in GenericLoginCsvImporter.GenerateMapping(rowValues))
+                foreach (var mapping in GenericLoginCsvImporter.GenerateMapping(rowValues, false).Select(m => new CsvImportMapping { ImportProperty = m.ImportProperty ?? default, MappingField = m.MappingField }))
                 {
                     // Token mappings are kept only in the Generic and
                     // UsernameTunnelAuthentificationCode modes, and MultiValue mappings only in

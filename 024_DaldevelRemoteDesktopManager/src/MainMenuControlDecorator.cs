@@ -2,7 +2,6 @@ namespace Daldevel.RemoteDesktopManager
 {
     using AppKit;
     using Client;
-    using Daldevel.Images;
     using Daldevel.RemoteDesktopManager.Decorators;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;

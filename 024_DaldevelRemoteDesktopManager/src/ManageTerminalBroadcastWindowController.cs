@@ -6,7 +6,6 @@ using Foundation;
 
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -292,7 +291,7 @@ namespace Daldevel.RemoteDesktopManager
 				if (controller.tvTerminals.ClickedRow >= 0)
 				{
 					if (!controller.acTerminals.SelectionIndexes.Contains((uint)controller.tvTerminals.ClickedRow))
-						controller.acTerminals.SelectionIndex = (ulong)controller.tvTerminals.ClickedRow;
+						controller.acTerminals.SelectionIndex = (nuint)controller.tvTerminals.ClickedRow;
 				}
 
 				var terminals = controller.acTerminals.SelectedObjects.Select(obj => obj as TerminalItem).ToArray();

@@ -8,16 +8,12 @@ using Foundation;
 using ObjCRuntime;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.DotNetWrapper;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presentation;
-using Daldevel.RemoteDesktopManager.PropertiesForms;
 
 using Client;
 using Core;
 using Device;
 
-using Kernel = Core.Container;
 	
 namespace Daldevel.RemoteDesktopManager
 {

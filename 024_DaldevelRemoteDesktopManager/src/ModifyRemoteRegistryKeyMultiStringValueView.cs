@@ -8,14 +8,11 @@ using Foundation;
 using ObjCRuntime;
 
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presentation;
-using Daldevel.RemoteDesktopManager.PropertiesForms;
 
 using Client;
 using Core;
 using Daldevel.Utils;
 
-using Kernel = Core.Container;
 
 namespace Daldevel.RemoteDesktopManager
 {

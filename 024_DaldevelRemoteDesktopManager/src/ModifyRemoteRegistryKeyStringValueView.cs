@@ -9,10 +9,7 @@ using ObjCRuntime;
 using Client;
 
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presentation;
-using Daldevel.RemoteDesktopManager.PropertiesForms;
 
-using Kernel = Core.Container;
 
 namespace Daldevel.RemoteDesktopManager
 {

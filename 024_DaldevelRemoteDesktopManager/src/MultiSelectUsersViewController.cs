@@ -8,7 +8,6 @@ using AppKit;
 
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Logging;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -88,7 +87,7 @@ namespace Daldevel.RemoteDesktopManager
         /// same row objects and keeps their ticks. Rows are sorted by user name.
         /// </summary>
         [Export("userNames")]
-        SelectObject[] SelectObjects => this.selectObjects = this.selectObjects ?? UserManager.GetUserNamesForComboBox().OrderBy(p => p.Key).Select(p => new SelectObject(p.Key, p.Value, false)).ToArray();
+        SelectObject[] SelectObjects => this.selectObjects = this.selectObjects ?? UserManager.GetUserNamesForComboBox().OrderBy(p => p.Value).Select(p => new SelectObject(p.Value, p.Key, false)).ToArray();
 
         public override void AwakeFromNib()
         {

@@ -6,7 +6,6 @@ using Foundation;
 using ObjCRuntime;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Objects;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Managers;
 
@@ -147,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager
             // repository, and the option does not hide it. With exactly one repository it is
             // collapsed.
             bool repositoryViewSupported =
-                RepositoryManager.IsSupported && RepositoryManager.RepositorySwitchSupported && RepositoryManager.Repositories.Length > 1 &&
+                RepositoryManager.IsSupported() && RepositoryManager.RepositorySwitchSupported(Engine) && RepositoryManager.Repositories.Length > 1 &&
                 OptionManager.Options.RepositoryLocation != RepositoryLocation.Hidden;
 
             if (OptionManager.Options.DataSourceLocation == DataSourceLocation.Top)

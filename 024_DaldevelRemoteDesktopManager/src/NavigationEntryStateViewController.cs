@@ -173,7 +173,7 @@ namespace Daldevel.RemoteDesktopManager
             // The image column is bound to an index into the small image list and converted to an
             // image by this transformer.
             var imageTransformer = new ImageListIndexToImageTransformer(Kernel.ImageService.SmallImageList);
-            tvStateEntries.TableColumns()[0].Bind(NSCellEx.ImageBinding,
+            tvStateEntries.TableColumns()[0].Bind(NSCell.ImageBinding,
                 acStateEntries, $"arrangedObjects.{nameof(ConnectionStateInformationItem.Image)}", new NSObjectExtensions.BindingOptions
                 {
                     ValueTransformer = imageTransformer
@@ -732,7 +732,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // The state enum is matched by its integer value against the list of enum values
                 // to get the display text used in the State column and for sorting.
-                var t = UIHelper.GetEnumValues<ConnectionStateType>().ToManagedArray().FirstOrDefault(x => x.Value == (int)_connectionState.State);
+                var t = UIHelper.GetEnumValues<ConnectionStateType>().ToManagedArray<Client.Scaffolds.EnumValueModel>().FirstOrDefault(x => x.Value == (int)_connectionState.State);
                 _state = t.Text;
             }
         }

@@ -1,7 +1,6 @@
 using AppKit;
 using Client;
 using CoreGraphics;
-using Daldevel.Images;
 using Foundation;
 using System;
 

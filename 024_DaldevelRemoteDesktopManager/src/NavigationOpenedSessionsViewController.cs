@@ -6,7 +6,6 @@ using AppKit;
 using Client;
 using Client.Scaffolds;
 using Core;
-using Core.Windows;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -274,7 +273,7 @@ namespace Daldevel.RemoteDesktopManager
 
                         var sel = ListModel.SelectionIndexes;
                         var list = new List<DataRow>();
-                        for (var i = 0; i < sel.Count; i++)
+                        for (var i = 0; i < (int)sel.Count; i++)
                         {
                             list.Add(ListModel.RowsReadOnly.ElementAt((int)sel.ElementAt(i)));
                         }

@@ -224,6 +224,11 @@ namespace Daldevel.RemoteDesktopManager
 			SelectConnection (connection, false);
 		}
 
+		public void SelectConnections (Connection[] connections)
+		{
+			SelectConnections (connections, false);
+		}
+
 		public void SelectConnections (Connection[] connections, bool includeGroups = false)
 		{
 			bool appendSelect = false;

@@ -1,7 +1,7 @@
 using AppKit;
 using CoreGraphics;
 using Daldevel.MMTabBar;
-using Daldevel.RemoteDesktopManager.Decorators.DecoratorManager;
+using static Daldevel.RemoteDesktopManager.Decorators.DecoratorManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
@@ -68,7 +68,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				if (NavigationPaneHidden)
 				{
-					return FilterControlDecorator.ConnectionFilter.SearchResultViewController.ConnectionTreeViewController;
+					return Decorators.DecoratorManager.FilterControlDecorator.ConnectionFilter.SearchResultViewController.ConnectionTreeViewController;
 				}
 
 				if (_currentViewModeIndex >= 0 && _currentViewModeIndex < _viewModeList.Count)
@@ -268,13 +268,13 @@ namespace Daldevel.RemoteDesktopManager
 				}
 				case SearchFieldLocation.Top:
 				{
-					FilterControlDecorator.ConnectionFilter.BezelStyle = NSTextFieldBezelStyle.Square;
-					FilterControlDecorator.ConnectionFilter.FocusRingType = NSFocusRingType.None;
-					var lView = FilterControlDecorator.ConnectionFilter.View;
+					Decorators.DecoratorManager.FilterControlDecorator.ConnectionFilter.BezelStyle = NSTextFieldBezelStyle.Square;
+					Decorators.DecoratorManager.FilterControlDecorator.ConnectionFilter.FocusRingType = NSFocusRingType.None;
+					var lView = Decorators.DecoratorManager.FilterControlDecorator.ConnectionFilter.View;
 					// The field starts 2 points left and is 4 wider, so its square bezel edges
 					// fall outside the pane.
 					lView.SetFrameOrigin(new CGPoint(-2, -3));
-					FilterControlDecorator.ConnectionFilter.SetSize(new CGSize(View.Frame.Width + 4, 25));
+					Decorators.DecoratorManager.FilterControlDecorator.ConnectionFilter.SetSize(new CGSize(View.Frame.Width + 4, 25));
 					lView.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.MaxYMargin;
 					View.AddSubview(lView);
 					// Leaves a strip at the top for the 25-high field, which starts at y -3. The
@@ -288,13 +288,13 @@ namespace Daldevel.RemoteDesktopManager
 				}
 				case SearchFieldLocation.Bottom:
 				{
-					FilterControlDecorator.ConnectionFilter.BezelStyle = NSTextFieldBezelStyle.Square;
-					FilterControlDecorator.ConnectionFilter.FocusRingType = NSFocusRingType.None;
-					var lView = FilterControlDecorator.ConnectionFilter.View;
+					Decorators.DecoratorManager.FilterControlDecorator.ConnectionFilter.BezelStyle = NSTextFieldBezelStyle.Square;
+					Decorators.DecoratorManager.FilterControlDecorator.ConnectionFilter.FocusRingType = NSFocusRingType.None;
+					var lView = Decorators.DecoratorManager.FilterControlDecorator.ConnectionFilter.View;
 					// Pins the field to the top edge in flipped coordinates, and the tab view
 					// takes the 23 points above it.
 					lView.SetFrameOrigin(new CGPoint(-2, View.Frame.Height - 23));
-					FilterControlDecorator.ConnectionFilter.SetSize(new CGSize(View.Frame.Width + 4, 25));
+					Decorators.DecoratorManager.FilterControlDecorator.ConnectionFilter.SetSize(new CGSize(View.Frame.Width + 4, 25));
 					lView.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.MinYMargin;
 					View.AddSubview(lView);
 					_tabs.SetFrameOrigin(new CGPoint(0, 0));

@@ -5,12 +5,10 @@ using Client;
 using CloudConnectors;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Helpers;
 
 using DaldevelOnePassword;
 
 using Foundation;
-using RemoteDesktopManager.Presenter;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

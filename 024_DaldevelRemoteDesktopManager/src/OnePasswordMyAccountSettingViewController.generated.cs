@@ -115,10 +115,10 @@ namespace Daldevel.RemoteDesktopManager
 
 			// ContinuouslyUpdatesValue pushes every keystroke into the property, so OK validates
 			// what is typed even while the field is still being edited.
-			pvPassword.TextField.Bind(NSValueBinding.Value, this, "password",
+			pvPassword.TextField.Bind(Client.AppkitConstants.NSValueBinding, this, "password",
 				new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
 
-			pvSecretKey.TextField.Bind(NSValueBinding.Value, this, "secretKey",
+			pvSecretKey.TextField.Bind(Client.AppkitConstants.NSValueBinding, this, "secretKey",
 				new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
 
 			_btnClear.Title = UIResources.butClear;

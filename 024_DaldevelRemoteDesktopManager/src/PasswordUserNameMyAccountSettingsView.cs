@@ -5,12 +5,10 @@ using CloudConnectors;
 using CoreGraphics;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using ObjCRuntime;
-using RemoteDesktopManager.Presenter;
 
 namespace Daldevel.RemoteDesktopManager
 {

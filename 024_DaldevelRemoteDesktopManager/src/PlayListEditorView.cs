@@ -1,5 +1,4 @@
 using System;
-using Extensions;
 using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -7,7 +6,6 @@ using System.CodeDom.Compiler;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Commands;
 using CoreGraphics;
 using Client.Scaffolds;
 

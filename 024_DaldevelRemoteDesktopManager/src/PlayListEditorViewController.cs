@@ -9,7 +9,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Properties;
 using Core.Graphics;
-using Daldevel.Mac.MMTabBar;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -222,13 +221,13 @@ namespace Daldevel.RemoteDesktopManager
 
             // The list is rebuilt from scratch in _data order, so the saved order is the order the
             // user arranged.
-            ConnectionPlayListModel.ConnectionPlayList.Clear();
+            ConnectionPlayListModel.ConnectionPlayList.ClearItemList();
 
             UpdateSelectedDatas();
 
             foreach (var c in _data)
             {
-                ConnectionPlayListModel.ConnectionPlayList.Add(
+                ConnectionPlayListModel.ConnectionPlayList.AddItem(
                     new ConnectionPlayListItem(
                         c.DataSourceID,
                         c.ID,
@@ -371,7 +370,7 @@ namespace Daldevel.RemoteDesktopManager
 
             foreach (Connection con in ConnectionManager.Connections)
             {
-                if (con.ConnectionType != ConnectionType.SQLServer
+                if (con.ConnectionType != ConnectionType.SqlServer
                     && !ConnectionDefinitionManager.IsApplicationTool(con))
                     {
                     if (!ConnectionDefinitionManager.IsGroupType(con)

@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Client;
-using Daldevel.Mac.MMTabBar;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Managers;

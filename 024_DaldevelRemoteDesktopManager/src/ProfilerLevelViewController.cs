@@ -7,7 +7,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Kernel.Services;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,6 +1,5 @@
 using AppKit;
 using Client;
-using Core.Dependency;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Server.Pam.Dto;

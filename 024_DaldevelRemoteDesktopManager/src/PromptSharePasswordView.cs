@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager
 	/// Registered under this name so the nib can create the view by its Objective-C class name.
 	/// </summary>
 	[Register ("PromptSharePasswordView")]
-	public class PromptSharePasswordView : BaseView
+	public class PromptSharePasswordView : Client.BaseView
 	{
 		public PromptSharePasswordView (IntPtr handle) : base (handle)
 		{

@@ -5,7 +5,6 @@ using Foundation;
 using ObjCRuntime;
 using Security;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager
 {

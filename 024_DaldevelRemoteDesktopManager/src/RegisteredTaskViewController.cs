@@ -7,11 +7,9 @@ using Client.Controls;
 using Client.Scaffolds;
 using Core;
 using Core.Graphics;
-using Core.Host.Mac;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.Utils.Mac;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -2,8 +2,6 @@ using System;
 using AppKit;
 using Client.Controls;
 using Client.Scaffolds;
-using Core.Generation.NSColorExtensions;
-using Core.GraphicsImplementation.NSImageExtensions;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 		}
 
-		public SQLServerLoginViewController(System.nint handle) : base(handle)
+		public SQLServerLoginViewController(nint handle) : base(handle)
 		{
 		}
 

@@ -124,12 +124,12 @@ namespace Daldevel.RemoteDesktopManager
 			        break;
                 case SearchItemType.Entry_Type:
 					var connectionTypeSearchDescriptor = (SearchConnectionTypeDescriptor) Kernel.AdvancedSearchService.GetDescriptor(selectedSearchItem);
-					var connectionTypeContent = connectionTypeSearchDescriptor.GetComboBoxContent();
+					var connectionTypeContent = SearchConnectionTypeDescriptor.GetComboBoxContent();
 					searchItemController = new SearchItemComboEnumViewController(this, NSArray.FromStrings(connectionTypeContent), connectionTypeContent.FirstOrDefault());
 			        break;
                 case SearchItemType.Contact:
 					var contactReferenceSearchDescriptor = (SearchContactReferenceDescriptor) Kernel.AdvancedSearchService.GetDescriptor(selectedSearchItem);
-					var contactReferenceContent = contactReferenceSearchDescriptor.GetComboBoxContent();
+					var contactReferenceContent = SearchContactReferenceDescriptor.GetComboBoxContent();
 					// An empty list gets an empty string as its starting value rather than the
 					// null FirstOrDefault would give.
 					if (contactReferenceContent.Any()) 
@@ -152,7 +152,7 @@ namespace Daldevel.RemoteDesktopManager
 			        break;
                 case SearchItemType.Domain:
 					var searchDomainDescriptor = (SearchDomainDescriptor) Kernel.AdvancedSearchService.GetDescriptor(selectedSearchItem);
-					var searchDomainContent = searchDomainDescriptor.GetComboBoxContent();
+					var searchDomainContent = SearchDomainDescriptor.GetComboBoxContent();
 					if (searchDomainContent.Any()) 
 					{
 						searchItemController = new SearchItemComboTextViewController(this, NSArray.FromStrings(searchDomainContent), SearchItemText.Equal, searchDomainContent.FirstOrDefault());
@@ -167,7 +167,7 @@ namespace Daldevel.RemoteDesktopManager
 			        break;
                 case SearchItemType.Host:
 					var searchHostDescriptor = (SearchHostDescriptor) Kernel.AdvancedSearchService.GetDescriptor(selectedSearchItem);
-					var searchHostContent = searchHostDescriptor.GetComboBoxContent();
+					var searchHostContent = SearchHostDescriptor.GetComboBoxContent();
 					if (searchHostContent.Any()) 
 					{
 						searchItemController = new SearchItemComboTextViewController(this, NSArray.FromStrings(searchHostContent), SearchItemText.Equal, searchHostContent.FirstOrDefault());
@@ -191,7 +191,7 @@ namespace Daldevel.RemoteDesktopManager
 			        break;
                 case SearchItemType.Operating_System:
 					var searchOSDescriptor = (SearchOSDescriptor) Kernel.AdvancedSearchService.GetDescriptor(selectedSearchItem);
-					var searchOSContent = searchOSDescriptor.GetComboBoxContent();
+					var searchOSContent = SearchOSDescriptor.GetComboBoxContent();
 					if (searchOSContent.Any()) 
 					{
 						searchItemController = new SearchItemComboTextViewController(this, NSArray.FromStrings(searchOSContent), SearchItemText.Equal, searchOSContent.FirstOrDefault());
@@ -203,7 +203,7 @@ namespace Daldevel.RemoteDesktopManager
 			        break;
                 case SearchItemType.Password_Strength:
 					var searchPasswordStrengthDescriptor = (SearchPasswordStrengthDescriptor) Kernel.AdvancedSearchService.GetDescriptor(selectedSearchItem);
-					var passwordStrengthContent = searchPasswordStrengthDescriptor.GetPasswordStrengthItems();
+					var passwordStrengthContent = SearchPasswordStrengthDescriptor.GetPasswordStrengthItems();
 					// Password strength uses its own item list from the descriptor, not
 					// GetComboBoxContent.
 					searchItemController = new SearchItemComboEnumViewController(this, NSArray.FromStrings(passwordStrengthContent), passwordStrengthContent.FirstOrDefault());
@@ -213,7 +213,7 @@ namespace Daldevel.RemoteDesktopManager
 			        break;
                 case SearchItemType.Server_Role:
 					var searchServerRoleDescriptor = (SearchServerRoleDescriptor) Kernel.AdvancedSearchService.GetDescriptor(selectedSearchItem);
-					var searchServerRoleContent = searchServerRoleDescriptor.GetComboBoxContent();
+					var searchServerRoleContent = SearchServerRoleDescriptor.GetComboBoxContent();
 					searchItemController = new SearchItemComboEnumViewController(this, NSArray.FromStrings(searchServerRoleContent), searchServerRoleContent.FirstOrDefault());
 			        break;
                 case SearchItemType.Status:

@@ -1,3 +1,4 @@
+using Core;
 using System;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;

@@ -1,3 +1,4 @@
+using Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -5,6 +6,7 @@ using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
 using Foundation;
+using UIHelper = Client.UIHelper;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,9 +1,9 @@
+using Core;
 using System;
 using System.Linq;
 using AppKit;
 using Client;
 using Client.Scaffolds;
-using Client.Core;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
 using Foundation;

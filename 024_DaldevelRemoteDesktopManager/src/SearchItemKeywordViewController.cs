@@ -1,3 +1,4 @@
+using Core;
 using System.Windows.Forms;
 using System;
 using System.Linq;

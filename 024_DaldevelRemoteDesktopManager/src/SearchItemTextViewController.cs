@@ -1,3 +1,4 @@
+using Core;
 using System;
 using System.Linq;
 using AppKit;

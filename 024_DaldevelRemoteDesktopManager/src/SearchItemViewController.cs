@@ -1,3 +1,4 @@
+using Core;
 using System;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;

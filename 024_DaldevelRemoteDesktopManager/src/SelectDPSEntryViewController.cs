@@ -4,14 +4,11 @@ using System.Linq;
 using AppKit;
 using Client;
 using Foundation;
-using Client.Mac;
-using Client.Mac.PasswordManagement;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Controls;
-using Daldevel.RemoteDesktopManager.Resources;
-using Client.PasswordManagement.Credentials;
+using static Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business.Models.DPS;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppKit;
 using Client;
-using Daldevel.RemoteDesktopManager.Delegates;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 using ObjCRuntime;

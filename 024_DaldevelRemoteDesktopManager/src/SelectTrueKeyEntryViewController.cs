@@ -132,12 +132,12 @@ namespace Daldevel.RemoteDesktopManager
 			if (string.IsNullOrEmpty(this._connection.TrueKeyEmail) || 
 				string.IsNullOrEmpty(this._connection.TrueKeyPassword))
 			{
-				bool flag = base.Kernel.UIService.ShowErrorMessage(MsgResources.TheCredentialsAreInvalid, false);
+				bool flag = Kernel.UIService.ShowErrorMessage(MsgResources.TheCredentialsAreInvalid, false);
 				return;
 			}
 			// Cleared only after the credential check, so a failed check keeps the previous list.
 			this._allAccounts.Clear();
-			IOpenTrueKeyResult trueKeyResult = base.Kernel.UIService.ShowTrueKeyUI(this._connection);
+			IOpenTrueKeyResult trueKeyResult = Kernel.UIService.ShowTrueKeyUI(this._connection);
 			// A null vault, such as from a cancelled login, leaves the list empty without
 			// refreshing Accounts.
 			if (trueKeyResult.Vault == null)

@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Client;
-using Client.Classes;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Managers;

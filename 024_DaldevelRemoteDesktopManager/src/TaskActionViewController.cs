@@ -1,11 +1,9 @@
 using System;
 using Client;
 using Client.Scaffolds;
-using Core.Host.Mac;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.Utils.Mac;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -1,6 +1,5 @@
 using AppKit;
 using Core;
-using Core.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -8,13 +7,13 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Client;
 using Client.Helpers;
-using Client.Mac.Extensions;
 using Client.Scaffolds;
 using Foundation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using DialogResult = System.Windows.Forms.DialogResult;
+using UIHelper = Client.UIHelper;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -222,8 +221,8 @@ namespace Daldevel.RemoteDesktopManager
 				if (userNameList == null)
 				{
 					var list = UserManager.GetUserNamesForComboBox()
-					                      .OrderBy(v => v.Key)
-					                      .Select(kv => new UserItem(kv.Key, kv.Value))
+					                      .OrderBy(v => v.Value)
+					                      .Select(kv => new UserItem(kv.Value, kv.Key))
 					                      .ToList();
 					// The current-user placeholder is always first and "multiple selected"
 					// (Guid.Empty) always last. Guid.Empty marks the multi-pick entry, so no real

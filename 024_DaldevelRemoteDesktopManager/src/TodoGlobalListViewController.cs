@@ -347,7 +347,7 @@ namespace Daldevel.RemoteDesktopManager
                 if (this.userNames == null)
                 {
                     // Users are ordered by display key before the fixed entries are added.
-                    var userItems = UserManager.GetUserNamesForComboBox().OrderBy(u => u.Key).Select(user => new UserItem(user.Key, user.Value)).ToList();
+                    var userItems = UserManager.GetUserNamesForComboBox().OrderBy(u => u.Value).Select(user => new UserItem(user.Value, user.Key)).ToList();
                     userItems.Insert(0, new UserItem("My Name", TodoManager.CurrentUserVariableGuid));
                     // Sentinel for "multiple selected", marked by Guid.Empty and always last.
                     // ToTodoFilterOption and SetControlStates depend on this value.

@@ -12,7 +12,6 @@ using Daldevel.RemoteDesktopManager.Business.Models;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
-using Kernel = Daldevel.RemoteDesktopManager.Managers.Kernel;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Daldevel.RemoteDesktopManager
@@ -464,7 +463,7 @@ namespace Daldevel.RemoteDesktopManager
                 menuItem.Text = LocalizationManager.GetEnumText(value);
                 // The enum value is kept in Tag, and OnMnuChangeStatus_Click casts it back to
                 // choose the new status.
-                menuItem.Tag = value;
+                menuItem.Tag = (int)value;
                 menuItem.Command = new Command { Target = this, Handler = OnMnuChangeStatus_Click };
                 menuItem.Enabled = true;
                 _mnuStatus.DropDownItems.Add(menuItem);
@@ -802,7 +801,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     // This looks up the localized text whose value matches the status. If nothing
                     // matches, the result is null and the cell is blank.
-                    return UIHelper.GetEnumValues<TodoStatus>().ToManagedArray().FirstOrDefault(_ => _.Value == (int)TodoEntity.Status)?.Text;
+                    return UIHelper.GetEnumValues<TodoStatus>().ToManagedArray<Client.Scaffolds.EnumValueModel>().FirstOrDefault(_ => _.Value == (int)TodoEntity.Status)?.Text;
                 }
             }
 

@@ -1,7 +1,6 @@
 using System;
 using Client;
 using Foundation;
-using Foundation.Mac;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -5,7 +5,6 @@ using Client;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
-using Foundation.Mac;
 using Timer = System.Timers.Timer;
 
 namespace Daldevel.RemoteDesktopManager
@@ -135,7 +134,7 @@ namespace Daldevel.RemoteDesktopManager
 
 					try
 					{
-						var dialogResult = this.ShowDialog();
+						var dialogResult = this.ShowDialog(null);
 					}
 					catch
 					{

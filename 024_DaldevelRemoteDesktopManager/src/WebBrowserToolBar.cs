@@ -1,5 +1,5 @@
 using Core.Graphics;
-using Daldevel.RemoteDesktopManager.Frames.Embedded;
+using Client.Interfaces;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 

@@ -5,16 +5,12 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Services.Core;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using Client;
 using Client.Controls;
 using Client.Helpers;
-using Client.Core.ITools.Events;
-using Client.Core.ITools;
 using Client.Scaffolds;
 
 namespace Daldevel.RemoteDesktopManager

@@ -21,6 +21,8 @@ namespace AppKit
 		public NSImage(string fileName) { Name = Path.GetFileNameWithoutExtension(fileName); if (File.Exists(fileName)) Data = NSData.FromFile(fileName); }
 		public NSImage(NSUrl url) : this(url?.Path) { }
 		NSData Data { get; }
+		// The stand-in keeps the encoded bytes the image was made from.
+		public virtual NSData AsTiff() => Data;
 		public virtual CGSize Size { get; set; }
 		public virtual string Name { get; private set; }
 		public virtual bool Template { get; set; }
@@ -220,6 +222,7 @@ namespace AppKit
 		public NSGradient(NSColor[] colorArray) { Colors = colorArray; }
 		public NSGradient(NSColor[] colorArray, double[] locations) : this(colorArray) { }
 		public NSGradient(NSColor[] colorArray, double[] locations, NSColorSpace colorSpace) : this(colorArray) { }
+		public NSGradient(NSColor[] colorArray, float[] locations, NSColorSpace colorSpace) : this(colorArray) { }
 		public NSColor[] Colors { get; }
 		public virtual void DrawInRect(CGRect rect, nfloat angle) { }
 		public virtual void DrawInBezierPath(NSBezierPath path, nfloat angle) { }

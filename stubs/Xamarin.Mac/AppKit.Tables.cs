@@ -227,6 +227,10 @@ namespace AppKit
 		public NSView MakeSupplementaryView(NSCollectionElementKind elementKind, string identifier, NSIndexPath indexPath) => supplementaryClasses.TryGetValue(elementKind + "/" + identifier, out var t) ? (NSView)Activator.CreateInstance(t) : null;
 		public virtual NSCollectionViewItem GetItem(NSIndexPath indexPath) => (DataSource as NSCollectionViewDataSource)?.GetItem(this, indexPath);
 		public virtual NSCollectionViewItem GetItem(nint index) => null;
+		readonly Dictionary<nint, NSCollectionViewItem> items = new();
+		/// <summary>The item shown for Content[index], made once (the stand-in lays items out in one column).</summary>
+		public virtual NSCollectionViewItem ItemAtIndex(nint index) => index < 0 || index >= Content.Length ? null : items.TryGetValue(index, out var i) && i.RepresentedObject == Content[index] ? i : items[index] = NewItemForRepresentedObject(Content[index]);
+		public virtual CGRect FrameForItemAtIndex(nint index) => new CGRect(0, index * MinItemSize.Height, MinItemSize.Width, MinItemSize.Height);
 		public virtual NSCollectionViewItem NewItemForRepresentedObject(NSObject obj) => ItemPrototype == null ? null : new NSCollectionViewItem { RepresentedObject = obj };
 	}
 
@@ -272,6 +276,7 @@ namespace AppKit
 		public NSCell(NSImage image) { Image = image; }
 		public virtual string StringValue { get; set; } = "";
 		public virtual string Title { get => StringValue; set => StringValue = value; }
+		public virtual NSAttributedString AttributedStringValue { get => new NSAttributedString(StringValue); set => StringValue = value?.Value; }
 		public virtual NSObject ObjectValue { get; set; }
 		public virtual NSObject RepresentedObject { get; set; }
 		public virtual NSImage Image { get; set; }
@@ -295,6 +300,7 @@ namespace AppKit
 		public virtual nint Tag { get; set; }
 		public virtual nint NextState => State == NSCellStateValue.On ? 0 : 1;
 		public virtual CGSize CellSize => CGSize.Empty;
+		public virtual CGSize CellSizeForBounds(CGRect bounds) => bounds.Size;
 		public NSString[] ExposedBindings() => Array.Empty<NSString>();
 		public virtual void DrawWithFrame(CGRect cellFrame, NSView inView) { }
 		public virtual void DrawInteriorWithFrame(CGRect cellFrame, NSView inView) { }
@@ -309,6 +315,7 @@ namespace AppKit
 		public NSActionCell(NSCoder coder) : base(coder) { }
 		protected NSActionCell(NSObjectFlag t) : base(t) { }
 		public NSActionCell(string aString) : base(aString) { }
+		public NSActionCell(NSImage image) : base(image) { }
 		public event EventHandler Activated;
 		public virtual Selector Action { get; set; }
 		public virtual NSObject Target { get; set; }
@@ -329,6 +336,7 @@ namespace AppKit
 		public virtual NSImage AlternateImage { get; set; }
 		public virtual NSCellImagePosition ImagePosition { get; set; }
 		public virtual NSColor BackgroundColor { get; set; }
+		public virtual NSAttributedString AttributedTitle { get => new NSAttributedString(Title ?? ""); set => Title = value?.Value; }
 		public virtual void SetButtonType(NSButtonType aType) { }
 		public virtual void DrawBezelWithFrame(CGRect frame, NSView controlView) { }
 		public virtual void DrawImage(NSImage image, CGRect frame, NSView controlView) { }
@@ -351,6 +359,7 @@ namespace AppKit
 		public NSTextFieldCell(NSCoder coder) : base(coder) { }
 		protected NSTextFieldCell(NSObjectFlag t) : base(t) { }
 		public NSTextFieldCell(string aString) : base(aString) { }
+		public NSTextFieldCell(NSImage image) : base(image) { }
 		public virtual NSColor TextColor { get; set; }
 		public virtual NSColor BackgroundColor { get; set; }
 		public virtual bool DrawsBackground { get; set; }

@@ -124,9 +124,12 @@ namespace AppKit
 		public virtual CGRect ConvertRectToView(CGRect aRect, NSView aView) => aRect;
 		public virtual CGPoint ConvertPointToView(CGPoint aPoint, NSView aView) => aPoint;
 		public virtual CGPoint ConvertPointFromView(CGPoint aPoint, NSView aView) => aPoint;
+		public virtual bool IsMouseInRect(CGPoint aPoint, CGRect aRect) => aRect.Contains(aPoint);
 		public virtual void ScrollPoint(CGPoint aPoint) { }
 		public virtual bool ScrollRectToVisible(CGRect aRect) => true;
 		public virtual void AddTrackingArea(NSTrackingArea trackingArea) { if (trackingArea != null) trackingAreas.Add(trackingArea); }
+		/// <summary>Tracks mouse entry and exit over the rectangle for the owner; answers the tracking tag.</summary>
+		public virtual nint AddTrackingRect(CGRect aRect, NSObject owner, IntPtr userData, bool assumeInside) { AddTrackingArea(new NSTrackingArea(aRect, NSTrackingAreaOptions.MouseEnteredAndExited, owner, null)); return trackingAreas.Count; }
 		public virtual void RemoveTrackingArea(NSTrackingArea trackingArea) => trackingAreas.Remove(trackingArea);
 		public virtual void UpdateTrackingAreas() { }
 		public virtual void AddCursorRect(CGRect aRect, NSCursor cursor) { }
@@ -134,6 +137,7 @@ namespace AppKit
 		public virtual void RegisterForDraggedTypes(string[] newTypes) { }
 		public virtual void ViewDidMoveToWindow() { }
 		public virtual void ViewWillMoveToWindow(NSWindow newWindow) { }
+		public virtual void ViewWillMoveToSuperview(NSView newSuperview) { }
 		public virtual void ViewWillStartLiveResize() { }
 		public virtual void ViewDidEndLiveResize() { }
 		public virtual void ViewDidChangeEffectiveAppearance() { }
@@ -163,6 +167,7 @@ namespace AppKit
 			if (Action != null) (Target ?? this).PerformSelector(Action, this, 0);
 			return true;
 		}
+		public virtual void PerformClick(NSObject sender) => PerformClick();
 		public virtual NSCell Cell { get; set; }
 		public virtual NSCell SelectedCell => Cell;
 		public virtual bool Enabled { get; set; } = true;
@@ -458,6 +463,7 @@ namespace AppKit
 		public virtual NSView ContentView { get => contentView ??= Subviews.FirstOrDefault() ?? new NSView(); set { contentView?.RemoveFromSuperview(); contentView = value; if (value != null) AddSubview(value); } }
 		public virtual string Title { get; set; } = "";
 		public virtual NSFont TitleFont { get; set; }
+		public virtual NSObject TitleCell { get; } = new NSTextFieldCell();
 		public virtual NSTitlePosition TitlePosition { get; set; }
 		public virtual NSBoxType BoxType { get; set; }
 		public virtual NSBorderType BorderType { get; set; }

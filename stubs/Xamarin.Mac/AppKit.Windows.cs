@@ -137,6 +137,8 @@ namespace AppKit
 		public NSWindow(NSCoder coder) : base(coder) { }
 		protected NSWindow(NSObjectFlag t) : base(t) { }
 		public virtual nint WindowNumber => Handle;
+		public virtual void SelectNextTab(NSObject sender) { }
+		public virtual void SelectPreviousTab(NSObject sender) { }
 		public virtual NSDictionary Animations { get; set; }
 		public virtual void RecalculateKeyViewLoop() { }
 		public virtual nfloat ContentBorderThicknessForEdge(NSRectEdge edge) => 0;
@@ -170,6 +172,9 @@ namespace AppKit
 		public virtual string Title { get; set; } = "";
 		public virtual NSWindowTitleVisibility TitleVisibility { get; set; }
 		public virtual bool TitlebarAppearsTransparent { get; set; }
+		public virtual bool ShowsToolbarButton { get; set; }
+		public virtual bool Restorable { get; set; }
+		public virtual string FrameAutosaveName { get; set; } = "";
 		public virtual NSWindowStyle StyleMask { get; set; }
 		public virtual NSWindowLevel Level { get; set; }
 		public virtual NSWindowCollectionBehavior CollectionBehavior { get; set; }
@@ -182,6 +187,7 @@ namespace AppKit
 		public virtual bool HidesOnDeactivate { get; set; }
 		public virtual bool ReleasedWhenClosed { get; set; } = true;
 		public virtual bool MovableByWindowBackground { get; set; }
+		public virtual bool IsMovable { get; set; } = true;
 		public virtual bool IsVisible { get; set; }
 		public virtual bool IsKeyWindow { get; private set; }
 		public virtual bool IsMainWindow { get; private set; }
@@ -217,6 +223,8 @@ namespace AppKit
 		public virtual void OrderFrontRegardless() => OrderFront(null);
 		public virtual void OrderBack(NSObject sender) { IsVisible = true; NSApplication.windows.Remove(this); NSApplication.windows.Insert(0, this); }
 		public virtual void OrderOut(NSObject sender) { IsVisible = false; IsKeyWindow = false; NSApplication.windows.Remove(this); }
+		/// <summary>Out hides the window, any other place shows it; the stand-in keeps no order relative to the other window.</summary>
+		public virtual void OrderWindow(NSWindowOrderingMode place, nint relativeTo) { if (place == NSWindowOrderingMode.Out) OrderOut(null); else OrderFront(null); }
 		public virtual void Center() { }
 		public virtual void Miniaturize(NSObject sender) => IsMiniaturized = true;
 		public virtual void Deminiaturize(NSObject sender) => IsMiniaturized = false;
@@ -439,6 +447,7 @@ namespace AppKit
 		public virtual nint Count => items.Count;
 		public virtual void AddItem(NSMenuItem newItem) => InsertItem(newItem, items.Count);
 		public virtual NSMenuItem AddItem(string title, Selector action, string charCode) { var i = new NSMenuItem(title, action, charCode); AddItem(i); return i; }
+		public NSMenuItem AddItem(string title, Selector action = null) => AddItem(title, action, "");
 		public virtual void InsertItem(NSMenuItem newItem, nint index) { newItem.Menu?.RemoveItem(newItem); items.Insert((int)index, newItem); newItem.Menu = this; }
 		public virtual NSMenuItem InsertItem(string title, Selector action, string charCode, nint index) { var i = new NSMenuItem(title, action, charCode); InsertItem(i, index); return i; }
 		public virtual void RemoveItem(NSMenuItem item) { if (items.Remove(item)) item.Menu = null; }
@@ -708,6 +717,9 @@ namespace AppKit
 		public override void RemoveObject(NSObject obj) { var a = Items; var i = a.items.IndexOf(obj); if (i >= 0) a.RemoveObject(i); selection = new NSIndexSet(); }
 		public virtual void RemoveAt(nint index) { Items.RemoveObject(index); selection = new NSIndexSet(); }
 		public virtual void Remove(NSIndexSet indexes) { foreach (var i in indexes.OrderByDescending(i => i)) Items.RemoveObject((nint)i); selection = new NSIndexSet(); }
+		// The remove: action: takes out the selected objects.
+		public virtual void Remove(NSObject sender) { foreach (var o in SelectedObjects) RemoveObject(o); }
+		public virtual void Remove(NSObject[] objects) { foreach (var o in objects) RemoveObject(o); }
 	}
 
 	public class NSTreeController : NSObjectController

@@ -92,6 +92,7 @@ namespace Foundation
 		public IntPtr SuperHandle => handle;
 		public virtual IntPtr ClassHandle => Class.GetHandle(GetType());
 		public Class Class => new Class(GetType());
+		public virtual Class Superclass => new Class(GetType().BaseType ?? typeof(NSObject));
 		protected bool IsDirectBinding { get; set; }
 		protected void InitializeHandle(IntPtr handle) { if (handle != IntPtr.Zero) this.handle = handle; }
 		protected void InitializeHandle(IntPtr handle, string initSelector) => InitializeHandle(handle);
@@ -172,7 +173,8 @@ namespace Foundation
 		}
 		public virtual NSObject ValueForUndefinedKey(NSString key) => null;
 		public virtual void SetValueForUndefinedKey(NSObject value, NSString undefinedKey) { }
-		public void SetNullValueForKeyPath(NSString keyPath, bool value) { }
+		public void SetNullValueForKeyPath(NSString keyPath, bool value) => SetValueForKeyPath(null, keyPath);
+		public void SetNullValueForKeyPath(string keyPath, bool value) => SetNullValueForKeyPath(new NSString(keyPath), value);
 		public virtual void Bind(NSString binding, NSObject observable, string keyPath, NSDictionary options) { }
 		public virtual void Bind(string binding, NSObject observable, string keyPath, NSDictionary options) => Bind((NSString)binding, observable, keyPath, options);
 		public virtual void Unbind(NSString binding) { }
@@ -193,6 +195,7 @@ namespace Foundation
 		public void PerformSelector(Selector selector, NSObject withObject, double delay, NSString[] nsRunLoopModes) => PerformSelector(selector, withObject, delay);
 		public NSObject PerformSelector(Selector selector) { PerformSelector(selector, null, 0); return null; }
 		public NSObject PerformSelector(Selector selector, NSObject withObject) { PerformSelector(selector, withObject, 0); return null; }
+		public void PerformSelector(Selector selector, NSThread onThread, NSObject withObject, bool waitUntilDone) => PerformSelector(selector, withObject, 0);
 		public static NSObject FromObject(object obj) => obj switch
 		{
 			null => NSNull.Null,

@@ -578,6 +578,10 @@ namespace Foundation
 		readonly Dictionary<uint, NSAppleEventDescriptor> keywords = new();
 		public NSAppleEventDescriptor() { }
 		public NSAppleEventDescriptor(IntPtr handle) : base(handle) { }
+		/// <summary>A list or record descriptor starts empty.</summary>
+		public NSAppleEventDescriptor(NSAppleEventDescriptorType type) { }
+		/// <summary>The value's bytes (its text as UTF-8); null for a descriptor that holds no value.</summary>
+		public virtual NSData Data => StringValue == null ? null : NSData.FromString(StringValue);
 		public virtual string StringValue { get; private set; }
 		public virtual bool BooleanValue { get; private set; }
 		public virtual int Int32Value { get; private set; }

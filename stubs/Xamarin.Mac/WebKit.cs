@@ -241,6 +241,15 @@ namespace WebKit
 		public virtual NSObject UIDelegate { get; set; }
 		public virtual void StopLoading(NSObject sender) { }
 		public virtual void Reload(NSObject sender) { }
+		public virtual WebPreferences Preferences { get; set; } = new WebPreferences();
+		public virtual DomDocument MainFrameDocument => MainFrame.DomDocument;
+		public virtual string MainFrameTitle => string.Empty;
+		// No load succeeds here, so the back-forward list stays empty.
+		public virtual bool CanGoBack() => false;
+		public virtual bool CanGoForward() => false;
+		public virtual bool GoBack() => false;
+		public virtual bool GoForward() => false;
+		public virtual void Close() => MainFrame.StopLoading();
 		public static bool CanShowMimeType(string mimeType) => mimeType != null && (mimeType.StartsWith("text/") || mimeType.StartsWith("image/"));
 		public static void DecideUse(NSObject decisionToken) { }
 		public static void DecideIgnore(NSObject decisionToken) { }
@@ -254,13 +263,15 @@ namespace WebKit
 		internal NSUrl Url { get; private set; }
 		public virtual WebDataSource DataSource { get; private set; }
 		public virtual NSView FrameView => WebView;
+		public virtual WebFrame ParentFrame => null;
+		public virtual DomDocument DomDocument { get; private set; }
 		public virtual void LoadRequest(NSUrlRequest request)
 		{
 			Url = request?.Url;
 			DataSource = new WebDataSource(request);
 			(WebView?.FrameLoadDelegate as WebFrameLoadDelegate)?.FailedProvisionalLoad(WebView, new NSError(NSError.NSUrlErrorDomain, -1009), this);
 		}
-		public virtual void LoadHtmlString(string htmlString, NSUrl baseUrl) { Url = baseUrl; DataSource = new WebDataSource(null); (WebView?.FrameLoadDelegate as WebFrameLoadDelegate)?.FinishedLoad(WebView, this); }
+		public virtual void LoadHtmlString(string htmlString, NSUrl baseUrl) { Url = baseUrl; DataSource = new WebDataSource(null); DomDocument = new DomDocument(); (WebView?.FrameLoadDelegate as WebFrameLoadDelegate)?.FinishedLoad(WebView, this); }
 		public virtual void StopLoading() { }
 		public virtual void Reload() { }
 	}
@@ -271,6 +282,17 @@ namespace WebKit
 		public virtual NSUrlRequest Request { get; }
 		public virtual NSUrlResponse Response => null;
 		public virtual NSData Data => null;
+	}
+
+	public class WebPreferences : NSObject
+	{
+		public virtual bool JavaEnabled { get; set; }
+		public virtual bool JavaScriptEnabled { get; set; } = true;
+		public virtual bool PlugInsEnabled { get; set; }
+	}
+
+	public class DomDocument : NSObject
+	{
 	}
 
 	public class DomHtmlElement : NSObject

@@ -338,6 +338,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             return DefaultLargeImage ?? ImageResources.GetSvgLargeImage(GetSvgName(subType), ImagePaletteType);
         }
 
+        /// <summary>
+        /// The image of the type itself, with no subtype.
+        /// </summary>
+        public Drawing.Image GetLargeImage()
+        {
+            return GetLargeImage(null);
+        }
+
         public virtual Drawing.Image GetSmallImage(string subType)
         {
             return DefaultSmallImage ?? ImageResources.GetSvgSmallImage(GetSvgName(subType), ImagePaletteType);

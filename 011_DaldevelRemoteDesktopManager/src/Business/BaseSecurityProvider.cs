@@ -15,6 +15,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public abstract string Name { get; }
 
+        /// <summary>
+        /// The provider name in the user's language, as the security provider lists show it.
+        /// </summary>
+        public virtual string TranslatedName => LocalizationManager.Source.GetTranslation(Name);
+
         protected BaseSecurityProvider()
         {
 

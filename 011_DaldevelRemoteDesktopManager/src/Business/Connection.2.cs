@@ -756,6 +756,15 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
+        /// <summary>
+        /// Whether the entry opens this remote application; an empty name means the entry itself, not
+        /// one of its remote applications.
+        /// </summary>
+        public bool IsRemoteApp(string remoteAppName)
+        {
+            return string.Equals(RemoteAppName, StringUtils.NullToEmpty(remoteAppName), StringComparison.OrdinalIgnoreCase);
+        }
+
         [XmlIgnore]
         public string RepositoryID
         {

@@ -18,5 +18,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IncludeSubConnections { get; set; }
 
         public bool ResolveVariables { get; set; }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public bool ResetGroupName { get; set; }
     }
 }

@@ -58,6 +58,66 @@ namespace Daldevel.RemoteDesktopManager.Business
         public LogsMode ViewLogsMode { get; set; }
         public bool WarnIfAlreadyOpened { get; set; }
 
+        // Read and written by the macOS editor of the entry's events (ConnectionEventsModel).
+        public AfterConnectionMacroMode AfterConnectionMode { get; set; }
+        public int AfterConnectionPause { get; set; }
+        public bool AfterConnectionPowerShellNoExit { get; set; }
+        public bool AfterConnectionPowerShellResizeWindow { get; set; }
+        public bool AfterConnectionPowerShellRunIn64Bits { get; set; }
+        public bool AfterConnectionRunAsAdmin { get; set; }
+        public bool AfterConnectionRunIn64Bits { get; set; }
+        public int AfterConnectionTimeout { get; set; }
+        public bool AfterConnectionTypingMacroEnabled { get; set; }
+        public bool AfterConnectionUseDefaultWorkingDirectory { get; set; }
+        public int AfterConnectionWaitBeforeStart { get; set; }
+        public bool AfterConnectionWaitForExit { get; set; }
+        public PortKnock[] AfterDisconnectionPortKnocks { get; set; }
+        public int AfterDisconnectionPortKnockInterval { get; set; }
+        public int AfterDisconnectionPortKnockVerboseLevel { get; set; }
+        public bool AfterDisconnectionPowerShellNoExit { get; set; }
+        public bool AfterDisconnectionPowerShellResizeWindow { get; set; }
+        public bool AfterDisconnectionPowerShellRunIn64Bits { get; set; }
+        public int AfterDisconnectionWaitBeforeStart { get; set; }
+        public bool AfterDisconnectionWaitForExit { get; set; }
+        public ConnectionEventType BeforeConnectionEvent { get; set; }
+        public EventMessagePromptMode BeforeConnectionMessagePromptMode { get; set; }
+        public string BeforeConnectionPassCode { get; set; }
+        public PortKnock[] BeforeConnectionPortKnocks { get; set; }
+        public int BeforeConnectionPortKnockInterval { get; set; }
+        public int BeforeConnectionPortKnockVerboseLevel { get; set; }
+        public BeforeConnectionPowerOnMode BeforeConnectionPowerOnMode { get; set; }
+        public bool BeforeConnectionPowerShellNoExit { get; set; }
+        public bool BeforeConnectionPowerShellResizeWindow { get; set; }
+        public bool BeforeConnectionPowerShellRunIn64Bits { get; set; }
+        public int BeforeConnectionPowerShellTimeout { get; set; }
+        public bool BeforeConnectionPromptMessageLate { get; set; }
+        public bool BeforeConnectionProtectMessagePromptVariable { get; set; }
+        public int BeforeConnectionWOLPortScanTimeout { get; set; }
+        public int BeforeConnectionWOLRetryCount { get; set; }
+        public int BeforeConnectionWaitBeforeStart { get; set; }
+        public bool BeforeConnectionWaitForExit { get; set; }
+        public int BeforeDisconnectionPause { get; set; }
+        public bool BeforeDisconnectionPowerShellNoExit { get; set; }
+        public bool BeforeDisconnectionPowerShellResizeWindow { get; set; }
+        public bool BeforeDisconnectionPowerShellRunIn64Bits { get; set; }
+        public bool BeforeDisconnectionRunAsAdmin { get; set; }
+        public bool BeforeDisconnectionRunIn64Bits { get; set; }
+        public int BeforeDisconnectionTimeout { get; set; }
+        public bool BeforeDisconnectionUseDefaultWorkingDirectory { get; set; }
+        public int BeforeDisconnectionWaitBeforeStart { get; set; }
+        public bool BeforeDisconnectionWaitForExit { get; set; }
+        public int ConnectionPause { get; set; }
+        public bool ConnectionRunAsAdmin { get; set; }
+        public bool ConnectionRunIn64Bits { get; set; }
+        public int ConnectionTimeout { get; set; }
+        public bool ConnectionUseDefaultWorkingDirectory { get; set; }
+        public bool DisconnectWarning { get; set; }
+        public int DisconnectionPause { get; set; }
+        public bool DisconnectionRunAsAdmin { get; set; }
+        public bool DisconnectionRunIn64Bits { get; set; }
+        public int DisconnectionTimeout { get; set; }
+        public bool DisconnectionUseDefaultWorkingDirectory { get; set; }
+
         /// <summary>
         /// True while nothing is set: no command, script, macro or prompt, and every log and comment setting at its default.
         /// </summary>

@@ -229,5 +229,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public void SetCustomField4ValueOrSensitive(string value) { if (CustomField4Hidden) CustomField4ValueSensitive = value; else CustomField4Value = value; }
 
         public void SetCustomField5ValueOrSensitive(string value) { if (CustomField5Hidden) CustomField5ValueSensitive = value; else CustomField5Value = value; }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public ContactMode ContactMode { get; set; }
     }
 }

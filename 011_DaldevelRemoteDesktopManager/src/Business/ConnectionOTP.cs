@@ -38,5 +38,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             clone.ResolvedOTPInfo = null;
             return clone;
         }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string SafeKey { get; set; }
     }
 }

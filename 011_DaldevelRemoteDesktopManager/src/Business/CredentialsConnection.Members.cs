@@ -246,6 +246,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string KasperskyAccountID { get; set; } = string.Empty;
 
+        [DefaultValue("")]
+        public string KasperskyAccountName { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The sign-in is confirmed by a push to the authenticator app rather than a typed code.
+        /// </summary>
+        public bool IsAuthenticatorPush { get; set; }
+
         public bool KasperskyAlwaysPromptForMasterPassword { get; set; }
 
         public bool KasperskyAlwaysPromptForPassword { get; set; }
@@ -628,5 +636,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DataConnectionString ToConnectionString() => this.ToDataConnectionString();
 
         public void SetConnectionString(DataConnectionString connectionString) => this.CopyDataConnectionString(connectionString);
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string APIUrl { get; set; }
+        public string CentrifyAccountName { get; set; }
+        public string TopicusSafeApplicationID { get; set; }
+        public string TopicusServerUrl { get; set; }
     }
 }

@@ -75,5 +75,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             CanViewGlobalLogs = value;
             CanViewInformations = value;
         }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public bool CanSaveRecordings { get; set; }
+        public string SubDataSource { get; set; }
     }
 }

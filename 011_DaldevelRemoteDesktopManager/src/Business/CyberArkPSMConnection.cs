@@ -132,5 +132,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return "CyberArkPSM_Key_of_BRAROVAN";
         }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string CyberArkAAMConnectionID { get; set; }
     }
 }

@@ -119,6 +119,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool ForceDataSourceTwoFactor { get; set; }
 
+        /// <summary>
+        /// Passwords the data source's password policy refuses.
+        /// </summary>
+        public string[] ForbiddenPasswords { get; set; } = Array.Empty<string>();
+
         public bool ForceUserSpecificSettingsMigration { get; set; }
 
         public bool IsLockedDownByDefault { get; set; }
@@ -324,5 +329,87 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return !string.IsNullOrWhiteSpace(this.DuoAPIHostname) && !string.IsNullOrWhiteSpace(this.DuoIntegrationKey) && !string.IsNullOrWhiteSpace(this.DuoSecretKey);
         }
+
+        #region Settings the macOS editor reads and writes
+
+        public AddEntryMode AddEntryMode { get; set; }
+
+        public bool AllowAccessCliDPS { get; set; }
+
+        public bool AllowAccessLauncher { get; set; }
+
+        public bool AllowAccessLinuxRDM { get; set; }
+
+        public bool AllowAccessWebDPS { get; set; }
+
+        public bool AllowSharedTemplates { get; set; }
+
+        public int AutoCheckInAfter { get; set; }
+
+        public int AutomaticallyCloseSessionAfter { get; set; }
+
+        public int CommentMinimumLength { get; set; }
+
+        public int CustomUserPasswordMinimumLength { get; set; }
+
+        public int CustomUserPasswordMinimumLowercase { get; set; }
+
+        public int CustomUserPasswordMinimumNumeric { get; set; }
+
+        public int CustomUserPasswordMinimumSymbols { get; set; }
+
+        public int CustomUserPasswordMinimumUppercase { get; set; }
+
+        public PasswordPwnedUsage CustomUserPasswordPwnedUsage { get; set; }
+
+        public string CustomUserPasswordTemplateID { get; set; }
+
+        public PasswordComplexityTemplateUsage CustomUserPasswordTemplateUsage { get; set; }
+
+        public DataSourceVariable[] DataSourceVariables { get; set; }
+
+        public string DefaultHtmlWelcomePage { get; set; }
+
+        public string DefaultTemplatePath { get; set; }
+
+        public VaultRootLabel DefaultVaultRootLabel { get; set; }
+
+        public bool DisableAutoUpdateLinux { get; set; }
+
+        public bool DisableDefaultTemplatesEditing { get; set; }
+
+        public bool DisableExportVaultMenus { get; set; }
+
+        public bool DisableWebsiteCredentialAutoFillAfterDelay { get; set; }
+
+        public bool EnableConnectionStates { get; set; }
+
+        public bool FlagAsClosed { get; set; }
+
+        public ForbiddenPasswordUsage ForbiddenPasswordUsage { get; set; }
+
+        public bool ForbiddenPasswordsCaseSensitive { get; set; }
+
+        public string ForbiddenPasswordsCompressedString { get; set; }
+
+        public ForbiddenPasswordVerificationMode ForbiddenPasswordsVerificationMode { get; set; }
+
+        public string RDMInstallerPathLinux { get; set; }
+
+        public string RecordingServerAuthenticationToken { get; set; }
+
+        public int RecordingServerCommunicationPort { get; set; }
+
+        public bool RecordingServerEnabled { get; set; }
+
+        public string RecordingServerName { get; set; }
+
+        public string RecordingStoragePath { get; set; }
+
+        public string SafeLicenses { get; set; }
+
+        public bool UseRoleSecurity { get; set; }
+
+        #endregion
     }
 }

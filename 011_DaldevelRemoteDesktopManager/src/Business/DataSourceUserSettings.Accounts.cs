@@ -77,6 +77,18 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public string BitwardenClientID { get; set; } = string.Empty;
 
 		[DefaultValue("")]
+		public string BitwardenUsername { get; set; } = string.Empty;
+
+		[DefaultValue("")]
+		public string CyberArkPSMServerDomain { get; set; } = string.Empty;
+
+		[DefaultValue("")]
+		public string CyberArkPSMServerUsername { get; set; } = string.Empty;
+
+		[DefaultValue("")]
+		public string OneDriveUsername { get; set; } = string.Empty;
+
+		[DefaultValue("")]
 		public string CentrifyUsername { get; set; } = string.Empty;
 
 		[DefaultValue("")]
@@ -202,6 +214,26 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		[DefaultValue("")]
 		public string SafeBitwardenPassword { get; set; } = string.Empty;
+
+		[XmlIgnore]
+		public string CyberArkPSMServerPassword
+		{
+			get => Decrypt(this.SafeCyberArkPSMServerPassword);
+			set => this.SafeCyberArkPSMServerPassword = Encrypt(value);
+		}
+
+		[DefaultValue("")]
+		public string SafeCyberArkPSMServerPassword { get; set; } = string.Empty;
+
+		[XmlIgnore]
+		public string OneDriveRefreshToken
+		{
+			get => Decrypt(this.SafeOneDriveRefreshToken);
+			set => this.SafeOneDriveRefreshToken = Encrypt(value);
+		}
+
+		[DefaultValue("")]
+		public string SafeOneDriveRefreshToken { get; set; } = string.Empty;
 
 		[XmlIgnore]
 		public string CentrifyPassword

@@ -32,5 +32,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DataPrivateKey ToPrivateKey() => this.WorkingPrivateKey();
 
         public void SetPrivateKey(DataPrivateKey privateKey) => this.SetPrivateKeyInformations(privateKey);
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string SshAlgorithmCipherList { get; set; }
+        public string SshAlgorithmHostKeyList { get; set; }
+        public string SshAlgorithmKexList { get; set; }
+        public string SshAlgorithmMacList { get; set; }
     }
 }

@@ -13,5 +13,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DataConnectionString ToDataConnectionString() => this.WorkingConnectionString();
 
         public void SetConnectionString(DataConnectionString connectionString) => this.SetDataConnectionString(connectionString);
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string ConnectionStringAdvancedParameters { get; set; }
     }
 }

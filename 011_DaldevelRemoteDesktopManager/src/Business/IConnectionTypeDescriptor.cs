@@ -40,6 +40,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 		Drawing.Image GetLargeImage(string connectionSubType);
 
 		/// <summary>
+		/// The image of the type itself, with no subtype.
+		/// </summary>
+		Drawing.Image GetLargeImage() => GetLargeImage(null);
+
+		/// <summary>
 		/// Matches on the connection type value and sub-type pair, so both must be passed.
 		/// </summary>
 		bool IsOfType(object connectionType, string connectionSubType);

@@ -18,7 +18,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool AllowMultipleConnectionPerSession { get; set; }
         bool AllowMultiInstance { get; set; }
         bool AllowNonUpgradedDataSource { get; set; }
+        bool AllowSpecialOpenInDashboard { get; set; }
         bool AlwaysEmbedAssetsInHtml { get; set; }
+        bool AutoRefreshHyperVVirtualMachines { get; set; }
+        bool CollapseSubConnectionsOnFilter { get; set; }
+        ConnectionCopyParameters CopyOptionParameters { get; set; }
+        bool CopyOptionResolveVariables { get; set; }
         bool AlwaysRetrieveNewRegistration { get; set; }
         bool ApplicationPasswordEncrypt { get; set; }
         bool AutoFocusTabOnItemSelect { get; set; }
@@ -58,6 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </remarks>
         BaseConnectionDataSource[] DataSourcesLegacy { get; }
 
+        DataSourceLocation DataSourceLocation { get; set; }
         /// <summary>
         /// Stored as a plain int, while IsDebugLevel takes the DebugLevel type. Any conversion
         /// between the two happens in the implementation.
@@ -82,12 +88,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         bool DefaultOpenEmbedded { get; set; }
 
+        string DefaultPlayList { get; set; }
         DefaultBoolean DefaultRDPNetworkLevelAuthentication { get; set; }
 
         string DefaultSaveAsDocumentPath { get; set; }
 
         string DefaultTerminalEmulator { get; set; }
 
+        VaultRootLabel DefaultVaultRootLabel { get; set; }
         VNCType DefaultVNCApplication { get; set; }
 
         ProxySettings DefaultProxy { get; set; }
@@ -109,6 +117,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool DisableAutoFocusRDMAfterLogin { get; set; }
         bool DisableBackgroundRefresh { get; set; }
 
+        bool DisableDragAndDrop { get; set; }
         bool DisableLicensesWarnings { get; set; }
         bool DisableHttpLinker { get; set; }
         bool DisableReadOnlyModeFromMajorVersionMismatch { get; set; }
@@ -121,6 +130,25 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool DisableStackTrace { get; set; }
 
         bool DisableUserGravatar { get; set; }
+        bool EnableSessionLogging { get; set; }
+        bool EnableSessionRecording { get; set; }
+        bool FavoriteApplyFilter { get; set; }
+        bool FavoriteShowSubConnections { get; set; }
+        int FilterInterval { get; set; }
+        bool FilterTreeListOnlyOnEnterKeySearchOption { get; set; }
+        bool HideMacroScriptToolNode { get; set; }
+        JumpDisplayClue JumpDisplayClue { get; set; }
+        bool KeepSelectionOnClearFilter { get; set; }
+        bool LoadSubConnectionInTreeView { get; set; }
+        string[] LogMessageFiltersArray { get; set; }
+        OpenConnectionMode NavBarDefaultOpenConnectionMode { get; set; }
+        string LastOpenedPlayList { get; set; }
+        int OpenedConnectionAutoRefreshInterval { get; set; }
+        int ProfilerLevel { get; set; }
+        DateFilter RemoteEventDateFilter { get; set; }
+        RemoteEventLog RemoteEventLog { get; set; }
+        RemoteEventType RemoteEventType { get; set; }
+        RepositoryLocation RepositoryLocation { get; set; }
         string RoboFormDevideId { get; set; }
         bool DisableDnsCachingForAuthentication { get; set; }
         bool DisableHttpLinkerPrivateVault { get; set; }
@@ -312,6 +340,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         LogConnectionType LogConnection { get; set; }
 
+        bool SaveViewPasswordMaskPasswordState { get; set; }
+        ShortcutOverlayMode ShortcutOverlayMode { get; set; }
+        SearchFieldLocation SearchFieldLocation { get; set; }
         int SELROVIAMaxItem { get; set; }
         /// <summary>
         /// Read-only, unlike SELROVIAMaxItem above, which callers can set.
@@ -406,10 +437,18 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         bool SecureNoteRenderHtmlInPlaintext { get; set; }
 
+        int SessionLoggingSSHVerboseLevel { get; set; }
         ScreenSize SessionRecordingResolution { get; set; }
         bool ShareUsageData { get; set; }
         DefaultBoolean SFTPPreserveTimestamps { get; set; }
+        bool ShowDataSourceNameInTreeView { get; set; }
         bool ShowDeprecatedDataSource { get; set; }
+        bool ShowDeprecatedEntry { get; set; }
+        bool ShowFavoriteInConnectionList { get; set; }
+        bool ShowRepositoryImageInTreeView { get; set; }
+        bool ShowSubTemplateInAddEntry { get; set; }
+        bool ShowTabsOnUndockedWindows { get; set; }
+        bool ShowTreeViewGroupLast { get; set; }
         int StartupDelay { get; set; }
 
         /// <summary>
@@ -419,8 +458,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         SortableBindingList<Connection> Templates { get; }
 
 
+        ViewMode StartupViewMode { get; set; }
         TerminalOption Terminal { get; set; }
 
+        TodoFilterOption TodoFilterOption { get; set; }
+        int TodoRefreshDelay { get; set; }
+        bool UseBoldFontInTreeView { get; set; }
+        bool UseLegacyFavorites { get; set; }
+        bool UseClassicDashboardOverview { get; set; }
         /// <summary>
         /// Settable array, so assigning replaces the whole set of variables. Changing an element
         /// changes whatever array the implementation currently holds.
@@ -435,9 +480,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool UseDefaultSort { get; set; }
         UsageProfile UsageProfile { get; set; }
         bool UseZipCryptoCompression { get; set; }
+        int VirtualMachineThumbnailHeight { get; set; }
+        int VirtualMachineThumbnailWidth { get; set; }
         bool WakeOnLanAutoCloseMessage { get; set; }
         int WakeOnLanAutoCloseMessageSeconds { get; set; }
 
+        bool WebBrowserScriptErrorsSuppressed { get; set; }
         /// <summary>
         /// When to use a private session for web browser session
         /// </summary>
@@ -455,6 +503,68 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// already has a token.
         /// </summary>
         void AddLucidRefreshToken(string user, string refreshtoken);
+
+        bool AutoFocusDashboard { get; set; }
+        bool AutoFocusItemOnTabSelect { get; set; }
+        bool AutoFocusTabContentOnSelect { get; set; }
+        bool AutoLockOnIdle { get; set; }
+        bool AutoLockOnMinimize { get; set; }
+        int AutoLockTimeOut { get; set; }
+        System.Security.SecureString ApplicationPassword { get; set; }
+        bool CheckForUpdateAtStartup { get; set; }
+        bool ClearQuickConnectOnExit { get; set; }
+        CloseAllConnectionAction CloseAllConnectionAction { get; set; }
+        DefaultBoolean DefaultConnectionTabVisibility { get; set; }
+        DisplayMonitor DefaultDisplayMonitor { get; set; }
+        bool DisableAutoUpdate { get; set; }
+        bool DisableLogoffConfirmationMessage { get; set; }
+        bool DisableRibbonMac { get; set; }
+        bool DisableSmartAutoExpandFilter { get; set; }
+        int HttpBrowserLinkerRDMPort { get; set; }
+        int MainFormMinimalHeight { get; set; }
+        int MainFormMinimalWidth { get; set; }
+        MainWindowCloseButtonBehavior MainWindowCloseButtonBehavior { get; set; }
+        DataSourceLocation NavigationTabLocation { get; set; }
+        NavigationToggleLocation NavigationToggleLocation { get; set; }
+        bool PromptDataSourceOnStartUp { get; set; }
+        /// <summary>
+        /// Hosts typed in the quick connect box, most recent first; cleared in place.
+        /// </summary>
+        List<string> QuickConnect { get; }
+        RDPLogOffMethod RDPLogOffMethod { get; set; }
+        bool RDMOAutomaticSignIn { get; set; }
+        bool RefreshBeforeEdit { get; set; }
+        string RegistrationEmail { get; set; }
+        string RegistrationName { get; set; }
+        string RegistrationSerial { get; set; }
+        bool ShowDashboardSectionPane { get; set; }
+        bool ShowGroupInTabTitle { get; set; }
+        bool ShowSessionSectionPane { get; set; }
+        StartupFormState StartupFormState { get; set; }
+        bool SupportsAutomaticGraphicsSwitching { get; set; }
+        UIElementVisibility TaskbarVisibility { get; set; }
+        UIElementVisibility TrayiconVisibility { get; set; }
+        bool AlwaysRestoreWhenOpeningExternal { get; set; }
+        bool ShowCredentialInTrayIcon { get; set; }
+        bool ShowOnlyFavoriteInTrayIcon { get; set; }
+        bool TrayiconIncludeDataSources { get; set; }
+        bool TrayiconIncludeMaximize { get; set; }
+        bool TrayiconIncludeOpenedSessions { get; set; }
+        bool TrayiconIncludePlayList { get; set; }
+        bool TrayiconIncludeQuickConnect { get; set; }
+        bool TrayiconIncludeRestore { get; set; }
+        bool TrayiconIncludeSELROVIA { get; set; }
+        bool TrayiconIncludeSessions { get; set; }
+        bool TrayiconIncludeVaults { get; set; }
+        bool ContextMenuIncludeFavorite { get; set; }
+        bool ContextMenuIncludePlayList { get; set; }
+        bool ContextMenuIncludeProperties { get; set; }
+        bool DisableLockFileMenu { get; set; }
+        bool UseOldEditContextMenu { get; set; }
+        string TrueKeyDeviceID { get; set; }
+        string TrueKeyDeviceToken { get; set; }
+        bool UseOverlappingNavigation { get; set; }
+        bool WebViewHardwareAcceleration { get; set; }
 
         /// <summary>
         /// Looks a session tool up by its string id. What comes back for an unknown id depends on

@@ -21,5 +21,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool DisableAutoFillOnNewTab { get; set; }
 
         public bool ClearCache { get; set; }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string EquivalentURLs { get; set; }
+        public bool SkipCredentialConfirmationBasicAuth { get; set; }
     }
 }

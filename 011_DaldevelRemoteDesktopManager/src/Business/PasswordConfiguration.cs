@@ -90,6 +90,16 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool PassphraseCapitalizeFirstLetter { get; set; }
         public string PassphraseDictionary { get; set; }
         public string WordSeperator { get; set; } = "-";
+        public bool IncludeHyphenate { get; set; }
+
+        /// <summary>Set when the template leaves out the characters XML gives a meaning to (&amp;, &lt;, &gt;, quotes).</summary>
+        public bool XmlCompliant { get; set; }
+
+        /// <summary>How many passwords the generator shows as a preview.</summary>
+        public int PreviewPasswordCount { get; set; }
+
+        [XmlIgnore]
+        public string ModeString => Mode.ToString();
 
         /// <summary>How many characters the classes' minimums require together (included classes only).</summary>
         [XmlIgnore]

@@ -1,12 +1,38 @@
 using System;
+using System.Xml.Serialization;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// The default proxy of the options. No code of this version reads one of its settings, so it holds none.
+    /// The default proxy of the options, as the proxy settings screen edits it. Only SafePassword is written out;
+    /// Password is its plain-text view.
     /// </summary>
     [Serializable]
     public class ProxySettings
     {
+        public ProxySettingType ProxySettingType { get; set; }
+
+        public string Address { get; set; }
+
+        public int Port { get; set; }
+
+        public string BypassList { get; set; }
+
+        public bool BypassOnLocal { get; set; }
+
+        public bool UseSpecificCredential { get; set; }
+
+        public string UserName { get; set; }
+
+        public string Domain { get; set; }
+
+        public string SafePassword { get; set; }
+
+        [XmlIgnore]
+        public string Password
+        {
+            get => string.IsNullOrEmpty(SafePassword) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePassword, nameof(ProxySettings));
+            set => SafePassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, nameof(ProxySettings));
+        }
     }
 }

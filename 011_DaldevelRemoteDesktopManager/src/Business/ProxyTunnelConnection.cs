@@ -86,5 +86,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return "DEVICE_ONLY_PASSWORD_PLACEHOLDER";
         }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public bool UsedAsProxyWithSSHShell { get; set; }
     }
 }

@@ -154,5 +154,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
         #endregion
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public bool ForcePathStyle { get; set; }
 	}
 }

@@ -16,5 +16,16 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DataPrivateKey ToPrivateKey() => this.ToDataPrivateKey();
 
         public void SetPrivateKey(DataPrivateKey privateKey) => this.InitializeFromPrivateKeyConnection(privateKey);
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public ProtocolsServerType ServerType { get; set; }
+        [DefaultValue("")]
+        public string Shell { get; set; } = string.Empty;
+        public string SshAlgorithmCipherList { get; set; }
+        public string SshAlgorithmHostKeyList { get; set; }
+        public string SshAlgorithmKexList { get; set; }
+        public string SshAlgorithmMacList { get; set; }
+        public int Timeout { get; set; }
+        public bool UseSSHGateway { get; set; }
     }
 }

@@ -20,5 +20,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public int ExpirationMonths { get; set; }
 
         public TemplateExpirationMode ExpirationMode { get; set; }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string Description { get; set; }
+        public TemplatePortSource PortSource { get; set; }
+        public bool UseCredentialsFromTemplate { get; set; }
     }
 }

@@ -47,5 +47,22 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PublicKeyComment { get; set; } = string.Empty;
 
         public DataPrivateKey ToPrivateKey() => this.GetPrivateKey();
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public bool AcceptResizeRequestsFromServer { get; set; }
+        public string Answerback { get; set; }
+
+        // The session log's file name, and the SFTP log of the same session.
+        public string LogFilename { get; set; }
+
+        public bool LogToFileSFTP { get; set; }
+
+        public string LogPathSFTP { get; set; }
+
+        // Used when MinimumDiffieHellmanKeySizeMode is Custom.
+        public int MinimumDiffieHellmanKeySizeValue { get; set; }
+
+        // Milliseconds between pasted lines.
+        public int PasteDelay { get; set; }
     }
 }

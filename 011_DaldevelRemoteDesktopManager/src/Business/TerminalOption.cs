@@ -41,6 +41,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string Font { get; set; }
 
+        // The font the macOS terminal uses (family, size in points, bold).
+        public string FontMac { get; set; }
+
+        public int FontSizeMac { get; set; }
+
+        public bool FontIsBold { get; set; }
+
         public int FontHeight { get; set; }
 
         public TerminalFontQuality FontQuality { get; set; }
@@ -70,6 +77,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool ShowToolbar { get; set; }
 
         public string SmartCardPKCSProviderLibNameLinux { get; set; }
+
+        public string SmartCardPKCSProviderPathMac { get; set; }
 
         public SyntaxHighlightingItem[] SyntaxHighlightingItemArray { get; set; }
 

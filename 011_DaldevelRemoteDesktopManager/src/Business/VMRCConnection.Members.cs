@@ -31,5 +31,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool Fullsreen { get; set; }
 
         public bool AuthPassthrough { get; set; }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public bool ForceUSLayout { get; set; }
+        /// <summary>True when the host names a port ("host:port").</summary>
+        [XmlIgnore]
+        public bool HasPort => BusinessHelper.ExtractPort(Host ?? string.Empty, -1) > 0;
+        [XmlIgnore]
+        public string HostWithoutPort => HasPort ? BusinessHelper.TrimPort(Host) : Host;
     }
 }

@@ -327,6 +327,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             MsUser = newUserName;
             return true;
         }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public VNCClipboardEncoding ClipboardEncoding { get; set; }
+        public VNCConfig VNCConfig { get; set; }
     }
     #endregion
 }

@@ -813,5 +813,31 @@ namespace Daldevel.RemoteDesktopManager.Business
             return true;
         }
         #endregion //Methods
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public int GoOnlineOnDisconnectDelay { get; set; }
+        public const string AdapterAfterIPDelayMillisecondsPropertyName = nameof(AdapterAfterIPDelayMilliseconds);
+        public const string AdapterIPWaitTimePropertyName = nameof(AdapterIPWaitTime);
+        public const string AdapterNamePropertyName = nameof(AdapterName);
+        public const string AfterVPNConnectionCommandLinePropertyName = nameof(AfterVPNConnectionCommandLine);
+        public const string AfterVPNConnectionPromptMessagePropertyName = nameof(AfterVPNConnectionPromptMessage);
+        public const string AfterVPNConnectionScriptFileNamePropertyName = nameof(AfterVPNConnectionScriptFileName);
+        public const string AfterVPNDisconnectionCommandLinePropertyName = nameof(AfterVPNDisconnectionCommandLine);
+        public const string AfterVPNDisconnectionPromptMessagePropertyName = nameof(AfterVPNDisconnectionPromptMessage);
+        public const string AfterVPNDisconnectionScriptFileNamePropertyName = nameof(AfterVPNDisconnectionScriptFileName);
+        public const string AppleVPNNamePropertyName = nameof(AppleVPNName);
+        public const string ApplicationSubTypePropertyName = nameof(ApplicationSubType);
+        public const string AutoClosePropertyName = nameof(AutoClose);
+        public const string AutofillCredentialsPropertyName = nameof(AutofillCredentials);
+        public const string AutofillDelayPropertyName = nameof(AutofillDelay);
+        public const string AutofillPassphrasePropertyName = nameof(AutofillPassphrase);
+        public const string BeforeVPNConnectionCommandLinePropertyName = nameof(BeforeVPNConnectionCommandLine);
+        public const string BeforeVPNConnectionPromptMessagePropertyName = nameof(BeforeVPNConnectionPromptMessage);
+        public const string BeforeVPNConnectionScriptFileNamePropertyName = nameof(BeforeVPNConnectionScriptFileName);
+        public const string BeforeVPNDisconnectionCommandLinePropertyName = nameof(BeforeVPNDisconnectionCommandLine);
+        public const string BeforeVPNDisconnectionPromptMessagePropertyName = nameof(BeforeVPNDisconnectionPromptMessage);
+        public const string BeforeVPNDisconnectionScriptFileNamePropertyName = nameof(BeforeVPNDisconnectionScriptFileName);
+        public const string CiscoAcceptContinuePromptPropertyName = nameof(CiscoAcceptContinuePrompt);
+        public const string CiscoNoCertPwdPropertyName = nameof(CiscoNoCertPwd);
     }
 }

@@ -21,5 +21,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         public WaykAuthenticationMode WaykAuthenticationMode { get; set; }
 
         public bool PreferRelay { get; set; }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public bool DisableFullWindowDrag { get; set; }
+        public bool DisableMenuAnimation { get; set; }
+        public bool DisableWallpaper { get; set; }
+        public string Domain { get; set; }
+        public bool Registered { get; set; }
+        public bool Standalone { get; set; }
+        public string WaykDenConnectionId { get; set; }
+        public int WaykNowVersion { get; set; }
     }
 }

@@ -72,5 +72,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                 this.equivalentUrlItems.AddRange(value ?? Array.Empty<EquivalentUrlItem>());
             }
         }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string EquivalentURLs { get; set; }
+        public bool SkipCredentialConfirmationBasicAuth { get; set; }
     }
 }

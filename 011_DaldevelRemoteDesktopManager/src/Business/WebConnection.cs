@@ -421,6 +421,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(DefaultBoolean.Default)]
         public virtual DefaultBoolean UseLegacyClick { get; set; }
 
+        /// <summary>
+        /// Whether the tab takes the title of the page shown.
+        /// </summary>
+        [DefaultValue(DefaultBoolean.Default)]
+        public virtual DefaultBoolean UseWebPageTitle { get; set; }
+
         [DefaultValue(false)]
         public bool UseRegularExpression
         {

@@ -13,5 +13,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DataPrivateKey ToPrivateKey() => this.GetPrivateKey();
 
         public void SetPrivateKey(DataPrivateKey privateKey) => this.UpdatePrivateKeyAttributes(privateKey);
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string SshAlgorithmCipherList { get; set; }
+        public string SshAlgorithmHostKeyList { get; set; }
+        public string SshAlgorithmKexList { get; set; }
+        public string SshAlgorithmMacList { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
@@ -34,6 +35,38 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue(0)]
         public float Width { get; set; }
+
+        /// <summary>
+        /// A tab is valid with at least one session; a split with at least one child, all valid.
+        /// </summary>
+        public bool IsValid()
+        {
+            switch (this)
+            {
+                case WorkspaceTabItem tab:
+                    return tab.IsValid();
+                case WorkspaceSplitItem split:
+                    return split.Children != null && split.Children.Length > 0 && split.Children.All(c => c != null && c.IsValid());
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// The sessions of every tab under this item, in layout order.
+        /// </summary>
+        public IEnumerable<WorkspaceSessionItem> GetAllSessions()
+        {
+            switch (this)
+            {
+                case WorkspaceTabItem tab:
+                    return tab.Sessions ?? Enumerable.Empty<WorkspaceSessionItem>();
+                case WorkspaceSplitItem split:
+                    return (split.Children ?? Array.Empty<BaseWorkspaceItem>()).Where(c => c != null).SelectMany(c => c.GetAllSessions());
+                default:
+                    return Enumerable.Empty<WorkspaceSessionItem>();
+            }
+        }
     }
 
     [Serializable]

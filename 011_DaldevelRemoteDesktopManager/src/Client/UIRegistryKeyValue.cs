@@ -7,5 +7,7 @@ namespace Client
         /// </summary>
         public object Data { get; set; }
         public string Name { get; set; }
+
+        public Daldevel.RemoteDesktopManager.RemoteRegistryKeyValueType Type { get; set; }
     }
 }

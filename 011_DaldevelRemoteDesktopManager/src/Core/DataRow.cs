@@ -21,5 +21,15 @@ namespace Core
             get => this.values.TryGetValue(columnName, out var value) ? value : null;
             set => this.values[columnName] = value;
         }
+
+        /// <summary>
+        /// The value of the table's column at that position.
+        /// </summary>
+        public object this[int columnIndex] => this[this.Rows.Columns[columnIndex].ColumnName];
+
+        /// <summary>
+        /// The row's values by column name.
+        /// </summary>
+        public static explicit operator Dictionary<string, object>(DataRow row) => row?.values;
     }
 }

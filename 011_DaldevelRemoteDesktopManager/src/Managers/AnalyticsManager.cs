@@ -15,6 +15,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private const int MaxPendingEvents = 1000;
         private static readonly List<AnalyticsEvent> pendingEvents = new List<AnalyticsEvent>();
 
+        /// <summary>Starts a session's collection with an empty queue.</summary>
+        public static void Initialize()
+        {
+            lock (pendingEvents)
+                pendingEvents.Clear();
+        }
+
+        public static void AddApplicationStartEvent() => Add("ApplicationStart", new Dictionary<string, object>());
+
+        public static void AddCrashEvent(bool isHandled, string details) => Add("Crash", new Dictionary<string, object> { ["Handled"] = isHandled, ["Details"] = details });
+
         public static void AddCredentialConnectionEvent(Connection connection) => AddCredentialConnectionEvent(connection?.ConnectionType.ToString());
 
         public static void AddCredentialConnectionEvent(string credentialType) => Add("CredentialConnection", new Dictionary<string, object> { ["Type"] = credentialType });

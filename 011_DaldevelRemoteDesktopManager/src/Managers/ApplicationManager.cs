@@ -27,6 +27,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static bool IsRemoteDesktopManager => ApplicationService.IsRemoteDesktopManager;
         internal static string Version => ApplicationService.Version;
 
+        /// <summary>
+        /// Option values read once at launch; a later change of the option takes effect only after
+        /// a restart, and the preferences compare against these to say so.
+        /// </summary>
+        internal static int InitialHttpBrowserLinkerPort { get; set; }
+
+        internal static bool InitialSupportsAutomaticGraphicsSwitching { get; set; }
+
         internal static void DoEvents()
         {
             ApplicationService.DoEvents();

@@ -27,6 +27,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ClipboardService.Copy(properties, showEmptyMessage);
         }
 
+        /// <summary>
+        /// Copies values marked as sensitive.
+        /// </summary>
+        internal static bool CopySecure(string value, bool showEmptyMessage = false)
+        {
+            return ClipboardService.Copy(value, true, showEmptyMessage);
+        }
+
+        internal static bool CopySecure(string[] values, bool showEmptyMessage = false)
+        {
+            return ClipboardService.Copy(System.Array.ConvertAll(values, value => (value, true)), showEmptyMessage);
+        }
+
         internal static string GetText()
         {
             return ClipboardService.GetText();

@@ -71,5 +71,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             DataEntryConnectionTypeService.TouchLoginCredentials(connection, prompt);
         }
+
+        /// <summary>
+        /// Records that the entry's password was shown, with the reveal comment.
+        /// </summary>
+        internal static void TouchViewPassword(Connection connection, OpenSessionComment prompt)
+        {
+            DataEntryConnectionTypeService.TouchViewPassword(connection, prompt);
+        }
     }
 }

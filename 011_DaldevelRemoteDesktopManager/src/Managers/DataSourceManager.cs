@@ -37,9 +37,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// current UI engine.
         /// </summary>
         internal static DataSources.BaseConnectionDataSource CurrentUIDataSource => EngineCurrencyManager.CurrentUIEngine?.DataSource;
+
+        /// <summary>
+        /// Credentials, and session tools, are listed with the sessions (no root of their own) when the
+        /// policy forces it.
+        /// </summary>
+        internal static bool MergeCredentials => PolicyManager.Policy?.EnableMergeCredentialListWithSessions ?? false;
+
+        internal static bool MergeSessionTools => PolicyManager.Policy?.EnableMergeSessionToolListWithSessions ?? false;
         internal static bool ChangingDataSourceFromSave_RDMW16784 => DataSourceService.ChangingDataSourceFromSave_RDMW16784;
 
         internal static DataSourceSessionState CurrentSessionState => DataSourceService.CurrentSessionState;
+
+        /// <summary>
+        /// The data source in use (see ConnectionManager.DataSource).
+        /// </summary>
+        internal static DataSources.BaseConnectionDataSource DataSource => ConnectionManager.DataSource;
+
+        internal static DataSources.BaseConnectionDataSource GetCurrentDataSource() => DataSource;
 
         internal static DataSources.BaseConnectionDataSource[] DataSources => DataSourceService.DataSources;
         
@@ -232,11 +247,34 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Saves the user settings of the current UI engine.
+        /// </summary>
+        internal static void SaveUserSettings() => SaveUserSettings(EngineCurrencyManager.CurrentUIEngine);
+
+        /// <summary>
         /// Returns the service's result for the engine's database upgrade.
         /// </summary>
         internal static bool UpgradeDatabase(ConnectionEngine engine)
         {
             return DataSourceService.UpgradeDatabase(engine);
         }
+
+        /// <summary>
+        /// Resolution of stored passwords and sensitive values is done by the data source in use
+        /// (the engine's when one is given).
+        /// </summary>
+        internal static string ResolvePassword(string value) => DataSource.ResolvePassword(value);
+
+        internal static string ResolvePasswordHistory(Connection connection, PasswordHistory passwordHistory) => DataSource.ResolvePasswordHistory(connection, passwordHistory);
+
+        internal static void ResolvePasswords(Connection connection, ConnectionEngine engine = null) => (engine?.DataSource ?? DataSource).ResolvePasswords(connection);
+
+        internal static void ResolvePasswords(Connection connection, AttachmentItem attachment) => DataSource.ResolvePasswords(connection, attachment);
+
+        internal static string ResolveSensitive(string value) => DataSource.ResolveSensitive(value);
+
+        internal static string ResolveSensitiveHistory(Connection connection, PasswordHistory passwordHistory) => DataSource.ResolveSensitiveHistory(connection, passwordHistory);
+
+        internal static void ResolveSensitives(Connection connection, ConnectionEngine engine = null) => (engine?.DataSource ?? DataSource).ResolveSensitives(connection);
     }
 }

@@ -18,6 +18,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static string ApplicationDirectory => Kernel.FileService.ApplicationDirectory;
 
+        /// <summary>
+        /// The application's home (its data directory), where the start looks for its own files.
+        /// </summary>
+        internal static string ApplicationHomeDirectory => Kernel.FileService.ApplicationDirectory;
+
         internal static string ConnectionLogFileName => Kernel.FileService.ConnectionLogFileName;
 
         /// <summary>

@@ -1,5 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -16,6 +17,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return (isPrivateVault ? PrivateConnectionManager.Engine : EngineCurrencyManager.CurrentUIEngine).FindConnectionsInGroup(currentGroup, excludeGroup, filter);
         }
+
+        /// <summary>
+        /// The folder entries of these entries, from the current UI engine.
+        /// </summary>
+        internal static List<Connection> GetConnectionGroupList(Connection[] connections, bool showCredentialGroupOnly = false, bool loadCredentialsInSessions = true) => GetConnectionGroupList(EngineCurrencyManager.CurrentUIEngine, connections, showCredentialGroupOnly, loadCredentialsInSessions);
+
+        internal static List<Connection> GetConnectionGroupList(ConnectionEngine engine, Connection[] connections, bool showCredentialGroupOnly = false, bool loadCredentialsInSessions = true) => Kernel.GroupConnectionService.GetConnectionGroupList(engine, connections, showCredentialGroupOnly, loadCredentialsInSessions);
+
+        /// <summary>
+        /// The folders that go under the credentials root: those of credentials, or holding credentials only.
+        /// </summary>
+        internal static IEnumerable<Connection> GetCredentialGroupList(Connection[] connections) => GetConnectionGroupList(connections, false, false).Where(c => c.ConnectionType == ConnectionType.Credential || (c.GroupDetails?.IsCredendialOnly ?? false));
+
+        /// <summary>
+        /// The folders that go under the session tools root: those of session tools, or holding session tools only.
+        /// </summary>
+        internal static IEnumerable<Connection> GetSessionToolGroupList(Connection[] connections) => GetConnectionGroupList(connections, false, false).Where(c => c.ConnectionType == ConnectionType.SessionTool || (c.GroupDetails?.IsSessionToolOnly ?? false));
 
         internal static Connection[] SplitInGroupConnections(ConnectionEngine engine, string groupName, bool allowNull, bool isFolder = false) => Kernel.GroupConnectionService.SplitInGroupConnections(engine, groupName, allowNull, isFolder);
 

@@ -25,6 +25,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         
         internal static Image GetLargeImage(Connection connection) => Kernel.ImageService.GetLargeImage(connection);
 
+        /// <summary>
+        /// The entry's index in the small image list, or its selected image's.
+        /// </summary>
+        internal static int GetImageIndex(Connection connection, bool selected = false) => Kernel.ImageService.GetImageIndex(connection, selected);
+
         internal static Image GetSmallImage(Connection connection) => Kernel.ImageService.GetSmallImage(connection);
 
         internal static Image GetDefaultLargeImage(ConnectionType connectionType, string connectionSubType) => Kernel.ImageService.GetDefaultLargeImage(connectionType, connectionSubType);

@@ -32,6 +32,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return new Image(svgName, size);
         }
 
+        /// <summary>
+        /// The art of this name at small size. subType names a variant of a connection type's art;
+        /// no variant has art of its own here.
+        /// </summary>
+        public static Image GetSmallImage(string name, string subType = null)
+        {
+            return new Image(name, SmallSize);
+        }
+
+        public static Image GetLargeImage(string name, string subType = null)
+        {
+            return new Image(name, LargeSize);
+        }
+
         public static Image GetRibbonSmall(string svgName)
         {
             return GetSvgSmallImage(svgName);

@@ -38,5 +38,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		internal static bool IsOpened(Connection connection, bool checkForConnectionType = false) => Kernel.OpenedConnectionService.IsOpened(connection, checkForConnectionType);
 
 		internal static void UpdateConnectionInfo(Connection connection) => Kernel.OpenedConnectionService.UpdateConnectionInfo(connection);
+
+		/// <summary>
+		/// Whether the entry is open in an embedded tab of the application.
+		/// </summary>
+		internal static bool IsOpenedEmbedded(Connection connection) => connection != null && (Kernel.OpenedConnectionService.Find(connection.ID)?.ConnectionResult?.IsOpenedEmbedded ?? false);
 	}
 }

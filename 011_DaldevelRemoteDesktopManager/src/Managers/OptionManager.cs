@@ -58,5 +58,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static void SaveOptionExtension() => Kernel.OptionService.SaveOptionExtension();
 
         internal static void SaveOptionsSensitive() => Kernel.OptionService.SaveOptionsSensitive();
+
+        /// <summary>
+        /// Saves the options and their encryption, extension and sensitive parts.
+        /// </summary>
+        internal static void SaveAllOptions()
+        {
+            SaveOptions();
+            SaveOptionsEncryption();
+            SaveOptionExtension();
+            SaveOptionsSensitive();
+        }
     }
 }

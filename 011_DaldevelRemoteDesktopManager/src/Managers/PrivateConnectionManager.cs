@@ -404,6 +404,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ImageResources.GetSvgImage(SvgNames.PrivateVaultRepository, ImagePaletteManager.DefaultColor, size);
         }
 
+        /// <summary>
+        /// Whether the entry belongs to a private vault.
+        /// </summary>
+        public static bool IsPrivateConnection(Connection connection) => connection?.IsPrivate == true;
+
         public static bool IsSupported(BaseConnectionDataSource dataSource = null)
         {
             dataSource ??= ConnectionManager.DataSource;

@@ -14,6 +14,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 : RemoteCommandDispatcher.ExecuteCommand<T, U>(commandName, context, parameter, true);
         }
 
+        /// <summary>
+        /// For commands that take no parameter.
+        /// </summary>
+        public static T Execute<T, U>(Connection connection, string commandName, ConnectionContext context)
+        {
+            return Execute<T, U>(connection, commandName, context, default);
+        }
+
         public static void ExecuteRemoteCommands(Connection connection, RemoteCommandBatchContext batch)
         {
             // A null batch runs nothing.

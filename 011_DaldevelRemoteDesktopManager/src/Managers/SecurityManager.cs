@@ -27,6 +27,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         #endregion
         public static bool DelayedAccessCheckActivated { get; set; }
 
+        /// <summary>
+        /// Forwards to the security rules of the engine that loaded the entry, or of the current
+        /// data source for a null entry.
+        /// </summary>
+        public static bool AllowRevealPassword(Business.Connection connection, bool dontCheckConnection = false) => connection.EngineOrDefault().Security.AllowRevealPassword(connection, dontCheckConnection);
+
+        public static bool CanViewPassword(Business.Connection connection) => connection.EngineOrDefault().Security.CanViewPassword(connection);
+
         #region Public properties
 
         /// <summary>

@@ -21,5 +21,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool GetDefaultValue(SecurityRoleRight right) => right != SecurityRoleRight.None;
 
         public static bool GetDefaultValue(SecurityRoleDataSourceRight right) => right != SecurityRoleDataSourceRight.None;
+
+        /// <summary>
+        /// The static checks forward to the role rules of the engine that loaded the entry, or of
+        /// the current data source when there is none.
+        /// </summary>
+        public static bool HasAccess(SecurityRoleDataSourceRight right) => EngineCurrencyManager.DataSourceEngine.Role.HasAccess(right);
+
+        public static bool HasAccess(Business.Connection connection, SecurityRoleRight right) => connection.EngineOrDefault().Role.HasAccess(connection, right);
+
+        public static bool CanView(Business.Connection connection, bool defaultRootCanView = true) => connection.EngineOrDefault().Role.CanView(connection, defaultRootCanView);
+
+        public static bool CanViewPassword(Business.Connection connection) => connection.EngineOrDefault().Role.CanViewPassword(connection);
+
+        public static bool CanViewPasswordHistory(Business.Connection connection) => connection.EngineOrDefault().Role.CanViewPasswordHistory(connection);
     }
 }

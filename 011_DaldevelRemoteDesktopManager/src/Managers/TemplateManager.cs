@@ -15,6 +15,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static Connection[] LocalTemplates { get { return TemplateService.LocalTemplates; } }
 
         /// <summary>
+        /// Whether the current data source keeps shared templates.
+        /// </summary>
+        internal static bool IsSharedTemplateSupported => ConnectionManager.DataSource?.IsSharedTemplateSupported ?? false;
+
+        internal static Connection[] SharedTemplates => TemplateService.SharedTemplates;
+
+        internal static SortableBindingList<Connection> Templates => TemplateService.Templates;
+
+        internal static void AddTemplate(Connection connection, bool b) => TemplateService.AddTemplate(connection, b);
+
+        internal static void RemoveLocalTemplate(Connection connection) => TemplateService.RemoveLocalTemplate(connection);
+
+        internal static void RemoveSharedTemplate(Connection connection) => TemplateService.RemoveSharedTemplate(connection);
+
+        /// <summary>
         /// The VPN and custom image parts default to off, unlike the other parts, so callers must
         /// opt in to copy them.
         /// </summary>
@@ -73,6 +88,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static Connection FindTemplateByName(string templateName)
         {
             return TemplateService.FindTemplateByName(templateName);
+        }
+
+        /// <summary>
+        /// The data source's template (shared with its users) of that ID, or null.
+        /// </summary>
+        internal static Connection FindSharedTemplate(string id)
+        {
+            return TemplateService.FindTemplate(id, false);
+        }
+
+        internal static string GetTemplateName(Connection connection)
+        {
+            return TemplateService.GetTemplateName(connection);
         }
 
         internal static void InitializeTemplateInstance(Connection connection, bool resetId = true)

@@ -24,6 +24,34 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         internal static ITreeList CurrentTreeView { get { return UIService.FrmMain.TreeSource?.TreeView; } }
         internal static string DefaultFormTitle { get { return ApplicationManager.ApplicationName; } }
+        private static string versionLabel;
+
+        /// <summary>
+        /// Built once: the version, then the running architecture when known, then the beta label
+        /// in parentheses.
+        /// </summary>
+        internal static string VersionLabel
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(versionLabel))
+                {
+                    versionLabel = ApplicationManager.Version;
+                    var architecture = SystemManager.RunningArchitectureBit;
+                    if (!string.IsNullOrEmpty(architecture))
+                    {
+                        versionLabel = $"{versionLabel} {architecture}";
+                    }
+
+                    if (RegistrationManager.IsBeta)
+                    {
+                        versionLabel = $"{versionLabel} ({Properties.UIResources.lblBeta})";
+                    }
+                }
+
+                return versionLabel;
+            }
+        }
         internal static IMainForm FrmMain { get { return UIService.FrmMain; } }
         /// <summary>
         /// Setters write through to UIService, so this state is shared with every other user of the

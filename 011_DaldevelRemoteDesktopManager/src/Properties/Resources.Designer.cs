@@ -113,6 +113,11 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string Ex_ImageLarge_FileExtension => ResourceManager.GetString(nameof(Ex_ImageLarge_FileExtension), Culture);
         public static string Ex_ImageSmall_FileExtension => ResourceManager.GetString(nameof(Ex_ImageSmall_FileExtension), Culture);
         public static string KeyAccessToSecretValuesMain => ResourceManager.GetString(nameof(KeyAccessToSecretValuesMain), Culture);
+        public static string ConfigurationApply => ResourceManager.GetString(nameof(ConfigurationApply), Culture);
+        public static string ConfigurationDefaultFileName => ResourceManager.GetString(nameof(ConfigurationDefaultFileName), Culture);
+        public static string ConfigurationDoNotApply => ResourceManager.GetString(nameof(ConfigurationDoNotApply), Culture);
+        public static string ConfigurationLicenseBeusefulUsedForRdmAddon => ResourceManager.GetString(nameof(ConfigurationLicenseBeusefulUsedForRdmAddon), Culture);
+        public static string FileExtensionTRP => ResourceManager.GetString(nameof(FileExtensionTRP), Culture);
         public static string VPNService_CloseVPNConnection => ResourceManager.GetString(nameof(VPNService_CloseVPNConnection), Culture);
         public static string VPNService_OpenVPNConnection => ResourceManager.GetString(nameof(VPNService_OpenVPNConnection), Culture);
 

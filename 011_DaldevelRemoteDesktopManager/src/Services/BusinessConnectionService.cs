@@ -1,4 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using RemoteDesktopManager.AddOn;
 
@@ -10,6 +11,18 @@ namespace Daldevel.RemoteDesktopManager.Services
     public class BusinessConnectionService
     {
         public void AfterConnect(Connection connection) => Kernel.ConnectionTypeService.AfterConnect(connection);
+
+        /// <summary>
+        /// The data source in use.
+        /// </summary>
+        public BaseConnectionDataSource DataSource => ConnectionManager.DataSource;
+
+        public bool IsReady => DataSourceManager.IsReady;
+
+        /// <summary>
+        /// The entries of the data source in use.
+        /// </summary>
+        public Connection[] Connections => ConnectionManager.Connections;
 
         public Connection FindConnection(Guid? connectionID) => EngineCurrencyManager.DataSourceEngine.FindConnection(connectionID);
 
@@ -33,6 +46,12 @@ namespace Daldevel.RemoteDesktopManager.Services
             var result = BusinessSessionRecordingParameters.Get().ResolveSessionRecordingFileName(connection, sessionRecordingID, recordingType, sessionRecordingMode);
             return new StartRecordingResult(result.FileName, result.CanStartRecording, result.IsCancelled);
         }
+
+        /// <summary>
+        /// Saves the entry in the data source; the destination names the vault the caller means, which the data source's
+        /// engine already decides.
+        /// </summary>
+        public void SaveConnection(BaseConnectionDataSource dataSource, Connection connection, Connection original = null, ConnectionDataSourceDestination destination = ConnectionDataSourceDestination.Default, bool refreshTreeWhenOffline = true, bool doSaveAttachment = true) => ConnectionManager.SaveConnection(dataSource, connection, original, refreshTreeWhenOffline, doSaveAttachment);
 
         public SessionRecordingMode ResolveSessionRecordingMode(Connection connection) => SessionRecordingManager.ResolveSessionRecordingMode(connection, null);
 

@@ -20,6 +20,11 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         string DBID { get; }
 
+        /// <summary>
+        /// The data source in use.
+        /// </summary>
+        BaseConnectionDataSource DataSource { get; }
+
         BaseConnectionDataSource[] DataSources { get; }
 
         /// <summary>
@@ -94,6 +99,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         void PromptVersionMismatchMessage(Guid dataSourceId);
         void RemoveSessionState(string dataSourceId);
         void SaveUserSettings(ConnectionEngine engine);
+        void SaveUserSettings() => SaveUserSettings(EngineCurrencyManager.CurrentUIEngine);
         void SelectDataSource();
 
         void SaveDataSourceSettings(BaseConnectionDataSource dataSource, DataSourceSettings newDataSourceSettings);

@@ -12,6 +12,11 @@ namespace Daldevel.RemoteDesktopManager.Services
     {
         bool IsBeta { get; }
 
+        /// <summary>
+        /// Whether this is the free edition; the start sets it for the edition it launches.
+        /// </summary>
+        bool IsFreeEdition { get; set; }
+
         bool IsTrial { get; }
 
         string Serial { get; set; }

@@ -75,7 +75,14 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         void LegacyAddTemplate(Connection connection, bool b);
 
+        /// <summary>
+        /// The same addition as LegacyAddTemplate, under the name the editors call.
+        /// </summary>
+        void AddTemplate(Connection connection, bool b) => LegacyAddTemplate(connection, b);
+
         void RemoveLocalTemplate(Connection connection);
+
+        void RemoveSharedTemplate(Connection connection);
 
         void ResetDefaultTypeTemplate(string defaultTemplateTypeId);
 

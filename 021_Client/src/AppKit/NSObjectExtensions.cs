@@ -27,6 +27,14 @@ namespace AppKit
 		{
 		}
 
+		/// <summary>
+		/// A binding with no options.
+		/// </summary>
+		public static void Bind(this NSObject target, string binding, NSObject observable, string keyPath)
+		{
+			target.Bind(new NSString(binding), observable, keyPath, (NSDictionary)null);
+		}
+
 		public static void Bind(this NSObject target, string binding, NSObject observable, string keyPath, AppKit.BindingOptions options)
 		{
 			target.Bind(new NSString(binding), observable, keyPath, options?.ToDictionary());

@@ -17,5 +17,10 @@ namespace AppKit
 				NSLayoutConstraint.Create(view, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, container, NSLayoutAttribute.Bottom, 1, 0),
 			});
 		}
+
+		/// <summary>
+		/// True while the view stands in a window.
+		/// </summary>
+		public static bool InWindow(this NSView view) => view.Window != null;
 	}
 }

@@ -28,6 +28,9 @@ namespace Client
 		public const string BindingHidden = "hidden";
 		public const string CanRemove = "canRemove";
 		public const string AllowsMultipleSelection = "allowsMultipleSelection";
+		public const string ContentEnabled = "enabled";
+		public const string ContentValueBinding = "value";
+		public const string NSValueTransformerBindingEnabled = "enabled";
 
 		public static readonly NSString NSValueBinding = new NSString("value");
 		public static readonly NSString NSEnabledBinding = new NSString("enabled");
@@ -63,6 +66,7 @@ namespace Client
 		public static readonly NSString NSParagraphStyleAttributeName = new NSString("NSParagraphStyle");
 		public static readonly NSString NSUnderlineStyleAttributeName = new NSString("NSUnderline");
 		public static readonly NSString NSKernAttributeName = new NSString("NSKern");
+		public static readonly NSString NSShadowAttributeName = new NSString("NSShadow");
 
 		#endregion
 
@@ -71,8 +75,54 @@ namespace Client
 		public const string NSImageNameComputer = "NSComputer";
 		public const string NSImageNamePreferencesGeneral = "NSPreferencesGeneral";
 		public const string NSImageNameNetwork = "NSNetwork";
+		public const string NSImageNameActionTemplate = "NSActionTemplate";
+		public const string NSImageNameAddTemplate = "NSAddTemplate";
+		public const string NSImageNameGoLeftTemplate = "NSGoLeftTemplate";
+		public const string NSImageNameGoRightTemplate = "NSGoRightTemplate";
+		public const string NSImageNameIconViewTemplate = "NSIconViewTemplate";
+		public const string NSImageNameListViewTemplate = "NSListViewTemplate";
+		public const string NSImageNameLockLockedTemplate = "NSLockLockedTemplate";
+		public const string NSImageNameLockUnlockedTemplate = "NSLockUnlockedTemplate";
+		public const string NSImageNameQuickLookTemplate = "NSQuickLookTemplate";
+		public const string NSImageNameRefreshTemplate = "NSRefreshTemplate";
+		public const string NSImageNameRemoveTemplate = "NSRemoveTemplate";
+		public const string NSImageNameShareTemplate = "NSShareTemplate";
+		public const string NSImageNameStopProgressTemplate = "NSStopProgressTemplate";
 		public const string NSToolbarFlexibleSpaceItemIdentifier = "NSToolbarFlexibleSpaceItem";
 		public const string NSToolbarSpaceItemIdentifier = "NSToolbarSpaceItem";
+
+		#endregion
+
+		#region Errors
+
+		/// <summary>
+		/// Foundation's URL loading error codes (NSURLErrorDomain).
+		/// </summary>
+		public enum NSURLError
+		{
+			Unknown = -1,
+			Cancelled = -999,
+			BadURL = -1000,
+			TimedOut = -1001,
+			UnsupportedURL = -1002,
+			CannotFindHost = -1003,
+			CannotConnectToHost = -1004,
+			NetworkConnectionLost = -1005,
+			DNSLookupFailed = -1006,
+			HTTPTooManyRedirects = -1007,
+			ResourceUnavailable = -1008,
+			NotConnectedToInternet = -1009,
+			BadServerResponse = -1011,
+			UserCancelledAuthentication = -1012,
+			UserAuthenticationRequired = -1013,
+			SecureConnectionFailed = -1200,
+			ServerCertificateHasBadDate = -1201,
+			ServerCertificateUntrusted = -1202,
+			ServerCertificateHasUnknownRoot = -1203,
+			ServerCertificateNotYetValid = -1204,
+			ClientCertificateRejected = -1205,
+			ClientCertificateRequired = -1206,
+		}
 
 		#endregion
 	}

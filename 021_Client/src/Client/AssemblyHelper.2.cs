@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace Client
 {
-    public static class AssemblyHelper
+    public static partial class AssemblyHelper
     {
         #region Class Methods
 

@@ -7,7 +7,7 @@ namespace Client
   /// Finds the loaded assembly named "Client" on first access and caches it. First throws if no
   /// such assembly is loaded.
   /// </summary>
-  public static class AssemblyHelper
+  public static partial class AssemblyHelper
   {
     private const string CLIENT_ASSEMBLY_NAME = "Client";
     private static Assembly clientAssembly;

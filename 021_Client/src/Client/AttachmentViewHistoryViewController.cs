@@ -9,9 +9,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Exceptions;
 using Client.Scaffolds;
-using static Client.AttachmentViewController;
+using static Daldevel.RemoteDesktopManager.AttachmentViewController;
 
 namespace Client
 {
@@ -554,6 +553,29 @@ namespace Client
 
                 UpdateUI();
             }
+        }
+
+        /// <summary>
+        /// Reloads the list: in connection mode the records of the entry's deleted attachments (to
+        /// resurrect), otherwise the attachment's own records, keeping those whose file name holds
+        /// the search text. Then the buttons follow the new selection.
+        /// </summary>
+        private void UpdateUI()
+        {
+            var attachments = ConnectionManager.DataSource.Attachment;
+            _histories = IsConnectionAttachment
+                ? attachments.GetAttachmentsHistoryDeleted(ConnectionId)
+                : attachments.GetAttachmentHistory(ConnectionId, _attachment.AttachmentItem.ID);
+
+            historyArrayController.Clear();
+            if (_histories != null)
+            {
+                historyArrayController.AddRange(_histories
+                    .Where(h => string.IsNullOrEmpty(SearchValue) || (h.FileName ?? string.Empty).Contains(SearchValue, StringComparison.OrdinalIgnoreCase))
+                    .Select(h => new AttachmentHistoryEntityModel(h)));
+            }
+
+            OnChangeSelection();
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace Client
 			Daldevel.RemoteDesktopManager.Services.Application.PushClient(this);
 
 			// In single-instance mode the arguments go to the running instance and the start stops.
-			if (!OptionManager.AllowMultiInstance)
+			if (!OptionManager.Options.AllowMultiInstance)
 			{
 				InstanceManager.OneInstance = true;
 				if (!InstanceManager.CheckInstance())

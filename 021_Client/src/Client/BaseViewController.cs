@@ -55,6 +55,19 @@ namespace Client
 		public IDialogHost DialogHost { get; set; }
 
 		/// <summary>
+		/// True while a dialog shows this controller.
+		/// </summary>
+		public bool IsDialog => DialogHost != null;
+
+		/// <summary>
+		/// Saves the options this view keeps (its filters, columns, ...); the hosts call it when
+		/// they close.
+		/// </summary>
+		public virtual void SaveOptions()
+		{
+		}
+
+		/// <summary>
 		/// Controls the dialog shows beside its own buttons.
 		/// </summary>
 		public virtual IEnumerable<NSControl> AdditionalDialogControls => null;
@@ -86,6 +99,16 @@ namespace Client
 		}
 
 		internal bool CanCancel() => OnBeforeCancelClick();
+
+		/// <summary>
+		/// Whether the controller's host may show a credentials tab beside it (embedded sessions do).
+		/// </summary>
+		public virtual bool AllowCredentialsTab => false;
+
+		/// <summary>
+		/// Whether the controller works in its parent's session (embedded sessions have their own).
+		/// </summary>
+		public virtual bool UseParentSession() => true;
 
 		/// <summary>
 		/// The observations this controller makes; Release ends them.

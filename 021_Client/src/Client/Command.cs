@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Commands;
 using Daldevel.RemoteDesktopManager.Localizations;
 using Daldevel.RemoteDesktopManager.Managers;
 using ObjCRuntime;

@@ -437,7 +437,7 @@ namespace Client
                 var item = new ConnectionItemView(ItemTypeEnum.Contact);
                 item.Name = descriptor.Name;
 
-                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.MetaContact);
+                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.Contact);
                 conn.MetaInformation.ContactType = descriptor.ConnectionType;
                 conn.MetaInformation.ConnectionSubType = descriptor.SubType;
 
@@ -472,7 +472,7 @@ namespace Client
                 var item = new ConnectionItemView(ItemTypeEnum.Credential);
                 item.Name = descriptor.Name;
 
-                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.MetaCredential);
+                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.Credential);
                 conn.Credentials.CredentialType = descriptor.ConnectionType;
                 conn.Credentials.ConnectionSubType = descriptor.SubType;
 
@@ -565,7 +565,7 @@ namespace Client
 
             var item = new ConnectionItemView(itemType);
             item.Name = name;
-            Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.MetaDataEntry);
+            Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.DataEntry);
             conn.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo(descriptor.ConnectionType, descriptor.SubType));
             item.Keywords = descriptor.Keywords;
             item.IsMisc = descriptor.IsMisc;
@@ -595,7 +595,7 @@ namespace Client
                 var item = new ConnectionItemView(ItemTypeEnum.Document);
                 item.Name = descriptor.Name;
 
-                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.MetaDocument);
+                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.Document);
                 conn.Document.DocumentType = descriptor.ConnectionType;
                 conn.Document.ConnectionSubType = descriptor.SubType;
 
@@ -630,7 +630,7 @@ namespace Client
                 var item = new ConnectionItemView(ItemTypeEnum.Group);
                 item.Name = descriptor.Name;
 
-                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.MetaGroup);
+                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.Group);
                 conn.GroupDetails.GroupType = descriptor.ConnectionType;
                 conn.GroupDetails.ConnectionSubType = descriptor.SubType;
 
@@ -665,7 +665,7 @@ namespace Client
                 var item = new ConnectionItemView(ItemTypeEnum.ScriptTool);
                 item.Name = descriptor.Name;
 
-                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.MetaScriptTool);
+                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.SessionTool);
                 conn.Tools.ConnectionType = descriptor.ConnectionType;
                 conn.Tools.ConnectionSubType = descriptor.SubType;
 
@@ -700,7 +700,7 @@ namespace Client
                 var item = new ConnectionItemView(ItemTypeEnum.SyncConnection);
                 item.Name = descriptor.Name;
 
-                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.MetaSync);
+                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.Sync);
                 conn.Sync.SyncType = descriptor.ConnectionType;
                 conn.Sync.ConnectionSubType = descriptor.SubType;
 
@@ -772,7 +772,7 @@ namespace Client
                 var item = new ConnectionItemView(ItemTypeEnum.VPN);
                 item.Name = descriptor.Name;
 
-                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.MetaVPN);
+                Connection conn = ConnectionManager.CreateConnectionInstance(ConnectionType.VPN);
                 conn.VPN.Application = descriptor.Application;
                 conn.VPN.ApplicationSubType = descriptor.ApplicationSubType;
 

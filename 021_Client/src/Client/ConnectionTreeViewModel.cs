@@ -306,7 +306,7 @@ namespace Client
             {
                 // A copy made while offline is marked as an add so that it is treated as a new
                 // entry when the data is later synchronised.
-                if (Managers.OfflineManager.IsOffline)
+                if (Daldevel.RemoteDesktopManager.Managers.OfflineManager.IsOffline)
                 {
                     sourceConnection.OfflineAction = Daldevel.RemoteDesktopManager.OfflineAction.Add;
                 }
@@ -392,13 +392,13 @@ namespace Client
                     connection.Group = destinationNodeTagString + connection.Group.Substring(StringUtils.NullToEmpty(sourceNodeTagString).Length, (connection.Group.Length - StringUtils.NullToEmpty(sourceNodeTagString).Length));
                 }
 
-                if (copy && Managers.OfflineManager.IsOffline)
+                if (copy && Daldevel.RemoteDesktopManager.Managers.OfflineManager.IsOffline)
                 {
                     connection.OfflineAction = Daldevel.RemoteDesktopManager.OfflineAction.Add;
                 }
 
 
-                Daldevel.RemoteDesktopManager.Kernel.ConnectionService.SaveConnection(Managers.ConnectionManager.DataSource, connection);
+                Daldevel.RemoteDesktopManager.Kernel.ConnectionService.SaveConnection(Daldevel.RemoteDesktopManager.Managers.ConnectionManager.DataSource, connection);
                 movedConnections.Add(connection);
             }
         }
@@ -504,9 +504,9 @@ namespace Client
                 }
 
                 using (var generalProfiler = DebugStopwatchManager.Create("LoadItems", true, ProfilerLevel.Normal))
-                using (var extractGroupProfiler = DebugStopwatchManager.Create("Extract Group", generalProfiler, parentCounterIsPartOf: false, isIndependent: false, profilerLevel: ProfilerLevel.Normal))
-                using (var loadingProfiler = DebugStopwatchManager.Create("Loading", generalProfiler, parentCounterIsPartOf: false, isIndependent: false, profilerLevel: ProfilerLevel.Normal))
-                using (var sortProfiler = DebugStopwatchManager.Create("Sort", generalProfiler, parentCounterIsPartOf: false, isIndependent: false, profilerLevel: ProfilerLevel.Normal))
+                using (var extractGroupProfiler = DebugStopwatchManager.Create("Extract Group", generalProfiler, start: false, level: ProfilerLevel.Normal))
+                using (var loadingProfiler = DebugStopwatchManager.Create("Loading", generalProfiler, start: false, level: ProfilerLevel.Normal))
+                using (var sortProfiler = DebugStopwatchManager.Create("Sort", generalProfiler, start: false, level: ProfilerLevel.Normal))
                 {
                     try
                     {
@@ -516,22 +516,22 @@ namespace Client
 
                         // Every early return leaves a single message node as the only item. The
                         // finally block still refreshes the tree.
-                        if (!Managers.RegistrationManager.IsReady || (Managers.DataSourceManager.DataSource.IsEnterpriseDataSource && !Managers.RegistrationManager.IsEnterpriseEdition))
+                        if (!Daldevel.RemoteDesktopManager.Managers.RegistrationManager.IsReady() || (Daldevel.RemoteDesktopManager.Managers.DataSourceManager.DataSource.IsEnterpriseDataSource && !Daldevel.RemoteDesktopManager.Managers.RegistrationManager.IsEnterpriseEdition))
                         {
                             var item = DummyItem(UIResources.lblNoEnterpriseLicenseFound, null);
                             return;
                         }
 
-                        var isConnectionReady = Managers.ConnectionManager.IsReady;
+                        var isConnectionReady = Daldevel.RemoteDesktopManager.Managers.ConnectionManager.IsReady;
                         if (ConnectionSourceContext == Daldevel.RemoteDesktopManager.ConnectionSourceContext.PrivateVaultEngine)
                         {
                             isConnectionReady = Daldevel.RemoteDesktopManager.Kernel.PrivateConnectionService.IsReady;
                         }
 
 
-                        if (!isConnectionReady && !Managers.OfflineManager.IsOffline)
+                        if (!isConnectionReady && !Daldevel.RemoteDesktopManager.Managers.OfflineManager.IsOffline)
                         {
-                            var item = DummyItem(Managers.RepositoryManager.IsLocked ? UIResources.lblLocked : UIResources.lblNotConnected, null);
+                            var item = DummyItem(Daldevel.RemoteDesktopManager.Managers.RepositoryManager.IsLocked ? UIResources.lblLocked : UIResources.lblNotConnected, null);
                             return;
                         }
 
@@ -546,7 +546,7 @@ namespace Client
                         CredentialsRoot = null;
                         // A separate credentials root exists only when credentials are not merged
                         // into sessions, or when the view shows credential groups only.
-                        if (!Managers.DataSourceManager.MergeCredentials || this.ShowCredentialGroupOnly)
+                        if (!Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeCredentials || this.ShowCredentialGroupOnly)
                         {
                             if (CanLoadCredentialRoot(connections))
                             {
@@ -556,7 +556,7 @@ namespace Client
                         }
 
                         SessionToolsRoot = null;
-                        if (!Managers.DataSourceManager.MergeSessionTools || this.ShowSessionToolGroupOnly)
+                        if (!Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeSessionTools || this.ShowSessionToolGroupOnly)
                         {
                             if (CanLoadSessionToolRoot(connections))
                             {
@@ -579,12 +579,12 @@ namespace Client
                             {
                                 extractGroupProfiler.Run(true);
 
-                                foreach (var connection in Managers.GroupConnectionManager.GetConnectionGroupList(connections, ShowCredentialGroupOnly, LoadCredentialsInSessions))
+                                foreach (var connection in Daldevel.RemoteDesktopManager.Managers.GroupConnectionManager.GetConnectionGroupList(connections, ShowCredentialGroupOnly, LoadCredentialsInSessions))
                                 {
                                     switch (connection.ConnectionType)
                                     {
                                         case Daldevel.RemoteDesktopManager.ConnectionType.Credential:
-                                            if (Managers.DataSourceManager.MergeCredentials)
+                                            if (Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeCredentials)
                                             {
                                                 AppendGroupOrRelatedNode(SessionsRoot, connection.GroupMain, null);
                                             }
@@ -595,7 +595,7 @@ namespace Client
                                             break;
 
                                         case Daldevel.RemoteDesktopManager.ConnectionType.SessionTool:
-                                            if (Managers.DataSourceManager.MergeSessionTools)
+                                            if (Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeSessionTools)
                                             {
                                                 AppendGroupOrRelatedNode(SessionsRoot, connection.GroupMain, null);
                                             }
@@ -619,7 +619,7 @@ namespace Client
                         // Reversing first means the last insert is the first entry, so entries
                         // keep their incoming order and appear ahead of the group nodes created
                         // above.
-                        if (Managers.OptionManager.Options.ShowTreeViewGroupLast)
+                        if (Daldevel.RemoteDesktopManager.Managers.OptionManager.Options.ShowTreeViewGroupLast)
                         {
                             Array.Reverse(connections);
                         }
@@ -649,7 +649,7 @@ namespace Client
                                 }
                             }
 
-                            foreach (var connection in Managers.GroupConnectionManager.GetConnectionGroupList(connections.ToArray(), ShowCredentialGroupOnly, LoadCredentialsInSessions))
+                            foreach (var connection in Daldevel.RemoteDesktopManager.Managers.GroupConnectionManager.GetConnectionGroupList(connections.ToArray(), ShowCredentialGroupOnly, LoadCredentialsInSessions))
                             {
 
                                 // When credentials or tools are not merged, groups holding only
@@ -657,7 +657,7 @@ namespace Client
                                 // their own roots instead.
                                 if (connection.GroupDetails.IsCredendialOnly)
                                 {
-                                    if (!Managers.DataSourceManager.MergeCredentials)
+                                    if (!Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeCredentials)
                                     {
                                         continue;
                                     }
@@ -665,7 +665,7 @@ namespace Client
 
                                 if (connection.GroupDetails.IsSessionToolOnly)
                                 {
-                                    if (!Managers.DataSourceManager.MergeSessionTools)
+                                    if (!Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeSessionTools)
                                     {
                                         continue;
                                     }
@@ -675,17 +675,17 @@ namespace Client
                                 AppendGroupOrRelatedNode(node, connection.GroupMain, GetConnectionRoot(connection));
                             }
 
-                            if (!Managers.DataSourceManager.MergeCredentials)
+                            if (!Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeCredentials)
                             {
-                                foreach (var connection in Managers.GroupConnectionManager.GetCredentialGroupList(connections))
+                                foreach (var connection in Daldevel.RemoteDesktopManager.Managers.GroupConnectionManager.GetCredentialGroupList(connections))
                                 {
                                     AppendGroupOrRelatedNode(CredentialsRoot, connection.GroupMain, GetConnectionRoot(connection));
                                 }
                             }
 
-                            if (!Managers.DataSourceManager.MergeSessionTools)
+                            if (!Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeSessionTools)
                             {
-                                foreach (var connection in Managers.GroupConnectionManager.GetSessionToolGroupList(connections))
+                                foreach (var connection in Daldevel.RemoteDesktopManager.Managers.GroupConnectionManager.GetSessionToolGroupList(connections))
                                 {
                                     AppendGroupOrRelatedNode(SessionToolsRoot, connection.GroupMain, GetConnectionRoot(connection));
                                 }
@@ -698,7 +698,7 @@ namespace Client
                             switch (connection.ConnectionType)
                             {
                                 case Daldevel.RemoteDesktopManager.ConnectionType.Credential:
-                                    if (Managers.DataSourceManager.MergeCredentials)
+                                    if (Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeCredentials)
                                     {
                                         this.AppendFilteredConnection(SessionsRoot, null, connection);
                                     }
@@ -708,7 +708,7 @@ namespace Client
                                     }
                                     break;
                                 case Daldevel.RemoteDesktopManager.ConnectionType.SessionTool:
-                                    if (Managers.DataSourceManager.MergeSessionTools)
+                                    if (Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeSessionTools)
                                     {
                                         this.AppendFilteredConnection(SessionsRoot, null, connection);
                                     }
@@ -720,11 +720,11 @@ namespace Client
                                 default:
                                     if (connection.ConnectionType == Daldevel.RemoteDesktopManager.ConnectionType.Group)
                                     {
-                                        Managers.LogManager.LogDebug($"Load Virtual Group {connection.Name}; ID:{connection.ID}", Daldevel.RemoteDesktopManager.DebugLevel.Trace, false);
+                                        Daldevel.RemoteDesktopManager.Managers.LogManager.LogDebug($"Load Virtual Group {connection.Name}; ID:{connection.ID}", Daldevel.RemoteDesktopManager.DebugLevel.Trace, false);
                                     }
                                     else
                                     {
-                                        Managers.LogManager.LogDebug($"Load Connection {connection.Name}; ID:{connection.ID}", Daldevel.RemoteDesktopManager.DebugLevel.Trace, false);
+                                        Daldevel.RemoteDesktopManager.Managers.LogManager.LogDebug($"Load Connection {connection.Name}; ID:{connection.ID}", Daldevel.RemoteDesktopManager.DebugLevel.Trace, false);
                                     }
 
                                     var root = GetRootByConnection(connection);
@@ -880,7 +880,7 @@ namespace Client
         {
             // The permission is checked against the target group. When it is denied a message is
             // shown and the connection is left unchanged.
-            var tmp = Managers.SecurityManager.CanAddInGroup(newValue);
+            var tmp = Daldevel.RemoteDesktopManager.Managers.SecurityManager.CanAddInGroup(newValue);
             if (!tmp.Result)
             {
                 Daldevel.RemoteDesktopManager.Kernel.UIService.ShowAccessDenied(tmp);
@@ -896,10 +896,10 @@ namespace Client
                 return;
             }
 
-            var group = new List<string>(Managers.GroupConnectionTypeManager.GetMultiGroups(connection.Group));
+            var group = new List<string>(Daldevel.RemoteDesktopManager.Managers.GroupConnectionTypeManager.GetMultiGroups(connection.Group));
             group.Remove(connection.GroupMain);
             group.Add(newValue);
-            Managers.GroupConnectionTypeManager.SetMultiGroups(connection, group.ToArray());
+            Daldevel.RemoteDesktopManager.Managers.GroupConnectionTypeManager.SetMultiGroups(connection, group.ToArray());
         }
 
         /// <summary>
@@ -1057,7 +1057,7 @@ namespace Client
 
             if (!ConnectionStatusManager.IsDefault(connection.Status))
             {
-                node.SetValue(4, Managers.ConnectionStatusManager.GetConnectionStatusBehavior(connection));
+                node.SetValue(4, Daldevel.RemoteDesktopManager.Managers.ConnectionStatusManager.GetConnectionStatusBehavior(connection));
             }
 
             node.SetValue(8, connection.StatusMessage);
@@ -1185,43 +1185,43 @@ namespace Client
         {
             try
             {
-                var name = Managers.ConnectionManager.DataSource.Name;
+                var name = Daldevel.RemoteDesktopManager.Managers.ConnectionManager.DataSource.Name;
 
-                if (!Managers.OptionManager.Options.ShowDataSourceNameInTreeView && Managers.ApplicationManager.IsRemoteDesktopManager)
+                if (!Daldevel.RemoteDesktopManager.Managers.OptionManager.Options.ShowDataSourceNameInTreeView && Daldevel.RemoteDesktopManager.Managers.ApplicationManager.IsRemoteDesktopManager)
                 {
                     name = Daldevel.RemoteDesktopManager.Properties.UIResources.gbSessionList;
                 }
-                else if (Managers.ConnectionManager.IsReadyOrOffline)
+                else if (Daldevel.RemoteDesktopManager.Managers.ConnectionManager.IsReadyOrOffline())
                 {
-                    var rootConnection = Managers.RootConnectionManager.HasRootConnection || Managers.ConnectionManager.DataSource.SupportDynamicRootCreation ? Managers.RootConnectionManager.RootConnection : null;
+                    var rootConnection = Daldevel.RemoteDesktopManager.Managers.RootConnectionManager.HasRootConnection || Daldevel.RemoteDesktopManager.Managers.ConnectionManager.DataSource.SupportDynamicRootCreation ? Daldevel.RemoteDesktopManager.Managers.RootConnectionManager.RootConnection : null;
                     if (rootConnection != null)
                     {
                         if (string.Equals(rootConnection.Name, Daldevel.RemoteDesktopManager.Managers.RootConnectionManager.DEFAULT_ROOT_NAME, StringComparison.CurrentCultureIgnoreCase) || rootConnection.Name == string.Empty)
                         {
-                            name = Managers.ConnectionManager.DataSource.Name;
+                            name = Daldevel.RemoteDesktopManager.Managers.ConnectionManager.DataSource.Name;
 
-                            if (Managers.RepositoryManager.IsNoneRepositoryCurrent)
+                            if (Daldevel.RemoteDesktopManager.Managers.RepositoryManager.IsNoneRepositoryCurrent)
                             {
                                 name = UIResources.lblNoSharedVaultsAvailable;
                             }
-                            else if (Managers.RepositoryManager.Repository != null)
+                            else if (Daldevel.RemoteDesktopManager.Managers.RepositoryManager.Repository != null)
                             {
                                 // A label set in the options takes priority; None falls back to
                                 // the data source setting. With a data source named "DS" and
                                 // repository "R", LocalAndRepository gives "DS (R)" unless the
                                 // repository name equals the default label.
-                                switch (Managers.OptionManager.Options.DefaultVaultRootLabel != Daldevel.RemoteDesktopManager.VaultRootLabel.None ? Managers.OptionManager.Options.DefaultVaultRootLabel : Managers.ConnectionManager.DataSourceSettings.DefaultVaultRootLabel)
+                                switch (Daldevel.RemoteDesktopManager.Managers.OptionManager.Options.DefaultVaultRootLabel != Daldevel.RemoteDesktopManager.VaultRootLabel.None ? Daldevel.RemoteDesktopManager.Managers.OptionManager.Options.DefaultVaultRootLabel : Daldevel.RemoteDesktopManager.Managers.ConnectionManager.DataSourceSettings.DefaultVaultRootLabel)
                                 {
                                     case Daldevel.RemoteDesktopManager.VaultRootLabel.Local:
                                         break;
                                     case Daldevel.RemoteDesktopManager.VaultRootLabel.Repository:
-                                        name = Managers.RepositoryManager.RepositoryName;
+                                        name = Daldevel.RemoteDesktopManager.Managers.RepositoryManager.RepositoryName;
                                         break;
                                     case Daldevel.RemoteDesktopManager.VaultRootLabel.LocalAndRepository:
                                     default:
-                                        if (Managers.RepositoryManager.Repository.Name != Daldevel.RemoteDesktopManager.Properties.UIResources.lblDefault)
+                                        if (Daldevel.RemoteDesktopManager.Managers.RepositoryManager.Repository.Name != Daldevel.RemoteDesktopManager.Properties.UIResources.lblDefault)
                                         {
-                                            name = name + " (" + Managers.RepositoryManager.Repository.Name + ")";
+                                            name = name + " (" + Daldevel.RemoteDesktopManager.Managers.RepositoryManager.Repository.Name + ")";
                                         }
                                         break;
                                 }
@@ -1291,7 +1291,7 @@ namespace Client
         /// </summary>
         private void MarkSessionNodeAsConnected(ITreeListNode node)
         {
-            node.Bold = Managers.OptionManager.Options.UseBoldFontInTreeView;
+            node.Bold = Daldevel.RemoteDesktopManager.Managers.OptionManager.Options.UseBoldFontInTreeView;
             node.ImageIndex = 2;
             node.SelectImageIndex = 2;
         }
@@ -1408,7 +1408,7 @@ namespace Client
                 {
                     if (groupName == connection.GroupMain)
                     {
-                        if (Managers.OpenedConnectionManager.IsOpenedEmbedded(connection))
+                        if (Daldevel.RemoteDesktopManager.Managers.OpenedConnectionManager.IsOpenedEmbedded(connection))
                         {
                             if (connection.DataSourceID == Daldevel.RemoteDesktopManager.Kernel.ConnectionService.DataSource.ID)
                             {
@@ -1472,14 +1472,14 @@ namespace Client
         {
             using (DebugStopwatchManager.Create(nameof(ConnectionTreeViewModel), true, ProfilerLevel.Normal))
             {
-                Managers.LogManager.LogDebug($"Connection({connections.Length})", Daldevel.RemoteDesktopManager.DebugLevel.Trace, false);
+                Daldevel.RemoteDesktopManager.Managers.LogManager.LogDebug($"Connection({connections.Length})", Daldevel.RemoteDesktopManager.DebugLevel.Trace, false);
                 using (DebugStopwatchManager.Create("LoadItems", true, ProfilerLevel.Normal))
                 {
                     try
                     {
                         this.ClearCache();
 
-                        if (!Daldevel.RemoteDesktopManager.Managers.RegistrationManager.IsReady || (Daldevel.RemoteDesktopManager.Managers.DataSourceManager.DataSource.IsEnterpriseDataSource && !Daldevel.RemoteDesktopManager.Managers.RegistrationManager.IsEnterpriseEdition))
+                        if (!Daldevel.RemoteDesktopManager.Managers.RegistrationManager.IsReady() || (Daldevel.RemoteDesktopManager.Managers.DataSourceManager.DataSource.IsEnterpriseDataSource && !Daldevel.RemoteDesktopManager.Managers.RegistrationManager.IsEnterpriseEdition))
                         {
                             var item = DummyItem(UIResources.lblNoEnterpriseLicenseFound, null);
                             return;
@@ -1487,12 +1487,12 @@ namespace Client
 
                         // In the private vault context, readiness comes from the private
                         // connection manager instead of the main one.
-                        var isConnectionReady = Managers.ConnectionManager.IsReady;
+                        var isConnectionReady = Daldevel.RemoteDesktopManager.Managers.ConnectionManager.IsReady;
                         if (ConnectionSourceContext == Daldevel.RemoteDesktopManager.ConnectionSourceContext.PrivateVaultEngine)
                         {
-                            isConnectionReady = Managers.PrivateConnectionManager.IsReady;
+                            isConnectionReady = Daldevel.RemoteDesktopManager.Managers.PrivateConnectionManager.IsReady;
                         }
-                        if (!isConnectionReady && !Managers.OfflineManager.IsOffline)
+                        if (!isConnectionReady && !Daldevel.RemoteDesktopManager.Managers.OfflineManager.IsOffline)
                         {
                             var item = DummyItem(UIResources.lblNotConnected, null);
                             return;
@@ -1677,7 +1677,7 @@ namespace Client
             newNode.ImageIndex = imageService.GetImageIndex(connection, false);
             newNode.SelectImageIndex = imageService.GetImageIndex(connection, true);
 
-            if (Managers.OpenedConnectionManager.IsOpenedEmbedded(connection))
+            if (Daldevel.RemoteDesktopManager.Managers.OpenedConnectionManager.IsOpenedEmbedded(connection))
             {
                 this.MarkSessionNodeAsConnected(newNode);
             }
@@ -1754,7 +1754,7 @@ namespace Client
         {
             if (rootNode == null)
             {
-                Managers.LogManager.LogDebug("no root", Daldevel.RemoteDesktopManager.DebugLevel.Error, false);
+                Daldevel.RemoteDesktopManager.Managers.LogManager.LogDebug("no root", Daldevel.RemoteDesktopManager.DebugLevel.Error, false);
                 return;
             }
 
@@ -1762,7 +1762,7 @@ namespace Client
             // below (parentNode set) are kept even when they do not match.
             if (!this.Include(connection) && parentNode == null)
             {
-                Managers.LogManager.LogDebug("123", Daldevel.RemoteDesktopManager.DebugLevel.Error, false);
+                Daldevel.RemoteDesktopManager.Managers.LogManager.LogDebug("123", Daldevel.RemoteDesktopManager.DebugLevel.Error, false);
                 return;
             }
 
@@ -1770,7 +1770,7 @@ namespace Client
             // or LoadConnectionList remain.
             if (this.ShowGroupOnly)
             {
-                Managers.LogManager.LogDebug("123", Daldevel.RemoteDesktopManager.DebugLevel.Error, false);
+                Daldevel.RemoteDesktopManager.Managers.LogManager.LogDebug("123", Daldevel.RemoteDesktopManager.DebugLevel.Error, false);
                 return;
             }
 
@@ -1798,14 +1798,14 @@ namespace Client
 
                 if (startNode == null)
                 {
-                    Managers.LogManager.LogDebug("123", Daldevel.RemoteDesktopManager.DebugLevel.Error, false);
+                    Daldevel.RemoteDesktopManager.Managers.LogManager.LogDebug("123", Daldevel.RemoteDesktopManager.DebugLevel.Error, false);
                     return;
                 }
 
                 // Inserting at index 0 puts the entry ahead of the group nodes already under
                 // startNode. LoadConnectionList reverses the list first so the entries still come
                 // out in their original order.
-                if (Managers.OptionManager.Options.ShowTreeViewGroupLast)
+                if (Daldevel.RemoteDesktopManager.Managers.OptionManager.Options.ShowTreeViewGroupLast)
                 {
                     newNode = startNode.TreeList.AppendNode(this.GetObjectsFromConnection(connection), startNode);
                     startNode.TreeList.SetNodeIndex(newNode, 0);
@@ -1822,7 +1822,7 @@ namespace Client
                     return;
                 }
 
-                if (Managers.OptionManager.Options.ShowTreeViewGroupLast)
+                if (Daldevel.RemoteDesktopManager.Managers.OptionManager.Options.ShowTreeViewGroupLast)
                 {
                     newNode = parentNode.TreeList.AppendNode(this.GetObjectsFromConnection(connection), parentNode);
                     parentNode.TreeList.SetNodeIndex(newNode, 0);
@@ -1837,7 +1837,7 @@ namespace Client
             newNode.SelectImageIndex = imageService.GetImageIndex(connection, true);
 
 
-            if (Managers.OpenedConnectionManager.IsOpenedEmbedded(connection))
+            if (Daldevel.RemoteDesktopManager.Managers.OpenedConnectionManager.IsOpenedEmbedded(connection))
             {
                 this.MarkSessionNodeAsConnected(newNode);
             }
@@ -1848,7 +1848,7 @@ namespace Client
 
             // Child entries are loaded recursively under the new node only when the option is on
             // and this view has not disabled it.
-            if (!Managers.OptionManager.Options.LoadSubConnectionInTreeView || DisableLoadSubConnectionInTreeView)
+            if (!Daldevel.RemoteDesktopManager.Managers.OptionManager.Options.LoadSubConnectionInTreeView || DisableLoadSubConnectionInTreeView)
             {
                 return;
             }

@@ -303,14 +303,14 @@ namespace Client
                     if (cc23c438bf8fd003014b7bcac03830f33 == null)
                         return null;
                     else
-                        return cc23c438bf8fd003014b7bcac03830f33.ITGlueSafeApiKey == null ? string.Empty : cc23c438bf8fd003014b7bcac03830f33.ITGlueSafeApiKey;
+                        return cc23c438bf8fd003014b7bcac03830f33.SafeITGlueApiKey == null ? string.Empty : cc23c438bf8fd003014b7bcac03830f33.SafeITGlueApiKey;
                 }
                 set
                 {
-                    if (cc23c438bf8fd003014b7bcac03830f33.ITGlueSafeApiKey != value)
+                    if (cc23c438bf8fd003014b7bcac03830f33.SafeITGlueApiKey != value)
                     {
                         WillChangeValue(nameof(ITGlueSafeApiKey));
-                        cc23c438bf8fd003014b7bcac03830f33.ITGlueSafeApiKey = value;
+                        cc23c438bf8fd003014b7bcac03830f33.SafeITGlueApiKey = value;
                         DidChangeValue(nameof(ITGlueSafeApiKey));
                         OnPropertyChanged(nameof(ITGlueSafeApiKey));
                     }

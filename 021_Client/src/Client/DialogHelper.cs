@@ -23,6 +23,8 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		public static nint ModalSession { get; private set; }
 
+		public static bool HasModalSession => ModalSession != IntPtr.Zero;
+
 		public static DialogResult RunSheetForController(this BaseViewController controller)
 		{
 			return RunSheetForController(controller, false);
@@ -272,6 +274,24 @@ namespace Daldevel.RemoteDesktopManager
 		public static bool ShowErrorMessage(string message, string informativeText = null, NSAlertStyle style = NSAlertStyle.Critical, NSWindow inWindow = null, bool direct = false)
 		{
 			return RunAlertForWindow(inWindow, style, message, null, null, informativeText) == DialogResult.OK;
+		}
+
+		public static void ShowError(string message)
+		{
+			ShowErrorMessage(message);
+		}
+
+		/// <summary>
+		/// Says that a feature is unavailable because the subscription has expired.
+		/// </summary>
+		public static void ShowExpiredFeatureMessage()
+		{
+			ShowErrorMessage(MsgResources.TheCurrentSubscriptionIsExpired);
+		}
+
+		public static void ShowSubscriptionExpiredPanel()
+		{
+			ShowErrorMessage(MsgResources.TheCurrentSubscriptionIsExpired);
 		}
 
 		public static DialogResult ShowValidationMessage(string message)

@@ -230,7 +230,7 @@ namespace Client
                     return String.Empty;
                 }
 
-                return StringUtils.FormatByteToString(sizeValue);
+                return FormatManager.FormatByteToString(sizeValue);
             }
         }
 

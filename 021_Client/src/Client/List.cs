@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Foundation;
 using AppKit;
-using Daldevel.RemoteDesktopManager.Business.ListImplementation;
 using System.ComponentModel.Design;
 
 namespace Client

@@ -99,7 +99,7 @@ namespace Client
 
 		public IEnumerator GetEnumerator()
 		{
-			return Nodes.GetEnumerator();
+			return items.GetEnumerator();
 		}
 
 		#endregion

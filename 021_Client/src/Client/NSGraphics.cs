@@ -12,5 +12,11 @@ namespace Client
 		/// </summary>
 		[DllImport ("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSRectFillUsingOperation")]
 		public extern static void RectFillUsingOperation (CGRect rect, NSCompositingOperation op);
+
+		/// <summary>
+		/// Fills the rectangle with the current colour (NSRectFill).
+		/// </summary>
+		[DllImport ("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSRectFill")]
+		public extern static void RectFill (CGRect rect);
 	}
 }

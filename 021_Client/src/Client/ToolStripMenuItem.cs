@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AppKit;
 using Foundation;
-using Daldevel.Graphics;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
@@ -377,7 +376,7 @@ namespace Client
 					}
 					else
 					{
-						_dashboardSmallImage = (Drawing.Image)Image;
+						_dashboardSmallImage = Image.ToDrawingImage();
 					}
 				}
 				return _dashboardSmallImage;
@@ -454,7 +453,7 @@ namespace Client
 					return null;
 				}
 
-				NSImage img = ((INativeImage)LargeImage).NativeImage;
+				NSImage img = LargeImage.ToNSImage();
 				if (img != null)
 				{
 					img.Size = new CoreGraphics.CGSize(32, 32);
@@ -479,7 +478,7 @@ namespace Client
 					return null;
 				}
 
-				NSImage img = ((INativeImage)DashboardLargeImage).NativeImage;
+				NSImage img = DashboardLargeImage.ToNSImage();
 				img.Size = new CoreGraphics.CGSize(32, 32);
 				return img;
 			}
@@ -494,7 +493,7 @@ namespace Client
 				{
 					return null;
 				}
-				NSImage img = ((INativeImage)DashboardSmallImage).NativeImage;
+				NSImage img = DashboardSmallImage.ToNSImage();
 				img.Size = new CoreGraphics.CGSize(16, 16);
 				return img;
 			}
@@ -510,7 +509,7 @@ namespace Client
 					return null;
 				}
 
-				NSImage img = ((INativeImage)RibbonLargeImage).NativeImage;
+				NSImage img = RibbonLargeImage.ToNSImage();
 				img.Size = new CoreGraphics.CGSize(32, 32);
 				return img;
 			}
@@ -525,7 +524,7 @@ namespace Client
 				{
 					return null;
 				}
-				NSImage img = ((INativeImage)RibbonSmallImage).NativeImage;
+				NSImage img = RibbonSmallImage.ToNSImage();
 				img.Size = new CoreGraphics.CGSize(16, 16);
 				return img;
 			}
@@ -615,13 +614,13 @@ namespace Client
 
 		Drawing.Image IToolStripMenuItem.Image
 		{
-			get { return (Drawing.Image)Image; }
+			get { return Image.ToDrawingImage(); }
 			set
 			{
 				// A null value, or one with no native image, leaves the current image unchanged.
-				if (value != null && ((INativeImage)value).NativeImage != null)
+				if (value != null && value.ToNSImage() != null)
 				{
-					Image = ((INativeImage)value).NativeImage;
+					Image = value.ToNSImage();
 					Image.Size = new CoreGraphics.CGSize(16, 16);
 				}
 

@@ -4,7 +4,6 @@ using AppKit;
 using Foundation;
 using CoreGraphics;
 
-using Daldevel.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Client
@@ -30,8 +29,7 @@ namespace Client
 		[Export("largeImage")]
 		public NSImage LargeImage
 		{
-			// GetLargeImage must return an INativeImage, or this cast throws.
-			get { return ((INativeImage)TypeDescriptor.GetLargeImage()).NativeImage; }
+			get { return TypeDescriptor.GetLargeImage().ToNSImage(); }
 		}
 	}
 }

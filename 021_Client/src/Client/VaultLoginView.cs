@@ -2,7 +2,6 @@ using System;
 using AppKit;
 using Daldevel.Utils;
 using Foundation;
-using MarkdownSharp;
 
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;

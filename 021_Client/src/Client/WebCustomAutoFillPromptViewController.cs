@@ -53,7 +53,7 @@ namespace Client
 		{
             // Items are cloned so edits made in the prompt never touch the caller's array. When
             // the controller is built from a handle or a coder, _items stays null.
-            _items = items.Select(c => c.Clone()).ToArray();
+            _items = items.Select(c => c.Duplicate()).ToArray();
 		}
 
         #endregion

@@ -1,4 +1,3 @@
-using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Daldevel.RemoteDesktopManager.Decorators
 {

@@ -4,11 +4,8 @@ using System.Linq;
 
 using Client;
 using Client.Controls;
-using Client.Mac.Forms;
-using Client.Mac.Forms.BaseForms;
 
 using Daldevel.Utils;
-using Daldevel.Utils.Mac;
 using Daldevel.Resources.Mac.StringTable;
 
 using Foundation;
@@ -16,7 +13,6 @@ using AppKit;
 using CoreGraphics;
 
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Windows;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
@@ -25,11 +21,6 @@ using Daldevel.RemoteDesktopManager.Services;
 
 using EmbeddedViewManager = Daldevel.RemoteDesktopManager.Managers.EmbeddedViewManager;
 
-using Daldevel.RemoteDesktopManager.Types;
-using Daldevel.RemoteDesktopManager.Managers.Intranet;
-using Daldevel.Images.Mac;
-using Daldevel.RemoteDesktopManager.Managers.Utils;
-using Daldevel.RemoteDesktopManager.StrongTypes.Ribbon;
 
 namespace Daldevel.RemoteDesktopManager.Decorators
 {
@@ -502,6 +493,59 @@ namespace Daldevel.RemoteDesktopManager.Decorators
 		}
 
 		/// <summary>
+		/// Mirrors a menu item as a ribbon button: the bindings keep it following the menu item, and
+		/// activating it runs the menu item's command (RibbonSubitemTarget2).
+		/// </summary>
+		protected BarButtonItem AddBarButtonItem(RibbonPageGroup pageGroup, IToolStripMenuItem item, RibbonItemStyles ribbonItemStyles = RibbonItemStyles.SimplifedSmall)
+		{
+			return BindRibbonItem(CreateBarButtonItem(item.Name), pageGroup, item, ribbonItemStyles);
+		}
+
+		/// <summary>
+		/// Like AddBarButtonItem, with a drop-down part whose entries getDropDownItems gives each time
+		/// it opens.
+		/// </summary>
+		protected BarButtonSubItem AddBarButtonItemDropDown(RibbonPageGroup pageGroup, IToolStripMenuItem item, Func<IToolStripMenuItem[]> getDropDownItems, RibbonItemStyles ribbonItemStyles = RibbonItemStyles.SimplifedSmall)
+		{
+			var subItem = BindRibbonItem(CreateBarButtonSubItem(item.Name), pageGroup, item, ribbonItemStyles);
+			subItem.GetDropDownItems = getDropDownItems;
+			return subItem;
+		}
+
+		/// <summary>
+		/// A check item: its state follows keyPath on observable, which may be another object than the
+		/// menu item; the rest follows the menu item.
+		/// </summary>
+		protected BarCheckItem AddBarCheckItem(RibbonPageGroup pageGroup, IToolStripMenuItem item, NSObject observable, string keyPath, RibbonItemStyles ribbonItemStyles = RibbonItemStyles.SimplifedSmall)
+		{
+			var checkItem = BindRibbonItem(CreateBarCheckItem(item.Name), pageGroup, item, ribbonItemStyles);
+			checkItem.Bind ("state", observable, keyPath, ObjectHelper.NSDictionaryEmpty);
+			return checkItem;
+		}
+
+		private T BindRibbonItem<T>(T ribbonItem, RibbonPageGroup pageGroup, IToolStripMenuItem item, RibbonItemStyles ribbonItemStyles) where T : BaseRibbonItem
+		{
+			var menuItem = (ToolStripMenuItem)item;
+			ribbonItem.Caption = item.TextRibbon;
+			ribbonItem.Glyph = item.RibbonSmallImage.ToNSImage();
+			ribbonItem.LargeGlyph = item.RibbonLargeImage.ToNSImage();
+			ribbonItem.Tag = item;
+			ribbonItem.RibbonStyle = ribbonItemStyles;
+			ribbonItem.Activated += RibbonSubitemTarget2;
+
+			ribbonItem.Bind ("enabled", menuItem, "enabled", ObjectHelper.NSDictionaryEmpty);
+			ribbonItem.Bind ("title", menuItem, "title", ObjectHelper.NSDictionaryEmpty);
+			ribbonItem.Bind ("toolTip", menuItem, "toolTip", ObjectHelper.NSDictionaryEmpty);
+			ribbonItem.Bind ("hidden", menuItem, "visible", ObjectHelper.NSDictionaryEmpty);
+
+			if (pageGroup != null) {
+				pageGroup.AddItem (ribbonItem);
+			}
+
+			return ribbonItem;
+		}
+
+		/// <summary>
 		/// The image parameter is accepted but never applied to the group.
 		/// </summary>
 		protected RibbonPageGroup AddRibbonPageGroup(string name, string caption, NSImage image = null)
@@ -733,8 +777,8 @@ namespace Daldevel.RemoteDesktopManager.Decorators
 
 				// The images from the menu item are replaced with the fixed batch images.
 				ButBatchAction =  AddBarButtonItem(RibbonPageEditBatch, Program.MainMenuManager.EditMenuManager.MnuBatchEditBatchActions, RibbonItemStyles.Default);			
-				ButBatchAction.Glyph = ImageResources.RibbonEditBatchSmall;
-				ButBatchAction.LargeGlyph = ImageResources.RibbonEditBatchLarge;
+				ButBatchAction.Glyph = ImageResources.RibbonEditBatchSmall.ToNSImage();
+				ButBatchAction.LargeGlyph = ImageResources.RibbonEditBatchLarge.ToNSImage();
 
 				ButBatchEdit =  AddBarSubItemDropDown(RibbonPageEditBatch, Program.MainMenuManager.EditMenuManager.MnuBatchEdit, () =>
 					{
@@ -2182,13 +2226,13 @@ namespace Daldevel.RemoteDesktopManager.Decorators
 									// ArgumentException is ignored for items that have no such
 									// binding.
 									item.Unbind(((string)StringTables.MenuTools.MnuItemImage.Key).ToNSString());
-									item.Glyph = ImageResources.RibbonExecuteMacroSmall;
+									item.Glyph = ImageResources.RibbonExecuteMacroSmall.ToNSImage();
 								}
 
 								if (item.LargeGlyph == null)
 								{
 									item.Unbind(((string)StringTables.MenuTools.MnuItemImageLarge.Key).ToNSString());
-									item.LargeGlyph = ImageResources.RibbonExecuteMacroLarge;
+									item.LargeGlyph = ImageResources.RibbonExecuteMacroLarge.ToNSImage();
 								}
 							}
 							catch (ArgumentException)
@@ -2542,9 +2586,9 @@ namespace Daldevel.RemoteDesktopManager.Decorators
 	/// </summary>
 	public class ConnectionFilterToolbarItem : NSToolbarItem
 	{
-		public readonly ConnectionFilter connectionFilter;
+		public readonly ConnectionFilterViewController connectionFilter;
 
-		public ConnectionFilterToolbarItem(string itemIdentifier, ConnectionFilter connectionFilter) : base(itemIdentifier)
+		public ConnectionFilterToolbarItem(string itemIdentifier, ConnectionFilterViewController connectionFilter) : base(itemIdentifier)
 		{
 			this.connectionFilter = connectionFilter;
 		}

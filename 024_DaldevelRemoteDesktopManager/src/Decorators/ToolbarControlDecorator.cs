@@ -3,17 +3,16 @@ using AppKit;
 using CoreGraphics;
 using System.Linq;
 using System.Collections.Generic;
-using Client.Classes;
 using Client.Controls;
 using Core;
 using Core.Data;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Client;
 using Foundation;
+using MainForm = Daldevel.RemoteDesktopManager.GlobalManager;
 
 namespace Daldevel.RemoteDesktopManager.Decorators
 {
@@ -44,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Decorators
         /// Created once with the decorator and reused across Initialize calls, so posted messages
         /// keep going to the same view.
         /// </summary>
-        readonly IDEActivityView _activityView = new IDEActivityView(new CGRect(0, 0, 400, 25));
+        readonly IDEActivityView _activityView = new IDEActivityView(new CGRect(0, 0, 400, 25), LCDPanelView.LCDPanelViewStyle.Classic);
         
         #endregion
 

@@ -12,40 +12,16 @@ using Daldevel.Utils;
 using Client;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Forms;
-using Core.Logging;
 using Daldevel;
 using Core.Graphics;
 using System.Threading;
-using Frameworks;
-using Daldevel.Net.Wayk.Native;
-using Core.Extensions;
-using Daldevel.Net.Core.Enums;
-using Daldevel.Net.Core;
-using Core.Desktop;
 using System.Linq.Expressions;
-using Core.Services;
-using Daldevel.RemoteDesktopManager.Properties.lproj.Strings;
 using Security;
-using Daldevel.Desktop.Wayk.GUI.iOS;
-using Daldevel.RemoteDesktopManager.Business.Role;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Business.Results;
-using Daldevel.RemoteDesktopManager.Services.HostServices;
-using Daldevel.RemoteDesktopManager.ActionManagers;
-using Daldevel.RemoteDesktopManager.Business.ConnectionTypes;
-using Daldevel.Proxy;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.ConnectionTypeAddOn.DaldevelOnlineDrive;
-using Daldevel.RemoteDesktopManager.ConnectionTypeAddOn.ThycoticIISupplementalWebSecretServer;
-using Daldevel.RemoteDesktopManager.DataSource;
-using Tidy;
-using Daldevel.RemoteDesktopManager.DataSource.TeamPass;
-using Daldevel.RemoteDesktopManager.ConnectionTypeAddOn.ThycoticIISupplementalWebDelineaSecretServerOAuth.ViewController;
-using Daldevel.RemoteDesktopManager.ConnectionTypeAddOn.ThycoticIISupplementalWebSecretServerOAuth.ViewController;
-using Daldevel.RemoteDesktopManager.ConnectionTypeAddOn.DaldevelServer.V3.ViewController;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.ViewModels;
 using Diagnostics = System.Diagnostics;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -118,7 +94,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (!ConnectionStateManager.IsSupported)
+            if (!ConnectionStateManager.IsSupported())
             {
                 return;
             }
@@ -148,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     bool b = DataSourceService.DataSource.State.CheckIn(connectionToCheckIn.ID);
 
-                    LogManager.LogConnectionCheckedIn(connectionToCheckIn);
+                    LogManager.LogConnectionCheckedIn(connectionToCheckIn, connectionToCheckIn.EngineOrDefault());
                     check = true;
                 }
             }
@@ -170,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (!ConnectionStateManager.IsSupported)
+            if (!ConnectionStateManager.IsSupported())
             {
                 return;
             }
@@ -196,7 +172,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if ((ConnectionStateManager.IsCheckOutFromCurrentUser(connection) || SecurityManager.IsAdministrator) && check)
             {
                 DataSourceService.DataSource.State.CheckIn(connection.ID);
-                LogManager.LogConnectionCheckedIn(connection);
+                LogManager.LogConnectionCheckedIn(connection, connection.EngineOrDefault());
                 isCheckedIn = true;
             }
 
@@ -307,7 +283,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             //Do nothing if not supported
-            if (!ConnectionStateManager.IsSupported)
+            if (!ConnectionStateManager.IsSupported())
             {
                 return;
             }
@@ -349,7 +325,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // timeout then apply to every entry in the batch.
                 foreach (var item in connectionsView)
                 {
-                    if (ConnectionStateManager.IsCheckOutCommentRequired(item))
+                    if (ConnectionStateManager.IsCheckOutCommentRequired(item, item.EngineOrDefault()))
                     {
                         commentRequired = true;
                         break;
@@ -401,7 +377,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     if (ConnectionStateManager.IsConnetionTypeAllowedForCheckOut(conToCheckOut))
                     {
-                        if (!ConnectionStateManager.IsNotSupportedCheckOut(conToCheckOut))
+                        if (!ConnectionStateManager.IsNotSupportedCheckOut(conToCheckOut, conToCheckOut.EngineOrDefault()))
                         {
                             // Entries that are already checked out are skipped, so a parent shared
                             // by several selected children is checked out only once.
@@ -411,7 +387,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             }
                             bool b = ConnectionManager.DataSource.State.CheckOut(conToCheckOut, comment, timeout);
 
-                            LogManager.LogConnectionCheckedOut(conToCheckOut, comment, timeout);
+                            LogManager.LogConnectionCheckedOut(conToCheckOut, comment, timeout, conToCheckOut.EngineOrDefault());
 
                             // Only a single-entry checkout is added to the most-recently-used
                             // list.
@@ -445,12 +421,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }                
 
             //Do nothing if not supported
-            if (!ConnectionStateManager.IsSupported)
+            if (!ConnectionStateManager.IsSupported())
             {
                 return;
             }
 
-            if (!ConnectionStateManager.IsConnetionTypeAllowedForCheckOut(connection) || ConnectionStateManager.IsNotSupportedCheckOut(connection))
+            if (!ConnectionStateManager.IsConnetionTypeAllowedForCheckOut(connection) || ConnectionStateManager.IsNotSupportedCheckOut(connection, connection.EngineOrDefault()))
             {
                 return;
             }
@@ -477,14 +453,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // checkout is checked out again with an empty comment and no timeout.
             if (checkOut == null)
             {
-                if (ConnectionStateManager.IsCheckOutCommentRequired(connection))
+                if (ConnectionStateManager.IsCheckOutCommentRequired(connection, connection.EngineOrDefault()))
                 {
                     var promptView = new PromptCheckOutSettingsViewController(connection);
                     if (promptView.ShowDialog(null) != DialogResult.OK)
                     {
                         // Cancelling the prompt aborts the session only when a checkout is
                         // mandatory; otherwise the caller continues without a checkout.
-                        if (ConnectionStateManager.IsCheckOutRequired(connection))
+                        if (ConnectionStateManager.IsCheckOutRequired(connection, connection.EngineOrDefault()))
                         {
                             throw new UserCancelConnectionException();
                         }
@@ -504,7 +480,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             bool b = ConnectionManager.DataSource.State.CheckOut(connection, comment, timeout);
 
-            LogManager.LogConnectionCheckedOut(connection, comment, timeout);
+            LogManager.LogConnectionCheckedOut(connection, comment, timeout, connection.EngineOrDefault());
 
             ConnectionStateManager.RefreshConnectionStates();
             Program.MainForm.RefreshOfflineToolBarIcon();
@@ -739,9 +715,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // The connection string goes through the secure clipboard copy. Both the touch record
             // and the notification happen only when the copy succeeds.
-            if (ClipboardManager.CopySecure(ConnectionManager.ExtractConnectionString(connection, true)))
+            if (ClipboardManager.CopySecure(ConnectionManager.ExtractConnectionString(connection, true, connection.EngineOrDefault())))
             {
-                DataEntryConnectionTypeService.TouchCopyConnectionString(connection, sessionComment);
+                DataEntryConnectionTypeService.TouchCopyConnectionString(connection, sessionComment, connection.EngineOrDefault());
 
                 UserNotificationService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.ConnectionStringWasCopiedInTheClipboard, ImageResources.RibbonCopyConnectionStringLarge);
             }

@@ -21,74 +21,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     public static partial class ActionManager
     {
-        public static void RefreshAllVaults(bool force = false)
+        /// <summary>
+        /// The quit of the menus, the tray and the main window: the quit prompt, then the close.
+        /// </summary>
+        public static bool ExitApplication(bool saveOpenedConnections = true)
         {
-            // The refresh stops here when offline mode is in use and not allowed, whether or not
-            // the call is forced.
-            if (!OfflineManager.AllowOffline(OfflineMode.UseOfflineMode))
-                return;
-
-            // The startup setting is checked only on a non-forced call. A forced call ignores it
-            // and also skips the confirmation prompt below.
-            if (!force)
-                if (!ConnectionManager.DataSourceSettings.PromptRefreshAllVaultsOnStartup)
-                    return;
-
-            var repositories = RepositoryManager.Repositories;
-
-            if (ArrayUtils.IsNullOrEmpty(repositories))
-                return;
-
-            // With a single vault there is nothing besides the current one to refresh, so the
-            // prompt and the progress display are skipped.
-            if (repositories.Length <= 1)
-                return;
-
-            if (!force)
-                if (!UIInteraction.AskYesNo(MsgResources.DoYouWantToRefreshAllVaults))
-                    return;
-
-            UIInteraction.ShowProgress(MsgResources.RefreshingAllVaults);
-
-            try
-            {
-                var mainRepository = RepositoryManager.Repository;
-                // Loading is done by switching to each other vault in turn. The current vault is
-                // skipped because it is already loaded and is restored after the loop.
-                foreach (var repo in repositories)
-                    if (repo.ID != mainRepository.ID)
-                        RepositoryManager.ChangeRepository(repo.ID);
-                // Switching back to the vault that was current at the start leaves the user where
-                // they began. Each vault was loaded once in between, so this line must stay after
-                // the loop.
-                RepositoryManager.ChangeRepository(mainRepository.ID);
-            }
-            finally
-            {
-                // The progress display is hidden even if switching vaults throws, so the UI is
-                // never left showing it.
-                UIInteraction.HideProgress();
-            }
-        }
-
-        public static string ResolvePassword(string value)
-        {
-            return DataSourceManager.ResolvePassword(value);
-        }
-
-        public static void ResolvePasswords(Connection connectionToResolve)
-        {
-            DataSourceManager.ResolvePasswords(connectionToResolve);
-        }
-
-        public static void ResolvePasswords(Connection connectionToResolve, AttachmentItem attachment)
-        {
-            DataSourceManager.ResolvePasswords(connectionToResolve, attachment);
-        }
-
-        public static void ResolveSensitives(Connection connectionToResolve)
-        {
-            DataSourceManager.ResolveSensitives(connectionToResolve);
+            return QuitApplication(saveOpenedConnections);
         }
 
         public static string ResolveSensitiveOrPassword(string value)
@@ -104,29 +42,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string ResolveSensitiveOrPassword(Connection connectionToResolve, PasswordHistory passwordHistory)
         {
             return DataSourceManager.ResolveSensitiveOrPassword(connectionToResolve, passwordHistory);
-        }
-
-        public static void ResolveSensitivesAndPasswords(Connection connectionToResolve)
-        {
-            DataSourceManager.ResolveSensitives(connectionToResolve);
-            DataSourceManager.ResolvePasswords(connectionToResolve);
-        }
-
-        public static void ResolveSensitivesAndPasswords(Connection[] connections)
-        {
-            UIInteraction.ShowProgress(MsgResources.ResolvingCredentials);
-            try
-            {
-                foreach (var connection in connections)
-                {
-                    DataSourceManager.ResolveSensitives(connection);
-                    DataSourceManager.ResolvePasswords(connection);
-                }
-            }
-            finally
-            {
-                UIInteraction.HideProgress();
-            }
         }
 
         public static bool EditConnection(Connection connection, object editParameter = null, ConnectionDataSourceDestination destination = ConnectionDataSourceDestination.Default)
@@ -496,7 +411,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     engine.SaveRoot(engine.RootConnection);
 
-                    UIService.RefreshView(false);
+                    Kernel.UIService.RefreshView(false);
                 }
             }
             finally
@@ -569,94 +484,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return ActionManager.ExecuteRefactoring((RefactoringAction) viewController.Action, source);
 
             return false;
-        }
-
-        public static void ExecuteEntry(Connection currentConnection, OpenConnectionMode openConnectionMode)
-        {
-            if (currentConnection == null)
-                return;
-
-            // The copy mode skips the execute-rights check. Any other result than None either
-            // denies access or starts the gain-access flow instead of opening.
-            if (openConnectionMode != OpenConnectionMode.Copy)
-            {
-                var canExecute = SecurityRoleManager.CanExecute(currentConnection, true);
-                if (canExecute != CanExecuteResult.None)
-                {
-                    if (canExecute == CanExecuteResult.Deny)
-                        return;
-
-                    GainAccess(currentConnection);
-                    return;
-                }
-            }
-
-            if (!ConnectionTypeService.IsSupported(currentConnection))
-                return;
-
-            if (currentConnection.ConnectionType == ConnectionType.PersonalContact)
-            {
-                ActionManager.ViewContact(currentConnection);
-                return;
-            }
-
-            if (currentConnection.ConnectionType != ConnectionType.FileTransfer
-                && currentConnection.ConnectionType != ConnectionType.FTP
-                && currentConnection.ConnectionType != ConnectionType.SFTP)
-                return;
-
-            // The normal mode is replaced with the entry's default mode. That default may be None,
-            // which ends the call.
-            if (openConnectionMode == OpenConnectionMode.Normal)
-                openConnectionMode = GetDefaultConnectionMode(currentConnection);
-
-            if (openConnectionMode == OpenConnectionMode.None)
-                return;
-
-            if (openConnectionMode == OpenConnectionMode.Edit)
-            {
-                if (SecurityManager.EnableEdit(currentConnection))
-                {
-                    ((IConnectionSource)UIInteraction.MainForm).SelectConnection(currentConnection);
-
-                    var result = ActionManager.EditConnection((IConnectionSource)UIInteraction.MainForm);
-                }
-                return;
-            }
-
-            // The entry is prepared before the clipboard, link and open actions, and each of them
-            // uses the prepared instance.
-            currentConnection = ConnectionManager.Prepare(currentConnection, true);
-
-            if (openConnectionMode == OpenConnectionMode.Clipboard)
-            {
-                if (ActionManager.CanCopyPassword(currentConnection))
-                    ActionManager.CopyPassword(currentConnection);
-                return;
-            }
-
-            if (openConnectionMode == OpenConnectionMode.CopyLink)
-            {
-                ActionManager.CopyLinkToClipboard(currentConnection);
-                return;
-            }
-
-            // File-transfer entries open in the browser. The external mode opens it externally,
-            // and the embedded mode opens it inline with the normal mode.
-            if (currentConnection.ConnectionType == ConnectionType.FileTransfer && openConnectionMode == OpenConnectionMode.External)
-            {
-                ActionManager.ViewSFTPBrowser(currentConnection, true, openConnectionMode);
-                return;
-            }
-            if (currentConnection.ConnectionType == ConnectionType.FileTransfer && openConnectionMode == OpenConnectionMode.Embedded)
-            {
-                ActionManager.ViewSFTPBrowser(currentConnection, false, OpenConnectionMode.Normal);
-                return;
-            }
-
-            var message = ConnectionManager.GetMessageOpenSession(currentConnection);
-
-            ActionManager.OpenConnection(currentConnection, message);
         }
 
         public static void ExecuteMacroScript(Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode)

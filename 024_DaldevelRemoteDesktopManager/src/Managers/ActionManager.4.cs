@@ -9,24 +9,13 @@ using Client;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
-using Client.AuthenticationServices;
-using Daldevel.RemoteDesktopManager.Compatibility;
 using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
-using Client.ViewController;
-using Client.Interface;
-using Core.Shell;
-using Core.Environments;
 using Core.Data;
 using RemoteDesktopManager.AddOn;
-using Core.IO;
 
 using Core.Graphics;
-using Core.ExtensionMethods;
-using Core.Managers;
 using Daldevel.Utils;
-using Daldevel.RemoteDesktopManager.Forms.Embedded;
-using Daldevel.AutomationServerExtended;
 using Daldevel.RemoteDesktopManager.Data;
 
 
@@ -38,7 +27,6 @@ using AppKit;
 using CoreGraphics;
 using WebKit;
 using Client.Mac;
-using MonoMac.UIAdapter;
 
 #endif
 
@@ -157,7 +145,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (DialogHelper.RunSheetForController(vc) == System.Windows.Forms.DialogResult.OK)
             {
-                Application.MainForm.SetControlStates();
+                GlobalManager.MainForm.SetControlStates();
             }
 
             return BackupManager.IsConnected;
@@ -201,7 +189,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (!SecurityManager.CanViewPassword(connection))
                 {
-                    Application.MainForm.ShowInformationBar(string.Format(MsgResources.EnableViewThePassword, UIResources.lblAllowClipboardPassword));
+                    GlobalManager.MainForm.ShowInformationBar(string.Format(MsgResources.EnableViewThePassword, UIResources.lblAllowClipboardPassword));
                     return;
                 }               
             }
@@ -279,7 +267,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (!SecurityManager.CanViewPassword(connection))
                 {
-                    Application.MainForm.ShowInformationBar(string.Format(MsgResources.EnableViewThePassword, UIResources.lblAllowClipboardPassword));
+                    GlobalManager.MainForm.ShowInformationBar(string.Format(MsgResources.EnableViewThePassword, UIResources.lblAllowClipboardPassword));
                     return;
                 }               
             }
@@ -343,20 +331,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void OnCheckIn(Connection connection)
         {
-            Application.MainForm.RefreshView(false);
+            GlobalManager.MainForm.RefreshView(false);
 
             if (OfflineManager.IsOffline)
             {
-                Application.MainForm.LoadAllConnectionView(true);
+                GlobalManager.MainForm.LoadAllConnectionView(true);
             }
 
             if(connection.ConnectionType == ConnectionType.Group)
             {
-                Application.MainForm.SelectGroup(connection.Group, ConnectionRootType.My);
+                GlobalManager.MainForm.SelectGroup(connection.Group, ConnectionRootType.My);
             }
             else
             {
-               Application.MainForm.SelectConnection(connection);             
+               GlobalManager.MainForm.SelectConnection(connection);             
             }
          
         }
@@ -461,7 +449,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         cred = credConn.Credentials.CredentialType.ToString();
                     }
                 }
-                Application.MainForm.LogDebugMessage(string.Format(MsgResources.DomainZForTheSessionTypeXWithCredentialIdY, connectionIn.ConnectionType, cred, result));
+                GlobalManager.MainForm.LogDebugMessage(string.Format(MsgResources.DomainZForTheSessionTypeXWithCredentialIdY, connectionIn.ConnectionType, cred, result));
             }
 
             if (ClipboardManager.CopySecure(result, true))

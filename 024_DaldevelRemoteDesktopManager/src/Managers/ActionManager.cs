@@ -376,7 +376,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			}
 		
 			source.RefreshView(false);
-			MainWindowController.Instance.LoadAllConnectionView(true);
+			GlobalManager.MainForm.LoadAllConnectionView(true);
 		}
 
 		public static void BeginRename(IConnectionSource source)

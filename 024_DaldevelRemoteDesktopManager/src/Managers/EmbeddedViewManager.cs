@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             // Falls back to the main form when no other host has been set, so this is null only
             // before the main form exists.
-            get => _activeMdiHost ?? MainFormManager.MainForm as ISplitableForm;
+            get => _activeMdiHost ?? GlobalManager.MainForm as ISplitableForm;
             // Every assignment raises the change event, even when the same host is set again.
             set
             {
@@ -75,7 +75,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             get
             {
-                if (MainFormManager.MainForm == null)
+                if (GlobalManager.MainForm == null)
                 {
                     return null;
                 }
@@ -109,7 +109,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             get
             {
-                if (MainFormManager.MainForm == null)
+                if (GlobalManager.MainForm == null)
                 {
                     return null;
                 }
@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             get
             {
-                if (MainFormManager.MainForm == null) return null;
+                if (GlobalManager.MainForm == null) return null;
 
                 var container = ActiveMdiChild as IFormConnectionContainer;
                 if (container == null) return null;
@@ -352,7 +352,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool FocusEmbeddedView(Predicate<IEmbeddedContainerView> containerViewPredicate)
         {
             var forms = new List<IForm>();
-            forms.Add(MainFormManager.MainForm);
+            forms.Add(GlobalManager.MainForm);
             forms.AddRange(UndockedWindows);
             // Moves the active host to the front so a match in the window the user works in wins
             // over the same match elsewhere; the other forms keep no defined order.
@@ -470,7 +470,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // opened while the main window is itself being set up.
                 if (frame.GetType() != typeof(EmbeddedDashboardViewController))
                 {
-                    MainFormManager.InitializeMainWindow(MainFormManager.MainForm, false);
+                    MainFormManager.InitializeMainWindow(GlobalManager.MainForm, false);
                 }
 
                 IFormConnectionContainer embeddedContainerViewController;
@@ -579,7 +579,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (OptionManager.Options.AutoFocusItemOnTabSelect)
                     {
                         if (embeddedContainer.Connection != null)
-                            MainFormManager.MainForm.SelectConnectionNodeOnly(embeddedContainer.Connection);
+                            GlobalManager.MainForm.SelectConnectionNodeOnly(embeddedContainer.Connection);
                     }
 
                     if (OptionManager.Options.AutoFocusTabContentOnSelect)
@@ -671,7 +671,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static IFormConnectionContainer OpenEmbedded(IEmbeddedView frame, Connection connection, bool isConnected, bool showFooter, OpenConnectionMode openConnectionMode, IImage image, bool undocked, bool isEmbeddedConnection)
         {
-            if (frame == null || MainFormManager.MainForm == null)
+            if (frame == null || GlobalManager.MainForm == null)
                 return null;
 
             if (image == null && connection != null)
@@ -713,7 +713,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 embeddedContainerViewController.SetTabHost(window, false);
                 _undockedWindows.Add(window);
 
-                ScreenHelperService.MoveToDisplayMonitor((IWindow) new Window((NSWindow)window.Window), connection.DisplayMonitor);
+                Kernel.ScreenHelperService.MoveToDisplayMonitor(window.Window.ToIWindow(), connection.DisplayMonitor);
 
                 // Full working area is applied first; FullScreen from either the connection or the
                 // mode is applied after it.
@@ -736,7 +736,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             else
             {
-                embeddedContainerViewController.SetTabHost((MainFormManager.MainForm as ITabHost), false);
+                embeddedContainerViewController.SetTabHost((GlobalManager.MainForm as ITabHost), false);
             }
 
             frame.EmbeddedContainer = embeddedContainerViewController;
@@ -778,7 +778,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static IFormConnectionContainer OpenEmbedded(UndockedContainerWindowController undockedEmbeddedWindow, IEmbeddedView frame, Connection connection, bool isConnected, IImage image)
         {
-            if (frame == null || MainFormManager.MainForm == null)
+            if (frame == null || GlobalManager.MainForm == null)
                 return null;
 
             if (image == null)

@@ -110,7 +110,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // Kept so DidExitFullScreen can restore the navigation width; if the controller is
                 // not the expected type, 50 is used, matching the field's starting value.
-                _previousNavigationWidth = (ApplicationState.MainWindowController as global::RemoteDesktopManager.MainWindowController)?.GetNavigationWidth() ?? 50;
+                _previousNavigationWidth = (GlobalManager.MainForm as global::RemoteDesktopManager.MainWindowController)?.GetNavigationWidth() ?? 50;
             }
 
             public override void DidEnterFullScreen(NSNotification notification)
@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     DecoratorManager.RibbonControlDecorator?.RedrawQuickToolbarItems();
                 }
 
-                (ApplicationState.MainWindowController as global::RemoteDesktopManager.MainWindowController)?.SetNavigationWidth(_previousNavigationWidth);
+                (GlobalManager.MainForm as global::RemoteDesktopManager.MainWindowController)?.SetNavigationWidth(_previousNavigationWidth);
             }
 
             public override void WillMiniaturize(NSNotification notification)
@@ -185,7 +185,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (!OptionService.DisableRibbonMac)
                 {
-                    if (!ApplicationState.MainWindowController.IsLocked)
+                    if (!GlobalManager.MainForm.IsLocked)
                     {
                         // With the ribbon shown and the window unlocked, sheets drop from 24
                         // points below the top of the content view, under the ribbon; otherwise
@@ -245,12 +245,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     {
                         // The flag is set only for this automatic sign-in and is reset in finally,
                         // so a failing login cannot leave it set.
-                        RDMOManager.DisableGoOfflineFromLucidLogin = true;
+                        RDMOService.DisableGoOfflineFromLucidLogin = true;
                         var isConnected = RDMOManager.Login(false, true);
                     }
                     finally
                     {
-                        RDMOManager.DisableGoOfflineFromLucidLogin = false;
+                        RDMOService.DisableGoOfflineFromLucidLogin = false;
                     }
                 }
             }

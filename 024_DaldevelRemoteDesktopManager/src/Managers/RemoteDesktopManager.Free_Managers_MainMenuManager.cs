@@ -11,6 +11,7 @@ using AppKit;
 using Client;
 using Core.Graphics;
 using DialogResult = System.Windows.Forms.DialogResult;
+using ViewModeType = Daldevel.RemoteDesktopManager.ViewMode;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -20,6 +21,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private readonly SessionMenuManager importExportMenuManager = new SessionMenuManager(SessionMenuMode.ImportExport);
 
         private string workspacesStamp;
+
+        private static ViewMode CurrentViewMode
+        {
+            get => Kernel.UIService.ViewMode;
+            set => Kernel.UIService.ViewMode = value;
+        }
 
         private readonly ToolStripSeparator sepAdmin = new ToolStripSeparator();
         private readonly ToolStripSeparator sepAdmin2 = new ToolStripSeparator();
@@ -820,7 +827,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuGoOnline.Command = new Command() { Target = this, Handler = this.mnuGoOnline_Click };
 
             MnuLockApplication.SvgName = SvgNames.Lock;
-            MnuLockApplication.TemplateImage = Properties.Resources.LockTemplate;
+            MnuLockApplication.TemplateImage = Properties.Resources.LockTemplate.ToDrawingImage();
             MnuLockApplication.Name = "mnuLockApplication";
             MnuLockApplication.Text = Properties.UIResources.mnuLockApplication;
             MnuLockApplication.Command = new Command() { Target = this, Handler = this.mnuLockApplication_Click };
@@ -1184,7 +1191,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuFindQuickly.Name = "mnuFindQuickly";
             MnuFindQuickly.KeyEquivalent = "P";
             MnuFindQuickly.KeyEquivalentModifierMask = NSEventModifierMask.CommandKeyMask | NSEventModifierMask.AlternateKeyMask;
-            MnuFindQuickly.TemplateImage = Properties.Resources.FindQuicklyTemplate;
+            MnuFindQuickly.TemplateImage = Properties.Resources.FindQuicklyTemplate.ToDrawingImage();
             MnuFindQuickly.Text = Properties.UIResources.mnuFindQuickly;
             // With a null target, AppKit sends FocusFilter up the responder chain. Whichever main
             // form is key handles it, with no fixed reference to one window.
@@ -1375,14 +1382,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuFilterSearch.Command = new Command() { Target = this, Handler = mnuFilterSearch_Click };
 
             MnuQuickConnect.SvgName = SvgNames.QuickConnect;
-            MnuQuickConnect.TemplateImage = Properties.Resources.QuickConnectTemplate;
+            MnuQuickConnect.TemplateImage = Properties.Resources.QuickConnectTemplate.ToDrawingImage();
             MnuQuickConnect.Name = "quickConnectToolStripMenuItem";
             MnuQuickConnect.Text = Properties.UIResources.mnuTrayiconQuickConnect;
             MnuQuickConnect.Command = new Command() { Target = this, Handler = mnuQuickConnect_Click };
 
             MnuShowNotifications.SvgName = SvgNames.Notification;
             MnuShowNotifications.Name = "mnuShowNotifications";
-            MnuShowNotifications.TemplateImage = Properties.Resources.NotificationTemplate;
+            MnuShowNotifications.TemplateImage = Properties.Resources.NotificationTemplate.ToDrawingImage();
             MnuShowNotifications.Text = Properties.UIResources.lblNotifications;
             MnuShowNotifications.Command = new Command() { Target = this, Handler = mnuShowNotifications_Click };
 
@@ -1391,7 +1398,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // With no modifier mask set, this shortcut uses the default Command modifier, so Cmd+\
             // toggles the navigation pane.
             MnuToggleNavigation.KeyEquivalent = "\\";
-            MnuToggleNavigation.TemplateImage = Properties.Resources.NavigationTemplate;
+            MnuToggleNavigation.TemplateImage = Properties.Resources.NavigationTemplate.ToDrawingImage();
             MnuToggleNavigation.Text = Properties.UIResources.mnuHideNavigation;
             MnuToggleNavigation.TextRibbon = Properties.UIResources.butNavigation;
             MnuToggleNavigation.Command = new Command() { Handler = MnuToggleNavigationClick, Target = this };

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Business.Licenses;
 using Daldevel.RemoteDesktopManager.Local;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
+using Palette = Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -228,7 +229,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // The count is cast to float before the division. Integer division would make
                 // every slice except a full one equal zero.
-                return new HtmlDashboardPieChartValue(string.Format("{0} ({1})", name, count), (float)count / total, ImagePaletteManager.GetPaletteColorAsColor(palette));
+                return new HtmlDashboardPieChartValue(string.Format("{0} ({1})", name, count), (float)count / total, ImagePaletteManager.GetColor(palette));
             }
 
             if (sessionCount > 0)
@@ -290,19 +291,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
             int lessThan30Days = 100 - lessThan3Months - lessThan6Months - lessThanOneYear - overAYear;
 
             if (lessThan30Days > 0)
-                yield return new HtmlDashboardPieChartValue(string.Format("{0} ({1}%)", UIResources.lblLessThan30Days, lessThan30Days), lessThan30Days / 100f, ImagePaletteManager.GetPaletteColorAsColor(Palette.ImagePaletteType.Green));
+                yield return new HtmlDashboardPieChartValue(string.Format("{0} ({1}%)", UIResources.lblLessThan30Days, lessThan30Days), lessThan30Days / 100f, ImagePaletteManager.GetColor(Palette.ImagePaletteType.Green));
 
             if (lessThan3Months > 0)
-                yield return new HtmlDashboardPieChartValue(string.Format(UIResources.lblLessThanXMonths + " ({1}%)", 3, lessThan3Months), lessThan3Months / 100f, ImagePaletteManager.GetPaletteColorAsColor(Palette.ImagePaletteType.Blue));
+                yield return new HtmlDashboardPieChartValue(string.Format(UIResources.lblLessThanXMonths + " ({1}%)", 3, lessThan3Months), lessThan3Months / 100f, ImagePaletteManager.GetColor(Palette.ImagePaletteType.Blue));
 
             if (lessThan6Months > 0)
-                yield return new HtmlDashboardPieChartValue(string.Format(UIResources.lblLessThanXMonths + " ({1}%)", 6, lessThan6Months), lessThan6Months / 100f, ImagePaletteManager.GetPaletteColorAsColor(Palette.ImagePaletteType.Inverted));
+                yield return new HtmlDashboardPieChartValue(string.Format(UIResources.lblLessThanXMonths + " ({1}%)", 6, lessThan6Months), lessThan6Months / 100f, ImagePaletteManager.GetColor(Palette.ImagePaletteType.Inverted));
 
             if (lessThanOneYear > 0)
-                yield return new HtmlDashboardPieChartValue(string.Format("{0} ({1}%)", UIResources.lblLessThanOneYear, lessThanOneYear), lessThanOneYear / 100f, ImagePaletteManager.GetPaletteColorAsColor(Palette.ImagePaletteType.Orange));
+                yield return new HtmlDashboardPieChartValue(string.Format("{0} ({1}%)", UIResources.lblLessThanOneYear, lessThanOneYear), lessThanOneYear / 100f, ImagePaletteManager.GetColor(Palette.ImagePaletteType.Orange));
 
             if (overAYear > 0)
-                yield return new HtmlDashboardPieChartValue(string.Format("{0} ({1}%)", UIResources.lblOverAYear, overAYear), overAYear / 100f, ImagePaletteManager.GetPaletteColorAsColor(Palette.ImagePaletteType.RedPink));
+                yield return new HtmlDashboardPieChartValue(string.Format("{0} ({1}%)", UIResources.lblOverAYear, overAYear), overAYear / 100f, ImagePaletteManager.GetColor(Palette.ImagePaletteType.RedPink));
         }
         #endregion
 

@@ -1,6 +1,5 @@
 using AppKit;
 using Client;
-using Daldevel.Images;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;

@@ -8,8 +8,6 @@ using Foundation;
 
 using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Forms;
-using Client = Daldevel.RemoteDesktopManager.MacOS;
-using A=bw;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -29,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 var result = SecurityManager.CanEditInformation(c);
                 if (!result.Result)
                 {
-                    Kernel.UIService.ShowErrorMessage(result);
+                    Kernel.UIService.ShowErrorMessage(Kernel.UIService.GetAccessDeniedMessage(result));
                     return false;
                 }
             }
@@ -305,7 +303,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (!result.Result)
             {
-                Kernel.UIService.ShowErrorMessage(result);
+                Kernel.UIService.ShowErrorMessage(Kernel.UIService.GetAccessDeniedMessage(result));
                 return;
             }
             ConnectionStatusUIManager.StatusEdit(connections);
@@ -329,7 +327,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (!result.Result)
             {
-                Kernel.UIService.ShowErrorMessage(result);
+                Kernel.UIService.ShowErrorMessage(Kernel.UIService.GetAccessDeniedMessage(result));
                 return;
             }
             // The chosen status comes from the clicked menu item's Tag, so this handler needs the

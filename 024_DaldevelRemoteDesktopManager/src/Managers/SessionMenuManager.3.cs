@@ -5,27 +5,15 @@ using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Wizard;
 using Daldevel.NativeHelper;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Presenters;
-using Daldevel.RemoteDesktopManager.Views.Components;
 using System.ComponentModel.DataAnnotations;
-using Daldevel.RemoteDesktopManager.Wizard.Terminal;
-using Daldevel.RemoteDesktopManager.Wizard.RemoteDesktop;
-using Daldevel.RemoteDesktopManager.Business.Services;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.Utils;
 using Client;
 
 #if __MAC__
-using Daldevel.RemoteDesktopManager.Updater;
-using Client.Selectors;
 using Client.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Wizard.WebBrowser;
-using Core.Windows;
-using Client.UserGuides;
-using Daldevel.RemoteDesktopManager.ImportAssistant;
 
 #endif
 
@@ -106,7 +94,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void MnuExportAllConnectionCsvClick(object sender, EventArgs e)
         {
-            if (!DialogHelper.ShowConfirmationMessage(MsgResources.AreYouSureYouWantToExportAllEntries))
+            if (DialogHelper.ShowConfirmationMessage(MsgResources.AreYouSureYouWantToExportAllEntries) != System.Windows.Forms.DialogResult.OK)
                 return;
 
             if (PrivateConnectionManager.IsCurrent)
@@ -124,7 +112,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void MnuExportAllConnectionHtmlClick(object sender, EventArgs e)
         {
-            if (!DialogHelper.ShowConfirmationMessage(MsgResources.AreYouSureYouWantToExportAllEntries))
+            if (DialogHelper.ShowConfirmationMessage(MsgResources.AreYouSureYouWantToExportAllEntries) != System.Windows.Forms.DialogResult.OK)
                 return;
 
             if (PrivateConnectionManager.IsCurrent)
@@ -142,7 +130,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void MnuExportAllConnectionXmlClick(object sender, EventArgs e)
         {
-            if (!DialogHelper.ShowConfirmationMessage(MsgResources.AreYouSureYouWantToExportAllEntries))
+            if (DialogHelper.ShowConfirmationMessage(MsgResources.AreYouSureYouWantToExportAllEntries) != System.Windows.Forms.DialogResult.OK)
                 return;
 
             ActionManager.ExportAllConnections(true);
@@ -402,7 +390,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 #endif
         private void mnuExportConnectionList_Click(object sender, EventArgs e)
         {
-            if (!DialogHelper.ShowConfirmationMessage(MsgResources.AreYouSureYouWantToExportAllEntries))
+            if (DialogHelper.ShowConfirmationMessage(MsgResources.AreYouSureYouWantToExportAllEntries) != System.Windows.Forms.DialogResult.OK)
                 return;
 
             ActionManager.ExportAllConnections(false);

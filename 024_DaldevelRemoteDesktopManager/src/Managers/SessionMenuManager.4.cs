@@ -3,19 +3,12 @@ using System.Linq;
 using Client;
 using AppKit;
 using Foundation;
-using Client.Console;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Imeji;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
-using Client.Mac.Forms;
-using Devutils = Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.Networking.Shared.Data.Scope;
-using Daldevel.RemoteDesktopManager.Networking.Shared.Services;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -53,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		/// With no explicit source, this depends on the main form's tree source; otherwise the
 		/// given source must itself be a tree source.
 		/// </summary>
-		public bool IsTreeSource => source == null ? UIService.FrmMain.TreeSource != null : source is ITreeConnectionSource;
+		public bool IsTreeSource => source == null ? Kernel.UIService.FrmMain.TreeSource != null : source is ITreeConnectionSource;
 
 		#region Base Member Implementation
 
@@ -209,20 +202,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		{
 			// A null explicit source falls back to whatever the main form currently shows, so the
 			// result can change between calls.
-			get => source ?? UIService.FrmMain.CurrentSource;
+			get => source ?? Kernel.UIService.FrmMain.CurrentSource;
 			set => source = value;
 		}
 
 		/// <summary>
 		/// An explicit source that is not a tree source yields null, not the main form's tree.
 		/// </summary>
-		public ITreeConnectionSource TreeSource => source != null ? (source as ITreeConnectionSource) : UIService.FrmMain.TreeSource;
+		public ITreeConnectionSource TreeSource => source != null ? (source as ITreeConnectionSource) : Kernel.UIService.FrmMain.TreeSource;
 
 		private static bool IsReady
 		{
 			get
 			{
-				if (!RegistrationService.IsReady)
+				if (!RegistrationService.IsReady())
 				{
 					return false;
 				}
@@ -250,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		/// Unlike IsReady, this accepts an offline connection manager and does not consult
 		/// PrivateConnectionManager.IsReady.
 		/// </summary>
-		private static bool IsReadyOrOffline => RegistrationService.IsReady
+		private static bool IsReadyOrOffline => RegistrationService.IsReady()
 												&& (ConnectionManager.IsReadyOrOffline
 													&& (!RepositoryManager.IsNoneRepositoryCurrent
 														|| PrivateConnectionManager.IsCurrent));
@@ -259,7 +252,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		public static void ExecuteTypingMacro()
 		{
-			ActionManager.ExecuteTypingMacro(UIService.FrmMain.CurrentSource.CurrentConnection, ExecuteMacroScriptMode.Native, null);
+			ActionManager.ExecuteTypingMacro(Kernel.UIService.FrmMain.CurrentSource.CurrentConnection, ExecuteMacroScriptMode.Native, null);
 		}
 
 		public void AddFromTemplate(string templateID)
@@ -271,7 +264,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			if (OfflineManager.IsOffline)
 			{
 				OfflineManager.MergeOfflineChanges();
-				UIService.FrmMain.LoadAllConnectionView(true);
+				Kernel.UIService.FrmMain.LoadAllConnectionView(true);
 			}
 		}
 
@@ -353,7 +346,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			// The full selection is passed next to the filtered clones, presumably so group
 			// context is kept.
 			ClipboardService.Copy(selectedConnections, Source.CurrentConnectionsWithGroups, viewController.CopyParameters.ConnectionCopyParameters);
-			UIService.RefreshView(false);
+			Kernel.UIService.RefreshView(false);
 		}
 
 		public void ClipboardPaste()
@@ -367,12 +360,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				return;
 			}
 
-			UIService.RefreshView(false);
+			Kernel.UIService.RefreshView(false);
 
-			if (UIService.FrmMain.CurrentSource != null)
+			if (Kernel.UIService.FrmMain.CurrentSource != null)
 			{
 				// After pasting, the first pasted entry is selected.
-				UIService.FrmMain.CurrentSource.SelectConnection(connections[0]);
+				Kernel.UIService.FrmMain.CurrentSource.SelectConnection(connections[0]);
 			}
 		}
 

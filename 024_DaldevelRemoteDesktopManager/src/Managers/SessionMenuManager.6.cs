@@ -1,28 +1,14 @@
 using System;
 using System.Collections.Generic;
 using Client;
-using Client.ViewModel;
 using Daldevel.RemoteDesktopManager.AddOn;
 using Core.Graphics;
 using Core.Data;
-using Core.Data.Security;
-using Core.Data.Templates;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using System.Timers;
-using Core.Data.VirtualTools;
-using Client.Presenter;
-using Client.Properties;
-using Daldevel.Device;
-using Daldevel.Macro;
-using Core.Macro;
 using Timer = System.Timers.Timer;
-using Type = Core.Data.Type;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
-using Core.Helpers;
-using Core.Data.Attachments;
-using Client.Internal;
-using Daldevel.RemoteEntryPipeMsg;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -39,7 +25,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             this.MnuAddEntry.SvgName = SvgNames.Add;
             // TemplateImage is set alongside SvgName for some items only. Items without it rely on
             // the SVG icon alone.
-            this.MnuAddEntry.TemplateImage = Resources.NewTemplate;
+            this.MnuAddEntry.TemplateImage = Resources.NewTemplate.ToDrawingImage();
             // Name is taken with nameof, so renaming the field also renames the item. Code that
             // finds items by this string then has to follow the rename.
             this.MnuAddEntry.Name = nameof(MnuAddEntry);
@@ -59,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             this.MnuAddGroup.Command = new Command() { Target = this, Handler = MnuAddGroup_Click };
 
             this.MnuAddCredential.SvgName = SvgNames.Credentials;
-            this.MnuAddCredential.TemplateImage = Resources.NewTemplate;
+            this.MnuAddCredential.TemplateImage = Resources.NewTemplate.ToDrawingImage();
             this.MnuAddCredential.Name = nameof(MnuAddCredential);
             this.MnuAddCredential.Text = UIResources.mnuAddCredential;
             this.MnuAddCredential.Command = new Command() { Target = this, Handler = MnuAddCredential_Click };
@@ -72,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             this.MnuAddContact.SvgName = SvgNames.Contact;
             // This template image is loaded by resource name at run time, not through Resources. A
             // misspelt name is only noticed when the image fails to load.
-            this.MnuAddContact.TemplateImage = Image.ImageNamed("NewContactTemplate");
+            this.MnuAddContact.TemplateImage = Daldevel.Drawing.Image.FromIImage(Image.ImageNamed("NewContactTemplate"));
             this.MnuAddContact.Name = nameof(MnuAddContact);
             this.MnuAddContact.Text = UIResources.mnuAddContact;
             this.MnuAddContact.Command = new Command() { Target = this, Handler = MnuAddContact_Click };
@@ -83,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             this.MnuAddAttachment.Command = new Command() { Target = this, Handler = MnuAddAttachment_Click };
 
             this.MnuAddDataEntry.SvgName = SvgNames.Account;
-            this.MnuAddDataEntry.TemplateImage = Resources.NewTemplate;
+            this.MnuAddDataEntry.TemplateImage = Resources.NewTemplate.ToDrawingImage();
             this.MnuAddDataEntry.Name = nameof(MnuAddCredential);
             this.MnuAddDataEntry.Text = UIResources.mnuAddDataEntry;
             this.MnuAddDataEntry.Command = new Command() { Target = this, Handler = MnuAddDataEntry_Click };
@@ -207,7 +193,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             this.MnuClipboardPaste.Command = new Command() { Target = this, Handler = MnuClipboardPaste_Click };
 
             this.MnuClipboardDomain.SvgName = SvgNames.CopyDomain;
-            this.MnuClipboardDomain.TemplateImage = Resources.CopyDomainTemplate;
+            this.MnuClipboardDomain.TemplateImage = Resources.CopyDomainTemplate.ToDrawingImage();
             this.MnuClipboardDomain.Name = nameof(MnuClipboardDomain);
             this.MnuClipboardDomain.Text = UIResources.mnuClipboardDomain;
             this.MnuClipboardDomain.Command = new Command() { Target = this, Handler = MnuClipboardDomain_Click };
@@ -218,13 +204,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             this.MnuClipboardUserNameAndPassword.Command = new Command() { Target = this, Handler = MnuClipboardUserNameAndPassword_Click };
 
             this.MnuClipboardUserName.SvgName = SvgNames.CopyUserName;
-            this.MnuClipboardUserName.TemplateImage = Resources.CopyUserNameTemplate;
+            this.MnuClipboardUserName.TemplateImage = Resources.CopyUserNameTemplate.ToDrawingImage();
             this.MnuClipboardUserName.Name = nameof(MnuClipboardUserName);
             this.MnuClipboardUserName.Text = UIResources.mnuClipboardUserName;
             this.MnuClipboardUserName.Command = new Command() { Target = this, Handler = MnuClipboardUserName_Click };
 
             this.MnuClipboardPassword.SvgName = SvgNames.CopyPassword;
-            this.MnuClipboardPassword.TemplateImage = Resources.CopyPasswordTemplate;
+            this.MnuClipboardPassword.TemplateImage = Resources.CopyPasswordTemplate.ToDrawingImage();
             this.MnuClipboardPassword.Name = nameof(MnuClipboardPassword);
             this.MnuClipboardPassword.Text = UIResources.mnuClipboardPassword;
             this.MnuClipboardPassword.Command = new Command() { Target = this, Handler = MnuClipboardPassword_Click };
@@ -277,7 +263,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         void InitDataEntryMenus()
         {
             this.MnuDataEntryOpenUrl.SvgName = SvgNames.Web;
-            this.MnuDataEntryOpenUrl.TemplateImage = Resources.URLTemplate;
+            this.MnuDataEntryOpenUrl.TemplateImage = Resources.URLTemplate.ToDrawingImage();
             this.MnuDataEntryOpenUrl.Name = nameof(MnuDataEntryOpenUrl);
             this.MnuDataEntryOpenUrl.Text = UIResources.mnuDataEntryOpenUrl;
             this.MnuDataEntryOpenUrl.Command = new Command() { Target = this, Handler = MnuDataEntryOpenUrl_Click };
@@ -288,19 +274,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
             this.MnuDataEntryCopyUserNameAndPassword.Command = new Command() { Target = this, Handler = MnuDataEntryCopyUserNameAndPasswordClick };
 
             this.MnuDataEntryCopyUserName.SvgName = SvgNames.CopyUserName;
-            this.MnuDataEntryCopyUserName.TemplateImage = Resources.CopyUserNameTemplate;
+            this.MnuDataEntryCopyUserName.TemplateImage = Resources.CopyUserNameTemplate.ToDrawingImage();
             this.MnuDataEntryCopyUserName.Name = nameof(MnuDataEntryCopyUserName);
             this.MnuDataEntryCopyUserName.Text = UIResources.mnuDataEntryCopyUserName;
             this.MnuDataEntryCopyUserName.Command = new Command() { Target = this, Handler = MnuDataEntryCopyUserName_Click };
 
             this.MnuDataEntryCopyPassword.SvgName = SvgNames.CopyPassword;
-            this.MnuDataEntryCopyPassword.TemplateImage = Resources.CopyPasswordTemplate;
+            this.MnuDataEntryCopyPassword.TemplateImage = Resources.CopyPasswordTemplate.ToDrawingImage();
             this.MnuDataEntryCopyPassword.Name = nameof(MnuDataEntryCopyPassword);
             this.MnuDataEntryCopyPassword.Text = UIResources.mnuDataEntryCopyPassword;
             this.MnuDataEntryCopyPassword.Command = new Command() { Target = this, Handler = MnuDataEntryCopyPassword_Click };
 
             this.MnuDataEntryRunTypingMacro.SvgName = SvgNames.ExecuteMacro;
-            this.MnuDataEntryRunTypingMacro.TemplateImage = Resources.TypingMacroTemplate;
+            this.MnuDataEntryRunTypingMacro.TemplateImage = Resources.TypingMacroTemplate.ToDrawingImage();
             this.MnuDataEntryRunTypingMacro.Name = nameof(MnuDataEntryRunTypingMacro);
             // The menu text and the ribbon text both use butExecute here. MnuRunTypingMacro
             // instead uses a longer menu label and keeps butExecute only for the ribbon.

@@ -1,22 +1,12 @@
 using Client;
-using Core.Forms;
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Data.Business;
-using Daldevel.RemoteDesktopManager.Database.BusinessObject;
-using Daldevel.RemoteDesktopManager.Enums;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Shared.Configuration;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.UI.Business;
-using Daldevel.RemoteDesktopManager.UI.Mac;
-using Daldevel.RemoteDesktopManager.Utils;
 using System.Collections.Generic;
 using Core.Graphics;
-using Daldevel.RemoteDesktopManager.GenericConnection;
-using Daldevel.RemoteDesktopManager.Shared.Entities;
-using Daldevel.RemoteDesktopManager.Utils.Extensions;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -33,7 +23,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuEditConnection.SvgName = SvgNames.Edit;
             // The template image is set alongside the SVG name, so this item carries both image
             // sources. Create Playlist is the only other item here that does.
-            MnuEditConnection.TemplateImage = Daldevel.RemoteDesktopManager.Properties.Resources.EditEntryTemplate;
+            MnuEditConnection.TemplateImage = Daldevel.RemoteDesktopManager.Properties.Resources.EditEntryTemplate.ToDrawingImage();
             ((IManagedMenuItem)MnuEditConnection).Name = A.cd48ca04dd4dccf1be894a882c9925fe3.cdb4e4dafdd283303a7a2ae4ad7df810c((133694));
             MnuEditConnection.KeyEquivalent = A.cd48ca04dd4dccf1be894a882c9925fe3.cdb4e4dafdd283303a7a2ae4ad7df810c((133729));
             // The shortcut needs both Command and Shift. Delete uses Command alone, so keep the
@@ -168,7 +158,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuPlayListManager.Command = new Command { Target = this, Handler = MnuPlayListManager_Click };
 
             MnuCreatePlayList.SvgName = SvgNames.CreatePlaylist;
-            MnuCreatePlayList.TemplateImage = Daldevel.RemoteDesktopManager.Properties.Resources.CreatePlayListTemplate;
+            MnuCreatePlayList.TemplateImage = Daldevel.RemoteDesktopManager.Properties.Resources.CreatePlayListTemplate.ToDrawingImage();
             ((IManagedMenuItem)MnuCreatePlayList).Name = A.cd48ca04dd4dccf1be894a882c9925fe3.cdb4e4dafdd283303a7a2ae4ad7df810c((134694));
             // The menu label uses the Mac-specific resource while the ribbon keeps the general
             // one. The two strings come from different resources and can differ.

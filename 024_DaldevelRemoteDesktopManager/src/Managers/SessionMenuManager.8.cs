@@ -3,20 +3,11 @@ using System.Collections.Generic;
 using Client;
 using Client.Images;
 using Core.Graphics;
-using Core.Types;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Settings;
-using Daldevel.RemoteDesktopManager.Business.Settings.Security;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Helpers.AddOnClient;
-using Daldevel.RemoteDesktopManager.Helpers.DocumentServerClient;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Resources;
-using static Daldevel.RemoteDesktopManager.Services.ConnectionOpener.ConnectionOpener;
-using static Daldevel.RemoteDesktopManager.Utils.MenuHelpers;
-using LoginInformationsDataType = Core.Types.LoginInformationsDataType;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -67,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			MnuCheckOut.Command = new Command { Target = this, Handler = MnuCheckOut_Click };
 
 			MnuDefaultOpenConnection.SvgName = SvgNames.Connect;
-			MnuDefaultOpenConnection.TemplateImage = Resources.PlayTemplate;
+			MnuDefaultOpenConnection.TemplateImage = Resources.PlayTemplate.ToDrawingImage();
 			MnuDefaultOpenConnection.Name = nameof(MnuDefaultOpenConnection);
 			MnuDefaultOpenConnection.Text = UIResources.mnuDefaultOpenConnection;
 			// The default open entry reuses MnuOpenConnection_Click, so both entries behave the
@@ -82,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			MnuExportDocument.Command = new Command { Handler = MnuExportDocument_Click, Target = this};
 
 			MnuDataEntryView.SvgName = SvgNames.View;
-			MnuDataEntryView.TemplateImage = Resources.ViewTemplate;
+			MnuDataEntryView.TemplateImage = Resources.ViewTemplate.ToDrawingImage();
 			MnuDataEntryView.Name = nameof(MnuDataEntryView);
 			MnuDataEntryView.Text = UIResources.mnuDataEntryView;
 			MnuDataEntryView.Command = new Command { Target = this, Handler = MnuDataEntryViewClick };
@@ -98,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			MnuDataEntryEmbeddedView.Command = new Command { Target = this, Handler = MnuDataEntryEmbeddedViewClick };
 
 			MnuDataEntryPasswordView.SvgName = SvgNames.ViewPassword;
-			MnuDataEntryPasswordView.TemplateImage = Resources.PasswordTemplate;
+			MnuDataEntryPasswordView.TemplateImage = Resources.PasswordTemplate.ToDrawingImage();
 			MnuDataEntryPasswordView.Name = nameof(MnuDataEntryPasswordView);
 			MnuDataEntryPasswordView.Text = UIResources.mnuDataEntryPasswordView;
 			// This item shares its handler and label with MnuPasswordView, so the two entries act

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.ActiveDirectory;
-using Daldevel.RemoteDesktopManager.ConnectionProviders;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Utils;
 using Client;
-using Daldevel.RemoteDesktopManager.Business.Tag;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -409,7 +407,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             switch (optionsVC.SelectionType)
             {
                 case PlayListSelectionType.DataSourceAll:
-                    foreach (var connection in UIService.MainForm.CurrentConnections)
+                    foreach (var connection in UIService.FrmMain.CurrentConnections)
                     {
                         if (ConnectionDefinitionManager.IsSessionType(connection))
                         {
@@ -541,7 +539,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             Source.SelectGroup(groupSelection, type);
-            UIService.MainForm.RefreshView();
+            UIService.FrmMain.RefreshView();
         }
 
         private void DoAddConnection(Business.Connection connection, bool prepareAddConnection = false)
@@ -557,7 +555,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (!result.Result)
             {
-                UIService.ShowWarningMessage(result);
+                UIService.ShowWarningMessage(UIService.GetAccessDeniedMessage(result));
                 return;
             }
             
@@ -762,7 +760,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             else
             {
-                return UIService.MainForm.TreeSource;
+                return UIService.FrmMain.TreeSource;
             }
         }
 
@@ -883,7 +881,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 var result = SecurityManager.CanEdit(c);
                 if (!result.Result)
                 {
-                    UIService.ShowWarningMessage(result);
+                    UIService.ShowWarningMessage(UIService.GetAccessDeniedMessage(result));
                     return false;
                 }
             }

@@ -13,7 +13,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
     using Daldevel.RemoteDesktopManager.Forms;
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.Utils;
-    using Daldevel.Utils.Mac;
     using Foundation;
 
     public static class TrayiconManager
@@ -149,7 +148,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (value && _statusItem == null)
                 {
                     _statusItem = NSStatusBar.SystemStatusBar.CreateStatusItem(NSStatusItemLength.Variable);
-                    _statusItem.Image = Extensions.ToNSImage(Kernel.ApplicationService.Descriptor.ApplicationTrayIcon);
+                    _statusItem.Image = Kernel.ApplicationService.Descriptor.ApplicationTrayIcon.ToNSImage();
                     _statusItem.Menu = _connectionMenu;
                 }
                 else if (!value && _statusItem != null)
@@ -326,7 +325,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                     var playListItem = new MenuItem(TrayiconManager.SafeMenuTitleString(playListConnection.Name));
                                     playListItem.Activated += PlayListItemMouseUp;
                                     playListItem.Object = playListConnection;
-                                    playListItem.Image = (NSImage)ImageResources.RibbonPlayListSmall;
+                                    playListItem.Image = ImageResources.RibbonPlayListSmall.ToNSImage();
 
                                     item.Submenu.AddItem(playListItem);
                                 }

@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager.Managers {
 			
 			global::Daldevel.RemoteDesktopManager.Forms.ISplitableForm mainForm;
 			if (isInMainWindow) {
-				mainForm = (object)MainWindowProvider.MainWindowController as global::Daldevel.RemoteDesktopManager.Forms.ISplitableForm;
+				mainForm = (object)GlobalManager.MainForm as global::Daldevel.RemoteDesktopManager.Forms.ISplitableForm;
 				if (mainForm == null)
 				{
 					return;
@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager.Managers {
 				splitableForm = container;
 			}
 			else {
-				splitableForm = (object)MainWindowProvider.MainWindowController as global::Daldevel.RemoteDesktopManager.Forms.ISplitableForm;
+				splitableForm = (object)GlobalManager.MainForm as global::Daldevel.RemoteDesktopManager.Forms.ISplitableForm;
 			}
 			
 			global::Daldevel.RemoteDesktopManager.Forms.ISplitableForm targetForm = splitableForm;
@@ -353,7 +353,7 @@ namespace Daldevel.RemoteDesktopManager.Managers {
 			return new global::Daldevel.RemoteDesktopManager.Managers.WorkspaceManager.TabItemInfo(list.ToArray(), new global::CoreGraphics.CGSize(tabItem.Width, tabItem.Height));
 		}
 		
-		private static void ResizeItems(SplitItemInfo splitInfo, global::Daldevel.RemoteDesktopManager.SplitableTabContainerViewController tabContainer, global::System.nfloat widthRatio, global::System.nfloat heightRatio) {
+		private static void ResizeItems(SplitItemInfo splitInfo, global::Daldevel.RemoteDesktopManager.SplitableTabContainerViewController tabContainer, nfloat widthRatio, nfloat heightRatio) {
 			if (((splitInfo == null) 
 						|| (tabContainer == null))) {
 				return;

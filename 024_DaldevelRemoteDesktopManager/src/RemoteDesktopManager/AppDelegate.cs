@@ -50,7 +50,7 @@ namespace RemoteDesktopManager
 		{
 			if (OptionManager.Options.MainWindowCloseButtonBehavior == MainWindowCloseButtonBehavior.HideMainWindow)
 			{
-				if (MainForm.Instance is NSWindowController a && a.Window != null)
+				if (GlobalManager.MainForm is NSWindowController a && a.Window != null)
 				{
 					if (!a.Window.IsVisible)
 					{
@@ -88,25 +88,25 @@ namespace RemoteDesktopManager
 			ApplicationService.InitializePhaseTwo(_arguments);
 
 
-			if (MainForm.Instance != null)
+			if (GlobalManager.MainForm != null)
 			{
-				MainForm.Instance.ResetFirstLoadedConnections();
+				GlobalManager.MainForm.ResetFirstLoadedConnections();
 			}
 			// Flagged before the final window setup, so anything that checks the flag during
 			// FinalizeLoading already sees it as true.
-			MainForm.AllPhasesInitialized = true;
+			GlobalManager.AllPhasesInitialized = true;
 
 			// Need to do final init on the main form because the main windows "show" but doesn't resize it after the first connection has been loaded
 			// when using "bigSur" migration
-			if (MainForm.Instance != null)
+			if (GlobalManager.MainForm != null)
 			{
-				var mainW = ((NSWindowController) ((IFormMac)MainForm.Instance).ToForm()).Window;
+				var mainW = ((NSWindowController) ((IFormMac)GlobalManager.MainForm).ToForm()).Window;
 
 				// The window is made key and ordered front before FinalizeLoading and before the
 				// startup size is applied.
 				mainW.MakeKeyAndOrderFront(this);
 
-				MainForm.Instance.FinalizeLoading();
+				GlobalManager.MainForm.FinalizeLoading();
 
 				// Any other startup state leaves the window at the frame it already has.
 				switch (OptionManager.Options.StartupFormState)
@@ -308,7 +308,7 @@ namespace RemoteDesktopManager
 				var id = ConsoleManager.ProcessArguments(new[] { urlStr });
 				// Before the main form is ready, the arguments are only stored; AutoOpenManager
 				// runs them only once the form is ready.
-				if (MainForm.MainFormReady)
+				if (GlobalManager.MainFormReady)
 				{
 					AutoOpenManager.Process();
 				}

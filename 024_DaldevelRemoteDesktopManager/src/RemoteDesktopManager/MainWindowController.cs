@@ -18,6 +18,7 @@ using Daldevel.Utils;
 using Foundation;
 using ObjCRuntime;
 using Timer = System.Timers.Timer;
+using static Daldevel.RemoteDesktopManager.GlobalManager;
 
 namespace RemoteDesktopManager
 {
@@ -336,7 +337,7 @@ namespace RemoteDesktopManager
 				AcceptsMouseMovedEvents = true,
 			};
 
-			Window.Delegate = MainFormManager.MainFormWindowDelegate;
+			Window.Delegate = MainFormManager.WindowDelegateMac;
 
 			// The first-load sequence starts only once the window is shown. See
 			// MainWindowController_OnWindowShown.
@@ -488,9 +489,9 @@ namespace RemoteDesktopManager
 
 				// Non-short-circuit & is used here. Both operands are plain bools, so the result
 				// is the same as with &&.
-				if (!MainFormManager.MainFormWindowDelegate.Miniaturizing & animate)
+				if (!MainFormManager.WindowDelegateMac.Miniaturizing & animate)
 				{
-					mainContentView.ReplaceChildView(applicationLoginViewController.View, RDMChildViewAnimationEffect.FadeOut);
+					mainContentView.ReplaceChildView(applicationLoginViewController.View, RDMChildViewAnimationEffect.Fade);
 				}
 				else
 				{
@@ -1071,11 +1072,11 @@ namespace RemoteDesktopManager
 				return;
 			}
 
-			MainMenuManager.SetControlStates();
+			GlobalManager.MainMenuManager.SetControlStates();
 
 			DecoratorManager.MainMenuControlDecorator.UpdateMainMenu();
 
-			EmbeddedMenuManager.SetControlStates();
+			GlobalManager.EmbeddedMenuManager.SetControlStates();
 
 			if (!Kernel.OptionService.DisableRibbonMac == true)
 			{
@@ -1173,7 +1174,7 @@ namespace RemoteDesktopManager
 
 				if (animate)
 				{
-					mainContentView.ReplaceChildView(layoutSplitContainer, RDMChildViewAnimationEffect.FadeIn);
+					mainContentView.ReplaceChildView(layoutSplitContainer, RDMChildViewAnimationEffect.Fade);
 				}
 				else
 				{
@@ -1302,7 +1303,7 @@ namespace RemoteDesktopManager
 			RefreshDataSources();
 			if (Kernel.PrivateConnectionService.IsSupported(null))
 			{
-				MainFormManager.MainFormController.UpdateNavigationTabLocation();
+				GlobalManager.MainForm.UpdateNavigationTabLocation();
 			}
 
 			DisableSetControlStates();
@@ -1353,7 +1354,7 @@ namespace RemoteDesktopManager
 		/// </summary>
 		private void AddButtonsToToolbar()
 		{
-			RDMSplitViewToolbar ribbon = new RDMSplitViewToolbar { ContentAlign = RDMToolbarContentAlign.Center, ItemDelimiterEnabled = false, AutoresizingMask = NSViewResizingMask.WidthSizable };
+			RDMSplitViewToolbar ribbon = new RDMSplitViewToolbar { ContentAlign = RDMToolbarContentAlign.Centered, ItemDelimiterEnabled = false, AutoresizingMask = NSViewResizingMask.WidthSizable };
 
 
 			var ribbonItems = new RDMTabBarView();
@@ -1691,7 +1692,7 @@ namespace RemoteDesktopManager
 		private void SetDashboardState(NSCellStateValue state)
 		{
 			DecoratorManager.RibbonControlDecorator.DashboardState = state;
-			MainMenuManager.MnuToggleDashboard.Text = state == NSCellStateValue.Off ? UIResources.mnuShowDashboard : UIResources.mnuHideDashboard;
+			GlobalManager.MainMenuManager.MnuToggleDashboard.Text = state == NSCellStateValue.Off ? UIResources.mnuShowDashboard : UIResources.mnuHideDashboard;
 		}
 
 		private void InitializeContextMenu(NavigationViewController sender)
@@ -1814,7 +1815,7 @@ namespace RemoteDesktopManager
 		{
 			DecoratorManager.NavBarControlDecorator.NavigationViewController.NavigationPaneHidden = state == NSCellStateValue.Off;
 			DecoratorManager.RibbonControlDecorator.NavigationState = state;
-			MainMenuManager.MnuToggleNavigation.Text = state != NSCellStateValue.Off ? UIResources.mnuHideNavigation : UIResources.mnuShowNavigation;
+			GlobalManager.MainMenuManager.MnuToggleNavigation.Text = state != NSCellStateValue.Off ? UIResources.mnuHideNavigation : UIResources.mnuShowNavigation;
 
 			if (ribbonToolbar != null)
 			{

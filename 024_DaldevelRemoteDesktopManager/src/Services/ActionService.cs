@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.AddConnection(connection, refresh, prompt);
         }
 
-        public bool AddSubConnection(Connection parent, Connection connection, bool refresh)
+        public bool AddSubConnection(Connection parent, Connection connection, bool refresh, ConnectionEngine engine = null)
         {
             return ActionManager.AddSubConnection(parent, connection, refresh);
         }
@@ -58,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             ActionManager.BrowseHelpTypingMacro();
         }
 
-        public bool CanCopyDomain(Connection currentConnection)
+        public bool CanCopyDomain(Connection currentConnection, ConnectionEngine engine)
         {
             return ActionManager.CanCopyDomain(currentConnection);
         }
@@ -68,27 +68,27 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.CanCopyHostName(currentConnection);
         }
 
-        public bool CanCopyPassword(Connection currentConnection)
+        public bool CanCopyPassword(Connection currentConnection, ConnectionEngine engine)
         {
             return ActionManager.CanCopyPassword(currentConnection);
         }
 
-        public bool CanCopySerial(Connection currentConnection)
+        public bool CanCopySerial(Connection currentConnection, ConnectionEngine engine)
         {
             return ActionManager.CanCopySerial(currentConnection);
         }
 
-        public bool CanCopyUserName(Connection currentConnection)
+        public bool CanCopyUserName(Connection currentConnection, ConnectionEngine engine)
         {
             return ActionManager.CanCopyUserName(currentConnection);
         }
 
-        public bool CanEdit(Connection connection)
+        public bool CanEdit(Connection connection, ConnectionEngine engine)
         {
             return ActionManager.CanEdit(connection);
         }
 
-        public bool CanViewPassword(Connection currentConnection)
+        public bool CanViewPassword(Connection currentConnection, ConnectionEngine engine, bool checkSupportCopyCredentials = true)
         {
             return ActionManager.CanViewPassword(currentConnection);
         }
@@ -98,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.ChangeMasterKey();
         }
 
-        public void CheckIn(Connection connection, bool isAutomaticCheckIn)
+        public void CheckIn(Connection connection, bool isAutomaticCheckIn, ConnectionEngine engine = null)
         {
             ActionManager.CheckIn(connection, isAutomaticCheckIn);
         }
@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             ActionManager.CheckInAutomaticallyOnClose(connection);
         }
 
-        public void CheckOut(Connection connection)
+        public void CheckOut(Connection connection, ConnectionEngine engine)
         {
             ActionManager.CheckOut(connection);
         }
@@ -140,24 +140,24 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.ShowConnectionEditor(new ConnectionEditorParameters() { Connection = connection, IsNew = isNew, ShowSidebar = showSidebar, ConnectionEditMode = connectionEditmode });
         }
 
-        public bool EditConnection(Connection connection, object editParameter = null, ConnectionDataSourceDestination destination = ConnectionDataSourceDestination.None)
+        public bool EditConnection(Connection connection, object editParameter = null)
         {
-            return ActionManager.EditConnection(connection, editParameter, destination);
+            return ActionManager.EditConnection(connection, editParameter);
         }
 
-        public void EditMyPersonalCredentials()
+        public void EditMyPersonalCredentials(ConnectionEngine engine)
         {
             ActionManager.EditMyPersonalCredentials();
         }
 
-        public void EditMyPersonalPrivateKey()
+        public void EditMyPersonalPrivateKey(ConnectionEngine engine)
         {
             ActionManager.EditMyPersonalPrivateKey();
         }
 
-        public void ExecuteEntry(Connection currentConnection, OpenConnectionMode openConnectionMode)
+        public void ExecuteEntry(Connection currentConnection, OpenConnectionMode openConnectionMode, OpenConnectionParameter parameter = null)
         {
-            ActionManager.ExecuteEntry(currentConnection, openConnectionMode);
+            ActionManager.ExecuteEntry(currentConnection, openConnectionMode, parameter);
         }
 
         public void ExecuteMacroScript(Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode)
@@ -169,7 +169,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// Unlike the other members, this runs its own checks and calls EventManager, not
         /// ActionManager; the mode and connection arguments are never read.
         /// </summary>
-        public void ExecuteTypingMacro(Connection currentConnection, ExecuteMacroScriptMode mode, Connection connection = null)
+        public void ExecuteTypingMacro(Connection currentConnection, ExecuteMacroScriptMode mode, ConnectionEngine engine = null)
         {
             // A null entry is ignored silently.
             if (currentConnection == null)
@@ -206,7 +206,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ConnectionResult OpenConnection(Connection currentConnection, OpenConnectionMode openConnectionMode)
         {
-            return ActionManager.OpenConnection(currentConnection, openConnectionMode);
+            return ActionManager.OpenConnection(currentConnection, new OpenConnectionParameter(openConnectionMode));
         }
 
         public ConnectionResult OpenConnections(Connection[] currentConnections, OpenConnectionMode openConnectionMode, IConnectionSource source)
@@ -214,9 +214,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.OpenConnections(currentConnections, openConnectionMode, source);
         }
 
-        public Connection ParentConnections(Connection parent, Connection[] connections, bool useParentCredentials, bool useInheritedVPN)
+        public void ParentConnections(Connection parent, Connection[] connections, bool useParentCredentials, bool useInheritedVPN)
         {
-            return ActionManager.ParentConnections(parent, connections, useParentCredentials, useInheritedVPN);
+            ActionManager.ParentConnections(parent, connections, useParentCredentials, useInheritedVPN);
         }
 
         public void Reconnect(Connection connection)
@@ -239,17 +239,17 @@ namespace Daldevel.RemoteDesktopManager.Services
             ActionManager.RefreshDashboard();
         }
 
-        public bool RegisterVersion()
+        public void RegisterVersion()
         {
-            return ActionManager.RegisterVersion();
+            ActionManager.RegisterVersion();
         }
 
         public void RenameGroup(ITreeList treeList, string oldValue, string newValue, Guid ignoreID)
         {
-            ActionManager.RenameGroup(treeList, oldValue, newValue, ignoreID);
+            ActionManager.RenameGroup(oldValue, newValue, ignoreID);
         }
 
-        public void ResolvePasswords(Connection connectionToResolve)
+        public void ResolvePasswords(Connection connectionToResolve, OpenConnectionParameter openConnectionParameters = null)
         {
             ActionManager.ResolvePasswords(connectionToResolve);
         }
@@ -311,7 +311,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.ViewBackupSubscription();
         }
 
-        public void ViewPassword(Connection currentConnection)
+        public void ViewPassword(Connection currentConnection, ConnectionEngine engine)
         {
             ActionManager.ViewPassword(currentConnection);
         }
@@ -320,9 +320,179 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.SelectRepository(entity);
         }
 
-        public void SwitchConnectionRepository(Connection currentConnection)
+        public bool SwitchConnectionRepository(Connection currentConnection)
         {
-            ActionManager.SwitchConnectionRepository(currentConnection);
+            return ActionManager.SwitchConnectionRepository(currentConnection);
+        }
+
+        public bool CanCopyOTP(Connection currentConnection, ConnectionEngine engine)
+        {
+            return ActionManager.CanCopyOTP(currentConnection, engine);
+        }
+
+        public bool CanUseCustomSensitiveFields(Connection connection)
+        {
+            return ActionManager.CanUseCustomSensitiveFields(connection);
+        }
+
+        public void CheckInAutomatically(Connection connection, ConnectionEngine engine = null)
+        {
+            ActionManager.CheckInAutomatically(connection, engine);
+        }
+
+        public void CollapseAllInCurrentTreeView()
+        {
+            ActionManager.CollapseAllInCurrentTreeView();
+        }
+
+        public Connection DoRefreshBeforeCopyFromEntry(IConnectionSource source, Connection connection)
+        {
+            return ActionManager.DoRefreshBeforeCopyFromEntry(source, connection);
+        }
+
+        public void DoSyncAllVaults(ConnectionEngine engine, VaultSyncMode mode)
+        {
+            ActionManager.DoSyncAllVaults(engine, mode);
+        }
+
+        public bool EditConnection(Connection connection, ConnectionEngine engine, ConnectionEngine currentUIEngine)
+        {
+            return ActionManager.EditConnection(connection);
+        }
+
+        public bool EditConnection(IConnectionSource source)
+        {
+            return ActionManager.EditConnection(source?.CurrentConnection);
+        }
+
+        public void EditDataSourceMFA(BaseConnectionDataSource dataSource)
+        {
+            ActionManager.EditDataSourceMFA(dataSource);
+        }
+
+        public void EditDataSourceSettings(ConnectionEngine engine, DataSourceSettingsSections dataSourceSettingsOpenedSection = DataSourceSettingsSections.None)
+        {
+            ActionManager.EditDataSourceSettings();
+        }
+
+        public void EditMyPrivilegedCredentials(ConnectionEngine engine)
+        {
+            ActionManager.EditMyPrivilegedAccount();
+        }
+
+        public void ExecuteActions()
+        {
+            ActionManager.ExecuteActions();
+        }
+
+        public void ExecuteMacroScriptTool(Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode, bool waitForExit = false, bool disableAutomaticallyOpenTargetConnection = false)
+        {
+            ActionManager.ExecuteMacroScriptTool(currentConnection, sessionTool, mode, waitForExit, disableAutomaticallyOpenTargetConnection);
+        }
+
+        public OpenConnectionMode GetDefaultOpenConnectionMode(Connection currentConnection)
+        {
+            return ActionManager.GetDefaultOpenConnectionMode(currentConnection);
+        }
+
+        public ConnectionResult OpenConnection(Connection currentConnection, OpenConnectionParameter openConnectionParameter)
+        {
+            return ActionManager.OpenConnection(currentConnection, openConnectionParameter);
+        }
+
+        public void OpenDocumentation(Connection connection)
+        {
+            ActionManager.OpenDocumentation(connection);
+        }
+
+        public void Push(Action action)
+        {
+            ActionManager.Push(action);
+        }
+
+        public void RefreshTemplates()
+        {
+            ActionManager.RefreshTemplates();
+        }
+
+        public string ResolvePassword(string value, ConnectionEngine engine = null)
+        {
+            return ActionManager.ResolvePassword(value);
+        }
+
+        public string ResolvePasswordHistory(Connection connection, PasswordHistory passwordHistory)
+        {
+            return ActionManager.ResolvePasswordHistory(connection, passwordHistory);
+        }
+
+        public void ResolvePasswords(Connection connectionToResolve, AttachmentItem attachment)
+        {
+            ActionManager.ResolvePasswords(connectionToResolve, attachment);
+        }
+
+        public string ResolvePassword(string value)
+        {
+            return ActionManager.ResolvePassword(value);
+        }
+
+        public string ResolveSensitive(string value)
+        {
+            return ActionManager.ResolveSensitive(value);
+        }
+
+        public string ResolveSensitiveOrPassword(string value, bool isSensitive)
+        {
+            return ActionManager.ResolveSensitiveOrPassword(value, isSensitive);
+        }
+
+        public string ResolveSensitive(string value, ConnectionEngine engine = null)
+        {
+            return ActionManager.ResolveSensitive(value);
+        }
+
+        public string ResolveSensitiveHistory(Connection connection, PasswordHistory passwordHistory)
+        {
+            return ActionManager.ResolveSensitiveHistory(connection, passwordHistory);
+        }
+
+        public string ResolveSensitiveOrPassword(string value, bool isSensitive, ConnectionEngine engine = null)
+        {
+            return ActionManager.ResolveSensitiveOrPassword(value, isSensitive);
+        }
+
+        public string ResolveSensitiveOrPasswordFromType(string value)
+        {
+            return ActionManager.ResolveSensitiveOrPasswordFromType(value);
+        }
+
+        public void ResolveSensitives(Connection connectionToResolve)
+        {
+            ActionManager.ResolveSensitives(connectionToResolve);
+        }
+
+        public ConnectionResult ShowUnableToExecute(Connection connection)
+        {
+            return ActionManager.ShowUnableToExecute(new[] { connection });
+        }
+
+        public bool SupportEntrySecurityAnalyzer(ConnectionEngine engine)
+        {
+            return ActionManager.SupportEntrySecurityAnalyzer(engine);
+        }
+
+        public Connection[] UnParentConnection(ConnectionEngine engine, Connection subConnection)
+        {
+            return ActionManager.UnParentConnection(subConnection);
+        }
+
+        public Connection[] UnParentSubConnections(ConnectionEngine engine, Connection[] connections)
+        {
+            return ActionManager.UnParentSubConnections(connections);
+        }
+
+        public bool ViewBackupConfiguration()
+        {
+            return ActionManager.ViewBackupConfiguration(ConnectionManager.DataSource);
         }
         #endregion
     }

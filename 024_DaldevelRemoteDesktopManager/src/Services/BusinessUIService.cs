@@ -13,7 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 		public override void ShowErrorMessage(string message)
 		{
 			// The bool result is ignored, and both extra arguments are passed as null.
-			bool b = MainWindowController.ShowErrorMessageBox(message, null, null);
+			bool b = GlobalManager.ShowError(message, null, null);
 		}
 
 		public override System.Windows.Forms.DialogResult ShowYesNoQuestionMessage(string message)

@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public IEnumerable<UndockedContainerWindowController> ActiveUndockedContainers
 		{
-			get { return EmbeddedViewManager.ActiveUndockedContainers; }
+			get { return EmbeddedViewManager.UndockedWindows; }
 		}
 
 		public IEnumerable<IMenuItem> CurrentContextualActions
@@ -53,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 		/// </summary>
 		public UndockedContainerWindowController OpenUndockedContainer(CGSize viewSize)
 		{
-			return EmbeddedViewManager.OpenUndockedContainer(viewSize);
+			return EmbeddedViewManager.CreateUndockedContainerWindow(viewSize);
 		}
 
 		public void UpdateContainerWindow(NSWindow parentWindow, Daldevel.RemoteDesktopManager.Managers.IEmbeddedContainerView embeddedContainer)

@@ -7,6 +7,7 @@ using Client;
 using Daldevel.RemoteDesktopManager.Decorators;
 using Daldevel.RemoteDesktopManager;
 using IMenuItem = Client.IToolStripMenuItem;
+using MainWindowController = Daldevel.RemoteDesktopManager.GlobalManager;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {

@@ -5,17 +5,14 @@ using System.Windows.Forms;
 using AppKit;
 using Foundation;
 using CoreGraphics;
-using BrightIdeasSoftware;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Decorators;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Forms;
 using Client;
-using Client.Connection;
 using Core;
 using TeamPassManagement;
-using Daldevel.Controls;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -282,7 +279,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 			// && binds tighter than ||, so this reads (doNotSelectCredentail && IsCurrent) ||
 			// (path is an AWS secret path).
 			var selectVisible = doNotSelectCredentail && PrivateConnectionManager.IsCurrent || (!String.IsNullOrEmpty(path) && path.StartsWith(GlobalConstants.AwsSecretPath, StringComparison.InvariantCulture));
-			SelectCredentialViewController select = new SelectCredentialViewController(connections, path, selectVisible, true, true, true);
+			SelectCredentialViewController select = new SelectCredentialViewController(connections, null, path, selectVisible, true, true, true);
 			var result = DialogHelper.RunSheetForController(select);
 
 			if (result == DialogResult.OK)
@@ -295,7 +292,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 		public Connection AskSelectCredential(Extensions.WorkspaceConnection[] connections, string path, bool doNotSelectCredentail)
         {
             var selectVisible = doNotSelectCredentail && PrivateConnectionManager.IsCurrent || (!String.IsNullOrEmpty(path) && path.StartsWith(GlobalConstants.AwsSecretPath));
-            SelectCredentialViewController select = new SelectCredentialViewController(connections, path, selectVisible);
+            SelectCredentialViewController select = new SelectCredentialViewController(connections, null, path, selectVisible, true);
 
             var result = DialogHelper.RunSheetForController(select);
 

@@ -30,8 +30,8 @@ namespace Daldevel.RemoteDesktopManager.Services
             {
                 // The selected entry has to be read before the using block ends, because the
                 // controller is disposed at that point.
-                if (DialogHelper.RunSheetForController(controller) != DialogResult.OK) return new ISelectDaldevelHubEntry() { Canceled = true };
-                return new ISelectDaldevelHubEntry() { Canceled = false, SelectedEntry = controller.SelectedHubEntry};
+                if (DialogHelper.RunSheetForController(controller) != DialogResult.OK) return new HubEntrySelection() { Canceled = true };
+                return new HubEntrySelection() { Canceled = false, SelectedEntry = controller.SelectedHubEntry};
             }
         }
 
@@ -43,10 +43,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             if (ret == DialogResult.OK)
             {
-                return new ISharePasswordResult() { Canceled = false, Passphrase = controller.Passphrase };
+                return new SharePasswordResult() { Canceled = false, Passphrase = controller.Passphrase };
             }
 
-            return new ISharePasswordResult() { Canceled = true };
+            return new SharePasswordResult() { Canceled = true };
         }
 
         public void ShowSilentErrorMessage(string message)
@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             DialogResult ret = DialogHelper.RunSheetForController(controller);
 
-            return new ISkipStopReplaceResult() { Action = controller.Action, ApplyToAll = controller.ApplyToAll };
+            return new SkipStopReplaceResult() { Action = controller.Action, ApplyToAll = controller.ApplyToAll };
         }
 
         /// <summary>
@@ -83,10 +83,10 @@ namespace Daldevel.RemoteDesktopManager.Services
                 
                 if(DialogHelper.RunSheetForController(controller) == DialogResult.Cancel)
                 {
-                    return new ISQLiteLoginResult() { Cancel = true };
+                    return new SQLiteLoginResult() { Cancel = true };
                 }
 
-                return new ISQLiteLoginResult() { Cancel = false, Password = controller.Password };
+                return new SQLiteLoginResult() { Cancel = false, Password = controller.Password };
             }
             catch(Exception ex)
             {
@@ -101,7 +101,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             {
                 // Starts out as cancelled so that a result is still returned if the delegate never
                 // assigns one.
-                ISQLiteLoginResult result = new ISQLiteLoginResult() { Cancel = true };
+                ISQLiteLoginResult result = new SQLiteLoginResult() { Cancel = true };
                 
                 // The unlock window is created and run as a modal window inside
                 // ThreadManager.Invoke. Here result is a captured local that the delegate assigns,
@@ -116,11 +116,11 @@ namespace Daldevel.RemoteDesktopManager.Services
                     // DialogResult.Cancel. Every other value is taken as a confirmed login.
                     if(sqliteUnlockViewController.PresentViewControllerAsModalWindow() == (int)DialogResult.Cancel)
                     {
-                        result = new ISQLiteLoginResult() { Cancel = true };
+                        result = new SQLiteLoginResult() { Cancel = true };
                         return;
                     }
 
-                    result = new ISQLiteLoginResult() { Cancel = false, Password = sqliteUnlockViewController.Password };
+                    result = new SQLiteLoginResult() { Cancel = false, Password = sqliteUnlockViewController.Password };
 
                 }, false, false);
 
@@ -141,7 +141,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public ISQLServerLoginResult ShowSQLServerLogin(string userName, bool userNameEditable, string database, string domain, bool integratedSecurity, bool isOfflinePrompt = false, bool isUnlockMode = false, bool rememberCredentialsVisible = true)
         {
             //Always show unlock prompt
-            ISQLServerLoginResult result = new ISQLServerLoginResult() { Cancel = true };
+            ISQLServerLoginResult result = new SQLServerLoginResult() { Cancel = true };
 
             // This uses the same capture pattern as ShowSQLiteLogin. The window runs inside
             // Invoke, and the cancelled default stays in place unless the delegate replaces it.
@@ -153,11 +153,11 @@ namespace Daldevel.RemoteDesktopManager.Services
                 // name and password.
                 if (sqlserverUnlockViewController.PresentViewControllerAsModalWindow() == (int)DialogResult.Cancel)
                 {
-                   result = new ISQLServerLoginResult() { Cancel = true };
+                   result = new SQLServerLoginResult() { Cancel = true };
                    return;
                 }
                 
-                result = new ISQLServerLoginResult() { Cancel = false, UserName = sqlserverUnlockViewController.UserName, Password = sqlserverUnlockViewController.Password };
+                result = new SQLServerLoginResult() { Cancel = false, UserName = sqlserverUnlockViewController.UserName, Password = sqlserverUnlockViewController.Password };
 
             }, false, false);
 
@@ -171,10 +171,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             if (DialogHelper.RunSheetForController(controller) == DialogResult.Cancel)
             {
-                return new ISSHLoginResult() { Cancel = true };
+                return new SSHLoginResult() { Cancel = true };
             }
 
-            return new ISSHLoginResult() { UserName = controller.UserName, Password = controller.Password, Cancel = false };
+            return new SSHLoginResult() { UserName = controller.UserName, Password = controller.Password, Cancel = false };
         }
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             var ret = DialogHelper.RunSheetForController(controller);
 
-            return new ISystemMessageResult() { DontShowMessageAgain = controller.DontShowMessageAgain };
+            return new SystemMessageResult() { DontShowMessageAgain = controller.DontShowMessageAgain };
         }
 
         public ITeamPassCredentialSelectionResult ShowTeamPassCredentialsSelection(string host, string apikey, string username, bool usePersonal)
@@ -247,14 +247,14 @@ namespace Daldevel.RemoteDesktopManager.Services
                     // The item is looked up by ID and cast to TeamPassItem. If the cast fails,
                     // item is null and the next line throws.
                     var item = controller.SelectedCredentialItem(controller.SelectedCredential.ID) as TeamPassManagement.TeamPassItem;
-                    return new ITeamPassCredentialSelectionResult() { Cancel = false, AccountName = controller.SelectedCredential.Name, AccountID = controller.SelectedCredential.ID, Login = item.Login, Password = item.Password };
+                    return new TeamPassCredentialSelectionResult() { Cancel = false, AccountName = controller.SelectedCredential.Name, AccountID = controller.SelectedCredential.ID, Login = item.Login, Password = item.Password };
                 }
 
                 //No Credentials
-                return new ITeamPassCredentialSelectionResult() { Cancel = false, AccountName = string.Empty, AccountID = string.Empty };
+                return new TeamPassCredentialSelectionResult() { Cancel = false, AccountName = string.Empty, AccountID = string.Empty };
             }
             //Cancel
-            return new ITeamPassCredentialSelectionResult() { Cancel = true, AccountName = string.Empty, AccountID = string.Empty };
+            return new TeamPassCredentialSelectionResult() { Cancel = true, AccountName = string.Empty, AccountID = string.Empty };
         }
 
         public string ShowTextFieldDialog(string title, string defaultValue = null, IWindow window = null)
@@ -292,7 +292,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             return Client.MessageBox.ShowTimedMessage(message, seconds);
         }
 
-        public IOpenTrueKeyResult ShowTrueKeyUI(CredentialsConnection credentialsConnection)
+        public Core.IOpenTrueKeyResult ShowTrueKeyUI(CredentialsConnection credentialsConnection)
         {
             TrueKeyUIViewController controller = new TrueKeyUIViewController(credentialsConnection);
 
@@ -363,10 +363,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             if (DialogHelper.RunSheetForController(controller) != DialogResult.OK)
             {
-                return new IUserLoginResult() { Cancel = true };
+                return new UserLoginResult() { Cancel = true };
             }
 
-            return new IUserLoginResult() { Cancel = false, UserName = controller.UserName, Domain = controller.Domain, Password = controller.Password };
+            return new UserLoginResult() { Cancel = false, UserName = controller.UserName, Domain = controller.Domain, Password = controller.Password };
         }
 
         public IUserLoginResult ShowUserLogin(string password)
@@ -375,10 +375,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             if (DialogHelper.RunSheetForController(controller) != DialogResult.OK)
             {
-                return new IUserLoginResult() { Cancel = true };
+                return new UserLoginResult() { Cancel = true };
             }
 
-            return new IUserLoginResult() { Cancel = false, Password = controller.Password };
+            return new UserLoginResult() { Cancel = false, Password = controller.Password };
         }
 
         public void ShowValidationMessage(String message)
@@ -408,10 +408,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             if (DialogHelper.RunSheetForController(controller) == DialogResult.OK)
             {
-                return new IUserLoginResult() { Cancel = false, Domain = controller.Domain, Password = controller.Password, UserName = controller.User };
+                return new UserLoginResult() { Cancel = false, Domain = controller.Domain, Password = controller.Password, UserName = controller.User };
             }
 
-            return new IUserLoginResult() { Cancel = true };
+            return new UserLoginResult() { Cancel = true };
         }
 
         public DialogResult ShowVPNAutocloseConfirmation(Business.Connection connection)
@@ -501,10 +501,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             if (DialogHelper.RunSheetForController(controller) != DialogResult.OK)
             {
-                return new IUserChallengeResult() { Cancel = true };
+                return new UserChallengeResult() { Cancel = true };
             }
 
-            return new IUserChallengeResult() { Cancel = false, FriendlyName = controller.FriendlyName, FriendlyText = controller.FriendlyText };
+            return new UserChallengeResult() { Cancel = false, FriendlyName = controller.FriendlyName, FriendlyText = controller.FriendlyText };
         }
 
         public IUserChallengeQuestionResult ShowWaykChallengeQuestion(string question)
@@ -513,9 +513,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             if (DialogHelper.RunSheetForController(controller) != DialogResult.OK)
             {
-                return new IUserChallengeQuestionResult() { Cancel = true };
+                return new UserChallengeQuestionResult() { Cancel = true };
             }
-            return new IUserChallengeQuestionResult() { Cancel = false, Response = controller.Response };
+            return new UserChallengeQuestionResult() { Cancel = false, Response = controller.Response };
         }
 
         public Business.WebCustomAutoFillHtmlItem[] ShowWebCustomAutoFillPrompt(Business.WebCustomAutoFillHtmlItem[] items)
@@ -540,10 +540,10 @@ namespace Daldevel.RemoteDesktopManager.Services
             // entered.
             if (DialogHelper.RunSheetForController(controller) == DialogResult.Cancel)
             {
-                return new IXmlMasterKeyResult() { Canceled = true };
+                return new XmlMasterKeyResult() { Canceled = true };
             }
 
-            return new IXmlMasterKeyResult() { Canceled = false, MasterKey = controller.MasterKey };
+            return new XmlMasterKeyResult() { Canceled = false, MasterKey = controller.MasterKey };
         }
 
         public DialogResult ShowYesNoCancelErrorMessage(string message)
@@ -594,12 +594,12 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             if (DialogHelper.RunSheetForController(controller) != DialogResult.OK)
             {
-                return new ISharePasswordResult() { Canceled = true };
+                return new SharePasswordResult() { Canceled = true };
             }
 
             // The Yubikey value is copied into both Passphrase and Key, so consumers reading
             // either field get the same input.
-            return new ISharePasswordResult() { Canceled = false,  Passphrase = controller.Yubikey, Key = controller.Yubikey, TrustThisDevice = controller.TrustThisDevice };
+            return new SharePasswordResult() { Canceled = false,  Passphrase = controller.Yubikey, Key = controller.Yubikey, TrustThisDevice = controller.TrustThisDevice };
         }
 
 		public IZohoLoginResult ShowZohoLogin()
@@ -608,10 +608,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             if (DialogHelper.RunSheetForController(controller) != DialogResult.OK)
             {
-                return new IZohoLoginResult() { Cancel = true };
+                return new ZohoLoginResult() { Cancel = true };
             }
 
-            return new IZohoLoginResult() { Cancel = false, Password = controller.Password };
+            return new ZohoLoginResult() { Cancel = false, Password = controller.Password };
         }
 
         public void Sleep(int sleepTime)

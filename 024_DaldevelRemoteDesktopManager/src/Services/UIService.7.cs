@@ -1,3 +1,4 @@
+using System;
 using CoreImage;
 using Foundation;
 using AppKit;
@@ -6,23 +7,16 @@ using WebKit;
 using CoreGraphics;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Settings;
-
-using Daldevel.RemoteDesktopManager.Resources.mac;
-using Daldevel.RemoteDesktopManager.Utils;
-
-using Daldevel.RemoteDesktopManager.Utils.Mac;
 
 
-using LevelOfDetail = Daldevel.RemoteDesktopManager.Utils.Mac.LevelOfDetail;
+
+
 
 
 using Security;
 
 using SecureString = System.Security.SecureString;
 
-using Daldevel.RemoteDesktopManager.Utils.Extensions;
-using Daldevel.RemoteDesktopManager.ViewModels.Services;
 
 using Core;
 
@@ -194,12 +188,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		#region IOneDriveAuthenticationResult
 
-		/// <summary>
-		/// This nested class has the same name as the interface it implements, so inside UIService
-		/// the bare name resolves to this class. The base type must stay qualified with Core, or
-		/// the class would try to inherit from itself.
-		/// </summary>
-		private class IOneDriveAuthenticationResult : Core.IOneDriveAuthenticationResult
+		private class OneDriveAuthenticationResult : Core.IOneDriveAuthenticationResult
 		{
 			private KoenZomers.OneDrive.Api.OneDriveApi _oneDriveApi;
 			public KoenZomers.OneDrive.Api.OneDriveApi OneDriveApi
@@ -258,11 +247,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 		#region IPamCheckOutApprovalResult
 
 		/// <summary>
-		/// Core is needed on the base type because the nested class name hides the interface.
 		/// Duration and ApproverMessage are copied as the user entered them, with no range or null
 		/// check, so the reader must check them against Result first.
 		/// </summary>
-		private class IPamCheckOutApprovalResult: Core.IPamCheckOutApprovalResult
+		private class PamCheckOutApprovalResult : Core.IPamCheckOutApprovalResult
 		{
 			private int _duration;
 			public int Duration
@@ -284,6 +272,14 @@ namespace Daldevel.RemoteDesktopManager.Services
 				get => this._result;
 				set => this._result = value;
 			}
+
+			public PamCheckoutDurationMode DurationMode { get; set; }
+
+			public DateTime? StartTimeDuration { get; set; }
+
+			public DateTime? EndTimeDuration { get; set; }
+
+			public PamCredentialSettingsDto JitSettings { get; set; }
 		}
 
 		#endregion
@@ -291,10 +287,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 		#region IPasscodeResult
 
 		/// <summary>
-		/// Core is needed on the base type because the nested class name hides the interface.
 		/// Result holds the code as typed and is null until the prompt sets it.
 		/// </summary>
-		private class IPasscodeResult : Core.IPasscodeResult
+		private class PasscodeResult : Core.IPasscodeResult
 		{
 			private bool _canceled;
 			public bool Canceled
@@ -323,10 +318,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 		#region ILogOpenConnectionComment
 
 		/// <summary>
-		/// Core qualifies the base type because the nested class name hides the interface.
 		/// TicketNumber and Message stay null when the prompt is canceled.
 		/// </summary>
-		private class ILogOpenConnectionComment : Core.ILogOpenConnectionComment
+		private class LogOpenConnectionComment : Core.ILogOpenConnectionComment
 		{
 			private bool _canceled;
 			public bool Canceled
@@ -355,11 +349,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 		#region IHubOfflinePasswordResult
 
 		/// <summary>
-		/// Core qualifies the base type because the nested class name hides the interface.
 		/// PrivateKeyBytes keeps the array the prompt assigns, and any later change to that array
 		/// shows through this property.
 		/// </summary>
-		private class IHubOfflinePasswordResult : Core.IHubOfflinePasswordResult
+		private class HubOfflinePasswordResult : Core.IHubOfflinePasswordResult
 		{
 			private bool _canceled;
 			public bool Canceled

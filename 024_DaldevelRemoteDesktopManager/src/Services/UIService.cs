@@ -15,17 +15,15 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Decorators;
-using Daldevel.RemoteDesktopManager.Decorators.TreeListDecorator;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presenters;
-using Daldevel.RemoteDesktopManager.Privilege;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Server.ApiWrapper.Models;
 using Daldevel.Utils;
+using MessageBox = Client.MessageBox;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -33,64 +31,64 @@ namespace Daldevel.RemoteDesktopManager.Services
 	{
 		#region Properties
 
-		public bool AllPhasesInitialized => MainFormManager.AllPhasesInitialized;
+		public bool AllPhasesInitialized => GlobalManager.AllPhasesInitialized;
 
 		/// <summary>
 		/// True only while the Control key is held in the current event's modifier flags.
 		/// </summary>
 		public bool ControlPressed => (NSEvent.CurrentModifierFlags & NSEventModifierMask.ControlKeyMask) == NSEventModifierMask.ControlKeyMask;
 
-		public Connection[] CurrentConnections => MainFormManager.MainForm.CurrentConnections;
+		public Connection[] CurrentConnections => GlobalManager.MainForm.CurrentConnections;
 
-		public ITreeList CurrentTreeView => MainFormManager.CurrentTreeList;
+		public ITreeList CurrentTreeView => GlobalManager.MainForm?.TreeSource?.TreeView;
 
 		public bool DisablePromptGoOffline
 		{
-			get => MainFormManager.DisablePromptGoOffline;
-			set => MainFormManager.DisablePromptGoOffline = value;
+			get => GlobalManager.DisablePromptGoOffline;
+			set => GlobalManager.DisablePromptGoOffline = value;
 		}
 
-		public IMainForm FrmMain => MainFormManager.MainForm;
+		public IMainForm FrmMain => GlobalManager.MainForm;
 
-		public bool HasMainForm => MainFormManager.MainForm != null;
+		public bool HasMainForm => GlobalManager.MainForm != null;
 
-		public bool Initialized => MainFormManager.Initialized;
+		public bool Initialized => GlobalManager.MainFormReady;
 
-		public bool IsMinimized => MainFormManager.IsMinimized;
+		public bool IsMinimized => GlobalManager.MainForm.IsMiniaturized;
 
-		public bool IsShowGroupDetails => MainFormManager.IsShowGroupDetails;
+		public bool IsShowGroupDetails => true;
 
 		public bool MainFormCreated
 		{
-			get => MainFormManager.MainFormCreated;
-			set => MainFormManager.MainFormCreated = value;
+			get => GlobalManager.MainFormCreated;
+			set => GlobalManager.MainFormCreated = value;
 		}
 
 		public bool MainFormReady
 		{
-			get => MainFormManager.MainFormReady;
-			set => MainFormManager.MainFormReady = value;
+			get => GlobalManager.MainFormReady;
+			set => GlobalManager.MainFormReady = value;
 		}
 
-		public IBaseMenuManager MainMenuEditMenuManager => MainFormManager.MainMenuManager.EditMenuManager;
+		public IBaseMenuManager MainMenuEditMenuManager => GlobalManager.MainMenuManager.EditMenuManager;
 
 		public bool MessageShown { get; set; }
 
 		public nint ModalSession => DialogHelper.ModalSession;
 
-		public string ServiceName => "RemoteDesktopManager.Free";
-
-		public Theme Theme => MainFormManager.Theme;
+		public Theme Theme => GlobalManager.CurrentTheme;
 
 		public ViewMode ViewMode
 		{
-			get => MainFormManager.ViewMode;
-			set => MainFormManager.ViewMode = value;
+			get => GlobalManager.CurrentViewMode;
+			set => GlobalManager.CurrentViewMode = value;
 		}
 
 		#endregion
 
 		#region Methods
+
+		private static int beginUpdateCount;
 
 		/// <summary>
 		/// Builds a flat table of credential entries only; other connection types are skipped. With
@@ -152,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public void BeginUpdate()
 		{
-			MainFormManager.BeginUpdate();
+			beginUpdateCount++;
 		}
 
 		public void CheckForUpdate()
@@ -457,7 +455,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public void DisableSetControlStates()
 		{
-			MainFormManager.DisableSetControlStates();
+			GlobalManager.DisableSetControlStates();
 		}
 
 		public void DoPromptRefreshAllVaults()
@@ -472,17 +470,26 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public void EnableSetControlStates(bool shouldSetControlStates = true)
 		{
-			MainFormManager.EnableSetControlStates(shouldSetControlStates);
+			GlobalManager.EnableSetControlStates(shouldSetControlStates);
 		}
 
 		public void EndUpdate(bool checkOnline = false)
 		{
-			MainFormManager.EndUpdate(checkOnline);
+			// Only the outermost EndUpdate refreshes; an extra one never takes the count below zero.
+			if (beginUpdateCount > 0)
+			{
+				beginUpdateCount--;
+			}
+
+			if (beginUpdateCount == 0)
+			{
+				RefreshView(checkOnline);
+			}
 		}
 
-		public void ExecuteEntry(Connection currentConnection, OpenConnectionMode openConnectionMode)
+		public void ExecuteEntry(Connection currentConnection, OpenConnectionMode openConnectionMode, OpenConnectionParameter parameter = null)
 		{
-			ActionManager.ExecuteEntry(currentConnection, openConnectionMode);
+			ActionManager.ExecuteEntry(currentConnection, openConnectionMode, parameter);
 		}
 
 		public void ExecuteMacroScript(Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode)
@@ -560,7 +567,56 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public string GetAccessDeniedMessage(CanSaveResult result, bool includeMissingGroups = true)
 		{
-			return MainFormManager.GetAccessDeniedMessage(result, includeMissingGroups);
+			// A null result gives the generic access-denied text; a successful result gives null.
+			if (result == null)
+			{
+				return MsgResources.ShowAccessDenied;
+			}
+
+			if (result.Result)
+			{
+				return null;
+			}
+
+			string message;
+			switch (result.Error)
+			{
+				case CanSaveResult.ValidationError.EntryDepartment:
+					message = MsgResources.AddingEntryToADifferentDepartmentIsNotAllowed;
+					break;
+
+				case CanSaveResult.ValidationError.EntryCollectionInRoot:
+					message = MsgResources.ShowAccessDeniedInRoot;
+					break;
+
+				case CanSaveResult.ValidationError.EntryCollectionInEmptyGroup:
+					message = MsgResources.AddingEntryIsNotAllowedInThisGroup;
+					break;
+
+				default:
+					message = result.Mode switch
+					{
+						SaveMode.Add => MsgResources.ShowAccessDeniedAdd,
+						SaveMode.Delete => MsgResources.ShowAccessDeniedDelete,
+						_ => MsgResources.ShowAccessDeniedEdit
+					};
+
+					// The user-security hint is added only when no specific validation error was given.
+					if (result.Error == CanSaveResult.ValidationError.None)
+					{
+						message += "\r\n\r\n" + MsgResources.YouDontHaveTheRightInUserSecurity + "\r\n";
+					}
+
+					break;
+			}
+
+			// The denied group is appended on its own line.
+			if (includeMissingGroups && !string.IsNullOrEmpty(result.DeniedGroupName))
+			{
+				message += "\r\n" + string.Format(MsgResources.UnableToSaveInGroup, result.DeniedGroupName);
+			}
+
+			return message;
 		}
 
 		public string GetBatchActionCustomAppleScript()
@@ -583,22 +639,22 @@ namespace Daldevel.RemoteDesktopManager.Services
 		{
 			// The controller is disposed when the dialog closes, whether or not a comment was
 			// returned.
-			using (var controller = new PromptCommentViewController(UIResources.gbPromptCommentSecretServer, ImageResources.DashboardSecretServerLarge))
+			using (var controller = new PromptCommentViewController(UIResources.gbPromptCommentSecretServer, ImageResources.DashboardSecretServerLarge.ToNSImage()))
 			{
 				// Cancel gives null rather than an empty comment.
-				if (controller.ShowDialog() != DialogResult.OK) return null;
+				if (DialogHelper.RunSheetForController(controller) != DialogResult.OK) return null;
 				return controller.Comment;
 			}
 		}
 
 		public void HideWaitProgress()
 		{
-			MainFormManager.HideWaitProgress();
+			MessageBox.HideWaitProgress();
 		}
 
 		public void Initialize()
 		{
-			MainFormManager.Initialize();
+			// The macOS start (AppDelegate, GlobalManager) sets up the main form; nothing is left to do here.
 		}
 
 		public void Invoke(Action action)
@@ -650,13 +706,13 @@ namespace Daldevel.RemoteDesktopManager.Services
 			var valid = false;
 			// The host is part of the policy, so a certificate issued for another name fails
 			// evaluation.
-			var policy = Security.SecPolicy.CreateSslPolicy(true, host);
-			var secTrust = new Security.SecTrust(certificate, policy);
+			var policy = global::Security.SecPolicy.CreateSslPolicy(true, host);
+			var secTrust = new global::Security.SecTrust(certificate, policy);
 
 			var result = secTrust.Evaluate();
 
 			// trust the certificate if it's valid
-			if ((result == Security.SecTrustResult.Proceed) || (result == Security.SecTrustResult.Unspecified))
+			if ((result == global::Security.SecTrustResult.Proceed) || (result == global::Security.SecTrustResult.Unspecified))
 			{
 				valid = true;
 			}
@@ -676,7 +732,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 		/// <summary>
 		/// A cancelled dialog returns Cancel with no message or duration.
 		/// </summary>
-		public IPamCheckOutApprovalResult PromptPamCheckoutApproval(Daldevel.Server.Pam.Dto.PamCheckout pamCheckout, bool isCheckIn)
+		public IPamCheckOutApprovalResult PromptPamCheckoutApproval(PamCheckout pamCheckout, bool isCheckIn, PamSubDataSource pamDatasource)
 		{
 			var checkoutApprovalViewController = new PromptPAMCheckoutApprovalViewController(pamCheckout, isCheckIn);
 			if (DialogHelper.RunSheetForController(checkoutApprovalViewController) != DialogResult.OK)
@@ -713,7 +769,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 		/// The dialog always opens with the decision-made status; the action argument is not passed
 		/// on.
 		/// </summary>
-		public AccessRequestEntity PromptTemporaryAccessResponseDialog(AccessRequestEntity request, AccessRequestStatus action)
+		public AccessRequestEntity PromptTemporaryAccessResponseDialog(AccessRequestEntity request, AccessRequestStatus action, ConnectionEngine engine)
 		{
 			var controller = new TemporaryAccessResponseViewController(request, AccessRequestStatus.DecisionMade);
 			try

@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             // The main form is searched first, then each embedded form, so a matching view in the
             // main form takes precedence.
-            foreach (var form in new IFormMac[] { RemoteDesktopManager.Managers.MainForm.Instance }.Union(RemoteDesktopManager.Managers.EmbeddedViewManager.EmbeddedForms))
+            foreach (var form in new IFormMac[] { GlobalManager.MainForm }.Union(RemoteDesktopManager.Managers.EmbeddedViewManager.UndockedWindows))
             {
                 foreach (var c in form.MdiChildren)
                 {
@@ -212,6 +212,8 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             private string _authorizationCode;
             private bool _authenticated;
+            private string c43e01851cfae59afe6c0bb709b93914d;
+            private bool cd3d74d648e3480075ef115ff1a7e44ad;
         }
     }
 }

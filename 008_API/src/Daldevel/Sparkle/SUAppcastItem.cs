@@ -103,6 +103,30 @@ namespace Daldevel.Sparkle {
 			}
 		}
 
+		static readonly IntPtr selFileURLHandle = Selector.GetHandle ("fileURL");
+		static readonly IntPtr selSetFileURL_Handle = Selector.GetHandle ("setFileURL:");
+		/// <summary>
+		/// The update's download; null when the appcast item names none.
+		/// </summary>
+		public virtual NSUrl? FileURL {
+			[Export ("fileURL")]
+			get {
+				IntPtr ret = IsDirectBinding
+					? API.Messaging.IntPtr_objc_msgSend (this.Handle, selFileURLHandle)
+					: API.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selFileURLHandle);
+				return Runtime.GetNSObject<NSUrl> (ret);
+			}
+			[Export ("setFileURL:")]
+			set {
+				IntPtr arg = value == null ? IntPtr.Zero : value.Handle;
+				if (IsDirectBinding) {
+					API.Messaging.void_objc_msgSend_IntPtr (this.Handle, selSetFileURL_Handle, arg);
+				} else {
+					API.Messaging.void_objc_msgSendSuper_IntPtr (this.SuperHandle, selSetFileURL_Handle, arg);
+				}
+			}
+		}
+
 		static readonly IntPtr selInfoURLHandle = Selector.GetHandle ("infoURL");
 		/// <summary>
 		/// Null when the native getter returns nil.

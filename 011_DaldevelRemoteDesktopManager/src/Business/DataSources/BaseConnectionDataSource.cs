@@ -4019,5 +4019,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         private static readonly Guid dodPrivateVaultRepositoryID = new Guid("D0DD0DD0-DD0D-D0DD-0DD0-DD0DD0DD0DD0");
         private static readonly Guid xmlPrivateVaultRepositoryID = new Guid("76C544E0-EB10-420D-886A-5DDC552EC62B");
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string AuthAnvilHost { get; set; }
+        public string AuthAnvilSiteId { get; set; }
+        public bool AuthenticationWithAzureAD { get; set; }
+        public bool BackupEnabled { get; set; }
+        public bool CachingEnabled { get; set; }
+        public string ConnectionCacheID { get; set; }
+        public bool PrivateVaultMode { get; set; }
+        public virtual bool SupportRemoteCommandsThroughDataSource => false;
+        public virtual bool SupportVirtualFolders => false;
     }
 }

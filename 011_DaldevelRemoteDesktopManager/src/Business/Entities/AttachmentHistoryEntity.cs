@@ -20,5 +20,19 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public string ModifiedUsername { get; set; }
 
         public string ModifiedLoggedUsername { get; set; }
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public DateTime CreationDate { get; set; }
+        public string Data { get; set; }
+        public string Description { get; set; }
+        public int FileSize { get; set; }
+        public int Flags { get; set; }
+        public string GroupName { get; set; }
+        public string HistoryType { get; set; }
+        public string HistoryTypeDescription { get; set; }
+        public bool IsDeletedByConnection { get; set; }
+        public bool IsPrivate { get; set; }
+        public string PrivateSubType { get; set; }
+        public string Username { get; set; }
     }
 }

@@ -331,5 +331,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 			this.MetaData = DataRowUtils.GetColumnValue<string>(row, "MetaData");
 			this.Data = DataRowUtils.GetColumnValue<string>(row, "Data");
 		}
+
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public string SvgName { get; set; }
 	}
 }

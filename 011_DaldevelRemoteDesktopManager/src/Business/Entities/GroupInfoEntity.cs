@@ -97,6 +97,15 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         [XmlIgnore]
         public bool View { get; set; }
+
+        /// <summary>
+        /// The image lists show for the group.
+        /// </summary>
+        [XmlIgnore]
+        public string SvgName => Managers.SvgNames.UserGroups;
+
+        [XmlIgnore]
+        public Daldevel.Drawing.Image SmallImage => Managers.ImageResources.GetSvgSmallImage(SvgName);
          
         /// <summary>
         /// Returns null for unreadable XML unless failOnBadXml is set, in which case the exception

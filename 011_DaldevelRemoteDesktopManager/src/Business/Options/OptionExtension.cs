@@ -27,6 +27,40 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public string ConnectionLocalOverrides { get; set; }
 
+        public int DashboardConnectionSelectedTab { get; set; }
+
+        public int DashboardContactSelectedTab { get; set; }
+
+        public int DashboardCredentialSelectedTab { get; set; }
+
+        /// <summary>
+        /// The dashboard views' splitter positions; -1 while the user has not moved them.
+        /// </summary>
+        public float DashboardConnectionViewVerticalSplitterPosition { get; set; } = -1;
+
+        public int DashboardDataEntrySelectedTab { get; set; }
+
+        public int DashboardDocumentSelectedTab { get; set; }
+
+        public int DashboardGroupSelectedTab { get; set; }
+
+        public int DashboardMacroScriptSelectedTab { get; set; }
+
+        public float DashboardRootViewVerticalSplitterPosition { get; set; } = -1;
+
+        public ListViewInfo DashboardSmartFolerViewInfo { get; set; } = new ListViewInfo();
+
+        public int DashboardSmartFolderSelectedTab { get; set; }
+
+        public ListViewInfo DashboardVPNListViewInfo { get; set; } = new ListViewInfo();
+
+        public int DashboardVPNSelectedTab { get; set; }
+
+        /// <summary>
+        /// Height of the remote events list as a fraction of the view; -1 while the user has not moved the splitter.
+        /// </summary>
+        public float EmbeddedRemoteEventsViewHorizontalSplitterPosition { get; set; } = -1;
+
         public List<(string Host, string AccountID)> CyberArkDashboardFavoritesList { get; set; } = new List<(string Host, string AccountID)>();
 
         public List<string> DisabledDODMigrationPromptsList { get; set; } = new List<string>();
@@ -37,6 +71,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public List<string> ExcludedLicenseNotifications { get; set; } = new List<string>();
 
         public List<string> Filters { get; set; } = new List<string>();
+
+        public bool HandbookSplitView { get; set; }
+
+        public ListViewInfo FavoriteListViewInfo { get; set; } = new ListViewInfo();
+
+        public bool FrmViewPasswordMaskPassword { get; set; }
+
+        public bool FrmViewPasswordShowPasswordHints { get; set; }
 
         /// <summary>
         /// A copy is replaced on each change, so callers may remove warnings while going through it.
@@ -52,6 +94,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string KeeperJsonConfiguration { get; set; }
 
         public SecurityDashboardSortOrder SecurityDashboardSortOrder { get; set; }
+
+        public bool ShowAllStates { get; set; }
+
+        public bool ShowCheckOutStates { get; set; }
+
+        public bool ShowLockEditStates { get; set; }
+
+        public bool ShowRunningStates { get; set; }
 
         public List<Guid> UserFavorites { get; set; } = new List<Guid>();
 

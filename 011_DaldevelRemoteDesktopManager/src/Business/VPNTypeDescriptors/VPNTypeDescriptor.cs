@@ -152,6 +152,11 @@ public abstract class VPNTypeDescriptor : BaseDescriptor, IImageItem, IConnectio
         return DefaultLargeImage;
     }
 
+    public Image GetLargeImage()
+    {
+        return GetLargeImage(null);
+    }
+
     public virtual OpenedConnection[] GetOpenedConnections(Process[]? processesCached = null)
     {
         return Array.Empty<OpenedConnection>();

@@ -14,6 +14,16 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
+        /// Runs the action on each item and answers the same array.
+        /// </summary>
+        public static T[] ForEach<T>(this T[] values, System.Action<T> action)
+        {
+            foreach (var value in values)
+                action(value);
+            return values;
+        }
+
+        /// <summary>
         /// The values joined with the separator ("a;b"); a null array gives an empty string.
         /// </summary>
         public static string Concat(this string[] values, string separator)

@@ -65,6 +65,14 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
+        /// The enum value with that number.
+        /// </summary>
+        public static T ToEnum<T>(this int value) where T : struct, Enum
+        {
+            return (T)Enum.ToObject(typeof(T), value);
+        }
+
+        /// <summary>
         /// The value as it is shown and stored: its name.
         /// </summary>
         public static string ToValueString(this Enum value)

@@ -30,6 +30,9 @@ namespace Daldevel.Utils
 
         public static bool IsNullOrEmptyTrim(this string value) => string.IsNullOrWhiteSpace(value);
 
+        /// <summary>The label without its trailing dots or ellipsis ("Open..." gives "Open"), as buttons show it.</summary>
+        public static string TrimDots(this string value) => value?.TrimEnd('.', '\u2026');
+
         /// <summary>The text as a number, or defaultValue when it isn't one.</summary>
         public static int ToInt(this string value, int defaultValue) => int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : defaultValue;
 

@@ -5,7 +5,6 @@ using CoreGraphics;
 using CoreImage;
 using Daldevel.RemoteDesktopManager;
 using Foundation;
-using Foundation.RemoteDesktopManager;
 
 namespace Client.Controls
 {

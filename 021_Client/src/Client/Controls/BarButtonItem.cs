@@ -4,9 +4,7 @@ using AppKit;
 using CoreGraphics;
 using Foundation;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
-using RemoteDesktopManager.DotNet.Resources;
 
 namespace Client.Controls
 {

@@ -1,11 +1,10 @@
 using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using Foundation;
-using RemoteDesktopManager.DotNet.Resources;
 using System;
+using Extensions = Foundation.StringExtensions;
 
 namespace Client.Controls
 {

@@ -4,7 +4,6 @@ using AppKit;
 using Foundation;
 using CoreGraphics;
 using CoreImage;
-using Daldevel.RemoteDesktopManager.Utils;
 namespace Client.Controls
 {
 	/// <summary>

@@ -23,7 +23,7 @@ namespace Client.Controls
 
         }
 
-        public override void FailedProvisionalLoad(WebView webView, NSError error, WebFrame frame)
+        public override void FailedProvisionalLoad(WebKit.WebView webView, NSError error, WebFrame frame)
         {
             if (error != null)
             {

@@ -20,15 +20,15 @@ namespace Client.Controls
         /// MIME types the web view cannot display are not loaded. They are handed to the download
         /// manager instead.
         /// </summary>
-        public override void DecidePolicyForMimeType(WebView webView, string mimeType, NSUrlRequest request, WebFrame frame, NSObject decisionToken)
+        public override void DecidePolicyForMimeType(WebKit.WebView webView, string mimeType, NSUrlRequest request, WebFrame frame, NSObject decisionToken)
         {
-            if (WebView.CanShowMimeType(mimeType))
+            if (WebKit.WebView.CanShowMimeType(mimeType))
             {
-                WebView.DecideUse(decisionToken);
+                WebKit.WebView.DecideUse(decisionToken);
             }
             else
             {
-                WebView.DecideIgnore(decisionToken);
+                WebKit.WebView.DecideIgnore(decisionToken);
                 DownloadManager.SharedManager.StartDownload(request, true);
             }
         }
@@ -37,7 +37,7 @@ namespace Client.Controls
         /// New-window requests never open inside this web view. They go either to a new embedded
         /// browser tab or to the external browser, depending on the constructor flag.
         /// </summary>
-        public override void DecidePolicyForNewWindow(WebView webView, NSDictionary actionInformation, NSUrlRequest request, string newFrameName, NSObject decisionToken)
+        public override void DecidePolicyForNewWindow(WebKit.WebView webView, NSDictionary actionInformation, NSUrlRequest request, string newFrameName, NSObject decisionToken)
         {
             // Tab name used when the clicked element has no title string.
             var hint = "RDM";

@@ -2,19 +2,14 @@ using System;
 using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.DataSources.MicrosoftDesktopManager;
 using Daldevel.RemoteDesktopManager.Helpers;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.SessionLayers;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Helpers.Shortcuts;
-using Daldevel.RemoteDesktopManager.SessionLayers.SessionSockets;
-using Daldevel.Utils.Mac;
 
 namespace Client.Controls
 {

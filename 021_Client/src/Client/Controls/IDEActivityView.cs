@@ -7,9 +7,6 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Data;
 using Foundation;
-using Foundation.RemoteDesktopManager;
-using Foundation.RemoteDesktopManager.Data;
-using Foundation.RemoteDesktopManager.IDE;
 using Daldevel.RemoteDesktopManager.Managers;
 using static Daldevel.RemoteDesktopManager.Kernel;
 

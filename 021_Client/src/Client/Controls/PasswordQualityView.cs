@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 using ObjCRuntime;
 using System;
+using PasswordStrengthCalculator = Daldevel.RemoteDesktopManager.PasswordStrengthCalculator;
 
 namespace Client.Controls
 {

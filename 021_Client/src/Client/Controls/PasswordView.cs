@@ -163,7 +163,7 @@ namespace Client.Controls
         {
             // Value bindings are forwarded to the text field and both buttons, so all three follow
             // the same model value. Any other binding goes to the base view.
-            if (binding.StartsWith(NSBindkeys.NSValue))
+            if (binding.StartsWith(AppkitConstants.NSValue))
             {
                 _passwordTextField.Bind(binding, observable, keyPath, options);
                 _toggleButton.Bind(binding, observable, keyPath, options);

@@ -31,6 +31,11 @@ namespace Client.Controls
             }
         }
 
+        /// <summary>
+        /// The button that shows this item in the tab bar.
+        /// </summary>
+        public NSButton Item => button;
+
         public NSImage Icon
         {
             get

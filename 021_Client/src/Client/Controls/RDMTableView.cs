@@ -1,6 +1,6 @@
 using System;
 using AppKit;
-using Daldevel.RemoteDesktopManager.SoundHelper;
+using static Daldevel.RemoteDesktopManager.SoundHelper;
 using Foundation;
 using ObjCRuntime;
 

@@ -54,6 +54,18 @@ namespace Client.Controls
 			}
 		}
 
+		/// <summary>
+		/// Posted when the window is resized, and during a live resize; the buttons then redraw.
+		/// </summary>
+		public static string CWindowResizeNotification => "CWindowResizeNotification";
+
+		public static string CWindowLiveResizeNotification => "CWindowLiveResizeNotification";
+
+		/// <summary>
+		/// How far in from the button's edge its image sits, when the button has a title.
+		/// </summary>
+		internal static float ImagePosition => _itemButtonImageMargin;
+
 		public NSColor BackgroundColor
 		{
 			get {

@@ -2,7 +2,6 @@ using AppKit;
 using CoreGraphics;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Foundation;
-using Foundation.RemoteDesktopManager;
 using ObjCRuntime;
 using System;
 

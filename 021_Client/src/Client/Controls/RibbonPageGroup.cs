@@ -252,7 +252,7 @@ namespace Client.Controls
                     }
                     var textWidth = GetTextWidth(menuItem.Caption, 60);
                     menuItem.Frame = new CGRect(ContentWidth, 5, textWidth, 60);
-                    var subView = menuItem.Subviews.ForEach(x =>
+                    menuItem.Subviews.ForEach(x =>
                     {
                         x.Frame = new CGRect(0, x.Frame.Y, textWidth, x.Frame.Height);
                     });

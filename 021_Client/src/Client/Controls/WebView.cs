@@ -13,7 +13,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Gtk;
-using Services.Managers;
 using Application = Gtk.Application;
 
 namespace Client.Controls
@@ -904,7 +903,7 @@ namespace Client.Controls
         /// </summary>
         public void ShowSaveAsDialog(string defaultFileName = null)
         {
-            if (string.IsNullOrEmpty(Path.GetExtension(defaultFileName)))
+            if (string.IsNullOrEmpty(System.IO.Path.GetExtension(defaultFileName)))
             {
                 defaultFileName += ".htm";
             }
@@ -912,7 +911,7 @@ namespace Client.Controls
             var fileName = string.Empty;
             // fileName is read straight after this call, so the callback has to be invoked before
             // ShowSavePanel returns. An empty or unset name means the user cancelled.
-            UIManager.ShowSavePanel(
+            Daldevel.RemoteDesktopManager.Managers.UIManager.ShowSavePanel(
                 FilterConsts.HTML_FILTER, 
                 defaultFileName, s => fileName = s,
                 null

@@ -1,6 +1,5 @@
 using System;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Client.Objects
 {

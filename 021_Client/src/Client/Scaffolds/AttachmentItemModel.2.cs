@@ -11,7 +11,6 @@ using Daldevel.Utils;
 using Foundation;
 using System;
 using System.Linq;
-using UserInfo = RemoteDesktopManager.Business.Entities.UserInfo;
 
 namespace Client.Scaffolds
 {

@@ -4,31 +4,12 @@ using System.Linq;
 using AppKit;
 using Foundation;
 
-using RemoteDesktopManager.Business.Entities;
-using RemoteDesktopManager.Business.Ticket;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Kernel.Configuration;
-using Daldevel.RemoteDesktopManager.Business.Repositories;
-using Daldevel.RemoteDesktopManager.Plugin;
-using Daldevel.RemoteDesktopManager.Plugin.Default;
-using Daldevel.RemoteDesktopManager.Plugin.Default.WebBrowser;
-using Daldevel.RemoteDesktopManager.Plugin.Default.VncProtocol;
-using Daldevel.RemoteDesktopManager.Plugin.Default.BuiltInFTPPlugin;
-using Daldevel.RemoteDesktopManager.Plugin.Default.MacRemote;
-using Daldevel.RemoteDesktopManager.Plugin.Default.MacTerminal;
-using RemoteDesktopManager.Plugin.Default.SerialCommunication;
-using Daldevel.RemoteDesktopManager.Plugin.Default.Telnet;
-using Daldevel.RemoteDesktopManager.Plugin.Default.SshShell;
-using Daldevel.RemoteDesktopManager.Business.Ticket.Default.NCTerminal.Mac;
-using Daldevel.RemoteDesktopManager.Aspects;
-
 using RemoteDesktopManager.Business;
-using RemoteDesktopManager.Kernel.Plugin;
 
-using Daldevel.RemoteDesktopManager.HighLevelServices.Mac;
-using Daldevel.RemoteDesktopManager.HighLevelServices;
+
 
 namespace Client.Scaffolds
 {

@@ -7,7 +7,6 @@ using AppKit;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Mac;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.Graphics;
 
 namespace Client.Scaffolds
 {
@@ -28,7 +27,7 @@ namespace Client.Scaffolds
         /// </summary>
         public BaseConnectionDataSourceModel(IntPtr handle) : base(handle)
         {                  
-            _base = App.CurrentApp.Classes[typeof(BaseConnectionDataSource)]()
+            _base = FactoryResolver.Classes[typeof(BaseConnectionDataSource)]()
                 as BaseConnectionDataSource;
         }
 
@@ -2497,7 +2496,7 @@ namespace Client.Scaffolds
 					return false;
 				}
 
-				return _base.SupportRoamingSettings;
+				return _base.SupportRoamingSettings != SupportRoamingSetting.None;
 			}
 		}
 

@@ -9,7 +9,7 @@ namespace Client.Scaffolds
 	{
 		private Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider baseSecurityProvider;
 
-		public BaseSecurityProviderModel (IntPtr handle): base (handle) => baseSecurityProvider = ObjectActivator.Default.Classes[typeof(Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider)].Invoke() as Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider;
+		public BaseSecurityProviderModel (IntPtr handle): base (handle) => baseSecurityProvider = FactoryResolver.Classes[typeof(Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider)].Invoke() as Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider;
 		public BaseSecurityProviderModel (Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider baseSecurityProvider) => this.baseSecurityProvider = baseSecurityProvider;
 
 		public event PropertyChangedEventHandler PropertyChanged;

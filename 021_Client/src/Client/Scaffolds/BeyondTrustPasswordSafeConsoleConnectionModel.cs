@@ -8,8 +8,6 @@ using Daldevel.RemoteDesktopManager;
 using System.ComponentModel;
 using System.Dynamic;
 using System.Linq;
-using Daldevel.RemoteDesktopManager.Business.ProtocolOptions;
-using Daldevel.UIGrid.Model;
 
 namespace Client.Scaffolds
 {

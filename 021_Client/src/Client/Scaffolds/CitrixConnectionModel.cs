@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Business = Daldevel.RemoteDesktopManager.Business;
 using Foundation;
 using AppKit;
 

@@ -4,19 +4,9 @@ using System.Linq;
 using AppKit;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Presentation;
-using Daldevel.AppStoreProvider.Host;
-using Daldevel.MacKeyServices.Enums;
-using Daldevel.MacKeyServices;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.Implementation;
 using Foundation;
-using Source.Utils;
-using Daldevel.FilesystemManager.Business;
-using Daldevel.RemoteDesktopManager.Extensions;
-using Daldevel.FilesystemManager.Utils;
-using Services.PresentationObject;
+using static Daldevel.RemoteDesktopManager.Extensions;
 
 namespace Client.Scaffolds
 {

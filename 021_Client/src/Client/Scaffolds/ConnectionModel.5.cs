@@ -4,7 +4,6 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using System.Runtime.CompilerServices;
-using Daldevel.NativeHelper.Mac;
 
 namespace Client.Scaffolds
 {

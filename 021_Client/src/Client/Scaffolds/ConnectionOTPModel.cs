@@ -6,17 +6,7 @@ namespace Client.Scaffolds {
 	using ObjCRuntime;
 	using System.Linq;
 	using Daldevel.RemoteDesktopManager;
-	using Daldevel.RemoteDesktopManager.Business.Terminal;
-	using Daldevel.RemoteDesktopManager.Customization.UserInterface;
-	using Daldevel.RemoteDesktopManager.Business.Settings;
 	using Daldevel.RemoteDesktopManager.Business;
-	using Daldevel.RemoteDesktopManager.Business.Preferences;
-	using Daldevel.RemoteDesktopManager.Localization;
-	using Daldevel.RemoteDesktopManager.Business.Splitter;
-	using Daldevel.RemoteDesktopManager.Customization;
-	using Daldevel.Mac;
-	using Daldevel.Mac.Controls;
-	using Daldevel.Mac.Controls.Preferences;
 
 	public class ConnectionOTPModel : NSObject {
 

@@ -436,7 +436,7 @@ namespace Client.Scaffolds
 			    // not seen.
 			    if (_cyberArkJumpConnections == null)
 			    {
-					_cyberArkJumpConnections = ConnectionManager.Connections.Where(p => p.ConnectionType == ConnectionType.CyberArkJumpBox).Select(c => new ConnectionModel(c)).ToArray();
+					_cyberArkJumpConnections = ConnectionManager.Connections.Where(p => p.ConnectionType == ConnectionType.CyberArkJump).Select(c => new ConnectionModel(c)).ToArray();
 				}
 		        
 			    return _cyberArkJumpConnections;

@@ -4,7 +4,6 @@ using Foundation;
 using System.CodeDom.Compiler;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.General;
 
 namespace Client.Scaffolds
 {
@@ -164,7 +163,7 @@ namespace Client.Scaffolds
 		NSArray availablePasswordStrengthMethods {
 			get {
 				if(cc7c337884d11e95ef91650f65dd4a614 == null)
-					cc7c337884d11e95ef91650f65dd4a614 = UIHelper.GetEnumValues<Daldevel.RemoteDesktopManager.PasswordStrengthCalculator> (new PasswordStrengthCalculator[] { PasswordStrengthCalculator.None});
+					cc7c337884d11e95ef91650f65dd4a614 = UIHelper.GetEnumValues<Daldevel.RemoteDesktopManager.PasswordStrengthCalculator> (new Daldevel.RemoteDesktopManager.PasswordStrengthCalculator[] { Daldevel.RemoteDesktopManager.PasswordStrengthCalculator.None});
 
 				return cc7c337884d11e95ef91650f65dd4a614;
 			}

@@ -1,5 +1,4 @@
 using Foundation;
-using Client.Supervisors;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Client.Scaffolds

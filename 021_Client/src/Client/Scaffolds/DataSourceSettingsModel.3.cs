@@ -3,13 +3,9 @@ using AppKit;
 using Client.Localization;
 using Foundation;
 using System.Timers;
-using Client.Localization.Security;
-using Daldevel.Crypto;
 using System.Security;
-using Daldevel.RemoteDesktopManager.Business.Security;
-using Daldevel.RemoteDesktopManager.Business.Cloud;
-using Daldevel.RemoteDesktopManager.DotNet;
-using Client.Localization.Tools;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Scaffolds
 {
@@ -64,18 +60,19 @@ namespace Client.Scaffolds
                 // string yields an empty string.
                 if (c638285fe64dc17bf089f4eceb826d2cb == null)
                     return null;
-                // The tag text is passed through exactly as stored. This property does no
-                // splitting or trimming.
-                return c638285fe64dc17bf089f4eceb826d2cb.DefaultTags != null ? c638285fe64dc17bf089f4eceb826d2cb.DefaultTags : string.Empty;
+                // The stored tags are shown as one keywords text: separated by spaces, a tag holding
+                // spaces between double quotes.
+                return c638285fe64dc17bf089f4eceb826d2cb.DefaultTags != null ? string.Join(" ", c638285fe64dc17bf089f4eceb826d2cb.DefaultTags.Select(tag => tag.Contains(' ') ? "\"" + tag + "\"" : tag)) : string.Empty;
             }
             set
             {
-                // Equality is the ordinary string comparison, so a change in letter case alone
-                // counts as a change and is notified.
-                if (c638285fe64dc17bf089f4eceb826d2cb.DefaultTags != value)
+                // Equality is the ordinary string comparison against the shown text, so a change in
+                // letter case alone counts as a change and is notified. The text is stored split
+                // into its tags.
+                if (DefaultTags != value)
                 {
                     WillChangeValue(UiDataSourceSettings.DefaultTags);
-                    c638285fe64dc17bf089f4eceb826d2cb.DefaultTags = value;
+                    c638285fe64dc17bf089f4eceb826d2cb.DefaultTags = KeywordsManager.GetKeywords(value).Select(k => k.Value).ToArray();
                     DidChangeValue(UiDataSourceSettings.DefaultTags);
                     OnPropertyChanged(UiDataSourceSettings.DefaultTags);
                 }

@@ -533,17 +533,17 @@ namespace Client.Scaffolds {
                 {
                     return null;
                 }
-                if(c638285fe64dc17bf089f4eceb826d2cb.SelectedTimeZoneId == null)
+                if(c638285fe64dc17bf089f4eceb826d2cb.SelectedTimeZoneID == null)
                 {
                     return "";
                 }
-                return c638285fe64dc17bf089f4eceb826d2cb.SelectedTimeZoneId;
+                return c638285fe64dc17bf089f4eceb826d2cb.SelectedTimeZoneID;
             }
             set {
-                if(c638285fe64dc17bf089f4eceb826d2cb.SelectedTimeZoneId != value)
+                if(c638285fe64dc17bf089f4eceb826d2cb.SelectedTimeZoneID != value)
                 {
                     WillChangeValue("SelectedTimeZoneId");
-        	        c638285fe64dc17bf089f4eceb826d2cb.SelectedTimeZoneId = value;
+        	        c638285fe64dc17bf089f4eceb826d2cb.SelectedTimeZoneID = value;
                     DidChangeValue("SelectedTimeZoneId");
                     OnPropertyChanged("SelectedTimeZoneId");
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Foundation;
+using Daldevel.RemoteDesktopManager;
 namespace Client.Scaffolds
 {
 	public partial class DataSourceSettingsModel : NSObject

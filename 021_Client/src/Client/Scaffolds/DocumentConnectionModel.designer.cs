@@ -3,9 +3,7 @@ using System.Linq;
 using System.ComponentModel;
 using Daldevel.RemoteDesktopManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Kernel.SDK.Security;
 using Foundation;
-using Client.Business;
 using CoreGraphics;
 
 namespace Client.Scaffolds

@@ -7,11 +7,7 @@ using ObjCRuntime;
 using CoreGraphics;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Presenter;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Commands;
-using Client.ViewControllers;
 
 namespace Client.Scaffolds{
 	public class PasswordHistoryModel : NSObject
@@ -386,7 +382,7 @@ namespace Client.Scaffolds{
                 // later read returns the same instance.
                 if(_image == null)
                 {
-                    _image = Daldevel.RemoteDesktopManager.Managers.ImageResources.CredentialPMProSmall;
+                    _image = Daldevel.RemoteDesktopManager.Managers.ImageResources.CredentialPMProSmall.ToNSImage();
                 }
                 return _image;
             }

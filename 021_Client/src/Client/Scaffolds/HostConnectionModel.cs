@@ -145,13 +145,15 @@ namespace Client.Scaffolds
         [Export("subConnectionToLaunch")]
         public string SubConnectionToLaunch
         {
-            get { return _hostConnection == null ? null : ((_hostConnection.SubConnectionToLaunch == null) ? string.Empty : _hostConnection.SubConnectionToLaunch); ; }
+            get { return _hostConnection == null ? null : (_hostConnection.SubConnectionToLaunch == Guid.Empty ? string.Empty : _hostConnection.SubConnectionToLaunch.ToString()); }
             set
             {
-                if (_hostConnection.SubConnectionToLaunch != value)
+                // The entry stores the sub-connection's ID as a Guid; blank or unreadable text clears it.
+                var id = Guid.TryParse(value, out var parsed) ? parsed : Guid.Empty;
+                if (_hostConnection.SubConnectionToLaunch != id)
                 {
                     WillChangeValue("subConnectionToLaunch");
-                    _hostConnection.SubConnectionToLaunch = value;
+                    _hostConnection.SubConnectionToLaunch = id;
                     DidChangeValue("subConnectionToLaunch");
                     OnPropertyChanged("SubConnectionToLaunch");
                 }

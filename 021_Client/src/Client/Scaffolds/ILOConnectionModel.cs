@@ -20,7 +20,7 @@ namespace Client.Scaffolds
 		/// Backing delegate for the PropertyChanged event; it is null while nobody is subscribed.
 		/// </summary>
 		PropertyChangedEventHandler PropertyChangedEventHandler;
-		ILOConnection ILOConnection;
+		Daldevel.RemoteDesktopManager.Business.ILOConnection ILOConnection;
 
 		/// <summary>
 		/// Used when the Objective-C runtime creates the managed object for a native instance. It

@@ -2,21 +2,21 @@ using System;
 using System.Linq;
 using Foundation;
 using System.ComponentModel;
-using AddOn = RemoteDesktopManager.AddOn.ImportItem;
+using AddOn = global::RemoteDesktopManager.AddOn.ImportItem;
 
 namespace Client.Scaffolds
 {
 	public class ImportItemModel : NSObject
 	{
 		private PropertyChangedEventHandler propertyChanged;
-		private RemoteDesktopManager.AddOn.ImportItem item;
+		private global::RemoteDesktopManager.AddOn.ImportItem item;
 		private static readonly string[] manuallyNotifiedKeys;
 		private bool selected = false;
 		private string source = string.Empty;
 
 		public ImportItemModel(IntPtr handle) : base(handle)
 		{
-			item = global::RemoteDesktopManager.AddOn.AddOnApi.Local.Classes[typeof(RemoteDesktopManager.AddOn.ImportItem)]() as AddOn;
+			item = global::RemoteDesktopManager.AddOn.AddOnApi.Local.Classes[typeof(global::RemoteDesktopManager.AddOn.ImportItem)]() as AddOn;
 		}
 
 		public ImportItemModel(AddOn importItem)
@@ -203,7 +203,7 @@ namespace Client.Scaffolds
 			return true;
 		}
 
-		public RemoteDesktopManager.AddOn.ImportItem ImportItem
+		public global::RemoteDesktopManager.AddOn.ImportItem ImportItem
 		{
 			get
 			{

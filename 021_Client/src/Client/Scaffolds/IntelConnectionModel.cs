@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.Hub.Interoperability.Common;
 using Daldevel.RemoteDesktopManager.Localizations;
 using Foundation;
 
@@ -23,10 +24,10 @@ namespace Client.Scaffolds
 		{
 			// Instances created from native code get a fresh connection, so the setters, which do
 			// not check for null, have an object to write to.
-			intelConnection = new IntelConnection();
+			intelConnection = new Daldevel.RemoteDesktopManager.Business.IntelConnection();
 		}
 
-		public IntelConnectionModel(IntelConnection intelConnection)
+		public IntelConnectionModel(Daldevel.RemoteDesktopManager.Business.IntelConnection intelConnection)
 		{
 			// Keeps the caller's object rather than a copy, so every setter writes straight into
 			// it.
@@ -1024,7 +1025,7 @@ namespace Client.Scaffolds
 			"_ViewOnly",
 		};
 
-		IntelConnection intelConnection;
+		Daldevel.RemoteDesktopManager.Business.IntelConnection intelConnection;
 		private NSArray availableColorDepth;
 		private NSArray availableRedirectionType;
 		private NSArray availableRenderingEngines;

@@ -3,7 +3,6 @@ using System.Linq;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
 using System.ComponentModel;
-using Client.Scaffolds.MacViewController;
 using Daldevel.RemoteDesktopManager;
 
 

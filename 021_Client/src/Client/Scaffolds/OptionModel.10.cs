@@ -1,3 +1,4 @@
+using Daldevel.RemoteDesktopManager;
 using Foundation;
 
 namespace Client.Scaffolds

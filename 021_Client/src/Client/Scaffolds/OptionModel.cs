@@ -38,10 +38,10 @@ namespace Client.Scaffolds
 		/// </summary>
 		public OptionModel(IntPtr handle) : base(handle) { option = new Option (); }
 		/// <summary>
-		/// Wraps the caller's Option without copying it. Every setter writes straight into that
-		/// instance, so the caller sees every edit at once.
+		/// Wraps the caller's Option (as the option service hands it out, an IOption) without copying it.
+		/// Every setter writes straight into that instance, so the caller sees every edit at once.
 		/// </summary>
-		public OptionModel (Daldevel.RemoteDesktopManager.Business.Options.Option option) { this.option = option; }
+		public OptionModel (IOption option) { this.option = (Daldevel.RemoteDesktopManager.Business.Options.Option)option; }
 		public OptionModel () { }
 
 		static readonly string[] DONT_CLEAR = new string[] { "Option" };

@@ -270,6 +270,15 @@ namespace Client.Scaffolds
 			}
 		}
 
+		/// <summary>
+		/// Whether this is the template with that ID (a stored template ID, as DefaultPasswordTemplate holds);
+		/// the blank template matches an empty ID.
+		/// </summary>
+		public bool IsEqual(string id)
+		{
+			return string.IsNullOrEmpty(ID) ? string.IsNullOrEmpty(id) : ID == id;
+		}
+
 		[Export("iD")]
 		public string ID
 		{

@@ -5,7 +5,6 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
-using ModelFramework;
 
 namespace Client.Scaffolds
 {

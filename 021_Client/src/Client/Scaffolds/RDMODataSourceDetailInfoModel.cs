@@ -7,7 +7,6 @@
 	using CoreGraphics;
 	using Daldevel.RemoteDesktopManager.Business.Entities;
 	using Client.Utils;
-    using Client.Business;
 
 	namespace Client.Scaffolds
 	{

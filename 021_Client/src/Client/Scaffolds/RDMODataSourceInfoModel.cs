@@ -1,6 +1,5 @@
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.ViewModels;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -288,8 +288,8 @@ namespace Client.Scaffolds
         {
             if (runOnlyIfIdle)
             {
-                IdleDuration = RemoteTaskSettingsModel.GetPeriodOfTime(IdleDurationValue, (TaskTriggerUnitOfTime)IdleDurationUnitOfTime.Value);
-                WaitTimeout = RemoteTaskSettingsModel.GetPeriodOfTime(WaitTimeoutValue, (TaskTriggerUnitOfTime)WaitTimeoutValueUnitOfTime.Value);
+                IdleDuration = RemoteTaskSettingsModel.GetPeriodOfTime(IdleDurationValue, m_idleDurationUnitOfTime);
+                WaitTimeout = RemoteTaskSettingsModel.GetPeriodOfTime(WaitTimeoutValue, m_waitTimeoutValueUnitOfTime);
             }
             else
             {

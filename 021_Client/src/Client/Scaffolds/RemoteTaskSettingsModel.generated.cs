@@ -713,7 +713,7 @@ namespace Client.Scaffolds
         {
             if (RestartOnFail)
             {
-                RestartInterval = GetPeriodOfTime(RestartIntervalValue, (TaskTriggerUnitOfTime)RestartIntervalUnitOfTime.Value);
+                RestartInterval = GetPeriodOfTime(RestartIntervalValue, _restartIntervalUnitOfTime);
             }
             else
             {
@@ -724,7 +724,7 @@ namespace Client.Scaffolds
 
             if (HasExecutionTimeLimit)
             {
-                ExecutionTimeLimit = GetPeriodOfTime(ExecutionTimeLimitValue, (TaskTriggerUnitOfTime)ExecutionTimeLimitUnitOfTime.Value);
+                ExecutionTimeLimit = GetPeriodOfTime(ExecutionTimeLimitValue, _executionTimeLimitUnitOfTime);
             }
             else
             {

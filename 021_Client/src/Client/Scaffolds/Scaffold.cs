@@ -325,7 +325,7 @@ namespace Client.Scaffolds
 
 		[Export ("smallImage")]
 		public AppKit.NSImage SmallImage { 
-			get { return (AppKit.NSImage)_info.SmallImage; } 
+			get { return _info.SmallImage.ToNSImage(); } 
 		}
 		#endregion
 	}

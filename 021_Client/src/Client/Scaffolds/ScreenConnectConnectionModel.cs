@@ -5,7 +5,6 @@ using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Presentation.Views;
 
 namespace Client.Scaffolds
 {

@@ -5,9 +5,7 @@ using Foundation;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Business;
 using System.ComponentModel;
-using Daldevel.Windows.UI;
 using System.Security.Cryptography;
-using Daldevel.Services;
 
 namespace Client.Scaffolds
 {

@@ -1,3 +1,4 @@
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Foundation;
 using System;
@@ -1101,7 +1102,7 @@ namespace Client.Scaffolds
         }
 
         /// <summary>
-        /// Cached like the other lists. TerminalLogOverwriteMode.Inherited is passed as the extra
+        /// Cached like the other lists. TerminalLogOverwriteMode.Default is passed as the extra
         /// argument.
         /// </summary>
         [Export("availableLogOverwriteModes")]
@@ -1109,7 +1110,7 @@ namespace Client.Scaffolds
             get
             {
                 if (this.availableLogOverwriteModes == null) {
-                    this.availableLogOverwriteModes = UIHelper.GetEnumValues<Daldevel.RemoteDesktopManager.TerminalLogOverwriteMode>(new Daldevel.RemoteDesktopManager.TerminalLogOverwriteMode[] { Daldevel.RemoteDesktopManager.TerminalLogOverwriteMode.Inherited });
+                    this.availableLogOverwriteModes = UIHelper.GetEnumValues<Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode>(new Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode[] { Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode.Default });
                 }
                 return this.availableLogOverwriteModes;
             }
@@ -1133,17 +1134,17 @@ namespace Client.Scaffolds
         }
 
         /// <summary>
-        /// A null or undefined value stores TerminalLogOverwriteMode.OverwriteExisting.
+        /// A null or undefined value stores TerminalLogOverwriteMode.Overwrite.
         /// </summary>
         [Export("logOverwriteMode")]
         public EnumValueModel LogOverwriteMode {
             set
             {
                 this.WillChangeValue("logOverwriteMode");
-                if (value == null || !Enum.IsDefined(typeof(Daldevel.RemoteDesktopManager.TerminalLogOverwriteMode), value.Value))
-                    this.terminalOption.LogOverwriteMode = Daldevel.RemoteDesktopManager.TerminalLogOverwriteMode.OverwriteExisting;
+                if (value == null || !Enum.IsDefined(typeof(Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode), value.Value))
+                    this.terminalOption.LogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode.Overwrite;
                 else
-                    this.terminalOption.LogOverwriteMode = (Daldevel.RemoteDesktopManager.TerminalLogOverwriteMode)value.Value;
+                    this.terminalOption.LogOverwriteMode = (Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode)value.Value;
                 this.DidChangeValue("logOverwriteMode");
             }
         }
@@ -1177,7 +1178,7 @@ namespace Client.Scaffolds
                 if (this.availableBackspaceKeyModes == null) {
                     // No extra argument is passed, unlike the lists built with Default or
                     // Inherited.
-                    this.availableBackspaceKeyModes = UIHelper.GetEnumValues<Daldevel.RemoteDesktopManager.TerminalBackspaceKeyMode>();
+                    this.availableBackspaceKeyModes = UIHelper.GetEnumValues<Daldevel.Hub.Interoperability.Common.TerminalBackspaceKeyMode>();
                 }
                 return this.availableBackspaceKeyModes;
             }
@@ -1189,7 +1190,7 @@ namespace Client.Scaffolds
             get
             {
                 if (this.availableCursorBlinks == null) {
-                    this.availableCursorBlinks = UIHelper.GetEnumValues<Daldevel.RemoteDesktopManager.TerminalCursorBlink>();
+                    this.availableCursorBlinks = UIHelper.GetEnumValues<Daldevel.Hub.Interoperability.Common.TerminalCursorBlink>();
                 }
                 return this.availableCursorBlinks;
             }
@@ -1201,7 +1202,7 @@ namespace Client.Scaffolds
             get
             {
                 if (this.availableCursorTypes == null) {
-                    this.availableCursorTypes = UIHelper.GetEnumValues<Daldevel.RemoteDesktopManager.TerminalCursorType>();
+                    this.availableCursorTypes = UIHelper.GetEnumValues<Daldevel.Hub.Interoperability.Common.TerminalCursorType>();
                 }
                 return this.availableCursorTypes;
             }
@@ -1227,7 +1228,7 @@ namespace Client.Scaffolds
             get
             {
                 if (this.availableKeypadModes == null) {
-                    this.availableKeypadModes = UIHelper.GetEnumValues<Daldevel.RemoteDesktopManager.TerminalKeypadMode>();
+                    this.availableKeypadModes = UIHelper.GetEnumValues<Daldevel.Hub.Interoperability.Common.TerminalKeypadMode>();
                 }
                 return this.availableKeypadModes;
             }
@@ -1235,7 +1236,7 @@ namespace Client.Scaffolds
 
         /// <summary>
         /// Write-only and announced on every assignment. A null or undefined value stores
-        /// TerminalBackspaceKeyMode.Auto.
+        /// TerminalBackspaceKeyMode.Default.
         /// </summary>
         [Export("backspaceKeyMode")]
         EnumValueModel BackspaceKeyMode
@@ -1243,16 +1244,16 @@ namespace Client.Scaffolds
             set
             {
                 this.WillChangeValue("backspaceKeyMode");
-                if (value == null || !Enum.IsDefined(typeof(Daldevel.RemoteDesktopManager.TerminalBackspaceKeyMode), value.Value))
-                    this.terminalOption.BackspaceKeyMode = Daldevel.RemoteDesktopManager.TerminalBackspaceKeyMode.Auto;
+                if (value == null || !Enum.IsDefined(typeof(Daldevel.Hub.Interoperability.Common.TerminalBackspaceKeyMode), value.Value))
+                    this.terminalOption.BackspaceKeyMode = Daldevel.Hub.Interoperability.Common.TerminalBackspaceKeyMode.Default;
                 else
-                    this.terminalOption.BackspaceKeyMode = (Daldevel.RemoteDesktopManager.TerminalBackspaceKeyMode)value.Value;
+                    this.terminalOption.BackspaceKeyMode = (Daldevel.Hub.Interoperability.Common.TerminalBackspaceKeyMode)value.Value;
                 this.DidChangeValue("backspaceKeyMode");
             }
         }
 
         /// <summary>
-        /// A null or undefined value stores TerminalCursorBlink.Block.
+        /// A null or undefined value stores TerminalCursorBlink.Default.
         /// </summary>
         [Export("cursorBlink")]
         EnumValueModel CursorBlink
@@ -1260,16 +1261,16 @@ namespace Client.Scaffolds
             set
             {
                 this.WillChangeValue("cursorBlink");
-                if (value == null || !Enum.IsDefined(typeof(Daldevel.RemoteDesktopManager.TerminalCursorBlink), value.Value))
-                    this.terminalOption.CursorBlink = Daldevel.RemoteDesktopManager.TerminalCursorBlink.Block;
+                if (value == null || !Enum.IsDefined(typeof(Daldevel.Hub.Interoperability.Common.TerminalCursorBlink), value.Value))
+                    this.terminalOption.CursorBlink = Daldevel.Hub.Interoperability.Common.TerminalCursorBlink.Default;
                 else
-                    this.terminalOption.CursorBlink = (Daldevel.RemoteDesktopManager.TerminalCursorBlink)value.Value;
+                    this.terminalOption.CursorBlink = (Daldevel.Hub.Interoperability.Common.TerminalCursorBlink)value.Value;
                 this.DidChangeValue("cursorBlink");
             }
         }
 
         /// <summary>
-        /// A null or undefined value stores TerminalCursorType.Line.
+        /// A null or undefined value stores TerminalCursorType.VerticalLine.
         /// </summary>
         [Export("cursorType")]
         EnumValueModel CursorType
@@ -1277,10 +1278,10 @@ namespace Client.Scaffolds
             set
             {
                 this.WillChangeValue("cursorType");
-                if (value == null || !Enum.IsDefined(typeof(Daldevel.RemoteDesktopManager.TerminalCursorType), value.Value))
-                    this.terminalOption.CursorType = Daldevel.RemoteDesktopManager.TerminalCursorType.Line;
+                if (value == null || !Enum.IsDefined(typeof(Daldevel.Hub.Interoperability.Common.TerminalCursorType), value.Value))
+                    this.terminalOption.CursorType = Daldevel.Hub.Interoperability.Common.TerminalCursorType.VerticalLine;
                 else
-                    this.terminalOption.CursorType = (Daldevel.RemoteDesktopManager.TerminalCursorType)value.Value;
+                    this.terminalOption.CursorType = (Daldevel.Hub.Interoperability.Common.TerminalCursorType)value.Value;
                 this.DidChangeValue("cursorType");
             }
         }
@@ -1303,7 +1304,7 @@ namespace Client.Scaffolds
         }
 
         /// <summary>
-        /// A null or undefined value stores TerminalKeypadMode.Terminal.
+        /// A null or undefined value stores TerminalKeypadMode.Default.
         /// </summary>
         [Export("keypadMode")]
         EnumValueModel KeypadMode
@@ -1311,10 +1312,10 @@ namespace Client.Scaffolds
             set
             {
                 this.WillChangeValue("keypadMode");
-                if (value == null || !Enum.IsDefined(typeof(Daldevel.RemoteDesktopManager.TerminalKeypadMode), value.Value))
-                    this.terminalOption.KeypadMode = Daldevel.RemoteDesktopManager.TerminalKeypadMode.Terminal;
+                if (value == null || !Enum.IsDefined(typeof(Daldevel.Hub.Interoperability.Common.TerminalKeypadMode), value.Value))
+                    this.terminalOption.KeypadMode = Daldevel.Hub.Interoperability.Common.TerminalKeypadMode.Default;
                 else
-                    this.terminalOption.KeypadMode = (Daldevel.RemoteDesktopManager.TerminalKeypadMode)value.Value;
+                    this.terminalOption.KeypadMode = (Daldevel.Hub.Interoperability.Common.TerminalKeypadMode)value.Value;
                 this.DidChangeValue("keypadMode");
             }
         }

@@ -3,11 +3,10 @@ using System.Linq;
 using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.Hub.Interoperability.Common;
 using Daldevel.RemoteDesktopManager.Localizations;
-using Daldevel.RemoteDesktopManager.Business.Macintosh;
 using System.ComponentModel;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.UtilsMac;
 
 namespace Client.Scaffolds
 {
@@ -25,14 +24,14 @@ namespace Client.Scaffolds
 		/// </summary>
 		public VNCConnectionModel(nint handle) : base(handle)
 		{
-			this._vncConnection = new VNCConnection();
+			this._vncConnection = new Daldevel.RemoteDesktopManager.Business.VNCConnection();
 		}
 
 		/// <summary>
 		/// Setters write into the connection given here. If it is null, getters return null, 0 or
 		/// false instead of reading from it.
 		/// </summary>
-		public VNCConnectionModel(VNCConnection vNCConnection)
+		public VNCConnectionModel(Daldevel.RemoteDesktopManager.Business.VNCConnection vNCConnection)
 		{
 			this._vncConnection = vNCConnection;
 		}
@@ -789,7 +788,7 @@ namespace Client.Scaffolds
 			{
 				if (this._availableVNCTypes == null)
 				{
-					this._availableVNCTypes = UIHelper.GetEnumValues(new[] { VNCType.Tight }, null);
+					this._availableVNCTypes = UIHelper.GetEnumValues(new[] { VNCType.TightVNC }, null);
 				}
 				return this._availableVNCTypes;
 			}
@@ -904,7 +903,7 @@ namespace Client.Scaffolds
 				WillChangeValue("screenColorDepth");
 				if (value == null || !Enum.IsDefined(typeof(VNCColorDepth), value.Value))
 				{
-					this._vncConnection.ScreenColorDepth = VNCColorDepth.Bits8;
+					this._vncConnection.ScreenColorDepth = VNCColorDepth.C8Bit;
 				}
 				else
 				{
@@ -1193,7 +1192,7 @@ namespace Client.Scaffolds
 		/// <summary>
 		/// Every setter writes through this field. Getters alone check it for null.
 		/// </summary>
-		VNCConnection _vncConnection;
+		Daldevel.RemoteDesktopManager.Business.VNCConnection _vncConnection;
 		/// <summary>
 		/// These are C# property names of the available lists. AutomaticallyNotifiesObserversForKey
 		/// compares incoming keys against them with an exact string match.

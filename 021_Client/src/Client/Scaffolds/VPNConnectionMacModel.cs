@@ -3,11 +3,8 @@ using System.ComponentModel;
 using CoreGraphics;
 using Foundation;
 using AppKit;
-using Daldevel.RemoteDesktopManager.Business.Managers;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.DotNet;
 using Daldevel.RemoteDesktopManager.AddOn;
-using Client.Controllers.Session;
 
 namespace Client.Scaffolds
 {
@@ -163,7 +160,7 @@ namespace Client.Scaffolds
 			}
 		}
 
-		private RemoteDesktopManager.AddOn.AddOnInfo[] _addOnInfoCollection = null;
+		private global::RemoteDesktopManager.AddOn.AddOnInfo[] _addOnInfoCollection = null;
 
 		[Export("afterVPNConnectionCommandLine")]
 		public string AfterVPNConnectionCommandLine

@@ -7,12 +7,8 @@ using Foundation;
 using AppKit;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.DotNet;
-using Daldevel.Utils.Mac.Extensions;
 
 using RemoteDesktopManager.AddOn;
-using RemoteDesktopManager.AddOn.Wake;
-using RemoteDesktopManager.AddOn.SSHTunnel;
 
 namespace Client.Scaffolds {
 	public partial class VPNConnectionModel : NSObject

@@ -2,6 +2,8 @@ using AppKit;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using WaykAuthType = Daldevel.Hub.Interoperability.Common.WaykAuthType;
+using WaykQualityMode = Daldevel.Hub.Interoperability.Common.WaykQualityMode;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using System;
@@ -20,7 +22,7 @@ namespace Client.Scaffolds
     {
         private static readonly string[] ExcludedObserversKeys;
 
-        private WaykConnection waykConnection;
+        private Daldevel.RemoteDesktopManager.Business.WaykConnection waykConnection;
 
         private NSArray availableDenSources;
 
@@ -41,14 +43,14 @@ namespace Client.Scaffolds
         /// </summary>
         public WaykConnectionModel(IntPtr handle) : base(handle)
         {
-            this.waykConnection = new WaykConnection();
+            this.waykConnection = new Daldevel.RemoteDesktopManager.Business.WaykConnection();
         }
 
         /// <summary>
         /// The setters dereference waykConnection without a null check, so they require a non-null
         /// connection. Only the getters tolerate null.
         /// </summary>
-        public WaykConnectionModel(WaykConnection waykConnection)
+        public WaykConnectionModel(Daldevel.RemoteDesktopManager.Business.WaykConnection waykConnection)
         {
             this.waykConnection = waykConnection;
         }

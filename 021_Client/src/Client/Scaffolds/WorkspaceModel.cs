@@ -188,14 +188,14 @@ namespace Client.Scaffolds
 				// wins over stored bytes, and bytes are rendered at 32.
 				if (!this.workspace.HasImage && string.IsNullOrEmpty(ImageName))
 				{
-					return ImageResources.RibbonLayoutLarge;
+					return ImageResources.RibbonLayoutLarge.ToNSImage();
 				}
 
 				if (!string.IsNullOrEmpty(ImageName))
 				{
-					return CustomImageManager.LoadCustomLargeImage(ImageName);
+					return CustomImageManager.LoadCustomLargeImage(ImageName).ToNSImage();
 				}
-				return ImageManager.GetImageFromImageBytes(this.workspace.Image, 32);
+				return ImageManager.GetImageFromImageBytes(this.workspace.Image, 32).ToNSImage();
 			}
 		}
 
@@ -244,7 +244,7 @@ namespace Client.Scaffolds
 				ImageName = value;
 				if (!string.IsNullOrEmpty (value))
 				{
-					Image = null;
+					ImageData = null;
 				}
 				DidChangeValue ("imageNameValue");
 			}

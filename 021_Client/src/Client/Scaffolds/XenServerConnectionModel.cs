@@ -3,7 +3,6 @@ using System.Linq;
 using System.ComponentModel;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.DataSources;
 
 namespace Client.Scaffolds
 {

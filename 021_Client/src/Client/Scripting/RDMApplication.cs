@@ -48,6 +48,15 @@ namespace Client.Scripting
 			}
 		}
 
+		/// <summary>
+		/// The application object's scripting class description, the container class of the
+		/// specifiers the scriptable objects build.
+		/// </summary>
+		public NSObject ClassDescription()
+		{
+			return ObjCRuntime.Runtime.GetNSObject(Daldevel.Messaging.Messaging.IntPtr_objc_msgSend(Handle, ObjCRuntime.Selector.GetHandle("classDescription")));
+		}
+
 		[Export("currentDatasource")]
 		internal Client.Scripting.ScriptableDataSource scriptableCurrentDatasource
 		{

@@ -1,5 +1,4 @@
 using System;
-using Core.Data;
 using AppKit;
 using Foundation;
 

@@ -8,8 +8,6 @@ using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.Utils.Extensions;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager
@@ -267,8 +265,8 @@ namespace Daldevel.RemoteDesktopManager
 
             categoriesModel.InsertObjects(m_connectionItemListViewModel.Categories.ToArray());
             var types = m_connectionItemListViewModel.Types.ToArray();
-            // Sorts by display text, ignoring case; the comparison result is -1, 0 or 1.
-            Array.Sort(types, (left, right) => (int)left.Text.Compare(right.Text, NSStringCompareOptions.CaseInsensitiveSearch));
+            // Sorts by display text, ignoring case.
+            Array.Sort(types, (left, right) => string.Compare(left.Text, right.Text, StringComparison.OrdinalIgnoreCase));
             typesModel.InsertObjects(types);
 
             // Whenever the category selection changes, the type list is filtered again, a category

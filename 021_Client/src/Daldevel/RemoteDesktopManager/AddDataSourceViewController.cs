@@ -234,7 +234,7 @@ namespace Daldevel.RemoteDesktopManager
             public override NSView GetView(NSOutlineView outlineView, NSTableColumn tableColumn, NSObject item)
             {
                 var result = (NSTableCellView)outlineView.MakeView("titleImageCell", this);
-                result.TextField.Bind(new NSString("value"), item, "value", Client.ObjectHelper.NSDictionaryEmpty);
+                result.TextField.Bind(new NSString("value"), item, "value", ObjectHelper.NSDictionaryEmpty);
 
                 result.ImageView.Bind(new NSString("value"), item, "ImageIndex", NSDictionary.FromObjectAndKey(_imageListIndexToImageTransformer, Client.AppkitConstants.NSValueTransformerBindingOption));
                 return result;

@@ -186,7 +186,9 @@ namespace Daldevel.RemoteDesktopManager
 
             var customKeywords = string.Empty;
 
-			customKeywords = ConnectionManager.DataSourceSettings.DefaultTags;
+			// The settings hold the tags as a list; they are joined in the keyword-list form the parser
+			// reads, a tag with spaces in quotes.
+			customKeywords = string.Join(" ", (ConnectionManager.DataSourceSettings.DefaultTags ?? Array.Empty<string>()).Select(tag => tag.Contains(' ') ? "\"" + tag + "\"" : tag));
 			ParseKeywordsForTagList(customKeywords);
 
 			// In data-source mode only the default tags are offered, not other entries' keywords.

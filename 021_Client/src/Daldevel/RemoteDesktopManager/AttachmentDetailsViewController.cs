@@ -7,10 +7,8 @@ using Foundation;
 using System;
 using System.IO;
 using Client.Controls;
-using Client.ServerSettings.AccessControl;
 using Client.Scaffolds;
-using Daldevel.Cloud.ApiWrapper.Model;
-using Daldevel.Server.ApiWrapper.Model;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager
 {

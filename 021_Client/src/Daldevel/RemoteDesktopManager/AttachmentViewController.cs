@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;
 using Client.Scaffolds;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -65,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Registered after the types are loaded and before prefilling, so a selection change
             // made while populating reaches ObserveValue. Removed again in Release.
-            DocumentTypesModel.AddObserver(this, TreeModelKVP.KEY_SELECTION_INDEX_PATHS, 0, IntPtr.Zero);
+            DocumentTypesModel.AddObserver(this, SimpleTreeModel.KEY_SELECTION_INDEX_PATHS, 0, IntPtr.Zero);
 
             PopulateAttachmentItemModel(this.attachmentItemModel);
 
@@ -86,7 +87,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (control == DocumentTypesModel)
             {
-                if (keyPath == TreeModelKVP.KEY_SELECTION_INDEX_PATHS)
+                if (keyPath == SimpleTreeModel.KEY_SELECTION_INDEX_PATHS)
                 {
 
                     if (this.attachmentItemModel != null)
@@ -132,7 +133,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Pairs with the AddObserver in AwakeFromNib. The model is cleared afterwards, and the
             // null checks in ObserveValue and Validate rely on that.
-            DocumentTypesModel.RemoveObserver(this, TreeModelKVP.KEY_SELECTION_INDEX_PATHS, IntPtr.Zero);
+            DocumentTypesModel.RemoveObserver(this, SimpleTreeModel.KEY_SELECTION_INDEX_PATHS, IntPtr.Zero);
             this.attachmentItemModel = null;
 
             return true;
@@ -280,7 +281,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The type is inferred from the extension only while it is still Auto. A chosen type
             // is never overwritten.
-            if (this.attachmentItemModel.DocumentModel.DocumentType != DocumentConnectionType.Auto || !Path.HasExtension(fileName))
+            if (this.attachmentItemModel.DocumentModel.DocumentType != DocumentConnectionType.Default || !Path.HasExtension(fileName))
                 return;
 
             var result2 = this.PopulateDocumentType(fileName);

@@ -32,5 +32,14 @@ namespace Daldevel.RemoteDesktopManager
 
         }
 
+        /// <summary>
+        /// Lays the page out again; called when its tab is selected.
+        /// </summary>
+        public virtual void UpdateLayout()
+        {
+            View.NeedsLayout = true;
+            View.LayoutSubtreeIfNeeded();
+        }
+
     }
 }

@@ -6,7 +6,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using Client;
-using Client.Mac;
 using Client.Scaffolds;
 using AppKit;
 
@@ -121,9 +120,8 @@ namespace Daldevel.RemoteDesktopManager
 			CategoriesModel.InsertObjects (actionsListViewModel.Categories.ToArray ());
 
 			var actions = actionsListViewModel.Actions.ToArray ();
-			// Actions are listed alphabetically by their text; the comparison result is cast to
-			// int for the Comparison delegate.
-			Array.Sort (actions, (c, cc) => (int)c.Text.Compare (cc.Text));
+			// Actions are listed by their text, compared literally as NSString compares.
+			Array.Sort (actions, (c, cc) => string.CompareOrdinal (c.Text, cc.Text));
 			ActionsModel.InsertObjects (actions);
 
 			// Watches the category selection so the action list is filtered again whenever the

@@ -1,4 +1,5 @@
 using AppKit;
+using Client;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business;
 using System;

@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 using AppKit;
 using CoreGraphics;
 using CoreImage;
-using Daldevel.RemoteDesktopManager.Client;
-using Daldevel.RemoteDesktopManager.Client.Scaffolds;
+using Client;
+using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 

@@ -4,7 +4,6 @@ namespace Daldevel.RemoteDesktopManager
 
     using AppKit;
     using Client;
-    using Client.Utils.Extensions;
     using Daldevel.RemoteDesktopManager.Business;
 
     using Foundation;
@@ -270,7 +269,7 @@ namespace Daldevel.RemoteDesktopManager
                 ConnectionModel.Events.BeforeConnectionMacroScriptID = string.Empty;
             }
 
-            if (ConnectionModel.Events.EventTypeValue.Value != (int)Business.ConnectionEventType.CopyToClipboard)
+            if (ConnectionModel.Events.EventTypeValue.Value != (int)ConnectionEventType.CopyToClipboard)
             {
                 ConnectionModel.Events.BeforeConnectionCopyToClipboard = string.Empty;
             }

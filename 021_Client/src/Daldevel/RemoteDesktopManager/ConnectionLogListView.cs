@@ -1,5 +1,4 @@
 using System;
-using Daldevel.RemoteDesktopManager.Business.Settings;
 using Foundation;
 using AppKit;
 using Client;

@@ -240,6 +240,14 @@ namespace Daldevel.RemoteDesktopManager
             this.LoadLogsAsync();
         }
 
+        /// <summary>
+        /// The date filter changed: the logs are loaded again for it.
+        /// </summary>
+        private void UpdateDateRange()
+        {
+            LoadData();
+        }
+
         public void LoadConnectionInControls(Connection connection)
         {
             // A null connection is ignored and the current one is kept. If the timer was never
@@ -443,7 +451,7 @@ namespace Daldevel.RemoteDesktopManager
                         // to the status icon.
                         if (DataSourceManager.DataSource is RDMSConnectionDataSource && hasRemoteRecording)
                         {
-                            if (SessionRecordingManager.CanViewSessionRecordings)
+                            if (SessionRecordingManager.CanViewSessionRecordings(EngineCurrencyManager.DataSourceEngine))
                             {
                                 var downloadBtn = tableView.MakeView("DownloadButton", this) as NSTableCellView;
                                 var button = (DownloadButton)downloadBtn.Subviews.First(x => x is DownloadButton);

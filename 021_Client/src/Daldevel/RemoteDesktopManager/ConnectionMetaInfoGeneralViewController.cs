@@ -76,7 +76,7 @@ namespace Daldevel.RemoteDesktopManager
             // RDP entries use RDPHost. Other types ask the connection type service for their host.
             var host = ConnectionModel.RDPHost;
 
-            if (ConnectionModel.Connection.ConnectionType != Business.ConnectionType.RDP)
+            if (ConnectionModel.Connection.ConnectionType != ConnectionType.RDPConfigured)
             {
                 host = Kernel.ConnectionTypeService.GetHost(ConnectionModel.Connection);
             }

@@ -3,7 +3,6 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.Resources;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// HyperV is offered as insensitive when there is no model, no connection, or the entry
 			// is a meta-information entry.
-			if (ConnectionModel == null || (ConnectionModel.Connection == null || ConnectionModel.Connection.ConnectionType == Daldevel.RemoteDesktopManager.Business.ConnectionType.MetaInformation))
+			if (ConnectionModel == null || (ConnectionModel.Connection == null || ConnectionModel.Connection.ConnectionType == ConnectionType.MetaInformation))
 			{
 				insensitiveRoles = new[] { ServerFeatureRole.HyperV };
 			}

@@ -53,41 +53,41 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Copy needs both the clipboard submenu and its copy item to be visible and enabled; a
             // missing menu manager counts as unavailable rather than throwing.
-            return (UIManager.MainMenuManager?.EditMenuManager != null
-				&& UIManager.MainMenuManager.EditMenuManager.MnuClipboard.Visible 
-				&& UIManager.MainMenuManager.EditMenuManager.MnuClipboard.Enabled
-				&& UIManager.MainMenuManager.EditMenuManager.MnuClipboardCopy.Visible
-				&& UIManager.MainMenuManager.EditMenuManager.MnuClipboardCopy.Enabled);
+            return (Kernel.MainMenuManager?.EditMenuManager != null
+				&& Kernel.MainMenuManager.EditMenuManager.MnuClipboard.Visible 
+				&& Kernel.MainMenuManager.EditMenuManager.MnuClipboard.Enabled
+				&& Kernel.MainMenuManager.EditMenuManager.MnuClipboardCopy.Visible
+				&& Kernel.MainMenuManager.EditMenuManager.MnuClipboardCopy.Enabled);
         }
 
         private bool HasDelete()
         {
-            return (UIManager.MainMenuManager?.EditMenuManager != null 
-				&& UIManager.MainMenuManager.EditMenuManager.MnuDeleteConnection.Visible
-				&& UIManager.MainMenuManager.EditMenuManager.MnuDeleteConnection.Enabled);
+            return (Kernel.MainMenuManager?.EditMenuManager != null 
+				&& Kernel.MainMenuManager.EditMenuManager.MnuDeleteConnection.Visible
+				&& Kernel.MainMenuManager.EditMenuManager.MnuDeleteConnection.Enabled);
         }
 
         private bool HasPaste()
         {
-            return (UIManager.MainMenuManager?.EditMenuManager != null
-				&& UIManager.MainMenuManager.EditMenuManager.MnuClipboard.Visible 
-				&& UIManager.MainMenuManager.EditMenuManager.MnuClipboard.Enabled
-				&& UIManager.MainMenuManager.EditMenuManager.MnuClipboardPaste.Visible
-				&& UIManager.MainMenuManager.EditMenuManager.MnuClipboardPaste.Enabled);
+            return (Kernel.MainMenuManager?.EditMenuManager != null
+				&& Kernel.MainMenuManager.EditMenuManager.MnuClipboard.Visible 
+				&& Kernel.MainMenuManager.EditMenuManager.MnuClipboard.Enabled
+				&& Kernel.MainMenuManager.EditMenuManager.MnuClipboardPaste.Visible
+				&& Kernel.MainMenuManager.EditMenuManager.MnuClipboardPaste.Enabled);
         }
 
         private void DoCopy()
         {
-            if (UIManager.MainMenuManager.EditMenuManager.MnuClipboardCopy is ToolStripMenuItem)
+            if (Kernel.MainMenuManager.EditMenuManager.MnuClipboardCopy is ToolStripMenuItem)
             {
-                UIManager.MainMenuManager.EditMenuManager.ClipboardCopy();
+                Kernel.MainMenuManager.EditMenuManager.ClipboardCopy();
             }
         }
 
         private void DoDelete()
         {
             // Delete runs through the menu item's own action, with this view as the sender.
-            if (UIManager.MainMenuManager.EditMenuManager.MnuDeleteConnection is ToolStripMenuItem mnu)
+            if (Kernel.MainMenuManager.EditMenuManager.MnuDeleteConnection is ToolStripMenuItem mnu)
             {
                 mnu.PerformAction(this);
             }
@@ -95,9 +95,9 @@ namespace Daldevel.RemoteDesktopManager
 
         private void DoPaste()
         {
-            if (UIManager.MainMenuManager.EditMenuManager.MnuClipboardCopy is ToolStripMenuItem)
+            if (Kernel.MainMenuManager.EditMenuManager.MnuClipboardCopy is ToolStripMenuItem)
             {
-                UIManager.MainMenuManager.EditMenuManager.ClipboardPaste();
+                Kernel.MainMenuManager.EditMenuManager.ClipboardPaste();
             }
         }
 

@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager
 	using Daldevel.RemoteDesktopManager.Properties;
 
 	[Register("ConnectionTreeViewController")]
-	public class ConnectionTreeViewController : BaseConnectionListViewController, ITreeConnectionSourceMac
+	public partial class ConnectionTreeViewController : BaseConnectionListViewController, ITreeConnectionSourceMac
 	{
 		public ConnectionTreeViewController(IntPtr handle) : base(handle)
 		{
@@ -623,7 +623,7 @@ namespace Daldevel.RemoteDesktopManager
 			View.DidAppear += RefreshViewAtAppear;
             var noAnimationOutlineView = ovConnections as Client.Controls.NoAnimationOutlineView;
             if (noAnimationOutlineView != null) noAnimationOutlineView.OnEnter = () => {
-                UIManager.ContextMenuManager.SetControlStates();
+                Kernel.ContextMenuManager.SetControlStates();
 
                 // On Enter, the first shortcut bound to Return with none of the bits in this
                 // modifier mask set is triggered, provided its menu item is enabled and visible.
@@ -1901,7 +1901,7 @@ namespace Daldevel.RemoteDesktopManager
                 // they show the repository image, or the error image when no repository is
                 // current.
                 bool treeRoot = nsTreeNode.IndexPath.Length == 1;
-				var isRootNode = Managers.RepositoryManager.Repository != null && treeRoot && Managers.RepositoryManager.IsSupported && Managers.OptionManager.Options.ShowRepositoryImageInTreeView && this._connectionTreeMode != ConnectionTreeMode.Private;
+				var isRootNode = Managers.RepositoryManager.Repository != null && treeRoot && Managers.RepositoryManager.IsSupported() && Managers.OptionManager.Options.ShowRepositoryImageInTreeView && this._connectionTreeMode != ConnectionTreeMode.Private;
 
 				if (tableColumn.Identifier == "ConnectionColumn")
 				{

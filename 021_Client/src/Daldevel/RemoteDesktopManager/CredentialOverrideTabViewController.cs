@@ -5,13 +5,11 @@ using AppKit;
 using CoreGraphics;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Utils;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client;
 using Client.Controls;
 using Client.Scaffolds;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager
 {

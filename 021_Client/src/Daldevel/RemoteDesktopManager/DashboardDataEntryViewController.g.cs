@@ -3,8 +3,6 @@ using System;
 using AppKit;
 using Client;
 using Client.Controls;
-using Client.Controls.Table;
-using Client.Controls.UIGrid;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

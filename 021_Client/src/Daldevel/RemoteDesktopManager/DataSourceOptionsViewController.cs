@@ -13,6 +13,7 @@ using Daldevel.Utils;
 using Foundation;
 using DialogHelper = Daldevel.RemoteDesktopManager.DialogHelper;
 using DialogResult = System.Windows.Forms.DialogResult;
+using TwoFactorAuthenticationType = Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType;
 using NSApplication = AppKit.NSApplication;
 using NSApplicationActivationPolicy = AppKit.NSApplicationActivationPolicy;
 using NSButton = AppKit.NSButton;

@@ -9,7 +9,7 @@ using Core;
 
 namespace Daldevel.RemoteDesktopManager;
 
-public static class Extensions
+public static partial class Extensions
 {
     public static void ClearClasses(this Gtk.StyleContext context)
     {

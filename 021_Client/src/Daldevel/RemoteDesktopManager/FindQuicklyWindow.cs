@@ -401,7 +401,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                if (RepositoryManager.IsSupported)
+                if (RepositoryManager.IsSupported())
                 {
                     // Matching is a case-insensitive substring test on the vault name, and a null
                     // name or query counts as empty. Vaults are listed by name.
@@ -412,7 +412,7 @@ namespace Daldevel.RemoteDesktopManager
                     repositoryConnections = new RepositoryEntity[] { };
                 }
 
-                if (RepositoryManager.IsSupported && DataSourceManager.DataSource != null && DataSourceManager.DataSource.SupportMultiVaultSearch)
+                if (RepositoryManager.IsSupported() && DataSourceManager.DataSource != null && DataSourceManager.DataSource.SupportMultiVaultSearch)
                 {
                     // The multi-vault search is sorted by vault name looked up in
                     // _dataSourceIdById, then by group, then by name. Entries with a null or
@@ -478,7 +478,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             Dictionary<Guid, string> dataSourceIdById;
 
-            if (!RepositoryManager.IsSupported)
+            if (!RepositoryManager.IsSupported())
             {
                 dataSourceIdById = new Dictionary<Guid, string>();
             }
@@ -549,7 +549,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 // Switch repository if needed
-                if (RepositoryManager.IsSupported)
+                if (RepositoryManager.IsSupported())
                 {
                     if (!RepositoryManager.IsCurrentRepository(DataSourceManager.DataSource.ID.ToString(),repository.IDString))
                     {
@@ -588,7 +588,7 @@ namespace Daldevel.RemoteDesktopManager
                     }
 
                     // Switch repository if needed
-                    if (RepositoryManager.IsSupported)
+                    if (RepositoryManager.IsSupported())
                     {
                         if (!RepositoryManager.IsCurrentRepository(connection.DataSourceID.ToString(), connection.RepositoryID))
                         {

@@ -21,5 +21,17 @@ namespace Daldevel.RemoteDesktopManager
 		public static NSViewResizingMask NSViewResizingMaskFill = NSViewResizingMask.WidthSizable | NSViewResizingMask.MaxXMargin | NSViewResizingMask.MinXMargin | NSViewResizingMask.MinYMargin | NSViewResizingMask.MaxYMargin | NSViewResizingMask.HeightSizable;
 
 		public static NSDictionary NSDictionaryEmpty = new NSDictionary();
+
+		/// <summary>
+		/// Objective-C's nil: clears a controller's content.
+		/// </summary>
+		public static readonly NSObject NSNil = null;
+
+		/// <summary>
+		/// Key names the views observe and bind.
+		/// </summary>
+		public const string Frame = "frame";
+
+		public const string IsConnected = "isConnected";
 	}
 }

@@ -16,7 +16,7 @@ using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager {
 	[Register("SelectGroupController")]
-	public class SelectGroupController : BaseConnectionListViewController, Forms.ITreeConnectionSource, IConnectionSource {
+	public partial class SelectGroupController : BaseConnectionListViewController, Forms.ITreeConnectionSource, IConnectionSource {
 		#region Dependency Properties
 		[Export("arrangedObjects")] public TreeList ArrangedObjects => (TreeList)this.ConnectionListViewModel.TreeView;
 

@@ -103,7 +103,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// The new node starts with a single pane and makes it the focused one.
         /// </summary>
-        public SplitableTabContainerViewController(TabContainerViewController tabContainer, SplitableTabContainerViewController parent)
+        public SplitableTabContainerViewController(TabContainerViewController tabContainer, SplitableTabContainerViewController parent = null)
         {
             _parent = parent;
             AddTabContainer(null, tabContainer);

@@ -10,5 +10,10 @@ namespace Daldevel.RemoteDesktopManager
 		public static readonly NSString NSStringEmpty = new Foundation.NSString(string.Empty);
 
 		public static readonly NSAttributedString NSAttributedStringEmpty = new Foundation.NSAttributedString(string.Empty);
+
+		/// <summary>
+		/// The Objective-C name of a property, as key-value observing announces its changes: the name itself.
+		/// </summary>
+		public static string ObjcSelector(string propertyName) => propertyName;
 	}
 }

@@ -14,6 +14,14 @@ namespace Daldevel.RemoteDesktopManager
         public TabContainerView(nint handle) : base(handle) { }
 
         /// <summary>
+        /// Used by the controller that builds its view in code.
+        /// </summary>
+        public TabContainerView(CGRect frame, TabContainerViewController controller) : base(frame)
+        {
+            this.controller = controller;
+        }
+
+        /// <summary>
         /// Used when the view is loaded from a nib or storyboard.
         /// </summary>
         [Export("initWithCoder:")]

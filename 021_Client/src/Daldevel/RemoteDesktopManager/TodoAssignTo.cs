@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager
 	        TodoEntity = todo;
 
 	        var users = UserManager.GetUserNamesForComboBox();
-	        LoadInControls(users);
+	        LoadInControls(users.Select(user => new KeyValuePair<string, Guid>(user.Value, user.Key)).ToList());
         }
 		#endregion
 		#region XCode UI

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Scaffolds;
 using ObjCRuntime;
@@ -6,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Foundation;
 using Client;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -148,7 +151,10 @@ namespace Daldevel.RemoteDesktopManager
 
 		#region Methods
 
-		partial void ButCurrentUser_Click (NSObject sender)
+		// The designer half that declares this action is in BatchActionSelectionViewController.generated.cs,
+		// which stays out of the build (it repeats 024's BatchActionResultView), so the action is exported here.
+		[Action ("butCurrentUser_Click:")]
+		void ButCurrentUser_Click (NSObject sender)
 		{
 			// Picks the entry whose key matches the logged-in user, ignoring case; with no match
 			// the current choice stays.
@@ -158,6 +164,20 @@ namespace Daldevel.RemoteDesktopManager
 					break;
 				}
 			}
+		}
+
+		/// <summary>
+		/// Shows the to-do's status, comment and assignee; the users are those the data source
+		/// lists, offered only when it supports users.
+		/// </summary>
+		public void LoadDataInControls (List<KeyTextPair<Guid>> users, TodoEntity todoEntity)
+		{
+			todo = todoEntity;
+			IsUserSupported = SecurityManager.IsUserSupported;
+			Comment = todo.Comment;
+			CurrentStatus = Statuses.ToArray ().OfType<EnumValueModel> ().FirstOrDefault (x => x.Value == (int)todo.StatusValue);
+			userNames = users.Select (user => new UserName (user.Value, user.Key)).ToArray ();
+			currentUserName = userNames.FirstOrDefault (user => user.Value == todo.AssignedToUserID);
 		}
 
 		public bool CanSaveFromControls ()

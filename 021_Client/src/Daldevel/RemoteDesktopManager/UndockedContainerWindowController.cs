@@ -8,10 +8,9 @@ using Foundation;
 using AppKit;
 using ObjCRuntime;
 
+using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.ObjectModel;
-using Daldevel.UI.Helper;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.Utils;
@@ -32,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager
         private bool _terminated = false;
         private string _title;
         public event EventHandler TitleChanged;
-        public override IForm ActiveMdiChild => SplitableTabContainer?.ActiveTabContainer?.ActiveTabView;
+        public override IForm ActiveMdiChild => (IForm)SplitableTabContainer?.ActiveTabContainer?.ActiveTabView;
         public override NSButton ActiveMdiChildButton => SplitableTabContainer?.ActiveTabContainer?.ActiveTabButton;
         public bool CanClose => true;
         public bool Closed { get; private set; }
@@ -181,7 +180,7 @@ namespace Daldevel.RemoteDesktopManager
         private void mnuNewWorkspaceClick(NSObject sender)
         {
             // Does nothing if the menu item, its command or its handler is absent.
-            Managers.UIManager.MainMenuManager.MnuWorkspacesCreate?.Command?.Handler?.Invoke(sender, EventArgs.Empty);
+            Kernel.MainMenuManager.MnuWorkspacesCreate?.Command?.Handler?.Invoke(sender, EventArgs.Empty);
         }
 
         void ReleaseDesignerOutlets()
@@ -263,6 +262,8 @@ namespace Daldevel.RemoteDesktopManager
         public void NotifyPinnedClose()
         {
         }
+
+        public BaseWindowController ToForm() => this;
 
         public void RefreshToolTip(bool force = false)
         {

@@ -16,6 +16,11 @@ public class EmbeddedConnectionResult : ConnectionResult
 
     public IForm EmbeddedContainer { get; set; }
 
+    /// <summary>
+    /// The front end's window or tab that holds the embedded view.
+    /// </summary>
+    public object EmbeddedContainingWindow { get; set; }
+
     public override bool IsClosed => disconnected;
 
     public override bool IsOpenedEmbedded => true;

@@ -1,10 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.Notes;
-using Daldevel.RemoteDesktopManager.Configuration;
-using Daldevel.RemoteDesktopManager.Embedded;
-using Daldevel.RemoteDesktopManager.ExternalTool;
-using Daldevel.RemoteDesktopManager.Helpers;
 
 namespace Daldevel.RemoteDesktopManager.Forms
 {

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Forms;
 using System.Linq;
 using System.Threading.Tasks;
-using Daldevel.ADAL;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Forms.Logging;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
@@ -314,7 +312,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 c.AllowPasswordVariable = false;
             });
 
-            UIService.ShowSelectExportMode(serializationFormat, string.Empty, (result) =>
+            Kernel.UIService.ShowSelectExportMode(serializationFormat, string.Empty, (result) =>
             {
                 if (result.Canceled)
                 {
@@ -383,7 +381,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 _ => fileName + ApplicationManager.Descriptor.DefaultExtension,
             };
 
-            UIService.ShowSelectExportMode(serializationFormat, filename, (result) =>
+            Kernel.UIService.ShowSelectExportMode(serializationFormat, filename, (result) =>
             {
                 if (result.Canceled)
                 {
@@ -513,7 +511,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 if (connectionExportType == ConnectionExportType.Xml)
                 {
-                    UIService.ShowSavePanel(FilterConsts.ZIP_FILTER, fileName, false, true,  (s) =>
+                    Kernel.UIService.ShowSavePanel(FilterConsts.ZIP_FILTER, fileName, false, true,  (s) =>
                     {
                         fileName = s;
                     }, true);

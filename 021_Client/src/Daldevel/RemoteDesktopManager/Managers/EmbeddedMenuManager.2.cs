@@ -154,12 +154,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuHideCurrent.Visible = embeddedView?.Connection != null;
 
             // Full screen is visible for RDP, and for PuTTY only when SubMode is 0.
-            MnuToggleFullscreen.Visible = conn != null && (conn.ConnectionType == ConnectionType.RDP || (conn.ConnectionType == ConnectionType.PuTTY && conn.SubMode == 0));
+            MnuToggleFullscreen.Visible = conn != null && (conn.ConnectionType == ConnectionType.RDPConfigured || (conn.ConnectionType == ConnectionType.PuTTY && conn.SubMode == 0));
             // The check mark reflects only the PuTTY setting, so an RDP session always shows it
             // unchecked here.
             MnuToggleFullscreen.Checked = conn != null && conn.ConnectionType == ConnectionType.PuTTY && conn.SubMode == 0 && conn.Putty.FullScreen;
 
-            MnuToggleFullWorkAreaScreen.Visible = conn != null && conn.ConnectionType == ConnectionType.RDP;
+            MnuToggleFullWorkAreaScreen.Visible = conn != null && conn.ConnectionType == ConnectionType.RDPConfigured;
 
             // Pinning is offered only for connections that ConnectionDefinitionManager classes as
             // session types.
@@ -168,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // show unchecked.
             MnuTogglePinned.Checked = conn != null && conn.PinEmbeddedMode == DefaultBoolean.True;
 
-            MnuToggleKeyboardRedirection.Visible = conn != null && conn.ConnectionType == ConnectionType.RDP;
+            MnuToggleKeyboardRedirection.Visible = conn != null && conn.ConnectionType == ConnectionType.RDPConfigured;
             // Checked only when keyboard hooking is set to Server.
             MnuToggleKeyboardRedirection.Checked = conn != null && conn.KeyboardHook == KeyboardHook.Server;
 
@@ -206,7 +206,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Duplicate is hidden for jump connections, for connections from another data source,
             // and when session recording is enabled for the connection.
             MnuDuplicate.Visible = conn != null && DataSourceManager.DataSource != null && !conn.JumpCommand.IsJump && conn.DataSourceID == DataSourceManager.DataSource.ID &&
-                                   !SessionRecordingManager.HasSessionRecordingEnabled(conn);
+                                   !SessionRecordingManager.HasSessionRecordingEnabled(conn, EngineCurrencyManager.DataSourceEngine);
             // Renaming follows the same rule as Disconnect: a view that cannot close can neither
             // be renamed nor closed from here.
             MnuRenameTab.Visible = EmbeddedViewManager.CurrentEmbeddedView != null && EmbeddedViewManager.CurrentEmbeddedView.CanClose;
@@ -225,7 +225,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // The paste item's state is read from the VNC settings even when the type is
             // LogMeInPro.
-            MnuPasteToDistantMachine.Visible = conn != null && ((conn.ConnectionType == ConnectionType.LogMeInPro) || (conn.ConnectionType == ConnectionType.VNC));
+            MnuPasteToDistantMachine.Visible = conn != null && ((conn.ConnectionType == ConnectionType.LogMeIn) || (conn.ConnectionType == ConnectionType.VNC));
             MnuPasteToDistantMachine.Enabled = conn != null && !conn.VNC.DisableClipboard;
 
             MnuPasteToDistantMachine.Visible = conn != null && conn.ConnectionType == ConnectionType.VNC;
@@ -811,7 +811,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var canSave = SecurityManager.CanEdit(EmbeddedViewManager.CurrentConnection);
             if (!canSave.Result)
             {
-                UIManager.ShowAccessDenied(canSave);
+                Kernel.UIService.ShowAccessDenied(canSave);
 
                 return;
             }

@@ -12,23 +12,23 @@ using Daldevel.RemoteDesktopManager.Business.Messages;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Business.Shared.UserFeedback;
 using Daldevel.RemoteDesktopManager.Business.SsoDataSources;
-using Daldevel.RemoteDesktopManager.Client.Views.Controls;
-using Daldevel.RemoteDesktopManager.Client.Views.Dashboard;
-using Daldevel.RemoteDesktopManager.Client.Views.Login;
-using Daldevel.RemoteDesktopManager.Client.Windows;
-using Daldevel.RemoteDesktopManager.Client.Windows.DaldevelSend;
-using Daldevel.RemoteDesktopManager.Client.Windows.Handbook;
-using Daldevel.RemoteDesktopManager.Client.Windows.KeyAgent;
-using Daldevel.RemoteDesktopManager.Client.Windows.Login;
-using Daldevel.RemoteDesktopManager.Client.Windows.Messages;
-using Daldevel.RemoteDesktopManager.Client.Windows.MyAccountSettings;
-using Daldevel.RemoteDesktopManager.Client.Windows.Onboarding;
-using Daldevel.RemoteDesktopManager.Client.Windows.RDMO;
-using Daldevel.RemoteDesktopManager.Client.Windows.Reports;
-using Daldevel.RemoteDesktopManager.Client.Windows.Search;
-using Daldevel.RemoteDesktopManager.Client.Windows.Select;
-using Daldevel.RemoteDesktopManager.Client.Windows.TwoFactorAuthentication;
-using Daldevel.RemoteDesktopManager.Core;
+using Client.Views.Controls;
+using Client.Views.Dashboard;
+using Client.Views.Login;
+using Client.Windows;
+using Client.Windows.DaldevelSend;
+using Client.Windows.Handbook;
+using Client.Windows.KeyAgent;
+using Client.Windows.Login;
+using Client.Windows.Messages;
+using Client.Windows.MyAccountSettings;
+using Client.Windows.Onboarding;
+using Client.Windows.RDMO;
+using Client.Windows.Reports;
+using Client.Windows.Search;
+using Client.Windows.Select;
+using Client.Windows.TwoFactorAuthentication;
+using Core;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Kernel.EventArguments;
@@ -43,6 +43,10 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using DialogResult = System.Windows.Forms.DialogResult;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
+using TwoFactorAuthenticationType = Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType;
+using ActionsMessageDialog = Client.Windows.Messages.ActionsMessageDialog;
+using SystemMessageWindow = Client.Windows.Messages.SystemMessageWindow;
 using ResponseType = Gtk.ResponseType;
 using Window = Gtk.Window;
 
@@ -1785,7 +1789,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // combination returns Cancel without a prompt.
             if (!canEdit && !canContinue && canOK)
             {
-                UIService.ShowErrorMessage(message, details, false, false);
+                Kernel.UIService.ShowErrorMessage(message, details, false, false);
                 return DialogResult.OK;
             }
 
@@ -1793,7 +1797,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // The first button is Continue. Choosing Edit, or closing the prompt, returns
                 // Cancel.
-                if (UIService.ShowYesNoQuestionMessage(largeImage, $"{message} - {details}", UIResources.lblContinue, UIResources.lblEdit) != DialogResult.Yes)
+                if (Kernel.UIService.ShowYesNoQuestionMessage(largeImage, $"{message} - {details}", UIResources.lblContinue, UIResources.lblEdit) != DialogResult.Yes)
                 {
                     return DialogResult.Cancel;
                 }
@@ -1819,7 +1823,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static PasswordPwnedValidationResult ShowPwndMessage(bool dontShowAlwaysIgnore)
         {
-            switch (UIService.ShowYesNoQuestionMessage((Image)null, UIResources.lblPasswordPwnedFound, UIResources.lblEdit, UIResources.butIgnore))
+            switch (Kernel.UIService.ShowYesNoQuestionMessage((Image)null, UIResources.lblPasswordPwnedFound, UIResources.lblEdit, UIResources.butIgnore))
             {
                 case DialogResult.OK:
                     return PasswordPwnedValidationResult.Edit;
@@ -2353,7 +2357,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             bool canceled = false;
             // The dialog runs through UIService.Invoke. The results come back through the captured
             // locals.
-            UIService.Invoke(() =>
+            Kernel.UIService.Invoke(() =>
             {
                 // Only a name that begins with the private-vault prefix is rewritten. Replace then
                 // removes every occurrence of that prefix text in it.

@@ -1,5 +1,4 @@
 using AppKit;
-using Core.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
@@ -8,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Foundation;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

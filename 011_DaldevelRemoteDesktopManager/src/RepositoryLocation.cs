@@ -1,0 +1,12 @@
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Where the navigation pane shows the repository selector.
+    /// </summary>
+    public enum RepositoryLocation
+    {
+        Top,
+        Bottom,
+        Hidden,
+    }
+}

@@ -1,0 +1,312 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using System.Linq;
+using Foundation;
+
+namespace Client.Scaffolds
+{
+    /// <summary>
+    /// Key-value observable view of an entry's local override (BaseConnectionOverride), for the override tabs.
+    /// </summary>
+    public class BaseConnectionOverrideModel : NSObject
+    {
+        private JumpConnectionModel jump;
+
+        public BaseConnectionOverrideModel(BaseConnectionOverride connectionOverride)
+        {
+            BaseConnectionOverride = connectionOverride;
+        }
+
+        public BaseConnectionOverride BaseConnectionOverride { get; }
+
+        private NSArray availableDisplayModes;
+
+        [Export("availableDisplayModes")]
+        public NSArray AvailableDisplayModes => availableDisplayModes ??= UIHelper.GetEnumValues<ConnectionDisplayMode>();
+
+        /// <summary>
+        /// The choice of AvailableDisplayModes the override imposes, or null when it keeps the entry's own (Default).
+        /// </summary>
+        [Export("DisplayModeValue")]
+        public EnumValueModel DisplayModeValue
+        {
+            get => BaseConnectionOverride.Display == ConnectionDisplayMode.Default ? null : AvailableDisplayModes.ToManagedArray<EnumValueModel>().FirstOrDefault(mode => mode.Value == (int)BaseConnectionOverride.Display);
+            set
+            {
+                WillChangeValue("DisplayModeValue");
+                BaseConnectionOverride.Display = value == null ? ConnectionDisplayMode.Default : (ConnectionDisplayMode)value.Value;
+                DidChangeValue("DisplayModeValue");
+            }
+        }
+
+        /// <summary>
+        /// The override's jump settings (created empty on first use).
+        /// </summary>
+        [Export("jump")]
+        public JumpConnectionModel Jump => jump ??= new JumpConnectionModel(BaseConnectionOverride.Jump ??= new JumpConnection());
+
+        [Export("customField1Hidden")]
+        public bool CustomField1Hidden
+        {
+            get => BaseConnectionOverride.CustomField1Hidden;
+            set
+            {
+                WillChangeValue("customField1Hidden");
+                BaseConnectionOverride.CustomField1Hidden = value;
+                DidChangeValue("customField1Hidden");
+            }
+        }
+
+        [Export("customField2Hidden")]
+        public bool CustomField2Hidden
+        {
+            get => BaseConnectionOverride.CustomField2Hidden;
+            set
+            {
+                WillChangeValue("customField2Hidden");
+                BaseConnectionOverride.CustomField2Hidden = value;
+                DidChangeValue("customField2Hidden");
+            }
+        }
+
+        [Export("customField3Hidden")]
+        public bool CustomField3Hidden
+        {
+            get => BaseConnectionOverride.CustomField3Hidden;
+            set
+            {
+                WillChangeValue("customField3Hidden");
+                BaseConnectionOverride.CustomField3Hidden = value;
+                DidChangeValue("customField3Hidden");
+            }
+        }
+
+        [Export("customField4Hidden")]
+        public bool CustomField4Hidden
+        {
+            get => BaseConnectionOverride.CustomField4Hidden;
+            set
+            {
+                WillChangeValue("customField4Hidden");
+                BaseConnectionOverride.CustomField4Hidden = value;
+                DidChangeValue("customField4Hidden");
+            }
+        }
+
+        [Export("customField5Hidden")]
+        public bool CustomField5Hidden
+        {
+            get => BaseConnectionOverride.CustomField5Hidden;
+            set
+            {
+                WillChangeValue("customField5Hidden");
+                BaseConnectionOverride.CustomField5Hidden = value;
+                DidChangeValue("customField5Hidden");
+            }
+        }
+
+        [Export("overrideCredential")]
+        public bool OverrideCredential
+        {
+            get => BaseConnectionOverride.OverrideCredential;
+            set
+            {
+                WillChangeValue("overrideCredential");
+                BaseConnectionOverride.OverrideCredential = value;
+                DidChangeValue("overrideCredential");
+            }
+        }
+
+        [Export("overrideCustomFields")]
+        public bool OverrideCustomFields
+        {
+            get => BaseConnectionOverride.OverrideCustomFields;
+            set
+            {
+                WillChangeValue("overrideCustomFields");
+                BaseConnectionOverride.OverrideCustomFields = value;
+                DidChangeValue("overrideCustomFields");
+            }
+        }
+
+        [Export("overrideGateway")]
+        public bool OverrideGateway
+        {
+            get => BaseConnectionOverride.OverrideGateway;
+            set
+            {
+                WillChangeValue("overrideGateway");
+                BaseConnectionOverride.OverrideGateway = value;
+                DidChangeValue("overrideGateway");
+            }
+        }
+
+        [Export("overrideJump")]
+        public bool OverrideJump
+        {
+            get => BaseConnectionOverride.OverrideJump;
+            set
+            {
+                WillChangeValue("overrideJump");
+                BaseConnectionOverride.OverrideJump = value;
+                DidChangeValue("overrideJump");
+            }
+        }
+
+        [Export("overrideKeyboardHook")]
+        public bool OverrideKeyboardHook
+        {
+            get => BaseConnectionOverride.OverrideKeyboardHook;
+            set
+            {
+                WillChangeValue("overrideKeyboardHook");
+                BaseConnectionOverride.OverrideKeyboardHook = value;
+                DidChangeValue("overrideKeyboardHook");
+            }
+        }
+
+        [Export("overridePrinters")]
+        public bool OverridePrinters
+        {
+            get => BaseConnectionOverride.OverridePrinters;
+            set
+            {
+                WillChangeValue("overridePrinters");
+                BaseConnectionOverride.OverridePrinters = value;
+                DidChangeValue("overridePrinters");
+            }
+        }
+
+        [Export("overridePrivateKey")]
+        public bool OverridePrivateKey
+        {
+            get => BaseConnectionOverride.OverridePrivateKey;
+            set
+            {
+                WillChangeValue("overridePrivateKey");
+                BaseConnectionOverride.OverridePrivateKey = value;
+                DidChangeValue("overridePrivateKey");
+            }
+        }
+
+        [Export("overrideResources")]
+        public bool OverrideResources
+        {
+            get => BaseConnectionOverride.OverrideResources;
+            set
+            {
+                WillChangeValue("overrideResources");
+                BaseConnectionOverride.OverrideResources = value;
+                DidChangeValue("overrideResources");
+            }
+        }
+
+        [Export("overrideScreenSize")]
+        public bool OverrideScreenSize
+        {
+            get => BaseConnectionOverride.OverrideScreenSize;
+            set
+            {
+                WillChangeValue("overrideScreenSize");
+                BaseConnectionOverride.OverrideScreenSize = value;
+                DidChangeValue("overrideScreenSize");
+            }
+        }
+
+        [Export("overrideToolCredential")]
+        public bool OverrideToolCredential
+        {
+            get => BaseConnectionOverride.OverrideToolCredential;
+            set
+            {
+                WillChangeValue("overrideToolCredential");
+                BaseConnectionOverride.OverrideToolCredential = value;
+                DidChangeValue("overrideToolCredential");
+            }
+        }
+
+        [Export("overrideVPNCredential")]
+        public bool OverrideVPNCredential
+        {
+            get => BaseConnectionOverride.OverrideVPNCredential;
+            set
+            {
+                WillChangeValue("overrideVPNCredential");
+                BaseConnectionOverride.OverrideVPNCredential = value;
+                DidChangeValue("overrideVPNCredential");
+            }
+        }
+
+        [Export("overrideWebBrowserApplication")]
+        public bool OverrideWebBrowserApplication
+        {
+            get => BaseConnectionOverride.OverrideWebBrowserApplication;
+            set
+            {
+                WillChangeValue("overrideWebBrowserApplication");
+                BaseConnectionOverride.OverrideWebBrowserApplication = value;
+                DidChangeValue("overrideWebBrowserApplication");
+            }
+        }
+
+        [Export("redirectDrivesMac")]
+        public bool RedirectDrivesMac
+        {
+            get => BaseConnectionOverride.RedirectDrivesMac;
+            set
+            {
+                WillChangeValue("redirectDrivesMac");
+                BaseConnectionOverride.RedirectDrivesMac = value;
+                DidChangeValue("redirectDrivesMac");
+            }
+        }
+
+        [Export("redirectHomeMac")]
+        public bool RedirectHomeMac
+        {
+            get => BaseConnectionOverride.RedirectHomeMac;
+            set
+            {
+                WillChangeValue("redirectHomeMac");
+                BaseConnectionOverride.RedirectHomeMac = value;
+                DidChangeValue("redirectHomeMac");
+            }
+        }
+
+        [Export("redirectRootMac")]
+        public bool RedirectRootMac
+        {
+            get => BaseConnectionOverride.RedirectRootMac;
+            set
+            {
+                WillChangeValue("redirectRootMac");
+                BaseConnectionOverride.RedirectRootMac = value;
+                DidChangeValue("redirectRootMac");
+            }
+        }
+
+        [Export("usesHardDrives")]
+        public bool UsesHardDrives
+        {
+            get => BaseConnectionOverride.UsesHardDrives;
+            set
+            {
+                WillChangeValue("usesHardDrives");
+                BaseConnectionOverride.UsesHardDrives = value;
+                DidChangeValue("usesHardDrives");
+            }
+        }
+
+        [Export("usesPrinters")]
+        public bool UsesPrinters
+        {
+            get => BaseConnectionOverride.UsesPrinters;
+            set
+            {
+                WillChangeValue("usesPrinters");
+                BaseConnectionOverride.UsesPrinters = value;
+                DidChangeValue("usesPrinters");
+            }
+        }
+    }
+}

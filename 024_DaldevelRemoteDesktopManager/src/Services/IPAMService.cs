@@ -1,0 +1,7 @@
+namespace Daldevel.RemoteDesktopManager.Services
+{
+	public interface IPAMService : IService
+	{
+		(string username, string password) SelectPamCredentialFromPrompt();
+	}
+}
