@@ -109,6 +109,16 @@ namespace Daldevel.UIGrid {
             private set;
         }
 
+        /// <summary>
+        /// Sizes the check box to its title and fixes that width, so the cell does not stretch.
+        /// </summary>
+        public void FitCellWidthToContent ()
+        {
+            NativeButton.SizeToFit ();
+            Flexible = false;
+            Width = (float) NativeButton.Frame.Width;
+        }
+
         public override NSControl NativeControl {
             get { return NativeButton; }
         }
@@ -261,6 +271,11 @@ namespace Daldevel.UIGrid {
         }
 
         public UISpaceCell (int width) : base (width)
+        {
+            Initialize ();
+        }
+
+        public UISpaceCell (float width) : base (width)
         {
             Initialize ();
         }
@@ -685,9 +700,9 @@ namespace Daldevel.UIGrid {
         }
 
         /// <summary>
-        /// cells may be null; the row is then registered empty.
+        /// cells may be null or empty; the row is then registered empty.
         /// </summary>
-        public UIRow CreateRow(float height = STANDARD_ROW_HEIGHT, UICell[] cells = null)
+        public UIRow CreateRow(float height = STANDARD_ROW_HEIGHT, params UICell[] cells)
         {
             var row = new UIRow (height);
             return AddRow (row, cells);
@@ -833,6 +848,9 @@ namespace Daldevel.UIGrid {
             this.boxes.Add(box);
             return box;
         }
+
+        /// <summary>A bordered box has an empty title; an unbordered one is a plain NSView box.</summary>
+        public UIBox CreateBox(bool bordered) => this.CreateBox(bordered ? string.Empty : null);
 
         /// <summary>
         /// The grid fills parentView horizontally. Vertically it runs between topView's bottom and

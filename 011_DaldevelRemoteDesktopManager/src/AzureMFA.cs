@@ -27,5 +27,6 @@ namespace Daldevel.RemoteDesktopManager
         Text,
         OneWayVoiceOffice,
         ServiceComponent,
+        PrivilegedAuthentication,
     }
 }

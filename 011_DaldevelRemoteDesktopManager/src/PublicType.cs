@@ -70,6 +70,8 @@ namespace Daldevel.RemoteDesktopManager
     {
         None = 0,
 
-        Cancel = 1
+        Cancel = 1,
+
+        Error = 2
     }
 }

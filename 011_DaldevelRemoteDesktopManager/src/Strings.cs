@@ -26,5 +26,10 @@ namespace Daldevel.RemoteDesktopManager
         public static string lblDelete => Properties.UIResources.lblDelete;
 
         public static string lblResurrect => Properties.UIResources.lblResurrect;
+
+        // Nib names of the front end's settings pages, each its own name.
+        public static string WebDavConfigurationDialogTitle => nameof(WebDavConfigurationDialogTitle);
+
+        public static string ZoholVaultConnection => nameof(ZoholVaultConnection);
     }
 }

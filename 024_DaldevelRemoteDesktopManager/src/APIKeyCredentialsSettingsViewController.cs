@@ -5,7 +5,6 @@ using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Shared.Controls;
 using Client.Controls;
 using Client;
 using System.Windows.Forms;

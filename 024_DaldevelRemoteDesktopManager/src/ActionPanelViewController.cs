@@ -6,7 +6,6 @@ using Daldevel.RemoteDesktopManager;
 using Foundation;
 using AppKit;
 
-using LocalizationRdm = Daldevel.RemoteDesktopManager.Business.Localization.LocalizationRdm;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -8,6 +8,7 @@ using Foundation;
 using AppKit;
 using System.Windows.Forms;
 using Client;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager
 {

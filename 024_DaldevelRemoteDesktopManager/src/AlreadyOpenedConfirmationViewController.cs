@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager
         /// Bound in the nib to show the log area only to users who may view global logs.
         /// </summary>
         [Export("showLogs")]
-        public bool ShowLogs => ((BaseCustomSecurity)SecurityManager.CustomSecurity).CanViewGlobalLogs;
+        public bool ShowLogs => SecurityManager.CustomSecurity.CanViewGlobalLogs;
 
         [Export("userName")]
         public string UserName

@@ -45,11 +45,11 @@ namespace Daldevel.RemoteDesktopManager
             option1.AddCell(option1Cell);
             
             UICheckBoxCell option2Cell = new UICheckBoxCell(UIResources.lblCheckOpenedConnectionOnClose);
-            option2Cell.NativeButton.Bind("cellValue", this, nameof(Model.CheckOpenedSessionsOnClose), null);
+            option2Cell.NativeButton.Bind("cellValue", this, nameof(Model.CheckOpenedConnectionOnClose), null);
             option2.AddCell(option2Cell);
             
             UICheckBoxCell option3Cell = new UICheckBoxCell(UIResources.lblVerifyCheckedOutSessionsOnClose);
-            option3Cell.NativeButton.Bind("cellValue", this, nameof(Model.VerifyCheckoutsOnClose), null);
+            option3Cell.NativeButton.Bind("cellValue", this, nameof(Model.CheckCheckedOutConnectionOnClose), null);
             option3.AddCell(option3Cell);
 
             View = new BaseView(new CoreGraphics.CGRect(0, 0, 410, 200));

@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager
                 this.DialogHost.OtherButton.Title = UIResources.butClear;
             }
 
-            this.hvHeaderView.Image = (IImage) ImageResources.CredentialAuthAnvilPasswordServerLarge;
+            this.hvHeaderView.Image = ImageResources.CredentialAuthAnvilPasswordServerLarge;
             this.hvHeaderView.Title = UIResources.FrmAuthAnvilPasswordServerMyAccountSettings_WizardTitle;
 
 			this.pvPassword.ShowToggleButton = true;

@@ -1,6 +1,5 @@
 using System;
 using Client;
-using Core.Helpers;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -104,7 +104,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
                 else
                 {
-                    _azureMFAMode = Daldevel.RemoteDesktopManager.Business.AzureMFAMode.PrivilegedAuthentication;
+                    _azureMFAMode = Daldevel.RemoteDesktopManager.AzureMFAMode.PrivilegedAuthentication;
                 }
 
                 // Set inside the same change notification so the extension field's visibility

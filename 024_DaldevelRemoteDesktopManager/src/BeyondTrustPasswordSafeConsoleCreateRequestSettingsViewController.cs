@@ -70,7 +70,7 @@ namespace Daldevel.RemoteDesktopManager
                 View.AddConstraint(NSLayoutConstraint.Create(txtReason, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, View, NSLayoutAttribute.Bottom, 1, 20));
             }
 
-            hvHeader.NSImage = ImageResources.DashboardBeyondTrustPasswordSafeConsoleOpenDirectlyLarge;
+            hvHeader.NSImage = ImageResources.DashboardBeyondTrustPasswordSafeConsoleOpenDirectlyLarge.ToNSImage();
             hvHeader.Title = "Beyond Trust";
 
             // The duration field starts at the stepper's value and is then updated only by the

@@ -30,6 +30,10 @@ namespace Daldevel.RemoteDesktopManager
         public BgalvoTecSourceSettingsViewController(string nibName, NSBundle bundle) : base(nibName, bundle)
         {
         }
+
+        public BgalvoTecSourceSettingsViewController(Managers.ConnectionEngine engine) : base(engine)
+        {
+        }
         /// <summary>
         /// The settings model under the short name the tabs build their key paths from.
         /// </summary>

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using Client;
-using Daldevel.Mac.UI;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
 using AppKit;

@@ -130,7 +130,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // The first element is taken as the executable; anything after it is parameters and is
             // ignored here.
-            string[] commandLines = Daldevel.Utils.FileUtils.SplitExecutableAndParams(this.ConnectionModel.CommandLine);
+            string[] commandLines = Daldevel.Hub.Interoperability.Common.FileUtils.SplitExecutableAndParams(this.ConnectionModel.CommandLine);
 
             if (commandLines == null || commandLines.Length == 0)
             {

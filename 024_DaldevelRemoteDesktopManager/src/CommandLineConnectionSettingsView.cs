@@ -4,12 +4,9 @@ using Foundation;
 using AppKit;
 
 using Client;
-using Client.Properties;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Settings;
 
-using Daldevel.RemoteDesktopManager.Utilities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 

@@ -60,7 +60,7 @@ namespace Daldevel.RemoteDesktopManager
 			base.AwakeFromNib();
 			
 			// Binds this controller's value binding to its own overrideCredentials key.
-			Bind(Constants.NSValueBinding.ToNSString(), this, "overrideCredentials", ObjectHelper.NSDictionaryEmpty);
+			Bind(Client.AppkitConstants.NSValueBinding.ToNSString(), this, "overrideCredentials", ObjectHelper.NSDictionaryEmpty);
 		}
 
 		/// <summary>

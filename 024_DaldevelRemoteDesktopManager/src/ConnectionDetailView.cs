@@ -3,13 +3,10 @@ using Foundation;
 using AppKit;
 using ObjCRuntime;
 using CoreGraphics;
-using Client.UI.Controls;
 using Client;
-using Client.AppKit.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
-using Client.Properties;
 
 
 namespace Daldevel.RemoteDesktopManager

@@ -6,11 +6,9 @@ using Core;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
-using Daldevel.RemoteDesktopManager.Enums;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Daldevel.Utils.Collections;
 
 namespace Daldevel.RemoteDesktopManager
 {

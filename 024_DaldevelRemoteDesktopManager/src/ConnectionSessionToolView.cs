@@ -4,7 +4,6 @@ using Client;
 using Foundation;
 using AppKit;
 using Client.Scaffolds;
-using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -101,7 +101,7 @@ namespace Daldevel.RemoteDesktopManager
             base.AwakeFromNib();
 
             headerView.Title = Properties.UIResources.FrmConnectionStatusMessage_WizardTitle;
-            headerView.Image = (Core.Graphics.IImage) Managers.ImageResources.RibbonPlayListLarge;
+            headerView.Image = Managers.ImageResources.RibbonPlayListLarge;
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager
 				
 			    // When no item's Text matches, IndexOf returns 0, so the first provider is
 			    // selected rather than clearing the selection.
-			    acDataProviders.SelectionIndex = IndexOf(this.acDataProviders, "Text".ToNSString(), value.ToNSString());
+			    acDataProviders.SelectionIndex = (nuint)IndexOf(this.acDataProviders, "Text".ToNSString(), value.ToNSString());
 			    
 			    this.DidChangeValue("dataProvider");
 			}
@@ -124,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager
                 
 			    // Matches on "Text" while the getter returns Name. When nothing matches, the first
 			    // entry is selected.
-			    acDataSources.SelectionIndex = IndexOf(acDataSources, "Text".ToNSString(), value.ToNSString());
+			    acDataSources.SelectionIndex = (nuint)IndexOf(acDataSources, "Text".ToNSString(), value.ToNSString());
 			    
 			    this.DidChangeValue("dataSource");
 			}

@@ -2,14 +2,8 @@ using System;
 using AppKit;
 using Client;
 using Client.Scaffolds;
-using Core.Mac.Console;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Main;
 using Foundation;
-using SparkleLib;
-using MacSecurityManager = Core.Mac.Managers.SecurityManager;
-using CredentialModel = Client.Scaffolds.DataEntryCredentialValueModel;
-using AuthenticationType = Daldevel.RemoteDesktopManager.Business.AuthenticationType;
 using Client.Controls;
 
 namespace Daldevel.RemoteDesktopManager

@@ -16,7 +16,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public CredentialsSessionTypePreferencesViewController() : base("CredentialsSessionTypePreferencesView") { }
 
-        public override NSImage Icon => (NSImage)Daldevel.RemoteDesktopManager.Managers.ImageResources.PreferencesRootLarge;
+        public override NSImage Icon => Daldevel.RemoteDesktopManager.Managers.ImageResources.PreferencesRootLarge.ToNSImage();
 
 		public CredentialsSessionTypePreferencesView View => (CredentialsSessionTypePreferencesView)base.View;
 

@@ -4,7 +4,6 @@ using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager
 {
-    [Register ("CustomVariableOptionEditorView")]
 	partial class CustomVariableOptionEditorView
 	{
 		void ReleaseDesignerOutlets ()

@@ -13,7 +13,6 @@ using Client.Scaffolds;
 using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager {
-    [Register ("CustomVariableOptionEditorViewController")]
     partial class CustomVariableOptionEditorViewController {
         [Outlet]
         Client.HeaderView headerView { get; set; }

@@ -5,7 +5,6 @@ using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager
 {
-    [Register ("CustomVariablesGeneralPreferencesView")]
 	partial class CustomVariablesGeneralPreferencesView
 	{
 		void ReleaseDesignerOutlets ()

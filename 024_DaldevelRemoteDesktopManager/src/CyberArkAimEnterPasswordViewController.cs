@@ -1,7 +1,6 @@
 using System.CodeDom.Compiler;
 using System.Timers;
 using System.Security.Cryptography;
-using System.ServiceModel.Configuration;
 using System.ServiceModel.Description;
 using System.Xml.Serialization;
 using System;

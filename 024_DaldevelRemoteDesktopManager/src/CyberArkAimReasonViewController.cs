@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Client;
-using Client.Scaffolds.Controllers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using ObjCRuntime;

@@ -3,7 +3,6 @@ using System;
 using Foundation;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.Macros;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager

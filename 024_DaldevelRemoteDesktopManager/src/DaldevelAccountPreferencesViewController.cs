@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// From Big Sur on a system symbol is used as the icon; older systems use the bundled
 		/// image.
 		/// </summary>
-		public override NSImage Icon => SystemHelper.GetOSXVersion() >= SystemHelper.MacOSBigSur ? BigSurHelper.GetSystemSymbol(@"person.crop.square", null) : ImageResources.PreferencesDaldevelAccountLarge;
+		public override NSImage Icon => SystemHelper.GetOSXVersion() >= SystemHelper.MacOSBigSur ? BigSurHelper.GetSystemSymbol(@"person.crop.square", null) : ImageResources.PreferencesDaldevelAccountLarge.ToNSImage();
 
 		public new DaldevelAccountPreferencesView View => (DaldevelAccountPreferencesView)base.View;
 		

@@ -9,7 +9,6 @@ using Daldevel.Hub.Interoperability.Exceptions;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.WebAuthentication;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
@@ -53,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private void InitializeUi()
         {
-            UIGrid grid = new UIGrid("device");
+            UIGrid.UIGrid grid = new UIGrid.UIGrid("device");
 
             UIBox generalSection = grid.CreateBox();
 

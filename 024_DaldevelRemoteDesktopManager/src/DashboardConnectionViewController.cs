@@ -7,7 +7,6 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
 using Services;
 using Daldevel.RemoteDesktopManager.Business;
-using static Daldevel.RemoteDesktopManager.AppExtensions;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -160,7 +160,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // tab options
 
-            this.tabView.AddTabPage(_connectionCryptocurrencyColdViewController.View, UIResources.gbSummary, ImageResources.DataEntryBitcoinLarge, ColorConstants.DashboardBoxBorder, () => this.ShouldShowCrypto(), () =>
+            this.tabView.AddTabPage(_connectionCryptocurrencyColdViewController.View, UIResources.gbSummary, ImageResources.DataEntryBitcoinLarge.ToNSImage(), ColorConstants.DashboardBoxBorder, () => this.ShouldShowCrypto(), () =>
             {
                 // Runs when the Summary tab is shown and is only offered when ShouldShowCrypto
                 // returns true.
@@ -262,6 +262,11 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// Tabs reload only while a data entry is selected, otherwise the panel is left as it was.
         /// </summary>
+        /// <summary>
+        /// Whether the dashboard shows a data entry (the model holds one).
+        /// </summary>
+        private bool IsDataEntrySelected => ConnectionModel?.Connection != null;
+
         protected override void ConnectionDidChange()
         {
             if (this.IsDataEntrySelected)

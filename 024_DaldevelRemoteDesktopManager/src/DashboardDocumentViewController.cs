@@ -222,6 +222,11 @@ namespace Daldevel.RemoteDesktopManager
             this.tabView.RefreshButtons();
         }
 
+        /// <summary>
+        /// Whether the dashboard shows a document (the model holds one).
+        /// </summary>
+        private bool IsDocumentSelected => ConnectionModel?.Connection != null;
+
 	    protected override void ConnectionDidChange()
 		{
 			// Tabs reload only while a document is selected.

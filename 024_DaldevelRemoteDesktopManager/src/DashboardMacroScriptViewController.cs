@@ -107,6 +107,11 @@ namespace Daldevel.RemoteDesktopManager
             tabView.RefreshButtons();
         }
 
+        /// <summary>
+        /// Whether the dashboard shows a macro or script entry (the model holds one).
+        /// </summary>
+        private bool IsSessionToolSelected => ConnectionModel?.Connection != null;
+
         protected override void ConnectionDidChange()
         {
             // Reloads only while a session tool is selected, so changes to other kinds of entries

@@ -215,6 +215,11 @@ namespace Daldevel.RemoteDesktopManager
         {
             this.tabView.RefreshButtons();
         }
+        /// <summary>
+        /// Whether the dashboard shows a VPN entry (the model holds one).
+        /// </summary>
+        private bool IsVPNSelected => ConnectionModel?.Connection != null;
+
         protected override void ConnectionDidChange()
         {
             // Only reloads while the VPN dashboard is selected, so connection changes elsewhere

@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using AppKit;
 using Client;
-using Client.Messages;
-using Client.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Forms;

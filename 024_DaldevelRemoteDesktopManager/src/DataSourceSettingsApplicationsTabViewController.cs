@@ -261,7 +261,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // The returned result is not checked, so a failed open gives no feedback on this page.
-            var result = this.Kernel.WebBrowserService.OpenBrowser(topImageSrc);
+            var result = Kernel.WebBrowserService.OpenBrowser(topImageSrc);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // Removes only the single SelectionIndex entry, even if several rows are selected.
-            this.acCustomVariables.RemoveAt(this.acCustomVariables.SelectionIndex);
+            this.acCustomVariables.RemoveAt((nint)this.acCustomVariables.SelectionIndex);
         }
 
         [Action("butCustomVariablesEditClick:")]

@@ -7,7 +7,6 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Extensions;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -66,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager
 			base.AwakeFromNib();
 
 			this.DialogHost.OKButton.Title = UIResources.lblDelete;
-			this.hvHeader.NSImage = ImageResources.RibbonCleanUpLogsLarge;
+			this.hvHeader.NSImage = ImageResources.RibbonCleanUpLogsLarge.ToNSImage();
 			this.hvHeader.Title = UIResources.FrmDeleteLocalLog_WizardTitle;
 
 			this.cbDate.RemoveAllItems();
@@ -95,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public override bool OnBeforeOKClick()
         {
-            if (!MessageBox.Question(MsgResources.DoYouReallyWantToDeleteSelectedLogs))
+            if (Kernel.UIService.ShowYesNoQuestionMessage(MsgResources.DoYouReallyWantToDeleteSelectedLogs) != System.Windows.Forms.DialogResult.Yes)
 	            return false;
 			
             // The three radio buttons are kept mutually exclusive by rbChanged, so at most one

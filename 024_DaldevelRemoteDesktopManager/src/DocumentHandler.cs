@@ -79,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager
 
 				if (setDataSource)
 				{
-					Kernel.ConnectionService.DataSource = previousDataSource;
+					ConnectionManager.DataSource = previousDataSource;
 				}
 			}
 

@@ -4,7 +4,6 @@ using Client;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business.Helpers.ScreenConnect;
 using Daldevel.RemoteDesktopManager.Properties;
 

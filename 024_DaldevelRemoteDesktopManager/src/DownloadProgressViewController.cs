@@ -198,7 +198,7 @@ namespace Daldevel.RemoteDesktopManager
                     UIResources.lblOf,
                     FormatManager.FormatByteToString(_expectedSize, false, false),
                     FormatManager.FormatByteToString( _rate, false, false),
-                    FormatManager.FormatTimeSpan(time));
+                    FormatManager.FormatTimeSpan(TimeSpan.FromSeconds(time)));
             }
             else
             {

@@ -8,7 +8,6 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;
-using Page = Daldevel.RemoteDesktopManager.Business.Page;
 
 // ReSharper disable PossiblyMistakenUseOfParamsMethod
 

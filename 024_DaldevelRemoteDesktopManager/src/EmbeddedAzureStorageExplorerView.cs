@@ -1,5 +1,6 @@
 using System;
 using AppKit;
+using Client;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -1,6 +1,5 @@
 using System;
 using Client;
-using MarkdownSharp;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -10,16 +10,12 @@ using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presentation;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.PropertiesForms;
 
 using Client;
 using Core;
-using Device;
 using Daldevel.Utils;
 
-using Kernel = Core.Container;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -97,7 +97,7 @@ namespace Daldevel.RemoteDesktopManager
 						Kernel.UIService.Invoke(() =>
 						{
 							var message = String.Format(MsgResources.UnableToConnectToHostX, _hostName) + Environment.NewLine + ex.Message;
-							Extensions.ShowMessageBoxError(message);
+							Kernel.UIService.ShowErrorMessage(message);
 						});
 					}
 				}

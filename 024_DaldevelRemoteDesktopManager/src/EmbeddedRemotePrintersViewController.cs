@@ -627,7 +627,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (!this.IsSilent)
                 {
-                    MacHelper.DisplayErrorBox(
+                    Kernel.UIService.ShowErrorMessage(
                         string.Format(MsgResources.UnableToConnectToHostX, this.sessionHost) + "\r\n" + ex.Message);
                 }
             }

@@ -530,7 +530,7 @@ namespace Daldevel.RemoteDesktopManager
                 LogManager.LogSilentError(ex);
                 if (!IsSilent)
                 {
-                    Kernel.UIService.ShowError($"{string.Format(MsgResources.UnableToConnectToHostX, _remoteHost)}\n{ex.Message}");
+                    Kernel.UIService.ShowErrorMessage($"{string.Format(MsgResources.UnableToConnectToHostX, _remoteHost)}\n{ex.Message}");
                 }
             }
 

@@ -323,7 +323,7 @@ namespace Daldevel.RemoteDesktopManager
             // loaded yet, so the toolbar and icon stay unchanged.
             m_toolBar.Url = webBrowser.MainFrameUrl;
             this.ResetStatus();
-            ImageList.Images[ImageIndex] = m_toolBar.Favicon;
+            ImageList.Images[ImageIndex] = m_toolBar.Favicon as Daldevel.Drawing.Image ?? m_toolBar.Favicon.ToNSImage().ToImage();
             // Auto-fill happens on the first load, or again only when ResubmitTimeout is above
             // zero and that many seconds have passed since the last submit.
             if (WebConnection.AutoFillLogin && this.SubmitedTimeoutExpired)

@@ -8,7 +8,6 @@ using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Databases;
 
 namespace Daldevel.RemoteDesktopManager
 {

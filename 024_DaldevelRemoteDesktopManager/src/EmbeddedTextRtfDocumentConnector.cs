@@ -1,8 +1,6 @@
 using AppKit;
 using Foundation;
 using Client;
-using Daldevel.RemoteDesktopManager.Connectors;
-using Daldevel.RemoteDesktopManager.Shared;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -2,8 +2,8 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
 using Core.Graphics;
-using Client.RemoteDesktopManager.Views;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,10 +1,7 @@
 using AppKit;
 using CoreGraphics;
-using Core.Input;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Presentation.Xamarin.Mac.Managers.Connection;
-using Daldevel.RemoteDesktopManager.Presentation.Xamarin.Mac.Views.Protocols;
 using Foundation;
 using System;
 

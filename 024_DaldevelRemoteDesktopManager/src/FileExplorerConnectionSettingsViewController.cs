@@ -1,6 +1,5 @@
 using System;
 
-using Daldevel.Mac.UI;
 using Client;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Business;

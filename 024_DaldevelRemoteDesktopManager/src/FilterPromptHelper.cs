@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager
 					// bar is used instead.
 					if (_frmFilterPrompt == null || FrmFilterPrompt.View == null || !FrmFilterPrompt.View.InWindow())
                     {
-	                    ((IMainForm)InstanceHelper.MainForm).ShowSearch(false);
+	                    UIManager.FrmMain.ShowSearch(false);
                         return;
                     }
 				}

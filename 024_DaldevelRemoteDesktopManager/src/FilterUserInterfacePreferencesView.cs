@@ -1,6 +1,5 @@
 using Client;
 using Client.Controls;
-using Core.Extensions;
 using System;
 using Foundation;
 using ObjCRuntime;

@@ -1,12 +1,7 @@
 using AppKit;
 using Client;
-using Client.Common;
 using Client.Controls;
-using Client.Core;
 using Client.Scaffolds;
-using Client.Scaffolds.Controllers;
-using Core.Extensions;
-using Daldevel.RemoteDesktopManager.Common.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;

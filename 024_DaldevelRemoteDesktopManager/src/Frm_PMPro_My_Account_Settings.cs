@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager
             base.AwakeFromNib();
             
             this.headerView.Title = UIResources.FrmPMProMyAccountSettings_WizardTitle;
-            this.headerView.Image = (Core.Graphics.IImage)ImageResources.CredentialPMProLarge;
+            this.headerView.NSImage = ImageResources.CredentialPMProLarge.ToNSImage();
             
             // Tokens must be loaded before the observer is added, so the initial fill does not
             // trigger selection callbacks.

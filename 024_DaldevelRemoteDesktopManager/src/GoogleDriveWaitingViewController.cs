@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			base.AwakeFromNib();
 			
-			this.imgGoogleDrive.Image = ImageResources.SessionGoogleDriveLarge;
+			this.imgGoogleDrive.Image = ImageResources.SessionGoogleDriveLarge.ToNSImage();
 			// Sign-in runs off the main thread so the dialog and spinner keep responding.
 			ThreadManager.ExecuteInBackground(o => GoogleDriveAuthenticationResult = GoogleDriveManager.DoGoogleDriveAuthentication());
 			DialogHost.CancelButton.Hidden = true;

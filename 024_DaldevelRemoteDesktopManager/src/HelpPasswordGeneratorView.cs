@@ -3,7 +3,6 @@ using AppKit;
 using Client;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Frames;
 using Foundation;
 using ObjCRuntime;
 

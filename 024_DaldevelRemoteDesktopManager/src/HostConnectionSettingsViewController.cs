@@ -3,7 +3,6 @@ using Foundation;
 using AppKit;
 using Client.Controls;
 using Client.Scaffolds;
-using Core.Types.Session;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client;

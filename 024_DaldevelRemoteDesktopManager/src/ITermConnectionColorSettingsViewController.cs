@@ -4,7 +4,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using System;
-using Utils.Extension;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Forms;
 

@@ -227,7 +227,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.AwakeFromNib();
             headerView.Title = UIResources.gbImportGenericCsvWizard;
-            headerView.Image = (IImage)ImageResources.DashboardImportLarge;
+            headerView.NSImage = ImageResources.DashboardImportLarge.ToNSImage();
 
             if (DialogHost != null)
             {

@@ -5,7 +5,6 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
-using MarkdownSharp;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -21,6 +20,28 @@ namespace Daldevel.RemoteDesktopManager
             CancelButton = new NSButton();
             additionalDialogControls = Enumerable.Empty<NSControl>();
         }
+
+        /// <summary>
+        /// Builds the dialog from code. A null image keeps the application icon; a single element
+        /// gets no extra Cancel button.
+        /// </summary>
+        public ImportOverrideConfirmationMessageViewController(string message, Daldevel.Drawing.Image image = null, bool onlyOneElement = false) : base("ImportOverrideConfirmationMessageView", NSBundle.MainBundle)
+        {
+            CancelButton = new NSButton();
+            additionalDialogControls = Enumerable.Empty<NSControl>();
+            this.message = message;
+            OnlyOneElement = onlyOneElement;
+            if (image != null)
+            {
+                this.image = image.ToNSImage();
+            }
+
+            if (!OnlyOneElement)
+            {
+                InitializeCancelButton();
+            }
+        }
+
         [Export("image")]
         private NSImage ImageProperty
         {

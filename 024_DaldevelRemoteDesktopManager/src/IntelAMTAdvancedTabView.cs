@@ -2,7 +2,6 @@ using System;
 using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Presentation;
 using Client;
 using Daldevel.RemoteDesktopManager.Properties;
 

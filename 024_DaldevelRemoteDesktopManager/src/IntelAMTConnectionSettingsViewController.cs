@@ -4,7 +4,6 @@ using Foundation;
 using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Presentation;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 

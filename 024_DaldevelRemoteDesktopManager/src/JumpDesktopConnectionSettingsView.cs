@@ -2,8 +2,6 @@ using System;
 using AppKit;
 using Client;
 using Client.Controls;
-using Client.Core.Views.Controls;
-using Core.Extensions;
 using Foundation;
 using ObjCRuntime;
 

@@ -56,7 +56,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
         }
 
-        public KeeperCredentialSettingsViewController (IConnectionTypeDescriptor descriptor) : base (descriptor, NibName, NSBundle.MainBundle){
+        public KeeperCredentialSettingsViewController (IConnectionTypeDescriptor descriptor) : base (descriptor, nameof(KeeperCredentialSettingsView), NSBundle.MainBundle){
         }
 
         #endregion Constructors / Destructors

@@ -6,7 +6,6 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Extensions;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager
@@ -140,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     // Each item stores the data source, connection ID and group so the connection
                     // can be looked up again when reopened.
-                    SelectedConnectionPlayList.Add(new ConnectionPlayListItem(conn.Connection.DataSourceID, conn.Connection.ID, conn.Connection.GroupMain) {  });
+                    SelectedConnectionPlayList.AddItem(new ConnectionPlayListItem(conn.Connection.DataSourceID, conn.Connection.ID, conn.Connection.GroupMain) {  });
                 }
             }
 

@@ -5,8 +5,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
-using Client.Resources;
-using Client.Resources.Localization;
 using Core.Graphics;
 
 namespace Daldevel.RemoteDesktopManager
@@ -94,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			else
 			{
-				hvHeaderView.Image = _icon;
+				hvHeaderView.NSImage = _icon.ToNSImage();
 			}
 
 			if (_title == null)

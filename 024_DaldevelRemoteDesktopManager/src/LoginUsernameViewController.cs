@@ -75,7 +75,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.AwakeFromNib();
 
-            headerView.Image = _icon ?? ImageResources.RibbonCredentialsLarge;
+            headerView.NSImage = (_icon ?? ImageResources.RibbonCredentialsLarge).ToNSImage();
             headerView.Title = string.IsNullOrEmpty(_title) ? UIResources.FrmLoginPassword_WizardTitle : _title;
 
             // Runs once the nib is loaded so OK starts disabled for an empty name.

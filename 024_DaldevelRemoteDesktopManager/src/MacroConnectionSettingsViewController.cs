@@ -2,7 +2,6 @@ using System;
 using AppKit;
 using Foundation;
 using Client;
-using Client.ViewsSetup;
 using Daldevel.RemoteDesktopManager.Business;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -12,7 +12,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 
 using Client;
 using Core;
-using Device;
 
 	
 namespace Daldevel.RemoteDesktopManager

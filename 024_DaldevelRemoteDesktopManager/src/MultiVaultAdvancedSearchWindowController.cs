@@ -5,7 +5,6 @@ using AppKit;
 using CoreGraphics;
 
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.RemoteDesktopManager.Generics;
 using Client;
 
 namespace Daldevel.RemoteDesktopManager

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Generics;
 
 using Foundation;
 using AppKit;

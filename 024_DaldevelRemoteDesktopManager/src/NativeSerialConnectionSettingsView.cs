@@ -1,5 +1,4 @@
 using Client;
-using Client.Presenters;
 using System;
 using AppKit;
 using Foundation;

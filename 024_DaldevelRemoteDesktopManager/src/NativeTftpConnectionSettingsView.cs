@@ -1,10 +1,8 @@
 using System;
 using RemoteDesktopManager.Business;
-using RemoteDesktopManager.Consts;
 using AppKit;
 using Foundation;
 using Daldevel.RemoteDesktopManager;
-using Kernel = RemoteDesktopManager.Business.Settings.Kernel;
 using DialogHelper = Daldevel.RemoteDesktopManager.DialogHelper;
 using Client;
 using Client.Controls;

@@ -152,7 +152,7 @@ namespace Daldevel.RemoteDesktopManager
             if (DialogHelper.RunSheetForController(ctr) == System.Windows.Forms.DialogResult.OK)
             {
                 // The new folder is added under the folder that was current when the sheet opened.
-                customFolderManager.AddFolder(ConnectionTreeViewController.CurrentCustomFolder, ctr.Folder);
+                FavoriteCustomFolderManager.AddFolder(ConnectionTreeViewController.CurrentCustomFolder, ctr.Folder);
                 LoadFavoriteConnections();
             }
         }
@@ -161,7 +161,7 @@ namespace Daldevel.RemoteDesktopManager
 	    {
 	        // Deletes the currently selected custom folder without confirmation, then reloads the
 	        // view.
-	        customFolderManager.DeleteFolder(ConnectionTreeViewController.CurrentCustomFolder);
+	        FavoriteCustomFolderManager.DeleteFolder(ConnectionTreeViewController.CurrentCustomFolder);
             LoadFavoriteConnections();
         }
 

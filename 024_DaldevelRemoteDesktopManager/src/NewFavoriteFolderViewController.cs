@@ -118,7 +118,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (Managers.FavoriteManager.FolderExists(StringUtils.EnsureTraillingSlash(_parentName) + Folder))
 			{
 				// Keeps the dialog open on a duplicate name so the user can pick another.
-				DialogUtils.PromptMessage(MsgResources.FavoriteFolderNameAlreadyExists);
+				Kernel.UIService.ShowValidationMessage(MsgResources.FavoriteFolderNameAlreadyExists);
 				return false;
 			}
 			return true;

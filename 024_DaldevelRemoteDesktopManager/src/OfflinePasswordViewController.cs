@@ -5,7 +5,6 @@ using Foundation;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Utils.Extension;
 using Client;
 
 namespace Daldevel.RemoteDesktopManager

@@ -2,11 +2,9 @@ using System;
 
 using AppKit;
 using Client;
-using CloudConnectors;
 
 using Daldevel.RemoteDesktopManager.Business;
 
-using DaldevelOnePassword;
 
 using Foundation;
 using ObjCRuntime;

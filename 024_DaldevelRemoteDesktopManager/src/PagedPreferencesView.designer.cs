@@ -5,7 +5,6 @@ using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager
 {
-    [Register ("PagedPreferencesView")]
     partial class PagedPreferencesView
     {
         void ReleaseDesignerOutlets ()

@@ -4,7 +4,6 @@ using Foundation;
 using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager {
-    [Register ("PagedPreferencesViewController")]
     partial class PagedPreferencesViewController {
         [Outlet]
         AppKit.NSOutlineView ovPreferencesTabs { get; set; }

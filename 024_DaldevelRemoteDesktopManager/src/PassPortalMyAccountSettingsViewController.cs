@@ -117,12 +117,12 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (string.IsNullOrEmpty(Email))
                 {
-                    UISystem.Warning(MsgResources.TheEmailIsRequired);
+                    Kernel.UIService.ShowValidationMessage(MsgResources.TheEmailIsRequired);
                     return false;
                 }
                 else if (string.IsNullOrEmpty(MasterPassword))
                 {
-                    UISystem.Warning(MsgResources.ThePasswordIsRequired);
+                    Kernel.UIService.ShowValidationMessage(MsgResources.ThePasswordIsRequired);
                     return false;
                 }
             }            

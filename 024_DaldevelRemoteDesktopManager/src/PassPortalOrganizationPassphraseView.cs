@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager
 		public override void AwakeFromNib()
 		{
 			base.AwakeFromNib();
-            hvHeaderView.NSImage = ImageResources.CredentialPassPortalLarge;
+            hvHeaderView.NSImage = ImageResources.CredentialPassPortalLarge.ToNSImage();
             hvHeaderView.Title = Properties.UIResources.FrmPassPortalOrganizationPassPhrase_WizardTitle;
             // Outside a dialog host nothing enables or disables an OK button.
             if (DialogHost != null)

@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager
 		public override void AwakeFromNib()
 		{
 			base.AwakeFromNib();
-            hvHeaderView.NSImage = ImageResources.CredentialPassPortalLarge;
+            hvHeaderView.NSImage = ImageResources.CredentialPassPortalLarge.ToNSImage();
             hvHeaderView.Title = Properties.UIResources.gbPassportalTwoFactorPrompt;
 
 			if (DialogHost != null)

@@ -1,8 +1,6 @@
 using System;
 using Foundation;
 using AppKit;
-using Client.Resources;
-using Daldevel.Mac.UI;
 using Client;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Business;

@@ -1,8 +1,6 @@
 using System;
 using AppKit;
 using Foundation;
-using Daldevel.Mac.UI;
-using Client.Resources;
 using Client;
 using Daldevel.RemoteDesktopManager.Managers;
 

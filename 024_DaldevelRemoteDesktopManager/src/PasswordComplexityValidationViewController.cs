@@ -38,7 +38,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			else
 			{
-				LargeImage = ImageResources.ApplicationLarge;
+				LargeImage = ImageResources.ApplicationLarge.ToNSImage();
 			}
 
 			Message = message;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AppKit;
-using CloudConnectors;
 using CoreGraphics;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business;
@@ -124,7 +123,7 @@ namespace Daldevel.RemoteDesktopManager
             base.AwakeFromNib();
 
             // Falls back to the default credentials image when none was passed.
-            hvHeader.Image = (Core.Graphics.IImage)_image ?? ImageResources.RibbonCredentialsLarge;
+            hvHeader.NSImage = ((Core.Graphics.IImage)_image ?? ImageResources.RibbonCredentialsLarge).ToNSImage();
 
             // A blank or whitespace title falls back to the default login title.
             hvHeader.Title = string.IsNullOrWhiteSpace(_title) ? UIResources.FrmLoginPassword_WizardTitle : _title;

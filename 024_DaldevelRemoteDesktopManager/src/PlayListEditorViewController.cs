@@ -176,7 +176,7 @@ namespace Daldevel.RemoteDesktopManager
             // playlist icon as its default.
             if(ipImage != null)
             {
-                ipImage.Mode = RDMImagePickerMode.File;
+                ipImage.Mode = RDMImagePickerMode.Playlist;
                 ipImage.Bind(new NSString("image"), ConnectionPlayListModel, "image",
                     ObjectHelper.NSDictionaryEmpty);
                 ipImage.Bind(new NSString("imageUri"), ConnectionPlayListModel, "imageUri",

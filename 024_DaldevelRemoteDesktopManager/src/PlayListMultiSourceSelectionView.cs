@@ -1,12 +1,8 @@
 using System;
 using AppKit;
 using Client;
-using Core.Console.MultiSession;
-using Core.Macros;
 using Foundation;
 using ObjCRuntime;
-using Daldevel.Mac.UI.TableViewSource;
-using Daldevel.Mac.UI;
 using Daldevel.RemoteDesktopManager.Controls;
 
 namespace Daldevel.RemoteDesktopManager

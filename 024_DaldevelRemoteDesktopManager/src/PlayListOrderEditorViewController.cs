@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager
             private string Group => this.Connection.Group;
 
             [Export("image")]
-            private NSImage Image => this.Connection.ImageName.ToCustomImage().ToNSImage();
+            private NSImage Image => Managers.CustomImageManager.LoadCustomLargeImage(this.Connection.ImageName).ToNSImage();
 
             public Connection Connection { get; private set; }
 

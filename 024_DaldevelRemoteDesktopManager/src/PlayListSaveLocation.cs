@@ -63,7 +63,7 @@ namespace  Daldevel.RemoteDesktopManager
 			    if (PrivateConnectionManager.IsCurrent)
 				    return true;
 
-			    return !SecurityManager.EnableAdd();
+			    return !SecurityManager.EnableAdd(null, true);
             }
 		}
 

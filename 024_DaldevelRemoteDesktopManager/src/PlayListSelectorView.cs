@@ -1,5 +1,4 @@
 using System;
-using Client.Resources;
 using Core;
 using Client;
 using Foundation;

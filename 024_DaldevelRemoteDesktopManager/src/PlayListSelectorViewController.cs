@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Client.Resources;
 using Core;
 using Client;
 using Foundation;
@@ -147,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager
 				if (info.Image == null)
 					TypeImages.Images.Add(Daldevel.RemoteDesktopManager.Managers.ImageResources.RibbonPlayListLarge);
 				else
-					TypeImages.Images.Add(model.Image.ToIImage());
+					TypeImages.Images.Add(model.Image.ToImage());
 
 				// Each node points at the image just added, so node order and image order match;
 				// sorting the nodes later moves only the nodes, and their indexes stay valid.
@@ -160,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			var array = items.ToArray();
 			// Orders the entries by name; the comparison result is cast to int for Array.Sort.
-			Array.Sort(array, (x, y) => (int)x.Text.Compare(y.Text));
+			Array.Sort(array, (x, y) => (int)string.CompareOrdinal(x.Text, y.Text));
 
 			TypesModel.InsertObjects(array);
 		}

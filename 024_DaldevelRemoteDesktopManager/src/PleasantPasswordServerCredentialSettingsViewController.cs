@@ -6,7 +6,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Properties;
 using Core;
-using Core.Services;
 using Client;
 using Client.Controls;
 using PassMan.Client.ServiceModels;

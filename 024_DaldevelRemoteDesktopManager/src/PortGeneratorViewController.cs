@@ -186,7 +186,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (ports.Length == 0)
             {
-                Message.Show(MsgResources.NoPortFound);
+                Kernel.UIService.ShowMessage(MsgResources.NoPortFound);
                 return;
             }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Client;
-using Core.Models.Entry;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
 using Daldevel.Utils;

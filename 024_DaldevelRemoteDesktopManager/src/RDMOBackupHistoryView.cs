@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager
     /// Empty view class; the constructors only pass the native handle or coder through to BaseView.
     /// </summary>
     [Register("RDMOBackupHistoryView")]
-    public class RDMOBackupHistoryView : BaseView
+    public class RDMOBackupHistoryView : Client.BaseView
     {
         public RDMOBackupHistoryView(IntPtr handle) : base(handle)
         {

@@ -4,7 +4,6 @@ using AppKit;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;
-using Daldevel.Mac;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -29,8 +29,8 @@ namespace Daldevel.RemoteDesktopManager
     [Register("RDMOBackupSubscriptionViewController")]
     public class RDMOBackupSubscriptionViewController : BaseViewController
     {
-        private readonly NSImage failImage = (NSImage)ImageResources.StatusFailSmall;
-        private readonly NSImage successImage = (NSImage)ImageResources.StatusSuccessSmall;
+        private readonly NSImage failImage = ImageResources.StatusFailSmall.ToNSImage();
+        private readonly NSImage successImage = ImageResources.StatusSuccessSmall.ToNSImage();
 
         private string backupName = string.Empty;
 

@@ -3,7 +3,6 @@ using AppKit;
 using Foundation;
 using Client;
 using Client.Controls;
-using Core.Types;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

@@ -82,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager
 				return false;
 			}
 
-			if (!ValidationHelper.IsValidEmail(emailInfoModel.Email))
+			if (!Managers.ValidationHelper.IsValidEmail(emailInfoModel.Email))
 			{
 				Kernel.UIService.ShowValidationMessage(MsgResources.TheEmailIsInvalid);
 				return false;

@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				if (String.IsNullOrEmpty(ConnectionModel.Credentials.RSASecurIDUsername))
 				{
-					global::Client.ExceptionExtension.ShowError(global::Daldevel.RemoteDesktopManager.Properties.MsgResources.TheUserNameIsRequired, null, null);
+					global::Daldevel.RemoteDesktopManager.Kernel.UIService.ShowErrorMessage(global::Daldevel.RemoteDesktopManager.Properties.MsgResources.TheUserNameIsRequired);
 					return false;
 				}
 			}

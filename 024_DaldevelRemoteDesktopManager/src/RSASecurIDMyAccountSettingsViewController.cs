@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using AppKit;
 using Core;
 using Core.Graphics;
-using Daldevel.RemoteDesktopManager.Business.Data;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.Data;
-using Daldevel.RemoteDesktopManager.Business.Security.Authentication;
 using Daldevel.RemoteDesktopManager.Properties;
 
 

@@ -1,8 +1,6 @@
 using CoreGraphics;
 using Foundation;
 using ObjCRuntime;
-using SpinnerImages;
-using Resources;
 
 namespace Daldevel.RemoteDesktopManager
 {

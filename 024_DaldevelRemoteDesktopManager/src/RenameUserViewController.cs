@@ -93,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager
 				// Restores the earlier name so a failed update does not leave the in-memory user
 				// renamed.
 				this.user.UserSecurity.Name = this.OldName;
-				CommonHelper.ShowValidationMessage(MsgResources.AnErrorOccuredUnableToUpdateTheUserName);
+				Kernel.UIService.ShowValidationMessage(MsgResources.AnErrorOccuredUnableToUpdateTheUserName);
 				return false;
 			}
 			return true;

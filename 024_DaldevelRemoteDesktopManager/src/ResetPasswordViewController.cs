@@ -111,8 +111,8 @@ namespace Daldevel.RemoteDesktopManager
 
             if (this.DialogHost != null)
             {
-                this.DialogHost.OKButton.Bind("enabled", this, "password", NSDictionary.FromObjectAndKey(new NSString(BoolToInverseConverter.Key), AppkitConstants.NSValueTransformerNameBindingOption));
-                this.DialogHost.OKButton.Bind("isHidden", this, "passwordConfirmation", NSDictionary.FromObjectAndKey(new NSString(BoolToInverseConverter.Key), AppkitConstants.NSValueTransformerNameBindingOption));
+                this.DialogHost.OKButton.Bind("enabled", this, "password", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+                this.DialogHost.OKButton.Bind("isHidden", this, "passwordConfirmation", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
             }
         }
 
@@ -185,7 +185,7 @@ namespace Daldevel.RemoteDesktopManager
 
 				if (dataSourceSettings.CustomUserPasswordPwnedUsage == PasswordPwnedUsage.Enabled && isPasswordPwned == PasswordPwnedResult.Pwned)
 				{
-					CommonHelper.ShowValidationMessage(MsgResources.ThisPasswordHasBeenPwnedPleaseChooseADifferentPassword);
+					Kernel.UIService.ShowValidationMessage(MsgResources.ThisPasswordHasBeenPwnedPleaseChooseADifferentPassword);
 					return false;
 				}
 			}

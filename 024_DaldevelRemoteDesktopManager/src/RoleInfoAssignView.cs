@@ -6,7 +6,7 @@ using System.CodeDom.Compiler;
 namespace Daldevel.RemoteDesktopManager
 {
 	[Register ("RoleInfoAssignView")]
-	public class RoleInfoAssignView : BaseView
+	public class RoleInfoAssignView : Client.BaseView
 	{
 		public RoleInfoAssignView (IntPtr handle) : base (handle)
 		{

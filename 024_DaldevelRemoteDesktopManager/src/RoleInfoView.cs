@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager
 	/// Registered under this name so the nib can create the view by its Objective-C class name.
 	/// </summary>
 	[Register ("RoleInfoView")]
-	public class RoleInfoView : BaseView
+	public class RoleInfoView : Client.BaseView
 	{
 		public RoleInfoView (IntPtr handle) : base (handle)
 		{

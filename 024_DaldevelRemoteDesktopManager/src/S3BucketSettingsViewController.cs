@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Client;
-using Core.Interop;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 
@@ -93,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager
 			base.AwakeFromNib();
 
             hvHeaderView.Title = Properties.UIResources.FrmS3BucketSettings_WizardTitle;
-            hvHeaderView.Image = (Core.Graphics.IImage) ImageResources.SessionS3ConsoleLarge;
+            hvHeaderView.Image = ImageResources.SessionS3ConsoleLarge;
 
 			// DialogHost can be null when the view is not shown inside a dialog, and then no OK
 			// button is bound.

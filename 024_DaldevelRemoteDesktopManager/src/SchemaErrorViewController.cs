@@ -6,15 +6,12 @@ using AppKit;
 using CoreGraphics;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.DatabaseResult;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.Managers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
 using Client;
 using Client.Controls;
-using Daldevel.RemoteDesktopManager.Business.Licensing;
 
 using DialogResult = System.Windows.Forms.DialogResult;
 
@@ -128,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			base.AwakeFromNib();
 
-			this.imageHeader.Image = ImageResources.ErrorLarge;
+			this.imageHeader.Image = ImageResources.ErrorLarge.ToNSImage();
 			this._buttonDetails.Title = UIResources.butDetails;
 			this._buttonDetails.SetButtonType(NSButtonType.MomentaryPushIn);
 			this._buttonDetails.BezelStyle = NSBezelStyle.Rounded;
@@ -158,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager
 				this.txtDetails.Editable = false;
 
 				// Do not show the "Details" button if the "DisableStackTrace" is enabled (always show at debug level).
-				if (((OptionManager.Options.DisableStackTrace) && (OptionManager.Options.DebugLevel == DebugLevel.Error)))
+				if (((OptionManager.Options.DisableStackTrace) && ((DebugLevel)OptionManager.Options.DebugLevel == DebugLevel.Error)))
 				{
 					if (Kernel.SystemService.IsDevelopmentComputer == false)
 					{

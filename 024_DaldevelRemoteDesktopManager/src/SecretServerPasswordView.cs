@@ -3,7 +3,6 @@ using AppKit;
 using Foundation;
 using Client;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.Components;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client.Controls;
 

@@ -3,7 +3,6 @@ using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Core.DataSource;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using Client;
-using Daldevel.RemoteDesktopManager.Data.ConnectionTypeDefinitions;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
@@ -218,7 +217,7 @@ namespace Daldevel.RemoteDesktopManager
                     var icon = BigSurHelper.GetSystemSymbol("lock", null);
                     return icon;
                 }
-                var icons = ImageResources.PreferencesSecurityLarge;
+                var icons = ImageResources.PreferencesSecurityLarge.ToNSImage();
                 return icons;
             }
         }

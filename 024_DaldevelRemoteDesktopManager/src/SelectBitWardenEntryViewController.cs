@@ -176,10 +176,10 @@ namespace Daldevel.RemoteDesktopManager
         IEnumerable<Account> _accounts;
         string _filter;
         BitWardenEntryElement _root;
-        readonly NSImage _credentialImage = (NSImage)ImageResources.CredentialDefaultSmall;
+        readonly NSImage _credentialImage = ImageResources.CredentialDefaultSmall.ToNSImage();
         readonly NSButton _btnCollapseAll = new NSButton();
         readonly NSButton _btnExpandAll = new NSButton();
-        readonly NSImage _folderImage = (NSImage)ImageResources.GroupFolderSmall;
+        readonly NSImage _folderImage = ImageResources.GroupFolderSmall.ToNSImage();
 
         public SelectBitWardenEntryViewController(IntPtr handle) : base(handle)
         {

@@ -200,7 +200,7 @@ namespace Daldevel.RemoteDesktopManager
 
                                 if (!isConnectionTypeValid)
                                 {
-                                    MessageBox.ShowError(MsgResources.ThisCredentialTypeIsNotSupported);
+                                    Kernel.UIService.ShowErrorMessage(MsgResources.ThisCredentialTypeIsNotSupported);
                                 }
                             }
                             break;

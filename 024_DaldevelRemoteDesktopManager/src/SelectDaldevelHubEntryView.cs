@@ -283,7 +283,7 @@ namespace Daldevel.RemoteDesktopManager
             public string EntryDefinitionKey { get => _entryDefinitionKey; private set => _entryDefinitionKey = value; }
 
             [Export("image")]
-            private NSImage Image => _dataSource == null ? ImageResources.GroupFolderSmall : _dataSource.SmallImage.NativeImage;
+            private NSImage Image => (_dataSource == null ? ImageResources.GroupFolderSmall : _dataSource.SmallImage).ToNSImage();
 
             public Guid ID { get => _id; private set => _id = value; }
 

@@ -4,7 +4,6 @@ using AppKit;
 using Client;
 using Foundation;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.ControlManager;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager

@@ -6,7 +6,7 @@ using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;
-using Kernel = Daldevel.RemoteDesktopManager.Managers.Kernel;
+using Kernel = Daldevel.RemoteDesktopManager.Kernel;
 using PasswordManagerAccess.Dashlane;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

@@ -60,7 +60,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			base.AwakeFromNib();
 
-			hvHeaderView.Image = _image;
+			hvHeaderView.NSImage = _image.ToNSImage();
 			hvHeaderView.Title = _title;
 
 			if (_values != null)

@@ -93,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.AwakeFromNib();
 
-            hvHeader.NSImage = ImageResources.SessionGoToAssistLarge;
+            hvHeader.NSImage = ImageResources.SessionGoToAssistLarge.ToNSImage();
             hvHeader.Title = Properties.UIResources.FrmSelectGoToAssistCompany_WizardTitle;
 
             // The refresh button repeats the full fetch and rebuilds the list model from scratch.

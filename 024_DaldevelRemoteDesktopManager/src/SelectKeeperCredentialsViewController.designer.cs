@@ -53,11 +53,11 @@ namespace Daldevel.RemoteDesktopManager {
 				{
 					if (_isFolder)
 					{
-						return ImageResources.GroupFolderSmall;
+						return ImageResources.GroupFolderSmall.ToNSImage();
 					}
 					else
 					{
-						return ImageResources.CredentialKeeperSmall;
+						return ImageResources.CredentialKeeperSmall.ToNSImage();
 					}
 				}
 			}

@@ -3,7 +3,6 @@ using Client;
 using Foundation;
 using AppKit;
 using ObjCRuntime;
-using Client.EnterpriseConsole.Common.Managers;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -4,7 +4,6 @@ using AppKit;
 using Client;
 using Client.Scaffolds;
 using Core.Graphics;
-using Core.Services;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

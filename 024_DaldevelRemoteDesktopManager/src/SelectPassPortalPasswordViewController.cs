@@ -145,7 +145,7 @@ namespace Daldevel.RemoteDesktopManager
             base.AwakeFromNib();
 
             // Style
-            hvHeaderView.NSImage = ImageResources.CredentialPassPortalLarge;
+            hvHeaderView.NSImage = ImageResources.CredentialPassPortalLarge.ToNSImage();
             hvHeaderView.Title = UIResources.FrmSelectPassPortalPassword_WizardTitle;
 
             // Bind Events
@@ -514,7 +514,7 @@ namespace Daldevel.RemoteDesktopManager
         private abstract class ItemClient : NSObject
         {
             private readonly PassPortalClient _client;
-            private static readonly NSImage _image = (NSImage)ImageResources.GroupFolderSmall;
+            private static readonly NSImage _image = ImageResources.GroupFolderSmall.ToNSImage();
             private readonly System.Collections.Generic.List<ItemClient> _itemClients = new System.Collections.Generic.List<ItemClient>();
 
             protected ItemClient(PassPortalClient client)

@@ -1,7 +1,6 @@
 using System;
 using Foundation;
 using AppKit;
-using Daldevel.Mac.UI;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using AppKit;
 using Client;
 using Core;
-using Core.Interfaces;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -3,7 +3,6 @@ using CoreGraphics;
 using Foundation;
 using AppKit;
 using Client;
-using Core.Managers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using PasswordManagerAccess.ZohoVault;
@@ -199,7 +198,7 @@ namespace Daldevel.RemoteDesktopManager
                 var itemView = (NSTableCellView)outlineView.MakeView("ItemCellView", this);
 
                 itemView.TextField.Bind("value", item, "representedObject", ObjectHelper.NSDictionaryEmpty);
-                itemView.ImageView.Image = ImageResources.CredentialDefaultSmall;
+                itemView.ImageView.Image = ImageResources.CredentialDefaultSmall.ToNSImage();
 
                 return itemView;
             }

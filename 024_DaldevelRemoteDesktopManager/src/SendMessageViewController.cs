@@ -2,7 +2,6 @@ using System;
 using Foundation;
 using Client;
 using AppKit;
-using Daldevel.RemoteDesktopManager.Presentation;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;

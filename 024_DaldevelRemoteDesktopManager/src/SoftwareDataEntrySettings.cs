@@ -6,7 +6,6 @@ using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

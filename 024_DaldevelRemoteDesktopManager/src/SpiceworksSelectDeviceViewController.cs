@@ -129,7 +129,7 @@ namespace Daldevel.RemoteDesktopManager
             get
             {
                 if (acListDevice.SelectedObjects.Any())
-                    return ((NSDictionary)((BindingNode)acListDevice.SelectedObjects[0]).ContentObject)["Col0"].ToString();
+                    return ((NSDictionary)((Client.BindingNode)acListDevice.SelectedObjects[0]).ContentObject)["Col0"].ToString();
 
                 return null;
             }
@@ -143,7 +143,7 @@ namespace Daldevel.RemoteDesktopManager
             get
             {
                 if (acList.SelectedObjects.Any())
-                    return ((NSDictionary)((BindingNode)acList.SelectedObjects[0]).ContentObject)["Col0"].ToString();
+                    return ((NSDictionary)((Client.BindingNode)acList.SelectedObjects[0]).ContentObject)["Col0"].ToString();
 
                 return null;
             }

@@ -2,7 +2,6 @@ using System;
 using Core.Graphics;
 using Client;
 using Foundation;
-using SharpGL;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Foundation;
-using Client.Controls.Graphics;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -7,11 +7,6 @@ using CoreGraphics;
 using Daldevel.FreeRDP;
 using Daldevel.FreeRDP.Wrapper;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.AddOn;
-using Daldevel.RemoteDesktopManager.Common;
-using Daldevel.RemoteDesktopManager.DataSources;
-using Daldevel.RemoteDesktopManager.Mac.Helpers;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
@@ -59,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public override NSImage Icon => ImageResources.PreferencesToolboxLarge;
+        public override NSImage Icon => ImageResources.PreferencesToolboxLarge.ToNSImage();
 
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace Daldevel.RemoteDesktopManager
 		}
 		public override void LoadView()
 		{
-			UIGrid uiGrid = new UIGrid("TreeViewUserInterfacePreferences");
+			Daldevel.UIGrid.UIGrid uiGrid = new Daldevel.UIGrid.UIGrid("TreeViewUserInterfacePreferences");
 
 			//***TREE VIEW BOX***
 			UIBox boxGeneral = uiGrid.CreateBox(UIResources.gbTreeView);

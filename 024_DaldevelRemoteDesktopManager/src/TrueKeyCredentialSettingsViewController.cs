@@ -57,11 +57,11 @@ namespace Daldevel.RemoteDesktopManager
 			// Email and password are both needed before the vault can be opened to list accounts.
 			if (string.IsNullOrEmpty(this.ConnectionModel.Credentials.TrueKeyEmail) || string.IsNullOrEmpty(this.ConnectionModel.Credentials.TrueKeyPassword))
 			{
-				bool flag = base.Kernel.UIService.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.TheEmailAndPasswordAreRequired, false);
+				bool flag = Kernel.UIService.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.TheEmailAndPasswordAreRequired, false);
 				return;
 			}
 			// Passes the connection's own credentials, not the model copy, to the account picker.
-			ISelectTrueKeyEntryResult selectTrueKeyEntryResult = base.Kernel.UIService.ShowSelectTrueKeyEntry(this.ConnectionModel.Connection.Credentials);
+			ISelectTrueKeyEntryResult selectTrueKeyEntryResult = Kernel.UIService.ShowSelectTrueKeyEntry(this.ConnectionModel.Connection.Credentials);
 			if (selectTrueKeyEntryResult.Canceled)
 			{
 				return;

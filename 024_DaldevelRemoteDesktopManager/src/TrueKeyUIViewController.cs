@@ -10,7 +10,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Properties;
-using static Daldevel.RemoteDesktopManager.Managers.ConfigurationManager;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -232,7 +231,7 @@ namespace Daldevel.RemoteDesktopManager
 					task.InvokeAndWait(() =>
 					{
 						bool logged = LogManager.LogSilentError(ex);
-						bool answer = MessageBoxWindow.Show(MsgResources.AnErrorOccured + " " + ex.Message, null, null);
+						bool answer = Kernel.UIService.ShowErrorMessage(MsgResources.AnErrorOccured + " " + ex.Message);
 					});
 				}
 			});

@@ -3,7 +3,6 @@ using Foundation;
 using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager {
-    [Register("TrustedSignersView")]
     partial class TrustedSignersView {
         void ReleaseDesignerOutlets() {
         }

@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Client;
-using Client.Dialog;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

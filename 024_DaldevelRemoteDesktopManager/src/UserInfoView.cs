@@ -1,14 +1,11 @@
 using System;
 using AppKit;
 using Client;
-using Client.Dialog;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Dialog;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.StructEntities;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

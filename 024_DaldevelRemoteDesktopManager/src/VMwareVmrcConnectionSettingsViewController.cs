@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager
             // prompted for at connect time.
             if (string.IsNullOrEmpty(ConnectionModel.VMRC.Hostname) || ((string.IsNullOrEmpty(ConnectionModel.VMRC.VMid) && (string.IsNullOrEmpty(ConnectionModel.VMRC.VMName) && !ConnectionModel.VMRC.PromptForVMName))))
             {
-                Message.Show(MsgResources.ServerNameAndVMNameVMIdIsRequired);
+                Kernel.UIService.ShowValidationMessage(MsgResources.ServerNameAndVMNameVMIdIsRequired);
                 return false;
             }
             
@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Embedded and fullscreen modes always use the id tab and hide the console type
             // drop-down.
-            if (ConnectionModel.Connection.DisplayMode == Business.ConnectionDisplayMode.Embedded || ConnectionModel.Connection.DisplayMode == Business.ConnectionDisplayMode.Fullscreen)
+            if (ConnectionModel.Connection.DisplayMode == ConnectionDisplayMode.Embedded || ConnectionModel.Connection.DisplayMode == ConnectionDisplayMode.FullScreen)
             {
                 SelectTab(VMwareVmrcConnectionSettingsViewController.ConsoleTab.VMId);
                 displayDropDown = false;

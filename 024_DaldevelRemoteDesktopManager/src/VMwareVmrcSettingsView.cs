@@ -5,7 +5,7 @@ using Foundation;
 namespace Daldevel.RemoteDesktopManager
 {
 	[Register (nameof(VMwareVmrcSettingsView))]
-	public class VMwareVmrcSettingsView : BaseView
+	public class VMwareVmrcSettingsView : Client.BaseView
 	{
 		/// <summary>
 		/// Handle constructor the runtime uses when wrapping an existing native view.

@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Range 0–180 seconds matches the stepper limits so both controls accept the same
             // values.
-            var textboxPause = new UINumFieldCell(setWidth: 60, minValue: 0, maxValue: 180)
+            var textboxPause = new UINumFieldCell(width: 60, minValue: 0, maxValue: 180)
             {
                 RightPadding = 1
             };

@@ -3,7 +3,6 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
-using static Daldevel.RemoteDesktopManager.Business.DataEntryConnectionTypeDescription;
 
 namespace Daldevel.RemoteDesktopManager
 {

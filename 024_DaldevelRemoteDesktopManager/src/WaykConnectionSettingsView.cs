@@ -2,7 +2,6 @@ using Foundation;
 using AppKit;
 using System;
 using Client;
-using Daldevel.RemoteDesktopManager.VPNConnection;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

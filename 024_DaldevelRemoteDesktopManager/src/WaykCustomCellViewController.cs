@@ -120,7 +120,7 @@ namespace Daldevel.RemoteDesktopManager
 		public override void AwakeFromNib ()
 		{
 			base.AwakeFromNib ();
-			btnTransferOpenFinder.Image = (NSImage)ImageResources.GroupFolderLarge;
+			btnTransferOpenFinder.Image = ImageResources.GroupFolderLarge.ToNSImage();
 		}
 
 	}

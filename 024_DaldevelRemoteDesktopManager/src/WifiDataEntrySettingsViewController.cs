@@ -8,7 +8,6 @@ using Client.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 
 using Daldevel.Resources;
-using Daldevel.UI.Controls;
 
 namespace Daldevel.RemoteDesktopManager
 {

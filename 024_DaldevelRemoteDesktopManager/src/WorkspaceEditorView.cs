@@ -118,7 +118,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		private RDMImage[] DefaultImageList()
 		{
-			IImage icon = ImageResources.RibbonLayoutLarge;
+			var icon = ImageResources.RibbonLayoutLarge;
 
 			if (icon != null)
 			{

@@ -392,5 +392,6 @@ namespace AppKit
 		public NSSegmentedCell(NSCoder coder) : base(coder) { }
 		protected NSSegmentedCell(NSObjectFlag t) : base(t) { }
 		public virtual nint SegmentCount { get; set; }
+		public virtual NSSegmentSwitchTracking TrackingMode { get; set; }
 	}
 }

@@ -103,6 +103,7 @@ namespace AppKit
 		public virtual dynamic Animator => this;
 		public virtual CALayer Layer { get; set; }
 		public virtual bool WantsLayer { get; set; }
+		public virtual bool LayerUsesCoreImageFilters { get; set; }
 		public virtual bool NeedsDisplay { get; set; }
 		public virtual bool NeedsLayout { get; set; }
 		public virtual nint Tag { get; set; }
@@ -343,6 +344,7 @@ namespace AppKit
 	{
 		readonly Dictionary<nint, (string label, NSImage image, bool selected, bool enabled, nfloat width)> segments = new();
 		public NSSegmentedControl() { }
+		public NSSegmentedControl(CGRect frameRect) : base(frameRect) { }
 		public NSSegmentedControl(IntPtr handle) : base(handle) { }
 		public NSSegmentedControl(NativeHandle handle) : base(handle) { }
 		public NSSegmentedControl(NSCoder coder) : base(coder) { }
@@ -360,7 +362,9 @@ namespace AppKit
 		public virtual void SetSelected(bool selected, nint segment) { segments[segment] = Segment(segment) with { selected = selected }; if (selected) SelectedSegment = segment; }
 		public virtual void SetEnabled(bool enabled, nint segment) => segments[segment] = Segment(segment) with { enabled = enabled };
 		public virtual bool IsEnabled(nint segment) => Segment(segment).enabled;
-		public virtual void SetMenu(NSMenu menu, nint segment) { }
+		readonly Dictionary<nint, NSMenu> menus = new();
+		public virtual void SetMenu(NSMenu menu, nint segment) => menus[segment] = menu;
+		public virtual NSMenu GetMenu(nint segment) => menus.TryGetValue(segment, out var menu) ? menu : null;
 	}
 
 	public class NSSlider : NSControl
@@ -642,7 +646,6 @@ namespace AppKit
 		public virtual NSControlTint ControlTint { get; set; }
 		public virtual bool Indeterminate { get; set; } = true;
 		public virtual bool IsDisplayedWhenStopped { get; set; }
-		public virtual bool LayerUsesCoreImageFilters { get; set; }
 		public virtual double DoubleValue { get; set; }
 		public virtual double MinValue { get; set; }
 		public virtual double MaxValue { get; set; } = 100;

@@ -65,6 +65,7 @@ namespace CoreGraphics
 		public bool Contains(CGPoint p) => p.X >= X && p.X < X + Width && p.Y >= Y && p.Y < Y + Height;
 		public bool Contains(CGRect r) => r.X >= X && r.Y >= Y && r.GetMaxX() <= GetMaxX() && r.GetMaxY() <= GetMaxY();
 		public CGRect Inset(nfloat dx, nfloat dy) => new CGRect(X + dx, Y + dy, Width - 2 * dx, Height - 2 * dy);
+		public CGRect InsetRect(nfloat dx, nfloat dy) => Inset(dx, dy);
 		public void Offset(nfloat dx, nfloat dy) { X += dx; Y += dy; }
 		public void Intersect(CGRect r) => this = Intersect(this, r);
 		public static CGRect Intersect(CGRect a, CGRect b)

@@ -195,6 +195,12 @@ namespace Foundation
 		public void PerformSelector(Selector selector, NSObject withObject, double delay, NSString[] nsRunLoopModes) => PerformSelector(selector, withObject, delay);
 		public NSObject PerformSelector(Selector selector) { PerformSelector(selector, null, 0); return null; }
 		public NSObject PerformSelector(Selector selector, NSObject withObject) { PerformSelector(selector, withObject, 0); return null; }
+		public NSObject PerformSelector(Selector selector, NSObject withObject, NSObject withObject2)
+		{
+			var method = GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+				.FirstOrDefault(m => m.GetCustomAttributes(typeof(ExportAttribute), true).OfType<ExportAttribute>().Any(e => e.Selector == selector.Name));
+			return method?.Invoke(this, new object[] { withObject, withObject2 }) as NSObject;
+		}
 		public void PerformSelector(Selector selector, NSThread onThread, NSObject withObject, bool waitUntilDone) => PerformSelector(selector, withObject, 0);
 		public static NSObject FromObject(object obj) => obj switch
 		{

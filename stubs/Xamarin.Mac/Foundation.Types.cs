@@ -392,6 +392,7 @@ namespace Foundation
 			=> new NSTimer(TimeSpan.FromSeconds(seconds), repeats, t => target.PerformSelector(selector, t, 0)) { UserInfo = userInfo };
 		public static NSTimer CreateScheduledTimer(double interval, bool repeats, Action<NSTimer> block) => new NSTimer(TimeSpan.FromSeconds(interval), repeats, block);
 		public static NSTimer CreateScheduledTimer(TimeSpan when, Action<NSTimer> action) => new NSTimer(when, false, action);
+		public static NSTimer CreateScheduledTimer(double seconds, Action<NSTimer> action) => new NSTimer(TimeSpan.FromSeconds(seconds), false, action);
 		public static NSTimer CreateRepeatingScheduledTimer(double seconds, Action<NSTimer> action) => new NSTimer(TimeSpan.FromSeconds(seconds), true, action);
 		public static NSTimer CreateRepeatingScheduledTimer(TimeSpan when, Action<NSTimer> action) => new NSTimer(when, true, action);
 	}

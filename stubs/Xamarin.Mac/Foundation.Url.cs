@@ -34,6 +34,8 @@ namespace Foundation
 		public NSMutableUrlRequest(NSUrl url) : base(url) { }
 		public NSMutableUrlRequest(NSUrl url, NSUrlRequestCachePolicy cachePolicy, double timeoutInterval) : base(url, cachePolicy, timeoutInterval) { }
 		public new string this[string key] { get => base[key]; set { var d = NSMutableDictionary.FromDictionary(Headers); d.Add(new NSString(key), new NSString(value)); Headers = d; } }
+		[Export("setValue:forHTTPHeaderField:")]
+		public virtual void SetValueForHttpHeaderField(NSObject value, NSObject field) => this[field.ToString()] = value?.ToString();
 	}
 
 	public class NSUrlResponse : NSObject

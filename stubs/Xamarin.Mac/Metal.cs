@@ -16,6 +16,7 @@ namespace Metal
 		IMTLBuffer CreateBuffer(nuint length, MTLResourceOptions options);
 		IMTLBuffer CreateBuffer<T>(T[] data, MTLResourceOptions options) where T : struct;
 		IMTLTexture CreateTexture(MTLTextureDescriptor descriptor);
+		IMTLTexture CreateTexture(MTLTextureDescriptor descriptor, IOSurface.IOSurface iosurface, nuint plane);
 	}
 
 	public interface IMTLCommandQueue : INativeObject, IDisposable { IMTLCommandBuffer CommandBuffer(); }

@@ -222,6 +222,8 @@ namespace WebKit
 	public enum WKUserScriptInjectionTime : long { AtDocumentStart, AtDocumentEnd }
 
 	// The legacy WebView.
+	public delegate NSMenuItem[] WebViewGetContextMenuItems(WebView sender, NSDictionary forElement, NSMenuItem[] defaultMenuItems);
+
 	public class WebView : NSView
 	{
 		public WebView() { }
@@ -234,6 +236,8 @@ namespace WebKit
 		WebFrame mainFrame;
 		public virtual string MainFrameUrl { get => MainFrame.Url?.AbsoluteString; set => MainFrame.LoadRequest(NSUrlRequest.FromUrl(new NSUrl(value))); }
 		public virtual string CustomUserAgent { get; set; }
+		/// <summary>Builds the page's context menu; null leaves the menu empty.</summary>
+		public WebViewGetContextMenuItems UIGetContextMenuItems { get; set; }
 		public virtual bool IsLoading => false;
 		public virtual NSObject PolicyDelegate { get; set; }
 		public virtual NSObject FrameLoadDelegate { get; set; }

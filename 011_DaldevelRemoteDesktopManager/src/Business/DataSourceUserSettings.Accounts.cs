@@ -369,6 +369,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[DefaultValue("")]
 		public string DPSUsername { get; set; } = string.Empty;
 
+		public bool DPSUseWindowsAuthentication { get; set; }
+
 		public HashiCorpVaultAuthenticationMethod HashiCorpVaultAuthenticationMethod { get; set; }
 
 		[DefaultValue("")]

@@ -132,6 +132,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool DisableUserGravatar { get; set; }
         bool EnableSessionLogging { get; set; }
         bool EnableSessionRecording { get; set; }
+        bool FavorLowPowerGPU { get; set; }
         bool FavoriteApplyFilter { get; set; }
         bool FavoriteShowSubConnections { get; set; }
         int FilterInterval { get; set; }
@@ -154,6 +155,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool DisableHttpLinkerPrivateVault { get; set; }
         bool DisableMultiThreadLoading { get; set; }
         bool DisableOfflineMultiThread { get; set; }
+        bool DontShowFreeUpgradePeriodOver { get; set; }
         bool DontShowSubscriptionExpired { get; set; }
         string DuplicateEntryStartAtFormat { get; set; }
 
@@ -565,6 +567,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         string TrueKeyDeviceToken { get; set; }
         bool UseOverlappingNavigation { get; set; }
         bool WebViewHardwareAcceleration { get; set; }
+        bool BoldSelectedTab { get; set; }
+        bool GetFileIconsFromTheirApparentType { get; set; }
+        int TabMaxWidth { get; set; }
 
         /// <summary>
         /// Looks a session tool up by its string id. What comes back for an unknown id depends on
@@ -597,5 +602,73 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// AddLucidRefreshToken.
         /// </summary>
         void RemoveLucidRefreshToken(string user);
+
+        // Options the Option class holds and the front end reads through this interface.
+        string QuickConnectType { get; set; }
+        bool ShowTopSectionPane { get; set; }
+        bool AutoCloseTabOnDisconnect { get; set; }
+        string LocalLogVersion { get; set; }
+        bool ShowStatusBar { get; set; }
+        string RDPKeyboardLayout { get; set; }
+        bool RDPLogOffWhenDisconnecting { get; set; }
+        ApplicationIntegrationMode RDPApplicationIntegrationMode { get; set; }
+        bool HideVersionLabel { get; set; }
+        bool HideEntryCountLabel { get; set; }
+        bool CheckOpenedConnectionOnClose { get; set; }
+        bool NetworkScanEditImported { get; set; }
+        bool LocalLogVersionUsed { get; set; }
+        bool LocalLogMessageUsed { get; set; }
+        string LocalLogMessage { get; set; }
+        bool LocalLogInfoUsed { get; set; }
+        bool LocalLogErrorUsed { get; set; }
+        bool LocalLogErrorSilentUsed { get; set; }
+        bool LocalLogDateUsed { get; set; }
+        string DownloadRecordingPath { get; set; }
+        bool DisablePwnedCheck { get; set; }
+        bool CheckCheckedOutConnectionOnClose { get; set; }
+        bool AutoRefreshVMwareHostSystem { get; set; }
+        RenderingEngine ARDRenderingEngine { get; set; }
+        string SSHTerminalColorNormalYellow { get; set; }
+        string SSHTerminalColorNormalWhite { get; set; }
+        bool ReOpenLastDatasource { get; set; }
+        bool RDPLogOffDisableOnMultipleSelection { get; set; }
+        int RDPCustomWidth { get; set; }
+        int RDPCustomHeight { get; set; }
+        bool ProfilerShowByThread { get; set; }
+        bool MinimizeOnClose { get; set; }
+        int GroupDashboardDisplayMax { get; set; }
+        bool GrabInput { get; set; }
+        string DefaultScreenShotFolder { get; set; }
+        bool ConfirmOnDragAndDropMove { get; set; }
+        bool ConfirmExit { get; set; }
+        bool AutoRefreshAwsVirtualMachines { get; set; }
+        string ApplicationLogPath { get; set; }
+        bool UseDefaultIgnoredKeyCombinations { get; set; }
+        bool TrayiconIncludeExternalTools { get; set; }
+        bool TrayiconIncludeAdhocRDP { get; set; }
+        string SelectedNewEntryItem { get; set; }
+        bool ReconnectOnDoubleClick { get; set; }
+        bool PlayListConfirmationAtStartup { get; set; }
+        int NotificationDelay { get; set; }
+        bool ForceFullReconnectWithRDPGateway { get; set; }
+        bool DisableCustomImages { get; set; }
+        bool AutoRefreshXenServerVirtualMachines { get; set; }
+        bool AutoRefreshWaykDenMachines { get; set; }
+        bool AutoRefreshTerminalSessions { get; set; }
+        bool TeamViewerIsIDAutoFormated { get; set; }
+        bool ShowWelcomePage { get; set; }
+        bool ShowPingTimeStamps { get; set; }
+        int ScreenshotJpegQuality { get; set; }
+        bool RedirectStoreToStaging { get; set; }
+        bool RDPEnableExternalSessionCertificateValidation { get; set; }
+        bool RDPDisableExternalSessionPasswordAutoFill { get; set; }
+        bool PreResolveHostname { get; set; }
+        int PingContinuousWaitTime { get; set; }
+        bool PingBeforeLoadFromInventory { get; set; }
+        bool FindRDPGatewayInWindowsVault { get; set; }
+        bool ExpandSelectionTreeView { get; set; }
+        bool DisableEmbeddedRDPErrorMessage { get; set; }
+        string CheckForUpdateVersionToSkip { get; set; }
+        bool AutoGoOfflineOnNetworkChange { get; set; }
     }
 }

@@ -12,6 +12,9 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public int VerboseLevel { get; set; }
 
+        /// <summary>The file-transfer (SFTP) session's verbosity level.</summary>
+        public int VerboseSFTP { get; set; }
+
         public bool SkipEnvironmentVariableSetup { get; set; }
 
         public int Rows { get; set; }

@@ -19,6 +19,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string DaldevelGatewayID { get; set; } = string.Empty;
 
+        [DefaultValue("")]
+        public string VPNLinkLinuxID { get; set; } = string.Empty;
+
         public MicrosoftVPNType MicrosoftVPNType { get; set; }
 
         [DefaultValue("")]

@@ -570,6 +570,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
       ActionManager.OpenConnection(newConnection, new OpenConnectionParameter(OpenConnectionMode.Default));
     }
 
+    public static ConnectionResult OpenConnection(Connection connection)
+    {
+      return OpenConnection(connection, OpenConnectionMode.Default);
+    }
+
     public static ConnectionResult OpenConnection(Connection connection, OpenConnectionMode mode)
     {
       return OpenConnection(connection, new OpenConnectionParameter(mode), null);

@@ -55,6 +55,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Loopback sign-in with the application's standard client.
+        /// </summary>
+        public static (string, bool) DoGoogleDriveAuthentication()
+        {
+            return DoGoogleDriveAuthentication(STANDARD_CLIENT_ID, STANDARD_CLIENT_SECRET);
+        }
+
+        /// <summary>
         /// Loopback sign-in with PKCE. Returns (refresh token, true) on success and (empty, false)
         /// otherwise. restrictedPerms picks the drive.appdata scope instead of full drive.
         /// </summary>
@@ -231,6 +239,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // Unlisted types get no extension.
                     return string.Empty;
             }
+        }
+
+        /// <summary>
+        /// Validates with the application's standard client.
+        /// </summary>
+        public static string ValidateGoogleDriveAccount()
+        {
+            return ValidateGoogleDriveAccount(STANDARD_CLIENT_ID, STANDARD_CLIENT_SECRET);
         }
 
         /// <summary>

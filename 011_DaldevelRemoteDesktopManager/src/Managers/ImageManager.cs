@@ -8,6 +8,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     static class ImageManager
     {
+        public static Image ApplicationLarge => ImageResources.ApplicationLarge;
+
+        public static Image DashboardApplicationLarge => ImageResources.DashboardApplicationLarge;
+
         /// <summary>
         /// A null deviceDPI is passed through, so the service picks the scaling.
         /// </summary>

@@ -135,6 +135,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Image CredentialTeampassLarge => Named(nameof(CredentialTeampassLarge));
         public static Image CredentialTeampassSmall => Named(nameof(CredentialTeampassSmall));
         public static Image CredentialZohoVaultLarge => Named(nameof(CredentialZohoVaultLarge));
+        public static Image DashboardApplicationLarge => Named(nameof(DashboardApplicationLarge));
         public static Image DashboardAttachmentSmall => Named(nameof(DashboardAttachmentSmall));
         public static Image DashboardAzureKeyVaultLarge => Named(nameof(DashboardAzureKeyVaultLarge));
         public static Image DashboardAzureMFALarge => Named(nameof(DashboardAzureMFALarge));

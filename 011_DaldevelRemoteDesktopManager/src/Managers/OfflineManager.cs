@@ -109,6 +109,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool IsSupported => EngineCurrencyManager.DataSourceEngine?.OfflineModeAvailable() ?? false;
 
+        public static bool OfflineModeAvailable(BaseConnectionDataSource dataSource) => EngineCurrencyManager.Engine(dataSource)?.OfflineModeAvailable() ?? false;
+
         public static bool IsSyncingChanges { get; private set; }
 
         /// <summary>

@@ -28,6 +28,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool DelayedAccessCheckActivated { get; set; }
 
         /// <summary>
+        /// The name of the security group with the given ID among the groups given; empty when none has it.
+        /// </summary>
+        public static string GetSecurityGroupName(Guid securityGroupID, Business.Entities.GroupInfoEntity[] groupInfos)
+        {
+            return System.Linq.Enumerable.FirstOrDefault(groupInfos ?? [], g => g.ID == securityGroupID)?.Name ?? string.Empty;
+        }
+
+        /// <summary>
         /// Forwards to the security rules of the engine that loaded the entry, or of the current
         /// data source for a null entry.
         /// </summary>

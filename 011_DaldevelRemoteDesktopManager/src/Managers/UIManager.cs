@@ -140,6 +140,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return UIService.ShowErrorMessage(message, direct);
         }
 
+        /// <summary>
+        /// The front end's call form: the owner window comes third.
+        /// </summary>
+        internal static bool ShowErrorMessage(string message, string informativeText, Core.IWindow inWindow)
+        {
+            return ShowErrorMessage(message, informativeText, false, inWindow);
+        }
+
         internal static bool ShowErrorMessage(string message, string informativeText = null, bool openWithDetails = false, Core.IWindow inWindow = null)
         {
             // A null window chooses the service overload that has no owner window.

@@ -14,6 +14,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// A well-formed absolute link.
+        /// </summary>
+        public static bool IsValidWebUrl(string value) => IsValidWebUrl(value, UriKind.Absolute);
+
+        /// <summary>
         /// A well-formed link of the given kind, its reserved characters escaped (any scheme: the
         /// protocol handler checks its own links with it).
         /// </summary>

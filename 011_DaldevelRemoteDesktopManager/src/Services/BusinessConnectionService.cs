@@ -24,6 +24,8 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public Connection[] Connections => ConnectionManager.Connections;
 
+        public Business.Connectors.Results.ConnectionResult OpenConnection(Connection connection) => ConnectionManager.OpenConnection(connection);
+
         public Connection FindConnection(Guid? connectionID) => EngineCurrencyManager.DataSourceEngine.FindConnection(connectionID);
 
         public CredentialInfo GetCredentialResolved(Connection connection, string credentialConnectionID, CredentialRepositoryDestination destination) => CredentialTypeManager.GetCredentialResolved(connection, credentialConnectionID, destination);

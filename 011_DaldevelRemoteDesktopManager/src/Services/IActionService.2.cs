@@ -192,6 +192,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void ResolvePasswords(Connection connectionToResolve, AttachmentItem attachment);
 
+        string ResolveSensitiveOrPassword(string value);
+
         string ResolveSensitiveOrPassword(string value, bool isSensitive);
 
         string ResolveSensitiveOrPasswordFromType(string value);

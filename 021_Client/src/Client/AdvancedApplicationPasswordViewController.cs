@@ -1,7 +1,6 @@
 using System;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.DotNet;
 namespace Client
 {
 	[Register("AdvancedApplicationPasswordViewController")]

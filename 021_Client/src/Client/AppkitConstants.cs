@@ -16,6 +16,7 @@ namespace Client
 		public const string ValueKey = "value";
 		public const string NSValue = "value";
 		public const string NSEnabled = "enabled";
+		public const string NSEnabled2 = "enabled2";
 		public const string NSHidden = "hidden";
 		public const string StringValue = "stringValue";
 		public const string ContentValues = "contentValues";

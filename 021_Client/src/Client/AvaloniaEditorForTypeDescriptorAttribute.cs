@@ -1,7 +1,5 @@
 using System;
-using Client.ViewControllers;
 using Daldevel.RemoteDesktopManager.Business.Attributes;
-using Daldevel.RemoteDesktopManager.Business.PresentationModels;
 
 namespace Client
 {

@@ -2,7 +2,6 @@ using Foundation;
 
 using AppKit;
 
-using MJLib.MacBuilder;
 using System;
 
 namespace Client

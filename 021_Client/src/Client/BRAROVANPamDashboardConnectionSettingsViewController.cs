@@ -10,12 +10,10 @@ using Client;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Providers;
 using DRDM = Daldevel.RemoteDesktopManager;
 using DRDMBUSINESS = Daldevel.RemoteDesktopManager.Business;
 using DRDMKERNEL = Daldevel.RemoteDesktopManager.Kernel;
 using DRDMPROPERTIES = Daldevel.RemoteDesktopManager.Properties;
-using RemoteDesktopManager.Business.Providers.Cloud;
 using Client.Scaffolds;
 
 namespace Client

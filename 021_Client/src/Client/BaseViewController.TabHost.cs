@@ -46,7 +46,7 @@ namespace Client
 		/// Runs the controller as a dialog, a sheet over parent or a modal window when parent is null,
 		/// and answers the button that closed it.
 		/// </summary>
-		public System.Windows.Forms.DialogResult ShowDialog(AppKit.NSWindow parent)
+		public System.Windows.Forms.DialogResult ShowDialog(AppKit.NSWindow parent = null)
 		{
 			return Daldevel.RemoteDesktopManager.DialogHelper.RunSheetForController(this, parent);
 		}

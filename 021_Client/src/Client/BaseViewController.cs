@@ -50,6 +50,14 @@ namespace Client
 		}
 
 		/// <summary>
+		/// For controllers built in code (no nib): their LoadView gives the view its first frame here.
+		/// </summary>
+		protected void LoadView(CGRect frame)
+		{
+			View = new NSView(frame);
+		}
+
+		/// <summary>
 		/// The dialog showing this controller, set by DialogHelper while it runs.
 		/// </summary>
 		public IDialogHost DialogHost { get; set; }

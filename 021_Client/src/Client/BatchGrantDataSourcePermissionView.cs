@@ -5,7 +5,6 @@ using Daldevel.RemoteDesktopManager.Properties;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.Core;
 
 namespace Client
 {

@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Hub.Interoperability.Common;
 using Daldevel.Utils;
 using Foundation;
 

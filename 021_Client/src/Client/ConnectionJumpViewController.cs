@@ -113,7 +113,7 @@ namespace Client
 			// leftover selection is not saved.
 			if (_jump.JumpConnection.JumpType != JumpType.Connection)
 			{
-				_jump.JumpConnection.ConnectionID = string.Empty;
+				_jump.JumpConnection.ConnectionID = Guid.Empty;
 			}
 			return true;
 		}
@@ -142,7 +142,7 @@ namespace Client
 		{
 			// Change notifications around the write make the "connection" binding read the new ID.
 			WillChangeValue("connection");
-			_jump.JumpConnection.ConnectionID = id.ToString();
+			_jump.JumpConnection.ConnectionID = id;
 			DidChangeValue("connection");
 
 		}

@@ -3,13 +3,9 @@ using CoreGraphics;
 using Client.Helpers;
 using Client.Localization;
 using Client.Scaffolds;
-using Daldevel.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Languages;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.UI.macOS;
-using Daldevel.RemoteDesktopManager.Utils;
 using Foundation;
 
 namespace Client
@@ -33,11 +29,11 @@ namespace Client
                 var nativeImage = ImageService.GetLargeImage(connection.Connection);
                 if (nativeImage != null)
                 {
-                    return nativeImage.NativeImage;
+                    return nativeImage.ToNSImage();
                 }
             }
 
-            return (NSImage)ImageResources.DashboardHomeLarge;
+            return ImageResources.DashboardHomeLarge.ToNSImage();
         }
     }
 }

@@ -10,7 +10,6 @@ using ObjCRuntime;
 using Daldevel.RemoteDesktopManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using Client.Scaffolds;
 
@@ -440,7 +439,7 @@ namespace Client
 		[Action("EditMyPersonalCredentials:")]
 		void EditMyPersonalCredentials(NSObject sender)
 		{
-			ActionService.EditMyPersonalCredentials();
+			ActionService.EditMyPersonalCredentials(EngineCurrencyManager.CurrentUIEngine);
 		}
 
 		[Action("SelectCredentialFromRepositoryList:")]

@@ -57,7 +57,7 @@ namespace Client
             var popUpURL = navigationAction.Request.Url.AbsoluteString;
             if (popUpURL != null)
             {
-                WebBrowserManager.OpenExternal(popUpURL);
+                WebBrowserManager.OpenBrowser(popUpURL);
             }
             
             return null;

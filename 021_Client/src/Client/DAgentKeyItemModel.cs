@@ -1,5 +1,5 @@
 using System;
-using Daldevel.Protocols.DAgent;
+using static Daldevel.Protocols.DAgent;
 using Foundation;
 
 namespace Client

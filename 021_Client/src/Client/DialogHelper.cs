@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager
 	/// is the button that closed it: the first gives OK, the second Cancel, the third Abort and so
 	/// on down DialogResult. A panel calls its callback only when the user confirms a choice.
 	/// </summary>
-	public static class DialogHelper
+	public static partial class DialogHelper
 	{
 		#region Dialogs
 
@@ -60,6 +60,20 @@ namespace Daldevel.RemoteDesktopManager
 				controller.DialogHost = null;
 				return host.Result;
 			}
+		}
+
+		/// <summary>
+		/// With returnResult the dialog runs modally and its answer is returned; without, it is shown
+		/// as a non-modal sheet and the answer is None.
+		/// </summary>
+		public static DialogResult RunSheetForController(this BaseViewController controller, NSWindow parent = null, bool returnResult = true)
+		{
+			if (returnResult)
+			{
+				return RunSheetForController(controller, parent);
+			}
+			RunNonModalSheetForController(controller, parent, null);
+			return DialogResult.None;
 		}
 
 		/// <summary>

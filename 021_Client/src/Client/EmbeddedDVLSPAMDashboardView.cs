@@ -4,7 +4,6 @@ using ObjCRuntime;
 using CoreAnimation;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Core.Utils.Extensions;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client.Scaffolds;

@@ -74,7 +74,7 @@ namespace Client
                 return;
             }
 
-            originalImageSize = image.NativeImage.Size;
+            originalImageSize = image.ToNSImage().Size;
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace Client
             imgScroll.HasVerticalScroller = true;
 
             imageView = new NSImageView();
-            imageView.Image = image.NativeImage;
+            imageView.Image = image.ToNSImage();
             imageView.ImageScaling = NSImageScale.AxesIndependently;
             imageView.TranslatesAutoresizingMaskIntoConstraints = false;
 

@@ -3,7 +3,6 @@ using Daldevel.Wayk;
 using Foundation;
 
 using AppKit;
-using Daldevel.RemoteDesktopManager.Applications.Apple;
 using Daldevel.RemoteDesktopManager.Business;
 using CoreGraphics;
 

@@ -10,7 +10,6 @@ namespace Client
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Services;
     using Daldevel.WaykDen.Credentials;
-    using Daldevel.WaykDen.Entities;
     using Foundation;
     using Client.Controls;
 
@@ -53,7 +52,7 @@ namespace Client
                 return;
             }
 
-            var ignored = ActionService.AddSubConnection(this.Connection, conn);
+            var ignored = Kernel.ActionService.AddSubConnection(this.Connection, conn, true);
         }
 
         /// <summary>

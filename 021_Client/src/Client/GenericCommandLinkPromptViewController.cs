@@ -39,7 +39,7 @@ namespace Client
 
 			Daldevel.UIGrid.UIBox box = grid.CreateBox();
 
-			UIImageCell icon = new UIImageCell((NSImage)image, 48f);
+			UIImageCell icon = new UIImageCell(image.ToNSImage(), 48f);
 			icon.NativeImage.ImageScaling = NSImageScale.ProportionallyUpOrDown;
 			icon.TopPadding = 4f;
 

@@ -17,10 +17,10 @@ namespace Client
 
         public Image Image
         {
-            // A null image stays null. Otherwise the cast converts the NSImage to the drawing
+            // A null image stays null. Otherwise it converts the NSImage to the drawing
             // Image type.
-            get { return _headerViewController.Image == null ? null : (Image)_headerViewController.Image; }
-            set { _headerViewController.Image = (NSImage)value; }
+            get { return _headerViewController.Image == null ? null : _headerViewController.Image.ToImage(); }
+            set { _headerViewController.Image = value.ToNSImage(); }
         }
 
         public NSImage NSImage

@@ -111,7 +111,7 @@ namespace Client
             /// flag.
             /// </summary>
             [Export ("hostedZoneType")]
-            private string HostedZoneType => _hostedZone.Config.PrivateZone ? UIResources.gbPrivate : UIResources.gbPublic;
+            private string HostedZoneType => _hostedZone.Config.PrivateZone == true ? UIResources.gbPrivate : UIResources.gbPublic;
 
             [Export ("recordCount")]
             private string RecordCount => _hostedZone.ResourceRecordSetCount.ToString();

@@ -65,9 +65,9 @@ namespace Client
 		public override NSObject ValueForKey(NSString key)
 		{
 			PropertyInfo info;
-			// Each read goes through reflection. Image is converted to NSImage by cast.
+			// Each read goes through reflection. Image is converted to NSImage.
 			if (allProperties.TryGetValue(key.ToString(), out info))
-				return (NSImage)(info.GetValue(_type) as Image);
+				return (info.GetValue(_type) as Image).ToNSImage();
 
 			if (SystemService.IsDevelopmentComputer)
 			{

@@ -3,10 +3,7 @@ using System.Windows.Forms;
 
 using AppKit;
 using CoreGraphics;
-using Daldevel.RemoteDesktopManager.Businesses;
-using Daldevel.RemoteDesktopManager.Common;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Models;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using WebKit;

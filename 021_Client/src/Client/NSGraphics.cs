@@ -18,5 +18,11 @@ namespace Client
 		/// </summary>
 		[DllImport ("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSRectFill")]
 		public extern static void RectFill (CGRect rect);
+
+		/// <summary>
+		/// Draws the rectangle's frame, width points thick, in the current colour (NSFrameRectWithWidthUsingOperation).
+		/// </summary>
+		[DllImport ("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSFrameRectWithWidthUsingOperation")]
+		public extern static void FrameRect (CGRect rect, nfloat width, NSCompositingOperation op);
 	}
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using AppKit;
 using CoreGraphics;
-using Daldevel.Cloud.ApiWrapper.Helpers;
 using Daldevel.Cloud.ApiWrapper.Models;
 using Daldevel.Hub.Core;
 using Daldevel.RemoteDesktopManager.Business;

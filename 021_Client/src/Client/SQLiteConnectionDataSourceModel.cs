@@ -3154,7 +3154,7 @@ namespace Client
 					if (sQLiteConnectionDataSource == null) return false;
 
 
-					return sQLiteConnectionDataSource.SupportRoamingSettings;
+					return (sQLiteConnectionDataSource.SupportRoamingSettings != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None);
 
 				}
 

@@ -2,7 +2,6 @@ using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using System;
-using Daldevel.ResourcesManagement;
 
 namespace Client
 {

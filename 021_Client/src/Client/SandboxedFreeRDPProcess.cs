@@ -32,6 +32,6 @@ namespace Client
 
         protected override string ExecutablePath => executablePath;
 
-        protected override Daldevel.Proxy.BaseProxy ServerProxy => freeRdpProxy;
+        protected override BaseProxy ServerProxy => freeRdpProxy;
     }
 }

@@ -110,6 +110,21 @@ namespace Client
             return primaryScreen;
         }
 
+        /// <summary>
+        /// The zero based index, in sorted order, of the screen GetDestinationScreen picks; -1 without screens.
+        /// </summary>
+        public int GetDestinationScreenNumber(DisplayMonitor displayMonitor)
+        {
+            var screens = GetAllScreens();
+            var screen = GetDestinationScreen(displayMonitor);
+            if (screens == null || screen == null)
+            {
+                return -1;
+            }
+
+            return System.Math.Max(0, System.Array.FindIndex(screens, c => c.Bounds.Left == screen.Bounds.Left && c.Bounds.Top == screen.Bounds.Top));
+        }
+
         public Core.IScreen GetMainDestinationScreen()
         {
             if (AppKit.NSApplication.SharedApplication == null

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using ObjCRuntime;
+using System.Windows.Forms;
 
 namespace Client
 {

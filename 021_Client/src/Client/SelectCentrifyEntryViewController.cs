@@ -21,8 +21,8 @@ namespace Client
         private readonly List<CentrifyCredential> centrifyCredentials = new List<CentrifyCredential>();
         private RootNode rootNode;
 
-        private readonly NSImage credentialImage = (NSImage)ImageResources.CredentialDefaultSmall;
-        private readonly NSImage folderImage = (NSImage)ImageResources.GroupFolderSmall;
+        private readonly NSImage credentialImage = ImageResources.CredentialDefaultSmall.ToNSImage();
+        private readonly NSImage folderImage = ImageResources.GroupFolderSmall.ToNSImage();
 
         #region Constructors
 

@@ -1,7 +1,6 @@
 using AppKit;
 using Client.Scaffolds;
 using CoreFoundation;
-using Daldevel.Cadeau.Extensions;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;

@@ -1,6 +1,5 @@
 using AppKit;
 using Foundation;
-using Daldevel.RemoteDesktopManager.Presentation.macOS.Controls;
 
 namespace Client
 {

@@ -1,6 +1,5 @@
 using Foundation;
 using ObjCRuntime;
-using Daldevel.RemoteDesktopManager.Presentation.macOS.Controls;
 
 namespace Client
 {

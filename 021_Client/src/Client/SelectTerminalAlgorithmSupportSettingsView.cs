@@ -1,6 +1,5 @@
 using System;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Utils;
 using Foundation;
 using AppKit;
 

@@ -109,6 +109,22 @@ namespace Client
             return ret;
         }
 
+        /// <summary>
+        /// Drops from an array of enum values (as GetEnumValues builds it) those in excluded.
+        /// </summary>
+        public static NSArray FilterEnumValues<T>(NSArray values, IEnumerable<T> excluded) where T : struct, IConvertible
+        {
+            var ret = new NSMutableArray();
+            var excludedValues = excluded.Select(x => x.ToInt32(null)).ToList();
+            for (nuint i = 0; i < values.Count; i++)
+            {
+                var value = values.GetItem<EnumValueModel>(i);
+                if (!excludedValues.Contains(value.Value))
+                    ret.Add(value);
+            }
+            return ret;
+        }
+
         public static NSArray GetPrivateKeys()
         {
             var ret = new List<ConnectionModel>();

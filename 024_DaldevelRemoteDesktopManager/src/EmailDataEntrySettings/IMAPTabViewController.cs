@@ -12,8 +12,6 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client;
 using Client.Controls;
-using Daldevel.RemoteDesktopManager.Helpers;
-using Daldevel.RemoteDesktopManager.AddOn.PasswordManagement;
 
 namespace Daldevel.RemoteDesktopManager.EmailDataEntrySettings
 {

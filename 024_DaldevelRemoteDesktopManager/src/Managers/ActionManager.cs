@@ -430,6 +430,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			return node.Tag as Business.Connection;
 		}
 
+		/// <summary>
+		/// Lets the user pick a contact (from the private vault when it is current, else the data source); null when cancelled.
+		/// </summary>
+		public static Business.Connection BrowseContacts(Business.Connection[] connections = null)
+		{
+			connections ??= PrivateConnectionManager.IsCurrent ? EngineCurrencyManager.PrivateVaultEngine.FindConnections(ConnectionContent.Contacts) : EngineCurrencyManager.DataSourceEngine.FindConnections(ConnectionContent.Contacts);
+
+			var controller = new CredentialSelectionViewController();
+			controller.Credentials = connections;
+			if (DialogHelper.RunSheetForController(controller) == DialogResult.Cancel)
+			{
+				return null;
+			}
+
+			return (controller.SelectedNode is { Leaf: true } node) ? node.Tag as Business.Connection : null;
+		}
+
 		public static void BrowseHelpTypingMacro()
 		{
 			TrackingManager.OpenUrl("https://newcenturycomputers.net/index.php?cat=RDM%20Lab&page=Macros");

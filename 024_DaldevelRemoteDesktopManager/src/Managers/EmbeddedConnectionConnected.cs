@@ -67,6 +67,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        public int TabPageIndex
+        {
+            get
+            {
+                return this.Index;
+            }
+        }
+
         public bool IsConnected
         {
             get

@@ -15,11 +15,15 @@ namespace Daldevel.RemoteDesktopManager.Properties
     {
         private static NSImage Image(string name) => NSImage.ImageNamed(name);
 
+        public static string ChangeMasterPasswordViewController => nameof(ChangeMasterPasswordViewController);
         public static string ConfigurationApply => nameof(ConfigurationApply);
+        public static string ConnectionEntryInformationView => nameof(ConnectionEntryInformationView);
+        public static string OpenCommandLine => nameof(OpenCommandLine);
         public static string ConfigurationDefaultFileName => nameof(ConfigurationDefaultFileName);
         public static string ConfigurationDoNotApply => nameof(ConfigurationDoNotApply);
         public static string ConfigurationLicenseBeusefulUsedForRdmAddon => nameof(ConfigurationLicenseBeusefulUsedForRdmAddon);
         public static string FreEmbeddedRemoteProgramsView => nameof(FreEmbeddedRemoteProgramsView);
+        public static string gbAPIKeyCredentialResolverSettings => nameof(gbAPIKeyCredentialResolverSettings);
         public static string VaultLoginViewController => nameof(VaultLoginViewController);
         public static string WaitingForAgentViewXib => nameof(WaitingForAgentViewXib);
 
@@ -29,6 +33,19 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static class DataSourceSettingsSessionRecordingView
         {
             public const string ID = nameof(DataSourceSettingsSessionRecordingView);
+        }
+
+        /// <summary>
+        /// The Azure Key Vault settings pages' nibs.
+        /// </summary>
+        public static class AzureKeyVaultMyAccountSettingsView
+        {
+            public const string ID = nameof(AzureKeyVaultMyAccountSettingsView);
+        }
+
+        public static class AzureKeyVaultCredentialSettingsView
+        {
+            public const string ID = nameof(AzureKeyVaultCredentialSettingsView);
         }
 
         public static class Strings
@@ -154,6 +171,9 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static NSImage UserSpecificTemplate => Image(nameof(UserSpecificTemplate));
         public static NSImage VMRCTemplate => Image(nameof(VMRCTemplate));
         public static NSImage ViewTemplate => Image(nameof(ViewTemplate));
+        public static NSImage YosemiteTabCloseFront => Image(nameof(YosemiteTabCloseFront));
+        public static NSImage YosemiteTabCloseFrontPressed => Image(nameof(YosemiteTabCloseFrontPressed));
+        public static NSImage YosemiteTabCloseFrontRollover => Image(nameof(YosemiteTabCloseFrontRollover));
         public static NSImage ZoomFitFullTemplate => Image(nameof(ZoomFitFullTemplate));
     }
 }

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Forms;
-using Daldevel.Controls;
-using Container = Daldevel.RemoteDesktopManager.ContainerTabViewController.ContainerTabViewController;
 using Daldevel.RemoteDesktopManager;
 using IMenuItem = Client.IToolStripMenuItem;
 using CoreGraphics;

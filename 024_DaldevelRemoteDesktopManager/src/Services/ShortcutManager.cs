@@ -121,5 +121,13 @@ namespace Daldevel.RemoteDesktopManager.Services
 			var modifiers = theEvent.ModifierFlags & ShortcutModifiers;
 			return !string.IsNullOrEmpty(key) && Shortcuts.Any(s => !string.IsNullOrEmpty(s.KeyEquivalent) && s.KeyEquivalent.ToLowerInvariant() == key && (s.ModifierMask & ShortcutModifiers) == modifiers);
 		}
+
+		/// <summary>
+		/// Whether a menu action (its selector name) belongs to a registered shortcut's item, so windows keep it enabled.
+		/// </summary>
+		public static bool IsSupportedAction(string actionName)
+		{
+			return !string.IsNullOrEmpty(actionName) && Shortcuts.Any(s => s.GetMenuItem()?.Action?.Name == actionName);
+		}
 	}
 }

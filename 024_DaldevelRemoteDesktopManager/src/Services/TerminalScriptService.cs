@@ -1,4 +1,3 @@
-using Client.Connection;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Protocols;

@@ -178,6 +178,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool ErrorIncludeDiagnostic { get; set; }
         public string ErrorName { get; set; }
         public bool ExpandSelectionTreeView { get; set; }
+        public bool FavorLowPowerGPU { get; set; }
         public bool FavoriteApplyFilter { get; set; }
         public bool FavoriteListViewShowGroups { get; set; }
         public bool FavoriteShowSubConnections { get; set; }

@@ -31,6 +31,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public int DashboardContactSelectedTab { get; set; }
 
+        public ListViewInfo DashboardCredentialListViewInfo { get; set; } = new ListViewInfo();
+
         public int DashboardCredentialSelectedTab { get; set; }
 
         /// <summary>

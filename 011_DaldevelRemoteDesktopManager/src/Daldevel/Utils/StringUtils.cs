@@ -33,6 +33,9 @@ namespace Daldevel.Utils
         /// <summary>The label without its trailing dots or ellipsis ("Open..." gives "Open"), as buttons show it.</summary>
         public static string TrimDots(this string value) => value?.TrimEnd('.', '\u2026');
 
+        /// <summary>The text with each line break (CRLF, CR or LF) as an HTML break, for a web or mail body.</summary>
+        public static string ReplaceEnterForWeb(string value) => value?.Replace("\r\n", "\n").Replace('\r', '\n').Replace("\n", "<br>");
+
         /// <summary>The text as a number, or defaultValue when it isn't one.</summary>
         public static int ToInt(this string value, int defaultValue) => int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : defaultValue;
 

@@ -1,7 +1,7 @@
 using System;
 using Foundation;
 using AppKit;
-using Daldevel.RemoteDesktopManager.SoundHelper;
+using static Daldevel.RemoteDesktopManager.SoundHelper;
 
 namespace Client.Controls
 {

@@ -69,4 +69,6 @@ public enum DashboardActionType
     ADMIN_SYSTEM_SETTINGS,
 
     PROPERTIES,
+
+    OPEN_SELECTION,
 }

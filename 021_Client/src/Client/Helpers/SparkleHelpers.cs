@@ -1,6 +1,5 @@
 using AppKit;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Resources;
 using System;
 using System.Linq;
 using System.Threading;
@@ -8,7 +7,6 @@ using Daldevel.Sparkle;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Windows;
 
 namespace Client.Helpers;
 

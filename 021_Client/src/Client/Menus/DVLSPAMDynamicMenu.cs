@@ -1,5 +1,4 @@
 using Client.Helpers;
-using Client.Models.MenuItemModel;
 using Client.Views.Embedded;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;

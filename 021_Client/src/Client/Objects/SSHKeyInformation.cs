@@ -1,4 +1,5 @@
 using System;
+using Daldevel.Hub.Interoperability.Common;
 using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Properties;

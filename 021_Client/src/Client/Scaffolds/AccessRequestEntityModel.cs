@@ -6,7 +6,6 @@ using Foundation;
 
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Utils;
 using System.Runtime.CompilerServices;
 
 

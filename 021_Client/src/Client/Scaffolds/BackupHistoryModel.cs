@@ -5,6 +5,7 @@ using System.Globalization;
 using Foundation;
 using ObjCRuntime;
 
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

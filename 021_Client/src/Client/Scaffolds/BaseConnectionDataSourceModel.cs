@@ -41,6 +41,15 @@ namespace Client.Scaffolds
 		}
 
 		/// <summary>
+		/// For subclasses that set the data source themselves, through baseConnectionDataSource.
+		/// </summary>
+		protected BaseConnectionDataSourceModel()
+		{
+		}
+
+		protected BaseConnectionDataSource baseConnectionDataSource { get => _base; set => _base = value; }
+
+		/// <summary>
 		/// Serves .NET listeners and is separate from Objective-C key-value observing. Only the
 		/// setters in this class raise it.
 		/// </summary>
@@ -2723,9 +2732,8 @@ namespace Client.Scaffolds
 		{
 			get
 			{
-				// Requires _base.ImageLarge to be non-null and to implement INativeImage.
-				// Otherwise the cast or the NativeImage read throws.
-				return ((INativeImage)_base.ImageLarge).NativeImage;
+				// The data source's image as an AppKit image; null when it has none.
+				return _base.ImageLarge.ToNSImage();
 			}
         }
 
@@ -2734,8 +2742,8 @@ namespace Client.Scaffolds
 		{
 			get
 			{
-				// Has the same requirement as ImageLarge, applied to _base.ImageSmall.
-				return ((INativeImage)_base.ImageSmall).NativeImage;
+				// As ImageLarge, for _base.ImageSmall.
+				return _base.ImageSmall.ToNSImage();
 			}
         }
 

@@ -26,7 +26,7 @@ namespace Client.Scaffolds
     /// </summary>
     public class CredentialInfoModel : NSObject
     {
-        private RemoteDesktopManager.AddOn.CredentialInfo _credentialInfo;
+        private global::RemoteDesktopManager.AddOn.CredentialInfo _credentialInfo;
         
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -72,14 +72,14 @@ namespace Client.Scaffolds
         public CredentialInfoModel(IntPtr handle)
             : base(handle)
         {
-            _credentialInfo = new RemoteDesktopManager.AddOn.CredentialInfo();
+            _credentialInfo = new global::RemoteDesktopManager.AddOn.CredentialInfo();
         }
 
         /// <summary>
         /// The given record is stored as is, and null is accepted. With null, getters return null,
         /// false or 0, but the setters need a record to write to.
         /// </summary>
-        public CredentialInfoModel(RemoteDesktopManager.AddOn.CredentialInfo credentialInfo)
+        public CredentialInfoModel(global::RemoteDesktopManager.AddOn.CredentialInfo credentialInfo)
         {
             _credentialInfo = credentialInfo;
         }

@@ -176,7 +176,7 @@ namespace Client.Scaffolds
 
 
 	[Scaffold]
-	public class LanguageInfo : Daldevel.RemoteDesktopManager.Managers.LocalizationManager.LanguageInfo
+	internal class LanguageInfo : Daldevel.RemoteDesktopManager.Managers.LocalizationManager.LanguageInfo
 	{
 		public LanguageInfo(string text, string cultureName, string version) : base(text, cultureName, version) { }
 

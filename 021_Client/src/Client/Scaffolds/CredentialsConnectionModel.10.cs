@@ -1,12 +1,9 @@
 using AppKit;
 using Foundation;
-using MSTSCLib;
 
-using Daldevel.Crypto;
 using Daldevel.IdentityModel;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.ExternalCredentialProviders;
 
 namespace Client.Scaffolds
 {

@@ -4,7 +4,6 @@ using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
-using Daldevel.RemoteDesktopManager.Business.ExternalConnect.CredentialSource;
 using System.Linq;
 
 namespace Client.Scaffolds

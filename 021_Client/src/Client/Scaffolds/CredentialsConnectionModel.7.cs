@@ -109,14 +109,14 @@ namespace Client.Scaffolds
                 if (cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordID == null)
                     return string.Empty;
 
-                return cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordID;
+                return cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordID.ToString();
             }
             set
             {
-                if (cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordID != value)
+                if (cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordID.ToString() != value)
                 {
                     WillChangeValue("passPortalPasswordID");
-                    cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordID = value;
+                    cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordID = int.TryParse(value, out var passwordID) ? passwordID : -1;
                     DidChangeValue("passPortalPasswordID");
                     OnPropertyChanged("passPortalPasswordID");
                 }

@@ -7,7 +7,6 @@ namespace Client.Scaffolds
 	using Daldevel.RemoteDesktopManager.Localizations;
 	using Foundation;
 	using ObjCRuntime;
-	using Client.Properties;
 	using Daldevel.RemoteDesktopManager.Business;
 	using Daldevel.RemoteDesktopManager.Managers;
 

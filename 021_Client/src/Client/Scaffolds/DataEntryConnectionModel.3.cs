@@ -1,9 +1,7 @@
 using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.Mac;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Business.Credentials;
 
 namespace Client.Scaffolds
 {

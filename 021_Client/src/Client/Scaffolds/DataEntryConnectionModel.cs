@@ -1,9 +1,7 @@
 using AppKit;
-using Client.ViewControllers;
 using CoreGraphics;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Utils;
 
 namespace Client.Scaffolds
 {

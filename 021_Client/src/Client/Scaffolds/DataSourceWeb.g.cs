@@ -1396,7 +1396,7 @@ namespace Client.Scaffolds
         [Export("supportRoamingSettings")]
         public Boolean SupportRoamingSettings
         {
-            get { return (null == _webConnectionDataSource) ? default(Boolean) : _webConnectionDataSource.SupportRoamingSettings; }
+            get { return (null == _webConnectionDataSource) ? default(Boolean) : (_webConnectionDataSource.SupportRoamingSettings != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None); }
         }
 
         [Export("supportsChildGroupRename")]

@@ -2263,7 +2263,7 @@ namespace Client.Scaffolds
 						return false;
 					}
 
-					return dropBoxConnectionDataSource.SupportLocal;
+					return DropBoxConnectionDataSource.SupportLocal;
 				}
 			}
 
@@ -2417,7 +2417,7 @@ namespace Client.Scaffolds
 						return false;
 					}
 
-					return dropBoxConnectionDataSource.SupportRoamingSettings;
+					return (dropBoxConnectionDataSource.SupportRoamingSettings != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None);
 				}
 			}
 

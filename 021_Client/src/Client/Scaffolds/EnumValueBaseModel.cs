@@ -7,7 +7,6 @@ namespace Client.Scaffolds
 	using Daldevel.RemoteDesktopManager.Localizations;
 	using Foundation;
 	using ObjCRuntime;
-	using Client.Properties;
 
 	/// <summary>
 	/// Base for localized enumeration values. Name is read-only, while Text is writable and

@@ -1170,7 +1170,7 @@ namespace Client.Scaffolds {
 				if (ftpConnectionDataSource == null) {
 					return false;
 				}
-				return ftpConnectionDataSource.SupportRoamingSettings;
+				return (ftpConnectionDataSource.SupportRoamingSettings != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None);
 			}
 		}
 

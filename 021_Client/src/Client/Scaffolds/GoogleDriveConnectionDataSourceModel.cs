@@ -1507,7 +1507,7 @@ namespace Client.Scaffolds
         [Export("supportRoamingSettings")]
         public bool SupportRoamingSettings
         {
-            get { return this.googleDriveConnectionDataSource == null ? false : this.googleDriveConnectionDataSource.SupportRoamingSettings; }
+            get { return this.googleDriveConnectionDataSource == null ? false : (this.googleDriveConnectionDataSource.SupportRoamingSettings != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None); }
         }
 
         [Export("supportsChildGroupRename")]

@@ -1500,7 +1500,7 @@ namespace Client.Scaffolds
 		[Export("supportRoamingSettings")]
 		public bool SupportRoamingSettings
 		{ 
-			get { return hubPersonalConnectionDataSource == null ? false : hubPersonalConnectionDataSource.SupportRoamingSettings; }
+			get { return hubPersonalConnectionDataSource == null ? false : (hubPersonalConnectionDataSource.SupportRoamingSettings != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None); }
 		}
 
 		[Export("supportsChildGroupRename")]

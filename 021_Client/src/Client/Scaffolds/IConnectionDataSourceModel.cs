@@ -1,7 +1,6 @@
 using Daldevel.RemoteDesktopManager;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Client.Scaffolds
 {

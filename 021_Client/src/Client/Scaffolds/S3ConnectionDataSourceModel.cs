@@ -2586,7 +2586,7 @@ namespace Client.Scaffolds
 				{
 					return false;
 				}
-				return this.s3ConnectionDataSource.SupportRoamingSettings;
+				return (this.s3ConnectionDataSource.SupportRoamingSettings != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None);
 			}
 		}
 

@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using Daldevel.MMTabBar.Controls;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
 

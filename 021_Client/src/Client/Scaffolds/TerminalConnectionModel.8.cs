@@ -1,7 +1,6 @@
 using Foundation;
 using System.Runtime.CompilerServices;
 using Daldevel.RemoteDesktopManager.Business;
-using RemoteDesktopManager.DotNet;
 
 namespace Client.Scaffolds
 {

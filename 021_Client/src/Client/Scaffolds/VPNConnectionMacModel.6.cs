@@ -3,7 +3,6 @@ using System.Linq;
 using Foundation;
 using AppKit;
 using CoreGraphics;
-using Daldevel.Utils.Mac;
 
 namespace Client.Scaffolds
 {

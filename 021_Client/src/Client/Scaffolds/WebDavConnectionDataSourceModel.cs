@@ -642,7 +642,7 @@ namespace Client.Scaffolds
         [Export("downloadPath")]
         public string DownloadPath
         {
-            get { return WebDavConnectionDataSource == null ? null : WebDavConnectionDataSource.DownloadPath ?? string.Empty; }
+            get { return WebDavConnectionDataSource == null ? null : Daldevel.RemoteDesktopManager.Business.DataSources.WebDavConnectionDataSource.DownloadPath ?? string.Empty; }
         }
 
 
@@ -1870,7 +1870,7 @@ namespace Client.Scaffolds
         [Export("supportRoamingSettings")]
         public bool SupportRoamingSettings
         {
-            get { return WebDavConnectionDataSource != null && WebDavConnectionDataSource.SupportRoamingSettings; }
+            get { return WebDavConnectionDataSource != null && WebDavConnectionDataSource.SupportRoamingSettings != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None; }
         }
 
 

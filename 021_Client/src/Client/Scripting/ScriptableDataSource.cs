@@ -1,6 +1,5 @@
 using System;
 using AppKit;
-using Client.Edition;
 using Client.Scaffolds;
 using Foundation;
 using Daldevel.RemoteDesktopManager;

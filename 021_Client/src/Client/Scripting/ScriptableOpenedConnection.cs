@@ -2,9 +2,7 @@ using System;
 
 using RemoteDesktopManager.macOS;
 using AppKit;
-using Client.Services;
 using Client.Utils;
-using Client.Utils.Services;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
@@ -12,7 +10,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
 using Foundation;
-using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Client.Scripting
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using AppKit;
-using Client.Edition;
 using Client.Scaffolds;
 using Foundation;
 using Daldevel.RemoteDesktopManager;

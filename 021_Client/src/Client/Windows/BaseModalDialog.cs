@@ -32,7 +32,7 @@ namespace Client.Windows
         /// This initializer runs first. Constructors that take an engine replace it, and a null
         /// engine falls back to the current UI engine.
         /// </summary>
-        public virtual ConnectionEngine Engine { get; private set; } = EngineCurrencyManager.CurrentUIEngine;
+        public virtual ConnectionEngine Engine { get; protected set; } = EngineCurrencyManager.CurrentUIEngine;
 
         protected BaseModalDialog(ConnectionEngine engine, string title, Gtk.Window parentWindow, Gtk.DialogFlags flags = Gtk.DialogFlags.Modal | Gtk.DialogFlags.DestroyWithParent) : base(title, parentWindow, flags)
         {

@@ -58,7 +58,7 @@ namespace Client.Windows
 
         public Image HeaderImage
         {
-            set { imgHeader.Pixbuf = (Gdk.Pixbuf)value; }
+            set { imgHeader.Pixbuf = value.ToPixbuf(); }
         }
 
         public string Message

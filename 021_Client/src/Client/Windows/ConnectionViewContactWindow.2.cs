@@ -2,6 +2,7 @@
 
 using Client.Views.Connections.ContactSettings;
 using Client.Helpers;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;

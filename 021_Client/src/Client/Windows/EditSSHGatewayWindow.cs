@@ -32,7 +32,7 @@ namespace Client.Windows
             loadedConnection = connection;
             this.sshGateway = sshGateway;
             
-            sshGatewayConfigurationView = new SSHGatewayConfigurationView(loadedConnection);
+            sshGatewayConfigurationView = new SSHGatewayConfigurationView(Engine, loadedConnection);
             boxTerminalAlgorithmSupportPanel.Add(sshGatewayConfigurationView);
 
             LoadSSHGateway();

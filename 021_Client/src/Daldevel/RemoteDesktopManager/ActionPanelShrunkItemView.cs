@@ -2,7 +2,6 @@ using AppKit;
 using Client;
 using CoreGraphics;
 using Daldevel.Cloud.ApiWrapper;
-using Daldevel.Cloud.ApiWrapper.Messages;
 using Foundation;
 using ObjCRuntime;
 

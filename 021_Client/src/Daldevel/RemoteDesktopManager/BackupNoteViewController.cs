@@ -5,7 +5,6 @@ using Foundation;
 using ObjCRuntime;
 
 using Client;
-using RemoteDesktopManager.Color;
 
 using StaticResources = Daldevel.RemoteDesktopManager.Properties.StaticResources;
 

@@ -32,6 +32,10 @@ namespace Daldevel.RemoteDesktopManager
 
         }
 
+        public BaseConnectionMetaInfoController(Managers.ConnectionEngine engine) : base(engine)
+        {
+        }
+
         /// <summary>
         /// Lays the page out again; called when its tab is selected.
         /// </summary>

@@ -783,7 +783,7 @@ namespace Daldevel.RemoteDesktopManager
             public BaseConnectionDataSource Datasource => datasource;
 
             [Export("image")]
-            public NSImage Image => (NSImage)datasource.ImageLarge;
+            public NSImage Image => datasource.ImageLarge.ToNSImage();
 
             [Export("name")]
             public string Name => datasource.Name;

@@ -7,7 +7,6 @@ namespace Daldevel.RemoteDesktopManager
     using Client;
     using Foundation;
     using Daldevel.RemoteDesktopManager.Business;
-    using Daldevel.RemoteDesktopManager.Business.Resources;
     using Daldevel.RemoteDesktopManager.Business.Connectors;
 
     /// <summary>

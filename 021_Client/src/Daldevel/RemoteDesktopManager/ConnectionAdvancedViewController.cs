@@ -3,7 +3,6 @@ namespace Daldevel.RemoteDesktopManager
     using System;
     using AppKit;
     using Daldevel.RemoteDesktopManager.Business;
-    using Daldevel.RemoteDesktopManager.Business.Common;
     using Foundation;
 
     /// <summary>

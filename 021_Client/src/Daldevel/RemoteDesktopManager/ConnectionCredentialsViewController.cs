@@ -111,7 +111,7 @@ namespace Daldevel.RemoteDesktopManager
             if (ConnectionModel.Image == null)
             {
                 // The current image is undefined so we set the ipEntryImage to the first item
-                ipEntryImage.Image = (NSImage)GetDefaultImages()[0].Image;
+                ipEntryImage.Image = GetDefaultImages()[0].Image.ToNSImage();
             }
 
             // Focus is given to the name field once the view is in a window, because it cannot

@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager
     /// constructors.
     /// </summary>
     [Register("ConnectionGroupView")]
-    public class ConnectionGroupView : BaseView
+    public class ConnectionGroupView : Client.BaseView
     {
         public ConnectionGroupView (IntPtr handle) : base (handle)
         {

@@ -304,7 +304,7 @@ namespace Daldevel.RemoteDesktopManager
 					int index = this._templates.IndexOf(selected);
 					// The selection is restored by index, because the new wrapper objects are not
 					// the ones that were selected.
-					this.acTemplates.SelectionIndex = (ulong)index;
+					this.acTemplates.SelectionIndex = (nuint)index;
 				}
 			}
 		}

@@ -4,7 +4,6 @@ using Foundation;
 using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Data;
-using Daldevel.RemoteDesktopManager.Localization;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager
 {
     // Empty constructor to permit designable view on the xib
     [Register("ConnectionPermissionsView")]
-    public partial class ConnectionPermissionsView : BaseView
+    public partial class ConnectionPermissionsView : Client.BaseView
     {
         public ConnectionPermissionsView (IntPtr handle) : base (handle)
         {

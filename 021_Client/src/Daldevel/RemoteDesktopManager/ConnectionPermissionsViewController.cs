@@ -7,7 +7,6 @@ using Foundation;
 using AppKit;
 using CoreGraphics;
 
-using Resources;
 
 using ObjCRuntime;
 
@@ -17,7 +16,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
-using Daldevel.Utils.Mac;
 
 namespace Daldevel.RemoteDesktopManager
 {

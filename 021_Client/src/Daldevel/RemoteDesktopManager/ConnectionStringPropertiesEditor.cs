@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			containerView = new NSView();
 
-			var addButtonCell = new UIButtonCell(UIResources.lblAdd, UIButtonStyle.Round);
+			var addButtonCell = new UIButtonCell(UIResources.lblAdd, false);
 			addButtonCell.NativeButton.Activated += OnAddProperty;
 
 			editorContainerRow = parentBox.CreateStandardRow(

@@ -90,7 +90,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The number field and the stepper are both bound to the same timeout, so either
             // control updates the other; both limit it to 0 to 99999.
-            var editTimout = new UINumFieldCell(50, min: 0, max: 99999);
+            var editTimout = new UINumFieldCell(50, minValue: 0, maxValue: 99999);
             editTimout.NativeTextField.Bind("value", this, "self.timeout", new BindingOptions() { ContinuouslyUpdatesValue = true });
             editTimout.RightPadding = 1;
 

@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public override void LoadView()
         {
-            var uigrid = new UIGrid(Class.Name);
+            var uigrid = new UIGrid.UIGrid(Class.Name);
 
             var box1 = uigrid.CreateBox();
 
@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager
             // ContinuouslyUpdatesValue pushes each keystroke to the model, so the stepper bound to
             // the same key follows the typing. The transformer turns a cleared field into 0 rather
             // than null.
-            uiFlagAsClosedAutomaticallyDaysTextBox.NativeTextField.Bind("value", this, "self.dataSourceSettingsModel.flagAsClosedAutomaticallyDays", new BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer =  new Client.NullToZeroTransformer() });
+            uiFlagAsClosedAutomaticallyDaysTextBox.NativeTextField.Bind("value", this, "self.dataSourceSettingsModel.flagAsClosedAutomaticallyDays", new BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer =  new NullToZeroTransformer() });
             // The day count can only be edited while automatic closing is checked; it stays on the
             // model when unchecked.
             uiFlagAsClosedAutomaticallyDaysTextBox.NativeTextField.Bind("enabled", this, "self.dataSourceSettingsModel.flagAsClosedAutomatically");

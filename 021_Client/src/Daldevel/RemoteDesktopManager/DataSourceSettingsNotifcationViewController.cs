@@ -43,9 +43,9 @@ namespace Daldevel.RemoteDesktopManager
             this.View.SetFrameSize(view.GetMinimumSize(false, false));
         }
 
-        private UIGrid BuildUIGrid()
+        private UIGrid.UIGrid BuildUIGrid()
         {
-            var grid = new UIGrid(this.Class.Name);
+            var grid = new UIGrid.UIGrid(this.Class.Name);
             var box = grid.CreateBox(false);
 
             if (Engine.DataSource.IsBrarovan)

@@ -28,9 +28,9 @@ namespace Daldevel.RemoteDesktopManager
             View.SetFrameSize(uigrid.GetMinimumSize());
         }
 
-        private UIGrid BuildUIGrid()
+        private UIGrid.UIGrid BuildUIGrid()
         {
-            var uigrid = new UIGrid(Class.Name);
+            var uigrid = new UIGrid.UIGrid(Class.Name);
 
             var box = uigrid.CreateBox();
             

@@ -1,8 +1,6 @@
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Core.Interfaces.Managers;
-using Core.Resources;
 using Foundation;
 using AppKit;
 

@@ -11,6 +11,11 @@ namespace Daldevel.RemoteDesktopManager
     public partial class DialogWindowController : BaseWindowController, IDialogHost
     {
         /// <summary>
+        /// The button that closed the dialog.
+        /// </summary>
+        System.Windows.Forms.DialogResult dialogResult;
+
+        /// <summary>
         /// When true, the dialog runs as a sheet: it ends with EndSheet, and resizing is driven by
         /// the window delegate's DidUpdate instead of OnWindowShown.
         /// </summary>

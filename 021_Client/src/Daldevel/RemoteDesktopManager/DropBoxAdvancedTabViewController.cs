@@ -2,7 +2,6 @@ using System;
 
 using Foundation;
 using AppKit;
-using MMTabBar;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager;

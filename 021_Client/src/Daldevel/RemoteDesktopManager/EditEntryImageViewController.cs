@@ -166,7 +166,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 // This cast assumes the platform Image converts to NSImage. It replaces the
                 // model's image immediately, before the dialog is confirmed.
-                ConnectionModel.Image = (NSImage)image;
+                ConnectionModel.Image = image.ToNSImage();
             }, false, true);
         }
 

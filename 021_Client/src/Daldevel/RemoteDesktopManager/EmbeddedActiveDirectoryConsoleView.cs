@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager
     /// instantiate it.
     /// </summary>
     [Register("EmbeddedActiveDirectoryConsoleView")]
-    public class EmbeddedActiveDirectoryConsoleView : BaseView
+    public class EmbeddedActiveDirectoryConsoleView : Client.BaseView
     {
         public EmbeddedActiveDirectoryConsoleView (IntPtr handle) : base(handle)
         {

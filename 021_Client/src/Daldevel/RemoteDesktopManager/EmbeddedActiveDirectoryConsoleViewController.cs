@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;

@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager
     /// Registered so the runtime and the nib can create this view by name.
     /// </summary>
     [Register("EmbeddedPingView")]
-    public class EmbeddedPingView : BaseView
+    public class EmbeddedPingView : Client.BaseView
     {
         public EmbeddedPingView (ObjCRuntime.NativeHandle handle) : base (handle)
         {

@@ -2,18 +2,13 @@ using System.CodeDom.Compiler;
 using AppKit;
 using Client;
 using CoreGraphics;
-using Daldevel.Brarovan.Model;
-using Daldevel.Images;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.Mini.Cells;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
-using Daldevel.Utils.Extensions;
 using Foundation;
 using ObjCRuntime;
-using RemoteDesktopManager.Business.Images;
 
 namespace Daldevel.RemoteDesktopManager
 {

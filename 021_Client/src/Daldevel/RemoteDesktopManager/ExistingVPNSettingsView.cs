@@ -4,7 +4,6 @@ using AppKit;
 
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Network;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -4,7 +4,6 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Foundation;
 using Client.Scaffolds;
-using Daldevel.RemoteDesktopManager.Business.Utils;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Resources;

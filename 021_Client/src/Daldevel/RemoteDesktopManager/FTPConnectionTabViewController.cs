@@ -5,7 +5,6 @@ using Client;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Client.Scaffolds;
-using Daldevel.RemoteDesktopManager.Business.Utils;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Resources;

@@ -4,8 +4,6 @@ using Foundation;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Client;
-using Daldevel.RemoteDesktopManager.Presentation;
-using Daldevel.RemoteDesktopManager.Business.Utils;
 using Daldevel.RemoteDesktopManager.Business;
 using Client.Controls;
 using Client.Scaffolds;

@@ -8,7 +8,6 @@ using Foundation;
 using CoreGraphics;
 using ObjCRuntime;
 
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager

@@ -682,7 +682,7 @@ namespace Daldevel.RemoteDesktopManager
 
             public Connection Connection => _connection;
 
-            public override NSImage Image => (NSImage)_connection.LargeImage;
+            public override NSImage Image => _connection.LargeImage.ToNSImage();
 
             /// <summary>
             /// Builds a breadcrumb from the root name, then the private vault label or the vault
@@ -743,7 +743,7 @@ namespace Daldevel.RemoteDesktopManager
 
             public RepositoryEntity Repository => _repository;
 
-            public override NSImage Image => (NSImage)_repository.LargeImage;
+            public override NSImage Image => _repository.LargeImage.ToNSImage();
 
             public override string Path => UIResources.lblVault;
 

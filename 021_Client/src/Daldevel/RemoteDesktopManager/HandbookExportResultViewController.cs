@@ -1,7 +1,6 @@
 using AppKit;
 using Client;
 using CoreGraphics;
-using Daldevel.CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -2,6 +2,7 @@ using System;
 using Foundation;
 using AppKit;
 using CoreGraphics;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -33,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		public override void LoadView()
 		{
-			var grid = new UIGrid(new CGRect(0, 0, 700, 35 * 10));
+			var grid = new UIGrid.UIGrid(Class.Name);
 			var topBox = grid.CreateBox();
 
 			var secondRow = topBox.CreateRow(32);

@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		public override void LoadView()
 		{
-			var grid = new UIGrid(new CGRect(0, 0, 700, 35 * 10));
+			var grid = new UIGrid.UIGrid(Class.Name);
             var topBox = grid.CreateBox();
 
 			var topRow = topBox.CreateRow(32, null);

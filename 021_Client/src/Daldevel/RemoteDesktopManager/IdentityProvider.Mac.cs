@@ -4,7 +4,6 @@ using AppKit;
 using Foundation;
 using System.Timers;
 using Client;
-using Daldevel.RemoteDesktopManager.Business.WebAuthentication;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
@@ -47,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager
 		public override void AwakeFromNib()
 		{
 			base.AwakeFromNib();
-			imgImage.Image = ImageResources.RibbonCloudEditAccountLarge;
+			imgImage.Image = ImageResources.RibbonCloudEditAccountLarge.ToNSImage();
 			// Only the OK button stays visible, acting as the single cancel control.
 			DialogHost.CancelButton.Hidden = true;
 			DialogHost.OKButton.Title = UIResources.butCancel;

@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager
                 NSLayoutConstraint.Create(headerView, NSLayoutAttribute.Right, NSLayoutRelation.Equal, View, NSLayoutAttribute.Right, 1, 0),
             });
 
-            var grid = new UIGrid("optionsGrid");
+            var grid = new UIGrid.UIGrid("optionsGrid");
             var box = grid.CreateBox(null);
 
             var cbChannelType = new UIPopUpButtonCell(200);

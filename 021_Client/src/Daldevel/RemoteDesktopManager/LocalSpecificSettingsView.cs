@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.MMTabBar;
-using Daldevel.RemoteDesktopManager.Extensions;
+using static Daldevel.RemoteDesktopManager.Extensions;
 
 namespace Daldevel.RemoteDesktopManager
 {

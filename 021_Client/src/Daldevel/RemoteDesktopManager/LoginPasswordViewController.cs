@@ -1,11 +1,10 @@
 using System;
 using AppKit;
-using ApplicationKit.macOS;
 using Foundation;
 using Client;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Managers;
-using Kernel = Daldevel.RemoteDesktopManager.Managers.Kernel;
+using Kernel = Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager
 {

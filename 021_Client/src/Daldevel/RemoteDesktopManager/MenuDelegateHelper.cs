@@ -17,8 +17,8 @@ namespace Daldevel.RemoteDesktopManager
             }
             catch (Exception ex)
             {
-                IServiceExtensions.Instance.LogDebug(menuName + ".NeedsUpdate failed.");
-                IServiceExtensions.Instance.LogSilentError(ex, false);
+                LogManager.LogDebug(menuName + ".NeedsUpdate failed.");
+                LogManager.LogSilentError(ex, false);
             }
         }
     }

@@ -21,5 +21,13 @@ namespace Daldevel.RemoteDesktopManager
 
             return MTLDevice.SystemDefault;
         }
+
+        /// <summary>
+        /// Levels of a full mip chain for a width × height texture: one per halving of the larger side, down to 1.
+        /// </summary>
+        public static nuint MipLevelCount(int width, int height)
+        {
+            return (nuint)(System.Math.Floor(System.Math.Log2(System.Math.Max(1, System.Math.Max(width, height)))) + 1);
+        }
     }
 }

@@ -255,7 +255,7 @@ namespace Daldevel.RemoteDesktopManager
 			public CustomImageInfoModel(CustomImageInfo image)
 			{
 				this.OriginalInfo = image;
-				this.Image = (NSImage)image.Image;
+				this.Image = image.Image.ToNSImage();
 				this.Text = image.Text;
 			}
 

@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager
     /// for that native creation.
     /// </summary>
     [Register("MigrateDODToHubPersonalView")]
-    public class MigrateDODToHubPersonalView : BaseView
+    public class MigrateDODToHubPersonalView : Client.BaseView
     {
         public MigrateDODToHubPersonalView(NativeHandle handle) : base(handle)
         {

@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager;
 /// Root view class for NavigationAccountViewController, registered so the nib can instantiate it.
 /// </summary>
 [Register("NavigationAccountView")]
-public class NavigationAccountView : BaseView
+public class NavigationAccountView : Client.BaseView
 {
 	public NavigationAccountView(NativeHandle handle) : base(handle)
 	{}

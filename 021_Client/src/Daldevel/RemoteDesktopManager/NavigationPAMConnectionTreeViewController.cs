@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The tree controller must already exist here; Initialize creates it before the view
             // is loaded, and this line would throw a null reference otherwise.
-            ConnectionTreeViewController.Initialize(UIManager.FrmMain);
+            ConnectionTreeViewController.Initialize((Forms.IMainFormMac)UIManager.FrmMain);
             ConnectionTreeViewController.View.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
 
             navigationContainer = new NSView();

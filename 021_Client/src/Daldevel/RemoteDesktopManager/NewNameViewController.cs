@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// Defaults used when the constructor gets no image; Label can replace the caption.
         /// </summary>
-        AppKit.NSImage icon = Managers.ImageResources.ApplicationLarge;
+        AppKit.NSImage icon = Managers.ImageResources.ApplicationLarge.ToNSImage();
 
         string title;
 

@@ -44,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Builds one row per Option property that carries NoUIOptionAttribute, sorted by name
             // so the list keeps the same order.
-            var container = new UIGrid(Class.Name);
+            var container = new UIGrid.UIGrid(Class.Name);
             var box = container.CreateBox(UIResources.lblHiddenSettings);
 
             try

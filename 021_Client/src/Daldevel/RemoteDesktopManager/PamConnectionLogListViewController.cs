@@ -7,7 +7,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Foundation;
 using ObjCRuntime;
-using Services.Extensions;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -4,7 +4,6 @@ using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Utils;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -18,7 +17,7 @@ namespace Daldevel.RemoteDesktopManager
 			PamTeamFolder = pamTeamFolder;
 			// The icon is looked up once by folder name at 16 pixels and does not follow a later
 			// rename.
-			Image = BusinessManager.ImageService.GetRepositoryImage(pamTeamFolder.Name, 16);
+			Image = BusinessManager.ImageService.GetRepositoryImage(pamTeamFolder.Name, 16).ToNSImage();
 		}
 
 		public PamTeamFolderViewModel PamTeamFolder { get; }

@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using CoreGraphics;
-using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

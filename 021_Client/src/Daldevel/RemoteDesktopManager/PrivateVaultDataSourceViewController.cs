@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Web;
 using AppKit;
 using Client;
 using Client.Controls;

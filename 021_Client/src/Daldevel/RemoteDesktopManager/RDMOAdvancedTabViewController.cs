@@ -5,7 +5,6 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Client.Scaffolds;
-using Client.Services;
 using AppKit;
 using Foundation;
 
@@ -59,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				OfflineModeAvailable = this.ConnectionDataSource.DataSource.SessionCachingType != RDMOSessionCachingType.DisableDataCaching;
 			});
-            var uiGrid = new UIGrid(this.Class.Name);
+            var uiGrid = new UIGrid.UIGrid(this.Class.Name);
             var section1 = uiGrid.CreateBox(null);
 
             // Inverts isReadOnly, so each control is enabled only while the data source is

@@ -2,7 +2,6 @@ using System;
 
 using AppKit;
 
-using Daldevel.Cloud.Model;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Options;

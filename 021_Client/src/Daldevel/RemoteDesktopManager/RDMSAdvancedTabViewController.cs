@@ -2,7 +2,6 @@ using System;
 using AppKit;
 using Client.Scaffolds;
 using Client;
-using Client.Forms;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -55,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			this.ObservingHandler.StartObserving (this.ConnectionDataSource, "self.sessionCachingTypeValue", NSKeyValueObservingOptions.New | NSKeyValueObservingOptions.Old, this.OnCacheChanged);
 
-			var grid = new UIGrid (Class.Name);
+			var grid = new UIGrid.UIGrid (Class.Name);
 
 			var row1 = grid.CreateBox ();
 

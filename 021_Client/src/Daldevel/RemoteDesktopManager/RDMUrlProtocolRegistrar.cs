@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using System.Threading;
 using Client;
 using CoreFoundation;
 using Daldevel.RemoteDesktopManager.Managers;

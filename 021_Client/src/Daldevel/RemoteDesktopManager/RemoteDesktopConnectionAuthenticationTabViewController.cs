@@ -68,7 +68,7 @@ namespace Daldevel.RemoteDesktopManager
             // override is ticked.
             this.EditEnabled = !BatchEdit || OverrideOnBatch;
 
-            UIGrid grid = new UIGrid(this.Class.Name);
+            UIGrid.UIGrid grid = new UIGrid.UIGrid(this.Class.Name);
 
             // The override checkbox exists only in batch edit, since elsewhere editing is always
             // enabled.

@@ -1,8 +1,6 @@
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presentation.Avalonia.Extensions;
-using Daldevel.RemoteDesktopManager.Presentation.Avalonia.Services;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Daldevel.Utils;
@@ -36,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.LoadView();
 
-            UIGrid grid = new UIGrid(this.Class.Name);
+            UIGrid.UIGrid grid = new UIGrid.UIGrid(this.Class.Name);
 
             UIBox box1 = grid.CreateBox(UIResources.gbRemoteDesktopFile);
 

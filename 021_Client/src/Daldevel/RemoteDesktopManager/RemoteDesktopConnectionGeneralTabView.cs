@@ -4,8 +4,6 @@ using Foundation;
 using AppKit;
 using Client;
 using Client.Scaffolds;
-using Client.Presenters;
-using Client.Touch;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -68,7 +68,7 @@ namespace Daldevel.RemoteDesktopManager
 			// With no entry name the title is only the logon-message label; otherwise it reads
 			// "entry - label".
 			headerView.Title = string.IsNullOrEmpty(entryName) ? UIResources.gbLogonMessage : entryName + " - " + UIResources.gbLogonMessage;
-			headerView.NSImage = this.image ?? (NSImage)ImageResources.GetSvgLargeImage(SvgNames.RDPGateway, ImagePaletteType.HighContrast);
+			headerView.NSImage = this.image ?? ImageResources.GetSvgLargeImage(SvgNames.RDPGateway, ImagePaletteType.HighContrast).ToNSImage();
 			headerView.EmbedUnder(this.View);
 
 			if (this.DialogHost != null)

@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager {
 
 		void butClearOfflineCacheClick (global::Foundation.NSObject sender)
 		{
-			global::Daldevel.RemoteDesktopManager.Business.Kernel.ActionService.DeleteOnlineDriveFile (ConnectionDataSource.DaldevelOnlineDriveConnectionDataSource);
+			global::Daldevel.RemoteDesktopManager.Kernel.ActionService.DeleteOnlineDriveFile (ConnectionDataSource.DaldevelOnlineDriveConnectionDataSource);
 		}
 		
 		void ReleaseDesignerOutlets ()

@@ -14,6 +14,8 @@ namespace Daldevel.RemoteDesktopManager
     [Register("S3AdvancedTabViewController")]
     public partial class S3AdvancedTabViewController : BgalvoTecSourceViewController
     {
+        const string storyboardIdentifier = "S3AdvancedTabView";
+
         /// <summary>
         /// Initialize a new instance of <see cref="S3AdvancedTabViewController"/>
         /// </summary>

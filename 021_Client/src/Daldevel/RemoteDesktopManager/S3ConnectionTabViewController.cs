@@ -4,9 +4,7 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Utils.MacExtensions;
 using Daldevel.RemoteDesktopManager.Properties;
-using PasswordManager.Business.Entries;
 using Foundation;
 
 using Daldevel.UIGrid;
@@ -87,5 +85,13 @@ namespace Daldevel.RemoteDesktopManager
 
             return true;
         }
+    }
+
+    /// <summary>
+    /// The nib the S3 connection tab loads its view from.
+    /// </summary>
+    static class S3ConnectionTabViewController_Constants
+    {
+        public const string ViewNibName = "S3ConnectionTabView";
     }
 }

@@ -9,6 +9,8 @@ namespace Daldevel.RemoteDesktopManager
 	[Register("SFTPProxySettingsTabView")]
 	public class SFTPProxySettingsTabView : BaseView
 	{
+		public const string DefaultNibName = "SFTPProxySettingsTabView";
+
 		public SFTPProxySettingsTabView (IntPtr handle) : base (handle)
 		{
 			

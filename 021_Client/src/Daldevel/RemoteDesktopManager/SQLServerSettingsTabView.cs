@@ -3,7 +3,6 @@ namespace Daldevel.RemoteDesktopManager
 	using AppKit;
 	using Client;
 	using Daldevel.RemoteDesktopManager.Business;
-	using Daldevel.RemoteDesktopManager.Databases;
 	using Foundation;
 	using System;
 	

@@ -2,13 +2,10 @@ using System;
 using System.Windows.Forms;
 using AppKit;
 using Client;
-using Client.Core.DataSources;
 using Daldevel.RemoteDesktopManager.AddOn;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Controllers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
-using Views = Daldevel.RemoteDesktopManager.Views;
 
 namespace Daldevel.RemoteDesktopManager
 {

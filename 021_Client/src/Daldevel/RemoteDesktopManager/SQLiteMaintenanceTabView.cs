@@ -4,7 +4,6 @@ using Client;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presentation.ViewModels;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;
 using Daldevel.Utils;

@@ -4,7 +4,6 @@ using Client;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presentation.ViewModels;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;
 using Daldevel.Utils;
@@ -45,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// The data source is passed as it is, not a copy, so the tool acts on the one being
 			// edited.
-			Kernel.UIService.ShowDiagnoseSQLiteOfflineCache (DataSource);
+			Kernel.UIService.ShowDiagnoseSQLiteOfflineCache (DataSource, false);
 		}
 
 		#endregion

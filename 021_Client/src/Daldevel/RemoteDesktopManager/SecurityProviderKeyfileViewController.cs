@@ -3,7 +3,6 @@ using AppKit;
 using Client;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.Services;
 using Daldevel.UIGrid;
 using Foundation;
 using BaseViewController = Client.BaseViewController;

@@ -171,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager
             DialogHost.OKButton.Bind ("enabled".ToNSString (), this, "hasSelection", ObjectHelper.NSDictionaryEmpty);
             headerView.Title = StaticResources.DaldevelOnlineBackup;
             headerView.Image = ImageResources.RibbonRDMOBackupLarge;
-            tvList.BindColumn (acList, new ColumnBinding () { Name = "colName", HeaderText = UIResources.lblName, DataPropertyName = "Name", Width = 500});
+            ModelBinder.BindColumn (tvList, acList, new ColumnBinding () { Name = "colName", HeaderText = UIResources.lblName, DataPropertyName = "Name", Width = 500});
         }
 
         public void LoadDataSources ()

@@ -5,8 +5,6 @@ using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.UI.Themes;
-using Daldevel.UIGrid.Accessibility;
 
 #nullable enable
 

@@ -5,7 +5,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Foundation;
-using Client.Services.Models;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -83,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager
             header.Image = ImageResources.DashboardExportLarge;
             header.EmbedUnder(this.View);
 
-            var gridVertical = new UIGrid(this.Class.Name);
+            var gridVertical = new UIGrid.UIGrid(this.Class.Name);
             var boxVertical = gridVertical.CreateBox();
 
             var widthExportPath = new UITextFieldCell(340) { RightPadding = 1 };

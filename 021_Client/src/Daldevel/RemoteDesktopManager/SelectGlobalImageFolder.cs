@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager
 			[Export("image")]
 			private NSImage Image
 			{
-				get { return (NSImage) ImageResources.GroupFolderSmall; }
+				get { return ImageResources.GroupFolderSmall.ToNSImage(); }
 			}
 
 			/// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using Foundation;
 using AppKit;
 using Client;
-using Client.Core.Controls.MacOSX;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

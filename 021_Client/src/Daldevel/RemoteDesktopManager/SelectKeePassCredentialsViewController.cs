@@ -11,7 +11,6 @@ using Daldevel.Utils;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Properties;
 using RemoteDesktopManager.AddOn;
-using MarkdownSharp;
 using Foundation;
 using AppKit;
 using Client.Controls;
@@ -585,7 +584,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             get
             {
-                return _IsLeaf ? (NSImage)ImageResources.CredentialDefaultSmall : (NSImage)ImageResources.GroupFolderSmall;
+                return _IsLeaf ? ImageResources.CredentialDefaultSmall.ToNSImage() : ImageResources.GroupFolderSmall.ToNSImage();
             }
         }
 

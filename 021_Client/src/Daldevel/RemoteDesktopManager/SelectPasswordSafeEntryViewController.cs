@@ -120,7 +120,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.AwakeFromNib();
 
-            hvHeaderView.NSImage = (NSImage)Managers.ImageResources.CredentialPasswordSafeLarge;
+            hvHeaderView.NSImage = Managers.ImageResources.CredentialPasswordSafeLarge.ToNSImage();
             hvHeaderView.Title = Properties.UIResources.FrmSelectPasswordSafeEntry_WizardTitle;
 
             // OK is re-evaluated on every selection change, so it is enabled only while a
@@ -207,7 +207,7 @@ namespace Daldevel.RemoteDesktopManager
                     name = schemaSplit[0];
                 }
 
-                var group = FileManager.GetDirectoryName(name);
+                var group = Kernel.FileService.GetDirectoryName(name);
 
                 var entryName = FileManager.GetFileName(name);
 
@@ -229,7 +229,7 @@ namespace Daldevel.RemoteDesktopManager
             // The whole tree is added as one root object, then expanded so every match is visible.
             tcEntries.AddObject(root);
 
-            Extensions.ExpandAll(ovEntries);
+            ovEntries.ExpandItem(null, true);
         }
 
         /// <summary>
@@ -261,7 +261,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         private class GroupNode : TreeNode
         {
-            private static readonly NSImage _icon = (NSImage)ImageResources.GroupFolderSmall;
+            private static readonly NSImage _icon = ImageResources.GroupFolderSmall.ToNSImage();
             public GroupNode()
             {
 
@@ -281,7 +281,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         private class CredentialNode : TreeNode
         {
-            private static readonly NSImage _icon = (NSImage)ImageResources.RibbonCredentialsSmall;
+            private static readonly NSImage _icon = ImageResources.RibbonCredentialsSmall.ToNSImage();
             private string _uuid;
 
             public CredentialNode()

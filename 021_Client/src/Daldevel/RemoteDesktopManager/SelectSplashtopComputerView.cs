@@ -4,8 +4,6 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.UI.Themes;
-using Daldevel.UIGrid.Accessibility;
 using Daldevel.Utils;
 using Foundation;
 using RemoteDesktopManager.AddOn;

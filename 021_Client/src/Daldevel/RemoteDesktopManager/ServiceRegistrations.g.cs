@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Rpc;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Managers.CategoryColorCoding;
 

@@ -101,12 +101,12 @@ public class SharedSettingsViewController(ConnectionEngine engine) : BaseViewCon
             return false;
 
         // All four settings are saved in one call, including ones the user did not change.
-        SharedSettingsManager.SaveSettings(Engine, [
+        SharedSettingsManager.SaveSettings([
             SharedSettingsManager.CreateSetting("TreeViewHideArchivedEntries", hideArchivedEntries),
             SharedSettingsManager.CreateSetting("TreeViewHideDisabledEntries", hideDisabledEntries),
             SharedSettingsManager.CreateSetting("TreeViewHideExpiredEntries", hideExpiredEntries),
             SharedSettingsManager.CreateSetting("PamAutoCheckIn", selectedPamAutomaticCheckIn),
-        ]);
+        ], Engine);
         return true;
     }
 

@@ -9,7 +9,6 @@ using Foundation;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.MMTabBar;
 
 namespace Daldevel.RemoteDesktopManager

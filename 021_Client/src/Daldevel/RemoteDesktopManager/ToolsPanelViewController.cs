@@ -1,7 +1,6 @@
 using AppKit;
 using Client;
 using CoreGraphics;
-using Daldevel.HubClient;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

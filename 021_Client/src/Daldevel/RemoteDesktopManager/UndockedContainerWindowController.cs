@@ -156,14 +156,14 @@ namespace Daldevel.RemoteDesktopManager
         #region Constructors
 		public UndockedContainerWindowController() : base("UndockedContainerWindow")
 		{
-			_image = (Daldevel.Drawing.Image)NSApplication.SharedApplication.ApplicationIconImage;
+			_image = NSApplication.SharedApplication.ApplicationIconImage.ToImage();
             UpdateUI();
 		}
 
         public UndockedContainerWindowController(Connection connection, bool isConnected)
             : base("UndockedContainerWindow")
         {
-			_image = (Daldevel.Drawing.Image)NSApplication.SharedApplication.ApplicationIconImage;
+			_image = NSApplication.SharedApplication.ApplicationIconImage.ToImage();
             Connection = connection;
             IsConnected = isConnected;
             UpdateUI();

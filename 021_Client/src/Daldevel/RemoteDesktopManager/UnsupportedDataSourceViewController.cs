@@ -4,8 +4,6 @@ using Foundation;
 using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Unix = Daldevel.RemoteDesktopManager.Utils.Unix;
-using Daldevel.RemoteDesktopManager.Presenters;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager

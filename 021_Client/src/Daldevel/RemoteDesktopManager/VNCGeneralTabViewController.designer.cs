@@ -5,7 +5,6 @@ namespace Daldevel.RemoteDesktopManager
 	using Client.Controls;
 	using Core;
 	using Foundation;
-	using Models;
 	
 	partial class VNCGeneralTabViewController
 	{

@@ -2,7 +2,6 @@ using AppKit;
 using CoreGraphics;
 using Client;
 using Foundation;
-using MonoMac.Foundation;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

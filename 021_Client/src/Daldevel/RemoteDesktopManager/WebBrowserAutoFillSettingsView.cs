@@ -11,7 +11,7 @@ using Daldevel.UIGrid;
 using RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 
-using static Daldevel.RemoteDesktopManager.Business.FilterConsts;
+using static Daldevel.RemoteDesktopManager.FilterConsts;
 using Client;
 
 namespace Daldevel.RemoteDesktopManager

@@ -9,9 +9,8 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.UIGrid;
 using RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
-using static Daldevel.RemoteDesktopManager.Business.FilterConsts;
+using static Daldevel.RemoteDesktopManager.FilterConsts;
 using static Client.AppkitConstants;
-using static Daldevel.RemoteDesktopManager.Business.ModelNames.Filter;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -6,7 +6,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.UIGrid;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Helpers;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -58,7 +57,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			BindingOptions bindingOption = new BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() };
 
-			var grid = new UIGrid(this.Class.Name);
+			var grid = new Daldevel.UIGrid.UIGrid(this.Class.Name);
 			var box = grid.CreateBox(false);
 			
 			// The override checkbox only exists in batch edit; otherwise OverrideSettings stays

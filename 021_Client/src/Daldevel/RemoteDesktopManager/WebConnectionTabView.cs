@@ -5,8 +5,6 @@ using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presentation.ViewModels;
-using Daldevel.RemoteDesktopManager.Presentation.ViewModels.Applications;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Foundation;

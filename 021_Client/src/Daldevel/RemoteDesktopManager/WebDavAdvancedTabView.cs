@@ -2,7 +2,6 @@ namespace Daldevel.RemoteDesktopManager
 {
 	using AppKit;
 	using Client;
-	using Daldevel.RemoteDesktopManager.Databases;
 	using Foundation;
 	using System;
 	

@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public override void LoadView()
         {
-            UIGrid grid = new UIGrid(Class.Name);
+            Daldevel.UIGrid.UIGrid grid = new Daldevel.UIGrid.UIGrid(Class.Name);
 
             UIBox box = grid.CreateBox();
 

@@ -15,6 +15,11 @@ namespace Daldevel.UIGrid
             Initialize();
         }
 
+        public UIPasswordViewCell(float width) : base(width)
+        {
+            Initialize();
+        }
+
         public UIPasswordViewCell(ConnectionEngine engine)
         {
             Engine = engine;

@@ -2,6 +2,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Kernel;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
         public override Business.Connectors.Results.ConnectionResult Connect(Connection connection, OpenConnectionMode openConnectionMode, IForm undockedWindow)
         {
             var undockedContainer = undockedWindow as UndockedContainerWindowController;
-            var preConnectionResult = new EmbeddedConnectionResult(connection.ConnectionType, connection, openConnectionMode);
+            var preConnectionResult = new EmbeddedConnectionResult(connection.ConnectionType, connection, openConnectionMode, BusinessSessionRecordingParameters.Get());
             if (preConnectionResult.CancelOpenConnection == false)
             {
                 var frame = CreateFrame(preConnectionResult);

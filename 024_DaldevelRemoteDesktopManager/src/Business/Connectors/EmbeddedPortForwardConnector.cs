@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Daldevel.Protocols;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

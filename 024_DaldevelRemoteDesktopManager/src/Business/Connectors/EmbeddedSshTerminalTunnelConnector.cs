@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Service;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.Utils;
 using Daldevel.Protocols;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

@@ -9,8 +9,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 	/// Registered for both values of the descriptor flag. Fully qualified names here resolve to the
 	/// same types the other connectors use through usings.
 	/// </summary>
-	[Daldevel.RemoteDesktopManager.Business.ConnectorForConnectionTypeDescriptor(typeof(Daldevel.RemoteDesktopManager.Business.NativeTftpConnectionTypeDescriptor), true)]
-	[Daldevel.RemoteDesktopManager.Business.ConnectorForConnectionTypeDescriptor(typeof(Daldevel.RemoteDesktopManager.Business.NativeTftpConnectionTypeDescriptor), false)]
+	[global::Client.ConnectorForConnectionTypeDescriptor(typeof(Daldevel.RemoteDesktopManager.Business.NativeTftpConnectionTypeDescriptor), true)]
+	[global::Client.ConnectorForConnectionTypeDescriptor(typeof(Daldevel.RemoteDesktopManager.Business.NativeTftpConnectionTypeDescriptor), false)]
 	internal class EmbeddedTftpConnector : Daldevel.RemoteDesktopManager.Business.Connectors.EmbeddedConnector
 	{
 		public EmbeddedTftpConnector()

@@ -1,3 +1,5 @@
+using Client;
+
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {
     /// <summary>

@@ -1,5 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using static Daldevel.RemoteDesktopManager.Kernel;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

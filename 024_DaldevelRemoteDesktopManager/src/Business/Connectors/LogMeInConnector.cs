@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Service;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using System.Diagnostics.CodeAnalysis;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

@@ -2,6 +2,7 @@ using System;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

@@ -3,11 +3,7 @@ using System.Runtime.InteropServices;
 using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Kernel.DataProcessing;
-using Daldevel.RemoteDesktopManager.Kernel.Helpers;
-using Daldevel.RemoteDesktopManager.Utils;
 using Foundation;
-using MSTSCLib;
 
 namespace RemoteDesktopManager.Interop
 {

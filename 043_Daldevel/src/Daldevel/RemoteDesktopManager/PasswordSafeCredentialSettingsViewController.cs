@@ -5,7 +5,6 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Resources;
-using Daldevel.Resources.Utils;
 using Daldevel.Utils;
 using Daldevel.UIGrid;
 using Foundation;

@@ -2,11 +2,8 @@ using System;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
-using Core.Extensions;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Presenters;
-using Daldevel.RemoteDesktopManager.Views;
 using Client.Scaffolds;
 
 namespace Daldevel.RemoteDesktopManager

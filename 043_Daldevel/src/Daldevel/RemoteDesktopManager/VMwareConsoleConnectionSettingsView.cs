@@ -3,7 +3,6 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Resources;
-using Daldevel.Resources.Utils;
 using Daldevel.UIGrid;
 using Daldevel.Utils;
 using Foundation;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using AppKit;
 using Client;
 using Client.Controls;
-using Core.Windows;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

@@ -1,7 +1,6 @@
 using Client.Views.ColorCoding;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.CategoryColorCoding;
 
 namespace Client.Managers.CategoryColorCoding;
 

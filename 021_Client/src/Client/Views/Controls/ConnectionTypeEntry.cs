@@ -1,9 +1,7 @@
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
-using Client.Core.Utils;
 using Client.Interfaces;
-using Client.Core;
 
 namespace Client.Views.Controls
 {

@@ -12,7 +12,7 @@ namespace Client.Views.Controls
 
             // Name is the data source type, plus a localized deprecated marker when IsDeprecated
             // is set.
-            Image = (Pixbuf)DataSource.ImageLarge;
+            Image = DataSource.ImageLarge.ToPixbuf();
             Name = DataSource.TypeName;
             if (DataSource.IsDeprecated)
             {

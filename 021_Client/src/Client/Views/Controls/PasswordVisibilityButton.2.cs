@@ -35,7 +35,7 @@ namespace Client.Views.Controls
         public static void InitButton(Gtk.Button btn)
         {
             var img = ImageResources.GetSvgSmallImage(SvgNames.Visibility, ImagePaletteType.Auto);
-            btn.Image = new Gtk.Image() { Pixbuf = img };
+            btn.Image = new Gtk.Image() { Pixbuf = img.ToPixbuf() };
             btn.TooltipText = UIResources.lblRevealPassword;
             btn.StyleContext.RemoveClass("pinkBackground");
         }
@@ -49,13 +49,13 @@ namespace Client.Views.Controls
             if (visibility)
             {
                 var img = ImageResources.GetSvgSmallImage(SvgNames.VisibilityOff, ImagePaletteType.Auto);
-                (base.Image as Gtk.Image).Pixbuf = img;
+                (base.Image as Gtk.Image).Pixbuf = img.ToPixbuf();
                 this.TooltipText = UIResources.lblHidePassword;
             }
             else
             {
                 var img = ImageResources.GetSvgSmallImage(SvgNames.Visibility, ImagePaletteType.Auto);
-                (base.Image as Gtk.Image).Pixbuf = img;
+                (base.Image as Gtk.Image).Pixbuf = img.ToPixbuf();
                 this.TooltipText = UIResources.lblRevealPassword;
             }
         }

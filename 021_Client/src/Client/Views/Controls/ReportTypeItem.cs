@@ -18,7 +18,7 @@ namespace Client.Views.Controls
             
             this.Name = reportDescriptor.Name;
             this.Description = string.Empty;
-            this.Image = reportDescriptor.ImageLarge;
+            this.Image = reportDescriptor.ImageLarge.ToPixbuf();
             this.ReportCategory = reportDescriptor.Category;
             this.ReportDescriptor = reportDescriptor;
         }

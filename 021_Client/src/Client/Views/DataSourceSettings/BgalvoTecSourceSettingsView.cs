@@ -10,7 +10,7 @@ namespace Client.Views.DataSourceSettings {
 	public class BgalvoTecSourceSettingsView : Container {
 		protected BgalvoTecSourceSettingsView (IntPtr raw) : base (raw){}
 		
-		public virtual bool Save(DataSourceSettings dataSourceSettings)
+		public virtual bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
 		{
 			return false;
 		}

@@ -27,7 +27,7 @@ namespace Client.Views.Messages
             var log = new UITextViewCell(400, 500, true) { NativeTextView = { Value = result , Editable = false} };
             box.CreateRow(log.Height, log);
 
-            var headerView = new HeaderView { TranslatesAutoresizingMaskIntoConstraints = false, Title = UIResources.gbSyncResult, Image = ImageResources.GetSvgLargeImage("Synchronize", palette: ImagePaletteType.AutoAdjust)};
+            var headerView = new HeaderView { TranslatesAutoresizingMaskIntoConstraints = false, Title = UIResources.gbSyncResult, Image = ImageResources.GetSvgLargeImage("Synchronize", imagePaletteType: ImagePaletteType.AutoAdjust)};
             headerView.EmbedUnder(View);
 
             // DialogHost can be null when the view is shown outside a dialog, so the button change

@@ -1,6 +1,5 @@
 namespace Client.Views.SystemSettings;
 
-using Client.Windows.Settings;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
 /// <summary>

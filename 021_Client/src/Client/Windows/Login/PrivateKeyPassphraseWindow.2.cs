@@ -76,7 +76,7 @@ namespace Client.Windows.Login
 
             // On failure the dialog stays open and shows the error label, so the user can try
             // again.
-            if (new KeyConverter().Set(privateKey, aSecret) != CompletionCode.XSSH_OK)
+            if (new KeyConverter().Set(privateKey, aSecret) != CompletionCode.SUCCESS)
             {
                 this.lblThePassphraseIsInvalid.Visible = true;
                 return;

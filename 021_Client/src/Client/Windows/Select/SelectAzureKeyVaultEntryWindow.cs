@@ -63,7 +63,7 @@ namespace Client.Windows.Select
 			}
 			catch (System.Exception ex)
 			{
-				UIService.ShowErrorMessage(ex.Message, false);
+				Daldevel.RemoteDesktopManager.Kernel.UIService.ShowErrorMessage(ex.Message, false);
 				Respond(Gtk.ResponseType.Cancel);
 				Hide();
 			}

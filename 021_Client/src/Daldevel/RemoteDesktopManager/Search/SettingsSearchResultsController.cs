@@ -120,17 +120,17 @@ namespace Daldevel.RemoteDesktopManager.Search
                     cellView.TextField = titleTextField;
 
                     // Category path
-                    var categoryTextField = NSTextField.CreateLabel(string.Empty);
+                    var categoryLabel = NSTextField.CreateLabel(string.Empty);
                     // The category label sits below the title within the 44-point row. It is not
                     // stored on the cell view, so it is found again by position further down.
-                    categoryTextField.Frame = new CGRect(34, 22, 350, 14);
+                    categoryLabel.Frame = new CGRect(34, 22, 350, 14);
                     var smallFont = NSFont.SystemFontOfSize(11);
                     if (smallFont is not null)
                     {
-                        categoryTextField.Font = smallFont;
+                        categoryLabel.Font = smallFont;
                     }
-                    categoryTextField.TextColor = NSColor.Gray;
-                    cellView.AddSubview(categoryTextField);
+                    categoryLabel.TextColor = NSColor.Gray;
+                    cellView.AddSubview(categoryLabel);
                 }
 
                 // The row index relies on the table having been reloaded after results last

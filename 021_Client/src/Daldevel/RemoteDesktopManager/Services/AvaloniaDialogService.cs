@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Platform.Storage;
-using Daldevel.CynoNor.Services;
 using Daldevel.RemoteDesktopManager.Managers;
 using DaldevelUIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 

@@ -1,4 +1,5 @@
 using System;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Client.Views.Connections.VPNSettings;

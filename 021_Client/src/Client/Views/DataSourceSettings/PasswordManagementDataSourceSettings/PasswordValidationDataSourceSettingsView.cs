@@ -65,7 +65,7 @@ namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
             }
         }
 
-        public override bool Save(DataSourceSettings dataSourceSettings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             dataSourceSettings.ForbiddenPasswordUsage = CurrentForbiddenPasswordUsage;
             dataSourceSettings.PasswordComplexityUsage = CurrentPasswordComplexityUsage;

@@ -1,5 +1,4 @@
 using Client.Helpers;
-using Client.Views.MyAccountSettings.General;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using System;
