@@ -6,8 +6,10 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Aws;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Business.Logging;
 using Client;
 using Daldevel.RemoteDesktopManager.Managers;
+using Client.Controls.PasswordField;
 
 namespace Daldevel.RemoteDesktopManager
 {

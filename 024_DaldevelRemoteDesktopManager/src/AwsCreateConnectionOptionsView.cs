@@ -1,5 +1,6 @@
 using System;
 using Client;
+using Core.Helpers;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

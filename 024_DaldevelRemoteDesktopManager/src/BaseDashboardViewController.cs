@@ -5,6 +5,7 @@ using AppKit;
 using Client;
 using Client.Controls;
 using Client.Scaffolds;
+using Client.Scaffolds.Controllers;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

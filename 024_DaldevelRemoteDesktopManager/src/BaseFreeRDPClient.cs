@@ -2,7 +2,7 @@ using RdpSettingKeys;
 using AppKit;
 using Client;
 using Core;
-using Core.axMSTSCLib;
+using static Core.axMSTSCLib;
 using CoreGraphics;
 using Daldevel.FreeRDP;
 using Daldevel.FreeRDP.Wrapper;

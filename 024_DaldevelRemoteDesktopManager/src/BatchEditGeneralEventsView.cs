@@ -1,6 +1,7 @@
 using System;
 using AppKit;
 using Foundation;
+using Core.Tasks;
 using CoreGraphics;
 using Client;
 

@@ -3,6 +3,7 @@ using AppKit;
 using Foundation;
 using CoreGraphics;
 using System.Linq;
+using Daldevel.RemoteDesktopManager.Business.Settings;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
 

@@ -1,5 +1,6 @@
 using System;
 using AppKit;
+using Core.Tasks;
 using Foundation;
 using CoreGraphics;
 using Client;

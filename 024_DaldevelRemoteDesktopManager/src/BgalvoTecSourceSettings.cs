@@ -3,6 +3,7 @@ using System.IO;
 using AppKit;
 using Client;
 using Daldevel.MMTabBar;
+using Daldevel.RemoteDesktopManager.Business.Settings;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using AppKit;
 using Client;
 using Client.Controls;
+using Core.Data;
+using Core.Environments;
 using Foundation;
 using RemoteDesktopManager.Business;
 

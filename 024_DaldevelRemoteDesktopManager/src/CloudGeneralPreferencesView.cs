@@ -2,6 +2,7 @@ using System;
 using Foundation;
 using AppKit;
 using Client;
+using CloudConnectors;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

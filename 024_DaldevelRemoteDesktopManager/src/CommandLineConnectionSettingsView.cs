@@ -6,7 +6,9 @@ using AppKit;
 using Client;
 
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Settings;
 
+using Daldevel.RemoteDesktopManager.Utilities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 

@@ -1,6 +1,8 @@
 using System;
 using AppKit;
 using Client;
+using Client.Forms;
+using Client.Presenters;
 using Client.Scaffolds;
 using Core;
 using Daldevel.RemoteDesktopManager.Business.Entities;

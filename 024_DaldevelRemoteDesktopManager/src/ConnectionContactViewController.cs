@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Client;
+using Daldevel.RemoteDesktopManager.Enums;
 using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;

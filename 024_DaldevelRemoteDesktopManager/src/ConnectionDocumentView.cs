@@ -6,9 +6,11 @@ using Core;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
+using Daldevel.RemoteDesktopManager.Enums;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
+using Daldevel.Utils.Collections;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -3,6 +3,7 @@ using System;
 using Foundation;
 using AppKit;
 
+using Daldevel.RemoteDesktopManager.Windows.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 

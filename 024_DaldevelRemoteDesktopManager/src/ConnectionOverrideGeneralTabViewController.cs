@@ -7,8 +7,10 @@ using Client;
 using Client.Scaffolds;
 
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Settings;
 using Daldevel.RemoteDesktopManager.Managers;
 
+using Daldevel.RemoteDesktopManager.Utilities;
 
 namespace Daldevel.RemoteDesktopManager
 {

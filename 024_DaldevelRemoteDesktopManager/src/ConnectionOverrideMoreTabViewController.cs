@@ -5,6 +5,7 @@ using System.Dynamic;
 using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Properties;
+using Client.Caching;
 using Daldevel.RemoteDesktopManager.Business;
 using CoreGraphics;
 

@@ -4,6 +4,7 @@ using Client;
 using Foundation;
 using AppKit;
 using Client.Scaffolds;
+using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Daldevel.RemoteDesktopManager
 {

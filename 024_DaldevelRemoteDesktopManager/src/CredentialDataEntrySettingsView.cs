@@ -2,8 +2,11 @@ using System;
 using AppKit;
 using Client;
 using Client.Scaffolds;
+using Core.Mac.Console;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Main;
 using Foundation;
+using SparkleLib;
 using Client.Controls;
 
 namespace Daldevel.RemoteDesktopManager

@@ -1,6 +1,7 @@
 using System.CodeDom.Compiler;
 using System.Timers;
 using System.Security.Cryptography;
+using System.ServiceModel.Configuration;
 using System.ServiceModel.Description;
 using System.Xml.Serialization;
 using System;

@@ -1,6 +1,7 @@
 using System;
 using AppKit;
 using Client;
+using Client.Scaffolds.Controllers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using ObjCRuntime;

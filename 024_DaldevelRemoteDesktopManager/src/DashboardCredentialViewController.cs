@@ -6,10 +6,12 @@ using AppKit;
 using Foundation;
 
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Localization.Csv;
 using Daldevel.RemoteDesktopManager.Managers;
 using static Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Visitors;
 using Daldevel.Resources;
 
 using MobileCoreServices;

@@ -3,10 +3,12 @@ using Client;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Utilities.Mac;
 using Foundation;
 using System;
 using Client.Controls;
 using ObjCRuntime;
+using Daldevel.RemoteDesktopManager.Utilities.CommandLine;
 
 namespace Daldevel.RemoteDesktopManager
 {

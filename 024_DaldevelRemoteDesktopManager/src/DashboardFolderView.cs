@@ -2,11 +2,17 @@ using System;
 using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Brokers;
 using Daldevel.RemoteDesktopManager.Business;
 using Client;
+using Daldevel.RemoteDesktopManager.Business.Settings;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Controls;
+using Core.EventArg;
+using Core.Managers.Args;
+using Daldevel.RemoteDesktopManager.MacOS.Helper;
 using CoreMedia;
+using Daldevel.RemoteDesktopManager.MacOS;
 
 namespace Daldevel.RemoteDesktopManager
 {

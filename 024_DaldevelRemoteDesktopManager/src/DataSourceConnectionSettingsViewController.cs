@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using AppKit;
 using Client;
+using Client.Messages;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Forms;

@@ -2,6 +2,7 @@ using System;
 using AppKit;
 using Client;
 using Client.Scaffolds;
+using Core.Logs;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using AppKit;
 using Foundation;
 using Client;
+using Core.Utilities;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Interfaces;
 using Daldevel.RemoteDesktopManager.Managers;
 using static Client.SourceListView;
 

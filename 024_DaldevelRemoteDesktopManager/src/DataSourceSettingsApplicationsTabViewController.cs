@@ -1,10 +1,12 @@
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Macintosh.Presentation.Controllers;
 using Client;
 using Daldevel.UIGrid;
 using System;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
+using Client.MacMasterDetail;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -6,6 +6,9 @@ using CoreGraphics;
 using Daldevel.UIGrid;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Settings;
+using Daldevel.RemoteDesktopManager.Business.ApiService;
+using Daldevel.RemoteDesktopManager.Business.Settings.Enums;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager

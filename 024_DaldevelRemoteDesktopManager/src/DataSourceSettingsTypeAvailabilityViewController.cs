@@ -2,12 +2,17 @@ using System;
 using System.Collections.Generic;
 using AppKit;
 using Client;
+using Core.Managers;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Business.Settings;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Brokers;
+using Core.Types;
+using Daldevel.RemoteDesktopManager.MacOS.Helper;
 
 
 namespace Daldevel.RemoteDesktopManager

@@ -4,6 +4,7 @@ using System.Linq;
 using AppKit;
 using Client;
 using CoreGraphics;
+using Daldevel.IconLibrary;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

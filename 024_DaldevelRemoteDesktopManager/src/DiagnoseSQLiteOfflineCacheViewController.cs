@@ -4,6 +4,7 @@ using Client;
 using Core;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.CacheService;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;

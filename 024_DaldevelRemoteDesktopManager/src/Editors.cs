@@ -29,7 +29,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.TeamViewer;
 using Newtonsoft.Json;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Empty;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Web;
-using Daldevel.RemoteDesktopManager.Resources;
+using static Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.RemoteDesktopManager.Business.Connectors.ActiveSSH;
 using Daldevel.RemoteDesktopManager.Business.Connectors.AnyDesk;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Arca;

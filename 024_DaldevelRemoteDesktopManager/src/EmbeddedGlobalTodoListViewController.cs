@@ -4,6 +4,8 @@ using Foundation;
 using AppKit;
 
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Logging;
+using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,5 +1,6 @@
 using System;
 using Client;
+using MarkdownSharp;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -11,9 +11,11 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.PropertiesForms;
 
 using Client;
 using Core;
+using Device;
 using Daldevel.Utils;
 
 

@@ -1,7 +1,7 @@
 using System;
 using AppKit;
 using Core;
-using Core.axMSTSCLib;
+using static Core.axMSTSCLib;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Forms;

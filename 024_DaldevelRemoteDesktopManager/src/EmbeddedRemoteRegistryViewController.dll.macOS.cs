@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Foundation;
+using ServiceProxy;
 
 namespace Daldevel.RemoteDesktopManager
 {

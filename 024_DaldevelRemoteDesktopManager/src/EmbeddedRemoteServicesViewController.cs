@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using ObjCRuntime;
 using Client.Controls;
 using Core;
+using Daldevel.Utils.Mac;
 using System.Timers;
 
 namespace Daldevel.RemoteDesktopManager

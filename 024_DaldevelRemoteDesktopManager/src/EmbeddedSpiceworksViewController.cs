@@ -8,6 +8,7 @@ using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Databases;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,6 +1,7 @@
 using AppKit;
 using Foundation;
 using Client;
+using Daldevel.RemoteDesktopManager.Connectors;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Core.Graphics;
+using Client.RemoteDesktopManager.Views;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,5 +1,6 @@
 using AppKit;
 using CoreGraphics;
+using Core.Input;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;

@@ -2,6 +2,7 @@ using System;
 using Client;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Wrappers;
 using Foundation;
 using TabPage = Client.TabPage<Client.BaseViewController>;
 

@@ -2,6 +2,7 @@ using System;
 using AppKit;
 using Client;
 using Core.Graphics;
+using Daldevel.RemoteDesktopManager.Frames.Embedded;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;

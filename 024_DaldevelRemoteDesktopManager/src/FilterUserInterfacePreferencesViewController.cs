@@ -2,6 +2,7 @@ using AppKit;
 using Client;
 using Client.Controls;
 using Client.Scaffolds;
+using Client.Scaffolds.Controllers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;

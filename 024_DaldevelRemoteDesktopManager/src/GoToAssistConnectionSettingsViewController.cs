@@ -3,6 +3,7 @@ using System.Linq;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Scripting;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

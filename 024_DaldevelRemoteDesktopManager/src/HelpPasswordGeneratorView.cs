@@ -3,6 +3,7 @@ using AppKit;
 using Client;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Data;
+using Daldevel.RemoteDesktopManager.Frames;
 using Foundation;
 using ObjCRuntime;
 

@@ -3,6 +3,7 @@ using System;
 using Foundation;
 using AppKit;
 using Daldevel.Cryptography;
+using Daldevel.Cryptography.AES;
 using Daldevel.Cryptography.Argon2;
 using Daldevel.Hub.Lucid.Clients;
 using Daldevel.RemoteDesktopManager.Managers;

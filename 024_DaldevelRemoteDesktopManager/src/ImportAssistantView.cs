@@ -2,6 +2,8 @@ using System;
 using AppKit;
 using Client;
 using Core.Graphics;
+using Daldevel.RemoteDesktopManager.Connectors;
+using Daldevel.RemoteDesktopManager.Frames;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -5,6 +5,7 @@ using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Business.CsvFormat;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Posix;
 using Daldevel.RemoteDesktopManager.Services;

@@ -5,6 +5,7 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
+using MarkdownSharp;
 
 namespace Daldevel.RemoteDesktopManager
 {

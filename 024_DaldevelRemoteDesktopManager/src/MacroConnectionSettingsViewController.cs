@@ -2,6 +2,7 @@ using System;
 using AppKit;
 using Foundation;
 using Client;
+using Client.ViewsSetup;
 using Daldevel.RemoteDesktopManager.Business;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Managers;

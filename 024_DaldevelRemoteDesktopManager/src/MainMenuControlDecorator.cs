@@ -2,6 +2,7 @@ namespace Daldevel.RemoteDesktopManager
 {
     using AppKit;
     using Client;
+using Daldevel.Images;
     using Daldevel.RemoteDesktopManager.Decorators;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;

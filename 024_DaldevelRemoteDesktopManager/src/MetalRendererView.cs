@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using CoreGraphics;
 using Daldevel.RemoteConnections;
+using Daldevel.Wayk.Native.macOS;
 using Foundation;
 using Metal;
 using MetalKit;

@@ -8,10 +8,13 @@ using Foundation;
 using ObjCRuntime;
 
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.DotNetWrapper;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.PropertiesForms;
 
 using Client;
 using Core;
+using Device;
 
 	
 namespace Daldevel.RemoteDesktopManager

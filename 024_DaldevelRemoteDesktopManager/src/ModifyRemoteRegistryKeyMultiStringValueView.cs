@@ -8,6 +8,7 @@ using Foundation;
 using ObjCRuntime;
 
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.PropertiesForms;
 
 using Client;
 using Core;

@@ -9,6 +9,7 @@ using ObjCRuntime;
 using Client;
 
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.PropertiesForms;
 
 
 namespace Daldevel.RemoteDesktopManager

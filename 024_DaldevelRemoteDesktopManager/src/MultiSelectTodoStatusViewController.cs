@@ -8,6 +8,8 @@ using AppKit;
 
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Logging;
+using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Daldevel.RemoteDesktopManager
 {

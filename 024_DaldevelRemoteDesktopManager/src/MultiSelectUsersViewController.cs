@@ -8,6 +8,7 @@ using AppKit;
 
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Logging;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -5,6 +5,7 @@ using AppKit;
 using CoreGraphics;
 
 using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Generics;
 using Client;
 
 namespace Daldevel.RemoteDesktopManager

@@ -2,6 +2,7 @@ using Core;
 using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Generics;
 using Daldevel.Utils;
 
 using AppKit;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Generics;
 
 using Foundation;
 using AppKit;

@@ -5,6 +5,7 @@ using Client;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client.Controls;
+using Core.Types;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,4 +1,5 @@
 using Client;
+using Client.Presenters;
 using System;
 using AppKit;
 using Foundation;

@@ -1,6 +1,7 @@
 using AppKit;
 using Client;
 using CoreGraphics;
+using Daldevel.Images;
 using Foundation;
 using System;
 

@@ -6,6 +6,7 @@ using AppKit;
 using Client;
 using Client.Scaffolds;
 using Core;
+using Core.Windows;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -2,11 +2,14 @@ using System;
 
 using AppKit;
 using Client;
+using CloudConnectors;
 
 using Daldevel.RemoteDesktopManager.Business;
 
+using DaldevelOnePassword;
 
 using Foundation;
+using RemoteDesktopManager.Presenter;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -6,7 +6,10 @@ using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.ViewHelpers;
 using Daldevel.Utils;
+using Core.Types.Geometry;
+using Core.Types.Geometry.Struct;
 using Client;
 
 namespace Daldevel.RemoteDesktopManager

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AppKit;
+using CloudConnectors;
 using CoreGraphics;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business;
@@ -8,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using ObjCRuntime;
+using RemoteDesktopManager.Presenter;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -6,6 +6,7 @@ using System.CodeDom.Compiler;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Commands;
 using CoreGraphics;
 using Client.Scaffolds;
 

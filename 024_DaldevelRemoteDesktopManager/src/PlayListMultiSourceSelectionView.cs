@@ -1,6 +1,7 @@
 using System;
 using AppKit;
 using Client;
+using Core.Console.MultiSession;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Controls;

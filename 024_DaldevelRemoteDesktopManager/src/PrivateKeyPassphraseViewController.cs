@@ -4,6 +4,7 @@ using Foundation;
 using Client;
 using Daldevel.RemoteDesktopManager.Managers;
 using Core.Data;
+using Core.Types;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager

@@ -4,6 +4,7 @@ using Client.Controls;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using Client;
+using Client.Mac.PasswordManagement;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -6,6 +6,7 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
+using Client.ViewModels.ConnectionSettings;
 using Client.Controls;
 using Exception = System.Exception;
 using System.Security;

@@ -3,6 +3,7 @@ using AppKit;
 using Foundation;
 using Client;
 using Client.Controls;
+using Core.Types;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

@@ -2,6 +2,7 @@ using System;
 using AppKit;
 using Client;
 using Core.Graphics;
+using Core.Utilities;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

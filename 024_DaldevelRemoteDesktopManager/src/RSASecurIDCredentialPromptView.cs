@@ -1,6 +1,7 @@
 using System;
 using AppKit;
 using Foundation;
+using Client.Controls.Graphics;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -3,8 +3,10 @@ using System.Drawing;
 using AppKit;
 using Core;
 using Core.Graphics;
+using Daldevel.RemoteDesktopManager.Business.Data;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Managers.Data;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager

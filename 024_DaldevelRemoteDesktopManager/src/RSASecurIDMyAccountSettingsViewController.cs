@@ -4,8 +4,10 @@ using System.Collections.Generic;
 using AppKit;
 using Core;
 using Core.Graphics;
+using Daldevel.RemoteDesktopManager.Business.Data;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Managers.Data;
 using Daldevel.RemoteDesktopManager.Properties;
 
 

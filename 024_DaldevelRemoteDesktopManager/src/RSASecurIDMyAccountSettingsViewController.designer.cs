@@ -1,6 +1,7 @@
 using CoreGraphics;
 using Foundation;
 using ObjCRuntime;
+using SpinnerImages;
 
 namespace Daldevel.RemoteDesktopManager
 {

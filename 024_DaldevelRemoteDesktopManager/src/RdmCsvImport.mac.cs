@@ -5,6 +5,7 @@ using Daldevel.UIGrid;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Imports;
 using Daldevel.RemoteDesktopManager.Properties;
 using AppKit;
 using Client;

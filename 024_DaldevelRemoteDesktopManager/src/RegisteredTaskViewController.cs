@@ -10,6 +10,7 @@ using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Utils.Mac;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

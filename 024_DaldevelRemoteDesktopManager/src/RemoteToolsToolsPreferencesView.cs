@@ -3,8 +3,10 @@ using Foundation;
 using AppKit;
 using CoreGraphics;
 using CoreAnimation;
+using RemoteDesktopManager.Mac;
 using Client;
 using Client.Interfaces;
+using Daldevel.MacMMTabBar;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -2,6 +2,7 @@ using System;
 using AppKit;
 using Client.Controls;
 using Client.Scaffolds;
+using Core.GraphicsImplementation.NSImageExtensions;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;

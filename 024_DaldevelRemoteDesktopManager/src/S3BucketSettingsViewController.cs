@@ -1,6 +1,7 @@
 using System;
 using AppKit;
 using Client;
+using Core.Interop;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 

@@ -4,6 +4,7 @@ using AppKit;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Managers.Components;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;
 using Client.Controls;

@@ -6,12 +6,14 @@ using AppKit;
 using CoreGraphics;
 
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DatabaseResult;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
 using Client;
 using Client.Controls;
+using Daldevel.RemoteDesktopManager.Business.Licensing;
 
 using DialogResult = System.Windows.Forms.DialogResult;
 

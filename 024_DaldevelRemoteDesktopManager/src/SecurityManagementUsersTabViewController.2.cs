@@ -4,7 +4,7 @@ using Client.Controls;
 using Client.Scaffolds;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.DataSources.SecuritySubDataSource;
+using static Daldevel.RemoteDesktopManager.Business.DataSources.SecuritySubDataSource;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

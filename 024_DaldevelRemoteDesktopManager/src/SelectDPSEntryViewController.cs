@@ -4,6 +4,8 @@ using System.Linq;
 using AppKit;
 using Client;
 using Foundation;
+using Client.Mac;
+using Client.Mac.PasswordManagement;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;

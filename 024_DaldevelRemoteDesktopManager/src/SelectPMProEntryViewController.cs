@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using AppKit;
 using Client;
 using Client.Scaffolds;
+using Core.Clients;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -4,6 +4,7 @@ using System.Linq;
 using AppKit;
 using Client;
 using Core;
+using Core.Interfaces;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;

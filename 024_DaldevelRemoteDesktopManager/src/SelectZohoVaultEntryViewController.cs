@@ -3,6 +3,7 @@ using CoreGraphics;
 using Foundation;
 using AppKit;
 using Client;
+using Core.Managers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using PasswordManagerAccess.ZohoVault;

@@ -4,6 +4,7 @@ using CoreGraphics;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;
+using Client.Classes;
 using Daldevel.RemoteDesktopManager.Managers;
 using Kernel = Daldevel.RemoteDesktopManager.Kernel;
 

@@ -1,6 +1,7 @@
 using System;
 using AppKit;
 using Client;
+using Client.Classes;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Managers;

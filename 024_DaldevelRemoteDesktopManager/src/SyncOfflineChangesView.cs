@@ -1,8 +1,12 @@
 using System;
+using Core.Enums;
 using Core.Graphics;
 using Client;
 using Foundation;
+using SharpGL;
+using Core.Events;
 using AppKit;
+using Daldevel.Utils.Mac;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using AppKit;
 using Client;
 using Client.Scaffolds;
+using Daldevel.Javascript.Business.Options;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

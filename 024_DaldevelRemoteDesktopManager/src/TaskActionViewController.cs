@@ -4,6 +4,7 @@ using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Utils.Mac;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

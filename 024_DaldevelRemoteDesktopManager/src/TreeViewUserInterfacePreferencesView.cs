@@ -3,8 +3,11 @@ using Foundation;
 using AppKit;
 using CoreGraphics;
 using CoreAnimation;
+using RemoteDesktopManager.Mac;
 using Client;
 using Client.Interfaces;
+using Daldevel.MacMMTabBar;
+using Daldevel.RemoteDesktopManager.Business.Settings.Presentation;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -3,11 +3,14 @@ using Foundation;
 using AppKit;
 using Client;
 using Core;
+using Core.Environments;
 using Core.Data;
+using Core.Windows;
 using PasswordManagerAccess.Common;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Client.RemoteDesktopManager.Business;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Properties;
 

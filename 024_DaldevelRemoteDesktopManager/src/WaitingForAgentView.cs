@@ -1,6 +1,7 @@
 using System;
 using Client;
 using Foundation;
+using Foundation.Mac;
 
 namespace Daldevel.RemoteDesktopManager
 {

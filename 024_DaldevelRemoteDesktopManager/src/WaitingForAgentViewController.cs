@@ -5,6 +5,7 @@ using Client;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
+using Foundation.Mac;
 using Timer = System.Timers.Timer;
 
 namespace Daldevel.RemoteDesktopManager

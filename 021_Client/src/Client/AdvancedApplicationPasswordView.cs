@@ -3,9 +3,11 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Data;
+using Daldevel.RemoteDesktopManager.DotNet;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
+using PassMan.Client.Data.OnePassword;
 using ImageResources = Daldevel.RemoteDesktopManager.Managers.ImageResources;
 
 namespace Client

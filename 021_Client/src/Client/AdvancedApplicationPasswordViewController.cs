@@ -1,6 +1,7 @@
 using System;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.DotNet;
 namespace Client
 {
 	[Register("AdvancedApplicationPasswordViewController")]

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Exceptions;
 using Client.Scaffolds;
 using static Daldevel.RemoteDesktopManager.AttachmentViewController;
 

@@ -1,5 +1,7 @@
 using System;
+using Client.ViewControllers;
 using Daldevel.RemoteDesktopManager.Business.Attributes;
+using Daldevel.RemoteDesktopManager.Business.PresentationModels;
 
 namespace Client
 {

@@ -2,6 +2,7 @@ using Foundation;
 
 using AppKit;
 
+using MJLib.MacBuilder;
 using System;
 
 namespace Client

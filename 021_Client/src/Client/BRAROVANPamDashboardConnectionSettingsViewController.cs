@@ -10,6 +10,7 @@ using Client;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Providers;
 using DRDM = Daldevel.RemoteDesktopManager;
 using DRDMBUSINESS = Daldevel.RemoteDesktopManager.Business;
 using DRDMKERNEL = Daldevel.RemoteDesktopManager.Kernel;

@@ -1,6 +1,7 @@
 using System;
 using AppKit;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Commands;
 using Daldevel.RemoteDesktopManager.Localizations;
 using Daldevel.RemoteDesktopManager.Managers;
 using ObjCRuntime;

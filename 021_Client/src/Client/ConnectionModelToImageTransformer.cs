@@ -3,6 +3,7 @@ using CoreGraphics;
 using Client.Helpers;
 using Client.Localization;
 using Client.Scaffolds;
+using Daldevel.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;

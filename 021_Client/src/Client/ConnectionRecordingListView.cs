@@ -2,6 +2,7 @@ using System.Security.Cryptography;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business.Recording;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.UIGridViews;
 using Foundation;
 using ObjCRuntime;
 using CoreGraphics;

@@ -3,6 +3,7 @@ using Daldevel.Wayk;
 using Foundation;
 
 using AppKit;
+using Daldevel.RemoteDesktopManager.Applications.Apple;
 using Daldevel.RemoteDesktopManager.Business;
 using CoreGraphics;
 

@@ -10,6 +10,7 @@ namespace Client
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Services;
     using Daldevel.WaykDen.Credentials;
+using Daldevel.WaykDen.Entities;
     using Foundation;
     using Client.Controls;
 

@@ -3,7 +3,9 @@ using System.Windows.Forms;
 
 using AppKit;
 using CoreGraphics;
+using Daldevel.RemoteDesktopManager.Businesses;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Models;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using WebKit;

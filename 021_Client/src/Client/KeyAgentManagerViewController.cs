@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using AppKit;
 using Client.Controls;
-using Daldevel.Protocols.DAgent;
+using static Daldevel.Protocols.DAgent;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

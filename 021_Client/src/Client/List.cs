@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Foundation;
 using AppKit;
+using Daldevel.RemoteDesktopManager.Business.ListImplementation;
 using System.ComponentModel.Design;
 
 namespace Client

@@ -1,6 +1,7 @@
 using System;
 using AppKit;
 using CoreGraphics;
+using Daldevel.Cloud.ApiWrapper.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Kernel;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using AppKit;
 using CoreGraphics;
+using Daldevel.Cloud.ApiWrapper.Helpers;
 using Daldevel.Cloud.ApiWrapper.Models;
 using Daldevel.Hub.Core;
 using Daldevel.RemoteDesktopManager.Business;

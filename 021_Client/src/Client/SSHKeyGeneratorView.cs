@@ -2,6 +2,7 @@ using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using System;
+using Daldevel.ResourcesManagement;
 
 namespace Client
 {

@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using System.Windows.Forms;
+using Daldevel.RemoteDesktopManager.DotNet;
 
 namespace Client
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.MacUI.Observing;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Server.ApiWrapper.Models.Pam.Dto;
 using Daldevel.Server.Managers.Pam.Enums;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AppKit;
 using Foundation;
+using Daldevel.Graphics;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;

@@ -2,6 +2,7 @@ using System;
 using AppKit;
 using Client;
 using CoreGraphics;
+using Daldevel.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Localizations;

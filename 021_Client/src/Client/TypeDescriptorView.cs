@@ -4,6 +4,7 @@ using AppKit;
 using Foundation;
 using CoreGraphics;
 
+using Daldevel.Graphics;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Client

@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Localizations;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager;
 using Client.Scaffolds;
+using Daldevel.Utils.Mac;
 using Core;
 using Daldevel.Utils;
 

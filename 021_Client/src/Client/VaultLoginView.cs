@@ -2,6 +2,7 @@ using System;
 using AppKit;
 using Daldevel.Utils;
 using Foundation;
+using MarkdownSharp;
 
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;

@@ -1,3 +1,4 @@
+using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Daldevel.RemoteDesktopManager.Decorators
 {

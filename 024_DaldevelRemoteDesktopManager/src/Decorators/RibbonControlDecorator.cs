@@ -4,8 +4,11 @@ using System.Linq;
 
 using Client;
 using Client.Controls;
+using Client.Mac.Forms;
+using Client.Mac.Forms.BaseForms;
 
 using Daldevel.Utils;
+using Daldevel.Utils.Mac;
 using Daldevel.Resources.Mac.StringTable;
 
 using Foundation;
@@ -13,6 +16,7 @@ using AppKit;
 using CoreGraphics;
 
 using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Windows;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
@@ -21,6 +25,10 @@ using Daldevel.RemoteDesktopManager.Services;
 
 using EmbeddedViewManager = Daldevel.RemoteDesktopManager.Managers.EmbeddedViewManager;
 
+using Daldevel.RemoteDesktopManager.Types;
+using Daldevel.RemoteDesktopManager.Managers.Intranet;
+using Daldevel.Images.Mac;
+using Daldevel.RemoteDesktopManager.StrongTypes.Ribbon;
 
 namespace Daldevel.RemoteDesktopManager.Decorators
 {

@@ -3,6 +3,7 @@ using AppKit;
 using CoreGraphics;
 using System.Linq;
 using System.Collections.Generic;
+using Client.Classes;
 using Client.Controls;
 using Core;
 using Core.Data;

@@ -12,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client;
 using Client.Controls;
+using Daldevel.RemoteDesktopManager.AddOn.PasswordManagement;
 
 namespace Daldevel.RemoteDesktopManager.EmailDataEntrySettings
 {

@@ -9,13 +9,24 @@ using Client;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
+using Client.AuthenticationServices;
+using Daldevel.RemoteDesktopManager.Compatibility;
 using System.Collections.Concurrent;
 using System.Text.RegularExpressions;
+using Client.ViewController;
+using Client.Interface;
+using Core.Shell;
+using Core.Environments;
 using Core.Data;
 using RemoteDesktopManager.AddOn;
+using Core.IO;
 
 using Core.Graphics;
+using Core.ExtensionMethods;
+using Core.Managers;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Forms.Embedded;
+using Daldevel.AutomationServerExtended;
 using Daldevel.RemoteDesktopManager.Data;
 
 
@@ -27,6 +38,7 @@ using AppKit;
 using CoreGraphics;
 using WebKit;
 using Client.Mac;
+using MonoMac.UIAdapter;
 
 #endif
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Daldevel.RemoteDesktopManager.Presenters;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;

@@ -1,5 +1,6 @@
 using AppKit;
 using Client;
+using Daldevel.Images;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;

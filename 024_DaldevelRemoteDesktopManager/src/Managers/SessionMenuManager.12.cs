@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Macro;
 using Client.Scaffolds;
 
 namespace Daldevel.RemoteDesktopManager.Managers

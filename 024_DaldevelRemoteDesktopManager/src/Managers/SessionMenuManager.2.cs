@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business.Importers;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Tools;
 using Daldevel.Utils;
 using Foundation;
 using RemoteDesktopManager.AddOn;

@@ -5,15 +5,26 @@ using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Wizard;
 using Daldevel.NativeHelper;
 using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Presenters;
+using Daldevel.RemoteDesktopManager.Views.Components;
 using System.ComponentModel.DataAnnotations;
+using Daldevel.RemoteDesktopManager.Wizard.RemoteDesktop;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.Utils;
 using Client;
 
 #if __MAC__
+using Daldevel.RemoteDesktopManager.Updater;
+using Client.Selectors;
 using Client.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Wizard.WebBrowser;
+using Core.Windows;
+using Client.UserGuides;
+using UIKit;
+using Daldevel.RemoteDesktopManager.ImportAssistant;
 
 #endif
 

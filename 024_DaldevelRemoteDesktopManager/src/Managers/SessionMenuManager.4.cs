@@ -9,6 +9,8 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
+using Client.Mac.Forms;
+using Daldevel.RemoteDesktopManager.Networking.Shared.Data.Scope;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

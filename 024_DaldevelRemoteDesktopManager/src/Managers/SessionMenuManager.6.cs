@@ -1,14 +1,25 @@
 using System;
 using System.Collections.Generic;
 using Client;
+using Client.ViewModel;
 using Daldevel.RemoteDesktopManager.AddOn;
 using Core.Graphics;
 using Core.Data;
+using Core.Data.Templates;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using System.Timers;
+using Core.Data.VirtualTools;
+using Client.Presenter;
+using Daldevel.Device;
+using Daldevel.Macro;
+using Core.Macro;
 using Timer = System.Timers.Timer;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using Core.Helpers;
+using Core.Data.Attachments;
+using Client.Internal;
+using Daldevel.RemoteEntryPipeMsg;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -1,12 +1,16 @@
 using Client;
+using Core.Forms;
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Data.Business;
+using Daldevel.RemoteDesktopManager.Database.BusinessObject;
+using Daldevel.RemoteDesktopManager.Enums;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Services;
 using System.Collections.Generic;
 using Core.Graphics;
+using Daldevel.RemoteDesktopManager.GenericConnection;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

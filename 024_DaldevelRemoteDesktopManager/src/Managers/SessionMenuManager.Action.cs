@@ -3,11 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.ActiveDirectory;
+using Daldevel.RemoteDesktopManager.ConnectionProviders;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Client;
+using Daldevel.RemoteDesktopManager.Business.Tag;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Daldevel.RemoteDesktopManager.Managers

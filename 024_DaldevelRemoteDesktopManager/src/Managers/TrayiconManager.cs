@@ -13,6 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     using Daldevel.RemoteDesktopManager.Forms;
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.Utils;
+using Daldevel.Utils.Mac;
     using Foundation;
 
     public static class TrayiconManager

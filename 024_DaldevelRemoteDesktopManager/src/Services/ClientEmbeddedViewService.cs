@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.Controls;
 using Daldevel.RemoteDesktopManager;
 using IMenuItem = Client.IToolStripMenuItem;
 using CoreGraphics;

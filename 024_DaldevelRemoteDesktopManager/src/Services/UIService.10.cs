@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using AppKit;
 using Foundation;
 using CoreGraphics;
+using BrightIdeasSoftware;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Decorators;
@@ -13,6 +14,7 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Client;
 using Core;
 using TeamPassManagement;
+using Daldevel.Controls;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {

@@ -7,6 +7,7 @@ using WebKit;
 using CoreGraphics;
 
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Settings;
 
 
 

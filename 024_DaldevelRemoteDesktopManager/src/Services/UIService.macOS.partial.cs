@@ -23,7 +23,7 @@ using Newtonsoft.Json;
 using PasswordManagerAccess.IPassLib;
 using PasswordManagerAccess.Common;
 using static System.PlatWrapper;
-using Daldevel.RemoteDesktopManager.Resources;
+using static Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.Cloud.ApiWrapper.ApiModels;
 using Daldevel.Resources;
 using Daldevel.VMware;

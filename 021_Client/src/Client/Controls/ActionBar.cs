@@ -7,6 +7,7 @@ using ObjCRuntime;
 using System.Collections.Generic;
 using System.Linq;
 using RemoteDesktopManager.Business;
+using RemoteDesktopManager.NativeUI;
 using Daldevel.Utils;
 
 namespace Client.Controls

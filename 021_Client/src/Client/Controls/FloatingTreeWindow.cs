@@ -4,11 +4,14 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.SessionLayers;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Data;
+using Daldevel.RemoteDesktopManager.SessionLayers.SessionSockets;
+using Daldevel.Utils.Mac;
 
 namespace Client.Controls
 {

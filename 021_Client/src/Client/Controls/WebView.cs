@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Gtk;
+using Services.Managers;
 using Application = Gtk.Application;
 
 namespace Client.Controls

@@ -1,5 +1,6 @@
 using AppKit;
 using Daldevel.RemoteDesktopManager;
+using static Daldevel.RemoteDesktopManager.Resources;
 using System;
 using System.Linq;
 using System.Threading;
@@ -7,6 +8,7 @@ using Daldevel.Sparkle;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Windows;
 
 namespace Client.Helpers;
 

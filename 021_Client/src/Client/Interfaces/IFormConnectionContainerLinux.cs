@@ -2,6 +2,7 @@ namespace Client.Interfaces;
 
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Plugins;
 
 /// <summary>
 /// Contract a Linux session window offers to the connection container.

@@ -1,4 +1,5 @@
 using Client.Helpers;
+using Client.Models.MenuItemModel;
 using Client.Views.Embedded;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;

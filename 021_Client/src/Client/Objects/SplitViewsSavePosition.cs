@@ -1,5 +1,6 @@
 using System;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Client.Objects
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using AppKit;
 using Foundation;
 
+using RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;

@@ -7,6 +7,7 @@ using AppKit;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Mac;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.Graphics;
 
 namespace Client.Scaffolds
 {

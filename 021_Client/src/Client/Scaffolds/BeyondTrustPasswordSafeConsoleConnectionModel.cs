@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager;
 using System.ComponentModel;
 using System.Dynamic;
 using System.Linq;
+using Daldevel.RemoteDesktopManager.Business.ProtocolOptions;
 
 namespace Client.Scaffolds
 {

@@ -4,7 +4,10 @@ using System.Linq;
 using AppKit;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.MacKeyServices.Enums;
+using Daldevel.MacKeyServices;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Managers.Implementation;
 using Foundation;
 using static Daldevel.RemoteDesktopManager.Extensions;
 

@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Daldevel.Assets;
+using Daldevel.RemoteDesktopManager.Base;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Tools;
+using Daldevel.RemoteDesktopManager.Tools.ToolsStore;
 using Daldevel.Utils;
 using Foundation;
 

@@ -6,7 +6,10 @@ namespace Client.Scaffolds {
 	using ObjCRuntime;
 	using System.Linq;
 	using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business.Settings;
 	using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Preferences;
+using Daldevel.RemoteDesktopManager.Localization;
 
 	public class ConnectionOTPModel : NSObject {
 

@@ -1,9 +1,12 @@
 using AppKit;
 using Foundation;
+using MSTSCLib;
 
+using Daldevel.Crypto;
 using Daldevel.IdentityModel;
 
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.ExternalCredentialProviders;
 
 namespace Client.Scaffolds
 {

@@ -4,6 +4,7 @@ using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Business.ExternalConnect.CredentialSource;
 using System.Linq;
 
 namespace Client.Scaffolds

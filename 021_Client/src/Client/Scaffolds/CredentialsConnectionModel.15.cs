@@ -2,9 +2,12 @@ using System;
 using AppKit;
 using Foundation;
 using System.Runtime;
+using Client.ViewControllers;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.MMTabBar.Mac;
 using RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Plugin;
 
 namespace Client.Scaffolds
 {

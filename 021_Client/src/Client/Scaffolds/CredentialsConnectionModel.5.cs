@@ -1,9 +1,12 @@
 using Foundation;
 using AppKit;
+using Daldevel.Images;
 using Daldevel.UIGrid;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Data;
+using Daldevel.Shell.Mac;
 using Daldevel.Resources;
+using Daldevel.Style.Data;
 
 namespace Client.Scaffolds
 {

@@ -1,4 +1,5 @@
 using AppKit;
+using Client.ViewControllers;
 using CoreGraphics;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;

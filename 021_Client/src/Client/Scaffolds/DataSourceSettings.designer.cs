@@ -4,6 +4,7 @@ using Foundation;
 using System.CodeDom.Compiler;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.General;
 
 namespace Client.Scaffolds
 {

@@ -1,4 +1,5 @@
 using Foundation;
+using Client.Supervisors;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Client.Scaffolds

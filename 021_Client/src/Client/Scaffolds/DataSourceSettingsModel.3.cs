@@ -3,6 +3,7 @@ using AppKit;
 using Client.Localization;
 using Foundation;
 using System.Timers;
+using Daldevel.Crypto;
 using System.Security;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Managers;

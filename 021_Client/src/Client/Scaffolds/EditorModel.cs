@@ -7,7 +7,10 @@ using ObjCRuntime;
 using CoreGraphics;
 
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Presenter;
 using Daldevel.RemoteDesktopManager.Data;
+using Daldevel.RemoteDesktopManager.Commands;
+using Client.ViewControllers;
 
 namespace Client.Scaffolds{
 	public class PasswordHistoryModel : NSObject

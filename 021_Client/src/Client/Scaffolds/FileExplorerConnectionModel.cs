@@ -2,6 +2,7 @@ using System;
 using AppKit;
 using Foundation;
 using CoreGraphics;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using System.Linq;

@@ -3,6 +3,7 @@ using System.Linq;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
 using System.ComponentModel;
+using Client.Scaffolds.MacViewController;
 using Daldevel.RemoteDesktopManager;
 
 

@@ -5,6 +5,7 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
+using ModelFramework;
 
 namespace Client.Scaffolds
 {

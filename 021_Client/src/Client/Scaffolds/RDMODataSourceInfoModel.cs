@@ -1,5 +1,6 @@
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Business.ViewModels;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Security;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers.Entities;
-using Daldevel.RemoteDesktopManager.Business.DataSource;
+using static Daldevel.RemoteDesktopManager.Business.DataSource;
 using Daldevel.RemoteDesktopManager;
 
 namespace Client.Scaffolds

@@ -1,4 +1,5 @@
 using System.Security.Cryptography;
+using Daldevel.MMTabBar.Controls;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
 

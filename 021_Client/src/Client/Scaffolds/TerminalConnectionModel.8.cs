@@ -1,6 +1,7 @@
 using Foundation;
 using System.Runtime.CompilerServices;
 using Daldevel.RemoteDesktopManager.Business;
+using RemoteDesktopManager.DotNet;
 
 namespace Client.Scaffolds
 {

@@ -5,6 +5,7 @@ using AppKit;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Attributes;
+using Daldevel.Utils.Mac;
 
 namespace Client.Scaffolds
 {

@@ -5,8 +5,10 @@ using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Hub.Interoperability.Common;
 using Daldevel.RemoteDesktopManager.Localizations;
+using Daldevel.RemoteDesktopManager.Business.Macintosh;
 using System.ComponentModel;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.UtilsMac;
 
 namespace Client.Scaffolds
 {

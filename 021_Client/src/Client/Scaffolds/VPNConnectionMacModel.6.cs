@@ -3,6 +3,7 @@ using System.Linq;
 using Foundation;
 using AppKit;
 using CoreGraphics;
+using Daldevel.Utils.Mac;
 
 namespace Client.Scaffolds
 {

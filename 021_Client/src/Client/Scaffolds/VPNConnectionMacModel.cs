@@ -4,6 +4,7 @@ using CoreGraphics;
 using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.DotNet;
 using Daldevel.RemoteDesktopManager.AddOn;
 
 namespace Client.Scaffolds

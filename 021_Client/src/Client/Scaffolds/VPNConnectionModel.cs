@@ -7,8 +7,11 @@ using Foundation;
 using AppKit;
 
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.DotNet;
 
 using RemoteDesktopManager.AddOn;
+using RemoteDesktopManager.AddOn.Wake;
+using RemoteDesktopManager.AddOn.SSHTunnel;
 
 namespace Client.Scaffolds {
 	public partial class VPNConnectionModel : NSObject

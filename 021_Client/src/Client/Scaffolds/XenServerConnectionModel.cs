@@ -3,6 +3,7 @@ using System.Linq;
 using System.ComponentModel;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.DataSources;
 
 namespace Client.Scaffolds
 {

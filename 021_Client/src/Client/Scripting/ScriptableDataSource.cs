@@ -1,5 +1,6 @@
 using System;
 using AppKit;
+using Client.Edition;
 using Client.Scaffolds;
 using Foundation;
 using Daldevel.RemoteDesktopManager;

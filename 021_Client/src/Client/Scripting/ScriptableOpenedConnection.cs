@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
 using Foundation;
+using Daldevel.RemoteDesktopManager.Presenters;
 
 namespace Client.Scripting
 {

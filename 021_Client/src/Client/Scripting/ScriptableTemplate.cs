@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using AppKit;
+using Client.Edition;
 using Client.Scaffolds;
 using Foundation;
 using Daldevel.RemoteDesktopManager;

@@ -3,7 +3,7 @@
 using Client.Helpers;
 using Client.Views;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.OptionManager;
+using static Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using System;
 
 namespace Client.Windows

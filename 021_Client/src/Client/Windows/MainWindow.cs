@@ -21,6 +21,7 @@ using Daldevel.RemoteDesktopManager.Services.Managers;
 using Gdk;
 using Gtk;
 using GLib;
+using GUI.GtkSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 using System;
 using Daldevel.RemoteDesktopManager;
-using Daldevel.RemoteDesktopManager.Business.ProductLicense;
+using static Daldevel.RemoteDesktopManager.Business.ProductLicense;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;

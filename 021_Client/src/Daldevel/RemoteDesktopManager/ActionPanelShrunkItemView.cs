@@ -2,6 +2,7 @@ using AppKit;
 using Client;
 using CoreGraphics;
 using Daldevel.Cloud.ApiWrapper;
+using Daldevel.Cloud.ApiWrapper.Messages;
 using Foundation;
 using ObjCRuntime;
 

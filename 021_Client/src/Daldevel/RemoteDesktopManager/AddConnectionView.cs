@@ -1,4 +1,5 @@
 using System;
+using Core.Data;
 using AppKit;
 using Foundation;
 

@@ -4,6 +4,7 @@ using Client;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Resources;
 
 namespace Daldevel.RemoteDesktopManager
 {

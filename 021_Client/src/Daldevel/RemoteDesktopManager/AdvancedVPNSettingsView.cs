@@ -4,6 +4,7 @@ using AppKit;
 
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.Rdp.Wrapper;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -7,6 +7,7 @@ using Foundation;
 using System;
 using System.IO;
 using Client.Controls;
+using Client.ServerSettings.AccessControl;
 using Client.Scaffolds;
 using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 

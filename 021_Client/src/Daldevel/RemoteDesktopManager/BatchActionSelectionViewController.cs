@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using Client;
+using Client.Mac;
 using Client.Scaffolds;
 using AppKit;
 

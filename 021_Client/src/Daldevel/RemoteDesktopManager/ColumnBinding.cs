@@ -8,6 +8,7 @@ using Action = System.Action;
 using DataTable = System.Data.DataTable;
 using DateTime = System.DateTime;
 using Application = Gtk.Application;
+using Daldevel.Rpc;
 
 namespace Daldevel.RemoteDesktopManager;
 

@@ -4,6 +4,7 @@ namespace Daldevel.RemoteDesktopManager
 
     using AppKit;
     using Client;
+using Client.Utils.Extensions;
     using Daldevel.RemoteDesktopManager.Business;
 
     using Foundation;

@@ -1,4 +1,5 @@
 using System;
+using Daldevel.RemoteDesktopManager.Business.Settings;
 using Foundation;
 using AppKit;
 using Client;

@@ -3,6 +3,7 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.Resources;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

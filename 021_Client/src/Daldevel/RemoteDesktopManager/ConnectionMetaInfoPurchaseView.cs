@@ -2,6 +2,7 @@ using System;
 using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.Resources;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -4,6 +4,7 @@ using Foundation;
 using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Data;
+using Daldevel.RemoteDesktopManager.Localization;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -16,6 +16,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
+using Daldevel.Utils.Mac;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -8,6 +8,7 @@ namespace Daldevel.RemoteDesktopManager
 	using Daldevel.UIGrid;
 	using RemoteDesktopManager.Business;
 	using RemoteDesktopManager.AddOn;
+using Daldevel.Proxy;
     using Daldevel.FreeRDP.Wrapper;
 
     [RegisterAttribute("ConnectionVPNAdvancedSettingsView")]

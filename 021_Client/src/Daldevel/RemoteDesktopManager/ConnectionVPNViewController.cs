@@ -10,10 +10,12 @@ using Daldevel.RemoteDesktopManager.Business;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
+using Daldevel.RemoteDesktopManager.Plugins;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Daldevel.SpiceworksManagement;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.ActionServices;
 namespace Daldevel.RemoteDesktopManager
 {
     [Register ("ConnectionVPNViewController")]

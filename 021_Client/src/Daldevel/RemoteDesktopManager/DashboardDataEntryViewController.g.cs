@@ -3,6 +3,7 @@ using System;
 using AppKit;
 using Client;
 using Client.Controls;
+using Client.Controls.Table;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Scaffolds;
+using Daldevel.RemoteDesktopManager.Business.Connectors.InitializationArgs;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+using static Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
 using Daldevel.RemoteDesktopManager.Business.Logic;
 using Daldevel.RemoteDesktopManager.Business.Managers;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -1,6 +1,7 @@
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Core.Interfaces.Managers;
 using Foundation;
 using AppKit;
 

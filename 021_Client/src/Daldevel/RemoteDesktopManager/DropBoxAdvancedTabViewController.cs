@@ -2,6 +2,7 @@ using System;
 
 using Foundation;
 using AppKit;
+using MMTabBar;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager;

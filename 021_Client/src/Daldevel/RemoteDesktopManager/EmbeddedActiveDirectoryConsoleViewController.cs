@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;

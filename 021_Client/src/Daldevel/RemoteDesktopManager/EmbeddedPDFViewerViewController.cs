@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Services.Helpers;
 using Daldevel.Utils;
 using Foundation;
 using ObjCRuntime;

@@ -5,7 +5,7 @@ using Client.Controls;
 using Client.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Resources;
+using static Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.RemoteDesktopManager.Services;
 using WebKit;
 using WebView = WebKit.WebView;

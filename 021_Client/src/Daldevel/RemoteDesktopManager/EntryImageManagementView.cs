@@ -2,13 +2,16 @@ using System.CodeDom.Compiler;
 using AppKit;
 using Client;
 using CoreGraphics;
+using Daldevel.Images;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Managers.Mini.Cells;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Foundation;
 using ObjCRuntime;
+using RemoteDesktopManager.Business.Images;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,14 +1,17 @@
 using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.i18n;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
+using Daldevel.Utils.General.Extension;
 using Foundation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Daldevel.Utils.Mac.Impl;
 using ImageList = Core.Graphics.ImageList;
 
 namespace Daldevel.RemoteDesktopManager

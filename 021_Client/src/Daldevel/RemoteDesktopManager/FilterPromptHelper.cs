@@ -3,6 +3,7 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;
+using UIKit;
 using Newtonsoft.Json;
 using Daldevel.RemoteDesktopManager.Enums;
 

@@ -4,6 +4,7 @@ using AppKit;
 using Foundation;
 using System.Timers;
 using Client;
+using Daldevel.RemoteDesktopManager.Business.WebAuthentication;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 

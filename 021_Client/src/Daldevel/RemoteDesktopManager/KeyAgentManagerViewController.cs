@@ -4,7 +4,7 @@ using AppKit;
 using Client;
 using Client.Controls;
 using CoreGraphics;
-using Daldevel.Protocols.DAgent;
+using static Daldevel.Protocols.DAgent;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
 using System.Timers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Extensions;
+using static Daldevel.RemoteDesktopManager.Extensions;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,5 +1,6 @@
 using System;
 using AppKit;
+using ApplicationKit.macOS;
 using Foundation;
 using Client;
 using Daldevel.Drawing;

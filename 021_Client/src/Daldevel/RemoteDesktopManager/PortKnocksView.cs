@@ -4,9 +4,15 @@ using Foundation;
 using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.BusinessObjects;
 using CoreGraphics;
+using Daldevel.RemoteDesktopManager.Tasks;
+using Client.ViewControllers.VaultPassword;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.BusinessObjects.DataSources;
+using Daldevel.RemoteDesktopManager.Data.Models;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Data.Models.RDMHubModels;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -5,7 +5,9 @@ namespace Daldevel.RemoteDesktopManager
     using Foundation;
     using AppKit;
     using Client;
+using Daldevel.RemoteDesktopManager.Data.Models;
     using Daldevel.RemoteDesktopManager.Properties;
+using Core.Forms;
     using Core;
     using Newtonsoft.Json;
 

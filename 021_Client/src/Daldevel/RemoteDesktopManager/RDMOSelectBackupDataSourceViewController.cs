@@ -6,7 +6,9 @@ namespace Daldevel.RemoteDesktopManager
     using System.Linq;
     using AppKit;
     using Client;
+using Daldevel.RemoteDesktopManager.Data.Models;
     using Daldevel.RemoteDesktopManager.Properties;
+using Core.Forms;
     using Core;
     using Newtonsoft.Json;
 

@@ -2,6 +2,7 @@ using System;
 using AppKit;
 using Client.Scaffolds;
 using Client;
+using Client.Forms;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business.Managers.OPTManagement;
 using Daldevel.RemoteDesktopManager.Client;
 using Daldevel.RemoteDesktopManager.Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.OptionManager;
+using static Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Foundation;

@@ -4,6 +4,8 @@ using Foundation;
 using AppKit;
 using Client;
 using Client.Scaffolds;
+using Client.Presenters;
+using Client.Touch;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -5,7 +5,7 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.DataSources.ContextSubDataSource;
+using static Daldevel.RemoteDesktopManager.Business.DataSources.ContextSubDataSource;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Managers.OPTManagement;
 using Daldevel.RemoteDesktopManager.Client;

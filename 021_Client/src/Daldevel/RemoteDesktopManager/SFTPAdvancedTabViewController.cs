@@ -1,6 +1,7 @@
 using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.ConnectionProviders;
 using Foundation;
 using System;
 using System.Dynamic;

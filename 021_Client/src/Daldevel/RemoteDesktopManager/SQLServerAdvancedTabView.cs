@@ -3,6 +3,7 @@ namespace Daldevel.RemoteDesktopManager
 	using AppKit;
 	using Client;
 	using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Databases;
 	using Foundation;
 	using System;
 	

@@ -4,6 +4,7 @@ using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.AddOn;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Controllers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 

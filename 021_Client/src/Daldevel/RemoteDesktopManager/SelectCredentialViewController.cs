@@ -2,6 +2,7 @@ using System;
 using Client;
 using Client.Controls;
 using AppKit;
+using Core.Images;
 using Foundation;
 using System.Linq;
 using ObjCRuntime;

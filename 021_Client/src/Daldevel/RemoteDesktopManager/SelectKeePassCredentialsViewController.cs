@@ -11,6 +11,7 @@ using Daldevel.Utils;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Properties;
 using RemoteDesktopManager.AddOn;
+using MarkdownSharp;
 using Foundation;
 using AppKit;
 using Client.Controls;

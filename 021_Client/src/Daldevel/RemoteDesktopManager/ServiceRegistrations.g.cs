@@ -1,4 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Rpc;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Managers.CategoryColorCoding;
 

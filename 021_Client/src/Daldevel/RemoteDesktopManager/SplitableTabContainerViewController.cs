@@ -9,6 +9,7 @@ using Foundation;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using static Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.MMTabBar;
 
 namespace Daldevel.RemoteDesktopManager

@@ -11,6 +11,7 @@ using ObjCRuntime;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.ObjectModel;
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.Utils;

@@ -4,6 +4,7 @@ using Foundation;
 using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Presenters;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager

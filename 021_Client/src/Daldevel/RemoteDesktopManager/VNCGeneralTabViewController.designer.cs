@@ -5,6 +5,7 @@ namespace Daldevel.RemoteDesktopManager
 	using Client.Controls;
 	using Core;
 	using Foundation;
+using Models;
 	
 	partial class VNCGeneralTabViewController
 	{

@@ -4,6 +4,7 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
 using ObjCRuntime;
+using RemoteDesktopManager.Mac.Assets;
 
 namespace Daldevel.RemoteDesktopManager {
 	[Register("ViewImageView")]

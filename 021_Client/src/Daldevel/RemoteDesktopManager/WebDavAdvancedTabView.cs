@@ -2,6 +2,7 @@ namespace Daldevel.RemoteDesktopManager
 {
 	using AppKit;
 	using Client;
+using Daldevel.RemoteDesktopManager.Databases;
 	using Foundation;
 	using System;
 	

@@ -4,6 +4,7 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
 using Foundation;
+using MSTSCLib;
 
 namespace RemoteDesktopManager.Interop
 {

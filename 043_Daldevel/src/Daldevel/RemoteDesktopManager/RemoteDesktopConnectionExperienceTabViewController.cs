@@ -4,6 +4,8 @@ using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Presenters;
+using Daldevel.RemoteDesktopManager.Views;
 using Client.Scaffolds;
 
 namespace Daldevel.RemoteDesktopManager

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using AppKit;
 using Client;
 using Client.Controls;
+using Core.Windows;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

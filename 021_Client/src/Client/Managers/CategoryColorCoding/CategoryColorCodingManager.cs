@@ -1,6 +1,7 @@
 using Client.Views.ColorCoding;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Managers.CategoryColorCoding;
 
 namespace Client.Managers.CategoryColorCoding;
 

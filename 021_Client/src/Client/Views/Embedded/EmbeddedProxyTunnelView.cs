@@ -4,7 +4,7 @@ using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
-using Daldevel.RemoteDesktopManager.Extensions;
+using static Daldevel.RemoteDesktopManager.Extensions;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;

@@ -12,7 +12,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.OptionManager;
+using static Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Type = System.Type;
 using TreeIter = Gtk.TreeIter;
 using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;

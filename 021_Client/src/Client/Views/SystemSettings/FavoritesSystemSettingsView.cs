@@ -1,5 +1,6 @@
 namespace Client.Views.SystemSettings;
 
+using Client.Windows.Settings;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
 /// <summary>

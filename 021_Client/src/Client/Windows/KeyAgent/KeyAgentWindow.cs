@@ -5,7 +5,7 @@ using System.Linq;
 using Client.Helpers;
 using Client.Managers;
 using Client.Utils;
-using Daldevel.Protocols.DAgent;
+using static Daldevel.Protocols.DAgent;
 using Daldevel.RemoteDesktopManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;

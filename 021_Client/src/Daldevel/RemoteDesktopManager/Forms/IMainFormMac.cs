@@ -1,5 +1,9 @@
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Notes;
+using Daldevel.RemoteDesktopManager.Configuration;
+using Daldevel.RemoteDesktopManager.Embedded;
+using Daldevel.RemoteDesktopManager.ExternalTool;
 
 namespace Daldevel.RemoteDesktopManager.Forms
 {

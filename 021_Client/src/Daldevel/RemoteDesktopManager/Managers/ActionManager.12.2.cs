@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Modules.CredentialOperation.CredentialManager.SecureCredentialsHandling;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Managers

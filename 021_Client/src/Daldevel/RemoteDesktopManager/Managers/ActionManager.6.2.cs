@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Forms;
 using System.Linq;
 using System.Threading.Tasks;
+using Daldevel.ADAL;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.DataSources;

@@ -1,4 +1,8 @@
 using Client.Windows;
+using Client.Windows.DataSourceManagement;
+using Client.Windows.Entities;
+using Client.Windows.Forms.Wizards;
+using Client.Windows.Tools;
 using Core;
 using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
 using Daldevel.RemoteDesktopManager.Forms;
@@ -11,15 +15,27 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Windows.Forms;
 using Client.Managers;
+using Client.Mvc;
 using Client.Properties;
+using Client.Tools;
+using Client.Tools.Attributes;
+using Client.Tools.DataBinding;
+using Client.Tools.ScriptRunner;
+using Client.Tools.ScriptRunner.Instances;
+using Client.Tools.ScriptRunner.Instances.SQLInstanceSource;
 using Client.Views.Dashboard;
+using Client.Windows.Dialogs;
+using Client.Windows.ManageVaultDriver;
 using Client.Windows.TemporaryAccess;
 using Daldevel.Licensing;
+using Daldevel.Rpc;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.RemoteConsole;
+using Daldevel.RemoteDesktopManager.RPCClient;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Managers

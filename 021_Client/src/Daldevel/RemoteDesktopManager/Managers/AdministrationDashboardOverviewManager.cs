@@ -12,7 +12,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Payments.Models.v1;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Resources;
+using static Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.Utils;
 using HandlebarsDotNet;
 

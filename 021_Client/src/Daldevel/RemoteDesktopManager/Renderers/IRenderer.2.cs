@@ -2,6 +2,7 @@ using Daldevel.NativeSessions;
 using Client;
 using Daldevel.RemoteConnections;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.ConnectionRemoteDesktop;
 using Gdk;
 using Rectangle = Gdk.Rectangle;
 

@@ -1,6 +1,7 @@
 using Client.Views.Navigation;
 using Daldevel;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using System;

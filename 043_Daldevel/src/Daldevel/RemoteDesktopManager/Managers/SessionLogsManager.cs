@@ -1,4 +1,5 @@
 using AppKit;
+using Core.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

@@ -8,7 +8,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Client.Utils;
 using Client.Windows.Select;
 using System;
-using Daldevel.RemoteDesktopManager.Business.ProductLicense;
+using static Daldevel.RemoteDesktopManager.Business.ProductLicense;
 
 namespace Client.Views.Connections.CredentialSettings
 {

@@ -7,7 +7,7 @@ using Gtk;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
-using Daldevel.RemoteDesktopManager.Business.SessionTool;
+using static Daldevel.RemoteDesktopManager.Business.SessionTool;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client.Views.Controls;

@@ -1,6 +1,6 @@
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.UIManager;
+using static Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Gdk;

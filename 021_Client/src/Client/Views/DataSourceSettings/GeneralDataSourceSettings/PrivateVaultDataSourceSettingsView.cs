@@ -2,7 +2,7 @@ using System;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Resources;
+using static Daldevel.RemoteDesktopManager.Resources;
 using Gtk;
 using Button = Gtk.Button;
 

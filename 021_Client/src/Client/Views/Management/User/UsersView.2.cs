@@ -3,7 +3,7 @@ using Client.Windows;
 using Client.Windows.Management.User;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.DataSources.SecuritySubDataSource;
+using static Daldevel.RemoteDesktopManager.Business.DataSources.SecuritySubDataSource;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.SmartGroup.Criteria;
 using Daldevel.RemoteDesktopManager.Data;

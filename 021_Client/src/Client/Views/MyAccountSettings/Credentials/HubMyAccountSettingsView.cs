@@ -1,4 +1,5 @@
 using Client.Helpers;
+using Client.Views.MyAccountSettings.General;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using System;

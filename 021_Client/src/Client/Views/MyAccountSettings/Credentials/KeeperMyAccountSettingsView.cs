@@ -3,7 +3,7 @@ using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Gtk.Builder;
+using static Gtk.Builder;
 
 namespace Client.Views.MyAccountSettings.Credentials;
 

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
-using Gtk.Builder;
+using static Gtk.Builder;
 
 namespace Client.Views.MyAccountSettings.Credentials;
 

@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
-using Gtk.Builder;
+using static Gtk.Builder;
 
 namespace Client.Views.MyAccountSettings.Credentials;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Gtk.Builder;
+using static Gtk.Builder;
 using Client.Interfaces;
 using Client.Utils;
 using Client.Windows;

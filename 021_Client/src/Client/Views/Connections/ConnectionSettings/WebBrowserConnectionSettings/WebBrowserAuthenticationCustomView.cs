@@ -4,7 +4,7 @@ using Client.Views.Controls.WebBrowser;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
-using Gtk.Builder;
+using static Gtk.Builder;
 
 namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettings
 {

@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
-using Gtk.Builder;
+using static Gtk.Builder;
 
 namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettings
 {

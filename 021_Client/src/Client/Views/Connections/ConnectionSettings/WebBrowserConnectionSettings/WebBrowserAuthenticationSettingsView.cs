@@ -2,7 +2,7 @@ using System;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Gtk.Builder;
+using static Gtk.Builder;
 using Gtk;
 using Client.Utils;
 
