@@ -584,6 +584,14 @@ namespace Daldevel.UIGrid {
         {
             NativeView.RemoveConstraints (NativeView.Constraints);
         }
+
+        /// <summary>
+        /// The height a row needs to show the whole cell: its top padding plus its height.
+        /// </summary>
+        public float GetMinimumRowHeight ()
+        {
+            return TopPadding + Height;
+        }
     }
 
     public abstract class UIControlCell : UICell {

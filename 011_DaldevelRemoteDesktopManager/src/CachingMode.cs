@@ -14,5 +14,9 @@ namespace Daldevel.RemoteDesktopManager
         Intelligent,
         InMemory,
         RedisCaching,
+        Default = Distributed,
+        None = DoNotUse,
+        Disabled = DoNotUse,
+        Auto = Distributed,
     }
 }

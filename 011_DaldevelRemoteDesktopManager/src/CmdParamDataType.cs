@@ -17,5 +17,8 @@ namespace Daldevel.RemoteDesktopManager
         PasswordValue = TextPassword,
         Protected = TextPassword,
         SecurelyStored = TextPassword,
+        None = Unused,
+        Password = Secured,
+        Undefined = Unused,
     }
 }

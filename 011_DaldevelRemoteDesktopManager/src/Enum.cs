@@ -639,6 +639,9 @@ namespace Daldevel.RemoteDesktopManager
         Null = Default,
         DefaultConstant = Default,
         Yes = True,
+        No = False,
+        DataSource = Default,
+        Inherited = Default,
     }
 
     /// <summary>

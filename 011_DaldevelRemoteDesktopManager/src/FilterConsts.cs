@@ -16,6 +16,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public static readonly String[] ALL_FILES_FILTER = Array.Empty<String>();
         public static readonly String[] APPLESCRIPT_FILTER = { "AppleScript File (*.scpt)|*.scpt" };
+        public static readonly String[] BIN_FILTER = { "Binary files (*.bin)|*.bin" };
         public static readonly String[] CERTIFICATE_FILTER = { "PEM files (*.pem)|*.pem", "PFX files (*.pfx)|*.pfx", "Private Key files (*.pk)|*.pk", "Certificate files (*.crt)|*.crt" };
         public static readonly String[] CFG_FILTER = { "CFG File (*.cfg)|*.cfg" };
         public static readonly String[] CSV_FILTER = { "CSV file (*.csv)|*.csv" };
@@ -53,7 +54,10 @@ namespace Daldevel.RemoteDesktopManager
         /// The *.xml pattern here also appears in XML_FILTER and XML_CONNECTION_FILTER, so a file
         /// can match more than one filter.
         /// </summary>
+        public static readonly String[] TRP_ASCIICAST_FILTER = { "Terminal recording files (*.trp;*.cast)|*.trp;*.cast" };
         public static readonly String[] TEXT_FILE_FILTER = { "text files (*.txt)|*.txt", "Login Script file (*.rls)|*.rls", "CFG File (*.cfg)|*.cfg", "Session History files (*.xml)|*.xml" };
+        public static readonly String[] TERMINAL_PLAYBACK_TRP_FILTER = { "Terminal recording files (*.trp)|*.trp" };
+        public static readonly String[] VIDEO_FILTER_WEBM = { "Webm Video files (*.webm)|*.webm" };
         public static readonly String[] VIDEO_FILTER = { "MP4 Video files (*.mp4)|*.mp4", "Webm Video files (*.webm)|*.webm", "OGG Video files (*.ogg)|*.ogg" };
         public static readonly String[] VISIO_FILTER = { "Visio 2013+ files (*.vsdx)|*.vsdx" };
         /// <summary>

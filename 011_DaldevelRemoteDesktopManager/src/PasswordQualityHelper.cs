@@ -7,6 +7,14 @@ namespace Daldevel.RemoteDesktopManager
     /// </summary>
     public static class PasswordQualityHelper
     {
+        /// <summary>
+        /// The passwords that the current vault's settings forbid (none when it sets no list).
+        /// </summary>
+        public static string[] GetForbiddenPasswords()
+        {
+            return Managers.EngineCurrencyManager.CurrentUIEngine?.DataSourceSettings?.ForbiddenPasswords ?? System.Array.Empty<string>();
+        }
+
         public static int EstimatePassword(string password, PasswordStrengthCalculator calculator)
         {
             switch (calculator)

@@ -347,5 +347,15 @@ namespace Daldevel.RemoteDesktopManager
 		WindowsTerminal,
 		Image,
 		AwsEC2,
+		DocumentArchive,
+		Metasploit,
+		EmbeddedCredentialEntry,
+		AzNetPeerVNet,
+		RemoteSessionInfo,
+		TypingMacro,
+		MacroGroup,
+		HyperVManager,
+		RPCBroker,
+		SSH = SSHShell,
 	}
 }

@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager
         Equals,
         NotContained,
         RegularExpression,
+        Empty,
         Contained = Contains,
         Contain = Contains,
         Like = Contains,
@@ -26,5 +27,8 @@ namespace Daldevel.RemoteDesktopManager
         DoesNotContain = NotContained,
         DoesntContains = NotContained,
         NotLike = NotContained,
+        All = Contains,
+        Is = Equals,
+        PadreList = Equals,
     }
 }

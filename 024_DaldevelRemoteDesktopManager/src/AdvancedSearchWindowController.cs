@@ -145,6 +145,11 @@ namespace Daldevel.RemoteDesktopManager
 
             viewController.Search();
         }
+
+        public Client.BaseWindowController ToForm()
+        {
+            return this;
+        }
         
         /// <summary>
         /// Refreshes search fields only when the active data source changed since the window last

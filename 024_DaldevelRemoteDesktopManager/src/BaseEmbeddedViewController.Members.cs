@@ -27,6 +27,10 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
+        public BaseEmbeddedViewController(ConnectionEngine engine) : base(engine)
+        {
+        }
+
         public virtual bool CanClose => true;
 
         public virtual bool Connected => false;

@@ -122,5 +122,19 @@ namespace Daldevel.RemoteDesktopManager
             // controller or it fires repeatedly.
             this._addNullButton.Activated += this.OnAddNullButtonActivated;
         }
+
+        /// <summary>
+        /// Adds a line with the current user's name and today's date under the message; nothing without a known user.
+        /// </summary>
+        private void OnAddNullButtonActivated(object sender, EventArgs e)
+        {
+            var userID = Managers.SecurityManager.UserInfoID;
+            if (userID == null)
+            {
+                return;
+            }
+
+            Message += Environment.NewLine + Managers.UserManager.GetUserNameByUserInfoID(userID.Value) + " : " + Managers.FormatManager.FormatDate(DateTime.Now);
+        }
     }
 }

@@ -116,6 +116,14 @@ namespace Daldevel.RemoteDesktopManager
 			}
 		}
 
+		/// <summary>
+		/// The actions report one line at a time; each is added under the previous output.
+		/// </summary>
+		private void Log(string line)
+		{
+			Output = string.IsNullOrEmpty(Output) ? line : Output + Environment.NewLine + line;
+		}
+
 		new public DiagnoseMCDFOfflineCacheView View
 		{
 			get { return (DiagnoseMCDFOfflineCacheView)base.View; }

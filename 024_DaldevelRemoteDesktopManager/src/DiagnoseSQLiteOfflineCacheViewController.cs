@@ -189,6 +189,14 @@ namespace Daldevel.RemoteDesktopManager
         [Export("editable")]
         public bool Editable => false;
 
+        /// <summary>
+        /// The actions report one line at a time; each is added under the previous output.
+        /// </summary>
+        private void AppendLine(string line)
+        {
+            Output = string.IsNullOrEmpty(Output) ? line : Output + Environment.NewLine + line;
+        }
+
         public BaseConnectionDataSource DataSource { get; set; }
 
         public new DiagnoseSQLiteOfflineCacheView View => (DiagnoseSQLiteOfflineCacheView)base.View;

@@ -43,6 +43,27 @@ namespace Daldevel.RemoteDesktopManager
         {
             get { return EmbeddedViewManager.IsDashboardCurrent; }
         }
+
+        /// <summary>
+        /// The dashboard is the current tab and shows the root (no entry selected).
+        /// </summary>
+        public bool IsDashboardRootCurrent
+        {
+            get { return EmbeddedViewManager.IsDashboardCurrent && EmbeddedViewManager.FreEmbeddedDashboard?.IsRootSelected == true; }
+        }
+
+        /// <summary>
+        /// The macOS front end has no PAM vault dashboard.
+        /// </summary>
+        public bool IsPamVaultDashboardRootCurrent
+        {
+            get { return false; }
+        }
+
+        public IBaseEmbeddedView CurrentEmbeddedFormView
+        {
+            get { return EmbeddedViewManager.CurrentEmbeddedView; }
+        }
         
         /// <summary>
         /// Constant name identifying this service.
@@ -65,6 +86,39 @@ namespace Daldevel.RemoteDesktopManager
             EmbeddedViewManager.FocusDashboard();
         }
 
+        /// <summary>
+        /// The entry's documentation is shown on the dashboard here.
+        /// </summary>
+        public void FocusDocumentation()
+        {
+            EmbeddedViewManager.FocusDashboard();
+        }
+
+        public void FocusContent(bool force)
+        {
+            EmbeddedViewManager.FocusCurrentView();
+        }
+
+        public void FocusEmbeddedView(IBaseEmbeddedView view)
+        {
+            // The tab whose embedded view is this same instance.
+            EmbeddedViewManager.FocusEmbeddedView(container => ReferenceEquals(container.EmbeddedView, view));
+        }
+
+        /// <summary>
+        /// The macOS front end has no PAM vault dashboard.
+        /// </summary>
+        public void LoadPamVaultRootDashboardHtml()
+        {
+        }
+
+        /// <summary>
+        /// Updates reach the macOS user through the Sparkle updater, not through a view of this service.
+        /// </summary>
+        public void OpenUpdateAvailable(System.Version newVersion, string versionHistoryUrl, bool includeBeta, bool autoOpen = true)
+        {
+        }
+
         public void LoadRootDashboardHtml(bool doQuickLoad)
         {
             // Assumes FreEmbeddedDashboard is non-null; ReloadSessionTools checks it first but
@@ -77,6 +131,11 @@ namespace Daldevel.RemoteDesktopManager
             // Opens the report in a new embedded session with no Connection attached; the returned
             // container is not used.
             IFormConnectionContainer embeddedContainer = EmbeddedViewManager.Open(null, new EmbeddedReportViewerViewController(descriptor, reportResult), false, OpenConnectionMode.NewSession, false, image, true, null);
+        }
+
+        public void OpenReportViewer(ReportDescriptor descriptor, ReportResult reportResult, Daldevel.Drawing.Image image)
+        {
+            OpenReportViewer(descriptor, reportResult, (IImage)image);
         }
 
         public void ReloadSessionTools()

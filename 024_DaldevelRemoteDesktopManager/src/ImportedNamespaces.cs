@@ -3236,3 +3236,87 @@ namespace daldevel.remotedesktopmanager.haxe
 namespace passman.macos
 {
 }
+namespace Client.Sln
+{
+}
+
+namespace RemoteDesktopManager.Core
+{
+}
+
+namespace RemoteDesktopManager.Core.Helpers
+{
+}
+
+namespace RemoteDesktopManager.Core.Utils
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Helpers
+{
+}
+
+namespace DaldevelDotNet.Utils.Resources
+{
+}
+
+namespace Daldevel.Agent.Client
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presenters.Connections.Settings.VPN
+{
+}
+
+namespace Core.Credentials.Business
+{
+}
+
+namespace Client.Common.Services.Security
+{
+}
+
+namespace Client.RemoteDesktopManager.Services.Security
+{
+}
+
+namespace Core.Macros
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Drive.Objects
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Native.MacOS.Utils
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Network
+{
+}
+
+namespace Daldevel.Wayk.Resources
+{
+}
+
+namespace RemoteDesktopManager.Business.Client.Utils
+{
+}
+
+namespace Client.RemoteDesktopManager.Managers
+{
+}
+
+namespace Remotedesktopmanager.ObjectType
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.DataSources.BlobStorages
+{
+}
+
+namespace Client.Presenters.Connections
+{
+}
+

@@ -494,6 +494,11 @@ namespace Daldevel.RemoteDesktopManager
             this.SelectConnection(connection, false);
         }
 
+        public void SelectConnections(Connection[] connections)
+        {
+            this.SelectConnections(connections, false);
+        }
+
         public void SelectConnections(Connection[] connections, bool includeGroups = false)
         {
             if (connections == null || !connections.Any())

@@ -22,6 +22,11 @@ namespace Daldevel.RemoteDesktopManager
             get { return (MultiVaultAdvancedSearchWindow)base.Window; }
         }
 
+		public Client.BaseWindowController ToForm()
+		{
+			return this;
+		}
+
 		#endregion
 
         #region Constructors

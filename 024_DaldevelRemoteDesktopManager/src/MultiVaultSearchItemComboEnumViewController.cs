@@ -1,4 +1,5 @@
 using System;
+using Core;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Generics;

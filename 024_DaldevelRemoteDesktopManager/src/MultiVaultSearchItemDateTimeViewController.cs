@@ -1,4 +1,5 @@
 using System;
+using Core;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 
@@ -116,7 +117,7 @@ namespace Daldevel.RemoteDesktopManager
 
 				// Choosing a custom range always resets it to the last seven days, even when the
 				// filter was already IsBetween.
-				if (selectedDateFilter == DateFilter.IsBetween)
+				if (selectedDateFilter == DateFilter.Custom)
                 {
 					SetDefaultDateTime();
 				}
@@ -148,7 +149,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             get
             {
-                return this.selectedDateFilter == DateFilter.IsBetween;
+                return this.selectedDateFilter == DateFilter.Custom;
             }
         }
 

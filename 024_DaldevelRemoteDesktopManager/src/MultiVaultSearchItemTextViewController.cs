@@ -1,4 +1,5 @@
 using System;
+using Core;
 using System.Linq;
 using Foundation;
 using AppKit;

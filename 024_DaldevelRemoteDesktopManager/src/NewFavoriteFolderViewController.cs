@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 
 using Client;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -123,9 +123,9 @@ namespace Daldevel.RemoteDesktopManager
             RestoreWarningsEnabled = OptionManager.OptionExtension.HiddenWarnings.Any(w => w.StartsWith("Kernel.LicensingService")) ||
                                         OptionManager.OptionExtension.HiddenWarnings.Any(w => w.StartsWith("Kernel.ApplicationInfo")) ||
                                         OptionManager.OptionExtension.HiddenWarnings.Any(w => w.StartsWith("RDM.LicenseManager")) ||
-                                        DashboardWarningManager.HiddenWarnigns.Any(w => w.StartsWith("Kernel.LicensingService")) ||
-                                        DashboardWarningManager.HiddenWarnigns.Any(w => w.StartsWith("Kernel.ApplicationInfo")) ||
-                                        DashboardWarningManager.HiddenWarnigns.Any(w => w.StartsWith("RDM.LicenseManager"));
+                                        DashboardWarningManager.HiddenWarnings.Any(w => w.StartsWith("Kernel.LicensingService")) ||
+                                        DashboardWarningManager.HiddenWarnings.Any(w => w.StartsWith("Kernel.ApplicationInfo")) ||
+                                        DashboardWarningManager.HiddenWarnings.Any(w => w.StartsWith("RDM.LicenseManager"));
         }
         #endregion
 

@@ -100,6 +100,8 @@ namespace Daldevel.RemoteDesktopManager
 
         public new OptionsWindow Window => (OptionsWindow)base.Window;
 
+        public Client.BaseWindowController ToForm() => this;
+
         protected RestartOptions RestartOptions { get => _restartOptions; set => _restartOptions = value; }
 
         #endregion
@@ -330,11 +332,11 @@ namespace Daldevel.RemoteDesktopManager
                 // sees their final values.
                 this.preferencesViewControllers.ForEach(x => x.OnClose());
 
-                MainForm.Current.ReinitializeWindow();
-                MainForm.Current.UpdateDataSourceAndRepositoryLocation();
-                MainForm.Current.UpdateNavigationTabLocation();
-                MainForm.Current.SetToolbarItemsVisibility();
-                ((IConnectionSource)MainForm.Current).RefreshView(true);
+                GlobalManager.MainForm.ReinitializeWindow();
+                GlobalManager.MainForm.UpdateDataSourceAndRepositoryLocation();
+                GlobalManager.MainForm.UpdateNavigationTabLocation();
+                GlobalManager.MainForm.SetToolbarItemsVisibility();
+                ((IConnectionSource)GlobalManager.MainForm).RefreshView(true);
                 
 
                 // Saving comes last, after the main form has been updated from the applied

@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Timers;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -14,6 +14,7 @@ using IO = System.IO;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Business.Recording;
+using StartRecordingResult = Daldevel.RemoteDesktopManager.Business.Recording.StartRecordingResult;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager
@@ -170,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager
                 if (baseEmbeddedViewController.Connection.Recording.SessionRecordingTarget == SessionRecordingTarget.RemoteServer)
                 {
                     baseEmbeddedViewController.ConnectionResult.HasSessionRecording = false;
-                    LogDlg.Current.ShowErrorMessage(MsgResources.RemoteSessionRecordingIsUnavailableWhileInOfflineMode);
+                    Kernel.UIService.ShowErrorMessage(MsgResources.RemoteSessionRecordingIsUnavailableWhileInOfflineMode);
                     return baseEmbeddedViewController.ConnectionResult.SessionRecordingMode != SessionRecordingMode.Optional;
                 }
             }
@@ -181,7 +182,7 @@ namespace Daldevel.RemoteDesktopManager
                 if (!(DataSourceManager.DataSource is RDMSConnectionDataSource))
                 {
                     baseEmbeddedViewController.ConnectionResult.HasSessionRecording = false;
-                    LogDlg.Current.ShowErrorMessage(MsgResources.RemoteSessionRecordingIsOnlyAvailableWhileUsingADPSDataSource);
+                    Kernel.UIService.ShowErrorMessage(MsgResources.RemoteSessionRecordingIsOnlyAvailableWhileUsingADPSDataSource);
                     return baseEmbeddedViewController.ConnectionResult.SessionRecordingMode != SessionRecordingMode.Optional;
                 }
             }
@@ -191,7 +192,7 @@ namespace Daldevel.RemoteDesktopManager
                 if (!ConnectionManager.DataSourceSettings.RecordingServerEnabled)
                 {
                     baseEmbeddedViewController.ConnectionResult.HasSessionRecording = false;
-                    LogDlg.Current.ShowErrorMessage(MsgResources.EnableRecordingServerToUseRemoteSessionRecording);
+                    Kernel.UIService.ShowErrorMessage(MsgResources.EnableRecordingServerToUseRemoteSessionRecording);
                     return baseEmbeddedViewController.ConnectionResult.SessionRecordingMode != SessionRecordingMode.Optional;
                 }
             }
@@ -208,7 +209,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 baseEmbeddedViewController.ConnectionResult.HasSessionRecording = false;
                 Debug.LogDebug("Unable to start terminal recording", DebugLevel.Debug);
-                LogDlg.Current.ShowErrorMessage(MsgResources.UnableToStartRecording);
+                Kernel.UIService.ShowErrorMessage(MsgResources.UnableToStartRecording);
                 // Unlike the other failures, a capture failure also lets Mandatory sessions
                 // continue, and stops only the remaining modes.
                 return baseEmbeddedViewController.ConnectionResult.SessionRecordingMode != SessionRecordingMode.Optional
@@ -249,11 +250,11 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (recorder.IsExternalRecording && !string.IsNullOrEmpty(canStart.ErrorMessage))
                 {
-                    LogDlg.Current.ShowErrorMessage(canStart.ErrorMessage);
+                    Kernel.UIService.ShowErrorMessage(canStart.ErrorMessage);
                 }
                 else
                 {
-                    LogDlg.Current.ShowErrorMessage(MsgResources.UnableToStartRecording);
+                    Kernel.UIService.ShowErrorMessage(MsgResources.UnableToStartRecording);
                 }
                 return controller.ConnectionResult.SessionRecordingMode != SessionRecordingMode.Optional;
             }
@@ -381,7 +382,7 @@ namespace Daldevel.RemoteDesktopManager
                 // case out earlier for the same target.
                 if (!dataSource.RecordingServerEnabled)
                 {
-                    LogDlg.Current.ShowErrorMessage(MsgResources.EnableRecordingServerToUseRemoteSessionRecording);
+                    Kernel.UIService.ShowErrorMessage(MsgResources.EnableRecordingServerToUseRemoteSessionRecording);
                     return null;
                 }
             }

@@ -6,6 +6,7 @@ using AppKit;
 using Client.Controls;
 using Client.Scaffolds;
 using Daldevel.Agent.Client;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -175,7 +176,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (selected == null)
 				return;
 
-			var res = MessageManager.ShowQuestion(MsgResources.DoYouReallyWantToRemoveThisItem, false);
+			var res = Client.MessageBox.Question(MsgResources.DoYouReallyWantToRemoveThisItem, false);
 
 			if (res != DialogResult.Yes)
 				return;
@@ -285,7 +286,7 @@ namespace Daldevel.RemoteDesktopManager
 			// appended to the current rules, never replacing them.
 			if (!(SerializationManager.LoadObjectFromFile(path, typeof(Daldevel.RemoteDesktopManager.SyntaxHighLightingTerminalTypePreferenceViewController.SyntaxHighlightingItemList)) is Daldevel.RemoteDesktopManager.SyntaxHighLightingTerminalTypePreferenceViewController.SyntaxHighlightingItemList list))
 			{
-				MessageManager.ShowMessage(string.Format(MsgResources.UnableToImportTheFileX, path));
+				Client.MessageBox.ShowInfo(string.Format(MsgResources.UnableToImportTheFileX, path));
 				return;
 			}
 			_items.AddRange(list.Items);

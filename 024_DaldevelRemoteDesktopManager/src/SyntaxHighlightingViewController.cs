@@ -4,6 +4,7 @@ using AppKit;
 using Client;
 using Client.Scaffolds;
 using Daldevel.Javascript.Business.Options;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -81,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager
 			// no real keyword, so OK is refused.
 			if (String.IsNullOrEmpty(Regex.Replace(this.Model.Keyword, Helpers.SplitListIntoRegexSearch, string.Empty)))
 			{
-				MessageManager.ShowMessage(MsgResources.AtLeastOneKeywordIsRequired);
+				MessageBox.ShowInfo(MsgResources.AtLeastOneKeywordIsRequired);
 				return false;
 			}
 

@@ -48,6 +48,8 @@ namespace Daldevel.RemoteDesktopManager
 
         public new TrpPlayerWindow Window => (TrpPlayerWindow)base.Window;
 
+        public BaseWindowController ToForm() => this;
+
         [Export("currentTime")]
         string CurrentTime
         {

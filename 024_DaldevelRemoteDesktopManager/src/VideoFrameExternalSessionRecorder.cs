@@ -172,6 +172,39 @@ namespace Daldevel.RemoteDesktopManager
 	    public void UpdateRecordingTime() { }
 
 		/// <summary>
+		/// The recording server's form of the start: the server is the one given at construction.
+		/// </summary>
+		public StartRecordingResult StartRecording(string recordingUrl)
+		{
+			return StartRecording();
+		}
+
+		/// <summary>
+		/// Sends one frame (a bitmap context) to the recording server, centred on the fixed
+		/// canvas; anything else, or a frame after EndRecording, is ignored.
+		/// </summary>
+		public void RecordData(object data)
+		{
+			if (!(data is CoreGraphics.CGBitmapContext frame))
+			{
+				return;
+			}
+
+			lock (lockRendering)
+			{
+				if (context == IntPtr.Zero)
+				{
+					return;
+				}
+
+				using (var canvas = ChangeContextSize(frame))
+				{
+					Streamer.SendPayload(context, (uint)Environment.TickCount, canvas.Data, (int)(canvas.BytesPerRow * canvas.Height));
+				}
+			}
+		}
+
+		/// <summary>
 		/// Centres the frame on a fixed 1024x768 canvas. For example, an 800x600 frame is drawn at
 		/// left 112, bottom 84. A frame larger than the canvas gets offset 0 and is clipped.
 		/// </summary>

@@ -28,6 +28,8 @@ namespace Daldevel.Hub.Interoperability.Common
         Disallowed = Never,
         No = Never,
         Blocked = Never,
+        Deny = Never,
+        Denied = Never,
         Role = Custom,
         AdministratorOnly = 5,
         OwnerOnly = 6,

@@ -12,5 +12,10 @@ namespace Daldevel.Hub.Interoperability.Common
         Close = 1,
         KeepOpen = 2,
         Reconnect = 3,
+
+        // The names the GTK terminals use for the same choices.
+        Unset = Default,
+        ReconnectWhileHasOpenTab = KeepOpen,
+        ReconnectWhileHasOpenTabTenTimes = Reconnect,
     }
 }

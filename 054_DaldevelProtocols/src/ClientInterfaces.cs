@@ -17,6 +17,7 @@ public enum ResultType
     IsConnected = 9,
     EmptyTrash = 10,
     Command = 11,
+    Mkdir = NewDir,
 }
 
 /// <summary>

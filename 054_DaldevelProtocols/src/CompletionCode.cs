@@ -7,6 +7,7 @@ namespace Daldevel.Protocols;
 public enum CompletionCode
 {
     SUCCESS = 0,
+    Ok = SUCCESS,
     FAIL = -1,
     FAIL_PERMISSION_DENIED = -3,
     FAIL_OUT_OF_STORAGE_SPACE = -4,

@@ -14,6 +14,9 @@ public enum FileExistsResponse
     OVERWRITE = FILE_EXISTS_OVERWRITE,
     OVERWRITE_YES = FILE_EXISTS_OVERWRITE,
     FILE_EXISTS_DEFAULT = FILE_EXISTS_OVERWRITE,
+    // The names of the GTK file explorer's prompt.
+    OverwriteOrResume = FILE_EXISTS_OVERWRITE,
+    Skip = FILE_EXISTS_SKIP,
 }
 
 public enum FixedSizeOption

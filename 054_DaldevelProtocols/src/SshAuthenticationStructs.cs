@@ -37,7 +37,12 @@ namespace Daldevel.Protocols
         ResumeAndSave = 6,
         Cancel = 4,
         Exit = 4,
-        RefuseOnceAndClose = 4
+        RefuseOnceAndClose = 4,
+        // The names of the GTK terminals' host key prompts.
+        Abort = 4,
+        Disconnect = 4,
+        Retry = 5,
+        RetryAndRegister = 6
     }
 
     /// <summary>

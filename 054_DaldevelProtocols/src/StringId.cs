@@ -203,7 +203,8 @@ namespace Daldevel.Protocols
         TRANSFER_MODE_NORMAL = 0,
         TRANSFER_MODE_DETECT_CONFLICTS = 1,
         TRANSFER_MODE_OVERWRITE = 2,
-        TRANSFER_MODE_GET_TO_FILE = 3
+        TRANSFER_MODE_GET_TO_FILE = 3,
+        Overwrite = TRANSFER_MODE_OVERWRITE
     }
 
     namespace Core

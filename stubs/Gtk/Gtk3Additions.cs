@@ -34,6 +34,20 @@ public static class Gtk3Additions
 
         /// <summary>Whether the widget and all its parents are visible.</summary>
         public bool IsVisible => gtk_widget_is_visible(widget.Handle);
+
+        /// <summary>Whether a mouse click gives the widget the focus.</summary>
+        public bool FocusOnClick
+        {
+            get => gtk_widget_get_focus_on_click(widget.Handle);
+            set => gtk_widget_set_focus_on_click(widget.Handle, value);
+        }
+
+        /// <summary>From 0 (transparent) to 1 (opaque).</summary>
+        public double Opacity
+        {
+            get => gtk_widget_get_opacity(widget.Handle);
+            set => gtk_widget_set_opacity(widget.Handle, value);
+        }
     }
 
     extension(Button button)
@@ -163,6 +177,10 @@ public static class Gtk3Additions
     [DllImport(GObject)] private static extern IntPtr g_object_ref(IntPtr raw);
     [DllImport(GObject)] private static extern void g_object_set_property(IntPtr raw, string name, in GLib.Value value);
     [DllImport(Gtk3)] private static extern int gtk_widget_get_margin_start(IntPtr raw);
+    [DllImport(Gtk3)] private static extern bool gtk_widget_get_focus_on_click(IntPtr raw);
+    [DllImport(Gtk3)] private static extern void gtk_widget_set_focus_on_click(IntPtr raw, bool focusOnClick);
+    [DllImport(Gtk3)] private static extern double gtk_widget_get_opacity(IntPtr raw);
+    [DllImport(Gtk3)] private static extern void gtk_widget_set_opacity(IntPtr raw, double opacity);
     [DllImport(Gtk3)] private static extern void gtk_widget_set_margin_start(IntPtr raw, int margin);
     [DllImport(Gtk3)] private static extern int gtk_widget_get_margin_end(IntPtr raw);
     [DllImport(Gtk3)] private static extern void gtk_widget_set_margin_end(IntPtr raw, int margin);

@@ -416,6 +416,7 @@ namespace AppKit
 	public class NSColorWell : NSControl
 	{
 		public NSColorWell() { }
+		public NSColorWell(CGRect frameRect) : base(frameRect) { }
 		public NSColorWell(IntPtr handle) : base(handle) { }
 		public NSColorWell(NativeHandle handle) : base(handle) { }
 		public NSColorWell(NSCoder coder) : base(coder) { }
@@ -704,6 +705,7 @@ namespace AppKit
 		public virtual bool AutomaticQuoteSubstitutionEnabled { get; set; }
 		public virtual bool AutomaticDashSubstitutionEnabled { get; set; }
 		public virtual NSDictionary TypingAttributes { get; set; }
+		public virtual NSParagraphStyle DefaultParagraphStyle { get; set; }
 		public virtual void InsertText(NSObject insertString) => Replace(SelectedRange, insertString?.ToString());
 		public virtual bool ShouldChangeTextInRange(NSRange affectedCharRange, string replacementString) => Editable;
 		public virtual void PerformFindPanelAction(NSObject sender) { }

@@ -269,6 +269,8 @@ namespace Foundation
 		public virtual NSDate ExpiresDate => properties?[KeyExpires] as NSDate;
 		public virtual bool IsSecure => properties?[KeySecure] != null;
 		public virtual bool IsHttpOnly => false;
+		/// <summary>Whether the cookie has expired at the given date (now when null); a session cookie never does.</summary>
+		public virtual bool IsExpired(NSDate date) => ExpiresDate != null && ExpiresDate.SecondsSinceReferenceDate <= (date ?? NSDate.Now).SecondsSinceReferenceDate;
 		public static NSHttpCookie CookieFromProperties(NSDictionary properties) => properties?[KeyName] == null ? null : new NSHttpCookie(properties);
 		public static NSDictionary RequestHeaderFieldsWithCookies(NSHttpCookie[] cookies)
 			=> NSDictionary.FromObjectAndKey(new NSString(string.Join("; ", cookies.Select(c => c.Name + "=" + c.Value))), new NSString("Cookie"));

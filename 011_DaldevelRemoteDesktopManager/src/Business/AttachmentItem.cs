@@ -55,6 +55,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DateTime? ModifiedDate { get; set; }
 
+        /// <summary>
+        /// ModifiedDate in local time; DateTime.MinValue when the attachment was never modified.
+        /// </summary>
+        [XmlIgnore]
+        public DateTime LocalModifiedDate => ModifiedDate?.ToLocalTime() ?? DateTime.MinValue;
+
         [DefaultValue(ConnectionDisplayMode.External)] 
         public ConnectionDisplayMode DisplayMode { get; set; }
 

@@ -40,5 +40,9 @@ public abstract class BaseInMemoryCredentials
         /// </summary>
         AtLeastOne,
         Any,
+
+        /// <summary>The GTK window's names for All and AtLeastOne.</summary>
+        AllFieldsMustBeSpecified = All,
+        SomeFieldsMustBeSpecified = AtLeastOne,
     }
 }

@@ -16,6 +16,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string Username { get; set; } = string.Empty;
 
+        public bool UseWindowsAuthenticaiton { get; set; }
+
         /// <summary>
         /// Shallow copy; reference-type members are shared with the source.
         /// </summary>

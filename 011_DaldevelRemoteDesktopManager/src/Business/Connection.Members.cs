@@ -14,6 +14,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public partial class Connection
     {
+        /// <summary>
+        /// The value of an entry link (such as CredentialConnectionID) that points at no entry.
+        /// </summary>
+        public const string NoGuid = "";
+
         public string IDString => ID.ToString();
 
         /// <summary>
@@ -234,6 +239,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue("")]
         public string SynchronizedItemID { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Where the entry's templates are looked for (see TemplateSearchPathMode).
+        /// </summary>
+        [DefaultValue("")]
+        public string TemplateSearchPath { get; set; } = string.Empty;
 
         [XmlIgnore]
         public string UserSpecifiedServerName { get; set; }

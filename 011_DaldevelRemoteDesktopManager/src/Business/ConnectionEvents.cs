@@ -22,6 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public int AfterConnectionTypingMacroInitialDelay { get; set; }
         public string AfterConnectionTypingMacroPassword { get; set; }
         public string AfterConnectionTypingMacroSafePassword { get; set; }
+        public bool AfterConnectionTypingMacroConsiderLineBreakAsEnter { get; set; }
         public string AfterDisconnectionCommandLine { get; set; }
         public string AfterDisconnectionCopyToClipboard { get; set; }
         public string AfterDisconnectionEmbeddedPowerShellScript { get; set; }
@@ -80,6 +81,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public int AfterDisconnectionWaitBeforeStart { get; set; }
         public bool AfterDisconnectionWaitForExit { get; set; }
         public ConnectionEventType BeforeConnectionEvent { get; set; }
+        public ConnectionEventType AfterConnectionEvent { get; set; }
+        public ConnectionEventType BeforeDisconnectionEvent { get; set; }
+        public ConnectionEventType AfterDisconnectionEvent { get; set; }
         public EventMessagePromptMode BeforeConnectionMessagePromptMode { get; set; }
         public string BeforeConnectionPassCode { get; set; }
         public PortKnock[] BeforeConnectionPortKnocks { get; set; }

@@ -105,6 +105,22 @@ namespace Daldevel.RemoteDesktopManager.Business
 			return connection.GetNameExpanded(c => VariableManager.FormatAddhoc(c.Name, false, c));
 		}
 
+		/// <summary>
+		/// The engine's form: the name's variables are those of the entry itself, as without one.
+		/// </summary>
+		public static string GetNameExpanded(this Connection connection, ConnectionEngine engine)
+		{
+			return connection.GetNameExpanded();
+		}
+
+		/// <summary>
+		/// As GetNameFormatted, with the status shown only while that engine is ready or offline.
+		/// </summary>
+		public static string GetNameFormatted(this Connection connection, ConnectionEngine engine)
+		{
+			return connection.GetNameFormatted(() => ConnectionManager.IsReadyOrOffline(engine), c => !ConnectionStatusManager.IsDefault(c.Status), c => VariableManager.FormatAddhoc(c.Name, false, c), c => ConnectionStatusManager.GetConnectionStatusText(c.Status));
+		}
+
 		public static string GetNameFormatted(this Connection connection)
 		{
 			// The status text is added only when the status is not the default one.

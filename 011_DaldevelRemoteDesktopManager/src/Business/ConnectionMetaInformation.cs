@@ -82,6 +82,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string InvoiceNumber { get; set; }
         public string IP { get; set; }
         public bool IsHyperVServer { get; set; }
+        public HyperVVersion HyperVVersion { get; set; }
         public bool IsJumpHost { get; set; }
         public bool IsTerminalServer { get; set; }
         public bool IsVirtualMachine { get; set; }

@@ -46,6 +46,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         [System.ComponentModel.DefaultValue("")]
         public string Domain { get; set; }
 
+        [System.ComponentModel.DefaultValue("")]
+        public string PrivateVaultSearchString { get; set; }
+
         [System.Xml.Serialization.XmlIgnore]
         public string Password
         {

@@ -320,6 +320,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string SafeCentrifyPassword { get; set; } = string.Empty;
 
+        /// <summary>The stored (encrypted) Centrify password under the name the macOS editor binds.</summary>
+        [XmlIgnore]
+        public string CentrifySafePassword { get => SafeCentrifyPassword; set => SafeCentrifyPassword = value; }
+
+        [DefaultValue("")]
+        public string ConnectionStringAdvancedParameters { get; set; } = string.Empty;
+
         [DefaultValue("")]
         public string CentrifyUsername { get; set; } = string.Empty;
 
@@ -642,5 +649,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string CentrifyAccountName { get; set; }
         public string TopicusSafeApplicationID { get; set; }
         public string TopicusServerUrl { get; set; }
+
+        [DefaultValue("")]
+        public string DPSClientCertificateThumbprint { get; set; } = string.Empty;
     }
 }

@@ -27,6 +27,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string SafePassword { get; set; } = string.Empty;
 
         [DefaultValue("")]
+        public string DefaultSafe { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string IdPSignInURL { get; set; } = string.Empty;
+
+        public bool LoadFavoritesByDefault { get; set; }
+
+        [DefaultValue("")]
         public string VirtualDirectory { get; set; } = string.Empty;
 
         public CyberArkAuthenticationMode AuthenticationMode { get; set; }

@@ -36,6 +36,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool AllowGlobalVaultInUserVault { get; set; }
 
+        public bool AllowSyncAllVaults { get; set; }
+
         public bool AllowLocalTemplates { get; set; }
 
         public bool AllowHostOverride { get; set; }
@@ -346,7 +348,51 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public int AutoCheckInAfter { get; set; }
 
+        /// <summary>
+        /// Checked-out entries are checked in again after AutoCheckInAfter minutes.
+        /// </summary>
+        public bool IsAutoCheckIn { get; set; }
+
+        public bool DisableUserVaultExport { get; set; }
+
+        /// <summary>
+        /// The default password template may not be left for a weaker one.
+        /// </summary>
+        public bool ForceDefaultPasswordTemplate { get; set; }
+
+        /// <summary>
+        /// Where every user's account settings are saved; Default leaves the choice to the user.
+        /// </summary>
+        [DefaultValue(MyAccountSettingsSaveLocation.Default)]
+        public MyAccountSettingsSaveLocation ForcedMyAccountSettingsSaveLocation { get; set; } = MyAccountSettingsSaveLocation.Default;
+
+        /// <summary>
+        /// Sessions are closed after AutomaticallyCloseSessionAfter minutes only when this is set.
+        /// </summary>
+        public bool IsAutomaticCloseSessionAfter { get; set; }
+
         public int AutomaticallyCloseSessionAfter { get; set; }
+
+        public bool LoadSessionToolInSessions { get; set; }
+
+        public bool DaldevelSendRequirePassphrase { get; set; }
+
+        /// <summary>
+        /// The status (and its message) every entry of the data source is given; null leaves each
+        /// entry's own.
+        /// </summary>
+        public string ForceDefaultStatus { get; set; }
+
+        public string ForceDefaultStatusMessage { get; set; }
+
+        /// <summary>
+        /// Shown to Linux users whose version is below the minimal (or above the maximal) version.
+        /// </summary>
+        [DefaultValue("")]
+        public string MinimalLinuxVersionMessage { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string MaximalLinuxVersionMessage { get; set; } = string.Empty;
 
         public int CommentMinimumLength { get; set; }
 
@@ -371,6 +417,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string DefaultHtmlWelcomePage { get; set; }
 
         public string DefaultTemplatePath { get; set; }
+
+        public bool DaldevelGatewayRecordingEnabled { get; set; }
 
         public VaultRootLabel DefaultVaultRootLabel { get; set; }
 

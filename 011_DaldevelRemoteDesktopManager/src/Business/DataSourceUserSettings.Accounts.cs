@@ -157,6 +157,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		public bool CentrifyKeepPasswordInMemory { get; set; }
 
+		public bool HashiCorpVaultKeepPasswordInMemory { get; set; }
+
 		public bool CyberArkAlwaysAskPassword { get; set; }
 
 		public bool CyberArkAppendRSASecurIDCodeToPassword { get; set; }
@@ -370,6 +372,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public string DPSUsername { get; set; } = string.Empty;
 
 		public bool DPSUseWindowsAuthentication { get; set; }
+
+		public bool DPSPamUseWindowsAuthentication { get; set; }
+
+		/// <summary>
+		/// Where the providers whose own location is Default (or UseGlobal) keep their settings.
+		/// </summary>
+		public MyAccountSettingsSaveLocation GlobalSaveLocation { get; set; }
 
 		public HashiCorpVaultAuthenticationMethod HashiCorpVaultAuthenticationMethod { get; set; }
 

@@ -391,6 +391,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public static string TrimPort(this string address) => BusinessHelper.TrimPort(address);
 
+        public static DateTime? GetStartDate(this DateFilter dateFilter, DateTime? customStartDate = null) => BusinessHelper.GetStartDate(dateFilter, customStartDate);
+
+        public static DateTime? GetEndDate(this DateFilter dateFilter, DateTime? customEndDateTime = null) => BusinessHelper.GetEndDate(dateFilter, customEndDateTime);
+
         /// <summary>
         /// The listed resolver types return their own stored password as is, which may be null.
         /// Every other type falls back to Credentials.Password, where null is turned into an empty

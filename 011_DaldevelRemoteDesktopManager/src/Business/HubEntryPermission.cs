@@ -41,5 +41,42 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool ApproveCheckout { get; set; }
 
         public bool TemporaryAccessApprover { get; set; }
+
+        /// <summary>The user's or group's display name, filled in by the permission editors.</summary>
+        public string UserOrGroupName { get; set; }
+
+        public HubEntryPermission Clone()
+        {
+            return (HubEntryPermission)MemberwiseClone();
+        }
+
+        /// <summary>
+        /// Adds the rights that another permission of the same user or group grants; identity and
+        /// role stay this one's.
+        /// </summary>
+        public void Merge(HubEntryPermission other)
+        {
+            if (other == null || ReferenceEquals(other, this))
+            {
+                return;
+            }
+
+            ViewEntries |= other.ViewEntries;
+            AddEntries |= other.AddEntries;
+            EditEntries |= other.EditEntries;
+            DeleteEntries |= other.DeleteEntries;
+            ExecuteEntries |= other.ExecuteEntries;
+            ViewPassword |= other.ViewPassword;
+            ViewSensitive |= other.ViewSensitive;
+            ViewPasswordHistory |= other.ViewPasswordHistory;
+            ViewSensitiveHistory |= other.ViewSensitiveHistory;
+            ManageAttachments |= other.ManageAttachments;
+            ManageDocumentation |= other.ManageDocumentation;
+            ViewEntryLogs |= other.ViewEntryLogs;
+            ViewEntryHistory |= other.ViewEntryHistory;
+            ForceCheckin |= other.ForceCheckin;
+            ApproveCheckout |= other.ApproveCheckout;
+            TemporaryAccessApprover |= other.TemporaryAccessApprover;
+        }
     }
 }

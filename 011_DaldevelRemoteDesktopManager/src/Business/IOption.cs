@@ -239,6 +239,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool IgnoreFilterInFavoriteTab { get; set; }
 
         bool IncludeAddressInFilter { get; set; }
+        bool IncludeEmptyFolders { get; set; }
         bool IncludeAllVaultsInFilter { get; set; }
         bool IncludeCellInFilter { get; set; }
         bool IncludeCityInFilter { get; set; }
@@ -657,6 +658,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool AutoRefreshTerminalSessions { get; set; }
         bool TeamViewerIsIDAutoFormated { get; set; }
         bool ShowWelcomePage { get; set; }
+        bool QuickSearchLaunchOnEnter { get; set; }
+        bool QuickSearchSearchEmbeddedTabs { get; set; }
+        bool QuickSearchSearchInGlobalVault { get; set; }
+        bool QuickSearchSearchInUserVault { get; set; }
+        bool QuickSearchSearchVaultNames { get; set; }
+        bool QuickSearchShowDetails { get; set; }
+        bool QuickSearchUseSearchOperators { get; set; }
         bool ShowPingTimeStamps { get; set; }
         int ScreenshotJpegQuality { get; set; }
         bool RedirectStoreToStaging { get; set; }
@@ -670,5 +678,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool DisableEmbeddedRDPErrorMessage { get; set; }
         string CheckForUpdateVersionToSkip { get; set; }
         bool AutoGoOfflineOnNetworkChange { get; set; }
+        CommonUITheme CommonUITheme { get; set; }
+        bool ProfilerIncludeTimestamp { get; set; }
+        bool HideRootAdministrationPanel { get; set; }
+        ItemTypeEnum SelectedNewEntryNode { get; set; }
+        SessionRecordingVisualIndicatorMode SessionRecordingVisualIndicatorMode { get; set; }
+        GroupDashboardDisplayMode GroupDashboardDisplayMode { get; set; }
+        ConnectionLogGridDateKind FreConnectionLogListGridDateKind { get; set; }
+        DateFilter LogConnectionDateFilter { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldevel.RemoteDesktopManager.Business
+namespace Daldevel.RemoteDesktopManager.Business.Options
 {
     /// <summary>
     /// A variable the user defines in the options, with the value it expands to.

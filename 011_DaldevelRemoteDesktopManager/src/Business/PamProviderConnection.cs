@@ -43,6 +43,64 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public SerializableKeyValuePair<string, string>[] CustomProperties { get; set; }
 
+        [DefaultValue("")]
+        public string Host { get; set; } = string.Empty;
+
+        public int Port { get; set; }
+
+        [DefaultValue("")]
+        public string IpAddress { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string Username { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string DomainName { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string DomainController { get; set; } = string.Empty;
+
+        public bool LDAPSEnable { get; set; }
+
+        public bool UseCredSSP { get; set; }
+
+        [DefaultValue("")]
+        public string DatabaseName { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string AuthenticationDatabase { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string Sid { get; set; } = string.Empty;
+
+        public int Timeout { get; set; }
+
+        [DefaultValue("")]
+        public string CredentialRepositoryID { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string DaldevelGatewayID { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string ParentProviderID { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string PasswordTemplateID { get; set; } = string.Empty;
+
+        public SSHKeyType SshKeyRotationType { get; set; }
+
+        public int SshKeyRotationBitCount { get; set; }
+
+        public Daldevel.Server.Managers.Pam.Enums.PowershellResolutionMode PowershellResolutionMode { get; set; }
+
+        public string[] ConnectionStringProperties { get; set; }
+
+        public PamAwsInfo AWS { get; set; } = new PamAwsInfo();
+
+        public PamCheckoutPolicyInfo CheckoutPolicy { get; set; } = new PamCheckoutPolicyInfo();
+
+        public PamJitElevationInfo JitElevation { get; set; } = new PamJitElevationInfo();
+
         /// <summary>
         /// Shallow copy; reference-type members are shared with the source.
         /// </summary>

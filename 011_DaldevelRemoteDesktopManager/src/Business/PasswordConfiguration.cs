@@ -67,6 +67,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string CustomExcludeCharacters { get; set; } = string.Empty;
 
         public bool ExcludeLookAlike { get; set; }
+
+        /// <summary>The GTK views' name for ExcludeLookAlike (the same setting).</summary>
+        [XmlIgnore]
+        public bool ExcludeAmbiguousCharacters { get => ExcludeLookAlike; set => ExcludeLookAlike = value; }
+
         public bool NoRepeatingCharacters { get; set; }
         public bool IncludeCharFromBeginning { get; set; }
         public bool IncludeCharFromLast { get; set; }

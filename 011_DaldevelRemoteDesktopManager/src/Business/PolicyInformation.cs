@@ -17,12 +17,25 @@ namespace Daldevel.RemoteDesktopManager.Business
 		}
 
 		/// <summary>
+		/// Background synchronisation of all vaults: 1 on, 2 off, any other value leaves it to the data source
+		/// setting (AllowSyncAllVaults).
+		/// </summary>
+		[DefaultValue(0)]
+		public int AllowSyncAllVaultsBackground { get; set; }
+
+		/// <summary>
 		/// The Description attribute used here takes a text, a category and two booleans. It is not
 		/// the single-argument System.ComponentModel form.
 		/// </summary>
 		[Description("Force the user to always be prompted for the passphrase while connecting to data source that is protected by a Shared Passphrase Security Provider", "Security", true, true)]
         [DefaultValue(false)]
         public bool AlwaysPromptForPassphrase { get; set; }
+
+        [DefaultValue(false)]
+        public bool DashboardHideAllRecordingsPanels { get; set; }
+
+        [DefaultValue(false)]
+        public bool DisableAddOnEntries { get; set; }
         
 		[DefaultValue(false)]
 		[Description("Disable the About menu", "UI", true, true)]
@@ -107,6 +120,18 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[DefaultValue(false)]
 		[Description("Disable the reveal password", "Sessions", true, true)]
         public bool DisableRevealPassword { get; set; }
+        
+		[DefaultValue(false)]
+		[Description("Disable the reveal password in My Account Settings", "Security", true, true)]
+        public bool DisableRevealPasswordInMyAccountSettings { get; set; }
+        
+		[DefaultValue(false)]
+		[Description("Force My Account Settings to be saved locally", "Security", true, true)]
+        public bool ForceLocalMyAccountSettings { get; set; }
+        
+		[DefaultValue(false)]
+		[Description("Disable the export of the user vault", "Security", true, true)]
+        public bool DisableUserVaultExport { get; set; }
         
 		[DefaultValue(false)]
 		[Description("Disable the the Add-On Manager in the Tools menu", "UI", true, true)]

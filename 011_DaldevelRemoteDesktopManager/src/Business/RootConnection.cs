@@ -133,6 +133,16 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public bool AllowRTF { get; set; }
 
 		[DefaultValue("")]
+		public string Description { get; set; }
+
+		/// <summary>The ID of the status every entry of the vault is shown with (empty: none).</summary>
+		[DefaultValue("")]
+		public string ForceDefaultStatus { get; set; }
+
+		[DefaultValue("")]
+		public string ForceDefaultStatusMessage { get; set; }
+
+		[DefaultValue("")]
 		public string CustomProxyServerHost { get; set; }
 
 		[DefaultValue(8999)]

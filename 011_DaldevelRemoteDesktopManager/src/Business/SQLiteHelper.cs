@@ -654,6 +654,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             return string.IsNullOrEmpty(TestConnection(path, password, false));
         }
 
+        /// <summary>
+        /// The analysis of the data source whose engine's security provider the views hand in.
+        /// </summary>
+        public static void PerformCacheAnalysis(string connectionString, bool cache, Action<string> report, ConnectionEngine.SecurityProviderEngine securityProvider)
+        {
+            PerformCacheAnalysis(connectionString, cache, report, securityProvider.Engine.DataSource);
+        }
+
         public static void PerformCacheAnalysis(string connectionString, bool cache, Action<string> report, BaseConnectionDataSource dataSource)
         {
             report.Invoke("Information");

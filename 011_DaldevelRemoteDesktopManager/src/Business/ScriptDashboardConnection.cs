@@ -14,6 +14,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool IncludeSystemVaultEntries { get; set; }
 
+        /// <summary>
+        /// The local folder whose scripts the dashboard lists.
+        /// </summary>
+        public string LocaFolder { get; set; }
+
         public bool IncludeUserVaultEntries { get; set; }
 
         public ScriptDashboardScriptsMode SharedScriptsMode { get; set; }

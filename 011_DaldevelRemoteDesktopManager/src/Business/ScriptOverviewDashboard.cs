@@ -80,6 +80,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public ActionButton[] ActionButtons { get; set; }
         public bool DisableHideWarning { get; set; }
         public bool IsError { get; set; }
+
+        /// <summary>
+        /// The link the warning offers (the macOS dashboard), and its text.
+        /// </summary>
+        public string Url { get; set; }
+        public string LinkMessage { get; set; }
     }
 
     public class DashboardModel

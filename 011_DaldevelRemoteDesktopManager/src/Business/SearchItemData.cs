@@ -15,6 +15,21 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         private SearchDescriptor descriptor;
 
+        public SearchItemData()
+        {
+        }
+
+        public SearchItemData(ConnectionEngine engine)
+        {
+            Engine = engine;
+        }
+
+        /// <summary>
+        /// The engine whose vault the condition searches; not saved.
+        /// </summary>
+        [XmlIgnore]
+        public ConnectionEngine Engine { get; }
+
         [DefaultValue(null)]
         public DateTime? BeginDate { get; set; }
 

@@ -45,5 +45,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The HTML color used when ForegroundColor is CustomRgb.
         /// </summary>
         public string TextColorString { get; set; }
+
+        /// <summary>The background as the rule lists show it: the HTML color for CustomRgb, else the color's name.</summary>
+        public string BackgroundString => BackgroundColor == TerminalSyntaxHighlightingColorValue.CustomRgb ? BackColorString : BackgroundColor.ToString();
+
+        /// <summary>The foreground as the rule lists show it: the HTML color for CustomRgb, else the color's name.</summary>
+        public string ForegroundString => ForegroundColor == TerminalSyntaxHighlightingColorValue.CustomRgb ? TextColorString : ForegroundColor.ToString();
+
+        /// <summary>The rule as the lists show it: its name, or its keywords when it has none.</summary>
+        public string NameString => string.IsNullOrEmpty(Name) ? Keyword : Name;
     }
 }

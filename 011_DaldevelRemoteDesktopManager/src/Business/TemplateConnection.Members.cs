@@ -15,6 +15,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool KeepTemplateNameOnUse { get; set; }
 
+        public bool KeepTemplateHostOnQuickConnect { get; set; }
+
         public double ExpirationDays { get; set; }
 
         public int ExpirationMonths { get; set; }
@@ -25,5 +27,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Description { get; set; }
         public TemplatePortSource PortSource { get; set; }
         public bool UseCredentialsFromTemplate { get; set; }
+
+        public void Reset() => ResetTemplate();
+
+        /// <summary>
+        /// The fields an entry made from this template must fill before it is saved
+        /// (TemplateManager.VerifyMandatoryProperty).
+        /// </summary>
+        public MandatoryPropertyEntity[] MandatoryProperties { get; set; } = Array.Empty<MandatoryPropertyEntity>();
     }
 }

@@ -12,6 +12,10 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public int VerboseLevel { get; set; }
 
+        /// <summary>Default follows the global terminal option (DaldevelTerminalManager.SetTerminalBoldText).</summary>
+        [DefaultValue(TerminalBoldText.Default)]
+        public TerminalBoldText BoldText { get; set; } = TerminalBoldText.Default;
+
         /// <summary>The file-transfer (SFTP) session's verbosity level.</summary>
         public int VerboseSFTP { get; set; }
 
@@ -61,6 +65,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool LogToFileSFTP { get; set; }
 
         public string LogPathSFTP { get; set; }
+
+        // Where the session log goes: its default place, a file of its own, or a pop-up prompt.
+        public TerminalLogPathType LogPathType { get; set; }
 
         // Used when MinimumDiffieHellmanKeySizeMode is Custom.
         public int MinimumDiffieHellmanKeySizeValue { get; set; }

@@ -88,6 +88,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool TextSearchIsCaseSensitive { get; set; }
 
+        public SSHTerminalSearchType TextSearchType { get; set; }
+
         public DefaultBoolean WarnOnMultilinePaste { get; set; }
 
         public string X11AuthorityFilePath { get; set; }

@@ -11,6 +11,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public partial class VPNConnection
     {
+        [DefaultValue("")]
+        public string WaitVPNCustomMessage { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string WaykBastionID { get; set; } = string.Empty;
+
         public bool UseOverSecureGateway { get; set; }
 
         [DefaultValue("")]
@@ -47,6 +53,27 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue("")]
         public string VPNSafePassphrase { get; set; } = string.Empty;
+
+        /// <summary>The passphrase in clear: only the encrypted VPNSafePassphrase is stored.</summary>
+        [XmlIgnore]
+        public string Passphrase
+        {
+            get => string.IsNullOrEmpty(VPNSafePassphrase) ? string.Empty : Managers.EncryptionManager.DecryptBasic(VPNSafePassphrase, Hash());
+            set => VPNSafePassphrase = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Hash());
+        }
+
+        /// <summary>The Microsoft VPN's pre-shared key in clear: only the encrypted MicrosoftVPNSafePresharedKey is stored.</summary>
+        [XmlIgnore]
+        public string MicrosoftVPNPresharedKey
+        {
+            get => string.IsNullOrEmpty(MicrosoftVPNSafePresharedKey) ? string.Empty : Managers.EncryptionManager.DecryptBasic(MicrosoftVPNSafePresharedKey, Hash());
+            set => MicrosoftVPNSafePresharedKey = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, Hash());
+        }
+
+        [DefaultValue("")]
+        public string MicrosoftVPNSafePresharedKey { get; set; } = string.Empty;
+
+        public bool RunRoutesInBatch { get; set; }
 
         [DefaultValue("")]
         public string TunnelblickConfiguration { get; set; } = string.Empty;

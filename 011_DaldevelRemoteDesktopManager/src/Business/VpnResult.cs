@@ -23,6 +23,17 @@ namespace Daldevel.RemoteDesktopManager.Business
             Ready = ready;
         }
 
+        /// <summary>
+        /// The openers' form that says whether the VPN reuses another entry's open session (cascading).
+        /// </summary>
+        public VpnResult(Connection owner, Connection vpnConnection, string name, bool opened, Process process, Daldevel.RemoteDesktopManager.VPNApplication application, string applicationSubType, bool isCascading, bool ready = false)
+            : this(owner, vpnConnection, name, opened, process, application, applicationSubType, ready)
+        {
+            IsCascading = isCascading;
+        }
+
+        public bool IsCascading { get; private set; }
+
         public VPNApplication Application { get; private set; }
 
         public string ApplicationSubType { get; private set; }

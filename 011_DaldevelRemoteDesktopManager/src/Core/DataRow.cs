@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Core
 {
@@ -26,6 +27,11 @@ namespace Core
         /// The value of the table's column at that position.
         /// </summary>
         public object this[int columnIndex] => this[this.Rows.Columns[columnIndex].ColumnName];
+
+        /// <summary>
+        /// The row's values in the table's column order.
+        /// </summary>
+        public IEnumerable<object> Values => this.Rows.Columns.Select(column => this[column.ColumnName]);
 
         /// <summary>
         /// The row's values by column name.

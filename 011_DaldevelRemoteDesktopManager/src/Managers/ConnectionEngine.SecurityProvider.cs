@@ -20,6 +20,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             public string Decrypt(IConnectionDataSource dataSource, Guid connectionID, string value) => Current.Decrypt(dataSource, connectionID, value);
 
+            public bool IsDecrypted(string value) => Current.IsDecrypted(value);
+
             /// <summary>
             /// Loads and initializes the engine's provider from the settings, before it is first read.
             /// </summary>

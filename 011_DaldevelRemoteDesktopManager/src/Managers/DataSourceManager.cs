@@ -23,6 +23,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             remove => DataSourceService.DataSourceChanging -= value;
         }
 
+        internal static bool CanSaveDataSourcePassword(DataSources.BaseConnectionDataSource dataSource) => DataSourceService.CanSaveDataSourcePassword(dataSource);
+
         /// <summary>
         /// Same forwarding as DataSourceChanging; this manager keeps no handler list of its own.
         /// </summary>
@@ -144,6 +146,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static DataSources.BaseConnectionDataSource FindDataSource(Guid id)
         {
             return DataSourceService.FindDataSource(id);
+        }
+
+        /// <summary>
+        /// The GTK front end's call form; with throwIfNotFound an unknown id throws instead of
+        /// giving null.
+        /// </summary>
+        internal static DataSources.BaseConnectionDataSource FindDataSource(Guid id, bool throwIfNotFound)
+        {
+            var dataSource = FindDataSource(id);
+            if (dataSource == null && throwIfNotFound)
+            {
+                throw new InvalidOperationException("Data source not found: " + id);
+            }
+
+            return dataSource;
         }
 
 

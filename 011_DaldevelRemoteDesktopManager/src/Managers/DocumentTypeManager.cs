@@ -20,6 +20,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return DocumentTypeService.Find(fileName);
         }
 
+        internal static DocumentTypeDescriptor Find(DocumentConnectionType documentType, string connectionSubType)
+        {
+            return DocumentTypeService.Find(documentType, connectionSubType);
+        }
+
+        /// <summary>
+        /// Document descriptors are the same for every engine.
+        /// </summary>
+        internal static DocumentTypeDescriptor Find(ConnectionEngine engine, DocumentConnectionType documentType, string connectionSubType)
+        {
+            return Find(documentType, connectionSubType);
+        }
+
         /// <summary>
         /// Only the extension of the file name is used, so the file itself need not exist.
         /// </summary>

@@ -31,6 +31,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         internal static string CurrentDataSourceDirectory => Kernel.FileService.CurrentDataSourceDirectory;
 
+        /// <summary>
+        /// The folders of the current data source's session logs, session recordings and saved
+        /// workspaces.
+        /// </summary>
+        internal static string CurrentDataSourceSessionLogsDirectory => System.IO.Path.Combine(CurrentDataSourceDirectory, "SessionLogs");
+
+        internal static string CurrentDataSourceSessionRecordingsDirectory => System.IO.Path.Combine(CurrentDataSourceDirectory, "SessionRecordings");
+
+        internal static string CurrentWorkspacesDirectory => System.IO.Path.Combine(CurrentDataSourceDirectory, "Workspaces");
+
         internal static string CurrentOptionFileName => Kernel.FileService.CurrentOptionFileName;
 
         internal static string DataSourceDefaultDirectory => Kernel.FileService.DataSourceDefaultDirectory;

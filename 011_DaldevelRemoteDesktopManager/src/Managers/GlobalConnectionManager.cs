@@ -123,6 +123,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Sources without global vault support take a plain reload-and-redraw path and return
         /// early.
         /// </summary>
+        public static void Refresh(ConnectionEngine engine) => Refresh(engine?.DataSource);
+
         public static void Refresh(BaseConnectionDataSource dataSource = null)
         {
             // ReSharper disable once BaseMethodCallWithDefaultParameter

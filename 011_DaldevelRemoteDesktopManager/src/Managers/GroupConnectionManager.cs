@@ -35,6 +35,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         internal static IEnumerable<Connection> GetSessionToolGroupList(Connection[] connections) => GetConnectionGroupList(connections, false, false).Where(c => c.ConnectionType == ConnectionType.SessionTool || (c.GroupDetails?.IsSessionToolOnly ?? false));
 
+        /// <summary>
+        /// The folders among allConnections that includeConnection may be placed in.
+        /// </summary>
+        internal static Connection[] GetAvailableGroups(this Connection[] allConnections, Connection includeConnection, ConnectionEngine engine) => Kernel.GroupConnectionService.GetAvailableGroups(allConnections, includeConnection, engine);
+
+        internal static Connection[] GetAvailableGroups(ConnectionEngine engine, Connection[] allConnections, Connection includeConnection) => GetAvailableGroups(allConnections, includeConnection, engine);
+
         internal static Connection[] SplitInGroupConnections(ConnectionEngine engine, string groupName, bool allowNull, bool isFolder = false) => Kernel.GroupConnectionService.SplitInGroupConnections(engine, groupName, allowNull, isFolder);
 
         internal static Connection[] SplitInGroupConnections(List<Connection> connections, string groupName, bool isFolder) => Kernel.GroupConnectionService.SplitInGroupConnections(connections, groupName, isFolder);

@@ -313,6 +313,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// A null entry gives an empty array, never null. Without an engine, the one owning the
         /// entry is used.
         /// </summary>
+        /// <summary>
+        /// The engine-first call form of the GTK front end.
+        /// </summary>
+        public static Connection[] GetInheritedGroups(ConnectionEngine engine, Connection connection, bool includeMe)
+        {
+            return GetInheritedGroups(connection, includeMe, engine);
+        }
+
         public static Connection[] GetInheritedGroups(Connection connection, bool includeMe = true, ConnectionEngine engine = null)
         {
             if (connection == null)

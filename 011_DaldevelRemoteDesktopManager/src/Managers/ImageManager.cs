@@ -10,7 +10,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         public static Image ApplicationLarge => ImageResources.ApplicationLarge;
 
+        public static Image ApplicationSmall => ImageResources.ApplicationSmall;
+
         public static Image DashboardApplicationLarge => ImageResources.DashboardApplicationLarge;
+
+        /// <summary>
+        /// Small tree icons given as base64 PNG. Their art is not in the first commit: each is a blank
+        /// (transparent) 16x16 placeholder.
+        /// </summary>
+        public const string DashboardCredentialsyncPasswordstateSampleListTree = BlankPng16;
+
+        public const string VaultOpen16 = BlankPng16;
+
+        private const string BlankPng16 = "iVBORw0KGgoAAAANSUhEUgAAABAAAAAQCAYAAAAf8/9hAAAAEklEQVR42mNgGAWjYBSMAggAAAQQAAGvRYgsAAAAAElFTkSuQmCC";
 
         /// <summary>
         /// A null deviceDPI is passed through, so the service picks the scaling.
@@ -30,11 +42,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static Image GetLargeImage(Connection connection) => Kernel.ImageService.GetLargeImage(connection);
 
         /// <summary>
+        /// The image service finds the entry's image from the entry itself; the engine adds nothing.
+        /// </summary>
+        internal static Image GetLargeImage(ConnectionEngine engine, Connection connection) => GetLargeImage(connection);
+
+        /// <summary>
         /// The entry's index in the small image list, or its selected image's.
         /// </summary>
         internal static int GetImageIndex(Connection connection, bool selected = false) => Kernel.ImageService.GetImageIndex(connection, selected);
 
         internal static Image GetSmallImage(Connection connection) => Kernel.ImageService.GetSmallImage(connection);
+
+        internal static Image GetSmallImage(ConnectionEngine engine, Connection connection) => GetSmallImage(connection);
 
         internal static Image GetDefaultLargeImage(ConnectionType connectionType, string connectionSubType) => Kernel.ImageService.GetDefaultLargeImage(connectionType, connectionSubType);
 

@@ -32,6 +32,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>"#RRGGBB", or "#AARRGGBB" with the alpha channel.</summary>
         public static string ToHexColor(Color color, bool withAlpha = false) => withAlpha ? $"#{color.A:X2}{color.R:X2}{color.G:X2}{color.B:X2}" : ToHex(color);
 
+        /// <summary>
+        /// A colour given as text ("#RRGGBB", "rgb(...)" or a colour name) as the GTK front end's colour; text GTK
+        /// can't read gives transparent black.
+        /// </summary>
+        public static Gdk.RGBA ToColor(string color)
+        {
+            var rgba = new Gdk.RGBA();
+            rgba.Parse(color ?? string.Empty);
+            return rgba;
+        }
+
         private static Color FromHsl(double hue, double saturation, double lightness)
         {
             double chroma = (1 - Math.Abs(2 * lightness - 1)) * saturation;

@@ -11,6 +11,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         public const int SmallSize = 16;
         public const int LargeSize = 32;
+        public const int MediumSize = 24;
+        public const int XLargeSize = 48;
 
         public static Image GetSvgSmallImage(string svgName, ImagePaletteType imagePaletteType = ImagePaletteType.None, ImageEffect imageEffect = ImageEffect.None, int? deviceDpi = null)
         {
@@ -20,6 +22,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Image GetSvgLargeImage(string svgName, ImagePaletteType imagePaletteType = ImagePaletteType.None, ImageEffect imageEffect = ImageEffect.None, int? deviceDpi = null)
         {
             return GetSvgImage(svgName, imagePaletteType, LargeSize);
+        }
+
+        public static Image GetSvgMediumImage(string svgName, ImagePaletteType imagePaletteType = ImagePaletteType.None, ImageEffect imageEffect = ImageEffect.None, int? deviceDpi = null)
+        {
+            return GetSvgImage(svgName, imagePaletteType, MediumSize);
+        }
+
+        public static Image GetSvgXLargeImage(string svgName, ImagePaletteType imagePaletteType = ImagePaletteType.None, ImageEffect imageEffect = ImageEffect.None, int? deviceDpi = null)
+        {
+            return GetSvgImage(svgName, imagePaletteType, XLargeSize);
         }
 
         public static Image GetSvgImage(string svgName, ImagePaletteType imagePaletteType, int size)
@@ -41,9 +53,30 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return new Image(name, SmallSize);
         }
 
+        public static Image GetMediumImage(string name, string subType = null)
+        {
+            return new Image(name, MediumSize);
+        }
+
         public static Image GetLargeImage(string name, string subType = null)
         {
             return new Image(name, LargeSize);
+        }
+
+        /// <summary>
+        /// The art that heads a section of a settings view, at large size.
+        /// </summary>
+        public static Image GetSectionImage(string svgName, ImageEffect imageEffect = ImageEffect.None)
+        {
+            return GetSvgLargeImage(svgName, ImagePaletteType.None, imageEffect);
+        }
+
+        /// <summary>
+        /// The small navigation art of this name (NavAllSmall, NavDocumentSmall, ...).
+        /// </summary>
+        public static Image GetNavImage(string name)
+        {
+            return Named("Nav" + name + "Small");
         }
 
         public static Image GetRibbonSmall(string svgName)

@@ -20,6 +20,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static LocalizationSource Source => Kernel.LocalizationService.Source;
 
+        /// <summary>
+        /// The culture the user interface is shown in, for translations looked up by name.
+        /// </summary>
+        internal static CultureInfo UICulture => CultureInfo.CurrentUICulture;
+
+        /// <summary>
+        /// The culture dates and numbers are formatted in.
+        /// </summary>
+        internal static CultureInfo CurrentCulture => CultureInfo.CurrentCulture;
+
         internal static CultureInfo TreeViewCultureInfo => Kernel.LocalizationService.TreeViewCultureInfo;
 
         internal static bool IsFrench => Kernel.LocalizationService.IsFrench;

@@ -572,6 +572,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ConnectionManager.DataSource.Log.LogAdministrationAudit(info);
         }
 
+        /// <summary>
+        /// The macOS call form: a message about an entry, logged in the entry's data source and repository.
+        /// </summary>
+        public static void LogConnectionInformation(Connection connection, string message, bool handleException = true)
+        {
+            if (connection == null)
+                return;
+
+            LogConnectionInformation(new LogConnectionInformationInfo(connection, ConnectionManager.DataSourceID, connection.RepositoryID, message), handleException);
+        }
+
         public static void LogConnectionInformation(LogConnectionInformationInfo logConnectionInformationInfo, bool handleException = true)
         {
             if (logConnectionInformationInfo?.Connection == null)
@@ -993,6 +1004,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             else if (level == DebugLevel.Profiler)
                 ProfileManager.Viewer.LogProfiler(text = text ?? getText());
         }
+
+        /// <summary>
+        /// The same, under the argument names the front end passes.
+        /// </summary>
+        public static bool LogDebug(Exception exception, bool showErrorMessage, bool showDebugMessage) => LogDebug(exception, handleError: showErrorMessage, showPrompt: showDebugMessage);
 
         /// <summary>
         /// An exception whose message may hold secrets (isSensible) is written by its type only, unless

@@ -111,6 +111,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool OfflineModeAvailable(BaseConnectionDataSource dataSource) => EngineCurrencyManager.Engine(dataSource)?.OfflineModeAvailable() ?? false;
 
+        public static bool OfflineModeAvailable(BaseConnectionDataSource dataSource, bool acceptUnknownLastKnownOfflineMode, string repoID) => EngineCurrencyManager.Engine(dataSource)?.OfflineModeAvailable(acceptUnknownLastKnownOfflineMode, repoID) ?? false;
+
         public static bool IsSyncingChanges { get; private set; }
 
         /// <summary>

@@ -117,6 +117,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The same, with the templates of the engine's data source (of the current one without an engine).
+        /// </summary>
+        public static PasswordComplexity GetPasswordComplexity(ConnectionEngine engine, string id)
+        {
+            if (engine == null || !IsPasswordComplexityList(id) || IsPasswordComplexityInherited(id) || IsPasswordComplexityCustom(id))
+                return GetPasswordComplexity(id);
+
+            return engine.DataSourceSettings?.PasswordConfigurationTemplates.FirstOrDefault(x => x.ID == id)?.ToComplexity();
+        }
+
+        /// <summary>
         /// A complexity passed in is shown as is. Otherwise an empty id on the connection means
         /// there are no rules to show.
         /// </summary>

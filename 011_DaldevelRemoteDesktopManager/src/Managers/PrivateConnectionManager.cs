@@ -435,6 +435,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return dataSource.Security.IsPrivateVaultSupported;
         }
 
+        public static void Refresh(ConnectionEngine engine) => Refresh(engine?.DataSource);
+
         public static void Refresh(BaseConnectionDataSource dataSource = null)
         {
             // This is a plain flag, not a lock. It stops re-entry when loading triggers another

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Amazon;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -49,5 +50,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>The SDK's region; US East (N. Virginia) for the default, unknown or unset one.</summary>
         public static RegionEndpoint AmazonRegionEndpointToRegionEndpoint(AmazonRegionEndpoint endpoint)
             => RegionEndpoint.GetBySystemName(SystemNames.TryGetValue(endpoint, out var name) ? name : "us-east-1");
+
+        /// <summary>
+        /// The regions a new bucket can be created in: AWS's region names; the other providers have one fixed address
+        /// and no regions.
+        /// </summary>
+        public static string[] GetRegionArray(S3ProviderType providerType)
+            => providerType == S3ProviderType.AWS || providerType == S3ProviderType.AmazonAws ? SystemNames.Values.Distinct().ToArray() : new string[0];
     }
 }

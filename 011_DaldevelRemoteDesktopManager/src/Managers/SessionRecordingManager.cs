@@ -291,6 +291,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ext;
         }
 
+        public static SessionRecordingDirectoryMode GetInheritedDestinationMode(ConnectionEngine engine, Connection connection) => GetInheritedDestinationMode(connection, engine);
+
         public static SessionRecordingDirectoryMode GetInheritedDestinationMode(Connection connection, ConnectionEngine engine)
         {
             var groups = GroupConnectionTypeManager.GetInheritedGroups(connection);
@@ -318,6 +320,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // destination.
             return SessionRecordingDirectoryMode.SessionManager;
         }
+
+        public static SessionRecordingFileNameMode GetInheritedFileNameMode(ConnectionEngine engine, Connection connection) => GetInheritedFileNameMode(connection, engine);
 
         public static SessionRecordingFileNameMode GetInheritedFileNameMode(Connection connection, ConnectionEngine engine)
         {
@@ -349,6 +353,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return SessionRecordingFileNameMode.Default;
         }
 
+        public static SessionRecordingFileUploadingMode GetInheritedFileUploadingMode(ConnectionEngine engine, Connection connection) => GetInheritedFileUploadingMode(connection, engine);
+
         public static SessionRecordingFileUploadingMode GetInheritedFileUploadingMode(Connection connection, ConnectionEngine engine)
         {
             var groups = GroupConnectionTypeManager.GetInheritedGroups(connection);
@@ -376,6 +382,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // No group with a concrete mode or PortableGroup means OpenFileExplorer.
             return SessionRecordingFileUploadingMode.OpenFileExplorer;
         }
+
+        public static SessionRecordingMode GetInheritedRecordingMode(ConnectionEngine engine, Connection connection) => GetInheritedRecordingMode(connection, engine);
 
         public static SessionRecordingMode GetInheritedRecordingMode(Connection connection, ConnectionEngine engine)
         {
@@ -406,6 +414,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // No group with a concrete mode or PortableGroup means the connection never records.
             return SessionRecordingMode.NeverRecord;
         }
+
+        public static SessionRecordingTarget GetInheritedRecordingTarget(ConnectionEngine engine, Connection connection) => GetInheritedRecordingTarget(connection, engine);
 
         public static SessionRecordingTarget GetInheritedRecordingTarget(Connection connection, ConnectionEngine engine)
         {
@@ -478,6 +488,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void Play(string connectionLogID, int itemIndex)
         {
             
+        }
+
+        /// <summary>
+        /// The engine-first call form of the GTK front end.
+        /// </summary>
+        public static SessionRecordingFileUploadingMode ResolveFileUploadingMode(ConnectionEngine engine, Connection connection)
+        {
+            return ResolveFileUploadingMode(connection, engine);
         }
 
         public static SessionRecordingFileUploadingMode ResolveFileUploadingMode(Connection connection,
@@ -601,6 +619,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 default:
                     return SessionRecordingMode.NeverRecord;
             }
+        }
+
+        /// <summary>
+        /// The macOS front end's call form: the entry is given by its ID, in the current data source.
+        /// </summary>
+        public static void ResolveSessionRecordingPath(string connectionID, string logID, string localFile)
+        {
+            var connection = Guid.TryParse(connectionID, out var id) ? EngineCurrencyManager.DataSourceEngine?.FindConnection(id) : null;
+            ResolveSessionRecordingPath(connection, logID, localFile, EngineCurrencyManager.FromConnection(connection));
         }
 
         public static void ResolveSessionRecordingPath(Connection connection, string logID, string localFile,
@@ -727,6 +754,30 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 CurrentRecordingPathsList.Add(new KeyValuePair<string, string>(logID, defaultPath + ";" + localFile));
             }
+        }
+
+        /// <summary>
+        /// The engine-first call form of the GTK front end.
+        /// </summary>
+        public static SessionRecordingTarget ResolveSessionRecordingTarget(ConnectionEngine engine, Connection connection)
+        {
+            return ResolveSessionRecordingTarget(connection, engine);
+        }
+
+        /// <summary>
+        /// The macOS front end's call form: the engine is the one the entry belongs to.
+        /// </summary>
+        public static SessionRecordingTarget ResolveSessionRecordingTarget(Connection connection)
+        {
+            return ResolveSessionRecordingTarget(connection, EngineCurrencyManager.FromConnection(connection));
+        }
+
+        /// <summary>
+        /// The macOS front end's call form: the recording is uploaded the default way.
+        /// </summary>
+        public static void Save(string connectionID, string repositoryID, string connectionLogID, BaseConnectionDataSource dataSource)
+        {
+            Save(connectionID, repositoryID, connectionLogID, dataSource, SessionRecordingFileUploadingMode.Default);
         }
 
         public static SessionRecordingTarget ResolveSessionRecordingTarget(Connection connection,

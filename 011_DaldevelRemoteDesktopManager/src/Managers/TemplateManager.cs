@@ -144,5 +144,28 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return TemplateService.SelectHostConnectorTemplate(templatesID, allowLocalTemplates);
         }
+
+        /// <summary>
+        /// How the engine's data source offers templates when an entry is added.
+        /// </summary>
+        internal static AddEntryMode AddEntryMode(ConnectionEngine engine)
+        {
+            return engine?.DataSource?.Context.DataSourceSettings.AddEntryMode ?? global::Daldevel.RemoteDesktopManager.AddEntryMode.Default;
+        }
+
+        /// <summary>
+        /// Whether value fills the mandatory property: not blank, and within its length bounds
+        /// (a bound of 0 is unset).
+        /// </summary>
+        internal static bool VerifyMandatoryProperty(MandatoryPropertyEntity property, string value)
+        {
+            if (string.IsNullOrWhiteSpace(value))
+            {
+                return false;
+            }
+
+            return (property.MinimumLength <= 0 || value.Length >= property.MinimumLength)
+                && (property.MaximumLength <= 0 || value.Length <= property.MaximumLength);
+        }
     }
 }

@@ -33,6 +33,20 @@ public static class TemporaryAccessManager
 		return serverTimeCache.GetValue(() => dataSource.CurrentServerUtcTime);
 	}
 
+    #region The macOS front end's call forms: the current data source, and the engine of the request's vault
+
+    public static Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntity? GetAccessRequest(System.Guid id) => GetAccessRequest(id, ConnectionManager.DataSource);
+
+    public static bool ApproveRequest(Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntity request) => ApproveRequest(request, request.Engine(EngineCurrencyManager.CurrentUIEngine));
+
+    public static bool DenyRequest(Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntity request) => DenyRequest(request, request.Engine(EngineCurrencyManager.CurrentUIEngine));
+
+    public static bool IsRequestedByCurrentUser(Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntity request) => IsRequestedByCurrentUser(request, ConnectionManager.DataSource);
+
+    public static bool CheckForAccessApproved(System.Guid connectionID, Daldevel.RemoteDesktopManager.SecurityRoleRight right) => CheckForAccessApproved(connectionID, right, EngineCurrencyManager.CurrentUIEngine);
+
+    #endregion
+
     public static bool ApproveRequest(Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntity request, ConnectionEngine engine)
     {
         var requestID = request.ID;

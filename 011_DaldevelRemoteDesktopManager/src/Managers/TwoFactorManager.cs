@@ -9,9 +9,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     internal static class TwoFactorManager
     {
+        internal static BaseTwoFactorDescriptor[] Descriptors { get { return TwoFactorService.Descriptors; } }
+
         internal static void EditDataSourceMFA(BaseConnectionDataSource dataSource)
         {
             TwoFactorService.EditDataSourceMFA(dataSource);
+        }
+
+        internal static BaseTwoFactorDescriptor Find(TwoFactorAuthenticationType authenticationType)
+        {
+            return TwoFactorService.Find(authenticationType);
         }
 
         /// <summary>

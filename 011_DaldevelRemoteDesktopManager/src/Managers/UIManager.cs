@@ -91,6 +91,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return UIService.RestoreApplication(mainForm, forceMaximize);
         }
         
+        internal static void ShowAccessDenied(CanSaveResult result) => UIService.ShowAccessDenied(result);
+
         internal static void ShowAsteriskMessage(string message, Core.IWindow inWindow = null)
         {
             UIService.ShowAsteriskMessage(message, inWindow);
@@ -127,9 +129,44 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Each detail becomes one line of the informative text; with no details that text is empty
         /// rather than null.
         /// </summary>
+        /// <summary>
+        /// The generated password, or an empty string when none was chosen. With no arguments the
+        /// generator offers its select button, since the caller takes the password back.
+        /// </summary>
+        internal static string ShowPasswordGenerator()
+        {
+            return ShowPasswordGenerator(true);
+        }
+
+        /// <summary>
+        /// The service has no engine argument: the generator works on the current one.
+        /// </summary>
+        internal static string ShowPasswordGenerator(bool withSelectButton, PasswordComplexity complexity = null, ConnectionEngine engine = null)
+        {
+            return UIService.ShowPasswordGenerator(withSelectButton, complexity) ?? string.Empty;
+        }
+
+        internal static string ShowPasswordGenerator(ConnectionEngine engine, bool withSelectButton, PasswordComplexity complexity = null)
+        {
+            return ShowPasswordGenerator(withSelectButton, complexity, engine);
+        }
+
         internal static bool ShowErrorDetailMessage(string message, params string[] detailsPerLine)
         {
             return ShowErrorMessage(message, string.Join(Environment.NewLine, detailsPerLine));
+        }
+
+        internal static Connection ShowSelectEntry(Connection[] connections, bool disableLoadSubConnectionInTreeView = false, string title = null)
+        {
+            return UIService.ShowSelectEntry(connections, disableLoadSubConnectionInTreeView, title);
+        }
+
+        /// <summary>
+        /// The entries come from the engine's own lists, so the selection needs nothing more of it.
+        /// </summary>
+        internal static Connection ShowSelectEntry(ConnectionEngine engine, Connection[] connections, string title = null)
+        {
+            return ShowSelectEntry(connections, false, title);
         }
 
         /// <summary>
@@ -144,6 +181,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// The front end's call form: the owner window comes third.
         /// </summary>
         internal static bool ShowErrorMessage(string message, string informativeText, Core.IWindow inWindow)
+        {
+            return ShowErrorMessage(message, informativeText, false, inWindow);
+        }
+
+        /// <summary>
+        /// The GTK front end's call form: the owner window, then whether to offer sending the error to
+        /// support, which the service has no way to offer.
+        /// </summary>
+        internal static bool ShowErrorMessage(string message, string informativeText, Core.IWindow inWindow, bool showSendToSupport)
         {
             return ShowErrorMessage(message, informativeText, false, inWindow);
         }

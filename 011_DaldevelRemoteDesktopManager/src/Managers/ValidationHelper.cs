@@ -26,5 +26,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return !string.IsNullOrEmpty(value) && Uri.IsWellFormedUriString(value, uriKind);
         }
+
+        /// <summary>
+        /// IsValidWebUrl that tells the user when the link is not valid.
+        /// </summary>
+        public static bool IsValidWebUrlWithMessage(this string value)
+        {
+            if (IsValidWebUrl(value))
+            {
+                return true;
+            }
+
+            UIManager.ShowErrorMessage(Properties.MsgResources.InvalidUrl);
+            return false;
+        }
     }
 }

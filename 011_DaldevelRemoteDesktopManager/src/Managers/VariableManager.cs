@@ -266,5 +266,45 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return isUri ? Uri.EscapeDataString(replacement) : replacement;
             });
         }
+
+        /// <summary>
+        /// The Windows variables a path or command may use, each with an example of its value.
+        /// </summary>
+        public static EnvironmentVariable[] EnvironmentVariables { get; } =
+        {
+            new EnvironmentVariable { Name = "%ALLUSERSPROFILE%", Example = @"C:\ProgramData" },
+            new EnvironmentVariable { Name = "%APPDATA%", Example = @"C:\Users\{username}\AppData\Roaming" },
+            new EnvironmentVariable { Name = "%COMPUTERNAME%", Example = "{computername}" },
+            new EnvironmentVariable { Name = "%HOMEDRIVE%", Example = "C:" },
+            new EnvironmentVariable { Name = "%HOMEPATH%", Example = @"\Users\{username}" },
+            new EnvironmentVariable { Name = "%LOCALAPPDATA%", Example = @"C:\Users\{username}\AppData\Local" },
+            new EnvironmentVariable { Name = "%PROGRAMDATA%", Example = @"C:\ProgramData" },
+            new EnvironmentVariable { Name = "%PROGRAMFILES%", Example = @"C:\Program Files" },
+            new EnvironmentVariable { Name = "%SYSTEMDRIVE%", Example = "C:" },
+            new EnvironmentVariable { Name = "%SYSTEMROOT%", Example = @"C:\Windows" },
+            new EnvironmentVariable { Name = "%TEMP%", Example = @"C:\Users\{username}\AppData\Local\Temp" },
+            new EnvironmentVariable { Name = "%USERDOMAIN%", Example = "{domain}" },
+            new EnvironmentVariable { Name = "%USERNAME%", Example = "{username}" },
+            new EnvironmentVariable { Name = "%USERPROFILE%", Example = @"C:\Users\{username}" },
+            new EnvironmentVariable { Name = "%WINDIR%", Example = @"C:\Windows" },
+        };
+
+        /// <summary>
+        /// This process's environment as a shell names it ($NAME), sorted by name, with each value.
+        /// </summary>
+        public static EnvironmentVariable[] UnixEnvironmentVariables
+        {
+            get
+            {
+                var variables = new List<EnvironmentVariable>();
+                foreach (System.Collections.DictionaryEntry entry in Environment.GetEnvironmentVariables())
+                {
+                    variables.Add(new EnvironmentVariable { Name = "$" + entry.Key, Value = entry.Value as string });
+                }
+
+                variables.Sort((a, b) => string.CompareOrdinal(a.Name, b.Name));
+                return variables.ToArray();
+            }
+        }
     }
 }

@@ -10,4 +10,6 @@ public interface IRDMOClient
     bool IsLogged { get; set; }
 
     CloudWebClient WebClient { get; }
+
+    Business.RDMODriveDataSourceInfo[] GetDriveDataSources();
 }

@@ -17,6 +17,12 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public BaseConnectionDataSource DataSource => ConnectionManager.DataSource;
 
+        public DataSourceSettings DataSourceSettings => ConnectionManager.DataSourceSettings;
+
+        public Connection CreateConnectionInstance(ConnectionType connectionType = ConnectionType.RemoteDesktop, bool useDefaultSettings = false, bool applyRDMDefaultOptions = true) => ConnectionManager.CreateConnectionInstance(connectionType, useDefaultSettings, applyRDMDefaultOptions);
+
+        public Connection CreateConnectionDynamicInstance(ConnectionType connectionType = ConnectionType.RemoteDesktop, bool useDefaultSettings = false) => ConnectionManager.CreateConnectionDynamicInstance(connectionType, useDefaultSettings);
+
         public bool IsReady => DataSourceManager.IsReady;
 
         /// <summary>
@@ -25,6 +31,10 @@ namespace Daldevel.RemoteDesktopManager.Services
         public Connection[] Connections => ConnectionManager.Connections;
 
         public Business.Connectors.Results.ConnectionResult OpenConnection(Connection connection) => ConnectionManager.OpenConnection(connection);
+
+        public void CloseConnection(Connection connection) => ConnectionManager.CloseConnection(connection);
+
+        public Business.Connectors.Results.ConnectionResult OpenConnection(Connection connection, OpenConnectionMode mode) => ConnectionManager.OpenConnection(connection, mode);
 
         public Connection FindConnection(Guid? connectionID) => EngineCurrencyManager.DataSourceEngine.FindConnection(connectionID);
 
@@ -54,6 +64,8 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// engine already decides.
         /// </summary>
         public void SaveConnection(BaseConnectionDataSource dataSource, Connection connection, Connection original = null, ConnectionDataSourceDestination destination = ConnectionDataSourceDestination.Default, bool refreshTreeWhenOffline = true, bool doSaveAttachment = true) => ConnectionManager.SaveConnection(dataSource, connection, original, refreshTreeWhenOffline, doSaveAttachment);
+
+        public bool IsExcludedType(IConnectionTypeDescriptor descriptor) => ConnectionManager.IsExcludedType(descriptor);
 
         public SessionRecordingMode ResolveSessionRecordingMode(Connection connection) => SessionRecordingManager.ResolveSessionRecordingMode(connection, null);
 

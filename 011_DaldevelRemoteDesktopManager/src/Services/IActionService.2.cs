@@ -71,6 +71,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// ]]>
         bool CanEdit(Connection connection, ConnectionEngine engine);
 
+        /// <summary>
+        /// With the current UI engine's rights, as in the example above.
+        /// </summary>
+        bool CanEdit(Connection connection) => CanEdit(connection, EngineCurrencyManager.CurrentUIEngine);
+
         bool CanUseCustomSensitiveFields(Connection connection);
 
         /// <summary>
@@ -150,6 +155,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         void ManageLicenses(bool licensesOnly = false, string licenseID = null);
 
         ConnectionResult OpenConnection(Connection currentConnection, OpenConnectionParameter openConnectionParameter);
+
+        /// <summary>
+        /// With the default open parameters.
+        /// </summary>
+        ConnectionResult OpenConnection(Connection currentConnection) => OpenConnection(currentConnection, new OpenConnectionParameter());
 
         /// <summary>
         /// This returns a single ConnectionResult for the whole array. It takes an explicit mode

@@ -21,6 +21,11 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         bool IsInternetConnected { get; }
 
+        /// <summary>
+        /// True when the machine's graphics can render with Metal (the macOS session views' preferred renderer).
+        /// </summary>
+        bool MetalSupported { get; }
+
         bool IsSupportedOS { get; }
 
         string OSInfo { get; }

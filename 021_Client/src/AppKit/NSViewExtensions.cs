@@ -3,6 +3,14 @@ namespace AppKit
 	public static class NSViewExtensions
 	{
 		/// <summary>
+		/// Whether the view is its window's first responder, the one that gets the key events.
+		/// </summary>
+		public static bool IsFirstResponder(this NSView view)
+		{
+			return view.Window != null && view.Window.FirstResponder == view;
+		}
+
+		/// <summary>
 		/// Lays a view already added to container over all of it, following its size.
 		/// </summary>
 		public static void ResetConstraintsForEmbedding(this NSView view, NSView container)

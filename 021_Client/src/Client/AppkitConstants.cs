@@ -15,6 +15,7 @@ namespace Client
 		public const string Value = "value";
 		public const string ValueKey = "value";
 		public const string NSValue = "value";
+		public const string NSValuePath = "value";
 		public const string NSEnabled = "enabled";
 		public const string NSEnabled2 = "enabled2";
 		public const string NSHidden = "hidden";
@@ -32,6 +33,10 @@ namespace Client
 		public const string ContentEnabled = "enabled";
 		public const string ContentValueBinding = "value";
 		public const string NSValueTransformerBindingEnabled = "enabled";
+		public const string ContentArrayBindingName = "contentArray";
+		public const string ContentValuesBindingName = "contentValues";
+		public const string SelectedValueBindingName = "selectedValue";
+		public const string NSAlphaValue = "alphaValue";
 
 		public static readonly NSString NSValueBinding = new NSString("value");
 		public static readonly NSString NSEnabledBinding = new NSString("enabled");

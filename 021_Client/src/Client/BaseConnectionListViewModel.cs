@@ -24,6 +24,15 @@ namespace Client
             set => _filter = value ?? string.Empty;
         }
 
+        /// <summary>
+        /// The view's own filter text, under the name the selection views set it by (with UseOptionFilter off).
+        /// </summary>
+        public string CustomFilterString
+        {
+            get => _filter;
+            set => Filter = value;
+        }
+
         public bool IgnoreSubConnection { get; set; }
 
         public bool IsFavorites => UseOptionFilter && OptionManager.Options.IncludeOnlyFavoriteOnlyInFilter;

@@ -48,6 +48,10 @@ namespace Client
         {
         }
 
+        public BaseMyAccountSettingsViewController(ConnectionEngine engine, string nibName, NSBundle bundle) : base(engine, nibName, bundle)
+        {
+        }
+
         protected abstract void AddAccountSpecificRowsToBox(UIBox box);
         
         protected abstract void ClearFields();

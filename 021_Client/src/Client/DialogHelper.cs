@@ -146,9 +146,23 @@ namespace Daldevel.RemoteDesktopManager
 			Run(panel, asynchronous, () => openPanelResult?.Invoke(panel.Urls.Select(url => url.Path).ToArray()));
 		}
 
+		/// <summary>
+		/// Opens at startPath (the last folder when empty) and runs modally: the choice is handed on before the
+		/// call returns.
+		/// </summary>
+		public static void ShowOpenPanel(string[] extensions, bool multiselect, Action<string[]> openPanelResult, string startPath)
+		{
+			ShowOpenPanel(extensions, multiselect, false, false, true, startPath, openPanelResult, false);
+		}
+
 		public static void ShowOpenDirectoryPanel(bool multiselect, bool canCreateDirectories, Action<string[]> openPanelResult, string directory = null, bool asynchronous = true)
 		{
 			ShowOpenPanel(null, multiselect, canCreateDirectories, true, false, directory, openPanelResult, asynchronous);
+		}
+
+		public static void ShowOpenDirectoryPanel(bool multiselect, bool canCreateDirectories, Action<string[]> openPanelResult, string directory, bool asynchronous, bool resolveAliases)
+		{
+			ShowOpenPanel(null, multiselect, canCreateDirectories, true, false, directory, openPanelResult, asynchronous, resolveAliases);
 		}
 
 		public static void ShowSavePanel(string[] extensions, string defaultFileName, bool allowOtherExtensions, bool canCreateDirectories, Action<string> fileSelectCallback, bool asynchronous = true, NSWindow parentWindow = null)

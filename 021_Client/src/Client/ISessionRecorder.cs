@@ -19,6 +19,11 @@ namespace Client
         void EndRecording();
         StartRecordingResult StartRecording(string recordingUrl);
 
+        /// <summary>
+        /// Starts on the recording target the recorder was created with.
+        /// </summary>
+        StartRecordingResult StartRecording() => StartRecording(null);
+
         void UpdateRecordingTime();
     }
 

@@ -22,7 +22,7 @@ public class LucidService : ILucidService
 	public IDaldevelAuthenticationBrowser GetLucidAuthenticationWindow()
 	{
 		// A new view is built on every call, so no two callers share one window.
-		return new LucidAuthenticationView();
+		return new Views.Login.LucidAuthenticationView();
 	}
 
 	public string GetRefreshToken(string username)

@@ -20,6 +20,12 @@ namespace Client
 		public extern static void RectFill (CGRect rect);
 
 		/// <summary>
+		/// Fills the rectangle with the current colour using the given compositing operation (NSRectFillUsingOperation).
+		/// </summary>
+		[DllImport ("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSRectFillUsingOperation")]
+		public extern static void RectFill (CGRect rect, NSCompositingOperation op);
+
+		/// <summary>
 		/// Draws the rectangle's frame, width points thick, in the current colour (NSFrameRectWithWidthUsingOperation).
 		/// </summary>
 		[DllImport ("/System/Library/Frameworks/AppKit.framework/AppKit", EntryPoint = "NSFrameRectWithWidthUsingOperation")]

@@ -282,7 +282,7 @@ namespace Client
 			if (SelectedNotification == null)
 				return;
 
-			bool workDone = NotificationManager.Edit(SelectedNotification);
+			bool workDone = NotificationManager.Edit(SelectedNotification, null);
 		}
 
 		[Action("mnuExclude_Click:")]
@@ -333,7 +333,7 @@ namespace Client
 				return;
 
 			// Acts on the first selected notification only.
-			NotificationManager.IgnoreNotification(SelectedNotification);
+			NotificationManager.IgnoreNotification(SelectedNotification, null);
 		}
 
 		[Action("mnuRefresh_Click:")]

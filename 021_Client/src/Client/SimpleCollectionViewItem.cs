@@ -13,6 +13,9 @@ namespace Client
 		NSImage largeImage;
 		NSString text; 
 
+		// The key-value key of the item's Selected property.
+		static readonly NSString NSStringModelSelected = new NSString("selected");
+
 
 		#region Constructors
 

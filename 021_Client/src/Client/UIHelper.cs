@@ -21,6 +21,11 @@ namespace Client
 {
     public static class UIHelper
     {
+        /// <summary>
+        /// The binding options of an editable field: the bound value follows each keystroke.
+        /// </summary>
+        public static readonly AppKit.BindingOptions defaultBindingOptions = new AppKit.BindingOptions { ContinuouslyUpdatesValue = true };
+
         public static NSArray GetAvailableOTPEntries(ConnectionEngine engine)
         {
             var hosts = new List<ConnectionModel>();

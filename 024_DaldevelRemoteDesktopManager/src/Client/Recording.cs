@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using Daldevel.RemoteDesktopManager.Managers;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business.Recording;
+using StartRecordingResult = Daldevel.RemoteDesktopManager.Business.Recording.StartRecordingResult;
 
 namespace Client
 {
@@ -72,6 +73,11 @@ namespace Client
 
             // Width and height are cast to ushort, so sizes above 65535 wrap instead of failing.
             ducRecorder.RecordFrame(bitmapContext.Data, 0, 0, (ushort)bitmapContext.Width, (ushort)bitmapContext.Height);
+        }
+
+        public StartRecordingResult StartRecording(string recordingUrl)
+        {
+            return StartRecording();
         }
 
         public StartRecordingResult StartRecording()

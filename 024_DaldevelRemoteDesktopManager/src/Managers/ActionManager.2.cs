@@ -754,7 +754,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (connection.ConnectionType == ConnectionType.IndependentCredential)
+            if (connection.ConnectionType == ConnectionType.Credential)
             {
                 CopyCredentialDomain(connection);
             }
@@ -797,7 +797,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ConnectionType ct = connection.ConnectionType;
             // Groups and credential entries hold their own password; every other type goes through
             // the inherited-credential path.
-            if (ct == ConnectionType.Group || ct == ConnectionType.IndependentCredentialWithHistory || ct == ConnectionType.IndependentCredential)
+            if (ct == ConnectionType.Group || ct == ConnectionType.IndependentCredentialWithHistory || ct == ConnectionType.Credential)
             {
                 CopyPasswordCredentialHelp(connection);
             }
@@ -821,7 +821,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Only independent credential entries have a serial to copy; for other types this does
             // nothing.
-            if (connection.ConnectionType == ConnectionType.IndependentCredential)
+            if (connection.ConnectionType == ConnectionType.Credential)
             {
                 CopyCredentialSerial(connection);
             }
@@ -864,7 +864,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (connection.ConnectionType == ConnectionType.IndependentCredential)
+            if (connection.ConnectionType == ConnectionType.Credential)
             {
                 CopyUsernameCredentialHelp(connection, prompt);
             }
@@ -894,7 +894,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 CopyUserNameAndPasswordCredentialHelp(connection);
             }
-            else if (ct == ConnectionType.IndependentCredential)
+            else if (ct == ConnectionType.Credential)
             {
                 CopyUserNameAndPasswordIndependentCredential(connection);
             }

@@ -32,6 +32,7 @@ using Daldevel.RemoteDesktopManager.Data;
 
 
 
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 #if __MAC__
 using Foundation;
 using AppKit;

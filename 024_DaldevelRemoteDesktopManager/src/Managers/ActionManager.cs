@@ -537,7 +537,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				if (con.ConnectionType != ConnectionType.DataEntry &&
 				    con.ConnectionType != ConnectionType.RDPConfigured &&
 				    con.ConnectionType != ConnectionType.Group &&
-				    con.ConnectionType != ConnectionType.VMwareHypervisor)
+				    con.ConnectionType != ConnectionType.VMWare)
 				{
 					can = !con.IsExternalRepository;
 				}
@@ -553,7 +553,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				return false;
 			}
 
-			if (currentConnection.ConnectionType == ConnectionType.DataEntry || currentConnection.ConnectionType == ConnectionType.RDPConfigured || currentConnection.ConnectionType == ConnectionType.Group || currentConnection.ConnectionType == ConnectionType.VMwareHypervisor)
+			if (currentConnection.ConnectionType == ConnectionType.DataEntry || currentConnection.ConnectionType == ConnectionType.RDPConfigured || currentConnection.ConnectionType == ConnectionType.Group || currentConnection.ConnectionType == ConnectionType.VMWare)
 			{
 				return false;
 			}
@@ -654,7 +654,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				return false;
 			}
 
-			return currentConnection.ConnectionType != ConnectionType.RDPConfigured && currentConnection.ConnectionType != ConnectionType.Group && currentConnection.ConnectionType != ConnectionType.VMwareHypervisor;
+			return currentConnection.ConnectionType != ConnectionType.RDPConfigured && currentConnection.ConnectionType != ConnectionType.Group && currentConnection.ConnectionType != ConnectionType.VMWare;
 		}
 
 		public static bool CanCopyUserName(Business.Connection currentConnection)

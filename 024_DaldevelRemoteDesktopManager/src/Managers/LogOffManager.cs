@@ -16,7 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             var connectionsToDisconnect =
                 OpenedConnectionManager.GetOpenedConnectionsFromConnections(connections,
-                    ConnectionType.Microsoft_RDP);
+                    ConnectionType.RDPConfigured);
 
             if (connectionsToDisconnect.Length == 0)
                 return;

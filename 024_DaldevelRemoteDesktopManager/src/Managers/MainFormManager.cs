@@ -377,7 +377,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // registration is requested.
                 if (RegistrationManager.IsTrialExpired)
                 {
-                    MessageBox.Show(MsgResources.TrialIsExpired);
+                    Client.MessageBox.Show(MsgResources.TrialIsExpired);
                     result = ActionManager.RegisterVersion();
                 }
                 else if (!RegistrationManager.IsRegisteredEnterprise)

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Tools;
 using Daldevel.Utils;
 using Foundation;
 using RemoteDesktopManager.AddOn;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Daldevel.RemoteDesktopManager.Managers

@@ -20,6 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string ConnectionEntryInformationView => nameof(ConnectionEntryInformationView);
         public static string OpenCommandLine => nameof(OpenCommandLine);
         public static string ConfigurationDefaultFileName => nameof(ConfigurationDefaultFileName);
+        public static string FileExtensionTRP => nameof(FileExtensionTRP);
         public static string ConfigurationDoNotApply => nameof(ConfigurationDoNotApply);
         public static string ConfigurationLicenseBeusefulUsedForRdmAddon => nameof(ConfigurationLicenseBeusefulUsedForRdmAddon);
         public static string FreEmbeddedRemoteProgramsView => nameof(FreEmbeddedRemoteProgramsView);

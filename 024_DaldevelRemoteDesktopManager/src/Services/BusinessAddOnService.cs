@@ -25,7 +25,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             // Add-ons are registered as connection descriptors of the Addon type; the cast gives
             // null both when no descriptor is found and when the one found is not an add-on
             // descriptor.
-            return ConnectionTypeManager.Find(ConnectionType.Addon, subConnectionType) as IAddOnDescriptor;
+            return ConnectionTypeManager.Find(ConnectionType.AddOn, subConnectionType) as IAddOnDescriptor;
         }
 
         /// <summary>

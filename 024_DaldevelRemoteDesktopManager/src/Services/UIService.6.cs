@@ -630,12 +630,12 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             // The cast assumes that MainForm implements IMainForm. Any other form throws
             // InvalidCastException.
-            return ((IMainForm)MessageBox.MainForm).Unlock();
+            return ((IMainForm)GlobalManager.MainForm).Unlock();
         }
 
         public void UpdateNavigationTabLocation()
         {
-            MessageBox.MainForm.UpdateNavigationTabLocation();
+            GlobalManager.MainForm.UpdateNavigationTabLocation();
         }
         public bool ShowDPSMyAccountSettings()
         {

@@ -223,7 +223,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// Result of the Bitwarden picker. It holds the library's Account object itself, not its
         /// ID, so readers get whatever that object exposes.
         /// </summary>
-        private class BitwardenEntrySelection : Core.ISelectBitwardenPasswordEntryResult
+        private class BitwardenEntrySelection : ISelectBitwardenPasswordEntryResult
         {
             private PasswordManagerAccess.Bitwarden.Account selectedAccount;
             private bool canceled;
@@ -679,7 +679,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// Result of the Azure Key Vault picker. The KeyVaultClient is returned along with the
         /// SecretItem, so the caller gets the client together with the chosen item.
         /// </summary>
-        private class AzureKeyVaultSelection : Core.ISelectAzureKeyVaultResult
+        private class AzureKeyVaultSelection : ISelectAzureKeyVaultResult
         {
             private bool canceled;
             private Microsoft.Azure.KeyVault.Models.SecretItem selectedItem;
@@ -770,6 +770,8 @@ namespace Daldevel.RemoteDesktopManager.Services
                     entryName = value;
                 }
             }
+
+            public string RepositoryID { get; set; }
         }
 
         private partial class TemplateSelection : Core.ISelectTemplateResult
@@ -805,6 +807,30 @@ namespace Daldevel.RemoteDesktopManager.Services
                 set
                 {
                     templateId = value;
+                }
+            }
+
+            public Guid[] TemplateIds
+            {
+                get
+                {
+                    return templateIds;
+                }
+                set
+                {
+                    templateIds = value;
+                }
+            }
+
+            public bool UseCredentialsFromTemplate
+            {
+                get
+                {
+                    return templateOption;
+                }
+                set
+                {
+                    templateOption = value;
                 }
             }
         }

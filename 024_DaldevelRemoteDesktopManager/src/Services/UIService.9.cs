@@ -124,6 +124,8 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         private class SelectTemplateResult : Core.ISelectTemplateResult
         {
+            public System.Windows.Forms.DialogResult Result { get; set; }
+            public string TemplateId { get; set; }
             public Guid[] TemplateIds { get; set; }
             public bool UseCredentialsFromTemplate { get; set; }
         }

@@ -141,9 +141,12 @@ namespace Daldevel.RemoteDesktopManager.Services
             public bool KeepCredentials { get; set; }
             public bool KeepCustomImage { get; set; }
             public bool KeepDescription { get; set; }
+            public bool KeepEntryName { get; set; }
             public bool KeepGroup { get; set; }
             public bool KeepHost { get; set; }
             public bool KeepInformation { get; set; }
+            public bool KeepPort { get; set; }
+            public bool KeepTags { get; set; }
             public bool KeepVPN { get; set; }
             public string TemplateID { get; set; }
         }
@@ -196,14 +199,21 @@ namespace Daldevel.RemoteDesktopManager.Services
         private class ExportModeResult : IExportModeResult
         {
             public bool Canceled { get; set; }
+            public bool ExcludeShortcuts { get; set; }
+            public RDMExportVersion ExportFileVersion { get; set; }
             public string FileName { get; set; }
+            public bool IncludeAttachments { get; set; }
             public bool IncludeCredentials { get; set; }
+            public bool IncludeDocumentation { get; set; }
+            public bool IncludeFavorite { get; set; }
             public string MasterKey { get; set; }
+            public bool RemoveAllFolders { get; set; }
         }
 
         private class ExtractCredentialResult : IExtractCredentialResult
         {
             public bool ApplyToAllMatchingSession { get; set; }
+            public bool CheckOTPs { get; set; }
             public bool CreateCredentialInSameGroup { get; set; }
             public string NewCredentialEntryName { get; set; }
         }

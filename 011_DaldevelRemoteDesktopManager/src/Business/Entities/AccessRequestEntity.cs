@@ -91,6 +91,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string AuthorizedDurationDisplay => FormatWindow(AuthorizationDate, AuthorizationExpirationDate, (int)AuthorizedDuration.TotalMinutes);
 
+        /// <summary>The date the access was requested, in local time.</summary>
+        public DateTime? LocalRequestedDate => RequestedDate?.ToLocalTime();
+
+        /// <summary>Whether the request still waits for a decision.</summary>
+        public bool IsPending() => Status == AccessRequestStatus.Pending;
+
         public string AuthorizedPermissionDisplayName => ActionDisplayName(ResolvedAction, AuthorizedPermissionSetName);
 
         public string RequestedDurationDisplay => FormatWindow(RequestedDate, RequestedExpirationDate, RequestedDuration);

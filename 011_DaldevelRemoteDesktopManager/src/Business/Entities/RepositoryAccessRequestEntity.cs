@@ -41,6 +41,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string AuthorizedUserID { get; set; }
 
+        public string AuthorizedUserName { get; set; }
+
+        public string AuthorizedLoggedUserName { get; set; }
+
+        /// <summary>CreationDate (UTC) in local time, for display.</summary>
+        public DateTime LocalCreationDate => CreationDate.ToLocalTime();
+
         /// <summary>The Hub's vault rights asked for or granted.</summary>
         public HubVaultPermission HubVaultPermission { get; set; }
     }

@@ -94,6 +94,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         /// Gets or sets whether the repository is selected.
         /// </summary>
         /// <value><c>true</c> if the repository is selected; otherwise, <c>false</c>.</value>
+        /// <summary>
+        /// Whether an access request of the user for this vault is waiting for approval (set by the vault lists).
+        /// </summary>
+        [XmlIgnore]
+        public bool IsPending { get; set; }
+
         [XmlIgnore]
         public bool Selected { get; set; }
 

@@ -14,6 +14,36 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         {
         }
 
+        public Guid ID
+        {
+            get;
+            set;
+        }
+
+        public string ConnectionName
+        {
+            get;
+            set;
+        }
+
+        public string ConnectionGroup
+        {
+            get;
+            set;
+        }
+
+        public Guid RepositoryID
+        {
+            get;
+            set;
+        }
+
+        public string RepositoryName
+        {
+            get;
+            set;
+        }
+
         public Guid? ConnectionID
         {
             get;

@@ -21,6 +21,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Models
 			set;
 		}
 
+		public string GravatarEmail
+		{
+			get;
+			set;
+		}
+
 		public string FullName
 		{
 			get;

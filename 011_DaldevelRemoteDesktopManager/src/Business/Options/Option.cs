@@ -218,6 +218,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public int HttpBrowserLinkerRDMPort { get; set; }
         public string HyperVInstallationPath { get; set; }
         public bool IncludeAddressInFilter { get; set; }
+        public bool IncludeEmptyFolders { get; set; }
         public bool IncludeAlternateHostInFilter { get; set; }
         public bool IncludeCellInFilter { get; set; }
         public bool IncludeCityInFilter { get; set; }

@@ -15,6 +15,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
     {
         private int saveStatesDisabledCount;
 
+        /// <summary>
+        /// The opened-connection usage events kept for analytics; emptied when the user stops sharing usage data.
+        /// </summary>
+        public List<string> AnalyticsOpenedConnectionEvents { get; set; } = new List<string>();
+
         public string BitwardenDeviceId { get; set; }
 
         public List<string> BitwardenRememberMeList { get; set; } = new List<string>();
@@ -74,6 +79,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public List<string> Filters { get; set; } = new List<string>();
 
+        /// <summary>
+        /// The language a new Markdown code block takes; empty until the user picks one.
+        /// </summary>
+        public string MarkdownDefaultEmbeddedLanguage { get; set; }
+
         public bool HandbookSplitView { get; set; }
 
         public ListViewInfo FavoriteListViewInfo { get; set; } = new ListViewInfo();
@@ -81,6 +91,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool FrmViewPasswordMaskPassword { get; set; }
 
         public bool FrmViewPasswordShowPasswordHints { get; set; }
+
+        public bool FrmSelectTemplateUseCredentialsFromTemplate { get; set; }
 
         /// <summary>
         /// A copy is replaced on each change, so callers may remove warnings while going through it.
@@ -95,6 +107,20 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public string KeeperJsonConfiguration { get; set; }
 
+        public SELROVIAStrings LastClosePromptSelrovia { get; set; } = new SELROVIAStrings();
+
+        public SELROVIAStrings LastOpenPromptSelrovia { get; set; } = new SELROVIAStrings();
+
+        public bool NewHandbookAddAsLastPage { get; set; }
+
+        public bool NewHandbookSetAsNewDefault { get; set; }
+
+        public PermissionFilterType PermissionFilterType { get; set; }
+
+        public bool RefactoringExtractCredentialInSameGroup { get; set; }
+
+        public bool RefactoringExtractCredentialShowMatchingSessions { get; set; }
+
         public SecurityDashboardSortOrder SecurityDashboardSortOrder { get; set; }
 
         public bool ShowAllStates { get; set; }
@@ -108,6 +134,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public List<Guid> UserFavorites { get; set; } = new List<Guid>();
 
         public List<WaykDenRefreshToken> WaykDenRefreshTokens { get; set; } = new List<WaykDenRefreshToken>();
+
+        /// <summary>
+        /// The nodes left open in the PAM vault's tree, per data source and team folder.
+        /// </summary>
+        public List<PamVaultOpenedNodesEntry> PamVaultOpenedNodes { get; set; } = new List<PamVaultOpenedNodesEntry>();
 
         public void AddHiddenWarning(string warningId)
         {
@@ -149,6 +180,33 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string GetWaykDenRefreshToken(Guid context)
         {
             return WaykDenRefreshTokens.FirstOrDefault(x => x.Context == context)?.Token;
+        }
+
+        /// <summary>
+        /// Empty when nothing was stored for the data source and team folder.
+        /// </summary>
+        public string[] GetPamVaultOpenedNodes(Guid dataSourceID, Guid? teamFolderID)
+        {
+            return PamVaultOpenedNodes.FirstOrDefault(x => x.DataSourceID == dataSourceID && x.TeamFolderID == teamFolderID)?.Nodes ?? Array.Empty<string>();
+        }
+
+        /// <summary>
+        /// Replaces what was stored for the data source and team folder.
+        /// </summary>
+        public void SetPamVaultOpenedNodes(Guid dataSourceID, Guid? teamFolderID, string[] nodes)
+        {
+            PamVaultOpenedNodes.RemoveAll(x => x.DataSourceID == dataSourceID && x.TeamFolderID == teamFolderID);
+            PamVaultOpenedNodes.Add(new PamVaultOpenedNodesEntry { DataSourceID = dataSourceID, TeamFolderID = teamFolderID, Nodes = nodes ?? Array.Empty<string>() });
+        }
+
+        [Serializable]
+        public class PamVaultOpenedNodesEntry
+        {
+            public Guid DataSourceID { get; set; }
+
+            public Guid? TeamFolderID { get; set; }
+
+            public string[] Nodes { get; set; } = Array.Empty<string>();
         }
 
         [Serializable]

@@ -29,6 +29,15 @@ namespace Daldevel.Drawing
             Height = size;
         }
 
+        Image(Gdk.Pixbuf pixbuf)
+        {
+            this.pixbuf = pixbuf;
+            Width = pixbuf.Width;
+            Height = pixbuf.Height;
+        }
+
+        readonly Gdk.Pixbuf pixbuf;
+
         public IImage Source { get; }
 
         public byte[] Data { get; }
@@ -61,6 +70,37 @@ namespace Daldevel.Drawing
         /// A copy of the same kind: of the platform image, of the bytes, or of the name and size.
         /// </summary>
         IImage IImage.Copy() => Source != null ? new Image(Source.Copy()) : Data != null ? new Image((byte[])Data.Clone()) : new Image(Name, Width) { Height = Height };
+
+        /// <summary>
+        /// The GTK front end's view of the image: the pixbuf it was made from, its encoded bytes
+        /// decoded, or, for art known only by name, a blank (transparent) placeholder of its size.
+        /// </summary>
+        public static implicit operator Gdk.Pixbuf(Image image)
+        {
+            if (image == null)
+            {
+                return null;
+            }
+
+            if (image.pixbuf != null)
+            {
+                return image.pixbuf;
+            }
+
+            if (image.Data != null)
+            {
+                return new Gdk.Pixbuf(image.Data);
+            }
+
+            var blank = new Gdk.Pixbuf(Gdk.Colorspace.Rgb, true, 8, Math.Max(image.Width, 1), Math.Max(image.Height, 1));
+            blank.Fill(0);
+            return blank;
+        }
+
+        public static implicit operator Image(Gdk.Pixbuf pixbuf)
+        {
+            return pixbuf == null ? null : new Image(pixbuf);
+        }
 
         public void Dispose()
         {

@@ -30,6 +30,10 @@ namespace Daldevel.Utils
 
         public static bool IsNullOrEmptyTrim(this string value) => string.IsNullOrWhiteSpace(value);
 
+        /// <summary>True for a web address (http or https), which is opened as such rather than as a file.</summary>
+        public static bool IsHttp(this string value)
+            => value != null && (value.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || value.StartsWith("https://", StringComparison.OrdinalIgnoreCase));
+
         /// <summary>The label without its trailing dots or ellipsis ("Open..." gives "Open"), as buttons show it.</summary>
         public static string TrimDots(this string value) => value?.TrimEnd('.', '\u2026');
 

@@ -118,7 +118,7 @@ public static class BuilderHelper
 
         if (widget is not Container container) return;
 
-        foreach (var child in container.AllChildren)
+        foreach (Widget child in container.AllChildren)
         {
             if (child is MenuItem { Submenu: not null } menuItem)
             {
@@ -144,7 +144,7 @@ public static class BuilderHelper
     /// </summary>
     public static void SetReadOnly(Container root)
     {
-        foreach (var child in root.AllChildren)
+        foreach (Widget child in root.AllChildren)
         {
             if (child is null)
             {

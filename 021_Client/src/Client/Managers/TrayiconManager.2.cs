@@ -10,6 +10,7 @@ using Gtk;
 using System;
 using System.IO;
 using System.Reflection;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Managers
 {

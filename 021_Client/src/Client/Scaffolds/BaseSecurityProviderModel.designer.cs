@@ -7,10 +7,11 @@ namespace Client.Scaffolds
 {
 	public class BaseSecurityProviderModel: NSObject
 	{
-		private Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider baseSecurityProvider;
+		protected Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider baseSecurityProvider;
 
 		public BaseSecurityProviderModel (IntPtr handle): base (handle) => baseSecurityProvider = FactoryResolver.Classes[typeof(Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider)].Invoke() as Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider;
 		public BaseSecurityProviderModel (Daldevel.RemoteDesktopManager.Business.BaseSecurityProvider baseSecurityProvider) => this.baseSecurityProvider = baseSecurityProvider;
+		protected BaseSecurityProviderModel () { }
 
 		public event PropertyChangedEventHandler PropertyChanged;
 

@@ -360,17 +360,17 @@ namespace Client.Scaffolds
                if(beyondTrustPasswordSafeConsoleAccount == null)   
                    return null;
                 
-                if(beyondTrustPasswordSafeConsoleAccount.System == null)   
+                if(beyondTrustPasswordSafeConsoleAccount.SystemName == null)   
                     return string.Empty;
                 
-               return beyondTrustPasswordSafeConsoleAccount.System;
+               return beyondTrustPasswordSafeConsoleAccount.SystemName;
             }        
             set         
             {
-                if(beyondTrustPasswordSafeConsoleAccount.System != value)
+                if(beyondTrustPasswordSafeConsoleAccount.SystemName != value)
                 {
                     WillChangeValue ("system");     
-                    beyondTrustPasswordSafeConsoleAccount.System = value;
+                    beyondTrustPasswordSafeConsoleAccount.SystemName = value;
                     DidChangeValue ("system");     
                     OnPropertyChanged ("System");
                 }                

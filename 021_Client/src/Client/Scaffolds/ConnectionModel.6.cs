@@ -9,6 +9,8 @@ namespace Client.Scaffolds
 {
 	public partial class ConnectionModel : NSObject
 	{
+		static readonly string[] _observingKeys = new string[0];
+
 		/// <summary>
 		/// Exported under the Objective-C selector so that key-value observing asks this class for
 		/// each key. A false result means a setter must raise WillChangeValue/DidChangeValue

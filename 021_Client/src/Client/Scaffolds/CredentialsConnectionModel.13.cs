@@ -11,6 +11,8 @@ namespace Client.Scaffolds
 {
 	public partial class CredentialsConnectionModel : NSObject
 	{
+		static readonly string[] propertyKeys = new string[0];
+
         /// <summary>
         /// The runtime calls this selector as a class method whenever an observer registers on a
         /// key of this type. The name must match the selector exactly, or the inherited default

@@ -37,6 +37,8 @@ namespace Client.Scaffolds
 
 		private Daldevel.RemoteDesktopManager.Business.CredentialsConnection connection => _credentialsConnection;
 
+		private Daldevel.RemoteDesktopManager.Business.CredentialsConnection _credsConnection => _credentialsConnection;
+
 		[Foundation.Export("authAnvilPasswordServerCertificatePathMac")]
 		public string AuthAnvilPasswordServerCertificatePathMac
 		{

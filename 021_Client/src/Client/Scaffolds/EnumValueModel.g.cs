@@ -30,6 +30,11 @@ namespace Client.Scaffolds
 			this._currentTemplate = enumValue;
 		}
 
+		/// <summary>A choice that is a plain name with its text (no enum behind it, so it has no Value).</summary>
+		public EnumValueModel (string name, string text) : this (new Daldevel.RemoteDesktopManager.Localizations.EnumValue (null, name, text))
+		{
+		}
+
 		[Export ("name")]
 		public string Name {
 			get {

@@ -12,6 +12,11 @@ namespace Client.Scaffolds
         private Daldevel.RemoteDesktopManager.Business.Options.Option m_option { get => option; set => option = value; }
         private Daldevel.RemoteDesktopManager.Business.Options.Option options { get => option; set => option = value; }
 
+        /// <summary>
+        /// The wrapped options, for screens that read a setting the model doesn't bind.
+        /// </summary>
+        public Daldevel.RemoteDesktopManager.Business.Options.Option Option => option;
+
         private NSArray availableActivateSandboxing;
         private NSArray availableAutoUpdateTypes;
         private NSArray availableBooleans;

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Business.Recording;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Macintosh.Controls;
 using MMTabBarBinding;
 using Daldevel.RemoteDesktopManager.Macintosh.Presenters;

@@ -134,12 +134,12 @@ public class TerminalCustomKeyMapModel : NSObject
     }
 
     /// <summary>
-    /// Write-only for bindings: there is no getter, so the chosen key is read back through
-    /// TerminalCustomKeyMap.
+    /// The chosen key, as one of AvailableCustomKeyMaps.
     /// </summary>
     [Export("customKeyMap")]
     public EnumValueModel CustomKeyMap
     {
+        get => terminalCustomKeyMap == null ? null : AvailableCustomKeyMaps.ToManagedArray<EnumValueModel>().FirstOrDefault(v => v.Value == (int)terminalCustomKeyMap.Key);
         set
         {
             this.WillChangeValue("customKeyMap");
@@ -159,6 +159,7 @@ public class TerminalCustomKeyMapModel : NSObject
     [Export("customKeyModifier")]
     public EnumValueModel CustomKeyModifier
     {
+        get => terminalCustomKeyMap == null ? null : AvailableCustomKeyModifiers.ToManagedArray<EnumValueModel>().FirstOrDefault(v => v.Value == (int)terminalCustomKeyMap.Modifier);
         set
         {
             this.WillChangeValue("customKeyModifier");

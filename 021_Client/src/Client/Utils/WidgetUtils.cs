@@ -27,6 +27,8 @@ using System.Runtime.InteropServices;
 
 namespace Client.Utils
 {
+    using Rectangle = Gdk.Rectangle;
+
     public static class WidgetUtils
     {
         #region Non-public Properties/fields
@@ -516,9 +518,9 @@ namespace Client.Utils
                 }
             }
 
-            if (!valueSelected && store != null && store.GetIterFirst(out var iter))
+            if (!valueSelected && store != null && store.GetIterFirst(out var firstIter))
             {
-                comboBox.SetActiveIter(iter);
+                comboBox.SetActiveIter(firstIter);
             }
         }
 
@@ -592,7 +594,7 @@ namespace Client.Utils
             int textColumn = 0,
             int valueColumn = 1)
         {
-            SetItemText(comboBox, value => value.Equals(defaultValue), text, textColumn, valueColumn);
+            SetItemText<T>(comboBox, value => value.Equals(defaultValue), text, textColumn, valueColumn);
         }
 
         public static void SetItemText<T>(

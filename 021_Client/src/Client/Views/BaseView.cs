@@ -6,6 +6,8 @@ using System.Runtime.CompilerServices;
 using Gtk;
 using Helpers;
 using Managers;
+using Daldevel.RemoteDesktopManager.Managers;
+using BaseWindow = Client.Windows.BaseWindow;
 
 /// <summary>
 /// Gtk container that holds an engine and passes engine changes on to child engine controls.
@@ -58,6 +60,17 @@ public abstract class BaseView : Container, IEngine
     public virtual ConnectionEngine Engine => this.engine;
 
     protected Builder Builder { get; init; }
+
+    /// <summary>
+    /// The path of the calling source file, for subclasses that pass it on to a base constructor
+    /// (it names the view's .glade).
+    /// </summary>
+    protected static string CallerFilePath([CallerFilePath] string path = null) => path;
+
+    /// <summary>
+    /// The calling view's source path, from which BuilderHelper finds its .glade.
+    /// </summary>
+    protected static string GetGladePath([CallerFilePath] string path = null) => path;
 
     public void ClearEngine(bool doOnEngineChanged = true)
     {

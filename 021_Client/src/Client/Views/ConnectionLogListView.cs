@@ -166,7 +166,7 @@ namespace Client.Views
             this.butDateMin.Label = this.startDateTime.ToShortDateString();
             this.butDateMax.Label = this.endDateTime.ToShortDateString();
             
-            EnumHelper.PopulateLocalized(this.cbTimeFrame, value => value == DateFilter.Today);
+            EnumHelper.PopulateLocalized<DateFilter>(this.cbTimeFrame, value => value == DateFilter.Today);
             // All is left out of the time-zone choices; RefreshData would still apply no date
             // filter for it.
             EnumHelper.PopulateLocalized(this.cbTimeZone, value => value == ConnectionLogGridDateKind.Local, new[] { ConnectionLogGridDateKind.All });

@@ -5,6 +5,7 @@ using Gdk;
 using Gtk;
 using System;
 using Builder = Gtk.Builder;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views;
 

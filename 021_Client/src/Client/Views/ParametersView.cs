@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using System;
 using System.Linq;
+using Business = Daldevel.RemoteDesktopManager.Business;
 using Button = Gtk.Button;
 
 namespace Client.Views

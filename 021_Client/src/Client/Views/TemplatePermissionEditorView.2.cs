@@ -4,6 +4,7 @@ using Client.Helpers;
 using Client.Utils;
 using Client.Windows;
 using Gtk;
+using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;

@@ -9,6 +9,8 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 using System;
 using System.Linq;
 using System.Reflection.PortableExecutable;

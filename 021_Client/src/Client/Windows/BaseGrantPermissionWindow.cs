@@ -170,6 +170,13 @@ namespace Client.Windows
             }
         }
 
+        protected BaseGrantPermissionWindow(BaseConnectionDataSource dataSource, nint raw) : base(raw)
+        {
+            DataSource = dataSource;
+            RolesList = new List<UserRoleItem>();
+            SelectedRolesList = new List<UserRoleItem>();
+        }
+
         protected BaseGrantPermissionWindow(ConnectionEngine engine, bool showUserOrRolePermissionLevel, nint raw) : base(engine, raw)
         {
             DataSource = engine.DataSource;

@@ -161,5 +161,20 @@ namespace Client.Windows
             UIManager.UnregisterModalWindow();
             Hidden -= OnHidden;
         }
+
+        /// <summary>
+        /// The source path of the calling dialog, which locates its UI definition; the derived
+        /// constructors call these in their initializers, where the compiler fills the path.
+        /// </summary>
+        protected static string GetFilePath([CallerFilePath] string path = "") => path;
+
+        protected static string GetDialogPath([CallerFilePath] string path = "") => path;
+
+        protected static string GetStackTraceFilePath([CallerFilePath] string path = "") => path;
+
+        /// <summary>
+        /// The builder of the calling dialog's UI definition.
+        /// </summary>
+        protected static Gtk.Builder CreateFromBuilder([CallerFilePath] string path = "") => BuilderHelper.CreateBuilder(path);
     }
 }

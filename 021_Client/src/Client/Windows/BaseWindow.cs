@@ -8,6 +8,7 @@ using Client.Windows.Search;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Window = Gtk.Window;
 using WindowType = Gtk.WindowType;
 

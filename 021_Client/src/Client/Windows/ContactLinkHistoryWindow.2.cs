@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Interop;

@@ -85,6 +85,19 @@ namespace Client.Windows
 		#region Construction
 
 		public DataSourceAzureDatabaseCreationWindow() : this(BuilderHelper.CreateBuilder(@"/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Windows/DataSourceAzureDatabaseCreationWindow.cs")) { }
+
+		/// <summary>
+		/// Binds the builder's widgets and handlers, then lists the tiers; the first one starts
+		/// selected and fills the objective and size lists.
+		/// </summary>
+		private DataSourceAzureDatabaseCreationWindow(Builder builder) : base(builder.GetRawOwnedObject(nameof(DataSourceAzureDatabaseCreationWindow)))
+		{
+			builder.Autoconnect(this);
+			this.Translate();
+
+			WidgetUtils.PopulateLocalized<AzureDatabaseEdition>(this.cbEdition);
+			this.SetControlStates();
+		}
 		#endregion
 		#region Properties
 

@@ -146,7 +146,7 @@ public class ImportItemsWindow : BaseModalDialog
             Connection = connection
         };
 
-        var res = UIService.ShowConnectionEditor(parameters) as ConnectionEditorResult;
+        var res = Kernel.UIService.ShowConnectionEditor(parameters) as ConnectionEditorResult;
 
         if (res == null || !res.Edited)
             return;

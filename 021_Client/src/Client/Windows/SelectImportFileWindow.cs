@@ -5,6 +5,7 @@ using Gtk;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows
 {

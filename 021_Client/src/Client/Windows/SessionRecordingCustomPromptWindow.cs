@@ -5,6 +5,7 @@ using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows
 {
@@ -64,7 +65,7 @@ namespace Client.Windows
         {
             // Only characters invalid in a file name are rejected; the dialog stays open on an
             // error.
-            if (this.txtFullFileName.Text.Any(s => Path.GetInvalidFileNameChars().Contains(s)))
+            if (this.txtFullFileName.Text.Any(s => System.IO.Path.GetInvalidFileNameChars().Contains(s)))
             {
                 UIManager.ShowErrorMessage(MsgResources
                     .TheRecordingFileNameContainsIllegalCharacters);

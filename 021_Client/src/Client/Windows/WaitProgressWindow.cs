@@ -2,6 +2,7 @@ using System;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using Client.Helpers;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows
 {

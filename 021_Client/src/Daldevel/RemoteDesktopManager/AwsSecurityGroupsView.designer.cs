@@ -2,6 +2,7 @@ using Foundation;
 using System;
 using System.CodeDom.Compiler;
 using AppKit;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

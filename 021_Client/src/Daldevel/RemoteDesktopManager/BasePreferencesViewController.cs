@@ -41,6 +41,10 @@ namespace Daldevel.RemoteDesktopManager
         {
             Model = new OptionModel(OptionManager.Options);
         }
+        public BasePreferencesViewController(ConnectionEngine engine) : base(engine)
+        {
+            Model = new OptionModel(OptionManager.Options);
+        }
         #endregion
 
         #region Properties
@@ -120,6 +124,46 @@ namespace Daldevel.RemoteDesktopManager
 
         public virtual void WillAppear()
         {
+        }
+
+        /// <summary>
+        /// Brings the page's control with that title (a checkbox or button) into view and gives it the focus; the
+        /// settings search calls it on the page it opens.
+        /// </summary>
+        public void HighlightControlByTitle(string title)
+        {
+            var control = FindControlByTitle(View, title);
+            if (control == null)
+            {
+                return;
+            }
+
+            control.ScrollRectToVisible(control.Bounds);
+            control.Window?.MakeFirstResponder(control);
+        }
+
+        private static NSButton FindControlByTitle(NSView view, string title)
+        {
+            if (view == null)
+            {
+                return null;
+            }
+
+            if (view is NSButton button && button.Title == title)
+            {
+                return button;
+            }
+
+            foreach (var subview in view.Subviews)
+            {
+                var found = FindControlByTitle(subview, title);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+
+            return null;
         }
         #endregion
     }

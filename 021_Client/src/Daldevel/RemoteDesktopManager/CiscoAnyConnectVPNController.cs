@@ -1,6 +1,7 @@
 using System;
 
 using AppKit;
+using Client;
 using Foundation;
 using CoreGraphics;
 

@@ -36,6 +36,17 @@ namespace Daldevel.RemoteDesktopManager
 
         CredentialSourceMode _selectedCredentialSourceMode;
 
+        /// <summary>
+        /// Without supportPamOption the tab offers no PAM credential.
+        /// </summary>
+        public CredentialOverrideTabViewController(bool supportPamOption) : base("CredentialOverrideTabViewController")
+        {
+            if (!supportPamOption)
+            {
+                credentialTypes = credentialTypes.Where(mode => mode != CredentialSourceMode.PAM).ToArray();
+            }
+        }
+
         [Outlet]
         RDMPasswordView pvPassword { get; set; }
 

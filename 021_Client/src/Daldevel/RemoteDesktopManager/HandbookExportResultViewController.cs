@@ -2,6 +2,7 @@ using AppKit;
 using Client;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connections;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;

@@ -12,6 +12,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
         {
         }
 
+        protected EmbeddedConnector(ConnectionEngine engine)
+            : this()
+        {
+            this.Engine = engine;
+        }
+
+        /// <summary>
+        /// The engine the connector was created for (null when created without one).
+        /// </summary>
+        protected ConnectionEngine Engine { get; }
+
         public override Business.Connectors.Results.ConnectionResult Connect(Connection connection, OpenConnectionMode openConnectionMode, IForm undockedWindow)
         {
             var undockedContainer = undockedWindow as UndockedContainerWindowController;

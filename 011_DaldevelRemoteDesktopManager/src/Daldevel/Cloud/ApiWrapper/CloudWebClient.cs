@@ -88,5 +88,8 @@ namespace Daldevel.Cloud.ApiWrapper.Models
         public string Name { get; set; }
 
         public string Url { get; set; }
+
+        /// <summary>The version of the service's API; the Hub data sources need 3 or more.</summary>
+        public int Version { get; set; }
     }
 }

@@ -1,3 +1,7 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+
 namespace Daldevel.Server.Managers
 {
     /// <summary>
@@ -21,6 +25,20 @@ namespace Daldevel.Server.Managers
                 else if (char.IsDigit(c)) numeric++;
                 else symbol++;
             }
+        }
+
+        /// <summary>
+        /// Why a password fails a complexity: the complexity's minimums, then the password's own counts, one per line.
+        /// </summary>
+        public static string GetWarningDetails(string password, PasswordComplexity passwordComplexity)
+        {
+            SetPasswordComplexityCounts(password, out int length, out int lowerCase, out int upperCase, out int numeric, out int symbol);
+            return PasswordComplexityManager.GetPasswordComplexityRuleDetails(null, passwordComplexity ?? new PasswordComplexity()) + "\r\n\r\n"
+                + string.Format(UIResources.lblPasswordLengthX, length) + "\r\n"
+                + string.Format(UIResources.lblLowercaseCharacterCountX, lowerCase) + "\r\n"
+                + string.Format(UIResources.lblUppercaseCharacterCountX, upperCase) + "\r\n"
+                + string.Format(UIResources.lblNumericCharacterCountX, numeric) + "\r\n"
+                + string.Format(UIResources.lblSymbolCharacterCountX, symbol);
         }
 
         /// <summary>

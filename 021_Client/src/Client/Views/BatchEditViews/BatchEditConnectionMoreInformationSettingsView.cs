@@ -7,6 +7,7 @@ using Daldevel.Utils;
 using Client.Views.Connections;
 using Client.Windows;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.BatchEditViews
 {

@@ -10,6 +10,7 @@ using Client.Windows;
 using Client.Windows.ConnectionSettings;
 using Client.Windows.Select;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 
@@ -30,6 +31,14 @@ namespace Client.Views.Connections
             this.Connection = connection;
             this.oldGroup = this.Connection?.Group;
             this.ConnectionEditMode = connectionEditMode;
+        }
+
+        /// <summary>
+        /// Settings page on the current UI engine (BaseView takes it when no engine is given).
+        /// </summary>
+        protected BaseConnectionSettingsView(Connection connection = null, ConnectionEditMode connectionEditMode = ConnectionEditMode.Edit, [System.Runtime.CompilerServices.CallerFilePath] string path = null)
+            : this(null, connection, connectionEditMode, path)
+        {
         }
 
         public virtual string DefaultName => string.Empty;
@@ -164,6 +173,15 @@ namespace Client.Views.Connections
         /// </summary>
         protected bool CanSaveInGroup(string group)
         {
+            return this.CanSaveInGroup(group, this.IsNewButNotDuplicate);
+        }
+
+        /// <summary>
+        /// As CanSaveInGroup(group), with the caller saying whether the entry is new (and not a
+        /// duplicate).
+        /// </summary>
+        protected bool CanSaveInGroup(string group, bool isNew)
+        {
             if (this.ConnectionEditMode != ConnectionEditMode.Edit || this.IsPrivateConnection)
             {
                 return true;
@@ -173,7 +191,7 @@ namespace Client.Views.Connections
             // so the checks must run folder by folder.
             if ((group != null && group.Contains(";")) || (this.oldGroup != null && this.oldGroup.Contains(";")))
             {
-                return this.CanSaveInGroupWithShortcuts(group, this.IsNewButNotDuplicate);
+                return this.CanSaveInGroupWithShortcuts(group, isNew);
             }
 
             SaveMode mode;
@@ -188,7 +206,7 @@ namespace Client.Views.Connections
                     return false;
                 }
 
-                if (!this.HasGroupChanged(group, this.IsNewButNotDuplicate))
+                if (!this.HasGroupChanged(group, isNew))
                 {
                     return true;
                 }
@@ -210,7 +228,7 @@ namespace Client.Views.Connections
 
             // Duplicates and existing entries need the move right when the folder differs. A new,
             // non-duplicate entry is not moving anything.
-            if (!this.IsNewButNotDuplicate && this.HasGroupChanged(group, this.IsNewButNotDuplicate) && !this.Engine.Role.CanMove(this.Connection))
+            if (!isNew && this.HasGroupChanged(group, isNew) && !this.Engine.Role.CanMove(this.Connection))
             {
                 UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                 return false;

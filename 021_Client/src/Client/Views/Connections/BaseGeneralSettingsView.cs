@@ -11,6 +11,7 @@ using Client.Views.BatchEditViews;
 using Client.Views.Controls;
 using Client.Windows.Select;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 
@@ -31,6 +32,14 @@ namespace Client.Views.Connections
         protected readonly ConnectionImageButton butConnectionImage;
 
         private bool isDuplicateAndMissingViewPassRights;
+
+        /// <summary>
+        /// General page on the current UI engine (BaseView takes it when no engine is given).
+        /// </summary>
+        protected BaseGeneralSettingsView(Connection connection, ConnectionEditMode connectionEditMode = ConnectionEditMode.Edit, [System.Runtime.CompilerServices.CallerFilePath] string path = "")
+            : this(null, connection, connectionEditMode, path)
+        {
+        }
 
         protected BaseGeneralSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode = ConnectionEditMode.Edit, [System.Runtime.CompilerServices.CallerFilePath] string path = "")
             : base(engine, connection, connectionEditMode, path)
@@ -89,7 +98,7 @@ namespace Client.Views.Connections
         /// <summary>
         /// Falls back to Connection.Group when bpf is absent or yields null.
         /// </summary>
-        public string CurrentGroup => this.bpf?.GetSelectedValue<string>(0) ?? this.Connection.Group;
+        public virtual string CurrentGroup => this.bpf?.GetSelectedValue<string>(0) ?? this.Connection.Group;
 
         public virtual string OldGroup { get; set; }
 

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 
 using Gtk;
 
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -198,13 +200,13 @@ namespace Client.Views.Connections
             // PopulateLocalized above.
             if (this.isSessionOrVpn)
             {
-                WidgetUtils.SelectValue(this.cbAllowMultipleConnection!, value => value == this.Connection.MetaInformation.AllowMultipleConnections);
-                WidgetUtils.SelectValue(this.cbUsernameFormat!, value => value == this.Connection.UserNameFormat);
+                WidgetUtils.SelectValue<DefaultBoolean>(this.cbAllowMultipleConnection!, value => value == this.Connection.MetaInformation.AllowMultipleConnections);
+                WidgetUtils.SelectValue<ConnectionUserNameFormat>(this.cbUsernameFormat!, value => value == this.Connection.UserNameFormat);
             }
 
             if (this.isGroupEntry)
             {
-                WidgetUtils.PopulateLocalized(this.cbDefaultAction!, value => value == this.Connection.GroupDetails.DefaultAction);
+                WidgetUtils.PopulateLocalized<GroupEntryAction>(this.cbDefaultAction!, value => value == this.Connection.GroupDetails.DefaultAction);
             }
 
             if (this.isDataEntry)
@@ -233,13 +235,13 @@ namespace Client.Views.Connections
                 // Excluded actions are left out of the combo, so an unsupported action cannot be
                 // chosen and saved.
                 WidgetUtils.PopulateLocalized(this.cbDefaultAction!, value => value == this.Connection.DataEntry.DefaultAction, ignoreActions.ToArray());
-                WidgetUtils.SelectValue(this.cbUsernameFormat!, value => value == this.Connection.UserNameFormat);
+                WidgetUtils.SelectValue<ConnectionUserNameFormat>(this.cbUsernameFormat!, value => value == this.Connection.UserNameFormat);
             }
 
             if (this.isCredentialEntry)
             {
-                WidgetUtils.PopulateLocalized(this.cbDefaultAction!, value => value == this.Connection.Credentials.DefaultAction);
-                WidgetUtils.SelectValue(this.cbUsernameFormat!, value => value == this.Connection.UserNameFormat);
+                WidgetUtils.PopulateLocalized<DefaultEntryAction>(this.cbDefaultAction!, value => value == this.Connection.Credentials.DefaultAction);
+                WidgetUtils.SelectValue<ConnectionUserNameFormat>(this.cbUsernameFormat!, value => value == this.Connection.UserNameFormat);
             }
 
             // Runs for every entry type, after the type-specific combos are filled.

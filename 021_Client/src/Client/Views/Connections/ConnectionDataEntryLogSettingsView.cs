@@ -130,7 +130,7 @@ namespace Client.Views.Connections
             // OpenLogsMode holds. Otherwise the stored mode is selected.
             cbOpenLogsMode.PopulateLocalized<LogsMode>(
                 value => (int)value == (Connection.Events.OpenCommentPrompt ? COMBO_BOX_VALUE : (int)Connection.Events.OpenLogsMode),
-                translationLookup: inheritedTranslationLookup
+                overridenStrings: inheritedTranslationLookup
             );
 
             chkPromptForCommentOnCredentialsViewed.Active = Connection.Events.CredentialViewedPrompt;
@@ -138,8 +138,25 @@ namespace Client.Views.Connections
             chkCredentialsViewedTicketNumberIsRequired.Active = Connection.Events.TicketNumberIsRequiredOnCredentialViewed;
             cbViewLogsMode.PopulateLocalized<LogsMode>(
                 value => (int)value == (Connection.Events.CredentialViewedPrompt ? COMBO_BOX_VALUE : (int)Connection.Events.ViewLogsMode),
-                translationLookup: inheritedTranslationLookup
+                overridenStrings: inheritedTranslationLookup
             );
+        }
+
+        /// <summary>
+        /// Outside the inherit mode a section's prompt can be set; its comment and ticket number
+        /// can be required only while that prompt is checked.
+        /// </summary>
+        private void SetControlStates()
+        {
+            SetPromptStates(CurrentOpenLogsMode != LogsMode.Inherit, chkOpenCommentPrompt, chkOpenCommentIsRequired, chkOpenTicketNumberIsRequired);
+            SetPromptStates(CurrentViewLogsMode != LogsMode.Inherit, chkPromptForCommentOnCredentialsViewed, chkCredentialsViewedCommentIsRequired, chkCredentialsViewedTicketNumberIsRequired);
+        }
+
+        private static void SetPromptStates(bool enabled, CheckButton prompt, CheckButton commentIsRequired, CheckButton ticketNumberIsRequired)
+        {
+            prompt.Sensitive = enabled;
+            commentIsRequired.Sensitive = enabled && prompt.Active;
+            ticketNumberIsRequired.Sensitive = enabled && prompt.Active;
         }
 
         #region Events

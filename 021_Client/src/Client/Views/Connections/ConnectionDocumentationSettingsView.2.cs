@@ -12,6 +12,7 @@ namespace Client.Views.Connections
     using Daldevel.RemoteDesktopManager.Kernel.Http;
     using Daldevel.RemoteDesktopManager.Managers;
     using Gtk;
+    using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
 
     public partial class ConnectionDocumentationSettingsView : BaseConnectionSettingsView
     {

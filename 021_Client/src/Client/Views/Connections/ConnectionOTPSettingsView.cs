@@ -259,8 +259,8 @@ namespace Client.Views.Connections {
 			this.txtApplication.Text = this.Connection.OTP.QRCodeApplicationName;
 			this.sbTimeStep.Value = this.Connection.OTP.TimeStep;
 			this.txtPrivateVaultSearch.Text = this.Connection.OTP.PrivateVaultSearchString;
-			WidgetUtils.PopulateLocalized(this.cbCodeSize, value => value == this.Connection.OTP.CodeSize);
-			WidgetUtils.PopulateLocalized(this.cbHashAlgorithm, value => value == this.Connection.OTP.HashAlgorithm);
+			WidgetUtils.PopulateLocalized<OTPCodeSize>(this.cbCodeSize, value => value == this.Connection.OTP.CodeSize);
+			WidgetUtils.PopulateLocalized<OTPHashAlgorithm>(this.cbHashAlgorithm, value => value == this.Connection.OTP.HashAlgorithm);
 		}
 
 		private void OnBrowseOTP(object sender, EventArgs args) {

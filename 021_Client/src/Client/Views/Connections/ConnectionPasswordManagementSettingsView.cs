@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Server.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using RemoteDesktopManager.AddOn;
 using DialogResult = System.Windows.Forms.DialogResult;
 
@@ -650,8 +651,8 @@ namespace Client.Views.Connections
         /// </summary>
         private void LoadSettings()
         {
-            cbComplexityInherited.PopulateLocalized(value => value == this.Connection.Security.PasswordComplexityUsageInheritedMode);
-            cbTemplatesInherited.PopulateLocalized(value => value == this.Connection.Security.ComplexityInheritedMode);
+            cbComplexityInherited.PopulateLocalized<CredentialInheritedMode>(value => value == this.Connection.Security.PasswordComplexityUsageInheritedMode);
+            cbTemplatesInherited.PopulateLocalized<CredentialInheritedMode>(value => value == this.Connection.Security.ComplexityInheritedMode);
 
             var templates = new List<PasswordComplexity>
             {
@@ -709,7 +710,7 @@ namespace Client.Views.Connections
                 }
             });
 
-            cbComplexity.PopulateLocalized(value => value == this.Connection.Security.PasswordComplexityUsageOverride);
+            cbComplexity.PopulateLocalized<PasswordComplexityUsage>(value => value == this.Connection.Security.PasswordComplexityUsageOverride);
             // The same rule as ValidatePwned applies: the combo is locked only when the option
             // disables the check on a non-advanced data source.
             this.cbPwnedCheck.Sensitive = ConnectionManager.DataSource.IsAdvancedDataSource || OptionManager.Options.DisablePwnedCheck == false;

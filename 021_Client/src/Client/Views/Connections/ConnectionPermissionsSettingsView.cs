@@ -9,6 +9,7 @@ using Daldevel.Utils;
 using Client.Utils;
 using Client.Windows;
 using Gtk;
+using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
 
 namespace Client.Views.Connections
 {

@@ -195,6 +195,24 @@ namespace Client.Views.Connections
 
         #endregion
 
+        /// <summary>
+        /// Outside the inherited mode a section's prompt can be set; its comment and ticket number
+        /// can be required only while that prompt is checked.
+        /// </summary>
+        private void SetControlStates()
+        {
+            SetPromptStates(CurrentOpenLogsMode != LogsMode.Inherited, chkOpenCommentPrompt, chkOpenCommentIsRequired, chkOpenTicketNumberIsRequired);
+            SetPromptStates(CurrentCloseLogsMode != LogsMode.Inherited, chkCloseCommentPrompt, chkCloseCommentIsRequired, chkCloseTicketNumberIsRequired);
+            SetPromptStates(CurrentViewLogsMode != LogsMode.Inherited, chkPromptForCommentOnCredentialsViewed, chkCredentialsViewedCommentIsRequired, chkCredentialsViewedTicketNumberIsRequired);
+        }
+
+        private static void SetPromptStates(bool enabled, CheckButton prompt, CheckButton commentIsRequired, CheckButton ticketNumberIsRequired)
+        {
+            prompt.Sensitive = enabled;
+            commentIsRequired.Sensitive = enabled && prompt.Active;
+            ticketNumberIsRequired.Sensitive = enabled && prompt.Active;
+        }
+
         #region Events
         /// <summary>
         /// Every toggle and mode change recomputes all control states, not just the ones in its own

@@ -8,6 +8,8 @@ using Daldevel.RemoteDesktopManager.Properties;
 
 using Gtk;
 
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+
 using System;
 using System.Collections.Generic;
 using System.IO;

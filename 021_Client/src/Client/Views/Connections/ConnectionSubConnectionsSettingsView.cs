@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using GtkBuilderAttribute = Gtk.Builder.ObjectAttribute;
 
 namespace Client.Views.Connections
@@ -153,7 +154,7 @@ namespace Client.Views.Connections
 
             // If the editor is cancelled or nothing was edited, the new connection is dropped and
             // never listed.
-            if (UIService.ShowConnectionEditor(Engine, parameters) is not ConnectionEditorResult result)
+            if (Kernel.UIService.ShowConnectionEditor(Engine, parameters) is not ConnectionEditorResult result)
                 return;
 
             if (!result.Edited)
@@ -200,7 +201,7 @@ namespace Client.Views.Connections
                 return;
             }
 
-            if (UIService.ShowYesNoQuestionMessage(string.Format(MsgResources.DoYouReallyWantToDeleteX, CurrentConnection.Name)) != DialogResult.Yes)
+            if (Kernel.UIService.ShowYesNoQuestionMessage(string.Format(MsgResources.DoYouReallyWantToDeleteX, CurrentConnection.Name)) != DialogResult.Yes)
             {
                 return;
             }

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Interfaces;
 
 
@@ -291,8 +292,8 @@ namespace Client.Views.Connections
 
             this.chkKeepTemplateHostOnQuickConnect.Active = this.Connection.Template.KeepTemplateHostOnQuickConnect;
             this.chkKeepTemplateName.Active = this.Connection.Template.KeepTemplateNameOnUse;
-            this.cbTemplatePortSource.PopulateLocalized(value => value == this.Connection.Template.PortSource);
-            this.cbExpirationMode.PopulateLocalized(mode => mode == this.Connection.Template.ExpirationMode);
+            this.cbTemplatePortSource.PopulateLocalized<TemplatePortSource>(value => value == this.Connection.Template.PortSource);
+            this.cbExpirationMode.PopulateLocalized<TemplateExpirationMode>(mode => mode == this.Connection.Template.ExpirationMode);
             // If expiration mode is immortal, force day and month usage to zero. cache could have old values from previous use of the window.
             this.sbDays.Value = this.cbExpirationMode.GetSelectedValue<TemplateExpirationMode>() == TemplateExpirationMode.Immortal ? 0 : this.Connection.Template.ExpirationDays;
             this.sbMonths.Value = this.cbExpirationMode.GetSelectedValue<TemplateExpirationMode>() == TemplateExpirationMode.Immortal ? 0 : this.Connection.Template.ExpirationMonths;

@@ -96,7 +96,11 @@ namespace Client.Views.Connections
             set => this.lblConnectionName.Text = value;
         }
 
-        public ITypeDescriptor TypeDescriptor => this.connectionTypeDescriptor;
+        public ITypeDescriptor TypeDescriptor
+        {
+            get => this.connectionTypeDescriptor;
+            set => this.connectionTypeDescriptor = value;
+        }
 
         public bool DisableChangeTypes
         {

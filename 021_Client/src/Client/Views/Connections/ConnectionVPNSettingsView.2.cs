@@ -14,6 +14,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using UI = Gtk.Builder.ObjectAttribute;
 using AdvancedVPNSettingsView = Client.Views.Connections.VPNSettings.AdvancedVPNSettingsView;
 
@@ -614,7 +615,7 @@ namespace Client.Views.Connections
 
         private void OnCredentialSession(object sender, EventArgs args)
         {
-            Connection credential = UIService.SelectCredential(null, null, null, false, false, false, true, true, false, false);
+            Connection credential = Kernel.UIService.SelectCredential(null, null, null, false, false, false, true, true, false, false);
 
             if (credential == null)
             {

@@ -1,6 +1,7 @@
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager.Business;
 using Gtk;
+using Image = Daldevel.Drawing.Image;
 
 namespace Client.Views.Connections
 {

@@ -9,6 +9,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
+using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using Client.Interfaces;
 using Client.Utils;

@@ -10,6 +10,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
+using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections;
 

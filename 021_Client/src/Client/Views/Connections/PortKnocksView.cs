@@ -1,4 +1,12 @@
 using Gtk;
+using System.Collections.ObjectModel;
+using Client.Helpers;
+using Client.Utils;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Properties;
+using static Daldevel.RemoteDesktopManager.Kernel;
+using DialogResult = System.Windows.Forms.DialogResult;
 namespace Client.Views.Connections;
 
 /// <summary>
@@ -152,7 +160,7 @@ public class PortKnocksView : Grid
     private void OnAdd(object sender, EventArgs args)
     {
         (cbProtocolType.Model as ListStore)?.Clear();
-        cbProtocolType.PopulateLocalized(value => value == PortKnockProtocolType.Tcp);
+        cbProtocolType.PopulateLocalized<PortKnockProtocolType>(value => value == PortKnockProtocolType.Tcp);
         
         sbPort.Value = 0;
         popAddEdit.RelativeTo = sender as Widget;
@@ -191,7 +199,7 @@ public class PortKnocksView : Grid
         }
 
         (cbProtocolType.Model as ListStore)?.Clear();
-        cbProtocolType.PopulateLocalized(value => value == portKnock.ProtocolType);
+        cbProtocolType.PopulateLocalized<PortKnockProtocolType>(value => value == portKnock.ProtocolType);
 
         sbPort.Value = portKnock.Port;
         popAddEdit.RelativeTo = sender as Widget;

@@ -592,7 +592,7 @@ namespace Client.Views.Controls
 
 		private Connection FindConnectionGroup(string currentGroup, bool allowNull = true)
 		{
-			if (UIService.ViewMode is Daldevel.RemoteDesktopManager.ViewMode.PasswordManager)
+			if (Kernel.UIService.ViewMode is Daldevel.RemoteDesktopManager.ViewMode.PasswordManager)
 			{
 				return EngineCurrencyManager.PrivateVaultEngine.FindConnectionGroup(currentGroup, allowNull);
 			}
@@ -793,7 +793,7 @@ namespace Client.Views.Controls
 			// collapses to it.
 			this.Selection.SelectFunction = (_, _, _, _) => true;
 			this.isClickWaiting = false;
-			if (UIService.ControlPressed)
+			if (Kernel.UIService.ControlPressed)
 			{
 				this.Selection.UnselectPath(clickedPath);
 				return;

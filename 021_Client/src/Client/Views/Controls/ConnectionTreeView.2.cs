@@ -1,5 +1,6 @@
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 using System;
 using System.Collections.Frozen;

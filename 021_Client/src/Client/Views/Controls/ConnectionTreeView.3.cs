@@ -17,6 +17,7 @@ using Daldevel.RemoteDesktopManager.Services.Views;
 using Daldevel.RemoteDesktopManager.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using DataFormats = Daldevel.RemoteDesktopManager.Business.DataFormats;
 using Daldevel.RemoteDesktopManager.Business.External;
 using Daldevel.RemoteDesktopManager.Business.Options;

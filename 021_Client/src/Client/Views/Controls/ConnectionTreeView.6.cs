@@ -22,6 +22,7 @@ using Client.UI.Gtk.Services;
 using Client.Views.Pages;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Application = Gtk.Application;
 using Key = Gdk.Key;
 using Menu = Gtk.Menu;

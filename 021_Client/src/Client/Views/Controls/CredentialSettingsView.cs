@@ -13,10 +13,13 @@ using Client.Helpers;
 using Client.Utils;
 using Client.Windows.ConnectionSettings;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using GtkSharp;
 
 namespace Client.Views.Controls
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     [Template("CredentialSettingsView.glade")]
     [GLib.TypeName("CredentialSettingsView")]
     public class CredentialSettingsView : Grid

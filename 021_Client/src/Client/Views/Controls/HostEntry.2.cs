@@ -1,5 +1,6 @@
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Controls
 {

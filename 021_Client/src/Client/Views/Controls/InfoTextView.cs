@@ -38,7 +38,7 @@ namespace Client.Views.Controls
                 }
 
                 label.ReplaceBy(this);
-                lblInformation.ReplaceBy(label, primary: true);
+                lblInformation.ReplaceBy(label, true);
                 lblInformation = label;
             }
         }

@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Controls;
 
@@ -59,7 +60,7 @@ public class PasswordEntry : Entry
         checkPermissions = true;
         canRevealPassword = true;
         base.Visibility = false;
-        FocusOnClick = true;
+        this.FocusOnClick = true;
         ClipboardCopied += OnClipboardCopy;
         Changed += OnChanged;
         TextInserted += OnTextInserted;

@@ -8,6 +8,7 @@ using Gtk;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Controls
 {

@@ -10,6 +10,7 @@ using Gdk;
 using Gtk;
 using ListBoxRow = Gtk.ListBoxRow;
 using Toolkit = Daldevel.Drawing;
+using IFormConnectionContainer = Client.Interfaces.IFormConnectionContainer;
 
 namespace Client.Views.Controls
 {

@@ -25,6 +25,8 @@ using Daldevel.RemoteDesktopManager.Windows.AbstractWindows;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 using ItemData = Client.Views.Embedded.EmbeddedFileExplorerGenericView.ItemData;
 using ItemTransferData = Client.Views.Embedded.EmbeddedFileExplorerGenericView.ItemTransferData;
 using MsgResources = Daldevel.RemoteDesktopManager.Properties.MsgResources;
@@ -260,7 +262,7 @@ namespace Client.Views.Controls
             }
 
             // ReSharper disable once AssignNullToNotNullAttribute
-            var parentPath = ToUnixPath(Path.GetDirectoryName(itemData.FullPath));
+            var parentPath = ToUnixPath(System.IO.Path.GetDirectoryName(itemData.FullPath));
 
             var rootData = (ItemData)storeExternFiles.GetValue(root, VALUE_ID);
 
@@ -279,7 +281,7 @@ namespace Client.Views.Controls
                 return TreeIter.Zero;
             }
 
-            var label = Path.GetFileName(itemData.Name) ?? UIResources.lblNA;
+            var label = System.IO.Path.GetFileName(itemData.Name) ?? UIResources.lblNA;
             var image = itemData.IsDirectory
                 ? ImageResources.GetSvgSmallImage("Folder", ImagePaletteType.Grey70).ToPixbuf()
                 : ImageResources.GetSvgSmallImage("Document", ImagePaletteType.Grey90).ToPixbuf();
@@ -325,7 +327,7 @@ namespace Client.Views.Controls
 
             if (itemData == null)
             {
-                label = Path.GetFileName(path);
+                label = System.IO.Path.GetFileName(path);
                 itemData = new ItemData
                 {
                     FullPath = path,
@@ -337,7 +339,7 @@ namespace Client.Views.Controls
             }
             else
             {
-                label = string.IsNullOrWhiteSpace(itemData.Name) ? Path.GetFileName(path) : itemData.Name;
+                label = string.IsNullOrWhiteSpace(itemData.Name) ? System.IO.Path.GetFileName(path) : itemData.Name;
             }
 
             root = storeExternFiles.AppendValues(
@@ -564,7 +566,7 @@ namespace Client.Views.Controls
                     return;
                 }
 
-                var tmpPath = FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(data.FullPath));
+                var tmpPath = FileUtils.Combine(FileManager.TempDirectory, System.IO.Path.GetFileName(data.FullPath));
 
                 if (!File.Exists(tmpPath))
                 {
@@ -623,7 +625,7 @@ namespace Client.Views.Controls
                                     {
                                         AddProgress?.Invoke(
                                             id,
-                                            Path.GetFileName(data.FullPath),
+                                            System.IO.Path.GetFileName(data.FullPath),
                                             tmpPath,
                                             data.FullPath,
                                             (ulong)data.Size, false);
@@ -669,7 +671,7 @@ namespace Client.Views.Controls
         protected FileStream GetFileStream(string fileName)
         {
             // always create a copy of the file to prevent other using/lock it (check for Jira #20646)
-            var tempFullPath = Path.Combine(FileManager.TempDirectory, Path.GetRandomFileName());
+            var tempFullPath = System.IO.Path.Combine(FileManager.TempDirectory, System.IO.Path.GetRandomFileName());
 
             File.Copy(fileName, tempFullPath, true);
 
@@ -835,13 +837,13 @@ namespace Client.Views.Controls
 
                 var destination = dropValue.IsDirectory
                     ? dropValue.FullPath.EnsureTraillingString("/")
-                    : ToUnixPath(Path.GetDirectoryName(dropValue.FullPath));
+                    : ToUnixPath(System.IO.Path.GetDirectoryName(dropValue.FullPath));
 
                 // Items whose parent is already the destination are skipped, so dropping into the
                 // same folder issues no move.
                 var source = data
                     .Select(item => ToUnixPath(item.FullPath))
-                    .Where(s => (Path.GetDirectoryName(s) ?? string.Empty).EnsureTraillingString("/") != destination)
+                    .Where(s => (System.IO.Path.GetDirectoryName(s) ?? string.Empty).EnsureTraillingString("/") != destination)
                     .ToArray();
 
                 if (source.Length == 0)
@@ -875,7 +877,7 @@ namespace Client.Views.Controls
         {
             try
             {
-                var path = FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(item.FullPath));
+                var path = FileUtils.Combine(FileManager.TempDirectory, System.IO.Path.GetFileName(item.FullPath));
 
                 // prevent occasional file access and overwrite
                 if (File.Exists(path))
@@ -1025,14 +1027,14 @@ namespace Client.Views.Controls
             foreach (var item in items)
             {
                 paths.Add(ToUnixPath(item.FullPath));
-                deletePathList.Add(Path.GetDirectoryName(item.FullPath));
+                deletePathList.Add(System.IO.Path.GetDirectoryName(item.FullPath));
             }
 
             if (UIManager.ShowYesNoQuestionMessage(MsgResources.AreYouSureYouWantToDeleteTheSelectedItems))
             {
                 // The stored value joins the deleted paths with the platform path separator, so on
                 // Linux several paths form one colon-separated string.
-                var path = string.Join(Path.PathSeparator.ToString(), paths.ToArray());
+                var path = string.Join(System.IO.Path.PathSeparator.ToString(), paths.ToArray());
                 var id = this.Client.Delete(paths.ToArray());
                 currentTreeCommands.Add(id, path);
                 foreach (var item in items)
@@ -1102,7 +1104,7 @@ namespace Client.Views.Controls
             else
             {
                 // ReSharper disable once AssignNullToNotNullAttribute
-                destination = ToUnixPath(Path.GetDirectoryName(selectedItem.FullPath));
+                destination = ToUnixPath(System.IO.Path.GetDirectoryName(selectedItem.FullPath));
             }
 
             if (string.IsNullOrWhiteSpace(destination))
@@ -1125,7 +1127,7 @@ namespace Client.Views.Controls
             else
             {
                 // ReSharper disable once AssignNullToNotNullAttribute
-                destination = ToUnixPath(Path.GetDirectoryName(selectedItem.FullPath));
+                destination = ToUnixPath(System.IO.Path.GetDirectoryName(selectedItem.FullPath));
             }
 
             if (string.IsNullOrWhiteSpace(destination))

@@ -24,6 +24,8 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
 using Microsoft.Win32;
 using Action = System.Action;
 using Notebook = Gtk.Notebook;

@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Client.Helpers;
 
 namespace Client.Views.DataSourceSettings {
+	using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
 	/// <summary>
 	/// General settings page; nothing on it is saved yet.
 	/// </summary>

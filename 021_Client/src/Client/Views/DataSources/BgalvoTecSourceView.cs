@@ -27,6 +27,10 @@ public abstract class BgalvoTecSourceView : BaseView
         ConnectionDataSource = dataSource;
     }
 
+    protected BgalvoTecSourceView(nint raw) : base(raw)
+    {
+    }
+
     #endregion
 
     public virtual void Save()

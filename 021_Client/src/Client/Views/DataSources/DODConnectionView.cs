@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Business.HubPersonal;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using UI = Gtk.Builder.ObjectAttribute;
 using Daldevel.RemoteDesktopManager.Properties;
 

@@ -18,6 +18,7 @@ using Daldevel.RemoteDesktopManager.UserInterface;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Views.Controls;
 using Client.Views.DataSources;
 using Client.Helpers;
@@ -345,7 +346,7 @@ namespace Client.Views.DataSources
             // Path.GetInvalidFileNameChars is the rule for a valid database name here, because the
             // database files on the server are named after it. The list shown to the user is fixed
             // text and does not come from that call.
-            if (!string.IsNullOrEmpty(databaseName) && databaseName.IndexOfAny(Path.GetInvalidFileNameChars()) != -1)
+            if (!string.IsNullOrEmpty(databaseName) && databaseName.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) != -1)
             {
                 var invalidChars = "<, >, :, \", /, \\, |, ?, *";
                 UIManager.ShowValidationMessage(string.Format(MsgResources.DatabaseNameContainsInvalidCharactersX, invalidChars));

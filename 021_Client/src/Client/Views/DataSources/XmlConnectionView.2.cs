@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Daldevel.Utils;
 using Action=Gtk.Action;
 using Button=Gtk.Button;
@@ -244,7 +245,7 @@ namespace Client.Views.DataSources
 					// "/data" becomes "/data/Connections.xml".
 					if ((attr & FileAttributes.Directory) == FileAttributes.Directory)
 					{
-						this.txtFilename.Text = Path.Combine(filenames[0], defaultName);
+						this.txtFilename.Text = System.IO.Path.Combine(filenames[0], defaultName);
 					}
 					else
 					{

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Plugin;
 using Daldevel.RemoteDesktopManager.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using System.Collections.Immutable;
 using FileUtils = Daldevel.Utils.FileUtils;

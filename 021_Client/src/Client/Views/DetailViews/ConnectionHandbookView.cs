@@ -1,6 +1,7 @@
 using Client.Controls;
 using Daldevel.Compression;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connections;
 
 namespace Client.Views.DetailViews
 {
@@ -26,6 +27,7 @@ namespace Client.Views.DetailViews
     using Window = Gtk.Window;
     using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
     using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+    using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
     public partial class ConnectionHandbookView : Container
     {
@@ -916,7 +918,7 @@ namespace Client.Views.DetailViews
             File.WriteAllText(jsPath, jsContent);
             
             var formBuilderZip = ManifestManager.GetBytes("Daldevel.RemoteDesktopManager.Resources.formbuilder.zip");
-            var tempZip = Path.Combine(FileManager.HtmlAssetPath, "Daldevel.RemoteDesktopManager.Resources.formbuilder.zip");
+            var tempZip = System.IO.Path.Combine(FileManager.HtmlAssetPath, "Daldevel.RemoteDesktopManager.Resources.formbuilder.zip");
 
             File.WriteAllBytes(tempZip, formBuilderZip);
 
@@ -1005,7 +1007,7 @@ namespace Client.Views.DetailViews
             wvHtmlPreview.Open($"file://{rightPath}");
 
             var tinyMceZip = ManifestManager.GetBytes("Daldevel.RemoteDesktopManager.Resources.tinymce.zip");
-            var tempZip = Path.Combine(FileManager.HtmlAssetPath, "Daldevel.RemoteDesktopManager.Resources.tinymce.zip");
+            var tempZip = System.IO.Path.Combine(FileManager.HtmlAssetPath, "Daldevel.RemoteDesktopManager.Resources.tinymce.zip");
 
             File.WriteAllBytes(tempZip, tinyMceZip);
 
@@ -1043,7 +1045,7 @@ namespace Client.Views.DetailViews
             File.WriteAllText(editorPath, content);
 
             var markdownZip = ManifestManager.GetBytes("Daldevel.RemoteDesktopManager.Resources.toastui.zip");
-            var tempZip = Path.Combine(FileManager.HtmlAssetPath, "Daldevel.RemoteDesktopManager.Resources.toastui.zip");
+            var tempZip = System.IO.Path.Combine(FileManager.HtmlAssetPath, "Daldevel.RemoteDesktopManager.Resources.toastui.zip");
 
             File.WriteAllBytes(tempZip, markdownZip);
 

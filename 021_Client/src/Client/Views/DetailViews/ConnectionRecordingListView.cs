@@ -5,6 +5,7 @@ using Client.Utils;
 using Client.Views.Controls;
 using Daldevel.Server.Models.Shared.Enums;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System.Linq;
 using Client.Helpers;
 using Client.Views.Embedded;
@@ -248,8 +249,8 @@ namespace Client.Views.DetailViews
                 if (type == RecordingSessionType.Gateway)
                 {
                     var uri = new Uri(recordingUrl);
-                    var filename = Path.GetFileName(uri.AbsolutePath);
-                    var extension = Path.GetExtension(filename).TrimStart('.');
+                    var filename = System.IO.Path.GetFileName(uri.AbsolutePath);
+                    var extension = System.IO.Path.GetExtension(filename).TrimStart('.');
                     // The save filter follows the URL file extension. Anything other than trp or
                     // cast is treated as webm.
                     var filter = extension switch

@@ -13,6 +13,7 @@ using Client.Utils.ActionHandler;
 using Client.Views.Controls;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using static Client.Utils.WidgetUtils;
 using EventMask = Gdk.EventMask;
 using Image = Gdk.Pixbuf;

@@ -4,6 +4,7 @@ using System.Net;
 using System.IO;
 
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.Entities;
@@ -64,7 +65,7 @@ namespace Client.Views.Embedded
             // The save dialog offers the recording URI's extension and file name and starts in the
             // user's Downloads folder; the file is fetched again from the same URI rather than
             // from the web view's download.
-            UIManager.ShowSavePanel(new[] { Path.GetExtension(uri.AbsolutePath).Trim('.') }, Path.GetFileName(uri.AbsolutePath),
+            UIManager.ShowSavePanel(new[] { System.IO.Path.GetExtension(uri.AbsolutePath).Trim('.') }, System.IO.Path.GetFileName(uri.AbsolutePath),
                 (filename) =>
                 {
                     // Cancelling the dialog gives an empty name, and nothing is downloaded.
@@ -74,7 +75,7 @@ namespace Client.Views.Embedded
                     {
                         wc.DownloadFile(uri, filename);
                     }
-                }, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads"));
+                }, System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads"));
         }
     }
 }

@@ -20,6 +20,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.SDK;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Task = System.Threading.Tasks.Task;
 using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
@@ -485,7 +486,7 @@ namespace Client.Views.Embedded
 
             // A bare file name has no directory part, so nothing is logged for it. A directory or
             // file that still does not exist after creation is also skipped.
-            string path = Path.GetDirectoryName(logPath);
+            string path = System.IO.Path.GetDirectoryName(logPath);
 
             if (string.IsNullOrEmpty(path))
                 return;

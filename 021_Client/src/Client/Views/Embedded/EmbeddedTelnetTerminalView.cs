@@ -255,7 +255,7 @@ public class EmbeddedTelnetTerminalView : EmbeddedXtermView
             return;
         }
 
-        string dir = Path.GetDirectoryName(logPath);
+        string dir = System.IO.Path.GetDirectoryName(logPath);
 
         if (string.IsNullOrEmpty(dir))
         {

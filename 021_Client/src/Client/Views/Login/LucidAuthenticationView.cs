@@ -4,6 +4,7 @@ using Daldevel.IdentityModel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Login
 {

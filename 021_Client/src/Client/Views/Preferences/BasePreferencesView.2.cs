@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using Client.Helpers;
+using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 
 namespace Client.Views.Preferences {
@@ -41,6 +42,31 @@ namespace Client.Views.Preferences {
         protected Builder Builder { get; init; }
 
         public virtual void Cancel()
+        {
+        }
+
+        /// <summary>
+        /// The engine the page edits (ISettingPage is an IEngine): the current UI engine until one is
+        /// loaded, a dummy one once cleared.
+        /// </summary>
+        public ConnectionEngine Engine { get; private set; } = EngineCurrencyManager.CurrentUIEngine;
+
+        public virtual void ClearEngine(bool doOnEngineChanged = true)
+        {
+            Engine = ConnectionEngine.Dummy;
+            if (doOnEngineChanged)
+            {
+                OnEngineChanged();
+            }
+        }
+
+        public virtual void LoadEngine(ConnectionEngine engine)
+        {
+            Engine = engine;
+            OnEngineChanged();
+        }
+
+        public virtual void OnEngineChanged()
         {
         }
 

@@ -11,6 +11,8 @@ using ObjCRuntime;
 
 namespace Client.Views.TwoFactor
 {
+    using BaseView = global::Client.BaseView;
+
     /// <summary>
     /// Password prompt for a Keeper sign-in step. OK verifies against the PasswordStep; a Keeper
     /// API error reveals the invalid-password row.

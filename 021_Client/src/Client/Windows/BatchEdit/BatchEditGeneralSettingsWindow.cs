@@ -14,6 +14,7 @@ using Client.Views.Connections;
 using Client.Views.Connections.EventsSettings;
 using Daldevel.RemoteDesktopManager;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System.Drawing;
 using Client.Models.ConnectionSettings;
 using Client.UserInterface.Connections;

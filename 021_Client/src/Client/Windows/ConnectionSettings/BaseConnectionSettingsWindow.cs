@@ -15,6 +15,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
 using Builder = Gtk.Builder;
 using Extensions = Daldevel.RemoteDesktopManager.Services.Extensions;
 using Type = System.Type;

@@ -141,7 +141,7 @@ namespace Client.Windows.DaldevelSend
         private void SaveConnections(Connection[] connections)
         {
             // Cancelling the repository choice saves nothing.
-            var info = UIService.ShowSelectRepository(RepositoryManager.GetRepositoriesUserCanSaveConnectionsTo());
+            var info = Kernel.UIService.ShowSelectRepository(RepositoryManager.GetRepositoriesUserCanSaveConnectionsTo());
 
             if (info.Canceled)
             {

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using System;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.Export
 {

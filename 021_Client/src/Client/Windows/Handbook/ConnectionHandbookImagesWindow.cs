@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Client.Helpers;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Key = Gdk.Key;
 
 namespace Client.Windows.Handbook

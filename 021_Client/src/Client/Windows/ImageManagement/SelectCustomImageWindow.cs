@@ -18,6 +18,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using GtkExtensions = Daldevel.RemoteDesktopManager.Extensions;
 using Daldevel.Drawing;
 using Client.Helpers;

@@ -82,7 +82,7 @@ namespace Client.Windows.Messages
             // Without a friendly name, the file name comes from the text after the first '=' in
             // the issuer name.
             var name = string.IsNullOrWhiteSpace(cert.FriendlyName) ? cert.IssuerName.Name.Split('=')[1] : cert.FriendlyName;
-            var tmpPath = Path.Combine(FileManager.TempDirectory, $"{name}.pem");
+            var tmpPath = System.IO.Path.Combine(FileManager.TempDirectory, $"{name}.pem");
 
             var contents = PemEncoding.Write("CERTIFICATE", cert.RawData);
             // PEM output is ASCII, so narrowing each char to a byte is lossless.

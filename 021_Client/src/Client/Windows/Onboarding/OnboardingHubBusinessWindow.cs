@@ -13,6 +13,7 @@ using Gtk;
 using Task = System.Threading.Tasks.Task;
 using System.Linq;
 using static Daldevel.RemoteDesktopManager.Kernel;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.Onboarding;
 

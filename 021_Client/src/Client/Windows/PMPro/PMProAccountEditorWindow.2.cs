@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using Client.Helpers;
 using Client.Views.Controls;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.PMPro
 {
@@ -74,8 +75,8 @@ namespace Client.Windows.PMPro
             // "DOMAIN\" prefix, so "CORP\ann" becomes "ann".
             if (string.IsNullOrEmpty(this.PMProToken.UserName))
             {
-                this.PMProToken.UserName = Path.GetFileName(SecurityManager.CurrentWindowsUserName);
-                txtUsername.Text = Path.GetFileName(SecurityManager.CurrentWindowsUserName);
+                this.PMProToken.UserName = System.IO.Path.GetFileName(SecurityManager.CurrentWindowsUserName);
+                txtUsername.Text = System.IO.Path.GetFileName(SecurityManager.CurrentWindowsUserName);
             }
             if (string.IsNullOrEmpty(this.PMProToken.Workstation))
             {

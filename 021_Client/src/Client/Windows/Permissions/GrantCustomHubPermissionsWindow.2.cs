@@ -3,6 +3,7 @@ using Client.Helpers;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 
 namespace Client.Windows.Permissions

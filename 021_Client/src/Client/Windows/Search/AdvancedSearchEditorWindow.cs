@@ -6,6 +6,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Windows.Search
 {

@@ -20,6 +20,7 @@ using SearchItemBoolView = Client.Views.Controls.SearchItemTypes.SearchItemBoolV
 using SearchItemDateTimeView = Client.Views.Controls.SearchItemTypes.SearchItemDateTimeView;
 using SearchItemKeywordView = Client.Views.Controls.SearchItemTypes.SearchItemKeywordView;
 using SearchItemTextView = Client.Views.Controls.SearchItemTypes.SearchItemTextView;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.Search
 {

@@ -17,6 +17,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gdk;
 using Gtk;
 using Key = Gdk.Key;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.Search
 {

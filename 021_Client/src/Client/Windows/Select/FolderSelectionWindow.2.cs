@@ -4,6 +4,7 @@ using Gdk;
 using Gtk;
 using System;
 using System.Collections.Generic;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.Select
 {

@@ -102,7 +102,7 @@ namespace Client.Windows.Select
 
         private void OnRefresh(object sender, EventArgs args)
         {
-            UIService.ShowWaitProgress(MsgResources.LoadingSafeList);
+            Kernel.UIService.ShowWaitProgress(MsgResources.LoadingSafeList);
             try
             {
                 this.storeSafes.Clear();
@@ -140,7 +140,7 @@ namespace Client.Windows.Select
             }
             finally
             {
-                UIService.HideWaitProgress();
+                Kernel.UIService.HideWaitProgress();
                 this.SetControlStates();
             }
         }
@@ -157,7 +157,7 @@ namespace Client.Windows.Select
             // page that was fetched.
             var page = this.currentPage = this.txtPage.Value;
 
-            UIService.ShowWaitProgress(MsgResources.LoadingSafeList);
+            Kernel.UIService.ShowWaitProgress(MsgResources.LoadingSafeList);
 
             try
             {
@@ -180,7 +180,7 @@ namespace Client.Windows.Select
             finally
             {
                 this.SetControlStates();
-                UIService.HideWaitProgress();
+                Kernel.UIService.HideWaitProgress();
             }
         }
 

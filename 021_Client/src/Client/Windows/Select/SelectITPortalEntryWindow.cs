@@ -82,7 +82,7 @@ namespace Client.Windows.Select
             // caller sees Cancel before it ever runs the dialog.
             if (accounts == null || accounts.Count <= 0)
             {
-                UIService.ShowErrorMessage(MsgResources.NoPasswordsFound);
+                Daldevel.RemoteDesktopManager.Kernel.UIService.ShowErrorMessage(MsgResources.NoPasswordsFound);
                 Respond(ResponseType.Cancel);
                 Hide();
                 return;

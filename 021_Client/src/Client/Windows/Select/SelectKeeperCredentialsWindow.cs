@@ -204,7 +204,7 @@ namespace Client.Windows.Select
             }
             else
             {
-                UIService.ShowErrorMessage(MsgResources.ConnectionFailed);
+                Kernel.UIService.ShowErrorMessage(MsgResources.ConnectionFailed);
             }
         }
         

@@ -94,7 +94,7 @@ namespace Client.Windows.Select
             // The root row is added even when the file yields no entries.
             this.storePasswordSafe.Clear();
 
-            TreeIter rootNode = this.storePasswordSafe.AppendValues(Path.GetFileNameWithoutExtension(this.database),
+            TreeIter rootNode = this.storePasswordSafe.AppendValues(System.IO.Path.GetFileNameWithoutExtension(this.database),
                                                                     ImageResources.GetSvgSmallImage(SvgNames.Folder, ImagePaletteType.Medium).ToPixbuf(),
                                                                     null);
 

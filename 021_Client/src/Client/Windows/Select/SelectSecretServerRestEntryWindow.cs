@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Business.SecretServer;
 
 using Action = System.Action;
 using Application = Gtk.Application;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.Select
 {

@@ -11,6 +11,7 @@ namespace Client.Windows.TrueKey
     using PasswordManagerAccess.Common;
     using PasswordManagerAccess.TrueKey;
     using Gtk;
+    using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     /// <summary>
     /// Dialog that hosts the vault's out-of-band verification; TrueKeyUI drives it through Run and

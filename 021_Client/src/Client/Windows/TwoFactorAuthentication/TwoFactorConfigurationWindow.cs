@@ -12,6 +12,7 @@ namespace Client.Windows.TwoFactorAuthentication
     using Client.Helpers;
     using Client.Windows;
     using Gtk;
+    using TwoFactorAuthenticationType = Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType;
 
     /// <summary>
     /// Lets the user pick and configure the second factor for a data source; a landing view shows

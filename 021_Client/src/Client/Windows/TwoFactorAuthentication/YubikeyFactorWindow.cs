@@ -3,6 +3,7 @@ namespace Client.Windows.TwoFactorAuthentication
     using System;
     using Client.Helpers;
     using Client.Windows;
+    using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Managers;
     using Daldevel.RemoteDesktopManager.Properties;
     using Gtk;

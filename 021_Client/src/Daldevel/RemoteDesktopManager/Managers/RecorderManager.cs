@@ -19,6 +19,8 @@ using Window = Gtk.Window;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
+    using BaseEmbeddedView = Client.Views.Embedded.BaseEmbeddedView;
+
     /// <summary>
     /// Starts, feeds and stops one session recorder per recording view. Local recordings are saved
     /// once the recording ends.

@@ -13,6 +13,9 @@ namespace RemoteDesktopManager.Business.Shared.Dashboard
 
         public DashboardWidgetType DashboardWidgetType { get; set; }
 
+        /// <summary>The widget kind as the user reads it.</summary>
+        public string DashboardWidgetTypeString => Kernel.LocalizationService.GetEnumText(DashboardWidgetType);
+
         public bool IsSupported { get; set; }
 
         public string Title { get; set; }

@@ -31,6 +31,17 @@ namespace Client.Views.Connections.AssetSettings
 
         #region Constructors
 
+        /// <summary>
+        /// The page on the asset settings view's engine.
+        /// </summary>
+        public ConnectionAssetSettingsContactView(ConnectionEngine engine, Connection connection) : this(connection)
+        {
+            if (engine != null)
+            {
+                this.LoadEngine(engine);
+            }
+        }
+
         public ConnectionAssetSettingsContactView(Connection connection) : base(connection, ConnectionEditMode.None)
         {
             // Registration is undone on Destroyed so a closed view stops receiving dispatched

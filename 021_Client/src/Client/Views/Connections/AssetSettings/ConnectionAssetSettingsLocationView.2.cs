@@ -8,6 +8,8 @@ using Gtk;
 
 namespace Client.Views.Connections.AssetSettings
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     public class ConnectionAssetSettingsLocationView : BaseConnectionSettingsView
     {
         #region Fields
@@ -23,6 +25,17 @@ namespace Client.Views.Connections.AssetSettings
         #endregion
 
         #region Constructors
+
+        /// <summary>
+        /// The page on the asset settings view's engine.
+        /// </summary>
+        public ConnectionAssetSettingsLocationView(ConnectionEngine engine, Connection connection) : this(connection)
+        {
+            if (engine != null)
+            {
+                this.LoadEngine(engine);
+            }
+        }
 
         public ConnectionAssetSettingsLocationView(Connection connection) : base(connection, ConnectionEditMode.None)
         {

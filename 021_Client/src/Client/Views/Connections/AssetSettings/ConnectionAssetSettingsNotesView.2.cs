@@ -17,6 +17,17 @@ namespace Client.Views.Connections.AssetSettings
 
         #region Constructors
 
+        /// <summary>
+        /// The page on the asset settings view's engine.
+        /// </summary>
+        public ConnectionAssetSettingsNotesView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, Connection connection) : this(connection)
+        {
+            if (engine != null)
+            {
+                this.LoadEngine(engine);
+            }
+        }
+
         public ConnectionAssetSettingsNotesView(Connection connection) : base(connection, ConnectionEditMode.None)
         {
             LoadSettings();

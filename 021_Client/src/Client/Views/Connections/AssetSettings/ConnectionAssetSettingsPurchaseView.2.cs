@@ -9,8 +9,11 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.AssetSettings;
+
+using UIHelper = Client.Helpers.UIHelper;
 
 /// <summary>
 /// Edits a connection's purchase, warranty and disposal details. Each of the three groups can be
@@ -119,6 +122,17 @@ public class ConnectionAssetSettingsPurchaseView : BaseConnectionSettingsView, I
     private bool shouldSaveWarranty = true;
     private bool shouldSavePurchase = true;
     private bool shouldSaveDisposal = true;
+
+    /// <summary>
+    /// The page on the asset settings view's engine.
+    /// </summary>
+    public ConnectionAssetSettingsPurchaseView(ConnectionEngine engine, Connection connection) : this(connection)
+    {
+        if (engine != null)
+        {
+            this.LoadEngine(engine);
+        }
+    }
 
     public ConnectionAssetSettingsPurchaseView(Connection connection) 
         : base(connection, ConnectionEditMode.Edit)

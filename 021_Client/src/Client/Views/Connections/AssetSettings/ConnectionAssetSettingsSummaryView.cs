@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using Client.Utils;
 using Client.Windows;
@@ -17,6 +18,8 @@ using Client.Interfaces;
 
 namespace Client.Views.Connections.AssetSettings
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
 	/// <summary>
 	/// Summary tab: asset status and type, the owner and team contacts, other contacts, and the
 	/// owner change history.

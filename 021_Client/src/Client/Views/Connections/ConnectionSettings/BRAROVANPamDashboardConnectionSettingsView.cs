@@ -7,6 +7,7 @@ using Gtk;
 using UI = Gtk.Builder.ObjectAttribute;
 using MsgResources = Daldevel.RemoteDesktopManager.Properties.MsgResources;
 using Task = System.Threading.Tasks.Task;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 // ReSharper disable AccessToDisposedClosure
 

@@ -24,9 +24,12 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Safe;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.ConnectionSettings
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
 	public partial class ConnectionGeneralSettingsView : BaseGeneralSettingsView, IOptionChangeAware
 	{
 		private const int COMBOBOX_COLUMN_TEXT = 0;
@@ -523,7 +526,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
 		private void FillDisplayMonitor()
 		{
-			WidgetUtils.PopulateLocalized(this.cbDisplayMonitor, value => value == this.Connection.DisplayMonitor, DisplayMonitor.PrimaryMonitor);
+			WidgetUtils.PopulateLocalized<DisplayMonitor>(this.cbDisplayMonitor, value => value == this.Connection.DisplayMonitor, DisplayMonitor.PrimaryMonitor);
 		}
 
 		private CredentialSourceMode GetCurrentCredentialSourceMode()

@@ -15,6 +15,8 @@ using Daldevel.Utils;
 using Gtk;
 namespace Client.Views.Connections.ContactSettings
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     /// <summary>
     /// One editor serves every contact type listed here, so switching the type combo only changes
     /// which frames are visible and never swaps views.

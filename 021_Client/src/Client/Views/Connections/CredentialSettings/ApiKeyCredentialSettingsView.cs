@@ -5,6 +5,8 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using Client.Utils;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using Business = Daldevel.RemoteDesktopManager.Business;
 
 
 namespace Client.Views.Connections.CredentialSettings

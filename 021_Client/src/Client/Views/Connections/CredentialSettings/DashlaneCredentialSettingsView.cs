@@ -11,6 +11,7 @@ using PasswordManagerAccess.Common;
 using PasswordManagerAccess.Dashlane;
 using ConnectionEngine = Daldevel.RemoteDesktopManager.Managers.ConnectionEngine;
 using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.CredentialSettings
 {

@@ -7,6 +7,7 @@ using Daldevel.Utils;
 using Gtk;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client.Utils;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 
 namespace Client.Views.Connections.CredentialSettings

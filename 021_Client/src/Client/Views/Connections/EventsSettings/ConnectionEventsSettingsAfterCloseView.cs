@@ -6,12 +6,15 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Client.Views.Connections.EventsSettings
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     /// <summary>
     /// The code-behind class for the ConnectionEventsSettingsAfterClose Gtk 3.24 widget.
     /// </summary>
@@ -152,6 +155,14 @@ namespace Client.Views.Connections.EventsSettings
             LoadSettings();
             // Runs after loading so visibility matches the loaded event type and macro.
             SetControlState();
+        }
+
+        /// <summary>
+        /// The page on the current UI engine, as the events settings view builds it.
+        /// </summary>
+        public ConnectionEventsSettingsAfterCloseView(Connection connection)
+            : this(null, connection)
+        {
         }
 
         #endregion

@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.EventsSettings
 {
@@ -114,6 +115,17 @@ namespace Client.Views.Connections.EventsSettings
             return true;
         }
         
+        /// <summary>
+        /// Fills the event types, with the stored one selected, and the macros, with the stored
+        /// macro selected.
+        /// </summary>
+        private void LoadDataInControls()
+        {
+            Client.Utils.WidgetUtils.PopulateLocalized<ConnectionEventType>(cbEventType, value => value == Connection.Events.AfterConnectionEvent);
+            Client.Helpers.UIHelper.LoadMacroScriptTools(Engine, cbMacros, Connection.Events.AfterConnectionMacroScriptID);
+            chkWaitForExit.Active = Connection.Events.AfterConnectionWaitForExit;
+        }
+
         private void SetControlState()
         {
             butBrowseMacro.Visible = cbMacros.Visible = EventType == ConnectionEventType.OpenMacro;

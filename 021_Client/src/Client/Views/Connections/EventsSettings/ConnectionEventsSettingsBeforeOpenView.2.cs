@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.EventsSettings
 {
@@ -125,6 +126,21 @@ namespace Client.Views.Connections.EventsSettings
             return true;
         }
         
+        /// <summary>
+        /// Fills the controls from the entry's before-connection event, as the after-disconnection
+        /// page does for its own.
+        /// </summary>
+        private void LoadSettings()
+        {
+            WidgetUtils.PopulateLocalized<ConnectionEventType>(cbEventType, value => value == Connection.Events.BeforeConnectionEvent);
+            Client.Helpers.UIHelper.LoadMacroScriptTools(Engine, cbMacros, Connection.Events.BeforeConnectionMacroScriptID);
+            chkWaitForExit.Active = Connection.Events.BeforeConnectionWaitForExit;
+            portKnocksView.LoadSettings(Connection.Events.BeforeConnectionPortKnocks);
+            sbInterval.Value = Connection.Events.BeforeConnectionPortKnockInterval;
+            sbVerboseLevel.Value = Connection.Events.BeforeConnectionPortKnockVerboseLevel;
+            FillProtocol();
+        }
+
         private void SetControlState()
         {
             butBrowseMacro.Visible = cbMacros.Visible = EventType == ConnectionEventType.OpenMacro;

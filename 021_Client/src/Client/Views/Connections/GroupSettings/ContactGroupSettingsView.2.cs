@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using static Daldevel.RemoteDesktopManager.Resources;
 using Gtk;
 using Client.Utils;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 #endregion
 

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using Business = Daldevel.RemoteDesktopManager.Business;
 
 namespace Client.Views.Connections.GroupSettings
 {

@@ -10,6 +10,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using UI = Gtk.Builder.ObjectAttribute;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using Business = Daldevel.RemoteDesktopManager.Business;
 
 namespace Client.Views.Connections.GroupSettings
 {

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.UI.Controls.SimpleTextBox;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -17,6 +18,8 @@ using RemoteDesktopManager.Lib;
 
 namespace Client.Views.Connections.GroupSettings
 {
+    using Business = Daldevel.RemoteDesktopManager.Business;
+
     /// <summary>
     /// Settings page for a folder entry: name, parent folder, image, jump setting and the source of
     /// the folder's credentials.

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 
 using Gtk;
+
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Gdk;
 using GLib;
 

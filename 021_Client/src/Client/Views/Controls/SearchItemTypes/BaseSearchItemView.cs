@@ -2,6 +2,7 @@ using System;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Core;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Views.Controls.SearchItemTypes

@@ -1,5 +1,6 @@
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
+using Core;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 

@@ -3,6 +3,7 @@ using Client.Helpers;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Core;
 using Gtk;
 using Daldevel.RemoteDesktopManager.Managers;
 

@@ -5,6 +5,7 @@ using Client.Utils;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Core;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using Builder = Gtk.Builder;

@@ -4,6 +4,7 @@ using Gtk;
 using Client.Helpers;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager.Business;
+using Core;
 using Daldevel.RemoteDesktopManager.Managers;
 using GLib;
 using Widget = Gtk.Widget;

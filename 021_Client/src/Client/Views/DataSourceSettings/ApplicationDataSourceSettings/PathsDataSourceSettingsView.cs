@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using Gtk;
 using Window = Gtk.Window;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.DataSourceSettings.ApplicationDataSourceSettings
 {

@@ -11,6 +11,7 @@ using Builder = Gtk.Builder;
 
 namespace Client.Views.DataSourceSettings.CommonDataSourceSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
     /// <summary>
     /// Settings page for connection log rules: closing entries automatically, and when comments or
     /// ticket numbers are asked for or required on open, on close and on viewing credentials.

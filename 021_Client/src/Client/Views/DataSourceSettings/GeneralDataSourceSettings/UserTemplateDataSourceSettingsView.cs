@@ -17,6 +17,7 @@ using Client.Utils;
 
 namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
 {
+	using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
 	/// <summary>
 	/// Edits the first user template of the data source, which supplies the defaults for newly
 	/// created users. Legacy-security controls are shown only after the host reports the option

@@ -14,6 +14,7 @@ using Client.Utils;
 
 namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
 {
+	using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
 	/// <summary>
 	/// Edits the vault-wide options of the data source: entry placement, root label, virtual
 	/// folders, auto check-in, comment rules and the file size limit.

@@ -10,6 +10,7 @@ using Builder = Gtk.Builder;
 
 namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
     /// <summary>
     /// Settings page for the default password template and whether that default is enforced.
     /// </summary>

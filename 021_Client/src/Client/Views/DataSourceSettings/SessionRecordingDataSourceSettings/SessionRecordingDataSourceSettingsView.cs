@@ -9,6 +9,7 @@ using Client.Helpers;
 
 namespace Client.Views.DataSourceSettings.SessionRecordingDataSourceSettings
 {
+	using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
 	/// <summary>
 	/// Edits the session recording server and the SSH recording type of a data source.
 	/// </summary>

@@ -5,6 +5,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using Client.Helpers;
 using Client.Views.Controls;
+using Object = Gtk.Builder.ObjectAttribute;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.MyAccountSettings.Credentials
 {

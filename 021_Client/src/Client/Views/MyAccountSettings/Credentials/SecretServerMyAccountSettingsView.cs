@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using Client.Helpers;
 using Client.Views.Controls;
+using Object = Gtk.Builder.ObjectAttribute;
 
 namespace Client.Views.MyAccountSettings.Credentials
 {

@@ -28,6 +28,22 @@ namespace Client.Views.Preferences.DaldevelAccountPreferences
         }
 
         /// <summary>
+        /// Shows the saved options; the endpoint shown first is the baseline OnChanged compares to.
+        /// </summary>
+        private DaldevelAccountPreferencesView(Builder builder) : base(builder.GetRawOwnedObject(nameof(DaldevelAccountPreferencesView)))
+        {
+            builder.Autoconnect(this);
+            BuilderHelper.Translate(this);
+            Name = "daldevelAccountPreferences";
+            Title = Daldevel.RemoteDesktopManager.Properties.UIResources.lblDaldevelAccount;
+
+            sbConnectionTimeout.Value = OptionManager.Options.DaldevelAccountConnectionTimeout;
+            txtRDMO.Text = initialRDMO = OptionManager.Options.RDMOUrl;
+            chkRedirectStoreToStaging.Active = OptionManager.Options.RedirectStoreToStaging;
+            chkRedirectLicenseValidationToStaging.Active = OptionManager.Options.RedirectLicenseToStaging;
+        }
+
+        /// <summary>
         /// Saves the timeout, endpoint and staging redirects; the text is stored unvalidated.
         /// </summary>
         public bool Save()

@@ -7,6 +7,8 @@ using Gtk;
 
 namespace Client.Views.SystemSettings.AdvancedSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Settings page showing the database identifier and the option to force migration of per-user
     /// settings.

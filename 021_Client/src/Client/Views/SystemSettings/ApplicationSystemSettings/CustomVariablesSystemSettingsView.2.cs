@@ -11,9 +11,12 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using UI = Gtk.Builder.ObjectAttribute;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.SystemSettings.ApplicationSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Panel that edits the shared custom variables. Each store row holds name, value and
     /// description for display, plus the DataSourceVariable object itself in column 3.

@@ -11,6 +11,8 @@ using Gtk;
 
 namespace Client.Views.SystemSettings.ApplicationSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Settings page that edits the list of excluded entry types, shared by every type button.
     /// </summary>

@@ -7,6 +7,8 @@ using Gtk;
 
 namespace Client.Views.SystemSettings.ApplicationSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Settings page for session behaviour: expired connections, session tools inside sessions,
     /// non-administrator synchronization and automatic closing.

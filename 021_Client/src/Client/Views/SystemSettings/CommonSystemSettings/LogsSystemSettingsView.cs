@@ -9,6 +9,8 @@ using Gtk;
 
 namespace Client.Views.SystemSettings.CommonSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Activity log settings page. It loads from the data source's edit settings, while Save writes
     /// into the object passed in.

@@ -2,8 +2,10 @@ using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using Business = Daldevel.RemoteDesktopManager.Business;
 
 namespace Client.Views.SystemSettings.GeneralSystemSettings;
+using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
 
 public class SecureMessageSystemSettingsView : BaseSystemSettingsView
 {

@@ -11,6 +11,8 @@ using Gtk;
 
 namespace Client.Views.SystemSettings.GeneralSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Vault settings page. The constructor fills the widgets from the data source's own settings,
     /// and Save writes them into whatever settings object the caller passes.

@@ -9,6 +9,8 @@ using Client.Helpers;
 
 namespace Client.Views.SystemSettings.PasswordManagementSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Settings page for choosing the default password template and whether it is enforced.
     /// </summary>

@@ -9,6 +9,7 @@ using TD;
 using UI = Gtk.Builder.ObjectAttribute;
 
 namespace Client.Views.SystemSettings.PasswordManagementSystemSettings;
+using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
 
 /// <summary>
 /// Settings page for forbidden passwords, password complexity and breached-password checks on the

@@ -7,6 +7,8 @@ using Daldevel.RemoteDesktopManager.Business;
 
 namespace Client.Views.SystemSettings.SessionRecordingSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Settings page for session recording on a data source. Save writes into the given settings
     /// object and always reports success.

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
 using UI = Gtk.Builder.ObjectAttribute;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.ConnectionSettings.PortForward
 {
@@ -140,10 +141,13 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
                 txtDescription.Text = this.portForward.Description;
             }
 
-            cbMode.PopulateLocalized<PortForwardMode>(bve);
+            cbMode.PopulateLocalized<PortForwardMode>(IsSelectedMode);
             
             SetControlStates();
         }
+
+        // The mode of the edited port forward is selected (the first mode for a new one).
+        private bool IsSelectedMode(PortForwardMode mode) => this.portForward != null && mode == this.portForward.Mode;
 
         /// <summary>
         /// Validates in order: source, then destination only when it is enabled (not Dynamic), then

@@ -1,0 +1,47 @@
+using Client;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// The macOS counterpart of SettingsViewFactories: the editor pages of an entry and of its kind's settings,
+    /// found by the attributes the controllers carry. Each factory is created on first use.
+    /// </summary>
+    public static class ViewControllerFactories
+    {
+        private static ViewControllerFactory<BaseSettingsViewController, EditorForAddOnAttribute, IConnectionTypeDescriptor> addOnSettingsView;
+        private static ViewControllerFactory<BaseConnectionViewController, ViewForConnectionTypeAttribute, Connection> connectionView;
+        private static ViewControllerFactory<BaseOverrideController, OverrideSettingsViewForTypeDescriptorAttribute, object> overrideSettingsView;
+        private static ViewControllerFactory<BaseSettingsViewController, EditorForTypeDescriptorAttribute, object> settingsView;
+
+        /// <summary>
+        /// The settings page of an add-on kind (session or VPN), marked for the add-on's type.
+        /// </summary>
+        public static ViewControllerFactory<BaseSettingsViewController, EditorForAddOnAttribute, IConnectionTypeDescriptor> AddOnSettingsView =>
+            addOnSettingsView ??= new ViewControllerFactory<BaseSettingsViewController, EditorForAddOnAttribute, IConnectionTypeDescriptor>(
+                (attribute, descriptor) => attribute.AddOn == (descriptor is AddOnConnectionTypeDescriptor session ? session.AddOn?.GetType()
+                    : descriptor is AddOnVPNTypeDescriptor vpn ? vpn.AddOn?.GetType() : null));
+
+        /// <summary>
+        /// The editor page of an entry, marked for its kind.
+        /// </summary>
+        public static ViewControllerFactory<BaseConnectionViewController, ViewForConnectionTypeAttribute, Connection> ConnectionView =>
+            connectionView ??= new ViewControllerFactory<BaseConnectionViewController, ViewForConnectionTypeAttribute, Connection>(
+                (attribute, connection) => attribute.ConnectionType == connection.ConnectionType);
+
+        /// <summary>
+        /// The page that replaces the default settings of an override, marked for the exact descriptor type.
+        /// </summary>
+        public static ViewControllerFactory<BaseOverrideController, OverrideSettingsViewForTypeDescriptorAttribute, object> OverrideSettingsView =>
+            overrideSettingsView ??= new ViewControllerFactory<BaseOverrideController, OverrideSettingsViewForTypeDescriptorAttribute, object>(
+                (attribute, descriptor) => attribute.TypeDescriptor == descriptor.GetType());
+
+        /// <summary>
+        /// The settings page of a kind (entry, VPN, ...), marked for the exact descriptor type.
+        /// </summary>
+        public static ViewControllerFactory<BaseSettingsViewController, EditorForTypeDescriptorAttribute, object> SettingsView =>
+            settingsView ??= new ViewControllerFactory<BaseSettingsViewController, EditorForTypeDescriptorAttribute, object>(
+                (attribute, descriptor) => attribute.TypeDescriptor == descriptor.GetType());
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Linq;
+using System.Reflection;
+
+namespace Daldevel.RemoteDesktopManager
+{
+    /// <summary>
+    /// Creates the view controller that a class attribute marks for a model: the first concrete subclass of
+    /// TController in this assembly carrying a TAttribute that matches the model. The controller is built with
+    /// the model when it has a constructor taking it, else with its parameterless constructor; null when no
+    /// class is marked for the model.
+    /// </summary>
+    public class ViewControllerFactory<TController, TAttribute, TModel> where TController : class where TAttribute : Attribute
+    {
+        private static Type[] types;
+        private readonly Func<TAttribute, TModel, bool> matches;
+
+        public ViewControllerFactory(Func<TAttribute, TModel, bool> matches)
+        {
+            this.matches = matches;
+        }
+
+        private static Type[] Types => types ??= typeof(TController).Assembly.GetTypes()
+            .Where(t => !t.IsAbstract && typeof(TController).IsAssignableFrom(t))
+            .ToArray();
+
+        public TController CreateController(TModel model)
+        {
+            if (model == null)
+            {
+                return null;
+            }
+
+            var type = Types.FirstOrDefault(t => t.GetCustomAttributes<TAttribute>(false).Any(a => matches(a, model)));
+
+            if (type == null)
+            {
+                return null;
+            }
+
+            var withModel = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == 1 && c.GetParameters()[0].ParameterType.IsInstanceOfType(model));
+
+            return (TController)(withModel != null ? withModel.Invoke(new object[] { model }) : Activator.CreateInstance(type));
+        }
+    }
+}

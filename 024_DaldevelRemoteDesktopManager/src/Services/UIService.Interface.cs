@@ -1,0 +1,521 @@
+using RemoteDesktopManager.AddOn;
+using VaultSharp.V1.SystemBackend;
+using PasswordManagerAccess.Bitwarden.Ui;
+using Google.Apis.Drive.v3;
+using PasswordManagerAccess.OnePassword.Ui;
+using PasswordManagerAccess.Dashlane;
+using PasswordManagerAccess.Duo;
+using PasswordManagerAccess.Common;
+using PasswordManagerAccess.StickyPassword;
+using PasswordManagerAccess.LastPass;
+using Daldevel.Hub.Clients;
+using Daldevel.Hub.Lucid.Clients;
+using Daldevel.RemoteDesktopManager.Business.Helpers;
+using Daldevel.RemoteDesktopManager.Business.Importers;
+using Daldevel.RemoteDesktopManager.Business.SecretServer;
+using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.Server.ApiWrapper;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using ProductLicense = Daldevel.RemoteDesktopManager.Business.ProductLicense;
+using KeeperSecurity.Authentication;
+using KeeperSecurity.Vault;
+using Newtonsoft.Json;
+using Client;
+using Core;
+using Daldevel.Drawing;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Security;
+using System.Threading;
+using System.Windows.Forms;
+using System.Web;
+using System.Net;
+using System.Linq;
+
+namespace Daldevel.RemoteDesktopManager.Services
+{
+	/// <summary>
+	/// The IUIService members that the macOS front end has no screen for. Each one answers the way the
+	/// dismissed dialog would: cancelled, nothing chosen, nothing shown. The few that the macOS front end
+	/// has in an older form hand on to that form.
+	/// </summary>
+	public partial class UIService
+	{
+		public DialogResult ConfigureDuo(TwoFactorInfo twoFactorInfo, TwoFactorUsageMode twoFactorUsageMode, bool enrollOnlyMode)
+		{
+			return DialogResult.Cancel;
+		}
+
+		public bool ConfigureDuo(TwoFactorInfo info, bool canConfigureLater, TwoFactorUsageMode twoFactorUsageMode)
+		{
+			return false;
+		}
+
+		public bool DaldevelSendEmail(string password, Connection connection)
+		{
+			return false;
+		}
+
+		public IDaldevelSendSecureMessageResult DaldevelSendSecureMessage(string password)
+		{
+			return default;
+		}
+
+		public void DaldevelSendShareableLink(string password, Connection connection)
+		{
+		}
+
+		public void LoadRootDashboardOverView()
+		{
+		}
+
+		public IBeforeConnectionPromptResult PromptBeforeConnectionMessageWithVariable(ConnectionEvents connectionEvents, EventMessagePromptMode prompt)
+		{
+			return default;
+		}
+
+		public string PromptForHostName()
+		{
+			return default;
+		}
+
+		public IPromptGrantTemporaryAccessResult PromptGrantTemporaryAccess(Connection connection, Connection[] linkedConnections, ConnectionEngine engine)
+		{
+			return default;
+		}
+
+		public IPromptInMemoryFieldsResult PromptInMemoryFields(BaseInMemoryCredentials inMemoryCredentials)
+		{
+			return default;
+		}
+
+		public IPamCheckOutResult PromptPamCheckoutSetting(PamEntryNextAction entryNextAction, Guid? userID, DataSourceSettings settings, PamSubDataSource pamSubDataSource, bool isForGrantCheckout = false)
+		{
+			return default;
+		}
+
+		public (AccessRequestEntity, AccessRequestEntity[]) PromptTemporaryAccessRequestDialog(Guid connectionID, AccessRequestAction action, bool readOnlyPermission, ConnectionEngine engine)
+		{
+			return (PromptTemporaryAccessRequestDialog(connectionID, action), null);
+		}
+
+		public (uint contextID, uint notificationID) PushStatusNotification(string message)
+		{
+			return default;
+		}
+
+		public void RefreshPamVaultAccount(IPamAccountViewModel account)
+		{
+		}
+
+		public void RefreshSyncVaultsIcon(int count = 0)
+		{
+		}
+
+		public void RemoveStatusNotification(uint contextID, uint notificationID)
+		{
+		}
+
+		public void ResetAdvancedSearchCombobox()
+		{
+		}
+
+		public void SavePamStates()
+		{
+		}
+
+		public ISelectBeyondTrustSafePasswordResult SelectBeyondTrustSafePassword(BeyondTrustPasswordSafeConsoleReader reader)
+		{
+			return default;
+		}
+
+		public string SelectGroup(string title, string group, Connection[] connections, bool showSessionGroupOnly, bool showCredentialGroupOnly, bool showCurrentGroupButton = true, ConnectionViewMode viewMode = ConnectionViewMode.FilteredView)
+		{
+			return default;
+		}
+
+		public Guid[] SelectHostEntryTemplates(Guid[] selectedTemplates)
+		{
+			return default;
+		}
+
+		public ISelectPamEntry SelectPamHubEntry(List<Connection> connections, RepositoryEntity repositoryEntity)
+		{
+			return default;
+		}
+
+		public Connection SelectSessionGlobal()
+		{
+			return default;
+		}
+
+		public void SetCurrentConnectionTreeLabel(string label, bool clearTree)
+		{
+		}
+
+		public void SetPlaylistLaunchSessionName(string str)
+		{
+		}
+
+		public (DialogResult, SoftwareContactItem) ShowAssignLicense(string[] globalLicense, string id = "", string name = "", string license = "", string description = "")
+		{
+			return (DialogResult.Cancel, default);
+		}
+
+		public bool ShowBRAROVANOauthAuthentication(RDMSWebClient webClient, ref string refreshToken, string loginHint = null, bool isWindowsAuth = false)
+		{
+			return false;
+		}
+
+		public void ShowBRAROVANWebBasedReport(string url, bool undocked = false)
+		{
+		}
+
+		public DialogResult ShowCancellableWaitProgress(string message, Action action, Action cancelAction)
+		{
+			return DialogResult.Cancel;
+		}
+
+		public bool ShowCentrifyMultiFactorAuthentication(object challengeCollection, string password)
+		{
+			return false;
+		}
+
+		public DialogResult ShowCertificatePrompt(System.Security.Cryptography.X509Certificates.X509Certificate2 certificate)
+		{
+			return DialogResult.Cancel;
+		}
+
+		public DialogResult ShowCertificatePrompt(System.Security.Cryptography.X509Certificates.X509Certificate2 cert, System.Security.Cryptography.X509Certificates.X509Chain chain)
+		{
+			return DialogResult.Cancel;
+		}
+
+		public DialogResult ShowCertificatePrompt(System.Security.Cryptography.X509Certificates.X509Certificate2Collection certificate2Collection, System.Security.Cryptography.X509Certificates.X509Chain chain)
+		{
+			return DialogResult.Cancel;
+		}
+
+		public bool ShowConnectionApprovalConfirmationPrompt(ConnectionApprovalConfirmationType approvalType, Connection connection)
+		{
+			return false;
+		}
+
+		public ICyberArkAskOptionResult ShowCyberArkAskOptions(CyberArkPrerequisites prerequisites)
+		{
+			return default;
+		}
+
+		public (string, string, System.Net.CookieCollection) ShowCyberArkSSOLogin(string idpSignInURL)
+		{
+			return default;
+		}
+
+		public ICyberArkHostResult ShowCyberArkSelectHost(Connection[] connections, string[] remoteMachines = null, bool accessRestrictedToRemoteMachines = false)
+		{
+			return default;
+		}
+
+		public IDaldevelSendResult ShowDaldevelSend(bool sendByEmailEnabled)
+		{
+			return default;
+		}
+
+		public IDontAskAgainYesNoQuestionResult ShowDontAskAgainYesNoQuestion(string title, Image icon, string message)
+		{
+			return default;
+		}
+
+		public void ShowEmbeddedPing(string address, int port, int pingTimeout, bool pingUntilClosed, PingMode pingMode, Connection connection)
+		{
+		}
+
+		public FileExistsResult ShowFileExists(string filename, params FileExistsResult[] exclude)
+		{
+			return default;
+		}
+
+		public (DialogResult, int) ShowGenericCommandLinkPrompt(Image image, string caption, params string[] messages)
+		{
+			return (DialogResult.Cancel, default);
+		}
+
+		public IHashiCorpVaultUnsealResult ShowHashiCorpVaultUnseal(SealStatus sealStatus)
+		{
+			return default;
+		}
+
+		public DialogResult ShowHelpYesNoMessage(string message, string helpUrl)
+		{
+			return DialogResult.Cancel;
+		}
+
+		public (DialogResult, VaultOnline, Exception) ShowKeeperResolving(KeeperLoginType loginType, string protectionName, string encryptionKey, string username, string password, bool useAlternatePassword, Connection connection)
+		{
+			return (DialogResult.Cancel, null, null);
+		}
+
+		public (DialogResult, string) ShowKeeperSSOLogin(string actionInfoSsoLoginUrl)
+		{
+			return (DialogResult.Cancel, default);
+		}
+
+		public ISelectedImagesToMigrateResult ShowMigrateCertainCustomImages(IReadOnlyCollection<byte[]> imageList)
+		{
+			return default;
+		}
+
+		public void ShowMigrateDODtoHubPersonnal(DaldevelOnlineDriveConnectionDataSource source)
+		{
+		}
+
+		public ISelectedDuplicateImageResult ShowMigrateDuplicateCustomImages(Image image, string destionationFolder)
+		{
+			return default;
+		}
+
+		public ISelectedImagesToMigrateResult ShowMigrateVaultCustomImages()
+		{
+			return default;
+		}
+
+		public void ShowModuleNotLicensed(ProductLicense.ProductTypes productType, ConnectionEngine engine)
+		{
+		}
+
+		public bool ShowMyAccountSettings(MyAccountSettingsType myAccountSettingsType, ConnectionEngine engine)
+		{
+			return false;
+		}
+
+		public IOffboardingResult ShowOffBoardingPrompt(UserEntity userEntity, bool isOffboardingSupported)
+		{
+			return default;
+		}
+
+		public IDuo2FAResult ShowPasswordManagerAccessDuo2FA(PasswordManagerAccess.Duo.DuoDevice[] devices, bool showUsePasscode, bool showRememberMe, bool showPhone = true)
+		{
+			return default;
+		}
+
+		public bool ShowPleasantPasswordServerMyAccountSettings(Connection connection, ConnectionEngine engine)
+		{
+			return false;
+		}
+
+		public (DialogResult, string[]) ShowPromptCmdParameter(CustomParameters customParameters)
+		{
+			return (DialogResult.Cancel, default);
+		}
+
+		public void ShowProxyPreAuthenticationWaitingPanel(System.Threading.CancellationTokenSource cancellationTokenSource1, System.Threading.CancellationToken cancellationToken1)
+		{
+		}
+
+		public IExtractHostResult ShowRefactoringExtractHostEntry(Connection connection)
+		{
+			return default;
+		}
+
+		public RepositoryAccessRequestEntity ShowRepositoryAccessRequest(RepositoryEntity vault, RepositoryAccessRequestType accessRequestType)
+		{
+			return default;
+		}
+
+		public IRepositoryAccessRequestEntityResult ShowRepositoryAccessResponse(RepositoryAccessRequestEntity request, AccessRequestStatus status)
+		{
+			return default;
+		}
+
+		public IUserLoginResult ShowSecretServerLogin(string userName, string domain, string password)
+		{
+			return default;
+		}
+
+		public string ShowSecretServerSSOLogin(Uri url)
+		{
+			return default;
+		}
+
+		public ISecretServerSecurityPromptResult ShowSecretServerSecurityPrompt(SecretServerAPICode apiCode)
+		{
+			return default;
+		}
+
+		public string ShowSecretServerTwoFactorLogin()
+		{
+			return default;
+		}
+
+		public void ShowSecureMessage(DataSourceMessage message, ConnectionEngine engine, bool isOnBoarding = false)
+		{
+		}
+
+		public ISelectAzureKeyVaultResult ShowSelectAzureKeyVaultEntry(string url, string tenantID, string clientID, string clientSecret)
+		{
+			return default;
+		}
+
+		public (bool, BackupCleanUpOptions) ShowSelectBackupCleanUpOption()
+		{
+			return (true, default);
+		}
+
+		public ISelectBitwardenPasswordEntryResult ShowSelectBitwardenEntry(string userName, string password, string customUrl)
+		{
+			return default;
+		}
+
+		public CyberArkAccountV10 ShowSelectCyberArkAccount(CyberArkContext context)
+		{
+			return default;
+		}
+
+		public ISelectDisplayMonitorResult ShowSelectDisplayMonitor(string headerTitle, string labelText, DisplayMonitor defaultValue, DisplayMonitor[] excluded = null)
+		{
+			return default;
+		}
+
+		public string ShowSelectFromSerialList(string[] serials)
+		{
+			return default;
+		}
+
+		public ISelectHashiCorpVaultEntryResult ShowSelectHashiCorpVaultEntry(HashiCorpVaultAuthenticationMethod authenticationMethod, string server, string vaultNamespace, string username, string password, string token, string mountPoint)
+		{
+			return default;
+		}
+
+		public ISelectITGlueEntryResult ShowSelectITGlueEntry(string apiKey, ITGlueRegion region, string organizationID, string organizationName)
+		{
+			return default;
+		}
+
+		public ISelectITGlueOrganizationResult ShowSelectITGlueOrganization(string apiKey, ITGlueRegion region)
+		{
+			return default;
+		}
+
+		public ISelectITPortalEntryResult ShowSelectITPortalEntry(string apiKey = null, string host = null)
+		{
+			return default;
+		}
+
+		public ISelectKasperskyPasswordManagerEntryResult ShowSelectKasperskyPasswordManagerEntry()
+		{
+			return default;
+		}
+
+		public ISelectKeePassEntry ShowSelectKeePassEntry(KeePassSettings settings)
+		{
+			return default;
+		}
+
+		public ISelectKeeperEntry ShowSelectKeeperEntry(VaultOnline vault, IKeeperRecord[] records, KeeperLoginType loginType, string userName, string password, bool useAlternatePassword, Connection credConnection)
+		{
+			return ShowSelectKeeperEntry(userName, password);
+		}
+
+		public ISelectPassPortalEntryResult ShowSelectPassPortalEntry(string url, string username, string password, string passphrase, string mfaBypassCode, PassPortalRequestUserResult requestUserResult)
+		{
+			return ShowSelectPassPortalEntry(url, username, password, passphrase, requestUserResult);
+		}
+
+		public ISelectPleasantPasswordServerEntry ShowSelectPleasantPasswordServerEntry(Connection connection)
+		{
+			return default;
+		}
+
+		public ISelectSecretServerRestEntryResult ShowSelectSecretServerRestEntry(ISecretServerReader reader, Business.SecretServer.SecretSummary[] secrets = null)
+		{
+			return default;
+		}
+
+		public ITwoFactorConfigurationResult ShowTwoFactorConfiguration(Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType defaultAuthenticationType, BaseConnectionDataSource dataSource = null)
+		{
+			return default;
+		}
+
+		public void ShowUpdateAvailable(Version version, string versionHistoryUrl, bool isBeta)
+		{
+		}
+
+		public LogFilter ShowUserActivityReportOptions(string loggedUserName)
+		{
+			return default;
+		}
+
+		public void ShowViewPamCertificate(IPamAccountViewModel account, PamCertificateInfo certificateInfo)
+		{
+		}
+
+		public void ShowViewPamOTPPassword(Connection connection, OTPInfo otpInfo)
+		{
+		}
+
+		public void ShowViewPamPassword(Connection connection, CredentialInfo credentialInfo)
+		{
+		}
+
+		public IDropboxWaitingResult ShowWaitingForDropBox(Dropbox.Api.PKCEOAuthFlow oAuthFlow, bool redirect)
+		{
+			return default;
+		}
+
+		public (DialogResult, string) ShowWaitingForKeeperCodeOrPush(bool isPush, bool invalidCode = false, IDataKeyChannelInfo dataKeyChannelInfo = null, IDeviceApprovalChannelInfo deviceApprovalChannelInfo = null, ITwoFactorChannelInfo twoFactorChannelInfo = null)
+		{
+			return (DialogResult.Cancel, default);
+		}
+
+		public (DialogResult, IDataKeyChannelInfo) ShowWaitingForKeeperDataKeyChannelInfo(IDataKeyChannelInfo[] channels)
+		{
+			return (DialogResult.Cancel, default);
+		}
+
+		public (DialogResult, IDeviceApprovalChannelInfo) ShowWaitingForKeeperDeviceApprovalChannelInfo(IDeviceApprovalChannelInfo[] channels)
+		{
+			return (DialogResult.Cancel, default);
+		}
+
+		public IKeeperTwoFactorResult ShowWaitingForKeeperTwoFactor(bool invalidCode, ITwoFactorChannelInfo[] channels)
+		{
+			return default;
+		}
+
+		public DialogResult ShowWaitingForLucid()
+		{
+			return DialogResult.Cancel;
+		}
+
+		public (bool, int) ShowXYZCancelMessage(Image largeImage, string message, string cancelText, params string[] buttons)
+		{
+			return (false, default);
+		}
+
+		public IDuoAuthenticationResult ShowDuoAuthenticationLogin(Business.DuoDevice device, string accountName, Func<DuoCapability, string, string, CancellationToken?, RDMSLoginInfo> getDuoAuthenticationChoice = null)
+		{
+			return default;
+		}
+
+		public ISelectCentrifyPasswordEntryResult ShowSelectCentrifyPasswordEntry(Dictionary<string, object> accounts)
+		{
+			return default;
+		}
+
+		public string ShowSelectCyberArkComponent((string, string)[] components, string defaultComponentID)
+		{
+			return default;
+		}
+
+		public Connection ShowSelectEntry(Dictionary<string, Connection[]> entrySets, bool disableLoadSubConnectionInTreeView = false)
+		{
+			return ShowSelectEntry(entrySets?.Values.SelectMany(c => c).ToArray() ?? new Connection[0], disableLoadSubConnectionInTreeView);
+		}
+	}
+}
