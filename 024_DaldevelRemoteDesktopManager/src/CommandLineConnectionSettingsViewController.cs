@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Utilities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using System.IO;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -20,6 +20,7 @@ using Core.Controllers;
 using Client;
 using Client.Interfaces;
 using Daldevel.Utils;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -18,6 +18,7 @@ using Daldevel.Utils;
 using Foundation;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using WebKit;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -23,6 +23,7 @@ using System.Net.Http;
 using WebKit;
 using XnaFan.ImageComparison;
 using AppKit;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client
 {

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using Daldevel.Utils;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace SessionLogs
 {

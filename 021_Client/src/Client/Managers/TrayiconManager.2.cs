@@ -11,6 +11,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Managers
 {

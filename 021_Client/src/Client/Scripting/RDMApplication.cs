@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Services.Managers;
 using Daldevel.Utils;
 using AppKit;
 using Foundation;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Scripting
 {

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Windows
 {

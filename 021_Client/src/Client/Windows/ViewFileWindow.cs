@@ -6,6 +6,7 @@ using Daldevel.Utils;
 using Gtk;
 using Daldevel.Drawing;
 using Image = Daldevel.Drawing.Image;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Windows
 {

@@ -12,6 +12,7 @@ using Daldevel.Utils;
 using Foundation;
 using Client;
 using Client.Scaffolds;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -13,6 +13,7 @@ using Foundation;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils.Mac;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -17,6 +17,7 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Utils;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Views.Embedded
 {

@@ -13,6 +13,7 @@ using Daldevel.Utils;
 using Gtk;
 
 using Client.Utils;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Windows.RDMO
 {

@@ -13,6 +13,7 @@ using Daldevel.Utils;
 using Gtk;
 using static Client.Utils.WidgetUtils;
 using static PasswordManagerAccess.Bitwarden.Vault;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Windows.Select
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using Daldevel.Protocols;
 using Daldevel.Utils;
 using Client.Objects;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -12,6 +12,7 @@ using Daldevel.Utils;
 using Foundation;
 using CoreGraphics;
 using Daldevel.Telemetry.Enums;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -16,6 +16,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
 using Task = System.Threading.Tasks.Task;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Views.Connections.ConnectionSettings;
 

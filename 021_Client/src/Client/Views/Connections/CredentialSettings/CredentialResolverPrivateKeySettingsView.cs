@@ -13,6 +13,7 @@ using DialogResult = System.Windows.Forms.DialogResult;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 using LocalSSHKeyManager = Daldevel.RemoteDesktopManager.LocalSSHKeyManager;
 using PrivateKeyType = Daldevel.RemoteDesktopManager.PrivateKeyType;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Views.Connections.CredentialSettings
 {

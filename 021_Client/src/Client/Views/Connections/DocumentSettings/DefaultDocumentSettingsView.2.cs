@@ -11,6 +11,7 @@ using RemoteDesktopManager.AddOn;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Views.Connections.DocumentSettings
 {

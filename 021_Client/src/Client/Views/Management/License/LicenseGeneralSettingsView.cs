@@ -20,6 +20,7 @@ using Grid = Gtk.Grid;
 using Image = Gtk.Image;
 using Label = Gtk.Label;
 using Window = Gtk.Window;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Views.Management.License
 {

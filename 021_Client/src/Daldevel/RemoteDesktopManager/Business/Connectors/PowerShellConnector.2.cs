@@ -22,6 +22,7 @@ using Client.Windows;
 using Client.Views.Preferences.SessionTypePreferences;
 using RemoteDesktopManager.AddOn;
 using Services.Helpers;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {
