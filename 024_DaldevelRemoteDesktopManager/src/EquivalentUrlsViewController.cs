@@ -4,6 +4,7 @@ using Foundation;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Helpers;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

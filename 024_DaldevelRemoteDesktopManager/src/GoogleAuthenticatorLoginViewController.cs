@@ -7,6 +7,7 @@ using Core.Graphics;
 
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1,3 +1,4 @@
+using Client;
 namespace Daldevel.RemoteDesktopManager;
 
 using CoreGraphics;

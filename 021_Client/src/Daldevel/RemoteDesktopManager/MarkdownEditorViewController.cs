@@ -12,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Presentation;
 using Daldevel.RemoteDesktopManager.Properties;
 using WebKit;
 using Daldevel.RemoteDesktopManager.Utils;
+using Client;
 
 
 namespace Daldevel.RemoteDesktopManager

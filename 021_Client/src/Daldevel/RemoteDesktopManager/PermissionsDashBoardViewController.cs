@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using ObjCRuntime;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

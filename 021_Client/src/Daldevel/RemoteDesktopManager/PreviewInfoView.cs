@@ -7,6 +7,7 @@ using Foundation;
 using DevoTabControl;
 using Daldevel.NativeHelper;
 using Daldevel.RemoteDesktopManager.Client.Scaffolds.Button;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -7,6 +7,7 @@ using Daldevel.Utils;
 using Foundation;
 using ObjCRuntime;
 using WebKit;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager;
 

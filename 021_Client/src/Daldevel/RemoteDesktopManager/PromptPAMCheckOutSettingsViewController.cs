@@ -9,6 +9,7 @@ using Daldevel.Server.Models.Shared.Pam.Dto.Active_Directory;
 using Daldevel.UIGrid;
 using Daldevel.Utils;
 using Newtonsoft.Json;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

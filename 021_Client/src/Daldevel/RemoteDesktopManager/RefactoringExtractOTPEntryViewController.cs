@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Foundation;
 using NativeHelper = Daldevel.NativeHelper.NativeHelper;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager;
 

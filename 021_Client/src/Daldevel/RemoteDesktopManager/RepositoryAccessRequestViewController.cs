@@ -16,6 +16,7 @@ using Daldevel.UIGrid;
 using Foundation;
 using ObjCRuntime;
 using NativeHelper = Daldevel.NativeHelper.NativeHelper;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

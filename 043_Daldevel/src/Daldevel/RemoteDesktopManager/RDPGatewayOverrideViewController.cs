@@ -6,6 +6,7 @@ using AppKit;
 using CoreGraphics;
 using Foundation;
 using System.Windows.Forms;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -4,6 +4,7 @@ using AppKit;
 using Foundation;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
 
 using Daldevel.RemoteDesktopManager.Business;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {

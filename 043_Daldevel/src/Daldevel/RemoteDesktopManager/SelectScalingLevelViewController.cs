@@ -5,6 +5,7 @@ using Foundation;
 using AppKit;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Properties;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {
