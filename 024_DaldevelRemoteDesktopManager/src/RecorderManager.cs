@@ -171,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager
                 if (baseEmbeddedViewController.Connection.Recording.SessionRecordingTarget == SessionRecordingTarget.RemoteServer)
                 {
                     baseEmbeddedViewController.ConnectionResult.HasSessionRecording = false;
-                    Kernel.UIService.ShowErrorMessage(MsgResources.RemoteSessionRecordingIsUnavailableWhileInOfflineMode);
+                    LogDlg.Current.ShowErrorMessage(MsgResources.RemoteSessionRecordingIsUnavailableWhileInOfflineMode);
                     return baseEmbeddedViewController.ConnectionResult.SessionRecordingMode != SessionRecordingMode.Optional;
                 }
             }
@@ -182,7 +182,7 @@ namespace Daldevel.RemoteDesktopManager
                 if (!(DataSourceManager.DataSource is RDMSConnectionDataSource))
                 {
                     baseEmbeddedViewController.ConnectionResult.HasSessionRecording = false;
-                    Kernel.UIService.ShowErrorMessage(MsgResources.RemoteSessionRecordingIsOnlyAvailableWhileUsingADPSDataSource);
+                    LogDlg.Current.ShowErrorMessage(MsgResources.RemoteSessionRecordingIsOnlyAvailableWhileUsingADPSDataSource);
                     return baseEmbeddedViewController.ConnectionResult.SessionRecordingMode != SessionRecordingMode.Optional;
                 }
             }
@@ -192,7 +192,7 @@ namespace Daldevel.RemoteDesktopManager
                 if (!ConnectionManager.DataSourceSettings.RecordingServerEnabled)
                 {
                     baseEmbeddedViewController.ConnectionResult.HasSessionRecording = false;
-                    Kernel.UIService.ShowErrorMessage(MsgResources.EnableRecordingServerToUseRemoteSessionRecording);
+                    LogDlg.Current.ShowErrorMessage(MsgResources.EnableRecordingServerToUseRemoteSessionRecording);
                     return baseEmbeddedViewController.ConnectionResult.SessionRecordingMode != SessionRecordingMode.Optional;
                 }
             }
@@ -209,7 +209,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 baseEmbeddedViewController.ConnectionResult.HasSessionRecording = false;
                 Debug.LogDebug("Unable to start terminal recording", DebugLevel.Debug);
-                Kernel.UIService.ShowErrorMessage(MsgResources.UnableToStartRecording);
+                LogDlg.Current.ShowErrorMessage(MsgResources.UnableToStartRecording);
                 // Unlike the other failures, a capture failure also lets Mandatory sessions
                 // continue, and stops only the remaining modes.
                 return baseEmbeddedViewController.ConnectionResult.SessionRecordingMode != SessionRecordingMode.Optional
@@ -250,11 +250,11 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (recorder.IsExternalRecording && !string.IsNullOrEmpty(canStart.ErrorMessage))
                 {
-                    Kernel.UIService.ShowErrorMessage(canStart.ErrorMessage);
+                    LogDlg.Current.ShowErrorMessage(canStart.ErrorMessage);
                 }
                 else
                 {
-                    Kernel.UIService.ShowErrorMessage(MsgResources.UnableToStartRecording);
+                    LogDlg.Current.ShowErrorMessage(MsgResources.UnableToStartRecording);
                 }
                 return controller.ConnectionResult.SessionRecordingMode != SessionRecordingMode.Optional;
             }
@@ -382,7 +382,7 @@ namespace Daldevel.RemoteDesktopManager
                 // case out earlier for the same target.
                 if (!dataSource.RecordingServerEnabled)
                 {
-                    Kernel.UIService.ShowErrorMessage(MsgResources.EnableRecordingServerToUseRemoteSessionRecording);
+                    LogDlg.Current.ShowErrorMessage(MsgResources.EnableRecordingServerToUseRemoteSessionRecording);
                     return null;
                 }
             }
