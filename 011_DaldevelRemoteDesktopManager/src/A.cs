@@ -14,6 +14,20 @@ namespace Daldevel.RemoteDesktopManager
             return id.ToString(CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// A table read by index (WaitProgressWindowController): element i is i's string.
+        /// </summary>
+        public static string[] c00d()
+        {
+            var table = new string[12];
+            for (var i = 0; i < table.Length; i++)
+            {
+                table[i] = Z(i);
+            }
+
+            return table;
+        }
+
         internal static class StringTable
         {
             public static string Get(int id)

@@ -92,6 +92,8 @@ namespace Daldevel.RemoteDesktopManager
 		Between = Custom,
 
 		CustomDate = Custom,
+		// The filter whose dates the user picks.
+		Date = Custom,
 
 		// No date criterion.
 		All = 16,

@@ -19,6 +19,7 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] BIN_FILTER = { "Binary files (*.bin)|*.bin" };
         public static readonly String[] CERTIFICATE_FILTER = { "PEM files (*.pem)|*.pem", "PFX files (*.pfx)|*.pfx", "Private Key files (*.pk)|*.pk", "Certificate files (*.crt)|*.crt" };
         public static readonly String[] CFG_FILTER = { "CFG File (*.cfg)|*.cfg" };
+        public static readonly String[] COLOR_FILTER = { "Color scheme files (*.itermcolors)|*.itermcolors" };
         public static readonly String[] CSV_FILTER = { "CSV file (*.csv)|*.csv" };
         public static readonly String[] EMAIL_FILTER = { "Email files (*.eml;*.emlx)|*.eml;*.emlx" };
         public static readonly String[] EXCEL_FILTER = { "Excel 97-2003 files (*.xls)|*.xls", "Excel files (*.xlsx)|*.xlsx" };
@@ -31,6 +32,7 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] INVENTORY_FILTER = { "Inventory File (*.rdminventory)|*.rdminventory" };
         public static readonly String[] JUMPDESKTOP_FILTER = { "JumpDesktop file (*.jdcfg)|*.jdcfg" };
         public static readonly String[] LOG_FILTER = { "logs files (*.log)|*.log", "text files (*.txt)|*.txt" };
+        public static readonly String[] MACOS_LIBRARY_FILTER = { "Library files (*.dylib)|*.dylib" };
         public static readonly String[] ONENOTE_FILTER = { "Onenote - 2010+ files (*.one)|*.one" };
         public static readonly String[] OPEN_DOCUMENT_FILTER = { "Open Document Format files (*.odt)|*.odt" };
         /// <summary>
@@ -57,6 +59,7 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] TRP_ASCIICAST_FILTER = { "Terminal recording files (*.trp;*.cast)|*.trp;*.cast" };
         public static readonly String[] TEXT_FILE_FILTER = { "text files (*.txt)|*.txt", "Login Script file (*.rls)|*.rls", "CFG File (*.cfg)|*.cfg", "Session History files (*.xml)|*.xml" };
         public static readonly String[] TERMINAL_PLAYBACK_TRP_FILTER = { "Terminal recording files (*.trp)|*.trp" };
+        public static readonly String[] ASCIICAST_FILTER = { "Asciicast recording files (*.cast)|*.cast" };
         public static readonly String[] VIDEO_FILTER_WEBM = { "Webm Video files (*.webm)|*.webm" };
         public static readonly String[] VIDEO_FILTER = { "MP4 Video files (*.mp4)|*.mp4", "Webm Video files (*.webm)|*.webm", "OGG Video files (*.ogg)|*.ogg" };
         public static readonly String[] VISIO_FILTER = { "Visio 2013+ files (*.vsdx)|*.vsdx" };
@@ -69,6 +72,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// The *.rde pattern also appears in VRE_VRD_RDE_CSV_FILTER.
         /// </summary>
+        public static readonly String[] IMPORT_FILTER_RDM_ONLY = { "RemoteDesktop Manager XML Profil files (*.rdm)|*.rdm" };
         public static readonly String[] XML_CONNECTION_FILTER = { "XML files (*.xml)|*.xml", "RemoteDesktop Manager XML Profil files (*.rdm)|*.rdm", "RemoteDesktop Manager XML Profil files (*.rde)|*.rde" };
         public static readonly String[] XML_FILTER = { "XML files (*.xml)|*.xml" };
         public static readonly String[] ZIP_FILTER = { "Filters files (*.zip)|*.zip" };

@@ -70,6 +70,8 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         void ExpandGroup(string groupName, ConnectionRootType connectionRootType);
 
+        void ExpandGroup(string groupName) => ExpandGroup(groupName, ConnectionRootType.Default);
+
         void NotifyCurrentConnectionListChanged();
 
         void RefreshView(bool checkOnline = false);
@@ -91,5 +93,12 @@ namespace Daldevel.RemoteDesktopManager
         void SelectConnections(Business.Connection[] connections, bool includeGroups) => SelectConnections(connections);
 
         void SelectGroup(string groupName, ConnectionRootType connectionRootType);
+
+        void SelectGroup(string groupName) => SelectGroup(groupName, ConnectionRootType.Default);
+
+        /// <summary>
+        /// The context of the view, which tells which engine its entries come from.
+        /// </summary>
+        ConnectionSourceContext ConnectionSourceContext => ConnectionSourceContext.Default;
     }
 }

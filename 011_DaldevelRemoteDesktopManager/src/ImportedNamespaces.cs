@@ -28,3 +28,11 @@ namespace Daldevel.Hub.Framework.ApiClient.Models
 namespace Daldevel.Hub.Framework.Core.Pedm
 {
 }
+
+namespace Daldevel.Cloud.HubApiWrapper.Model.Response
+{
+}
+
+namespace Daldevel.Hub.Clients.Common
+{
+}

@@ -336,6 +336,9 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>The business connection service, the same instance BusinessManager hands out.</summary>
         public static Services.BusinessConnectionService ConnectionService => Managers.BusinessManager.ConnectionService;
 
+        /// <summary>The business encryption service, the same instance BusinessManager hands out.</summary>
+        public static Services.BusinessEncryptionService EncryptionService => Managers.BusinessManager.EncryptionService;
+
         public static IPortService PortService
         {
             get { return ServiceContainer.Resolve<IPortService>(); }

@@ -41,5 +41,38 @@ namespace Daldevel.RemoteDesktopManager
         {
             return Business.PasswordStrengthCalculator.GetPasswordStrengthScoreBasedOnZxcvbn(password);
         }
+
+        /// <summary>The rating with the forbidden passwords of that engine's vault settings.</summary>
+        public static int EstimatePasswordWithGoogleMethod(Managers.ConnectionEngine engine, string password)
+        {
+            return Business.PasswordStrengthCalculator.GetPasswordStrengthScoreBasedOnGoogle(password, GetForbiddenPasswordOptions(engine));
+        }
+
+        public static int EstimatePasswordWithZxcvbnMethod(Managers.ConnectionEngine engine, string password)
+        {
+            return Business.PasswordStrengthCalculator.GetPasswordStrengthScoreBasedOnZxcvbn(password, GetForbiddenPasswordOptions(engine));
+        }
+
+        /// <summary>Whether the current vault's settings forbid the password.</summary>
+        public static bool IsForbiddenPassword(string password)
+        {
+            return Business.PasswordStrengthCalculator.IsForbiddenPassword(password, GetForbiddenPasswordOptions(Managers.EngineCurrencyManager.CurrentUIEngine));
+        }
+
+        private static Business.PasswordStrengthCalculator.ForbiddenPasswordOptions GetForbiddenPasswordOptions(Managers.ConnectionEngine engine)
+        {
+            var settings = engine?.DataSourceSettings;
+            if (settings?.ForbiddenPasswords == null || settings.ForbiddenPasswords.Length == 0)
+            {
+                return null;
+            }
+
+            return new Business.PasswordStrengthCalculator.ForbiddenPasswordOptions
+            {
+                ForbiddenPasswords = settings.ForbiddenPasswords,
+                IsCaseSensitive = settings.ForbiddenPasswordsCaseSensitive,
+                VerificationMode = settings.ForbiddenPasswordsVerificationMode,
+            };
+        }
     }
 }

@@ -356,6 +356,22 @@ namespace Daldevel.RemoteDesktopManager
 		MacroGroup,
 		HyperVManager,
 		RPCBroker,
+		// Entry kinds the GTK entry editors and tree name.
+		ScreenRecorderEntry,
+		WebBrowserEngine,
+		WebPageEngine,
+		VirtualTerminalEmulator,
+		BRAROVAN,
+		WebDocument,
+		TerminalTool,
+		RemoteDesktopManagerDataSource,
+		WebLogin,
+		LogRecEntry,
+		UrlLink,
+		FileTransfer,
+		ProgramGroup,
+		Browser,
+		Stuff,
 		SSH = SSHShell,
 	}
 }

@@ -98,8 +98,12 @@ namespace Daldevel.RemoteDesktopManager
 		Modified = 128,
 		UsePolicy = 256,
 		Enabled = Enable,
+		AllowUserToChange = ReadWrite,
 		AutoDetect = Auto,
 		Forced = AlwaysOffline,
+		Nothing = Disabled,
+		Deny = Disabled,
+		HighLevel = Cache,
 	}
 
 	/// <summary>

@@ -28,8 +28,13 @@ namespace Daldevel.RemoteDesktopManager
         public static string lblResurrect => Properties.UIResources.lblResurrect;
 
         // Nib names of the front end's settings pages, each its own name.
+        public static string RDMFileConfigurationDialogTitle => nameof(RDMFileConfigurationDialogTitle);
+
         public static string WebDavConfigurationDialogTitle => nameof(WebDavConfigurationDialogTitle);
 
         public static string ZoholVaultConnection => nameof(ZoholVaultConnection);
+
+        // The default name offered for a connections file, a resource read by its own name.
+        public static string rdConnectionsFilenameField => nameof(rdConnectionsFilenameField);
     }
 }

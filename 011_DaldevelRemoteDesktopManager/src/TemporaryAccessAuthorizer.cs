@@ -15,5 +15,8 @@ namespace Daldevel.RemoteDesktopManager
         SpecificPeople,
         SpecificUsers,
         System,
+        // The entry editor's choices: the root's setting, or the security administrators only.
+        Default,
+        SecurityAdministrator,
     }
 }

@@ -28,6 +28,15 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		protected static MainMenuManager MainMenuManager => Kernel.MainMenuManager;
 
+		/// <summary>
+		/// The kind of entry the dashboard shows, so a dashboard refreshes only for its own kind.
+		/// </summary>
+		protected bool IsGroupSelected => ConnectionModel?.Connection != null && ConnectionDefinitionManager.IsGroupType(ConnectionModel.Connection);
+
+		protected bool IsContactSelected => ConnectionModel?.Connection?.ConnectionType == ConnectionType.Contact;
+
+		protected bool IsSmartFolderSelected => ConnectionModel?.Connection?.ConnectionType == ConnectionType.SmartFolder;
+
 		public BaseDashboardViewController(IntPtr handle) : base(handle)
 		{
 			

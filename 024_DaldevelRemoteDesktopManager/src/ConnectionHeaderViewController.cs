@@ -11,6 +11,7 @@ using Client.Controls;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using NSGraphics = Client.NSGraphics;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -620,7 +620,7 @@ namespace Daldevel.RemoteDesktopManager
 						// Attachment-only documents keep their content in attachment history, so
 						// the content of the matching version is loaded and embedded before
 						// saving.
-						if (lConnection.Document.DocumentDataMode == DocumentDataMode.AttachmentOnly)
+						if (lConnection.Document.DocumentDataMode == DocumentDataMode.EmbeddedInAttachment)
 						{
 							byte[] lNewNotes = source.Attachment.GetDocument(currentSelection.ConnectionHistoryEntity.AttachmentHistoryID);
 							lConnection.EmbeddedDataInfo = new EmbeddedDataInfo(lNewNotes, string.Empty);

@@ -10,7 +10,7 @@ using Foundation;
 
 namespace Daldevel.RemoteDesktopManager
 {
-    [ViewForConnectionType(ConnectionType.RDMConnection)]
+    [ViewForConnectionType(ConnectionType.Root)]
     public partial class ConnectionRootViewController : BaseConnectionViewController
     {
         bool pvCredentialsShowDefaultCredentials;
@@ -157,7 +157,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public override void SaveSelectedType(System.Collections.Generic.IEnumerable<IConnectionTypeDescriptor> selectedTypeDescriptors)
         {
-            ConnectionModel.Connection.ConnectionType = ConnectionType.RDMConnection;
+            ConnectionModel.Connection.ConnectionType = ConnectionType.Root;
             ConnectionModel.ConnectionSubType = string.Empty;
         }
 
@@ -167,7 +167,7 @@ namespace Daldevel.RemoteDesktopManager
             // untouched. Credentials are copied back only on OK.
             var connection = Connection.Clone(true, true);
             var view1 = new ConnectionCredentialsViewController(connection);
-            var view2 = new ConnectionHostViewController(view1, connection, ConnectionType.CredentialConnection, ConnectionOverrideMode.Credentials, ConnectionEditMode.Overriden, false);
+            var view2 = new ConnectionHostViewController(view1, connection, ConnectionType.Credential, ConnectionOverrideMode.Credentials, ConnectionEditMode.Overriden, false);
             try
             {
                 view2.CanChangeType = true;

@@ -13,6 +13,7 @@ using Daldevel.Resources;
 
 using MobileCoreServices;
 using Foundation;
+using Client;
 using Client.Controls;
 
 namespace Daldevel.RemoteDesktopManager

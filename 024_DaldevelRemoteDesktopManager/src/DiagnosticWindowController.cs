@@ -534,7 +534,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     numberOfConnectionWithNotes++;
                 }
-                else if (connection.ConnectionType == ConnectionType.SecureNoteType)
+                else if (connection.ConnectionType == ConnectionType.DataEntry)
                 {
                     if (connection.DataEntry.HasType(DataEntryConnectionType.Notes))
                     {

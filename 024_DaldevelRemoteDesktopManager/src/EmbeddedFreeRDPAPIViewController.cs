@@ -868,6 +868,7 @@ namespace Daldevel.RemoteDesktopManager
         #region Events
         Daldevel.RemoteDesktopManager.Business.Connectors.Results.EmbeddedConnectionResult Client.IRecordingViewController.ConnectionResult
         {
+            get => base.ConnectionResult;
             set => base.ConnectionResult = value;
         }
 

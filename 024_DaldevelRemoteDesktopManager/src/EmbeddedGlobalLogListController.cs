@@ -459,7 +459,7 @@ namespace Daldevel.RemoteDesktopManager
 			// DateFilterValue is set before DateKind because the DateKind setter runs FilterLog,
 			// which reads DateFilterValue.Value. If DateFilterValue were still null at that point,
 			// FilterLog would throw.
-			DateFilterValue = AvailableDateFilter.ToManagedArray<EnumValueModel>().FirstOrDefault(_ => _.Value == (int)DateFilter.ThisMonth);
+			DateFilterValue = AvailableDateFilter.ToManagedArray<EnumValueModel>().FirstOrDefault(_ => _.Value == (int)DateFilter.CurrentMonth);
 			DateKind = AvailableDateKind.ToManagedArray<EnumValueModel>().FirstOrDefault();
 
 			// After the first filter, ResetDate moves the bound pickers to the chosen range. The

@@ -400,7 +400,7 @@ namespace Daldevel.RemoteDesktopManager
 				// contains "loading". After that the current text is written regardless.
 				while (sleepCount < 100 && wvReport.GetDocumentText().ToLowerInvariant().Contains("loading"))
 				{
-					UIService.Sleep(100);
+					Kernel.UIService.Sleep(100);
 					sleepCount++;
 				}
 			}
@@ -499,7 +499,7 @@ namespace Daldevel.RemoteDesktopManager
 					{
 						if (!RemoteCommandManager.SupportsRemoteCommands(Connection))
 						{
-							UIService.ShowMessage(MsgResources.GeneratingInventoryReportsOnlyAvailableInBRAROVANOrWithDaldevelProxy, View.Window.ToIWindow());
+							Kernel.UIService.ShowMessage(MsgResources.GeneratingInventoryReportsOnlyAvailableInBRAROVANOrWithDaldevelProxy, View.Window.ToIWindow());
 							return false;
 						}
 					}
@@ -537,7 +537,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			var hasError = status != null && status.Exception != null;
 			if (hasError)
-				UIService.ShowErrorMessage(string.Format(MsgResources.ErrorGettingXInformations, commandName), View.Window.ToIWindow(), false);
+				Kernel.UIService.ShowErrorMessage(string.Format(MsgResources.ErrorGettingXInformations, commandName), View.Window.ToIWindow(), false);
 
 			return !hasError;
 		}
@@ -592,7 +592,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		void _inventoryWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			UIService.Invoke(() =>
+			Kernel.UIService.Invoke(() =>
 			{
 				try
 				{
@@ -619,7 +619,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		void _inventoryWorker_DoWork(object sender, DoWorkEventArgs e)
 		{
-			UIService.Invoke(() =>
+			Kernel.UIService.Invoke(() =>
 			{
 				// Generating is bound through KVO and also flips the container's processing state,
 				// so it is set on the UI thread even though DoWork runs on the worker.
@@ -673,7 +673,7 @@ namespace Daldevel.RemoteDesktopManager
 					{
 						if (!OSManager.IsWindows(parent))
 						{
-							var ret = UIService.ShowYesNoCancelMessage(ImageResources.SessionInventoryReportLarge, MsgResources.TheOSWasNotSpecifiedForTheInventoryReport, UIResources.butWindows, UIResources.lblMacOS, UIResources.butCancel);
+							var ret = Kernel.UIService.ShowYesNoCancelMessage(ImageResources.SessionInventoryReportLarge, MsgResources.TheOSWasNotSpecifiedForTheInventoryReport, UIResources.butWindows, UIResources.lblMacOS, UIResources.butCancel);
 							if (ret == DialogResult.Cancel)
 							{
 								// A null Result means RunWorkerCompleted runs no callback. The
@@ -717,7 +717,7 @@ namespace Daldevel.RemoteDesktopManager
 						}
 						catch (Exception ex)
 						{
-							UIService.Invoke(() =>
+							Kernel.UIService.Invoke(() =>
 							{
 								MessageBoxHelper.ShowInformation(MsgResources.UnableToAccessInventoryReport);
 								LogManager.LogDebug(ex, false, true);

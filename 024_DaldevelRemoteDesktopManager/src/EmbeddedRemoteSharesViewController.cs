@@ -8,6 +8,7 @@ using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using AppKitConstants = Client.AppkitConstants;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client.Scaffolds;

@@ -17,6 +17,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.Protocols;
 using Daldevel.Utils;
+using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
+using TerminalLogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -678,6 +680,11 @@ namespace Daldevel.RemoteDesktopManager
 
         EmbeddedConnectionResult IRecordingViewController.ConnectionResult
         {
+            get
+            {
+                return base.ConnectionResult;
+            }
+
             set
             {
                 base.ConnectionResult = value;

@@ -263,6 +263,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		EmbeddedConnectionResult IRecordingViewController.ConnectionResult
 		{
+			get { return base.ConnectionResult; }
 			set { base.ConnectionResult = value; }
 		}
 

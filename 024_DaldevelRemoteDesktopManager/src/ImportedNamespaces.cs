@@ -3320,3 +3320,39 @@ namespace Client.Presenters.Connections
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.DotNet.Mac
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Effects
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.PAM
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.PAM.Vault
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Actions
+{
+}
+
+namespace Daldevel.UIGrid.Mac
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.AddOn.Extensions
+{
+}
+
+namespace Client.Utils.Extensions
+{
+}
+
+namespace Core.Extensions
+{
+}
+

@@ -527,7 +527,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 Connection connection = this.ConnectionListModel[i].Connection;
 
-                if (connection.ConnectionType == ConnectionType.GroupAggregator)
+                if (connection.ConnectionType == ConnectionType.Group)
                 {
                     if (connection.Group == groupName)
                     {

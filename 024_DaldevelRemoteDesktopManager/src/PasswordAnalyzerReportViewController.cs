@@ -222,7 +222,7 @@ namespace Daldevel.RemoteDesktopManager
             var strengthCalculator = calculator ?? PasswordStrengthCalculator.Zxcvbn;
             
             this.__myCopyOfAllConnectionsPasswordAnalyze = Kernel.ConnectionService.Connections
-                .Where(cnx => cnx.ConnectionType != ConnectionType.Container)
+                .Where(cnx => cnx.ConnectionType != ConnectionType.Group)
                 .Select(cnx => new PasswordAnalyzeInfo(cnx, strengthCalculator))
                 .Where(passwordInfo => !passwordInfo.IsPasswordEmpty || this.__myshowAll)
                 .ToArray();

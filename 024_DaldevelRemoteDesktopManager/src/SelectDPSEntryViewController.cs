@@ -151,7 +151,7 @@ namespace Daldevel.RemoteDesktopManager
                 var node = this.tcCredsTree.SelectedObjects[0] as DataSourceNode;
                 if (this.DialogHost != null)
                 {
-                    this.DialogHost.OKButton.Enabled = !(node.Entry.ConnectionType == ConnectionType.Group && node.Entry.ConnectionType == ConnectionType.Empty);
+                    this.DialogHost.OKButton.Enabled = !(node.Entry.ConnectionType == ConnectionType.Group && node.Entry.ConnectionType == ConnectionType.Undefined);
                 }
             }
             else

@@ -4,6 +4,8 @@ using Client;
 using Client.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
+using BusinessOpenedConnectionService = Daldevel.RemoteDesktopManager.Mac.BusinessOpenedConnectionService;
+using BusinessSecurityScoreService = Daldevel.RemoteDesktopManager.Mac.BusinessSecurityScoreService;
 
 // ReSharper disable once CheckNamespace
 namespace Daldevel.RemoteDesktopManager

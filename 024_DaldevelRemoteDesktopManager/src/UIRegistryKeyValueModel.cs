@@ -20,16 +20,45 @@ namespace Daldevel.RemoteDesktopManager
 
         public string Name => UIRegistryKeyValue.Name;
 
+        private string editedName;
+
+        /// <summary>
+        /// The name the row shows: while a rename is edited, the edited name; the value keeps its
+        /// own name until CommitNameChange.
+        /// </summary>
         [Export("formattedName")]
         public string FormattedName
         {
-            get => UIRegistryKeyValue.Name;
+            get => editedName ?? UIRegistryKeyValue.Name;
             set
             {
                 WillChangeValue("formattedName");
-                UIRegistryKeyValue.Name = value;
+                editedName = value;
                 DidChangeValue("formattedName");
             }
+        }
+
+        public void CommitNameChange()
+        {
+            if (editedName != null)
+            {
+                UIRegistryKeyValue.Name = editedName;
+                editedName = null;
+            }
+        }
+
+        public void CancelNameChange()
+        {
+            WillChangeValue("formattedName");
+            editedName = null;
+            DidChangeValue("formattedName");
+        }
+
+        public void SetKeyValueType(RemoteRegistryKeyValueType type)
+        {
+            WillChangeValue("type");
+            UIRegistryKeyValue.Type = type;
+            DidChangeValue("type");
         }
 
         [Export("type")]

@@ -47,6 +47,12 @@ namespace Daldevel.Hub.Interoperability.Common
         DenyAndNoInheritance = 17,
         // No override stored at all (the Hub keeps the field empty).
         Null = 19,
+        // The GTK client's overrides: ignore the parent's roles, apply inherit or ignore to the whole
+        // subtree, or override with the owner kept.
+        Ignore = 20,
+        InheritRecursively = 21,
+        IgnoreRecursively = 22,
+        OverrideOwner = 23,
     }
 
 }

@@ -1,5 +1,5 @@
 // Stand-in for the WinForms types the code names: the dialog-result and message-box enumerations, and
-// the Application, Clipboard, Cursor, Keys and Timer names it imports. .NET 10 on Linux has no WinForms.
+// the Application, Clipboard, Cursor, IWin32Window, Keys and Timer names it imports. .NET 10 on Linux has no WinForms.
 using System.Globalization;
 using System.Reflection;
 
@@ -24,6 +24,12 @@ namespace System.Windows.Forms
 		static string text;
 		public static void SetText(string value) => text = value ?? throw new ArgumentNullException(nameof(value));
 		public static string GetText() => text ?? "";
+	}
+
+	/// <summary>A window that owns a dialog: only its native handle.</summary>
+	public interface IWin32Window
+	{
+		IntPtr Handle { get; }
 	}
 
 	public sealed class Cursor { }

@@ -231,6 +231,7 @@ namespace AppKit
 		public virtual void Zoom(NSObject sender) => IsZoomed = !IsZoomed;
 		public virtual void ToggleFullScreen(NSObject sender) { }
 		public virtual void Display() { }
+		public virtual void DisplayIfNeeded() { }
 		public virtual void Update() { }
 		public virtual void InvalidateCursorRectsForView(NSView aView) { }
 		public virtual void ResetCursorRects() { }

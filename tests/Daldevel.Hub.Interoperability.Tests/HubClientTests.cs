@@ -105,15 +105,15 @@ namespace Daldevel.Hub.Interoperability.Tests
         public void SensitiveProperties_ReachTheServerEncrypted_AndComeBackOnlyWithPasswords(int version)
         {
             var instance = hub.Connect(version);
-            var card = new CreditCardEntry { Name = "Visa", CardOwner = "Ann", CardNumber = "4111222233334444", PIN = "1234", VaultID = AddVault(instance, "Cards").ID };
+            var card = new CreditCardEntry { Name = "Visa", CardOwner = "Ann", CardNumber = "4111222233334444", PIN = "12#34", VaultID = AddVault(instance, "Cards").ID };
             Importer.AddEntry(instance, card);
 
             var stored = new InteroperabilityApi(instance.restClient).Entry.Get(card.ID).Data;
             Assert.Contains(stored.Properties, p => p.StringValues?.Contains("Ann") == true);
-            Assert.DoesNotContain(stored.Properties, p => p.StringValues?.Contains("1234") == true || p.SafeProperty.Contains("1234"));
+            Assert.DoesNotContain(stored.Properties, p => p.StringValues?.Contains("12#34") == true || p.SafeProperty.Contains("12#34"));
 
             var read = (CreditCardEntry)Exporter.GetEntry(instance, card.ID, getPassword: true).Data;
-            Assert.Equal(("Ann", "4111222233334444", "1234"), (read.CardOwner, read.CardNumber, read.PIN));
+            Assert.Equal(("Ann", "4111222233334444", "12#34"), (read.CardOwner, read.CardNumber, read.PIN));
             Assert.Null(((CreditCardEntry)Exporter.GetEntry(instance, card.ID).Data).PIN);
         }
     }

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// matching plain properties encrypt and decrypt on each access and are not serialized.
     /// </summary>
     [Serializable]
-    public class AwsConnection : BaseConnection
+    public partial class AwsConnection : BaseConnection
     {
         #region Constructor
 

@@ -26,6 +26,23 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public void RemoveChildLegacy(Connection child) => RemoveConnection(child);
 
+        public void AddChild(Connection child) => AddConnection(child);
+
+        public bool IsSupported() => global::Daldevel.RemoteDesktopManager.Kernel.ConnectionTypeService.IsSupported(this);
+
+        public bool IsCheckedOut() => global::Daldevel.RemoteDesktopManager.Managers.ConnectionStateManager.IsCheckedOut(this);
+
+        public bool IsAutomaticCheckOut() => global::Daldevel.RemoteDesktopManager.Managers.ConnectionStateManager.IsAutomaticCheckOut(this);
+
+        public void RemoveChild(Connection child) => RemoveConnection(child);
+
+        /// <summary>
+        /// The ID of the entry that holds this one: the parent of an embedded child, else the ParentID link
+        /// of a sub-entry; Guid.Empty for neither.
+        /// </summary>
+        [XmlIgnore]
+        public Guid ParentConnectionId => Parent?.ID ?? (Guid.TryParse(ParentID, out Guid id) ? id : Guid.Empty);
+
         public Connection Copy(CloneOptions options = null) => CloneFastCopy(options);
 
         public Connection CloneConnection(bool deep) => Clone(deep);

@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// Computes once, in the constructor, which actions the current selection allows. Most flags
     /// are fixed after construction, while the collection checks below are evaluated on each read.
     /// </summary>
-    public class ConnectionControlStates
+    public partial class ConnectionControlStates
     {
         private readonly ConnectionTypeDescriptor connectionTypeDescriptor;
         private readonly Connection currentConnection;

@@ -200,6 +200,34 @@ namespace Daldevel.RemoteDesktopManager.Business
 			return ConnectionDefinitionManager.IsPamCertificateType(connection, false);
 		}
 
+		// The engine's forms the front end calls: the engine only says whose images and readiness
+		// count, as in GetNameFormatted(engine).
+		public static string GetGroupNameFormatted(this Connection connection, ConnectionEngine engine) => connection.GetGroupNameFormatted();
+
+		public static Image GetLargeImage(this Connection connection, ConnectionEngine engine) => connection.GetLargeImage(c => ImageManager.GetLargeImage(engine, c));
+
+		public static string GetNameWithParent(this Connection connection, ConnectionEngine engine)
+		{
+			return connection.GetNameWithParent(() => ConnectionManager.IsReadyOrOffline(engine), c => ConnectionStatusManager.IsDefault(c.Status), c => VariableManager.FormatAddhoc(c.Name, false, c), c => ConnectionStatusManager.GetConnectionStatusText(c.Status));
+		}
+
+		public static Image GetSmallImage(this Connection connection, ConnectionEngine engine) => connection.GetSmallImage(c => ImageManager.GetSmallImage(engine, c));
+
+		public static string GetSvgName(this Connection connection, ConnectionEngine engine) => connection.GetSvgName();
+
+		// ConnectionDefinitionManager's kind checks in the extension form.
+		public static bool IsContactType(this Connection connection, bool checkForTemplate = false) => ConnectionDefinitionManager.IsContactType(connection, checkForTemplate);
+
+		public static bool IsCredentialType(this Connection connection, bool checkForTemplate = false) => ConnectionDefinitionManager.IsCredentialType(connection, checkForTemplate);
+
+		public static bool IsDataEntryType(this Connection connection, bool checkForTemplate = false) => ConnectionDefinitionManager.IsDataEntryType(connection, checkForTemplate);
+
+		public static bool IsDocumentType(this Connection connection, bool checkForTemplate = false) => ConnectionDefinitionManager.IsDocumentType(connection, checkForTemplate);
+
+		public static bool IsSessionScriptToolType(this Connection connection, bool checkForTemplate = false) => ConnectionDefinitionManager.IsSessionScriptToolType(connection, checkForTemplate);
+
+		public static bool IsSessionType(this Connection connection, bool checkForTemplate = false) => ConnectionDefinitionManager.IsSessionType(connection, checkForTemplate);
+
 		public static bool IsWindows(this Connection connection)
 		{
 			return OSManager.IsWindows(connection, c => ConnectionTypeManager.GetDefaultOS(c.ConnectionType, c.ConnectionSubType));

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Xml.Serialization;
+using RemoteDesktopManager.AddOn;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -233,5 +234,52 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         // Read and written by the macOS editors (Client.Scaffolds models).
         public ContactMode ContactMode { get; set; }
+
+        // Asset, network, jump host and owner settings read and written by the entry editors.
+        public int AgentConnectionTimeOut { get; set; } = -1;
+        public string Amortization { get; set; }
+        public ContactLinkHistory[] ContactLinkHistory { get; set; } = [];
+        public string ContactLinkCustom { get; set; }
+        public double Cost { get; set; }
+        public int CPUCoreCount { get; set; }
+        public DateTime? DisposedDate { get; set; }
+        public string Floor { get; set; }
+        public bool JumpForceNewSession { get; set; }
+        public bool JumpShowWaitDialog { get; set; }
+        public int LogicalCPUCount { get; set; }
+        public string NetworkDHCPRange { get; set; }
+        public string NetworkDHCPServer { get; set; }
+        public string NetworkFirewallZone { get; set; }
+        public string NetworkGateway { get; set; }
+        public string NetworkIPRange { get; set; }
+        public string NetworkSubnet { get; set; }
+        public string NetworkVLANID { get; set; }
+        public string RackUnit { get; set; }
+        public int SocketCount { get; set; }
+        public string SocketType { get; set; }
+        public string TeamLinkCustom { get; set; }
+
+        public string GetCustomField1ValueOrSensitive() => CustomField1Hidden ? CustomField1ValueSensitive : CustomField1Value;
+
+        public string GetCustomField2ValueOrSensitive() => CustomField2Hidden ? CustomField2ValueSensitive : CustomField2Value;
+
+        public string GetCustomField3ValueOrSensitive() => CustomField3Hidden ? CustomField3ValueSensitive : CustomField3Value;
+
+        public string GetCustomField4ValueOrSensitive() => CustomField4Hidden ? CustomField4ValueSensitive : CustomField4Value;
+
+        public string GetCustomField5ValueOrSensitive() => CustomField5Hidden ? CustomField5ValueSensitive : CustomField5Value;
+
+        /// <summary>
+        /// The contact's own login (ContactUsername, ContactDomain, ContactPassword) as a credential.
+        /// </summary>
+        public CredentialInfo ToContactCredentialInfo() =>
+            new() { UserName = ContactUsername, Domain = ContactDomain, Password = ContactPassword };
+
+        public void FromContactCredentialInfo(CredentialInfo credentialInfo)
+        {
+            ContactUsername = credentialInfo?.UserName;
+            ContactDomain = credentialInfo?.Domain;
+            ContactPassword = credentialInfo?.Password;
+        }
     }
 }

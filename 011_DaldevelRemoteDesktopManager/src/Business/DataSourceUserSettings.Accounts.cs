@@ -258,6 +258,16 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public string SafeDashlanePassword { get; set; } = string.Empty;
 
 		[XmlIgnore]
+		public string DPSPassword
+		{
+			get => Decrypt(this.SafeDPSPassword);
+			set => this.SafeDPSPassword = Encrypt(value);
+		}
+
+		[DefaultValue("")]
+		public string SafeDPSPassword { get; set; } = string.Empty;
+
+		[XmlIgnore]
 		public string KasperskyPassword
 		{
 			get => Decrypt(this.SafeKasperskyPassword);

@@ -39,6 +39,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// The values are copied into a new list, so later changes to the params array do not
         /// affect the panel. No values gives an empty list.
         /// </summary>
+        public HtmlDashboardListPanel(string title, bool showApprovalLinks, params HtmlDashboardListValue[] values)
+            : this(title, showApprovalLinks, null, null, null, false, values)
+        {
+        }
+
         public HtmlDashboardListPanel(string title, bool showApprovalLinks, string url = null, string svg = null, string[] sortingOptions = null, bool fullsize = false, params HtmlDashboardListValue[] values)
             : base(title, true, url, svg)
         {

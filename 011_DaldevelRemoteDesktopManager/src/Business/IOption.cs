@@ -645,6 +645,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool AutoRefreshAwsVirtualMachines { get; set; }
         string ApplicationLogPath { get; set; }
         bool UseDefaultIgnoredKeyCombinations { get; set; }
+        ApplicationShortcut[] ApplicationShortcuts { get; set; }
+        IgnoredKeyCombination[] IgnoredKeyCombinations { get; set; }
+        IgnoredKeyCombination[] ResolvedIgnoredKeyCombinations { get; }
         bool TrayiconIncludeExternalTools { get; set; }
         bool TrayiconIncludeAdhocRDP { get; set; }
         string SelectedNewEntryItem { get; set; }
@@ -686,5 +689,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         GroupDashboardDisplayMode GroupDashboardDisplayMode { get; set; }
         ConnectionLogGridDateKind FreConnectionLogListGridDateKind { get; set; }
         DateFilter LogConnectionDateFilter { get; set; }
+        DisconnectedTabBehavior DisconnectedTabBehavior { get; set; }
     }
 }

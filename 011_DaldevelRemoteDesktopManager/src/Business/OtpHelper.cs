@@ -848,6 +848,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             return Generate(otpInfo, connection, engine);
         }
 
+        /// <summary>
+        /// The code alone: no account or application name for a QR code.
+        /// </summary>
+        public static OtpResult Generate(string? key, int step, OTPHashAlgorithm hashMode, OTPCodeSize codeSize)
+            => Generate(key, step, hashMode, codeSize, string.Empty, string.Empty);
+
         // Main method to generate a one-time password.
         public static OtpResult Generate(string? key, int step, OTPHashAlgorithm hashMode,
             OTPCodeSize codeSize, string accountName, string applicationName, Connection? connection = null)

@@ -46,6 +46,18 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool Checkout { get; set; }
 
+        public bool Move { get; set; }
+
+        public bool EditSecurity { get; set; }
+
+        public bool PasswordHistory { get; set; }
+
+        public bool EditInformation { get; set; }
+
+        public bool RemoteTools { get; set; }
+
+        public bool Inventory { get; set; }
+
         public SecurityRoleRight[] Permissions
         {
             get
@@ -74,6 +86,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                 AddIf(ForceCheckin, SecurityRoleRight.ForceCheckIn);
                 AddIf(ResetPassword, SecurityRoleRight.ChangePassword);
                 AddIf(Checkout, SecurityRoleRight.CheckoutLockout);
+                AddIf(Move, SecurityRoleRight.Move);
+                AddIf(EditSecurity, SecurityRoleRight.EditSecurity);
+                AddIf(PasswordHistory, SecurityRoleRight.PasswordHistory);
+                AddIf(EditInformation, SecurityRoleRight.EditInformation);
+                AddIf(RemoteTools, SecurityRoleRight.RemoteTools);
+                AddIf(Inventory, SecurityRoleRight.Inventory);
                 return rights.ToArray();
             }
         }

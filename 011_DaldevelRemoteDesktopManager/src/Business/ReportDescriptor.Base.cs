@@ -72,6 +72,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             return string.IsNullOrEmpty(options) ? css : css + "<style type=\"text/css\">" + options + "</style>";
         }
 
+        /// <summary>The engine-first call form of the front end; the style sheets are the same for every engine.</summary>
+        public static string GetCssText(ConnectionEngine engine, string cssName, Guid reportID, bool includeOptions) => GetCssText(cssName, reportID, includeOptions);
+
         /// <summary>The default report style of the current theme, as HTML.</summary>
         public static string GetCssAssetText() => GetCssText(UIService.Theme == Theme.Dark ? DefaultDarkCss : DefaultCss, Guid.Empty, false);
 

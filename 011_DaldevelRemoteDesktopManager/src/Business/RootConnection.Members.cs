@@ -27,5 +27,20 @@ namespace Daldevel.RemoteDesktopManager.Business
             var permission = this.Permissions?.FirstOrDefault(p => p.Right == right);
             return new PermissionDataSourceSecurityRoleInfo(right) { Override = permission?.Override ?? SecurityRoleOverride.Default, Roles = permission?.Roles };
         }
+
+        /// <summary>
+        /// Replaces the permission of the info's right and keeps the others; a custom override with
+        /// no roles would grant nothing, so it is stored as Default.
+        /// </summary>
+        public void SetPermissions(PermissionDataSourceSecurityRoleInfo roleInfo)
+        {
+            if (roleInfo == null)
+                return;
+
+            if (roleInfo.Override == SecurityRoleOverride.Custom && Daldevel.Utils.ArrayUtils.IsNullOrEmpty(roleInfo.Roles))
+                roleInfo.Override = SecurityRoleOverride.Default;
+
+            this.Permissions = [.. (this.Permissions ?? []).Where(p => p.Right != roleInfo.Right), roleInfo.ToPermission()];
+        }
     }
 }

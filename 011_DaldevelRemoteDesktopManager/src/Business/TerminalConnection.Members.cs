@@ -12,6 +12,17 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public int VerboseLevel { get; set; }
 
+        /// <summary>The SFTP pane's settings: folders in a tree, hidden files, the folder it opens in (empty: the home folder).</summary>
+        public bool ShowFilesInTreeView { get; set; }
+
+        public bool ShowHiddenFiles { get; set; }
+
+        /// <summary>The SFTP pane starts hidden beside the terminal.</summary>
+        public bool StartSFTPMinimized { get; set; }
+
+        [DefaultValue("")]
+        public string SFTPStartingLocation { get; set; } = string.Empty;
+
         /// <summary>Default follows the global terminal option (DaldevelTerminalManager.SetTerminalBoldText).</summary>
         [DefaultValue(TerminalBoldText.Default)]
         public TerminalBoldText BoldText { get; set; } = TerminalBoldText.Default;

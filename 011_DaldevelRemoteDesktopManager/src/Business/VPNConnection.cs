@@ -193,6 +193,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string VPNCredentialConnectionID { get; set; }
 
+        /// <summary>The vault of the linked credential entry; empty for the entry's own vault.</summary>
+        [DefaultValue("")]
+        public string VPNCredentialRepositoryID { get; set; } = string.Empty;
+
         [DefaultValue("")]
         public string CredentialConnectionGroup { get; set; }
 

@@ -22,6 +22,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             AlwaysAsk,
         }
 
+        public Workspace()
+        {
+        }
+
+        /// <summary>A new workspace laid out as root (a window's splits and tabs as they stand).</summary>
+        public Workspace(BaseWorkspaceItem root)
+        {
+            Root = root;
+        }
+
         public string Name { get; set; }
 
         public string Description { get; set; }

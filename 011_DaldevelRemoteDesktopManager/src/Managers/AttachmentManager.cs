@@ -518,6 +518,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			return privateAttachmentType.ToString();
 		}
 
+		// The front end's engine-first call forms.
+		public static Guid? AddAttachment(ConnectionEngine engine, Connection currentConnection, string[] attachmentFileNames = null) => AddAttachment(currentConnection, attachmentFileNames);
+
+		public static bool CanAddEditDelete(ConnectionEngine engine, Connection connection) => CanAddEditDelete(connection, engine);
+
+		public static SortableBindingList<AttachmentItem> GetAttachments(ConnectionEngine engine, Connection connection) => GetAttachments(connection, engine);
+
+		public static bool SaveToFile(ConnectionEngine engine, AttachmentItem item, string fileName, bool open = false) => SaveToFile(item, fileName, open);
+
+		public static void View(ConnectionEngine engine, AttachmentItem item) => View(item);
+
 		public static void View(AttachmentItem item)
 		{
 			if (item == null)

@@ -11,9 +11,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class BusinessManager
     {
-        private static BusinessAddOnService _addOnService;
-        private static BusinessApplicationService _applicationServie;
-        private static BusinessCertificateService _certificateService;
+        private static IBusinessAddOnService _addOnService;
+        private static IBusinessApplicationService _applicationServie;
+        private static IBusinessCertificateService _certificateService;
         private static BusinessConnectionService _connectionService;
         private static BusinessDataSourceService _dataSourceService;
         private static BusinessEncryptionService _encryptionService;
@@ -23,47 +23,54 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static BusinessLocalizationService _localizationService;
         private static BusinessLogService _logService;
         private static BusinessOptionService _optionService;
-        private static BusinessProfilerService _profilerService;
-        private static BusinessRepositoryService _repositoryService;
+        private static IBusinessProfilerService _profilerService;
+        private static IBusinessRepositoryService _repositoryService;
         private static BusinessSecurityService _securityService;
-        private static BusinessUIService _uiService;
-        private static BusinessVariableService _variableService;
+        private static BusinessUIServiceBase _uiService;
+        private static IBusinessVariableService _variableService;
         private static IBusinessSecurityProviderService _securityProviderService;
 
-        public static BusinessAddOnService AddOnService
+        public static IBusinessAddOnService AddOnService
         {
             // The getters take no lock, so two threads reading at once on first access can each
             // build an instance, with only one kept.
+            set { _addOnService = value; }
             get { return _addOnService ?? (_addOnService = new BusinessAddOnService()); }
         }
 
-        public static BusinessApplicationService ApplicationService
+        public static IBusinessApplicationService ApplicationService
         {
+            set { _applicationServie = value; }
             get { return _applicationServie ?? (_applicationServie = new BusinessApplicationService()); }
         }
 
-        public static BusinessCertificateService CertificateService
+        public static IBusinessCertificateService CertificateService
         {
+            set { _certificateService = value; }
             get { return _certificateService ?? (_certificateService = new BusinessCertificateService()); }
         }
 
         public static BusinessConnectionService ConnectionService
         {
+            set { _connectionService = value; }
             get { return _connectionService ?? (_connectionService = new BusinessConnectionService()); }
         }
 
         public static BusinessDataSourceService DataSourceService
         {
+            set { _dataSourceService = value; }
             get { return _dataSourceService ?? (_dataSourceService = new BusinessDataSourceService()); }
         }
 
         public static BusinessEncryptionService EncryptionService
         {
+            set { _encryptionService = value; }
             get { return _encryptionService ?? (_encryptionService = new BusinessEncryptionService()); }
         }
 
         public static BusinessFormatService FormatService
         {
+            set { _formatService = value; }
             get { return _formatService ?? (_formatService = new BusinessFormatService()); }
         }
 
@@ -74,31 +81,37 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static BusinessImageService ImageService
         {
+            set { _imageService = value; }
             get { return _imageService ?? (_imageService = new BusinessImageService()); }
         }
 
         public static BusinessLocalizationService LocalizationService
         {
+            set { _localizationService = value; }
             get { return _localizationService ?? (_localizationService = new BusinessLocalizationService()); }
         }
 
         public static BusinessLogService LogService
         {
+            set { _logService = value; }
             get { return _logService ?? (_logService = new BusinessLogService()); }
         }
 
         public static BusinessOptionService OptionService
         {
+            set { _optionService = value; }
             get { return _optionService ?? (_optionService = new BusinessOptionService()); }
         }
 
-        public static BusinessProfilerService ProfilerService
+        public static IBusinessProfilerService ProfilerService
         {
+            set { _profilerService = value; }
             get { return _profilerService ?? (_profilerService = new BusinessProfilerService()); }
         }
 
-        public static BusinessRepositoryService RepositoryService
+        public static IBusinessRepositoryService RepositoryService
         {
+            set { _repositoryService = value; }
             get { return _repositoryService ?? (_repositoryService = new BusinessRepositoryService()); }
         }
 
@@ -115,18 +128,33 @@ namespace Daldevel.RemoteDesktopManager.Managers
             get { return _securityProviderService; }
         }
 
+        /// <summary>
+        /// Like the security provider, these four are only set from outside (the front end's
+        /// ServiceInitializer) and stay null until then.
+        /// </summary>
+        public static IBusinessKeychainService KeychainService { get; set; }
+
+        public static IBusinessOpenedConnectionService OpenedConnectionService { get; set; }
+
+        public static IBusinessSecurityScoreService SecurityScoreService { get; set; }
+
+        public static IBusinessSupportService SupportService { get; set; }
+
         public static BusinessSecurityService SecurityService
         {
+            set { _securityService = value; }
             get { return _securityService ?? (_securityService = new BusinessSecurityService()); }
         }
 
-        public static BusinessUIService UIService
+        public static BusinessUIServiceBase UIService
         {
+            set { _uiService = value; }
             get { return _uiService ?? (_uiService = new BusinessUIService()); }
         }
 
-        public static BusinessVariableService VariableService
+        public static IBusinessVariableService VariableService
         {
+            set { _variableService = value; }
             get { return _variableService ?? (_variableService = new BusinessVariableService()); }
         }
 

@@ -460,6 +460,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// A null entry yields an empty CredentialInfo.
         /// </summary>
+        /// <summary>
+        /// The call form with a bool: true resolves (prompts allowed), false does not (CredentialTypeManager.ToCredentialResolveMode).
+        /// </summary>
+        public static CredentialInfo ExtractCredentials(Connection connection, bool applyCredentials, bool resolve)
+            => ExtractCredentials(connection, applyCredentials, CredentialTypeManager.ToCredentialResolveMode(resolve));
+
+        public static string ExtractPassword(Connection connection, bool resolve)
+            => ExtractPassword(connection, CredentialTypeManager.ToCredentialResolveMode(resolve));
+
         public static CredentialInfo ExtractCredentials(Connection connection, bool applyCredentials, CredentialResolveMode resolveMode, bool bypassCanCopyPassword = false,
             CredentialResolveParameters resolveParameters = null, OpenConnectionParameter openConnectionParameters = null)
         {

@@ -25,6 +25,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             /// </summary>
             public bool CanCopyOTP(Connection connection) => ActionManager.CanCopyOTP(connection, Engine);
 
+            /// <summary>
+            /// Whether the user may copy the username, domain or serial of the entry, in this engine.
+            /// </summary>
+            public bool CanCopyUserName(Connection connection) => Kernel.ActionService.CanCopyUserName(connection, Engine);
+
+            public bool CanCopyDomain(Connection connection) => Kernel.ActionService.CanCopyDomain(connection, Engine);
+
+            public bool CanCopySerial(Connection connection) => Kernel.ActionService.CanCopySerial(connection, Engine);
+
             public bool CanCopyPassword(Connection connection)
             {
                 // Cannot copy password of NULL connection

@@ -18,5 +18,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// The user's private vault engine, as the front end names UserVaultEngine.
         /// </summary>
         public ConnectionEngine UserEngine => UserVaultEngine;
+
+        /// <summary>
+        /// Whether the engine's data source is ready (connected and loaded).
+        /// </summary>
+        public bool IsReady => DataSource?.IsReady ?? false;
     }
 }

@@ -67,6 +67,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         #region Methods
 
+        /// <summary>
+        /// Whether entries can be checked out (connection states) in the current UI engine.
+        /// </summary>
+        public static bool IsCheckoutSupported => IsSupported();
+
         public static bool IsSupported(ConnectionEngine engine = null)
         {
             if (engine == null)
@@ -395,6 +400,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 DeleteIfExpired(engine);
 
             return FindCheckOutState(connection, checkOnlyForCurrentUserIfNotAdmin: checkOnlyForCurrentUserIfNotAdmin, engine: engine) != null;
+        }
+
+        /// <summary>
+        /// Reads the cached states only.
+        /// </summary>
+        public static bool IsCheckedOutByOtherUser(Connection connection, ConnectionEngine engine)
+        {
+            return IsCheckedOutByOtherUser(connection, true, engine);
         }
 
         public static bool IsCheckedOutByOtherUser(Connection connection, bool checkLocally, ConnectionEngine engine = null)

@@ -351,6 +351,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			return connection.DataEntry.IsExpiredSoftwareRenewal;
 		}
 
+		public static bool IsExpiredAny(Connection connection) => connection.IsExpiredAny;
+
+		public static bool IsExpiringAny(Connection connection) => connection.IsExpiringAny;
+
 		public static bool IsExpiredPassport(Connection connection)
 		{
 			if (connection == null)

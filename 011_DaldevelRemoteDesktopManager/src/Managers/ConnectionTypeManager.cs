@@ -38,6 +38,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ConnectionTypeService.Find(connectionType, connectionSubType);
         }
 
+        internal static bool SupportBatchEdit(ConnectionType connectionType, string connectionSubType)
+        {
+            return Find(connectionType, connectionSubType)?.SupportBatchEdit ?? false;
+        }
+
         /// <summary>
         /// Returns the connector descriptor, not the connection type descriptor, for the same type
         /// and subtype pair.
@@ -65,10 +70,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ConnectionTypeService.GetDefaultPort(connection);
         }
 
+        /// <summary>
+        /// Whether the type and subtype take their host from the host repository (an unknown type
+        /// does not).
+        /// </summary>
+        internal static bool SupportHostRepository(ConnectionType connectionType, string connectionSubType)
+        {
+            return Find(connectionType, connectionSubType)?.SupportHostRepository ?? false;
+        }
+
         internal static string GetDefaultOS(ConnectionType connectionType,string connectionSubType)
         {
             return ConnectionTypeService.GetDefaultOS(connectionType, connectionSubType);
         }
+
+        /// <summary>The front end's engine-first form: the kind's descriptor is the same for every engine.</summary>
+        internal static BaseConnectionTypeDescriptor GetDescriptor(ConnectionEngine engine, Connection connection) => GetDescriptor(connection);
 
         /// <summary>
         /// Returns the base descriptor type, unlike Find, which returns ConnectionTypeDescriptor.

@@ -10,6 +10,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         internal static ContactTypeDescriptor[] Descriptors => ContactTypeService.Descriptors;
 
+        /// <summary>Shows a contact's credentials for editing, or only for viewing.</summary>
+        internal static void EditContactCredentials(global::RemoteDesktopManager.AddOn.CredentialInfo credentialInfo, bool isViewMode) => UIService.EditContactCredentials(credentialInfo, isViewMode);
+
         /// <summary>
         /// Overloads: one formats a name from a contact ID, the other from the contact connection
         /// itself.

@@ -79,5 +79,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             DataEntryConnectionTypeService.TouchViewPassword(connection, prompt);
         }
+
+        internal static void TouchCopyDomain(Connection connection, OpenSessionComment prompt, string description = null)
+        {
+            DataEntryConnectionTypeService.TouchCopyDomain(connection, prompt, description);
+        }
+
+        internal static void TouchCopyPassword(Connection connection, OpenSessionComment prompt, string description = null)
+        {
+            DataEntryConnectionTypeService.TouchCopyPassword(connection, prompt, description);
+        }
+
+        internal static void TouchCopyUserName(Connection connection, OpenSessionComment prompt, string description = null)
+        {
+            DataEntryConnectionTypeService.TouchCopyUserName(connection, prompt, description, null);
+        }
     }
 }

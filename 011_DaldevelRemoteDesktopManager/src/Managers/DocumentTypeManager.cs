@@ -33,6 +33,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return Find(documentType, connectionSubType);
         }
 
+        /// <summary>The file filter of the document type, every file when the type is unknown.</summary>
+        internal static string[] GetFilter(ConnectionEngine engine, DocumentConnectionType documentType, string connectionSubType)
+            => Find(engine, documentType, connectionSubType)?.Filter ?? FilterConsts.ALL_FILES_FILTER;
+
         /// <summary>
         /// Only the extension of the file name is used, so the file itself need not exist.
         /// </summary>

@@ -289,6 +289,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
             };
         }
 
+        /// <summary>
+        /// A null engine becomes the current UI engine; with <paramref name="logWhenNull"/> the missing engine is logged.
+        /// </summary>
+        public static void AssertNotNull(ref ConnectionEngine engine, bool logWhenNull = false)
+        {
+            if (engine != null)
+                return;
+            if (logWhenNull)
+                LogManager.LogDebug("No engine given: the current UI engine is used.");
+            engine = CurrentUIEngine;
+        }
+
+        /// <summary>
+        /// A null engine becomes the engine of the view the source shows (private, global or the data source's).
+        /// </summary>
+        public static void AssertNotNull(ref ConnectionEngine engine, IConnectionSource source)
+        {
+            engine ??= source != null ? FromConnectionSourceContext(source.ConnectionSourceContext) : CurrentUIEngine;
+        }
+
         //Should only be used when loading a repository in ViewEntriesLoader and Open entries in ConnectionManager.
         public static ConnectionEngine GetEngineToLoad(Guid dataSourceID, Guid repositoryID)
         {

@@ -45,6 +45,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static string DataSourceDefaultDirectory => Kernel.FileService.DataSourceDefaultDirectory;
 
+        internal static string GetDirectoryName(string path) => Kernel.FileService.GetDirectoryName(path);
+
         internal static string DefaultConfigurationFileName => Kernel.FileService.DefaultConfigurationFileName;
 
         internal static string HtmlAssetPath => Kernel.FileService.HtmlAssetPath;

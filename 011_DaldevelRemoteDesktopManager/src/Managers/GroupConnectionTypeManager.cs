@@ -90,6 +90,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             connection.Group = StringUtils.Concat(newGroup.ToArray(), ";");
         }
 
+        /// <summary>The front end's engine-first call form.</summary>
+        public static void EnsureNonVirtualGroup(ConnectionEngine engine, [CanBeNull] Connection connection) => EnsureNonVirtualGroup(connection);
+
         /// <summary>
         /// Only virtual folder entries are saved. The refresh follows the save so the list shows
         /// the stored entry.

@@ -97,6 +97,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return path;
         }
 
+        /// <summary>
+        /// The style sheet embedded in the page.
+        /// </summary>
+        public static string GetAssetHtmlCss(string fileName) => GetAssetHtmlCss(fileName, true);
+
         public static string GetAssetHtmlCss(string fileName, bool embed, string content = null)
         {
             embed = true;

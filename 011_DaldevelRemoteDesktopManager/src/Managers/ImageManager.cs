@@ -12,6 +12,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static Image ApplicationSmall => ImageResources.ApplicationSmall;
 
+        /// <summary>
+        /// The entry images that image indexes refer to, in the small size.
+        /// </summary>
+        public static Core.Graphics.ImageList SmallImageList => Kernel.ImageService.SmallImageList;
+
         public static Image DashboardApplicationLarge => ImageResources.DashboardApplicationLarge;
 
         /// <summary>

@@ -33,8 +33,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static Connection[] ReadConnectionsFromRDMFile(string fileName,  string? masterkey = null) => Kernel.ImportExportService.ReadConnectionsFromRDMFile(fileName, masterkey);
 
         /// <summary>
+        /// The VPN entry of an RDM file (a data source's before-connect VPN): its first entry of type VPN, or null when
+        /// no file is named, it does not exist or it holds no VPN entry.
+        /// </summary>
+        internal static Connection GetVPNConnectionFromRDMFile(string fileName)
+        {
+            if (string.IsNullOrEmpty(fileName) || !System.IO.File.Exists(fileName))
+            {
+                return null;
+            }
+
+            return System.Linq.Enumerable.FirstOrDefault(ReadConnectionsFromRDMFile(fileName) ?? new Connection[0], c => c.ConnectionType == ConnectionType.VPN);
+        }
+
+        /// <summary>
         /// Reverses protection of content with the given master key; both are forwarded unchanged.
         /// </summary>
         internal static string Unprotect(string content, string masterKey) => Kernel.ImportExportService.Unprotect(content, masterKey);
+
+        /// <summary>The XML element for a value, as the XML export writes it.</summary>
+        public static string GetXmlNode(string name, object value) => ExportXmlManager.GetXmlNode(name, value);
     }
 }

@@ -174,5 +174,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             UIService.ShowConnectionLogOpenPrompt(connectionLog);
         }
+
+        // The engine-first call forms of the front end's log views: the log entity carries its own data source.
+        public static void EditLogEntryComment(ConnectionEngine engine, ConnectionLogEntity connectionLog) => EditLogEntryComment(connectionLog);
+
+        public static void FlagAsClosed(ConnectionEngine engine, ConnectionLogEntity connectionLog) => FlagAsClosed(connectionLog);
+
+        public static void ViewLogClosePrompt(ConnectionEngine engine, ConnectionLogEntity connectionLog) => ViewLogClosePrompt(connectionLog);
+
+        public static void ViewLogEntry(ConnectionEngine engine, ConnectionLogEntity connectionLog) => ViewLogEntry(connectionLog);
+
+        public static void ViewLogOpenPrompt(ConnectionEngine engine, ConnectionLogEntity connectionLog) => ViewLogOpenPrompt(connectionLog);
     }
 }

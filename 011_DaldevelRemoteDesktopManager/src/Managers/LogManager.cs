@@ -310,6 +310,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             LogAttachmentMessage(ConnectionLogMessage.ConnectionAttachmentEdited, connection, attachmentName);
         }
 
+        // The front end's engine-first call forms: the entry names its data source.
+        public static void LogAttachmentDeleted(ConnectionEngine engine, Connection connection, string attachmentName) => LogAttachmentDeleted(connection, attachmentName);
+
+        public static void LogAttachmentDocumentUpdated(ConnectionEngine engine, Connection connection, string attachmentName) => LogAttachmentDocumentUpdated(connection, attachmentName);
+
+        public static void LogAttachmentEdited(ConnectionEngine engine, Connection connection, string attachmentName) => LogAttachmentEdited(connection, attachmentName);
+
         public static void LogBusinessUnitAdded(BusinessUnitEntity businessUnit)
         {
             LogBusinessUnit(businessUnit, ConnectionLogMessage.BusinessUnitAdded);

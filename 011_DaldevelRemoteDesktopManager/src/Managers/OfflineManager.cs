@@ -1008,6 +1008,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>
+        /// Merges the edits made while offline into the offline cache: returns once the current engine's queue
+        /// is written, so a reload of the view shows them.
+        /// </summary>
+        public static void MergeOfflineChanges()
+        {
+            ConnectionEngine engine = EngineCurrencyManager.DataSourceEngine;
+            if (engine != null)
+            {
+                WaitForEmptyQueue(engine);
+            }
+        }
+
         public static Boolean IsManageCacheSupported(BaseConnectionDataSource dataSource)
         {
             OfflineEngineType engineType = OfflineEngineType(dataSource);
@@ -1474,6 +1487,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 EndBatchAsync(engine);
             }
         }
+
+        /// <summary>
+        /// For the current data source's engine.
+        /// </summary>
+        public static void SetOfflinePasswordHash(SecureString password) => SetOfflinePasswordHash(EngineCurrencyManager.DataSourceEngine, password);
 
         public static void SetOfflinePasswordHash(ConnectionEngine engine, SecureString password)
         {

@@ -13,12 +13,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		internal static OpenedConnection[] OpenedConnections => Kernel.OpenedConnectionService.OpenedConnections;
 
+		internal static bool IsCurrent => Kernel.OpenedConnectionService.IsCurrent;
+
+		/// <summary>
+		/// Whether a session is still open, which closing the application asks about.
+		/// </summary>
+		internal static bool HasOpenedConnectionOnClose() => OpenedConnections?.Length > 0;
+
+		internal static void UpdateOpenedConnections() => Kernel.OpenedConnectionService.UpdateOpenedConnections();
+
 		internal static void AddOpenedConnection(ConnectionWatcher connectionWatcher) => Kernel.OpenedConnectionService.AddOpenedConnection(connectionWatcher);
 
 		/// <summary>
 		/// Sessions are identified by the entry Guid.
 		/// </summary>
 		internal static void Close(Guid connectionId) => Kernel.OpenedConnectionService.Close(connectionId);
+		internal static void Close(Connection connection) => Close(connection.ID);
 
 		internal static ConnectionWatcher Find(Guid id) => Kernel.OpenedConnectionService.Find(id);
 

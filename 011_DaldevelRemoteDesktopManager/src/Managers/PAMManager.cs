@@ -324,6 +324,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return false;
         }
 
+        /// <summary>The front end's engine-first form: the data source follows from the entry's engine, as below.</summary>
+        public static PamApplicationContextVerificationResult ConnectionSupportsPamCredentials(ConnectionEngine engine, Connection connection, PamAvailableApplicationContext applicationContext, bool authorizePamCredentialUsage = false)
+            => ConnectionSupportsPamCredentials(connection, null, applicationContext, authorizePamCredentialUsage);
+
         /// <summary>
         /// When no data source is given, the connection's engine supplies one: a default engine
         /// uses its own source, otherwise the vault-mode parent is used. The method logs in first
@@ -483,6 +487,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // isValid is set when a conflict is found, so the result is its negation.
             return !isValid;
         }
+
+        /// <summary>The front end's engine form: PAM on the engine's data source.</summary>
+        public static bool IsSupported(ConnectionEngine engine) => IsSupported(engine?.DataSource);
 
         public static bool IsSupported(BaseConnectionDataSource dataSource = null)
         {

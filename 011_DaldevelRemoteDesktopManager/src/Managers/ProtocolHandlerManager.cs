@@ -156,6 +156,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return $"rdm://{actionName}?pamCheckoutID={pamCheckout.ID}";
         }
 
+        public static string GenerateUri(Connection connection) => GenerateUri(connection, ProtocolHandlerAction.Open);
+
         public static string GenerateUri(Connection connection, ProtocolHandlerAction action)
         {
             if (connection == null)

@@ -53,5 +53,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return RDMOService.SendSchemaMessage(xml, body);
         }
+
+        /// <summary>
+        /// The names of the data sources backed up online (null when no web client is set).
+        /// </summary>
+        internal static string[] GetBackupDataSources()
+        {
+            return (WebProxy as RDMOWebApiClient)?.GetBackupDataSources();
+        }
     }
 }

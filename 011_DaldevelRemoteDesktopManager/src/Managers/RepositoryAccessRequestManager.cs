@@ -1,3 +1,4 @@
+using System;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.Utils;
 
@@ -11,6 +12,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool IsRequestedByCurrentUser(RepositoryAccessRequestEntity request, ConnectionEngine engine)
         {
             return request.RequestedUserID.ToGuid() == engine.DataSource.Context.User.UserID;
+        }
+
+        /// <summary>The current user's vault access requests still pending on the data source.</summary>
+        public static RepositoryAccessRequestEntity[] GetUsersPendingAccessRequests(Business.DataSources.BaseConnectionDataSource dataSource)
+        {
+            return dataSource.GetUsersPendingVaultAccessRequests(dataSource.Context.User.UserID ?? Guid.Empty);
         }
     }
 }

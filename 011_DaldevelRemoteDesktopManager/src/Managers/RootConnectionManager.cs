@@ -12,6 +12,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static bool HasRootConnection => EngineCurrencyManager.DataSourceEngine?.HasRootConnection ?? false;
 
+        public static bool CanAddInRoot => EngineCurrencyManager.DataSourceEngine?.Role.CanAddInRoot ?? false;
+
         /// <summary>
         /// The current data source's root entry, or null when it has none.
         /// </summary>

@@ -43,6 +43,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool CanViewPassword(Business.Connection connection) => connection.EngineOrDefault().Security.CanViewPassword(connection);
 
+        public static Business.CanSaveResult CanEditInformation(Business.Connection connection) => connection.EngineOrDefault().Security.CanEditInformation(connection);
+
         #region Public properties
 
         /// <summary>

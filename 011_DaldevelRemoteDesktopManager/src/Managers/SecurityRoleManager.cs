@@ -34,6 +34,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool CanViewPassword(Business.Connection connection) => connection.EngineOrDefault().Role.CanViewPassword(connection);
 
+        public static bool CanViewRootDefault => EngineCurrencyManager.DataSourceEngine.Role.CanViewRootDefault;
+
         public static bool CanViewPasswordHistory(Business.Connection connection) => connection.EngineOrDefault().Role.CanViewPasswordHistory(connection);
     }
 }

@@ -19,5 +19,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             TrayNotifierService.ShowStatusToolTip(title, message, imageTrayIcon, isCredentials);
         }
+
+        /// <summary>The icon given by its SVG name (SvgNames), in the small size.</summary>
+        internal static void ShowStatusToolTip(string title, string message, string svgName, bool isCredentials = false)
+        {
+            ShowStatusToolTip(title, message, ImageResources.GetSvgSmallImage(svgName), isCredentials);
+        }
     }
 }

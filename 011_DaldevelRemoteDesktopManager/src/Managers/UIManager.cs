@@ -93,6 +93,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         
         internal static void ShowAccessDenied(CanSaveResult result) => UIService.ShowAccessDenied(result);
 
+        internal static string SelectHost(Core.IWindow window = null) => UIService.SelectHost(window);
+
         internal static void ShowAsteriskMessage(string message, Core.IWindow inWindow = null)
         {
             UIService.ShowAsteriskMessage(message, inWindow);

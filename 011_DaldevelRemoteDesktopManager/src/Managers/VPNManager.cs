@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
@@ -13,6 +15,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
     internal static class VPNManager
     {
         internal static VPNTypeDescriptor[] Descriptors { get { return VPNService.Descriptors; } }
+
+        /// <summary>
+        /// The VPN entries opened for a data source before it loads (its before-connect VPN file), with the data
+        /// source's ID, so that the data source's VPN button can close them again.
+        /// </summary>
+        internal static List<KeyValuePair<Guid, Connection>> OpenedVpnConnectionsWithLinkedDataSourceIDs { get; } = new List<KeyValuePair<Guid, Connection>>();
+
+        /// <summary>The data sources whose before-connect VPN was opened (or tried) in this run: it opens once per run.</summary>
+        internal static List<Guid> VpnOpenedOnFirstConnectDataSourceIDs { get; } = new List<Guid>();
 
         internal static VpnResult AddVPNGroupInfoAfterPing(Connection connection)
         {
@@ -35,6 +46,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static object FindNetworkInterface(VPNConnection vpn)
         {
             return null;
+        }
+
+        /// <summary>
+        /// Starts from the entry's own VPN descriptor.
+        /// </summary>
+        internal static VPNTypeDescriptor GetInheritedVPNDescriptor(Connection connection, bool isApplicationInherited, bool isConnectModeInherited)
+        {
+            return GetInheritedVPNDescriptor(connection, isApplicationInherited, isConnectModeInherited, connection.VPN.VPNTypeDescriptor);
         }
 
         internal static VPNTypeDescriptor GetInheritedVPNDescriptor(Connection connection, bool isApplicationInherited, bool isConnectModeInherited, VPNTypeDescriptor originalTypeDescriptor)
@@ -73,6 +92,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static bool IsLinkableVPN(Connection connection, VPNApplication? application = default)
         {
             return VPNService.IsLinkableVPN(connection, application);
+        }
+
+        internal static bool CloseVPN(Connection connection, bool forceClose = false)
+        {
+            return VPNService.CloseVPN(connection, forceClose);
         }
 
         internal static bool IsOpened(Connection connection)

@@ -60,6 +60,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string ReplaceVariables(string value, Connection connection) => ReplaceVariables(value, false, false, connection);
 
+        /// <summary>The front end's engine-first form: the entry's variables are read through the engine given.</summary>
+        public static string ReplaceVariables(ConnectionEngine engine, string value, Connection connection = null, int level = 0, bool includePassword = false, bool toClipboard = false)
+            => ReplaceVariables(value, false, false, connection, engine);
+
+        /// <summary>The front end's engine-first form for a link or an ad hoc value.</summary>
+        public static string ReplaceVariables(ConnectionEngine engine, string value, bool isUri, bool isAddhoc, Connection connection, int level = 0, bool includePassword = false)
+            => ReplaceVariables(value, isUri, isAddhoc, connection, engine);
+
         /// <summary>
         /// The form the managers call: without an entry, the global and environment variables only; with
         /// replaceConnectionVariables false, the entry's variables are left as written. The variables of this
@@ -68,6 +76,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string ReplaceVariables(string value, Connection connection = null, int level = 0, bool includePassword = false, ConnectionEngine engine = null,
             ConnectionEngine sessionDataResolver = null, bool toClipboard = false, bool replaceConnectionVariables = true)
             => ReplaceVariables(value, false, false, replaceConnectionVariables ? connection : null, engine ?? sessionDataResolver);
+
+        /// <summary>
+        /// The form with the level, password, clipboard and expression flags: this version's variables have no
+        /// password, clipboard or expression form, so those change nothing.
+        /// </summary>
+        public static string ReplaceVariables(string value, bool isUri, bool isAddhoc, Connection connection, int level, bool includePassword, bool toClipboard, bool parseExpression)
+            => ReplaceVariables(value, isUri, isAddhoc, connection);
 
         /// <summary>
         /// The entry's, the global and the environment variables. The host of an entry whose host is itself
@@ -94,6 +109,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static Connection ApplyVariables(Connection connection, int level = 0, bool includePassword = false)
             => ApplyVariables(false, false, connection, level, includePassword);
+
+        /// <summary>
+        /// The entries with their variables expanded (deep copies with the same IDs), for searching names and
+        /// hosts as they are shown.
+        /// </summary>
+        public static List<Connection> ResolveAllConnections(IEnumerable<Connection> connections)
+        {
+            var result = new List<Connection>();
+            foreach (var connection in connections ?? Array.Empty<Connection>())
+            {
+                result.Add(ApplyVariables(connection));
+            }
+
+            return result;
+        }
+
+        /// <summary>The current vault's entries with their variables expanded.</summary>
+        public static List<Connection> ConnectionsVariableResolved() => ResolveAllConnections(ConnectionManager.Connections);
 
         /// <summary>
         /// The entry with the variables of its text fields and of its kind's settings expanded: a deep copy

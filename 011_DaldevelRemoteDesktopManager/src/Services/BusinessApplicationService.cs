@@ -1,9 +1,12 @@
+using Daldevel.RemoteDesktopManager.Managers;
+
 namespace Daldevel.RemoteDesktopManager.Services
 {
     /// <summary>
     /// The business layer's application service, reached through BusinessManager.ApplicationService.
     /// </summary>
-    public class BusinessApplicationService
+    public class BusinessApplicationService : IBusinessApplicationService
     {
+        public Business.PolicyInformation Policy => PolicyManager.Policy;
     }
 }

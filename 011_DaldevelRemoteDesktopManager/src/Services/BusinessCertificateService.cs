@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// The business layer's certificate store access, reached through BusinessManager.CertificateService:
     /// the front end's certificate service does the work.
     /// </summary>
-    public class BusinessCertificateService
+    public class BusinessCertificateService : IBusinessCertificateService
     {
         public byte[] DecryptData(byte[] data, X509Certificate2 certificate) => Kernel.CertificateService.DecryptData(data, certificate);
 

@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// </summary>
     public class BusinessConnectionService
     {
-        public void AfterConnect(Connection connection) => Kernel.ConnectionTypeService.AfterConnect(connection);
+        public virtual void AfterConnect(Connection connection) => Kernel.ConnectionTypeService.AfterConnect(connection);
 
         /// <summary>
         /// The data source in use.
@@ -26,6 +26,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         public bool IsReady => DataSourceManager.IsReady;
 
         /// <summary>
+        /// An unsaved group entry standing for the named folder.
+        /// </summary>
+        public Connection CreateVirtualGroupConnection(string currentGroup) => ConnectionManager.CreateVirtualGroupConnection(currentGroup);
+
+        /// <summary>
         /// The entries of the data source in use.
         /// </summary>
         public Connection[] Connections => ConnectionManager.Connections;
@@ -36,9 +41,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public Business.Connectors.Results.ConnectionResult OpenConnection(Connection connection, OpenConnectionMode mode) => ConnectionManager.OpenConnection(connection, mode);
 
-        public Connection FindConnection(Guid? connectionID) => EngineCurrencyManager.DataSourceEngine.FindConnection(connectionID);
+        public virtual Connection FindConnection(Guid? connectionID) => EngineCurrencyManager.DataSourceEngine.FindConnection(connectionID);
 
-        public CredentialInfo GetCredentialResolved(Connection connection, string credentialConnectionID, CredentialRepositoryDestination destination) => CredentialTypeManager.GetCredentialResolved(connection, credentialConnectionID, destination);
+        public virtual CredentialInfo GetCredentialResolved(Connection connection, string credentialConnectionID, CredentialRepositoryDestination destination) => CredentialTypeManager.GetCredentialResolved(connection, credentialConnectionID, destination);
 
         /// <summary>
         /// The entry's password; resolve says whether a credential source may be asked for it, else the
@@ -46,7 +51,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public string GetHostPassword(Connection connection, bool resolve) => ConnectionTypeManager.GetHostPassword(connection, resolve ? CredentialResolveMode.Resolve : CredentialResolveMode.NotResolve);
 
-        public string ResolveHostIP(string host) => Kernel.PingService.ResolveHostIP(host);
+        public virtual string ResolveHostIP(string host) => Kernel.PingService.ResolveHostIP(host);
 
         /// <summary>
         /// The recording file of a session of the entry (found by its ID in the data source's engine),

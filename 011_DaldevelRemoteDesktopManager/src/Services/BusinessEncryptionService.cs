@@ -8,11 +8,15 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// </summary>
     public class BusinessEncryptionService
     {
+        public string CreateHash(string value) => EncryptionManager.CreateHash(value);
+
         public string DecryptBasic(string cipherText, string passPhrase) => EncryptionManager.DecryptBasic(cipherText, passPhrase);
 
         public string DecryptWithSalt(string cipherText, string passPhrase, string saltValue) => EncryptionManager.DecryptWithSalt(cipherText, passPhrase, saltValue);
 
         public byte[] DecryptWithSalt(byte[] cipherText, string passPhrase, string saltValue) => EncryptionManager.DecryptWithSalt(cipherText, passPhrase, saltValue);
+
+        public byte[] GenerateKey() => EncryptionManager.GenerateKey();
 
         public string EncryptBasic(string plainText, string passPhrase) => EncryptionManager.EncryptBasic(plainText, passPhrase);
 

@@ -4,9 +4,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 {
     /// <summary>
     /// The business layer's password checks, reached through BusinessManager.SecurityService: the work
-    /// is BusinessPasswordEvaluator's and PasswordStrengthManager's.
+    /// is BusinessPasswordEvaluator's and PasswordStrengthManager's. It is an encryption service too, so
+    /// the front end's start sets one instance as both SecurityService and EncryptionService.
     /// </summary>
-    public class BusinessSecurityService
+    public class BusinessSecurityService : BusinessEncryptionService
     {
         /// <summary>
         /// The password's strength by the Google calculator.

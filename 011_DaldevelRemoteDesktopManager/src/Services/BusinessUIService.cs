@@ -6,10 +6,10 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// The business layer's messages to the user, reached through BusinessManager.UIService: shown
     /// by the front end's UI service.
     /// </summary>
-    public class BusinessUIService
+    public class BusinessUIService : BusinessUIServiceBase
     {
-        public bool ShowErrorMessage(string message) => Kernel.UIService.ShowErrorMessage(message);
+        public override void ShowErrorMessage(string message) => Kernel.UIService.ShowErrorMessage(message);
 
-        public DialogResult ShowYesNoQuestionMessage(string message) => Kernel.UIService.ShowYesNoQuestionMessage(message);
+        public override DialogResult ShowYesNoQuestionMessage(string message) => Kernel.UIService.ShowYesNoQuestionMessage(message);
     }
 }

@@ -240,6 +240,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void ShowLogFile(string text, string fileName, bool scrollToEnd, bool canClear);
 
+        /// <summary>Opens the terminal playback player, on fileName when one is given.</summary>
+        void ShowTrpPlayer(string fileName = null);
+
         /// <summary>
         /// Show unable to execute connection prompt
         /// </summary>

@@ -21,6 +21,8 @@ namespace AppKit
 					return new NSImage(NSData.FromArray(drawingImage.Data));
 				case Daldevel.Drawing.Image drawingImage when drawingImage.Source != null:
 					return drawingImage.Source.ToNSImage();
+				case Daldevel.Drawing.Image drawingImage:
+					return drawingImage;
 				default:
 					return NSImage.ImageNamed(image.ImageName);
 			}
@@ -29,6 +31,14 @@ namespace AppKit
 		public static Daldevel.Drawing.Image ToImage(this NSImage image)
 		{
 			return image == null ? null : new Daldevel.Drawing.Image(new NSImageSource(image));
+		}
+
+		/// <summary>
+		/// Draws a core image into rect of the current graphics context, as its AppKit image.
+		/// </summary>
+		public static void Draw(this Daldevel.Drawing.Image image, CoreGraphics.CGRect rect)
+		{
+			image.ToNSImage()?.Draw(rect);
 		}
 
 		/// <summary>

@@ -12,6 +12,8 @@ namespace AppKit
 		public const string ENABLED_KEY = "enabled";
 		public const string HIDDEN_KEY = "hidden";
 		public const string NSValueBindingKey = "value";
+		public const string ValueBinding = "value";
+		public const string ContentBinding = "content";
 
 		public static class BindingNames
 		{

@@ -13,6 +13,7 @@ namespace Client
 		public const string Enabled = "enabled";
 		public const string Hidden = "hidden";
 		public const string Value = "value";
+		public const string EmbeddedRemoteSharesView = nameof(EmbeddedRemoteSharesView);
 		public const string ValueKey = "value";
 		public const string NSValue = "value";
 		public const string NSValuePath = "value";

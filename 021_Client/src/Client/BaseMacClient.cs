@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using AppKit;
+using Daldevel.Ipc.Server;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 

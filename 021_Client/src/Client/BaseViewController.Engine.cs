@@ -33,6 +33,14 @@ namespace Client
 		}
 
 		/// <summary>
+		/// Gives the controller the engine it works on (as setting Engine does).
+		/// </summary>
+		public void LoadEngine(ConnectionEngine engine)
+		{
+			Engine = engine;
+		}
+
+		/// <summary>
 		/// Called each time the controller is given an engine.
 		/// </summary>
 		public virtual void OnEngineChanged()

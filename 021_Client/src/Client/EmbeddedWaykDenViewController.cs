@@ -238,7 +238,7 @@ namespace Client
 			catch (Exception ex)
 			{
 				LogManager.LogDebug(ex.Message);
-				var ignored = UIService.ShowErrorMessage(Properties.MsgResources.UnableToConnectToWaykDenServer);
+				var ignored = Kernel.UIService.ShowErrorMessage(Properties.MsgResources.UnableToConnectToWaykDenServer);
 				return false;
 			}
 
@@ -357,7 +357,7 @@ namespace Client
             // logged.
             if (taskMachines.IsFaulted)
             {
-                UIService.ShowMessage(Properties.MsgResources.UnableToConnectToWaykDenServer);
+                Kernel.UIService.ShowMessage(Properties.MsgResources.UnableToConnectToWaykDenServer);
             }
 
             ThreadManager.Invoke(() => 

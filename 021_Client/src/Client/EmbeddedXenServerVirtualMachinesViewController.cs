@@ -199,7 +199,7 @@ namespace Client
 			// An empty machine list is reported as a credential problem.
 			if (_xenServerHost.VirtualMachines.Count < 1)
 			{
-				UIService.ShowMessage(MsgResources.UnableToRetrieveVirtualMachinesYourCredential);
+				Kernel.UIService.ShowMessage(MsgResources.UnableToRetrieveVirtualMachinesYourCredential);
 				return;
 			}
 
@@ -272,7 +272,7 @@ namespace Client
 			if (SelectedVirtualMachine == null)
 				return;
 
-			if (UIService.ShowConfirmationMessage(MsgResources.HardRebootXenServerVirtualMachine))
+			if (Kernel.UIService.ShowConfirmationMessage(MsgResources.HardRebootXenServerVirtualMachine))
 			{
 				Task.Run(() =>
 				{
@@ -290,7 +290,7 @@ namespace Client
 			if (SelectedVirtualMachine == null)
 				return;
 
-			if (UIService.ShowConfirmationMessage(MsgResources.HardShutdownXenServerVirtualMachine))
+			if (Kernel.UIService.ShowConfirmationMessage(MsgResources.HardShutdownXenServerVirtualMachine))
 			{
 				Task.Run(() =>
 				{
@@ -306,7 +306,7 @@ namespace Client
 			if (SelectedVirtualMachine == null)
 				return;
 
-			if (UIService.ShowConfirmationMessage(MsgResources.CleanRebootXenServerVirtualMachine))
+			if (Kernel.UIService.ShowConfirmationMessage(MsgResources.CleanRebootXenServerVirtualMachine))
 			{
 				Task.Run(() =>
 				{
@@ -322,7 +322,7 @@ namespace Client
 			if (SelectedVirtualMachine == null)
 				return;
 
-			if (UIService.ShowConfirmationMessage(MsgResources.ResumeXenServerVirtualMachine))
+			if (Kernel.UIService.ShowConfirmationMessage(MsgResources.ResumeXenServerVirtualMachine))
 			{
 				Task.Run(() =>
 				{
@@ -338,7 +338,7 @@ namespace Client
 			if (SelectedVirtualMachine == null)
 				return;
 
-			if (UIService.ShowConfirmationMessage(MsgResources.CleanShutdownXenServerVirtualMachine))
+			if (Kernel.UIService.ShowConfirmationMessage(MsgResources.CleanShutdownXenServerVirtualMachine))
 			{
 				Task.Run(() =>
 				{
@@ -354,7 +354,7 @@ namespace Client
 			if (SelectedVirtualMachine == null)
 				return;
 
-			if (UIService.ShowConfirmationMessage(MsgResources.StartHyperVMachine))
+			if (Kernel.UIService.ShowConfirmationMessage(MsgResources.StartHyperVMachine))
 			{
 				Task.Run(() =>
 				{
@@ -370,7 +370,7 @@ namespace Client
 			if (SelectedVirtualMachine == null)
 				return;
 
-			if (UIService.ShowConfirmationMessage(MsgResources.SuspendXenServerVirtualMachine))
+			if (Kernel.UIService.ShowConfirmationMessage(MsgResources.SuspendXenServerVirtualMachine))
 			{
 				Task.Run(() =>
 				{

@@ -276,7 +276,7 @@ namespace Client
         /// </summary>
         private void butServerCredentials_Activated(object sender, EventArgs e)
         {
-            var result = UIService.ShowLoginUsernamePassword(Engine, serverUsername, serverPassword, UIResources.butServerCredentials, ImageResources.CredentialKeepassLarge);
+            var result = Kernel.UIService.ShowLoginUsernamePassword(Engine, serverUsername, serverPassword, UIResources.butServerCredentials, ImageResources.CredentialKeepassLarge);
 
             if (result.Cancel)
             {

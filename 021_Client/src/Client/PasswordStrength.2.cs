@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Enums;
+using PasswordStrengthCalculator = Daldevel.RemoteDesktopManager.PasswordStrengthCalculator;
 
 [Gtk.TemplateAttribute("PasswordStrength.glade")]
 [GLib.TypeName("PasswordStrength")]

@@ -82,6 +82,16 @@ namespace Client
 		object IToolStripMenuItem.Tag { get; set; }
 
 		/// <summary>
+		/// The IToolStripMenuItem Tag, as the menu code sets it on the item itself; the integer Tag of
+		/// NSMenuItem is ID.
+		/// </summary>
+		public new object Tag
+		{
+			get { return ((IToolStripMenuItem)this).Tag; }
+			set { ((IToolStripMenuItem)this).Tag = value; }
+		}
+
+		/// <summary>
 		/// The delegate is also held here because AppKit menus do not retain their delegates.
 		/// </summary>
 		private MenuDelegate Delegate
@@ -423,8 +433,8 @@ namespace Client
 		{
 			// Maps to NSMenuItem's integer Tag, separate from the object Tag on
 			// IToolStripMenuItem.
-			get { return Tag; }
-			set { Tag = value; }
+			get { return base.Tag; }
+			set { base.Tag = value; }
 		}
 
 		public bool IsInformative

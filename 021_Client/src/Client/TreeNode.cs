@@ -19,6 +19,11 @@ namespace Client
         {
         }
 
+        /// <summary>A node that stands for contentObject (its ContentObject).</summary>
+        public TreeNode(NSObject contentObject) : base(contentObject)
+        {
+        }
+
         public List<TreeNode> Children => _children;
 
         [Export("children")]

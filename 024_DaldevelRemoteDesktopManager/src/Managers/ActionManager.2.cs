@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             else
             {
-                UpdateService.CheckForUpdateAsync();
+                UpdateService.CheckForUpdateAsync(false, false);
             }
         }
 

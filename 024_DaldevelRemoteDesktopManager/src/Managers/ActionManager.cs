@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					con.Group = con.Group.ReplaceFirst(groupName, name);
 					// The instance group is then placed under the template connection's own group,
 					// so the new group lands where the template was added.
-					con.Group = GroupTypeDescriptor.Merge(connection.Group, con.Group);
+					con.Group = Business.GroupTypeDescriptor.Merge(connection.Group, con.Group);
 
 					TemplateManager.InitializeTemplateInstance(con, true);
 

@@ -455,6 +455,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return null;
         }
 
+        /// <summary>
+        /// Opens a view of the entry (not its session) in a tab of the main window.
+        /// </summary>
+        public static IFormConnectionContainer Open(Connection connection, IEmbeddedView frame)
+        {
+            return Open(connection, frame, false, OpenConnectionMode.Default, false, null);
+        }
+
         public static IFormConnectionContainer Open(Connection connection, IEmbeddedView frame, bool isConnected, OpenConnectionMode openConnectionMode, bool undocked, Core.Graphics.IImage image, bool isEmbeddedConnection = true, UndockedContainerWindowController undockedWindow = null)
         {
             using (new SetControlStatesDisabler(true))

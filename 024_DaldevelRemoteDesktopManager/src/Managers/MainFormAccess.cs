@@ -13,11 +13,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		extension(ApplicationManager)
 		{
 			public static IMainFormMac ActiveWindow => GlobalManager.MainForm;
+
+			public static IMainFormMac MainForm => GlobalManager.MainForm;
 		}
 
 		extension(ConnectionManager)
 		{
 			public static IMainFormMac ConnectionSource => GlobalManager.MainForm;
+
+			public static IConnectionSourceMac CurrentSource => GlobalManager.MainForm;
 		}
 
 		/// <summary>

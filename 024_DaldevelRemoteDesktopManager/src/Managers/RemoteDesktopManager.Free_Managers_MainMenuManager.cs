@@ -187,7 +187,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Without the last clause, an item could be enabled while no repository is selected at
         /// all.
         /// </summary>
-        public static bool IsReady => RegistrationManager.IsReady
+        public static bool IsReady => RegistrationManager.IsReady()
                                       && ConnectionManager.IsReady
                                       && (!RepositoryManager.IsNoneRepositoryCurrent || PrivateConnectionManager.IsCurrent);
 
@@ -195,11 +195,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Same rule as IsReady, except that the connection only has to be ready or offline. Items
         /// gated on this stay usable after going offline.
         /// </summary>
-        public static bool IsReadyOrOffline => RegistrationManager.IsReady
-                                               && ConnectionManager.IsReadyOrOffline
+        public static bool IsReadyOrOffline => RegistrationManager.IsReady()
+                                               && ConnectionManager.IsReadyOrOffline()
                                                && (!RepositoryManager.IsNoneRepositoryCurrent || PrivateConnectionManager.IsCurrent);
 
         public SessionMenuManager EditMenuManager => editMenuManager;
+
+        // The main window, the connection source whose selection sets the items' states.
+        private static Forms.IMainFormMac MainForm => GlobalManager.MainForm;
         public SessionMenuManager ImportExportMenuManager => importExportMenuManager;
 
 
@@ -241,7 +244,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 				// The workspace is saved only when the sheet ends with OK. Cancelling throws away
 				// everything built above.
-				if (DialogHelper.RunSheetForController(editViewController, window: mainWindow) == DialogResult.OK)
+				if (DialogHelper.RunSheetForController(editViewController, parent: mainWindow) == DialogResult.OK)
 				{
 					WorkspaceManager.SaveWorkspace(workspace);
 				}
@@ -308,7 +311,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 var itemSeparator = new ToolStripSeparator();
                 // A string Tag is what ClearDynamicWorkspaces looks for, so the "*" tag makes this
                 // separator go away together with the workspace items.
-                itemSeparator.Tag = "*";
+                ((IToolStripMenuItem)itemSeparator).Tag = "*";
 
                 MnuWorkspaces.DropDownItems.Add(itemSeparator);
             }
@@ -321,9 +324,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     Name = workspacesName,
                     Text = workspacesName,
-                    Tag = workspacesName,
                     Command = new Command() { Target = this, Handler = this.Workspace_Click }
                 };
+                ((IToolStripMenuItem)item).Tag = workspacesName;
 
                 MnuWorkspaces.DropDownItems.Add(item);
                 dynamicWorspaceMenus.Add(item);
@@ -407,9 +410,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Transfer is never offered while the private vault is current, or without
             // administrator rights.
             MnuTransferToRepository.Visible = DataSourceManager.DataSource != null
-                                              && RepositoryManager.IsTransferRepositorySupported
+                                              && RepositoryManager.IsTransferRepositorySupported(EngineCurrencyManager.CurrentUIEngine)
                                               && SecurityManager.IsAdministrator
-                                              && RepositoryManager.RepositorySwitchSupported
+                                              && RepositoryManager.RepositorySwitchSupported(EngineCurrencyManager.CurrentUIEngine)
                                               && !PrivateConnectionManager.IsCurrent;
 
             // A transfer needs somewhere to go, so more than one repository must exist. It is also
@@ -466,7 +469,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             sepAdmin.Enabled = isUserSupported;
             // sepAdmin is visible only for an XML data source, whatever the items around it show.
-            sepAdmin.Visible = ConnectionManager.DataSource != null && ConnectionManager.DataSource is XmlConnectionDataSource;
+            sepAdmin.Visible = ConnectionManager.DataSource != null && ConnectionManager.DataSource is Business.DataSources.XmlConnectionDataSource;
 
             MnuViewDeleted.Visible = isVersionHistorySupported && SecurityRoleManager.HasAccess(SecurityRoleDataSourceRight.TrashPermissions);
             MnuViewDeleted.Enabled = isReady;
@@ -747,7 +750,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuViewConnectionLogGlobal.Enabled = globalHistoryLogSupported && !OfflineManager.IsOffline;
             MnuViewConnectionLogGlobal.Visible = globalHistoryLogSupported;
 
-            bool globalTodoSupported = TodoManager.IsSupported;
+            bool globalTodoSupported = TodoManager.IsSupported();
 
             MnuViewTodoGlobal.Enabled = globalTodoSupported;
             MnuViewTodoGlobal.Visible = globalTodoSupported;

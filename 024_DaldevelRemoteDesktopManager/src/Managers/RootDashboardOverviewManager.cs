@@ -25,7 +25,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string GenerateHtml(bool getPamCheckOuts = false)
         {
-            var generator = new HtmlDashboardGenerator();
+            var generator = new global::Core.HtmlDashboardGenerator();
 
             Connection[] connections;
             string title;
@@ -50,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // Access requests are fetched only for a ready data source that supports temporary
                 // access. The panel count in the first row still appears whenever temporary access
                 // is supported, showing zero when nothing was fetched.
-                getAccessRequests = TemporaryAccessManager.IsSupported && ConnectionManager.DataSource.IsReady;
+                getAccessRequests = TemporaryAccessManager.IsSupported() && ConnectionManager.DataSource.IsReady;
             }
 
             // Entries flagged to be excluded from notifications are left out of both the expired
@@ -124,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 yield return new HtmlDashboardSimplePanel(UIResources.gbPamCheckouts, SvgNames.PrivilegedAccount, pamCheckoutCount);
             }
 
-            if (TemporaryAccessManager.IsSupported)
+            if (TemporaryAccessManager.IsSupported())
             {
                 yield return new HtmlDashboardSimplePanel(UIResources.gbPendingAccessRequests, SvgNames.TemporaryAccess, pendingAccessRequestCount, pendingAccessRequestCount > 0 ? AppKit.NSColor.Green : Drawing.Color.FromArgb(31, 133, 235), ProtocolHandlerManager.GenerateUriAction(ProtocolHandlerAction.AccessRequests));
             }

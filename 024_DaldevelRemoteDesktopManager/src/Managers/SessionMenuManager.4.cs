@@ -246,7 +246,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		/// PrivateConnectionManager.IsReady.
 		/// </summary>
 		private static bool IsReadyOrOffline => RegistrationService.IsReady()
-												&& (ConnectionManager.IsReadyOrOffline
+												&& (ConnectionManager.IsReadyOrOffline()
 													&& (!RepositoryManager.IsNoneRepositoryCurrent
 														|| PrivateConnectionManager.IsCurrent));
 

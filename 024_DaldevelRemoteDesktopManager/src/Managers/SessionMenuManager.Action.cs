@@ -410,11 +410,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             switch (optionsVC.SelectionType)
             {
                 case PlayListSelectionType.DataSourceAll:
-                    foreach (var connection in UIService.FrmMain.CurrentConnections)
+                    foreach (var entry in UIService.FrmMain.CurrentConnections)
                     {
-                        if (ConnectionDefinitionManager.IsSessionType(connection))
+                        if (ConnectionDefinitionManager.IsSessionType(entry))
                         {
-                            ids.Add(connection.ID);
+                            ids.Add(entry.ID);
                         }
                     }
                     break;
@@ -509,7 +509,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             
             if(isGroupSelected)
             {
-                groupSelection = EngineCurrencyManager.DataSourceEngine.FindParentGroup(group);
+                groupSelection = ConnectionEngine.FindParentGroup(group);
             }
             
             ConnectionManager.DataSource.BeginBatch();

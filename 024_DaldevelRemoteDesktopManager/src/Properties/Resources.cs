@@ -62,6 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static NSImage AllTemplate => Image(nameof(AllTemplate));
         public static NSImage ApprovedTemplate => Image(nameof(ApprovedTemplate));
         public static NSImage AttachmentTemplate => Image(nameof(AttachmentTemplate));
+        public static NSImage BackupRestoreTemplate => Image(nameof(BackupRestoreTemplate));
         public static NSImage BorderedFavoriteBothOverlaySmall => Image(nameof(BorderedFavoriteBothOverlaySmall));
         public static NSImage BorderedFavoriteLocalOverlaySmall => Image(nameof(BorderedFavoriteLocalOverlaySmall));
         public static NSImage BorderedFavoriteOverlaySmall => Image(nameof(BorderedFavoriteOverlaySmall));

@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 				// untouched.
 				if (x509Certificate == null)
 				{
-					return new SecurityProviderConfigurationResult(dataSource, false);
+					return new SecurityProviderConfigurationResult(dataSource, false, null);
 				}
 				certificateSecurityProviderConfiguration.Hash = CertificateSecurityProvider.EncryptHash(array, x509Certificate);
 				// The configuration is assigned before it is serialized, so the stored string and
@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 				certificateSecurityProvider.SecureKey = StringUtils.ToSecureString(Convert.ToBase64String(array));
 				return new SecurityProviderConfigurationResult(dataSource, true, configuration);
 			}
-			return new SecurityProviderConfigurationResult(dataSource, false);
+			return new SecurityProviderConfigurationResult(dataSource, false, null);
 		}
 
 		/// <summary>
@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 			}
 			for (int i = 0; i < 5; i++)
 			{
-				ISharePasswordResult iSharePasswordResult = UIService.ShowSharePasswordPrompt();
+				ISharePasswordResult iSharePasswordResult = Kernel.UIService.ShowSharePasswordPrompt();
 				if (iSharePasswordResult.Canceled)
 				{
 					return false;
@@ -113,7 +113,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 			}
 			for (int i = 0; i < 5; i++)
 			{
-				ISharePasswordResult iSharePasswordResult = UIService.ShowSharePasswordPrompt();
+				ISharePasswordResult iSharePasswordResult = Kernel.UIService.ShowSharePasswordPrompt();
 				if (iSharePasswordResult.Canceled)
 				{
 					return false;
@@ -145,7 +145,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 				string configuration = SerializationManager.SaveObjectToString(new SharedPasswordSecurityProviderConfiguration(securityProviderSharePasswordViewController.Password, true));
 				return new SharedPasswordSecurityProviderConfigurationResult(dataSource, securityProviderSharePasswordViewController.Password, configuration, true);
 			}
-			return new SecurityProviderConfigurationResult(dataSource, false);
+			return new SecurityProviderConfigurationResult(dataSource, false, null);
 		}
 
 		public SecurityProviderConfigurationResult ConfigureSharedPasswordProviderLegacy(ISecurityProvider provider, IConnectionDataSource dataSource)
@@ -163,7 +163,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 				sharedPasswordSecurityProviderLegacy.Passphrase = SharedPasswordSecurityProviderLegacy.PreparePassphrase(securityProviderSharePasswordViewController.Password);
 				return new SharedPasswordSecurityProviderConfigurationResultLegacy(dataSource, securityProviderSharePasswordViewController.Password, configuration);
 			}
-			return new SecurityProviderConfigurationResult(dataSource, false);
+			return new SecurityProviderConfigurationResult(dataSource, false, null);
 		}
 
 		public void EncryptPassphraseFiles(bool oldApplicationPasswordEncrypt)

@@ -1,6 +1,7 @@
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Managers;
 using AppKit;
+using RemoteDesktopManager;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using AppKit;
+using Daldevel.RemoteDesktopManager.Business.Options;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -35,6 +37,16 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 			public NSEventModifierMask DefaultModifierMask { get; set; }
 
+			/// <summary>
+			/// The title of its menu item, else its name.
+			/// </summary>
+			public string Title => _menuItem?.Title ?? Name;
+
+			/// <summary>
+			/// Whether another shortcut of the same menu has the same title.
+			/// </summary>
+			public bool SharingTitle => Shortcuts.Any(s => s != this && s.Path == Path && s.Title == Title);
+
 			public NSMenuItem GetMenuItem()
 			{
 				return _menuItem;
@@ -47,6 +59,16 @@ namespace Daldevel.RemoteDesktopManager.Services
 		}
 
 		private const NSEventModifierMask ShortcutModifiers = NSEventModifierMask.ShiftKeyMask | NSEventModifierMask.ControlKeyMask | NSEventModifierMask.AlternateKeyMask | NSEventModifierMask.CommandKeyMask;
+
+		/// <summary>
+		/// Joins the menus of a shortcut's path, as the main menu builds it ("File.Import").
+		/// </summary>
+		public const string SHORTCUT_PATH_SEPARATOR = ".";
+
+		/// <summary>
+		/// The separator as a path is shown to the user.
+		/// </summary>
+		public const string SHORTCUT_PATH_SEPARATOR_ESCAPED = " > ";
 
 		public static readonly List<Shortcut> Shortcuts = new List<Shortcut>();
 
@@ -70,6 +92,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 					ModifierMask = menuItem.KeyEquivalentModifierMask
 				};
 				Shortcuts.Add(shortcut);
+				LoadSaved(shortcut);
 			}
 
 			shortcut.SetMenuItem(menuItem);
@@ -104,6 +127,72 @@ namespace Daldevel.RemoteDesktopManager.Services
 					menuItem.KeyEquivalentModifierMask = shortcut.ModifierMask;
 				}
 			}
+		}
+
+		/// <summary>
+		/// Puts every shortcut back to what the options hold, dropping unsaved edits.
+		/// </summary>
+		public static void ResetShortcuts()
+		{
+			foreach (var shortcut in Shortcuts)
+			{
+				LoadSaved(shortcut);
+			}
+		}
+
+		/// <summary>
+		/// Every shortcut back to its menu's own keys; kept only once saved.
+		/// </summary>
+		public static void RestoreDefaultShortcuts()
+		{
+			foreach (var shortcut in Shortcuts)
+			{
+				shortcut.Mode = ApplicationShortcutMode.Default;
+				shortcut.KeyEquivalent = shortcut.DefaultKeyEquivalent;
+				shortcut.ModifierMask = shortcut.DefaultModifierMask;
+			}
+		}
+
+		/// <summary>
+		/// Stores the shortcuts that differ from their default mode in the options and saves them.
+		/// </summary>
+		public static void SaveShortcuts()
+		{
+			OptionManager.Options.ApplicationShortcuts = Shortcuts.Where(s => s.Mode != ApplicationShortcutMode.Default).Select(s => new ApplicationShortcut
+			{
+				Name = s.Name,
+				Mode = s.Mode,
+				KeyEquivalent = s.KeyEquivalent ?? string.Empty,
+				ModifierMask = (uint)s.ModifierMask
+			}).ToArray();
+			OptionManager.SaveOptions(false);
+		}
+
+		/// <summary>
+		/// The key equivalent a key press gives a menu item: its character without modifiers.
+		/// </summary>
+		public static string GetKeyEquivalent(NSEvent theEvent)
+		{
+			return theEvent?.CharactersIgnoringModifiers?.ToLowerInvariant() ?? string.Empty;
+		}
+
+		/// <summary>
+		/// Gives a shortcut-based ignored combination the current keys of its shortcut (none when no
+		/// shortcut of that name is registered).
+		/// </summary>
+		public static void ResolveShortcut(this IgnoredKeyCombination keyCombination)
+		{
+			var shortcut = Shortcuts.FirstOrDefault(s => s.Name == keyCombination.ShortcutName);
+			keyCombination.ShortcutKeyEquivalent = shortcut?.KeyEquivalent ?? string.Empty;
+			keyCombination.ShortcutModifierMask = (uint)(shortcut?.ModifierMask ?? 0);
+		}
+
+		private static void LoadSaved(Shortcut shortcut)
+		{
+			var saved = OptionManager.Options?.ApplicationShortcuts?.FirstOrDefault(s => s.Name == shortcut.Name);
+			shortcut.Mode = saved?.Mode ?? ApplicationShortcutMode.Default;
+			shortcut.KeyEquivalent = saved?.Mode == ApplicationShortcutMode.Custom ? saved.KeyEquivalent ?? string.Empty : shortcut.DefaultKeyEquivalent;
+			shortcut.ModifierMask = saved?.Mode == ApplicationShortcutMode.Custom ? (NSEventModifierMask)saved.ModifierMask : shortcut.DefaultModifierMask;
 		}
 
 		/// <summary>

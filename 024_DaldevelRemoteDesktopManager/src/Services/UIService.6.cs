@@ -17,7 +17,7 @@ using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
-    public partial class UIService : Core.IUIService, IService
+    public partial class UIService : IUIService, IService
     {
         /// <summary>
         /// Shows a sheet for picking a Hub entry. Any result other than OK counts as cancel, and

@@ -183,8 +183,8 @@ namespace Daldevel.RemoteDesktopManager.Services
         private class Duo2FAResult : Core.IDuo2FAResult
         {
             public bool Canceled { get; set; }
-            public DuoFactor DuoFactor { get; set; }
-            public DuoDevice DuoDevice { get; set; }
+            public PasswordManagerAccess.Duo.DuoFactor DuoFactor { get; set; }
+            public PasswordManagerAccess.Duo.DuoDevice DuoDevice { get; set; }
             public bool Remember { get; set; }
         }
 

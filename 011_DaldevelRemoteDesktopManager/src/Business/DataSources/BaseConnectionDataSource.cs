@@ -1196,6 +1196,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual bool IsSealedEntriesSupported => false;
 
+        /// <summary>Sealed credential entries may be linked to entries where the data source supports sealed entries.</summary>
+        public virtual bool IsSealedLinkedCredentialsSupported => IsSealedEntriesSupported;
+
         public bool IsSecuritySupported => this.Security.IsSupported;
 
         public virtual bool IsServerBackupSupported => false;

@@ -121,6 +121,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public bool IsVaultOwner { get; set; } = false;
 
+        /// <summary>The data source keeps a user vault (its private vault) for the user.</summary>
+        public bool IsUserVaultSupported => Parent?.Security?.IsUserVaultSupported is true;
+
+        /// <summary>The vault's name, read through the data source's security; empty where it can't tell.</summary>
+        public string GetRepositoryName(Guid repositoryID)
+            => Parent?.Security is { IsGetRepositoryNameSupported: true } security ? security.GetRepositoryName(repositoryID) : string.Empty;
+
         public DataSourceLicense[] Licenses => DataSourceSettings?.Licenses;
 
         public RepositoryEntity[] Repositories => repositories ?? Array.Empty<RepositoryEntity>();

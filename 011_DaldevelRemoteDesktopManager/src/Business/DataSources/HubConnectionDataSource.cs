@@ -107,6 +107,22 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public string UserName { get; set; }
 
+        /// <summary>The Hub signs in with the user's Daldevel account by default.</summary>
+        public bool IsDefaultDaldevelOnlineCredentialsSupported => true;
+
+        public bool UseDefaultDaldevelOnlineCredentials { get; set; }
+
+        /// <summary>The Hub signs in through its own web authentication, not through the online cloud.</summary>
+        public bool RequiresCloudAuthentication => false;
+
+        /// <summary>The Hub's version as last reported to the data source screens.</summary>
+        [XmlIgnore]
+        public string ServerVersion { get; set; }
+
+        public bool PromptForMasterKeyPassword { get; set; } = true;
+
+        public string SafeMasterKeyPassword { get; set; }
+
         /// <summary>The signed-in user's private vault, set by each sign-in.</summary>
         public Guid UserVaultId { get; set; }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities
@@ -11,6 +12,24 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
     {
         /// <summary>A member-by-member copy (one request per linked entry).</summary>
         public AccessRequestEntity Clone() => (AccessRequestEntity)this.MemberwiseClone();
+
+        /// <summary>
+        /// Whether the text appears, ignoring case, in the request's entry, users, messages or permission sets; an
+        /// empty text matches every request.
+        /// </summary>
+        public bool SearchPropertyValue(string search)
+        {
+            if (string.IsNullOrEmpty(search))
+            {
+                return true;
+            }
+
+            return new[]
+            {
+                ConnectionNameResolved ?? ConnectionName, ConnectionGroupResolved, RequestMessage, RequestedUserName, RequestedLoggedUserName,
+                AuthorizedUserName, AuthorizedLoggedUserName, AuthorizationMessage, RequestedPermissionSetName, AuthorizedPermissionSetName,
+            }.Any(value => value != null && value.IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
 
         public string ID { get; set; }
 

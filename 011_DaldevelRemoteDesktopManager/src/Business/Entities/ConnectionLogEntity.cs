@@ -132,6 +132,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         [DefaultValue("")]
         public string Prompt { get; set; }
 
+        public Guid? RecordingID { get; set; }
+
         public Guid? RepositoryID { get; set; }
 
         public Guid? SecurityGroup { get; set; }

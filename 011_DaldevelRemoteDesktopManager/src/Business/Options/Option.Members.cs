@@ -40,6 +40,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public GroupDashboardDisplayMode GroupDashboardDisplayMode { get; set; }
         public ConnectionLogGridDateKind FreConnectionLogListGridDateKind { get; set; }
         public DateFilter LogConnectionDateFilter { get; set; }
+        public DisconnectedTabBehavior DisconnectedTabBehavior { get; set; }
         public bool QuickSearchLaunchOnEnter { get; set; }
         public bool QuickSearchSearchEmbeddedTabs { get; set; }
         public bool QuickSearchSearchInGlobalVault { get; set; }

@@ -84,6 +84,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         /// </summary>
         public string MarkdownDefaultEmbeddedLanguage { get; set; }
 
+        /// <summary>
+        /// The asset editor's advanced network section stays folded when the user folded it last.
+        /// </summary>
+        public bool NetworkAdvancedSettingsCollapsed { get; set; }
+
         public bool HandbookSplitView { get; set; }
 
         public ListViewInfo FavoriteListViewInfo { get; set; } = new ListViewInfo();

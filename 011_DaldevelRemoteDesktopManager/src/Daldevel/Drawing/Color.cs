@@ -37,10 +37,18 @@ namespace Daldevel.Drawing
 
         public int ToArgb() => color.ToArgb();
 
+        /// <summary>
+        /// "#RRGGBB", or "#AARRGGBB" with the alpha.
+        /// </summary>
+        public string ToHexColor(bool withAlpha = false) => Daldevel.RemoteDesktopManager.Managers.ImagePaletteManager.ToHexColor(this, withAlpha);
+
         public override string ToString() => color.ToString();
 
         public static implicit operator Color(System.Drawing.Color color) => new Color(color);
         public static implicit operator System.Drawing.Color(Color color) => color.color;
+
+        /// <summary>The GTK colour: the channels as fractions of 255.</summary>
+        public static explicit operator Gdk.RGBA(Color color) => new Gdk.RGBA { Red = color.R / 255d, Green = color.G / 255d, Blue = color.B / 255d, Alpha = color.A / 255d };
         public static bool operator ==(Color left, Color right) => left.color == right.color;
         public static bool operator !=(Color left, Color right) => left.color != right.color;
         public override bool Equals(object obj) => obj is Color other && other.color == color;

@@ -9,7 +9,7 @@ namespace Daldevel.Drawing
     /// image, the encoded bytes read from a stream, or only the name and size of a piece of art
     /// (the front end maps the name to its art; art it lacks is drawn blank).
     /// </summary>
-    public class Image : IDisposable, IImage
+    public partial class Image : IDisposable, IImage
     {
         public Image(IImage source)
         {
@@ -67,9 +67,9 @@ namespace Daldevel.Drawing
         }
 
         /// <summary>
-        /// A copy of the same kind: of the platform image, of the bytes, or of the name and size.
+        /// A copy of the same kind: of the AppKit image, of the platform image, of the bytes, or of the name and size.
         /// </summary>
-        IImage IImage.Copy() => Source != null ? new Image(Source.Copy()) : Data != null ? new Image((byte[])Data.Clone()) : new Image(Name, Width) { Height = Height };
+        IImage IImage.Copy() => nsImage != null ? new Image(nsImage) : Source != null ? new Image(Source.Copy()) : Data != null ? new Image((byte[])Data.Clone()) : new Image(Name, Width) { Height = Height };
 
         /// <summary>
         /// The GTK front end's view of the image: the pixbuf it was made from, its encoded bytes

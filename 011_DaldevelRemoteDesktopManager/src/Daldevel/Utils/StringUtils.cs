@@ -366,5 +366,11 @@ namespace Daldevel.Utils
         {
             return value == null || value.Length == 0;
         }
+
+        /// <summary>The value itself, or <paramref name="defaultValue"/> when it is null or empty.</summary>
+        public static string ToNotNullOrEmpty(this string value, string defaultValue)
+        {
+            return string.IsNullOrEmpty(value) ? defaultValue : value;
+        }
     }
 }

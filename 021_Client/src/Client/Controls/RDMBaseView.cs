@@ -420,6 +420,11 @@ namespace Client.Controls
             }
         }
 
+        public void ReplaceChildView(NSView childView, RDMChildViewAnimationEffect effect)
+        {
+            ReplaceChildView(childView, effect, null);
+        }
+
         /// <summary>
         /// With an empty stack this is just a push. Otherwise the old view leaves toward the frame
         /// for effect.Reverse() while the new one enters, and the old view is removed on

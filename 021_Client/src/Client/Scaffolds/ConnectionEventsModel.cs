@@ -2991,6 +2991,7 @@ namespace Client.Scaffolds
         [Export("eventType")]
         public EnumValueModel EventTypeValue
         {
+            get => AvailableEventTypes.ToManagedArray<EnumValueModel>().FirstOrDefault(UIHelperQueryValueMatching2);
             set
             {
                 // Notices go out on every write, even when the stored value is unchanged. Like the

@@ -1338,7 +1338,7 @@ namespace Client.Scaffolds
 		public bool SupportReports { get { return this.hubConnectionDataSource?.SupportReports ?? false; } }
 
 		[Export("supportRoamingSettings")]
-		public bool SupportRoamingSettings { get { return this.hubConnectionDataSource?.SupportRoamingSettings ?? false; } }
+		public bool SupportRoamingSettings { get { return (this.hubConnectionDataSource?.SupportRoamingSettings ?? Daldevel.RemoteDesktopManager.SupportRoamingSetting.None) != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None; } }
 
 		[Export("supportsChildGroupRename")]
 		public bool SupportsChildGroupRename { get { return this.hubConnectionDataSource?.SupportsChildGroupRename ?? false; } }

@@ -941,7 +941,7 @@ namespace Client.Scaffolds
 				{
 					// Unlike the other non-key enum setters, the fallback here is Embedded rather
 					// than the zero value.
-					intelConnection.VNCType = VNCType.Embedded;
+					intelConnection.VNCType = VNCType.DefaultEmbeddedConfiguration;
 				}
 				else
 				{

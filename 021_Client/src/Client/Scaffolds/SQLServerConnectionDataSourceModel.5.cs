@@ -184,7 +184,7 @@ namespace Client.Scaffolds
         public bool SupportResetConnectionHistorySQL => c06ed4042f4c1392e64e2e84dcedc2639?.SupportResetConnectionHistorySQL == true;
 
 		[Foundation.ExportAttribute("supportRoamingSettings")]
-        public bool SupportRoamingSettings => c06ed4042f4c1392e64e2e84dcedc2639?.SupportRoamingSettings == true;
+        public bool SupportRoamingSettings => (c06ed4042f4c1392e64e2e84dcedc2639?.SupportRoamingSettings ?? Daldevel.RemoteDesktopManager.SupportRoamingSetting.None) != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None;
 
 		[Foundation.ExportAttribute("supportsChildGroupRename")]
         public bool SupportsChildGroupRename => c06ed4042f4c1392e64e2e84dcedc2639?.SupportsChildGroupRename == true;

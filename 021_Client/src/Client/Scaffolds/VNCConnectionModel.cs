@@ -958,7 +958,7 @@ namespace Client.Scaffolds
 		}
 
 		/// <summary>
-		/// The embedded type falls back to None.
+		/// The embedded type falls back to Default (the zero value).
 		/// </summary>
 		[Export("vncEmbeddedType")]
 		public EnumValueModel VNCEmbeddedTypeValue
@@ -968,7 +968,7 @@ namespace Client.Scaffolds
 				WillChangeValue("vncEmbeddedType");
 				if (value == null || !Enum.IsDefined(typeof(VNCEmbeddedType), value.Value))
 				{
-					this._vncConnection.VNCEmbeddedType = VNCEmbeddedType.None;
+					this._vncConnection.VNCEmbeddedType = VNCEmbeddedType.Default;
 				}
 				else
 				{
@@ -990,7 +990,7 @@ namespace Client.Scaffolds
 				WillChangeValue("vncMouseCursorModeValue");
 				if (value == null || !Enum.IsDefined(typeof(VNCCursorMode), value.Value))
 				{
-					this._vncConnection.MouseCursorMode = VNCCursorMode.None;
+					this._vncConnection.MouseCursorMode = VNCCursorMode.TrackLocally;
 				}
 				else
 				{

@@ -1230,7 +1230,7 @@ namespace Client.Scaffolds
 		public bool SupportReports { get { return dataSource?.SupportReports ?? false; } }
 
 		[Export ("supportRoamingSettings")]
-		public bool SupportRoamingSettings { get { return dataSource?.SupportRoamingSettings ?? false; } }
+		public bool SupportRoamingSettings { get { return (dataSource?.SupportRoamingSettings ?? Daldevel.RemoteDesktopManager.SupportRoamingSetting.None) != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None; } }
 
 		[Export ("supportsChildGroupRename")]
 		public bool SupportsChildGroupRename { get { return dataSource?.SupportsChildGroupRename ?? false; } }

@@ -2001,6 +2001,9 @@ namespace Client.Utils
             gtk_widget_init_template(widget.Handle);
         }
 
+        /// <summary>The same for a widget named by its own type, as BindTemplateChildren&lt;T&gt; is called.</summary>
+        public static void InitTemplate<T>(this T widget) where T : Widget => InitTemplate((Widget)widget);
+
         public static void BindTemplateChildren<T>(this T widget) where T : Widget
         {
             // Fields are read from the static type T, so fields declared only on a derived type

@@ -57,6 +57,9 @@ public abstract class BaseView : Container, IEngine
         BuilderHelper.Translate(this);
     }
 
+    /// <summary>The source path of the calling file, for BuilderHelper.CreateBuilder from a constructor that chains to another.</summary>
+    protected static string GetBuilderFile([CallerFilePath] string path = "") => path;
+
     public virtual ConnectionEngine Engine => this.engine;
 
     protected Builder Builder { get; init; }

@@ -151,7 +151,7 @@ namespace Client.Views
         private void SaveConnections(Connection[] connections)
         {
             // A cancelled repository choice saves nothing and shows no message.
-            var result = UIService.ShowSelectRepository(this.Engine, RepositoryManager.GetRepositoriesUserCanSaveConnectionsTo());
+            var result = Kernel.UIService.ShowSelectRepository(this.Engine, RepositoryManager.GetRepositoriesUserCanSaveConnectionsTo());
             if (result.Canceled)
             {
                 return;

@@ -255,7 +255,7 @@ namespace Client.Views
                 var result = sftpTreeView.Upload(path, StringUtils.EnsureTraillingString(targetItemData.FullPath, "/"));
                 // The progress entry is keyed by the handle that Upload returns. OnCompleted uses
                 // the same ID to complete or remove it.
-                AddProgress?.Invoke(result, Path.GetFileName(item.FullPath), item.FullPath, targetItemData.FullPath, (ulong) item.Size, false);
+                AddProgress?.Invoke(result, System.IO.Path.GetFileName(item.FullPath), item.FullPath, targetItemData.FullPath, (ulong) item.Size, false);
             }
         }
 

@@ -1325,7 +1325,7 @@ namespace Client.Views
 
         void ImportTemplate(object sender, EventArgs args)
         {
-            var fileTFD = UIService.ShowOpenPanel(ApplicationManager.Descriptor.DefaultFilter);
+            var fileTFD = Kernel.UIService.ShowOpenPanel(ApplicationManager.Descriptor.DefaultFilter);
 
             if (fileTFD.IsNullOrEmpty())
             {
@@ -1432,7 +1432,7 @@ namespace Client.Views
             }
 
             // The file name is taken from the first template, even when several are exported.
-            var filePath = UIService.ShowSavePanel(ApplicationManager.Descriptor.DefaultFilter, connections[0].TemplateName + ApplicationManager.Descriptor.DefaultExtension, false);
+            var filePath = Kernel.UIService.ShowSavePanel(ApplicationManager.Descriptor.DefaultFilter, connections[0].TemplateName + ApplicationManager.Descriptor.DefaultExtension, false);
             var exportSettings = new ConnectionExportSettings
             {
                 IncludeCredentials = true,

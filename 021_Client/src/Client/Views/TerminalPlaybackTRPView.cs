@@ -244,7 +244,7 @@ public class TerminalPlaybackTRPView : Gtk.Box
                     this.terminal.Disconnect();
                 }
             },
-            throwException: false
+            propagateException: false
         );
     }
 
@@ -278,7 +278,7 @@ public class TerminalPlaybackTRPView : Gtk.Box
 
                 this.SetControlStates();
             },
-            throwException: false
+            propagateException: false
         );
     }
 

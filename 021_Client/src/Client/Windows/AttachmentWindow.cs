@@ -190,9 +190,9 @@ namespace Client.Windows
 						// are already set.
 						this.attachmentItem.Size = Convert.ToInt32(FileUtils.GetFileSize(filenames[0]));
 
-						// The type is detected from the extension only while it is still Unknown.
+						// The type is detected from the extension only while it is still Default (not chosen).
 						// A type already chosen is kept.
-						if (this.attachmentItem.Document.DocumentType != DocumentConnectionType.Unknown || !System.IO.Path.HasExtension(filenames[0]))
+						if (this.attachmentItem.Document.DocumentType != DocumentConnectionType.Default || !System.IO.Path.HasExtension(filenames[0]))
 						{
 							return;
 						}
@@ -377,13 +377,13 @@ namespace Client.Windows
 
 			if (string.IsNullOrEmpty(this.attachmentItem.Title))
 			{
-				UIService.ShowValidationMessage(MsgResources.TheTitleIsRequired);
+				Kernel.UIService.ShowValidationMessage(MsgResources.TheTitleIsRequired);
 				return false;
 			}
 
 			if (this.isNew && !System.IO.File.Exists(this.attachmentItem.Filename))
 			{
-				UIService.ShowValidationMessage(MsgResources.TheFilenameIsRequired);
+				Kernel.UIService.ShowValidationMessage(MsgResources.TheFilenameIsRequired);
 				return false;
 			}
 

@@ -18,7 +18,7 @@ namespace Client.Windows
     /// Base for windows that hold a ConnectionEngine and pass it on to every IEngine control inside
     /// them.
     /// </summary>
-    public abstract class BaseWindow : Window, IEngine
+    public abstract partial class BaseWindow : Window, IEngine
     {
         protected BaseWindow(ConnectionEngine engine, WindowType windowType) : this(windowType)
         {

@@ -261,6 +261,9 @@ public class BatchGrantPermissionWindow : BaseGrantPermissionWindow
         userSelectedListItems?.ForEach(AddToSelectedList);
     }
         
+    /// <summary>The base class asks for the refresh under this name.</summary>
+    protected override void FilterUserRoles() => FilterRoles();
+
     /// <summary>
     /// Runs over the unsorted store and only flips the visibility flag, so rows are hidden, never
     /// removed.

@@ -173,7 +173,7 @@ public class GatewayCredentialsWindow : BaseModalDialog
             }
             else
             {
-                UIService.ShowValidationMessage(MsgResources.UnableToFindTheCredentialsSessionForTheGatewayThisSettingWillBeLost);
+                Kernel.UIService.ShowValidationMessage(MsgResources.UnableToFindTheCredentialsSessionForTheGatewayThisSettingWillBeLost);
                 rbLocalComputer.Active = true;
                 StorePasswordLocalMachine = true;
             }

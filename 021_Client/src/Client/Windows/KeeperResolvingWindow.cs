@@ -94,7 +94,7 @@ namespace Client.Windows
 
                             ThreadManager.Invoke(() =>
                             {
-                                resultWait = UIService.ShowWaitingForKeeperCodeOrPush(true, false, waitingChannel, null, null);
+                                resultWait = Kernel.UIService.ShowWaitingForKeeperCodeOrPush(true, false, waitingChannel, null, null);
                             });
 
                             if (resultWait.result == DialogResult.Cancel)
@@ -107,7 +107,7 @@ namespace Client.Windows
 
                         ThreadManager.Invoke(() =>
                         {
-                            resultDataKey = UIService.ShowWaitingForKeeperDataKeyChannelInfo(channels);
+                            resultDataKey = Kernel.UIService.ShowWaitingForKeeperDataKeyChannelInfo(channels);
                         });
 
                         // Any result other than OK from the channel picker ends the wait with
@@ -153,7 +153,7 @@ namespace Client.Windows
 
                             ThreadManager.Invoke(() =>
                             {
-                                resultWait = UIService.ShowWaitingForKeeperCodeOrPush(false, invalidCode, null, waitingChannel, null);
+                                resultWait = Kernel.UIService.ShowWaitingForKeeperCodeOrPush(false, invalidCode, null, waitingChannel, null);
                             });
 
 
@@ -191,7 +191,7 @@ namespace Client.Windows
 
                         ThreadManager.Invoke(() =>
                         {
-                            resultDataKey = UIService.ShowWaitingForKeeperDeviceApprovalChannelInfo(channels);
+                            resultDataKey = Kernel.UIService.ShowWaitingForKeeperDeviceApprovalChannelInfo(channels);
                         });
 
                         if (resultDataKey.result == DialogResult.Cancel)
@@ -237,7 +237,7 @@ namespace Client.Windows
 
                     ThreadManager.Invoke(() =>
                     {
-                        resultSSOLogin = UIService.ShowKeeperSSOLogin(actionInfo.SsoLoginUrl);
+                        resultSSOLogin = Kernel.UIService.ShowKeeperSSOLogin(actionInfo.SsoLoginUrl);
                     });
 
                     if (resultSSOLogin.result != DialogResult.OK)
@@ -292,7 +292,7 @@ namespace Client.Windows
 
                             ThreadManager.Invoke(() =>
                             {
-                                resultWait = UIService.ShowWaitingForKeeperCodeOrPush(false, invalidCode, null, null, waitingChannel);
+                                resultWait = Kernel.UIService.ShowWaitingForKeeperCodeOrPush(false, invalidCode, null, null, waitingChannel);
                             });
 
 
@@ -323,7 +323,7 @@ namespace Client.Windows
 
                         ThreadManager.Invoke(() =>
                         {
-                            resultTwoFactor = UIService.ShowWaitingForKeeperTwoFactor(invalidCode, channels);
+                            resultTwoFactor = Kernel.UIService.ShowWaitingForKeeperTwoFactor(invalidCode, channels);
                         });
 
                         // resultTwoFactor is assigned inside the invoked delegate, so this line
@@ -409,7 +409,7 @@ namespace Client.Windows
                     {
                         var result = ThreadManager.InvokeAndReturn(() =>
                         {
-                            return UIService.ShowLoginPassword(UIResources.gbKeeperPassword, ImageResources.CredentialKeeperLarge,
+                            return Kernel.UIService.ShowLoginPassword(UIResources.gbKeeperPassword, ImageResources.CredentialKeeperLarge,
                                 null, null, true);
                         });
 

@@ -117,7 +117,7 @@ namespace Client.Windows
             // Onboarding runs on the first launch or whenever the option asks for it.
             if (firstLaunch || OptionManager.Options.PromptOnboardingOnStartUp)
             {
-                UIService.StartOnBoarding();
+                Kernel.UIService.StartOnBoarding();
             }
 
             RestoreLayout();
@@ -446,7 +446,7 @@ namespace Client.Windows
 
             mainStack.SetVisibleChildFull("LockScreen", StackTransitionType.SlideUp);
 
-            UIManager.MinimizeOtherWindows(UIService.FrmMain);
+            UIManager.MinimizeOtherWindows(Kernel.UIService.FrmMain);
         }
 
         public void NotifyCurrentConnectionListChanged()
@@ -1331,7 +1331,7 @@ namespace Client.Windows
                     }
                 }
 
-                UIService.MainFormReady = true;
+                Kernel.UIService.MainFormReady = true;
 
                 ActionButtons.Add(new ActionButton(butAdd) { ActionState = ActionStateManager.AddEntryState });
                 ActionButtons.Add(new ActionButton(butEdit) { ActionState = ActionStateManager.EditConnectionState });

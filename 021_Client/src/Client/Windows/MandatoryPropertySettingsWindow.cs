@@ -8,7 +8,7 @@ using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.Collections.Generic;
-using UI = Client.Utils.UIAttribute;
+using UI = Client.Utils.UI;
 
 namespace Client.Windows
 {

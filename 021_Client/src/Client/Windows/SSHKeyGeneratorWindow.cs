@@ -600,7 +600,7 @@ namespace Client.Windows
             if (!string.IsNullOrEmpty(txtPublicKey.Buffer.Text))
             {
                 ClipboardManager.Copy(Engine, txtPublicKey.Buffer.Text, false, false, ClipboardCopyMethod.Default);
-                UIService.ShowMessage(MsgResources.NewPublicKeyHasBeenCopiedInTheClipboard);
+                Kernel.UIService.ShowMessage(MsgResources.NewPublicKeyHasBeenCopiedInTheClipboard);
             }
             SetControlStates();
         }
@@ -692,7 +692,7 @@ namespace Client.Windows
                     // On failure nothing below runs, so the widget states stay as they were.
                     if (LoadPublicKey(filenames[0]) != CompletionCode.Success)
                     {
-                        UIService.ShowErrorMessage(MsgResources.ThereWasAnErrorGeneratingTheKeyPleaseSeeLogs);
+                        Kernel.UIService.ShowErrorMessage(MsgResources.ThereWasAnErrorGeneratingTheKeyPleaseSeeLogs);
                         LogManager.LogSilentError(KeyConverter.GetLogText());
                         return;
                     }
@@ -752,7 +752,7 @@ namespace Client.Windows
 
             if (MakePublicText(format) != CompletionCode.Success)
             {
-                UIService.ShowErrorMessage(MsgResources.ThereWasAnErrorGeneratingTheKeyPleaseSeeLogs);
+                Kernel.UIService.ShowErrorMessage(MsgResources.ThereWasAnErrorGeneratingTheKeyPleaseSeeLogs);
                 LogManager.LogSilentError(KeyConverter.GetLogText());
                 return;
             }
@@ -825,7 +825,7 @@ namespace Client.Windows
             // displayed public key.
             if (MakePrivateText(format, sbRounds.ValueAsInt) != CompletionCode.Success)
             {
-                UIService.ShowErrorMessage(MsgResources.ThereWasAnErrorSavingTheKeyPleaseSeeLogs);
+                Kernel.UIService.ShowErrorMessage(MsgResources.ThereWasAnErrorSavingTheKeyPleaseSeeLogs);
                 LogManager.LogSilentError(KeyConverter.GetLogText());
                 return;
             }

@@ -225,7 +225,7 @@ namespace Daldevel.RemoteDesktopManager
 					if (!currentAttachmentID.HasValue && this.CurrentAttachmentItem != null)
 						attachmentID = this.CurrentAttachmentItem.AttachmentItem.ID;
 
-					var attachments = Managers.AttachmentManager.GetAttachments(this.ConnectionModel.Connection);
+					var attachments = Managers.AttachmentManager.GetAttachments(this.ConnectionModel.Connection, this.ConnectionModel.Engine);
 
 					this.RefreshView(attachments);
 				}
@@ -482,7 +482,23 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void SaveToFile(string filename)
 		{
-			Managers.AttachmentManager.SaveToFile(this.CurrentAttachmentItem.AttachmentItem, filename);
+			Managers.AttachmentManager.SaveToFile(this.CurrentAttachmentItem.AttachmentItem, filename, false);
+		}
+
+		/// <summary>
+		/// Saves the selected attachment to the file the user picks, its own name offered.
+		/// </summary>
+		private void SaveAsAttachment()
+		{
+			var item = this.CurrentAttachmentItem?.AttachmentItem;
+			if (item == null)
+				return;
+
+			DialogHelper.ShowSavePanel(null, Path.GetFileName(item.Filename), true, true, fileName =>
+			{
+				if (!string.IsNullOrEmpty(fileName))
+					this.SaveToFile(fileName);
+			}, true, this.View.Window);
 		}
 
 		[Action("butSaveAsAttachmentClick:")]

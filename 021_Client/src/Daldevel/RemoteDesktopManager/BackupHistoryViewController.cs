@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using AppKit;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -314,7 +315,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The null check below can never succeed because of the fallback here, so the
             // failed-to-load label is always hidden after a load.
-            this.backupHistories = BackupManager.GetBackupHistory(this.Engine) ?? new BackupHistory[0];
+            this.backupHistories = BackupManager.GetBackupHistory(this.Engine.DataSource) ?? new BackupHistory[0];
             if (this.backupHistories == null)
             {
                 this.FailedToLoadLabelVisible = true;
@@ -418,7 +419,7 @@ namespace Daldevel.RemoteDesktopManager
 			var result = Managers.UIManager.ShowConfirmationMessage(string.Format(MsgResources.DoYouReallyWantToDeleteTheBackupX, SelectedId));
 			if (result)
 			{
-                BackupManager.DeleteBackupHistory(this.Engine, backupToRemove);
+                BackupManager.DeleteBackupHistory(this.Engine.DataSource, backupToRemove);
                 RefreshData();
 			}
 		}
@@ -438,7 +439,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // SelectedBackupHistory is read again after the sheet closes, so it relies on the
                 // selection staying the same while the sheet is open.
-                BackupManager.SaveBackupHistoryNote(this.Engine, this.SelectedBackupHistory, vc.Note);
+                BackupManager.SaveBackupHistoryNote(this.Engine.DataSource, this.SelectedBackupHistory, vc.Note);
                 this.RefreshData();
             }
         }
@@ -488,7 +489,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The star is flipped on the selected backup and then the list is reloaded so the star
             // column shows the new state.
-            BackupManager.StarBackupHistory(this.Engine, SelectedBackupHistory, !this.SelectedBackupHistory.Star);
+            BackupManager.StarBackupHistory(this.Engine.DataSource, SelectedBackupHistory, !this.SelectedBackupHistory.Star);
 			this.RefreshData();
 		}
 		

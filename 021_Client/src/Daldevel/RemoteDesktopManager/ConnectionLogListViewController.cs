@@ -409,12 +409,12 @@ namespace Daldevel.RemoteDesktopManager
         {
             get
             {
-                // Anything other than SupportLogCloseState.False counts as supported. Embedded and
+                // Anything other than ConnectionLogCloseMode.None counts as supported. Embedded and
                 // external connections are checked separately.
                 if (this._connection.OpenEmbedded)
-                    return (ConnectionTypeService.SupportLogCloseEmbedded(this._connection.ConnectionType, this._connection.ConnectionSubType) != SupportLogCloseState.False);
+                    return (ConnectionTypeService.SupportLogCloseEmbedded(this._connection.ConnectionType, this._connection.ConnectionSubType) != global::RemoteDesktopManager.AddOn.ConnectionLogCloseMode.None);
 
-                return (ConnectionTypeService.SupportLogCloseExternal(this._connection.ConnectionType, this._connection.ConnectionSubType) != SupportLogCloseState.False);
+                return (ConnectionTypeService.SupportLogCloseExternal(this._connection.ConnectionType, this._connection.ConnectionSubType) != global::RemoteDesktopManager.AddOn.ConnectionLogCloseMode.None);
             }
         }
 

@@ -243,13 +243,13 @@ namespace Daldevel.RemoteDesktopManager
 					if (connection == null)
 					{
 						// A group node adds its contained connections instead of itself.
-						// PowerShellExternal entries are never added here, but they are included
+						// Group entries are never added here, but they are included
 						// in CurrentConnectionsWithGroups.
 						ConnectionTreeViewModel.AddGroupConnections(node, list, false);
 					}
 					else if (list.IndexOf(connection) < 0)
 					{
-						if (connection.ConnectionType != ConnectionType.PowerShellExternal)
+						if (connection.ConnectionType != ConnectionType.Group)
 						{
 							list.Add(connection);
 						}
@@ -893,10 +893,10 @@ namespace Daldevel.RemoteDesktopManager
 								{
 									this.ovConnections.ExpandItem(parentNode);
 									isGroupEmpty = ++groupIndex >= groups.Length;
-									// PowerShellExternal entries are selected through their group
+									// Group entries are selected through their group
 									// row, where the group tag equals the connection's Group.
 									// These entries are never reached as connection rows.
-									if (connection.ConnectionType == ConnectionType.PowerShellExternal)
+									if (connection.ConnectionType == ConnectionType.Group)
 									{
 										if (((string)node.Tag) == connection.Group)
 										{
@@ -1212,10 +1212,10 @@ namespace Daldevel.RemoteDesktopManager
 					{
 						if (node.Tag is Connection connectionNode)
 						{
-							if (connectionNode.ConnectionType != ConnectionType.PowerShellExternal)
+							if (connectionNode.ConnectionType != ConnectionType.Group)
 							{
 								// Only connection rows that have sub-entries get collapsed, and
-								// PowerShellExternal entries are skipped. Group rows stay
+								// group entries are skipped: group rows stay
 								// expanded, so filter hits remain visible one level down.
 								if (node.Nodes.Nodes.Any())
 								{
@@ -1273,7 +1273,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			if (!DataSourceManager.MergeSessionTools || ConnectionTreeViewModel.ShowSessionToolGroupOnly)
 			{
-				if (type == ConnectionType.ToolSession)
+				if (type == ConnectionType.SessionTool)
 				{
 					return 2;
 				}
@@ -1509,7 +1509,7 @@ namespace Daldevel.RemoteDesktopManager
 
 				if (this.IsGroupSelected)
 				{
-					Kernel.ActionService.ExecuteEntry(this.CurrentConnectionWithGroup);
+					Kernel.ActionService.ExecuteEntry(this.CurrentConnectionWithGroup, OpenConnectionMode.Default);
 					return;
 				}
 
@@ -1820,7 +1820,7 @@ namespace Daldevel.RemoteDesktopManager
 
 				switch (OptionManager.Options.ShortcutOverlayMode)
 				{
-					case ShortcutOverlayMode.AllShortcut:
+					case ShortcutOverlayMode.AllShortcuts:
 						if (connection.IsShortcut)
 						{
 							Resources.AliasOverlaySmall.Draw(dirtyRect);
@@ -1828,9 +1828,9 @@ namespace Daldevel.RemoteDesktopManager
 						}
 						break;
 
-					// In RootShortcut mode the alias overlay is drawn on shortcut copies but not
+					// In OnlyShortcutRoot mode the alias overlay is drawn on shortcut copies but not
 					// on the shortcut root.
-					case ShortcutOverlayMode.RootShortcut:
+					case ShortcutOverlayMode.OnlyShortcutRoot:
 						if (connection.IsShortcut && !connection.IsShortcutRoot)
 						{
 							Resources.AliasOverlaySmall.Draw(dirtyRect);

@@ -318,7 +318,7 @@ namespace Daldevel.RemoteDesktopManager
         [Action("butMyPersonalCredentialsClick:")]
         void butMyPersonalCredentialsClick(Foundation.NSObject sender)
         {
-            Kernel.ActionService.EditMyPersonalCredentials();
+            Kernel.ActionService.EditMyPersonalCredentials(EngineCurrencyManager.CurrentUIEngine);
         }
 
         [Action("butPAMBrowse_Click:")]

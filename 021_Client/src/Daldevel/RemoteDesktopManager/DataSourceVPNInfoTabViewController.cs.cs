@@ -104,6 +104,13 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		    
 		}
+
+		/// <summary>The page of a data source that an engine works on.</summary>
+		public DataSourceVPNInfoTabViewController(ConnectionEngine engine, BaseConnectionDataSource dataSource)
+			: this(dataSource)
+		{
+			Engine = engine;
+		}
 		public new DataSourceVPNInfoTabView View => (DataSourceVPNInfoTabView)base.View;
 
 		public override void AwakeFromNib()

@@ -1023,11 +1023,11 @@ namespace Daldevel.RemoteDesktopManager
                 // session passes false.
                 if (connectToTemplate)
                 {
-                    newRdpConnection = ConnectionManager.CreateConnectionInstance(ConnectionType.MicrosoftRemoteDesktop, true);
+                    newRdpConnection = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured, true);
                 }
                 else
                 {
-                    newRdpConnection = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.MicrosoftRemoteDesktop, true);
+                    newRdpConnection = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.RDPConfigured, true);
                 }
             }
 
@@ -1036,7 +1036,7 @@ namespace Daldevel.RemoteDesktopManager
             // hypervisor connection.
             newRdpConnection.Name = selectedVirtualMachine.ElementName;
 
-            newRdpConnection.RDP.RDPType = RDPType.RemoteConnection;
+            newRdpConnection.RDP.RDPType = RDPType.HyperV;
             newRdpConnection.RDP.UseEnhancedSessionMode = useEnhancedSessionMode;
 
             newRdpConnection.RDP.HyperVInstanceID = selectedVirtualMachine.Name;
@@ -1270,7 +1270,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            var result = Kernel.ActionService.AddSubConnection(this.Connection, newRdpConnection);
+            var result = Kernel.ActionService.AddSubConnection(this.Connection, newRdpConnection, true);
         }
 
         [Action("mnuPauseClick:")]

@@ -44,6 +44,12 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
+		/// <summary>The editor as DataSourceViewControllerFactory creates it: for an engine's data source.</summary>
+		public HubDataSourceViewController(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, BaseConnectionDataSource model)
+		: base(engine, model)
+		{
+		}
+
 		#endregion
 		
 		#region Methods

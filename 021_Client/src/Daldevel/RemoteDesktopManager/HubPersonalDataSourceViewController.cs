@@ -30,6 +30,11 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
+		/// <summary>The editor as DataSourceViewControllerFactory creates it: for an engine's data source.</summary>
+		public HubPersonalDataSourceViewController(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, BaseConnectionDataSource model) : base (engine, model)
+		{
+		}
+
 		public static float MaxWidth
 		{
 			get { return 820; }

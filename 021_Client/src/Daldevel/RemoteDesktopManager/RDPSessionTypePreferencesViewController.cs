@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager
 			get { return (RDPSessionTypePreferencesView)base.View; }
 		}
 
-		[@Export("isCustomScreenSize")]
+		[Export("isCustomScreenSize")]
 		private bool _IsCustomScreenSize
 		{
 			get

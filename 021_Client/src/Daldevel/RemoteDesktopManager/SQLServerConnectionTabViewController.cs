@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Client;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager;
 

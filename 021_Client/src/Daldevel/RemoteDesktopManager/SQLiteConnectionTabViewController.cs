@@ -235,6 +235,17 @@ namespace Daldevel.RemoteDesktopManager
 			CheckOnIsNew ();
 		}
 
+		/// <summary>
+		/// The nib's object controller over ConnectionDataSource; the password view binds to its
+		/// selection.
+		/// </summary>
+		[Outlet]
+		private NSObjectController DataSourceController
+		{
+			get;
+			set;
+		}
+
 		[Outlet]
 		private Client.Controls.RDMPasswordView pvPassword
 		{

@@ -15,6 +15,7 @@ using Daldevel.Utils;
 
 using Foundation;
 using ObjCRuntime;
+using VT100Terminal = Daldevel.Protocols.Xterm;
 
 namespace Daldevel.RemoteDesktopManager
 {

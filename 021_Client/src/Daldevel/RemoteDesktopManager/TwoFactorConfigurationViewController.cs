@@ -10,6 +10,7 @@ namespace Daldevel.RemoteDesktopManager
 	using Client.Scaffolds;
 	using Properties;
 	using Foundation;
+	using TwoFactorAuthenticationType = Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType;
 
 	[Register("TwoFactorConfigurationViewController")]
 	public partial class TwoFactorConfigurationViewController : BaseViewController

@@ -3,6 +3,7 @@ using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
+using VPNTypeDescriptors = Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 
 namespace Daldevel.RemoteDesktopManager
 {

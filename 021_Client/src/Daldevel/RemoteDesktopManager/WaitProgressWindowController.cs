@@ -152,6 +152,21 @@ namespace Daldevel.RemoteDesktopManager
         private int _progress;
         private int _percentage;
 
+        /// <summary>
+        /// Shows a new message under the bar (before the window loads, it is kept for AwakeFromNib).
+        /// </summary>
+        public void SetMessage(string message)
+        {
+            _message = message ?? string.Empty;
+            Kernel.UIService.Invoke(() =>
+            {
+                if (this.lblLoadingMessage != null)
+                {
+                    this.lblLoadingMessage.StringValue = _message;
+                }
+            });
+        }
+
         public void SetProgress(int progress)
         {
             var newProgress = progress;

@@ -85,7 +85,12 @@ namespace Daldevel.Cloud.ApiWrapper.Models
     /// <summary>A service of the online account, such as a Hub, and its address.</summary>
     public class UserService
     {
+        public string Email { get; set; }
+
         public string Name { get; set; }
+
+        /// <summary>The kind of service, as the account reports it.</summary>
+        public string Type { get; set; }
 
         public string Url { get; set; }
 

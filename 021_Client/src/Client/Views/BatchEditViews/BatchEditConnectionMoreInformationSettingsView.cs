@@ -216,7 +216,7 @@ namespace Client.Views.BatchEditViews
             switch (Connection.ConnectionType)
             {
                 case ConnectionType.Group:
-                case ConnectionType.ManagedCredential:
+                case ConnectionType.ManagedCredentials:
                     // p1 : Remove Alternate Host
                     notebook.RemovePage(2);
                     break;

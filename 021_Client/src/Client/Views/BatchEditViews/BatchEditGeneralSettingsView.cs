@@ -593,7 +593,7 @@ namespace Client.Views.BatchEditViews
 
             // RecordingVNC is never offered as a host source. The row matching the entry's current
             // mode is preselected.
-            cbHostMode.PopulateLocalized<HostSourceMode>(v => v == Connection.HostSourceMode, exlude:exclude.ToArray());
+            cbHostMode.PopulateLocalized<HostSourceMode>(v => v == Connection.HostSourceMode, excludedValues: exclude.ToArray());
 
             // Must run after the combo is filled, since the HostConnectionID setter looks for the
             // host in the cbHostSession rows.
@@ -603,7 +603,7 @@ namespace Client.Views.BatchEditViews
         private void FillDisplayMonitor()
         {
             // WithWindow is never offered as a monitor choice.
-            cbDisplayMonitor.PopulateLocalized<DisplayMonitor>(v => v == Connection.DisplayMonitor, exlude: new DisplayMonitor[] { DisplayMonitor.WithWindow });
+            cbDisplayMonitor.PopulateLocalized<DisplayMonitor>(v => v == Connection.DisplayMonitor, excludedValues: new DisplayMonitor[] { DisplayMonitor.WithWindow });
         }
 
         private CredentialSourceMode GetCurrentCredentialSourceMode()
@@ -736,7 +736,7 @@ namespace Client.Views.BatchEditViews
                     return;
                 }
 
-                group = selectGroupWindow.CurrentGroup.SanitizeGroup();
+                group = GroupConnectionTypeManager.SanitizeGroup(selectGroupWindow.CurrentGroup);
             }
             finally
             {

@@ -31,6 +31,10 @@ namespace Client.Views.Connections
         [UI] protected readonly ListStore bpg = null;
         protected readonly ConnectionImageButton butConnectionImage;
 
+        // The name entry and its label under the names the other version's pages use.
+        protected Entry bkm => this.bpd;
+        protected Label bkn => this.bpe;
+
         private bool isDuplicateAndMissingViewPassRights;
 
         /// <summary>
@@ -232,6 +236,55 @@ namespace Client.Views.Connections
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Builds the list of credential sources offered in the combo box and selects the mode derived
+        /// from the connection's current credential ID.
+        /// </summary>
+        protected void FillCredentialSource(ComboBox comboBox)
+        {
+            var list = new System.Collections.Generic.List<CredentialSourceMode>();
+
+            // The credential entry source is offered only for entries with no legacy parent.
+            if (Connection.ParentLegacy == null)
+            {
+                list.Add(CredentialSourceMode.CredentialEntryConnection);
+            }
+            if (Connection.ConnectionType == ConnectionType.PamAccount)
+            {
+                list.Add(CredentialSourceMode.Repository);
+            }
+            // The global repository is offered inside the private vault, or when the private vault is
+            // not supported.
+            if (Kernel.PrivateConnectionService.IsCurrent || !Kernel.PrivateConnectionService.IsSupported(null))
+            {
+                list.Add(CredentialSourceMode.GlobalRepository);
+            }
+
+            if (Kernel.PrivateConnectionService.IsCurrent && !ConnectionManager.DataSourceSettings.AllowCredentialRepositoryInPrivateVault)
+            {
+                list.Add(CredentialSourceMode.Embedded);
+            }
+
+            if (!Kernel.PrivateConnectionService.IsCurrent)
+            {
+                list.Add(CredentialSourceMode.Keeper);
+            }
+
+            if (PAMManager.ConnectionSupportsPamCredentials(Connection) != PamApplicationContextVerificationResult.Valid)
+            {
+                list.Add(CredentialSourceMode.DelineaSecretServer);
+            }
+
+            list.Add(CredentialSourceMode.PamSetting);
+            list.Add(CredentialSourceMode.Inherit);
+            list.Add(CredentialSourceMode.OverrideFromEntry);
+            list.Add(CredentialSourceMode.AzureKeyVault);
+
+            var credMode = GetCredentialSource(Connection.CredentialConnectionID);
+
+            WidgetUtils.PopulateLocalized(comboBox, value => value == credMode, list.ToArray());
         }
 
         public void SetFocusName()

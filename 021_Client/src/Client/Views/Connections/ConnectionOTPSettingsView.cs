@@ -231,7 +231,7 @@ namespace Client.Views.Connections {
 
         // The list order is the combo order; CurrentSessionToken gets its own label instead of the
         // enum text.
-        WidgetUtils.PopulateLocalizedFromList(this.cbSource, credentialSourceMode.ToArray(), value => value == this.Connection.OTP.SourceMode, additionalValues: new Dictionary<CredentialSourceMode, string> { {CredentialSourceMode.CurrentSessionToken, UIResources.lblCurrentSessionCredentials} });
+        WidgetUtils.PopulateLocalizedFromList(this.cbSource, credentialSourceMode.ToArray(), value => value == this.Connection.OTP.SourceMode, overridenStrings: new Dictionary<CredentialSourceMode, string> { {CredentialSourceMode.CurrentSessionToken, UIResources.lblCurrentSessionCredentials} });
 			WidgetUtils.PopulateLocalized(this.cbCombineMode,
 				value => value == this.Connection.OTP.CombineMode,
 				this.Connection.ConnectionType == ConnectionType.BRAROVAN ? new[] { OTPCombineMode.None } : null);
@@ -291,6 +291,33 @@ namespace Client.Views.Connections {
 				return;
 			
 			this.recoveryCodeItems = recoveryCodesWindow.OTPRecoveryCodes;
+		}
+
+		/// <summary>
+		/// Enables the inputs that the chosen source saves (see SaveInConnection): the key and its
+		/// settings for Specify, the matching entry combo or the search text for the entry and
+		/// vault-search sources, and the combine settings for any source but Inherit, the string
+		/// only for the username/password combine modes.
+		/// </summary>
+		private void SetControlStates() {
+			var mode = this.CurrentSourceMode;
+			var isSpecify = mode == CredentialSourceMode.Specify;
+			var isInherit = mode == CredentialSourceMode.Inherit;
+
+			this.lblSourceInherited.Visible = isInherit;
+			this.lblUsageInherited.Visible = isInherit;
+			this.txtKey.Sensitive = isSpecify;
+			this.txtAccount.Sensitive = isSpecify;
+			this.txtApplication.Sensitive = isSpecify;
+			this.cbCodeSize.Sensitive = isSpecify;
+			this.cbHashAlgorithm.Sensitive = isSpecify;
+			this.cbOTPConnection.Sensitive = this.butBrowseOTP.Sensitive = mode == CredentialSourceMode.ExistingConnection;
+			this.cbOTPPrivateConnection.Sensitive = this.butBrowsePrivateOTP.Sensitive = mode == CredentialSourceMode.ExistingConnectionPrivate;
+			this.txtPrivateVaultSearch.Sensitive = mode == CredentialSourceMode.PrivateVaultSearchString;
+
+			this.lblCombineMode.Sensitive = this.cbCombineMode.Sensitive = !isInherit;
+			var usesString = !isInherit && this.CurrentCombineMode is OTPCombineMode.AfterConnectionUsername or OTPCombineMode.BeforeConnectionUsername or OTPCombineMode.AfterConnectionPassword or OTPCombineMode.BeforeConnectionPassword;
+			this.lblCombinationString.Visible = this.txtCombinationString.Visible = usesString;
 		}
 
 		private void OnSourceChange(object sender, EventArgs args) {

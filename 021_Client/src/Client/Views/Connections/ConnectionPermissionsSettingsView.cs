@@ -429,7 +429,7 @@ namespace Client.Views.Connections
             // Opening in a browser or host is hidden for web entry types and macro groups. The
             // next editor uses the same rule.
             permissionView.Visible = connectionType != ConnectionType.WebBrowser && connectionType != ConnectionType.WebBrowserEngine
-              && connectionType != ConnectionType.Website && connectionType != ConnectionType.WebPage
+              && connectionType != ConnectionType.WebSite && connectionType != ConnectionType.Webpage
               && connectionType != ConnectionType.WebPageEngine && connectionType != ConnectionType.MacroGroup;
             permissionView.RoleRight = SecurityRoleRight.OpenBrowser;
             permissionView.AllowNever = true;
@@ -439,7 +439,7 @@ namespace Client.Views.Connections
             permissionView = new PermissionsEditorView();
             permissionView.Sensitive = hasAccess;
             permissionView.Visible = connectionType != ConnectionType.WebBrowser && connectionType != ConnectionType.WebBrowserEngine
-              && connectionType != ConnectionType.Website && connectionType != ConnectionType.WebPage
+              && connectionType != ConnectionType.WebSite && connectionType != ConnectionType.Webpage
               && connectionType != ConnectionType.WebPageEngine && connectionType != ConnectionType.MacroGroup;
             permissionView.RoleRight = SecurityRoleRight.OpenHost;
             permissionView.AllowNever = true;

@@ -479,6 +479,29 @@ public partial class ConnectionSecuritySettingsView : BaseConnectionSettingsView
                 : new SealState[] { SealState.Unsealed });
     }
 
+    /// <summary>
+    /// Shows each section only where it applies (the Is...Supported rules above), enables the
+    /// maximum count only when multiple checkouts are on, and offers the documents' offline copy
+    /// only when a document entry holds its data (not a link or a URL).
+    /// </summary>
+    private void SetControlStates()
+    {
+        Sensitive = IsAvailable;
+        frameGeneral.Visible = IsStateSupported;
+        frameOffline.Visible = IsOfflineSupported;
+        frameTemporaryAccess.Visible = IsTemporaryAccessSupported;
+        frameTimeBasedUsage.Visible = IsTimeBasedSupported;
+        frameApprovalConfirmation.Visible = IsOtherSupported;
+        framePassword.Visible = IsOtherSupported && !ConnectionManager.DataSourceSettings.DisablePasswordVariable;
+
+        sbMultipleCheckouts.Sensitive = cbMultipleCheckoutsMode.GetSelectedValue<MultipleCheckoutsMode>() == MultipleCheckoutsMode.On;
+
+        var hasDocumentData = !ConnectionDefinitionManager.IsDocumentType(Connection)
+            || (currentDocumentDataMode != DocumentDataMode.Link && currentDocumentDataMode != DocumentDataMode.Url);
+        lblSynchronizeDocumentToOffline.Visible = hasDocumentData;
+        cbSynchronizeDocumentToOffline.Visible = hasDocumentData;
+    }
+
     private void AddAuthorizer(Authorizer authorizer, bool isRole)
     {
         storeCurrentAuthorizers.AppendValues(authorizer.Name, authorizer, isRole ? UIResources.lblUserGroup : UIResources.lblUser);

@@ -99,7 +99,7 @@ public partial class ConnectionSessionRecordingSettingsView : BaseConnectionSett
             return false;
         }
 
-        if (CurrentDestinationMode == SessionRecordingDirectoryMode.UseCustomParameters && txtDestination.Text.Any(s => Path.GetInvalidPathChars().Contains(s)))
+        if (CurrentDestinationMode == SessionRecordingDirectoryMode.UseCustomParameters && txtDestination.Text.Any(s => System.IO.Path.GetInvalidPathChars().Contains(s)))
         {
             UIManager.ShowValidationErrorMessage(MsgResources.TheRecordingPathContainsIllegalCharacters, txtDestination);
             return false;
@@ -113,7 +113,7 @@ public partial class ConnectionSessionRecordingSettingsView : BaseConnectionSett
         }
         
         // Unlike the path check, this runs even when the name is empty or prompting is on.
-        if (CurrentFileNameMode == SessionRecordingFileNameMode.UseCustomParameters && txtFilename.Text.Any(s => Path.GetInvalidFileNameChars().Contains(s)))
+        if (CurrentFileNameMode == SessionRecordingFileNameMode.UseCustomParameters && txtFilename.Text.Any(s => System.IO.Path.GetInvalidFileNameChars().Contains(s)))
         {
             UIService.ShowValidationMessage(MsgResources.TheRecordingFileNameContainsIllegalCharacters);
             return false;
@@ -160,7 +160,7 @@ public partial class ConnectionSessionRecordingSettingsView : BaseConnectionSett
 
         // Secure shell connections also offer Root. Their Inherited entry is labelled as Default
         // with a fixed value in brackets instead of a value read from the root connection.
-        if (Connection.ConnectionType == ConnectionType.SshShell)
+        if (Connection.ConnectionType == ConnectionType.SSHShell)
         {
             targets.Add(SessionRecordingTarget.Root);
             
@@ -239,6 +239,24 @@ public partial class ConnectionSessionRecordingSettingsView : BaseConnectionSett
         inheritedSessionRecordingFileNameMode = SessionRecordingManager.GetInheritedFileNameMode(Engine, Connection);
         inheritedSessionRecordingDestinationMode = SessionRecordingManager.GetInheritedDestinationMode(Engine, Connection);
         inheritedSessionRecordingFileUploadingMode = SessionRecordingManager.GetInheritedFileUploadingMode(Engine, Connection);
+    }
+
+    /// <summary>
+    /// Shows the inherited values, leaves the page editable only for a user who may edit it, and
+    /// enables the path and name inputs only for their custom modes.
+    /// </summary>
+    private void SetControlsState()
+    {
+        RefreshInheritedLabels();
+        Sensitive = CanEdit;
+
+        var customDestination = CurrentDestinationMode == SessionRecordingDirectoryMode.UseCustomParameters;
+        txtDestination.Sensitive = customDestination;
+        butBrowseDestination.Sensitive = customDestination;
+
+        var customFileName = CurrentFileNameMode == SessionRecordingFileNameMode.UseCustomParameters;
+        txtFilename.Sensitive = customFileName;
+        chkAlwaysPromptName.Sensitive = customFileName;
     }
 
     private void RefreshInheritedLabels()

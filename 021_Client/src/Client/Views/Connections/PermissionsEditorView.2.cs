@@ -15,6 +15,8 @@ using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections;
 
+using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
 /// <summary>
 /// Edits one security right for either a vault (DataSourceSettings) or an entry (Connection); the
 /// roles array and the combo's override are the state written back by SavePermissionFromControls.

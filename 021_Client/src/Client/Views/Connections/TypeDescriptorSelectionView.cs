@@ -4,6 +4,9 @@ using ITypeDescriptor = Daldevel.RemoteDesktopManager.Business.ITypeDescriptor;
 using IConnectionTypeDescriptor = Daldevel.RemoteDesktopManager.Business.IConnectionTypeDescriptor;
 using Image = Daldevel.Drawing.Image;
 using Gtk;
+using Client.Helpers;
+using Daldevel.Utils;
+using Pixbuf = Gdk.Pixbuf;
 
 namespace Client.Views.Connections;
 

@@ -65,7 +65,7 @@ public class CheckButtonList : Box
         }
 
         // Removes every child except the select-all box, which is kept for reuse.
-        this.ClearWidgets(this.chkSelectAll);
+        this.ClearWidgets([this.chkSelectAll]);
     }
 
     public void Refresh()

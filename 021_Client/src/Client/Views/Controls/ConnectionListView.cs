@@ -229,18 +229,18 @@ namespace Client.Views.Controls
 			{
 				// Green when the checkout belongs to the current user, red for anyone else.
 				return checkoutInfo.IsCheckedOutByMe(engine.Context.User.UserID)
-					? ImageResources.GetSvgSmallImage(SvgNames.CheckOutOverlay, ImagePaletteType.Green) as Gdk.Pixbuf
-					: ImageResources.GetSvgSmallImage(SvgNames.CheckOutOverlay, ImagePaletteType.Red) as Gdk.Pixbuf;
+					? (Gdk.Pixbuf)ImageResources.GetSvgSmallImage(SvgNames.CheckOutOverlay, ImagePaletteType.Green)
+					: (Gdk.Pixbuf)ImageResources.GetSvgSmallImage(SvgNames.CheckOutOverlay, ImagePaletteType.Red);
 			}
 
 			if (ConnectionStateManager.IsLockEditElsewhere(engine, connection))
 			{
-				return ImageResources.GetSvgSmallImage(SvgNames.LockEditOverlay, ImagePaletteType.Red) as Gdk.Pixbuf;
+				return (Gdk.Pixbuf)ImageResources.GetSvgSmallImage(SvgNames.LockEditOverlay, ImagePaletteType.Red);
 			}
 
 			if (ConnectionStateManager.IsRunningElsewhere(engine, connection))
 			{
-				return ImageResources.GetSvgSmallImage(SvgNames.RunningOverlay, ImagePaletteType.Gray) as Gdk.Pixbuf;
+				return (Gdk.Pixbuf)ImageResources.GetSvgSmallImage(SvgNames.RunningOverlay, ImagePaletteType.Gray);
 			}
 
 			switch (OptionManager.Options.ShortcutOverlayMode)
@@ -248,14 +248,14 @@ namespace Client.Views.Controls
 				case ShortcutOverlayMode.All:
 					if (connection.IsShortcut)
 					{
-						return ImageResources.GetSvgSmallImage(SvgNames.ShortcutOverlay, ImagePaletteType.Gray) as Gdk.Pixbuf;
+						return (Gdk.Pixbuf)ImageResources.GetSvgSmallImage(SvgNames.ShortcutOverlay, ImagePaletteType.Gray);
 					}
 
 					break;
 				case ShortcutOverlayMode.AllChildrenOnly:
 					if (connection.IsShortcut && !connection.IsShortcutRoot)
 					{
-						return ImageResources.GetSvgSmallImage(SvgNames.ShortcutOverlay, ImagePaletteType.Gray) as Gdk.Pixbuf;
+						return (Gdk.Pixbuf)ImageResources.GetSvgSmallImage(SvgNames.ShortcutOverlay, ImagePaletteType.Gray);
 					}
 
 					break;
@@ -268,7 +268,7 @@ namespace Client.Views.Controls
 				case JumpDisplayClue.Unknown:
 					if (connection.IsJump)
 					{
-						return ImageResources.GetSvgSmallImage(SvgNames.JumpOverlay, ImagePaletteType.Green) as Gdk.Pixbuf;
+						return (Gdk.Pixbuf)ImageResources.GetSvgSmallImage(SvgNames.JumpOverlay, ImagePaletteType.Green);
 					}
 
 					break;
@@ -276,7 +276,7 @@ namespace Client.Views.Controls
 
 			if (OptionManager.Options.ShowFavoriteInConnectionList && connection.FavoriteStatus != FavoriteStatus.Off)
 			{
-				return connection.FavoriteImage as Gdk.Pixbuf;
+				return (Gdk.Pixbuf)connection.FavoriteImage;
 			}
 
 			return null;
@@ -451,6 +451,8 @@ namespace Client.Views.Controls
 		{
 			this.SelectConnection(connection, false);
 		}
+
+		public void SelectConnections(Connection[] connections) => SelectConnections(connections, false);
 
 		public void SelectConnections(Connection[] connections, bool includeGroups = false)
 		{

@@ -165,7 +165,7 @@ namespace Client.Views.Controls
                 var canEdit = Engine.Security.CanEdit(connectionToRename);
                 if (!canEdit.Result)
                 {
-                    UIService.ShowAccessDenied(canEdit);
+                    Kernel.UIService.ShowAccessDenied(canEdit);
                     return;
                 }
             }
@@ -597,7 +597,7 @@ namespace Client.Views.Controls
             // With no group name, the first root's iter is returned.
             if (!string.IsNullOrEmpty(groupName))
             {
-                parentIter = FindTreeNodeGroup(parentIter, groupName);
+                parentIter = FindTreeNodeGroup(parentIter, groupName, null);
             }
 
             return parentIter;
@@ -680,6 +680,17 @@ namespace Client.Views.Controls
             SelectConnection(connection, false);
         }
 
+        /// <summary>
+        /// The entries under a node of this tree (see GetGroupConnections over the model); a node
+        /// of another tree gives none.
+        /// </summary>
+        public Connection[] GetGroupConnections(ITreeListNode nodeParam, bool includeConnectionGroup)
+        {
+            return nodeParam is TreeListNode node ? GetGroupConnections(Model, node.Iter, includeConnectionGroup).ToArray() : [];
+        }
+
+        public void SelectConnections(Connection[] connections) => SelectConnections(connections, false);
+
         public void SelectConnections(Connection[] connections, bool includeGroups=false)
         {
             var firstRun = false;
@@ -720,7 +731,7 @@ namespace Client.Views.Controls
 
                 // Null means no custom folder is selected: the tree is hidden, nothing is
                 // selected, or the row holds something other than a folder.
-                if (!IsVisible || Selection.GetSelectedRows().Length < 1 ||
+                if (!this.IsVisible || Selection.GetSelectedRows().Length < 1 ||
                     !Model.GetIter(out var iter, Selection.GetSelectedRows()[0]))
                 {
                     return null;
@@ -754,7 +765,7 @@ namespace Client.Views.Controls
                             return null;
                         }
 
-                        return new TreeListNode(Model, iter);
+                        return new TreeListNode(Model, iter, (int)ConnectionTreeViewColumnID.Name, (int)ConnectionTreeViewColumnID.Value);
                     })
                     .FilterOutNull()
                     .ToArray();

@@ -65,7 +65,7 @@ namespace Client.Views.Controls
 			// A group marked credential-only counts as credential content just like a credential
 			// entry.
 			return (
-				this.HasConnectionType(connections, ConnectionType.Credential) || 
+				HasConnectionType(connections, ConnectionType.Credential) || 
 				HasCredentialGroup(connections))
 			       && (OptionManager.Options.IncludeCredentialsInFilter || !UseOptionFilter);
 		}
@@ -137,7 +137,7 @@ namespace Client.Views.Controls
 			if (OptionManager.Options.HideMacroScriptToolNode)
 				return false;
 
-			return this.HasConnectionType(connections, ConnectionType.SessionScript) &&
+			return HasConnectionType(connections, ConnectionType.SessionScript) &&
 			       (OptionManager.Options.IncludeSessionToolsInFilter ||
 			        !UseOptionFilter);
 		}

@@ -16,6 +16,7 @@ using System.Linq;
 using Action = System.Action;
 using Drag = Gtk.Drag;
 using Exception = System.Exception;
+using FileLogger = Daldevel.RemoteDesktopManager.Managers.LogManager;
 using ModifierType = Gdk.ModifierType;
 using MsgResources = Daldevel.RemoteDesktopManager.Properties.MsgResources;
 using Rectangle = Gdk.Rectangle;
@@ -210,6 +211,46 @@ public partial class FileTreeView : TreeView
         }
 
         return parentDir;
+    }
+
+    /// <summary>
+    /// Adds one row (icon, name, file) under the parent and records it in loadedFiles. Sorted, it goes before the first
+    /// sibling that follows it: folders before files, each in case-insensitive order.
+    /// </summary>
+    private TreeIter AddFileOrDirectory(TreeIter parent, FileSystemInfo file, bool checkAlphabeticalOrder = false)
+    {
+        var store = (TreeStore)Model;
+        var isDirectory = file is DirectoryInfo;
+        var image = isDirectory
+            ? ImageResources.GetSvgSmallImage("Folder", ImagePaletteType.Grey70).ToPixbuf()
+            : ImageResources.GetSvgSmallImage("Document", ImagePaletteType.Grey90).ToPixbuf();
+        var hasParent = !parent.Equals(TreeIter.Zero);
+        TreeIter iter;
+        TreeIter sibling = TreeIter.Zero;
+        var found = false;
+
+        if (checkAlphabeticalOrder && (hasParent ? store.IterChildren(out sibling, parent) : store.GetIterFirst(out sibling)))
+        {
+            do
+            {
+                if (store.GetValue(sibling, VALUE_ID) is FileSystemInfo other &&
+                    (isDirectory && other is not DirectoryInfo ||
+                     isDirectory == other is DirectoryInfo && string.Compare(file.Name, other.Name, StringComparison.OrdinalIgnoreCase) < 0))
+                {
+                    found = true;
+                    break;
+                }
+            } while (store.IterNext(ref sibling));
+        }
+
+        if (found)
+            iter = store.InsertNodeBefore(sibling);
+        else
+            iter = hasParent ? store.AppendNode(parent) : store.AppendNode();
+
+        store.SetValues(iter, image, file.Name, file);
+        loadedFiles[file.FullName] = iter;
+        return iter;
     }
 
     private void LoadRoot()
@@ -421,11 +462,11 @@ public partial class FileTreeView : TreeView
             }
 
             var sourcePath = fileSystemInfo.FullName;
-            var currentFolder = Path.GetDirectoryName(sourcePath);
+            var currentFolder = System.IO.Path.GetDirectoryName(sourcePath);
 
             // The new name is combined with the current folder, so a name containing a path
             // separator moves the item into a subfolder.
-            var destPath = Path.Combine(currentFolder, newName);
+            var destPath = System.IO.Path.Combine(currentFolder, newName);
 
             if (System.IO.File.Exists(sourcePath))
             {

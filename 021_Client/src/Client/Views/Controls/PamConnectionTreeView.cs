@@ -114,7 +114,7 @@ namespace Client.Views.Controls
 
                 // When this tree is the main form's source and group details are shown, folder
                 // rows count too. Otherwise only account rows count.
-                return UIService.FrmMain.TreeSource == this && UIService.IsShowGroupDetails ? CurrentConnectionsWithGroups[0] : CurrentConnection;
+                return Kernel.UIService.FrmMain.TreeSource == this && Kernel.UIService.IsShowGroupDetails ? CurrentConnectionsWithGroups[0] : CurrentConnection;
             }
         }
 
@@ -812,7 +812,7 @@ namespace Client.Views.Controls
         {
             // The group is looked up in the private vault engine in that view mode, and in the
             // data source engine otherwise.
-            if (UIService.ViewMode == ViewMode.PrivateVault)
+            if (Kernel.UIService.ViewMode == ViewMode.PrivateVault)
             {
                 return EngineCurrencyManager.PrivateVaultEngine.FindConnectionGroup(currentGroup, allowNull);
             }
@@ -1133,7 +1133,7 @@ namespace Client.Views.Controls
 
                     isClickWaiting = false;
 
-                    if (UIService.ControlPressed)
+                    if (Kernel.UIService.ControlPressed)
                     {
                         Selection.UnselectPath(path);
                     }

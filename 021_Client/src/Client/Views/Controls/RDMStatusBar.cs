@@ -359,9 +359,9 @@ namespace Client.Views.Controls
         {
             // On a development machine with Ctrl held, feedback is loaded from the first XML file
             // picked instead of the prompt being shown.
-            if (SystemService.IsDevelopmentComputer && UIService.ControlPressed)
+            if (SystemService.IsDevelopmentComputer && Kernel.UIService.ControlPressed)
             {
-                UIService.ShowOpenPanel(FilterConsts.XML_FILTER, false, files =>
+                Kernel.UIService.ShowOpenPanel(FilterConsts.XML_FILTER, false, files =>
                 {
                     if (!files.IsNullOrEmpty())
                     {

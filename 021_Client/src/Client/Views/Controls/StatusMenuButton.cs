@@ -7,6 +7,9 @@ using System;
 
 namespace Client.Views.Controls
 {
+    // Client.Views.DataSourceSettings (the settings views' namespace) would hide the settings class.
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Status picker for either data source settings or one connection. Each constructor sets only
     /// one of the two fields, so the other stays null.

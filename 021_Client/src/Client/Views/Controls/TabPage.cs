@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using System;
 using System.Collections.Generic;
 using IEmbeddedView = Client.Interfaces.IEmbeddedView;
+using IFormConnectionContainer = Client.Interfaces.IFormConnectionContainer;
 
 namespace Client.Views.Controls
 {

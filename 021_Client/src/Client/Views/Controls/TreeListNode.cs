@@ -24,6 +24,11 @@ namespace Client.Views.Controls
 
         public int ImageIndex { get; set; }
 
+        /// <summary>
+        /// The row of the model the node stands for.
+        /// </summary>
+        public TreeIter Iter => iter;
+
         public object Tag
         {
             // Tags are stored wrapped in IntTag or StringTag; the getter unwraps them so callers

@@ -24,6 +24,26 @@ namespace Client.Views.Controls
 
 		#endregion
 
+		#region Constructors
+
+		/// <summary>
+		/// Groups the given widgets (nulls are skipped). Until told otherwise, the group follows its
+		/// main toggle widget with its sensitivity, under a condition that always holds.
+		/// </summary>
+		public WidgetGroup(params Widget[] widgets)
+		{
+			this.widgets = new List<Widget>();
+			ChangeSensitivityOnToggle = true;
+			Condition = () => true;
+
+			foreach (var widget in widgets ?? [])
+			{
+				Add(widget);
+			}
+		}
+
+		#endregion
+
 		#region Properties
 
 		/// <summary>

@@ -39,6 +39,13 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Client.Views.Dashboard
 {
+    // Client and Client.Views hold macOS and older views of the same names: the GTK detail views are meant.
+    using AttachmentListView = Client.Views.DetailViews.AttachmentListView;
+    using BaseEmbeddedView = Client.Views.Embedded.BaseEmbeddedView;
+    using ConnectionHandbookView = Client.Views.DetailViews.ConnectionHandbookView;
+    using ConnectionLogListView = Client.Views.DetailViews.ConnectionLogListView;
+    using ConnectionRecordingListView = Client.Views.DetailViews.ConnectionRecordingListView;
+
     public class DashboardSecondaryView : BaseView
     {
         #region Fields
@@ -438,7 +445,7 @@ namespace Client.Views.Dashboard
             {
                 // Load errors are shown silently, so a failure leaves the tab empty without
                 // interrupting the user.
-                UIService.ShowSilentErrorMessage(ex.Message);
+                Kernel.UIService.ShowSilentErrorMessage(ex.Message);
             }
         }
 
@@ -564,7 +571,7 @@ namespace Client.Views.Dashboard
             }
             catch (Exception ex)
             {
-                UIService.ShowSilentErrorMessage(ex.Message);
+                Kernel.UIService.ShowSilentErrorMessage(ex.Message);
             }
             finally
             {
@@ -750,7 +757,7 @@ namespace Client.Views.Dashboard
 
         private static bool HasAttachmentAccess(ConnectionEngine engine, Connection connection)
         {
-            return !IsExternalRepository(connection) && engine.Security.CanViewAttachments(connection);
+            return !IsExternalRepository(connection) && engine.Security.CanViewAttachment(connection);
         }
 
         private static bool HasConfluenceAccess(ConnectionEngine engine, Connection connection)

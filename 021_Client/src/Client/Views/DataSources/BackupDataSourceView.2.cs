@@ -135,7 +135,7 @@ public class BackupDataSourceView : CustomNotebook
 
             // The type list must be filled before cbBackupMode.SetValue, since SetValue can only
             // select an entry already in the list.
-            this.cbExportFileVersion.PopulateLocalized(value => value == connectionDataSource.BackupFileVersion);
+            this.cbExportFileVersion.PopulateLocalized<RDMExportVersion>(value => value == connectionDataSource.BackupFileVersion);
             this.LoadBackupTypes();
             if (this.migration && BackupManager.Find(backupType).IsDeprecated)
             {
@@ -219,7 +219,7 @@ public class BackupDataSourceView : CustomNotebook
         
         foreach (BackupConnectionType type in deprecated)
         {
-            specialNames.Add(type, $"{type.TranslateEnum()} ({UIResources.lblDeprecated})");
+            specialNames.Add(type, $"{LocalizationManager.TranslateEnum(type)} ({UIResources.lblDeprecated})");
         }
 
         this.backupStore.Clear();

@@ -37,6 +37,9 @@ public abstract class BgalvoTecSourceView : BaseView
     {
 
     }
+
+    /// <summary>Every field of the view turns read-only; the notebooks' tabs still switch.</summary>
+    protected void SetReadOnly() => Client.Helpers.BuilderHelper.SetReadOnly(this);
     
     public BaseConnectionDataSource ConnectionDataSource
     {

@@ -283,7 +283,7 @@ namespace Client.Views.DataSources
                 // Populating the mode combo must come before SetControlStates at the end, since
                 // visibility depends on the selected mode. The new-source branch never populates
                 // it, so the mode there is whatever the model already holds.
-                cbConnectionMode.PopulateLocalized(
+                cbConnectionMode.PopulateLocalized<RDMOConnectionMode>(
                     mode => mode == connection.ConnectionMode);
 
                 // Inherited is shown as unchecked, so saving without touching the box turns

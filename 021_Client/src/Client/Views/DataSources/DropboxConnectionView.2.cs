@@ -435,7 +435,7 @@ namespace Client.Views.DataSources
 
 		void OnManageCache(object sender, EventArgs args)
 		{
-			ActionService.DiagnoseOfflineCache(this.ConnectionDataSource);
+			Kernel.ActionService.DiagnoseOfflineCache(this.ConnectionDataSource);
 		}
 
 		void OnModeValueChanged(object sender, EventArgs args)

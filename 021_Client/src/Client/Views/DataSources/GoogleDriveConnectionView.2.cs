@@ -175,8 +175,8 @@ namespace Client.Views.DataSources
 
 					// The returned refresh token drives the validated state; an empty result
 					// leaves the account shown as not validated.
-					refreshToken = GoogleDriveManager.ValidateGoogleDriveAccount(googleDriveConnectionDataSource.GoogleDriveConnection.ClientID,
-						googleDriveConnectionDataSource.GoogleDriveConnection.ClientSecret, googleDriveConnectionDataSource.RestrictApplicationData, googleDriveConnectionDataSource);
+					refreshToken = GoogleDriveManager.ValidateGoogleDriveAccount(Daldevel.RemoteDesktopManager.Business.GoogleDriveConnection.ClientID,
+						Daldevel.RemoteDesktopManager.Business.GoogleDriveConnection.ClientSecret, googleDriveConnectionDataSource.RestrictApplicationData, googleDriveConnectionDataSource);
 				}
 			}
 

@@ -42,6 +42,11 @@ namespace Client.Views.DataSources
         {
         }
 
+        /// <summary>The other version's form: the view reads no data source of its own.</summary>
+        public PrivateVaultDataSourceView() : this(null)
+        {
+        }
+
         private PrivateVaultDataSourceView(BaseConnectionDataSource dataSource, Builder builder) : base(builder.GetRawOwnedObject(nameof(PrivateVaultDataSourceView)))
         {
             builder.Autoconnect(this);

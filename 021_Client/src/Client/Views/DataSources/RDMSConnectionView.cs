@@ -183,7 +183,7 @@ namespace Client.Views.DataSources
                 this.txtName.Text = string.Empty;
                 this.cbUsername.Entry.Text = string.Empty;
 
-                WidgetUtils.PopulateLocalized(this.cbCachingMode, x => x == CachingMode.Auto);
+                WidgetUtils.PopulateLocalized<CachingMode>(this.cbCachingMode, x => x == CachingMode.Auto);
                 // Ping and TcpOpenSocket are passed here and in the loaded branch so that both
                 // branches offer the same ping options.
                 WidgetUtils.PopulateLocalized(this.cbPingOnlineMethod, x => x == PingOnlineMethod.Default, new[] { PingOnlineMethod.Ping, PingOnlineMethod.TcpOpenSocket });
@@ -205,7 +205,7 @@ namespace Client.Views.DataSources
 
                 this.cbHost.Entry.Text = dataSource.Server;
 
-                WidgetUtils.PopulateLocalized(this.cbCachingMode, value => value == (CachingMode)dataSource.CachingMode);
+                WidgetUtils.PopulateLocalized<CachingMode>(this.cbCachingMode, value => value == (CachingMode)dataSource.CachingMode);
 
                 WidgetUtils.PopulateLocalized(this.cbPingOnlineMethod, value => value == (PingOnlineMethod)dataSource.PingOnlineMethod,
                     new[] { PingOnlineMethod.Ping, PingOnlineMethod.TcpOpenSocket });
@@ -326,7 +326,7 @@ namespace Client.Views.DataSources
         }
         void OnManageCache(object sender, EventArgs args)
         {
-            ActionService.DiagnoseOfflineCache((BaseConnectionDataSource)ConnectionDataSource);
+            Kernel.ActionService.DiagnoseOfflineCache((BaseConnectionDataSource)ConnectionDataSource);
         }
         void OnTestConnection(object sender, EventArgs args)
         {

@@ -18,6 +18,7 @@ using Daldevel.RemoteDesktopManager.UserInterface;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using Image = Gtk.Image;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Views.Controls;
 using Client.Views.DataSources;
@@ -879,7 +880,7 @@ namespace Client.Views.DataSources
 
             if (exception != null)
             {
-                UIService.ShowValidationMessage(MsgResources.UnableToConnectToTheDatabaseCrLfCrLf + exception.Message);
+                Kernel.UIService.ShowValidationMessage(MsgResources.UnableToConnectToTheDatabaseCrLfCrLf + exception.Message);
                 return;
             }
 
@@ -890,7 +891,7 @@ namespace Client.Views.DataSources
         }
 
         void OnManageCache(object sender, EventArgs args) {
-            ActionService.DiagnoseOfflineCache(this.ConnectionDataSource);
+            Kernel.ActionService.DiagnoseOfflineCache(this.ConnectionDataSource);
         }
         void OnTestDataBase(object sender, EventArgs args) {
             if (!ValidateDataSource(true))
@@ -928,7 +929,7 @@ namespace Client.Views.DataSources
         /// </summary>
         void OnUpdateDatabase(object sender, EventArgs args)
         {
-            bool keepBetaUpgrade = UIService.ControlPressed;
+            bool keepBetaUpgrade = Kernel.UIService.ControlPressed;
 
             var dataSource = new SQLServerConnectionDataSource();
             var error = DataSource.TestConnection(GetMasterConnectionString());
@@ -979,7 +980,7 @@ namespace Client.Views.DataSources
             catch (Exception exception)
             {
                 LogManager.LogError(exception);
-                UIService.ShowValidationMessage(MsgResources.UnableToUpdateDatabaseCrLfCrLf + exception.Message);
+                Kernel.UIService.ShowValidationMessage(MsgResources.UnableToUpdateDatabaseCrLfCrLf + exception.Message);
             }
         }
 

@@ -397,7 +397,7 @@ namespace Client.Views.DataSources
 
                 // Choosing a folder appends the remembered file name, for example
                 // "Connections.db", to it.
-                txtDatabase.Text = ((attr & FileAttributes.Directory) == FileAttributes.Directory) ? Path.Combine(filenames[0], filename) : filenames[0];
+                txtDatabase.Text = ((attr & FileAttributes.Directory) == FileAttributes.Directory) ? System.IO.Path.Combine(filenames[0], filename) : filenames[0];
             }, txtDatabase.Text);
         }
 
@@ -444,7 +444,7 @@ namespace Client.Views.DataSources
             // Sizes are in megabytes of 1,000,000 bytes; a 25,000,000 byte file gives 25.0.
             var before = FileUtils.GetFileSize(file) / 1000000.0;
 
-            UIService.ShowWaitProgress(MsgResources.ProcessingFile, () =>
+            Kernel.UIService.ShowWaitProgress(MsgResources.ProcessingFile, () =>
             {
                 try
                 {

@@ -489,7 +489,7 @@ namespace Client.Views.DetailViews
 
                     using (var waitDialog = new WaitProgressHandler(MsgResources.SavingAttachment))
                     {
-                        ConnectionManager.DataSource.Attachment.UpdateAttachment(this.CurrentAttachmentItem, System.IO.Path.GetFileName(filenames[0]), filePath: filenames[0]);
+                        ConnectionManager.DataSource.Attachment.UpdateAttachment(this.CurrentAttachmentItem, System.IO.Path.GetFileName(filenames[0]), null, filenames[0]);
                         LogManager.LogAttachmentDocumentUpdated(this.Engine, this.Engine.FindConnection(this.CurrentAttachmentItem.ConnectionID), this.CurrentAttachmentItem.Title);
                     }
 

@@ -21,6 +21,11 @@ namespace Client.Views.DetailViews
 
         }
 
+        /// <summary>The other version's form, without an engine: the current UI engine's.</summary>
+        public MetaStatisticsView() : this((ConnectionEngine)null)
+        {
+        }
+
         private MetaStatisticsView(ConnectionEngine engine, Builder builder) : base(engine, builder.GetRawOwnedObject(nameof(MetaStatisticsView)))
         {
             builder.Autoconnect(this);

@@ -18,6 +18,7 @@ using static Client.Utils.WidgetUtils;
 using EventMask = Gdk.EventMask;
 using Image = Gdk.Pixbuf;
 using IEmbeddedView = Client.Interfaces.IEmbeddedView;
+using IFormConnectionContainer = Client.Interfaces.IFormConnectionContainer;
 using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
 namespace Client.Views.Embedded;
@@ -80,7 +81,7 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
     public virtual bool IsRDP => false;
     public ConnectionEngine Engine { get; private set; }
     public void ClearEngine(bool doOnEngineChanged = true) => Engine = ConnectionEngine.Dummy;
-    public virtual string? Title { get => title ??= !string.IsNullOrEmpty(Connection?.TabTitle) ? Connection!.TabTitle : Connection?.Name ?? string.Empty; protected set { title = value; if (EmbeddedViewManager.IsUndocked(this)) { ((Gtk.Window)Toplevel!).Title = value; GetParentOfType<Notebook>(this)?.SetTabLabelText(this, value); } else if (EmbeddedViewManager.MainTabContainer.Children.Contains(this)) EmbeddedViewManager.MainTabContainer.SetTabLabelText(this, value); } }
+    public virtual string? Title { get => title ??= !string.IsNullOrEmpty(Connection?.TabTitle) ? Connection!.TabTitle : Connection?.Name ?? string.Empty; protected set { title = value; if (EmbeddedViewManager.IsUndocked(this)) { ((Gtk.Window)Toplevel!).Title = value; this.GetParentOfType<Notebook>()?.SetTabLabelText(this, value); } else if (EmbeddedViewManager.MainTabContainer.Children.Contains(this)) EmbeddedViewManager.MainTabContainer.SetTabLabelText(this, value); } }
     public virtual string CustomTooltip => string.Empty;
     public new int Width => AllocatedWidth;
     protected DisplayStyle DisplayStyle { get; set; }
@@ -125,8 +126,8 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
 
         Gtk.Window undockedWindow = EmbeddedViewManager.GetUndockedWindow();
         Notebook newNotebook = EmbeddedViewManager.InsertNewNotebookInWindow(undockedWindow);
-        Notebook oldNotebook = GetParentOfType<Notebook>(this)!;
-        TabPage oldTabPage = GetParentOfType<TabPage>(this)!;
+        Notebook oldNotebook = this.GetParentOfType<Notebook>()!;
+        TabPage oldTabPage = this.GetParentOfType<TabPage>()!;
 
         // The size is read before DetachTab, so the new window matches the size the view had while
         // docked.
@@ -169,14 +170,14 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
 
     public void ToggleFullScreen(bool value)
     {
-        Gtk.Window? window = GetParentOfType<Gtk.Window>(this);
-        Notebook? notebook = GetParentOfType<Notebook>(this);
+        Gtk.Window? window = this.GetParentOfType<Gtk.Window>();
+        Notebook? notebook = this.GetParentOfType<Notebook>();
 
         if (notebook is null) return;
 
         // The handler goes on a widget that already receives pointer motion, or on this view,
         // whose mask Initialize sets.
-        Widget widgetWithEvents = Find(this, w => w.Events.HasFlag(EventMask.PointerMotionMask)) ?? this;
+        Widget widgetWithEvents = this.Find(w => w.Events.HasFlag(EventMask.PointerMotionMask)) ?? this;
 
         // The visible state starts from the notebook's current state, so MotionEvent hides or
         // shows relative to it.
@@ -203,14 +204,14 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
         {
             if (value)
             {
-                if (!IsFullscreen(window))
+                if (!window.IsFullscreen())
                 {
                     window!.Fullscreen();
                 }
             }
             else
             {
-                if (IsFullscreen(window))
+                if (window.IsFullscreen())
                 {
                     window!.Unfullscreen();
                     // Leaving fullscreen maximizes the window instead of restoring its earlier
@@ -227,7 +228,7 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
         isFullscreen = value;
     }
 
-    public bool IsContentFocused() => IsChildFocused(this);
+    public bool IsContentFocused() => this.IsChildFocused();
 
     public virtual Menu GetEmbeddedMenu() => UIManager.EmbeddedMenuManager.GetActionsMenu(Engine, this);
     public virtual MenuItem[] GetSpecialCommands() => Array.Empty<MenuItem>();
@@ -238,7 +239,7 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
     /// </summary>
     public virtual ThumbnailInfo GetThumbnail(int width, int height)
     {
-        if (!IsChildFocused(this))
+        if (!this.IsChildFocused())
         {
             if (lastThumbnailImage is null)
             {
@@ -249,7 +250,7 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
             return new ThumbnailInfo(this, lastThumbnailImage.Copy().ScaleSimple(width, height, InterpType.Bilinear));
         }
 
-        Image image = GetPixbuf(this, width, height);
+        Image image = this.GetPixbuf(width, height);
         // The caller gets the captured image and the cache keeps a copy.
         lastThumbnailImage = image.Copy();
 
@@ -282,8 +283,14 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
         EngineCurrencyManager.AssertNotNull(ref engine, true);
         LoadEngine(engine);
         Connection = connection;
-        return true;
+        return Setup(connection, mode);
     }
+
+    /// <summary>
+    /// The form without the engine that views of the other version override: the engine form ends with it, once the
+    /// engine is loaded.
+    /// </summary>
+    public virtual bool Setup(Connection connection, OpenConnectionMode mode) => true;
 
     public virtual void Terminate()
     {
@@ -402,7 +409,7 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
             // Returns until the view is inside a window, and while Undock is moving it. Otherwise
             // it brings the motion handler in line with the window's fullscreen state.
             if (Toplevel is not Gtk.Window window || isUpdatingWindowState) return;
-            ToggleFullScreen(IsFullscreen(window));
+            ToggleFullScreen(window.IsFullscreen());
         }
         catch (GLib.MissingIntPtrCtorException)
         {
@@ -420,8 +427,8 @@ public abstract class BaseEmbeddedView : EventBox, IEmbeddedView, IBaseEmbeddedV
         // Y=0.5 shows them, Y=3 keeps them, and Y=10 hides them.
         tabsVisible = mousePosY switch
         {
-            < 1 => tabsVisible || (GetParentOfType<Notebook>(this)!.ShowTabs = true),
-            > 5 => tabsVisible && (GetParentOfType<Notebook>(this)!.ShowTabs = false),
+            < 1 => tabsVisible || (this.GetParentOfType<Notebook>()!.ShowTabs = true),
+            > 5 => tabsVisible && (this.GetParentOfType<Notebook>()!.ShowTabs = false),
             _ => tabsVisible
         };
     }

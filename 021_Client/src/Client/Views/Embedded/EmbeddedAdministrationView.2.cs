@@ -6,6 +6,7 @@ using Client.Interfaces;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -90,7 +91,7 @@ namespace Client.Views.Embedded
             UIManager.ShowSavePanel(new[] { ".htm" }, UIResources.lblAdministration + ".htm", file =>
             {
                 // A name without an extension gets .htm.
-                if (string.IsNullOrEmpty(Path.GetExtension(file)))
+                if (string.IsNullOrEmpty(System.IO.Path.GetExtension(file)))
                     file += ".htm";
                 try
                 {

@@ -487,7 +487,7 @@ namespace Client.Views.Embedded
                     }
                     else
                     {
-                        UIService.ShowSilentErrorMessage(errorMessage);
+                        Kernel.UIService.ShowSilentErrorMessage(errorMessage);
                     }
 
                     break;
@@ -499,7 +499,7 @@ namespace Client.Views.Embedded
                     // ignored.
                     this.userInitiatedDisconnect = true;
 
-                    UIService.ShowSilentErrorMessage(MsgResources.DisconnectedFromRemoteHost);
+                    Kernel.UIService.ShowSilentErrorMessage(MsgResources.DisconnectedFromRemoteHost);
                     break;
                 default:
                     LogManager.LogSilentError(errorMessage);

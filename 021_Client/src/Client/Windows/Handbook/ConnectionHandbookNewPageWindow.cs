@@ -58,7 +58,7 @@ namespace Client.Windows.Handbook
 
 			chkAddAsLastPage.Active = OptionManager.OptionExtension.NewHandbookAddAsLastPage;
 			chkSetAsNewDefault.Active = OptionManager.OptionExtension.NewHandbookSetAsNewDefault;
-			cbDocumentationDefaultTemplate.PopulateLocalized(value => value == rootConnection.Root.HandbookTemplateType);
+			cbDocumentationDefaultTemplate.PopulateLocalized<HandbookTemplateType>(value => value == rootConnection.Root.HandbookTemplateType);
 
 			// Inherit is resolved to the inherited type because Inherit is excluded from the
 			// combo's choices below.
@@ -210,7 +210,7 @@ namespace Client.Windows.Handbook
                 // Password pages only offer WithNone preselected; other types preselect
                 // WithLastUsed and leave WithNone out of the list.
                 storeDocumentationDefaultTemplate.Clear();
-                cbDocumentationDefaultTemplate.PopulateLocalized(value => value == HandbookTemplateType.WithNone);
+                cbDocumentationDefaultTemplate.PopulateLocalized<HandbookTemplateType>(value => value == HandbookTemplateType.WithNone);
             }
             else
             {

@@ -232,7 +232,7 @@ namespace Client.Windows.ImageManagement
             }
             catch (Exception ex)
             {
-                UIService.ShowErrorMessage(MsgResources.ImageFormatIsNotSupported, quitApp: false);
+                Kernel.UIService.ShowErrorMessage(MsgResources.ImageFormatIsNotSupported, quitApp: false);
                 LogManager.LogDebug(ex);
             }
         }

@@ -132,7 +132,7 @@ namespace Client.Windows.Import
                 Connection = connection
             };
 
-            ConnectionEditorResult results = UIService.ShowConnectionEditor(Engine, parameters) as ConnectionEditorResult;
+            ConnectionEditorResult results = Kernel.UIService.ShowConnectionEditor(Engine, parameters) as ConnectionEditorResult;
             if (results == null)
             {
                 return;
@@ -206,7 +206,7 @@ namespace Client.Windows.Import
             {
                 if (!Engine.DataSource.PreValidateImportedIDsForMoveVaultViolations(Engine, SelectedImportItems.Select(i => i.Tag).OfType<Connection>().Select(c => c.ID).ToList(), Engine.Context.IsAdministrator))
                 {
-                    UIService.ShowMessage(MsgResources.WeAreUnableToImportTheseEntriesDueToTheIDsAlreadyExistingPleaseCheckChangeIDsToContinue);
+                    Kernel.UIService.ShowMessage(MsgResources.WeAreUnableToImportTheseEntriesDueToTheIDsAlreadyExistingPleaseCheckChangeIDsToContinue);
                     return;
                 }
             }

@@ -520,7 +520,7 @@ namespace Client.Windows.Management
             // saved.
             if (!this.ValidateJwtLicense(this.serialJwtValue))
             {
-                if (SystemManager.IsDevelopmentComputer && UIService.ControlPressed)
+                if (SystemManager.IsDevelopmentComputer && Kernel.UIService.ControlPressed)
                 {
                     LogManager.LogDebug("Allow devs to save expired licenses for tests", DebugLevel.Warning);
                     return true;

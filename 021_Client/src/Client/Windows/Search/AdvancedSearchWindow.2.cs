@@ -767,51 +767,51 @@ namespace Client.Windows.Search
 				case SearchItemType.LinkGroupUserName:
 				case SearchItemType.SharedGroupUserName:
 				case SearchItemType.CompleteTokenSearch:
-					baseSearchItemView = new SearchItemTextView();
+					baseSearchItemView = new SearchItemTextView(this.Engine);
 					break;
 				case SearchItemType.CreatedDateTime:
 				case SearchItemType.UpdatedDateTime:
-					baseSearchItemView = new SearchItemDateTimeView();
+					baseSearchItemView = new SearchItemDateTimeView(this.Engine);
 					break;
 				case SearchItemType.ConnectionTypeDescriptor:
-					baseSearchItemView = new SearchItemComboBoxTextView(SearchConnectionTypeDescriptor.GetComboBoxContent());
+					baseSearchItemView = new SearchItemComboBoxTextView(this.Engine, SearchConnectionTypeDescriptor.GetComboBoxContent());
 					break;
 				case SearchItemType.ContactReferenceDescriptor:
-					baseSearchItemView = new SearchItemComboBoxTextView(SearchContactReferenceDescriptor.GetComboBoxContent(), false);
+					baseSearchItemView = new SearchItemComboBoxTextView(this.Engine, SearchContactReferenceDescriptor.GetComboBoxContent(), false);
 					break;
 				case SearchItemType.CustomFieldKeyValue:
-					baseSearchItemView = new SearchItemCustomFieldView();
+					baseSearchItemView = new SearchItemCustomFieldView(this.Engine);
 					break;
 				case SearchItemType.DomainDescriptor:
 					baseSearchItemView =
-						new SearchItemComboBoxTextView(SearchDomainDescriptor.GetComboBoxContent(), false);
+						new SearchItemComboBoxTextView(this.Engine, SearchDomainDescriptor.GetComboBoxContent(), false);
 					break;
 				case SearchItemType.HostDescriptor:
 					baseSearchItemView =
-						new SearchItemComboBoxTextView(SearchHostDescriptor.GetComboBoxContent(), false);
+						new SearchItemComboBoxTextView(this.Engine, SearchHostDescriptor.GetComboBoxContent(), false);
 					break;
 				case SearchItemType.IndicateEncryptedCredentials:
-					baseSearchItemView = new SearchItemBoolView();
+					baseSearchItemView = new SearchItemBoolView(this.Engine);
 					break;
 				case SearchItemType.KeywordDescriptor:
-					baseSearchItemView = new SearchItemKeywordView();
+					baseSearchItemView = new SearchItemKeywordView(this.Engine);
 					break;
 				case SearchItemType.OS:
 					baseSearchItemView =
-						new SearchItemComboBoxTextView(SearchOSDescriptor.GetComboBoxContent(), false);
+						new SearchItemComboBoxTextView(this.Engine, SearchOSDescriptor.GetComboBoxContent(), false);
 					break;
 				case SearchItemType.PasswordStrength:
-					baseSearchItemView = new SearchItemComboBoxTextView(SearchPasswordStrengthDescriptor.GetPasswordStrengthItems(), true);
+					baseSearchItemView = new SearchItemComboBoxTextView(this.Engine, SearchPasswordStrengthDescriptor.GetPasswordStrengthItems(), true);
 					break;
 				case SearchItemType.ServerRole:
 					baseSearchItemView =
-						new SearchItemComboBoxTextView(SearchServerRoleDescriptor.GetComboBoxContent(), true, true, SearchItemText.Default);
+						new SearchItemComboBoxTextView(this.Engine, SearchServerRoleDescriptor.GetComboBoxContent(), true, true, SearchItemText.Default);
 					break;
 				case SearchItemType.TCPStatus:
-					baseSearchItemView = new SearchItemComboBoxTextView(EnumHelper.GetEnumStringArray<ConnectionStatusBehavior>());
+					baseSearchItemView = new SearchItemComboBoxTextView(this.Engine, EnumHelper.GetEnumStringArray<ConnectionStatusBehavior>());
 					break;
 				case SearchItemType.UrlStringDescriptor:
-					baseSearchItemView = new SearchItemComboBoxTextView(SearchUrlDescriptor.GetComboBoxContent(), false);
+					baseSearchItemView = new SearchItemComboBoxTextView(this.Engine, SearchUrlDescriptor.GetComboBoxContent(), false);
 					break;
 				default:
 					throw new ArgumentOutOfRangeException(nameof(searchType), searchType, null);

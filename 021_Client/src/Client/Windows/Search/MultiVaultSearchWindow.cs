@@ -247,7 +247,7 @@ namespace Client.Windows.Search
 
             this.gridSearch.Add(comboBox);
             this.gridSearch.AttachNextTo(box, comboBox, PositionType.Right, 1, 1);
-            comboBox.PopulateLocalized<SearchItemType>(value => value == searchItemType, exclude: caseSearch.ToArray());
+            comboBox.PopulateLocalized<SearchItemType>(value => value == searchItemType, excludedValues: caseSearch.ToArray());
 
             this.SetControlStates();
         }
@@ -325,10 +325,10 @@ namespace Client.Windows.Search
 
             // The first row defaults to ExternalVaultParameter and the others to Disable.
             // ResetCombobox uses the same defaults.
-            this.cbSearchField0.PopulateLocalized<SearchItemType>(value => value == SearchItemType.ExternalVaultParameter, exclude: globalSearch.ToArray());
-            this.cbSearchField1.PopulateLocalized<SearchItemType>(value => value == SearchItemType.Disable, exclude: globalSearch.ToArray());
-            this.cbSearchField2.PopulateLocalized<SearchItemType>(value => value == SearchItemType.Disable, exclude: globalSearch.ToArray());
-            this.cbSearchField3.PopulateLocalized<SearchItemType>(value => value == SearchItemType.Disable, exclude: globalSearch.ToArray());
+            this.cbSearchField0.PopulateLocalized<SearchItemType>(value => value == SearchItemType.ExternalVaultParameter, excludedValues: globalSearch.ToArray());
+            this.cbSearchField1.PopulateLocalized<SearchItemType>(value => value == SearchItemType.Disable, excludedValues: globalSearch.ToArray());
+            this.cbSearchField2.PopulateLocalized<SearchItemType>(value => value == SearchItemType.Disable, excludedValues: globalSearch.ToArray());
+            this.cbSearchField3.PopulateLocalized<SearchItemType>(value => value == SearchItemType.Disable, excludedValues: globalSearch.ToArray());
         }
 
         private void LoadOptions()

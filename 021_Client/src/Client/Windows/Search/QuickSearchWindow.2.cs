@@ -18,6 +18,7 @@ using Gdk;
 using Gtk;
 using Key = Gdk.Key;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using IFormConnectionContainer = Client.Interfaces.IFormConnectionContainer;
 
 namespace Client.Windows.Search
 {

@@ -442,7 +442,7 @@ namespace Client.Windows.Select
                     includeEntryType = string.IsNullOrWhiteSpace(entry.MasterSubType) || Enum.TryParse(entry.MasterSubType, out CredentialResolverConnectionType credType) && credType == CredentialResolverConnectionType.Manual;
                     if (!includeEntryType)
                     {
-                        UIService.ShowWarningMessage(MsgResources.ThisCredentialTypeIsNotSupported, false);
+                        Kernel.UIService.ShowWarningMessage(MsgResources.ThisCredentialTypeIsNotSupported, false);
                     }
 
                     break;

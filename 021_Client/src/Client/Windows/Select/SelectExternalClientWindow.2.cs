@@ -157,7 +157,7 @@ namespace Client.Windows.Select
             // disk, then confirms to the user.
             OptionManager.Options.DefaultRDPClientOptions = this.RDPClientOptions;
             OptionManager.SaveOptions();
-            UIService.ShowMessage(MsgResources.OptionSaved);
+            Kernel.UIService.ShowMessage(MsgResources.OptionSaved);
         }
 
         private void OnSelect(object sender, RowActivatedArgs args)
@@ -197,7 +197,7 @@ namespace Client.Windows.Select
         
         private void OnBrowseCustom(object sender, EventArgs args)
         {
-            UIService.ShowOpenPanel(FilterConsts.ALL_FILES_FILTER, false, (files) =>
+            Kernel.UIService.ShowOpenPanel(FilterConsts.ALL_FILES_FILTER, false, (files) =>
             {
                 string file = files.FirstOrDefault();
                 if (string.IsNullOrEmpty(file))

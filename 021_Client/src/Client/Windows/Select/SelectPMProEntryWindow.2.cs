@@ -159,7 +159,7 @@ namespace Client.Windows.Select
 
         private void LoadItemsInTreeView()
         {
-            UIService.ShowWaitProgress(string.Empty);
+            Kernel.UIService.ShowWaitProgress(string.Empty);
 
             // Each read of PMProWebUrlWithPort may resolve the host again, and the account loop
             // reads it once per resource.

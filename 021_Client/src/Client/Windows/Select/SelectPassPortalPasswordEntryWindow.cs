@@ -159,7 +159,7 @@ namespace Client.Windows.Select
 
                 if (this.requestUserResult.Response == false)
                 {
-                    UIService.ShowErrorMessage(this.requestUserResult.Message);
+                    Kernel.UIService.ShowErrorMessage(this.requestUserResult.Message);
                     return;
                 }
 
@@ -167,35 +167,35 @@ namespace Client.Windows.Select
                 var authenticationResult = PassPortalHelper.GetAuthenticationToken(this.url, this.requestUserResult.Key, this.requestUserResult.Secret);
                 if (authenticationResult.Response == false)
                 {
-                    UIService.ShowErrorMessage(authenticationResult.Message);
+                    Kernel.UIService.ShowErrorMessage(authenticationResult.Message);
                     return;
                 }
 
                 var clientsResult = PassPortalHelper.GetClients(this.url, authenticationResult.Token, authenticationResult.UserId);
                 if (clientsResult.Response == false)
                 {
-                    UIService.ShowErrorMessage(clientsResult.Message);
+                    Kernel.UIService.ShowErrorMessage(clientsResult.Message);
                     return;
                 }
 
                 PassPortalClient[] clients = clientsResult.Clients;
                 if (clients == null)
                 {
-                    UIService.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.UnableToFetchTheClients);
+                    Kernel.UIService.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.UnableToFetchTheClients);
                     return;
                 }
 
                 // An empty client array gets its own message, distinct from a failed fetch.
                 if (clients.Any() == false)
                 {
-                    UIService.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.NoAssignedClientsCouldBeFound);
+                    Kernel.UIService.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.NoAssignedClientsCouldBeFound);
                     return;
                 }
 
                 var folderResult = PassPortalHelper.GetFolders(this.url, authenticationResult.Token);
                 if (folderResult.Response == false)
                 {
-                    UIService.ShowErrorMessage(folderResult.Message);
+                    Kernel.UIService.ShowErrorMessage(folderResult.Message);
                     return;
                 }
                 
@@ -250,14 +250,14 @@ namespace Client.Windows.Select
 
                     if (this.requestUserResult.Response == false)
                     {
-                        UIService.ShowErrorMessage(this.requestUserResult.Message);
+                        Kernel.UIService.ShowErrorMessage(this.requestUserResult.Message);
                         return;
                     }
 
                     var authenticationResult = PassPortalHelper.GetAuthenticationToken(this.url, this.requestUserResult.Key, this.requestUserResult.Secret);
                     if (authenticationResult.Response == false)
                     {
-                        UIService.ShowErrorMessage(authenticationResult.Message);
+                        Kernel.UIService.ShowErrorMessage(authenticationResult.Message);
                         return;
                     }
 

@@ -123,7 +123,7 @@ namespace Client.Windows.Select
 
         private void LoadItemsInTreeView(KeyValuePair<string, RDMPasswordList>[] itemKeyValuePairs)
         {
-            UIService.ShowWaitProgress(string.Empty);            
+            Kernel.UIService.ShowWaitProgress(string.Empty);            
             
             // Clearing first makes each load replace the rows instead of adding to them.
             storeVault.Clear();

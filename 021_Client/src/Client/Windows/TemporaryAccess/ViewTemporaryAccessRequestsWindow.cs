@@ -114,7 +114,7 @@ namespace Client.Windows.TemporaryAccess
 
             // The status combo is populated before the first refresh so the Status filter already
             // holds the initial value.
-            WidgetUtils.PopulateLocalized(cbStatus, r => r == this.status);
+            WidgetUtils.PopulateLocalized<AccessRequestStatus>(cbStatus, r => r == this.status);
 
             // Clicking the first column header applies the initial sort on each list.
             tvRequestsReceived.Columns[0].Click();

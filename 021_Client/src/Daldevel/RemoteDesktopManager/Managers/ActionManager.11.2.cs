@@ -28,9 +28,15 @@ using Daldevel.Text;
 using Daldevel.Utils;
 using Gtk;
 using RemoteDesktopManager.AddOn;
+using Client.Windows;
+using Client.Windows.DaldevelSend;
+using Client.Windows.Management;
+using Client.Views.Embedded;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
+    using TerminalCommandPaletteWindow = Client.Windows.TerminalCommandPaletteWindow;
+
     #region UI Rule
     public static partial class ActionManager
     {

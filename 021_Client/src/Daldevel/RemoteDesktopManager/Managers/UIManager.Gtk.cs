@@ -15,6 +15,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         private static readonly Stack<Window> parents = new Stack<Window>();
 
+        private static readonly object readyLock = new object();
+
+        private static bool ready;
+
         /// <summary>
         /// Opens the chooser in startingFolder ("~" is the home folder, a file stands for its
         /// folder); a folder that doesn't exist leaves GTK's default.
@@ -60,6 +64,27 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         extension(UIManager)
         {
+            /// <summary>
+            /// Set once the main window has loaded; the splash screen waits for it.
+            /// </summary>
+            public static bool Ready
+            {
+                get
+                {
+                    lock (readyLock)
+                    {
+                        return ready;
+                    }
+                }
+                set
+                {
+                    lock (readyLock)
+                    {
+                        ready = value;
+                    }
+                }
+            }
+
             /// <summary>
             /// Each RegisterModalWindow needs one matching UnregisterModalWindow.
             /// </summary>

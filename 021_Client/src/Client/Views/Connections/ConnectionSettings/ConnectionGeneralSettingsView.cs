@@ -526,7 +526,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
 		private void FillDisplayMonitor()
 		{
-			WidgetUtils.PopulateLocalized<DisplayMonitor>(this.cbDisplayMonitor, value => value == this.Connection.DisplayMonitor, DisplayMonitor.PrimaryMonitor);
+			WidgetUtils.PopulateLocalized<DisplayMonitor>(this.cbDisplayMonitor, value => value == this.Connection.DisplayMonitor, [DisplayMonitor.PrimaryMonitor]);
 		}
 
 		private CredentialSourceMode GetCurrentCredentialSourceMode()
@@ -670,7 +670,7 @@ namespace Client.Views.Connections.ConnectionSettings
 					return;
 				}
 
-				group = browser.CurrentGroup.SanitizeGroup();
+				group = GroupConnectionTypeManager.SanitizeGroup(browser.CurrentGroup);
 			}
 
 			// If we are using departments, we removed it from the group, because it have been added in the SelectGroupView.

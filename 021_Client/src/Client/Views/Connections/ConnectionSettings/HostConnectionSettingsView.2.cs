@@ -158,7 +158,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
         private void BrowseHosts(object sender, EventArgs args)
         {
-            var hostname = UIService.SelectHost(null);
+            var hostname = Kernel.UIService.SelectHost(null);
 
             // A cancelled or empty selection keeps the current host.
             if (!string.IsNullOrEmpty(hostname))

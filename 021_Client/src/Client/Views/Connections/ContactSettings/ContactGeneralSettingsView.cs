@@ -3,6 +3,8 @@ using System.Linq;
 using System.Collections.Generic;
 
 using Gtk;
+using Image = Daldevel.Drawing.Image;
+using RemoteDesktopManager.AddOn;
 
 using Daldevel.Drawing;
 using Daldevel.RemoteDesktopManager;

@@ -144,7 +144,7 @@ namespace Client.Views.Connections.ContactSettings
         /// Holds the credentials edited through the credentials dialog until they are written back
         /// in SaveInConnection; LoadSettings replaces it whenever a connection is present.
         /// </summary>
-        private RemoteDesktopManager.AddOn.CredentialInfo credentialInfo = new RemoteDesktopManager.AddOn.CredentialInfo();
+        private global::RemoteDesktopManager.AddOn.CredentialInfo credentialInfo = new global::RemoteDesktopManager.AddOn.CredentialInfo();
         #endregion
 
         public ContactSettingsView(Connection connection, ConnectionEditMode connectionEditMode, bool isAsset = false) :

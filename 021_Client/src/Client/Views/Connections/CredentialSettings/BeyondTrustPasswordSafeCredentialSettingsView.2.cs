@@ -220,7 +220,7 @@ namespace Client.Views.Connections.CredentialSettings
 				ApplicationAPIKey = this.txtApplicationAPIKey.Password
 			});
 
-			var result = UIService.SelectBeyondTrustSafePassword(beyondTrustConsoleReader);
+			var result = Kernel.UIService.SelectBeyondTrustSafePassword(beyondTrustConsoleReader);
 
 			if (result.Canceled)
 				return;

@@ -545,7 +545,7 @@ namespace Client.Views.Connections.CredentialSettings
                 // come from the settings object loaded just above. These may differ, and the
                 // dialog's changes are not reloaded into settings.
                 if (string.IsNullOrEmpty(DataSourceManager.UserSettings.CyberArkUsername))
-                    if (!UIService.ShowMyAccountSettings(MyAccountSettingsType.CyberArk, Engine))
+                    if (!Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.CyberArk, Engine))
                         return;
                 username = settings.CyberArkUsername;
                 password = settings.CyberArkPassword;

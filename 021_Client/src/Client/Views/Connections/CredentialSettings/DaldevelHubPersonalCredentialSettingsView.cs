@@ -90,7 +90,7 @@ namespace Client.Views.Connections.CredentialSettings
 
     private void ShowSelectEntryDialog(string server, string username, Vault userVault)
     {
-      ISelectDaldevelHubEntry daldevelHubEntry = UIService.ShowSelectDaldevelHubEntry(this.Engine, server, username, userVault, true, null != userVault, false);
+      ISelectDaldevelHubEntry daldevelHubEntry = Kernel.UIService.ShowSelectDaldevelHubEntry(this.Engine, server, username, userVault, true, null != userVault, false);
       // A cancelled dialog or no selection keeps the current entry name and ID.
       if (daldevelHubEntry.Canceled || null == daldevelHubEntry.SelectedEntry)
         return;
@@ -108,7 +108,7 @@ namespace Client.Views.Connections.CredentialSettings
         DataSourceUserSettings userSettings = MyAccountSettingsManager.GetUserSettings(this.Engine, this.Engine.Context.UserSettings.HubPersonalSaveLocation);
         // With no stored Hub username the account settings dialog is offered; if it is closed
         // without success the browse stops.
-        if (string.IsNullOrEmpty(userSettings.HubPersonalUsername) && !UIService.ShowMyAccountSettings(this.Engine, MyAccountSettingsType.HubPersonal))
+        if (string.IsNullOrEmpty(userSettings.HubPersonalUsername) && !Kernel.UIService.ShowMyAccountSettings(this.Engine, MyAccountSettingsType.HubPersonal))
           return;
         username = userSettings.HubPersonalUsername;
       }

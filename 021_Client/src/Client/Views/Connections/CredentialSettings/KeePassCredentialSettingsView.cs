@@ -272,7 +272,7 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
 
             // If the account has no database file, the account settings dialog is offered. The
             // lookup stops only if that dialog returns false.
-            if (string.IsNullOrEmpty(userSettings.KeePassFilename) && !UIService.ShowMyAccountSettings(Engine, MyAccountSettingsType.KeePass))
+            if (string.IsNullOrEmpty(userSettings.KeePassFilename) && !Kernel.UIService.ShowMyAccountSettings(Engine, MyAccountSettingsType.KeePass))
             {
                 return;
             }
@@ -297,7 +297,7 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
             // the lookup.
             if (chkAlwaysAskPassword.Active)
             {
-                var passwordAsk = UIService.ShowLoginPassword(BusinessResources.CredentialResolverConnectionType_KeePass, ImageResources.GetSvgLargeImage(SvgNames.Keepass), null, null, true);
+                var passwordAsk = Kernel.UIService.ShowLoginPassword(BusinessResources.CredentialResolverConnectionType_KeePass, ImageResources.GetSvgLargeImage(SvgNames.Keepass), null, null, true);
 
                 if (string.IsNullOrEmpty(passwordAsk))
                 {
@@ -318,7 +318,7 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
             };
         }
 
-        var selected = UIService.ShowSelectKeePassEntry(Engine, accountSettings);
+        var selected = Kernel.UIService.ShowSelectKeePassEntry(Engine, accountSettings);
 
         // A cancelled or empty selection leaves the current UUID and name untouched.
         if (selected.Canceled || selected.KeePassAccount == null)
@@ -355,7 +355,7 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
 
     private void OnClickedServerCredentials(object sender, System.EventArgs args)
     {
-        var login = UIService.ShowLoginUsernamePassword(Engine, ServerCredentialsUsername, ServerCredentialsPassword, UIResources.lblCredentials, ImageResources.GetSvgLargeImage(SvgNames.Keepass));
+        var login = Kernel.UIService.ShowLoginUsernamePassword(Engine, ServerCredentialsUsername, ServerCredentialsPassword, UIResources.lblCredentials, ImageResources.GetSvgLargeImage(SvgNames.Keepass));
 
         if (login.Cancel)
         {

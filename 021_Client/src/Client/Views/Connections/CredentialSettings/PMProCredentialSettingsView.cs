@@ -171,7 +171,7 @@ namespace Client.Views.Connections.CredentialSettings
         {
             if (string.IsNullOrEmpty(txtServiceURL.Text))
             {
-                UIService.ShowErrorMessage(MsgResources.TheServerUrlIsRequired);
+                Kernel.UIService.ShowErrorMessage(MsgResources.TheServerUrlIsRequired);
                 return false;
             }
             
@@ -183,7 +183,7 @@ namespace Client.Views.Connections.CredentialSettings
             
             if (string.IsNullOrEmpty(CurrentToken) && !chkAlwaysPromptMyAccountSettingsList.Active)
             {
-                UIService.ShowErrorMessage(MsgResources.TheUserNameIsRequired);
+                Kernel.UIService.ShowErrorMessage(MsgResources.TheUserNameIsRequired);
                 return false;
             }
             
@@ -194,7 +194,7 @@ namespace Client.Views.Connections.CredentialSettings
                     if (string.IsNullOrEmpty(this.pmProResourceID) 
                         || string.IsNullOrEmpty(this.pmProAccountID))
                     {
-                        UIService.ShowErrorMessage(MsgResources.CredentialIsRequired);
+                        Kernel.UIService.ShowErrorMessage(MsgResources.CredentialIsRequired);
                         return false;
                     }
                 }
@@ -213,7 +213,7 @@ namespace Client.Views.Connections.CredentialSettings
             string pmproLocalAuthToken = PMProManager.ResolveLocalToken(Engine, CurrentToken);
             if (pmproLocalAuthToken == null)
             {
-                UIService.ShowErrorMessage(MsgResources.TheAccesTokenIsMissingForThisWorkstation);
+                Kernel.UIService.ShowErrorMessage(MsgResources.TheAccesTokenIsMissingForThisWorkstation);
                 return false;
             }
 
@@ -248,7 +248,7 @@ namespace Client.Views.Connections.CredentialSettings
             if (!ResolveLocalAuthToken())
                 return;
 
-            ISelectPMProEntry form = UIService.ShowSelectPMProEntry(Engine, this.Credentials);
+            ISelectPMProEntry form = Kernel.UIService.ShowSelectPMProEntry(Engine, this.Credentials);
 
             if (!form.Canceled)
             {
@@ -265,7 +265,7 @@ namespace Client.Views.Connections.CredentialSettings
             {
                 if (!ValidationHelper.IsValidWebUrl(txtServiceURL.Text))
                 {
-                    UIService.ShowErrorMessage(MsgResources.ThisUrlIsInvalid);
+                    Kernel.UIService.ShowErrorMessage(MsgResources.ThisUrlIsInvalid);
                     return;
                 }
 

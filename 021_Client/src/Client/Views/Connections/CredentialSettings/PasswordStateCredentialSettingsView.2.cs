@@ -466,7 +466,7 @@ namespace Client.Views.Connections.CredentialSettings
 		{
 			if (string.IsNullOrEmpty(this.txtWebURL.Text))
 			{
-				UIService.ShowErrorMessage(MsgResources.TheServerUrlIsRequired);
+				Kernel.UIService.ShowErrorMessage(MsgResources.TheServerUrlIsRequired);
 				return false;
 			}
 
@@ -474,7 +474,7 @@ namespace Client.Views.Connections.CredentialSettings
 
 			if (string.IsNullOrEmpty(txtAPIKey.Text) && this.cbAPIMode.GetActiveIter(out IterAPIMode) && ((PasswordStateApiMode) this.cbAPIMode.Model.GetValue(IterAPIMode, COLUMN_APIMODE_VALUE)) == PasswordStateApiMode.ApiKey)
 			{
-				UIService.ShowErrorMessage(MsgResources.PasswordstateApiKeyIsRequired);
+				Kernel.UIService.ShowErrorMessage(MsgResources.PasswordstateApiKeyIsRequired);
 				return false;
 			}
 
@@ -552,11 +552,11 @@ namespace Client.Views.Connections.CredentialSettings
 
 			if (reader.Validate())
 			{
-				UIService.ShowMessage(MsgResources.ValidationSuccessful);
+				Kernel.UIService.ShowMessage(MsgResources.ValidationSuccessful);
 			}
 			else if(reader.LastError != null)
 			{
-				UIService.ShowErrorMessage(reader.LastError.Message);
+				Kernel.UIService.ShowErrorMessage(reader.LastError.Message);
 			}
 		}
 

@@ -155,7 +155,7 @@ namespace Client.Views.Connections.EventsSettings
             // Preselects the stored before-connection protocol.
             WidgetUtils.PopulateLocalized<InternetProtocol>(
                 comboBox: cbProtocol,
-                selectionIndexPredicate: value => value == Connection.Events.BeforeConnectionPortKnockProtocol);
+                isDefault: value => value == Connection.Events.BeforeConnectionPortKnockProtocol);
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Client.Utils;
 
 namespace Client.Views.Connections.VPNSettings
 {
@@ -165,6 +166,42 @@ namespace Client.Views.Connections.VPNSettings
             sbGoOnlineOnDisconnectDelay.Sensitive = chkGoOnlineOnDisconnectAfter.Active;
         }
 
+        /// <summary>
+        /// Shows the connection's VPN settings, the inverse of SaveInConnection: the command rows in
+        /// their saved order, then the check boxes, spin buttons and the two enum combos.
+        /// </summary>
+        private void LoadInControls()
+        {
+            var vpn = Connection.VPN;
+            storeCommands.Clear();
+            foreach (var command in vpn.VPNConnectionCommands ?? [])
+            {
+                storeCommands.AppendValues(command.Name, command.GetAfterConnectShellCommand("$GATEWAY$"), command.GetBeforeDisconnectShellCommand("$GATEWAY$"), command);
+            }
+
+            chkAfterConnectVpnCommandEnabled.Active = vpn.IsAfterConnectCommandEnabled;
+            chkBeforeDisconnectVpnCommandEnabled.Active = vpn.IsBeforeDisconnectCommandEnabled;
+            chkRunRoutesInBatch.Active = vpn.RunRoutesInBatch;
+            chkGoOfflineOnConnect.Active = vpn.GoOfflineOnConnect;
+            chkGoOnlineOnDisconnectAfter.Active = vpn.GoOnlineOnDisconnect;
+            sbGoOnlineOnDisconnectDelay.Value = vpn.GoOnlineOnDisconnectDelay;
+            chkUseAdapterToDetectOpened.Active = vpn.UseAdapterToDetectOpened;
+            chkEnableAutoDetectIsOnlineVPN.Active = vpn.EnableAutoDetectIsOnlineVPN == DefaultBoolean.Yes;
+            sbVPNExistingSessionWaitTime.Value = vpn.ExistingSessionWaitTime;
+            sbAdapterIPWaitTime.Value = vpn.AdapterIPWaitTime;
+            sbAdapterAfterIPDelayMilliseconds.Value = vpn.AdapterAfterIPDelayMilliseconds;
+            txtNetworkAdapter.Text = vpn.AdapterName ?? string.Empty;
+
+            // The check box has no stored flag of its own: a delay above 0 checks it.
+            chkCloseConnectionAfterTime.Active = vpn.CloseConnectionAfterTime > 0;
+            sbCloseConnectionAfterTime.Value = vpn.CloseConnectionAfterTime;
+
+            cbVPNReconnectMode.PopulateLocalized(vpn.ReconnectMode);
+            cbVPNTimeConfig.PopulateLocalized(vpn.VPNConnectionWaitType);
+            OnAfterExecuteWaitChange(this, EventArgs.Empty);
+            SetControlStates();
+        }
+
         #region Event
 
         private void OnAddCommand(object sender, EventArgs args)
@@ -182,7 +219,7 @@ namespace Client.Views.Connections.VPNSettings
                 var command = window.VpnConnectionCommand;
                 // The display columns show the commands with "$GATEWAY$" passed in place of a real
                 // gateway.
-                storeCommands.AppendValues(command.Name, command.GetAfterConnectCommand("$GATEWAY$"), command.GetBeforeDisconnectCommand("$GATEWAY$"), command);
+                storeCommands.AppendValues(command.Name, command.GetAfterConnectShellCommand("$GATEWAY$"), command.GetBeforeDisconnectShellCommand("$GATEWAY$"), command);
             }
             finally
             {
@@ -241,7 +278,7 @@ namespace Client.Views.Connections.VPNSettings
                 var updatedCommand = window.VpnConnectionCommand;
                 // The whole row is replaced, including the stored command object, so the display
                 // text and the saved value stay in step.
-                storeCommands.SetValues(iter, updatedCommand.Name, updatedCommand.GetAfterConnectCommand("$GATEWAY$"), updatedCommand.GetBeforeDisconnectCommand("$GATEWAY$"), updatedCommand);
+                storeCommands.SetValues(iter, updatedCommand.Name, updatedCommand.GetAfterConnectShellCommand("$GATEWAY$"), updatedCommand.GetBeforeDisconnectShellCommand("$GATEWAY$"), updatedCommand);
             }
             finally
             {

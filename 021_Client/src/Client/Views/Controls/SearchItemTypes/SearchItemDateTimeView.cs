@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using Client.Utils;
+using Core;
 
 namespace Client.Views.Controls.SearchItemTypes
 {

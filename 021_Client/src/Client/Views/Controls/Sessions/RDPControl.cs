@@ -985,7 +985,7 @@ namespace Client.Views.Controls.Sessions
 
         private void OnDefaultCursor()
         {
-            UIService.Invoke((System.Action) (() =>
+            Kernel.UIService.Invoke((System.Action) (() =>
             {
                 if (this.Window != null)
                     this.Window.Cursor = (Gdk.Cursor) null;
@@ -1022,7 +1022,7 @@ namespace Client.Views.Controls.Sessions
 
         private void OnNewCursor(long id, nint data, uint x, uint y, uint w, uint h, uint hotX, uint hotY)
         {
-            UIService.Invoke((System.Action) (() =>
+            Kernel.UIService.Invoke((System.Action) (() =>
             {
                 var cursor = new RDPCursor();
 
@@ -1108,7 +1108,7 @@ namespace Client.Views.Controls.Sessions
                 return;
             }
 
-            UIService.Invoke(delegate
+            Kernel.UIService.Invoke(delegate
             {
                 if (this.Window != null)
                 {

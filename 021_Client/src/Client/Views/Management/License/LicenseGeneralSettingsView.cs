@@ -275,7 +275,7 @@ namespace Client.Views.Management.License
             {
                 // On a development computer, holding Control lets an invalid licence be saved for
                 // testing.
-                if (SystemManager.IsDevelopmentComputer && UIService.ControlPressed)
+                if (SystemManager.IsDevelopmentComputer && Kernel.UIService.ControlPressed)
                 {
                     LogManager.LogDebug("Allow devs to save expired licenses for tests");
                     return true;

@@ -262,7 +262,7 @@ namespace Client.Views.Management.Role
         {
             if (this.DataSource.IsExpired)
             {
-                UIService.ShowExpiredSubscriptionMessage();
+                Kernel.UIService.ShowExpiredSubscriptionMessage();
                 return;
             }
 
@@ -354,7 +354,7 @@ namespace Client.Views.Management.Role
                 return;
             }
 
-            if (UIService.ShowYesNoQuestionMessage(string.Format(MsgResources.DoYouReallyWantToDeleteTheRoleX, userGroup.UserSecurity.Name)) !=
+            if (Kernel.UIService.ShowYesNoQuestionMessage(string.Format(MsgResources.DoYouReallyWantToDeleteTheRoleX, userGroup.UserSecurity.Name)) !=
                 DialogResult.Yes)
             {
                 return;

@@ -38,7 +38,7 @@ public class UserGeneralSettingsView : BaseView, ISettingPage, IEngine
 
         // Holding Control when the page is built unlocks the authentication type row for its whole
         // lifetime.
-        this.forceEnableAuthenticationType = UIService.ControlPressed;
+        this.forceEnableAuthenticationType = Kernel.UIService.ControlPressed;
         this.isNew = isNew;
         this.user = user;
 

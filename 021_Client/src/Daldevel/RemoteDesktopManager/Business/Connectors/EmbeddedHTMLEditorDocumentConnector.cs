@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 			}
 			catch (Exception)
 			{
-				UIService.ShowErrorMessage(MsgResources.InvalidTextRtfDocument);
+				Kernel.UIService.ShowErrorMessage(MsgResources.InvalidTextRtfDocument);
 				return null;
 			}
 		}

@@ -566,7 +566,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     
                     if (String.IsNullOrEmpty(powershellExecutable))
                     {
-                        UIService.ShowErrorMessage(String.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, "PowerShell"));
+                        Kernel.UIService.ShowErrorMessage(String.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, "PowerShell"));
                         return false;
                     }
 
@@ -576,7 +576,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     {
                         if (String.IsNullOrEmpty(OptionManager.Options.DefaultTerminalEmulator))
                         {
-                            UIService.ShowErrorMessage(String.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, UIResources.lblTerminalEmulator));
+                            Kernel.UIService.ShowErrorMessage(String.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, UIResources.lblTerminalEmulator));
                             PreferencesWindow preferencesWindow = new PreferencesWindow();
                             preferencesWindow.OpenPage(typeof(OthersSessionTypePreferencesView));
                             return false;
@@ -586,7 +586,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     return true;
             }
 
-            UIService.ShowErrorMessage(String.Format(MsgResources.XIsNotSupportedOnTheXPlatform, LocalizationManager.GetEnumText(connection.PowerShell.Version), ApplicationPlatform.CrossPlatform));
+            Kernel.UIService.ShowErrorMessage(String.Format(MsgResources.XIsNotSupportedOnTheXPlatform, LocalizationManager.GetEnumText(connection.PowerShell.Version), ApplicationPlatform.CrossPlatform));
             return false;
         }
 
@@ -601,7 +601,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             // An empty path means the configured terminal emulator was not found on this system.
             if (string.IsNullOrEmpty(terminalEmulatorPath))
             {
-                UIService.ShowErrorMessage(string.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, OptionManager.Options.DefaultTerminalEmulator));
+                Kernel.UIService.ShowErrorMessage(string.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, OptionManager.Options.DefaultTerminalEmulator));
                 return false;
             }
 

@@ -138,7 +138,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     if (errorInfo != null)
                     {
                         var error = new AppleScriptError(errorInfo);
-                        var result1 = UIService.ShowErrorMessage(error.BriefMessage);
+                        var result1 = Kernel.UIService.ShowErrorMessage(error.BriefMessage);
                     }
                 }
             }
@@ -160,10 +160,10 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 {
                     LogManager.LogInfo(string.Format("Trying to start: {0}, arguments: {1}", processInfo.FileName, processInfo.Arguments));
                 }
-                UIService.ShowWaitProgress(MsgResources.ClosingVPNConnection, new Action(
+                Kernel.UIService.ShowWaitProgress(MsgResources.ClosingVPNConnection, new Action(
                     () =>
                 {
-                    UIService.Sleep(200);
+                    Kernel.UIService.Sleep(200);
                     var process = System.Diagnostics.Process.Start(processInfo);
                     bool exited = process.WaitForExit(10000);
                     if (ignoreErrorCode)
@@ -184,7 +184,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             catch (Exception ex)
             {
                 LogManager.LogInfo(ex.ToString());
-                UIService.ShowErrorMessage(MsgResources.UnableToDisconnectVPN);
+                Kernel.UIService.ShowErrorMessage(MsgResources.UnableToDisconnectVPN);
                 return false;
             }
 
@@ -201,10 +201,10 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             {
                 StartProcessHelper startProcessHelper = new StartProcessHelper(processInfo);
 
-                UIService.ShowWaitProgress(MsgResources.OpeningVPNConnection, new Action(
+                Kernel.UIService.ShowWaitProgress(MsgResources.OpeningVPNConnection, new Action(
                     () =>
                 {
-                    UIService.Sleep(200);
+                    Kernel.UIService.Sleep(200);
                     if (OptionService.IsDebugLevel(DebugLevel.Debug))
                     {
                         LogManager.LogInfo(string.Format("Trying to start: {0}", processInfo.FileName));
@@ -222,11 +222,11 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 LogManager.LogInfo(ex.ToString());
                 if (OptionService.IsDebugLevel(DebugLevel.Debug))
                 {
-                    UIService.ShowErrorMessage(string.Format(MsgResources.UnableToConnectToTheVPNWithYX, processInfo.FileName, processInfo.Arguments));
+                    Kernel.UIService.ShowErrorMessage(string.Format(MsgResources.UnableToConnectToTheVPNWithYX, processInfo.FileName, processInfo.Arguments));
                 }
                 else
                 {
-                    UIService.ShowErrorMessage(string.Format(MsgResources.UnableToConnectVPNWithParameter, processInfo.FileName));
+                    Kernel.UIService.ShowErrorMessage(string.Format(MsgResources.UnableToConnectVPNWithParameter, processInfo.FileName));
                 }
 
             }
@@ -258,7 +258,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 // is silent apart from the result.
                 if (!string.IsNullOrEmpty(startProcessHelper.Message))
                 {
-                    UIService.ShowErrorMessage(startProcessHelper.Message + " " + UIResources.lblCode + " " + errorCode.ToString());
+                    Kernel.UIService.ShowErrorMessage(startProcessHelper.Message + " " + UIResources.lblCode + " " + errorCode.ToString());
                 }
             }
             return new VpnResult(connection, connection, vpnName, errorCode == 0, null, this.Application, this.ApplicationSubType);

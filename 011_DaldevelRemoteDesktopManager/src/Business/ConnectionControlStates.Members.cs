@@ -1,0 +1,25 @@
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The names another version's callers read for the states this class computes.
+    /// </summary>
+    public partial class ConnectionControlStates
+    {
+        public bool CanCheckOutChildConnectionManually => CanCheckOutChildLegacyConnectionManually;
+
+        public bool IsChildSelected => IsChildLegacySelected;
+
+        /// <summary>
+        /// Every selected entry (or the selected group) has the check-out it requires.
+        /// </summary>
+        public bool IsRequiredCheckOutFulfilled =>
+            ConnectionStateManager.IsRequiredCheckOutFulfilled(CurrentConnections, IsGroupSelected ? ConnectionWithGroup : currentConnection, IsGroupSelected, Engine);
+
+        /// <summary>
+        /// The VPN menu shows when one of its actions does.
+        /// </summary>
+        public bool IsVPNVisible => IsVPNOpenVisible || IsVPNCloseVisible || IsOpenWithoutVPNVisible;
+    }
+}

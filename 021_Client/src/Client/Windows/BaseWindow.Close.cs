@@ -1,0 +1,17 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Client.Windows
+{
+    public abstract partial class BaseWindow
+    {
+        /// <summary>
+        /// Asks the window to close, as its close button does (gtk_window_close, GTK 3.10, which GtkSharp 3.1.2's
+        /// Window lacks): the delete event runs first and may keep it open.
+        /// </summary>
+        public void Close() => gtk_window_close(Handle);
+
+        [DllImport("libgtk-3.so.0")]
+        private static extern void gtk_window_close(IntPtr window);
+    }
+}
