@@ -350,9 +350,21 @@ namespace Daldevel.UIGrid {
 
     public class UILabelCell : UICell
     {
-        public UILabelCell (string text, bool withColon = true)
+        public UILabelCell (string text, bool withColon = true, bool hidden = false, float leftPadding = 0f, float prefWidth = 0f, bool bold = false)
         {
             Initialize (text, withColon);
+
+            // A preferred width fixes the cell's width, as the width constructor does.
+            if (prefWidth > 0f) {
+                Width = prefWidth;
+                Flexible = false;
+            }
+
+            LeftPadding = leftPadding;
+            Visible = !hidden;
+
+            if (bold)
+                NativeLabel.Font = NSFont.BoldSystemFontOfSize (NSFont.SystemFontSize);
         }
 
         public UILabelCell (string text, float width, bool withColon = true) : base (width)
@@ -369,6 +381,16 @@ namespace Daldevel.UIGrid {
 
         public override NSView NativeView {
             get { return NativeLabel; }
+        }
+
+        /// <summary>
+        /// Sizes the label to its text and fixes that width, so the cell does not stretch.
+        /// </summary>
+        public void FitCellWidthToContent ()
+        {
+            NativeLabel.SizeToFit ();
+            Flexible = false;
+            Width = (float) NativeLabel.Frame.Width;
         }
 
         private void Initialize (string text, bool withColon)

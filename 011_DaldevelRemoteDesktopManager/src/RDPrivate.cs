@@ -61,6 +61,8 @@ namespace Daldevel.RemoteDesktopManager
 		OpenSSHFormat = OpenSSH,
 		UnlockedPrivateKey = 8,
 		UsePrivateKeyConnectionAndPassphrase = 9,
+		MyVaultPrivateKeyConnection = PrivateVault,
+		PrivateKeyFromVault = IdentityFromSearch,
 	}
 
 	/// <summary>

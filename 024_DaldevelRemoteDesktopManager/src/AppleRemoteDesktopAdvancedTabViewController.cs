@@ -7,6 +7,7 @@ using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Xamarin;
 using Daldevel.RemoteDesktopManager.Data;
+using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
 
 namespace Daldevel.RemoteDesktopManager {
     /// <summary>

@@ -4,6 +4,7 @@ using CoreGraphics;
 using Foundation;
 using AppKit;
 using WebKit;
+using WebView = WebKit.WebView;
 
 using Daldevel.Mac;
 using Daldevel.Utils;

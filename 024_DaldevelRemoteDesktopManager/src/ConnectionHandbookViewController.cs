@@ -994,7 +994,7 @@ namespace Daldevel.RemoteDesktopManager
 					// written into the per-connection subfolder. Attachments are downloaded and
 					// written again unless a file with the same name is in the temp directory
 					// itself.
-					if (!File.Exists(Utils.FileUtils.Combine(FileManager.TempDirectory, attachment.Filename)))
+					if (!File.Exists(Daldevel.Hub.Interoperability.Common.FileUtils.Combine(FileManager.TempDirectory, attachment.Filename)))
 					{
 						byte[] bytes = Kernel.DataSourceService.DataSource.Attachment.GetDocument(attachment);
 

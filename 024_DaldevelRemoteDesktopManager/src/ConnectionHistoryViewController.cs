@@ -411,12 +411,12 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            if (!Utils.AppKitUtils.ShowConfirmMessage(string.Format(MsgResources.DoYouReallyWantToDeleteXY, selections.Count, HeaderTitle.ToLower())))
+            if (!Daldevel.Utils.AppKitUtils.ShowConfirmMessage(string.Format(MsgResources.DoYouReallyWantToDeleteXY, selections.Count, HeaderTitle.ToLower())))
             {
                  return;
             }
 
-            Utils.AppKitUtils.ShowMessageTaskDialog(MsgResources.Deleting, () =>
+            Daldevel.Utils.AppKitUtils.ShowMessageTaskDialog(MsgResources.Deleting, () =>
             {
                 selections.ForEach(ch =>
                 {
@@ -484,12 +484,12 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            if (!Utils.AppKitUtils.ShowConfirmMessage(string.Format(MsgResources.DoYouReallyWantToDeleteXY, UIResources.lblAll.ToLower(), HeaderTitle.ToLower())))
+            if (!Daldevel.Utils.AppKitUtils.ShowConfirmMessage(string.Format(MsgResources.DoYouReallyWantToDeleteXY, UIResources.lblAll.ToLower(), HeaderTitle.ToLower())))
             {
                 return;
             }
 
-            Utils.AppKitUtils.ShowMessageTaskDialog(MsgResources.Deleting, () =>
+            Daldevel.Utils.AppKitUtils.ShowMessageTaskDialog(MsgResources.Deleting, () =>
             {
                 selections.ForEach(ch =>
                 {
@@ -631,7 +631,7 @@ namespace Daldevel.RemoteDesktopManager
 				// Saving the historical connection is what makes it the current version of the
 				// entry.
 				Kernel.ConnectionService.SaveConnection(source, lConnection, null, ConnectionDataSourceDestination.Auto, true);
-				Utils.AppKitUtils.ShowMessage(MsgResources.TheSessionHasBeenReverted);
+				Daldevel.Utils.AppKitUtils.ShowMessage(MsgResources.TheSessionHasBeenReverted);
 				RefreshData();
 				// NeedRefresh tells the caller the entry changed and its views must reload.
 				NeedRefresh = true;
@@ -639,7 +639,7 @@ namespace Daldevel.RemoteDesktopManager
             catch (Exception exception)
             {
 				LogManager.LogError(exception);
-				Utils.AppKitUtils.ShowMessage(MsgResources.UnableToResurrectTheSession);
+				Daldevel.Utils.AppKitUtils.ShowMessage(MsgResources.UnableToResurrectTheSession);
 				return;
 			}
         }
@@ -694,7 +694,7 @@ namespace Daldevel.RemoteDesktopManager
 				// Failures are counted as records selected minus records added. For example, 5
 				// selected and 3 added reports 3 restored and 2 failed, including any left out
 				// earlier.
-				Utils.AppKitUtils.ShowMessage(String.Format(MsgResources.XConnectionsWereResurrectedAndYConnectionsFailed, lImportResult.Added.Count(), records.Length - lImportResult.Added.Length));
+				Daldevel.Utils.AppKitUtils.ShowMessage(String.Format(MsgResources.XConnectionsWereResurrectedAndYConnectionsFailed, lImportResult.Added.Count(), records.Length - lImportResult.Added.Length));
 				RefreshData();
 				NeedRefresh = true;
 			}

@@ -1,3 +1,4 @@
+using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
 namespace Daldevel.RemoteDesktopManager
 {
 	using AppKit;
@@ -727,10 +728,10 @@ namespace Daldevel.RemoteDesktopManager
 					_selectedEncoding = 6;
 					_colorDepth = 4;
 					break;
-				case VNCEncoding.ZRLE:
+				case VNCEncoding.Zrle:
 					_colorDepth = 2;
 					break;
-				case VNCEncoding.ZLib:
+				case VNCEncoding.Zlib:
 					_colorDepth = 1;
 					break;
 				case VNCEncoding.Hextile:

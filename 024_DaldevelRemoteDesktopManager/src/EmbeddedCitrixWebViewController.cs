@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
+using WebKit;
 
 // ReSharper disable LocalizableElement
 namespace Daldevel.RemoteDesktopManager

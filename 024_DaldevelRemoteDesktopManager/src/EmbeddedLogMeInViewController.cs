@@ -2,6 +2,7 @@ using System;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using System.Timers;
 using WebKit;
+using WebView = WebKit.WebView;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Business;
 using Client.Controls;

@@ -13,6 +13,8 @@ using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;
 using AppKit;
+using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
+using TerminalLogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode;
 
 namespace Daldevel.RemoteDesktopManager
 {

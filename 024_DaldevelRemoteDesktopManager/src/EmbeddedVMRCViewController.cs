@@ -14,6 +14,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.VMware;
 using Daldevel.VMware;
 using VimApi;
+using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -128,7 +129,7 @@ namespace Daldevel.RemoteDesktopManager
             ci.CommandKeySymbol = VNCKeySymbol.V_XK_Super_L;
             ci.CtrlKeySymbol = VNCKeySymbol.V_XK_Control_L;
             ci.ShiftKeySymbol = VNCKeySymbol.V_XK_Shift_L;
-            ci.Encoding = VNCEncoding.ZRLE;
+            ci.Encoding = VNCEncoding.Zrle;
             ci.StartFullscreen = Connection.VMRC.Fullsreen;
 
             // If the view rejects the settings the relay stays running until Disconnecting

@@ -674,7 +674,7 @@ namespace Daldevel.RemoteDesktopManager
 		{			
 			// For example, with "app.log" the result is Combine(full path, "app") + formatted date
 			// + ".log". Callers keep only the name part, "app<date>".
-			return Daldevel.Utils.FileUtils.Combine(System.IO.Path.GetFullPath(path), Daldevel.Utils.FileUtils.GetFileNameWithoutExtension(path)) + FormatManager.FormatDate(DateTime.Today) + Daldevel.Utils.FileUtils.GetExtension(path);
+			return Daldevel.Hub.Interoperability.Common.FileUtils.Combine(System.IO.Path.GetFullPath(path), Daldevel.Hub.Interoperability.Common.FileUtils.GetFileNameWithoutExtension(path)) + FormatManager.FormatDate(DateTime.Today) + Daldevel.Hub.Interoperability.Common.FileUtils.GetExtension(path);
         }
 
         public class TableViewLogsDataSource : NSTableViewDataSource

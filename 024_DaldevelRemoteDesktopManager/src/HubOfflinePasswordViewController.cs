@@ -125,9 +125,9 @@ namespace Daldevel.RemoteDesktopManager
 			try {
 				// The key is derived from the UTF-8 password bytes with Argon2, using the
 				// parameters stored alongside the encrypted key.
-				var keyBytes = Utils.StringToUtf8ByteArray (this.password);
-				var encryptedBytes = Utils.DecodeFromBase64Url (LucidEncryptionContext.EncryptedPrivateKey);
-				var derivationParams = Argon2Parameters.FromByteArray (Utils.DecodeFromBase64Url (LucidEncryptionContext.DerivationParams));
+				var keyBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray (this.password);
+				var encryptedBytes = Daldevel.Cryptography.Utils.DecodeFromBase64Url (LucidEncryptionContext.EncryptedPrivateKey);
+				var derivationParams = Argon2Parameters.FromByteArray (Daldevel.Cryptography.Utils.DecodeFromBase64Url (LucidEncryptionContext.DerivationParams));
 				var derivedKey = Managed.DeriveKeyArgon2 (keyBytes, derivationParams);
 
 				var privateKeyBytes = Managed.Decrypt (encryptedBytes, derivedKey, null);

@@ -3356,3 +3356,215 @@ namespace Core.Extensions
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.Utils
+{
+}
+
+namespace Client.Services
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.UI
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentation
+{
+}
+
+namespace Daldevel.Mac
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Types
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Types.Protocols
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Enums
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.OSX
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Controls
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Drawing
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Http
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Mac
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.MacExtensions
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Network
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Observers
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.OptionExtensions
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.System
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.WebApi
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Extensions
+{
+}
+
+namespace Client.Services.Models
+{
+}
+
+namespace Client.Services.ViewModels
+{
+}
+
+namespace Daldevel.Mac.Forms
+{
+}
+
+namespace Daldevel.Mac.Forms.Controls
+{
+}
+
+namespace Daldevel.Mac.Forms.CustomClass
+{
+}
+
+namespace Daldevel.Mac.Forms.Delegates
+{
+}
+
+namespace Daldevel.Mac.Forms.Models
+{
+}
+
+namespace Daldevel.Mac.Forms.Services
+{
+}
+
+namespace Daldevel.Mac.UI
+{
+}
+
+namespace Daldevel.Mac.UI.Collections
+{
+}
+
+namespace Daldevel.Mac.UI.Collections.Databinding
+{
+}
+
+namespace Daldevel.Mac.UI.Controls
+{
+}
+
+namespace Daldevel.Mac.UI.Hub
+{
+}
+
+namespace Daldevel.Mac.UI.Types
+{
+}
+
+namespace Daldevel.Mac.UI.Utils
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentation.Avalonia.Extensions
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentation.Avalonia.Services
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentation.Common.Models
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentation.Models
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentation.ViewControllers.Extra
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentation.ViewModels.Applications
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentation.ViewModels
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentation.Views
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentation.macOS.Controls
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.UI.Controls.Connections.TreeView
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.UI.Controls
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.UI.GtkSharp.AddOn
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.UI.GtkSharp.Extensions
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.UI.PanelHandlers.Interfaces
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.UI.Shared
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.UI.macOS
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Unix
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.IOUtils
+{
+}
+

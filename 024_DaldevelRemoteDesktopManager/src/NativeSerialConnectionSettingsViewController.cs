@@ -8,6 +8,7 @@ using Client;
 using Daldevel.UIGrid;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
+using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
 
 namespace Daldevel.RemoteDesktopManager
 {

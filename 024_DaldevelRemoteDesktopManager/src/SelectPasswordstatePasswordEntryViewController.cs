@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // No selection yields null, which keeps the OK button disabled through
                 // SetControlStates.
-                if (Utils.ArrayUtils.IsNullOrEmpty(tcEntryTree.SelectedObjects))
+                if (Daldevel.Utils.ArrayUtils.IsNullOrEmpty(tcEntryTree.SelectedObjects))
                 {
                     return null;
                 }

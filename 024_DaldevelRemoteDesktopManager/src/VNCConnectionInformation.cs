@@ -1,5 +1,6 @@
 using System.Text;
 using Daldevel.RemoteDesktopManager.Business;
+using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -1069,6 +1069,20 @@ namespace Daldevel.Hub.Interoperability.Common
         }
 
         /// <summary>
+        /// Removes all illegal chars from a file path, and the given extra chars too
+        /// </summary>
+        public static string TrimIllegalChars(string value, string token, char[] extraIllegalChars)
+        {
+            value = TrimIllegalChars(value, token);
+            foreach (char c in extraIllegalChars ?? Array.Empty<char>())
+            {
+                value = value?.Replace(c.ToString(CultureInfo.InvariantCulture), token);
+            }
+
+            return value;
+        }
+
+        /// <summary>
         /// Removes all illegal chars from a file name
         /// </summary>
         /// <param name="value"></param>

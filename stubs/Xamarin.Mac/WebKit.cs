@@ -247,6 +247,8 @@ namespace WebKit
 		public virtual void Reload(NSObject sender) { }
 		public virtual WebPreferences Preferences { get; set; } = new WebPreferences();
 		public virtual DomDocument MainFrameDocument => MainFrame.DomDocument;
+		public virtual WebScriptObject WindowScriptObject => windowScriptObject ??= new WebScriptObject();
+		private WebScriptObject windowScriptObject;
 		public virtual string MainFrameTitle => string.Empty;
 		// No load succeeds here, so the back-forward list stays empty.
 		public virtual bool CanGoBack() => false;
@@ -297,6 +299,12 @@ namespace WebKit
 
 	public class DomDocument : NSObject
 	{
+	}
+
+	// The page's script scope: the stand-in view runs no script, so an evaluation yields no result.
+	public class WebScriptObject : NSObject
+	{
+		public virtual NSObject EvaluateWebScript(string script) => null;
 	}
 
 	public class DomHtmlElement : NSObject

@@ -13,6 +13,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Description { get; set; } = string.Empty;
 
         [DefaultValue("")]
+        public string DHCPRange { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string DHCPServer { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string FirewallZone { get; set; } = string.Empty;
+
+        [DefaultValue("")]
         public string Gateway { get; set; } = string.Empty;
 
         [DefaultValue("")]
@@ -26,5 +35,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue("")]
         public string Subnet { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string VlanID { get; set; } = string.Empty;
     }
 }

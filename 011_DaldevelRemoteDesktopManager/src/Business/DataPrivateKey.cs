@@ -25,6 +25,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public PrivateKeyType PrivateKeyType { get; set; }
 
         /// <summary>
+        /// Name looked up in the user's vault when the key comes from there.
+        /// </summary>
+        public string PrivateKeySearchString { get; set; }
+
+        /// <summary>
         /// True when both keys hold the same values (two nulls are equal).
         /// </summary>
         public static bool IsEqual(DataPrivateKey x, DataPrivateKey y)
@@ -35,7 +40,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             return x.PrivateKeyConnectionID == y.PrivateKeyConnectionID && x.PrivateKeyData == y.PrivateKeyData && x.PrivateKeyFileName == y.PrivateKeyFileName
                 && x.PrivateKeyOverrideDomain == y.PrivateKeyOverrideDomain && x.PrivateKeyOverridePassword == y.PrivateKeyOverridePassword
                 && x.PrivateKeyOverrideUsername == y.PrivateKeyOverrideUsername && x.PrivateKeyPassPhrase == y.PrivateKeyPassPhrase
-                && x.PrivateKeyPromptForPassPhrase == y.PrivateKeyPromptForPassPhrase && x.PrivateKeyType == y.PrivateKeyType;
+                && x.PrivateKeyPromptForPassPhrase == y.PrivateKeyPromptForPassPhrase && x.PrivateKeyType == y.PrivateKeyType
+                && x.PrivateKeySearchString == y.PrivateKeySearchString;
         }
     }
 }

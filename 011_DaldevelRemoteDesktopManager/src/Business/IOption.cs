@@ -529,6 +529,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         MainWindowCloseButtonBehavior MainWindowCloseButtonBehavior { get; set; }
         DataSourceLocation NavigationTabLocation { get; set; }
         NavigationToggleLocation NavigationToggleLocation { get; set; }
+        WindowUIStyle Style { get; set; }
         bool PromptDataSourceOnStartUp { get; set; }
         /// <summary>
         /// Hosts typed in the quick connect box, most recent first; cleared in place.
@@ -690,5 +691,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         ConnectionLogGridDateKind FreConnectionLogListGridDateKind { get; set; }
         DateFilter LogConnectionDateFilter { get; set; }
         DisconnectedTabBehavior DisconnectedTabBehavior { get; set; }
+        DefaultEntryAction DefaultSessionAction { get; set; }
+        DefaultEntryAction DefaultContactAction { get; set; }
+        DefaultEntryAction DefaultDocumentAction { get; set; }
+        DefaultEntryAction DefaultSynchronizerAction { get; set; }
+        DefaultEntryAction DefaultVPNAction { get; set; }
+        DefaultEntryAction DefaultMacroAction { get; set; }
+        DefaultEntryAction DefaultDataEntryAction { get; set; }
     }
 }

@@ -24,5 +24,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string TemplateAccountCreationLocation { get; set; } = string.Empty;
 
         public int DelayInSecond { get; set; }
+
+        /// <summary>
+        /// The groups an elevation may add the account to.
+        /// </summary>
+        public PamJitGroup[] AuthorizedGroups { get; set; } = Array.Empty<PamJitGroup>();
     }
 }

@@ -20,6 +20,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PrivateKeyConnectionID { get; set; }
 
         /// <summary>
+        /// Name of the key to find in the user's vault when the key comes from there.
+        /// </summary>
+        [DefaultValue("")]
+        public string PrivateKeySearchString { get; set; } = string.Empty;
+
+        /// <summary>
         /// Shallow copy; any reference-type members inherited from the base are shared with the
         /// source.
         /// </summary>

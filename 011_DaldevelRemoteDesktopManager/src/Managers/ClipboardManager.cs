@@ -44,5 +44,31 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return ClipboardService.GetText();
         }
+
+        /// <summary>
+        /// The clipboard a text goes to or comes from: the regular one, or the primary selection of
+        /// desktops that have one.
+        /// </summary>
+        internal enum Selection
+        {
+            Clipboard,
+            Primary
+        }
+
+        /// <summary>
+        /// The clipboard service holds a single clipboard, so both selections read it.
+        /// </summary>
+        internal static string GetText(Selection selection)
+        {
+            return GetText();
+        }
+
+        /// <summary>
+        /// The clipboard service holds a single clipboard, so both selections write it.
+        /// </summary>
+        internal static bool SetText(string text, Selection selection)
+        {
+            return SetText(text);
+        }
     }
 }

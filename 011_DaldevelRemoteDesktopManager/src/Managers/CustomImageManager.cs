@@ -10,6 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
     internal static class CustomImageManager
     {
         /// <summary>
+        /// The global custom images of the current data source (its global vault's, when it has one).
+        /// </summary>
+        internal static Connection[] Images => EngineCurrencyManager.DataSourceEngine.GlobalCustomImages;
+
+        /// <summary>
         /// With cacheOnly set, the flag is passed on so the service can limit the save to its
         /// cache.
         /// </summary>

@@ -76,5 +76,43 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Loads the entry images through the service; it has no parameters and returns nothing.
         /// </summary>
         internal static void LoadConnectionImages() => Kernel.ImageService.LoadConnectionImages();
+
+        /// <summary>
+        /// The SVG text as an image of the given size, drawn by the image service.
+        /// </summary>
+        public static Image ConvertSvgToImage(string svg, int size) => ConvertSvgToImage(System.Text.Encoding.UTF8.GetBytes(svg ?? string.Empty), size);
+
+        public static Image ConvertSvgToImage(byte[] svgBytes, int size) => GetImageFromImageBytes(svgBytes, size);
+
+        /// <summary>
+        /// The image file scaled to the width.
+        /// </summary>
+        public static Image GetImage(string fileName, int size) => Kernel.ImageService.GetImage(fileName, size);
+
+        /// <summary>
+        /// The engine plays no part; the overload keeps the engine-first call form.
+        /// </summary>
+        public static Image GetImage(ConnectionEngine engine, string fileName, int size) => GetImage(fileName, size);
+
+        /// <summary>
+        /// The encoded bytes as an image of their own size.
+        /// </summary>
+        public static Image GetImage(byte[] imageBytes) => imageBytes == null ? null : new Image(imageBytes);
+
+        public static byte[] GetImageBytes(Image image) => Kernel.ImageService.GetImageBytes(image);
+
+        /// <summary>
+        /// True when the bytes are SVG text: an svg element within their first kilobyte.
+        /// </summary>
+        public static bool IsSvgBytes(byte[] bytes)
+        {
+            if (bytes == null || bytes.Length == 0)
+            {
+                return false;
+            }
+
+            var head = System.Text.Encoding.UTF8.GetString(bytes, 0, System.Math.Min(bytes.Length, 1024));
+            return head.IndexOf("<svg", System.StringComparison.OrdinalIgnoreCase) >= 0;
+        }
     }
 }

@@ -446,6 +446,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string ErrorTryingToDownloadTheFilePleaseMakeSureThePathExistsAndIsCorrect => ResourceManager.GetString(nameof(ErrorTryingToDownloadTheFilePleaseMakeSureThePathExistsAndIsCorrect), Culture);
         public static string ErrorUnableToEstablishTheConnectionPleaseMakeSureYourConnectionSettingsAreValid => ResourceManager.GetString(nameof(ErrorUnableToEstablishTheConnectionPleaseMakeSureYourConnectionSettingsAreValid), Culture);
         public static string ErrorWhileFetchingTickets => ResourceManager.GetString(nameof(ErrorWhileFetchingTickets), Culture);
+        public static string Exclusivelicensesmustbetheonlylicensesinthedatasource => ResourceManager.GetString(nameof(Exclusivelicensesmustbetheonlylicensesinthedatasource), Culture);
         public static string ExecutingMacroForX => ResourceManager.GetString(nameof(ExecutingMacroForX), Culture);
         public static string ExportConnectionModeMultiple => ResourceManager.GetString(nameof(ExportConnectionModeMultiple), Culture);
         public static string ExportConnectionModeSingle => ResourceManager.GetString(nameof(ExportConnectionModeSingle), Culture);
@@ -1081,6 +1082,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string TheKeywordIsAlreadyPresentInTheList => ResourceManager.GetString(nameof(TheKeywordIsAlreadyPresentInTheList), Culture);
         public static string TheLegacyIsDeprecatedDoYouStillWantToSwitchToTheLegacyEngine => ResourceManager.GetString(nameof(TheLegacyIsDeprecatedDoYouStillWantToSwitchToTheLegacyEngine), Culture);
         public static string TheLinkedCredentialsAreDisabled => ResourceManager.GetString(nameof(TheLinkedCredentialsAreDisabled), Culture);
+        public static string TheLinkedEntryCantBeEmpty => ResourceManager.GetString(nameof(TheLinkedEntryCantBeEmpty), Culture);
         public static string TheLinkedPAMAccountHasAlreadyBeenCheckedOutbyAnotherUser => ResourceManager.GetString(nameof(TheLinkedPAMAccountHasAlreadyBeenCheckedOutbyAnotherUser), Culture);
         public static string TheLocalHostIsRequired => ResourceManager.GetString(nameof(TheLocalHostIsRequired), Culture);
         public static string TheLocalPathIsRequired => ResourceManager.GetString(nameof(TheLocalPathIsRequired), Culture);

@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
     /// Strongly-typed access to UIResources.resx: user-interface labels and captions. The texts are not part of this source,
     /// so each entry's value is its own name.
     /// </summary>
-    public class UIResources
+    public partial class UIResources
     {
         private static ResourceManager resourceManager;
 

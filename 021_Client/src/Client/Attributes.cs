@@ -46,6 +46,17 @@ namespace Client
         }
 
         public Type AddOn { get; private set; }
+
+        /// <summary>
+        /// Pairs the add-on with the view model type that backs its editor.
+        /// </summary>
+        public EditorForAddOnAttribute(Type addOn, Type viewModelType)
+            : this(addOn)
+        {
+            this.ViewModelType = viewModelType;
+        }
+
+        public Type ViewModelType { get; private set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = true)]
@@ -57,6 +68,17 @@ namespace Client
         {
             this.TypeDescriptor = typeDescriptor;
         }
+
+        /// <summary>
+        /// Pairs the type descriptor with the view model type that backs its editor.
+        /// </summary>
+        public EditorForTypeDescriptorAttribute(Type typeDescriptor, Type viewModelType)
+            : this(typeDescriptor)
+        {
+            this.ViewModelType = viewModelType;
+        }
+
+        public Type ViewModelType { get; private set; }
     }
 
     /// <summary>

@@ -18,7 +18,7 @@ namespace Client
 
     using Gtk;
 
-    using Services.Managers;
+    using global::Services.Managers;
     using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
     using static Daldevel.RemoteDesktopManager.Kernel;
 

@@ -354,7 +354,7 @@ namespace Client
 			var str = text.ToString();
 			// Replacement is empty, so a name is accepted only if trimming leaves its length
 			// unchanged; a non-string value is rejected.
-			return new NSNumber(str.Length == Daldevel.Utils.FileUtils.TrimIllegalChars(str, string.Empty, new[] { '\\' }).Length);
+			return new NSNumber(str.Length == Daldevel.Hub.Interoperability.Common.FileUtils.TrimIllegalChars(str, string.Empty, new[] { '\\' }).Length);
 		}
 	}
 }

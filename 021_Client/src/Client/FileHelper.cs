@@ -47,5 +47,36 @@ namespace Client
 
 			return failed.Count == 0;
 		}
+
+		/// <summary>
+		/// Puts the paths on the general pasteboard under the given type, one per line, in place of
+		/// what it held.
+		/// </summary>
+		public static void CopyPaths(string[] paths, string pasteboardType)
+		{
+			var pasteboard = NSPasteboard.GeneralPasteboard;
+			pasteboard.DeclareTypes(new[] { pasteboardType }, null);
+			pasteboard.SetStringForType(string.Join("\n", paths ?? new string[0]), pasteboardType);
+		}
+
+		/// <summary>
+		/// The paths CopyPaths put on the general pasteboard under the type; empty when it holds none.
+		/// </summary>
+		public static string[] GetPathsFromPasteboard(string pasteboardType)
+		{
+			var text = NSPasteboard.GeneralPasteboard.GetStringForType(pasteboardType);
+			return string.IsNullOrEmpty(text) ? new string[0] : text.Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+		}
+
+		/// <summary>
+		/// Empties the general pasteboard when it holds paths under the type.
+		/// </summary>
+		public static void ClearPathsFromPasteboard(string pasteboardType)
+		{
+			if (NSPasteboard.GeneralPasteboard.GetDataForType(pasteboardType) != null)
+			{
+				NSPasteboard.GeneralPasteboard.ClearContents();
+			}
+		}
 	}
 }

@@ -18,6 +18,14 @@ namespace WebKit
 		}
 
 		/// <summary>
+		/// The loaded page's source text (the main frame's data), empty before a page has loaded.
+		/// </summary>
+		public static string GetDocumentText(this WebView webView)
+		{
+			return webView.MainFrame?.DataSource?.Data?.ToString() ?? string.Empty;
+		}
+
+		/// <summary>
 		/// Clears the page.
 		/// </summary>
 		public static void NavigateToEmpty(this WebView webView)

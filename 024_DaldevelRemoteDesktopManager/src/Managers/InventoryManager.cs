@@ -779,7 +779,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Total memory is the sum of all slot capacities parsed as longs. A capacity string
             // that is not a whole number throws here.
-            var totalMemory = Utils.FileUtils.GetDisplayFileSize(remoteSystemInformation.Memory.Select(c => c.Capacity).Sum(long.Parse)).TrimStart(' ');
+            var totalMemory = Daldevel.Hub.Interoperability.Common.FileUtils.GetDisplayFileSize(remoteSystemInformation.Memory.Select(c => c.Capacity).Sum(long.Parse)).TrimStart(' ');
             var memoryNode = AppendNodeText(tree, UIResources.gbMemory, totalMemory);
 
             var treeStrings = new List<String>();
@@ -1093,7 +1093,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         break;
                     }
                     // Sizes are rendered as file-size text with the leading spaces trimmed.
-                    return Utils.FileUtils.GetDisplayFileSize(longValue).TrimStart(' ');
+                    return Daldevel.Hub.Interoperability.Common.FileUtils.GetDisplayFileSize(longValue).TrimStart(' ');
                 case InventoryAttributeFormat.Date:
                     object objValue = propertyInfo.GetValue(information);
                     if (objValue is DateTime)

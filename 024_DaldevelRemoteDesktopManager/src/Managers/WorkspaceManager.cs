@@ -240,7 +240,7 @@ namespace Daldevel.RemoteDesktopManager.Managers {
 		/// directory. Save, load, rename and delete all go through this path.
 		/// </summary>
 		private static string GetWorkspacePath(string name) {
-			return global::Daldevel.Utils.FileUtils.Combine(global::Daldevel.RemoteDesktopManager.Managers.FileManager.CurrentWorkspacesDirectory, name + "." + "'#{{module}}");
+			return global::Daldevel.Hub.Interoperability.Common.FileUtils.Combine(global::Daldevel.RemoteDesktopManager.Managers.FileManager.CurrentWorkspacesDirectory, name + "." + "'#{{module}}");
 		}
 		
 		private static WorkspaceItemInfo CreateItemInfo(global::Daldevel.RemoteDesktopManager.Business.BaseWorkspaceItem item, bool isInMainWindow, ref global::Daldevel.RemoteDesktopManager.UndockedContainerWindowController container) {

@@ -41,6 +41,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public ConnectionLogGridDateKind FreConnectionLogListGridDateKind { get; set; }
         public DateFilter LogConnectionDateFilter { get; set; }
         public DisconnectedTabBehavior DisconnectedTabBehavior { get; set; }
+        public DefaultEntryAction DefaultSessionAction { get; set; }
+        public DefaultEntryAction DefaultContactAction { get; set; }
+        public DefaultEntryAction DefaultDocumentAction { get; set; }
+        public DefaultEntryAction DefaultSynchronizerAction { get; set; }
+        public DefaultEntryAction DefaultVPNAction { get; set; }
+        public DefaultEntryAction DefaultMacroAction { get; set; }
+        public DefaultEntryAction DefaultDataEntryAction { get; set; }
         public bool QuickSearchLaunchOnEnter { get; set; }
         public bool QuickSearchSearchEmbeddedTabs { get; set; }
         public bool QuickSearchSearchInGlobalVault { get; set; }

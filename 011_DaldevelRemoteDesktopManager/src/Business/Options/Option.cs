@@ -682,6 +682,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public MainWindowCloseButtonBehavior MainWindowCloseButtonBehavior { get; set; }
         public DataSourceLocation NavigationTabLocation { get; set; }
         public NavigationToggleLocation NavigationToggleLocation { get; set; }
+        public WindowUIStyle Style { get; set; }
         public List<string> QuickConnect { get; set; }
         public RDPLogOffMethod RDPLogOffMethod { get; set; }
         public StartupFormState StartupFormState { get; set; }

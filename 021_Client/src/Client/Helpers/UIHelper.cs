@@ -17,7 +17,7 @@ namespace Client.Helpers;
 /// <summary>
 /// Fills drop-down lists and labels from the data source and global engines.
 /// </summary>
-public static class UIHelper
+public static partial class UIHelper
 {
     public static IList<Connection> GetAvailableCredentials(ConnectionEngine engine, bool addPromptOnConnection = true, bool includeSealedCredentials = false)
     {

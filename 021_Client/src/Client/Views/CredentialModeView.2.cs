@@ -15,6 +15,8 @@ using Daldevel.Utils;
 
 namespace Client.Views
 {
+	using UIHelper = Client.Helpers.UIHelper;
+
 	public class CredentialModeView : Box
 	{
 		private const int COLUMN_CREDENTIAL_SESSION_VALUE = 1;

@@ -11,6 +11,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 
+using Daldevel.RemoteDesktopManager.Properties;
 namespace Client.Views
 {
     /// <summary>

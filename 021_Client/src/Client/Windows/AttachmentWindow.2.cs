@@ -161,7 +161,7 @@ namespace Client.Windows
                         txtTitle.Text = Path.GetFileNameWithoutExtension(filenames[0]);
                     }
 
-                    lblFilesizeValue.Text = FormatManager.FormatByteToString((long)Daldevel.Utils.FileUtils.GetFileSize(filenames[0]));
+                    lblFilesizeValue.Text = FormatManager.FormatByteToString((long)Daldevel.Hub.Interoperability.Common.FileUtils.GetFileSize(filenames[0]));
 
                     attachmentItem.Filename = filenames[0];
 
@@ -172,7 +172,7 @@ namespace Client.Windows
 
                     // Convert.ToInt32 throws OverflowException for files above Int32.MaxValue
                     // bytes, which the catch below reports as an unexpected error.
-                    attachmentItem.Size = Convert.ToInt32((long)Daldevel.Utils.FileUtils.GetFileSize(filenames[0]));
+                    attachmentItem.Size = Convert.ToInt32((long)Daldevel.Hub.Interoperability.Common.FileUtils.GetFileSize(filenames[0]));
 
                     // Document type descriptor will auto-select accordingly to the filename
                     // If we already have a descriptor no need to guess
@@ -249,7 +249,7 @@ namespace Client.Windows
             {
                 attachmentItem.Filename = initialFileName;
                 attachmentItem.Title = Path.GetFileNameWithoutExtension(initialFileName);
-                attachmentItem.Size = Convert.ToInt32((long)Daldevel.Utils.FileUtils.GetFileSize(initialFileName));
+                attachmentItem.Size = Convert.ToInt32((long)Daldevel.Hub.Interoperability.Common.FileUtils.GetFileSize(initialFileName));
                 attachmentItem.CreatedBy = SecurityManager.CurrentWindowsUserName;
 
                 // The string overload returns false in every path, so this branch never returns

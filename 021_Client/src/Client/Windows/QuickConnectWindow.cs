@@ -16,6 +16,8 @@ using Gtk;
 
 namespace Client.Windows
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     /// <summary>
     /// Modal dialog that collects a host, connection type, gateway and credential source, then
     /// opens the connection through QuickConnectManager. The type and gateway are saved to options

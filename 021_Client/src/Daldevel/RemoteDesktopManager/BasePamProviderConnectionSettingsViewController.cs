@@ -1,3 +1,4 @@
+using Daldevel.RemoteDesktopManager.Properties;
 namespace Daldevel.RemoteDesktopManager;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using Client;
+using Daldevel.RemoteDesktopManager.Properties;
 namespace Daldevel.RemoteDesktopManager;
 
 using CoreGraphics;

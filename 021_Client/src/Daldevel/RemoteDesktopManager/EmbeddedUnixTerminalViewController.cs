@@ -18,6 +18,8 @@ using Daldevel.Drawing;
 using Daldevel.Utils;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 using BaseView = Client.BaseView;
+using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
+using TerminalLogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -140,9 +140,9 @@ namespace Daldevel.RemoteDesktopManager
         {
             try
             {
-                var passwordBytes = Utils.StringToUtf8ByteArray(Password);
-                var decodedprivateKey = Utils.DecodeFromBase64Url(LucidEncryptionContext.EncryptedPrivateKey);
-                var derivationParams = Argon2Parameters.FromByteArray(Utils.DecodeFromBase64Url(LucidEncryptionContext.DerivationParams));
+                var passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(Password);
+                var decodedprivateKey = Daldevel.Cryptography.Utils.DecodeFromBase64Url(LucidEncryptionContext.EncryptedPrivateKey);
+                var derivationParams = Argon2Parameters.FromByteArray(Daldevel.Cryptography.Utils.DecodeFromBase64Url(LucidEncryptionContext.DerivationParams));
                 var derivedKey = Managed.DeriveKeyArgon2(passwordBytes, derivationParams);
                 var decryptedPrivateKey = Managed.Decrypt(decodedprivateKey, derivedKey);
 

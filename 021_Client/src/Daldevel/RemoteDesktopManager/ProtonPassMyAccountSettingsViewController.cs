@@ -1,3 +1,12 @@
+using Foundation;
+using AppKit;
+using ObjCRuntime;
+using Client;
+using Daldevel.UIGrid;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Properties;
+
 namespace Daldevel.RemoteDesktopManager;
 
 /// <summary>

@@ -59,7 +59,7 @@ namespace Daldevel.RemoteDesktopManager
 			configuration.Preferences = preferences;
 			configuration.UserContentController = contentController;
 
-			webView = Utils.WebViewUtils.CreateWebView(View.Frame, configuration);
+			webView = Daldevel.Utils.WebViewUtils.CreateWebView(View.Frame, configuration);
 			webView.NavigationDelegate = new NavigationDelegate(this);
 			webView.TranslatesAutoresizingMaskIntoConstraints = false;
 			webView.AllowsLinkPreview = true;

@@ -278,7 +278,7 @@ namespace Daldevel.RemoteDesktopManager
                 // real derivation.
                 if (!string.IsNullOrEmpty(this.Password))
                 {
-                    passwordBytes = Utils.StringToUtf8ByteArray(this.Password);
+                    passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(this.Password);
                 }
                 else
                 {

@@ -11,6 +11,7 @@ using RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using static Daldevel.RemoteDesktopManager.Business.ModelNames;
 using static Client.AppkitConstants;
+using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
 
 namespace Daldevel.RemoteDesktopManager
 {

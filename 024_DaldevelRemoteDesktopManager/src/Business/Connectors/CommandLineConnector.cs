@@ -50,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             var executable = commandLine;
             string args = null;
 
-            var values = Daldevel.Utils.FileUtils.SplitExecutableAndParams(commandLine);
+            var values = Daldevel.Hub.Interoperability.Common.FileUtils.SplitExecutableAndParams(commandLine);
             if (values.Length >= 1)
                 executable = values[0];
             if (values.Length >= 2)

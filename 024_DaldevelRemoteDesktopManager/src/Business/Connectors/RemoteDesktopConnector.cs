@@ -97,7 +97,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                             // The generated file's name and the entry name with its host are
                             // passed to the script, which uses them to find the client window.
-                            var filename = Utils.FileUtils.GetFileNameWithoutExtension(tempFile);
+                            var filename = Daldevel.Hub.Interoperability.Common.FileUtils.GetFileNameWithoutExtension(tempFile);
                             var subTitle = $"{connection.Name} ({BusinessHelper.FormatIPv6(connection.Url)})";
                             var password = connection.HostPassword;
                             var scriptText = ManifestManager.GetText("MRDAppleScriptFunctionMaxMethodArgument");
@@ -172,7 +172,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             }
             else
             {
-                rdpFile = Utils.FileUtils.GetFullPath(connection.RDPFileName);
+                rdpFile = Daldevel.Hub.Interoperability.Common.FileUtils.GetFullPath(connection.RDPFileName);
                 tempFile = null;
             }
 

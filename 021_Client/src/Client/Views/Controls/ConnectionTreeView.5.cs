@@ -19,7 +19,7 @@ using Daldevel.Utils;
 using Client.Utils;
 using Creds = Daldevel.RemoteDesktopManager.Business.Credentials;
 using DRDMResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
-using UIHelper = Daldevel.RemoteDesktopManager.UI.Helpers.UIHelper;
+using UIHelper = Client.Helpers.UIHelper;
 
 namespace Client.Views.Controls
 {

@@ -14,6 +14,8 @@ using Container = Gtk.Container;
 
 namespace Client.Views.Controls
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     public class CredentialView : Views.Connections.BaseGeneralSettingsView,
         IConnectionSettingPage,
         IEngine,

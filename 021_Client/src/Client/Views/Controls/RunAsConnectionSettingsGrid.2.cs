@@ -12,6 +12,8 @@ using System.Collections.Generic;
 
 namespace Client.Views.Controls
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     public class RunAsConnectionSettingsGrid : Grid
     {
         [Builder.Object] private readonly Button butMyCredentials = null;

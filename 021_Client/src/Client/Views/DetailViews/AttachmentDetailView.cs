@@ -12,7 +12,7 @@ using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using System.Collections.Immutable;
-using FileUtils = Daldevel.Utils.FileUtils;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 using System.IO;
 
 namespace Client.Views.DetailViews

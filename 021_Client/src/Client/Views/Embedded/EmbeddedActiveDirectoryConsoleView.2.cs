@@ -16,6 +16,7 @@ using Gtk;
 using Client.Utils;
 using Client.Helpers;
 using Client.Windows.ActiveDirectory;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Embedded
 {

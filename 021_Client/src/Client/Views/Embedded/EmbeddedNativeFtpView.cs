@@ -362,7 +362,7 @@ namespace Client.Views.Embedded
                 {
                     AddListItem(new EmbeddedFileExplorerGenericView.ItemData
                     {
-                        Name = item.Name, FullPath = ToUnixPath(Daldevel.Utils.FileUtils.Combine(path, item.Name)), IsDirectory = item.IsDirectory,
+                        Name = item.Name, FullPath = ToUnixPath(Daldevel.Hub.Interoperability.Common.FileUtils.Combine(path, item.Name)), IsDirectory = item.IsDirectory,
                         LastModified = item.LastModified, Size = item.Size
                     });
                 }
@@ -377,7 +377,7 @@ namespace Client.Views.Embedded
                 {
                     AddNode(new EmbeddedFileExplorerGenericView.ItemData
                     {
-                        Name = item.Name, FullPath = ToUnixPath(Daldevel.Utils.FileUtils.Combine(path, item.Name)), IsDirectory = item.IsDirectory,
+                        Name = item.Name, FullPath = ToUnixPath(Daldevel.Hub.Interoperability.Common.FileUtils.Combine(path, item.Name)), IsDirectory = item.IsDirectory,
                         LastModified = item.LastModified, Size = item.Size
                     });
                 }
@@ -774,7 +774,7 @@ namespace Client.Views.Embedded
             }
 
             // An empty file is created by uploading zero bytes.
-            client.Upload(new byte[0], ToUnixPath(Daldevel.Utils.FileUtils.Combine(dirPath, fileName)));
+            client.Upload(new byte[0], ToUnixPath(Daldevel.Hub.Interoperability.Common.FileUtils.Combine(dirPath, fileName)));
             GetList(dirPath, true, true);
 
             Task.Run(() =>
@@ -782,7 +782,7 @@ namespace Client.Views.Embedded
                 // The 500 ms wait gives the upload and listing time to land before the new file is
                 // downloaded for editing. This timing is not guaranteed.
                 Task.Delay(500).Wait();
-                item.FullPath = Daldevel.Utils.FileUtils.Combine(dirPath, fileName);
+                item.FullPath = Daldevel.Hub.Interoperability.Common.FileUtils.Combine(dirPath, fileName);
                 ThreadManager.Invoke(() => { OpenItem(item, true); });
             });
         }
@@ -790,7 +790,7 @@ namespace Client.Views.Embedded
         private void OnMnuNewFolderClicked(EmbeddedFileExplorerGenericView.ItemData item, string folderName)
         {
             var path = item.FullPath;
-            client.NewDir(ToUnixPath(Daldevel.Utils.FileUtils.Combine(path, folderName)));
+            client.NewDir(ToUnixPath(Daldevel.Hub.Interoperability.Common.FileUtils.Combine(path, folderName)));
             GetList(path, true, StringUtils.EnsureTraillingString(path, "/") == StringUtils.EnsureTraillingString(CurrentListPath, "/"));
         }
 
@@ -999,7 +999,7 @@ namespace Client.Views.Embedded
 
                 // The temp copy is found by file name alone, matching where OpenItem downloaded
                 // it. Two remote files with the same name share one temp file.
-                var tmpPath = Daldevel.Utils.FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(data.FullPath));
+                var tmpPath = Daldevel.Hub.Interoperability.Common.FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(data.FullPath));
                 if (!File.Exists(tmpPath))
                 {
                     return;
@@ -1022,13 +1022,13 @@ namespace Client.Views.Embedded
                             data.Size = size;
                             // The temp file is uploaded with Overwrite into the remote parent
                             // directory, and its name replaces the remote file.
-                            var id = client.Upload(tmpPath, ToUnixPath(Daldevel.Utils.FileUtils.GetDirectoryName(data.FullPath)), Daldevel.Protocols.TransferMode.Overwrite);
+                            var id = client.Upload(tmpPath, ToUnixPath(Daldevel.Hub.Interoperability.Common.FileUtils.GetDirectoryName(data.FullPath)), Daldevel.Protocols.TransferMode.Overwrite);
                             if (currentTransfers.ContainsKey(id))
                             {
                                 currentTransfers.Remove(id);
                             }
 
-                            currentTransfers.Add(id, ToUnixPath(Daldevel.Utils.FileUtils.GetDirectoryName(data.FullPath)));
+                            currentTransfers.Add(id, ToUnixPath(Daldevel.Hub.Interoperability.Common.FileUtils.GetDirectoryName(data.FullPath)));
 
                             ThreadManager.Invoke(() =>
                             {
@@ -1106,7 +1106,7 @@ namespace Client.Views.Embedded
             try
             {
 
-                var tmpPath = Daldevel.Utils.FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(item.FullPath));
+                var tmpPath = Daldevel.Hub.Interoperability.Common.FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(item.FullPath));
                // Any stale temp copy is deleted so OpenEdit only finds the freshly downloaded
                // file.
                if (File.Exists(tmpPath))

@@ -19,6 +19,8 @@ using Services.Helpers;
 using static Client.Helpers.BuilderHelper;
 using static Daldevel.RemoteDesktopManager.Extensions;
 using DialogResult = System.Windows.Forms.DialogResult;
+using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
+using TerminalLogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode;
 
 namespace Client.Views.Embedded
 {

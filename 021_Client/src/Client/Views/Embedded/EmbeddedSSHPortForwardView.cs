@@ -18,6 +18,8 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using Services.Helpers;
 using Action = System.Action;
+using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
+using TerminalLogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode;
 
 namespace Client.Views.Embedded
 {

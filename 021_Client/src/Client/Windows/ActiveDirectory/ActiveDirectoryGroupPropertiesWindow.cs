@@ -9,6 +9,7 @@ using Gtk;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.ActiveDirectory
 {

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 
 using Gtk;
 using Daldevel.NetworkManagement.LDAP;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.ActiveDirectory
 {

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 
 using GLib;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.ActiveDirectory
 {

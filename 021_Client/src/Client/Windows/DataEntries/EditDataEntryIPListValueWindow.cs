@@ -8,6 +8,7 @@ using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;
 
+using Daldevel.RemoteDesktopManager.Properties;
 namespace Client.Windows.DataEntries
 {
     /// <summary>

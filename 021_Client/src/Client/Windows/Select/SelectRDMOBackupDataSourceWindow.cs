@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Web;
 
+using Daldevel.RemoteDesktopManager.Properties;
 namespace Client.Windows.Select
 {
     using Client.Helpers;

@@ -15,7 +15,7 @@ using Client.Windows.ConnectionSettings;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Enums;
 using Daldevel.RemoteDesktopManager.Utils.ExceptionsManager;
-using FileUtils = Daldevel.Utils.FileUtils;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 using Daldevel.RemoteDesktopManager.Modules.Transcript;
 using Daldevel.RemoteDesktopManager.Rpc;
 using Daldevel.RemoteDesktopManager.IoC;

@@ -456,7 +456,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var ext = Path.GetExtension(filePath);
 
             // cleaning up directory (removing all already saved recordings)
-            Daldevel.Utils.FileUtils.DeleteDirectory(Path.GetDirectoryName(filePath), true, true, true, true);
+            Daldevel.Hub.Interoperability.Common.FileUtils.DeleteDirectory(Path.GetDirectoryName(filePath), true, true, true, true);
 
             // The file name is kept but placed under the directory part, which may differ from the
             // directory just cleared.

@@ -2167,7 +2167,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             if (string.IsNullOrEmpty(text) && System.IO.File.Exists(FileManager.LogFileName))
             {
-                text = Daldevel.Utils.FileUtils.ReadAllText(FileManager.LogFileName);
+                text = Daldevel.Hub.Interoperability.Common.FileUtils.ReadAllText(FileManager.LogFileName);
             }
             
             // Enable shows the text in a viewer. LogAndEventException and LogOnly open the

@@ -15,6 +15,7 @@ using Gtk;
 using ModelHelper = Client.Utils.ModelHelper;
 using StringExtension = Daldevel.Core.Extensions.StringExtension;
 using Utils = Daldevel.RemoteDesktopManager.Utils;
+using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
 
 namespace Client.Views.Connections.ConnectionSettings
 {

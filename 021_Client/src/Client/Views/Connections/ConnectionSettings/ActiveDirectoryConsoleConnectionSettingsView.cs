@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using Client.Utils;
 using Client.Views.Controls;
+using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.ConnectionSettings
 {

@@ -13,6 +13,8 @@ using ComboBox = Gtk.ComboBox;
 
 namespace Client.Views.Connections.ConnectionSettings
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     /// <summary>
     /// Edits the CyberArk PSM settings of a connection; the PSM server list offers every other
     /// connection of the CyberArkPSM type as the jump source.

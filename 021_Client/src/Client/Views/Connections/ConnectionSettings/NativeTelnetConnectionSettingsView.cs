@@ -1,3 +1,5 @@
+using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
+using TerminalLogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode;
 namespace Client.Views.Connections.ConnectionSettings;
 
 using System;

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using System;
+using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
 
 namespace Client.Views.Connections.ConnectionSettings
 {

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
 using UIService = Daldevel.RemoteDesktopManager.Managers.UIService;
+using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.CredentialSettings
 {

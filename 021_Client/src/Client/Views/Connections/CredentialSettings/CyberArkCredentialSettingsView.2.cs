@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using static Daldevel.RemoteDesktopManager.Managers.RegistrationManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
+using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.CredentialSettings
 {

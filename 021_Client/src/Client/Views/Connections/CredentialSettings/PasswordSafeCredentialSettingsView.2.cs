@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.CredentialSettings
 {

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using Client.Views.Controls;
 using Daldevel.Utils;
+using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.CredentialSettings
 {

@@ -8,6 +8,7 @@ using Client.Utils;
 using Gtk;
 using System.Linq;
 using Client.Dialog.Dialogs;
+using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.DataEntrySettings;
 

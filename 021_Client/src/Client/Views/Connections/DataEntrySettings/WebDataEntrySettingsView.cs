@@ -20,6 +20,8 @@ using Window = Client.Windows.Window;
 
 namespace Client.Views.Connections.DataEntrySettings
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     [EditorForTypeDescriptor(typeof(DataEntryWebConnectionTypeDescriptor))]
     public class WebDataEntrySettingsView : BaseConnectionSettingsView
     {

@@ -13,6 +13,7 @@ using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Client.Dialog.Dialogs;
+using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.DocumentSettings;
 

@@ -10,6 +10,8 @@ using Gtk;
 
 namespace Client.Views.Connections.Overrides
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     [OverrideSettingsViewForTypeDescriptor(typeof(CyberArkPSMConnectionTypeDescriptor))]
     public sealed partial class CyberArkPSMConnectionOverrideSettingsView : BaseConnectionOverrideView
     {

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Managers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.PamAccountSettings;
 

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Daldevel.Vnc;
 using Gtk;
+using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
 
 namespace Client.Views.Controls.Sessions;
 

@@ -16,6 +16,7 @@ using Gtk;
 using MouseButton = Daldevel.NativeSessions.MouseButton;
 using Client.Utils;
 using Client.Enums;
+using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
 
 namespace Client.Views.Controls.Sessions
 {
@@ -510,7 +511,7 @@ namespace Client.Views.Controls.Sessions
                 VNCEncoding.Raw => VncEncoding.Raw,
                 VNCEncoding.Tight => VncEncoding.Tight,
                 VNCEncoding.Zlib => VncEncoding.Zlib,
-                VNCEncoding.ZRLE => VncEncoding.ZRLE,
+                VNCEncoding.Zrle => VncEncoding.ZRLE,
 
                 _ => VncEncoding.HexTile
             };

@@ -3,6 +3,7 @@ using Client.Interfaces;
 using Client.Utils;
 using Client.Windows;
 
+using Daldevel.RemoteDesktopManager.Properties;
 namespace Client.Views.Preferences.AdvancedPreferences;
 
 /// <summary>

@@ -55,7 +55,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
             // with the browser extension combo still filled below.
             try
             {
-                foreach (string terminalEmulator in Services.Helpers.TerminalHelper.GetAvailableTerminalEmulators())
+                foreach (string terminalEmulator in global::Services.Helpers.TerminalHelper.GetAvailableTerminalEmulators())
                 {
                     terminalEmulatorStore.AppendValues(terminalEmulator);
                 }
@@ -65,7 +65,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
                 // paths.
                 if (string.IsNullOrEmpty(OptionManager.Options.DefaultTerminalEmulator))
                 {
-                    cbTerminalEmulator.SetValue(Services.Helpers.TerminalHelper.GetFirstTerminalEmulator(), 0);
+                    cbTerminalEmulator.SetValue(global::Services.Helpers.TerminalHelper.GetFirstTerminalEmulator(), 0);
                 }
                 else
                 {
@@ -92,7 +92,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
             // A chosen terminal with no command path on this machine needs confirmation; declining
             // returns false and nothing is saved, not even the other two settings.
             if (!string.IsNullOrEmpty(terminalEmulator) &&
-                ArrayUtils.IsNullOrEmpty(Services.Helpers.TerminalHelper.GetCommandPaths(terminalEmulator)) && 
+                ArrayUtils.IsNullOrEmpty(global::Services.Helpers.TerminalHelper.GetCommandPaths(terminalEmulator)) && 
                 !UIManager.ShowConfirmationMessage(string.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, terminalEmulator) + "\n\n" + MsgResources.DoYouWantToContinue))
             {
                 return false;
@@ -121,7 +121,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
             cbTerminalEmulator.Model.Foreach((model, path, iter) =>
             {
                 string terminalEmulator = (string)model.GetValue(iter, 0);
-                if (ArrayUtils.IsNullOrEmpty(Services.Helpers.TerminalHelper.GetCommandPaths(terminalEmulator)))
+                if (ArrayUtils.IsNullOrEmpty(global::Services.Helpers.TerminalHelper.GetCommandPaths(terminalEmulator)))
                 {
                     return false;
                 }

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using System;
 using RDUIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using TerminalLogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode;
 
 namespace Client.Views.Preferences.SessionTypePreferences
 {

@@ -106,7 +106,7 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
 
                 this.txtLocalPath.Text = filename;
 
-            }, Daldevel.Utils.FileUtils.GetDirectoryName(this.txtLocalPath.Text));
+            }, Daldevel.Hub.Interoperability.Common.FileUtils.GetDirectoryName(this.txtLocalPath.Text));
 
             // Runs right after the folder dialog is started, so if the dialog does not return at
             // once, these states are worked out before the path changes.

@@ -112,7 +112,7 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
             {
                 if (!string.IsNullOrWhiteSpace(filename)) 
                     txtLocalPath.Text = filename;
-            }, Daldevel.Utils.FileUtils.GetDirectoryName(txtLocalPath.Text));
+            }, Daldevel.Hub.Interoperability.Common.FileUtils.GetDirectoryName(txtLocalPath.Text));
             SetControlStates();
         }
 

@@ -11,6 +11,8 @@ using Daldevel.Utils;
 
 using Client.Utils;
 using Client.Windows.Select;
+using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
+using TerminalLogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode;
 
 namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 {

@@ -7,6 +7,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
 using Gtk;
+using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
+using TerminalLogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode;
 
 namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 {

@@ -1,0 +1,26 @@
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Remote desktop (RDP) entries. They open embedded or in the outside client, as
+    /// the RDP connector descriptor decides per entry.
+    /// </summary>
+    public class RDPConnectionTypeDescriptor : ConnectionTypeDescriptor
+    {
+        public const int DefaultPort = 3389;
+
+        public RDPConnectionTypeDescriptor()
+            : base(BusinessResources.ConnectionType_RDPConfigured, ConnectionType.RDPConfigured, SvgNames.RDP)
+        {
+            ConnectionCategory = ConnectionCategory.RemoteConnection;
+            SupportEmbedded = true;
+        }
+
+        public override int GetDefaultPort(Connection connection)
+        {
+            return DefaultPort;
+        }
+    }
+}

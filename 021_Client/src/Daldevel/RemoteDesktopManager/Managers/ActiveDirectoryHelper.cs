@@ -1,0 +1,28 @@
+using Daldevel.NetworkManagement.LDAP;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// What the Active Directory console views share: the error message of a failed LDAP call and the
+    /// canonical form of a distinguished name.
+    /// </summary>
+    public static class ActiveDirectoryHelper
+    {
+        public static void ShowLDAPErrorMessage(LDAPResult result)
+        {
+            UIManager.ShowErrorMessage(result.ErrorMessage, $"{(global::System.DirectoryServices.Protocols.ResultCode)result.ResultCode} ({result.ResultCode})");
+        }
+
+        /// <summary>Keeps the value after each "name=" and joins them with dots ("CN=a,DC=corp,DC=com" gives "a.corp.com").</summary>
+        public static string ConvertToCanonicalName(string dn)
+        {
+            var parts = dn.Split(',');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                parts[i] = parts[i].Substring(parts[i].IndexOf('=') + 1);
+            }
+
+            return string.Join(".", parts);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SessionLogs
+{
+    /// <summary>
+    /// The extensions of session files: logs and recordings, as the session logs manager lists them.
+    /// </summary>
+    public static class Constants
+    {
+        public const string LogFileExtension = "log";
+        public const string RecordingFileExtension = "recording";
+    }
+}
