@@ -1,3 +1,4 @@
+using Business = Daldevel.RemoteDesktopManager.Business;
 namespace Client.Helpers;
 
 using System;

@@ -1,3 +1,4 @@
+using Business = Daldevel.RemoteDesktopManager.Business;
 using System;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -1,3 +1,4 @@
+using Business = Daldevel.RemoteDesktopManager.Business;
 using System;
 using System.Linq;
 using Client.Views.Connections;

@@ -1,3 +1,4 @@
+using Business = Daldevel.RemoteDesktopManager.Business;
 using System;
 using Client.Views.Connections;
 using Client.Views.Controls;

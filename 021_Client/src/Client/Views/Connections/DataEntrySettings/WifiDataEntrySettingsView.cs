@@ -1,3 +1,4 @@
+using Business = Daldevel.RemoteDesktopManager.Business;
 using System;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Business;
