@@ -94,6 +94,8 @@ namespace Daldevel.RemoteDesktopManager
 		CustomDate = Custom,
 		// The filter whose dates the user picks.
 		Date = Custom,
+		// The GTK log list's name for it: no preset range, the dates picked.
+		None = Custom,
 
 		// No date criterion.
 		All = 16,

@@ -642,6 +642,8 @@ namespace Daldevel.RemoteDesktopManager
         No = False,
         DataSource = Default,
         Inherited = Default,
+        Auto = Default,
+        Enabled = True,
     }
 
     /// <summary>

@@ -15,6 +15,15 @@ namespace Daldevel.RemoteDesktopManager
             return Managers.EngineCurrencyManager.CurrentUIEngine?.DataSourceSettings?.ForbiddenPasswords ?? System.Array.Empty<string>();
         }
 
+        /// <summary>
+        /// Writes the local forbidden-password list, one password a line, to the file the password
+        /// dialogs read it from.
+        /// </summary>
+        public static void SaveForbiddenPasswords(string[] passwords)
+        {
+            System.IO.File.WriteAllLines(Kernel.FileService.ForbiddenPasswordFileName, passwords ?? System.Array.Empty<string>());
+        }
+
         public static int EstimatePassword(string password, PasswordStrengthCalculator calculator)
         {
             switch (calculator)

@@ -372,6 +372,14 @@ namespace Daldevel.RemoteDesktopManager
 		ProgramGroup,
 		Browser,
 		Stuff,
+		// Entry kinds the macOS menus and actions name.
+		RemoteDesktopManager,
+		RemoteDesktopManagerFree,
+		IndependentCredentialWithHistory,
+		Marcoss,
+		Local,
+		Separator,
+		MultiRemoteDesktopConnection,
 		SSH = SSHShell,
 	}
 }

@@ -104,6 +104,8 @@ namespace Daldevel.RemoteDesktopManager
 		Nothing = Disabled,
 		Deny = Disabled,
 		HighLevel = Cache,
+		FollowGlobal = UsePolicy,
+		FillRequestServer = 1024,
 	}
 
 	/// <summary>

@@ -144,7 +144,8 @@ namespace Daldevel.RemoteDesktopManager
 		Automatic,
 		RDMAgent,
 		WMI,
-		Macro
+		Macro,
+		Server
 	}
 
 	/// <summary>

@@ -30,5 +30,6 @@ namespace Daldevel.RemoteDesktopManager
         All = Contains,
         Is = Equals,
         PadreList = Equals,
+        Default = Contains,
     }
 }

@@ -11,5 +11,11 @@ namespace Daldevel.RemoteDesktopManager
         AllShortcuts,
         OnlyShortcutRoot,
         None,
+
+        // The GTK views' names for the same modes (their switches draw the same overlays).
+        All = AllShortcuts,
+        Always = AllShortcuts,
+        AllChildrenOnly = OnlyShortcutRoot,
+        Children = OnlyShortcutRoot,
     }
 }

@@ -18,6 +18,14 @@ namespace Daldevel.RemoteDesktopManager
             return id.ToString(CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// The front end reads some strings by a hashed key: the key itself is the string.
+        /// </summary>
+        public static string Value(string id)
+        {
+            return id;
+        }
+
         // History kinds, named labels of the UI resources.
         public static string lblUpdate => Properties.UIResources.lblUpdate;
 

@@ -84,7 +84,7 @@ namespace Daldevel.RemoteDesktopManager
             // order.
             SearchItemParametersModel[] selectedItems = Foundation.NSArray.FromNSObjects(this.acList.SelectedObjects).ToManagedArray<SearchItemParametersModel>();
             if (selectedItems.Length == 0) return;
-            if (Kernel.UIService.ShowConfirmMessage(MsgResources.AreYouSureYouWantToDeleteTheSelectedItems) == false)
+            if (Kernel.UIService.ShowConfirmationMessage(MsgResources.AreYouSureYouWantToDeleteTheSelectedItems) == false)
             {
                 return;
             }

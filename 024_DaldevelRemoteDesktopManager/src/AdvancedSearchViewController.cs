@@ -712,6 +712,8 @@ namespace Daldevel.RemoteDesktopManager
 			SelectConnection(connection, false);
 		}
 
+		public void SelectConnections(Connection[] connections) => SelectConnections(connections, false);
+
 		public void SelectConnections(Connection[] connections, bool includeGroups = false)
 		{
 			LogManager.LogSilentError("Search Engine Not available", true);

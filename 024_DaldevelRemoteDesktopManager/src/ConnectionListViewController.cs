@@ -533,6 +533,8 @@ namespace Daldevel.RemoteDesktopManager
             SelectConnection(connection, false);
         }
 
+        public void SelectConnections(Connection[] connections) => SelectConnections(connections, false);
+
         public void SelectConnections(Connection[] connections, bool includeGroups = false)
         {
             var extendSel = false;

@@ -370,7 +370,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 return;
             }
-            string currentGroup = ((IConnectionSource)ConnectionSources.Current).CurrentGroup;
+            string currentGroup = ((IConnectionSource)ConnectionManager.CurrentSource).CurrentGroup;
             // Without a current group the first row is selected as the default.
             if (string.IsNullOrEmpty(currentGroup))
             {

@@ -828,20 +828,20 @@ namespace Daldevel.RemoteDesktopManager
         private void CloseConnectionClick(object sender, EventArgs eventArgs)
         {
             if (ConnectionManager.CanCloseConnection(Connection))
-                Connection.CloseConnection();
+                ConnectionManager.CloseConnection(Connection);
         }
 
         private void OpenConnectionClick(object sender, EventArgs eventArgs)
         {
             // An already open session is brought to the front instead of being opened a second
             // time.
-            if (Connection.CanFocusConnection())
+            if (ConnectionManager.CanFocusConnection(Connection))
             {
-                Connection.FocusConnection();
+                ConnectionManager.FocusConnection(Connection);
             }
             else
             {
-                var result = Connection.OpenConnection();
+                var result = ConnectionManager.OpenConnection(Connection);
             }
         }
 

@@ -255,7 +255,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public static void AsyncLockUI(string title, Action act, NSWindow owner = null)
         {
-            Kernel.UserNotificationService.ShowStatusToolTip(title, title);
+            Kernel.UserNotificationService.ShowStatusToolTip(title, title, null);
 
             if (owner == null)
             {
@@ -269,7 +269,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public static void AsyncLockUI(string title, int delay, Action<Core.IWaitProgressWindow> act, NSWindow owner = null)
         {
-            Kernel.UserNotificationService.ShowStatusToolTip(title, title);
+            Kernel.UserNotificationService.ShowStatusToolTip(title, title, null);
 
             if (owner == null)
             {
@@ -888,7 +888,7 @@ namespace Daldevel.RemoteDesktopManager
         public static void InitialiseMainMenu()
         {
             // Load all the images used within a connection
-            ImageManager.LoadConnectionImages(null);
+            ImageManager.LoadConnectionImages();
 
 
             // Load context menu
@@ -928,7 +928,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                var boldFont = Services.FontHelper.GetFont(Services.FontHelper.BoldFontName, 18);
+                var boldFont = FontHelper.GetFont(FontHelper.BoldFontName, 18);
 
                 customFlyout.TitleFont = boldFont ?? NSFont.SystemFontOfSize(18);
             }

@@ -3568,3 +3568,55 @@ namespace Daldevel.RemoteDesktopManager.Utils.IOUtils
 {
 }
 
+namespace Daldevel.UI.Controls
+{
+}
+
+namespace RemoteDesktopManager.Color
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Extensions
+{
+}
+
+namespace Daldevel.NativeHelper.Mac.Helpers
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Services.Credentials
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.AddOn.Core.Data
+{
+}
+
+namespace Core.Macros.Scaffolds
+{
+}
+
+namespace Cocoa
+{
+}
+
+namespace Gtk.Extensions
+{
+}
+
+namespace Client.ManagersUI
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.ConWindows.Connections.Protocols
+{
+}
+
+namespace Client.Maui.Utils
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.View.Helpers
+{
+}
+

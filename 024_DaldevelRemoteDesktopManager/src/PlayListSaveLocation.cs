@@ -15,7 +15,11 @@ namespace  Daldevel.RemoteDesktopManager
 	{
 		Dismissed, // Close/Cancel the dialog
 		Shared,
-		PrivateVault
+		PrivateVault,
+		// The names the play list commands switch on: the Local button records Dismissed.
+		Local = Dismissed,
+		Standalone = Shared,
+		Private = PrivateVault
 	}
 
 	[Register("PlayListSaveLocationViewController")]

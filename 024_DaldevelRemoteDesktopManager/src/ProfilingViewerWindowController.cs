@@ -376,7 +376,7 @@ namespace Daldevel.RemoteDesktopManager
             LogProfiler("\tConnectionManager.IsReady: " + ConnectionManager.IsReady);
             // Logs the negation of IsChildSelected, so the line reads as "can connect".
             LogProfiler("\tConnectionCanConnect: " + !states.IsChildSelected);
-            LogProfiler("\tAllows add: (Only View): " + SecurityManager.EnableAdd(states.Connection).ToString());
+            LogProfiler("\tAllows add: (Only View): " + SecurityManager.EnableAdd(states.Connection, false).ToString());
             LogProfiler("\tAllows add: (Import): " + SecurityManager.EnableAdd(states.Connection, true).ToString());
             LogProfiler("\tSecurityManager.AllowAdd: " + SecurityManager.AllowAdd.ToString());
             // These values are logged negated, so each line shows the opposite of the name printed

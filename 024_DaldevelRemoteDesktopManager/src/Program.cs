@@ -22,5 +22,21 @@ namespace Daldevel.RemoteDesktopManager
 		/// The connection source at the top of the window: the main form itself.
 		/// </summary>
 		public static IConnectionSource Root => GlobalManager.MainForm;
+
+		/// <summary>
+		/// The entry view the commands refresh: the main window's.
+		/// </summary>
+		public static IMainFormMac ConnectionView => GlobalManager.MainForm;
+
+		/// <summary>
+		/// The start's state as the data source list reads it: the data source a link asked to open, and whether
+		/// the start has finished.
+		/// </summary>
+		public static class Properties
+		{
+			public static System.Guid AutoOpenDataSourceID => AutoOpenManager.DataSourceID;
+
+			public static bool AllPhasesInitialized => Kernel.UIService.AllPhasesInitialized;
+		}
 	}
 }

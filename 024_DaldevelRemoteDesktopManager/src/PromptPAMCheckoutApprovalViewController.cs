@@ -7,6 +7,7 @@ using Foundation;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using PamCheckout = Daldevel.RemoteDesktopManager.Business.PamCheckout;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -55,6 +55,25 @@ namespace Daldevel.RemoteDesktopManager {
 			this.cbUserGroupsIDs = new List<Guid>();
 		}
 
+		/// <summary>
+		/// The role editor over a role's model, for the given security manager; isNew tells an added role from an
+		/// edited one. The tab table is the one the other constructors build.
+		/// </summary>
+		public RoleInfoViewController (RoleEntityModel model, ISecurityManager securityManager, bool isNew) : base ("RoleInfoViewController", NSBundle.MainBundle) {
+			tabs = new NSDictionary[] {
+				NSDictionary.FromObjectsAndKeys (new NSObject[]{new NSString(UIResources.gbGeneral), new NSNumber(0)}, new NSString[] {new NSString("title"), new NSString("tag")}),
+				NSDictionary.FromObjectsAndKeys (new NSObject[]{new NSString(UIResources.gbPrivileges), new NSNumber(1)}, new NSString[] {new NSString("title"), new NSString("tag")}),
+				NSDictionary.FromObjectsAndKeys (new NSObject[]{new NSString(UIResources.gbPermissions), new NSNumber(2)}, new NSString[] {new NSString("title"), new NSString("tag")}),
+				NSDictionary.FromObjectsAndKeys (new NSObject[]{new NSString(UIResources.gbRepositories), new NSNumber(3)}, new NSString[] {new NSString("title"), new NSString("tag")}),
+				NSDictionary.FromObjectsAndKeys (new NSObject[]{new NSString(UIResources.gbSettings), new NSNumber(4)}, new NSString[] {new NSString("title"), new NSString("tag")})
+			};
+
+			this.cbUserGroupsIDs = new List<Guid>();
+			this.securityManager = securityManager;
+			this.model = model;
+			this.IsNew = isNew;
+		}
+
 		[Outlet]private NSArrayController acGroups { get; set; }
 		[Outlet]private NSArrayController acRepositories { get; set; }
 		[Outlet]private NSArrayController acTabs { get; set; }

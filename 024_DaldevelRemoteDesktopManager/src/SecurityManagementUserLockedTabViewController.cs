@@ -4,6 +4,7 @@ using System.Linq;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
+using Client;
 using Client.Controls;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Managers;

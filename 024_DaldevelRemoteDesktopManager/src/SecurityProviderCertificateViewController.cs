@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;
 using Core.Graphics;
+using MessageDialog = Daldevel.RemoteDesktopManager.MessageHelper;
 
 namespace Daldevel.RemoteDesktopManager
 {

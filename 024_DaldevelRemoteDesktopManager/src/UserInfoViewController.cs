@@ -75,6 +75,28 @@ namespace Daldevel.RemoteDesktopManager
 			};
 		}
 
+		/// <summary>
+		/// The user editor over a user's model, for the given security manager; isNew tells an added user from an
+		/// edited one. The tab table is the one the other constructors build.
+		/// </summary>
+		public UserInfoViewController(UserEntityModel model, ISecurityManager securityManager, bool isNew) : base("UserInfoViewController", NSBundle.MainBundle)
+		{
+			Tabs = new NSDictionary[]
+			{
+				NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(UIResources.gbGeneral), new NSNumber(0)}, new NSString[] { new NSString("name"), new NSString("value") }),
+				NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(UIResources.gbInformation), new NSNumber(1)}, new NSString[] { new NSString("name"), new NSString("value") }),
+				NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(UIResources.gbUserGroups), new NSNumber(2)}, new NSString[] { new NSString("name"), new NSString("value") }),
+				NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(UIResources.gbPrivileges), new NSNumber(3)}, new NSString[] { new NSString("name"), new NSString("value") }),
+				NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(UIResources.gbPermissions), new NSNumber(4)}, new NSString[] { new NSString("name"), new NSString("value") }),
+				NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(UIResources.gbRepositories), new NSNumber(5)}, new NSString[] { new NSString("name"), new NSString("value") }),
+				NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(UIResources.gbSettings), new NSNumber(6)}, new NSString[] { new NSString("name"), new NSString("value") }),
+				NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(UIResources.gbApplicationAccess), new NSNumber(7)}, new NSString[] { new NSString("name"), new NSString("value") })
+			};
+			_securityManager = securityManager;
+			_model = model;
+			IsNew = isNew;
+		}
+
 		[Outlet]
 		private NSArrayController acDays { get; set; }
 

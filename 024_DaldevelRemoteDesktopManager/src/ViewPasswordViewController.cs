@@ -350,7 +350,7 @@ namespace Daldevel.RemoteDesktopManager
             if (ClipboardManager.CopySecure(this.Username, false))
             {
                 UserNotificationService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.UserNameWasCopiedInTheClipboard, ImageResources.RibbonCopyUserNameLarge);
-                DataEntryConnectionTypeService.TouchCopyUserName(this.Connection.Connection, this._prompt, string.Empty);
+                DataEntryConnectionTypeService.TouchCopyUserName(this.Connection.Connection, this._prompt, string.Empty, null);
             }
         }
     }

@@ -230,7 +230,7 @@ namespace Daldevel.Hub.Clients
 
     public class UserDashboardMetadata { public Guid VaultId { get; set; } public Guid UserId { get; set; } public string Name { get; set; } }
 
-    public class Group { public Guid Id { get; set; } public string Name { get; set; } public ICollection<Guid> UserIds { get; set; } = new List<Guid>(); }
+    public class Group { public Guid Id { get; set; } public string Name { get; set; } public string Description { get; set; } public ICollection<Guid> UserIds { get; set; } = new List<Guid>(); }
 
     public class ProductLicense { public string Key { get; set; } public bool IsPAMLicense { get; set; } public ProductLicenseMetadata Metadata { get; set; } = new(); }
 

@@ -137,6 +137,8 @@ namespace AppKit
 		public NSWindow(NSCoder coder) : base(coder) { }
 		protected NSWindow(NSObjectFlag t) : base(t) { }
 		public virtual nint WindowNumber => Handle;
+		// The event the application is dispatching (macOS 10.10+ binding: a method).
+		public virtual NSEvent CurrentEvent() => NSApplication.SharedApplication.CurrentEvent;
 		public virtual void SelectNextTab(NSObject sender) { }
 		public virtual void SelectPreviousTab(NSObject sender) { }
 		public virtual NSDictionary Animations { get; set; }

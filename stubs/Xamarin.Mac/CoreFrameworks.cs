@@ -1,5 +1,5 @@
 // Stand-in for macOS's smaller frameworks the code names: CoreGraphics' drawing types, CoreImage,
-// CoreAnimation, CoreFoundation, CoreText, Security, IOSurface and MobileCoreServices. Nothing is drawn
+// CoreAnimation, CoreFoundation, CoreText, Security, IOSurface, MobileCoreServices and CoreServices' file-system event stream (which reports no events). Nothing is drawn
 // or evaluated: objects keep what they were made with. An IOSurface owns plain memory.
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
@@ -313,5 +313,36 @@ namespace MobileCoreServices
 		public static readonly NSString TagClassNSPboardType = new NSString("com.apple.nspboard-type");
 		public static readonly NSString Data = new NSString("public.data");
 		public static string CreatePreferredIdentifier(string tagClass, string tag, string conformingToUti) => "dyn." + tag;
+	}
+}
+
+namespace CoreServices
+{
+	using CoreFoundation;
+
+	[Flags] public enum FSEventStreamCreateFlags : uint { None = 0, NoDefer = 2, WatchRoot = 4, FileEvents = 0x10 }
+
+	public class FSEvent
+	{
+		public string Path { get; set; }
+	}
+
+	public class FSEventStreamEventsArgs : EventArgs
+	{
+		public FSEventStreamEventsArgs(FSEvent[] events) { Events = events; }
+		public FSEvent[] Events { get; }
+	}
+
+	/// <summary>A file-system event stream over the given paths. The stand-in watches nothing, so Events is never raised.</summary>
+	public class FSEventStream : IDisposable
+	{
+		public FSEventStream(string[] pathsToWatch, TimeSpan latency, FSEventStreamCreateFlags flags) { PathsToWatch = pathsToWatch; }
+		public string[] PathsToWatch { get; }
+		public event EventHandler<FSEventStreamEventsArgs> Events;
+		public void ScheduleWithRunLoop(CFRunLoop runLoop, NSString runLoopMode) { }
+		public bool Start() => true;
+		public void Stop() { }
+		public void Invalidate() { }
+		public void Dispose() => Events = null;
 	}
 }

@@ -110,6 +110,18 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string CustomImageID { get; set; } = string.Empty;
 
+        /// <summary>
+        /// The entry shows one of the vault's custom images, linked by CustomImageID.
+        /// </summary>
+        [XmlIgnore]
+        public bool HasLinkedImage => !string.IsNullOrEmpty(CustomImageID);
+
+        /// <summary>
+        /// The number of sub-entries (see Children), without sorting a copy of them.
+        /// </summary>
+        [XmlIgnore]
+        public int ChildrenCount => children?.Count ?? 0;
+
         public DisplayVirtualDesktop DisplayVirtualDesktop { get; set; }
 
         [DefaultValue(0L)]

@@ -7,6 +7,13 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public partial class ConnectionControlStates
     {
+        /// <summary>
+        /// The engine-first form other versions' callers write.
+        /// </summary>
+        public ConnectionControlStates(ConnectionEngine engine, IConnectionSource source) : this(source, engine)
+        {
+        }
+
         public bool CanCheckOutChildConnectionManually => CanCheckOutChildLegacyConnectionManually;
 
         public bool IsChildSelected => IsChildLegacySelected;

@@ -237,6 +237,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         // Asset, network, jump host and owner settings read and written by the entry editors.
         public int AgentConnectionTimeOut { get; set; } = -1;
+        /// <summary>The asset type (an AssetTypeEntity's AssetSubType) of an IT asset entry.</summary>
+        public string AssetSubType { get; set; }
+        public HardwareStatus HardwareStatus { get; set; }
         public string Amortization { get; set; }
         public ContactLinkHistory[] ContactLinkHistory { get; set; } = [];
         public string ContactLinkCustom { get; set; }

@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// without the product keys.
     /// </summary>
     [Serializable]
-    public class DataSourceLicense
+    public partial class DataSourceLicense
     {
         private License license;
 

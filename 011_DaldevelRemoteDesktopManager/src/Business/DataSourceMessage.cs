@@ -34,5 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public List<Connection> Connections { get; set; } = new List<Connection>();
 
         public List<DataSourceMessageAttachment> Attachments { get; set; } = new List<DataSourceMessageAttachment>();
+
+        public bool HasAttachments => Attachments != null && Attachments.Count > 0;
     }
 }

@@ -11,8 +11,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public SecureAttachmentType Type { get; set; }
 
-        /// <summary>A file attachment's size and bytes, when it is being sent.</summary>
-        public long Size { get; set; }
+        /// <summary>A file attachment's size in bytes (as text) and its bytes, when it is being sent.</summary>
+        public string Size { get; set; }
 
         public byte[] Data { get; set; }
 

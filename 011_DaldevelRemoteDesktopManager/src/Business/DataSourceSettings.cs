@@ -297,6 +297,25 @@ namespace Daldevel.RemoteDesktopManager.Business
             return roleInfo;
         }
 
+        /// <summary>
+        /// Replaces the vault permission of the role info's right; a custom override without roles
+        /// falls back to the default.
+        /// </summary>
+        public void SetVaultPermissions(PermissionSecurityRoleInfo roleInfo)
+        {
+            if (roleInfo == null)
+            {
+                return;
+            }
+
+            if (roleInfo.Override == SecurityRoleOverride.Custom && (roleInfo.Roles == null || roleInfo.Roles.Length == 0))
+            {
+                roleInfo.Override = SecurityRoleOverride.Default;
+            }
+
+            this.VaultPermissions = this.VaultPermissions.Where(p => p.Right != roleInfo.Right).Append(roleInfo.ToPermission()).ToArray();
+        }
+
         public bool IsExcludedType(string typeID)
         {
             return this.ExcludedTypes.Contains(typeID, StringComparer.OrdinalIgnoreCase);

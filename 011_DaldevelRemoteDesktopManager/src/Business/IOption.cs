@@ -442,8 +442,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         int SessionLoggingSSHVerboseLevel { get; set; }
         ScreenSize SessionRecordingResolution { get; set; }
+        ScreenSize RDPDisplaySize { get; set; }
+        DefaultBoolean UseLegacyRDPEngine { get; set; }
+        TerminalCopyMode TerminalCopyMode { get; set; }
+        MappedShortcut[] RDPMappedShortcutsArray { get; set; }
         bool ShareUsageData { get; set; }
         DefaultBoolean SFTPPreserveTimestamps { get; set; }
+        DefaultBoolean TerminalCommandPaletteAvailability { get; set; }
         bool ShowDataSourceNameInTreeView { get; set; }
         bool ShowDeprecatedDataSource { get; set; }
         bool ShowDeprecatedEntry { get; set; }
@@ -630,6 +635,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool CheckCheckedOutConnectionOnClose { get; set; }
         bool AutoRefreshVMwareHostSystem { get; set; }
         RenderingEngine ARDRenderingEngine { get; set; }
+        RenderingEngine RDPRenderingEngine { get; set; }
+        RenderingEngine VNCRenderingEngine { get; set; }
         string SSHTerminalColorNormalYellow { get; set; }
         string SSHTerminalColorNormalWhite { get; set; }
         bool ReOpenLastDatasource { get; set; }
@@ -690,6 +697,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         GroupDashboardDisplayMode GroupDashboardDisplayMode { get; set; }
         ConnectionLogGridDateKind FreConnectionLogListGridDateKind { get; set; }
         DateFilter LogConnectionDateFilter { get; set; }
+        bool LogConnectionDateFilterGetAll { get; set; }
+        bool ShowLiveSession { get; set; }
+        bool ShowHeaderTreeView { get; set; }
         DisconnectedTabBehavior DisconnectedTabBehavior { get; set; }
         DefaultEntryAction DefaultSessionAction { get; set; }
         DefaultEntryAction DefaultContactAction { get; set; }

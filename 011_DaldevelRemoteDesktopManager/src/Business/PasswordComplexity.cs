@@ -46,6 +46,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
+        /// <summary>
+        /// True when the complexity sets no minimum and no validation, so it asks nothing of a password.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public bool IsEmpty => this.MinimumLengthCount == 0 && this.MinimumLowerCaseCount == 0 && this.MinimumNumericCount == 0
+            && this.MinimumSymbolCount == 0 && this.MinimumUpperCaseCount == 0 && this.Validation == default;
+
         [System.ComponentModel.DefaultValue(0)]
         public int MinimumLengthCount { get; set; }
 

@@ -189,6 +189,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[DefaultValue(false)]
 		public bool DisableUpdate { get; set; }
 
+		[Description("Disable the product registration links", "General", true, true)]
+		[DefaultValue(false)]
+		public bool DisableRegisterProduct { get; set; }
+
+		[Description("Refresh an entry from the data source before editing it", "Sessions", true, true)]
+		[DefaultValue(false)]
+		public bool ForceRefreshBeforeEditEntry { get; set; }
+
 		/// <summary>
 		/// DisableX64 and DisableX86 are independent flags, and nothing in this class stops both
 		/// from being set at once.

@@ -29,6 +29,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>The hash of the vault's master password; null or empty when the vault has none.</summary>
         public byte[] MasterPasswordHash { get; set; }
 
+        /// <summary>Changing the vault's master password asks for the current one first.</summary>
+        public bool AlwaysAskForOldPassword { get; set; }
+
         public string SecurityProviderName { get; set; }
 
         /// <summary>Vaults with a higher priority are listed first.</summary>
@@ -65,6 +68,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             this.QuickAddEntries = settings.QuickAddEntries;
             this.MasterPasswordHash = settings.MasterPasswordHash;
+            this.AlwaysAskForOldPassword = settings.AlwaysAskForOldPassword;
             this.SortPriority = settings.SortPriority;
             this.SecurityProviderName = settings.SecurityProviderName;
             this.SecurityProviderSettings = settings.SecurityProviderSettings;

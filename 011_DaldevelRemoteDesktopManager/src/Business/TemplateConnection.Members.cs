@@ -35,5 +35,32 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// (TemplateManager.VerifyMandatoryProperty).
         /// </summary>
         public MandatoryPropertyEntity[] MandatoryProperties { get; set; } = Array.Empty<MandatoryPropertyEntity>();
+
+        /// <summary>
+        /// The permissions on the template itself, one per right, as the template page's permission editors set them.
+        /// </summary>
+        public ConnectionPermission[] Permissions { get; set; } = Array.Empty<ConnectionPermission>();
+
+        public PermissionSecurityRoleInfo GetPermissions(SecurityRoleRight right)
+        {
+            var roleInfo = new PermissionSecurityRoleInfo(right);
+            roleInfo.FromPermission(this.Permissions?.FirstOrDefault(p => p.Right == right));
+            return roleInfo;
+        }
+
+        /// <summary>
+        /// Replaces the permission of the info's right and keeps the others; a custom override with
+        /// no roles is stored as Default.
+        /// </summary>
+        public void SetPermissions(PermissionSecurityRoleInfo roleInfo)
+        {
+            if (roleInfo == null)
+                return;
+
+            if (roleInfo.Override == SecurityRoleOverride.Custom && Daldevel.Utils.ArrayUtils.IsNullOrEmpty(roleInfo.Roles))
+                roleInfo.Override = SecurityRoleOverride.Default;
+
+            this.Permissions = [.. (this.Permissions ?? []).Where(p => p.Right != roleInfo.Right), roleInfo.ToPermission()];
+        }
     }
 }

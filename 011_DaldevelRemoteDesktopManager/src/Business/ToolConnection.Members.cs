@@ -11,5 +11,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     public partial class ToolConnection
     {
         public CustomParameters CustomParameters { get; set; } = new CustomParameters();
+
+        /// <summary>
+        /// Whether the terminal command palette offers this entry; Default follows the global option.
+        /// </summary>
+        [DefaultValue(DefaultBoolean.Default)]
+        public DefaultBoolean TerminalCommandPaletteAvailability { get; set; }
     }
 }

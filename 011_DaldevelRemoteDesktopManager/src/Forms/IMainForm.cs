@@ -38,6 +38,14 @@ public interface IMainForm : IForm, IConnectionSource, IFilter
 
     void CheckForUpdate();
 
+    /// <summary>
+    /// Whether the window can put the focus in its filter box itself; the macOS main window
+    /// answers false and its filter takes the focus through the responder chain.
+    /// </summary>
+    bool CanFocusFilter() => false;
+
+    void FocusFilter() { }
+
     void DisableSetControlStates();
 
     /// <summary>

@@ -16,5 +16,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return isSvgName ? ImageResources.GetSvgImage(name, ImagePaletteType.None, MediumSize) : new Image(name, MediumSize);
         }
+
+        /// <summary>
+        /// The user's avatar at small size, drawn from the name: no picture service is asked for the e-mail addresses.
+        /// </summary>
+        public static Image GetUserSmallImage(string name, string email, string gravatarEmail)
+        {
+            return new Image(name, ImageResources.SmallSize);
+        }
     }
 }

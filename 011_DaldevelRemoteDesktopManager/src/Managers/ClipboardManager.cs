@@ -70,5 +70,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return SetText(text);
         }
+
+        /// <summary>
+        /// True when the text is a role list as the permission editors copy it: role names on one
+        /// line, separated by tabs, none of them blank.
+        /// </summary>
+        internal static bool IsContentUserRole(string text)
+        {
+            return !string.IsNullOrEmpty(text) && text.IndexOfAny(new[] { '\r', '\n' }) < 0
+                && System.Array.TrueForAll(text.Split('\t'), role => !string.IsNullOrWhiteSpace(role));
+        }
     }
 }

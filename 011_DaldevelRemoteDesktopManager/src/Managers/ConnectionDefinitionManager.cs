@@ -454,6 +454,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ConnectionType == ConnectionType.DataEntry;
         }
 
+        /// <summary>A data entry that holds a web login.</summary>
+        public static bool IsWebDataEntry(Connection connection, bool checkForTemplate = false)
+        {
+            return IsDataEntryType(connection, checkForTemplate) && connection.DataEntry != null && connection.DataEntry.HasConnectionType(DataEntryConnectionType.Web);
+        }
+
         /// <summary>A PAM entry whose account is a certificate.</summary>
         public static bool IsPamCertificateType(Connection connection, bool checkForTemplate = false)
         {

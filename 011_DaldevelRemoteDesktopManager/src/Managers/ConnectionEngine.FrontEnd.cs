@@ -20,6 +20,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public ConnectionEngine UserEngine => UserVaultEngine;
 
         /// <summary>
+        /// The shared vault engine beside UserEngine: this engine, or for a private vault the engine of
+        /// its data source's current vault.
+        /// </summary>
+        public ConnectionEngine SharedEngine => VaultMode == VaultMode.Private ? EngineCurrencyManager.Engine(DataSource) : this;
+
+        /// <summary>
         /// Whether the engine's data source is ready (connected and loaded).
         /// </summary>
         public bool IsReady => DataSource?.IsReady ?? false;

@@ -13,6 +13,30 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     public static class ConnectionStatusUIManager
     {
+        /// <summary>
+        /// A new or duplicated entry takes the status (and message) that the data source's settings,
+        /// or else its vault, force on entries; with none forced it keeps its own.
+        /// </summary>
+        public static void HandleNewEntryOverride(ConnectionEngine engine, Connection connection)
+        {
+            if (engine == null || connection == null)
+            {
+                return;
+            }
+
+            var settings = engine.DataSource?.Context?.DataSourceSettings;
+            var root = engine.RootConnection?.Root;
+            bool fromSettings = settings?.ForceDefaultStatus != null;
+            string status = fromSettings ? settings.ForceDefaultStatus : root?.ForceDefaultStatus;
+            if (string.IsNullOrEmpty(status))
+            {
+                return;
+            }
+
+            connection.Status = status;
+            connection.StatusMessage = fromSettings ? settings.ForceDefaultStatusMessage : root.ForceDefaultStatusMessage;
+        }
+
         public static bool ShowConnectionApprovalConfirmationPrompt(ConnectionApprovalConfirmationType approvalType, Connection connection, ConnectionEngine engine)
         {
             return UIService.ShowConnectionApprovalConfirmationPrompt(approvalType, connection);

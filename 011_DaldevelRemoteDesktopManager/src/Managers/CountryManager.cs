@@ -6,6 +6,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     internal static class CountryManager
     {
+        internal static Business.SortableBindingList<Business.CountryInfo> Countries => CountryService.Countries;
+
         internal static string GetCountryName(string countryCode)
         {
             return CountryService.GetCountryName(countryCode);

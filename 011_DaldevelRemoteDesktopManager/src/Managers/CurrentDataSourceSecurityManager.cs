@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public bool IsRepositorySecurityProviderSupported => SecurityManager.IsRepositorySecurityProviderSupported;
 
-        public bool IsRepositorySupported => RepositoryManager.IsSupported;
+        public bool IsRepositorySupported => RepositoryManager.IsSupported();
 
         public bool IsResetPasswordAllowed => SecurityManager.IsResetPasswordAllowed;
 
@@ -108,6 +108,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public bool IsDPSConsole => false;
 
+        public bool UseLegacySecurity => ConnectionManager.DataSourceSettings.UseLegacySecurity;
+
+        public bool DeleteGroupInfo(Guid groupInfoID)
+        {
+            return GroupInfoManager.DeleteGroupInfo(groupInfoID);
+        }
+
         public bool DeleteBusinessUnit(Guid id)
         {
             return RepositoryManager.DeleteBusinessUnit(id);
@@ -145,7 +152,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public Business.Entities.RepositoryEntity[] GetAllRepositories()
         {
-            return RepositoryManager.GetAllRepositories(true);
+            return RepositoryManager.GetAllRepositories(clone: true);
         }
 
         /// <summary>
@@ -311,6 +318,31 @@ namespace Daldevel.RemoteDesktopManager.Managers
             LogManager.LogUserEdited(user);
         }
 
+        public void LogGroupAdded(Business.Entities.GroupInfoEntity groupInfo)
+        {
+            LogManager.LogGroupAdded(groupInfo);
+        }
+
+        public void LogGroupDeleted(Business.Entities.GroupInfoEntity groupInfo)
+        {
+            LogManager.LogGroupDeleted(groupInfo);
+        }
+
+        public void LogGroupEdited(Business.Entities.GroupInfoEntity groupInfo)
+        {
+            LogManager.LogGroupEdited(groupInfo);
+        }
+
+        public SaveDataRowResult SaveGroupInfo(Business.Entities.GroupInfoEntity groupInfo)
+        {
+            return GroupInfoManager.SaveGroupInfo(groupInfo);
+        }
+
+        public Business.DataSourceLicense[] GetLicenses()
+        {
+            return ConnectionManager.DataSource.GetLicenses();
+        }
+
         /// <summary>
         /// The audit entry is written only when the reset succeeds, so a failed reset leaves no MFA
         /// log entry.
@@ -430,5 +462,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// SecurityManager.DefaultManager: the security manager of the current data source, which the management pages
+    /// take when none is handed to them.
+    /// </summary>
+    internal static class SecurityManagerDefault
+    {
+        extension(SecurityManager)
+        {
+            public static ISecurityManager DefaultManager => new CurrentDataSourceSecurityManager();
+        }
     }
 }

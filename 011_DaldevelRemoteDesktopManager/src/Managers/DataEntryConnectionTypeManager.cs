@@ -11,6 +11,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         internal static DataEntryConnectionTypeDescriptor[] Descriptors => DataEntryConnectionTypeService.Descriptors;
 
+        internal static DataEntryTemplate[] Templates => DataEntryConnectionTypeService.Templates;
+
         /// <summary>
         /// Builds a new connection for the given data entry type; the caller fills and saves it.
         /// </summary>

@@ -58,6 +58,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static DataSources.BaseConnectionDataSource GetCurrentDataSource() => DataSource;
 
+        /// <summary>
+        /// Whether the current data source manages this part of the security in its web interface.
+        /// </summary>
+        internal static bool IsWebUISupported(SecurityManagementOpenMode mode) => DataSource?.Security?.IsWebUISupported(mode) ?? false;
+
         internal static DataSources.BaseConnectionDataSource[] DataSources => DataSourceService.DataSources;
         
         /// <summary>
@@ -293,5 +298,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static string ResolveSensitiveHistory(Connection connection, PasswordHistory passwordHistory) => DataSource.ResolveSensitiveHistory(connection, passwordHistory);
 
         internal static void ResolveSensitives(Connection connection, ConnectionEngine engine = null) => (engine?.DataSource ?? DataSource).ResolveSensitives(connection);
+
+        /// <summary>
+        /// A value that is either sensitive or a password: a data source that must resolve
+        /// sensitive properties resolves it as sensitive, any other as a password (the entry's
+        /// data source when an entry is given).
+        /// </summary>
+        internal static string ResolveSensitiveOrPassword(string value) => ResolveSensitiveOrPassword(DataSource, value);
+
+        internal static string ResolveSensitiveOrPassword(Connection connection, string value) => ResolveSensitiveOrPassword(connection.EngineOrDefault().DataSource, value);
+
+        internal static string ResolveSensitiveOrPassword(Connection connection, PasswordHistory passwordHistory)
+        {
+            var dataSource = connection.EngineOrDefault().DataSource;
+            return dataSource.MustResolveSensitiveProperties ? dataSource.ResolveSensitiveHistory(connection, passwordHistory) : dataSource.ResolvePasswordHistory(connection, passwordHistory);
+        }
+
+        private static string ResolveSensitiveOrPassword(DataSources.BaseConnectionDataSource dataSource, string value) => dataSource.MustResolveSensitiveProperties ? dataSource.ResolveSensitive(value) : dataSource.ResolvePassword(value);
     }
 }

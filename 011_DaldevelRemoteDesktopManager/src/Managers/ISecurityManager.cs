@@ -51,6 +51,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         bool IsLicensesSupported { get; }
 
+        /// <summary>
+        /// The data source keeps the legacy security (security groups) in force.
+        /// </summary>
+        bool UseLegacySecurity { get; }
+
         bool IsLinkedAccountSupported { get; }
 
         /// <summary>
@@ -116,11 +121,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         bool DeleteUser(UserEntity user);
 
+        bool DeleteGroupInfo(Guid groupInfoID);
+
         bool FixSqlLogin(UserEntity user);
 
         GroupInfoEntity[] GetAllGroupInfos();
 
         RepositoryEntity[] GetAllRepositories();
+
+        DataSourceLicense[] GetLicenses();
 
         /// <summary>
         /// Both flags have defaults, so a plain call leaves domain checking off and fetches the
@@ -196,11 +205,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         void LogUserEdited(UserEntity user);
 
+        void LogGroupAdded(GroupInfoEntity groupInfo);
+
+        void LogGroupDeleted(GroupInfoEntity groupInfo);
+
+        void LogGroupEdited(GroupInfoEntity groupInfo);
+
         bool ResetMFA(UserEntity user);
 
         bool ResetPassword(UserEntity user, string newPassword);
 
         SaveDataRowResult SaveBusinessUnit(BusinessUnitEntity businessUnit);
+
+        SaveDataRowResult SaveGroupInfo(GroupInfoEntity groupInfo);
 
         SaveDataRowResult SaveLicense(DataSourceLicense license);
 

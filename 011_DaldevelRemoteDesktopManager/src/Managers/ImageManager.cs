@@ -114,5 +114,42 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var head = System.Text.Encoding.UTF8.GetString(bytes, 0, System.Math.Min(bytes.Length, 1024));
             return head.IndexOf("<svg", System.StringComparison.OrdinalIgnoreCase) >= 0;
         }
+
+        /// <summary>
+        /// True when no image is set or the image has the same bytes as the default large image that
+        /// one of the descriptors gives for the sub type, so the entry has no image of its own.
+        /// </summary>
+        public static bool IsDefaultLargeImage(Image image, string connectionSubType, System.Collections.Generic.IEnumerable<IConnectionTypeDescriptor> descriptors)
+        {
+            if (image == null)
+            {
+                return true;
+            }
+
+            var bytes = GetImageBytes(image);
+            if (bytes == null || descriptors == null)
+            {
+                return false;
+            }
+
+            foreach (var descriptor in descriptors)
+            {
+                var defaultImage = descriptor?.GetLargeImage(connectionSubType);
+                if (defaultImage != null && System.Linq.Enumerable.SequenceEqual(bytes, GetImageBytes(defaultImage) ?? System.Array.Empty<byte>()))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// The converter of SVG art to images that the start hands to ImageResources. The first commit holds none of
+        /// its conversions (ImageResources draws SVG names as blank placeholders), so it has no members yet.
+        /// </summary>
+        public sealed class SvgConverterService
+        {
+        }
     }
 }

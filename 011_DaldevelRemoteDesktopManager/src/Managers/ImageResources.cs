@@ -593,7 +593,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static Image StatusWarningLarge => Named(nameof(StatusWarningLarge));
         public static Image StatusWarningSmall => Named(nameof(StatusWarningSmall));
         public static Image StatusWaykDenMachineSmall => Named(nameof(StatusWaykDenMachineSmall));
-        public static Image SvgConverterService => Named(nameof(SvgConverterService));
+        /// <summary>
+        /// The SVG converter the start hands over (ServiceInitializer); it is a service, not an image.
+        /// </summary>
+        internal static ImageManager.SvgConverterService SvgConverterService { get; set; }
         public static Image VPNCiscoLarge => Named(nameof(VPNCiscoLarge));
         public static Image VPNSshLarge => Named(nameof(VPNSshLarge));
         public static Image VPNSshSmall => Named(nameof(VPNSshSmall));

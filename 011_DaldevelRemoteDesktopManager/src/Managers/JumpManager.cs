@@ -14,6 +14,34 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static readonly ConditionalWeakTable<IJumpClient, HashSet<string>> openChannels = new();
 
         /// <summary>
+        /// The title of an entry's jump button: the linked entry's name, the user vault search text, or else the
+        /// jump type's text (the default type's without settings).
+        /// </summary>
+        public static string GetJumpLabel(JumpConnection jump)
+        {
+            if (jump == null)
+            {
+                return JumpType.Default.GetEnumText();
+            }
+
+            if (jump.JumpType == JumpType.LinkedConnection && jump.ConnectionID != System.Guid.Empty)
+            {
+                var linked = ConnectionManager.FindConnectionByID(jump.ConnectionID);
+                if (linked != null)
+                {
+                    return linked.Name;
+                }
+            }
+
+            if (jump.JumpType == JumpType.SpecificVaultSearch && !string.IsNullOrEmpty(jump.PrivateVaultSearchString))
+            {
+                return jump.PrivateVaultSearchString;
+            }
+
+            return jump.JumpType.GetEnumText();
+        }
+
+        /// <summary>
         /// Whether the named channel is open on the client; an empty name asks for any channel.
         /// </summary>
         public static bool IsChannelOpened(IJumpClient client, string channelName)

@@ -480,6 +480,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             isDataSourceLicensed = null;
         }
 
+        /// <summary>
+        /// The licence list's form; the data source adds or updates the licence by its ID whatever
+        /// the action.
+        /// </summary>
+        public static SaveDataRowResult SaveLicense(BaseConnectionDataSource dataSource, DataSourceLicense license, UpsertAction action)
+        {
+            return SaveLicense(dataSource, license);
+        }
+
         public static SaveDataRowResult SaveLicense(BaseConnectionDataSource dataSource, DataSourceLicense license)
         {
             // Errors are shown to the user here, and only successful saves are logged, as added or

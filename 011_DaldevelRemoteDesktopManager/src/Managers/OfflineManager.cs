@@ -103,6 +103,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool IsOffline => EngineCurrencyManager.DataSourceEngine.IsOffline;
 
+        /// <summary>
+        /// Whether the current data source allows the given offline mode.
+        /// </summary>
+        public static bool AllowOffline(OfflineMode offlineMode) => EngineCurrencyManager.DataSourceEngine?.AllowOffline(offlineMode) ?? false;
+
         public static bool IsOfflineThread => backgroundThreadIDs.Contains(Environment.CurrentManagedThreadId);
 
         public static bool IsOnlineOrWritableOffline => EngineCurrencyManager.DataSourceEngine.IsOnlineOrWritableOffline;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 
@@ -53,5 +54,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		/// Whether the entry is open in an embedded tab of the application.
 		/// </summary>
 		internal static bool IsOpenedEmbedded(Connection connection) => connection != null && (Kernel.OpenedConnectionService.Find(connection.ID)?.ConnectionResult?.IsOpenedEmbedded ?? false);
+
+		/// <summary>
+		/// Whether a session of one of the entry's sub-connections is open.
+		/// </summary>
+		internal static bool HasOpenedSubConnection(Connection connection) => connection != null && (ConnectionWatchers ?? []).Any(w => w.ConnectionResult?.Connection is { } opened && opened.ID != connection.ID && opened.ParentConnectionId == connection.ID);
+
+		/// <summary>
+		/// The open sessions of the given entries that are of the given connection type.
+		/// </summary>
+		internal static ConnectionWatcher[] GetOpenedConnectionsFromConnections(Connection[] connections, ConnectionType connectionType) => (ConnectionWatchers ?? []).Where(w => w.ConnectionResult?.Connection is { } opened && opened.ConnectionType == connectionType && connections.Any(c => c.ID == opened.ID)).ToArray();
 	}
 }

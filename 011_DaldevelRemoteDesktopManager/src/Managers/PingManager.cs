@@ -55,5 +55,72 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return null;
             }
         }
+
+        /// <summary>
+        /// The MAC address of a host on the local network, as aa:bb:cc:dd:ee:ff: the host is pinged so
+        /// that the system learns it, then looked up in the neighbour table (/proc/net/arp, else
+        /// "arp -n"). Null when the host can't be resolved or isn't in the table.
+        /// </summary>
+        internal static string GetMACAddress(string host)
+        {
+            var address = ResolveHostIP(host);
+            if (address == null)
+            {
+                return null;
+            }
+
+            var ip = address.ToString();
+            try
+            {
+                using (var ping = new System.Net.NetworkInformation.Ping())
+                {
+                    ping.Send(address, 1000);
+                }
+            }
+            catch (System.Net.NetworkInformation.PingException)
+            {
+                // An unanswered ping can still have filled the table.
+            }
+
+            var macPattern = new System.Text.RegularExpressions.Regex("([0-9A-Fa-f]{1,2}[:-]){5}[0-9A-Fa-f]{1,2}");
+            string table = null;
+            if (System.IO.File.Exists("/proc/net/arp"))
+            {
+                table = System.IO.File.ReadAllText("/proc/net/arp");
+            }
+            else
+            {
+                try
+                {
+                    var startInfo = new System.Diagnostics.ProcessStartInfo("arp", "-n " + ip) { RedirectStandardOutput = true, UseShellExecute = false };
+                    using (var process = System.Diagnostics.Process.Start(startInfo))
+                    {
+                        table = process?.StandardOutput.ReadToEnd();
+                        process?.WaitForExit(2000);
+                    }
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    return null;
+                }
+            }
+
+            foreach (var line in (table ?? string.Empty).Split('\n'))
+            {
+                var fields = line.Split(new[] { ' ', '\t', '(', ')' }, System.StringSplitOptions.RemoveEmptyEntries);
+                if (System.Array.IndexOf(fields, ip) < 0)
+                {
+                    continue;
+                }
+
+                var match = macPattern.Match(line);
+                if (match.Success && match.Value != "00:00:00:00:00:00")
+                {
+                    return match.Value.Replace('-', ':').ToLowerInvariant();
+                }
+            }
+
+            return null;
+        }
     }
 }

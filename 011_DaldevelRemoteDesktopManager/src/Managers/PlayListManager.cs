@@ -15,6 +15,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static ConnectionPlayList EditPlayList(ConnectionPlayList playList) => PlayList.EditPlayList(playList);
 
+        internal static ConnectionPlayList[] GetPlayLists() => PlayList.GetPlayLists();
+
         internal static bool SavePlayList(ConnectionPlayList playList, bool overwrite = true) => PlayList.SavePlayList(playList, overwrite);
 
         internal static void SetPlayListToDefault(string name)

@@ -226,6 +226,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return RegistrationCommonManager.GetLicenseJwtModels(serial).Any(l => l.IsValid);
         }
 
+        /// <summary>
+        /// The licence list's form: refreshes the serial's token for the data source. Like the
+        /// serial form, it never succeeds here, as no token verifies.
+        /// </summary>
+        public static LicenseValidationResult UpdateJwtLicense(BaseConnectionDataSource dataSource, string osc, string serial, bool regenerateLicenseString = false)
+        {
+            if (string.IsNullOrEmpty(serial))
+            {
+                return LicenseValidationResult.NoLicense;
+            }
+
+            if (RegistrationCommonManager.IsBlackListed(serial))
+            {
+                return LicenseValidationResult.LicenseIsBlockListed;
+            }
+
+            return UpdateJwtLicense(serial, false) ? LicenseValidationResult.Valid : LicenseValidationResult.InvalidLicense;
+        }
+
         public static bool ValidateEnterprise()
         {
             return IsEnterpriseEdition;

@@ -20,6 +20,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static string DashboardTemplate => Kernel.ReportService.DashboardTemplate;
 
+        /// <summary>Whether the current data source supports reports.</summary>
+        internal static bool IsSupported => ConnectionManager.DataSource?.SupportReports ?? false;
+
         internal static string DataSourceSecurityReportTemplate => Kernel.ReportService.DataSourceSecurityReportTemplate;
 
         internal static string SharedConnectionLogReportTemplate => Kernel.ReportService.SharedConnectionLogReportTemplate;

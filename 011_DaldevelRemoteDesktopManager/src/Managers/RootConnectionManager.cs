@@ -14,6 +14,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool CanAddInRoot => EngineCurrencyManager.DataSourceEngine?.Role.CanAddInRoot ?? false;
 
+        public static bool CanEditRoot => EngineCurrencyManager.DataSourceEngine?.Role.CanEditRoot ?? false;
+
         /// <summary>
         /// The current data source's root entry, or null when it has none.
         /// </summary>

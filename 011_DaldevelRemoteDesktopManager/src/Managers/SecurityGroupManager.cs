@@ -14,6 +14,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool CanEdit(Guid securityGroupID) => HasRight(securityGroupID, g => g.Edit);
 
+        /// <summary>
+        /// Sets each group's rights as a user or role editor shows them: an administrator has all; otherwise the
+        /// groups it belongs to are viewed, and add, edit and delete follow the editor's flags unless the custom
+        /// security denies them for that group.
+        /// </summary>
+        public static void FillGroupInfoAttributes(GroupInfoEntity[] groupInfos, bool isAdministrator, Business.CustomSecurity customSecurityInfo, System.Collections.Generic.List<Guid> userGroupInfos, bool canAdd, bool canEdit, bool canDelete)
+        {
+            foreach (var groupInfo in groupInfos ?? Array.Empty<GroupInfoEntity>())
+            {
+                var id = groupInfo.ID.ToString();
+                groupInfo.View = isAdministrator || (userGroupInfos != null && userGroupInfos.Contains(groupInfo.ID));
+                groupInfo.Add = isAdministrator || (canAdd && !IsDenied(customSecurityInfo?.DenyAdd, id));
+                groupInfo.Edit = isAdministrator || (canEdit && !IsDenied(customSecurityInfo?.DenyEdit, id));
+                groupInfo.Delete = isAdministrator || (canDelete && !IsDenied(customSecurityInfo?.DenyDelete, id));
+            }
+        }
+
+        private static bool IsDenied(string[] deniedGroupIDs, string groupID) =>
+            deniedGroupIDs != null && deniedGroupIDs.Any(d => string.Equals(d, groupID, StringComparison.OrdinalIgnoreCase));
+
         private static bool HasRight(Guid securityGroupID, Func<GroupInfoEntity, bool> right)
         {
             if (!SecurityManager.UserInfoID.HasValue || SecurityManager.IsAdministrator)

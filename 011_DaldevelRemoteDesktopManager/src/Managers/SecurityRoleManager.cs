@@ -37,5 +37,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool CanViewRootDefault => EngineCurrencyManager.DataSourceEngine.Role.CanViewRootDefault;
 
         public static bool CanViewPasswordHistory(Business.Connection connection) => connection.EngineOrDefault().Role.CanViewPasswordHistory(connection);
+
+        /// <summary>
+        /// Whether the entry may be executed: by the role rules, or, when checkTemporaryAccess is
+        /// set, by an approved temporary access; a request still waiting answers RequestPending.
+        /// </summary>
+        public static CanExecuteResult CanExecute(Business.Connection connection, bool checkTemporaryAccess = true)
+        {
+            var engine = connection.EngineOrDefault();
+            if (engine.Role.CanExecute(connection))
+                return CanExecuteResult.Ok;
+            if (!checkTemporaryAccess)
+                return CanExecuteResult.NotAllowed;
+            if (TemporaryAccessManager.CheckForAccessApproved(connection.ID, SecurityRoleRight.Execute, engine))
+                return CanExecuteResult.Ok;
+            return TemporaryAccessManager.RequestWaitingForApproval(connection.ID, AccessRequestAction.Other, engine) ? CanExecuteResult.RequestPending : CanExecuteResult.NotAllowed;
+        }
     }
 }

@@ -8,5 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     static class SupportManager
     {
         internal static bool IsSupported(IConnectionTypeDescriptor descriptor) => Kernel.SupportService.IsSupported(descriptor);
+
+        internal static bool IsAddSupport(IConnectionTypeDescriptor descriptor) => Kernel.SupportService.IsAddSupport(descriptor);
     }
 }

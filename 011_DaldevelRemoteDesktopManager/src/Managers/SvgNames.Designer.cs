@@ -591,5 +591,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string ITPortal => ResourceManager.GetString(nameof(ITPortal), Culture);
         public static string TrueKey => ResourceManager.GetString(nameof(TrueKey), Culture);
         public static string ZohoVault => ResourceManager.GetString(nameof(ZohoVault), Culture);
+        public static string Employee => ResourceManager.GetString(nameof(Employee), Culture);
+        public static string Family => ResourceManager.GetString(nameof(Family), Culture);
+        public static string Supplier => ResourceManager.GetString(nameof(Supplier), Culture);
+        public static string Support => ResourceManager.GetString(nameof(Support), Culture);
     }
 }

@@ -20,6 +20,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static string CampaignBRAROVAN { get { return TrackingService.CampaignBRAROVAN; } }
 
+        /// <summary>
+        /// The server's campaign under the macOS dashboard's name for it.
+        /// </summary>
+        internal static string CampaignRDMS => CampaignBRAROVAN;
+
         internal static string CampaignRegistration { get { return TrackingService.CampaignRegistration; } }
 
         internal static string CampaignSessionAddOnManager { get { return TrackingService.CampaignSessionAddOnManager; } }

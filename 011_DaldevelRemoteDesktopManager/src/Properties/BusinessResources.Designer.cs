@@ -585,5 +585,13 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string CredentialResolverConnectionType_RSASecurID => ResourceManager.GetString(nameof(CredentialResolverConnectionType_RSASecurID), Culture);
         public static string CredentialResolverConnectionType_TrueKey => ResourceManager.GetString(nameof(CredentialResolverConnectionType_TrueKey), Culture);
         public static string CredentialResolverConnectionType_ZohoVault => ResourceManager.GetString(nameof(CredentialResolverConnectionType_ZohoVault), Culture);
+        public static string ContactConnectionType_Company => ResourceManager.GetString(nameof(ContactConnectionType_Company), Culture);
+        public static string ContactConnectionType_Customer => ResourceManager.GetString(nameof(ContactConnectionType_Customer), Culture);
+        public static string ContactConnectionType_Default => ResourceManager.GetString(nameof(ContactConnectionType_Default), Culture);
+        public static string ContactConnectionType_Employee => ResourceManager.GetString(nameof(ContactConnectionType_Employee), Culture);
+        public static string ContactConnectionType_Familly => ResourceManager.GetString(nameof(ContactConnectionType_Familly), Culture);
+        public static string ContactConnectionType_Supplier => ResourceManager.GetString(nameof(ContactConnectionType_Supplier), Culture);
+        public static string ContactConnectionType_Support => ResourceManager.GetString(nameof(ContactConnectionType_Support), Culture);
+        public static string ContactConnectionType_Team => ResourceManager.GetString(nameof(ContactConnectionType_Team), Culture);
     }
 }

@@ -26,6 +26,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         public bool IsReady => DataSourceManager.IsReady;
 
         /// <summary>
+        /// A string that changes when any of the entries changes (ConnectionManager's stamp).
+        /// </summary>
+        public string CreateStamp(Connection[] connections, bool useStartDate = false) => ConnectionManager.CreateStamp(connections, useStartDate);
+
+        /// <summary>
         /// An unsaved group entry standing for the named folder.
         /// </summary>
         public Connection CreateVirtualGroupConnection(string currentGroup) => ConnectionManager.CreateVirtualGroupConnection(currentGroup);
@@ -71,6 +76,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         public void SaveConnection(BaseConnectionDataSource dataSource, Connection connection, Connection original = null, ConnectionDataSourceDestination destination = ConnectionDataSourceDestination.Default, bool refreshTreeWhenOffline = true, bool doSaveAttachment = true) => ConnectionManager.SaveConnection(dataSource, connection, original, refreshTreeWhenOffline, doSaveAttachment);
 
         public bool IsExcludedType(IConnectionTypeDescriptor descriptor) => ConnectionManager.IsExcludedType(descriptor);
+
+        /// <summary>Whether the entry is a folder (group) entry.</summary>
+        public bool IsConnectionGroup(Connection connection) => ConnectionDefinitionManager.IsGroupType(connection);
 
         public SessionRecordingMode ResolveSessionRecordingMode(Connection connection) => SessionRecordingManager.ResolveSessionRecordingMode(connection, null);
 

@@ -10,6 +10,11 @@ namespace Daldevel.RemoteDesktopManager.Services
     public class BusinessImageService
     {
         /// <summary>
+        /// The default small image of an entry kind (the image service's).
+        /// </summary>
+        public Image GetDefaultSmallImage(ConnectionType connectionType, string connectionSubType) => Kernel.ImageService.GetDefaultSmallImage(connectionType, connectionSubType);
+
+        /// <summary>
         /// A vault's picture: its custom image (the small one at size 16), else its stored image bytes,
         /// else the repository icon; null for no vault.
         /// </summary>

@@ -20,6 +20,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         bool Copy((string name, bool isSensitive)[] properties, bool showEmptyMessage = false);
 
+        /// <summary>
+        /// Copies a value marked as sensitive.
+        /// </summary>
+        bool CopySecure(string value, bool showEmptyMessage = false) => Copy(value, true, showEmptyMessage);
+
         string GetText();
 
         /// <summary>

@@ -8,6 +8,11 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// </summary>
     public interface IDataEntryConnectionTypeService : IService, IBaseConnectionTypeService<DataEntryConnectionType, DataEntryConnectionTypeDescriptor>, IBaseConnectionTypeService
     {
+        /// <summary>
+        /// The built-in web login templates that new data entries can start from.
+        /// </summary>
+        DataEntryTemplate[] Templates { get; }
+
         Connection CreateConnection(DataEntryConnectionType connectionType);
         /// <summary>
         /// Turns the given display mode into the one used for data entries.

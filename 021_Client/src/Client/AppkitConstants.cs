@@ -38,6 +38,17 @@ namespace Client
 		public const string ContentValuesBindingName = "contentValues";
 		public const string SelectedValueBindingName = "selectedValue";
 		public const string NSAlphaValue = "alphaValue";
+		public const string ContentObjects = "contentObjects";
+
+		// Key-path segments, the members' own names.
+		public const string Client_Context = "Context";
+		public const string IsAdmin = nameof(IsAdmin);
+		public const string Description = nameof(Description);
+		public const string VisibleSessionCachingTypes = nameof(VisibleSessionCachingTypes);
+		public const string SessionCachingTypeDescription = nameof(SessionCachingTypeDescription);
+		public const string LoginTimeout = nameof(LoginTimeout);
+		public const string ConnectionTimeout = nameof(ConnectionTimeout);
+		public const string CommandTimeout = nameof(CommandTimeout);
 
 		public static readonly NSString NSValueBinding = new NSString("value");
 		public static readonly NSString NSEnabledBinding = new NSString("enabled");

@@ -35,6 +35,13 @@ namespace Client
 
         public bool IgnoreSubConnection { get; set; }
 
+        /// <summary>
+        /// A read-only view opens no entry, unless AllowOpenConnectionInReadOnly is set.
+        /// </summary>
+        public bool ReadOnly { get; set; }
+
+        public bool AllowOpenConnectionInReadOnly { get; set; }
+
         public bool IsFavorites => UseOptionFilter && OptionManager.Options.IncludeOnlyFavoriteOnlyInFilter;
 
         public bool IsFiltered => UseOptionFilter ? IsFavorites || !string.IsNullOrEmpty(FilterManager.Filter) : !string.IsNullOrEmpty(_filter);

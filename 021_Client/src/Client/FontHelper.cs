@@ -13,6 +13,11 @@ namespace Client
         /// </summary>
         public const string CaptionFont = ".AppleSystemUIFont";
 
+        /// <summary>
+        /// The system's bold font (flyout titles).
+        /// </summary>
+        public const string BoldFontName = ".AppleSystemUIFontBold";
+
         public static NSFont GetFont(string fontName, nfloat size)
         {
             return NSFont.FromFontName(fontName, size) ?? NSFont.SystemFontOfSize(size);

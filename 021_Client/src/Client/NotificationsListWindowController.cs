@@ -317,7 +317,7 @@ namespace Client
 
         private void NotificationsManagerOnNotificationsListChanged(ConnectionEngine engine)
         {
-            ThreadManager.Invoke(RefreshData, false, false, false);
+            ThreadManager.Invoke(RefreshData, false, false);
         }
 
         private void OnTableViewSelectionChanged()

@@ -35,7 +35,7 @@ namespace Client
 
         public static void Execute(Action action)
         {
-            ThreadManager.Invoke(action, false, false, false);
+            ThreadManager.Invoke(action, false, false);
         }
 
 
@@ -120,14 +120,14 @@ namespace Client
             ThreadManager.Invoke(() =>
             {
                 openedConnectionsId = OpenedConnectionManager.OpenedConnections.Select(p => p.ConnectionID.ToString()).ToArray();
-            }, false, false, false);
+            }, false, false);
 
             return openedConnectionsId;
         }
 
         public void RefreshConnections()
         {
-            ThreadManager.Invoke(UIManager.RefreshView, false, false, false);
+            ThreadManager.Invoke(UIManager.RefreshView, false, false);
         }
 
 		public void RefreshDataSources()
@@ -149,7 +149,7 @@ namespace Client
 				{
 					UIManager.FrmMain.RefreshDataSources();
 				}
-			}, false, false, false);
+			}, false, false);
 		}
 
 		public void RefreshRepositories()
@@ -159,7 +159,7 @@ namespace Client
 				RepositoryManager.Refresh(true);
 
 				UIManager.FrmMain.RefreshRepositories();
-			}, false, false, false);
+			}, false, false);
 		}
 
 		public string WebLoginRequest(string request)

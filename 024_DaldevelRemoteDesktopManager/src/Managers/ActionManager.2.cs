@@ -950,11 +950,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            // The refresh is sent through ThreadManager.Invoke with show set to false.
+            // The refresh is sent to the main thread through ThreadManager.Invoke.
             ThreadManager.Invoke(() =>
             {
                 Program.MainForm.RefreshAllMgmtVaults();
-            }, show: false);
+            });
         }
     }
 }

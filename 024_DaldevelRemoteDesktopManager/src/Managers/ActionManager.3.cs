@@ -334,7 +334,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // that order, so the offline copy holds the updated settings.
                     ConnectionManager.RefreshDataSourceSettings();
 
-                    OfflineManager.Save(ConnectionManager.DataSource);
+                    OfflineManager.Save(ConnectionManager.DataSource.Engine);
                 }
             }
             finally

@@ -6,6 +6,7 @@ using Daldevel.Utils;
 using RemoteDesktopManager.AddOn;
 using System.Windows.Forms;
 using CW = Daldevel.RemoteDesktopManager.Managers.ControlWithSelectionManager;
+using MessageBox = Client.MessageBox;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -45,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // success; a failed copy leaves no trace.
                 if (ClipboardManager.CopySecure(ConnectionManager.ExtractDomain(connection, true)))
                 {
-                    DataEntryConnectionTypeService.TouchCopyDomain(connection, comment);
+                    DataEntryConnectionTypeService.TouchCopyDomain(connection, comment, null);
 
                     UserNotificationService.ShowStatusToolTip(MsgResources.ClipboardNotification,
                         MsgResources.DomainWasCopiedInTheClipboard, ImageResources.RibbonCopyDomainLarge);

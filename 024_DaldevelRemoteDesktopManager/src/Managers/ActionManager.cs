@@ -95,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 					// Each member is saved without a per-item refresh; the view is reloaded once
 					// at the end when refresh is set.
-					ConnectionManager.AddConnection(ConnectionManager.DataSource, con, false, false);
+					ConnectionManager.AddConnection(ConnectionManager.DataSource, con);
 				}
 
 				if (refresh)
@@ -133,7 +133,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				
 			}
 
-			ConnectionManager.AddConnection(ConnectionManager.DataSource, connection, false, false);
+			ConnectionManager.AddConnection(ConnectionManager.DataSource, connection);
 
 			if (refresh)
 			{

@@ -32,5 +32,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		{
 			public IConnectionSourceMac CurrentSource => form as IConnectionSourceMac;
 		}
+
+		/// <summary>
+		/// What the entry commands ask of the macOS main window after a change: its toolbar and
+		/// status states (the offline icon among them), its entry view, and its messages, shown
+		/// as alerts, with debug lines going to the profiler's log.
+		/// </summary>
+		extension(IMainFormMac form)
+		{
+			public void RefreshOfflineToolBarIcon() => form.SetControlStates();
+
+			public void Refresh() => form.RefreshView();
+
+			public void RefreshGroupNodeConnections(string groupPath) => form.RefreshView();
+
+			public void ShowInformationBar(string message) => Kernel.UIService.ShowMessage(message);
+
+			public void ShowInfoMessage(string message) => Kernel.UIService.ShowMessage(message);
+
+			public void LogDebugMessage(string message) => Kernel.ProfileService.LogDebug(message, ProfilerLevel.Debug);
+		}
 	}
 }

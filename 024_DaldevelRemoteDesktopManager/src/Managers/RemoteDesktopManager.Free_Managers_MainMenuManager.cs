@@ -2092,7 +2092,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void mnuGoOffline_Click(object sender, EventArgs e)
         {
-            OfflineManager.GoOffline(ConnectionManager.DataSource);
+            OfflineManager.GoOffline(ConnectionManager.DataSource.Engine);
         }
 
         private static void mnuGoogleDriveAccount_Click(object sender, EventArgs e)

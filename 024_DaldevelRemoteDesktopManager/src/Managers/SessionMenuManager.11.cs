@@ -733,7 +733,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private void MnuPingConnection_Click(object sender, EventArgs e)
         {
             // Ping works on the whole source selection; true is passed as is to Ping.
-            SessionToolManager.Ping(Source, true);
+            SessionToolManager.Ping(Source, true, false);
         }
 
         [Export("MnuPlayListManager_Click:")]

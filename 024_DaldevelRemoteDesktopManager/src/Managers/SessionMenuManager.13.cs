@@ -306,7 +306,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 Kernel.UIService.ShowErrorMessage(Kernel.UIService.GetAccessDeniedMessage(result));
                 return;
             }
-            ConnectionStatusUIManager.StatusEdit(connections);
+            ConnectionStatusUIManager.StatusEdit(connections, Source.IsGroupSelected);
             ActionManager.RefreshConnections();
         }
         #endregion mnuStatusEdit click

@@ -383,8 +383,8 @@ namespace RemoteDesktopManager
 			// subview 1, and the rest of the class relies on these indices.
 			layoutNormalNavigationSplitView.AddSubview(NavigationViewController.View);
 
-			EmbeddedContainerViewController tabContainer =
-				new TabContainerViewController(allowCloseTab: true, cancelKeyViewLoop: false);
+			TabContainerViewController tabContainer =
+				new TabContainerViewController(allowCloseTab: true);
 
 			tabContainer.View.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
 			SplitableTabContainerViewController = new SplitableTabContainerViewController(tabContainer);

@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 		/// </summary>
 		public void ShowErrorMessageBox(IWindow parentWindow, string message, bool? useSilentError = null)
 		{
-			if (message.IsNullOrEmpty())
+			if (string.IsNullOrEmpty(message))
 			{
 				return;
 			}

@@ -64,4 +64,12 @@ public class DaldevelGatewaySubDataSource : SubDataSource
     {
         return new List<DaldevelGateway>();
     }
+
+    /// <summary>
+    /// The address a session recording is downloaded from, and its kind; none without a gateway.
+    /// </summary>
+    public virtual (string url, RecordingSessionType type) GetRecordingUrl(Guid recordingID)
+    {
+        return (null, default);
+    }
 }

@@ -28,6 +28,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// </summary>
         protected RDMSConnectionDataSource DataSource => Parent as RDMSConnectionDataSource;
 
+        public override (string url, RecordingSessionType type) GetRecordingUrl(Guid recordingID)
+        {
+            return DataSource.GetRecordingUrl(recordingID);
+        }
+
         public override DaldevelGatewayHealth CheckHealth(Guid gatewayID)
         {
             return ConvertToDaldevelGatewayHealth(DataSource.Client.CheckGatewayHealth(gatewayID));

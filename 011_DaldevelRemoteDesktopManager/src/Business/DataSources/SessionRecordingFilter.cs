@@ -21,6 +21,17 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 		[DefaultValue("")]
 		public string RepositoryID { get; set; }
 
+		/// <summary>
+		/// The vaults to list, in the form of the views that pass a list: the data sources filter
+		/// on one vault, RepositoryID, so the first one is kept.
+		/// </summary>
+		[XmlIgnore]
+		public string[] RepositoriesID
+		{
+			get => string.IsNullOrEmpty(RepositoryID) ? Array.Empty<string>() : new[] { RepositoryID };
+			set => RepositoryID = value != null && value.Length > 0 ? value[0] : string.Empty;
+		}
+
 		[DefaultValue(null)]
 		public DateTime? StartDate { get; set; }
 	}

@@ -122,6 +122,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string RequestedPermissionDisplayName => ActionDisplayName(RequestedAction, RequestedPermissionSetName);
 
+        /// <summary>The status in the user's language, as the request lists show it.</summary>
+        public string StatusText => Managers.LocalizationManager.GetEnumText(Status);
+
         /// <summary>The action that applies: the authorized one once decided, else the requested one.</summary>
         public AccessRequestAction ResolvedAction => AuthorizedAction ?? RequestedAction;
 

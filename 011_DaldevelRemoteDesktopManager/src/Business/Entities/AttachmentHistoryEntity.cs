@@ -15,6 +15,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string FileName { get; set; }
 
+        /// <summary>The saved version's bytes, as AttachmentEntity.AttachmentData holds the current ones.</summary>
+        public byte[] AttachmentData { get; set; }
+
         public DateTime ModifiedDate { get; set; }
 
         public string ModifiedUsername { get; set; }

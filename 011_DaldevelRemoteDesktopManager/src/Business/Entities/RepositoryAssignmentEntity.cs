@@ -1,4 +1,5 @@
 using System;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Business.Entities
 {
@@ -24,5 +25,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public bool IsMember { get; set; }
 
         public bool IsRole { get; set; }
+
+        /// <summary>The avatar address the assignment lists show for the member.</summary>
+        public string GravatarUrl { get; set; }
+
+        /// <summary>"Role" for a user group, "User" for a user.</summary>
+        public string Kind => IsRole ? "Role" : "User";
+
+        /// <summary>The member's type as the assignment lists show it.</summary>
+        public string TypeName => IsRole ? UIResources.lblUserGroup : UIResources.lblUser;
     }
 }

@@ -15,5 +15,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public bool IsAdministrator { get; set; }
         public bool IsMember { get; set; }
         public bool IsRole { get; set; }
+
+        /// <summary>
+        /// The roles' icon for a role, else the user's avatar.
+        /// </summary>
+        public Daldevel.Drawing.Image Image => IsRole
+            ? Managers.ImageResources.GetSvgSmallImage(Managers.SvgNames.Roles, Managers.ImagePaletteType.MenuSecondaryItemImageColor)
+            : Managers.AvatarManager.GetUserSmallImage(Name, Email, GravatarEmail);
     }
 }

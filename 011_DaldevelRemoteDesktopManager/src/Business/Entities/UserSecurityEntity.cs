@@ -39,6 +39,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public bool HasAccessScripting { get; set; } = true;
 
+        public bool HasAccessCli { get; set; } = true;
+
+        /// <summary>The domain of the user's account.</summary>
+        public string DomainName { get; set; }
+
         public UserSerial[] GetSerials()
         {
             if (string.IsNullOrEmpty(Assigned))

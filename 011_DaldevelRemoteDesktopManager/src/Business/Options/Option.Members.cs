@@ -40,6 +40,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public GroupDashboardDisplayMode GroupDashboardDisplayMode { get; set; }
         public ConnectionLogGridDateKind FreConnectionLogListGridDateKind { get; set; }
         public DateFilter LogConnectionDateFilter { get; set; }
+        public bool LogConnectionDateFilterGetAll { get; set; }
+        public bool ShowHeaderTreeView { get; set; }
         public DisconnectedTabBehavior DisconnectedTabBehavior { get; set; }
         public DefaultEntryAction DefaultSessionAction { get; set; }
         public DefaultEntryAction DefaultContactAction { get; set; }

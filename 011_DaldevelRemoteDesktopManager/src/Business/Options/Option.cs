@@ -661,7 +661,15 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool SearchBasedOnSelectionFilter { get; set; }
         public SecretServerVersion SecretServerVersion { get; set; }
         public ScreenSize SessionRecordingResolution { get; set; }
+        public ScreenSize RDPDisplaySize { get; set; }
+        public DefaultBoolean UseLegacyRDPEngine { get; set; }
+        public TerminalCopyMode TerminalCopyMode { get; set; }
+        public MappedShortcut[] RDPMappedShortcutsArray { get; set; }
         public DefaultBoolean SFTPPreserveTimestamps { get; set; }
+        /// <summary>
+        /// Whether terminal entries are offered in the command palette when the entry leaves it at Default.
+        /// </summary>
+        public DefaultBoolean TerminalCommandPaletteAvailability { get; set; }
         public SortableBindingList<Connection> Templates { get; set; }
         public ViewMode StartupViewMode { get; set; }
         public TerminalOption Terminal { get; set; }
@@ -691,6 +699,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool WebViewHardwareAcceleration { get; set; }
 
         public RenderingEngine ARDRenderingEngine { get; set; }
+        public RenderingEngine RDPRenderingEngine { get; set; }
+        public RenderingEngine VNCRenderingEngine { get; set; }
         public ApplicationIntegrationMode RDPApplicationIntegrationMode { get; set; }
 
         /// <summary>The session tools' display settings, by tool ID.</summary>

@@ -36,6 +36,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public int DashboardContactSelectedTab { get; set; }
 
+        public GlobalVaultConnectionType GlobalVaultFilter { get; set; }
+
         public ListViewInfo DashboardCredentialListViewInfo { get; set; } = new ListViewInfo();
 
         public int DashboardCredentialSelectedTab { get; set; }
@@ -48,6 +50,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public int DashboardDataEntrySelectedTab { get; set; }
 
         public int DashboardDocumentSelectedTab { get; set; }
+
+        public ListViewInfo DashboardGroupGridViewInfo { get; set; } = new ListViewInfo();
 
         public int DashboardGroupSelectedTab { get; set; }
 
@@ -88,6 +92,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         /// The asset editor's advanced network section stays folded when the user folded it last.
         /// </summary>
         public bool NetworkAdvancedSettingsCollapsed { get; set; }
+
+        public bool TerminalCommandPaletteShowCommandPreview { get; set; }
+
+        public bool TerminalCommandPaletteUseSearchFilterAndOperators { get; set; }
 
         public bool HandbookSplitView { get; set; }
 

@@ -53,6 +53,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Results
         }
 
         /// <summary>
+        /// Whether the record is a check-out (not an edit lock or a running session).
+        /// </summary>
+        public bool CheckedOut => State == ConnectionStateType.CheckOut;
+
+        /// <summary>
         /// An empty Guid is treated as unset and is not written.
         /// </summary>
         public bool ShouldSerializeConnectionID() { return ConnectionID != Guid.Empty; }

@@ -14,6 +14,14 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
+        /// The items that are not null, in their order.
+        /// </summary>
+        public static IEnumerable<T> SkipNulls<T>(this IEnumerable<T> values) where T : class
+        {
+            return values.Where(value => value != null);
+        }
+
+        /// <summary>
         /// Runs the action on each item and answers the same array.
         /// </summary>
         public static T[] ForEach<T>(this T[] values, System.Action<T> action)

@@ -30,6 +30,26 @@ namespace Daldevel.Utils
         /// </summary>
         public static bool Remove<T>(this List<T> list, Predicate<T> match) => list.RemoveAll(match) > 0;
 
+        /// <summary>
+        /// Aggregate that gives valueIfEmpty for an empty sequence instead of throwing.
+        /// </summary>
+        public static T Aggregate<T>(this IEnumerable<T> values, Func<T, T, T> func, T valueIfEmpty)
+        {
+            using var enumerator = values.GetEnumerator();
+            if (!enumerator.MoveNext())
+            {
+                return valueIfEmpty;
+            }
+
+            T result = enumerator.Current;
+            while (enumerator.MoveNext())
+            {
+                result = func(result, enumerator.Current);
+            }
+
+            return result;
+        }
+
         public static void ForEach<T>(this IEnumerable<T> values, Action<T> action)
         {
             foreach (var value in values)

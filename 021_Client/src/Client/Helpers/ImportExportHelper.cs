@@ -5,6 +5,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using DropTargets = Daldevel.RemoteDesktopManager.Managers.DropTargets;
 
 namespace Client.Helpers

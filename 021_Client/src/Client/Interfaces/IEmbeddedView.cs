@@ -31,6 +31,7 @@ namespace Client.Interfaces
         /// </summary>
         /// <value>The connection result.</value>
         EmbeddedConnectionResult ConnectionResult { get; }
+        ConnectionEngine Engine { get; }
 
         /// <summary>
         /// Gets or sets the embedded container.

@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using EmbeddedARDView = Client.Views.Embedded.EmbeddedARDView;
 
 namespace Client.Managers;

@@ -2,6 +2,7 @@ using Client.Helpers;
 
 using System.Collections.Generic;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Interfaces;
 using Client.Views;
 using Client.Views.Controls;

@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Button = Gtk.Button;
 using MenuButton = Gtk.MenuButton;
 using Separator = Gtk.Separator;

@@ -26,6 +26,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Keys = System.Windows.Forms.Keys;
 using KeyPressEventArgs = Gtk.KeyPressEventArgs;
 using Menu = Gtk.Menu;

@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Utils;
 
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Exception = System.Exception;
 using Key = Gdk.Key;
 using Window = Gtk.Window;

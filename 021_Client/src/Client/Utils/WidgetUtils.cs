@@ -29,7 +29,7 @@ namespace Client.Utils
 {
     using Rectangle = Gdk.Rectangle;
 
-    public static class WidgetUtils
+    public static partial class WidgetUtils
     {
         #region Non-public Properties/fields
 

@@ -75,6 +75,11 @@ public abstract class BaseView : Container, IEngine
     /// </summary>
     protected static string GetGladePath([CallerFilePath] string path = null) => path;
 
+    /// <summary>
+    /// The calling view's source path, which names the .glade resource BuilderHelper loads.
+    /// </summary>
+    protected static string GetResourceLocation([CallerFilePath] string path = null) => path;
+
     public void ClearEngine(bool doOnEngineChanged = true)
     {
         // A dummy engine instead of null keeps Engine usable after clearing.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;

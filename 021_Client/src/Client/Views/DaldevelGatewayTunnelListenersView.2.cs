@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using static Client.Utils.WidgetUtils;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 using MsgResources = Daldevel.RemoteDesktopManager.Properties.MsgResources;

@@ -68,7 +68,7 @@ namespace Client.Views
 			butCopyUsername.Sensitive = copyUsernameEnabled;
 			butCopyDomain.Sensitive = copyDomainEnabled;
 			butCopyPassword.Sensitive = copyPasswordEnabled;
-			butPasswordVisibility.Sensitive = ActionManager.CanViewPassword(connection, engine, true);
+			butPasswordVisibility.Sensitive = ActionManager.CanViewPassword(connection, engine);
 
 			// Fields whose copy action is not allowed are shown empty, so the copy handlers can
 			// only place text the user was permitted to copy.

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Action = System.Action;
 
 namespace Client.Windows;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.IO.Compression;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Gdk;
 
 using Daldevel;

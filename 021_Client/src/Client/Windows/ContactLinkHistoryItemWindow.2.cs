@@ -12,6 +12,8 @@ using Client.Helpers;
 
 namespace Client.Windows
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     public class ContactLinkHistoryItemWindow : BaseModalDialog
     {
         #region Widgets

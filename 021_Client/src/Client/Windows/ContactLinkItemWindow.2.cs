@@ -10,6 +10,8 @@ using Client.Helpers;
 
 namespace Client.Windows
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     public class ContactLinkItemWindow : BaseModalDialog
     {
         #region Widgets

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.DataSources;

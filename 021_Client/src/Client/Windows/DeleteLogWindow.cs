@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources.Filters;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows
 {

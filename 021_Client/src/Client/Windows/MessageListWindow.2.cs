@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Messages;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -7,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gdk;
 using Client.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows
 {
@@ -135,7 +137,7 @@ namespace Client.Windows
         /// </summary>
         private void OpenMessage(DataSourceMessage message)
         {
-            using (SecureMessageWindow secureMessageWindow = new SecureMessageWindow(message, engine))
+            using (SecureMessageWindow secureMessageWindow = new SecureMessageWindow(engine, message))
             {
                 if (secureMessageWindow.Run() == (int) ResponseType.Yes)
                 {
@@ -290,7 +292,7 @@ namespace Client.Windows
                 // tree view has laid out the new rows.
                 tvMessages.DoAfterNextDraw(_ =>
                 {
-                    tvMessages.ScrollToCell(tvMessages.Selection.GetSelectedRows().First(), null, useAlign: true, rowAlign: 0.5f, colAlign: 0);
+                    tvMessages.ScrollToCell(tvMessages.Selection.GetSelectedRows().First(), null, true, 0.5f, 0);
                 });
             }
 

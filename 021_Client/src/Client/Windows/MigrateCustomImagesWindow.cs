@@ -11,6 +11,7 @@ using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Microsoft.IdentityModel.Tokens;
 
 

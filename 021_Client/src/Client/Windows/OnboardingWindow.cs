@@ -16,6 +16,7 @@ using Daldevel.Utils;
 using Daldevel.Vnc.Linux.Native.glib;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.Collections.Generic;
 using System.IO;

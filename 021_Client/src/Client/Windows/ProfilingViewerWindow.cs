@@ -378,12 +378,12 @@ namespace Client.Windows
                 // first under the main-thread heading. Each group's Aggregate starts from an empty
                 // seed, so its first line is preceded by a newline.
                 this.txtProfilerLog.Buffer.Text = array.GroupBy(i => i.ThreadID, t => t.ToString(this.chkTimestamp.Active))
-                    .OrderBy(kv => kv.Key).Select(q => (q.Key == -1 ? "Main thread (UI)" : "Thread : " + q.Key) + Environment.NewLine + "----------------------------------------" + Environment.NewLine + q.Aggregate((p, n) => p + Environment.NewLine + n, string.Empty) + Environment.NewLine + Environment.NewLine).Aggregate((p, n) => p + n, string.Empty);
+                    .OrderBy(kv => kv.Key).Select(q => (q.Key == -1 ? "Main thread (UI)" : "Thread : " + q.Key) + Environment.NewLine + "----------------------------------------" + Environment.NewLine + q.Aggregate(string.Empty, (p, n) => p + Environment.NewLine + n) + Environment.NewLine + Environment.NewLine).Aggregate(string.Empty, (p, n) => p + n);
             }
             else
             {
                 // The empty seed also makes the flat view start with a newline.
-                this.txtProfilerLog.Buffer.Text = array.Select(t => t.ToString(this.chkTimestamp.Active)).Aggregate((p, n) => p + Environment.NewLine + n, string.Empty);
+                this.txtProfilerLog.Buffer.Text = array.Select(t => t.ToString(this.chkTimestamp.Active)).Aggregate(string.Empty, (p, n) => p + Environment.NewLine + n);
             }
 
         }

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.SessionConnectionLog;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Action = System.Action;
 using Resources = Daldevel.RemoteDesktopManager.Properties.Resources;
 

@@ -13,6 +13,7 @@ using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows
 {

@@ -10,6 +10,8 @@ using System.Linq;
 
 namespace Client.Windows
 {
+    using UIHelper = Client.Helpers.UIHelper;
+
     /// <summary>
     ///An editor for jump settings parameters
     /// </summary>

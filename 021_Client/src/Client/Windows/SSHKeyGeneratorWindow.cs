@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using Client.Utils;
 using ClipboardCopyMethod = Daldevel.RemoteDesktopManager.ClipboardCopyMethod;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -220,8 +221,8 @@ namespace Client.Windows
 
             this.chkExpiresAfter.Active = true;
             this.lblExpirationDate.Text =
-                this.message.ExpiresOn.Value.ToString(FormatManager.GetDateTimeFormat(shortDate: false,
-                    shortTime: false));
+                this.message.ExpiresOn.Value.ToString(FormatManager.GetDateTimeFormat(longFormat: true,
+                    showSeconds: true));
 
             return true;
         }

@@ -17,6 +17,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Action = System.Action;
 using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 

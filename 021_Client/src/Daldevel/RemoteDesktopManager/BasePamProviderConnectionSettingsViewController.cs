@@ -1,3 +1,5 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 namespace Daldevel.RemoteDesktopManager;
 

@@ -14,7 +14,7 @@ using Client.Utils.Extensions;
     /// the selected before-connect action are kept, and the fields of other action kinds are reset.
     /// </summary>
     [Register("ConnectionEventsViewController")]
-    public class ConnectionEventsViewController : ConnectionModelViewController
+    public partial class ConnectionEventsViewController : ConnectionModelViewController
     {
         #region Fields
 

@@ -124,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager
         public string[] VPNGroupNames
         {
             // The list is rebuilt from the connections cache on every read.
-            get { return Kernel.VPNService.GetAllVPNGroupName(EngineCurrencyManager.CurrentUIEngine.ConnectionsCache); }
+            get { return Kernel.VPNService.GetAllVPNGroupName(EngineCurrencyManager.CurrentUIEngine.ConnectionsAll); }
         }
 
         public ConnectionVPNView View
@@ -238,7 +238,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            ISelectLastPassResult result = Kernel.UIService.ShowSelectLastPassEntry(accounts);
+            ISelectLastPassResult result = Kernel.UIService.ShowSelectLastPassEntry(accounts, null);
 
             if (result.Canceled)
                 return;

@@ -39,6 +39,9 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>The KVO key of a collection item's (and its represented object's) selection state.</summary>
         public const string SelectedKey = "selected";
 
+        /// <summary>The KVO key of a collection item's (and its represented object's) image index.</summary>
+        public const string ImageIndexKey = "imageIndex";
+
         /// <summary>The height a HeaderView fixes for itself.</summary>
         public const int HEADER_VIEW_HEIGHT = 75;
 

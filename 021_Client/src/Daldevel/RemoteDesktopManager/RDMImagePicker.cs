@@ -274,7 +274,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                var repositories = RepositoryManager.GetAllRepositories(true);
+                var repositories = RepositoryManager.GetAllRepositories(clone: true);
                 foreach (Business.Entities.RepositoryEntity repo in repositories)
                 {
                     if (repo == null)

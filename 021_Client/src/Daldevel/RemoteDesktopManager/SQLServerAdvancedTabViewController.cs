@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Same expression as ObserveValue. The initial value is set here, and later updates
 			// come only from the observer.
-			OfflineModeAvailable = ConnectionDataSource.DataSource.SessionCachingType != CachingMode.None;
+			OfflineModeAvailable = ConnectionDataSource.DataSource.SessionCachingType != SessionCachingType.None;
 
 			// The callback ignores the change dictionary and re-reads the current caching type, so
 			// the Old/New options carry nothing it uses.
@@ -132,7 +132,7 @@ namespace Daldevel.RemoteDesktopManager
 			box.CreateStandardRow(new UILabelCell(UIResources.lblAutoRefresh, 230, true), autoRefresh, stepperAutoRefresh, secAutoRefresh);
 
 			var promptForOfflineModeOnStartup = new UICheckBoxCell(UIResources.lblPromptForOfflineModeOnStartup);
-			promptForOfflineModeOnStartup.NativeButton.Bind(AppkitConstants.Value, this, nameof(ConnectionDataSource) + "." + nameof(DataSource.PromptForOfflineModeOnStartup), null);
+			promptForOfflineModeOnStartup.NativeButton.Bind(AppkitConstants.Value, this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.PromptForOfflineModeOnStartup), null);
 			promptForOfflineModeOnStartup.NativeButton.Bind(AppkitConstants.Enabled, this, nameof(Client) + "." + AppkitConstants.Client_Context + "." + AppkitConstants.IsAdmin, negateBinding);
 			box.CreateCheckboxRow(new UISpaceCell(230), promptForOfflineModeOnStartup);
 
@@ -199,7 +199,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void ObserveValue(string keyPath, NSObject ofObject, NSDictionary change)
 		{
-			OfflineModeAvailable = ConnectionDataSource.DataSource.SessionCachingType != CachingMode.None;
+			OfflineModeAvailable = ConnectionDataSource.DataSource.SessionCachingType != SessionCachingType.None;
 		}
 	}
 }

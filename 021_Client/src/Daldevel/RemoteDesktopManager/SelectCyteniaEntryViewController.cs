@@ -128,7 +128,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (this.IsLoading)
 				return;
 
-			ThreadManager.Invoke(() => this.IsLoading = true, removePending: false);
+			ThreadManager.Invoke(() => this.IsLoading = true);
 
 			try
 			{
@@ -137,18 +137,18 @@ namespace Daldevel.RemoteDesktopManager
 				if (accounts == null || accounts.Count == 0)
 				{
 					// A null or empty result clears the list instead of leaving stale rows.
-					ThreadManager.Invoke(() => this.arrayController.Content = new NSArray(), removePending: false);
+					ThreadManager.Invoke(() => this.arrayController.Content = new NSArray());
 				}
 				else
 				{
-					ThreadManager.Invoke(() => this.arrayController.Content = NSArray.FromNSObjects(accounts.Select(account => new AccountModel(account, this.accountImage)).ToArray()), removePending: false);
+					ThreadManager.Invoke(() => this.arrayController.Content = NSArray.FromNSObjects(accounts.Select(account => new AccountModel(account, this.accountImage)).ToArray()));
 				}
 			}
 			finally
 			{
 				// Clears the loading flag even when the request throws, so later filter edits can
 				// search again.
-				ThreadManager.Invoke(() => this.IsLoading = false, removePending: false);
+				ThreadManager.Invoke(() => this.IsLoading = false);
 			}
 		}
 

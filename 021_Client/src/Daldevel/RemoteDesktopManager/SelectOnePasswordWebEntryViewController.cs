@@ -316,7 +316,7 @@ namespace Daldevel.RemoteDesktopManager
                                 // Loading is cleared on the main thread whether the load worked or
                                 // failed. Because Children depends on Loading, the tree controller
                                 // then reads Children again and picks up the loaded entries.
-                                ThreadManager.Invoke(() => { Loading = false; }, sync: false, inBackground: false);
+                                ThreadManager.Invoke(() => { Loading = false; });
                             }
                         });
                     }

@@ -273,7 +273,7 @@ namespace Daldevel.RemoteDesktopManager
             this.ToggleDetails();
             this.SetControlStates();
             // Defers load to still be able to display the UI before starting loading
-            Task.Delay(100).ContinueWith(task => ThreadManager.Invoke(this.LoadTickets, invokeOnly: false));
+            Task.Delay(100).ContinueWith(task => ThreadManager.Invoke(this.LoadTickets));
         }
         
         #endregion

@@ -14,6 +14,7 @@ namespace Daldevel.RemoteDesktopManager
         private static ViewControllerFactory<BaseConnectionViewController, ViewForConnectionTypeAttribute, Connection> connectionView;
         private static ViewControllerFactory<BaseOverrideController, OverrideSettingsViewForTypeDescriptorAttribute, object> overrideSettingsView;
         private static ViewControllerFactory<BaseSettingsViewController, EditorForTypeDescriptorAttribute, object> settingsView;
+        private static ViewControllerFactory<DataSourceInfoViewController, InfoViewForDataSourceConnectionTypeDescriptorAttribute, Business.DataSources.BaseConnectionDataSource> dataSourceInfoView;
 
         /// <summary>
         /// The settings page of an add-on kind (session or VPN), marked for the add-on's type.
@@ -29,6 +30,13 @@ namespace Daldevel.RemoteDesktopManager
         public static ViewControllerFactory<BaseConnectionViewController, ViewForConnectionTypeAttribute, Connection> ConnectionView =>
             connectionView ??= new ViewControllerFactory<BaseConnectionViewController, ViewForConnectionTypeAttribute, Connection>(
                 (attribute, connection) => attribute.ConnectionType == connection.ConnectionType);
+
+        /// <summary>
+        /// The information view of a data source, marked for its data source type.
+        /// </summary>
+        public static ViewControllerFactory<DataSourceInfoViewController, InfoViewForDataSourceConnectionTypeDescriptorAttribute, Business.DataSources.BaseConnectionDataSource> DataSourceInfoView =>
+            dataSourceInfoView ??= new ViewControllerFactory<DataSourceInfoViewController, InfoViewForDataSourceConnectionTypeDescriptorAttribute, Business.DataSources.BaseConnectionDataSource>(
+                (attribute, dataSource) => attribute.DataSourceConnectionTypeDescriptor == dataSource.GetType());
 
         /// <summary>
         /// The page that replaces the default settings of an override, marked for the exact descriptor type.

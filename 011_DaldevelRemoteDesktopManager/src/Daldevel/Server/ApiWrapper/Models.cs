@@ -289,7 +289,7 @@ namespace Daldevel.Server.Models.Shared.Models.SecureMessage.Content
     public class FileSecureContent
     {
         public string Name { get; set; }
-        public long Size { get; set; }
+        public string Size { get; set; }
         public string Type { get; set; }
         public byte[] Data { get; set; }
     }
@@ -305,6 +305,14 @@ namespace Daldevel.Server.Models.Shared.Models.SecureMessage.Content
     {
         public string[] ConnectionIds { get; set; }
         public ConnectionInfoEntity[] ConnectionObjects { get; set; }
+    }
+
+    /// <summary>
+    /// A temporary-access attachment's content: the access request it is about.
+    /// </summary>
+    public class TemporaryAccessAttachmentContent
+    {
+        public string AccessRequestId { get; set; }
     }
 }
 

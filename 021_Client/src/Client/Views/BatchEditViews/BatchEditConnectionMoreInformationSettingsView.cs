@@ -90,7 +90,7 @@ namespace Client.Views.BatchEditViews
         #region Constructors
 
         public BatchEditConnectionMoreInformationSettingsView(Connection connection)
-            : base(connection, ConnectionEditMode.Batch, CodeHelper.GetSourceFilePath())
+            : base(connection, ConnectionEditMode.Batch, GetGladePath())
         {
             // The labels for these two override boxes are composed from resources at runtime. The
             // description and tags boxes keep the labels set in the builder file.
@@ -327,7 +327,7 @@ namespace Client.Views.BatchEditViews
         {
             foreach (var mandatory in properties)
             {
-                if (mandatory.Property == MandatoryPropertyEnum.Description)
+                if (mandatory.Property == MandatoryProperty.Description)
                 {
                     string text = txtText.Buffer.Text;
                     if (!TemplateManager.VerifyMandatoryProperty(mandatory, text))

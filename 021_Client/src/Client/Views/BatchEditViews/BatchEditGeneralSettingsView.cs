@@ -627,7 +627,7 @@ namespace Client.Views.BatchEditViews
 
             // The repository list is used only for CredentialRepository; every other mode loads
             // personal credentials.
-            var credentialsList = credSourceMode == CredentialSourceMode.CredentialRepository ? UIHelper.GetAvailableCredentials() : UIHelper.GetAvailablePersonalCredentials();
+            var credentialsList = credSourceMode == CredentialSourceMode.CredentialRepository ? Helpers.UIHelper.GetAvailableCredentials() : Helpers.UIHelper.GetAvailablePersonalCredentials();
 
             Predicate<Connection> excludeCredPredicate = null;
 

@@ -562,7 +562,7 @@ namespace Client.Views.Connections
 
                         case PasswordPwnedResult.Pwned:
                             var pwnedMessage = UIResources.lblPasswordPwnedFound;
-                            switch (UIService.ShowYesNoCancelMessage(message: pwnedMessage, yesOption: UIResources.butIgnore, noOption: UIResources.butChange, cancelOption: UIResources.butAlwaysIgnore))
+                            switch (UIService.ShowYesNoCancelMessage(largeImage: null, message: pwnedMessage, yesText: UIResources.butIgnore, noText: UIResources.butChange, cancelText: UIResources.butAlwaysIgnore))
                             {
                                 case DialogResult.Yes:
                                     return true;
@@ -583,7 +583,7 @@ namespace Client.Views.Connections
                         // password.
                         default:
                             var warningMessage = UIResources.lblPasswordPwnedTimeoutOrError;
-                            switch (UIService.ShowYesNoCancelMessage(message: warningMessage, yesOption: UIResources.butIgnore, noOption: UIResources.butChange, cancelOption: UIResources.butAlwaysIgnore))
+                            switch (UIService.ShowYesNoCancelMessage(largeImage: null, message: warningMessage, yesText: UIResources.butIgnore, noText: UIResources.butChange, cancelText: UIResources.butAlwaysIgnore))
                             {
                                 case DialogResult.Yes:
                                     return true;

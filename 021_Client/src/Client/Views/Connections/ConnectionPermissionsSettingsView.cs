@@ -533,7 +533,7 @@ namespace Client.Views.Connections
 
                 // The window is disposed before the batch is applied. If the dialog was not
                 // confirmed, the batch stays empty and is ignored.
-                using (var win = new BatchGrantPermissionWindow(Engine, LoadedConnectionHasViewPassword,
+                using (var win = new BatchGrantPermissionWindow(Engine.DataSource, LoadedConnectionHasViewPassword,
                     LoadedConnectionHasViewSensitive))
                 {
                     if (win.Run() == (int)ResponseType.Ok)

@@ -188,7 +188,7 @@ namespace Client.Views.Connections
 
     private void OnBrowseUser(object sender, System.EventArgs args)
     {
-      using (var win = new SecurityRoleBrowserWindow(this.DataSource?.Engine, false))
+      using (var win = new SecurityRoleBrowserWindow(this.DataSource?.Engine))
       {
         win.LoadUserRolesToSelection(this.roles);
 

@@ -321,8 +321,8 @@ namespace Client.Views.Controls
 
             using (var beginUpdateWatch = DebugStopwatchManager.Create("BeginUpdate", true, ProfilerLevel.Normal, false, false, ""))
             {
-                using (var preCreateGroups = DebugStopwatchManager.Create("PreCreateGroups", beginUpdateWatch, false, false, ProfilerLevel.Normal, false))
-                using (var loadConnectionInTreeNode = DebugStopwatchManager.Create("LoadConnectionInTreeNode", beginUpdateWatch, false, false, ProfilerLevel.Normal, false))
+                using (var preCreateGroups = DebugStopwatchManager.Create("PreCreateGroups", beginUpdateWatch, false, false, ProfilerLevel.Normal))
+                using (var loadConnectionInTreeNode = DebugStopwatchManager.Create("LoadConnectionInTreeNode", beginUpdateWatch, false, false, ProfilerLevel.Normal))
                 {
                     ClearConnectionTree();
 

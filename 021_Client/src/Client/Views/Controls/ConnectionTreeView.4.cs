@@ -171,7 +171,7 @@ namespace Client.Views.Controls
 			{
 				case ConnectionViewMode.PrivateConnection:
 					PrivateConnectionService.Refresh(Engine);
-					this.LoadConnectionList(Engine, Engine.UserEngine.Connections, ConnectionViewMode.PrivateConnection, refreshTreeView: true);
+					this.LoadConnectionList(Engine, Engine.UserEngine.Connections, ConnectionViewMode.PrivateConnection);
 					break;
 				case ConnectionViewMode.GlobalVault:
 					GlobalConnectionManager.Refresh(Engine);	
@@ -191,7 +191,7 @@ namespace Client.Views.Controls
 							connections = GlobalConnectionManager.GlobalVaultDataSource.Engine.Connections;		
 							break;
 					}
-					this.LoadConnectionList(Engine, connections, ConnectionViewMode.GlobalVault, refreshTreeView: true);
+					this.LoadConnectionList(Engine, connections, ConnectionViewMode.GlobalVault);
 					break;
 				case ConnectionViewMode.Favorites:
 					// The selection is kept across the reload and restored afterwards.

@@ -852,7 +852,7 @@ namespace Client.Views.Controls
                 dataSource.EndBatch(Engine);
             }
 
-            RefreshView();
+            RefreshView(false);
 
             // Tree state saved before the refresh restores expansion, and the selection then moves
             // to the target or back to the moved entries.

@@ -74,6 +74,13 @@ namespace Client.Views.Controls
             CreationDateTime,
             UpdateDateTime,
             IsAvailable,
+
+            // Other names the row code uses for the columns above. None is what FirstOrDefault
+            // gives for a title that no column has (the default key).
+            None = Image,
+            Connection = Value,
+            IsEditable = Editable,
+            IsResolving = SelectedVisible,
         }
 
         /// <summary>

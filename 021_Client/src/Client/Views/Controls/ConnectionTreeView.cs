@@ -189,7 +189,7 @@ namespace Client.Views.Controls
 
         public Connection? CurrentConnection
         {
-            get { return GetCurrentConnectionsEnumerable().FirstOrDefault().Item2; }
+            get { return GetCurrentConnectionsEnumerable(false).FirstOrDefault().Item2; }
         }
 
         public CustomFolderManager? CustomFolderManager { get; set; }
@@ -198,7 +198,7 @@ namespace Client.Views.Controls
         {
             get
             {
-                return GetCurrentConnectionsEnumerable().Select(t => t.Item2).SkipNulls().ToArray();
+                return GetCurrentConnectionsEnumerable(false).Select(t => t.Item2).SkipNulls().ToArray();
             }
         }
 

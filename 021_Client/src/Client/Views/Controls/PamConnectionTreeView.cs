@@ -15,6 +15,7 @@ using Daldevel.Send.ApiWrapper;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Application = Gtk.Application;
 
 namespace Client.Views.Controls

@@ -17,7 +17,7 @@ namespace Client.Views.Controls;
 /// </summary>
 [Template("PasswordEntry.glade")]
 [TypeName("PasswordEntry")]
-public class PasswordEntry : Entry
+public partial class PasswordEntry : Entry
 {
     /// <summary>
     /// Any non-empty masked value shows exactly these eight characters, whatever its real length.

@@ -228,7 +228,7 @@ namespace Client.Views.Controls
                 }
                 else
                 {
-                    DataEntryConnectionTypeManager.TouchViewPassword(this.TouchConnection, opComment, "");
+                    DataEntryConnectionTypeManager.TouchViewPassword(this.TouchConnection, opComment);
                 }
 
                 this.hasTouchedPassword = true;

@@ -14,6 +14,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Application = Gtk.Application;
 using Image = Gtk.Image;
 using Properties = Daldevel.RemoteDesktopManager.Properties;
@@ -330,7 +331,7 @@ namespace Client.Views.Controls
         {
             if (OptionManager.Options.FilterTreeListOnlyOnEnterKeySearchOption)
             {
-                ThreadManager.Invoke(() => UIManager.FrmMain.ApplyFilter(), throwOnError: false);
+                ThreadManager.Invoke(() => UIManager.FrmMain.ApplyFilter());
             }
         }
 
@@ -403,7 +404,7 @@ namespace Client.Views.Controls
         {
             // Stopped first so that one pause gives exactly one ApplyFilter.
             searchTimer.Stop();
-            ThreadManager.Invoke(() => UIManager.FrmMain.ApplyFilter(), throwOnError: false);
+            ThreadManager.Invoke(() => UIManager.FrmMain.ApplyFilter());
         }
 
         public void OnShowStatusBarToggled(object sender, EventArgs args)

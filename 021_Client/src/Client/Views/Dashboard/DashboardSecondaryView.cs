@@ -335,7 +335,7 @@ namespace Client.Views.Dashboard
         {
             if (webView == null)
             {
-                webView = new WebView(makeOSXYellow: false)
+                webView = new WebView()
                 {
                     Visible = true,
                     Expand = true,
@@ -396,7 +396,7 @@ namespace Client.Views.Dashboard
                 }
             }
 
-            administrationView = new EmbeddedAdministrationView(Engine, null);
+            administrationView = new EmbeddedAdministrationView(null, Engine);
 
             boxAdministration.PackStart(administrationView, true, true, 0);
         }

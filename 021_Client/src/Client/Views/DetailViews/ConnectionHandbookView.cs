@@ -23,7 +23,7 @@ namespace Client.Views.DetailViews
     using Daldevel.RemoteDesktopManager.Properties;
     using Key = Gdk.Key;
     using Process = System.Diagnostics.Process;
-    using WebView = Controls.WebView;
+    using WebView = Client.Controls.WebView;
     using Window = Gtk.Window;
     using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
     using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
@@ -34,6 +34,22 @@ namespace Client.Views.DetailViews
         public ConnectionHandbookView(Connection connection) : this(connection, BuilderHelper.CreateBuilder())
         {
             isLoading = false;
+        }
+
+        /// <summary>
+        /// The dashboard's form: the handbook of the entry as the given engine holds it.
+        /// </summary>
+        public ConnectionHandbookView(ConnectionEngine engine, Connection connection) : this(connection, BuilderHelper.CreateBuilder(), engine)
+        {
+            isLoading = false;
+        }
+
+        /// <summary>
+        /// Points the view at another engine; the next LoadConnectionInControls reads from it.
+        /// </summary>
+        public void LoadEngine(ConnectionEngine engine)
+        {
+            this.engine = engine;
         }
 
         private const int STORE_PAGE_VALUE = 1;
@@ -142,9 +158,10 @@ namespace Client.Views.DetailViews
 
         public ConnectionEngine Engine => engine ??= EngineCurrencyManager.DataSourceEngine;
 
-        private ConnectionHandbookView(Connection connection, Builder builder)
+        private ConnectionHandbookView(Connection connection, Builder builder, ConnectionEngine engine = null)
             : base(builder.GetRawOwnedObject("ConnectionHandbookView"))
         {
+            this.engine = engine;
             isLoading = true;
 
             builder.Autoconnect(this);
@@ -1695,5 +1712,42 @@ namespace Client.Views.DetailViews
         }
 
         #endregion Events
+
+        /// <summary>
+        /// Writes the entry's handbook images to the temporary folder the editors and previews
+        /// load them from (Temp/Handbook/entry ID/file name). Files already there are kept.
+        /// </summary>
+        private void UpdateTemporaryAttachmentFolder()
+        {
+            if (connection == null)
+            {
+                return;
+            }
+
+            try
+            {
+                var attachments = Engine.DataSource.Attachment.GetPrivateAttachments(connection, PrivateAttachmentType.HandbookImage);
+                if (attachments == null || attachments.Count == 0)
+                {
+                    return;
+                }
+
+                var folder = System.IO.Path.Combine(FileManager.TempDirectory, "Handbook", connection.ID.ToString());
+                Directory.CreateDirectory(folder);
+
+                foreach (var attachment in attachments)
+                {
+                    var file = System.IO.Path.Combine(folder, attachment.Filename);
+                    if (!File.Exists(file))
+                    {
+                        File.WriteAllBytes(file, Engine.DataSource.Attachment.GetDocument(attachment));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogSilentError(ex);
+            }
+        }
     }
 }

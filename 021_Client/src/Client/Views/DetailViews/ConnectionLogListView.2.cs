@@ -29,6 +29,7 @@ namespace Client.Views.DetailViews
     using Gtk;
     using Gtk.Extensions;
     using Timer = System.Timers.Timer;
+    using ConnectionLogCloseMode = global::RemoteDesktopManager.AddOn.ConnectionLogCloseMode;
 
     public class ConnectionLogListView : Gtk.Frame
     {
@@ -119,7 +120,7 @@ namespace Client.Views.DetailViews
             this.Translate();
 
             this.connection = connection;
-            this.engine = EngineOrDefault(connection);
+            this.engine = connection.EngineOrDefault();
 
 	        // Text cells are ellipsized at the end with a width of 25 characters, so long values
 	        // do not widen the columns.
@@ -267,16 +268,16 @@ namespace Client.Views.DetailViews
             }
             
             // With no saved date range, both selectors start at the current time.
-            this.dtsDateMin.Date = Options.LogConnectionDateFilter.GetStartDate() ?? DateTime.Now.ToLocalTime();
-            this.dtsDateMax.Date = Options.LogConnectionDateFilter.GetEndDate() ?? DateTime.Now.ToLocalTime();
+            this.dtsDateMin.Date = OptionManager.Options.LogConnectionDateFilter.GetStartDate() ?? DateTime.Now.ToLocalTime();
+            this.dtsDateMax.Date = OptionManager.Options.LogConnectionDateFilter.GetEndDate() ?? DateTime.Now.ToLocalTime();
 
-            this.chkShowLiveSession.Active = Options.ShowLiveSession;
-            this.chkShowAllLogs.Active = Options.LogConnectionDateFilterGetAll && IsHub;
+            this.chkShowLiveSession.Active = OptionManager.Options.ShowLiveSession;
+            this.chkShowAllLogs.Active = OptionManager.Options.LogConnectionDateFilterGetAll && IsHub;
             
             // Fill in the combobox of dates
-            this.cbTimeFrame.PopulateLocalized(value => value == Options.LogConnectionDateFilter);
+            this.cbTimeFrame.PopulateLocalized<DateFilter>(value => value == OptionManager.Options.LogConnectionDateFilter);
             this.cbDateKind.PopulateLocalized(
-                kind => kind == Options.FreConnectionLogListGridDateKind,
+                kind => kind == OptionManager.Options.FreConnectionLogListGridDateKind,
                 new[] {ConnectionLogGridDateKind.LocalTimeZone, ConnectionLogGridDateKind.AllWithNoFilter});
 
             this.RefreshData();
@@ -317,7 +318,7 @@ namespace Client.Views.DetailViews
 
         private void OnDateKindChange(object sender, EventArgs args)
         {
-            Options.FreConnectionLogListGridDateKind = this.cbDateKind.GetSelectedValue<ConnectionLogGridDateKind>();
+            OptionManager.Options.FreConnectionLogListGridDateKind = this.cbDateKind.GetSelectedValue<ConnectionLogGridDateKind>();
 
             this.RefreshData();
         }
@@ -488,7 +489,7 @@ namespace Client.Views.DetailViews
                 // The interval is reread from the options on each refresh, so a changed
                 // auto-refresh setting applies from the next tick. The 2000 ms set in the
                 // constructor only covers the time before the first refresh.
-                this.timerRefresh.Interval = Options.OpenedConnectionAutoRefreshInterval;
+                this.timerRefresh.Interval = OptionManager.Options.OpenedConnectionAutoRefreshInterval;
                 this.timerRefresh.Enabled = true;
 
                 this.SetControlStates();
@@ -501,8 +502,8 @@ namespace Client.Views.DetailViews
 		        this.storeLogs.AppendValues(
 			        entity.Message,
 			        entity.Prompt,
-			        Options.FreConnectionLogListGridDateKind == ConnectionLogGridDateKind.DefaultTimeZoneOffset ? entity.StartDateTimeUTC.ToText(false) : entity.StartDateTime.ToText(false),
-			        Options.FreConnectionLogListGridDateKind == ConnectionLogGridDateKind.DefaultTimeZoneOffset ? entity.EndDateTimeUTC.ToText(false) : entity.EndDateTime.ToText(false),
+			        OptionManager.Options.FreConnectionLogListGridDateKind == ConnectionLogGridDateKind.DefaultTimeZoneOffset ? entity.StartDateTimeUTC.ToText(false) : entity.StartDateTime.ToText(false),
+			        OptionManager.Options.FreConnectionLogListGridDateKind == ConnectionLogGridDateKind.DefaultTimeZoneOffset ? entity.EndDateTimeUTC.ToText(false) : entity.EndDateTime.ToText(false),
 			        this.GetRecordingIcon(entity),
 			        entity.ActiveTimeText,
 			        entity.DurationText,
@@ -578,10 +579,10 @@ namespace Client.Views.DetailViews
 
             // The current control values are saved to the options on every state change, so the
             // next view opens with the same filters.
-            Options.ShowLiveSession = this.chkShowLiveSession.Active;
-            Options.LogConnectionDateFilterGetAll = this.chkShowAllLogs.Active;
-            Options.LogConnectionDateFilter = this.cbTimeFrame.GetSelectedValue<DateFilter>();
-            Options.FreConnectionLogListGridDateKind = this.cbDateKind.GetSelectedValue<ConnectionLogGridDateKind>();
+            OptionManager.Options.ShowLiveSession = this.chkShowLiveSession.Active;
+            OptionManager.Options.LogConnectionDateFilterGetAll = this.chkShowAllLogs.Active;
+            OptionManager.Options.LogConnectionDateFilter = this.cbTimeFrame.GetSelectedValue<DateFilter>();
+            OptionManager.Options.FreConnectionLogListGridDateKind = this.cbDateKind.GetSelectedValue<ConnectionLogGridDateKind>();
             
             this.cbTimeFrame.Sensitive = currentDataSource is {Log.IsSupported: true} && !this.chkShowLiveSession.Active && !isLimitedMode && !this.chkShowAllLogs.Active;
             this.chkShowAllLogs.Visible = currentDataSource is {IsHub: true};

@@ -11,6 +11,7 @@ using Client.Helpers;
 using Client.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Utils = Daldevel.RemoteDesktopManager.Utils;
 using UtilsMacLinux = Daldevel.RemoteDesktopManager.UtilsMacLinux;
 using Daldevel.Utils;

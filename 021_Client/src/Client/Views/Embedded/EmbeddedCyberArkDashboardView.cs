@@ -10,6 +10,7 @@ using Daldevel.Utils;
 using Gdk;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Action = System.Action;
 using Object = GLib.Object;
 using Client.Helpers;

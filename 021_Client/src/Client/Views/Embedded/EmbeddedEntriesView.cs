@@ -1,5 +1,6 @@
 using Client.Helpers;
 using Client.Interactions;
+using Client.Menus;
 using Client.Utils;
 using Client.Views.Controls;
 using Client.ViewModels;

@@ -18,6 +18,7 @@ using Daldevel.RemoteDesktopManager.Utils.Extensions;
 using Daldevel.Utils;
 using Daldevel.Utils.Extensions;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Views.Embedded

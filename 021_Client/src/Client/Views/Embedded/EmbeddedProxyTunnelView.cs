@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Services;
 
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 using Client.Helpers;
 

@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Services;
 
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 using Client.Enums;
 using Client.Helpers;

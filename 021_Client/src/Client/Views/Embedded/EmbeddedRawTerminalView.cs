@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.Collections.Generic;
 using System.IO;

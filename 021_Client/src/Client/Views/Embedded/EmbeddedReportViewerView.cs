@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Models;
 using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Action = System.Action;
 
 namespace Client.Views.Embedded

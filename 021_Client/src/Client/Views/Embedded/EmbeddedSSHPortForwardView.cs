@@ -16,6 +16,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Services.Helpers;
 using Action = System.Action;
 using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;

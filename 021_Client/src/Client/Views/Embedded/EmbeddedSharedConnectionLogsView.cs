@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Server.ApiWrapper.Models.Reports;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using System;
 using System.Linq;

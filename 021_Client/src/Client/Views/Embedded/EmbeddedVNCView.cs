@@ -4,6 +4,7 @@ using Client.Interfaces;
 using Client.Views.Controls.Sessions;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Newtonsoft.Json;
 using Application=Gtk.Application;
 using Key=Gdk.Key;

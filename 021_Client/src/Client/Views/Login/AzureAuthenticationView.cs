@@ -4,6 +4,7 @@ using Daldevel.ADAL;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 
 namespace Client.Views.Login

@@ -32,6 +32,15 @@ namespace Client.Views.Management
         public BaseConnectionDataSource? DataSource { get; set; }
 
         /// <summary>
+        /// The engine form of the views built on an engine: the engine's data source is the view's.
+        /// </summary>
+        protected SecurityManagementView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, System.IntPtr raw) : this(engine?.DataSource, raw)
+        {
+        }
+
+        public Daldevel.RemoteDesktopManager.Managers.ConnectionEngine? Engine => DataSource?.Engine;
+
+        /// <summary>
         /// Name of the page.
         /// 
         /// This should be set by derived views and be unique accross descendant classes.

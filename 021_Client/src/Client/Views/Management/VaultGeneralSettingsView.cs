@@ -99,6 +99,21 @@ public partial class VaultGeneralSettingsView : BaseView, ISettingPage
         return true;
     }
 
+    /// <summary>
+    /// Shows the repository in the controls that Save reads back.
+    /// </summary>
+    private void LoadDataInControls()
+    {
+        var settings = this.repository.RepositorySettings;
+        this.txtName.Text = this.repository.Name ?? string.Empty;
+        this.txtRepositoryID.Text = this.repository.ID.ToString();
+        this.sbSortPriority.Value = settings.SortPriority;
+        this.txtDescription.Buffer.Text = this.repository.Description ?? string.Empty;
+        this.ckAllowOffline.Active = this.repository.IsAllowedOffline;
+        this.cbVaultAccessRequestRole.PopulateLocalized<VaultAllowAccessRequestRole>(value => value == settings.VaultAllowAccessRequestRole);
+        this.cbContentType.PopulateLocalized<VaultContentType>(value => value == (settings.VaultContentType ?? default));
+    }
+
     private void OnTextInserted(object sender, InsertTextArgs args)
     {
         // Caps the description at 256 characters. When an insert goes past the cap, the inserted

@@ -9,6 +9,7 @@ using Gtk;
 using Microsoft.IdentityModel.Tokens;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.Utils;
 
 namespace Client.Views.Management
 {
@@ -30,8 +31,16 @@ namespace Client.Views.Management
         {
         }
 
-        private VaultOwnersSettingsView(RepositoryEntity repositoryEntity, Builder builder) : base(builder.GetRawOwnedObject(nameof(VaultOwnersSettingsView)))
+        /// <summary>
+        /// The vault settings window's form: the owners are formatted and browsed in this engine.
+        /// </summary>
+        public VaultOwnersSettingsView(ConnectionEngine engine, RepositoryEntity repositoryEntity) : this(repositoryEntity, Client.Helpers.BuilderHelper.CreateBuilder(), engine)
         {
+        }
+
+        private VaultOwnersSettingsView(RepositoryEntity repositoryEntity, Builder builder, ConnectionEngine engine = null) : base(builder.GetRawOwnedObject(nameof(VaultOwnersSettingsView)))
+        {
+            this.engine = engine ?? this.engine;
             builder.Autoconnect(this);
             Client.Utils.WidgetUtils.Translate(this);
 

@@ -12,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Management;
 

@@ -1,5 +1,6 @@
 using System;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;

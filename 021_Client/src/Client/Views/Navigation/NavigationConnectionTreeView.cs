@@ -11,6 +11,7 @@ using Client.Menus;
 using Client.Utils;
 using Client.Views.Controls;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using GLib;
 using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using GLib;
 using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 using Menu = Gtk.Menu;

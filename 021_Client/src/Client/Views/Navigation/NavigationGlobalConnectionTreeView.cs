@@ -1,6 +1,7 @@
 using System;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using Client.Menus;
 using Client.Services;

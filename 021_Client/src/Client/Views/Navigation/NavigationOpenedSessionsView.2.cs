@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 #endregion
 
@@ -462,7 +463,7 @@ namespace Client.Views.Navigation
             this.tmRefresh.Enabled = false;
 
             // Timer ticks run off the UI thread, so the refresh is sent to the UI thread.
-            ThreadManager.Invoke(this.RefreshOpenedSessions, silent: false, background: false);
+            ThreadManager.Invoke(this.RefreshOpenedSessions);
             this.tmRefresh.Enabled = true;
         }
 

@@ -206,7 +206,7 @@ namespace Client.Windows.BatchEdit
                     // An empty group means the root, which is refused when departments are in use.
                     if (string.IsNullOrEmpty(generalSettingsView.CurrentGroup))
                     {
-                        UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedInRoot, clusterAccessDeniedMessage: false);
+                        UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedInRoot);
                         valid = false;
                         return;
                     }
@@ -358,7 +358,7 @@ namespace Client.Windows.BatchEdit
             {
                 if (string.IsNullOrEmpty(group))
                 {
-                    UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedInRoot, clusterAccessDeniedMessage: false);
+                    UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedInRoot);
                     return false;
                 }
 
@@ -378,7 +378,7 @@ namespace Client.Windows.BatchEdit
 
             if (HasGroupChanged(group, oldGroup) && !Engine.Role.CanMove(Connection))
             {
-                UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove, clusterAccessDeniedMessage: false);
+                UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                 return false;
             }
 
@@ -445,7 +445,7 @@ namespace Client.Windows.BatchEdit
                     {
                         if (string.IsNullOrEmpty(group))
                         {
-                            UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedInRoot, clusterAccessDeniedMessage: false);
+                            UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedInRoot);
                             return false;
                         }
 
@@ -461,7 +461,7 @@ namespace Client.Windows.BatchEdit
                     // Move rights are checked once per added group, against the first entry.
                     if (!Engine.Role.CanMove(Connection))
                     {
-                        UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove, clusterAccessDeniedMessage: false);
+                        UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedMove);
                         return false;
                     }
 

@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Send.Dotnet;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.DaldevelSend;
 

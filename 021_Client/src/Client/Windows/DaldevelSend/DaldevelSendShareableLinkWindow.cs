@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using static Daldevel.RemoteDesktopManager.Managers.OptionManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 
 namespace Client.Windows.DaldevelSend;

@@ -13,6 +13,7 @@ using Client.Utils;
 using Client.Views;
 using Client.Views.Controls;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Pango;
@@ -104,7 +105,7 @@ namespace Client.Windows.DaldevelSend
 
             LoadEngine(engine);
             
-            secureMessageConnectionsView.LoadConnections(Engine, connections, message);
+            secureMessageConnectionsView.LoadConnections(connections, message, Engine);
         }
 
         private void SetMessage()
@@ -226,7 +227,7 @@ namespace Client.Windows.DaldevelSend
         {
             var isDataSourceHub = DataSourceManager.IsHub;
 
-            using (var window = new SecurityRoleBrowserWindow(Engine, false))
+            using (var window = new SecurityRoleBrowserWindow(Engine))
             {
                 // Only user IDs are passed for preselection. Groups chosen earlier are not
                 // preselected.

@@ -232,7 +232,7 @@ namespace Client.Windows.ImageManagement
             }
             catch (Exception ex)
             {
-                Kernel.UIService.ShowErrorMessage(MsgResources.ImageFormatIsNotSupported, quitApp: false);
+                Kernel.UIService.ShowErrorMessage(MsgResources.ImageFormatIsNotSupported);
                 LogManager.LogDebug(ex);
             }
         }

@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Managers.Importers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 #nullable enable
 
 namespace Client.Windows.Import

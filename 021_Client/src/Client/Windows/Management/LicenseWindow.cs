@@ -18,6 +18,7 @@ using Daldevel.Utils;
 using Gdk;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Display;
 using Client.Utils;
 using Client.Views.Management.License;

@@ -12,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using AzureKeyVaultMyAccountSettingsView = Client.Views.MyAccountSettings.AzureKeyVaultMyAccountSettingsView;
 using CyberArkAimMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.CyberArkAimMyAccountSettingsView;
 using CyberArkMyAccountSettingsView = Client.Views.MyAccountSettings.Credentials.CyberArkMyAccountSettingsView;

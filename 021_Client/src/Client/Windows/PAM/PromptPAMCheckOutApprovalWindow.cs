@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Views;
 using Client.Views.Controls;
 using Client.Utils;

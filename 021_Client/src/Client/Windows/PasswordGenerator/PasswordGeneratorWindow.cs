@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Pixbuf = Gdk.Pixbuf;
 using Window = Gtk.Window;

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 using Client.Utils;
 using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;

@@ -170,7 +170,7 @@ namespace Client.Windows.Search
         {
             (MultiVaultSearchItemParameters parameters, RepositoryEntity[] repositories) = this.SaveSearchItemParametersFromControls();
 
-            UIManager.ShowWaitProgress(MsgResources.Searching, this);
+            UIManager.ShowWaitProgress(MsgResources.Searching);
             // Only the repositories that pass the filter are searched. With Exclusive, only
             // repositories marked Selected are searched; with any other filter type, only the
             // unselected ones are.

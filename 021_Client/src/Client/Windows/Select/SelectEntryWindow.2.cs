@@ -12,6 +12,7 @@ using Client.Views.Controls;
 using Iter = Gtk.TreeIter;
 using Model = Gtk.ITreeModel;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using ConnectionTreeView = Client.Views.Controls.ConnectionTreeView;
 
 namespace Client.Windows.Select

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers.Pages;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.Select
 {

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Builder = Gtk.Builder;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager;

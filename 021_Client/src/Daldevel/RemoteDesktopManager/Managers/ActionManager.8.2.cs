@@ -330,7 +330,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 LogManager.LogDebug("~~CLEAR~~", DebugLevel.Verbose, false);
             }
 
-            using (DebugStopwatchManager.Create("ActionManager.RefreshConnections", profilerLevel: ProfilerLevel.Additional))
+            using (DebugStopwatchManager.Create("ActionManager.RefreshConnections", level: ProfilerLevel.Additional))
             {
                 if (UIManager.FrmMain is null)
                 {
@@ -462,7 +462,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (group != null && group.ReplaceGroup(oldValue, newValue))
                 {
                     var dataSourceWrapper = DataSourceManager.FromConnection(group);
-                    ConnectionManager.SaveConnection(dataSourceWrapper, group, rename: true, updateGroupsCollection: true);
+                    ConnectionManager.SaveConnection(dataSourceWrapper, group);
                     // While offline, the rename is also written to the offline copy and
                     // connections are reloaded from it, so the view reflects the new path.
                     if (OfflineManager.IsOffline)
@@ -478,7 +478,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (group != null && group.ReplaceGroup(oldValue, newValue))
                 {
                     var dataSourceWrapper = DataSourceManager.FromConnection(group);
-                    ConnectionManager.SaveConnection(dataSourceWrapper, group, rename: true, updateGroupsCollection: true);
+                    ConnectionManager.SaveConnection(dataSourceWrapper, group);
                 }
             }
             else
@@ -508,7 +508,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // A single change is saved without opening a batch.
                 if (connectionsToSave.Count == 1)
                 {
-                    ConnectionManager.SaveConnection(dataSource, connectionsToSave[0], rename: true, updateGroupsCollection: true);
+                    ConnectionManager.SaveConnection(dataSource, connectionsToSave[0]);
                     return;
                 }
 
@@ -516,7 +516,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 dataSource.BeginBatch();
                 try
                 {
-                    connectionsToSave.ForEach(c => ConnectionManager.SaveConnection(dataSource, c, rename: true, updateGroupsCollection: true));
+                    connectionsToSave.ForEach(c => ConnectionManager.SaveConnection(dataSource, c));
                 }
                 finally
                 {

@@ -144,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (ClipboardManager.Copy(serial, true))
             {
                 DataEntryConnectionTypeManager.TouchCopySerial(connection);
-                TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.SerialWasCopiedInTheClipboard, SvgNames.CopySerial, false, null);
+                TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.SerialWasCopiedInTheClipboard, SvgNames.CopySerial, false);
             }
         }
 
@@ -298,7 +298,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 var editor = ConnectionEditorManager.GetEditor(currentConnection, ConnectionEditMode.Edit, ConnectionEditMethod.Manual, false);
 
-                LogManager.LogConnectionViewed(currentConnection, BusinessResources.ConnectionLogMessage_ConnectionViewed, prompt);
+                LogManager.LogConnectionViewed(currentConnection, BusinessResources.ConnectionLogMessage_ConnectionViewed, prompt, ConnectionLogMessage.ConnectionView);
 
                 EmbeddedViewManager.OpenEmbeddedForm(currentConnection, editor);
             }

@@ -162,7 +162,7 @@ namespace	Daldevel.RemoteDesktopManager.Managers
 						}
 
 
-						if	(RepositoryManager.IsSupported)
+						if	(RepositoryManager.IsSupported())
 						{
 								var	vaultCover	=	new	DashboardInfoCard()
 								{

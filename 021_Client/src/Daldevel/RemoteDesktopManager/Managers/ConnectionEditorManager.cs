@@ -20,6 +20,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The editor on the engine the entry belongs to.
+        /// </summary>
+        public static BaseConnectionSettingsWindow GetEditor(ConnectionEditorParameters parameters)
+        {
+            return GetEditor(EngineCurrencyManager.EngineOrDefault(parameters.Connection), parameters);
+        }
+
+        /// <summary>
+        /// The editor on the engine the entry belongs to, with no override of its values.
+        /// </summary>
+        public static BaseConnectionSettingsWindow GetEditor(Connection connection, ConnectionEditMode connectionEditMode, ConnectionEditMethod connectionEditMethod, bool isNew)
+        {
+            return GetEditor(EngineCurrencyManager.EngineOrDefault(connection), connection, ConnectionOverrideMode.None, connectionEditMode, connectionEditMethod, isNew);
+        }
+
+        /// <summary>
         /// When omitted, the general tab is shown, the type cannot be changed and the account
         /// credential mode is Disable.
         /// </summary>

@@ -165,7 +165,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     return downloadLabel;
                 }
-                return $"{downloadLabel} ({speed}) — {FormatManager.FormatTimeSpan(timeRemaining)} {UIResources.lblRemaining.ToLower()}";
+                return $"{downloadLabel} ({speed}) — {FormatManager.FormatTimeSpan(TimeSpan.FromSeconds(timeRemaining))} {UIResources.lblRemaining.ToLower()}";
             }
         }
 
@@ -251,7 +251,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 IsDownloading = false;
                 DownloadSpeed = 0;
                 Message = errorMessage;
-            }, false, false, false);
+            }, false, false);
         }
 
         public virtual void Finished(string filePath)
@@ -268,7 +268,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // This publishes the last cached size, which may be newer than the last timer
                 // tick.
                 CurrentSize = cachedCurrentSize;
-            }, false, false, false);
+            }, false, false);
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (ExpectedSize != expectedSize)
             {
-                ThreadManager.Invoke(() => ExpectedSize = expectedSize, false, false, false);
+                ThreadManager.Invoke(() => ExpectedSize = expectedSize, false, false);
             }
         }
 
@@ -323,7 +323,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // bytes per second.
                 DownloadSpeed = intervalSize * 2;
                 CurrentSize = cachedCurrentSize;
-            }, false, false, false);
+            }, false, false);
         }
 
         private void TimerElapsed(object sender, ElapsedEventArgs e)
@@ -370,7 +370,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             this.resumeData = resumeData;
 
-            ThreadManager.Invoke(() => CanResume = this.resumeData != null, false, false, false);
+            ThreadManager.Invoke(() => CanResume = this.resumeData != null, false, false);
             // The final progress is captured from the download before the base method stops the
             // timer.
             Update(download.Progress.CompletedUnitCount, download.Progress.TotalUnitCount);
@@ -412,7 +412,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             resumeData = null;
-            ThreadManager.Invoke(() => CanResume = false, false, false, false);
+            ThreadManager.Invoke(() => CanResume = false, false, false);
         }
 
         /// <summary>
@@ -441,7 +441,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private void CancelCompleted(NSData data)
         {
             resumeData = data;
-            ThreadManager.Invoke(() => CanResume = resumeData != null, false, false, false);
+            ThreadManager.Invoke(() => CanResume = resumeData != null, false, false);
         }
 
         /// <summary>
@@ -458,7 +458,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 IsDownloading = true;
                 Message = string.Empty;
-            }, false, false, false);
+            }, false, false);
         }
     }
 }

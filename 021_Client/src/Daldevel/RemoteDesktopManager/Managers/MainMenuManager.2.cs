@@ -2465,7 +2465,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Focuses the session view and then waits 500 ms before typing the clipboard, giving
             // focus time to move. The send goes back through ThreadManager.Invoke rather than
             // staying on the delay's continuation thread.
-            Task.Delay(500).ContinueWith(task => ThreadManager.Invoke(() => SendKeyManager.SendClipboard(), invokeRequired: false));
+            Task.Delay(500).ContinueWith(task => ThreadManager.Invoke(() => SendKeyManager.SendClipboard()));
         }
 
         private void MnuLicense_Click(object sender, EventArgs e)

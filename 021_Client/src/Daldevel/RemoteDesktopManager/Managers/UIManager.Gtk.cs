@@ -85,6 +85,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
+            /// <summary>Stops the main window's control-state updates (the UI service ignores it before start-up ends).</summary>
+            public static void DisableSetControlStates() => Kernel.UIService.DisableSetControlStates();
+
+            /// <summary>Resumes them; false resumes without updating the states at once.</summary>
+            public static void EnableSetControlStates(bool shouldSetControlStates = true) => Kernel.UIService.EnableSetControlStates(shouldSetControlStates);
+
             /// <summary>
             /// Each RegisterModalWindow needs one matching UnregisterModalWindow.
             /// </summary>

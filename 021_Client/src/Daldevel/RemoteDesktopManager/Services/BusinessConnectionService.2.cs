@@ -227,7 +227,7 @@ internal sealed class BusinessConnectionService : BusinessConnectionServiceBase
 
     public override bool SetHostPassword(Connection connection, string password)
     {
-        return ConnectionTypeManager.SetHostPassword(connection, password);
+        return Kernel.ConnectionTypeService.SetHostPassword(connection, password);
     }
 
     public override void SetHostPort(Connection connection, int port)

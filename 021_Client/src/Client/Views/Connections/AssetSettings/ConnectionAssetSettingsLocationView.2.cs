@@ -148,7 +148,7 @@ namespace Client.Views.Connections.AssetSettings
             }
 
             // The site list must be loaded before the stored site ID can be matched against it.
-            UIHelper.LoadContactSessions(cbSite, contactSiteLinkCustom: null, ContactConnectionType.Site);
+            UIHelper.LoadContactSessions(cbSite, connections: null, ContactConnectionType.Site);
             // Text is set before the ID because choosing a row may replace the entry text with
             // that row's label.
             ContactSiteLinkCustom = Connection.MetaInformation.Site;

@@ -12,6 +12,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using ModelHelper = Client.Utils.ModelHelper;
 using StringExtension = Daldevel.Core.Extensions.StringExtension;
 using Utils = Daldevel.RemoteDesktopManager.Utils;

@@ -3,6 +3,7 @@ using System;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Utils;
 using Client.Views.Controls;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using GtkSharp;
 using CredentialEntry = Daldevel.RemoteDesktopManager.CredentialEntry;
 

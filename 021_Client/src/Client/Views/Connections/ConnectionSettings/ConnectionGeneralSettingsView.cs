@@ -256,7 +256,7 @@ namespace Client.Views.Connections.ConnectionSettings
 			// Load jump type in temp member variables because we want the Connection unmodified
 			// until they click OK
 			this.JumpType             = connection.Jump.JumpType;
-			this.JumpConnectionID     = connection.Jump.ConnectionID;
+			this.JumpConnectionID     = connection.Jump.ConnectionID.ToString();
 			this.FilterIsJumpHost     = connection.Jump.FilterIsJumpHost;
 			this.PrivateVaultSearchString = connection.Jump.PrivateVaultSearchString;
 
@@ -361,7 +361,7 @@ namespace Client.Views.Connections.ConnectionSettings
 			connectionToSave.PamCredentialID = string.Empty;
 			connectionToSave.PamCredentialName = string.Empty;
 			connectionToSave.PamCredentialVaultID = string.Empty;
-			connectionToSave.Jump.ConnectionID = this.JumpConnectionID;
+			connectionToSave.Jump.ConnectionID = this.JumpConnectionID.ToGuid();
 			connectionToSave.Jump.JumpType = this.JumpType;
 			connectionToSave.Jump.FilterIsJumpHost = this.FilterIsJumpHost;
 			connectionToSave.Jump.PrivateVaultSearchString = this.PrivateVaultSearchString;

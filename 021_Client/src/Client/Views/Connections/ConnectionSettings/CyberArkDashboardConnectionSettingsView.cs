@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 using Action = System.Action;
 

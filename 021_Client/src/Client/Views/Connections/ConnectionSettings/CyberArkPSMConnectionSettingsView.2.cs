@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Client.Helpers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Action = System.Action;
 using ComboBox = Gtk.ComboBox;
 

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Client.Helpers;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 

@@ -7,6 +7,7 @@ using Client.Windows;
 using Client.Windows.Select;
 using Core.Models;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Helpers;

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using PasswordStrengthEntry = Client.Views.Controls.PasswordStrengthEntry;
 
 namespace Client.Views.Connections.ConnectionSettings

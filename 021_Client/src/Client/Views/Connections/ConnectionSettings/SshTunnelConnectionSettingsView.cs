@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Task = System.Threading.Tasks.Task;
 using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 

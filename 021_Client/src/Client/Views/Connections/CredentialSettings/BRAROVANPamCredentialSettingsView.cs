@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using UIService = Daldevel.RemoteDesktopManager.Managers.UIService;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 

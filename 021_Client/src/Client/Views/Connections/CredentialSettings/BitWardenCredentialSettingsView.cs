@@ -14,6 +14,7 @@ using GLib;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager.Business.SecretServers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Action = System.Action;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using BinaryFileOptions = Daldevel.RemoteDesktopManager.Business.BinaryFileOptions;

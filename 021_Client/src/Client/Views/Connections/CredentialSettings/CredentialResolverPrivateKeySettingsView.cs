@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using DialogResult = System.Windows.Forms.DialogResult;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 using LocalSSHKeyManager = Daldevel.RemoteDesktopManager.LocalSSHKeyManager;

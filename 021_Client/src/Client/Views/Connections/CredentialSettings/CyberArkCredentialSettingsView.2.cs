@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using static Daldevel.RemoteDesktopManager.Managers.RegistrationManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;

@@ -1,4 +1,5 @@
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Extensions;
 using Client.Services;
 using Client.Utils;

@@ -5,6 +5,7 @@ using Daldevel.Cadeau;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using KeeperSecurity.Vault;
 using Localization;
 using System;

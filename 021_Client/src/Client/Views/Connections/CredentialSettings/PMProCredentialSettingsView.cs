@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Client.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Client.Services;

@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Daldevel.Kernel.Services;
 using Button = Gtk.Button;
 using Image=Gtk.Image;

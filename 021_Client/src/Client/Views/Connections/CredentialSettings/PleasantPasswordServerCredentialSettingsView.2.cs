@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using PassMan.Client.ServiceModels;
 using static Daldevel.RemoteDesktopManager.Managers.TrackingManager;
 using Entry = Gtk.Entry;

@@ -4,6 +4,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Views.Controls;
 using Daldevel.Utils;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;

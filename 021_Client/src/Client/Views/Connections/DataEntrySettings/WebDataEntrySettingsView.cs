@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,6 +4,7 @@ using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Utils;
 using Daldevel.Cadeau;
 using Daldevel.RemoteDesktopManager;

@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Client.Views.Connections.ConnectionSettings;
 using Client.Views.Controls;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.IO;
 using System.Windows.Forms;

@@ -239,7 +239,7 @@ namespace Client.Views.Connections.GroupSettings
             // from connectionToSave.
             connectionToSave.Group = GroupName;
 
-            if (GroupConnectionTypeManager.IsDuplicate(connectionToSave))
+            if (GroupConnectionTypeManager.IsDuplicate(connectionToSave, false, false))
             {
                 return false;
             }
@@ -496,7 +496,7 @@ namespace Client.Views.Connections.GroupSettings
         {
             var model = cbCredentials.Model as ListStore;
             model?.Clear();
-            var availableCredentials = mode == CredentialSourceMode.Embedded ? UIHelper.GetAvailableCredentials() : UIHelper.GetAvailablePersonalCredentials();
+            var availableCredentials = mode == CredentialSourceMode.Embedded ? Helpers.UIHelper.GetAvailableCredentials() : Helpers.UIHelper.GetAvailablePersonalCredentials();
             var first = true;
             Predicate<Business.Connection> match = mode == CredentialSourceMode.UserPrivateVault
                 ? ((cred) => cred.ID.ToString() == Connection.PersonalConnectionID)

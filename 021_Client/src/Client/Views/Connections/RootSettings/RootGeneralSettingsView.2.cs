@@ -283,7 +283,7 @@ namespace Client.Views.Connections.RootSettings
         {
             var listStore = this.cbCredentials.Model as ListStore;
             listStore?.Clear();
-            var list = mode == CredentialSourceMode.CredentialRepository ? UIHelper.GetAvailableCredentials() : UIHelper.GetAvailablePersonalCredentials();
+            var list = mode == CredentialSourceMode.CredentialRepository ? Helpers.UIHelper.GetAvailableCredentials() : Helpers.UIHelper.GetAvailablePersonalCredentials();
 
             // Selects the first entry, and later any entry whose full name matches the saved path,
             // so the last match wins.

@@ -1,6 +1,7 @@
 using System;
 
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Pango;
 
 using Daldevel.RemoteDesktopManager;

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Utils;
 using CoreConnection = Daldevel.RemoteDesktopManager.Business.Connection;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;

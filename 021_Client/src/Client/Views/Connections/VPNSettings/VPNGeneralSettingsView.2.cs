@@ -423,7 +423,7 @@ namespace Client.Views.Connections.VPNSettings
 			var lstore = this.cbCredentials.Model as ListStore;
 			lstore?.Clear();
 
-			var connections = currentCredSource == CredentialSourceMode.EmbeddedLittleSpace ? UIHelper.GetAvailableCredentials() : UIHelper.GetAvailablePersonalCredentials();
+			var connections = currentCredSource == CredentialSourceMode.EmbeddedLittleSpace ? Helpers.UIHelper.GetAvailableCredentials() : Helpers.UIHelper.GetAvailablePersonalCredentials();
 			// DynamicPassword matches the saved personal ID, other modes match the saved full
 			// name.
 			var activeCondition = currentCredSource == CredentialSourceMode.DynamicPassword ? new Predicate<Connection>(cred => cred.ID.ToString() == this.Connection.PersonalConnectionID)

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Qualifiers;
 using Daldevel.RemoteDesktopManager.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using UI = Gtk.Builder.ObjectAttribute;
 
 namespace Client.Views.Controls.WebBrowser;

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Window = Gtk.Window;
 
 namespace Client.Views.DataSourceSettings.ApplicationDataSourceSettings

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Builder = Gtk.Builder;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Daldevel.RemoteDesktopManager;

@@ -150,7 +150,7 @@ namespace Client.Views.Management.BusinessUnits
         {
             // Select all is enabled while any box is unchecked and Unselect all while any is
             // checked; both stay disabled on an empty list.
-            bool[] selected = this.tvVaults.GetValues<bool>(MODEL_ISMEMBER_COLUMN_ID);
+            bool[] selected = this.tvVaults.GetValues<bool>(MODEL_ISMEMBER_COLUMN_ID).ToArray();
             this.butSelectAll.Sensitive = selected.Contains(false);
             this.butUnselectAll.Sensitive = selected.Contains(true);
         }

@@ -18,6 +18,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gdk;
 
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 using ContextMenu = Daldevel.RemoteDesktopManager.ContextMenu;
 

@@ -14,6 +14,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using CheckButton = Gtk.CheckButton;
 using Entry = Gtk.Entry;
 using Grid = Gtk.Grid;

@@ -12,10 +12,13 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Action = System.Action;
 using StringComparison = System.StringComparison;
 
 namespace Client.Views.Management.License;
+
+using Rectangle = Gdk.Rectangle;
 
 public class LicensesView : SecurityManagementView
 {
@@ -77,6 +80,11 @@ public class LicensesView : SecurityManagementView
 
     public LicensesView(ConnectionEngine engine)
         : this(engine, BuilderHelper.CreateBuilder())
+    {
+    }
+
+    public LicensesView(Daldevel.RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource dataSource)
+        : this(dataSource?.Engine)
     {
     }
 

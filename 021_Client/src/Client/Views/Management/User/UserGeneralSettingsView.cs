@@ -12,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.Linq;
 
@@ -554,7 +555,7 @@ public class UserGeneralSettingsView : BaseView, ISettingPage, IEngine
         // Only an administrator session can pick Administrator; other sessions get the list
         // without it.
         if (DataSource.Engine.Context.IsAdministrator)
-            cbUserType.PopulateLocalized(value => value == userType);
+            cbUserType.PopulateLocalized<UserType>(value => value == userType);
         else
             cbUserType.PopulateLocalized(value => value == userType, new UserType[] { UserType.Administrator });
 

@@ -12,6 +12,9 @@ using Gtk;
 
 namespace Client.Views.Management.User
 {
+	using DataSources = Daldevel.RemoteDesktopManager.Business.DataSources;
+	using Entities = Daldevel.RemoteDesktopManager.Business.Entities;
+
 	/// <summary>
 	/// Settings page for a user's profile details. Job title and department are loaded, shown and
 	/// saved only when the data source reports IsUserProfileJobTitleSupported.

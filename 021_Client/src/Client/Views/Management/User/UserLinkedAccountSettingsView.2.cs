@@ -13,6 +13,8 @@ using Gtk;
 
 namespace Client.Views.Management.User
 {
+	using DataSources = Daldevel.RemoteDesktopManager.Business.DataSources;
+
 	/// <summary>
 	/// Settings page that links the user to one other account, chosen from a combo sorted by name.
 	/// </summary>

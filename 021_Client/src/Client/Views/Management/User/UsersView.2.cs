@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -536,7 +537,7 @@ namespace Client.Views.Management.User
                 Gtk.TreeIter sortedIter = new Gtk.TreeIter();
                 // This is given the filtered iter so the selection uses an iter of the sorted
                 // model, which the tree view displays.
-                this.sortedModel.ConvertChildIterToIter(ref sortedIter, iter);
+                this.sortedModel.ConvertChildIterToIter(out sortedIter, iter);
 
                 var user = this.storeUsers.GetValue(filteredIter, MODEL_ITEM_COLUMN_ID) as UserEntity;
                 if (user == null)
@@ -903,7 +904,7 @@ namespace Client.Views.Management.User
         {
             if (this.canPressUserActivityReport)
             {
-                new UserActivityReportDescriptor { LoggedUserName = this.CurrentUser.UserSecurity.Name, FullName = this.CurrentUser.UserAccount.FullName }.Execute(ignorePromptBefore: true);
+                new UserActivityReportDescriptor { LoggedUserName = this.CurrentUser.UserSecurity.Name, FullName = this.CurrentUser.UserAccount.FullName }.Execute();
             }
         }
 
@@ -911,7 +912,7 @@ namespace Client.Views.Management.User
         {
             if (this.canPressSQLPermissions)
             {
-                new SQLPermissionReportDescriptor { UserName = this.CurrentUser.UserSecurity.Name, FullName = this.CurrentUser.UserAccount.FullName }.Execute(ignorePromptBefore: true);
+                new SQLPermissionReportDescriptor { UserName = this.CurrentUser.UserSecurity.Name, FullName = this.CurrentUser.UserAccount.FullName }.Execute();
             }
         }
 

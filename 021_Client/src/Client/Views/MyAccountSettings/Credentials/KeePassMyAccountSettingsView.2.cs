@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Task = System.Threading.Tasks.Task;
 
 namespace Client.Views.MyAccountSettings.Credentials;

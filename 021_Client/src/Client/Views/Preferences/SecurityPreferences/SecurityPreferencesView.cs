@@ -12,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.IO;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;

@@ -11,6 +11,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using DefaultBoolean = Daldevel.RemoteDesktopManager.DefaultBoolean;
 
 namespace Client.Views.Preferences.SessionTypePreferences

@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.Text.RegularExpressions;
 

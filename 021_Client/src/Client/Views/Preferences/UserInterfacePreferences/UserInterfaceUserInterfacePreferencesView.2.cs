@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Preferences.UserInterfacePreferences
 {

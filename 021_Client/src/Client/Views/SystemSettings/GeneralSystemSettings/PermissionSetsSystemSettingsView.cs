@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.SystemSettings.GeneralSystemSettings
 {

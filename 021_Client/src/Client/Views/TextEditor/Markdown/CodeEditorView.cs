@@ -16,6 +16,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using GLib;
 using Builder = Gtk.Builder;
 using Process = System.Diagnostics.Process;

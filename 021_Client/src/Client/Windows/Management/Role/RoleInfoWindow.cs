@@ -43,7 +43,7 @@ namespace Client.Windows.Management.Role
 			this.dataSource = dataSource;
 			// All three views are always created, even when their page is not added to the stack.
 			this.roleGeneralSettingsView = new RoleGeneralSettingsView(role, this.dataSource);
-			this.roleVaultsSettingsView = new RoleVaultsSettingsView(role, this.dataSource);
+			this.roleVaultsSettingsView = new RoleVaultsSettingsView(this.dataSource.Engine, role);
 			this.roleUsersSettingsView = new RoleUsersSettingsView(role, this.dataSource);
 
 			stack.AddTitled(roleGeneralSettingsView, GENERAL, UIResources.lblGeneral);

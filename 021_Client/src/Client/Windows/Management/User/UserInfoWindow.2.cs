@@ -56,9 +56,9 @@ namespace Client.Windows.Management.User
             this.dataSource = dataSource;
             Destroyed += (sender, args) => OptionChangeManager.UnregisterDispatcher(this);
             this.user = user;
-            this.userGeneralSettingsView = new UserGeneralSettingsView(user, this.dataSource, isNew);
+            this.userGeneralSettingsView = new UserGeneralSettingsView(this.dataSource.Engine, user, isNew);
             
-            this.userAdvancedSettingsView = new UserAdvancedSettingsView(user, this.dataSource, isNew);
+            this.userAdvancedSettingsView = new UserAdvancedSettingsView(this.dataSource.Engine, user, isNew);
             
             stack.AddTitled(userGeneralSettingsView, GENERAL, UIResources.lblGeneral);
 
@@ -66,13 +66,13 @@ namespace Client.Windows.Management.User
             // can stay null.
             if (this.dataSource.Security.IsActiveDirectoryRoleSupported || this.dataSource.Security.IsCustomRoleSupported)
             {
-                this.userUserGroupsSettingsView = new UserUserGroupsSettingsView(user, this.dataSource);
+                this.userUserGroupsSettingsView = new UserUserGroupsSettingsView(this.dataSource.Engine, user);
                 stack.AddTitled(userUserGroupsSettingsView, USER_GROUPS, UIResources.lblUserGroups);
             }
 
             if (this.dataSource.Security.IsRepositorySupported)
             {
-                this.userVaultsSettingsView = new UserVaultsSettingsView(user, this.dataSource);
+                this.userVaultsSettingsView = new UserVaultsSettingsView(this.dataSource.Engine, user);
                 stack.AddTitled(userVaultsSettingsView, VAULTS, UIResources.gbRepositories);
             }
 

@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
 using RemoteDesktopManager.GoogleDrive;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 #endregion
 
 namespace Client.Views.Connections.ConnectionSettings.FileBrowser

@@ -13,6 +13,7 @@ using Client.Windows;
 using Client.Windows.Select;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Client.Views.Connections.ConnectionSettings.FileBrowser;

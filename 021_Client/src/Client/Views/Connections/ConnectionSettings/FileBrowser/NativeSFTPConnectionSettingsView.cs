@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Business.Converters;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Utils;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager;

@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 #endregion
 
 namespace Client.Views.Connections.ConnectionSettings.PortForward

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Application = Daldevel.RemoteDesktopManager.Application;
 using DialogResult = System.Windows.Forms.DialogResult;
 

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using UI = Gtk.Builder.ObjectAttribute;
 
 namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings

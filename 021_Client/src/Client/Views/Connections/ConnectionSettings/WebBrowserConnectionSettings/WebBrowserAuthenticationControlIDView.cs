@@ -11,6 +11,7 @@ using Client.Windows;
 using Daldevel.RemoteDesktopManager.Business;
 using Client.Controls;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using HtmlAgilityPack;
 
 namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettings

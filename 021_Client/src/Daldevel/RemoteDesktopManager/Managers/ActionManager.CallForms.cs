@@ -1,0 +1,115 @@
+using System;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// ActionManager's members in the forms other versions' callers write (the engine first, the
+    /// engine after the entry, a GTK combo box to fill), handing on to the members this build holds.
+    /// Those work on the entry's own data source, so the engine only picks the entries where it is
+    /// their source.
+    /// </summary>
+    public static partial class ActionManager
+    {
+        public static string ResolveSensitiveOrPassword(ConnectionEngine engine, string value, bool isSensitive) => ResolveSensitiveOrPassword(value, isSensitive);
+
+        public static void ResolvePasswords(ConnectionEngine engine, Connection connectionToResolve, AttachmentItem attachment) => ResolvePasswords(connectionToResolve, attachment);
+
+        /// <summary>
+        /// Renames the group, no entry being left out of the rename.
+        /// </summary>
+        public static void RenameGroup(ConnectionEngine engine, string oldValue, string newValue) => RenameGroup(oldValue, newValue, Guid.Empty);
+
+        public static void RefreshConnections(ConnectionEngine engine, bool resetCache = false, bool resetUserInfo = false, bool goOnline = true, bool changingRepository = false)
+            => RefreshConnections(resetCache, resetUserInfo, goOnline, changingRepository, engine);
+
+        public static bool EditConnection(ConnectionEngine engine, Connection connection, object editParameter = null) => EditConnection(connection, editParameter);
+
+        public static ConnectionResult OpenConnection(ConnectionEngine engine, Connection currentConnection, OpenConnectionParameter openConnectionParameter = null)
+            => OpenConnection(currentConnection, openConnectionParameter);
+
+        public static ConnectionResult OpenConnections(ConnectionEngine engine, OpenConnectionMode openConnectionMode, IConnectionSource source, bool checkOpenedConnection = false, bool noJump = false)
+            => OpenConnections(openConnectionMode, source, checkOpenedConnection, noJump);
+
+        public static void EditMyPersonalCredentials(ConnectionEngine engine) => EditMyPersonalCredentials();
+
+        public static void EditMyPrivilegedAccount(ConnectionEngine engine) => EditMyPrivilegedAccount();
+
+        public static bool CanCopyUserName(Connection currentConnection, ConnectionEngine engine) => CanCopyUserName(currentConnection);
+
+        public static bool CanCopyDomain(Connection currentConnection, ConnectionEngine engine) => CanCopyDomain(currentConnection);
+
+        public static bool CanCopyPassword(Connection currentConnection, ConnectionEngine engine) => CanCopyPassword(currentConnection);
+
+        public static bool CanCopySerial(Connection currentConnection, ConnectionEngine engine) => CanCopySerial(currentConnection);
+
+        public static bool CanViewPassword(Connection currentConnection, ConnectionEngine engine) => CanViewPassword(currentConnection);
+
+        /// <summary>
+        /// A check-in the user asks for, not an automatic one.
+        /// </summary>
+        public static void CheckIn(Connection connection) => CheckIn(connection, false);
+
+        /// <summary>
+        /// The credentials of the engine to pick from, sealed ones left out unless asked for.
+        /// </summary>
+        public static Connection BrowseCredentials(ConnectionEngine engine, Connection[] connections = null, bool includeSealedCredentials = false)
+        {
+            EngineCurrencyManager.AssertNotNull(ref engine);
+            connections ??= engine.FindConnections(ConnectionContent.Credential);
+
+            if (!includeSealedCredentials)
+            {
+                connections = connections?.Where(c => c.SealState != SealState.Sealed).ToArray();
+            }
+
+            return BrowseCredentials(connections);
+        }
+
+        /// <summary>
+        /// Picks a contact (of the type, unless Generic) and selects its row in the combo box, whose
+        /// second column holds the entries.
+        /// </summary>
+        public static void BrowseContacts(Gtk.ComboBox cbContacts, bool allowAdd = true, Connection[] connections = null, ContactConnectionType contactConnectionType = ContactConnectionType.Generic)
+        {
+            if (cbContacts?.Model is not Gtk.ListStore store)
+            {
+                return;
+            }
+
+            connections ??= EngineCurrencyManager.DataSourceEngine.Contacts.Concat(EngineCurrencyManager.GlobalEngine.Contacts).ToArray();
+            if (contactConnectionType != ContactConnectionType.Generic)
+            {
+                connections = connections.Where(connection => connection.MetaInformation.ContactType == contactConnectionType).ToArray();
+            }
+
+            Connection selectedEntry = BrowseContacts(connections);
+            if (selectedEntry == null)
+            {
+                return;
+            }
+
+            store.Foreach((model, _, iter) =>
+            {
+                if (model.GetValue(iter, 1) is not Connection entry || entry.ID != selectedEntry.ID)
+                {
+                    return false;
+                }
+
+                cbContacts.SetActiveIter(iter);
+                return true;
+            });
+        }
+
+        public static void BrowseContacts(Gtk.ComboBox cbContacts, ContactConnectionType contactConnectionType, bool allowAdd = true, Connection[] connections = null)
+            => BrowseContacts(cbContacts, allowAdd, connections, contactConnectionType);
+
+        public static void BrowseContacts(ConnectionEngine engine, Gtk.ComboBox cbContacts, bool allowAdd = true, Connection[] connections = null)
+            => BrowseContacts(cbContacts, allowAdd, connections ?? engine?.Contacts);
+
+        public static void BrowseContacts(ConnectionEngine engine, Gtk.ComboBox cbContacts, ContactConnectionType contactConnectionType, bool allowAdd = true, Connection[] connections = null)
+            => BrowseContacts(cbContacts, allowAdd, connections ?? engine?.Contacts, contactConnectionType);
+    }
+}
