@@ -21,6 +21,20 @@ namespace Daldevel.UIGrid {
             Width = (float) NativeButton.Frame.Width;
         }
 
+        /// <summary>
+        /// A rounded text button, as most text buttons are made.
+        /// </summary>
+        public UIButtonCell (string text) : this (text, false)
+        {
+        }
+
+        /// <summary>
+        /// A square image button, as most image buttons are made.
+        /// </summary>
+        public UIButtonCell (NSImage image) : this (image, true)
+        {
+        }
+
         public UIButtonCell (string text, float size, bool rectangle) : base (size)
         {
             Initialize (text, rectangle);

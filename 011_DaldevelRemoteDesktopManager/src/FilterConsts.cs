@@ -32,6 +32,8 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] INVENTORY_FILTER = { "Inventory File (*.rdminventory)|*.rdminventory" };
         public static readonly String[] JUMPDESKTOP_FILTER = { "JumpDesktop file (*.jdcfg)|*.jdcfg" };
         public static readonly String[] LOG_FILTER = { "logs files (*.log)|*.log", "text files (*.txt)|*.txt" };
+        /// <summary>The shared library extensions alone: the GTK file chooser makes "*.so" of each.</summary>
+        public static readonly String[] LINUX_LIBRARY_FILTER = { "so" };
         public static readonly String[] MACOS_LIBRARY_FILTER = { "Library files (*.dylib)|*.dylib" };
         public static readonly String[] ONENOTE_FILTER = { "Onenote - 2010+ files (*.one)|*.one" };
         public static readonly String[] OPEN_DOCUMENT_FILTER = { "Open Document Format files (*.odt)|*.odt" };

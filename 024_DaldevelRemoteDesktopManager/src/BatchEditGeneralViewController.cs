@@ -107,7 +107,7 @@ namespace Daldevel.RemoteDesktopManager
             base.AwakeFromNib();
 
             this.headerView.Title = UIResources.FrmBatchEditGeneral_WizardTitle;
-            this.headerView.Image = (Core.Graphics.IImage)ImageResources.RibbonEditBatchLarge;
+            this.headerView.Image = ImageResources.RibbonEditBatchLarge;
 
             // With no entries to edit the dialog cancels itself before any binding or section
             // setup, so everything below may assume Connections[0] exists.

@@ -60,7 +60,7 @@ namespace Daldevel.RemoteDesktopManager
             base.AwakeFromNib();
 
             this.headerView.Title = UIResources.FrmConnectionLogCloseConnectionComment_WizardTitle;
-            this.headerView.Image = (Core.Graphics.IImage)ImageResources.RibbonNoteLarge;
+            this.headerView.Image = ImageResources.RibbonNoteLarge;
 
             // Validation bails out while DialogHost is null, so this call only affects the buttons
             // if the host already exists when the nib wakes.

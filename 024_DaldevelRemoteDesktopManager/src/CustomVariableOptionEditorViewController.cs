@@ -63,7 +63,7 @@ namespace Daldevel.RemoteDesktopManager
 		public override void AwakeFromNib () {
 			base.AwakeFromNib ();
 			headerView.Title = UIResources.FrmCustomVariableOptionEditor_WizardTitle;
-			headerView.Image = (IImage)ImageResources.RibbonVariableLarge;
+			headerView.Image = ImageResources.RibbonVariableLarge;
 
 			// Revalidates on every edit to Name or Value, and Release must remove both observers.
 			CurrentVariable.AddObserver(this, "Name", NSKeyValueObservingOptions.New, IntPtr.Zero);

@@ -4,6 +4,7 @@ namespace Daldevel.RemoteDesktopManager
     using Business;
     using Business.DataSources;
     using Client;
+    using TwoFactorAuthenticationType = Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType;
     using Core.Graphics;
     using Foundation;
     using Managers;

@@ -3620,3 +3620,15 @@ namespace Daldevel.RemoteDesktopManager.View.Helpers
 {
 }
 
+namespace Client.Controller
+{
+}
+
+namespace Client.Views.Controls.DaldevelWindow
+{
+}
+
+namespace Client.Helpers.GtkStyle
+{
+}
+

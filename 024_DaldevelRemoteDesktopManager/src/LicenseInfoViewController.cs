@@ -79,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager
 
             this.acTabs.SelectionIndex = (uint)this._tabIndex;
 
-            this.hvHeader.Image = (Core.Graphics.IImage)ImageResources.RibbonVaultLarge;
+            this.hvHeader.Image = ImageResources.RibbonVaultLarge;
             this.hvHeader.Title = UIResources.gbLicense;
 
             // Every change to DataSourceId re-runs ModelValueChangedHandler, which validates the

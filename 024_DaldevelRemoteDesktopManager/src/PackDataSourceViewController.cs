@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager
 			base.AwakeFromNib();
 
 			this.headerView.Title = UIResources.FrmPackDatabaseResult_WizardTitle;
-			this.headerView.Image = (IImage)ImageResources.RibbonPackDataSourceLarge;
+			this.headerView.Image = ImageResources.RibbonPackDataSourceLarge;
 
 			this.tvElementsLog.Delegate = new DelegateListView(this);
 			this.tvElementsLog.DataSource = new DataSourceListView(this);

@@ -207,7 +207,7 @@ namespace Daldevel.RemoteDesktopManager
             // list changed. Without a saved row, the selection is cleared.
             if (selectedRow >= 0)
             {
-                acSessions.SelectionIndex = (ulong)selectedRow;
+                acSessions.SelectionIndex = (nuint)selectedRow;
                 return;
             }
 

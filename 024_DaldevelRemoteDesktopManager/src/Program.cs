@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager
 	/// Program.MainMenuManager, ...). On macOS they are held by GlobalManager, which creates the menu
 	/// managers in InitialiseMainMenu and the main form on first use; this class only hands them on.
 	/// </summary>
-	internal static class Program
+	internal static partial class Program
 	{
 		public static MainMenuManager MainMenuManager => GlobalManager.MainMenuManager;
 

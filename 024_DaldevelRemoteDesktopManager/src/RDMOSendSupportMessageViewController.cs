@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
+using ValidationHelper = Daldevel.RemoteDesktopManager.Managers.ValidationHelper;
 
 namespace Daldevel.RemoteDesktopManager
 {

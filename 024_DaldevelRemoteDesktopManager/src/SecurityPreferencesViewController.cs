@@ -12,6 +12,7 @@ using Daldevel.Utils;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Properties;
+using YubikeyManager = Daldevel.RemoteDesktopManager.Business.YubikeyManager;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -301,7 +301,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			base.AwakeFromNib();
 
-			hvHeaderView.Image = (IImage)ImageResources.SessionScreenConnectLarge;
+			hvHeaderView.Image = ImageResources.SessionScreenConnectLarge;
 			hvHeaderView.Title = UIResources.FrmSelectScreenConnectSession_WizardTitle;
 
 			if (DialogHost != null)

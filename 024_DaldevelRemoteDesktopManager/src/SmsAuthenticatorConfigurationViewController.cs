@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			base.AwakeFromNib();
 
-			hvHeaderView.Image = (Core.Graphics.IImage)ImageResources.RibbonSmsLarge;
+			hvHeaderView.Image = ImageResources.RibbonSmsLarge;
 			hvHeaderView.Title = UIResources.FrmSmsAuthenticatorConfiguration_WizardTitle;
 
 			if (DialogHost != null)

@@ -311,7 +311,7 @@ namespace Daldevel.RemoteDesktopManager
 					Bind();
 					// Bind clears the controller and drops the selection, so it is restored
 					// afterwards.
-					acHighlightingItems.SelectionIndex = (ulong)idx;
+					acHighlightingItems.SelectionIndex = (nuint)idx;
 				}
 		}
 
@@ -326,7 +326,7 @@ namespace Daldevel.RemoteDesktopManager
 					_items.Remove(s);
 					_items.Insert(idx, s);
 					Bind();
-					acHighlightingItems.SelectionIndex = (ulong)idx;
+					acHighlightingItems.SelectionIndex = (nuint)idx;
 				}
 		}
 

@@ -16,7 +16,10 @@ namespace Daldevel.Protocols
     {
         MD5 = 0,
         SHA1 = 1,
-        SHA256 = 2
+        SHA256 = 2,
+        Md5 = MD5,
+        Sha1 = SHA1,
+        Sha256 = SHA256
     }
 
     /// <summary>

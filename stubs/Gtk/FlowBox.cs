@@ -32,6 +32,12 @@ public class FlowBox : Container
         set => gtk_flow_box_set_activate_on_single_click(Handle, value);
     }
 
+    public Orientation Orientation
+    {
+        get => gtk_orientable_get_orientation(Handle);
+        set => gtk_orientable_set_orientation(Handle, value);
+    }
+
     public bool Homogeneous
     {
         get => gtk_flow_box_get_homogeneous(Handle);
@@ -133,6 +139,8 @@ public class FlowBox : Container
 
     [DllImport(Gtk3)] private static extern IntPtr gtk_flow_box_get_type();
     [DllImport(Gtk3)] private static extern IntPtr gtk_flow_box_new();
+    [DllImport(Gtk3)] private static extern Orientation gtk_orientable_get_orientation(IntPtr raw);
+    [DllImport(Gtk3)] private static extern void gtk_orientable_set_orientation(IntPtr raw, Orientation value);
     [DllImport(Gtk3)] private static extern bool gtk_flow_box_get_activate_on_single_click(IntPtr raw);
     [DllImport(Gtk3)] private static extern void gtk_flow_box_set_activate_on_single_click(IntPtr raw, bool value);
     [DllImport(Gtk3)] private static extern bool gtk_flow_box_get_homogeneous(IntPtr raw);

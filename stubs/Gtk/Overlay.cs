@@ -16,6 +16,9 @@ public class Overlay : Bin
 
     public static new GLib.GType GType => new(gtk_overlay_get_type());
 
+    public void AddOverlay(Widget widget) => gtk_overlay_add_overlay(Handle, widget.Handle);
+
     [DllImport(Gtk3)] private static extern IntPtr gtk_overlay_get_type();
     [DllImport(Gtk3)] private static extern IntPtr gtk_overlay_new();
+    [DllImport(Gtk3)] private static extern void gtk_overlay_add_overlay(IntPtr overlay, IntPtr widget);
 }

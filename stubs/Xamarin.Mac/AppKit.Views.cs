@@ -221,6 +221,7 @@ namespace AppKit
 		public virtual void SetButtonType(NSButtonType aType) { }
 		public static NSButton CreateButton(string title, Action action) { var b = new NSButton { Title = title }; b.Activated += (s, e) => action(); return b; }
 		public static NSButton CreateButton(string title, NSImage image, Action action) { var b = CreateButton(title, action); b.Image = image; return b; }
+		public static NSButton CreateButton(NSImage image, Action action) { var b = CreateButton(string.Empty, action); b.Image = image; return b; }
 	}
 
 	public class NSPopUpButton : NSButton

@@ -32,6 +32,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public virtual bool SupportDataSourceMode => false;
 
+        /// <summary>
+        /// Validate if the descriptor can be set at the server level; every method can, as InitializeServerMode shows
+        /// </summary>
+        public virtual bool SupportServerMode => true;
+
         public virtual bool Configure(TwoFactorInfo info)
         {
             return false;
@@ -46,6 +51,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         public virtual void InitializeDataSourceMode(TwoFactorInfo info) { }
+
+        /// <summary>
+        /// Data source mode for the given data source; by default as the one-argument form.
+        /// </summary>
+        public virtual void InitializeDataSourceMode(DataSources.BaseConnectionDataSource dataSource, TwoFactorInfo info)
+        {
+            InitializeDataSourceMode(info);
+        }
 
         /// <summary>
         /// In server mode the method can always be configured later.

@@ -36,6 +36,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public void RemoveChild(Connection child) => RemoveConnection(child);
 
+        public string ExtractSerial() => global::Daldevel.RemoteDesktopManager.Managers.ConnectionManager.ExtractSerial(this);
+
+        public bool AllowMultipleConnection() => global::Daldevel.RemoteDesktopManager.Kernel.OpenedConnectionService.AllowMultipleConnection(this);
+
+        public bool CanCloseConnection() => global::Daldevel.RemoteDesktopManager.Managers.ConnectionManager.CanCloseConnection(this);
+
         /// <summary>
         /// The ID of the entry that holds this one: the parent of an embedded child, else the ParentID link
         /// of a sub-entry; Guid.Empty for neither.

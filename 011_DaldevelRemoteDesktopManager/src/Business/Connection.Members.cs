@@ -117,6 +117,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool HasLinkedImage => !string.IsNullOrEmpty(CustomImageID);
 
         /// <summary>
+        /// A custom image entry's image: the entry's own Image bytes and ImageMD5.
+        /// </summary>
+        [XmlIgnore, Newtonsoft.Json.JsonIgnore]
+        public ConnectionCustomImage CustomImage => new ConnectionCustomImage(this);
+
+        /// <summary>
         /// The number of sub-entries (see Children), without sorting a copy of them.
         /// </summary>
         [XmlIgnore]

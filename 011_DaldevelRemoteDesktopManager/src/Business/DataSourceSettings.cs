@@ -188,6 +188,17 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool PromptForTwoFactorBeforeGoingOffline { get; set; }
 
+        public bool PromptRefreshAllVaultsOnStartup { get; set; }
+
+        // Vault settings: reload an entry from the data source before these actions.
+        public bool RefreshBeforeCopyFromEntry { get; set; }
+
+        public bool RefreshBeforeEditEntry { get; set; }
+
+        public bool RefreshBeforeExecuteEntry { get; set; }
+
+        public bool RefreshBeforeViewPassword { get; set; }
+
         [DefaultValue("")]
         public string PVMMaximalVersionMac { get; set; } = string.Empty;
 

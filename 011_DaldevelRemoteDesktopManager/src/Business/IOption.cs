@@ -331,9 +331,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         DefaultBoolean KeePassNameFilteringCaseSensitive { get; }
         bool KeePassUseCustomCredentials { get; }
 
-        KeeperCacheMode KeeperCacheMode { get; }
+        KeeperCacheMode KeeperCacheMode { get; set; }
 
-        bool CyberArkKeepAuthenticatedSessionsAlive { get; }
+        bool CyberArkKeepAuthenticatedSessionsAlive { get; set; }
 
         bool LegacyOnlineDriveApi { get; set; }
 
@@ -639,6 +639,48 @@ namespace Daldevel.RemoteDesktopManager.Business
         RenderingEngine VNCRenderingEngine { get; set; }
         string SSHTerminalColorNormalYellow { get; set; }
         string SSHTerminalColorNormalWhite { get; set; }
+        string SSHTerminalColorDefaultForeground { get; set; }
+        string SSHTerminalColorDefaultBackground { get; set; }
+        string SSHTerminalColorCursorBackground { get; set; }
+        string SSHTerminalColorCursorForeground { get; set; }
+        string SSHTerminalColorNormalBlack { get; set; }
+        string SSHTerminalColorBrightBlack { get; set; }
+        string SSHTerminalColorNormalRed { get; set; }
+        string SSHTerminalColorBrightRed { get; set; }
+        string SSHTerminalColorNormalGreen { get; set; }
+        string SSHTerminalColorBrightGreen { get; set; }
+        string SSHTerminalColorBrightYellow { get; set; }
+        string SSHTerminalColorNormalBlue { get; set; }
+        string SSHTerminalColorBrightBlue { get; set; }
+        string SSHTerminalColorNormalMagenta { get; set; }
+        string SSHTerminalColorBrightMagenta { get; set; }
+        string SSHTerminalColorNormalCyan { get; set; }
+        string SSHTerminalColorBrightCyan { get; set; }
+        string SSHTerminalColorBrightWhite { get; set; }
+        string SshAlgorithmCipherString { get; set; }
+        string SshAlgorithmHostKeyString { get; set; }
+        string SshAlgorithmKexString { get; set; }
+        string SshAlgorithmMacString { get; set; }
+        AutoUpdateType CheckForUpdateType { get; set; }
+        VNCSelectDisplayMode DefaultVNCSelectDisplayMode { get; set; }
+        WebBrowserApplication DefaultWebBrowserApplication { get; set; }
+        bool DisableMenuBarAccelKey { get; set; }
+        bool DontShowVaultContentTypeSelection { get; set; }
+        DuoCapability DuoAutoCapability { get; set; }
+        FreeRDPCodecLevel FreeRDPCodecLevel { get; set; }
+        FreeRDPGatewayTransport FreeRDPGatewayTransport { get; set; }
+        bool IgnoreSystemProxy { get; set; }
+        LinuxUITheme LinuxTheme { get; set; }
+        bool NotificationDelayUseSystemDefault { get; set; }
+        NotificationUrgency NotificationUrgency { get; set; }
+        RDPAuthenticationPackage RDPAuthenticationPackage { get; set; }
+        RDPLogOffMacroType RDPLogOffMacroType { get; set; }
+        RDPScreenSizingMode RDPScreenSizingMode { get; set; }
+        DefaultBoolean RDPSendInputAsUnicode { get; set; }
+        SspiModuleType RDPSspiModuleType { get; set; }
+        int RDPTcpAcknowledgementTimeout { get; set; }
+        bool WindowsStyleTreeNavigation { get; set; }
+        UILayoutOption UILayoutOption { get; set; }
         bool ReOpenLastDatasource { get; set; }
         bool RDPLogOffDisableOnMultipleSelection { get; set; }
         int RDPCustomWidth { get; set; }

@@ -148,6 +148,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[DefaultValue(false)]
         [Description("Disable the the Daldevel Server Console in the Tools menu", "UI", true, true)]
 		public bool DisableToolsDaldevelServerConsole { get; set; }
+
+		[DefaultValue(false)]
+		[Description("Force the use of the system proxy", "General", true, true)]
+		public bool ForceSystemProxy { get; set; }
         
 		[DefaultValue(false)]
 		[Description("Disable the the Extension Manager in the Tools menu", "UI", true, true)]
@@ -193,9 +197,21 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[DefaultValue(false)]
 		public bool DisableRegisterProduct { get; set; }
 
+		[Description("Refresh an entry from the data source before copying from it", "Sessions", true, true)]
+		[DefaultValue(false)]
+		public bool ForceRefreshBeforeCopyFromEntry { get; set; }
+
 		[Description("Refresh an entry from the data source before editing it", "Sessions", true, true)]
 		[DefaultValue(false)]
 		public bool ForceRefreshBeforeEditEntry { get; set; }
+
+		[Description("Refresh an entry from the data source before opening it", "Sessions", true, true)]
+		[DefaultValue(false)]
+		public bool ForceRefreshBeforeExecuteEntry { get; set; }
+
+		[Description("Refresh an entry from the data source before viewing its password", "Sessions", true, true)]
+		[DefaultValue(false)]
+		public bool ForceRefreshBeforeViewPassword { get; set; }
 
 		/// <summary>
 		/// DisableX64 and DisableX86 are independent flags, and nothing in this class stops both

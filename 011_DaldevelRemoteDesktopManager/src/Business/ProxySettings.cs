@@ -20,7 +20,17 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool BypassOnLocal { get; set; }
 
-        public bool UseSpecificCredential { get; set; }
+        public ProxyCredentialSettingType ProxyCredentialSettingType { get; set; }
+
+        /// <summary>
+        /// The macOS screen's check box over the same setting: checked is Custom.
+        /// </summary>
+        [XmlIgnore]
+        public bool UseSpecificCredential
+        {
+            get => ProxyCredentialSettingType == ProxyCredentialSettingType.Custom;
+            set => ProxyCredentialSettingType = value ? ProxyCredentialSettingType.Custom : ProxyCredentialSettingType.MatchProxy;
+        }
 
         public string UserName { get; set; }
 

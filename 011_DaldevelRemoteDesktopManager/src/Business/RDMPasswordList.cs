@@ -9,7 +9,23 @@ namespace Daldevel.RemoteDesktopManager.Business
     [Serializable]
     public class RDMPasswordList
     {
+        /// <summary>
+        /// The list's own icon, base64-encoded, when it has one.
+        /// </summary>
+        public string CustomImage { get; set; }
+
         public string Description { get; set; }
+
+        /// <summary>
+        /// The list's icon decoded from CustomImage; null without one.
+        /// </summary>
+        [XmlIgnore]
+        public Daldevel.Drawing.Image Image => string.IsNullOrEmpty(CustomImage) ? null : new Daldevel.Drawing.Image(Convert.FromBase64String(CustomImage));
+
+        /// <summary>
+        /// The file name of the list's icon, whose bytes CustomImage holds.
+        /// </summary>
+        public string ImageFileName { get; set; }
 
         /// <summary>
         /// The XML element is named PasswordList.

@@ -96,5 +96,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             DataEntryConnectionTypeService.TouchCopyUserName(connection, prompt, description, null);
         }
+
+        /// <summary>
+        /// The serial is logged as the copied datum labelled Serial.
+        /// </summary>
+        internal static void TouchCopySerial(Connection connection, OpenSessionComment prompt = null)
+        {
+            TouchCopyCustomData(connection, Properties.UIResources.lblSerial, prompt);
+        }
     }
 }

@@ -58,6 +58,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static DataSources.BaseConnectionDataSource GetCurrentDataSource() => DataSource;
 
+        internal static bool IsSQLite => DataSource?.IsSQLite ?? false;
+
         /// <summary>
         /// Whether the current data source manages this part of the security in its web interface.
         /// </summary>

@@ -11,7 +11,7 @@ using System.Text;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
-    public class DuoManager
+    public partial class DuoManager
     {
         private const string AUTH_API_V2_NAME_SPACE = "/auth/v2/";
 
@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static DuoAuthenticationStatusResponse AuthenticationStatus(string textID)
         {
-            var jsonResponse = CallApiV2<DuoAuthenticationStatusJson>(HttpMethod.GET, Resources.DuoAuthenticationStatus, new Dictionary<string, string>()
+            var jsonResponse = CallApiV2<DuoAuthenticationStatusJson>(HttpMethod.GET, Properties.Resources.DuoAuthenticationStatus, new Dictionary<string, string>()
             {
                 ["txid"] = textID
             });
@@ -130,7 +130,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static DuoCheckResponse Check()
         {
-            var jsonResponse = CallApiV2<DuoCheckJson>(HttpMethod.GET, Resources.DuoCheck);
+            var jsonResponse = CallApiV2<DuoCheckJson>(HttpMethod.GET, Properties.Resources.DuoCheck);
 
             var jsonResult = jsonResponse;
 
@@ -151,7 +151,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static DuoEnrollResponse Enroll(string userName)
         {
-            var jsonResponse = CallApiV2<DuoEnrollJson>(HttpMethod.POST, Resources.DuoEnroll, new Dictionary<string, string>()
+            var jsonResponse = CallApiV2<DuoEnrollJson>(HttpMethod.POST, Properties.Resources.DuoEnroll, new Dictionary<string, string>()
             {
                 ["username"] = userName
             });
@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static DuoEnrollStatusResponse EnrollStatus(string userID, string activationCode)
         {
-            var jsonResponse = CallApiV2<DuoEnrollStatusJson>(HttpMethod.POST, Resources.DuoEnrollStatus, new Dictionary<string, string>()
+            var jsonResponse = CallApiV2<DuoEnrollStatusJson>(HttpMethod.POST, Properties.Resources.DuoEnrollStatus, new Dictionary<string, string>()
             {
                 ["user_id"] = userID,
                 ["activation_code"] = activationCode
@@ -220,7 +220,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static DuoPingResponse Ping()
         {
-            var jsonResponse = CallApiV2<DuoPingJson>(HttpMethod.GET, Resources.DuoPing);
+            var jsonResponse = CallApiV2<DuoPingJson>(HttpMethod.GET, Properties.Resources.DuoPing);
 
             var jsonResult = jsonResponse;
 
@@ -243,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static PreauthResponse Preauthentication(string username, string publicIPAddress, string trustedDeviceToken)
         {
-            var jsonResponse = CallApiV2<DuoPreauthJson>(HttpMethod.POST, Resources.DuoPreAuth, new Dictionary<string, string>()
+            var jsonResponse = CallApiV2<DuoPreauthJson>(HttpMethod.POST, Properties.Resources.DuoPreAuth, new Dictionary<string, string>()
             {
                 ["username"] = username,
                 ["ipaddr"] = publicIPAddress,
@@ -290,17 +290,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Call this before any other member; until it succeeds every API call short-circuits with
         /// BadRequest.
         /// </summary>
-        public static void SetSettings(string integrationKey, string secretKey, string apiHostname)
+        public static InitResult SetSettings(string integrationKey, string secretKey, string apiHostname)
         {
             // All three values are needed; if any is null or empty the error is logged and the
             // previous client, or none, stays in place.
             if (string.IsNullOrEmpty(integrationKey) || string.IsNullOrEmpty(secretKey) || string.IsNullOrEmpty(apiHostname))
             {
                 BusinessManager.LogService.LogError(MsgResources.CannotConfigureDuoManager, MsgResources.InvalidInformations, LogMessageCategory.Default);
-                return;
+                return InitResult.InvalidSettings;
             }
 
             _duoApi = new DuoApi(integrationKey, secretKey, apiHostname);
+            return InitResult.Ok;
         }
 
         /// <summary>
@@ -325,7 +326,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The async flag goes over the wire as "1" or "0", for example true becomes "1".
             dictionary.Add("async", async ? "1" : "0");
             dictionary.Add("ipaddr", publicIPAddress);
-            var jsonResponse = CallApiV2<DuoAuthenticationJson>(HttpMethod.POST, Resources.DuoAuth, dictionary);
+            var jsonResponse = CallApiV2<DuoAuthenticationJson>(HttpMethod.POST, Properties.Resources.DuoAuth, dictionary);
 
             DuoAuthenticationJson jsonResult = jsonResponse;
 

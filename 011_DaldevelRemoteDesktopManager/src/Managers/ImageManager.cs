@@ -65,6 +65,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static Image GetDefaultSmallImage(ConnectionType connectionType, string connectionSubType) => Kernel.ImageService.GetDefaultSmallImage(connectionType, connectionSubType);
 
         /// <summary>
+        /// The web site's icon, or defaultImage when none comes within the timeout (milliseconds).
+        /// </summary>
+        internal static Image GetFavicon(string website, Image defaultImage = null, int timeout = 2000) => Kernel.ImageService.GetFavicon(website, defaultImage, timeout);
+
+        internal static bool IsDefaultColoredImage(Connection connection) => Kernel.ImageService.IsDefaultColoredImage(connection);
+
+        /// <summary>
         /// Resolves the default SVG name from type, sub type and master sub type, with no entry
         /// needed.
         /// </summary>

@@ -27,6 +27,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>The palette's color as "#RRGGBB".</summary>
         public static string GetPaletteColor(ImagePaletteType imagePaletteType) => ToHex(GetColor(imagePaletteType));
 
+        public static Color GetPaletteColorAsColor(ImagePaletteType imagePaletteType) => GetColor(imagePaletteType);
+
         public static string ToHex(Color color) => $"#{color.R:X2}{color.G:X2}{color.B:X2}";
 
         /// <summary>"#RRGGBB", or "#AARRGGBB" with the alpha channel.</summary>

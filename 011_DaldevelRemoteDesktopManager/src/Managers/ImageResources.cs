@@ -19,6 +19,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return GetSvgImage(svgName, imagePaletteType, SmallSize);
         }
 
+        public static Image GetSvgSmallImage(string svgName, Color color)
+        {
+            return GetSvgImage(svgName, color, SmallSize);
+        }
+
         public static Image GetSvgLargeImage(string svgName, ImagePaletteType imagePaletteType = ImagePaletteType.None, ImageEffect imageEffect = ImageEffect.None, int? deviceDpi = null)
         {
             return GetSvgImage(svgName, imagePaletteType, LargeSize);

@@ -15,6 +15,21 @@ namespace Daldevel.RemoteDesktopManager
             {
                 new LocalizationManager.LanguageInfo(CultureInfo.GetCultureInfo("en").NativeName, "en", ApplicationManager.Version),
             };
+
+            /// <summary>
+            /// The culture name of the language the user chose, or of the user interface's culture while none is chosen.
+            /// </summary>
+            internal static string CurrentLanguage => string.IsNullOrEmpty(OptionManager.Options.CurrentLanguage) ? CultureInfo.CurrentUICulture.TwoLetterISOLanguageName : OptionManager.Options.CurrentLanguage;
+
+            /// <summary>
+            /// Stores the chosen language in the options and makes it the user interface's culture; the caller
+            /// translates its open windows again.
+            /// </summary>
+            internal static void SetLanguage(LocalizationManager.LanguageInfo languageInfo)
+            {
+                OptionManager.Options.CurrentLanguage = languageInfo.CultureName;
+                CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo(languageInfo.CultureName);
+            }
         }
     }
 }

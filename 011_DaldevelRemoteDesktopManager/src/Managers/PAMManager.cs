@@ -13,7 +13,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
-    public static class PAMManager
+    public static partial class PAMManager
     {
         public static readonly Guid AllApproversID = new Guid("094199C4-EC56-483A-AEA8-EE32744EA2F6");
 

@@ -27,6 +27,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 return Kernel.UIService.ShowErrorDetailMessage(exception);
             }
+
+            /// <summary>
+            /// The My Account settings page of the given kind, in the engine's context.
+            /// </summary>
+            internal static bool ShowMyAccountSettings(MyAccountSettingsType myAccountSettingsType, ConnectionEngine engine)
+            {
+                return Kernel.UIService.ShowMyAccountSettings(myAccountSettingsType, engine);
+            }
         }
     }
 }

@@ -107,6 +107,27 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ExpandEnvironmentVariables(Replace(value, variables, isUri));
         }
 
+        /// <summary>
+        /// Only the variables that name the entry's parent (the host entry of a sub-entry), with the
+        /// parent's values; the entry's own variables stay for its own expansion.
+        /// </summary>
+        public static string ReplaceParentVariables(string value, Connection connection, bool isAddhoc = false)
+        {
+            if (string.IsNullOrEmpty(value) || connection == null)
+            {
+                return value;
+            }
+
+            var variables = new Dictionary<string, string>(StringComparer.Ordinal)
+            {
+                [HostParentVariable] = connection.Parent?.GetHost() ?? string.Empty,
+            };
+            return Replace(value, variables, false);
+        }
+
+        public static string ReplaceParentVariables(ConnectionEngine engine, string value, Connection connection, bool isAddhoc = false)
+            => ReplaceParentVariables(value, connection, isAddhoc);
+
         public static Connection ApplyVariables(Connection connection, int level = 0, bool includePassword = false)
             => ApplyVariables(false, false, connection, level, includePassword);
 

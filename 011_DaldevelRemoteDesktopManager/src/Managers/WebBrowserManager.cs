@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// Static facade over WebBrowserService; HttpClient returns the service's instance rather than
     /// creating one.
     /// </summary>
-    internal static class WebBrowserManager
+    internal static partial class WebBrowserManager
     {
         internal static HttpClient HttpClient { get { return WebBrowserService.HttpClient; } }
 

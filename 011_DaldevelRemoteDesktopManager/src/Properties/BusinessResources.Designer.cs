@@ -528,6 +528,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string Title_Mr => ResourceManager.GetString(nameof(Title_Mr), Culture);
         public static string Title_Mrs => ResourceManager.GetString(nameof(Title_Mrs), Culture);
         public static string Title_Ms => ResourceManager.GetString(nameof(Title_Ms), Culture);
+        public static string TwoFactorAuthenticationType_Duo => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_Duo), Culture);
         public static string TwoFactorAuthenticationType_GoogleAuthenticator => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_GoogleAuthenticator), Culture);
         public static string TwoFactorAuthenticationType_Radius => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_Radius), Culture);
         public static string TwoFactorAuthenticationType_VascoSoap => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_VascoSoap), Culture);

@@ -34,6 +34,14 @@ namespace AppKit
 		}
 
 		/// <summary>
+		/// The core image (an IImage) of an AppKit image, as ToImage makes it: what the core's image lists hold.
+		/// </summary>
+		public static Daldevel.Drawing.Image ToIImage(this NSImage image)
+		{
+			return image.ToImage();
+		}
+
+		/// <summary>
 		/// Draws a core image into rect of the current graphics context, as its AppKit image.
 		/// </summary>
 		public static void Draw(this Daldevel.Drawing.Image image, CoreGraphics.CGRect rect)

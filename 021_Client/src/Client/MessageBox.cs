@@ -28,6 +28,30 @@ namespace Client
 			return DialogHelper.ShowMessage(message) == DialogResult.OK;
 		}
 
+		/// <summary>
+		/// The message with an OK button.
+		/// </summary>
+		public static void OK(string message)
+		{
+			DialogHelper.ShowMessage(message);
+		}
+
+		/// <summary>
+		/// The warning with an OK button.
+		/// </summary>
+		public static void Warning(string message)
+		{
+			DialogHelper.ShowMessage(message, NSAlertStyle.Warning);
+		}
+
+		/// <summary>
+		/// A Yes/No question; true when the user answered Yes.
+		/// </summary>
+		public static bool YesNo(string message)
+		{
+			return ShowQuestionResourcesYesNo(message) == DialogResult.Yes;
+		}
+
 		public static DialogResult Show(string message, string informativeText, NSWindow window)
 		{
 			return window != null ? DialogHelper.ShowMessage(message, informativeText, window) : DialogHelper.ShowMessage(message, informativeText);

@@ -476,14 +476,14 @@ namespace Client {
 
 			switch (type) {
 				case SSHKeyType.RSA:
-					return SshKeyType.Rsa;
+					return SshKeyType.RSA;
 				case SSHKeyType.ECDSA:
-					return SshKeyType.Ecdsa;
+					return SshKeyType.ECDSA;
 				case SSHKeyType.ED25519:
-					return SshKeyType.Ed25519;
+					return SshKeyType.ED25519;
 
 				default:
-					return SshKeyType.Dsa;
+					return SshKeyType.DSA;
 			}
 		}
 

@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		/// The vault the user picks among the data source's vaults, starting at the given one; a
 		/// cancelled pick keeps it.
 		/// </summary>
-		private static Business.Entities.RepositoryEntity SelectRepository(Business.Entities.RepositoryEntity current)
+		public static Business.Entities.RepositoryEntity SelectRepository(Business.Entities.RepositoryEntity current)
 		{
 			using var controller = new SelectRepositoryViewController(RepositoryManager.Repositories, current);
 			return controller.RunSheetForController() == System.Windows.Forms.DialogResult.OK ? controller.Current : current;

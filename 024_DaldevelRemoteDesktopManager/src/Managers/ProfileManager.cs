@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Business;
 
-    public static class ProfileManager
+    public static partial class ProfileManager
     {
         public const string CLEAR = "~~CLEAR~~";
 

@@ -38,7 +38,7 @@ namespace Daldevel.RemoteDesktopManager.Managers {
 				isInMainWindow = false;
 				break;
 			case global::Daldevel.RemoteDesktopManager.Business.Workspace.WorkspaceLaunchLocation.AlwaysAsk:
-				global::System.Windows.Forms.DialogResult choice = global::Daldevel.RemoteDesktopManager.Kernel.UIService.ShowYesNoCancelMessage((global::Core.Graphics.IImage)ImageResources.RibbonLayoutLarge, global::Daldevel.RemoteDesktopManager.Properties.MsgResources.DoYouWantToLaunchTheWorkspaceInANewWindowOrInTheMainWindow, global::Daldevel.RemoteDesktopManager.Properties.BusinessResources.WorkspaceLaunchLocation_NewWindow, global::Daldevel.RemoteDesktopManager.Properties.UIResources.butCancel, global::Daldevel.RemoteDesktopManager.Properties.BusinessResources.WorkspaceLaunchLocation_MainWindow, string.Empty);
+				global::System.Windows.Forms.DialogResult choice = global::Daldevel.RemoteDesktopManager.Kernel.UIService.ShowYesNoCancelMessage(ImageResources.RibbonLayoutLarge, global::Daldevel.RemoteDesktopManager.Properties.MsgResources.DoYouWantToLaunchTheWorkspaceInANewWindowOrInTheMainWindow, global::Daldevel.RemoteDesktopManager.Properties.BusinessResources.WorkspaceLaunchLocation_NewWindow, global::Daldevel.RemoteDesktopManager.Properties.UIResources.butCancel, global::Daldevel.RemoteDesktopManager.Properties.BusinessResources.WorkspaceLaunchLocation_MainWindow, string.Empty);
 				if (choice == global::System.Windows.Forms.DialogResult.No) {
 					return;
 				}

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 	/// Every profiling call forwards to the static ProfileManager, so all ProfileService instances
 	/// share one profiler state.
 	/// </summary>
-	public class ProfileService : IProfileService
+	public partial class ProfileService : IProfileService
 	{
 		public ProfileService()
 		{

@@ -137,7 +137,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public Business.EmailInfo ShowRDMOSendErrorMessageView(Business.EmailInfo emailInfo, Core.IWindow window = null)
         {
             Business.EmailInfo reportBugInfo = null;
-            Managers.ThreadManager.Invoke(() => {
+            Daldevel.RemoteDesktopManager.Managers.ThreadManager.Invoke(() => {
             
                 AppKit.NSWindow nsWindow = null;
                 if (window != null)
@@ -318,7 +318,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             RefactoringConvertEntryViewController convertEntryController = new RefactoringConvertEntryViewController();
             convertEntryController.Title = Properties.UIResources.FrmRefactoringConvertEntry_WizardTitle_Credential;
-            convertEntryController.KeepInTheSameGroup = Managers.DataSourceManager.MergeCredentials;
+            convertEntryController.KeepInTheSameGroup = Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeCredentials;
             convertEntryController.EntryName = connectionName;
             if (DialogHelper.RunSheetForController(convertEntryController) != System.Windows.Forms.DialogResult.OK)
             {
@@ -330,7 +330,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             // The user's choice is saved as an option only after OK, so a cancelled sheet leaves
             // the stored preference as it was.
-            Managers.OptionManager.OptionExtension.RefactoringConvertEntryKeepGroupFolder = convertEntryController.KeepInTheSameGroup;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringConvertEntryKeepGroupFolder = convertEntryController.KeepInTheSameGroup;
 
             return new RefactoringConvertToResult
             {
@@ -357,7 +357,7 @@ namespace Daldevel.RemoteDesktopManager.Services
                 };
             }
 
-            Managers.OptionManager.OptionExtension.RefactoringConvertEntryKeepGroupFolder = convertEntryController.KeepInTheSameGroup;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringConvertEntryKeepGroupFolder = convertEntryController.KeepInTheSameGroup;
 
             return new RefactoringConvertToResult
             {
@@ -384,7 +384,7 @@ namespace Daldevel.RemoteDesktopManager.Services
                 };
             }
 
-            Managers.OptionManager.OptionExtension.RefactoringConvertEntryKeepGroupFolder = convertEntryController.KeepInTheSameGroup;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringConvertEntryKeepGroupFolder = convertEntryController.KeepInTheSameGroup;
 
             return new RefactoringConvertToResult
             {
@@ -410,15 +410,15 @@ namespace Daldevel.RemoteDesktopManager.Services
             }
             // All nine template choices are saved as options before the result is built, so the
             // next sheet can start from them.
-            Managers.OptionManager.OptionExtension.RefactoringApplyTemplateAddTemplateSubConnections = selectTemplateController.AddTemplateSubConnections;
-            Managers.OptionManager.OptionExtension.RefactoringApplyTemplateClearSubConnections = selectTemplateController.ClearCurrentSubConnections;
-            Managers.OptionManager.OptionExtension.RefactoringApplyTemplateCredentials = selectTemplateController.KeepCredentials;
-            Managers.OptionManager.OptionExtension.RefactoringApplyTemplateDescription = selectTemplateController.KeepDescription;
-            Managers.OptionManager.OptionExtension.RefactoringApplyTemplateGroupFolder = selectTemplateController.KeepGroup;
-            Managers.OptionManager.OptionExtension.RefactoringApplyTemplateHost = selectTemplateController.KeepHost;
-            Managers.OptionManager.OptionExtension.RefactoringApplyTemplateInformation = selectTemplateController.KeepInformation;
-            Managers.OptionManager.OptionExtension.RefactoringApplyTemplateVPN = selectTemplateController.KeepVPN;
-            Managers.OptionManager.OptionExtension.RefactoringApplyTemplateCustomImage = selectTemplateController.KeepCustomImage;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringApplyTemplateAddTemplateSubConnections = selectTemplateController.AddTemplateSubConnections;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringApplyTemplateClearSubConnections = selectTemplateController.ClearCurrentSubConnections;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringApplyTemplateCredentials = selectTemplateController.KeepCredentials;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringApplyTemplateDescription = selectTemplateController.KeepDescription;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringApplyTemplateGroupFolder = selectTemplateController.KeepGroup;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringApplyTemplateHost = selectTemplateController.KeepHost;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringApplyTemplateInformation = selectTemplateController.KeepInformation;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringApplyTemplateVPN = selectTemplateController.KeepVPN;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringApplyTemplateCustomImage = selectTemplateController.KeepCustomImage;
 
 
             return new ConvertWithTemplateResult
@@ -464,15 +464,15 @@ namespace Daldevel.RemoteDesktopManager.Services
             RefactoringExtractCredentialEntryViewController refactoringCredentialController = new RefactoringExtractCredentialEntryViewController();
             // The suggested name is the connection name followed by the localized Copy suffix.
             refactoringCredentialController.NewCedentialEntryName = connection.Name + Properties.UIResources.Copy;
-            refactoringCredentialController.CreateCredentialInSameGroup = Managers.DataSourceManager.MergeCredentials;
+            refactoringCredentialController.CreateCredentialInSameGroup = Daldevel.RemoteDesktopManager.Managers.DataSourceManager.MergeCredentials;
             if (DialogHelper.RunSheetForController(refactoringCredentialController) != System.Windows.Forms.DialogResult.OK)
             {
                 return null;
             }
 
             // Both checkbox values are saved as options only after OK.
-            Managers.OptionManager.OptionExtension.RefactoringExtractCredentialInSameGroup = refactoringCredentialController.CreateCredentialInSameGroup;
-            Managers.OptionManager.OptionExtension.RefactoringExtractCredentialShowMatchingSessions = refactoringCredentialController.ApplyToAllMatchingSession;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringExtractCredentialInSameGroup = refactoringCredentialController.CreateCredentialInSameGroup;
+            Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension.RefactoringExtractCredentialShowMatchingSessions = refactoringCredentialController.ApplyToAllMatchingSession;
 
             return new ExtractCredentialResult
             {

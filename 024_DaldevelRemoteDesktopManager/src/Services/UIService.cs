@@ -27,6 +27,7 @@ using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Server.ApiWrapper.Models;
 using Daldevel.Utils;
 using MessageBox = Client.MessageBox;
+using TwoFactorAuthenticationType = Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -196,7 +197,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 				// The type is set in both branches so a pre-configured entry still records which
 				// provider it will use.
-				userTwoFactorInfo.AuthenticationType = TwoFactorAuthenticationType.Azure;
+				userTwoFactorInfo.AuthenticationType = TwoFactorAuthenticationType.AzureMFA;
 				return true;
 			}
 
@@ -301,7 +302,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 					info.IsPreConfigured = false;
 				}
 
-				info.AuthenticationType = TwoFactorAuthenticationType.EmailAuthenticator;
+				info.AuthenticationType = TwoFactorAuthenticationType.Email;
 				return true;
 			}
 
@@ -398,7 +399,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 					userTwoFactorInfo.IsPreConfigured = false;
 				}
 
-				userTwoFactorInfo.AuthenticationType = TwoFactorAuthenticationType.SmsAuthenticator;
+				userTwoFactorInfo.AuthenticationType = TwoFactorAuthenticationType.Sms;
 				return true;
 			}
 

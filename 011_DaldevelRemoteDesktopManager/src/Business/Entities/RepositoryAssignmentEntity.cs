@@ -34,5 +34,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         /// <summary>The member's type as the assignment lists show it.</summary>
         public string TypeName => IsRole ? UIResources.lblUserGroup : UIResources.lblUser;
+
+        /// <summary>
+        /// The roles' icon for a role, else the user's avatar.
+        /// </summary>
+        public Daldevel.Drawing.Image Image => IsRole
+            ? Managers.ImageResources.GetSvgSmallImage(Managers.SvgNames.Roles, Managers.ImagePaletteType.MenuSecondaryItemImageColor)
+            : Managers.AvatarManager.GetUserSmallImage(Name, Email, GravatarEmail);
     }
 }

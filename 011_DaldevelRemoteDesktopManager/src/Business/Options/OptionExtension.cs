@@ -130,9 +130,33 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public PermissionFilterType PermissionFilterType { get; set; }
 
+        public bool RefactoringApplyTemplateAddTemplateSubConnections { get; set; }
+
+        public bool RefactoringApplyTemplateClearSubConnections { get; set; }
+
+        public bool RefactoringApplyTemplateCredentials { get; set; }
+
+        public bool RefactoringApplyTemplateCustomImage { get; set; }
+
+        public bool RefactoringApplyTemplateDescription { get; set; }
+
+        public bool RefactoringApplyTemplateGroupFolder { get; set; }
+
+        public bool RefactoringApplyTemplateHost { get; set; }
+
+        public bool RefactoringApplyTemplateInformation { get; set; }
+
+        public bool RefactoringApplyTemplateVPN { get; set; }
+
+        public bool RefactoringConvertEntryKeepGroupFolder { get; set; }
+
         public bool RefactoringExtractCredentialInSameGroup { get; set; }
 
         public bool RefactoringExtractCredentialShowMatchingSessions { get; set; }
+
+        public bool RefactoringParentInheritedParentCredentials { get; set; }
+
+        public bool RefactoringParentUseInheritedVPN { get; set; }
 
         public SecurityDashboardSortOrder SecurityDashboardSortOrder { get; set; }
 

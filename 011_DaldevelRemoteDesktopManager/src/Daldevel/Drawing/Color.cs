@@ -3,7 +3,7 @@ namespace Daldevel.Drawing
     /// <summary>
     /// A color of the core, converted to and from System.Drawing.Color, which does the work.
     /// </summary>
-    public readonly struct Color
+    public readonly partial struct Color
     {
         private readonly System.Drawing.Color color;
 
@@ -22,6 +22,8 @@ namespace Daldevel.Drawing
         public static Color Empty => default;
         public static Color Black => System.Drawing.Color.Black;
         public static Color Blue => System.Drawing.Color.Blue;
+        /// <summary>The blue the dashboards draw their values in (ImagePaletteManager.DefaultColor).</summary>
+        public static Color DashboardColor => Daldevel.RemoteDesktopManager.Managers.ImagePaletteManager.DefaultColor;
         public static Color Gray => System.Drawing.Color.Gray;
         public static Color Green => System.Drawing.Color.Green;
         public static Color Maroon => System.Drawing.Color.Maroon;

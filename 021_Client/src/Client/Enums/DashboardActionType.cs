@@ -71,4 +71,13 @@ public enum DashboardActionType
     PROPERTIES,
 
     OPEN_SELECTION,
+
+    // The names DashboardActionList (both versions) keys its clipboard tiles by: the same actions as
+    // COPY_CUSTOM_n and COPY_CUSTOM_FIELD_n, which the dashboard views allow.
+    CLIPBOARD_CUSTOM1 = COPY_CUSTOM_1,
+    CLIPBOARD_CUSTOM2 = COPY_CUSTOM_2,
+    CLIPBOARD_CUSTOM3 = COPY_CUSTOM_3,
+    CLIPBOARD_CUSTOMFIELD1 = COPY_CUSTOM_FIELD_1,
+    CLIPBOARD_CUSTOMFIELD2 = COPY_CUSTOM_FIELD_2,
+    CLIPBOARD_CUSTOMFIELD3 = COPY_CUSTOM_FIELD_3,
 }

@@ -19,6 +19,7 @@ using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using EmbeddedARDView = Client.Views.Embedded.EmbeddedARDView;
 
 namespace Client.Managers;
+using TabPage = Client.Views.Controls.TabPage;
 
 /// <summary>
 /// Keeps its own page order alongside the docking view model. The pages list and the documents map

@@ -5,6 +5,7 @@ using Client.Views.Embedded;
 using Gtk;
 
 namespace Client.Managers;
+using TabPage = Client.Views.Controls.TabPage;
 
 /// <summary>
 /// Thin adapter over one GTK Notebook: page indexes, the current page and its change notifications

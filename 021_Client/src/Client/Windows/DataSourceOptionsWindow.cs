@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UIKit = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using TwoFactorAuthenticationType = Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType;
 
 namespace Client.Windows
 {

@@ -36,6 +36,8 @@ using TrayiconManager = Client.Managers.TrayiconManager;
 
 namespace Client.Windows
 {
+    using TabPage = Client.Views.Controls.TabPage;
+
     public class MainWindow : ApplicationWindow, ILinuxMainForm, IMainForm, IForm, IConnectionSource, IFilter, IConnectionSourceEx, IAllConnectionView, IActionButtonDisplay
     {
         [UI] private readonly Box mainBox;

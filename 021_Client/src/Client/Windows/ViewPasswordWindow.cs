@@ -10,6 +10,7 @@ using Gtk;
 using System;
 using System.Timers;
 using Config = Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension;
+using CredentialInfo = global::RemoteDesktopManager.AddOn.CredentialInfo;
 
 namespace Client.Windows
 {

@@ -815,7 +815,7 @@ namespace Daldevel.RemoteDesktopManager
                     // (the "always ignore" choice) saves the connection with WarningIgnored so
                     // later saves no longer warn for it. Any other result falls through and the
                     // save goes ahead.
-                    switch (Kernel.UIService.ShowYesNoCancelMessage((IImage)null, message, Properties.UIResources.butIgnore, Properties.UIResources.butChange, Properties.UIResources.butAlwaysIgnore))
+                    switch (Kernel.UIService.ShowYesNoCancelMessage((Drawing.Image)null, message, Properties.UIResources.butIgnore, Properties.UIResources.butChange, Properties.UIResources.butAlwaysIgnore))
                     {
                         case DialogResult.Yes:
                             return true;

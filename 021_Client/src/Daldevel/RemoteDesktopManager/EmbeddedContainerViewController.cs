@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager
     /// session's view (EmbeddedView) inside it and hands it to a tab host (the main window or an
     /// undocked window). The tab shows the custom title when there is one, else the standard one.
     /// </summary>
-    public class EmbeddedContainerViewController : BaseViewController, IEmbeddedContainerView
+    public class EmbeddedContainerViewController : BaseViewController, IEmbeddedContainerView, Daldevel.RemoteDesktopManager.Services.IEmbeddedConnectionConnected
     {
         private string customTitle;
         private string standardTitle;
@@ -31,6 +31,7 @@ namespace Daldevel.RemoteDesktopManager
             OpenConnectionMode = openConnectionMode;
             Image = image;
             IsEmbeddedConnection = isEmbeddedConnection;
+            StartTime = DateTime.Now;
         }
 
         public EmbeddedContainerViewController(IntPtr handle) : base(handle)
@@ -53,6 +54,15 @@ namespace Daldevel.RemoteDesktopManager
         /// The session's view as the controller it is.
         /// </summary>
         public BaseEmbeddedViewController EmbeddedViewContext => EmbeddedView as BaseEmbeddedViewController;
+
+        public bool HasEmbeddedView => EmbeddedView != null;
+
+        /// <summary>
+        /// The tab's place in the main window, -1 when it isn't there.
+        /// </summary>
+        public int TabPageIndex => GlobalManager.MainForm?.GetTabPageIndex(this) ?? -1;
+
+        public DateTime StartTime { get; }
 
         public IEnumerable<IEmbeddedView> EmbeddedViews
         {

@@ -14,6 +14,14 @@ namespace Daldevel.RemoteDesktopManager
             ColorName = colorName;
         }
 
+        /// <summary>
+        /// An image given by its interface is kept as the core image it is, or wrapped in one.
+        /// </summary>
+        public RDMImage(Core.Graphics.IImage image, byte[] svgBytes = null, string colorName = null)
+            : this(image as Image ?? (image == null ? null : new Image(image)), svgBytes, colorName)
+        {
+        }
+
         #region Properties
 
         public string ColorName { get; private set; }

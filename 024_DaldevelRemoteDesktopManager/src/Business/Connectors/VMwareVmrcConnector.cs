@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
         {
             if (String.IsNullOrEmpty(connection.VMRC.UserName) || string.IsNullOrEmpty(connection.VMRC.Password))
             {
-                var login = Kernel.UIService.ShowLoginUsernamePassword(connection.VMRC.UserName, connection.VMRC.Password, UIResources.FrmVMWareLogin_WizardTitle, (Core.Graphics.IImage)ImageResources.SessionVMWareConsoleLarge);
+                var login = Kernel.UIService.ShowLoginUsernamePassword(connection.VMRC.UserName, connection.VMRC.Password, UIResources.FrmVMWareLogin_WizardTitle, ImageResources.SessionVMWareConsoleLarge);
 
                 // Aborts on cancel or when both fields are empty; one empty field is still
                 // accepted.
@@ -34,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 connection.VMRC.UserName = login.UserName;
                 connection.VMRC.Password = login.Password;
             }
-            Kernel.UserNotificationService.ShowStatusToolTip(MsgResources.VMRC, MsgResources.LoadingVMRC, (Core.Graphics.IImage)Resources.VMRCTemplate);
+            Kernel.UserNotificationService.ShowStatusToolTip(MsgResources.VMRC, MsgResources.LoadingVMRC, Resources.VMRCTemplate);
             // The client and remote lookups run off the UI thread; every dialog or message inside
             // must go through Kernel.UIService.Invoke.
             Task.Run(() =>

@@ -1,5 +1,6 @@
 using System.Linq;
 using Gtk;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Views.Controls;
 

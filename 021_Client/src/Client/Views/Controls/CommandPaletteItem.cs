@@ -49,7 +49,7 @@ public class CommandPaletteItem:FlowBoxChild
             Image = ImageResources.GetSvgLargeImage(svgImage, connection.GetImagePaletteType(), ImageEffect.Normal);
         }
         
-        lblType.Text = connection.ConnectionTypeName(engine);
+        lblType.Text = connection.ConnectionTypeName;
 
         this.Connection = connection;
     }

@@ -185,7 +185,7 @@ public partial class ConnectionTreeView : TreeView, ITreeConnectionSource, IConn
             ConnectionTreeViewColumnID.Description => connection => connection.GetDescriptionColumnValue(Engine),
             ConnectionTreeViewColumnID.Status => GetStatusColumValue,
             ConnectionTreeViewColumnID.Expiration => connection => FormatManager.FormatDate(connection.MetaInformation.Expiration, false),
-            ConnectionTreeViewColumnID.ConnectionType => connection => connection.ConnectionTypeName(Engine),
+            ConnectionTreeViewColumnID.ConnectionType => connection => connection.ConnectionTypeName,
             ConnectionTreeViewColumnID.StatusMessage => connection => connection.StatusMessage,
             ConnectionTreeViewColumnID.SpecificSettings => connection => connection.OverrideModeLabel,
             ConnectionTreeViewColumnID.Serial => connection => connection.MetaInformation.SerialNumber,

@@ -368,7 +368,7 @@ namespace Client.Views.Controls
                         }
                     }
     
-                    if (!DataSourceManager.MergeSessionTools(Engine) || ShowSessionToolGroupOnly)
+                    if (!DataSourceManager.MergeSessionTools || ShowSessionToolGroupOnly)
                     {
                         if (CanLoadSessionToolRoot(connections))
                         {
@@ -398,13 +398,13 @@ namespace Client.Views.Controls
                                     CreateGroup(SessionsRoot, entry.GroupMain, null);
                                     continue;
                                 case ConnectionType.TypingMacro:
-                                    CreateGroup(DataSourceManager.MergeSessionTools(Engine) ? SessionsRoot : SessionToolsRoot, entry.GroupMain, null);
+                                    CreateGroup(DataSourceManager.MergeSessionTools ? SessionsRoot : SessionToolsRoot, entry.GroupMain, null);
                                     continue;
                                 case ConnectionType.Group:
                                     // Credential-only groups are skipped here. Session-tool-only
                                     // groups are skipped only when tools are not merged into
                                     // sessions.
-                                    if (entry.GroupDetails.IsCredendialOnly || (entry.GroupDetails.IsSessionToolOnly && !DataSourceManager.MergeSessionTools(Engine)))
+                                    if (entry.GroupDetails.IsCredendialOnly || (entry.GroupDetails.IsSessionToolOnly && !DataSourceManager.MergeSessionTools))
                                     {
                                         continue;
                                     }
@@ -465,7 +465,7 @@ namespace Client.Views.Controls
                                 }
                                 else
                                 {
-                                    LoadConnectionInTreeNode(DataSourceManager.MergeSessionTools(Engine) ? SessionsRoot : SessionToolsRoot, TreeIter.Zero, connection);
+                                    LoadConnectionInTreeNode(DataSourceManager.MergeSessionTools ? SessionsRoot : SessionToolsRoot, TreeIter.Zero, connection);
                                 }
 
                                 break;

@@ -107,7 +107,7 @@ namespace Client.Views.Controls
 				}
 
 				// Script tools count here only when session tools are merged into sessions.
-				if (DataSourceManager.MergeSessionTools(Engine))
+				if (DataSourceManager.MergeSessionTools)
 				{
 					foreach (var connection in connections)
 					{

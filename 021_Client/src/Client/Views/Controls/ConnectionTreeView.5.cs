@@ -305,7 +305,7 @@ namespace Client.Views.Controls
                 return CredentialsRoot;
             }
 
-            return !DataSourceManager.MergeSessionTools(Engine) && connection.GroupDetails.IsSessionToolOnly ? SessionToolsRoot : SessionsRoot;
+            return !DataSourceManager.MergeSessionTools && connection.GroupDetails.IsSessionToolOnly ? SessionToolsRoot : SessionsRoot;
         }
 
         object GetTagFromPath(TreePath path)

@@ -22,6 +22,7 @@ using IFormConnectionContainer = Client.Interfaces.IFormConnectionContainer;
 using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
 namespace Client.Views.Embedded;
+using TabPage = Client.Views.Controls.TabPage;
 #nullable enable
 
 /// <summary>

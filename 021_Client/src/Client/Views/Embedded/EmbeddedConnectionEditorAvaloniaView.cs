@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Enumerations;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Views.Embedded;
+using TabPage = Client.Views.Controls.TabPage;
 
 /// <summary>
 /// Hosts the Avalonia connection editor as an embedded document, with a

@@ -26,6 +26,8 @@ using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
 namespace Client.Views.Embedded
 {
+    using TabPage = Client.Views.Controls.TabPage;
+
     public class EmbeddedSshTerminalView : EmbeddedXtermView
     {
         public EmbeddedSshTerminalView(EmbeddedConnectionResult result) : base(result, BuilderHelper.CreateBuilder())

@@ -25,7 +25,7 @@ namespace Client.Views.Preferences
         /// <summary>
         /// Expects at least one page, because the constructor indexes Children[0].
         /// </summary>
-        public PagedPreferencesView(string title, string name, BasePreferencesView[] pages) : this(title, name, pages, BuilderHelper.CreateBuilder())
+        public PagedPreferencesView(string title, string name, params BasePreferencesView[] pages) : this(title, name, pages, BuilderHelper.CreateBuilder())
         {
 
         }

@@ -9,7 +9,7 @@ using Gtk;
 
 namespace Client.Windows.Select;
 
-public class SelectGroupWindow : BaseModalDialog
+public partial class SelectGroupWindow : BaseModalDialog
 {
     /// <summary>
     /// Static, so shared by every instance. Any path listed here is added to the tree when it is

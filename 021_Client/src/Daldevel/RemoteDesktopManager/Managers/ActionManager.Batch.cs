@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
     /// The members the built GTK pieces (6.2, 7.2, 8.2, 11.2) and 024's ActionService call from their version's
-    /// ActionManager.2.2.cs, .9.2.cs and .14.cs, which stay out of the build since their other members are copies of 024's.
+    /// ActionManager.2.2.cs, .4.2.cs, .9.2.cs and .14.cs, which stay out of the build since their other members are copies of 024's.
     /// </summary>
     public static partial class ActionManager
     {
@@ -148,6 +148,35 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return currentConnections.Where(connection => !OpenedConnectionManager.IsOpened(connection)).ToArray();
+        }
+
+        internal static Connection DoRefreshBeforeCopyFromEntry(IConnectionSource source, Connection connection)
+        {
+            // The policy forces a refresh; without it, the data source setting decides whether to
+            // refresh before copying.
+            if (!PolicyManager.Policy.ForceRefreshBeforeCopyFromEntry)
+            {
+                if (!ConnectionManager.DataSource.Engine.DataSourceSettings.RefreshBeforeCopyFromEntry)
+                {
+                    return connection;
+                }
+            }
+
+            return DoRefreshConnection(source, connection);
+        }
+
+        public static Connection DoRefreshBeforeEditEntry(IConnectionSource source, Connection connection = null, bool returnNull = true)
+        {
+            if ( !OptionManager.Options.RefreshBeforeEdit &&
+                 !PolicyManager.Policy.ForceRefreshBeforeEditEntry &&
+                 !ConnectionManager.DataSource.Engine.DataSourceSettings.RefreshBeforeEditEntry)
+            {
+                // When no option, policy or vault setting asks for a refresh, returnNull decides
+                // whether callers get null or the connection passed in.
+                return returnNull ? null : connection;
+            }
+
+            return DoRefreshConnection( source, connection );
         }
     }
 }

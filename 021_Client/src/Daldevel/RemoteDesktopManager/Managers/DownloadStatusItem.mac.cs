@@ -291,7 +291,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             if (File.Exists(FilePath))
             {
-                FileHelper.RevealInFinder(FilePath);
+                Client.FileHelper.RevealInFinder(FilePath);
             }
         }
 

@@ -147,6 +147,46 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return notebook;
             }
 
+            /// <summary>
+            /// Drops a notebook that an undocked pane held (the main notebook and unregistered ones
+            /// stay); the pane that wrapped it goes with it.
+            /// </summary>
+            public static void RemoveTabContainer(Notebook notebook)
+            {
+                if (notebook == mainTabContainer || !tabContainers.Contains(notebook))
+                {
+                    return;
+                }
+
+                if (notebook.Parent?.Parent.Parent is AdvancedPanedChild child && child.Parent is AdvancedPaned paned)
+                {
+                    paned.ReorderChildren();
+                    paned.Remove(child);
+                }
+
+                tabContainers.Remove(notebook);
+                notebook.Unparent();
+                notebook.Dispose();
+            }
+
+            /// <summary>
+            /// Shows or hides the drop zones of the panes that hold the session notebooks, while a tab is dragged.
+            /// </summary>
+            public static void ToggleDragAndDrop(bool value)
+            {
+                foreach (var paned in tabContainers.Select(n => n.GetParentOfType<AdvancedPaned>()))
+                {
+                    if (value)
+                    {
+                        paned.EnableDragAndDrop();
+                    }
+                    else
+                    {
+                        paned.DisableDragAndDrop();
+                    }
+                }
+            }
+
             public static bool IsUndocked(Window window)
             {
                 return undockedWindows.Contains(window);

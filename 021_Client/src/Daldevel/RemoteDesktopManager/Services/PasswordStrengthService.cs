@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public Color GetQualityColor(int score)
 		{
-			return PasswordStrengthManager.GetQualityColor(score);
+			return (PasswordStrengthManager.GetQualityColor(score) as global::Client.NSColorWrapper)?.NativeColor;
 		}
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 		/// </summary>
 		public Color GetQualityColor(PasswordQualityEstimator passwordQuality)
 		{
-			return PasswordStrengthManager.GetQualityColor(passwordQuality);
+			return (PasswordStrengthManager.GetQualityColor(passwordQuality) as global::Client.NSColorWrapper)?.NativeColor;
 		}
 
 		public string GetQualityText(int score)

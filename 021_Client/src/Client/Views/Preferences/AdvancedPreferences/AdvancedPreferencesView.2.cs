@@ -1,3 +1,6 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Managers;
+using Gtk;
 using Client.Helpers;
 using Client.Interfaces;
 using Client.Utils;
@@ -43,14 +46,14 @@ public class AdvancedPreferencesView : BasePreferencesView, ISettingPage
         this.chkEmbedDatasourceWebInterface.Active = OptionManager.Options.EmbedDatasourceWebInterface;
         this.chkWebBrowserHardwareAcceleration.Active = OptionManager.Options.WebViewHardwareAcceleration;
         this.chkUseLegacyOnlineDriveApi.Active = OptionManager.Options.LegacyOnlineDriveApi;
-        WidgetUtils.PopulateLocalized(this.cbLogTypes, value => value == OptionManager.Options.LocalLogRecord);
+        WidgetUtils.PopulateLocalized<LocalLogRecordType>(this.cbLogTypes, value => value == OptionManager.Options.LocalLogRecord);
         // The Vault engine is passed as an extra argument to the combo fill and is handled apart
         // from the other engine choices.
         WidgetUtils.PopulateLocalized(this.cbOfflineEngine, value => value == OptionManager.Options.OfflineEngineType, [OfflineEngineType.Vault]);
         
         // The Default entry is relabelled to show that it currently resolves to SQLite, e.g.
         // "Default - SQLite".
-        WidgetUtils.SetItemText(
+        WidgetUtils.SetItemText<OfflineEngineType>(
             this.cbOfflineEngine,
             value => value == OfflineEngineType.Default,
             $"{UIResources.lblDefault} - {LocalizationManager.GetEnumText(OfflineEngineType.SQLite)}");

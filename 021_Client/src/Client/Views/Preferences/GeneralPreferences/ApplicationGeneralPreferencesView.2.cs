@@ -51,7 +51,7 @@ namespace Client.Views.Preferences.GeneralPreferences
             chkSystemDefault.Active = OptionManager.Options.NotificationDelayUseSystemDefault;
             sbCloseNotificationDelay.Value = OptionManager.Options.NotificationDelay;
 
-            WidgetUtils.PopulateLocalized(cbNotificationUrgency, obj => obj == OptionManager.Options.NotificationUrgency);
+            WidgetUtils.PopulateLocalized<NotificationUrgency>(cbNotificationUrgency, obj => obj == OptionManager.Options.NotificationUrgency);
         }
 
         public bool Save()

@@ -70,7 +70,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
                 }
                 else
                 {
-                    cbTerminalEmulator.SetValue(Path.GetFileName(OptionManager.Options.DefaultTerminalEmulator), 0);
+                    cbTerminalEmulator.SetValue(System.IO.Path.GetFileName(OptionManager.Options.DefaultTerminalEmulator), 0);
                 }
             }
             catch (Exception e)

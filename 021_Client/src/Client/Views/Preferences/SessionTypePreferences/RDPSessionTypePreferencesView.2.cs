@@ -221,7 +221,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
             NewRdpClientOptions = rdpClientOptions;
             // A custom client shows only its file name here, while the constructor shows the full
             // stored path.
-            txtRDPClient.Text = rdpClientOptions.IsCustom ? Path.GetFileName(rdpClientOptions.CustomClient) : LocalizationManager.TranslateEnum(rdpClientOptions.RDPType);
+            txtRDPClient.Text = rdpClientOptions.IsCustom ? System.IO.Path.GetFileName(rdpClientOptions.CustomClient) : LocalizationManager.TranslateEnum(rdpClientOptions.RDPType);
         }
     }
 }

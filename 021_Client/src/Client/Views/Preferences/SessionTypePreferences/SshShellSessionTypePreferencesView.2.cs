@@ -104,15 +104,15 @@ namespace Client.Views.Preferences.SessionTypePreferences
 
             // Each combo marks as active the entry whose value equals the stored option.
             // GetComboValue reads the same value back from column 1.
-            WidgetUtils.PopulateLocalized(cbResetScrollOnDisplay, value => value == OptionManager.Options.Terminal.ResetScrollOnDisplay);
-            WidgetUtils.PopulateLocalized(cbInteractiveAuthentication, value => value == OptionManager.Options.Terminal.InteractiveAuthOnTerminal);
+            WidgetUtils.PopulateLocalized<DefaultBoolean>(cbResetScrollOnDisplay, value => value == OptionManager.Options.Terminal.ResetScrollOnDisplay);
+            WidgetUtils.PopulateLocalized<DefaultBoolean>(cbInteractiveAuthentication, value => value == OptionManager.Options.Terminal.InteractiveAuthOnTerminal);
             WidgetUtils.PopulateLocalized(cbAntialiasText, value => value == OptionManager.Options.Terminal.AntialiasText, new[] { DefaultBoolean.Default });
-            WidgetUtils.PopulateLocalized(cbCopyMode, value => value == OptionManager.Options.TerminalCopyMode);
+            WidgetUtils.PopulateLocalized<TerminalCopyMode>(cbCopyMode, value => value == OptionManager.Options.TerminalCopyMode);
             WidgetUtils.PopulateLocalized(cbAutoClipboard, value => value == OptionManager.Options.Terminal.CopyTextToClipboardOnSelection, new[] { DefaultBoolean.Default });
             WidgetUtils.PopulateLocalized(cbLogOverwriteMode, value => value == OptionManager.Options.Terminal.LogOverwriteMode, new[] { TerminalLogOverwriteMode.Overwrite });
-            WidgetUtils.PopulateLocalized(cbDisableKeypadMode, value => value == OptionManager.Options.Terminal.DisableKeypadMode);
-            WidgetUtils.PopulateLocalized(cbInitialKeypadMode, value => value == OptionManager.Options.Terminal.KeypadMode);
-            WidgetUtils.PopulateLocalized(cbBackspaceKeyMode, value => value == OptionManager.Options.Terminal.BackspaceKeyMode);
+            WidgetUtils.PopulateLocalized<DefaultBoolean>(cbDisableKeypadMode, value => value == OptionManager.Options.Terminal.DisableKeypadMode);
+            WidgetUtils.PopulateLocalized<TerminalKeypadMode>(cbInitialKeypadMode, value => value == OptionManager.Options.Terminal.KeypadMode);
+            WidgetUtils.PopulateLocalized<TerminalBackspaceKeyMode>(cbBackspaceKeyMode, value => value == OptionManager.Options.Terminal.BackspaceKeyMode);
             WidgetUtils.PopulateLocalized(cbCursorType, value => value == OptionManager.Options.Terminal.CursorType, new[] { TerminalCursorType.Block });
             WidgetUtils.PopulateLocalized(cbCursorBlink, value => value == OptionManager.Options.Terminal.CursorBlink, new[] { TerminalCursorBlink.SystemDefault });
             WidgetUtils.PopulateLocalized(cbForceScrollHistory, value => value == OptionManager.Options.Terminal.ForceScrollHistory, new[] { DefaultBoolean.Default });

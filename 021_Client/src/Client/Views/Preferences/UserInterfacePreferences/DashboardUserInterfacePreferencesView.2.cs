@@ -45,7 +45,7 @@ namespace Client.Views.Preferences.UserInterfacePreferences
 
             // Populating the combo may fire OnDisplayModeChanged, which sets boxMax visibility
             // from the loaded mode.
-            WidgetUtils.PopulateLocalized(cbDisplayMode, mode => mode == OptionManager.Options.GroupDashboardDisplayMode);
+            WidgetUtils.PopulateLocalized<GroupDashboardDisplayMode>(cbDisplayMode, mode => mode == OptionManager.Options.GroupDashboardDisplayMode);
             sbMax.Value = OptionManager.Options.GroupDashboardDisplayMax;
         }
 

@@ -34,7 +34,7 @@ namespace Client.Views.Preferences.UserInterfacePreferences
             Name = "tabbar";
             Title = UIResources.gbTabBar;
 
-            WidgetUtils.PopulateLocalized(cbSessionRecordingVisualIndicatorMode, value => value == OptionManager.Options.SessionRecordingVisualIndicatorMode);
+            WidgetUtils.PopulateLocalized<SessionRecordingVisualIndicatorMode>(cbSessionRecordingVisualIndicatorMode, value => value == OptionManager.Options.SessionRecordingVisualIndicatorMode);
         }
 
         /// <summary>

@@ -102,8 +102,8 @@ namespace Client.Views.Preferences.UserInterfacePreferences
 
             // Each combo is filled with localized entries and the one equal to the stored option
             // is selected, so the page opens on the current setting.
-            this.PopulateLocalized(cbTaskbarVisibility, value => value == OptionManager.Options.TaskbarVisibility);
-            this.PopulateLocalized(cbTrayiconVisibility, value => value == OptionManager.Options.TrayiconVisibility);
+            this.PopulateLocalized<UIElementVisibility>(cbTaskbarVisibility, value => value == OptionManager.Options.TaskbarVisibility);
+            this.PopulateLocalized<UIElementVisibility>(cbTrayiconVisibility, value => value == OptionManager.Options.TrayiconVisibility);
 
             chkMinimizeOnClose.Active = OptionManager.Options.MinimizeOnClose;
             chkShowOnlyFavoriteInTrayIcon.Active = OptionManager.Options.ShowOnlyFavoriteInTrayIcon;

@@ -73,8 +73,8 @@ namespace Client.Views.Preferences.UserInterfacePreferences
             Name = "treeView";
             Title = Daldevel.RemoteDesktopManager.Properties.UIResources.lblTreeView;
 
-            this.PopulateLocalized(cbShortcutOverlay, value => value == OptionManager.Options.ShortcutOverlayMode);
-            this.PopulateLocalized(cbJumpDisplayClue, value => value == OptionManager.Options.JumpDisplayClue);
+            this.PopulateLocalized<ShortcutOverlayMode>(cbShortcutOverlay, value => value == OptionManager.Options.ShortcutOverlayMode);
+            this.PopulateLocalized<JumpDisplayClue>(cbJumpDisplayClue, value => value == OptionManager.Options.JumpDisplayClue);
 
             chkAutoFocusTabOnItemSelect.Active = OptionManager.Options.AutoFocusTabOnItemSelect;
             chkAutoFocusItemOnTabSelect.Active = OptionManager.Options.AutoFocusItemOnTabSelect;

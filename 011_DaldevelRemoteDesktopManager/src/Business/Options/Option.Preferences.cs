@@ -1,0 +1,30 @@
+namespace Daldevel.RemoteDesktopManager.Business.Options
+{
+    /// <summary>
+    /// The options the Linux preference pages edit that Option.cs doesn't list: the RDP and FreeRDP defaults, the
+    /// update check, the theme, the proxy, notification and navigation settings.
+    /// </summary>
+    public partial class Option
+    {
+        public AutoUpdateType CheckForUpdateType { get; set; }
+        public VNCSelectDisplayMode DefaultVNCSelectDisplayMode { get; set; }
+        public WebBrowserApplication DefaultWebBrowserApplication { get; set; }
+        public bool DisableMenuBarAccelKey { get; set; }
+        public bool DontShowVaultContentTypeSelection { get; set; }
+        public DuoCapability DuoAutoCapability { get; set; }
+        public FreeRDPCodecLevel FreeRDPCodecLevel { get; set; }
+        public FreeRDPGatewayTransport FreeRDPGatewayTransport { get; set; }
+        public bool IgnoreSystemProxy { get; set; }
+        public LinuxUITheme LinuxTheme { get; set; }
+        public bool NotificationDelayUseSystemDefault { get; set; }
+        public NotificationUrgency NotificationUrgency { get; set; }
+        public RDPAuthenticationPackage RDPAuthenticationPackage { get; set; }
+        public RDPLogOffMacroType RDPLogOffMacroType { get; set; }
+        public RDPScreenSizingMode RDPScreenSizingMode { get; set; }
+        public DefaultBoolean RDPSendInputAsUnicode { get; set; }
+        public SspiModuleType RDPSspiModuleType { get; set; }
+        public int RDPTcpAcknowledgementTimeout { get; set; }
+        public bool WindowsStyleTreeNavigation { get; set; }
+        public UILayoutOption UILayoutOption { get; set; } = new UILayoutOption();
+    }
+}
