@@ -380,6 +380,19 @@ namespace Daldevel.RemoteDesktopManager
 		Local,
 		Separator,
 		MultiRemoteDesktopConnection,
+		// Entry kinds the GTK windows and macOS controllers of another version name.
+		Navigator,
+		DirectSound,
+		MicrosoftRemoteDesktop,
+		ActiveScript,
+		SerialSsh,
+		AwsSession,
+		VirtualServer,
+		HyperVPowerShell,
+		PowerShellForJump,
+		Chat,
+		FromFileBase64FileSystemConnection,
 		SSH = SSHShell,
+		SshShell = SSHShell,
 	}
 }

@@ -40,6 +40,7 @@ namespace Daldevel.RemoteDesktopManager
 		CONTENT = Data,
 		Text = Data,
 		PrivateKeyText = Data,
+		PrivateKeyData = Data,
 		Raw = Data,
 		Path = File,
 		PrivateKeyFile = File,
@@ -63,6 +64,7 @@ namespace Daldevel.RemoteDesktopManager
 		UsePrivateKeyConnectionAndPassphrase = 9,
 		MyVaultPrivateKeyConnection = PrivateVault,
 		PrivateKeyFromVault = IdentityFromSearch,
+		PEM = Data,
 	}
 
 	/// <summary>

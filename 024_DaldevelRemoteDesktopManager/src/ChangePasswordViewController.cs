@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager
                             // broken setting does not allow a weak password.
                             if (pwdConfig == null)
                             {
-                                Log.Error("Unable to find password complexity query");
+                                LogManager.LogError("Unable to find password complexity query");
                                 validationFailed = true;
                             }
                             else
@@ -207,7 +207,7 @@ namespace Daldevel.RemoteDesktopManager
                 string message = null;
                 // OldPassword is not checked for null here; any exception is caught below and
                 // shown as a generic failure.
-                if (!_securitySubDataSource.ChangePassword(_user, OldPassword.ToSecureString(), passwordSecureString, ref message))
+                if (!_securitySubDataSource.ChangePassword(_user, OldPassword.ToSecureString(), passwordSecureString, out message))
                 {
                     Kernel.UIService.ShowValidationMessage(
                         string.IsNullOrEmpty(message) ? MsgResources.UnableToChangeThePassword : message);

@@ -8,6 +8,7 @@ using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using R = Daldevel.RemoteDesktopManager.Properties.Resources;
 using Daldevel.Utils;
 using Core.Graphics;
 

@@ -49,6 +49,11 @@ namespace Daldevel.RemoteDesktopManager
             this.View = this.connectionHostView.View;
         }
 
+        /// <summary>No tabs: LoadView shows the entry host view in their place.</summary>
+        protected override void LoadTabs()
+        {
+        }
+
         public override bool OnBeforeOKClick()
         {
             if (!base.OnBeforeOKClick())

@@ -211,7 +211,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				var filter = c.SmartFolder.NameToSearch.ToLowerInvariant();
 
-				filter = filter.Trim().ReduceWhitespace();
+				filter = StringUtils.ReduceWhitespace(filter.Trim());
 
 				// The loops below filter this copy, so the source list from the engine is not
 				// altered.

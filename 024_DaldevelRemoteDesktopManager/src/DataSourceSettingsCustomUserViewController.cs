@@ -190,7 +190,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Observing starts only after the starting state is set, so it reacts only to later
             // changes of the usage mode.
-            this.ObservingHandler.StartObserving(this.DataSourceSettingsModel, nameof(IDataSourceSetting.CustomUserPasswordTemplateUsage), NSKeyValueObservingOptions.New, ObserveValueEventHandler);
+            this.ObservingHandler.StartObserving(this.DataSourceSettingsModel, nameof(DataSourceSettings.CustomUserPasswordTemplateUsage), NSKeyValueObservingOptions.New, ObserveValueEventHandler);
         }
 
         public override bool OnBeforeOKClick()

@@ -10,7 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.DataSources.Advanced;
 using Daldevel.RemoteDesktopManager.Business.DataSources.Local;
-using Kernel = Daldevel.RemoteDesktopManager.Business.Kernel;
+using Kernel = Daldevel.RemoteDesktopManager.Kernel;
 using System.Threading;
 using System.Globalization;
 using Daldevel.RemoteDesktopManager.Mac.Services;

@@ -215,7 +215,7 @@ namespace Daldevel.RemoteDesktopManager
             this.StopCapture();
             RecorderManager.StopRecording(this);
             base.Reconnect();
-            ((NSMutableAttributedString)_terminalControl.TerminalControl.TextStorage).SetString(new NSAttributedString());
+            _terminalControl.TerminalControl.ResetTerminal();
             _terminalControl.Disconnect();
         }
 
@@ -261,9 +261,9 @@ namespace Daldevel.RemoteDesktopManager
                 _logDestinationPath = connection.Terminal.LogPath;
 
                 bool startLogging = true;
-                // Transactional mode hands the log file to the terminal control itself, so the
+                // The all-printable-output mode hands the log file to the terminal control itself, so the
                 // per-line WriteToLogFile path is turned off.
-                if (connection.Terminal.LogMode == TerminalLogMode.Transactional) {
+                if (connection.Terminal.LogMode == TerminalLogMode.AllPrintableOutput) {
                     _hasNativeLogging = false;
                     _terminalControl.TerminalControl.LogFileName = connection.Terminal.LogPath;
 
@@ -275,12 +275,12 @@ namespace Daldevel.RemoteDesktopManager
                     }
 
                     switch (overwriteMode) {
-                        case TerminalLogOverwriteMode.Yes:
+                        case TerminalLogOverwriteMode.Prompt:
                             // Only an explicit Yes overwrites. Both "append" and Cancel leave
                             // startLogging false, so the existing file is kept.
                             startLogging = Kernel.UIService.ShowYesNoCancelMessage(null, Properties.MsgResources.TheLogFileAlreadyExistsWhatDoYouWantToDo, Properties.MsgResources.OverwriteTheExistingFile, Properties.MsgResources.AppendToTheExistingFile, Properties.MsgResources.Cancel) == System.Windows.Forms.DialogResult.Yes;
                             break;
-                        case TerminalLogOverwriteMode.Ignore:
+                        case TerminalLogOverwriteMode.Append:
                             startLogging = false;
                             break;
                     }
@@ -456,7 +456,7 @@ namespace Daldevel.RemoteDesktopManager
                 // show an error.
                 if (_terminalControl.DisconnectionReason != CompletionCode.IO_OK) {
                     if (_terminalControl.DisconnectionReason != CompletionCode.ERROR_CONNECTION_CLOSED) {
-                        Kernel.UIService.ShowErrorMessage(A.lblDisconnected, DaldevelProtocolsHelper.StringFromError(_terminalControl.DisconnectionReason));
+                        Kernel.UIService.ShowErrorMessage(Properties.UIResources.lblDisconnected, DaldevelProtocolsHelper.StringFromError(_terminalControl.DisconnectionReason));
                     }
                 }
 
@@ -644,7 +644,7 @@ namespace Daldevel.RemoteDesktopManager
         string SshTerminal_NeedUser(object sender)
         {
             return ThreadManager.InvokeAndReturn(() => {
-                var username = Kernel.UIService.ShowLoginUsername(A.FrmLoginUsername_WizardTitle, null);
+                var username = Kernel.UIService.ShowLoginUsername(Properties.UIResources.FrmLoginUsername_WizardTitle, null);
                 if (string.IsNullOrEmpty(username)) return null;
                 return username;
             }, false);

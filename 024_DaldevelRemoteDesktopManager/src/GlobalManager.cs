@@ -20,7 +20,6 @@ using Client;
 using Daldevel.RemoteDesktopManager.Services;
 using System.Runtime.InteropServices;
 using CoreGraphics;
-using Daldevel.RemoteDesktopManager.Kernel.Actions;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -394,7 +394,7 @@ namespace Daldevel.RemoteDesktopManager
 					}
 
                     // Every connection goes into the group that is current when Done is pressed.
-                    var connection = CreateConnection(trimmed, Kernel.ConnectionTreeService.CurrentGroup);
+                    var connection = CreateConnection(trimmed, ((IConnectionSource)ConnectionManager.CurrentSource).CurrentGroup);
 					if(!String.IsNullOrEmpty(name))
 					{
 						connection.Name = name;
@@ -432,7 +432,7 @@ namespace Daldevel.RemoteDesktopManager
             // A template choice with no selected row falls back to a blank RDP connection.
             if (this.m_isBlankTemplate || CurrentTemplate == null)
             {
-                conn = Daldevel.RemoteDesktopManager.Managers.ConnectionManager.CreateConnectionInstance(Business.ConnectionType.RDPConfigured, true);
+                conn = Daldevel.RemoteDesktopManager.Managers.ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured, true);
                 conn.HostWithPort = hostWithPort;
             }
             else

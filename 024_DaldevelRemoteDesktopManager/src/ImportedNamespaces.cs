@@ -337,6 +337,10 @@ namespace Client.UserInterface
 {
 }
 
+namespace Client.UserInterface.Connections
+{
+}
+
 namespace Client.Utility
 {
 }
@@ -3632,3 +3636,385 @@ namespace Client.Helpers.GtkStyle
 {
 }
 
+
+namespace Daldevel.RemoteDesktopManager.Mac.Services
+{
+}
+
+namespace Core.Security
+{
+}
+
+namespace Serialization
+{
+}
+
+// ActionStateManager pieces (helper T8)
+
+namespace Client.Business_Temp
+{
+}
+
+namespace Client.Forms.Dialogs
+{
+}
+
+namespace Client.Forms.FolderDialogs
+{
+}
+
+namespace Client.I18n
+{
+}
+
+namespace Client.Interfaces.Vault
+{
+}
+
+namespace Client.Managers.Jobs
+{
+}
+
+namespace Client.Rpc
+{
+}
+
+namespace Client.Security
+{
+}
+
+namespace Client.Security.EntraId
+{
+}
+
+namespace Client.Source.Apps.Vault.AttachmentsList.Model
+{
+}
+
+namespace Client.Source.Apps.Vault.PasswordList.Controls
+{
+}
+
+namespace Client.Source.Apps.Vault.PasswordList.Model
+{
+}
+
+namespace Client.Source.Utils
+{
+}
+
+namespace Client.Stores
+{
+}
+
+namespace Client.Tasks
+{
+}
+
+namespace Client.Templates.Actions
+{
+}
+
+namespace Client.Templates.Entries
+{
+}
+
+namespace Client.ViewModels.Dialogs
+{
+}
+
+namespace Client.Views.Connections.SystemTray
+{
+}
+
+namespace Client.Views.Controls.ConnectionsTree
+{
+}
+
+namespace Client.Views.Entries
+{
+}
+
+namespace Client.Views.SupportRequest
+{
+}
+
+namespace Client.XPlatform
+{
+}
+
+namespace Client.Xaml
+{
+}
+
+namespace Daldevel.Authorization
+{
+}
+
+namespace Daldevel.Cadeau.Utils
+{
+}
+
+namespace Daldevel.Cloud.ApiWrapper.BackendModel
+{
+}
+
+namespace Daldevel.Cloud.ApiWrapper.Flurl
+{
+}
+
+namespace Daldevel.Cloud.ApiWrapper.Models.MyDaldevelApi
+{
+}
+
+namespace Daldevel.Cloud.ApiWrapper.Models.Rdmo
+{
+}
+
+namespace Daldevel.Cloud.ApiWrapper.Models.Rdmo.Folders.MyFolders
+{
+}
+
+namespace Daldevel.Cloud.ApiWrapper.Models.TeamsManagementApi
+{
+}
+
+namespace Daldevel.Cloud.Core.Model
+{
+}
+
+namespace Daldevel.Cloud.Core.Model.BackendModel
+{
+}
+
+namespace Daldevel.Cryptography.RsaWrapper
+{
+}
+
+namespace Daldevel.FileHostInfo
+{
+}
+
+namespace Daldevel.Forms.Core
+{
+}
+
+namespace Daldevel.Hub.Clients.Enums
+{
+}
+
+namespace Daldevel.Hub.Services
+{
+}
+
+namespace Daldevel.Hub.Services.Firefox
+{
+}
+
+namespace Daldevel.Icy.Extensions
+{
+}
+
+namespace Daldevel.RDMacAphrodite.Shared.SDK.Vault
+{
+}
+
+namespace Daldevel.RPC.Services.Vaults
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Automation
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Automation
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Backup
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.BusinessRule
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.DependencyInjection
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.ExecuteLocations
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Management
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.VaultManagement
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Controller
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Data.DataSourceSettingsModels
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Engine
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Helpers.KeePassXC
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Infrastructure
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Infrastructure.Forms
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Infrastructure.Services.Data.SecretTemplate
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Managers.Rdmo
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Managers.Rdmo.Extensions
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Models.Stores
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Presentations
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Projector
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Projector.IPC
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.ProtocolSessions.Protocols.Unix.Display
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Rdpd
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Rpc.Common
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Sessions
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Tab
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.TabWindowing
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Translations
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.UserPreference
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Utils.Extension
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.View.Service.Web.Model
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.View.Service.Web.Requests
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.View.Service.Web.Response
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.View.Service.Web.Services
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.View.Toolbar
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.View.Windows
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.View.Windows.RDPFile
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Views.Entries.Exit
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Views.Windows
+{
+}
+
+namespace Daldevel.RpcEngine
+{
+}
+
+namespace DaldevelClipboard
+{
+}
+
+namespace DaldevelToolkit.MessageDialog
+{
+}
+
+namespace DynamicData
+{
+}
+
+namespace Install
+{
+}
+
+namespace Markdown.Avalonia
+{
+}
+
+namespace ReactiveUI
+{
+}
+
+namespace RemoteDesktopManager.RDPlayer
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Commands.Dialog
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Services.View
+{
+}

@@ -71,6 +71,28 @@ namespace Daldevel.RemoteDesktopManager
             this.LicenseUserList = new List<LicenseAssignmentEntityModel>();
         }
 
+        /// <summary>
+        /// The licence to show or add, the security manager that lists and assigns its users, whether it is a new
+        /// licence (its serial editable), and the tab to open on.
+        /// </summary>
+        public LicenseInfoViewController(DataSourceLicenseModel model, ISecurityManager licenseManager, bool newLicense, int tabIndex) : base("LicenseInfoView", NSBundle.MainBundle)
+        {
+            this.tabs = new[]
+            {
+                NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(UIResources.gbGeneral), new NSNumber(0) }, new[] { new NSString("tabCaption"), new NSString("tabImageIndex") }),
+                NSDictionary.FromObjectsAndKeys(new NSObject[] { new NSString(UIResources.gbUsers), new NSNumber(1) }, new[] { new NSString("tabCaption"), new NSString("tabImageIndex") })
+            };
+
+            this._userObservingDictionary = new Dictionary<Guid, bool>();
+            this.ModifiedUsersList = new List<LicenseAssignmentEntity>();
+            this._validLicenseMessage = string.Empty;
+            this.LicenseUserList = new List<LicenseAssignmentEntityModel>();
+            this._model = model;
+            this._licenseManager = licenseManager;
+            this._newLicense = newLicense;
+            this._tabIndex = tabIndex;
+        }
+
         public override void AwakeFromNib()
         {
             base.AwakeFromNib();

@@ -789,7 +789,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Timer ticks only reload in Popup view mode. In other modes the tick does nothing and
             // the timer keeps running.
-            if (ViewModeManager.CurrentViewMode != ViewMode.Popup)
+            if (GlobalManager.CurrentViewMode != ViewMode.Popup)
                 return;
 
             // The timer is paused around the reload so a slow reload cannot overlap the next tick.

@@ -170,7 +170,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Loading stays true only while the list is rebuilt; an exception leaves it set.
 			Loading = true;
-			Initialize (frmMainMac);
+			Initialize (GlobalManager.MainForm);
 			LoadConnectionList (SELROVIAConnectionManager.SELROVIADetails);
 			Loading = false;
 		}

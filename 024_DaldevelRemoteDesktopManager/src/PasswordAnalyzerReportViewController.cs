@@ -223,7 +223,7 @@ namespace Daldevel.RemoteDesktopManager
             
             this.__myCopyOfAllConnectionsPasswordAnalyze = Kernel.ConnectionService.Connections
                 .Where(cnx => cnx.ConnectionType != ConnectionType.Group)
-                .Select(cnx => new PasswordAnalyzeInfo(cnx, strengthCalculator))
+                .Select(cnx => new PasswordAnalyzeInfo(cnx, null, BusinessPasswordEvaluator.Instance(strengthCalculator)))
                 .Where(passwordInfo => !passwordInfo.IsPasswordEmpty || this.__myshowAll)
                 .ToArray();
         }

@@ -10,6 +10,7 @@ namespace Daldevel.RemoteDesktopManager
 	using Core.Graphics;
 	using Client;
 	using PasswordManagerAccess.Common;
+	using PasswordManagerAccess.Duo;
 	using Client.Controls;
 
 	[Register("PasswordManagerAccessOOB2FAViewController")]

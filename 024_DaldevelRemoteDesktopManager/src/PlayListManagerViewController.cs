@@ -789,7 +789,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             var canEdit = SecurityManager.CanEdit (con);
             if (!canEdit.Result) {
-                DialogHelper.ShowCanSaveResult (canEdit);
+                UIInteraction.ShowCanSaveResult (canEdit);
                 return;
             }
             // The connection is serialized before editing so it is saved only when the edited
@@ -847,7 +847,7 @@ namespace Daldevel.RemoteDesktopManager
                 case PlayListSaveLocation.PrivateVault:
                     this.HandleCopyToPrivateVaultPlayList ();
                     break;
-                case PlayListSaveLocation.SQLProvider:
+                case PlayListSaveLocation.Shared:
                     this.HandleCopyToDataSource ();
                     break;
             }
@@ -865,7 +865,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.DefaultAtStartUpList.Add (UIResources.lblLastOpenedConnections.ToNSString ());
             for (nuint i = 0; i < LocalPlayListsModel.ContentArray.Count; i++)
             {
-                this.DefaultAtStartUpList.Add(LocalPlayListsModel.ContentArray.GetItem<BindingNode>(i).Text);
+                this.DefaultAtStartUpList.Add(LocalPlayListsModel.ContentArray.GetItem<BindingNode>(i).Text.ToNSString());
             }
             this.DidChangeValue ("defaultAtStartUpList");
         }
@@ -896,8 +896,8 @@ namespace Daldevel.RemoteDesktopManager
             }
             scvLocalPlayLists.Images = LocalPlayListImages;
             var items = nodes.ToArray ();
-            // The comparison result is cast to int for Array.Sort; the order is by display text.
-            Array.Sort (items, (BindingNode x, BindingNode y) => (int) x.Text.Compare (y.Text));
+            // The order is by display text.
+            Array.Sort (items, (BindingNode x, BindingNode y) => string.Compare (x.Text, y.Text, StringComparison.Ordinal));
 
             this.LocalPlayListsModel.InsertObjects (items);
         }
@@ -928,7 +928,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             scvPrivateVaultPlayLists.Images = PrivateVaultPlayListImages;
             var items = nodes.ToArray ();
-            Array.Sort (items, (BindingNode x, BindingNode y) => (int) x.Text.Compare (y.Text));
+            Array.Sort (items, (BindingNode x, BindingNode y) => string.Compare (x.Text, y.Text, StringComparison.Ordinal));
 
             this.PrivateVaultPlayListsModel.InsertObjects (items);
         }
@@ -956,7 +956,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             scvSharedPlayLists.Images = SharedPlayListImages;
             var items = nodes.ToArray ();
-            Array.Sort (items, (BindingNode x, BindingNode y) => (int) x.Text.Compare (y.Text));
+            Array.Sort (items, (BindingNode x, BindingNode y) => string.Compare (x.Text, y.Text, StringComparison.Ordinal));
 
             this.SharedPlayListsModel.InsertObjects (items);
         }
@@ -1015,7 +1015,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private void BtnSelectInNavigationPaneClick (object sender, EventArgs e)
         {
-            SelectedActionType = PlayListActionType.Select;
+            SelectedActionType = PlayListActionType.SelectInNavigationPane;
             DialogHost.Close ();
         }
 

@@ -389,7 +389,7 @@ namespace Daldevel.RemoteDesktopManager {
 
 				// This picks the available offline mode whose Value is 3. It gives null if no mode
 				// has that value.
-				CustomSecurityModel.OfflineModeValue = this.CustomSecurityModel.AvailableOfflineModes.ToManagedArray().FirstOrDefault(x => x.Value == 3);
+				CustomSecurityModel.OfflineModeValue = this.CustomSecurityModel.AvailableOfflineModes.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == 3);
 				CustomSecurityModel.AllowDragAndDrop = true;
 			}
 

@@ -180,7 +180,7 @@ namespace Daldevel.RemoteDesktopManager
             // without integrated security. A null user or an assumed type gives false.
             this.CanRenameLogin = user != null && !user.UserSecurity.IsServerUserTypeAssumed &&
                                                     (user.UserSecurity.ServerUserType == ServerUserType.SqlServer ||
-                                                        (user.UserSecurity.ServerUserType == ServerUserType.Integrated && !((BaseCustomSecurity)user.UserSecurity.GetCustomSecurityObject()).IntegratedSecurity));
+                                                        (user.UserSecurity.ServerUserType == ServerUserType.Integrated && !user.UserSecurity.GetCustomSecurityObject().IntegratedSecurity));
 
 
             // Same rule as renaming, and the server must also allow password resets.
@@ -188,7 +188,7 @@ namespace Daldevel.RemoteDesktopManager
                                                      !user.UserSecurity.IsServerUserTypeAssumed &&
                                                      (user.UserSecurity.ServerUserType == ServerUserType.SqlServer ||
                                                         (user.UserSecurity.ServerUserType == ServerUserType.Integrated && 
-                                                            !((BaseCustomSecurity)user.UserSecurity.GetCustomSecurityObject()).IntegratedSecurity));
+                                                            !user.UserSecurity.GetCustomSecurityObject().IntegratedSecurity));
         }
 
         [Outlet]

@@ -163,6 +163,10 @@ namespace Daldevel.RemoteDesktopManager
         {
             private readonly PasswordManagerAccess.Bitwarden.Account _account;
 
+            public BitWardenEntryContainer(PasswordManagerAccess.Bitwarden.Account account, NSImage image, SelectBitWardenEntryViewController container) : base(account.Name, image, container)
+            {
+                _account = account;
+            }
 
             public PasswordManagerAccess.Bitwarden.Account Account => _account;
 

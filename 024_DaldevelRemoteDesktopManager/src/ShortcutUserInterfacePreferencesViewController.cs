@@ -218,7 +218,7 @@ namespace Daldevel.RemoteDesktopManager
 			// SHORTCUTS
 
 			shortcutOutlineView.DataSource = this;
-			keyCodeView.Mode = KeyCodeView.DataMode.WithKeyNames;
+			keyCodeView.Mode = KeyCodeView.DataMode.KeyEquivalent;
 
 			keyCodeView.Bind("keyEquivalent", selectedShortcutObjectController, "value", null);
 			keyCodeView.FlagsDidChange += KeyCodeView_FlagsDidChange;

@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			get
 			{
-				return TemporaryAccessManager.IsSupported;
+				return TemporaryAccessManager.IsSupported();
 			}
 		}
 

@@ -362,13 +362,13 @@ namespace Daldevel.RemoteDesktopManager
                 var currentConnectionRepositoryId = ConnectionManager.DataSource.RepositoryID;
                 // The target vault ID is read on the UI thread because the array controller's
                 // selection is UI state; it is fetched after the worker has already started.
-                RepositoryManager.Transfer(selecteConnections, ThreadManager.InvokeAndReturn(() => CurrentRepositoryEntity.ID));
+                RepositoryManager.Transfer(selecteConnections, currentConnectionRepositoryId.ToGuid(), ThreadManager.InvokeAndReturn(() => CurrentRepositoryEntity.ID), EngineCurrencyManager.DataSourceEngine);
                 if (_keepOriginalRepositoryOpened)
                 {
                     ThreadManager.Invoke(() =>
                     {
                         var changeRepositoryResult = RepositoryManager.ChangeRepository(currentConnectionRepositoryId.ToGuid());
-                        GlobalManager.DefaultManager.MainForm.RefreshRepositories();
+                        GlobalManager.MainForm.RefreshRepositories();
                     });
                 }
 

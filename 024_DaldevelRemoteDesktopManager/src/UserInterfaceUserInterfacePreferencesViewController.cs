@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Daldevel.Utils;
 using static Client.AppkitConstants;
+using UserInterfaceGeneralPreferencesModel = Client.Scaffolds.OptionModel;
 
 using static Daldevel.RemoteDesktopManager.Kernel;
 

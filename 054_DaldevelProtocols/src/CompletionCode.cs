@@ -62,6 +62,9 @@ public enum CompletionCode
     Timeout = FAIL_TIMEOUT,
     ProtocolError = FAIL_PROTOCOL_ERROR,
     ConnectionFailed = FAIL_NOT_CONNECTED,
+    // The names the macOS terminal view controllers test a disconnection with (no error).
+    IO_OK = SUCCESS,
+    None = SUCCESS,
 }
 
 /// <summary>

@@ -42,7 +42,10 @@ namespace Daldevel.Protocols
         Abort = 4,
         Disconnect = 4,
         Retry = 5,
-        RetryAndRegister = 6
+        RetryAndRegister = 6,
+        // The names of the macOS SSH terminal's host key prompt.
+        Error = 4,
+        AcceptAndSave = 6
     }
 
     /// <summary>

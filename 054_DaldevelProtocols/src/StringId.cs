@@ -230,7 +230,10 @@ namespace Daldevel.Protocols
     public enum TextSearchDirection
     {
         FORWARD,
-        BACKWARD
+        BACKWARD,
+        // The names the macOS terminal's find bar uses.
+        Forward = FORWARD,
+        Backward = BACKWARD
     }
 
     /// <summary>

@@ -238,6 +238,7 @@ namespace AppKit
 		public NSMenuItem[] Items() => Menu.Items;
 		public virtual nint ItemCount => Menu.Count;
 		public virtual nint IndexOfSelectedItem { get; private set; } = -1;
+		public virtual NSMenuItem LastItem => Menu.Count > 0 ? Menu.ItemAt(Menu.Count - 1) : null;
 		public virtual NSMenuItem SelectedItem => IndexOfSelectedItem >= 0 && IndexOfSelectedItem < Menu.Count ? Menu.ItemAt(IndexOfSelectedItem) : null;
 		public virtual string TitleOfSelectedItem => SelectedItem?.Title;
 		public virtual nint SelectedTag => SelectedItem?.Tag ?? -1;
@@ -434,8 +435,13 @@ namespace AppKit
 		protected NSMatrix(NSObjectFlag t) : base(t) { }
 		public virtual NSCell[] Cells { get; set; } = Array.Empty<NSCell>();
 		public virtual nint SelectedRow { get; set; }
-		public virtual NSObject SelectedTag() => null;
-		public virtual bool SelectCellWithTag(nint tag) => true;
+		public virtual nint SelectedTag => SelectedRow >= 0 && SelectedRow < Cells.Length ? Cells[SelectedRow].Tag : -1;
+		public virtual bool SelectCellWithTag(nint tag)
+		{
+			var index = Array.FindIndex(Cells, c => c.Tag == tag);
+			if (index >= 0) SelectedRow = index;
+			return index >= 0;
+		}
 	}
 
 	public class NSImageView : NSControl

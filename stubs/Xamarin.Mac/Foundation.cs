@@ -39,6 +39,7 @@ namespace Foundation
 		public NSComparisonResult Compare(NSString aString) => (NSComparisonResult)Math.Sign(string.CompareOrdinal(value, aString?.value));
 		public NSComparisonResult Compare(NSString aString, NSStringCompareOptions mask) => mask.HasFlag(NSStringCompareOptions.CaseInsensitiveSearch) ? (NSComparisonResult)Math.Sign(string.Compare(value, aString?.value, StringComparison.OrdinalIgnoreCase)) : Compare(aString);
 		public string CreateStringByAddingPercentEscapes(NSStringEncoding encoding) => string.Join("/", value.Split('/').Select(Uri.EscapeDataString));
+		public NSString Replace(NSRange range, NSString newValue) => new NSString(value.Remove((int)range.Location, (int)range.Length).Insert((int)range.Location, newValue?.value ?? ""));
 		public NSRange LineRangeForRange(NSRange range)
 		{
 			int start = (int)Math.Min(range.Location, value.Length);

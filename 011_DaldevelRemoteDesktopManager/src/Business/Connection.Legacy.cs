@@ -38,6 +38,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string ExtractSerial() => global::Daldevel.RemoteDesktopManager.Managers.ConnectionManager.ExtractSerial(this);
 
+        public string ExtractPassword() => global::Daldevel.RemoteDesktopManager.Managers.ConnectionManager.ExtractPassword(this, true);
+
         public bool AllowMultipleConnection() => global::Daldevel.RemoteDesktopManager.Kernel.OpenedConnectionService.AllowMultipleConnection(this);
 
         public bool CanCloseConnection() => global::Daldevel.RemoteDesktopManager.Managers.ConnectionManager.CanCloseConnection(this);

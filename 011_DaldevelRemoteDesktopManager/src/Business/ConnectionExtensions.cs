@@ -228,6 +228,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		public static bool IsSessionType(this Connection connection, bool checkForTemplate = false) => ConnectionDefinitionManager.IsSessionType(connection, checkForTemplate);
 
+		public static bool IsSyncType(this Connection connection, bool checkForTemplate = false) => ConnectionDefinitionManager.IsSyncType(connection, checkForTemplate);
+
 		public static bool IsWindows(this Connection connection)
 		{
 			return OSManager.IsWindows(connection, c => ConnectionTypeManager.GetDefaultOS(c.ConnectionType, c.ConnectionSubType));

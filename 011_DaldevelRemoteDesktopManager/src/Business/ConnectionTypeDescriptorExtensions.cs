@@ -16,6 +16,16 @@ namespace Daldevel.RemoteDesktopManager.Business
                 BaseDescriptor vpnDescriptor => vpnDescriptor.SvgName,
                 _ => null,
             };
+
+            /// <summary>
+            /// The entry-kind flags the add-entry window lists, as the connection descriptors hold them;
+            /// false for a descriptor without them.
+            /// </summary>
+            public bool IsAddOn => descriptor is BaseConnectionTypeDescriptor { IsAddOn: true };
+
+            public bool IsDeprecated => descriptor is BaseConnectionTypeDescriptor { IsDeprecated: true };
+
+            public bool IsExcludedFromFree => descriptor is BaseConnectionTypeDescriptor { IsExcludedFromFree: true };
         }
     }
 }

@@ -106,6 +106,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[DefaultValue("")]
 		public string DashlaneUsername { get; set; } = string.Empty;
 
+		/// <summary>The device key (UKI) this computer is registered with at Dashlane.</summary>
+		[DefaultValue("")]
+		public string DashlaneUki { get; set; } = string.Empty;
+
 		[DefaultValue("")]
 		public string KasperskyEmail { get; set; } = string.Empty;
 

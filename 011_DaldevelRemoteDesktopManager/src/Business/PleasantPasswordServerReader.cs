@@ -19,9 +19,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
         }
 
-        public PleasantPasswordServerReader(ConnectionEngine engine, Connection connection)
+        public PleasantPasswordServerReader(ConnectionEngine engine, Connection connection) : this(connection.Credentials)
         {
-            var credentials = connection.Credentials;
+        }
+
+        /// <summary>Reads the server with the Pleasant Password Server settings of these credentials.</summary>
+        public PleasantPasswordServerReader(CredentialsConnection credentials)
+        {
             Uri = GetUri(credentials.PleasantPasswordServerWebUrl, (int)credentials.PleasantPasswordServerPort);
             if (Uri != null)
             {

@@ -213,6 +213,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[DefaultValue(false)]
 		public bool ForceRefreshBeforeViewPassword { get; set; }
 
+		[Description("Disable the website credential auto fill after delay", "Security", true, true)]
+		[DefaultValue(false)]
+		public bool DisableWebsiteCredentialAutoFillAfterDelay { get; set; }
+
 		/// <summary>
 		/// DisableX64 and DisableX86 are independent flags, and nothing in this class stops both
 		/// from being set at once.

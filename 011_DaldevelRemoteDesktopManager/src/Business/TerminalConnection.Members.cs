@@ -12,6 +12,12 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public int VerboseLevel { get; set; }
 
+        /// <summary>The SSH algorithms turned on or off against the defaults, "name=True;name=False" (DaldevelTerminalManager.SshAlgorithmString).</summary>
+        public string SshAlgorithmCipherList { get; set; }
+        public string SshAlgorithmHostKeyList { get; set; }
+        public string SshAlgorithmKexList { get; set; }
+        public string SshAlgorithmMacList { get; set; }
+
         /// <summary>The SFTP pane's settings: folders in a tree, hidden files, the folder it opens in (empty: the home folder).</summary>
         public bool ShowFilesInTreeView { get; set; }
 

@@ -423,7 +423,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		/// (after an offline change); nothing changes when the copy cannot be read. As in a load, an
 		/// attached-file entry becomes the engine's root.
 		/// </summary>
-		private static void LoadConnectionsFromOffline(ConnectionEngine engine, Boolean force = false)
+		internal static void LoadConnectionsFromOffline(ConnectionEngine engine, Boolean force = false)
 		{
 			if (engine == null || (!force && engine.InternalConnectionList.Any()))
 				return;

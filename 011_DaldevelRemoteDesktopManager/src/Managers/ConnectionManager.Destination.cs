@@ -13,5 +13,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             SaveConnection(dataSource, connection, original, refreshTreeWhenOffline, doSaveAttachment);
         }
+
+        /// <summary>
+        /// The delete form naming the destination, which the data source decides in the same way.
+        /// </summary>
+        public static bool DeleteConnection(BaseConnectionDataSource dataSource, Connection connection, ConnectionDataSourceDestination destination)
+        {
+            return DeleteConnection(dataSource, connection);
+        }
     }
 }

@@ -69,6 +69,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         internal static Image GetFavicon(string website, Image defaultImage = null, int timeout = 2000) => Kernel.ImageService.GetFavicon(website, defaultImage, timeout);
 
+        internal static Task<Image> GetFaviconAsync(string website) => Task.Run(() => GetFavicon(website));
+
         internal static bool IsDefaultColoredImage(Connection connection) => Kernel.ImageService.IsDefaultColoredImage(connection);
 
         /// <summary>

@@ -19,5 +19,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return dataSource.GetUsersPendingVaultAccessRequests(dataSource.Context.User.UserID ?? Guid.Empty);
         }
+
+        /// <summary>
+        /// Asks the user for the request's details, then sends it to the engine's data source;
+        /// false when the prompt is cancelled.
+        /// </summary>
+        public static bool CreateRequest(RepositoryEntity vault, RepositoryAccessRequestType accessRequestType, ConnectionEngine engine)
+        {
+            var request = Kernel.UIService.ShowRepositoryAccessRequest(vault, accessRequestType);
+            if (request == null)
+            {
+                return false;
+            }
+
+            engine.DataSource.CreateVaultAccessRequest(request);
+            return true;
+        }
     }
 }

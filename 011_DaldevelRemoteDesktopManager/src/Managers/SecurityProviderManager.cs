@@ -18,6 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             NoSecurityProvider.Empty,
             new DefaultSecurityProvider(),
+            new BasicSecurityProvider(),
             new SharedPasswordSecurityProvider(),
             new SharedPasswordSecurityProviderLegacy(),
             new CertificateSecurityProvider(),

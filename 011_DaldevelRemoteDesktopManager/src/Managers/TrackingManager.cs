@@ -25,6 +25,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         internal static string CampaignRDMS => CampaignBRAROVAN;
 
+        internal static string CampaignRDMO { get { return TrackingService.CampaignRDMO; } }
+
         internal static string CampaignRegistration { get { return TrackingService.CampaignRegistration; } }
 
         internal static string CampaignSessionAddOnManager { get { return TrackingService.CampaignSessionAddOnManager; } }

@@ -24,6 +24,31 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public const string CurrentUserVariable = "$CURRENT_USER$";
         public const string DynamicPortVariable = "$DYNAMIC_PORT$";
 
+        /// <summary>
+        /// The variables VariableManager expands, each named without its dollar signs and described by its written form.
+        /// </summary>
+        public static VariableDefinition[] Variables { get; } = Array.ConvertAll(
+            new[] { HostVariable, HostWithoutDomainVariable, HostParentVariable, NameVariable, GroupVariable, UserNameVariable, DomainVariable, CurrentUserVariable, DynamicPortVariable },
+            v => new VariableDefinition(v.Trim('$'), v));
+
+        /// <summary>Whether the value holds an import variable: one that the imported computer's name gives ($HOST$, $HOST_WITHOUT_DOMAIN$).</summary>
+        public static bool HasImportVariables(string value)
+        {
+            return !string.IsNullOrEmpty(value) && (value.Contains(HostVariable) || value.Contains(HostWithoutDomainVariable));
+        }
+
+        /// <summary>Replaces the import variables of the value with the computer name and that name without its domain.</summary>
+        public static string ReplaceImportVariables(string value, string computer)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return value;
+            }
+
+            computer ??= string.Empty;
+            return value.Replace(HostWithoutDomainVariable, GetHostWithoutDomain(computer)).Replace(HostVariable, computer);
+        }
+
         private static readonly Regex VariablePattern = new Regex(@"\$[A-Z][A-Z0-9_]*\$", RegexOptions.Compiled);
 
         public static void Initialize()

@@ -46,6 +46,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public Business.Connectors.Results.ConnectionResult OpenConnection(Connection connection, OpenConnectionMode mode) => ConnectionManager.OpenConnection(connection, mode);
 
+        public Business.Connectors.Results.ConnectionResult OpenConnection(Connection connection, OpenConnectionParameter parameter, Forms.IForm undockedWindow = null) => ConnectionManager.OpenConnection(connection, parameter, undockedWindow);
+
         public virtual Connection FindConnection(Guid? connectionID) => EngineCurrencyManager.DataSourceEngine.FindConnection(connectionID);
 
         public virtual CredentialInfo GetCredentialResolved(Connection connection, string credentialConnectionID, CredentialRepositoryDestination destination) => CredentialTypeManager.GetCredentialResolved(connection, credentialConnectionID, destination);

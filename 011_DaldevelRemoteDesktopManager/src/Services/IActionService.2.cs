@@ -24,7 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// Several members here take an optional ConnectionEngine that defaults to null. Others, such
     /// as CheckOut and CanEdit, require one.
     /// </summary>
-    public interface IActionService : IService
+    public partial interface IActionService : IService
     {
         /// <summary>
         /// Add a new root connection

@@ -15,6 +15,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         string CampaignBRAROVAN { get; }
 
+        /// <summary>The online service's campaign (its subscription and web site links).</summary>
+        string CampaignRDMO { get; }
+
         string CampaignEnterpriseOnly { get; }
 
         string CampaignHelp { get; }

@@ -22,6 +22,9 @@ namespace Client
 			tableView.SetValueForKey(NSNumber.FromInt64((long)style), new NSString(""));
 		}
 
+		/// <summary>The system symbol without an accessibility description.</summary>
+		public static NSImage GetSystemSymbol(string symbolName) => GetSystemSymbol(symbolName, null);
+
 		public static NSImage GetSystemSymbol(string symbolName, string accessibilityDescription)
 		{
 			if (string.IsNullOrEmpty(symbolName))

@@ -9,6 +9,7 @@ using Daldevel.Server.ApiWrapper.Models.Pam.Dto;
 using Daldevel.Server.Managers.Pam.Enums;
 using Foundation;
 using DialogResult = System.Windows.Forms.DialogResult;
+using BrokeringTreeItem = Daldevel.RemoteDesktopManager.Business.BrokeringTreeItem;
 
 namespace Client
 {

@@ -377,7 +377,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Applies only to an RDMSConnectionDataSource. For any other source, or a null checkout,
         /// nothing is sent. The status is written onto the passed object before it is submitted.
         /// </summary>
-        static void UpdatePamCredential(PamCheckout pamCheckout, CheckoutStatus status)
+        static void UpdatePamCredential(PamCheckout pamCheckout, PamCheckoutStatus status)
         {
             if (DataSourceManager.DataSource is RDMSConnectionDataSource ds)
             {

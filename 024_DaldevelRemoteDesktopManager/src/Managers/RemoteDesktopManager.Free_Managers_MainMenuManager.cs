@@ -2222,7 +2222,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 							return;
 						}
 
-						var bytes = content.ToBytes();
+						var bytes = StringUtils.ToBytes(content);
 
 						var attachment = new List<RDMOEmailAttachment>
 						{

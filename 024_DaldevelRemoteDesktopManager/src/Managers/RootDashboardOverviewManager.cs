@@ -16,7 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static class RootDashboardOverviewManager
     {
         public static AccessRequestEntity[] AccessRequests = new AccessRequestEntity[0];
-        public static Server.Pam.Dto.PamCheckout[] PamCheckouts = new Server.Pam.Dto.PamCheckout[0];
+        public static PamCheckout[] PamCheckouts = new PamCheckout[0];
 
         /// <summary>
         /// Checkouts are never shown for the private vault, whatever the data source supports.
@@ -499,7 +499,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return new HtmlDashboardListValue[0];
                 }
 
-                foreach (Server.Pam.Dto.PamCheckout pamCheckOut in PamCheckouts)
+                foreach (PamCheckout pamCheckOut in PamCheckouts)
                 {
                     HtmlDashboardListValue checkin = null;
 
@@ -507,10 +507,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // check-in action. Any other status is skipped.
                     switch (pamCheckOut.Status)
                     {
-                        case Server.Managers.Pam.Enums.CheckoutStatus.Active:
+                        case PamCheckoutStatus.Active:
                             checkin = new HtmlDashboardListValue(string.Format(UIResources.lblPrivilegedAccountX, pamCheckOut.CredentialName), string.Empty, string.Format(UIResources.lblRequestedByX, pamCheckOut.UserName), ProtocolHandlerManager.GeneratePamCheckoutUri(pamCheckOut, ProtocolHandlerAction.PamCheckout), ImageResources.GetSvgRaw(SvgNames.CheckOut, Palette.ImagePaletteType.Blue));
                             break;
-                        case Server.Managers.Pam.Enums.CheckoutStatus.Pending:
+                        case PamCheckoutStatus.Pending:
                             checkin = new HtmlDashboardListValue(string.Format(UIResources.lblPrivilegedAccountX, pamCheckOut.CredentialName), string.Empty, string.Format(UIResources.lblRequestedByX, pamCheckOut.UserName), ProtocolHandlerManager.GeneratePamCheckoutUri(pamCheckOut, ProtocolHandlerAction.PamCheckin), ImageResources.GetSvgRaw(SvgNames.CheckIn, Palette.ImagePaletteType.RedPink));
                             break;
                     }

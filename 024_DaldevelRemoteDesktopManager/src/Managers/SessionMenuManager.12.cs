@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // The dialog has three buttons: Yes maps to a shared template, No to a local one, and
             // Cancel stops.
-            DialogResult result = MessageBoxUtils.Show(this.ImageResources.RibbonTemplateLarge, MsgResources.DoYouWantToShareThisTemplate, UIResources.butLocalTemplate, UIResources.butSharedTemplate, UIResources.butCancel, null);
+            DialogResult result = MessageBoxUtils.Show(ImageResources.RibbonTemplateLarge, MsgResources.DoYouWantToShareThisTemplate, UIResources.butLocalTemplate, UIResources.butSharedTemplate, UIResources.butCancel, null);
             if (result == DialogResult.Cancel)
                 return;
 
@@ -650,7 +650,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // When this manager has no tree of its own, the main form's tree is used to select and
             // expand the destination.
-            ITreeConnectionSource source = TreeSource ?? MainFormForm.TreeSource;
+            ITreeConnectionSource source = TreeSource ?? GlobalManager.MainForm.TreeSource;
             if (source != null)
             {
                 source.SelectGroup(newGroup);

@@ -328,7 +328,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             allowAdd = allowAdd &&
                        (!PolicyManager.Policy.DisableImportInPrivateVault || !PrivateConnectionManager.IsCurrent) &&
-                       states.IsAllowedByPrivateVaultCredentialPolicy;
+                       ConnectionControlStates.IsAllowedByPrivateVaultCredentialPolicy(states.Engine);
 
             bool allowExport = ConnectionManager.IsReady &&
                                !ArrayUtils.IsNullOrEmpty(states.CurrentConnectionsWithGroups) &&

@@ -820,7 +820,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         private static bool IsActionAllowedInOfflineMode(ConnectionControlStates states)
         {
-            if (states.IsAllowOffline && OfflineManager.IsOffline)
+            if (states.IsAllowOffline(states.Engine) && OfflineManager.IsOffline)
             {
                 return true;
             }

@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager.Managers {
 			global::Daldevel.RemoteDesktopManager.UndockedContainerWindowController container = null;
 			// container is null on entry. It is only set by CreateItemInfo when launching outside
 			// the main window.
-			SplitItemInfo rootInfo = CreateItemInfo(workspace.Root, isInMainWindow, ref container);
+			SplitItemInfo rootInfo = CreateItemInfo(workspace.Root, isInMainWindow, ref container) as SplitItemInfo;
 			// A root that is not a split item, or any failed child, yields null, and nothing
 			// further is arranged.
 			if (rootInfo == null) {

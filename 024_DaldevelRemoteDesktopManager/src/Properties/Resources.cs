@@ -27,6 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string gbAPIKeyCredentialResolverSettings => nameof(gbAPIKeyCredentialResolverSettings);
         public static string VaultLoginViewController => nameof(VaultLoginViewController);
         public static string WaitingForAgentViewXib => nameof(WaitingForAgentViewXib);
+        public static string ConnectionHandBookHorizontalImagesViewControllerID => nameof(ConnectionHandBookHorizontalImagesViewControllerID);
 
         /// <summary>
         /// The session recording settings page's nib.

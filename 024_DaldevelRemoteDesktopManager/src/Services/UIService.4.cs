@@ -808,7 +808,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// SelectedAccount is explicitly null on cancel, and the controller is released on every
         /// path.
         /// </summary>
-        public Core.ISelectBitwardenPasswordEntryResult ShowSelectBitwardenEntry()
+        public ISelectBitwardenPasswordEntryResult ShowSelectBitwardenEntry()
         {
             var controller = new SelectBitWardenEntryViewController();
 
@@ -816,14 +816,14 @@ namespace Daldevel.RemoteDesktopManager.Services
             {
                 if (DialogHelper.RunSheetForController(controller) != System.Windows.Forms.DialogResult.OK)
                 {
-                    return new SelectBitwardenPasswordEntryResult
+                    return new BitwardenEntrySelection
                     {
                         SelectedAccount = null,
                         Canceled = true
                     };
                 }
 
-                return new SelectBitwardenPasswordEntryResult
+                return new BitwardenEntrySelection
                 {
                     SelectedAccount = controller.SelectedAccount,
                     Canceled = false

@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business.DataSources;
 
- public class AttachmentSubDataSource : SubDataSource
+ public partial class AttachmentSubDataSource : SubDataSource
     {
         // Properties
         public virtual bool IsAttachmentHistorySupported => false;

@@ -39,6 +39,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             public bool View { get; set; }
         }
 
+        /// <summary>
+        /// Set once the avatar lookup for this user was tried without a result, so the user's
+        /// e-mail is not sent to the avatar service again; kept in memory only.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        [JsonIgnore]
+        public bool DisableUserGravatar { get; set; }
+
         public UserEntity(UserAccountEntity userAccount, UserSecurityEntity userSecurity, UserProfileEntity userProfile)
 		{
 			this.UserAccount = userAccount;

@@ -40,6 +40,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Licenses
 
         public ProductLicense.ProductTypes ProductType { get; private set; } = ProductLicense.ProductTypes.None;
 
+        /// <summary>
+        /// A free edition's key, which data source licences do not accept.
+        /// </summary>
+        public bool IsFree => this.ProductType == ProductLicense.ProductTypes.Free;
+
         public string Serial { get; }
 
         public static License ExtractKey(string serial)

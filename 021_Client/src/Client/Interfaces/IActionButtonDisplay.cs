@@ -2,6 +2,7 @@ using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using System.Collections.Generic;
+using ActionButton = Client.Views.Controls.ActionButton;
 
 namespace Client.Interfaces;
 public interface IActionButtonDisplay

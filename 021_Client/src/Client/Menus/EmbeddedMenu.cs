@@ -85,6 +85,8 @@ public partial class EmbeddedMenu : Menu, IActionButtonDisplay
 
     public IConnectionSource Source { get; }
 
+    void IActionButtonDisplay.RefreshActionButtons(ConnectionControlStates states) => ActionButtons.ForEach(button => button.SetControlState(Source, states));
+
     public void RefreshActionButtons()
     {
         ConnectionControlStates states = new ConnectionControlStates(Source, null);

@@ -1014,10 +1014,11 @@ namespace Client.Menus
         /// refreshes the custom clipboard icons and captions. A Style value other than the three
         /// listed throws ArgumentOutOfRangeException.
         /// </summary>
-        public void RefreshActionButtons()
+        public void RefreshActionButtons() => RefreshActionButtons(new ConnectionControlStates(UIManager.FrmMain.TreeSource));
+
+        public void RefreshActionButtons(ConnectionControlStates states)
         {
             Widget[] excludedActionButtons;
-            var states = new ConnectionControlStates(UIManager.FrmMain.TreeSource);
 
             switch (Style)
             {

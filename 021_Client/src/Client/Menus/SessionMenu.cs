@@ -840,6 +840,8 @@ namespace Client.Menus
             WidgetUtils.SetSeparatorStates(this);
         }
 
+        void IActionButtonDisplay.RefreshActionButtons(ConnectionControlStates states) => ActionButtons.ForEach(button => button.SetControlState(Source, states));
+
         public void RefreshActionButtons()
         {
             // This value is computed but not used in this method.

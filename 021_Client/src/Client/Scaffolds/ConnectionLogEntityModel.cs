@@ -21,6 +21,11 @@ namespace Client.Scaffolds
 		public string ID => ConnectionLogEntity.ID.ToString();
 
 		/// <summary>
+		/// The logged entry's id as a string, as the opened-sessions list matches it.
+		/// </summary>
+		public string ConnectionID => ConnectionLogEntity.ConnectionID?.ToString();
+
+		/// <summary>
 		/// The name of the entry's ConnectionLogMessage, or null when it has none.
 		/// </summary>
 		[Export("messageType")]

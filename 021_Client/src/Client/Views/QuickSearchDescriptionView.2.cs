@@ -77,7 +77,7 @@ namespace Client.Views
 			lblConnectionName.Text = connection.Name;
 			imgConnection.Pixbuf = connection.GetLargeImage();
 
-			var info = new RemoteDesktopManager.AddOn.CredentialInfo();
+			var info = new global::RemoteDesktopManager.AddOn.CredentialInfo();
 			try
 			{
 				if (!ConnectionTypeManager.GetHostHasPromptForCredentials(connection))

@@ -935,7 +935,7 @@ namespace Client.Windows
                 return false;
             }
 
-            foreach (VPNTypeDescriptors.VPNTypeDescriptor vpnTypeDescriptor in VPNManager.Descriptors)
+            foreach (Business.VPNTypeDescriptors.VPNTypeDescriptor vpnTypeDescriptor in VPNManager.Descriptors)
             {
 
                 // Descriptors flagged Existing are skipped; only the remaining VPN types get a

@@ -12,7 +12,7 @@ using System.Timers;
 using Action = System.Action;
 using Button = Gtk.Button;
 using Color = Gdk.Color;
-using Config = Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension;
+using Config = Daldevel.RemoteDesktopManager.Business.Options.OptionExtension;
 
 namespace Client.Windows
 {

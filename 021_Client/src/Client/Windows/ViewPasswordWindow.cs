@@ -9,7 +9,7 @@ using Gdk;
 using Gtk;
 using System;
 using System.Timers;
-using Config = Daldevel.RemoteDesktopManager.Managers.OptionManager.OptionExtension;
+using Config = Daldevel.RemoteDesktopManager.Business.Options.OptionExtension;
 using CredentialInfo = global::RemoteDesktopManager.AddOn.CredentialInfo;
 
 namespace Client.Windows
@@ -141,7 +141,7 @@ namespace Client.Windows
             // The password is masked when the saved state says so, or always when saving the mask
             // state is turned off. Example: with the option off and a saved state of false, it is
             // still masked.
-            chkMaskPassword.Active = Config.FrmViewPasswordMaskPassword || !OptionManager.Options.SaveViewPasswordMaskPasswordState;
+            chkMaskPassword.Active = OptionManager.OptionExtension.FrmViewPasswordMaskPassword || !OptionManager.Options.SaveViewPasswordMaskPasswordState;
             RefreshUI();
             SetControlStates();
         }
@@ -330,7 +330,7 @@ namespace Client.Windows
         private void OnOk(object sender, EventArgs args)
         {
             // Saved so the next dialog restores this mask state in its constructor.
-            Config.FrmViewPasswordMaskPassword = chkMaskPassword.Active;
+            OptionManager.OptionExtension.FrmViewPasswordMaskPassword = chkMaskPassword.Active;
             Hide();
         }
 

@@ -166,7 +166,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.splitContainer.Delegate = new SplitViewDelegate();
 			// The details controller follows the selection through this binding. It relies on the
 			// manual change notifications in CurrentAttachmentItem.
-			this.attViewController.Bind(nameof(BaseViewController.ClosedValue).ToNSString(), this, "currentAttachmentItem", ObjectHelper.NSDictionaryEmpty);
+			this.attViewController.Bind("attachmentItemModel".ToNSString(), this, "currentAttachmentItem", ObjectHelper.NSDictionaryEmpty);
 
 			// On estd abonn <20> deux <20>v<EFBFBD>nements
 

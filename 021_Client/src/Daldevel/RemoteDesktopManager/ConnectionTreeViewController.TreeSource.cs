@@ -4,6 +4,8 @@ namespace Daldevel.RemoteDesktopManager
 {
 	public partial class ConnectionTreeViewController
 	{
+		public new ConnectionTreeView View => (ConnectionTreeView)base.View;
+
 		/// <summary>
 		/// The tree source's name for CurrentCustomFolder.
 		/// </summary>

@@ -1530,7 +1530,7 @@ namespace Daldevel.RemoteDesktopManager
 				// entries open.
 				if (FavoriteManager.IsCurrent && !connections.IsNullOrEmpty())
 				{
-					ActionManager.SwitchConnectionRepositoryWithoutChangingViewMode(connections[0]);
+					ActionManager.SwitchConnectionRepository(connections[0], false);
 				}
 
 				this.OpenConnection(this.CurrentConnections, OpenConnectionMode.Default);

@@ -369,6 +369,8 @@ namespace Daldevel.RemoteDesktopManager
             SelectConnection(connection, false);
         }
 
+        public void SelectConnections(Connection[] connections) => SelectConnections(connections, false);
+
         public void SelectConnections(Connection[] connections, bool includeGroups = false)
         {
             if (connections == null || connections.Any() == false)

@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager
 	/// Settings tab for a SQL Server data source. Every editable control binds through key paths
 	/// rooted at this controller, so the property names used with nameof must stay KVC-visible.
 	/// </summary>
-	public class SQLServerAdvancedTabViewController : BgalvoTecSourceViewController
+	public partial class SQLServerAdvancedTabViewController : BgalvoTecSourceViewController
 	{
 		public SQLServerAdvancedTabViewController(SQLServerConnectionDataSource dataSource) : base(dataSource)
 		{

@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 using AppKit;
 using Client;
-using Client.Properties;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.AddOn.Controls;
 using Daldevel.RemoteDesktopManager.Business;
@@ -12,7 +11,6 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Core = Daldevel.RemoteDesktopManager.Core;
 using Foundation;
 using ImageResources = Daldevel.RemoteDesktopManager.Managers.ImageResources;
 

@@ -154,6 +154,8 @@ namespace Daldevel.RemoteDesktopManager
 		[Export("authenticationType")]
 		private EnumValueModel AuthenticationType
 		{
+			// The offered value of the chosen type (null when it is not offered).
+			get => NSArray.FromArray<EnumValueModel>(this.AvailableAuthenticationType)?.FirstOrDefault(v => v.Value == (int)this._authenticationType);
 			set
 			{
 				WillChangeValue("authenticationType");
@@ -308,7 +310,7 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			this.IsDuo = (this.Descriptor != null && this.Descriptor.AuthenticationType == TwoFactorAuthenticationType.DuoWeb);
+			this.IsDuo = (this.Descriptor != null && this.Descriptor.AuthenticationType == TwoFactorAuthenticationType.Duo);
 		}
 
 		[Action("butSaveClick:")]
@@ -375,7 +377,7 @@ namespace Daldevel.RemoteDesktopManager
 					da.InitializeServerMode(this.UserInfoID.ToString(), this.Info, this.Manager);
 
 					//Set the Data Source to check if it is in account mode
-					if (da.AuthenticationType == TwoFactorAuthenticationType.DuoWeb)
+					if (da.AuthenticationType == TwoFactorAuthenticationType.Duo)
 					{
 						((DuoTwoFactorDescriptor)da).DataSource = this.DataSource == null ? null : this.DataSource.DataSource;
 					}
@@ -492,7 +494,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (this.TwoFactorUsageMode == TwoFactorUsageMode.DataSourceMode)
 			{
-				if (da.AuthenticationType == TwoFactorAuthenticationType.DuoWeb)
+				if (da.AuthenticationType == TwoFactorAuthenticationType.Duo)
 				{
 					// Any one of the three keys being empty opens the sheet. DuoUsername is not
 					// checked.

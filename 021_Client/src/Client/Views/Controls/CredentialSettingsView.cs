@@ -649,10 +649,10 @@ namespace Client.Views.Controls
 			_ = ConnectionManager.DataSource;
 
 			var result = PAMManager.SelectPAMCredentialFromPrompt(this.Engine);
-			this.txtUserVaultSearch.Text = result.SelectionName;
-			this.pamCredentialName = result.SelectionName;
-			this.pamCredentialID = result.AccountID;
-			this.pamCredentialVaultID = result.VaultID;
+			this.txtUserVaultSearch.Text = result.entryName;
+			this.pamCredentialName = result.entryName;
+			this.pamCredentialID = result.entryID;
+			this.pamCredentialVaultID = result.repositoryID;
 		}
 
 		/// <summary>

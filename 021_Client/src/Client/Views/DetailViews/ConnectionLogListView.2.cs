@@ -31,7 +31,7 @@ namespace Client.Views.DetailViews
     using Timer = System.Timers.Timer;
     using ConnectionLogCloseMode = global::RemoteDesktopManager.AddOn.ConnectionLogCloseMode;
 
-    public class ConnectionLogListView : Gtk.Frame
+    public partial class ConnectionLogListView : Gtk.Frame
     {
         /// <summary>
         /// Column indexes into the combo-box stores: 0 holds the display text and 1 holds the enum
@@ -295,7 +295,7 @@ namespace Client.Views.DetailViews
             {
                 if (model.GetValue(iter, LOGS_TV_ENTITY) is ConnectionLogEntity ent)
                 {
-                    new LogEntityMenu(ent, this.tvLogs)
+                    new LogEntityMenu(this.engine, ent, this.tvLogs)
                     {
                         Refresh = this.RefreshData
                     }.Popup();

@@ -25,7 +25,7 @@ using Daldevel.Utils;
 
 using Gtk;
 
-using RemoteDesktopManager.AddOn;
+using global::RemoteDesktopManager.AddOn;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 #endregion
@@ -235,11 +235,11 @@ public partial class EmbeddedBRAROVANPamDashboardView: BaseEmbeddedView, IPAMDas
         }
 
         foreach (var gateway in this.gateways
-                     .OrderBy(x => x.IsDefault.GetValueOrDefault() ? 0 : 1)
+                     .OrderBy(x => x.IsDefault ? 0 : 1)
                      .ThenBy(x => x.Name))
         {
             // A default gateway's displayed name is prefixed with the default label.
-            if (gateway.IsDefault.GetValueOrDefault())
+            if (gateway.IsDefault)
             {
                 gateway.Name = $"{UIResources.lblDefault} ({gateway.Name})";
             }
@@ -423,16 +423,16 @@ public partial class EmbeddedBRAROVANPamDashboardView: BaseEmbeddedView, IPAMDas
 
         // Check out is offered only when check-in is not, the user can read the account, and the
         // user has no pending request of their own.
-        this.mnuCheckOut.Visible = account != null && !this.mnuCheckIn.Visible && account.Permissions.CanReadAccount && !this.dashboardManager.Checkout.CurrentUserHasPendingCheckout(account.Checkouts).HasPendingCheckoutByCurrentUser;
+        this.mnuCheckOut.Visible = account != null && !this.mnuCheckIn.Visible && account.Permissions.CanReadAccount && !this.dashboardManager.Checkout.CurrentUserHasPendingCheckout(account.Checkouts).Item1;
         this.fbCheckOut.Sensitive = this.mnuCheckOut.Visible;
 
         this.mnuGrantCheckOut.Visible = account != null && account.Permissions.CanApproveCheckoutRequest;
         this.fbGrantCheckOut.Sensitive = this.mnuGrantCheckOut.Visible;
 
-        this.mnuApprove.Visible = account != null && this.dashboardManager.Checkout.HasCheckoutPendingUserCanApprove(account).hasPendingCheckout;
+        this.mnuApprove.Visible = account != null && this.dashboardManager.Checkout.HasCheckoutPendingUserCanApprove(account).Item1;
         this.fbApprove.Visible = this.mnuApprove.Visible;
 
-        this.mnuCancelRequest.Visible = account != null && this.dashboardManager.Checkout.CurrentUserHasPendingCheckout(account.Checkouts).HasPendingCheckoutByCurrentUser;
+        this.mnuCancelRequest.Visible = account != null && this.dashboardManager.Checkout.CurrentUserHasPendingCheckout(account.Checkouts).Item1;
         this.fbCancelRequest.Visible = this.mnuCancelRequest.Visible;
 
         // Certificates cannot be connected to. Connecting needs the current user's own checkout
@@ -512,7 +512,7 @@ public partial class EmbeddedBRAROVANPamDashboardView: BaseEmbeddedView, IPAMDas
 
         }
 
-        if (this.checkoutManager.CurrentUserHasPendingCheckout(account.Checkouts).HasPendingCheckoutByCurrentUser)
+        if (this.checkoutManager.CurrentUserHasPendingCheckout(account.Checkouts).Item1)
         {
             return MsgResources.YourCheckoutRequestIsPendingApproval;
         }
@@ -582,7 +582,7 @@ public partial class EmbeddedBRAROVANPamDashboardView: BaseEmbeddedView, IPAMDas
         var account = this.CurrentAccount;
 
         // Approval only starts when a pending request exists that this user can approve.
-        if (account == null || !this.checkoutManager.HasCheckoutPendingUserCanApprove(account).hasPendingCheckout)
+        if (account == null || !this.checkoutManager.HasCheckoutPendingUserCanApprove(account).Item1)
         {
             return;
         }
@@ -595,7 +595,7 @@ public partial class EmbeddedBRAROVANPamDashboardView: BaseEmbeddedView, IPAMDas
         var account = this.CurrentAccount;
 
         // Only the user's own pending request can be cancelled.
-        if (account == null || !this.checkoutManager.CurrentUserHasPendingCheckout(account.Checkouts).HasPendingCheckoutByCurrentUser)
+        if (account == null || !this.checkoutManager.CurrentUserHasPendingCheckout(account.Checkouts).Item1)
         {
             return;
         }
@@ -876,7 +876,7 @@ public partial class EmbeddedBRAROVANPamDashboardView: BaseEmbeddedView, IPAMDas
             return;
         }
 
-        using var viewOtpWindow = new ViewOTPWindow(this.DashboardConnection, this.DashboardConnection.GetMessagePasswordViewed(),
+        using var viewOtpWindow = new ViewOTPWindow(this.DashboardConnection, ConnectionManager.GetMessagePasswordViewed(this.DashboardConnection),
             this.dashboardManager.GetOTPInfo(account.Id!.Value).OTPInfo);
         viewOtpWindow.Run();
     }
@@ -929,7 +929,7 @@ public partial class EmbeddedBRAROVANPamDashboardView: BaseEmbeddedView, IPAMDas
             credentialInfo.OTPTimeStep = resultOTPInfo.OTPInfo.TimeStep;
         }
 
-        using var viewPasswordWindow = new ViewPasswordWindow(this.DashboardConnection, credentialInfo, this.DashboardConnection.GetMessagePasswordViewed());
+        using var viewPasswordWindow = new ViewPasswordWindow(this.DashboardConnection, credentialInfo, ConnectionManager.GetMessagePasswordViewed(this.DashboardConnection));
         viewPasswordWindow.Run();
     }
     

@@ -11,6 +11,12 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gdk;
 using DashboardCredentialView = Client.Views.Dashboard.DashboardCredentialView;
 using DashboardDataEntryView = Client.Views.Dashboard.DashboardDataEntryView;
+using DashboardRootView = Client.Views.Dashboard.DashboardRootView;
+using DashboardConnectionView = Client.Views.Dashboard.DashboardConnectionView;
+using DashboardContactView = Client.Views.Dashboard.DashboardContactView;
+using DashboardDocumentView = Client.Views.Dashboard.DashboardDocumentView;
+using DashboardGroupView = Client.Views.Dashboard.DashboardGroupView;
+using DashboardVPNView = Client.Views.Dashboard.DashboardVPNView;
 
 namespace Client.Views.Embedded
 {

@@ -65,7 +65,7 @@ public class VaultSecuritySettingsView : BaseView, ISettingPage
             // An empty value stores a zero-length hash, which Save treats as removing the master
             // password. Any other value is hashed with 10000 iterations. The changed flag is what
             // makes Save write the hash.
-            masterPasswordHash = string.IsNullOrEmpty(value) ? Array.Empty<byte>() : Managed.HashPassword(Encoding.UTF8.GetBytes(value), 10000);
+            masterPasswordHash = string.IsNullOrEmpty(value) ? Array.Empty<byte>() : Encoding.UTF8.GetBytes(Managed.HashPassword(Encoding.UTF8.GetBytes(value), 10000));
             this.txtMasterPassword.Password = value;
             this.masterPasswordChanged = true;
         }

@@ -1,4 +1,5 @@
 using Client.Utils;
+using Client.Views.Connections;
 using Client.Views.Connections.CredentialSettings;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Intefaces;

@@ -33,6 +33,14 @@ namespace Client.Windows.DaldevelSend
             isHub = DataSourceManager.IsHub;
         }
 
+        /// <summary>
+        /// The view for entries of that engine (LoadConnections may name another).
+        /// </summary>
+        public SecureMessageConnectionsView(ConnectionEngine engine) : this()
+        {
+            CurrentEngine = engine;
+        }
+
         public Action AfterChanged { get; set; }
 
         public List<Connection> Connections => messageConnections;

@@ -626,7 +626,7 @@ namespace Client.Windows.Search
 
 		private void SaveAs()
 		{
-			using (var searchEditorWindow = new AdvancedSearchEditorWindow(this.SaveSearchItemParametersFromControls()))
+			using (var searchEditorWindow = new AdvancedSearchEditorWindow(this.SaveSearchItemParametersFromControls(), false))
 			{
 				var reponse = searchEditorWindow.Run();
 				// -5 is the GTK Ok response; the editor's result is taken only when the user
@@ -663,7 +663,7 @@ namespace Client.Windows.Search
 					var searchItemData = searchItemView.SaveDataFromControls();
 					searchItemData.SearchItemType = comboBox.GetSelectedValue<SearchItemType>();
 
-					searchItemDatas.Add(searchItemData);
+					searchItemDatas.Add((SearchItemData)searchItemData);
 				}
 			}
 

@@ -511,22 +511,22 @@ namespace Client.Windows.Search
                     searchItemView = new SearchItemDateTimeView(this.Engine, true);
                     break;
                 case SearchItemType.ConnectionType:
-                    ConnectionType[] connectionTypeContent = SearchMultiVaultConnectionTypeDescriptor.GetComboBoxContent();
+                    ConnectionType[] connectionTypeContent = MultiVaultAdvancedSearchManager.ConnectionTypes;
                     searchItemView = new SearchItemComboBoxEnumView<ConnectionType>(this.Engine, connectionTypeContent, true, null, null, true);
                     break;
                 case SearchItemType.CredentialConnection:
-                    string[] credentialContent = (AdvancedSearchManager.GetDescriptor(this.Engine, SearchItemType.CredentialConnection) as SearchContactReferenceDescriptor)?.GetComboBoxContent();
+                    string[] credentialContent = SearchContactReferenceDescriptor.GetComboBoxContent();
                     searchItemView = new SearchItemComboBoxTextView(this.Engine, credentialContent, false, null, null, true);
                     break;
                 case SearchItemType.CustomFields:
                     searchItemView = new SearchItemCustomFieldView(this.Engine, true);
                     break;
                 case SearchItemType.Domain:
-                    string[] domainContent = (AdvancedSearchManager.GetDescriptor(this.Engine, SearchItemType.Domain) as SearchDomainDescriptor)?.GetComboBoxContent();
+                    string[] domainContent = SearchDomainDescriptor.GetComboBoxContent();
                     searchItemView = new SearchItemComboBoxTextView(this.Engine, domainContent, false, null, null, true);
                     break;
                 case SearchItemType.Host:
-                    string[] hostContent = (AdvancedSearchManager.GetDescriptor(this.Engine, SearchItemType.Host) as SearchHostDescriptor)?.GetComboBoxContent();
+                    string[] hostContent = SearchHostDescriptor.GetComboBoxContent();
                     searchItemView = new SearchItemComboBoxTextView(this.Engine, hostContent, false, null, null, true);
                     break;
                 case SearchItemType.HasAttachment:
@@ -536,7 +536,7 @@ namespace Client.Windows.Search
                     searchItemView = new SearchItemKeywordView(this.Engine, true);
                     break;
                 case SearchItemType.OperatingSystem:
-                    string[] osContent = (AdvancedSearchManager.GetDescriptor(this.Engine, SearchItemType.OperatingSystem) as SearchOSDescriptor)?.GetComboBoxContent();
+                    string[] osContent = SearchOSDescriptor.GetComboBoxContent();
                     searchItemView = new SearchItemComboBoxTextView(this.Engine, osContent, false, null, null, true);
                     break;
                 case SearchItemType.PasswordStrength:
@@ -544,14 +544,14 @@ namespace Client.Windows.Search
                     searchItemView = new SearchItemComboBoxTextView(this.Engine, passwordStrengthContent, true, null, null, true);
                     break;
                 case SearchItemType.ServerRole:
-                    string[] serverRoleContent = (AdvancedSearchManager.GetDescriptor(this.Engine, SearchItemType.ServerRole) as SearchServerRoleDescriptor)?.GetComboBoxContent();
+                    string[] serverRoleContent = SearchServerRoleDescriptor.GetComboBoxContent();
                     searchItemView = new SearchItemComboBoxTextView(this.Engine, serverRoleContent, true, true, SearchItemText.ExpressionEvaluator, true);
                     break;
                 case SearchItemType.ConnectionStatus:
                     searchItemView = new SearchItemComboBoxTextView(this.Engine, EnumHelper.GetEnumStringArray<ConnectionStatusBehavior>(), true, null, null, true);
                     break;
                 case SearchItemType.Url:
-                    string[] urlContent = (AdvancedSearchManager.GetDescriptor(this.Engine, SearchItemType.Url) as SearchUrlDescriptor)?.GetComboBoxContent();
+                    string[] urlContent = SearchUrlDescriptor.GetComboBoxContent();
                     searchItemView = new SearchItemComboBoxTextView(this.Engine, urlContent, false, null, null, true);
                     break;
                 case SearchItemType.Disable:

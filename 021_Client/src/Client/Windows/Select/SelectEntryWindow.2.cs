@@ -66,14 +66,14 @@ namespace Client.Windows.Select
 
         public void LoadConnectionList(Connection[] connections)
         {
-            this.treeView.LoadConnectionList(connections, ConnectionViewMode.List, false);
+            this.treeView.LoadConnectionList(EngineCurrencyManager.CurrentUIEngine, connections, ConnectionViewMode.List, false);
             this.treeView.ExpandAll();
         }
 
         private void OnAdd(object sender, EventArgs e)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            DataSource dataSource = engine.DataSource;
+            var dataSource = engine.DataSource;
             Connection connection;
 
             switch (this.connectionContent)

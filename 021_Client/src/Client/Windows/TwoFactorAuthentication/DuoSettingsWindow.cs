@@ -121,7 +121,7 @@ namespace Client.Windows.TwoFactorAuthentication
 			// settings; if those settings are null, the typed fields are used.
 			if (supportDefault && this.GeneralSettingsMode is DuoTwoFactorSettingsMode.Default)
 			{
-				var def = Managers.EngineCurrencyManager.DataSourceEngine.DataSourceSettings;
+				var def = Daldevel.RemoteDesktopManager.Managers.EngineCurrencyManager.DataSourceEngine.DataSourceSettings;
 				if (def is not null)
 				{
 					errorMessage = MsgResources.DuoIsNotProperlyConfiguredInTheSystemSettings;
@@ -131,8 +131,8 @@ namespace Client.Windows.TwoFactorAuthentication
 				}
 			}
 
-			// SetSettings returning false counts as invalid settings without any network call.
-			if (!DuoManager.SetSettings(integrationKey, secretKey, apiHostname))
+			// SetSettings reporting anything but Ok counts as invalid settings without any network call.
+			if (DuoManager.SetSettings(integrationKey, secretKey, apiHostname) != DuoManager.InitResult.Ok)
 			{
 				UIService.ShowValidationMessage(errorMessage);
 				return false;

@@ -505,47 +505,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Filters are applied in order: connection types, then ignored IDs, then the predicate. A
-        /// null or empty type or ID array skips that filter. The source is the private vault list
-        /// when isUserVault is true.
-        /// </summary>
-        public static Business.Connection BrowseSessions(ConnectionType[] connectionTypes, Guid[] ignoreConnections = null, Predicate<Business.Connection> predicate = null, bool isUserVault = false)
-        {
-            Business.Connection[] connections = isUserVault ? PrivateConnectionManager.Connections : ConnectionManager.Connections;
-
-            if (!ArrayUtils.IsNullOrEmpty(connectionTypes))
-            {
-                connections = connections.Where(c => connectionTypes.Contains(c.ConnectionType)).ToArray();
-            }
-
-            if (!ArrayUtils.IsNullOrEmpty(ignoreConnections) && ignoreConnections != null)
-            {
-                connections = connections.Where(c => ignoreConnections.All(g => g != c.ID)).ToArray();
-            }
-
-            if (predicate != null)
-            {
-                connections = connections.Where(c => predicate(c)).ToArray();
-            }
-
-            using (SelectEntryWindow frm = new SelectEntryWindow()
-                   {
-                       HeaderTitle = UIResources.lblMatchingEntrieslist,
-                       HeaderImage = ImageResources.RibbonSessionLarge
-                   })
-            {
-                frm.LoadConnectionList(connections);
-
-                if (frm.Run() != (int) ResponseType.Ok)
-                {
-                    return null;
-                }
-
-                return frm.SelectedConnection;
-            }
-        }
-
-        /// <summary>
         /// Rejects a null source, unsupported sub-connections, missing edit rights, group or root
         /// selections, and entries that are missing or are themselves sub-connections. Only
         /// session, data entry, contact and session script tool types may receive children.

@@ -836,7 +836,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (!newGroupMode)
                 {
                     // ToDictionary throws on duplicate keys, so groupNames must not repeat a path.
-                    groupMappings = groupNames.ToDictionary(t => t, g => g == groupToReplace ? null : g.ReplaceFirst(groupToReplace + "\\"));
+                    groupMappings = groupNames.ToDictionary(t => t, g => g == groupToReplace ? null : g.ReplaceFirst(groupToReplace + "\\", null));
                 }
                 else
                 {

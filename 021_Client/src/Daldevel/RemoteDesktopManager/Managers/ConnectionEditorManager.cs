@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             switch (connection.ConnectionType)
             {
-                case ConnectionType.ContactFolder:
+                case ConnectionType.Contact:
                     return new ConnectionContactSettingsWindow(engine, connection, ContactTypeManager.Find(connection.MetaInformation.ContactType, connection.MetaInformation.ConnectionSubType), connectionEditMode, connectionEditMethod, isNew, showGeneralTab, canChangeType);
 
                 // Only the credential editor receives overrideMode, the account credential mode
@@ -67,12 +67,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return new ConnectionVPNSettingsWindow(engine, connection, Kernel.VPNService.Find(engine, connection.VPN.Application, connection.VPN.ApplicationSubType), connectionEditMode, connectionEditMethod, isNew, showGeneralTab, canChangeType);
                 // The data source root is described from the whole connection through
                 // GetDescriptor, not looked up by type.
-                case ConnectionType.DataSources:
+                case ConnectionType.Root:
                     return new ConnectionRootSettingsWindow(engine, connection, ConnectionTypeManager.GetDescriptor(engine, connection), connectionEditMode, connectionEditMethod, isNew, showGeneralTab, canChangeType);
 
                 // Both tool types find their descriptor from the Tools fields rather than the
                 // entry's own type.
-                case ConnectionType.PasswordExecute:
+                case ConnectionType.SessionTool:
                 case ConnectionType.Script:
                     return new ConnectionSettingsWindow(engine, connection, SessionToolTypeManager.Find(engine, connection.Tools.ConnectionType, connection.Tools.ConnectionSubType), connectionEditMode, connectionEditMethod, isNew, showGeneralTab, canChangeType);
 

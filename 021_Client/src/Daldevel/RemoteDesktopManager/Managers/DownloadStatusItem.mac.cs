@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Timers;
 using AppKit;
-using Daldevel.RemoteDesktopManager.Client;
+using Client;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using SystemTimers = System.Timers;

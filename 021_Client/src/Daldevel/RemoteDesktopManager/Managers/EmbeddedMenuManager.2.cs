@@ -170,7 +170,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             MnuToggleKeyboardRedirection.Visible = conn != null && conn.ConnectionType == ConnectionType.RDPConfigured;
             // Checked only when keyboard hooking is set to Server.
-            MnuToggleKeyboardRedirection.Checked = conn != null && conn.KeyboardHook == KeyboardHook.Server;
+            MnuToggleKeyboardRedirection.Checked = conn != null && conn.KeyboardHook == KeyboardHook.OnTheRemoteComputer;
 
             MnuToggleShowFooter.Visible = conn != null;
             // Visibility needs only a ready ConnectionManager and a connection. Enabling also

@@ -36,7 +36,7 @@ namespace Client.Views.Preferences.GeneralPreferences
             
             // FullScreen gets an explicit label through the map; other states use their default
             // localized text.
-            WidgetUtils.PopulateLocalized(cbWindowState, value => value == OptionManager.Options.StartupFormState, exclude: null , map: new Dictionary<StartupFormState, string>()
+            WidgetUtils.PopulateLocalized(cbWindowState, value => value == OptionManager.Options.StartupFormState, excludedValues: null , overridenStrings: new Dictionary<StartupFormState, string>()
             {
                 { StartupFormState.FullScreen, UIResources.lblFullscreen }
             });

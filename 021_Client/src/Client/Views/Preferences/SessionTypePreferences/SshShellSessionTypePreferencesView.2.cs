@@ -114,7 +114,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
             WidgetUtils.PopulateLocalized<TerminalKeypadMode>(cbInitialKeypadMode, value => value == OptionManager.Options.Terminal.KeypadMode);
             WidgetUtils.PopulateLocalized<TerminalBackspaceKeyMode>(cbBackspaceKeyMode, value => value == OptionManager.Options.Terminal.BackspaceKeyMode);
             WidgetUtils.PopulateLocalized(cbCursorType, value => value == OptionManager.Options.Terminal.CursorType, new[] { TerminalCursorType.Block });
-            WidgetUtils.PopulateLocalized(cbCursorBlink, value => value == OptionManager.Options.Terminal.CursorBlink, new[] { TerminalCursorBlink.SystemDefault });
+            WidgetUtils.PopulateLocalized(cbCursorBlink, value => value == OptionManager.Options.Terminal.CursorBlink, new[] { TerminalCursorBlink.Default });
             WidgetUtils.PopulateLocalized(cbForceScrollHistory, value => value == OptionManager.Options.Terminal.ForceScrollHistory, new[] { DefaultBoolean.Default });
 
             // Default and True both show as checked. Only an explicit False leaves the box clear.

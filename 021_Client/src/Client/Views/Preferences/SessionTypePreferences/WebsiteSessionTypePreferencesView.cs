@@ -56,7 +56,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
             // current value can still show. Otherwise both Default and InsecureSingleInstance are
             // hidden.
             this.cbPrivateSession.PopulateLocalized(OptionManager.Options.WebPrivateSessionMode,
-                hide: OptionManager.Options.WebPrivateSessionMode == WebPrivateSessionMode.InsecureSingleInstance ?
+                excludedValues: OptionManager.Options.WebPrivateSessionMode == WebPrivateSessionMode.InsecureSingleInstance ?
                     new WebPrivateSessionMode[1] : new WebPrivateSessionMode[] { WebPrivateSessionMode.Default, WebPrivateSessionMode.InsecureSingleInstance});
 
             // Sets the initial visibility from the loaded values. The change handlers keep it in

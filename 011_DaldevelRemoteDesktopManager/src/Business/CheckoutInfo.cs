@@ -1,0 +1,33 @@
+using System;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business.Results;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The check-out states an entry held when it was read (ConnectionStateManager.GetCheckoutInfo).
+    /// </summary>
+    public class CheckoutInfo
+    {
+        public CheckoutInfo(Connection connection, ConnectionStateInformation[] checkOuts)
+        {
+            Connection = connection;
+            CheckOuts = checkOuts ?? Array.Empty<ConnectionStateInformation>();
+        }
+
+        public Connection Connection { get; }
+
+        public ConnectionStateInformation[] CheckOuts { get; }
+
+        public bool IsCheckedOut => CheckOuts.Length > 0;
+
+        public bool IsCheckedOutByMe(Guid? userId) => CheckOuts.Any(c => c.UserID == userId);
+
+        public bool IsCheckedOutByOtherUser(Guid? userId) => CheckOuts.Any(c => c.UserID != userId);
+
+        /// <summary>
+        /// Nobody else holds the entry checked out.
+        /// </summary>
+        public bool CanEdit(Guid? userId) => !IsCheckedOutByOtherUser(userId);
+    }
+}

@@ -1,0 +1,33 @@
+using Daldevel.Drawing;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// UIManager's prompts as the GTK views call them (static extension members of the core
+    /// UIManager), handed on to the UI service.
+    /// </summary>
+    internal static class UIManagerPrompts
+    {
+        extension(UIManager)
+        {
+            /// <summary>
+            /// A free port picked by the user, or -1 when cancelled. The service's port generator
+            /// takes no engine, so the engine is not handed on.
+            /// </summary>
+            public static int GeneratePort(ConnectionEngine engine, params int[] excludedPorts)
+            {
+                return Kernel.UIService.GeneratePort(excludedPorts);
+            }
+
+            public static int GeneratePort(params int[] excludedPorts)
+            {
+                return Kernel.UIService.GeneratePort(excludedPorts);
+            }
+
+            public static string ShowLoginPassword(string title = null, Image icon = null, string passwordLabel = null, string host = null, bool isHideResponse = true, bool isMasterPassword = false, bool silentOnStartup = false, bool promptForSecurityToken = false, bool enableDontAskAgain = false)
+            {
+                return Kernel.UIService.ShowLoginPassword(title, icon, passwordLabel, host, isHideResponse, isMasterPassword, silentOnStartup, promptForSecurityToken, enableDontAskAgain);
+            }
+        }
+    }
+}
