@@ -333,7 +333,7 @@ namespace Daldevel.RemoteDesktopManager
 					return;
 				}
 
-				ConnectionModel[] conn = batchEditConnection.AvailableCredentials.ToManagedArray();
+				ConnectionModel[] conn = batchEditConnection.AvailableCredentials.ToManagedArray<ConnectionModel>();
 
 				foreach (ConnectionModel c in conn)
 				{
@@ -615,7 +615,7 @@ namespace Daldevel.RemoteDesktopManager
 			//since change this connection, we must disable the group select button, SSI for example dont allow a Credential Fodler
 			this.canChangeCredentialGroup = batchEditConnection != null 
 				&& batchEditConnection.CredentialSourceModeValue != null
-				&& (int)batchEditConnection.CredentialSourceModeValue == (int)CredentialSourceMode.NoFolder
+				&& batchEditConnection.CredentialSourceModeValue.Value == (int)CredentialSourceMode.NoFolder
 				&& batchEditConnection.CredentialConnectionID == Guid.Empty.ToString();
 
 			this.canSelectFromCredentialList = CredentialTypeManager.SupportCredentialDynamicValue(batchEditConnection.CredentialConnectionID, false);

@@ -361,7 +361,7 @@ namespace Daldevel.RemoteDesktopManager
 
                     // An empty or missing complexity, or an empty ID on the override, clears the
                     // ID so the entry holds no complexity reference.
-                    if (custom == null || custom.IsEmpty() || this.connectionOverride.Security.PasswordComplexityId == "")
+                    if (custom == null || custom.IsEmpty || this.connectionOverride.Security.PasswordComplexityId == "")
                         c.Security.PasswordComplexityId = string.Empty;
                     else
                         c.Security.PasswordComplexityId = custom.ID;

@@ -1546,7 +1546,7 @@ namespace Daldevel.RemoteDesktopManager
                         }
                     }
                     else
-                        SelectItem(null);
+                        SelectItem((NSMenuItem)null);
 
                     valueChanged(this);
                 }

@@ -210,7 +210,7 @@ namespace Daldevel.RemoteDesktopManager
 				}
 			});
 
-			Bind(ObjectHelper.Frame, this.connectionSource, ObjectHelper.IsConnected, ObjectHelper.NSDictionaryEmpty);
+			Bind(ObjectHelper.Frame, (NSObject)this.connectionSource, ObjectHelper.IsConnected, ObjectHelper.NSDictionaryEmpty);
 			this.connectionHeaderViewController.Bind(ObjectHelper.Frame, this, ObjectHelper.Frame, ObjectHelper.NSDictionaryEmpty);
 
 		}

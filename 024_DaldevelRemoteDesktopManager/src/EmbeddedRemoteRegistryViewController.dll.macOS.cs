@@ -604,8 +604,8 @@ namespace Daldevel.RemoteDesktopManager
 		private void LoadKeysTreeImages()
 		{
 			var imageList = new ImageList();
-			imageList.Images.Add(ImageResources.GroupFolderSmall, null);
-			imageList.Images.Add(ImageResources.RibbonSessionSmall, null);
+			imageList.Images.Add(ImageResources.GroupFolderSmall);
+			imageList.Images.Add(ImageResources.RibbonSessionSmall);
 
 			ovKeys.Delegate = new OutlineViewDelegate(this, imageList);
 

@@ -1153,6 +1153,10 @@ namespace Daldevel.RemoteDesktopManager.Business.ConnectionShare
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.Business.Credentials
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.Business.ConnectionTypes
 {
 }

@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager
             RegistrationManager.RestoreLicensesDashboardWarnings();
             Kernel.EmbeddedViewService.LoadRootDashboardHtml(false);
             EnableRestoreWarnings();
-            ((IMainForm)Kernel.ApplicationContext.MainForm).RefreshDashboard();
+            ((IMainForm)GlobalManager.MainForm).RefreshDashboard();
         }
 
         #endregion

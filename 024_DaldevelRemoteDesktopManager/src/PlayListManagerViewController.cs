@@ -646,7 +646,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
             Kernel.ConnectionService.SaveConnection(Kernel.ConnectionService.DataSource, con, null, ConnectionDataSourceDestination.MetaData,  true);
-            (DataSourceService.DataSource as IConnectionSource).RefreshView (false);
+            (Kernel.DataSourceService.DataSource as IConnectionSource).RefreshView (false);
             LoadPlayListForDatasource ();
         }
 
@@ -801,15 +801,15 @@ namespace Daldevel.RemoteDesktopManager
             var connection = con.Clone (true, true);
             var connectionToSessionDialogResult = ActionManager.ShowConnectionEditor(new ConnectionEditorParameters() { Connection = connection });
             if (connectionToSessionDialogResult != DialogResult.OK) {
-                (DataSourceService.DataSource as IConnectionSource).RefreshView (false);
+                (Kernel.DataSourceService.DataSource as IConnectionSource).RefreshView (false);
                 return;
             }
             var newValue = SerializationManager.SaveObjectToString (connection);
             if (oldValue != newValue) {
                 ConnectionManager.SaveConnection (ConnectionManager.DataSource, connection, null, ConnectionDataSourceDestination.MetaData, true);
             }
-            (DataSourceService.DataSource as IConnectionSource).RefreshView (false);
-            (DataSourceService.DataSource as IConnectionSource).NotifyCurrentConnectionListChanged ();
+            (Kernel.DataSourceService.DataSource as IConnectionSource).RefreshView (false);
+            (Kernel.DataSourceService.DataSource as IConnectionSource).NotifyCurrentConnectionListChanged ();
             LoadPlayListForDatasource ();
         }
 

@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (this.imagePicker != null)
             {
-                this.imagePicker.Mode =  RDMImagePickerMode.Avatar;
+                this.imagePicker.Mode =  RDMImagePickerMode.Repository;
                 // Both bindings go to the model with an empty options dictionary, so the picker
                 // reads and writes the vault's avatar through key-value coding.
                 this.imagePicker.Bind(new NSString(nameof(RDMImagePicker.Images)), this.Model, $@"Repository.{nameof(this.Model.Repository.Avatar)}", ObjectHelper.NSDictionaryEmpty);

@@ -27,6 +27,10 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(ITemporaryAccessService), new TemporaryAccessService());
             ServiceContainer.Register(typeof(ITrayiconService), new TrayiconService());
             ServiceContainer.Register(typeof(IProfileService), new ProfileService());
+            // One notification center serves the user notices and the tray notifier's tooltips.
+            var notificationCenter = new NotificationCenterService();
+            ServiceContainer.Register(typeof(IUserNotificationService), notificationCenter);
+            ServiceContainer.Register(typeof(ITrayNotifierService), notificationCenter);
 
             ServiceContainer.Register(typeof(IClientService), new ClientService());
             ServiceContainer.Register(typeof(IClientEmbeddedViewService), new ClientEmbeddedViewService());

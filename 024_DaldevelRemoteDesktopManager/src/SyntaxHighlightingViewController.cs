@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Removing every separator match and finding nothing left means the keyword text holds
 			// no real keyword, so OK is refused.
-			if (String.IsNullOrEmpty(Regex.Replace(this.Model.Keyword, Helpers.SplitListIntoRegexSearch, string.Empty)))
+			if (String.IsNullOrEmpty(Regex.Replace(this.Model.Keyword, @"[\s;]", string.Empty)))
 			{
 				MessageBox.ShowInfo(MsgResources.AtLeastOneKeywordIsRequired);
 				return false;

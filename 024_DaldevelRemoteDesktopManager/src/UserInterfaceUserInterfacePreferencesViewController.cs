@@ -66,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The cast yields null if the delegate is not a MainWindowController, and the next
             // line would then throw.
-            var appDelegate = (TheApp.AppDelegate as global::RemoteDesktopManager.MainWindowController);
+            var appDelegate = (GlobalManager.MainForm as global::RemoteDesktopManager.MainWindowController);
 
             appDelegate.SplitableTabContainerViewController.GetAllTabContainers().ForEach(ttc =>
             {

@@ -95,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager
 			hvHeaderView.Title = Properties.UIResources.FrmWorkspaceEditor_WizardTitle;
 
 
-			ipImage.Mode = RDMImagePickerMode.IconAndPhoto;
+			ipImage.Mode = RDMImagePickerMode.Workspace;
 			// Binds through the model's "Workspace" key path, not to the model's own property.
 			ipImage.Bind(new NSString("defaultIconImage"), Workspace, "Workspace.DefaultIconImage", ObjectHelper.NSDictionaryEmpty);
 			ipImage.Bind(new NSString("image"), Workspace, "image", ObjectHelper.NSDictionaryEmpty);

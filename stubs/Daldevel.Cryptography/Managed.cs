@@ -116,6 +116,9 @@ namespace Daldevel.Cryptography
             return $"{iterations}.{Convert.ToBase64String(salt)}.{Convert.ToBase64String(hash)}";
         }
 
+        /// <summary>The same with the iteration count as callers give it unsigned.</summary>
+        public static string HashPassword(byte[] password, uint iterations) => HashPassword(password, checked((int)iterations));
+
         /// <summary>The same for a hash kept as its UTF-8 bytes; no hash gives false.</summary>
         public static bool VerifyPassword(byte[] password, byte[] hash) => hash != null && VerifyPassword(password, Encoding.UTF8.GetString(hash));
 

@@ -176,6 +176,9 @@ public class FlowBoxChild : Bin
 
     public static new GLib.GType GType => new(gtk_flow_box_child_get_type());
 
+    public bool IsSelected => gtk_flow_box_child_is_selected(Handle);
+
     [DllImport(Gtk3)] private static extern IntPtr gtk_flow_box_child_get_type();
+    [DllImport(Gtk3)] private static extern bool gtk_flow_box_child_is_selected(IntPtr child);
     [DllImport(Gtk3)] private static extern IntPtr gtk_flow_box_child_new();
 }

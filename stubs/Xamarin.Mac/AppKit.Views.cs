@@ -57,6 +57,7 @@ namespace AppKit
 		public NSView(CGRect frameRect) { frame = frameRect; }
 
 		public virtual CGRect Frame { get => frame; set => frame = value; }
+		public virtual void Print(NSObject sender) => NSPrintOperation.FromView(this).RunOperation();
 		CGSize preferredSize;
 		/// <summary>The size the view asks its window or dialog for; a change is announced.</summary>
 		public virtual CGSize PreferredSize { get => preferredSize; set { preferredSize = value; PreferredSizeChanged?.Invoke(value); } }
@@ -743,5 +744,15 @@ namespace AppKit
 	public class NSOpenGLPixelFormat : NSObject
 	{
 		public NSOpenGLPixelFormat(params object[] attribs) { }
+	}
+
+	/// <summary>A print job for a view. There is no print system here: running it prints nothing and answers false.</summary>
+	public class NSPrintOperation : NSObject
+	{
+		NSPrintOperation(NSView view) { View = view; }
+		public virtual NSView View { get; }
+		public static NSPrintOperation FromView(NSView view) => new(view);
+		public virtual bool RunOperation() => false;
+		public virtual void RunOperationModal(NSWindow docWindow, NSObject del, Selector didRunSelector, IntPtr contextInfo) { }
 	}
 }

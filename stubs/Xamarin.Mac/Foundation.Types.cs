@@ -622,6 +622,10 @@ namespace Foundation
 		public event EventHandler<UNCDidActivateNotificationEventArgs> DidActivateNotification;
 		public Func<NSUserNotificationCenter, NSUserNotification, bool> ShouldPresentNotification { get; set; }
 		public virtual NSObject Delegate { get; set; }
+		// No notification banner here: a delivered notification is kept in the delivered list.
+		readonly List<NSUserNotification> delivered = new List<NSUserNotification>();
+		public virtual NSUserNotification[] DeliveredNotifications => delivered.ToArray();
+		public virtual void DeliverNotification(NSUserNotification notification) => delivered.Add(notification);
 	}
 
 	public class NSUserNotification : NSObject

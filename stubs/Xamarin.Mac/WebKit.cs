@@ -268,7 +268,7 @@ namespace WebKit
 		public virtual WebView WebView { get; }
 		internal NSUrl Url { get; private set; }
 		public virtual WebDataSource DataSource { get; private set; }
-		public virtual NSView FrameView => WebView;
+		public virtual WebFrameView FrameView => new(WebView);
 		public virtual WebFrame ParentFrame => null;
 		public virtual DomDocument DomDocument { get; private set; }
 		public virtual void LoadRequest(NSUrlRequest request)
@@ -280,6 +280,13 @@ namespace WebKit
 		public virtual void LoadHtmlString(string htmlString, NSUrl baseUrl) { Url = baseUrl; DataSource = new WebDataSource(null); DomDocument = new DomDocument(); (WebView?.FrameLoadDelegate as WebFrameLoadDelegate)?.FinishedLoad(WebView, this); }
 		public virtual void StopLoading() { }
 		public virtual void Reload() { }
+	}
+
+	/// <summary>The view that shows a frame; its document view is the web view itself.</summary>
+	public class WebFrameView : NSView
+	{
+		internal WebFrameView(WebView webView) { DocumentView = webView; }
+		public virtual NSView DocumentView { get; }
 	}
 
 	public class WebDataSource : NSObject

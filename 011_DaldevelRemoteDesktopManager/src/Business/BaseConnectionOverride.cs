@@ -201,6 +201,20 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Keeps the identity and creation stamp of the override this one replaces (none when
         /// previous is null), so an edited override stays the same record.
         /// </summary>
+        /// <summary>
+        /// A copy with its own drive lists, credentials and jump settings, so that it can be tagged
+        /// with another entry's ID without touching this one.
+        /// </summary>
+        public BaseConnectionOverride Clone()
+        {
+            var copy = (BaseConnectionOverride)MemberwiseClone();
+            copy.RedirectedDrives = (string[])RedirectedDrives?.Clone();
+            copy.RedirectedDrivesMac = (string[])RedirectedDrivesMac?.Clone();
+            copy.Credentials = Credentials?.Clone();
+            copy.Jump = Jump?.Clone();
+            return copy;
+        }
+
         public void AssignProperties(BaseConnectionOverride previous)
         {
             if (previous == null)

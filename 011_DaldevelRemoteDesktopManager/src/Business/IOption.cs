@@ -24,6 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool CollapseSubConnectionsOnFilter { get; set; }
         ConnectionCopyParameters CopyOptionParameters { get; set; }
         bool CopyOptionResolveVariables { get; set; }
+        CredentialCopyOptionMode CredentialCopyOption { get; set; }
         bool AlwaysRetrieveNewRegistration { get; set; }
         bool ApplicationPasswordEncrypt { get; set; }
         bool AutoFocusTabOnItemSelect { get; set; }
@@ -502,7 +503,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool TreeViewHideArchivedEntries { get; set; }
         bool TreeViewHideDisabledEntries { get; set; }
         bool TreeViewHideExpiredEntries { get; set; }
-        int WebBrowserExtensionMode { get; set; }
+        Managers.WebBrowserExtensionMode WebBrowserExtensionMode { get; set; }
+        LinuxFormWindowState MainWindowState { get; set; }
         int PamAutoCheckIn { get; set; }
 
         /// <summary>
@@ -616,6 +618,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool AutoCloseTabOnDisconnect { get; set; }
         string LocalLogVersion { get; set; }
         bool ShowStatusBar { get; set; }
+        bool HideUsernameLabel { get; set; }
         string RDPKeyboardLayout { get; set; }
         bool RDPLogOffWhenDisconnecting { get; set; }
         ApplicationIntegrationMode RDPApplicationIntegrationMode { get; set; }
@@ -698,6 +701,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         ApplicationShortcut[] ApplicationShortcuts { get; set; }
         IgnoredKeyCombination[] IgnoredKeyCombinations { get; set; }
         IgnoredKeyCombination[] ResolvedIgnoredKeyCombinations { get; }
+        ShortcutDefinition[] ShortcutDefinitions { get; set; }
+        bool KeepDaldevelAccountLoggedIn { get; set; }
         bool TrayiconIncludeExternalTools { get; set; }
         bool TrayiconIncludeAdhocRDP { get; set; }
         string SelectedNewEntryItem { get; set; }

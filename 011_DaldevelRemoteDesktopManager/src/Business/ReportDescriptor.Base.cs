@@ -53,6 +53,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             return true;
         }
 
+        /// <summary>
+        /// Builds the report again with the parameters of an earlier result, without asking for new ones.
+        /// </summary>
+        public ReportResult Refresh(ReportParameterInfo parameter) => Generate(GetData(parameter), parameter);
+
         protected virtual object GetData(ReportParameterInfo parameter) => null;
 
         protected virtual ReportResult Generate(object data, ReportParameterInfo parameter) => new ReportResult(this, null, parameter);

@@ -27,6 +27,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         protected abstract bool Supports(ConnectionType connectionType);
 
+        /// <summary>Whether the vault takes each family of entries that the add-entry menus offer.</summary>
+        public bool ContactTypeEnabled => Supports(ConnectionType.Contact);
+        public bool CredentialTypeEnabled => Supports(ConnectionType.Credential);
+        public bool InformationTypeEnabled => Supports(ConnectionType.DataEntry);
+        public bool DocumentTypeEnabled => Supports(ConnectionType.Document);
+        public bool SessionTypeEnabled => Supports(ConnectionType.RDPConfigured);
+        public bool MacroScriptToolTypeEnabled => Supports(ConnectionType.SessionTool);
+
         private static bool IsFolder(ConnectionType connectionType)
             => connectionType is ConnectionType.Group or ConnectionType.SmartGroup or ConnectionType.VirtualGroup or ConnectionType.TemplateGroup;
     }

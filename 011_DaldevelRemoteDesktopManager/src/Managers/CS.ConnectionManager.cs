@@ -469,6 +469,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string ExtractPassword(Connection connection, bool resolve)
             => ExtractPassword(connection, CredentialTypeManager.ToCredentialResolveMode(resolve));
 
+        /// <summary>
+        /// The one-argument call forms: credentials applied and resolved, as the engine-first GetHost* forms default.
+        /// </summary>
+        public static string ExtractPassword(Connection connection) => ExtractPassword(connection, true);
+
+        public static string ExtractUserName(Connection connection) => ExtractUserName(connection, true);
+
+        public static string ExtractDomain(Connection connection) => ExtractDomain(connection, true);
+
         public static CredentialInfo ExtractCredentials(Connection connection, bool applyCredentials, CredentialResolveMode resolveMode, bool bypassCanCopyPassword = false,
             CredentialResolveParameters resolveParameters = null, OpenConnectionParameter openConnectionParameters = null)
         {

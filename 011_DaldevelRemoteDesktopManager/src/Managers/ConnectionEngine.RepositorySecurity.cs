@@ -25,5 +25,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return security;
             }
         }
+
+        /// <summary>
+        /// True while this engine's shared vault, gated by a master password, is still locked for the
+        /// session (RepositoryManager.ValidateMasterPassword unlocks it); reading it adds no entry.
+        /// </summary>
+        public bool IsVaultLocked
+        {
+            get
+            {
+                if (this.DataSource is not { VaultMode: VaultMode.Shared, MasterPasswordEnabled: true })
+                    return false;
+
+                var id = this.RepositoryID.ToGuid();
+                return RepositoryManager.RepositorySecurities.FirstOrDefault(r => r.ID == id)?.Locked == true;
+            }
+        }
     }
 }

@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public const int MediumSize = 24;
         public const int XLargeSize = 48;
 
-        public static Image GetSvgSmallImage(string svgName, ImagePaletteType imagePaletteType = ImagePaletteType.None, ImageEffect imageEffect = ImageEffect.None, int? deviceDpi = null)
+        public static Image GetSvgSmallImage(string svgName, ImagePaletteType imagePaletteType = ImagePaletteType.None, ImageEffect effect = ImageEffect.None, int? deviceDpi = null)
         {
             return GetSvgImage(svgName, imagePaletteType, SmallSize);
         }

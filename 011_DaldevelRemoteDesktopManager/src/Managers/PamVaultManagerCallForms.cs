@@ -26,6 +26,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             /// no list per engine).
             /// </summary>
             public static PamTeamFolderViewModel[] TeamFolders(ConnectionEngine engine) => PamVaultManager.TeamFolders;
+
+            /// <summary>
+            /// Reloads the current data source's vaults from the server, as TeamFolders(engine) reads them.
+            /// </summary>
+            public static void GetPamVaultsFromServer(ConnectionEngine engine) => PamVaultManager.GetPamVaultsFromServer();
         }
     }
 }

@@ -16,5 +16,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                                                                                                                                         commandDelay,
                                                                                                                                                         connection,
                                                                                                                                                         ConnectionManager.DataSource.Context.AllowSendKeyPassword && connection.AllowPasswordVariable);
+
+        /// <summary>Types the clipboard text into the focused session.</summary>
+        internal static void SendClipboard() => Kernel.SendKeyService.Send(ClipboardManager.GetText());
     }
 }

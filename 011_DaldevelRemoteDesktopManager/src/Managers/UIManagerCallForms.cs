@@ -11,6 +11,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         extension(UIManager)
         {
+            /// <summary>Group details always show in the entry views, as both versions answer.</summary>
+            internal static bool IsShowGroupDetails => true;
+
             /// <summary>
             /// The exception's message becomes the informative text; the WinForms owner has no
             /// window here, so the message shows in the current one (the AWS manager's form).

@@ -40,6 +40,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public Connection[] Connections => ConnectionManager.Connections;
 
+        /// <summary>
+        /// Reloads the entries of the data source in use; true when they changed.
+        /// </summary>
+        public bool RefreshConnections() => ConnectionManager.RefreshConnections();
+
         public Business.Connectors.Results.ConnectionResult OpenConnection(Connection connection) => ConnectionManager.OpenConnection(connection);
 
         public void CloseConnection(Connection connection) => ConnectionManager.CloseConnection(connection);

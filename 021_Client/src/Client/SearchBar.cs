@@ -168,19 +168,19 @@ namespace Client
                 });
         }
         /// <summary>
-        /// Any value without a case here falls back to Standard.
+        /// Any value without a case here falls back to CONTAINS (plain text).
         /// </summary>
         private static TextSearchType ConvertToTextSearchType(SSHTerminalSearchType value)
         {
-            TextSearchType result = TextSearchType.Standard;
+            TextSearchType result = TextSearchType.CONTAINS;
             switch (value)
             {
                 case SSHTerminalSearchType.Regex:
-                    result = TextSearchType.Regex;
+                    result = TextSearchType.REGEX;
                     break;
 
                 case SSHTerminalSearchType.Standard:
-                    result = TextSearchType.Standard;
+                    result = TextSearchType.CONTAINS;
                     break;
 
                 case SSHTerminalSearchType.Wildcard:
@@ -188,7 +188,7 @@ namespace Client
                     break;
 
                 case SSHTerminalSearchType.WholeWord:
-                    result = TextSearchType.WholeWord;
+                    result = TextSearchType.MATCH;
                     break;
 
                 case SSHTerminalSearchType.Word:

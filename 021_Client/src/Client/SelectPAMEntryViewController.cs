@@ -32,6 +32,14 @@ namespace Client
             this.privilegedAccountsTree = privilegedAccountsTree;
         }
 
+        /// <summary>
+        /// The picker on the given engine (the controller keeps it), as the tree form.
+        /// </summary>
+        public SelectPAMEntryViewController (Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, BrokeringTreeItem privilegedAccountsTree) : base (engine, "SelectPAMEntryViewController", NSBundle.MainBundle)
+        {
+            this.privilegedAccountsTree = privilegedAccountsTree;
+        }
+
         public override IEnumerable<NSControl> AdditionalDialogControls => new NSButton[] {expandAllButton, collapseAllButton};
 
         readonly NSButton collapseAllButton = new NSButton();

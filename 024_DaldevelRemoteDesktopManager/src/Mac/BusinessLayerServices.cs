@@ -10,6 +10,7 @@ using Daldevel.Utils;
 using System;
 using System.Data;
 using System.Diagnostics;
+using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
 
 namespace Daldevel.RemoteDesktopManager.Mac
 {
@@ -317,7 +318,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
 		{
 			get
 			{
-				return EngineCurrencyManager.DataSourceEngine.SecurityProvider;
+				return EngineCurrencyManager.DataSourceEngine.SecurityProvider.Current;
 			}
 		}
 	}

@@ -727,7 +727,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // mode is applied after it.
                 if (connection != null)
                 {
-                    if (connection.ScreenSize == ScreenSize.FullWorkingArea)
+                    if (connection.ScreenSize == ScreenSize.CurrentWorkAreaSize)
                     {
                         window.ToggleFullWorkAreaScreen();
                     }

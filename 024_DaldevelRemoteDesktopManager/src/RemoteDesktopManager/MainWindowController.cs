@@ -2302,9 +2302,9 @@ namespace RemoteDesktopManager
 			[Export("findInDataSource:")]
 			private void FindInDataSource(NSObject sender)
 			{
-				if (Instances.DataSourceController?.QueryField != null)
+				if (GlobalManager.SearchField != null)
 				{
-					Instances.DataSourceController.QueryField.Focus();
+					GlobalManager.SearchField.Focus();
 
 				}
 			}

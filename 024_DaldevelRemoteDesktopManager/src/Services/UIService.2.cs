@@ -923,7 +923,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             return !vc.Canceled;
         }
 
-        public IDuo2FAResult ShowPasswordManagerAccessDuo2FA(PasswordManagerAccess.Common.DuoDevice[] devices, bool showUsePasscode, bool showRememberMe, bool showPhone = true)
+        public IDuo2FAResult ShowPasswordManagerAccessDuo2FA(PasswordManagerAccess.Duo.DuoDevice[] devices, bool showUsePasscode, bool showRememberMe, bool showPhone = true)
         {
             var vc = new PasswordManagerAccessDuo2FAViewController(devices, showUsePasscode, showRememberMe, showPhone);
             var result = DialogHelper.RunSheetForController(vc);

@@ -16,7 +16,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         private class KeeperEntrySelection : Core.ISelectKeeperEntry
         {
             private bool canceled;
-            private KeeperRecord selectedEntry;
+            private IKeeperRecord selectedEntry;
 
             public bool Canceled
             {
@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Services
                 }
             }
 
-            public KeeperRecord SelectedEntry
+            public IKeeperRecord SelectedEntry
             {
                 get
                 {

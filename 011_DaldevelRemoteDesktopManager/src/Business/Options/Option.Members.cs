@@ -6,6 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
     /// </summary>
     public partial class Option
     {
+        public bool KeepDaldevelAccountLoggedIn { get; set; }
         public int SplitterDistance { get; set; }
         public string SNMPInstallationPath { get; set; }
         public string SkypeInstallationPath { get; set; }

@@ -26,6 +26,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public IgnoredKeyCombination[] IgnoredKeyCombinations { get; set; }
 
         /// <summary>
+        /// The shortcut keys the user mapped to each named command, with their mapping mode.
+        /// </summary>
+        public ShortcutDefinition[] ShortcutDefinitions { get; set; }
+
+        /// <summary>
         /// The list in effect: the defaults (none are predefined) while UseDefaultIgnoredKeyCombinations
         /// is on, else the user's own list. The same instances come back on each read.
         /// </summary>

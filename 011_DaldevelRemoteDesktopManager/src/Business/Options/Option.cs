@@ -96,6 +96,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool ContextMenuIncludeProperties { get; set; }
         public bool ContextMenuIncludeTreeView { get; set; }
         public bool CopyOptionResolveVariables { get; set; }
+        public CredentialCopyOptionMode CredentialCopyOption { get; set; }
         public string CurrentLanguage { get; set; }
         public string CustomSettings { get; set; }
         public string DaldevelAccountApplicationPassword { get; set; }
@@ -442,6 +443,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool ShowSessionSectionPane { get; set; }
         public bool ShowSplashscreen { get; set; }
         public bool ShowStatusBar { get; set; }
+        public bool HideUsernameLabel { get; set; }
         public bool ShowSubTemplateInAddEntry { get; set; }
         public bool ShowSyncSubConnections { get; set; }
         public bool ShowTabTitleGroupInApplicationBar { get; set; }
@@ -681,7 +683,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public WebPrivateSessionMode WebPrivateSessionMode { get; set; }
         public bool TreeViewHideArchivedEntries { get; set; }
         public bool TreeViewHideDisabledEntries { get; set; }
-        public int WebBrowserExtensionMode { get; set; }
+        public Managers.WebBrowserExtensionMode WebBrowserExtensionMode { get; set; }
+
+        public LinuxFormWindowState MainWindowState { get; set; }
         public int PamAutoCheckIn { get; set; }
         public System.Security.SecureString ApplicationPassword { get; set; }
         public CloseAllConnectionAction CloseAllConnectionAction { get; set; }

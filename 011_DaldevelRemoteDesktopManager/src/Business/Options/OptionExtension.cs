@@ -99,7 +99,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public bool HandbookSplitView { get; set; }
 
+        public bool CheckIsOnlineAutoRefresh { get; set; }
+
         public ListViewInfo FavoriteListViewInfo { get; set; } = new ListViewInfo();
+
+        public ListViewInfo ConnectionTreeListViewInfo { get; set; } = new ListViewInfo();
+
+        public ListViewInfo ConnectionGlobalTreeListViewInfo { get; set; } = new ListViewInfo();
+
+        public ListViewInfo ConnectionFavoriteTreeListViewInfo { get; set; } = new ListViewInfo();
+
+        public ListViewInfo ConnectionPrivateTreeListViewInfo { get; set; } = new ListViewInfo();
 
         public bool FrmViewPasswordMaskPassword { get; set; }
 
@@ -165,6 +175,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool ShowCheckOutStates { get; set; }
 
         public bool ShowLockEditStates { get; set; }
+
+        public bool ShowOpenedConnectionsFromAllVaults { get; set; }
 
         public bool ShowRunningStates { get; set; }
 

@@ -24,7 +24,11 @@ namespace Client.Controls
 		GoRight,
 		GoLeft,
 		StopProgress,
-		Refresh
+		Refresh,
+		// No template image in this tree: these buttons show their tooltip and no image.
+		Search,
+		PinActive,
+		ToolbarBuildingLarge
 	}
 
 	public enum RDMToolbarContentAlign

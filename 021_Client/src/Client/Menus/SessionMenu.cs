@@ -581,7 +581,7 @@ namespace Client.Menus
             }
 
             menu.ClearWidgets();
-            if (!(menu.Tag is EmbeddedCyberArkDashboardView dashboard))
+            if (!(menu.Tag is Views.Embedded.EmbeddedCyberArkDashboardView dashboard))
             {
                 return;
             }
@@ -783,7 +783,7 @@ namespace Client.Menus
                     {
                         LoadBrarovanPamDashboardSubMenus(dashboard);
                     }
-                    else if (dashboard is EmbeddedCyberArkDashboardView)
+                    else if (dashboard is Views.Embedded.EmbeddedCyberArkDashboardView)
                     {
                         LoadCyberArkPAMDashboardSubMenus(dashboard);
                     }
@@ -1080,7 +1080,7 @@ namespace Client.Menus
                 return;
             }
 
-            ActionManager.ExecuteMacroScript(Source.CurrentConnection, macro, ExecuteMacroScriptMode.CurrentTabPage, false, false);
+            ActionManager.ExecuteMacroScript(Source.CurrentConnection, macro, ExecuteMacroScriptMode.CurrentTabPage);
         }
 
         /// <summary>
@@ -1095,7 +1095,7 @@ namespace Client.Menus
                 return;
             }
 
-            if (!(item.Tag is EmbeddedCyberArkDashboardView dashboard))
+            if (!(item.Tag is Views.Embedded.EmbeddedCyberArkDashboardView dashboard))
             {
                 return;
             }

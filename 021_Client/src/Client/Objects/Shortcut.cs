@@ -21,6 +21,14 @@ namespace Client.Objects
             Name = name;
         }
 
+        /// <summary>
+        /// An entry given no key (0): it starts unbound and only the user can bind it.
+        /// </summary>
+        public Shortcut(string name, string text, ActionState StateChangedCondition)
+            : this(name, text, 0, ModifierType.None, StateChangedCondition)
+        {
+        }
+
         public Shortcut(string name, string text, Key key, ModifierType modifier, Action command,
             ShortcutMappingMode shortcutMappingMode = ShortcutMappingMode.Global)
         {

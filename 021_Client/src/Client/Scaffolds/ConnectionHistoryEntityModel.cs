@@ -429,6 +429,9 @@ namespace Client.Scaffolds
 			}	
 		}
 
+		/// <summary>The security group the history record holds; null without a record or a group.</summary>
+		public Guid? SecurityGroup => connectionHistoryEntity?.SecurityGroup;
+
 		[Export("sharedTemplate")]
 		public bool SharedTemplate
 		{

@@ -95,15 +95,16 @@ namespace Client.Scaffolds
 		}
 
 		[Export("expiration")]
-		public DateTime? Expiration
+		public NSDate Expiration
 		{
-			get => _connectionMetaInformation == null ? default(DateTime?) : _connectionMetaInformation.Expiration;
+			get => _connectionMetaInformation?.Expiration?.ToNSDate();
 			set
 			{
-				if (_connectionMetaInformation.Expiration != value)
+				var date = value?.ToDateTime();
+				if (_connectionMetaInformation.Expiration != date)
 				{
 					WillChangeValue("expiration");
-					_connectionMetaInformation.Expiration = value;
+					_connectionMetaInformation.Expiration = date;
 					DidChangeValue("expiration");
 					OnPropertyChanged("Expiration");
 				}

@@ -326,6 +326,8 @@ namespace Client.Scaffolds
         [Export("selectedCustomUserPasswordTemplate")]
         public EnumValueModel SelectedCustomUserPasswordTemplate
         {
+            // The choice of AvailableCustomUserPasswordTemplates that holds the stored usage; null when it is not offered.
+            get => AvailableCustomUserPasswordTemplates.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)c638285fe64dc17bf089f4eceb826d2cb.CustomUserPasswordTemplateUsage);
             set
             {
                 WillChangeValue(nameof(SelectedCustomUserPasswordTemplate));

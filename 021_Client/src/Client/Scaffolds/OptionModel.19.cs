@@ -141,7 +141,7 @@ namespace Client.Scaffolds
         /// exact key paths to reach the display name and the code.
         /// </summary>
         [Export("availableLanguages")]
-        public NSArray AvailableLanguages => availableLanguages ?? (availableLanguages = NSArray.FromNSObjects(LocalizationManager.LanguageInfos.Select(li => new NSDictionary("name", li.Name, "iso", li.Iso)).ToArray()));
+        public NSArray AvailableLanguages => availableLanguages ?? (availableLanguages = NSArray.FromNSObjects(LocalizationManager.LanguageInfos.Select(li => new NSDictionary("name", li.Text, "iso", li.CultureName)).ToArray()));
 
         [Export("availableLastPassTwoFactorTrustModes")]
         public NSArray AvailableLastPassTwoFactorTrustModes => availableLastPassTwoFactorTrustModes ?? (availableLastPassTwoFactorTrustModes = UIHelper.GetEnumValues<LastPassTwoFactorAuthenticationTrustMode>());

@@ -283,8 +283,7 @@ namespace Client.Views
                     // Only download results are handled; other result types are ignored here.
                     switch (result.CommandType) {
                         #region [ Download ]
-                        case ResultType.DownloadFile:
-                        case ResultType.DownloadFolder:
+                        case ResultType.Download:
                         {
                             if (result.Result != CompletionCode.Success) {
                                 RemoveProgress?.Invoke(result.Id); // error, remove the progress

@@ -80,6 +80,27 @@ namespace Client.Views
             return true;
         }
         
+        /// <summary>
+        /// Shows the template's permission for this right: its override and its roles.
+        /// </summary>
+        public void LoadPermissionInControls(Connection connection)
+        {
+            // A null connection leaves the controls empty.
+            if (connection is null)
+            {
+                ResetControls();
+                return;
+            }
+
+            var permission = connection.Template.GetPermissions(RoleRight);
+            roles = permission.Roles;
+            // The override choices are filled here, with the stored one active.
+            (cbSecurityRoleOverride.Model as ListStore)?.Clear();
+            cbSecurityRoleOverride.PopulateLocalized<SecurityRoleOverride>(value => value == permission.Override);
+            RefreshRoleLabel();
+            SetControlStates();
+        }
+
         public void SavePermissionFromControls(Connection connection)
         {
             // A null connection makes this a no-op.

@@ -62,7 +62,7 @@ namespace Client.Windows
 
 		public BackupHistoryWindow(ConnectionEngine engine, BackupHistoryMode mode) : base(engine)
         {
-			Translate(menu);
+			BuilderHelper.Translate(menu);
 			Mode = mode;
 
 			// File-export backups are read lazily in batches of 25 instead of all at once, and
@@ -71,9 +71,7 @@ namespace Client.Windows
 			{
 				listBackup.Columns[(int)MODEL_COLUMN_DATE].Visible = false;
 
-				lazyBackupLoader = new LazyLoader<BackupHistory>(25);
-
-				lazyBackupLoader.LoadFunc = () => BackupManager.GetBackupHistoryLazy(Engine.DataSource);
+				lazyBackupLoader = new LazyLoader<BackupHistory>(25) { LoadFunc = () => BackupManager.GetBackupHistoryLazy(Engine.DataSource) };
 
 				lazyBackupLoader.Finished += (sender, args) =>
 				{
@@ -248,7 +246,7 @@ namespace Client.Windows
 			{
 				// The last value starts every row unchecked for migration.
 				storeBackup.AppendValues(
-					Managers.ImageResources.GetSvgSmallImage(SvgNames.Favorites).ToPixbuf(),
+					Daldevel.RemoteDesktopManager.Managers.ImageResources.GetSvgSmallImage(SvgNames.Favorites).ToPixbuf(),
 					history.IDString,
 					$"{history.UtcDate.ToLocalTime().ToString(FormatManager.GetDateFormat(false))} {history.UtcDate.ToLocalTime().ToShortTimeString()}",
 					history.UserName,
@@ -276,10 +274,29 @@ namespace Client.Windows
 
 			foreach (var backup in SelectedBackupHistory)
 			{
-				BackupManager.StarBackupHistory(Engine, backup, !backup.Star);
+				BackupManager.StarBackupHistory(Engine.DataSource, backup, !backup.Star);
 			}
 
 			butRefresh.Click();
+		}
+
+		/// <summary>
+		/// Migrate mode: activating a row ticks or unticks it for migration.
+		/// </summary>
+		private void OnMigrateRowActivated(object sender, RowActivatedArgs args)
+		{
+			ITreeModel model = listBackup.Model;
+			TreePath path = args.Path;
+			if (model is TreeModelSort sort)
+			{
+				path = sort.ConvertPathToChildPath(path);
+				model = sort.Model;
+			}
+
+			if (model is ListStore store && store.GetIter(out TreeIter iter, path))
+			{
+				store.SetValue(iter, MODEL_COLUMN_ISSELECTED, !(store.GetValue(iter, MODEL_COLUMN_ISSELECTED) is bool selected && selected));
+			}
 		}
 
 		private void OnFavorite(object sender, EventArgs args)
@@ -305,7 +322,7 @@ namespace Client.Windows
             {
                 foreach(var backup in SelectedBackupHistory)
                 {
-                    BackupManager.SaveBackupHistoryNote(Engine, backup, noteWindow.Note);
+                    BackupManager.SaveBackupHistoryNote(Engine.DataSource, backup, noteWindow.Note);
                 }
 
                 butRefresh.Click();
@@ -346,7 +363,7 @@ namespace Client.Windows
 
 			foreach (var backupHistory in SelectedBackupHistory)
 			{
-				BackupManager.DeleteBackupHistory(Engine, backupHistory);
+				BackupManager.DeleteBackupHistory(Engine.DataSource, backupHistory);
 			}
 
 			butRefresh.Click();

@@ -253,9 +253,8 @@ namespace Client.Windows
                 return;
             }
 
-            // Groups are resolved first because the user lookup takes them as input.
-            allGroups ??= HubManager.GetGroupsForEntryPermissions(DataSource);
-            allUsers ??= HubManager.GetUsersForEntryPermissions(DataSource, allGroups);
+            allGroups ??= HubManager.GetGroupsForEntryPermissions(DataSource).ToDictionary(g => g.Id);
+            allUsers ??= HubManager.GetUsersForEntryPermissions(DataSource).ToDictionary(u => u.ID);
 
             RolesList.AddRange(allGroups.Values.Select(g => new UserRoleItem(g)));
             RolesList.AddRange(allUsers.Select(user => new UserRoleItem(user.Value, false)));

@@ -111,7 +111,7 @@ namespace Client.Windows
 
             // A port of 0 or less falls back to the connection type's default. If that is also 0
             // or less, the port scan is skipped and lblNoPort is shown.
-            this.resolvedPort = this.resolvedConnection.HostPort <= 0 ? ConnectionTypeManager.GetDefaultPort(this.Engine, this.resolvedConnection) : this.resolvedConnection.HostPort;
+            this.resolvedPort = this.resolvedConnection.HostPort <= 0 ? ConnectionTypeManager.GetDefaultPort(this.resolvedConnection) : this.resolvedConnection.HostPort;
 
             this.lblPortScan.Text = this.resolvedPort > 0 ? string.Format(UIResources.lblScanPortX, this.resolvedPort) : UIResources.lblScanPort; 
             this.lblNoPort.Visible = this.resolvedPort <= 0;

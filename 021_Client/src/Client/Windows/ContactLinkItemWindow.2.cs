@@ -49,6 +49,24 @@ namespace Client.Windows
             this.SetControlStates();
         }
 
+        /// <summary>
+        /// The window on the given engine: the contact list is that engine's contacts.
+        /// </summary>
+        public ContactLinkItemWindow(ConnectionEngine engine) : this(engine, CreateFromBuilder())
+        {
+        }
+
+        private ContactLinkItemWindow(ConnectionEngine engine, Builder builder) : base(engine,
+            builder.GetRawOwnedObject("ContactLinkItemWindow"))
+        {
+            builder.Autoconnect(this);
+            builder.Translate(this);
+
+            UIHelper.LoadContactSessions(this.cbContact, this.Engine);
+
+            this.SetControlStates();
+        }
+
         #endregion
 
         #region Properties

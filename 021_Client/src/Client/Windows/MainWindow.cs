@@ -33,6 +33,8 @@ using Drag = Gtk.Drag;
 using NavigationAccountView = Client.Views.Navigation.NavigationAccountView;
 using NavigationOpenedSessionsView = Client.Views.Navigation.NavigationOpenedSessionsView;
 using TrayiconManager = Client.Managers.TrayiconManager;
+using ShortcutManager = Client.Managers.ShortcutManager;
+using IFormConnectionContainer = Client.Interfaces.IFormConnectionContainer;
 
 namespace Client.Windows
 {
@@ -190,7 +192,7 @@ namespace Client.Windows
             _ => (null, null)
         };
 
-        public Connection[] CurrentConnections => CurrentConnectionsEx.Select(t => t.Connection).ToArray();
+        public Connection[] CurrentConnections => CurrentConnectionsEx.Select(t => t.CurrentConnection).ToArray();
 
         public ConnectionCollection CurrentConnectionsEx => (UIManager.ViewMode == ViewMode.Account ? LastViewModeBeforeAccount : UIManager.ViewMode) switch
         {
@@ -460,7 +462,7 @@ namespace Client.Windows
         /// Both IDs are needed to remove the message later. The context is keyed by the message
         /// text, so identical messages share one context.
         /// </summary>
-        public (uint ContextID, uint MessageID) PushStatusMessage(string message)
+        public (uint ContexID, uint MessageId) PushStatusMessage(string message)
         {
             uint contextID = statusBar.GetContextId(message);
             uint newMsgID = statusBar.Push(contextID, message);
@@ -570,7 +572,7 @@ namespace Client.Windows
 
         public void RefreshDashboard()
         {
-            EmbeddedViewManager.RefreshDashboard(EngineCurrencyManager.CurrentUIEngine, this);
+            EmbeddedViewManager.RefreshDashboard(this);
         }
 
         public void RefreshDataSources()
@@ -785,6 +787,22 @@ namespace Client.Windows
             TreeSource?.SelectConnections(connections, includeGroups);
         }
 
+        public void SelectConnections(Connection[] connections) => SelectConnections(connections, false);
+
+        public void BeginRename() => Source?.BeginRename();
+
+        /// <summary>
+        /// Whether local favorites are allowed shows or hides the favorites tab, as SetControlStates does.
+        /// </summary>
+        public void UpdateFavoritesAllowed() => SetControlStates();
+
+        /// <summary>
+        /// No search panel to show, as in the macOS main window controllers.
+        /// </summary>
+        public void ShowSearch(bool forceShow)
+        {
+        }
+
         /// <summary>
         /// An unknown ID leaves the current data source unchanged.
         /// </summary>
@@ -869,11 +887,11 @@ namespace Client.Windows
             // property restores the GTK default.
             if (OptionManager.Options.DisableMenuBarAccelKey)
             {
-                Settings.Default.MenuBarAccel = String.Empty;
+                Gtk.Settings.Default.MenuBarAccel = String.Empty;
             }
             else
             {
-                Settings.Default.ResetProperty("gtk-menu-bar-accel");
+                Gtk.Settings.Default.ResetProperty("gtk-menu-bar-accel");
             }
         }
 
@@ -919,7 +937,7 @@ namespace Client.Windows
         {
             BuilderHelper.Translate(this);
 
-            EmbeddedViewManager.RefreshDashboard(EngineCurrencyManager.CurrentUIEngine, this);
+            EmbeddedViewManager.RefreshDashboard(this);
            
             if (accountView != null && navigationStack.VisibleChild == accountView)
             {
@@ -1359,7 +1377,7 @@ namespace Client.Windows
 
                 timer.Enabled = true;
 
-                AutoOpenManager.Process(EngineCurrencyManager.DataSourceEngine);
+                AutoOpenManager.Process();
 
                 MainFormManager.CheckRegistration(EngineCurrencyManager.DataSourceEngine, true);
                 statusBar.RefreshLicenseLabel(EngineCurrencyManager.DataSourceEngine);
@@ -1781,7 +1799,7 @@ namespace Client.Windows
                 return;
             }
 
-            base.Application.Quit();
+            Gtk.Application.Quit();
         }
 
         /// <summary>

@@ -72,7 +72,7 @@ namespace Client.Windows
         /// Column -1 is the hidden column holding the DataSourceMessage object, appended last in
         /// OnRefreshMessage.
         /// </summary>
-        private DataSourceMessage[] CurrentMessages => WidgetUtils.GetSelectedValues<DataSourceMessage>(tvMessages, -1);
+        private DataSourceMessage[] CurrentMessages => WidgetUtils.GetSelectedValues<DataSourceMessage>(tvMessages, -1).ToArray();
 
         private DataSourceMessage CurrentMessage => WidgetUtils.GetSelectedValue<DataSourceMessage>(tvMessages, -1);
 

@@ -201,7 +201,7 @@ public class TerminalCommandPaletteWindow : BaseWindow
 		ActionManager.ExecuteMacroScriptTool(Engine,
 			currentTerminalConnection,
 			commandPaletteItem.Connection,
-			execMode: ExecuteMacroScriptMode.ConnectionAndTerminal);
+			mode: ExecuteMacroScriptMode.ConnectionAndTerminal);
 		Dispose();
 	}
 	

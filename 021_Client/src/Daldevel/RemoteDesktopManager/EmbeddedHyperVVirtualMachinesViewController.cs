@@ -555,7 +555,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 // A Windows host with no recorded version queries with Auto instead of None. Other
                 // OS values keep the stored version.
-                if (this.Connection.MetaInformation.OS == nameof(OperatingSystemType.Windows))
+                if (this.Connection.MetaInformation.OS == nameof(OSType.Windows))
                 {
                     if (this.Connection.MetaInformation.HyperVVersion == HyperVVersion.None)
                     {

@@ -380,7 +380,7 @@ namespace Daldevel.RemoteDesktopManager
 		void OnViewScript(NSObject sender)
 		{
 			// Shows the full upgrade script through the log file viewer.
-			Kernel.ActionService.ShowLogFile(ConnectionDataSource.Upgrader.DBScriptFullUpgrade);
+			Kernel.ActionService.ShowLogFile(ConnectionDataSource.Upgrader.DBScriptFullUpgrade, null, false, false);
 		}
 
 

@@ -619,7 +619,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // Folders are dropped even when their names match. The flat result is rebuilt into
                 // a tree by LoadConnectionList.
-                if (connection.ConnectionType != ConnectionType.CredentialEntryFolder)
+                if (connection.ConnectionType != ConnectionType.Group)
                 {
                     if (connection.NameExpanded.ToLowerInvariant().Contains(filter.ToLowerInvariant()))
                     {

@@ -42,6 +42,15 @@ namespace Daldevel.Server.Managers
         }
 
         /// <summary>
+        /// Why a password fails a password template: the template's minimums as its default complexity (Simple modes;
+        /// other modes have none), then the password's own counts.
+        /// </summary>
+        public static string GetWarningDetails(string password, PasswordConfiguration passwordTemplate)
+        {
+            return GetWarningDetails(password, passwordTemplate == null ? null : PasswordComplexityManager.PasswordTemplateToDefaultComplexity(passwordTemplate));
+        }
+
+        /// <summary>
         /// The counts of a password template's classes: letters and digits, then characters above ASCII (high ANSI),
         /// minus, space, underline and brackets apart from the other symbols; the template's custom and excluded
         /// characters are counted besides their class.

@@ -38,6 +38,21 @@ namespace Client.Views.BatchEditViews
 
         public bool IsReady { get; set; }
 
+        public BatchEditConnectionAssetSettingsView(ConnectionEngine engine, Connection connection) : base(engine, connection, Daldevel.RemoteDesktopManager.ConnectionEditMode.Batch)
+        {
+            OptionChangeManager.RegisterDispatcher(this);
+            notebook.AppendPage(connectionAssetSettingsSummaryView = new ConnectionAssetSettingsSummaryView(engine, Connection), new Label(Daldevel.RemoteDesktopManager.Properties.UIResources.lblSummary));
+            notebook.AppendPage(connectionAssetSettingsNetworkView = new ConnectionAssetSettingsNetworkView(engine, Connection), new Label(Daldevel.RemoteDesktopManager.Properties.UIResources.lblNetwork));
+            notebook.AppendPage(connectionAssetSettingsSoftwareView = new ConnectionAssetSettingsSoftwareView(engine, Connection), new Label(Daldevel.RemoteDesktopManager.Properties.UIResources.lblSoftware));
+            notebook.AppendPage(connectionAssetSettingsHardwareView = new ConnectionAssetSettingsHardwareView(engine, Connection), new Label(Daldevel.RemoteDesktopManager.Properties.UIResources.lblHardware));
+            notebook.AppendPage(connectionAssetSettingsContactView = new ConnectionAssetSettingsContactView(engine, Connection), new Label(Daldevel.RemoteDesktopManager.Properties.UIResources.lblContact));
+            notebook.AppendPage(connectionAssetSettingsPurchaseView = new ConnectionAssetSettingsPurchaseView(engine, Connection), new Label(Daldevel.RemoteDesktopManager.Properties.UIResources.lblPurchase));
+            notebook.AppendPage(connectionAssetSettingsNotesView = new ConnectionAssetSettingsNotesView(engine, Connection), new Label(Daldevel.RemoteDesktopManager.Properties.UIResources.lblNotes));
+
+            // Each page starts as its override box says; the boxes' toggles and Destroyed call the handlers below.
+            OnOverrideToggle(this, EventArgs.Empty);
+        }
+
         /// <summary>
         /// Forwards an option change to every notebook page that handles such changes, skipping the
         /// sender so the page that raised it is not notified again.

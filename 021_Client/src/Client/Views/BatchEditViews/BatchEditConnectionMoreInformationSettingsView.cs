@@ -102,6 +102,22 @@ namespace Client.Views.BatchEditViews
             LoadSettings();
         }
 
+        /// <summary>
+        /// The page on the given engine, with the same setup as the connection form.
+        /// </summary>
+        public BatchEditConnectionMoreInformationSettingsView(ConnectionEngine engine, Connection connection)
+            : base(engine, connection, ConnectionEditMode.Batch, GetGladePath())
+        {
+            // The labels for these two override boxes are composed from resources at runtime. The
+            // description and tags boxes keep the labels set in the builder file.
+            chkOverrideAlternateHosts.Label = string.Format(UIResources.lblOverrideX, UIResources.gbAlternateHost);
+            chkOverrideOther.Label = string.Format(UIResources.lblOverrideX, UIResources.lblOther);
+
+            // Settings load after the labels are set and the base class has bound the builder
+            // widgets.
+            LoadSettings();
+        }
+
         #endregion
 
         #region Base Class Overriden Methods

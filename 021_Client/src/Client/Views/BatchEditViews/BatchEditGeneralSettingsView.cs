@@ -103,7 +103,12 @@ namespace Client.Views.BatchEditViews
         #region Constructors
 
         public BatchEditGeneralSettingsView(Connection connection, string selectedGroup = null)
-            : base(connection, ConnectionEditMode.Batch)
+            : this(null, connection, selectedGroup)
+        {
+        }
+
+        public BatchEditGeneralSettingsView(ConnectionEngine engine, Connection connection, string selectedGroup = null)
+            : base(engine, connection, ConnectionEditMode.Batch)
         {
             CredentialDynamicValue = Connection.CredentialDynamicValue;
             CredentialDynamicDescription = Connection.CredentialDynamicDescription;

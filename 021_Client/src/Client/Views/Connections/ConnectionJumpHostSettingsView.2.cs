@@ -19,7 +19,11 @@ namespace Client.Views.Connections
         [UI]
         private readonly SpinButton spinTimeout;
 
-        public ConnectionJumpHostSettingsView(Connection connection) : base(connection)
+        public ConnectionJumpHostSettingsView(Connection connection) : this(null, connection)
+        {
+        }
+
+        public ConnectionJumpHostSettingsView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, Connection connection) : base(engine, connection)
         {
             // Timeout and agent options follow the jump-host check box through the group's main
             // toggle.

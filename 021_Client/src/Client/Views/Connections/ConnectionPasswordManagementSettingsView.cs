@@ -258,6 +258,14 @@ namespace Client.Views.Connections
             LoadSettings();
         }
 
+        /// <summary>
+        /// The page on the given engine, with the same setup as the connection form.
+        /// </summary>
+        public ConnectionPasswordManagementSettingsView(ConnectionEngine engine, Connection connection) : base(engine, connection)
+        {
+            LoadSettings();
+        }
+
         #region Implementation
 
         /// <summary>
@@ -373,7 +381,7 @@ namespace Client.Views.Connections
             potentialCredentials ??= CredentialTypeManager.GetCredentialResolved(
                 clonedConnection,
                 clonedConnection.CredentialConnectionID);
-            string password = potentialCredentials is not null ? potentialCredentials.Password : BusinessManager.ConnectionService.GetHostPassword(clonedConnection);
+            string password = potentialCredentials is not null ? potentialCredentials.Password : BusinessManager.ConnectionService.GetHostPassword(clonedConnection, true);
 
             // The forbidden-password check runs first and stops the save on its own, so neither
             // the complexity prompt nor the breach lookup is reached for a forbidden password. An

@@ -77,6 +77,13 @@ namespace Client.Views.Connections
         private readonly VPNConnectionAdvancedSettings advancedSettings;
         public bool EmbeddedMode { get; set; }
 
+        public ConnectionVPNSettingsView(ConnectionEngine engine, Connection connection) : base(engine, connection)
+        {
+            advancedSettings = new VPNConnectionAdvancedSettings();
+            advancedSettings.LoadFromConnection(Connection);
+            SetControlStates();
+        }
+
         /// <summary>
         /// The type can be chosen in every mode except Azure Bastion, and always for AzNetPeerVNet;
         /// never in view mode.

@@ -37,6 +37,14 @@ public class ConnectionWakeOnLanSettingsView : BaseConnectionSettingsView
         LoadSettings();
     }
 
+    /// <summary>
+    /// The page on the given engine, with the same setup as the connection form.
+    /// </summary>
+    public ConnectionWakeOnLanSettingsView(ConnectionEngine engine, Connection connection) : base(engine, connection, ConnectionEditMode.Edition)
+    {
+        LoadSettings();
+    }
+
     public override bool SaveInConnection(Connection connectionToSave)
     {
         connectionToSave.WakeOnLANBroadcastIPAddress = txtLanBroadcastIp.Text;
@@ -71,7 +79,7 @@ public class ConnectionWakeOnLanSettingsView : BaseConnectionSettingsView
 
         switch (window.Run())
         {
-            case (int)WindowResponse.Ok:
+            case (int)ResponseType.Apply:
                 port = window.Port;
                 butPort.Label = port == DEFAULT_PORT
                     ? UIResources.lblDefault
@@ -79,7 +87,7 @@ public class ConnectionWakeOnLanSettingsView : BaseConnectionSettingsView
                 break;
             // The second extra button resets to the window's default port rather than reading
             // window.Port.
-            case (int)WindowResponse.OtherButton1:
+            case (int)ResponseType.Accept:
                 port = window.DefaultPort;
                 butPort.Label = UIResources.lblDefault;
                 break;

@@ -28,7 +28,7 @@ using Key = Gdk.Key;
 using Menu = Gtk.Menu;
 using MenuItem = Gtk.MenuItem;
 using Task = System.Threading.Tasks.Task;
-using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using AboutCommands = Client.Properties.CommandResources;
 
 namespace Client.Views.Controls
@@ -62,7 +62,7 @@ namespace Client.Views.Controls
             {
                 if (srcContext.SelectedAction != DragAction.Copy)
                 {
-                    var messageResult = UIService.ShowConfirmationMessage(MsgResources.DoYouReallyWantToMoveThisSelection);
+                    var messageResult = Kernel.UIService.ShowConfirmationMessage(MsgResources.DoYouReallyWantToMoveThisSelection);
                     if (!messageResult)
                     {
                         return;

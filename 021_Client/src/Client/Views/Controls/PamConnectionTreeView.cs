@@ -446,8 +446,8 @@ namespace Client.Views.Controls
             {
                 var conn = model.GetValue(iter, 2) as Connection;
                 // Returning true stops the walk at the first account whose PAM id equals the view
-                // model's id rendered as text. Nothing happens when no row matches.
-                if (conn == null || conn.PAM.Id != account.Id?.ToString()) return false;
+                // model's id. Nothing happens when no row matches.
+                if (conn == null || conn.PAM.Id != account.Id) return false;
 
                 connection = conn;
                 return true;
@@ -481,7 +481,7 @@ namespace Client.Views.Controls
         private TreeIter AddNode(string text)
         {
             return ConnectionStore.AppendValues(
-                ImageResources.GetSvgSmallImage(SvgNames.Root, palette: ImagePaletteType.Custom).ToPixbuf(),
+                ImageResources.GetSvgSmallImage(SvgNames.Root, imagePaletteType: ImagePaletteType.Custom).ToPixbuf(),
                 text,
                 new StringTag(text),
                 true
@@ -616,6 +616,8 @@ namespace Client.Views.Controls
         {
             SelectConnection(connection, false);
         }
+
+        public void SelectConnections(Connection[] connections) => SelectConnections(connections, false);
 
         public void SelectConnections(Connection[] connections, bool includeGroups = false)
         {
@@ -934,7 +936,7 @@ namespace Client.Views.Controls
 
             TreeIter toInsert = store.AppendValues(
                 root,
-                ImageResources.GetSvgSmallImage(SvgNames.Folder, palette: ImagePaletteType.Custom).ToPixbuf(),
+                ImageResources.GetSvgSmallImage(SvgNames.Folder, imagePaletteType: ImagePaletteType.Custom).ToPixbuf(),
                 text,
                 new StringTag(groupName),
                 true

@@ -337,7 +337,7 @@ namespace Client.Views.Controls
 
         private void OnSearchMenu(object sender, EventArgs args)
         {
-            var menu = new SearchMenu(EngineCurrencyManager.CurrentUIEngine);
+            var menu = new SearchMenu();
             menu.Popup();
         }
         

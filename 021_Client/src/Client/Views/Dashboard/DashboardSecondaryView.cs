@@ -736,7 +736,7 @@ namespace Client.Views.Dashboard
             }
             else
             {
-                if (!OfflineManager.IsSupported(engine))
+                if (!engine.OfflineModeAvailable())
                 {
                     return RootDashboardOverviewManager.GenerateHtml(engine, false, false, false);
                 }
@@ -757,7 +757,7 @@ namespace Client.Views.Dashboard
 
         private static bool HasAttachmentAccess(ConnectionEngine engine, Connection connection)
         {
-            return !IsExternalRepository(connection) && engine.Security.CanViewAttachment(connection);
+            return !IsExternalRepository(connection) && engine.Role.CanViewAttachment(connection);
         }
 
         private static bool HasConfluenceAccess(ConnectionEngine engine, Connection connection)

@@ -112,7 +112,10 @@ namespace Client.Views.Embedded
 
         public void LoadConnectionViews(IConnectionSource source)
         {
-            this.SecondaryView?.LoadConnectionViews(source);
+            // The secondary view takes the engine of the view the source shows, as the engine-less calls do.
+            ConnectionEngine engine = null;
+            EngineCurrencyManager.AssertNotNull(ref engine, source);
+            this.SecondaryView?.LoadConnectionViews(engine, source);
         }
 
         /// <summary>
@@ -142,7 +145,7 @@ namespace Client.Views.Embedded
 
                 // Port forwarding and terminal entries skip the support check; a VPN skips it only
                 // when the VPN manager supports its VPN kind.
-                if (connection != null && connection.ConnectionType != ConnectionType.PortForwarding && connection.ConnectionType != ConnectionType.Terminal)
+                if (connection != null && connection.ConnectionType != ConnectionType.PortForward && connection.ConnectionType != ConnectionType.Terminal)
                 {
                     if (connection.ConnectionType != ConnectionType.VPN || !VPNManager.IsSupported(connection.VPN))
                     {
@@ -288,7 +291,7 @@ namespace Client.Views.Embedded
             }
 
             this.actionList.Source = UIManager.FrmMain.TreeSource;
-            this.actionList.RefreshActionButtons();
+            this.actionList.RefreshActionButtons(new ConnectionControlStates(this.actionList.Source));
         }
 
         private void AddInSplitView(Gtk.Widget view)
@@ -303,7 +306,7 @@ namespace Client.Views.Embedded
         {
             if (this.SecondaryView == null)
             {
-                this.SecondaryView = new DashboardSecondaryView();
+                this.SecondaryView = new DashboardSecondaryView(EngineCurrencyManager.CurrentUIEngine);
                 this.AddInSplitView(this.SecondaryView);
             }
             

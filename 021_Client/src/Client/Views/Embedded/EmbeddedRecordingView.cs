@@ -2,6 +2,7 @@ using Client.Views.DetailViews;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
@@ -31,10 +32,10 @@ namespace Client.Views.Embedded
             this.Connection = connection;
             // The list is built in Setup rather than in the constructor so it uses the connection
             // given at setup.
-            this.ConnectionRecordingListView = new ConnectionRecordingListView(Connection);
+            this.ConnectionRecordingListView = new DetailViews.ConnectionRecordingListView(Connection.EngineOrDefault(), Connection);
             this.Add(this.ConnectionRecordingListView);
             return true;
         }
-        private ConnectionRecordingListView ConnectionRecordingListView { get; set; }
+        private DetailViews.ConnectionRecordingListView ConnectionRecordingListView { get; set; }
     }
 }

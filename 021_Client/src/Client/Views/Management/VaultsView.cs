@@ -164,7 +164,7 @@ public class VaultsView : SecurityManagementView
         // possible data loss. Any other choice reloads the list and discards the edits.
         if (!SelectedVault.RepositorySettings.IsVersionCompatible)
         {
-            Tuple<bool, int> repositoryPrompt = UIManager.ShowGenericCommandLinkPrompt(ImageResources.WarningLarge, MsgResources.UpdatedUsingMoreRecentVersion, new[]
+            var repositoryPrompt = UIManager.ShowGenericCommandLinkPrompt(ImageResources.WarningLarge, MsgResources.UpdatedUsingMoreRecentVersion, new[]
                                                                                        {
                                                                                            MsgResources.DiscardCurrentChanges,
                                                                                            MsgResources.ContinueWithPossibleDataLoss

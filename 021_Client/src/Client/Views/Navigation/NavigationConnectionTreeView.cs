@@ -191,13 +191,13 @@ namespace Client.Views.Navigation
                     if (this is Gtk.Box)
                     {
                         this.boxDataSourceSelector.Visible = true;
-                        (this as Gtk.Box)?.ReorderChild(this.boxDataSourceSelector,0);
+                        ((object)this as Gtk.Box)?.ReorderChild(this.boxDataSourceSelector,0);
                     }
                     break;
                 // Any other location puts the selector last, at index Children.Length - 1.
                 default:
                     this.boxDataSourceSelector.Visible = true;
-                    (this as Gtk.Box)?.ReorderChild(this.boxDataSourceSelector, this.Children.Length - 1);
+                    ((object)this as Gtk.Box)?.ReorderChild(this.boxDataSourceSelector, this.Children.Length - 1);
                     break;
             }
         }

@@ -67,8 +67,8 @@ namespace Client.Views.Navigation
 			var source = OptionExtension.GlobalVaultFilter switch
 			{
 				GlobalVaultConnectionType.Contacts => GlobalConnectionManager.GlobalVaultDataSource.Engine.GlobalContactsWithGroups,
-				GlobalVaultConnectionType.Scripts => GlobalConnectionManager.GlobalVaultDataSource.Engine.GlobalMacroScriptToolsWithGroups,
-				GlobalVaultConnectionType.VPN => GlobalConnectionManager.GlobalVaultDataSource.Engine.GlobalVPNsWithGroups,
+				GlobalVaultConnectionType.ScriptTools => GlobalConnectionManager.GlobalVaultDataSource.Engine.GlobalMacroScriptToolsWithGroups,
+				GlobalVaultConnectionType.VPNs => GlobalConnectionManager.GlobalVaultDataSource.Engine.GlobalVPNsWithGroups,
 
 				_ => GlobalConnectionManager.GlobalVaultDataSource.Engine.Connections
 			};

@@ -61,7 +61,7 @@ namespace Client.Views.Navigation
             List<Connection> connections;
 
             // Under this policy a user sees only credential entries plus groups.
-            if (Engine.IsUser && PolicyManager.Policy.OnlyAllowCredentialsInPrivateVault)
+            if (Engine.IsPrivate && PolicyManager.Policy.OnlyAllowCredentialsInPrivateVault)
             {
                 connections = Engine.CredentialsAndCredentialDataEntries.ToList();
                 connections.AddRange(Engine.Groups);

@@ -47,7 +47,7 @@ namespace Client.Views.Navigation
 		/// With no selection this is the default tuple, so CurrentConnection is null.
 		/// </summary>
 		public (ConnectionEngine Engine, Connection Connection) CurrentConnectionEx => CurrentConnectionsEx.FirstOrDefault();
-		public Connection[] CurrentConnections => CurrentConnectionsEx.Select(t => t.Connection).ToArray();
+		public Connection[] CurrentConnections => CurrentConnectionsEx.Select(t => t.CurrentConnection).ToArray();
 		/// <summary>
 		/// Only the tree view's selection is read. The tiles count only because the selection
 		/// handlers copy tile selection into the tree.
@@ -136,6 +136,8 @@ namespace Client.Views.Navigation
 		{
 			SelectConnection(connection, false);
 		}
+
+		public void SelectConnections(Connection[] connections) => SelectConnections(connections, false);
 
 		public void SelectConnections(Connection[] connections, bool includeGroups = false)
 		{

@@ -251,7 +251,7 @@ namespace Client.Windows.ConnectionSettings
 
                 if ((ConnectionDefinitionManager.IsSessionType(Connection) || ConnectionDefinitionManager.IsContactType(Connection) || ConnectionDefinitionManager.IsDataEntryType(Connection)))
                 {
-                    if (SubConnectionManager.IsSupported(null) && this.ConnectionEditMode == ConnectionEditMode.Default && !ConnectionDefinitionManager.IsPlaylistType(Connection) && !ConnectionDefinitionManager.IsSyncType(Connection) && Connection.ConnectionType != ConnectionType.Root)
+                    if (SubConnectionManager.IsSupported && this.ConnectionEditMode == ConnectionEditMode.Default && !ConnectionDefinitionManager.IsPlaylistType(Connection) && !ConnectionDefinitionManager.IsSyncType(Connection) && Connection.ConnectionType != ConnectionType.Root)
                     {
                         this.AddPage(new ConnectionSubConnectionsSettingsView(Engine, connection), UIResources.gbSubConnections, Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.SubConnection)));
                     }

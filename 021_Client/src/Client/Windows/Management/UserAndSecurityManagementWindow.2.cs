@@ -197,7 +197,7 @@ namespace Client.Windows.Management
 	     
 	        // Assumes the newest sidebar row belongs to the page just added, with its label as the
 	        // first child. The label is stored so its count can be updated later.
-	        var rows = sidebar.GetAllChildrenOfType<ListBoxRow>();
+	        var rows = sidebar.GetAllChildrenOfType<ListBoxRow>().ToArray();
             if(((Container)rows[rows.Length-1]).Children[0] is Label label) pageTitles.Add(name, label);
             
 	        view.PageName = name;

@@ -82,7 +82,7 @@ public partial class SelectGroupWindow : BaseModalDialog
         };
 
         cbVaultSelection.ClearStore();
-        if (Engine.IsUser)
+        if (Engine.IsPrivate)
         {
             var engineUser = Engine.UserEngine;
             var rep = engineUser.Repository;
@@ -163,7 +163,7 @@ public partial class SelectGroupWindow : BaseModalDialog
         // Collapses everything, including the temporary groups expanded above, before selecting
         // the loaded group.
         treeVault.CollapseAll();
-        treeVault.SelectGroup(group);
+        treeVault.SelectGroup(group, ConnectionRootType.Group);
 
         butCurrentGroup.Visible = showCurrentGroupButton;
     }
@@ -186,7 +186,7 @@ public partial class SelectGroupWindow : BaseModalDialog
     void OnCurrentGroup(object sender, EventArgs args)
     {
         // Returns the selection to the group passed to the last LoadConnectionList.
-        treeVault.SelectGroup(loadedGroup);
+        treeVault.SelectGroup(loadedGroup, ConnectionRootType.Group);
     }
 }
 

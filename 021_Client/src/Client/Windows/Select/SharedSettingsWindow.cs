@@ -47,9 +47,9 @@ namespace Client.Windows.Select
 
             // The keys come from nameof on the preference members, so renaming a member changes
             // the stored key. The same expressions appear in OnOk.
-            chkTreeViewHideArchivedEntries.Active = SharedSettingsManager.GetValue<bool>(nameof(Daldevel.RemoteDesktopManager.Utils.Constants.DataEntryPreference.TreeViewHideArchivedEntries), user);
-            chkTreeViewHideDisabledEntries.Active = SharedSettingsManager.GetValue<bool>(nameof(Daldevel.RemoteDesktopManager.Utils.Constants.DataEntryPreference.TreeViewHideDisabledEntries), user);
-            chkTreeViewHideExpiredEntries.Active = SharedSettingsManager.GetValue<bool>(nameof(Daldevel.RemoteDesktopManager.Utils.Constants.DataEntryPreference.TreeViewHideExpiredEntries), user);
+            chkTreeViewHideArchivedEntries.Active = SharedSettingsManager.GetValue<bool>(nameof(OptionManager.Options.TreeViewHideArchivedEntries), user);
+            chkTreeViewHideDisabledEntries.Active = SharedSettingsManager.GetValue<bool>(nameof(OptionManager.Options.TreeViewHideDisabledEntries), user);
+            chkTreeViewHideExpiredEntries.Active = SharedSettingsManager.GetValue<bool>(nameof(OptionManager.Options.TreeViewHideExpiredEntries), user);
             cbWebBrowserExtensionMode.PopulateLocalized(mode => mode == SharedSettingsManager.GetValue<WebBrowserExtensionMode>(nameof(WebBrowserExtensionMode), user), new[] { WebBrowserExtensionMode.None }, null);
             // The literal "PamAutoCheckIn" must match the key written in OnOk.
             cbAutoCheckInPAM.PopulateLocalized(SharedSettingsManager.GetValue<PamAutomaticCheckIn>("PamAutoCheckIn", user), [PamAutomaticCheckIn.OnAutomaticCheckIn], new()
@@ -72,13 +72,13 @@ namespace Client.Windows.Select
         {
             var settings = new[]
             {
-                SharedSettingsManager.CreateSetting<bool>(nameof(Daldevel.RemoteDesktopManager.Utils.Constants.DataEntryPreference.TreeViewHideArchivedEntries), chkTreeViewHideArchivedEntries.Active),
-                SharedSettingsManager.CreateSetting<bool>(nameof(Daldevel.RemoteDesktopManager.Utils.Constants.DataEntryPreference.TreeViewHideDisabledEntries), chkTreeViewHideDisabledEntries.Active),
-                SharedSettingsManager.CreateSetting<bool>(nameof(Daldevel.RemoteDesktopManager.Utils.Constants.DataEntryPreference.TreeViewHideExpiredEntries), chkTreeViewHideExpiredEntries.Active),
+                SharedSettingsManager.CreateSetting<bool>(nameof(OptionManager.Options.TreeViewHideArchivedEntries), chkTreeViewHideArchivedEntries.Active),
+                SharedSettingsManager.CreateSetting<bool>(nameof(OptionManager.Options.TreeViewHideDisabledEntries), chkTreeViewHideDisabledEntries.Active),
+                SharedSettingsManager.CreateSetting<bool>(nameof(OptionManager.Options.TreeViewHideExpiredEntries), chkTreeViewHideExpiredEntries.Active),
                 SharedSettingsManager.CreateSetting<PamAutomaticCheckIn>("PamAutoCheckIn", cbAutoCheckInPAM.GetSelectedValue<PamAutomaticCheckIn>(-1))
             };
 
-            SharedSettingsManager.SaveSettings(Engine, settings);
+            SharedSettingsManager.SaveSettings(settings, Engine);
         }
 
         #endregion

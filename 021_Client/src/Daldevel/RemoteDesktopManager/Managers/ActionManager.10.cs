@@ -506,19 +506,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			}
 		}
 
-		public static void ViewPamDashboard(ConnectionEngine engine)
-		{
-			EmbeddedViewManager.FocusPamDashboard(engine);
-		}
-
 		public static void ViewSharedConnectionLogs()
 		{
 			EmbeddedViewManager.FocusSharedConnectionLogs();
-		}
-
-		public static void ViewAdministrationLogs(ConnectionEngine engine)
-		{
-			EmbeddedViewManager.FocusAdministrationLogs(engine);
 		}
 
 		public static void ViewConnectionHistory(ConnectionEngine engine, Connection currentConnection, bool isRevertAllowed = true)
@@ -556,11 +546,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			}
 
 			return DoRefreshConnection(engine, source, connection);
-		}
-
-		public static void ShowKeyAgentManager()
-		{
-			UIManager.ShowKeyAgentManager();
 		}
 
 		private static void AddLoginWeb(ConnectionEngine engine, IConnectionSource source)

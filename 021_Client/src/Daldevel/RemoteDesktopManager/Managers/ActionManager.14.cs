@@ -195,21 +195,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             OfflineManager.BackgroundSyncVaults(engine, repositories, mode);
         }
 		
-		public static void ShowChangeHistory()
-		{
-			UpdateManager.ShowLatestVersionInfo();
-		}
-
-		public static void ShowProductInsights()
-		{
-			WebBrowserManager.OpenExternal("https://redirection.vendor.example/blog-products");
-		}
-
-		public static void ShowWhatsNew(ConnectionEngine engine, bool force = false)
-		{
-			WhatsNewManager.CheckForNewVersion(engine, force);
-		}
-
 		public static void ShowPrivilegedSessionMonitoring(ConnectionEngine engine)
 		{
 			EngineCurrencyManager.AssertNotNull(ref engine);

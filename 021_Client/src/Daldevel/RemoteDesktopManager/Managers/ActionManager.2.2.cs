@@ -221,19 +221,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static void ImportFromNetworkScan()
-        {
-            using (ImportNetworkScanWindow frm = new ImportNetworkScanWindow())
-            {
-                frm.Run();
-            }
-        }
-
-        public static void ApplicationLogs()
-        {
-            EmbeddedViewManager.OpenEmbeddedLogView();
-        }
-
         /// <summary>
         /// First-time setup. The finally block runs even when the dialog is cancelled or throws.
         /// Onboarding is therefore never offered again, and the data-source startup prompts are
@@ -322,29 +309,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             UIManager.FrmMain.RefreshView(true);
-        }
-
-        public static void BeginCustomFavoriteFolderRename(ITreeConnectionSource source)
-        {
-            if (source == null)
-            {
-                return;
-            }
-
-            if (source.IsConnectionRootSelected)
-            {
-                return;
-            }
-
-            if (ConnectionStateManager.IsCheckedOutByOtherUser(source.CurrentConnectionWithGroup) ||
-                !ConnectionStateManager.IsRequiredCheckOutFulfilled(source.CurrentConnectionWithGroup))
-            {
-                return;
-            }
-
-            DoRefreshBeforeEditEntry(source);
-
-           source.BeginRename();
         }
 
         /// <summary>
@@ -588,30 +552,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return EngineCurrencyManager.EngineOrDefault(currentConnection).Security.CanViewPassword(currentConnection);
-        }
-
-        /// <summary>
-        /// Any credential descriptor that disallows copying credentials or copying the domain
-        /// blocks a custom copy. Entries without a descriptor fall through to the
-        /// sensitive-information check.
-        /// </summary>
-        public static bool CanCopyCustom(Business.Connection connection)
-        {
-            if (!ConnectionTypeService.IsSupported(connection))
-            {
-                return false;
-            } 
-            
-            var credentialDescriptor = CredentialTypeManager.Find(connection);
-            if (credentialDescriptor != null)
-            {
-                if (!credentialDescriptor.SupportCopyCredentials || !credentialDescriptor.SupportCopyDomain)
-                {
-                    return false;
-                }
-            }
-
-            return EngineCurrencyManager.EngineOrDefault(connection).Role.CanViewSensitiveInformation(connection);
         }
 
         public static bool CanCopyDomain(Business.Connection currentConnection, ConnectionEngine engine)

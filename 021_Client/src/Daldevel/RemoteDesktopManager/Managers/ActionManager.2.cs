@@ -305,15 +305,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             source.BeginRename();
         }
 
-        public static void DeleteFavoriteCustomFolder(ITreeConnectionSource source)
-        {
-            // The view is refreshed only when the folder delete reports success.
-            if (!Daldevel.RemoteDesktopManager.Business.FavoriteCustomFolderManager.DeleteFolder(source.CurrentSelectedCustomFolder))
-                return;
-
-            UIManager.FrmMain.RefreshView(true);
-        }
-
         public static void BeginCustomFavoriteFolderRename(ConnectionEngine engine, ITreeConnectionSource source)
         {
             if (source == null)

@@ -347,26 +347,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static void ChangePassword()
-        {
-            BaseConnectionDataSource dataSource = ConnectionManager.DataSource;
-            // Only advanced data sources that allow password changes show the dialog.
-            if (!dataSource.IsAdvancedDataSource || !dataSource.Security.IsChangePasswordAllowed)
-            {
-                return;
-            }
-
-            UIManager.ShowChangePassword(ConnectionManager.DataSource.Security, null, ConnectionManager.DataSource.Context.User.UserEntity.UserSecurity.ServerUserType == ServerUserType.Builtin, true);
-        }
-
-        public static void ChangeSavedCredential(IConnectionSource source)
-        {
-        }
-
-        public static void ChangeSavedHostName(IConnectionSource source)
-        {
-        }
-
         public static bool CheckTypeSupported(ConnectionType connectionType)
         {
             return !ConnectionManager.DataSource.IsExpired || UIManager.ShowExpiredSubscriptionMessage();
@@ -788,14 +768,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ConnectionStateManager.RefreshConnectionStates(engine);
             ((IMainForm)UIManager.FrmMain).RefreshDashboard();
             UIManager.RefreshView();
-        }
-
-        public static void ClearApplicationPasswordState()
-        {
-            // Both account fields are cleared before the control states are recomputed.
-            OptionManager.Options.DaldevelAccountUsername = null;
-            OptionManager.Options.DaldevelAccountApplicationPassword = null;
-            ((IMainForm)UIManager.FrmMain).SetControlStates();
         }
 
         public static void ClearOfflineCache(BaseConnectionDataSource baseConnectionDataSource, Action<string> report = null)

@@ -331,11 +331,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         #region Online Account
 
-        public static void EditRDMOAccount()
-        {
-            TrackingManager.OpenUrl("https://portal.vendor.example/profile", TrackingManager.CampaignCloud, null, null, null);
-        }
-
         #endregion
 
         #region Markdown

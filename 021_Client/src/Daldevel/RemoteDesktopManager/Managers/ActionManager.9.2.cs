@@ -51,13 +51,6 @@ public static partial class ActionManager
         return window.Run() == (int)ResponseType.Ok ? window.Repository : null;
     }
 
-    public static bool SignInRDMOAccount(bool forceLucidPrompt = false)
-    {
-        CloudManager.Login(forceLucidPrompt);
-        UIManager.FrmMain.SetControlStates();
-        return CloudManager.IsLogged;
-    }
-
     public static void ShowAdvancedSearch()
     {
         // An open advanced search window is focused instead of opening a second one.
@@ -153,25 +146,6 @@ public static partial class ActionManager
         UIManager.FrmMain.SetControlStates();
     }
 
-    public static void ShowQuickSearch()
-    {
-        if (LockService.IsLocked)
-        {
-            return;
-        }
-
-        // The quick search window is created once and reused; the method does nothing while the
-        // app is locked.
-        if (UIManager.QuickSearchWindow == null)
-        {
-            UIManager.QuickSearchWindow = new QuickSearchWindow();
-        }
-
-        UIManager.QuickSearchWindow.Show();
-        UIManager.QuickSearchWindow.GrabFocus();
-        UIManager.QuickSearchWindow.Present();
-    }
-
     public static void ToggleRibbonMenu()
     {
         OptionManager.Options.Style = OptionManager.Options.Style == WindowUIStyle.Ribbon ? WindowUIStyle.Legacy : WindowUIStyle.Ribbon;
@@ -192,30 +166,6 @@ public static partial class ActionManager
         // A response of 1 counts as confirmation; any other result, including closing the window,
         // returns false.
         return frmConfirm.Run() == 1;
-    }
-
-    public static void UpdateDocument(IConnectionSource source)
-    {
-        if (source.CurrentConnection == null)
-        {
-            return;
-        }
-
-        if (source.CurrentConnection.Document.DocumentDataMode == DocumentDataMode.External)
-        {
-            return;
-        }
-
-        UIManager.ShowOpenPanel(DocumentTypeService.GetFilter(source.CurrentConnection), false, (filenames) =>
-        {
-            if (ArrayUtils.IsNullOrEmpty(filenames))
-            {
-                return;
-            }
-
-            ConnectionManager.UpdateDocument(source.CurrentConnection, filenames[0]);
-            source.RefreshView();
-        });
     }
 
     public static void UserGroupsManagement()
@@ -381,24 +331,6 @@ public static partial class ActionManager
     public static void ViewConnections(ConnectionContent connectionContent, string svgName, string title)
     {
         UIManager.ShowSelectEntry(PrivateConnectionManager.IsCurrent ? EngineCurrencyManager.PrivateVaultEngine.FindConnections(connectionContent) : EngineCurrencyManager.DataSourceEngine.FindConnections(connectionContent), title, ImageResources.GetSvgLargeImage(svgName, ImagePaletteType.MenuGroupConnections));
-    }
-
-    public static void ViewCustomFields(Connection connection, ConnectionEngine engine)
-    {
-        if (connection == null)
-        {
-            return;
-        }
-
-        connection = ActionManager.DoRefreshBeforeCopyFromEntry(null, connection);
-
-        if (!ActionManager.CanCopyCustom(connection))
-        {
-            return;
-        }
-
-        using var frmCustomFields = new ViewCustomFieldsWindow(connection);
-        frmCustomFields.Run();
     }
 
     public static void ViewPassword(Connection currentConnection, ConnectionEngine engine, bool refresh = true)
@@ -800,35 +732,4 @@ public static partial class ActionManager
         return currentConnections.Where(connection => !OpenedConnectionManager.IsOpened(connection)).ToArray();
     }
 
-    private static void CopyConnectionCustom(Connection connection, int index)
-    {
-        string credential = string.Empty;
-        string credentialName = string.Empty;
-
-        // Index 0 to 2 maps to custom fields 1 to 3; any other index copies an empty string under
-        // an empty name.
-        switch (index)
-        {
-            case 0:
-                credential = connection.MetaInformation.GetCustomField1ValueOrSensitive();
-                // A field without a title is named by its default label in the copy record.
-                credentialName = string.IsNullOrEmpty(connection.MetaInformation.CustomField1Title) ? UIResources.gbCustomField1 : connection.MetaInformation.CustomField1Title;
-                break;
-            case 1:
-                credential = connection.MetaInformation.GetCustomField2ValueOrSensitive();
-                credentialName = string.IsNullOrEmpty(connection.MetaInformation.CustomField2Title) ? UIResources.gbCustomField2 : connection.MetaInformation.CustomField2Title;
-                break;
-            case 2:
-                credential = connection.MetaInformation.GetCustomField3ValueOrSensitive();
-                credentialName = string.IsNullOrEmpty(connection.MetaInformation.CustomField3Title) ? UIResources.gbCustomField3 : connection.MetaInformation.CustomField3Title;
-                break;
-        }
-
-        // The copy is recorded and the notification shown only when the clipboard copy succeeds.
-        if (ClipboardManager.Copy(credential))
-        {
-            DataEntryConnectionTypeService.TouchCopyCustomData(connection, credentialName);
-            TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.CustomFieldCopiedInTheClipboard, ImageResources.RibbonCopyPasswordLarge, false, null);
-        }
-    }
 }

@@ -699,16 +699,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             OpenConnections(engine, OpenConnectionMode.Normal, source, source.IsGroupSelected);
         }
 
-        public static void ShowAcademy()
-        {
-            TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteAcademy, TrackingManager.CampaignHelp);
-        }
-
-        public static void ShowBlog()
-        {
-            TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteFollowUsBlog, TrackingManager.CampaignHelp);
-        }
-
         public static void ShowForum()
         {
             TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteForum, TrackingManager.CampaignHelp);
@@ -722,11 +712,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void ShowHome()
         {
             TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteHome, TrackingManager.CampaignHelp);
-        }
-
-        public static void ShowRequestFeature()
-        {
-            TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteRequestFeature, TrackingManager.CampaignHelp);
         }
 
         public static void SwitchToConnectionRepository(ConnectionEngine engine, Connection currentConnection, bool changeViewMode = true)

@@ -111,5 +111,67 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void BrowseContacts(ConnectionEngine engine, Gtk.ComboBox cbContacts, ContactConnectionType contactConnectionType, bool allowAdd = true, Connection[] connections = null)
             => BrowseContacts(cbContacts, allowAdd, connections ?? engine?.Contacts, contactConnectionType);
+
+        // The action states' forms (the engine first; the states also take some as method groups).
+        public static void AddToLocalFavorite(ConnectionEngine engine, IConnectionSource source) => AddToLocalFavorite(source);
+
+        public static void EditEntriesGeneralSettings(ConnectionEngine engine, IConnectionSource source) => EditEntriesGeneralSettings(source);
+
+        public static void EditEntriesSessionTypeSettings(ConnectionEngine engine, IConnectionSource source) => EditEntriesSessionTypeSettings(source);
+
+        public static void EditEntriesAsset(ConnectionEngine engine, IConnectionSource source) => EditEntriesAsset(source);
+
+        public static void EditEntriesUserSpecificSettings(ConnectionEngine engine, IConnectionSource source) => EditEntriesUserSpecificSettings(source);
+
+        public static void ExportConnectionToRDP(ConnectionEngine engine, IConnectionSource source) => ExportConnectionToRDP(source);
+
+        public static void ResetAllSavedCredentials(ConnectionEngine engine, IConnectionSource source) => ResetAllSavedCredentials(source);
+
+        public static void ResetAllSavedPasswords(ConnectionEngine engine, IConnectionSource source) => ResetAllSavedPasswords(source);
+
+        public static void SelectAndOpen(ConnectionEngine engine, IConnectionSource source) => SelectAndOpen(source);
+
+        public static void CloseConnection(ConnectionEngine engine, IConnectionSource source) => CloseConnection(source);
+
+        public static bool CopyHostName(ConnectionEngine engine, Connection[] connections) => CopyHostName(connections);
+
+        public static void CopyCustomField(ConnectionEngine engine, Connection connection, int index) => CopyCustomField(connection, index, engine);
+
+        public static void DeleteConnections(ConnectionEngine engine, IConnectionSource source) => DeleteConnections(source);
+
+        public static void CreateGroupShortcut(ConnectionEngine engine, IConnectionSource source) => CreateGroupShortcut(source);
+
+        public static ExportDocumentResult ExportDocumentAs(ConnectionEngine engine, Connection connection, bool openFolder = true) => ExportDocumentAs(connection, openFolder);
+
+        public static void ExportDocumentationToMarkdown(ConnectionEngine engine, IConnectionSource source, bool exportAll = false) => ExportDocumentationToMarkdown(source, exportAll);
+
+        public static void EditBusinessUnits(ConnectionEngine engine, Guid? businessUnitID = null) => EditBusinessUnits(businessUnitID);
+
+        public static void UpdateDocument(ConnectionEngine engine, IConnectionSource source) => UpdateDocument(source);
+
+        public static void ShowQuickSearch(ConnectionEngine engine) => ShowQuickSearch();
+
+        public static void ViewCustomFields(ConnectionEngine engine, Connection connection) => ViewCustomFields(connection, engine);
+
+        public static bool SignInRDMOAccount(ConnectionEngine engine, bool forceLucidPrompt = false) => SignInRDMOAccount(forceLucidPrompt);
+
+        public static void BeginCustomFavoriteFolderRename(ConnectionEngine engine, Forms.ITreeConnectionSource source) => BeginCustomFavoriteFolderRename(source);
+
+        public static bool EditConnection(ConnectionEngine engine, IConnectionSource source) => EditConnection(source);
+
+        public static void ExecuteEntry(ConnectionEngine engine, Connection connection) => ExecuteEntry(connection, OpenConnectionMode.Default, null, engine);
+
+        public static ConnectionResult OpenConnections(ConnectionEngine engine, Connection[] currentConnections, OpenConnectionMode openConnectionMode, IConnectionSource source, bool checkOpenedConnection = false)
+            => OpenConnections(currentConnections, openConnectionMode, source, checkOpenedConnection);
+
+        public static void EditMyPersonalPrivateKey(ConnectionEngine engine) => EditMyPersonalPrivateKey();
+
+        public static bool CanViewPasswordHistory(ConnectionEngine engine, Connection connection) => CanViewPasswordHistory(connection);
+
+        public static bool SwitchConnectionRepository(ConnectionEngine engine, Connection currentConnection, bool changeViewMode = true) => SwitchConnectionRepository(currentConnection, changeViewMode);
+
+        public static bool SelectConnection(ConnectionEngine engine, string connectionId) => SelectConnection(connectionId);
+
+        public static void ResolveSensitivesAndPasswords(ConnectionEngine engine, Connection[] connections) => ResolveSensitivesAndPasswords(connections, engine);
     }
 }

@@ -53,16 +53,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /* Applications */
-        public static void AddApplicationPassword()
-        {
-            // The dialog's result is not checked, so control states are refreshed however it
-            // closes.
-            using (var dialog = new Windows.DaldevelAccountApplicationPasswordPrompt())
-            {
-                dialog.Run();
-                UIManager.FrmMain.SetControlStates();
-            }
-        }
 
         /* Credentials */
         public static void AddCredential(ConnectionEngine engine, IConnectionSource source, bool refresh)

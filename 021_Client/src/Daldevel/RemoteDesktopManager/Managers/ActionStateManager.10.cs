@@ -146,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // excluded unless CanCheckOutPam applies.
                 return checkOutState ?? (checkOutState = new ActionState()
                 {
-                    Visible = (source, states) => (!states.IsRootSelected && SupportCheckOut(states) && !states.ContainsCurrentUserCheckOut && states.ContainsCheckOutReadyEntry && states.CanCheckOutChildLegacyConnectionManually && !states.IsPam && !states.IsSealed) || states.CanCheckOutPam,
+                    Visible = (source, states) => (!states.IsRootSelected && SupportCheckOut(states) && !states.ContainsCurrentUserCheckOut && states.ContainsCheckOutReadyEntry(states.Engine) && states.CanCheckOutChildLegacyConnectionManually && !states.IsPam && !states.IsSealed) || states.CanCheckOutPam,
                     Enabled = (source, states) => AllowEnabled(states),
                     Command = (engine, source) =>
                     {
@@ -331,7 +331,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             return;
                         }
 
-                        UIService.ShowMyAccountSettings(engine, MyAccountSettingsType.VaultSecurityQuestion);
+                        Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.VaultSecurityQuestion, engine);
                     }
 
                 });
@@ -396,7 +396,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // outside the global vault, with sub-connections supported.
                 return parentState ?? (parentState = new ActionState()
                 {
-                    Visible = (source, states) => states.HasValidConnection && !states.IsRootSelected && !states.IsGroupSelected && states.IsSubConnectionable && SubConnectionManager.IsSupported() && !IsGlobalVault(states) && states.CanEdit,
+                    Visible = (source, states) => states.HasValidConnection && !states.IsRootSelected && !states.IsGroupSelected && states.IsSubConnectionable && SubConnectionManager.IsSupported && !IsGlobalVault(states) && states.CanEdit,
 
                     Enabled = (source, states) => AllowEnabled(states) && states.HasValidConnection && IsActionAllowedByCheckOut(states) && IsActionAllowedInOfflineMode(states) && states.CanEdit,
 

@@ -308,7 +308,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                              && states.IsTypeAvailable
                                              && states.Feature.SessionMenu.IsSupported,
                     Enabled = (_, states) => states.IsRDMUsableEvenOffline,
-                    Command = (engine, source) => { ActionManager.DuplicateConnection(engine, source); }
+                    Command = (engine, source) => { ActionManager.Clone(source); }
                 };
             }
         }
@@ -418,7 +418,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     Visible = (_, states) => SupportDataSourceSettings(states)
                                              && states.Engine.Role.HasAccess(SecurityRoleDataSourceRight.Preferences),
                     Enabled = (_, states) => AllowEnabled(states) && IsNotReadOnlyMode(states),
-                    Command = (engine, _) => { ActionManager.DataSourceSystemSettings(engine); }
+                    Command = (engine, _) => { ActionManager.EditDataSourceSettings(); }
                 };
             }
         }
@@ -437,7 +437,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     Visible = (_, states) => SupportSecurity(states) && states.Engine.Context.IsAdministrator && states.Engine.DataSource.Security.IsDataSourcePermissionsSupported,
                     Enabled = (_, states) => AllowEnabled(states) && IsNotReadOnlyMode(states),
-                    Command = (_, _) => { ActionManager.DataSourceSystemPermissions(); }
+                    Command = (_, _) => { ActionManager.EditDataSourcePermissions(); }
                 };
             }
         }
@@ -457,7 +457,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     Visible = (_, states) => SupportUsers(states)
                                              && states.Engine.Role.HasAccess(SecurityRoleDataSourceRight.Users),
                     Enabled = (_, states) => AllowEnabled(states) && SupportSecurity(states) && IsNotReadOnlyMode(states),
-                    Command = (engine, _) => { ActionManager.UsersManagement(engine); }
+                    Command = (engine, _) => { ActionManager.EditUsers(); }
                 };
             }
         }
@@ -477,7 +477,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     Visible = (_, states) => SupportRoles(states)
                                              && states.Engine.Role.HasAccess(SecurityRoleDataSourceRight.Roles),
                     Enabled = (_, states) => AllowEnabled(states) && SupportSecurity(states) && IsNotReadOnlyMode(states),
-                    Command = (engine, _) => { ActionManager.UserGroupsManagement(engine); }
+                    Command = (engine, _) => { ActionManager.EditSecurityGroups(); }
                 };
             }
         }
@@ -499,7 +499,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                              && states.Engine.DataSource is not null
                                              && states.Engine.DataSource.Security.IsRepositoryManagementSupported,
                     Enabled = (_, states) => AllowEnabled(states) && SupportSecurity(states) && IsNotReadOnlyMode(states),
-                    Command = (engine, _) => { ActionManager.VaultsManagement(engine); }
+                    Command = (engine, _) => { ActionManager.EditRepositories(); }
                 };
             }
         }

@@ -474,7 +474,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     Command = (_, _) =>
                     {
-                        UIManager.ShowSSHKeyGenerator();
+                        ActionManager.ShowSShKeyGenerator();
                     }
                 };
             }

@@ -103,7 +103,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static ActionState ViewLogState => viewLogState ??= new ActionState()
         {
-            Command = (_, _) => ActionManager.ApplicationLogs()
+            Command = (_, _) => ActionManager.ViewApplicationLog()
         };
 
         internal static ActionState UpdateDocumentState => updateDocumentState ??= new ActionState()

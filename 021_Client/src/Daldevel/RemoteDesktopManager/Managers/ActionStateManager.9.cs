@@ -176,7 +176,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					Enabled = (source, states) => IsGlobalLogEnabled(states),
 					Command = (engine, source) =>
 					{
-						ActionManager.ViewSharedConnectionLogs();
+						ActionManager.ViewLogGlobal();
 					}
 				});
 			}

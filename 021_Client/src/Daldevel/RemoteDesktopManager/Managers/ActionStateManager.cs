@@ -300,7 +300,7 @@ internal static partial class ActionStateManager
                     // The feature event is recorded before the dialog is shown, so it is already
                     // logged even if showing the dialog throws.
                     AnalyticsManager.AddFeatureEvent(FeatureType.Profile, "About", "", "");
-                    UIManager.ShowAbout();
+                    ActionManager.ShowAbout();
                 }
             };
         }
@@ -359,7 +359,7 @@ internal static partial class ActionStateManager
                 Enabled = (_, states) => (!RegistrationManager.IsLimitedMode(states.Engine) && !FavoriteManager.IsCurrent && !SELROVIAConnectionManager.IsCurrent),
                 Command = (engine, _) =>
                 {
-                    ActionManager.ShowMultiVaultSearch(engine);
+                    ActionManager.ShowMultiVaultAdvancedSearch();
                 }
             };
         }

@@ -77,11 +77,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         #region Properties
 
         /// <summary>
-        /// Lists only dashboards that report Ready, so callers never get one still loading.
-        /// </summary>
-        public static IPAMDashboard[] ActivePamDashboards => children.Where(c => c.EmbeddedView is IPAMDashboard && ((IPAMDashboard)c.EmbeddedView).Ready).Select(c => (IPAMDashboard)c.EmbeddedView).ToArray();
-
-        /// <summary>
         /// Returns a snapshot copy. Callers such as Close and CloseAllEmbeddedView can then remove
         /// from children while looping without breaking the enumeration.
         /// </summary>
@@ -359,31 +354,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static void ConnectionDidChange(IConnectionSource source)
-        {
-            // Each phase is timed separately. The stopwatch may be null, hence the
-            // null-conditional disposes.
-            var sw = DebugStopwatchManager.Create("LoadConnectionDetails");
-            try
-            {
-                RefreshDashboard(source);
-            }
-            finally
-            {
-                sw?.Dispose();
-            }
-
-            sw = DebugStopwatchManager.Create("Finally");
-            try
-            {
-                UIManager.FrmMain.SetControlStates();
-            }
-            finally
-            {
-                sw?.Dispose();
-            }
-        }
-
         public static void Duplicate(Connection connection)
         {
             if (connection == null)
@@ -581,16 +551,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return notebook;
         }
 
-        public static bool IsConnectionFocused(Connection connection)
-        {
-            if (GetCurrentTabContainer().CurrentPageWidget is IFormConnectionContainer container && container.IsConnected)
-            {
-                return container.EmbeddedView?.Connection == connection;
-            }
-
-            return false;
-        }
-
         public static bool IsUndocked(Window window)
         {
             return undockedWindows.Contains(window);
@@ -630,11 +590,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 menu.Popup();
             }
-        }
-
-        public static void RefreshDashboard(IConnectionSource source)
-        {
-            Dashboard?.RefreshDashboard(source);
         }
 
         public static void TranslateDashboard()
@@ -806,25 +761,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             embeddedContainer.Dispose();
         }
 
-        /// <summary>
-        /// Picks the notebook whose window has focus and which holds the focused widget. It falls
-        /// back to the main notebook when none matches, so the result is non-null once
-        /// MainTabContainer is set.
-        /// </summary>
-        private static Notebook GetCurrentTabContainer()
-        {
-            return tabContainers.FirstOrDefault(n =>
-            {
-                var window = WidgetUtils.GetParentOfType<Window>(n);
-                if (window != null && window.HasToplevelFocus && WidgetUtils.IsChildFocused(n))
-                {
-                    return true;
-                }
-
-                return false;
-            }) ?? MainTabContainer;
-        }
-
         private static QueryTooltipHandler GetCustomTooltipHandler(IEmbeddedView embeddedView)
         {
             return (_, args) =>
@@ -838,8 +774,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         #region Widgets
-
-        public static EmbeddedThumbnailOverview ThumbnailOverview { get; private set; }
 
         public static EmbeddedSharedConnectionLogsView SharedConnectionLogsView { get; set; }
 
@@ -860,13 +794,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void CloseDashboard()
         {
             WidgetUtils.SwitchParent(Dashboard, null);
-        }
-
-        public static void CloseThumbnailOverview()
-        {
-            MainTabContainer?.Remove(ThumbnailOverview);
-            ThumbnailOverview.Dispose();
-            ThumbnailOverview = null;
         }
 
         /// <summary>
@@ -1104,40 +1031,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
         }
 
-        public static void OpenDashboard()
-        {
-            if (!OptionManager.Options.ShowDashboardSectionPane)
-            {
-                return;
-            }
-
-            // The dashboard is reused across calls. It is only re-inserted, always at position 0,
-            // when it has been detached (see CloseDashboard).
-            if (Dashboard == null)
-            {
-                Dashboard = new EmbeddedDashboardView { Visible = true };
-            }
-
-            if (Dashboard.Parent == null)
-            {
-                MainTabContainer?.InsertPage(Dashboard, new TabHeader(UIResources.lblDashboard, ImageResources.RibbonDashboardSmall), position: 0);
-            }
-
-            if (MainTabContainer != null)
-            {
-                MainTabContainer.CurrentPage = 0;
-            }
-        }
-
-        public static void OpenThumbnailOverview()
-        {
-            // Always creates a new overview at index 1 without checking for an existing one.
-            // CloseThumbnailOverview expects it to be set.
-            ThumbnailOverview = new EmbeddedThumbnailOverview { Visible = true };
-            var tabTitle = UIResources.gbThumbnailsOverview;
-            MainTabContainer.InsertPage(ThumbnailOverview, new TabHeader(tabTitle, ImageResources.RibbonThumbnailsSmall), position: 1);
-        }
-
         public static void OpenUpdateAvailable(Version newVersion, string versionHistoryUrl, bool includeBeta, bool autoOpen = true)
         {
             if (UpdateAvailableView != null)
@@ -1183,30 +1076,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MainTabContainer.InsertPage(LogFileView, header, position: 1);
             // Selects index 1 because the page was just inserted there.
             MainTabContainer.CurrentPage = 1;
-        }
-
-        public static void SelectPage(Widget w)
-        {
-            SelectPage(w.GetType());
-        }
-
-        /// <summary>
-        /// Selects the first page of exactly the given runtime type. A derived type does not match,
-        /// and nothing changes when there is no match.
-        /// </summary>
-        public static void SelectPage(Type type)
-        {
-            foreach (var widget in MainTabContainer.Children)
-            {
-                if (widget.GetType() != type)
-                {
-                    continue;
-                }
-
-                var num = MainTabContainer.PageNum(widget);
-                MainTabContainer.CurrentPage = num;
-                return;
-            }
         }
 
         public static void OpenEmbeddedForm(Connection currentConnection, Widget widget)

@@ -7,6 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     using global::Client.Views.Embedded;
     using Daldevel.RemoteDesktopManager.Properties;
     using Gtk;
+    using IPAMDashboard = global::Client.Interfaces.IPAMDashboard;
 
     /// <summary>
     /// The GTK windows' side of EmbeddedViewManager: the notebooks that hold the session tabs (the
@@ -22,6 +23,27 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static Notebook mainTabContainer;
 
         private static EmbeddedDashboardView dashboard;
+
+        private static EmbeddedThumbnailOverview thumbnailOverview;
+
+        /// <summary>
+        /// Picks the notebook whose window has focus and which holds the focused widget. It falls
+        /// back to the main notebook when none matches, so the result is non-null once
+        /// MainTabContainer is set.
+        /// </summary>
+        private static Notebook GetCurrentTabContainer()
+        {
+            return tabContainers.FirstOrDefault(n =>
+            {
+                var window = WidgetUtils.GetParentOfType<Window>(n);
+                if (window != null && window.HasToplevelFocus && WidgetUtils.IsChildFocused(n))
+                {
+                    return true;
+                }
+
+                return false;
+            }) ?? EmbeddedViewManager.MainTabContainer;
+        }
 
         extension(EmbeddedViewManager)
         {
@@ -198,6 +220,104 @@ namespace Daldevel.RemoteDesktopManager.Managers
             public static bool IsUndocked(global::Client.Interfaces.IEmbeddedView view)
             {
                 return (view as Widget)?.Toplevel is Window window && undockedWindows.Contains(window);
+            }
+
+            /// <summary>
+            /// Lists only dashboards that report Ready, so callers never get one still loading.
+            /// </summary>
+            public static IPAMDashboard[] ActivePamDashboards => EmbeddedViewManager.Children.Where(c => c.EmbeddedView is IPAMDashboard && ((IPAMDashboard)c.EmbeddedView).Ready).Select(c => (IPAMDashboard)c.EmbeddedView).ToArray();
+
+            public static void RefreshDashboard(IConnectionSource source)
+            {
+                EmbeddedViewManager.Dashboard?.RefreshDashboard(source);
+            }
+
+            public static void ConnectionDidChange(IConnectionSource source)
+            {
+                // Each phase is timed separately. The stopwatch may be null, hence the
+                // null-conditional disposes.
+                var sw = DebugStopwatchManager.Create("LoadConnectionDetails");
+                try
+                {
+                    RefreshDashboard(source);
+                }
+                finally
+                {
+                    sw?.Dispose();
+                }
+
+                sw = DebugStopwatchManager.Create("Finally");
+                try
+                {
+                    UIManager.FrmMain.SetControlStates();
+                }
+                finally
+                {
+                    sw?.Dispose();
+                }
+            }
+
+            public static bool IsConnectionFocused(Business.Connection connection)
+            {
+                if (GetCurrentTabContainer().CurrentPageWidget is global::Client.Interfaces.IFormConnectionContainer container && container.IsConnected)
+                {
+                    return container.EmbeddedView?.Connection == connection;
+                }
+
+                return false;
+            }
+
+            /// <summary>
+            /// The navigation views' form. The built dashboard reads the engine from its source, so
+            /// this hands on to the source form.
+            /// </summary>
+            public static void ConnectionDidChange(ConnectionEngine engine, IConnectionSource source) => ConnectionDidChange(source);
+
+            public static void CloseThumbnailOverview()
+            {
+                EmbeddedViewManager.MainTabContainer?.Remove(EmbeddedViewManager.ThumbnailOverview);
+                EmbeddedViewManager.ThumbnailOverview.Dispose();
+                EmbeddedViewManager.ThumbnailOverview = null;
+            }
+
+            public static EmbeddedThumbnailOverview ThumbnailOverview
+            {
+                get => thumbnailOverview;
+                private set => thumbnailOverview = value;
+            }
+
+            public static void OpenDashboard()
+            {
+                if (!OptionManager.Options.ShowDashboardSectionPane)
+                {
+                    return;
+                }
+
+                // The dashboard is reused across calls. It is only re-inserted, always at position 0,
+                // when it has been detached (see CloseDashboard).
+                if (EmbeddedViewManager.Dashboard == null)
+                {
+                    EmbeddedViewManager.Dashboard = new EmbeddedDashboardView { Visible = true };
+                }
+
+                if (EmbeddedViewManager.Dashboard.Parent == null)
+                {
+                    EmbeddedViewManager.MainTabContainer?.InsertPage(EmbeddedViewManager.Dashboard, new TabHeader(UIResources.lblDashboard, ImageResources.RibbonDashboardSmall), position: 0);
+                }
+
+                if (EmbeddedViewManager.MainTabContainer != null)
+                {
+                    EmbeddedViewManager.MainTabContainer.CurrentPage = 0;
+                }
+            }
+
+            public static void OpenThumbnailOverview()
+            {
+                // Always creates a new overview at index 1 without checking for an existing one.
+                // CloseThumbnailOverview expects it to be set.
+                EmbeddedViewManager.ThumbnailOverview = new EmbeddedThumbnailOverview { Visible = true };
+                var tabTitle = UIResources.gbThumbnailsOverview;
+                EmbeddedViewManager.MainTabContainer.InsertPage(EmbeddedViewManager.ThumbnailOverview, new TabHeader(tabTitle, ImageResources.RibbonThumbnailsSmall), position: 1);
             }
         }
     }

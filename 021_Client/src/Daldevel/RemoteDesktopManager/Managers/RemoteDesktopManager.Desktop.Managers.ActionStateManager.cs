@@ -399,7 +399,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ConnectionIsPamCredential(states) == false
                    && IsOTPCredentialConnection(states) == false
                    && IsNotLimitedMode(states)
-                   && states.Engine.Security.CanCopyCustom(states.ConnectionWithGroup);
+                   && ActionManager.CanCopyCustom(states.ConnectionWithGroup);
         }
 
         private static bool ConnectionIsPamCredential(ConnectionControlStates states)
@@ -429,8 +429,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static bool IsActionAllowedInOfflineMode(ConnectionControlStates states)
         {
             // Equivalent to "online, or the entry is allowed offline". When offline, only entries
-            // approved by IsEntryAllowedInOfflineMode pass.
-            return (states.IsEntryAllowedInOfflineMode(states.Engine) && states.Engine.IsOffline) || states.Engine.IsOffline == false;
+            // approved by IsAllowOffline pass.
+            return (states.IsAllowOffline(states.Engine) && states.Engine.IsOffline) || states.Engine.IsOffline == false;
         }
 
         private static bool IsAddSupported(ConnectionControlStates states)

@@ -90,38 +90,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static AdvancedSearchWindow AdvancedSearchWindow { get; set; }
         public static QuickSearchWindow QuickSearchWindow { get; set; }
 
-        /// <summary>
-        /// Picks the tree for whichever vault manager is current, checking private, then global,
-        /// then PAM, falling back to the combined tree. Returns null before the main form exists.
-        /// </summary>
-        public static ITreeConnectionSource CurrentTreeConnectionSource
-        {
-            get
-            {
-                if (FrmMain == null)
-                {
-                    return null;
-                }
-
-                if (PrivateConnectionManager.IsCurrent)
-                {
-                    return FrmMain.PersonalConnectionSource;
-                }
-
-                if (GlobalConnectionManager.IsCurrent)
-                {
-                    return FrmMain.GlobalConnectionSource;
-                }
-
-                if (PamVaultManager.IsCurrent)
-                {
-                    return FrmMain.PamConnectionSource;
-                }
-
-                return FrmMain.CurrentAllConnectionTree;
-            }
-        }
-
         public static ILinuxMainForm FrmMain { get; set; }
 
         public static bool IsShowGroupDetails => true;
@@ -782,13 +750,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 authenticationPage.Dispose();
             }
-        }
-
-        public static DialogResult ShowItemTypeSelection(Connection connection)
-        {
-            return ShowYesNoCancelMessage(ImageResources.ApplicationRDMLarge,
-                string.Format(Properties.MsgResources.PleaseChooseEitherToCreateASubConnectionOfXOrANewSession,
-                    connection.GetNameExpanded()), Properties.UIResources.butNewSubConnection, Properties.UIResources.butNewEntry, Properties.UIResources.lblCancel);
         }
 
         public static ILogOpenConnectionComment ShowLogOpenConnectionComment(string connectionName, bool isRequired,bool isRequiredTicket, bool isOpenCredentialComment = false)

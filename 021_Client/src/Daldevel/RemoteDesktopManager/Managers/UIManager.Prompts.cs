@@ -28,6 +28,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 return Kernel.UIService.ShowLoginPassword(title, icon, passwordLabel, host, isHideResponse, isMasterPassword, silentOnStartup, promptForSecurityToken, enableDontAskAgain);
             }
+
+            public static bool ShowChangePassword(Business.DataSources.SecuritySubDataSource securitySubDataSource, Business.Entities.UserEntity user = null, bool isCustomUser = false, bool canCancel = true)
+            {
+                return Kernel.UIService.ShowChangePassword(securitySubDataSource, user, isCustomUser, canCancel);
+            }
+
+            public static void ShowKeyAgentManager()
+            {
+                Kernel.UIService.ShowKeyAgentManager();
+            }
         }
     }
 }

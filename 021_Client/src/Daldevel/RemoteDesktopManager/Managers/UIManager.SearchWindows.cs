@@ -2,6 +2,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     using AdvancedSearchWindow = global::Client.Windows.Search.AdvancedSearchWindow;
     using MultiVaultSearchWindow = global::Client.Windows.Search.MultiVaultSearchWindow;
+    using QuickSearchWindow = global::Client.Windows.Search.QuickSearchWindow;
+    using HandbookSearchWindow = global::Client.Windows.Handbook.HandbookSearchWindow;
 
     /// <summary>
     /// The GTK search windows that are open, one of each kind, as static extension members of the core
@@ -12,6 +14,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static AdvancedSearchWindow advancedSearchWindow;
 
         private static MultiVaultSearchWindow multiVaultSearchWindow;
+
+        private static QuickSearchWindow quickSearchWindow;
+
+        private static HandbookSearchWindow frmHandbookSearch;
 
         extension(UIManager)
         {
@@ -25,6 +31,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 get => multiVaultSearchWindow;
                 set => multiVaultSearchWindow = value;
+            }
+
+            public static QuickSearchWindow QuickSearchWindow
+            {
+                get => quickSearchWindow;
+                set => quickSearchWindow = value;
+            }
+
+            public static HandbookSearchWindow FrmHandbookSearch
+            {
+                get => frmHandbookSearch;
+                set => frmHandbookSearch = value;
             }
         }
     }

@@ -66,11 +66,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         private static readonly Stack<Window> parents = new Stack<Window>();
         /// <summary>
-        /// Windows hidden by MinimizeOtherWindows, shown again and forgotten by
-        /// RestoreOtherWindows.
-        /// </summary>
-        private static readonly List<Window> minimizedWindows = new List<Window>();
-        /// <summary>
         /// Depth of nested BeginUpdate calls. It is touched without the lock, so only call it from
         /// the UI thread.
         /// </summary>
@@ -164,8 +159,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
         }
-
-        public static bool StartMinimized { get; set; }
 
         public static Theme Theme
         {
@@ -390,31 +383,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static void MinimizeOtherWindows(IMainForm mainForm)
-        {
-            var topLevels = Window.ListToplevels();
-            // Windows are hidden rather than iconified. Windows hidden by an earlier call are no
-            // longer visible, so they are not added twice.
-            foreach (var toplevel in topLevels)
-            {
-                if (toplevel.Visible && toplevel != mainForm)
-                {
-                    toplevel.Visible = false;
-                    minimizedWindows.Add(toplevel);
-                }
-            }
-        }
-
-        public static void RestoreOtherWindows()
-        {
-            // After the loop the list is emptied, so a second restore does nothing.
-            foreach (var window in minimizedWindows)
-            {
-                window.Visible = true;
-            }
-            minimizedWindows.Clear();
-        }
-
         public static void RegisterModalWindow(Window window)
         {
             parents.Push(window);
@@ -580,16 +548,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static void MinimizeApplication()
-        {
-            // Minimizing only locks the application, and only when that option is on and it is not
-            // already locked.
-            if (OptionManager.Options.AutoLockOnMinimize && !LockService.IsLocked)
-            {
-                LockService.Lock();
-            }
-        }
-
         public static void RefreshView()
         {
             RefreshView(false);
@@ -633,23 +591,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             finally
             {
                 window.Dispose();
-            }
-        }
-        
-        public static Business.PamTeamFolderViewModel SelectPamTeamFolder(Business.PamTeamFolderViewModel current, Business.PamTeamFolderViewModel[] teamFolders, bool showFavorites = false)
-        {
-            using (var window = new SelectPamTeamFolderWindow(showFavorites))
-            {
-                window.LoadData(teamFolders, false);
-                window.TeamFolder = current;
-
-                var result = window.Run();
-                if (result != (int)ResponseType.Ok)
-                {
-                    return null;
-                }
-
-                return window.TeamFolder;
             }
         }
         
@@ -977,20 +918,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static System.Data.DataRow ShowSelectFromList(System.Data.DataTable table, ColumnBinding[] bindings, string title = null, Image image = null)
-        {
-            using (var window = new SelectFromListWindow(table, bindings, title, image))
-            {
-                var response = window.Run();
-                if (response != (int) ResponseType.Ok)
-                {
-                    return null;
-                }
-
-                return window.CurrentRow;
-            }
-        }
-
         public static ISelectPasswordListEntryResult ShowSelectPasswordListEntry(IEnumerable<PasswordListItem> passwords, Connection owner, Connection credential)
         {
             // A null sequence is shown as an empty list.
@@ -1090,24 +1017,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
         
-        public static void ShowTreeViewColumnChooser(ListViewInfo listViewInfo, ConnectionTreeView treeView)
-        {
-            using (var window = new TreeViewColumnChooserWindow(listViewInfo))
-            {
-                if (window.Run() != (int) ResponseType.Ok)
-                {
-                    return;
-                }
-
-                // Chosen columns are not applied in the medium thumbnail view.
-                if (ViewMode == ViewMode.ThumbnailMedium)
-                {
-                    return;
-                }
-            
-                treeView?.UpdateTreeViewColumns(window.ChosenColumns);
-            }
-        }
 
         public static DialogResult ShowCertificatePrompt(X509Certificate2 cert, X509Chain chain = null)
         {
@@ -1335,30 +1244,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ShowYesNoQuestionMessage(ImageResources.GetSvgLargeImage(SvgNames.Help, ImagePaletteType.Blue, ImageEffect.None), message, UIResources.butOk, UIResources.lblCancel); 
         }
 
-        public static int ShowActionsMessage(Daldevel.Drawing.Image image, string message, params string[] buttons)
-        {
-            return ShowActionsMessageWithInformativeText(image, message, null, buttons);
-        }
-
-        public static int ShowActionsMessageWithInformativeText(Daldevel.Drawing.Image image, string message, string informativeText, params string[] buttons)
-        {
-            return ShowActionsMessageWithInformativeText(image, message, informativeText, false, buttons);
-        }
-
-        /// <summary>
-        /// Returns the zero-based index of the pressed button, in the order the buttons were
-        /// passed. With Yes, No and Cancel, closing the window returns 2 and so reads as Cancel.
-        /// </summary>
-        public static int ShowActionsMessageWithInformativeText(Daldevel.Drawing.Image image, string message, string informativeText, bool vertical, params string[] buttons)
-        {
-            using (var dialog = new ActionsMessageDialog(image, message, vertical, buttons) { InformativeText = informativeText})
-            {
-                var result = dialog.Run();
-
-                // closing the dialog counts as choosing the last button.
-                return  result == (int)ResponseType.DeleteEvent ? buttons.Length - 1 : result;
-            }
-        }
 
         public static int ShowFeedbackNotification(List<FeedbackEntity> feedbackEntities)
         {
@@ -2160,27 +2045,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             finally
             {
                 window.Dispose();
-            }
-        }
-
-        public static void ShowLogFile(string text, string fileName, bool scrollToEnd, bool canClear)
-        {
-            if (string.IsNullOrEmpty(text) && System.IO.File.Exists(FileManager.LogFileName))
-            {
-                text = Daldevel.Hub.Interoperability.Common.FileUtils.ReadAllText(FileManager.LogFileName);
-            }
-            
-            // Enable shows the text in a viewer. LogAndEventException and LogOnly open the
-            // application logs instead. Any other setting shows nothing.
-            if (OptionManager.Options.LocalLogRecord == LocalLogRecordType.Enable)
-            {
-                var window = new ViewLogWindow(text, fileName, scrollToEnd, canClear);
-                window.Run();
-                window.Dispose();
-            }
-            if (OptionManager.Options.LocalLogRecord == LocalLogRecordType.LogAndEventException || OptionManager.Options.LocalLogRecord == LocalLogRecordType.LogOnly)
-            {
-                ActionManager.ApplicationLogs();
             }
         }
 

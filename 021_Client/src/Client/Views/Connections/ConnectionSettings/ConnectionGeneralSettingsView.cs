@@ -248,7 +248,12 @@ namespace Client.Views.Connections.ConnectionSettings
 		#pragma warning restore 169
 
 		public ConnectionGeneralSettingsView(Connection connection, ConnectionEditMode connectionEditMode, bool isNew, string selectedGroup = null)
-		: base(connection, connectionEditMode)
+		: this(null, connection, connectionEditMode, isNew, selectedGroup)
+		{
+		}
+
+		public ConnectionGeneralSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode, bool isNew, string selectedGroup = null)
+		: base(engine, connection, connectionEditMode)
 		{
 			// For a duplicate we need to create a new ID
 			this.IsNew = isNew;

@@ -26,7 +26,11 @@ namespace Client.Views.Connections.CredentialSettings
 
         private const int COMBOBOX_COLUMN_TEXT = 0;
 
-        public CredentialGeneralSettingsView(Connection connection, ConnectionEditMode connectionEditMode, string selectedGroup = null) : base(connection, connectionEditMode)
+        public CredentialGeneralSettingsView(Connection connection, ConnectionEditMode connectionEditMode, string selectedGroup = null) : this(null, connection, connectionEditMode, selectedGroup)
+        {
+        }
+
+        public CredentialGeneralSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode, string selectedGroup = null) : base(engine, connection, connectionEditMode)
         {
             // Replaces the builder combo with an autocomplete wrapper around the same native
             // handle.

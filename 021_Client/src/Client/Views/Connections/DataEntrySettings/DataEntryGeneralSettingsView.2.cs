@@ -32,7 +32,12 @@ namespace Client.Views.Connections.DataEntrySettings
 		[Builder.Object] private readonly ListStore monitorStore;
 
 		public DataEntryGeneralSettingsView(Connection connection, ConnectionEditMode connectionEditMode, string selectedGroup = null)
-			: base(connection, connectionEditMode)
+			: this(null, connection, connectionEditMode, selectedGroup)
+		{
+		}
+
+		public DataEntryGeneralSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode, string selectedGroup = null)
+			: base(engine, connection, connectionEditMode)
 		{
 			// Replaces the builder-created combo with an autocomplete wrapper over the same native
 			// handle, so the field must be reassigned before any other use.

@@ -15,7 +15,12 @@ namespace Client.Views.Connections.EventsSettings
         private readonly Notebook notebook;
 
         public ConnectionEventsSettingsView(Connection connection)
-            : base(connection, Daldevel.RemoteDesktopManager.ConnectionEditMode.Edition)
+            : this(null, connection)
+        {
+        }
+
+        public ConnectionEventsSettingsView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, Connection connection)
+            : base(engine, connection, Daldevel.RemoteDesktopManager.ConnectionEditMode.Edition)
         {
             ////Notebook
             this.notebook.AppendPage(new ConnectionEventsSettingsBeforeOpenView(this.Connection), new Label(UIResources.lblBeforeConnect));

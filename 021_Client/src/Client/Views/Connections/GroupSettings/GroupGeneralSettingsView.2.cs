@@ -132,7 +132,12 @@ namespace Client.Views.Connections.GroupSettings
         #endregion
 
         public GroupGeneralSettingsView(Business.Connection connection, ConnectionEditMode connectionEditMode,
-            bool isNew) : base(connection, connectionEditMode)
+            bool isNew) : this(null, connection, connectionEditMode, isNew)
+        {
+        }
+
+        public GroupGeneralSettingsView(ConnectionEngine engine, Business.Connection connection, ConnectionEditMode connectionEditMode,
+            bool isNew) : base(engine, connection, connectionEditMode)
         {
 
             IsNew = isNew;

@@ -37,7 +37,11 @@ namespace Client.Views.Connections.RootSettings
         [UI] private readonly Entry txtUsername = null;
         private readonly PasswordEntry txtPassword = null;
 
-        public RootGeneralSettingsView(Connection connection, ConnectionEditMode connectionEditMode, bool isNew) : base(connection, connectionEditMode)
+        public RootGeneralSettingsView(Connection connection, ConnectionEditMode connectionEditMode, bool isNew) : this(null, connection, connectionEditMode, isNew)
+        {
+        }
+
+        public RootGeneralSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode, bool isNew) : base(engine, connection, connectionEditMode)
         {
             var passwordVisibilityButton = new PasswordVisibilityButton(this.Builder.GetRawOwnedObject("butShowPassword"));
             txtPassword = new PasswordEntry(this.Builder.GetRawOwnedObject("txtPassword"), this.Builder.GetObject("butShowPassword") as Button);

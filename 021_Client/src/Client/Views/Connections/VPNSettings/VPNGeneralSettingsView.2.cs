@@ -58,7 +58,12 @@ namespace Client.Views.Connections.VPNSettings
 		/// choices from the entry, and writes them back in SaveInConnection.
 		/// </summary>
 		public VPNGeneralSettingsView(Connection connection, ConnectionEditMode connectionEditMode, bool isNew, string selectedGroup)
-			: base(connection, connectionEditMode)
+			: this(null, connection, connectionEditMode, isNew, selectedGroup)
+		{
+		}
+
+		public VPNGeneralSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode, bool isNew, string selectedGroup)
+			: base(engine, connection, connectionEditMode)
 
 		{
 			this.IsNew = isNew;

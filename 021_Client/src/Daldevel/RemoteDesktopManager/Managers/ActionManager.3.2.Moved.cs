@@ -1,0 +1,141 @@
+// Members of ActionManager moved whole from ActionManager.3.2.cs (a GTK piece in the copies group): the only copy of them.
+using System;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Forms;
+using Newtonsoft.Json;
+using System.Security.Cryptography;
+using Daldevel.RemoteDesktopManager.Managers;
+using Client;
+using System.Collections.Generic;
+using Daldevel.RemoteDesktopManager.Data;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Business.Results;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Gtk;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Helpers;
+using Dropbox.Api.Files;
+using System.Linq.Expressions;
+using System.Threading;
+using Client.Entities;
+using static Daldevel.RemoteDesktopManager.Managers.EngineCurrencyManager;
+using static Daldevel.RemoteDesktopManager.Kernel;
+using Microsoft.Win32;
+using Client.Windows;
+using Daldevel.RemoteDesktopManager.Utils;
+using Daldevel.Utils;
+using static Daldevel.RemoteDesktopManager.Managers.ConnectionManager;
+using Daldevel.RemoteDesktopManager.RPC;
+using static Daldevel.RemoteDesktopManager.Managers.EmbeddedViewManager;
+using static Daldevel.RemoteDesktopManager.ConnectionType;
+using Client.Utils;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public static partial class ActionManager
+    {
+        public static void CloseConnection(IConnectionSource source)
+        {
+            var connections = source.CurrentConnections;
+
+            // With several selections each is closed directly, with no embedded tab handling.
+            if (connections.Length > 1)
+            {
+                foreach (var connection in connections)
+                {
+                    ConnectionManager.CloseConnection(connection);
+                }
+            }
+            else
+            {
+                // this connection might have been opened with an embedded tab, so verify that connection's tab is still selected
+                if (CurrentConnection != null && (source.CurrentConnection != null && CurrentConnection.ID == source.CurrentConnection.ID))
+                {
+                    // trigger an event notification on the current embedded tab to use its unique close logic
+                    EmbeddedViewManager.Close(EmbeddedViewManager.CurrentEmbeddedView);
+                }
+                else
+                {
+                    ConnectionManager.CloseConnection(source.CurrentConnection);
+                }
+            }
+        }
+
+        public static void CloseConnection(Connection connection)
+        {
+            ConnectionManager.CloseConnection(connection);
+
+            // The short pause gives the close time to finish before the dashboard is refreshed.
+            Thread.Sleep(120);
+
+            UIService.FrmMain.RefreshDashboard(); 
+        }
+
+        public static void CopyCustomField(Connection connection, int index, ConnectionEngine engine)
+        {
+            // The entry is refreshed first so the copy uses current data, and every later check
+            // runs on that refreshed entry.
+            connection = DoRefreshBeforeCopyFromEntry(null, connection);
+
+            if (!CanCopyCustom(connection))
+                return;
+
+            // Custom fields are sensitive, so password copy rights are also required.
+            if (!CanCopyPassword(connection, engine))
+                return;
+
+            if (!ConnectionTypeService.IsSupported(connection))
+                return;
+
+            CopyConnectionCustom(connection, index);
+        }
+
+        public static bool CopyHostName(Connection[] connections)
+        {
+            if (!CanCopyHostName(connections))
+                return false;
+
+            var resultCopy = string.Empty;
+            var separator = string.Empty;
+            foreach (var connection in connections)
+            {
+                var connectionTmp = DoRefreshBeforeCopyFromEntry(null, connection);
+
+                var connectionEncoded = connectionTmp.Copy();
+                
+                // Entry, executable, meta password and macro group types have no host name and are
+                // skipped.
+                if (connectionEncoded.ConnectionType != ConnectionType.Entry && connectionEncoded.ConnectionType != ConnectionType.Executable && connectionEncoded.ConnectionType != ConnectionType.MetaPassword && connectionEncoded.ConnectionType != ConnectionType.MacroGroup)
+                {
+                    // An entry is included only when its status handling allows it.
+                    if (ConnectionStatusUIManager.ProcessStatus(connectionEncoded))
+                    {
+                        var url = ConnectionManager.ExtractHostName(connectionEncoded);
+                        if (!string.IsNullOrEmpty(url))
+                        {
+                            // Host names are joined by new lines and empty ones are skipped. For
+                            // example hosts a and b give "a" and "b" on two lines with no trailing
+                            // new line.
+                            resultCopy = $"{resultCopy}{separator}{url}";
+                            separator = Environment.NewLine;
+                        }
+                    }
+                }
+            }
+
+            if (ClipboardManager.Copy(resultCopy, false, true))
+            {
+                // The message uses the plural form when the copied text holds a new line.
+                TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, resultCopy.Contains(Environment.NewLine) ? MsgResources.HostNamesWereCopiedInTheClipboard : MsgResources.HostNameWasCopiedInTheClipboard, ImageResources.RibbonCopyUrlLarge);
+            }
+            else
+            {
+                return false;
+            }
+
+            // A clipboard copy that succeeds with an empty text still returns false.
+            return !string.IsNullOrEmpty(resultCopy);
+        }
+    }
+}

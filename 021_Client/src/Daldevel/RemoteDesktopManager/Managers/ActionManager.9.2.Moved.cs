@@ -1,0 +1,136 @@
+// Members of ActionManager moved whole from ActionManager.9.2.cs (a GTK piece in the copies group): the only copy of them.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Daldevel;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Data;
+using Daldevel.RemoteDesktopManager.Forms;
+using Daldevel.RemoteDesktopManager.Helpers;
+using static Daldevel.RemoteDesktopManager.Kernel;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Services;
+using Daldevel.RemoteDesktopManager.Source;
+using Daldevel.RemoteDesktopManager.Utilities;
+using Daldevel.Utils;
+using Gdk;
+using Gtk;
+using Client.Windows;
+using Client.Windows.Select;
+using Client.Windows.Search;
+using Client.Windows.ConnectionSettings;
+using File = System.IO.File;
+using Path = System.IO.Path;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public static partial class ActionManager
+    {
+        public static bool SignInRDMOAccount(bool forceLucidPrompt = false)
+        {
+            CloudManager.Login(forceLucidPrompt, false);
+            UIManager.FrmMain.SetControlStates();
+            return CloudManager.IsLogged;
+        }
+
+        public static void ShowQuickSearch()
+        {
+            if (LockService.IsLocked)
+            {
+                return;
+            }
+
+            // The quick search window is created once and reused; the method does nothing while the
+            // app is locked.
+            if (UIManager.QuickSearchWindow == null)
+            {
+                UIManager.QuickSearchWindow = new QuickSearchWindow();
+            }
+
+            UIManager.QuickSearchWindow.Show();
+            UIManager.QuickSearchWindow.GrabFocus();
+            UIManager.QuickSearchWindow.Present();
+        }
+
+        public static void UpdateDocument(IConnectionSource source)
+        {
+            if (source.CurrentConnection == null)
+            {
+                return;
+            }
+
+            if (source.CurrentConnection.Document.DocumentDataMode == DocumentDataMode.External)
+            {
+                return;
+            }
+
+            UIManager.ShowOpenPanel(DocumentTypeService.GetFilter(source.CurrentConnection), false, (filenames) =>
+            {
+                if (ArrayUtils.IsNullOrEmpty(filenames))
+                {
+                    return;
+                }
+
+                ConnectionManager.UpdateDocument(source.CurrentConnection, filenames[0]);
+                source.RefreshView();
+            });
+        }
+
+        public static void ViewCustomFields(Connection connection, ConnectionEngine engine)
+        {
+            if (connection == null)
+            {
+                return;
+            }
+
+            connection = ActionManager.DoRefreshBeforeCopyFromEntry(null, connection);
+
+            if (!ActionManager.CanCopyCustom(connection))
+            {
+                return;
+            }
+
+            using var frmCustomFields = new ViewCustomFieldsWindow(connection);
+            frmCustomFields.Run();
+        }
+
+        private static void CopyConnectionCustom(Connection connection, int index)
+        {
+            string credential = string.Empty;
+            string credentialName = string.Empty;
+
+            // Index 0 to 2 maps to custom fields 1 to 3; any other index copies an empty string under
+            // an empty name.
+            switch (index)
+            {
+                case 0:
+                    credential = connection.MetaInformation.GetCustomField1ValueOrSensitive();
+                    // A field without a title is named by its default label in the copy record.
+                    credentialName = string.IsNullOrEmpty(connection.MetaInformation.CustomField1Title) ? UIResources.gbCustomField1 : connection.MetaInformation.CustomField1Title;
+                    break;
+                case 1:
+                    credential = connection.MetaInformation.GetCustomField2ValueOrSensitive();
+                    credentialName = string.IsNullOrEmpty(connection.MetaInformation.CustomField2Title) ? UIResources.gbCustomField2 : connection.MetaInformation.CustomField2Title;
+                    break;
+                case 2:
+                    credential = connection.MetaInformation.GetCustomField3ValueOrSensitive();
+                    credentialName = string.IsNullOrEmpty(connection.MetaInformation.CustomField3Title) ? UIResources.gbCustomField3 : connection.MetaInformation.CustomField3Title;
+                    break;
+            }
+
+            // The copy is recorded and the notification shown only when the clipboard copy succeeds.
+            if (ClipboardManager.Copy(credential))
+            {
+                DataEntryConnectionTypeService.TouchCopyCustomData(connection, credentialName);
+                TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.CustomFieldCopiedInTheClipboard, ImageResources.RibbonCopyPasswordLarge, false, null);
+            }
+        }
+    }
+}
