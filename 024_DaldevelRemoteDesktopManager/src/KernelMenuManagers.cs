@@ -18,4 +18,17 @@ namespace Daldevel.RemoteDesktopManager
 			public static EmbeddedMenuManager EmbeddedMenuManager => GlobalManager.EmbeddedMenuManager;
 		}
 	}
+
+	/// <summary>
+	/// The GTK views read the same instances as UIManager.MainMenuManager and UIManager.EmbeddedMenuManager.
+	/// </summary>
+	internal static class UIManagerMenuManagers
+	{
+		extension(UIManager)
+		{
+			public static MainMenuManager MainMenuManager => GlobalManager.MainMenuManager;
+
+			public static EmbeddedMenuManager EmbeddedMenuManager => GlobalManager.EmbeddedMenuManager;
+		}
+	}
 }

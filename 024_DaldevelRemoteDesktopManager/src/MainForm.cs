@@ -8,5 +8,7 @@ namespace Daldevel.RemoteDesktopManager
 	public static class MainForm
 	{
 		public static IMainFormMac Instance => GlobalManager.MainForm;
+
+		public static Managers.MainMenuManager MainMenuManager => GlobalManager.MainMenuManager;
 	}
 }

@@ -36,6 +36,8 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(IClientEmbeddedViewService), new ClientEmbeddedViewService());
             ServiceContainer.Register(typeof(IClientTerminalBroadcastService), new ClientTerminalBroadcastService());
             ServiceContainer.Register(typeof(ITerminalScriptService), new TerminalScriptService());
+            ServiceContainer.Register(typeof(ITerminalService), new TerminalService());
+            ServiceContainer.Register(typeof(INavigationInternalService), new NavigationInternalService());
 
             // ApplicationServices initialization
            

@@ -703,6 +703,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         IgnoredKeyCombination[] ResolvedIgnoredKeyCombinations { get; }
         ShortcutDefinition[] ShortcutDefinitions { get; set; }
         bool KeepDaldevelAccountLoggedIn { get; set; }
+        RibbonStyle RibbonStyle { get; set; }
+        RibbonTabType DefaultTabSelectedOnStart { get; set; }
         bool TrayiconIncludeExternalTools { get; set; }
         bool TrayiconIncludeAdhocRDP { get; set; }
         string SelectedNewEntryItem { get; set; }

@@ -26,6 +26,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static bool CanSaveDataSourcePassword(DataSources.BaseConnectionDataSource dataSource) => DataSourceService.CanSaveDataSourcePassword(dataSource);
 
         /// <summary>
+        /// Set while a batch run (delete, move, import) works on the current data source; the data
+        /// source and repository are not switched while it holds.
+        /// </summary>
+        internal static bool DisableDataSourceAndRepositoryChanging { get; set; }
+
+        /// <summary>
         /// Same forwarding as DataSourceChanging; this manager keeps no handler list of its own.
         /// </summary>
         internal static event IDataSourceService.DataSourceChangedEventHandler DataSourceChanged

@@ -64,5 +64,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		/// The open sessions of the given entries that are of the given connection type.
 		/// </summary>
 		internal static ConnectionWatcher[] GetOpenedConnectionsFromConnections(Connection[] connections, ConnectionType connectionType) => (ConnectionWatchers ?? []).Where(w => w.ConnectionResult?.Connection is { } opened && opened.ConnectionType == connectionType && connections.Any(c => c.ID == opened.ID)).ToArray();
+
+		/// <summary>
+		/// Ends the process that a session of the entry started; false when it is gone already.
+		/// </summary>
+		internal static bool CloseProcess(System.Diagnostics.Process process, Connection connection)
+		{
+			if (process == null || process.HasExited)
+				return false;
+
+			process.Kill(true);
+			return true;
+		}
 	}
 }

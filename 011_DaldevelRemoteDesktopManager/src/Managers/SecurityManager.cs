@@ -45,6 +45,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static Business.CanSaveResult CanEditInformation(Business.Connection connection) => connection.EngineOrDefault().Security.CanEditInformation(connection);
 
+        public static string GetDeletePermissions(Business.Connection connection) => connection.EngineOrDefault().Security.GetDeletePermissions(connection);
+
+        public static string GetEditPermissions(Business.Connection connection) => connection.EngineOrDefault().Security.GetEditPermissions(connection);
+
+        public static string GetViewPermissions(Business.Connection connection) => connection.EngineOrDefault().Security.GetViewPermissions(connection);
+
         #region Public properties
 
         /// <summary>

@@ -36,6 +36,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool CanViewRootDefault => EngineCurrencyManager.DataSourceEngine.Role.CanViewRootDefault;
 
+        /// <summary>
+        /// The roles as the UI shows them, joined by commas; a prompt to pick some when there are none.
+        /// </summary>
+        public static string FormatRoles(string[] roles) => ConnectionManager.DataSource.Context.Role.FormatRoles(roles);
+
         public static bool CanViewPasswordHistory(Business.Connection connection) => connection.EngineOrDefault().Role.CanViewPasswordHistory(connection);
 
         /// <summary>

@@ -13,6 +13,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool IsBeta { get; }
 
         /// <summary>
+        /// The name of the edition this registration runs, as the title bar and About show it.
+        /// </summary>
+        string CurrentEditionLabel { get; }
+
+        /// <summary>
         /// Whether this is the free edition; the start sets it for the edition it launches.
         /// </summary>
         bool IsFreeEdition { get; set; }

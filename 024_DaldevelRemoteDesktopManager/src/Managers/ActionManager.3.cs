@@ -479,7 +479,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Only two action kinds are run; any other selection returns false.
             if (viewController.Action is BaseBatchAction)
-                return ActionManager.ExecuteBatchAction((BaseBatchAction) viewController.Action, connections);
+                return ActionManager.ExecuteBatchActionOnConnections((BaseBatchAction) viewController.Action, connections);
             if (viewController.Action is RefactoringAction)
                 return ActionManager.ExecuteRefactoring((RefactoringAction) viewController.Action, source);
 

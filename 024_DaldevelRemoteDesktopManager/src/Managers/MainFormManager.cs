@@ -378,11 +378,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (RegistrationManager.IsTrialExpired)
                 {
                     Client.MessageBox.Show(MsgResources.TrialIsExpired);
-                    result = ActionManager.RegisterVersion();
+                    ActionManager.RegisterVersion();
                 }
-                else if (!RegistrationManager.IsRegisteredEnterprise)
+                else if (!RegistrationManager.IsRegisteredEnterprise())
                 {
-                    result = ActionManager.RegisterVersion();
+                    ActionManager.RegisterVersion();
                 }
             }
         }

@@ -187,7 +187,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (PolicyManager.Policy.DisableRegisterProduct)
                         break;
 
-                    bool result = ActionManager.RegisterVersion();
+                    ActionManager.RegisterVersion();
                     
                     break;
                 }

@@ -469,7 +469,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Moving takes an entry out of its original group, so delete rights on the source are
             // required as well as edit rights.
-            if (!SecurityManager.CanDelete(selectedConnectionsWithGroups))
+            if (!selectedConnectionsWithGroups.All(c => SecurityManager.CanDelete(c).Result))
             {
                 ShowInfo(Properties.MsgResources.ShowAccessDeniedDelete);
                 return;

@@ -138,6 +138,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public bool NewHandbookSetAsNewDefault { get; set; }
 
+        public bool NetworkScanIgnoreExistingSessions { get; set; }
+
+        public bool NetworkScanResolveIP { get; set; }
+
+        public bool NetworkScanZeroConf { get; set; }
+
         public PermissionFilterType PermissionFilterType { get; set; }
 
         public bool RefactoringApplyTemplateAddTemplateSubConnections { get; set; }

@@ -1,4 +1,7 @@
 using Business = Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.Utils;
 namespace Client.Managers;
 
 using System;
@@ -9,7 +12,7 @@ using Business;
 using Client.Interfaces;
 using Managers;
 using Newtonsoft.Json;
-using Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Utils;
 
 /// <summary>

@@ -235,7 +235,7 @@ namespace Client.Scripting
 
 				var duplicateActionStr = System.Text.Encoding.Default.GetString(duplicateAction).Trim();
 
-				var duplicateActionRdm = DuplicateAction.Override;
+				var duplicateActionRdm = DuplicateAction.OverwriteAll;
 
 				if (!string.IsNullOrEmpty(duplicateActionStr))
 				{
@@ -245,7 +245,7 @@ namespace Client.Scripting
 							duplicateActionRdm = DuplicateAction.Ask;
 							break;
 						case "SKIP":
-							duplicateActionRdm = DuplicateAction.DoNotOverride;
+							duplicateActionRdm = DuplicateAction.IgnoreAll;
 							break;
 					}
 				}
@@ -349,7 +349,7 @@ namespace Client.Scripting
 						return;
 					}
 
-					DataSourceManager.DataSource = rdmDataSource;
+					ConnectionManager.DataSource = rdmDataSource;
 				}
 			});
 		}

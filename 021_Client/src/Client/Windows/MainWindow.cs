@@ -1267,7 +1267,7 @@ namespace Client.Windows
 
             if (startupFormState == StartupFormState.Default)
             {
-                startupFormState = OptionManager.Options.MainWindowState;
+                startupFormState = Enum.Parse<StartupFormState>(OptionManager.Options.MainWindowState.ToString(), true);
             }
             
             if (layoutInfo != null)

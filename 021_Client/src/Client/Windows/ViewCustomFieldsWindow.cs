@@ -37,7 +37,7 @@ namespace Client.Windows
             this.lblFolder.Text = connection.GroupMain;
             this.imgConnection.Pixbuf = ImageManager.GetLargeImage(connection).ToPixbuf();
 
-            var connectionSettingsView = new ConnectionCustomFieldsSettingsView(connection, ConnectionEditMode.ViewConnectionInformation);
+            var connectionSettingsView = new ConnectionCustomFieldsSettingsView(Engine, connection, ConnectionEditMode.ViewConnectionInformation);
             // The view is built in information mode and then made view-only, so no field can be
             // edited from here.
             connectionSettingsView.SetViewOnly();

@@ -62,6 +62,11 @@ public class DaldevelAccountPopup : Gtk.PopoverMenu, IActionButtonDisplay
     }
 
     public IConnectionSource Source => UIManager.FrmMain;
+
+    public void RefreshActionButtons(ConnectionControlStates states)
+    {
+        ActionButtons.ForEach(button => button.SetControlState(Source, states));
+    }
     
     public void SetControlStates(ConnectionEngine? engine)
     {

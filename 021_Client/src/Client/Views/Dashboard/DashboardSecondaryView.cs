@@ -852,7 +852,7 @@ namespace Client.Views.Dashboard
                 return false;
             }
             // A null connection is treated as having children.
-            return SubConnectionManager.IsSupported(null) && (connection == null || !connection.IsChildLegacy) && !IsShortcutType(connection) && ((connection?.HasChildrenLegacy ?? true) || EngineCurrencyManager.CurrentUIEngine.HasSubConnections(connection));
+            return SubConnectionManager.IsSupported && (connection == null || !connection.IsChildLegacy) && !IsShortcutType(connection) && ((connection?.HasChildrenLegacy ?? true) || EngineCurrencyManager.CurrentUIEngine.HasSubConnections(connection));
         }
 
         private static bool IsBRAROVANSubConnection(Connection connection)

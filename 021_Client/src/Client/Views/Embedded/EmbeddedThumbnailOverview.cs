@@ -98,7 +98,7 @@ namespace Client.Views.Embedded
 
                             // The widget is sized to the tile before attaching so it renders at
                             // the preview size rather than its session size.
-                            detachedWidget.SizeAllocate(new  Rectangle(0, 0, view.Allocation.Width, view.Allocation.Height));
+                            detachedWidget.SizeAllocate(new Gdk.Rectangle(0, 0, view.Allocation.Width, view.Allocation.Height));
 
                             view.Attach(detachedWidget);
                             break;

@@ -1,4 +1,5 @@
 using System;
+using Client;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
@@ -588,7 +589,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // The caller's array is reversed in place before loading.
                 Array.Reverse(connections);
-                win.LoadConnections(connections);
+                win.LoadConnections(null, connections);
 
                 if (win.Run() == (int)ResponseType.Ok)
                 {

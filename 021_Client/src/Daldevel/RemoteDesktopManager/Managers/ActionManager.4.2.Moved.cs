@@ -1,5 +1,6 @@
 // Members of ActionManager moved whole from ActionManager.4.2.cs (a GTK piece in the copies group): the only copy of them.
 using System;
+using Client;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -208,7 +208,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            var window = new BatchEditGeneralSettingsWindow(connections);
+            var window = new BatchEditGeneralSettingsWindow(EngineCurrencyManager.CurrentUIEngine, connections);
             // The view is refreshed whether the dialog is saved or cancelled, and whether saving
             // succeeds or fails.
             try

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Business.Connections.Attributes;
 using Daldevel.RemoteDesktopManager.Forms;
 using Gtk;
 using System;
+using Client;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

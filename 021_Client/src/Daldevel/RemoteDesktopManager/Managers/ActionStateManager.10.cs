@@ -90,7 +90,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return backupViewHistoryState ?? (backupViewHistoryState = new ActionState()
                 {
                     Enabled = (source, states) => !BackupManager.IsDataSourceExpired(states.Engine.DataSource) && ((LocalBackupEnabled(states)) || (OnlineBackupEnabled(states) && CloudManager.IsLogged && !PolicyManager.Policy.DisableOnlineAccount)),
-                    Command = (engine, source) => ActionManager.ShowBackupHistory(engine, BackupHistoryWindow.BackupHistoryMode.Manage)
+                    Command = (engine, source) => ActionManager.ShowBackupHistory()
                 });
             }
         }
@@ -383,7 +383,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     Enabled = (source, states) => AllowEnabled(states) && states.HasValidConnection && IsActionAllowedByCheckOut(states) && IsActionAllowedInOfflineMode(states) && states.CanEdit,
 
-                    Command = (engine, source) => ActionManager.ExecuteRefactoring(engine, source, new UnParentConnectionRefactoring())
+                    Command = (engine, source) => ActionManager.ExecuteRefactoring(new UnParentConnectionRefactoring(), source)
                 });
             }
         }
@@ -400,7 +400,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     Enabled = (source, states) => AllowEnabled(states) && states.HasValidConnection && IsActionAllowedByCheckOut(states) && IsActionAllowedInOfflineMode(states) && states.CanEdit,
 
-                    Command = (engine, source) => ActionManager.ExecuteRefactoring(engine, source, new ParentConnectionRefactoring())
+                    Command = (engine, source) => ActionManager.ExecuteRefactoring(new ParentConnectionRefactoring(), source)
                 });
             }
         }

@@ -103,7 +103,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (window.Run() == (int) Gtk.ResponseType.Ok)
                     {
                         AnalyticsManager.AddFeatureEvent(FeatureType.ReportAnIssue, "", "", "");
-                        ConnectionManager.DataSource.ReportAnIssue(e, window.Issue, conn);
+                        ConnectionManager.DataSource.ReportAnIssue(window.Issue, conn);
                     }
                     // The view is refreshed whether the dialog was confirmed or cancelled.
                     UIManager.RefreshView();
@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static ActionState SelectAndOpenState =>
             selectAndOpenState ?? (selectAndOpenState = new()
             {
-                Visible = (_, s) =>  !s.IsPam && s.IsExternalRepository && s.IsSingle && s.Connection is not null && ConnectionTypeManager.SupportOpen(s.Engine, s.Connection.ConnectionType, s.Connection.ConnectionSubType),
+                Visible = (_, s) =>  !s.IsPam && s.IsExternalRepository && s.IsSingle && s.Connection is not null && ConnectionTypeManager.SupportOpen(s.Connection.ConnectionType, s.Connection.ConnectionSubType),
                 Enabled = (_, s) => AllowEnabledEvenOffline(s),
                 Command = ActionManager.SelectAndOpen
             });

@@ -1,3 +1,5 @@
+using Daldevel.Utils;
+
 namespace Daldevel.RemoteDesktopManager.Managers;
 
 internal static partial class ActionStateManager
@@ -107,7 +109,7 @@ internal static partial class ActionStateManager
                         // refreshed states.
                         ConnectionManager.DataSource.State.ReleaseLockEdit(stateInfo.ConnectionID);
                         ConnectionStateManager.RefreshConnectionStates(engine);
-                        EmbeddedViewManager.RefreshDashboard(engine, source);
+                        EmbeddedViewManager.RefreshDashboard(source);
 
                         // Only a connection tree view has the per-entry update. Other sources rely
                         // on the refreshes above.
@@ -246,12 +248,12 @@ internal static partial class ActionStateManager
                 // Every other entry goes through HostTypeManager.
                 var host = filledConnection.ConnectionType == ConnectionType.SqlServer && 
                     (filledConnection.HostDetails.UseTemplateHost || filledConnection.HostDetails.UseTemplateCredentials || filledConnection.HostDetails.UseTemplateInformation) ?
-                    SessionToolManager.GetHost(engine, filledConnection, true) : HostTypeManager.GetHost(engine, filledConnection).host;
+                    SessionToolManager.GetHost(filledConnection, true) : HostTypeManager.GetHost(engine, filledConnection).host;
 
                 // A null or empty host falls back to the plain SessionToolManager lookup.
                 if(string.IsNullOrEmpty(host))
                 {
-                    host = SessionToolManager.GetHost(engine, filledConnection);
+                    host = SessionToolManager.GetHost(filledConnection);
                 }
 
                 // The window is disposed once Run returns.

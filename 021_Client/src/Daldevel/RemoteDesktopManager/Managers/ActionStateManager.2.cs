@@ -1,4 +1,5 @@
 using System;
+using Daldevel.Utils;
 using Daldevel.ADAL;
 using Daldevel.Cloud.ApiWrapper.Models.TeamsManagementApi;
 using Daldevel.FileHostInfo;
@@ -306,7 +307,7 @@ internal static partial class ActionStateManager
                 {
                     try
                     {
-                        ActionManager.CopyUserNameAndPassword(engine, connection, false);
+                        ActionManager.CopyUserNameAndPassword(connection);
                     }
                     catch (Exception ex)
                     {
@@ -316,7 +317,7 @@ internal static partial class ActionStateManager
             }
             else
             {
-                ActionManager.CopyUserNameAndPassword(engine, connection!, false);
+                ActionManager.CopyUserNameAndPassword(connection!);
             }
         }
     };

@@ -174,7 +174,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                     // Logging happens before the options dialog runs, so the
                                     // entries are logged as copied even if that dialog is then
                                     // cancelled.
-                                    copyableConnections.ForEach(connection => { LogManager.LogConnectionCopied(engine, connection); });
+                                    copyableConnections.ForEach(connection => { LogManager.LogConnectionCopied(connection); });
                                     // The progress is hidden while the modal options window is up.
                                     // It is shown again for the copy itself and hidden once more
                                     // by the finally.

@@ -325,7 +325,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         }
 
                         // Add a template
-                        var template = TemplateService.SelectTemplate(engine, false);
+                        var template = TemplateService.SelectTemplate(false);
                         // A null template means the user cancelled the selection, so nothing
                         // opens.
                         if (template is null)

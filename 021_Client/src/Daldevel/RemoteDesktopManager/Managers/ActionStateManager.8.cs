@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             Visible = (_, states) => states.Engine.DataSource.IsSQLite,
             Enabled = (_, states) => AllowEnabled(states),
-            Command = (engine, _) => SQLiteConnectionDataSource.ManagePassword(engine, ConnectionManager.DataSource)
+            Command = (engine, _) => SQLiteConnectionDataSource.ManagePassword(ConnectionManager.DataSource)
         };
 
 
@@ -53,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return;
                 }
 
-                UIService.ShowPasswordHistory(engine, connection, false);
+                UIService.ShowPasswordHistory(connection, false);
             }
         };
 
@@ -276,7 +276,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // The event is logged before the ticket is opened, so it counts attempts whether
                 // or not one is submitted.
                 AnalyticsManager.AddFeatureEvent(FeatureType.DaldevelHelp, "SubmitSupportTicket");
-                if (CloudManager.OpenTicket(engine, "Ticket"))
+                if (CloudManager.OpenTicket("Ticket"))
                 {
                     UIManager.ShowMessage(Properties.MsgResources.YourTicketHasBeenSubmittedThankYou);
                 }

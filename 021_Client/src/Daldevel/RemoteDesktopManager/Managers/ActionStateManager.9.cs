@@ -419,7 +419,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 							// The second argument is true when the stored account username is
 							// null, empty or whitespace. If login fails, an error is shown and
 							// control states are not refreshed.
-							if (!CloudManager.Login(engine, string.IsNullOrWhiteSpace(OptionManager.Options.DaldevelAccountUsername), false))
+							if (!CloudManager.Login(string.IsNullOrWhiteSpace(OptionManager.Options.DaldevelAccountUsername), false))
 							{
 								UIManager.ShowErrorMessage(MsgResources.UnableToLoginPleaseVerifyYourInternetConnection);
 								return;

@@ -38,6 +38,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 Kernel.UIService.ShowKeyAgentManager();
             }
+
+            /// <summary>The text telling why a save was refused (null for a save allowed).</summary>
+            public static string GetAccessDeniedMessage(Business.CanSaveResult result, bool includeMissingGroups = true)
+            {
+                return Kernel.UIService.GetAccessDeniedMessage(result, includeMissingGroups);
+            }
         }
     }
 }

@@ -6,10 +6,10 @@ using Client.ViewModels.MainWindowTabPages;
 using Client.Views.Controls.Icons;
 using Client.Views.Controls.Ribbon;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
 using Business = Daldevel.RemoteDesktopManager.Business;
-using Managers = Daldevel.RemoteDesktopManager.Managers;
 using Properties = Daldevel.RemoteDesktopManager.Properties;
 using Image = Gtk.Image;
 using Key = Gdk.Key;
@@ -24,6 +24,8 @@ using Widget = Gtk.Widget;
 
 namespace Client.Views.Controls.Decorators
 {
+    using Managers = Daldevel.RemoteDesktopManager.Managers;
+
     /// <summary>
     /// Decorator that builds the application ribbon: one RibbonPage per tab, each holding
     /// RibbonPageGroups whose buttons are bound to menu-manager action items. SetControlStates

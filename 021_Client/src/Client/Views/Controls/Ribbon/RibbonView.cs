@@ -195,7 +195,7 @@ namespace Client.Views.Controls.Ribbon
 		/// <summary>
 		/// Runs before the Notebook's own button handling.
 		/// </summary>
-		[ConnectBefore]
+		[GLib.ConnectBefore]
 		private void OnMenuClick(object sender, ButtonPressEventArgs args)
 		{
 			if (args.Event.Button != 1) //? left button press

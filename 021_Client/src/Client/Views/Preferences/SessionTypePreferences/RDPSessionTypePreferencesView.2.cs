@@ -75,7 +75,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
             butKeyboardLayout.Label = RDPService.GetKeyboardLayoutName(OptionManager.Options.RDPKeyboardLayout);
             // Only an explicit True checks the box; Save writes False when unchecked, so a stored
             // Default is saved back as False.
-            chkAutoLogOff.Active = OptionManager.Options.RDPLogOffWhenDisconnecting == DefaultBoolean.True;
+            chkAutoLogOff.Active = OptionManager.Options.RDPLogOffWhenDisconnecting;
             chkDisableLogOffMultipleSelection.Active = OptionManager.Options.RDPLogOffDisableOnMultipleSelection;
             spinHeight.Value = OptionManager.Options.RDPCustomHeight;
             spinWidth.Value = OptionManager.Options.RDPCustomWidth;
@@ -160,7 +160,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
             OptionManager.Options.IgnoreSystemProxy = chkIgnoreSystemProxy.Active;
             OptionManager.Options.RDPCustomHeight = spinHeight.ValueAsInt;
             OptionManager.Options.RDPCustomWidth = spinWidth.ValueAsInt;
-            OptionManager.Options.RDPLogOffWhenDisconnecting = chkAutoLogOff.Active ? DefaultBoolean.True : DefaultBoolean.False;
+            OptionManager.Options.RDPLogOffWhenDisconnecting = chkAutoLogOff.Active;
             OptionManager.Options.RDPLogOffDisableOnMultipleSelection = chkDisableLogOffMultipleSelection.Active;
 
             // Ticking AlwaysAsk stores fresh client options; otherwise a client picked in this
@@ -212,7 +212,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
             SelectExternalClientWindow<RDPType> window = new SelectExternalClientWindow<RDPType>(RDPType.MSTSC, ImageResources.RibbonRDPLarge, new[] { RDPType.Apache, RDPType.FreeRDP }, false);
             // Cancel or no options returned keeps any earlier pick; the chosen client is applied
             // only when Save runs.
-            if (window.Run() == ResponseType.Cancel || window.RDPClientOptions == null)
+            if ((ResponseType)window.Run() == ResponseType.Cancel || window.RDPClientOptions == null)
             {
                 return;
             }
