@@ -108,10 +108,11 @@ namespace Daldevel.Cryptography
         public static string DecryptWithPasswordAsUtf8String(string data, string password, int iterations = DefaultIterations, byte[] aad = null) =>
             data == null ? null : Encoding.UTF8.GetString(DecryptWithPassword(Convert.FromBase64String(data), password, aad));
 
-        /// <summary>A salted PBKDF2-SHA256 hash: iterations, salt and hash, Base64.</summary>
+        /// <summary>A salted PBKDF2-SHA256 hash: iterations, salt and hash, Base64. The salt comes from the input, so one
+        /// input always gives one hash (the dashboards use it as a stable id, e.g. a dismissed warning per serial).</summary>
         public static string HashPassword(byte[] password, int iterations = DefaultIterations)
         {
-            var salt = RandomNumberGenerator.GetBytes(SaltSize);
+            var salt = SHA256.HashData(password).AsSpan(0, SaltSize).ToArray();
             var hash = Rfc2898DeriveBytes.Pbkdf2(password, salt, iterations, HashAlgorithmName.SHA256, 32);
             return $"{iterations}.{Convert.ToBase64String(salt)}.{Convert.ToBase64String(hash)}";
         }
