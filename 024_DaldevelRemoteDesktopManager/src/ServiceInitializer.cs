@@ -38,6 +38,8 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(ITerminalScriptService), new TerminalScriptService());
             ServiceContainer.Register(typeof(ITerminalService), new TerminalService());
             ServiceContainer.Register(typeof(INavigationInternalService), new NavigationInternalService());
+            ServiceContainer.Register(typeof(IDomainService), new DomainService());
+            ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
 
             // ApplicationServices initialization
            
