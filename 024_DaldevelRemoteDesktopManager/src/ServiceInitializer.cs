@@ -40,6 +40,9 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(INavigationInternalService), new NavigationInternalService());
             ServiceContainer.Register(typeof(IDomainService), new DomainService());
             ServiceContainer.Register(typeof(ISecurityProviderService), new SecurityProviderService());
+            ServiceContainer.Register(typeof(INameIDService), new NameIDService());
+            ServiceContainer.Register(typeof(IPrivateKeyService), new PrivateKeyService());
+            ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
 
             // ApplicationServices initialization
            
