@@ -43,6 +43,7 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(INameIDService), new NameIDService());
             ServiceContainer.Register(typeof(IPrivateKeyService), new PrivateKeyService());
             ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
+            ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
 
             // ApplicationServices initialization
            
