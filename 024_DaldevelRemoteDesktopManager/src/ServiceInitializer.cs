@@ -44,6 +44,7 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(IPrivateKeyService), new PrivateKeyService());
             ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
             ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
+            ServiceContainer.Register(typeof(ICyberArkAimService), new CyberArkAimService());
 
             // ApplicationServices initialization
            
