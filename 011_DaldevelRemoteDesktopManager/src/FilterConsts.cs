@@ -30,6 +30,7 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] HTML_FILTER = { "All supported files|*.htm;*.html;*.doc;*.docx;*.rtf", "HTML files (*.htm;*.html)|*.htm;*.html", "Word 97-2004 files (*.doc)|*.doc", "Word files (*.docx)|*.docx", "Rich Text files (*.rtf)|*.rtf" };
         public static readonly String[] IMAGE_FILTER = { "Bitmap files (*.bmp)|*.bmp", "JPeg files (*.jpeg;*.jpg)|*.jpeg;*.jpg", "PNG files (*.png)|*.png", "GIF files (*.gif)|*.gif" };
         public static readonly String[] INVENTORY_FILTER = { "Inventory File (*.rdminventory)|*.rdminventory" };
+        public static readonly String[] JSON_FILTER = { "JSON files (*.json)|*.json" };
         public static readonly String[] JUMPDESKTOP_FILTER = { "JumpDesktop file (*.jdcfg)|*.jdcfg" };
         public static readonly String[] LOG_FILTER = { "logs files (*.log)|*.log", "text files (*.txt)|*.txt" };
         /// <summary>The shared library extensions alone: the GTK file chooser makes "*.so" of each.</summary>
@@ -48,6 +49,7 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] RDCM_FILTER = { "RemoteDesktop Manager OVPN Profil files (*.rdcm)|*.rdcm" };
         public static readonly String[] RDD_FILTER = { "RemoteDesktop Manager Profil files (*.rdd)|*.rdd" };
         public static readonly String[] RDP_FILTER = { "Remote desktop files (*.rdp)|*.rdp" };
+        public static readonly String[] REMMINA_FILTER = { "Remmina files (*.remmina)|*.remmina" };
         public static readonly String[] RTF_FILTER = { "Rich Text File (*.rtf)|*.rtf", "text files (*.txt)|*.txt", "HTML files (*.htm;*.html)|*.htm;*.html" };
         /// <summary>
         /// The second entry's description says *.RTS but its pattern is *.urbackup; the pattern

@@ -6,9 +6,9 @@ namespace Daldevel.RemoteDesktopManager
     /// </summary>
     public enum SubModeMacAddress
     {
-        ProtocolType,
-        SSHShell,
-        SSHTunnel,
-        Telnet,
+        ProtocolType = 0,
+        Telnet = (int)PuttyConnectionType.Telnet,
+        SSHShell = (int)PuttyConnectionType.Ssh,
+        SSHTunnel = (int)PuttyConnectionType.SshTunnel,
     }
 }

@@ -568,7 +568,7 @@ namespace Daldevel.RemoteDesktopManager
 					if (!string.IsNullOrEmpty(path))
 					{
 						// The separator goes only between segments, so a one-node path has none.
-						path += HierarchyManager.PATH_SEPARATOR;
+						path += DmMacStrings.GroupSeparator;
 					}
 					path += node.Tag.ToString();
 				}

@@ -1,17 +1,17 @@
 using System;
 using Client;
-using Client.AppKit.Controls;
+using Client.Controls;
 using ObjCRuntime;
 using AppKit;
 using Foundation;
 using Client.Messages;
-using Client.UI.Controls;
+using Client.Controls;
 using Client.ViewModels.ConnectionSettings;
 using System.Drawing;
 using CoreGraphics;
 using Daldevel.Utils;
 using Client.Controls;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Settings;
 

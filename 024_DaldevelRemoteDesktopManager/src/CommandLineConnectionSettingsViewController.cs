@@ -4,7 +4,7 @@ using Foundation;
 using AppKit;
 
 using Client;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Settings;

@@ -3,14 +3,14 @@ using Foundation;
 using AppKit;
 using ObjCRuntime;
 using CoreGraphics;
-using Client.UI.Controls;
+using Client.Controls;
 using Client;
-using Client.AppKit.Controls;
+using Client.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Services;
 using System.ComponentModel;
 using Daldevel.Utils;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager
     {
         static readonly Selector actionSelector;
 
-        static readonly Command upCommand = new Command { Target = SetupBase.MainMenuManager, Handler = SetupBase.MainMenuManager.emptySelector };
+        static readonly Command upCommand = new Command { Target = GlobalManager.MainMenuManager, Handler = GlobalManager.MainMenuManager.emptySelector };
 
         ConnectionFilterViewController viewController;
 

@@ -8,7 +8,7 @@ using CoreGraphics;
 using Foundation;
 
 using Client;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Client.Scaffolds;
 
 using Daldevel.RemoteDesktopManager.Business;
@@ -129,7 +129,7 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					// A null model or a null mode counts as not embedded, so both embedded flags
 					// end up false.
-					var isEmbedded = this.ConnectionModel != null && this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Core.Models.CredentialMode.Embedded;
+					var isEmbedded = this.ConnectionModel != null && this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.Embedded;
 					var showEmbedded = isEmbedded;
 
 					// Exactly one of the two embedded flags can be true, and only in embedded
@@ -142,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager
 
 					// Unlike the embedded check above, this dereferences the mode value without a
 					// null test, so the model and its mode must be set when this runs.
-					var supportsDynamicValue = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Core.Models.CredentialMode.CredentialConnection && CredentialTypeManager.SupportCredentialDynamicValue(this.ConnectionModel.CredentialConnectionID, false);
+					var supportsDynamicValue = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.CredentialConnection && CredentialTypeManager.SupportCredentialDynamicValue(this.ConnectionModel.CredentialConnectionID, false);
 					// The list choice stays visible only while the linked credential entry is the
 					// one the dynamic value was picked for.
 					var selectFromList = supportsDynamicValue && CredentialDynamicConnectionID == this.ConnectionModel.CredentialConnectionID;
@@ -159,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager
 						CredentialDynamicConnectionID = this.ConnectionModel.CredentialConnectionID;
 					}
 
-					ShowMyCredentials = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Core.Models.CredentialMode.GlobalPersonal;
+					ShowMyCredentials = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.GlobalPersonal;
 					ShowPersonalCredentialsState();
 					// This must follow ShowSelectFromList, because the delete flag reads that
 					// value and the description it may have just cleared.
@@ -366,7 +366,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void ShowCredentialsState()
 		{
-			bool value = this.ConnectionModel != null && this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Core.Models.CredentialMode.CredentialConnection;
+			bool value = this.ConnectionModel != null && this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.CredentialConnection;
 			// An empty GUID as the linked credential ID shows the credential group picker instead
 			// of a single entry.
 			bool sf = value && this.ConnectionModel.CredentialConnectionID == Guid.Empty.ToString();
@@ -383,7 +383,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void ShowPersonalCredentialsState()
 		{
-			ShowPersonalCredentials = this.ConnectionModel != null && (this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Core.Models.CredentialMode.Individual);
+			ShowPersonalCredentials = this.ConnectionModel != null && (this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.Individual);
 		}
 
 		private void SetNameFocus()
@@ -398,7 +398,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Credential-entry mode browses the current engine; any other mode browses the private
 			// vault.
-			var connections = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Core.Models.CredentialMode.CredentialConnection ? 
+			var connections = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.CredentialConnection ? 
 				EngineCurrencyManager.CurrentUIEngine.CredentialsAndCredentialDataEntries
 				: EngineCurrencyManager.PrivateVaultEngine.CredentialsAndCredentialDataEntries;
 
@@ -411,7 +411,7 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			if (this.ConnectionModel.CredentialSourceModeValue.Value == (int)Core.Models.CredentialMode.CredentialConnection)
+			if (this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.CredentialConnection)
 			{
 				this.ConnectionModel.CredentialConnection = new ConnectionModel((Connection)conn);
 			}

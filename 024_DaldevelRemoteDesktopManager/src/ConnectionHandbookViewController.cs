@@ -772,7 +772,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (txtEditor.Text != def.Data)
                 {
-                    string name = InputBoxHelper.Ask(UIResources.lblName);
+                    string name = GlobalManager.InputBox(UIResources.lblName);
                     if (string.IsNullOrEmpty(name))
                         return false;
 

@@ -687,7 +687,7 @@ namespace Daldevel.RemoteDesktopManager
 						var lDataSouceAttachment = ConnectionManager.DataSource.Attachment;
 						// Attachment follow-up runs only when the import added at least one
 						// connection and the data source supports attachments.
-						lDataSouceAttachment.DoAfterSessionResurrected(records.Select(r => r.Connection.ConnectionID).ToArray());
+						lDataSouceAttachment.DoAfterSessionResurrected(records.Select(r => r.Connection.ID).ToArray());
 					}
 				}
 

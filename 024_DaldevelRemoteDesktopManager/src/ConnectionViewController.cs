@@ -16,7 +16,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Types;
 using Daldevel.Utils;
 using Daldevel.Utils.Mac;
-using Daldevel.UIGrid.Model;
+using Client.Model;
 using Daldevel.Resources;
 using Foundation;
 using ObjCRuntime;

@@ -13,7 +13,7 @@ namespace Daldevel.RemoteDesktopManager
 
 	using Client;
 	using Client.Scaffolds;
-	using Client.CustomCellView.Macos.DataSources;
+	using Client.Views.DataSources;
 
 	using Core;
 	using Core.Types;

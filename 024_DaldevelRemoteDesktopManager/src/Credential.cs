@@ -173,11 +173,11 @@ namespace Daldevel.RemoteDesktopManager
                 // The OK button is enabled only while the bound string is non-null and non-empty.
                 // Both the user name and the password are bound to the same enabled binding of the
                 // button.
-                DialogHost.OKButton.Bind(Extensions.ToNSString($"{nameof(Client.Controls.Form.DialogHost.OKButton)}.{AppkitConstants.EnabledBinding}"), this,
+                DialogHost.OKButton.Bind(Extensions.ToNSString($"{nameof(DialogHost.OKButton)}.{AppkitConstants.EnabledBinding}"), this,
                     "userName",
                     NSDictionary.FromObjectAndKey(new StringNotNullOrEmptyValueTransformer(),
                         AppkitConstants.NSValueTransformerBindingOption));
-                DialogHost.OKButton.Bind(Extensions.ToNSString($"{nameof(Client.Controls.Form.DialogHost.OKButton)}.{AppkitConstants.EnabledBinding}"), this,
+                DialogHost.OKButton.Bind(Extensions.ToNSString($"{nameof(DialogHost.OKButton)}.{AppkitConstants.EnabledBinding}"), this,
                     "password",
                     NSDictionary.FromObjectAndKey(new StringNotNullOrEmptyValueTransformer(),
                         AppkitConstants.NSValueTransformerBindingOption));
@@ -738,7 +738,7 @@ namespace Daldevel.RemoteDesktopManager
             if (DialogHost != null)
             {
                 // The OK button stays disabled until a non-empty key value has been entered.
-                DialogHost.OKButton.Bind(Extensions.ToNSString($"{nameof(Form.DialogHost.OKButton)}.{AppkitConstants.EnabledBinding}"), this,
+                DialogHost.OKButton.Bind(Extensions.ToNSString($"{nameof(DialogHost.OKButton)}.{AppkitConstants.EnabledBinding}"), this,
                     "yubikey",
                     NSDictionary.FromObjectAndKey(new StringNotNullOrEmptyValueTransformer(),
                         AppkitConstants.NSValueTransformerBindingOption));

@@ -4,7 +4,7 @@ using Foundation;
 using AppKit;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.Macros;
+using Client;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 

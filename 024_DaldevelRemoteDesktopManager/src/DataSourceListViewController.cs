@@ -173,7 +173,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private void OnPinButtonActivated(object sender, EventArgs e)
         {
-            (NSApplication.SharedApplication.MainWindow.WindowController as Controllers.ContainerWindowController)?.ToggleNavigation();
+            (NSApplication.SharedApplication.MainWindow.WindowController as Forms.IMainFormMac)?.ToggleNavigation();
         }
 
         /// <summary>

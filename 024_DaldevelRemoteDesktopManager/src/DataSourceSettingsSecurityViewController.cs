@@ -119,11 +119,11 @@ namespace Daldevel.RemoteDesktopManager
             base.AwakeFromNib();
             // The Initial option runs the handler right away, so the day and hour flags match the
             // current model before any change arrives.
-            ObservingHandler.StartObserving(DataSourceSettingsModel, nameof(TimeBasedUsage), NSKeyValueObservingOptions.Initial, (observedObj, observedKeyPath, arguments) =>
+            ObservingHandler.StartObserving(DataSourceSettingsModel, nameof(DataSourceSettingsModel.SelectedTimeBasedUsageDays), NSKeyValueObservingOptions.Initial, (observedObj, observedKeyPath, arguments) =>
             {
                 UpdateShowDays();
             });
-            ObservingHandler.StartObserving(DataSourceSettingsModel, nameof(TimeBasedUsage), NSKeyValueObservingOptions.Initial, (observedObj, observedKeyPath, arguments) =>
+            ObservingHandler.StartObserving(DataSourceSettingsModel, nameof(DataSourceSettingsModel.SelectedTimeBasedUsageHours), NSKeyValueObservingOptions.Initial, (observedObj, observedKeyPath, arguments) =>
             {
                 UpdateShowHours();
             });

@@ -67,7 +67,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.SSMS;
 using Daldevel.RemoteDesktopManager.Business.Connectors.SystemTools.Mac;
 using Daldevel.RemoteDesktopManager.Business.Connectors.TeamPass;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Telnet;
-using Daldevel.RemoteDesktopManager.Business.Connectors.Terminal.Mac;
+using Daldevel.RemoteDesktopManager.Mac;
 using Daldevel.RemoteDesktopManager.Business.Connectors.TightVNC;
 using Daldevel.RemoteDesktopManager.Business.Connectors.UltraVNC;
 using Daldevel.RemoteDesktopManager.Business.Connectors.VMWareHorizon;

@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager
     /// <summary>
     /// The SSH tunnel type is hosted embedded; its view is built from the connection result.
     /// </summary>
-    [ConnectorForConnectionTypeDescriptor(typeof(PuttyConnectionTypeDescriptor), ConnectionType.SSHTunnel, true)]
+    [ConnectorForConnectionTypeDescriptor(typeof(PuttyConnectionTypeDescriptor), (int)PuttyConnectionType.SshTunnel, true)]
     public class EmbeddedSshTunnelConnector : EmbeddedConnector
     {
         protected override IEmbeddedView CreateFrame(EmbeddedConnectionResult result)

@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Builds a separate embedded RDP connection aimed at the same host and machine ID,
             // then hands it to ActionService to add.
-            var newConnection = ConnectionService.CreateConnectionInstance(ConnectionType.RDP, true);
+            var newConnection = ConnectionService.CreateConnectionInstance(ConnectionType.RDPConfigured, true);
             newConnection.OpenEmbedded = true;
             newConnection.RDP.RDPType = RDPType.HyperVConsole;
             newConnection.Host = ConnectionModel.HyperV.Host;

@@ -4022,3 +4022,27 @@ namespace Daldevel.RemoteDesktopManager.Commands.Dialog
 namespace Daldevel.RemoteDesktopManager.Services.View
 {
 }
+
+namespace Client.Views.Extensions
+{
+}
+namespace Daldevel.Platform
+{
+}
+
+namespace RemoteDesktopManager.AddOn.Keys
+{
+}
+
+namespace Dropbox.Api.Common
+{
+}
+
+namespace RemoteDesktopManager.DotNet.Services
+{
+}
+
+namespace Client.PopupWindow
+{
+}
+

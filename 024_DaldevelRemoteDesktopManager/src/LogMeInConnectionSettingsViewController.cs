@@ -156,7 +156,7 @@ namespace Daldevel.RemoteDesktopManager
 				if (keyPath == "credentialSourceModeValue")
 				{
 					var newState = change[AppkitConstants.NSKeyValueChangeNewKey as NSString] as EnumValueModel;
-					LoginEnabled = (newState != null && newState.Value == Core.Types.Session.CredentialSourceMode.UseCredentialConnection);
+					LoginEnabled = (newState != null && newState.Value == Daldevel.RemoteDesktopManager.CredentialSourceMode.UseCredentialConnection);
 					return;
 				}
 			}

@@ -360,13 +360,13 @@ namespace Daldevel.RemoteDesktopManager
             // is set before selecting so the connection is looked up in the matching source.
             if (connection.IsPrivate)
             {
-                AppState.SelectedMode = ViewMode.Personal;
+                GlobalManager.CurrentViewMode = ViewMode.Personal;
             }
             else
             {
-                AppState.SelectedMode = ViewMode.Sessions;
+                GlobalManager.CurrentViewMode = ViewMode.Sessions;
             }
-            ((IConnectionSource)AppState.ConnectionSource).SelectConnection(connection);
+            ((IConnectionSource)GlobalManager.MainForm).SelectConnection(connection);
         }
 
         // ------------------------------------------------------------------------

@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager
             // Autoresizing makes the tree follow the container's size after the fixed initial
             // frame is set in LoadView.
             this.ConnectionTreeViewController.View.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
-            this.ConnectionTreeViewController.Initialize();
+            this.ConnectionTreeViewController.Initialize(GlobalManager.MainForm);
 
         }
         #endregion

@@ -12,7 +12,7 @@ using System.Windows.Forms;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
-using Client.AppKit;
+using AppKit;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AppKit;
 using Client;
-using Client.Framework;
+using Core.Graphics;
 using Client.Framework.Drivers.FilterDriver;
 using Client.Scaffolds;
 using CoreGraphics;

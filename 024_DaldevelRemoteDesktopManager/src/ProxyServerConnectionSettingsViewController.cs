@@ -3,17 +3,17 @@ using Foundation;
 using AppKit;
 using ObjCRuntime;
 using CoreGraphics;
-using Client.UI.Controls;
+using Client.Controls;
 using Daldevel.RemoteDesktopManager.Properties;
 using Client;
-using Client.AppKit.Controls;
-using Client.Properties;
+using Client.Controls;
+using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using Client.ViewModels.ConnectionSettings;
 using Client.Controls;
 using Exception = System.Exception;
 using Client.Interfaces;
-using Client.AppKit.Services;
+using Daldevel.RemoteDesktopManager.Services;
 
 
 namespace Daldevel.RemoteDesktopManager

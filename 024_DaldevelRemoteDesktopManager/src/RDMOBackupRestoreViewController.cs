@@ -11,7 +11,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Core.Graphics;
 using System.Windows.Forms;
 using Core;
-using Daldevel.RemoteDesktopManager.Scaffolds;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager

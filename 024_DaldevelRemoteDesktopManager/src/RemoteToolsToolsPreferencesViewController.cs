@@ -3,7 +3,7 @@ using AppKit;
 using System;
 using Daldevel;
 using Client;
-using Client.Business;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business;
 using RemoteDesktopManager.Mac;
 using Client.Controls;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AppKit;
 using Client;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Core.Collection;
 using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Business;

@@ -8,7 +8,7 @@ using Client.Controls;
 using Client.Core.Controls.iOS;
 using Daldevel.RemoteDesktopManager.Business.Resources;
 using Daldevel.RemoteDesktopManager.Properties;
-using Client.Business;
+using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -7,7 +7,7 @@ using AppKit;
 namespace Daldevel.RemoteDesktopManager
 {
 	[Register ("SSHNativeVPNSettingsView")]
-	partial class SSHNativeVPNSettingsView : BaseView
+	public partial class SSHNativeVPNSettingsView : BaseView
 	{
 		/// <summary>
 		/// Native handle constructor for the view loaded from the nib.

@@ -437,7 +437,7 @@ public class SandboxedFreeRDPClient : BaseFreeRDPClient
             case RenderingEngine.Metal:
                 // Falls back to Core Graphics rendering when Metal is not available on this
                 // machine.
-                if (Daldevel.Kernel.SystemService.MetalSupported)
+                if (Daldevel.RemoteDesktopManager.Kernel.SystemService.MetalSupported)
                 {
                     _view = new MetalRDPView(_fuSandbox.RemoteFXViewController);
                 }

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.RemoteDesktopManager.Managers;
 using Newtonsoft.Json.Linq;
 using Daldevel.RemoteDesktopManager.Services.DataStore;
-using static Daldevel.RemoteDesktopManager.Business.DataEntryConnectionTypeDescription;
+using static Daldevel.RemoteDesktopManager.Business.DataEntryConnectionTypeDescriptor;
 using Client;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Managers.WebNavigation;

@@ -6,6 +6,17 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using BusinessOpenedConnectionService = Daldevel.RemoteDesktopManager.Mac.BusinessOpenedConnectionService;
 using BusinessSecurityScoreService = Daldevel.RemoteDesktopManager.Mac.BusinessSecurityScoreService;
+using PrivateConnectionService = Daldevel.RemoteDesktopManager.Mac.PrivateConnectionService;
+using RegistrationService = Daldevel.RemoteDesktopManager.Mac.RegistrationService;
+using SystemService = Daldevel.RemoteDesktopManager.Mac.SystemService;
+using OptionService = Daldevel.RemoteDesktopManager.Mac.OptionService;
+using ClipboardService = Daldevel.RemoteDesktopManager.Mac.ClipboardService;
+using ErrorService = Daldevel.RemoteDesktopManager.Mac.ErrorService;
+using LocalizationService = Daldevel.RemoteDesktopManager.Mac.LocalizationService;
+using ProxyService = Daldevel.RemoteDesktopManager.Mac.ProxyService;
+using CountryService = Daldevel.RemoteDesktopManager.Mac.CountryService;
+using UnsafeEncryptionService = Daldevel.RemoteDesktopManager.Mac.UnsafeEncryptionService;
+using RtfHelperService = Daldevel.RemoteDesktopManager.Mac.RtfHelperService;
 
 // ReSharper disable once CheckNamespace
 namespace Daldevel.RemoteDesktopManager
@@ -45,6 +56,24 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(ILocalLogService), new LocalLogService());
             ServiceContainer.Register(typeof(IConnectionDefinitionService), new ConnectionDefinitionService());
             ServiceContainer.Register(typeof(ICyberArkAimService), new CyberArkAimService());
+            ServiceContainer.Register(typeof(IAdvancedSearchService), new AdvancedSearchService());
+            ServiceContainer.Register(typeof(IConnectionOverrideService), new ConnectionOverrideService());
+            ServiceContainer.Register(typeof(ILogService), new LogService());
+            ServiceContainer.Register(typeof(IPMProService), new PMProService());
+            ServiceContainer.Register(typeof(IPrivateConnectionService), new PrivateConnectionService());
+            ServiceContainer.Register(typeof(IRegistrationService), new RegistrationService());
+            ServiceContainer.Register(typeof(ISystemService), new SystemService());
+            ServiceContainer.Register(typeof(IClipboardService), new ClipboardService());
+            ServiceContainer.Register(typeof(IErrorService), new ErrorService());
+            ServiceContainer.Register(typeof(ILocalizationService), new LocalizationService());
+            ServiceContainer.Register(typeof(IProxyService), new ProxyService());
+            ServiceContainer.Register(typeof(ICountryService), new CountryService());
+            ServiceContainer.Register(typeof(IUnsafeEncryptionService), new UnsafeEncryptionService());
+            ServiceContainer.Register(typeof(IRtfHelperService), new RtfHelperService());
+            ServiceContainer.Register(typeof(IPortService), new PortService());
+            ServiceContainer.Register(typeof(IPingService), new PingService());
+            ServiceContainer.Register(typeof(INetworkService), new NetworkService());
+            ServiceContainer.Register(typeof(IOptionService), new OptionService());
 
             // ApplicationServices initialization
            

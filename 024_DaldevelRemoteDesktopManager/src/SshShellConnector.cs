@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager
     /// <summary>
     /// Handles both the PuTTY SSH shell type and the native SSH shell descriptor.
     /// </summary>
-    [ConnectorForConnectionTypeDescriptor(typeof(PuttyConnectionTypeDescriptor), ConnectionType.SSHShell, false)]
+    [ConnectorForConnectionTypeDescriptor(typeof(PuttyConnectionTypeDescriptor), (int)PuttyConnectionType.Ssh, false)]
     [ConnectorForConnectionTypeDescriptor(typeof(NativeSshShellConnectionTypeDescriptor), false)]
     public class SshShellConnector : BaseConnector
     {

@@ -6,14 +6,14 @@ namespace Daldevel.RemoteDesktopManager
     using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
     using Daldevel.RemoteDesktopManager.Managers;
     using System.Text;
-    using Utils;
+    using Daldevel.Utils;
     using AppKit;
     using System;
     using System.Diagnostics;
     using System.ComponentModel;
     using Daldevel.RemoteDesktopManager.Properties;
 
-    [ConnectorForConnectionTypeDescriptor(typeof(PuttyConnectionTypeDescriptor), ConnectionType.Telnet, false)]
+    [ConnectorForConnectionTypeDescriptor(typeof(PuttyConnectionTypeDescriptor), (int)PuttyConnectionType.Telnet, false)]
     public class TelnetConnector : BaseConnector
     {
         /// <summary>

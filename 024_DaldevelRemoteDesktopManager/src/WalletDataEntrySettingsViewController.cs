@@ -4,7 +4,7 @@ using Client.Controls;
 using Foundation;
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
-using static Daldevel.RemoteDesktopManager.Business.DataEntryConnectionTypeDescription;
+using static Daldevel.RemoteDesktopManager.Business.DataEntryConnectionTypeDescriptor;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -11,6 +11,8 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public bool ExcludeShortcuts { get; set; }
 
+        public SerializationFormat ExportSerializationFormat { get; set; }
+
         public bool IncludeAttachments { get; set; }
 
         public bool IncludeCredentials { get; set; }
@@ -24,6 +26,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool LogExport { get; set; }
 
         public SecureString MasterKey { get; set; }
+
+        public bool RememberFavorites { get; set; }
 
         public bool RemoveAllGroups { get; set; }
 

@@ -121,6 +121,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool DisableDragAndDrop { get; set; }
         bool DisableLicensesWarnings { get; set; }
         bool DisableHttpLinker { get; set; }
+        bool DisableInternetCheck { get; set; }
         bool DisableReadOnlyModeFromMajorVersionMismatch { get; set; }
         bool DisableResilientDatabaseConnectionHandling { get; set; }
         bool DisableSendingAnalytics { get; set; }
@@ -486,6 +487,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         int VideoQuality { get; set; }
 
+        bool UseDefaultRegistration { get; set; }
         bool UseDefaultSort { get; set; }
         UsageProfile UsageProfile { get; set; }
         bool UseZipCryptoCompression { get; set; }
@@ -493,6 +495,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         int VirtualMachineThumbnailWidth { get; set; }
         bool WakeOnLanAutoCloseMessage { get; set; }
         int WakeOnLanAutoCloseMessageSeconds { get; set; }
+        int WakeOnLanPort { get; set; }
 
         bool WebBrowserScriptErrorsSuppressed { get; set; }
         /// <summary>

@@ -85,6 +85,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[Description("Disable My Personal Credentials", "Security", true, true)]
         public bool DisableMyPersonalCredentials { get; set; }
 
+        [DefaultValue(false)]
+        public bool DisableMyPersonalPrivateKey { get; set; }
+
+        [DefaultValue(false)]
+        public bool DisableMyPrivilegedAccount { get; set; }
+
+        [DefaultValue(false)]
+        public bool DisableQuickConnect { get; set; }
+
 		[DefaultValue(false)]
 		[Description("Disable My Account Settings", "Security", true, true)]
         public bool DisableMyAccountSettings { get; set; }

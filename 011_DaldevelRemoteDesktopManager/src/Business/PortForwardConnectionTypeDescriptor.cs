@@ -12,11 +12,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 	/// Describes the SSH port forwarding session type. Host, port, credentials and key are all read
 	/// from and written to connection.Terminal.
 	/// </summary>
-	public class PortForwardConnectionTypeDescriptor : ConnectionTypeDescriptor
+	public class NativePortForwardConnectionTypeDescriptor : ConnectionTypeDescriptor
 	{
 		public const int SSHDefaultPort = 22;
 
-		public PortForwardConnectionTypeDescriptor() :
+		public NativePortForwardConnectionTypeDescriptor() :
 			base("SSH Port Forwarding", ConnectionType.PortForward, ImageResources.SessionPortForwardSmall, ImageResources.SessionPortForwardLarge)
 		{
 			this.SupportEmbedded = true;
@@ -109,7 +109,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			// Both lookups use PrivateKeyConnectionID but search different services.
 			if (connection.Terminal.PrivateKeyType == PrivateKeyType.Link)
 			{
-				privateKeyConnection = Kernel.ConnectionService.FindConnection(connection.PrivateKeyConnectionID);
+				privateKeyConnection = EngineCurrencyManager.DataSourceEngine.FindConnection(connection.PrivateKeyConnectionID);
 			}
 
 			if (connection.Terminal.PrivateKeyType == PrivateKeyType.PrivateVault)

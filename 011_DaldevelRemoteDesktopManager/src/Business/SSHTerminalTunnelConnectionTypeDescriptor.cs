@@ -12,11 +12,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 	/// Describes the SSH tunnel session type. Host, port, credentials and key live in
 	/// connection.Terminal, except the key read in embedded-browser-only mode.
 	/// </summary>
-	public class SshTerminalTunnelConnectionTypeDescriptor : ConnectionTypeDescriptor
+	public class NativeSshTunnelConnectionTypeDescriptor : ConnectionTypeDescriptor
 	{
 		public const int SSHDefaultPort = 22;
 
-		public SshTerminalTunnelConnectionTypeDescriptor() :
+		public NativeSshTunnelConnectionTypeDescriptor() :
 			base(BusinessResources.ConnectionType_SSHTunnel, ConnectionType.SSHTunnel, ImageResources.SessionSshTunnelSmall, ImageResources.SessionSshTunnelLarge)
 		{
 			this.SupportEmbedded = true;
@@ -121,7 +121,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			// PrivateKeyConnectionID.
 			if (connection.Terminal.PrivateKeyType == PrivateKeyType.Link)
 			{
-				privateKeyConnection = Kernel.ConnectionService.FindConnection(connection.PrivateKeyConnectionID);
+				privateKeyConnection = EngineCurrencyManager.DataSourceEngine.FindConnection(connection.PrivateKeyConnectionID);
 			}
 
 			if (connection.Terminal.PrivateKeyType == PrivateKeyType.PrivateVault)

@@ -7,11 +7,11 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// Describes telnet terminal sessions. It uses the same connection.Terminal fields as the SSH
     /// descriptor, but has no private key support and does not override SetHostPassword.
     /// </summary>
-    public class TelnetTerminalConnectionTypeDescriptor : ConnectionTypeDescriptor
+    public class NativeTelnetConnectionTypeDescriptor : ConnectionTypeDescriptor
     {
         public const int TelnetDefaultPort = 23;
 
-        public TelnetTerminalConnectionTypeDescriptor() : base("TelnetTerminal", ConnectionType.Telnet, ImageResources.SessionTelnetTerminalSmall, ImageResources.SessionTelnetTerminalLarge)
+        public NativeTelnetConnectionTypeDescriptor() : base("TelnetTerminal", ConnectionType.Telnet, ImageResources.SessionTelnetTerminalSmall, ImageResources.SessionTelnetTerminalLarge)
         {
             this.SupportEmbedded = true;
             this.SupportPreConnect = true;

@@ -478,6 +478,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string ExtractDomain(Connection connection) => ExtractDomain(connection, true);
 
+        public static string ExtractHostName(Connection connection) => ExtractHostName(connection, true);
+
         public static CredentialInfo ExtractCredentials(Connection connection, bool applyCredentials, CredentialResolveMode resolveMode, bool bypassCanCopyPassword = false,
             CredentialResolveParameters resolveParameters = null, OpenConnectionParameter openConnectionParameters = null)
         {

@@ -29,6 +29,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 ClipboardService.Copy(connections, currentSelection, copyParameters);
             }
+
+            /// <summary>
+            /// Pastes the copied entries into the group; the entries made, or none.
+            /// </summary>
+            internal static Connection[] Paste(ConnectionEngine engine, string currentGroup)
+            {
+                return ClipboardService.Paste(currentGroup);
+            }
         }
     }
 }

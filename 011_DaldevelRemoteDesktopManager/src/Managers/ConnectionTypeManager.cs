@@ -279,5 +279,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ConnectionTypeService.SupportSessionRecording(connectionType, connectionSubType);
         }
 
+        internal static bool SupportFullScreen(ConnectionType connectionType, string connectionSubType)
+        {
+            return ConnectionTypeService.SupportFullScreen(connectionType, connectionSubType);
+        }
+
+        internal static bool SupportNoConsole(ConnectionType connectionType, string connectionSubType)
+        {
+            return ConnectionTypeService.SupportNoConsole(connectionType, connectionSubType);
+        }
+
     }
 }

@@ -21,6 +21,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             /// </summary>
             internal static void TouchCopyOneTimePassword(ConnectionEngine engine, Connection connection, OpenSessionComment prompt)
                 => DataEntryConnectionTypeManager.TouchCopyCustomData(connection, Properties.UIResources.lblOneTimePassword, prompt);
+
+            internal static void TouchCopyOneTimePassword(Connection connection, OpenSessionComment prompt)
+                => DataEntryConnectionTypeManager.TouchCopyCustomData(connection, Properties.UIResources.lblOneTimePassword, prompt);
         }
     }
 }

@@ -25,6 +25,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static bool CanSaveDataSourcePassword(DataSources.BaseConnectionDataSource dataSource) => DataSourceService.CanSaveDataSourcePassword(dataSource);
 
+        /// <summary>Lets the user pick the data source to open.</summary>
+        internal static void SelectDataSource() => DataSourceService.SelectDataSource();
+
         /// <summary>
         /// Set while a batch run (delete, move, import) works on the current data source; the data
         /// source and repository are not switched while it holds.

@@ -11,6 +11,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         internal static DocumentTypeDescriptor[] Descriptors => DocumentTypeService.Descriptors;
 
+        /// <summary>The document's content as bytes, or null when its type can't be exported.</summary>
+        internal static byte[] ExportDocumentToBytes(Connection connection) => DocumentTypeService.ExportDocumentToBytes(connection);
+
+        internal static byte[] ExportDocumentToBytes(ConnectionEngine engine, Connection connection) => ExportDocumentToBytes(connection);
+
         /// <summary>
         /// Looks up the descriptor from a file name; the type comes from the name, not the file
         /// contents.

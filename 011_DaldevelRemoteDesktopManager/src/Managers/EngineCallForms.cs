@@ -92,6 +92,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             internal static string GetHostDomain(ConnectionEngine engine, Connection connection, bool resolving = true) => ConnectionTypeManager.GetHostDomain(connection, resolving, engine);
 
             internal static bool SupportSessionRecording(ConnectionEngine engine, ConnectionType connectionType, string connectionSubType) => ConnectionTypeManager.SupportSessionRecording(connectionType, connectionSubType);
+
+            internal static bool SupportFullScreen(ConnectionEngine engine, ConnectionType connectionType, string connectionSubType) => ConnectionTypeManager.SupportFullScreen(connectionType, connectionSubType);
         }
 
         extension(ContactTypeManager)

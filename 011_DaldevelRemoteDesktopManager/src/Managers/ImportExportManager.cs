@@ -30,6 +30,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Kernel.ImportExportService.ExportToRDMFile(fileName, connections, exportSettings);
         }
 
+        internal static void ExportConnectionToXmlFile(Connection[] connections, string fileName, string password) => Kernel.ImportExportService.ExportConnectionToXmlFile(connections, fileName, password);
+
+        internal static void ExportToRDPFile(Connection connection, string fileName, OpenConnectionMode openConnectionMode) => Kernel.ImportExportService.ExportToRDPFile(connection, fileName, openConnectionMode);
+
         internal static Connection[] ReadConnectionsFromRDMFile(string fileName,  string? masterkey = null) => Kernel.ImportExportService.ReadConnectionsFromRDMFile(fileName, masterkey);
 
         /// <summary>

@@ -48,6 +48,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		/// </summary>
 		internal static bool IsOpened(Connection connection, bool checkForConnectionType = false) => Kernel.OpenedConnectionService.IsOpened(connection, checkForConnectionType);
 
+		/// <summary>
+		/// Whether one of the entries is open.
+		/// </summary>
+		internal static bool HasOpenedConnection(Connection[] connections) => connections != null && connections.Any(c => IsOpened(c));
+
 		internal static void UpdateConnectionInfo(Connection connection) => Kernel.OpenedConnectionService.UpdateConnectionInfo(connection);
 
 		/// <summary>

@@ -61,5 +61,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return (WebProxy as RDMOWebApiClient)?.GetBackupDataSources();
         }
+
+        /// <summary>
+        /// The signed-in account's e-mail and name (null when no web client is set).
+        /// </summary>
+        internal static AccountInfoEntity GetAccountInfo()
+        {
+            return (WebProxy as RDMOWebApiClient)?.GetAccountInfo();
+        }
     }
 }

@@ -51,6 +51,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string GetViewPermissions(Business.Connection connection) => connection.EngineOrDefault().Security.GetViewPermissions(connection);
 
+        /// <summary>
+        /// Whether the deny list names the security group; an administrator is never denied.
+        /// </summary>
+        public static bool IsDenied(Guid securityGroupID, bool isAdministrator, System.Collections.Generic.IEnumerable<string> denyList) =>
+            !isAdministrator && denyList != null && System.Linq.Enumerable.Any(denyList, d => string.Equals(d, securityGroupID.ToString(), StringComparison.OrdinalIgnoreCase));
+
         #region Public properties
 
         /// <summary>

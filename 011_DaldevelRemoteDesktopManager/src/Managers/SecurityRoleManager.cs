@@ -43,6 +43,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool CanViewPasswordHistory(Business.Connection connection) => connection.EngineOrDefault().Role.CanViewPasswordHistory(connection);
 
+        public static bool CanViewConnectionHistory(Business.Connection connection) => connection.EngineOrDefault().Role.CanViewConnectionHistory(connection);
+
+        public static bool CanEditSecurity(Business.Connection connection) => connection.EngineOrDefault().Role.CanEditSecurity(connection);
+
         /// <summary>
         /// Whether the entry may be executed: by the role rules, or, when checkTemporaryAccess is
         /// set, by an approved temporary access; a request still waiting answers RequestPending.

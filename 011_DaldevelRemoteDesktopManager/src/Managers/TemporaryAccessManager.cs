@@ -41,6 +41,10 @@ public static class TemporaryAccessManager
 
     public static bool DenyRequest(Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntity request) => DenyRequest(request, request.Engine(EngineCurrencyManager.CurrentUIEngine));
 
+    public static bool CanApproveRequest(Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntity request) => CanApproveRequest(request, request.Engine(EngineCurrencyManager.CurrentUIEngine));
+
+    public static void CancelRequest(Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntity request) => CancelRequest(request, request.Engine(EngineCurrencyManager.CurrentUIEngine).DataSource);
+
     public static bool IsRequestedByCurrentUser(Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntity request) => IsRequestedByCurrentUser(request, ConnectionManager.DataSource);
 
     public static bool CheckForAccessApproved(System.Guid connectionID, Daldevel.RemoteDesktopManager.SecurityRoleRight right) => CheckForAccessApproved(connectionID, right, EngineCurrencyManager.CurrentUIEngine);

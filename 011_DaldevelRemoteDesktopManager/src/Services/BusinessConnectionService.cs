@@ -45,6 +45,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public bool RefreshConnections() => ConnectionManager.RefreshConnections();
 
+        /// <summary>
+        /// Reloads the settings of the data source in use.
+        /// </summary>
+        public void RefreshDataSourceSettings() => ConnectionManager.RefreshDataSourceSettings();
+
         public Business.Connectors.Results.ConnectionResult OpenConnection(Connection connection) => ConnectionManager.OpenConnection(connection);
 
         public void CloseConnection(Connection connection) => ConnectionManager.CloseConnection(connection);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Core.Interfaces;
+using Client.Interfaces;
 using Daldevel.RemoteDesktopManager.Core.Interfaces.Brarovan.Shared;
 using Daldevel.RemoteDesktopManager.Managers;
 

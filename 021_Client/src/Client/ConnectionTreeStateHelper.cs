@@ -11,7 +11,7 @@ namespace Client
     /// the store is emptied, LoadState and LoadSelectionState once it is filled again. Rows are
     /// known by the chain of their names from the root, so they are found again in the new store.
     /// </summary>
-    public class ConnectionTreeStateHelper
+    public partial class ConnectionTreeStateHelper
     {
         private readonly ConnectionTreeView treeView;
 
@@ -39,6 +39,11 @@ namespace Client
         /// </summary>
         public bool LoadState()
         {
+            if (this.outlineView != null)
+            {
+                return this.LoadOutlineState();
+            }
+
             if (this.expandedRows == null || this.treeView.Model == null)
             {
                 return false;
@@ -75,6 +80,12 @@ namespace Client
 
         public void SaveState()
         {
+            if (this.outlineView != null)
+            {
+                this.SaveOutlineState();
+                return;
+            }
+
             if (this.treeView.Model == null)
             {
                 return;

@@ -11,7 +11,7 @@ using ObjCRuntime;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Security;
+using Client.Views.Security;
 using DRDM = Daldevel.RemoteDesktopManager;
 using DRDMBUSINESS = Daldevel.RemoteDesktopManager.Business;
 using DRDMKERNEL = Daldevel.RemoteDesktopManager.Kernel;

@@ -70,7 +70,7 @@ namespace Client
             {
                 // A decode or export failure is logged and leaves image null instead of throwing
                 // out of the constructor.
-                ex.LogSilentError(true);
+                LogManager.LogSilentError(ex, true);
                 return;
             }
 

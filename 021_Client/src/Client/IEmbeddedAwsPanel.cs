@@ -8,6 +8,6 @@ namespace Client
         /// <summary>
         /// Fills the panel controls with the result of an AWS API call.
         /// </summary>
-        void LoadDataInControls(AwsApiCallInfo awsApiCallInfo);
+        void LoadDataInControls(AwsManager.AwsApiCallInfo awsApiCallInfo);
     }
 }

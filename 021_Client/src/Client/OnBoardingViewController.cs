@@ -13,7 +13,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Plugins;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.Services.Presenters;
+using Daldevel.RemoteDesktopManager.Presenters;
 using Daldevel.Utils;
 using Daldevel.Views;
 using Foundation;

@@ -13,7 +13,7 @@ using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.UIGrid;
 using Foundation;
 using ObjCRuntime;
-using Utils;
+using Daldevel.Utils;
 
 namespace Client
 {

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Server;
+using Daldevel.Server;
 using Daldevel.Utils;
 using Foundation;
 using AppKit;
@@ -188,7 +188,7 @@ namespace Client
 			        ConsoleManager.Reset();
 			        ConsoleManager.Run(runParameters);
 
-			        AutoOpenManager.Process(EngineCurrencyManager.E17132);
+			        AutoOpenManager.Process();
 		        }
 
 		        // Only reached when no exception was thrown, so Open() without arguments does not

@@ -7,7 +7,7 @@ using AppKit;
 using CoreAnimation;
 using CoreImage;
 
-using Daldevel.Core;
+using Core;
 using Daldevel.Proxy;
 using Daldevel.FreeRDP.Wrapper;
 

@@ -5,10 +5,10 @@ using Foundation;
 
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Shared.Business;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.Credentials;
-using Daldevel.RemoteDesktopManager.Mac.Scaffolds;
+using Client.Scaffolds;
 using Client.Scaffolds;
 
 namespace Client

@@ -195,7 +195,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // and the edit rights are required.
                 if (!SecurityManager.CanAdd(connection).Result || !SecurityManager.CanEdit(connection).Result)
                 {
-                    UIInteraction.ShowWarning(MsgResources.TheAddAndEditRightsAreRequiredWhenEditingAVirtualFoldersSpecificSettings, null, null);
+                    UIInteraction.ShowWarning(MsgResources.TheAddAndEditRightsAreRequiredWhenEditingAVirtualFoldersSpecificSettings);
                     return;
                 }
 

@@ -250,7 +250,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     {
                         if (!SecurityManager.IsAdministrator)
                         {
-                            MainForm.Instance.ShowInformation(MsgResources.ThePasswordIsOnlyAvailableForAnAdministrator);
+                            UIInteraction.ShowInformation(MsgResources.ThePasswordIsOnlyAvailableForAnAdministrator);
                             return;
                         }
                     }

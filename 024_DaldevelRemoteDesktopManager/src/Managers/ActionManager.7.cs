@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using System.IO;
 using Daldevel.Hub.Clients;
-using Daldevel.Hub.Framework.Interoperability;
+using RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using RemoteDesktopManager.AddOn;
@@ -20,7 +20,7 @@ using Daldevel.Server.ApiWrapper.Modeles;
 using Daldevel.RemoteDesktopManager.Devices;
 
 using Daldevel.Hub.Clients.Grid;
-using Daldevel.RemoteDesktopManager.Kernel.Data;
+using Core.Data;
 using Daldevel.Cloud.ApiWrapper;
 
 

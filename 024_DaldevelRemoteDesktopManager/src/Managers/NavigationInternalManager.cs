@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
                 case ProtocolHandlerAction.ActionShowAccessRequestList:
                 {
-                    ActionManager.ShowAccessRequestList();
+                    ActionManager.ShowAccessRequestList(AccessRequestStatus.Pending);
                     break;
                 }
                 case ProtocolHandlerAction.ActionApproveAccessRequest:

@@ -2032,7 +2032,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void mnuEmailSupport_Click(object sender, EventArgs e)
         {
-            bool result = RDMOManager.OpenTicket("Helper");
+            bool result = CloudManager.OpenTicket("Helper");
 
             if (result)
             {
@@ -2309,7 +2309,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void MnuMyInventory_Click(object sender, EventArgs e)
         {
-            SessionToolManager.StartInventoryReport(Properties.UIResources.mnuMyInventory, "*", string.Empty, string.Empty, string.Empty, string.Empty, true, new RemoteCommandConnection());
+            SessionToolManager.StartInventoryReport(Properties.UIResources.mnuMyInventory, "*", string.Empty, string.Empty, string.Empty, string.Empty, true);
         }
 
         private void mnuShowDashlaneMyAccountSettings_Click(object sender, EventArgs e)
@@ -2343,7 +2343,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void mnuPackDataSource_Click(object sender, EventArgs e)
         {
-            PackDataSourceManager.ShowPackDataSource();
+            Kernel.UIService.ShowPackDataSource();
         }
 
         private void mnuPassPortalAccount_Click(object sender, EventArgs e)
@@ -2481,7 +2481,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void MnuRDMOEditAccountOnClick(object sender, EventArgs e)
         {
-            ActionManager.RDMOEditAccount();
+            ActionManager.EditRDMOAccount();
         }
 
         private void MnuRdmoLoginOnClick(object sender, EventArgs eventArgs)

@@ -474,10 +474,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         detail, 
                         null,
                         ImageResources.GetSvgRaw(SvgNames.TemporaryAccess, Palette.ImagePaletteType.Inverted), 
-                        actionAccept: ImageResources.GetSvgRaw(SvgNames.Accept, Palette.ImagePaletteType.Blue), 
-                        actionDecline: ImageResources.GetSvgRaw(SvgNames.Delete, Palette.ImagePaletteType.RedPink),
-                        actionAcceptLink: ProtocolHandlerManager.GenerateAccessRequestUri(ProtocolHandlerAction.AccessRequestApprove, accessRequest.ID), 
-                        actionDeclineLink: ProtocolHandlerManager.GenerateAccessRequestUri(ProtocolHandlerAction.AccessRequestReject, accessRequest.ID)));
+                        approveImage: ImageResources.GetSvgRaw(SvgNames.Accept, Palette.ImagePaletteType.Blue), 
+                        denyImage: ImageResources.GetSvgRaw(SvgNames.Delete, Palette.ImagePaletteType.RedPink),
+                        approveUrl: ProtocolHandlerManager.GenerateAccessRequestUri(ProtocolHandlerAction.AccessRequestApprove, accessRequest.ID), 
+                        denyUrl: ProtocolHandlerManager.GenerateAccessRequestUri(ProtocolHandlerAction.AccessRequestReject, accessRequest.ID)));
                 }
             }
 

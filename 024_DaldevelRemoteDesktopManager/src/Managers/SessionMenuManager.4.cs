@@ -213,7 +213,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		/// </summary>
 		public ITreeConnectionSource TreeSource => source != null ? (source as ITreeConnectionSource) : Kernel.UIService.FrmMain.TreeSource;
 
-		private static bool IsReady
+		private bool IsReady
 		{
 			get
 			{
@@ -239,13 +239,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			}
 		}
 
-		private static bool LicenseNotExpired => !RegistrationManager.SubscriptionExpired;
+		private bool LicenseNotExpired => !RegistrationManager.SubscriptionExpired;
 
 		/// <summary>
 		/// Unlike IsReady, this accepts an offline connection manager and does not consult
 		/// PrivateConnectionManager.IsReady.
 		/// </summary>
-		private static bool IsReadyOrOffline => RegistrationService.IsReady()
+		private bool IsReadyOrOffline => RegistrationService.IsReady()
 												&& (ConnectionManager.IsReadyOrOffline()
 													&& (!RepositoryManager.IsNoneRepositoryCurrent
 														|| PrivateConnectionManager.IsCurrent));

@@ -47,7 +47,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Selecting an entry whose credential link equals this fixed identifier hides password
             // view and the clipboard credential copies. It is compared on every call, so parsing
             // it here costs one Guid.Parse per refresh.
-            bool isPasswordHistorySelected = infos.CurrentConnection != null && infos.CurrentConnection.CredentialConnectionID == Guid.Parse("CA5ABF8D-CE45-402F-BC3B-C49A697C8979");
+            bool isPasswordHistorySelected = infos.CurrentConnection != null && infos.CurrentConnection.CredentialConnectionID == Guid.Parse("CA5ABF8D-CE45-402F-BC3B-C49A697C8979").ToString();
 
             // Group shortcuts need a non-root, non-child, non-group selection or a current group.
             // The user needs both edit and add rights, and both the root manager and the data
@@ -101,7 +101,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuDataEntryRunTypingMacroFromList.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked;
 
             // Clipboard Connection String ...
-            this.MnuClipboardConnectionString.Visible = ConnectionTypeManager.SupportConnectionString(infos.ConnectionWithGroup) && ActionManager.CanCopyConnectionString(infos.ConnectionWithGroup);
+            this.MnuClipboardConnectionString.Visible = Kernel.ConnectionTypeService.SupportConnectionString(infos.ConnectionWithGroup) && ActionManager.CanCopyConnectionString(infos.ConnectionWithGroup);
 
             MnuOpenConnection.Visible = infos.SupportOpen && !infos.IsContact;
             // Opening is allowed when the entry is not blocked by check-out, or for
@@ -115,7 +115,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Check-in/out requires full readiness and online mode, not merely writable offline.
             // The extra IsOffline test makes that explicit, so the looser gate cannot be
             // substituted here.
-            bool IsCheckOutSupported = IsReady_AndLicenseNotExpired_AndRepoNotLocked && ConnectionStateManager.IsSupported && infos.HasConnection && infos.CanCheckOut && !OfflineManager.IsOffline;
+            bool IsCheckOutSupported = IsReady_AndLicenseNotExpired_AndRepoNotLocked && ConnectionStateManager.IsSupported() && infos.HasConnection && infos.CanCheckOut && !OfflineManager.IsOffline;
             // Check-in is shown when the selection holds the current user's own check-out. It is
             // also shown when the user has the right to check in for others, but then only for
             // exactly one non-group entry.
@@ -124,14 +124,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Check-out is hidden once a single entry, or the current user's entries, are already
             // checked out. At least one entry must still be ready for check-out, and children must
             // allow manual check-out.
-            MnuCheckOut.Visible = !infos.IsRootSelected && IsCheckOutSupported && !(aConnectionSelectedIsCheckedOut && ((infos.CurrentConnections.Length <= 1 && !infos.IsGroupSelected) || infos.ContainsCurrentUserCheckOut)) && infos.ContainsCheckOutReadyEntry && infos.CanCheckOutChildConnectionManually;
+            MnuCheckOut.Visible = !infos.IsRootSelected && IsCheckOutSupported && !(aConnectionSelectedIsCheckedOut && ((infos.CurrentConnections.Length <= 1 && !infos.IsGroupSelected) || infos.ContainsCurrentUserCheckOut)) && infos.ContainsCheckOutReadyEntry(infos.Engine) && infos.CanCheckOutChildConnectionManually;
             MnuCheckOut.Enabled = IsReady_AndLicenseNotExpired_AndRepoNotLocked;
             MnuDefaultOpenConnection.Enabled = infos.HasConnection;
             MnuExportDocument.Visible = infos.IsSingle && infos.IsDocument && (infos.SingleConnection.Document.AllowExport || SecurityManager.IsAdministrator);
             MnuUpdateDocument.Visible = IsReady_AndLicenseNotExpired_AndRepoNotLocked && infos.IsSingle && infos.IsDocument;
             // Documents whose data sits embedded in an attachment cannot be updated offline when a
             // single one is selected. Empty documents cannot be updated at all.
-            MnuUpdateDocument.Enabled = IsReady_AndLicenseNotExpired_AndRepoNotLocked && infos.CanEdit && (!infos.IsSingle || !infos.HasEmbeddedDataInAttachment || !OfflineManager.IsOffline) && infos.Connection != null && infos.Connection.Document.DocumentDataMode != DocumentDataMode.Empty && isActionAllowedByNotCheckedOut;
+            MnuUpdateDocument.Enabled = IsReady_AndLicenseNotExpired_AndRepoNotLocked && infos.CanEdit && (!infos.IsSingle || !infos.HasEmbeddedDataInAttachment || !OfflineManager.IsOffline) && infos.Connection != null && infos.Connection.Document.DocumentDataMode != DocumentDataMode.None && isActionAllowedByNotCheckedOut;
 
             SepDataEntry.Visible = infos.IsDataEntry && infos.HasConnection && !infos.IsRootSelected && (infos.CanCopyPassword || infos.CanCopySerial || infos.CanCopyUserName);
 
@@ -189,15 +189,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Labels are set before the override items below, which means label changes never
             // depend on their states.
             SetControlLabels(infos.CurrentConnections, infos);
-            MnuEditConnectionOverride.Visible = ConnectionOverrideManager.ConnectionUserOverrideEnabled && ConnectionManager.DataSourceSettings.AllowUserSpecificSettings;
+            MnuEditConnectionOverride.Visible = ConnectionOverrideManager.ConnectionUserOverrideEnabled() && ConnectionManager.DataSourceSettings.AllowUserSpecificSettings;
             // User overrides are refused for private entries and need a group-aware connection.
             // Unlike the local override below, they do not require that the entry is free of
             // check-out.
-            MnuEditConnectionOverride.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && ConnectionOverrideManager.ConnectionUserOverrideEnabled && infos.HasOverrideAvailableSelection && ConnectionManager.DataSourceSettings.AllowUserSpecificSettings && isActionAllowedInOfflineMode && infos.ConnectionWithGroup != null && !infos.ConnectionWithGroup.IsPrivate;
+            MnuEditConnectionOverride.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && ConnectionOverrideManager.ConnectionUserOverrideEnabled() && infos.HasOverrideAvailableSelection && ConnectionManager.DataSourceSettings.AllowUserSpecificSettings && isActionAllowedInOfflineMode && infos.ConnectionWithGroup != null && !infos.ConnectionWithGroup.IsPrivate;
 
-            MnuEditConnectionLocalOverride.Visible = ConnectionOverrideManager.ConnectionLocalOverrideEnabled && ConnectionManager.DataSourceSettings.AllowLocalSpecificSettings;
+            MnuEditConnectionLocalOverride.Visible = ConnectionOverrideManager.ConnectionLocalOverrideEnabled() && ConnectionManager.DataSourceSettings.AllowLocalSpecificSettings;
             // Local overrides are unavailable while the private vault is current.
-            MnuEditConnectionLocalOverride.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && ConnectionOverrideManager.ConnectionLocalOverrideEnabled && infos.HasOverrideAvailableSelection && ConnectionManager.DataSourceSettings.AllowLocalSpecificSettings && isActionAllowedByNotCheckedOut && isActionAllowedInOfflineMode && !PrivateConnectionManager.IsCurrent;
+            MnuEditConnectionLocalOverride.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && ConnectionOverrideManager.ConnectionLocalOverrideEnabled() && infos.HasOverrideAvailableSelection && ConnectionManager.DataSourceSettings.AllowLocalSpecificSettings && isActionAllowedByNotCheckedOut && isActionAllowedInOfflineMode && !PrivateConnectionManager.IsCurrent;
 
             MnuView.Enabled = infos.IsSingle || infos.IsGroupSelected;
 
@@ -208,10 +208,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuSaveAsTemplate.Visible = dataSourceWriteAccess;
             MnuViewDetails.Enabled = infos.CurrentConnectionSupported && OfflineManager.IsOnlineOrWritableOffline;
 
-            MnuViewTodo.Visible = TodoManager.IsSupported && !infos.IsExternalRepository && (infos.IsSingle || infos.IsGroupSelected) && !infos.IsChildSelected;
-            MnuViewTodo.Enabled = OfflineManager.IsOnlineOrWritableOffline && (infos.IsSingle || infos.IsGroupSelected) && TodoManager.IsSupported && !PrivateConnectionManager.IsCurrent;
-            MnuAddTodo.Visible = TodoManager.IsSupported && infos.IsSingle && !infos.IsChildSelected;
-            MnuAddTodo.Enabled = OfflineManager.IsOnlineOrWritableOffline && infos.IsSingle && TodoManager.IsSupported && !PrivateConnectionManager.IsCurrent;
+            MnuViewTodo.Visible = TodoManager.IsSupported() && !infos.IsExternalRepository && (infos.IsSingle || infos.IsGroupSelected) && !infos.IsChildSelected;
+            MnuViewTodo.Enabled = OfflineManager.IsOnlineOrWritableOffline && (infos.IsSingle || infos.IsGroupSelected) && TodoManager.IsSupported() && !PrivateConnectionManager.IsCurrent;
+            MnuAddTodo.Visible = TodoManager.IsSupported() && infos.IsSingle && !infos.IsChildSelected;
+            MnuAddTodo.Enabled = OfflineManager.IsOnlineOrWritableOffline && infos.IsSingle && TodoManager.IsSupported() && !PrivateConnectionManager.IsCurrent;
             
             MnuViewInformation.Visible = infos.CurrentConnectionSupported && SecurityManager.CanViewInformations && !infos.IsExternalRepository;
             MnuViewInformation.Enabled = (infos.IsSingle || infos.IsGroupSelected) && !infos.IsSessionScriptTools;
@@ -310,12 +310,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuOpenEmbeddedConnection.Visible = IsConnectionSelectionSupported && infos.SupportOpenEmbedded && isActionAllowedByNotCheckedOut;
             // The console and no-console variants are offered only for the mode the entry is not
             // already in.
-            MnuOpenConsoleConnection.Visible = IsConnectionSelectionSupported && infos.IsSingle && infos.HasConnection && !infos.Connection.Console && ConnectionTypeManager.SupportConsole(infos.Connection.ConnectionType, infos.Connection.ConnectionSubType) && isActionAllowedByNotCheckedOut;
+            MnuOpenConsoleConnection.Visible = IsConnectionSelectionSupported && infos.IsSingle && infos.HasConnection && !infos.Connection.Console && Kernel.ConnectionTypeService.SupportConsole(infos.Connection.ConnectionType, infos.Connection.ConnectionSubType) && isActionAllowedByNotCheckedOut;
             MnuOpenNoConsoleConnection.Visible = IsConnectionSelectionSupported && infos.IsSingle && infos.HasConnection && infos.Connection.Console && ConnectionTypeManager.SupportNoConsole(infos.Connection.ConnectionType, infos.Connection.ConnectionSubType) && isActionAllowedByNotCheckedOut;
             MnuOpenExternalConnection.Visible = IsConnectionSelectionSupported && infos.SupportOpenExternal && isActionAllowedByNotCheckedOut;
             MnuOpenFullScreenConnection.Visible = IsConnectionSelectionSupported && infos.IsSingle && infos.HasConnection && ConnectionTypeManager.SupportFullScreen(infos.Connection.ConnectionType, infos.Connection.ConnectionSubType) && isActionAllowedByNotCheckedOut;
-            MnuOpenNoCredentialLogon.Visible = IsConnectionSelectionSupported && infos.CurrentConnections != null && ConnectionTypeManager.SupportNoCredentialLogon(infos.CurrentConnections) && isActionAllowedByNotCheckedOut;
-            MnuOpenConsoleNoCredentialLogon.Visible = IsConnectionSelectionSupported && infos.IsSingle && infos.HasConnection && ConnectionTypeManager.SupportNoCredentialLogon(infos.Connection.ConnectionType, infos.Connection.ConnectionSubType) && ConnectionTypeManager.SupportConsole(infos.Connection.ConnectionType, infos.Connection.ConnectionSubType) && isActionAllowedByNotCheckedOut;
+            MnuOpenNoCredentialLogon.Visible = IsConnectionSelectionSupported && infos.CurrentConnections != null && Kernel.ConnectionTypeService.SupportNoCredentialLogon(infos.CurrentConnections) && isActionAllowedByNotCheckedOut;
+            MnuOpenConsoleNoCredentialLogon.Visible = IsConnectionSelectionSupported && infos.IsSingle && infos.HasConnection && Kernel.ConnectionTypeService.SupportNoCredentialLogon(infos.Connection.ConnectionType, infos.Connection.ConnectionSubType) && Kernel.ConnectionTypeService.SupportConsole(infos.Connection.ConnectionType, infos.Connection.ConnectionSubType) && isActionAllowedByNotCheckedOut;
             MnuOpenPromptAlternateHost.Visible = IsConnectionSelectionSupported && infos.IsSingle && infos.HasConnection && !ArrayUtils.IsNullOrEmpty(infos.Connection.AlternateHostList) && isActionAllowedByNotCheckedOut;
             MnuOpenFromTemplate.Visible = IsConnectionSelectionSupported && infos.IsSingle && infos.HasConnection && infos.IsSessionType && infos.SupportOpen && isActionAllowedByNotCheckedOut;
             MnuOpenFromCredentialEntry.Visible = IsConnectionSelectionSupported && infos.CurrentConnections != null && infos.IsSessionType && infos.SupportOpen && isActionAllowedByNotCheckedOut;
@@ -389,9 +389,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Connection override batch edit excludes any selection that contains a private entry.
             // The local variant below instead excludes the private vault as a whole.
             // DataSourceSettings is dereferenced before its null check here.
-            MnuBatchEditConnectionOverride.Enabled = ConnectionOverrideManager.ConnectionUserOverrideEnabled && ConnectionManager.DataSourceSettings.AllowUserSpecificSettings && infos.CurrentConnections.Length != 0 && infos.HasConnection && infos.SupportUserSettings && ConnectionManager.DataSourceSettings != null && !infos.CurrentConnectionsContainsPrivateEntry && IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked;
+            MnuBatchEditConnectionOverride.Enabled = ConnectionOverrideManager.ConnectionUserOverrideEnabled() && ConnectionManager.DataSourceSettings.AllowUserSpecificSettings && infos.CurrentConnections.Length != 0 && infos.HasConnection && infos.SupportUserSettings && ConnectionManager.DataSourceSettings != null && !infos.CurrentConnectionsContainsPrivateEntry && IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked;
 
-            MnuBatchEditConnectionLocalOverride.Enabled = ConnectionOverrideManager.ConnectionLocalOverrideEnabled && ConnectionManager.DataSourceSettings.AllowLocalSpecificSettings && infos.CurrentConnections.Length != 0 && infos.HasConnection && infos.SupportUserSettings && ConnectionManager.DataSourceSettings != null && !PrivateConnectionManager.IsCurrent && IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked;
+            MnuBatchEditConnectionLocalOverride.Enabled = ConnectionOverrideManager.ConnectionLocalOverrideEnabled() && ConnectionManager.DataSourceSettings.AllowLocalSpecificSettings && infos.CurrentConnections.Length != 0 && infos.HasConnection && infos.SupportUserSettings && ConnectionManager.DataSourceSettings != null && !PrivateConnectionManager.IsCurrent && IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked;
 
             MnuSortEntries.Visible = infos.IsGroupSelected;
             MnuSortEntries.Enabled = infos.CurrentConnections.Length != 0 && isActionAllowedByNotCheckedOut;
@@ -414,15 +414,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuAddFromTemplate.Visible = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && infos.CanAdd && TemplateManager.Templates.Count != 0;
             // Visibility checks templates and add rights, while Enabled only reflects the
             // private-vault credential policy.
-            MnuAddFromTemplate.Enabled = infos.IsAllowedByPrivateVaultCredentialPolicy;
+            MnuAddFromTemplate.Enabled = ConnectionControlStates.IsAllowedByPrivateVaultCredentialPolicy(infos.Engine);
             // Import needs full readiness to be shown, but its separator uses the looser gate, so
             // offline it may appear alone.
             MnuAddFromImport.Visible = IsReady_AndLicenseNotExpired_AndRepoNotLocked && infos.CanAdd && SecurityManager.CanImport;
-            MnuAddFromImport.Enabled = infos.IsAllowedByPrivateVaultCredentialPolicy;
+            MnuAddFromImport.Enabled = ConnectionControlStates.IsAllowedByPrivateVaultCredentialPolicy(infos.Engine);
             SepAddImport.Visible = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && infos.CanAdd && SecurityManager.CanImport;
 
             MnuAddConnection.Visible = true;
-            MnuAddConnection.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd && infos.IsAllowedByPrivateVaultCredentialPolicy;
+            MnuAddConnection.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd && ConnectionControlStates.IsAllowedByPrivateVaultCredentialPolicy(infos.Engine);
             MnuAddEntry.Visible = !infos.IsExternalRepository;
             MnuAddEntry.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd && !infos.IsChildSelected;
             MnuAdd.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd && !infos.IsChildSelected;
@@ -431,22 +431,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuAddCredential.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd;
 
             MnuAddDocument.Visible = true;
-            MnuAddDocument.Enabled = IsReady_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && !PrivateConnectionManager.IsCurrent && infos.CanAdd && infos.IsAllowedByPrivateVaultCredentialPolicy;
+            MnuAddDocument.Enabled = IsReady_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && !PrivateConnectionManager.IsCurrent && infos.CanAdd && ConnectionControlStates.IsAllowedByPrivateVaultCredentialPolicy(infos.Engine);
 
             MnuAddContact.Visible = true;
-            MnuAddContact.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd && infos.IsAllowedByPrivateVaultCredentialPolicy;
+            MnuAddContact.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd && ConnectionControlStates.IsAllowedByPrivateVaultCredentialPolicy(infos.Engine);
 
             MnuAddDataEntry.Visible = true;
-            MnuAddDataEntry.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd && infos.IsAllowedByPrivateVaultCredentialPolicy;
+            MnuAddDataEntry.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd && ConnectionControlStates.IsAllowedByPrivateVaultCredentialPolicy(infos.Engine);
 
             MnuAddAttachment.Visible = !infos.IsRootSelected;
             // Attachments on a single entry need per-entry add/edit/delete rights, while a group
             // selection skips that test. The rule requires online mode and excludes the private
             // vault.
-            MnuAddAttachment.Enabled = IsReady_AndLicenseNotExpired_AndRepoNotLocked && (infos.IsSingle && infos.HasConnection && AttachmentManager.CanAddEditDelete(infos.SingleConnection) || infos.IsGroupSelected) && AttachmentManager.IsSupported && !PrivateConnectionManager.IsCurrent && !OfflineManager.IsOffline && infos.IsAllowedByPrivateVaultCredentialPolicy;
+            MnuAddAttachment.Enabled = IsReady_AndLicenseNotExpired_AndRepoNotLocked && (infos.IsSingle && infos.HasConnection && AttachmentManager.CanAddEditDelete(infos.SingleConnection) || infos.IsGroupSelected) && AttachmentManager.IsSupported && !PrivateConnectionManager.IsCurrent && !OfflineManager.IsOffline && ConnectionControlStates.IsAllowedByPrivateVaultCredentialPolicy(infos.Engine);
 
             MnuAddSessionScriptTool.Visible = true;
-            MnuAddSessionScriptTool.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd && infos.IsAllowedByPrivateVaultCredentialPolicy;
+            MnuAddSessionScriptTool.Enabled = IsReadyOrOffline_AndLicenseNotExpired_AndRepoNotLocked && OfflineManager.IsOnlineOrWritableOffline && infos.CanAdd && ConnectionControlStates.IsAllowedByPrivateVaultCredentialPolicy(infos.Engine);
             MnuAddApplicationTool.Visible = false;
 
             SepAddItemTools.Visible = true;
@@ -489,7 +489,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // When a quick-script entry is selected, every dynamic tool is shown without
                     // the per-tool visibility test.
-                    bool isQuickScript = currentConnection != null && currentConnection.ConnectionType == ConnectionType.SessionScriptTool;
+                    bool isQuickScript = currentConnection != null && currentConnection.ConnectionType == ConnectionType.SessionTool;
                     // Private tools appear outside the private vault only when the data source
                     // allows macro/script tool use from it.
                     mnu.Visible = networkToolsAccess && (isQuickScript || SessionToolManager.IsSessionToolVisible(infos.Connection, connection)) && (PrivateConnectionManager.IsCurrent || ConnectionManager.DataSourceSettings.AllowMacroScriptToolUsageFromPrivateVault || !connection.IsPrivate);

@@ -870,7 +870,7 @@ using Daldevel.Utils.Mac;
             // Filter on favs
             if (OptionManager.Options.ShowOnlyFavoriteInTrayIcon)
             {
-                if (!FavoriteManager.IsFavorite(connection))
+                if (!FavoriteManager.IsFavorite(connection, FavoriteView.Favorites))
                 {
                     return true;
                 }

@@ -21,15 +21,6 @@ namespace Daldevel.RemoteDesktopManager.Services
 #region UIService
 	public partial class UIService : IUIService
 	{
-		#region IService Implementation
-
-		public string ServiceName
-		{
-			get { return "UIService"; }
-		}
-
-		#endregion
-
 		/// <summary>
 		/// Returns without any dialog when the message is null or empty, so callers may pass an
 		/// unchecked message.

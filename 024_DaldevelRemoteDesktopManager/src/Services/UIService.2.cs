@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public Connection SelectCredential()
         {
-            var vc = new SelectCredentialViewController(Daldevel.RemoteDesktopManager.Managers.EngineCurrencyManager.CurrentUIEngine.CredentialsAndCredentialDataEntries);
+            var vc = new SelectCredentialViewController(Daldevel.RemoteDesktopManager.Managers.EngineCurrencyManager.CurrentUIEngine.CredentialsAndCredentialDataEntries, null, null, false, false);
             var result = DialogHelper.RunSheetForController(vc);
 
             return result == DialogResult.OK ? vc.SelectedConnection : null;

@@ -108,13 +108,12 @@ namespace Daldevel.RemoteDesktopManager.Services
                 // and it is read once Invoke returns.
                 ThreadManager.Invoke(() =>
                 {
-                    SQLiteUnlockViewController sqliteUnlockViewController = new SQLiteUnlockViewController();
+                    SQLiteLoginViewController sqliteUnlockViewController = new SQLiteLoginViewController();
 
                     sqliteUnlockViewController.UpdateView();
 
-                    // The modal return value is an int, so it is cast to compare it with
-                    // DialogResult.Cancel. Every other value is taken as a confirmed login.
-                    if(sqliteUnlockViewController.PresentViewControllerAsModalWindow() == (int)DialogResult.Cancel)
+                    // Every result other than DialogResult.Cancel is taken as a confirmed login.
+                    if(sqliteUnlockViewController.RunSheetForController() == DialogResult.Cancel)
                     {
                         result = new SQLiteLoginResult() { Cancel = true };
                         return;
@@ -147,11 +146,11 @@ namespace Daldevel.RemoteDesktopManager.Services
             // Invoke, and the cancelled default stays in place unless the delegate replaces it.
             ThreadManager.Invoke(()=> 
             {
-                SQLServerLoginViewController sqlserverUnlockViewController = new SQLServerLoginViewController(userName, userNameEditable, database, isOfflinePrompt);
+                SQLServerLoginViewController sqlserverUnlockViewController = new SQLServerLoginViewController { UserName = userName, UserNameEditable = userNameEditable, Database = database, IsOfflinePrompt = isOfflinePrompt };
                 
                 // Only Cancel counts as a cancel. Any other modal result returns the entered user
                 // name and password.
-                if (sqlserverUnlockViewController.PresentViewControllerAsModalWindow() == (int)DialogResult.Cancel)
+                if (sqlserverUnlockViewController.RunSheetForController() == DialogResult.Cancel)
                 {
                    result = new SQLServerLoginResult() { Cancel = true };
                    return;
@@ -432,11 +431,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public IWaitingForAgent ShowWaitingForAgent(int delay)
         {
-            WaitingForAgent instance = null;
+            WaitingForAgentViewController instance = null;
             try
             {
                 ThreadManager.Invoke(() => {
-                    instance = new WaitingForAgent();
+                    instance = new WaitingForAgentViewController();
                 }, false, false);
 
                 return instance;

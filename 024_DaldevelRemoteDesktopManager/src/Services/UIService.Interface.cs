@@ -299,11 +299,6 @@ namespace Daldevel.RemoteDesktopManager.Services
 			return default;
 		}
 
-		public IDuo2FAResult ShowPasswordManagerAccessDuo2FA(PasswordManagerAccess.Duo.DuoDevice[] devices, bool showUsePasscode, bool showRememberMe, bool showPhone = true)
-		{
-			return default;
-		}
-
 		public bool ShowPleasantPasswordServerMyAccountSettings(Connection connection, ConnectionEngine engine)
 		{
 			return false;

@@ -33,6 +33,15 @@ namespace Daldevel.RemoteDesktopManager.Services
 {
 	public partial class UIService : IUIService
 	{
+		#region IService Implementation
+
+		public string ServiceName
+		{
+			get { return "UIService"; }
+		}
+
+		#endregion
+
 		#region Properties
 
 		public bool AllPhasesInitialized => GlobalManager.AllPhasesInitialized;

@@ -43,6 +43,16 @@ public static class Gdk3Additions
         public ulong ByteLength => gdk_pixbuf_get_byte_length(pixbuf.Handle);
     }
 
+    extension(Pixbuf)
+    {
+        /// <summary>
+        /// A copy of the window's pixels in the given area (GtkSharp 3.24's Pixbuf(Window, x, y, width, height)); null
+        /// when the area can't be read, such as off screen.
+        /// </summary>
+        public static Pixbuf FromWindow(Window window, int x, int y, int width, int height) =>
+            GLib.Object.GetObject(gdk_pixbuf_get_from_window(window.Handle, x, y, width, height), true) as Pixbuf;
+    }
+
     extension(EventMask)
     {
         public static EventMask SmoothScrollMask => (EventMask)(1 << 23);
@@ -67,6 +77,7 @@ public static class Gdk3Additions
     [DllImport(Gdk3)] private static extern bool gdk_event_get_scroll_deltas(IntPtr evnt, out double deltaX, out double deltaY);
     [DllImport(Gdk3)] private static extern uint gdk_keymap_get_modifier_state(IntPtr raw);
     [DllImport(Gdk3)] private static extern bool gdk_keymap_get_scroll_lock_state(IntPtr raw);
+    [DllImport(Gdk3)] private static extern IntPtr gdk_pixbuf_get_from_window(IntPtr window, int x, int y, int width, int height);
     [DllImport("libgdk_pixbuf-2.0.so.0")] private static extern nuint gdk_pixbuf_get_byte_length(IntPtr raw);
 }
 

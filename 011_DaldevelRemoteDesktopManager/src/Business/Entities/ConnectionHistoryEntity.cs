@@ -244,6 +244,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
 		public byte[] Version { get; set; }
 
+		// The attachment version saved with this history row; the history views open it with Attachment.GetDocument.
+		public int? AttachmentHistoryID { get; set; }
+
 		static ConnectionHistoryEntity()
 		{
 			rdmoConnectionMetaDataPropertiesLock = new object();
@@ -324,12 +327,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 			this.GroupName = DataRowUtils.GetColumnValue<string>(row, "GroupName");
 			this.Name = DataRowUtils.GetColumnValue<string>(row, "Name");
 			this.CreationDate = (DateTime?)DataRowUtils.GetColumnValue<DateTime>(row, "CreationDate");
-			this.Description = DataRowUtils.GetColumnValue<string>(row, "CreationDate");
+			this.Description = DataRowUtils.GetColumnValue<string>(row, "Description");
 			this.ModifiedDate = DataRowUtils.GetColumnValue<DateTime>(row, "ModifiedDate");
 			this.ModifiedUsername = DataRowUtils.GetColumnValue<string>(row, "ModifiedUsername");
 			this.ModifiedLoggedUserName = DataRowUtils.GetColumnValue<string>(row, "ModifiedLoggedUserName");
 			this.MetaData = DataRowUtils.GetColumnValue<string>(row, "MetaData");
 			this.Data = DataRowUtils.GetColumnValue<string>(row, "Data");
+			this.AttachmentHistoryID = DataRowUtils.GetColumnValue<int?>(row, "AttachmentHistoryID");
 		}
 
         // Read and written by the macOS editors (Client.Scaffolds models).

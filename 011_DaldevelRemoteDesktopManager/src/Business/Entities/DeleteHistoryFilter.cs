@@ -23,7 +23,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public Guid? ConnectionID { get; set; }
 
-        public Guid? HistoryID { get; set; }
+        public int? HistoryID { get; set; }
 
         public Guid? HistoryUuid { get; set; }
 

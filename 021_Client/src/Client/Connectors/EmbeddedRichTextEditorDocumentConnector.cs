@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Avalonia.Controls;
-using Avalonia.Controls.Pdf.Services;
+using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.CynoNor.ViewModels.Documents;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;

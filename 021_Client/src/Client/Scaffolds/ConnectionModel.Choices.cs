@@ -20,6 +20,9 @@ namespace Client.Scaffolds
 
 		public const string PERSONAL_CREDENTIAL = ConnectionGuid.CredPersonalCredentials;
 
+		// The user's private vault, searched with the entry's CredentialPrivateVaultSearchString.
+		public const string PRIVATE_VAULT_SEARCH_CREDENTIAL = ConnectionGuid.CredLinkedPersonalCredentials;
+
 		private NSArray _availableCredentials;
 
 		[Export("availableCredentials")]

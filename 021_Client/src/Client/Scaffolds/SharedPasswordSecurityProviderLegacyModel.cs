@@ -5,7 +5,7 @@ using Foundation;
 using AppKit;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Security;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers.Entities;
 using static Daldevel.RemoteDesktopManager.Business.DataSource;

@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Security;
+using Client.Views.Security;
 using Daldevel.RemoteDesktopManager.Services.Managers;
 using Daldevel.Utils;
 using AppKit;

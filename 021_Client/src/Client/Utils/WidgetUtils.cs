@@ -1221,7 +1221,7 @@ namespace Client.Utils
             int scaledWidth = (int)(allocation.Width * scale);
             int scaledHeight = (int)(allocation.Height * scale);
 
-            var pixbuf = new Pixbuf(widget.Window, 0, 0, allocation.Width, allocation.Height);
+            var pixbuf = Pixbuf.FromWindow(widget.Window, 0, 0, allocation.Width, allocation.Height);
 
             return pixbuf.ScaleSimple(scaledWidth, scaledHeight, InterpType.Bilinear);
         }

@@ -51,7 +51,7 @@ public class TerminalPlaybackTRPView : Gtk.Box
         this.hasDisconnected = false;
         // Marks the disconnect as requested here, so Terminal_Disconnected shows no error for it.
         this.isManualDisconnecting = true;
-        if (this.terminal.ConnectionState == ConnectionState.Connected)
+        if (this.terminal.State == ConnectionState.Connected)
         {
             this.terminal.Disconnect();
         }

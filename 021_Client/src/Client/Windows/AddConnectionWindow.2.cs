@@ -6,7 +6,7 @@ namespace Client.Windows
     using System.Linq;
     using Business.Attributes;
     using Client.Helpers;
-    using Client.Properties;
+    using Daldevel.RemoteDesktopManager.Properties;
     using Client.Utils;
     using Client.Views.Controls;
     using Daldevel.RemoteDesktopManager;
@@ -16,7 +16,7 @@ namespace Client.Windows
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.RemoteDesktopManager.Services;
     using Daldevel.Utils;
-    using DaldevelToolBox.Managers;
+    using Daldevel.RemoteDesktopManager.Managers;
     using Gtk;
     using UI = Client.Utils.UI;
 

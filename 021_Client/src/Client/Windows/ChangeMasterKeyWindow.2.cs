@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using PasswordStrengthCalculator = Daldevel.RemoteDesktopManager.PasswordStrengthCalculator;
 using System;
 
 namespace Client.Windows

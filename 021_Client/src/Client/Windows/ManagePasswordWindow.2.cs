@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Gdk;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using PasswordStrengthCalculator = Daldevel.RemoteDesktopManager.PasswordStrengthCalculator;
 
 namespace Client.Windows
 {

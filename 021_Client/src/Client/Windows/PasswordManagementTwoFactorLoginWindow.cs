@@ -15,7 +15,7 @@ using Gdk;
 
 using Gtk;
 
-using Queue = Client.Sdk.Helpers.Queue;
+using Queue = System.Collections.Queue;
 
 namespace Client.Windows
 {

@@ -3,7 +3,7 @@ using Client.Helpers;
 using Daldevel.RemoteDesktopManager;
 using Gdk;
 using Gtk;
-using Client.Resources.Images;
+using Client.Images;
 using Client.Views.Controls;
 using UI = Gtk.Builder.ObjectAttribute;
 

@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager
             headerView.Image = ImageResources.GetSvgLargeImage(SvgNames.PrivateKey, ImagePaletteType.Gray);
             headerView.EmbedUnder(this.View);
 
-            var grid = new UIGrid(this.Class.Name);
+            var grid = new UIGrid.UIGrid(this.Class.Name);
             var box = grid.CreateBox(null);
 
             passwordIDSearch = new UISearchFieldCell(UIResources.gbBitLockerPasswordID);

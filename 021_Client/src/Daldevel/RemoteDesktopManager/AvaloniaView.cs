@@ -1,4 +1,5 @@
 using System;
+using Daldevel.CynoNor;
 using Daldevel.RemoteDesktopManager.CynoNor;
 using Daldevel.RemoteDesktopManager.Managers;
 using Avalonia.Controls.Embedding;
@@ -117,6 +118,8 @@ public sealed class AvaloniaView<TViewModel> : AvaloniaView where TViewModel : c
     }
 
     public BaseAvaloniaView<TViewModel> NestedAvaloniaView { get; }
+
+    public TViewModel ViewModel => avaloniaViewModel;
 
     public override void OnEngineChanged()
     {

@@ -19,6 +19,6 @@ public class AvaloniaViewPresenter : IAvaloniaViewPresenter
     {
         // Runs modally and returns the dialog result.
         var controller = new AvaloniaDialogViewController<TViewModel>(dialogViewModel, true);
-        return Extensions.ShowDialog(controller, null);
+        return controller.ShowDialog(null);
     }
 }

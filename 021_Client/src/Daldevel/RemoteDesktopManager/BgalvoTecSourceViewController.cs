@@ -49,6 +49,9 @@ namespace Daldevel.RemoteDesktopManager
 			SetDataSource(dataSource);
 		}
 
+		/// <summary>Settings meant for development only are shown on a development computer.</summary>
+		protected bool IsDevelopmentComputer => Kernel.SystemService.IsDevelopmentComputer;
+
 		[Export("DataSource")]
 		public BaseConnectionDataSource DataSource { get; private set; }
 

@@ -309,7 +309,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     return false;
                 }
-                return ConnectionModel.Connection.ConnectionType == ConnectionType.RootConnection;
+                return ConnectionModel.Connection.ConnectionType == ConnectionType.Root;
             }
         }
         #endregion

@@ -38,7 +38,7 @@ public class CreateShareableLinkViewController : BaseViewController
     public override void LoadView()
     {
         base.LoadView();
-        var uiGrid = new UIGrid(Class.Name);
+        var uiGrid = new UIGrid.UIGrid(Class.Name);
 
         var header = new HeaderView
         {

@@ -7,15 +7,15 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.Controllers.Events;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Client;
-using Daldevel.RemoteDesktopManager.Client.Controls;
-using Daldevel.RemoteDesktopManager.Client.Scaffolds;
+using Client;
+using Client.Controls;
+using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UI;
 using Daldevel.Utils;
 using Foundation;
-using AppkitConstants = Daldevel.RemoteDesktopManager.Client.AppkitConstants;
+using AppkitConstants = Client.AppkitConstants;
 
 namespace Daldevel.RemoteDesktopManager
 {

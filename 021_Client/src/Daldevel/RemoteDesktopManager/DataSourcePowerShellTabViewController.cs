@@ -7,16 +7,16 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.WebDrivers;
-using Daldevel.RemoteDesktopManager.Cloud;
+using Daldevel.Cloud;
 using Daldevel.RemoteDesktopManager.Presenters;
 using Daldevel.Cloud.ApiWrapper.Business;
 using Newtonsoft.Json;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Cryptography;
+using Daldevel.Cryptography;
 using Daldevel.UIGrid;
 using Client;
-using Daldevel.HubClient;
+using Daldevel.Hub.Clients;
 using Core = Daldevel.RemoteDesktopManager;
 
 namespace Daldevel.RemoteDesktopManager

@@ -1,7 +1,7 @@
 using System.Data;
 using AppKit;
 using Client;
-using Client.Properties;
+using RemoteDesktopManager.Business.Shared.Ticketing;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Properties;

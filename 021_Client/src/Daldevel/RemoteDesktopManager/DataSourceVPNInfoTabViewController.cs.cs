@@ -7,7 +7,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
 using Daldevel.RemoteDesktopManager.Business.Logic;
-using Daldevel.RemoteDesktopManager.Business.Managers;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Properties;

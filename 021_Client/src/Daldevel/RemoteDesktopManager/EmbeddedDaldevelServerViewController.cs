@@ -66,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager
                 connection.OpenEmbedded = true;
                 connection.Name = UIResources.lblNewTab;
                 // The tab title follows the page title, replacing the placeholder name set above.
-                connection.Web.UseWebPageTitle = Core.Model.Enums.DefaultBoolean.True;
+                connection.Web.UseWebPageTitle = Daldevel.RemoteDesktopManager.DefaultBoolean.True;
                 connection.Web.WKConfiguration = configuration;
 
                 var connectionResult = (EmbeddedConnectionResult )WebBrowserConnector.OpenEmbeddedBrowser(Engine, connection, OpenConnectionMode.NewTab);

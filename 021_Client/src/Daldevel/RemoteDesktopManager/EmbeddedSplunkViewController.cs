@@ -2,7 +2,7 @@ using System;
 using System.Timers;
 using Foundation;
 using Client.Controls;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using static Daldevel.RemoteDesktopManager.Resources;

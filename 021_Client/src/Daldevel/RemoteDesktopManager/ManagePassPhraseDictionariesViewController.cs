@@ -9,7 +9,7 @@ using AppKit;
 using Client;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Entities.Credentials;
+using Client.Views.MyAccountSettings.Credentials;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

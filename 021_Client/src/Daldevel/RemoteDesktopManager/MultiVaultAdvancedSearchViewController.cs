@@ -682,11 +682,11 @@ namespace Daldevel.RemoteDesktopManager
         #region Events
 
         /// <summary>
-        /// A double-click closes the parent form with OK.
+        /// A double-click closes the parent form.
         /// </summary>
         private void TvConnections_DoubleClick(object sender, EventArgs eventArgs)
         {
-            parentForm.CloseForm(DialogResult.OK);
+            parentForm.Close();
         }
 
         private class DeleExtendedMenuDelegate : NSMenuDelegate

@@ -2,20 +2,20 @@ using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Core.Graphics;
+using Core.Graphics;
 using Daldevel.RemoteDesktopManager.Decorators;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.Macro;
 using Daldevel.RemoteDesktopManager.Managers.UndoRedo;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Scaffolds;
+using Client.Scaffolds;
 using Daldevel.Utils;
 using Foundation;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Daldevel.RemoteDesktopManager.Scaffolds.UndoRedo;
+using Client;
 using ObjCRuntime;
 
 namespace Daldevel.RemoteDesktopManager {

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Config;
 using Daldevel.RemoteDesktopManager.Localizations;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Resources.Images;
+using Client.Images;
 using Daldevel.Server.Models.Shared.Pam.Dto;
 using Daldevel.Server.Managers.Pam.Enums;
 using Daldevel.Server.Models.Shared.Pam.Enums;

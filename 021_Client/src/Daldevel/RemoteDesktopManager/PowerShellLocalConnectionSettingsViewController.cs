@@ -1,7 +1,7 @@
 using System;
 using AppKit;
 using Client;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

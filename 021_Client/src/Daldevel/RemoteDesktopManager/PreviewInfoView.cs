@@ -1,12 +1,12 @@
 using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Client;
-using Daldevel.RemoteDesktopManager.Client.Scaffolds;
+using Client;
+using Client.Scaffolds;
 using Foundation;
 using DevoTabControl;
 using Daldevel.NativeHelper;
-using Daldevel.RemoteDesktopManager.Client.Scaffolds.Button;
+using Client.Scaffolds;
 using Client;
 
 namespace Daldevel.RemoteDesktopManager

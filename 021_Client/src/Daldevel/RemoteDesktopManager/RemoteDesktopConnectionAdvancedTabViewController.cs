@@ -11,7 +11,7 @@ using Daldevel.RemoteDesktopManager.Business.Views;
 using Daldevel.RemoteDesktopManager.Business.Helpers;
 using Daldevel.RemoteDesktopManager.Business.EventArg;
 using Daldevel.RemoteDesktopManager.Business.Settings.Types;
-using Daldevel.RemoteDesktopManager.Business.Helpers.Utils;
+using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.DBRepository.Global;
 using Daldevel.RemoteDesktopManager.DBRepository.Local;
 using Daldevel.RemoteDesktopManager.Properties;

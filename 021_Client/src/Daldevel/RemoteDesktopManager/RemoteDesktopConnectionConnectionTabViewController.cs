@@ -13,7 +13,7 @@ using Daldevel.RemoteDesktopManager.DBRepository.UserData;
 using Remotedesktopmanager;
 using ObjectType = Remotedesktopmanager.ObjectType;
 using PassMan.Client;
-using Daldevel.RemoteDesktopManager.Business.Managers;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager
 {

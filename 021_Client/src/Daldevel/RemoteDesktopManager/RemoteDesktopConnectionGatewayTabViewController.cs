@@ -4,7 +4,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
-using Daldevel.UIGrid.Category;
+using Client;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -185,9 +185,9 @@ namespace Daldevel.RemoteDesktopManager
 			return true;
 		}
 
-		private UIGrid BuildUIGrid()
+		private UIGrid.UIGrid BuildUIGrid()
 		{
-			var gridView = new UIGrid($"{this.Class.Name}");
+			var gridView = new UIGrid.UIGrid($"{this.Class.Name}");
 			var topBox = gridView.CreateBox(false);
 			var bottomBox = gridView.CreateBox(false);
 			

@@ -1,6 +1,6 @@
 using AppKit;
 using Client;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

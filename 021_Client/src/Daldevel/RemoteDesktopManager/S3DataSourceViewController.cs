@@ -13,6 +13,8 @@ using Client.Controls;
 
 namespace Daldevel.RemoteDesktopManager
 {
+    using S3ConnectionDataSource = Daldevel.RemoteDesktopManager.Business.DataSources.S3ConnectionDataSource;
+
     /// <summary>
     /// Tab host for S3 data sources, with no private vault tab. It has no OnBeforeOKClick override
     /// and takes no clone, so OK runs only the base handling.

@@ -5,11 +5,11 @@ using Foundation;
 using System;
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Business.Shared.UserFeedback;
+using RemoteDesktopManager.Business.Shared.UserFeedback;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.UIGrid;
-using MonoMac.Foundation;
+using Foundation;
 using Client.Scaffolds;
 
 namespace Daldevel.RemoteDesktopManager

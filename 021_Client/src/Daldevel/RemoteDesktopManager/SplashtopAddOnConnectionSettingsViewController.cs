@@ -2,7 +2,7 @@ using System;
 using Daldevel.Cloud.ApiWrapper;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Core.Rpc.Protocol.Model;
+using Client.Model;
 using Daldevel.UIGrid;
 using Daldevel.UIGrid.CocoaObjC;
 using Foundation;

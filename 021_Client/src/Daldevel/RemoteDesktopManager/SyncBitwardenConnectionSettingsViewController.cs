@@ -8,7 +8,7 @@ using Client;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.DotNet;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Core;
+using Core;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.UIGrid;

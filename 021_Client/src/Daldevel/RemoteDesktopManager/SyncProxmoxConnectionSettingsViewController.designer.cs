@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.CynoNor.Views;
-using Daldevel.UIGrid.ViewModels;
+using Client.ViewModels;
 using Avalonia.Media;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.CynoNor.ViewModels.Controls;

@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager
             // offered.
             NSPasteboard.GeneralPasteboard.ClearContents();
             NSPasteboard.GeneralPasteboard.DeclareTypes(new string[] { FileHelper.StringPasteboardType }, null);
-            NSPasteboard.GeneralPasteboard.SetDataForType(_privateKey, FileHelper.StringPasteboardType);
+            NSPasteboard.GeneralPasteboard.SetStringForType(_privateKey, FileHelper.StringPasteboardType);
         }
 
         new public ViewPrivateKeyView View => (ViewPrivateKeyView)base.View;

@@ -14,7 +14,7 @@ using Core;
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Business.CredentialEntryParam;
 using Daldevel.RemoteDesktopManager.Helpers;
-using Daldevel.RemoteDesktopManager.Helpers.CredentialEntry;
+using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Markdown;
 using FreeRDP;
 

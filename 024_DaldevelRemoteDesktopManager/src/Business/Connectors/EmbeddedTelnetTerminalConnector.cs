@@ -8,7 +8,7 @@ using Daldevel.Protocols;
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {
     [ConnectorForConnectionTypeDescriptor(typeof (NativeTelnetConnectionTypeDescriptor), true)]
-    [ConnectorForConnectionTypeDescriptor(typeof (PuttyConnectionTypeDescriptor), (int)ConnectionType.Telnet, true)]
+    [ConnectorForConnectionTypeDescriptor(typeof (PuttyConnectionTypeDescriptor), (int)PuttyConnectionType.Telnet, true)]
     public class EmbeddedTelnetTerminalConnector : EmbeddedConnector
     {
         public EmbeddedTelnetTerminalConnector()
@@ -27,9 +27,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             }
 
             //need to update the setting of the terminal if it's a putty connection
-            if (connection.ConnectionType == ConnectionType.Native && connection.SubMode == (int) NativeConnectionSubMode.Telnet)
+            if (connection.ConnectionType == ConnectionType.Putty && connection.SubMode == (int) PuttyConnectionType.Telnet)
             {
-                // A native telnet entry keeps its settings in the Putty part, so the terminal
+                // A PuTTY entry in Telnet mode keeps its settings in the Putty part, so the terminal
                 // settings are rebuilt from it before setup; password prompting is turned off on
                 // the rebuilt settings.
                 connection.Terminal = DaldevelTerminalManager.FromPuttyConnection(connection.Putty);

@@ -6,7 +6,7 @@ using AppKit;
 using Client;
 using Client.SshKey;
 using System.Security.Cryptography;
-using Daldevel.Core.Security;
+using Client.Views.Security;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Business;
 using static Client.ObservingHandler;

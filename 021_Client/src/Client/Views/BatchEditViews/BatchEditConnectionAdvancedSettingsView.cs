@@ -88,7 +88,7 @@ namespace Client.Views.BatchEditViews
             {
                 if (this.isGroupEntry && this.cbDefaultAction.GetActiveIter(out var group_iter))
                 {
-                    connectionToSave.GroupDetails.DefaultAction = (DefaultEntryAction)this.cbDefaultAction.Model.GetValue(group_iter, BatchEditConnectionAdvancedSettingsView.COMBOBOX_COLUMN_VALUE);
+                    connectionToSave.GroupDetails.DefaultAction = (GroupEntryAction)this.cbDefaultAction.Model.GetValue(group_iter, BatchEditConnectionAdvancedSettingsView.COMBOBOX_COLUMN_VALUE);
                 }
 
                 if (this.isDataEntry && this.cbDefaultAction.GetActiveIter(out var data_iter))
@@ -134,7 +134,7 @@ namespace Client.Views.BatchEditViews
 
             if (this.isGroupEntry)
             {
-                this.cbDefaultAction.PopulateLocalized<DefaultEntryAction>(value => value == this.Connection.GroupDetails.DefaultAction);
+                this.cbDefaultAction.PopulateLocalized<GroupEntryAction>(value => value == this.Connection.GroupDetails.DefaultAction);
             }
 
             if (this.isDataEntry)

@@ -382,7 +382,7 @@ namespace Client.Views.BatchEditViews
         {
             // The keyword dialog starts from the tags already in the box, drawn from the current
             // engine's connections with sub-connections.
-            using (var win = new AddKeywordWindow(KeywordsManager.GetKeywords(txtTags.Buffer.Text, EngineCurrencyManager.CurrentUIEngine.ConnectionWithSubConnections, false, false)))
+            using (var win = new AddKeywordWindow(KeywordsManager.GetKeywords(txtTags.Buffer.Text, EngineCurrencyManager.CurrentUIEngine.ConnectionWithSubConnections)))
             {
                 if (win.Run() == (int)ResponseType.Ok)
                 {

@@ -127,7 +127,7 @@ namespace Client.Views.Connections
                 // narrowed for this connection.
                 Connection[] availableGroupList = ConnectionManager.DataSourceSettings.AllowVirtualGroups ? connections : GroupConnectionManager.GetAvailableGroups(this.Engine, connections, this.Connection);
 
-                w.LoadConnectionList(group, availableGroupList, true);
+                w.LoadConnectionList(group, availableGroupList, true, false);
 
                 if (w.Run() != (int)ResponseType.Ok)
                 {

@@ -125,7 +125,7 @@ namespace Client.Views.Connections
             // Group
             if (this.isGroupEntry && this.cbDefaultAction!.GetActiveIter(out TreeIter defaultActionIter))
             {
-                connectionToSave.GroupDetails.DefaultAction = (DefaultEntryAction)this.cbDefaultAction.Model.GetValue(defaultActionIter, COMBOBOX_COLUMN_VALUE)!;
+                connectionToSave.GroupDetails.DefaultAction = (GroupEntryAction)this.cbDefaultAction.Model.GetValue(defaultActionIter, COMBOBOX_COLUMN_VALUE)!;
             }
 
             // Data Entry

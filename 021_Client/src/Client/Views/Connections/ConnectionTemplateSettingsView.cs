@@ -243,7 +243,7 @@ namespace Client.Views.Connections
         private void FillTemplateFolders()
         {
             this.storeTemplateFolder.Clear();
-            List<String> folderList = TemplateManager.TemplateFolders(this.Engine, false);
+            List<String> folderList = TemplateManager.TemplateFolders.ToList();
             foreach (String folder in folderList)
             {
                 if (String.IsNullOrEmpty(folder))

@@ -1,5 +1,5 @@
 using Client.Presenters.ModuleView;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Client.ViewModels;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;

@@ -14,7 +14,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.Managers;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.PAM.Vault;
 using Daldevel.RemoteDesktopManager.Business.Shared.Dashboard;
 using Daldevel.RemoteDesktopManager.ConnectionTypes.Types;
@@ -33,6 +33,7 @@ using Thread = System.Threading.Thread;
 using AttachmentListView = Client.Views.DetailViews.AttachmentListView;
 using ConnectionHandbookView = Client.Views.DetailViews.ConnectionHandbookView;
 using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
+using DashboardWidgetVaultLayout = global::RemoteDesktopManager.Business.Shared.Dashboard.DashboardWidgetVaultLayout;
 using static Daldevel.RemoteDesktopManager.Kernel;
 
 

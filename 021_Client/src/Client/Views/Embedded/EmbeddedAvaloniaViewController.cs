@@ -39,7 +39,7 @@ namespace Client.Views.Embedded
 
         public override void LoadView() 
         {
-            View = new BaseView(Engine);
+            View = new Client.BaseView(Engine);
 
             // Connection is handed to the view model at view load, after the constructor set it on
             // this controller.

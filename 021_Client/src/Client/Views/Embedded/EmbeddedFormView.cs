@@ -2,13 +2,13 @@ using Client.ViewModels;
 using Daldevel.ARS.ServiceModel;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.ARS.Model;
+using Client.Model;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Enums;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Helpers;
-using Daldevel.RemoteDesktopManager.Rpc_PlumbingCode.Client;
+using Client;
 using Daldevel.RemoteDesktopManager.Services;
-using DaldevelRdpProxy.Client;
+using Client;
 using Gtk;
 
 namespace Client.Views.Embedded

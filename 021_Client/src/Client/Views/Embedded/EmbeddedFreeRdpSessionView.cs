@@ -37,8 +37,8 @@ public sealed class EmbeddedFreeRdpSessionView : UserControl
             ?? throw new InvalidOperationException("No Avalonia view is registered for EmbeddedConnectingPanelViewModel.");
         errorText = new TextBlock
         {
-            Margin = new Avalonia.Thickness(12),
-            TextWrapping = Avalonia.Media.TextWrapping.Wrap,
+            Margin = new global::Avalonia.Thickness(12),
+            TextWrapping = global::Avalonia.Media.TextWrapping.Wrap,
             VerticalAlignment = VerticalAlignment.Center,
         };
         errorText.Bind(TextBlock.ForegroundProperty, new DynamicResourceExtension("text-400"));
@@ -50,8 +50,8 @@ public sealed class EmbeddedFreeRdpSessionView : UserControl
         errorContent.Children.Add(errorText);
         errorBanner = new Border
         {
-            BorderThickness = new Avalonia.Thickness(1),
-            CornerRadius = new Avalonia.CornerRadius(4),
+            BorderThickness = new global::Avalonia.Thickness(1),
+            CornerRadius = new global::Avalonia.CornerRadius(4),
             Child = errorContent,
             IsVisible = false,
             VerticalAlignment = VerticalAlignment.Top,
@@ -99,7 +99,7 @@ public sealed class EmbeddedFreeRdpSessionView : UserControl
         RefreshState();
         // Posted at Loaded priority so layout has assigned bounds before the pixel size is
         // computed.
-        Avalonia.Threading.Dispatcher.UIThread.Post(UpdateHostedAllocation, Avalonia.Threading.DispatcherPriority.Loaded);
+        global::Avalonia.Threading.Dispatcher.UIThread.Post(UpdateHostedAllocation, global::Avalonia.Threading.DispatcherPriority.Loaded);
     }
 
     private void OnDetachedFromVisualTree(object? sender, VisualTreeAttachmentEventArgs e)
@@ -118,10 +118,10 @@ public sealed class EmbeddedFreeRdpSessionView : UserControl
     private void OnDirectHostStateChanged()
     {
         // Posted so RefreshState always runs on the UI thread, whichever thread raises the event.
-        Avalonia.Threading.Dispatcher.UIThread.Post(RefreshState);
+        global::Avalonia.Threading.Dispatcher.UIThread.Post(RefreshState);
     }
 
-    private void OnGotFocus(object? sender, Avalonia.Interactivity.RoutedEventArgs e)
+    private void OnGotFocus(object? sender, global::Avalonia.Interactivity.RoutedEventArgs e)
     {
         sessionView.FocusContent();
     }

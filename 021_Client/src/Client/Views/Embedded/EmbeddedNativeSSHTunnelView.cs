@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Client.Windows;
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager;

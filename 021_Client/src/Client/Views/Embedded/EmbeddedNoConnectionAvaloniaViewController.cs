@@ -47,7 +47,7 @@ namespace Client.Views.Embedded
 
         public override void LoadView() 
         {
-            View = new BaseView(Engine);
+            View = new Client.BaseView(Engine);
         }
 
         public override void ViewDidLoad() 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Client.Context;
-using Client.Core;
+using Core;
 using Client.Enums;
 using Client.Helpers;
 using Client.Interfaces;

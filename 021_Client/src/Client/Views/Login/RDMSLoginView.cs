@@ -48,7 +48,7 @@ namespace Client.Views.Login {
 		public bool ShowGoOffline
 		{
 			// Shown only if requested and offline mode is available for the current data source.
-			get => showGoOffline && OfflineManager.OfflineModeAvailable(DataSourceManager.DataSource, true);
+			get => showGoOffline && OfflineManager.OfflineModeAvailable(DataSourceManager.DataSource, true, null);
 			set => showGoOffline = value;
 		}
 

@@ -106,6 +106,35 @@ namespace Client.Views.Navigation
         {
         }
 
+        private NavigationOpenedSessionsView(Builder builder) : base(builder.GetRawOwnedObject(nameof(NavigationOpenedSessionsView)))
+        {
+            builder.Autoconnect(this);
+            BuilderHelper.Translate(this);
+
+            this.engine = EngineCurrencyManager.DataSourceEngine;
+
+            // The toggles show the options OnShownStatesOptionChanged saves; they are read before
+            // any toggle is set, since each toggle saves them all.
+            var options = OptionManager.OptionExtension;
+            bool showCheckOuts = options.ShowCheckOutStates, showLockEdits = options.ShowLockEditStates, showRunning = options.ShowRunningStates;
+            bool showAllUsers = options.ShowAllStates, showAllVaults = options.ShowOpenedConnectionsFromAllVaults;
+            this.mnuShowCheckOuts.Active = showCheckOuts;
+            this.mnuShowLockEdits.Active = showLockEdits;
+            this.mnuShowRunningStates.Active = showRunning;
+            this.chkShowEntriesFromAllUsers.Active = showAllUsers;
+            this.chkShowEntriesFromAllVaults.Active = showAllVaults;
+
+            // The sources this view has a page or a menu for.
+            this.cbConnectionSource.PopulateLocalizedFromList(new[] { OpenedConnectionSource.OpenedConnection, OpenedConnectionSource.EntryState, OpenedConnectionSource.HiddenEntry, OpenedConnectionSource.VPNGroup }, OpenedConnectionSource.OpenedConnection);
+
+            // AutoRefresh sets the interval and starts it.
+            this.tmRefresh = new Timer();
+            this.tmRefresh.Elapsed += this.tmRefresh_Tick;
+
+            this.RefreshOpenedSessions();
+            this.SetControlStates();
+        }
+
         public bool AutoRefresh
         {
             get => this.tmRefresh.Enabled;

@@ -8,7 +8,7 @@ using Client.Services;
 using Client.Utils;
 using Client.Views.Controls;
 using Client.Views.Extensions;
-using Client.Views.Windows;
+using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -175,7 +175,7 @@ namespace Client.Views.Navigation
 			// entries.
 			if (Engine.IsReadyOrOffline)
 			{
-				LoadConnectionList(SELROVIAConnectionManager.SELROVIADetails(Engine.DataSource));
+				LoadConnectionList(SELROVIAConnectionManager.SELROVIADetails);
 			}
 			else
 			{

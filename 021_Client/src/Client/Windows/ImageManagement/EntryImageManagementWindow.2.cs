@@ -13,9 +13,9 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.OpenSSH;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Security;
-using Daldevel.RemoteDesktopManager.Server;
-using Daldevel.RemoteDesktopManager.Server.Business.Messages;
+using Client.Views.Security;
+using Daldevel.Server;
+using Client.Windows.Messages;
 using Daldevel.RemoteDesktopManager.Services;
 using Image = Daldevel.Drawing.Image;
 

@@ -1,6 +1,6 @@
 using Client.Interfaces;
 using Client.Views.Connections.Overrides;
-using Client.Views.Connections.Overrides.General;
+using Client.Views.Connections.Overrides;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

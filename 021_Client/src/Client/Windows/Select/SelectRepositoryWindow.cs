@@ -152,7 +152,10 @@ namespace Client.Windows.Select
             SetControlStates();
         }
 
-        public RepositoryEntity Repository
+        public RepositoryEntity Repository => FavoriteVaultEntity?.Repository;
+
+        /// <summary>The selected row's vault; the rows hold FavoriteVaultEntity values (group rows hold none).</summary>
+        public FavoriteVaultEntity FavoriteVaultEntity
         {
             get
             {
@@ -161,7 +164,7 @@ namespace Client.Windows.Select
                     return null;
                 }
 
-                return model.GetValue(iter, REPOSITORY_MODEL_VALUE) as RepositoryEntity;
+                return model.GetValue(iter, REPOSITORY_MODEL_VALUE) as FavoriteVaultEntity;
             }
         }
 

@@ -1,5 +1,5 @@
 using System;
-using Client.Core.Managers;
+using Daldevel.RemoteDesktopManager.Managers;
 using Client.Helpers;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager;

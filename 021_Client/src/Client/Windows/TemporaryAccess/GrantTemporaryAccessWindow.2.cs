@@ -1,7 +1,7 @@
 using Client.Helpers;
 using Client.Utils;
 using Client.ViewModels;
-using Client.ViewModels.Helpers;
+using Client.Helpers;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;

@@ -8,7 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Client.Utils;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.Utils;

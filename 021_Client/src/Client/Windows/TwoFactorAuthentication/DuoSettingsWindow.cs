@@ -2,7 +2,7 @@ using System;
 using Daldevel.RemoteDesktopManager.Business;
 using Client.Utils;
 using Client.Helpers;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Enums;
 using Daldevel.RemoteDesktopManager.Managers;

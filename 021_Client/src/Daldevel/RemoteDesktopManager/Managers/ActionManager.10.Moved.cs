@@ -40,5 +40,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		{
 			UIManager.ShowKeyAgentManager();
 		}
+
+		public static void ViewConnectionHistory(ConnectionEngine engine, Connection currentConnection, bool isRevertAllowed = true)
+		{
+			using (var window = new Client.Windows.ConnectionViewHistoryWindow(engine, currentConnection, isRevertAllowed))
+			{
+				window.Run();
+				// Connections are reloaded only when the history window reports a change.
+				if (window.NeedRefresh)
+				{
+					RefreshConnections(engine, true);
+				}
+			}
+		}
 	}
 }

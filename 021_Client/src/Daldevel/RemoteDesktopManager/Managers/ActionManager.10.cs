@@ -511,19 +511,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			EmbeddedViewManager.FocusSharedConnectionLogs();
 		}
 
-		public static void ViewConnectionHistory(ConnectionEngine engine, Connection currentConnection, bool isRevertAllowed = true)
-		{
-			using (var window = new Windows.ConnectionViewHistoryWindow(engine, currentConnection, isRevertAllowed))
-			{
-				window.Run();
-				// Connections are reloaded only when the history window reports a change.
-				if (window.NeedRefresh)
-				{
-					RefreshConnections(engine, true);
-				}
-			}
-		}
-
 		public static void ViewDeletedSessions(ConnectionEngine engine)
 		{
 			using (var window = new Windows.ConnectionViewHistoryWindow(engine) { ViewDeletedMode = true })

@@ -309,7 +309,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // A view is recorded only when a password is really present.
                     if (!string.IsNullOrEmpty(info.Password))
                     {
-                        connection.TouchViewPassword(messageComment);
+                        DataEntryConnectionTypeManager.TouchViewPassword(connection, messageComment);
                     }
                     using (var frmShow = new ViewPasswordWindow(connection, info, messageComment))
                     {

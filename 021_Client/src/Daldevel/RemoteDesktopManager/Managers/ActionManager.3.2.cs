@@ -136,22 +136,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return EngineOrDefault(currentConnection).Role.CanExecute(currentConnection);
         }
 
-        public static bool CanViewPassword(Connection currentConnection, ConnectionEngine engine, bool checkSupportCopyCredentials = true)
-        {
-            if (currentConnection == null || currentConnection.IsExternalRepository)
-                return false;
-
-            // Callers that check the credential resolver themselves can pass false to skip it
-            // here.
-            if (checkSupportCopyCredentials)
-            {
-                CredentialResolverConnectionTypeDescriptor credentialResolverDescriptor = CredentialTypeManager.Find(currentConnection);
-                if (credentialResolverDescriptor != null && !credentialResolverDescriptor.SupportCopyCredentials)
-                    return false;
-            }
-
-            return engine.Security.CanViewPassword(currentConnection, false, false);
-        }
         public static void ChangeCurrentRepository(ConnectionEngine engine)
         {
             if (DataSourceManager.DisableDataSourceAndRepositoryChanging)
@@ -644,50 +628,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return CopyConnectionDomain(connection, engine);
-        }
-
-        public static void CopyOTP(Connection connection, ConnectionEngine engine)
-        {
-            connection = DoRefreshBeforeCopyFromEntry(null, connection);
-
-            // Checks and generation run on a copy of the entry, while touch tracking and check-in
-            // use the refreshed entry.
-            var connectionEncoded = connection.Copy();
-            if (!CanCopyOTP(connectionEncoded, engine))
-                return;
-
-            // The viewed password message is read before status processing, which can return
-            // early.
-            var passwordViewedComment = ConnectionManager.GetMessagePasswordViewed(connectionEncoded);
-            if (!ConnectionStatusUIManager.ProcessStatus(connectionEncoded, true))
-                return;
-
-            string details = null;
-            OtpHelper.SetOTPInfo(connectionEncoded, ref details, engine);
-
-            var result = OtpHelper.Generate(connectionEncoded);
-
-            if (result == null)
-            {
-                UIManager.ShowMessage(MsgResources.NoOTPToCopyToTheClipboard);
-            }
-            else if (result.Status != OTPResultStatus.Success || string.IsNullOrEmpty(result.Code) || result.Code == "0")
-            {
-                if(result.Status != OTPResultStatus.NoOTP)
-                    UIManager.ShowErrorMessage(OtpHelper.GetErrorMessage(result.Status));
-            }
-            else if (ClipboardManager.Copy(result.Code))
-            {
-                TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.OneTimePasswordWasCopiedInTheClipboard, ImageResources.RibbonCopyPasswordLarge);
-                DataEntryConnectionTypeManager.TouchCopyOneTimePassword(connection, passwordViewedComment);
-            }
-
-            // After copying, an automatic check-out is released at once, since a one-time code
-            // needs no open session.
-            if (ConnectionStateManager.IsAutomaticCheckOut(connection) && ConnectionStateManager.IsCheckedOut(connection, true, false))
-            {
-                CheckIn(connection, true);
-            }
         }
 
         public static bool CopyPassword(Connection connection)

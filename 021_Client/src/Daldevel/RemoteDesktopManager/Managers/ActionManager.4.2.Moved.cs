@@ -10,6 +10,7 @@ using Azure.Security.KeyVault.Secrets;
 using Daldevel.Cadeau;
 using Daldevel.Cloud.ApiWrapper;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connections;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Data.DataSources;
 using Daldevel.RemoteDesktopManager.Forms;
@@ -215,7 +216,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (source.CurrentConnection != null)
             {
                 group = source.CurrentConnection.GroupMain;
-                rootType = source.CurrentConnection.GetConnectionRootType();
+                rootType = ConnectionTypeService.GetConnectionRootType(source.CurrentConnection);
             }
 
             if (source.IsGroupSelected)

@@ -138,7 +138,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // ForceClose only runs when the user answers yes; the result is true only if both
                 // the prompt and the close succeed.
-                return UIManager.ShowYesNoQuestionMessage(string.Format(MsgResources.DoYouWantToQuit, ApplicationManager.ApplicationName)) && ForceClose(true, true);
+                return UIManager.ShowYesNoQuestionMessage(string.Format(MsgResources.DoYouWantToQuit, ApplicationManager.ApplicationName)) == DialogResult.Yes && ForceClose(true, true);
             }
             finally
             {
@@ -245,7 +245,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            var favorites = FavoriteManager.GetFavorites();
+            var favorites = FavoriteManager.GetFavorites(FavoriteView.All);
             // Confirmation is only asked in the favorites view when every favorite is selected and
             // there are more than three of them. With three or fewer, they are removed without a
             // prompt.

@@ -403,7 +403,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // Cancellation by the user is logged and swallowed. Other exceptions propagate to
                 // the caller.
-                return currentConnections.OpenConnections(openConnectionParameter);
+                return ConnectionManager.OpenConnections(currentConnections, openConnectionParameter);
             }
             catch (UserCancelConnectionException ex)
             {

@@ -147,6 +147,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             public static Connection ApplyVariables(ConnectionEngine engine, bool toClipboard, bool inPlace, Connection connection, int level = 0)
                 => VariableManager.ApplyVariables(toClipboard, inPlace, connection, level, engine: engine);
         }
+
+        extension(VPNManager)
+        {
+            public static VpnResult OpenVPN(ConnectionEngine engine, Connection connection, OpenConnectionParameter parameter = null) => VPNManager.OpenVPN(connection, parameter);
+
+            public static bool CloseVPN(ConnectionEngine engine, Connection connection, bool forceClose = false) => VPNManager.CloseVPN(connection, forceClose);
+        }
     }
 
     /// <summary>

@@ -26,9 +26,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Command = (e, s) =>
             {
                 var conn = s.CurrentConnectionWithGroup;
-                // Positional form of the call on the close command: usage is checked, and VPN
-                // validation is skipped when the entry's AlternalteHostVPNBefore flag is set.
-                var connection = ConnectionManager.Prepare(e, conn, true, !conn.AlternalteHostVPNBefore);
+                // This version's Prepare takes the same values as the close command: credentials
+                // applied, the alternate host unless the entry's AlternalteHostVPNBefore flag is set.
+                var connection = ConnectionManager.Prepare(conn, true, !conn.AlternalteHostVPNBefore, true, true, true, false);
 
                 VPNManager.OpenVPN(e, connection);
             }
@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // Without a current entry the command does nothing and shows no message.
                 if (conn == null) return;
 
-                var connection = ConnectionManager.Prepare(e, conn, checkUsage: true, validateVPN: !conn.AlternalteHostVPNBefore);
+                var connection = ConnectionManager.Prepare(conn, true, !conn.AlternalteHostVPNBefore, true, true, true, false);
 
                 VPNManager.CloseVPN(e, connection, true);
             }

@@ -248,7 +248,7 @@ internal static partial class ActionStateManager
                 // Every other entry goes through HostTypeManager.
                 var host = filledConnection.ConnectionType == ConnectionType.SqlServer && 
                     (filledConnection.HostDetails.UseTemplateHost || filledConnection.HostDetails.UseTemplateCredentials || filledConnection.HostDetails.UseTemplateInformation) ?
-                    SessionToolManager.GetHost(filledConnection, true) : HostTypeManager.GetHost(engine, filledConnection).host;
+                    SessionToolManager.GetHost(filledConnection, true) : HostTypeManager.GetHost(filledConnection, true, false, engine);
 
                 // A null or empty host falls back to the plain SessionToolManager lookup.
                 if(string.IsNullOrEmpty(host))

@@ -1,6 +1,6 @@
 using Client.Windows;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Managers;
+using Client.Managers;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -307,7 +307,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                              && !states.HasCrossDepartmentGroup
                                              && states.IsTypeAvailable
                                              && states.Feature.SessionMenu.IsSupported,
-                    Enabled = (_, states) => states.IsRDMUsableEvenOffline,
+                    Enabled = (_, states) => AllowEnabledEvenOffline(states),
                     Command = (engine, source) => { ActionManager.Clone(source); }
                 };
             }
@@ -351,9 +351,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                         // Only a display mode that maps to NewTab opens in a new tab. Every other
                         // mode opens as a session.
-                        ActionManager.ExecuteEntry(engine, connection, displayMode: DataEntryConnectionTypeService.GetDataEntryDisplayMode(connection.DisplayMode) == ConnectionDisplayMode.NewTab
+                        ActionManager.ExecuteEntry(connection, DataEntryConnectionTypeService.GetDataEntryDisplayMode(connection.DisplayMode) == ConnectionDisplayMode.NewTab
                             ? OpenConnectionMode.NewTab
-                            : OpenConnectionMode.Session);
+                            : OpenConnectionMode.Session, null, engine);
                     }
                 };
             }

@@ -62,7 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return deleteConnectionState ??= new ActionState
                 {
                     Visible = (_, states) => { return (!states.IsPam || states.Engine.DataSource.Pam.IsDeleteSupported) && states.Feature.Delete.IsSupported && !IsFavoritesVault; },
-                    Enabled = (source, states) => { return states.IsRDMUsableEvenOffline && !IsFavoritesVault && (states.CurrentConnections.Length > 0 || source.CurrentGroupConnection is not null) && states.Engine.Security.EnableDelete(states.ConnectionWithGroup) && !states.Engine.IsReadOnly && !states.HasCrossDepartmentGroup && (states.CheckoutInfos.All(c => !c.IsCheckedOutByOtherUser(states.Engine.Context.User.UserID))
+                    Enabled = (source, states) => { return AllowEnabledEvenOffline(states) && !IsFavoritesVault && (states.CurrentConnections.Length > 0 || source.CurrentGroupConnection is not null) && states.Engine.Security.EnableDelete(states.ConnectionWithGroup) && !states.Engine.IsReadOnly && !states.HasCrossDepartmentGroup && (states.CheckoutInfos.All(c => !c.IsCheckedOutByOtherUser(states.Engine.Context.User.UserID))
                     || states.IsGroupSelected
                     || states.IsRootSelected
                     || states.Engine.IsAdminOrVaultOwner); },

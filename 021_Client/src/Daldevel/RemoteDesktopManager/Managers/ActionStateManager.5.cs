@@ -59,7 +59,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static ActionState GlobalVaultState => globalVaultState ??= new ActionState()
         {
-            Visible = (source, states) => !LauncherManager.IsLauncher && OptionManager.Options.UILayoutOption.ShowTabGlobalConnections && GlobalConnectionManager.IsVisible(states.Engine) && !ShowOnlySharedVault(states),
+            Visible = (source, states) => !LauncherManager.IsLauncher && OptionManager.Options.UILayoutOption.ShowTabGlobalConnections && GlobalConnectionManager.IsEditSupported(states.Engine.DataSource) && !ShowOnlySharedVault(states),
             Command = (session, source) =>
             {
                 // The analytics event is recorded before the view switches.

@@ -202,7 +202,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // Control is read when the command runs. Holding it gives a full regular refresh,
                 // otherwise only the data source is refreshed.
-                ActionManager.RefreshConnections(engine, refreshAll: UIService.ControlPressed ? RefreshConnectionsMode.RegularRefreshAll : RefreshConnectionsMode.DatasourceOnly);
+                ActionManager.RefreshConnections(engine: engine, mode: UIService.ControlPressed ? RefreshConnectionsMode.RegularRefreshAll : RefreshConnectionsMode.DatasourceOnly);
                 // The hub refresh is forced in both modes, after the connection refresh call.
                 engine.Context.ForceRefreshForHub();
             },

@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static ActionState ViewPasswordHistoryState => viewPasswordHistoryState ??= new ActionState()
         {
             Enabled = (_, states) => ActionManager.CanViewPasswordHistory(states.Engine, states.ConnectionWithGroup) && IsNotLimitedMode(states),
-            Visible = (_, states) => states.Engine.Security.CanViewPasswordHistory(states.Connection) && states.Engine.Context.DataSourceSettings.PasswordHistory > 0,
+            Visible = (_, states) => states.Engine.Role.CanViewPasswordHistory(states.Connection) && states.Engine.Context.DataSourceSettings.PasswordHistory > 0,
             Command = (engine, source) =>
             {
                 var connection = source.CurrentConnectionWithGroup;
@@ -264,7 +264,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
                 else
                 {
-                    ActionManager.CopyCredentialsOTP(engine, source.CurrentConnectionWithGroup);
+                    ActionManager.CopyOTP(source.CurrentConnectionWithGroup, engine);
                 }
             }
         };

@@ -208,23 +208,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         #region Import 
 
         /// <summary>
-        /// An empty array shows a message instead of opening the import window.
-        /// </summary>
-        static void ImportConnections(Connection[] connections)
-        {
-            if (connections.IsEmpty())
-            {
-                UIManager.ShowMessage(MsgResources.NoEntriesFound);
-                return;
-            }
-
-            SelectImportSessionList(EngineCurrencyManager.CurrentUIEngine, connections, (CsvPasswordImporter)null);
-
-            // The view is refreshed whatever the import returned.
-            UIService.RefreshView();
-        }
-
-        /// <summary>
         /// Wraps the array in an RDMImport so both overloads share one path.
         /// </summary>
         static bool SelectImportSessionList(ConnectionEngine engine, Connection[] connections, int? skipCount, int? errorCount, int? parseCount)

@@ -1209,19 +1209,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static int ShowFeedbackNotification(List<FeedbackEntity> feedbackEntities)
-        {
-            var window = new UserFeedbackNotificationWindow(feedbackEntities);
-            try
-            {
-                return window.Run();
-            }
-            finally
-            {
-                window.Dispose();
-            }
-        }
-
         public static ISharePasswordResult ShowPrivateKeyPassphrase(string parametersKeyData, string interactiveHost)
         {
             using (var window = new PrivateKeyPassphraseWindow(parametersKeyData, interactiveHost))

@@ -666,7 +666,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
 			var group = this.folderStore.GetValue(activeIter, 0) as string;
 
-			browser.LoadConnectionList(group, ConnectionManager.DataSourceSettings.AllowVirtualGroups ? availableGroups : availableGroups.GetAvailableGroups(this.Connection, this.Engine));
+			browser.LoadConnectionList(group, ConnectionManager.DataSourceSettings.AllowVirtualGroups ? availableGroups : availableGroups.GetAvailableGroups(this.Connection, this.Engine), true, false);
 
 			using (browser)
 			{

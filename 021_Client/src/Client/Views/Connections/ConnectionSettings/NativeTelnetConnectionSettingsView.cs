@@ -516,7 +516,7 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
         // Saving a Putty-type connection from this editor turns it into a native telnet
         // connection. LoadSettings already converted its settings into Terminal.
         if (connectionToSave.ConnectionType == ConnectionType.Putty)
-            connectionToSave.ConnectionType = ConnectionType.NativeTelnet;
+            connectionToSave.ConnectionType = ConnectionType.Telnet;
         
         connectionToSave.Terminal.Host = txtHost.Text;
         connectionToSave.Terminal.HostPort = port;
@@ -642,7 +642,7 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
         // cancelled.
         if (Connection.ConnectionType == ConnectionType.Putty)
         {
-            Connection.Terminal = Connection.Putty.ToTerminalConnection();
+            Connection.Terminal = DaldevelTerminalManager.FromPuttyConnection(Connection.Putty);
         }
 
         txtHost.Text = Connection.Terminal.Host;

@@ -256,7 +256,7 @@ namespace Client.Views.Connections.ContactSettings
         {
             // The editor opens read-only when the page was opened in View mode or later switched
             // to view-only.
-            ContactTypeManager.EditContactCredentials(this.Engine, this.Connection, this.credentialInfo, this.ConnectionEditMode == ConnectionEditMode.View || this.IsViewMode);
+            ContactTypeManager.EditContactCredentials(this.credentialInfo, this.ConnectionEditMode == ConnectionEditMode.View || this.IsViewMode);
         }
 
         private void OnDisplayModeChanged(object sender, EventArgs args)

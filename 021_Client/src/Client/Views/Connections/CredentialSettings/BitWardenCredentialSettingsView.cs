@@ -1,6 +1,6 @@
 using System;
 using Client.Services;
-using Client.ViewModels.Connections.CredentialSettings;
+using Client.Views.Connections.CredentialSettings;
 using Client.Views.Controls;
 using Client.Views.Dialogs;
 using Daldevel.RemoteDesktopManager;

@@ -1,6 +1,6 @@
 using Avalonia.Controls;
 using Client.Utils;
-using Client.ViewModels.Connections.CredentialSettings;
+using Client.Views.Connections.CredentialSettings;
 using Client.Views.Controls;
 using Core;
 using Daldevel.RemoteDesktopManager;

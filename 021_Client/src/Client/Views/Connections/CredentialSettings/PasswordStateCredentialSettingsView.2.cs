@@ -14,7 +14,7 @@ using Daldevel.Utils;
 using Gdk;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
-using Daldevel.Kernel.Services;
+using Daldevel.RemoteDesktopManager.Services;
 using Button = Gtk.Button;
 using Image=Gtk.Image;
 using Entry = Gtk.Entry;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Client.Core;
+using Core;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;

@@ -1,4 +1,4 @@
-using Client.Core;
+using Core;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;

@@ -1,9 +1,9 @@
 using Client.Helpers;
 using Client.Utils;
-using Client.ViewModels.Connections.DataEntrySettings;
+using Client.Views.Connections.DataEntrySettings;
 using Client.ViewModels.Controls;
 using Client.Views.Controls;
-using Client.Views.Credentials;
+using Client.Views.MyAccountSettings.Credentials;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;

@@ -11,7 +11,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Server.ApiWrapper.DTO;
-using PopupWindow = Client.Utils.PopupWindow;
+using PopupWindow = Client.PopupWindow;
 
 
 namespace Client.Views.Connections.DataEntrySettings

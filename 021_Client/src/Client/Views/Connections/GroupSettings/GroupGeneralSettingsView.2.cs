@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Client.Helpers;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Client.Views.Connections.Settings;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;

@@ -4,7 +4,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using Client.Views.Connections.ConnectionSettings;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Managers;
+using Daldevel.RemoteDesktopManager;
 using Client.Views.Connections.DocumentSettings;
 
 namespace Client.Views.Connections.Pam;

@@ -11,7 +11,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Services.Flow;
+using Daldevel.RemoteDesktopManager.Services;
 using Client.Utils;
 using Client.Windows.Select;
 

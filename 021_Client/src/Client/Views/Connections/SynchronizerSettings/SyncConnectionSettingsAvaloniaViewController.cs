@@ -47,7 +47,7 @@ namespace Client.Views.Connections.SynchronizerSettings
             // Set before the binding is created so the checkbox starts with the stored value.
             SynchronizeAutomatically = ConnectionModel.Connection.Sync.AutomaticSync;
 
-            View = new BaseView(Engine);
+            View = new Client.BaseView(Engine);
             var uiGrid = new UIGrid(Class.Name);
             var box = uiGrid.CreateBox();
 

@@ -2,7 +2,7 @@
 
 using Client.Helpers;
 using Client.Models;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Client.Utils;
 
 using Daldevel.RemoteDesktopManager.Models;

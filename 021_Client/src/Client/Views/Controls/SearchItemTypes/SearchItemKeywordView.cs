@@ -141,7 +141,7 @@ namespace Client.Views.Controls.SearchItemTypes
 
         private void OnBrowse(object sender, EventArgs e)
         {
-            var keywords = KeywordsManager.GetKeywords(this.txtValue.Text, EngineCurrencyManager.CurrentUIEngine.ConnectionWithSubConnections, false, false);
+            var keywords = KeywordsManager.GetKeywords(this.txtValue.Text, EngineCurrencyManager.CurrentUIEngine.ConnectionWithSubConnections);
             using (var dlg = new AddKeywordWindow(keywords))
             {
                 if (dlg.Run() != (int)ResponseType.Ok)

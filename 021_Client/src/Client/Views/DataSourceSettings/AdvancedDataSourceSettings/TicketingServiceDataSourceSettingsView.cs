@@ -10,7 +10,7 @@ namespace Client.Views.DataSourceSettings.AdvancedDataSourceSettings
     using static Daldevel.RemoteDesktopManager.Kernel;
     using Daldevel.RemoteDesktopManager.Managers;
     using Gtk;
-    using RemoteDesktopManager.Business.Shared.Ticketing;
+    using global::RemoteDesktopManager.Business.Shared.Ticketing;
     using Daldevel.RemoteDesktopManager.Business.DataSources;
     using Daldevel.RemoteDesktopManager.Properties;
     using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;

@@ -4,7 +4,7 @@ using Client.Windows.Options.ExcludedTypes;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.DataSources.SqlServer;
-using Daldevel.RemoteDesktopManager.Business.Resources.Logo;
+using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

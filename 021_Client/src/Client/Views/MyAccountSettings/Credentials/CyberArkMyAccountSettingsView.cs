@@ -39,7 +39,7 @@ namespace Client.Views.MyAccountSettings.Credentials
 		{
 			builder.Autoconnect( this );
 			Helpers.BuilderHelper.Translate( this );
-			var butPasswordVisibility = new Views.Controls.PasswordVisibilityButton( builder.GetRawOwnedObject( nameof( butPasswordVisibility ) ) ) { Visible = PolicyManager.Policy.DisableRevealPasswordInMyAccountSettings == false };
+			Views.Controls.PasswordVisibilityButton butPasswordVisibility = new Views.Controls.PasswordVisibilityButton( builder.GetRawOwnedObject( nameof( butPasswordVisibility ) ) ) { Visible = PolicyManager.Policy.DisableRevealPasswordInMyAccountSettings == false };
 			this.txtPassword = new Views.Controls.PasswordEntry( builder.GetRawOwnedObject( nameof( txtPassword ) ), butPasswordVisibility.Visible ? butPasswordVisibility : null );
 			this.txtPasswordStrength.PasswordEntry = this.txtPassword;
 			// Only password-list entries whose credentials are RSA SecurID are offered. The store

@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
-using HashiCorpVaultAuthenticationMethod = Daldevel.RemoteDesktopManager.HashiCorpVaultAuthenticationMethod;
+using HashiCorpVaultAuthenticationMethod = Daldevel.RemoteDesktopManager.Business.HashiCorpVaultAuthenticationMethod;
 
 namespace Client.Views.MyAccountSettings.Credentials;
 

@@ -10,6 +10,8 @@ using UI = Gtk.Builder.ObjectAttribute;
 
 namespace Client.Views.SystemSettings.ApplicationSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Panel for offline mode: mode selection, expiry and notification periods, credential and
     /// two-factor prompts, refresh rules and document size limits.

@@ -14,6 +14,8 @@ using Utils = Daldevel.RemoteDesktopManager.Utils;
 
 namespace Client.Views.SystemSettings.GeneralSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Settings page for custom-user passwords: a complexity mode, an optional saved template,
     /// explicit minimum counts and the breached-password check.

@@ -15,6 +15,8 @@ using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Client.Views.SystemSettings.GeneralSystemSettings
 {
+    using DataSourceSettings = Daldevel.RemoteDesktopManager.Business.DataSourceSettings;
+
     /// <summary>
     /// Edits the security rules: forced two-factor, the push-approval keys, and the allowed days,
     /// hours and time zone for connecting.

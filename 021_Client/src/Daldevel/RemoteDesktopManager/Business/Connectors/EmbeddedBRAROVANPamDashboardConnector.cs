@@ -1,6 +1,6 @@
 using Client;
 using Client.Interfaces;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Client.ViewModels;
 using Client.Views;
 using Client.Views.Embedded;

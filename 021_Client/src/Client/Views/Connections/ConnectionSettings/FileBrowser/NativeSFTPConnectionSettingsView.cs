@@ -18,7 +18,7 @@ using TreeView = Gtk.TreeView;
 using Daldevel.RemoteDesktopManager.Properties;
 using System.Windows.Forms;
 using Client.Views.Connections.ConnectionSettings;
-using Client.Views.Core;
+using Core;
 using Daldevel.RemoteDesktopManager.Business.Interfaces;
 using Daldevel.RemoteDesktopManager.Data.Interfaces;
 

@@ -1,0 +1,21 @@
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The import of entries already in memory (the history views bring deleted entries back this way), handed on to
+    /// the import service as an RDM export holding them, and the import of data source files.
+    /// </summary>
+    internal static class ImportExportManagerImport
+    {
+        extension(ImportExportManager)
+        {
+            internal static ImportResult ImportFromRDMFile(string currentGroup = null, Connection[] connections = null, bool callBeforeImportFromFile = true, ImportParameter parameters = null)
+                => Kernel.ImportExportService.ImportFromRDMFile(currentGroup, new RDMExport { Connections = connections ?? new Connection[0] }, callBeforeImportFromFile, parameters);
+
+            /// <summary>The data sources a data source file (.rdd) holds.</summary>
+            internal static BaseConnectionDataSource[] ImportDataSource(string fileName) => Kernel.ImportExportService.ImportDataSource(fileName);
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.Utils;
+using Newtonsoft.Json.Linq;
+using RestSharp;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public static partial class PMProManager
+    {
+        /// <summary>
+        /// The name of the entry's account, as the server lists the accounts of the entry's resource; null when
+        /// the server does not list it.
+        /// </summary>
+        public static string GetAccountName(CredentialsConnection connection)
+        {
+            return GetAccounts(connection)?.FirstOrDefault(a => a.Key == connection.PMProAccountID).Value;
+        }
+
+        /// <summary>
+        /// The password of the entry's account, asked of the server with the entry's token; null when the server
+        /// answers with anything but a success.
+        /// </summary>
+        public static string GetPassword(CredentialsConnection connection)
+        {
+            if (connection == null)
+                return null;
+            var client = new RestClient(StringUtils.AddPortToURL(connection.PMProWebUrl, connection.PMProPort));
+            var response = client.Execute(GetPasswordRequest(connection.PMProResourceID, connection.PMProAccountID, connection.PMProAuthToken));
+            if (!response.IsSuccessful || string.IsNullOrEmpty(response.Content))
+                return null;
+
+            var operation = JObject.Parse(response.Content)["operation"];
+            if (!string.Equals((string)operation?["result"]?["status"], "Success", StringComparison.OrdinalIgnoreCase))
+                return null;
+
+            return (string)operation["Details"]?["PASSWORD"];
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using AppKit;
+using Foundation;
+
+namespace Client
+{
+    /// <summary>
+    /// The macOS form: the tree view controller's outline view, whose rows are NSTreeNodes over
+    /// ITreeListNodes. Expanded rows are known by their node's FullPath, so they are found again
+    /// after the tree controller's content is rebuilt; the selection stays with the controller's
+    /// bindings.
+    /// </summary>
+    public partial class ConnectionTreeStateHelper
+    {
+        private readonly NSOutlineView outlineView;
+
+        public ConnectionTreeStateHelper(NSOutlineView outlineView)
+        {
+            this.outlineView = outlineView;
+        }
+
+        private void SaveOutlineState()
+        {
+            var rows = new HashSet<string>();
+            for (nint row = 0; row < this.outlineView.RowCount; row++)
+            {
+                NSObject item = this.outlineView.ItemAtRow(row);
+                string key = GetItemKey(item);
+                if (key != null && this.outlineView.IsItemExpanded(item))
+                {
+                    rows.Add(key);
+                }
+            }
+
+            this.expandedRows = rows;
+        }
+
+        private bool LoadOutlineState()
+        {
+            if (this.expandedRows == null)
+            {
+                return false;
+            }
+
+            // Expanding a row inserts its children below it, so they are visited later in the loop.
+            for (nint row = 0; row < this.outlineView.RowCount; row++)
+            {
+                NSObject item = this.outlineView.ItemAtRow(row);
+                if (this.expandedRows.Contains(GetItemKey(item) ?? string.Empty))
+                {
+                    this.outlineView.ExpandItem(item);
+                }
+            }
+
+            return true;
+        }
+
+        private static string GetItemKey(NSObject item)
+        {
+            return ((item as NSTreeNode)?.RepresentedObject as ITreeListNode)?.FullPath;
+        }
+    }
+}

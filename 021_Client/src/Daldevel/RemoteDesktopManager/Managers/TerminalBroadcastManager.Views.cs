@@ -1,0 +1,25 @@
+using System.Linq;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// TerminalBroadcastManager's start and stop in the form the action states and the GTK menus
+    /// write: the embedded view instead of its container. The container is the open tab holding
+    /// the view; a view in no tab is ignored, as the container forms ignore an unknown container.
+    /// The container forms always refresh the broadcast window, which is what refresh asks.
+    /// </summary>
+    internal static class TerminalBroadcastManagerViews
+    {
+        extension(TerminalBroadcastManager)
+        {
+            public static void StartBroadcasting(IEmbeddedView view, bool refresh = true) => TerminalBroadcastManager.StartBroadcasting(FindContainer(view));
+
+            public static void StopBroadcasting(IEmbeddedView view, bool refresh = true) => TerminalBroadcastManager.StopBroadcasting(FindContainer(view));
+        }
+
+        private static IEmbeddedContainerView FindContainer(IEmbeddedView view)
+        {
+            return view == null ? null : EmbeddedViewManager.Children.FirstOrDefault(c => ReferenceEquals(c.EmbeddedView, view));
+        }
+    }
+}
