@@ -20,5 +20,9 @@ namespace Daldevel.RemoteDesktopManager
         None = Unused,
         Password = Secured,
         Undefined = Unused,
+        NotSet = Unused,
+        PlainText = Text,
+        HiddenValue = Secured,
+        Sensitive = Secured,
     }
 }

@@ -31,6 +31,16 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
+        /// <summary>The engine-first form: the engine is set before the same setup as the (result, nibName) form runs.</summary>
+        public BaseEmbeddedViewController(ConnectionEngine engine, EmbeddedConnectionResult connectionResult, string nibName) : base(engine)
+        {
+            EmbeddedContainingWindow = (AppUIEditorTabControllerItem)connectionResult?.EmbeddedContainingWindow;
+            EmbeddedContainer = connectionResult?.EmbeddedContainer as IFormConnectionContainer;
+            ConnectionResult = connectionResult;
+            Connection = connectionResult?.Connection;
+            LoadView();
+        }
+
         public virtual bool CanClose => true;
 
         public virtual bool Connected => false;

@@ -118,7 +118,7 @@ namespace Daldevel.RemoteDesktopManager
             // "use my account settings" is on.
             if (string.IsNullOrEmpty(ConnectionModel.Credentials.CyberArkAimCertificateThumbprint))
             {
-                if (ConnectionModel.Credentials.CredentialsConnection.CyberArkAimCertificateMode == Client.CyberArkAimCertificateMode.ClientCertificate)
+                if (ConnectionModel.Credentials.CredentialsConnection.CyberArkAimCertificateMode == Daldevel.RemoteDesktopManager.CyberArkAimCertificateMode.ClientCertificate)
                 {
                     if (!ConnectionModel.Credentials.CyberArkAimUseMyAccountSettings)
                     {

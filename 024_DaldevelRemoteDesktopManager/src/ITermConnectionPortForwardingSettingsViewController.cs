@@ -5,7 +5,7 @@ namespace Daldevel.RemoteDesktopManager
 	using CoreGraphics;
 	using Business;
 	using Client.Scaffolds;
-	using Utils;
+	using Daldevel.Utils;
 	using System.Linq;
 	using Managers;
 	

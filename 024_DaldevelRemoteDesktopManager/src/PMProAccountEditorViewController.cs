@@ -32,6 +32,22 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
+		/// <summary>
+		/// Edits currentToken (a new token when null) beside the other tokens, whose user names the
+		/// list offers; in token-only mode the header asks for the missing token.
+		/// </summary>
+		public PMProAccountEditorViewController(PMProToken[] tokens, PMProToken currentToken, bool isNew, bool tokenOnly = false) : base("PMProAccountEditorViewController", NSBundle.MainBundle)
+		{
+			_pmProTokenModels = tokens?.Select(t => new PMProTokenModel(t)).ToArray();
+			_tokenOnlyMode = tokenOnly;
+			PmProToken = new PMProTokenModel(currentToken ?? new PMProToken());
+			if (tokenOnly)
+			{
+				HeaderTitle = MsgResources.TheAuthorizationTokenIsMissingForThisWorkstationPleaseProvideIt;
+			}
+			RefreshUsernames();
+		}
+
 	    [Export("pmProToken")]
 		public PMProTokenModel PmProToken { get; private set; }
 		

@@ -17,6 +17,10 @@ using ProxyService = Daldevel.RemoteDesktopManager.Mac.ProxyService;
 using CountryService = Daldevel.RemoteDesktopManager.Mac.CountryService;
 using UnsafeEncryptionService = Daldevel.RemoteDesktopManager.Mac.UnsafeEncryptionService;
 using RtfHelperService = Daldevel.RemoteDesktopManager.Mac.RtfHelperService;
+using GroupConnectionService = Daldevel.RemoteDesktopManager.Mac.GroupConnectionService;
+using ApplicationService = Daldevel.RemoteDesktopManager.Mac.ApplicationService;
+using FileService = Daldevel.RemoteDesktopManager.Mac.FileService;
+using ImportExportService = Daldevel.RemoteDesktopManager.Mac.ImportExportService;
 
 // ReSharper disable once CheckNamespace
 namespace Daldevel.RemoteDesktopManager
@@ -74,6 +78,10 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(IPingService), new PingService());
             ServiceContainer.Register(typeof(INetworkService), new NetworkService());
             ServiceContainer.Register(typeof(IOptionService), new OptionService());
+            ServiceContainer.Register(typeof(IGroupConnectionService), new GroupConnectionService());
+            ServiceContainer.Register(typeof(IApplicationService), new ApplicationService());
+            ServiceContainer.Register(typeof(IFileService), new FileService());
+            ServiceContainer.Register(typeof(IImportExportService), new ImportExportService());
 
             // ApplicationServices initialization
            

@@ -4,6 +4,7 @@ using AppKit;
 using Client;
 using Core;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
 using static Daldevel.RemoteDesktopManager.Kernel;
 

@@ -30,6 +30,8 @@ namespace OnePasswordManagement
 
         public string Title => Read("title");
 
+        public string Name => Title;
+
         public string TypeName => Read("typeName");
 
         public string FindPassword() => FindField("password");

@@ -4,7 +4,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 namespace Daldevel.RemoteDesktopManager.Business
 {
     /// <summary>
-    /// Reads and writes an entry's host fields through its kind's descriptor, and orders and splits folders.
+    /// Reads and writes an entry's host fields through its kind's descriptor, orders entries and splits an entry's ;-separated folders.
     /// </summary>
     public sealed class ConnectionAccessor
     {
@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string GetDefaultOS(ConnectionType connectionType, string connectionSubType) => ConnectionTypeService.GetDefaultOS(connectionType, connectionSubType);
 
-        public string[] SplitGroupName(string group) => GroupConnectionService.SplitGroup(group, true);
+        public string[] SplitGroupName(string group) => Managers.GroupConnectionTypeManager.GetMultiGroups(group);
 
         public string GetHost(Connection connection) => ConnectionTypeService.GetHost(connection);
 

@@ -32,6 +32,15 @@ namespace Daldevel.RemoteDesktopManager.Business
             protected set { TypeValue = value; }
         }
 
+        /// <summary>
+        /// A descriptor's type value as an entry kind; null maps to Undefined, any other value must unbox to
+        /// ConnectionType.
+        /// </summary>
+        public static ConnectionType ToConnectionType(object connectionTypeValue)
+        {
+            return connectionTypeValue == null ? ConnectionType.Undefined : (ConnectionType)connectionTypeValue;
+        }
+
         public ConnectionCategory ConnectionCategory { get; set; }
 
         public ConnectionUniversalCategory UniversalCategory { get; set; }

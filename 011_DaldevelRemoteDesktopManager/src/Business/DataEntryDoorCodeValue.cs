@@ -15,6 +15,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string DoorLocation { get; set; } = string.Empty;
 
+        [DefaultValue("")]
+        public string Note { get; set; } = string.Empty;
+
         // Codes start protected, as alarm codes do.
         [DefaultValue(true)]
         public bool IsProtected { get; set; } = true;

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class PowerShellRemoteConsoleConnectionTypeDescriptor : ConnectionTypeDescriptor
     {
         public PowerShellRemoteConsoleConnectionTypeDescriptor()
-            : base(Daldevel.RemoteDesktopManager.Properties.BusinessResources.ConnectionType_PowerShellRemoteConsole, ConnectionType.PowerShell, SvgNames.PowerShellRemoteConsole)
+            : base(Daldevel.RemoteDesktopManager.Properties.BusinessResources.ConnectionType_PowerShellRemoteConsole, ConnectionType.PowerShellRemoteConsole, SvgNames.PowerShellRemoteConsole)
         {
             this.ConnectionCategory = ConnectionCategory.Terminal;
             this.SupportPreConnect = true;

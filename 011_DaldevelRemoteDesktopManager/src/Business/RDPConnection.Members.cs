@@ -24,5 +24,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PreconnectionBlob { get; set; } = string.Empty;
 
         public bool RdpSecurity { get; set; }
+
+        /// <summary>The entry's choice of the legacy engine on macOS; Default follows the option.</summary>
+        [DefaultValue(DefaultBoolean.Default)]
+        public DefaultBoolean UseLegacyRDPEngineMac { get; set; }
     }
 }

@@ -69,5 +69,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return this.ConnectionType;
         }
+
+        /// <summary>
+        /// A descriptor's type value as a tool kind; null maps to None, any other value must unbox to
+        /// SessionToolConnectionType.
+        /// </summary>
+        public static SessionToolConnectionType ToSessionToolConnectionType(object connectionTypeValue)
+        {
+            return connectionTypeValue == null ? SessionToolConnectionType.None : (SessionToolConnectionType)connectionTypeValue;
+        }
     }
 }

@@ -10,6 +10,17 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// </summary>
     public partial class TerminalConnection
     {
+        /// <summary>The smart card PIN, kept like Password: only SafeSmartcardPin, encrypted with the class key, is serialized.</summary>
+        [XmlIgnore]
+        public string SmartcardPin
+        {
+            get => string.IsNullOrEmpty(SafeSmartcardPin) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSmartcardPin, GetCipherKey());
+            set => SafeSmartcardPin = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCipherKey());
+        }
+
+        [DefaultValue("")]
+        public string SafeSmartcardPin { get; set; } = string.Empty;
+
         public int VerboseLevel { get; set; }
 
         /// <summary>The SSH algorithms turned on or off against the defaults, "name=True;name=False" (DaldevelTerminalManager.SshAlgorithmString).</summary>

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -409,6 +411,98 @@ namespace Daldevel.RemoteDesktopManager.Managers
             SaveUserElement saveElement)
         {
             return UserManager.SaveUser(user, editMode, password, customData, saveElement);
+        }
+
+        public SaveDataRowResult SaveUser(Business.Entities.UserEntity user, bool editMode, string password,
+            Business.DataSources.SecuritySubDataSource.SaveUserInfoCustomData customData, Guid[] userGroupInfos, SaveUserElement saveElement)
+        {
+            return ConnectionManager.DataSource.Security.SaveUser(user, editMode, password, customData, userGroupInfos, saveElement);
+        }
+
+        public SaveDataRowResult SaveRole(Business.Entities.RoleEntity role, Guid[] userGroupInfos, SaveRoleElement saveElement)
+        {
+            return ConnectionManager.DataSource.Security.SaveRole(role, userGroupInfos, saveElement);
+        }
+
+        /// <summary>
+        /// View is the user's membership; add, edit and delete follow the user's flags and its custom security's
+        /// deny lists, as the user editor shows them (SecurityGroupManager.FillGroupInfoAttributes), and need view.
+        /// </summary>
+        public IEnumerable<Business.Entities.SecurityGroupAssignment> GetSecurityGroupAssignments(Guid groupInfoID)
+        {
+            var security = ConnectionManager.DataSource.Security;
+            var result = new List<Business.Entities.SecurityGroupAssignment>();
+            foreach (var user in GetAllUsers(false) ?? Array.Empty<Business.Entities.UserEntity>())
+            {
+                var userSecurity = user.UserSecurity;
+                var group = new Business.Entities.GroupInfoEntity { ID = groupInfoID };
+                SecurityGroupManager.FillGroupInfoAttributes(new[] { group }, userSecurity.IsAdministrator, userSecurity.GetCustomSecurityObject(),
+                    security.GetUserGroupInfos(user.ID).ToList(), userSecurity.CanAdd, userSecurity.CanEdit, userSecurity.CanDelete);
+                result.Add(new Business.Entities.SecurityGroupAssignment
+                {
+                    ID = user.ID,
+                    Name = userSecurity.Name,
+                    IsAdministrator = userSecurity.IsAdministrator,
+                    View = group.View,
+                    Add = group.View && group.Add,
+                    Edit = group.View && group.Edit,
+                    Delete = group.View && group.Delete
+                });
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// A user with any right is a member of the group; each right it lacks is denied there in its custom
+        /// security. Only users whose membership or deny lists change are saved.
+        /// </summary>
+        public void UpdateSecurityGroupUsers(Guid groupInfoID, IEnumerable<Business.Entities.SecurityGroupAssignment> assignments)
+        {
+            var security = ConnectionManager.DataSource.Security;
+            var users = GetAllUsers(false) ?? Array.Empty<Business.Entities.UserEntity>();
+            var groupID = groupInfoID.ToString();
+            foreach (var assignment in assignments ?? Enumerable.Empty<Business.Entities.SecurityGroupAssignment>())
+            {
+                var user = users.FirstOrDefault(u => u.ID == assignment.ID);
+                if (assignment.IsAdministrator || user == null)
+                {
+                    continue;
+                }
+
+                var groups = security.GetUserGroupInfos(user.ID).ToList();
+                var wasMember = groups.Remove(groupInfoID);
+                var isMember = assignment.View || assignment.Add || assignment.Edit || assignment.Delete;
+                if (isMember)
+                {
+                    groups.Add(groupInfoID);
+                }
+
+                var customSecurity = user.UserSecurity.GetCustomSecurityObject();
+                var before = customSecurity.ToXml();
+                customSecurity.DenyAdd = SetDenied(customSecurity.DenyAdd, groupID, !assignment.Add);
+                customSecurity.DenyEdit = SetDenied(customSecurity.DenyEdit, groupID, !assignment.Edit);
+                customSecurity.DenyDelete = SetDenied(customSecurity.DenyDelete, groupID, !assignment.Delete);
+                if (wasMember == isMember && before == customSecurity.ToXml())
+                {
+                    continue;
+                }
+
+                user.UserSecurity.SaveCustomSecurityObject(customSecurity);
+
+                SaveUser(user, true, null, new Business.DataSources.SecuritySubDataSource.SaveUserInfoAdvancedCustomData(), groups.ToArray(), SaveUserElement.User);
+            }
+        }
+
+        private static string[] SetDenied(string[] denied, string groupID, bool deny)
+        {
+            var list = (denied ?? Array.Empty<string>()).Where(d => !string.Equals(d, groupID, StringComparison.OrdinalIgnoreCase)).ToList();
+            if (deny)
+            {
+                list.Add(groupID);
+            }
+
+            return list.ToArray();
         }
 
         public void SetResetTwoFactor(string userID, bool resetTwoFactor)

@@ -120,6 +120,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static string ReplaceInvalidChars(string name) => Kernel.FileService.ReplaceInvalidChars(name);
 
-        internal static string ReplaceInvalidPathChars(string path) => Kernel.FileService.ReplaceInvalidChars(path);
+        internal static string ReplaceInvalidPathChars(string path) => Kernel.FileService.ReplaceInvalidPathChars(path);
     }
 }

@@ -236,6 +236,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         SaveDataRowResult SaveUser(UserEntity user, bool editMode, string password, SecuritySubDataSource.SaveUserInfoCustomData customData, SaveUserElement saveElement);
 
+        /// <summary>
+        /// Saves the user, then its security groups (the groups it has a right on).
+        /// </summary>
+        SaveDataRowResult SaveUser(UserEntity user, bool editMode, string password, SecuritySubDataSource.SaveUserInfoCustomData customData, Guid[] userGroupInfos, SaveUserElement saveElement);
+
+        /// <summary>
+        /// Saves the role, then its security groups (the groups it has a right on).
+        /// </summary>
+        SaveDataRowResult SaveRole(RoleEntity role, Guid[] userGroupInfos, SaveRoleElement saveElement);
+
+        /// <summary>
+        /// Every user's rights on the security group.
+        /// </summary>
+        IEnumerable<SecurityGroupAssignment> GetSecurityGroupAssignments(Guid groupInfoID);
+
+        /// <summary>
+        /// Stores the users' rights on the security group; administrators keep every right.
+        /// </summary>
+        void UpdateSecurityGroupUsers(Guid groupInfoID, IEnumerable<SecurityGroupAssignment> assignments);
+
         void SetResetTwoFactor(string userID, bool resetTwoFactor);
 
         ServerUserType[] SupportedServerUserTypes();

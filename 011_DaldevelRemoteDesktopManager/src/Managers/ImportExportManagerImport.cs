@@ -5,7 +5,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
     /// The import of entries already in memory (the history views bring deleted entries back this way), handed on to
-    /// the import service as an RDM export holding them, and the import of data source files.
+    /// the import service as an RDM export holding them, the import of data source files, and the entries a host already has.
     /// </summary>
     internal static class ImportExportManagerImport
     {
@@ -16,6 +16,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             /// <summary>The data sources a data source file (.rdd) holds.</summary>
             internal static BaseConnectionDataSource[] ImportDataSource(string fileName) => Kernel.ImportExportService.ImportDataSource(fileName);
+
+            /// <summary>The names of the entries whose host is the computer or the IP address.</summary>
+            internal static string ExistList(string computer, string ip) => Kernel.ImportExportService.ExistList(computer, ip);
         }
     }
 }

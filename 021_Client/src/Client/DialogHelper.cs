@@ -310,6 +310,24 @@ namespace Daldevel.RemoteDesktopManager
 		}
 
 		/// <summary>
+		/// The exception's message, with its full text as the detail. False: nothing was retried.
+		/// </summary>
+		public static bool ShowErrorDetailMessage(Exception exception)
+		{
+			ShowErrorMessage(exception.Message, exception.ToString());
+			return false;
+		}
+
+		/// <summary>
+		/// False: the expired subscription lets the action go no further.
+		/// </summary>
+		public static bool ShowExpiredSubscriptionMessage()
+		{
+			ShowExpiredFeatureMessage();
+			return false;
+		}
+
+		/// <summary>
 		/// Says that a feature is unavailable because the subscription has expired.
 		/// </summary>
 		public static void ShowExpiredFeatureMessage()

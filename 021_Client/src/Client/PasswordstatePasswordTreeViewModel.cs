@@ -37,9 +37,9 @@ namespace Client
                 if (_imageList == null)
                 {
                     _imageList = new ImageList();
-                    _imageList.Images.Add(ImageUtilsService.GetImageFromBytes(Convert.FromBase64String(ImageManager.DashboardCredentialsyncPasswordstateSampleListTree)));
+                    _imageList.Images.Add(Daldevel.RemoteDesktopManager.Kernel.ImageUtilsService.GetImageFromBytes(Convert.FromBase64String(ImageManager.DashboardCredentialsyncPasswordstateSampleListTree)));
                     _imageList.Images.Add(ImageResources.CredentialPasswordstateSmall);
-                    _imageList.Images.Add(ImageUtilsService.GetImageFromBytes(Convert.FromBase64String(ImageManager.VaultOpen16)));
+                    _imageList.Images.Add(Daldevel.RemoteDesktopManager.Kernel.ImageUtilsService.GetImageFromBytes(Convert.FromBase64String(ImageManager.VaultOpen16)));
                 }
 
                 return _imageList;

@@ -5,6 +5,7 @@ using AppKit;
 using Foundation;
 using ObjCRuntime;
 using RemoteDesktopManager.DotNet.Annotations;
+using JetBrains.Annotations;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -229,14 +229,14 @@ namespace Daldevel.RemoteDesktopManager.Services
             // name.
             if (DialogHelper.RunSheetForController(selectPAMEntryViewController) != DialogResult.OK)
             {
-                return new SelectPamEntryResult()
+                return new PamEntrySelection()
                 {
                     Canceled = true
                 };
             }
 
             // The entry id and name come from the controller only after an OK result.
-            return new SelectPamEntryResult()
+            return new PamEntrySelection()
             {
                 Canceled = false,
                 EntryID = selectPAMEntryViewController.EntryID,
@@ -254,7 +254,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             // it without a null check.
             if (DialogHelper.RunSheetForController(selectPasswordSafeEntryViewController) != DialogResult.OK)
             {
-                var selectPasswordSafeEntryResult = new SelectPasswordSafeEntryResult()
+                var selectPasswordSafeEntryResult = new PasswordSafeEntrySelection()
                 {
                     Canceled = true,
                     CredentialDynamicParameter = new CredentialDynamicParameterBrowseResult(false)
@@ -265,7 +265,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             // The password and user name are both looked up through the reader with the same
             // selected uuid, and that uuid and name are also stored in the dynamic parameter built
             // with true.
-            var selectPasswordSafeEntryResultt = new SelectPasswordSafeEntryResult()
+            var selectPasswordSafeEntryResultt = new PasswordSafeEntrySelection()
             {
                 Canceled = false,
                 Password = selectPasswordSafeEntryViewController.PasswordSafeReader.GetPassword(selectPasswordSafeEntryViewController.PasswordSafeUuid),
@@ -305,7 +305,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public ISelectRoboFormPasswordEntryResult SelectRoboFormPassword()
         {
             // This always reports a cancel and never opens a dialog.
-            return new SelectRoboFormPasswordEntryResult()
+            return new RoboFormEntrySelection()
             {
                 Canceled = true // Not supported on MacOS
             };
@@ -314,7 +314,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public ISelectRoboFormPasswordEntryResult SelectRoboFormTwoFactorPassword()
         {
             // This always reports a cancel and never opens a dialog.
-            return new SelectRoboFormPasswordEntryResult()
+            return new RoboFormEntrySelection()
             {
                 Canceled = true // Not supported on MacOS
             };

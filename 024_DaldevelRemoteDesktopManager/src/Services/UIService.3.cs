@@ -70,18 +70,18 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             // The "All" variants are inserted in the middle of the list rather than appended, so
             // every button after them shifts by one when addAllOptions is true.
-            buttons.Add(new Tuple<string, DuplicateAction>(UIResources.butOverwrite, DuplicateAction.Replace));
+            buttons.Add(new Tuple<string, DuplicateAction>(UIResources.butOverwrite, DuplicateAction.Overwrite));
             if (addAllOptions)
-                buttons.Add(new Tuple<string, DuplicateAction>(UIResources.butOverwriteAll, DuplicateAction.ReplaceAll));
+                buttons.Add(new Tuple<string, DuplicateAction>(UIResources.butOverwriteAll, DuplicateAction.OverwriteAll));
 
             nint action = 0;
             // RunAlert takes the first three captions as separate arguments and the rest as an
             // array, so the list order decides which button maps to which index. With
             // addAllOptions false there are four buttons: Cancel 0, Ignore 1, Add 2, Overwrite 3.
             // With it true there are six, and Overwrite moves to index 4.
-            action = DialogHelper.RunAlert(NSAlertStyle.Informational, message, buttons[0].Item1, buttons[1].Item1, buttons[2].Item1, buttons.Skip(3).Select(x => x.Item1).ToArray());
-            // The returned alert index is used directly as a list index. This only holds while the
-            // captions passed above come in the same order as the list.
+            action = (nint)DialogHelper.RunAlert(NSAlertStyle.Informational, message, buttons[0].Item1, buttons[1].Item1, buttons[2].Item1, buttons.Skip(3).Select(x => x.Item1).ToArray()) - 1;
+            // RunAlert numbers the buttons from 1 (the first is OK): less one, it is the list index.
+            // This only holds while the captions passed above come in the same order as the list.
             return buttons[(int)action].Item2;
         }
 
@@ -146,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             // The editor works on a clone of the play list, so the caller's instance is not
             // modified when the sheet is cancelled.
-            var controller = new PlayListEditorViewController(new Client.Scaffolds.ConnectionPlayListModel(PlayListManager.ClonePlayList(playList, false)), false);
+            var controller = new PlayListEditorViewController(new Client.Scaffolds.ConnectionPlayListModel(PlayListManager.ClonePlayList(playList)), false);
             if (DialogHelper.RunSheetForController(controller) != DialogResult.OK)
             {
                 return null;
@@ -207,9 +207,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public bool ShowFeatureNotSupported()
         {
-            // The component name is stripped from the application name before it is placed into
-            // the edition message, alongside the Enterprise edition label.
-            return ShowFeatureNotSupported(string.Format(MsgResources.ThisFeatureIsOnlyAvailableInXYEdition, ApplicationManager.ApplicationName.Replace(Client.ClientConstants.COMPONENT_NAME, string.Empty), RegistrationService.GetEditionLabel(ApplicationEdition.Enterprise)));
+            // The application name goes into the edition message, alongside the Enterprise edition
+            // label.
+            return ShowFeatureNotSupported(string.Format(MsgResources.ThisFeatureIsOnlyAvailableInXYEdition, ApplicationManager.ApplicationName, BusinessResources.ApplicationEdition_Enterprise));
         }
 
         public bool ShowFeatureNotSupported(string message)
@@ -390,7 +390,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         }
         public string ShowLoginPassword(string title = null, IImage icon = null)
         {
-            var controller = new LoginPasswordViewController(title, icon);
+            var controller = new LoginPasswordViewController(title, Daldevel.Drawing.Image.FromIImage(icon));
             if (DialogHelper.RunSheetForController(controller) != DialogResult.OK)
             {
                 // A cancelled sheet returns an empty string, so callers cannot tell a cancel apart
@@ -452,19 +452,17 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             // The dialog is created and run inside ThreadManager.Invoke. The result object is
             // created beforehand so that it stays cancelled if the sheet is dismissed.
-            Managers.ThreadManager.Invoke(() =>
+            Daldevel.RemoteDesktopManager.Managers.ThreadManager.Invoke(() =>
             {
-                var controller = new MySQLLoginViewController(userName, database, userNameEditable, isOfflinePrompt);
+                var controller = new MySQLLoginViewController { UserName = userName, Schema = database, UserNameEditable = userNameEditable, IsOfflinePrompt = isOfflinePrompt };
                 if (DialogHelper.RunSheetForController(controller) != DialogResult.OK)
                 {
                     return;
                 }
 
                 mySQLLoginResult.Cancel = false;
-                // These literal keys, including the trailing colon and space on "Password: ", are
-                // what the backend receives as prompt labels. Changing them changes the response
-                // entries.
-                mySQLLoginResult.ResponsesForBackend.Add(new PromptResponses { Values = new Dictionary<string, string> { { "User name", controller.Username }, { "Password: ", controller.Password } } });
+                mySQLLoginResult.UserName = controller.UserName;
+                mySQLLoginResult.Password = Daldevel.Utils.StringUtils.ToSecureString(controller.Password);
             }, false, false);
 
             return mySQLLoginResult;
@@ -577,7 +575,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string ShowPasswordGenerator(bool withSelectButton, object security)
         {
-            return ActionManager.ShowPasswordGenerator(withSelectButton, security);
+            return ActionManager.ShowPasswordGenerator(withSelectButton, security as PasswordComplexity);
         }
 
         public void ShowPasswordHistory(Connection connection)

@@ -751,7 +751,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// The Key Vault client built inside the sheet is handed out with the selection. The
         /// controller is released after both have been read.
         /// </summary>
-        public Core.ISelectAzureKeyVaultResult ShowSelectAzureKeyVaultEntry(string url, string clientID, string clientSecret)
+        public Business.ISelectAzureKeyVaultResult ShowSelectAzureKeyVaultEntry(string url, string clientID, string clientSecret)
         {
             var controller = new SelectAzureKeyVaultEntryViewController(url, clientID, clientSecret);
 
@@ -759,13 +759,13 @@ namespace Daldevel.RemoteDesktopManager.Services
             {
                 if (DialogHelper.RunSheetForController(controller) != System.Windows.Forms.DialogResult.OK)
                 {
-                    return new SelectAzureKeyVaultResult
+                    return new AzureKeyVaultSelection
                     {
                         Canceled = true
                     };
                 }
 
-                return new SelectAzureKeyVaultResult
+                return new AzureKeyVaultSelection
                 {
                     Canceled = false,
                     SelectedItem = controller.SelectedItem,

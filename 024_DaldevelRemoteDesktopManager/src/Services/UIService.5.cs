@@ -19,7 +19,7 @@ using Daldevel.RemoteDesktopManager.Business.SecretServer;
 using Daldevel.RemoteDesktopManager.Business.TeamDeskHelpers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Platform;
+using Daldevel.Platform;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -76,7 +76,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             // The result callback only runs from the save panel's selection handler, so the chosen
             // path reaches the caller after the panel closes.
             DialogHelper.ShowSavePanel(exportDescription, fileName, true, false,
-                selection => { processResult(new ExportModeResult() { Canceled = false, PathName = selection }); }, windowHandler);
+                selection => { processResult(new ExportModeResult() { Canceled = false, FileName = selection }); }, parentWindow: windowHandler);
         }
 
         public void ShowSelectFromObjectList(string title, System.Collections.Generic.IEnumerable<object> list, Action<object> result)
@@ -118,18 +118,18 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             var frm = new SelectLastPassEntryViewController(accountList, accountName);
             if (frm.RunSheetForController() != DialogResult.OK)
-                return new SelectLastPassEntryResult() { Canceled = true };
+                return new LastPassSelection() { Canceled = true };
 
-            return new SelectLastPassEntryResult() { Canceled = false, Name = frm.LastPassEntryTitle, UuId = frm.LastPassEntryUuid };
+            return new LastPassSelection() { Canceled = false, Name = frm.LastPassEntryTitle, UuId = frm.LastPassEntryUuid };
         }
 
         public ISelectLastPassResult ShowSelectLastPassEntry(CredentialsConnection credentialsConnection)
         {
             var frm = new SelectLastPassEntryViewController(credentialsConnection);
             if (frm.RunSheetForController() != DialogResult.OK)
-                return new SelectLastPassEntryResult() { Canceled = true };
+                return new LastPassSelection() { Canceled = true };
 
-            return new SelectLastPassEntryResult() { Canceled = false, Name = frm.LastPassEntryTitle, UuId = frm.LastPassEntryUuid };
+            return new LastPassSelection() { Canceled = false, Name = frm.LastPassEntryTitle, UuId = frm.LastPassEntryUuid };
         }
 
         public ISelectOnePasswordEntryResult ShowSelectOnePasswordEntry(CredentialsConnection credentialsConnection)
@@ -137,9 +137,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             var frm = new SelectOnePasswordEntryViewController(credentialsConnection);
             // OK with no item selected is treated the same as a cancel.
             if (frm.RunSheetForController() != DialogResult.OK || frm.SelectedKeyChainItem == null)
-                return new SelectOnePasswordEntryResult() { Canceled = true };
+                return new OnePasswordEntrySelection() { Canceled = true };
 
-            return new SelectOnePasswordEntryResult() { Canceled = false, Name = frm.SelectedKeyChainItem.Name, UuId = frm.SelectedKeyChainItem.Id };
+            return new OnePasswordEntrySelection() { Canceled = false, Name = frm.SelectedKeyChainItem.Name, UuId = frm.SelectedKeyChainItem.Id };
         }
 
         public ISelectOnePasswordEntryResult ShowSelectOnePasswordEntry(string database, OnePasswordManagement.Keychain keyChain)
@@ -147,9 +147,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             var frm = new SelectOnePasswordEntryViewController(database, keyChain);
             // OK with no item selected is treated the same as a cancel.
             if (frm.RunSheetForController() != DialogResult.OK || frm.SelectedKeyChainItem == null)
-                return new SelectOnePasswordEntryResult() { Canceled = true };
+                return new OnePasswordEntrySelection() { Canceled = true };
 
-            return new SelectOnePasswordEntryResult() { Canceled = false, Name = frm.SelectedKeyChainItem.Name, UuId = frm.SelectedKeyChainItem.Id };
+            return new OnePasswordEntrySelection() { Canceled = false, Name = frm.SelectedKeyChainItem.Name, UuId = frm.SelectedKeyChainItem.Id };
         }
 
         public ISelectOnePasswordWebEntryResult ShowSelectOnePasswordWebEntry(VaultInfo[] vaults, Session session)
@@ -159,9 +159,9 @@ namespace Daldevel.RemoteDesktopManager.Services
                 // OK with no account selected is reported as cancelled. The controller is disposed
                 // when the block exits.
                 if (frm.RunSheetForController() != DialogResult.OK || frm.SelectedAccount == null)
-                    return new SelectOnePasswordWebEntryResult() { Canceled = true };
+                    return new OnePasswordWebEntrySelection() { Canceled = true };
 
-                return new SelectOnePasswordWebEntryResult() { Canceled = false, Account = frm.SelectedAccount, VaultID = frm.SelectedVaultID };
+                return new OnePasswordWebEntrySelection() { Canceled = false, Account = frm.SelectedAccount, VaultID = frm.SelectedVaultID };
             }
         }
 
@@ -175,9 +175,9 @@ namespace Daldevel.RemoteDesktopManager.Services
                     frm.RequestUserResult = requestUserResult;
 
                 if (frm.ShowDialog() != DialogResult.OK)
-                    return new SelectPassPortalEntryResult() { Canceled = true };
+                    return new PassPortalEntrySelection() { Canceled = true };
 
-                return new SelectPassPortalEntryResult() { Canceled = false, ID = frm.PassPortalPassword.Id, Username = frm.PassPortalPassword.Username, Description = frm.PassPortalPassword.Description };
+                return new PassPortalEntrySelection() { Canceled = false, ID = frm.PassPortalPassword.Id, Username = frm.PassPortalPassword.Username, Description = frm.PassPortalPassword.Description };
             }
         }
 
@@ -188,9 +188,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             // an array.
             var frm = new SelectPasswordListEntryViewController(passwords == null ? new PasswordListItem[] { } : passwords.ToArray(), owner);
             if (frm.RunSheetForController() != DialogResult.OK)
-                return new SelectPasswordListEntryResult() { Canceled = true };
+                return new PasswordListEntrySelection() { Canceled = true };
 
-            return new SelectPasswordListEntryResult()
+            return new PasswordListEntrySelection()
             {
                 Canceled = false,
                 Result = frm.CurrentItem
@@ -225,9 +225,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             var frm = new SelectPleasantPasswordServerEntryViewController(connection);
             if (frm.RunSheetForController() != DialogResult.OK)
-                return new SelectPleasantPasswordServerEntryResult() { Canceled = true };
+                return new PleasantPasswordServerEntrySelection() { Canceled = true };
 
-            return new SelectPleasantPasswordServerEntryResult() { Canceled = false, ID = frm.PleasantPasswordServerId, Name = frm.PleasantPasswordServerName };
+            return new PleasantPasswordServerEntrySelection() { Canceled = false, ID = frm.PleasantPasswordServerId, Name = frm.PleasantPasswordServerName };
         }
 
         public PMProToken ShowSelectPMProAccount()
@@ -244,9 +244,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             var frm = new SelectPMProEntryViewController(connection);
             if (frm.RunSheetForController() != DialogResult.OK)
-                return new SelectPMProEntryResult { Canceled = true };
+                return new PMProEntrySelection { Canceled = true };
 
-            return new SelectPMProEntryResult { Canceled = false, ResourceName = frm.ResourceName, ResourceID = frm.ResourceID, AccountName = frm.AccountName, AccountID = frm.AccountID };
+            return new PMProEntrySelection { Canceled = false, ResourceName = frm.ResourceName, ResourceID = frm.ResourceID, AccountName = frm.AccountName, AccountID = frm.AccountID };
         }
 
         public ReportDescriptor ShowSelectReport()
@@ -269,15 +269,15 @@ namespace Daldevel.RemoteDesktopManager.Services
             using (var frm = new SelectRepositoryViewController(repos, repos[0]))
             {
                 if (frm.RunSheetForController() != DialogResult.OK)
-                    return new SelectRepositoryResult { Canceled = true };
+                    return new RepositorySelection { Canceled = true };
 
-                return new SelectRepositoryResult { Canceled = false, Repository = frm.Current };
+                return new RepositorySelection { Canceled = false, Repository = frm.Current };
             }
         }
 
         public ISelectRoboFormPasswordEntryResult ShowSelectRobotoRepository(string roboFormEmail, string password, string roboFormUsernameKey)
         {
-            return new SelectRoboFormPasswordEntryResult() { Canceled = true };
+            return new RoboFormEntrySelection() { Canceled = true };
         }
 
         public ScreenConnectConnection ShowSelectScreenConnectSession(ScreenConnectServer screenConnectServer, System.Collections.Generic.IEnumerable<ScreenConnectSession> sessions)
@@ -427,7 +427,7 @@ namespace Daldevel.RemoteDesktopManager.Services
                 // once and indexed by each selected position. Every ID cell must parse as a Guid,
                 // or the constructor throws.
                 var rows = frm.ListModel.RowsReadOnly.ToArray();
-                for (var index = 0; index <= frm.ListModel.SelectionIndexes.Count - 1; index++)
+                for (var index = 0; index <= (int)frm.ListModel.SelectionIndexes.Count - 1; index++)
                 {
                     templateIds.Add(new Guid(rows[frm.ListModel.SelectionIndexes.ElementAt(index)][LBLID].ToString()));
                 }
@@ -454,16 +454,16 @@ namespace Daldevel.RemoteDesktopManager.Services
         {
             var frm = new SelectZohoVaultEntryViewController(userName, password, passphrase);
             if (frm.RunSheetForController() != DialogResult.OK)
-                return new SelectedZohoVaultEntry() { Canceled = true };
-            return new SelectedZohoVaultEntry() { Canceled = false, Account = frm.CurrentAccount };
+                return new ZohoVaultEntrySelection() { Canceled = true };
+            return new ZohoVaultEntrySelection() { Canceled = false, Account = frm.CurrentAccount };
         }
 
         public ISelectKeeperEntry ShowSelectKeeperEntry(string userName, string password)
         {
             var frm = new SelectKeeperCredentialsViewController(userName, password);
             if (frm.RunSheetForController() != DialogResult.OK)
-                return new SelectKeeperEntryResult() { Canceled = true };
-            return new SelectKeeperEntryResult() { Canceled = false, SelectedEntry = frm.KeeperRecordCredentials };
+                return new KeeperEntrySelection() { Canceled = true };
+            return new KeeperEntrySelection() { Canceled = false, SelectedEntry = frm.KeeperRecordCredentials };
         }
     }
 }

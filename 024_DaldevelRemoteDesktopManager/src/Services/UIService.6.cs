@@ -108,9 +108,8 @@ namespace Daldevel.RemoteDesktopManager.Services
                 // and it is read once Invoke returns.
                 ThreadManager.Invoke(() =>
                 {
+                    // The login controller readies its view itself when the nib loads.
                     SQLiteLoginViewController sqliteUnlockViewController = new SQLiteLoginViewController();
-
-                    sqliteUnlockViewController.UpdateView();
 
                     // Every result other than DialogResult.Cancel is taken as a confirmed login.
                     if(sqliteUnlockViewController.RunSheetForController() == DialogResult.Cancel)

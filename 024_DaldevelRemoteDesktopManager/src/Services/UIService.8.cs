@@ -682,8 +682,8 @@ namespace Daldevel.RemoteDesktopManager.Services
         private class AzureKeyVaultSelection : ISelectAzureKeyVaultResult
         {
             private bool canceled;
-            private Microsoft.Azure.KeyVault.Models.SecretItem selectedItem;
-            private Microsoft.Azure.KeyVault.KeyVaultClient client;
+            private Azure.Security.KeyVault.Secrets.SecretProperties selectedItem;
+            private Azure.Security.KeyVault.Secrets.SecretClient client;
 
             public bool Canceled
             {
@@ -697,7 +697,7 @@ namespace Daldevel.RemoteDesktopManager.Services
                 }
             }
 
-            public Microsoft.Azure.KeyVault.Models.SecretItem SelectedItem
+            public Azure.Security.KeyVault.Secrets.SecretProperties SelectedItem
             {
                 get
                 {
@@ -713,7 +713,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             /// This property stores a reference to the client. The class does not create it or
             /// dispose of it.
             /// </summary>
-            public Microsoft.Azure.KeyVault.KeyVaultClient Client
+            public Azure.Security.KeyVault.Secrets.SecretClient Client
             {
                 get
                 {

@@ -942,6 +942,95 @@ WHERE s.UserType = 0
             }
         }
 
+        public override Guid[] GetUserGroupInfos(Guid userInfoID)
+        {
+            var sql = string.Format("SELECT {1} FROM {0}{2} WHERE {3} = @UserInfoID", this.DataSource.SQLTablePrefix,
+                FieldConsts.USER_GROUP_INFO_GROUP_INFO_ID, TableConsts.USER_GROUP_INFO, FieldConsts.USER_GROUP_INFO_USER_INFO_ID);
+            var sqlParameters = new IDbDataParameter[] { this.DataSource.CreateParameter("@UserInfoID", this.DataSource.GetGuidDBValue(userInfoID)) };
+
+            try
+            {
+                var ds = this.DataSource.GetDataSet(sql, sqlParameters);
+
+                return ds.Tables[0].Rows.Cast<DataRow>().Select(row => row.ToGuid(FieldConsts.USER_GROUP_INFO_GROUP_INFO_ID)).Distinct().ToArray();
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogDebug(ex);
+                return Array.Empty<Guid>();
+            }
+        }
+
+        public override DataTable GetUserGroupInfosForAdministration()
+        {
+            var sql = string.Format("SELECT {1}, {2}, {3}, {4}, {5}, {6}, {7} FROM {0}{8}", this.DataSource.SQLTablePrefix,
+                FieldConsts.USER_GROUP_INFO_ID, FieldConsts.USER_GROUP_INFO_USER_INFO_ID, FieldConsts.USER_GROUP_INFO_GROUP_INFO_ID,
+                FieldConsts.USER_GROUP_INFO_CAN_ADD, FieldConsts.USER_GROUP_INFO_CAN_EDIT, FieldConsts.USER_GROUP_INFO_CAN_DELETE,
+                FieldConsts.USER_GROUP_INFO_CREATION_DATE, TableConsts.USER_GROUP_INFO);
+
+            try
+            {
+                var table = this.DataSource.GetDataSet(sql).Tables[0];
+                table.TableName = TableConsts.USER_GROUP_INFO;
+                return table;
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogDebug(ex);
+                return base.GetUserGroupInfosForAdministration();
+            }
+        }
+
+        /// <summary>
+        /// Replaces the user's or role's UserGroupInfo links with one link per group, in one transaction.
+        /// </summary>
+        public override bool SaveUserGroupInfos(Guid userInfoID, Guid[] groupInfoIDs)
+        {
+            using (var conn = this.DataSource.CreateDbConnection())
+            {
+                this.DataSource.OpenConnection(conn);
+
+                using (var tran = conn.BeginTransaction())
+                {
+                    try
+                    {
+                        var sql = string.Format("DELETE FROM {0}{1} WHERE {2} = @UserInfoID;", this.DataSource.SQLTablePrefix,
+                            TableConsts.USER_GROUP_INFO, FieldConsts.USER_GROUP_INFO_USER_INFO_ID);
+                        this.DataSource.ExecuteNonQuery(sql, tran,
+                            new[] { this.DataSource.CreateParameter("@UserInfoID", this.DataSource.GetGuidDBValue(userInfoID)) });
+
+                        sql = string.Format("INSERT INTO {0}{1} ({2}, {3}, {4}, {5}, {6}) VALUES (@ID, @UserInfoID, @GroupInfoID, @CreationDate, @Settings);",
+                            this.DataSource.SQLTablePrefix, TableConsts.USER_GROUP_INFO, FieldConsts.USER_GROUP_INFO_ID, FieldConsts.USER_GROUP_INFO_USER_INFO_ID,
+                            FieldConsts.USER_GROUP_INFO_GROUP_INFO_ID, FieldConsts.USER_GROUP_INFO_CREATION_DATE, FieldConsts.USER_GROUP_INFO_SETTINGS);
+                        foreach (var groupInfoID in (groupInfoIDs ?? Array.Empty<Guid>()).Distinct())
+                        {
+                            var link = new UserGroupInfoEntity { UserInfoID = userInfoID, GroupInfoID = groupInfoID, CreationDate = DateTime.UtcNow };
+                            this.DataSource.ExecuteNonQuery(sql, tran, new[]
+                            {
+                                this.DataSource.CreateParameter("@ID", this.DataSource.GetGuidDBValue(link.ID)),
+                                this.DataSource.CreateParameter("@UserInfoID", this.DataSource.GetGuidDBValue(userInfoID)),
+                                this.DataSource.CreateParameter("@GroupInfoID", this.DataSource.GetGuidDBValue(groupInfoID)),
+                                this.DataSource.CreateParameter("@CreationDate", link.CreationDate),
+                                this.DataSource.CreateParameter("@Settings", link.Settings)
+                            });
+                        }
+
+                        tran.Commit();
+
+                        return true;
+                    }
+                    catch (Exception ex)
+                    {
+                        this.DataSource.Rollback(tran);
+
+                        this.Parent.LogError(ex, true);
+                    }
+
+                    return false;
+                }
+            }
+        }
+
         public override void SaveUserSettings()
         {
             if (!this.Context.User.UserID.HasValue)

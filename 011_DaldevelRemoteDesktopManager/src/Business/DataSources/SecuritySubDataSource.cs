@@ -180,6 +180,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 		public virtual bool IsUserGroupsURLSupported => false;
 
+		/// <summary>
+		/// Whether the data source serves security groups (GetGroupInfos, SaveGroupInfo and their user links).
+		/// </summary>
+		public virtual bool IsSecurityGroupSupported => false;
+
 		public virtual bool IsUserMustChangePasswordAtNextLogonSupported => false;
 
 		public virtual bool IsUserProfileJobTitleSupported => false;
@@ -703,6 +708,109 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 		public virtual SaveDataRowResult SaveUser(Entities.UserEntity user, bool editMode, string password, SaveUserInfoCustomData saveUserInfoCustomData, SaveUserElement saveElement)
 		{
 			return SaveDataRowResult.Failed;
+		}
+
+		/// <summary>
+		/// The security groups a user or role belongs to (its UserGroupInfo links); none where the data source
+		/// keeps no links.
+		/// </summary>
+		public virtual Guid[] GetUserGroupInfos(Guid userInfoID)
+		{
+			return Array.Empty<Guid>();
+		}
+
+		/// <summary>
+		/// Every user's and role's UserGroupInfo links, one row per link; no rows where the data source keeps none.
+		/// </summary>
+		public virtual DataTable GetUserGroupInfosForAdministration()
+		{
+			return new DataTable(TableConsts.USER_GROUP_INFO);
+		}
+
+		/// <summary>
+		/// Makes the user's or role's UserGroupInfo links the given groups; false where the data source keeps none.
+		/// </summary>
+		public virtual bool SaveUserGroupInfos(Guid userInfoID, Guid[] groupInfoIDs)
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// Saves the user, then, once it is saved, its security groups.
+		/// </summary>
+		public virtual SaveDataRowResult SaveUser(Entities.UserEntity user, bool editMode, string password, SaveUserInfoCustomData saveUserInfoCustomData, Guid[] userGroupInfos, SaveUserElement saveElement)
+		{
+			var result = SaveUser(user, editMode, password, saveUserInfoCustomData, saveElement);
+			if (IsSaved(result))
+			{
+				MergeUserGroupInfos(user.ID, userGroupInfos);
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// Saves the role, then, once it is saved, its security groups.
+		/// </summary>
+		public virtual SaveDataRowResult SaveRole(RoleEntity role, Guid[] userGroupInfos, SaveRoleElement saveElement)
+		{
+			var result = SaveRole(role, saveElement);
+			if (IsSaved(result))
+			{
+				MergeUserGroupInfos(role.ID, userGroupInfos);
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// The editors list only this data source's groups (GetGroupInfos): links to other groups are kept, and
+		/// nothing is written when the links stay the same.
+		/// </summary>
+		private void MergeUserGroupInfos(Guid userInfoID, Guid[] userGroupInfos)
+		{
+			var listed = GetGroupInfos().Select(g => g.ID).ToList();
+			if (listed.Count == 0 && (userGroupInfos == null || userGroupInfos.Length == 0))
+			{
+				return;
+			}
+
+			var current = GetUserGroupInfos(userInfoID);
+			var links = current.Where(g => !listed.Contains(g)).Concat(userGroupInfos ?? Array.Empty<Guid>()).Distinct().ToArray();
+			if (!links.ToHashSet().SetEquals(current))
+			{
+				SaveUserGroupInfos(userInfoID, links);
+			}
+		}
+
+		private static bool IsSaved(SaveDataRowResult result)
+		{
+			switch (result)
+			{
+				case SaveDataRowResult.Add:
+				case SaveDataRowResult.ADD:
+				case SaveDataRowResult.Added:
+				case SaveDataRowResult.Create:
+				case SaveDataRowResult.Created:
+				case SaveDataRowResult.Edit:
+				case SaveDataRowResult.Edited:
+				case SaveDataRowResult.Insert:
+				case SaveDataRowResult.INSERT:
+				case SaveDataRowResult.Inserted:
+				case SaveDataRowResult.Modified:
+				case SaveDataRowResult.Modify:
+				case SaveDataRowResult.New:
+				case SaveDataRowResult.NewSaved:
+				case SaveDataRowResult.Saved:
+				case SaveDataRowResult.SavedOrUpdated:
+				case SaveDataRowResult.Success:
+				case SaveDataRowResult.Update:
+				case SaveDataRowResult.UPDATE:
+				case SaveDataRowResult.Updated:
+					return true;
+				default:
+					return false;
+			}
 		}
 
 		public virtual void SaveUserSettings()

@@ -878,6 +878,7 @@ namespace Client.Scaffolds
 		[Export("vncEmbeddedType")]
 		public EnumValueModel VNCEmbeddedTypeValue
 		{
+			get => AvailableVNCEmbeddedType.ToManagedArray<EnumValueModel>().FirstOrDefault(v => v.Value == (int)intelConnection.VNCEmbeddedType);
 			set
 			{
 				WillChangeValue("vncEmbeddedType");
@@ -934,6 +935,7 @@ namespace Client.Scaffolds
 		[Export("vncType")]
 		public EnumValueModel VNCTypeValue
 		{
+			get => AvailableVNCTypes.ToManagedArray<EnumValueModel>().FirstOrDefault(v => v.Value == (int)intelConnection.VNCType);
 			set
 			{
 				WillChangeValue("vncType");

@@ -30,6 +30,15 @@ namespace Client.Scaffolds
 
 		protected void OnPropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
 
+		/// <summary>Sets the entry's legacy engine choice, telling the bindings that observe it.</summary>
+		public void SetUseLegacyRDPEngine(DefaultBoolean value)
+		{
+			WillChangeValue("UseLegacyRDPEngineMac");
+			_rDPConnection.UseLegacyRDPEngineMac = value;
+			DidChangeValue("UseLegacyRDPEngineMac");
+			OnPropertyChanged("UseLegacyRDPEngineMac");
+		}
+
 		[Export("afterLoginProgram")]
 		public string AfterLoginProgram
 		{

@@ -19,13 +19,13 @@ public class TicketingServiceChooserView : Gtk.Box
 #pragma warning restore CS0649, CS8618, SA1306, SA1401
 
     private ITicketingSystem? ticketingSystem;
-    private DataSourceSettings? dataSourceSettings;
+    private Daldevel.RemoteDesktopManager.Business.DataSourceSettings? dataSourceSettings;
 
-    public TicketingServiceChooserView(DataSourceSettings? dataSourceSettings, bool hideLabel = false) : this(dataSourceSettings, hideLabel, Client.Helpers.BuilderHelper.CreateBuilder())
+    public TicketingServiceChooserView(Daldevel.RemoteDesktopManager.Business.DataSourceSettings? dataSourceSettings, bool hideLabel = false) : this(dataSourceSettings, hideLabel, Client.Helpers.BuilderHelper.CreateBuilder())
     {
     }
 
-    private TicketingServiceChooserView(DataSourceSettings? dataSourceSettings, bool hideLabel, Gtk.Builder builder) : base(builder.GetRawOwnedObject("TicketingServiceChooserView"))
+    private TicketingServiceChooserView(Daldevel.RemoteDesktopManager.Business.DataSourceSettings? dataSourceSettings, bool hideLabel, Gtk.Builder builder) : base(builder.GetRawOwnedObject("TicketingServiceChooserView"))
     {
         builder.Autoconnect(this);
         Client.Helpers.BuilderHelper.Translate(this);

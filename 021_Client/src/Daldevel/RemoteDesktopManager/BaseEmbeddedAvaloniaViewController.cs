@@ -30,6 +30,11 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
+        /// <summary>The Avalonia view is made in code, so no nib is named.</summary>
+        public BaseEmbeddedAvaloniaViewController(Managers.ConnectionEngine engine, EmbeddedConnectionResult connectionResult) : this(engine, connectionResult, null)
+        {
+        }
+
         public override void Disconnecting()
         {
             base.Disconnecting();

@@ -500,7 +500,7 @@ namespace Daldevel.RemoteDesktopManager
                 get
                 {
                     if (IsRole)
-                        return ImageResources.GetSvgSmallImage(SvgNames.Roles, paletteType: ImagePaletteType.Tab);
+                        return ImageResources.GetSvgSmallImage(SvgNames.Roles, imagePaletteType: ImagePaletteType.Tab);
                     else
                         return AvatarManager.GetUserSmallImage(Name, _keyEmail, _keyGravatarEmail);
                 }

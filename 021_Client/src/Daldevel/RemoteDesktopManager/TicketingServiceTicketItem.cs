@@ -1,4 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business.Shared.Ticketing;
+using RemoteDesktopManager.Business.Shared.Ticketing;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager

@@ -17,7 +17,7 @@ namespace Daldevel.RemoteDesktopManager
     /// view model type it edits.
     /// </summary>
     [AvaloniaEditorForTypeDescriptor(typeof(GenericVPNAddOnDescriptor), typeof(GenericVPNEditorViewModel))]
-    [AvaloniaEditorForTypeDescriptor(typeof(VPNTypeDescriptors.TailscaleVPNTypeDescriptor), typeof(TailscaleVPNEditorViewModel))]
+    [AvaloniaEditorForTypeDescriptor(typeof(Business.VPNTypeDescriptors.TailscaleVPNTypeDescriptor), typeof(TailscaleVPNEditorViewModel))]
     [AvaloniaEditorForTypeDescriptor(typeof(WireGuardVPNAddOnDescriptor), typeof(WireGuardVPNEditorViewModel))]
     public sealed class VPNSettingsAvaloniaViewController<TViewModel> : VPNSettingsViewController
         where TViewModel : BaseVPNEditorViewModel

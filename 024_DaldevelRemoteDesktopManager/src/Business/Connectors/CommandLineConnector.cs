@@ -22,6 +22,28 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
         {
         }
 
+        /// <summary>
+        /// Placeholders {1} to {5} in the command line take parameters 1 to 5. For example, "app
+        /// {1} {2}" with "a" and "b" gives "app a b".
+        /// </summary>
+        public static string GetNewCommandLineWithCustomParameters(string commandLine, string parameter1Value, string parameter2Value, string parameter3Value, string parameter4Value, string parameter5Value)
+        {
+            try
+            {
+                // The "{0}" prefix, filled with an empty string, makes the parameter numbers match
+                // their array slots. Literal braces must be doubled, or a FormatException makes
+                // this return an empty string.
+                string newCommandLine = "{0}" + commandLine;
+                object[] propertyValues = new object[] { string.Empty, parameter1Value, parameter2Value, parameter3Value, parameter4Value, parameter5Value };
+                return string.Format(newCommandLine, propertyValues);
+            }
+            catch (Exception ex)
+            {
+                UIService.ShowErrorMessage(MsgResources.UnableToCreateCommandLine + Environment.NewLine + ex.Message);
+                return string.Empty;
+            }
+        }
+
         public static ProcessStartInfo PrepareProcessStartInfo(Connection connection)
         {
             if (connection == null)

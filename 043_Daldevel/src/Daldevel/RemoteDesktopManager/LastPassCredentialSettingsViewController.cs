@@ -130,7 +130,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 this.ConnectionModel.Connection.Credentials.WebFillerPort = 9999;
-                this.ConnectionModel.Connection.Credentials.WebBrowserApplication = Business.WebBrowserApplication.None;
+                this.ConnectionModel.Connection.Credentials.WebBrowserApplication = Daldevel.RemoteDesktopManager.WebBrowserApplication.None;
             }
 
             return true;

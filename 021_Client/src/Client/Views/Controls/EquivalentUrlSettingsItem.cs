@@ -1,6 +1,7 @@
 using Client.Helpers;
 using Client.Interfaces;
 using Client.Utils;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;

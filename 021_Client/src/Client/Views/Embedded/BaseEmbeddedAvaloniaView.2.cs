@@ -2,6 +2,7 @@ using Avalonia.Input;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.CynoNor;
 using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;

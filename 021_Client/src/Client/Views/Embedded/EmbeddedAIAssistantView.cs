@@ -1,5 +1,6 @@
 using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Attributes;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -4,6 +4,7 @@ using Client.Interfaces;
 using Client.Managers;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
+using OpenConnectionMode = Daldevel.RemoteDesktopManager.OpenConnectionMode;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -4,7 +4,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Client.Interfaces;
-using Preferences = Client.Views.Windows.Preferences;
+using Preferences = Client.Views.Preferences;
 using Gtk;
 using Microsoft.IdentityModel.Tokens;
 using Daldevel.RemoteDesktopManager.Properties;

@@ -59,8 +59,8 @@ namespace Client.Windows.Select
             this.reader = reader;
 
             // Initialize search entries
-            txtSearchAccount.PlaceholderText = RemoteDesktopManager.Properties.UIResources.lblSearch + "...";
-            txtSearchSystem.PlaceholderText = RemoteDesktopManager.Properties.UIResources.lblSearch + "...";
+            txtSearchAccount.PlaceholderText = Daldevel.RemoteDesktopManager.Properties.UIResources.lblSearch + "...";
+            txtSearchSystem.PlaceholderText = Daldevel.RemoteDesktopManager.Properties.UIResources.lblSearch + "...";
 
             // Set up filter functions
             filterAccount.VisibleFunc = (model, iter) =>

@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             // The dialog's result is not checked, so control states are refreshed however it
             // closes.
-            using (var dialog = new Windows.DaldevelAccountApplicationPasswordPrompt())
+            using (var dialog = new Client.Windows.DaldevelAccountApplicationPasswordPrompt())
             {
                 dialog.Run();
                 UIManager.FrmMain.SetControlStates();

@@ -10,7 +10,7 @@ using Gtk;
 using PasswordManagerAccess.Common;
 using PasswordManagerAccess.Dashlane;
 using ConnectionEngine = Daldevel.RemoteDesktopManager.Managers.ConnectionEngine;
-using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
+using static Daldevel.RemoteDesktopManager.Kernel;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.CredentialSettings
@@ -144,7 +144,7 @@ namespace Client.Views.Connections.CredentialSettings
             {
                 Vault vault = Vault.Open(username, password, new DashlaneUI(Engine), new DashlaneSecureStorage());
 
-                Account entry = DashlaneHelper.BrowseVault(Engine, vault);
+                Account entry = DashlaneHelper.BrowseVault(vault);
 
                 // A null entry leaves the current entry name and ID as they were.
                 if (entry == null)

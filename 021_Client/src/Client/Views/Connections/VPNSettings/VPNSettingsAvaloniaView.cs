@@ -10,7 +10,7 @@ namespace Client.Views.Connections.VPNSettings;
 
 using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 
-[System.ComponentModel.EditorForTypeDescriptor(typeof(VPNTypeDescriptors.DaldevelGatewayVPNTypeDescriptor), typeof(DaldevelGatewayVPNEditorViewModel))]
+[System.ComponentModel.EditorForTypeDescriptor(typeof(Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors.DaldevelGatewayVPNTypeDescriptor), typeof(DaldevelGatewayVPNEditorViewModel))]
 public sealed class
 	VPNSettingsAvaloniaView<TViewModel> : BaseConnectionSettingsView, IBaseVPNSettingsView
 	where TViewModel : BaseVPNEditorViewModel, new()

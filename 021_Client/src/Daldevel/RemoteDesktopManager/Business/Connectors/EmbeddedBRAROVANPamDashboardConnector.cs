@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
       try
       {
-        if (dataSource.Login(true) != ServerLoginResult.OK)
+        if (dataSource.Login(true) != ServerLoginResult.Success)
         {          
           return null;
         }

@@ -1,0 +1,13 @@
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Describes BeyondTrust Password Safe console entries; the front end registers only a settings editor for it.
+    /// The tree has no display name or art for it, so both are the type's name.
+    /// </summary>
+    public class BeyondTrustPasswordSafeConsoleConnectionTypeDescriptor : ConnectionTypeDescriptor
+    {
+        public BeyondTrustPasswordSafeConsoleConnectionTypeDescriptor() : base(nameof(ConnectionType.BeyondTrustPasswordSafeConsole), ConnectionType.BeyondTrustPasswordSafeConsole, nameof(ConnectionType.BeyondTrustPasswordSafeConsole))
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// Describes SFTP entries opened by the built-in file browser. The front end registers both an embedded and an
+    /// external connector and a settings editor for it. The tree has no display name for it, so the name is the
+    /// type's.
+    /// </summary>
+    public class NativeSftpConnectionTypeDescriptor : ConnectionTypeDescriptor
+    {
+        public NativeSftpConnectionTypeDescriptor() : base(nameof(ConnectionType.Sftp), ConnectionType.Sftp, SvgNames.SFtp)
+        {
+            SupportEmbedded = true;
+            SupportExternal = true;
+        }
+    }
+}
