@@ -2305,10 +2305,6 @@ namespace Daldevel.RemoteDesktopManager.Managers.WebNavigation
 {
 }
 
-namespace Daldevel.RemoteDesktopManager.Markdown
-{
-}
-
 namespace Daldevel.RemoteDesktopManager.Models
 {
 }
@@ -2958,10 +2954,6 @@ namespace MMTabBarBinding
 }
 
 namespace MSTSCLib
-{
-}
-
-namespace MarkdownSharp
 {
 }
 
@@ -4000,10 +3992,6 @@ namespace DynamicData
 }
 
 namespace Install
-{
-}
-
-namespace Markdown.Avalonia
 {
 }
 

@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager
     public partial class PasswordGeneratorViewController : BaseViewController
     {
 		const int c_PasswordCount = 30;
-		readonly NSButton butForbiddenPassword;
+		readonly NSButton butForbiddenPassword = new NSButton();
 		readonly bool showSharedOption;
 		readonly BaseArrayModel passwordListModel;
 		readonly SecurityConnectionModel passwordComplexity;
@@ -446,7 +446,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				PasswordComplexity passwordComplexity = this.passwordComplexity == null ? null : this.passwordComplexity.GetPasswordComplexity();
 
-				if (passwordComplexity != null && passwordComplexity.IsEmpty() == false)
+				if (passwordComplexity != null && passwordComplexity.IsEmpty == false)
 				{
                     // Index 1 is the connection-complexity template. RefreshPasswordTemplates
                     // inserts it under the same condition as this one.
@@ -710,7 +710,7 @@ namespace Daldevel.RemoteDesktopManager
 
             var passwordComplexity = this.passwordComplexity == null ? null : this.passwordComplexity.GetPasswordComplexity();
 
-            if (passwordComplexity != null && passwordComplexity.IsEmpty() == false)
+            if (passwordComplexity != null && passwordComplexity.IsEmpty == false)
             {
                 var templatePasswordComplexity = new PasswordConfiguration();
                 templatePasswordComplexity.Name = BusinessResources.Template_PasswordComplexity;

@@ -440,6 +440,8 @@ namespace Daldevel.RemoteDesktopManager {
 				return;
 			}
 
+			this.cbUserGroupsIDs.AddRange(ConnectionManager.DataSource.Security.GetUserGroupInfos(this.Model.RoleEntity.ID));
+
 			// This fills the view, add, edit and delete flags on each group from the stored custom
 			// security before the grid rows are built.
 			SecurityGroupManager.FillGroupInfoAttributes (groups, this.Model.UserSecurity.IsAdministrator,

@@ -957,6 +957,8 @@ namespace Daldevel.RemoteDesktopManager
 			if (groupInfoEntities == null)
 				return;
 
+			_userGroupIds.AddRange(ConnectionManager.DataSource.Security.GetUserGroupInfos(Model.UserEntity.ID));
+
 			// Must run before the loop so each entity's View/Add/Edit/Delete flags are filled from
 			// the stored custom security and current checkboxes.
 			SecurityGroupManager.FillGroupInfoAttributes(groupInfoEntities,

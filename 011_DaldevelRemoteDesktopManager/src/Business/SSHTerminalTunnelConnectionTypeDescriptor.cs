@@ -90,9 +90,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 			TerminalConnection connectionData;
 
-			// TerminalMac is read only when unified VPN is off and the mode is
-			// EmbeddedWebBrowserOnly; every other combination reads Terminal.
-			if (connection.VPN.UseUnifiedVPN || connection.VPN.Mode != EmbeddedWebBrowserTunnelMode.EmbeddedWebBrowserOnly)
+			// Terminal is read when unified VPN is on, TerminalMac otherwise (as the SSH VPN descriptors read it).
+			if (connection.VPN.UseUnifiedVPN)
 			{
 				connectionData = connection.Terminal;
 			}

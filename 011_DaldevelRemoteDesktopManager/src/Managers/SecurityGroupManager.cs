@@ -16,8 +16,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Sets each group's rights as a user or role editor shows them: an administrator has all; otherwise the
-        /// groups it belongs to are viewed, and add, edit and delete follow the editor's flags unless the custom
-        /// security denies them for that group.
+        /// groups it belongs to are viewed, and in those groups add, edit and delete follow the editor's flags
+        /// unless the custom security denies them for that group.
         /// </summary>
         public static void FillGroupInfoAttributes(GroupInfoEntity[] groupInfos, bool isAdministrator, Business.CustomSecurity customSecurityInfo, System.Collections.Generic.List<Guid> userGroupInfos, bool canAdd, bool canEdit, bool canDelete)
         {
@@ -25,9 +25,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 var id = groupInfo.ID.ToString();
                 groupInfo.View = isAdministrator || (userGroupInfos != null && userGroupInfos.Contains(groupInfo.ID));
-                groupInfo.Add = isAdministrator || (canAdd && !IsDenied(customSecurityInfo?.DenyAdd, id));
-                groupInfo.Edit = isAdministrator || (canEdit && !IsDenied(customSecurityInfo?.DenyEdit, id));
-                groupInfo.Delete = isAdministrator || (canDelete && !IsDenied(customSecurityInfo?.DenyDelete, id));
+                groupInfo.Add = isAdministrator || (groupInfo.View && canAdd && !IsDenied(customSecurityInfo?.DenyAdd, id));
+                groupInfo.Edit = isAdministrator || (groupInfo.View && canEdit && !IsDenied(customSecurityInfo?.DenyEdit, id));
+                groupInfo.Delete = isAdministrator || (groupInfo.View && canDelete && !IsDenied(customSecurityInfo?.DenyDelete, id));
             }
         }
 

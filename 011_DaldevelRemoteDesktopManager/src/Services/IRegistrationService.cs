@@ -22,6 +22,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         bool IsFreeEdition { get; set; }
 
+        /// <summary>
+        /// Whether the registered licence is an enterprise one.
+        /// </summary>
+        bool IsEnterpriseEdition { get; }
+
         bool IsTrial { get; }
 
         string Serial { get; set; }

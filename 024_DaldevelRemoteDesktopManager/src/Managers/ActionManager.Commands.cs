@@ -1,4 +1,5 @@
 using Client;
+using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -10,9 +11,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 	/// </summary>
 	public static partial class ActionManager
 	{
-		public static string ShowPasswordGenerator(bool withSelectButton, PasswordComplexity complexity)
+		/// <summary>
+		/// Opens the generator itself (UIService.ShowPasswordGenerator hands on to this member): the password
+		/// shown when OK (Select, or Close without the select button) ends it, else null. security is the
+		/// entry's SecurityConnectionModel, or null.
+		/// </summary>
+		public static string ShowPasswordGenerator(bool withSelectButton, object security)
 		{
-			return UIManager.ShowPasswordGenerator(withSelectButton, complexity);
+			using var controller = new PasswordGeneratorViewController(withSelectButton, security as SecurityConnectionModel, PasswordTemplateManager.CanEditShared);
+			return controller.RunSheetForController() == System.Windows.Forms.DialogResult.OK ? controller.SelectedPassword : null;
 		}
 
 		/// <summary>

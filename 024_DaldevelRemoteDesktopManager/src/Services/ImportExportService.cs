@@ -193,7 +193,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
         }
 
         /// <summary>
-        /// The entries as an entries file holds them, protected with the settings' master key when one is set.
+        /// The entries as an entries file holds them, protected with the settings' master key when one is set; without
+        /// IncludeCredentials, credential entries are left out and host passwords cleared.
         /// </summary>
         public string ExportToRDMString(Connection[] connections, ConnectionExportSettings connectionExportSettings, bool showWaitProgress = true)
         {
@@ -207,6 +208,13 @@ namespace Daldevel.RemoteDesktopManager.Mac
             if (settings.RemoveAllGroups)
             {
                 copies = copies.Where(c => c.ConnectionType != ConnectionType.Group).Select(c => { c.Group = null; return c; });
+            }
+
+            if (!settings.IncludeCredentials)
+            {
+                // No routine of this version strips an entry's credentials for an export: the credential entries are
+                // left out, and each entry's host password is cleared through its kind's own setter.
+                copies = copies.Where(c => !ConnectionDefinitionManager.IsCredentialType(c)).Select(c => { c.HostPassword = string.Empty; c.ClearTextPassword = string.Empty; return c; });
             }
 
             var content = SerializationManager.SaveObjectToString(new RDMExport { Connections = copies.ToArray() });

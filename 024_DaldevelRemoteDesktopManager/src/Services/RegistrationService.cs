@@ -25,6 +25,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
         /// </summary>
         public bool IsFreeEdition { get; set; } = RegistrationManager.IsFreeEdition;
 
+        public bool IsEnterpriseEdition => RegistrationManager.IsEnterpriseEdition;
+
         public bool IsTrial => RegistrationManager.IsTrial;
 
         public string Serial

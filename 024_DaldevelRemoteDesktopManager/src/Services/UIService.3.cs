@@ -575,7 +575,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string ShowPasswordGenerator(bool withSelectButton, object security)
         {
-            return ActionManager.ShowPasswordGenerator(withSelectButton, security as PasswordComplexity);
+            return ActionManager.ShowPasswordGenerator(withSelectButton, security);
         }
 
         public void ShowPasswordHistory(Connection connection)

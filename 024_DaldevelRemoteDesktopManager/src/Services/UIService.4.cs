@@ -846,32 +846,26 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             Kernel.UIService.Invoke(new Action(() =>
             {
-                SelectCredentialsViewController dialog = new SelectCredentialsViewController(connections, groupName, promptFromPrivateVault);
+                // The personal-credentials button stands for the private vault choice, offered when
+                // promptFromPrivateVault.
+                SelectCredentialViewController dialog = new SelectCredentialViewController(connections, null, groupName, false, !promptFromPrivateVault);
                 var result = DialogHelper.RunSheetForController(dialog);
 
                 // Results other than Abort, Cancel and OK match no case, so the method returns
                 // null without throwing.
                 switch (result)
                 {
-                    // Abort still returns the highlighted credential, without the private vault
-                    // check done for OK.
+                    // Abort still returns the highlighted credential.
                     case System.Windows.Forms.DialogResult.Abort:
-                        resultConnection = dialog.SelectedCredential;
+                        resultConnection = dialog.SelectedConnection;
                         break;
                     case System.Windows.Forms.DialogResult.Cancel:
                         cancel = true;
                         break;
                     case System.Windows.Forms.DialogResult.OK:
-                        // On OK, choosing the private vault returns the shared
-                        // UserCredentialsFromPrivateVault marker instead of a selected entry.
-                        if (dialog.UseCredentialsFromPrivateVault)
-                        {
-                            resultConnection = Business.Connection.UserCredentialsFromPrivateVault;
-                        }
-                        else
-                        {
-                            resultConnection = dialog.SelectedCredential;
-                        }
+                        // On OK, choosing the personal credentials returns the entry SelectedConnection builds
+                        // for them (this version has no private-vault marker entry).
+                        resultConnection = dialog.SelectedConnection;
                         break;
                 }
             }));

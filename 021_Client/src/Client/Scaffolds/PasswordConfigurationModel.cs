@@ -705,12 +705,13 @@ namespace Client.Scaffolds
 		}
 
 		/// <summary>
-		/// This property is write-only. Bindings push the selected EnumValueModel in, and the
+		/// The get answers the choice of the record's mode. Bindings push the selected EnumValueModel in, and the
 		/// record keeps only the integer value, cast to the enum.
 		/// </summary>
 		[Export("passwordGeneratorMode")]
 		public EnumValueModel PasswordGeneratorModeValue
 		{
+			get => AvailablePasswordGeneratorModes.ToManagedArray<EnumValueModel>().FirstOrDefault(IsCurrentPasswordGeneratorMode);
 			set
 			{
 				// This setter has no equality guard, so the change notice fires on every set, even
@@ -928,6 +929,7 @@ namespace Client.Scaffolds
 		[Export("pronounceableCaseMode")]
 		public EnumValueModel PronounceableCaseModeValue
 		{
+			get => AvailablePronounceableCaseModes.ToManagedArray<EnumValueModel>().FirstOrDefault(IsCurrentPronounceableCaseMode);
 			set
 			{
 				WillChangeValue("pronounceableCaseMode");

@@ -32,6 +32,9 @@ namespace Client.Scaffolds
 			}
 		}
 
+		/// <summary>The validation override as a choice of the PasswordComplexityValidation values.</summary>
+		public EnumValueModel PasswordComplexityValidationValue => UIHelper.GetEnumValues<PasswordComplexityValidation>().ToManagedArray<EnumValueModel>().FirstOrDefault(value => value.Value == (int)_securityConnection.PasswordComplexityValidationOverride);
+
 		/// <summary>
 		/// The complexity the entry's ID names (null for none or an unknown template); a custom one carries the
 		/// entry's own minimums.

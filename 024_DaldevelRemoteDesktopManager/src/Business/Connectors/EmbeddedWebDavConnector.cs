@@ -15,7 +15,7 @@ using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Business.CredentialEntryParam;
 using Daldevel.RemoteDesktopManager.Helpers;
 using Daldevel.RemoteDesktopManager.Helpers.CredentialEntry;
-using Daldevel.RemoteDesktopManager.Markdown;
+using Daldevel.RemoteDesktopManager.Business.Helpers;
 using FreeRDP;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors

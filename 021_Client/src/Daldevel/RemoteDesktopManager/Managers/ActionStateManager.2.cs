@@ -36,7 +36,7 @@ using Daldevel.RemoteDesktopManager.Rpc;
 using Daldevel.RpcEngine;
 using Daldevel.RemoteDesktopManager.Helpers.KeePassXC;
 using Avalonia.Threading;
-using Markdown.Avalonia;
+using Avalonia;
 using Avalonia.LogicalTree;
 using Client.Security.EntraId;
 using Client.ViewModels;
