@@ -91,7 +91,7 @@ namespace Daldevel.RemoteDesktopManager
             // then hands it to ActionService to add.
             var newConnection = ConnectionService.CreateConnectionInstance(ConnectionType.RDPConfigured, true);
             newConnection.OpenEmbedded = true;
-            newConnection.RDP.RDPType = RDPType.HyperVConsole;
+            newConnection.RDP.RDPType = RDPType.HyperV;
             newConnection.Host = ConnectionModel.HyperV.Host;
             newConnection.RDP.HyperVInstanceID = ConnectionModel.HyperV.MachineID;
 

@@ -353,6 +353,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// Read-only, unlike SELROVIAMaxItem above, which callers can set.
         /// </summary>
         int SELROVIAPasswordPatternMaxItem { get; }
+        /// <summary>The password generator's settings and its recent patterns.</summary>
+        PasswordGeneratorSettings PasswordGenerator { get; }
 
         bool MultiOpenConnectionWarning { get; set; }
 

@@ -7,6 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
     public partial class Option
     {
         public bool KeepDaldevelAccountLoggedIn { get; set; }
+        public PasswordGeneratorSettings PasswordGenerator { get; set; } = new PasswordGeneratorSettings();
         public int SplitterDistance { get; set; }
         public string SNMPInstallationPath { get; set; }
         public string SkypeInstallationPath { get; set; }

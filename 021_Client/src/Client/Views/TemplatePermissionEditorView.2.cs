@@ -1,5 +1,5 @@
 using System;
-using Client.Extensions;
+using Client.Views.Extensions;
 using Client.Helpers;
 using Client.Utils;
 using Client.Windows;

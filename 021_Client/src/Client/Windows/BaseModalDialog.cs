@@ -172,6 +172,8 @@ namespace Client.Windows
 
         protected static string GetStackTraceFilePath([CallerFilePath] string path = "") => path;
 
+        protected static string GetThisCallerString([CallerFilePath] string path = "") => path;
+
         /// <summary>
         /// The builder of the calling dialog's UI definition.
         /// </summary>

@@ -144,7 +144,7 @@ namespace Client.Windows
 
         private void OnUpdate(object sender, EventArgs e)
         {
-            ActionManager.CheckForUpdate();
+            ActionManager.CheckForUpdate(true);
         }
 
         #endregion

@@ -57,7 +57,7 @@ namespace Client.Views.Embedded
 			this.terminal = new EmbeddedPowerShellTerminal
 			{
 				WorkingDirectory = connection.PowerShell.WorkingDirectory,
-				Font = FontDescription.FromString(connection.Terminal.FontMode == TerminalFontMode.Connection ? connection.Terminal.Font : OptionManager.Options.Terminal.Font)
+				Font = FontDescription.FromString(connection.Terminal.FontMode == TerminalFontMode.ConnectionFont ? connection.Terminal.Font : OptionManager.Options.Terminal.Font)
 			};
 
 			this.terminal.ProcessStarted += OnReady;

@@ -3,7 +3,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.RemoteDesktopManager.Utils.Extension;
-using Client.Settings;
+using Client.Windows.Settings;
 using Client.Views.Controls;
 using Newtonsoft.Json;
 

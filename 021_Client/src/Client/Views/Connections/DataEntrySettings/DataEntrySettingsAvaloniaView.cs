@@ -7,7 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Client.Utils;
 using Gtk;
 using System.Linq;
-using Client.Dialog.Dialogs;
+using Client.Dialogs;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.DataEntrySettings;

@@ -20,6 +20,10 @@ namespace Client.Views.Connections.VPNSettings
         {
         }
 
+        protected BaseVPNSettingsView(Connection connection, ConnectionEditMode connectionEditMode, [CallerFilePath] string path = null) : base(connection, connectionEditMode, path)
+        {
+        }
+
         /// <summary>
         /// Empty unless a subclass overrides it.
         /// </summary>
