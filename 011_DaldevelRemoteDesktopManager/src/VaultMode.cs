@@ -16,7 +16,6 @@ namespace Daldevel.RemoteDesktopManager
         Macro,
         Main,
         Manage,
-        Normal,
         Personal,
         Private,
         PrivateVault,
@@ -29,5 +28,8 @@ namespace Daldevel.RemoteDesktopManager
         UserSecurity,
         UserVault,
         Vault,
+        /// <summary>A data source that is no vault of another: the default value, which the data sources
+        /// test under this name and other code under None.</summary>
+        Normal = None,
     }
 }

@@ -57,7 +57,7 @@ namespace Daldevel.RemoteDesktopManager
                 this.ConnectionModel.AzureStorage.AccountSharedKey, this.ConnectionModel.AzureStorage.UseSSL,
                 this.ConnectionModel.AzureStorage.UseDevelopmentStorage)))
             {
-                Kernel.UIService.ShowInfoMessage(MsgResources.ConnectionSuccessful);
+                Kernel.UIService.ShowMessage(MsgResources.ConnectionSuccessful);
             }
             else
             {

@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager
         [Export("initWithCoder:")]
         public BeyondTrustPasswordSafeConsoleConnectionSettingsViewController(NSCoder coder) : base(coder) { }
 
-        public BeyondTrustPasswordSafeConsoleConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, NibName, NSBundle.MainBundle) { }
+        public BeyondTrustPasswordSafeConsoleConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, nameof(BeyondTrustPasswordSafeConsoleConnectionSettingsViewController), NSBundle.MainBundle) { }
 
         [Outlet]
         Client.Controls.RDMPasswordView pvAPIKey { get; set; }

@@ -94,7 +94,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (!Managers.RegistrationManager.IsSiteOrBetter(Managers.RegistrationManager.Serial))
             {
-                Macros.MessageBox.Show(Daldevel.RemoteDesktopManager.Properties.MsgResources.TheCyberArkIntegrationRequiresAtLeastASiteLicense);
+                MessageBox.Show(Daldevel.RemoteDesktopManager.Properties.MsgResources.TheCyberArkIntegrationRequiresAtLeastASiteLicense);
                 return false;
             }
 

@@ -184,14 +184,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             bool isShift = (NSApplication.SharedApplication.CurrentEvent.ModifierFlags & NSEventModifierMask.ShiftKeyMask) == NSEventModifierMask.ShiftKeyMask;
 
-            ActionManager.RefreshConnections(
-                secureDataSource: false, 
-                refreshSilently: false, 
-                refreshTreeView: true, 
-                refreshStatus: false, 
-                dataSources: null,
-                refreshConnectionsMode: isShift ? RefreshConnectionsMode.ShowOptions : RefreshConnectionsMode.Default
-            );
+            ActionManager.RefreshConnections(mode: isShift ? RefreshConnectionsMode.ShowOptions : RefreshConnectionsMode.Default);
         }
     }
 }

@@ -511,7 +511,7 @@ namespace Daldevel.RemoteDesktopManager
             // Exports every connection to a temporary file, reads its size, then deletes it. The
             // fixed file name means two calls at once would write to the same path.
             string exportPath = FileManager.TempDirectory + "ExportedConnectionTest.rdm";
-            Kernel.ImportExportService.ExportToRDMFile(exportPath, ConnectionManager.Connections, false, false, false, null, false);
+            Kernel.ImportExportService.ExportToRDMFile(exportPath, ConnectionManager.Connections, new ConnectionExportSettings());
 
             long size = FileUtils.GetFileSize(exportPath);
             File.Delete(exportPath);

@@ -384,10 +384,9 @@ namespace Daldevel.RemoteDesktopManager
 			{
                 if (this._twoFactorUsageMode == TwoFactorUsageMode.DuoMobileApp)
                 {
-                    // A pending QR login keeps the dialog open; any other result closes it with
-                    // OK, including a failure.
-                    if (RDMSLoginInfo.Result != ServerLoginResult.QRLoginPending)
-                        this.DialogHost.Close(System.Windows.Forms.DialogResult.OK);
+                    // Any result closes the dialog with OK, including a failure (this version's
+                    // server login has no pending QR result that would keep it open).
+                    this.DialogHost.Close(System.Windows.Forms.DialogResult.OK);
                 }
                 else
                 {

@@ -181,8 +181,8 @@ namespace Daldevel.RemoteDesktopManager
                 if (connection.ID == ConnectionModel.Connection.ID)
                     continue;
 
-                // Only entries of type Connection qualify as gateways.
-                if (connection.ConnectionType != ConnectionType.Connection)
+                // Only gateway entries qualify as gateways.
+                if (connection.ConnectionType != ConnectionType.Gateway)
                     continue;
                 
                 connectionsModel.Add(new ConnectionModel(connection));

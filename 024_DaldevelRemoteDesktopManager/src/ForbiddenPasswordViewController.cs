@@ -134,6 +134,7 @@ namespace Daldevel.RemoteDesktopManager
             // state.
             UpdateForbiddenPasswordList();
 
+            // Each save panel is given its filters afresh, so no earlier filter carries over.
             DialogHelper.ShowSavePanel(FilterConsts.PASSWORD_FILTER, string.Empty, true, true, result =>
             {
                 // An empty result means the panel was dismissed, so nothing is written.
@@ -143,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager
                     // back.
                     File.WriteAllLines(result, forbiddenPasswordList.ToArray());
                 }
-            }, ignorePreviousFilters : true);
+            });
         }
 
         [Action("butImport_Click:")]

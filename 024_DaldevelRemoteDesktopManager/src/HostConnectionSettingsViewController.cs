@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager
 			base.AwakeFromNib();
 			// The initial state is computed here because the observer below only uses the New
 			// option, so it doesn't fire for the current value.
-			LoginEnabled = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == CredentialSourceMode.UseCredentialConnection;
+			LoginEnabled = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceMode.UseCredentialConnection;
 			ConnectionModel.AddObserver(this, "credentialSourceModeValue".ToNSString(), NSKeyValueObservingOptions.New, IntPtr.Zero);
 
 			pvPassword.ShowOptionButton = true;
@@ -99,7 +99,7 @@ namespace Daldevel.RemoteDesktopManager
 				if (keyPath == "credentialSourceModeValue")
 				{
 					var newState = change[AppkitConstants.NSKeyValueChangeNewKey as NSString] as EnumValueModel;
-					LoginEnabled = (newState != null && newState.Value == CredentialSourceMode.UseCredentialConnection);
+					LoginEnabled = (newState != null && newState.Value == (int)CredentialSourceMode.UseCredentialConnection);
 					return;
 				}
 			}

@@ -169,8 +169,8 @@ namespace Daldevel.RemoteDesktopManager
 			
 			this.hvHeaderView.Image = Daldevel.RemoteDesktopManager.Managers.ImageResources.RibbonRemoteRegistryLarge;
 			this.hvHeaderView.Title = Daldevel.RemoteDesktopManager.Properties.UIResources.FrmModifyRemoteRegistryKeyDQWORDValue_WizardTitle;
-			this.hexadecimalFormatter.IntBase = IsDWORD ? Client.Controls.IntegerBase.Hexadecimal : Client.Controls.IntegerBase.Decimal;
-			this.decimalFormatter.IntBase = IsDWORD ? Client.Controls.IntegerBase.Decimal : Client.Controls.IntegerBase.Hexadecimal;
+			this.hexadecimalFormatter.IntBase = IsDWORD ? Client.Controls.IntegerBase.Unsigned32bits : Client.Controls.IntegerBase.Unsigned64bits;
+			this.decimalFormatter.IntBase = IsDWORD ? Client.Controls.IntegerBase.Unsigned32bits : Client.Controls.IntegerBase.Unsigned64bits;
 		}
 		
 		public ulong GetDecimalValue()

@@ -103,7 +103,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		    ConnectionTreeViewController.View.Frame = tabView.Frame;
 		    ConnectionTreeViewController.View.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
-            ConnectionTreeViewController.Initialize(nameof(FrmMain.FavoriteTreeViewInfo));
+            ConnectionTreeViewController.Initialize(GlobalManager.MainForm);
 		    // Observing the tree's selection keeps the remove button in step with the selected
 		    // folder.
 		    ObservingHandler.StartObserving(ConnectionTreeViewController, ConnectionTreeViewController.SelectedNodeKey, NSKeyValueObservingOptions.New, CustomFolderSelectChanged);

@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager
             var contentView = new BaseView(CGRect.Empty);
 
             // Initialize has already created the tree controller; LoadView fails if it is null.
-            ConnectionTreeViewController.Initialize(ConnectionTreeMode.Lazy);
+            ConnectionTreeViewController.Initialize(GlobalManager.MainForm);
 
             _contentView = new NSView();
             _contentView.Frame = contentView.Frame;

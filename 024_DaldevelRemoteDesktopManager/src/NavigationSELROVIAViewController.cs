@@ -49,7 +49,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// With unified selection a group can be the focused item; otherwise only a non-group
 		/// connection is returned.
 		/// </summary>
-		public Connection CurrentFocusedConnection { get { if (ArrayUtils.IsNullOrEmpty(CurrentConnectionsWithGroups)) { return null; }if (ConfigurationExperimentalManager.UseUnifiedSelection) { return CurrentConnectionsWithGroups[0]; } return CurrentConnection; } }
+		public Connection CurrentFocusedConnection { get { if (ArrayUtils.IsNullOrEmpty(CurrentConnectionsWithGroups)) { return null; }if (Kernel.UIService.IsShowGroupDetails) { return CurrentConnectionsWithGroups[0]; } return CurrentConnection; } }
 		public string CurrentGroup { get { if (IsGroupSelected) { return CurrentConnectionModel.Group; } return null; } }
 		public Connection CurrentGroupConnection { get { if (IsGroupSelected) { return CurrentConnectionModel.Connection; } return null; } }
 		public ITreeListNode[] CurrentSelectedNodes { get { return null; } }

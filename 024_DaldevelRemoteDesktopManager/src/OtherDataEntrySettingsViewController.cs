@@ -188,7 +188,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				if (!SecurityManager.AllowRevealPassword(this.ConnectionModel?.Connection, false))
 				{
-					Dialog.ShowError(@MsgResources.UnableToCopyToTheClipboardTheValueIsProtected, null, null);
+					MessageHelper.ShowError(@MsgResources.UnableToCopyToTheClipboardTheValueIsProtected, null, null);
 					return;
 				}
 			}

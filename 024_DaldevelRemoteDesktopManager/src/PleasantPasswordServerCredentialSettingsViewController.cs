@@ -59,7 +59,7 @@ namespace Daldevel.RemoteDesktopManager
             if (!this.ValidateSettings(true))
                 return;
 
-            ISelectPleasantPasswordServerEntry result = Kernel.UIService.ShowSelectPleasantPasswordServerEntry(this.ConnectionModel.Connection.Credentials);
+            ISelectPleasantPasswordServerEntry result = Kernel.UIService.ShowSelectPleasantPasswordServerEntry(this.ConnectionModel.Connection);
             if (result.Canceled)
                 return;
 
@@ -141,7 +141,7 @@ namespace Daldevel.RemoteDesktopManager
             if (reader.LastError == null)
                 return;
 
-            Kernel.UIService.ShowErrorMessage(reader.LastError.Message, false);
+            Kernel.UIService.ShowErrorMessage(reader.LastError, false);
         }
         #endregion
 

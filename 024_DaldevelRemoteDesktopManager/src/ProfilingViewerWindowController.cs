@@ -369,7 +369,7 @@ namespace Daldevel.RemoteDesktopManager
             if (tabDebug.Selected != tpPerformance) return;
 
             // Log current connection state
-            var states = new ConnectionControlStates(MainContext.ContextMenuManager.Source);
+            var states = new ConnectionControlStates(GlobalManager.ContextMenuManager.Source);
 
             LogProfiler("Connection: ");
             LogProfiler("\tConnection: " + states.Connection);
@@ -382,10 +382,10 @@ namespace Daldevel.RemoteDesktopManager
             // These values are logged negated, so each line shows the opposite of the name printed
             // next to it.
             LogProfiler("\tSecurityManager.IsReadOnly: " + (!SecurityManager.IsReadOnly).ToString());
-            LogProfiler("\tKernel.DataSourceService.IsReadOnly: " + Kernel.DataSourceService.IsReadOnly.ToString());
+            LogProfiler("\tKernel.DataSourceService.IsReadOnly: " + Kernel.DataSourceService.DataSource.IsReadOnly.ToString());
             LogProfiler("\tOfflineManager.IsOnlineOrWritableOffline: " + (!OfflineManager.IsOnlineOrWritableOffline).ToString());
             LogProfiler("\tPrivateConnectionManager: " + PrivateConnectionManager.IsCurrent.ToString() +
-                           "\tPrivateConnectionManager.IsReadOnly: " + PrivateConnectionManager.IsReadOnly.ToString());
+                           "\tPrivateConnectionManager.IsReadOnly: " + PrivateConnectionManager.PrivateDataSource?.IsReadOnly.ToString());
             LogProfiler("**********");
         }
 

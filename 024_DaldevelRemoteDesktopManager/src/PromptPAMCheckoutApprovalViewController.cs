@@ -171,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager
 			RequestedApprover = _pamCheckout.ApproverName;
 			CheckoutReason = _pamCheckout.Reason;
 			// A request with no duration shows as 0.
-			Duration = !_pamCheckout.Duration.HasValue ? 0 : _pamCheckout.Duration.Value;
+			Duration = _pamCheckout.Duration;
 			ApproverMessage = _pamCheckout.ApproverMessage;
 			// The requester's reason is always read-only; only the approver's message may be
 			// edited, and only when approving.

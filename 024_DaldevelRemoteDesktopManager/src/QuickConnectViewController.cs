@@ -239,7 +239,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			if (null != selectedItem)
 			{
-				this.pubConnecType.SelectItem(selectedItem);
+				this.pubConnecType.SelectItem((NSMenuItem)selectedItem);
 			}
 		}
 

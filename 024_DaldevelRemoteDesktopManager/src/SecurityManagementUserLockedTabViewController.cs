@@ -91,7 +91,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Sorting is applied to the array controller, so the table shows names in ascending
 			// order whatever order the manager returns.
-			arrayList.SortDescriptors = new []{new NSSortDescriptor (NSAttributeKeyForConstant.KVOPath, true)};
+			arrayList.SortDescriptors = new []{new NSSortDescriptor ("Username", true)};
             arrayList.SelectionIndex = 0;
         }
 

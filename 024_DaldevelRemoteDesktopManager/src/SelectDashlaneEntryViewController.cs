@@ -232,7 +232,7 @@ namespace Daldevel.RemoteDesktopManager
 				this.accounts.Clear();
 
 #pragma warning disable 618
-				ApplicationAccessHelper.EnterUI(MsgResources.RefreshingTheAccountList);
+				Client.MessageBox.ShowWaitProgress(MsgResources.RefreshingTheAccountList);
 
 				Account[] refreshedAccounts;
 
@@ -247,7 +247,7 @@ namespace Daldevel.RemoteDesktopManager
 				finally
 				{
 					// Runs even when the refresh throws, so the busy UI state is always left.
-					ApplicationAccessHelper.ExitUI();
+					Client.MessageBox.HideWaitProgress();
 				}
 #pragma warning restore 618
 

@@ -34,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         public SelectKeeperCredentialsViewController(string email, string password)
-            : base(NibResources.SelectKeeperCredentialsViewController, NSBundle.MainBundle)
+            : base(Resources.SelectKeeperCredentialsViewController, NSBundle.MainBundle)
         {
             _password = password;
             _email = email;

@@ -21,6 +21,19 @@ using GroupConnectionService = Daldevel.RemoteDesktopManager.Mac.GroupConnection
 using ApplicationService = Daldevel.RemoteDesktopManager.Mac.ApplicationService;
 using FileService = Daldevel.RemoteDesktopManager.Mac.FileService;
 using ImportExportService = Daldevel.RemoteDesktopManager.Mac.ImportExportService;
+using ConsoleService = Daldevel.RemoteDesktopManager.Mac.ConsoleService;
+using OpenedConnectionService = Daldevel.RemoteDesktopManager.Mac.OpenedConnectionService;
+using LockService = Daldevel.RemoteDesktopManager.Mac.LockService;
+using SendKeyService = Daldevel.RemoteDesktopManager.Mac.SendKeyService;
+using WebBrowserService = Daldevel.RemoteDesktopManager.Mac.WebBrowserService;
+using ImageService = Daldevel.RemoteDesktopManager.Mac.ImageService;
+using TrackingService = Daldevel.RemoteDesktopManager.Mac.TrackingService;
+using ImageFactory = Daldevel.RemoteDesktopManager.Mac.ImageFactory;
+using CustomImageService = Daldevel.RemoteDesktopManager.Mac.CustomImageService;
+using DataSourceService = Daldevel.RemoteDesktopManager.Mac.DataSourceService;
+using DocumentTypeService = Daldevel.RemoteDesktopManager.Mac.DocumentTypeService;
+using TemplateService = Daldevel.RemoteDesktopManager.Mac.TemplateService;
+using HtmlExportService = Daldevel.RemoteDesktopManager.Mac.HtmlExportService;
 
 // ReSharper disable once CheckNamespace
 namespace Daldevel.RemoteDesktopManager
@@ -82,6 +95,38 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(IApplicationService), new ApplicationService());
             ServiceContainer.Register(typeof(IFileService), new FileService());
             ServiceContainer.Register(typeof(IImportExportService), new ImportExportService());
+            ServiceContainer.Register(typeof(IConnectionTypeService), new global::Daldevel.RemoteDesktopManager.Mac.ConnectionTypeService());
+            ServiceContainer.Register(typeof(ISessionToolTypeService), new global::Daldevel.RemoteDesktopManager.Mac.SessionToolTypeService());
+            ServiceContainer.Register(typeof(ISyncTypeService), new global::Daldevel.RemoteDesktopManager.Mac.SyncTypeService());
+            ServiceContainer.Register(typeof(IDataSourceTypeService), new global::Daldevel.RemoteDesktopManager.Mac.DataSourceTypeService());
+            ServiceContainer.Register(typeof(IDataEntryConnectionTypeService), new global::Daldevel.RemoteDesktopManager.Mac.DataEntryConnectionTypeService());
+            ServiceContainer.Register(typeof(IContactTypeService), new global::Daldevel.RemoteDesktopManager.Mac.ContactTypeService());
+            ServiceContainer.Register(typeof(IConsoleService), new ConsoleService());
+            ServiceContainer.Register(typeof(IOpenedConnectionService), new OpenedConnectionService());
+            ServiceContainer.Register(typeof(ILockService), new LockService());
+            ServiceContainer.Register(typeof(ISendKeyService), new SendKeyService());
+            ServiceContainer.Register(typeof(IWebBrowserService), new WebBrowserService());
+            ServiceContainer.Register(typeof(IImageService), new ImageService());
+            ServiceContainer.Register(typeof(ITrackingService), new TrackingService());
+            ServiceContainer.Register(typeof(Core.Graphics.IImageFactory), new ImageFactory());
+            ServiceContainer.Register(typeof(ICustomImageService), new CustomImageService());
+            ServiceContainer.Register(typeof(Core.Graphics.IBitmapWrapperFactory), new global::Daldevel.RemoteDesktopManager.Mac.BitmapWrapperFactory());
+            ServiceContainer.Register(typeof(ISupportService), new global::Daldevel.RemoteDesktopManager.Mac.SupportService());
+            ServiceContainer.Register(typeof(IDataSourceService), new DataSourceService());
+            ServiceContainer.Register(typeof(IDocumentTypeService), new DocumentTypeService());
+            ServiceContainer.Register(typeof(ITemplateService), new TemplateService());
+            ServiceContainer.Register(typeof(IHtmlExportService), new HtmlExportService());
+            ServiceContainer.Register(typeof(IVPNService), new global::Daldevel.RemoteDesktopManager.Mac.VPNService());
+            ServiceContainer.Register(typeof(global::Core.IVPNOpenerFactory), new global::Client.VPNOpenerFactory());
+            ServiceContainer.Register(typeof(global::Core.IConnectorFactory), new global::Client.ConnectorFactory());
+            ServiceContainer.Register(typeof(ITwoFactorService), new global::Daldevel.RemoteDesktopManager.Mac.TwoFactorService());
+            ServiceContainer.Register(typeof(IQuickConnectService), new global::Daldevel.RemoteDesktopManager.Mac.QuickConnectService());
+            ServiceContainer.Register(typeof(IAddOnService), new global::Daldevel.RemoteDesktopManager.Mac.AddOnService());
+            ServiceContainer.Register(typeof(IInstallationPathService), new global::Daldevel.RemoteDesktopManager.Mac.InstallationPathService());
+            ServiceContainer.Register(typeof(IKeychainService), new global::Daldevel.RemoteDesktopManager.Mac.KeychainService());
+            ServiceContainer.Register(typeof(ICredentialService), new global::Daldevel.RemoteDesktopManager.Mac.CredentialService());
+            ServiceContainer.Register(typeof(IEventService), new global::Daldevel.RemoteDesktopManager.Mac.EventService());
+            ServiceContainer.Register(typeof(ICertificateService), new global::Daldevel.RemoteDesktopManager.Mac.CertificateService());
 
             // ApplicationServices initialization
            

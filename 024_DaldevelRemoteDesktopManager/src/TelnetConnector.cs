@@ -123,8 +123,8 @@ namespace Daldevel.RemoteDesktopManager
                     bool result = apps[0].Activate(NSApplicationActivationOptions.ActivateAllWindows);
                 }
 
-                // The session runs outside the app, so the result carries the SystemDefault type.
-                return new ConnectionResult(ConnectionType.SystemDefault, connection, openConnectionMode, null);
+                // The session runs outside the app, in the system's Terminal; the result carries the Telnet type.
+                return new ConnectionResult(ConnectionType.Telnet, connection, openConnectionMode, null);
             }
 
             catch (Win32Exception ex)

@@ -8,8 +8,8 @@ using Daldevel.RemoteDesktopManager.Services;
 namespace Daldevel.RemoteDesktopManager
 {
 	/// <summary>
-	/// Exposes temporary-access checks as a service by forwarding each call unchanged to the static
-	/// TemporaryAccessManager; it holds no state of its own.
+	/// Exposes temporary-access checks as a service by forwarding each call to the static
+	/// TemporaryAccessManager (an action as the right of the same name); it holds no state of its own.
 	/// </summary>
 	public class TemporaryAccessService : ITemporaryAccessService
 	{
@@ -36,7 +36,9 @@ namespace Daldevel.RemoteDesktopManager
 
 		public bool CheckForAccessApproved (Guid connectionID, AccessRequestAction action)
 		{
-			return TemporaryAccessManager.CheckForAccessApproved (connectionID, action);
+			// This version checks the right of the action's name (Edit, Delete, View, ...); an action
+			// with no such right is not approved.
+			return Enum.TryParse (action.ToString (), out SecurityRoleRight right) && TemporaryAccessManager.CheckForAccessApproved (connectionID, right);
 		}
 
 		public bool IsTemporaryAccessAllowed (Connection connection)
@@ -55,7 +57,17 @@ namespace Daldevel.RemoteDesktopManager
 
 		public CanExecuteResult ValidateTemporaryAccess (Connection connection, AccessRequestAction action)
 		{
-			return TemporaryAccessManager.ValidateTemporaryAccess (connection, action);
+			if (!Enum.TryParse (action.ToString (), out SecurityRoleRight right))
+			{
+				return CanExecuteResult.NotAllowed;
+			}
+
+			return TemporaryAccessManager.ValidateTemporaryAccess (connection, right) switch
+			{
+				TemporaryAccessResult.Approved => CanExecuteResult.Ok,
+				TemporaryAccessResult.RequestPending => CanExecuteResult.RequestPending,
+				_ => CanExecuteResult.NotAllowed
+			};
 		}
 	}
 }

@@ -22,6 +22,8 @@ namespace API
 		[DllImport(LIBOBJC_DYLIB, EntryPoint = "objc_msgSend")]
 		public static extern IntPtr IntPtr_objc_msgSend_IntPtr(IntPtr receiver, IntPtr selector, IntPtr arg1);
 		[DllImport(LIBOBJC_DYLIB, EntryPoint = "objc_msgSend")]
+		public static extern IntPtr IntPtr_objc_msgSend_IntPtr_ref_IntPtr(IntPtr receiver, IntPtr selector, IntPtr arg1, ref IntPtr arg2);
+		[DllImport(LIBOBJC_DYLIB, EntryPoint = "objc_msgSend")]
 		public static extern bool bool_objc_msgSend(IntPtr receiver, IntPtr selector);
 		[DllImport(LIBOBJC_DYLIB, EntryPoint = "objc_msgSendSuper")]
 		public static extern bool bool_objc_msgSendSuper(IntPtr receiver, IntPtr selector);

@@ -6,6 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class HtmlExportParameters
     {
         public bool AllowUnencryptedPassword { get; set; }
+        public HtmlExportAppearance Appearance { get; set; }
         public bool EmbedAsset { get; set; }
         public HtmlExportMode Mode { get; set; }
         public SecureString? Password { get; set; }

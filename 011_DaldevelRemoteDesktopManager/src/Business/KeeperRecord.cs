@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// Read-only view over a Keeper vault password record. A null record yields empty strings for
     /// Login, Password, Title and Uid.
     /// </summary>
-    public class KeeperRecord
+    public partial class KeeperRecord
     {
         private readonly PasswordRecord _passwordRecord;
         private FolderNode _folder;

@@ -527,6 +527,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// Enabled by default, as it is visible by default; a kind overrides this where its states say otherwise.
+        /// </summary>
+        public virtual bool IsEnabled(ConnectionControlStates states)
+        {
+            return true;
+        }
+
+        /// <summary>
         /// Overrides should call the base method, or the lists carry entries over from a previous
         /// run.
         /// </summary>

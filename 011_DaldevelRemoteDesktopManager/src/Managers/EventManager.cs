@@ -45,5 +45,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return EventService.ExecuteOnConnectionInit(connection);
         }
 
+        /// <summary>
+        /// Types the entry's after-connection typing macro into the focused window, with the
+        /// entry's key and command delays, as the macro session tool types its own.
+        /// </summary>
+        internal static void ExecuteTypingMacro(Connection connection)
+        {
+            SendKeyManager.Send(connection.Events.AfterConnectionTypingMacro, connection.Events.AfterConnectionTypingMacroDelayValue,
+                connection.Events.AfterConnectionTypingMacroCommandDelayValue, connection, connection.AllowPasswordVariable);
+        }
+
     }
 }

@@ -31,6 +31,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		internal static void Close(Guid connectionId) => Kernel.OpenedConnectionService.Close(connectionId);
 		internal static void Close(Connection connection) => Close(connection.ID);
 
+		/// <summary>
+		/// Closes every session still open (the application is closing), entry by entry through Close.
+		/// </summary>
+		internal static void Terminate()
+		{
+			foreach (var id in (ConnectionWatchers ?? []).Select(w => w.ConnectionResult?.Connection?.ID).OfType<Guid>().Distinct().ToArray())
+				Close(id);
+		}
+
 		internal static ConnectionWatcher Find(Guid id) => Kernel.OpenedConnectionService.Find(id);
 
 		/// <summary>

@@ -8,6 +8,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         extension(OptionManager)
         {
             internal static void LoadOptions() => Kernel.OptionService.LoadOptions();
+
+            internal static void LoadSensitiveOptions() => Kernel.OptionService.LoadSensitiveOptions();
         }
     }
 }

@@ -19,5 +19,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>Types the clipboard text into the focused session.</summary>
         internal static void SendClipboard() => Kernel.SendKeyService.Send(ClipboardManager.GetText());
+
+        /// <summary>
+        /// Types the macros into the session's terminal view; the password only where the data source's context
+        /// allows sending it too, as Send does.
+        /// </summary>
+        internal static void SendToTerminal(TerminalMacro[] terminalMacros, int delay, Connection connection, bool includePassword, IBaseEmbeddedView embeddedView = null)
+            => Kernel.SendKeyService.SendToTerminal(terminalMacros, delay, connection, ConnectionManager.DataSource.Context.AllowSendKeyPassword && includePassword, embeddedView);
+
+        /// <summary>
+        /// As above, with the context of the engine's data source.
+        /// </summary>
+        internal static void SendToTerminal(ConnectionEngine engine, TerminalMacro[] terminalMacros, int delay, Connection connection, bool includePassword, IBaseEmbeddedView embeddedView = null)
+            => Kernel.SendKeyService.SendToTerminal(terminalMacros, delay, connection, engine.DataSource.Context.AllowSendKeyPassword && includePassword, embeddedView);
     }
 }

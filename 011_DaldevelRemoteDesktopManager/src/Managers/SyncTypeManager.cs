@@ -22,6 +22,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return SyncTypeService.GetTypeID(connectionType, subType);
         }       
 
+        internal static SyncTypeDescriptor Find(SyncConnectionType connectionType, string connectionSubType)
+        {
+            return SyncTypeService.Find(connectionType, connectionSubType);
+        }
+
+        /// <summary>
+        /// The descriptor of the connection's synchronizer type.
+        /// </summary>
+        internal static SyncTypeDescriptor Find(Connection connection)
+        {
+            return SyncTypeService.Find(connection.Sync.SyncType, connection.Sync.ConnectionSubType);
+        }
+
         internal static void Reset()
         {
             SyncTypeService.Reset();

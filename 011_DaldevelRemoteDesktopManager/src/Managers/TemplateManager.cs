@@ -146,6 +146,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The templates the user picks (several allowed) among the engine's (the current ones without
+        /// an engine), by ID; null when the dialog is cancelled.
+        /// </summary>
+        internal static Guid[] SelectTemplatesID(ConnectionEngine engine = null)
+        {
+            var result = UIService.ShowSelectTemplate(engine?.Templates ?? System.Linq.Enumerable.ToArray(TemplateService.Templates), false, true);
+            return result?.Result == System.Windows.Forms.DialogResult.OK ? result.TemplateIds : null;
+        }
+
+        /// <summary>
         /// How the engine's data source offers templates when an entry is added.
         /// </summary>
         internal static AddEntryMode AddEntryMode(ConnectionEngine engine)

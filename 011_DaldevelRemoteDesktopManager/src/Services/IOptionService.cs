@@ -66,6 +66,10 @@ namespace Daldevel.RemoteDesktopManager.Services
         void LoadDefaultOption();
         void LoadOptions();
         /// <summary>
+        /// Reads the sensitive options again from their file.
+        /// </summary>
+        void LoadSensitiveOptions();
+        /// <summary>
         /// Encryption, extension and sensitive options each have their own save method, apart from
         /// SaveOptions.
         /// </summary>

@@ -14,5 +14,21 @@ namespace Client
 		}
 
 		public ConnectionEngine Engine { get; set; }
+
+		/// <summary>
+		/// Gives the view the engine it works on, then runs OnEngineChanged.
+		/// </summary>
+		public void LoadEngine(ConnectionEngine engine)
+		{
+			Engine = engine;
+			OnEngineChanged();
+		}
+
+		/// <summary>
+		/// Called each time LoadEngine gives the view an engine.
+		/// </summary>
+		public virtual void OnEngineChanged()
+		{
+		}
 	}
 }

@@ -58,6 +58,15 @@ namespace Client
 		}
 
 		/// <summary>
+		/// The controller's view under the name the generated controllers use (each casts it to its own view class).
+		/// </summary>
+		public NSView TypedView
+		{
+			get => View;
+			set => View = value;
+		}
+
+		/// <summary>
 		/// The dialog showing this controller, set by DialogHelper while it runs.
 		/// </summary>
 		public IDialogHost DialogHost { get; set; }
@@ -78,7 +87,7 @@ namespace Client
 		/// <summary>
 		/// Controls the dialog shows beside its own buttons.
 		/// </summary>
-		public virtual IEnumerable<NSControl> AdditionalDialogControls => null;
+		public virtual IEnumerable<NSControl> AdditionalDialogControls => Array.Empty<NSControl>();
 
 		protected virtual void Initialize()
 		{

@@ -44,22 +44,18 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		public static DialogResult RunSheetForController(this BaseViewController controller, NSWindow parent)
 		{
-			using (var host = new DialogHost(controller))
+			// The dialog ends its sheet itself when it closes (DialogWindowController.CloseModal).
+			var dialog = GetDialogWindowForViewController(controller, parent != null);
+			if (parent != null)
 			{
-				if (parent != null)
-				{
-					NSApplication.SharedApplication.BeginSheet(host.Window, parent);
-				}
-				ModalSession = host.Window.Handle;
-				NSApplication.SharedApplication.RunModalForWindow(host.Window);
-				ModalSession = IntPtr.Zero;
-				if (parent != null)
-				{
-					NSApplication.SharedApplication.EndSheet(host.Window);
-				}
-				controller.DialogHost = null;
-				return host.Result;
+				NSApplication.SharedApplication.BeginSheet(dialog.Window, parent);
 			}
+			ModalSession = dialog.Window.Handle;
+			NSApplication.SharedApplication.RunModalForWindow(dialog.Window);
+			ModalSession = IntPtr.Zero;
+			controller.DialogHost = null;
+			dialog.Release();
+			return dialog.Result;
 		}
 
 		/// <summary>
@@ -82,23 +78,19 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		public static void RunNonModalSheetForController(BaseViewController controller, NSWindow parent, Action<DialogResult> closed)
 		{
-			var host = new DialogHost(controller);
-			host.DialogWillClose += () =>
+			var dialog = GetDialogWindowForViewController(controller, parent != null);
+			dialog.DialogWillClose += () =>
 			{
-				if (parent != null)
-				{
-					NSApplication.SharedApplication.EndSheet(host.Window);
-				}
 				controller.DialogHost = null;
-				closed?.Invoke(host.Result);
+				closed?.Invoke(dialog.Result);
 			};
 			if (parent != null)
 			{
-				NSApplication.SharedApplication.BeginSheet(host.Window, parent);
+				NSApplication.SharedApplication.BeginSheet(dialog.Window, parent);
 			}
 			else
 			{
-				host.ShowWindow(controller);
+				dialog.ShowWindow(controller);
 			}
 		}
 

@@ -5,7 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Resources.Html;
+using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Foundation;
 using ObjCRuntime;

@@ -2750,8 +2750,8 @@ namespace Client
 				{
 					if (sQLiteConnectionDataSource == null) return null;
 
-
-					return sQLiteConnectionDataSource.SqliteConnectionString ?? (string.Empty);
+					// This version's SQLite source builds one connection string, ConnectionString.
+					return sQLiteConnectionDataSource.ConnectionString ?? (string.Empty);
 
 				}
 

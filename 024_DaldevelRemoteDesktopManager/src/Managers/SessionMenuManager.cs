@@ -392,7 +392,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Each connection's existing group path is kept and placed under the chosen group, not
             // replaced. Running this twice on the same list nests the prefix twice.
             foreach (var connection in connections)
-                connection.Group = FileUtils.Combine(group, connection.Group, RDMCore.GetRemoteDesktopFolder());
+                connection.Group = FileUtils.Combine(group, connection.Group, DmMacStrings.GroupSeparator);
         }
 
     }

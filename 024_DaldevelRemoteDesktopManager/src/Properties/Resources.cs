@@ -26,6 +26,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string FreEmbeddedRemoteProgramsView => nameof(FreEmbeddedRemoteProgramsView);
         public static string gbAPIKeyCredentialResolverSettings => nameof(gbAPIKeyCredentialResolverSettings);
         public static string VaultLoginViewController => nameof(VaultLoginViewController);
+        public static string SelectKeeperCredentialsViewController => nameof(SelectKeeperCredentialsViewController);
         public static string WaitingForAgentViewXib => nameof(WaitingForAgentViewXib);
         public static string ConnectionHandBookHorizontalImagesViewControllerID => nameof(ConnectionHandBookHorizontalImagesViewControllerID);
 
@@ -152,6 +153,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static NSImage RestartTemplate => Image(nameof(RestartTemplate));
         public static NSImage RibbonNavigationTemplate => Image(nameof(RibbonNavigationTemplate));
         public static NSImage SELROVIATemplate => Image(nameof(SELROVIATemplate));
+        public static NSImage SampleCloudBlueLarge => Image(nameof(SampleCloudBlueLarge));
         public static NSImage SaveTemplate => Image(nameof(SaveTemplate));
         public static NSImage ScriptTemplate => Image(nameof(ScriptTemplate));
         public static NSImage SearchTemplate => Image(nameof(SearchTemplate));

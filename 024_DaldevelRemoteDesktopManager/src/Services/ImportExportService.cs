@@ -150,11 +150,11 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         public void ExportConnectionToHtmlFile(Connection[] connections, string fileName, string password, bool isIncludeCreationMetadata = true)
         {
-            HtmlExportManager.Export((connections ?? new Connection[0]).ToList(), fileName, new HtmlExportParameters
+            File.WriteAllText(fileName, HtmlExportManager.Export((connections ?? new Connection[0]).ToList(), Path.GetFileNameWithoutExtension(fileName), new HtmlExportParameters
             {
                 Password = string.IsNullOrEmpty(password) ? null : password.ToSecureString(),
                 IsIncludeCreationMetadata = isIncludeCreationMetadata,
-            });
+            }));
         }
 
         /// <summary>

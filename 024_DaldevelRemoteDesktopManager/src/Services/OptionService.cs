@@ -213,6 +213,12 @@ namespace Daldevel.RemoteDesktopManager.Mac
             OptionsLoaded = true;
         }
 
+        public void LoadSensitiveOptions()
+        {
+            OptionSensitive = SerializationManager.LoadObjectFromFile<OptionSensitive>(SensitiveFileName, true);
+            OptionSensitive.IsLoaded = true;
+        }
+
         public void SaveOptionsEncryption() => Save(EncryptionFileName, OptionEncryption);
 
         /// <summary>

@@ -424,7 +424,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public ISelectPleasantPasswordServerEntry ShowSelectPleasantPasswordServerEntry(Connection connection)
 		{
-			return default;
+			return ShowSelectPleasantPasswordServerEntry(connection.Credentials);
 		}
 
 		public ISelectSecretServerRestEntryResult ShowSelectSecretServerRestEntry(ISecretServerReader reader, Business.SecretServer.SecretSummary[] secrets = null)

@@ -11,6 +11,6 @@ namespace Core.Graphics
         string ImageName { get; set; }
         int Width { get; }
 
-        Image ToImage();
+        Daldevel.Drawing.Image ToImage();
     }
 }

@@ -125,7 +125,7 @@ namespace Client.Controls
 
         protected NSButton OptionButton => _optionsButton;
 
-        protected NSButton ToggleButton => _toggleButton;
+        public NSButton ToggleButton => _toggleButton;
 
         #endregion
 

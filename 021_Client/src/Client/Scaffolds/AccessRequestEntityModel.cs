@@ -616,7 +616,7 @@ namespace Client.Scaffolds
 		[Export("sortRequestedDuration")]
 		public double SortRequestedDuration
 		{
-			get { return _accessRequestEntity.RequestedDuration.TotalMinutes; }
+			get { return _accessRequestEntity.RequestedDuration; }
 		}
 		/// <summary>
 		/// Same as SortRequestedDuration, but for the granted duration. A zero TimeSpan gives 0.0.

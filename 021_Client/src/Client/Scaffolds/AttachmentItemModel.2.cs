@@ -120,12 +120,12 @@ namespace Client.Scaffolds
 
 			    if (this._image == null)
 			    {
-				    // An index of -1 leaves _image null, which is not cached. The icon lookup
-				    // therefore repeats on every read until one is found.
-				    var index = Daldevel.RemoteDesktopManager.Managers.ImageManager.GetShellLargeImageIndex(this.Filename);
-				    if (index != -1)
+				    // The icon of the file's type, as the macOS explorers take it. A file with no
+				    // extension leaves _image null, which is not cached, so the lookup repeats.
+				    var extension = System.IO.Path.GetExtension(this.Filename)?.TrimStart('.');
+				    if (!string.IsNullOrEmpty(extension))
 				    {
-					    this._image = (NSImage) Daldevel.RemoteDesktopManager.Managers.ImageManager.ShellLargeImageList.Images[index];
+					    this._image = NSWorkspace.SharedWorkspace.IconForFileType(extension);
 				    }
 			    }
 

@@ -20,12 +20,12 @@ namespace Client.Scaffolds
             handler?.Invoke(this, new PropertyChangedEventArgs(name));
         }
         /// <summary>
-        /// A native-handle construction gets a fresh connection from the factory so the wrapper
-        /// never starts empty.
+        /// A native-handle construction gets a fresh entry so the wrapper never starts empty
+        /// (BaseConnection is abstract in this version; each kind's model replaces it with its own).
         /// </summary>
         public BaseConnectionModel(NativeHandle handle) : base(handle)
         {
-            baseConnection = BaseConnection.CreateBaseConnection();
+            baseConnection = new Connection();
         }
 
         protected BaseConnection baseConnection { get; set; }

@@ -2312,10 +2312,8 @@ namespace Client.Scaffolds
 		{
 			get 
 			{
-				// A new EnumValueModel is built on every read from the connection's current enum
-				// value. The lambda reads _citrixConnection when it runs, not when it is created,
-				// so it compares against whatever value is stored at that moment.
-				return EnumValueModel.Create((int)_citrixConnection.WebBrowserApplication, c => c.Value == (int)_citrixConnection.WebBrowserApplication);
+				// The choice of AvailableWebBrowsers that holds the connection's current browser.
+				return AvailableWebBrowsers.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)_citrixConnection.WebBrowserApplication);
 			}
 			set 
 			{

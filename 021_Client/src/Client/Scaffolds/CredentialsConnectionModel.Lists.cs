@@ -32,6 +32,20 @@ namespace Client.Scaffolds
 
 		private bool isMyPersonalCredential;
 
+		private bool isMyPrivilegedCredential;
+
+		[Export("isMyPrivilegedCredential")]
+		public bool IsMyPrivilegedCredential
+		{
+			get => isMyPrivilegedCredential;
+			set
+			{
+				WillChangeValue("isMyPrivilegedCredential");
+				isMyPrivilegedCredential = value;
+				DidChangeValue("isMyPrivilegedCredential");
+			}
+		}
+
 		/// <summary>The wrapped credentials: the same object as _credentialsConnection.</summary>
 		private Daldevel.RemoteDesktopManager.Business.CredentialsConnection credentialsConnection => _credentialsConnection;
 

@@ -139,12 +139,12 @@ namespace Client.Scaffolds
 				if (_data == null)
 					return (null);
 
-				return (string.IsNullOrEmpty(_data.SafeAlarmCode) ? string.Empty : _data.SafeAlarmCode);
+				return (string.IsNullOrEmpty(_data.AlarmCode) ? string.Empty : _data.AlarmCode);
 			} 
 			set {
-				if (_data.SafeAlarmCode != value) {
+				if (_data.AlarmCode != value) {
 					WillChangeValue ("safeAlarmCode");
-					_data.SafeAlarmCode = value;
+					_data.AlarmCode = value;
 					DidChangeValue ("safeAlarmCode");
 					OnPropertyChanged("SafeAlarmCode");
 				}

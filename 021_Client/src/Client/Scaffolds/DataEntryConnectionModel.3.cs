@@ -330,18 +330,18 @@ namespace Client.Scaffolds
 			{
 				if (this.DataEntryConnection == null) return null;
 
-                if (this.DataEntryConnection.SafeSoftwareSerials == null) return string.Empty;
+                if (this.DataEntryConnection.SoftwareSerials == null) return string.Empty;
 
-				return this.DataEntryConnection.SafeSoftwareSerials;
+				return this.DataEntryConnection.SoftwareSerials;
             }
             set
             {
                 // The value is stored exactly as given. No trimming or splitting happens here, so
                 // the entry holds the full text as one string.
-                if (this.DataEntryConnection.SafeSoftwareSerials != value)
+                if (this.DataEntryConnection.SoftwareSerials != value)
                 {
 					this.WillChangeValue("safeSoftwareSerials");
-	                this.DataEntryConnection.SafeSoftwareSerials = value;
+	                this.DataEntryConnection.SoftwareSerials = value;
 					this.DidChangeValue("safeSoftwareSerials");
 					this.OnPropertyChanged("safeSoftwareSerials");
                 }

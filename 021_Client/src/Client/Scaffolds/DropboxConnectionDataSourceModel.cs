@@ -2814,24 +2814,24 @@ namespace Client.Scaffolds
 		}
 
 		/// <summary>
-		/// Presents the data source's OfflineMode enum as a single flag. Reading gives true only
-		/// for OfflineMode.Offline, and every other member reads false. Writing false always stores
-		/// Online. So a stored value other than Offline or Online becomes Online if it is read as
-		/// false and written back.
+		/// Presents the data source's OfflineMode enum as a single flag, as this version's Dropbox
+		/// settings view does. Reading gives true only for OfflineMode.Enabled, and every other
+		/// member reads false. Writing false always stores Online. So a stored value other than
+		/// Enabled or Online becomes Online if it is read as false and written back.
 		/// </summary>
 		[Export("offlineMode")]
 		public Boolean OfflineModeValue {
 			get {
-				return this.dropBoxConnectionDataSource.OfflineMode == Daldevel.RemoteDesktopManager.OfflineMode.Offline;
+				return this.dropBoxConnectionDataSource.OfflineMode == Daldevel.RemoteDesktopManager.OfflineMode.Enabled;
 			}
 			set {
 				// There is no equality check here. The Will/Did pair fires on every write, even
 				// when the mode is unchanged, and PropertyChanged is not raised. WillChangeValue
 				// comes before the assignment so observers can capture the previous mode.
 				this.WillChangeValue("OfflineMode");
-				// true stores Offline and false stores Online. Nothing else can be written through
+				// true stores Enabled and false stores Online. Nothing else can be written through
 				// this property.
-				this.dropBoxConnectionDataSource.OfflineMode = value ? Daldevel.RemoteDesktopManager.OfflineMode.Offline : Daldevel.RemoteDesktopManager.OfflineMode.Online;
+				this.dropBoxConnectionDataSource.OfflineMode = value ? Daldevel.RemoteDesktopManager.OfflineMode.Enabled : Daldevel.RemoteDesktopManager.OfflineMode.Online;
 				this.DidChangeValue("OfflineMode");
 			}
 		}

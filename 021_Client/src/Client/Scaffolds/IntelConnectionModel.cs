@@ -213,9 +213,9 @@ namespace Client.Scaffolds
 			{ 
 				if (availableVncTypes == null)
 				{
-					// The result is cached, so the list holding VNCType.Auto only affects the
-					// first read.
-					availableVncTypes = UIHelper.GetEnumValues<VNCType>(new List<VNCType>() { VNCType.Auto });
+					// The result is cached after the first read. This version's VNCType has no Auto
+					// value to leave out, so every type is offered.
+					availableVncTypes = UIHelper.GetEnumValues<VNCType>(new List<VNCType>());
 				}
 
 				return availableVncTypes; 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using Foundation;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -30,19 +31,22 @@ namespace Client.Scaffolds
 
 		protected void OnPropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
 
+		private HandbookTemplateModel[] handbookTemplates;
+
+		/// <summary>
+		/// The root's handbook templates wrapped for the template popups (read once); the editors store the templates
+		/// on the settings object themselves and then set the new wrappers here, which tells the observers.
+		/// </summary>
 		[Export("handbookTemplates")]
-		public HandbookTemplate[] HandbookTemplates
+		public HandbookTemplateModel[] HandbookTemplates
 		{
-			get => _rootConnection == null ? default(HandbookTemplate[]) : _rootConnection.HandbookTemplates;
+			get => handbookTemplates ??= _rootConnection?.HandbookTemplates?.Select(template => new HandbookTemplateModel(template)).ToArray();
 			set
 			{
-				if (_rootConnection.HandbookTemplates != value)
-				{
-					WillChangeValue("handbookTemplates");
-					_rootConnection.HandbookTemplates = value;
-					DidChangeValue("handbookTemplates");
-					OnPropertyChanged("HandbookTemplates");
-				}
+				WillChangeValue("handbookTemplates");
+				handbookTemplates = value;
+				DidChangeValue("handbookTemplates");
+				OnPropertyChanged("HandbookTemplates");
 			}
 		}
 	}

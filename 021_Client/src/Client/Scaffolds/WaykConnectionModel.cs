@@ -546,20 +546,12 @@ namespace Client.Scaffolds
         {
             get
             {
-                // The list is built once per model and cached. Later changes to PreferredAuthType
-                // do not add or remove System until a new model is created.
+                // The list is built once per model and cached.
                 if (this.availablePreferredAuthTypes == null)
                 {
+                    // This version's WaykAuthType has no System value to hide from new choices, so
+                    // every type is offered.
                     var excludedAuthTypes = new WaykAuthType[0];
-
-                    // System is offered only when the connection already uses it. That keeps an
-                    // existing System setting selectable while hiding it for new choices. Example:
-                    // stored type System gives every value; any other stored type gives every
-                    // value except System.
-                    if (this.waykConnection.PreferredAuthType != WaykAuthType.System)
-                    {
-                        excludedAuthTypes = new WaykAuthType[] { WaykAuthType.System };
-                    }
 
                     this.availablePreferredAuthTypes = UIHelper.GetEnumValues(excludedAuthTypes);
                 }

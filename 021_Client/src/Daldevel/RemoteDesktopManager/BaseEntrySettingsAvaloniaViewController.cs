@@ -74,6 +74,6 @@ public abstract class BaseEntrySettingsAvaloniaViewController<TViewModel> : Base
 
 	private Daldevel.RemoteDesktopManager.Business.PasswordComplexity GetPasswordComplexityFromConnection(Daldevel.RemoteDesktopManager.Business.Connection connection)
 	{
-		return ConnectionManager.GetPasswordComplexity(base.Engine, connection);
+		return PasswordComplexityManager.GetPasswordComplexity(base.Engine, connection.Security.PasswordComplexityId);
 	}
 }

@@ -205,7 +205,7 @@ namespace Daldevel.RemoteDesktopManager
 			// it afterwards.
 			using (vc)
 			{
-				if (this.DialogHelper.RunSheetForController(vc, true) != System.Windows.Forms.DialogResult.OK)
+				if (DialogHelper.RunSheetForController(vc, true) != System.Windows.Forms.DialogResult.OK)
 				{
 					return;
 				}

@@ -374,7 +374,11 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // This runs on a worker thread; the list, the array controller and the selection
                 // are only touched inside the ThreadManager.Invoke blocks below.
-                var cc1 = DataSourceManager.DataSource.GetLogs(this._connection, this.selectedDateFilter == DateFilter.Custom, new DateTime(), new DateTime(), (ConnectionLogGridDateKind)this.logDateKind, this.ShowLiveSession);
+                // Live sessions can't be read by date: all of the entry's open sessions are read.
+                // Otherwise the entry's log is read with no date bound, in the chosen date kind.
+                var cc1 = this.ShowLiveSession
+                    ? DataSourceManager.DataSource.Log.GetOpenedConnectionInfo(this._connection.ID)
+                    : DataSourceManager.DataSource.Log.GetLog(new LogFilter { ConnectionID = this._connection.ID, DateKind = this.logDateKind });
 
                 ThreadManager.Invoke(() =>
                 {

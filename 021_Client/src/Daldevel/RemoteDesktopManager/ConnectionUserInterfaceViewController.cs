@@ -41,10 +41,9 @@ namespace Daldevel.RemoteDesktopManager
                 // early.
                 if (ConnectionModel != null && ConnectionModel.Connection != null)
                 {
-                    // Pum connections count as non-session here even when the definition service
-                    // says otherwise.
-                    return Kernel.ConnectionDefinitionService.IsSessionType(ConnectionModel.Connection, false) &&
-                           ConnectionModel.Connection.ConnectionType != ConnectionType.Pum;
+                    // The definition service decides (this version has no Pum entry type to
+                    // exclude).
+                    return Kernel.ConnectionDefinitionService.IsSessionType(ConnectionModel.Connection, false);
                 }
     
                 return false;

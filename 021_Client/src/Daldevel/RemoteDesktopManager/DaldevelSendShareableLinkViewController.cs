@@ -519,7 +519,7 @@ namespace Daldevel.RemoteDesktopManager
             };
             try
             {
-                DialogResult dialogResult = this.DialogHelper.RunSheetForController(entryPicker);
+                DialogResult dialogResult = DialogHelper.RunSheetForController(entryPicker);
                 if (dialogResult == DialogResult.Cancel)
                     return;
 

@@ -358,7 +358,7 @@ namespace Daldevel.RemoteDesktopManager
         [Action("throwNativeException:")]
         private void butThrowNativeException(NSObject sender)
         {
-            NativeHelper.NativeHelper.ThrowNativeException();
+            Daldevel.NativeHelper.NativeHelper.ThrowNativeException();
         }
 
         [Action("UIService:")]

@@ -53,6 +53,17 @@ namespace Daldevel.RemoteDesktopManager
         public event Action SheetWillEnd;
 
         /// <summary>
+        /// Raised when the window's close button is pressed; a handler that sets ShouldClose to
+        /// false keeps the window open.
+        /// </summary>
+        public event EventHandler<ShouldCloseEventArgs> DialogShouldClose;
+
+        public class ShouldCloseEventArgs : EventArgs
+        {
+            public bool ShouldClose { get; set; } = true;
+        }
+
+        /// <summary>
         /// Each Before*Click callback returning false vetoes the click and leaves the dialog open;
         /// a null callback never vetoes.
         /// </summary>
@@ -107,6 +118,14 @@ namespace Daldevel.RemoteDesktopManager
             ContentController.ConfigureDialog();
 
             SetupButtonPanel(ContentController.AdditionalDialogControls.ToArray());
+
+            // The window options the content controller asks for.
+            boxControlPanel.Hidden = ContentController.HideFooter;
+            if (!ContentController.CanResize) {
+                Window.StyleMask &= ~NSWindowStyle.Resizable;
+            }
+            Window.StandardWindowButton(NSWindowButton.CloseButton).Hidden = !ContentController.CloseButtonVisible;
+            Window.StandardWindowButton(NSWindowButton.MiniaturizeButton).Hidden = !ContentController.MiniaturizeButtonVisible;
 
             base.AwakeFromNib();
         }
@@ -347,6 +366,13 @@ namespace Daldevel.RemoteDesktopManager
                 if (parent.isSheet) {
                     WindowDelegate_DidUpdate();
                 }
+            }
+
+            public override bool WindowShouldClose(NSObject sender)
+            {
+                var args = new ShouldCloseEventArgs();
+                parent.DialogShouldClose?.Invoke(parent, args);
+                return args.ShouldClose;
             }
 
             public override void WillClose(NSNotification notification)

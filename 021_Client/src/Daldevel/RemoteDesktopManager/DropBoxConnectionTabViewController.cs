@@ -372,11 +372,12 @@ namespace Daldevel.RemoteDesktopManager
 
         private void ValidateEmail()
         {
-            // Keeps requesting a token until one validates; the loop is skipped when the stored
-            // token is already valid. An empty token ends it without touching Email.
+            // Keeps renewing the token from the data source's refresh token, as this version's
+            // Dropbox settings do, until one validates; the loop is skipped when the stored token
+            // is already valid. An empty token ends it without touching Email.
             while (!DropBoxConnectionDataSource.ValidateAccessToken(ConnectionDataSource.UserToken))
             {
-                ConnectionDataSource.UserToken = DropBoxManager.GetAccessToken();
+                ConnectionDataSource.UserToken = DropBoxManager.GetTokenInfo(((DropBoxConnectionDataSource)this.DataSource).RefreshToken).accessToken;
 
                 if (String.IsNullOrEmpty(ConnectionDataSource.UserToken))
                 {

@@ -318,7 +318,7 @@ namespace Daldevel.RemoteDesktopManager
 			List<Daldevel.RemoteDesktopManager.Business.Connection> filtered = new List<Daldevel.RemoteDesktopManager.Business.Connection>();
 			foreach(Daldevel.RemoteDesktopManager.Business.Connection c in ObservableCollectionResult)
             {
-				if (c.ConnectionType == ConnectionType.EmbeddedWebPage )
+				if (c.ConnectionType == ConnectionType.WebBrowser )
 				{
 					//skip web pages
 					continue;

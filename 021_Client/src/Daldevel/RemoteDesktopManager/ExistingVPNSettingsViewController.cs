@@ -243,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     // For ExistingSSH, web, SSH shell, SSH tunnel and VPN connections are kept.
                     // Any other type is kept only if its own VPN application is ExistingSSH.
-                    if (connection.ConnectionType != ConnectionType.ExternalWeb
+                    if (connection.ConnectionType != ConnectionType.WebBrowser
                         && connection.ConnectionType != ConnectionType.SSHShell
                         && connection.ConnectionType != ConnectionType.SSHTunnel
                         && connection.ConnectionType != ConnectionType.VPN

@@ -8,13 +8,13 @@ using Daldevel.RemoteDesktopManager.Business.Special;
 using Daldevel.RemoteDesktopManager.Utils;
 using Client;
 using Client.Scaffolds;
-using Client.UI.CredentialsView.Dialogs;
+using Client.Views.Connections.CredentialSettings;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.UI;
 using Client.Presenters;
 using Client.Touch;
-using Client.UI;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -288,7 +288,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 var credentialConnectionId = Model.GatewayCredentialConnectionID;
                 // The link is kept only if the ID still matches an available credential entry.
-                if (Model.AvailableCredentials.ToArray<ConnectionModel>().Any(p => p.ID == credentialConnectionId))
+                if (Model.AvailableCredentials.ToManagedArray<ConnectionModel>().Any(p => p.ID == credentialConnectionId))
                 {
                     StorePasswordCredential = true;
                 }

@@ -138,6 +138,12 @@ namespace Daldevel.RemoteDesktopManager
 		[Export("selectedPamRole")]
 		public EnumValueModel SelectedPamRole { set => SetSelectedPamRole((PamRoleType)value.Value); }
 
+		/// <summary>
+		/// The Hub vault role picked in the roles popup (bound to selectedObject).
+		/// </summary>
+		[Export("selectedHubEntryRole")]
+		private HubRoleModel SelectedHubEntryRole { get; set; }
+
 		public RepositoryAccessResponseViewController(NativeHandle handle) : base(handle) { }
 
 		[Export("initWithCoder:")]

@@ -143,15 +143,12 @@ namespace Daldevel.RemoteDesktopManager
 					var foldername = image.Group;
 					if (!string.IsNullOrEmpty(foldername))
 					{
-						// File-type entries are skipped, so they add no folders.
-						if (image.ConnectionType != ConnectionType.File)
-						{
-							// Trimming the trailing backslash keeps "A\" from producing an
-							// empty-named child.
-							foldername = foldername.TrimEnd('\\');
-							var strArray1 = foldername.Split(@"\");
-							BuildNode(strArray1);
-						}
+						// This version has no file entry kind (ConnectionType.File) to skip, so
+						// every image adds its folders. Trimming the trailing backslash keeps "A\"
+						// from producing an empty-named child.
+						foldername = foldername.TrimEnd('\\');
+						var strArray1 = foldername.Split(@"\");
+						BuildNode(strArray1);
 					}
 				}
 			}

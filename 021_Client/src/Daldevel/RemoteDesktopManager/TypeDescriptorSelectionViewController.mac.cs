@@ -125,9 +125,9 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			this.ovTypeDescriptors.Delegate = new ConnectionTypeOutlineViewDelegate();
 
-			// Multiple selection only for ConnectionType.Multiple; otherwise one descriptor at a
-			// time.
-			this.ovTypeDescriptors.AllowsMultipleSelection = this.connectionType == ConnectionType.Multiple;			
+			// One descriptor at a time (this version has no ConnectionType.Multiple that would
+			// allow several).
+			this.ovTypeDescriptors.AllowsMultipleSelection = false;			
 			this.ovTypeDescriptors.DoubleClick += this.OnOutlineViewDoubleClick;
 
 			this.LoadConnectionTypes();

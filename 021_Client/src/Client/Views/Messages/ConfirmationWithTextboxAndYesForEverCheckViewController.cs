@@ -46,7 +46,7 @@ namespace Client.Views.Messages
             set
             {
                 WillChangeValue("disableWarning");
-                OptionManager.Options.Terminal.WarnOnMultilinePaste = value ? DefaultBoolean.Disabled : DefaultBoolean.Enabled;
+                OptionManager.Options.Terminal.WarnOnMultilinePaste = value ? DefaultBoolean.False : DefaultBoolean.Enabled;
                 DidChangeValue("disableWarning");
 
                 OptionManager.SaveOptions();

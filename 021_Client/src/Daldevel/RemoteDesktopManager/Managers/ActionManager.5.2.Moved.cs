@@ -184,7 +184,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var newConnection = SerializationManager.SaveObjectToString(con)
                 .Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", Environment.NewLine);
 
-            var isFolderGroup = con.ConnectionType == ConnectionType.FolderGroup;
+            var isFolderGroup = con.ConnectionType == ConnectionType.Group;
             var renamedGroup = isFolderGroup && _oldGroupName != con.Group;
             // The non-short-circuit & evaluates both sides. The rename counts only when this entry
             // has sub-connections, since those are the ones that must be moved to the new group

@@ -48,7 +48,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (openConnectionMode == OpenConnectionMode.Documentation)
             {
                 ConnectionManager.FocusConnection(currentConnection);
-                EmbeddedViewManager.FocusDocumentation();
+                Kernel.EmbeddedViewService.FocusDocumentation();
                 return;
             }
 

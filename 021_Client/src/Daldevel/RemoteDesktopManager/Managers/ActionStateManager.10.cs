@@ -20,11 +20,11 @@ using Daldevel.Cloud.Core.Model;
 using Daldevel.Cloud.Core.Model.BackendModel;
 using Daldevel.RemoteDesktopManager.Services;
 using static Daldevel.RemoteDesktopManager.Business.Password;
-using HttpManager = Daldevel.RemoteDesktopManager.Business.HttpManager;
+using HttpManager = Daldevel.Utils.HttpUtils;
 using SecurityRoleDataSourceRight = Daldevel.RemoteDesktopManager.SecurityRoleDataSourceRight;
-using Daldevel.RemoteDesktopManager.Core.Services;
+using Daldevel.RemoteDesktopManager.Services;
 using OpenConnectionMode = Daldevel.RemoteDesktopManager.OpenConnectionMode;
-using Daldevel.RemoteDesktopManager.Client.UserControls;
+using Daldevel.RemoteDesktopManager.Forms.UserControls;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {

@@ -13,7 +13,7 @@ using Client.Windows;
 using Microsoft.Win32;
 using Client.Business_Temp;
 using Client;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Client.Views.Dialogs;
 using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business.Backup;

@@ -6,7 +6,7 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.Utils;
 using Client.Forms.FolderDialogs;
 using Client.I18n;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Client.Forms.Dialogs;
 using Client.Views.Controls;
 

@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     //We skip the original port 'dynamicPort' to prevent conflict in case it is using the local port passed by the caller 
                     // ex.: RDP connection asks for port 3200 for the VPN the free port choosen was 3200 since it wasn't use yet, 
                     // then we create the local tunnel on port 3200 but when we need the tunnel port for the RDP connection to use as local port it is not available anymore
-                    int tunnelPort = Managers.PortManager.RandomPort(49152, 65535, true, true, true, new[] { dynamicPort }, true);
+                    int tunnelPort = Kernel.PortService.RandomPort(49152, 65535, true, true, true, new[] { dynamicPort }, true);
 
                     // Browsers, Telnet, FTP and SCP can use the gateway port directly as a proxy;
                     // other types get a separate local proxy tunnel.
@@ -86,14 +86,14 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
                     else if (vpn.ConnectionType == ConnectionType.Telnet)
                     {
-                        vpn.Terminal.ProxyMode = ProxyMode.ForceProxy;
+                        vpn.Terminal.ProxyMode = ProxyMode.Custom;
                         vpn.Terminal.ProxyType = TelnetTerminalProxyType.HttpConnect;
                         vpn.Terminal.ProxyHost = existingConnection.Terminal.PortForwards[0].Source;
                         vpn.Terminal.ProxyHostPort = existingConnection.Terminal.PortForwards[0].SourcePort;
                         vpn.Terminal.ProxyUsername = string.Empty;
                         vpn.Terminal.ProxyPassword = string.Empty;
                     }
-                    else if (vpn.ConnectionType == ConnectionType.ActiveFTP || vpn.ConnectionType == ConnectionType.FTP)
+                    else if (vpn.ConnectionType == ConnectionType.Ftp || vpn.ConnectionType == ConnectionType.FTP)
                     {
                         vpn.Ftp.UseProxy = true;
                         vpn.Ftp.ProxyType = FtpProxyType.HTTPS;
@@ -196,9 +196,9 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                         }
                     }
 
-                    // A session of the ExistingSession type keeps chaining even when the root
-                    // setting disallows it.
-                    if (existingConnection.ConnectionType == ConnectionType.ExistingSession)
+                    // A VPN link (a VPN entry of the ExistingSession kind) keeps chaining even
+                    // when the root setting disallows it.
+                    if (existingConnection.ConnectionType == ConnectionType.VPN && existingConnection.VPN.Application == VPNApplication.ExistingSession)
                     {
                         //VPN Link should always be use
                         
@@ -299,7 +299,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                         {
                             ps = openedConnection.ConnectionResult.Process;
 
-                            if (openedConnection.ConnectionResult.ConnectionType == ConnectionType.RDP ||
+                            if (openedConnection.ConnectionResult.ConnectionType == ConnectionType.RDPConfigured ||
                                 openedConnection.ConnectionResult.ConnectionType == ConnectionType.SSHShell ||
                                 openedConnection.ConnectionResult.ConnectionType == ConnectionType.ProxyTunnel)
                             {
