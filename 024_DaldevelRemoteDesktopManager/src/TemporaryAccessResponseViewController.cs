@@ -124,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager
 			// duration override it is RequestedDate + RequestedDuration, so a one-hour request
 			// made at 09:00 and approved at 09:30 still ends at 10:00. With the override, the
 			// selected value must be set, since .Value is read without a check.
-			Request.AuthorizationExpirationDate = ChangeAccessDuration ? Request.RequestedDate + TemporaryAccessManager.GetTimeSpanFromEnumValue((TemporaryAccessDurationLength)_ModelExport.SelectedAuthorizedAccessDuration.Value) : Request.RequestedDate + Request.RequestedDuration;
+			Request.AuthorizationExpirationDate = ChangeAccessDuration ? Request.RequestedDate + TemporaryAccessManager.GetTimeSpanFromEnumValue((TemporaryAccessDurationLength)_ModelExport.SelectedAuthorizedAccessDuration.Value) : Request.RequestedDate + TimeSpan.FromMinutes(Request.RequestedDuration);
 			Request.AuthorizedUserID = SecurityManager.UserInfoIDValue;
 			Request.AuthorizedUserName = SecurityManager.CurrentWindowsUserName;
 			Request.AuthorizedLoggedUserName = SecurityManager.CurrentLoggedUserName;

@@ -1,6 +1,7 @@
 using System.Text;
 using Daldevel.RemoteDesktopManager.Business;
 using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
+using VNCCursorMode = Daldevel.Hub.Interoperability.Common.VNCCursorMode;
 
 namespace Daldevel.RemoteDesktopManager
 {

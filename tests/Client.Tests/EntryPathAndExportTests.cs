@@ -38,7 +38,7 @@ public class EntryPathAndExportTests
     [Fact]
     public void AnExportWithoutCredentialsLeavesOutCredentialEntriesAndHostPasswords()
     {
-        var server = new Connection { Name = "server", ConnectionType = ConnectionType.RemoteDesktop };
+        var server = new Connection { Name = "server", ConnectionType = ConnectionType.RDPConfigured };
         server.HostPassword = "secret";
         var credential = new Connection { Name = "vault account", ConnectionType = ConnectionType.Credential };
         var file = Path.GetTempFileName();

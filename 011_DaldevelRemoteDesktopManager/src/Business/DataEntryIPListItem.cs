@@ -28,6 +28,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Host { get; set; } = string.Empty;
 
         [DefaultValue("")]
+        public string IP { get; set; } = string.Empty;
+
+        [DefaultValue("")]
         public string IPRange { get; set; } = string.Empty;
 
         [DefaultValue("")]

@@ -22,5 +22,16 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             return DefaultPort;
         }
+
+        /// <summary>
+        /// The entry's password is the RDP part's, where the entry's credential updates write it.
+        /// </summary>
+        public override string GetHostPassword(Connection connection, CredentialResolveMode resolving = CredentialResolveMode.Default) => connection?.RDP.Password ?? string.Empty;
+
+        public override bool SetHostPassword(Connection connection, string password)
+        {
+            connection.RDP.Password = password;
+            return true;
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace Core
         /// <summary>
         /// The output is decoded as UTF-8, which matches the charset declared in the head.
         /// </summary>
-        public string Generate(HtmlDashboardDefinition definition)
+        public string Generate(Daldevel.RemoteDesktopManager.Business.HtmlDashboardDefinition definition)
         {
 	        using (var stream = new MemoryStream())
 	        {
@@ -128,7 +128,7 @@ namespace Core
             }
         }
 
-        private void WriteBody(HtmlWriter html, HtmlDashboardDefinition definition)
+        private void WriteBody(HtmlWriter html, Daldevel.RemoteDesktopManager.Business.HtmlDashboardDefinition definition)
         {
             using (html.PushTag("body"))
             {
@@ -147,7 +147,7 @@ namespace Core
             }
         }
 
-        private void WriteQuickConnectBar(HtmlWriter html, HtmlDashboardDefinition definition)
+        private void WriteQuickConnectBar(HtmlWriter html, Daldevel.RemoteDesktopManager.Business.HtmlDashboardDefinition definition)
         {
             using (html.PushTag("div", null, "top-container"))
             {
@@ -191,7 +191,7 @@ namespace Core
 	        return compact.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase) ? "#" : url;
         }
         
-        private void WritePanelRow(HtmlWriter html, HtmlDashboardRow row)
+        private void WritePanelRow(HtmlWriter html, Daldevel.RemoteDesktopManager.Business.HtmlDashboardRow row)
         {
             using (html.PushTag("div", null, "panel-row"))
             {
@@ -205,10 +205,10 @@ namespace Core
             }
         }
 
-        private void WritePanel(HtmlWriter html, HtmlDashboardPanel panel)
+        private void WritePanel(HtmlWriter html, Daldevel.RemoteDesktopManager.Business.HtmlDashboardPanel panel)
         {
 	        // Simple panels get an extra class so they can be styled apart from charts and lists.
-	        var classes = panel is HtmlDashboardSimplePanel ? "panel simple_panel" : "panel";
+	        var classes = panel is Daldevel.RemoteDesktopManager.Business.HtmlDashboardSimplePanel ? "panel simple_panel" : "panel";
             
             using (html.PushTag("div", null, classes ?? ""))
             {
@@ -236,15 +236,15 @@ namespace Core
                     {
                         switch (panel)
                         {
-                            case HtmlDashboardSimplePanel simplePanel:
+                            case Daldevel.RemoteDesktopManager.Business.HtmlDashboardSimplePanel simplePanel:
 	                            WriteSimplePanel(html, simplePanel);
                                 // Each panel type returns once its content is written. A panel of
                                 // any other type gets a header and an empty content area.
                                 return;
-                            case HtmlDashboardPieChartPanel pieChartPanel:
+                            case Daldevel.RemoteDesktopManager.Business.HtmlDashboardPieChartPanel pieChartPanel:
 	                            WritePieChartPanel(html, pieChartPanel);
                                 return;
-                            case HtmlDashboardListPanel listPanel:
+                            case Daldevel.RemoteDesktopManager.Business.HtmlDashboardListPanel listPanel:
 	                            WriteListPanel(html, listPanel);
                                 return;
                         }
@@ -253,7 +253,7 @@ namespace Core
             }
         }
 
-        private void WriteSimplePanel(HtmlWriter html, HtmlDashboardSimplePanel simplePanel)
+        private void WriteSimplePanel(HtmlWriter html, Daldevel.RemoteDesktopManager.Business.HtmlDashboardSimplePanel simplePanel)
         {
 	        // This is the same #RRGGBB form as ColorToHex, and it is appended to the dshpv and
 	        // dshpt class names below.
@@ -305,7 +305,7 @@ namespace Core
                 }
         }
 
-        private void WritePieChartPanel(HtmlWriter html, HtmlDashboardPieChartPanel chart)
+        private void WritePieChartPanel(HtmlWriter html, Daldevel.RemoteDesktopManager.Business.HtmlDashboardPieChartPanel chart)
         {
             using (html.PushTag("div", "class=\"chart\"", "simple_panel_container"))
             using (html.PushTag("div", "id=\"pie_chart\""))
@@ -365,7 +365,7 @@ namespace Core
             }
         }
 
-        private void WriteListPanel(HtmlWriter html, HtmlDashboardListPanel panel)
+        private void WriteListPanel(HtmlWriter html, Daldevel.RemoteDesktopManager.Business.HtmlDashboardListPanel panel)
         {
 	        // An empty list shows the placeholder instead of an empty container.
 	        if (!panel.Values.Any())

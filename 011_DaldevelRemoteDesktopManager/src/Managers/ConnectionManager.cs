@@ -98,7 +98,7 @@ public static partial class ConnectionManager
         return true;
     }
 
-    private static readonly System.Timers.Timer refreshTimer;
+    private static readonly System.Timers.Timer refreshTimer = new System.Timers.Timer();
 
     private static readonly string[] requiresGateway;
 

@@ -29,6 +29,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static bool IsFreeEdition => false;
 
+        /// <summary>
+        /// The free upgrade period ends with the licence's upgrade expiration; without a verified
+        /// serial it is over.
+        /// </summary>
+        public static bool IsFreeUpgradePeriodOver => !IsLicensedSerial(Serial) || !UpgradeExpiration.HasValue || UpgradeExpiration.Value < DateTime.Now;
+
+        /// <summary>
+        /// The free edition counts as registered only with a verified serial, so never here.
+        /// </summary>
+        public static bool IsRegisteredFree => IsLicensedSerial(Serial);
+
         public static bool IsTrial => false;
 
         public static bool IsTrialExpired => !IsLicensedSerial(Serial);
@@ -69,6 +80,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return IsExpired(Serial) ? RegistrationStatus.Expired : RegistrationStatus.IsRegistered;
+        }
+
+        /// <summary>
+        /// A serial that doesn't verify has already expired: no serial verifies here, so the earliest
+        /// date is given whatever the serial.
+        /// </summary>
+        public static DateTime? GetExpirationDateFromSerial(string serial)
+        {
+            return DateTime.MinValue;
         }
 
         public static string GetExpirationLabel()
@@ -184,6 +204,28 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return RegistrationCommonManager.IsRemoteDesktopManager(serial) || License.ExtractKey(serial).IsValid;
+        }
+
+        /// <summary>
+        /// Says that the free upgrade period is over, unless the user asked not to see it again.
+        /// </summary>
+        public static void ShowFreeUpgradePeriodOver()
+        {
+            if (!OptionManager.Options.DontShowFreeUpgradePeriodOver)
+            {
+                Kernel.UIService.ShowFreeUpgradePeriodOver();
+            }
+        }
+
+        /// <summary>
+        /// Says that the subscription has expired, unless the user asked not to see it again.
+        /// </summary>
+        public static void ShowSubscriptionExpired()
+        {
+            if (!OptionManager.Options.DontShowSubscriptionExpired)
+            {
+                Kernel.UIService.ShowExpiredSubscriptionMessage();
+            }
         }
 
         /// <summary>

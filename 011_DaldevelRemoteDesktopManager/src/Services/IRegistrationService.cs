@@ -27,6 +27,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         bool IsEnterpriseEdition { get; }
 
+        /// <summary>
+        /// Whether the free edition is registered; no registration verifies here.
+        /// </summary>
+        bool IsRegisteredFree { get; }
+
         bool IsTrial { get; }
 
         string Serial { get; set; }
@@ -38,6 +43,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         void Buy();
 
         RegistrationStatus CheckRegistration();
+
+        /// <summary>
+        /// The date a serial's licence expires; a serial that doesn't verify has already expired.
+        /// </summary>
+        DateTime? GetExpirationDateFromSerial(string serial);
 
         string GetExpirationLabel();
 

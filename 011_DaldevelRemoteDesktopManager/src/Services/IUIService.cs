@@ -351,6 +351,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool ShowFeatureNotSupported(string message);
         bool ShowFeatureNotSupported(string message, bool downloadPreviousVersion);
 
+        /// <summary>
+        /// Says that the free upgrade period of the registered licence is over.
+        /// </summary>
+        void ShowFreeUpgradePeriodOver();
+
         ISharePasswordResult ShowGoogleAuthenticatorLogin(string account);
 
         string ShowGoToAssistLogin(string username, string password, bool autoLogin, string redirectUrl, string authenticationUrl);

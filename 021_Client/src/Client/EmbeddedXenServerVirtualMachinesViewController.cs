@@ -242,7 +242,7 @@ namespace Client
 
 					string username = ConnectionManager.ExtractUserName(Connection, false);
 					string password = ConnectionManager.ExtractPassword(Connection, false);
-					XenServerManager.SafeGetData(Connection.Host, Connection.HostPort, username, password, ref session, ref host, ref error);
+					XenServerManager.SafeGetData(Connection.Host, Connection.HostPort, username, password, ref session, ref host, out error);
 
 					// Assigned even when the fetch fails, so stale data is replaced by nulls and
 					// LoadFarms shows an empty list.

@@ -215,10 +215,10 @@ namespace Client
                 ThreadManager.Invoke(() =>
                 {
                     // An empty or null result keeps the dialog on step one and shows an
-                    // information message.
+                    // information message (a macOS alert has no caption; this runs on the UI thread).
                     if (this.userHubs == null || this.userHubs.Length == 0)
                     {
-                        UIManager.ShowMessageBoxUI(UIResources.lblNoHubAvailableWithThisAccount, UIResources.lblInformation);
+                        Daldevel.RemoteDesktopManager.Kernel.UIService.ShowMessage(UIResources.lblNoHubAvailableWithThisAccount);
                         SetControlState();
                         return;
                     }

@@ -222,7 +222,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 AppKit.NSApplication.SharedApplication.InvokeOnMainThread(() =>
                 {
-                    var vc = new ViewPasswordViewController(credInfo.Password, msg);
+                    var vc = new ViewPasswordViewController(connection, credInfo.UserName, credInfo.Domain, credInfo.Password, msg);
                     DialogHelper.RunSheetForController(vc);
                 });
             }

@@ -29,6 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string SelectKeeperCredentialsViewController => nameof(SelectKeeperCredentialsViewController);
         public static string WaitingForAgentViewXib => nameof(WaitingForAgentViewXib);
         public static string ConnectionHandBookHorizontalImagesViewControllerID => nameof(ConnectionHandBookHorizontalImagesViewControllerID);
+        public static string NibXenServerVirtualMachines => nameof(NibXenServerVirtualMachines);
 
         /// <summary>
         /// The session recording settings page's nib.

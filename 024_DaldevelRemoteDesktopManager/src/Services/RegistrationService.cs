@@ -27,6 +27,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         public bool IsEnterpriseEdition => RegistrationManager.IsEnterpriseEdition;
 
+        public bool IsRegisteredFree => RegistrationManager.IsRegisteredFree;
+
         public bool IsTrial => RegistrationManager.IsTrial;
 
         public string Serial
@@ -44,6 +46,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
         }
 
         public RegistrationStatus CheckRegistration() => RegistrationManager.CheckRegistration();
+
+        public DateTime? GetExpirationDateFromSerial(string serial) => RegistrationManager.GetExpirationDateFromSerial(serial);
 
         public string GetExpirationLabel() => RegistrationManager.GetExpirationLabel();
 

@@ -18,6 +18,8 @@ namespace Daldevel.RemoteDesktopManager
 			public bool ShowDashlaneMyAccountSettings() => (service as Services.UIService)?.ShowDashlaneMyAccountSettings() ?? false;
 
 			public bool ShowRSASecurIDMyAccountSettings() => (service as Services.UIService)?.ShowRSASecurIDMyAccountSettings() ?? false;
+
+			public bool ShowKeeperMyAccountSettings() => (service as Services.UIService)?.ShowKeeperMyAccountSettings() ?? false;
 		}
 	}
 }

@@ -123,7 +123,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
                 return connection;
             }
 
-            inheritedGroups ??= GroupConnectionTypeManager.GetInheritedGroups(connection, false, engine);
+            inheritedGroups ??= GroupConnectionTypeManager.GetInheritedGroups(connection, true, engine);
             for (int i = inheritedGroups.Length - 1; i > -1; i--)
             {
                 var group = inheritedGroups[i];

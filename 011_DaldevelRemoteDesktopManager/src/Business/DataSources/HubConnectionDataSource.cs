@@ -455,6 +455,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         protected override TemplateSubDataSource CreateTemplateSubDataSource() => new HubTemplateSubDataSource();
 
+        /// <summary>The current vault's entries as the hub serves them for an export (all of them: no selection).</summary>
+        public List<Connection> GetConnectionsForExport()
+        {
+            return DaldevelHubDataSourceManager.GetConnectionsFromVaultForExport(ID, RepositoryID.ToGuid(), null);
+        }
+
         /// <summary>Signed in when the manager holds both a hub key and a client for this data source.</summary>
         protected override bool GetIsLogged()
         {

@@ -76,6 +76,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string RequestedPermissionSetName { get; set; }
 
+        public string Signature { get; set; }
+
         public AccessRequestAction? AuthorizedAction { get; set; }
 
         public string AuthorizationMessage { get; set; }

@@ -553,11 +553,12 @@ namespace Client.Scaffolds
 			}
 		}
 		/// <summary>
-		/// This property is write-only. The stored value is read only by
-		/// IsSelectedAuthorizedAccessDuration.
+		/// Reads back the listed duration that matches the stored value
+		/// (IsSelectedAuthorizedAccessDuration).
 		/// </summary>
 		[Export("selectedAuthorizedAccessDuration")]
         public EnumValueModel SelectedAuthorizedAccessDuration {
+			get => AvailableAccessDurations.ToManagedArray<EnumValueModel>().FirstOrDefault(IsSelectedAuthorizedAccessDuration);
 			set {
 				// The notification is sent under the "selectedAccessDuration" key, not this
 				// property's own exported key.
@@ -627,12 +628,12 @@ namespace Client.Scaffolds
 			get { return _accessRequestEntity.AuthorizedDuration.TotalMinutes; }
 		}
 		/// <summary>
-		/// This property is write-only. It uses the same fallback as
-		/// SelectedAuthorizedAccessDuration but stores into a separate field read by
-		/// IsSelectedAccessDuration.
+		/// It uses the same fallback as SelectedAuthorizedAccessDuration but stores into a
+		/// separate field read by IsSelectedAccessDuration, through which it is read back.
 		/// </summary>
 		[Export("selectedAccessDuration")]
         public EnumValueModel SelectedAccessDuration {
+			get => AvailableAccessDurations.ToManagedArray<EnumValueModel>().FirstOrDefault(IsSelectedAccessDuration);
 			set {
 				WillChangeValue("selectedAccessDuration");
 

@@ -30,11 +30,12 @@ namespace Client.Scaffolds
         }
         /// <summary>
         /// Used when the Objective-C runtime creates the wrapper from a native handle, so an empty
-        /// BackupHistory is supplied and the setters never see a null record.
+        /// record is supplied and the setters never see a null record. BackupHistory is abstract in
+        /// this version: the empty record is a FileBackupHistory.
         /// </summary>
         public BackupHistoryModel(NativeHandle handle) : base(handle)
         {
-            backupHistory = new BackupHistory();
+            backupHistory = new FileBackupHistory();
         }
 
         protected BackupHistory backupHistory { get; set; }

@@ -128,7 +128,7 @@ namespace Daldevel.RemoteDesktopManager
 			// The count shown is the number of selected images. Answering No cancels the whole
 			// dialog, not just the confirmation.
 			var message = string.Format(MsgResources.AreYouSureYouWantToMigrateXImagesThisOperationMayTakeAFewMinutes, this.acImages.SelectedObjects.Length);
-			if (UIManager.ShowYesNoQuestionMessage(message, false) == System.Windows.Forms.DialogResult.No)
+			if (Kernel.UIService.ShowYesNoQuestionMessage(message, false) == System.Windows.Forms.DialogResult.No)
 			{
 				DialogHost.Close(System.Windows.Forms.DialogResult.Cancel);
 				return false;

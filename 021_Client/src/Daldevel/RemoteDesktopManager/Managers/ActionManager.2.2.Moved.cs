@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (ConnectionStateManager.IsCheckedOutByOtherUser(source.CurrentConnectionWithGroup) ||
+            if (ConnectionStateManager.IsCheckedOutByOtherUser(source.CurrentConnectionWithGroup, true) ||
                 !ConnectionStateManager.IsRequiredCheckOutFulfilled(source.CurrentConnectionWithGroup))
             {
                 return;

@@ -104,9 +104,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 var connectionEncoded = connectionTmp.Copy();
                 
-                // Entry, executable, meta password and macro group types have no host name and are
-                // skipped.
-                if (connectionEncoded.ConnectionType != ConnectionType.Entry && connectionEncoded.ConnectionType != ConnectionType.Executable && connectionEncoded.ConnectionType != ConnectionType.MetaPassword && connectionEncoded.ConnectionType != ConnectionType.MacroGroup)
+                // Entry and macro group types have no host name and are skipped.
+                if (connectionEncoded.ConnectionType != ConnectionType.Entry && connectionEncoded.ConnectionType != ConnectionType.MacroGroup)
                 {
                     // An entry is included only when its status handling allows it.
                     if (ConnectionStatusUIManager.ProcessStatus(connectionEncoded))

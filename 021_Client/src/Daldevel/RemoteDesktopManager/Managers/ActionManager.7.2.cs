@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Client.Scripts;
 using Client.ScriptLang.Data;
 using Client.ScriptLang.Web;

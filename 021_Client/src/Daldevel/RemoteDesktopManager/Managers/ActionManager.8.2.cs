@@ -17,7 +17,7 @@ using System.Web;
 using System.Windows.Forms;
 using Client.Managers;
 using Client.Mvc;
-using Client.Properties;
+using Daldevel.RemoteDesktopManager.Properties;
 using Client.Tools;
 using Client.Tools.Attributes;
 using Client.Tools.DataBinding;

@@ -129,7 +129,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (ClipboardManager.Copy(credential))
             {
                 DataEntryConnectionTypeService.TouchCopyCustomData(connection, credentialName);
-                TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.CustomFieldCopiedInTheClipboard, ImageResources.RibbonCopyPasswordLarge, false, null);
+                TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.CustomFieldCopiedInTheClipboard, ImageResources.RibbonCopyPasswordLarge, false);
             }
         }
     }

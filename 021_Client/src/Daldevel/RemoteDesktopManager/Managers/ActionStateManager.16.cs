@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // Holding Ctrl while choosing the command switches the refresh to ClearCache mode.
                 // Otherwise the default mode is used.
-                ActionManager.RefreshConnections(engine, false, false, true, false, UIService.ControlPressed ? RefreshConnectionsMode.ClearCache : RefreshConnectionsMode.Default);
+                ActionManager.RefreshConnections(false, false, true, false, engine, UIService.ControlPressed ? RefreshConnectionsMode.ClearCache : RefreshConnectionsMode.Default);
                 // Called after RefreshConnections returns, so the hub refresh is requested only
                 // after the main refresh call.
                 engine.Context.ForceRefreshForHub();
@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void LogOffExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                ConnectionManager.Logoff(engine, true, false);
+                ConnectionManager.Logoff(true, false, engine);
             }
 
             internal void EditDataSourceExecute(ConnectionEngine engine, IConnectionSource source)
@@ -114,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // DisableMyAccountSettings, so these handlers check both at run time. When either
                 // fails, the command returns without any message. Every account-settings handler
                 // below repeats this guard.
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -136,7 +136,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void ApiKeysExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -159,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void ProfileExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -179,7 +179,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void EmailExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -199,7 +199,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void AccountPreferencesExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -219,7 +219,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void ApplicationPasswordsExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -239,7 +239,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void AccountPasswordExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -259,7 +259,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void ThemeExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -279,7 +279,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void LicensesExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -299,7 +299,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void AccountPrivilegedAccountExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -319,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void DevicesExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -339,7 +339,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void GeneralExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -359,7 +359,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void SecurityExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -379,7 +379,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void TwoFactorAuthenticationExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -399,7 +399,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void PrivateVaultExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -419,7 +419,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void PersonalDataEncryptionExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -439,7 +439,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void NotificationsExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -459,7 +459,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void SubscriptionsExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -479,7 +479,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void SecurityQuestionsExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -536,7 +536,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // Uses ConnectionManager.DataSource rather than engine.DataSource, so the password
                 // is managed for whichever data source ConnectionManager holds.
-                SQLiteConnectionDataSource.ManagePassword(engine, ConnectionManager.DataSource);
+                SQLiteConnectionDataSource.ManagePassword(ConnectionManager.DataSource);
             }
 
             internal bool PrivilegedSessionMonitoringVisible(IConnectionSource source, ConnectionControlStates states)
@@ -562,7 +562,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // This needs both permission on the entry and a history length above zero. A
                 // setting of 0 keeps the item greyed, even for users allowed to view history.
-                return states.Engine.Security.CanViewPasswordHistory(states.Connection) && states.Engine.Context.DataSourceSettings.PasswordHistory > 0;
+                return states.Engine.Role.CanViewPasswordHistory(states.Connection) && states.Engine.Context.DataSourceSettings.PasswordHistory > 0;
             }
 
             internal void PasswordHistoryExecute(ConnectionEngine engine, IConnectionSource source)
@@ -573,7 +573,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return;
                 }
 
-                UIService.ShowPasswordHistory(engine, source.CurrentConnectionWithGroup, false);
+                UIService.ShowPasswordHistory(source.CurrentConnectionWithGroup, false);
             }
 
             internal bool ActiveSessionsEnabled(IConnectionSource source, ConnectionControlStates states)
@@ -588,7 +588,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void ActiveSessionsExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -608,7 +608,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void OrganizationsExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                if (!RegistrationManager.ValidateEnterprise(null) || PolicyManager.Policy.DisableMyAccountSettings)
+                if (!RegistrationManager.ValidateEnterprise() || PolicyManager.Policy.DisableMyAccountSettings)
                 {
                     return;
                 }
@@ -755,7 +755,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void ExecuteEntryExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                ActionManager.ExecuteEntry(engine, source.CurrentConnection, OpenConnectionMode.Execute, null);
+                ActionManager.ExecuteEntry(source.CurrentConnection, OpenConnectionMode.Execute, null, engine);
             }
         }
     }

@@ -408,8 +408,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             return;
                         }
 
-                        var selectedCredential = UIService.SelectCredential(engine,
-                                                                            null,
+                        var selectedCredential = UIService.SelectCredential(null,
                                                                             null,
                                                                             null,
                                                                             false,
