@@ -56,10 +56,15 @@ public class AvocentSessionTests
         session.SendMouseMove(100, 1);
         session.SendMouseButton(0, true);
         session.SendKey(0x04, true);
-        var mouse = await FakeAppliance.ReadFrameAsync(appliance.Primary).WaitAsync(Wait);
-        Assert.Equal(0x0201, FakeAppliance.TypeOf(mouse));
+        // The pointer pump may send the coalesced move (no buttons) before the press; wait for the press.
+        byte[] mouse;
+        do
+        {
+            mouse = await FakeAppliance.ReadFrameAsync(appliance.Primary).WaitAsync(Wait);
+            Assert.Equal(0x0201, FakeAppliance.TypeOf(mouse));
+            Assert.Equal((3, 1), (BinaryPrimitives.ReadUInt16BigEndian(mouse.AsSpan(10)), BinaryPrimitives.ReadUInt16BigEndian(mouse.AsSpan(12))));
+        } while (mouse[9] == 0);
         Assert.Equal(1, mouse[9]);
-        Assert.Equal((3, 1), (BinaryPrimitives.ReadUInt16BigEndian(mouse.AsSpan(10)), BinaryPrimitives.ReadUInt16BigEndian(mouse.AsSpan(12))));
         var key = await FakeAppliance.ReadFrameAsync(appliance.Primary).WaitAsync(Wait);
         Assert.Equal((512, 0, 0x04), (FakeAppliance.TypeOf(key), key[9], BinaryPrimitives.ReadUInt16BigEndian(key.AsSpan(10))));
 

@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// <summary>
         /// The data source in use.
         /// </summary>
-        public BaseConnectionDataSource DataSource => ConnectionManager.DataSource;
+        public BaseConnectionDataSource DataSource { get => ConnectionManager.DataSource; set => ConnectionManager.DataSource = value; }
 
         public DataSourceSettings DataSourceSettings => ConnectionManager.DataSourceSettings;
 

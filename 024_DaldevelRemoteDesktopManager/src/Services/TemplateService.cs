@@ -180,13 +180,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
                 return false;
             }
 
-            var result = ActionManager.ShowConnectionEditor(new ConnectionEditorParameters
-            {
-                Connection = template,
-                IsNew = true,
-                ShowSidebar = true,
-                ConnectionEditMode = ConnectionEditMode.AddNew
-            });
+            var result = Kernel.ActionService.ShowConnectionEditor(template, true, true, ConnectionEditMode.AddNew);
             if (result != DialogResult.OK)
             {
                 return false;

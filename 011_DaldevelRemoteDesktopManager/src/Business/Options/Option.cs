@@ -672,7 +672,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         /// Whether terminal entries are offered in the command palette when the entry leaves it at Default.
         /// </summary>
         public DefaultBoolean TerminalCommandPaletteAvailability { get; set; }
-        public SortableBindingList<Connection> Templates { get; set; }
+        public SortableBindingList<Connection> Templates { get; set; } = new SortableBindingList<Connection>();
         public ViewMode StartupViewMode { get; set; }
         public TerminalOption Terminal { get; set; }
         public TodoFilterOption TodoFilterOption { get; set; }
