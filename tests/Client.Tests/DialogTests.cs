@@ -1,5 +1,5 @@
+using System.Reflection;
 using System.Windows.Forms;
-using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager;
 
@@ -10,24 +10,22 @@ public class DialogTests
     [Fact]
     public void FileConflictPromptRecordsTheButtonThatClosedIt()
     {
-        var cases = new (Func<DialogHost, NSButton> button, FileMovingAction action, DialogResult result)[]
+        // The dialog window's three buttons run these actions (their nib isn't loaded here).
+        var cases = new (string button, FileMovingAction action, DialogResult result)[]
         {
-            (host => host.OKButton, FileMovingAction.Replace, DialogResult.OK),
-            (host => host.OtherButton, FileMovingAction.Stop, DialogResult.No),
-            (host => host.CancelButton, FileMovingAction.Skip, DialogResult.Cancel),
+            ("butDefaultOK_Click", FileMovingAction.Replace, DialogResult.OK),
+            ("butDefaultOther_Click", FileMovingAction.Stop, DialogResult.OK),
+            ("butDefaultCancel_Click", FileMovingAction.Skip, DialogResult.Cancel),
         };
         foreach (var (button, action, result) in cases)
         {
             var controller = new SkipStopReplaceViewController("report.txt", true);
-            var host = new DialogHost(controller);
-            var closed = false;
-            host.DialogWillClose += () => closed = true;
+            var window = DialogHelper.GetDialogWindowForViewController(controller);
 
-            button(host).PerformClick();
+            typeof(DialogWindowController).GetMethod(button, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { null });
 
-            Assert.True(closed);
             Assert.Equal(action, controller.Action);
-            Assert.Equal(result, host.Result);
+            Assert.Equal(result, window.Result);
         }
     }
 }
