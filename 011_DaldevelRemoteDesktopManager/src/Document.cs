@@ -43,6 +43,8 @@ namespace Daldevel.RemoteDesktopManager
         Template,
         WebPage,
         Xml,
+        // The macOS document kind the GTK dashboard of another version names.
+        AppleNotes,
     }
 
 	/// <summary>

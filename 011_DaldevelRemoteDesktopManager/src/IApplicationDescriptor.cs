@@ -55,6 +55,7 @@ namespace Daldevel.RemoteDesktopManager
         string UpdateProgramUrl { get; }
         string UpdateProgramVersion { get; }
         string WebSiteBuy { get; }
+        string WebSiteFeatures { get; }
         string WebSiteChangeHistory { get; }
         string WebSiteDownload { get; }
         string WebSiteDownloadFree { get; }
@@ -63,6 +64,10 @@ namespace Daldevel.RemoteDesktopManager
         string WebSiteTranslationContribute { get; }
         string WebSiteTrial { get; }
         string WebSiteWhatsNew { get; }
+        string WebSiteAcademy { get; }
+        string WebSiteFollowUsBlog { get; }
+        string WebSiteHome { get; }
+        string WebSiteRequestFeature { get; }
 
         /// <summary>
         /// Callers should check this before opening a connection of a given type.

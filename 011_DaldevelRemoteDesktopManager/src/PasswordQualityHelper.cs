@@ -24,6 +24,14 @@ namespace Daldevel.RemoteDesktopManager
             System.IO.File.WriteAllLines(Kernel.FileService.ForbiddenPasswordFileName, passwords ?? System.Array.Empty<string>());
         }
 
+        /// <summary>
+        /// How many times the password appears in the breach list (see PwnedManager); null when unknown.
+        /// </summary>
+        public static int? GetAppearanceCount(string password)
+        {
+            return Managers.PwnedManager.GetAppearanceCount(password);
+        }
+
         public static int EstimatePassword(string password, PasswordStrengthCalculator calculator)
         {
             switch (calculator)

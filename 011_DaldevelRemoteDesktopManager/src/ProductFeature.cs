@@ -392,6 +392,18 @@ namespace Daldevel.RemoteDesktopManager
 		PowerShellForJump,
 		Chat,
 		FromFileBase64FileSystemConnection,
+		PamVaultRootFolder,
+		DocumentApple,
+		EmbeddedEdgeChromiumWV2,
+		Device,
+		DataNode,
+		AnyDesk,
+		// Entry kinds the GTK tree, credential and quick-search views of another version name.
+		OpenedSession,
+		SearchQuery,
+		AutoFillAddon,
+		LocalSpecialCredential,
+		ConnectionManagerLink,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

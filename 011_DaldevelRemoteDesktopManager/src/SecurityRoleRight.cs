@@ -235,5 +235,6 @@ namespace Daldevel.RemoteDesktopManager
         WebBrowser,
         Write,
         WriteConnection,
+        EditSessionRecordingConfiguration,
     }
 }

@@ -11,5 +11,14 @@ namespace Daldevel.RemoteDesktopManager
 
         public string Description { get; set; }
         public string Name { get; set; }
+
+        /// <summary>The group the variable is listed under: the built-in variables are all the entry's.</summary>
+        public string GroupName => "Session";
+
+        /// <summary>The built-in variables are expanded on an entry, so they are offered in the entry's (Session) mode.</summary>
+        public bool IsSupportedMode(VariableMode mode) => mode == VariableMode.Session;
+
+        /// <summary>The name as it is typed in a field: $NAME$.</summary>
+        public string GetFormatedName(VariableMode mode) => "$" + Name + "$";
     }
 }

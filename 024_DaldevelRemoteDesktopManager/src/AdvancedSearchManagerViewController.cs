@@ -148,7 +148,7 @@ namespace Daldevel.RemoteDesktopManager
                 Kernel.AdvancedSearchService.ImportSearchParameters(files[0]);
                 LoadList();
 
-            }, allowMultipleFiles: true, changeWorkingDirectory:true);
+            });
         }
 
         #endregion

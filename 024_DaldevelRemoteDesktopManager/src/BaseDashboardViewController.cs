@@ -123,7 +123,7 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					if (isClassic)
 					{
-						html = VariableManager.ReplaceVariables(html, connection, matchFormat: true);
+						html = VariableManager.ReplaceVariables(html, connection);
 					}
 				}
 

@@ -79,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Binds the port field's text to the restart flag, so each edit goes through key-value
             // coding and raises the change notification observed below.
-            psPort.Bind(new NSString(nameof(psPort.Text)), this, "restartRequiredForHttpBrowserLinkerPort", ObjectHelper.NSDictionaryEmpty);
+            psPort.Bind(new NSString("port"), this, "restartRequiredForHttpBrowserLinkerPort", ObjectHelper.NSDictionaryEmpty);
 
             // The handler reacts to the flag's own notification and sets the flag again from the
             // port comparison, so whatever the binding wrote is replaced by the computed value.
@@ -104,7 +104,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // True only while the port in the model differs from the one the listener started
             // with, so the notice shows until the value is restored or the app restarts.
-            RestartRequiredForHttpBrowserLinkerPort = ApplicationManager.InitialHttpBrowserLinkerPort != Model.HttpBrowserLinkerPort;
+            RestartRequiredForHttpBrowserLinkerPort = ApplicationManager.InitialHttpBrowserLinkerPort != Model.HttpBrowserLinkerRDMPort;
         }
 
         /// <summary>

@@ -122,7 +122,7 @@ namespace Daldevel.RemoteDesktopManager
 			cvActionPanelContainer.AddSubview(actionPanel.View);
 			actionPanel.View.ResetConstraintsForEmbedding(cvActionPanelContainer);
 
-			UiHelper.SetSharedColor(boxActions);
+			boxActions.CreateTitledBox();
 
 			connectionList.ShowSubConnectionParentName = true;
 			connectionList.AllowGroups = true;

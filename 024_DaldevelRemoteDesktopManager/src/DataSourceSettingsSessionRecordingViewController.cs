@@ -16,8 +16,8 @@ namespace Daldevel.RemoteDesktopManager {
 		public override void AwakeFromNib()
 		{
 			base.AwakeFromNib();
-			psPort.Bind(PortSelectorView.PortProperty.Name, DataSourceSettingsModel, DataSourceSettingsModel.SessionRecordingPortName, new NSObjectExtensions.BindingOptions(){ ContinuouslyUpdatesValue = true });
-			psPort.Bind(PortSelectorView.IsEnabledProperty.Name, DataSourceSettingsModel, DataSourceSettingsModel.IsEnabledPropertyName, new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			psPort.Bind("port", DataSourceSettingsModel, "recordingServerCommunicationPort", new NSObjectExtensions.BindingOptions(){ ContinuouslyUpdatesValue = true });
+			psPort.Bind("enabled", DataSourceSettingsModel, "recordingServerEnabled", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 		}
 	}
 }

@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager
             
         }
 
-        public EmbeddedSshTerminalViewController(EmbeddedConnectionResult embeddedConnectionResult) : base(embeddedConnectionResult, A.TitlePutty)
+        public EmbeddedSshTerminalViewController(EmbeddedConnectionResult embeddedConnectionResult) : base(embeddedConnectionResult, Properties.UIResources.TitlePutty)
         {
             
         }
@@ -371,7 +371,7 @@ namespace Daldevel.RemoteDesktopManager
                     // General-purpose Putty sessions send their own command set. The after-connect
                     // macros are used only for the other connection types, but the command line
                     // below is sent in both cases.
-                    if (Connection.ConnectionType == ConnectionType.Putty && Connection.SubMode == PuttySubMode.GeneralPurposePuttySession) {
+                    if (Connection.ConnectionType == ConnectionType.Putty && Connection.SubMode == (int)SubModeMacAddress.ProtocolType) {
                         PuttyConnectionTypeDescriptor.SendCommands(Connection);
                     } else {
                         if (Connection == null || _runTaskWorker.CancellationPending) {
@@ -602,7 +602,7 @@ namespace Daldevel.RemoteDesktopManager
                 using (StreamWriter sw = File.AppendText(fileName)) {
                     // Each line is written as date, time, the SSH tag and then the text. No
                     // newline is added, so any line breaks come only from the text.
-                    string log = string.Format("{0} {1} ({2}) {3}", DateTime.Now.ToShortDateString(), DateTime.Now.ToLongTimeString(), PuttyHelper.SSH, text);
+                    string log = string.Format("{0} {1} ({2}) {3}", DateTime.Now.ToShortDateString(), DateTime.Now.ToLongTimeString(), "SSH", text);
 
                     sw.Write(log);
                     sw.Close();
@@ -667,7 +667,7 @@ namespace Daldevel.RemoteDesktopManager
             // Otherwise the answer is null.
             if (!Connection.Terminal.ProxyPromptForPassword) return null;
             return ThreadManager.InvokeAndReturn(() => {
-                var password = Kernel.UIService.ShowLoginPassword(A.FrmProxyPassword_WizardTitle, null);
+                var password = Kernel.UIService.ShowLoginPassword(Properties.UIResources.FrmProxyPassword_WizardTitle, null);
                 if (string.IsNullOrEmpty(password)) return null;
                 return password.ToSecretString();
             }, false);

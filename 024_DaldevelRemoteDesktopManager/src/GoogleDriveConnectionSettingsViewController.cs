@@ -201,7 +201,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private void AddAdvancedUI()
         {
-            var addAdvancedGrid = new UIGrid("GeneralLayoutsView");
+            var addAdvancedGrid = new UIGrid.UIGrid("GeneralLayoutsView");
             var boxAdvanced = addAdvancedGrid.CreateBox(null);
             // The negate transformer inverts the bound boolean, so controls using it are enabled
             // when the bound value is false.
@@ -229,7 +229,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private void AddAccountUI()
         {
-            var addAccountGrid = new UIGrid("GeneralLayoutsView");
+            var addAccountGrid = new UIGrid.UIGrid("GeneralLayoutsView");
             var boxAccount = addAccountGrid.CreateBox(null);
 
             var opt = new NSObjectExtensions.BindingOptions

@@ -351,10 +351,10 @@ namespace Daldevel.RemoteDesktopManager
 					finally
 					{
 						Kernel.DataSourceService.DataSource.EndBatch();
-						KeyManager.ConnectionTreeService.RefreshView(true);
+						UIManager.FrmMain.RefreshView(true);
 						// Selection runs after the refresh so the new connections are already in
 						// the tree.
-						KeyManager.ConnectionTreeService.SelectConnections(successfullImportedSession.ToArray(), false);
+						UIManager.FrmMain.SelectConnections(successfullImportedSession.ToArray(), false);
 					}
 				}
 				else

@@ -1077,6 +1077,10 @@ namespace Daldevel.RemoteDesktopManager.ActionServices
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.AddOn.Password
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.AddOn.PasswordManagement
 {
 }
@@ -3341,6 +3345,14 @@ namespace Daldevel.RemoteDesktopManager.Actions
 }
 
 namespace Daldevel.UIGrid.Mac
+{
+}
+
+namespace Daldevel.UIGrid.Category
+{
+}
+
+namespace Daldevel.UIGrid.Misc
 {
 }
 

@@ -170,7 +170,7 @@ namespace Daldevel.RemoteDesktopManager
             };
 
             // Every tab uses this same grid name.
-            UIGrid gridAdvanced = new UIGrid("NativeSerialConnectionSettings");
+            UIGrid.UIGrid gridAdvanced = new UIGrid.UIGrid("NativeSerialConnectionSettings");
 
             UIBox gbGeneral = gridAdvanced.CreateBox(UIResources.gbGeneral);
             UIBox gbAdvanced = gridAdvanced.CreateBox(UIResources.gbAdvanced);
@@ -254,7 +254,7 @@ namespace Daldevel.RemoteDesktopManager
                 Label = UIResources.gbGeneral
             };
 
-            UIGrid gridGeneral = new UIGrid("NativeSerialConnectionSettings");
+            UIGrid.UIGrid gridGeneral = new UIGrid.UIGrid("NativeSerialConnectionSettings");
 
             UIBox boxGeneral = gridGeneral.CreateBox(null);
 
@@ -332,7 +332,7 @@ namespace Daldevel.RemoteDesktopManager
                 Label = UIResources.lblKeyboard
             };
 
-            UIGrid gridKeyboard = new UIGrid("NativeSerialConnectionSettings");
+            UIGrid.UIGrid gridKeyboard = new UIGrid.UIGrid("NativeSerialConnectionSettings");
 			UIBox gbKeyboard = gridKeyboard.CreateBox(null);
 
 			gbKeyboard.CreateRow(32)
@@ -383,7 +383,7 @@ namespace Daldevel.RemoteDesktopManager
 				Label = UIResources.lblLogs
 			};
 
-			UIGrid gridLogs = new UIGrid("NativeSerialConnectionSettings");
+			UIGrid.UIGrid gridLogs = new UIGrid.UIGrid("NativeSerialConnectionSettings");
 
 			UIBox gbLogs = gridLogs.CreateBox(null);
 

@@ -252,7 +252,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private void LogConnectionViewed(string message)
         {
-            LogManager.LogConnectionViewed(Connection, message, prompt);
+            LogManager.LogConnectionViewed(Connection, message, prompt, ConnectionLogMessage.PasswordHistoryWasRevealed);
         }
         #endregion
 

@@ -96,7 +96,7 @@ namespace Daldevel.RemoteDesktopManager
                 this.DialogHost.OKButton.Title = UIResources.butCancel;
             }
            
-            this.wlBuySubscription.NavigateUrl = UrlConsts.CLOUD_BUY;
+            this.wlBuySubscription.NavigateUrl = UrlConsts.DALDEVEL_STORE;
             this.wlBuySubscription.Campaign = Kernel.TrackingService.CampaignRDMO;
 
             this.wlMoreInformation.NavigateUrl = "https://remotedesktopmanager.com/Home/compare-editions#rdmof";

@@ -40,7 +40,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// <summary>
 		/// Starts on the local tab, so CurrentTemplate reads the local list until the tab changes.
 		/// </summary>
-		private string selectedTab = Controls.FrmRefactoringSelectTemplate_LocalTemplateTab;
+		private string selectedTab = "FrmRefactoringSelectTemplate_LocalTemplateTab";
 
 		#region Constructors
 
@@ -71,7 +71,7 @@ namespace Daldevel.RemoteDesktopManager
 				DataRow dataRow;
 
 				// Any tab value other than the local tab name is treated as the shared tab.
-				if (selectedTab == Controls.FrmRefactoringSelectTemplate_LocalTemplateTab)
+				if (selectedTab == "FrmRefactoringSelectTemplate_LocalTemplateTab")
 				{
 					dataRow = this.LocalTemplateListModel.CurrentRow;
 				}
@@ -88,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager
 				Guid id;
 				// The ID column is cast to string, so a row whose value is not a string throws
 				// here instead of returning null.
-				if (!Guid.TryParse((string)dataRow[DataStore.CNT_ID], out id))
+				if (!Guid.TryParse((string)dataRow["ID"], out id))
 				{
 					return null;
 				}
@@ -317,7 +317,7 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					// This uses the same tab comparison as CurrentTemplate, so the enabled state
 					// and the returned template always refer to the same list.
-					if (this.selectedTab == Controls.FrmRefactoringSelectTemplate_LocalTemplateTab)
+					if (this.selectedTab == "FrmRefactoringSelectTemplate_LocalTemplateTab")
 					{
 						DialogHost.OKButton.Enabled = this.acLocalTemplates.SelectedObjects.Any();
 					}

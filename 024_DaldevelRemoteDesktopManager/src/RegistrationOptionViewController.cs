@@ -188,7 +188,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// This is the text the bindings show when no data source is available.
         /// </summary>
-        [Export("placeholder")] private string PlaceHolder => Language._Undefined;
+        [Export("placeholder")] private string PlaceHolder => " ";
 
         [Export("selectedDataSource")] private RegistrationOptionModelInternalDataSource SelectedDataSource
         {
@@ -241,7 +241,7 @@ namespace Daldevel.RemoteDesktopManager
                 // imports a data source.
                 _dataSourceRegistrationDataSources = DataSourceManager.DataSources.Where(p => p.Security.IsLicensesSupported).ToList();
             }
-            else if (string.IsNullOrEmpty(RegistrationManager.Serial) || OptionManager.Options.RegistrationName == Language._TrialVersion || RegistrationManager.IsTrial)
+            else if (string.IsNullOrEmpty(RegistrationManager.Serial) || OptionManager.Options.RegistrationName == RegistrationManager.TRIAL_SERIAL || RegistrationManager.IsTrial)
             {
                 Model.Edition = RegistrationOptionModel.RegistrationOptionEdition.EnterpriseTrial;
                 Model.SerialTrial = RegistrationManager.Serial;
@@ -319,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager
                     if (RegistrationManager.TrySetSerialFromUser(targetDataSource.Engine))
                     {
                         // DataSource is new? Add it!
-                        if (OptionManager.Options.DataSources.All(datasource => datasource.ID != targetDataSource.ID))
+                        if (OptionManager.Options.DataSourceList.All(datasource => datasource.ID != targetDataSource.ID))
                         {
                             // Only a data source not yet in the options is cloned before it is
                             // added, so the options get their own instance rather than the one
@@ -332,7 +332,7 @@ namespace Daldevel.RemoteDesktopManager
                             OptionManager.SaveOptions(true);
 
                             ConnectionManager.DataSource = targetDataSource;
-                            SecurityManager.LoadSecurity(targetDataSource);
+                            targetDataSource.Engine.LoadSecurity();
                         }
                         return true;
                     }
@@ -374,7 +374,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (Model.IsEnterpriseTrialEdition)
                 {
-                    name = Language._TrialVersion;
+                    name = RegistrationManager.TRIAL_SERIAL;
                     key = Model.SerialTrial;
                 }
                 else
@@ -384,7 +384,7 @@ namespace Daldevel.RemoteDesktopManager
                         // The trial name is kept as the registration name for trial licences. An
                         // Enterprise registration must carry a real name, so that name is cleared
                         // here and the empty-name prompt below asks for one.
-                        if (Model.Name.ToUpper() == Language._TrialVersion)
+                        if (Model.Name.ToUpper() == RegistrationManager.TRIAL_SERIAL)
                         {
                             Model.Name = string.Empty;
                         }
@@ -710,7 +710,7 @@ namespace Daldevel.RemoteDesktopManager
             public RegistrationOptionModelInternalDataSource()
             {
                 id = Guid.Empty;
-                _name = Language._Undefined;
+                _name = " ";
             }
 
             #endregion

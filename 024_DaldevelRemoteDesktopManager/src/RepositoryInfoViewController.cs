@@ -58,8 +58,8 @@ namespace Daldevel.RemoteDesktopManager
                 this.imagePicker.Mode =  RDMImagePickerMode.Repository;
                 // Both bindings go to the model with an empty options dictionary, so the picker
                 // reads and writes the vault's avatar through key-value coding.
-                this.imagePicker.Bind(new NSString(nameof(RDMImagePicker.Images)), this.Model, $@"Repository.{nameof(this.Model.Repository.Avatar)}", ObjectHelper.NSDictionaryEmpty);
-                this.imagePicker.Bind(new NSString(nameof(RDMImagePicker.SelectedData)), this.Model, nameof(RDMImagePicker.SelectedData), ObjectHelper.NSDictionaryEmpty);
+                this.imagePicker.Bind(new NSString("imageName"), this.Model, $@"Repository.{nameof(this.Model.Repository.ImageName)}", ObjectHelper.NSDictionaryEmpty);
+                this.imagePicker.Bind(new NSString("imageData"), this.Model, $@"Repository.{nameof(this.Model.Repository.ImageBytes)}", ObjectHelper.NSDictionaryEmpty);
                 // The default image is produced through ThreadManager.InvokeAndReturn from the
                 // vault name each time the list is asked for.
                 this.imagePicker.AddDefaultImageList(() => new[] { new RDMImage(ThreadManager.InvokeAndReturn(() => AvatarManager.GetRepositoryLargeImage(this.Model.Name), false, false)) });
@@ -178,7 +178,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (DataSourceManager.DataSource is Business.DataSources.DatabaseConnectionDataSource ds)
                 {
-                    ds.ResetCacheIDSQL();
+                    ds.ResetCredentialCache();
                 }
 
                 LogManager.LogVaultMasterPasswordChanged(this.model.Repository);

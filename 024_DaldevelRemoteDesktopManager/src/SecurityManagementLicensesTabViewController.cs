@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager
             // such check here.
             if (SecurityManager.IsDataSourceExpired)
             {
-                MainForm.ShowOutdatedDatasourceAlert();
+                Kernel.UIService.ShowExpiredSubscriptionMessage();
                 return;
             }
             
@@ -203,7 +203,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            if (A.Dlg.MessageBox(MsgResources.DoYouReallyWantToDeleteThisLicense, false) != System.Windows.Forms.DialogResult.Yes)
+            if (UIManager.ShowYesNoQuestionMessage(MsgResources.DoYouReallyWantToDeleteThisLicense) != System.Windows.Forms.DialogResult.Yes)
             {
                 return;
             }
@@ -248,7 +248,7 @@ namespace Daldevel.RemoteDesktopManager
             switch (saveDataRowResult)
             {
                 case SaveDataRowResult.Error:
-                    A.Dlg.MessageBox(MsgResources.UnableToSaveRepository);
+                    UIManager.ShowErrorMessage(MsgResources.UnableToSaveRepository);
                     return false;
                 case SaveDataRowResult.Add:
                     SecurityManager.LogLicenseAdded(license);

@@ -362,7 +362,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (SecurityManager.IsDataSourceExpired)
             {
-                bool ret = Kernel.UIService.ShowLicenceExpirationWarning();
+                bool ret = Kernel.UIService.ShowExpiredSubscriptionMessage();
                 return;
             }
 

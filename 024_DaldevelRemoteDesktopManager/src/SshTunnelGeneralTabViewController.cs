@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using Client;
 using Client.Controls;
+using Client.Scaffolds;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -455,7 +455,7 @@ namespace Daldevel.RemoteDesktopManager
             // in between, a different template, or null, is exported.
             DialogHelper.ShowSavePanel(ApplicationManager.Descriptor.DefaultFilter, string.Empty, false, false, (path) =>
             {
-                Kernel.ImportExportService.ExportToRDMFile(path, new[] { CurrentTemplate }, true, true);
+                Kernel.ImportExportService.ExportToRDMFile(path, new[] { CurrentTemplate }, new ConnectionExportSettings { IncludeCredentials = true, IncludeAttachments = true });
             }, true);
         }
 

@@ -37,7 +37,7 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public TrpPlayerWindowController(string file) : base(Resources.MenuTrpPlayer)
+        public TrpPlayerWindowController(string file) : base("TrpPlayerWindow")
         {
             _file = file;
         }
@@ -252,7 +252,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 var time = TimeSpan.FromMilliseconds(arg);
                 CurrentTime = GetTimeString(time);
-                ((NSScrollView)_terminal).HorizontalScroller.ScrollPoint(new CoreGraphics.CGPoint(0, 0));
+                _terminal.ScrollPoint(new CoreGraphics.CGPoint(0, 0));
             });
         }
 
@@ -265,7 +265,7 @@ namespace Daldevel.RemoteDesktopManager
                 // Errors from a disconnect we asked for are not shown to the user.
                 if (!_disconnectExpected)
                 {
-                    ErrorMessage.display(string.Format(Properties.MsgResources.AnUnexpectedErrorOccuredErrorCodeX, _terminal.DisconnectionReason));
+                    Managers.UIManager.ShowErrorMessage(string.Format(Properties.MsgResources.AnUnexpectedErrorOccuredErrorCodeX, _terminal.DisconnectionReason));
                 }
             }
 
@@ -332,7 +332,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Adds the vertical scroller width so the widest line fits without horizontal
             // scrolling; only the width is applied below.
-            CoreGraphics.CGSize textSize = new CoreGraphics.CGSize(originalText.Size.Width + ((NSScrollView)_terminal).VerticalScroller.Frame.Width, boxTerminalContainer.Bounds.Height);
+            CoreGraphics.CGSize textSize = new CoreGraphics.CGSize(originalText.Size.Width + NSScroller.GetScrollerWidth(NSControlSize.Regular, NSScrollerStyle.Legacy), boxTerminalContainer.Bounds.Height);
 
             Window.SetFrame(new CoreGraphics.CGRect(Window.Frame.Location, new CoreGraphics.CGSize(textSize.Width, Window.Frame.Height)), true);
 

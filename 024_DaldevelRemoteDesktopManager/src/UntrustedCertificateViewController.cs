@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager
 		[Export("initWithCoder:")]
 		public UntrustedCertificateViewController(NSCoder coder) : base(coder) { }
 
-		public UntrustedCertificateViewController() : base(new Uri(Constants.UntrustedCertificateViewUri).LocalPath, NSBundle.MainBundle) { }
+		public UntrustedCertificateViewController() : base("UntrustedCertificateViewController", NSBundle.MainBundle) { }
 
 		/// <summary>
 		/// A null certificate leaves the pointer at zero, so AwakeFromNib then skips setting the
@@ -209,7 +209,7 @@ namespace Daldevel.RemoteDesktopManager
 				return false;
 			}
 
-			NSNotificationCenter.DefaultCenter.RemoveObserver(this, new NSString(CertificateView.DetailsDisclosedDidChangeNotification), sfCertificateView);
+			NSNotificationCenter.DefaultCenter.RemoveObserver(this, new NSString("CertificateViewDisclosureStateDidChangeNotification"), sfCertificateView);
 
 			return true;
 		}
@@ -221,7 +221,7 @@ namespace Daldevel.RemoteDesktopManager
 			// Registers for the details-disclosure notification from this certificate view only,
 			// calling disclosureStateDidChange; Release removes the same observer, so the two must
 			// stay paired on name, object and observer.
-			NSNotificationCenter.DefaultCenter.AddObserver(this, new ObjCRuntime.Selector("disclosureStateDidChange"), new NSString(CertificateView.DetailsDisclosedDidChangeNotification), sfCertificateView);
+			NSNotificationCenter.DefaultCenter.AddObserver(this, new ObjCRuntime.Selector("disclosureStateDidChange"), new NSString("CertificateViewDisclosureStateDidChangeNotification"), sfCertificateView);
 		}
 	}
 

@@ -24,7 +24,7 @@ namespace Daldevel.RemoteDesktopManager
         public WorkspacesManagerViewController(IntPtr handle) : base(handle) { }
         [Export("initWithCoder:")]
         public WorkspacesManagerViewController(NSCoder coder) : base(coder) { }
-        public WorkspacesManagerViewController() : base(CreateBundleInformation(UIResources.FrmWorkspacesManager), NSBundle.MainBundle)
+        public WorkspacesManagerViewController() : base("WorkspacesManagerViewController", NSBundle.MainBundle)
         {
         }
 

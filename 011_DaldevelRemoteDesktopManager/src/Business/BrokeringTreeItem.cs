@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string DisplayName { get; set; }
 
-        public int ItemType { get; set; }
+        public Daldevel.Server.Managers.Pam.Enums.TreeItemType ItemType { get; set; }
 
         public string Username { get; set; }
 

@@ -135,6 +135,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DocumentationType DocumentationType { get; set; }
 
+        public DocumentationExternalType DocumentationExternalType { get; set; }
+
         public DocumentationVariableSupport DocumentationVariables { get; set; }
 
         [XmlIgnore]

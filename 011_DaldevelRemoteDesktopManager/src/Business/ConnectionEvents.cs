@@ -75,6 +75,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public PortKnock[] AfterDisconnectionPortKnocks { get; set; }
         public int AfterDisconnectionPortKnockInterval { get; set; }
         public int AfterDisconnectionPortKnockVerboseLevel { get; set; }
+        // The IP version the port knocks go out on (the GTK editor's protocol combo).
+        public InternetProtocol AfterDisconnectionPortKnockProtocol { get; set; }
         public bool AfterDisconnectionPowerShellNoExit { get; set; }
         public bool AfterDisconnectionPowerShellResizeWindow { get; set; }
         public bool AfterDisconnectionPowerShellRunIn64Bits { get; set; }
@@ -89,6 +91,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public PortKnock[] BeforeConnectionPortKnocks { get; set; }
         public int BeforeConnectionPortKnockInterval { get; set; }
         public int BeforeConnectionPortKnockVerboseLevel { get; set; }
+        public InternetProtocol BeforeConnectionPortKnockProtocol { get; set; }
         public BeforeConnectionPowerOnMode BeforeConnectionPowerOnMode { get; set; }
         public bool BeforeConnectionPowerShellNoExit { get; set; }
         public bool BeforeConnectionPowerShellResizeWindow { get; set; }

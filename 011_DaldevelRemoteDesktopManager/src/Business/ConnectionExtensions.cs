@@ -200,6 +200,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 			return ConnectionDefinitionManager.IsPamCertificateType(connection, false);
 		}
 
+		/// <summary>
+		/// A folder of the PAM vault (the entries the PAM navigation makes for the accounts' folders), not an
+		/// account.
+		/// </summary>
+		public static bool IsPamGroupType(this Connection connection)
+		{
+			return connection.PAM?.PamType == PamConnectionType.PamPasswordVaultGroup;
+		}
+
 		// The engine's forms the front end calls: the engine only says whose images and readiness
 		// count, as in GetNameFormatted(engine).
 		public static string GetGroupNameFormatted(this Connection connection, ConnectionEngine engine) => connection.GetGroupNameFormatted();

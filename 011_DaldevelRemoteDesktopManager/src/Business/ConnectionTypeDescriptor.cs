@@ -156,6 +156,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual string GetHost(Connection connection) => connection?.Url;
 
+        /// <summary>
+        /// The entry that opens the hypervisor host a virtual machine entry runs on; null for the
+        /// kinds that have none.
+        /// </summary>
+        public virtual Connection GetParentHypervisorHost(Connection connection) => null;
+
         public virtual void SetHost(Connection connection, string host) => connection.Url = host;
 
         public virtual string GetHostFull(Connection connection) => GetHostWithPort(connection);

@@ -26,6 +26,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public override string TypeID => ContactTypeManager.GetTypeID(ConnectionType, SubType);
 
+        /// <summary>Where the add-entry window lists the kind; Undefined unless a kind says.</summary>
+        public ConnectionUniversalCategory UniversalCategory { get; protected set; }
+
         #endregion
 
         #region Methods

@@ -204,7 +204,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>
         /// Reads only the header row; the file is opened again by the import itself.
         /// </summary>
-        private static CsvImportManager.CsvImportMapping[] GetImportMappings(string filename)
+        internal static CsvImportManager.CsvImportMapping[] GetImportMappings(string filename)
         {
             using TextReader textReader = new StreamReader(filename);
             // Uses the current culture but forces a comma delimiter to match the import settings.

@@ -38,6 +38,26 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// Registers this computer with Dashlane for the account (the library keeps the device key through
+        /// DashlaneSecureStorage) and gives that key; empty, with the error shown and logged, when the vault
+        /// can't be opened.
+        /// </summary>
+        public static string GetDeviceID(string username, string password)
+        {
+            try
+            {
+                PasswordManagerAccess.Dashlane.Vault.Open(username, password, new DashlaneUI(), new DashlaneSecureStorage());
+                return OptionManager.Options.DashlaneDeviceUKI;
+            }
+            catch (Exception ex)
+            {
+                UIService.ShowErrorMessage(MsgResources.UnableToAccessTheDashlaneVaultPleaseVerifyYourCredentials);
+                LogManager.LogSilentError(ex);
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
         /// Returns a copy, so later refreshes do not change what callers hold.
         /// </summary>
         public static PasswordManagerAccess.Dashlane.Account[] GetAccountsFromCache()

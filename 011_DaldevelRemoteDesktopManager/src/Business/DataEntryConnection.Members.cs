@@ -178,6 +178,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DataEntryCryptocurrencyType CryptocurrencyType { get; set; }
 
+        /// <summary>
+        /// The wallet's keys: its public address and its encrypted private key.
+        /// </summary>
+        [XmlElement("DIBitkeys")]
+        public DataBitkeys Bitkeys { get; set; }
+
         public bool WebClearCache { get; set; }
 
         public DataEntryConnectionType CommonConnectionType() => this.GetConnectionType();

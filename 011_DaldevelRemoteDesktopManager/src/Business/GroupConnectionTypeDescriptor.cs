@@ -25,7 +25,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             protected set { TypeValue = value; }
         }
 
+        /// <summary>The add-entry window's section for the kind: General unless a kind says.</summary>
+        public virtual GroupCategory Category => GroupCategory.General;
+
         public override ImagePaletteType ImagePaletteType => ImagePaletteType.BlackAndWhite;
+
+        /// <summary>Where the add-entry window lists the kind; Undefined unless a kind says.</summary>
+        public ConnectionUniversalCategory UniversalCategory { get; protected set; }
 
         public override string NameID => NameIDManager.GetNameID(ConnectionType, SubType);
 

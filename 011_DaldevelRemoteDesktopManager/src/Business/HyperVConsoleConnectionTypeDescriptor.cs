@@ -14,5 +14,26 @@ namespace Daldevel.RemoteDesktopManager.Business
             SupportEmbedded = true;
             SupportExternal = true;
         }
+
+        /// <summary>
+        /// A remote desktop entry to the Hyper-V host, with the entry's credentials; null when the
+        /// entry names no host.
+        /// </summary>
+        public override Connection GetParentHypervisorHost(Connection connection)
+        {
+            var hyperV = connection?.HyperV;
+            if (string.IsNullOrEmpty(hyperV?.Host))
+            {
+                return null;
+            }
+
+            var host = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured, true);
+            host.Name = hyperV.Host;
+            host.Url = hyperV.Host;
+            host.RDP.UserName = hyperV.UserName;
+            host.RDP.Domain = hyperV.Domain;
+            host.RDP.Password = hyperV.Password;
+            return host;
+        }
     }
 }

@@ -762,5 +762,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         DefaultEntryAction DefaultVPNAction { get; set; }
         DefaultEntryAction DefaultMacroAction { get; set; }
         DefaultEntryAction DefaultDataEntryAction { get; set; }
+        bool CheckForServerAvailability { get; set; }
     }
 }

@@ -10,5 +10,23 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             SupportEmbedded = true;
         }
+
+        /// <summary>
+        /// Types the entry's commands (Putty.Scripting) into the focused terminal, each followed by Enter when the
+        /// entry asks so, with the entry's delay between the commands.
+        /// </summary>
+        public static void SendCommands(Connection connection)
+        {
+            var putty = connection?.Putty;
+            if (putty?.Scripting == null)
+            {
+                return;
+            }
+
+            foreach (var command in putty.Scripting)
+            {
+                Kernel.SendKeyService.Send(putty.ScriptingEnterAfterCommand ? command + "{ENTER}" : command, 0, putty.ScriptingDelay, connection, false);
+            }
+        }
     }
 }

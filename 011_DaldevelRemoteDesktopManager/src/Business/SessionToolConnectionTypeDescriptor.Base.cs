@@ -23,6 +23,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public MacroScriptToolVisibility DefaultVisibility { get; protected set; }
 
+        /// <summary>Where the add-entry window lists the kind; Undefined unless a kind says.</summary>
+        public ConnectionUniversalCategory UniversalCategory { get; protected set; }
+
         /// <summary>
         /// A kind no longer offered: its entries stay readable but new ones can't be made.
         /// </summary>

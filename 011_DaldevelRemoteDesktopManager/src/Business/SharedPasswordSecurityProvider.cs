@@ -307,6 +307,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// Drops the key SaveKeyData stored for the data source: the keychain service has no removal, so the
+        /// data source's item is emptied, which the passphrase lookup reads as no saved key.
+        /// </summary>
+        public static void DeleteKeyData(IConnectionDataSource dataSource)
+        {
+            Kernel.KeychainService.SaveByteArrayToKeychain(dataSource.ID.ToString(), Kernel.ApplicationService.ApplicationName, Array.Empty<byte>());
+        }
+
+        /// <summary>
         /// Double-checked lock so concurrent callers load and unwrap the keychain entry only once.
         /// </summary>
         private SecureString GetAndStoreSharedPasswordProviderPassphrase(IConnectionDataSource dataSource)

@@ -25,6 +25,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public virtual SyncField[] FieldsToSynchronize => Array.Empty<SyncField>();
 
+        /// <summary>Where the add-entry window lists the kind; Undefined unless a kind says.</summary>
+        public ConnectionUniversalCategory UniversalCategory { get; protected set; }
+
         /// <summary>
         /// Taken from the runtime type, so all instances of one derived class share this ID.
         /// </summary>

@@ -75,6 +75,21 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string SafeSSHGatewayPublicKeyValue { get; set; } = string.Empty;
 
+        /// <summary>The SSH gateway's public key, kept like SmartcardPin: only SafeSSHGatewayPublicKeyValue is serialized.</summary>
+        [XmlIgnore]
+        public string SSHGatewayPublicKeyValue
+        {
+            get => string.IsNullOrEmpty(SafeSSHGatewayPublicKeyValue) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafeSSHGatewayPublicKeyValue, GetCipherKey());
+            set => SafeSSHGatewayPublicKeyValue = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCipherKey());
+        }
+
+        /// <summary>The text that finds the SSH gateway's credential in the private vault.</summary>
+        [DefaultValue("")]
+        public string SSHGatewayPrivateVaultString { get; set; } = string.Empty;
+
+        /// <summary>Whether the tab takes the title the server sets for the terminal window.</summary>
+        public bool UseServerWindowTitle { get; set; }
+
         [DefaultValue("")]
         public string SafePublicKeyValue { get; set; } = string.Empty;
 

@@ -307,6 +307,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(0)]
         public int PingCustomPort { get; set; }
 
+        /// <summary>The HTTP check's (VPNMode.CheckHTTPCode) timeout, and the status it expects (0: none set).</summary>
+        [DefaultValue(0)]
+        public int CheckHTTPCodeTimeout { get; set; }
+
+        [DefaultValue(0)]
+        public int CheckHTTPCodeCustomStatus { get; set; }
+
 
         [DefaultValue("")]
         public string OpenArguments { get; set; }

@@ -4,7 +4,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     using Newtonsoft.Json;
 
     /// <summary>
-    /// Carries the VPN detection and ping options between the dialog and the entry's VPN settings.
+    /// Carries the VPN detection, ping and HTTP check options between the dialog and the entry's VPN settings.
     /// </summary>
     [Serializable]
     public class VPNConnectionAdvancedSettings
@@ -18,6 +18,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PingCustomHost { get; set; }
 
         public int PingCustomPort { get; set; }
+
+        public int CheckHTTPCodeTimeout { get; set; }
+
+        public int CheckHTTPCodeCustomStatus { get; set; }
 
         /// <summary>
         /// A null connection leaves this object unchanged. A non-null connection with a null VPN
@@ -33,10 +37,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.DetectNetworkAdapterName = connection.VPN.DetectNetworkAdapterName;
             this.PingCustomHost = connection.VPN.PingCustomHost;
             this.PingCustomPort = connection.VPN.PingCustomPort;
+            this.CheckHTTPCodeTimeout = connection.VPN.CheckHTTPCodeTimeout;
+            this.CheckHTTPCodeCustomStatus = connection.VPN.CheckHTTPCodeCustomStatus;
         }
 
         /// <summary>
-        /// Overwrites all three VPN fields on the connection, including with null or zero values.
+        /// Overwrites all these VPN fields on the connection, including with null or zero values.
         /// </summary>
         public void SaveToConnection(Connection connection)
         {
@@ -48,6 +54,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             connection.VPN.DetectNetworkAdapterName = this.DetectNetworkAdapterName;
             connection.VPN.PingCustomHost = this.PingCustomHost;
             connection.VPN.PingCustomPort = this.PingCustomPort;
+            connection.VPN.CheckHTTPCodeTimeout = this.CheckHTTPCodeTimeout;
+            connection.VPN.CheckHTTPCodeCustomStatus = this.CheckHTTPCodeCustomStatus;
         }
     }
 }

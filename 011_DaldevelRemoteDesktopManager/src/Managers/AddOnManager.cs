@@ -19,5 +19,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return AddOnService.AddOnName(addOnID);
         }
+
+        /// <summary>
+        /// What is known of the add-on with that id: its name, and whether it ships with the program. Only the
+        /// optional session add-ons (BaseSessionAddOnOptional, not built here) can be marked so, so none is.
+        /// </summary>
+        public static global::RemoteDesktopManager.AddOn.AddOnInfo GetAddOnInfo(System.Guid addOnID)
+        {
+            return new global::RemoteDesktopManager.AddOn.AddOnInfo(addOnID, AddOnName(addOnID.ToString()), false);
+        }
     }
 }

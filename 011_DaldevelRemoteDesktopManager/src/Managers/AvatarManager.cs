@@ -18,6 +18,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The vault's avatar at large size, drawn from its name.
+        /// </summary>
+        public static Image GetRepositoryLargeImage(string name)
+        {
+            return new Image(name, ImageResources.LargeSize);
+        }
+
+        /// <summary>
         /// The user's avatar at small size, drawn from the name: no picture service is asked for the e-mail addresses.
         /// </summary>
         public static Image GetUserSmallImage(string name, string email, string gravatarEmail)

@@ -473,6 +473,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ConnectionType == ConnectionType.PAM && connection.PAM?.PamType == PamConnectionType.Certificate;
         }
 
+        /// <summary>A PAM entry that is the root of the PAM vault.</summary>
+        public static bool IsPamRootType(Connection connection, bool checkForTemplate = false)
+        {
+            return IsPamType(connection, checkForTemplate) && connection.PAM?.PamType == PamConnectionType.PAMRoot;
+        }
+
         public static bool IsDocumentType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;

@@ -290,6 +290,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal bool IsLoaded { get; set; }
 
+        /// <summary>
+        /// True while the engine's entries are being loaded from its data source.
+        /// </summary>
+        public bool Loading { get; internal set; }
+
         internal Connection NullGroupConnection { get; private set; }
 
         public void ClearTemplateCache()

@@ -568,6 +568,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return HasAccess(connection, SecurityRoleRight.EditSecurity);
             }
 
+            public bool CanEditSessionRecordingConfiguration(Connection connection)
+            {
+                return HasAccess(connection, SecurityRoleRight.EditSessionRecordingConfiguration);
+            }
+
             public bool CanExecute(Connection connection)
             {
                 // Entries in the global repository can always be executed, whatever the role

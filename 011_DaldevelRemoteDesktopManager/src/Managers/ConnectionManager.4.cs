@@ -411,7 +411,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var cacheID = engine.GetConnectionCacheID();
             var hasChanged = string.IsNullOrEmpty(cacheID) || cacheID != engine.ConnectionCacheID;
 
-            LoadConnectionsFromDataSource(ref engine, hasChanged);
+            var loadingEngine = engine;
+            loadingEngine.Loading = true;
+            try
+            {
+                LoadConnectionsFromDataSource(ref engine, hasChanged);
+            }
+            finally
+            {
+                loadingEngine.Loading = false;
+            }
 
             if (hasChanged && engine != null)
                 engine.ConnectionCacheID = cacheID;

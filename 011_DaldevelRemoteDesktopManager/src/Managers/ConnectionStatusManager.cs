@@ -252,6 +252,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			return IsDefault(connection.Status);
 		}
 
+		/// <summary>
+		/// Whether the entry waits for an approval, so that its status can't be picked (never for
+		/// administrators and vault owners). None of this version's statuses stands for a pending
+		/// approval, so no entry waits for one.
+		/// </summary>
+		public static bool IsPendingApproval(Connection connection, bool isAdministrator)
+		{
+			return false;
+		}
+
 		public static bool IsDisabled(Connection connection)
 		{
 			if (connection == null || string.IsNullOrEmpty(connection.Status))

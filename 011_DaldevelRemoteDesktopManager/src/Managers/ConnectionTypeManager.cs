@@ -289,5 +289,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return ConnectionTypeService.SupportNoConsole(connectionType, connectionSubType);
         }
 
+        /// <summary>
+        /// The local port the entry's VPN opened for it while it runs (0 when none).
+        /// </summary>
+        internal static int GetDynamicPort(Connection connection)
+        {
+            return connection?.DynamicPort ?? 0;
+        }
+
     }
 }

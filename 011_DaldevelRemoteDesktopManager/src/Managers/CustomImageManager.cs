@@ -24,6 +24,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Deletes the custom image entry from the data source (its global vault's, when it has one).
+        /// </summary>
+        internal static void DeleteImage(Connection connection)
+        {
+            EngineCurrencyManager.DataSourceEngine.DeleteImage(connection);
+        }
+
+        /// <summary>
         /// Large and small images are loaded by separate calls that take the same image name.
         /// </summary>
         internal static Image LoadCustomLargeImage(string imageName)

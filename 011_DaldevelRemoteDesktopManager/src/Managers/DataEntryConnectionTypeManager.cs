@@ -21,6 +21,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return DataEntryConnectionTypeService.CreateConnection(connectionType);
         }
 
+        /// <summary>
+        /// The open mode of the data entry's own default action, matched by name (View, CopyPassword, ViewDashboard,
+        /// Edit); Default, a null entry and the actions no open mode is named after give the default open.
+        /// </summary>
+        internal static OpenConnectionMode GetDefaultAction(Connection connection)
+        {
+            var action = connection?.DataEntry?.DefaultAction ?? DataEntryAction.Default;
+
+            return System.Enum.TryParse(action.ToString(), out OpenConnectionMode mode) ? mode : OpenConnectionMode.Default;
+        }
+
         internal static DataEntryConnectionTypeDescriptor Find(DataEntryConnectionType connectionType, string connectionSubType)
         {
             return DataEntryConnectionTypeService.Find(connectionType, connectionSubType);

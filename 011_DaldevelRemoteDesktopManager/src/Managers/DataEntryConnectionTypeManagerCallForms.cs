@@ -24,6 +24,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal static void TouchCopyOneTimePassword(Connection connection, OpenSessionComment prompt)
                 => DataEntryConnectionTypeManager.TouchCopyCustomData(connection, Properties.UIResources.lblOneTimePassword, prompt);
+
+            /// <summary>
+            /// A new web data entry made from a login template: its name, first URL, mapping and the
+            /// HTML names of the login form's fields; the caller fills and saves it.
+            /// </summary>
+            internal static Connection CreateConnection(DataEntryTemplate template)
+            {
+                var connection = DataEntryConnectionTypeManager.CreateConnection(DataEntryConnectionType.Web);
+                connection.Name = template.Name;
+                connection.DataEntry.Url = template.Urls?.FirstOrDefault() ?? string.Empty;
+                connection.DataEntry.Mapping = template.Mapping;
+                connection.DataEntry.WebUsernameHtmlElementName = template.HtmlUserNameOrID;
+                connection.DataEntry.WebPasswordHtmlElementName = template.HtmlPasswordNameOrID;
+                connection.DataEntry.WebSubmitHtmlElementName = template.HtmlSubmitNameOrID;
+                return connection;
+            }
         }
     }
 }

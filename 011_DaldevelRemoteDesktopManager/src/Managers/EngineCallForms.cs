@@ -415,5 +415,182 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 bool bypassCanCopyPassword = false, CredentialResolveParameters resolveParameters = null, OpenConnectionParameter openConnectionParameters = null)
                 => ConnectionManager.ExtractCredentials(connection, applyCredentials, resolveMode, bypassCanCopyPassword, resolveParameters, openConnectionParameters);
         }
+
+        // Engine-first forms of the calls the front end's views make (the engine, or its data source, goes
+        // where this version's method takes it).
+        extension(DataSourceMessageManager)
+        {
+            public static void DeleteMessage(ConnectionEngine engine, DataSourceMessage message) => DataSourceMessageManager.DeleteMessage(message, engine);
+
+            public static void MarkUnreadMessage(ConnectionEngine engine, DataSourceMessage message) => DataSourceMessageManager.MarkUnreadMessage(message, engine);
+
+            public static void UpdateMessage(ConnectionEngine engine, DataSourceMessage message) => DataSourceMessageManager.UpdateMessage(message, engine);
+        }
+
+        extension(AnalyticsManager)
+        {
+            public static void AddFeatureEvent(ConnectionEngine engine, FeatureType feature, string action = null, string value = null, string detail = null)
+                => AnalyticsManager.AddFeatureEvent(feature, action, value, detail);
+        }
+
+        extension(BackupManager)
+        {
+            public static bool BackupForce(ConnectionEngine engine, bool isManual = true) => BackupManager.BackupForce(engine?.DataSource, isManual);
+
+            public static BackupHistory[] GetBackupHistory(ConnectionEngine engine) => BackupManager.GetBackupHistory(engine?.DataSource);
+        }
+
+        extension(ConnectionManager)
+        {
+            public static Connection CreateConnectionDynamicInstance(ConnectionEngine engine, ConnectionType connectionType, bool useDefaultSettings = false)
+                => ConnectionManager.CreateConnectionDynamicInstance(connectionType, useDefaultSettings, engine);
+
+            public static string ExtractHostName(ConnectionEngine engine, Connection connection, bool applyCredentials) => ConnectionManager.ExtractHostName(connection, applyCredentials, engine);
+
+            /// <summary>
+            /// The credentials resolved in the mode the parameters name.
+            /// </summary>
+            public static global::RemoteDesktopManager.AddOn.CredentialInfo ExtractCredentials(ConnectionEngine engine, Connection connection, bool applyCredentials, CredentialResolveParameters resolveParameters, bool bypassCanCopyPassword = false)
+                => ConnectionManager.ExtractCredentials(connection, applyCredentials, resolveParameters?.CredentialResolveMode ?? CredentialResolveMode.Resolve, bypassCanCopyPassword, resolveParameters);
+        }
+
+        extension(ConnectionOverrideManager)
+        {
+            public static void EditConnectionOverride(ConnectionEngine engine, Connection currentConnection, OverrideMode overrideMode)
+                => ConnectionOverrideManager.EditConnectionOverride(currentConnection, overrideMode, engine);
+
+            public static void RemoveUserOverride(ConnectionEngine engine, Connection currentConnection, OverrideMode mode, bool refreshDashboardAndMainForm = true)
+                => ConnectionOverrideManager.RemoveUserOverride(engine?.DataSource, currentConnection, mode, refreshDashboardAndMainForm);
+        }
+
+        extension(ConnectionTypeManager)
+        {
+            internal static string GetHost(ConnectionEngine engine, Connection connection, bool resolve = false) => ConnectionTypeManager.GetHost(connection, resolve, engine);
+        }
+
+        extension(CredentialTypeManager)
+        {
+            /// <summary>
+            /// Prepares the entry's credential named by the parameters (else the entry's own), for the
+            /// parameters' destination.
+            /// </summary>
+            public static bool PrepareCredentials(ConnectionEngine engine, Connection connection, CredentialResolveParameters resolveParameters, OpenConnectionParameter openConnectionParameters = null, Business.Connectors.Results.CredentialsResult credentialsResult = null)
+                => CredentialTypeManager.PrepareCredentials(connection, resolveParameters?.CredentialConnectionID ?? connection?.CredentialConnectionID,
+                    resolveParameters?.Destination ?? CredentialRepositoryDestination.All, null, CredentialResolveMode.Resolve, resolveParameters, openConnectionParameters, credentialsResult);
+        }
+
+        extension(PrivateKeyManager)
+        {
+            public static DataPrivateKey ResolvePrivateKey(ConnectionEngine engine, Connection connection) => PrivateKeyManager.ResolvePrivateKey(connection);
+        }
+
+        extension(DashboardWidgetManager)
+        {
+            public static global::RemoteDesktopManager.Business.Shared.Dashboard.DashboardWidgetBasicInformation? GetDefaultWidgetBasicInformation(ConnectionEngine engine, string widgetID) => DashboardWidgetManager.GetDefaultWidgetBasicInformation(widgetID, engine);
+        }
+
+        extension(GoogleDriveManager)
+        {
+            public static string ValidateGoogleDriveAccount(ConnectionEngine engine, string clientId, string clientSecret, bool restricted = false)
+                => GoogleDriveManager.ValidateGoogleDriveAccount(clientId, clientSecret, restricted, engine?.DataSource as GoogleDriveConnectionDataSource);
+        }
+
+        extension(HandbookManager)
+        {
+            public static void SaveHandbookPagesToConnection(ConnectionEngine engine, Business.Connections.ConnectionHandbookPage[] handbookPages, Connection connection)
+                => HandbookManager.SaveHandbookPagesToConnection(handbookPages, connection, engine?.DataSource);
+
+            public static Business.Connections.ConnectionHandbookPage[] SearchPages(ConnectionEngine engine, Connection connection, string filter) => HandbookManager.SearchPages(connection, filter, engine);
+        }
+
+        extension(InMemoryFieldManager)
+        {
+            public static bool SetupInMemoryFields(ConnectionEngine engine, Connection connection) => InMemoryFieldManager.SetupInMemoryFields(connection);
+        }
+
+        extension(LogManager)
+        {
+            public static void LogConnectionPasswordSentByEmailWithDaldevelSend(ConnectionEngine engine, Connection connection, string[] recipients = null)
+                => LogManager.LogConnectionPasswordSentByEmailWithDaldevelSend(connection, recipients);
+        }
+
+        extension(PamVaultManager)
+        {
+            public static PamSyncStatus GetSyncStatus(ConnectionEngine engine, Connection connection) => PamVaultManager.GetSyncStatus(connection, engine);
+        }
+
+        extension(RepositoryManager)
+        {
+            public static SaveDataRowResult SaveRepository(ConnectionEngine engine, RepositoryEntity repository) => RepositoryManager.SaveRepository(repository);
+        }
+
+        extension(SessionToolManager)
+        {
+            public static bool PrepareCredentials(ConnectionEngine engine, Connection connection, CredentialResolveParameters resolveParameters)
+                => SessionToolManager.PrepareCredentials(connection, resolveParameters: resolveParameters);
+        }
+
+        extension(TemplateManager)
+        {
+            internal static void ApplySpecificSettingsToTemplate(ConnectionEngine engine, Connection destination, Connection source) => TemplateManager.ApplySpecificSettingsToTemplate(destination, source);
+
+            internal static Connection CreateFromTemplate(ConnectionEngine engine, string id, bool allowEmpty = true) => TemplateManager.CreateFromTemplate(id, allowEmpty, engine: engine);
+        }
+
+        extension(UIManager)
+        {
+            internal static string ShowTextFieldDialog(ConnectionEngine engine, string title, string defaultValue = null, string label = null) => UIManager.ShowTextFieldDialog(title, defaultValue, label);
+        }
+
+        extension(VPNManager)
+        {
+            internal static bool IsLinkableVPN(ConnectionEngine engine, Connection connection) => VPNManager.IsLinkableVPN(connection);
+        }
+
+        extension(Services.ITwoFactorService service)
+        {
+            public bool ValidateDataSourceMode(ConnectionEngine engine, TwoFactorInfo info) => service.ValidateDataSourceMode(info, engine?.DataSource);
+        }
+
+        extension(Services.IUIService uiService)
+        {
+            public int GeneratePort(ConnectionEngine engine, int[] excludedPorts = null) => uiService.GeneratePort(excludedPorts);
+
+            public string SelectHost(ConnectionEngine engine) => uiService.SelectHost();
+
+            public Services.IUserLoginResult ShowLoginUsernamePassword(ConnectionEngine engine, string username = null, string password = null, string title = null, Image icon = null)
+                => uiService.ShowLoginUsernamePassword(username, password, title, icon);
+
+            public PMProToken ShowPMProAccountEditor(ConnectionEngine engine, PMProToken[] tokens, PMProToken currentToken, bool isNew) => uiService.ShowPMProAccountEditor(tokens, currentToken, isNew);
+
+            public Connection ShowSelectEntry(ConnectionEngine engine, Connection[] connections) => uiService.ShowSelectEntry(connections);
+
+            public Connection SelectCredential(ConnectionEngine engine, Connection[] credentialsList) => uiService.SelectCredential(credentialsList);
+
+            public string ShowPasswordGenerator(ConnectionEngine engine, bool withSelectButton) => uiService.ShowPasswordGenerator(withSelectButton);
+
+            public global::Core.ISelectPassPortalEntryResult ShowSelectPassPortalEntry(ConnectionEngine engine, string url, string username, string password, string passphrase, string mfaBypassCode)
+                => uiService.ShowSelectPassPortalEntry(url, username, password, passphrase, mfaBypassCode, null);
+
+            public global::Core.ISelectSecretServerRestEntryResult ShowSelectSecretServerRestEntry(ConnectionEngine engine, Business.SecretServer.ISecretServerReader reader) => uiService.ShowSelectSecretServerRestEntry(reader);
+
+            public string ShowTextFieldDialog(ConnectionEngine engine, string title, string defaultValue = null, string label = null) => uiService.ShowTextFieldDialog(title, defaultValue, label);
+        }
+
+        extension(TemporaryAccessManager)
+        {
+            /// <summary>
+            /// The authorizer of the entry, on the engine of the current data source.
+            /// </summary>
+            public static TemporaryAccessAuthorizer GetTemporaryAccessAuthorizer(Connection connection) => TemporaryAccessManager.GetTemporaryAccessAuthorizer(connection, EngineCurrencyManager.DataSourceEngine);
+        }
+
+        extension(SessionRecordingManager)
+        {
+            /// <summary>
+            /// The entry's recording mode, on the engine of the current data source.
+            /// </summary>
+            public static SessionRecordingMode ResolveSessionRecordingMode(Connection connection) => SessionRecordingManager.ResolveSessionRecordingMode(connection, EngineCurrencyManager.DataSourceEngine);
+        }
     }
 }

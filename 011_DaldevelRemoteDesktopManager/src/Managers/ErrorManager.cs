@@ -31,6 +31,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Opens the help on configuring Kerberos for integrated security. This version holds no
+        /// address of its own for that page, so the knowledge base is opened.
+        /// </summary>
+        internal static void ShowKerberosConfigurationHelpPage()
+        {
+            TrackingManager.OpenUrl(UrlConsts.DALDEVEL_KNOWLEDGE_BASE);
+        }
+
+        /// <summary>
         /// Matching on type T and on the optional messages is done by the service.
         /// </summary>
         internal static bool IsException<T>(this Exception exception, params string[] messages) where T : Exception

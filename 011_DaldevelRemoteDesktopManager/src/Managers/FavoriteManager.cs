@@ -210,6 +210,23 @@ public static class FavoriteManager
         return list.ToArray();
     }
 
+    /// <summary>
+    /// The favorites of GetFavorites, each with the engine it comes from: the private vault's with the
+    /// private vault's engine, the others with the engine asked for.
+    /// </summary>
+    public static ConnectionCollection GetFavoritesEx(ConnectionEngine engine = null, FavoriteView favoriteUI = FavoriteView.Default)
+    {
+        engine ??= EngineCurrencyManager.DataSourceEngine;
+        var privateConnections = PrivateConnectionManager.Connections ?? [];
+        var collection = new ConnectionCollection();
+        foreach (var connection in GetFavorites(favoriteUI, engine))
+        {
+            collection.Add(Array.IndexOf(privateConnections, connection) >= 0 ? PrivateConnectionManager.Engine : engine, connection);
+        }
+
+        return collection;
+    }
+
     public static FavoriteFolderContainer GetFolderContainer()
     {
         return folderContainer;

@@ -1,4 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -50,5 +51,63 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Empty entries are kept unless removeEmptyEntries is true.
         /// </summary>
         internal static string[] SplitGroup(string folder, bool removeEmptyEntries = false) => Kernel.GroupConnectionService.SplitGroup(folder, removeEmptyEntries);
+
+        /// <summary>
+        /// Moves the folders and the entries into targetGroup, as "move to another group" does, or copies them
+        /// there with isCopy (the originals stay, the copies are new entries). A folder keeps its name under the
+        /// target and everything inside it (its sub-folders too) keeps its path below the folder; then each entry
+        /// goes into the target itself. An entry moved with its folder is not moved again; the filter, when given,
+        /// picks the folders' entries that go. The source is the view the selection comes from; its caller
+        /// refreshes it.
+        /// </summary>
+        internal static void MoveConnections(BaseConnectionDataSource dataSource, IConnectionSource source, string targetGroup, Connection[] connections, string[] groups, bool isCopy, System.Func<Connection, bool> filter = null)
+        {
+            targetGroup ??= string.Empty;
+            var moved = new List<Connection>();
+
+            foreach (var group in groups ?? [])
+            {
+                if (string.IsNullOrEmpty(group))
+                {
+                    continue;
+                }
+
+                var name = group.Substring(group.LastIndexOf('\\') + 1);
+                var newGroup = string.IsNullOrEmpty(targetGroup) ? name : targetGroup + "\\" + name;
+                if (newGroup == group)
+                {
+                    continue;
+                }
+
+                foreach (var connection in dataSource.Engine.Connections.Where(c => c.Group == group || (c.Group?.StartsWith(group + "\\") ?? false)).ToArray())
+                {
+                    if (moved.Contains(connection) || (filter != null && !filter(connection)))
+                    {
+                        continue;
+                    }
+
+                    MoveConnection(dataSource, connection, newGroup + connection.Group.Substring(group.Length), isCopy, ConnectionDataSourceDestination.Any);
+                    moved.Add(connection);
+                }
+            }
+
+            foreach (var connection in connections ?? [])
+            {
+                if (connection == null || moved.Contains(connection))
+                {
+                    continue;
+                }
+
+                MoveConnection(dataSource, connection, targetGroup, isCopy, ConnectionDataSourceDestination.None);
+                moved.Add(connection);
+            }
+        }
+
+        private static void MoveConnection(BaseConnectionDataSource dataSource, Connection connection, string group, bool isCopy, ConnectionDataSourceDestination destination)
+        {
+            var target = isCopy ? ConnectionManager.CloneConnection(connection, true) : connection;
+            target.Group = group;
+            ConnectionManager.SaveConnection(dataSource, target, null, destination, true);
+        }
     }
 }

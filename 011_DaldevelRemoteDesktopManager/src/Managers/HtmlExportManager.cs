@@ -28,5 +28,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static string GetRowValueDateAgo(DateTime? dateTime, bool isUtc = false, bool addSuffix = true) => Kernel.HtmlExportService.GetRowValueDateAgo(dateTime, isUtc, addSuffix);
 
         internal static string Export(List<Connection> connections, string exportPath, HtmlExportParameters parameters) => Kernel.HtmlExportService.Export(connections, exportPath, parameters);
+
+        /// <summary>
+        /// The page shown in place of a sealed entry's export: only that the entry is sealed.
+        /// </summary>
+        internal static string Sealed(ConnectionEngine engine, Connection connection, HtmlExportParameters parameters)
+            => "<html><body><p>" + System.Net.WebUtility.HtmlEncode(string.Format(Properties.MsgResources.TheEntryXIsSealed, connection?.Name)) + "</p></body></html>";
     }
 }

@@ -19,6 +19,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return GetSvgImage(svgName, imagePaletteType, SmallSize);
         }
 
+        /// <summary>
+        /// The palette named by a text (a resource's value): the ImagePaletteType of that name, None
+        /// when the text names none.
+        /// </summary>
+        public static Image GetSvgSmallImage(string svgName, string imagePaletteName, ImageEffect effect = ImageEffect.None)
+        {
+            return GetSvgSmallImage(svgName, System.Enum.TryParse(imagePaletteName, out ImagePaletteType imagePaletteType) ? imagePaletteType : ImagePaletteType.None, effect);
+        }
+
         public static Image GetSvgSmallImage(string svgName, Color color)
         {
             return GetSvgImage(svgName, color, SmallSize);

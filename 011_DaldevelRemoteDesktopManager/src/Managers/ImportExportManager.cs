@@ -55,6 +55,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         internal static string Unprotect(string content, string masterKey) => Kernel.ImportExportService.Unprotect(content, masterKey);
 
+        /// <summary>
+        /// The folder dropped files are imported into: the one selected in the main window (empty for the root).
+        /// </summary>
+        internal static string GetCurrentGroupUserChoice() => Kernel.UIService.FrmMain?.CurrentGroup ?? string.Empty;
+
+        /// <summary>
+        /// Imports the entries files and links the RDP files into that folder, without asking.
+        /// </summary>
+        internal static void ImportOrLinkFiles(string[] fileNames, string currentGroup) => Kernel.ImportExportService.ImportOrLinkFiles(fileNames, true, currentGroup);
+
+        internal static void ImportOrLinkFiles(ConnectionEngine engine, string[] fileNames, string currentGroup) => ImportOrLinkFiles(fileNames, currentGroup);
+
         /// <summary>The XML element for a value, as the XML export writes it.</summary>
         public static string GetXmlNode(string name, object value) => ExportXmlManager.GetXmlNode(name, value);
     }

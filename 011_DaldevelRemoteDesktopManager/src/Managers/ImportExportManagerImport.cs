@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 
@@ -19,6 +21,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             /// <summary>The names of the entries whose host is the computer or the IP address.</summary>
             internal static string ExistList(string computer, string ip) => Kernel.ImportExportService.ExistList(computer, ip);
+
+            /// <summary>The current entries whose host (without its port) is the computer or the IP address.</summary>
+            internal static Connection[] ExistConnectionList(string computer, string ip)
+            {
+                var hosts = new[] { computer, ip }.Where(h => !string.IsNullOrEmpty(h)).Select(HostName).ToArray();
+                return (ConnectionManager.Connections ?? new Connection[0])
+                    .Where(c => hosts.Contains(HostName(c.GetHost()), StringComparer.OrdinalIgnoreCase))
+                    .ToArray();
+            }
+        }
+
+        /// <summary>
+        /// The host without a port; an IPv6 address (several colons) as it is.
+        /// </summary>
+        private static string HostName(string host)
+        {
+            var colon = host?.IndexOf(':') ?? -1;
+            return colon > 0 && colon == host.LastIndexOf(':') ? host.Substring(0, colon) : host;
         }
     }
 }

@@ -61,6 +61,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Clears the Keeper vault cache. This version keeps no vault between sign-ins (GetAccounts
+        /// signs in and loads the vault each time), so there is nothing to remove.
+        /// </summary>
+        public static void ClearCache()
+        {
+        }
+
+        /// <summary>
         /// Tells Keeper that the record was opened. A failure is only logged: the credential is
         /// already resolved.
         /// </summary>

@@ -64,6 +64,36 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return GetUserSettings(saveLocation, engine);
         }
 
+        /// <summary>
+        /// Moves the user's accounts to the chosen place (the data source's user settings or the
+        /// local copy on this machine): the accounts held where they are now are copied there, the
+        /// chosen place becomes the global save location, and both copies are saved.
+        /// </summary>
+        public static void MigrateData(MyAccountSettingsSaveLocation saveLocation)
+        {
+            var engine = EngineCurrencyManager.DataSourceEngine;
+            if (engine?.DataSource == null)
+            {
+                return;
+            }
+
+            var userSettings = engine.Context.UserSettings;
+            var from = GetUserSettings(userSettings.GlobalSaveLocation, engine);
+            var to = GetUserSettings(saveLocation, engine);
+            if (!ReferenceEquals(from, to))
+            {
+                foreach (var property in typeof(DataSourceUserSettings).GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
+                {
+                    property.SetValue(to, property.GetValue(from));
+                }
+            }
+
+            userSettings.GlobalSaveLocation = saveLocation;
+            to.GlobalSaveLocation = saveLocation;
+            DataSourceManager.SaveUserSettings(engine);
+            OptionManager.SaveOptionsSensitive();
+        }
+
         private static DataSourceUserSettings GetLocalUserSettings(ConnectionEngine engine)
         {
             string dataSourceID = engine?.DataSource?.ID.ToString();

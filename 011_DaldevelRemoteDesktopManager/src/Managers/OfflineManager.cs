@@ -108,6 +108,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static bool AllowOffline(OfflineMode offlineMode) => EngineCurrencyManager.DataSourceEngine?.AllowOffline(offlineMode) ?? false;
 
+        /// <summary>
+        /// While offline an export reads the local copy, so it is allowed where the offline mode
+        /// gives read access to it.
+        /// </summary>
+        public static bool AllowExport => IsOffline && AllowOffline(OfflineMode.ReadOnly);
+
         public static bool IsOfflineThread => backgroundThreadIDs.Contains(Environment.CurrentManagedThreadId);
 
         public static bool IsOnlineOrWritableOffline => EngineCurrencyManager.DataSourceEngine.IsOnlineOrWritableOffline;

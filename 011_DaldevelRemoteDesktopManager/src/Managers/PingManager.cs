@@ -9,6 +9,43 @@ namespace Daldevel.RemoteDesktopManager.Managers
 	static class PingManager
 	{
         /// <summary>
+        /// The last availability found for each entry, by entry ID.
+        /// </summary>
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<System.Guid, ConnectionIsAvailable> isOnlineResults = new System.Collections.Concurrent.ConcurrentDictionary<System.Guid, ConnectionIsAvailable>();
+
+        /// <summary>
+        /// The views check and show the entries' availability when the option asks for it.
+        /// </summary>
+        internal static bool CheckForServerAvailability => Kernel.OptionService.Options.CheckForServerAvailability;
+
+        /// <summary>
+        /// The entry's availability as last found. The first time an entry is asked for, its host is checked in
+        /// the background (NotChecked until the check ends); an entry with no host to check is Disabled.
+        /// </summary>
+        internal static ConnectionIsAvailable GetIsOnlineResult(ConnectionEngine engine, Connection connection)
+        {
+            if (connection == null)
+            {
+                return ConnectionIsAvailable.Undefined;
+            }
+
+            if (isOnlineResults.TryGetValue(connection.ID, out var result))
+            {
+                return result;
+            }
+
+            if (!Kernel.PingService.CanCheckIsOnline(connection))
+            {
+                return ConnectionIsAvailable.Disabled;
+            }
+
+            var parameters = connection.ToIsOnlineParameter();
+            isOnlineResults[connection.ID] = ConnectionIsAvailable.NotChecked;
+            System.Threading.Tasks.Task.Run(() => isOnlineResults[connection.ID] = IsOnline(parameters) ? ConnectionIsAvailable.Online : ConnectionIsAvailable.Offline);
+            return ConnectionIsAvailable.NotChecked;
+        }
+
+        /// <summary>
         /// showErrorMessage is forwarded unchanged.
         /// </summary>
         internal static string GetHostName(string host, bool showErrorMessage) => Kernel.PingService.GetHostName(host, showErrorMessage);

@@ -14,6 +14,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static class ProtocolHandlerManager
     {
+        /// <summary>
+        /// The hosts of the links a report's page holds: "SessionUrl" carries a command and its entry id in its
+        /// query (the command "Connect" selects the entry), "SessionUrlOpen" the entry and its data source.
+        /// </summary>
+        public const string ProtocolHandlerName = "SessionUrl";
+        public const string ProtocolHandlerNameGateway = "SessionUrlOpen";
+        public const string ProtocolHandlerNameSessionUrl = "SessionUrl";
+        public const string ConnectionCommand = "Connect";
+
         public static string ExtractAccessRequestIDParameter(Uri url)
         {
             return ExtractUrlOpenParameter(url, "accessrequestID");

@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         #region Internal
         internal static bool IsLogged { get { return RDMOService.IsLogged; } }
 
-        internal static bool DisableGoOfflineFromLucidLogin { get { return RDMOService.DisableGoOfflineFromLucidLogin; } }
+        internal static bool DisableGoOfflineFromLucidLogin { get { return RDMOService.DisableGoOfflineFromLucidLogin; } set { RDMOService.DisableGoOfflineFromLucidLogin = value; } }
 
         internal static IRDMOClient WebProxy { get { return RDMOService.WebProxy; } }
 
@@ -52,6 +52,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static bool SendSchemaMessage(string xml, string body = null)
         {
             return RDMOService.SendSchemaMessage(xml, body);
+        }
+
+        /// <summary>
+        /// Applies the licence of the signed-in online account to the application. No licence verifies here
+        /// (RegistrationManager), so none is applied.
+        /// </summary>
+        internal static bool ApplyUserLicense()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// The online check of an enterprise serial with its e-mail. No serial verifies (RegistrationManager), so
+        /// none is found.
+        /// </summary>
+        internal static ValidateLicenseOnlineResult SendRegistrationEnterprise(string serial, string email)
+        {
+            return ValidateLicenseOnlineResult.CouldNotFind;
         }
 
         /// <summary>

@@ -86,6 +86,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// A serial that doesn't verify has already expired: no serial verifies here, so the earliest
         /// date is given whatever the serial.
         /// </summary>
+        /// <summary>
+        /// The product a serial is a key of, to tell the user what was entered; none while the serial does not
+        /// verify, so none here.
+        /// </summary>
+        public static ProductLicense GetProductLicense(string serial)
+        {
+            var license = License.ExtractKey(serial);
+            return license.IsValid ? ProductLicense.Products.FirstOrDefault(p => p.Product == license.ProductName && p.Type == license.ProductType) : null;
+        }
+
+        /// <summary>The days left of the trial, as the registration dialog shows them.</summary>
+        public static string GetTrialRemainingDaysLabel()
+        {
+            return string.Format(MsgResources.YouHaveXDaysLeftToRegister, TrialRemainingDays);
+        }
+
         public static DateTime? GetExpirationDateFromSerial(string serial)
         {
             return DateTime.MinValue;
@@ -104,6 +120,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return date.Value < DateTime.Now ? MsgResources.LicenseIsExpired : date.Value.ToShortDateString();
+        }
+
+        /// <summary>
+        /// The status bar's label of a registered licence (its expiration); there is none while no
+        /// serial verifies, and then false is returned.
+        /// </summary>
+        public static bool GetRegistrationLabel(ConnectionEngine engine, out string text)
+        {
+            text = IsReady(engine) ? GetExpirationLabel() : null;
+            return text != null;
         }
 
         public static string GetLicenseWarningMessage(LicenseWarningType warningType, ConnectionEngine engine = null)
@@ -186,6 +212,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             var license = License.ExtractKey(serial);
             return license.IsValid && (license.IsSite || license.IsCountry || license.IsGlobal);
+        }
+
+        /// <summary>
+        /// A trial is asked for on the product's web site (the trial page): nothing is registered here.
+        /// </summary>
+        public static void RequestTrial()
+        {
+            TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteTrial, TrackingManager.CampaignRegistration);
         }
 
         public static bool IsTrialLicense(string serial)

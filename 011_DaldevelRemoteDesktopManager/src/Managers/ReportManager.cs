@@ -8,6 +8,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
     static class ReportManager
     {
         /// <summary>
+        /// The user picks a report, which is then run (a cancelled choice runs none).
+        /// </summary>
+        internal static void SelectReport(ConnectionEngine engine = null)
+        {
+            Kernel.UIService.ShowSelectReport(engine)?.Execute(false, engine);
+        }
+
+        /// <summary>
         /// Each template property reads from the service on every access.
         /// </summary>
         internal static string ConnectionExpiredEntryReportTemplate => Kernel.ReportService.ConnectionExpiredEntryReportTemplate;

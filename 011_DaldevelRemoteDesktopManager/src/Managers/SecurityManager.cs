@@ -36,6 +36,33 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The names of the security groups of the entry and of the folders above it, each once, joined with the
+        /// separator; empty for a null entry or when none is set.
+        /// </summary>
+        public static string GetSecurityGroupNames(Business.Connection connection, string separator = ", ")
+        {
+            if (connection == null)
+            {
+                return string.Empty;
+            }
+
+            var groupInfos = GroupInfoManager.GetAllGroupInfos();
+            var names = new System.Collections.Generic.List<string>();
+
+            foreach (var item in System.Linq.Enumerable.Prepend(GroupConnectionTypeManager.GetInheritedGroups(connection, true), connection))
+            {
+                var name = GetSecurityGroupName(item.SecurityGroup, groupInfos);
+
+                if (!string.IsNullOrEmpty(name) && !names.Contains(name))
+                {
+                    names.Add(name);
+                }
+            }
+
+            return string.Join(separator, names);
+        }
+
+        /// <summary>
         /// Forwards to the security rules of the engine that loaded the entry, or of the current
         /// data source for a null entry.
         /// </summary>

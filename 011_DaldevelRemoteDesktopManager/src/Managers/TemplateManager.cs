@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 
@@ -103,6 +104,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return TemplateService.GetTemplateName(connection);
         }
 
+        /// <summary>
+        /// The templates on which the current engine's role grants the given right.
+        /// </summary>
+        internal static Connection[] GetTemplatesWithPermission(SecurityRoleRight right)
+        {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
+            return Templates.Where(t => engine?.Role == null || engine.Role.HasAccess(t, right)).ToArray();
+        }
+
         internal static void InitializeTemplateInstance(Connection connection, bool resetId = true)
         {
             TemplateService.InitializeTemplateInstance(connection, resetId);
@@ -128,6 +138,36 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static CredentialMyPrivilegedAccountResolver ResolveMyPrivilegedAccount(ConnectionEngine engine)
         {
             return TemplateService.ResolveMyPrivilegedAccount(engine, null);
+        }
+
+        internal static void ClearMyPersonalCredentials(ConnectionEngine engine)
+        {
+            TemplateService.ClearMyPersonalCredentials(engine);
+        }
+
+        internal static void ClearMyPrivilegedAccount(ConnectionEngine engine)
+        {
+            TemplateService.ClearMyPrivilegedAccount(engine);
+        }
+
+        /// <summary>
+        /// The templates a new entry of this kind can start from: those of its type and sub-type, shared ones and,
+        /// where the data source keeps them, local ones.
+        /// </summary>
+        internal static Connection[] GetAddTemplates(Connection connection, ConnectionEngine engine)
+        {
+            var list = new System.Collections.Generic.List<Connection>();
+            foreach (var template in TemplateService.Templates ?? new SortableBindingList<Connection>())
+            {
+                if (connection != null && template.ConnectionType == connection.ConnectionType
+                    && string.Equals(template.ConnectionSubType ?? string.Empty, connection.ConnectionSubType ?? string.Empty, StringComparison.OrdinalIgnoreCase)
+                    && (!template.LocalTemplate || IsLocalTemplateSupported))
+                {
+                    list.Add(template);
+                }
+            }
+
+            return list.ToArray();
         }
 
         internal static void SaveMyPersonalCredentialTypeTemplate(Connection myPersonalCredentials, ConnectionEngine engine)

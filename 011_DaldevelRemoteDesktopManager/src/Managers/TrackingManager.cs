@@ -33,6 +33,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static string CampaignTaskbar { get { return TrackingService.CampaignTaskbar; } }
 
+        /// <summary>
+        /// The link to open for a campaign: the service tags none (its OpenUrl ignores the campaign), so the URL itself.
+        /// </summary>
+        internal static string CreateUrl(string url, string campaign)
+        {
+            return url;
+        }
+
         internal static void OpenUrl(string url)
         {
             TrackingService.OpenUrl(url);

@@ -7,6 +7,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     internal static class TrayNotifierManager
     {
+        /// <summary>
+        /// Readies the tray notices once the first data source is loaded: a trial is announced then.
+        /// </summary>
+        internal static void Initialize()
+        {
+            if (RegistrationManager.IsTrial)
+            {
+                NotifyTrial();
+            }
+        }
+
         internal static void NotifyTrial()
         {
             TrayNotifierService.NotifyTrial();

@@ -95,6 +95,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static string SelectHost(Core.IWindow window = null) => UIService.SelectHost(window);
 
+        internal static string SelectVariable(SelectVariableParameter parameter) => UIService.SelectVariable(parameter);
+
         internal static void ShowAsteriskMessage(string message, Core.IWindow inWindow = null)
         {
             UIService.ShowAsteriskMessage(message, inWindow);

@@ -529,8 +529,10 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string Title_Mrs => ResourceManager.GetString(nameof(Title_Mrs), Culture);
         public static string Title_Ms => ResourceManager.GetString(nameof(Title_Ms), Culture);
         public static string TwoFactorAuthenticationType_Duo => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_Duo), Culture);
+        public static string TwoFactorAuthenticationType_Email => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_Email), Culture);
         public static string TwoFactorAuthenticationType_GoogleAuthenticator => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_GoogleAuthenticator), Culture);
         public static string TwoFactorAuthenticationType_Radius => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_Radius), Culture);
+        public static string TwoFactorAuthenticationType_Sms => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_Sms), Culture);
         public static string TwoFactorAuthenticationType_VascoSoap => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_VascoSoap), Culture);
         public static string TwoFactorAuthenticationType_Yubikey => ResourceManager.GetString(nameof(TwoFactorAuthenticationType_Yubikey), Culture);
         public static string UpdateAction_RemindMeLater => ResourceManager.GetString(nameof(UpdateAction_RemindMeLater), Culture);

@@ -481,6 +481,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string FrmPMProMyAccountSettings_WizardTitle => ResourceManager.GetString(nameof(FrmPMProMyAccountSettings_WizardTitle), Culture);
         public static string FrmPortGenerator_WizardTitle => ResourceManager.GetString(nameof(FrmPortGenerator_WizardTitle), Culture);
         public static string FrmPrivateKeyPassphrase_WizardTitle => ResourceManager.GetString(nameof(FrmPrivateKeyPassphrase_WizardTitle), Culture);
+        public static string FrmProxyPassword_WizardTitle => ResourceManager.GetString(nameof(FrmProxyPassword_WizardTitle), Culture);
         public static string FrmProfilingViewer_WizardTitle => ResourceManager.GetString(nameof(FrmProfilingViewer_WizardTitle), Culture);
         public static string FrmPromptAuthenticationRequest_WizardTitle => ResourceManager.GetString(nameof(FrmPromptAuthenticationRequest_WizardTitle), Culture);
         public static string FrmPromptCheckOutSettings_WizardTitle => ResourceManager.GetString(nameof(FrmPromptCheckOutSettings_WizardTitle), Culture);
@@ -3413,6 +3414,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string SSHGatewayConfigurationView => ResourceManager.GetString(nameof(SSHGatewayConfigurationView), Culture);
         public static string StrConnecting => ResourceManager.GetString(nameof(StrConnecting), Culture);
         public static string TitleBar => ResourceManager.GetString(nameof(TitleBar), Culture);
+        public static string TitlePutty => ResourceManager.GetString(nameof(TitlePutty), Culture);
         public static string TodoFilter_CurrentUserFartyText => ResourceManager.GetString(nameof(TodoFilter_CurrentUserFartyText), Culture);
         public static string TreeListBoxOptionEditName => ResourceManager.GetString(nameof(TreeListBoxOptionEditName), Culture);
         public static string txtFilterCueBanner => ResourceManager.GetString(nameof(txtFilterCueBanner), Culture);

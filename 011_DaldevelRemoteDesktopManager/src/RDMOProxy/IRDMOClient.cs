@@ -7,6 +7,11 @@ using Cloud.ApiWrapper;
 /// </summary>
 public interface IRDMOClient
 {
+    /// <summary>
+    /// The e-mail of the account last signed in.
+    /// </summary>
+    string Email { get; }
+
     bool IsLogged { get; set; }
 
     CloudWebClient WebClient { get; }

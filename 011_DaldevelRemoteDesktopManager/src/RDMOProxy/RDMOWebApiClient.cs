@@ -34,6 +34,8 @@ namespace Daldevel.RemoteDesktopManager.RDMOProxy
 
         public ICloudDataSource Cloud { get; private set; }
 
+        public string Email { get; private set; }
+
         public string InitialUserName { get; set; }
 
         public bool IsLogged { get; set; }
@@ -228,6 +230,7 @@ namespace Daldevel.RemoteDesktopManager.RDMOProxy
                 if (loginResult != null)
                 {
                     webClient.BearerToken = loginResult.BearerToken;
+                    Email = loginResult.Email;
                     webClient.OnWebException += ex =>
                     {
                         if (webClient == null)

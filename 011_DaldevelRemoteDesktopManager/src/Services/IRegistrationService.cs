@@ -28,6 +28,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool IsEnterpriseEdition { get; }
 
         /// <summary>
+        /// The name of the enterprise edition, as the messages that offer it show it.
+        /// </summary>
+        string EnterpriseLabel { get; }
+
+        /// <summary>
         /// Whether the free edition is registered; no registration verifies here.
         /// </summary>
         bool IsRegisteredFree { get; }

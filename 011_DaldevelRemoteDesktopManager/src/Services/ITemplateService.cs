@@ -92,6 +92,10 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         void SaveMyPersonalCredentialTypeTemplate(Connection myPersonalCredentials, ConnectionEngine engine);
 
+        void ClearMyPersonalCredentials(ConnectionEngine engine);
+
+        void ClearMyPrivilegedAccount(ConnectionEngine engine);
+
         Connection SelectAddEntryTemplate(bool isOpenWithParameter = false);
 
         Connection SelectHostConnectorTemplate(System.Guid[] templatesID, bool allowLocalTemplates);

@@ -2,8 +2,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Gtk;
 using System;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
-using SessionAddOn = RemoteDesktopManager.AddOn.SplitSessionAddOn;
-using VPNAddOn = RemoteDesktopManager.AddOn.SplitVPNAddOn;
 
 namespace Client
 {
@@ -25,15 +23,14 @@ namespace Client
 
             if (connectionAddOnDescriptor != null)
             {
-                // Split add-ons are matched by the type of their Descriptor, other add-ons by
-                // their own type, so the attribute must name whichever of these applies.
+                // Add-ons are matched by their own type, which the attribute must name.
                 predicate = x => x is EditorForAddOnAttribute attribute
-                                && attribute.AddOn == (connectionAddOnDescriptor.SessionAddOn is SessionAddOn sessionAddOn ? sessionAddOn.Descriptor.GetType() : connectionAddOnDescriptor.SessionAddOn.GetType());
+                                && attribute.AddOn == connectionAddOnDescriptor.AddOn?.GetType();
             }
             else if (vpnAddOnDescriptor != null)
             {
                 predicate = x => x is EditorForAddOnAttribute attribute
-                                 && attribute.AddOn == (vpnAddOnDescriptor.AddOn is VPNAddOn vpnAddOn ? vpnAddOn.Descriptor.GetType() : vpnAddOnDescriptor.AddOn.GetType());
+                                 && attribute.AddOn == vpnAddOnDescriptor.AddOn?.GetType();
             }
             else
             {

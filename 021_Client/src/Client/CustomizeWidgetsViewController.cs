@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business.Shared.Dashboard;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
+using RemoteDesktopManager.Business.Shared.Dashboard;
 
 namespace Client
 {

@@ -19,6 +19,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Utils.Http;
+using Client.Interfaces;
 
 namespace Client
 {

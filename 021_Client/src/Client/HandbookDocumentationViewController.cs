@@ -15,6 +15,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Business.Connections;
 
 namespace Client
 {

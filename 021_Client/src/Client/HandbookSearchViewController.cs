@@ -14,6 +14,7 @@ using WebKit;
 using Daldevel.RemoteDesktopManager.Properties;
 using HttpUtility = System.Web.HttpUtility;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Business.Connections;
 
 namespace Client
 {

@@ -16,6 +16,7 @@ using Daldevel.RemoteDesktopManager.RPC;
 using Foundation;
 using ObjCRuntime;
 using DialogResult = System.Windows.Forms.DialogResult;
+using RemoteDesktopManager.AddOn;
 
 namespace Client
 {

@@ -12,6 +12,7 @@ using KeeperSecurity.Authentication.Async;
 using KeeperSecurity.Configuration;
 using KeeperSecurity.Vault;
 using ObjCRuntime;
+using System.Windows.Forms;
 
 namespace Client
 {

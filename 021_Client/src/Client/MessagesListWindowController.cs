@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
 
 namespace Client
 {

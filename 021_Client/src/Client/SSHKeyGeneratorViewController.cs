@@ -493,7 +493,7 @@ namespace Client {
 		private static SshPkcs1Encryption ConvertToPkcs1Encryption(SSHPkcs1EncryptionType type) {
 
 			if (type == SSHPkcs1EncryptionType.Aes128Cbc)
-				return SshPkcs1Encryption.Aes128cbc;
+				return SshPkcs1Encryption.AES_128_CBC;
 			
 			return SshPkcs1Encryption.None;
 		}

@@ -184,7 +184,7 @@ namespace Client
                     break;
 
                 case SSHTerminalSearchType.Wildcard:
-                    result = TextSearchType.Wildcard;
+                    result = TextSearchType.CONTAINS; // the terminal buffer's search has no wildcard kind
                     break;
 
                 case SSHTerminalSearchType.WholeWord:
@@ -192,7 +192,7 @@ namespace Client
                     break;
 
                 case SSHTerminalSearchType.Word:
-                    result = TextSearchType.Word;
+                    result = TextSearchType.CONTAINS; // nor a word kind apart from MATCH (whole word)
                     break;
             }
             return result;

@@ -26,6 +26,14 @@ namespace Client
         /// </summary>
         public static readonly AppKit.BindingOptions defaultBindingOptions = new AppKit.BindingOptions { ContinuouslyUpdatesValue = true };
 
+        /// <summary>
+        /// The name of the nib a view controller loads: the controller's class name.
+        /// </summary>
+        public static string CreateRdmXibName(Type viewControllerType)
+        {
+            return viewControllerType.Name;
+        }
+
         public static NSArray GetAvailableOTPEntries(ConnectionEngine engine)
         {
             var hosts = new List<ConnectionModel>();

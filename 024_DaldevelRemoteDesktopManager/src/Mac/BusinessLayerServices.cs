@@ -178,8 +178,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
 		public string GetSecurityGroupNames(Connection connection)
 		{
-			// The true flag is passed through unchanged to the security manager.
-			return SecurityManager.GetSecurityGroupNames(connection, true);
+			// The groups of the folders above the entry are included.
+			return SecurityManager.GetSecurityGroupNames(connection);
 		}
 
 		public DataTable GetUserGroupInfosForAdministration()

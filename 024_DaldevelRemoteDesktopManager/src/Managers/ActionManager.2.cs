@@ -33,9 +33,7 @@ using Daldevel.Proxy;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.ConnectionTypeAddOn.DaldevelOnlineDrive;
 using Daldevel.RemoteDesktopManager.ConnectionTypeAddOn.ThycoticIISupplementalWebSecretServer;
-using Daldevel.RemoteDesktopManager.DataSource;
 using Tidy;
-using Daldevel.RemoteDesktopManager.DataSource.TeamPass;
 using Daldevel.RemoteDesktopManager.ConnectionTypeAddOn.ThycoticIISupplementalWebDelineaSecretServerOAuth.ViewController;
 using Daldevel.RemoteDesktopManager.ConnectionTypeAddOn.ThycoticIISupplementalWebSecretServerOAuth.ViewController;
 using Daldevel.RemoteDesktopManager.ConnectionTypeAddOn.DaldevelServer.V3.ViewController;
@@ -600,7 +598,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     {
                         return;
                     }
-                    ConnectionService.AddConnection(ConnectionManager.DataSource, cloneConnection, false);
+                    ConnectionManager.AddConnection(ConnectionManager.DataSource, cloneConnection);
 
                     // When offline, the new entry is merged into the offline changes right after
                     // it is added.
@@ -953,7 +951,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The refresh is sent to the main thread through ThreadManager.Invoke.
             ThreadManager.Invoke(() =>
             {
-                Program.MainForm.RefreshAllMgmtVaults();
+                RefreshAllVaults();
             });
         }
     }

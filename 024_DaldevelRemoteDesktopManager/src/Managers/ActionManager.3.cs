@@ -236,7 +236,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         dataSource.Dispose();
                 }
 
-                OptionManager.Options.DataSourceListClear();
+                OptionManager.Options.DataSourceList.Clear();
 
                 BaseConnectionDataSource current = null;
 
@@ -458,7 +458,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             entries.Add(RootConnectionManager.RootConnection);
             entries.AddRange(ConnectionManager.Connections);
 
-            BackupManager.BackupForce(ConnectionManager.DataSource, entries.ToArray(), EngineCurrencyManager.CurrentUIEngine.Stats.EntryCount);
+            BackupManager.BackupForce(ConnectionManager.DataSource);
             UIInteraction.ShowInformation(MsgResources.BackupCreated);
         }
 
@@ -511,7 +511,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     var vc = new SelectEntryViewController();
                     try
                     {
-                        vc.LoadConnectionList(ConnectionManager.Sessions);
+                        vc.LoadConnectionList(EngineCurrencyManager.CurrentUIEngine.Sessions);
 
                         if (vc.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                             return;

@@ -122,25 +122,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return result.ToArray();
         }
 
-        public static void UpdateGroupsTags(ITreeList treeList, string oldValue, string newValue)
-        {
-            var tags = treeList.Nodes[0].AllNodes().Where(p => ((Connection)p.Tag).IsGroup && ((Connection)p.Tag).Tags.SplitWithQuote().Contains(oldValue)).ToArray();
-
-            if (tags != null && tags.Length > 0)
-            {
-                tags.ForEach(p =>
-                {
-                    var conn = (Connection)p.Tag;
-                    var newTags = conn.Tags.SplitWithQuote().ReplaceFirst(oldValue, newValue);
-
-                    conn.Tags = newTags.Select(f => f.QuoteIfNecessary()).JoinWithQuote();
-
-                    PrepareSaveConnection(conn);
-                    conn.MarkAllDirty();
-                });
-            }
-        }
-
         public static void ViewApplicationLog()
         {
             string content = string.Empty;
@@ -179,7 +160,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             if (currentConnection.ConnectionType == ConnectionType.Contact)
             {
-                ConnectContact(currentConnection);
+                ExecuteEntry(currentConnection, OpenConnectionMode.View);
                 return;
             }
 
@@ -368,21 +349,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void OnConnect(Connection connection, OpenConnectionMode modeFromAction)
         {
-        }
-
-        private static Connection[] PrepareBreadcrumbConnections(bool applyFilter, OpenConnectionMode modeFromAction, Connection[] connections)
-        {
-            if (!applyFilter)
-            {
-                return connections;
-            }
-
-            if(modeFromAction == OpenConnectionMode.LinkOpenNewTab)
-            {
-                return connections;
-            }
-
-            return connections.Where(p =>  (p.FolderPath != null || !DataStoreManager.IsLocalPath(p.FolderPath)) || !OptionManager.Options.GetSessionManagerShowPath()).ToArray();
         }
 
         private static Connection[] CloneConnectionsForOpen(Connection[] connections, bool cloneRecording)

@@ -295,7 +295,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return null;
             }
 
-            var res = MainForm.Instance.ShowPrompt(MsgResources.UnableToExecuteAction);
+            var res = MessageBoxService.Show(MsgResources.UnableToExecuteAction) == DialogResult.OK;
             return null;
         }
 
@@ -403,7 +403,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return null;
             }
 
-            bool res = MainForm.Instance.ShowPrompt(MsgResources.UnableToExecuteAction);
+            bool res = MessageBoxService.Show(MsgResources.UnableToExecuteAction) == DialogResult.OK;
             return null;
         }
 

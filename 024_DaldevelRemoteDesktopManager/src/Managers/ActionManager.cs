@@ -245,9 +245,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			AddEntry(source, AddConnectionType.ImportSession);
 		}
 
-		public static void AddLogComment()
+		public static void AddLogComment() => AddLogComment(ConnectionManager.CurrentSource.CurrentConnection);
+
+		public static void AddLogComment(Business.Connection connection)
 		{
-			var connection = ConnectionManager.CurrentSource.CurrentConnection;
 			if (connection == null)
 			{
 				return;
@@ -291,7 +292,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			// returned instead.
 			if (ConnectionManager.DataSource.IsExpired)
 			{
-				return MainWindowController.EnterDataSourceLicense();
+				return global::RemoteDesktopManager.MainWindowController.EnterDataSourceLicense();
 			}
 
 			// The parent is set before the editor is created so the editor works in the parent's
@@ -402,7 +403,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			{
 				// The picker gets credential clones, so the connection that is returned is a clone
 				// and not a stored object.
-				connections = connections.Select(newConnection => newConnection.CloneAsCredential(false)).ToArray();
+				connections = connections.Select(newConnection => newConnection.Clone(false)).ToArray();
 			}
 
 			var controller = new CredentialSelectionViewController();
@@ -485,7 +486,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		{
 			// Entries from external repositories, and entries whose credentials come from the
 			// AllServersId credential, never expose a domain to copy.
-			if (currentConnection == null || (currentConnection.IsExternalRepository || currentConnection.CredentialConnectionID == Daldevel.RemoteDesktopManager.Business.CredentialConnection.AllServersId))
+			if (currentConnection == null || (currentConnection.IsExternalRepository || currentConnection.CredentialConnectionID == Daldevel.RemoteDesktopManager.Business.ConnectionGuid.CredPAM))
 			{
 				return false;
 			}
@@ -563,7 +564,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		public static bool CanCopyPassword(Business.Connection currentConnection)
 		{
-			if (currentConnection == null || (currentConnection.IsExternalRepository || currentConnection.CredentialConnectionID == Daldevel.RemoteDesktopManager.Business.CredentialConnection.AllServersId))
+			if (currentConnection == null || (currentConnection.IsExternalRepository || currentConnection.CredentialConnectionID == Daldevel.RemoteDesktopManager.Business.ConnectionGuid.CredPAM))
 			{
 				return false;
 			}
@@ -659,7 +660,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		public static bool CanCopyUserName(Business.Connection currentConnection)
 		{
-			if (currentConnection == null || (currentConnection.IsExternalRepository || currentConnection.CredentialConnectionID == Daldevel.RemoteDesktopManager.Business.CredentialConnection.AllServersId))
+			if (currentConnection == null || (currentConnection.IsExternalRepository || currentConnection.CredentialConnectionID == Daldevel.RemoteDesktopManager.Business.ConnectionGuid.CredPAM))
 			{
 				return false;
 			}

@@ -481,6 +481,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         }
 
+        /// <summary>
+        /// Readies the main window before a frame is embedded in it: its dashboard tab is created the first time
+        /// (the dashboard itself opens while this runs, so its own opening skips this step); with openDashboard an
+        /// existing dashboard is opened as well.
+        /// </summary>
+        public static void InitializeMainWindow(IMainFormMac form, bool openDashboard)
+        {
+            if (EmbeddedViewManager.FreEmbeddedDashboard == null)
+            {
+                InitializeDashboard(form);
+            }
+            else if (openDashboard)
+            {
+                EmbeddedViewManager.OpenDashboard(form);
+            }
+        }
+
         public static void InitializeDashboard(IMainFormMac form)
         {
             if (form == null)

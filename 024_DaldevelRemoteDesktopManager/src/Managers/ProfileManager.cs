@@ -34,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static ProfilingViewerWindowController Viewer => _viewer;
+        public static ProfilingViewerWindowController Viewer { get => _viewer; set => _viewer = value; }
 
         public static bool Visible
         {

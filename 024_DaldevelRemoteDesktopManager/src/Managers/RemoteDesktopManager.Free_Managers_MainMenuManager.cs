@@ -607,7 +607,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 			// Offline switching has to be allowed for the user mode. Go Offline and Go Online are
 			// never shown together, since IsOffline picks which one applies.
-			bool allowOfflineMode = OfflineManager.AllowOffline(OfflineMode.User);
+			bool allowOfflineMode = OfflineManager.AllowOffline(OfflineMode.AllowOffline);
             MnuGoOffline.Visible = allowOfflineMode && !OfflineManager.IsOffline && ConnectionManager.IsReady;
             MnuGoOffline.Enabled = ConnectionManager.IsReady;
             MnuGoOnline.Visible = allowOfflineMode && OfflineManager.IsOffline;
@@ -2003,7 +2003,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void mnuDiagnostic_Click(object sender, EventArgs e)
         {
-            ApplicationManager.ActiveWindow.ExportWindow();
+            GlobalManager.ShowDiagnostic();
         }
 
         private void mnuDownloads_Click(object sender, EventArgs e)
@@ -2294,7 +2294,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            IFormConnectionContainer result = EmbeddedViewManager.Open(null, infoView, onFocusOnly: false, openMode: OpenConnectionMode.Tab, forceDocked: false, imageSmall: ConnectionManager.DataSource.ImageSmall, smartPosition: true);
+            IFormConnectionContainer result = EmbeddedViewManager.Open(null, infoView, false, OpenConnectionMode.Tab, false, ConnectionManager.DataSource.ImageSmall);
         }
 
         private void mnuMyDefaultCredentials_Click(object sender, EventArgs e)
@@ -2419,7 +2419,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            using (var pleasantPasswordServerSecuritySystemViewController = new PleasantPasswordServerMyAccountSettingsViewController())
+            using (var pleasantPasswordServerSecuritySystemViewController = new PleasantPasswordServerMyAccountSettingsViewController(null))
             {
                 DialogHelper.RunSheetForController(pleasantPasswordServerSecuritySystemViewController);
             }
@@ -2495,13 +2495,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // True is passed when no username is saved yet.
                 if (!ActionManager.RDMOLogin(string.IsNullOrWhiteSpace(OptionManager.Options.DaldevelAccountUsername)))
                 {
-                    var mainWindow = Kernel.UIService.MainWindow;
+                    var mainWindow = Kernel.UIService.FrmMain;
 
                     if (mainWindow != null)
                     {
                         // A failed login shows a warning and returns before the username is
                         // stored.
-                        mainWindow.ShowWarningMessage(Properties.MsgResources.UnableToLoginPleaseVerifyYourInternetConnection);
+                        Kernel.UIService.ShowWarningMessage(Properties.MsgResources.UnableToLoginPleaseVerifyYourInternetConnection);
                     }
 
                     return;

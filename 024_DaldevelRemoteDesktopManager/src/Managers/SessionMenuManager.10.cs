@@ -521,7 +521,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // The credentials are cleared only on an explicit Yes. Cancel and No both leave the
             // connections unchanged.
-            if (UserListener.ShowQuestionCancel(MsgResources.ConfirmResetAllCredential, false) == DialogResult.Yes)
+            if (Kernel.UIService.ShowYesNoCancelMessage(MsgResources.ConfirmResetAllCredential) == DialogResult.Yes)
             {
                 this.BatchEdit(connections, (aConnection) => aConnection.ClearCredential());
             }
@@ -542,7 +542,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             // The passwords are cleared only on an explicit Yes.
-            if (UserListener.ShowQuestionCancel(MsgResources.ConfirmResetPassword, false) == DialogResult.Yes)
+            if (Kernel.UIService.ShowYesNoCancelMessage(MsgResources.ConfirmResetPassword) == DialogResult.Yes)
             {
                 this.BatchEdit(connections, (aConnection) => aConnection.ClearPassword());
             }

@@ -200,7 +200,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             continue;
                         }
 
-                        dataSource.SaveConnection(connection, connection.ParentConnectionId == Guid.Empty ? null : ConnectionManager.FindConnectionByID(connection.ParentConnectionId));
+                        dataSource.SaveConnection(connection);
                     }
                 });
             }
@@ -491,7 +491,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // intact.
             var msg = GetExtendedConfirmationMessage();
 
-            if (UIService.ShowYesNoMessage(msg, false) != DialogResult.Yes)
+            if (UIService.ShowYesNoQuestionMessage(msg) != DialogResult.Yes)
             {
                 return;
             }
@@ -530,9 +530,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         if(!w.Window.IsVisible)
                             continue;
                         
-                        w.UpdateProgress(count++, con.MetaInformation.DisplayName);
+                        w.UpdateProgress(count++, con.Name);
 
-                        ActionManager.DeleteConnection(con, false, false, false, null);
+                        ConnectionManager.DeleteConnection(ConnectionManager.DataSource, con);
                     }
                 });
             }

@@ -53,6 +53,7 @@ namespace RemoteDesktopManager
 		public override string UpdateProgramUrl => string.Empty;
 		public override string UpdateProgramVersion => string.Empty;
 		public override string WebSiteBuy => string.Empty;
+		public override string WebSiteFeatures => string.Empty;
 		public override string WebSiteChangeHistory => string.Empty;
 		public override string WebSiteDownload => string.Empty;
 		public override string WebSiteDownloadFree => string.Empty;
@@ -61,6 +62,10 @@ namespace RemoteDesktopManager
 		public override string WebSiteTranslationContribute => string.Empty;
 		public override string WebSiteTrial => string.Empty;
 		public override string WebSiteWhatsNew => string.Empty;
+		public override string WebSiteAcademy => string.Empty;
+		public override string WebSiteFollowUsBlog => string.Empty;
+		public override string WebSiteHome => string.Empty;
+		public override string WebSiteRequestFeature => string.Empty;
 
 		public override bool IsValidConnectionType(ConnectionType connectionType) => true;
 

@@ -27,6 +27,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         public bool IsEnterpriseEdition => RegistrationManager.IsEnterpriseEdition;
 
+        public string EnterpriseLabel => BusinessResources.ApplicationEdition_Enterprise;
+
         public bool IsRegisteredFree => RegistrationManager.IsRegisteredFree;
 
         public bool IsTrial => RegistrationManager.IsTrial;

@@ -170,6 +170,15 @@ namespace Daldevel.RemoteDesktopManager.Mac
             => MyEntry(ConnectionGuid.CredMyPrivilegedAccount, allowNull, CredentialResolverConnectionType.Default, UIResources.gbMyPrivilegedAccount);
 
         /// <summary>
+        /// Forgets the user's saved personal credentials (the next read makes a blank entry again).
+        /// </summary>
+        public void ClearMyPersonalCredentials(ConnectionEngine engine)
+            => DeleteTemplateFile(MyEntryFileName(ConnectionGuid.CredMyPersonalCredential, engine));
+
+        public void ClearMyPrivilegedAccount(ConnectionEngine engine)
+            => DeleteTemplateFile(MyEntryFileName(ConnectionGuid.CredMyPrivilegedAccount, engine));
+
+        /// <summary>
         /// Opens the type's default template (or a new one) in the entry editor and stores it on OK.
         /// </summary>
         public bool EditDefaultTypeTemplate(string defaultTemplateTypeId, string subTemplateId = null)
@@ -505,6 +514,14 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         private static string MyEntryFileName(string id, ConnectionEngine engine)
             => Path.Combine(FileManager.GetLocalAppDataDataSourceDirectory(engine?.DataSource), id + ExtensionConsts.RDT_EXTENSION);
+
+        private static void DeleteTemplateFile(string fileName)
+        {
+            if (File.Exists(fileName))
+            {
+                File.Delete(fileName);
+            }
+        }
 
         private static Connection LoadTemplateFile(string fileName)
             => File.Exists(fileName) ? SerializationManager.LoadObjectFromFile(fileName, typeof(Connection)) as Connection : null;

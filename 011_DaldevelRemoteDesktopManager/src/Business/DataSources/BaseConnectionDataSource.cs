@@ -3448,6 +3448,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return true;
         }
 
+        /// <summary>
+        /// The OAuth access token the data source signed in with; null for those that sign in without one.
+        /// </summary>
+        public virtual string GetOAuthToken()
+        {
+            return null;
+        }
+
         internal virtual ISecurityProvider CreateDefaultPrivateVaultSecurityProvider(string defaultPassphrase)
         {
             return NoSecurityProvider.Empty;

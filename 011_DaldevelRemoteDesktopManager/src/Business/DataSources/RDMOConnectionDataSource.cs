@@ -37,5 +37,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// signal anything else here.
         /// </summary>
         public override bool? SaveConnection(Connection connection, ConnectionEngine engine = null) => false;
+        /// <summary>
+        /// This kind of data source is no longer supported (IsRemoved), so no subscription key can be applied to
+        /// it: every key is refused.
+        /// </summary>
+        public RDMOApplyLicenseResult ApplyLicense(string subscriptionKey) => RDMOApplyLicenseResult.InvalidSubscriptionKey;
     }
 }

@@ -484,6 +484,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool IsTwoFactorLocked => false;
 
+        /// <summary>
+        /// Asks the server to email the two-factor validation code again.
+        /// </summary>
+        public void SendValidationCode() => Client.SendValidationCode();
+
         public override bool IsUsageProfileSupported => IsSupportedSinceVersion("2023.3.0.0");
 
         public override bool IsVaultAccessRequestSupported => IsSupportedSinceVersion("2023.2.0.0");
@@ -2862,6 +2867,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             // Kept as a SecureString for later user refreshes and the session state.
             this.cachePassword = newPassword.ToSecureString();
+        }
+
+        public override string GetOAuthToken()
+        {
+            return this.TokenStore.GetTokens()?.AccessToken;
         }
 
         public void SetOAuthTokenStore(OAuthTokens oAuthTokens, string oAuthServer, string oAuthUsername)

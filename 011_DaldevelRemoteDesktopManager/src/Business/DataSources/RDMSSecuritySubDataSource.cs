@@ -169,6 +169,14 @@ public class RDMSSecuritySubDataSource : SecuritySubDataSource
     {
     }
 
+    /// <summary>
+    /// The administrator's change of another user's password (IsAdministratorChangePasswordAllowed), on the server.
+    /// </summary>
+    public bool ChangePassword(Guid userID, string newPassword)
+    {
+        return DataSource.Client.ChangeUserPassword(userID, newPassword).Result == SaveResult.Success;
+    }
+
     public override bool DeleteRepository(Guid repositoryId, Guid? newRepositoryID)
     {
         return DataSource.Client.DeleteRepository(repositoryId, newRepositoryID).Result == SaveResult.Success;

@@ -102,6 +102,28 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
         }
     }
 
+    /// <summary>
+    /// The two-factor methods the server lets its users configure.
+    /// </summary>
+    public TwoFactorAuthenticationType[] GetTwoFactorSupportedType()
+    {
+        using (Managers.DebugStopwatchManager.Create(nameof(GetTwoFactorSupportedType), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
+        {
+            return this.ExecuteActionMultipleData(() => WebClient.GetTwoFactorSupportedType());
+        }
+    }
+
+    /// <summary>
+    /// Asks the server to send the signing-in user a new validation code by email.
+    /// </summary>
+    public void SendValidationCode()
+    {
+        using (Managers.DebugStopwatchManager.Create(nameof(SendValidationCode), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))
+        {
+            _ = this.ExecuteAction(() => WebClient.SendValidationCode());
+        }
+    }
+
     public TwoFactorInfo GetTwoFactorInfo(string userSecurityEntityID)
     {
         using (Managers.DebugStopwatchManager.Create(nameof(GetTwoFactorInfo), true, ProfilerLevel.RepositoryContent, prefix: DEBUG_PREFIX))

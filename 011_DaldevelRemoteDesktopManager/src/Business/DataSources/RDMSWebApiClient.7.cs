@@ -72,6 +72,13 @@ public sealed partial class RDMSWebApiClient : IBrarovanPamWebApiClient
         return ExecuteActionResult(() => WebClient.PatchUserProfile(new UserProfilePatchModel { UsageProfile = usageProfile }));
     }
 
+    /// <summary>An administrator sets a user's password (a local or database user of the server).</summary>
+    public BaseResultEntity ChangeUserPassword(Guid userId, string newPassword)
+    {
+        using var sw = DebugStopwatchManager.Create(prefix: DEBUG_PREFIX);
+        return ExecuteActionResult(() => WebClient.ChangeUserPassword(userId, newPassword));
+    }
+
     public BaseResultEntity SaveUser(UserEntity user, SaveUserElement saveElement)
     {
         using var sw = DebugStopwatchManager.Create(prefix: DEBUG_PREFIX);

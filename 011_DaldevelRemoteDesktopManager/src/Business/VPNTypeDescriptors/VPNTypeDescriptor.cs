@@ -43,6 +43,8 @@ public abstract class VPNTypeDescriptor : BaseDescriptor, IImageItem, IConnectio
 
     public bool IsAddOn { get; set; }
     public bool IsDeprecated { get; protected set; }
+    /// <summary>A type that only opens embedded, which the add-entry lists leave out; none is so unless it says.</summary>
+    public bool IsEmbeddedOnly { get; protected init; }
     public bool IsExcludedFromFree { get; set; }
     public bool IsGeneral { get; set; }
     public bool IsIntegratedAddOn { get; set; }

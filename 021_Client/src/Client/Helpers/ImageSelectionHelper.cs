@@ -1,4 +1,5 @@
 using Business = Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
 namespace Client.Helpers;
 
 using System;

@@ -6,7 +6,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
-using DropTargets = Daldevel.RemoteDesktopManager.Managers.DropTargets;
 
 namespace Client.Helpers
 {

@@ -16,8 +16,8 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Utils;
 
 /// <summary>
-/// Fetches release notes once, in the static constructor, and opens the newest page in an embedded
-/// view.
+/// Fetches release notes once, in the static constructor, and opens the newest page in the web
+/// browser.
 /// </summary>
 public static class WhatsNewManager
 {
@@ -87,7 +87,7 @@ public static class WhatsNewManager
     {
         EngineCurrencyManager.AssertNotNull(ref engine);
 
-        // Guard against reentrant opens while an embedded view is being created; reset in finally
+        // Guard against reentrant opens while the page is being opened; reset in finally
         // even on failure.
         if (opening)
         {
@@ -98,7 +98,7 @@ public static class WhatsNewManager
         {
             opening = true;
 
-            EmbeddedViewManager.OpenUrlEmbedded(TrackingManager.CreateUrl(page.Url, TrackingManager.CampaignHelp), UIResources.lblWhatsNew, "WhatsNew", true);
+            WebBrowserManager.OpenExternal(TrackingManager.CreateUrl(page.Url, TrackingManager.CampaignHelp)); // this version has no embedded URL view (as the other copy opens it)
         }
         finally
         {

@@ -499,7 +499,7 @@ namespace Client.Menus
                             connection.IsPrivate = engine.IsPrivate;
 
                             ActionManager.PrepareAddConnection(Source, connection);
-                            if (ActionManager.AddConnection(connection).Result)
+                            if (ActionManager.AddConnection(connection, true))
                             {
                                 Source.NotifyCurrentConnectionListChanged();
                             }
@@ -515,7 +515,7 @@ namespace Client.Menus
 
             // This is reached for types that cannot be children, when children cannot be added, or
             // when the user chose No.
-            if (ActionManager.AddConnection(connection).Result)
+            if (ActionManager.AddConnection(connection, true))
             {
                 Source.NotifyCurrentConnectionListChanged();
             }
@@ -859,7 +859,7 @@ namespace Client.Menus
             mnuClipboardCustomField1.Label = string.IsNullOrEmpty(state.CurrentConnection.MetaInformation.CustomField1Title) ? $"{UIResources.lblCopy} {UIResources.gbCustomField1}" : (UIResources.lblCopy + " " + state.CurrentConnection.MetaInformation.CustomField1Title);
             mnuClipboardCustomField2.Label = string.IsNullOrEmpty(state.CurrentConnection.MetaInformation.CustomField2Title) ? $"{UIResources.lblCopy} {UIResources.gbCustomField2}" : (UIResources.lblCopy + " " + state.CurrentConnection.MetaInformation.CustomField2Title);
             mnuClipboardCustomField3.Label = string.IsNullOrEmpty(state.CurrentConnection.MetaInformation.CustomField3Title) ? $"{UIResources.lblCopy} {UIResources.gbCustomField3}" : (UIResources.lblCopy + " " + state.CurrentConnection.MetaInformation.CustomField3Title);
-            mnuExecute.Visible = state.Connection?.ConnectionType == ConnectionType.MacroScriptTool;
+            mnuExecute.Visible = state.Connection?.ConnectionType == ConnectionType.SessionTool;
             mnuSaveAsTemplate.Label = state.IsGroupSelected ? UIResources.mnuSaveAsTemplateGroup : UIResources.mnuSaveAsTemplate;
 
             // For a sealed focused entry, every action except Unseal is made insensitive. This
@@ -902,8 +902,8 @@ namespace Client.Menus
 
                 var descriptor = ConnectionTypeManager.GetDescriptor(template);
 
-                // Global hot key templates are kept even when their type is excluded.
-                if (descriptor != null && template.ConnectionType != ConnectionType.GlobalHotKey && ConnectionManager.IsExcludedType(descriptor))
+                // Templates of an excluded type are skipped (this version has no global hot key type to keep).
+                if (descriptor != null && ConnectionManager.IsExcludedType(descriptor))
                 {
                     continue;
                 }

@@ -18,8 +18,6 @@ using Exception = System.Exception;
 using Key = Gdk.Key;
 using Window = Gtk.Window;
 
-using AppData = Client.Models.AppData;
-using ClientManager = Daldevel.RemoteDesktopManager.Managers.ClientManager;
 using IOUtils = Daldevel.RemoteDesktopManager.Utils.IOUtils;
 
 namespace Client.Menus

@@ -95,7 +95,7 @@ namespace Client.Scaffolds
                 if (availableDefaultDataSources == null)
                 {
                     var dataSources = new NSMutableArray();
-                    foreach (var d in options.DataSources)
+                    foreach (var d in options.DataSourceList)
                     {
                         // Each entry wraps a Clone() result rather than the options entry itself.
                         dataSources.Add(new DataSourceWrapper(d.Clone()));
@@ -166,7 +166,7 @@ namespace Client.Scaffolds
         public NSArray AvailableOfflineModeEngines => availableOfflineModeEngines ?? (availableOfflineModeEngines = UIHelper.GetEnumValues<OfflineEngineType>(new OfflineEngineType[] { OfflineEngineType.RdpCore11 }));
 
         [Export("availableRDPAuthenticationLevels")]
-        public NSArray AvailableRDPAuthenticationLevels => availableRDPAuthenticationLevels ?? (availableRDPAuthenticationLevels = UIHelper.GetEnumValues<AuthentificationLevel>(new AuthentificationLevel[] { AuthentificationLevel.NoServerAuthentification }));
+        public NSArray AvailableRDPAuthenticationLevels => availableRDPAuthenticationLevels ?? (availableRDPAuthenticationLevels = UIHelper.GetEnumValues<AuthentificationLevel>());
 
         [Export("availableRDPLogOffMacroTypes")]
         public NSArray AvailableRDPLogOffMacroTypes => availableRDPLogOffMacroTypes ?? (availableRDPLogOffMacroTypes = UIHelper.GetEnumValues<RDPLogOffMacroType>(new RDPLogOffMacroType[] { RDPLogOffMacroType.BothApp }));
@@ -179,7 +179,7 @@ namespace Client.Scaffolds
         /// singular key.
         /// </summary>
         [Export("availableScreenSizingMode")]
-        public NSArray AvailableScreenSizingModes => availableScreenSizingModes ?? (availableScreenSizingModes = UIHelper.GetEnumValues<RDPScreenSizingMode>(new RDPScreenSizingMode[] { RDPScreenSizingMode.SmartSizing, RDPScreenSizingMode.Dynamic, RDPScreenSizingMode.RescaleHandling }));
+        public NSArray AvailableScreenSizingModes => availableScreenSizingModes ?? (availableScreenSizingModes = UIHelper.GetEnumValues<RDPScreenSizingMode>(new RDPScreenSizingMode[] { RDPScreenSizingMode.SmartSizing }));
 
         [Export("availableSearchFieldLocation")]
         public NSArray AvailableSearchFieldLocation => availableSearchFieldLocation ?? (availableSearchFieldLocation = UIHelper.GetEnumValues<SearchFieldLocation>());

@@ -172,7 +172,7 @@ namespace Client.Utils
                 {
                     // A MenuButton becomes a submenu built from its popup's children. It gets no
                     // activate handler of its own.
-                    var submenu = MakeMenuFromExistingButtons(menubutton.Popup.Children.Cast<IActionable>(), true);
+                    var submenu = MakeMenuFromExistingButtons(menubutton.Popup.Children.Select(w => (IActionable)w), true);
                     item.Submenu = submenu;
                 }
 

@@ -214,7 +214,7 @@ namespace Client.Views
 
         private void Scanner_OnFoundService(Daldevel.NetworkManagement.NetworkScan.DetectedService service)
         {
-            Connection connection = EmbeddedNetworkScanView.CreateConnectionFromNetworkScan(service);
+            Connection connection = EmbeddedNetworkScanView.CreateConnectionFromNetworkScan(EngineCurrencyManager.CurrentUIEngine, service);
 
             // Scan callbacks can come from another thread, so rows are added through
             // ThreadManager.

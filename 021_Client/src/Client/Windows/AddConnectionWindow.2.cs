@@ -385,7 +385,7 @@ namespace Client.Windows
         /// </summary>
         private static Connection CreateDefaultConnection(ConnectionTypeEntry item)
         {
-            return TemplateManager.CreateDefaultTypeTemplate(item.DefaultTemplateId, item.SubTemplateId) ?? item.Connection;
+            return Kernel.TemplateService.CreateDefaultTypeTemplate(item.DefaultTemplateId, item.SubTemplateId, true, string.Empty) ?? item.Connection;
         }
 
         private TreeIter AddCategory(string text, ItemTypeEnum itemType, string svgName)
@@ -1690,7 +1690,7 @@ namespace Client.Windows
                 return;
             }
 
-            this.SelectListItem(ApplicationManager.IsRemoteDesktopManager ? ConnectionType.Rdp : ConnectionType.DataEntry);
+            this.SelectListItem(ApplicationManager.IsRemoteDesktopManager ? ConnectionType.RDPConfigured : ConnectionType.DataEntry);
         }
 
         /// <summary>

@@ -101,7 +101,7 @@ namespace Client.Windows
 
             // ReOpenLastDatasource takes precedence over PromptDataSourceOnStartUp. With neither
             // set, UseSpecific is selected.
-            WidgetUtils.PopulateLocalized(this.cbOnStartup, value => value == (OptionManager.Options.ReOpenLastDatasource
+            WidgetUtils.PopulateLocalized<DataSourceStartUpType>(this.cbOnStartup, value => value == (OptionManager.Options.ReOpenLastDatasource
                                                      ? DataSourceStartUpType.ReOpenLast
                                                      : OptionManager.Options.PromptDataSourceOnStartUp
                                                      ? DataSourceStartUpType.Prompt

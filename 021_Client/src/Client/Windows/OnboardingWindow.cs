@@ -683,19 +683,19 @@ namespace Client.Windows
         {
             // Finds the first file name not already taken: "Connections.db", then
             // "Connections0.db", "Connections1.db", and so on.
-            var fileName = Path.GetFileNameWithoutExtension("Connections.db");
-            var extenstion = Path.GetExtension("Connections.db");
+            var fileName = System.IO.Path.GetFileNameWithoutExtension("Connections.db");
+            var extenstion = System.IO.Path.GetExtension("Connections.db");
             
             var fileTemp = "Connections.db";
             var i = -1;
-            while (File.Exists(Path.Combine(FileManager.LocalApplicationDirectory, fileTemp)))
+            while (File.Exists(System.IO.Path.Combine(FileManager.LocalApplicationDirectory, fileTemp)))
             {
                 fileTemp = $"{fileName}{(++i)}{extenstion}";
             }
 
             ConnectionDataSource = new SQLiteConnectionDataSource()
             {
-                Database = Path.Combine(FileManager.LocalApplicationDirectory, fileTemp),
+                Database = System.IO.Path.Combine(FileManager.LocalApplicationDirectory, fileTemp),
                 Name = i is -1 or 0 ? UIResources.gbLocalDataSource : string.Join(" ", UIResources.gbLocalDataSource, i)
             };
             isFreeUser = true;

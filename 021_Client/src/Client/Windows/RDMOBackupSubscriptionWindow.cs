@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using Enum=System.Enum;
+using Daldevel.RemoteDesktopManager;
 
 namespace Client.Windows;
 
@@ -47,7 +48,7 @@ public class RDMOBackupSubscriptionWindow : BaseModalDialog
         txtBackupName.Text = ConnectionManager.DataSource.OnlineBackupDataSourceName;
 
         // The predicate marks the LATEST entry as the one selected at first.
-        EnumHelper.PopulateLocalized(cbExportFileVersion, (value) =>
+        EnumHelper.PopulateLocalized<RDMExportVersion>(cbExportFileVersion, (value) =>
         {
             return value == RDMExportVersion.LATEST;
         });
@@ -94,7 +95,7 @@ public class RDMOBackupSubscriptionWindow : BaseModalDialog
     private void OnLogin(object sender, EventArgs args)
     {
         // A failed or cancelled login leaves the controls as they were.
-        if (!RDMOManager.Login(true))
+        if (!RDMOManager.Login(true, false))
             return;
         
         SetControlStates();

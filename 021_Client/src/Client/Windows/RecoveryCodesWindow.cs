@@ -267,9 +267,8 @@ namespace Client.Windows
                 return;
             }
 
-            // The tray tooltip is shown only when the copy succeeds, and the clipboard's own
-            // notice is turned off to avoid a second one.
-            if (ClipboardManager.Copy(recoveryCodeItem.Code, notify: false))
+            // The tray tooltip is shown only when the copy succeeds.
+            if (ClipboardManager.Copy(recoveryCodeItem.Code))
             {
                 TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification,
                     MsgResources.RecoveryCodeWasCopiedInTheClipboard, ImageResources.RibbonCopyPasswordLarge);

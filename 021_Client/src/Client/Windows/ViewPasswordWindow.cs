@@ -201,7 +201,7 @@ namespace Client.Windows
                 // One view record per new non-empty code, not one per tick.
                 if (!string.IsNullOrEmpty(result.Code) && txtOTPCode.Text != result.Code)
                 {
-                    DataEntryConnectionTypeManager.TouchViewPassword(Engine, connection, credentialUserName: credentialInfo?.UserName);
+                    DataEntryConnectionTypeManager.TouchViewPassword(Engine, connection, prompt);
                 }
 
                 txtOTPCode.Text = result.Code;
@@ -291,12 +291,11 @@ namespace Client.Windows
 
         private void OnCopyUsername(object sender, EventArgs args)
         {
-            // Each copy is recorded only on success, with the credential's user name, or null when
-            // there is no CredentialInfo.
+            // Each copy is recorded only on success.
             if (ClipboardManager.Copy(Engine, txtUsername.Text, false, false))
             {
                 TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.UserNameWasCopiedInTheClipboard, ImageResources.GetSvgLargeImage(SvgNames.CopyUserName), true);
-                DataEntryConnectionTypeManager.TouchCopyUserName(Engine, connection, prompt, credentialUserName: credentialInfo?.UserName);
+                DataEntryConnectionTypeManager.TouchCopyUserName(Engine, connection, prompt);
             }
         }
 
@@ -305,7 +304,7 @@ namespace Client.Windows
             if (ClipboardManager.Copy(Engine, txtDomain.Text, false, false))
             {
                 TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.DomainWasCopiedInTheClipboard, ImageResources.GetSvgLargeImage(SvgNames.CopyDomain), true);
-                DataEntryConnectionTypeManager.TouchCopyDomain(Engine, connection, prompt, credentialUserName: credentialInfo?.UserName);
+                DataEntryConnectionTypeManager.TouchCopyDomain(connection, prompt);
             }
         }
 
@@ -314,7 +313,7 @@ namespace Client.Windows
             if (ClipboardManager.Copy(Engine, txtPassword.Password, false, false))
             {
                 TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.PasswordWasCopiedInTheClipboard, ImageResources.GetSvgLargeImage(SvgNames.CopyPassword), true);
-                DataEntryConnectionTypeManager.TouchCopyPassword(Engine, connection, prompt, credentialInfo?.Description, credentialInfo?.UserName);
+                DataEntryConnectionTypeManager.TouchCopyPassword(connection, prompt, credentialInfo?.Description);
             }
         }
 
@@ -323,7 +322,7 @@ namespace Client.Windows
             if (ClipboardManager.Copy(Engine, txtOTPCode.Text, false, false))
             {
                 TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.OneTimePasswordWasCopiedInTheClipboard, ImageResources.GetSvgLargeImage(SvgNames.CopyOTP), true);
-                DataEntryConnectionTypeManager.TouchCopyOneTimePassword(Engine, connection, prompt, credentialUserName: credentialInfo?.UserName);
+                DataEntryConnectionTypeManager.TouchCopyOneTimePassword(Engine, connection, prompt);
             }
         }
 

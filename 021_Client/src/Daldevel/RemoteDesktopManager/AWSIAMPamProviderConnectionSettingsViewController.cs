@@ -1,4 +1,7 @@
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.UIGrid;
 namespace Daldevel.RemoteDesktopManager;
 
 /// <summary>
@@ -39,7 +42,7 @@ public class AWSIAMPamProviderConnectionSettingsViewController : BasePamProvider
             return false;
         }
 
-        if (ConnectionModel.CredentialSourceModeValue?.Value == CredentialSourceMode.Specify)
+        if (ConnectionModel.CredentialSourceModeValue?.Value == (int)CredentialSourceMode.Specify)
         {
             // The secret is only demanded on a new entry, so an existing one can be saved with the
             // field left blank.

@@ -61,7 +61,7 @@ public class ActiveDirectoryConsoleConnectionSettingsViewController : BaseSettin
 
         BindingOptions bindingOption = new BindingOptions { ContinuouslyUpdatesValue = true };
 
-        var grid = new UIGrid(Class.Name);
+        var grid = new UIGrid.UIGrid(Class.Name);
 
         UIBox resourcesBox = grid.CreateBox(false);
 

@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager
 			headerView.Image = ImageResources.GetSvgLargeImage(SvgNames.AddOn);
 			headerView.EmbedUnder(View);
 
-			UIGrid grid = new UIGrid(Class.Name);
+			UIGrid.UIGrid grid = new UIGrid.UIGrid(Class.Name);
 			UIBox mainBox = grid.CreateBox();
 
 			nameInput = new UISearchFieldCell(UIResources.lblName);

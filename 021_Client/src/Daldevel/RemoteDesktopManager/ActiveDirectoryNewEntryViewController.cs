@@ -193,7 +193,7 @@ namespace Daldevel.RemoteDesktopManager
 			headerView.Image = ImageResources.ContactCustomerLarge;
 			headerView.EmbedUnder(View);
 
-			UIGrid grid = new UIGrid(Class.Name);
+			UIGrid.UIGrid grid = new UIGrid.UIGrid(Class.Name);
 			UIBox mainBox = grid.CreateBox();
 
 			nameField = new UITextFieldCell();
@@ -237,7 +237,7 @@ namespace Daldevel.RemoteDesktopManager
 			headerView.Image = ImageResources.ContactCustomerLarge;
 			headerView.EmbedUnder(View);
 
-			UIGrid grid = new UIGrid(Class.Name);
+			UIGrid.UIGrid grid = new UIGrid.UIGrid(Class.Name);
 			UIBox mainBox = grid.CreateBox();
 
 			nameField = new UITextFieldCell();

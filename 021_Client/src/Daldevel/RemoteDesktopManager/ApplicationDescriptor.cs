@@ -50,6 +50,7 @@ namespace Daldevel.RemoteDesktopManager
 		public abstract string UpdateProgramUrl { get; }
 		public abstract string UpdateProgramVersion { get; }
 		public abstract string WebSiteBuy { get; }
+		public abstract string WebSiteFeatures { get; }
 		public abstract string WebSiteChangeHistory { get; }
 		public abstract string WebSiteDownload { get; }
 		public abstract string WebSiteDownloadFree { get; }
@@ -58,6 +59,10 @@ namespace Daldevel.RemoteDesktopManager
 		public abstract string WebSiteTranslationContribute { get; }
 		public abstract string WebSiteTrial { get; }
 		public abstract string WebSiteWhatsNew { get; }
+		public abstract string WebSiteAcademy { get; }
+		public abstract string WebSiteFollowUsBlog { get; }
+		public abstract string WebSiteHome { get; }
+		public abstract string WebSiteRequestFeature { get; }
 		public abstract bool IsValidConnectionType(ConnectionType connectionType);
 		public abstract void SetFileAssociation();
 	}

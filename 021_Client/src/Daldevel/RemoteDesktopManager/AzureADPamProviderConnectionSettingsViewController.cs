@@ -1,4 +1,7 @@
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.UIGrid;
 namespace Daldevel.RemoteDesktopManager;
 
 /// <summary>
@@ -44,7 +47,7 @@ public class AzureADPamProviderConnectionSettingsViewController : BasePamProvide
             return false;
         }
 
-        if (ConnectionModel.CredentialSourceModeValue?.Value == CredentialSourceMode.Specify)
+        if (ConnectionModel.CredentialSourceModeValue?.Value == (int)CredentialSourceMode.Specify)
         {
             // An existing entry may keep its stored secret, so a blank secret is accepted when
             // editing.

@@ -1,6 +1,7 @@
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.UIGrid;
 namespace Daldevel.RemoteDesktopManager;
 
 /// <summary>
@@ -26,7 +27,7 @@ public abstract class BasePamProviderConnectionSettingsViewController : BaseSett
     {
         base.LoadView();
 
-        var uiGrid = new UIGrid(Class.Name ?? nameof(BasePamProviderConnectionSettingsViewController));
+        var uiGrid = new UIGrid.UIGrid(Class.Name ?? nameof(BasePamProviderConnectionSettingsViewController));
 
         var box = uiGrid.CreateBox();
 

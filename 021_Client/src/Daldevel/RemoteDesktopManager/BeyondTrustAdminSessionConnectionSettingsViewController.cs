@@ -33,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager
                 ContinuouslyUpdatesValue = true
             };
             
-            var uiGrid = new UIGrid(Class.Name);
+            var uiGrid = new UIGrid.UIGrid(Class.Name);
 
             var standardBox = uiGrid.CreateBox();
             

@@ -62,7 +62,7 @@ namespace Daldevel.RemoteDesktopManager
 			var binding = new BindingOptions { ContinuouslyUpdatesValue = true };
 			var bindingNegativeTransformer = new BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName };
 
-			var grid = new UIGrid(this.Class.Name);
+			var grid = new UIGrid.UIGrid(this.Class.Name);
 			var box = grid.CreateBox(false);
 
 			// Host

@@ -1,4 +1,7 @@
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.UIGrid;
 namespace Daldevel.RemoteDesktopManager;
 
 /// <summary>
@@ -39,7 +42,7 @@ public class CiscoPamProviderConnectionSettingsViewController : BasePamProviderC
             return false;
         }
 
-        if (ConnectionModel.CredentialSourceModeValue?.Value == CredentialSourceMode.Specify)
+        if (ConnectionModel.CredentialSourceModeValue?.Value == (int)CredentialSourceMode.Specify)
         {
             // A user name is always required in specify mode, but a password only on a new entry,
             // so an existing one can keep its stored password.

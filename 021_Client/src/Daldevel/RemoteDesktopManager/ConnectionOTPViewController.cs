@@ -37,7 +37,7 @@ namespace Daldevel.RemoteDesktopManager
         public override void LoadView()
         {
             // Create the main grid.
-            var _grid = new UIGrid(this.Class.Name);
+            var _grid = new UIGrid.UIGrid(this.Class.Name);
 
             // Create a box.
             var _box = _grid.CreateBox(UIResources.gbOneTimePassword);

@@ -28,7 +28,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			base.LoadView();
 
-			var grid = new UIGrid(this.Class.Name);
+			var grid = new UIGrid.UIGrid(this.Class.Name);
 			var box = grid.CreateBox(false);
 
 			// Cytenia URL

@@ -304,7 +304,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 isCheckout = true;
-                LogManager.LogConnectionViewed(Engine, connection, BusinessResources.ConnectionLogMessage_PasswordViewed, comment);
+                LogManager.LogConnectionViewed(Engine, connection, BusinessResources.ConnectionLogMessage_PasswordViewed, comment, ConnectionLogMessage.MessagePasswordViewed);
             }
 
             showSensitive = !showSensitive;

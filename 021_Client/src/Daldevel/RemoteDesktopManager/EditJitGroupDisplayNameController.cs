@@ -1,5 +1,7 @@
 using Client;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.UIGrid;
 namespace Daldevel.RemoteDesktopManager;
 
 using CoreGraphics;
@@ -35,7 +37,7 @@ public class EditJitGroupDisplayNameController : BaseViewController
 
     private void BuildUIGrid()
     {
-        var uiGrid = new UIGrid(Class.Name ?? nameof(EditJitGroupDisplayNameController));
+        var uiGrid = new UIGrid.UIGrid(Class.Name ?? nameof(EditJitGroupDisplayNameController));
         var box = uiGrid.CreateBox();
 
         // Display Name row

@@ -248,7 +248,7 @@ public class HashiCorpCredentialsSettingsViewController : BaseSettingsViewContro
 	/// Builds the form rows. Every control is disabled when the view is not editable, and fields
 	/// that come from My Account settings are disabled while that option is on.
 	/// </summary>
-	private UIGrid BuildUIGrid()
+	private UIGrid.UIGrid BuildUIGrid()
 	{
 		var bindingOptions = new BindingOptions
 		{
@@ -260,7 +260,7 @@ public class HashiCorpCredentialsSettingsViewController : BaseSettingsViewContro
 			ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName
 		};
 
-		var uiGrid = new UIGrid(this.Class.Name);
+		var uiGrid = new UIGrid.UIGrid(this.Class.Name);
 		var box = uiGrid.CreateBox();
 
 		// Server/URI

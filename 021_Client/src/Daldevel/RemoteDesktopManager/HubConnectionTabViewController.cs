@@ -143,9 +143,9 @@ namespace Daldevel.RemoteDesktopManager
 
 			try
 			{
-				var client = new Daldevel.RemoteDesktopManager.RDMOProxy.RDMOWebApiClient(new Daldevel.RemoteDesktopManager.Managers.RDMOManager.CloudManagerWrapper());
+				var client = new Daldevel.RemoteDesktopManager.RDMOProxy.RDMOWebApiClient(new Daldevel.RemoteDesktopManager.Managers.CloudManager.CloudManagerWrapper());
 
-				client.Login(HubDataSource.UserName, null, true, UIResources.lblApplication, "");
+				client.Login(HubDataSource.UserName, true, UIResources.lblApplication, "");
 
 				// Null when GetHubs returns null. The dialog then shows an empty list.
 				userServices = client.WebClient.GetHubs()?.Data;

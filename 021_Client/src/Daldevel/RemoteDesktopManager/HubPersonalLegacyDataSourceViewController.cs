@@ -49,13 +49,13 @@ namespace Daldevel.RemoteDesktopManager
 
         protected override void LoadTabs()
         {
-            this.AddTab(UIResources.lblGeneral, new HubPersonalConnectionTabViewController(DataSource, true));
+            this.AddTab(UIResources.lblGeneral, new HubPersonalConnectionTabViewController(DataSource));
 
             this.AddTab(StaticResources.VPN, new DataSourceVPNInfoTabViewController(this.Engine, this.DataSource));
             
             if (IsDevelopmentComputer)
             {
-                this.AddTab(UIResources.lblAdvanced, new HubPersonalAdvancedTabViewController(DataSource, true));
+                this.AddTab(UIResources.lblAdvanced, new HubPersonalAdvancedTabViewController(DataSource));
             }
         }
     }

@@ -1,5 +1,8 @@
 using Client;
 using Daldevel.RemoteDesktopManager.Properties;
+using Client.Scaffolds;
+using Daldevel.RemoteDesktopManager.Managers;
+using System.Windows.Forms;
 namespace Daldevel.RemoteDesktopManager;
 
 [Register("NavigationAccountViewController")]

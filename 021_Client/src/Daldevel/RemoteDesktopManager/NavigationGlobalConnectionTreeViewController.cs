@@ -1,4 +1,6 @@
 using Client;
+using Client.Controls;
+using Daldevel.RemoteDesktopManager.Managers;
 namespace Daldevel.RemoteDesktopManager;
 
 /// <summary>

@@ -157,7 +157,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             BindingOptions continuousBinding = new BindingOptions { ContinuouslyUpdatesValue = true };
 
-            var grid = new UIGrid(Class.Name);
+            var grid = new UIGrid.UIGrid(Class.Name);
 
             var box = grid.CreateBox();
 

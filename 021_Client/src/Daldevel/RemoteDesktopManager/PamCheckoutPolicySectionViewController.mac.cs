@@ -40,7 +40,7 @@ namespace Daldevel.RemoteDesktopManager
         /// stored time counts as custom.
         /// </summary>
         private PamCheckoutPolicy? defaultCheckoutPolicy;
-        private UIGrid? grid;
+        private UIGrid.UIGrid? grid;
         private UIPopUpButtonCell? includeAdminsPopup;
         private UIPopUpButtonCell? includePamAdminsPopup;
         private UINumFieldCell? maxCheckoutTimeField;
@@ -94,7 +94,7 @@ namespace Daldevel.RemoteDesktopManager
             defaultCheckoutPolicy = Engine.DataSource.Pam.GetPamSystemConfiguration().GetResolvedValues().ToPamCheckoutPolicy();
             supportedProperties = Engine.DataSource.Pam.GetPamCheckoutPolicySupportedProperties();
 
-            grid = new UIGrid(Class.Name ?? nameof(PamCheckoutPolicySectionViewController));
+            grid = new UIGrid.UIGrid(Class.Name ?? nameof(PamCheckoutPolicySectionViewController));
             UIBox box = grid.CreateBox();
 
             // Checkout Policy Mode

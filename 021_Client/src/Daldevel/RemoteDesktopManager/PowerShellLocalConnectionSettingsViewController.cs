@@ -60,7 +60,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.LoadView();
 
-            var grid = new UIGrid(Class.Name);
+            var grid = new UIGrid.UIGrid(Class.Name);
             var box = grid.CreateBox();
 
             // Seed the choice from the saved connection before the pop-up is bound to

@@ -10,6 +10,7 @@ using Daldevel.UIGrid;
 using Daldevel.Utils;
 using Newtonsoft.Json;
 using Client;
+using System.Windows.Forms;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -384,7 +385,7 @@ namespace Daldevel.RemoteDesktopManager
 				ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName
 			};
 
-			UIGrid grid = new(Class.Name);
+			UIGrid.UIGrid grid = new(Class.Name);
 			UIBox box = grid.CreateBox(false);
 
 			if (checkOutInformation != null && checkOutInformation.CheckoutApprovalMode != PamCheckoutApprovalMode.NoApproval && !isForGrantCheckout)

@@ -245,8 +245,7 @@ namespace Daldevel.RemoteDesktopManager
             TwoFactorType = _twoFactorInfo.AuthenticationType.ToString();
 
             EmailTwoFactorSent = string.Format(UIResources.lblEmailTwoFactorSent, _twoFactorInfo.AccountName);
-            // TeamsEmail counts as email, so it shows the resend option as well.
-            IsEmailAuthenticationType = _twoFactorInfo.AuthenticationType == TwoFactorAuthenticationType.Email || _twoFactorInfo.AuthenticationType == TwoFactorAuthenticationType.TeamsEmail;
+            IsEmailAuthenticationType = _twoFactorInfo.AuthenticationType == TwoFactorAuthenticationType.Email;
             IsDuo = _twoFactorInfo.AuthenticationType == TwoFactorAuthenticationType.Duo;
         }
 
@@ -285,8 +284,7 @@ namespace Daldevel.RemoteDesktopManager
             if (string.IsNullOrEmpty(twoFactorInfo.AccountName))
                 return;
 
-            if (twoFactorInfo.AuthenticationType != TwoFactorAuthenticationType.Email &&
-                twoFactorInfo.AuthenticationType != TwoFactorAuthenticationType.TeamsEmail)
+            if (twoFactorInfo.AuthenticationType != TwoFactorAuthenticationType.Email)
             {
                 return;
             }

@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Left null when there is no header, in which case EmbedUnder receives a null anchor
             // for the grid.
-            UIGrid uiGrid = null;
+            UIGrid.UIGrid uiGrid = null;
 
             HeaderView headerView = null;
             if (!noHeader)
@@ -162,9 +162,9 @@ namespace Daldevel.RemoteDesktopManager
         /// All sections share the one box created for screen size, so the rows stack in the order
         /// they are created here.
         /// </summary>
-        private UIGrid BuildUIGrid()
+        private UIGrid.UIGrid BuildUIGrid()
         {
-            var uigrid = new UIGrid(Class.Name);
+            var uigrid = new UIGrid.UIGrid(Class.Name);
 
             //======================================================================================================
             // Screen Size

@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager
 			// than flipping after the first change.
 			GatewayEnabled = !BatchEdit || EditGatewayInBatch;
 
-			UIGrid grid = new UIGrid(Class.Name);
+			UIGrid.UIGrid grid = new UIGrid.UIGrid(Class.Name);
 			
 			// The opt-in checkbox exists only in batch edit; without it gatewayEnabled stays true
 			// because BatchEdit is false.

@@ -193,7 +193,7 @@ namespace Daldevel.RemoteDesktopManager
 			
 			// The settings are filled in by the dialog and applied only after the schema upgrade
 			// succeeds.
-			var tmp = new CreateDatabaseSettings();
+			var tmp = new Client.Scaffolds.CreateDatabaseSettings();
 			var dlgconfig = new CreateDatabaseViewController(tmp);
 
 			if (dlgconfig.ShowDialog() == DialogResult.Cancel)
@@ -246,7 +246,7 @@ namespace Daldevel.RemoteDesktopManager
 					// shown here.
 					if (tmpdata.Upgrader.Upgrade())
 					{
-						tmpdata.ApplyCreateDatabaseSettings(tmp, tmpdata.SqlServerConnectionString);
+						tmpdata.ApplyCreateDatabaseSettings(DataSource.Engine, tmp, tmpdata.SqlServerConnectionString);
 
 						Kernel.UIService.ShowMessage(MsgResources.DatabaseCreationSuccessful);
 					}

@@ -38,7 +38,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			base.LoadView();
 
-			UIGrid grid = new UIGrid(Class.Name);
+			UIGrid.UIGrid grid = new UIGrid.UIGrid(Class.Name);
 			UIBox scriptModeBox = grid.CreateBox(false);
 
 			UICheckBoxCell includeSharedVaultEntriesCell = new UICheckBoxCell(UIResources.lblIncludeSharedVaultEntries, BaseWidth);

@@ -17,6 +17,7 @@ using Daldevel.Utils;
 using Action = System.Action;
 using NSPopUpButton = AppKit.NSPopUpButton;
 using Scaffolds = Client.Scaffolds;
+using RemoteDesktopManager.Business.Shared.Ticketing;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -287,7 +288,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (this.acTickets.SelectedObjects.FirstOrDefault() is TicketingServiceTicketItem item)
             {
-                UIGrid container = new UIGrid(Class.Name);
+                UIGrid.UIGrid container = new UIGrid.UIGrid(Class.Name);
 
                 // Create Ticket Generic Information Section
                 {

@@ -33,7 +33,7 @@ public class SplashtopAddOnConnectionSettingsViewController : BaseSettingsViewCo
 
         BindingOptions bindingOption = new BindingOptions { ContinuouslyUpdatesValue = true };
 
-        var grid = new UIGrid(this.Class.Name);
+        var grid = new UIGrid.UIGrid(this.Class.Name);
 
         UIBox resourcesBox = grid.CreateBox(false);
 

@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager
 			// One options object for both text fields, so each keystroke updates the model without
 			// waiting for focus to leave.
 			var bindingOption = new BindingOptions { ContinuouslyUpdatesValue = true };
-			UIGrid grid = new UIGrid(Class.Name);
+			UIGrid.UIGrid grid = new UIGrid.UIGrid(Class.Name);
 			UIBox box = grid.CreateBox(false);
 
 			var cellAccount = new UITextFieldCell(TEXT_FIELD_WIDTH);

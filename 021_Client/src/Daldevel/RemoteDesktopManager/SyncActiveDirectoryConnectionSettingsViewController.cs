@@ -18,6 +18,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Foundation;
 using Core.Objects;
+using Daldevel.RemoteDesktopManager.Business.Synchronizers;
 
 namespace Daldevel.RemoteDesktopManager {
     [EditorForTypeDescriptor(typeof(ActiveDirectorySyncDescriptor))]

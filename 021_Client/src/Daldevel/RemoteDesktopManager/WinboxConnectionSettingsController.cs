@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager
             // this entry's add-on data.
             this.ConfigurationModel = new WinboxConfigurationModel(ConnectionModel.Connection.AddOn);
             
-            var uiGrid = new UIGrid(Class.Name);
+            var uiGrid = new UIGrid.UIGrid(Class.Name);
             
             var standardBox = uiGrid.CreateBox();
 

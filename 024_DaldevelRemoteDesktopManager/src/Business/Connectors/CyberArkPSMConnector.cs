@@ -4,6 +4,7 @@ using System.Diagnostics;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {

@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using RemoteDesktopManager.AddOn;
+using Daldevel.RemoteDesktopManager.Business.Recording;
 
 namespace RemoteDesktopManager.Free
 {

@@ -59,6 +59,7 @@ namespace Daldevel.Cloud.ApiWrapper
         public SaveInfoEntity DeleteBackup(string dataSourceName) => Call<SaveInfoEntity>(nameof(DeleteBackup), new { dataSourceName });
         public SaveInfoEntity DeleteBackupHistory(string dataSourceName, int historyId) => Call<SaveInfoEntity>(nameof(DeleteBackupHistory), new { dataSourceName, historyId });
         public InfoDataEntity<AccountInfoEntity> GetAccountInfo() => Call<InfoDataEntity<AccountInfoEntity>>(nameof(GetAccountInfo), null);
+        public InfoMultipleDataEntity<Models.UserService> GetHubs() => Call<InfoMultipleDataEntity<Models.UserService>>(nameof(GetHubs), null);
         public InfoMultipleDataEntity<string> GetBackupDataSources() => Call<InfoMultipleDataEntity<string>>(nameof(GetBackupDataSources), null);
         public InfoMultipleDataEntity<RDMOBackupHistory> GetBackupHistory(string dataSourceName) => Call<InfoMultipleDataEntity<RDMOBackupHistory>>(nameof(GetBackupHistory), new { dataSourceName });
         public InfoDataEntity<string> GetDriveConnectionsFileUrl(string fileName) => Call<InfoDataEntity<string>>(nameof(GetDriveConnectionsFileUrl), new { fileName });

@@ -217,6 +217,8 @@ namespace Daldevel.Server.ApiWrapper
         public InfoDataEntity<DataSourceSettings> GetDataSourceSettings(bool includeSensitive) => Call<InfoDataEntity<DataSourceSettings>>(nameof(GetDataSourceSettings), new { includeSensitive });
         public InfoDataEntity<string> GetEmbeddedAttachment(string connectionID, string privateAttachmentType, bool offlineCacheSync) => Call<InfoDataEntity<string>>(nameof(GetEmbeddedAttachment), new { connectionID, privateAttachmentType, offlineCacheSync });
         public InfoDataEntity<TwoFactorInfo> GetEncrypted2FAInfo(Guid userSecurityEntityID) => Call<InfoDataEntity<TwoFactorInfo>>(nameof(GetEncrypted2FAInfo), new { userSecurityEntityID });
+        public InfoMultipleDataEntity<TwoFactorAuthenticationType> GetTwoFactorSupportedType() => Call<InfoMultipleDataEntity<TwoFactorAuthenticationType>>(nameof(GetTwoFactorSupportedType), null);
+        public BaseResultEntity SendValidationCode() => Call<BaseResultEntity>(nameof(SendValidationCode), null);
         public InfoDataEntity<ConnectionInfoEntity> GetEntrySensitive(Guid entryId) => Call<InfoDataEntity<ConnectionInfoEntity>>(nameof(GetEntrySensitive), new { entryId });
         public InfoDataEntity<Gateway> GetGateway(Guid gatewayId) => Call<InfoDataEntity<Gateway>>(nameof(GetGateway), new { gatewayId });
         public InfoMultipleDataEntity<string> GetGroupNames() => Call<InfoMultipleDataEntity<string>>(nameof(GetGroupNames), null);
@@ -301,6 +303,7 @@ namespace Daldevel.Server.ApiWrapper
         public BaseResultEntity SaveRepositoryRoles(Guid repositoryId, RepositoryAssignmentEntity[] rolesAssigment) => Call<BaseResultEntity>(nameof(SaveRepositoryRoles), new { repositoryId, rolesAssigment });
         public BaseResultEntity SaveRepositoryUsers(Guid repositoryId, RepositoryAssignmentEntity[] usersAssigment) => Call<BaseResultEntity>(nameof(SaveRepositoryUsers), new { repositoryId, usersAssigment });
         public BaseResultEntity SaveTodo(TodoEntity todo) => Call<BaseResultEntity>(nameof(SaveTodo), new { todo });
+        public BaseResultEntity ChangeUserPassword(Guid userId, string newPassword) => Call<BaseResultEntity>(nameof(ChangeUserPassword), new { userId, newPassword });
         public BaseResultEntity SaveUser(UserEntity user, SaveUserElement saveElement) => Call<BaseResultEntity>(nameof(SaveUser), new { user, saveElement });
         public BaseResultEntity SaveUserRoamingSetting(UserRoamingSettingModel roamingSetting) => Call<BaseResultEntity>(nameof(SaveUserRoamingSetting), new { roamingSetting });
         public BaseResultEntity SaveUserSettings(string xml) => Call<BaseResultEntity>(nameof(SaveUserSettings), new { xml });

@@ -10,7 +10,6 @@ using Gtk;
 using System;
 using System.Collections.Generic;
 using Action = System.Action;
-using ClientManager = Daldevel.RemoteDesktopManager.Managers.ClientManager;
 using Menu = Gtk.Menu;
 using MenuItem = Gtk.MenuItem;
 using ActionButton = Client.Views.Controls.ActionButton;

@@ -93,7 +93,7 @@ namespace Client.Views.BatchEditViews
 
                 if (this.isDataEntry && this.cbDefaultAction.GetActiveIter(out var data_iter))
                 {
-                    connectionToSave.DataEntry.DefaultAction = (DefaultEntryAction)this.cbDefaultAction.Model.GetValue(data_iter, BatchEditConnectionAdvancedSettingsView.COMBOBOX_COLUMN_VALUE);
+                    connectionToSave.DataEntry.DefaultAction = (DataEntryAction)this.cbDefaultAction.Model.GetValue(data_iter, BatchEditConnectionAdvancedSettingsView.COMBOBOX_COLUMN_VALUE);
                 }
 
                 if (this.isCredentialEntry && this.cbDefaultAction.GetActiveIter(out var credential_iter))
@@ -156,9 +156,10 @@ namespace Client.Views.BatchEditViews
                     }
                 }
 
-                this.cbDefaultAction.PopulateLocalized<DefaultEntryAction>(
-                    value => value == this.Connection.DataEntry.DefaultAction,
-                    actions.ToArray());
+                // The entry's default action is one of this version's data entry actions
+                // (DataEntryAction), which the list above (another version's actions) doesn't name.
+                this.cbDefaultAction.PopulateLocalized<DataEntryAction>(
+                    value => value == this.Connection.DataEntry.DefaultAction);
 
                 this.cbUsernameFormat.SelectValue<ConnectionUserNameFormat>(value => value == this.Connection.UserNameFormat);
             }

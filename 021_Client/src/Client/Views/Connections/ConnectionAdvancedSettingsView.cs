@@ -131,7 +131,7 @@ namespace Client.Views.Connections
             // Data Entry
             if (this.isDataEntry && this.cbDefaultAction!.GetActiveIter(out TreeIter dataEntryDefaultActionIter))
             {
-                connectionToSave.DataEntry.DefaultAction = (DefaultEntryAction)this.cbDefaultAction.Model.GetValue(dataEntryDefaultActionIter, COMBOBOX_COLUMN_VALUE)!;
+                connectionToSave.DataEntry.DefaultAction = (DataEntryAction)this.cbDefaultAction.Model.GetValue(dataEntryDefaultActionIter, COMBOBOX_COLUMN_VALUE)!;
             }
 
             // Credential
@@ -232,9 +232,9 @@ namespace Client.Views.Connections
                     }
                 };
 
-                // Excluded actions are left out of the combo, so an unsupported action cannot be
-                // chosen and saved.
-                WidgetUtils.PopulateLocalized(this.cbDefaultAction!, value => value == this.Connection.DataEntry.DefaultAction, ignoreActions.ToArray());
+                // The entry's default action is one of this version's data entry actions
+                // (DataEntryAction), which the list above (another version's actions) doesn't name.
+                WidgetUtils.PopulateLocalized<DataEntryAction>(this.cbDefaultAction!, value => value == this.Connection.DataEntry.DefaultAction);
                 WidgetUtils.SelectValue<ConnectionUserNameFormat>(this.cbUsernameFormat!, value => value == this.Connection.UserNameFormat);
             }
 

@@ -1,15 +1,12 @@
 namespace Client.Views.Connections
 {
     using System.Runtime.CompilerServices;
-    using Client.Dialog;
     using Client.Utils;
     using Client.Views.Controls;
-    using Client.Windows.Entry;
     using Daldevel.RemoteDesktopManager;
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Business.Entities;
     using static Daldevel.RemoteDesktopManager.Kernel;
-    using Daldevel.RemoteDesktopManager.Kernel.Http;
     using Daldevel.RemoteDesktopManager.Managers;
     using Gtk;
     using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
@@ -171,6 +168,20 @@ namespace Client.Views.Connections
             // Hides the widget when the entry's data source handbook does not support
             // documentation types.
             widget.Visible = EngineCurrencyManager.EngineOrDefault(this.Connection).DataSource.Handbook.IsSupportedDocumentationType;
+        }
+
+        /// <summary>
+        /// The external documentation settings (its kind and the Confluence link) apply only while the entry's
+        /// documentation is external.
+        /// </summary>
+        private void SetControlStates()
+        {
+            var isExternal = this.cbDocumentationType.GetActiveIter(out var iter)
+                && (DocumentationType)this.storeDocumentationType.GetValue(iter, COMBOBOX_COLUMN_VALUE) == DocumentationType.External;
+
+            this.cbDocumentationExternalType.Sensitive = isExternal;
+            this.txtConfluenceDocumentation.Sensitive = isExternal;
+            this.butNavigateConfluence.Sensitive = isExternal;
         }
 
         #region UI Events

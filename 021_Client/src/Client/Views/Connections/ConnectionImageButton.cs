@@ -4,7 +4,6 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using System;
 using System.Linq;
-using Daldevel.RemoteDesktopManager.Runtime;
 using Daldevel.Drawing;
 using Daldevel.Utils;
 using Gdk;

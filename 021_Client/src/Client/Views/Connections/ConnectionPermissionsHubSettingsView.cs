@@ -22,8 +22,8 @@ public class ConnectionPermissionsHubSettingsView : BaseConnectionSettingsView
     [Builder.Object]
     private readonly Box boxPermissions;
     
-    private Dictionary<Guid, UserListItem> users;
-    private IDictionary<Guid, Group> groups;
+    private UserListItem[] users;
+    private IEnumerable<Group> groups;
     private List<HubEntryRole> roles;
     private BaseConnectionDataSource datasource;
 
@@ -105,9 +105,8 @@ public class ConnectionPermissionsHubSettingsView : BaseConnectionSettingsView
 
     private void LoadOptions()
     {
-        // Groups load first because the user lookup takes them as input.
         groups = HubManager.GetGroupsForEntryPermissions(datasource);
-        users = HubManager.GetUsersForEntryPermissions(datasource, groups);
+        users = HubManager.GetUsersForEntryPermissions(datasource);
 
         roles = EngineCurrencyManager.CurrentUIEngine.DataSource.Security.GetHubEntryRoles();
         // Editors must exist before stored permissions are dispatched to them by RoleId.
@@ -129,7 +128,7 @@ public class ConnectionPermissionsHubSettingsView : BaseConnectionSettingsView
             PermissionEditorHubView permissionEditor = new();
             boxPermissions.Add(permissionEditor);
             permissionEditor.Name = $"frePermissionEditorHub{Guid.NewGuid().ToString()}";
-            permissionEditor.InitializeRoleEditor(datasource, users, groups, role);
+            permissionEditor.InitializeRoleEditor(users, groups, role);
             // Role ids must be distinct and not Guid.Empty, which the custom editor uses.
             // Dictionary.Add throws on a repeated key.
             editors.Add(role.Id, permissionEditor);
@@ -137,7 +136,7 @@ public class ConnectionPermissionsHubSettingsView : BaseConnectionSettingsView
 
         // Stored permissions with RoleId Guid.Empty load into this editor.
         PermissionEditorHubCustom customRoleEditor = new();
-        customRoleEditor.InitializeRoleEditor(datasource, users, groups, new()
+        customRoleEditor.InitializeRoleEditor(users, groups, new()
         {
             Id = Guid.Empty,
             Name = "lblPermissionRoleCustoms",

@@ -112,7 +112,7 @@ public partial class ConnectionSecuritySettingsView : BaseConnectionSettingsView
     /// Offline needs the data source to allow offline connections, and it is never offered while
     /// the private connection manager is current.
     /// </summary>
-    private bool IsOfflineSupported => dataSource.AllowOffline(dataSource.Engine, OfflineMode.Connection) && !PrivateConnectionManager.IsCurrent;
+    private bool IsOfflineSupported => dataSource.AllowOffline(dataSource.Engine, OfflineMode.AllowOffline) && !PrivateConnectionManager.IsCurrent;
     private bool IsOtherSupported => !ConnectionDefinitionManager.IsContactType(Connection) && !ConnectionDefinitionManager.IsDocumentType(Connection) && !ConnectionDefinitionManager.IsDataEntryType(Connection) && !ConnectionDefinitionManager.IsGroupType(Connection) && Connection.ConnectionType != ConnectionType.ScreenRecorderEntry;
     /// <summary>
     /// Check-out state needs engine support, is off while the private connection manager is

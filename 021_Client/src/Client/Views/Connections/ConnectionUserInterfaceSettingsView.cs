@@ -7,7 +7,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
-using KeyEventArgs = Client.Helpers.KeyEventArgs;
 
 namespace Client.Views.Connections
 {

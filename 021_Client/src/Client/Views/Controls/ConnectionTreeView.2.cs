@@ -16,7 +16,6 @@ using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using EventType = Daldevel.RemoteDesktopManager.EventType;
 using Key = Gdk.Key;
 using KeyModifier = Gdk.Key;
 using Color = Gdk.Color;

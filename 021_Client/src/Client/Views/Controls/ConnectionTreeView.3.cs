@@ -6,7 +6,6 @@ using Daldevel.IdentityModel.Authentication;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Macros;
-using Daldevel.RemoteDesktopManager.DataSource;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -18,16 +17,13 @@ using Daldevel.RemoteDesktopManager.Utils;
 using Gdk;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
-using DataFormats = Daldevel.RemoteDesktopManager.Business.DataFormats;
 using Daldevel.RemoteDesktopManager.Business.External;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Business.Tools.Inputs;
 using Daldevel.RemoteDesktopManager.Clients;
-using Daldevel.RemoteDesktopManager.DataSource.Providers;
 using Client;
 using Client.Views.Dialogs;
 
-using Daldevel.RemoteDesktopManager.Managers.Kernel;
 using Daldevel.RemoteDesktopManager.Support;
 using Daldevel.RemoteDesktopManager.Utils.Drawing;
 using Daldevel.Utils;
@@ -576,9 +572,9 @@ namespace Client.Views.Controls
                 return true;
             }
 
-            // An offline engine shows the locked placeholder only when its context is
-            // offline-locked.
-            if (Engine.IsOffline && Engine.Context.IsOfflineLocked)
+            // An offline engine shows the locked placeholder only when its offline data is
+            // locked.
+            if (Engine.IsOffline && Engine.DataSource.Offline.IsLocked)
             {
                 LoadEmptyTree(UIResources.lblLocked);
                 return true;

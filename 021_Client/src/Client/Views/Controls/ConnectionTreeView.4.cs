@@ -664,6 +664,15 @@ namespace Client.Views.Controls
 
 			return connection;
 		}
+
+		/// <summary>
+		/// The entry's sub-connections, as the engine holds them.
+		/// </summary>
+		private static Connection[] GetSubConnections(Connection connection, ConnectionEngine engine)
+		{
+			return engine.FindSubConnections(connection);
+		}
+
 		private void AddSubConnections(TreeIter root, Connection connection, TreeIter item)
 		{
 			if (connection is null)

@@ -317,6 +317,14 @@ namespace Client.Views.Controls
             return null;
         }
 
+        /// <summary>
+        /// The group name of a group row (its StringTag); null for any other row.
+        /// </summary>
+        string GetGroupNameFromPath(TreePath path)
+        {
+            return (this.GetTagFromPath(path) as StringTag)?.Value;
+        }
+
         string GetRootText()
         {
             bool isReady = ConnectionManager.IsReady;

@@ -17,7 +17,6 @@ using Daldevel.Utils;
 using QRCoder;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Forms;
-using Client.UI.Gtk.Forms.GroupLike;
 using Daldevel.RemoteDesktopManager.Services;
 using Client.Views.Pages;
 using Gdk;
@@ -29,7 +28,6 @@ using Menu = Gtk.Menu;
 using MenuItem = Gtk.MenuItem;
 using Task = System.Threading.Tasks.Task;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using AboutCommands = Client.Properties.CommandResources;
 
 namespace Client.Views.Controls
 {

@@ -479,7 +479,7 @@ namespace Client.Views.Controls
 		{
 			var values = CredentialTypeManager.CreateCredentialSourceModeDefault(true);
 
-			if (!RegistrationManager.HasValidLicenseForProduct(Engine, Product.RemoteDesktopManager))
+			if (!RegistrationManager.IsLicensed(Engine, Product.RemoteDesktopManager))
 			{
 				values.Remove(CredentialSourceMode.PAM);
 			}
@@ -663,7 +663,7 @@ namespace Client.Views.Controls
 		private void EditEmbeddedCredentialEntry()
 		{
 			var connection = this.Connection.Clone(true, false);
-			connection.ConnectionType = ConnectionType.LocalCredential;
+			connection.ConnectionType = ConnectionType.Credential;
 
 			if(this.Connection.Credentials.IsEmptyEmbeddedCredentials)
 			{
@@ -683,7 +683,7 @@ namespace Client.Views.Controls
 				connection.Credentials.ConnectionSubType = window.SelectedConnection.Credentials.ConnectionSubType;
 			}
 
-			using BaseConnectionSettingsWindow window2 = ConnectionEditorManager.GetEditor(this.Engine, connection, editBehavior: ConnectionOverrideMode.UseTemplatePrivateValues);
+			using BaseConnectionSettingsWindow window2 = ConnectionEditorManager.GetEditor(this.Engine, connection, ConnectionOverrideMode.UseTemplatePrivateValues, ConnectionEditMode.Embedded, ConnectionEditMethod.None, false);
 			if(window2.Run() != (int) ResponseType.Accept)
 			{
 				return;

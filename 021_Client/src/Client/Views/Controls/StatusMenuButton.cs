@@ -59,7 +59,7 @@ namespace Client.Views.Controls
 
             // The "do not set" status is shown like no status, so it gets the placeholder label
             // below.
-            if (connectionStatusDescriptor?.ID == StatusManager.DoNotSetConnectionStatusGUID)
+            if (connectionStatusDescriptor?.ID == ConnectionStatusManager.ConnectionStatusDefaultID)
             {
                 buttonLabel = string.Empty;
             }

@@ -50,7 +50,7 @@ public class VaultSelectorButton : Button, IEngine
             this.selectedVault = value;
             // Needs an engine already loaded, since the new engine is built from the current
             // engine's data source; a null value is not accepted.
-            this.LoadEngine(EngineCurrencyManager.Engine(Engine.DataSource, value.ID, false));
+            this.LoadEngine(EngineCurrencyManager.Engine(Engine.DataSource, value.ID));
 
             (Image as Image).Pixbuf = (Gdk.Pixbuf)value.SmallImage;
             this.AlwaysShowImage = true;

@@ -88,17 +88,17 @@ public class WebSessionDownloadListItem : BaseView
 
         int num = 0;
         string newDestination;
-        string destDir = Path.GetDirectoryName(destination);
+        string destDir = System.IO.Path.GetDirectoryName(destination);
 
         do
         {
-            newDestination = $"{Path.GetFileNameWithoutExtension(destination)} ({++num}){Path.GetExtension(destination)}";
-        } while (File.Exists(Path.Combine(destDir, newDestination)));
+            newDestination = $"{System.IO.Path.GetFileNameWithoutExtension(destination)} ({++num}){System.IO.Path.GetExtension(destination)}";
+        } while (File.Exists(System.IO.Path.Combine(destDir, newDestination)));
 
         // Detached before assigning the new destination so the change does not retrigger this
         // handler.
         download.RemoveNotification("destination", OnDownload_NotifyDestination);
-        download.Destination = "file://" + Path.Combine(destDir, newDestination);
+        download.Destination = "file://" + System.IO.Path.Combine(destDir, newDestination);
     }
 
     private async void OnDownload_OnDataReceived(object o, ReceivedDataArgs args)
@@ -125,7 +125,7 @@ public class WebSessionDownloadListItem : BaseView
             return;
         }
 
-        this.lblDownload.Text = Path.GetFileName(new Uri(download.Destination, UriKind.Absolute).LocalPath);
+        this.lblDownload.Text = System.IO.Path.GetFileName(new Uri(download.Destination, UriKind.Absolute).LocalPath);
         download.DataReceived += this.OnDownload_OnDataReceived;
     }
 
@@ -189,7 +189,7 @@ public class WebSessionDownloadListItem : BaseView
             {
                 // The label gets markup with a link to the saved file; the notification formats
                 // this already-formatted text again.
-                string content = string.Format(MsgResources.FileDownloadedSuccessfullyX, $"<a href=\"{download.Destination}\">{Path.GetFileName(new Uri(download.Destination, UriKind.Absolute).LocalPath)}</a>");
+                string content = string.Format(MsgResources.FileDownloadedSuccessfullyX, $"<a href=\"{download.Destination}\">{System.IO.Path.GetFileName(new Uri(download.Destination, UriKind.Absolute).LocalPath)}</a>");
 
                 this.lblDownload.Markup = content;
                 this.progressBar.Visible = false;

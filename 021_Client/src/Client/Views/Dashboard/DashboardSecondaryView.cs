@@ -728,7 +728,7 @@ namespace Client.Views.Dashboard
             DashboardWidgetVaultLayout locaDashboardWidgetLayout = DashboardWidgetManager.CurrentDashboardWidgetLayout;
             if (engine?.DataSource?.Dashboard == null || !engine.DataSource.Initialize())
             {
-                return RootDashboardOverviewManager.GenerateHtml(engine, false, false, false);
+                return RootDashboardOverviewManager.GenerateHtml();
             }
 
             if (engine.DataSource.Dashboard.IsLocalAppDataSave || engine.DataSource.Dashboard.IsLocalDatabaseSave)
@@ -739,11 +739,11 @@ namespace Client.Views.Dashboard
             {
                 if (!engine.OfflineModeAvailable())
                 {
-                    return RootDashboardOverviewManager.GenerateHtml(engine, false, false, false);
+                    return RootDashboardOverviewManager.GenerateHtml();
                 }
                 DashboardWidgetManager.CurrentDashboardWidgetLayout = engine.OfflineEngine?.DashboardInfo?.OfflineDashboardWidgetLayout?.Layouts?.FirstOrDefault();
             }
-            string html = RootDashboardOverviewManager.GenerateHtml(engine, false, false, false);
+            string html = RootDashboardOverviewManager.GenerateHtml();
             // CurrentDashboardWidgetLayout is shared state and is swapped only to generate this
             // HTML, so it must be put back afterwards. The earlier returns happen before the swap
             // and need no restore.
@@ -976,7 +976,7 @@ namespace Client.Views.Dashboard
             }
             using (DebugStopwatchManager.Create("RootDashboardOverviewManager.LoadRootDashboardOverViewAsync - Full Load"))
             {
-                string html = RootDashboardOverviewManager.GenerateHtml(engine, engine.DataSource?.SupportPAMApproval ?? false, TemporaryAccessManager.IsReady(engine), true);
+                string html = RootDashboardOverviewManager.GenerateHtml(engine.DataSource?.SupportPAMApproval ?? false);
                 ThreadManager.Invoke(() => webView.LoadHtml(html));
             }
         }

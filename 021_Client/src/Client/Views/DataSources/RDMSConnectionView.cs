@@ -115,7 +115,7 @@ namespace Client.Views.DataSources
             // The clone is taken before SaveDataSource so that OfflineCacheDirty receives the
             // settings as they stood before this save. If it were taken after the write, both
             // sides would already carry the new values.
-            var jet4LocalSourceClone = DataSource.Clone(true);
+            var jet4LocalSourceClone = DataSource.Clone();
             SaveDataSource(DataSource);
             DataSource.OfflineCacheDirty(jet4LocalSourceClone);
         }

@@ -187,7 +187,7 @@ namespace Client.Views.DataSources
 
             // Offline use is enabled exactly when some caching is on. CachingMode.None turns it
             // off.
-            sqlServerConnectionDataSource.OfflineMode = CachingMode == CachingMode.None ? OfflineMode.None : OfflineMode.LauchConnection;
+            sqlServerConnectionDataSource.OfflineMode = CachingMode == CachingMode.None ? OfflineMode.None : OfflineMode.Enabled;
             sqlServerConnectionDataSource.PromptForOfflineMode = chkPromptOfflineOnStartup.Active;
 
             sqlServerConnectionDataSource.Timeout = sbConnectionTimeout.ValueAsInt;

@@ -188,7 +188,7 @@ namespace Client.Views.DataSources
             sqliteConnectionDataSource.Database = txtDatabase.Text;
             sqliteConnectionDataSource.CommandTimeout = sbCommandTimeout.ValueAsInt;
             dataSource.AutoRefreshInterval = sbAutoRefresh.ValueAsInt;
-            dataSource.CachingMode = ckbDisableCaching.Active ? CachingMode.Disabled : CachingMode.ReadAndCapture;
+            dataSource.CachingMode = ckbDisableCaching.Active ? CachingMode.Disabled : CachingMode.Default;
             dataSource.DisableRevealPassword = ckbDisableRevealPassword.Active;
             dataSource.AlwaysAskForPassword = ckbAlwaysAskPassword.Active;
             // The password is stored on the data source only for an existing protected file when

@@ -130,7 +130,7 @@ namespace Client.Views.Embedded
             {
                 ThreadManager.Execute(() =>
                 {
-                    var defaultHtml = AdministrationDashboardOverviewManager.GenerateDashboardHtml(engine);
+                    var defaultHtml = AdministrationDashboardOverviewManager.GenerateDashboardHtml();
 
                     ThreadManager.Invoke(() => webView.LoadHtml(defaultHtml));
                 });

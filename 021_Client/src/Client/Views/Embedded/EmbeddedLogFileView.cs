@@ -475,7 +475,7 @@ namespace Client.Views.Embedded
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
                     FileName = "xdg-open",
-                    ArgumentList = { Path.GetDirectoryName(FileManager.LogFileName) ??
+                    ArgumentList = { System.IO.Path.GetDirectoryName(FileManager.LogFileName) ??
                                 string.Empty }
                 }
             };

@@ -195,7 +195,7 @@ namespace Client.Views.Embedded
                     {
                         // Only the root of the log path is checked, so that a missing drive turns
                         // file logging off before any writes.
-                        var path = Path.GetPathRoot(connection.Ftp.LogPath);
+                        var path = System.IO.Path.GetPathRoot(connection.Ftp.LogPath);
                         if (string.IsNullOrEmpty(path) || !Directory.Exists(path))
                         {
                             UIManager.ShowWarningMessage(MsgResources
@@ -354,7 +354,7 @@ namespace Client.Views.Embedded
                 {
                     AddListItem(new EmbeddedFileExplorerGenericView.ItemData
                     {
-                        FullPath = Path.GetDirectoryName(path.TrimEnd('/')), IsDirectory = true, IsParentDirectoryLink = true, Name = ".."
+                        FullPath = System.IO.Path.GetDirectoryName(path.TrimEnd('/')), IsDirectory = true, IsParentDirectoryLink = true, Name = ".."
                     });
                 }
 
@@ -456,7 +456,7 @@ namespace Client.Views.Embedded
                             // directory is re-listed, and the list pane is refreshed only if it
                             // currently shows that directory. Both sides get a trailing slash
                             // before comparing, so "/a" and "/a/" match.
-                            var path = StringUtils.NullToEmpty(Path.GetDirectoryName(item.Details[0].Name));
+                            var path = StringUtils.NullToEmpty(System.IO.Path.GetDirectoryName(item.Details[0].Name));
                             GetList(path, true, StringUtils.EnsureTraillingString(ToUnixPath(path), "/") ==
                                              StringUtils.EnsureTraillingString(CurrentListPath, "/"));
                             break;
@@ -519,7 +519,7 @@ namespace Client.Views.Embedded
                             // Rename entries are split on Path.PathSeparator, the same separator
                             // OnMnuDeleteClicked joins with. The entry is not removed from
                             // currentTreeCommands here.
-                            foreach (var s in currentTreeCommands[item.Id].Split(Path.PathSeparator))
+                            foreach (var s in currentTreeCommands[item.Id].Split(System.IO.Path.PathSeparator))
                             {
                                 GetList(s, true, StringUtils.EnsureTraillingString(ToUnixPath(s), "/") ==
                                     StringUtils.EnsureTraillingString(CurrentListPath, "/"));
@@ -610,7 +610,7 @@ namespace Client.Views.Embedded
                         }
                         currentTransfers.Add(id, CurrentListPath);
 
-                        AddProgress(id, Path.GetFileName(item.FullPath), item.FullPath, CurrentListPath, (ulong)item.Size, false);
+                        AddProgress(id, System.IO.Path.GetFileName(item.FullPath), item.FullPath, CurrentListPath, (ulong)item.Size, false);
 
                     }
                 }
@@ -696,7 +696,7 @@ namespace Client.Views.Embedded
 
             // All paths are joined into one string under a single delete id so the completion
             // handler can recover them.
-            var result = string.Join(Path.PathSeparator.ToString(), items.ToArray());
+            var result = string.Join(System.IO.Path.PathSeparator.ToString(), items.ToArray());
             currentTreeCommands.Add(client.Delete(items.ToArray()), result);
 
             foreach (var item in itemData)
@@ -704,7 +704,7 @@ namespace Client.Views.Embedded
                 RemoveNode(item.FullPath);
                 // Rows are removed from the list only when their parent matches the displayed
                 // directory, compared with trailing slashes.
-                if (StringUtils.EnsureTraillingString(Path.GetDirectoryName(item.FullPath), "/") == StringUtils.EnsureTraillingString(CurrentListPath, "/"))
+                if (StringUtils.EnsureTraillingString(System.IO.Path.GetDirectoryName(item.FullPath), "/") == StringUtils.EnsureTraillingString(CurrentListPath, "/"))
                 {
                     RemoveListItem(item.FullPath);
                 }
@@ -770,7 +770,7 @@ namespace Client.Views.Embedded
             string dirPath = item.FullPath;
             if (!item.IsDirectory)
             {
-                dirPath = Path.GetDirectoryName(item.FullPath);
+                dirPath = System.IO.Path.GetDirectoryName(item.FullPath);
             }
 
             // An empty file is created by uploading zero bytes.
@@ -822,7 +822,7 @@ namespace Client.Views.Embedded
             }
             else
             {
-                destinationPath = ToUnixPath(Path.GetDirectoryName(destination.FullPath));
+                destinationPath = ToUnixPath(System.IO.Path.GetDirectoryName(destination.FullPath));
             }
 
             if (string.IsNullOrWhiteSpace(destinationPath))
@@ -918,7 +918,7 @@ namespace Client.Views.Embedded
 
             // For a file, its parent directory is listed. The result is normalised to start and
             // end with "/" so it can be compared with CurrentListPath.
-            var currentPath = data.IsDirectory ? data.FullPath : Path.GetDirectoryName(data.FullPath);
+            var currentPath = data.IsDirectory ? data.FullPath : System.IO.Path.GetDirectoryName(data.FullPath);
             currentPath = StringUtils.EnsureTraillingString(ToUnixPath(currentPath), "/");
             currentPath = StringUtils.EnsureLeadingString(currentPath, "/");
 
@@ -999,7 +999,7 @@ namespace Client.Views.Embedded
 
                 // The temp copy is found by file name alone, matching where OpenItem downloaded
                 // it. Two remote files with the same name share one temp file.
-                var tmpPath = Daldevel.Hub.Interoperability.Common.FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(data.FullPath));
+                var tmpPath = Daldevel.Hub.Interoperability.Common.FileUtils.Combine(FileManager.TempDirectory, System.IO.Path.GetFileName(data.FullPath));
                 if (!File.Exists(tmpPath))
                 {
                     return;
@@ -1032,7 +1032,7 @@ namespace Client.Views.Embedded
 
                             ThreadManager.Invoke(() =>
                             {
-                                AddProgress(id, Path.GetFileName(data.FullPath), tmpPath, data.FullPath, (ulong)data.Size, false);
+                                AddProgress(id, System.IO.Path.GetFileName(data.FullPath), tmpPath, data.FullPath, (ulong)data.Size, false);
                             });
                         }
                     }
@@ -1106,7 +1106,7 @@ namespace Client.Views.Embedded
             try
             {
 
-                var tmpPath = Daldevel.Hub.Interoperability.Common.FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(item.FullPath));
+                var tmpPath = Daldevel.Hub.Interoperability.Common.FileUtils.Combine(FileManager.TempDirectory, System.IO.Path.GetFileName(item.FullPath));
                // Any stale temp copy is deleted so OpenEdit only finds the freshly downloaded
                // file.
                if (File.Exists(tmpPath))

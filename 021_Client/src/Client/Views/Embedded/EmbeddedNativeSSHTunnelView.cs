@@ -143,7 +143,7 @@ namespace Client.Views.Embedded
                 {
                     try
                     {
-                        String root = Path.GetPathRoot(rslt);
+                        String root = System.IO.Path.GetPathRoot(rslt);
                         if (String.IsNullOrEmpty(root) || !Directory.Exists(root))
                         {
                             UIManager.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.UnableToResolveTheLogPathPleaseMakeSureTheDriveExists);
@@ -394,7 +394,7 @@ namespace Client.Views.Embedded
                 return;
             }
 
-            var dir = Path.GetDirectoryName(logFile);
+            var dir = System.IO.Path.GetDirectoryName(logFile);
             if (string.IsNullOrEmpty(dir))
             {
                 return;

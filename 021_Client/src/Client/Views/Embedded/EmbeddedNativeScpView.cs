@@ -289,7 +289,7 @@ namespace Client.Views.Embedded
                 {
                     var logfile = connection.Scp.LogPath;
 
-                    string driveName = Path.GetPathRoot(logfile);
+                    string driveName = System.IO.Path.GetPathRoot(logfile);
                     if (string.IsNullOrEmpty(driveName) || !Directory.Exists(driveName))
                     {
                         UIManager.ShowWarningMessage(MsgResources.UnableToResolveTheLogPathPleaseMakeSureTheDriveExists);
@@ -433,7 +433,7 @@ namespace Client.Views.Embedded
                 {
                     AddListItem(new ItemData
                     {
-                        FullPath = Path.GetDirectoryName(path.TrimEnd('/')),
+                        FullPath = System.IO.Path.GetDirectoryName(path.TrimEnd('/')),
                         IsDirectory = true,
                         IsParentDirectoryLink = true,
                         Name = ".."
@@ -653,7 +653,7 @@ namespace Client.Views.Embedded
 
                     currentTransfers.Add(out_rdp_transfer_id, CurrentListPath);
 
-                    AddProgress(out_rdp_transfer_id, Path.GetFileName(data.FullPath), data.FullPath, CurrentListPath,
+                    AddProgress(out_rdp_transfer_id, System.IO.Path.GetFileName(data.FullPath), data.FullPath, CurrentListPath,
                         data.Size.ToUInt64(),
                         false);
                 }
@@ -745,7 +745,7 @@ namespace Client.Views.Embedded
             foreach (ItemData data in itemData)
             {
                 RemoveNode(data.FullPath);
-                if (Path.GetDirectoryName(data.FullPath).EnsureTraillingString("/") ==
+                if (System.IO.Path.GetDirectoryName(data.FullPath).EnsureTraillingString("/") ==
                     CurrentListPath.EnsureTraillingString("/"))
                     RemoveListItem(data.FullPath, null);
             }
@@ -811,7 +811,7 @@ namespace Client.Views.Embedded
             string path = item.FullPath;
             // A file item stands for its parent folder.
             if (!item.IsDirectory)
-                path = Path.GetDirectoryName(item.FullPath);
+                path = System.IO.Path.GetDirectoryName(item.FullPath);
 
             string tmpFilePath = string.Empty;
             try
@@ -866,7 +866,7 @@ namespace Client.Views.Embedded
             if (destination.IsDirectory)
                 destinationFolder = destination.FullPath.EnsureTraillingString("/");
             else
-                destinationFolder = ToUnixPath(Path.GetDirectoryName(destination.FullPath));
+                destinationFolder = ToUnixPath(System.IO.Path.GetDirectoryName(destination.FullPath));
 
             if (string.IsNullOrWhiteSpace(destinationFolder)) return;
 
@@ -994,7 +994,7 @@ namespace Client.Views.Embedded
             // A selected file stands for its parent folder. The result is normalised to start and
             // end with "/", so it can be compared with CurrentListPath. This avoids listing the
             // folder already shown.
-            string folder = data.IsDirectory ? data.FullPath : StringUtils.NullToEmpty(Path.GetDirectoryName(data.FullPath));
+            string folder = data.IsDirectory ? data.FullPath : StringUtils.NullToEmpty(System.IO.Path.GetDirectoryName(data.FullPath));
 
             folder = ToUnixPath(folder).EnsureTraillingString("/").EnsureLeadingString("/");
             if (folder != CurrentListPath)
@@ -1086,7 +1086,7 @@ namespace Client.Views.Embedded
             {
                 if (data == null) return;
 
-                string tmpPath = FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(data.FullPath));
+                string tmpPath = FileUtils.Combine(FileManager.TempDirectory, System.IO.Path.GetFileName(data.FullPath));
                 if (!File.Exists(tmpPath))
                     return;
 
@@ -1113,7 +1113,7 @@ namespace Client.Views.Embedded
 
                             ThreadManager.Invoke(delegate
                             {
-                                AddProgress(out_rdp_transfer_id, Path.GetFileName(data.FullPath), tmpPath, data.FullPath, data.Size.ToUInt64(),
+                                AddProgress(out_rdp_transfer_id, System.IO.Path.GetFileName(data.FullPath), tmpPath, data.FullPath, data.Size.ToUInt64(),
                                     false);
                             });
                         }
@@ -1183,7 +1183,7 @@ namespace Client.Views.Embedded
                     return;
                 }
 
-                string tmpPath = FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(item.FullPath));
+                string tmpPath = FileUtils.Combine(FileManager.TempDirectory, System.IO.Path.GetFileName(item.FullPath));
                 if (File.Exists(tmpPath))
                     File.Delete(tmpPath);
 

@@ -293,7 +293,7 @@ namespace Client.Views.Embedded
                 {
                     try
                     {
-                        string root = Path.GetPathRoot(connection.Ftp.LogPath);
+                        string root = System.IO.Path.GetPathRoot(connection.Ftp.LogPath);
 
                         if (string.IsNullOrEmpty(root) || !Directory.Exists(root))
                         {
@@ -435,7 +435,7 @@ namespace Client.Views.Embedded
                 {
                     AddListItem(new ItemData
                     {
-                        FullPath = Path.GetDirectoryName(path.TrimEnd('/')),
+                        FullPath = System.IO.Path.GetDirectoryName(path.TrimEnd('/')),
                         IsDirectory = true,
                         IsParentDirectoryLink = true,
                         Name = "..",
@@ -657,7 +657,7 @@ namespace Client.Views.Embedded
                     if (currentTransfers.ContainsKey(id))
                         currentTransfers.Remove(id);
                     currentTransfers.Add(id, CurrentListPath);
-                    AddProgress(id, Path.GetFileName(localItem.FullPath), localItem.FullPath, CurrentListPath, (ulong)localItem.Size, false);
+                    AddProgress(id, System.IO.Path.GetFileName(localItem.FullPath), localItem.FullPath, CurrentListPath, (ulong)localItem.Size, false);
                 }
             }
 
@@ -714,7 +714,7 @@ namespace Client.Views.Embedded
             foreach (var item in itemData)
             {
                 itemNames.Add(ToUnixPath(item.FullPath));
-                parentPath.Add(Path.GetDirectoryName(item.FullPath));
+                parentPath.Add(System.IO.Path.GetDirectoryName(item.FullPath));
             }
 
             if (!UIManager.ShowYesNoQuestionMessage(MsgResources.AreYouSureYouWantToDeleteTheSelectedItems))
@@ -722,14 +722,14 @@ namespace Client.Views.Embedded
 
             // The joined paths are only a descriptive value for the tree-command entry. The
             // refresh uses CurrentListPath.
-            var resultList = string.Join(Path.PathSeparator.ToString(), itemNames.ToArray());
+            var resultList = string.Join(System.IO.Path.PathSeparator.ToString(), itemNames.ToArray());
             currentTreeCommands.Add(client.Delete(itemNames.ToArray()), resultList);
             // Nodes and list rows are removed straight away, before the server confirms. List rows
             // go only if the item sits in the folder currently shown.
             foreach (var item in itemData)
             {
                 RemoveNode(item.FullPath);
-                if (Path.GetDirectoryName(item.FullPath).EnsureTraillingString("/") == CurrentListPath.EnsureTraillingString("/"))
+                if (System.IO.Path.GetDirectoryName(item.FullPath).EnsureTraillingString("/") == CurrentListPath.EnsureTraillingString("/"))
                     RemoveListItem(item.FullPath);
             }
         }
@@ -788,7 +788,7 @@ namespace Client.Views.Embedded
 
             var path = item.FullPath;
             if (!item.IsDirectory)
-                path = Path.GetDirectoryName(item.FullPath);
+                path = System.IO.Path.GetDirectoryName(item.FullPath);
 
             // An empty byte array uploads a zero-length file. The new file is opened for editing
             // after a fixed 500 ms delay, with no check that the upload finished.
@@ -832,7 +832,7 @@ namespace Client.Views.Embedded
             if (destination.IsDirectory)
                 destinationPath = destination.FullPath.EnsureTraillingString("/");
             else
-                destinationPath = ToUnixPath(Path.GetDirectoryName(destination.FullPath));
+                destinationPath = ToUnixPath(System.IO.Path.GetDirectoryName(destination.FullPath));
             if (string.IsNullOrWhiteSpace(destinationPath))
                 return;
 
@@ -969,7 +969,7 @@ namespace Client.Views.Embedded
             if (data == null || string.IsNullOrWhiteSpace(data.FullPath))
                 return;
 
-            var path = data.IsDirectory ? data.FullPath : Path.GetDirectoryName(data.FullPath).NullToEmpty();
+            var path = data.IsDirectory ? data.FullPath : System.IO.Path.GetDirectoryName(data.FullPath).NullToEmpty();
             path = ToUnixPath(path).EnsureTraillingString("/");
             path = path.EnsureLeadingString("/");
             if (path != CurrentListPath)
@@ -1045,7 +1045,7 @@ namespace Client.Views.Embedded
 
                 // The temporary copy is found by file name alone, so two remote files with the
                 // same name share one temporary path.
-                var tmpPath = FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(data.FullPath));
+                var tmpPath = FileUtils.Combine(FileManager.TempDirectory, System.IO.Path.GetFileName(data.FullPath));
 
                 if (!File.Exists(tmpPath))
                     return;
@@ -1067,7 +1067,7 @@ namespace Client.Views.Embedded
                             if (currentTransfers.ContainsKey(id))
                                 currentTransfers.Remove(id);
                             currentTransfers.Add(id, ToUnixPath(FileUtils.GetDirectoryName(data.FullPath)));
-                            ThreadManager.Invoke(() => AddProgress(id, Path.GetFileName(data.FullPath), tmpPath, data.FullPath, (ulong)data.Size, false));
+                            ThreadManager.Invoke(() => AddProgress(id, System.IO.Path.GetFileName(data.FullPath), tmpPath, data.FullPath, (ulong)data.Size, false));
                         }
                     }
 
@@ -1132,7 +1132,7 @@ namespace Client.Views.Embedded
             {
                 // Any existing temporary copy is deleted first, so OpenEdit never opens an older
                 // file.
-                var path = FileUtils.Combine(FileManager.TempDirectory, Path.GetFileName(item.FullPath));
+                var path = FileUtils.Combine(FileManager.TempDirectory, System.IO.Path.GetFileName(item.FullPath));
                 if (File.Exists(path))
                     File.Delete(path);
 

@@ -409,7 +409,7 @@ namespace Client.Views.Embedded
                 return;
             }
 
-            string directory = Path.GetDirectoryName(logPath);
+            string directory = System.IO.Path.GetDirectoryName(logPath);
             if (string.IsNullOrEmpty(directory))
             {
                 return;

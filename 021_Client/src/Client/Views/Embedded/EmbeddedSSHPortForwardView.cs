@@ -133,7 +133,7 @@ namespace Client.Views.Embedded
                 {
                     try
                     {
-                        string directoryPathRoot = Path.GetPathRoot(logUri);
+                        string directoryPathRoot = System.IO.Path.GetPathRoot(logUri);
 
                         if (string.IsNullOrEmpty(directoryPathRoot) || !Directory.Exists(directoryPathRoot))
                         {
@@ -414,7 +414,7 @@ namespace Client.Views.Embedded
                 return;
             }
 
-            var directory = Path.GetDirectoryName(logPath);
+            var directory = System.IO.Path.GetDirectoryName(logPath);
 
             if (string.IsNullOrEmpty(directory))
             {

@@ -109,7 +109,7 @@ namespace Client.Views.Embedded
         }
         public override void FocusContent()
         {
-            InternalTerminal.GrabFocus();
+            xtermContainer.GrabFocus();
         }
 
         public override MenuItem[] GetSpecialCommands()
@@ -175,7 +175,7 @@ namespace Client.Views.Embedded
             StopCapture();
             RecorderManager.StopRecording(this);
 
-            if (Connection.ConnectionType == ConnectionType.DelineaSecretServer)
+            if (Connection.ConnectionType == ConnectionType.SSHOverDelineaSecretServerProxy)
             {
                 Connection.Terminal.Host = Connection.DelineaSecretServerProxy.CachedMachineName;
 
@@ -560,7 +560,7 @@ namespace Client.Views.Embedded
 
             if (Connection.ConnectionType == ConnectionType.Putty && Connection.SubMode == 0)
             {
-                PuttyConnectionTypeDescriptor.SendCommands(Engine, Connection);
+                PuttyConnectionTypeDescriptor.SendCommands(Connection);
             }
             else
             {
@@ -637,7 +637,7 @@ namespace Client.Views.Embedded
                 connecting = false;
 
                 // Only abnormal ends are reported; Ok and a user-requested disconnect stay silent.
-                if (InternalTerminal.DisconnectionReason != CompletionCode.Ok && InternalTerminal.DisconnectionReason != (CompletionCode)CompletionCodePrivate.UserRequested)
+                if (InternalTerminal.DisconnectionReason != CompletionCode.Ok && InternalTerminal.DisconnectionReason != CompletionCode.None)
                 {
                     UIService.ShowErrorMessage(UIResources.lblDisconnected, $"Error: {InternalTerminal.DisconnectionReason}\nCode: {(int)InternalTerminal.DisconnectionReason}");
                 }

@@ -42,7 +42,7 @@ public class EmbeddedTelnetTerminalView : EmbeddedXtermView
 
     public override void FocusContent()
     {
-        InternalTerminal.GrabFocus();
+        xtermContainer.GrabFocus();
     }
 
     public override bool Setup(Connection connection, OpenConnectionMode mode)
@@ -125,7 +125,7 @@ public class EmbeddedTelnetTerminalView : EmbeddedXtermView
         // still built and sent for every connection type.
         UIService.Invoke(() =>
         {
-            if (Connection.ConnectionType == ConnectionType.TerminalPutty && Connection.SubMode == 0)
+            if (Connection.ConnectionType == ConnectionType.Putty && Connection.SubMode == 0)
             {
                 //Putty
                 PuttyConnectionTypeDescriptor.SendCommands(Connection);

@@ -109,7 +109,7 @@ namespace Client.Views.Embedded
         public override bool Setup(Daldevel.RemoteDesktopManager.Business.Connection connection, OpenConnectionMode mode)
         {
             this.control = new VNCControl();
-            var result = control.Setup(connection);
+            var result = control.Setup(Engine, connection);
             // DisplayStyle is taken from the control so Attach can restore it after a detach.
             this.DisplayStyle = control.DisplayStyle;
             return result;

@@ -199,7 +199,7 @@ namespace Client.Views.Embedded
                 // In Advanced mode the terminal writes the log itself through LogFileName, so
                 // loggingEnabled is turned back off. In other modes delete stays true and any file
                 // at LogPath is always removed.
-                if (connection.Terminal.LogMode == TerminalLogMode.Advanced)
+                if (connection.Terminal.LogMode == TerminalLogMode.AllPrintableOutput)
                 {
                     loggingEnabled = false;
                     Terminal.LogFileName = logFile;
@@ -229,21 +229,21 @@ namespace Client.Views.Embedded
                 }
             }
 
-            this.Terminal.ButtonPressEvent += OnButtonPressed;
-            this.Terminal.KeyPressEvent += OnKeyPressed;
-            this.Terminal.KeyReleaseEvent += OnKeyReleased;
+            this.xtermContainer.ButtonPressEvent += OnButtonPressed;
+            this.xtermContainer.KeyPressEvent += OnKeyPressed;
+            this.xtermContainer.KeyReleaseEvent += OnKeyReleased;
             // Keys still held when focus left never got their release inside the terminal, so each
             // one gets a synthetic release on focus-in. OnKeyReleased is detached around each send
             // in case the release reaches it, because removing from PressedKeys inside this
             // foreach would throw InvalidOperationException. The list is cleared once, after the
             // loop.
-            this.Terminal.FocusInEvent += (o, args) =>
+            this.xtermContainer.FocusInEvent += (o, args) =>
             {
                 foreach (var key in this.PressedKeys)
                 {
-                    this.Terminal.KeyReleaseEvent -= OnKeyReleased;
-                    KeyboardManager.SendKey(key, false, this.Terminal);
-                    this.Terminal.KeyReleaseEvent += OnKeyReleased;
+                    this.xtermContainer.KeyReleaseEvent -= OnKeyReleased;
+                    KeyboardManager.SendKey(key, false, this.xtermContainer);
+                    this.xtermContainer.KeyReleaseEvent += OnKeyReleased;
                 }
                 this.PressedKeys.Clear();
             };
@@ -333,7 +333,7 @@ namespace Client.Views.Embedded
             
             // A PuTTY SSH entry has its terminal settings rebuilt from the PuTTY settings before
             // SetupSshTerminal reads them.
-            if (connection.ConnectionType == ConnectionType.Putty && connection.SubMode == (int)PuttyConnection.PuttyType.SSH)
+            if (connection.ConnectionType == ConnectionType.Putty && connection.SubMode == (int)PuttyConnectionType.Ssh)
             {
                 connection.Terminal = DaldevelTerminalManager.FromPuttyConnection(connection.Putty);
             }
@@ -351,7 +351,7 @@ namespace Client.Views.Embedded
         {
             if (terminal is null) { return; }
             
-            if (connection.ConnectionType == ConnectionType.Putty && connection.SubMode == (int)PuttyConnection.PuttyType.Telnet)
+            if (connection.ConnectionType == ConnectionType.Putty && connection.SubMode == (int)PuttyConnectionType.Telnet)
             {
                 connection.Terminal = DaldevelTerminalManager.FromPuttyConnection(connection.Putty);
                 // A PuTTY Telnet entry is converted the same way, and the password prompt is
@@ -394,7 +394,7 @@ namespace Client.Views.Embedded
 
             if (process)
             {
-                KeyboardManager.SendKey(modifier, eventKey.Type == EventType.KeyPress, this.Terminal);
+                KeyboardManager.SendKey(modifier, eventKey.Type == EventType.KeyPress, this.xtermContainer);
             }
         }
 

@@ -14,6 +14,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
+using Daldevel.RemoteDesktopManager.Services;
 
 namespace Client.Views.Navigation;
 

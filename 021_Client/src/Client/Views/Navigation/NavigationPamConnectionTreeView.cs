@@ -239,7 +239,7 @@ namespace Client.Views.Navigation
                     {
                         connections.Add(new()
                         {
-                            ConnectionType = ConnectionType.PasswordCredential,
+                            ConnectionType = ConnectionType.PAMEntry,
                             Name = folderName,
                             Group = folderName,
                             PAM =
@@ -251,7 +251,7 @@ namespace Client.Views.Navigation
                 
                     var connection = new Connection
                     {
-                        ConnectionType = ConnectionType.PasswordCredential,
+                        ConnectionType = ConnectionType.PAMEntry,
                         Name = account.Label,
                         Group = folderName,
                         ImageName = account.ImageName ?? "",

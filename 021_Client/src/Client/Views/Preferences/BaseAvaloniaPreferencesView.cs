@@ -18,7 +18,7 @@ public abstract class BaseAvaloniaPreferencesView<TViewModel> : BasePreferencesV
 	{
 	}
 	
-	public BaseAvaloniaPreferencesView(ConnectionEngine engine, TViewModel viewModel) : base(engine)
+	public BaseAvaloniaPreferencesView(ConnectionEngine engine, TViewModel viewModel) : base()
 	{
 		this.Hexpand = true;
 		this.HexpandSet = true;

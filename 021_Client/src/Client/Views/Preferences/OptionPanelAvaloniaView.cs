@@ -16,7 +16,7 @@ public sealed class OptionPanelAvaloniaView<TViewModel> : BasePreferencesView, I
 {
     [UI] private readonly AvaloniaWidget<TViewModel> avaloniaWidget = null;
     
-    public OptionPanelAvaloniaView(ConnectionEngine engine, TViewModel viewModel) : base(engine)
+    public OptionPanelAvaloniaView(ConnectionEngine engine, TViewModel viewModel) : base()
     {
         Hexpand = true;
         HexpandSet = true;

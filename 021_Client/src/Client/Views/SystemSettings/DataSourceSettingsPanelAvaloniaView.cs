@@ -49,7 +49,7 @@ namespace Client.Views.SystemSettings
 
         public TViewModel ViewModel => this.avaloniaWidget.ViewModel;
 
-        public override bool Save(DataSourceSettings dataSourceSettings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             // When validation fails nothing is written and false tells the caller to abort saving.
             if (!this.ViewModel.CanSave())

@@ -815,7 +815,7 @@ namespace Client.Windows.ConnectionSettings
                 {
                     // Integrated add-ons use the add-on settings factory; every other type uses
                     // the regular factory.
-                    hasAddOnWithDefaultSettingsView = AddOnManager.GetAddOnInfo(addOnDefinition.AddOnID).IsIntegrated;
+                    hasAddOnWithDefaultSettingsView = AddOnManager.GetAddOnInfo(addOnDefinition.AddOn.AddOnID).IsIntegrated;
                 }
 
                 this.customizedView = hasAddOnWithDefaultSettingsView

@@ -42,7 +42,7 @@ namespace Client.Windows.ConnectionSettings
         {
             var connectionTypeSelectionForm = new ConnectionTypeSelectionView
             {
-                Image = typeDescriptor.GetLargeImage(this.Connection.VaultSettings?.Color ?? ImageResources.GetRandomColor()),
+                Image = typeDescriptor.GetLargeImage(),
                     Text = typeDescriptor.Name,
                     TypeDescriptor = typeDescriptor,
                     FrameUserControl = this.customizedView

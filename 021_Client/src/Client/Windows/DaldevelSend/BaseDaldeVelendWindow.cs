@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using Daldevel.RemoteDesktopManager;
 
 namespace Client.Windows.DaldevelSend;
 
@@ -93,7 +94,7 @@ public class BaseDaldeVelendWindow : BaseModalDialog
 		{
 			Type = SecureAttachmentType.File,
 			Id = Guid.NewGuid(),
-			Name = Path.GetFileName(filePath),
+			Name = System.IO.Path.GetFileName(filePath),
 			Data = data,
 			Size = data.Length.ToString()
 		};

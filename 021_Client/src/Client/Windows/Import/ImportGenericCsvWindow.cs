@@ -273,8 +273,8 @@ namespace Client.Windows.Import
             }
 
             WidgetUtils.PopulateLocalized(cbImportType,
-                predicateSelection: mode => mode == GenericCsvImportMode.Custom,
-                exclude: new [] { GenericCsvImportMode.SecureGateway });
+                isDefault: mode => mode == GenericCsvImportMode.Custom,
+                excludedValues: new [] { GenericCsvImportMode.SecureGateway });
         }
 
         private void LoadMappings()
@@ -321,7 +321,7 @@ namespace Client.Windows.Import
             {
                 // Fills the combo only once. Comma is the default, so the first preview always has
                 // a delimiter.
-                WidgetUtils.PopulateLocalized(cbDelimiter, delimiter => delimiter == CsvDelimiterOption.Comma);
+                WidgetUtils.PopulateLocalized<CsvDelimiterOption>(cbDelimiter, delimiter => delimiter == CsvDelimiterOption.Comma);
             }
 
 

@@ -127,7 +127,7 @@ namespace Client.Windows.MyAccountSettings
             }
             set
             {
-                cbMASSaveLocation.SetValue(location => location == value);
+                cbMASSaveLocation.SetValue<MyAccountSettingsSaveLocation>(location => location == value);
             }
         }
 
@@ -214,7 +214,7 @@ namespace Client.Windows.MyAccountSettings
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Keepass, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.KeePass;
                     myAccountSettingsView = new KeePassMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.KeePassSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.KeePassSaveLocation);
                     break;
                 case MyAccountSettingsType.OnePassword:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.OnePassword, ImagePaletteType.DarkPalette);
@@ -224,118 +224,118 @@ namespace Client.Windows.MyAccountSettings
                     // the current global location, for example "UseGlobal (LocalFile)". The other
                     // providers only get the default localized values.
                     cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.OnePasswordSaveLocation,
-                        forcedValues: null,
-                        addValues: new Dictionary<MyAccountSettingsSaveLocation, string>() { { MyAccountSettingsSaveLocation.UseGlobal, $"{MyAccountSettingsSaveLocation.UseGlobal} ({DataSourceManager.UserSettings.GlobalSaveLocation})" } });
+                        excludedValues: null,
+                        overridenStrings: new Dictionary<MyAccountSettingsSaveLocation, string>() { { MyAccountSettingsSaveLocation.UseGlobal, $"{MyAccountSettingsSaveLocation.UseGlobal} ({DataSourceManager.UserSettings.GlobalSaveLocation})" } });
                     break;
                 case MyAccountSettingsType.Passwordstate:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Passwordstate, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.Passwordstate;
                     myAccountSettingsView = new PasswordStateMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.PasswordstateSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.PasswordstateSaveLocation);
                     break;
                 case MyAccountSettingsType.PleasantPasswordServer:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.PleasantPasswordServer, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.PleasantPasswordServer;
                     myAccountSettingsView = new PleasantPasswordServerMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.PleasantPasswordServerSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.PleasantPasswordServerSaveLocation);
                     break;
                 case MyAccountSettingsType.CyberArk:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.CyberArk, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.CyberArk;
                     myAccountSettingsView = new CyberArkMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.CyberArkSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.CyberArkSaveLocation);
                     break;
                 case MyAccountSettingsType.PMPro:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.PMPro, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.PMProManager;
                     myAccountSettingsView = new PMProMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.PMProSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.PMProSaveLocation);
                     break;
                 case MyAccountSettingsType.DPS:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.DPS, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.BRAROVAN;
                     myAccountSettingsView = new DPSMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.DPSSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.DPSSaveLocation);
                     break;
                 case MyAccountSettingsType.Dashlane:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Dashlane, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.Dashlane;
                     myAccountSettingsView = new DashlaneMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.DashlaneSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.DashlaneSaveLocation);
                     break;
                 case MyAccountSettingsType.TeamPass:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Teampass, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.TeamPass;
                     myAccountSettingsView = new TeamPassMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.TeamPassSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.TeamPassSaveLocation);
                     break;
                 case MyAccountSettingsType.Hub:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Hub, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.HubBusiness;
                     myAccountSettingsView = new HubMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.HubSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.HubSaveLocation);
                     break;
                 case MyAccountSettingsType.HubPersonal:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.HubPersonal, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.HubPersonal;
                     myAccountSettingsView = new HubPersonalLegacyMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.HubPersonalSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.HubPersonalSaveLocation);
                     break;
                 case MyAccountSettingsType.CyberArkAim:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.CyberArkAim, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.CyberArkAim;
                     myAccountSettingsView = new CyberArkAimMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.CyberArkAimSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.CyberArkAimSaveLocation);
                     break;
                 case MyAccountSettingsType.Bitwarden:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Bitwarden, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.Bitwarden;
                     myAccountSettingsView = new BitwardenMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.BitwardenSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.BitwardenSaveLocation);
                     break;
                 case MyAccountSettingsType.HashiCorpVault:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.HashiCorpVault, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.HashiCorpVault;
                     myAccountSettingsView = new HashiCorpVaultMyAccountSettingsView();
                     cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.HashiCorpVaultSaveLocation,
-                        forcedValues: null,
-                        addValues: new Dictionary<MyAccountSettingsSaveLocation, string>() { { MyAccountSettingsSaveLocation.UseGlobal, $"{MyAccountSettingsSaveLocation.UseGlobal} ({DataSourceManager.UserSettings.GlobalSaveLocation})" } });
+                        excludedValues: null,
+                        overridenStrings: new Dictionary<MyAccountSettingsSaveLocation, string>() { { MyAccountSettingsSaveLocation.UseGlobal, $"{MyAccountSettingsSaveLocation.UseGlobal} ({DataSourceManager.UserSettings.GlobalSaveLocation})" } });
                     break;
                 case MyAccountSettingsType.Keeper:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Keeper, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.Keeper;
                     myAccountSettingsView = new KeeperMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.KeeperSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.KeeperSaveLocation);
                     break;
                 case MyAccountSettingsType.DaldevelPasswordServerPAM:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.PAM, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.DaldevelPasswordServerPAM;
                     myAccountSettingsView = new BRAROVANPamMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.DPSPamSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.DPSPamSaveLocation);
                     break;
                 case MyAccountSettingsType.AzureKeyVault:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.AzureKeyVault, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.AzureKeyVault;
                     myAccountSettingsView = new AzureKeyVaultMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.AzureKeyVaultSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.AzureKeyVaultSaveLocation);
                     break;
                 case MyAccountSettingsType.RSASecurID:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.RSASecurID, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.RSASecurID;
                     myAccountSettingsView = new RSASecurIDMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.RSASecurIDSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.RSASecurIDSaveLocation);
                     break;
                 case MyAccountSettingsType.Kaspersky:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Kaspersky, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.KasperskyPasswordManager;
                     myAccountSettingsView = new KasperskyMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.KasperskySaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.KasperskySaveLocation);
                     break;
                 case MyAccountSettingsType.SecretServer:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.SecretServer, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.SecretServer;
                     myAccountSettingsView = new SecretServerMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.SecretServerSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.SecretServerSaveLocation);
                     break;
                 case MyAccountSettingsType.GoogleDriveAccount:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.GoogleDrive, ImagePaletteType.DarkPalette);
@@ -343,13 +343,13 @@ namespace Client.Windows.MyAccountSettings
                     // Only the GoogleDrive view receives the engine at construction. The other
                     // views get it later through LoadDataInControls.
                     myAccountSettingsView = new GoogleDriveMyAccountSettingsView(engine);
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.GoogleDriveSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.GoogleDriveSaveLocation);
                     break;
                 case MyAccountSettingsType.BeyondTrustPasswordSafe:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.BeyondTrustPasswordSafe, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.BeyondTrustPasswordSafe;
                     myAccountSettingsView = new BeyondTrustPasswordSafeMyAccountSettingsView();
-                    cbMASSaveLocation.PopulateLocalized(value => value == DataSourceManager.UserSettings.BeyondTrustPasswordSafeSaveLocation);
+                    cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.BeyondTrustPasswordSafeSaveLocation);
                     break;
                 // An unhandled type throws from the constructor, so adding a MyAccountSettingsType
                 // value requires a case here.

@@ -72,7 +72,7 @@ namespace Client.Windows.RepositoryAccess
             
             // NONE is filtered out of the preset durations, so a preset request always asks for
             // some length of time.
-            WidgetUtils.PopulateLocalized(cbDuration, (value) => value == TemporaryAccessDurationLength.NONE);
+            WidgetUtils.PopulateLocalized<TemporaryAccessDurationLength>(cbDuration, (value) => value == TemporaryAccessDurationLength.NONE);
 
             dtsStartTime.Date = DateTime.Now;
             // The custom range opens as a 30 minute window starting now, in local time. It is

@@ -955,7 +955,7 @@ namespace Client.Windows.Search
 
 		private void OnRightClick(IConnectionSource source)
 		{
-			SessionMenuManager.GetSessionMenu(source).Popup();
+			UIManager.SessionMenuManager.GetSessionMenu(this.Engine, source).Popup();
 		}
 		
 		#endregion

@@ -545,7 +545,7 @@ namespace Client.Windows.Search
                     break;
                 case SearchItemType.ServerRole:
                     string[] serverRoleContent = SearchServerRoleDescriptor.GetComboBoxContent();
-                    searchItemView = new SearchItemComboBoxTextView(this.Engine, serverRoleContent, true, true, SearchItemText.ExpressionEvaluator, true);
+                    searchItemView = new SearchItemComboBoxTextView(this.Engine, serverRoleContent, true, true, SearchItemText.Default, true);
                     break;
                 case SearchItemType.ConnectionStatus:
                     searchItemView = new SearchItemComboBoxTextView(this.Engine, EnumHelper.GetEnumStringArray<ConnectionStatusBehavior>(), true, null, null, true);
@@ -688,7 +688,7 @@ namespace Client.Windows.Search
             // later calls pass the current source to GetSessionMenu.
             this.sessionMenuManager ??= new SessionMenuManager(SessionMenuMode.MultiVaultSearch)
             {
-                Source = source
+                Source = source as Daldevel.RemoteDesktopManager.Forms.IConnectionSourceMac // the macOS manager keeps a macOS source only; GetSessionMenu binds the GTK menu to this one
             };
 
             this.sessionMenuManager.GetSessionMenu(this.Engine, source).Popup();

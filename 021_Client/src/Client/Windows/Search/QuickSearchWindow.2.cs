@@ -125,7 +125,7 @@ namespace Client.Windows.Search
 
                     if (isSystemVault) item.AlternateStateImage = systemVaultImageSmall;
 
-                    if (FavoriteManager.IsFavorite(c))
+                    if (FavoriteManager.IsFavorite(c, FavoriteView.QuickConnect))
                         item.StateImage = ImageResources.GetSvgSmallImage(SvgNames.Favorites,
                             UIManager.Theme == Theme.Dark
                                 ? ImagePaletteType.GoldYellow
@@ -174,7 +174,7 @@ namespace Client.Windows.Search
             ref List<QuickSearchItem> result)
         {
             // Search in open tabs (embedded sessions and hosted apps)
-            foreach (var tabPage in EmbeddedViewManager.Children)
+            foreach (var tabPage in EmbeddedViewManager.TabPages)
                 if (mnuUseSearchFilterAndOperators.Active && tabPage.Connection != null &&
                     FilterManager.Include(tabPage.Connection, false, caseInsensitiveFilter) ||
                     tabPage.Title.Contains(text, StringComparison.OrdinalIgnoreCase))

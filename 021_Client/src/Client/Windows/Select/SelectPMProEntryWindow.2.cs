@@ -91,7 +91,7 @@ namespace Client.Windows.Select
             this.connection = connection;
 
             // Populate Filter ComboBox
-            WidgetUtils.PopulateLocalized(cbFilterType, mode => mode == PasswordManagerProFilterMode.All);
+            WidgetUtils.PopulateLocalized<PasswordManagerProFilterMode>(cbFilterType, mode => mode == PasswordManagerProFilterMode.All);
 
             filterStore.VisibleFunc = OnTreeViewContactFilterFunc;
 

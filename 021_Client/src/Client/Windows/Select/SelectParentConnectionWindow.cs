@@ -58,7 +58,7 @@ namespace Client.Windows.Select
                 UseOptionFilter = false
             };
 
-            tvParents.LoadConnectionList(parents, ConnectionViewMode.All, true);
+            tvParents.LoadConnectionList(Engine, parents, ConnectionViewMode.All, true);
             chkUseInheritedParentCredentials.Active = OptionManager.OptionExtension.RefactoringParentInheritedParentCredentials;
             chkUseInheritedVPN.Active = OptionManager.OptionExtension.RefactoringParentUseInheritedVPN;
         }

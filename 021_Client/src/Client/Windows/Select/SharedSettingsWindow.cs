@@ -52,13 +52,8 @@ namespace Client.Windows.Select
             chkTreeViewHideExpiredEntries.Active = SharedSettingsManager.GetValue<bool>(nameof(OptionManager.Options.TreeViewHideExpiredEntries), user);
             cbWebBrowserExtensionMode.PopulateLocalized(mode => mode == SharedSettingsManager.GetValue<WebBrowserExtensionMode>(nameof(WebBrowserExtensionMode), user), new[] { WebBrowserExtensionMode.None }, null);
             // The literal "PamAutoCheckIn" must match the key written in OnOk.
-            cbAutoCheckInPAM.PopulateLocalized(SharedSettingsManager.GetValue<PamAutomaticCheckIn>("PamAutoCheckIn", user), [PamAutomaticCheckIn.OnAutomaticCheckIn], new()
-            {
-                {
-                    PamAutomaticCheckIn.OnClose,
-                    LocalizationManager.GetEnumText(PamAutomaticCheckIn.OnAutomaticCheckIn)
-                }
-            });
+            // This version's choices are ask, never and always (another version hid one and renamed another).
+            cbAutoCheckInPAM.PopulateLocalized(SharedSettingsManager.GetValue<PamAutomaticCheckIn>("PamAutoCheckIn", user));
         }
 
         #endregion

@@ -1,4 +1,6 @@
 using Business = Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.Utils;
 namespace Client.Windows.TemporaryAccess;
 
 using System;

@@ -146,12 +146,11 @@ namespace Client.Windows.TwoFactorAuthentication
             this.lblFactor.Text = LocalizationManager.GetEnumText(twoFactorType);
             this.butSettings.Visible = twoFactorType != TwoFactorAuthenticationType.None;
 
-            // Only Duo and DriveGoogle have a general settings button; every other factor hides
+            // Only Duo has a general settings button; every other factor hides
             // it.
             switch (twoFactorType)
             {
                 case TwoFactorAuthenticationType.Duo:
-                case TwoFactorAuthenticationType.DriveGoogle:
                     this.butTwoFactorGeneralSettings.Label = string.Format(UIResources.butTwoFactorGeneralSettings, twoFactorType);
                     this.butTwoFactorGeneralSettings.Visible = true;
                     break;

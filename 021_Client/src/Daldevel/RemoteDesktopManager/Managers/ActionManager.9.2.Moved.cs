@@ -66,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (source.CurrentConnection.Document.DocumentDataMode == DocumentDataMode.External)
+            if (source.CurrentConnection.Document.DocumentDataMode == DocumentDataMode.Link)
             {
                 return;
             }

@@ -777,15 +777,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static EmbeddedSharedConnectionLogsView SharedConnectionLogsView { get; set; }
 
-        public static EmbeddedNetworkScanView NetworkScanView { get; set; }
-
         public static EmbeddedBRAROVANPamDashboardView PamDashboardView { get; set; }
 
-        public static EmbeddedTemplateOptionsView TemplateOptionsView { get; set; }
-
         public static EmbeddedDashboardView Dashboard { get; set; }
-
-        private static EmbeddedLogFileView LogFileView { get; set; }
 
         private static EmbeddedAdministrationLogsView AdministrationLogsView { get; set; }
 
@@ -926,55 +920,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             PamDashboardView = dashboardView;
         }
 
-        public static void FocusTemplateOptions()
-        {
-            int num;
-            if (TemplateOptionsView == null)
-            {
-                TemplateOptionsView = new EmbeddedTemplateOptionsView(ConnectionManager.DataSourceID);
-                var header = new TabHeader(UIResources.lblTemplates, ImageResources.RibbonTemplateSmall, true) { OnClose = TemplateOptionsView.Close };
-                num = MainTabContainer.AppendPage(TemplateOptionsView, header);
-            }
-            else
-            {
-                num = MainTabContainer.PageNum(TemplateOptionsView);
-            }
-
-            MainTabContainer.CurrentPage = num;
-        }
-
-        public static void FocusNetworkScanView()
-        {
-            if (NetworkScanView == null)
-            {
-                NetworkScanView = new EmbeddedNetworkScanView(true) { Visible = true };
-                var header = new TabHeader(UIResources.gbEmbeddedNetworkScan, ImageResources.RibbonImportNetworkScanSmall, true)
-                {
-                    OnClose = () =>
-                    {
-                        NetworkScanView.Disconnect();
-                        MainTabContainer?.Remove(NetworkScanView);
-                        NetworkScanView.Dispose();
-                        NetworkScanView = null;
-                    }
-                };
-                NetworkScanView.Connect();
-                MainTabContainer.CurrentPage = MainTabContainer.AppendPage(NetworkScanView, header);
-                return;
-            }
-
-            // Looks the page up by type, since the view may have been dragged elsewhere in the
-            // notebook.
-            foreach (var widget in MainTabContainer.Children)
-            {
-                if (widget is EmbeddedNetworkScanView networkScanView)
-                {
-                    MainTabContainer.CurrentPage = MainTabContainer.PageNum(widget);
-                    return;
-                }
-            }
-        }
-
         public static void FocusSharedConnectionLogs()
         {
             if (SharedConnectionLogsView == null)
@@ -1063,21 +1008,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static void OpenEmbeddedLogView()
-        {
-            if (LogFileView != null)
-            {
-                SelectPage(LogFileView);
-                return;
-            }
-
-            LogFileView = new EmbeddedLogFileView { Visible = true };
-            var header = new TabHeader(UIResources.butApplicationLogs, ImageResources.RibbonViewApplicationLogSmall, true) { OnClose = CloseEmbeddedLogsView };
-            MainTabContainer.InsertPage(LogFileView, header, position: 1);
-            // Selects index 1 because the page was just inserted there.
-            MainTabContainer.CurrentPage = 1;
-        }
-
         public static void OpenEmbeddedForm(Connection currentConnection, Widget widget)
         {
             Widget embeddedFormWidget;
@@ -1100,13 +1030,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void SetControlStates()
         {
             Dashboard?.SetControlStates();
-        }
-
-        private static void CloseEmbeddedLogsView()
-        {
-            MainTabContainer?.Remove(LogFileView);
-            LogFileView.Dispose();
-            LogFileView = null;
         }
 
         #endregion

@@ -95,6 +95,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 tabContainers.Add(notebook);
             }
 
+            /// <summary>
+            /// The session tab pages of every registered notebook (the main window's and those of
+            /// undocked windows), notebook by notebook.
+            /// </summary>
+            public static TabPage[] TabPages => tabContainers.SelectMany(n => n.Children.OfType<TabPage>()).ToArray();
+
             public static Notebook GetTabContainerForView(BaseEmbeddedView view) =>
                 tabContainers.FirstOrDefault(n => n.GetAllChildrenOfType<BaseEmbeddedView>().Any(v => v == view));
 
@@ -215,6 +221,49 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             /// <summary>
+            /// Closes a GTK session view: it is disconnected and torn down, the entry is checked in
+            /// when set to, and the tab page holding the view leaves its notebook.
+            /// </summary>
+            public static void Close(global::Client.Interfaces.IEmbeddedView view)
+            {
+                if (view == null)
+                    return;
+
+                view.Disconnect();
+                view.ConnectionResult?.Disconnect();
+
+                if (view.Connection != null)
+                {
+                    ActionManager.CheckInAutomatically(view.Connection, view.Engine);
+
+                    if (ConnectionStateManager.IsRunningElsewhere(view.Connection))
+                        ConnectionStateManager.RefreshConnectionStates(view.Engine);
+                }
+
+                view.EmbeddedContainer = null;
+                view.Terminate();
+                view.Close();
+
+                foreach (var notebook in tabContainers.ToArray())
+                {
+                    // Removing a page renumbers the later ones, so the pages are walked from the last one.
+                    foreach (var index in Enumerable.Range(0, notebook.NPages).Reverse())
+                    {
+                        if (notebook.GetNthPage(index) is TabPage page && ReferenceEquals(page.EmbeddedView, view))
+                        {
+                            notebook.RemovePage(index);
+                        }
+                    }
+                }
+
+                // A view opened through a secure gateway keeps its own opened-connection entry.
+                if (view.Connection != null && !string.IsNullOrEmpty(view.Connection.VPN.SecureGatewayOpenedConnectionID))
+                    OpenedConnectionManager.Close(new System.Guid(view.Connection.VPN.SecureGatewayOpenedConnectionID));
+
+                OpenedConnectionManager.UpdateOpenedConnections();
+            }
+
+            /// <summary>
             /// A view is undocked when its top-level window is one that GetUndockedWindow made.
             /// </summary>
             public static bool IsUndocked(global::Client.Interfaces.IEmbeddedView view)
@@ -230,6 +279,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             public static void RefreshDashboard(IConnectionSource source)
             {
                 EmbeddedViewManager.Dashboard?.RefreshDashboard(source);
+            }
+
+            /// <summary>
+            /// Saves what the dashboard's current view holds unsaved (its documentation editor), before the
+            /// selection changes.
+            /// </summary>
+            public static void SaveCurrentEmbeddedForms()
+            {
+                EmbeddedViewManager.Dashboard?.SaveCurrentView();
             }
 
             public static void ConnectionDidChange(IConnectionSource source)

@@ -145,8 +145,6 @@ public static class EmbeddedViewManager
 
     public static Notebook MainTabContainer { get; set; }
 
-    public static EmbeddedAdministrationLogsView AdministrationLogsView { get; set; }
-
     private static EmbeddedUpdateAvailableView UpdateAvailableView { get; set; }
 
     public static void AddTabContainer(Notebook notebook)
@@ -1036,35 +1034,6 @@ public static class EmbeddedViewManager
     }
   
     
-    public static void FocusAdministrationLogs(ConnectionEngine engine)
-    {
-        if (AdministrationLogsView != null)
-        {
-            SelectPage(AdministrationLogsView);
-        }
-        else
-        {
-            AdministrationLogsView = new EmbeddedAdministrationLogsView(engine)
-            {
-                Visible = true,
-            };
-            AdministrationLogsView.LoadEngine(EngineCurrencyManager.CurrentUIEngine);
-
-            var footer = new TabHeader(UIResources.lblAdministrationLogs, ImageResources.GetSvgSmallImage(SvgNames.AdministrationLog, ImagePaletteType.Neutral), true)
-            {
-                OnClose = () =>
-                {
-                    MainTabContainer?.Remove(AdministrationLogsView);
-                    AdministrationLogsView.Dispose();
-                    AdministrationLogsView = null;
-                },
-            };
-
-            var index = MainTabContainer.AppendPage(AdministrationLogsView, footer);
-            MainTabContainer.CurrentPage = index;
-        }
-    }
-
     public static void focusDocumentation()
     {
     }

@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool AllowOffline(ConnectionControlStates states)
         {
-            return states.Engine.AllowOffline(OfflineMode.IfRemote | OfflineMode.GetDefaultConnection, true, false);
+            return states.Engine.AllowOffline(OfflineMode.AllowOffline, true, false);
         }
 
         private static bool AreContactAvailable(ConnectionControlStates states)

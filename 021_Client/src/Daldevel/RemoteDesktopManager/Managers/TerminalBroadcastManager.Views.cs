@@ -15,9 +15,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             public static void StartBroadcasting(IEmbeddedView view, bool refresh = true) => TerminalBroadcastManager.StartBroadcasting(FindContainer(view));
 
             public static void StopBroadcasting(IEmbeddedView view, bool refresh = true) => TerminalBroadcastManager.StopBroadcasting(FindContainer(view));
+
+            /// <summary>The GTK terminal views' registration, in the same form: the tab holding the view.</summary>
+            public static void RegisterBroadcast(global::Client.Interfaces.IEmbeddedView view) => TerminalBroadcastManager.RegisterTerminal(FindContainer(view));
+
+            public static void UnregisterBroadcast(global::Client.Interfaces.IEmbeddedView view) => TerminalBroadcastManager.UnregisterTerminal(FindContainer(view));
         }
 
-        private static IEmbeddedContainerView FindContainer(IEmbeddedView view)
+        private static IEmbeddedContainerView FindContainer(object view)
         {
             return view == null ? null : EmbeddedViewManager.Children.FirstOrDefault(c => ReferenceEquals(c.EmbeddedView, view));
         }

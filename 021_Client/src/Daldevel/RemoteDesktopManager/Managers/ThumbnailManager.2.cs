@@ -6,9 +6,11 @@ using Client.Views.Controls;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
+    using TabPage = global::Client.Views.Controls.TabPage;
+
     public static class ThumbnailManager
     {
-        public delegate void ThumbnailNotification(IEmbeddedView view);
+        public delegate void ThumbnailNotification(global::Client.Interfaces.IEmbeddedView view);
 
         /// <summary>
         /// Raised by ViewClosed and ViewOpened so listeners can add or drop a view's preview.
@@ -32,19 +34,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Tabs without a connection are skipped, so the result can be shorter than the number
             // of open tabs.
-            foreach (TabPage container in EmbeddedViewManager.Children.Where(container => container.Connection != null))
+            foreach (TabPage container in EmbeddedViewManager.TabPages.Where(container => container.Connection != null))
             {
                 thumbnailInfo.Add(container.EmbeddedView.GetThumbnail(width, height));
             }
             return thumbnailInfo.ToArray();
         }
 
-        public static void ViewClosed(IEmbeddedView view)
+        public static void ViewClosed(global::Client.Interfaces.IEmbeddedView view)
         {
             OnClosed?.Invoke(view);
         }
 
-        public static void ViewOpened(IEmbeddedView view)
+        public static void ViewOpened(global::Client.Interfaces.IEmbeddedView view)
         {
             OnOpened?.Invoke(view);
         }

@@ -181,9 +181,9 @@ internal sealed class BusinessConnectionService : BusinessConnectionServiceBase
 
     public override void PrepareSessionToolCredentials(Connection connection, string originalConnectionID = "", SessionToolsPrepareCredentialsContext sessionToolsPrepareCredentialsContext = SessionToolsPrepareCredentialsContext.None)
     {
-        // Always passes resolveTunnel as true, and forwards the original connection ID and context
-        // by name so their order cannot be mixed up.
-        SessionToolManager.PrepareCredentials(connection, originalConnectionID: originalConnectionID, sessionToolsPrepareCredentialsContext: sessionToolsPrepareCredentialsContext, resolveTunnel: true);
+        // Forwards the original connection ID and context by name so their order cannot be mixed
+        // up.
+        SessionToolManager.PrepareCredentials(connection, originalConnectionID: originalConnectionID, sessionToolsPrepareCredentialsContext: sessionToolsPrepareCredentialsContext);
     }
 
     public override string ResolveHostIP(string host)

@@ -10,7 +10,7 @@ namespace Daldevel.Server.Pam.Dto
 
         public string DisplayName { get; set; }
 
-        public int ItemType { get; set; }
+        public Daldevel.Server.Managers.Pam.Enums.TreeItemType ItemType { get; set; }
 
         public string Username { get; set; }
 

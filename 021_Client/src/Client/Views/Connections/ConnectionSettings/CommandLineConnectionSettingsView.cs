@@ -244,7 +244,7 @@ public class CommandLineConnectionSettingsView : BaseConnectionSettingsView
             string filename = this.GetFilename();
 
             // The extension is dropped, so "tool.bin" gives "tool".
-            return string.IsNullOrEmpty(filename) ? null : Path.GetFileNameWithoutExtension(filename);
+            return string.IsNullOrEmpty(filename) ? null : System.IO.Path.GetFileNameWithoutExtension(filename);
         }
     }
 
@@ -308,7 +308,7 @@ public class CommandLineConnectionSettingsView : BaseConnectionSettingsView
 
         // A relative entry is resolved against the process working directory, so "tool" becomes
         // "<current dir>/tool".
-        string result = Path.GetFullPath(this.txtCommandLine.Text);
+        string result = System.IO.Path.GetFullPath(this.txtCommandLine.Text);
 
         if (String.IsNullOrWhiteSpace(result))
         {

@@ -529,6 +529,23 @@ namespace Client.Views.Connections.ConnectionSettings
 			this.HostConnectionID = this.Connection.HostConnectionID;
 		}
 
+		private void FillDisplayMode()
+		{
+			// Default is always offered; Embedded and External only when the entry's type supports them.
+			var possibleDisplayModes = new List<ConnectionDisplayMode> { ConnectionDisplayMode.Default };
+			if (Daldevel.RemoteDesktopManager.Kernel.ConnectionTypeService.SupportEmbedded(this.Connection))
+			{
+				possibleDisplayModes.Add(ConnectionDisplayMode.Embedded);
+			}
+
+			if (Daldevel.RemoteDesktopManager.Kernel.ConnectionTypeService.SupportExternal(this.Connection))
+			{
+				possibleDisplayModes.Add(ConnectionDisplayMode.External);
+			}
+
+			WidgetUtils.PopulateLocalizedFromList(this.cbDisplayMode, possibleDisplayModes, value => value == this.Connection.DisplayMode);
+		}
+
 		private void FillDisplayMonitor()
 		{
 			WidgetUtils.PopulateLocalized<DisplayMonitor>(this.cbDisplayMonitor, value => value == this.Connection.DisplayMonitor, [DisplayMonitor.PrimaryMonitor]);

@@ -481,7 +481,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
             this.privateKeySettingsView.LoadPrivateKey(this.ToDataPrivateKey(connection), connection);
 
-            this.cbProxyType.PopulateLocalized(value => value == connection.Ftp.ProxyType);
+            this.cbProxyType.PopulateLocalized<FtpProxyType>(value => value == connection.Ftp.ProxyType);
             // Logging counts as on if either a verbose level or command/reply logging was stored.
             this.chkShowLogs.Active = connection.Ftp.VerboseLevel > 0 || connection.Ftp.CommandReplyLogEnabled;
             this.numVerbose.Value = connection.Ftp.VerboseLevel;
@@ -494,7 +494,7 @@ namespace Client.Views.Connections.ConnectionSettings
             this.txtLocalPath.Text = connection.Ftp.LocalPath;
             this.txtServerCommand.Text = connection.Ftp.ServerCommand;
 
-            this.cbServerType.PopulateLocalized(value => value == connection.Ftp.ServerType);
+            this.cbServerType.PopulateLocalized<ProtocolsServerType>(value => value == connection.Ftp.ServerType);
             
             this.chkUseSSHGateway.Active = connection.Ftp.UseSSHGateway;
             if (connection.Ftp.UseSSHGateway)

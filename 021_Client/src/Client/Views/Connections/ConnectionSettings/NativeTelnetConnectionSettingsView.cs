@@ -661,18 +661,18 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
         txtExpectedUserPrompt.Text = Connection.Terminal.ExpectedUserPrompt;
         txtExpectedPasswordPrompt.Text = Connection.Terminal.ExpectedPasswordPrompt;
         txtOTPPromptString.Text = Connection.Terminal.ExpectedOTPPrompt;
-        WidgetUtils.PopulateLocalized(cbInternetProtocol, value => value == Connection.Terminal.InternetProtocol);
+        WidgetUtils.PopulateLocalized<InternetProtocol>(cbInternetProtocol, value => value == Connection.Terminal.InternetProtocol);
         
         sbVerbose.Value = Connection.Terminal.VerboseLevel;
         sbPasswordDelay.Value = Connection.Terminal.PasswordDelay;
         chkEnableLogging.Active = Connection.Terminal.EnableLogging;
-        WidgetUtils.PopulateLocalized(cbLogMode, value => value == Connection.Terminal.LogMode);
-        WidgetUtils.PopulateLocalized(cbLogOverwriteMode, value => value == Connection.Terminal.LogOverwriteMode);
+        WidgetUtils.PopulateLocalized<TerminalLogMode>(cbLogMode, value => value == Connection.Terminal.LogMode);
+        WidgetUtils.PopulateLocalized<TerminalLogOverwriteMode>(cbLogOverwriteMode, value => value == Connection.Terminal.LogOverwriteMode);
         txtLogPath.Text = Connection.Terminal.LogPath;
         txtLogFileName.Text = Connection.Terminal.LogFilename;
         chkCloseOnDisconnectOrError.Active = Connection.Terminal.CloseOnDisconnect;
         sbMaxScrollbackLines.Value = Connection.Terminal.MaxScrollbackLines;
-        WidgetUtils.PopulateLocalized(cbTerminalSize, value => value == Connection.Terminal.TerminalSize);
+        WidgetUtils.PopulateLocalized<TerminalSize>(cbTerminalSize, value => value == Connection.Terminal.TerminalSize);
         // 80 x 24 is shown for the Default size, so switching to Custom starts from those values.
         sbColumns.Value = Connection.Terminal.TerminalSize == TerminalSize.Default ? 80 : Connection.Terminal.Columns;
         sbRows.Value = Connection.Terminal.TerminalSize == TerminalSize.Default ? 24 : Connection.Terminal.Rows;
@@ -682,11 +682,11 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
         // holds.
         if (Connection.Terminal.SilentMode)
         {
-            WidgetUtils.PopulateLocalized(cbDisplayErrorMessages, value => value == DefaultBoolean.False);
+            WidgetUtils.PopulateLocalized<DefaultBoolean>(cbDisplayErrorMessages, value => value == DefaultBoolean.False);
         }
         else
         {
-            WidgetUtils.PopulateLocalized(cbDisplayErrorMessages, value => value == Connection.Terminal.ErrorDisplayMode);
+            WidgetUtils.PopulateLocalized<DefaultBoolean>(cbDisplayErrorMessages, value => value == Connection.Terminal.ErrorDisplayMode);
         }
 
         chkEnableTCPKeepalives.Active = Connection.Terminal.EnableTCPKeepalives;
@@ -697,7 +697,7 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
         // because the setter searches its rows.
         LoadCredentialSessions(addPromptOnConnection: true);
 
-        WidgetUtils.PopulateLocalized(cbProxyType, value => value == Connection.Terminal.ProxyType);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TelnetTerminalProxyType>(cbProxyType, value => value == Connection.Terminal.ProxyType);
         txtProxyHost.Text = Connection.Terminal.ProxyHost;
         portProxy = Connection.Terminal.ProxyHostPort;
         if (portProxy != 0 && portProxy != DEFAULT_PROXY_PORT)
@@ -707,7 +707,7 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
         txtProxyUsername.Text = Connection.Terminal.ProxyUsername;
         txtProxyPassword.Password = Connection.Terminal.ProxyPassword;
         chkConsiderProxyingLocalHostConnections.Active = Connection.Terminal.ProxyLocalHostConnections;
-        WidgetUtils.PopulateLocalized(cbProxyDnsLookup, value => value == Connection.Terminal.ProxyDnsLookupType);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TelnetTerminalDnsLookupType>(cbProxyDnsLookup, value => value == Connection.Terminal.ProxyDnsLookupType);
         txtProxyTelnetCommand.Text = Connection.Terminal.ProxyTelnetCommand;
         txtProxyExcludedHosts.Text = Connection.Terminal.ProxyExcludedHosts;
         chkProxyUseCredentialRepository.Active = Connection.Terminal.ProxyUseCredentialRepository;
@@ -716,14 +716,14 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
         // An empty per-connection name falls back to the global terminal option.
         txtOverrideTerminalType.Text = string.IsNullOrEmpty(Connection.Terminal.OverrideTerminalName) ?
             OptionManager.Options.Terminal.OverrideTerminalName : Connection.Terminal.OverrideTerminalName;
-        WidgetUtils.PopulateLocalized(cbEncoding, value => value == Connection.Terminal.Encoding);
-        WidgetUtils.PopulateLocalized(cbAutoWrap, value => value == Connection.Terminal.AutoWrap);
-        WidgetUtils.PopulateLocalized(cbLocalEcho, value => value == Connection.Terminal.LocalEcho);
-        WidgetUtils.PopulateLocalized(cbInitialKeypadMode, value => value == Connection.Terminal.KeypadMode);
-        WidgetUtils.PopulateLocalized(cbDisableApplicationKeypadMode, value => value == Connection.Terminal.DisableKeypadMode);
-        WidgetUtils.PopulateLocalized(cbCursorType, value => value == Connection.Terminal.CursorType);
-        WidgetUtils.PopulateLocalized(cbCursorBlink, value => value == Connection.Terminal.CursorBlink);
-        WidgetUtils.PopulateLocalized(cbResetScrollOnDisplay, value => value == Connection.Terminal.ResetScrollOnDisplay);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TerminalEncoding>(cbEncoding, value => value == Connection.Terminal.Encoding);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TerminalAutoWrap>(cbAutoWrap, value => value == Connection.Terminal.AutoWrap);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TerminalLocalEcho>(cbLocalEcho, value => value == Connection.Terminal.LocalEcho);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TerminalKeypadMode>(cbInitialKeypadMode, value => value == Connection.Terminal.KeypadMode);
+        WidgetUtils.PopulateLocalized<DefaultBoolean>(cbDisableApplicationKeypadMode, value => value == Connection.Terminal.DisableKeypadMode);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TerminalCursorType>(cbCursorType, value => value == Connection.Terminal.CursorType);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TerminalCursorBlink>(cbCursorBlink, value => value == Connection.Terminal.CursorBlink);
+        WidgetUtils.PopulateLocalized<DefaultBoolean>(cbResetScrollOnDisplay, value => value == Connection.Terminal.ResetScrollOnDisplay);
         chkForceNonDestructiveBackspace.Active = Connection.Terminal.ForceNonDestructiveBackspace;
         chkImplicitCarriageReturnInLinefeed.Active = Connection.Terminal.ImplicitCRinLF;
         chkImplicitLinefeedInCarriageReturn.Active = Connection.Terminal.ImplicitLFinCR;
@@ -732,10 +732,10 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
         chkOverrideTerminalType.Active = !Connection.Terminal.UseDefaultOverrideTerminalName || !string.IsNullOrEmpty(Connection.Terminal.OverrideTerminalName);
         txtDoubleClickDelimiters.Text = Connection.Terminal.DoubleClickDelimiters;
 
-        WidgetUtils.PopulateLocalized(cbCursorKeyMode, value => value == Connection.Terminal.CursorKeyMode);
-        WidgetUtils.PopulateLocalized(cbBackspaceKeyMode, value => value == Connection.Terminal.BackspaceKeyMode);
-        WidgetUtils.PopulateLocalized(cbHomeEndKeyMode, value => value == Connection.Terminal.HomeEndKeyMode);
-        WidgetUtils.PopulateLocalized(cbFunctionKeysMode, value => value == Connection.Terminal.FunctionKeysMode);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TerminalCursorKeyMode>(cbCursorKeyMode, value => value == Connection.Terminal.CursorKeyMode);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TerminalBackspaceKeyMode>(cbBackspaceKeyMode, value => value == Connection.Terminal.BackspaceKeyMode);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TerminalHomeEndKeyMode>(cbHomeEndKeyMode, value => value == Connection.Terminal.HomeEndKeyMode);
+        WidgetUtils.PopulateLocalized<Daldevel.Hub.Interoperability.Common.TerminalFunctionKeysMode>(cbFunctionKeysMode, value => value == Connection.Terminal.FunctionKeysMode);
 
         sbAfterConnectMacroDelay.Value = Connection.Terminal.AfterConnectMacroDelay;
         chkAutomaticEnterAfterCommand.Active = Connection.Terminal.AfterConnectMacroEnterAfterCommand;
@@ -787,7 +787,7 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
                 txtMoreCommands.Buffer.Text = moreCommandsString;
             }
         }
-        WidgetUtils.PopulateLocalized(cbIgnoreSubstituteCharacter, value => value == Connection.Terminal.IgnoreSubstituteCharacter);
+        WidgetUtils.PopulateLocalized<DefaultBoolean>(cbIgnoreSubstituteCharacter, value => value == Connection.Terminal.IgnoreSubstituteCharacter);
     }
 
     /// <summary>

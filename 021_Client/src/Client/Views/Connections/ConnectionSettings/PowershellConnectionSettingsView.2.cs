@@ -192,11 +192,11 @@ namespace Client.Views.Connections.ConnectionSettings
             }
 
             // Sta is checked before Mta, so if both flags were set the combo shows Sta.
-            cbThreading.PopulateLocalized(threading => 
+            cbThreading.PopulateLocalized<PowerShellThreading>(threading => 
                 (int)threading == (connection.PowerShell.Sta ? (int)PowerShellThreading.Sta : connection.PowerShell.Mta ? 
                     (int)PowerShellThreading.Mta : (int)PowerShellThreading.Default));
-            cbPowerShellVersion.PopulateLocalized(version => version == connection.PowerShell.Version);
-            cbPowerShellType.PopulateLocalized(t => t == type);
+            cbPowerShellVersion.PopulateLocalized<PowerShellVersion>(version => version == connection.PowerShell.Version);
+            cbPowerShellType.PopulateLocalized<PowerShellType>(t => t == type);
             // The Interactive prompt mode is left out of the list unless the version is Core; a
             // non-Core entry saved as Interactive then has no matching item in the list.
             cbPromptMode.PopulateLocalized(mode => (int) mode == 
@@ -205,7 +205,7 @@ namespace Client.Views.Connections.ConnectionSettings
                                                           (int) PowerShellPromptMode.Default),
                 connection.PowerShell.Version == PowerShellVersion.Core ? null :
                                                            new[] {PowerShellPromptMode.Interactive});
-            cbPowerShellMode.PopulateLocalized(mode => mode == connection.PowerShell.PowerShellMode);
+            cbPowerShellMode.PopulateLocalized<PowerShellMode>(mode => mode == connection.PowerShell.PowerShellMode);
             // Node is always left out of the execution modes offered.
             cbExecutionMode.PopulateLocalized(mode => mode == connection.PowerShell.ExecutionMode, new[] {PowerShellExecutionMode.Node});
 

@@ -103,7 +103,7 @@ namespace Client.Views.Connections.ConnectionSettings
         private void LoadSettings(Connection connection)
         {
             // The predicate picks which localized row starts selected.
-            cbConnectionType.PopulateLocalized(value => value == connection.TeamViewer.ConnectionType);
+            cbConnectionType.PopulateLocalized<TeamViewerConnectionType>(value => value == connection.TeamViewer.ConnectionType);
             sbWaitTime.Value = connection.TeamViewer.WaitTime;
             txtId.Text = Connection.TeamViewer.ID;
             txtPassword.Password = Connection.TeamViewer.Password;

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using Daldevel.Utils;
+using RemoteDesktopManager.AddOn;
 
 #pragma warning disable 649
 
@@ -238,7 +239,7 @@ namespace Client.Views.Connections.ContactSettings
         {
             // Cleared first because LoadSettings may run more than once on the same view.
             if (cbGender.Model is ListStore listStore) listStore.Clear();
-            EnumHelper.PopulateLocalized(cbGender, value => value == Connection.MetaInformation.Gender);
+            EnumHelper.PopulateLocalized<Gender>(cbGender, value => value == Connection.MetaInformation.Gender);
         }
 
         private void FillPrefix()

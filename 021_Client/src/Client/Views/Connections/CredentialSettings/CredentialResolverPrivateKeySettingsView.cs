@@ -355,7 +355,7 @@ namespace Client.Views.Connections.CredentialSettings
             {
                 // A new entry takes its name from the key file. For example, "id_ed25519.pub"
                 // gives "id_ed25519".
-                OptionChangeManager.SignalChanges(this, "EntryName", Path.GetFileNameWithoutExtension(fileName));
+                OptionChangeManager.SignalChanges(this, "EntryName", System.IO.Path.GetFileNameWithoutExtension(fileName));
             }
             this.SetControlStates();
         }
@@ -438,7 +438,7 @@ namespace Client.Views.Connections.CredentialSettings
             if (this.IsNew)
             {
 
-                OptionChangeManager.SignalChanges(this, "EntryName", Path.GetFileNameWithoutExtension(fileName));
+                OptionChangeManager.SignalChanges(this, "EntryName", System.IO.Path.GetFileNameWithoutExtension(fileName));
             }
 
             this.SetControlStates();

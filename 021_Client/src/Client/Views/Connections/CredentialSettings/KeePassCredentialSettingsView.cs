@@ -122,9 +122,9 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
     {
         // The combos are filled first because CurrentMethod, read below, needs an active row in
         // cbMethod.
-        cbMethod.PopulateLocalized((value) => value == Connection.Credentials.KeePassMethod);
-        cbFilteringMode.PopulateLocalized((value) => value == Connection.Credentials.KeePassNameFilteringMode);
-        cbCaseSensitivity.PopulateLocalized((value) => value == Connection.Credentials.KeePassNameFilteringCaseSensitive);
+        cbMethod.PopulateLocalized<KeePassMethod>((value) => value == Connection.Credentials.KeePassMethod);
+        cbFilteringMode.PopulateLocalized<KeePassNameFilteringMode>((value) => value == Connection.Credentials.KeePassNameFilteringMode);
+        cbCaseSensitivity.PopulateLocalized<DefaultBoolean>((value) => value == Connection.Credentials.KeePassNameFilteringCaseSensitive);
 
         txtDatabase.Text = Connection.Credentials.KeepassDatabase;
         txtPassword.Password = Connection.Credentials.KeePassPassword;

@@ -263,15 +263,15 @@ namespace Client.Views.Connections.CredentialSettings
             selectedAccountId = connection.Credentials.KeeperAccountId;
             // The combo boxes are filled before SetControlStates so the Current getters read the
             // stored values and not the defaults.
-            WidgetUtils.PopulateLocalized(cbPrivateKey, value => value == connection.Credentials.KeeperPrivateKeyType);
+            WidgetUtils.PopulateLocalized<KeeperPrivateKeyType>(cbPrivateKey, value => value == connection.Credentials.KeeperPrivateKeyType);
             txtCustomFieldName.Text = connection.Credentials.KeeperPrivateKeyCustomFieldName;
             // US gets an extra label, passed as a secondary value, next to its localized enum
             // text.
-            WidgetUtils.PopulateLocalized(cbRegion, region => region == connection.Credentials.KeeperRegion, secondaryValues: new()
+            WidgetUtils.PopulateLocalized<KeeperRegion>(cbRegion, region => region == connection.Credentials.KeeperRegion, overridenStrings: new()
             {
                 { KeeperRegion.US, UIResources.lblUnitedStates }
             });
-            WidgetUtils.PopulateLocalized(cbLoginType, value => value == connection.Credentials.KeeperLoginType);
+            WidgetUtils.PopulateLocalized<KeeperLoginType>(cbLoginType, value => value == connection.Credentials.KeeperLoginType);
             chkEnableExtendedDeviceInfo.Active = connection.Credentials.KeeperEnableExtendedDeviceInformation;
 
             // Applied once after loading; afterwards each toggle handler calls it again.

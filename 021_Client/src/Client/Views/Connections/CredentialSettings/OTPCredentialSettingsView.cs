@@ -108,8 +108,8 @@ namespace Client.Views.Connections.CredentialSettings
 
         private void LoadSettings(Connection connection)
         {
-            cbCodeSize.PopulateLocalized(value => value == connection.Credentials.OTPCodeSize);
-            cbHashAlgorithm.PopulateLocalized(value => value == connection.Credentials.OTPHashAlgorithm);
+            cbCodeSize.PopulateLocalized<OTPCodeSize>(value => value == connection.Credentials.OTPCodeSize);
+            cbHashAlgorithm.PopulateLocalized<OTPHashAlgorithm>(value => value == connection.Credentials.OTPHashAlgorithm);
             txtKey.Password = connection.Credentials.OTPKey;
             sbTimeStep.Value = connection.Credentials.OTPTimeStep;
             txtQRCodeAccount.Text = Connection.Credentials.OTPQRCodeAccountName;

@@ -298,10 +298,10 @@ namespace Client.Views.Connections.CredentialSettings
 
 		private void LoadSettings()
 		{
-			cbMode.PopulateLocalized(value => value == Connection.Credentials.OnePasswordMode);
-			cbHostMode.PopulateLocalized(value => value == Connection.Credentials.OnePasswordWebHostMode);
-			cbRegion.PopulateLocalized(value => value == Connection.Credentials.OnePasswordWebEndpoint);
-			cbLoginMethod.PopulateLocalized(obj => obj == Connection.Credentials.OnePasswordLoginMethod);
+			cbMode.PopulateLocalized<OnePasswordModeType>(value => value == Connection.Credentials.OnePasswordMode);
+			cbHostMode.PopulateLocalized<OnePasswordWebHostMode>(value => value == Connection.Credentials.OnePasswordWebHostMode);
+			cbRegion.PopulateLocalized<OnePasswordWebEndpoint>(value => value == Connection.Credentials.OnePasswordWebEndpoint);
+			cbLoginMethod.PopulateLocalized<OnePasswordLoginMethod>(obj => obj == Connection.Credentials.OnePasswordLoginMethod);
 			txtUrl.Text = Connection.Credentials.OnePasswordWebUrl;
 			txtWebUsername.Text = Connection.Credentials.OnePasswordUsername;
 			txtWebPassword.Password = Connection.Credentials.OnePasswordDatabasePassword;

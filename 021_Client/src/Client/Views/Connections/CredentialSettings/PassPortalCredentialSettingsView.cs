@@ -247,7 +247,7 @@ namespace Client.Views.Connections.CredentialSettings
 
         private void LoadSettings()
         {
-            cbHost.PopulateLocalized(value => value == Connection.Credentials.PassPortalHostMode);
+            cbHost.PopulateLocalized<PassPortalHostMode>(value => value == Connection.Credentials.PassPortalHostMode);
 
             // The same policy forces the checkbox off on load, even if the entry had it set.
             this.chkUseMyAccountSettings.Active = Connection.Credentials.PassPortalUseMyAccountSettings && !PolicyManager.Policy.DisableMyAccountSettings;

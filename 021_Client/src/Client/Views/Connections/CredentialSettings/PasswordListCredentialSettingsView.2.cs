@@ -123,7 +123,7 @@ namespace Client.Views.Connections.CredentialSettings
 
         private void OnAdd(object sender, EventArgs args)
         {
-            using var window = new PasswordListItemWindow(Connection)
+            using var window = new PasswordListItemWindow(Engine, Connection)
             {
                 ReadOnly = this.IsViewMode
             };
@@ -147,7 +147,7 @@ namespace Client.Views.Connections.CredentialSettings
                 return;
             }
 
-            using var window = new PasswordListItemWindow(Connection, passwordItem)
+            using var window = new PasswordListItemWindow(Engine, Connection, passwordItem)
             {
                 ReadOnly = this.IsViewMode
             };

@@ -282,7 +282,7 @@ namespace Client.Views.Connections.CredentialSettings
 
 			// Selecting the saved mode should raise OnAPIModeChanged, which shows the widgets for
 			// that mode.
-			this.cbAPIMode.PopulateLocalized(value => value == this.Connection.Credentials.PasswordstateAPIMode);
+			this.cbAPIMode.PopulateLocalized<PasswordStateApiMode>(value => value == this.Connection.Credentials.PasswordstateAPIMode);
 		}
 
 		private void OnShowPasswordGenerator(object sender, EventArgs args)

@@ -174,7 +174,7 @@ namespace Client.Views.Connections.DataEntrySettings
 		private void OnBrowseFolder(object sender, System.EventArgs args)
 		{
 			string group;
-			using (var window = new SelectGroupWindow(false, false, false, dataEntryMode: true))
+			using (var window = new SelectGroupWindow(false, false, false))
 			{
                 Connection[] connections = EngineCurrencyManager.CurrentUIEngine.Connections;
                 group = CurrentGroup;

@@ -28,7 +28,7 @@ namespace Client.Views.Connections.DataEntrySettings
 		{
 			// The embedded view is built on this.Connection, the connection being edited, and
 			// added as this panel's content.
-			this.informationView = new ConnectionAssetSettingsView(this.Connection);
+			this.informationView = new ConnectionAssetSettingsView(this.Engine, this.Connection);
 
 			this.Add(this.informationView);
 		}

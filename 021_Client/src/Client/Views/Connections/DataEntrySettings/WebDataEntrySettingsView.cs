@@ -333,16 +333,16 @@ namespace Client.Views.Connections.DataEntrySettings
             if (!Connection.DataEntry.WebEnableWebBrowserExtension)
             {
                 // well before, WebEnableWebBrowserExtension don't exist and it's true by default interface side. So to keep backward compatibility.
-                cbWebBrowserExtensionMode.PopulateLocalized(value => value == WebBrowserExtensionMode.Disabled);
+                cbWebBrowserExtensionMode.PopulateLocalized<WebBrowserExtensionMode>(value => value == WebBrowserExtensionMode.Disabled);
             }
             else
             {
-                cbWebBrowserExtensionMode.PopulateLocalized(value => value == Connection.DataEntry.WebBrowserExtensionMode);
+                cbWebBrowserExtensionMode.PopulateLocalized<WebBrowserExtensionMode>(value => value == Connection.DataEntry.WebBrowserExtensionMode);
             }
 
             // A null search string shows as empty.
             txtUserVaultSearch.Text = Connection.DataEntry.PrivateVaultSearchString ?? string.Empty;
-            cbCompareType.PopulateLocalized(value => value == Connection.DataEntry.BrowserExtensionLinkerCompareTypeWeb);
+            cbCompareType.PopulateLocalized<BrowserExtensionLinkerCompareType>(value => value == Connection.DataEntry.BrowserExtensionLinkerCompareTypeWeb);
             txtRegex.Text = Connection.DataEntry.WebRegularExpression;
         }
 

@@ -131,7 +131,7 @@ namespace Client.Views.Connections.DocumentSettings
                             connectionToSave.Document.DocumentDataMode = DocumentDataMode.Database;
                         }
 
-                        string fileName = Path.GetFileName(this.txtURI.Text);
+                        string fileName = System.IO.Path.GetFileName(this.txtURI.Text);
 
                         if (string.IsNullOrEmpty(fileName))
                         {
@@ -150,7 +150,7 @@ namespace Client.Views.Connections.DocumentSettings
 
                             connectionToSave.Document.Size = fileSize;
 
-                            DataSourceSettings settings = ConnectionManager.DataSourceSettings;
+                            Daldevel.RemoteDesktopManager.Business.DataSourceSettings settings = ConnectionManager.DataSourceSettings;
 
                             // Runs after Filename and Size are already written, so a rejected save
                             // leaves those values on connectionToSave.
@@ -164,7 +164,7 @@ namespace Client.Views.Connections.DocumentSettings
                     else if (this.isUpdate)
                     {
                         ConnectionManager.UpdateDocument(connectionToSave, this.txtURI.Text);
-                        connectionToSave.Document.Filename = Path.GetFileName(this.txtURI.Text);
+                        connectionToSave.Document.Filename = System.IO.Path.GetFileName(this.txtURI.Text);
                         connectionToSave.Document.Size = FileUtils.GetFileSize(this.txtURI.Text);
                     }
                     // Runs for both new and existing stored documents, after size and mode are

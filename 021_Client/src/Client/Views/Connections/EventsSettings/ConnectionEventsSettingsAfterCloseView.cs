@@ -260,7 +260,7 @@ namespace Client.Views.Connections.EventsSettings
         /// </summary>
         private void FillProtocol()
         {
-            cbProtocol.PopulateLocalized(
+            cbProtocol.PopulateLocalized<InternetProtocol>(
                 value => value == Connection.Events.AfterDisconnectionPortKnockProtocol);
         }
 
@@ -270,10 +270,10 @@ namespace Client.Views.Connections.EventsSettings
         /// <returns>An <see cref="InternetProtocol"/> value representing the currently selected Internet Protocol.</returns>
         private InternetProtocol GetProtocol()
         {
-            // Falls back to TCP when no protocol row is active.
+            // Falls back to the default protocol when no protocol row is active.
             if (!cbProtocol.GetActiveIter(out var iter))
             {
-                return InternetProtocol.TCP;
+                return InternetProtocol.Default;
             }
 
             return (InternetProtocol)cbProtocol.Model.GetValue(iter, 1);

@@ -159,7 +159,7 @@ namespace Client.Views.Connections.EventsSettings
         }
 
         /// <summary>
-        /// Hostname is returned when no protocol row is active.
+        /// The default protocol is returned when no protocol row is active.
         /// </summary>
         private InternetProtocol GetProtocol()
         {
@@ -168,7 +168,7 @@ namespace Client.Views.Connections.EventsSettings
                 return (InternetProtocol)cbProtocol.Model.GetValue(iter, 1);
             }
 
-            return InternetProtocol.Hostname;
+            return InternetProtocol.Default;
         }
 
         private void OnBrowseMacro(object sender, EventArgs args)

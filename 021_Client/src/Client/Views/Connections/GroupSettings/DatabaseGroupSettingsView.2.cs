@@ -64,8 +64,8 @@ namespace Client.Views.Connections.GroupSettings
         private void LoadSettings(Connection connection)
         {
             // Preselects the rows matching the group's stored source and provider types.
-            this.cbDataSource.PopulateLocalized(value => value == connection.GroupDetails.DataSourceType);
-            this.cbDataProvider.PopulateLocalized(value => value == connection.GroupDetails.DataProviderType);
+            this.cbDataSource.PopulateLocalized<ConnectionStringDataSourceType>(value => value == connection.GroupDetails.DataSourceType);
+            this.cbDataProvider.PopulateLocalized<ConnectionStringDataProviderType>(value => value == connection.GroupDetails.DataProviderType);
             this.txtConnectionString.Password = connection.GroupDetails.ConnectionString;
         }
         #endregion

@@ -10,7 +10,6 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
-using Client.UI.Controls.SimpleTextBox;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;

@@ -46,7 +46,7 @@ namespace Client.Views.Connections.Overrides
             // The app-style Chrome and Edge options are excluded, so only regular browsers can be
             // chosen as an override.
             this.cbWebBrowser.PopulateLocalized(application => application == connectionOverride.WebBrowserApplication,
-                                                excluded: new[] {WebBrowserApplication.ChromeApp, WebBrowserApplication.EdgeApp});
+                                                excludedValues: new[] {WebBrowserApplication.ChromeApp, WebBrowserApplication.EdgeApp});
 
             return true;
         }

@@ -79,7 +79,7 @@ namespace Client.Views.Connections.SessionToolSettings
 			chkDoNotDisplayErrorMessages.Active = Connection.Terminal.SilentMode;
 
 			// This fills the combo and preselects the entry equal to the stored availability.
-			cbAvailability.PopulateLocalized<DefaultBoolean>(valueSelector: b => Connection.Tools.TerminalCommandPaletteAvailability == b);
+			cbAvailability.PopulateLocalized<DefaultBoolean>(isDefault: b => Connection.Tools.TerminalCommandPaletteAvailability == b);
 		
 			parametersView.LoadConnection(this.Connection);
 		}

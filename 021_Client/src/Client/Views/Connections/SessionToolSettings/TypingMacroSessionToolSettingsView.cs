@@ -58,7 +58,7 @@ namespace Client.Views.Connections.SessionToolSettings
 		private void LoadSettings()
 		{
             // This fills the combo and preselects the mode equal to the stored ExecutionMode.
-            cbExecutionMode.PopulateLocalized<ExecuteMacroScriptMode>(valueSelector: v => v == Connection.Tools.ExecutionMode);
+            cbExecutionMode.PopulateLocalized<ExecuteMacroScriptMode>(isDefault: v => v == Connection.Tools.ExecutionMode);
             txtTypingMacro.Buffer.Text = Connection.Events.AfterConnectionTypingMacro;
             spinInitialWait.Value = this.Connection.Events.AfterConnectionTypingMacroInitialDelay;
             spinDelayTime.Value = this.Connection.Events.AfterConnectionTypingMacroDelayValue;

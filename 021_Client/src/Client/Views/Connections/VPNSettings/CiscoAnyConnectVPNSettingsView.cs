@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using System;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager;
+using RemoteDesktopManager.AddOn.VPNAddOn;
 
 namespace Client.Views.Connections.VPNSettings
 {

@@ -12,6 +12,7 @@ using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Utils;
 using CoreConnection = Daldevel.RemoteDesktopManager.Business.Connection;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
+using Daldevel.RemoteDesktopManager;
 
 namespace Client.Views.Connections.VPNSettings
 {

@@ -409,6 +409,23 @@ namespace Client.Views.Connections.VPNSettings
 			this.HostConnectionID = this.Connection.HostConnectionID;
 		}
 
+		private void FillDisplayMode()
+		{
+			// Default is always offered; Embedded and External only when the entry's type supports them.
+			var possibleDisplayModes = new List<ConnectionDisplayMode> { ConnectionDisplayMode.Default };
+			if (Daldevel.RemoteDesktopManager.Kernel.ConnectionTypeService.SupportEmbedded(this.Connection))
+			{
+				possibleDisplayModes.Add(ConnectionDisplayMode.Embedded);
+			}
+
+			if (Daldevel.RemoteDesktopManager.Kernel.ConnectionTypeService.SupportExternal(this.Connection))
+			{
+				possibleDisplayModes.Add(ConnectionDisplayMode.External);
+			}
+
+			WidgetUtils.PopulateLocalizedFromList(this.cbDisplayMode, possibleDisplayModes, value => value == this.Connection.DisplayMode);
+		}
+
 		private void FillDisplayMonitor()
 		{
 			// Specific is excluded from the monitor choices.

@@ -88,7 +88,7 @@ namespace Client.Views.DataSourceSettings.ApplicationDataSourceSettings
         {
             if (itemTypeEnum == Daldevel.RemoteDesktopManager.ItemTypeEnum.Session)
             {
-                var sessionWindow = new ExcludedSessionOptionsWindow();
+                var sessionWindow = new ExcludedSessionOptionsWindow(EngineCurrencyManager.CurrentUIEngine);
 
                 sessionWindow.ExcludedTypes = this.excludedTypes;
                 if (sessionWindow.Run() == (int)ResponseType.Ok)

@@ -61,7 +61,7 @@ namespace Client.Views.DataSourceSettings.CommonDataSourceSettings
             this.chkAutomaticFlagAsClosedAfter.Active = settings.FlagAsClosedAutomatically;
             this.sbFlagAsClosedDays.Value = settings.FlagAsClosedAutomaticallyDays;
             
-            this.cbConnectionLogUserType.PopulateLocalized(value => value == settings.ConnectionLogUserType);
+            this.cbConnectionLogUserType.PopulateLocalized<ConnectionLogUserType>(value => value == settings.ConnectionLogUserType);
 
             this.chkOpenCommentPrompt.Active = settings.OpenCommentPrompt;
             this.chkOpenCommentIsRequired.Active = settings.OpenCommentIsRequired;

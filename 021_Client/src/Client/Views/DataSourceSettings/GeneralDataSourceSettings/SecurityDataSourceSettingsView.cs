@@ -221,7 +221,7 @@ namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
 
             // Default, Inherited and None are left out of the list, so they cannot be picked on
             // this page.
-            EnumHelper.PopulateLocalized<TimeBasedConnectionUsageDays>(this.cbTimeOfWeek, value => value == settings.TimeBasedUsageDays, new[] { TimeBasedConnectionUsageDays.Default, TimeBasedConnectionUsageDays.Inherited, TimeBasedConnectionUsageDays.None }, null);
+            global::Client.Utils.WidgetUtils.PopulateLocalized<TimeBasedConnectionUsageDays>(this.cbTimeOfWeek, value => value == settings.TimeBasedUsageDays, new[] { TimeBasedConnectionUsageDays.Default, TimeBasedConnectionUsageDays.Inherited, TimeBasedConnectionUsageDays.None }, null);
 
             var timezoneModel = this.cbTimezone.Model as ListStore;
 
@@ -253,7 +253,7 @@ namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
             daysModel?.AppendValues(days.HasFlag(Days.Saturday), LocalizationManager.GetEnumText(Days.Saturday), Days.Saturday);
             daysModel?.AppendValues(days.HasFlag(Days.Sunday), LocalizationManager.GetEnumText(Days.Sunday), Days.Sunday);
 
-            EnumHelper.PopulateLocalized<TimeBasedConnectionUsageHours>(this.cbTimeOfDay, value => value == settings.TimeBasedUsageHours, new[] { TimeBasedConnectionUsageHours.Default, TimeBasedConnectionUsageHours.Inherited, TimeBasedConnectionUsageHours.None }, null);
+            global::Client.Utils.WidgetUtils.PopulateLocalized<TimeBasedConnectionUsageHours>(this.cbTimeOfDay, value => value == settings.TimeBasedUsageHours, new[] { TimeBasedConnectionUsageHours.Default, TimeBasedConnectionUsageHours.Inherited, TimeBasedConnectionUsageHours.None }, null);
 
             if (settings.TimeBasedUsageHours == TimeBasedConnectionUsageHours.Custom)
             {
@@ -276,7 +276,7 @@ namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
             }
 
             // MyAccountSettingsSaveLocation.Empty is relabelled with the localized "None" text.
-            EnumHelper.PopulateLocalized<MyAccountSettingsSaveLocation>(this.cbMyAccountSettingsForcedSaveLocation, value => value == settings.ForcedMyAccountSettingsSaveLocation, null, new Dictionary<MyAccountSettingsSaveLocation, string> { { MyAccountSettingsSaveLocation.Empty, UIResources.lblNone ?? string.Empty } });
+            global::Client.Utils.WidgetUtils.PopulateLocalized<MyAccountSettingsSaveLocation>(this.cbMyAccountSettingsForcedSaveLocation, value => value == settings.ForcedMyAccountSettingsSaveLocation, null, new Dictionary<MyAccountSettingsSaveLocation, string> { { MyAccountSettingsSaveLocation.Empty, UIResources.lblNone ?? string.Empty } });
 
         }
 

@@ -14,6 +14,7 @@ using Builder = Gtk.Builder;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Daldevel.RemoteDesktopManager;
 using Client.Utils;
+using Daldevel.Hub.Interoperability.Common;
 
 namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
 {
@@ -277,7 +278,7 @@ namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
             }
         }
         
-        public override bool Save(DataSourceSettings dataSourceSettings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             dataSourceSettings.VaultSecurityRoleOverride = this.CurrentOverrideMode;
 

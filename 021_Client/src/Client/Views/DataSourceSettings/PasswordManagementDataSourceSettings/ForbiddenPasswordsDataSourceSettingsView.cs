@@ -58,7 +58,7 @@ namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
             }
         }
 
-        public override bool Save(DataSourceSettings dataSourceSettings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             // Blank lines are dropped, so an empty text view saves an empty array, not an array of
             // empty strings.
@@ -75,7 +75,7 @@ namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
             LoadForbiddenPassword(dataSourceSettings);
             chkCaseSensitive.Active = dataSourceSettings.ForbiddenPasswordsCaseSensitive;
 
-            cbVerificationMode.PopulateLocalized(value => value == dataSourceSettings.ForbiddenPasswordsVerificationMode);
+            cbVerificationMode.PopulateLocalized<ForbiddenPasswordVerificationMode>(value => value == dataSourceSettings.ForbiddenPasswordsVerificationMode);
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
         /// An empty first entry leaves the buffer empty, so the next entry takes its place instead
         /// of adding a blank line.
         /// </summary>
-        private void LoadForbiddenPassword(DataSourceSettings myDataSourceSettings)
+        private void LoadForbiddenPassword(Daldevel.RemoteDesktopManager.Business.DataSourceSettings myDataSourceSettings)
         {
             foreach (var pw in myDataSourceSettings.ForbiddenPasswords)
             {

@@ -57,7 +57,7 @@ namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
             }
         }
 
-        public override bool Save(DataSourceSettings dataSourceSettings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             dataSourceSettings.DisableSharedPassword = chkDisableSharedPassword.Active;
             // The checkbox shows the inverse of the stored flag. LoadSettings applies the same

@@ -218,7 +218,7 @@ namespace Client.Views.Management.User
 
             cbOfflineMode.PopulateLocalized<OfflineMode>(value => value == customSecurity.OfflineMode, new[]
             {
-                OfflineMode.Whole
+                OfflineMode.All
             });
 
             // Deny is preselected here only as a starting point. The next assignment sets the real

@@ -603,7 +603,7 @@ public class UserGeneralSettingsView : BaseView, ISettingPage, IEngine
         // allowed.
         if (string.IsNullOrEmpty(user.UserSecurity.CustomSecurity))
         {
-            this.customSecurity = new CustomSecurity() { OfflineMode = OfflineMode.AllowAccess, AllowDragAndDrop = true, CanMove = true };
+            this.customSecurity = new CustomSecurity() { OfflineMode = OfflineMode.ReadOnly, AllowDragAndDrop = true, CanMove = true };
         }
         else
         {

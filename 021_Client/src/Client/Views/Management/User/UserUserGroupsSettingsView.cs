@@ -139,9 +139,8 @@ namespace Client.Views.Management.User
             this.customSecurity = this.user.UserSecurity.GetCustomSecurityObject();
             this.customRoles = this.customSecurity.CustomRoles;
 
-            // Includes the public role, excludes vault access roles, and keeps only entries whose
-            // RoleType is Role.
-            foreach (RoleEntity role in this.DataSource.Context.Role.GetAllRoles(includePublicRole: true, includeVaultAccessRole: false).Where(role => role.RoleType == RoleType.Role))
+            // Keeps only entries whose RoleType is Role.
+            foreach (RoleEntity role in this.DataSource.Context.Role.GetAllRoles().Where(role => role.RoleType == RoleType.Role))
             {
                 this.storeRoles.AppendValues(
                                              this.IsMemberOfRole(role.UserSecurity.ID),

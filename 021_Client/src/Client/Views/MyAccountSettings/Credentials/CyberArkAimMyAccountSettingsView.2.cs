@@ -45,7 +45,7 @@ namespace Client.Views.MyAccountSettings.Credentials
             txtApplicationId = new PasswordEntry(builder.GetRawOwnedObject("txtApplicationId"));
 
             // Fills the mode combo from the enum and selects Manual at the start.
-            WidgetUtils.PopulateLocalized(cbCertificateMode, mode => mode == CyberArkAimCertificateMode.Manual);
+            WidgetUtils.PopulateLocalized<CyberArkAimCertificateMode>(cbCertificateMode, mode => mode == CyberArkAimCertificateMode.Manual);
         }
 		
         public CyberArkAimCertificateMode CurrentCertificateMode
@@ -98,7 +98,7 @@ namespace Client.Views.MyAccountSettings.Credentials
             txtApplicationId.Password = string.Empty;
             txtThumbprint.Text = string.Empty;
 			
-            WidgetUtils.SetValue(cbCertificateMode, value => value == CyberArkAimCertificateMode.Manual);
+            WidgetUtils.SetValue<CyberArkAimCertificateMode>(cbCertificateMode, value => value == CyberArkAimCertificateMode.Manual);
         }
 		
         protected override void ClearSettings(DataSourceUserSettings userSettings)
@@ -111,7 +111,7 @@ namespace Client.Views.MyAccountSettings.Credentials
         protected override void LoadSettings(DataSourceUserSettings userSettings)
         {
             txtApplicationId.Password = userSettings.CyberArkAimApplicationID;
-            WidgetUtils.SetValue(cbCertificateMode, value => value == userSettings.CyberArkAimCertificateMode);
+            WidgetUtils.SetValue<CyberArkAimCertificateMode>(cbCertificateMode, value => value == userSettings.CyberArkAimCertificateMode);
             txtThumbprint.Text = userSettings.CyberArkAimCertificateThumbprint;
         }
 

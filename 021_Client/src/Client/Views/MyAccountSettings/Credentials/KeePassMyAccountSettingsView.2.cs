@@ -54,7 +54,7 @@ public class KeePassMyAccountSettingsView : BaseMyAccountSettingsView
 
 		// When policy hides the reveal button, null is passed to PasswordEntry so the entry has no
 		// reveal control.
-		var butRevealPassword = new PasswordVisibilityButton(builder.GetRawOwnedObject(nameof(butRevealPassword)))
+		var butRevealPassword = new PasswordVisibilityButton(builder.GetRawOwnedObject("butRevealPassword"))
 		{
 			Visible = !PolicyManager.Policy.DisableRevealPasswordInMyAccountSettings
 		};
@@ -142,7 +142,7 @@ public class KeePassMyAccountSettingsView : BaseMyAccountSettingsView
 		{
 			// Start the file dialog in the current file's folder; with no file, folder stays null
 			// and the dialog picks its own start folder.
-			folder = Path.GetDirectoryName(txtFilename.Text);
+			folder = System.IO.Path.GetDirectoryName(txtFilename.Text);
 		}
 
 		UIManager.ShowOpenPanel(new[] { "kdbx" }, false, filenames =>
@@ -159,7 +159,7 @@ public class KeePassMyAccountSettingsView : BaseMyAccountSettingsView
 		string folder = null;
 		if (!string.IsNullOrEmpty(txtKeyfile.Text))
 		{
-			folder = Path.GetDirectoryName(txtKeyfile.Text);
+			folder = System.IO.Path.GetDirectoryName(txtKeyfile.Text);
 		}
 
 		UIManager.ShowOpenPanel(FilterConsts.ALL_FILES_FILTER, false, filenames =>

@@ -104,7 +104,7 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
         /// Returns false only when validation fails. Every other path returns true, even when no
         /// filter is selected.
         /// </summary>
-        public override bool Save(DataSourceSettings dataSourceSettings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             if (!ValidateControls())
             {
@@ -200,7 +200,7 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
             // These are the edit copy of the settings, which Save later writes back.
             var setting = dataSource.GetEditDataSourceSettings();
 
-            WidgetUtils.PopulateLocalized(cbTicketingType, value => value == setting.TicketingServiceType);
+            WidgetUtils.PopulateLocalized<TicketingServiceType>(cbTicketingType, value => value == setting.TicketingServiceType);
 
             // For type None the saved connection fields are not loaded, so the entries stay empty.
             if (setting.TicketingServiceType != TicketingServiceType.None)

@@ -142,23 +142,23 @@ namespace Client.Views.SystemSettings.ApplicationSystemSettings
             this.SetControlStates();
         }
 
-        public override bool Save(DataSourceSettings dataSourceSettings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
 			// The timeout is stored as 0 whenever idle locking is off, so a value left in the
 			// hidden spin button is dropped. The double is truncated, so 7.9 is stored as 7.
 			dataSourceSettings.AutoLockTimeOut = this.chkOnIdle.Active ? (int)this.sbLockOnIdleTimeOut.Value : 0;
-			dataSourceSettings.AutoLockOnIdle = this.chkOnIdle.Active ? DefaultBoolean.@true : DefaultBoolean.@false;
-			dataSourceSettings.AutoLockOnMinimize = this.chkOnMinimize.Active ? DefaultBoolean.@true : DefaultBoolean.@false;
-			dataSourceSettings.AutoLockOnWindowsLock = this.chkOnWindowsLock.Active ? DefaultBoolean.@true : DefaultBoolean.@false;
-			dataSourceSettings.AutoLockOnStandby = this.chkOnStandby.Active ? DefaultBoolean.@true : DefaultBoolean.@false;
-			dataSourceSettings.AutoLockOnGoOffline = this.chkOnGoOffline.Active ? DefaultBoolean.@true : DefaultBoolean.@false;
-			dataSourceSettings.AutoLockGoOfflineIfAvailable = this.chkGoOfflineIfAvailable.Active ? DefaultBoolean.@true : DefaultBoolean.@false;
-			dataSourceSettings.AutoLockOnClose = this.chkOnClose.Active ? DefaultBoolean.@true : DefaultBoolean.@false;
+			dataSourceSettings.AutoLockOnIdle = this.chkOnIdle.Active ? DefaultBoolean.True : DefaultBoolean.False;
+			dataSourceSettings.AutoLockOnMinimize = this.chkOnMinimize.Active ? DefaultBoolean.True : DefaultBoolean.False;
+			dataSourceSettings.AutoLockOnWindowsLock = this.chkOnWindowsLock.Active ? DefaultBoolean.True : DefaultBoolean.False;
+			dataSourceSettings.AutoLockOnStandby = this.chkOnStandby.Active ? DefaultBoolean.True : DefaultBoolean.False;
+			dataSourceSettings.AutoLockOnGoOffline = this.chkOnGoOffline.Active ? DefaultBoolean.True : DefaultBoolean.False;
+			dataSourceSettings.AutoLockGoOfflineIfAvailable = this.chkGoOfflineIfAvailable.Active ? DefaultBoolean.True : DefaultBoolean.False;
+			dataSourceSettings.AutoLockOnClose = this.chkOnClose.Active ? DefaultBoolean.True : DefaultBoolean.False;
 			// Saved as true only when three things hold: reconnect is ticked, at least one of
 			// idle, minimize, standby or Windows lock is ticked, and go offline if available is
 			// not ticked. Go offline and close do not count. SetControlStates uses the same
 			// condition to enable the checkbox, so change both together.
-			dataSourceSettings.AutoLockAutomaticallyReconnectOnActivity = this.chkAutomaticallyReconnectOnActivity.Active && (this.chkOnIdle.Active || this.chkOnMinimize.Active || this.chkOnStandby.Active || this.chkOnWindowsLock.Active) && !this.chkGoOfflineIfAvailable.Active ? DefaultBoolean.@true : DefaultBoolean.@false;
+			dataSourceSettings.AutoLockAutomaticallyReconnectOnActivity = this.chkAutomaticallyReconnectOnActivity.Active && (this.chkOnIdle.Active || this.chkOnMinimize.Active || this.chkOnStandby.Active || this.chkOnWindowsLock.Active) && !this.chkGoOfflineIfAvailable.Active ? DefaultBoolean.True : DefaultBoolean.False;
 			dataSourceSettings.ForceApplicationPasswordWindows = this.chkForceApplicationPasswordWindows.Active;
 			dataSourceSettings.ForceApplicationGoogleAuthentification = this.chkForceApplicationPasswordGoogle.Active;
 			dataSourceSettings.DisableStackTrace = this.chkDisableStackTrace.Active;
@@ -194,7 +194,7 @@ namespace Client.Views.SystemSettings.ApplicationSystemSettings
         /// </summary>
         private void LoadSettings(BaseConnectionDataSource dataSource)
         {
-            DataSourceSettings value = dataSource.GetEditDataSourceSettings();
+            Daldevel.RemoteDesktopManager.Business.DataSourceSettings value = dataSource.GetEditDataSourceSettings();
 			this.chkDisableLocalPassword.Active = value.DisableLocalPassword;
 			this.chkDisableDataSourcePassword.Active = value.DisableDataSourcePassword;
 			this.chkDisableQuickConnect.Active = value.DisableQuickConnect;
@@ -205,17 +205,17 @@ namespace Client.Views.SystemSettings.ApplicationSystemSettings
 			this.chkAllowLocalSpecificSettings.Active = value.AllowLocalSpecificSettings;
 			this.chkForceApplicationPasswordWindows.Active = value.ForceApplicationPasswordWindows;
 			this.chkForceApplicationPasswordGoogle.Active = value.ForceApplicationGoogleAuthentification;
-			this.chkOnMinimize.Active = value.AutoLockOnMinimize == DefaultBoolean.@true;
+			this.chkOnMinimize.Active = value.AutoLockOnMinimize == DefaultBoolean.True;
 			// A GTK spin button clamps to its adjustment range. A stored 0 from a disabled idle
 			// lock therefore shows as the lower bound when that bound is above 0.
 			this.sbLockOnIdleTimeOut.Value = value.AutoLockTimeOut;
-			this.chkOnIdle.Active = value.AutoLockOnIdle == DefaultBoolean.@true;
-			this.chkOnWindowsLock.Active = value.AutoLockOnWindowsLock == DefaultBoolean.@true;
-			this.chkOnStandby.Active = value.AutoLockOnStandby == DefaultBoolean.@true;
-			this.chkOnGoOffline.Active = value.AutoLockOnGoOffline == DefaultBoolean.@true;
-			this.chkGoOfflineIfAvailable.Active = value.AutoLockGoOfflineIfAvailable == DefaultBoolean.@true;
-			this.chkOnClose.Active = value.AutoLockOnClose == DefaultBoolean.@true;
-			this.chkAutomaticallyReconnectOnActivity.Active = value.AutoLockAutomaticallyReconnectOnActivity == DefaultBoolean.@true;
+			this.chkOnIdle.Active = value.AutoLockOnIdle == DefaultBoolean.True;
+			this.chkOnWindowsLock.Active = value.AutoLockOnWindowsLock == DefaultBoolean.True;
+			this.chkOnStandby.Active = value.AutoLockOnStandby == DefaultBoolean.True;
+			this.chkOnGoOffline.Active = value.AutoLockOnGoOffline == DefaultBoolean.True;
+			this.chkGoOfflineIfAvailable.Active = value.AutoLockGoOfflineIfAvailable == DefaultBoolean.True;
+			this.chkOnClose.Active = value.AutoLockOnClose == DefaultBoolean.True;
+			this.chkAutomaticallyReconnectOnActivity.Active = value.AutoLockAutomaticallyReconnectOnActivity == DefaultBoolean.True;
 			this.chkDisableStackTrace.Active = value.DisableStackTrace;
 			this.txtUseWebOrHtmlWelcomePage.Text = value.DefaultHtmlWelcomePage;
 			this.chkUseWebOrHtmlWelcomePage.Active = value.ForceDefaultHtmlWelcomePage;

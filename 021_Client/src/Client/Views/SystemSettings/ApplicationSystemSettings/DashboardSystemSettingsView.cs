@@ -37,7 +37,7 @@ namespace Client.Views.SystemSettings.ApplicationSystemSettings
             this.SetControlStates();
         }
 
-        public override bool Save(DataSourceSettings settings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings settings)
         {
             var selectedDashboardConfigurationMode = this.cbDashboardConfigurationMode.GetSelectedValue<DashboardConfigurationMode>();
 

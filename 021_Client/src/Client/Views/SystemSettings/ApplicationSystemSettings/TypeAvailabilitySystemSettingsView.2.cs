@@ -101,7 +101,7 @@ namespace Client.Views.SystemSettings.ApplicationSystemSettings
         {
             if (itemTypeEnum == ItemTypeEnum.Session)
             {
-                using (var window = new ExcludedSessionOptionsWindow())
+                using (var window = new ExcludedSessionOptionsWindow(EngineCurrencyManager.CurrentUIEngine))
                 {
                     window.ExcludedTypes = this.excludedTypes;
 

@@ -132,7 +132,7 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
         /// Generated defaults are identified by ID and dropped, so only user-defined sets are
         /// written back. Save never rejects, so it always returns true.
         /// </summary>
-        public override bool Save(DataSourceSettings dataSourceSettings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             dataSourceSettings.PermissionSets = permissionSets.Where(p => !PermissionSetManager.IsGeneratedDefaultPermissionSet(p.ID)).ToArray();
             return true;
@@ -200,7 +200,7 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
         /// <summary>
         /// With null settings nothing is loaded and the button states are left as they are.
         /// </summary>
-        private void LoadConnectionInControls(DataSourceSettings dataSourceSettings)
+        private void LoadConnectionInControls(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             if (dataSourceSettings == null)
             {

@@ -124,13 +124,13 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
 
             // WindowsUserGroup is passed alongside the selection predicate; its effect depends on
             // PopulateLocalized.
-            this.cbUserType.PopulateLocalized(value => value == userInfoTemplate.UserType, UserType.WindowsUserGroup);
+            this.cbUserType.PopulateLocalized<UserType>(value => value == userInfoTemplate.UserType, UserType.WindowsUserGroup);
 
             var currentOfflineMode = userInfoTemplate.CustomSecurity.OfflineMode;
 
             // The offline mode is copied to a local first so the predicate does not reach into the
             // template for each value.
-            this.cbOfflineMode.PopulateLocalized(value => value == currentOfflineMode, OfflineMode.Auto);
+            this.cbOfflineMode.PopulateLocalized<OfflineMode>(value => value == currentOfflineMode, OfflineMode.Auto);
 
             this.chkAllowDragAndDrop.Active = userInfoTemplate.CustomSecurity.AllowDragAndDrop;
             this.chkContainedDatabaseUser.Active = userInfoTemplate.CustomSecurity.ContainedDatabaseUser;

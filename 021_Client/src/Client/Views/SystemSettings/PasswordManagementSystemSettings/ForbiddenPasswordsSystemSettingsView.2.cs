@@ -68,7 +68,7 @@ namespace Client.Views.SystemSettings.PasswordManagementSystemSettings
 
         // Interface
 
-        public override bool Save(DataSourceSettings dataSourceSettings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             // Forbidden Passoword
             dataSourceSettings.ForbiddenPasswords = GetForbiddenPasswords();
@@ -85,7 +85,7 @@ namespace Client.Views.SystemSettings.PasswordManagementSystemSettings
             // Forbidden Password
             LoadForbiddenPassword(myDataSourceSettings);
             this.chkCaseSensitive.Active = myDataSourceSettings.ForbiddenPasswordsCaseSensitive;
-            this.cbVerificationMode.PopulateLocalized(value => value == myDataSourceSettings.ForbiddenPasswordsVerificationMode);
+            this.cbVerificationMode.PopulateLocalized<ForbiddenPasswordVerificationMode>(value => value == myDataSourceSettings.ForbiddenPasswordsVerificationMode);
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace Client.Views.SystemSettings.PasswordManagementSystemSettings
         /// Joins the stored passwords with newlines. The emptiness check stops a leading newline
         /// from appearing before the first entry.
         /// </summary>
-        private void LoadForbiddenPassword(DataSourceSettings myDataSourceSettings)
+        private void LoadForbiddenPassword(Daldevel.RemoteDesktopManager.Business.DataSourceSettings myDataSourceSettings)
         {
             foreach (string password in myDataSourceSettings.ForbiddenPasswords)
             {

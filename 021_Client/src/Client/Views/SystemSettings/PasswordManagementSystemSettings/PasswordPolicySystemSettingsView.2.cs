@@ -98,7 +98,7 @@ namespace Client.Views.SystemSettings.PasswordManagementSystemSettings
 
         // Interface
 
-        public override bool Save(DataSourceSettings dataSourceSettings)
+        public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
             // Password Management
             dataSourceSettings.DisableSharedPassword = this.chkDisableSharedPassword.Active;

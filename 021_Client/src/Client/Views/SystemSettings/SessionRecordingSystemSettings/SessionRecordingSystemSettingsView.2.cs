@@ -137,7 +137,7 @@ namespace Client.Views.SystemSettings.SessionRecordingSystemSettings
             {
                 // The enum's default value is left out of the choices. A stored value equal to it
                 // matches no row, so nothing starts selected.
-                this.cbSSHSessionRecordingType.PopulateLocalized(value => value == myDataSourceSettings.SSHSessionRecordingType, excludedTypes: new[] { default(SessionRecordingType) });
+                this.cbSSHSessionRecordingType.PopulateLocalized(value => value == myDataSourceSettings.SSHSessionRecordingType, excludedValues: new[] { default(SessionRecordingType) });
             }
 
             SetControlStates();

@@ -533,7 +533,7 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
             txtProxyPassword.Password = connection.Ftp.ProxyPassword;
 
             privateKeySettingsView.LoadPrivateKey(Engine, ToDataPrivateKey(connection), connection);
-            WidgetUtils.PopulateLocalized(cbProxyType, value => value == connection.Ftp.ProxyType);
+            WidgetUtils.PopulateLocalized<FtpProxyType>(cbProxyType, value => value == connection.Ftp.ProxyType);
 
             // Logging counts as shown when either a verbose level above zero or command/reply
             // logging is stored. A level of 0 with command/reply logging off leaves it unchecked.
@@ -548,7 +548,7 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
             chkShowLocalFiles.Active = connection.Ftp.ShowLocalFiles;
             txtLocalPath.Text = connection.Ftp.LocalPath;
             txtServerCommand.Text = connection.Ftp.ServerCommand;
-            WidgetUtils.PopulateLocalized(cbServerType, value => value == connection.Ftp.ServerType);
+            WidgetUtils.PopulateLocalized<ProtocolsServerType>(cbServerType, value => value == connection.Ftp.ServerType);
 
             chkUseSSHGateway.Active = connection.Ftp.UseSSHGateway;
 

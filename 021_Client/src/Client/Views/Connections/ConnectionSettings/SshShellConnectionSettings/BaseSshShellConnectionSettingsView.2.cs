@@ -19,6 +19,14 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         }
 
         /// <summary>
+        /// The same, with the engine first as several pages pass it.
+        /// </summary>
+        protected BaseSshShellConnectionSettingsView(ConnectionEngine engine, Connection connection, [CallerFilePath] string? path = null)
+            : this(connection, engine, BuilderHelper.CreateBuilder(path), path)
+        {
+        }
+
+        /// <summary>
         /// The builder is created once and then used for the root widget and the Builder property,
         /// so both come from the same definition.
         /// </summary>

@@ -192,7 +192,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 
             // The Default entry's label adds the option value it resolves to, so users see what
             // Default will do.
-            cbAlwaysAcceptFingerprint.PopulateLocalized<DefaultBoolean>((obj) => obj == connection.Terminal.AlwaysAcceptFingerprintDefaultBoolean, null, extraValues: new Dictionary<DefaultBoolean, string>()
+            cbAlwaysAcceptFingerprint.PopulateLocalized<DefaultBoolean>((obj) => obj == connection.Terminal.AlwaysAcceptFingerprintDefaultBoolean, null, overridenStrings: new Dictionary<DefaultBoolean, string>()
             {
                 { DefaultBoolean.Default, $"{BusinessResources.DefaultBoolean_Default} ({LocalizationManager.GetEnumText(OptionManager.Options.Terminal.AlwaysAcceptFingerprint)})" }
             });

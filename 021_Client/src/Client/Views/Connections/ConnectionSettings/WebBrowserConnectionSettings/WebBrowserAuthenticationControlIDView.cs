@@ -226,7 +226,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
             // The view is added to this widget while kept invisible, so pages load off-screen.
             this.Add(webView);
 
-            WidgetUtils.PopulateLocalized(cbProfile, type => type == WebBrowserHtmlProfile.Desktop);
+            WidgetUtils.PopulateLocalized<WebBrowserHtmlProfile>(cbProfile, type => type == WebBrowserHtmlProfile.Desktop);
 
             webTimer.Interval = 500;
             webTimer.Elapsed += this.WebTimer_Tick;

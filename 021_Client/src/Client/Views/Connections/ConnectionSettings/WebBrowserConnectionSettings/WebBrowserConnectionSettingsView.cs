@@ -162,14 +162,14 @@ public class WebBrowserConnectionSettingsView : BaseConnectionSettingsView, IOpt
 		// A connection with the legacy flag set shows as Override, whatever mode is stored.
 		if (connection.Web.EnableWebBrowserExtension) // Legacy 
 		{
-			cbWebBrowserExtensionMode.PopulateLocalized(value => value == WebBrowserExtensionMode.Override);
+			cbWebBrowserExtensionMode.PopulateLocalized<WebBrowserExtensionMode>(value => value == WebBrowserExtensionMode.Override);
 		}
 		else
 		{
-			cbWebBrowserExtensionMode.PopulateLocalized(value => value == connection.Web.WebBrowserExtensionMode);
+			cbWebBrowserExtensionMode.PopulateLocalized<WebBrowserExtensionMode>(value => value == connection.Web.WebBrowserExtensionMode);
 		}
 
-		cbCompareType.PopulateLocalized(value => value == connection.Web.BrowserExtensionLinkerCompareType);
+		cbCompareType.PopulateLocalized<BrowserExtensionLinkerCompareType>(value => value == connection.Web.BrowserExtensionLinkerCompareType);
 		txtRegex.Text = connection.Web.RegularExpression;
 
 		// CredSsp and NTLM are passed as the excluded values, so they are not offered.
@@ -222,7 +222,7 @@ public class WebBrowserConnectionSettingsView : BaseConnectionSettingsView, IOpt
 		sbRefreshOnceDelay.Sensitive = connection.Web.DelayedRefreshTime > 0;
 		sbRefreshOnceDelay.Value = connection.Web.DelayedRefreshTime;
 		chkAllowAnyAdditionalHostsWithDaldevelGateway.Active = connection.Web.AllowAnyAdditionalHosts;
-		cbTabsVisible.PopulateLocalized(value => value == connection.Web.TabPageMode);
+		cbTabsVisible.PopulateLocalized<WebTabPageMode>(value => value == connection.Web.TabPageMode);
 
 		otpRecoveryCodes = connection.MetaInformation.OTPRecoveryCodes;
 	}
