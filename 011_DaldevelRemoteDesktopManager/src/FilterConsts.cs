@@ -49,6 +49,7 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] RDCM_FILTER = { "RemoteDesktop Manager OVPN Profil files (*.rdcm)|*.rdcm" };
         public static readonly String[] RDD_FILTER = { "RemoteDesktop Manager Profil files (*.rdd)|*.rdd" };
         public static readonly String[] RDP_FILTER = { "Remote desktop files (*.rdp)|*.rdp" };
+        public static readonly String[] RDS_FILTER = { "Specific settings files (*.rds)|*.rds" };
         public static readonly String[] REMMINA_FILTER = { "Remmina files (*.remmina)|*.remmina" };
         public static readonly String[] RTF_FILTER = { "Rich Text File (*.rtf)|*.rtf", "text files (*.txt)|*.txt", "HTML files (*.htm;*.html)|*.htm;*.html" };
         /// <summary>

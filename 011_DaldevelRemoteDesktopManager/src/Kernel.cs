@@ -458,6 +458,11 @@ namespace Daldevel.RemoteDesktopManager
             get { return ServiceContainer.Resolve<ITrayiconService>(); }
         }
 
+        public static ITunnelblickService TunnelblickService
+        {
+            get { return ServiceContainer.Resolve<ITunnelblickService>(); }
+        }
+
         public static ITrayNotifierService TrayNotifierService
         {
             get { return ServiceContainer.Resolve<ITrayNotifierService>(); }

@@ -628,14 +628,7 @@ namespace Daldevel.RemoteDesktopManager
 		
 		public void OpenConnections(Connection[] currentSelection, OpenConnectionMode openConnectionMode)
 		{
-			// Opening requires the main advanced-search controller, and without it the request is
-			// dropped silently.
-			if (ConnectionService.AdvancedSearchMainViewController == null)
-			{
-				return;
-			}
-			
-			var result = ActionManager.OpenConnections(currentSelection, openConnectionMode, ConnectionService.AdvancedSearchMainViewController, false);
+			var result = ActionManager.OpenConnections(currentSelection, openConnectionMode, this, false);
 		}
 
 		public void RefreshSearchFields()

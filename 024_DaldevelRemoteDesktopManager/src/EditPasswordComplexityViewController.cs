@@ -3,7 +3,7 @@ using System.Linq;
 using AppKit;
 using Foundation;
 using CoreGraphics;
-using Resources = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -44,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager
         /// Call to load from the XIB/NIB file
         /// </summary>
         public EditPasswordComplexityViewController()
-            : base(__TITLE__, NSBundle.MainBundle)
+            : base(Resources.EditPasswordComplexityView, NSBundle.MainBundle)
         {
             // A new rule set gets a fresh GUID as its ID so it cannot collide with existing
             // entries.
@@ -53,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         public EditPasswordComplexityViewController(PasswordComplexity passwordComplexity)
-            : base(__TITLE__, NSBundle.MainBundle)
+            : base(Resources.EditPasswordComplexityView, NSBundle.MainBundle)
         {
             // Field-by-field copy. The ID is kept so the edited copy still matches the original
             // entry, and cancelling leaves the original untouched. A field added to
@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
 			hvHeaderView.Image = ImageResources.RibbonCredentialsLarge;
-            hvHeaderView.Title = Resources.FrmEditPasswordComplexity_WizardTitle;
+            hvHeaderView.Title = UIResources.FrmEditPasswordComplexity_WizardTitle;
         }        
 
         #endregion

@@ -4046,3 +4046,10 @@ namespace Client.PopupWindow
 {
 }
 
+namespace RemoteDesktopManager.Common
+{
+}
+
+namespace RemoteDesktopManager.Mac.Common
+{
+}

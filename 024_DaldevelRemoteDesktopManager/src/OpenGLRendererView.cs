@@ -94,7 +94,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 GL.ActiveTexture(TextureUnit.Texture0);
                 GL.BindTexture(TextureTarget.Texture2D, screenTexture);
-                GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, width, height, 0, PixelFormat.Bgra, PixelType.UnsignedByte, MemoryBuffer.Handle);
+                GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, width, height, 0, OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, MemoryBuffer.Handle);
                 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
                 // Nearest magnification keeps remote text sharp when upscaled.
                 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Nearest);
@@ -215,7 +215,7 @@ namespace Daldevel.RemoteDesktopManager
             // set for the sub-upload; it is reset to 0 afterwards so other uploads are not
             // affected.
             GL.PixelStore(PixelStoreParameter.UnpackRowLength, width);
-            GL.TexSubImage2D(TextureTarget.Texture2D, 0, (int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height, PixelFormat.Bgra, PixelType.UnsignedByte, offset);
+            GL.TexSubImage2D(TextureTarget.Texture2D, 0, (int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height, OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, offset);
             GL.PixelStore(PixelStoreParameter.UnpackRowLength, 0);
             GL.BindTexture(TextureTarget.Texture2D, 0);
         }

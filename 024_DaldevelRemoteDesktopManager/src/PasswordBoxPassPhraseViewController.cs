@@ -94,7 +94,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (this.DialogHost != null)
 			{
 				// Re-evaluated on every Password change, so clearing the field disables OK again.
-				this.DialogHost.OKButton.Bind(new NSString(Mac.UI.Controls.DialogHost.BindingNames.Enabled), this, new NSString(nameof(Password)), NSDictionary.FromObjectAndKey(new StringNotNullOrEmptyValueTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+				this.DialogHost.OKButton.Bind(new NSString(NSObjectExtensions.BindingNames.Enabled), this, new NSString(nameof(Password)), NSDictionary.FromObjectAndKey(new StringNotNullOrEmptyValueTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 			}
 		}
 

@@ -9,9 +9,9 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Foundation;
-using Microsoft.Azure.KeyVault;
-using Microsoft.Azure.KeyVault.Models;
-using Microsoft.Rest.Azure;
+using Azure;
+using Azure.Security.KeyVault.Secrets;
+using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -23,22 +23,22 @@ namespace Daldevel.RemoteDesktopManager
         #region Variables declaration
 
         private readonly string _url;
-        private readonly KeyVaultClient _client;
+        private readonly SecretClient _client;
         private NSArrayController _acAzureKeys;
         private HeaderView _hvHeader;
         private NSMenuItem _miSearchInEntireVault;
         private NSTableView _tvSecrets;
         private NSSearchField _txSearchField;
         private readonly NSButton _butNextHundred = new NSButton();
-        private IPage<SecretItem> _currentPage;
+        private Page<SecretProperties> _currentPage;
         private bool _nextHundredEnabled;
         private bool _searchInEntireVault;
         private string _searchValue;
 
-        private readonly List<IPage<SecretItem>> secretItemListPages = new List<IPage<SecretItem>>();
-        private readonly List<IPage<SecretItem>> secretItemListAllPages = new List<IPage<SecretItem>>();
+        private readonly List<Page<SecretProperties>> secretItemListPages = new List<Page<SecretProperties>>();
+        private readonly List<Page<SecretProperties>> secretItemListAllPages = new List<Page<SecretProperties>>();
 
-        private readonly List<SecretItem> _secretItemList = new List<SecretItem>();
+        private readonly List<SecretProperties> _secretItemList = new List<SecretProperties>();
 
         #endregion
 
@@ -53,11 +53,11 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public SelectAzureKeyVaultEntryViewController(string url, string clientID, string clientSecret) : base(
-            CommonStrings.KeyVaultSecretsTitle, NSBundle.MainBundle)
+        public SelectAzureKeyVaultEntryViewController(string url, string tenantID, string clientID, string clientSecret) : base(
+            UIHelper.CreateRdmXibName(typeof(SelectAzureKeyVaultEntryViewController)), NSBundle.MainBundle)
         {
             _url = url;
-            _client = AzureKeyVaultManager.InitializeClient(clientID, clientSecret);
+            _client = AzureKeyVaultManager.InitializeClient(url, tenantID, clientID, clientSecret);
         }
 
         #endregion
@@ -69,10 +69,10 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public override IEnumerable<NSControl> AdditionalDialogControls => new NSControl[] {_butNextHundred};
 
-        public KeyVaultClient Client => _client;
+        public SecretClient Client => _client;
 
 
-        public SecretItem SelectedItem {
+        public SecretProperties SelectedItem {
             get
             {
                 // Returns null when there is no selection, which blocks OK and double-click.
@@ -83,9 +83,9 @@ namespace Daldevel.RemoteDesktopManager
                 if (secret == null)
                     return null;
 
-                // Maps the bound entry back to the full SecretItem by Id. Only the first match is
+                // Maps the bound entry back to the full SecretProperties by Id. Only the first match is
                 // returned.
-                return _secretItemList.FirstOrDefault(x => x.Id == secret.Id);
+                return _secretItemList.FirstOrDefault(x => x.Id.ToString() == secret.Id);
             }
         }
 
@@ -187,7 +187,7 @@ namespace Daldevel.RemoteDesktopManager
             return true;
         }
 
-        void InitPageList(List<IPage<SecretItem>> list)
+        void InitPageList(List<Page<SecretProperties>> list)
         {
             acAzureKeys.Clear();
             _secretItemList.Clear();
@@ -196,16 +196,16 @@ namespace Daldevel.RemoteDesktopManager
             {
                 foreach (var page in list)
                 {
-                    foreach (var item in page)
+                    foreach (var item in page.Values)
                     {
                         // Empty search text keeps every item. Otherwise the name must contain the
                         // text, ignoring case.
-                        if (!string.IsNullOrEmpty(SearchValue) && !item.Identifier.Name.ToLower().Contains(SearchValue.ToLower()))
+                        if (!string.IsNullOrEmpty(SearchValue) && !item.Name.ToLower().Contains(SearchValue.ToLower()))
                             continue;
 
-                        // The table shows a lightweight NSObject. The matching SecretItem is kept
+                        // The table shows a lightweight NSObject. The matching SecretProperties is kept
                         // at the same position in the list for SelectedItem to find by Id.
-                        acAzureKeys.AddObject(new SecretEntry(item.Id, item.Identifier.Name));
+                        acAzureKeys.AddObject(new SecretEntry(item.Id.ToString(), item.Name));
                         _secretItemList.Add(item);
                     }
                 }
@@ -234,7 +234,7 @@ namespace Daldevel.RemoteDesktopManager
             if (!String.IsNullOrEmpty(firstPageErrorMessage))
             {
                 LogManager.LogError(firstPageErrorMessage);
-                WinFormsHelpers.ShowMessageBox(firstPageErrorMessage);
+                UIManager.ShowErrorMessage(firstPageErrorMessage);
                 return;
             }
 
@@ -246,23 +246,23 @@ namespace Daldevel.RemoteDesktopManager
 
             secretItemListAllPages.Add(page);
 
-            if (!string.IsNullOrEmpty(page.NextPageLink))
+            if (!string.IsNullOrEmpty(page.ContinuationToken))
             {
                 do
                 {
-                    var task = Task.Run(async () => await AzureKeyVaultManager.RetrieveNextPageSecrets(page.NextPageLink, _client));
+                    var task = Task.Run(async () => await AzureKeyVaultManager.RetrieveNextPageSecrets(page.ContinuationToken, _client));
                     var result = task.Result;
                     var errorMessage = result.Item2;
                     if (!String.IsNullOrEmpty(errorMessage))
                     {
-                        WinFormsHelpers.ShowMessageBox(errorMessage);
+                        UIManager.ShowErrorMessage(errorMessage);
                         // An error on a later page returns with only the pages read so far in the
                         // cache. This path shows the message without logging it.
                         return;
                     }
                     page = result.Item1;
                     secretItemListAllPages.Add(page);
-                } while (!string.IsNullOrEmpty(page.NextPageLink));
+                } while (!string.IsNullOrEmpty(page.ContinuationToken));
             }
         }
 
@@ -270,11 +270,11 @@ namespace Daldevel.RemoteDesktopManager
         ///     Fetches up to totalCount entries on the vault. Number will be rounded up to nearest 25
         /// </summary>
         /// <param name="totalCount">Total number of elements (rounded upward to next 25) to return</param>
-        void NextHundred(IPage<SecretItem> currentPage, decimal totalCount) 
+        void NextHundred(Page<SecretProperties> currentPage, decimal totalCount) 
         {
-            // When there is no next page link, nothing is fetched and the button state is left as
+            // When there is no continuation token, nothing is fetched and the button state is left as
             // it is.
-            if (!string.IsNullOrEmpty(currentPage.NextPageLink))
+            if (!string.IsNullOrEmpty(currentPage.ContinuationToken))
             {
                 // Fetches pages until about totalCount items are covered. With 100 and PageSize 25
                 // this is Math.Ceiling(4) = 4 pages. A count of 30 gives Math.Ceiling(1.2) = 2
@@ -282,13 +282,13 @@ namespace Daldevel.RemoteDesktopManager
                 for (int i = 1; i <= Math.Ceiling(totalCount / PageSize); i++)
                 {
                     // The lambda reads the parameter currentPage, which is reassigned below, so
-                    // each pass follows the link of the page fetched just before it.
-                    var task = Task.Run(async () => await AzureKeyVaultManager.RetrieveNextPageSecrets(currentPage.NextPageLink, _client));
+                    // each pass follows the continuation token of the page fetched just before it.
+                    var task = Task.Run(async () => await AzureKeyVaultManager.RetrieveNextPageSecrets(currentPage.ContinuationToken, _client));
                     var result = task.Result;
                     var errorMessage = result.Item2;
                     if (!String.IsNullOrEmpty(errorMessage))
                     {
-                        WinFormsHelpers.ShowMessageBox(errorMessage);
+                        UIManager.ShowErrorMessage(errorMessage);
                         return;
                     }
                     currentPage = result.Item1;
@@ -296,9 +296,9 @@ namespace Daldevel.RemoteDesktopManager
                     // last page that arrived, even after an error stops the loop.
                     _currentPage = currentPage;
                     secretItemListPages.Add(currentPage);
-                    // The last page of the vault has no link. The button is disabled and the loop
+                    // The last page of the vault has no continuation token. The button is disabled and the loop
                     // ends early.
-                    if (string.IsNullOrEmpty(currentPage.NextPageLink))
+                    if (string.IsNullOrEmpty(currentPage.ContinuationToken))
                     {
                         NextHundredEnabled = false;
                         return;
@@ -316,7 +316,7 @@ namespace Daldevel.RemoteDesktopManager
             if (!String.IsNullOrEmpty(firstPageErrorMessage))
             {
                 LogManager.LogError(firstPageErrorMessage);
-                WinFormsHelpers.ShowMessageBox(firstPageErrorMessage);
+                UIManager.ShowErrorMessage(firstPageErrorMessage);
                 return;
             }
             // The paged list is replaced only after the first page loads. This also resets paging,

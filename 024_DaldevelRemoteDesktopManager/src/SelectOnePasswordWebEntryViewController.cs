@@ -116,7 +116,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Initial option runs the handler once at registration, so OK starts disabled until a
             // leaf entry is selected; selecting a vault folder keeps it disabled.
-            ObservingHandler.StartObserving(tcCredentialList, nameof(tcCredentialList.SelectedObjects), NSKeyValueObservingOptions.Initial, delegate
+            ObservingHandler.StartObserving(tcCredentialList, nameof(tcCredentialList.SelectedObjects), NSKeyValueObservingOptions.Initial, () =>
             {
                 if (DialogHost != null)
                 {

@@ -275,7 +275,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (RequestUserResult == null || !byPassCache)
                 {
-                    RequestUserResult = PassPortalHelper.RequestUser(_url, _username, _password, _passphrase);
+                    RequestUserResult = PassPortalHelper.RequestUser(_url, _username, _password, _passphrase, string.Empty);
                 }
 
                 if (RequestUserResult == null)
@@ -376,7 +376,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (RequestUserResult == null)
                     {
-                        RequestUserResult = PassPortalHelper.RequestUser(_url, _username, _password, _passphrase);
+                        RequestUserResult = PassPortalHelper.RequestUser(_url, _username, _password, _passphrase, string.Empty);
                     }
 
                     if (RequestUserResult == null)
@@ -413,7 +413,7 @@ namespace Daldevel.RemoteDesktopManager
                 // Only passwords whose ClientId and FolderID match exactly are shown. For a client
                 // node, that means the passwords filed under ALL_PASSWORD.
                 var currentFolderId = CurrentFolder?.Id ?? Business.PassPortalConstants.ALL_PASSWORD;
-                var passwords = passPasswordsResult.Passwords.Where(p => p.ClientId == CurrentClient?.Id && p.FolderID == currentFolderId)
+                var passwords = passPasswordsResult.Passwords.Where(p => p.ClientId == CurrentClient?.Id && p.FolderId == currentFolderId)
                     .ToArray();
 
                 if (passwords == null)

@@ -227,7 +227,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				// This binding enables OK whenever the selection count is non-nil. The observer
 				// added below refines that, enabling OK only when the selected node is an Account.
-				this.DialogHost.OKButton.Bind(new NSString(Mac.UI.Controls.DialogHost.BindingNames.Enabled), this.tcEntryTree, "selection.@count", NSDictionary.FromObjectAndKey(AppkitConstants.NSIsNotNilTransformerName,AppkitConstants.NSValueTransformerNameBindingOption ));
+				this.DialogHost.OKButton.Bind(new NSString(NSObjectExtensions.BindingNames.Enabled), this.tcEntryTree, "selection.@count", NSDictionary.FromObjectAndKey(AppkitConstants.NSIsNotNilTransformerName,AppkitConstants.NSValueTransformerNameBindingOption ));
 			}
 
 			// Must be matched by the RemoveObserver in Release, or a later selection change would

@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         public SelectPasswordstatePasswordListEntryViewController(CredentialsConnection credential = null)
-            : base(GetResourceName(UIResources.SelectPasswordstatePasswordListEntryViewController), NSBundle.MainBundle)
+            : base(UIResources.SelectPasswordstatePasswordListEntryViewController, NSBundle.MainBundle)
         {
             if (credential != null)
             {

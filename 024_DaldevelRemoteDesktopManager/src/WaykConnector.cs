@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager
 				// The parameters are handed to the macOS open command, which launches the client.
 				Process.Start("open", parameters.Trim());
 
-				return new ConnectionResult(ConnectionType.Wayk, connection, openConnectionMode);
+				return new ConnectionResult(ConnectionType.Wayk, connection, openConnectionMode, null);
 			}
 			catch (Exception ex)
 			{

@@ -8,6 +8,7 @@ namespace Daldevel.Protocols
         AES_128_CBC = 0,
         DES_EDE3_CBC = 1,
         AES_192_CBC = 2,
-        AES_256_CBC = 3
+        AES_256_CBC = 3,
+        None = -1
     }
 }

@@ -9,6 +9,11 @@ namespace Daldevel.Protocols
         SHA1_DES = 101,
         SHA1_RC4_128 = 102,
         SHA1_3DES = 103,
-        SHA1_2DES = 104
+        SHA1_2DES = 104,
+        None = -1,
+        Aes128gcmOpenssh = 105,
+        Aes256gcmOpenssh = 106,
+        Camellia128cbcOpenssh = 107,
+        Camellia256cbcOpenssh = 108
     }
 }

@@ -43,6 +43,9 @@ namespace OpenGL
 	[Flags] public enum ClearBufferMask { ColorBufferBit = 0x4000 }
 	public enum BeginMode { Quads = 0x0007 }
 	public enum PixelStoreParameter { UnpackRowLength = 0x0CF2 }
+	public enum TextureMinFilter { Nearest = 0x2600, Linear = 0x2601 }
+	public enum TextureMagFilter { Nearest = 0x2600, Linear = 0x2601 }
+	public enum TextureWrapMode { ClampToEdge = 0x812F }
 }
 
 namespace OpenTK.Mathematics

@@ -67,6 +67,42 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// The first page of the vault's secrets (without their values), 25 to a page as the selection dialog shows them,
+        /// and null; on a failure, null and the error's message (logged). The client already names the vault.
+        /// </summary>
+        public static Task<(Page<SecretProperties> page, string errorMessage)> RetrieveFirstPageSecrets(string vaultUrl, SecretClient client)
+        {
+            return RetrieveSecretsPage(client, null);
+        }
+
+        /// <summary>
+        /// The page after the one whose continuation token is given, as RetrieveFirstPageSecrets.
+        /// </summary>
+        public static Task<(Page<SecretProperties> page, string errorMessage)> RetrieveNextPageSecrets(string continuationToken, SecretClient client)
+        {
+            return RetrieveSecretsPage(client, continuationToken);
+        }
+
+        private static async Task<(Page<SecretProperties> page, string errorMessage)> RetrieveSecretsPage(SecretClient client, string continuationToken)
+        {
+            try
+            {
+                await foreach (Page<SecretProperties> page in client.GetPropertiesOfSecretsAsync().AsPages(continuationToken, 25))
+                {
+                    return (page, null);
+                }
+
+                return (Page<SecretProperties>.FromValues(Array.Empty<SecretProperties>(), null, null), null);
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogDebugErrorWithoutErrorHandling(ex);
+
+                return (null, ex.Message);
+            }
+        }
+
+        /// <summary>
         /// Throws for a malformed vaultUrl; the credentials themselves are only used on the first
         /// request, so bad ones surface later as failed lookups.
         /// </summary>

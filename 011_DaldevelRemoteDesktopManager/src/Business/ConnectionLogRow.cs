@@ -460,6 +460,28 @@ namespace Daldevel.RemoteDesktopManager.Business
                 SetNullableIntField("MessageType", value);
             }
         }
+        public string MessageDataString
+        {
+            get
+            {
+                return GetStringField("MessageDataString");
+            }
+            set
+            {
+                SetStringField("MessageDataString", value);
+            }
+        }
+        public string OriginalCulture
+        {
+            get
+            {
+                return GetStringField("OriginalCulture");
+            }
+            set
+            {
+                SetStringField("OriginalCulture", value);
+            }
+        }
         public int? OpenMode
         {
             get

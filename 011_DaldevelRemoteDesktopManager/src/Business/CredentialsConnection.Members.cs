@@ -649,6 +649,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string CentrifyAccountName { get; set; }
         public string TopicusSafeApplicationID { get; set; }
         public string TopicusServerUrl { get; set; }
+        public int OTPCounter { get; set; }
+        public bool TopicusAlwaysPromptWithList { get; set; }
+        public string TopicusApplicationID { get; set; }
+        public string TopicusRecordHref { get; set; }
+        public string TopicusRecordName { get; set; }
 
         [DefaultValue("")]
         public string DPSClientCertificateThumbprint { get; set; } = string.Empty;

@@ -208,6 +208,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public static string GetEquivalentUrlDescription(EquivalentUrlItem[] items) => string.Join(Environment.NewLine, (items ?? Array.Empty<EquivalentUrlItem>()).Select(i => i.Url));
 
+        // Read and written by the macOS editors (Client.Scaffolds models).
+        public bool ShowUrl { get; set; }
+        public bool SkipCredentialConfirmationBasicAuth { get; set; }
+
         private T[] GetStoredValues<T>(DataEntryConnectionType dataEntryConnectionType)
         {
             var info = this.Find(dataEntryConnectionType);

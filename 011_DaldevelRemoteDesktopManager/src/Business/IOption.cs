@@ -497,6 +497,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         int VirtualMachineThumbnailWidth { get; set; }
         bool WakeOnLanAutoCloseMessage { get; set; }
         int WakeOnLanAutoCloseMessageSeconds { get; set; }
+        int ConnectWhenAvailableSeconds { get; set; }
         int WakeOnLanPort { get; set; }
 
         bool WebBrowserScriptErrorsSuppressed { get; set; }
@@ -625,6 +626,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool ShowStatusBar { get; set; }
         bool HideUsernameLabel { get; set; }
         string RDPKeyboardLayout { get; set; }
+
+        /// <summary>The Mac keyboard's physical layout (ANSI or ISO), for the RDP key codes.</summary>
+        KeyboardType KeyboardType { get; set; }
         bool RDPLogOffWhenDisconnecting { get; set; }
         ApplicationIntegrationMode RDPApplicationIntegrationMode { get; set; }
         bool HideVersionLabel { get; set; }

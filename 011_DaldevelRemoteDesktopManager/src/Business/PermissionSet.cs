@@ -58,6 +58,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool Inventory { get; set; }
 
+        public bool ApproveCheckoutRequest { get; set; }
+
+        public bool EditSessionRecordingConfiguration { get; set; }
+
+        public bool EditVPNSSHGatewayConfiguration { get; set; }
+
         public SecurityRoleRight[] Permissions
         {
             get
@@ -92,6 +98,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                 AddIf(EditInformation, SecurityRoleRight.EditInformation);
                 AddIf(RemoteTools, SecurityRoleRight.RemoteTools);
                 AddIf(Inventory, SecurityRoleRight.Inventory);
+                AddIf(ApproveCheckoutRequest, SecurityRoleRight.ApproveCheckoutRequest);
+                AddIf(EditSessionRecordingConfiguration, SecurityRoleRight.EditSessionRecordingConfiguration);
                 return rights.ToArray();
             }
         }

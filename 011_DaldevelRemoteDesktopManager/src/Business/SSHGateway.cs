@@ -87,6 +87,21 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PrivateKeyPrivateVaultString { get; set; } = string.Empty;
 
         /// <summary>
+        /// The name searched in the user's private vault when the credentials are taken from there.
+        /// </summary>
+        [DefaultValue("")]
+        public string PrivateVaultString { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string PublicKeyComment { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string PublicKeyValue { get; set; } = string.Empty;
+
+        /// <summary>The port as the editors show it.</summary>
+        public string PortString => Port.ToString();
+
+        /// <summary>
         /// The gateway's credentials as the entry's gateway fields give them (see TerminalConnection.GetCredential).
         /// </summary>
         public CredentialModeInfo GetCredentialModeInfo() => new CredentialModeInfo

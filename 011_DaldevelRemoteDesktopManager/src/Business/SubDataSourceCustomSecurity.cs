@@ -92,6 +92,16 @@ namespace Daldevel.RemoteDesktopManager.Business
 		[DefaultValue(false)]
 		public bool IntegratedSecurity { get; set; }
 
+		// Read and written by the macOS editors (Client.Scaffolds models).
+		[DefaultValue(false)]
+		public bool AllowWorkspaceOfflineMode { get; set; }
+
+		[DefaultValue(false)]
+		public bool CanUseEmergencyLogin { get; set; }
+
+		[DefaultValue(false)]
+		public bool IpRestricted { get; set; }
+
 		[DefaultValue("")]
 		public string SubDataSource { get; set; }
 

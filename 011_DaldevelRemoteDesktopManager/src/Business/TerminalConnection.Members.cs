@@ -96,11 +96,20 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string PublicKeyComment { get; set; } = string.Empty;
 
+        /// <summary>The public key, kept like SSHGatewayPublicKeyValue: only SafePublicKeyValue is serialized.</summary>
+        [XmlIgnore]
+        public string PublicKeyValue
+        {
+            get => string.IsNullOrEmpty(SafePublicKeyValue) ? string.Empty : Managers.EncryptionManager.DecryptBasic(SafePublicKeyValue, GetCipherKey());
+            set => SafePublicKeyValue = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetCipherKey());
+        }
+
         public DataPrivateKey ToPrivateKey() => this.GetPrivateKey();
 
         // Read and written by the macOS editors (Client.Scaffolds models).
         public bool AcceptResizeRequestsFromServer { get; set; }
         public string Answerback { get; set; }
+        public int RemoteMonitoringInterval { get; set; }
 
         // The session log's file name, and the SFTP log of the same session.
         public string LogFilename { get; set; }

@@ -79,6 +79,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         [System.ComponentModel.DefaultValue("")]
         public string WinStationName { get; set; }
 
+        /// <summary>The user as DOMAIN\user, or the user alone when there is no domain.</summary>
+        public string FullUserName => string.IsNullOrEmpty(DomainName) ? UserName : DomainName + "\\" + UserName;
+
+        public string IdleTime { get; set; }
+
+        public bool ServerOpened { get; set; }
+
+        public string StateDisplayText { get; set; }
+
         /// <summary>
         /// XmlSerializer calls ShouldSerializeAddress by naming convention; a null or zero-length
         /// array is left out of the XML entirely.

@@ -43,5 +43,60 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return CustomImageService.LoadCustomSmallImage(imageName);
         }
+
+        /// <summary>
+        /// The colour variants of the default images. The colour palette is art data the first commit doesn't hold,
+        /// so no variant is defined: the default images only.
+        /// </summary>
+        internal static CustomImageColorDefinition[] Definitions { get; } = new CustomImageColorDefinition[0];
+
+        /// <summary>
+        /// The library of built-in custom images. Its art is not in the first commit, so the library is empty.
+        /// </summary>
+        internal static CustomImageSet[] GetCustomLargesImages() => new CustomImageSet[0];
+
+        /// <summary>
+        /// The image of an SVG drawn in the light and the dark appearance. This build has no appearance-dependent
+        /// images: the light drawing is the image, under the name given.
+        /// </summary>
+        internal static Image GetThemedSvgImage(string imageName, string lightSvg, string darkSvg, int size)
+        {
+            var image = ImageManager.ConvertSvgToImage(lightSvg, size);
+            if (image != null)
+            {
+                ((Core.Graphics.IImage)image).ImageName = imageName;
+            }
+
+            return image;
+        }
+
+        /// <summary>
+        /// A colour variant of the default images: its name and the palette its art is drawn in.
+        /// </summary>
+        internal class CustomImageColorDefinition
+        {
+            internal CustomImageColorDefinition(string name, ImagePaletteType color)
+            {
+                Name = name;
+                Color = color;
+            }
+
+            public string Name { get; }
+
+            public ImagePaletteType Color { get; }
+        }
+
+        /// <summary>
+        /// A colour variant with its own palette in the dark appearance.
+        /// </summary>
+        internal sealed class ThemedCustomImageColorDefinition : CustomImageColorDefinition
+        {
+            internal ThemedCustomImageColorDefinition(string name, ImagePaletteType color, ImagePaletteType darkColor) : base(name, color)
+            {
+                DarkColor = darkColor;
+            }
+
+            public ImagePaletteType DarkColor { get; }
+        }
     }
 }

@@ -29,6 +29,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static void SelectDataSource() => DataSourceService.SelectDataSource();
 
         /// <summary>
+        /// Opens the known data source of that ID; false when no data source has it.
+        /// </summary>
+        internal static bool SelectDataSource(Guid dataSourceId)
+        {
+            if (DataSourceService.FindDataSource(dataSourceId) == null)
+            {
+                return false;
+            }
+
+            ActionService.SelectDataSource(dataSourceId);
+            return true;
+        }
+
+        /// <summary>
         /// Set while a batch run (delete, move, import) works on the current data source; the data
         /// source and repository are not switched while it holds.
         /// </summary>

@@ -24,6 +24,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool IsInitialized => vault != null;
 
+        /// <summary>
+        /// The access token handed back by Dropbox's sign-in; the waiting dialog closes once it is set.
+        /// </summary>
+        public static string DropboxAccessToken { get; set; }
+
         /// <summary>Null for no token.</summary>
         public static DropboxClient GetDropBoxClient(string accessToken)
         {

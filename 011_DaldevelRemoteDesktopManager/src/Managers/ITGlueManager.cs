@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using Daldevel.RemoteDesktopManager.Business;
 using Newtonsoft.Json.Linq;
@@ -49,6 +51,37 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 LogManager.LogDebug(e);
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// The organization's passwords, without their values (GetPassword reads one); a failed request throws.
+        /// </summary>
+        public static List<ITGlueCredential> GetPasswords(string apiKey, string organizationID, ITGlueRegion region)
+        {
+            var data = GetData(apiKey, "/organizations/" + Uri.EscapeDataString(organizationID) + "/relationships/passwords");
+            return data.Select(d => new ITGlueCredential(d["attributes"]?["name"]?.ToString(), d["attributes"]?["username"]?.ToString(), null,
+                d["attributes"]?["organization-name"]?.ToString(), d["id"]?.ToString())).ToList();
+        }
+
+        /// <summary>
+        /// The organizations the key can read; a failed request throws.
+        /// </summary>
+        public static List<ITGlueOrganization> GetOrganizations(string apiKey, ITGlueRegion region)
+        {
+            return GetData(apiKey, "/organizations").Select(d => new ITGlueOrganization { ID = d["id"]?.ToString(), Name = d["attributes"]?["name"]?.ToString() }).ToList();
+        }
+
+        private static IEnumerable<JToken> GetData(string apiKey, string path)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(ApiUrl + path + "?page[size]=1000");
+            request.Headers.Add("x-api-key", apiKey);
+            request.Accept = "application/vnd.api+json";
+
+            using (var response = (HttpWebResponse)request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream()))
+            {
+                return (JObject.Parse(reader.ReadToEnd())["data"] as JArray)?.ToArray() ?? Array.Empty<JToken>();
             }
         }
     }

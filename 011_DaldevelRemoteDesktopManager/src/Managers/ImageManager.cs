@@ -82,6 +82,34 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static string GetSvgName(Connection connection) => Kernel.ImageService.GetSvgName(connection);
 
         /// <summary>
+        /// The entry's default SVG name, from its type, sub type and master sub type.
+        /// </summary>
+        internal static string GetDefaultSvgName(Connection connection) => connection == null ? null : GetDefaultSvgName(connection.ConnectionType, connection.ConnectionSubType, connection.ConnectionMasterSubType);
+
+        /// <summary>
+        /// Whether the engine's data source lets entries have custom images: its own setting, or its default
+        /// (AllowCustomImageDefaultValue) while the setting is left to the data source.
+        /// </summary>
+        internal static bool AllowCustomImage(ConnectionEngine engine)
+        {
+            var dataSource = engine?.DataSource;
+            if (dataSource == null)
+            {
+                return false;
+            }
+
+            switch (dataSource.AllowCustomImage)
+            {
+                case DefaultBoolean.Yes:
+                    return true;
+                case DefaultBoolean.No:
+                    return false;
+                default:
+                    return dataSource.AllowCustomImageDefaultValue;
+            }
+        }
+
+        /// <summary>
         /// Loads the entry images through the service; it has no parameters and returns nothing.
         /// </summary>
         internal static void LoadConnectionImages() => Kernel.ImageService.LoadConnectionImages();

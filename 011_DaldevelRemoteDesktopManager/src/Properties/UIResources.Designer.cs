@@ -804,6 +804,8 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string gbIsVirtualMachineLabel => ResourceManager.GetString(nameof(gbIsVirtualMachineLabel), Culture);
         public static string gbItemCount => ResourceManager.GetString(nameof(gbItemCount), Culture);
         public static string gbKeePassMyAccountSettings => ResourceManager.GetString(nameof(gbKeePassMyAccountSettings), Culture);
+        public static string gbKeeperConfirmation => ResourceManager.GetString(nameof(gbKeeperConfirmation), Culture);
+        public static string gbKeeperDataKey => ResourceManager.GetString(nameof(gbKeeperDataKey), Culture);
         public static string gbKeeperDeviceApproval => ResourceManager.GetString(nameof(gbKeeperDeviceApproval), Culture);
         public static string gbKeeperPassword => ResourceManager.GetString(nameof(gbKeeperPassword), Culture);
         public static string gbKeeperTwoFactor => ResourceManager.GetString(nameof(gbKeeperTwoFactor), Culture);
@@ -2747,6 +2749,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string lblVPNClose => ResourceManager.GetString(nameof(lblVPNClose), Culture);
         public static string lblVPNDefaultPause => ResourceManager.GetString(nameof(lblVPNDefaultPause), Culture);
         public static string lblVPNOpen => ResourceManager.GetString(nameof(lblVPNOpen), Culture);
+        public static string lblWaitingForConfirmation => ResourceManager.GetString(nameof(lblWaitingForConfirmation), Culture);
         public static string lblWaitingForDaldevelServerAuthentication => ResourceManager.GetString(nameof(lblWaitingForDaldevelServerAuthentication), Culture);
         public static string lblWaitingForVPNText => ResourceManager.GetString(nameof(lblWaitingForVPNText), Culture);
         public static string lblWaitingProcess => ResourceManager.GetString(nameof(lblWaitingProcess), Culture);

@@ -5,21 +5,24 @@ using Foundation;
 namespace Client
 {
     /// <summary>
-    /// The macOS form: the tree view controller's outline view, whose rows are NSTreeNodes over
-    /// ITreeListNodes. Expanded rows are known by their node's FullPath, so they are found again
+    /// The macOS form: keeps the tree view controller's expanded rows across its reloads (SaveState
+    /// before the content is rebuilt, LoadState after). The outline view's rows are NSTreeNodes over
+    /// ITreeListNodes; expanded rows are known by their node's FullPath, so they are found again
     /// after the tree controller's content is rebuilt; the selection stays with the controller's
-    /// bindings.
+    /// bindings. (The GTK form is Client.Views.Controls.ConnectionTreeStateHelper.)
     /// </summary>
-    public partial class ConnectionTreeStateHelper
+    public class ConnectionTreeStateHelper
     {
         private readonly NSOutlineView outlineView;
+
+        private HashSet<string> expandedRows;
 
         public ConnectionTreeStateHelper(NSOutlineView outlineView)
         {
             this.outlineView = outlineView;
         }
 
-        private void SaveOutlineState()
+        public void SaveState()
         {
             var rows = new HashSet<string>();
             for (nint row = 0; row < this.outlineView.RowCount; row++)
@@ -35,7 +38,10 @@ namespace Client
             this.expandedRows = rows;
         }
 
-        private bool LoadOutlineState()
+        /// <summary>
+        /// Expands the rows that were expanded at the last SaveState; false when no state was saved.
+        /// </summary>
+        public bool LoadState()
         {
             if (this.expandedRows == null)
             {

@@ -1,17 +1,18 @@
 using System.Collections.Generic;
 using System.Linq;
-using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 using Gtk;
 
-namespace Client
+namespace Client.Views.Controls
 {
     /// <summary>
-    /// Keeps a connection tree's expanded rows and selection across its reloads: SaveState before
-    /// the store is emptied, LoadState and LoadSelectionState once it is filled again. Rows are
-    /// known by the chain of their names from the root, so they are found again in the new store.
+    /// The GTK form: keeps a connection tree's expanded rows and selection across its reloads:
+    /// SaveState before the store is emptied, LoadState and LoadSelectionState once it is filled
+    /// again. Rows are known by the chain of their names from the root, so they are found again in
+    /// the new store. (The macOS form, over the tree view controller's outline view, is
+    /// Client.ConnectionTreeStateHelper.)
     /// </summary>
-    public partial class ConnectionTreeStateHelper
+    public class ConnectionTreeStateHelper
     {
         private readonly ConnectionTreeView treeView;
 
@@ -39,11 +40,6 @@ namespace Client
         /// </summary>
         public bool LoadState()
         {
-            if (this.outlineView != null)
-            {
-                return this.LoadOutlineState();
-            }
-
             if (this.expandedRows == null || this.treeView.Model == null)
             {
                 return false;
@@ -80,12 +76,6 @@ namespace Client
 
         public void SaveState()
         {
-            if (this.outlineView != null)
-            {
-                this.SaveOutlineState();
-                return;
-            }
-
             if (this.treeView.Model == null)
             {
                 return;

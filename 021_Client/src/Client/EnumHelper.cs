@@ -9,7 +9,7 @@ namespace Client
     /// Builds localized value lists for enum types, caching one list per type for the life of this
     /// instance.
     /// </summary>
-    public partial class EnumHelper
+    public class EnumHelper
     {
         private readonly Dictionary<Type, List<EnumValue>> _typeCache = new Dictionary<Type, List<EnumValue>>();
 

@@ -208,6 +208,13 @@ namespace Client
             this.acConnections.Content = list;
         }
 
+        private void SelectionIndexes_Changed()
+        {
+            // A new entry brings its own pages: refresh the page list, then the OK button.
+            this.UpdateHandbookPagesSelection();
+            this.SetControlState();
+        }
+
         private void SelectedPage_Changed()
         {
             this.SetControlState();

@@ -202,6 +202,11 @@ namespace Client
             }
         }
 
+        /// <summary>
+        /// Set by UIKeyCodeViewCell; false unless the cell asks for the modifiers.
+        /// </summary>
+        public bool ShowModifiers { get; set; }
+
         public bool UseWindowsRepresentation 
         {
             get

@@ -10,19 +10,13 @@ namespace Client;
 /// <summary>
 /// Holds no state; every token and device-key call goes unchanged to LucidManager.
 /// </summary>
-public class LucidService : ILucidService
+public partial class LucidService : ILucidService
 {
 	public string ServiceName => "LucidService";
 
 	public void AddRefreshToken(string username, string refreshToken)
 	{
 		LucidManager.AddRefreshToken(username, refreshToken);
-	}
-
-	public IDaldevelAuthenticationBrowser GetLucidAuthenticationWindow()
-	{
-		// A new view is built on every call, so no two callers share one window.
-		return new Views.Login.LucidAuthenticationView();
 	}
 
 	public string GetRefreshToken(string username)

@@ -71,7 +71,7 @@ namespace Client
             }, NSImage.ImageNamed(NSImageName.AddTemplate), UIResources.lblAdd);
 
             // Edit is enabled only for exactly one selected row.
-            actionBar.AddActionButton(EditSelectedRecoveryCode, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.lblEdit).Bind(new NSString("enabled"), acRecoveryCodes, nameof(NSArrayController.SelectionCount), singleSelectionTrasnformer);
+            actionBar.AddActionButton(EditSelectedRecoveryCode, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.lblEdit).Bind(new NSString("enabled"), acRecoveryCodes, "SelectionCount", singleSelectionTrasnformer);
 
             actionBar.AddActionButton((sender, e) =>
             {
@@ -83,7 +83,7 @@ namespace Client
                         acRecoveryCodes.Remove(acRecoveryCodes.SelectionIndexes);
                     }
                 }
-            }, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.lblDeleteAttachment).Bind(new NSString("enabled"), acRecoveryCodes, nameof(NSArrayController.SelectionCount), multipleSelectionTransformer);
+            }, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.lblDeleteAttachment).Bind(new NSString("enabled"), acRecoveryCodes, "SelectionCount", multipleSelectionTransformer);
 
             actionBar.AddActionButton((sender, e) =>
             {
@@ -93,8 +93,8 @@ namespace Client
                 }
                 // Copies only the first selected code; the button is enabled for a single
                 // selection anyway.
-                var unused = Clipboard.SetText(((RecoveryCodeItemModel)acRecoveryCodes.SelectedObjects[0]).Code);
-            }, Resources.CopyTemplate, UIResources.lblClipboard).Bind(new NSString("enabled"), acRecoveryCodes, nameof(NSArrayController.SelectionCount), singleSelectionTrasnformer);
+                Clipboard.SetText(((RecoveryCodeItemModel)acRecoveryCodes.SelectedObjects[0]).Code);
+            }, Resources.CopyTemplate, UIResources.lblClipboard).Bind(new NSString("enabled"), acRecoveryCodes, "SelectionCount", singleSelectionTrasnformer);
 
             actionBar.AddActionButton((sender, e) =>
             {
@@ -107,7 +107,7 @@ namespace Client
                 {
                     model.IsValid = false;
                 }
-            }, Resources.CancelTemplate, UIResources.lblDisable).Bind(new NSString("enabled"), acRecoveryCodes, nameof(NSArrayController.SelectionCount), multipleSelectionTransformer);
+            }, Resources.CancelTemplate, UIResources.lblDisable).Bind(new NSString("enabled"), acRecoveryCodes, "SelectionCount", multipleSelectionTransformer);
             // Content is set after the buttons are bound; a null code array becomes an empty
             // mutable list so Add still works.
             acRecoveryCodes.Content = _recoveryCodes == null ? new NSMutableArray() : NSArray.FromNSObjects(_recoveryCodes.Select(c => new RecoveryCodeItemModel(c)).ToArray()).MutableCopy();
@@ -117,7 +117,7 @@ namespace Client
         {
             // The index is read before the sheet runs so the edited item goes back into the same
             // position.
-            var index = acRecoveryCodes.SelectionIndex;
+            var index = (nint)acRecoveryCodes.SelectionIndex;
             if (acRecoveryCodes.SelectedObjects == null || acRecoveryCodes.SelectedObjects.Length != 1)
             {
                 return;

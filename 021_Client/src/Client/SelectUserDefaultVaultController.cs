@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Client.Scaffolds;
 
 namespace Client
 {

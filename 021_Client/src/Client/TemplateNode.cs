@@ -79,7 +79,7 @@ namespace Client
 		{
 			Connection = template;
 			Engine = engine;
-			Name = TemplateManager.GetTemplateName ( template, false );
+			Name = TemplateManager.GetTemplateName ( template );
 			Image = (NSImage)template.GetSmallImage (engine);
 			TemplateID = template.ID.ToString ();
 			Source = template.SharedTemplate ? UIResources.lblShared : UIResources.lblLocal;
@@ -120,7 +120,7 @@ namespace Client
 		{
 			foreach ( var child in this.Children )
 			{
-				if(child.currentTemplate.ConnectionType == ConnectionType.TemplateFolder)
+				if(child.currentTemplate.ConnectionType == ConnectionType.TemplateGroup)
 				{
 					// For parent group "A" and folder child "B" the result is "A\B".
 					child.currentTemplate.Group = currentTemplate.Group + "\\" + child.name;

@@ -109,9 +109,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
 
             if (PrivateConnectionManager.IsCurrent)
-                ActionManager.ExportDataEntry(ConnectionExportType.Csv, PrivateConnectionManager.Connections, null);
+                ActionManager.ExportDataEntry(ConnectionExportType.Csv, PrivateConnectionManager.Connections, parentWindow: null);
             else
-                ActionManager.ExportDataEntry(ConnectionExportType.Csv, ConnectionManager.Connections, null);
+                ActionManager.ExportDataEntry(ConnectionExportType.Csv, ConnectionManager.Connections, parentWindow: null);
         }
 #if __MAC__
 [Foundation.Export("MnuExportAllConnectionHtmlClick:")]
@@ -127,9 +127,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
 
             if (PrivateConnectionManager.IsCurrent)
-                ActionManager.ExportDataEntry(ConnectionExportType.Html, PrivateConnectionManager.Connections, null);
+                ActionManager.ExportDataEntry(ConnectionExportType.Html, PrivateConnectionManager.Connections, parentWindow: null);
             else
-                ActionManager.ExportDataEntry(ConnectionExportType.Html, ConnectionManager.Connections, null);
+                ActionManager.ExportDataEntry(ConnectionExportType.Html, ConnectionManager.Connections, parentWindow: null);
         }
 #if __MAC__
         [Foundation.Export("MnuExportAllConnectionXmlClick:")]
@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 #endif
         private void MnuExportEntryCsvClick(object sender, EventArgs e)
         {
-            ActionManager.ExportDataEntry(ConnectionExportType.Csv, Source.CurrentConnections, null);
+            ActionManager.ExportDataEntry(ConnectionExportType.Csv, Source.CurrentConnections, parentWindow: null);
         }
 #if __MAC__
         [Foundation.Export("MnuExportEntryHtmlClick:")]
@@ -167,7 +167,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void MnuExportEntryHtmlClick(object sender, EventArgs e)
         {
-            ActionManager.ExportDataEntry(ConnectionExportType.Html, Source.CurrentConnections, null);
+            ActionManager.ExportDataEntry(ConnectionExportType.Html, Source.CurrentConnections, parentWindow: null);
         }
 #if __MAC__
 [Foundation.Export("MnuExportEntryXmlClick:")]
@@ -253,7 +253,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void MnuImportConnection_Click(object sender, EventArgs e)
         {
-            DoImport(sender as IToolStripMenuItem, null);
+            DoImport(sender as IToolStripMenuItem);
         }
 #if __MAC__
         [Foundation.Export("MnuImportFromCoRD_Click:")]

@@ -16,6 +16,8 @@ namespace Daldevel.RemoteDesktopManager.Properties
         private static NSImage Image(string name) => NSImage.ImageNamed(name);
 
         public static string ChangeMasterPasswordViewController => nameof(ChangeMasterPasswordViewController);
+        public static string EditPasswordComplexityView => nameof(EditPasswordComplexityView);
+        public static string LabelPasswordBoxAccountName => nameof(LabelPasswordBoxAccountName);
         public static string ConfigurationApply => nameof(ConfigurationApply);
         public static string ConnectionEntryInformationView => nameof(ConnectionEntryInformationView);
         public static string OpenCommandLine => nameof(OpenCommandLine);
@@ -30,6 +32,8 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string WaitingForAgentViewXib => nameof(WaitingForAgentViewXib);
         public static string ConnectionHandBookHorizontalImagesViewControllerID => nameof(ConnectionHandBookHorizontalImagesViewControllerID);
         public static string NibXenServerVirtualMachines => nameof(NibXenServerVirtualMachines);
+        public static string UIHostInformationInformation => nameof(UIHostInformationInformation);
+        public static string UseCurrentUserName => nameof(UseCurrentUserName);
 
         /// <summary>
         /// The session recording settings page's nib.

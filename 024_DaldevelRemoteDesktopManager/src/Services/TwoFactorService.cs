@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         /// <summary>
         /// No caller in this version; the server checks its own two-factor methods and the tree shows no client check
-        /// for them (D6).
+        /// for them.
         /// </summary>
         public bool ValidateServerMode(TwoFactorInfo info) => throw new NotSupportedException();
     }

@@ -751,9 +751,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// The Key Vault client built inside the sheet is handed out with the selection. The
         /// controller is released after both have been read.
         /// </summary>
-        public Business.ISelectAzureKeyVaultResult ShowSelectAzureKeyVaultEntry(string url, string clientID, string clientSecret)
+        public Business.ISelectAzureKeyVaultResult ShowSelectAzureKeyVaultEntry(string url, string tenantID, string clientID, string clientSecret)
         {
-            var controller = new SelectAzureKeyVaultEntryViewController(url, clientID, clientSecret);
+            var controller = new SelectAzureKeyVaultEntryViewController(url, tenantID, clientID, clientSecret);
 
             try
             {

@@ -352,11 +352,6 @@ namespace Daldevel.RemoteDesktopManager.Services
 		{
 		}
 
-		public ISelectAzureKeyVaultResult ShowSelectAzureKeyVaultEntry(string url, string tenantID, string clientID, string clientSecret)
-		{
-			return default;
-		}
-
 		public (bool, BackupCleanUpOptions) ShowSelectBackupCleanUpOption()
 		{
 			return (true, default);

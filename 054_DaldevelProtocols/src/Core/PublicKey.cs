@@ -672,7 +672,7 @@ internal abstract class PublicKey
     protected static string SavePkcs1Common(byte[] der, string label, string password, SshPkcs1Encryption encryptionType, Upper upper)
     {
         label += " PRIVATE KEY";
-        if (string.IsNullOrEmpty(password))
+        if (string.IsNullOrEmpty(password) || encryptionType == SshPkcs1Encryption.None)
             return Pem(label, der);
 
         string algorithm = encryptionType switch
@@ -690,7 +690,7 @@ internal abstract class PublicKey
 
     protected static string SavePkcs8Common(byte[] der, string password, SshPkcs8Encryption encryptionType, int rounds, Upper upper)
     {
-        if (string.IsNullOrEmpty(password))
+        if (string.IsNullOrEmpty(password) || encryptionType == SshPkcs8Encryption.None)
             return Pem("PRIVATE KEY", der);
 
         string oid = encryptionType switch

@@ -144,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         }
 
         /// <summary>A time frame when both ends are known, else the duration in minutes.</summary>
-        private static string FormatWindow(DateTime? start, DateTime? end, int minutes)
+        internal static string FormatWindow(DateTime? start, DateTime? end, int minutes)
         {
             if (start.HasValue && end.HasValue)
                 return start.Value.ToLocalTime() + " - " + end.Value.ToLocalTime();

@@ -45,6 +45,19 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string AuthorizedLoggedUserName { get; set; }
 
+        public bool Locked { get; set; }
+
+        public string LockedByID { get; set; }
+
+        /// <summary>The authorized window's length, or zero while it is not decided.</summary>
+        public TimeSpan AuthorizedDuration => AuthorizationDate.HasValue && AuthorizationExpirationDate.HasValue
+            ? AuthorizationExpirationDate.Value - AuthorizationDate.Value
+            : TimeSpan.Zero;
+
+        public string AuthorizedDurationDisplay => AccessRequestEntity.FormatWindow(AuthorizationDate, AuthorizationExpirationDate, (int)AuthorizedDuration.TotalMinutes);
+
+        public string RequestedDurationDisplay => AccessRequestEntity.FormatWindow(RequestedDate, RequestedExpirationDate, RequestedDuration);
+
         /// <summary>CreationDate (UTC) in local time, for display.</summary>
         public DateTime LocalCreationDate => CreationDate.ToLocalTime();
 

@@ -59,5 +59,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool QuickSearchSearchVaultNames { get; set; }
         public bool QuickSearchShowDetails { get; set; }
         public bool QuickSearchUseSearchOperators { get; set; }
+        // Seconds the "connect when available" check waits before it opens the entry (0: at once).
+        public int ConnectWhenAvailableSeconds { get; set; }
     }
 }

@@ -380,6 +380,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool RDPDisableRunDialogCheck { get; set; }
         public bool RDPEnableExternalSessionCertificateValidation { get; set; }
         public string RDPKeyboardLayout { get; set; }
+        public KeyboardType KeyboardType { get; set; }
         public bool RDPLogOffDisableOnMultipleSelection { get; set; }
         public bool RDPLogOffWhenDisconnecting { get; set; }
         public bool RDPOpenPromptCredentialHandleByHost { get; set; }

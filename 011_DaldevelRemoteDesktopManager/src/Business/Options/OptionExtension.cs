@@ -170,6 +170,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public bool RefactoringExtractCredentialShowMatchingSessions { get; set; }
 
+        public bool RefactoringExtractOTPInSameGroup { get; set; }
+
+        public bool RefactoringExtractOTPShowMatchingSessions { get; set; }
+
         public bool RefactoringParentInheritedParentCredentials { get; set; }
 
         public bool RefactoringParentUseInheritedVPN { get; set; }
@@ -189,6 +193,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public List<Guid> UserFavorites { get; set; } = new List<Guid>();
 
         public List<WaykDenRefreshToken> WaykDenRefreshTokens { get; set; } = new List<WaykDenRefreshToken>();
+
+        /// <summary>
+        /// The GoTo Assist refresh tokens, one per entry (by the entry's ID).
+        /// </summary>
+        public List<GoToAssistRefreshToken> GoToAssistRefreshTokens { get; set; } = new List<GoToAssistRefreshToken>();
 
         /// <summary>
         /// The nodes left open in the PAM vault's tree, per data source and team folder.
@@ -237,6 +246,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
             return WaykDenRefreshTokens.FirstOrDefault(x => x.Context == context)?.Token;
         }
 
+        public string GetGoToAssistRefreshToken(Guid connectionId)
+        {
+            return GoToAssistRefreshTokens.FirstOrDefault(x => x.ConnectionID == connectionId)?.Token;
+        }
+
         /// <summary>
         /// Empty when nothing was stored for the data source and team folder.
         /// </summary>
@@ -268,6 +282,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public class WaykDenRefreshToken
         {
             public Guid Context { get; set; }
+
+            public string Token { get; set; }
+        }
+
+        [Serializable]
+        public class GoToAssistRefreshToken
+        {
+            public Guid ConnectionID { get; set; }
 
             public string Token { get; set; }
         }

@@ -167,6 +167,17 @@ namespace Client.Controls
 			base.Dispose(disposing);
 		}
 
+		/// <summary>
+		/// Drops the constraints placing the two buttons and adds them again.
+		/// </summary>
+		public void ReinitializeConstraints()
+		{
+			RemoveConstraints(Constraints);
+			defaultPortButton.RemoveConstraints(defaultPortButton.Constraints);
+			portGeneratorButton.RemoveConstraints(portGeneratorButton.Constraints);
+			AddButtonConstraints();
+		}
+
 		#endregion
 
 		#region Private methods
@@ -205,6 +216,11 @@ namespace Client.Controls
 			AddSubview(defaultPortButton);
 			AddSubview(portGeneratorButton);
 
+			AddButtonConstraints();
+		}
+
+		private void AddButtonConstraints()
+		{
 			// The generator button sits 8 points right of the default button and is pinned to the
 			// right edge. Since it is fixed at 22 by 22, the default button takes the remaining
 			// width.

@@ -8,6 +8,7 @@ namespace Client.Scaffolds
 	using ObjCRuntime;
 	using Daldevel.RemoteDesktopManager.Business;
 	using Daldevel.RemoteDesktopManager.Managers;
+	using BRAROVANPamDashboardConnection = Daldevel.RemoteDesktopManager.Business.BrarovanPamDashboardConnection;
 
 	/// <summary>
 	/// Wraps a BRAROVANPamDashboardConnection. Host, username and the authentication flag notify by

@@ -5,6 +5,7 @@ using ObjCRuntime;
 using Foundation;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Business.Connections;
 
 
 namespace Client.Scaffolds

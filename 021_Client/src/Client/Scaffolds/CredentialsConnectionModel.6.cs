@@ -419,12 +419,12 @@ namespace Client.Scaffolds {
 		public string PassPortalPasswordClientID {
 			// The client ID and client name are separate values. Changing one does not update the
 			// other.
-			get => cc23c438bf8fd003014b7bcac03830f33 == null ? null : cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientID ?? string.Empty;
+			get => cc23c438bf8fd003014b7bcac03830f33 == null ? null : cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientID < 0 ? string.Empty : cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientID.ToString();
 			set {
-				if (cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientID != value)
+				if (cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientID != (int.TryParse(value, out var clientID) ? clientID : -1))
 				{
 					WillChangeValue("someKey");
-					cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientID = value;
+					cc23c438bf8fd003014b7bcac03830f33.PassPortalPasswordClientID = int.TryParse(value, out clientID) ? clientID : -1;
 					DidChangeValue("someKey");
 					OnPropertyChanged("passPortalPasswordClientID");
 				}

@@ -4,6 +4,7 @@ namespace Client.Scaffolds
     using Foundation;
     using System;
     using System.ComponentModel;
+    using DashlaneAccount = PasswordManagerAccess.Dashlane.Account;
 
     /// <summary>
     /// Wraps a DashlaneAccount as an NSObject so AppKit bindings can read its fields through the

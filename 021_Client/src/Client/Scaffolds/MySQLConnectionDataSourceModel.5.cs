@@ -65,7 +65,7 @@ namespace Client.Scaffolds
                 // An empty database name yields a connection string to the server alone, usable
                 // before the database exists.
                 ds.Database = string.Empty;
-                return ds.MySqlConnectionString;
+                return ds.ConnectionString;
             }
         }
 

@@ -40,6 +40,12 @@ namespace Client.Scaffolds
 			set => ChangeUserInterfaceValue(nameof(HideStatusBar), () => option.ShowStatusBar = !value);
 		}
 
+		/// <summary>
+		/// True while the footer must stay shown (the page then disables its hide-footer box). No option of this
+		/// version keeps the footer shown, so it is false.
+		/// </summary>
+		public bool CloseButtonDisplaySearch => false;
+
 		/// <summary>The texts of the languages the application can show.</summary>
 		public NSArray LanguageList => languageList ??= NSArray.FromStrings(LocalizationManager.LanguageInfos.Select(li => li.Text).ToArray());
 

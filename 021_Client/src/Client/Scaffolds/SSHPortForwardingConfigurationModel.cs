@@ -6,6 +6,7 @@ using Foundation;
 using AppKit;
 
 using Daldevel.RemoteDesktopManager;
+using SSHPortForwardingLocation = Daldevel.RemoteDesktopManager.PortForwardMode;
 
 namespace Client.Scaffolds
 {

@@ -158,7 +158,7 @@ namespace Client.Scripting
 
 				var file = ((NSString)command.Arguments.ValueForKey(fileParam)).ToString();
 
-				if (!FileUtils.FileIsWritable(file))
+				if (!FileUtils.IsFilePathValid(file) || (FileUtils.Exists(file) && FileUtils.FileIsReadOnly(file)))
 				{
 					return;
 				}
@@ -171,22 +171,21 @@ namespace Client.Scripting
 				}
 
 				var openDataSource = ((NSNumber)command.Arguments.ValueForKey(openParam)).BoolValue;
-				ExportResult result;
-				
 				if (dataSourceName.Equals("local", StringComparison.CurrentCultureIgnoreCase))
 				{
-					result = ImportExportService.ExportToRDMFile(file, Enum.GetName(typeof(ExportScope), ExportScope.Local), true);
+					ImportExportService.ExportToRDMFile(file, ConnectionManager.Connections, new ConnectionExportSettings());
 				}
 				else
 				{
 					var dataSource = DataSourceManager.DataSources.FirstOrDefault(a => a.Name.Equals(dataSourceName, StringComparison.CurrentCultureIgnoreCase));
 
-					if (dataSource == null || !dataSource.IsLoaded)
+					if (dataSource == null || !dataSource.IsReady)
 					{
 						return;
 					}
 
-					result = ImportExportService.ExportToRDMFile(file, dataSource.ID.ToString(), true);
+					var engine = EngineCurrencyManager.FirstOrDefault(dataSource);
+					ImportExportService.ExportToRDMFile(file, engine.Connections, new ConnectionExportSettings(), engine);
 				}
 			});
 		}
@@ -242,7 +241,7 @@ namespace Client.Scripting
 					switch (duplicateActionStr.ToUpper())
 					{
 						case "ASK":
-							duplicateActionRdm = DuplicateAction.Ask;
+							duplicateActionRdm = DuplicateAction.Cancel;
 							break;
 						case "SKIP":
 							duplicateActionRdm = DuplicateAction.IgnoreAll;

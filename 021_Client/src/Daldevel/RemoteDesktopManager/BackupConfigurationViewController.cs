@@ -124,6 +124,7 @@ namespace Daldevel.RemoteDesktopManager
 		[Export("selectedBackupType")]
 		EnumValueModel SelectedBackupType
 		{
+			get { return UIHelper.GetEnumValues<BackupConnectionType>().ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)this.selectedBackupType); }
 			set
 			{
 				WillChangeValue("selectedBackupType");
@@ -568,7 +569,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// The dialog edits a clone, so the original data source stays unchanged unless
 			// MigrateTo reports success.
-			var connectionDataSource = dataSource.Clone(true);
+			var connectionDataSource = dataSource.Clone();
 			var backupController = new BackupConfigurationViewController(connectionDataSource, true);
 
 			try
@@ -589,7 +590,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				// The clone and the original are reconciled only after a successful migration. A
 				// failed migration leaves the original settings as they were.
-				connectionDataSource.Assign(this.dataSource, true);
+				connectionDataSource.Assign(this.dataSource);
 			}
 
 			// The view is reloaded from this.dataSource whether or not the migration succeeded,
@@ -629,7 +630,7 @@ namespace Daldevel.RemoteDesktopManager
 			// inserted anywhere.
 			var textView = this.View.Window.FirstResponder as NSTextView;
 			var param = new SelectVariableParameter(false) { IncludeGlobal = true, IncludeEnvironment = true };
-			var result = UIService.SelectVariable(this.Engine, param);
+			var result = UIService.SelectVariable(param);
 			// An empty or whitespace result, such as a cancelled picker, inserts nothing.
 			if (!string.IsNullOrWhiteSpace(result))
 			{

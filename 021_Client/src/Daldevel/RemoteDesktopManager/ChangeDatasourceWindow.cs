@@ -655,7 +655,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            ConnectionManager.SetDataSource(datasource);
+            Kernel.ActionService.SelectDataSource(datasource.ID);
         }
 
         private void SearchFieldEscapeKeyPressed()

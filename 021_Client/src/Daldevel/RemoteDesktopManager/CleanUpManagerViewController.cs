@@ -1,5 +1,6 @@
 using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
@@ -366,7 +367,7 @@ namespace Daldevel.RemoteDesktopManager
             var message = String.Format(chkCreateBackup ? MsgResources.YouAreAboutToDeleteDataFromXHistoryAndLogCategoriesDoYouWishToProceed : MsgResources.YouAreAboutToDeleteDataFromXHistoryAndLogCategories, GetCategoriesNumber());
 
             // Cancel means the user chose the Back button, so the dialog stays open.
-            if (UIManager.ShowQuestionMessage(message, MsgResources.Proceed_anyway, UIResources.lblBack) == DialogResult.Cancel)
+            if (Kernel.UIService.ShowQuestionMessage(message, MsgResources.Proceed_anyway, UIResources.lblBack) == DialogResult.Cancel)
             {
                 return false;
             }

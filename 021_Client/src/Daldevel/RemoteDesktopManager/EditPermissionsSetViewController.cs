@@ -197,7 +197,7 @@ namespace Daldevel.RemoteDesktopManager
             // clash. A null list counts as no conflict.
             if ((this.currentPermissionSets?.Count(p => string.Equals(p.Name, this.permissionSet.Name, StringComparison.InvariantCultureIgnoreCase)) ?? 0) > 0)
             {
-                Kernel.UIService.ShowErrorMessage(MsgResources.ThisNameAlreadyExists, false, false);
+                Kernel.UIService.ShowErrorMessage(MsgResources.ThisNameAlreadyExists, false);
                 return false;
             }
 

@@ -10,18 +10,14 @@ using Daldevel.RemoteDesktopManager.Business.Other;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.Mac.UI;
-using Daldevel.RemoteDesktopManager.Business.Session;
 using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.ObjectisticService;
 using Daldevel.Mac.UI.Hub;
-using Daldevel.ObjectisticService.Connection;
 using Daldevel.ObjectisticService.Server;
 using Daldevel.ObjectisticService.Server.Methods;
 using Daldevel.RemoteDesktopManager.Utils.Network;
-using Wayk.Consts;
 using CoreImage;
 using Wayk.Native.macOS;
-using Daldevel.Wayk.Consts;
 
 namespace Daldevel.RemoteDesktopManager
 {

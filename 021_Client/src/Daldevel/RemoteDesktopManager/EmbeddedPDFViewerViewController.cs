@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager
                 NSLayoutConstraint.Create(webView, NSLayoutAttribute.Bottom, NSLayoutRelation.Equal, View, NSLayoutAttribute.Bottom, 1, 0) });
 
             // An empty result means nothing was prepared and is not reported as an error.
-            var path = DocumentTypeManager.PrepareDocument(Engine, Connection, true);
+            var path = Kernel.DocumentTypeService.PrepareDocument(Connection, true);
 
             if (string.IsNullOrEmpty(path))
             {

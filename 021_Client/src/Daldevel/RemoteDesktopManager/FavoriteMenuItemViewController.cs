@@ -125,11 +125,11 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // The 18-point star is drawn in the dark palette when the entry is a favourite and
                 // in the light text palette when it is not.
-                img = (NSImage)ImageResources.GetSvgImage("Favorites", ImagePaletteType.Dark, 18, ImageEffect.None);
+                img = (NSImage)ImageResources.GetSvgImage("Favorites", ImagePaletteType.Dark, 18);
             }
             else
             {
-                img = (NSImage)ImageResources.GetSvgImage(@"Favorites2", ImagePaletteType.LightText, 18, ImageEffect.None);
+                img = (NSImage)ImageResources.GetSvgImage(@"Favorites2", ImagePaletteType.LightText, 18);
             }
 
             buttonFavorite.Image = img;
@@ -143,16 +143,15 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (this.isFavorite)
                 {
-                    // Add and Remove return the list to keep, so the result is assigned back
-                    // rather than the list being changed in place.
-                    RepositoryManager.FavoritesRepositoriesList = RepositoryManager.FavoritesRepositoriesList.Remove(repoModel.IDString);
+                    // Add and Remove change the loaded list in place.
+                    RepositoryManager.FavoritesRepositoriesList.Remove(repoModel.IDString);
                 }
                 else
                 {
-                    RepositoryManager.FavoritesRepositoriesList = RepositoryManager.FavoritesRepositoriesList.Add(repoModel.IDString);
+                    RepositoryManager.FavoritesRepositoriesList.Add(repoModel.IDString);
                 }
 
-                RepositoryManager.SaveFavoriteRepositories(this.Engine.DataSource);
+                RepositoryManager.SaveFavoriteRepositories();
                 // The flag flips only after the save call, so the star shows the state that was
                 // just written.
                 this.isFavorite = !this.isFavorite;

@@ -74,7 +74,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void TimerOnElapsed(object s, ElapsedEventArgs elapsedEventArgs)
 		{
-			if (WebAuthentication.AuthenticationComplete)
+			if (Business.LucidAuthentication.LucidAuthentication.AuthenticationComplete)
 			{
 				timer.Stop();
 				// System.Timers raises Elapsed on a pool thread, so closing the dialog is
@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			// Completion is checked before timeout, so a tick that sees both closes with OK.
-			if(WebAuthentication.DeviceTimeoutHit)
+			if(Business.LucidAuthentication.LucidAuthentication.DeviceTimeoutHit)
 			{
 				timer.Stop();
 				ThreadManager.Invoke(() => DialogHost?.Close(DialogResult.Cancel));

@@ -9,7 +9,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Client;
-using Resources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -112,7 +111,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Image = ImageResources.CredentialKeeperLarge,
-                Title = Resources.gbKeeperConfirmation
+                Title = UIResources.gbKeeperConfirmation
             };
 
             View.AddSubview(header);
@@ -132,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager
 
             var uiBox = grid.CreateBox(null);
 
-            var waitingRow = new UILabelCell(Resources.lblWaitingForConfirmation, false)
+            var waitingRow = new UILabelCell(UIResources.lblWaitingForConfirmation, false)
             {
                 NativeLabel =
                 {
@@ -154,11 +153,11 @@ namespace Daldevel.RemoteDesktopManager
                 });
 
                 uiBox.CreateStandardRow(
-                    new UILabelCell(Resources.lblCode, 200, true), btn);
+                    new UILabelCell(UIResources.lblCode, 200, true), btn);
 
                 if (_invalidCode)
                 {
-                    var errorMsg = new UILabelCell(Resources.lblInvalidCode, 160, false)
+                    var errorMsg = new UILabelCell(UIResources.lblInvalidCode, 160, false)
                     {
                         TopPadding = 3,
                         NativeLabel =

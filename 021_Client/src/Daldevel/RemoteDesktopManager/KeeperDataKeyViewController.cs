@@ -10,7 +10,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
 using Client;
-using Resources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -101,7 +100,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Image = ImageResources.CredentialKeeperLarge,
-                Title = Resources.gbKeeperDataKey
+                Title = UIResources.gbKeeperDataKey
             };
 
             View.AddSubview(header);
@@ -129,7 +128,7 @@ namespace Daldevel.RemoteDesktopManager
             btn.NativeButton.Bind("selectedObject", this, "selectedChannelItem");
 
             uiBox.CreateStandardRow(
-                new UILabelCell(Resources.lblChannel, 160, true), btn);
+                new UILabelCell(UIResources.lblChannel, 160, true), btn);
 
             var uiv = grid.EmbedUnder(View, header, null);
 

@@ -10,6 +10,7 @@ using Foundation;
 using System.Timers;
 using Daldevel.RemoteDesktopManager.Properties;
 using static Daldevel.RemoteDesktopManager.Extensions;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -310,7 +310,7 @@ namespace Daldevel.RemoteDesktopManager
             // image list is still fetched on every call.
             if (_defaultLargeFontAwesomeImages == null)
             {
-                var images = new List<Drawing.Image>();
+                var images = new List<Core.Graphics.IImage>();
                 customLargeImages.ForEach(i =>
                 {
                     if (string.IsNullOrEmpty(i.SvgImagePath))
@@ -340,7 +340,7 @@ namespace Daldevel.RemoteDesktopManager
             // images are allowed.
             ImageList.Add(IMAGES_LABEL, new RDMImageListDelegate(GetDefaultCustomLargeImages));
 
-            if (ImageManager.AllowCustomImage)
+            if (ImageManager.AllowCustomImage(EngineCurrencyManager.DataSourceEngine))
             {
                 ImageList.Add(CUSTOM_IMAGES_LABEL, new RDMImageListDelegate(GetConnectionImages));
             }

@@ -85,19 +85,19 @@ namespace Daldevel.RemoteDesktopManager
 			var pingMethodPopUp = new UIPopUpButtonCell (210);
 			pingMethodPopUp.NativeButton.Bind ("content", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AvailableReachableMethod), null);
 			pingMethodPopUp.NativeButton.Bind ("contentValues", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AvailableReachableMethod) + ".Description", null);
-			pingMethodPopUp.NativeButton.Bind ("selectedValue", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.ServerReachabilityDetectionMethod), null);
+			pingMethodPopUp.NativeButton.Bind ("selectedValue", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.PingOnlineMethod), null);
 			pingMethodPopUp.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			row1.CreateStandardRow (pingMethodLabel, pingMethodPopUp);
 
 			var autoGoOfflineCheckBox = new UICheckBoxCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblAutoGoOffline);
-			autoGoOfflineCheckBox.NativeButton.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.OfflineModeWhenNoRDMNetworkAvailable), null);
+			autoGoOfflineCheckBox.NativeButton.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutoGoOffline), null);
 			autoGoOfflineCheckBox.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			row1.CreateCheckboxRow (
 				new UISpaceCell (230),
 				autoGoOfflineCheckBox);
 
 			var autoDetectCheckBox = new UICheckBoxCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblAutoDetectServerReachability);
-			autoDetectCheckBox.NativeButton.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutomaticallyDetectServerReachability), null);
+			autoDetectCheckBox.NativeButton.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutoDetectServerReachability), null);
 			autoDetectCheckBox.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			row1.CreateCheckboxRow (
 				new UISpaceCell (230),
@@ -105,12 +105,12 @@ namespace Daldevel.RemoteDesktopManager
 
 			var timeoutLabel = new UILabelCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblConnectionTimeout, 230);
 			// The field range of 1 to 100 matches the stepper below. Both bind
-			// ServerConnectionTimeout, so either control updates the other.
+			// Timeout, so either control updates the other.
 			var timeoutField = new UINumFieldCell (50, 1, 100) { RightPadding = 1 };
-			timeoutField.NativeTextField.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.ServerConnectionTimeout), new NSObjectExtensions.BindingOptions { ValueTransformer = new NullToZeroTransformer () });
+			timeoutField.NativeTextField.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.Timeout), new NSObjectExtensions.BindingOptions { ValueTransformer = new NullToZeroTransformer () });
 			timeoutField.NativeTextField.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			var timeoutStepper = new UIStepperCell (1, 100);
-			timeoutStepper.NativeStepper.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.ServerConnectionTimeout), null);
+			timeoutStepper.NativeStepper.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.Timeout), null);
 			timeoutStepper.NativeStepper.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			var secondsLabel = new UILabelCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblSeconds, false);
 			secondsLabel.NativeLabel.Alignment = NSTextAlignment.Left;
@@ -121,13 +121,13 @@ namespace Daldevel.RemoteDesktopManager
 				secondsLabel
 			);
 
-			// ContinuouslyUpdatesValue writes AutoRefreshData on each keystroke instead of at end
+			// ContinuouslyUpdatesValue writes AutoRefreshInterval on each keystroke instead of at end
 			// of editing. The range of 0 to 1000 matches the stepper.
 			var autoRefreshField = new UINumFieldCell (50, 0, 1000) { RightPadding = 1 };
-			autoRefreshField.NativeTextField.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutoRefreshData), new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer () });
+			autoRefreshField.NativeTextField.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutoRefreshInterval), new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer () });
 			autoRefreshField.NativeTextField.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			var autoRefreshStepper = new UIStepperCell (0, 1000);
-			autoRefreshStepper.NativeStepper.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutoRefreshData), null);
+			autoRefreshStepper.NativeStepper.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutoRefreshInterval), null);
 			autoRefreshStepper.NativeStepper.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			var secLabel = new UILabelCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblSec, false);
 			secLabel.NativeLabel.Alignment = NSTextAlignment.Left;
@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager
 			);
 
 			// The button is kept in a field so Release can detach the same handler.
-			this.butManageCache = new UIButtonCell (Daldevel.RemoteDesktopManager.Properties.UIResources.butManageCache, 170);
+			this.butManageCache = new UIButtonCell (Daldevel.RemoteDesktopManager.Properties.UIResources.butManageCache, false);
 			this.butManageCache.Activated += this.OnActionSpecificCache;
 
 			row1.CreateStandardRow (

@@ -20,37 +20,37 @@ internal static class RDPErrorHelper
             var status = nlaSspiDetail.Status;
             switch (status)
             {
-                case SecurityStatus.InternalError:
+                case SecurityStatus.SEC_E_INTERNAL_ERROR:
                     msgType = MsgResources.RdpErrorNlaInternalError;
                     break;
-                case SecurityStatus.InvalidToken:
+                case SecurityStatus.SEC_E_INVALID_TOKEN:
                     msgType = MsgResources.RdpErrorNlaInvalidToken;
                     break;
-                case SecurityStatus.LogonDenied:
+                case SecurityStatus.SEC_E_LOGON_DENIED:
                     msgType = MsgResources.RdpErrorNlaLogonDenied;
                     break;
-                case SecurityStatus.UnknownCredentials:
+                case SecurityStatus.SEC_E_UNKNOWN_CREDENTIALS:
                     msgType = MsgResources.RdpErrorNlaUnknownCredentials;
                     break;
-                case SecurityStatus.NoCredentials:
+                case SecurityStatus.SEC_E_NO_CREDENTIALS:
                     msgType = MsgResources.RdpErrorNlaNoCredentials;
                     break;
-                case SecurityStatus.NoAuthenticatingAuthority:
+                case SecurityStatus.SEC_E_NO_AUTHENTICATING_AUTHORITY:
                     msgType = MsgResources.RdpErrorNlaNoAuthority;
                     break;
-                case SecurityStatus.WrongPrincipal:
+                case SecurityStatus.SEC_E_WRONG_PRINCIPAL:
                     msgType = MsgResources.RdpErrorNlaWrongPrincipal;
                     break;
-                case SecurityStatus.TimeSkew:
+                case SecurityStatus.SEC_E_TIME_SKEW:
                     msgType = MsgResources.RdpErrorNlaTimeSkew;
                     break;
-                case SecurityStatus.SmartcardRequired:
+                case SecurityStatus.SEC_E_SMARTCARD_LOGON_REQUIRED:
                     msgType = MsgResources.RdpErrorNlaSmartcardRequired;
                     break;
-                case SecurityStatus.ShutdownInProgress:
+                case SecurityStatus.SEC_E_SHUTDOWN_IN_PROGRESS:
                     msgType = MsgResources.RdpErrorNlaShutdownInProgress;
                     break;
-                case SecurityStatus.KdcInvalidRequest:
+                case SecurityStatus.SEC_E_KDC_INVALID_REQUEST:
                     msgType = MsgResources.RdpErrorNlaKdcInvalidRequest;
                     break;
                 default:
@@ -83,57 +83,57 @@ internal static class RDPErrorHelper
             var connectError = error.ConnectError;
             switch (connectError)
             {
-                case NativeRdp.ConnectErrors.PreConnectFailed:
+                case NativeRdp.ConnectErrors.PRE_CONNECT_FAILED:
                     msgType = MsgResources.RdpErrorPreConnectFailed;
                     break;
-                case NativeRdp.ConnectErrors.Cancelled:
+                case NativeRdp.ConnectErrors.CONNECT_CANCELLED:
                     msgType = MsgResources.RdpErrorConnectionCancelled;
                     break;
                 // Both a bad address and a failed name lookup are reported as host not found.
-                case NativeRdp.ConnectErrors.BadAddress:
-                case NativeRdp.ConnectErrors.NameResolutionFailure:
+                case NativeRdp.ConnectErrors.DNS_ERROR:
+                case NativeRdp.ConnectErrors.DNS_NAME_NOT_FOUND:
                     msgType = MsgResources.RdpErrorHostNotFound;
                     break;
-                case NativeRdp.ConnectErrors.ConnectionTimeout:
+                case NativeRdp.ConnectErrors.CONNECT_FAILED:
                     msgType = MsgResources.ConnectionFailed;
                     break;
-                case NativeRdp.ConnectErrors.ConnectTransportFailed:
+                case NativeRdp.ConnectErrors.CONNECT_TRANSPORT_FAILED:
                     msgType = MsgResources.RdpErrorTransportConnectFailed;
                     break;
-                case NativeRdp.ConnectErrors.TLSConnectFailed:
+                case NativeRdp.ConnectErrors.TLS_CONNECT_FAILED:
                     msgType = MsgResources.RdpErrorTlsConnectFailed;
                     break;
-                case NativeRdp.ConnectErrors.AuthenticationFailed:
+                case NativeRdp.ConnectErrors.AUTHENTICATION_FAILED:
                     msgType = MsgResources.RdpErrorAuthenticationFailed;
                     break;
-                case NativeRdp.ConnectErrors.SecurityNegoConnectFailed:
+                case NativeRdp.ConnectErrors.SECURITY_NEGO_CONNECT_FAILED:
                     msgType = MsgResources.RdpErrorSecurityNegoFailed;
                     break;
-                case NativeRdp.ConnectErrors.PasswordExpired:
-                case NativeRdp.ConnectErrors.PasswordCertainlyExpired:
+                case NativeRdp.ConnectErrors.PASSWORD_EXPIRED:
+                case NativeRdp.ConnectErrors.PASSWORD_CERTAINLY_EXPIRED:
                     msgType = MsgResources.RdpErrorPasswordExpired;
                     break;
-                case NativeRdp.ConnectErrors.AccountDisabled:
+                case NativeRdp.ConnectErrors.ACCOUNT_DISABLED:
                     msgType = MsgResources.RdpErrorAccountDisabled;
                     break;
-                case NativeRdp.ConnectErrors.PasswordMustChange:
+                case NativeRdp.ConnectErrors.PASSWORD_MUST_CHANGE:
                     msgType = MsgResources.RdpErrorPasswordMustChange;
                     break;
                 // A failed logon and a bad-password retry both show as invalid credentials.
-                case NativeRdp.ConnectErrors.LogonFailed:
-                case NativeRdp.ConnectErrors.BadPasswordRetry:
+                case NativeRdp.ConnectErrors.LOGON_FAILURE:
+                case NativeRdp.ConnectErrors.WRONG_PASSWORD:
                     msgType = MsgResources.RdpErrorInvalidCredentials;
                     break;
-                case NativeRdp.ConnectErrors.AccountRestriction:
+                case NativeRdp.ConnectErrors.ACCOUNT_RESTRICTION:
                     msgType = MsgResources.RdpErrorAccountRestriction;
                     break;
-                case NativeRdp.ConnectErrors.AccountLockedOut:
+                case NativeRdp.ConnectErrors.ACCOUNT_LOCKED_OUT:
                     msgType = MsgResources.RdpErrorAccountLockedOut;
                     break;
-                case NativeRdp.ConnectErrors.AccountExpired:
+                case NativeRdp.ConnectErrors.ACCOUNT_EXPIRED:
                     msgType = MsgResources.RdpErrorAccountExpired;
                     break;
-                case NativeRdp.ConnectErrors.ActivationTimeout:
+                case NativeRdp.ConnectErrors.ACTIVATION_TIMEOUT:
                     msgType = MsgResources.RdpErrorActivationTimeout;
                     break;
                 default:

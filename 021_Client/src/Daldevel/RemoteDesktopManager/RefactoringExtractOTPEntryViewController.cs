@@ -1,7 +1,6 @@
 using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Managers.OPTManagement;
 using Client;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Managers;

@@ -12,7 +12,6 @@ using Daldevel.UIGrid;
 using Dropbox.Api.Common;
 using Cytenia.SDK.Mac;
 using Daldevel.RemoteDesktopManager.Properties;
-using static Daldevel.RemoteDesktopManager.Managers.MetaInformationDictionaryManager;
 
 namespace Daldevel.RemoteDesktopManager
 {

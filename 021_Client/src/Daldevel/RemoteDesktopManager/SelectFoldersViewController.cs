@@ -84,6 +84,18 @@ namespace Daldevel.RemoteDesktopManager
                 return this.availableRepositories;
             }
         }
+
+        [Export("selectedRepository")]
+        private PopUpRepositoryModel SelectedRepository
+        {
+            get { return this.selectedRepository; }
+            set
+            {
+                this.WillChangeValue("selectedRepository");
+                this.selectedRepository = value;
+                this.DidChangeValue("selectedRepository");
+            }
+        }
         #endregion
 
         #region Methods

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using AppKit;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
@@ -208,7 +209,7 @@ namespace Daldevel.RemoteDesktopManager
             hashiCorpVaultEngines.Clear();
             pathDatas.Clear();
 
-            VaultSharp.V1.Commons.Secret<Dictionary<string, SecretsEngine>> result = HashiCorpVaultManager.ListEngines(Engine);
+            VaultSharp.V1.Commons.Secret<Dictionary<string, SecretsEngine>> result = HashiCorpVaultManager.ListEngines();
 
             // A failed or empty engine listing cancels the whole dialog instead of showing an
             // empty tree.
@@ -237,7 +238,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             List<Container> entries = new List<Container>();
 
-            VaultSharp.V1.Commons.Secret<VaultSharp.V1.Commons.ListInfo> result = HashiCorpVaultManager.ListSecrets(Engine, path, mountPoint, engineType);
+            VaultSharp.V1.Commons.Secret<VaultSharp.V1.Commons.ListInfo> result = HashiCorpVaultManager.ListSecrets(path, mountPoint, engineType);
 
             // Returning null here makes the callers' ToArray throw; their catch logs the error and
             // leaves the node without children.
@@ -266,7 +267,7 @@ namespace Daldevel.RemoteDesktopManager
         private List<HashiCorpVaultVersionModel> LoadVersions(string path, string mountPoint, HashiCorpVaultEngineType engineType, bool savePath = true)
         {
             List<HashiCorpVaultVersionModel> entries = new List<HashiCorpVaultVersionModel>();
-            IDictionary<string, object> result = HashiCorpVaultManager.ListVersions(Engine, path, mountPoint, engineType);
+            IDictionary<string, object> result = HashiCorpVaultManager.ListVersions(path, mountPoint, engineType);
 
             if (result == null)
             {

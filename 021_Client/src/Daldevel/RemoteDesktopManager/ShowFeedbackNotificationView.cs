@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // The list is fetched again on every refresh, so entries opened since the last call
             // can drop out of the collection view.
-            var feedbackEntities = UserFeedbackManager.GetAvailableFeedbackEntities(Engine);
+            var feedbackEntities = UserFeedbackManager.GetAvailableFeedbackEntities();
 
             var feedbackEntitiesForInterface = new NSMutableArray();
             foreach (var feedbackEntityIterator in feedbackEntities)
@@ -91,7 +91,7 @@ namespace Daldevel.RemoteDesktopManager
             
             // Every available feedback entry is marked as consulted when the dialog is dismissed,
             // not only the ones the user opened.
-            foreach (var feedbackEntityIterator in UserFeedbackManager.GetAvailableFeedbackEntities(Engine))
+            foreach (var feedbackEntityIterator in UserFeedbackManager.GetAvailableFeedbackEntities())
             {
                 OptionManager.Options.ConsultedFeedbackIDList.Add(feedbackEntityIterator.ID);
             }

@@ -453,8 +453,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// CheckAuthenticationTypes runs once for the initial state, and then again whenever either
-        /// observed option changes.
+        /// CheckAuthenticationTypes runs once for the initial state.
         /// </summary>
         public override void AwakeFromNib()
         {
@@ -462,9 +461,6 @@ namespace Daldevel.RemoteDesktopManager
 
             svScrollView.ScrollToTop(true);
             CheckAuthenticationTypes();
-
-            ObservingHandler.StartObserving(Model.TerminalOption, "SshAuthenticationType", NSKeyValueObservingOptions.New, OnAuthenticationOptionChanged);
-            ObservingHandler.StartObserving(Model.TerminalOption, "FilePickingMode", NSKeyValueObservingOptions.New, OnAuthenticationOptionChanged);
 
             InitializeSshAlgorithms();
         }
@@ -483,6 +479,15 @@ namespace Daldevel.RemoteDesktopManager
             VT100Terminal.AutoCopy = Model.TerminalAutoCopySelection;
 
             SaveSshAlgorithms();
+        }
+
+        /// <summary>
+        /// Would turn the page's authentication controls on or off after the terminal options' SSH authentication
+        /// type and file-picking mode. This version's terminal options hold neither setting, and the page has no
+        /// outlet for such controls, so it leaves every control as the nib sets it.
+        /// </summary>
+        void CheckAuthenticationTypes()
+        {
         }
 
         void OnAuthenticationOptionChanged()

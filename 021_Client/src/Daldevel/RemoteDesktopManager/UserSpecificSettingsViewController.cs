@@ -259,7 +259,7 @@ namespace Daldevel.RemoteDesktopManager
                     // and saved whole; the others receive each override separately.
                     if (!connectionOverrideSubDataSource.AreSavedIndividually)
                     {
-                        dataSource.Context.UserOverride.MergeConnectionUserOverridesSaverString(Engine, decryptedOverrides);
+                        dataSource.Context.UserOverride.MergeConnectionUserOverridesSaverString(decryptedOverrides);
                         dataSource.Context.UserOverride.SaveConnectionUserOverrides();
                     }
                     else

@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager
             var uiGrid = new UIGrid.UIGrid(Class.Name);
             var uiBox = uiGrid.CreateBox();
 
-            var col1 = new UIMultiLineLabelCell($"{message}:");
+            var col1 = new UIMultiLineLabelCell($"{message}:", 50);
             uiBox.CreateRow(col1.GetMinimumRowHeight(), col1);
 
             var textFieldCell = new UITextFieldCell(360f);

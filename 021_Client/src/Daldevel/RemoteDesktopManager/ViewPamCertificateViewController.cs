@@ -53,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager
             // string.
             iconView.Image = (AppKit.NSImage)Managers.ImageManager.GetLargeImage(Engine, new Connection()
             {
-                ConnectionType = (ConnectionType)InternalConnectionType.PAM,
+                ConnectionType = ConnectionType.PAM,
                 ImageName = account.ImageName ?? string.Empty,
                 Image = account.ImageBytes,
                 PAM = new PamConnection()
@@ -174,7 +174,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // The passphrase copy passes extra options that the certificate copy does not, so the
             // two handlers are not interchangeable even though they show the same notification.
-            if (ClipboardManager.Copy(Engine, certificateInfo?.Passphrase, false, false, ClipboardCopyMethod.Default, true))
+            if (ClipboardManager.Copy(Engine, certificateInfo?.Passphrase, false, false, ClipboardCopyMethod.Default))
             {
                 TrayNotifierManager.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.PasswordWasCopiedInTheClipboard, ImageResources.RibbonCopyPasswordLarge);
             }

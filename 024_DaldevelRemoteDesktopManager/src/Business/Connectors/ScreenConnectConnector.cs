@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                         System.Windows.Forms.DialogResult.OK)
                     {
                         return new ConnectionResult(ConnectionType.ScreenConnect, connection,
-                            openConnectionMode);
+                            openConnectionMode, null);
                     }
 
                     connection.ScreenConnect.UserName = screenConnectLoginViewController.LoginName;
@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                     if (null == selectedSession)
                     {
-                        return new ConnectionResult(ConnectionType.ScreenConnect, connection, openConnectionMode);
+                        return new ConnectionResult(ConnectionType.ScreenConnect, connection, openConnectionMode, null);
                     }
 
                     connection.ScreenConnect = selectedSession;
@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 // carries no process.
                 if (process == null)
                 {
-                    return new ConnectionResult(ConnectionType.ScreenConnect, connection, openConnectionMode);
+                    return new ConnectionResult(ConnectionType.ScreenConnect, connection, openConnectionMode, null);
                 }
 
                 // The helper's process is replaced here, so for any session type other than

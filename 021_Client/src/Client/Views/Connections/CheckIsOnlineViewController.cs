@@ -5,6 +5,7 @@ using System.Timers;
 using AppKit;
 using CoreGraphics;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
@@ -56,7 +57,7 @@ namespace Client.Views.Connections
                 // A host port of zero or less falls back to the default port for the connection
                 // type, which may itself be zero or less. In that case the port check is shown as
                 // unavailable.
-                port = resolvedConnection.HostPort <= 0 ? ConnectionTypeManager.GetDefaultPort(Engine, resolvedConnection) : resolvedConnection.HostPort;
+                port = resolvedConnection.HostPort <= 0 ? ConnectionTypeManager.GetDefaultPort(resolvedConnection) : resolvedConnection.HostPort;
                 // One-shot timer. TimerOnElapsed restarts it only while auto refresh is on.
                 timer.AutoReset = false;
                 timer.Elapsed += TimerOnElapsed;

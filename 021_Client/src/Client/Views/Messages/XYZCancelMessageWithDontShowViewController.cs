@@ -54,7 +54,7 @@ namespace Client.Views.Messages
 
             var grid = new UIGrid(Class.Name);
             var box = grid.CreateBox();
-            var img = new UIImageCell(ImageResources.GetSvgSmallImage(parameters.SvgName, palette: ImagePaletteType.AutoAdjust),48, 48);
+            var img = new UIImageCell(ImageResources.GetSvgSmallImage(parameters.SvgName, imagePaletteType: ImagePaletteType.AutoAdjust),48, 48);
             var lbl = new UIMultiLineLabelCell(parameters.Message, 400, 100);
             box.CreateRow(100, img, lbl);
             

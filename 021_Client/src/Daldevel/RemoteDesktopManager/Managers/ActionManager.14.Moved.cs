@@ -23,10 +23,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
 	public static partial class ActionManager
 	{
-		public static void ShowChangeHistory()
-		{
-			UpdateManager.ShowLatestVersionInfo();
-		}
 
 		public static void ShowProductInsights()
 		{

@@ -91,51 +91,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             CopyConnectionCustom(connection, index);
         }
 
-        public static bool CopyHostName(Connection[] connections)
-        {
-            if (!CanCopyHostName(connections))
-                return false;
-
-            var resultCopy = string.Empty;
-            var separator = string.Empty;
-            foreach (var connection in connections)
-            {
-                var connectionTmp = DoRefreshBeforeCopyFromEntry(null, connection);
-
-                var connectionEncoded = connectionTmp.Copy();
-                
-                // Entry and macro group types have no host name and are skipped.
-                if (connectionEncoded.ConnectionType != ConnectionType.Entry && connectionEncoded.ConnectionType != ConnectionType.MacroGroup)
-                {
-                    // An entry is included only when its status handling allows it.
-                    if (ConnectionStatusUIManager.ProcessStatus(connectionEncoded))
-                    {
-                        var url = ConnectionManager.ExtractHostName(connectionEncoded);
-                        if (!string.IsNullOrEmpty(url))
-                        {
-                            // Host names are joined by new lines and empty ones are skipped. For
-                            // example hosts a and b give "a" and "b" on two lines with no trailing
-                            // new line.
-                            resultCopy = $"{resultCopy}{separator}{url}";
-                            separator = Environment.NewLine;
-                        }
-                    }
-                }
-            }
-
-            if (ClipboardManager.Copy(resultCopy, false, true))
-            {
-                // The message uses the plural form when the copied text holds a new line.
-                TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, resultCopy.Contains(Environment.NewLine) ? MsgResources.HostNamesWereCopiedInTheClipboard : MsgResources.HostNameWasCopiedInTheClipboard, ImageResources.RibbonCopyUrlLarge);
-            }
-            else
-            {
-                return false;
-            }
-
-            // A clipboard copy that succeeds with an empty text still returns false.
-            return !string.IsNullOrEmpty(resultCopy);
-        }
 
         public static void CopyOTP(Connection connection, ConnectionEngine engine)
         {
@@ -181,21 +136,5 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static bool CanViewPassword(Connection currentConnection, ConnectionEngine engine, bool checkSupportCopyCredentials = true)
-        {
-            if (currentConnection == null || currentConnection.IsExternalRepository)
-                return false;
-
-            // Callers that check the credential resolver themselves can pass false to skip it
-            // here.
-            if (checkSupportCopyCredentials)
-            {
-                CredentialResolverConnectionTypeDescriptor credentialResolverDescriptor = CredentialTypeManager.Find(currentConnection);
-                if (credentialResolverDescriptor != null && !credentialResolverDescriptor.SupportCopyCredentials)
-                    return false;
-            }
-
-            return engine.Security.CanViewPassword(currentConnection, false, false);
-        }
     }
 }

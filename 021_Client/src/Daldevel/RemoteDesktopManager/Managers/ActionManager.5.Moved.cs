@@ -23,9 +23,5 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     public static partial class ActionManager
     {
-        public static void EditRDMOAccount()
-        {
-            TrackingManager.OpenUrl("https://portal.vendor.example/profile", TrackingManager.CampaignCloud);
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Client.Windows;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -15,8 +14,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     public static partial class ActionManager
     {
-        private static MessageListWindow secureMessageWindow;
-
         public static bool ValidateBatchEdit(Connection[] connections) => ValidateBatchEdit(connections, (engine, connection) => engine.Security.CanEdit(connection));
 
         public static bool ValidateBatchEditInformation(Connection[] connections) => ValidateBatchEdit(connections, (engine, connection) => engine.Security.CanEditInformation(connection));
@@ -64,14 +61,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 : engine.Role.CanExecute(linkedOTP) || engine.Security.CanViewPassword(linkedOTP);
 
             return currentHasRights && linkedHasRights;
-        }
-
-        public static bool ViewBackupConfiguration(BaseConnectionDataSource dataSource)
-        {
-            using var form = new BackupConfigurationWindow(dataSource);
-            form.Run();
-            UIManager.FrmMain.SetControlStates();
-            return BackupManager.Current.IsConnected;
         }
 
         private static void BatchEdit(Connection[] connections, Action<Connection> action, IConnectionSource source)

@@ -41,16 +41,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool CanCopyDomain(Connection currentConnection, ConnectionEngine engine) => CanCopyDomain(currentConnection);
 
-        public static bool CanCopyPassword(Connection currentConnection, ConnectionEngine engine) => CanCopyPassword(currentConnection);
 
-        public static bool CanCopySerial(Connection currentConnection, ConnectionEngine engine) => CanCopySerial(currentConnection);
 
         public static bool CanViewPassword(Connection currentConnection, ConnectionEngine engine) => CanViewPassword(currentConnection);
 
-        /// <summary>
-        /// A check-in the user asks for, not an automatic one.
-        /// </summary>
-        public static void CheckIn(Connection connection) => CheckIn(connection, false);
 
         /// <summary>
         /// The credentials of the engine to pick from, sealed ones left out unless asked for.
