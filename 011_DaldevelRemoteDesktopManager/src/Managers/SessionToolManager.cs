@@ -381,6 +381,37 @@ namespace Daldevel.RemoteDesktopManager.Managers
             StartInventoryReport(connection.Name, connection.Host, user, domain, password, connection.IDString, false);
         }
 
+        /// <summary>
+        /// Opens the terminal sessions view of the selected entry's host, with the tool credentials
+        /// prepared on the entry, or else the host credentials (as OpenInventoryReport takes them).
+        /// </summary>
+        public static void OpenTerminalSessions(IConnectionSource source)
+        {
+            if (source == null || source.CurrentConnection == null)
+            {
+                return;
+            }
+
+            Connection connection = PrepareConnection(source.CurrentConnection, false);
+            if (connection == null)
+            {
+                return;
+            }
+
+            var user = connection.Tools.PreparedUserName;
+            var domain = connection.Tools.PreparedDomain;
+            var password = connection.Tools.PreparedPassword;
+
+            if (string.IsNullOrEmpty(user))
+            {
+                user = connection.HostUserName;
+                domain = connection.HostDomain;
+                password = connection.HostPassword;
+            }
+
+            Kernel.UIService.ShowEmbeddedTerminalSessions(connection, connection.Host, domain, user, password);
+        }
+
         public static void Ping(Connection connection, PingMode pingMode, bool continuousPing)
         {
             if (connection == null)

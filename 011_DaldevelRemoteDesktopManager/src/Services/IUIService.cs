@@ -331,6 +331,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         ConnectionPlayList ShowEditPlayList(ConnectionPlayList playList);
 
         void ShowEmbeddedPing(string address, int port, int pingTimeout, bool pingUntilClosed, PingMode pingMode, Connection connection);
+        void ShowEmbeddedTerminalSessions(Connection connection, string host, string domain, string username, string password);
 
         bool ShowErrorDetailMessage(Exception exception);
 

@@ -35,7 +35,7 @@ namespace Client
 
             var bview = new BaseView(Engine);
 
-            handbookController = new ConnectionHandbookViewController(Engine, true);
+            handbookController = new ConnectionHandbookViewController { Engine = Engine };
             this.handbookController.View.TranslatesAutoresizingMaskIntoConstraints = false;
 
             bview.AddSubview(handbookController.View);

@@ -355,7 +355,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Group is tested before data entry and credential, so an entry matching several checks
         /// takes the group default.
         /// </summary>
-        private static OpenConnectionMode GetConnectionDefaultAction(Business.Connection connection)
+        public static OpenConnectionMode GetDefaultOpenConnectionMode(Business.Connection connection)
         {
             if (ConnectionDefinitionManager.IsGroupType(connection, true))
             {

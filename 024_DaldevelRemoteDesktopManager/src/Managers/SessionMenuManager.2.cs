@@ -104,14 +104,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     Csv csv;
                     if (controller.IsFile)
                     {
-                        csv = Csv.LoadFromFile(controller.Filename, importer.HasHeader, importer.Separator, importer.EscapeCharacter);
+                        csv = Csv.LoadFromFile(controller.Filename, importer.HasHeader, importer.Separator, importer.EscapeCharacter).Item1;
                     }
                     else
                     {
                         csv = Csv.LoadFromString(controller.CsvText, importer.HasHeader, importer.Separator, importer.EscapeCharacter);
                     }
 
-                    result = importer.Import(csv, insertAsCredential, dataEntryType);
+                    result = importer.Import(csv, insertAsCredential ? ConnectionType.DataEntry : ConnectionType.Credential, dataEntryType);
                 }
                 finally
                 {
@@ -205,7 +205,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     catch (Exception ex)
                     {
                         returnValue = false;
-                        Logger.ErrorHandler(ex);
+                        LogManager.LogError(ex);
                     }
 
                     // Runs after the try/catch, so the data source is saved after a full run, a
@@ -397,7 +397,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private void mnuImportLoginOnePasswordCsv_Click(object sender, EventArgs e)
         {
-            ImportCsvDataEntries(sender as ToolStripMenuItem, new OnePasswordCsvImporter());
+            ImportCsvDataEntries(sender as ToolStripMenuItem, new OnePasswordCsvImporter(new CsvPasswordImporterExecutionContext()));
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
 
             var checkoutManager = new PamCheckoutManager(EngineCurrencyManager.DataSourceEngine.DataSource.Pam);
-            var checkoutPolicy = Engine.DataSource.Pam.GetResolvedPamCheckoutPolicy(connection);
+            var checkoutPolicy = connection.PAM.Permissions.CanApproveOwnCheckout;
 
             var pamCheckouts = new SortableBindingList<PamCheckout>();
             // Only requests that are still pending and that this user may approve, by the resolved
@@ -106,7 +106,7 @@ namespace Daldevel.RemoteDesktopManager
             if (PAMManager.ProcessCheckoutRequest(pamCheckout, EngineCurrencyManager.DataSourceEngine.DataSource.Pam))
             {
                 UIManager.ShowWaitProgress(UIResources.lblProcessing);
-                PamVaultManager.RefreshUI(Engine, new PamAccountViewModel(connection));
+                PamVaultManager.RefreshUI(new PamAccountViewModel(connection));
                 LoadPendingRequest();
                 UIManager.HideWaitProgress();
             }
@@ -153,13 +153,13 @@ namespace Daldevel.RemoteDesktopManager
             public PamCheckout pamCheckout { get; private set; } = pamCheckout;
 
             [Export("duration")]
-            private int Duration => pamCheckout.Duration ?? 0;
+            private int Duration => pamCheckout.Duration;
 
             [Export("username")]
-            private string Username => this.pamCheckout.Username;
+            private string Username => this.pamCheckout.UserName;
 
             [Export("requestDateTime")]
-            private NSDate RequestDateTime => (NSDate)this.pamCheckout.RequestedOn.ToNSDate();
+            private NSDate RequestDateTime => (NSDate)this.pamCheckout.RequestDateTime?.ToNSDate();
 
             /// <summary>
             /// A null end time is handed to the binding as a null date.
@@ -168,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager
             private NSDate RequestEndTime => (NSDate)this.pamCheckout.RequestEndTime?.ToNSDate();
 
             [Export("approverName")]
-            private string ApproverName => this.pamCheckout.ApprovedBy;
+            private string ApproverName => this.pamCheckout.ApproverName;
         }
     }
 }

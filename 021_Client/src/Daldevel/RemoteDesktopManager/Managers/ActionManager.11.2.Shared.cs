@@ -36,8 +36,6 @@ using Client.Views.Embedded;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
-    using TerminalCommandPaletteWindow = Client.Windows.TerminalCommandPaletteWindow;
-
     #region UI Rule
     public static partial class ActionManager
     {
@@ -102,18 +100,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                            ConnectionManager.SaveConnection(engine.DataSource, c);
                                        });
             }
-        }
-
-        public static void RefreshTemplates()
-        {
-            var tplView = EmbeddedViewManager.TemplateOptionsView;
-            if (tplView == null)
-            {
-                return;
-            }
-            // The view's data source is set before refreshing so it lists that source's templates.
-            tplView.CurrentDataSourceID = ConnectionManager.DataSourceID;
-            tplView.RefreshData();
         }
     }
     #endregion

@@ -43,28 +43,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         #region Private Method
 
-        /// <summary>
-        /// Gives copies of the connections fresh IDs by serializing them, rewriting every ID in the
-        /// text, and loading the result back.
-        /// </summary>
-        private static Connection[] ReGuidConnections(Connection[] connections)
-        {
-            //Clone can be based on other connection
-            var listGuids = connections.Select(c => c.ID).Distinct().Select(id => (oldID: id, newID: Guid.NewGuid())).ToList();
-
-            // Full serialization mode is set first so the text holds every property; otherwise
-            // properties left out would be lost on the round trip.
-            connections.ForEach(c => c.SerializationMode = SerializationMode.AllFull);
-
-            string serializedConnections = SerializationManager.SaveObjectToString(connections);
-            //Override all Guid for new Guid
-            serializedConnections = listGuids.Aggregate(serializedConnections,
-                                                        (current, keyValuePair) =>
-                                                        Regex.Replace(current, keyValuePair.oldID + "", keyValuePair.newID + "", RegexOptions.IgnoreCase));
-            
-            // The returned array holds new objects; the passed-in connections keep their old IDs.
-            return (Connection[]) SerializationManager.LoadObjectFromString(serializedConnections, typeof (Connection[]));
-        }
 
 
 
@@ -192,173 +170,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
 
-        /// <summary>
-        /// Saves the given connections as a local or shared template. Null or empty input does
-        /// nothing, and cancelling any dialog saves nothing.
-        /// </summary>
-        public static void SaveAsTemplate(Connection[] connections, bool localTemplate, string currentGroup)
-        {
-            if (ArrayUtils.IsNullOrEmpty(connections))
-            {
-                return;
-            }
-
-            // Working on clones leaves the caller's connections unchanged.
-            connections = connections.Select(c => c.Clone(true)).ToArray();
-
-            var engine = connections.EngineOrDefault();
-
-            // Need to resolve sensitives before cloning it, or the ID will be the new one.
-            connections.ForEach(c =>
-                {
-                    c.ClearPasswordHistory();
-                    c.CreatedBy = engine.Context.User.FormatConnectionLogUser(engine.DataSourceSettings.ConnectionLogUserType);
-                    c.CreationDateTime = DateTime.UtcNow;
-
-                    c.UpdatedBy = string.Empty;
-                    c.UpdateDateTime = null;
-
-                    if (engine.DataSource.MustResolveSensitiveProperties)
-                    {
-                        engine.DataSource.ResolvePasswords(c);
-                    }
-                });
-
-            // A single entry that is not a group becomes a plain template. Several entries, or one
-            // group, become a template group.
-            if (connections.Length == 1 && connections[0].ConnectionType != ConnectionType.Group)
-            {
-                //Only one as template 
-                var connection = connections[0];
-
-                // The original ID is kept so the offline attachment of a document can still be
-                // found after the clone gets a new ID.
-                var currentID = connection.ID.ToString();
-                connection.ID = Guid.NewGuid();
-
-                connection.TemplateName = connection.GetNameExpanded() + " " + UIResources.lblConnectionTemplateNameSuffix;
-                connection.LocalTemplate = localTemplate;
-                connection.SharedTemplate = !localTemplate;
-                connection.RepositoryID = GlobalConnectionManager.GlobalRepositoryID.ToString();
-                
-                using (var frmNewEntrySimple = ConnectionEditorManager.GetEditor(new ConnectionEditorParameters { Connection = connection, ConnectionEditMode = ConnectionEditMode.Edit, ConnectionEditMethod = ConnectionEditMethod.NewConnection }))
-                {
-                    var result = frmNewEntrySimple.Run();
-                    if (result == (int) ResponseType.Accept)
-                    {
-                        if (connection.ConnectionType == ConnectionType.Document && connection.DocumentDataMode == DocumentDataMode.OfflineFileOfflineDatabase)
-                        {
-                            // The template must move the offline file as a od embedded file
-                            var (data, attachmentItem) = AttachmentManager.ExportEmbeddedAttachment(EngineCurrencyManager.DataSourceEngine, currentID, PrivateAttachmentType.OfflineData);
-                            if (attachmentItem != null)
-                            {
-                                connection.OfflineEmbeddedDataInfo.Data = data;
-                                connection.OfflineEmbeddedDataInfo.Path = attachmentItem.Filename;
-                                connection.OfflineEmbeddedDataInfo.SubType = attachmentItem.PrivateSubType;
-                                connection.OfflineEmbeddedDataInfo.IsEmptyBytes = data.Length == 0;
-                                connection.EmbeddedDataInfo = null;
-                                connection.Document.Size = data.Length;
-                            }
-                        }
-
-                        TemplateManager.SaveTemplate(connection);
-                    }
-                }
-            }
-            else
-            {
-                //Template Group
-                var group = new Connection();
-                group.ConnectionType = ConnectionType.TemplateGroup;
-                group.LocalTemplate = localTemplate;
-                group.SharedTemplate = !localTemplate;
-
-                using (var frmNewEntrySimple = new TemplateGroupSettingsWindow(group, connections))
-                {
-                    if (frmNewEntrySimple.Run() != (int) ResponseType.Ok)
-                    {
-                        return;
-                    }
-                    // The window may have changed the set of connections, so its list is used from
-                    // here on.
-                    connections = frmNewEntrySimple.CurrentConnections.ToArray();
-                    ResolveSensitivesAndPasswords(connections);
-                    connections = ReGuidConnections(connections);
-
-                    // Entries with several groups appear once per group as shortcuts sharing one
-                    // ID. They are grouped by ID, and each yields the ID, the selected groups in
-                    // GroupMain order, and all groups the entry belongs to.
-                    var selectedShortcuts = connections.Where(c => c.Groups.Length != 0).GroupBy(c => c.ID).Select(t => t.OrderBy(r => r.GroupMain)).Select(t =>
-                                      {
-                                          var all = t.ToArray();
-                                          return (all.FirstOrDefault().ID, GroupConnectionManager.ToGroup(all.Select(r => r.GroupMain)), GroupConnectionManager.ToGroup(all.FirstOrDefault().Groups));
-                                      }).ToArray();
-
-                    // Keeps one connection per distinct ID, in the order of the first shortcut
-                    // found, so the template holds no duplicates.
-                    connections = selectedShortcuts.Select(c => connections.First(g => g.ID == c.ID)).ToArray();
-
-                    // The prompt appears only when some entry's selected groups differ from all
-                    // its groups. Answering No keeps only the selected ones; Yes and Cancel both
-                    // keep every shortcut.
-                    if (selectedShortcuts.Any(t => t.Item2 != t.Item3) &&
-                        UIManager.ShowYesNoCancelMessage(ImageResources.RibbonTemplateLarge, MsgResources.GroupTemplateMultiShortcutPrompt,
-                                                                                MsgResources.KeepAllShortcuts,
-                                                                                MsgResources.KeepOnlySelection,
-                                                                                 UIResources.lblCancel) == System.Windows.Forms.DialogResult.No)
-                    {
-                        connections.ForEach(c => c.Group = selectedShortcuts.First(sc => sc.ID == c.ID).Item2);
-                    }
-
-                    // Groups are made relative to the parent of the current group. With parent
-                    // "A/" and group "A/B/", the template stores "B/". Groups outside the parent
-                    // are dropped, so an entry with none left gets an empty group.
-                    string parentGroup = GroupConnectionTypeManager.GetParentGroup(currentGroup);
-                    if (!string.IsNullOrEmpty(parentGroup))
-                    {
-                        // A trailing slash on both sides stops "A" from matching a sibling such as
-                        // "AB/".
-                        parentGroup = parentGroup.EnsureTraillingSlash();
-
-                        foreach (var tplConnection in connections)
-                        {
-                            var newGroups = new List<string>();
-                            foreach (var existingGroup in tplConnection.Groups)
-                            {
-                                string existingGrp = existingGroup.EnsureTraillingSlash();
-                                if (existingGrp.StartsWith(parentGroup, StringComparison.Ordinal))
-                                {
-                                    newGroups.Add(existingGrp.Substring(parentGroup.Length));
-                                }
-                            }
-                            tplConnection.Group = GroupConnectionManager.ToGroup(newGroups);
-                        }
-                    }
-
-                    group.TemplateGroup = connections.ToArray();
-                    TemplateManager.SaveTemplate(group);
-                }
-            }
-        }
 	    public static bool CheckExpiredDataSource()
 	    {
 		    // Returns true when the data source is not expired, or else the result of the
 		    // expired-subscription prompt.
 		    return !ConnectionManager.DataSource.IsExpired || UIManager.ShowExpiredSubscriptionMessage();
 	    }
-
-        public static void ViewPamConnectionPendingCheckouts(Connection connection)
-        {
-            if (connection == null)
-            {
-                return;
-            }
-
-            using (var window = new PamConnectionPendingCheckoutsWindow(connection))
-            {
-                window.Run();
-            }
-        }
 
         public static void ShowMessages()
         {
@@ -373,33 +190,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             secureMessageWindow = new MessageListWindow();
             secureMessageWindow.DeleteEvent += (_, _) => secureMessageWindow = null;
             secureMessageWindow.Show();
-        }
-
-        public static void SendViaMessage(Connection[] connections)
-        {
-            using (var win = new SendSecureMessageWindow(null))
-            {
-                // The caller's array is reversed in place before loading.
-                Array.Reverse(connections);
-                win.LoadConnections(null, connections);
-
-                if (win.Run() == (int)ResponseType.Ok)
-                {
-                    UIManager.ShowWaitProgress(MsgResources.SendingMessage);
-
-                    // The same message object is sent once per recipient, with only the recipient
-                    // ID changed each time.
-                    foreach (var recipient in win.Recipients)
-                    {
-                        win.Message.ToUserId = recipient.ToGuid();
-                        DataSourceMessageManager.SendMessage(win.Message);
-                    }
-
-                    UIManager.HideWaitProgress();
-
-                    UIManager.ShowValidationMessage(MsgResources.MessageSent);
-                }
-            }
         }
 
         /// <summary>

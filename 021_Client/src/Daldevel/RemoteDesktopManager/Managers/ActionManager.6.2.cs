@@ -177,41 +177,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
        
 
 
-        public static void ExecuteBackupAsync(BaseConnectionDataSource dataSource)
-        {
-            var descriptor = BackupManager.GetBackupDescriptor(dataSource);
-
-            if (!descriptor.EnsureReady())
-            {
-                return;
-            }
-
-            // An unconfigured backup opens its configuration, and the state is read again because
-            // the user may leave the dialog without setting a name.
-            if (!descriptor.IsConfigured)
-            {
-                UIManager.ShowMessage(MsgResources.NoBackupNameConfigured);
-                ViewBackupConfiguration(dataSource);
-                if (!descriptor.IsConfigured)
-                {
-                    return;
-                }
-            }
-
-            // The backup runs on a worker thread, and Result blocks that thread instead of the UI
-            // thread.
-            Task.Run(() =>
-            {
-                // Messages for both success and failure are shown from the worker thread.
-                if (BackupManager.BackupForceAsync(dataSource, true).Result)
-                {
-                    UIManager.ShowMessage(MsgResources.BackupCreated);
-                    return;
-                }
-
-                UIManager.ShowErrorMessage(MsgResources.BackupFailed);
-            });
-        }
         #endregion
     }
 }

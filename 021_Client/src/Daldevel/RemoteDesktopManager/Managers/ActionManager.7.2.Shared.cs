@@ -201,60 +201,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// The type checks run in a fixed order and the first match decides the action, so an entry
-        /// that fits several categories gets the action of the earliest one. An entry that fits
-        /// none gets None.
-        /// </summary>
-        public static OpenConnectionMode GetDefaultOpenConnectionMode(Connection currentConnection)
-        {
-            if (ConnectionDefinitionManager.IsContactType(currentConnection))
-            {
-                return ContactTypeManager.GetDefaultAction(currentConnection);
-            }
-
-            if (ConnectionDefinitionManager.IsDocumentType(currentConnection))
-            {
-                return DocumentTypeManager.GetDefaultAction(currentConnection);
-            }
-
-            if (ConnectionDefinitionManager.IsGroupType(currentConnection))
-            {
-                return GroupConnectionTypeManager.GetDefaultAction(currentConnection);
-            }
-
-            if (ConnectionDefinitionManager.IsSessionScriptToolType(currentConnection))
-            {
-                return SessionToolTypeManager.GetDefaultAction(currentConnection);
-            }
-
-            if (ConnectionDefinitionManager.IsVPNType(currentConnection))
-            {
-                return ConnectionTypeManager.GetDefaultVPNAction(currentConnection);
-            }
-
-            if (ConnectionDefinitionManager.IsSyncType(currentConnection))
-            {
-                return SyncTypeManager.GetDefaultAction(currentConnection);
-            }
-
-            if (ConnectionDefinitionManager.IsDataEntryType(currentConnection))
-            {
-                return DataEntryConnectionTypeManager.GetDefaultAction(currentConnection);
-            }
-
-            if (ConnectionDefinitionManager.IsCredentialType(currentConnection))
-            {
-                return CredentialTypeManager.GetDefaultAction(currentConnection);
-            }
-
-            if (ConnectionDefinitionManager.IsSessionType(currentConnection))
-            {
-                return ConnectionTypeManager.GetDefaultAction(currentConnection);
-            }
-            return OpenConnectionMode.None;
-        }
-
-        /// <summary>
         /// Opens the selected entries. Returns null when nothing is selected, when nothing is left
         /// after refreshing, jump resolution or offline filtering, or when temporary access is
         /// cancelled.

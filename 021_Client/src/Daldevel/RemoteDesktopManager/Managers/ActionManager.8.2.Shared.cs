@@ -584,5 +584,50 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 UIManager.ShowMessage(MsgResources.AskYourAdministratorToAssignLicense);
             }
         }
+
+        public static void RevokeTemporaryAccess(IConnectionSource connectionSource)
+        {
+            // Looks up the current user's active requests for this entry. Null or empty means
+            // there is nothing to revoke.
+            var accessRequest = TemporaryAccessManager.GetActiveAccessRequests(connectionSource.CurrentConnection.ID, EngineCurrencyManager.EngineOrDefault(connectionSource.CurrentConnection).Context.User.UserID, true, DataSourceManager.IsHub);
+            if (accessRequest is null || accessRequest.Length < 1)
+            {
+                return;
+            }
+
+            // Views are only refreshed when the revoke succeeds.
+            if (TemporaryAccessManager.RevokeTemporaryAccess(accessRequest, EngineCurrencyManager.EngineOrDefault(connectionSource.CurrentConnection).DataSource))
+            {
+                ConnectionStateManager.RefreshConnectionStates();
+                UIManager.FrmMain?.RefreshDashboard();
+                UIManager.RefreshView();
+            }
+        }
+
+        public static void SwitchToConnectionRepository(Connection currentConnection, bool changeViewMode = true)
+        {
+            // The vault is switched first, so the connection is present in the view before it is
+            // selected.
+            if (currentConnection.RepositoryID != RepositoryManager.RepositoryID)
+            {
+                RepositoryManager.ChangeRepository(currentConnection.RepositoryID.ToGuid());
+                UIManager.FrmMain.RefreshRepositories();
+            }
+
+            // If the entry was deleted, the method stops after the vault switch and does not
+            // select it.
+            if (SELROVIAConnectionManager.IsSelectedConnectionDeleted(currentConnection.ID.ToString()))
+            {
+                return;
+            }
+
+            if ((FavoriteManager.IsCurrent || SELROVIAConnectionManager.IsCurrent) && changeViewMode)
+            {
+                UIManager.ViewMode = currentConnection.IsPrivate ? ViewMode.PrivateMode : ViewMode.Connections;
+            }
+
+            UIManager.RefreshView();
+            SelectConnection(currentConnection.ID.ToString());
+        }
     }
 }

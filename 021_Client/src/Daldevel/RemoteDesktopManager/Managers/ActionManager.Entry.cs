@@ -9,7 +9,6 @@ using Daldevel.RemoteDesktopManager.Services;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Helpers;
 using Client.Helpers;
-using Client.Windows.ConnectionSettings;
 using Daldevel.Cadeau.Models;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Forms.CredentialsHandling;
@@ -167,10 +166,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             newConnection.IsPrivate = currentConnection.IsPrivate;
             newConnection.GroupMain = currentConnection.GroupMain;
             newConnection.TabTitle = currentConnection.TabTitle;
-            newConnection.TabGroupMode = currentConnection.TabGroupMode;
             newConnection.GroupTab = currentConnection.GroupTab;
 
-            newConnection.ColorMode = currentConnection.ColorMode;
             newConnection.Color = currentConnection.Color;
 
             newConnection.UserNameFormat = currentConnection.UserNameFormat;
@@ -215,7 +212,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             newConnection.Web.Password = currentConnection.DataEntry.WebPassword;
             newConnection.Web.ClearCache = currentConnection.DataEntry.WebClearCache;
             newConnection.Web.PrivateSession = currentConnection.DataEntry.PrivateSession;
-            newConnection.Web.PrivateSessionMode = currentConnection.DataEntry.PrivateSessionMode;
             newConnection.Web.UserNameControlId = currentConnection.DataEntry.WebUsernameHtmlElementName;
             newConnection.Web.DomainControlId = currentConnection.DataEntry.WebDomainHtmlElementName;
             newConnection.Web.PasswordControlId = currentConnection.DataEntry.WebPasswordHtmlElementName;
@@ -250,7 +246,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             newConnection.Web.EnableWebBrowserExtension = currentConnection.DataEntry.WebEnableWebBrowserExtension;
-            newConnection.Web.WebBrowserExtensionMode = currentConnection.DataEntry.WebBrowserExtensionMode;
             newConnection.Web.UseRegularExpression = currentConnection.DataEntry.WebUrlUseRegularExpression;
             newConnection.Web.BrowserExtensionLinkerCompareType = currentConnection.DataEntry.BrowserExtensionLinkerCompareTypeWeb;
 
@@ -288,20 +283,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             ConnectionManager.OpenConnection(newConnection, parameter);
 
             SELROVIAConnectionManager.Add(currentConnection);
-        }
-
-        private static void DoEntryView(Connection currentConnection, OpenSessionComment prompt)
-        {
-            SELROVIAConnectionManager.Add(currentConnection);
-
-            if (currentConnection.OpenEmbedded)
-            {
-                var editor = ConnectionEditorManager.GetEditor(currentConnection, ConnectionEditMode.Edit, ConnectionEditMethod.Manual, false);
-
-                LogManager.LogConnectionViewed(currentConnection, BusinessResources.ConnectionLogMessage_ConnectionViewed, prompt, ConnectionLogMessage.ConnectionView);
-
-                EmbeddedViewManager.OpenEmbeddedForm(currentConnection, editor);
-            }
         }
 
         /// <summary>
@@ -375,7 +356,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The duplicate check only looks at the first entry's settings. If a single-instance
             // session can already be focused, the app reconnects or focuses it instead of opening
             // a second one.
-            if (!openConnectionParameter.Reconnecting && 
+            if (
                 !currentConnections[0].AllowMultipleConnection() &&
                 ConnectionManager.CanFocusConnection(currentConnections, true))
             {
@@ -577,11 +558,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             UIManager.FrmMain.SaveColumns();
 
-            // Save opened connections for the next session
-            if (saveOpenedConnections)
-            {
-                PlayListManager.SaveOpenedConnections();
-            }
+            // This version keeps no list of the sessions open at the last close (PlayListManager.OpenPlayListOnStartup
+            // opens none), so saveOpenedConnections saves nothing here.
 
             //Reopen the last datasource on the next open application
             if (OptionManager.Options.ReOpenLastDatasource)
@@ -601,7 +579,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // keeps running.
             if (exit)
             {
-                ApplicationManager.IsClosing = true;
+                IsClosing = true;
                 Application.Shutdown();
             }
 

@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         extension(ActionManager)
         {
-            public static void ExportDataEntry(ConnectionEngine engine, ConnectionExportType connectionExportType, Connection[] connections) => ActionManager.ExportDataEntry(connectionExportType, connections, engine);
+            public static void ExportDataEntry(ConnectionEngine engine, ConnectionExportType connectionExportType, Connection[] connections) => ActionManager.ExportDataEntry(connectionExportType, connections, parentWindow: null);
 
             public static void ExecuteTypingMacro(ConnectionEngine engine, Connection connection, ExecuteMacroScriptMode mode) => ActionManager.ExecuteTypingMacro(connection, mode, engine);
 
@@ -76,7 +76,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             public static void ShowBackupRestoreWizard(ConnectionEngine engine) => ActionManager.ShowBackupRestoreWizard();
 
-            public static void ShowDiagnostic(ConnectionEngine engine) => ActionManager.ShowDiagnostic();
+            public static void ShowDiagnostic(ConnectionEngine engine) => GlobalManager.ShowDiagnostic();
 
             public static void ChangeMasterKey(ConnectionEngine engine) => ActionManager.ChangeMasterKey();
 
