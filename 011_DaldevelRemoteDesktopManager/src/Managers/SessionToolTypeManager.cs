@@ -15,5 +15,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Builds the type id from the connection type and sub type.
         /// </summary>
         internal static string GetTypeID(SessionToolConnectionType connectionType, string subType) => Kernel.SessionToolTypeService.GetTypeID(connectionType, subType);
+
+        /// <summary>
+        /// Runs the tool through the runner of its type against the target (null when the type has no runner
+        /// or its runner's custom parameters abort the run).
+        /// </summary>
+        internal static global::RemoteDesktopManager.AddOn.ToolExecuteResult Run(Connection sessionTool, Connection connection)
+        {
+            var runner = Kernel.SessionToolTypeService.Find(sessionTool.Tools.ConnectionType, sessionTool.Tools.ConnectionSubType)?.CreateRunner();
+            if (runner == null || !runner.PrepareCustomParameters(sessionTool))
+                return null;
+
+            return runner.Execute(sessionTool, connection);
+        }
     }
 }

@@ -498,7 +498,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // the target connection, not for the tool.
             if (SecurityRoleManager.CanExecute(sessionTool, false) != CanExecuteResult.None)
             {
-                GainAccess(currentConnection);
+                TemporaryAccessManager.ValidateTemporaryAccess(currentConnection, SecurityRoleRight.Execute);
                 return;
             }
 

@@ -224,7 +224,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                         clone.GenerateNewInheritedIDs();
 
-                        ExportFormsManager.ExportMstscFile(new[] { clone }, path, UIResources.ExportRdpFolder2, new Tuple<ConnectionExportType, string>(ConnectionExportType.Rdp, ".rdp"));
+                        ImportExportManager.ExportToRDPFile(clone, path, OpenConnectionMode.Default);
                     }
                     else
                     {
