@@ -96,6 +96,8 @@ namespace Daldevel.RemoteDesktopManager
 		Date = Custom,
 		// The GTK log list's name for it: no preset range, the dates picked.
 		None = Custom,
+		// The macOS local log viewer's name for it: the dates picked.
+		Personalized = Custom,
 
 		// No date criterion.
 		All = 16,

@@ -61,7 +61,7 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					if (this.ConnectionModel.CredentialSourceModeValue != null)
 					{
-						return this.ConnectionModel.CredentialSourceModeValue.Value == Business.CredentialSourceMode.Credential;
+						return (CredentialSourceMode)this.ConnectionModel.CredentialSourceModeValue.Value == CredentialSourceMode.Credential;
 					}
 				}
 
@@ -142,12 +142,12 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			bool result = base.OnBeforeOKClick();
 
-			if (this.ConnectionModel.Connection.ConnectionType != ConnectionType.Vnc)
+			if (this.ConnectionModel.Connection.ConnectionType != ConnectionType.VNC)
 			{
 				this.ConnectionModel.Connection.VNC.Host = string.Empty;
 				this.ConnectionModel.Connection.VNC.Port = 0;
 				this.ConnectionModel.Connection.VNC.Options = string.Empty;
-				this.ConnectionModel.Connection.VNC.VNCType = VNCType.Default;
+				this.ConnectionModel.Connection.VNC.VNCType = VNCType.RealVNC;
 				this.ConnectionModel.Connection.VNC.ConfigFileName = string.Empty;
 				return true;
 			}
@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (!base.SaveConnectionFromControls(connection, connectionType, connectionSubType)) return false;
 
-			if (connectionType != ConnectionType.Vnc) return true;
+			if (connectionType != ConnectionType.VNC) return true;
 
 			if (ConnectionEditMode == ConnectionEditMode.Add)
 			{

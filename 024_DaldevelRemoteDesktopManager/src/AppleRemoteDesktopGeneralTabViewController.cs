@@ -101,15 +101,15 @@ namespace Daldevel.RemoteDesktopManager
 			// controller.
 			ConnectionModel.AddObserver(this, nameof(this.ConnectionModel.CredentialSourceModeValue).ToNSString(), NSKeyValueObservingOptions.OldNew, IntPtr.Zero);
 
-			psPort.Bind(ModelKey.PortLabel.ToNSString(), this, "vncPort", ObjectHelper.NSDictionaryEmpty);
+			psPort.Bind("port".ToNSString(), this, "vncPort", ObjectHelper.NSDictionaryEmpty);
 			// 5900 is the standard VNC port, shown when no port is set.
 			psPort.DefaultPortLabel = 5900;
 
 			// Continuous updates write the password to the model on every keystroke rather than
 			// only when editing ends.
-			pvMsPassword.TextField.Bind(ModelKey.Password.ToNSString(), this.ConnectionModel.VNC, nameof(VncBase.Password), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-			pvMsPassword.Bind(ModelKey.CredentialMode.ToNSString(), this.ConnectionModel, ModelKey.CredentialMode, ObjectHelper.NSDictionaryEmpty);
-			pvMsPassword.Bind(ModelKey.BtnHmm.ToNSString(), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
+			pvMsPassword.TextField.Bind("value".ToNSString(), this.ConnectionModel.VNC, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			pvMsPassword.Bind("optionEnabled".ToNSString(), this.ConnectionModel, "optionEnabled", ObjectHelper.NSDictionaryEmpty);
+			pvMsPassword.Bind("enabled".ToNSString(), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 		}
 		
 		public override void ObserveValue(NSString keyPath, NSObject observed, NSDictionary change, IntPtr context)

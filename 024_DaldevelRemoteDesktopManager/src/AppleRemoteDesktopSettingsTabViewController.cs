@@ -192,7 +192,7 @@ namespace Daldevel.RemoteDesktopManager
                     // The new value may be null or of another type, which hides the custom display
                     // field.
                     var newValue = change[AppkitConstants.NSKeyValueChangeNewKey] as EnumValueModel;
-                    CustomDisplayVisible = newValue != null && newValue.Value == (int)SelectDisplayType.Custom;
+                    CustomDisplayVisible = newValue != null && newValue.Value == (int)VNCSelectDisplayMode.Index;
 
                     return;
                 }
@@ -208,12 +208,12 @@ namespace Daldevel.RemoteDesktopManager
             // New connections start with the first available VNC authentication type.
             if (IsNew)
             {
-                ConnectionModel.VNC.VNCAuthentificationTypeValue = AvailableVNCAuthentificationType.GetItem<EnumValueModel> (0);
+                ConnectionModel.VNC.VNCAuthentificationTypeValue = ConnectionModel.VNC.AvailableVNCAuthentificationType.GetItem<EnumValueModel> (0);
             }
 
             // Sets the initial visibility before observing, because the observer only reports
             // later changes and does not send the current value.
-            CustomDisplayVisible = ConnectionModel.VNC.VNCSelectDisplayValue != null && ConnectionModel.VNC.VNCSelectDisplayValue.Value == (int) SelectDisplayType.Custom;
+            CustomDisplayVisible = ConnectionModel.VNC.VNCSelectDisplayValue != null && ConnectionModel.VNC.VNCSelectDisplayValue.Value == (int) VNCSelectDisplayMode.Index;
             
             ConnectionModel.VNC.AddObserver (this, "SelectDisplay", NSKeyValueObservingOptions.New, IntPtr.Zero);
             // Converts the zero-based model index to a one-based display number, e.g. index 2

@@ -61,7 +61,7 @@ namespace Daldevel.RemoteDesktopManager {
 			hvHeaderView.Image = Managers.ImageResources.DashboardAzureKeyVaultLarge;
 			// Binds in both directions, and continuous updates push each keystroke into
 			// ClientSecret, so OK saves typed text even if the field never lost focus.
-			pvClientSecret.TextField.Bind(BaseModel.BaseBaseModelName, this, "clientSecret", new NSObjectExtensions.BindingOptions(){ ContinuouslyUpdatesValue = true });
+			pvClientSecret.TextField.Bind("value", this, "clientSecret", new NSObjectExtensions.BindingOptions(){ ContinuouslyUpdatesValue = true });
 			pvClientSecret.ShowToggleButton = true;
 			pvClientSecret.ShowOptionButton = false;
 			

@@ -108,11 +108,11 @@ namespace Daldevel.RemoteDesktopManager
 
             if (AzureStorageManager.TestConnection(account))
             {
-                MessageBox.I.ShowMessage(MsgResources.ConnectionSuccessful);
+                MessageBox.Show(MsgResources.ConnectionSuccessful);
             }
             else
             {
-                var result = MessageBox.I.ShowMessage(MsgResources.ConnectionFailed, null, null);
+                var result = MessageBox.Show(MsgResources.ConnectionFailed, null, null);
             }
         }
     }

@@ -119,9 +119,9 @@ namespace Daldevel.RemoteDesktopManager
 
 			if (connection.ConnectionType == ConnectionType.Document)
 			{
-				if (connection.Document.DocumentType == DocumentConnectionType.Simple)
+				if (connection.Document.DocumentType == DocumentConnectionType.RichText)
 				{
-					// A simple document's exported contents are used as preview only when it has
+					// A rich text document's exported contents are used as preview only when it has
 					// neither formatted nor plain description text, so the entry's own description
 					// always takes priority.
 					if (string.IsNullOrEmpty(rtf) && string.IsNullOrEmpty(description))

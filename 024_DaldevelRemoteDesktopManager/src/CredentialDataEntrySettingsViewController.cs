@@ -25,10 +25,9 @@ namespace Daldevel.RemoteDesktopManager
         public CredentialDataEntrySettingsViewController(NSCoder coder) : base(coder) { }
 
         /// <summary>
-        /// The nib name comes from Util.GetName applied to this constructor, and the nib is loaded
-        /// from the main bundle.
+        /// Loads the CredentialDataEntrySettingsView nib from the main bundle.
         /// </summary>
-        public CredentialDataEntrySettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, Util.GetName(MethodBase.GetCurrentMethod()), NSBundle.MainBundle) { }
+        public CredentialDataEntrySettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, "CredentialDataEntrySettingsView", NSBundle.MainBundle) { }
 
         #endregion
 

@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager
 			get
 			{
 				// Returns null when no listed value matches the stored mode.
-				return Extensions.ToManagedArray<global::Client.Scaffolds.EnumValueModel>(AvailableModes).FirstOrDefault(model =>
+				return AvailableModes.ToManagedArray<global::Client.Scaffolds.EnumValueModel>().FirstOrDefault(model =>
 				{
 					return model.Value == (int)_mode;
 				});
@@ -231,7 +231,7 @@ namespace Daldevel.RemoteDesktopManager
 		void BrowseTemplate(global::Foundation.NSObject obj)
 		{
 			// Only non-local templates of the RDPConfigured type can be chosen.
-			var s = global::Kernel.UIService.ShowSelectTemplate(global::Kernel.TemplateService.Templates.Where(template => !template.LocalTemplate && template.ConnectionType == global::Daldevel.RemoteDesktopManager.Business.ConnectionType.RDPConfigured).ToArray(), false, false, false);
+			var s = global::Daldevel.RemoteDesktopManager.Kernel.UIService.ShowSelectTemplate(global::Daldevel.RemoteDesktopManager.Kernel.TemplateService.Templates.Where(template => !template.LocalTemplate && template.ConnectionType == global::Daldevel.RemoteDesktopManager.ConnectionType.RDPConfigured).ToArray(), false, false, false);
 			// Cancelling leaves the current template unchanged.
 			if (s.Result != global::System.Windows.Forms.DialogResult.OK)
 			{

@@ -304,7 +304,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			if (Passcode.IsNullOrEmpty())
 			{
-				var _ = UIService.ShowValidationMessage(MsgResources.ThePasscodeIsRequired);
+				UIService.ShowValidationMessage(MsgResources.ThePasscodeIsRequired);
 				return false;
 			}
 
@@ -325,7 +325,7 @@ namespace Daldevel.RemoteDesktopManager
 				return false;
 			}
 
-			var __ = UIService.ShowValidationMessage(MsgResources.UnableToValidateYourDuo);
+			UIService.ShowValidationMessage(MsgResources.UnableToValidateYourDuo);
 			return false;
 		}
 

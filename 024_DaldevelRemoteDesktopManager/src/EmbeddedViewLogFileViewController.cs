@@ -420,7 +420,7 @@ namespace Daldevel.RemoteDesktopManager
                     {
                         // A write failure is logged and shown in a dialog instead of escaping the
                         // sheet callback.
-                        bool result = LogManager.LogDebug(ex, showDialog: true);
+                        bool result = LogManager.LogDebug(ex, showPrompt: true);
                     }
                 }
             });            

@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager
 		}
 
 		public FileExplorerConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) 
-			: base(descriptor, LocalizationStrings.FileExplorerConnectionSettingsViewControllerXibName, NSBundle.MainBundle) {}
+			: base(descriptor, "settings_connection_fileexplorer", NSBundle.MainBundle) {}
 
 		#endregion
 
@@ -73,8 +73,8 @@ namespace Daldevel.RemoteDesktopManager
 
 		public override void AwakeFromNib()
 		{
-			cvPasswordRemote.TextField.Bind(BaseConnectionSettings.PasswordPropertyName.ToNSString(), ConnectionModel.FileExplorer, FileExplorerConnectionSettings.PasswordPropertyName, ObjectHelper.NSDictionaryEmpty);
-			cvPasswordRemote.Bind(BaseConnectionSettings.CredentialModePropertyName.ToNSString(), ConnectionModel, BaseConnectionSettings.CredentialModePropertyName, ObjectHelper.NSDictionaryEmpty);
+			cvPasswordRemote.TextField.Bind(new NSString("value"), ConnectionModel.FileExplorer, "password", ObjectHelper.NSDictionaryEmpty);
+			cvPasswordRemote.Bind(new NSString("editable"), ConnectionModel, "editable", ObjectHelper.NSDictionaryEmpty);
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
-		public FtpConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, Model, NSBundle.MainBundle)
+		public FtpConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, "FtpConnectionSettingsView", NSBundle.MainBundle)
 		{
 		}
 
@@ -70,7 +70,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Must be balanced by the RemoveObserver in Release, which runs only when base.Release
 			// succeeds.
-			ConnectionModel.AddObserver(this, FtpConnectionTypeDescriptor.NSStringFromClass(_ => _.FTP.Application), NSKeyValueObservingOptions.New, IntPtr.Zero);
+			ConnectionModel.AddObserver(this, "ftp.application", NSKeyValueObservingOptions.New, IntPtr.Zero);
 			SwitchSettingsController(ConnectionModel.SubMode);
 		}
 		public override bool Release()
@@ -80,14 +80,14 @@ namespace Daldevel.RemoteDesktopManager
 				return false;
 			}
 
-			ConnectionModel.RemoveObserver(this, FtpConnectionTypeDescriptor.NSStringFromClass(_ => _.FTP.Application), IntPtr.Zero);
+			ConnectionModel.RemoveObserver(this, "ftp.application", IntPtr.Zero);
 
 			return true;
 		}
 
 		public override void ObserveValue(NSString keyPath, NSObject observedObject, NSDictionary change, IntPtr context) {
 			if (observedObject == this.ConnectionModel) {
-				if (keyPath == FtpConnectionTypeDescriptor.NSStringFromClass(_ => _.FTP.Application)) {
+				if (keyPath == "ftp.application") {
 					var newValue = change[AppkitConstants.NSKeyValueChangeNewKey] as NSNumber;
 
 					// A change without a numeric new value is ignored, leaving the current panel

@@ -166,7 +166,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (string.IsNullOrEmpty(ConnectionModel.GoogleDrive.LogPath))
                 {
-                    Globals.MessageBox(MsgResources.TheLogFilePathIsRequired, string.Empty, AlertButton.OKButton, AlertIcon.MessageError);
+                    Kernel.UIService.ShowErrorMessage(MsgResources.TheLogFilePathIsRequired, false);
 
                     return false;
                 }

@@ -82,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager
                 // Entry data is cleared so the attachment is the single copy of the text.
                 this.ConnectionModel.Document.Data = null;
 
-                this.ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.Attachment);
+                this.ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.Database);
             }
             else
             {
@@ -114,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager
             { 
                 if (this.ConnectionModel.Document.Data.IsNullOrEmpty())
                 {
-                    var embeddedData = AttachmentManager.ExportToBytesEmbeddedAttachment(this.ConnectionModel.ID.ToString());
+                    var embeddedData = AttachmentManager.ExportToBytesEmbeddedAttachment(ConnectionManager.DataSource.Engine, this.ConnectionModel.ID.ToString(), PrivateAttachmentType.None);
                     
                     if (embeddedData == null)
                     {
@@ -122,7 +122,7 @@ namespace Daldevel.RemoteDesktopManager
                         return;
                     }
 
-                    this.SetText(Encoding.UTF8.GetString(embeddedData));
+                    this.Text = Encoding.UTF8.GetString(embeddedData);
 
                     return;
                 }
@@ -132,7 +132,7 @@ namespace Daldevel.RemoteDesktopManager
             // saved.
             if (this.ConnectionModel.Document.Data != null)
             {
-                this.SetText(Encoding.UTF8.GetString(this.ConnectionModel.Document.Data));
+                this.Text = Encoding.UTF8.GetString(this.ConnectionModel.Document.Data);
             }
         }
     }

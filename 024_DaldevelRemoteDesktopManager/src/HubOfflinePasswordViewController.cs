@@ -128,7 +128,7 @@ namespace Daldevel.RemoteDesktopManager
 				var keyBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray (this.password);
 				var encryptedBytes = Daldevel.Cryptography.Utils.DecodeFromBase64Url (LucidEncryptionContext.EncryptedPrivateKey);
 				var derivationParams = Argon2Parameters.FromByteArray (Daldevel.Cryptography.Utils.DecodeFromBase64Url (LucidEncryptionContext.DerivationParams));
-				var derivedKey = Managed.DeriveKeyArgon2 (keyBytes, derivationParams);
+				var derivedKey = Managed.DeriveKey (keyBytes, derivationParams);
 
 				var privateKeyBytes = Managed.Decrypt (encryptedBytes, derivedKey, null);
 				// A null result returns false without clearing the password or showing the error

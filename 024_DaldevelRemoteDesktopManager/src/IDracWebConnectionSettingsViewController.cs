@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager
         /// Called when created directly from a XIB/NIB file
         /// </summary>
         public IDracWebConnectionSettingsViewController(IConnectionTypeDescriptor descriptor)
-            : base(descriptor, __TITLE__, NSBundle.MainBundle)
+            : base(descriptor, @"IDracWebConnectionSettingsView", NSBundle.MainBundle)
         {
         }
 
@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Login fields start enabled only when the credential source is Custom. A null value
             // counts as not Custom.
-            LoginEnabled = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == (int) ECredentialMode.Custom;
+            LoginEnabled = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == (int) CredentialSourceMode.Custom;
 
             // These observers are removed in Release. The key paths used there must match the ones
             // registered here exactly.
@@ -119,7 +119,7 @@ namespace Daldevel.RemoteDesktopManager
                     // The new value comes from the change dictionary. A missing value or a
                     // non-EnumValueModel disables login.
                     var id = change[AppkitConstants.NSKeyValueChangeNewKey] as EnumValueModel;
-                    LoginEnabled = id != null && id.Value == (int) ECredentialMode.Custom;
+                    LoginEnabled = id != null && id.Value == (int) CredentialSourceMode.Custom;
                     return;
                 }
             }

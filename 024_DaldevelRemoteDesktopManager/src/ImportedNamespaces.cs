@@ -125,6 +125,10 @@ namespace Client.Frames
 {
 }
 
+namespace Client.Framework.Drivers.FilterDriver
+{
+}
+
 namespace Client.Interactions
 {
 }
@@ -282,6 +286,10 @@ namespace Client.SessionTools
 }
 
 namespace Client.Sessions.Tunnels
+{
+}
+
+namespace Client.SshKey
 {
 }
 
@@ -558,6 +566,10 @@ namespace CommonKit
 }
 
 namespace Core.Clients
+{
+}
+
+namespace Core.Collection
 {
 }
 
@@ -1769,6 +1781,10 @@ namespace Daldevel.RemoteDesktopManager.Commands
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.Common
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.Compatibility
 {
 }
@@ -1830,6 +1846,10 @@ namespace Daldevel.RemoteDesktopManager.Controllers
 }
 
 namespace Daldevel.RemoteDesktopManager.CredentialSetProvider
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Crypto
 {
 }
 
@@ -2838,6 +2858,10 @@ namespace Daldevel.UserGuide
 }
 
 namespace Daldevel.Utils.Collections
+{
+}
+
+namespace Daldevel.Utils.Extensions
 {
 }
 
@@ -4051,5 +4075,79 @@ namespace RemoteDesktopManager.Common
 }
 
 namespace RemoteDesktopManager.Mac.Common
+{
+}
+
+// Declared only by the GTK front end's files, which don't build in this assembly; imported by files that do.
+
+namespace Client.Views.Connections.ContactSettings
+{
+}
+
+namespace Client.Views.Connections.DataEntrySettings
+{
+}
+
+namespace Client.Views.Connections.DocumentSettings
+{
+}
+
+namespace Client.Views.Connections.GroupSettings
+{
+}
+
+namespace Client.Views.Connections.RootSettings
+{
+}
+
+namespace Client.Views.MyAccountSettings.Credentials
+{
+}
+
+namespace Client.Windows.BatchEdit
+{
+}
+
+namespace Client.Windows.DaldevelSend
+{
+}
+
+namespace Client.Windows.Export
+{
+}
+
+namespace Client.Windows.Handbook
+{
+}
+
+namespace Client.Windows.Import
+{
+}
+
+namespace Client.Windows.Login
+{
+}
+
+namespace Client.Windows.Management
+{
+}
+
+namespace Client.Windows.RepositoryAccess
+{
+}
+
+namespace Client.Windows.Result
+{
+}
+
+namespace Client.Windows.TemporaryAccess
+{
+}
+
+namespace Client.Windows.ConnectionSettings
+{
+}
+
+namespace RemoteDesktopManager.Managers
 {
 }

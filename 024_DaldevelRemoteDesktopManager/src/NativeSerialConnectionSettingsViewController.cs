@@ -468,7 +468,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Overwrite mode is enabled only for the LogFile log mode. Every other mode disables
 			// its pop-up.
-			enableLogOverwriteMode = ConnectionModel.Connection.Terminal.LogMode == TerminalLogMode.LogFile;
+			enableLogOverwriteMode = ConnectionModel.Connection.Terminal.LogMode == TerminalLogMode.AllPrintableOutput;
         }
 
         void SetShowBrowseButton()

@@ -87,7 +87,7 @@ namespace Daldevel.RemoteDesktopManager
             // EmbedUnder is called.
             View = new Client.BaseView();
 
-            var grid = new UIGrid.UIGrid(FrameGridLeft);
+            var grid = new UIGrid.UIGrid("FrameGridLeft");
 
             var box = grid.CreateBox();
             var cellUseMyAccountSettings = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblUseMyAccountSettings);

@@ -103,7 +103,7 @@ namespace Daldevel.RemoteDesktopManager
 			// The initial label uses the same four-slot layout as updateProgressBar, filled with
 			// placeholder text.
 			this.lblProcessing.StringValue = string.Format("{0}{1}{2}{0}", ofString, UIResources.lblOf, ofString);
-			this.lblSpaceSaved.StringValue = string.Format("Space saved: {0}{1} {2} {3}", StringUtils.FormatByteToString(0), ofString, UIResources.lblOf, StringUtils.FormatByteToString(0));
+			this.lblSpaceSaved.StringValue = string.Format("Space saved: {0}{1} {2} {3}", FormatManager.FormatByteToString(0), ofString, UIResources.lblOf, FormatManager.FormatByteToString(0));
 		}
 
 		protected override void Initialize()
@@ -488,7 +488,7 @@ namespace Daldevel.RemoteDesktopManager
 				percent = String.Format(" ({0}%)", (this.spaceSavedCount*100/this.spaceTotalCount));
 			}
 
-			this.lblSpaceSaved.StringValue = string.Format("Space saved: {0}{1} {2} {3}", StringUtils.FormatByteToString(this.spaceSavedCount), percent, UIResources.lblOf, StringUtils.FormatByteToString(this.spaceTotalCount));
+			this.lblSpaceSaved.StringValue = string.Format("Space saved: {0}{1} {2} {3}", FormatManager.FormatByteToString(this.spaceSavedCount), percent, UIResources.lblOf, FormatManager.FormatByteToString(this.spaceTotalCount));
 		}
 
 

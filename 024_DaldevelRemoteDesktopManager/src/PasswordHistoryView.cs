@@ -235,13 +235,13 @@ namespace Daldevel.RemoteDesktopManager
 
             if (historyCleared)
             {
-                PasswordHistoryHelper.OnHistoryCleared();
+                Kernel.UIService.RefreshView();
             }
 
             return base.OnBeforeOKClick();
         }
 
-        protected override void OnClose()
+        public override void OnClose()
         {
             base.OnClose();
             this.UnloadPasswordHistory();

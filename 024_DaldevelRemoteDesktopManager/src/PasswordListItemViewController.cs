@@ -276,8 +276,8 @@ namespace Daldevel.RemoteDesktopManager
 
 			public override NSObject GetObjectValue(NSTableView tableView, NSTableColumn tableColumn, nint row)
 			{
-				// Shows the role name with the prefix stripped; the stored array keeps the prefix.
-				var str = this._owner.Roles[(long)row].Replace(Security.RolePrefix, string.Empty);
+				// Shows the role name as the data source formats it for display; the stored array keeps its stored form.
+				var str = ConnectionManager.DataSource.Context.Role.FormatRoles(new[] { this._owner.Roles[(long)row] });
 				return new NSString(str);
 			}
 

@@ -152,7 +152,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // A copy of the entry's playlist is saved, so later edits here do not change the
                 // saved one.
-                if (PlayListManager.SavePlayList(PlayListManager.ClonePlayList(ConnectionModel.PlayList.ConnectionPlayList, true), false))
+                if (PlayListManager.SavePlayList(PlayListManager.ClonePlayList(ConnectionModel.PlayList.ConnectionPlayList), false))
                 {
                     Kernel.UIService.ShowMessage(MsgResources.ThePlayListHasBeenImportedSuccessfully);
                 }

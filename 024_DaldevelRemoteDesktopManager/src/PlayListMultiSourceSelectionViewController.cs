@@ -455,7 +455,7 @@ namespace Daldevel.RemoteDesktopManager
             var playListArray = playlistNodes.ToArray();
             // Sorts by display text. The comparison result is cast to int for the Comparison
             // delegate.
-            Array.Sort(playListArray, (x, y) => (int)x.Text.Compare(y.Text));
+            Array.Sort(playListArray, (x, y) => (int)string.Compare(x.Text, y.Text));
             LocalPlayListsModel.InsertObjects(playListArray);
         }
 
@@ -504,7 +504,7 @@ namespace Daldevel.RemoteDesktopManager
             scvPrivateVaultPlayLists.Images = PrivateVaultPlayListImages;
 
             var privatePlayListArray = privatePlayListNodes.ToArray();
-            Array.Sort(privatePlayListArray, (x, y) => (int)x.Text.Compare(y.Text));
+            Array.Sort(privatePlayListArray, (x, y) => (int)string.Compare(x.Text, y.Text));
             PrivateVaultPlayListsModel.InsertObjects(privatePlayListArray);
         }
 
@@ -544,7 +544,7 @@ namespace Daldevel.RemoteDesktopManager
             scvSharedPlayLists.Images = SharedPlayListImages;
 
             var sharedPlayListArray = sharedPlayListNodes.ToArray();
-            Array.Sort(sharedPlayListArray, (x, y) => (int)x.Text.Compare(y.Text));
+            Array.Sort(sharedPlayListArray, (x, y) => (int)string.Compare(x.Text, y.Text));
             this.SharedPlayListsModel.InsertObjects(sharedPlayListArray);
         }
 

@@ -1,6 +1,5 @@
 using AppKit;
 using Client;
-using Client.Constants;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
@@ -51,16 +50,16 @@ namespace Daldevel.RemoteDesktopManager
 
 		/// <summary>
 		/// Bound to the key view's "privateKey" binding, so toggling it turns the override model's
-		/// ShouldOverrideSettings on or off.
+		/// OverridePrivateKey on or off.
 		/// </summary>
 		[Export ("privateKeyEnabled")]
 		private bool privateKeyEnabled
 		{
-			get { return ConnectionOverrideModel.ShouldOverrideSettings; }
+			get { return ConnectionOverrideModel.OverridePrivateKey; }
 			set
 			{
 				this.WillChangeValue ("privateKeyEnabled");
-				ConnectionOverrideModel.ShouldOverrideSettings = value;
+				ConnectionOverrideModel.OverridePrivateKey = value;
 				this.DidChangeValue ("privateKeyEnabled");
 			}
 		}
@@ -84,7 +83,7 @@ namespace Daldevel.RemoteDesktopManager
 			// override state.
 			pkSettings.Bind(Extensions.ToNSString("privateKey"), this, "privateKeyEnabled", ObjectHelper.NSDictionaryEmpty);
 
-			pkSettings.Initialize(this, Core.RemoteDesktopConfConstants.SshPrivateKeyKey, "frmFtpSettings_32x32", null);
+			pkSettings.Initialize(this, "SshPrivateKey", "frmFtpSettings_32x32", null);
 		}
 
 		/// <summary>

@@ -359,7 +359,7 @@ namespace Daldevel.RemoteDesktopManager
 					myDefaultEnabled = false;
 					break;
 
-				case PrivateKeyType.File:
+				case PrivateKeyType.Data:
 					dataEnabled = true;
 					fileEnabled = false;
 					overrideUsernameEnabled = true;
@@ -434,7 +434,7 @@ namespace Daldevel.RemoteDesktopManager
 		[Action("butEditPersonalPrivateKeyClick:")]
 		private void butEditPersonalPrivateKeyClick(Foundation.NSObject sender)
 		{
-			ActionService.EditMyPersonalPrivateKey();
+			ActionService.EditMyPersonalPrivateKey(Managers.EngineCurrencyManager.CurrentUIEngine);
 		}
 
 		[Action("butFileNameBrowseClick:")]

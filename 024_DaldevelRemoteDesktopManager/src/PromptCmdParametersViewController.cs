@@ -26,7 +26,7 @@ namespace Daldevel.RemoteDesktopManager
 	    /// Wraps the connection in a CmdConnectionModel before the nib loads. AwakeFromNib reads
 	    /// CmdModel, so it must already be set here.
 	    /// </summary>
-	    public PromptCmdParametersViewController (CmdConnection cmdModel, bool a) : base (nameof(PromptCmdParametersView), NSBundle.MainBundle)
+	    public PromptCmdParametersViewController (Business.CmdConnection cmdModel, bool a) : base (nameof(PromptCmdParametersView), NSBundle.MainBundle)
 	    {
 	        CmdModel = new CmdConnectionModel(cmdModel);
 	    }
@@ -208,9 +208,9 @@ namespace Daldevel.RemoteDesktopManager
 	        // Counts the parameters marked NoUserInput. Only their rows are hidden, and only this
 	        // count drives the resize below.
 	        int tmp = 0;
-	        if (CmdModel.Parameter1DataType.Value != ParameterFieldType.NoUserInput)
+	        if (CmdModel.Parameter1DataType.Value != (int)CmdParamDataType.Unused)
 	        {
-	            bool hidesText = CmdModel.Parameter1DataType.Value == ParameterFieldType.Password;
+	            bool hidesText = CmdModel.Parameter1DataType.Value == (int)CmdParamDataType.Password;
 	            // With continuous updates on, the property is set on every keystroke rather than
 	            // only when editing ends. The bound key must match the Export name and the
 	            // WillChangeValue/DidChangeValue key of its property.
@@ -235,9 +235,9 @@ namespace Daldevel.RemoteDesktopManager
 	            tmp++;
 	        }
 
-	        if (CmdModel.Parameter2DataType.Value != ParameterFieldType.NoUserInput)
+	        if (CmdModel.Parameter2DataType.Value != (int)CmdParamDataType.Unused)
 	        {
-	            bool hidesText = CmdModel.Parameter2DataType.Value == ParameterFieldType.Password;
+	            bool hidesText = CmdModel.Parameter2DataType.Value == (int)CmdParamDataType.Password;
 	            pvParameter2Value.TextField.Bind(Extensions.ToNSString("value"), this, "parameter2Value",
 	                NSDictionary.FromObjectAndKey((NSObject) NSNumber.FromBoolean(true),
 	                    (NSObject) AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
@@ -255,9 +255,9 @@ namespace Daldevel.RemoteDesktopManager
 	            tmp++;
 	        }
 
-	        if (CmdModel.Parameter3DataType.Value != ParameterFieldType.NoUserInput)
+	        if (CmdModel.Parameter3DataType.Value != (int)CmdParamDataType.Unused)
 	        {
-	            bool hidesText = CmdModel.Parameter3DataType.Value == ParameterFieldType.Password;
+	            bool hidesText = CmdModel.Parameter3DataType.Value == (int)CmdParamDataType.Password;
 	            pvParameter3Value.TextField.Bind(Extensions.ToNSString("value"), this, "parameter3Value",
 	                NSDictionary.FromObjectAndKey((NSObject) NSNumber.FromBoolean(true),
 	                    (NSObject) AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
@@ -275,9 +275,9 @@ namespace Daldevel.RemoteDesktopManager
 	            tmp++;
 	        }
 
-	        if (CmdModel.Parameter4DataType.Value != ParameterFieldType.NoUserInput)
+	        if (CmdModel.Parameter4DataType.Value != (int)CmdParamDataType.Unused)
 	        {
-	            bool hidesText = CmdModel.Parameter4DataType.Value == ParameterFieldType.Password;
+	            bool hidesText = CmdModel.Parameter4DataType.Value == (int)CmdParamDataType.Password;
 	            pvParameter4Value.TextField.Bind(Extensions.ToNSString("value"), this, "parameter4Value",
 	                NSDictionary.FromObjectAndKey((NSObject) NSNumber.FromBoolean(true),
 	                    (NSObject) AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
@@ -295,9 +295,9 @@ namespace Daldevel.RemoteDesktopManager
 	            tmp++;
 	        }
 
-	        if (CmdModel.Parameter5DataType.Value != ParameterFieldType.NoUserInput)
+	        if (CmdModel.Parameter5DataType.Value != (int)CmdParamDataType.Unused)
 	        {
-	            bool hidesText = CmdModel.Parameter5DataType.Value == ParameterFieldType.Password;
+	            bool hidesText = CmdModel.Parameter5DataType.Value == (int)CmdParamDataType.Password;
 	            pvParameter5Value.TextField.Bind(Extensions.ToNSString("value"), this, "parameter5Value",
 	                NSDictionary.FromObjectAndKey((NSObject) NSNumber.FromBoolean(true),
 	                    (NSObject) AppkitConstants.NSContinuouslyUpdatesValueBindingOption));

@@ -34,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public override bool OnBeforeOKClick()
         {
-            if (ConnectionType != ConnectionType.PuttySSH)
+            if (ConnectionType != ConnectionType.Putty)
             {
                 ConnectionModel.Connection.Putty.SessionHost = string.Empty;
                 ConnectionModel.Connection.Putty.SessionPort = 0;

@@ -207,7 +207,7 @@ namespace Daldevel.RemoteDesktopManager
             CategoriesModel.InsertObjects(typesViewModel.Categories.ToArray());
             var arr = typesViewModel.Types.ToArray();
             // Sorts types by display text so the collection view lists them alphabetically.
-            Array.Sort(arr, (i1,i2) => (int) i1.Text.Compare(i2.Text));
+            Array.Sort(arr, (i1,i2) => (int) string.Compare(i1.Text, i2.Text));
             TypesModel.InsertObjects(arr);
 
 	        // Re-filters the type list whenever the category selection changes; removed in

@@ -26,7 +26,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
-        public SSHCommandLineConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, Kernel.LanguageService.GetString(TSGeneralResources.SSH_COMMANDLINE_HINT), NSBundle.MainBundle)
+        public SSHCommandLineConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, @"SSHCommandLineConnectionSettingsView", NSBundle.MainBundle)
         {
         }
 

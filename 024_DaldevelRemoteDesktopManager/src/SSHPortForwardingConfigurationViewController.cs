@@ -5,6 +5,7 @@ using Client;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Localizations;
 using Daldevel.Utils;
+using SSHPortForwardingLocation = Daldevel.RemoteDesktopManager.PortForwardMode;
 
 namespace Daldevel.RemoteDesktopManager
 {

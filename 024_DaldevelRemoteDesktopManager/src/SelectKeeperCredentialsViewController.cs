@@ -16,9 +16,9 @@ namespace Daldevel.RemoteDesktopManager
     {
         private readonly string _email;
         private readonly string _password;
-        private KeeperRecord[] _accounts;
+        private IKeeperRecord[] _accounts;
         private string _searchString;
-        private KeeperRecord _selectedCredentials;
+        private IKeeperRecord _selectedCredentials;
         private NSButton _butCollapseAll = new NSButton();
         private NSButton _butExpandAll = new NSButton();
         
@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager
             get { return new[]{_butExpandAll, _butCollapseAll}; } 
         }
 
-        public KeeperRecord KeeperRecordCredentials
+        public IKeeperRecord KeeperRecordCredentials
         {
             get { return _selectedCredentials; }
             private set 
@@ -98,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 foreach (var credential in accounts)
                 {
-                    if (string.IsNullOrWhiteSpace(credential.Folder))
+                    if (string.IsNullOrWhiteSpace(credential.Folder?.FolderUid))
                     {
                         currentNode.Add(new NodeItem(credential.Title, credential.Uid));
                         continue;
@@ -106,7 +106,7 @@ namespace Daldevel.RemoteDesktopManager
 
                     // A folder path such as "A/B" is walked from its last segment back to its
                     // first, so the record is wrapped first in "B" and then in "A".
-                    var paths = credential.Folder.Split('/');
+                    var paths = credential.Folder.Name.Split('/');
 
                     var lastNode = new NodeItem(credential.Title, credential.Uid);
                     for (var i = paths.GetUpperBound(0); i >= 0; --i)
@@ -159,13 +159,13 @@ namespace Daldevel.RemoteDesktopManager
             _ovCredentialList.ExpandItem(homeNode);
         }
 
-        private KeeperRecord[] GetAccounts()
+        private IKeeperRecord[] GetAccounts()
         {
             // The search is a case-insensitive substring match on the title only; an empty or null
             // search returns every record.
             if (!string.IsNullOrEmpty(SearchString))
             {
-                List<KeeperRecord> retList = new List<KeeperRecord>();
+                List<IKeeperRecord> retList = new List<IKeeperRecord>();
 
                 foreach (var credential in _accounts)
                 {
@@ -189,7 +189,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // Any failure is only logged; _accounts then keeps its earlier value, which is
                 // null on the first load and shows the connection error.
-                _accounts = KeeperManager.GetAccounts(_email, this._password);
+                _accounts = KeeperManager.GetAccounts(KeeperLoginType.Default, _email, this._password, false, null).records;
             }
             catch (Exception e)
             {

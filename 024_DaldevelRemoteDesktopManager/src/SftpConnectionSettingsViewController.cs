@@ -71,11 +71,10 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// The nib name comes from the appearance manager for the SFTP descriptor type, not for the
-        /// descriptor passed in.
+        /// The nib is the SFTP settings view's, whatever descriptor is passed in.
         /// </summary>
         public SftpConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) 
-            : base(descriptor, ConnectionAppearanceManager.GetConnectionAppearanceNibName(typeof(NativeSftpConnectionTypeDescriptor)), NSBundle.MainBundle)
+            : base(descriptor, @"SftpConnectionSettingsView", NSBundle.MainBundle)
         {
         }
         
@@ -164,7 +163,7 @@ namespace Daldevel.RemoteDesktopManager
             
             // Computed once from the model's current credential mode; later changes arrive through
             // ObserveValue, which applies the same rule.
-            this.LoginEnabled = this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSource.Manual;
+            this.LoginEnabled = this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceMode.Manual;
             // Registered last, after the initial LoginEnabled value is set. Release removes this
             // observer with the same key path, so the two must stay in step.
             this.ConnectionModel.AddObserver(this, "CredentialSourceModeValue".ToNSString(), NSKeyValueObservingOptions.New, IntPtr.Zero);
@@ -179,7 +178,7 @@ namespace Daldevel.RemoteDesktopManager
                     // A null or missing new value disables login, as does any mode other than
                     // Manual.
                     EnumValueModel value = change[AppkitConstants.NSKeyValueChangeNewKey] as EnumValueModel;
-                    LoginEnabled = value != null &&  value.Value == (int)CredentialSource.Manual;
+                    LoginEnabled = value != null &&  value.Value == (int)CredentialSourceMode.Manual;
                     return;
                 }
             }

@@ -25,6 +25,11 @@ namespace Daldevel.RemoteDesktopManager
 		void _DisposeMyResource()
 		{
 		}
+
+		/// <summary>
+		/// Shows the message as an error over this view's window; true when the user accepted it.
+		/// </summary>
+		public bool ShowMessageAsError(string message) => Kernel.UIService.ShowErrorMessage(message, Window.ToIWindow());
 	}
 
 	/// <summary>

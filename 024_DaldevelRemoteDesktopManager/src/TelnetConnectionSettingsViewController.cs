@@ -135,7 +135,7 @@ namespace Daldevel.RemoteDesktopManager
                 this.ConnectionModel.Connection.Putty.TelnetEncoding = string.Empty;
                 this.ConnectionModel.Connection.Putty.AutoWrap = TelnetAutoWrapMode.Off;
                 this.ConnectionModel.Connection.Putty.BackspaceWrap = TelnetAutoWrapMode.Off;
-                this.ConnectionModel.Connection.Putty.TerminalName = PuttyTelnetTerminalType.GetDefaultTerminalName();
+                this.ConnectionModel.Connection.Putty.TerminalName = "VT100";
                 this.ConnectionModel.Connection.Putty.NewLineSequence = TelnetNewLineSequence.Default;
                 this.ConnectionModel.Connection.Putty.CursorKeyMode = TelnetCursorKeyMode.Default;
                 this.ConnectionModel.Connection.Putty.BackspaceSequence = TelnetBackspaceSequence.Default;

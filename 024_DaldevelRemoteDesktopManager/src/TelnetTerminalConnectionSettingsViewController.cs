@@ -37,9 +37,9 @@ namespace Daldevel.RemoteDesktopManager
 		}
 		
         /// <summary>
-        /// The hint text is looked up from the SSH settings resource, as written.
+        /// Loads the telnet terminal settings view registered beside this controller.
         /// </summary>
-        public TelnetTerminalConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, AppKit_AppKit.Localize(TSMSTSResources.SSH_SETTINGS_HINT), NSBundle.MainBundle)
+        public TelnetTerminalConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, @"TelnetTerminalConnectionSettingsView", NSBundle.MainBundle)
         {
         }
 

@@ -93,10 +93,10 @@ namespace Daldevel.RemoteDesktopManager
 						{
 							// Administrator mode offers a single entry with no user, shown as the
 							// administrator-only label.
-							case TemporaryAccessAuthorizer.Administrator:
+							case TemporaryAccessAuthorizer.All:
 								authorizers.Add (new TemporaryAccessAuthorizerBind ());
 								break;
-							case TemporaryAccessAuthorizer.Custom:
+							case TemporaryAccessAuthorizer.CustomRoles:
 								string[] tempAccessAuthorizerIDs = TemporaryAccessManager.GetTemporaryAccessCustomAuthorizers (connection);
 
 								for (int i = 0; i < tempAccessAuthorizerIDs.Length; i++)
@@ -206,7 +206,7 @@ namespace Daldevel.RemoteDesktopManager
 				this.AccessRequestEntityModel = new Client.Scaffolds.AccessRequestEntityModel(this.Request);
 				this.DialogHost.OKButton.Title = UIResources.butSendRequest;
 				// Selection is only enabled when someone other than the administrator can approve.
-				this.AuthorizersSelectionEnabled = TemporaryAccessManager.GetTemporaryAccessAuthorizer (connection) != TemporaryAccessAuthorizer.Administrator;
+				this.AuthorizersSelectionEnabled = TemporaryAccessManager.GetTemporaryAccessAuthorizer (connection) != TemporaryAccessAuthorizer.All;
 				this.SendToAllUserRoles = false;
 			}
 
@@ -236,12 +236,12 @@ namespace Daldevel.RemoteDesktopManager
 
 				switch (TemporaryAccessManager.GetTemporaryAccessAuthorizer(connection))
 				{
-					case TemporaryAccessAuthorizer.Administrator:
+					case TemporaryAccessAuthorizer.All:
 						// Fixed recipient keys: "administrator" and "allauthorizers" take the
 						// place of a user ID.
 						this.Request.RequestedToID = "administrator";
 						break;
-					case TemporaryAccessAuthorizer.Custom:
+					case TemporaryAccessAuthorizer.CustomRoles:
 						if (SendToAllUserRoles)
 						{
 							this.Request.RequestedToID = "allauthorizers";
@@ -261,13 +261,13 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// A specific authorizer is only required when the request goes to one recipient and
 			// the mode is not Administrator.
-			if (!SendToAllUserRoles && TemporaryAccessManager.GetTemporaryAccessAuthorizer (this.connection) != TemporaryAccessAuthorizer.Administrator)
+			if (!SendToAllUserRoles && TemporaryAccessManager.GetTemporaryAccessAuthorizer (this.connection) != TemporaryAccessAuthorizer.All)
 			{
 				// Reads the field directly, so it depends on the selection having been initialized
 				// by the popup binding first.
 				if (this.selectedTemporaryAccessAuthorizer.UserEntity == null)
 				{
-					UIManager.ShowWarning (MsgResources.YouMustChooseAnAuthorizer);
+					UIManager.ShowWarningMessage (MsgResources.YouMustChooseAnAuthorizer);
 					return false;
 				}
 			}

@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager
 			// A host is always required, plus either a VM id, a VM name, or a prompt for the name.
 			if(string.IsNullOrEmpty(this.ConfigurationModel.Hostname) || (string.IsNullOrEmpty(this.ConfigurationModel.VMid) && string.IsNullOrEmpty(this.ConfigurationModel.VMName) && !this.ConfigurationModel.PromptForVMName))
 			{
-				ShowMessageBox.ShowErrorMessage (RemoteDesktopManager.Properties.MsgResources.ServerNameAndVMNameVMIdIsRequired);
+				Kernel.UIService.ShowErrorMessage (RemoteDesktopManager.Properties.MsgResources.ServerNameAndVMNameVMIdIsRequired);
 				return false;
 			}
 

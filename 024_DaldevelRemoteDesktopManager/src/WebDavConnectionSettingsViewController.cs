@@ -6,7 +6,6 @@ using Client;
 using Client.Scaffolds;
 using Client.ViewController;
 using Daldevel.RemoteDesktopManager.Business;
-using Client.Core.Controls;
 using Daldevel.RemoteDesktopManager.Business.Helper;
 
 namespace Daldevel.RemoteDesktopManager

@@ -12,6 +12,7 @@ using Client;
 using Client.Controls;
 
 using DialogResult = System.Windows.Forms.DialogResult;
+using D = Daldevel.RemoteDesktopManager.MessageBoxHelper;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -337,7 +338,7 @@ namespace Daldevel.RemoteDesktopManager
 				useThisOrganizationPassphrase = this.ConnectionModel.Credentials.PassPortalOrganizationPassphrase;
 			}
 
-			var bouncy = Kernel.UIService.ShowSelectPassPortalEntry(this.StandardPassPortalUrl, useThis, passwordUseThis, useThisOrganizationPassphrase);
+			var bouncy = Kernel.UIService.ShowSelectPassPortalEntry(this.StandardPassPortalUrl, useThis, passwordUseThis, useThisOrganizationPassphrase, null, null);
 
 			// On cancel the previous selection stays unchanged.
 			if (bouncy.Canceled)

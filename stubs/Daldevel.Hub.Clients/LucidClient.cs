@@ -19,6 +19,8 @@ namespace Daldevel.Hub.Lucid.Clients
     /// <summary>The keys the sign-in service keeps for an account: its private key, encrypted for this device or with the user's key.</summary>
     public class EncryptionContext
     {
+        /// <summary>The Argon2 parameters (Base64Url) the user's key that encrypts EncryptedPrivateKey is derived with.</summary>
+        public string DerivationParams { get; set; }
         public string DeviceEncryptedPrivateKey { get; set; }
         public string EncryptedPrivateKey { get; set; }
         public string PublicKey { get; set; }

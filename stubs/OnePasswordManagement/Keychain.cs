@@ -50,6 +50,14 @@ namespace OnePasswordManagement
         }
 
         /// <summary>
+        /// Every item the keychain stores (one data/default/UUID.1password file each), folders and trashed items included.
+        /// </summary>
+        public IEnumerable<KeychainItem> Items =>
+            Directory.EnumerateFiles(dataFolder, "*.1password")
+                .Select(path => TryGetItem(Path.GetFileNameWithoutExtension(path), out var item) ? item : null)
+                .Where(item => item != null);
+
+        /// <summary>
         /// The item stored under this UUID; false when the keychain holds none.
         /// </summary>
         public bool TryGetItem(string uuid, out KeychainItem item)

@@ -685,6 +685,10 @@ namespace AppKit
 		public virtual CGSize MaxSize { get; set; }
 		public virtual CGSize MinSize { get; set; }
 		public virtual NSRange SelectedRange { get; set; }
+		/// <summary>Raised by user edits only; none arrive here.</summary>
+#pragma warning disable CS0067
+		public event EventHandler TextDidChange;
+#pragma warning restore CS0067
 		public virtual void SelectAll(NSObject sender) => SelectedRange = new NSRange(0, Value.Length);
 		public virtual void ScrollRangeToVisible(NSRange range) { }
 		public virtual void Replace(NSRange range, string aString)
@@ -717,6 +721,12 @@ namespace AppKit
 		public virtual void InsertText(NSObject insertString) => Replace(SelectedRange, insertString?.ToString());
 		public virtual bool ShouldChangeTextInRange(NSRange affectedCharRange, string replacementString) => Editable;
 		public virtual void PerformFindPanelAction(NSObject sender) { }
+		/// <summary>Inserts the general pasteboard's text, without its styles, when the view is editable.</summary>
+		public virtual void PasteAsPlainText(NSObject sender)
+		{
+			if (Editable)
+				InsertText(new NSString(NSPasteboard.GeneralPasteboard.GetStringForType(NSPasteboard.NSPasteboardTypeString) ?? ""));
+		}
 		public static NSScrollView CreateScrollableTextView() => new NSScrollView { DocumentView = new NSTextView(), HasVerticalScroller = true };
 	}
 

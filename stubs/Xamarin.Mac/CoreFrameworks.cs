@@ -107,6 +107,8 @@ namespace CoreImage
 	public class CIColorControls : CIFilter
 	{
 		public float Saturation { get; set; } = 1;
+		public float Brightness { get; set; }
+		public float Contrast { get; set; } = 1;
 	}
 
 	public class CIQRCodeGenerator : CIFilter

@@ -286,6 +286,7 @@ namespace Foundation
 
 	public class NSHttpCookieStorage : NSObject
 	{
+		public static NSHttpCookieStorage SharedStorage { get; } = new();
 		readonly List<NSHttpCookie> cookies = new();
 		public virtual NSHttpCookie[] Cookies { get { lock (cookies) return cookies.ToArray(); } }
 		public virtual void SetCookie(NSHttpCookie cookie) { lock (cookies) { cookies.RemoveAll(c => c.Name == cookie.Name && c.Domain == cookie.Domain && c.Path == cookie.Path); cookies.Add(cookie); } }

@@ -306,6 +306,26 @@ namespace WebKit
 
 	public class DomDocument : NSObject
 	{
+		/// <summary>No page is parsed here, so a document holds no elements.</summary>
+		public virtual DomNodeList GetElementsByTagName(string tagName) => new DomNodeList();
+	}
+
+	public class DomNodeList : NSObject
+	{
+		readonly List<DomNode> nodes = new();
+		public virtual int Count => nodes.Count;
+		public virtual DomNode this[int index] => nodes[index];
+	}
+
+	public class DomNode : NSObject
+	{
+	}
+
+	public class DomElement : DomNode
+	{
+		readonly Dictionary<string, string> attributes = new();
+		public virtual string GetAttribute(string name) => attributes.TryGetValue(name, out var value) ? value : null;
+		public virtual void SetAttribute(string name, string value) => attributes[name] = value;
 	}
 
 	// The page's script scope: the stand-in view runs no script, so an evaluation yields no result.
@@ -314,8 +334,10 @@ namespace WebKit
 		public virtual NSObject EvaluateWebScript(string script) => null;
 	}
 
-	public class DomHtmlElement : NSObject
+	public class DomHtmlElement : DomElement
 	{
+		/// <summary>No page runs here: a click reaches no handler.</summary>
+		public virtual void Click() { }
 		public virtual string ClassName { get; set; }
 		public virtual string InnerText { get; set; }
 	}

@@ -158,6 +158,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsRemoved { get; set; }
 
         /// <summary>
+        /// Whether a default template can be kept for the kind: every kind still offered.
+        /// </summary>
+        public virtual bool HasPresetTemplate => !IsRemoved;
+
+        /// <summary>
         /// Gets a value indicating whether this instance is excluded from free version.
         /// </summary>
         public bool IsExcludedFromFree

@@ -200,6 +200,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 			return ConnectionDefinitionManager.IsPamCertificateType(connection, false);
 		}
 
+		public static bool IsPamRootType(this Connection connection)
+		{
+			return ConnectionDefinitionManager.IsPamRootType(connection, false);
+		}
+
 		/// <summary>
 		/// A folder of the PAM vault (the entries the PAM navigation makes for the accounts' folders), not an
 		/// account.

@@ -1,4 +1,3 @@
-using Daldevel.DatabaseUpgrade;
 using Newtonsoft.Json.Linq;
 using System.Xml;
 using System.Xml.XPath;

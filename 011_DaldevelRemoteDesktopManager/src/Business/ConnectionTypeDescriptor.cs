@@ -157,6 +157,21 @@ namespace Daldevel.RemoteDesktopManager.Business
         public virtual string GetHost(Connection connection) => connection?.Url;
 
         /// <summary>
+        /// The entry's details as its detail list shows them: a row (label, value) for the host, user
+        /// name and domain, read through this kind's accessors.
+        /// </summary>
+        public virtual DataTable GetProperties(Connection connection)
+        {
+            var table = new DataTable();
+            table.Columns.Add("Description");
+            table.Columns.Add("Value");
+            table.Rows.Add(Daldevel.RemoteDesktopManager.Properties.UIResources.lblHost, GetHost(connection) ?? string.Empty);
+            table.Rows.Add(Daldevel.RemoteDesktopManager.Properties.UIResources.lblUserName, GetHostUserName(connection) ?? string.Empty);
+            table.Rows.Add(Daldevel.RemoteDesktopManager.Properties.UIResources.lblDomain, GetHostDomain(connection) ?? string.Empty);
+            return table;
+        }
+
+        /// <summary>
         /// The entry that opens the hypervisor host a virtual machine entry runs on; null for the
         /// kinds that have none.
         /// </summary>

@@ -42,6 +42,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string DaldevelHubPersonalEntryID { get; set; } = string.Empty;
 
+        /// <summary>The name of the Hub entry picked (shown beside DaldevelHubPersonalEntryID).</summary>
+        [DefaultValue("")]
+        public string DaldevelHubPersonalEntryName { get; set; } = string.Empty;
+
         public bool CentrifyAlwaysPromptWithList { get; set; }
 
         public KeeperPrivateKeyType KeeperPrivateKeyType { get; set; }
@@ -349,6 +353,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue("")]
         public string BeyondTrustPasswordSafeEntryId { get; set; } = string.Empty;
+
+        /// <summary>The name of the managed account picked (shown beside BeyondTrustPasswordSafeEntryId).</summary>
+        [DefaultValue("")]
+        public string BeyondTrustPasswordSafeEntryName { get; set; } = string.Empty;
 
         [DefaultValue("")]
         public string BeyondTrustPasswordSafeEntryRequestId { get; set; } = string.Empty;

@@ -42,6 +42,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
+        /// <summary>
+        /// When set, the PSM server's password is asked at each connection instead of the one saved in the entry.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool AlwaysAskPassword { get; set; }
+
         [DefaultValue("")]
         public string CyberArkJumpConnectionID { get; set; }
 

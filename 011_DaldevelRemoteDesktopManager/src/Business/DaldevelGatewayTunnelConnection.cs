@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public JetsocatListener[] Listeners { get; set; } = Array.Empty<JetsocatListener>();
 
-        public DaldevelGatewayTunnelAllowRule[] AllowRules { get; set; } = Array.Empty<DaldevelGatewayTunnelAllowRule>();
+        public JmuxRule[] AllowRules { get; set; } = Array.Empty<JmuxRule>();
 
         /// <summary>
         /// Shallow copy; reference-type members are shared with the source.

@@ -161,7 +161,21 @@ namespace Daldevel.RemoteDesktopManager.Business
         public int MaxFileSizeMByte { get; set; } = 50;
 
         [XmlIgnore]
-        public long MaxFileSizeByte => MaxFileSizeMByte * 1024L * 1024L;
+        public long MaxFileSizeByte
+        {
+            get => MaxFileSizeMByte * 1024L * 1024L;
+            set => MaxFileSizeMByte = (int)(value / (1024L * 1024L));
+        }
+
+        /// <summary>
+        /// The same limit in KB (the stored value stays MaxFileSizeMByte).
+        /// </summary>
+        [XmlIgnore]
+        public int MaxFileSizeKByte
+        {
+            get => MaxFileSizeMByte * 1024;
+            set => MaxFileSizeMByte = value / 1024;
+        }
 
         /// <summary>
         /// Days before the offline expiration from which the user is warned.
@@ -405,6 +419,21 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool LoadSessionToolInSessions { get; set; }
 
+        /// <summary>
+        /// Whether sessions load their credential entries with them.
+        /// </summary>
+        public bool LoadCredentialsInSessions { get; set; }
+
+        /// <summary>
+        /// Whether the port is left out of the RDP entries' host shown to users.
+        /// </summary>
+        public bool HidePortInRDP { get; set; }
+
+        /// <summary>
+        /// Whether the application asks for its Google Authenticator code whatever the user's own setting.
+        /// </summary>
+        public bool ForceApplicationGoogleAuthentification { get; set; }
+
         public bool DaldevelSendRequirePassphrase { get; set; }
 
         /// <summary>
@@ -445,6 +474,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DataSourceVariable[] DataSourceVariables { get; set; }
 
         public string DefaultHtmlWelcomePage { get; set; }
+
+        /// <summary>
+        /// Whether users get DefaultHtmlWelcomePage whatever their own welcome page.
+        /// </summary>
+        public bool ForceDefaultHtmlWelcomePage { get; set; }
 
         public string DefaultTemplatePath { get; set; }
 

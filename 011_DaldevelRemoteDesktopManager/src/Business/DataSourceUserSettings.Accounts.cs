@@ -10,6 +10,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 	/// </summary>
 	public partial class DataSourceUserSettings
 	{
+		public MyAccountSettingsSaveLocation AzureSaveLocation { get; set; }
+
 		public MyAccountSettingsSaveLocation AzureKeyVaultSaveLocation { get; set; }
 
 		public MyAccountSettingsSaveLocation BeyondTrustPasswordSafeSaveLocation { get; set; }
@@ -180,6 +182,19 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public bool SecretServerKeepPasswordInMemory { get; set; }
 
 		public bool ServiceNowAssignedToMe { get; set; }
+
+		public MyAccountSettingsSaveLocation ServiceNowSaveLocation { get; set; }
+
+		public TicketingServiceFilterModes ServiceNowFilterMode { get; set; }
+
+		public bool AzureUseInteractiveAuthentication { get; set; }
+
+		public bool AzureUseAzCliAuthentication { get; set; }
+
+		public bool AzureUsePowerShellAuthentication { get; set; }
+
+		[DefaultValue("")]
+		public string AzureLoginHint { get; set; } = string.Empty;
 
 		[XmlIgnore]
 		public string AzureKeyVaultClientSecret

@@ -42,6 +42,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool TemporaryAccessApprover { get; set; }
 
+        public bool ViewRecordings { get; set; }
+
+        public bool EditVPNSSHGatewayConfiguration { get; set; }
+
+        public bool EditSessionRecordingConfiguration { get; set; }
+
         /// <summary>The user's or group's display name, filled in by the permission editors.</summary>
         public string UserOrGroupName { get; set; }
 
@@ -77,6 +83,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             ForceCheckin |= other.ForceCheckin;
             ApproveCheckout |= other.ApproveCheckout;
             TemporaryAccessApprover |= other.TemporaryAccessApprover;
+            ViewRecordings |= other.ViewRecordings;
+            EditVPNSSHGatewayConfiguration |= other.EditVPNSSHGatewayConfiguration;
+            EditSessionRecordingConfiguration |= other.EditSessionRecordingConfiguration;
         }
     }
 }

@@ -642,6 +642,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool LocalLogErrorUsed { get; set; }
         bool LocalLogErrorSilentUsed { get; set; }
         bool LocalLogDateUsed { get; set; }
+        DateFilter LocalLogDateFilter { get; set; }
         string DownloadRecordingPath { get; set; }
         bool DisablePwnedCheck { get; set; }
         bool CheckCheckedOutConnectionOnClose { get; set; }

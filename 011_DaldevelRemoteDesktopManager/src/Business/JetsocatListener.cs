@@ -20,6 +20,19 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.BindAddr = bindAddr;
         }
 
+        public JetsocatListener(JetsocatListenerMode mode, string bindAddr, string target) : this(mode, bindAddr)
+        {
+            this.Target = target;
+        }
+
+        /// <summary>
+        /// A new listener with nothing set (the listener editor starts from it).
+        /// </summary>
+        public static JetsocatListener Empty()
+        {
+            return new JetsocatListener();
+        }
+
         [DefaultValue("")]
         public string BindAddr { get; set; } = string.Empty;
 

@@ -145,7 +145,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                     ConnectionOverrideManager.ApplyOverride(privateKeyConnection, OverrideMode.Launch, true);
 
-                    var credentials = CredentialTypeManager.ResolveCredentials(privateKeyConnection, connection);
+                    var credentials = CredentialTypeManager.ResolveCredentials(privateKeyConnection, connection, CredentialRepositoryDestination.Connection, CredentialResolveMode.Safe, true, null);
 
                     if (credentials == null)
                     {

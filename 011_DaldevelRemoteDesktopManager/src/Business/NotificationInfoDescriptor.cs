@@ -26,6 +26,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public virtual bool CanIgnore => false;
 
+        /// <summary>
+        /// Alerts of this kind can be selected in the navigation pane (base alerts are raised on
+        /// entries).
+        /// </summary>
+        public virtual bool CanSelect => true;
+
+        /// <summary>
+        /// Alerts of this kind can be viewed (see View).
+        /// </summary>
+        public virtual bool CanView => true;
+
         private ConnectionEngine privateEngine;
         public ConnectionEngine CurrentEngine
         {

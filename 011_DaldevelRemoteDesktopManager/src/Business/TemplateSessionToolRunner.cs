@@ -31,18 +31,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             // are worked out below instead.
             Kernel.TemplateService.ApplySpecificSettingsToTemplate(
                         sessionToolConnection, session, hostFromTemplate,
-                        applyIcon: true,
-                        applyColor: true,
+                        applyCustomImage: true,
                         applyName: true,
-                        applyDate: true,
                         applyGroup: true,
-                        applyUsernameOrCredentials: false,
-                        applyURLCredentials: true,
-                        applyTerminalSettings: false,
-                        applyVPNSettings: true,
-                        applyCustomerAndEnvironment: true,
-                        applyEvents: true,
-                        applyMacro: false
+                        applyUsername: false, applyDomain: false, applyPassword: false,
+                        applyVPN: true,
+                        applyInformation: true
                     );
 
             CredentialResolveParameters credentialResolveParameters = new CredentialResolveParameters

@@ -29,6 +29,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string SshAlgorithmKexList { get; set; }
         public string SshAlgorithmMacList { get; set; }
 
+        /// <summary>Which SSH algorithms the entry uses: the published defaults (Default) or its own lists above (Custom).</summary>
+        public TerminalAlgorithmSupportMode AlgorithmSupportMode { get; set; }
+
         /// <summary>The SFTP pane's settings: folders in a tree, hidden files, the folder it opens in (empty: the home folder).</summary>
         public bool ShowFilesInTreeView { get; set; }
 

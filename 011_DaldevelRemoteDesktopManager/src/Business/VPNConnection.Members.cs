@@ -14,6 +14,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string WaitVPNCustomMessage { get; set; } = string.Empty;
 
+        /// <summary>What the Tailscale opener adds after "up" (e.g. "--accept-routes").</summary>
+        [DefaultValue("")]
+        public string TailscaleAdditionalParameter { get; set; } = string.Empty;
+
         [DefaultValue("")]
         public string WaykBastionID { get; set; } = string.Empty;
 
@@ -47,6 +51,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string JumpPrivateVaultSearchString { get; set; } = string.Empty;
 
         public JumpType JumpType { get; set; }
+
+        /// <summary>Whether the jump host picker lists only the entries marked as jump hosts.</summary>
+        [DefaultValue(true)]
+        public bool JumpFilterIsJumpHost { get; set; } = true;
 
         [DefaultValue("")]
         public string SecureGatewayOpenedConnectionID { get; set; } = string.Empty;

@@ -51,6 +51,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>
+        /// The context a WebAuthentication signs in with: the identity service of the cloud server in use.
+        /// </summary>
+        public static Business.WebAuthentication.DaldevelAuthenticationContext CreateAuthenticationContext() => new Business.WebAuthentication.DaldevelAuthenticationContext { UseStaging = IsStaging };
+
+        /// <summary>
+        /// As CreateAuthenticationContext, for silent operations only: no sign-in window.
+        /// </summary>
+        public static Business.WebAuthentication.DaldevelAuthenticationContext CreateAuthenticationContextWindowless() => new Business.WebAuthentication.DaldevelAuthenticationContext { UseStaging = IsStaging, Windowless = true };
+
         public static RDMOWebApiClient CreateWebClient(ICloudDataSource dataSource, string userName) => new RDMOWebApiClient(dataSource) {InitialUserName = userName}; 
         
         private static RDMOLoginEntity loginInfo;

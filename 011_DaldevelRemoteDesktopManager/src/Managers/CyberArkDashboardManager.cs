@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         
         private static bool ShowSelectCredential(Connection[] credentials, out Connection credential)
         {
-            credential = UIService.ShowSelectCredentialsFromList(credentials, string.Empty, false);
+            credential = UIService.ShowSelectCredentialsFromList(credentials, string.Empty, false, false);
             return credentials != null;
         }
         
@@ -339,8 +339,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // Resolution targets the same repository destination as the other credential
                     // lookups in this class.
-                    if (!resolver.Execute(credentialConnection, destination: CredentialRepositoryDestination.EMEA,
-                        currentConnection: engine))
+                    if (!resolver.Execute(credentialConnection, null, destination: CredentialRepositoryDestination.EMEA,
+                        engine: engine))
                     {
                         return null;
                     }
@@ -879,8 +879,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var resolver = CredentialTypeManager.GetResolver(connection.Credentials);
             if (resolver != null)
             {
-                if (resolver.Execute(connection, destination: CredentialRepositoryDestination.EMEA,
-                        currentConnection: engine))
+                if (resolver.Execute(connection, null, destination: CredentialRepositoryDestination.EMEA,
+                        engine: engine))
                 {
                     return (resolver.UserName, resolver.Password);
                 }
@@ -942,8 +942,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var resolver = CredentialTypeManager.GetResolver(connection.Credentials);
             if (resolver != null)
             {
-                if (resolver.Execute(connection, destination: CredentialRepositoryDestination.EMEA,
-                        currentConnection: engine))
+                if (resolver.Execute(connection, null, destination: CredentialRepositoryDestination.EMEA,
+                        engine: engine))
                 {
                     return (resolver.UserName, resolver.Password);
                 }
@@ -1009,8 +1009,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return (null, null);
             }
 
-            if (!securIdresolver.Execute(securCredential, destination: CredentialRepositoryDestination.EMEA,
-                currentConnection: engine))
+            if (!securIdresolver.Execute(securCredential, null, destination: CredentialRepositoryDestination.EMEA,
+                engine: engine))
             {
                 return (null, null);
             }
@@ -1090,8 +1090,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return null;
             }
 
-            if (!securResolver.Execute(securCredential, destination: CredentialRepositoryDestination.EMEA,
-                currentConnection: engine))
+            if (!securResolver.Execute(securCredential, null, destination: CredentialRepositoryDestination.EMEA,
+                engine: engine))
             {
                 return null;
             }

@@ -1130,6 +1130,80 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Asks the vault to open a session of the account through the PSM: the answer is the RDP file's content that
+        /// connects through the PSM server. Any failure returns null (the vault's error message is logged).
+        /// </summary>
+        public static string PSMConnect(CyberArkContext context, string accountId, CyberArkPSMConnectParameters parameters)
+        {
+            var tryLogin = true;
+            while (true)
+            {
+                using (DebugStopwatchManager.Create("CyberArk - Api - PSMConnect"))
+                {
+                    try
+                    {
+                        LogManager.LogDebug("CyberArkManager.PSMConnect::Begin - Account:" + accountId, DebugLevel.Info);
+
+                        var url = context.GenerateApiUrl(ACCOUNTS, accountId, "PSMConnect");
+
+                        var webRequest = (HttpWebRequest)WebRequest.Create(url);
+                        SetRequestDefaultHeader(webRequest, context.Token);
+                        webRequest.Method = "POST";
+
+                        var bytes = System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(parameters));
+                        webRequest.ContentLength = bytes.Length;
+                        webRequest.ContentType = CONTENT_TYPE_JSON_UTF8;
+                        webRequest.CookieContainer = context.CookieContainer;
+                        using (var stream = webRequest.GetRequestStream())
+                        {
+                            stream.Write(bytes, 0, bytes.Length);
+                        }
+
+                        using (var response = (HttpWebResponse)webRequest.GetResponse())
+                        {
+                            if (!ValidateStatusCode(response.StatusCode, url))
+                                return null;
+
+                            using (var responseReader = new StreamReader(response.GetResponseStream()))
+                            {
+                                return responseReader.ReadToEnd();
+                            }
+                        }
+                    }
+                    catch (WebException webException) when (tryLogin && webException.IsHttpStatusCode(HttpStatusCode.Unauthorized))
+                    {
+                        tryLogin = false;
+                        if (Login(context) != null)
+                            continue;
+
+                        LogManager.LogDebugErrorWithoutErrorHandling(webException);
+                    }
+                    catch (WebException webException) when (webException.Response != null)
+                    {
+                        using (var responseReader = new StreamReader(webException.Response.GetResponseStream()))
+                        {
+                            var error = JsonConvert.DeserializeObject<CyberArkPSMConnectResponse>(responseReader.ReadToEnd());
+                            LogManager.LogDebug($"CyberArkManager.PSMConnect::{error?.ErrorCode} {error?.ErrorMessage}", DebugLevel.Info);
+                        }
+
+                        LogManager.LogDebugErrorWithoutErrorHandling(webException);
+                        return null;
+                    }
+                    catch (Exception excpt)
+                    {
+                        LogManager.LogDebugErrorWithoutErrorHandling(excpt);
+                        return null;
+                    }
+                    finally
+                    {
+                        LogManager.LogDebug("CyberArkManager.PSMConnect::End", DebugLevel.Info);
+                    }
+                    return null;
+                }
+            }
+        }
+
+        /// <summary>
         /// Asks which prerequisites a connection needs, such as a reason or ticket, optionally for
         /// one connection component. Any failure returns null.
         /// </summary>

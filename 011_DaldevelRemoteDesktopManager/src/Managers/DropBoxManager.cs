@@ -29,6 +29,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static string DropboxAccessToken { get; set; }
 
+        /// <summary>
+        /// Signs in to Dropbox: the UI service's waiting dialog runs the sign-in and closes once the token is handed
+        /// back (through DropboxAccessToken). Null when the dialog is cancelled or no token came back.
+        /// </summary>
+        public static string GetAccessToken()
+        {
+            DropboxAccessToken = null;
+            var result = Kernel.UIService.ShowWaitingForDropBox(new PKCEOAuthFlow(), true);
+            if (result == null || result.Result != System.Windows.Forms.DialogResult.OK)
+            {
+                return null;
+            }
+
+            return string.IsNullOrEmpty(DropboxAccessToken) ? null : DropboxAccessToken;
+        }
+
         /// <summary>Null for no token.</summary>
         public static DropboxClient GetDropBoxClient(string accessToken)
         {

@@ -23,6 +23,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         internal static string ExportToRDMString(Connection[] connections, ConnectionExportSettings connectionExportSettings, bool showWaitProgress = true) => Kernel.ImportExportService.ExportToRDMString(connections, connectionExportSettings, showWaitProgress);
 
+        /// <summary>
+        /// Tells the user how many entries the import added, to the user's vault or to the current one.
+        /// </summary>
+        internal static void ShowImportStatus(ImportResult importResult, ImportMode importMode)
+        {
+            if (importResult == null)
+                return;
+
+            var engine = EngineCurrencyManager.DataSourceEngine;
+            UIManager.ShowMessage(engine?.IsPrivate == true
+                ? string.Format(Properties.MsgResources.ImportedXEntriesToUserVault, importResult.AddCount)
+                : string.Format(Properties.MsgResources.ImportedXEntriesToVaultY, importResult.AddCount, engine?.Repository?.Name));
+        }
+
         internal static void ExportToRDMFile(string fileName,
             Connection[] connections,
             ConnectionExportSettings exportSettings)

@@ -61,6 +61,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The front end's name of the SDK's data key share channel (matched by name; the first
+        /// channel when the SDK names one this version doesn't know).
+        /// </summary>
+        public static KeeperDataKeyShareChannel ConvertDataKeyShareChannel(KeeperSecurity.Authentication.DataKeyShareChannel channel)
+        {
+            return Enum.IsDefined(typeof(KeeperDataKeyShareChannel), channel.ToString()) ? Enum.Parse<KeeperDataKeyShareChannel>(channel.ToString()) : default;
+        }
+
+        /// <summary>
+        /// The front end's name of the SDK's device approval channel (matched by name, as above).
+        /// </summary>
+        public static KeeperDeviceApprovalChannel ConvertDeviceApprovalChannel(KeeperSecurity.Authentication.DeviceApprovalChannel channel)
+        {
+            return Enum.IsDefined(typeof(KeeperDeviceApprovalChannel), channel.ToString()) ? Enum.Parse<KeeperDeviceApprovalChannel>(channel.ToString()) : default;
+        }
+
+        /// <summary>
         /// Clears the Keeper vault cache. This version keeps no vault between sign-ins (GetAccounts
         /// signs in and loads the vault each time), so there is nothing to remove.
         /// </summary>

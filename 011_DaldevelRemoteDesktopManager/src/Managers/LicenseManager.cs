@@ -43,6 +43,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return true;
         }
 
+        /// <summary>
+        /// The engine's user may view the licences, and the data source doesn't serve them through
+        /// its web UI. A null engine reads the data source engine.
+        /// </summary>
+        public static bool CanShowLicenses(ConnectionEngine engine)
+        {
+            engine ??= EngineCurrencyManager.DataSourceEngine;
+            return engine.Role.HasAccess(SecurityRoleDataSourceRight.RightToManageViewLicenses) &&
+                   DataSourceManager.IsWebUISupported(SecurityManagementOpenMode.TabLicenses) == false;
+        }
+
         public static bool DeleteLicense(BaseConnectionDataSource dataSource, DataSourceLicense license)
         {
             if (dataSource == null)

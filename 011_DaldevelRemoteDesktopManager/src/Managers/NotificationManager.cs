@@ -248,6 +248,20 @@ public static class NotificationManager
     }
 
     /// <summary>
+    /// Selects the notification's entry in the navigation pane; a notification without an entry
+    /// selects nothing.
+    /// </summary>
+    public static bool SelectInNavigationPane(NotificationInfo? notification)
+    {
+        if (notification?.Connection == null)
+        {
+            return false;
+        }
+
+        return ActionManager.SelectConnection(notification.Connection.ID.ToString());
+    }
+
+    /// <summary>
     /// Returns false for an unknown descriptor. The notification must not be null.
     /// </summary>
     public static bool View(NotificationInfo notification)

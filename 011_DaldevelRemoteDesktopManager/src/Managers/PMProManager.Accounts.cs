@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
@@ -16,6 +17,37 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static string GetAccountName(CredentialsConnection connection)
         {
             return GetAccounts(connection)?.FirstOrDefault(a => a.Key == connection.PMProAccountID).Value;
+        }
+
+        /// <summary>
+        /// The name of the entry's resource, as the server lists the resources the entry's token sees; null when
+        /// the server does not list it.
+        /// </summary>
+        public static string GetResourceName(CredentialsConnection connection)
+        {
+            return GetResources(connection)?.FirstOrDefault(r => r.Key == connection.PMProResourceID).Value;
+        }
+
+        /// <summary>
+        /// The resources the entry's token sees on the server, as resource ID and resource name; empty when the
+        /// server answers with anything but a success.
+        /// </summary>
+        public static KeyValuePair<string, string>[] GetResources(CredentialsConnection connection)
+        {
+            if (connection == null)
+                return null;
+            var client = new RestClient(StringUtils.AddPortToURL(connection.PMProWebUrl, connection.PMProPort));
+            var response = client.Execute(GetResourcesRequest(connection.PMProAuthToken));
+            if (!response.IsSuccessful || string.IsNullOrEmpty(response.Content))
+                return Array.Empty<KeyValuePair<string, string>>();
+
+            var operation = JObject.Parse(response.Content)["operation"];
+            if (!string.Equals((string)operation?["result"]?["status"], "Success", StringComparison.OrdinalIgnoreCase))
+                return Array.Empty<KeyValuePair<string, string>>();
+
+            return operation["Details"] is JArray resources
+                ? resources.Select(r => new KeyValuePair<string, string>((string)r["RESOURCE ID"], (string)r["RESOURCE NAME"])).ToArray()
+                : Array.Empty<KeyValuePair<string, string>>();
         }
 
         /// <summary>

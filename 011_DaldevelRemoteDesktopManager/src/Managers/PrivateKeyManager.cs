@@ -198,5 +198,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // when its connection type does not.
             return connection.ConnectionType == ConnectionType.PrivateKey && connection.Credentials.CredentialType == CredentialResolverConnectionType.File;
         }
+
+        /// <summary>
+        /// The key types an entry's key selector leaves out: credential repositories in the private
+        /// vault unless the data source allows them there, and the personal key when policy disables it.
+        /// </summary>
+        public static PrivateKeyType[] GetExludedKeyTypes(bool isPrivate)
+        {
+            var excluded = new System.Collections.Generic.List<PrivateKeyType>();
+
+            if (isPrivate && !ConnectionManager.DataSourceSettings.AllowCredentialRepositoryInPrivateVault)
+            {
+                excluded.Add(PrivateKeyType.Link);
+            }
+
+            if (PolicyManager.Policy.DisableMyPersonalPrivateKey)
+            {
+                excluded.Add(PrivateKeyType.MyDefault);
+            }
+
+            return excluded.ToArray();
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -14,6 +16,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             Kernel.UIService.ShowSelectReport(engine)?.Execute(false, engine);
         }
+
+        /// <summary>
+        /// One descriptor of each report the program holds (every concrete ReportDescriptor with a
+        /// public parameterless constructor), made anew on each access.
+        /// </summary>
+        internal static ReportDescriptor[] Reports => typeof(ReportDescriptor).Assembly.GetTypes()
+            .Where(t => t.IsSubclassOf(typeof(ReportDescriptor)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+            .Select(t => (ReportDescriptor)Activator.CreateInstance(t))
+            .ToArray();
 
         /// <summary>
         /// Each template property reads from the service on every access.

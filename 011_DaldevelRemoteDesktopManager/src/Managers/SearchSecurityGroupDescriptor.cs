@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // With inherited groups the names come as one ";"-joined string, so both branches are
             // matched by splitting on ";".
             var securityGroupName = data.IncludeInherited ? SecurityManager.GetSecurityGroupNames(connection, ";") :
-                SecurityManager.GetSecurityGroupName(connection.SecurityGroupString, GroupInfoManager.GetAllGroupInfos());
+                SecurityManager.GetSecurityGroupName(connection.SecurityGroup, GroupInfoManager.GetAllGroupInfos());
             var value = data.Value;
 
             // A connection with no resolved group never matches, even when the search value is
@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         protected string[] GetComboBoxContent()
         {
-            var groups = SecurityGroupManager.GetAllSecurityGroups();
+            var groups = GroupInfoManager.GetAllGroupInfos();
             if (groups == null || groups.Length < 1) { return new string[] { }; }
 
             // Names are sorted with the default culture-sensitive string order so the picker lists

@@ -17,6 +17,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static string GetTypeID(SessionToolConnectionType connectionType, string subType) => Kernel.SessionToolTypeService.GetTypeID(connectionType, subType);
 
         /// <summary>
+        /// A copy of the tool whose settings (its command line, script, ...) carry the target's values for their
+        /// variables.
+        /// </summary>
+        internal static Connection Prepare(Connection sessionTool, Connection connection)
+            => VariableManager.ApplyVariables(false, false, sessionTool, otherVariablesSource: connection);
+
+        /// <summary>
         /// Runs the tool through the runner of its type against the target (null when the type has no runner
         /// or its runner's custom parameters abort the run).
         /// </summary>

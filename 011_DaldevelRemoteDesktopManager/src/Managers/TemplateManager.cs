@@ -78,6 +78,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return TemplateService.CreateMyPrivilegedAccount(allowNull);
         }
 
+        internal static bool EditMyPersonalCredentials()
+        {
+            return TemplateService.EditMyPersonalCredentials(EngineCurrencyManager.CurrentUIEngine);
+        }
+
+        internal static bool EditMyPersonalPrivateKey()
+        {
+            return TemplateService.EditMyPersonalPrivateKey(EngineCurrencyManager.CurrentUIEngine);
+        }
+
+        internal static bool EditMyPrivilegedAccount(ConnectionEngine engine)
+        {
+            return TemplateService.EditMyPrivilegedAccount(engine);
+        }
+
         /// <summary>
         /// Always passes false as the second service argument.
         /// </summary>

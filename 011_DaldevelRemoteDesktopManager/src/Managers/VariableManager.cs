@@ -177,9 +177,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// The entry with the variables of its text fields and of its kind's settings expanded: a deep copy
         /// (same ID), or the entry itself with inPlace. Password fields are expanded only with includePassword.
+        /// The entry's own values fill its variables, or another entry's when given (a tool's from its target).
         /// </summary>
         public static Connection ApplyVariables(bool toClipboard, bool inPlace, Connection connection, int level = 0, bool includePassword = false,
-            bool replaceConnectionVariables = true, ConnectionEngine engine = null, ConnectionEngine sessionDataResolver = null)
+            bool replaceConnectionVariables = true, ConnectionEngine engine = null, ConnectionEngine sessionDataResolver = null, Connection otherVariablesSource = null)
         {
             if (connection == null)
             {
@@ -187,7 +188,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             var source = inPlace ? connection : connection.Clone(true, true);
-            var variablesSource = replaceConnectionVariables ? connection : null;
+            var variablesSource = otherVariablesSource ?? (replaceConnectionVariables ? connection : null);
             ApplyVariables(source, variablesSource, includePassword, engine ?? sessionDataResolver);
             foreach (var property in typeof(Connection).GetProperties())
             {

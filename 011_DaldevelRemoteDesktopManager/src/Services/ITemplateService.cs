@@ -53,6 +53,12 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         bool EditDefaultTypeTemplate(string defaultTemplateTypeId, string subTemplateId = null);
 
+        bool EditMyPersonalCredentials(ConnectionEngine engine);
+
+        bool EditMyPersonalPrivateKey(ConnectionEngine engine);
+
+        bool EditMyPrivilegedAccount(ConnectionEngine engine);
+
         /// <summary>
         /// includeTemplateGroupChildren also searches inside template groups.
         /// </summary>

@@ -431,6 +431,11 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         bool ShowPleasantPasswordServerMyAccountSettings(Connection connection, ConnectionEngine engine);
 
+        /// <summary>
+        /// The AuthAnvil Password Server credential's my account settings; null when cancelled.
+        /// </summary>
+        Business.CredentialResolverTypeDescriptors.Resolvers.AuthAnvilPasswordServerCredential ShowAuthAnvilPasswordServerMyAccountSettings(CredentialsConnection connection);
+
         PMProToken ShowPMProAccountEditor(PMProToken[] tokens, PMProToken currentToken, bool isNew, bool tokenOnly = false);
 
         ISharePasswordResult ShowPrivateKeyPassphrase(string privateKey, string host = null);

@@ -192,9 +192,9 @@ namespace Client
             // The descriptor may be null when nothing is selected. CanView and
             // CanSelectInNavigationPane check SelectedNotification first, and CanIgnore checks the
             // descriptor directly, so none of them dereferences a null.
-            NotificationInfoDescriptor notificationInfoDescriptor = ActionCenterManager.FindDescriptor(SelectedNotification);
+            NotificationInfoDescriptor notificationInfoDescriptor = NotificationManager.FindDescriptor(SelectedNotification);
 
-            CanEdit = ActionCenterManager.CanEdit(Engine, SelectedNotification) && !isMultiSelection;
+            CanEdit = NotificationManager.CanEdit(SelectedNotification, Engine) && !isMultiSelection;
             // Notifications that carry a license id are viewable only when the engine may show
             // licenses. Data-source notifications are never viewable from here.
             CanView = SelectedNotification != null && !isMultiSelection && notificationInfoDescriptor.CanView && (!SelectedNotification.IsDataSource) && (string.IsNullOrEmpty(SelectedNotification.LicenseID) || LicenseManager.CanShowLicenses(Engine));
@@ -222,9 +222,9 @@ namespace Client
             // is currently active.
             LoadEngine(EngineCurrencyManager.CurrentUIEngine);
 
-            ActionCenterManager.Refresh(this.Engine);
+            NotificationManager.Refresh(this.Engine);
 
-            foreach (NotificationInfo notification in ActionCenterManager.List)
+            foreach (NotificationInfo notification in NotificationManager.List)
             {
                 notificationItems.Add(new ActionCenterNotificationsModel(this.Engine, notification));
             }
@@ -270,7 +270,7 @@ namespace Client
                     return;
                 }
 
-                ActionCenterManager.SelectInNavigationPane(SelectedNotification);
+                NotificationManager.SelectInNavigationPane(SelectedNotification);
             }
             finally
             {
@@ -294,7 +294,7 @@ namespace Client
                     return;
                 }
 
-                ActionCenterManager.View(SelectedNotification);
+                NotificationManager.View(SelectedNotification);
             }
             finally
             {
@@ -339,7 +339,7 @@ namespace Client
 
             var currentEngine = EngineCurrencyManager.CurrentUIEngine;
 
-            ActionCenterManager.Edit(currentEngine, SelectedNotification);
+            NotificationManager.Edit(SelectedNotification, currentEngine);
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace Client
 
             // The manager is refreshed here and again inside RefreshData, which also rebuilds the
             // rows.
-            ActionCenterManager.Refresh(Engine);
+            NotificationManager.Refresh(Engine);
 
             this.RefreshData();
         }
@@ -394,7 +394,7 @@ namespace Client
 
             var currentEngine = EngineCurrencyManager.CurrentUIEngine;
 
-            ActionCenterManager.IgnoreNotification(currentEngine, SelectedNotification);
+            NotificationManager.IgnoreNotification(SelectedNotification, currentEngine);
         }
 
         [Action("mnuRefresh_Click:")]

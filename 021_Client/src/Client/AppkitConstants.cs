@@ -36,9 +36,24 @@ namespace Client
 		public const string NSValueTransformerBindingEnabled = "enabled";
 		public const string ContentArrayBindingName = "contentArray";
 		public const string ContentValuesBindingName = "contentValues";
+		public const string ContentBindingName = "content";
+		public const string SelectedObjectBindingName = "selectedObject";
+		public const string CocoaNSTextFieldValue = "value";
+		public const string CocoaNSHidden = "hidden";
+		public const string CocoaNSEnabled = "enabled";
 		public const string SelectedValueBindingName = "selectedValue";
 		public const string NSAlphaValue = "alphaValue";
 		public const string ContentObjects = "contentObjects";
+		public const string NSEditable = "editable";
+
+		// Bindings of the credential views (connection string, password field): the shown fields and their values.
+		public const string NSUsername = "username";
+		public const string NSPassword = "password";
+		public const string NSShowUsername = "showUsername";
+		public const string NSShowPassword = "showPassword";
+		public const string NSPasswordAvaility = "passwordAvaility";
+		public const string NSPasswordAlert = "passwordAlert";
+		public const string NSPasswordHide = "passwordHide";
 
 		// Key-path segments, the members' own names.
 		public const string Client_Context = "Context";

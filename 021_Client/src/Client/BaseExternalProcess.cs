@@ -28,7 +28,7 @@ namespace Client
 		private bool disconnecting = false;
 
 		private Foundation.NSConnection externalProcessConnection;
-		private ManagedTask externalProcess;
+		private Daldevel.RemoteConnections.Task externalProcess;
 
 		#endregion
 
@@ -85,14 +85,14 @@ namespace Client
             LogManager.LogDebug($"Launched IPC server at {this.ServerProxy.ProxyName}");
 
 			// Arguments are the service name, then this process's id.
-			this.externalProcess = new ManagedTask(ExecutablePath, new[] { this.ServerProxy.ProxyName,
+			this.externalProcess = new Daldevel.RemoteConnections.Task(ExecutablePath, new[] { this.ServerProxy.ProxyName,
 																	  NSProcessInfo.ProcessInfo.ProcessIdentifier.ToString() });
 			this.externalProcess.Exited += this.HandleExited;
 			this.externalProcess.OutputDataReceived += this.HandleOutputDataReceived;
 
 			try
 			{
-				this.externalProcess.Start();
+				this.externalProcess.Start(false);
 			}
 			catch (Exception e)
 			{
@@ -204,7 +204,7 @@ namespace Client
             }
 		}
 
-		private void HandleOutputDataReceived(object sender, string data)
+		private void HandleOutputDataReceived(object sender, string data, bool isError)
 		{
 			LogManager.LogDebug(string.Format("External process: {0}", data));
 		}

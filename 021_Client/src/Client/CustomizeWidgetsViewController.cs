@@ -210,7 +210,7 @@ namespace Client
 		        
 		        // IsVisible is true only when the default is Visible; any other default counts as
 		        // hidden.
-		        info.IsVisible = DashboardWidgetManager.GetDefaultWidgetDefaultVisibility(info.ID.ToString()) == DashboardWidgetVisibility.Visible;
+		        info.Visibility = DashboardWidgetManager.GetDefaultWidgetDefaultVisibility(info.ID.ToString()) == DashboardWidgetVisibility.Visible ? DashboardWidgetVisibility.Visible : DashboardWidgetVisibility.Never;
 		        
 		        widgets.Add(info);
 	        }
@@ -267,6 +267,21 @@ namespace Client
         private void ShowAll(object sender, EventArgs e)
         {
 	        this.SetAllVisibility(true);
+        }
+
+        /// <summary>
+        /// Shows (Visible) or hides (Never) every widget of the list, then rebinds the rows so the
+        /// table shows the new values.
+        /// </summary>
+        private void SetAllVisibility(bool visible)
+        {
+	        foreach (var widget in widgets)
+	        {
+		        widget.Visibility = visible ? DashboardWidgetVisibility.Visible : DashboardWidgetVisibility.Never;
+	        }
+
+	        this.widgetModels = widgets.Select(widget => new WidgetTableModel(widget)).ToArray();
+	        acWidgets.Content = NSArray.FromNSObjects(this.widgetModels);
         }
         
         #endregion

@@ -1,5 +1,6 @@
 using AppKit;
 using CoreGraphics;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;

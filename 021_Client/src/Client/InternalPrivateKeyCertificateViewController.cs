@@ -301,7 +301,7 @@ namespace Client
                 return;
             }
 
-            var frm = new ViewPrivateKeyViewController(this.Engine, str?.ToString());
+            var frm = new ViewPrivateKeyViewController(str?.ToString());
 
             try
             {

@@ -195,7 +195,7 @@ namespace Client
 
         private void butAddClick(object sender, EventArgs args)
         {
-            DaldevelSendManager.ShowDialog(Engine);
+            DaldevelSendManager.ShowDialog(string.Empty);
         }
 
         private void butDelete_Click(object sender, EventArgs args)
@@ -429,7 +429,7 @@ namespace Client
             {
                 get
                 {
-                    return DataSourceMessage.ID;
+                    return DataSourceMessage.ID.GetValueOrDefault();
                 }
             }
 

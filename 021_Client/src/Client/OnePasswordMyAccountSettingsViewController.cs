@@ -1,11 +1,8 @@
 using System;
 using AppKit;
-using Colors = Daldevel.MacOS.Colors;
-using Constants = Daldevel.MacOS.Constants;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Core.File;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Models;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -189,8 +186,8 @@ namespace Client
 			loginMethodCell.NativeButton.Bind("content", this, "self.availableLoginMethods", null);
 			loginMethodCell.NativeButton.Bind("contentValues", this, "self.availableLoginMethods.text", null);
 			loginMethodCell.NativeButton.Bind("selectedObject", this, "self.selectedLoginMethod", null);
-			box.CreateStandardRow(new UIGrid.UICell[] {
-				new UIGrid.UILabelCell(UIResources.lblLoginMethod, LABEL_WIDTH, true),
+			box.CreateStandardRow(new UICell[] {
+				new UILabelCell(UIResources.lblLoginMethod, LABEL_WIDTH, true),
 				loginMethodCell
 			});
 			#endregion
@@ -201,8 +198,8 @@ namespace Client
 			// ContinuouslyUpdatesValue pushes every keystroke into the property. A save therefore
 			// sees the latest text even while the field still has focus.
 			usernameCell.NativeTextField.Bind("value", this, "username", bindingOptions);
-			rowEmail = box.CreateStandardRow(new UIGrid.UICell[] {
-				new UIGrid.UILabelCell(UIResources.lblEmail, LABEL_WIDTH, true),
+			rowEmail = box.CreateStandardRow(new UICell[] {
+				new UILabelCell(UIResources.lblEmail, LABEL_WIDTH, true),
 				usernameCell
 			});
 			#endregion
@@ -213,8 +210,8 @@ namespace Client
 			secretCell.NativePasswordView.TextField.Bind("value", this, "secretKey", bindingOptions);
 			secretCell.NativePasswordView.ShowOptionButton = false;
 			secretCell.NativePasswordView.ShowToggleButton = true;
-			rowSecretKey = box.CreateStandardRow(new UIGrid.UICell[] {
-				new UIGrid.UILabelCell(UIResources.lblSecretKey, LABEL_WIDTH, true),
+			rowSecretKey = box.CreateStandardRow(new UICell[] {
+				new UILabelCell(UIResources.lblSecretKey, LABEL_WIDTH, true),
 				secretCell
 			});
 			#endregion
@@ -230,8 +227,8 @@ namespace Client
 			});
 			passwordCell.NativePasswordView.ShowOptionButton = false;
 			passwordCell.NativePasswordView.ShowToggleButton = true;
-			rowPassword = box.CreateStandardRow(new UIGrid.UICell[] {
-				new UIGrid.UILabelCell(UIResources.lblPassword, LABEL_WIDTH, true),
+			rowPassword = box.CreateStandardRow(new UICell[] {
+				new UILabelCell(UIResources.lblPassword, LABEL_WIDTH, true),
 				passwordCell
 			});
 			#endregion
@@ -255,8 +252,8 @@ namespace Client
 			tokenCell.NativePasswordView.TextField.Bind("value", this, "connectionToken", bindingOptions);
 			tokenCell.NativePasswordView.ShowOptionButton = false;
 			tokenCell.NativePasswordView.ShowToggleButton = true;
-			rowConnectionToken = box.CreateStandardRow(new UIGrid.UICell[] {
-				new UIGrid.UILabelCell(UIResources.lblToken, LABEL_WIDTH, true),
+			rowConnectionToken = box.CreateStandardRow(new UICell[] {
+				new UILabelCell(UIResources.lblToken, LABEL_WIDTH, true),
 				tokenCell
 			});
 			#endregion

@@ -7,7 +7,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Cloud.ApiWrapper.EntityModel;
 using Daldevel.RemoteDesktopManager.Business.TreeModel;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Kernel.Common.Properties.FilterModel;
+using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
@@ -436,7 +436,7 @@ namespace Client
                 if (rootConnection == null)
                 {
                     rootConnection = new Connection();
-                    rootConnection.ConnectionType = ConnectionType.PAMFolder;
+                    rootConnection.ConnectionType = ConnectionType.PAM;
                     rootConnection.PAM.PamType = PamConnectionType.PAMRoot;
                 }
 

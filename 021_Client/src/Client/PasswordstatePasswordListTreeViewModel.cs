@@ -39,7 +39,7 @@ namespace Client
                 if (_imageList == null)
                 {
                     _imageList = new ImageList();
-                    _imageList.Images.Add(ImageUtilsService.GetImageFromBytes(Convert.FromBase64String(ImageManager.DashboardCredentialsyncPasswordstateSampleListTree)));
+                    _imageList.Images.Add(Daldevel.RemoteDesktopManager.Kernel.ImageUtilsService.GetImageFromBytes(Convert.FromBase64String(ImageManager.DashboardCredentialsyncPasswordstateSampleListTree)));
                     
                     // The empty name marks the default entry image, which has no file.
                     _imageFileNames.Add(string.Empty);
@@ -47,7 +47,7 @@ namespace Client
                     _imageList.Images.Add(ImageResources.CredentialPasswordstateSmall);
                     _imageFileNames.Add("PasswordstateEntry.rdmi");
                     
-                    _imageList.Images.Add(ImageUtilsService.GetImageFromBytes(Convert.FromBase64String(ImageManager.VaultOpen16)));
+                    _imageList.Images.Add(Daldevel.RemoteDesktopManager.Kernel.ImageUtilsService.GetImageFromBytes(Convert.FromBase64String(ImageManager.VaultOpen16)));
                     _imageFileNames.Add("Folder.VaultOpen16.rdmi");
                 }
 
@@ -122,7 +122,7 @@ namespace Client
 
         /// <summary>
         /// Returns the first child whose Name matches, or whose tag is an RDMPasswordList with that
-        /// ListName. This means an existing list row can serve as a group. Otherwise a new untagged
+        /// Name. This means an existing list row can serve as a group. Otherwise a new untagged
         /// group node is appended. A null parent yields null.
         /// </summary>
         private static ITreeListNode FindTreeListChildrenNode(ITreeListNode parentTreeNode, string treeNodeName, int groupImageIndex)
@@ -145,7 +145,7 @@ namespace Client
                             continue;
                         }
 
-                        if (rdmPasswordList.ListName != treeNodeName)
+                        if (rdmPasswordList.Name != treeNodeName)
                         {
                             continue;
                         }
@@ -164,14 +164,14 @@ namespace Client
         private void AddItemToTreeList(RDMPasswordList item)
         {
             var parent = _treeView.Nodes[0];
-            var pathList = item.Path;
+            var pathList = item.TreePath;
             if (!string.IsNullOrEmpty(pathList))
             {
                 parent = FindTreeNodeGroup(_treeView.Nodes[0], pathList, 2);
             }
 
             // Rows read "name (id)", e.g. "Servers (12)".
-            var rowItem = parent.Nodes.AppendNode(new[] { string.Format(NAME_FORMAT, item.ListName, item.PasswordListID) });
+            var rowItem = parent.Nodes.AppendNode(new[] { string.Format(NAME_FORMAT, item.Name, item.PasswordListID) });
             rowItem.Tag = item;
             rowItem.ImageIndex = 0;
             if (string.IsNullOrEmpty(item.ImageFileName) == false)
@@ -182,7 +182,7 @@ namespace Client
                 var idx = _imageFileNames.IndexOf(item.ImageFileName);
                 if (idx == -1)
                 {
-                    ImageList.Images.Add(ImageUtilsService.GetImageFromBytes(Convert.FromBase64String(item.CustomImage)));
+                    ImageList.Images.Add(Daldevel.RemoteDesktopManager.Kernel.ImageUtilsService.GetImageFromBytes(Convert.FromBase64String(item.CustomImage)));
                     _imageFileNames.Add(item.ImageFileName);
                 }
 

@@ -158,7 +158,7 @@ namespace Client
         private void ManageTemplatesClick(object sender, EventArgs e)
         {
             ConnectionHandbookTemplatesViewController vc = new Daldevel.RemoteDesktopManager.ConnectionHandbookTemplatesViewController
-                (this.Engine, this.ConnectionModel.Connection.Root.HandbookTemplates);
+                (this.ConnectionModel.Connection.Root.HandbookTemplates);
 
             var result = Daldevel.RemoteDesktopManager.DialogHelper.RunSheetForController(vc, true);
 
@@ -197,7 +197,7 @@ namespace Client
                 stylesheetString = this.handbookStyleSheet.Data;
             }
 
-            StyleSheetEditorViewController vc = new Daldevel.RemoteDesktopManager.StyleSheetEditorViewController(this.Engine, stylesheetString);
+            StyleSheetEditorViewController vc = new Daldevel.RemoteDesktopManager.StyleSheetEditorViewController(stylesheetString);
 
             var result = Daldevel.RemoteDesktopManager.DialogHelper.RunSheetForController(vc, true);
 

@@ -155,6 +155,17 @@ namespace Client
         }
 
         /// <summary>
+        /// Clears the on-screen values the way ClearSettings clears the stored ones.
+        /// </summary>
+        protected override void ClearFields()
+        {
+            Username = string.Empty;
+            Password = string.Empty;
+            selectedFilterMode = TicketingServiceFilterModes.Default;
+            AssignedToMe = true;
+        }
+
+        /// <summary>
         /// Clearing turns assigned-to-me on, not off, and resets the filter to Default.
         /// </summary>
         protected override void ClearSettings(DataSourceUserSettings userSettings)

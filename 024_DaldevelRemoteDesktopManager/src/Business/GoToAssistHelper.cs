@@ -19,6 +19,15 @@ namespace Daldevel.RemoteDesktopManager.Business
             return new List<GoToAssistCompany>();
         }
 
+        /// <summary>
+        /// The access token for the account (or from the stored refresh token); the service can't be reached
+        /// from here, so there is none.
+        /// </summary>
+        public static string GenerateAccessToken(string email, string password, string refreshToken, Guid connectionId)
+        {
+            return null;
+        }
+
         public static void StartSession(string email, string password, string companyId, GoToAssistOpenSessionModes openSessionMode, string refreshToken, Guid connectionId)
         {
         }

@@ -14,7 +14,7 @@ namespace Client {
 	internal abstract class SandboxedFreeRDPViewIpcClient : NSObject {
 		private bool isProxyRunning;
 		private bool isProxyStopping;
-		private ManagedTask proxyTask;
+		private Daldevel.RemoteConnections.Task proxyTask;
 		private NSConnection connection;
 		private readonly TimeSpan timeout = TimeSpan.FromSeconds (5);
 		private readonly AutoResetEvent connectionSuccessAutoResetEvent = new AutoResetEvent (false);
@@ -56,11 +56,11 @@ namespace Client {
 			connection.RequestTimeout = Server.Timeout.TotalSeconds;
 			LogManager.LogDebug (string.Format ("Server connection created (Name) = {0})", Server.ProxyName));
 
-			proxyTask = new ManagedTask (Filename, new string[] { Server.ProxyName, NSProcessInfo.ProcessInfo.ProcessIdentifier.ToString () });
+			proxyTask = new Daldevel.RemoteConnections.Task (Filename, new string[] { Server.ProxyName, NSProcessInfo.ProcessInfo.ProcessIdentifier.ToString () });
 			proxyTask.Exited += ProxyTask_Exited;
 			proxyTask.OutputDataReceived += ProxyTask_OutputDataReceived;
 			try {
-				proxyTask.Start ();
+				proxyTask.Start (false);
 			}
 			catch (Exception ex) {
 				LogManager.LogError (ex);
@@ -145,7 +145,7 @@ namespace Client {
 			}
 		}
 
-		private void ProxyTask_OutputDataReceived (object sender, string data) {
+		private void ProxyTask_OutputDataReceived (object sender, string data, bool isError) {
 			LogManager.LogDebug (string.Format ("Sandboxed process: {0}", data));
 		}
 	}

@@ -188,16 +188,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (files == null || files.Length == 0)
                     return;
 
-                var res = currentConnection.Document.DocumentLocalFile.UpdateWithFile(files[0]);
+                // A linked document points at the picked file; a stored one takes its content.
+                var res = SecurityManager.CanEdit(currentConnection);
                 if (res.Result == true)
                 {
-                    res = ConnectionManager.SaveConnection(currentConnection, null);
-                    if (res.Result == true)
-                        MessageBoxUtils.Show(MsgResources.DocumentUpdated);
+                    if (currentConnection.Document.DocumentDataMode is DocumentDataMode.Link or DocumentDataMode.File)
+                        currentConnection.Document.Filename = files[0];
+                    else
+                        currentConnection.Document.Data = System.IO.File.ReadAllBytes(files[0]);
+
+                    ConnectionManager.SaveConnection(ConnectionManager.DataSource, currentConnection);
+                    MessageBoxUtils.Show(MsgResources.DocumentUpdated);
                 }
 
-                // res holds whichever step failed, either the file update or the save, so the
-                // error shown matches that step.
+                // An entry the user may not edit shows why.
                 if (res.Result == false)
                     MessageBoxUtils.Show(res);
 

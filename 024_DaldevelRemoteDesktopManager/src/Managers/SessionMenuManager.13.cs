@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         private void SetControlLabels(Business.Connection[] currentConnections, Business.ConnectionControlStates states)
         {
-            MnuPlayList.Visible = (OpenedPlayListsManager.OpenedPlayListsCount > 0);
+            MnuPlayList.Visible = VisiblePlayListOption();
             MnuCreatePlayList.Visible = true;
             MnuAddToPlayList.Visible = true;
 

@@ -169,8 +169,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     {
                         foreach (var item in controller.SelectedImportItems)
                         {
-                            // Cancel is checked between items. Items already added stay, and the
-                            // data source save below still runs.
+                            // Cancel is checked between items. Items already added stay.
                             if (waitProgress.Cancel)
                             {
                                 break;
@@ -178,28 +177,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                             waitProgress.Message = MsgResources.Importing + " " + ++count + "/" + max;
 
-                            var connection = (Connection)item.Object;
-                            var path = Models.ModelManager.GetGroup(connection);
-                            // Already-loaded connections get their extras and are added as they
-                            // are; the others go through AddConnectionAndExtras.
-                            if (connection.IsLoaded)
-                            {
-                                ConnectionManager.AddExtras(connection);
-                                ConnectionManager.DataSource.AddConnection(path, connection);
-                            }
-                            else
-                            {
-                                ConnectionManager.AddConnectionAndExtras(path, connection);
-                            }
-
-                            // Each item is initialized and saved on its own, without a history
-                            // entry.
-                            connection.InitConnection(true);
-                            connection.Save(saveHistory: false);
+                            var connection = (Connection)item.Tag;
+                            var path = connection.Group;
+                            // Each item is added and saved on its own.
+                            ConnectionManager.AddConnection(ConnectionManager.DataSource, connection);
 
                             ConnectionManager.ConnectionSource.RefreshGroupNodeConnections(path);
                             ConnectionManager.ConnectionSource.SelectConnection(connection);
-                            ConnectionManager.ConnectionSource.CurrentConnection = connection;
                         }
                     }
                     catch (Exception ex)
@@ -207,10 +191,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         returnValue = false;
                         LogManager.LogError(ex);
                     }
-
-                    // Runs after the try/catch, so the data source is saved after a full run, a
-                    // cancel or an error.
-                    ConnectionManager.DataSource.Save();
                 }, null);
             }
 
@@ -295,7 +275,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					{
 						if (extension.ToLower().Contains(".rtsz"))
 						{
-							connections.AddRange(RoyalTSV2Importer.Import(filename));
+							connections.AddRange(RoyalTSV3Importer.Import(filename));
 							continue;
 						}
 					}

@@ -213,23 +213,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 if (currentConnection.ConnectionType == ConnectionType.RDPConfigured)
                 {
-                    if (currentConnection.Data.CloneSupported)
+                    // The copy has new IDs.
+                    Connection clone = currentConnection.Clone(false, true);
+
+                    if (clone.Group != null)
                     {
-                        Connection clone = (Connection)currentConnection.Clone();
-
-                        if (clone.Group != null)
-                        {
-                            clone.Group = null;
-                        }
-
-                        clone.GenerateNewInheritedIDs();
-
-                        ImportExportManager.ExportToRDPFile(clone, path, OpenConnectionMode.Default);
+                        clone.Group = null;
                     }
-                    else
-                    {
-                        DialogHelper.ShowError(UIResources.ErrorAddDataSourceNotSupported);
-                    }
+
+                    ImportExportManager.ExportToRDPFile(clone, path, OpenConnectionMode.Default);
                 }
                 else
                 {
@@ -273,10 +265,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             DialogHelper.ShowOpenDirectoryPanel(false, true, sources =>
             {
+                // The chosen folder's saved servers are RDP files.
                 if (sources != null && sources.Length > 0)
-                    ActionManager.ImportAsync(sources[0], importedDataSource =>
-                {
-                });
+                    SelectImportSessionList(null, Directory.GetFiles(sources[0], "*.rdp").Select(f => ImportExportManager.BuildRDPConnection(File.ReadAllText(f), true)).ToArray());
             });
         }
 #if __MAC__

@@ -33,11 +33,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					{
 					    foreach(var file in fileNames )
 					    {
-					        // Each file is imported on its own; a failure is logged and shown, and
-					        // the loop continues with the remaining files.
-					        if(!Ide.FileManager.ImportVisionFile(ConnectionManager.DataSource, file))
+					        // Each file is imported on its own (a CSV export or a session list); a
+					        // failure is logged and shown, and the loop continues with the remaining files.
+					        try
 					        {
-					            DialogHelper.ShowError(DumpFileService.SaveException(new Exception($"File {file} has not been processed"), "General_ImportSettingsError"));
+					            SelectImportSessionList(null, file.EndsWith(".csv", StringComparison.OrdinalIgnoreCase) ? Business.Importers.VisionAppCsvImporter.Import(file) : Business.Importers.VisionAppRdeImporter.Import(file));
+					        }
+					        catch (Exception exception)
+					        {
+					            LogManager.LogError(exception);
+					            DialogHelper.ShowError(MsgResources.UnableToLoadTheSessionFromFile + file);
 					        }
 					    }
 					}

@@ -34,6 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string NibXenServerVirtualMachines => nameof(NibXenServerVirtualMachines);
         public static string UIHostInformationInformation => nameof(UIHostInformationInformation);
         public static string UseCurrentUserName => nameof(UseCurrentUserName);
+        public static string SelectSessionTemplateToEdit => nameof(SelectSessionTemplateToEdit);
 
         /// <summary>
         /// The session recording settings page's nib.

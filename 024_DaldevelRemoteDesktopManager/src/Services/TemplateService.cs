@@ -199,6 +199,19 @@ namespace Daldevel.RemoteDesktopManager.Mac
             return true;
         }
 
+        /// <summary>
+        /// Opens the user's own entry (or a new one) in the entry editor, in the mode that entry needs, and stores it
+        /// in the user's local folder of the engine's data source on OK.
+        /// </summary>
+        public bool EditMyPersonalCredentials(ConnectionEngine engine)
+            => EditMyEntry(CreateMyPersonalCredentials(), ConnectionGuid.CredMyPersonalCredential, engine, new ConnectionEditorParameters { IsMyDefaultCredentialsMode = true });
+
+        public bool EditMyPersonalPrivateKey(ConnectionEngine engine)
+            => EditMyEntry(CreateMyPersonalPrivateKey(), MyPersonalPrivateKeyID, engine, new ConnectionEditorParameters { IsMyDefaultPrivateKeyMode = true });
+
+        public bool EditMyPrivilegedAccount(ConnectionEngine engine)
+            => EditMyEntry(CreateMyPrivilegedAccount(), ConnectionGuid.CredMyPrivilegedAccount, engine, new ConnectionEditorParameters { IsMyPrivilegedCredentialsMode = true });
+
         public Connection FindTemplate(string id, bool includeTemplateGroupChildren = false)
         {
             if (string.IsNullOrEmpty(id))
@@ -476,6 +489,19 @@ namespace Daldevel.RemoteDesktopManager.Mac
             }
 
             return template;
+        }
+
+        private static bool EditMyEntry(Connection entry, string id, ConnectionEngine engine, ConnectionEditorParameters parameters)
+        {
+            parameters.Connection = entry;
+            parameters.ConnectionEditMode = ConnectionEditMode.Normal;
+            if (!Kernel.UIService.ShowConnectionEditor(parameters).Edited)
+            {
+                return false;
+            }
+
+            SaveTemplateFile(MyEntryFileName(id, engine), entry);
+            return true;
         }
 
         private static Connection MyEntry(string id, bool allowNull, CredentialResolverConnectionType credentialType, string name)

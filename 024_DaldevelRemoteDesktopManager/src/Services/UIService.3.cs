@@ -217,35 +217,6 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ShowFeatureNotSupported(message, false);
         }
 
-        public bool ShowFreeRegistration()
-        {
-            var controller = new RegistrationFreeOptionsViewController();
-            try
-            {
-                if (DialogHelper.RunSheetForController(controller) == DialogResult.OK)
-                {
-                    return true;
-                }
-                else
-                {
-                    // A non-OK result can also ask the whole application to exit, depending on the
-                    // controller's ShouldClose flag.
-                    if (controller.ShouldClose)
-                    {
-                        ApplicationManager.Exit();
-                    }
-
-                    return false;
-                }
-            }
-            finally
-            {
-                // Release runs in the finally block, so the controller is released on every path,
-                // including after Exit has been requested.
-                controller.Release();
-            }
-        }
-
         public void ShowFreeUpgradePeriodOver()
         {
             var controller = new FreeUpgradePeriodOverMessageViewController();

@@ -25,18 +25,6 @@ namespace Daldevel.RemoteDesktopManager.Services
 {
     public partial class UIService : IUIService, IService
     {
-        public CyberArkAccountV10 ShowSelectCyberArkAccount(CyberArkSafe[] safes, string url, string virtualAppName, string token)
-        {
-            using (var frm = new SelectCyberArkAccountViewController(safes, url, virtualAppName, token))
-            {
-                // Any result other than OK counts as a cancel and yields null. The using block
-                // disposes the controller on both paths.
-                if (frm.ShowDialog() != DialogResult.OK)
-                    return null;
-                return frm.SelectedAccount;
-            }
-        }
-
         public Connection ShowSelectEntry(Connection[] connections, bool disableLoadSubConnectionInTreeView = false)
         {
             var frm = new SelectEntryViewController();
@@ -280,17 +268,6 @@ namespace Daldevel.RemoteDesktopManager.Services
             return new RoboFormEntrySelection() { Canceled = true };
         }
 
-        public ScreenConnectConnection ShowSelectScreenConnectSession(ScreenConnectServer screenConnectServer, System.Collections.Generic.IEnumerable<ScreenConnectSession> sessions)
-        {
-            var frm = new SelectScreenConnectSessionViewController(screenConnectServer, sessions);
-            // Only an explicit Cancel returns null; any other result returns the controller's
-            // current connection.
-            if (frm.RunSheetForController() == DialogResult.Cancel)
-                return null;
-            else
-                return frm.CurrentConnection;
-        }
-
         public int ShowSelectScreenDisplay(DataTable dataTable)
         {
             ColumnBinding[] bindings = new ColumnBinding[]
@@ -312,22 +289,6 @@ namespace Daldevel.RemoteDesktopManager.Services
             // zero-based, so a row showing "2" returns 1. A value that is not numeric makes
             // Convert.ToInt32 throw.
             return Convert.ToInt32(row[LBLDisplayIndex].ToString()) - 1;
-        }
-
-        public SecretServerEntry ShowSelectSecretServerEntry(CredentialsConnection credential, SecretServerReader reader)
-        {
-            // A supplied reader is reused; otherwise a new one is built from the credential. When
-            // the proxy is not connected, null is returned and no sheet is shown.
-            var secretReader = reader == null ? new SecretServerReader(credential) : reader;
-            if (!secretReader.Proxy.IsConnected)
-                return null;
-
-            var frm = new SelectSecretServerEntryViewController(credential, secretReader);
-            // Cancel and OK without a selected secret both return null.
-            if (frm.RunSheetForController() != DialogResult.OK || frm.SelectedSecretServerEntry == null)
-                return null;
-
-            return frm.SelectedSecretServerEntry;
         }
 
         public ISelectStickyPasswordEntryResult ShowSelectStickyPasswordEntry(string username, string password,

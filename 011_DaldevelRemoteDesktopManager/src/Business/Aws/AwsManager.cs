@@ -552,6 +552,25 @@ namespace Daldevel.RemoteDesktopManager.Business.Aws
             }
         }
 
+        /// <summary>
+        /// The record sets of every hosted zone of the account; null with the error when a call fails.
+        /// </summary>
+        public static List<ResourceRecordSet> GetResourceRecordSets(AwsManager.AwsApiCallInfo awsApiCallInfo, out AwsManager.AwsErrorInfo awsErrorInfo)
+        {
+            List<HostedZone> hostedZones = AwsManager.GetHostedZones(awsApiCallInfo, out awsErrorInfo);
+            if (hostedZones == null)
+                return (List<ResourceRecordSet>)null;
+            List<ResourceRecordSet> resourceRecordSetList = new List<ResourceRecordSet>();
+            foreach (HostedZone hostedZone in hostedZones)
+            {
+                List<ResourceRecordSet> zoneRecordSets = AwsManager.GetResourceRecordSets(awsApiCallInfo, hostedZone.Id, out awsErrorInfo);
+                if (zoneRecordSets == null)
+                    return (List<ResourceRecordSet>)null;
+                resourceRecordSetList.AddRange((IEnumerable<ResourceRecordSet>)zoneRecordSets);
+            }
+            return resourceRecordSetList;
+        }
+
         public static List<ResourceRecordSet> GetResourceRecordSets(AwsManager.AwsApiCallInfo awsApiCallInfo, string hostedZoneId, out AwsManager.AwsErrorInfo awsErrorInfo)
         {
             awsErrorInfo = (AwsManager.AwsErrorInfo)null;

@@ -411,8 +411,26 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return null;
             }
 
-            return CompressionUtils.DecompressBase64AsString(Managers.EncryptionManager.DecryptBasic(items.Aggregate((p, n) => p + n), KEY));
+            return CompressionUtils.DecompressBase64AsString(Managers.EncryptionManager.DecryptBasic(items.Aggregate((p, n) => p + n), KEY), CompressionUtilsMode.DotNetGZipStream);
         }
+
+        /// <summary>
+        /// The reverse of MergeDecryptDecompress: the settings compressed, encrypted with KEY and cut into pieces of at most
+        /// DataPartLength characters, one for each "DataN" property of the account.
+        /// </summary>
+        private static string[] CompressEncryptSplit(string value)
+        {
+            var data = Managers.EncryptionManager.EncryptBasic(CompressionUtils.CompressStringBase64(value, CompressionUtilsMode.DotNetGZipStream), KEY);
+            var parts = new List<string>();
+            for (var i = 0; i < data.Length; i += DataPartLength)
+            {
+                parts.Add(data.Substring(i, Math.Min(DataPartLength, data.Length - i)));
+            }
+
+            return parts.ToArray();
+        }
+
+        private const int DataPartLength = 1000;
 
         private static void MergeElements(XElement target, XElement source)
         {

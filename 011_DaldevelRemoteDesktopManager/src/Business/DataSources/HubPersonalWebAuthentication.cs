@@ -39,7 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// </summary>
         public virtual HubPersonalUserSettings GetHubPersonalUserSettings(WebAuthentication.WebAuthentication webAuth)
         {
-            WebAuthentication.Endpoints endpoints = webAuth.GetEndpoints();
+            LucidAuthentication.Endpoints endpoints = webAuth.GetEndpoints();
             using (HttpClient client = new HttpClient(new HubPersonalClientDelegate(this) { }))
             {
                 try
@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             bool forcePrompt = false;            
             // Settings are fetched only when a refresh token exists. Missing or null settings
             // leave forcePrompt false.
-            if (!string.IsNullOrEmpty(this.dataSource.WebAuthentication.RefreshToken))
+            if (!string.IsNullOrEmpty(this.RefreshToken))
             {
                 HubPersonalUserSettings settings = GetHubPersonalUserSettings(webAuth);
                 forcePrompt = settings?.ForcePrompt ?? false;

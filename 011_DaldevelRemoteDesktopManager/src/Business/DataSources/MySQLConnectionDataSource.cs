@@ -28,6 +28,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return true;
         }
 
+        /// <summary>
+        /// The MySQL server's host name (the data source information page shows it).
+        /// </summary>
+        public string Host { get; set; }
+
         public DataTable GetDatabasesWithRemovedSystemDatabases(string connectionString)
         {
             return null;

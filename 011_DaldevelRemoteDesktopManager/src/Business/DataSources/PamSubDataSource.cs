@@ -27,6 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public virtual bool IsJitElevationSupported { get; } = false;
         public virtual bool IsPamDashboardSupported { get; } = false;
         public virtual bool IsPamVaultSupported { get; } = false;
+        public virtual bool IsProviderLinkedCredentialSupported { get; } = false;
         public virtual bool IsRootSupported { get; } = false;
         public virtual bool IsTicketingSupported { get; } = false;
         public virtual bool PamEnabled { get; } = false;

@@ -216,6 +216,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return ExecuteActionData(() => WebClient.GetDataSourceSettings(false));
         }
 
+        /// <summary>
+        /// Whether the server requires two-factor checks to come from an allowed public address.
+        /// </summary>
+        public bool GetForcePublicIPValidation()
+        {
+            using var _ = DebugStopwatchManager.Create(nameof(GetForcePublicIPValidation), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);
+            return ExecuteActionData(() => WebClient.GetForcePublicIPValidation());
+        }
+
         public Gateway[] GetDaldevelGateways()
         {
             using var _ = DebugStopwatchManager.Create(nameof(GetDaldevelGateways), true, ProfilerLevel.DatasourceGet, prefix: DEBUG_PREFIX);

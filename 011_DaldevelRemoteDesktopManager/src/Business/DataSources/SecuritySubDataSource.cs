@@ -60,6 +60,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 		public virtual bool IsCreateDatabaseLoginSupported => false;
 
 		/// <summary>
+		/// Whether the server can require two-factor checks to come from an allowed public address.
+		/// </summary>
+		public virtual bool IsForcePublicIPValidationSupported => false;
+
+		/// <summary>
 		/// Dynamic users need both user support and Windows authentication.
 		/// </summary>
 		public virtual bool IsCreateDynamicUserSupported => IsUserSupported && IsWindowsAuthenticationSupported;

@@ -63,5 +63,22 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         /// <summary>The Hub's vault rights asked for or granted.</summary>
         public HubVaultPermission HubVaultPermission { get; set; }
+
+        /// <summary>
+        /// Whether the text appears, ignoring case, in the request's vault, users or messages; an
+        /// empty text matches every request.
+        /// </summary>
+        public bool SearchPropertyValue(string search)
+        {
+            if (string.IsNullOrEmpty(search))
+            {
+                return true;
+            }
+
+            return new[]
+            {
+                VaultName, RequestMessage, RequestedUserName, RequestedLoggedUserName, AuthorizedUserName, AuthorizedLoggedUserName, AuthorizationMessage,
+            }.Any(value => value != null && value.IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
     }
 }

@@ -17,6 +17,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         /// <summary>The business unit the vault belongs to (its ID as text), if any.</summary>
         public string BusinessUnitID { get; set; }
 
+        /// <summary>True when the vault holds PAM content.</summary>
+        public bool IsPamEnabled() => this.RepositorySettings?.VaultContentType == VaultContentType.PAM;
+
         /// <summary>The vault's name as shown to the user.</summary>
         [XmlIgnore]
         public string DisplayName => this.Name;

@@ -296,7 +296,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
 
                             // Smart sizing on means resizing both up and down; off means the
                             // optimized mode without smart sizing.
-                            connection.RDP.ScreenSizingMode = rdpExperienceProperties.SmartSizing ? RDPScreenSizingMode.ResizeUpAndDown : RDPScreenSizingMode.OptimizedWithNoSmart;
+                            connection.RDP.ScreenSizingMode = rdpExperienceProperties.SmartSizing ? RDPScreenSizingMode.SmartSizing : RDPScreenSizingMode.Default;
                             connection.DesktopComposition = rdpExperienceProperties.DesktopComposition;
                             connection.FontSmoothing = rdpExperienceProperties.FontSmoothing;
                             // The source fields say whether a feature is on, but the target fields
@@ -312,19 +312,19 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                 switch (rdpExperienceProperties.ColorDepth.ToUpperInvariant())
                                 {
                                     case "_8BIT":
-                                        connection.ScreenColor = ScreenColor.Color256;
+                                        connection.ScreenColor = ScreenColor.C256;
                                         break;
                                     case "_15BIT":
-                                        connection.ScreenColor = ScreenColor.Color32k;
+                                        connection.ScreenColor = ScreenColor.C15Bits;
                                         break;
                                     case "_16BIT":
-                                        connection.ScreenColor = ScreenColor.Color65k;
+                                        connection.ScreenColor = ScreenColor.C16Bits;
                                         break;
                                     case "_24BIT":
-                                        connection.ScreenColor = ScreenColor.Color16M;
+                                        connection.ScreenColor = ScreenColor.C24Bits;
                                         break;
                                     case "_32BIT":
-                                        connection.ScreenColor = ScreenColor.TrueColor;
+                                        connection.ScreenColor = ScreenColor.C32Bits;
                                         break;
                                 }
                             }
@@ -348,13 +348,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                 switch (rdpGatewayProperties.LogonType.ToUpperInvariant())
                                 {
                                     case "USERNAMEPASSWORD":
-                                        connection.RDP.GatewayCredentialsSource = RDPGatewayCredentialsSource.UsernamePassword;
+                                        connection.RDP.GatewayCredentialsSource = RDPGatewayCredentialsSource.UserPassword;
                                         break;
                                     case "SMARTCARD":
-                                        connection.RDP.GatewayCredentialsSource = RDPGatewayCredentialsSource.SmartCard;
+                                        connection.RDP.GatewayCredentialsSource = RDPGatewayCredentialsSource.Smartcard;
                                         break;
                                     case "AUTO":
-                                        connection.RDP.GatewayCredentialsSource = RDPGatewayCredentialsSource.Generic;
+                                        connection.RDP.GatewayCredentialsSource = RDPGatewayCredentialsSource.AskMeLater;
                                         break;
                                 }
                             }
@@ -366,14 +366,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                 switch (rdpGatewayProperties.UsageType.ToUpperInvariant())
                                 {
                                     case "AUTODETECT":
-                                        connection.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.UseDefault;
+                                        connection.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.Default;
                                         break;
                                     case "USETHESE":
-                                        connection.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.UseSpecific;
+                                        connection.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.Explicit;
                                         connection.RDP.GatewayUsageMethod = RDPGatewayUsageMethod.Always;
                                         break;
                                     case "DONOTUSE":
-                                        connection.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.UseSpecific;
+                                        connection.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.Explicit;
                                         connection.RDP.GatewayUsageMethod = RDPGatewayUsageMethod.DoNotUse;
                                         break;
                                 }
@@ -383,7 +383,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                             // method set above.
                             if (rdpGatewayProperties.BypassRDG)
                             {
-                                connection.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.UseSpecific;
+                                connection.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.Explicit;
                                 connection.RDP.GatewayUsageMethod = RDPGatewayUsageMethod.BypassRoutersOnLocal;
                             }
                         }
@@ -409,13 +409,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                 switch (rdpLocalResourcesProperties.KeyboardMode.ToUpperInvariant())
                                 {
                                     case "APPLYLOCALLY":
-                                        connection.KeyboardHook = KeyboardHook.Off;
+                                        connection.KeyboardHook = KeyboardHook.OnTheLocalComputer;
                                         break;
                                     case "APPLYREMOTE":
-                                        connection.KeyboardHook = KeyboardHook.RemoteOnly;
+                                        connection.KeyboardHook = KeyboardHook.OnTheRemoteComputer;
                                         break;
                                     case "ONLYINFULLSCREEN":
-                                        connection.KeyboardHook = KeyboardHook.FullscreenOnly;
+                                        connection.KeyboardHook = KeyboardHook.InFullScreenMode;
                                         break;
                                 }
                             }
@@ -442,13 +442,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                 switch (rdpLocalResourcesProperties.RemoteAudioPlayback.ToUpperInvariant())
                                 {
                                     case "REDIRECT":
-                                        connection.SoundHook = SoundHook.ThisComputer;
+                                        connection.SoundHook = SoundHook.BringToThisComputer;
                                         break;
                                     case "NONE":
-                                        connection.SoundHook = SoundHook.Off;
+                                        connection.SoundHook = SoundHook.DoNotPlay;
                                         break;
                                     case "PLAYONSERVER":
-                                        connection.SoundHook = SoundHook.RemoteServer;
+                                        connection.SoundHook = SoundHook.LeaveAtRemoteComputer;
                                         break;
                                 }
                             }
@@ -505,16 +505,16 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                         connection.VNC.PreferredEncoding = VNCEncoding.Tight;
                                         break;
                                     case "ZLIBHEX":
-                                        connection.VNC.PreferredEncoding = VNCEncoding.ZlibHex;
+                                        connection.VNC.PreferredEncoding = VNCEncoding.ZlibHEX;
                                         break;
                                     case "ZRLE":
-                                        connection.VNC.PreferredEncoding = VNCEncoding.ZRLE;
+                                        connection.VNC.PreferredEncoding = VNCEncoding.Zrle;
                                         break;
                                     case "ULTRA":
-                                        connection.VNC.PreferredEncoding = VNCEncoding.ULTRA;
+                                        connection.VNC.PreferredEncoding = VNCEncoding.Ultra;
                                         break;
                                     case "ADAPTIVE":
-                                        connection.VNC.PreferredEncoding = VNCEncoding.Adaptive;
+                                        connection.VNC.PreferredEncoding = VNCEncoding.Auto;
                                         break;
                                 }
                             }
@@ -550,16 +550,16 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                     // ColorsFull maps to full colour; the numbered names map to
                                     // the palette of the same size.
                                     case "COLORSFULL":
-                                        connection.VNC.ScreenColorDepth = VNCColorDepth.FullColors;
+                                        connection.VNC.ScreenColorDepth = VNCColorDepth.CFull;
                                         break;
                                     case "COLORS8":
-                                        connection.VNC.ScreenColorDepth = VNCColorDepth.Colors8;
+                                        connection.VNC.ScreenColorDepth = VNCColorDepth.C8;
                                         break;
                                     case "COLORS64":
-                                        connection.VNC.ScreenColorDepth = VNCColorDepth.Colors64;
+                                        connection.VNC.ScreenColorDepth = VNCColorDepth.C64;
                                         break;
                                     case "COLORS256":
-                                        connection.VNC.ScreenColorDepth = VNCColorDepth.Colors256;
+                                        connection.VNC.ScreenColorDepth = VNCColorDepth.C256;
                                         break;
                                 }
                             }
@@ -587,13 +587,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                     // "RemoteDeal" lets the server draw the cursor, TrackLocally
                                     // draws it on this side, and DontShow hides it.
                                     case "REMOTEDEAL":
-                                        connection.VNC.MouseCursorMode = VNCCursorMode.Remote;
+                                        connection.VNC.MouseCursorMode = VNCCursorMode.RemoteDeal;
                                         break;
                                     case "TRACKLOCALLY":
-                                        connection.VNC.MouseCursorMode = VNCCursorMode.Local;
+                                        connection.VNC.MouseCursorMode = VNCCursorMode.TrackLocally;
                                         break;
                                     case "DONTSHOW":
-                                        connection.VNC.MouseCursorMode = VNCCursorMode.Off;
+                                        connection.VNC.MouseCursorMode = VNCCursorMode.DontShowRemote;
                                         break;
                                 }
                             }

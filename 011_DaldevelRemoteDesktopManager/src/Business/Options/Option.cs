@@ -284,6 +284,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool LoadSessionToolInSessions { get; set; }
         public bool LoadSubConnectionInTreeView { get; set; }
         public bool LocalLogDateUsed { get; set; }
+        public DateFilter LocalLogDateFilter { get; set; }
         public bool LocalLogErrorSilentUsed { get; set; }
         public bool LocalLogErrorUsed { get; set; }
         public bool LocalLogFatalErrorUsed { get; set; }

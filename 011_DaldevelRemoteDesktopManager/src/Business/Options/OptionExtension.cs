@@ -38,6 +38,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public GlobalVaultConnectionType GlobalVaultFilter { get; set; }
 
+        /// <summary>How filling an IP list from the vault resolves duplicate hosts (last choice kept).</summary>
+        public ResolveDuplicatesMode IPListDuplicateCheckMode { get; set; }
+
         public ListViewInfo DashboardCredentialListViewInfo { get; set; } = new ListViewInfo();
 
         public int DashboardCredentialSelectedTab { get; set; }
@@ -129,6 +132,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public List<IgnoredSystemMessageInfo> IgnoredSystemMessageList { get; set; } = new List<IgnoredSystemMessageInfo>();
 
         public string KeeperJsonConfiguration { get; set; }
+
+        /// <summary>
+        /// The private key files the key agent loads again when it starts, in the order they were added.
+        /// </summary>
+        public List<string> KeyAgentLoadedPrivateKeyFiles { get; set; } = new List<string>();
+
+        /// <summary>
+        /// A copy of KeyAgentLoadedPrivateKeyFiles, so loading the files may remove some from the list meanwhile.
+        /// </summary>
+        [XmlIgnore]
+        public string[] KeyAgentLoadedPrivateKeyFilesArray => KeyAgentLoadedPrivateKeyFiles.ToArray();
 
         public SELROVIAStrings LastClosePromptSelrovia { get; set; } = new SELROVIAStrings();
 

@@ -53,11 +53,11 @@ public static class KeyAgentManager
                 case CompletionCode.Success:
                     break;
 
-                case CompletionCode.ErrorPasswordInvalid:
+                case CompletionCode.FAIL_PERMISSION_DENIED:
                     UIManager.ShowErrorMessage(MsgResources.TheEnteredPasswordIsInvalid);
                     return false;
 
-                case CompletionCode.ErrorNotSupported:
+                case CompletionCode.FAIL_NOT_IMPLEMENTED:
                     LogManager.LogDebug("Unable to add the key: " + result.ToString());
                     if (!isSilent)
                     {
@@ -65,7 +65,7 @@ public static class KeyAgentManager
                     }
                     return false;
 
-                case CompletionCode.ErrorIdentityAlreadyExists:
+                case CompletionCode.SSH_FAIL_KEY_DUPLICATE:
                     LogManager.LogDebug("Unable to add the key: " + result.ToString());
                     if (!isSilent)
                     {
@@ -134,7 +134,7 @@ public static class KeyAgentManager
                 case CompletionCode.Success:
                     break;
 
-                case CompletionCode.ErrorPasswordInvalid:
+                case CompletionCode.FAIL_PERMISSION_DENIED:
                     // A rejected passphrase prompts the user and retries through a recursive call.
                     // Each level whose retry fails shows its own error.
                     var newPassword = UIManager.ShowLoginPassword($"{UIResources.lblEnterPassword} {UIResources.lblFor.ToLower()} {name}",
@@ -148,11 +148,11 @@ public static class KeyAgentManager
                     UIManager.ShowErrorMessage(MsgResources.TheEnteredPasswordIsInvalid);
                     return false;
 
-                case CompletionCode.ErrorNotSupported:
+                case CompletionCode.FAIL_NOT_IMPLEMENTED:
                     UIManager.ShowErrorMessage(MsgResources.ThePrivateKeyFormatIsNotSupportedByTheKeyAgent);
                     return false;
 
-                case CompletionCode.ErrorIdentityAlreadyExists:
+                case CompletionCode.SSH_FAIL_KEY_DUPLICATE:
                     UIManager.ShowErrorMessage(MsgResources.ThePrivateKeyIsAlreadyAddedToTheKeyAgent);
                     return false;
 
@@ -257,7 +257,7 @@ public static class KeyAgentManager
             DAgent.Log -= KeyAgentLog;
             DAgent.Log += KeyAgentLog;
 
-            DAgent.ActionOnClose = DAgent.CloseMode.Nothing;
+            DAgent.ActionOnClose = DAgent.CloseMode.KEEP_ALL;
 
             DAgent.Start();
 
@@ -278,14 +278,14 @@ public static class KeyAgentManager
             var privateCredList = PrivateConnectionManager.Engine.CredentialsAndCredentialDataEntries;
             connections.AddRange(privateCredList);
 
-            Connection privateKeyConnection = TemplateManager.CreateMyPersonalPrivateKey(engine: engine, setMyPersonalFlag: false);
+            Connection privateKeyConnection = TemplateManager.CreateMyPersonalPrivateKey(allowNull: true);
 
             if (privateKeyConnection != null)
             {
                 connections.Add(privateKeyConnection);
             }
 
-            Connection myPersonalCredentials = TemplateManager.CreateMyPersonalCredentials(engine: engine, setMyPersonalFlag: false);
+            Connection myPersonalCredentials = TemplateManager.CreateMyPersonalCredentials(allowNull: true);
 
             if (myPersonalCredentials != null)
             {
@@ -302,10 +302,10 @@ public static class KeyAgentManager
                 {
                     // The connection with variables applied (cnx), not the stored one, supplies
                     // the key and the name shown in prompts.
-                    Connection cnx = VariableManager.ApplyVariables(engine: engine, patternConnection: false, rdmExecute: false,
-                        connection: connection, tabCount: 0, applySensitiveVariables: true, applyPasswordVariables: true);
+                    Connection cnx = VariableManager.ApplyVariables(toClipboard: false, inPlace: false,
+                        connection: connection, includePassword: true, engine: engine);
 
-                    ActionManager.ResolveSensitivesAndPasswords(engine: engine, cnx);
+                    ActionManager.ResolveSensitivesAndPasswords(engine: engine, new[] { cnx });
                     var privateKey = Daldevel.RemoteDesktopManager.Managers.PrivateKeyManager.ResolvePrivateKey(engine, cnx);
 
                     if (privateKey == null)
@@ -359,7 +359,7 @@ public static class KeyAgentManager
     /// </summary>
     private static void KeyAgentLog(object sender, LogType type, string message)
     {
-        if (type == LogType.KeyUsed)
+        if (type == LogType.LOG_TYPE_AGENT_ACCESS)
         {
             LogManager.LogKeyAgentKeyUsed(message);
         }

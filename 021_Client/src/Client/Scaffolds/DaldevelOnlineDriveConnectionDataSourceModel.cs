@@ -1606,17 +1606,17 @@ namespace Client.Scaffolds
 		{
 			get 
 			{ 
-				// Collapses OfflineMode to a bool: only OfflineMode.Offline reads as true, and
+				// Collapses OfflineMode to a bool: only OfflineMode.Enabled reads as true, and
 				// every other value reads as false.
-				return this.daldevelOnlineDriveConnectionDataSource.OfflineMode == OfflineMode.Offline;
+				return this.daldevelOnlineDriveConnectionDataSource.OfflineMode == OfflineMode.Enabled;
 			}
 			set 
 			{ 
 				WillChangeValue("offlineMode"); 
-				// False always writes OfflineMode.Global, so any other non-Offline value is
+				// False always writes OfflineMode.Online, so any other non-Enabled value is
 				// replaced as soon as a binding sets false. There is no equality guard, and
 				// PropertyChanged is not raised.
-				this.daldevelOnlineDriveConnectionDataSource.OfflineMode = value ? OfflineMode.Offline : OfflineMode.Global;
+				this.daldevelOnlineDriveConnectionDataSource.OfflineMode = value ? OfflineMode.Enabled : OfflineMode.Online;
 				DidChangeValue("offlineMode"); 
 			}
 		}
@@ -2231,7 +2231,7 @@ namespace Client.Scaffolds
 		{
 			get 
 			{ 
-				return this.daldevelOnlineDriveConnectionDataSource == null ? false : this.daldevelOnlineDriveConnectionDataSource.SupportRoamingSettings; 
+				return this.daldevelOnlineDriveConnectionDataSource == null ? false : (this.daldevelOnlineDriveConnectionDataSource.SupportRoamingSettings != Daldevel.RemoteDesktopManager.SupportRoamingSetting.None); 
 			}
 		}
 

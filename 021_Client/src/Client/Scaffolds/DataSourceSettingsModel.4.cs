@@ -276,7 +276,7 @@ namespace Client.Scaffolds
         [Export("maxFileSizeByte")]
         public int MaxFileSizeByte
         {
-            get { return c638285fe64dc17bf089f4eceb826d2cb == null ? 0 : c638285fe64dc17bf089f4eceb826d2cb.MaxFileSizeByte; }
+            get { return c638285fe64dc17bf089f4eceb826d2cb == null ? 0 : (int)c638285fe64dc17bf089f4eceb826d2cb.MaxFileSizeByte; }
             set
             {
                 if (c638285fe64dc17bf089f4eceb826d2cb.MaxFileSizeByte == value) return;
@@ -289,10 +289,10 @@ namespace Client.Scaffolds
         }
 
         /// <summary>
-        /// The byte, kilobyte and megabyte limits are three independent stored values. Setting one
-        /// does not change the others, and it raises notifications only under its own key. For
-        /// example, writing 2 here leaves MaxFileSizeByte and MaxFileSizeMByte as they were, and
-        /// their observers are not told.
+        /// The byte, kilobyte and megabyte limits are one stored limit (in MB) in three units. Setting
+        /// one changes the others, but it raises notifications only under its own key. For
+        /// example, writing 2048 here makes MaxFileSizeMByte 2, and the observers of
+        /// MaxFileSizeByte and MaxFileSizeMByte are not told.
         /// </summary>
         [Export("maxFileSizeKByte")]
         public int MaxFileSizeKByte

@@ -268,6 +268,8 @@ namespace Client.Scaffolds
         [Export("offlineMode")]
         public EnumValueModel OfflineModeValue
         {
+            // The choice of AvailableOfflineModes that holds the stored value; null when it is not offered.
+            get => AvailableOfflineModes.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)c638285fe64dc17bf089f4eceb826d2cb.OfflineMode);
             set
             {
                 WillChangeValue(nameof(OfflineModeValue));
@@ -378,6 +380,8 @@ namespace Client.Scaffolds
         [Export("selectedTimeBasedUsageDays")]
         public EnumValueModel SelectedTimeBasedUsageDays
         {
+            // The choice of AvailableTimeBasedConnectionUsageDays that holds the stored value; null when it is not offered.
+            get => AvailableTimeBasedConnectionUsageDays.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageDays);
             set
             {
                 WillChangeValue(nameof(SelectedTimeBasedUsageDays));
@@ -392,6 +396,8 @@ namespace Client.Scaffolds
         [Export("selectedTimeBasedUsageHours")]
         public EnumValueModel SelectedTimeBasedUsageHours
         {
+            // The choice of AvailableTimeBasedConnectionUsageHours that holds the stored value; null when it is not offered.
+            get => AvailableTimeBasedConnectionUsageHours.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)c638285fe64dc17bf089f4eceb826d2cb.TimeBasedUsageHours);
             set
             {
                 WillChangeValue(nameof(SelectedTimeBasedUsageHours));

@@ -5,7 +5,6 @@ using ObjCRuntime;
 
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using JmuxRule = Daldevel.RemoteDesktopManager.Business.DaldevelGatewayTunnelAllowRule;
 
 
 namespace Client.Scaffolds

@@ -13,9 +13,10 @@ namespace Client.Scaffolds
 	public partial class OptionModel
 	{
 		/// <summary>
-		/// The terminal options, created on first use when the stored options hold none.
+		/// The terminal options as the preference pages bind and observe them (the model over the stored options,
+		/// which are created on first use when the stored options hold none).
 		/// </summary>
-		public TerminalOption TerminalOption => option.Terminal ??= new TerminalOption();
+		public TerminalOptionModel TerminalOption => _terminalOptionsModel ??= new TerminalOptionModel(option.Terminal ??= new TerminalOption());
 
 		[Export("managedSSHTerminalColorCursorBackground")]
 		public NSColor ManagedSSHTerminalColorCursorBackground

@@ -284,6 +284,11 @@ namespace Client.Scaffolds
         [Export("mode")]
         public EnumValueModel Mode
         {
+            get
+            {
+                // The entry of AvailableModes that holds the rule's mode.
+                return System.Linq.Enumerable.FirstOrDefault(NSArray.FromArray<EnumValueModel>(AvailableModes), IsCurrentMode);
+            }
             set
             {
                 // Unlike the other setters, this one notifies even when the mode does not change.

@@ -199,16 +199,29 @@ namespace Client.Scaffolds
 			}
 		}
 
+		/// <summary>
+		/// The redirected folders as the drives sheet's array controller edits them (a mutable array of paths); the
+		/// settings keep them as a string array.
+		/// </summary>
 		[Export("redirectedDrivesMac")]
-		public string[] RedirectedDrivesMac
+		public NSMutableArray RedirectedDrivesMac
 		{
-			get => _rDPConnection == null ? default(string[]) : _rDPConnection.RedirectedDrivesMac;
+			get
+			{
+				if (_rDPConnection == null)
+					return null;
+				var drives = new NSMutableArray();
+				foreach (var drive in _rDPConnection.RedirectedDrivesMac ?? Array.Empty<string>())
+					drives.Add(new NSString(drive));
+				return drives;
+			}
 			set
 			{
-				if (_rDPConnection.RedirectedDrivesMac != value)
+				var drives = value == null ? null : System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(NSArray.FromArray<NSString>(value), d => d.ToString()));
+				if (_rDPConnection.RedirectedDrivesMac != drives)
 				{
 					WillChangeValue("redirectedDrivesMac");
-					_rDPConnection.RedirectedDrivesMac = value;
+					_rDPConnection.RedirectedDrivesMac = drives;
 					DidChangeValue("redirectedDrivesMac");
 					OnPropertyChanged("RedirectedDrivesMac");
 				}

@@ -174,7 +174,7 @@ namespace Client.Scaffolds
                 if(this.availableScriptModes == null)
                 {
                     this.availableScriptModes = UIHelper
-                        .GetEnumValues(values:new ScriptDashboardScriptsMode[1]);
+                        .GetEnumValues(excluded:new ScriptDashboardScriptsMode[1]);
                 }
                 return availableScriptModes;
             }

@@ -923,6 +923,29 @@ namespace Client.Scaffolds
             }
         }
 
+        /// <summary>
+        /// The syntax highlighting profile the terminals use when an entry names none (empty for none).
+        /// </summary>
+        [Export("syntaxhighlightingDefaultProfileID")]
+        public string SyntaxhighlightingDefaultProfileID
+        {
+            get
+            {
+                if (terminalOption == null) { return null; }
+                return this.terminalOption.SyntaxhighlightingDefaultProfileID ?? string.Empty;
+            }
+            set
+            {
+                if (this.terminalOption.SyntaxhighlightingDefaultProfileID != value)
+                {
+                    WillChangeValue("syntaxhighlightingDefaultProfileID");
+                    this.terminalOption.SyntaxhighlightingDefaultProfileID = value;
+                    DidChangeValue("syntaxhighlightingDefaultProfileID");
+                    OnPropertyChanged("SyntaxhighlightingDefaultProfileID");
+                }
+            }
+        }
+
         [Export("textSearchIsCaseSensitive")]
         public bool TextSearchIsCaseSensitive
         {

@@ -1006,6 +1006,8 @@ namespace Client.Scaffolds
 		[Export("vncPreferredEncodingValue")]
 		public EnumValueModel VNCPreferredEncodingValue
 		{
+			// The choice of AvailableVNCEncoding that holds the stored value.
+			get => AvailableVNCEncoding.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)this._vncConnection.PreferredEncoding);
 			set
 			{
 				WillChangeValue("vncPreferredEncodingValue");
@@ -1027,6 +1029,8 @@ namespace Client.Scaffolds
 		[Export("vncSelectDisplay")]
 		public EnumValueModel VNCSelectDisplayValue
 		{
+			// The choice of AvailableVNCSelectDisplay that holds the stored value.
+			get => AvailableVNCSelectDisplay.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)this._vncConnection.SelectDisplayMode);
 			set
 			{
 				WillChangeValue("vncSelectDisplay");

@@ -166,7 +166,7 @@ namespace daldevel.RemoteDesktopManager
 			// leaves the entity untouched.
 			businessUnitEntity.Name = Name;
 			businessUnitEntity.Description = BUDescription;
-			businessUnitEntity.Type = (Daldevel.RemoteDesktopManager.BusinessUnitType)(int)this.selectedType.Value;
+			businessUnitEntity.Type = this.type;
 
 			// Every vault row is saved, ticked or not, so a vault untouched by the user is still
 			// written back.
@@ -195,7 +195,7 @@ namespace daldevel.RemoteDesktopManager
 					}
 				}
 
-				Daldevel.RemoteDesktopManager.Managers.RepositoryManager.SaveRepository(this.Engine, model.Repository.Repository, null);
+				Daldevel.RemoteDesktopManager.Managers.RepositoryManager.SaveRepository(model.Repository.Repository, null);
 			}
 
 			return true;

@@ -72,7 +72,7 @@ public class AWSIAMPamProviderConnectionSettingsViewController : BasePamProvider
         secretAccessKeyTextField.NativePasswordView.TextField.Bind("value", this, "self.connectionModel.pamProvider.password", bindingOptions);
         box.CreateStandardRow(new UILabelCell(UIResources.lblSecretAccessKey, 160), secretAccessKeyTextField);
 
-        var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, UIButtonStyle.Default);
+        var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, false);
         EventSubscriptionHandler.RegisterEventHandler(TestConnection,
             handler => testConnectionButton.NativeButton.Activated += handler,
             handler => testConnectionButton.NativeButton.Activated -= handler);

@@ -86,7 +86,7 @@ public class ActiveDirectoryConsoleConnectionSettingsViewController : BaseSettin
         };
         cellHost.NativeTextField.Bind("value", this, "self.connectionModel.activeDirectoryConsole.host", bindingOption);
 
-        var browseHostButtons = new UIButtonCell(NSImage.ImageNamed(NSImageName.Network), UIButtonStyle.RoundTextured);
+        var browseHostButtons = new UIButtonCell(NSImage.ImageNamed(NSImageName.Network), false);
         EventSubscriptionHandler.RegisterEventHandler(this.BrowseHosts, (eventHandler) => browseHostButtons.NativeButton.Activated += eventHandler, (eventHandler) => browseHostButtons.NativeButton.Activated -= eventHandler);
 
         this.hostRow = resourcesBox.CreateStandardRow(new UILabelCell(UIResources.lblHost, 160, true), cellHost, browseHostButtons);
@@ -99,7 +99,7 @@ public class ActiveDirectoryConsoleConnectionSettingsViewController : BaseSettin
         // rows is visible at a time, so Specific mode keeps its LDAP path in Host.
         pathCell.NativeTextField.Bind("value", this, "self.connectionModel.activeDirectoryConsole.host", bindingOption);
 
-        var infoButton = new UIButtonCell(Resources.InformationTemplate, UIButtonStyle.RoundTextured);
+        var infoButton = new UIButtonCell(Resources.InformationTemplate, false);
         EventSubscriptionHandler.RegisterEventHandler(this.ShowLDAPPathInfo, (eventHandler) => infoButton.NativeButton.Activated += eventHandler, (eventHandler) => infoButton.NativeButton.Activated -= eventHandler);
 
         this.pathRow = resourcesBox.CreateStandardRow(new UILabelCell(UIResources.lblPath, 160, true), pathCell, infoButton);
@@ -149,7 +149,7 @@ public class ActiveDirectoryConsoleConnectionSettingsViewController : BaseSettin
         cellPassword.NativePasswordView.Bind("enabled", this, "self.loginEnabled");
         resourcesBox.CreateStandardRow(new UILabelCell(UIResources.lblPassword, 160, true), cellPassword);
 
-        var testConnectionButton = new UIButtonCell(UIResources.butTestConnection, UIButtonStyle.Rounded);
+        var testConnectionButton = new UIButtonCell(UIResources.butTestConnection, false);
         EventSubscriptionHandler.RegisterEventHandler(this.TestConnection, (eventHandler) => testConnectionButton.NativeButton.Activated += eventHandler, (eventHandler) => testConnectionButton.NativeButton.Activated -= eventHandler);
         resourcesBox.CreateStandardRow(new UISpaceCell(160), testConnectionButton);
 
@@ -169,7 +169,7 @@ public class ActiveDirectoryConsoleConnectionSettingsViewController : BaseSettin
     
     private void BrowseHosts(Object sender, EventArgs e)
     {
-        var result = Kernel.UIService.SelectHost(this.Engine, null);
+        var result = Kernel.UIService.SelectHost(null);
         if (result is { })
         {
             this.ConnectionModel.ActiveDirectoryConsole.Host = result;

@@ -175,7 +175,7 @@ public partial class ActiveDirectoryPamProviderConnectionSettingsViewController 
         var textCell2 = new UITextFieldCell(215) { RightPadding = 5 };
         textCell2.NativeTextField.Bind("value", this, "self.connectionModel.pamProvider.domainController", bindingOptions);
 
-        var discoverButton = new UIButtonCell(UIResources.lblDiscover, UIButtonStyle.Right);
+        var discoverButton = new UIButtonCell(UIResources.lblDiscover, false);
         EventSubscriptionHandler.RegisterEventHandler(DiscoverDomainControllers,
             handler => discoverButton.NativeButton.Activated += handler,
             handler => discoverButton.NativeButton.Activated -= handler);
@@ -236,7 +236,7 @@ public partial class ActiveDirectoryPamProviderConnectionSettingsViewController 
         credentialSelector.AddToGrid(box, 160, 300);
 
         // Add test connection button
-        var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, UIButtonStyle.Right);
+        var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, false);
         EventSubscriptionHandler.RegisterEventHandler(TestConnection,
             handler => testConnectionButton.NativeButton.Activated += handler,
             handler => testConnectionButton.NativeButton.Activated -= handler);

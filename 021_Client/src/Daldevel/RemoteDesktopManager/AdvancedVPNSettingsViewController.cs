@@ -22,6 +22,11 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
+        public AdvancedVPNSettingsViewController(Managers.ConnectionEngine engine, IConnectionTypeDescriptor descriptor) :
+            base(engine, descriptor, $"{nameof(AdvancedVPNSettingsViewController)}", NSBundle.MainBundle)
+        {
+        }
+
         /// <summary>
         /// Copies only the two timing values, reading them through the bound ConnectionModel's
         /// Connection; the ConnectionModel binding must be set before saving.

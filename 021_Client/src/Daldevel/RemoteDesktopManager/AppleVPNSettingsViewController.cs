@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager
 {
     [Register ("AppleVPNSettingsViewController")]
     [EditorForTypeDescriptor(typeof(AppleVPNTypeDescriptor))]
-    public class AppleVPNSettingsViewController : VPNSettingsViewController
+    public partial class AppleVPNSettingsViewController : VPNSettingsViewController
 	{
 		public new AppleVPNSettingsView View
 		{
@@ -191,7 +191,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             
 
-            UseAppleScriptMethod = ConnectionModel.VPN.CurrentAppleVPNMethod.Value == 0;
+            UseAppleScriptMethod = ConnectionModel.Connection.VPN.AppleVPNMethod == AppleVPNMethod.AppleScript;
 
             // The password control is hidden only when the AppleScript method is in use and
             // keystroke sending is off.
@@ -201,7 +201,7 @@ namespace Daldevel.RemoteDesktopManager
 		[Action ("butRefreshVPNClick:")]
 		void butRefreshVPNClick(NSObject sender)
 		{
-			ConnectionModel.VPN.RefreshAvailableAppleVPNs();
+			ConnectionModel.VPNMac.RefreshAvailableAppleVPNs();
 		}
         
 		/// <summary>

@@ -81,13 +81,13 @@ public class AzureADPamProviderConnectionSettingsViewController : BasePamProvide
         // non-empty, so the view starts from the saved value.
         if (!string.IsNullOrEmpty(ConnectionModel?.Connection?.PAMProvider?.Password))
         {
-            secretIDTextField.NativePasswordView.TextField.ViewModel.Password = ConnectionModel.Connection.PAMProvider.Password;
+            secretIDTextField.NativePasswordView.TextField.StringValue = ConnectionModel.Connection.PAMProvider.Password;
         }
 
         secretIDTextField.NativePasswordView.TextField.Bind("value", this, "self.connectionModel.pamProvider.password", bindingOptions);
         box.CreateStandardRow(new UILabelCell(UIResources.lblClientSecret, 160), secretIDTextField);
 
-        var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, UIButtonStyle.Default);
+        var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, false);
         EventSubscriptionHandler.RegisterEventHandler(TestConnection,
             handler => testConnectionButton.NativeButton.Activated += handler,
             handler => testConnectionButton.NativeButton.Activated -= handler);

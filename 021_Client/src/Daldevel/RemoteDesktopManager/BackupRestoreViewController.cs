@@ -400,7 +400,7 @@ namespace Daldevel.RemoteDesktopManager
                         BackupManager.BackupForce (this.Engine, true);
                     }
 
-                    BackupManager.Restore (this.Engine, this.history);
+                    BackupManager.Restore (this.history);
 
                     Kernel.UIService.RefreshView ();
                     result = true;
@@ -408,7 +408,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (NewDataSource)
                 {
-                    BackupManager.RestoreToNewDatasource (this.Engine, this.history, this.NewDataSourceName);
+                    BackupManager.RestoreToNewDatasource (this.history, this.NewDataSourceName);
 
                     Kernel.UIService.RefreshView ();
                     result = true;
@@ -418,7 +418,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     // MasterKey is non-empty here, because CanFinish required it in this mode. It
                     // is handed on as a SecureString.
-                    var restore = BackupManager.RestoreToSecureRdmFile (this.Engine, this.BackupDataSourceName, this.history, this.MasterKey.ToSecureString ());
+                    var restore = BackupManager.RestoreToSecureRdmFile (this.history, this.MasterKey.ToSecureString ());
                     if (restore)
                     {
                         Kernel.UIService.RefreshView ();

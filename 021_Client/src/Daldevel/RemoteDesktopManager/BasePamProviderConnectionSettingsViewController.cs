@@ -46,7 +46,7 @@ public abstract class BasePamProviderConnectionSettingsViewController : BaseSett
     {
         // The test runs on a new throwaway connection, so nothing typed here reaches the edited
         // connection until OK is pressed.
-        var connection = new Connection { ConnectionType = ConnectionType.PamProviderConnection, PAMProvider = new PamProviderConnection { PamType = pamType } };
+        var connection = new Connection { ConnectionType = ConnectionType.PAMProvider, PAMProvider = new PamProviderConnection { PamType = pamType } };
 
         // An existing entry's ID is copied so the test can be tied to that saved entry; new
         // entries have no ID to send.
@@ -87,7 +87,7 @@ public abstract class BasePamProviderConnectionSettingsViewController : BaseSett
         }
         else
         {
-            UIManager.ShowErrorMessage(LocalizationManager.Translate(null, message));
+            UIManager.ShowErrorMessage(LocalizationManager.GetUIText(message));
         }
 
     }

@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager
             var source = svScriptEditor.Source;
 
             NSDictionary errors = null;
-            var compile = NativeHelper.NativeHelper.SyntaxHighlightScript(source, ref errors);
+            var compile = Daldevel.NativeHelper.NativeHelper.SyntaxHighlightScript(source, ref errors);
 
             // Any error dictionary wins over a returned result, and the editor text is left
             // unchanged.

@@ -142,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (!base.OnBeforeOKClick())
 				return false;
 
-			if (!RegistrationManager.IsLicensed(this.Engine, Licensing.Enums.Product.Enterprise, true))
+			if (!RegistrationManager.IsLicensed(this.Engine, Licensing.Enums.Product.PasswordSafe, true))
 				return false;
 
 			return CanLoginFromControls();
@@ -198,7 +198,7 @@ namespace Daldevel.RemoteDesktopManager
 			cred.Password = password;
 			cred.ApplicationAPIKey = this.ConnectionModel.Credentials.BeyondTrustPasswordSafeApplicationAPIKey;
 
-			var reader = new BeyondTrustPasswordSafeConsoleReader(this.Engine, cred);
+			var reader = new BeyondTrustPasswordSafeConsoleReader(cred);
 
 			var vc = new SelectBeyondTrustSafePasswordViewController(this.Engine, reader);
 			// The sheet's controller is disposed here, but SelectedSafeAccount is still read from
@@ -228,7 +228,7 @@ namespace Daldevel.RemoteDesktopManager
 		void SelectHost(object obj, EventArgs e)
 		{
 			// An empty or null result means nothing was picked, so the current host stays.
-			string result = Kernel.UIService.SelectHost(this.Engine, null);
+			string result = Kernel.UIService.SelectHost(null);
 			if (!String.IsNullOrEmpty(result))
 			{
 				this.ConnectionModel.Credentials.BeyondTrustPasswordSafeHost = result;

@@ -73,8 +73,8 @@ public class CiscoPamProviderConnectionSettingsViewController : BasePamProviderC
         var portTextField = new UIPortSelectorViewCell(100);
         // The default port and its label are both the SSH default, so an empty port field shows
         // and uses that value.
-        portTextField.NativePortSelectorView.DefaultPort = Port.DefaultSSHPort;
-        portTextField.NativePortSelectorView.DefaultPortLabel = Port.DefaultSSHPort;
+        portTextField.NativePortSelectorView.DefaultPort = 22;
+        portTextField.NativePortSelectorView.DefaultPortLabel = 22;
         // The port binding passes no binding options, unlike the text fields, so it does not use
         // the continuous-update setting.
         portTextField.NativePortSelectorView.Bind("port", this, "self.connectionModel.pamProvider.port");
@@ -90,7 +90,7 @@ public class CiscoPamProviderConnectionSettingsViewController : BasePamProviderC
         passwordTextField.NativePasswordView.TextField.Bind("value", this, "self.connectionModel.pamProvider.password", bindingOptions);
         box.CreateStandardRow(new UILabelCell(UIResources.lblPassword, 160), passwordTextField);
 
-        var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, UIButtonStyle.Default);
+        var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, false);
         EventSubscriptionHandler.RegisterEventHandler(TestConnection,
             handler => testConnectionButton.NativeButton.Activated += handler,
             handler => testConnectionButton.NativeButton.Activated -= handler);

@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public override void LoadView()
         {
-            var grid = new UIGrid.UIGrid(300);
+            var grid = new UIGrid.UIGrid(Class.Name);
 
             var box0 = grid.CreateBox(UIResources.gbLogs);
 
@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (isSessionConnection)
             {
-                var checkWarnIfAlreadyOpened = new UICheckBoxCell(UIResources.lblWarnIfAlreadyOpened, spacing: 300);
+                var checkWarnIfAlreadyOpened = new UICheckBoxCell(UIResources.lblWarnIfAlreadyOpened);
                 // Key paths are built with nameof so that renaming an Events property fails the
                 // build instead of breaking the binding at runtime.
                 checkWarnIfAlreadyOpened.NativeButton.Bind("checkboxValue", this, nameof(ConnectionModel.Events) + "." + nameof(ConnectionModel.Events.WarnIfAlreadyOpened));
@@ -112,7 +112,7 @@ namespace Daldevel.RemoteDesktopManager
             if (isDataEntryConnection)
             {
                 var checkOpenCommentPromptOnBrowserExtensionLink = new UICheckBoxCell(UIResources.lblOpenCommentPromptOnBrowserExtensionLink);
-                checkOpenCommentPromptOnBrowserExtensionLink.NativeButton.Bind("checkboxValue", this, nameof(ConnectionModel.Events) + "." + nameof(ConnectionModel.Events.AllowOpenEntryWithExtension));
+                checkOpenCommentPromptOnBrowserExtensionLink.NativeButton.Bind("checkboxValue", this, nameof(ConnectionModel.Events) + "." + nameof(ConnectionModel.Events.OpenCommentPromptOnBrowserExtensionLink));
                 checkOpenCommentPromptOnBrowserExtensionLink.NativeButton.Bind("enabled", this, "isEditable");
                 var row3 = box0.CreateCheckboxRow(checkOpenCommentPromptOnBrowserExtensionLink);
             }

@@ -160,7 +160,7 @@ namespace Daldevel.RemoteDesktopManager
             host.NativeTextField.Bind("value", this, "self.connectionModel.metaInformation.machineName", continuous);
             host.NativeTextField.Bind("enabled", this, "self.isEditable");
 
-            var selectHostButtons = new UIButtonCell(NSImage.ImageNamed(NSImageName.AddTemplate), UIButtonStyle.Normal);
+            var selectHostButtons = new UIButtonCell(NSImage.ImageNamed(NSImageName.AddTemplate), false);
             selectHostButtons.NativeButton.Bind("enabled", this, "self.isEditable");
             EventSubscriptionHandler.RegisterEventHandler(Selecthost, handler => selectHostButtons.NativeButton.Activated += handler,
                                                           handler => selectHostButtons.NativeButton.Activated -= handler);
@@ -238,7 +238,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         private void Selecthost(object obj, EventArgs e)
         {
-            var resultHost = Kernel.UIService.SelectHost(Engine, null);
+            var resultHost = Kernel.UIService.SelectHost(null);
             if (!string.IsNullOrEmpty(resultHost))
             {
                 // Writing to the model directly bypasses the controller's key paths; the host

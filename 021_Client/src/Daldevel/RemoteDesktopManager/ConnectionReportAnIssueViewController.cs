@@ -9,7 +9,7 @@ using AppKit;
 
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
-using Daldevel.RemoteDesktopManager.Business.Shared.Models;
+using RemoteDesktopManager.Business.Shared.Models;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Server.Models.Shared.Models.Setting;

@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Binds the selector's value to the connection's Wake-on-LAN Port, so edits write
             // straight to the model.
-            this.psPort.Bind(Constant.ObservedPropertyValue.ToNSString(), this.ConnectionModel, Connection.WakeOnLan.Port, ObjectHelper.NSDictionaryEmpty);
+            this.psPort.Bind("port".ToNSString(), this.ConnectionModel, "wakeOnLANPort", ObjectHelper.NSDictionaryEmpty);
             // Sets the selector's default port to 7 after the binding is in place.
             this.psPort.DefaultPort = 7;
         }

@@ -181,11 +181,11 @@ namespace Daldevel.RemoteDesktopManager
 
             // Keeps the password text field enabled exactly while LoginEnabled is true, updating
             // continuously.
-            pvPassword.TextField.Bind(new NSString($"{nameof(pvPassword)}.{nameof(pvPassword.TextField)}.{nameof(pvPassword.TextField.IsEnabled)}"), this, $"{nameof(LoginEnabled)}", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvPassword.TextField.Bind(new NSString($"{nameof(pvPassword)}.{nameof(pvPassword.TextField)}.IsEnabled"), this, $"{nameof(LoginEnabled)}", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
-            pvPassword.Bind(new NSString($"{nameof(pvPassword)}.{nameof(pvPassword.PasswordText)}"), this, "loginEnabled", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvPassword.Bind(new NSString($"{nameof(pvPassword)}.PasswordText"), this, "loginEnabled", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
-            pvPassword.Bind(new NSString($"{nameof(pvPassword)}.{nameof(pvPassword.VisibilityOptionValue)}"), this, "ConnectionModel", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvPassword.Bind(new NSString($"{nameof(pvPassword)}.VisibilityOptionValue"), this, "ConnectionModel", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager
 			// account id.
 			accountNameTextFieldCell.NativeTextField.Enabled = false;
 			accountNameTextFieldCell.NativeTextField.Bind("value", this, "self.connectionModel.credentials.cyteniaAccountName");
-			var browseAccountButton = new UIButtonCell(NSImage.ImageNamed(NSImageName.Network), UIButtonStyle.Square);
+			var browseAccountButton = new UIButtonCell(NSImage.ImageNamed(NSImageName.Network), true);
 			// Browsing is disabled while "always prompt with list" is on, since no fixed account
 			// is stored then.
 			browseAccountButton.NativeButton.Bind("enabled", this, "self.connectionModel.credentials.cyteniaAlwaysPromptWithList", new BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });

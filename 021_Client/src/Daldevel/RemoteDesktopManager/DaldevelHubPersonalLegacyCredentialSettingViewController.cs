@@ -277,9 +277,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private void ShowSelectEntryDialog(string server, string username, Vault userVault)
         {
-            // userVault is never null here because BrowseEntries returns earlier, so the last
-            // argument is always true.
-            SelectDaldevelHubEntryViewController dialog = new SelectDaldevelHubEntryViewController(this.Engine, server, username, userVault, true, false, userVault != null);
+            SelectDaldevelHubEntryViewController dialog = new SelectDaldevelHubEntryViewController(server, username, userVault);
 
             var result = DialogHelper.RunSheetForController(dialog);
 

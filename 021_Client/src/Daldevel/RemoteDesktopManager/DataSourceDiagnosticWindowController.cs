@@ -449,7 +449,7 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			loadedDataSource.RemoveDuplicateFolders(Engine, includeRepositoryFilter);
+			loadedDataSource.RemoveDuplicateFolders();
 
 			LoadDiagnosticsAsync();
 		}
@@ -548,7 +548,7 @@ namespace Daldevel.RemoteDesktopManager
 					Name = connection.Name,
 					Size = SerializationManager.SaveObjectToString(connection).Length * 2,
 					CustomImage = connection.HasImage,
-					RtfNote = !string.IsNullOrEmpty(connection.DescriptionRtf) || (connection.ConnectionType == ConnectionType.SecureNote && connection.DataEntry.HasType(DataEntryConnectionType.Notes) && connection.DataEntry.SecureNoteType == SecureNoteType.Text && !string.IsNullOrEmpty(connection.DataEntry.SecureNoteRtf)),
+					RtfNote = !string.IsNullOrEmpty(connection.DescriptionRtf) || (connection.ConnectionType == ConnectionType.DataEntry && connection.DataEntry.HasType(DataEntryConnectionType.Notes) && connection.DataEntry.SecureNoteType == SecureNoteType.Text && !string.IsNullOrEmpty(connection.DataEntry.SecureNoteRtf)),
 					SubConnectionCount = connection.ChildrenCount
 				};
 
@@ -597,8 +597,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		bool DoAnalyse()
 		{
-			// Force analyze the entire DataSource even if Diagnostic not supported
-			diagnosticData = loadedDataSource.GetDiagnosticDataRAW(Engine, true);
+			diagnosticData = loadedDataSource.GetDiagnosticDataRAW();
 
 			// Build a Connection tree and check deserialization
 			if (diagnosticData == null)

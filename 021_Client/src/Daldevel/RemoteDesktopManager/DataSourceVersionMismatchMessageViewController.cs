@@ -79,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager
 			// and the default recommendation text stays.
 			if (ConnectionManager.DataSource.DataSourceType == DataSourceType.RDMSDataSource && ConnectionManager.DataSource is RDMSConnectionDataSource rdmsds)
 			{
-				var dataSourceVersionStr = ((ContextSubDataSource)rdmsds.Context)?.DataSourceVersion;
+				var dataSourceVersionStr = rdmsds.ServerVersion;
 				if (dataSourceVersionStr != null)
 				{
 					// System.Version throws on a string it cannot parse, so a malformed data

@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager
 			// TranslatesAutoresizingMaskIntoConstraints off. Otherwise the autoresizing
 			// constraints conflict with the ones added below.
 			View = new BaseView(Engine);
-			searchView = new SearchBar(Engine);
+			searchView = new SearchBar();
 
 			searchView.TranslatesAutoresizingMaskIntoConstraints = false;
 			TerminalView.TranslatesAutoresizingMaskIntoConstraints = false;
@@ -54,7 +54,6 @@ namespace Daldevel.RemoteDesktopManager
 			terminal.Disconnected += TerminalDisconnected;
 			searchView.OnSearch += Search;
 			searchView.OnClose += SearchViewClose;
-			searchView.SupportsAdvancedSearchTypes = true;
 
 			// Starts at height 0, so the search bar stays hidden until the find panel is
 			// requested.
@@ -125,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void Search(string value, TextSearchType type, bool next, bool caseSensitive)
 		{
-			this.terminal.Search(value, next ? TextSearchDirection.Next : TextSearchDirection.Previous, type, caseSensitive);
+			this.terminal.Search(value, next ? TextSearchDirection.Forward : TextSearchDirection.Backward, type, caseSensitive);
 		}
 
 		private void SearchViewClose()

@@ -283,7 +283,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Reloads the shared image cache and main view so entries using a deleted image stop
             // showing it.
-            Kernel.ImageService.LoadConnectionImages(Engine);
+            Kernel.ImageService.LoadConnectionImages();
 
             UIManager.FrmMain.RefreshView();
         }

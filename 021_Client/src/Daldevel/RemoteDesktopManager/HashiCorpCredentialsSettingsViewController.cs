@@ -97,7 +97,7 @@ public class HashiCorpCredentialsSettingsViewController : BaseSettingsViewContro
 		var uiGrid = this.BuildUIGrid();
 		uiGrid.EmbedUnder(this.View);
 
-		var minSize = uiGrid.GetMinimumSize(fixedHeightContainers : false, fixedWidthContainers : false);
+		var minSize = uiGrid.GetMinimumSize();
 		this.View.PreferredSize = new CGSize(minSize.Width, minSize.Height);
 
 		// Initial makes ChangeTabs run once at once, so the rows match the current method before
@@ -217,7 +217,6 @@ public class HashiCorpCredentialsSettingsViewController : BaseSettingsViewContro
 		}
 
 		var selectHashiCorpVaultEntryResult = Kernel.UIService.ShowSelectHashiCorpVaultEntry(
-																this.Engine,
 																hashiCorpVaultAuthenticationMethod,
 																ConnectionModel.Credentials.HashiCorpVaultServer,
 																ConnectionModel.Credentials.HashiCorpVaultNamespace,
@@ -357,7 +356,7 @@ public class HashiCorpCredentialsSettingsViewController : BaseSettingsViewContro
 		// are disabled.
 		hashiCorpVaultSecretCell.NativeTextField.Bind("enabled2", this, "connectionModel.credentials.hashiCorpVaultAlwaysPromptWithList", negateBooleanBindingOptions);
 
-		var hashiCorpVaultSecretButtonCell = new UIButtonCell(NSImage.ImageNamed(NSImageName.FolderSmart), isBordered: true);
+		var hashiCorpVaultSecretButtonCell = new UIButtonCell(NSImage.ImageNamed(NSImageName.FolderSmart), rectangle: true);
 		hashiCorpVaultSecretButtonCell.NativeButton.Bind("hidden", this, "connectionModel.googleDrive.showLocalFiles", negateBooleanBindingOptions);
 		hashiCorpVaultSecretButtonCell.NativeButton.Bind("enabled", this, "self.isEditable");
 		hashiCorpVaultSecretButtonCell.NativeButton.Bind("enabled2", this, "connectionModel.credentials.hashiCorpVaultAlwaysPromptWithList", negateBooleanBindingOptions);

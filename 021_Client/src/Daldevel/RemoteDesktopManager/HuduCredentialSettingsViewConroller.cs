@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager
             hashiCorpVaultSecretCell.NativeTextField.Enabled = false;
 
             hashiCorpVaultSecretCell.NativeTextField.Bind("value", this, "self.connectionModel.credentials.huduCompanyName", bindingOptions);
-            this.browseCompaniesButton = new UIButtonCell(NSImage.ImageNamed(NSImageName.FolderSmart), isBordered: true);
+            this.browseCompaniesButton = new UIButtonCell(NSImage.ImageNamed(NSImageName.FolderSmart), rectangle: true);
             this.browseCompaniesButton.NativeButton.Activated += this.BrowseCompanies;
 
             box.CreateStandardRow(new UILabelCell(UIResources.lblCompany, 200, true), hashiCorpVaultSecretCell, this.browseCompaniesButton);
@@ -154,7 +154,7 @@ namespace Daldevel.RemoteDesktopManager
 
             huduSecretCell.NativeControl.Bind("value", this, "self.connectionModel.credentials.huduPasswordName", bindingOptions);
 
-            this.browseEntriesButton = new UIButtonCell(NSImage.ImageNamed(NSImageName.FolderSmart), isBordered: true);
+            this.browseEntriesButton = new UIButtonCell(NSImage.ImageNamed(NSImageName.FolderSmart), rectangle: true);
             // The password browse button is disabled in list mode, since the password is then
             // picked at use time.
             this.browseEntriesButton.NativeButton.Bind("enabled", this, "self.connectionModel.credentials.huduAlwaysPromptPasswordWithList", negateBooleanBindingOptions);

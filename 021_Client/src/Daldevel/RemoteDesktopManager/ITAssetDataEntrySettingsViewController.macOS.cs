@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		private ConnectionMetaInformationViewController controller;
 		
-		public ITAssetDataEntrySettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor, string.Empty, null)
+		public ITAssetDataEntrySettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(descriptor, string.Empty, null)
 		{
 		}
 
@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// The view is created here on demand and the child view is used directly. Validation
 			// on OK is handed to that child, so LoadView must run before OnBeforeOKClick.
-			this.controller = new ConnectionMetaInformationViewController(this.Engine, true, null);
+			this.controller = new ConnectionMetaInformationViewController(true);
 			this.controller.ConnectionModel = ConnectionModel;
 			this.View = this.controller.View;
 		}

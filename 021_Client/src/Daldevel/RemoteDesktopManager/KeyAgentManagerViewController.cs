@@ -4,6 +4,8 @@ using AppKit;
 using Client;
 using Client.Controls;
 using CoreGraphics;
+using Client.Managers;
+using Daldevel.Protocols;
 using static Daldevel.Protocols.DAgent;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -100,32 +102,32 @@ namespace Daldevel.RemoteDesktopManager
             var butStartAgent = this.keyAgentActionBar.AddActionButton(this.StartAgent,
                 NSImage.ImageNamed(NSImageName.GoRightTemplate),
                 UIResources.butStartAgent);
-            butStartAgent.Bind(ObjCRuntimeConstants.EnabledSelector, this, "isAgentRunning", new BindingOptions() {ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
+            butStartAgent.Bind(NSObjectExtensions.BindingNames.Enabled, this, "isAgentRunning", new BindingOptions() {ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
 
             var butStopAgent = this.keyAgentActionBar.AddActionButton(this.StopAgent,
                 Resources.StopServiceTemplate,
                 UIResources.butStopAgent);
-            butStopAgent.Bind(ObjCRuntimeConstants.EnabledSelector, this, "isAgentRunning");
+            butStopAgent.Bind(NSObjectExtensions.BindingNames.Enabled, this, "isAgentRunning");
 
             var butAddKey = this.keyAgentActionBar.AddActionButton(AddKey,
                 NSImage.ImageNamed(NSImageName.AddTemplate),
                 UIResources.lblAddKey);
-            butAddKey.Bind(ObjCRuntimeConstants.EnabledSelector, this, "isAgentRunning");
+            butAddKey.Bind(NSObjectExtensions.BindingNames.Enabled, this, "isAgentRunning");
 
             var butRemoveKey = this.keyAgentActionBar.AddActionButton(RemoveKey,
                 NSImage.ImageNamed(NSImageName.RemoveTemplate), 
                 UIResources.butRemoveKey);
-            butRemoveKey.Bind(ObjCRuntimeConstants.EnabledSelector, this, "isKeySelected");
+            butRemoveKey.Bind(NSObjectExtensions.BindingNames.Enabled, this, "isKeySelected");
 
             var butRemoveAllKeys = this.keyAgentActionBar.AddActionButton(RemoveAllKey,
                 NSImage.ImageNamed(NSImageName.StopProgressFreestandingTemplate),
                 UIResources.butRemoveAllKeys);
-            butRemoveAllKeys.Bind(ObjCRuntimeConstants.EnabledSelector, this, "isAgentRunning");
+            butRemoveAllKeys.Bind(NSObjectExtensions.BindingNames.Enabled, this, "isAgentRunning");
 
             var butRefresh = this.keyAgentActionBar.AddActionButton(RefreshKeys,
                 NSImage.ImageNamed(NSImageName.RefreshTemplate),
                 UIResources.lblRefresh);
-            butRefresh.Bind(ObjCRuntimeConstants.EnabledSelector, this, "isAgentRunning");
+            butRefresh.Bind(NSObjectExtensions.BindingNames.Enabled, this, "isAgentRunning");
 
             // Recompute IsKeySelected whenever the table selection changes, so Remove key follows
             // the selection.
@@ -158,7 +160,7 @@ namespace Daldevel.RemoteDesktopManager
             if (string.IsNullOrEmpty(fileName))
                 return;
 
-            KeyAgentManager.AddKeyFromFile(fileName, true, null);
+            KeyAgentManager.AddKeyFromFile(fileName, true, null, false);
 
             this.RefreshKeys();
             this.SetControlStates();

@@ -90,15 +90,15 @@ namespace Daldevel.RemoteDesktopManager
 			customImageLabelCell.TopPadding = 38;
 			box.CreateRow(100, customImageFiledCell, customImageLabelCell);
 
-			var butUseInSystemVault = new UIButtonCell(MsgResources.UseImageAlreadyInTheSystemVault, 420);
+			var butUseInSystemVault = new UIButtonCell(MsgResources.UseImageAlreadyInTheSystemVault, 420, false);
 			EventSubscriptionHandler.RegisterEventHandler(this.ButUseImage_Click, eventHandler => butUseInSystemVault.NativeButton.Activated += eventHandler, eventHandler => butUseInSystemVault.NativeButton.Activated -= eventHandler);
 			box.CreateStandardRow(butUseInSystemVault);
 
-			var butCreateCopyDuplicate = new UIButtonCell(string.Format(MsgResources.CreateCopyIn, this.destinationFolder), 420);
+			var butCreateCopyDuplicate = new UIButtonCell(string.Format(MsgResources.CreateCopyIn, this.destinationFolder), 420, false);
 			EventSubscriptionHandler.RegisterEventHandler(this.ButCreateCopy_Click, eventHandler => butCreateCopyDuplicate.NativeButton.Activated += eventHandler, eventHandler => butCreateCopyDuplicate.NativeButton.Activated -= eventHandler);
 			box.CreateStandardRow(butCreateCopyDuplicate);
 
-			var butIgnore = new UIButtonCell(MsgResources.IgnoreThisImage, 420);
+			var butIgnore = new UIButtonCell(MsgResources.IgnoreThisImage, 420, false);
 			EventSubscriptionHandler.RegisterEventHandler(this.ButIgnore_Click, eventHandler => butIgnore.NativeButton.Activated += eventHandler, eventHandler => butIgnore.NativeButton.Activated -= eventHandler);
 			box.CreateStandardRow(butIgnore);
 

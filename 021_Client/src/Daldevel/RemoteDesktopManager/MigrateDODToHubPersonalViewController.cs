@@ -207,9 +207,8 @@ namespace Daldevel.RemoteDesktopManager
             // Progress rows are keyed by file name, so the map is emptied before a run starts.
             progresses.Clear();
 
-            // The password is passed to the migrator as a SecureString. The migrator is disposed
-            // once creation and migration are done.
-            using (var migrator = new DODToHubPersonalMigrator(source, selectedFiles.ToArray(), BackupDestination, StringUtils.ToSecureString(BackupPassword)))
+            // The migrator is disposed once creation and migration are done.
+            using (var migrator = new DODToHubPersonalMigrator(source, selectedFiles.ToArray()))
             {
                 BaseConnectionDataSource newSource;
 

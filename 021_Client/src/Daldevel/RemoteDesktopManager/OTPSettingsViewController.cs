@@ -183,9 +183,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (_credentialRepository == null)
                 {
-                    // Only connections of type OnePassword whose credentials are also OnePassword
+                    // Only credential entries whose credentials are OnePassword
                     // are offered. The array is cached, so connections added later do not appear.
-                    _credentialRepository = ConnectionManager.Connections.Where(c => c.ConnectionType == ConnectionType.OnePassword && c.Credentials.CredentialType == CredentialResolverConnectionType.OnePassword)
+                    _credentialRepository = ConnectionManager.Connections.Where(c => c.ConnectionType == ConnectionType.Credential && c.Credentials.CredentialType == CredentialResolverConnectionType.OnePassword)
                         .Select(c => new ConnectionModel(c)).ToArray();
                 }
                 return _credentialRepository;
@@ -202,7 +202,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     // Same filter as the shared repository, but over the private vault, and
                     // equally cached on first read.
-                    _privateVaultCredentialRepository = PrivateConnectionManager.Connections.Where(c => c.ConnectionType == ConnectionType.OnePassword && c.Credentials.CredentialType == CredentialResolverConnectionType.OnePassword)
+                    _privateVaultCredentialRepository = PrivateConnectionManager.Connections.Where(c => c.ConnectionType == ConnectionType.Credential && c.Credentials.CredentialType == CredentialResolverConnectionType.OnePassword)
                        .Select(c => new ConnectionModel(c)).ToArray();
                 }
                 return _privateVaultCredentialRepository;

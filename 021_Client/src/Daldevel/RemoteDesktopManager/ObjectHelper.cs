@@ -23,6 +23,11 @@ namespace Daldevel.RemoteDesktopManager
 		public static NSDictionary NSDictionaryEmpty = new NSDictionary();
 
 		/// <summary>
+		/// The blank page's address, which a web view shows when it has nothing to show.
+		/// </summary>
+		public const string AboutBlank = "about:blank";
+
+		/// <summary>
 		/// Objective-C's nil: clears a controller's content.
 		/// </summary>
 		public static readonly NSObject NSNil = null;

@@ -101,7 +101,7 @@ namespace Daldevel.RemoteDesktopManager
 			passwordViewCell.NativePasswordView.TextField.Bind("value", this, "self.connectionModel.pamProvider.password", bindingOptions);
 			box.CreateStandardRow(new UILabelCell(UIResources.lblPassword, 160, true), passwordViewCell);
 
-			var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, UIButtonStyle.PushButton);
+			var testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, false);
 			// Subscribing through the handler registry pairs the add with a remove, so the
 			// button's handler can be detached later.
 			EventSubscriptionHandler.RegisterEventHandler(TestConnection, handler => testConnectionButton.NativeButton.Activated += handler, handler => testConnectionButton.NativeButton.Activated -= handler);

@@ -333,7 +333,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // Reset to Defaults button
-            resetButton = new UIButtonCell(UIResources.lblResetToDefaults, UIButtonStyle.Default);
+            resetButton = new UIButtonCell(UIResources.lblResetToDefaults, false);
             resetButton.NativeButton.Activated += OnResetToDefaultsClick;
             UIRow resetRow = box.CreateStandardRow(new UISpaceCell(labelWidth), resetButton);
             customPropertyRows.Add(resetRow);

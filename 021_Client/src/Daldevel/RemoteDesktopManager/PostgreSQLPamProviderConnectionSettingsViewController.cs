@@ -7,8 +7,6 @@ using Daldevel.UIGrid;
 using Foundation;
 using ObjCRuntime;
 using RdmObjc;
-using Point = Daldevel.UIGrid.Point;
-using Size = Daldevel.UIGrid.Size;
 
 namespace Daldevel.RemoteDesktopManager;
 
@@ -103,7 +101,7 @@ public class PostgreSQLPamProviderConnectionSettingsViewController : BasePamProv
 		passwordText.NativePasswordView.TextField.Bind("value", this, "self.connectionModel.pamProvider.password", bindingOptions);
 		box.CreateStandardRow(new UILabelCell(UIResources.lblPassword), passwordText);
 
-		UIButtonCell testConnectionButton = new(UIResources.lblTestConnection, UIButtonStyle.Push);
+		UIButtonCell testConnectionButton = new(UIResources.lblTestConnection, false);
 		// Registered through the handler so the Activated subscription can be removed when the
 		// controller is released.
 		this.EventSubscriptionHandler.RegisterEventHandler(

@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager
             commandField.NativeTextField.Bind("value", this, "self.connectionModel.powershell.command");
             commandRow = box.CreateStandardRow(new UISpaceCell(LABEL_WIDTH), commandField);
 
-            var editScriptBtn = new UIButtonCell(UIResources.lblEditEmbeddedScript, UIButtonStyle.Normal);
+            var editScriptBtn = new UIButtonCell(UIResources.lblEditEmbeddedScript, false);
             EventSubscriptionHandler.RegisterEventHandler(EditEmbeddedScript, handler => editScriptBtn.Activated += handler, handler => editScriptBtn.Activated -= handler);
 
             embeddedRow = box.CreateStandardRow(new UISpaceCell(LABEL_WIDTH), editScriptBtn);

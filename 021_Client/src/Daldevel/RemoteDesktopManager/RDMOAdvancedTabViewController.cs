@@ -53,10 +53,10 @@ namespace Daldevel.RemoteDesktopManager
         {
 			// Set before observing, because the observer has no Initial option and first fires
 			// only on a change.
-			OfflineModeAvailable = this.ConnectionDataSource.DataSource.SessionCachingType != RDMOSessionCachingType.DisableDataCaching;
+			OfflineModeAvailable = this.ConnectionDataSource.DataSource.SessionCachingType != SessionCachingType.NoCache;
 			ObservingHandler.StartObserving(ConnectionDataSource, "DataSource.SessionCachingType", Foundation.NSKeyValueObservingOptions.New | NSKeyValueObservingOptions.Old, (keyPath, observable, change) =>
 			{
-				OfflineModeAvailable = this.ConnectionDataSource.DataSource.SessionCachingType != RDMOSessionCachingType.DisableDataCaching;
+				OfflineModeAvailable = this.ConnectionDataSource.DataSource.SessionCachingType != SessionCachingType.NoCache;
 			});
             var uiGrid = new UIGrid.UIGrid(this.Class.Name);
             var section1 = uiGrid.CreateBox(null);

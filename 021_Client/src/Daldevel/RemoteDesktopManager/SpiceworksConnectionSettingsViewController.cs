@@ -59,7 +59,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             switch (ConnectionModel.Spiceworks.Mode)
             {
-                case Business.SpiceworksMode.Dashboard:
+                case SpiceworksMode.Dashboard:
                 default:
                     rbDashboard.State = NSCellStateValue.On;
                     rbGroup.State = NSCellStateValue.Off;
@@ -71,7 +71,7 @@ namespace Daldevel.RemoteDesktopManager
                     butGroupLink.Enabled = false;
                     butDeviceLink.Enabled = false;
                     break;
-                case Business.SpiceworksMode.Group:
+                case SpiceworksMode.Group:
                     rbDashboard.State = NSCellStateValue.Off;
                     rbGroup.State = NSCellStateValue.On;
                     rbDevice.State = NSCellStateValue.Off;
@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager
                     butGroupLink.Enabled = true;
                     butDeviceLink.Enabled = false;
                     break;
-                case Business.SpiceworksMode.Device:
+                case SpiceworksMode.Device:
                     rbDashboard.State = NSCellStateValue.Off;
                     rbGroup.State = NSCellStateValue.Off;
                     rbDevice.State = NSCellStateValue.On;
@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager
                     butGroupLink.Enabled = false;
                     butDeviceLink.Enabled = true;
                     break;
-                case Business.SpiceworksMode.HelpDesk:
+                case SpiceworksMode.HelpDesk:
                     rbDashboard.State = NSCellStateValue.Off;
                     rbGroup.State = NSCellStateValue.Off;
                     rbDevice.State = NSCellStateValue.Off;
@@ -228,16 +228,16 @@ namespace Daldevel.RemoteDesktopManager
             {
                 case 0:
                 default:
-                    ConnectionModel.Spiceworks.Mode = Business.SpiceworksMode.Dashboard;
+                    ConnectionModel.Spiceworks.Mode = SpiceworksMode.Dashboard;
                     break;
                 case 1:
-                    ConnectionModel.Spiceworks.Mode = Business.SpiceworksMode.Group;
+                    ConnectionModel.Spiceworks.Mode = SpiceworksMode.Group;
                     break;
                 case 2:
-                    ConnectionModel.Spiceworks.Mode = Business.SpiceworksMode.Device;
+                    ConnectionModel.Spiceworks.Mode = SpiceworksMode.Device;
                     break;
                 case 3:
-                    ConnectionModel.Spiceworks.Mode = Business.SpiceworksMode.HelpDesk;
+                    ConnectionModel.Spiceworks.Mode = SpiceworksMode.HelpDesk;
                     break;
             }
 

@@ -83,10 +83,10 @@ namespace Daldevel.RemoteDesktopManager
 
             // Binds the key field's value to the connection's stored API key, so edits write
             // straight into the model.
-            pvApiKey.TextField.Bind(nameof(RDM.Model.UserSettingsModel.TeamPassApiKey).ToNSString(), ConnectionModel.Credentials, nameof(ConnectionModel.Credentials.TeamPassApiKey), ObjectHelper.NSDictionaryEmpty);
+            pvApiKey.TextField.Bind("value", ConnectionModel.Credentials, nameof(ConnectionModel.Credentials.TeamPassApiKey), ObjectHelper.NSDictionaryEmpty);
             // The negate transformer means the key field is enabled only while personal
             // credentials are off, since the personal key replaces this one.
-            pvApiKey.TextField.Bind(nameof(RDM.Model.UserSettingsModel.UseTeamPassApiKey).ToNSString(), this, nameof(UsePersonalCredentials), NSDictionary.FromObjectsAndKeys(new NSObject[] { AppkitConstants.NSNegateBooleanTransformerName }, new NSObject[] { AppkitConstants.NSValueTransformerNameBindingOption }));
+            pvApiKey.TextField.Bind("enabled", this, nameof(UsePersonalCredentials), NSDictionary.FromObjectsAndKeys(new NSObject[] { AppkitConstants.NSNegateBooleanTransformerName }, new NSObject[] { AppkitConstants.NSValueTransformerNameBindingOption }));
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ namespace Daldevel.RemoteDesktopManager
     using System.Linq;
     using System.Net.Sockets;
     using Utils;
+    using Daldevel.Utils;
 
     /// <summary>
     /// Settings editor for VNC connections, with General, Settings and Advanced tabs that all edit
@@ -134,7 +135,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 ConnectionModel.Connection.VNC.Host = string.Empty;
                 ConnectionModel.Connection.VNC.Options = string.Empty;
-                ConnectionModel.Connection.VNC.VNCType = VNCType.Default;
+                ConnectionModel.Connection.VNC.VNCType = VNCType.RealVNC;
                 ConnectionModel.Connection.VNC.ConfigFileName = string.Empty;
 
                 return true;
@@ -227,7 +228,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             connection.VNC.Options = string.Empty;
-            connection.VNC.VNCType = VNCType.Default;
+            connection.VNC.VNCType = VNCType.RealVNC;
             connection.VNC.ConfigFileName = string.Empty;
             return true;
         }

@@ -33,6 +33,22 @@ namespace Daldevel.RemoteDesktopManager
             this.ApplicationSubType = desc.ApplicationSubType;
         }
 
+        public VPNSettingsViewController(Managers.ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor)
+        {
+            var desc = (VPNTypeDescriptors.VPNTypeDescriptor)descriptor;
+
+            this.Application = desc.Application;
+            this.ApplicationSubType = desc.ApplicationSubType;
+        }
+
+        public VPNSettingsViewController(Managers.ConnectionEngine engine, IConnectionTypeDescriptor descriptor, string nibName, NSBundle bundle) : base(engine, descriptor, nibName, bundle)
+        {
+            var desc = (VPNTypeDescriptors.VPNTypeDescriptor)descriptor;
+
+            this.Application = desc.Application;
+            this.ApplicationSubType = desc.ApplicationSubType;
+        }
+
         public virtual NSView AdvancedView { get { return null; } }
         public virtual NSView SettingsView { get { return null; } }
         public VPNApplication Application { get; private set; }

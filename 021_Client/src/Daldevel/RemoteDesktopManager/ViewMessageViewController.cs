@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager
             base.LoadView();
 
             // Opening the message clears its priority; this runs before any row is built.
-            message.Priority = Enterprise.SecureMessagePriority.None;
+            message.Priority = SecureMessagePriority.None;
 
             var header = new Client.HeaderView();
             header.TranslatesAutoresizingMaskIntoConstraints = false;
@@ -319,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager
 
                     // The reply is addressed only to the original sender, whatever recipients the
                     // compose controller set.
-                    reply.ToUserId = new[] { message.FromUserId };
+                    reply.ToUserId = message.FromUserId;
                     DataSourceMessageManager.SendMessage(Engine, reply);
                     UIManager.ShowValidationMessage(MsgResources.MessageSent);
                 }
@@ -358,7 +358,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             var repositories = ConnectionManager.DataSource.GetRepositoriesUserCanSaveConnectionsTo();
 
-            var controller = new SelectRepositoryViewController(Engine, repositories);
+            var controller = new SelectRepositoryViewController(repositories, null);
 
             if (DialogHelper.RunSheetForController(controller) == System.Windows.Forms.DialogResult.OK)
             {

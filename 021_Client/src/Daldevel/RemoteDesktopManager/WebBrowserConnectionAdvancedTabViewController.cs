@@ -9,7 +9,6 @@ using Daldevel.UIGrid;
 using Daldevel.RemoteDesktopManager.Databases;
 using RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
-using static Daldevel.RemoteDesktopManager.Business.ModelNames.Connection;
 using Client;
 
 namespace Daldevel.RemoteDesktopManager
@@ -141,7 +140,7 @@ namespace Daldevel.RemoteDesktopManager
             dataPathRow = uiBox.CreateStandardRow (cbUserDataPath, userDataPath);
 
 			// The width is fixed at 500 points; only the height follows the grid's minimum size.
-			var minimumSize = uiGrid.GetMinimumSize(isAlignmentConstraintMiminum: false);
+			var minimumSize = uiGrid.GetMinimumSize();
 			PreferredContentSize = new CGSize(500, minimumSize.Height);
 
             uiGrid.EmbedUnder (this.View);

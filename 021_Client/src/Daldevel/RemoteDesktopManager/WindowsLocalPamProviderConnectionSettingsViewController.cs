@@ -54,8 +54,8 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            // If using Static credentials, validate username and password
-            if (ConnectionModel.CredentialSourceModeValue?.Value == BasePamProviderConnectionModel<WindowsPamProviderOptions>.CredentialSourceMode.Static)
+            // If using specified credentials, validate username and password
+            if (ConnectionModel.CredentialSourceModeValue?.Value == (int)CredentialSourceMode.Specify)
             {
                 if (string.IsNullOrWhiteSpace(ConnectionModel.Connection.PAMProvider.Username))
                 {
@@ -130,7 +130,7 @@ namespace Daldevel.RemoteDesktopManager
             box.CreateStandardRow(new UILabelCell(UIResources.lblPassword, 160, true), passwordCell);
 
             // Test Connection button
-            UIButtonCell testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, UIButtonStyle.Rounded);
+            UIButtonCell testConnectionButton = new UIButtonCell(UIResources.lblTestConnection, false);
             EventSubscriptionHandler.RegisterEventHandler(TestConnection, handler => testConnectionButton.NativeButton.Activated += handler, handler => testConnectionButton.NativeButton.Activated -= handler);
 
             box.CreateStandardRow(new UISpaceCell(160), testConnectionButton);

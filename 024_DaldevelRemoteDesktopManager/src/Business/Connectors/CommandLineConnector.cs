@@ -140,7 +140,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     p.WaitForExit();
                 }
 
-                return new Business.Connectors.Results.ConnectionResult(ConnectionType.Command, connection, openConnectionMode, p);
+                return new Business.Connectors.Results.ConnectionResult(ConnectionType.CommandLine, connection, openConnectionMode, p);
             }
             catch (Win32Exception exception)
             {

@@ -120,9 +120,9 @@ namespace Daldevel.RemoteDesktopManager
 
         private void CheckIfModernEngine()
         {
-            // Exactly the complement of the legacy test in the Advanced tab: False, or None while
+            // Exactly the complement of the legacy test in the Advanced tab: False, or Default while
             // the global option is not True.
-            IsModernEngine = ConnectionModel.Connection.RDP.UseLegacyRDPEngineMac == DefaultBoolean.False || (ConnectionModel.Connection.RDP.UseLegacyRDPEngineMac == DefaultBoolean.None && Daldevel.RemoteDesktopManager.Managers.OptionManager.Options.UseLegacyRDPEngine != DefaultBoolean.True);
+            IsModernEngine = ConnectionModel.Connection.RDP.UseLegacyRDPEngineMac == DefaultBoolean.False || (ConnectionModel.Connection.RDP.UseLegacyRDPEngineMac == DefaultBoolean.Default && Daldevel.RemoteDesktopManager.Managers.OptionManager.Options.UseLegacyRDPEngine != DefaultBoolean.True);
         }
     }
 }

@@ -5,6 +5,7 @@ using RemoteDesktopManager.Business.SessionTypes;
 using Client;
 using Daldevel.Utils.Helpers;
 using Daldevel.Protocols;
+using VT100Terminal = Daldevel.Protocols.Xterm;
 
 namespace Daldevel.RemoteDesktopManager
 {

@@ -174,6 +174,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors.Results
             }
         }
 
+        /// <summary>
+        /// For a session opened through the vault's web access (PVWA): the account, dashboard entry and connection component
+        /// it was opened with.
+        /// </summary>
+        public CyberArkPVWAOpenConnectionParameter CyberArkConnectionParameter { get; set; }
+
         public int? ActiveTime
         {
             get { return this._activeTime; }

@@ -215,6 +215,7 @@ namespace Daldevel.Server.ApiWrapper
         public InfoMultipleDataEntity<DataSourceSettingHistoryEntity> GetDataSourceSettingHistories() => Call<InfoMultipleDataEntity<DataSourceSettingHistoryEntity>>(nameof(GetDataSourceSettingHistories), null);
         public InfoDataEntity<string> GetDataSourceSettingHistoryData(int historyData) => Call<InfoDataEntity<string>>(nameof(GetDataSourceSettingHistoryData), new { historyData });
         public InfoDataEntity<DataSourceSettings> GetDataSourceSettings(bool includeSensitive) => Call<InfoDataEntity<DataSourceSettings>>(nameof(GetDataSourceSettings), new { includeSensitive });
+        public InfoDataEntity<bool> GetForcePublicIPValidation() => Call<InfoDataEntity<bool>>(nameof(GetForcePublicIPValidation), null);
         public InfoDataEntity<string> GetEmbeddedAttachment(string connectionID, string privateAttachmentType, bool offlineCacheSync) => Call<InfoDataEntity<string>>(nameof(GetEmbeddedAttachment), new { connectionID, privateAttachmentType, offlineCacheSync });
         public InfoDataEntity<TwoFactorInfo> GetEncrypted2FAInfo(Guid userSecurityEntityID) => Call<InfoDataEntity<TwoFactorInfo>>(nameof(GetEncrypted2FAInfo), new { userSecurityEntityID });
         public InfoMultipleDataEntity<TwoFactorAuthenticationType> GetTwoFactorSupportedType() => Call<InfoMultipleDataEntity<TwoFactorAuthenticationType>>(nameof(GetTwoFactorSupportedType), null);

@@ -145,11 +145,11 @@ public sealed class PamProviderCredentialSelector : NSObject, IDisposable
         passwordView = new UIPasswordViewCell(engine, controlWidth + 50);
         passwordView.NativePasswordView.ShowOptionButton = true;
         passwordView.NativePasswordView.ShowToggleButton = true;
-        // The stored password is pushed into the view model before binding so an existing secret
+        // The stored password is pushed into the field before binding so an existing secret
         // shows in the field.
         if (!string.IsNullOrEmpty(pamProviderModel.Password))
         {
-            passwordView.NativePasswordView.TextField.ViewModel.Password = pamProviderModel.Password;
+            passwordView.NativePasswordView.TextField.StringValue = pamProviderModel.Password;
         }
         passwordView.NativePasswordView.TextField.Bind("value", pamProviderModel, "password", bindingOptions);
         passwordRow = box.CreateStandardRow(new UILabelCell(UIResources.lblPassword, labelWidth, true), passwordView);
@@ -246,7 +246,7 @@ public sealed class PamProviderCredentialSelector : NSObject, IDisposable
         string? accountID = pamProviderModel.CredentialConnectionID;
         if (Guid.TryParse(accountID, out Guid entryId))
         {
-            var account = engine.DataSource.Pam.GetPamAccount(entryId);
+            var account = engine.DataSource.Pam.GetPamAccount(entryId, null);
             if (account != null)
             {
                 linkedCredentialTextField.NativeTextField.StringValue = account.Label ?? string.Empty;

@@ -225,7 +225,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (noJump && source.CurrentConnection.IsJump)
                 {
                     var jumpConnections = source.CurrentConnections;
-                    jumpConnections = JumpManager.ApplyJumpHost(null, jumpConnections, JumpType.All);
+                    jumpConnections = jumpConnections.Select(ConnectionManager.FindJumpHost).Where(c => c != null).ToArray();
 
                     if (jumpConnections.IsNullOrEmpty())
                     {

@@ -1,6 +1,7 @@
 using System;
 using Client.Utils;
 using Daldevel.NativeSessions;
+using Daldevel.RemoteConnections;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gdk;
 using Gtk;
@@ -103,7 +104,7 @@ namespace Daldevel.RemoteDesktopManager.Renderers
         /// <param name="x">the x coordinate</param>
         /// <param name="y">the y coordinate</param>
         /// <returns>the adjusted x coordinate and y coordinate as a pair</returns>
-        public (int x, int y) ScaleInput(int x, int y)
+        public (int X, int Y) ScaleInput(int x, int y)
         {
             var ratio = GetContainerToImageRatio();
             var viewportWidth = (int)(width * ratio);

@@ -160,30 +160,4 @@ namespace Daldevel.RemoteDesktopManager.Renderers
             return Math.Min(widthRatio, heightRatio);
         }
     }
-
-    public class OpenGLRenderer : IRenderer
-    {
-        public IMemoryBuffer MemoryBuffer { get; }
-        public float Zoom { get; set; }
-        
-        public Pixbuf GetThumbnail(int width, int height)
-        {
-            throw new NotSupportedException();
-        }
-
-        public void Initialize(IMemoryBuffer memoryBuffer, int width, int height)
-        {
-            throw new NotSupportedException();
-        }
-
-        public void RegionUpdated(Gdk.Rectangle rect)
-        {
-            throw new NotSupportedException();
-        }
-
-        public (int x, int y) ScaleInput(int x, int y)
-        {
-            throw new NotSupportedException();
-        }
-    }
 }

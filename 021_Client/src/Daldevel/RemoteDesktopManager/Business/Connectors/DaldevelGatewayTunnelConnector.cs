@@ -9,12 +9,8 @@ using Client;
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {
     [ConnectorForConnectionTypeDescriptor(typeof(DaldevelGatewayTunnelConnectionTypeDescriptor), false)]
-    public class DaldevelGatewayTunnelConnector : BaseCoreConnector
+    public class DaldevelGatewayTunnelConnector : BaseConnector
     {
-        public DaldevelGatewayTunnelConnector(ConnectionEngine engine) : base(engine)
-        {
-        }
-
         public override ConnectionResult Connect(Connection connection, OpenConnectionMode openConnectionMode)
         {
             // This starts no tunnel. It only attaches to a process whose PID is already stored on

@@ -245,7 +245,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             {
                 if (startProcessHelper.Process != null)
                 {
-                    if (startProcessHelper.Process.HasExited())
+                    if (startProcessHelper.Process.HasExited)
                     {
                         errorCode = startProcessHelper.Process.ExitCode;
                     }

@@ -14,7 +14,7 @@ public class VPNRDPGatewayOpener : VPNOpener
     /// <summary>
     /// Nothing is held open here, so closing always reports success.
     /// </summary>
-    public override bool Close(VPNAddOnCloseParameters closeParameters)
+    public override bool Close(string vpnName, Connection vpn)
     {
         return true;
     }
@@ -22,11 +22,10 @@ public class VPNRDPGatewayOpener : VPNOpener
 
 
 	/// <summary>
-	/// The base open still runs, but callers always get a null result from this opener.
+	/// Callers always get a null result from this opener.
 	/// </summary>
-	public override VpnResult Open(ConnectionEngine engine, Connection connection, OpenConnectionParameter parameter = null)
+	public override VpnResult Open(Connection connection, OpenConnectionParameter parameter = null)
     {
-        base.Open(engine,connection, parameter);
           return null;
     }
 }

@@ -14,15 +14,14 @@ public class VPNSSHGatewayOpener : VPNOpener
     /// <summary>
     /// Nothing is held open here, so closing always reports success.
     /// </summary>
-    public override bool Close(VPNAddOnCloseParameters closeParameters)
+    public override bool Close(string vpnName, Connection vpn)
     {
         return true;
     }
 
 
-    public override VpnResult Open(ConnectionEngine engine, Connection vpn, OpenConnectionParameter parameter = null)
+    public override VpnResult Open(Connection vpn, OpenConnectionParameter parameter = null)
     {
-        base.Open(engine,vpn, parameter);
         // The gateway entry is returned as both connection and VPN, under its own name, marked as
         // succeeded.
         return new VpnResult(vpn, vpn, vpn.Name, true, null, Application, this.ApplicationSubType);

@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
         private const string TAILSCALE_APP_STORE_PATH = "/Applications/Tailscale.app/Contents/MacOS/Tailscale";
         private const string TAILSCALE_STANDALONE_COMMAND = "tailscale";
 
-        public override bool Close(VPNAddOnCloseParameters closeParameters)
+        public override bool Close(string vpnName, Connection vpn)
         {
             try
             {
@@ -70,11 +70,8 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             }
         }
 
-        public override VpnResult Open(ConnectionEngine engine, Connection vpn, OpenConnectionParameter parameter = null)
+        public override VpnResult Open(Connection vpn, OpenConnectionParameter parameter = null)
         {
-            // The base call runs first, before the executable or login checks.
-            base.Open(engine, vpn, parameter);
-
             var connection = vpn.VPN;
             var sessionTabId = StaticResources.Tailscale;
 
@@ -96,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 if (!IsLoggedIn(filename))
                 {
                     UIService.ShowErrorMessage(MsgResources.UnableToConnectTailscaleVPNPleaseAuthenticate, false);
-                    return new VpnResult(vpn, vpn, sessionTabId, false, null, Application, ApplicationSubType, false, "");
+                    return new VpnResult(vpn, vpn, sessionTabId, false, null, Application, ApplicationSubType, false);
                 }
 
                 var args = "up";
@@ -125,7 +122,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                     System.Diagnostics.Process.Start(processStartInfo);
                 }, null);
 
-                return new VpnResult(vpn, vpn, sessionTabId, true, null, Application, ApplicationSubType, false, "");
+                return new VpnResult(vpn, vpn, sessionTabId, true, null, Application, ApplicationSubType, false);
             }
             catch (Exception ex)
             {
@@ -142,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 }
             }
 
-            return new VpnResult(vpn, vpn, sessionTabId, false, null, Application, ApplicationSubType, false, "");
+            return new VpnResult(vpn, vpn, sessionTabId, false, null, Application, ApplicationSubType, false);
         }
 
         /// <summary>

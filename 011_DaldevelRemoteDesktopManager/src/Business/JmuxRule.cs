@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// A target ("host:port") that a gateway tunnel's listeners without their own target may reach.
     /// </summary>
     [Serializable]
-    public class DaldevelGatewayTunnelAllowRule
+    public class JmuxRule
     {
         [DefaultValue("")]
         public string TargetFilter { get; set; } = string.Empty;
