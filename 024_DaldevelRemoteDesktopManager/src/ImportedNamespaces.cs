@@ -4151,3 +4151,219 @@ namespace Client.Windows.ConnectionSettings
 namespace RemoteDesktopManager.Managers
 {
 }
+
+namespace Client.Views.BatchEditViews
+{
+}
+
+namespace Client.Views.ColorCoding
+{
+}
+
+namespace Client.Views.Connections.AssetSettings
+{
+}
+
+namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
+{
+}
+
+namespace Client.Views.Connections.CredentialSettings
+{
+}
+
+namespace Client.Views.Connections.EventsSettings
+{
+}
+
+namespace Client.Views.Connections.Overrides
+{
+}
+
+namespace Client.Views.Controls.Dashboard
+{
+}
+
+namespace Client.Views.Controls.SearchItemTypes
+{
+}
+
+namespace Client.Views.Controls.Sessions
+{
+}
+
+namespace Client.Views.Controls.WebBrowser
+{
+}
+
+namespace Client.Views.DataSources
+{
+}
+
+namespace Client.Views.DataSourcesPermissions
+{
+}
+
+namespace Client.Views.Management.BusinessUnits
+{
+}
+
+namespace Client.Views.Management.License
+{
+}
+
+namespace Client.Views.Management.Role
+{
+}
+
+namespace Client.Views.Management.User
+{
+}
+
+namespace Client.Views.MyAccountSettings.Connections
+{
+}
+
+namespace Client.Views.Options.ExcludedTypes
+{
+}
+
+namespace Client.Views.Preferences.AdvancedPreferences
+{
+}
+
+namespace Client.Views.Preferences.BrowserExtensionsPreferences
+{
+}
+
+namespace Client.Views.Preferences.DaldevelAccountPreferences
+{
+}
+
+namespace Client.Views.Preferences.GeneralPreferences
+{
+}
+
+namespace Client.Views.Preferences.SecurityPreferences
+{
+}
+
+namespace Client.Views.Preferences.SessionTypePreferences
+{
+}
+
+namespace Client.Views.Preferences.UserInterfacePreferences
+{
+}
+
+namespace Client.Views.SystemSettings.AdvancedSystemSettings
+{
+}
+
+namespace Client.Views.SystemSettings.ApplicationSystemSettings
+{
+}
+
+namespace Client.Views.SystemSettings.CommonSystemSettings
+{
+}
+
+namespace Client.Views.SystemSettings.GeneralSystemSettings
+{
+}
+
+namespace Client.Views.SystemSettings.PasswordManagementSystemSettings
+{
+}
+
+namespace Client.Views.SystemSettings.SessionRecordingSystemSettings
+{
+}
+
+namespace Client.Views.TextEditor.Markdown
+{
+}
+
+namespace Client.Windows.ActiveDirectory
+{
+}
+
+namespace Client.Windows.DataEntries
+{
+}
+
+namespace Client.Windows.ImageManagement
+{
+}
+
+namespace Client.Windows.KeyAgent
+{
+}
+
+namespace Client.Windows.Management.BusinessUnits
+{
+}
+
+namespace Client.Windows.Management.Role
+{
+}
+
+namespace Client.Windows.Management.User
+{
+}
+
+namespace Client.Windows.Messages
+{
+}
+
+namespace Client.Windows.MyAccountSettings
+{
+}
+
+namespace Client.Windows.Onboarding
+{
+}
+
+namespace Client.Windows.Options.ExcludedTypes
+{
+}
+
+namespace Client.Windows.Overrides
+{
+}
+
+namespace Client.Windows.PAM
+{
+}
+
+namespace Client.Windows.PasswordGenerator
+{
+}
+
+namespace Client.Windows.Permissions
+{
+}
+
+namespace Client.Windows.RDMO
+{
+}
+
+namespace Client.Windows.Reports
+{
+}
+
+namespace Client.Windows.Select
+{
+}
+
+namespace Client.Windows.TrueKey
+{
+}
+
+namespace Client.Windows.TwoFactorAuthentication
+{
+}
+
+namespace Client.Windows.VPN
+{
+}

@@ -135,7 +135,7 @@ namespace Daldevel.RemoteDesktopManager
 			var source = this.seEditor.Source;
 
 			NSDictionary errorDict = null;
-			var output = NativeHelper.NativeHelper.SyntaxHighlightScript(source, ref errorDict);
+			var output = Daldevel.NativeHelper.NativeHelper.SyntaxHighlightScript(source, ref errorDict);
 			// An error dictionary takes precedence; the editor text is kept so the user can
 			// correct it.
 			if (errorDict != null)

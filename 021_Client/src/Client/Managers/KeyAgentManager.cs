@@ -305,7 +305,7 @@ public static class KeyAgentManager
                     Connection cnx = VariableManager.ApplyVariables(toClipboard: false, inPlace: false,
                         connection: connection, includePassword: true, engine: engine);
 
-                    ActionManager.ResolveSensitivesAndPasswords(engine: engine, new[] { cnx });
+                    ActionManager.ResolveSensitivesAndPasswords(new[] { cnx }, engine);
                     var privateKey = Daldevel.RemoteDesktopManager.Managers.PrivateKeyManager.ResolvePrivateKey(engine, cnx);
 
                     if (privateKey == null)

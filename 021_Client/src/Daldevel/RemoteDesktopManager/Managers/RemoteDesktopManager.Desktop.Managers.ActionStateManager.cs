@@ -389,7 +389,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return CanCopyPassword(states)
                    && ConnectionIsPamCredential(states) == false
                    && IsOTPCredentialConnection(states) == false
-                   && (states.ConnectionWithGroup?.Credentials.CredentialType != CredentialResolverConnectionType.KeyOnly && states.ConnectionWithGroup?.Credentials.PrivateKeyType != PrivateKeyType.SSHCertificate)
+                   && (states.ConnectionWithGroup?.Credentials.CredentialType != CredentialResolverConnectionType.KeyOnly)
                    && IsNotLimitedMode(states)
                    && states.Engine.Security.CanCopyPassword(states.ConnectionWithGroup);
         }
