@@ -22,6 +22,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return Execute<T, U>(connection, commandName, context, default);
         }
 
+        /// <summary>
+        /// Whether remote commands can run for the entry here: through the current data source, when it runs them.
+        /// </summary>
+        public static bool SupportsRemoteCommands(Connection connection)
+            => connection != null && (EngineCurrencyManager.DataSourceEngine?.DataSource?.SupportRemoteCommandsThroughDataSource ?? false);
+
         public static void ExecuteRemoteCommands(Connection connection, RemoteCommandBatchContext batch)
         {
             // A null batch runs nothing.

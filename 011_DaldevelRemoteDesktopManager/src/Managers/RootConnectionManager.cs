@@ -17,6 +17,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool CanEditRoot => EngineCurrencyManager.DataSourceEngine?.Role.CanEditRoot ?? false;
 
         /// <summary>
+        /// Whether the current data source lets shortcut entries be made.
+        /// </summary>
+        public static bool IsShortcutAllowed => EngineCurrencyManager.DataSourceEngine?.DataSource?.Security?.IsAllowShortcutSupported ?? false;
+
+        /// <summary>
         /// The current data source's root entry, or null when it has none.
         /// </summary>
         public static Connection RootConnection => HasRootConnection ? EngineCurrencyManager.DataSourceEngine.RootConnection : null;

@@ -7,7 +7,6 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Client.Windows.KeyAgent;
 
 namespace Client.Managers;
 
@@ -16,7 +15,7 @@ namespace Client.Managers;
 /// agent is not running. Paths saved in KeyAgentLoadedPrivateKeyFiles are loaded again by
 /// StartAgent.
 /// </summary>
-public static class KeyAgentManager
+public static partial class KeyAgentManager
 {
     public static bool IsRunning => DAgent.IsRunning;
 
@@ -367,16 +366,5 @@ public static class KeyAgentManager
         {
             LogManager.LogDebug("KeyAgentLog " + type.ToString() + ": " + message);
         }
-    }
-
-    /// <summary>
-    /// The agent calls this when a key needs a passphrase. The dialog shows the key path, or the
-    /// key info when there is no path. Any response other than Ok returns null.
-    /// </summary>
-    private static SecretString NeedKeyPassword(string keypath, string keyinfo)
-    {
-        using KeyAgentNeedPasswordDialog winPassword = new(string.IsNullOrEmpty(keypath) ? keyinfo : keypath);
-
-        return winPassword.Run() == (int)Gtk.ResponseType.Ok ? winPassword.Password : null;
     }
 }

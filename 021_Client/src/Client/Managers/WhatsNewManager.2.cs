@@ -19,7 +19,7 @@ using Utils;
 /// Fetches release notes once, in the static constructor, and opens the newest page in the web
 /// browser.
 /// </summary>
-public static class WhatsNewManager
+public static partial class WhatsNewManager
 {
     private static bool opening;
 
@@ -27,8 +27,6 @@ public static class WhatsNewManager
     {
         GetPages();
     }
-
-    public static IFormConnectionContainerLinux FrmWhatsNewContainer { get; set; }
 
     public static WhatsNew WhatsNew { get; set; }
 

@@ -33,52 +33,5 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             EmbeddedViewManager.OpenEmbeddedLogView();
         }
-
-        public static void BeginCustomFavoriteFolderRename(ITreeConnectionSource source)
-        {
-            if (source == null)
-            {
-                return;
-            }
-
-            if (source.IsConnectionRootSelected)
-            {
-                return;
-            }
-
-            if (ConnectionStateManager.IsCheckedOutByOtherUser(source.CurrentConnectionWithGroup, true) ||
-                !ConnectionStateManager.IsRequiredCheckOutFulfilled(source.CurrentConnectionWithGroup))
-            {
-                return;
-            }
-
-            DoRefreshBeforeEditEntry(source);
-
-           source.BeginRename();
-        }
-
-        /// <summary>
-        /// Any credential descriptor that disallows copying credentials or copying the domain
-        /// blocks a custom copy. Entries without a descriptor fall through to the
-        /// sensitive-information check.
-        /// </summary>
-        public static bool CanCopyCustom(Business.Connection connection)
-        {
-            if (!ConnectionTypeService.IsSupported(connection))
-            {
-                return false;
-            } 
-            
-            var credentialDescriptor = CredentialTypeManager.Find(connection);
-            if (credentialDescriptor != null)
-            {
-                if (!credentialDescriptor.SupportCopyCredentials || !credentialDescriptor.SupportCopyDomain)
-                {
-                    return false;
-                }
-            }
-
-            return EngineCurrencyManager.EngineOrDefault(connection).Role.CanViewSensitiveInformation(connection);
-        }
     }
 }

@@ -150,28 +150,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
        }
 
-        public static void ExportConnectionToRDP(IConnectionSource source)
-        {
-            Connection currentConnection = source.CurrentConnection;
-            if (currentConnection == null)
-            {
-                return;
-            }
-
-            // Variables are applied to the entry before it is written, so the RDP file holds the
-            // resolved values.
-            currentConnection = VariableManager.ApplyVariables(false, false, currentConnection);
-
-            UIManager.ShowSavePanel(FilterConsts.RDP_FILTER, FileManager.ReplaceInvalidChars(source.CurrentConnectionWithGroup.GetNameExpanded()) + ".rdp", (selectedFile) =>
-            {
-                if (string.IsNullOrWhiteSpace(selectedFile))
-                {
-                    return;
-                }
-
-                ImportExportManager.ExportToRDPFile(currentConnection, selectedFile, OpenConnectionMode.Default);
-            });
-        }
 
         #endregion
        

@@ -45,65 +45,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
 
 
-        /// <summary>
-        /// The batch edit saves to the current UI engine's data source, not to each entry's own
-        /// data source.
-        /// </summary>
-        public static void EditEntriesGeneralSettings(IActionConnectionSource source)
-        {
-            var connections = PrepareBatchEdit(false, source, false, false);
-            var ds = EngineCurrencyManager.CurrentUIEngine.DataSource;
-            if (!ValidateBatchEdit(connections))
-            {
-                return;
-            }
 
-            var window = new BatchEditGeneralSettingsWindow(EngineCurrencyManager.CurrentUIEngine, connections);
-            // The view is refreshed whether the dialog is saved or cancelled, and whether saving
-            // succeeds or fails.
-            try
-            {
-                if (window.Run() != (int)DialogResult.Save)
-                {
-                    return;
-                }
 
-                // All entries are saved inside one batch; EndBatch runs even if a save throws.
-                ds.BeginBatch();
 
-                try
-                {
-                    foreach (var connection in connections)
-                    {
-                        ConnectionManager.SaveConnection(ds, connection);
-                    }
-                }
-                finally
-                {
-                    ds.EndBatch();
-                }
-            }
-            finally
-            {
-                window.Dispose();
-                UIManager.FrmMain.RefreshView(false);
-            }
-        }
-
-        public static void EditEntriesSessionTypeSettings(IActionConnectionSource source)
-        {
-            return;
-        }
-
-        public static void EditEntriesAsset(IActionConnectionSource source)
-        {
-            return;
-        }
-
-        public static void EditEntriesUserSpecificSettings(IActionConnectionSource source)
-        {
-            BatchEditConnectionOverride(OverrideMode.All, source);
-        }
 
 
 

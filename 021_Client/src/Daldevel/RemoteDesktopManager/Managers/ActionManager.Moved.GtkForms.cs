@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.cs (a GTK piece in the copies group): the only copy of them.
+// Members of ActionManager moved whole from ActionManager.cs (a GTK piece in the copies group), the GTK forms: AddApplicationPassword runs the GTK DaldevelAccountApplicationPasswordPrompt; the macOS form built is 024's src/Managers/ActionManager.MacAccount.cs.
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Services;

@@ -1,14 +1,8 @@
-// Members of ActionManager moved whole from ActionManager.4.2.cs (a GTK piece in the copies group): the only copy of them.
 using System;
-using Client;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using Azure.Security.KeyVault.Secrets;
-using Daldevel.Cadeau;
-using Daldevel.Cloud.ApiWrapper;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connections;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -16,20 +10,19 @@ using Daldevel.RemoteDesktopManager.Data.DataSources;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Tools;
-using Daldevel.RemoteDesktopManager.Update;
-using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
-using Daldevel.Vnc.Linux;
-using Gtk;
-using Newtonsoft.Json;
 using BatchActionResult = Daldevel.RemoteDesktopManager.Business.BatchActionResult;
 using BatchActionResults = Daldevel.RemoteDesktopManager.Business.BatchActionResults;
-using System.ComponentModel;
 using Daldevel.RemoteDesktopManager.Data;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
+    /// <summary>
+    /// The macOS forms of CreateGroupShortcut, DeleteConnections and ExportDocumentationToMarkdown, written from their
+    /// GTK forms (021's ActionManager.4.2.Moved.GtkForms.cs), whose steps they keep; only the GTK windows differ: the
+    /// group is picked with the UI service's SelectGroup, the export folder with its ShowSelectFolder, and the batch
+    /// results shown with its ShowBatchActionResults (the AppKit BatchActionResultViewController).
+    /// </summary>
     public static partial class ActionManager
     {
         public static void CreateGroupShortcut( IConnectionSource source )
@@ -55,38 +48,28 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            var addWindow = new Client.Windows.Select.SelectGroupWindow(false, false, false, true);
             var currentSource = EngineCurrencyManager.CurrentUIEngine.Connections;
             // The selection is captured now because the view refresh below may clear it. It is
             // reselected afterwards.
             var currentConnection = source.CurrentConnection;
-            if (source.CurrentConnection != null)
+            // The UI service's group picker stands where the GTK form runs its SelectGroupWindow; null is a cancel.
+            var currentGroup = Kernel.UIService.SelectGroup(UIResources.mnuCreateGroupShortcut, source.CurrentConnection != null ? source.CurrentConnection.Group : string.Empty,
+                currentSource, true, false, false, ConnectionViewMode.Tree);
+            if (currentGroup == null)
             {
-                addWindow.LoadConnectionList( source.CurrentConnection.Group, currentSource, true, false, false, ConnectionViewMode.Tree );
-            }
-            else
-            {
-                addWindow.LoadConnectionList( string.Empty, currentSource, true, false, false, ConnectionViewMode.Tree );
+                return;
             }
 
-            try
-            { 
-                // Any response other than this one ends the action without changes. The finally
-                // block still disposes the window.
-                if (addWindow.Run() != -5)
-                {
-                    return;
-                }
-
+            {
                 // An empty group means the root. Adding at the root needs root permission as well
                 // as the group check that follows.
-                if (string.IsNullOrEmpty(addWindow.CurrentGroup) && !RootConnectionManager.CanAddInRoot)
+                if (string.IsNullOrEmpty(currentGroup) && !RootConnectionManager.CanAddInRoot)
                 {
                     UIManager.ShowErrorMessage(MsgResources.ShowAccessDeniedInRoot);
                     return;
                 }
 
-                result = engine.Security.CanAddInGroup(addWindow.CurrentGroup);
+                result = engine.Security.CanAddInGroup(currentGroup);
 
                 if (!result.Result)
                 {
@@ -132,10 +115,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             actionResult.ConnectionId = cnx.ID;
                             actionResults.Add(actionResult);
                         }
-                        else if (cnx.Groups.Contains(addWindow.CurrentGroup))
+                        else if (cnx.Groups.Contains(currentGroup))
                         {
                             actionResult.Status = BatchActionResultStatus.Skip;
-                            actionResult.Message = string.Format(MsgResources.XAlreadyContainsAShortcutOfX, addWindow.CurrentGroup, cnx.Name);
+                            actionResult.Message = string.Format(MsgResources.XAlreadyContainsAShortcutOfX, currentGroup, cnx.Name);
                             actionResult.ConnectionId = cnx.ID;
                             actionResults.Add(actionResult);
                         }
@@ -148,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             // The target group is merged into the entry's group list. The entry is
                             // then saved with the UI engine's data source, not the engine found
                             // for the selection.
-                            GroupConnectionTypeManager.MergeMultiGroups( cnx, addWindow.CurrentGroup );
+                            GroupConnectionTypeManager.MergeMultiGroups( cnx, currentGroup );
                             ConnectionManager.SaveConnection(EngineCurrencyManager.CurrentUIEngine.DataSource, cnx, null, true, true);
 
                             LogManager.LogConnectionShortcutAdded(cnx);
@@ -163,10 +146,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     if (actionResults.ErrorCount + actionResults.SkipCount > 0)
                     {
-                        using (var actionResultWindow = new Client.Windows.Result.BatchActionResultWindow(actionResults))
-                        {
-                            actionResultWindow.Run();
-                        }
+                        Kernel.UIService.ShowBatchActionResults(actionResults);
                     }
                 }
 
@@ -174,10 +154,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 if (currentConnection != null)
                     UIManager.FrmMain.SelectConnection(currentConnection);
-            }
-            finally
-            {
-                addWindow.Dispose();
             }
         }
 
@@ -204,7 +180,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     .ThenBy( c => c.GroupMain ).ToArray();
             }
 
-            if ( !UIManager.ShowYesNoQuestionMessage( GetExtendedConfirmationMessage( source, connections ) ) )
+            if ( UIManager.ShowYesNoQuestionMessage( GetExtendedConfirmationMessage( source, connections ) ) != DialogResult.Yes )
             {
                 return;
             }
@@ -368,10 +344,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         {
                             batchActionResults.Add(new BatchActionResult {Message = error, Status = BatchActionResultStatus.Error});
                         }
-                        using (var resultWindow = new Client.Windows.Result.BatchActionResultWindow(batchActionResults))
-                        {
-                            resultWindow.Run();
-                        }
+                        Kernel.UIService.ShowBatchActionResults(batchActionResults);
                     }
 
                     UIManager.HideWaitProgress();
@@ -414,10 +387,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (!engine.IsAdminOrVaultOwner && !PrivateConnectionManager.IsCurrent) //PFM are allowed to export
                 return;
 
-            using (var win = new Client.Windows.Export.ExportDocumentationMarkdownWindow())
+            // The UI service's folder picker stands where the GTK form runs its ExportDocumentationMarkdownWindow (a
+            // folder and an export-images box, checked by default): images are exported, as that box's default.
+            var selectedFolder = Kernel.UIService.ShowSelectFolder();
+            var exportImages = true;
+            if (selectedFolder == null)
+                return;
+
             {
-                if (win.Run() == (int)ResponseType.Cancel)
-                    return;
 
                 var failedAttachment = new List<AttachmentItem>();
                 var failedHandbook = new List<ConnectionHandbookPage>();
@@ -426,7 +403,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 foreach (var connection in connections)
                 {
                     var connectionName = FileManager.ReplaceInvalidChars(connection.Name);
-                    var folderPath = win.Filename;
+                    var folderPath = selectedFolder;
                     var groupMain = connection.GetGroupMainWithParent();
                     if (!string.IsNullOrEmpty(groupMain))
                     {
@@ -437,7 +414,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         else
                             folderPath = folderPath + groupMain;
                     }
-                    if (win.ExportImages)
+                    if (exportImages)
                     {
                         var attachmentItems = ConnectionManager.DataSource.Attachment
                         .GetPrivateAttachments(connection, PrivateAttachmentType.Image).ToArray();
@@ -486,12 +463,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                 }
                 
-                using (var resultWindow = new Client.Windows.Result.GenericResultWindow(ImageResources.RibbonExportLarge, UIResources.gbDocumentationExportResult, string.Empty,
-                    documentationSavedSuccessCount,
-                    failedAttachment.Count + failedHandbook.Count, failedString))
-                {
-                    resultWindow.Run();
-                }
+                // The GTK form's result window (the success and failure counts and the failed list) stands as the
+                // UI service's message: the result title, and the failed list as its details.
+                Kernel.UIService.ShowMessage(UIResources.gbDocumentationExportResult, failedString);
             }
         }
     }

@@ -1,4 +1,4 @@
-// Members of ActionManager moved whole from ActionManager.9.2.cs (a GTK piece in the copies group): the only copy of them.
+// Members of ActionManager moved whole from ActionManager.9.2.Moved.cs (a GTK piece): they use no GTK type and the macOS side calls them.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -20,12 +20,6 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Source;
 using Daldevel.RemoteDesktopManager.Utilities;
 using Daldevel.Utils;
-using Gdk;
-using Gtk;
-using Client.Windows;
-using Client.Windows.Select;
-using Client.Windows.Search;
-using Client.Windows.ConnectionSettings;
 using File = System.IO.File;
 using Path = System.IO.Path;
 
@@ -38,25 +32,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             CloudManager.Login(forceLucidPrompt, false);
             UIManager.FrmMain.SetControlStates();
             return CloudManager.IsLogged;
-        }
-
-        public static void ShowQuickSearch()
-        {
-            if (LockService.IsLocked)
-            {
-                return;
-            }
-
-            // The quick search window is created once and reused; the method does nothing while the
-            // app is locked.
-            if (UIManager.QuickSearchWindow == null)
-            {
-                UIManager.QuickSearchWindow = new QuickSearchWindow();
-            }
-
-            UIManager.QuickSearchWindow.Show();
-            UIManager.QuickSearchWindow.GrabFocus();
-            UIManager.QuickSearchWindow.Present();
         }
 
         public static void UpdateDocument(IConnectionSource source)
@@ -81,24 +56,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 ConnectionManager.UpdateDocument(source.CurrentConnection, filenames[0]);
                 source.RefreshView();
             });
-        }
-
-        public static void ViewCustomFields(Connection connection, ConnectionEngine engine)
-        {
-            if (connection == null)
-            {
-                return;
-            }
-
-            connection = ActionManager.DoRefreshBeforeCopyFromEntry(null, connection);
-
-            if (!ActionManager.CanCopyCustom(connection))
-            {
-                return;
-            }
-
-            using var frmCustomFields = new ViewCustomFieldsWindow(connection);
-            frmCustomFields.Run();
         }
 
         private static void CopyConnectionCustom(Connection connection, int index)
