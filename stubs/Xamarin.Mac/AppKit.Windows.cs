@@ -1,6 +1,8 @@
 // Stand-in for macOS's AppKit application, windows, view controllers, menus, toolbars, panels and
-// controllers. No window server here: windows keep their settings, modal panels answer "cancelled", and
-// NSApplication.Main runs the delegate's launch methods and returns.
+// controllers. No window server here: windows keep their settings, modal panels answer "cancelled",
+// NSApplication.Main runs the delegate's launch methods and returns, and a nib's objects are made from the classes
+// that read it (NibStandIn).
+using System.Runtime.InteropServices;
 using CoreGraphics;
 using Foundation;
 using ObjCRuntime;
@@ -20,8 +22,18 @@ namespace AppKit
 		public static readonly NSString DidResignActiveNotification = new NSString("NSApplicationDidResignActiveNotification");
 		public static readonly NSString DidChangeScreenParametersNotification = new NSString("NSApplicationDidChangeScreenParametersNotification");
 		public static readonly NSString WillTerminateNotification = new NSString("NSApplicationWillTerminateNotification");
-		/// <summary>Nothing to connect to here.</summary>
-		public static void Init() { }
+		/// <summary>No window server to connect to here: points the bindings' libobjc at the runtime's stand-in
+		/// (native/objc.c), built beside this assembly.</summary>
+		public static void Init()
+		{
+			if (initialized) return;
+			initialized = true;
+			System.Runtime.Loader.AssemblyLoadContext.Default.ResolvingUnmanagedDll += (assembly, name) =>
+				name.Contains("libobjc")
+					? NativeLibrary.Load(Path.Combine(Path.GetDirectoryName(typeof(NSApplication).Assembly.Location), "libobjc-standin.so"))
+					: IntPtr.Zero;
+		}
+		static bool initialized;
 		/// <summary>Runs the delegate's launch methods and returns: there is no event loop to run.</summary>
 		public static void Main(string[] args) => SharedApplication.Run();
 		public virtual void Run()
@@ -89,12 +101,12 @@ namespace AppKit
 		{
 			get
 			{
-				if (view == null) { LoadView(); view ??= new NSView(); ViewDidLoad(); }
+				if (view == null) { LoadView(); view ??= new NSView(); if (NibName != null) NibStandIn.ConnectOutlets(this, view); ViewDidLoad(); }
 				return view;
 			}
 			set => view = value;
 		}
-		public virtual void LoadView() { }
+		public virtual void LoadView() => view ??= NibStandIn.Instantiate<NSView>(this, NibName);
 		public virtual void ViewDidLoad() { }
 		public virtual void ViewWillAppear() { }
 		public virtual void ViewDidAppear() { }
@@ -109,6 +121,66 @@ namespace AppKit
 		readonly List<NSViewController> children = new();
 		public virtual void AddChildViewController(NSViewController childViewController) { children.Add(childViewController); childViewController.ParentViewController = this; }
 		public virtual void PresentViewControllerAsModalWindow(NSViewController viewController) { viewController.PresentingViewController = this; }
+	}
+
+	/// <summary>
+	/// Stand-in for nib loading: no nib file exists here, so a nib's top object is made from the class its owner reads
+	/// it as (a controller's View or Window redeclared with its own type), else from the class that bears the nib's name
+	/// (as the macOS templates name them: MainWindow.xib holds a MainWindow), and its owner's outlets from their
+	/// declared types; the objects aren't laid out, and actions and bindings aren't connected.
+	/// </summary>
+	static class NibStandIn
+	{
+		internal static T Instantiate<T>(NSObject owner, string nibName) where T : NSObject
+		{
+			var type = nibName == null ? null : owner.GetType().GetProperties(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+				.Where(p => p.Name == (typeof(T) == typeof(NSView) ? "View" : "Window") && p.PropertyType != typeof(T) && typeof(T).IsAssignableFrom(p.PropertyType) && Creatable(p.PropertyType))
+				.Select(p => p.PropertyType).FirstOrDefault() ?? AppDomain.CurrentDomain.GetAssemblies()
+				.SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
+				.FirstOrDefault(t => t.Name == nibName && typeof(T).IsAssignableFrom(t) && Creatable(t));
+			if (type == null) return null;
+			var top = (T)Create(type);
+			ConnectOutlets(top, top as NSView);
+			return top;
+		}
+
+		/// <summary>The views among them go into the nib's top view, in the order the owner declares them; then each
+		/// object made, and the owner, get awakeFromNib.</summary>
+		internal static void ConnectOutlets(NSObject owner, NSView top)
+		{
+			var made = new List<NSObject>();
+			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+			for (var t = owner.GetType(); t != null && t != typeof(NSObject); t = t.BaseType)
+				foreach (var outlet in t.GetProperties(flags).Where(p => p.IsDefined(typeof(OutletAttribute), false) && p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
+					if (outlet.GetValue(owner) == null && Creatable(outlet.PropertyType))
+					{
+						var o = Create(outlet.PropertyType);
+						outlet.SetValue(owner, o);
+						made.Add((NSObject)o);
+						if (o is NSView v && top != null && v != top) top.AddSubview(v);
+					}
+			foreach (var o in made) o.AwakeFromNib();
+			owner.AwakeFromNib();
+		}
+
+		/// <summary>A nib's objects are decoded: through initWithCoder: where the class has it (else made bare, or
+		/// wrapped from a new handle, as a managed peer is). A table comes with the
+		/// one column Interface Builder gives it (an outline's being its outline column).</summary>
+		static object Create(Type t)
+		{
+			var o = t.GetConstructor(new[] { typeof(NSCoder) }) != null ? Activator.CreateInstance(t, new NSCoder())
+				: t.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, Type.EmptyTypes) != null ? Activator.CreateInstance(t, true)
+				: Activator.CreateInstance(t, NSObject.NewHandle());
+			if (o is NSTableView table && table.TableColumns().Length == 0)
+			{
+				var column = new NSTableColumn();
+				table.AddColumn(column);
+				if (table is NSOutlineView outline) outline.OutlineTableColumn ??= column;
+			}
+			return o;
+		}
+
+		static bool Creatable(Type t) => typeof(NSObject).IsAssignableFrom(t) && !t.IsAbstract && (t.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, Type.EmptyTypes) != null || t.GetConstructor(new[] { typeof(NSCoder) }) != null || t.GetConstructor(new[] { typeof(IntPtr) }) != null);
 	}
 
 	public class NSStoryboard : NSObject
@@ -364,13 +436,13 @@ namespace AppKit
 		/// <summary>No nib exists here: the first read of Window runs LoadWindow then WindowDidLoad, as AppKit does.</summary>
 		public virtual NSWindow Window
 		{
-			get { if (window == null && !loading) { loading = true; LoadWindow(); window ??= new NSWindow(); window.WindowController = this; WindowDidLoad(); loading = false; } return window; }
+			get { if (window == null && !loading) { loading = true; LoadWindow(); window ??= new NSWindow(); window.WindowController = this; if (WindowNibName != null) NibStandIn.ConnectOutlets(this, window.ContentView); WindowDidLoad(); loading = false; } return window; }
 			set { window = value; if (value != null) value.WindowController = this; }
 		}
 		bool loading;
 		public virtual NSViewController ContentViewController { get; set; }
 		public virtual NSDocument Document { get; set; }
-		public virtual void LoadWindow() { }
+		public virtual void LoadWindow() => window ??= NibStandIn.Instantiate<NSWindow>(this, WindowNibName);
 		public virtual void WindowDidLoad() { }
 		public virtual void ShowWindow(NSObject sender) => Window.MakeKeyAndOrderFront(sender);
 		public virtual void Close() => window?.Close();
@@ -568,7 +640,9 @@ namespace AppKit
 		public virtual bool Bordered { get; set; }
 		public virtual nint Tag { get; set; }
 		public virtual nint VisibilityPriority { get; set; }
-		public virtual NSMenuItem MenuFormRepresentation { get; set; }
+		NSMenuItem menuFormRepresentation;
+		/// <summary>Unless set, the item's label with its action, as AppKit makes it.</summary>
+		public virtual NSMenuItem MenuFormRepresentation { get => menuFormRepresentation ??= new NSMenuItem(Label) { Action = Action, Target = Target }; set => menuFormRepresentation = value; }
 		public virtual Selector Action { get; set; }
 		public virtual NSObject Target { get; set; }
 		public virtual NSToolbar Toolbar { get; internal set; }

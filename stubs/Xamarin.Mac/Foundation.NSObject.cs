@@ -81,7 +81,8 @@ namespace Foundation
 		static long lastHandle;
 		IntPtr handle;
 
-		public NSObject() { handle = (IntPtr)Interlocked.Increment(ref lastHandle); Runtime.Register(this); }
+		public NSObject() { handle = NewHandle(); Runtime.Register(this); }
+		internal static IntPtr NewHandle() => (IntPtr)Interlocked.Increment(ref lastHandle);
 		public NSObject(IntPtr handle) { this.handle = handle; Runtime.Register(this); }
 		public NSObject(NativeHandle handle) : this(handle.Handle) { }
 		protected NSObject(IntPtr handle, bool alloced) : this(handle) { }

@@ -161,6 +161,7 @@ namespace Foundation
 		public static NSDictionary FromObjectsAndKeys(object[] objects, object[] keys) => FromObjectsAndKeys(objects.Select(FromObject).ToArray(), keys.Select(FromObject).ToArray());
 		public static NSDictionary FromDictionary(NSDictionary source) { var d = new NSDictionary(); foreach (var kv in source.items) d.items[kv.Key] = kv.Value; return d; }
 		public static NSDictionary FromFile(string path) => null;
+		public override NSObject MutableCopy() => new NSMutableDictionary(this);
 	}
 
 	public class NSDictionary<TKey, TValue> : NSDictionary where TKey : class, INativeObject where TValue : class, INativeObject

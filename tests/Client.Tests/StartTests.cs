@@ -5,20 +5,24 @@ using Daldevel.RemoteDesktopManager.Services;
 namespace Client.Tests;
 
 /// <summary>
-/// The macOS start: its client registers the application's services through the three initializers before the
-/// application runs (Main itself stops here at its first Objective-C message: this machine has no libobjc).
+/// The macOS start as `dotnet run` runs it: Main sets up the application through the macOS stand-in, its client
+/// registers the services, the delegate's launch runs and the main window's controller is created and loaded.
 /// </summary>
 public class StartTests
 {
     [Fact]
-    public void TheStartRegistersTheServicesTheApplicationRunsOn()
+    public void MainStartsTheApplicationUpToItsMainWindow()
     {
-        var client = new global::RemoteDesktopManager.Client();
-        typeof(global::RemoteDesktopManager.Client).GetMethod("OnRegisterServices", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(client, null);
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory("start").FullName);
+
+        typeof(global::RemoteDesktopManager.Client).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new object[] { Array.Empty<string>() });
 
         Assert.IsType<UIService>(Kernel.UIService);
         Assert.IsType<Daldevel.RemoteDesktopManager.Mac.TemplateService>(Kernel.TemplateService);
         Assert.IsType<Daldevel.RemoteDesktopManager.Mac.ApplicationService>(Kernel.ApplicationService);
         Assert.True(Kernel.RegistrationService.IsFreeEdition);
+        Assert.True(GlobalManager.AllPhasesInitialized);
+        var mainWindow = Assert.IsType<global::RemoteDesktopManager.MainWindowController>(GlobalManager.MainForm);
+        Assert.IsType<global::RemoteDesktopManager.MainWindowController.MainWindow>(mainWindow.Window);
     }
 }

@@ -9,6 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public static void Initialize()
         {
             ServiceContainer.Register(typeof(IAuthenticationService), new global::Client.AuthenticationService());
+            global::Daldevel.RemoteDesktopManager.Managers.ThreadManager.RegisterTool(new global::Daldevel.RemoteDesktopManager.Mac.ThreadTool());
         }
     }
 }

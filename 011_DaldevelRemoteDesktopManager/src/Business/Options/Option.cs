@@ -583,7 +583,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public DateTime CreationDate { get; set; }
         public string CustomRegex { get; set; }
         public string DashlaneDeviceUKI { get; set; }
-        public SortableBindingList<BaseConnectionDataSource> DataSourceList { get; set; }
+        public SortableBindingList<BaseConnectionDataSource> DataSourceList { get; set; } = new SortableBindingList<BaseConnectionDataSource>();
         public BaseConnectionDataSource[] DataSourcesLegacy { get; set; }
         public DataSourceLocation DataSourceLocation { get; set; }
         public bool DebugRegistration { get; set; }

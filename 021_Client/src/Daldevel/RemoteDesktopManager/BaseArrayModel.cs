@@ -25,7 +25,7 @@ namespace Daldevel.RemoteDesktopManager
 
         protected BaseArrayModel()
         {
-            var fieldInfo = GetType().GetProperty(CONTENT).GetCustomAttributes(typeof(ExportAttribute), true).FirstOrDefault() as ExportAttribute;
+            var fieldInfo = GetType().GetProperty(nameof(ContentArray)).GetCustomAttributes(typeof(ExportAttribute), true).FirstOrDefault() as ExportAttribute;
 
             // Observes its own selection so subclasses receive SelectionIndexDidChange. Removed in
             // Dispose.
