@@ -6,7 +6,8 @@ namespace Client.Tests;
 
 /// <summary>
 /// The macOS start as `dotnet run` runs it: Main sets up the application through the macOS stand-in, its client
-/// registers the services, the delegate's launch runs and the main window's controller is created and loaded.
+/// registers the services, the delegate's launch runs (a first start adds the local data source, and the data source
+/// picker makes it current) and the main window's controller is created and loaded.
 /// </summary>
 public class StartTests
 {
@@ -22,6 +23,8 @@ public class StartTests
         Assert.IsType<Daldevel.RemoteDesktopManager.Mac.ApplicationService>(Kernel.ApplicationService);
         Assert.True(Kernel.RegistrationService.IsFreeEdition);
         Assert.True(GlobalManager.AllPhasesInitialized);
+        var local = Assert.IsType<Daldevel.RemoteDesktopManager.Business.DataSources.SQLiteConnectionDataSource>(Assert.Single(Kernel.OptionService.OptionSensitive.DataSources));
+        Assert.Same(local, Daldevel.RemoteDesktopManager.Managers.ConnectionManager.DataSource);
         var mainWindow = Assert.IsType<global::RemoteDesktopManager.MainWindowController>(GlobalManager.MainForm);
         Assert.IsType<global::RemoteDesktopManager.MainWindowController.MainWindow>(mainWindow.Window);
     }

@@ -210,6 +210,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
             OptionEncryption = SerializationManager.LoadObjectFromFile<OptionEncryption>(EncryptionFileName, true);
             OptionSensitive = SerializationManager.LoadObjectFromFile<OptionSensitive>(SensitiveFileName, true);
             OptionSensitive.IsLoaded = true;
+            OptionSensitive.InitializeOptionsSensitive();
             OptionsLoaded = true;
         }
 

@@ -583,7 +583,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public DateTime CreationDate { get; set; }
         public string CustomRegex { get; set; }
         public string DashlaneDeviceUKI { get; set; }
-        public SortableBindingList<BaseConnectionDataSource> DataSourceList { get; set; } = new SortableBindingList<BaseConnectionDataSource>();
+        /// <summary>
+        /// The data sources the sensitive options keep.
+        /// </summary>
+        [XmlIgnore]
+        public SortableBindingList<BaseConnectionDataSource> DataSourceList => Managers.OptionManager.OptionSensitive.DataSourceList;
         public BaseConnectionDataSource[] DataSourcesLegacy { get; set; }
         public DataSourceLocation DataSourceLocation { get; set; }
         public bool DebugRegistration { get; set; }

@@ -165,6 +165,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         }
 
         /// <summary>
+        /// The list itself, for the options' DataSourceList.
+        /// </summary>
+        [XmlIgnore]
+        public SortableBindingList<BaseConnectionDataSource> DataSourceList => this.dataSourceList;
+
+        /// <summary>
         /// The first data source of the list.
         /// </summary>
         public BaseConnectionDataSource? FirstDataSource => this.dataSourceList.FirstOrDefault();
