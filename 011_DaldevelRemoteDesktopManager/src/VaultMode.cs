@@ -3,14 +3,12 @@ namespace Daldevel.RemoteDesktopManager
     public enum VaultMode
     {
         None,
-        Default,
         Context,
         Credentials,
         DataSource,
         Embedded,
         Global,
         GlobalVault,
-        Independent,
         Linked,
         LocalTransientVault,
         Macro,
@@ -22,14 +20,17 @@ namespace Daldevel.RemoteDesktopManager
         Repository,
         Root,
         Shared,
-        Standard,
         SynchronizedPrivateVault,
         User,
         UserSecurity,
         UserVault,
         Vault,
         /// <summary>A data source that is no vault of another: the default value, which the data sources
-        /// test under this name and other code under None.</summary>
+        /// test under this name, the connection manager's load under Independent, the engine under
+        /// Default and Standard, and other code under None.</summary>
         Normal = None,
+        Independent = None,
+        Default = None,
+        Standard = None,
     }
 }

@@ -81,13 +81,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             try
             {
+                // DecryptBasic answers empty for a value neither key encrypted (such as a plain entry's XML),
+                // which is then returned as it is.
                 var ret = BusinessManager.EncryptionService.DecryptBasic(value, DefaultKey());
-                if (ret == null)
+                if (string.IsNullOrEmpty(ret))
                 {
                     ret = BusinessManager.EncryptionService.DecryptBasic(value, KeyOld());
                 }
 
-                return ret;
+                return string.IsNullOrEmpty(ret) ? value : ret;
             }
             catch
             {

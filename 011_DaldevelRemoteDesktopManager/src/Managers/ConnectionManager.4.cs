@@ -400,12 +400,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Loads the engine from its data source, reading the entries again only when the data source's
         /// cache ID differs from the one of the last load (a cleared engine ID is a fresh GUID, so it always
-        /// reads them, as does a data source without cache ID).
-        /// Returns whether the entries were read.
+        /// reads them, as does a data source without cache ID). The data source is initialized first (a new
+        /// database gets its schema), since the cache ID is read from it.
+        /// Returns whether the entries were read; false when the data source can't be initialized.
         /// </summary>
         internal static bool LoadConnections(ref ConnectionEngine engine)
         {
-            if (engine?.DataSource == null)
+            if (engine?.DataSource == null || !engine.DataSource.Initialize())
                 return false;
 
             var cacheID = engine.GetConnectionCacheID();

@@ -131,7 +131,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 try
                 {
-                    ret = new XmlSerializer(type);
+                    // Built at run time: this build ships no pre-generated serializer assembly (the one the
+                    // types name in XmlSerializerAssembly, which the plain constructor would only load).
+                    ret = new XmlSerializer(type, Type.EmptyTypes);
                 }
                 catch (InvalidOperationException)
                 {

@@ -52,7 +52,10 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         public string HtmlAssetPath => Path.Combine(TempDirectory, "HtmlAssets");
 
-        public string LocalApplicationDirectory => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), SubDirectory);
+        /// <summary>
+        /// On macOS the local and roaming application data are the same folder (Application Support), which the start creates.
+        /// </summary>
+        public string LocalApplicationDirectory => ApplicationDataDirectory;
 
         public string LogDebugFileName => Path.Combine(ApplicationDirectory, Descriptor.OptionBaseFileName + ExtensionConsts.DEBUG_EXTENSION);
 

@@ -7,8 +7,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 {
     /// <summary>
     /// Brings a database data source's schema to the newest version by running the upgrade steps above
-    /// the version stored in its DatabaseInfo table. The first commit ships no schema scripts, so
-    /// Actions starts empty.
+    /// the version stored in its DatabaseInfo table. Actions starts empty: a data source adds its own
+    /// steps (the SQLite one its schema, as the version-0 init script).
     /// </summary>
     public class DatabaseUpdater
     {

@@ -74,6 +74,34 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         /// <summary>
+        /// The tables a new file gets: the data source's own row (its schema version, the cache ID a load
+        /// compares and its settings) and the entries, with the columns their load and save read and write.
+        /// </summary>
+        private const string SchemaScript = @"
+CREATE TABLE DatabaseInfo (
+    DatabaseVersion INT NOT NULL,
+    ConnectionCacheID UNIQUEIDENTIFIER NOT NULL,
+    Settings TEXT
+);
+INSERT INTO DatabaseInfo (DatabaseVersion, ConnectionCacheID) VALUES (0, randomblob(16));
+CREATE TABLE Connections (
+    ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
+    Data TEXT,
+    Name TEXT,
+    ConnectionType INTEGER,
+    ConnectionSubType TEXT,
+    GroupName TEXT,
+    CreationDate DATETIME,
+    ModifiedDate DATETIME,
+    ModifiedUsername TEXT,
+    ModifiedLoggedUserName TEXT,
+    ParentID UNIQUEIDENTIFIER,
+    UnsafePassword TEXT,
+    AttachmentCount INT,
+    AttachmentPrivateCount INT
+);";
+
+        /// <summary>
         /// ValidatePassword rejects any password containing one of these, and ForbiddenCharacters
         /// lists them for display.
         /// </summary>
@@ -780,6 +808,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return string.Format(" LIMIT {0} ", count);
         }
 
+        /// <summary>
+        /// SQLite gives COUNT(*) as a 64-bit integer.
+        /// </summary>
+        protected override bool ConnectionExists(Guid connectionID, IDbTransaction transaction)
+        {
+            return ExecuteScalar<long>("SELECT COUNT(*) FROM Connections WHERE ID=?", transaction, new[] { CreateParameter("@ID", GetGuidDBValue(connectionID)) }) > 0;
+        }
+
         protected override AttachmentSubDataSource CreateAttachmentSubDataSource()
         {
             return new SQLiteAttachmentSubDataSource();
@@ -788,6 +824,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         protected override DashboardSubDataSource CreateDashboardSubDataSource()
         {
             return new SQLiteDashboardSubDataSource();
+        }
+
+        /// <summary>
+        /// The schema a new file gets (version 0, run as the init script): the tables and columns
+        /// the load and save of entries read and write.
+        /// </summary>
+        protected override DatabaseUpdater CreateDatabaseUpdater()
+        {
+            return new DatabaseUpdater(this) { Actions = { new DatabaseUpgradeAction(0, SchemaScript) } };
         }
 
         protected override IDbDataAdapter CreateDbDataAdapter(IDbCommand dbCommand)
