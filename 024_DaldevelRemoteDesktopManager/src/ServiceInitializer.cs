@@ -34,6 +34,7 @@ using DataSourceService = Daldevel.RemoteDesktopManager.Mac.DataSourceService;
 using DocumentTypeService = Daldevel.RemoteDesktopManager.Mac.DocumentTypeService;
 using TemplateService = Daldevel.RemoteDesktopManager.Mac.TemplateService;
 using HtmlExportService = Daldevel.RemoteDesktopManager.Mac.HtmlExportService;
+using RDMOService = Daldevel.RemoteDesktopManager.Mac.RDMOService;
 
 // ReSharper disable once CheckNamespace
 namespace Daldevel.RemoteDesktopManager
@@ -78,6 +79,7 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(ILogService), new LogService());
             ServiceContainer.Register(typeof(IPMProService), new PMProService());
             ServiceContainer.Register(typeof(IPrivateConnectionService), new PrivateConnectionService());
+            ServiceContainer.Register(typeof(IRDMOService), new RDMOService());
             ServiceContainer.Register(typeof(IRegistrationService), new RegistrationService());
             ServiceContainer.Register(typeof(ISystemService), new SystemService());
             ServiceContainer.Register(typeof(IClipboardService), new ClipboardService());
