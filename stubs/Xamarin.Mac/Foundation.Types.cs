@@ -116,7 +116,7 @@ namespace Foundation
 		public HashSet<nuint> ToHashSet() => new(indexes);
 		public IEnumerator<nuint> GetEnumerator() => indexes.GetEnumerator();
 		IEnumerator IEnumerable.GetEnumerator() => indexes.GetEnumerator();
-		public static NSIndexSet FromIndex(nint index) => new NSIndexSet(index);
+		public static NSIndexSet FromIndex(nint index) => new NSIndexSet((nuint)index);
 		public static NSIndexSet FromNSRange(NSRange indexRange) { var s = new NSIndexSet(); for (nint i = 0; i < indexRange.Length; i++) s.indexes.Add((nuint)(indexRange.Location + i)); return s; }
 		public static NSIndexSet FromArray(nint[] items) { var s = new NSIndexSet(); foreach (var i in items) s.indexes.Add((nuint)i); return s; }
 		public static NSIndexSet FromArray(int[] items) { var s = new NSIndexSet(); foreach (var i in items) s.indexes.Add((nuint)i); return s; }

@@ -14,8 +14,6 @@ public sealed class StartedProgram
 {
     public StartedProgram()
     {
-        // A new process has no data source in use; other tests of this process may have left one.
-        typeof(ConnectionManager).GetField("currentDataSource", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, null);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory("start").FullName);
         typeof(global::RemoteDesktopManager.Client).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new object[] { Array.Empty<string>() });
     }
