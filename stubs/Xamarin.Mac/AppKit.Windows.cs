@@ -131,9 +131,11 @@ namespace AppKit
 	/// </summary>
 	static class NibStandIn
 	{
+		const System.Reflection.BindingFlags Members = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+
 		internal static T Instantiate<T>(NSObject owner, string nibName) where T : NSObject
 		{
-			var type = nibName == null ? null : owner.GetType().GetProperties(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+			var type = nibName == null ? null : owner.GetType().GetProperties(Members)
 				.Where(p => p.Name == (typeof(T) == typeof(NSView) ? "View" : "Window") && p.PropertyType != typeof(T) && typeof(T).IsAssignableFrom(p.PropertyType) && Creatable(p.PropertyType))
 				.Select(p => p.PropertyType).FirstOrDefault() ?? AppDomain.CurrentDomain.GetAssemblies()
 				.SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
@@ -149,7 +151,7 @@ namespace AppKit
 		internal static void ConnectOutlets(NSObject owner, NSView top)
 		{
 			var made = new List<NSObject>();
-			const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+			const System.Reflection.BindingFlags flags = Members | System.Reflection.BindingFlags.DeclaredOnly;
 			for (var t = owner.GetType(); t != null && t != typeof(NSObject); t = t.BaseType)
 				foreach (var outlet in t.GetProperties(flags).Where(p => p.IsDefined(typeof(OutletAttribute), false) && p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
 					if (outlet.GetValue(owner) == null && Creatable(outlet.PropertyType))
@@ -168,8 +170,8 @@ namespace AppKit
 		/// one column Interface Builder gives it (an outline's being its outline column).</summary>
 		static object Create(Type t)
 		{
-			var o = t.GetConstructor(new[] { typeof(NSCoder) }) != null ? Activator.CreateInstance(t, new NSCoder())
-				: t.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, Type.EmptyTypes) != null ? Activator.CreateInstance(t, true)
+			var o = DecodedFromCoder(t) ? Activator.CreateInstance(t, new NSCoder())
+				: MadeBare(t) ? Activator.CreateInstance(t, true)
 				: Activator.CreateInstance(t, NSObject.NewHandle());
 			if (o is NSTableView table && table.TableColumns().Length == 0)
 			{
@@ -180,7 +182,11 @@ namespace AppKit
 			return o;
 		}
 
-		static bool Creatable(Type t) => typeof(NSObject).IsAssignableFrom(t) && !t.IsAbstract && (t.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, Type.EmptyTypes) != null || t.GetConstructor(new[] { typeof(NSCoder) }) != null || t.GetConstructor(new[] { typeof(IntPtr) }) != null);
+		static bool DecodedFromCoder(Type t) => t.GetConstructor(new[] { typeof(NSCoder) }) != null;
+
+		static bool MadeBare(Type t) => t.GetConstructor(Members, Type.EmptyTypes) != null;
+
+		static bool Creatable(Type t) => typeof(NSObject).IsAssignableFrom(t) && !t.IsAbstract && (DecodedFromCoder(t) || MadeBare(t) || t.GetConstructor(new[] { typeof(IntPtr) }) != null);
 	}
 
 	public class NSStoryboard : NSObject
