@@ -8,11 +8,12 @@ using Daldevel.RemoteDesktopManager.Services;
 namespace Client.Tests;
 
 /// <summary>
-/// The program started once as `dotnet run` starts it: Main, through the macOS stand-in, in a new application folder.
+/// The program started once as `dotnet run` starts it: Main, through the macOS stand-in, in a new application folder
+/// (once per test run: every test class that takes this fixture shares the one started program).
 /// </summary>
 public sealed class StartedProgram
 {
-    public StartedProgram()
+    static StartedProgram()
     {
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory("start").FullName);
         typeof(global::RemoteDesktopManager.Client).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new object[] { Array.Empty<string>() });
