@@ -5,6 +5,7 @@ using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Media;
+using Avalonia.Media.Imaging;
 
 namespace Avalonia.Controls.Charts.Tests;
 
@@ -36,7 +37,20 @@ public class ChartJobTests
     private static (byte R, byte G, byte B)[,] Capture(Window window)
     {
         using var frame = window.CaptureRenderedFrame()!;
-        using var pixels = frame.Lock();
+        return Pixels(frame);
+    }
+
+    /// <summary>The pixels of a PNG file laid on white, as a window shows them.</summary>
+    private static (byte R, byte G, byte B)[,] ReadPng(string path)
+    {
+        using var stream = File.OpenRead(path);
+        using var png = WriteableBitmap.Decode(stream);
+        return Pixels(png);
+    }
+
+    private static (byte R, byte G, byte B)[,] Pixels(WriteableBitmap bitmap)
+    {
+        using var pixels = bitmap.Lock();
         var bgra = pixels.Format == Avalonia.Platform.PixelFormat.Bgra8888;
         var row = new byte[pixels.RowBytes];
         var image = new (byte, byte, byte)[pixels.Size.Width, pixels.Size.Height];
@@ -44,23 +58,44 @@ public class ChartJobTests
         {
             Marshal.Copy(pixels.Address + y * pixels.RowBytes, row, 0, row.Length);
             for (var x = 0; x < pixels.Size.Width; x++)
-                image[x, y] = (row[x * 4 + (bgra ? 2 : 0)], row[x * 4 + 1], row[x * 4 + (bgra ? 0 : 2)]);
+            {
+                // Premultiplied pixels laid on white; opaque ones stay as they are.
+                var white = 255 - row[x * 4 + 3];
+                image[x, y] = ((byte)(row[x * 4 + (bgra ? 2 : 0)] + white), (byte)(row[x * 4 + 1] + white), (byte)(row[x * 4 + (bgra ? 0 : 2)] + white));
+            }
         }
 
         return image;
     }
 
-    private static int CountPixels(Window window, Color color, int tolerance = 40)
+    /// <summary>How much dark the pixels of an area hold, 1 for each black pixel.</summary>
+    private static double Ink((byte R, byte G, byte B)[,] image, Rect area)
     {
-        var image = Capture(window);
+        var ink = 0.0;
+        for (var x = (int)area.Left; x < (int)area.Right; x++)
+        for (var y = (int)area.Top; y < (int)area.Bottom; y++)
+            ink += (765 - image[x, y].R - image[x, y].G - image[x, y].B) / 765.0;
+        return ink;
+    }
+
+    private static int CountPixels((byte R, byte G, byte B)[,] image, Rect area, Color color, int tolerance = 40)
+    {
         var count = 0;
-        foreach (var (r, g, b) in image)
+        for (var x = (int)area.Left; x < (int)area.Right; x++)
+        for (var y = (int)area.Top; y < (int)area.Bottom; y++)
         {
+            var (r, g, b) = image[x, y];
             if (Math.Abs(r - color.R) + Math.Abs(g - color.G) + Math.Abs(b - color.B) <= tolerance)
                 count++;
         }
 
         return count;
+    }
+
+    private static int CountPixels(Window window, Color color, int tolerance = 40)
+    {
+        var image = Capture(window);
+        return CountPixels(image, new Rect(0, 0, image.GetLength(0), image.GetLength(1)), color, tolerance);
     }
 
     private static PieChart Pie(PieSeries series)
@@ -221,6 +256,38 @@ public class ChartJobTests
             Assert.NotNull(completed);
             Assert.Equal(path, completed.Target);
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(path)[..4]);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task ExportDrawsTheLegendAndItsLabelsAsTheWindowDoesAtAnyDpi()
+    {
+        var chart = new CartesianChart { IsAnimationEnabled = false };
+        chart.Series.Add(new LineSeries { Title = "North", ItemsSource = Sales, CategoryPath = "Month", ValuePath = "Amount", Stroke = Brushes.Blue });
+        chart.Series.Add(new LineSeries { Title = "South", ItemsSource = Sales, CategoryPath = "Month", ValuePath = "Amount", Stroke = Brushes.Red });
+        var window = Show(chart);
+        // The second legend entry, the last thing drawn: its 12px marker, then its label "South".
+        var south = chart.HitRegions.Where(r => r.Category is "LEGEND_ITEM").ElementAt(1).Bounds;
+        var label = new Rect(south.X + 17, south.Y, south.Width - 17, south.Height);
+        var inkInWindow = Ink(Capture(window), label);
+        var path = Path.Combine(Path.GetTempPath(), $"chart-{Guid.NewGuid():N}.png");
+
+        try
+        {
+            foreach (var dpi in new[] { 96, 192 })
+            {
+                Assert.True((await chart.ExportToPngAsync(path, dpi)).Succeeded);
+                var image = ReadPng(path);
+                var scale = dpi / 96.0;
+
+                Assert.True(CountPixels(image, new Rect(south.X, south.Y, 12, 12) * scale, Colors.Red) > 0, $"second marker at {dpi} dpi");
+                // The label is there and as dark as in the window, neither lost nor thickened.
+                Assert.InRange(Ink(image, label * scale) / (inkInWindow * scale * scale), 0.5, 1.5);
+            }
         }
         finally
         {

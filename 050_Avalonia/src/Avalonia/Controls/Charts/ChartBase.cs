@@ -12,7 +12,7 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Media;
-using Avalonia.Media.Imaging;
+using Avalonia.Rendering.Composition;
 using Avalonia.Styling;
 using Avalonia.Threading;
 
@@ -942,19 +942,27 @@ public abstract class ChartBase : TemplatedControl
     #region Export
 
     /// <summary>
-    /// Renders the chart at its current size to a PNG file and raises ExportCompleted, or
-    /// ExportFailed when rendering or writing fails. A canceled export raises neither.
+    /// Renders the chart as the window shows it, at its current size scaled to the DPI, to a PNG
+    /// file and raises ExportCompleted, or ExportFailed when rendering or writing fails. A
+    /// canceled export raises neither.
     /// </summary>
+    /// <remarks>
+    /// The compositor draws the snapshot with the scale pushed like any transform: a
+    /// RenderTargetBitmap at another DPI applies its scale a second time to texts drawn after a
+    /// clip, which puts them, and all drawn after them, outside the bitmap. The PNG has no
+    /// backdrop for subpixel text, so while the snapshot is taken texts are drawn with grayscale
+    /// antialiasing.
+    /// </remarks>
     public async Task<ChartExportResult> ExportToPngAsync(string filePath, double dpi = 96, CancellationToken cancellationToken = default)
     {
         ChartExportResult result;
+        var textOptions = TextOptions.GetTextOptions(this);
         try
         {
             cancellationToken.ThrowIfCancellationRequested();
-            var scale = dpi / 96;
-            var size = new PixelSize(Math.Max(1, (int)Math.Ceiling(Bounds.Width * scale)), Math.Max(1, (int)Math.Ceiling(Bounds.Height * scale)));
-            using var bitmap = new RenderTargetBitmap(size, new Vector(dpi, dpi));
-            bitmap.Render(this);
+            var visual = ElementComposition.GetElementVisual(this) ?? throw new InvalidOperationException("The chart is not shown.");
+            TextOptions.SetTextRenderingMode(this, TextRenderingMode.Antialias);
+            using var bitmap = await visual.Compositor.CreateCompositionVisualSnapshot(visual, dpi / 96);
             await using (var stream = File.Create(filePath))
             {
                 bitmap.Save(stream);
@@ -972,6 +980,10 @@ public abstract class ChartBase : TemplatedControl
         {
             result = ChartExportResult.CreateFailure(filePath, ex);
             ExportFailed?.Invoke(this, new ChartExportFailedEventArgs(filePath, ex));
+        }
+        finally
+        {
+            TextOptions.SetTextOptions(this, textOptions);
         }
 
         return result;
