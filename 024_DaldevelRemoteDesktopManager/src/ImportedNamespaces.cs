@@ -441,6 +441,11 @@ namespace Client.Views.Controls.Xtermjs
 {
 }
 
+// declared by the Linux program's GTK terminal views only
+namespace Client.Views.Controls.Terminals
+{
+}
+
 namespace Client.Views.Dialogs
 {
 }

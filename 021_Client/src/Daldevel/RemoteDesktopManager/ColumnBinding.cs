@@ -1,13 +1,10 @@
 using System;
 using System.Data;
-using Gdk;
-using Gtk;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Action = System.Action;
 using DataTable = System.Data.DataTable;
 using DateTime = System.DateTime;
-using Application = Gtk.Application;
 using Daldevel.Rpc;
 
 namespace Daldevel.RemoteDesktopManager;
