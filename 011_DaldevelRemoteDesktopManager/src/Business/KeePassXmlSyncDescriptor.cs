@@ -72,8 +72,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                 var fieldsToSynchronize = GetFieldsToSynchronize(syncConnection.Sync.Fields);
 
                 var temporaryConnections = new List<Connection>();
-                var connections = KeePassXmlImporter.Import(fileName,
-                    syncConnection.Sync.KeePassEntryType, fieldsToSynchronize, false, true);
+                var connections = new KeePassXmlImporter(new ImporterContext()).Import(fileName,
+                    syncConnection.Sync.KeePassEntryType, fieldsToSynchronize, false);
                 if (connections == null)
                 {
                     return [];
@@ -184,6 +184,23 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             return hasChanged;
+        }
+
+        /// <summary>
+        /// The importer's host services for a sync: entries are read without attachments and with no import
+        /// folder of their own (the sync places them under its destination group).
+        /// </summary>
+        private sealed class ImporterContext : IKeePassXmlImporterExecutionContext
+        {
+            public Connection CreateConnectionInstance(ConnectionType connectionType) => ConnectionManager.CreateConnectionInstance(connectionType);
+
+            public string GetBaseGroup() => string.Empty;
+
+            public (DocumentConnectionType documentConnectionType, string connectionSubType, bool isEmbeddedAsMarkdown)? GetDocumentConnectionTypeBasedOnFilename(string fileName) => null;
+
+            public void LogSilentError(Exception exception) => LogManager.LogSilentError(exception);
+
+            public void ShowErrorMessage(string message) => UIManager.ShowErrorMessage(message);
         }
 
         protected override bool ValidatePreSyncParameters(Connection connection)

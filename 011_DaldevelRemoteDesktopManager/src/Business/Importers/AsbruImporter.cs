@@ -259,7 +259,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                         case "RDP (rdesktop)":
                             result = ConnectionManager.CreateConnectionInstance(ConnectionType.RDPConfigured);
                             result.RDP.Compression = options.Contains("-z");
-                            result.RDP.Version = options.Contains("-5") ? RDPVersion.RDP5 : RDPVersion.Auto;
+                            result.RDP.Version = options.Contains("-5") ? RDPVersion.RDP50 : RDPVersion.Default;
 
                             break;
                         case "RDP (xfreerdp)":
@@ -269,7 +269,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                             result.RDP.NetworkLevelAuthentication = !options.Contains("-sec-nla");
                             result.RDP.TlsSecurity = !options.Contains("-sec-tls");
                             result.RDP.RdpSecurity = !options.Contains("-sec-rdp");
-                            result.RDP.ScreenSizingMode = options.Contains("/dynamic-resolution") ? RDPScreenSizingMode.Dynamic : RDPScreenSizingMode.Normal;
+                            result.RDP.ScreenSizingMode = options.Contains("/dynamic-resolution") ? RDPScreenSizingMode.Server : RDPScreenSizingMode.Default;
                             result.Console = options.Contains("/admin");
                             result.FontSmoothing = options.Contains("+fonts");
                             result.RDP.Compression = options.Contains("+compression");
@@ -282,10 +282,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                             int.TryParse(options.FirstOrDefault(option => option.Contains("/bpp:"))?.Split(':')[1], out int colorDepth);
                             result.ScreenColor = colorDepth switch
                             {
-                                32 => ScreenColor.Color32Bit,
-                                24 => ScreenColor.Color24Bit,
-                                16 => ScreenColor.Color16Bit,
-                                15 => ScreenColor.Color15Bit,
+                                32 => ScreenColor.C32Bits,
+                                24 => ScreenColor.C24Bits,
+                                16 => ScreenColor.C16Bits,
+                                15 => ScreenColor.C15Bits,
                                 _  => result.ScreenColor,
                             };
                             break;
@@ -293,7 +293,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                         {
                             result = ConnectionManager.CreateConnectionInstance(ConnectionType.SSHShell);
                             result.Terminal.EnableX11Forwarding = options.Contains("-X") ? DefaultBoolean.True : DefaultBoolean.False;
-                            result.Terminal.InternetProtocol = options.Contains("-6") ? InternetProtocol.IPV6 : options.Contains("-4") ? InternetProtocol.IPV4 : InternetProtocol.Default;
+                            result.Terminal.InternetProtocol = options.Contains("-6") ? InternetProtocol.IPv6 : options.Contains("-4") ? InternetProtocol.IPv4 : InternetProtocol.Default;
                             result.Terminal.AllowAgentForwarding = options.Contains("-A");
                             break;
                         }
@@ -323,36 +323,35 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                 result.VNC.JPEGCompressionLevel = value;
                             }
 
-                            var colorDepth = VNCColorDepth.Color256;
+                            var vncColorDepth = VNCColorDepth.C256;
                             // AutoSelect takes precedence over any LowColourLevel setting.
                             if (options.Contains("-AutoSelect=1"))
                             {
-                                colorDepth = VNCColorDepth.Auto;
+                                vncColorDepth = VNCColorDepth.CFull;
                             }
                             else
                             {
                                 var colorLookup = "-LowColourLevel ";
                                 // This reads the single character after "-LowColourLevel " in the
                                 // raw Options string. The level is a separate token, so the split
-                                // array cannot be used. E.g. "-LowColourLevel 1" gives 16-bit.
+                                // array cannot be used. E.g. "-LowColourLevel 1" gives 64 colours.
                                 if (int.TryParse(Options.AsSpan(Options.IndexOf(colorLookup) + colorLookup.Length, 1), out value))
                                 {
-                                    colorDepth = value switch
+                                    vncColorDepth = value switch
                                     {
-                                        0 => VNCColorDepth.Color15Bit,
-                                        1 => VNCColorDepth.Color16Bit,
-                                        2 => VNCColorDepth.Color24Bit,
-                                        _ => VNCColorDepth.Color256,
+                                        0 => VNCColorDepth.C8,
+                                        1 => VNCColorDepth.C64,
+                                        _ => VNCColorDepth.C256,
                                     };
                                 }
                             }
-                            result.VNC.ScreenColorDepth = colorDepth;
+                            result.VNC.ScreenColorDepth = vncColorDepth;
 
                             break;
                         }
                         case "Telnet":
                             result = ConnectionManager.CreateConnectionInstance(ConnectionType.Telnet);
-                            result.Terminal.InternetProtocol = options.Contains("-6") ? InternetProtocol.IPV6 : options.Contains("-4") ? InternetProtocol.IPV4 : InternetProtocol.Default;
+                            result.Terminal.InternetProtocol = options.Contains("-6") ? InternetProtocol.IPv6 : options.Contains("-4") ? InternetProtocol.IPv4 : InternetProtocol.Default;
                             break;
                         case "FTP":
                             result = ConnectionManager.CreateConnectionInstance(ConnectionType.Ftp);
@@ -418,7 +417,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                         result.Terminal.ProxyHost = ProxyHost.Trim();
                         // A missing or non-numeric proxy port becomes 0.
                         result.Terminal.ProxyHostPort = int.TryParse(ProxyHostPort, out int port) ? port : 0;
-                        result.Terminal.ProxyMode = ProxyMode.TelnetOverSSH;
+                        result.Terminal.ProxyMode = ProxyMode.Custom;
                         result.Terminal.ProxyType = TelnetTerminalProxyType.HTTPS;
                     }
                     else

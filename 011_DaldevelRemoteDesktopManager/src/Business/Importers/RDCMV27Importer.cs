@@ -119,9 +119,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             else if (IsTrue(remoteDesktop.sameSizeAsClientArea))
             {
                 // Fitting the client area uses dynamic sizing with no fixed size, so ScreenSize
-                // stays NotSet.
-                connection.RDP.ScreenSizingMode = RDPScreenSizingMode.Dynamic;
-                connection.ScreenSize = ScreenSize.NotSet;
+                // stays Default.
+                connection.RDP.ScreenSizingMode = RDPScreenSizingMode.Server;
+                connection.ScreenSize = ScreenSize.Default;
             }
             else
             {
@@ -626,13 +626,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             switch (level)
             {
                 case "0":
-                    return AuthentificationLevel.NoAuthentication;
+                    return AuthentificationLevel.ConnectDontWarnMe;
                 case "1":
-                    return AuthentificationLevel.ReconnectIfAuthenticationFails;
+                    return AuthentificationLevel.WarnMe;
                 case "2":
-                    return AuthentificationLevel.CertifiCateMustBeVerified;
+                    return AuthentificationLevel.DontConnect;
                 default:
-                    return AuthentificationLevel.NoAuthentication;
+                    return AuthentificationLevel.ConnectDontWarnMe;
             }
         }
 
@@ -644,13 +644,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             switch (hook)
             {
                 case "0":
-                    return KeyboardHook.ApplyOnLocalComputer;
+                    return KeyboardHook.OnTheLocalComputer;
                 case "1":
-                    return KeyboardHook.ApplyOnRemoteComputer;
+                    return KeyboardHook.OnTheRemoteComputer;
                 case "2":
-                    return KeyboardHook.ApplyOnRemoteComputerInFullScreenMode;
+                    return KeyboardHook.InFullScreenMode;
                 default:
-                    return KeyboardHook.ApplyOnLocalComputer;
+                    return KeyboardHook.OnTheLocalComputer;
             }
         }
 
@@ -709,82 +709,82 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             switch (colors)
             {
                 case "16":
-                    return ScreenColor.Color565;
+                    return ScreenColor.C16Bits;
                 case "15":
-                    return ScreenColor.Color555;
+                    return ScreenColor.C15Bits;
                 case "8":
-                    return ScreenColor.Color16;
+                    return ScreenColor.C256;
                 case "24":
-                    return ScreenColor.Color24;
+                    return ScreenColor.C24Bits;
                 case "32":
-                    return ScreenColor.Color32;
+                    return ScreenColor.C32Bits;
                 default:
-                    return ScreenColor.Color24;
+                    return ScreenColor.C24Bits;
             }
         }
 
         /// <summary>
         /// Matches the exact text with spaces around the x. "1024x768" is therefore not recognised
-        /// and, like any unknown size, leaves ScreenSize NotSet.
+        /// and, like any unknown size, leaves ScreenSize Default.
         /// </summary>
         private static ScreenSize ToScreenSize(string size)
         {
             switch (size)
             {
                 case "640 x 480":
-                    return ScreenSize.FS640x480;
+                    return ScreenSize.R640x480;
                 case "800 x 600":
-                    return ScreenSize.FS800x600;
+                    return ScreenSize.R800x600;
                 case "1024 x 768":
-                    return ScreenSize.FS1024x768;
+                    return ScreenSize.R1024x768;
                 case "1280 x 800":
-                    return ScreenSize.FS1280x800;
+                    return ScreenSize.R1280x800;
                 case "1280 x 1024":
-                    return ScreenSize.FS1280x1024;
+                    return ScreenSize.R1280x1024;
                 case "1400 x 1050":
-                    return ScreenSize.FS1400x1050;
+                    return ScreenSize.R1400x1050;
                 case "1440 x 900":
-                    return ScreenSize.FS1440x900;
+                    return ScreenSize.R1440x900;
                 case "1600 x 1024":
-                    return ScreenSize.FS1600x1024;
+                    return ScreenSize.R1600x1024;
                 case "1600 x 1200":
-                    return ScreenSize.FS1600x1200;
+                    return ScreenSize.R1600x1200;
                 case "1600 x 1280":
-                    return ScreenSize.FS1600x1280;
+                    return ScreenSize.R1600x1280;
                 case "1680 x 1050":
-                    return ScreenSize.FS1680x1050;
+                    return ScreenSize.R1680x1050;
                 case "1900 x 1200":
-                    return ScreenSize.FS1900x1200;
+                    return ScreenSize.R1900x1200;
                 case "1920 x 1200":
-                    return ScreenSize.FS1920x1200;
+                    return ScreenSize.R1920x1200;
                 case "2048 x 1536":
-                    return ScreenSize.FS2048x1536;
+                    return ScreenSize.R2048x1536;
                 case "2560 x 2048":
-                    return ScreenSize.FS2560x2048;
+                    return ScreenSize.R2560x2048;
                 case "3200 x 2400":
-                    return ScreenSize.FS3200x2400;
+                    return ScreenSize.R3200x2400;
                 case "3840 x 2400":
-                    return ScreenSize.FS3840x2400;
+                    return ScreenSize.R3840x2400;
                 default:
-                    return ScreenSize.NotSet;
+                    return ScreenSize.Default;
             }
         }
 
         /// <summary>
-        /// Missing or unknown values fall back to RDPSound.
+        /// Missing or unknown values fall back to BringToThisComputer.
         /// </summary>
         private static SoundHook ToSoundHook(string sound)
         {
             switch (sound)
             {
                 case "0":
-                    return SoundHook.RDPSound;
+                    return SoundHook.BringToThisComputer;
                 case "1":
-                    return SoundHook.SoundOnRemoteComputer;
+                    return SoundHook.LeaveAtRemoteComputer;
                 case "2":
-                    return SoundHook.SoundOnLocalComputer;
+                    return SoundHook.DoNotPlay;
                 default:
-                    return SoundHook.RDPSound;
+                    return SoundHook.BringToThisComputer;
             }
         }
 
