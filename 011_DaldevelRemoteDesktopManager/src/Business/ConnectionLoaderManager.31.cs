@@ -494,7 +494,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 ReadPasswordListItem_SortPriority(conn, reader);
                                 break;
                             case ConnectionLoaderPropertyType.Complex:
-                                ReadPasswordListItem_CustomProperties(conn, reader);
+                                conn.CustomProperties = ReadPasswordListItem_CustomProperties(reader);
                                 break;
                             // StringArray children need a dedicated reader because they hold
                             // nested items, not a single text value.
