@@ -77,8 +77,10 @@ namespace System.Web.Services.Protocols
 
         private object[] Invoke(string methodName, object[] parameters, CancellationToken token)
         {
-            var method = GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name == methodName && m.GetCustomAttribute<SoapDocumentMethodAttribute>() != null)
+            var methods = GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .Where(m => m.GetCustomAttribute<SoapDocumentMethodAttribute>() != null).ToList();
+            var method = methods.FirstOrDefault(m => m.Name == methodName)
+                ?? (int.TryParse(methodName, out var key) ? methods.FirstOrDefault(m => LoadsConstant(m, key)) : null)
                 ?? throw new ArgumentException($"Method {methodName} is not a SOAP method of {GetType().Name}.", nameof(methodName));
             var soap = method.GetCustomAttribute<SoapDocumentMethodAttribute>();
             var binding = GetType().GetCustomAttribute<WebServiceBindingAttribute>();
@@ -92,10 +94,25 @@ namespace System.Web.Services.Protocols
             return ReadResults(method, soap, response, responseNs, wrapped);
         }
 
+        /// <summary>
+        /// Some generated proxies name their method through a string the code hides and reads by
+        /// number; that accessor gives back the number itself, so the method meant is the SOAP method
+        /// whose body loads that number (ldc.i4).
+        /// </summary>
+        private static bool LoadsConstant(MethodInfo method, int key)
+        {
+            var il = method.GetMethodBody()?.GetILAsByteArray();
+            if (il == null) return false;
+            var pattern = new byte[] { 0x20, (byte)key, (byte)(key >> 8), (byte)(key >> 16), (byte)(key >> 24) };
+            for (int i = 0; i + pattern.Length <= il.Length; i++)
+                if (il.AsSpan(i, pattern.Length).SequenceEqual(pattern)) return true;
+            return false;
+        }
+
         private string WriteEnvelope(MethodInfo method, SoapDocumentMethodAttribute soap, object[] parameters, string ns, bool wrapped)
         {
             var sb = new StringBuilder();
-            using (var writer = XmlWriter.Create(sb, new XmlWriterSettings { OmitXmlDeclaration = false, Encoding = Encoding.UTF8 }))
+            using (var writer = XmlWriter.Create(sb, new XmlWriterSettings { OmitXmlDeclaration = true }))
             {
                 writer.WriteStartElement("soap", "Envelope", EnvelopeNamespace);
                 writer.WriteAttributeString("xmlns", "xsi", null, XmlSchema.Instance);

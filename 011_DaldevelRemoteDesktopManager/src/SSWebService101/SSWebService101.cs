@@ -6,10 +6,6 @@ namespace Daldevel.RemoteDesktopManager.SSWebService101 {
     
     
     /// <remarks/>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.6.1586.0")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.ComponentModel.DesignerCategoryAttribute("code")]
-    [System.Web.Services.WebServiceBindingAttribute(Name="SSWebServiceSoap", Namespace="urn:thesecretserver.com")]
     [System.Xml.Serialization.XmlIncludeAttribute(typeof(UserScript[]))]
     [System.Xml.Serialization.XmlIncludeAttribute(typeof(FolderExtendedResultBase))]
     [System.Xml.Serialization.XmlIncludeAttribute(typeof(SqlScriptArgument2[]))]

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Web.Services;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
@@ -9,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.SSWebService101;
 using Daldevel.Utils;
 using Microsoft.Win32;
+using SecretSummary = Daldevel.RemoteDesktopManager.SSWebService101.SecretSummary;
 
 namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
 {
@@ -25,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
 
         private readonly SecretServerCredential _credential;
 
-        private readonly SSWebService _ssService;
+        private readonly SSWebService101.SSWebService _ssService;
 
         private SecretServerAuthenticateResult SsAuth;
 
@@ -53,7 +57,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 return;
             }
             
-            this._ssService = new SSWebService {Url = credentialConnection.SecretServerWebUrl};
+            this._ssService = new SSWebService101.SSWebService {Url = credentialConnection.SecretServerWebUrl};
             
             int tries = 0;
 
@@ -582,6 +586,80 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
             return false;
         }
 
+        /// <summary>
+        /// Every secret with its folder path (parent names joined by the directory separator); a
+        /// secret outside the listed folders gets an empty path.
+        /// </summary>
+        public SecretServerEntry[] GetEntries()
+        {
+            var entries = new List<SecretServerEntry>();
+            if (!this.IsConnected || this._ssService == null)
+            {
+                return entries.ToArray();
+            }
+
+            var folders = this.GetFolders();
+            SearchSecretsResult searchItems = this._ssService.SearchSecrets(this.SsAuth.Token, string.Empty, false, true);
+            if (searchItems.Errors != null && searchItems.Errors.Length != 0)
+            {
+                LogManager.LogInfo(string.Format("SecretServerWebReader101 - SearchSecrets : {0}", searchItems.Errors[0]));
+            }
+
+            foreach (SecretSummary summary in searchItems.SecretSummaries ?? new SecretSummary[0])
+            {
+                folders.TryGetValue(summary.FolderId, out var path);
+                entries.Add(new SecretServerEntry(summary.SecretId, summary.FolderId, summary.SecretName, summary.SecretTypeId, summary.SecretTypeName, path ?? string.Empty));
+            }
+
+            return entries.ToArray();
+        }
+
+        /// <summary>
+        /// Each folder id with its path from the top folder.
+        /// </summary>
+        public Dictionary<int, string> GetFolders()
+        {
+            var paths = new Dictionary<int, string>();
+            if (!this.IsConnected || this._ssService == null)
+            {
+                return paths;
+            }
+
+            var result = this._ssService.SearchFolders(this.SsAuth.Token, string.Empty);
+            if (result.Errors != null && result.Errors.Length != 0)
+            {
+                LogManager.LogInfo(string.Format("SecretServerWebReader101 - SearchFolders : {0}", result.Errors[0]));
+            }
+
+            var folders = (result.Folders ?? new Folder[0]).ToDictionary(f => f.Id);
+            foreach (var folder in folders.Values)
+            {
+                var path = folder.Name;
+                // A parent id of -1, or one not listed, ends the walk.
+                for (var id = folder.ParentFolderId; folders.TryGetValue(id, out var parent) && parent != folder; id = parent.ParentFolderId)
+                {
+                    path = parent.Name + Path.DirectorySeparatorChar + path;
+                }
+
+                paths[folder.Id] = path;
+            }
+
+            return paths;
+        }
+
+        public SecretServerEntry[] GetSecretsByFolder(int folderId, string folderName)
+        {
+            if (!this.IsConnected || this._ssService == null)
+            {
+                return new SecretServerEntry[0];
+            }
+
+            SearchSecretsResult searchItems = this._ssService.SearchSecretsByFolder(this.SsAuth.Token, string.Empty, folderId, false, false, true);
+            return (searchItems.SecretSummaries ?? new SecretSummary[0])
+                .Select(s => new SecretServerEntry(s.SecretId, s.FolderId, s.SecretName, s.SecretTypeId, s.SecretTypeName, folderName))
+                .ToArray();
+        }
+
         #endregion
 
         /// <summary>
@@ -611,7 +689,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 if (credential.AuthenticateResult != null && credential.AuthenticateResult.Errors.Length == 0)
                 {
                     {
-                        SecretServerToken token = this._ssService.GetTokenIsValid(credential.AuthenticateResult.Token);
+                        TokenIsValidResult token = this._ssService.GetTokenIsValid(credential.AuthenticateResult.Token);
                         if (token.Errors.Length == 0)
                         {
                             this.SsAuth = credential.AuthenticateResult;
