@@ -10,7 +10,7 @@ using SecretServerSoap;
 namespace RemoteDesktopManager.Tests;
 
 /// <summary>
-/// The vault's SOAP reader against the replacement web service (stubs/SecretServerSoap) on 127.0.0.1.
+/// The vault's SOAP reader, as SecretServerReader picks it for a web service address, against the replacement web service (stubs/SecretServerSoap) on 127.0.0.1.
 /// </summary>
 public class SecretServerSoapTests : IDisposable
 {
@@ -19,18 +19,20 @@ public class SecretServerSoapTests : IDisposable
 
     public SecretServerSoapTests()
     {
-        var ui = DispatchProxy.Create<IUIService, Recorder>();
-        ((Recorder)(object)ui).Errors = _errors;
-        ServiceContainer.Register(typeof(IUIService), ui);
-        var errors = DispatchProxy.Create<IErrorService, Recorder>();
-        ((Recorder)(object)errors).Errors = _errors;
-        ServiceContainer.Register(typeof(IErrorService), errors);
-        var options = DispatchProxy.Create<IOptionService, Recorder>();
-        ((Recorder)(object)options).Errors = _errors;
-        ServiceContainer.Register(typeof(IOptionService), options);
+        Register<IUIService>();
+        Register<IErrorService>();
+        Register<IOptionService>();
+        Register<IProfileService>();
     }
 
     public void Dispose() => _server.Dispose();
+
+    private void Register<T>() where T : class
+    {
+        var service = DispatchProxy.Create<T, Recorder>();
+        ((Recorder)(object)service).Errors = _errors;
+        ServiceContainer.Register(typeof(T), service);
+    }
 
     private CredentialsConnection Connection(string user, string password) => new()
     {
@@ -49,7 +51,8 @@ public class SecretServerSoapTests : IDisposable
         var secret = _server.AddSecret("web01", web.Id, "Windows Account",
             ("Username", "admin", false), ("Password", "P@ss", true), ("Domain", "corp", false));
 
-        using var reader = new SecretServerWebReader101(Connection("alice", "s3cret"));
+        using var secretServer = new SecretServerReader(Connection("alice", "s3cret"));
+        var reader = secretServer.Proxy;
 
         Assert.True(reader.IsConnected);
         var credentials = reader.GetCredentials(secret.Id.ToString());
@@ -66,7 +69,8 @@ public class SecretServerSoapTests : IDisposable
         _server.AddUser("bob", "right");
         var secret = _server.AddSecret("db01", -1, "Password", ("Password", "x", true));
 
-        using var reader = new SecretServerWebReader101(Connection("bob", "wrong"));
+        using var secretServer = new SecretServerReader(Connection("bob", "wrong"));
+        var reader = secretServer.Proxy;
 
         Assert.False(reader.IsConnected);
         Assert.Null(reader.GetCredentials(secret.Id.ToString()));
@@ -74,7 +78,7 @@ public class SecretServerSoapTests : IDisposable
         Assert.Equal(3, _errors.Count);
     }
 
-    /// <summary>The user interface and error handler: records the errors shown or handled and answers every prompt with its default.</summary>
+    /// <summary>The services the reader reaches (user interface, errors, options, profiler): records the errors shown or handled and answers every prompt with its default.</summary>
     public class Recorder : DispatchProxy
     {
         private readonly Option _options = new();
