@@ -1,5 +1,5 @@
 // Stand-in for the maker's IPC library (not in the first commit): a local named-pipe server; each connection
-// carries one call as a JSON line {"Method":..., "Arguments":[...]}, run on the served object.
+// carries one call as a JSON line {"Method":..., "Arguments":[...]}, run on the served object, whose result is written back as a JSON line when the call asks for it.
 using System;
 using System.IO;
 using System.IO.Pipes;
@@ -41,6 +41,9 @@ namespace Daldevel.Ipc.Server
         public string Method { get; set; }
 
         public JsonElement[] Arguments { get; set; }
+
+        /// <summary>The client waits for the method's result, written back as one JSON line.</summary>
+        public bool Reply { get; set; }
     }
 
     internal sealed class NamedPipeIpcServer<T> : IDisposable where T : class
@@ -63,22 +66,53 @@ namespace Daldevel.Ipc.Server
         private async Task ListenAsync()
         {
             var pipeOptions = PipeOptions.Asynchronous | (_options.CurrentUserOnly ? PipeOptions.CurrentUserOnly : PipeOptions.None);
+            NamedPipeServerStream NewPipe() => new NamedPipeServerStream(_options.PipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, pipeOptions);
+            var pipe = NewPipe();
             while (!_stop.IsCancellationRequested)
             {
-                using var pipe = new NamedPipeServerStream(_options.PipeName, PipeDirection.In, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, pipeOptions);
                 try
                 {
                     await pipe.WaitForConnectionAsync(_stop.Token);
+                }
+                catch (OperationCanceledException)
+                {
+                    pipe.Dispose();
+                    return;
+                }
+                catch (Exception)
+                {
+                    // A broken connection is dropped; the server keeps listening.
+                    pipe.Dispose();
+                    pipe = NewPipe();
+                    continue;
+                }
+                // The next instance listens before this one closes, so a client arriving meanwhile
+                // finds the pipe.
+                var connected = pipe;
+                pipe = NewPipe();
+                _ = Task.Run(() => ServeAsync(connected));
+            }
+            pipe.Dispose();
+        }
+
+        private async Task ServeAsync(NamedPipeServerStream pipe)
+        {
+            using (pipe)
+            {
+                try
+                {
                     using var reader = new StreamReader(pipe);
                     string line = await reader.ReadLineAsync();
                     if (line != null)
                     {
-                        Invoke(JsonSerializer.Deserialize<IpcCall>(line));
+                        var call = JsonSerializer.Deserialize<IpcCall>(line);
+                        var result = Invoke(call);
+                        if (call.Reply)
+                        {
+                            using var writer = new StreamWriter(pipe);
+                            await writer.WriteLineAsync(JsonSerializer.Serialize(result));
+                        }
                     }
-                }
-                catch (OperationCanceledException)
-                {
-                    return;
                 }
                 catch (Exception)
                 {
@@ -87,12 +121,12 @@ namespace Daldevel.Ipc.Server
             }
         }
 
-        private void Invoke(IpcCall call)
+        private object Invoke(IpcCall call)
         {
             var arguments = call.Arguments ?? Array.Empty<JsonElement>();
             var method = typeof(T).GetMethods().First(m => m.Name == call.Method && m.GetParameters().Length == arguments.Length);
             var values = method.GetParameters().Select((p, i) => arguments[i].Deserialize(p.ParameterType)).ToArray();
-            method.Invoke(_service, values);
+            return method.Invoke(_service, values);
         }
 
         public void Dispose()

@@ -23,10 +23,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
         static void CreateProxy()
         {
-            string connectionUrl = string.Format("ipc://{0}/{1}", PasswordVaultManagerCredentialListener.ChannelServerName, PasswordVaultManagerCredentialListener.ChannelServerPath);
-            // Activator.GetObject makes no connection here; failures surface only on the first
-            // remote call.
-            _proxy = (IPasswordVaultManagerCredentialProvider)Activator.GetObject(typeof(IPasswordVaultManagerCredentialProvider), connectionUrl);
+            // Creating the proxy makes no connection; failures surface only on the first call.
+            _proxy = Daldevel.Ipc.Client.NamedPipeIpcClient.CreateProxy<IPasswordVaultManagerCredentialProvider>(PasswordVaultManagerCredentialListener.PipeName);
         }
 
     }

@@ -1,9 +1,5 @@
 using System;
 using System.Net.Sockets;
-using System.Runtime.Remoting.Channels.Ipc;
-using System.Runtime.Remoting;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Serialization.Formatters;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -31,6 +27,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // on the edition.
             ChannelServerName = string.Format("RdmPasswordVaultManager_server{0}", Kernel.RegistrationService.IsFreeEdition?"FE":"");
             ChannelServerPath = "RDMPVMSERVER";
+        }
+
+        /// <summary>
+        /// The local pipe the hosting application serves this listener on, named after the channel.
+        /// </summary>
+        public static string PipeName
+        {
+            get { return string.Format("{0}_{1}", ChannelServerName, ChannelServerPath); }
         }
 
         public string GetItemData(string data)
