@@ -5,6 +5,10 @@ namespace Analytics
 {
 }
 
+namespace AppKit.Extensions
+{
+}
+
 namespace ApplicationKit.macOS
 {
 }

@@ -129,6 +129,37 @@ namespace Daldevel.RemoteDesktopManager.Business
             PrivateKeyPromptForPassPhrase = this.PrivateKeyPromptForPassPhrase
         };
 
+        /// <summary>A copy that the gateway dialog edits, so that a cancelled dialog leaves the gateway as it was.</summary>
+        public SSHGateway Clone() => (SSHGateway)this.MemberwiseClone();
+
+        /// <summary>
+        /// Takes the credentials chosen in the gateway dialog (the reverse of GetCredentialModeInfo).
+        /// </summary>
+        public void SaveCredentialModeInfo(CredentialModeInfo info)
+        {
+            this.Password = info.Password;
+            this.Username = info.UserName;
+            this.CredentialSource = info.CredentialSource.ToToolCredentialSource();
+            this.PromptForCredentials = info.PromptForCredentials;
+            this.CredentialDynamicValue = info.CredentialDynamicValue;
+            this.CredentialConnectionID = info.CredentialConnectionID;
+            this.CredentialDynamicDescription = info.CredentialDynamicDescription;
+            this.CredentialConnectionGroup = info.CredentialConnectionGroup;
+        }
+
+        /// <summary>
+        /// Takes the key settings chosen in the gateway dialog (the reverse of ToPrivateKey).
+        /// </summary>
+        public void SetPrivateKey(DataPrivateKey privateKey)
+        {
+            this.PrivateKeyConnectionID = privateKey.PrivateKeyConnectionID;
+            this.PrivateKeyData = privateKey.PrivateKeyData;
+            this.PrivateKeyFileName = privateKey.PrivateKeyFileName;
+            this.PrivateKeyType = privateKey.PrivateKeyType;
+            this.PrivateKeyPassPhrase = privateKey.PrivateKeyPassPhrase;
+            this.PrivateKeyPromptForPassPhrase = privateKey.PrivateKeyPromptForPassPhrase;
+        }
+
         private static string Decrypt(string value) => string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.DecryptBasic(value, CipherKey);
 
         private static string Encrypt(string value) => string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, CipherKey);

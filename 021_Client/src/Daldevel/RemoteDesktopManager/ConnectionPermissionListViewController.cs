@@ -424,13 +424,13 @@ namespace Daldevel.RemoteDesktopManager
 
             EditoInit (this.peInventory, SecurityRoleRight.ConnectionInventoryView);
 
-            var isGroup = this.ConnectionModel.Connection.ConnectionType == ConnectionType.MultiRemoteDesktop;
+            var isGroup = this.ConnectionModel.Connection.ConnectionType == ConnectionType.Group;
             var isCredentialEntry = this.ConnectionModel.Connection.ConnectionType == ConnectionType.CredentialEntry;
             var isMacro = this.ConnectionModel.Connection.ConnectionType == ConnectionType.Macro;
-            var internalConnection = this.ConnectionModel.Connection.ConnectionType == ConnectionType.InternalConnection;
+            var internalConnection = this.ConnectionModel.Connection.ConnectionType == ConnectionType.Shortcut;
             var external = this.ConnectionModel.Connection.ConnectionType == ConnectionType.External;
             var credentials = this.ConnectionModel.Connection.ConnectionType == ConnectionType.Credential;
-            var documentsLink = this.ConnectionModel.Connection.ConnectionType == ConnectionType.DocumentLink;
+            var documentsLink = this.ConnectionModel.Connection.ConnectionType == ConnectionType.Document;
             var dataEntry = this.ConnectionModel.Connection.ConnectionType == ConnectionType.DataEntry;
             bool isCreator = String.IsNullOrEmpty(this.ConnectionModel.Connection.CreatedBy);
 

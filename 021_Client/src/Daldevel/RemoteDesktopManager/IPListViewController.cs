@@ -470,7 +470,7 @@ namespace Daldevel.RemoteDesktopManager
 				}
 
 				// A null template means the user cancelled the picker.
-				Connection template = TemplateManager.SelectTemplate(engine, Kernel.TemplateService.Templates(engine).ToArray(), true);
+				Connection template = Kernel.TemplateService.SelectTemplate(templates: Kernel.TemplateService.Templates.ToArray(), allowLocalTemplates: true);
 				if (template == null)
 				{
 					return;
