@@ -80,7 +80,6 @@ namespace Daldevel.RemoteDesktopManager
         private void ContactChange()
         {
             Contact.ContactLinkID = string.Empty;
-            Contact.Id = string.Empty;
         }
     }
 }

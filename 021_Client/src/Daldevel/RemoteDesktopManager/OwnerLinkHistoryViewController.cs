@@ -98,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager
                 // Selects the last arranged row, which is the new entry only when it passes the
                 // current filter; ArrangedObjects length 0 makes the index arithmetic go below
                 // zero.
-                acOwnerHistory.SelectionIndex = Convert.ToUInt64(acOwnerHistory.ArrangedObjects().Length-1);
+                acOwnerHistory.SelectionIndex = (nuint)Convert.ToUInt64(acOwnerHistory.ArrangedObjects().Length-1);
             }
             finally
             {
@@ -154,8 +154,7 @@ namespace Daldevel.RemoteDesktopManager
                     ownerHistory.EndDateTime = controller.Contact.EndDateTime;
                     ownerHistory.ContactLinkCustom = controller.Contact.ContactLinkCustom;
                     ownerHistory.Description = controller.Contact.Description;
-                    // ContactLinkID takes the sheet contact's Id, not its ContactLinkID.
-                    ownerHistory.ContactLinkID = controller.Contact.Id;
+                    ownerHistory.ContactLinkID = controller.Contact.ContactLinkID;
                     RefreshOwnerHistoryList();
                     acOwnerHistory.SelectionIndex = lastSelectedIndex;
                 }
@@ -177,7 +176,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 var contactLinkHistoryFiltered = contactLinkHistoryList.Where(
                 x => (string.IsNullOrEmpty(filter) ||
-                    x.GetContactName(Engine).ToLower().Contains(filter.ToLower()) ||
+                    ContactTypeManager.FormatContactName(x.ContactLinkID).ToLower().Contains(filter.ToLower()) ||
                     x.EndDateTime.ToString().ToLower().Contains(filter.ToLower()) ||
                     x.Description.ToLower().Contains(filter.ToLower()))).ToArray();
 
@@ -252,7 +251,7 @@ namespace Daldevel.RemoteDesktopManager
                 this.Date = ownerHistory.EndDateTime.ToString();
                 // A linked contact shows its resolved name; otherwise the free-text
                 // ContactLinkCustom is shown.
-                this.Contact = !String.IsNullOrEmpty(ownerHistory.ContactLinkID) ? ownerHistory.GetContactName(engine) : ownerHistory.ContactLinkCustom;
+                this.Contact = !String.IsNullOrEmpty(ownerHistory.ContactLinkID) ? ContactTypeManager.FormatContactName(ownerHistory.ContactLinkID) : ownerHistory.ContactLinkCustom;
                 this.OwnerDescription = ownerHistory.Description;
             }
             [Export("contact")]

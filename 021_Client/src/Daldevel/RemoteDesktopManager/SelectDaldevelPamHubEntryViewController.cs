@@ -194,7 +194,7 @@ namespace Daldevel.RemoteDesktopManager
                 // A match is a case-insensitive substring of Name. Hub-type connections are always
                 // kept, so the tree structure survives filtering. For example, search "sql" keeps
                 // an entry named "ProdSQL01".
-                if (string.IsNullOrEmpty(this.SearchField) || connection.ConnectionType == ConnectionType.DaldevelHub ||
+                if (string.IsNullOrEmpty(this.SearchField) || connection.ConnectionType == ConnectionType.Hub ||
                     connection.Name.ToLower().Contains(this.SearchField.ToLower()))
                 {
                     connections.Add(connection);
@@ -344,7 +344,7 @@ namespace Daldevel.RemoteDesktopManager
                         return ImageResources.GroupFolderSmall;
                     }
 
-                    return this.Connection.GetSmallImage(this.container.Engine).NativeImage;
+                    return this.Connection.GetSmallImage(this.container.Engine).ToNSImage();
                 }
             }
 
@@ -416,7 +416,7 @@ namespace Daldevel.RemoteDesktopManager
                     // with an empty group are added directly under the root.
                     if (!string.IsNullOrEmpty(fullGroup))
                     {
-                        if (connection.ConnectionType != ConnectionType.DaldevelHub)
+                        if (connection.ConnectionType != ConnectionType.Hub)
                         {
                             // A trailing backslash is removed so that "A\B\" does not create an
                             // empty-named last folder.
@@ -468,11 +468,11 @@ namespace Daldevel.RemoteDesktopManager
                     {
                         return 1;
                     }
-                    if (x.ConnectionType == ConnectionType.DaldevelHub && y.ConnectionType != ConnectionType.DaldevelHub)
+                    if (x.ConnectionType == ConnectionType.Hub && y.ConnectionType != ConnectionType.Hub)
                     {
                         return -1;
                     }
-                    if (x.ConnectionType != ConnectionType.DaldevelHub && y.ConnectionType == ConnectionType.DaldevelHub)
+                    if (x.ConnectionType != ConnectionType.Hub && y.ConnectionType == ConnectionType.Hub)
                     {
                         return 1;
                     }
