@@ -14,17 +14,14 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.AddOn;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Helpers;
-using Daldevel.RemoteDesktopManager.Password;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Utils;
-using Daldevel.RemoteDesktopManager.VirtualMachine;
 using Daldevel.Utils;
 using ObjCRuntime;
 using Daldevel.RemoteDesktopManager.Factories;
 using Daldevel.RemoteDesktopManager.Properties;
 using NativeImports;
 using NativeImports.Mac;
-using Resources = Daldevel.RemoteDesktopManager.Properties.Resources;
 
 // ReSharper disable InconsistentNaming
 
@@ -161,17 +158,14 @@ namespace Daldevel.RemoteDesktopManager
 				
 				var currentConnections = new List<Connection>();
 
-				// Duplicates and virtual-machine entries are dropped. The result is empty when
-				// nothing is selected or clicked.
+				// Duplicates are dropped (this version has no virtual-machine entry kind to leave
+				// out). The result is empty when nothing is selected or clicked.
 				foreach (var i in SelectedNodes)
 				{
 					Connection connection = i.Tag as Connection;
 					if (connection != null && currentConnections.IndexOf(connection) < 0)
 					{
-						if (connection.ConnectionType != ConnectionType.VirtualMachine)
-						{
-							currentConnections.Add(connection);
-						}
+						currentConnections.Add(connection);
 					}
 				}
 				return currentConnections.ToArray();
