@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (!string.IsNullOrEmpty(result))
                     {
-                        result += Seperators.Group;
+                        result += Separators.Group;
                     }
 
                     result += node.Tag.ToString();
@@ -168,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager
                     
 					if (!supportExternal)
                     {
-                        modes = modes.Where(c => c.Value != ConnectionDisplayMode.External).ToArray();
+                        modes = modes.Where(c => c.Value != (int)ConnectionDisplayMode.External).ToArray();
                     }
 
                     availableDisplayModes = NSArray.FromNSObjects<EnumValueModel>(modes);

@@ -129,7 +129,7 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					// A null model or a null mode counts as not embedded, so both embedded flags
 					// end up false.
-					var isEmbedded = this.ConnectionModel != null && this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.Embedded;
+					var isEmbedded = this.ConnectionModel != null && this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialSourceMode.Embedded;
 					var showEmbedded = isEmbedded;
 
 					// Exactly one of the two embedded flags can be true, and only in embedded
@@ -142,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager
 
 					// Unlike the embedded check above, this dereferences the mode value without a
 					// null test, so the model and its mode must be set when this runs.
-					var supportsDynamicValue = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.CredentialConnection && CredentialTypeManager.SupportCredentialDynamicValue(this.ConnectionModel.CredentialConnectionID, false);
+					var supportsDynamicValue = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialSourceMode.CredentialEntry && CredentialTypeManager.SupportCredentialDynamicValue(this.ConnectionModel.CredentialConnectionID, false);
 					// The list choice stays visible only while the linked credential entry is the
 					// one the dynamic value was picked for.
 					var selectFromList = supportsDynamicValue && CredentialDynamicConnectionID == this.ConnectionModel.CredentialConnectionID;
@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager
 					// Setting this to false also clears the stored dynamic value and description,
 					// so switching the mode or the entry drops a previous pick.
 					ShowSelectFromList = selectFromList;
-					PrivateVaultSearch = this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.Business.Entities.CredentialMode.PrivateVaultSearch;
+					PrivateVaultSearch = this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialSourceMode.PrivateVaultSearch;
 
 					// The remembered ID is updated only after the list visibility is decided, so
 					// the first change of entry still hides the old pick.
@@ -159,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager
 						CredentialDynamicConnectionID = this.ConnectionModel.CredentialConnectionID;
 					}
 
-					ShowMyCredentials = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.GlobalPersonal;
+					ShowMyCredentials = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialSourceMode.Personal;
 					ShowPersonalCredentialsState();
 					// This must follow ShowSelectFromList, because the delete flag reads that
 					// value and the description it may have just cleared.
@@ -288,7 +288,7 @@ namespace Daldevel.RemoteDesktopManager
 			// confirms with OK.
 			var newConnection = this.Connection.Clone(true, true);
 			var credentials = new ConnectionCredentialsViewController(newConnection);
-			var host = new ConnectionHostViewController(credentials, newConnection, ConnectionType.Default, ConnectionOverrideMode.CredentialsControl, ConnectionEditMode.ConnectionType, false)
+			var host = new ConnectionHostViewController(credentials, newConnection, ConnectionType.Credential, ConnectionOverrideMode.CredentialsControl, ConnectionEditMode.ConnectionType, false)
 			{
 				CanChangeType = true,
 				ShowSidebar = true
@@ -366,7 +366,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void ShowCredentialsState()
 		{
-			bool value = this.ConnectionModel != null && this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.CredentialConnection;
+			bool value = this.ConnectionModel != null && this.ConnectionModel.CredentialSourceModeValue != null && this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialSourceMode.CredentialEntry;
 			// An empty GUID as the linked credential ID shows the credential group picker instead
 			// of a single entry.
 			bool sf = value && this.ConnectionModel.CredentialConnectionID == Guid.Empty.ToString();
@@ -398,7 +398,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Credential-entry mode browses the current engine; any other mode browses the private
 			// vault.
-			var connections = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.CredentialConnection ? 
+			var connections = this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialSourceMode.CredentialEntry ? 
 				EngineCurrencyManager.CurrentUIEngine.CredentialsAndCredentialDataEntries
 				: EngineCurrencyManager.PrivateVaultEngine.CredentialsAndCredentialDataEntries;
 
@@ -411,7 +411,7 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			if (this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialMode.CredentialConnection)
+			if (this.ConnectionModel.CredentialSourceModeValue.Value == (int)Daldevel.RemoteDesktopManager.CredentialSourceMode.CredentialEntry)
 			{
 				this.ConnectionModel.CredentialConnection = new ConnectionModel((Connection)conn);
 			}

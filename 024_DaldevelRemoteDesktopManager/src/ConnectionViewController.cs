@@ -382,24 +382,24 @@ namespace Daldevel.RemoteDesktopManager
             // Usernamepassword entry with no credential picked falls back to Simple.
             // FirstOrDefault returns null when Simple is not among the available modes, and the
             // next check then dereferences it.
-            if (base.ConnectionModel.CredentialSourceModeValue.Value == (long)CredentialsMode.Usernamepassword)
+            if (base.ConnectionModel.CredentialSourceModeValue.Value == (long)CredentialSourceMode.CredentialEntry)
             {
                 if (ConnectionModel.CredentialConnection == null)
                 {
-                    ConnectionModel.CredentialSourceModeValue = ConnectionModel.AvailableCredentialModes.ToManagedArray().FirstOrDefault(x => x.Value == (long)CredentialsMode.Simple);
+                    ConnectionModel.CredentialSourceModeValue = ConnectionModel.AvailableCredentialModes.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (long)CredentialSourceMode.SessionSpecific);
                 }
             }
             
             // The order of these checks matters. Each one reads the mode that the fallback above
             // may have just changed.
-            if (base.ConnectionModel.CredentialSourceModeValue.Value == (long)CredentialsMode.Simple)
+            if (base.ConnectionModel.CredentialSourceModeValue.Value == (long)CredentialSourceMode.SessionSpecific)
             {
                 base.Connection.CredentialConnectionID = string.Empty;
             }
             
             // The credential group only means something in Usernamepassword mode, so every other
             // mode clears it.
-            if (base.ConnectionModel.CredentialSourceModeValue.Value != (long)CredentialsMode.Usernamepassword)
+            if (base.ConnectionModel.CredentialSourceModeValue.Value != (long)CredentialSourceMode.CredentialEntry)
             {
                 base.Connection.CredentialConnectionGroup = string.Empty;
             }
@@ -459,7 +459,7 @@ namespace Daldevel.RemoteDesktopManager
 	        
 	        // Usernamepassword browses the current UI engine's credentials. Any other mode browses
 	        // the private vault, and the result goes to PersonalCredentialConnection instead.
-	        if (ConnectionModel.CredentialSourceModeValue.Value == (int) CredentialsMode.Usernamepassword)
+	        if (ConnectionModel.CredentialSourceModeValue.Value == (int) CredentialSourceMode.CredentialEntry)
 	        {
 		        credentials = EngineCurrencyManager.CurrentUIEngine.CredentialsAndCredentialDataEntries;
 	        }
@@ -472,7 +472,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (result != null)
             {
-	            if (ConnectionModel.CredentialSourceModeValue.Value == (int) CredentialsMode.Usernamepassword)
+	            if (ConnectionModel.CredentialSourceModeValue.Value == (int) CredentialSourceMode.CredentialEntry)
 	            {
 		            ConnectionModel.CredentialConnection = new Client.Scaffolds.ConnectionModel(result);
 	            }
@@ -638,7 +638,7 @@ namespace Daldevel.RemoteDesktopManager
             var connection = Connection.Clone(true, true);
             var vc = new ConnectionCredentialsViewController(connection);
 
-            var host = new ConnectionHostViewController(vc, connection, ConnectionType.EmbeddedCredential, ConnectionOverrideMode.Session);
+            var host = new ConnectionHostViewController(vc, connection, ConnectionType.Credential, ConnectionOverrideMode.Session);
             try
             {
                 host.CanChangeType = true;
@@ -845,7 +845,7 @@ namespace Daldevel.RemoteDesktopManager
 
         void EnableCredentialsSelectionGroupControls()
         {
-            bool shouldHide = ConnectionModel == null || ConnectionModel.CredentialSourceModeValue == null || ConnectionModel.CredentialSourceModeValue.Value != (int) CredentialsMode.Usernamepassword;
+            bool shouldHide = ConnectionModel == null || ConnectionModel.CredentialSourceModeValue == null || ConnectionModel.CredentialSourceModeValue.Value != (int) CredentialSourceMode.CredentialEntry;
 
             // The group label and button appear only when the credential id equals the all-zero
             // Guid string.
@@ -854,7 +854,7 @@ namespace Daldevel.RemoteDesktopManager
             this.cbCredentials.Hidden = shouldHide;
             // In EmbeddedCredential mode the browse button keeps whatever visibility it already
             // had.
-            if (ConnectionModel.CredentialSourceModeValue.Value != (int) CredentialsMode.EmbeddedCredential)
+            if (ConnectionModel.CredentialSourceModeValue.Value != (int) CredentialSourceMode.Embedded)
             {
                 this.btnBrowseCredentials.Hidden = shouldHide;
             }            
@@ -862,12 +862,12 @@ namespace Daldevel.RemoteDesktopManager
 
         void HandlePrivateVaultSearch()
         {
-	        butMyCredentials.Hidden = !(ConnectionModel.CredentialSourceModeValue.Value == (int) CredentialsMode.MyCredentials);
+	        butMyCredentials.Hidden = !(ConnectionModel.CredentialSourceModeValue.Value == (int) CredentialSourceMode.Personal);
         }
 
         private void EnablePersonalCredentialPopup()
         {
-	        bool shouldHide = ConnectionModel == null || ConnectionModel.CredentialSourceModeValue == null || ConnectionModel.CredentialSourceModeValue.Value != (int) CredentialsMode.EmbeddedCredential;
+	        bool shouldHide = ConnectionModel == null || ConnectionModel.CredentialSourceModeValue == null || ConnectionModel.CredentialSourceModeValue.Value != (int) CredentialSourceMode.Embedded;
             cbPersonalCredential.Hidden = shouldHide;
         }
 
@@ -897,7 +897,7 @@ namespace Daldevel.RemoteDesktopManager
                 // available list.
                 if (ConnectionModel.DisplayModeValue.Value == (long) ConnectionDisplayMode.External)
                 {
-                    var displayMode = ConnectionModel.AvailableDisplayModes.ToManagedArray();
+                    var displayMode = ConnectionModel.AvailableDisplayModes.ToManagedArray<EnumValueModel>();
                     ConnectionModel.DisplayModeValue = displayMode.FirstOrDefault(c => c.Value == (long)ConnectionDisplayMode.Integrated);
                 }
             }
@@ -908,13 +908,13 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (ConnectionModel.DisplayModeValue.Value != (long)ConnectionDisplayMode.External)
                 {
-                    var displayMode = ConnectionModel.AvailableDisplayModes.ToManagedArray();
+                    var displayMode = ConnectionModel.AvailableDisplayModes.ToManagedArray<EnumValueModel>();
                     ConnectionModel.DisplayModeValue = displayMode.FirstOrDefault(c => c.Value == (long)ConnectionDisplayMode.External);
                 }
             }
 
 
-            var displayModes = ConnectionModel.AvailableDisplayModes.ToManagedArray();
+            var displayModes = ConnectionModel.AvailableDisplayModes.ToManagedArray<EnumValueModel>();
             // This filters the model's own list rather than replacing it, so the published array
             // keeps the model's order. For example, with Integrated, External and MultiMon
             // available and External unsupported, the result is Integrated and MultiMon.

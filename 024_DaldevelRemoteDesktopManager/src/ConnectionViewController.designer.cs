@@ -38,100 +38,36 @@ namespace Daldevel.RemoteDesktopManager
 
 
 	[Register ("ConnectionViewController")]
-	[ViewForConnectionTypeAttribute(ConnectionType.AzureConsole)]//Azure Console
-	[ViewForConnectionTypeAttribute(ConnectionType.Basic)]//Basic
-	[ViewForConnectionTypeAttribute(ConnectionType.AzureConsole)]
-	[ViewForConnectionTypeAttribute(ConnectionType.FolderInside)]//FolderInside
-	[ViewForConnectionTypeAttribute(ConnectionType.IloConsole)]//HP iLo
-	[ViewForConnectionTypeAttribute(ConnectionType.DRAC)]//iDrac
-	[ViewForConnectionTypeAttribute(ConnectionType.IoT)]//IoT
-	[ViewForConnectionTypeAttribute(ConnectionType.IPCUtility)]//IPC
+	[ViewForConnectionTypeAttribute(ConnectionType.Ilo)]//HP iLo
+	[ViewForConnectionTypeAttribute(ConnectionType.IDrac)]//iDrac
 	[ViewForConnectionTypeAttribute(ConnectionType.Generic)]
 	[ViewForConnectionTypeAttribute(ConnectionType.LogMeIn)]//LogMeIn
 	[ViewForConnectionTypeAttribute(ConnectionType.RDPConfigured)]
 	[ViewForConnectionTypeAttribute(ConnectionType.RemoteAssistance)]//RemoteAssistance
 	[ViewForConnectionTypeAttribute(ConnectionType.SCP)]
-	[ViewForConnectionTypeAttribute(ConnectionType.Security)]//Security
-	[ViewForConnectionTypeAttribute(ConnectionType.Sql)]//SQL
 	[ViewForConnectionTypeAttribute(ConnectionType.Telnet)]//Telnet
-	[ViewForConnectionTypeAttribute(ConnectionType.TightVNC)]//TightVNC
-	[ViewForConnectionTypeAttribute(ConnectionType.VmConnect)]//VmConnect
-	[ViewForConnectionTypeAttribute(ConnectionType.VmRemoteSession)]//VmRemoteSession
-	[ViewForConnectionTypeAttribute(ConnectionType.VmWareWebMKS)]//VmWareWebMKS
-	[ViewForConnectionTypeAttribute(ConnectionType.VSphereConsole)]//VSphere
-	[ViewForConnectionTypeAttribute(ConnectionType.VSphereWebConsole)]//VSphereWeb
+	[ViewForConnectionTypeAttribute(ConnectionType.VNC)]//TightVNC
 	[ViewForConnectionTypeAttribute(ConnectionType.FTP)]
-	[ViewForConnectionTypeAttribute(ConnectionType.WinScp)]//WinScp
 	[ViewForConnectionTypeAttribute(ConnectionType.WebBrowser)]//WebBrowser
-	[ViewForConnectionTypeAttribute(ConnectionType.Forticlient)]//Forticlient
-	[ViewForConnectionTypeAttribute(ConnectionType.PowershellRemoting)]//Powershell Remoting
-	[ViewForConnectionTypeAttribute(ConnectionType.KeystoreSync)]//KeyStoreSync
-	[ViewForConnectionTypeAttribute(ConnectionType.ThycoticSecretServer)]//ThycoticSecretServer
-	[ViewForConnectionTypeAttribute(ConnectionType.RemoteDesktopManagerAzureKeyVaultSync)]//RemoteDesktopManagerAzureKeyVaultSync 
 	[ViewForConnectionTypeAttribute(ConnectionType.CyberArk)]//CyberArk
-	[ViewForConnectionTypeAttribute(ConnectionType.DelineaThycoticSecretServerSync)]//DelineaThycoticSecretServerSync
-	[ViewForConnectionTypeAttribute(ConnectionType.Lastpass)]//Lastpass
-	[ViewForConnectionTypeAttribute(ConnectionType.CyberArkSync)]//CyberArkSync
 	[ViewForConnectionTypeAttribute(ConnectionType.Sync)]//Sync
-	[ViewForConnectionTypeAttribute(ConnectionType.KeePass)]//KeePass
 	[ViewForConnectionTypeAttribute(ConnectionType.SecureCRT)]//SecureCRT
-	[ViewForConnectionTypeAttribute(ConnectionType.SecureFX)]//SecureFX
-	[ViewForConnectionTypeAttribute(ConnectionType.KeeperSecurity)]//KeeperSecurity
-	[ViewForConnectionTypeAttribute(ConnectionType.EPS)]//EPS
-	[ViewForConnectionTypeAttribute(ConnectionType.RoyalTSX)]//RoyalTSX
-	[ViewForConnectionTypeAttribute(ConnectionType.Delinea)]//Delinea
-	[ViewForConnectionTypeAttribute(ConnectionType.AzureActiveDirectory)]//AzureActiveDirectory
-	[ViewForConnectionTypeAttribute(ConnectionType.CitrixCloudDaas)]//CitrixCloudDaas
-	[ViewForConnectionTypeAttribute(ConnectionType.DbVisualizer)]//DbVisualizer
-	[ViewForConnectionTypeAttribute(ConnectionType.OracleSQLDeveloper)]//OracleSQLDeveloper
-	[ViewForConnectionTypeAttribute(ConnectionType.HashiCorpVault)]
-	[ViewForConnectionTypeAttribute(ConnectionType.RemotePowerShellInNewWindow)] //RemotePowershell
-	[ViewForConnectionTypeAttribute(ConnectionType.LocalPowerShellInNewWindow)] //LocalPowershell
 	[ViewForConnectionTypeAttribute(ConnectionType.Wayk)]//Wayk
-	[ViewForConnectionTypeAttribute(ConnectionType.RemoteDesktopManagerAzureKeyVault)]//RemoteDesktopManagerAzureKeyVault
-    [ViewForConnectionTypeAttribute(ConnectionType.SshTunnel)]//SSHTunnel
-    [ViewForConnectionTypeAttribute(ConnectionType.M365AzureConsole)] // M365AzureConsole
-    [ViewForConnectionTypeAttribute(ConnectionType.IbmSmartConsole)] //IbmSmartConsole
-    [ViewForConnectionTypeAttribute(ConnectionType.M365ExchangeOnline)] //M365ExchangeConsole
-    [ViewForConnectionTypeAttribute(ConnectionType.SpiceworksConsole)]	//SpiceworksConsole
-	[ViewForConnectionTypeAttribute(ConnectionType.BeyondTrust)]			// BeyondTrust
+    [ViewForConnectionTypeAttribute(ConnectionType.SSHTunnel)]//SSHTunnel
+    [ViewForConnectionTypeAttribute(ConnectionType.Spiceworks)]	//SpiceworksConsole
 	[ViewForConnectionTypeAttribute(ConnectionType.SSH)]                  //SSH
-	[ViewForConnectionTypeAttribute(ConnectionType.RemoteDesktopManagerServer)]	//RDMServer
 
-	[ViewForConnectionTypeAttribute(ConnectionType.DaldevelIOTSSH)]			// DaldevelIOTSSH
-	[ViewForConnectionTypeAttribute(ConnectionType.AmazonS3Desktop)]
 	[ViewForConnectionTypeAttribute(ConnectionType.AzureBlobStorage)] //AzureBlobStorage
-	[ViewForConnectionTypeAttribute(ConnectionType.DelineaSsh)] //DelineaSsh
-	[ViewForConnectionTypeAttribute(ConnectionType.Dropbox)] //Dropbox
-	[ViewForConnectionTypeAttribute(ConnectionType.Scale)] //Scale
-	[ViewForConnectionTypeAttribute(ConnectionType.Hierarchical)] //HierarchicalData
+	[ViewForConnectionTypeAttribute(ConnectionType.DropBox)] //Dropbox
 	[ViewForConnectionTypeAttribute(ConnectionType.GoogleDrive)] //GoogleDrive
 	[ViewForConnectionTypeAttribute(ConnectionType.OneDrive)] //OneDrive
-	[ViewForConnectionTypeAttribute(ConnectionType.AWS)] //AWSSSM
-	[ViewForConnectionTypeAttribute(ConnectionType.XCP)] //XCpNg
-	
-	[ViewForConnectionTypeAttribute(ConnectionType.MyPersonalCredentials)] //MyPersonalCredentials
-	[ViewForConnectionTypeAttribute(ConnectionType.HttpManager)] //HttpManager
-	[ViewForConnectionTypeAttribute(ConnectionType.TightBackupSync)] //TightBackupSync
-	[ViewForConnectionTypeAttribute(ConnectionType.AmazonS3BucketSync)] //AmazonS3BucketSync
-	[ViewForConnectionTypeAttribute(ConnectionType.AzureBlobStorageSync)] //AzureBlobStorageSync
-	[ViewForConnectionTypeAttribute(ConnectionType.AmazonAwsSsmSync)] //AmazonAwsSsmSync
-	[ViewForConnectionTypeAttribute(ConnectionType.Topsecret)]
 	
 	
-	[ViewForConnectionTypeAttribute(ConnectionType.VmwareHorizon)]
-	[ViewForConnectionTypeAttribute(ConnectionType.Napps)]
+	
 
-	[ViewForConnectionTypeAttribute(ConnectionType.OpenERP)]
-	[ViewForConnectionTypeAttribute(ConnectionType.ProtectedUtility)]
-	[ViewForConnectionTypeAttribute(ConnectionType.AzurePortal)]
 	[ViewForConnectionTypeAttribute(ConnectionType.VPN)]
-	[ViewForConnectionTypeAttribute(ConnectionType.PasswordManagerPro)]
-	[ViewForConnectionTypeAttribute(ConnectionType.OnePassword)]
-	[ViewForConnectionTypeAttribute(ConnectionType.FreeRDP)]
-	[ViewForConnectionTypeAttribute(ConnectionType.LibVNCSharp)]
 	[ViewForConnectionTypeAttribute(ConnectionType.NoVNC)]
-	[ViewForConnectionTypeAttribute(ConnectionType.ARD)] // AppleRemoteDesktop
+	[ViewForConnectionTypeAttribute(ConnectionType.AppleRemoteDesktop)] // AppleRemoteDesktop
 	public partial class ConnectionViewController : BaseConnectionViewController
 		
 	{

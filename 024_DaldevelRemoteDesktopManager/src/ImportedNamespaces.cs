@@ -745,6 +745,10 @@ namespace Core.Types
 {
 }
 
+namespace Core.Types.Collections
+{
+}
+
 namespace Core.Types.Geometry
 {
 }

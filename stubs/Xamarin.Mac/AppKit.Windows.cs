@@ -298,6 +298,7 @@ namespace AppKit
 			foreach (var w in NSApplication.windows) w.IsKeyWindow = false;
 			IsKeyWindow = true;
 			DidBecomeKey?.Invoke(this, EventArgs.Empty);
+			NSNotificationCenter.DefaultCenter.PostNotification(new NSNotification(DidBecomeKeyNotification, this));
 		}
 		public virtual void OrderFront(NSObject sender) { IsVisible = true; NSApplication.windows.Remove(this); NSApplication.windows.Add(this); }
 		public virtual void OrderFrontRegardless() => OrderFront(null);

@@ -43,6 +43,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return Find(connectionType, connectionSubType)?.SupportBatchEdit ?? false;
         }
 
+        internal static bool SupportCredentials(ConnectionType connectionType, string connectionSubType)
+        {
+            return Find(connectionType, connectionSubType)?.SupportCredentials ?? false;
+        }
+
         /// <summary>
         /// Returns the connector descriptor, not the connection type descriptor, for the same type
         /// and subtype pair.

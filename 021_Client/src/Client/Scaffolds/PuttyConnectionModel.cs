@@ -222,19 +222,22 @@ namespace Client.Scaffolds
 			}
 		}
 
+		private CommandString[] _scripting;
+
+		/// <summary>
+		/// The commands as the commands tab lists them (its table binds to these objects); the tab loads them from the
+		/// entry's Scripting and writes them back to it when the entry is saved.
+		/// </summary>
 		[Export("scripting")]
-		public string[] Scripting
+		public CommandString[] Scripting
 		{
-			get => _puttyConnection == null ? default(string[]) : _puttyConnection.Scripting;
+			get => _scripting;
 			set
 			{
-				if (_puttyConnection.Scripting != value)
-				{
-					WillChangeValue("scripting");
-					_puttyConnection.Scripting = value;
-					DidChangeValue("scripting");
-					OnPropertyChanged("Scripting");
-				}
+				WillChangeValue("scripting");
+				_scripting = value;
+				DidChangeValue("scripting");
+				OnPropertyChanged("Scripting");
 			}
 		}
 

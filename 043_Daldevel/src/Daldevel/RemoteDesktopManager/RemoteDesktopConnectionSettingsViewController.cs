@@ -256,7 +256,7 @@ namespace Daldevel.RemoteDesktopManager
                 // type keeps one.
                 switch (connection.RDP.RDPType)
                 {
-                    case RDPType.AzureVM:
+                    case RDPType.Azure:
                         connection.RDP.HyperVInstanceID = string.Empty;
                         connection.RDP.AzureRoleName = ConnectionModel.Connection.RDP.AzureRoleName;
                         connection.RDP.AzureInstanceID = ConnectionModel.Connection.RDP.AzureInstanceID;

@@ -1,0 +1,131 @@
+using System.Reflection;
+using System.Windows.Forms;
+using AppKit;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Services;
+using Foundation;
+
+namespace Client.Tests;
+
+/// <summary>
+/// Adding and editing an entry through the entry editor, in the started program, through the actions the menu items
+/// call. The stand-in's modal dialogs return at once, so the test acts as the user while the editor's dialog is key:
+/// it types into the editor's model (what its fields are bound to) and presses the dialog's buttons.
+/// </summary>
+public class EntryEditorTests : IClassFixture<StartedProgram>
+{
+    /// <summary>
+    /// Test classes that ran before may have registered their own UI service or switched the data source (process-wide
+    /// state): the editor runs with the started program's.
+    /// </summary>
+    public EntryEditorTests()
+    {
+        if (Kernel.UIService is not UIService)
+            ServiceContainer.Register(typeof(IUIService), new UIService());
+        if (ConnectionManager.DataSource is not SQLiteConnectionDataSource)
+            ConnectionManager.DataSource = Kernel.OptionService.OptionSensitive.DataSources.OfType<SQLiteConnectionDataSource>().First();
+    }
+
+    [Fact]
+    public void AddThroughTheEditorStoresWhatWasTypedForEachKind()
+    {
+        foreach (var (kind, editorType) in new[] { (ConnectionType.RDPConfigured, typeof(ConnectionViewController)), (ConnectionType.Group, typeof(ConnectionGroupViewController)) })
+        {
+            var connection = new Connection { ConnectionType = kind };
+            var added = WhileTheEditorShows(connection, (dialog, editor) =>
+            {
+                Assert.IsType(editorType, editor);
+                editor.ConnectionModel.Name = "Servers";
+                Press(dialog, "butDefaultOK_Click");
+            }, () => ActionManager.AddConnection(connection, true));
+
+            try
+            {
+                Assert.True(added);
+                var stored = Assert.Single(Reloaded(), c => c.ID == connection.ID);
+                Assert.Equal(("Servers", kind), (stored.Name, stored.ConnectionType));
+            }
+            finally
+            {
+                ConnectionManager.DeleteConnection(ConnectionManager.DataSource, connection, ConnectionDataSourceDestination.Default);
+            }
+        }
+    }
+
+    [Fact]
+    public void AnEntryWithAnEmptyNameGetsTheEditorsRefusal()
+    {
+        var connection = new Connection { ConnectionType = ConnectionType.RDPConfigured };
+        var added = WhileTheEditorShows(connection, (dialog, editor) =>
+        {
+            Assert.False(dialog.ContentController.OnBeforeOKClick());
+            Press(dialog, "butDefaultCancel_Click");
+        }, () => ActionManager.AddConnection(connection, true));
+
+        Assert.False(added);
+        Assert.DoesNotContain(Reloaded(), c => c.ID == connection.ID);
+    }
+
+    [Fact]
+    public void EditThroughTheEditorSavesTheChange()
+    {
+        var connection = new Connection { Name = "Old name", ConnectionType = ConnectionType.RDPConfigured };
+        ConnectionManager.AddConnection(ConnectionManager.DataSource, connection);
+        try
+        {
+            var edited = WhileTheEditorShows(connection, (dialog, editor) =>
+            {
+                Assert.Equal("Old name", editor.ConnectionModel.Name);
+                editor.ConnectionModel.Name = "New name";
+                Press(dialog, "butDefaultOK_Click");
+            }, () => ActionManager.EditConnection(connection));
+
+            Assert.True(edited);
+            Assert.Equal("New name", Assert.Single(Reloaded(), c => c.ID == connection.ID).Name);
+        }
+        finally
+        {
+            ConnectionManager.DeleteConnection(ConnectionManager.DataSource, connection, ConnectionDataSourceDestination.Default);
+        }
+    }
+
+    /// <summary>Runs action; when the entry's editor dialog becomes key, user acts on it.</summary>
+    static bool WhileTheEditorShows(Connection connection, Action<DialogWindowController, BaseConnectionViewController> user, Func<bool> action)
+    {
+        var shown = false;
+        var observer = NSNotificationCenter.DefaultCenter.AddObserver(NSWindow.DidBecomeKeyNotification, notification =>
+        {
+            if ((notification.Object as NSWindow)?.WindowController is DialogWindowController { ContentController: ConnectionHostViewController host } dialog && host.Connection.ID == connection.ID)
+            {
+                shown = true;
+                user(dialog, (BaseConnectionViewController)typeof(ConnectionHostViewController).GetField("editor", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(host));
+            }
+        });
+        try
+        {
+            var result = action();
+            Assert.True(shown);
+            return result;
+        }
+        finally
+        {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
+        }
+    }
+
+    static void Press(DialogWindowController dialog, string button) =>
+        typeof(DialogWindowController).GetMethod(button, BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+
+    /// <summary>The entries as the data source holds them, read again from it.</summary>
+    static Connection[] Reloaded()
+    {
+        var engine = EngineCurrencyManager.DataSourceEngine;
+        engine.ConnectionCacheID = null;
+        engine.InternalConnectionList.Clear();
+        Assert.True(Kernel.ConnectionService.RefreshConnections());
+        return Kernel.ConnectionService.Connections.ToArray();
+    }
+}
