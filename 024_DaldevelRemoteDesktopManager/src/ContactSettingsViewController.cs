@@ -23,7 +23,7 @@ namespace Daldevel.RemoteDesktopManager
     [EditorForTypeDescriptor(typeof (ContactTypeCustomerDescriptor))]
     [EditorForTypeDescriptor(typeof (ContactTypeDefaultDescriptor))]
     [EditorForTypeDescriptor(typeof (ContactTypeEmployeeDescriptor))]
-    [EditorForTypeDescriptor(typeof (ContactTypeFamillyDescriptor))]
+    [EditorForTypeDescriptor(typeof (ContactTypeFamilyDescriptor))]
     [EditorForTypeDescriptor(typeof (ContactTypeSupplierDescriptor))]
     [EditorForTypeDescriptor(typeof (ContactTypeSupportDescriptor))]
     public class ContactSettingsViewController : BaseSettingsViewController 

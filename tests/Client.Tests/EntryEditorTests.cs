@@ -1,11 +1,8 @@
 using System.Reflection;
-using System.Windows.Forms;
 using AppKit;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Services;
 using Foundation;
 
 namespace Client.Tests;
@@ -17,18 +14,6 @@ namespace Client.Tests;
 /// </summary>
 public class EntryEditorTests : IClassFixture<StartedProgram>
 {
-    /// <summary>
-    /// Test classes that ran before may have registered their own UI service or switched the data source (process-wide
-    /// state): the editor runs with the started program's.
-    /// </summary>
-    public EntryEditorTests()
-    {
-        if (Kernel.UIService is not UIService)
-            ServiceContainer.Register(typeof(IUIService), new UIService());
-        if (ConnectionManager.DataSource is not SQLiteConnectionDataSource)
-            ConnectionManager.DataSource = Kernel.OptionService.OptionSensitive.DataSources.OfType<SQLiteConnectionDataSource>().First();
-    }
-
     [Fact]
     public void AddThroughTheEditorStoresWhatWasTypedForEachKind()
     {
@@ -42,16 +27,9 @@ public class EntryEditorTests : IClassFixture<StartedProgram>
                 Press(dialog, "butDefaultOK_Click");
             }, () => ActionManager.AddConnection(connection, true));
 
-            try
-            {
-                Assert.True(added);
-                var stored = Assert.Single(Reloaded(), c => c.ID == connection.ID);
-                Assert.Equal(("Servers", kind), (stored.Name, stored.ConnectionType));
-            }
-            finally
-            {
-                ConnectionManager.DeleteConnection(ConnectionManager.DataSource, connection, ConnectionDataSourceDestination.Default);
-            }
+            Assert.True(added);
+            var stored = Assert.Single(Reloaded(), c => c.ID == connection.ID);
+            Assert.Equal(("Servers", kind), (stored.Name, stored.ConnectionType));
         }
     }
 
@@ -74,22 +52,34 @@ public class EntryEditorTests : IClassFixture<StartedProgram>
     {
         var connection = new Connection { Name = "Old name", ConnectionType = ConnectionType.RDPConfigured };
         ConnectionManager.AddConnection(ConnectionManager.DataSource, connection);
-        try
+        var edited = WhileTheEditorShows(connection, (dialog, editor) =>
         {
-            var edited = WhileTheEditorShows(connection, (dialog, editor) =>
-            {
-                Assert.Equal("Old name", editor.ConnectionModel.Name);
-                editor.ConnectionModel.Name = "New name";
-                Press(dialog, "butDefaultOK_Click");
-            }, () => ActionManager.EditConnection(connection));
+            Assert.Equal("Old name", editor.ConnectionModel.Name);
+            editor.ConnectionModel.Name = "New name";
+            Press(dialog, "butDefaultOK_Click");
+        }, () => ActionManager.EditConnection(connection));
 
-            Assert.True(edited);
-            Assert.Equal("New name", Assert.Single(Reloaded(), c => c.ID == connection.ID).Name);
-        }
-        finally
-        {
-            ConnectionManager.DeleteConnection(ConnectionManager.DataSource, connection, ConnectionDataSourceDestination.Default);
-        }
+        Assert.True(edited);
+        Assert.Equal("New name", Assert.Single(Reloaded(), c => c.ID == connection.ID).Name);
+    }
+
+    [Fact]
+    public void TheRemoteDesktopSettingsEditorSavesItsFieldsIntoTheEntry()
+    {
+        var edited = new Connection { ConnectionType = ConnectionType.RDPConfigured, Url = "old" };
+        var editor = ViewControllerFactories.SettingsView.CreateController(new RDPConnectionTypeDescriptor());
+        Assert.IsType<RemoteDesktopConnectionSettingsViewController>(editor);
+        editor.ConnectionModel = new Client.Scaffolds.ConnectionModel(edited);
+        editor.LoadConnectionInControls(edited);
+
+        editor.ConnectionModel.RDPHost = "server";
+        editor.ConnectionModel.RDPPort = 3390;
+        editor.ConnectionModel.RDPConnection.RDPTypeValue = editor.ConnectionModel.RDPConnection.AvailableRDPTypes.ToManagedArray<Client.Scaffolds.EnumValueModel>().Single(c => c.Value == (int)RDPType.HyperV);
+        editor.ConnectionModel.RDPConnection.HyperVInstanceID = "vm1";
+        var entry = new Connection { ConnectionType = ConnectionType.RDPConfigured };
+        Assert.True(editor.SaveConnectionFromControls(entry, entry.ConnectionType, entry.ConnectionSubType));
+
+        Assert.Equal(("server:3390", RDPType.HyperV, "vm1"), (entry.Url, entry.RDP.RDPType, entry.RDP.HyperVInstanceID));
     }
 
     /// <summary>Runs action; when the entry's editor dialog becomes key, user acts on it.</summary>

@@ -689,6 +689,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         RDPAuthenticationPackage RDPAuthenticationPackage { get; set; }
         RDPLogOffMacroType RDPLogOffMacroType { get; set; }
         RDPScreenSizingMode RDPScreenSizingMode { get; set; }
+        DefaultBoolean RDPOptimizeForRetinaDisplays { get; set; }
         DefaultBoolean RDPSendInputAsUnicode { get; set; }
         SspiModuleType RDPSspiModuleType { get; set; }
         int RDPTcpAcknowledgementTimeout { get; set; }

@@ -363,6 +363,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(DefaultBoolean.Default)]
         public DefaultBoolean RDPLogOffWhenDisconnecting { get; set; }
 
+        /// <summary>Whether the session is drawn at the display's full (Retina) resolution; Default follows the option.</summary>
+        [DefaultValue(DefaultBoolean.Default)]
+        public DefaultBoolean OptimizeForRetinaDisplays { get; set; }
+
         [DefaultValue(RDPType.Normal)]
         public RDPType RDPType { get; set; }
 

@@ -152,6 +152,11 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static NSImage PrinterTemplate => Image(nameof(PrinterTemplate));
         public static NSImage PurchaseTemplate => Image(nameof(PurchaseTemplate));
         public static NSImage QuickConnectTemplate => Image(nameof(QuickConnectTemplate));
+        public static NSImage RDP15BitsColors => Image(nameof(RDP15BitsColors));
+        public static NSImage RDP16BitsColors => Image(nameof(RDP16BitsColors));
+        public static NSImage RDP24BitsColors => Image(nameof(RDP24BitsColors));
+        public static NSImage RDP256Colors => Image(nameof(RDP256Colors));
+        public static NSImage RDP32BitsColors => Image(nameof(RDP32BitsColors));
         public static NSImage RecordTemplate => Image(nameof(RecordTemplate));
         public static NSImage RefusedTemplate => Image(nameof(RefusedTemplate));
         public static NSImage RemoteShareTemplate => Image(nameof(RemoteShareTemplate));

@@ -21,6 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public RDPAuthenticationPackage RDPAuthenticationPackage { get; set; }
         public RDPLogOffMacroType RDPLogOffMacroType { get; set; }
         public RDPScreenSizingMode RDPScreenSizingMode { get; set; }
+        public DefaultBoolean RDPOptimizeForRetinaDisplays { get; set; }
         public DefaultBoolean RDPSendInputAsUnicode { get; set; }
         public SspiModuleType RDPSspiModuleType { get; set; }
         public int RDPTcpAcknowledgementTimeout { get; set; }

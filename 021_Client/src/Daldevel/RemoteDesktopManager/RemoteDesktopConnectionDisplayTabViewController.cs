@@ -369,19 +369,19 @@ namespace Daldevel.RemoteDesktopManager
 
             switch (color)
             {
-                case ScreenColor.k15BitsColors:
+                case ScreenColor.C15Bits:
                     image = Resources.RDP15BitsColors;
                     break;
-                case ScreenColor.k16BitsColors:
+                case ScreenColor.C16Bits:
                     image = Resources.RDP16BitsColors;
                     break;
-                case ScreenColor.k24BitsColors:
+                case ScreenColor.C24Bits:
                     image = Resources.RDP24BitsColors;
                     break;
-                case ScreenColor.k256Colors:
+                case ScreenColor.C256:
                     image = Resources.RDP256Colors;
                     break;
-                case ScreenColor.kHighestAvailableColors:
+                case ScreenColor.C32Bits:
                 default:
                     image = Resources.RDP32BitsColors;
                     break;

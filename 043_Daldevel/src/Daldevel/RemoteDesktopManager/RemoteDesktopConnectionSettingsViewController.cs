@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager
                 // In batch edit the RDP type is matched back to an entry of AvailableRDPTypes by
                 // its integer value; FirstOrDefault leaves RDPTypeValue null when no entry
                 // matches.
-                ConnectionModel.RDPConnection.RDPTypeValue = ConnectionModel.RDPConnection.AvailableRDPTypes.ToManagedArray().FirstOrDefault(cc => cc.Value == (int)connection.RDP.RDPType);
+                ConnectionModel.RDPConnection.RDPTypeValue = ConnectionModel.RDPConnection.AvailableRDPTypes.ToManagedArray<global::Client.Scaffolds.EnumValueModel>().FirstOrDefault(cc => cc.Value == (int)connection.RDP.RDPType);
 
                 ConnectionModel.RDPConnection.HyperVInstanceID = connection.RDP.HyperVInstanceID;
                 ConnectionModel.RDPConnection.AzureRoleName = connection.RDP.AzureRoleName;
@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // For any type other than remote desktop no tab validation runs and the Url is
             // cleared, so the entry is always accepted.
-            if (ConnectionType != ConnectionType.RemoteDesktop)
+            if (ConnectionType != ConnectionType.RDPConfigured)
             {
                 ConnectionModel.Url = string.Empty;
                 return true;
@@ -205,7 +205,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // For other connection types the base save has already run, and only the Url is
             // cleared here before returning.
-            if (connectionType != ConnectionType.RemoteDesktop)
+            if (connectionType != ConnectionType.RDPConfigured)
             {
                 connection.Url = string.Empty;
                 return true;
@@ -434,8 +434,8 @@ namespace Daldevel.RemoteDesktopManager
             if (port < 1 || port == RDPConnectionTypeDescriptor.DefaultPort)
                 return url;
 
-            // The port is appended straight after the url text with nothing inserted between them.
-            return url + "" + port;
+            // The port follows the url after a colon, as ExtractPort reads it back.
+            return url + ":" + port;
         }
     }
 }
