@@ -754,6 +754,10 @@ namespace Core.Types
 {
 }
 
+namespace Core.Types.Collections
+{
+}
+
 namespace Core.Types.Geometry
 {
 }
