@@ -64,11 +64,15 @@ namespace Daldevel.RemoteDesktopManager
         BaseView IEmbeddedView.View => View as BaseView;
 
         /// <summary>
-        /// Closes the session's tab through its connection result.
+        /// Closes the session's tab through the view's container; EmbeddedViewManager.Close clears that back-reference
+        /// before it calls this, so closing from there doesn't reach the container again.
         /// </summary>
         public virtual void Close()
         {
-            ConnectionResult?.Close();
+            if (EmbeddedContainer != null)
+            {
+                Kernel.EmbeddedViewService.Close(EmbeddedContainer);
+            }
         }
 
         public virtual bool Connect()

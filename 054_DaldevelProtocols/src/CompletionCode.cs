@@ -65,6 +65,8 @@ public enum CompletionCode
     // The names the macOS terminal view controllers test a disconnection with (no error).
     IO_OK = SUCCESS,
     None = SUCCESS,
+    // The connection closed under the session (the peer dropped it).
+    ERROR_CONNECTION_CLOSED = FAIL_CONNECTION_RESET,
 }
 
 /// <summary>

@@ -34,8 +34,16 @@ namespace AppKit
 					: IntPtr.Zero;
 		}
 		static bool initialized;
-		/// <summary>Runs the delegate's launch methods and returns: there is no event loop to run.</summary>
-		public static void Main(string[] args) => SharedApplication.Run();
+		/// <summary>Runs the delegate's launch methods and returns: there is no event loop to run. With no delegate set,
+		/// the program's class registered as "AppDelegate" is made the delegate, as the main nib names it.</summary>
+		public static void Main(string[] args)
+		{
+			var app = SharedApplication;
+			app.Delegate ??= System.Reflection.Assembly.GetEntryAssembly()?.GetTypes()
+				.Where(t => typeof(NSApplicationDelegate).IsAssignableFrom(t) && t.GetCustomAttributes(typeof(RegisterAttribute), false).Cast<RegisterAttribute>().Any(a => a.Name == "AppDelegate"))
+				.Select(t => (INSApplicationDelegate)Activator.CreateInstance(t)).FirstOrDefault();
+			app.Run();
+		}
 		public virtual void Run()
 		{
 			var d = Delegate as NSApplicationDelegate;
@@ -156,7 +164,7 @@ namespace AppKit
 				foreach (var outlet in t.GetProperties(flags).Where(p => p.IsDefined(typeof(OutletAttribute), false) && p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
 					if (outlet.GetValue(owner) == null && Creatable(outlet.PropertyType))
 					{
-						var o = Create(outlet.PropertyType);
+						var o = outlet.PropertyType == owner.GetType() ? Plain(outlet.PropertyType) : Create(outlet.PropertyType);
 						outlet.SetValue(owner, o);
 						made.Add((NSObject)o);
 						if (o is NSView v && top != null && v != top) top.AddSubview(v);
@@ -167,7 +175,7 @@ namespace AppKit
 
 		/// <summary>A nib's objects are decoded: through initWithCoder: where the class has it (else made bare, or
 		/// wrapped from a new handle, as a managed peer is). A table comes with the
-		/// one column Interface Builder gives it (an outline's being its outline column).</summary>
+		/// one column Interface Builder gives it (an outline's being its outline column), a split view with its two panes.</summary>
 		static object Create(Type t)
 		{
 			var o = DecodedFromCoder(t) ? Activator.CreateInstance(t, new NSCoder())
@@ -179,6 +187,23 @@ namespace AppKit
 				table.AddColumn(column);
 				if (table is NSOutlineView outline) outline.OutlineTableColumn ??= column;
 			}
+			// A split view comes with the two panes Interface Builder gives it.
+			if (o is NSSplitView split && split.Subviews.Length == 0)
+			{
+				split.AddSubview(new NSView());
+				split.AddSubview(new NSView());
+			}
+			return o;
+		}
+
+		/// <summary>An outlet of its owner's own class (a view whose nib holds its top view) is made without that class's
+		/// constructors, which would load the nib again: only its stand-in base is constructed.</summary>
+		static object Plain(Type t)
+		{
+			var o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+			var b = t;
+			while (b.Assembly != typeof(NSObject).Assembly) b = b.BaseType;
+			b.GetConstructor(Members, Type.EmptyTypes).Invoke(o, null);
 			return o;
 		}
 

@@ -23,8 +23,15 @@ namespace Foundation
 		public virtual string PathForResource(string name, string ofType) { var p = Path.Combine(ResourcePath, string.IsNullOrEmpty(ofType) ? name : name + "." + ofType); return File.Exists(p) ? p : null; }
 		public virtual string PathForResource(string name, string ofType, string subpath) => PathForResource(Path.Combine(subpath ?? "", name), ofType);
 		public virtual string GetLocalizedString(NSString key, NSString value, NSString table) => string.IsNullOrEmpty(value) ? key : value;
-		/// <summary>No nib exists here: nothing is loaded.</summary>
-		public virtual bool LoadNibNamed(string nibName, NSObject owner, out NSArray topLevelObjects) { topLevelObjects = new NSArray(); return false; }
+		/// <summary>No nib file exists here: the owner's outlets are made from their declared types, as a controller's nib
+		/// gives them (AppKit.NibStandIn), and no other top-level object is loaded.</summary>
+		public virtual bool LoadNibNamed(string nibName, NSObject owner, out NSArray topLevelObjects)
+		{
+			topLevelObjects = new NSArray();
+			if (owner == null) return false;
+			AppKit.NibStandIn.ConnectOutlets(owner, null);
+			return true;
+		}
 	}
 
 	/// <summary>User defaults kept in memory for this run.</summary>

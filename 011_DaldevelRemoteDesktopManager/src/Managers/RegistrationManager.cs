@@ -196,11 +196,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Ready once a valid, unexpired serial is registered.
+        /// Ready once a valid, unexpired serial is registered; the free edition (the one Main starts) takes no serial.
         /// </summary>
         public static bool IsReady(ConnectionEngine engine = null)
         {
-            return IsLicensedSerial(Serial);
+            return Kernel.RegistrationService?.IsFreeEdition == true || IsLicensedSerial(Serial);
         }
 
         public static bool IsRegisteredEnterprise(ConnectionEngine engine = null)

@@ -11,5 +11,10 @@ namespace Client
         EmbeddedConnectionResult ConnectionResult { get; set; }
 
         IFormConnectionContainer EmbeddedContainer { get; set; }
+
+        /// <summary>
+        /// The frame the recorder takes on a tick (null when the view has none to give).
+        /// </summary>
+        ThumbnailInfo GetThumbnailInfo(int recorderWidth, int recorderHeight);
     }
 }

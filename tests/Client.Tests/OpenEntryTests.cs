@@ -1,0 +1,95 @@
+using Daldevel.Protocols;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Client.Tests;
+
+/// <summary>
+/// Opening a saved entry from the started program, as the Open menu item does (ActionManager.OpenConnections on the
+/// selection): the registered connector factory picks the entry kind's connector, which opens its embedded view in a
+/// tab of the main window and starts the library session against a peer on 127.0.0.1.
+/// </summary>
+public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers>
+{
+    private readonly Peers peers;
+
+    public OpenEntryTests(StartedProgram program, Peers peers)
+    {
+        this.peers = peers;
+    }
+
+    /// <summary>
+    /// Saves the entry to the local data source, opens it through the Open menu item's action and hands back its
+    /// embedded view; the entry is deleted again, so the data source is left as it was.
+    /// </summary>
+    private static IEmbeddedView Open(Connection connection)
+    {
+        connection.Name = "Open " + connection.ConnectionType;
+        connection.OpenEmbedded = true;
+        var dataSource = ConnectionManager.DataSource;
+        ConnectionManager.AddConnection(dataSource, connection);
+        try
+        {
+            var result = ActionManager.OpenConnections(OpenConnectionMode.Default, new VirtualConnectionSource(connection));
+            var embedded = Assert.IsType<EmbeddedConnectionResult>(result);
+            return Assert.IsAssignableFrom<IFormConnectionContainer>(embedded.EmbeddedContainer).EmbeddedView;
+        }
+        finally
+        {
+            ConnectionManager.DeleteConnection(dataSource, connection, ConnectionDataSourceDestination.Default);
+        }
+    }
+
+    private static async Task<string> OutputAsync(Xterm terminal, string expected)
+    {
+        string text = string.Empty;
+        for (int i = 0; i < 150 && !text.Contains(expected); i++)
+        {
+            await Task.Delay(100);
+            text = terminal.GetTerminalOutput();
+        }
+
+        return text;
+    }
+
+    [Fact]
+    public async Task AnSshEntryOpensATerminalLoggedInToSshd()
+    {
+        var connection = new Connection { ConnectionType = ConnectionType.SSHShell };
+        connection.Terminal.Host = "127.0.0.1";
+        connection.Terminal.HostPort = peers.SshPort;
+        connection.Terminal.AlwaysAcceptFingerprint = true;
+        connection.HostUserName = Peers.User;
+        connection.HostPassword = peers.Password;
+
+        var view = Assert.IsType<EmbeddedSshTerminalViewController>(Open(connection));
+        var terminal = Assert.IsType<SshTerminal>(view.Terminal);
+        await OutputAsync(terminal, "$");
+        terminal.Send("echo opened-$((6*7))\n");
+        string output = await OutputAsync(terminal, "opened-42");
+        Assert.True(output.Contains("opened-42"), output);
+        view.Close();
+    }
+
+    [Fact]
+    public async Task ATelnetEntryOpensATerminalLoggedInToTelnetd()
+    {
+        var connection = new Connection { ConnectionType = ConnectionType.Telnet };
+        connection.Terminal.Host = "127.0.0.1";
+        connection.Terminal.HostPort = peers.TelnetPort;
+        connection.Terminal.ExpectedUserPrompt = "login: ";
+        connection.Terminal.ExpectedPasswordPrompt = "Password: ";
+        connection.HostUserName = Peers.User;
+        connection.Terminal.Password = peers.Password;
+
+        var view = Assert.IsType<EmbeddedTelnetTerminalViewController>(Open(connection));
+        var terminal = Assert.IsType<TelnetTerminal>(view.Terminal);
+        await OutputAsync(terminal, "shell$");
+        terminal.Send("echo opened-$((6*7))\n");
+        string output = await OutputAsync(terminal, "opened-42");
+        Assert.True(output.Contains("opened-42"), output);
+        view.Close();
+    }
+}
