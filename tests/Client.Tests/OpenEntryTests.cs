@@ -92,4 +92,32 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         Assert.True(output.Contains("opened-42"), output);
         view.Close();
     }
+
+    /// <summary>
+    /// A wrong password: sshd refuses it, the terminal asks again through the view's password prompt (the sheet is
+    /// dismissed here), and the session ends with the reason the view reports as its disconnection error (neither a
+    /// clean end nor a closed connection, which it doesn't report).
+    /// </summary>
+    [Fact]
+    public async Task AnSshEntryWithAWrongPasswordEndsWithTheErrorTheViewShows()
+    {
+        var connection = new Connection { ConnectionType = ConnectionType.SSHShell };
+        connection.Terminal.Host = "127.0.0.1";
+        connection.Terminal.HostPort = peers.SshPort;
+        connection.Terminal.AlwaysAcceptFingerprint = true;
+        connection.HostUserName = Peers.User;
+        connection.HostPassword = "wrong-" + peers.Password;
+
+        var view = Assert.IsType<EmbeddedSshTerminalViewController>(Open(connection));
+        var terminal = Assert.IsType<SshTerminal>(view.Terminal);
+        for (int i = 0; i < 150 && terminal.DisconnectionReason == CompletionCode.SUCCESS; i++)
+        {
+            await Task.Delay(100);
+        }
+
+        Assert.NotEqual(CompletionCode.SUCCESS, terminal.DisconnectionReason);
+        Assert.NotEqual(CompletionCode.ERROR_CONNECTION_CLOSED, terminal.DisconnectionReason);
+        Assert.False(string.IsNullOrEmpty(DaldevelProtocolsHelper.StringFromError(terminal.DisconnectionReason)));
+        view.Close();
+    }
 }
