@@ -270,7 +270,7 @@ namespace AppKit
 		public NSTextField(CGRect frameRect) : base(frameRect) { }
 		public event EventHandler Changed;
 		public event EventHandler EditingEnded;
-		public new NSTextFieldCell Cell { get => base.Cell as NSTextFieldCell ?? (NSTextFieldCell)(base.Cell = new NSTextFieldCell()); set => base.Cell = value; }
+		public new NSTextFieldCell Cell { get => base.Cell as NSTextFieldCell ?? (NSTextFieldCell)(base.Cell = this is NSSecureTextField ? new NSSecureTextFieldCell() : new NSTextFieldCell()); set => base.Cell = value; }
 		public virtual bool Editable { get; set; } = true;
 		public virtual bool Selectable { get; set; } = true;
 		public virtual bool Bordered { get; set; }

@@ -1,6 +1,6 @@
 // Stand-in for macOS's AppKit application, windows, view controllers, menus, toolbars, panels and
 // controllers. No window server here: windows keep their settings, modal panels answer "cancelled",
-// NSApplication.Main runs the delegate's launch methods and returns, and a nib's objects are made from the classes
+// NSApplication.Main runs the delegate's launch methods and then the main run loop, and a nib's objects are made from the classes
 // that read it (NibStandIn).
 using System.Runtime.InteropServices;
 using CoreGraphics;
@@ -34,14 +34,26 @@ namespace AppKit
 					: IntPtr.Zero;
 		}
 		static bool initialized;
-		/// <summary>Runs the delegate's launch methods and returns: there is no event loop to run.</summary>
-		public static void Main(string[] args) => SharedApplication.Run();
+		/// <summary>Runs the application on the thread that called it, which is the main thread from then on, and ends
+		/// the process once Terminate has stopped it, as AppKit's does (it never returns).</summary>
+		public static void Main(string[] args)
+		{
+			MainLoop.Start();
+			SharedApplication.Run();
+			Environment.Exit(0);
+		}
+		/// <summary>The delegate's launch methods, then the main run loop (MainLoop: timers and the work sent to the main
+		/// thread; no event arrives) until Terminate; Ctrl+C and SIGTERM quit through Terminate.</summary>
 		public virtual void Run()
 		{
+			quitSignals ??= new[] { PosixSignal.SIGINT, PosixSignal.SIGTERM }
+				.Select(s => PosixSignalRegistration.Create(s, c => { c.Cancel = true; MainLoop.Post(() => Terminate(this)); })).ToArray();
 			var d = Delegate as NSApplicationDelegate;
 			d?.WillFinishLaunching(new NSNotification(WillFinishLaunchingNotification, this));
 			d?.DidFinishLaunching(new NSNotification(DidFinishLaunchingNotification, this));
+			MainLoop.Run();
 		}
+		static PosixSignalRegistration[] quitSignals;
 		static readonly NSString WillFinishLaunchingNotification = new NSString("NSApplicationWillFinishLaunchingNotification");
 		static readonly NSString DidFinishLaunchingNotification = new NSString("NSApplicationDidFinishLaunchingNotification");
 		public virtual INSApplicationDelegate Delegate { get; set; }
@@ -54,7 +66,7 @@ namespace AppKit
 		public virtual NSApplicationPresentationOptions PresentationOptions { get; set; }
 		public virtual NSApplicationActivationPolicy ActivationPolicy { get; set; }
 		public virtual bool Active { get; private set; }
-		public virtual bool Running => false;
+		public virtual bool Running => MainLoop.Running;
 		public virtual NSWindow KeyWindow => windows.LastOrDefault(w => w.IsKeyWindow);
 		public virtual NSWindow MainWindow => windows.LastOrDefault(w => w.IsMainWindow) ?? KeyWindow;
 		public virtual NSWindow ModalWindow { get; private set; }
@@ -66,7 +78,12 @@ namespace AppKit
 		public virtual void Activate() => Active = true;
 		public virtual void Hide(NSObject sender) => Active = false;
 		public virtual void Unhide(NSObject sender) { }
-		public virtual void Terminate(NSObject sender) => (Delegate as NSApplicationDelegate)?.WillTerminate(new NSNotification(WillTerminateNotification, this));
+		/// <summary>The delegate's WillTerminate, then the main run loop stops (Main then ends the process).</summary>
+		public virtual void Terminate(NSObject sender)
+		{
+			(Delegate as NSApplicationDelegate)?.WillTerminate(new NSNotification(WillTerminateNotification, this));
+			MainLoop.Stop();
+		}
 		/// <summary>No modal loop can run: the window is shown and the session answers at once as stopped.</summary>
 		public virtual nint RunModalForWindow(NSWindow theWindow) { ModalWindow = theWindow; theWindow?.MakeKeyAndOrderFront(this); ModalWindow = null; return (nint)NSModalResponse.Stop; }
 		public virtual void StopModal() => ModalWindow = null;
@@ -231,6 +248,11 @@ namespace AppKit
 		public static readonly NSString DidEnterFullScreenNotification = new NSString("NSWindowDidEnterFullScreenNotification");
 		public static readonly NSString WillExitFullScreenNotification = new NSString("NSWindowWillExitFullScreenNotification");
 		public static readonly NSString DidExitFullScreenNotification = new NSString("NSWindowDidExitFullScreenNotification");
+		public static readonly NSString DidChangeOcclusionStateNotification = new NSString("NSWindowDidChangeOcclusionStateNotification");
+		/// <summary>A window ordered onto the screen is visible (nothing covers it here).</summary>
+		public virtual NSWindowOcclusionState OcclusionState => IsVisible ? NSWindowOcclusionState.Visible : 0;
+		/// <summary>Posts the occlusion change, as the window server has the window shown or hidden.</summary>
+		void Ordered(bool wasVisible) { if (wasVisible != IsVisible) NSNotificationCenter.DefaultCenter.PostNotification(new NSNotification(DidChangeOcclusionStateNotification, this)); }
 		public event EventHandler WillClose;
 		public event EventHandler DidBecomeKey;
 		public event EventHandler DidResignKey;
@@ -299,10 +321,10 @@ namespace AppKit
 			IsKeyWindow = true;
 			DidBecomeKey?.Invoke(this, EventArgs.Empty);
 		}
-		public virtual void OrderFront(NSObject sender) { IsVisible = true; NSApplication.windows.Remove(this); NSApplication.windows.Add(this); }
+		public virtual void OrderFront(NSObject sender) { var was = IsVisible; IsVisible = true; NSApplication.windows.Remove(this); NSApplication.windows.Add(this); Ordered(was); }
 		public virtual void OrderFrontRegardless() => OrderFront(null);
-		public virtual void OrderBack(NSObject sender) { IsVisible = true; NSApplication.windows.Remove(this); NSApplication.windows.Insert(0, this); }
-		public virtual void OrderOut(NSObject sender) { IsVisible = false; IsKeyWindow = false; NSApplication.windows.Remove(this); }
+		public virtual void OrderBack(NSObject sender) { var was = IsVisible; IsVisible = true; NSApplication.windows.Remove(this); NSApplication.windows.Insert(0, this); Ordered(was); }
+		public virtual void OrderOut(NSObject sender) { var was = IsVisible; IsVisible = false; IsKeyWindow = false; NSApplication.windows.Remove(this); Ordered(was); }
 		/// <summary>Out hides the window, any other place shows it; the stand-in keeps no order relative to the other window.</summary>
 		public virtual void OrderWindow(NSWindowOrderingMode place, nint relativeTo) { if (place == NSWindowOrderingMode.Out) OrderOut(null); else OrderFront(null); }
 		public virtual void Center() { }
@@ -348,6 +370,7 @@ namespace AppKit
 	}
 
 	public enum NSWindowTabbingMode : long { Automatic, Preferred, Disallowed }
+	[Flags] public enum NSWindowOcclusionState : ulong { Visible = 1 << 1 }
 
 	public class NSPanel : NSWindow
 	{

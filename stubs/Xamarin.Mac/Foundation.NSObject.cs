@@ -182,11 +182,11 @@ namespace Foundation
 		public virtual void Unbind(string binding) => Unbind((NSString)binding);
 		public virtual NSDictionary GetBindingInfo(NSString binding) => null;
 
-		// No run loop turns here: what is sent to the main thread runs at once.
-		public void InvokeOnMainThread(Action action) => action();
-		public void BeginInvokeOnMainThread(Action action) => action();
-		public void InvokeOnMainThread(Selector sel, NSObject obj) => PerformSelector(sel, obj, 0);
-		public void BeginInvokeOnMainThread(Selector sel, NSObject obj) => PerformSelector(sel, obj, 0);
+		// What is sent to the main thread runs in its run loop (MainLoop) once NSApplication.Main turns it; at once before.
+		public void InvokeOnMainThread(Action action) => MainLoop.Invoke(action);
+		public void BeginInvokeOnMainThread(Action action) => MainLoop.BeginInvoke(action);
+		public void InvokeOnMainThread(Selector sel, NSObject obj) => MainLoop.Invoke(() => PerformSelector(sel, obj, 0));
+		public void BeginInvokeOnMainThread(Selector sel, NSObject obj) => MainLoop.BeginInvoke(() => PerformSelector(sel, obj, 0));
 		public virtual void PerformSelector(Selector selector, NSObject withObject, double afterDelay)
 		{
 			var method = GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)

@@ -367,26 +367,37 @@ namespace Foundation
 		static readonly int mainThreadId = Environment.CurrentManagedThreadId;
 		public static NSThread Current => new NSThread();
 		public static NSThread MainThread => new NSThread();
-		/// <summary>The thread that first used Foundation counts as the main thread.</summary>
-		public static bool IsMain => Environment.CurrentManagedThreadId == mainThreadId;
+		/// <summary>The thread that runs NSApplication.Main; before it runs, the thread that first used Foundation.</summary>
+		public static bool IsMain => MainLoop.Started ? MainLoop.IsMainThread : Environment.CurrentManagedThreadId == mainThreadId;
 		public virtual bool IsMainThread => IsMain;
 		public virtual string Name { get; set; }
 	}
 
-	/// <summary>A timer on the thread pool, since no run loop turns here.</summary>
+	/// <summary>A timer scheduled on the main thread fires in its run loop (MainLoop) once NSApplication.Main has begun;
+	/// one scheduled elsewhere or before, on the thread pool.</summary>
 	public class NSTimer : NSObject
 	{
 		System.Threading.Timer timer;
+		bool scheduled;
 		NSTimer(TimeSpan interval, bool repeats, Action<NSTimer> block)
 		{
 			TimeInterval = interval.TotalSeconds;
-			timer = new System.Threading.Timer(_ => { if (!repeats) Invalidate(); block(this); }, null, interval, repeats ? interval : Timeout.InfiniteTimeSpan);
+			if (MainLoop.Started && MainLoop.IsMainThread)
+			{
+				scheduled = true;
+				void Tick() { if (!scheduled) return; if (repeats) MainLoop.Post(Tick, interval); else Invalidate(); block(this); }
+				MainLoop.Post(Tick, interval);
+			}
+			else
+			{
+				timer = new System.Threading.Timer(_ => { if (!repeats) Invalidate(); block(this); }, null, interval, repeats ? interval : Timeout.InfiniteTimeSpan);
+			}
 		}
 		public virtual double TimeInterval { get; }
 		public virtual double Tolerance { get; set; }
-		public virtual bool IsValid => timer != null;
+		public virtual bool IsValid => timer != null || scheduled;
 		public virtual NSObject UserInfo { get; private set; }
-		public virtual void Invalidate() { timer?.Dispose(); timer = null; }
+		public virtual void Invalidate() { timer?.Dispose(); timer = null; scheduled = false; }
 		public virtual void Fire() { }
 		public static NSTimer CreateScheduledTimer(double seconds, NSObject target, Selector selector, NSObject userInfo, bool repeats)
 			=> new NSTimer(TimeSpan.FromSeconds(seconds), repeats, t => target.PerformSelector(selector, t, 0)) { UserInfo = userInfo };

@@ -9,15 +9,62 @@ namespace Client.Tests;
 
 /// <summary>
 /// The program started once as `dotnet run` starts it: Main, through the macOS stand-in, in a new application folder
-/// (once per test run: every test class that takes this fixture shares the one started program).
+/// (once per test run: every test class that takes this fixture shares the one started program). Main runs the main
+/// loop on its own thread until the process ends; the fixture is ready once the launch and the main window's first load
+/// are done. Work the code expects on the main thread goes there through <see cref="OnMain{T}"/>.
 /// </summary>
 public sealed class StartedProgram
 {
+    static readonly Dictionary<Type, object> services;
+    static readonly Daldevel.RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource dataSource;
+
     static StartedProgram()
     {
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory("start").FullName);
-        typeof(global::RemoteDesktopManager.Client).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new object[] { Array.Empty<string>() });
+        Exception failure = null;
+        var main = new Thread(() =>
+        {
+            try { typeof(global::RemoteDesktopManager.Client).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new object[] { Array.Empty<string>() }); }
+            catch (Exception e) { failure = e; }
+        }) { IsBackground = true, Name = "Main" };
+        main.Start();
+        if (!SpinWait.SpinUntil(() => GlobalManager.MainFormReady || !main.IsAlive, TimeSpan.FromMinutes(3)) || !main.IsAlive)
+        {
+            throw new InvalidOperationException("The program didn't finish its launch and first load", failure);
+        }
+
+        services = new Dictionary<Type, object>(RegisteredServices);
+        dataSource = ConnectionManager.DataSource;
     }
+
+    /// <summary>
+    /// Other test classes register their own services and data sources: each class taking the program gets the
+    /// program's back.
+    /// </summary>
+    public StartedProgram()
+    {
+        foreach (var (type, service) in services)
+        {
+            ServiceContainer.Register(type, service);
+        }
+
+        ConnectionManager.DataSource = dataSource;
+    }
+
+    static System.Collections.Concurrent.ConcurrentDictionary<Type, object> RegisteredServices =>
+        (System.Collections.Concurrent.ConcurrentDictionary<Type, object>)typeof(ServiceContainer).GetField("Services", BindingFlags.Static | BindingFlags.NonPublic)!.GetValue(null);
+
+    /// <summary>
+    /// Runs the work in the program's main loop and waits for its result.
+    /// </summary>
+    public static T OnMain<T>(Func<T> work)
+    {
+        T result = default;
+        new Foundation.NSObject().InvokeOnMainThread(() => result = work());
+        return result;
+    }
+
+    public static void OnMain(Action work) => new Foundation.NSObject().InvokeOnMainThread(work);
 }
 
 /// <summary>
@@ -45,8 +92,6 @@ public class StartTests : IClassFixture<StartedProgram>
     public void TheLocalDataSourceStoresAnEntryAndLoadsItAgain()
     {
         var local = Assert.IsType<SQLiteConnectionDataSource>(ConnectionManager.DataSource);
-        Kernel.ConnectionService.RefreshConnections();
-        Assert.Empty(Kernel.ConnectionService.Connections);
 
         var connection = new Connection { Name = "Server", ConnectionType = ConnectionType.RDPConfigured };
         ConnectionManager.AddConnection(local, connection);
@@ -56,7 +101,7 @@ public class StartTests : IClassFixture<StartedProgram>
         engine.ConnectionCacheID = null;
         engine.InternalConnectionList.Clear();
         Assert.True(Kernel.ConnectionService.RefreshConnections());
-        var loaded = Assert.Single(Kernel.ConnectionService.Connections);
+        var loaded = Assert.Single(Kernel.ConnectionService.Connections, c => c.ID == connection.ID);
         Assert.Equal((connection.ID, "Server", ConnectionType.RDPConfigured), (loaded.ID, loaded.Name, loaded.ConnectionType));
     }
 }

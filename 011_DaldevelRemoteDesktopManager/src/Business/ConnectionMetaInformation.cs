@@ -92,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Keywords { get; set; }
         public DateTime? LastLoadFromInventoryDate { get; set; }
         public string LastName { get; set; }
-        public string MAC { get; set; }
+        public string MAC { get; set; } = string.Empty;
         public string MachineName { get; set; }
         public string Manufacturer { get; set; }
         public string Memory { get; set; }

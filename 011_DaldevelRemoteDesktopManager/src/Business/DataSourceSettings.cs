@@ -26,6 +26,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public static DataSourceSettings EmptyDataSourceSettings { get; } = new DataSourceSettings();
 
+        /// <summary>
+        /// The password templates start as an empty list: the password generator and the template editor add to
+        /// it and read it without checking for null.
+        /// </summary>
+        public DataSourceSettings()
+        {
+            PasswordConfigurationTemplates = new System.Collections.Generic.List<PasswordConfiguration>();
+        }
+
         public Guid ID { get; set; }
 
         [DefaultValue(true)]

@@ -9,7 +9,8 @@ namespace Client
 	/// <summary>
 	/// Base of the front end's window controllers. Each constructor runs Initialize, so nib-loaded
 	/// and code-created controllers are set up the same way. OnWindowShown is raised each time
-	/// ShowWindow puts the window on screen. CloseModal ends the modal session the window runs in
+	/// the window comes on screen (its occlusion state turns visible), however it was ordered
+	/// front. CloseModal ends the modal session the window runs in
 	/// and closes it. Release frees what the controller holds once: the first call answers true,
 	/// later ones false.
 	/// </summary>
@@ -20,22 +21,26 @@ namespace Client
 
 		public BaseWindowController(IntPtr handle) : base(handle)
 		{
+			ObserveWindowShown();
 			Initialize();
 		}
 
 		public BaseWindowController(NativeHandle handle) : base(handle)
 		{
+			ObserveWindowShown();
 			Initialize();
 		}
 
 		[Export("initWithCoder:")]
 		public BaseWindowController(NSCoder coder) : base(coder)
 		{
+			ObserveWindowShown();
 			Initialize();
 		}
 
 		public BaseWindowController(string windowNibName) : base(windowNibName)
 		{
+			ObserveWindowShown();
 			Initialize();
 		}
 
@@ -76,10 +81,17 @@ namespace Client
 		{
 		}
 
-		public override void ShowWindow(NSObject sender)
+		private NSObject windowShownObserver;
+
+		private void ObserveWindowShown()
 		{
-			base.ShowWindow(sender);
-			OnWindowShown?.Invoke(this, EventArgs.Empty);
+			windowShownObserver = NSNotificationCenter.DefaultCenter.AddObserver(NSWindow.DidChangeOcclusionStateNotification, notification =>
+			{
+				if (notification.Object is NSWindow window && window.WindowController == this && window.OcclusionState.HasFlag(NSWindowOcclusionState.Visible))
+				{
+					OnWindowShown?.Invoke(this, EventArgs.Empty);
+				}
+			});
 		}
 
 		/// <summary>
@@ -100,6 +112,7 @@ namespace Client
 
 			released = true;
 			ObservingHandler.Clear();
+			NSNotificationCenter.DefaultCenter.RemoveObserver(windowShownObserver);
 			return true;
 		}
 	}

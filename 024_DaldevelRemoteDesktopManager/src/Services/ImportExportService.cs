@@ -136,7 +136,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
                 csv.NextRecord();
                 foreach (var c in connections ?? new Connection[0])
                 {
-                    foreach (var value in new object[] { c.Name, c.Group, c.GetHost(), c.HostPort, c.HostUserName, c.HostDomain, c.Description })
+                    foreach (var value in new object[] { c.Name, c.Group, c.Host, c.HostPort, c.HostUserName, c.HostDomain, c.Description })
                     {
                         csv.WriteField(Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty);
                     }

@@ -75,7 +75,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         /// <summary>
         /// The tables a new file gets: the data source's own row (its schema version, the cache ID a load
-        /// compares and its settings) and the entries, with the columns their load and save read and write.
+        /// compares and its settings), the entries, their attachments and to-dos, their log and history, with the
+        /// columns their load, save and delete read and write.
         /// </summary>
         private const string SchemaScript = @"
 CREATE TABLE DatabaseInfo (
@@ -99,6 +100,100 @@ CREATE TABLE Connections (
     UnsafePassword TEXT,
     AttachmentCount INT,
     AttachmentPrivateCount INT
+);
+CREATE TABLE Attachment (
+    ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
+    ConnectionID UNIQUEIDENTIFIER,
+    Data TEXT,
+    Description TEXT,
+    CreationDateTime DATETIME,
+    CreationDate DATETIME,
+    UserName TEXT,
+    AttachmentData BLOB,
+    FileSize INT,
+    Flags INT,
+    GroupName TEXT,
+    IsPrivate BIT,
+    HistoryID UNIQUEIDENTIFIER,
+    PrivateSubType TEXT,
+    ModifiedDate DATETIME,
+    ModifiedUsername TEXT,
+    ModifiedLoggedUserName TEXT,
+    IsDeletedByConnection BIT
+);
+CREATE TABLE Todo (
+    ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
+    ConnectionID UNIQUEIDENTIFIER,
+    DueDate DATETIME,
+    Name TEXT,
+    Priority INT,
+    Data TEXT,
+    UserInfoID UNIQUEIDENTIFIER,
+    ClosedDate DATETIME,
+    IsPrivate BIT,
+    CustomField1 TEXT,
+    CustomField2 TEXT,
+    CustomField3 TEXT,
+    Comment TEXT,
+    Status INT,
+    AssignedToUserID UNIQUEIDENTIFIER,
+    CreationDate DATETIME,
+    CreatedByUserName TEXT,
+    CreatedByLoggedUserName TEXT,
+    ModifiedDate DATETIME,
+    ModifiedUsername TEXT,
+    ModifiedLoggedUserName TEXT
+);
+CREATE TABLE ConnectionLog (
+    ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
+    Username TEXT,
+    MachineName TEXT,
+    Message TEXT,
+    MessageType INT,
+    ConnectionName TEXT,
+    ConnectionTypeName TEXT,
+    ConnectionID UNIQUEIDENTIFIER,
+    ConnectionUserName TEXT,
+    StartDateTime DATETIME,
+    EndDateTime DATETIME,
+    StartDateTimeUTC DATETIME,
+    EndDateTimeUTC DATETIME,
+    ManualEndDateTime DATETIME,
+    ManualClosedBy TEXT,
+    GroupName TEXT,
+    Comment TEXT,
+    LoggedUserName TEXT,
+    Prompt TEXT,
+    ClosePrompt TEXT,
+    TicketNumber TEXT,
+    Cost DECIMAL,
+    Data TEXT,
+    UserInfoID UNIQUEIDENTIFIER,
+    SupportClose BIT,
+    CloseMode INT,
+    OpenMode INT,
+    HostName TEXT,
+    Application TEXT,
+    Version TEXT,
+    IsEmbedded BIT,
+    TargetName TEXT,
+    TargetID TEXT,
+    ActiveTime INT,
+    Status INT
+);
+CREATE TABLE ConnectionHistory (
+    ID UNIQUEIDENTIFIER NOT NULL,
+    ConnectionID UNIQUEIDENTIFIER,
+    HistoryType TEXT,
+    ConnectionType INTEGER,
+    ConnectionSubType TEXT,
+    GroupName TEXT,
+    Name TEXT,
+    Data TEXT,
+    CreationDate DATETIME,
+    ModifiedDate DATETIME,
+    ModifiedUsername TEXT,
+    ModifiedLoggedUserName TEXT
 );";
 
         /// <summary>

@@ -8,7 +8,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 {
     /// <summary>
     /// The application's options: the settings the preference screens edit (through the front end's OptionModel)
-    /// and the program reads. A plain serializable object; a value never set is its type's default.
+    /// and the program reads. A plain serializable object; a value never set is its type's default, except where its
+    /// readers imply another (the filter includes every kind of entry; the password templates start as an empty list).
     /// </summary>
     [Serializable]
     public partial class Option : IOption
@@ -226,14 +227,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool IncludeCompanyInFilter { get; set; }
         public bool IncludeContactNameInFilter { get; set; }
         public bool IncludeContactReferenceInFilter { get; set; }
-        public bool IncludeContactsInFilter { get; set; }
+        public bool IncludeContactsInFilter { get; set; } = true;
         public bool IncludeCountryInFilter { get; set; }
-        public bool IncludeCredentialsInFilter { get; set; }
+        public bool IncludeCredentialsInFilter { get; set; } = true;
         public bool IncludeCustomInFilter { get; set; }
         public bool IncludeCustomerNumberInFilter { get; set; }
-        public bool IncludeDataEntryInFilter { get; set; }
+        public bool IncludeDataEntryInFilter { get; set; } = true;
         public bool IncludeDescriptionInFilter { get; set; }
-        public bool IncludeDocumentsInFilter { get; set; }
+        public bool IncludeDocumentsInFilter { get; set; } = true;
         public bool IncludeDomainInFilter { get; set; }
         public bool IncludeEmailInFilter { get; set; }
         public bool IncludeExpiredEntryInReport { get; set; }
@@ -257,17 +258,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool IncludePhoneInFilter { get; set; }
         public bool IncludeSerialInFilter { get; set; }
         public bool IncludeServiceTagInFilter { get; set; }
-        public bool IncludeSessionToolsInFilter { get; set; }
-        public bool IncludeSessionsInFilter { get; set; }
+        public bool IncludeSessionToolsInFilter { get; set; } = true;
+        public bool IncludeSessionsInFilter { get; set; } = true;
         public bool IncludeShortcutsInFilter { get; set; }
         public bool IncludeStateInFilter { get; set; }
         public bool IncludeStatusMessageInReport { get; set; }
         public bool IncludeSubConnectionsInFilter { get; set; }
-        public bool IncludeSyncInFilter { get; set; }
+        public bool IncludeSyncInFilter { get; set; } = true;
         public bool IncludeTypeInFilter { get; set; }
         public bool IncludeUrlInFilter { get; set; }
         public bool IncludeUserNameInFilter { get; set; }
-        public bool IncludeVPNInFilter { get; set; }
+        public bool IncludeVPNInFilter { get; set; } = true;
         public bool IncludeWorkPhoneInFilter { get; set; }
         public bool IncludeZipCodeInFilter { get; set; }
         public int IsOnlineVPNPacketCount { get; set; }
@@ -657,7 +658,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public OfflineEngineType OfflineEngineType { get; set; }
         public System.Security.SecureString OfflinePassword { get; set; }
         public OfflineSecurity OfflineSecurity { get; set; }
-        public List<PasswordConfiguration> PasswordConfigurationTemplates { get; set; }
+        public List<PasswordConfiguration> PasswordConfigurationTemplates { get; set; } = new List<PasswordConfiguration>();
         public PingConnectionMethod PingConnectionMethod { get; set; }
         public bool PromptOnboardingOnStartUp { get; set; }
         public AuthentificationLevel RDPAuthenticationLevel { get; set; }

@@ -1,0 +1,76 @@
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Decorators;
+using Daldevel.RemoteDesktopManager.Managers;
+using Foundation;
+using MainWindowController = global::RemoteDesktopManager.MainWindowController;
+
+namespace Client.Tests;
+
+/// <summary>
+/// A new user's jobs in the started program, through the actions its menu items call, run in its main loop; the
+/// selection an action works on is given as the code's own VirtualConnectionSource.
+/// </summary>
+public class UserJobsTests : IClassFixture<StartedProgram>
+{
+    static MainWindowController MainWindow => (MainWindowController)GlobalManager.MainForm;
+
+    static Connection Saved(string name, ConnectionType type = ConnectionType.RDPConfigured)
+    {
+        var connection = new Connection { Name = name, ConnectionType = type };
+        StartedProgram.OnMain(() => ConnectionManager.AddConnection(ConnectionManager.DataSource, connection));
+        return connection;
+    }
+
+    /// <summary>
+    /// The entries read again from the data source's file, as the next start reads them.
+    /// </summary>
+    static Connection[] Reloaded() => StartedProgram.OnMain(() =>
+    {
+        var engine = EngineCurrencyManager.DataSourceEngine;
+        engine.ConnectionCacheID = null;
+        engine.InternalConnectionList.Clear();
+        Kernel.ConnectionService.RefreshConnections();
+        return Kernel.ConnectionService.Connections;
+    });
+
+    [Fact]
+    public void TheFirstLoadRunsOnceTheMainWindowIsShown()
+    {
+        // The fixture waited for the first load's end (MainFormReady), which runs from a timer in the main loop.
+        Assert.True(GlobalManager.MainFormShown);
+        Assert.True(GlobalManager.MainFormReady);
+        Assert.True(StartedProgram.OnMain(() => NSThread.IsMain));
+    }
+
+    [Fact]
+    public void DeletingAnEntryRemovesItForGood()
+    {
+        var saved = Saved("Server to delete");
+
+        StartedProgram.OnMain(() => ActionManager.DeleteConnections(new VirtualConnectionSource(saved)));
+
+        Assert.DoesNotContain(Reloaded(), c => c.ID == saved.ID);
+    }
+
+    [Fact]
+    public void QuickSearchFindsTheSessionsWhoseNameMatches()
+    {
+        var match = Saved("Quick search target");
+        var other = Saved("Unrelated server");
+
+        // What the search field holds is the filter the tree applies to each entry.
+        StartedProgram.OnMain(() => MainWindow.Filter = "search targ");
+        try
+        {
+            Assert.True(StartedProgram.OnMain(() => FilterManager.Include(match)));
+            Assert.False(StartedProgram.OnMain(() => FilterManager.Include(other)));
+        }
+        finally
+        {
+            StartedProgram.OnMain(() => MainWindow.Filter = string.Empty);
+        }
+    }
+}
