@@ -73,4 +73,19 @@ public class UserJobsTests : IClassFixture<StartedProgram>
             StartedProgram.OnMain(() => MainWindow.Filter = string.Empty);
         }
     }
+
+    [Fact]
+    public void ThePasswordGeneratorWindowOpensWithItsTemplates()
+    {
+        var templates = StartedProgram.OnMain(() =>
+        {
+            // As ActionManager.ShowPasswordGenerator opens it (the Password Generator menu item).
+            using var generator = new PasswordGeneratorViewController(false, null, PasswordTemplateManager.CanEditShared);
+            generator.RunSheetForController();
+            return generator.AvailablePasswordTemplates;
+        });
+
+        // The Default template, which the generator's own settings fill, comes first.
+        Assert.NotEmpty(templates);
+    }
 }

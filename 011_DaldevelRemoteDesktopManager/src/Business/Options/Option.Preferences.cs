@@ -12,7 +12,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool DisableMenuBarAccelKey { get; set; }
         public bool DontShowVaultContentTypeSelection { get; set; }
         public DuoCapability DuoAutoCapability { get; set; }
-        public FreeRDPCodecLevel FreeRDPCodecLevel { get; set; }
+
+        /// <summary>
+        /// Automatic unless chosen (the levels have no zero value, so the options could not be saved otherwise).
+        /// </summary>
+        public FreeRDPCodecLevel FreeRDPCodecLevel { get; set; } = FreeRDPCodecLevel.Auto;
+
         public FreeRDPGatewayTransport FreeRDPGatewayTransport { get; set; }
         public bool IgnoreSystemProxy { get; set; }
         public LinuxUITheme LinuxTheme { get; set; }
