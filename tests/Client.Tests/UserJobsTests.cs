@@ -88,4 +88,26 @@ public class UserJobsTests : IClassFixture<StartedProgram>
         // The Default template, which the generator's own settings fill, comes first.
         Assert.NotEmpty(templates);
     }
+
+    [Fact]
+    public void TheCsvExportOfTheSelectionWritesAnSshEntrysHost()
+    {
+        var file = Path.GetTempFileName();
+        try
+        {
+            StartedProgram.OnMain(() =>
+            {
+                var ssh = new Connection { Name = "Shell", ConnectionType = ConnectionType.SSHShell };
+                ssh.Host = "shell.example.test";
+                // What the CSV export of the selection writes once its file is chosen.
+                Kernel.ImportExportService.ExportConnectionToCsvFile(new VirtualConnectionSource(ssh).CurrentConnections, file, null);
+            });
+
+            Assert.Contains("Shell,,shell.example.test,", File.ReadAllLines(file)[1]);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
 }
