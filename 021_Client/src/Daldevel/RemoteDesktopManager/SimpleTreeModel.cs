@@ -7,7 +7,10 @@ namespace Daldevel.RemoteDesktopManager
     [Register("SimpleTreeModel")]
     public class SimpleTreeModel : SimpleArrayModel
     {
-        private NSArray _selectionPath;
+        /// <summary>
+        /// Empty until a selection is set, as the tree controller bound to it gives it (never null).
+        /// </summary>
+        private NSArray _selectionPath = new NSArray();
 
         /// <summary>
         /// Hides the inherited constant of the same name.
