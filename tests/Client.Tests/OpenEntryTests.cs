@@ -34,7 +34,7 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         try
         {
             Assert.True(RegistrationManager.IsLimitedMode());
-            var descriptor = ConnectionTypeManager.FindConnector(connection.ConnectionType, connection.ConnectionSubType);
+            var descriptor = Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType);
             var result = descriptor.CreateConnector(connection, OpenConnectionMode.Default).Connect(connection, OpenConnectionMode.Default, null);
             var embedded = Assert.IsType<EmbeddedConnectionResult>(result);
             return Assert.IsAssignableFrom<IFormConnectionContainer>(embedded.EmbeddedContainer).EmbeddedView;
