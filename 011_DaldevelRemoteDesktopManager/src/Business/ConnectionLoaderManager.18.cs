@@ -246,9 +246,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (name == A.c67b90ba0f74c5c010e1349bc35cb2671.cdb4e4dafdd283303a7a2ae4ad7df810c(152845))
             {
-                // Environment variables in the stored text are expanded at load time, so the
-                // property holds the resolved value rather than the raw text from the file.
-                connection.SessionData = EnvironmentVariableConverter.ExpandEnvironmentVariables(value);
+                // The session's data is saved as base-64 bytes.
+                connection.SessionData = ToByteArray(value);
                 return;
             }
         }

@@ -157,7 +157,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             switch (pXmlReader.Name)
             {
                 case "CustomAutoFillHtmlItems":
-                    pConnection.CustomAutoFillHtmlItems = ReadCustomAutoFillHtmlItems(pXmlReader);
+                    pConnection.CustomAutoFillHtmlItems = ReadWebCustomAutoFillHtmlItem(pXmlReader);
                     break;
 
             }

@@ -16,7 +16,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> cf950d8e53aa69c7a3c762baaadffc996 = new Dictionary<string, ConnectionLoaderPropertyType>();
 
         // The tables of the other element kinds, filled by the Initialize... and Add...PropertyTypes parts of the loader.
-        private static readonly Dictionary<string, ConnectionLoaderPropertyType> c24cbc5fbb1de86b89a41d9bf282f3f8e = new Dictionary<string, ConnectionLoaderPropertyType>();
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> c26e40d48a43df534d85c6f217d15c841 = new Dictionary<string, ConnectionLoaderPropertyType>();
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> c2f971fa1d6e9f25d65f4ce7c16de6cbb = new Dictionary<string, ConnectionLoaderPropertyType>();
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> c337dd8b34f71b4880f7f608699bc7ba7 = new Dictionary<string, ConnectionLoaderPropertyType>();
@@ -27,6 +26,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> c778af3ac600000201fc6155815faa468 = new Dictionary<string, ConnectionLoaderPropertyType>();
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> c7ab80a1099707ec4e8aa9ca07ef657a0 = new Dictionary<string, ConnectionLoaderPropertyType>();
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> c9f67dad9ec476bb30e59f78ffb795882 = new Dictionary<string, ConnectionLoaderPropertyType>();
+        private static readonly Dictionary<string, ConnectionLoaderPropertyType> c968c5fa306a2119b764e476c28642d10 = new Dictionary<string, ConnectionLoaderPropertyType>();
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> caf35a38f958b2300e49a098e7e2ea80b = new Dictionary<string, ConnectionLoaderPropertyType>();
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> cb2e6dd7c1afbd3c9de85480315b637b3 = new Dictionary<string, ConnectionLoaderPropertyType>();
         private static readonly Dictionary<string, ConnectionLoaderPropertyType> cc919de1eb42a537f029bed1195747282 = new Dictionary<string, ConnectionLoaderPropertyType>();
