@@ -1,19 +1,53 @@
+using System.Collections.Concurrent;
+using System.Reflection;
 using Daldevel.RemoteDesktopManager;
 using ScreenColor = Daldevel.Hub.Interoperability.Common.ScreenColor;
 using ScreenSize = Daldevel.Hub.Interoperability.Common.ScreenSize;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Importers;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Tests;
 
 /// <summary>
-/// The import menus' files read in the started program (entries are made for its current, local data source).
+/// The import menus' files read with the program's services, registered as its start registers them (other test
+/// classes register their own), and a data source in use, which the imported entries are made for.
 /// </summary>
-public class ImporterTests : IClassFixture<StartedProgram>, IDisposable
+public class ImporterTests : IDisposable
 {
     private readonly string folder = Directory.CreateTempSubdirectory("rdm-import-").FullName;
 
-    public void Dispose() => Directory.Delete(folder, true);
+    private readonly EmptyConnectionDataSource dataSource = new() { Name = "import" };
+
+    // The services and the data source in use before, put back afterwards for the classes that read the started
+    // program's own.
+    private static readonly ConcurrentDictionary<Type, object> services = (ConcurrentDictionary<Type, object>)typeof(ServiceContainer)
+        .GetField("Services", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+    private readonly KeyValuePair<Type, object>[] savedServices = services.ToArray();
+    private readonly BaseConnectionDataSource savedDataSource = Kernel.DataSourceService == null ? null : ConnectionManager.DataSource;
+
+    public ImporterTests()
+    {
+        Daldevel.RemoteDesktopManager.Services.ServiceInitializer.Initialize();
+        global::Client.ServiceStack.ServiceInitializer.Initialize();
+        Daldevel.RemoteDesktopManager.ServiceInitializer.Initialize();
+        Kernel.OptionService.OptionSensitive.AddOrUpdateDataSource(dataSource);
+        ConnectionManager.DataSource = dataSource;
+    }
+
+    public void Dispose()
+    {
+        Kernel.OptionService.OptionSensitive.RemoveDataSource(dataSource);
+        services.Clear();
+        foreach (var (type, service) in savedServices)
+        {
+            services[type] = service;
+        }
+
+        ConnectionManager.DataSource = savedDataSource;
+        Directory.Delete(folder, true);
+    }
 
     [Fact]
     public void RdcManFileGivesOneRdpEntryPerServerWithItsGroupPathAndInheritedSettings()
