@@ -7,11 +7,12 @@ namespace Client.Tests;
 /// <summary>
 /// The peers the opened entries talk to, from Debian's packages, each started on 127.0.0.1 on a free port with its
 /// configuration in a temporary folder (as Daldevel.Protocols' tests start them). Logins use the local account
-/// "dptest", created when missing and given a fresh password (the tests run as root, as CI does).
+/// "cltest" (not Daldevel.Protocols' tests' account, whose password those tests set at the same time), created when
+/// missing and given a fresh password (the tests run as root, as CI does).
 /// </summary>
 public sealed class Peers : IAsyncLifetime
 {
-    public const string User = "dptest";
+    public const string User = "cltest";
 
     private readonly List<Process> processes = new();
 
