@@ -260,6 +260,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         ISelectBitwardenPasswordEntryResult ShowSelectBitwardenEntry();
 
+        Business.Connectors.Results.SelectHuduEntryResult ShowSelectHuduEntry(string server, string apiKey, string companyID, string companyName);
+
         ISelectITGlueEntryResult ShowSelectITGlueEntry(string apiKey, ITGlueRegion region, string organizationID, string organizationName);
 
         ISelectITGlueOrganizationResult ShowSelectITGlueOrganization(string apiKey, ITGlueRegion region);

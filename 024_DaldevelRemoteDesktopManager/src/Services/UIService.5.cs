@@ -102,6 +102,24 @@ namespace Daldevel.RemoteDesktopManager.Services
             return alternateHosts[frm.ListModel.SelectionIndexes.FirstIndex];
         }
 
+        public Daldevel.RemoteDesktopManager.Business.Connectors.Results.SelectHuduEntryResult ShowSelectHuduEntry(string server, string apiKey, string companyID, string companyName)
+        {
+            var frm = new SelectHuduEntryViewController(EngineCurrencyManager.CurrentUIEngine, server, apiKey, companyID, companyName);
+            try
+            {
+                // OK with no password selected is treated the same as a cancel.
+                if (frm.RunSheetForController() != DialogResult.OK || frm.SelectedCredential == null)
+                    return new Daldevel.RemoteDesktopManager.Business.Connectors.Results.SelectHuduEntryResult() { Cancel = true };
+
+                var credential = frm.SelectedCredential;
+                return new Daldevel.RemoteDesktopManager.Business.Connectors.Results.SelectHuduEntryResult() { Name = credential.Name, CompanyID = credential.CompanyID, ID = credential.ID };
+            }
+            finally
+            {
+                frm.Release();
+            }
+        }
+
         public ISelectLastPassResult ShowSelectLastPassEntry(System.Collections.Generic.IEnumerable<PasswordManagerAccess.LastPass.Account> accountList, string accountName)
         {
             var frm = new SelectLastPassEntryViewController(accountList, accountName);

@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             {
                 // Parsed once from Data and cached; the cache is cleared only by Reset, so
                 // changing Data directly leaves a stale HostInfo.
-                return this.hostInfo = this.hostInfo ?? Serialization.FromJsonString<InventorySystemInformation>(this.Data, false);
+                return this.hostInfo = this.hostInfo ?? Newtonsoft.Json.JsonConvert.DeserializeObject<InventorySystemInformation>(this.Data);
             }
         }
 
