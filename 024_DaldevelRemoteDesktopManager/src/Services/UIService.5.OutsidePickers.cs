@@ -1,6 +1,6 @@
 // Moved unchanged from UIService.5.cs: pickers nothing calls through IUIService, which wait on what doesn't build:
-// the CyberArk safe picker (another version's SelectCyberArkAccountViewController), the Secret Server picker (the
-// core's SecretServerReader: its SOAP proxy doesn't build) and the ScreenConnect one (a session type the tree lacks).
+// the CyberArk safe picker (another version's SelectCyberArkAccountViewController), the Secret Server picker (its
+// sheet's tree model, SecretServerTreeViewModel, is in no version) and the ScreenConnect one (a session type the tree lacks).
 using System;
 using System.Linq;
 using System.Windows.Forms;
