@@ -1110,6 +1110,10 @@ namespace Daldevel.RemoteDesktopManager.Applications.Apple
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.ArgumentHandling
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.Attributes
 {
 }
@@ -2067,6 +2071,10 @@ namespace Daldevel.RemoteDesktopManager.ExternalProcesses
 }
 
 namespace Daldevel.RemoteDesktopManager.ExternalTool
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Extensibility
 {
 }
 

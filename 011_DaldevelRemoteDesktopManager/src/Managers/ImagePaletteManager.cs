@@ -12,8 +12,27 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         public static Color DefaultColor => Color.FromArgb(31, 133, 235);
 
+        private static readonly System.Collections.Generic.Dictionary<ImagePaletteType, ImagePaletteDefinition> definitions = new();
+
+        /// <summary>The palette's definition, whose colour the front end may set; it starts as GetColor's.</summary>
+        public static ImagePaletteDefinition GetDefinition(ImagePaletteType imagePaletteType)
+        {
+            lock (definitions)
+            {
+                if (!definitions.TryGetValue(imagePaletteType, out var definition))
+                    definitions[imagePaletteType] = definition = new ImagePaletteDefinition(GetColor(imagePaletteType));
+                return definition;
+            }
+        }
+
         public static Color GetColor(ImagePaletteType imagePaletteType)
         {
+            lock (definitions)
+            {
+                if (definitions.TryGetValue(imagePaletteType, out var definition))
+                    return definition.Color;
+            }
+
             if (imagePaletteType == ImagePaletteType.None || imagePaletteType == ImagePaletteType.Default)
                 return DefaultColor;
 

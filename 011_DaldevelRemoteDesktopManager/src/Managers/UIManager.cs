@@ -52,6 +52,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return versionLabel;
             }
         }
+        /// <summary>
+        /// True once the application's start ran all its phases (the Linux start sets it; its UI service reads it).
+        /// </summary>
+        internal static bool AllPhasesInitialized { get; set; }
         internal static IMainForm FrmMain { get { return UIService.FrmMain; } }
         /// <summary>
         /// Setters write through to UIService, so this state is shared with every other user of the

@@ -77,7 +77,7 @@ namespace Client
 
                 // In single-instance mode the arguments are forwarded to the running instance and
                 // startup stops.
-                if (!OptionManager.AllowMultiInstance)
+                if (!OptionManager.Options.AllowMultiInstance)
                 {
                     InstanceManager.OneInstance = true;
                     if (!InstanceManager.CheckInstance())

@@ -7,7 +7,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.Utils;
-using Service = Daldevel.RemoteDesktopManager.Kernel.ServiceContainer;
+using Service = Daldevel.RemoteDesktopManager.ServiceContainer;
 
 namespace Client.IPC
 {
@@ -177,7 +177,7 @@ namespace Client.IPC
 
                     ConsoleManager.Run(runParameters);
 
-                    AutoOpenManager.Process(EngineCurrencyManager.CurrentEngine);
+                    AutoOpenManager.Process();
                 }
 
                 runParameters = null;

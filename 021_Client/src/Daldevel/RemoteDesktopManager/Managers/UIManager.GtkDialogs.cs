@@ -32,11 +32,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            /// <summary>
-            /// True once the application finished starting (the UI service's flag).
-            /// </summary>
-            public static bool AllPhasesInitialized => Kernel.UIService.AllPhasesInitialized;
-
             public static int ShowActionsMessage(Daldevel.Drawing.Image image, string message, params string[] buttons)
             {
                 return UIManager.ShowActionsMessageWithInformativeText(image, message, null, buttons);
