@@ -1,5 +1,6 @@
 using System;
 using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using RemoteDesktopManager;
@@ -22,6 +23,9 @@ namespace Client
 
         protected override void OnRegisterServices()
         {
+            // ThreadManager's main-thread tool, which the macOS client's first initializer registers in its form
+            ThreadManager.RegisterTool(new ThreadTool());
+
             global::Client.ServiceStack.ServiceInitializer.Initialize();
             Daldevel.RemoteDesktopManager.ServiceInitializer.Initialize();
 
