@@ -1118,6 +1118,10 @@ namespace Daldevel.RemoteDesktopManager.Applications.Apple
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.ArgumentHandling
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.Attributes
 {
 }
@@ -2075,6 +2079,10 @@ namespace Daldevel.RemoteDesktopManager.ExternalProcesses
 }
 
 namespace Daldevel.RemoteDesktopManager.ExternalTool
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Extensibility
 {
 }
 
