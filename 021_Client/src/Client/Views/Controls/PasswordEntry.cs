@@ -359,11 +359,11 @@ public partial class PasswordEntry : Entry
             }
             if (IsSensitiveOnly)
             {
-                DataEntryConnectionTypeManager.TouchViewSensitiveData(engine, TouchConnection, comment, this.GetParentTouchPasswordList()?.FullDescription ?? String.Empty);
+                DataEntryConnectionTypeManager.TouchViewSensitiveData(engine, TouchConnection, comment, this.GetParentTouchPasswordList()?.Description ?? String.Empty);
             }
             else
             {
-                DataEntryConnectionTypeManager.TouchViewPassword(engine, TouchConnection, comment, this.GetParentTouchPasswordList()?.FullDescription ?? String.Empty, null);
+                DataEntryConnectionTypeManager.TouchViewPassword(engine, TouchConnection, comment, this.GetParentTouchPasswordList()?.Description ?? String.Empty);
             }
             hasTouchedPassword = true;
         }

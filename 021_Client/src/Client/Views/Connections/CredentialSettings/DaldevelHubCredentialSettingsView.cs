@@ -12,6 +12,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using GLib;
 using Gtk;
+using Entry = Gtk.Entry;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.Linq;

@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Client.Utils;
 using Builder = Gtk.Builder;
+using PasswordStrengthCalculator = Daldevel.RemoteDesktopManager.PasswordStrengthCalculator;
 
 namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
 {

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using Client.Helpers;
+using Object = Gtk.Builder.ObjectAttribute;
 
 namespace Client.Views.MyAccountSettings.Credentials
 {

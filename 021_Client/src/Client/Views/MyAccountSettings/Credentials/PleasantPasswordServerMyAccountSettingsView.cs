@@ -7,6 +7,7 @@ using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using Client.Views.Controls;
+using Object = Gtk.Builder.ObjectAttribute;
 
 namespace Client.Views.MyAccountSettings.Credentials
 {

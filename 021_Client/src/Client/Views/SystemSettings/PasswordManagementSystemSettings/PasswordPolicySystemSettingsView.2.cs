@@ -5,6 +5,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Gtk;
 using Client.Helpers;
 using Client.Windows;
+using PasswordStrengthCalculator = Daldevel.RemoteDesktopManager.PasswordStrengthCalculator;
 
 namespace Client.Views.SystemSettings.PasswordManagementSystemSettings
 {
