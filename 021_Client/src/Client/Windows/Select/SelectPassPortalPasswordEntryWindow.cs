@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Managers.Pages;

@@ -5,6 +5,7 @@ using Client.Views.Connections;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -57,7 +58,7 @@ namespace Client.Views.Connections.CredentialSettings
             // it is ticked. Every other combination needs a URL.
             if (String.IsNullOrEmpty(this.txtServer.Text) && (!this.Engine.DataSource.IsBrarovan || !this.chkUseActiveBRAROVANDataSourceWhenAvailable.Active))
             {
-                Managers.UIManager.ShowValidationErrorMessage(MsgResources.TheUrlIsRequired, this.txtServer);
+                UIManager.ShowValidationErrorMessage(MsgResources.TheUrlIsRequired, this.txtServer);
                 return false;
             }
 
@@ -65,7 +66,7 @@ namespace Client.Views.Connections.CredentialSettings
             // account ID is required only when that option is off.
             if (!this.chkAlwaysPromptWithList.Active && String.IsNullOrEmpty(this.selectedPrivilegedAccountId))
             {
-                Managers.UIManager.ShowValidationMessage(MsgResources.AccountIsRequired);
+                UIManager.ShowValidationMessage(MsgResources.AccountIsRequired);
                 return false;
             }
             
@@ -118,7 +119,7 @@ namespace Client.Views.Connections.CredentialSettings
             var engine = this.Engine;
             if (String.IsNullOrEmpty(this.txtServer.Text) && (!this.chkUseActiveBRAROVANDataSourceWhenAvailable.Active || !engine.DataSource.IsBrarovan))
             {
-                Managers.UIManager.ShowValidationErrorMessage(MsgResources.TheUrlIsRequired, this.txtServer);
+                UIManager.ShowValidationErrorMessage(MsgResources.TheUrlIsRequired, this.txtServer);
                 return;
             }
 

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using static Daldevel.RemoteDesktopManager.Managers.RegistrationManager;
+using Daldevel.RemoteDesktopManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 

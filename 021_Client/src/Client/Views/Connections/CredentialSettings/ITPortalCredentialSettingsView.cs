@@ -3,10 +3,12 @@ using System;
 using Client.Views.Connections;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using UIService = Daldevel.RemoteDesktopManager.Managers.UIService;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
@@ -74,13 +76,13 @@ namespace Client.Views.Connections.CredentialSettings
         {
             if (String.IsNullOrEmpty(this.txtApiKey.Password))
             {
-                Managers.UIManager.ShowValidationErrorMessage(MsgResources.TheAPIKeyIsRequired, this.txtApiKey);
+                UIManager.ShowValidationErrorMessage(MsgResources.TheAPIKeyIsRequired, this.txtApiKey);
                 return false;
             }
 
             if (String.IsNullOrEmpty(this.txtHost.Text))
             {
-                Managers.UIManager.ShowValidationErrorMessage(MsgResources.TheHostIsRequired, this.txtHost);
+                UIManager.ShowValidationErrorMessage(MsgResources.TheHostIsRequired, this.txtHost);
                 return false;
             }
             
@@ -88,7 +90,7 @@ namespace Client.Views.Connections.CredentialSettings
             // browsing.
             if (!this.chkAlwaysPromptWithList.Active & isSave && String.IsNullOrEmpty(this.txtAccount.Text))
             {
-                Managers.UIManager.ShowValidationErrorMessage(MsgResources.AccountIsRequired, this.txtAccount);
+                UIManager.ShowValidationErrorMessage(MsgResources.AccountIsRequired, this.txtAccount);
                 return false;
             }
 
