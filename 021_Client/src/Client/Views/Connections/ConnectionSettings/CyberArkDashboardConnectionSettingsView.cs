@@ -159,7 +159,7 @@ namespace Client.Views.Connections.ConnectionSettings
         public CyberArkDashboardConnectionSettingsView(Daldevel.RemoteDesktopManager.Business.Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
         {
             this.imgInvalidLicense.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Error, ImagePaletteType.Error).ToPixbuf();
-            this.lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductLicense.ProductTypes.Dashboard, ProductLicense.ProductNames.CyberArk);
+            this.lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductLicense.ProductTypes.Dashboard);
 
             this.txtPassword = new PasswordEntry(this.Builder.GetRawOwnedObject("txtPassword"),
                 new PasswordVisibilityButton(this.Builder.GetRawOwnedObject("butPasswordVisibility")))

@@ -44,8 +44,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
             this.imgInvalidLicense.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Error).ToPixbuf();
 
-            lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductLicense.ProductTypes.ConnectionType,
-                ProductLicense.ProductNames.CyberArkPSM);
+            lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductLicense.ProductTypes.ConnectionType);
 
             butHelpAction.Clicked += (_, _) =>
             {

@@ -67,7 +67,7 @@ namespace Client.Views.Connections.CredentialSettings
 			this.txtApplicationAPIKey = new PasswordEntry(this.Builder.GetRawOwnedObject("txtApplicationAPIKey"), new PasswordVisibilityButton(this.Builder.GetRawOwnedObject("butPasswordAPIKey"))) { TouchConnection = this.Connection };
 
 			this.imgInvalidLicense.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Error, ImagePaletteType.Error).ToPixbuf();
-			this.lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductTypes.Advanced, ProductNames.EnterpriseCredentials);
+			this.lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductTypes.Advanced);
 
 			LoadSettings();
 

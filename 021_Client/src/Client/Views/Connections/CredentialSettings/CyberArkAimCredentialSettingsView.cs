@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Services;
 using Client.Utils;
 using Client.Windows.Select;
 using System;
+using JetBrains.Annotations;
 using static Daldevel.RemoteDesktopManager.Business.ProductLicense;
 
 namespace Client.Views.Connections.CredentialSettings
@@ -47,7 +48,7 @@ namespace Client.Views.Connections.CredentialSettings
             // values, but read-only, because boxSettings is made insensitive below.
             LoadSettings();
 
-            lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductLicense.ProductTypes.AdvancedCredentialResolver, ProductLicense.ProductNames.CredentialResolver);
+            lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductLicense.ProductTypes.AdvancedCredentialResolver);
             var isLicensed = RegistrationManager.IsLicensed(ProductLicense.ProductTypes.AdvancedCredentialResolver);
             gridInvalidLicense.Visible = !isLicensed;
             boxSettings.Sensitive = isLicensed;
