@@ -38,7 +38,7 @@ namespace Client.Views.Connections.ConnectionSettings
         [Builder.Object] private readonly Entry txtHost;
         [Builder.Object] private readonly Entry txtPrivilegedAccount;
 
-        public CyberArkPSMConnectionSettingsView(Connection credentialConnection, ConnectionEditMode connectionEditMode) : base(credentialConnection, connectionEditMode, sourceFile: __SOURCE_FILE__)
+        public CyberArkPSMConnectionSettingsView(Connection credentialConnection, ConnectionEditMode connectionEditMode) : base(credentialConnection, connectionEditMode, path: BuilderHelper.GetSourceFile())
         {
             this.Translate();
 

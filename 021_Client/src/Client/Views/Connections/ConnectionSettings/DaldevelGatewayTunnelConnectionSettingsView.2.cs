@@ -31,9 +31,9 @@ namespace Client.Views.Connections.ConnectionSettings
         private readonly DaldevelGatewayTunnelListenersView listenersView;
         private readonly DaldevelGatewayTunnelAllowRulesView allowRulesView;
 
-        public DaldevelGatewayTunnelConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : this(connection, connectionEditMode, BuilderHelper.CreateBuilder(__SOURCE_FILE__)) { }
+        public DaldevelGatewayTunnelConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : this(connection, connectionEditMode, BuilderHelper.CreateBuilder(BuilderHelper.GetSourceFile())) { }
 
-        private DaldevelGatewayTunnelConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode, Builder builder) : base(connection, connectionEditMode, sourceFile: __SOURCE_FILE__)
+        private DaldevelGatewayTunnelConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode, Builder builder) : base(connection, connectionEditMode, path: BuilderHelper.GetSourceFile())
         {                    
             listenersView = new DaldevelGatewayTunnelListenersView();
             allowRulesView = new DaldevelGatewayTunnelAllowRulesView();

@@ -10,6 +10,7 @@ using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Client.Services;
+using Client.Helpers;
 
 namespace Client.Views.Connections.CredentialSettings
 {
@@ -79,7 +80,7 @@ namespace Client.Views.Connections.CredentialSettings
 
         }
 
-        public PMProCredentialSettingsView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode, CurrentPath)
+        public PMProCredentialSettingsView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode, BuilderHelper.GetSourceFile())
         {
             this.LoadSettings();
         }

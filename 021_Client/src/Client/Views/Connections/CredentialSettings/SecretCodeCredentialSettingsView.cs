@@ -7,6 +7,7 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Gtk;
 using Daldevel.RemoteDesktopManager;
 using Client.Services;
+using Client.Helpers;
 
 namespace Client.Views.Connections.CredentialSettings
 {
@@ -18,7 +19,7 @@ namespace Client.Views.Connections.CredentialSettings
         private readonly PasswordEntry txtPassword;
 
         public SecretCodeCredentialSettingsView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
-            : base(engine, connection, connectionEditMode, CurrentPath)
+            : base(engine, connection, connectionEditMode, BuilderHelper.GetSourceFile())
         {
             this.txtPassword = new PasswordEntry(this.Builder.GetRawOwnedObject("txtPassword"), new PasswordbuttonBox(this.Builder.GetRawOwnedObject("boxPasswordButtons"), true, true, true))
             {

@@ -10,6 +10,7 @@ using static Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using Gtk;
+using Client.Helpers;
 
 namespace Client.Views.Connections.Overrides;
 
@@ -70,7 +71,7 @@ public sealed class RDPOverrideSettingsView : BaseConnectionOverrideView
 
     public RDPOverrideSettingsView(ConnectionEngine engine, Connection connection,
         BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode) : base(engine, connection,
-        connectionOverride, overrideMode, GetSourceFileName())
+        connectionOverride, overrideMode, BuilderHelper.GetSourceFile())
     {
     }
 

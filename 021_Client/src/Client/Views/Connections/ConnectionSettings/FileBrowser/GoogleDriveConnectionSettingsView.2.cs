@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using RemoteDesktopManager.GoogleDrive;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using Client.Helpers;
 #endregion
 
 namespace Client.Views.Connections.ConnectionSettings.FileBrowser
@@ -42,7 +43,7 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
 
         #endregion
 
-        public GoogleDriveConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode, GetSourceFile())
+        public GoogleDriveConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode, BuilderHelper.GetSourceFile())
         {
             this.LoadSettings();
             this.SetControlStates();

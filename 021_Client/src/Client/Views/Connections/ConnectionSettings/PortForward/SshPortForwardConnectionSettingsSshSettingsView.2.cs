@@ -14,6 +14,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using Client.Helpers;
 #endregion
 
 namespace Client.Views.Connections.ConnectionSettings.PortForward
@@ -71,7 +72,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
         #region Constructors
 
         public SshPortForwardConnectionSettingsSshSettingsView(Connection connection, ConnectionEngine engine)
-            : base(connection, engine, GetSourceFile())
+            : base(connection, engine, BuilderHelper.GetSourceFile())
         {
             // The port selector is built in code, not in the builder file, so it must be added to
             // boxPort before LoadSettings sets its port.

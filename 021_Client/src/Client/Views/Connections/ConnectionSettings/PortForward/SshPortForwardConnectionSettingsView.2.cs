@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 
 using Gtk;
+using Client.Helpers;
 #endregion
 
 namespace Client.Views.Connections.ConnectionSettings.PortForward
@@ -28,7 +29,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
 	    #endregion
         
         public SshPortForwardConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-            : base(connection, connectionEditMode, GetSourceFile())
+            : base(connection, connectionEditMode, BuilderHelper.GetSourceFile())
 		{
 			stack.AddTitled(new SshPortForwardConnectionSettingsGeneralView(this.Connection, this.Engine), "general", UIResources.lblGeneral);
 			stack.AddTitled(new SshPortForwardConnectionSettingsSshSettingsView(this.Connection, this.Engine), "sshSettings", UIResources.gbSshSettings);

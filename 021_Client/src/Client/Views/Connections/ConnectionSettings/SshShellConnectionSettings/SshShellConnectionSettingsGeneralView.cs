@@ -15,6 +15,7 @@ using Daldevel.RemoteDesktopManager.Utils;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Builder = Gtk.Builder;
+using Client.Helpers;
 
 
 namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
@@ -54,7 +55,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         #endregion
         #region Constructor
 
-        public SshShellConnectionSettingsGeneralView(Connection connection, ConnectionEngine engine) : base(engine, connection, UiFileHelpers.GetUiFilePath())
+        public SshShellConnectionSettingsGeneralView(Connection connection, ConnectionEngine engine) : base(engine, connection, BuilderHelper.GetSourceFile())
         {
             // These controls are built before LoadSettings runs, because LoadSettings writes
             // straight into them.

@@ -10,6 +10,7 @@ using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using TerminalLogMode = Daldevel.Hub.Interoperability.Common.TerminalLogMode;
 using TerminalLogOverwriteMode = Daldevel.Hub.Interoperability.Common.TerminalLogOverwriteMode;
+using Client.Helpers;
 
 namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 {
@@ -49,7 +50,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         #endregion
         #region Constructor
 
-        public SshShellConnectionSettingsLogsView(Connection connection, ConnectionEngine engine) : base(engine, connection, UiFileHelpers.GetUiFilePath())
+        public SshShellConnectionSettingsLogsView(Connection connection, ConnectionEngine engine) : base(engine, connection, BuilderHelper.GetSourceFile())
         {
             LoadSettings(connection);
             // Control states read the loaded checkboxes and combo boxes, so this must run after
