@@ -24,6 +24,17 @@ namespace Client.Views.Connections.Overrides
         public ConnectionOverrideMode OverrideMode { get; set; }
         public bool ShowPamCredentials { get; set; }
 
+        /// <summary>
+        /// The caller's source path picks the page's layout (CustomContainer).
+        /// </summary>
+        protected BaseConnectionOverrideView(Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode, [System.Runtime.CompilerServices.CallerFilePath] string path = null)
+            : base(path)
+        {
+            this.Connection = connection;
+            this.ConnectionOverride = connectionOverride;
+            this.OverrideMode = overrideMode;
+        }
+
         public abstract bool LoadConnectionInControls(BaseConnectionOverride connectionToSave);
         public abstract bool SaveConnectionFromControls(BaseConnectionOverride connectionOverride);
 

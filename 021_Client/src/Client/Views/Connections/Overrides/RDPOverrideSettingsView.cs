@@ -70,7 +70,7 @@ public sealed class RDPOverrideSettingsView : BaseConnectionOverrideView
     private bool? gatewayBypassLocalTempValue = false;
 
     public RDPOverrideSettingsView(ConnectionEngine engine, Connection connection,
-        BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode) : base(engine, connection,
+        BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode) : base(connection,
         connectionOverride, overrideMode, BuilderHelper.GetSourceFile())
     {
     }
