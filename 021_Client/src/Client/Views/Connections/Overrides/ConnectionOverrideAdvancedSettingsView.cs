@@ -13,7 +13,7 @@ namespace Client.Views.Connections.Overrides
         [Builder.Object] private readonly CheckButton chkKeepTabPageOpenedOnDisconnect = default;
 		
 		public ConnectionOverrideAdvancedSettingsView(ConnectionEngine engine, Connection connection, BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode)
-            : base(engine, connection, connectionOverride, overrideMode)
+            : base(connection, connectionOverride, overrideMode)
         {
 			LoadConnectionInControls(connectionOverride);
 			SetControlStates(this, EventArgs.Empty);

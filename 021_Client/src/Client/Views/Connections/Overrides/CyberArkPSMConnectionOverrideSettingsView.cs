@@ -55,7 +55,7 @@ namespace Client.Views.Connections.Overrides
             ConnectionEngine engine,
             Connection connection, 
             BaseConnectionOverride connectionOverride,
-            ConnectionOverrideMode overrideMode) : base(engine, connection, connectionOverride, overrideMode)
+            ConnectionOverrideMode overrideMode) : base(connection, connectionOverride, overrideMode)
         {
             // Loads the override right away, so the controls show it as soon as the view is built.
             this.LoadConnectionInControls(connectionOverride);
