@@ -38,14 +38,13 @@ namespace Client.Views.Connections.ConnectionSettings
         [Builder.Object] private readonly Entry txtHost;
         [Builder.Object] private readonly Entry txtPrivilegedAccount;
 
-        public CyberArkPSMConnectionSettingsView(Connection credentialConnection, ConnectionEditMode connectionEditMode) : base(credentialConnection, connectionEditMode, sourceFile: __SOURCE_FILE__)
+        public CyberArkPSMConnectionSettingsView(Connection credentialConnection, ConnectionEditMode connectionEditMode) : base(credentialConnection, connectionEditMode, path: BuilderHelper.GetSourceFile())
         {
             this.Translate();
 
             this.imgInvalidLicense.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Error).ToPixbuf();
 
-            lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductLicense.ProductTypes.ConnectionType,
-                ProductLicense.ProductNames.CyberArkPSM);
+            lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductLicense.ProductTypes.ConnectionType);
 
             butHelpAction.Clicked += (_, _) =>
             {

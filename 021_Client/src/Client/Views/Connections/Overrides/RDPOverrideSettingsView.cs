@@ -10,6 +10,7 @@ using static Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.RemoteDesktopManager.Utils;
 using Daldevel.Utils;
 using Gtk;
+using Client.Helpers;
 
 namespace Client.Views.Connections.Overrides;
 
@@ -69,8 +70,8 @@ public sealed class RDPOverrideSettingsView : BaseConnectionOverrideView
     private bool? gatewayBypassLocalTempValue = false;
 
     public RDPOverrideSettingsView(ConnectionEngine engine, Connection connection,
-        BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode) : base(engine, connection,
-        connectionOverride, overrideMode, GetSourceFileName())
+        BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode) : base(connection,
+        connectionOverride, overrideMode, BuilderHelper.GetSourceFile())
     {
     }
 
