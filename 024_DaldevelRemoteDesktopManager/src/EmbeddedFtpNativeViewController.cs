@@ -294,6 +294,25 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
+		/// <summary>
+		/// The connectors' form: the client the view drives, the local folder it shows, whether the
+		/// logs area is shown, and whether (and where) the log is also written to a file. The view
+		/// (EmbeddedFtpNativeView) loads on first use, after these are set, as AwakeFromNib uses them.
+		/// </summary>
+		public EmbeddedFtpNativeViewController(Daldevel.RemoteDesktopManager.Business.Connectors.Results.EmbeddedConnectionResult connectionResult, IDaldevelProtocolsClient ftp, string localPath, bool showLogsArea, bool isLogEnabled, string logPath)
+			: base(nameof(EmbeddedFtpNativeView))
+		{
+			this.ftp = ftp;
+			this.localPath = localPath;
+			this.showLogsArea = showLogsArea;
+			this.isLogEnabled = isLogEnabled;
+			this.logPath = logPath;
+			EmbeddedContainingWindow = (AppUIEditorTabControllerItem)connectionResult?.EmbeddedContainingWindow;
+			EmbeddedContainer = connectionResult?.EmbeddedContainer as IFormConnectionContainer;
+			ConnectionResult = connectionResult;
+			Connection = connectionResult?.Connection;
+		}
+
 		#endregion
 
 		#region Convenience Init
@@ -393,11 +412,9 @@ namespace Daldevel.RemoteDesktopManager
 			ftp.Log += OnLog;
 			ftp.Progress += ETACalculatorHelper;
 			ftp.Disconnected += DisconnectFtpHelper;
-			ftp.NeedPassword += OnNeedPassword;
-			ftp.NeedKeyPassword += OnNeedKeyPassword;
+			ftp.Interactive += OnInteractive;
 			ftp.SshServerAuthentication += OnSshServerAuthentication;
 			ftp.SslCertificateVerify += OnSslCertificateVerify;
-			ftp.NeedProxyPassword += OnNeedProxyPassword;
 			feLocalFileExplorer.SetPath(localPath, true);
 		}
 
@@ -434,13 +451,13 @@ namespace Daldevel.RemoteDesktopManager
 				dr = Kernel.UIService.ShowConfirmationMessageWithButtonYesAll(MsgResources.ThisFileAlreadyExistsDoYouWantToOverwiteIt);
 			});
 
-			if (dr == DialogResult.OK) return FileExistsResponse.YesAll;
+			if (dr == DialogResult.OK) return FileExistsResponse.FILE_EXISTS_OVERWRITE_ALL;
 
-			if (dr == DialogResult.Cancel) return FileExistsResponse.Yes;
+			if (dr == DialogResult.Cancel) return FileExistsResponse.FILE_EXISTS_OVERWRITE;
 
-			if (dr == DialogResult.None) return FileExistsResponse.Cancel;
+			if (dr == DialogResult.None) return FileExistsResponse.FILE_EXISTS_ABORT;
 			
-			return FileExistsResponse.Yes;
+			return FileExistsResponse.FILE_EXISTS_OVERWRITE;
 		}
 
 		/// <summary>
@@ -553,7 +570,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// This is a copy from server to server. Completion refreshes the destination node
 			// because NextCommand is list.
-			var id = remoteCopy.Copy(paths, node.FormattedFolderPath, TransferMode.Synchronization);
+			var id = remoteCopy.Copy(paths, node.FormattedFolderPath, TransferMode.TRANSFER_MODE_DETECT_CONFLICTS);
 
 			if (id != IntPtr.Zero)
 			{
@@ -618,7 +635,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			if (paths == null || paths.Length == 0) return;
 
-			var id = ftp.Move(paths, node.FormattedFolderPath, TransferMode.Synchronization);
+			var id = ftp.Move(paths, node.FormattedFolderPath, TransferMode.TRANSFER_MODE_DETECT_CONFLICTS);
 
 			if (id != IntPtr.Zero)
 			{
@@ -640,7 +657,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Remote paths are downloaded into the local folder. The local node is refreshed when
 			// the download completes.
-			var id = ftp.Download(paths, node.FormattedFolderPath, TransferMode.Synchronization);
+			var id = ftp.Download(paths, node.FormattedFolderPath, TransferMode.TRANSFER_MODE_DETECT_CONFLICTS);
 
 			if (id != IntPtr.Zero)
 			{
@@ -1254,7 +1271,7 @@ namespace Daldevel.RemoteDesktopManager
 			var nodes = SelectedRemoteNodes;
 			if (nodes == null || nodes.Length == 0) return;
 
-			nodes.ForEach(node => node.RefreshChildren());
+			Array.ForEach(nodes, node => node.RefreshChildren());
 		}
 
 		void ConnectHelper()
@@ -1324,7 +1341,7 @@ namespace Daldevel.RemoteDesktopManager
 				logsQueue.Enqueue($"Disconnected {(int)ftp.DisconnectionReason}: {ftp.DisconnectionReason.ToString()}\n");
 				if (ftp.DisconnectionReason != CompletionCode.Success)
 				{
-					if (ftp.DisconnectionReason == CompletionCode.LIBSSH_REQUEST_DENIED)
+					if (ftp.DisconnectionReason == CompletionCode.FAIL_PERMISSION_DENIED)
 					{
 						MessageHelper.ShowError(Properties.MsgResources.ErrorConnectingToHost, null, null);
 					}
@@ -1372,7 +1389,7 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			var id = ftp.Rename(node.FormattedFolderPath, e.NewName, TransferMode.Synchronization);
+			var id = ftp.Rename(node.FormattedFolderPath, e.NewName, TransferMode.TRANSFER_MODE_DETECT_CONFLICTS);
 
 			if (id != IntPtr.Zero)
 			{
@@ -1417,21 +1434,21 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		private Daldevel.Protocols.SshServerAuthenticationResponse OnSshServerAuthentication(object sender, SshServerAuthenticationCode code, string fingerPrintStr)
 		{
-			Daldevel.Protocols.SshServerAuthenticationResponse response = SshServerAuthenticationResponse.Refuse;
+			Daldevel.Protocols.SshServerAuthenticationResponse response = SshServerAuthenticationResponse.SSH_SERVER_AUTHENTICATION_ABORT;
 			Kernel.UIService.Invoke(() =>
 			{
 				ServerMismatchViewController dialog = new ServerMismatchViewController(ftp.Host, ftp.Port, fingerPrintStr);
 				if (DialogHelper.RunSheetForController(dialog) != DialogResult.OK)
 				{
-					response = SshServerAuthenticationResponse.Refuse;
+					response = SshServerAuthenticationResponse.SSH_SERVER_AUTHENTICATION_ABORT;
 				}
 				else if (dialog.RememberServer)
 				{
-					response = SshServerAuthenticationResponse.AcceptAndSave;
+					response = SshServerAuthenticationResponse.AuthorizeAndRemember;
 				}
 				else
 				{
-					response = SshServerAuthenticationResponse.AcceptOnce;
+					response = SshServerAuthenticationResponse.AuthorizeOneTime;
 				}
 			});
 			return response;
@@ -1439,25 +1456,42 @@ namespace Daldevel.RemoteDesktopManager
 
 		private SslCertificateVerifyResponse OnSslCertificateVerify(object sender, SslCertificateVerifyCode code, X509Certificate certificate)
 		{
-			SslCertificateVerifyResponse response = SslCertificateVerifyResponse.Refuse;
+			SslCertificateVerifyResponse response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ABORT;
 			Kernel.UIService.Invoke(() =>
 			{
 				UntrustedCertificateViewController dialog = new UntrustedCertificateViewController(certificate);
 				if (DialogHelper.RunSheetForController(dialog) != DialogResult.OK)
 				{
-					response = SslCertificateVerifyResponse.Refuse;
+					response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ABORT;
 				}
 				else if (dialog.AlwaysTrust)
 				{
-					response = SslCertificateVerifyResponse.AcceptAndSave;
+					response = SslCertificateVerifyResponse.SSL_CERTIFICATE_REMEMBER;
 				}
 				else
 				{
-					response = SslCertificateVerifyResponse.AcceptOnce;
+					response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ONE_TIME;
 				}
 			});
 			return response;
 		}
+		/// <summary>The client's prompts: key and proxy passwords by their own prompts, any other secret as the password.</summary>
+		private void OnInteractive(object sender, Interactive interactive)
+		{
+			switch (interactive.StringId)
+			{
+				case StringId.SSH_KEY_PASSWORD:
+					TerminalControls.Answer(interactive, OnNeedKeyPassword(sender));
+					return;
+				case StringId.PROXY_PASSWORD:
+					TerminalControls.Answer(interactive, OnNeedProxyPassword(sender));
+					return;
+				default:
+					TerminalControls.Answer(interactive, OnNeedPassword(sender));
+					return;
+			}
+		}
+
 		private SecretString OnNeedProxyPassword(object sender)
 		{
 			string answer = String.Empty;
@@ -1713,7 +1747,7 @@ namespace Daldevel.RemoteDesktopManager
 								{
 									// Parents are de-duplicated, so deleting several items from
 									// one folder refreshes that folder only once.
-									Kernel.UIService.Invoke(() => pcd.Nodes.Select(c => c.Parent).Distinct().ForEach(c => c.RefreshChildren()));
+									Kernel.UIService.Invoke(() => pcd.Nodes.Select(c => c.Parent).Distinct().ToList().ForEach(c => c.RefreshChildren()));
 								}
 							}
 							continue;
@@ -1885,7 +1919,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			if (paths == null || paths.Length == 0) return;
 
-			var id = ftp.Upload(paths, node.FormattedFolderPath, TransferMode.Synchronization);
+			var id = ftp.Upload(paths, node.FormattedFolderPath, TransferMode.TRANSFER_MODE_DETECT_CONFLICTS);
 
 			if (id != IntPtr.Zero)
 			{

@@ -181,10 +181,19 @@ namespace AppKit
 						var o = outlet.PropertyType == owner.GetType() ? Plain(outlet.PropertyType) : Create(outlet.PropertyType);
 						outlet.SetValue(owner, o);
 						made.Add((NSObject)o);
-						if (o is NSView v && top != null && v != top) top.AddSubview(v);
+						if (o is NSView v && top != null && v != top) top.AddSubview(v is NSTableView ? InScrollView(v) : v);
 					}
 			foreach (var o in made) o.AwakeFromNib();
 			owner.AwakeFromNib();
+		}
+
+		/// <summary>A table sits in a scroll view, as Interface Builder puts it.</summary>
+		static NSScrollView InScrollView(NSView table)
+		{
+			var scroll = new NSScrollView();
+			scroll.AddSubview(scroll.ContentView);
+			scroll.DocumentView = table;
+			return scroll;
 		}
 
 		/// <summary>A nib's objects are decoded: through initWithCoder: where the class has it (else made bare, or

@@ -97,6 +97,39 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
     }
 
     /// <summary>
+    /// An FTP entry opens the file view on its folder on vsftpd: the view connects, lists the folder as its tree's root
+    /// and lists the root's children (the folder's file) into it.
+    /// </summary>
+    [Fact]
+    public async Task AnFtpEntryListsItsFolderFromVsftpd()
+    {
+        string folder = Path.Combine(peers.Dir, "ftp");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "listed.txt"), "listed");
+        Peers.Run("chmod", "-R 755 " + folder);
+        var connection = new Connection { ConnectionType = ConnectionType.FtpNative };
+        connection.Ftp.Host = "127.0.0.1";
+        connection.Ftp.Port = peers.FtpPort;
+        connection.Ftp.UserName = Peers.User;
+        connection.Ftp.Password = peers.Password;
+        connection.Ftp.Directory = folder;
+
+        var view = Assert.IsType<EmbeddedFtpNativeViewController>(Open(connection));
+        var rootField = typeof(EmbeddedFtpNativeViewController).GetField("_rootNode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!;
+        string[] names = [];
+        for (int i = 0; i < 150 && !names.Contains("listed.txt"); i++)
+        {
+            await Task.Delay(100);
+            var root = (FtpNode)rootField.GetValue(view);
+            names = root == null ? [] : Enumerable.Range(0, (int)root.Children.Count).Select(n => root.Children.GetItem<FtpNode>((nuint)n).Name).ToArray();
+        }
+
+        Assert.Contains("listed.txt", names);
+        Assert.Equal(folder, ((FtpNode)rootField.GetValue(view)).Path);
+        view.Close();
+    }
+
+    /// <summary>
     /// A wrong password: sshd refuses it, the terminal asks again through the view's password prompt (the sheet is
     /// dismissed here), and the session ends with the reason the view reports as its disconnection error (neither a
     /// clean end nor a closed connection, which it doesn't report).

@@ -5,7 +5,7 @@ using System.Net.Sockets;
 namespace Client.Tests;
 
 /// <summary>
-/// The peers the opened entries talk to, from Debian's packages, each started on 127.0.0.1 on a free port with its
+/// The peers the opened entries talk to (sshd, telnetd, vsftpd), from Debian's packages, each started on 127.0.0.1 on a free port with its
 /// configuration in a temporary folder (as Daldevel.Protocols' tests start them). Logins use the local account
 /// "cltest" (not Daldevel.Protocols' tests' account, whose password those tests set at the same time), created when
 /// missing and given a fresh password (the tests run as root, as CI does).
@@ -24,6 +24,8 @@ public sealed class Peers : IAsyncLifetime
 
     public int TelnetPort { get; private set; }
 
+    public int FtpPort { get; private set; }
+
     public async ValueTask InitializeAsync()
     {
         Run("chmod", "755 " + Dir);
@@ -35,6 +37,30 @@ public sealed class Peers : IAsyncLifetime
         Run("chpasswd", "", $"{User}:{Password}\n");
         await StartSshdAsync();
         await StartTelnetdAsync();
+        await StartVsftpdAsync();
+    }
+
+    private async Task StartVsftpdAsync()
+    {
+        Directory.CreateDirectory("/var/run/vsftpd/empty");
+        FtpPort = FreePort();
+        string config = Path.Combine(Dir, "vsftpd.conf");
+        File.WriteAllText(config, $"""
+            listen=YES
+            listen_ipv6=NO
+            listen_address=127.0.0.1
+            listen_port={FtpPort}
+            background=NO
+            anonymous_enable=NO
+            local_enable=YES
+            pasv_enable=YES
+            pasv_address=127.0.0.1
+            seccomp_sandbox=NO
+            secure_chroot_dir=/var/run/vsftpd/empty
+            pam_service_name=vsftpd
+            """ + "\n");
+        Start("/usr/sbin/vsftpd", config);
+        await WaitPortAsync(FtpPort);
     }
 
     /// <summary>

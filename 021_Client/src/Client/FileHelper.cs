@@ -49,6 +49,32 @@ namespace Client
 		}
 
 		/// <summary>
+		/// Creates a new folder in the parent folder under the first free untitled name (the name,
+		/// then the name and 2, 3, ...) and returns its path; null, with the error shown over the window,
+		/// when it can't be created.
+		/// </summary>
+		public static string CreateNewFolder(string parentPath, IWindow window)
+		{
+			string name = Daldevel.RemoteDesktopManager.Properties.UIResources.lblUntitledFolder;
+			string path = System.IO.Path.Combine(parentPath, name);
+			for (int i = 2; System.IO.Directory.Exists(path) || System.IO.File.Exists(path); i++)
+			{
+				path = System.IO.Path.Combine(parentPath, name + " " + i);
+			}
+
+			try
+			{
+				System.IO.Directory.CreateDirectory(path);
+				return path;
+			}
+			catch (System.Exception ex) when (ex is System.IO.IOException || ex is System.UnauthorizedAccessException)
+			{
+				DialogHelper.ShowErrorMessage(ex.Message, null, NSAlertStyle.Critical, window?.ToNSWindow());
+				return null;
+			}
+		}
+
+		/// <summary>
 		/// Puts the paths on the general pasteboard under the given type, one per line, in place of
 		/// what it held.
 		/// </summary>

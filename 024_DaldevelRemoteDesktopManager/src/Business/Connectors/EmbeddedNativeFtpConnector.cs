@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 client.TransferBufferSize = 20000;
                 
                 client.IsPassive = connectionResult.Connection.Ftp.PassiveMode;
-                client.VerboseLevel = connectionResult.Connection.Ftp.VerboseLevel;
+                client.VerboseLevel = (short)connectionResult.Connection.Ftp.VerboseLevel;
                 client.IsCommandReplyLogEnabled = connectionResult.Connection.Ftp.CommandReplyLogEnabled;
 
                 client.Host = connectionResult.Connection.Ftp.Host;
@@ -44,18 +44,18 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 switch (connectionResult.Connection.Ftp.SecurityType)
                 {
                     case FtpSecurityType.None:
-                        client.Security = Protocols.FtpClient.SecurityType.NS_NONE;
+                        client.Security = Daldevel.Protocols.FtpClient.SecurityType.None;
                         break;
                     case FtpSecurityType.Implicit:
-                        client.Security = Protocols.FtpClient.SecurityType.NS_FTPS;
+                        client.Security = Daldevel.Protocols.FtpClient.SecurityType.Implicit;
                         break;
                     case FtpSecurityType.Explicit:
-                        client.Security = Protocols.FtpClient.SecurityType.NS_EXPLICIT;
+                        client.Security = Daldevel.Protocols.FtpClient.SecurityType.Explicit;
                         break;
                 }
                 // TLS, SSL and channel flags are applied only when some security mode is chosen;
                 // with NS_NONE they keep their defaults.
-                if (client.Security != FtpClient.SecurityType.NS_NONE)
+                if (client.Security != FtpClient.SecurityType.None)
                 {
                     client.IsTlsEnabled = connectionResult.Connection.Ftp.TLS;
                     client.IsSslEnabled = connectionResult.Connection.Ftp.SSL;
@@ -79,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                             sshUserName = sshKey.PrivateKeyOverrideUsername;
                         }
                         // Only one of key path or key data is set, the other is cleared.
-                        if (sshKey.PrivateKeyType == PrivateKeyType.RawData)
+                        if (sshKey.PrivateKeyType == PrivateKeyType.Data)
                         {
                             client.SshKeyPath = string.Empty;
                             client.SshKeyData = sshKey.PrivateKeyData;
@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     client.ProxyPassword = connectionResult.Connection.Ftp.FtpSshPassword.ToSecretString();
                     client.ProxyPort = connectionResult.Connection.Ftp.FtpSshPort;
 
-                    client.ProxyType = Protocols.ProxyType.PROXY_SOCKS5_SSH;
+                    client.ProxyType = Daldevel.Protocols.ProxyType.PROXY_TYPE_SSH;
                 }
 
                 // Proxy - FTP
@@ -116,16 +116,16 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     {
                         // Custom and any unlisted proxy type both map to SOCKS5.
                         case FtpProxyType.Custom:
-                            client.ProxyType = ProxyType.PROXY_SOCKS5;
+                            client.ProxyType = ProxyType.PROXY_TYPE_SOCKS5;
                             break;
                         case FtpProxyType.HTTP:
-                            client.ProxyType = ProxyType.PROXY_HTTP;
+                            client.ProxyType = ProxyType.PROXY_TYPE_HTTP;
                             break;
                         case FtpProxyType.Socks4:
-                            client.ProxyType = ProxyType.PROXY_SOCKS4;
+                            client.ProxyType = ProxyType.PROXY_TYPE_SOCKS4;
                             break;
                         default:
-                            client.ProxyType = ProxyType.PROXY_SOCKS5;
+                            client.ProxyType = ProxyType.PROXY_TYPE_SOCKS5;
                             break;
                     }
                 }

@@ -28,14 +28,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                 var client = new SftpClient();
                 client.TransferBufferSize = 20000;
-                client.VerboseLevel = connectionResult.Connection.Ftp.VerboseLevel;
+                client.VerboseLevel = (short)connectionResult.Connection.Ftp.VerboseLevel;
                 client.IsShowingHiddenFiles = connectionResult.Connection.Ftp.ShowHiddenFiles;
 
                 if (!string.IsNullOrEmpty(connectionResult.Connection.Ftp.ServerCommand))
                 {
-                    //Destroy lazy Crypto
-                    System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Daldevel.Protocols.ssh_t).TypeHandle);
-                    
                     client.ServerCommand = connectionResult.Connection.Ftp.ServerCommand;
                 }
 
@@ -54,7 +51,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 var key = PrivateKeyManager.ResolvePrivateKey(connectionResult.Connection);
                 if (key != null)
                 {
-                    if (key.PrivateKeyType == PrivateKeyType.RawData)
+                    if (key.PrivateKeyType == PrivateKeyType.Data)
                     {
                         client.SshKeyPath = string.Empty;
                         client.SshKeyData = key.PrivateKeyData;
@@ -83,35 +80,35 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     switch (connectionResult.Connection.Ftp.ProxyType)
                     {
                         case FtpProxyType.Custom:
-                            client.ProxyType = ProxyType.PROXY_SOCKS5;
+                            client.ProxyType = ProxyType.PROXY_TYPE_SOCKS5;
                             break;
                         case FtpProxyType.HTTP:
-                            client.ProxyType = ProxyType.PROXY_HTTP;
+                            client.ProxyType = ProxyType.PROXY_TYPE_HTTP;
                             break;
                         case FtpProxyType.Socks4:
-                            client.ProxyType = ProxyType.PROXY_SOCKS4;
+                            client.ProxyType = ProxyType.PROXY_TYPE_SOCKS4;
                             break;
                         default:
-                            client.ProxyType = ProxyType.PROXY_SOCKS5;
+                            client.ProxyType = ProxyType.PROXY_TYPE_SOCKS5;
                             break;
                     }
                 }
 
-                // Server types not listed here fall to SERVER_UNKNOWN; WellConnectum maps to the
-                // OS2 server type.
+                // Server types not listed here, and WellConnectum (no server type of its own here),
+                // are detected.
                 switch (connectionResult.Connection.Ftp.ServerType)
                 {
                     default:
-                        client.ServerType = Protocols.ServerType.SERVER_UNKNOWN;
+                        client.ServerType = Daldevel.Protocols.ServerType.AUTO;
                         break;
                     case ProtocolsServerType.Linux:
-                        client.ServerType = Protocols.ServerType.SERVER_UNIX;
+                        client.ServerType = Daldevel.Protocols.ServerType.UNIX;
                         break;
                     case ProtocolsServerType.Microsoft:
-                        client.ServerType = Protocols.ServerType.SERVER_NT;
+                        client.ServerType = Daldevel.Protocols.ServerType.WINDOWS;
                         break;
                     case ProtocolsServerType.WellConnectum:
-                        client.ServerType = Protocols.ServerType.SERVER_OS2;
+                        client.ServerType = Daldevel.Protocols.ServerType.AUTO;
                         break;
                 }
 
