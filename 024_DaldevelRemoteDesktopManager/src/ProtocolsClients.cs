@@ -15,6 +15,7 @@ namespace Daldevel.Protocols
 				SftpClient sftp => sftp.DisconnectionCause,
 				FtpClient ftp => ftp.DisconnectionCause,
 				WebDavClient webDav => webDav.DisconnectionCause,
+				ScpClient scp => scp.DisconnectionCause,
 				_ => null
 			});
 		}

@@ -116,22 +116,23 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                             client.ProxyType = Daldevel.Protocols.ProxyType.Http;
                             break;
                         default:
-                            client.ProxyType = Daldevel.Protocols.ProxyType.None;
+                            client.ProxyType = Daldevel.Protocols.ProxyType.PROXY_TYPE_NONE;
                             break;
                     }
                 }
 
-                // Server types other than SFTP and FTP are mapped to the add-on type.
+                // This version's clients know only the remote shell's kind, detected here whichever
+                // server type the entry names.
                 switch (result.Connection.Scp.ServerType)
                 {
                     case ProtocolsServerType.Sftp:
-                        client.ServerType = Daldevel.Protocols.ServerType.Sftp;
+                        client.ServerType = Daldevel.Protocols.ServerType.AUTO;
                         break;
                     case ProtocolsServerType.Ftp:
-                        client.ServerType = Daldevel.Protocols.ServerType.Ftp;
+                        client.ServerType = Daldevel.Protocols.ServerType.AUTO;
                         break;
                     default:
-                        client.ServerType = Daldevel.Protocols.ServerType.Addon;
+                        client.ServerType = Daldevel.Protocols.ServerType.AUTO;
                         break;
                 }
 

@@ -14,7 +14,6 @@ using Core;
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Business.CredentialEntryParam;
 using Daldevel.RemoteDesktopManager.Helpers;
-using Daldevel.RemoteDesktopManager.Helpers.CredentialEntry;
 using Daldevel.RemoteDesktopManager.Business.Helpers;
 using FreeRDP;
 
@@ -64,7 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 						}
 						// Exactly one of key path and key data is set; the other is cleared to an
 						// empty string.
-						if (dataPrivateKey.PrivateKeyType == Daldevel.RemoteDesktopManager.PrivateKeyType.DataKey)
+						if (dataPrivateKey.PrivateKeyType == Daldevel.RemoteDesktopManager.PrivateKeyType.Data)
 						{
 							webDavClient.SshKeyPath = string.Empty;
 							webDavClient.SshKeyData = dataPrivateKey.PrivateKeyData;
@@ -86,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 					SecretString proxyPassword = connectionResult.Connection.WebDav.SshPassword.ToSecretString();
 					webDavClient.ProxyPassword = proxyPassword;
 					webDavClient.ProxyPort = connectionResult.Connection.WebDav.SshPort;
-					webDavClient.ProxyType = ProxyType.Ssh;
+					webDavClient.ProxyType = ProxyType.SSH;
 				}
 				else if (connectionResult.Connection.WebDav.UseProxy)
 				{
@@ -98,7 +97,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 					switch (connectionResult.Connection.WebDav.ProxyType)
 					{
 					case ProxyTunnelType.HttpTunnel:
-						webDavClient.ProxyType = ProxyType.HttpTunnel;
+						webDavClient.ProxyType = ProxyType.SSHTunnelHttpConnect;
 						break;
 					case ProxyTunnelType.Http:
 						webDavClient.ProxyType = ProxyType.Http;
