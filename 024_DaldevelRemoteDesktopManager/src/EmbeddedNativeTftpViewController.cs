@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
+using System.Windows.Forms;
 
 namespace Daldevel.RemoteDesktopManager {
 	[Register("EmbeddedNativeTftpViewController")]
@@ -36,7 +37,14 @@ namespace Daldevel.RemoteDesktopManager {
 
 		public EmbeddedNativeTftpViewController (IntPtr handle) : base (handle) {}
 
-		public EmbeddedNativeTftpViewController (EmbeddedConnectionResult embeddedConnectionResult) : base(embeddedConnectionResult, "EmbeddedNativeTftpView") { }
+		/// <summary>The view (EmbeddedNativeTftpView) loads on first use, as a nib named for it does.</summary>
+		public EmbeddedNativeTftpViewController (EmbeddedConnectionResult embeddedConnectionResult) : base(nameof(EmbeddedNativeTftpView))
+		{
+			EmbeddedContainingWindow = (AppUIEditorTabControllerItem)embeddedConnectionResult?.EmbeddedContainingWindow;
+			EmbeddedContainer = embeddedConnectionResult?.EmbeddedContainer as IFormConnectionContainer;
+			ConnectionResult = embeddedConnectionResult;
+			Connection = embeddedConnectionResult?.Connection;
+		}
 
 		public new EmbeddedNativeTftpView View => (EmbeddedNativeTftpView) base.View;
 
@@ -111,7 +119,7 @@ namespace Daldevel.RemoteDesktopManager {
 
 		public override bool Connect()
 		{
-			return tftp.Connect() == CompletionCode.OK;
+			return tftp.Connect() == CompletionCode.Ok;
 		}
 
 		/// <summary>
@@ -142,13 +150,13 @@ namespace Daldevel.RemoteDesktopManager {
 			// The dialog's answers map as follows: OK means overwrite all, Cancel means overwrite
 			// this file, and None means skip it.
 			if (result == DialogResult.OK)
-				return FileExistsResponse.OverwriteAll;
+				return FileExistsResponse.FILE_EXISTS_OVERWRITE_ALL;
 			else if (result == DialogResult.Cancel)
-				return FileExistsResponse.Overwrite;
+				return FileExistsResponse.FILE_EXISTS_OVERWRITE;
 			else if (result == DialogResult.None)
 				return FileExistsResponse.Skip;
 
-			return FileExistsResponse.Overwrite; 
+			return FileExistsResponse.FILE_EXISTS_OVERWRITE; 
 		}
 
 		public void OnLog(object sender, LogType type, string message)
@@ -202,7 +210,7 @@ namespace Daldevel.RemoteDesktopManager {
 				// finished transfer is reported once.
 				bool success = this.transfers.Remove(current.Id);
 
-				if (current.Result != CompletionCode.OK)
+				if (current.Result != CompletionCode.Ok)
 				{
 					// A zero id carries no entry in the map, so there is nothing to roll back for
 					// it.
@@ -431,11 +439,11 @@ namespace Daldevel.RemoteDesktopManager {
 				// Remember result
 				if (serverMismatchViewController.RememberServer)
 				{
-					result = SshServerAuthenticationResponse.OkAlways;
+					result = SshServerAuthenticationResponse.AuthorizeAndRemember;
 					return;
 				}
 
-				result = SshServerAuthenticationResponse.OkOnce;
+				result = SshServerAuthenticationResponse.AuthorizeOneTime;
 			});
 
 			return result;
@@ -447,7 +455,7 @@ namespace Daldevel.RemoteDesktopManager {
 		/// </summary>
 		SslCertificateVerifyResponse tftp_OnUntrustedSslCertificate(object sender, SslCertificateVerifyCode code, X509Certificate x509Certificate)
 		{
-			SslCertificateVerifyResponse result = SslCertificateVerifyResponse.Cancel;
+			SslCertificateVerifyResponse result = SslCertificateVerifyResponse.SSL_CERTIFICATE_ABORT;
 
 			Kernel.UIService.Invoke(() =>
 			{
@@ -456,18 +464,18 @@ namespace Daldevel.RemoteDesktopManager {
 
 				if (DialogHelper.RunSheetForController(untrustedViewController) != DialogResult.OK)
 				{
-					result = SslCertificateVerifyResponse.Cancel;
+					result = SslCertificateVerifyResponse.SSL_CERTIFICATE_ABORT;
 					return;
 				}
 
 				// Remember result
 				if (untrustedViewController.AlwaysTrust)
 				{
-					result = SslCertificateVerifyResponse.OkAlways;
+					result = SslCertificateVerifyResponse.SSL_CERTIFICATE_REMEMBER;
 					return;
 				}
 
-				result = SslCertificateVerifyResponse.OkOnce;
+				result = SslCertificateVerifyResponse.SSL_CERTIFICATE_ONE_TIME;
 			});
 
 			return result;

@@ -138,7 +138,7 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			IntPtr id = tftp.Download(this.RemoteFile, Daldevel.Utils.StringUtils.EnsureTraillingString(this.LocalFolder, "/"), TransferMode.OCTET);
+			IntPtr id = tftp.Download(this.RemoteFile, Daldevel.Utils.StringUtils.EnsureTraillingString(this.LocalFolder, "/"), TransferMode.TRANSFER_MODE_NORMAL);
 
 			if (id != IntPtr.Zero && !transfers.ContainsKey(id))
 			{
@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			string[] paths = this.LocalFile.Split('\n');
 
-			IntPtr id = tftp.Upload(paths, String.Empty, TransferMode.OCTET);
+			IntPtr id = tftp.Upload(paths, String.Empty, TransferMode.TRANSFER_MODE_NORMAL);
 
 			if (id != IntPtr.Zero)
 			{

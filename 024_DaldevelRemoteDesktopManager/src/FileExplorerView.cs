@@ -57,6 +57,21 @@ namespace Client
 			RootNode = new PathNode(System.IO.Path.GetFileName(path.TrimEnd(System.IO.Path.DirectorySeparatorChar)), path, NSImage.ImageNamed(NSImageName.Folder));
 		}
 
+		/// <summary>The shown folder's node with that path, among the folders loaded so far; null when none is.</summary>
+		public PathNode GetNodeFromPath(string path) => Find(RootNode, path);
+
+		private static PathNode Find(PathNode node, string path)
+		{
+			if (node == null || node.Path == path) return node;
+			for (nuint i = 0; i < node.Folders.Count; i++)
+			{
+				var found = Find(node.Folders.GetItem<PathNode>(i), path);
+				if (found != null) return found;
+			}
+
+			return null;
+		}
+
 		public bool CanPaste() => CanPasteFromOutside?.Invoke() ?? false;
 
 		public void Paste(PathNode node) => PasteFromOutside?.Invoke(node);

@@ -15,7 +15,8 @@ namespace Daldevel.RemoteDesktopManager
 			list,
 			init,
 			createFolder,
-			newDir
+			newDir,
+			Copyto
 		}
 
 		/// <summary>The first listing of a connection: it makes the root node for this path.</summary>
@@ -33,6 +34,12 @@ namespace Daldevel.RemoteDesktopManager
 			Target = target;
 			Sources = sources ?? new string[0];
 			Download = download;
+		}
+
+		/// <summary>A transfer with no node: a TFTP download to a local folder or upload of local files.</summary>
+		public ProtocolsCommandDetails(CommandType nextCommand, string target, string[] sources, bool download)
+			: this((FtpNode)null, nextCommand, target, sources, download)
+		{
 		}
 
 		/// <summary>A download: the local folder it goes to is refreshed when it completes.</summary>
