@@ -44,6 +44,16 @@ namespace Daldevel.RemoteDesktopManager {
 			EmbeddedContainer = embeddedConnectionResult?.EmbeddedContainer as IFormConnectionContainer;
 			ConnectionResult = embeddedConnectionResult;
 			Connection = embeddedConnectionResult?.Connection;
+			// The client for the entry's server (its FTP settings' host and port), its events on
+			// this view's handlers.
+			tftp = new TftpClient { Host = Connection?.Ftp.Host, Port = Connection?.Ftp.Port ?? 0 };
+			tftp.Completed += OnCompleted;
+			tftp.Disconnected += tftp_OnConnectionClosed;
+			tftp.FileExist += OnFileExists;
+			tftp.Log += OnLog;
+			tftp.Progress += tftp_OnTransferProgress;
+			tftp.SshServerAuthentication += tftp_OnUntrustedSshServer;
+			tftp.SslCertificateVerify += tftp_OnUntrustedSslCertificate;
 		}
 
 		public new EmbeddedNativeTftpView View => (EmbeddedNativeTftpView) base.View;
