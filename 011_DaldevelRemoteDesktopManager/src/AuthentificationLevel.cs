@@ -25,5 +25,8 @@ namespace Daldevel.RemoteDesktopManager
 
         [Description("Server authentication required")]
         ServerAuthenticationRequired,
+
+        /// <summary>The entry takes the global option's level (the RDP view reads it so).</summary>
+        Default,
     }
 }

@@ -196,7 +196,8 @@ namespace Daldevel.RemoteDesktopManager
 		None,
 		Scrollbar,
 		SmartSizing,
-		SmartReconnect
+		SmartReconnect,
+		Specific1Monitor
 	}
 
 	/// <summary>

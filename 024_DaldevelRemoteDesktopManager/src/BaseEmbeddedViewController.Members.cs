@@ -45,6 +45,19 @@ namespace Daldevel.RemoteDesktopManager
 
         public virtual bool Connected => false;
 
+        /// <summary>
+        /// Whether the session's view shows; a reconnect shows it again.
+        /// </summary>
+        public bool Visible
+        {
+            get => View != null && !View.Hidden;
+            set
+            {
+                if (View != null)
+                    View.Hidden = !value;
+            }
+        }
+
         public Connection Connection { get; set; }
 
         public virtual EmbeddedConnectionResult ConnectionResult { get; set; }

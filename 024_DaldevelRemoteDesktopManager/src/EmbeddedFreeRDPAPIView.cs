@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager
     /// completion handler attaches the renderer. Keyboard, mouse and clipboard input are forwarded
     /// only while Connected is true and the view is not read-only.
     /// </summary>
-    public class EmbeddedFreeRDPAPIView : RDMBaseView, IJumpClient
+    public partial class EmbeddedFreeRDPAPIView : RDMBaseView, IJumpClient
     {
         public delegate void DidConnectHandler();
         public event DidConnectHandler OnDidConnect = null;
@@ -132,7 +132,7 @@ namespace Daldevel.RemoteDesktopManager
         /// OnNewCursor and emptied by OnFreeCursor, which hands the server's bitmap pointer back to
         /// the caller.
         /// </summary>
-        private readonly Dictionary<uint, RDPCursor> cursorDictionary = new Dictionary<uint, RDPCursor>();
+        private readonly Dictionary<long, RDPCursor> cursorDictionary = new Dictionary<long, RDPCursor>();
         /// <summary>
         /// In Unicode input mode, characters in this set are still sent as scan codes. Every other
         /// character goes out as a single Unicode code unit.
@@ -161,7 +161,7 @@ namespace Daldevel.RemoteDesktopManager
         /// coordinates and cursor images are scaled by it, so it must match the size the session
         /// was requested at.
         /// </summary>
-        private System.nfloat m_preferredSizeRetinaFactor = 1;
+        private nfloat m_preferredSizeRetinaFactor = 1;
         private String m_afterLoginProgram;
         private double m_afterLoginDelay;
 
@@ -684,7 +684,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public IMemoryBuffer GetBuffer()
         {
-            return m_rdpSession.MemoryBuffer;
+            return m_rdpSession.GetBuffer();
         }
 
         public String GetErrorDescription(int code)
@@ -1136,7 +1136,7 @@ namespace Daldevel.RemoteDesktopManager
         /// "Default" value in the entry falls back to the global options. Frame must already have
         /// its final size, because "Current" screen sizing uses it.
         /// </summary>
-        public Boolean Setup(Connection connection, OpenConnectionMode openConnectionMode, Daldevel.RemoteConnections.OnUnexpectedTermination unexpectedTermination, Daldevel.RemoteConnections.OnError onError)
+        public Boolean Setup(Connection connection, OpenConnectionMode openConnectionMode, Daldevel.RemoteConnections.UnexpectedTerminationHandler unexpectedTermination, Daldevel.RemoteConnections.OnError onError)
         {
             enableSynchronizeKeyLock = connection.RDP.SendNumLockAfterConnect;
             m_applicationIntegrationMode = connection.ApplicationIntegrationMode;
@@ -1204,7 +1204,7 @@ namespace Daldevel.RemoteDesktopManager
             if (connection.RDP.ScreenSizingMode == RDPScreenSizingMode.SmartReconnect || (connection.RDP.ScreenSizingMode == RDPScreenSizingMode.Default && OptionManager.Options.RDPScreenSizingMode == RDPScreenSizingMode.SmartReconnect))
             {
                 screenSizingMode = RDPScreenSizingMode.SmartReconnect;
-                SmartResolution = connection.ScreenSize == ScreenSize.Current;
+                SmartResolution = connection.ScreenSize == ScreenSize.CurrentScreenSize;
             }
 
             else if (connection.RDP.ScreenSizingMode == RDPScreenSizingMode.SmartSizing || (connection.RDP.ScreenSizingMode == RDPScreenSizingMode.Default && OptionManager.Options.RDPScreenSizingMode == RDPScreenSizingMode.SmartSizing))
@@ -1235,7 +1235,7 @@ namespace Daldevel.RemoteDesktopManager
                 m_rdpSettings.Width = connection.RDP.CustomWidth;
                 m_rdpSettings.Height = connection.RDP.CustomHeight;
             }
-            else if (connection.ScreenSize == ScreenSize.WorkAreaFullScreen)
+            else if (connection.ScreenSize == ScreenSize.CurrentWorkAreaSize)
             {
                 var mainScreen = Kernel.ScreenHelperService.GetMainDestinationScreen();
                 if (mainScreen != null)
@@ -1257,7 +1257,7 @@ namespace Daldevel.RemoteDesktopManager
                     m_rdpSettings.Height = (int)height;
                 }
             }
-            else if (connection.ScreenSize == ScreenSize.RealFullScreen)
+            else if (connection.ScreenSize == ScreenSize.FullScreen)
             {
                 var mainScreen = Kernel.ScreenHelperService.GetMainDestinationScreen();
                 if (mainScreen != null)
@@ -1266,12 +1266,12 @@ namespace Daldevel.RemoteDesktopManager
                     m_rdpSettings.Height = (int)mainScreen.Bounds.Height;
                 }
             }
-            else if (connection.ScreenSize != ScreenSize.Current)
+            else if (connection.ScreenSize != ScreenSize.CurrentScreenSize)
             {
                 m_rdpSettings.Width = (int)connection.RdpScreenWidth;
                 m_rdpSettings.Height = (int)connection.RdpScreenHeight;
             }
-            else if (connection.ScreenSize != ScreenSize.Current && screenSizingMode != RDPScreenSizingMode.SmartReconnect && screenSizingMode != RDPScreenSizingMode.SmartSizing && screenSizingMode != RDPScreenSizingMode.Specific1Monitor)
+            else if (connection.ScreenSize != ScreenSize.CurrentScreenSize && screenSizingMode != RDPScreenSizingMode.SmartReconnect && screenSizingMode != RDPScreenSizingMode.SmartSizing && screenSizingMode != RDPScreenSizingMode.Specific1Monitor)
             {
                 var mainScreen = Kernel.ScreenHelperService.GetMainDestinationScreen();
                 if (mainScreen != null)
@@ -1308,7 +1308,7 @@ namespace Daldevel.RemoteDesktopManager
 
             RedirectClipboard = connection.UsesClipboard;
             m_rdpSettings.RedirectClipboard = RedirectClipboard;
-            SendInputAsUnicode = ((connection.RDP.SendInputAsUnicode == DefaultBoolean.Default ? OptionManager.Options.RDPSendInputAsUnicode : connection.RDP.SendInputAsUnicode) == DefaultBoolean.Yes);
+            SendInputAsUnicode = ((!connection.RDP.SendInputAsUnicode ? OptionManager.Options.RDPSendInputAsUnicode : DefaultBoolean.Yes) == DefaultBoolean.Yes);
 
             InitializeInputAsUnicodeCharSet();
 
@@ -1347,8 +1347,8 @@ namespace Daldevel.RemoteDesktopManager
                 m_rdpSettings.PreConnectionBlob = vmIdPrecon;
             }
                 
-            if (connection.RDP.GatewayProfileUsageMethod != RDPGatewayProfileUsageMethod.UseProfileDefined
-               && connection.RDP.GatewayUsageMethod != RDPGatewayUsageMethod.Never)
+            if (connection.RDP.GatewayProfileUsageMethod != RDPGatewayProfileUsageMethod.Default
+               && connection.RDP.GatewayUsageMethod != RDPGatewayUsageMethod.DoNotUse)
             {
                 m_rdpSettings.GatewayHostname = BusinessHelper.TrimPort(connection.RDP.GatewayHostname);
                 m_rdpSettings.GatewayPort = (uint)(BusinessHelper.ExtractPort(connection.RDP.GatewayHostname, 443));
@@ -1368,7 +1368,7 @@ namespace Daldevel.RemoteDesktopManager
                     m_rdpSettings.GatewayDomain = connection.RDP.GatewayDomain;
                 }
 
-                m_rdpSettings.GatewayBypassLocal = !(connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.BypassLocal);
+                m_rdpSettings.GatewayBypassLocal = !(connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.BypassRoutersOnLocal);
             }
 
             m_rdpSettings.UseNLA = connection.RDP.NetworkLevelAuthentication;
@@ -1385,7 +1385,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (!String.IsNullOrEmpty(kbdLayout))
             {
-                m_rdpSettings.KeyboardLayout = Kernel.RDPService.GetKeyboardLayoutId(kbdLayout);
+                m_rdpSettings.KeyboardLayout = (uint)Kernel.RDPService.GetKeyboardLayoutId(kbdLayout);
             }
 
             // Any previous session log for this entry is deleted even when logging is now off.
@@ -1739,7 +1739,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 try
                 {
-                    m_lastConnectError = m_rdpSession.Connect();
+                    m_lastConnectError = (int)m_rdpSession.Connect();
                 }
                 catch (RdpIpcException ex)
                 {
@@ -2345,7 +2345,7 @@ namespace Daldevel.RemoteDesktopManager
                 m_rdpSession.UseTLS = m_rdpSettings.UseTLS;
 
                 // RDP keyboard layout
-                m_rdpSession.KeyboardLayout = m_rdpSettings.KeyboardLayout;
+                m_rdpSession.KeyboardLayout = (int)m_rdpSettings.KeyboardLayout;
 
                 // Setup logging
                 m_rdpSession.LogFilePath = m_rdpSettings.LogFilePath;
@@ -2551,7 +2551,7 @@ namespace Daldevel.RemoteDesktopManager
                     IRendererView rendererView = m_rendererView;
                     if (rendererView != null)
                     {
-                        rendererView.Initialize(m_rdpSession.MemoryBuffer, width, height);
+                        rendererView.Initialize(m_rdpSession.GetBuffer(), width, height);
                     }
                 }, false, false);
 
@@ -2722,7 +2722,7 @@ namespace Daldevel.RemoteDesktopManager
                 IRendererView rendererView = m_rendererView;
                 if (rendererView != null)
                 {
-                    rendererView.Initialize(m_rdpSession.MemoryBuffer, width, height);
+                    rendererView.Initialize(m_rdpSession.GetBuffer(), width, height);
                     rendererView.SetFrameSize(new CGSize(width, height));
                 }
             }, false, false);
@@ -2732,11 +2732,11 @@ namespace Daldevel.RemoteDesktopManager
         /// The stored bitmap pointer is returned so the caller can release it. Unknown ids return
         /// zero.
         /// </summary>
-        private IntPtr OnFreeCursor(uint cursorId)
+        private long OnFreeCursor(long cursorId)
         {
             if (!cursorDictionary.ContainsKey(cursorId))
             {
-                return IntPtr.Zero;
+                return 0;
             }
 
             RDPCursor oldCursor = cursorDictionary[cursorId];
@@ -2749,13 +2749,13 @@ namespace Daldevel.RemoteDesktopManager
         /// the image size and hotspot are divided by the scale factor. For example, a 64x64 image
         /// with hotspot (10,20) at factor 2 becomes 32x32 with hotspot (5,10).
         /// </summary>
-        private void OnNewCursor(uint id, IntPtr bitmapData, int width, int height, int hotx, int hoty, int length, int bpp)
+        private void OnNewCursor(long id, long bitmapData, uint x, uint y, uint width, uint height, uint hotx, uint hoty)
         {
             Kernel.UIService.Invoke(() =>
            {
                GCHandle planesHandle = GCHandle.Alloc(bitmapData, GCHandleType.Pinned);
 
-               var imgRepresentation = new NSBitmapImageRep(planesHandle.AddrOfPinnedObject(), width, height, 8, 4, true, false, (string)NSColorSpace.DeviceRGB, 0, width * 4, 0);
+               var imgRepresentation = new NSBitmapImageRep(planesHandle.AddrOfPinnedObject(), (nint)width, (nint)height, 8, 4, true, false, (string)NSColorSpace.DeviceRGB, 0, (nint)(width * 4), 0);
 
                CGSize size = imgRepresentation.Size;
                float finalX = hotx;
@@ -2789,7 +2789,7 @@ namespace Daldevel.RemoteDesktopManager
         /// An unknown id goes back to the arrow cursor. Invalidating the cursor rects makes
         /// ResetCursorRects run with the new cursor.
         /// </summary>
-        private void OnSetCursor(uint cursorId)
+        private void OnSetCursor(long cursorId)
         {
             if (!cursorDictionary.ContainsKey(cursorId))
             {
@@ -2985,7 +2985,7 @@ namespace Daldevel.RemoteDesktopManager
             if (notification.Object != Window)
                 return;
 
-            Task.Delay(500).ContinueWith((t) =>
+            System.Threading.Tasks.Task.Delay(500).ContinueWith((t) =>
             {
                 IsTogglingFullscreen = false;
                 if (ShouldSmartReconnectAfterFullScreenToggle)
@@ -3042,7 +3042,7 @@ namespace Daldevel.RemoteDesktopManager
             if (m_allowSmartReconnect)
             {
                 m_allowSmartReconnect = false;
-                OnUnexpectedTermination onUnexpected = m_rdpSettings.OnUnexpectedTermination;
+                UnexpectedTerminationHandler onUnexpected = m_rdpSettings.OnUnexpectedTermination;
                 if (onUnexpected != null)
                 {
                     onUnexpected();

@@ -360,7 +360,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The two keystroke sequences differ by server role. The 250 ms pause lets the first
             // key take effect before the next one is sent.
-            if (Connection?.IsOfServerRole(ServerFeatureRole.TerminalServer) ?? false)
+            if (Connection?.HasServerFeatureRole("TerminalServer") ?? false)
             {
                 View.SendKey(46, 29, 0, 0);
             }
@@ -889,7 +889,7 @@ namespace Daldevel.RemoteDesktopManager
         }
         private void mnuSendRemoteSessionActionAppBar_Click(object sender, EventArgs e)
         {
-            View.SendAppBar();
+            View.SendWindowsZ();
         }
 
         [Export("mnuSendRemoteSessionActionAppSwitch_Click:")]
@@ -899,7 +899,7 @@ namespace Daldevel.RemoteDesktopManager
         }
         private void mnuSendRemoteSessionActionAppSwitch_Click(object sender, EventArgs e)
         {
-            View.SendAppSwitch();
+            View.SendWindowsTab();
         }
 
         [Export("mnuSendRemoteSessionActionCharms_Click:")]
@@ -909,7 +909,7 @@ namespace Daldevel.RemoteDesktopManager
         }
         private void mnuSendRemoteSessionActionCharms_Click(object sender, EventArgs e)
         {
-            View.SendCharm();
+            View.SendWindowsC();
         }
 
         [Export("mnuSendRemoteSessionActionStartScreen_Click:")]
@@ -919,7 +919,7 @@ namespace Daldevel.RemoteDesktopManager
         }
         private void mnuSendRemoteSessionActionStartScreen_Click(object sender, EventArgs e)
         {
-            View.SendStartScreen();
+            View.SendWindowsKey();
         }
 
         [Export("mnuViewOnly_Click:")]

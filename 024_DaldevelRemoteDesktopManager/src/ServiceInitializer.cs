@@ -127,6 +127,7 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(IInstallationPathService), new global::Daldevel.RemoteDesktopManager.Mac.InstallationPathService());
             ServiceContainer.Register(typeof(IKeychainService), new global::Daldevel.RemoteDesktopManager.Mac.KeychainService());
             ServiceContainer.Register(typeof(ICredentialService), new global::Daldevel.RemoteDesktopManager.Mac.CredentialService());
+            ServiceContainer.Register(typeof(IRDPService), new global::Daldevel.RemoteDesktopManager.Mac.RDPService());
             ServiceContainer.Register(typeof(IEventService), new global::Daldevel.RemoteDesktopManager.Mac.EventService());
             ServiceContainer.Register(typeof(ICertificateService), new global::Daldevel.RemoteDesktopManager.Mac.CertificateService());
 

@@ -12,9 +12,9 @@ namespace Daldevel.RemoteConnections;
 /// A single remote desktop session; callbacks must be assigned before Connect to observe early
 /// events.
 /// </summary>
-public interface IRDPSession : IDisposable {
+public partial interface IRDPSession : IDisposable {
     bool Connected { get; }
-    int Height { get; }
+    int Height { get; set; }
     bool Launched { get; }
 
     OnAuthentication? OnAuthentication { get; set; }
@@ -38,7 +38,7 @@ public interface IRDPSession : IDisposable {
     OnUserNotification? OnUserNotification { get; set; }
     OnVerifyCertificate? OnVerifyCertificate { get; set; }
     OnVerifyX509Certificate? OnVerifyX509Certificate { get; set; }
-    int Width { get; }
+    int Width { get; set; }
 
     void AddRedirectedDrive(string name, string path);
     void Close();

@@ -15,7 +15,7 @@ namespace Daldevel.RemoteConnections
     /// default.
     /// </summary>
     [Obfuscation]
-    public class RDPSettings
+    public partial class RDPSettings
     {
         private readonly NSMutableDictionary settings;
 

@@ -17,6 +17,11 @@ namespace Daldevel.RemoteConnections
 		public OnJumpMessageReceived OnJumpMessageReceived { get; set; }
 
 		/// <summary>
+		/// An in-process session has no helper to lose: kept for the interface, never raised.
+		/// </summary>
+		public UnexpectedTerminationHandler OnUnexpectedTermination { get; set; }
+
+		/// <summary>
 		/// The settings Connect reads; the requested Width and Height are set here, while the
 		/// session's own Width and Height are the size in use.
 		/// </summary>

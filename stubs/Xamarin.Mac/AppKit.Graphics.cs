@@ -67,6 +67,7 @@ namespace AppKit
 		protected NSBitmapImageRep(NSObjectFlag t) : base(t) { }
 		public NSBitmapImageRep(CGImage cgImage) { CGImage = cgImage; }
 		public NSBitmapImageRep(NSData data) { TiffRepresentation = data; }
+		public NSBitmapImageRep(IntPtr planes, nint width, nint height, nint bps, nint spp, bool alpha, bool isPlanar, string colorSpaceName, NSBitmapFormat bitmapFormat, nint rBytes, nint pBits) { Size = new CGSize(width, height); }
 		public virtual NSData TiffRepresentation { get; }
 		public virtual NSData RepresentationUsingTypeProperties(NSBitmapImageFileType storageType, NSDictionary properties) => TiffRepresentation;
 		public virtual NSData RepresentationUsingTypeProperties(NSBitmapImageFileType storageType) => TiffRepresentation;
@@ -157,10 +158,12 @@ namespace AppKit
 		public static NSColor Highlight => Named(nameof(Highlight), 1);
 	}
 
+	[Flags] public enum NSBitmapFormat : ulong { AlphaFirst = 1, AlphaNonpremultiplied = 2, FloatingPointSamples = 4 }
+
 	public class NSColorSpace : NSObject
 	{
 		public static NSColorSpace GenericGrayColorSpace { get; } = new NSColorSpace();
-		public static NSColorSpace DeviceRGB { get; } = new NSColorSpace();
+		public static NSString DeviceRGB { get; } = new NSString("NSDeviceRGBColorSpace");
 	}
 
 	public class NSFont : NSObject

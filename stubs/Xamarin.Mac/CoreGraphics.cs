@@ -63,6 +63,7 @@ namespace CoreGraphics
 		public nfloat GetMaxX() => X + Width;
 		public nfloat GetMaxY() => Y + Height;
 		public bool Contains(CGPoint p) => p.X >= X && p.X < X + Width && p.Y >= Y && p.Y < Y + Height;
+		public bool Contains(nfloat x, nfloat y) => Contains(new CGPoint(x, y));
 		public bool Contains(CGRect r) => r.X >= X && r.Y >= Y && r.GetMaxX() <= GetMaxX() && r.GetMaxY() <= GetMaxY();
 		public CGRect Inset(nfloat dx, nfloat dy) => new CGRect(X + dx, Y + dy, Width - 2 * dx, Height - 2 * dy);
 		public CGRect InsetRect(nfloat dx, nfloat dy) => Inset(dx, dy);

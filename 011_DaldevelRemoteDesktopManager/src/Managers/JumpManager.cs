@@ -81,5 +81,32 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     channels.Remove(channelName ?? string.Empty);
             }
         }
+
+        /// <summary>
+        /// Sends the message to the jump host's agent as JSON, on the client's jump channel (RDMJump).
+        /// </summary>
+        public static void SendJumpMessage(IJumpClient client, JumpMessage message, System.Action<JumpMessage> onResult = null)
+        {
+            if (client == null || message == null)
+                return;
+
+            client.SendOnVirtualChannel("RDMJump", JsonConvert.SerializeObject(message));
+        }
+
+        /// <summary>
+        /// Asks the agent to open the entry (a Session message naming it); a positive time-out, in seconds, is the
+        /// message's lifetime.
+        /// </summary>
+        public static void SendJumpMessage(IJumpClient client, Connection connection, System.Action<JumpMessage> onResult, int timeOut, bool showWaitDialog)
+        {
+            if (connection == null)
+                return;
+
+            var message = new JumpMessage { Type = JumpMessageType.Session, ConnectionID = connection.ID, ShowWaitDialog = showWaitDialog };
+            if (timeOut > 0)
+                message.SetExpiration(System.TimeSpan.FromSeconds(timeOut));
+
+            SendJumpMessage(client, message, onResult);
+        }
     }
 }

@@ -75,6 +75,9 @@ namespace Client
 		/// </summary>
 		public EventSubscriptionHandler EventSubscriptionHandler { get; } = new EventSubscriptionHandler();
 
+		/// <summary>Whether Release has run.</summary>
+		public bool Released => released;
+
 		public virtual bool Release()
 		{
 			if (released)

@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// <summary>A keyboard layout row as the list shows it: its name, with its layout code.</summary>
 		private sealed class KeyboardLayoutItem
 		{
-			public KeyboardLayoutItem(DataRow row)
+			public KeyboardLayoutItem(Core.DataRow row)
 			{
 				Code = row["LayoutCode"] as string;
 				Name = row["Name"] as string;
@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager
 		public static bool TrySelectKeyboardLayout(out string layoutCode)
 		{
 			layoutCode = null;
-			var layouts = Kernel.RDPService.GetKeyboardLayoutDataTable().Rows.Cast<DataRow>().Select(r => new KeyboardLayoutItem(r))
+			var layouts = Kernel.RDPService.GetKeyboardLayoutDataTable().Rows.Cast<Core.DataRow>().Select(r => new KeyboardLayoutItem(r))
 				.OrderBy(l => l.Name, StringComparer.OrdinalIgnoreCase).ToArray();
 
 			var controller = new SelectFromObjectListViewController(UIResources.lblKeyboard, null, layouts);

@@ -73,14 +73,15 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             RDPConnection rdp = connectionResult?.Connection?.RDP;
             
             // A per-entry engine choice wins over the global option. Only an explicit Yes picks
-            // the legacy engine at either level.
+            // the legacy engine at either level; its view and FreeRDP client are another version's,
+            // not in this build, so it opens in the API engine's view too.
             if (rdp != null && rdp.UseLegacyRDPEngineMac != DefaultBoolean.Default)
                 useLegacy = rdp.UseLegacyRDPEngineMac == DefaultBoolean.Yes;
             else
                 useLegacy = OptionManager.Options.UseLegacyRDPEngine == DefaultBoolean.Yes;
 
             if (useLegacy)
-                return new EmbeddedFreeRDPViewController(connectionResult);
+                return new EmbeddedFreeRDPAPIViewController(connectionResult);
             else
                 return new EmbeddedFreeRDPAPIViewController(connectionResult);
         }
