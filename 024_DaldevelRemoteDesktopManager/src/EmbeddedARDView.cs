@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager
 	using Daldevel.RemoteDesktopManager.Services;
 	using Daldevel.RemoteDesktopManager.Utils;
 	using Daldevel.Utils;
-	using Security;
+	using global::Security;
 	using AR;
 	using Exception = System.Exception;
 	using System;
@@ -167,7 +167,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (_connected)
 			{
 				_connected = false;
-				A.Session.StopVNCClipboardSync(_vncContext, false);
+				AR.A.Session.StopVNCClipboardSync(_vncContext, false);
 			}
 
 			bool isRemoved = ARDDict.Remove(_vncContext);
@@ -181,7 +181,7 @@ namespace Daldevel.RemoteDesktopManager
 					_showConnectionFailure = false;
 					_backgroundWorker.CancelAsync();
 
-					int res = A.Session.AbortConnection(_vncContext);
+					int res = AR.A.Session.AbortConnection(_vncContext);
 				}
 			}
 
@@ -217,7 +217,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// <returns></returns>
 		public CGSize GetSessionSize()
 		{
-			return new CGSize(A.Session.GetServerWidth(_vncContext), A.Session.GetServerHeight(_vncContext));
+			return new CGSize(AR.A.Session.GetServerWidth(_vncContext), AR.A.Session.GetServerHeight(_vncContext));
 		}
 
 		/// <summary>
@@ -230,7 +230,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (!_connected || (_vncConnectionInformation.ViewOnly))
 				return;
 
-			if (!A.Session.IsVNC(_vncContext))
+			if (!AR.A.Session.IsVNC(_vncContext))
 			{
 				// macOS ARD send the correct char with modifiers. No need to use ascii key and other magic.
 				SendMacKeyPress(theEvent, true);
@@ -246,7 +246,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (_keyStates[0xE3] && _keyStates[0xE1] && key == 'l')
 			{
 				_leftOptionPressed = !_leftOptionPressed;
-				A.Session.SendKeyOption(_vncContext, _leftOptionPressed, KeyCodeGetter.KEY_Alt_L);
+				AR.A.Session.SendKeyOption(_vncContext, _leftOptionPressed, KeyCodeGetter.KEY_Alt_L);
 				return;
 			}
 
@@ -260,7 +260,7 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					// The remote expects the left Super key to be held down before we can send mod and mouse clicks
 					_gotMouseKeyModifierStates = true;
-					A.Session.SendKey(_vncContext, 0, 0xFFEB, true);
+					AR.A.Session.SendKey(_vncContext, 0, 0xFFEB, true);
 				}
 			}
 
@@ -271,7 +271,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			if (_mouseKeymodModifierStates)
 			{
-				A.Session.SendKey(_vncContext, 0, 0xFFEB, false);
+				AR.A.Session.SendKey(_vncContext, 0, 0xFFEB, false);
 			}
 		}
 
@@ -285,7 +285,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (!_connected || (_vncConnectionInformation.ViewOnly))
 				return;
 
-			if (!A.Session.IsVNC(_vncContext))
+			if (!AR.A.Session.IsVNC(_vncContext))
 			{
 				// macOS ARD send the correct char with modifiers. No need to use ascii key and other magic.
 				SendMacKeyPress(theEvent, false);
@@ -424,7 +424,7 @@ namespace Daldevel.RemoteDesktopManager
 			string val = PasteboardHelper.PasteboardContent;
 			val = StringUtils.NullToEmpty(val);
             
-			A.Session.SendClipboardData(_vncContext, val, val.Length);
+			AR.A.Session.SendClipboardData(_vncContext, val, val.Length);
 		}
 
 		/// <summary>
@@ -453,7 +453,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		public void RequestDistantClipboard()
 		{
-			A.Session.RetreiveDistantClipboard(_vncContext);
+			AR.A.Session.RetreiveDistantClipboard(_vncContext);
 		}
 
 		/// <summary>
@@ -480,12 +480,12 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			int remoteServerWidth = (int) A.Session.GetServerWidth(_vncContext);
-			int remoteServerHeight = (int) A.Session.GetServerHeight(_vncContext);
+			int remoteServerWidth = (int) AR.A.Session.GetServerWidth(_vncContext);
+			int remoteServerHeight = (int) AR.A.Session.GetServerHeight(_vncContext);
 
 			// If the server still has a resize pending, restarting the 500 ms timer delays the
 			// desktop-size request until resizing has stopped for that long.
-			if (A.Session.IsBufferResizePending(_vncContext))
+			if (AR.A.Session.IsBufferResizePending(_vncContext))
 			{
 				_timerBufferResize.Stop();
 				_timerBufferResize.Start();
@@ -583,12 +583,12 @@ namespace Daldevel.RemoteDesktopManager
 		public void SendAltF4()
 		{
 			// alt
-			A.Session.SendKey(_vncContext, 0, 0xFFE9, true);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFE9, true);
 			// F4
-			A.Session.SendKey(_vncContext, 0, 0xFFC1, true);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFC1, true);
 
-			A.Session.SendKey(_vncContext, 0, 0xFFC1, false);
-			A.Session.SendKey(_vncContext, 0, 0xFFE9, false);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFC1, false);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFE9, false);
 		}
 
 		/// <summary>
@@ -597,17 +597,17 @@ namespace Daldevel.RemoteDesktopManager
 		public void SendCtrlAltDelete()
 		{
 			//ctrl
-			A.Session.SendKey(_vncContext, 0, 0xFFE3, true);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFE3, true);
 			// alt
-			A.Session.SendKey(_vncContext, 0, 0xFFE9, true);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFE9, true);
 			// delete
-			A.Session.SendKey(_vncContext, 0, 0xFFFF, true);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFFF, true);
 
-			A.Session.SendKey(_vncContext, 0, 0xFFFF, false);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFFF, false);
 			// alt
-			A.Session.SendKey(_vncContext, 0, 0xFFE9, false);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFE9, false);
 			// ctrl
-			A.Session.SendKey(_vncContext, 0, 0xFFE3, false);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFE3, false);
 		}
 
 		/// <summary>
@@ -616,12 +616,12 @@ namespace Daldevel.RemoteDesktopManager
 		public void SendCtrlEscape()
 		{
 			//ctrl
-			A.Session.SendKey(_vncContext, 0, 0xFFE3, true);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFE3, true);
 			// escape
-			A.Session.SendKey(_vncContext, 0, 0xFF1B, true);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFF1B, true);
 
-			A.Session.SendKey(_vncContext, 0, 0xFF1B, false);
-			A.Session.SendKey(_vncContext, 0, 0xFFE3, false);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFF1B, false);
+			AR.A.Session.SendKey(_vncContext, 0, 0xFFE3, false);
 		}
 
 		/// <summary>
@@ -724,10 +724,6 @@ namespace Daldevel.RemoteDesktopManager
 
 			switch (vncInfo.Encoding)
 			{
-				case VNCEncoding.TRLE:
-					_selectedEncoding = 6;
-					_colorDepth = 4;
-					break;
 				case VNCEncoding.Zrle:
 					_colorDepth = 2;
 					break;
@@ -736,9 +732,6 @@ namespace Daldevel.RemoteDesktopManager
 					break;
 				case VNCEncoding.Hextile:
 					_selectedEncoding = 5;
-					break;
-				case VNCEncoding.CopyRect:
-					_selectedEncoding = 16;
 					break;
 				case VNCEncoding.RRE:
 					_selectedEncoding = 0;
@@ -800,44 +793,44 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void _backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
 		{
-			_vncContext = A.Session.ConnectToVNC(_clientName, _port, _userName, _password, false);
+			_vncContext = AR.A.Session.ConnectToVNC(_clientName, _port, _userName, _password, false);
 
 			if (OptionManager.Options.EnableSessionLogging)
 			{
 				if (!string.IsNullOrWhiteSpace(_logPath) && !string.IsNullOrWhiteSpace(_logName))
 				{
 
-					A.Session.CreateLogFile(_logPath, _logName);
+					AR.A.Session.CreateLogFile(_logPath, _logName);
 				}
 			}
 
 			if (!string.IsNullOrEmpty(_proxyHost))
 			{
-				A.Session.SetProxy(_vncContext, _proxyHost);
+				AR.A.Session.SetProxy(_vncContext, _proxyHost);
 			}
 
-			A.Session.SetCryptType(_vncContext, _encryptionType);
-			A.Session.SetColourDepth(_vncContext, _colorDepth);
-			A.Session.SetPreferredEncoding(_vncContext, _selectedEncoding);
+			AR.A.Session.SetCryptType(_vncContext, _encryptionType);
+			AR.A.Session.SetColourDepth(_vncContext, _colorDepth);
+			AR.A.Session.SetPreferredEncoding(_vncContext, _selectedEncoding);
 
 			// All callbacks are installed before VncConnect. The delegate fields keep them
 			// referenced for the life of the view, so they are not garbage-collected while native
 			// code still holds them.
-			A.Session.SetDisplayInfo2CallbackOnVNCContext(_vncContext, _displayInfoCallback);
-			A.Session.SetOnServerClipboardCallback(_vncContext, _clipboardCallback);
-			A.Session.EnableClipboardSync(_vncContext, _clipboardCallback);
-			A.Session.SetUpdateRectCallback(_vncContext, _regionUpdatedCallback);
-			A.Session.SetDisplayChangeCallback(_vncContext, _vncDisplayChangeCallback);
-			A.Session.SetVerifyServerCertificateCallback(_vncContext, _vncVerifyCertificateCallback);
+			AR.A.Session.SetDisplayInfo2CallbackOnVNCContext(_vncContext, _displayInfoCallback);
+			AR.A.Session.SetOnServerClipboardCallback(_vncContext, _clipboardCallback);
+			AR.A.Session.EnableClipboardSync(_vncContext, _clipboardCallback);
+			AR.A.Session.SetUpdateRectCallback(_vncContext, _regionUpdatedCallback);
+			AR.A.Session.SetDisplayChangeCallback(_vncContext, _vncDisplayChangeCallback);
+			AR.A.Session.SetVerifyServerCertificateCallback(_vncContext, _vncVerifyCertificateCallback);
 			// Apple Remote Desktop servers get clipboard capability 0x02; all others get 0x01.
-			A.Session.SetARDClipboardCapability(_vncContext, _vncConnectionInformation.IsAppleRemoteDesktop ? (byte)0x02 : (byte)0x01);
-			A.Session.SetSessionSelectRequestType(_vncContext, (uint) MapARDSessionSelectToDVLSessionSelect(_vncConnectionInformation.SessionSelectRequestType));
+			AR.A.Session.SetARDClipboardCapability(_vncContext, _vncConnectionInformation.IsAppleRemoteDesktop ? (byte)0x02 : (byte)0x01);
+			AR.A.Session.SetSessionSelectRequestType(_vncContext, (uint) MapARDSessionSelectToDVLSessionSelect(_vncConnectionInformation.SessionSelectRequestType));
 
 			// The context must be registered before VncConnect, because the native callbacks look
 			// this view up by context while connecting.
 			ARDDict.Add(_vncContext, this);
 
-			_connectionStatus = A.Session.VncConnect(_vncContext);
+			_connectionStatus = AR.A.Session.VncConnect(_vncContext);
 			// If the worker was cancelled during VncConnect, a connection that succeeded anyway is
 			// cleaned up and marked failed, so RunWorkerCompleted takes the failure path.
 			if (_backgroundWorker.WorkerSupportsCancellation && _backgroundWorker.CancellationPending)
@@ -847,7 +840,7 @@ namespace Daldevel.RemoteDesktopManager
 				if (_connectionStatus >= 0)
 				{
 					_connectionStatus = -1;
-					int res = A.Session.Cleanup(_vncContext);
+					int res = AR.A.Session.Cleanup(_vncContext);
 				}
 			}
 		}
@@ -895,8 +888,8 @@ namespace Daldevel.RemoteDesktopManager
 			// With several displays, positions are scaled to the selected display's size rather
 			// than the whole framebuffer. This relies on _selectedDisplayIndex being valid
 			// whenever numberOfDisplays > 0.
-			int remoteScreenWidth = (int) (_displayInfo.numberOfDisplays > 0 ? (uint) _displayInfo.displays[_selectedDisplayIndex].Width : A.Session.GetServerWidth(_vncContext));
-			int remoteScreenHeight = (int) (_displayInfo.numberOfDisplays > 0 ? (uint) _displayInfo.displays[_selectedDisplayIndex].Height : A.Session.GetServerHeight(_vncContext));
+			int remoteScreenWidth = (int) (_displayInfo.numberOfDisplays > 0 ? (uint) _displayInfo.displays[_selectedDisplayIndex].Width : AR.A.Session.GetServerWidth(_vncContext));
+			int remoteScreenHeight = (int) (_displayInfo.numberOfDisplays > 0 ? (uint) _displayInfo.displays[_selectedDisplayIndex].Height : AR.A.Session.GetServerHeight(_vncContext));
 
 			// This scales view coordinates to remote pixels. For example, x = 400 in an 800-wide
 			// rendered image of a 1920-wide display gives 400 * 1920 / 800 = 960.
@@ -961,8 +954,8 @@ namespace Daldevel.RemoteDesktopManager
 					// KEYMOD: a lone press and release of the key is forwarded as is
 					if ((_mouseKeymodModifierStates == true) && (this._gotMouseKeyModifierStates == false))
 					{
-						A.Session.SendKey(_vncContext, 0, (uint) keyvalue, true);
-						A.Session.SendKey(_vncContext, 0, (uint) keyvalue, false);
+						AR.A.Session.SendKey(_vncContext, 0, (uint) keyvalue, true);
+						AR.A.Session.SendKey(_vncContext, 0, (uint) keyvalue, false);
 					}
 
 					this._mouseKeymodModifierStates = false;
@@ -1014,7 +1007,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			_copyingFromClient = true;
 
-			A.Session.SendClipboardData(_vncContext, content, len);
+			AR.A.Session.SendClipboardData(_vncContext, content, len);
 		}
 
 		/// <summary>
@@ -1199,7 +1192,7 @@ namespace Daldevel.RemoteDesktopManager
 				// right away on the callback's thread.
 				c.BeginInvokeOnMainThread(() =>
 				{
-					c.ResizeControl(_vncContext, (int) A.Session.GetServerWidth(_vncContext), (int) A.Session.GetServerHeight(_vncContext));
+					c.ResizeControl(_vncContext, (int) AR.A.Session.GetServerWidth(_vncContext), (int) AR.A.Session.GetServerHeight(_vncContext));
 				});
 
 				c.CopyFrameBuffer();
@@ -1265,8 +1258,8 @@ namespace Daldevel.RemoteDesktopManager
 		private void AddView()
 		{
 			NSView renderer = _erendererView as NSView;
-			int serverWidth = (int) A.Session.GetServerWidth(_vncContext);
-			int serverHeight = (int) A.Session.GetServerHeight(_vncContext);
+			int serverWidth = (int) AR.A.Session.GetServerWidth(_vncContext);
+			int serverHeight = (int) AR.A.Session.GetServerHeight(_vncContext);
 
 			if (_scrollView != null)
 			{
@@ -1306,8 +1299,8 @@ namespace Daldevel.RemoteDesktopManager
 			if (_vncContext == nint.Zero)
 				return;
 
-			uint serverWidth = A.Session.GetServerWidth(_vncContext);
-			uint serverHeight = A.Session.GetServerHeight(_vncContext);
+			uint serverWidth = AR.A.Session.GetServerWidth(_vncContext);
+			uint serverHeight = AR.A.Session.GetServerHeight(_vncContext);
 
 			InvokeOnMainThread(() =>
 			{
@@ -1320,7 +1313,7 @@ namespace Daldevel.RemoteDesktopManager
 					renderer.Frame = new CGRect(0, 0, Frame.Width, Frame.Height);
 					_serverSize = renderer.Frame.Size;
 					// The size is truncated to ushort, so sizes above 65535 wrap.
-					A.Session.SetDesktopSize(_vncContext, (ushort) Frame.Width, (ushort) Frame.Height);
+					AR.A.Session.SetDesktopSize(_vncContext, (ushort) Frame.Width, (ushort) Frame.Height);
 				}
 			});
 		}
@@ -1506,15 +1499,15 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					// The remote expects the left Super key to be held down before we can send mod and mouse clicks
 					_gotMouseKeyModifierStates = true;
-					A.Session.SendKey(_vncContext, 0, 0xFFEB, true);
+					AR.A.Session.SendKey(_vncContext, 0, 0xFFEB, true);
 				}
 			}
 
-			A.Session.SendKey(_vncContext, 0, keyCode, isDown);
+			AR.A.Session.SendKey(_vncContext, 0, keyCode, isDown);
 
 			if (isDown && _mouseKeymodModifierStates)
 			{
-				A.Session.SendKey(_vncContext, 0, 0xFFEB, false);
+				AR.A.Session.SendKey(_vncContext, 0, 0xFFEB, false);
 			}
 		}
 
@@ -1559,13 +1552,13 @@ namespace Daldevel.RemoteDesktopManager
 
 				// Coordinates are truncated to ushort; negative positions from clicks in the
 				// margin wrap around.
-				A.Session.SendCursor(_vncContext, buttonMask, (ushort) cursorPosition.X, (ushort) cursorPosition.Y);
+				AR.A.Session.SendCursor(_vncContext, buttonMask, (ushort) cursorPosition.X, (ushort) cursorPosition.Y);
 			}
 		}
 
 		private void CopyFrameBuffer()
 		{
-			int res = A.Session.CopyFrameBuffer(_vncContext, _erendererView.MemoryBuffer.Handle);
+			int res = AR.A.Session.CopyFrameBuffer(_vncContext, _erendererView.MemoryBuffer.Handle);
 		}
 
 		private void WriteAllModifierKeys(NSEventModifierMask myFlags)
@@ -1577,25 +1570,25 @@ namespace Daldevel.RemoteDesktopManager
 
 			if (!enableDisableVNCKeys(_vncConnectionInformation.AltKeySymbol, (myFlags & NSEventModifierMask.AlternateKeyMask) == NSEventModifierMask.AlternateKeyMask))
 			{
-				A.Session.SendKey(_vncContext, 0, (uint)_vncConnectionInformation.AltKeySymbol, (myFlags & NSEventModifierMask.AlternateKeyMask) == NSEventModifierMask.AlternateKeyMask);
+				AR.A.Session.SendKey(_vncContext, 0, (uint)_vncConnectionInformation.AltKeySymbol, (myFlags & NSEventModifierMask.AlternateKeyMask) == NSEventModifierMask.AlternateKeyMask);
 				_keyStates[(uint)_vncConnectionInformation.AltKeySymbol & 0xFF] = (myFlags & NSEventModifierMask.AlternateKeyMask) == NSEventModifierMask.AlternateKeyMask;
 			}
 
 			if (!enableDisableVNCKeys(_vncConnectionInformation.CtrlKeySymbol, (myFlags & NSEventModifierMask.ControlKeyMask) == NSEventModifierMask.ControlKeyMask))
 			{
-				A.Session.SendKey(_vncContext, 0, (uint)_vncConnectionInformation.CtrlKeySymbol, (myFlags & NSEventModifierMask.ControlKeyMask) == NSEventModifierMask.ControlKeyMask);
+				AR.A.Session.SendKey(_vncContext, 0, (uint)_vncConnectionInformation.CtrlKeySymbol, (myFlags & NSEventModifierMask.ControlKeyMask) == NSEventModifierMask.ControlKeyMask);
 				_keyStates[(uint)_vncConnectionInformation.CtrlKeySymbol & 0xFF] = (myFlags & NSEventModifierMask.ControlKeyMask) == NSEventModifierMask.ControlKeyMask;
 			}
 
 			if (!enableDisableVNCKeys(_vncConnectionInformation.ShiftKeySymbol, (myFlags & NSEventModifierMask.ShiftKeyMask) == NSEventModifierMask.ShiftKeyMask))
 			{
-				A.Session.SendKey(_vncContext, 0, (uint)_vncConnectionInformation.ShiftKeySymbol, (myFlags & NSEventModifierMask.ShiftKeyMask) == NSEventModifierMask.ShiftKeyMask);
+				AR.A.Session.SendKey(_vncContext, 0, (uint)_vncConnectionInformation.ShiftKeySymbol, (myFlags & NSEventModifierMask.ShiftKeyMask) == NSEventModifierMask.ShiftKeyMask);
 				_keyStates[(uint)_vncConnectionInformation.ShiftKeySymbol & 0xFF] = (myFlags & NSEventModifierMask.ShiftKeyMask) == NSEventModifierMask.ShiftKeyMask;
 			}
 
 			if (!enableDisableVNCKeys(_vncConnectionInformation.CommandKeySymbol, (myFlags & NSEventModifierMask.CommandKeyMask) == NSEventModifierMask.CommandKeyMask))
 			{
-				A.Session.SendKey(_vncContext, 0, (uint)_vncConnectionInformation.CommandKeySymbol, (myFlags & NSEventModifierMask.CommandKeyMask) == NSEventModifierMask.CommandKeyMask);
+				AR.A.Session.SendKey(_vncContext, 0, (uint)_vncConnectionInformation.CommandKeySymbol, (myFlags & NSEventModifierMask.CommandKeyMask) == NSEventModifierMask.CommandKeyMask);
 				_keyStates[(uint)_vncConnectionInformation.CommandKeySymbol & 0xFF] = (myFlags & NSEventModifierMask.CommandKeyMask) == NSEventModifierMask.CommandKeyMask;
 			}
 		}
@@ -1606,13 +1599,13 @@ namespace Daldevel.RemoteDesktopManager
 			// update happen under the buffer's lock so the view never draws a half-copied frame.
 			while (_connected)
 			{
-				A.Session.BufferLock(_vncContext);
+				AR.A.Session.BufferLock(_vncContext);
 
 				int rendererStatus = -1;
 				lock (_erendererView.MemoryBuffer.Lock)
 				{
 					CopyFrameBuffer();
-					rendererStatus = A.Session.RendererUpdate(_vncContext);
+					rendererStatus = AR.A.Session.RendererUpdate(_vncContext);
 				}
 
 				// A negative renderer status means the connection dropped. Clearing _connected
@@ -1630,8 +1623,8 @@ namespace Daldevel.RemoteDesktopManager
 					// renderer buffer is rebuilt on the main thread.
 					if (_fullscreenChanged)
 					{
-						var tmpWidth = (int)A.Session.GetServerWidth(_vncContext);
-						var tmpHeight = (int)A.Session.GetServerHeight(_vncContext);
+						var tmpWidth = (int)AR.A.Session.GetServerWidth(_vncContext);
+						var tmpHeight = (int)AR.A.Session.GetServerHeight(_vncContext);
 						_fullscreenChanged = false;
 
 						InvokeOnMainThread(() => this.ResizeControl(_vncContext, tmpWidth, tmpHeight));
@@ -1646,7 +1639,7 @@ namespace Daldevel.RemoteDesktopManager
 			_timerBufferResize.Stop();
 			_timerBufferResize.Elapsed -= Timer_Elapsed;
 			PasteboardHelper.UnregisterCallback(distantClipboardReceived);
-			int res = A.Session.Cleanup(_vncContext);
+			int res = AR.A.Session.Cleanup(_vncContext);
 			_erendererView = null;
 		}
 
@@ -1684,7 +1677,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (_backgroundWorker.IsBusy)
 			{
 				_backgroundWorker.CancelAsync();
-				A.Session.AbortConnection(_vncContext);
+				AR.A.Session.AbortConnection(_vncContext);
 			}
 		}
 
@@ -1707,9 +1700,9 @@ namespace Daldevel.RemoteDesktopManager
 				if (_vncContext != nint.Zero)
 				{
 					// alt, ctrl, shift
-					A.Session.SendKey(_vncContext, 0, 0xFFE9, false);
-					A.Session.SendKey(_vncContext, 0, 0xFFE3, false);
-					A.Session.SendKey(_vncContext, 0, 0xFFE1, false);
+					AR.A.Session.SendKey(_vncContext, 0, 0xFFE9, false);
+					AR.A.Session.SendKey(_vncContext, 0, 0xFFE3, false);
+					AR.A.Session.SendKey(_vncContext, 0, 0xFFE1, false);
 				}
 			}
 		}

@@ -1090,6 +1090,10 @@ namespace Daldevel.RemoteConnect
 {
 }
 
+namespace Daldevel.RemoteConnections.Shared
+{
+}
+
 namespace Daldevel.RemoteDesktop.Manager.Macintosh
 {
 }
@@ -1763,6 +1767,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Wrappers
 }
 
 namespace Daldevel.RemoteDesktopManager.Business.i18n
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.BusinessObject
 {
 }
 

@@ -14,6 +14,7 @@ namespace Daldevel.RemoteDesktopManager
 		VNCAuthentificationType authentificationType;
 		VNCKeySymbol altKeySymbol;
 		VNCKeySymbol arDAltKeySymbol;
+		VNCClipboardEncoding clipboardEncoding;
 		VNCColorDepth colorDepth;
 		VNCKeySymbol commandKeySymbol;
 		ConnectionType connectionType;
@@ -71,6 +72,12 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			get{ return arDAltKeySymbol; }
 			set{ arDAltKeySymbol = value; }
+		}
+
+		public VNCClipboardEncoding ClipboardEncoding
+		{
+			get{ return clipboardEncoding; }
+			set{ clipboardEncoding = value; }
 		}
 
 		public VNCColorDepth ColorDepth

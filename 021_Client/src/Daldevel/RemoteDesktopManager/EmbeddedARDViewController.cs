@@ -166,6 +166,14 @@ namespace Daldevel.RemoteDesktopManager
 
         #region IARDView
 
+        /// <summary>
+        /// Starts the session the view was set up for.
+        /// </summary>
+        public override bool Connect()
+        {
+            return View.Connect();
+        }
+
         public override void Disconnecting()
         {
             base.Disconnecting();
@@ -292,7 +300,7 @@ namespace Daldevel.RemoteDesktopManager
             vncInfo.ShiftKeySymbol = connection.VNC.ShiftKeySymbol;
             // Fullscreen starts when the connection is configured for it or when the open mode
             // forces it.
-            vncInfo.StartFullscreen = (connection.ScreenSize == ScreenSize.Fullscreen || openConnectionMode == OpenConnectionMode.ForceFullScreen);
+            vncInfo.StartFullscreen = (connection.ScreenSize == ScreenSize.FullScreen || openConnectionMode == OpenConnectionMode.ForceFullScreen);
             vncInfo.SessionSelectRequestType = connection.VNC.ARDSessionSelectRequestType;
             vncInfo.ConnectionType = connection.ConnectionType;
 
