@@ -98,8 +98,8 @@ public static class A
         public static void SetARDClipboardCapability(nint context, byte capability)
             => Get(context).Settings.ArdPasteboardMode = capability == 0x02 ? ArdPasteboardMode.Sync : ArdPasteboardMode.Manual;
 
-        /// <summary>Apple's session choice: 0 ask to share, 1 share the console, 2 a virtual display.</summary>
-        public static void SetSessionSelectRequestType(nint context, uint type) => Get(context).Settings.ArdSessionTarget = type switch
+        /// <summary>Apple's session choice (0 ask to share, 1 share the console, 2 a virtual display), for Apple's security types.</summary>
+        public static void SetSessionSelectRequestType(nint context, uint type) => Get(context).SessionTarget = type switch
         {
             0 => ArdSessionTarget.AskToShare,
             1 => ArdSessionTarget.Console,
@@ -258,8 +258,15 @@ public static class A
 
             public PixelFormat PreferredPixelFormat => PixelFormat.Bgra32;
 
+            public ArdSessionTarget SessionTarget { get; set; }
+
             public int Connect(string logFile)
             {
+                if (Settings.ForcedSecurityType is VncSecurityType.DiffieHellman or VncSecurityType.ArdAskToObserve or VncSecurityType.ArdAskToControl)
+                {
+                    Settings.ArdSessionTarget = SessionTarget;
+                }
+
                 if (logFile != null)
                 {
                     Settings.Log = line => File.AppendAllText(logFile, line + Environment.NewLine);
