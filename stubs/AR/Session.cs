@@ -272,11 +272,11 @@ public static class A
                     Settings.Log = line => File.AppendAllText(logFile, line + Environment.NewLine);
                 }
 
-                VncSession = new VncSession(this, Settings);
-                VncSession.ClipboardReceived += OnClipboard;
-                VncSession.StateChanged += (_, _) => FrameReady.Set();
                 try
                 {
+                    VncSession = new VncSession(this, Settings);
+                    VncSession.ClipboardReceived += OnClipboard;
+                    VncSession.StateChanged += (_, _) => FrameReady.Set();
                     VncSession.ConnectAsync(Abort.Token).GetAwaiter().GetResult();
                 }
                 catch (Exception ex)
