@@ -16,6 +16,16 @@ namespace Daldevel.Cryptography
 
         public static byte[] Base64StringToByteArray(this string value) => DecodeFromBase64(value);
 
+        /// <summary>Base64 text's bytes; null when the text is empty or not Base64 (a password rather than a key).</summary>
+        public static byte[] Decode(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                return null;
+
+            var bytes = new byte[value.Length];
+            return Convert.TryFromBase64String(value, bytes, out var length) ? bytes[..length] : null;
+        }
+
         /// <summary>
         /// Base64 with the URL-safe alphabet and no padding.
         /// </summary>

@@ -1,5 +1,4 @@
 using Core.Objects;
-using Daldevel.Foundation;
 using Daldevel.NetworkManagement.LDAP;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
@@ -50,7 +49,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
             // Group entries also pass when they are an ancestor of it.
             if (duplicateCheck == ActiveDirectoryDuplicateCheck.GroupSession)
             {
-                if (connectionToVerify.ConnectionType != ConnectionType.Group)
+                if (connectionToVerify.ConnectionType != ConnectionKind.Group)
                 {
                     if (!connectionToVerify.Group.StartsWith(destGroup, StringComparison.OrdinalIgnoreCase))
                         continue;
@@ -65,7 +64,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
             if (connectionToVerify.ConnectionType != deletedConnection.ConnectionType || connectionToVerify.ConnectionSubType != deletedConnection.ConnectionSubType)
                 continue;
 
-            if (connectionToVerify.ConnectionType == ConnectionType.Group)
+            if (connectionToVerify.ConnectionType == ConnectionKind.Group)
             {
                 if (!string.Equals(connectionToVerify.Name, deletedConnection.Name, StringComparison.OrdinalIgnoreCase))
                     continue;
@@ -91,7 +90,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
     {
         var connectionToCheck = connectionToCheckPair.Item2;
 
-        if (connectionToCheck.ConnectionType != ConnectionType.Group)
+        if (connectionToCheck.ConnectionType != ConnectionKind.Group)
             return false;
 
         foreach (var pair in checkAgainstList)
@@ -134,7 +133,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
 
             if (duplicateCheck == ActiveDirectoryDuplicateCheck.GroupSession)
             {
-                if (c.ConnectionType != ConnectionType.Group)
+                if (c.ConnectionType != ConnectionKind.Group)
                 {
                     if (!c.Group.StartsWith(destGroup, StringComparison.OrdinalIgnoreCase))
                         continue;
@@ -151,7 +150,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
                 continue;
             }
 
-            if (!(c.ConnectionType != ConnectionType.Group || (string.Equals(c.Name, connectionToCheck.Name, StringComparison.OrdinalIgnoreCase) &&
+            if (!(c.ConnectionType != ConnectionKind.Group || (string.Equals(c.Name, connectionToCheck.Name, StringComparison.OrdinalIgnoreCase) &&
                                                                                   string.Equals(c.Group, connectionToCheck.Group, StringComparison.OrdinalIgnoreCase))))
             {
                 continue;
@@ -177,7 +176,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
         return (null, null);
     }
 
-    public override (Connection[] connectionResult, bool hasMale) CreateConnections(ConnectionEngine engine, Connection syncConnection)
+    public override (Connection[] connections, bool error) CreateConnections(ConnectionEngine engine, Connection syncConnection)
     {
         var organizationalUnit = syncConnection.Sync.OrganizationalUnit ?? string.Empty;
 
@@ -212,7 +211,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
 
             if (syncConnection.Sync.DomainControllerSelection == ActiveDirectoryDomainType.MyDomain)
             {
-                host = ActiveDirectoryManager.GetMyDomainController(debug: false);
+                host = ActiveDirectoryManager.GetMyDomainController(silent: true);
             
                 if (string.IsNullOrEmpty(host))
                 {
@@ -244,7 +243,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
 
                 if (string.IsNullOrEmpty(host))
                 {
-                    host = ActiveDirectoryManager.GetMyDomainController(debug: false);
+                    host = ActiveDirectoryManager.GetMyDomainController(silent: true);
 
                     if (string.IsNullOrEmpty(host))
                     {
@@ -367,8 +366,8 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
         return (connectionResult.ToArray(), false);
     }
 
-    protected override Connection[] GetConnectionsToDelete(Connection syncConnection, BaseConnectionDataSource dataSource, List<(Connection c2s, Connection c2d)> connectionsFromCreationSource, List<(Connection, Connection)> createdConnections, 
-                                                           List<(Connection, Connection)> groupConnectionsDeletedForNonCriticalChange, bool isIDMatchingMode, SyncField[] fieldsToSynchronize)
+    protected override Connection[] GetConnectionsToDelete(Connection syncConnection, BaseConnectionDataSource dataSource, List<(Connection originalConnection, Connection newConnection)> connectionsFromCreationSource, List<(Connection originalConnection, Connection newConnection)> createdConnections, 
+                                                           List<(Connection createdConnection, Connection matchingConnection)> groupConnectionsDeletedForNonCriticalChange, bool isIDMatchingMode, SyncField[] fieldsToSynchronize)
     {
         LogDebug(nameof(GetSyncResults), "Getting connections to delete");
         // connectionsFromCreationSource: Database source
@@ -378,7 +377,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
         // Delete pass 1 : Getting all connections to delete
         foreach (var pair in connectionsFromCreationSource)
         {
-            var connectionSource = pair.c2s;
+            var connectionSource = pair.originalConnection;
             // Entries parked in "AD Failed Sync" by this sync on an earlier run are always deleted
             // now, whatever the directory holds.
             if (connectionSource.Group == "AD Failed Sync" && string.Equals(connectionSource.CreationSource, syncConnection.IDString, StringComparison.OrdinalIgnoreCase))
@@ -411,7 +410,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
 
         foreach (var pair in output)
         {
-            if (pair.Item1.ConnectionType != ConnectionType.Group || GroupConnectionOnlyChangedNonCriticalField(pair, createdConnections)) 
+            if (pair.Item1.ConnectionType != ConnectionKind.Group || GroupConnectionOnlyChangedNonCriticalField(pair, createdConnections)) 
                 continue;
 
             // Children created by this sync are deleted along with their group. Any child from
@@ -472,7 +471,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
 
         foreach (var pair in output)
         {
-            if (pair.Item1.ConnectionType != ConnectionType.Group || GroupConnectionOnlyChangedNonCriticalField(pair, createdConnections))
+            if (pair.Item1.ConnectionType != ConnectionKind.Group || GroupConnectionOnlyChangedNonCriticalField(pair, createdConnections))
                 continue;
 
             // Only children created by this sync move with their group. Foreign entries stay where
@@ -545,7 +544,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
         return needsSaving;
     }
 
-    protected override void UpdateNonCriticalFieldsOnMismatch(Connection syncConnection, List<(Connection c2s, Connection c2d)> connectionsFromCreationSource, List<(Connection, Connection)> createdConnections,
+    protected override void UpdateNonCriticalFieldsOnMismatch(Connection syncConnection, List<(Connection originalConnection, Connection newConnection)> connectionsFromCreationSource, List<(Connection originalConnection, Connection newConnection)> createdConnections,
                                                             List<Connection> deletedConnections, List<Connection> expiredConnections, List<Connection> movedConnections, List<Connection> updatedConnections, SyncField[] fieldsToSynchronize)
     {
         // This pass does nothing unless descriptions are imported and some move, expiry or
@@ -587,7 +586,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
         {
             // Plain LDAP mode pings the configured host. My-domain mode resolves the controller
             // here, and connection-string mode skips the ping entirely.
-            var host = connection.Sync.DomainControllerSelection == ActiveDirectoryDomainType.LDAP ? connection.Sync.Host : ActiveDirectoryManager.GetMyDomainController(debug: true);
+            var host = connection.Sync.DomainControllerSelection == ActiveDirectoryDomainType.LDAP ? connection.Sync.Host : ActiveDirectoryManager.GetMyDomainController(silent: false);
             LogDebug(nameof(Sync), $"Resolved domain={host}");
         
             if (connection.Sync.PingDomainMachine && !PingManager.IsOnline(new IsOnlineParameter(host)))
@@ -725,7 +724,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
                         connection.Group += containerFolder;
                     else
                     {
-                        if (connection.ConnectionType == ConnectionType.Group)
+                        if (connection.ConnectionType == ConnectionKind.Group)
                             connection.Group += $"\\{containerFolder}\\{sessionName}";
                         else
                             connection.Group = connection.Group + "\\" + containerFolder;
@@ -734,7 +733,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
                     }
                 }
 
-                if (!syncConnection.Sync.CreateVirtualGroups && connection.ConnectionType != ConnectionType.Group)
+                if (!syncConnection.Sync.CreateVirtualGroups && connection.ConnectionType != ConnectionKind.Group)
                 {
                     foreach (var origGroup in connection.Groups)
                     {
@@ -751,7 +750,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
                             if (groupTemplate != null)
                             {
                                 groupConnection = groupTemplate.Clone();
-                                groupConnection.ConnectionType = ConnectionType.Group;
+                                groupConnection.ConnectionType = ConnectionKind.Group;
                                 groupConnection.Group = g;
                             }
                             else
@@ -801,7 +800,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
                 }
             }
 
-            if (connection.ConnectionType == ConnectionType.Group)
+            if (connection.ConnectionType == ConnectionKind.Group)
             {
                 if (!groupContainerNameAdded) // Don't want a folder named same as connection
                     connection.Group = connection.Group + "\\" + sessionName;

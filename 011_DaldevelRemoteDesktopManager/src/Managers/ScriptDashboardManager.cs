@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         // choice remains alongside the new source.
                         connection.ClearCredential();
 
-                        connection.RunAsConnection.CredentialSource = RunAsCredentialSource.Ticket;
+                        connection.RunAsConnection.CredentialSource = RunAsCredentialSource.CredentialRepository;
 
                         // This fixed ID gets its user name, domain and password copied onto the
                         // entry, so the entry holds them itself; any other credential entry is

@@ -10,14 +10,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Helpers
 {
     public static class ImportExportHelper
     {
-        public static InfoDataEntity<string> Unprotect(string content, string masterkey)
+        public static Entities.InfoDataEntity<string> Unprotect(string content, string masterkey)
         {
 
             string result;
 
             // Empty, XML or markup-looking content is returned as given, so plain exports import
             // without a master key.
-            if (String.IsNullOrEmpty(content) || content.IsXml() || content.IndexOf("</", StringComparison.Ordinal) > 0)
+            if (String.IsNullOrEmpty(content) || SerializationManager.IsXml(content) || content.IndexOf("</", StringComparison.Ordinal) > 0)
             {
                 result = content;
             }
@@ -25,13 +25,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Helpers
             {
                 try
                 {
-                    var bytes = Utils.Decode(content);
+                    var bytes = Cryptography.Utils.Decode(content);
 
                     // Only content carrying the encrypted signature goes through the managed
                     // decryption; anything else takes the legacy salted path.
                     if (Cryptography.Utils.ValidateSignature(bytes, DataType.Encrypted))
                     {
-                        var masterkeyBytes = Utils.Decode(masterkey);
+                        var masterkeyBytes = Cryptography.Utils.Decode(masterkey);
 
                         // When the master key does not decode to bytes, it is treated as a
                         // password instead of a raw key.
@@ -55,11 +55,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Helpers
                 {
                     // Any decoding or decryption failure is reported as an invalid master key,
                     // with the underlying message appended, and no content.
-                    return new InfoDataEntity<string>(null, new SaveInfoEntity(SaveResult.Error, MsgResources.TheEnteredMasterkeyIsInvalid + "\r\n\r\n" + e.Message));
+                    return new Entities.InfoDataEntity<string>(null, new Entities.SaveInfoEntity(SaveResult.Error, MsgResources.TheEnteredMasterkeyIsInvalid + "\r\n\r\n" + e.Message));
                 }
             }
 
-            return new InfoDataEntity<string>(result);
+            return new Entities.InfoDataEntity<string>(result);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the maker's LDAP client library (not in the first commit): the connection the front end's
-// Active Directory views call (connect, read the root DSE, bind, search, add, modify, rename, delete), over
+// Active Directory views and the core's Active Directory synchronizers call (connect, read the root DSE, bind,
+// search, search all pages, add, modify, rename, delete, close), over
 // System.DirectoryServices.Protocols. Each call answers an LDAPResult whose ResultCode is 0 on success.
 using System;
 using System.Collections.Generic;
@@ -14,12 +15,18 @@ namespace Daldevel.NetworkManagement.LDAP
     {
         private LdapConnection connection;
 
+        /// <summary>The paged results cookie of the last search's response (empty on the last page).</summary>
+        private byte[] lastPageCookie;
+
         public string Host { get; set; }
         public int Port { get; set; }
         public bool UseSSL { get; set; }
         public string Login { get; set; }
         public string Password { get; set; }
         public string Domain { get; set; }
+
+        /// <summary>How Bind authenticates; a simple bind sends the login and password as they are.</summary>
+        public LDAPBindMethod BindMethod { get; set; } = LDAPBindMethod.BIND_SIMPLE;
 
         /// <summary>A websocket forwarding URL (gateway); kept for the caller, the transport here is the LDAP socket itself.</summary>
         public string WebSocketProxyURL { get; set; }
@@ -91,6 +98,7 @@ namespace Daldevel.NetworkManagement.LDAP
         public LDAPSearchResults Search(string baseDN, LDAPScope scope, LDAPFilter filter, LDAPControl[] controls = null, uint limit = 0,
             string[] attributesToReturn = null, bool attributesOnly = false)
         {
+            lastPageCookie = null;
             string[] attributes = attributesToReturn ?? (attributesOnly ? new[] { "1.1" } : null);
             var request = new SearchRequest(baseDN, filter?.ToString() ?? "(objectClass=*)", (SearchScope)(int)scope, attributes)
             {
@@ -121,7 +129,31 @@ namespace Daldevel.NetworkManagement.LDAP
             }
 
             results.Entries = response.Entries.Cast<SearchResultEntry>().Select(ToEntry).ToArray();
+            lastPageCookie = response.Controls.OfType<PageResultResponseControl>().FirstOrDefault()?.Cookie;
             return results;
+        }
+
+        /// <summary>Searches like Search, asking the server for its results page by page (paged results control)
+        /// until the last page, so a server's size limit per page doesn't cut the results short.</summary>
+        public LDAPSearchResults SearchLoadAll(string baseDN, LDAPScope scope, LDAPFilter filter, LDAPControl[] controls, string[] attributesToReturn)
+        {
+            var paging = new PageResultRequestControl(1000);
+            var all = new List<LDAPEntry>();
+            while (true)
+            {
+                var page = Search(baseDN, scope, filter, (controls ?? Array.Empty<LDAPControl>()).Append(new LDAPControl(paging)).ToArray(), 0, attributesToReturn);
+                all.AddRange(page.Entries);
+                if (page.ResultCode != 0)
+                {
+                    page.Entries = all.ToArray();
+                    return page;
+                }
+                if (lastPageCookie == null || lastPageCookie.Length == 0)
+                {
+                    return new LDAPSearchResults { Entries = all.ToArray() };
+                }
+                paging.Cookie = lastPageCookie;
+            }
         }
 
         public LDAPEntry GetEntry(string distinguishedName) => GetEntry(distinguishedName, null);
@@ -205,6 +237,8 @@ namespace Daldevel.NetworkManagement.LDAP
             if (deleteSubtree) request.Controls.Add(new TreeDeleteControl());
             return Send(request);
         }
+
+        public void Close() => Dispose();
 
         public void Dispose()
         {

@@ -46,6 +46,11 @@ namespace Daldevel.NetworkManagement.LDAP
         BitmaskAnd
     }
 
+    public enum LDAPBindMethod
+    {
+        BIND_SIMPLE
+    }
+
     public enum LDAPModificationType
     {
         Add,
@@ -91,8 +96,60 @@ namespace Daldevel.NetworkManagement.LDAP
         public string MatchingRuleID { get; set; }
         public bool DNAttributes { get; set; }
 
+        /// <summary>The filter's text as parse read it (values stay escaped as written).</summary>
+        private string text;
+
+        /// <summary>Reads an RFC 4515 filter ("(&amp;(objectClass=computer)(cn=a*))"); throws FormatException when the
+        /// text is no filter (unbalanced parentheses, an item without attribute or operator, text after the end).</summary>
+        public static LDAPFilter parse(string filter)
+        {
+            int position = 0;
+            var result = Parse(filter?.Trim() ?? string.Empty, ref position);
+            if (position != filter.Trim().Length) throw new FormatException("Text after the end of the filter: " + filter);
+            return result;
+        }
+
+        private static LDAPFilter Parse(string s, ref int position)
+        {
+            int start = position;
+            if (position >= s.Length || s[position] != '(') throw new FormatException("'(' expected at " + position + ": " + s);
+            position++;
+            if (position < s.Length && (s[position] == '&' || s[position] == '|' || s[position] == '!'))
+            {
+                char op = s[position++];
+                var components = new List<LDAPFilter>();
+                while (position < s.Length && s[position] == '(') components.Add(Parse(s, ref position));
+                if (position >= s.Length || s[position] != ')' || (op == '!' ? components.Count != 1 : components.Count == 0))
+                    throw new FormatException("Bad filter list at " + position + ": " + s);
+                position++;
+                return new LDAPFilter
+                {
+                    FilterType = op == '|' ? LDAPFilterType.Or : LDAPFilterType.And,
+                    FilterComponents = components.ToArray(),
+                    text = op == '!' ? s.Substring(start, position - start) : null
+                };
+            }
+
+            int end = s.IndexOf(')', position);
+            if (end < 0) throw new FormatException("')' expected: " + s);
+            string item = s.Substring(position, end - position);
+            int equals = item.IndexOf('=');
+            string attribute = equals > 0 ? item.Substring(0, equals).TrimEnd('>', '<', '~', ':') : string.Empty;
+            if (attribute.Length == 0 || item.IndexOf('(') >= 0) throw new FormatException("Bad filter item '" + item + "': " + s);
+            position = end + 1;
+            string value = item.Substring(equals + 1);
+            return new LDAPFilter
+            {
+                FilterType = value == "*" ? LDAPFilterType.Present : value.Contains('*') ? LDAPFilterType.Substrings : LDAPFilterType.Equals,
+                AttributeName = attribute,
+                AttributeValue = value,
+                text = "(" + item + ")"
+            };
+        }
+
         public override string ToString()
         {
+            if (text != null) return text;
             string value = Escape(AttributeValue);
             switch (FilterType)
             {
