@@ -36,3 +36,7 @@ namespace Daldevel.Cloud.HubApiWrapper.Model.Response
 namespace Daldevel.Hub.Clients.Common
 {
 }
+
+namespace Daldevel.ResourcesData
+{
+}

@@ -1,7 +1,6 @@
 using System;
 using Daldevel.ResourcesData;
 using Daldevel.RemoteDesktopManager.Business;
-using ProductLicense;
 
 
 namespace Daldevel.RemoteDesktopManager.Business
