@@ -1884,6 +1884,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return result;
         }
 
+        /// <summary>
+        /// The credential source modes the editors offer before their own checks: every mode, less those
+        /// CreateCredentialSourceModeDefaultExclusion leaves out.
+        /// </summary>
+        public static List<CredentialSourceMode> CreateCredentialSourceModeDefault(bool allowEmbedded = true)
+        {
+            var exclusion = CreateCredentialSourceModeDefaultExclusion(allowEmbedded);
+            return Enum.GetValues<CredentialSourceMode>().Where(m => !exclusion.Contains(m)).ToList();
+        }
+
         public static List<CredentialSourceMode> CreateCredentialSourceModeDefaultExclusion(bool allowEmbedded = true)
         {
             BaseConnectionDataSource dataSource = ConnectionManager.DataSource;

@@ -13,6 +13,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             internal static void TouchViewPassword(ConnectionEngine engine, Connection connection, OpenSessionComment prompt, string description = "")
                 => Kernel.DataEntryConnectionTypeService.TouchViewPassword(connection, prompt, description);
 
+            /// <summary>
+            /// A revealed sensitive field is logged as a viewed password, under the field's description.
+            /// </summary>
+            internal static void TouchViewSensitiveData(ConnectionEngine engine, Connection connection, OpenSessionComment prompt, string description = "")
+                => Kernel.DataEntryConnectionTypeService.TouchViewPassword(connection, prompt, description);
+
             internal static void TouchCopyUserName(ConnectionEngine engine, Connection connection, OpenSessionComment prompt, string description = null)
                 => Kernel.DataEntryConnectionTypeService.TouchCopyUserName(connection, prompt, description, engine);
 

@@ -1,17 +1,12 @@
 using Client;
 using Core;
 using Core.Graphics;
-using Daldevel.RemoteDesktopManager.CommandLines;
 using Daldevel.RemoteDesktopManager.Controls;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Services.AddOns;
-using Daldevel.RemoteDesktopManager.Services.AddOns.Leostream;
 using Daldevel.Graphics;
 using Gtk;
-using CommandLineLogLevel = Daldevel.RemoteDesktopManager.Business.CommandLines.LogLevel;
-using EntityLogLevel = Daldevel.RemoteDesktopManager.Business.Entities.LogLevel;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -50,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager
             BusinessManager.CertificateService = new BusinessCertificateService();
             BusinessManager.ConnectionService = new BusinessConnectionService();
             BusinessManager.DataSourceService = new BusinessDataSourceService();
-            BusinessManager.EncryptionService = new BusinessEncryptionServiceBase();
+            BusinessManager.EncryptionService = new BusinessEncryptionService();
             BusinessManager.ImageService = new BusinessImageService();
             BusinessManager.LogService = new BusinessLogService();
             BusinessManager.OpenedConnectionService = new BusinessOpenedConnectionService();

@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return null;
             }
 
-            IEmbeddedView freEmbeddedView;
+            IBaseEmbeddedView freEmbeddedView;
 
             // The current view is checked first, and then the first child with the same connection
             // ID is used.

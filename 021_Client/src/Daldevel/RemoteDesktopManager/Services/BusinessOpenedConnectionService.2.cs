@@ -4,12 +4,12 @@ using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Services;
 
-internal sealed class BusinessOpenedConnectionService : BusinessOpenedConnectionServiceBase
+internal sealed class BusinessOpenedConnectionService : IBusinessOpenedConnectionService
 {
     /// <summary>
     /// The returned value is the manager's result for closing the process of this connection.
     /// </summary>
-    public override bool CloseProcess(Process process, Connection connection)
+    public bool CloseProcess(Process process, Connection connection)
     {
         return OpenedConnectionManager.CloseProcess(process, connection);
     }
