@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// and the other managers. Dialog methods return a result object or tuple, and cancellation is
     /// reported through that result rather than thrown, except where noted on the method.
     /// </summary>
-    public class UIService : IUIService, IService
+    public partial class UIService : IUIService, IService
     {
         public bool AllPhasesInitialized => UIManager.AllPhasesInitialized;
         public bool ControlPressed => KeyboardManager.ControlPressed;
