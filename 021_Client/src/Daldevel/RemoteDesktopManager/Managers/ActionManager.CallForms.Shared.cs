@@ -8,10 +8,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     public static partial class ActionManager
     {
-        public static bool CanCopyPassword(Connection currentConnection, ConnectionEngine engine) => CanCopyPassword(currentConnection);
-
-        public static bool CanCopySerial(Connection currentConnection, ConnectionEngine engine) => CanCopySerial(currentConnection);
-
         /// <summary>
         /// A check-in the user asks for, not an automatic one.
         /// </summary>

@@ -37,10 +37,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void EditMyPrivilegedAccount(ConnectionEngine engine) => EditMyPrivilegedAccount();
 
-        public static bool CanCopyUserName(Connection currentConnection, ConnectionEngine engine) => CanCopyUserName(currentConnection);
-
-        public static bool CanCopyDomain(Connection currentConnection, ConnectionEngine engine) => CanCopyDomain(currentConnection);
-
 
 
         public static bool CanViewPassword(Connection currentConnection, ConnectionEngine engine) => CanViewPassword(currentConnection);
@@ -61,44 +57,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return BrowseCredentials(connections);
         }
-
-        /// <summary>
-        /// Picks a contact (of the type, unless Generic) and selects its row in the combo box, whose
-        /// second column holds the entries.
-        /// </summary>
-        public static void BrowseContacts(Gtk.ComboBox cbContacts, bool allowAdd = true, Connection[] connections = null, ContactConnectionType contactConnectionType = ContactConnectionType.Generic)
-        {
-            if (cbContacts?.Model is not Gtk.ListStore store)
-            {
-                return;
-            }
-
-            connections ??= EngineCurrencyManager.DataSourceEngine.Contacts.Concat(EngineCurrencyManager.GlobalEngine.Contacts).ToArray();
-            if (contactConnectionType != ContactConnectionType.Generic)
-            {
-                connections = connections.Where(connection => connection.MetaInformation.ContactType == contactConnectionType).ToArray();
-            }
-
-            Connection selectedEntry = BrowseContacts(connections);
-            if (selectedEntry == null)
-            {
-                return;
-            }
-
-            store.Foreach((model, _, iter) =>
-            {
-                if (model.GetValue(iter, 1) is not Connection entry || entry.ID != selectedEntry.ID)
-                {
-                    return false;
-                }
-
-                cbContacts.SetActiveIter(iter);
-                return true;
-            });
-        }
-
-        public static void BrowseContacts(Gtk.ComboBox cbContacts, ContactConnectionType contactConnectionType, bool allowAdd = true, Connection[] connections = null)
-            => BrowseContacts(cbContacts, allowAdd, connections, contactConnectionType);
 
         public static void BrowseContacts(ConnectionEngine engine, Gtk.ComboBox cbContacts, bool allowAdd = true, Connection[] connections = null)
             => BrowseContacts(cbContacts, allowAdd, connections ?? engine?.Contacts);
@@ -157,8 +115,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ConnectionResult OpenConnections(ConnectionEngine engine, Connection[] currentConnections, OpenConnectionMode openConnectionMode, IConnectionSource source, bool checkOpenedConnection = false)
             => OpenConnections(currentConnections, openConnectionMode, source, checkOpenedConnection);
-
-        public static void EditMyPersonalPrivateKey(ConnectionEngine engine) => EditMyPersonalPrivateKey();
 
         public static bool CanViewPasswordHistory(ConnectionEngine engine, Connection connection) => CanViewPasswordHistory(connection);
 
