@@ -86,7 +86,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // The user is asked once per file whether it holds ciphered values, and the
                     // answer is passed to the importer for that file only.
-                    bool isCiphered = UIManager.ShowYesNoQuestionMessage(string.Format(Properties.MsgResources.DoesXContainsCipheredValues, file));
+                    bool isCiphered = UIManager.ShowYesNoQuestionMessage(string.Format(Properties.MsgResources.DoesXContainsCipheredValues, file)) == System.Windows.Forms.DialogResult.Yes;
 
                     try
                     {
@@ -286,7 +286,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                return;
             }
 
-            if (ConnectionStateManager.IsCheckedOutByOtherUser(source.CurrentConnectionWithGroup) ||
+            if (ConnectionStateManager.IsCheckedOutByOtherUser(source.CurrentConnectionWithGroup, null) ||
                 !ConnectionStateManager.IsRequiredCheckOutFulfilled(source.CurrentConnectionWithGroup))
             {
                 return;

@@ -315,7 +315,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void EditMyPersonalCredentials()
         {
-            TemplateManager.EditMyPersonalCredentials(EngineCurrencyManager.CurrentUIEngine);
+            TemplateManager.EditMyPersonalCredentials();
         }
 
         public static void ExecuteMacroScriptTool(Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode, bool waitForExit = false, bool disableAutomaticallyOpenTargetConnection = false, ConnectionEngine engine = null)

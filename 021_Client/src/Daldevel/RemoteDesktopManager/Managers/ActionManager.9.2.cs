@@ -44,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Managers;
 
 public static partial class ActionManager
 {
-    public static Entities.RepositoryEntity SelectRepository(Entities.RepositoryEntity current, Entities.RepositoryEntity[] vaultData, bool showVaultAccessRequest = false, bool showFavorite = false, ConnectionEngine engine = null)
+    public static Business.Entities.RepositoryEntity SelectRepository(Business.Entities.RepositoryEntity current, Business.Entities.RepositoryEntity[] vaultData, bool showVaultAccessRequest = false, bool showFavorite = false, ConnectionEngine engine = null)
     {
         using var window = new SelectRepositoryWindow(engine, vaultData, current, showVaultAccessRequest, showFavorite);
         // Returns null when the dialog is closed with anything but OK.
@@ -359,7 +359,7 @@ public static partial class ActionManager
     {
         if (currentConnection.ConnectionType == ConnectionType.Contact)
         {
-            DoEntryView(currentConnection);
+            DoEntryView(currentConnection, null);
             return;
         }
 
@@ -564,11 +564,11 @@ public static partial class ActionManager
 
     private static void AddLoginWeb(IConnectionSource source)
     {
-        Connection connection = TemplateManager.CreateDefaultTypeTemplate(DataEntryConnectionType.LoginWebpage);
+        Connection connection = TemplateManager.CreateDefaultTypeTemplate(DataEntryConnectionType.LoginWebpage, null, false, string.Empty);
 
         PrepareAddConnection(source, connection);
 
-        AddConnection(connection);
+        AddConnection(connection, true);
     }
 
     private static void AfterAddRefresh(Connection connection, ConnectionEngine engine = null)

@@ -1,6 +1,7 @@
 // Members of ActionManager moved whole from ActionManager.CallForms.cs and ActionManager.CallForms.Shared.cs: the
 // macOS program's forms, handing on to 024's one-argument members. The Linux program builds these members from
-// ActionManager.2.2.cs, .3.2.cs and .4.2.cs instead, so this piece is the macOS program's only.
+// ActionManager.2.2.cs, .3.2.cs, .3.2.Moved.Shared.cs and .4.2.cs (CanViewPasswordHistory from
+// ActionManager.Gtk.cs) instead, so this piece is the macOS program's only.
 using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
@@ -56,5 +57,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool CanCopyPassword(Connection currentConnection, ConnectionEngine engine) => CanCopyPassword(currentConnection);
 
         public static bool CanCopySerial(Connection currentConnection, ConnectionEngine engine) => CanCopySerial(currentConnection);
+
+        public static bool CanViewPassword(Connection currentConnection, ConnectionEngine engine) => CanViewPassword(currentConnection);
+
+        public static bool CanViewPasswordHistory(ConnectionEngine engine, Connection connection) => CanViewPasswordHistory(connection);
     }
 }

@@ -39,7 +39,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 
 
-        public static bool CanViewPassword(Connection currentConnection, ConnectionEngine engine) => CanViewPassword(currentConnection);
 
 
         /// <summary>
@@ -115,8 +114,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ConnectionResult OpenConnections(ConnectionEngine engine, Connection[] currentConnections, OpenConnectionMode openConnectionMode, IConnectionSource source, bool checkOpenedConnection = false)
             => OpenConnections(currentConnections, openConnectionMode, source, checkOpenedConnection);
-
-        public static bool CanViewPasswordHistory(ConnectionEngine engine, Connection connection) => CanViewPasswordHistory(connection);
 
         public static bool SwitchConnectionRepository(ConnectionEngine engine, Connection currentConnection, bool changeViewMode = true) => SwitchConnectionRepository(currentConnection, changeViewMode);
 

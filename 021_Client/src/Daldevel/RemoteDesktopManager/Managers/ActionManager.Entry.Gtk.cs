@@ -34,5 +34,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 EmbeddedViewManager.OpenEmbeddedForm(currentConnection, editor);
             }
         }
+
+        /// <summary>
+        /// The entry's view, as ActionManager.6.2.Shared.cs opens it (024's OpenConnectionView on macOS).
+        /// </summary>
+        private static void OpenConnectionView(Connection connection, OpenSessionComment openSessionComment) => DoEntryView(connection, openSessionComment);
     }
 }
