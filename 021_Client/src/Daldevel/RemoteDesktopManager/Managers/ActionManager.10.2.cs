@@ -133,7 +133,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             else
             {
-                domain = connection.ExtractDomain(true);
+                domain = ConnectionManager.ExtractDomain(connection, true);
             }
 
             if (ClipboardManager.Copy(domain))
@@ -273,11 +273,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             else
             {
-                userName = connection.ExtractUserName(true);
+                userName = ConnectionManager.ExtractUserName(connection, true);
 
                 if (includeDomain)
                 {
-                    domain = connection.ExtractDomain(true);
+                    domain = ConnectionManager.ExtractDomain(connection, true);
                 }
 
                 email = connection.MetaInformation.AssociatedEmail;
@@ -343,7 +343,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // The credentials are read through the connection with resolution enabled, so this
                 // one path covers credential references and ordinary entries alike.
-                credentialInfo = connection.ExtractCredentials(true);
+                credentialInfo = ConnectionManager.ExtractCredentials(connection, true, true);
             }
             catch (Exception ex)
             {
@@ -463,7 +463,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            if (ClipboardManager.Copy(connection.ExtractDomain(true)))
+            if (ClipboardManager.Copy(ConnectionManager.ExtractDomain(connection, true)))
             {
                 DataEntryConnectionTypeService.TouchCopyDomain(connection, prompt, string.Empty);
                 TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.DomainWasCopiedInTheClipboard, ImageResources.RibbonCopyDomainLarge);
@@ -514,7 +514,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            if (ClipboardManager.Copy(connection.ExtractUserName(true)))
+            if (ClipboardManager.Copy(ConnectionManager.ExtractUserName(connection, true)))
             {
                 DataEntryConnectionTypeService.TouchCopyUserName(connection, prompt, string.Empty, engine);
                 TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.UserNameWasCopiedInTheClipboard, ImageResources.RibbonCopyUserNameLarge);
@@ -572,7 +572,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             
-            var userName = connection.ExtractUserName(true);
+            var userName = ConnectionManager.ExtractUserName(connection, true);
             var password = connection.ExtractPassword();
             bool copied;
 
@@ -753,7 +753,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // This stays outside the credential branch, so a credential reference copies the user
             // name stored on the entry, not the one from the resolved credential.
-            var userName = connection.ExtractUserName(true);
+            var userName = ConnectionManager.ExtractUserName(connection, true);
             bool copied;
 
             bool hasUserName = !string.IsNullOrEmpty(userName);

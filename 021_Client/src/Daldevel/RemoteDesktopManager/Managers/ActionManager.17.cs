@@ -709,7 +709,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             // Both dates start at the moment the window opens.
-            using (var win = new ConnectionLogCommentWindow(connection.GetNameFormatted(), DateTime.Now, DateTime.Now))
+            using (var win = new ConnectionLogCommentWindow(connection.GetNameFormatted(), System.DateTime.Now, System.DateTime.Now))
             {
                 win.NoteIsRequired = false;
                 win.AllowXCancel = true;

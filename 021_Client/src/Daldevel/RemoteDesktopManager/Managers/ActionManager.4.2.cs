@@ -312,7 +312,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void EditMyPersonalPrivateKey(ConnectionEngine engine)
         {
-            TemplateManager.EditMyPersonalPrivateKey(engine);
+            TemplateService.EditMyPersonalPrivateKey(engine);
 
         }
 

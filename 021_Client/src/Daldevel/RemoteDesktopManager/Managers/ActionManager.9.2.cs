@@ -407,7 +407,7 @@ public static partial class ActionManager
         // A password profile may always resolve its secret; any other type depends on the
         // view-password right.
         bool canView = connection.Credentials.CredentialType == CredentialResolverConnectionType.PasswordProfile || engine.Security.CanViewPassword(connection);
-        CredentialInfo credentialInfo;
+        global::RemoteDesktopManager.AddOn.CredentialInfo credentialInfo;
         try
         {
             if (connection.ConnectionType == ConnectionType.CredentialEntry)
@@ -421,7 +421,7 @@ public static partial class ActionManager
             }
             else
             {
-                credentialInfo = connection.ExtractCredentials(true, resolveMode: canView.ToCredentialResolveMode());
+                credentialInfo = ConnectionManager.ExtractCredentials(connection, true, canView.ToCredentialResolveMode());
             }
         }
         catch (UserCancelConnectionException)
