@@ -369,3 +369,19 @@ namespace RemoteDesktopManager.Rpc.RemoteMachines.Models
 namespace Selbemex.Images
 {
 }
+
+namespace Daldevel.DaldevelAccount.Framework
+{
+}
+
+namespace Daldevel.LaunchSessionService.Client
+{
+}
+
+namespace Daldevel.LaunchSessionService.Framework
+{
+}
+
+namespace Daldevel.LicensingServiceAccessor.Client
+{
+}
