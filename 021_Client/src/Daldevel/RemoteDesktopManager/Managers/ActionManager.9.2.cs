@@ -44,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Managers;
 
 public static partial class ActionManager
 {
-    public static Entities.RepositoryEntity SelectRepository(Entities.RepositoryEntity current, Entities.RepositoryEntity[] vaultData, bool showVaultAccessRequest = false, bool showFavorite = false, ConnectionEngine engine = null)
+    public static Business.Entities.RepositoryEntity SelectRepository(Business.Entities.RepositoryEntity current, Business.Entities.RepositoryEntity[] vaultData, bool showVaultAccessRequest = false, bool showFavorite = false, ConnectionEngine engine = null)
     {
         using var window = new SelectRepositoryWindow(engine, vaultData, current, showVaultAccessRequest, showFavorite);
         // Returns null when the dialog is closed with anything but OK.
@@ -359,7 +359,7 @@ public static partial class ActionManager
     {
         if (currentConnection.ConnectionType == ConnectionType.Contact)
         {
-            DoEntryView(currentConnection);
+            DoEntryView(currentConnection, null);
             return;
         }
 
@@ -407,7 +407,7 @@ public static partial class ActionManager
         // A password profile may always resolve its secret; any other type depends on the
         // view-password right.
         bool canView = connection.Credentials.CredentialType == CredentialResolverConnectionType.PasswordProfile || engine.Security.CanViewPassword(connection);
-        CredentialInfo credentialInfo;
+        global::RemoteDesktopManager.AddOn.CredentialInfo credentialInfo;
         try
         {
             if (connection.ConnectionType == ConnectionType.CredentialEntry)
@@ -421,7 +421,7 @@ public static partial class ActionManager
             }
             else
             {
-                credentialInfo = connection.ExtractCredentials(true, resolveMode: canView.ToCredentialResolveMode());
+                credentialInfo = ConnectionManager.ExtractCredentials(connection, true, canView.ToCredentialResolveMode());
             }
         }
         catch (UserCancelConnectionException)
@@ -564,11 +564,11 @@ public static partial class ActionManager
 
     private static void AddLoginWeb(IConnectionSource source)
     {
-        Connection connection = TemplateManager.CreateDefaultTypeTemplate(DataEntryConnectionType.LoginWebpage);
+        Connection connection = TemplateManager.CreateDefaultTypeTemplate(DataEntryConnectionType.LoginWebpage, null, false, string.Empty);
 
         PrepareAddConnection(source, connection);
 
-        AddConnection(connection);
+        AddConnection(connection, true);
     }
 
     private static void AfterAddRefresh(Connection connection, ConnectionEngine engine = null)
