@@ -178,7 +178,7 @@ public class SelectCyberArkHostViewController : BaseViewController, INSSearchFie
 			}
 
 			var host = ConnectionTypeManager.GetHost(Engine, SelectedNodes[0]?.Tag as Connection, false);
-			return VariableManager.FormatAddhoc(Engine, host, false, SelectedNodes[0]?.Tag as Connection);
+			return VariableManager.FormatAddhoc(host, false, SelectedNodes[0]?.Tag as Connection);
 		}
 	}
 
@@ -232,7 +232,7 @@ public class SelectCyberArkHostViewController : BaseViewController, INSSearchFie
 	public void LoadConnectionList(Connection[] connections)
 	{
 		this.connections = connections;
-		connectionModel.LoadConnectionList(connections, "");
+		connectionModel.LoadConnectionList(connections);
 	}
 
 	public override bool Release()
@@ -251,7 +251,7 @@ public class SelectCyberArkHostViewController : BaseViewController, INSSearchFie
 	{
 		base.Initialize();
 
-		connectionModel = new(Engine, ConnectionTreeMode.Normal);
+		connectionModel = new(ConnectionTreeMode.Normal);
 		connectionModel.UseOptionFilter = false;
 
 		// One shot per restart; the Filter setter starts it again on each change.
@@ -340,7 +340,7 @@ public class SelectCyberArkHostViewController : BaseViewController, INSSearchFie
 		// thread.
 		ThreadManager.Invoke(() => {
 			connectionModel.CustomFilterString = Filter;
-			connectionModel.LoadConnectionList(connections, "");
+			connectionModel.LoadConnectionList(connections);
 			ovEntries.ExpandAll();
 		});
 	}

@@ -217,11 +217,6 @@ namespace Daldevel.RemoteDesktopManager.Services
 			return default;
 		}
 
-		public ICyberArkHostResult ShowCyberArkSelectHost(Connection[] connections, string[] remoteMachines = null, bool accessRestrictedToRemoteMachines = false)
-		{
-			return default;
-		}
-
 		public IDaldevelSendResult ShowDaldevelSend(bool sendByEmailEnabled)
 		{
 			return default;

@@ -1,0 +1,57 @@
+using System.Reflection;
+using AppKit;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Managers;
+using Foundation;
+
+namespace Client.Tests;
+
+/// <summary>
+/// 021's macOS screens that the program opens through its UIService, in the started program: each test runs the step
+/// that opens the screen, acts as the user while its dialog is key and reads back what the screen handed on.
+/// </summary>
+public class ScreensTests : IClassFixture<StartedProgram>
+{
+    [Fact]
+    public void TheCyberArkHostPickerHandsOnTheTypedHost()
+    {
+        var selectHost = typeof(CyberArkDashboardManager).GetMethod("SelectHost", BindingFlags.Static | BindingFlags.NonPublic)!;
+        var (host, connection) = WhileTheDialogShows<SelectCyberArkHostViewController, (string, Daldevel.RemoteDesktopManager.Business.Connection)>(
+            (dialog, picker) =>
+            {
+                var combo = (NSComboBox)typeof(SelectCyberArkHostViewController).GetProperty("hostComboBox", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(picker)!;
+                combo.StringValue = "server7.example";
+                Press(dialog, "butDefaultOK_Click");
+            },
+            () => ((string, Daldevel.RemoteDesktopManager.Business.Connection))selectHost.Invoke(null, new object[] { null, new[] { "server7.example" }, false })!);
+
+        Assert.Equal(("server7.example", null), (host, connection));
+    }
+
+    /// <summary>Runs action; when a dialog holding a TScreen becomes key, user acts on it.</summary>
+    static TResult WhileTheDialogShows<TScreen, TResult>(Action<DialogWindowController, TScreen> user, Func<TResult> action)
+    {
+        var shown = false;
+        var observer = NSNotificationCenter.DefaultCenter.AddObserver(NSWindow.DidBecomeKeyNotification, notification =>
+        {
+            if ((notification.Object as NSWindow)?.WindowController is DialogWindowController { ContentController: TScreen screen } dialog)
+            {
+                shown = true;
+                user(dialog, screen);
+            }
+        });
+        try
+        {
+            var result = action();
+            Assert.True(shown);
+            return result;
+        }
+        finally
+        {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
+        }
+    }
+
+    static void Press(DialogWindowController dialog, string button) =>
+        typeof(DialogWindowController).GetMethod(button, BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+}
