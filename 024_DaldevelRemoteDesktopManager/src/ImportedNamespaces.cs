@@ -1630,6 +1630,10 @@ namespace Daldevel.RemoteDesktopManager.Business.ProtocolOptions
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.Business.Providers.Cloud
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.Business.Proxy
 {
 }

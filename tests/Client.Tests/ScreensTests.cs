@@ -28,6 +28,26 @@ public class ScreensTests : IClassFixture<StartedProgram>
         Assert.Equal(("server7.example", null), (host, connection));
     }
 
+    [Fact]
+    public void TheCyberArkDashboardEditorWritesIntoTheEntryAndStopsAtTheLicenceCheck()
+    {
+        var entry = new Daldevel.RemoteDesktopManager.Business.Connection { ConnectionType = ConnectionType.CyberArkDashboard };
+        var editor = StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(new Daldevel.RemoteDesktopManager.Business.CyberArkDashboardConnectionTypeDescriptor());
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            created.LoadConnectionInControls(entry);
+            _ = created.View;
+            return created;
+        });
+        Assert.IsType<CyberArkDashboardConnectionSettingsViewController>(editor);
+
+        StartedProgram.OnMain(() => editor.ConnectionModel.CyberArkDashboard.Host = "https://pvwa.example");
+
+        Assert.Equal("https://pvwa.example", entry.CyberArkDashboard.Host);
+        Assert.False(StartedProgram.OnMain(editor.OnBeforeOKClick));
+    }
+
     /// <summary>Runs action; when a dialog holding a TScreen becomes key, user acts on it.</summary>
     static TResult WhileTheDialogShows<TScreen, TResult>(Action<DialogWindowController, TScreen> user, Func<TResult> action)
     {

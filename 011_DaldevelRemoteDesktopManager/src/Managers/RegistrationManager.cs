@@ -180,6 +180,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return IsLicensed(ProductLicense.ProductTypes.None, reverify, engine);
         }
 
+        /// <summary>
+        /// The help button of a module's editor: tells why the module isn't available while it isn't licensed.
+        /// </summary>
+        public static void ModuleHelpAction(ConnectionEngine engine, Product product)
+        {
+            if (!IsLicensed(engine, product))
+            {
+                UIManager.ShowWarningMessage(GetNotLicensedWarningMessage(product));
+            }
+        }
+
         public static bool IsLimitedMode()
         {
             return !IsReady();

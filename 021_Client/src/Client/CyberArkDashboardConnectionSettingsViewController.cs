@@ -67,8 +67,8 @@ namespace Client
 			: base(coder)
 		{ }
 		
-		public CyberArkDashboardConnectionSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor)
-			: base(engine, descriptor, "CyberArkDashboardConnectionSettingsView", NSBundle.MainBundle)
+		public CyberArkDashboardConnectionSettingsViewController(IConnectionTypeDescriptor descriptor)
+			: base(DRDM.Managers.EngineCurrencyManager.CurrentUIEngine, descriptor, "CyberArkDashboardConnectionSettingsView", NSBundle.MainBundle)
 		{ }
 		
 		public CyberArkDashboardConnectionSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor, string nibName, NSBundle bundle)
@@ -373,7 +373,7 @@ namespace Client
 		{
 			// Signs in with the current, possibly unsaved, host and credentials so the vault list
 			// reflects what is typed now.
-			var pvwa = CyberArkManager.LoginPvwa(Engine, ConnectionModel.CyberArkDashboard.Host, ConnectionModel.CyberArkDashboard.VirtualDirectory, ConnectionModel.Connection.CyberArkDashboard.Version, ConnectionModel.Connection.CyberArkDashboard.AuthenticationMode, ConnectionModel.Connection.CyberArkDashboard.Username, ConnectionModel.Connection.CyberArkDashboard.Password);
+			var pvwa = CyberArkManager.Login(ConnectionModel.CyberArkDashboard.Host, ConnectionModel.CyberArkDashboard.VirtualDirectory, ConnectionModel.Connection.CyberArkDashboard.Version, ConnectionModel.Connection.CyberArkDashboard.AuthenticationMode, ConnectionModel.Connection.CyberArkDashboard.Username, ConnectionModel.Connection.CyberArkDashboard.Password);
 			var safeController = new SelectCyberArkSafeViewController(Engine, pvwa);
 
 			try
@@ -402,7 +402,7 @@ namespace Client
 			}
 			else
 			{
-				DRDMBUSINESS.Connection conn = DRDMKERNEL.UIService.ShowSelectEntry(Engine, list, false, null);
+				DRDMBUSINESS.Connection conn = DRDMKERNEL.UIService.ShowSelectEntry(list, false, null);
 
 				if (conn != null)
 				{
@@ -513,7 +513,7 @@ namespace Client
 		{
 			// The sheet edits the existing override in place, so control states are refreshed
 			// after it closes whatever its result.
-			var frm = new RDPOverrideViewController(Engine, ConnectionModel.Connection.CyberArkDashboard.RDPOverride, ConnectionOverrideMode.Password);
+			var frm = new ConnectionOverrideViewController(ConnectionModel.Connection.CyberArkDashboard.RDPOverride, ConnectionModel.Connection, ConnectionOverrideMode.Password, false);
 
 			try
 			{

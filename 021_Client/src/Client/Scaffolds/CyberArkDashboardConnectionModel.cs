@@ -754,6 +754,8 @@ namespace Client.Scaffolds
         [Export("cyberArkAuthenticationMode")]
         public EnumValueModel CyberArkAuthenticationModeValue
         {
+            get => AvailableCyberArkAuthenticationModes.ToManagedArray<EnumValueModel>().FirstOrDefault(MatchesAuthenticationModeValue);
+
             set
             {
                 WillChangeValue("cyberArkAuthenticationMode");
