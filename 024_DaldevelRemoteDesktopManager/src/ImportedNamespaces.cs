@@ -1634,6 +1634,10 @@ namespace Daldevel.RemoteDesktopManager.Business.ProtocolOptions
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.Business.Providers.Cloud
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.Business.Proxy
 {
 }
