@@ -3,7 +3,6 @@ namespace Daldevel.RemoteDesktopManager
     public enum VaultMode
     {
         None,
-        Context,
         Credentials,
         DataSource,
         Embedded,
@@ -27,8 +26,9 @@ namespace Daldevel.RemoteDesktopManager
         Vault,
         /// <summary>A data source that is no vault of another: the default value, which the data sources
         /// test under this name, the connection manager's load under Independent, the engine under
-        /// Default and Standard, and other code under None.</summary>
+        /// Default and Standard, the offline manager under Context (the opened vault), and other code under None.</summary>
         Normal = None,
+        Context = None,
         Independent = None,
         Default = None,
         Standard = None,

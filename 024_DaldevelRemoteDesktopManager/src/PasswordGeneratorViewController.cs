@@ -748,6 +748,7 @@ namespace Daldevel.RemoteDesktopManager
                     configuration.IncludeUpperCase = Model.Complexity.MinimumUpperCaseCount > 0;
                     configuration.IncludeDigits = Model.Complexity.MinimumNumericCount > 0; 
                     configuration.IncludeSpecialChar = Model.Complexity.MinimumSymbolCount > 0;
+                    configuration.Complexity = Model.Complexity.PasswordComplexity;
 
    
                     break;

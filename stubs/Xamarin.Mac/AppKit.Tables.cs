@@ -87,17 +87,29 @@ namespace AppKit
 		public new virtual INSOutlineViewDataSource DataSource { get; set; }
 		public virtual NSTableColumn OutlineTableColumn { get; set; }
 		public virtual bool FloatsGroupRows { get; set; }
+		// Bound to a tree controller ("content" to its arrangedObjects, as a nib binds it), the rows are its nodes and
+		// the selection is its selectionIndexPaths; else the rows come from the data source.
+		NSTreeController content;
+		public override void Bind(NSString binding, NSObject observable, string keyPath, NSDictionary options)
+		{
+			if ((string)binding == "content" && observable is NSTreeController controller) content = controller;
+		}
+		List<NSObject> Children(NSObject item)
+		{
+			if (content != null) return ((item as NSTreeNode) ?? content.ArrangedObjects).Children.Cast<NSObject>().ToList();
+			var ds = DataSource as NSOutlineViewDataSource;
+			var children = new List<NSObject>();
+			nint n = ds?.GetChildrenCount(this, item) ?? 0;
+			for (nint i = 0; i < n; i++) children.Add(ds.GetChild(this, i, item));
+			return children;
+		}
 		List<NSObject> Rows()
 		{
 			var rows = new List<NSObject>();
-			var ds = DataSource as NSOutlineViewDataSource;
 			void Walk(NSObject item)
 			{
-				if (ds == null) return;
-				nint n = ds.GetChildrenCount(this, item);
-				for (nint i = 0; i < n; i++)
+				foreach (var child in Children(item))
 				{
-					var child = ds.GetChild(this, i, item);
 					rows.Add(child);
 					if (child != null && expanded.Contains(child)) Walk(child);
 				}
@@ -105,20 +117,23 @@ namespace AppKit
 			Walk(null);
 			return rows;
 		}
+		public override void SelectRows(NSIndexSet indexes, bool byExtendingSelection)
+		{
+			base.SelectRows(indexes, byExtendingSelection);
+			if (content != null) content.SelectionIndexPaths = SelectedRows.Select(i => (ItemAtRow((nint)i) as NSTreeNode)?.IndexPath).Where(p => p != null).ToArray();
+		}
 		public override nint RowCount => Rows().Count;
 		public virtual NSObject ItemAtRow(nint row) { var rows = Rows(); return row >= 0 && row < rows.Count ? rows[(int)row] : null; }
 		public virtual nint RowForItem(NSObject item) => Rows().IndexOf(item);
 		public virtual NSObject GetParent(NSObject item) => (item as NSTreeNode)?.ParentNode;
-		public virtual bool IsExpandable(NSObject item) => (DataSource as NSOutlineViewDataSource)?.ItemExpandable(this, item) ?? false;
+		public virtual bool IsExpandable(NSObject item) => content != null ? item is NSTreeNode { IsLeaf: false } : (DataSource as NSOutlineViewDataSource)?.ItemExpandable(this, item) ?? false;
 		public virtual bool IsItemExpanded(NSObject item) => item != null && expanded.Contains(item);
 		public virtual void ExpandItem(NSObject item) => ExpandItem(item, false);
 		public virtual void ExpandItem(NSObject item, bool expandChildren)
 		{
-			var ds = DataSource as NSOutlineViewDataSource;
 			if (item != null) expanded.Add(item);
-			if (!expandChildren || ds == null) return;
-			nint n = ds.GetChildrenCount(this, item);
-			for (nint i = 0; i < n; i++) { var c = ds.GetChild(this, i, item); if (c != null && ds.ItemExpandable(this, c)) ExpandItem(c, true); }
+			if (!expandChildren) return;
+			foreach (var c in Children(item)) if (c != null && IsExpandable(c)) ExpandItem(c, true);
 		}
 		public virtual void CollapseItem(NSObject item) => CollapseItem(item, false);
 		public virtual void CollapseItem(NSObject item, bool collapseChildren) { if (item == null) expanded.Clear(); else expanded.Remove(item); }

@@ -777,6 +777,7 @@ namespace AppKit
 			get { var a = new NSMutableArray(); foreach (var c in children) a.Add(c); return a; }
 		}
 		public virtual void AddChild(NSTreeNode node) { children.Add(node); node.ParentNode = this; }
+		internal void ClearChildren() => children.Clear();
 		public virtual bool IsLeaf => children.Count == 0;
 		public virtual NSIndexPath IndexPath
 		{
@@ -868,6 +869,26 @@ namespace AppKit
 		public NSTreeController(NSCoder coder) : base(coder) { }
 		protected NSTreeController(NSObjectFlag t) : base(t) { }
 		NSMutableArray Roots => Content as NSMutableArray ?? (NSMutableArray)(Content = Content is NSArray a ? new NSMutableArray(a.ToArray()) : new NSMutableArray());
+		// The content bound ("contentArray" or "content", as a nib binds it) is read again at each use, as AppKit's
+		// controller follows its observable; each model object keeps its one node.
+		(NSObject observable, string keyPath) contentBinding;
+		readonly System.Runtime.CompilerServices.ConditionalWeakTable<NSObject, NSTreeNode> nodes = new();
+		public override void Bind(NSString binding, NSObject observable, string keyPath, NSDictionary options)
+		{
+			if ((string)binding == "contentArray" || (string)binding == "content") contentBinding = (observable, keyPath);
+		}
+		public override NSObject Content { get => contentBinding.observable != null ? contentBinding.observable.ValueForKeyPath(new NSString(contentBinding.keyPath)) : base.Content; set => base.Content = value; }
+		public virtual string ChildrenKeyPath { get; set; }
+		public virtual string LeafKeyPath { get; set; }
+		public virtual string CountKeyPath { get; set; }
+		NSTreeNode Arranged(NSObject o)
+		{
+			var node = nodes.GetValue(o, x => new NSTreeNode(x));
+			node.ClearChildren();
+			if (ChildrenKeyPath != null && o.ValueForKeyPath(new NSString(ChildrenKeyPath)) is NSArray children)
+				foreach (var child in children) node.AddChild(Arranged(child));
+			return node;
+		}
 		public virtual NSObject[] SortDescriptors { get; set; } = Array.Empty<NSObject>();
 		public virtual bool AvoidsEmptySelection { get; set; }
 		public virtual bool SelectsInsertedObjects { get; set; } = true;
@@ -875,7 +896,7 @@ namespace AppKit
 		public virtual NSIndexPath SelectionIndexPath { get => SelectionIndexPaths.FirstOrDefault(); set => SelectionIndexPaths = value == null ? Array.Empty<NSIndexPath>() : new[] { value }; }
 		public virtual NSTreeNode ArrangedObjects
 		{
-			get { var root = new NSTreeNode(); foreach (var o in Roots) root.AddChild(new NSTreeNode(o)); return root; }
+			get { var root = new NSTreeNode(); foreach (var o in Roots) root.AddChild(Arranged(o)); return root; }
 		}
 		public virtual NSTreeNode[] SelectedNodes => SelectionIndexPaths.Select(p => ArrangedObjects.DescendantNode(p)).Where(n => n != null).ToArray();
 		public override NSObject[] SelectedObjects { get => SelectedNodes.Select(n => n.RepresentedObject).ToArray(); set { } }

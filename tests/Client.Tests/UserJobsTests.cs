@@ -46,6 +46,24 @@ public class UserJobsTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
+    public void TheNavigationTreeShowsWhatItsLoadGives()
+    {
+        var rows = StartedProgram.OnMain(() =>
+        {
+            // The Refresh menu item's action, then the all-entries view's load (LoadAllConnectionView); the tree's
+            // first row is then selected in its outline view.
+            ActionManager.RefreshConnections(false, false, true, false);
+            MainWindow.LoadAllConnectionView(false);
+            var tree = (ConnectionTreeViewController)MainWindow.CurrentAllConnectionTree;
+            tree.SelectOutlineViewRow(0, false);
+            return tree.SelectedNodes.Select(n => n.Name).ToArray();
+        });
+
+        // No serial is registered: the licence check, which stays in force, leaves its one row in place of the entries.
+        Assert.Equal(new[] { "lblNoEnterpriseLicenseFound" }, rows);
+    }
+
+    [Fact]
     public void DeletingAnEntryRemovesItForGood()
     {
         var saved = Saved("Server to delete");
@@ -75,18 +93,23 @@ public class UserJobsTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
-    public void ThePasswordGeneratorWindowOpensWithItsTemplates()
+    public void ThePasswordGeneratorWindowGeneratesPasswordsOfTheChosenLength()
     {
-        var templates = StartedProgram.OnMain(() =>
+        var password = StartedProgram.OnMain(() =>
         {
-            // As ActionManager.ShowPasswordGenerator opens it (the Password Generator menu item).
+            // As ActionManager.ShowPasswordGenerator opens it (the Password Generator menu item), on its Default template.
             using var generator = new PasswordGeneratorViewController(false, null, PasswordTemplateManager.CanEditShared);
             generator.RunSheetForController();
-            return generator.AvailablePasswordTemplates;
+            // What the Default mode's fields hold, then the Generate button.
+            generator.Model.Complexity.MinimumLengthCount = 16;
+            generator.Model.Complexity.MinimumNumericCount = 2;
+            generator.PerformSelector(new ObjCRuntime.Selector("butGenerate_Click:"), null, 0);
+            // The first of the generated passwords the window lists.
+            return generator.PasswordListModel.ContentArray.Cast<Client.BindingNode>().FirstOrDefault()?.Text;
         });
 
-        // The Default template, which the generator's own settings fill, comes first.
-        Assert.NotEmpty(templates);
+        Assert.Equal(16, password?.Length);
+        Assert.True(password.Count(char.IsDigit) >= 2);
     }
 
     [Fact]

@@ -12,6 +12,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
     [Serializable]
     public class PasswordGeneratorSettings : PasswordConfiguration
     {
+        /// <summary>The Default mode follows the built-in generator's own complexity, which the generator's fields edit.</summary>
+        public PasswordGeneratorSettings()
+        {
+            Complexity = new PasswordComplexity { ID = DefaultPasswordGenerator.PasswordComplexityName };
+        }
+
         /// <summary>The recent patterns, oldest first; at most SELROVIAPasswordPatternMaxItem of them are kept.</summary>
         public List<string> SELROVIAPatterns { get; set; } = new List<string>();
 

@@ -606,6 +606,14 @@ namespace Daldevel.RemoteDesktopManager
             ovConnections.Delegate = new ConnectionTreeViewModelDelegate(Kernel.ImageService.SmallImageList, _customNullImages, Mode);
             ovConnections.DoubleClick += OvConnectionsOnDoubleClick;
 
+            // The tree's content, as the nib binds it: the controller holds the model's nodes ("treeNodes", each
+            // with its "children" and "isLeaf"), and the outline view shows the controller's nodes and selection.
+            tcConnections.ChildrenKeyPath = "children";
+            tcConnections.LeafKeyPath = "isLeaf";
+            tcConnections.Bind("contentArray", this, "arrangedObjects.treeNodes", ObjectHelper.NSDictionaryEmpty);
+            ovConnections.Bind("content", tcConnections, "arrangedObjects", ObjectHelper.NSDictionaryEmpty);
+            ovConnections.Bind("selectionIndexPaths", tcConnections, "selectionIndexPaths", ObjectHelper.NSDictionaryEmpty);
+
 			ovConnections.DataSource = new NSOutlineViewDataSource(this);
 
 			ovConnections.RegisterForDraggedTypes(new [] { DragUTI });
