@@ -417,7 +417,9 @@ namespace AppKit
 		public virtual bool WorksWhenModal { get; set; }
 	}
 
-	/// <summary>No file dialog can be shown here: RunModal answers Cancel and sheets call back with Cancel.</summary>
+	/// <summary>No file dialog is drawn here: the panel comes on screen as the key window (NSWindowDidBecomeKeyNotification),
+	/// where the user may choose its Url; it then closes, answering OK once a file is chosen, else Cancel (sheets call back
+	/// with that answer).</summary>
 	public class NSSavePanel : NSPanel
 	{
 		public NSSavePanel() { }
@@ -437,10 +439,16 @@ namespace AppKit
 		public virtual string Directory { get => DirectoryUrl?.Path; set => DirectoryUrl = value == null ? null : NSUrl.FromFilename(value); }
 		public virtual NSView AccessoryView { get; set; }
 		public new virtual INSOpenSavePanelDelegate Delegate { get; set; }
-		public virtual nint RunModal() => (nint)NSModalResponse.Cancel;
+		public virtual nint RunModal()
+		{
+			Url = null;
+			MakeKeyAndOrderFront(this);
+			OrderOut(this);
+			return (nint)(Url != null ? NSModalResponse.OK : NSModalResponse.Cancel);
+		}
 		public virtual nint RunModal(string directory, string fileName) => RunModal();
-		public virtual void BeginSheet(NSWindow window, Action<nint> onComplete) => onComplete?.Invoke((nint)NSModalResponse.Cancel);
-		public virtual void Begin(Action<nint> onComplete) => onComplete?.Invoke((nint)NSModalResponse.Cancel);
+		public virtual void BeginSheet(NSWindow window, Action<nint> onComplete) => onComplete?.Invoke(RunModal());
+		public virtual void Begin(Action<nint> onComplete) => onComplete?.Invoke(RunModal());
 	}
 
 	public class NSOpenPanel : NSSavePanel
@@ -451,6 +459,7 @@ namespace AppKit
 		public NSOpenPanel(NSCoder coder) : base(coder) { }
 		protected NSOpenPanel(NSObjectFlag t) : base(t) { }
 		public virtual NSUrl[] Urls { get; set; } = Array.Empty<NSUrl>();
+		public override NSUrl Url { get => Urls.FirstOrDefault(); set => Urls = value == null ? Array.Empty<NSUrl>() : new[] { value }; }
 		public virtual string[] Filenames => Urls.Select(u => u.Path).ToArray();
 		public virtual bool CanChooseFiles { get; set; } = true;
 		public virtual bool CanChooseDirectories { get; set; }

@@ -113,6 +113,42 @@ public class UserJobsTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
+    public void TheSelectionExportedToAnRdmFileImportsBack()
+    {
+        var saved = Saved("Exported server");
+        var file = Path.Combine(Directory.CreateTempSubdirectory("export").FullName, "servers.rdm");
+        // The user, in each window as it becomes key: the export options and the import's file list (to which the
+        // file is added) are confirmed, and the save panel gets the file.
+        var observer = NSNotificationCenter.DefaultCenter.AddObserver(AppKit.NSWindow.DidBecomeKeyNotification, notification =>
+        {
+            if (notification.Object is AppKit.NSSavePanel panel)
+            {
+                panel.Url = NSUrl.FromFilename(file);
+            }
+            else if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController dialog)
+            {
+                (dialog.ContentController as SelectImportFileController)?.FileUrls.Add(NSUrl.FromFilename(file));
+                typeof(DialogWindowController).GetMethod("butDefaultOK_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+            }
+        });
+        try
+        {
+            // The Export (.rdm) menu item's action on the selection; the entry is then deleted, and the Import menu
+            // item's action brings it back from the file.
+            StartedProgram.OnMain(() => ActionManager.ExportCurrentConnections(new VirtualConnectionSource(saved), false));
+            StartedProgram.OnMain(() => ActionManager.DeleteConnections(new VirtualConnectionSource(saved)));
+            Assert.DoesNotContain(Reloaded(), c => c.ID == saved.ID);
+            StartedProgram.OnMain(() => GlobalManager.MainMenuManager.ImportExportMenuManager.PerformSelector(new ObjCRuntime.Selector("MnuImportConnection_Click:"), null, 0));
+        }
+        finally
+        {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
+        }
+
+        Assert.Equal("Exported server", Assert.Single(Reloaded(), c => c.ID == saved.ID).Name);
+    }
+
+    [Fact]
     public void TheCsvExportOfTheSelectionWritesAnSshEntrysHost()
     {
         var file = Path.GetTempFileName();
