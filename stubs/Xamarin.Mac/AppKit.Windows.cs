@@ -417,7 +417,9 @@ namespace AppKit
 		public virtual bool WorksWhenModal { get; set; }
 	}
 
-	/// <summary>No file dialog can be shown here: RunModal answers Cancel and sheets call back with Cancel.</summary>
+	/// <summary>No file dialog is drawn here: the panel comes on screen as the key window (NSWindowDidBecomeKeyNotification),
+	/// where the user may choose its Url; it then closes, answering OK once a file is chosen, else Cancel (sheets call back
+	/// with that answer).</summary>
 	public class NSSavePanel : NSPanel
 	{
 		public NSSavePanel() { }
@@ -437,10 +439,16 @@ namespace AppKit
 		public virtual string Directory { get => DirectoryUrl?.Path; set => DirectoryUrl = value == null ? null : NSUrl.FromFilename(value); }
 		public virtual NSView AccessoryView { get; set; }
 		public new virtual INSOpenSavePanelDelegate Delegate { get; set; }
-		public virtual nint RunModal() => (nint)NSModalResponse.Cancel;
+		public virtual nint RunModal()
+		{
+			Url = null;
+			MakeKeyAndOrderFront(this);
+			OrderOut(this);
+			return (nint)(Url != null ? NSModalResponse.OK : NSModalResponse.Cancel);
+		}
 		public virtual nint RunModal(string directory, string fileName) => RunModal();
-		public virtual void BeginSheet(NSWindow window, Action<nint> onComplete) => onComplete?.Invoke((nint)NSModalResponse.Cancel);
-		public virtual void Begin(Action<nint> onComplete) => onComplete?.Invoke((nint)NSModalResponse.Cancel);
+		public virtual void BeginSheet(NSWindow window, Action<nint> onComplete) => onComplete?.Invoke(RunModal());
+		public virtual void Begin(Action<nint> onComplete) => onComplete?.Invoke(RunModal());
 	}
 
 	public class NSOpenPanel : NSSavePanel
@@ -451,6 +459,7 @@ namespace AppKit
 		public NSOpenPanel(NSCoder coder) : base(coder) { }
 		protected NSOpenPanel(NSObjectFlag t) : base(t) { }
 		public virtual NSUrl[] Urls { get; set; } = Array.Empty<NSUrl>();
+		public override NSUrl Url { get => Urls.FirstOrDefault(); set => Urls = value == null ? Array.Empty<NSUrl>() : new[] { value }; }
 		public virtual string[] Filenames => Urls.Select(u => u.Path).ToArray();
 		public virtual bool CanChooseFiles { get; set; } = true;
 		public virtual bool CanChooseDirectories { get; set; }
@@ -777,6 +786,7 @@ namespace AppKit
 			get { var a = new NSMutableArray(); foreach (var c in children) a.Add(c); return a; }
 		}
 		public virtual void AddChild(NSTreeNode node) { children.Add(node); node.ParentNode = this; }
+		internal void ClearChildren() => children.Clear();
 		public virtual bool IsLeaf => children.Count == 0;
 		public virtual NSIndexPath IndexPath
 		{
@@ -868,6 +878,26 @@ namespace AppKit
 		public NSTreeController(NSCoder coder) : base(coder) { }
 		protected NSTreeController(NSObjectFlag t) : base(t) { }
 		NSMutableArray Roots => Content as NSMutableArray ?? (NSMutableArray)(Content = Content is NSArray a ? new NSMutableArray(a.ToArray()) : new NSMutableArray());
+		// The content bound ("contentArray" or "content", as a nib binds it) is read again at each use, as AppKit's
+		// controller follows its observable; each model object keeps its one node.
+		(NSObject observable, string keyPath) contentBinding;
+		readonly System.Runtime.CompilerServices.ConditionalWeakTable<NSObject, NSTreeNode> nodes = new();
+		public override void Bind(NSString binding, NSObject observable, string keyPath, NSDictionary options)
+		{
+			if ((string)binding == "contentArray" || (string)binding == "content") contentBinding = (observable, keyPath);
+		}
+		public override NSObject Content { get => contentBinding.observable != null ? contentBinding.observable.ValueForKeyPath(new NSString(contentBinding.keyPath)) : base.Content; set => base.Content = value; }
+		public virtual string ChildrenKeyPath { get; set; }
+		public virtual string LeafKeyPath { get; set; }
+		public virtual string CountKeyPath { get; set; }
+		NSTreeNode Arranged(NSObject o)
+		{
+			var node = nodes.GetValue(o, x => new NSTreeNode(x));
+			node.ClearChildren();
+			if (ChildrenKeyPath != null && o.ValueForKeyPath(new NSString(ChildrenKeyPath)) is NSArray children)
+				foreach (var child in children) node.AddChild(Arranged(child));
+			return node;
+		}
 		public virtual NSObject[] SortDescriptors { get; set; } = Array.Empty<NSObject>();
 		public virtual bool AvoidsEmptySelection { get; set; }
 		public virtual bool SelectsInsertedObjects { get; set; } = true;
@@ -875,7 +905,7 @@ namespace AppKit
 		public virtual NSIndexPath SelectionIndexPath { get => SelectionIndexPaths.FirstOrDefault(); set => SelectionIndexPaths = value == null ? Array.Empty<NSIndexPath>() : new[] { value }; }
 		public virtual NSTreeNode ArrangedObjects
 		{
-			get { var root = new NSTreeNode(); foreach (var o in Roots) root.AddChild(new NSTreeNode(o)); return root; }
+			get { var root = new NSTreeNode(); foreach (var o in Roots) root.AddChild(Arranged(o)); return root; }
 		}
 		public virtual NSTreeNode[] SelectedNodes => SelectionIndexPaths.Select(p => ArrangedObjects.DescendantNode(p)).Where(n => n != null).ToArray();
 		public override NSObject[] SelectedObjects { get => SelectedNodes.Select(n => n.RepresentedObject).ToArray(); set { } }

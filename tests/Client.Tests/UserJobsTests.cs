@@ -46,6 +46,24 @@ public class UserJobsTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
+    public void TheNavigationTreeShowsWhatItsLoadGives()
+    {
+        var rows = StartedProgram.OnMain(() =>
+        {
+            // The Refresh menu item's action, then the all-entries view's load (LoadAllConnectionView); the tree's
+            // first row is then selected in its outline view.
+            ActionManager.RefreshConnections(false, false, true, false);
+            MainWindow.LoadAllConnectionView(false);
+            var tree = (ConnectionTreeViewController)MainWindow.CurrentAllConnectionTree;
+            tree.SelectOutlineViewRow(0, false);
+            return tree.SelectedNodes.Select(n => n.Name).ToArray();
+        });
+
+        // No serial is registered: the licence check, which stays in force, leaves its one row in place of the entries.
+        Assert.Equal(new[] { "lblNoEnterpriseLicenseFound" }, rows);
+    }
+
+    [Fact]
     public void DeletingAnEntryRemovesItForGood()
     {
         var saved = Saved("Server to delete");
@@ -75,18 +93,59 @@ public class UserJobsTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
-    public void ThePasswordGeneratorWindowOpensWithItsTemplates()
+    public void ThePasswordGeneratorWindowGeneratesPasswordsOfTheChosenLength()
     {
-        var templates = StartedProgram.OnMain(() =>
+        var password = StartedProgram.OnMain(() =>
         {
-            // As ActionManager.ShowPasswordGenerator opens it (the Password Generator menu item).
+            // As ActionManager.ShowPasswordGenerator opens it (the Password Generator menu item), on its Default template.
             using var generator = new PasswordGeneratorViewController(false, null, PasswordTemplateManager.CanEditShared);
             generator.RunSheetForController();
-            return generator.AvailablePasswordTemplates;
+            // What the Default mode's fields hold, then the Generate button.
+            generator.Model.Complexity.MinimumLengthCount = 16;
+            generator.Model.Complexity.MinimumNumericCount = 2;
+            generator.PerformSelector(new ObjCRuntime.Selector("butGenerate_Click:"), null, 0);
+            // The first of the generated passwords the window lists.
+            return generator.PasswordListModel.ContentArray.Cast<Client.BindingNode>().FirstOrDefault()?.Text;
         });
 
-        // The Default template, which the generator's own settings fill, comes first.
-        Assert.NotEmpty(templates);
+        Assert.Equal(16, password?.Length);
+        Assert.True(password.Count(char.IsDigit) >= 2);
+    }
+
+    [Fact]
+    public void TheSelectionExportedToAnRdmFileImportsBack()
+    {
+        var saved = Saved("Exported server");
+        var file = Path.Combine(Directory.CreateTempSubdirectory("export").FullName, "servers.rdm");
+        // The user, in each window as it becomes key: the export options and the import's file list (to which the
+        // file is added) are confirmed, and the save panel gets the file.
+        var observer = NSNotificationCenter.DefaultCenter.AddObserver(AppKit.NSWindow.DidBecomeKeyNotification, notification =>
+        {
+            if (notification.Object is AppKit.NSSavePanel panel)
+            {
+                panel.Url = NSUrl.FromFilename(file);
+            }
+            else if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController dialog)
+            {
+                (dialog.ContentController as SelectImportFileController)?.FileUrls.Add(NSUrl.FromFilename(file));
+                typeof(DialogWindowController).GetMethod("butDefaultOK_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+            }
+        });
+        try
+        {
+            // The Export (.rdm) menu item's action on the selection; the entry is then deleted, and the Import menu
+            // item's action brings it back from the file.
+            StartedProgram.OnMain(() => ActionManager.ExportCurrentConnections(new VirtualConnectionSource(saved), false));
+            StartedProgram.OnMain(() => ActionManager.DeleteConnections(new VirtualConnectionSource(saved)));
+            Assert.DoesNotContain(Reloaded(), c => c.ID == saved.ID);
+            StartedProgram.OnMain(() => GlobalManager.MainMenuManager.ImportExportMenuManager.PerformSelector(new ObjCRuntime.Selector("MnuImportConnection_Click:"), null, 0));
+        }
+        finally
+        {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
+        }
+
+        Assert.Equal("Exported server", Assert.Single(Reloaded(), c => c.ID == saved.ID).Name);
     }
 
     [Fact]
