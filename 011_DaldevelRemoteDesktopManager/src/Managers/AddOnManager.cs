@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// What is known of the add-on with that id: its name, and whether it ships with the program. Only the
-        /// optional session add-ons (BaseSessionAddOnOptional, not built here) can be marked so, so none is.
+        /// optional add-ons (IAddOnOptionalInfo.IsIntegratedAddOn) can be marked so, and no add-on is loaded here, so none is.
         /// </summary>
         public static global::RemoteDesktopManager.AddOn.AddOnInfo GetAddOnInfo(System.Guid addOnID)
         {

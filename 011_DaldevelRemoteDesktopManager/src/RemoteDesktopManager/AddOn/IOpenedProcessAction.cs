@@ -1,0 +1,9 @@
+namespace RemoteDesktopManager.AddOn
+{
+    /// <summary>
+    /// An action a session add-on offers on the process it opened.
+    /// </summary>
+    public interface IOpenedProcessAction
+    {
+    }
+}
