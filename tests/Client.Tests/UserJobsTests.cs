@@ -149,6 +149,48 @@ public class UserJobsTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
+    public void AnXmlDataSourceIsSwitchedToAndBackThroughTheDataSourceManager()
+    {
+        var local = StartedProgram.OnMain(() => ConnectionManager.DataSource);
+        var xml = new Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource { ID = Guid.NewGuid(), Name = "XML", FileName = Path.Combine(Directory.CreateTempSubdirectory("xml").FullName, "Connections.xml") };
+        // A new XML data source in the list, as the dialog's Add button leaves it (that dialog's category list is a tree
+        // controller only its nib holds, which the stand-in doesn't make).
+        StartedProgram.OnMain(() => Kernel.OptionService.OptionSensitive.AddOrUpdateDataSource(xml));
+        var target = xml.ID;
+        // The user, in the data sources dialog as it becomes key: selects the target's row and confirms (any prompt
+        // that follows is confirmed too).
+        var observer = NSNotificationCenter.DefaultCenter.AddObserver(AppKit.NSWindow.DidBecomeKeyNotification, notification =>
+        {
+            if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController dialog)
+            {
+                if (dialog.ContentController is DataSourceOptionsViewController options)
+                {
+                    Outlet<AppKit.NSOutlineView>(options, "ovDataSources").SelectRow(Array.FindIndex(options.DataSources, d => d.DataSource.ID == target), false);
+                }
+
+                typeof(DialogWindowController).GetMethod("butDefaultOK_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+            }
+        });
+        try
+        {
+            // The data source manager's action (the Manage button beside the data sources), to the XML one and back.
+            StartedProgram.OnMain(ActionManager.EditDataSource);
+            Assert.Equal((target, xml.FileName), StartedProgram.OnMain(() => (ConnectionManager.DataSource.ID, (ConnectionManager.DataSource as Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource)?.FileName)));
+            target = local.ID;
+            StartedProgram.OnMain(ActionManager.EditDataSource);
+        }
+        finally
+        {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
+        }
+
+        Assert.Equal(local.ID, StartedProgram.OnMain(() => ConnectionManager.DataSource).ID);
+    }
+
+    static T Outlet<T>(NSObject owner, string name) =>
+        (T)owner.GetType().GetProperty(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(owner);
+
+    [Fact]
     public void TheCsvExportOfTheSelectionWritesAnSshEntrysHost()
     {
         var file = Path.GetTempFileName();

@@ -157,6 +157,13 @@ namespace Daldevel.RemoteDesktopManager
             popLogLevel.Bind(new NSString("content"), OptionModel, "LogLevelModel", ObjectHelper.NSDictionaryEmpty);
             popLogLevel.Bind(new NSString("selectedValue"), OptionModel, "LogLevel", ObjectHelper.NSDictionaryEmpty);
 
+            // The list of data sources, as the nib binds it: the controller holds the model's nodes (each with its
+            // "children" and "isLeaf"), and the outline view shows the controller's nodes and selection.
+            tcDataSources.ChildrenKeyPath = "children";
+            tcDataSources.LeafKeyPath = "isLeaf";
+            tcDataSources.Bind("contentArray", this, DataSourcesModelKey + ".content", ObjectHelper.NSDictionaryEmpty);
+            ovDataSources.Bind("content", tcDataSources, "arrangedObjects", ObjectHelper.NSDictionaryEmpty);
+            ovDataSources.Bind("selectionIndexPaths", tcDataSources, "selectionIndexPaths", ObjectHelper.NSDictionaryEmpty);
             ovDataSources.AllowsEmptySelection = false;
             ovDataSources.Delegate = new OutlineDelegate();
 
