@@ -44,32 +44,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
 	public static partial class ActionManager
 	{
-		public static void ShowPasswordAnalyzer(ConnectionEngine engine)
-		{
-			EngineCurrencyManager.AssertNotNull(ref engine, true);
-
-			AnalyticsManager.AddOpenedReportEvent(ReportType.PasswordAnalyzer);
-
-			var viewModel = new CynoNor.PasswordAnalyzerViewModel(engine);
-			var resultControl =
-				new EmbeddedAvaloniaView<CynoNor.PasswordAnalyzerViewModel>(engine, null, viewModel);
-
-			// The repository name is added to the title only when it is non-empty.
-			if (string.IsNullOrEmpty(engine.Repository.Name))
-			{
-				resultControl.SetTitle(UIResources.mnuPasswordAnalyzer);
-			}
-			else
-			{
-				resultControl.SetTitle(string.Format(UIResources.mnuPasswordAnalyzer + " - {0}", engine.Repository.Name));
-			}
-
-			// The view model takes the title after SetTitle so both show the same text.
-			viewModel.Title = resultControl.Title;
-			EmbeddedViewManager.Open(engine, null, resultControl, false, OpenConnectionMode.Switch,
-			                         false, ImageResources.GetSvgSmallImage(SvgNames.PasswordAnalyser, ImagePaletteType.Default), true);
-		}
-
 		public static void ShowQuickConnect()
 		{
 			using (var frmQuickConnect = new Windows.QuickConnectWindow())

@@ -217,17 +217,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 && (engine.Security.CanEdit(currentConnection).Result || engine.Security.CanViewPassword(currentConnection, false, false));
         }
 
-        public static bool CanEdit(ConnectionEngine engine, Connection connection)
-        {
-            if (connection is null || connection.IsExternalRepository)
-            {
-                return false;
-            }
-
-            // Editing also needs the data source to be online or writable offline.
-            return engine.Security.EnableEdit(connection) && OfflineManager.IsOnlineOrWritableOffline;
-        }
-
         public static bool CanUseCustomSensitiveFields(ConnectionEngine engine, Connection currentConnection)
         {
             return engine.Role.CanExecute(currentConnection);

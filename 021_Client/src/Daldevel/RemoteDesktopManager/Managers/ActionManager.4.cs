@@ -126,60 +126,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return !string.IsNullOrEmpty(hostNames);
         }
 
-        public static void CopyCredentialsOTP(ConnectionEngine engine, Connection connection)
-        {
-            EngineCurrencyManager.AssertNotNull(ref engine, true);
-            connection = DoRefreshBeforeCopyFromEntry(engine, null, connection);
-            connection = connection.Copy();
-            if (!engine.Security.CanCopyOTP(connection))
-            {
-                return;
-            }
-
-            OpenSessionComment promptMessage;
-            if (!ConnectionManager.TryGetMessagePasswordViewed(engine, connection, out promptMessage))
-            {
-                return;
-            }
-
-            if (!ConnectionStatusUIManager.ProcessStatus(engine, connection, true))
-            {
-                return;
-            }
-
-           
-            string sharedSecret = null;
-            OtpHelper.SetOTPInfo(engine, connection, ref sharedSecret);
-
-            var otpResult = OtpHelper.Generate(engine, connection, true, false);
-            if (otpResult == null)
-            {
-                UIManager.ShowMessage(MsgResources.NoOTPToCopyToTheClipboard);
-            }
-            else if (otpResult.Status != OTPResultStatus.Success || string.IsNullOrEmpty(otpResult.Code) || otpResult.Code == "0")
-            {
-                if (otpResult.Status != OTPResultStatus.HasExpired)
-                {
-                    UIManager.ShowErrorMessage(OtpHelper.GetErrorMessage(otpResult.Status), null);
-                }
-            }
-            else if (ClipboardManager.Copy(engine, otpResult.Code, false, false))
-            {
-                TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.OneTimePasswordWasCopiedInTheClipboard, ImageResources.GetSvgLargeImage(SvgNames.CopyPassword, ImagePaletteType.ErDarkLarge2));
-                DataEntryConnectionTypeManager.TouchCopyOneTimePassword(engine, connection, promptMessage, string.Empty);
-            }
-
-            // This check-in runs whatever the outcome of the copy above. It happens only when the
-            // entry is checked out "in use" by the current user.
-            var info = ConnectionStateManager.GetCheckoutInfo(engine, connection, false, true);
-            var userId = engine.Context.User.UserID;
-            if (info.CheckoutMode == CheckOutMode.InUse && info.IsCheckedOutByMe(userId)) 
-            {
-                // With no current user id, null is passed as the user list.
-                CheckIn(engine, connection, true, userId.HasValue ? [userId.Value] : null);
-            }
-        }
-
         public static bool CopyPassword(ConnectionEngine engine, Connection connection)
         {
             EngineCurrencyManager.AssertNotNull(ref engine, true);

@@ -889,19 +889,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             UIManager.AdvancedSearchWindow.GrabFocus();
         }
         
-        public static void ShowMultiVaultSearch(ConnectionEngine engine)
-        {
-            EngineCurrencyManager.AssertNotNull(ref engine);
-            // The multi-vault search window follows the same reuse rule: one window, reloaded with
-            // the given engine each time.
-            if (UIManager.MultiVaultSearchWindow == null)
-                UIManager.MultiVaultSearchWindow = new MultiVaultSearchWindow();
-
-            UIManager.MultiVaultSearchWindow.LoadEngine(engine);
-            UIManager.MultiVaultSearchWindow.Present();
-            UIManager.MultiVaultSearchWindow.GrabFocus();
-        }
-        
         
         // Backup commands
         public static void DoBackupMigration(BaseConnectionDataSource currentDataSource, BaseConnectionDataSource newDataSourceSettings)
@@ -977,31 +964,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // Any response other than Accept, including closing the editor, maps to Cancel.
                 return frmConnection.Run() == DialogCommandResponse.Accept ? DialogResult.OK : DialogResult.Cancel;
-            }
-        }
-
-        /// <summary>
-        /// Shows the entry security analyzer.
-        /// </summary>
-        /// <param name="engine">Engine</param>
-        public static void ShowEntrySecurityAnalyzer(ConnectionEngine engine)
-        {
-            AnalyticsManager.AddOpenedReportEvent(ReportType.EntrySecurityAnalyzer);
-            var viewModel = new EntrySecurityAnalyzerViewModel(engine);
-            using (var view = new EmbeddedAvaloniaView<EntrySecurityAnalyzerViewModel>(engine, null, viewModel))
-            {
-                // The interpolation leaves a "{0}" placeholder that string.Format then fills. For
-                // example, a menu text "Analyzer" with vault "Ops" gives "Analyzer - Ops". An
-                // empty vault name gives the menu text alone.
-                var title = string.IsNullOrEmpty(engine.Repository.Name)
-                    ? UIResources.mnuEntrySecurityAnalyzer
-                    : string.Format($"{UIResources.mnuEntrySecurityAnalyzer} - {{0}}", engine.Repository.Name);
-                view.SetTitle(title);
-                // The title is set on both the view and its view model so they show the same text.
-                viewModel.Title = title;
-                var icon = ImageResources.GetSvgSmallImage(SvgNames.EntrySecurityAnalyzer,
-                    ImagePaletteType.TreeIcon, ImageEffect.None);
-                EmbeddedViewManager.Open(engine, null, view, imageSurface: icon);
             }
         }
     }

@@ -1,0 +1,280 @@
+// Members of ActionManager moved whole from ActionManager.3.cs, .4.cs, .9.cs, .10.cs and .14.cs (another version's pieces,
+// the engine first, that stay out of the Linux program as copies): no piece of the version it builds holds them.
+// The Linux program's only (listed in Client.Gtk.props); the macOS program builds its own forms in 024.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Utils;
+using static Daldevel.RemoteDesktopManager.Kernel;
+
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    public static partial class ActionManager
+    {
+        public static bool CanEdit(ConnectionEngine engine, Connection connection)
+        {
+            if (connection is null || connection.IsExternalRepository)
+            {
+                return false;
+            }
+
+            // Editing also needs the data source to be online or writable offline.
+            return engine.Security.EnableEdit(connection) && OfflineManager.IsOnlineOrWritableOffline;
+        }
+
+        public static void CopyCredentialsOTP(ConnectionEngine engine, Connection connection)
+        {
+            EngineCurrencyManager.AssertNotNull(ref engine, true);
+            connection = DoRefreshBeforeCopyFromEntry(engine, null, connection);
+            connection = connection.Copy();
+            if (!engine.Security.CanCopyOTP(connection))
+            {
+                return;
+            }
+
+            OpenSessionComment promptMessage;
+            if (!ConnectionManager.TryGetMessagePasswordViewed(engine, connection, out promptMessage))
+            {
+                return;
+            }
+
+            if (!ConnectionStatusUIManager.ProcessStatus(engine, connection, true))
+            {
+                return;
+            }
+
+           
+            string sharedSecret = null;
+            OtpHelper.SetOTPInfo(engine, connection, ref sharedSecret);
+
+            var otpResult = OtpHelper.Generate(engine, connection, true, false);
+            if (otpResult == null)
+            {
+                UIManager.ShowMessage(MsgResources.NoOTPToCopyToTheClipboard);
+            }
+            else if (otpResult.Status != OTPResultStatus.Success || string.IsNullOrEmpty(otpResult.Code) || otpResult.Code == "0")
+            {
+                if (otpResult.Status != OTPResultStatus.HasExpired)
+                {
+                    UIManager.ShowErrorMessage(OtpHelper.GetErrorMessage(otpResult.Status), null);
+                }
+            }
+            else if (ClipboardManager.Copy(engine, otpResult.Code, false, false))
+            {
+                TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.OneTimePasswordWasCopiedInTheClipboard, ImageResources.GetSvgLargeImage(SvgNames.CopyPassword, ImagePaletteType.ErDarkLarge2));
+                DataEntryConnectionTypeManager.TouchCopyOneTimePassword(engine, connection, promptMessage, string.Empty);
+            }
+
+            // This check-in runs whatever the outcome of the copy above. It happens only when the
+            // entry is checked out "in use" by the current user.
+            var info = ConnectionStateManager.GetCheckoutInfo(engine, connection, false, true);
+            var userId = engine.Context.User.UserID;
+            if (info.CheckoutMode == CheckOutMode.InUse && info.IsCheckedOutByMe(userId)) 
+            {
+                // With no current user id, null is passed as the user list.
+                CheckIn(engine, connection, true, userId.HasValue ? [userId.Value] : null);
+            }
+        }
+
+        public static void ShowMultiVaultSearch(ConnectionEngine engine)
+        {
+            EngineCurrencyManager.AssertNotNull(ref engine);
+            // The multi-vault search window follows the same reuse rule: one window, reloaded with
+            // the given engine each time.
+            if (UIManager.MultiVaultSearchWindow == null)
+                UIManager.MultiVaultSearchWindow = new MultiVaultSearchWindow();
+
+            UIManager.MultiVaultSearchWindow.LoadEngine(engine);
+            UIManager.MultiVaultSearchWindow.Present();
+            UIManager.MultiVaultSearchWindow.GrabFocus();
+        }
+
+        /// <summary>
+        /// Shows the entry security analyzer.
+        /// </summary>
+        /// <param name="engine">Engine</param>
+        public static void ShowEntrySecurityAnalyzer(ConnectionEngine engine)
+        {
+            AnalyticsManager.AddOpenedReportEvent(ReportType.EntrySecurityAnalyzer);
+            var viewModel = new EntrySecurityAnalyzerViewModel(engine);
+            using (var view = new EmbeddedAvaloniaView<EntrySecurityAnalyzerViewModel>(engine, null, viewModel))
+            {
+                // The interpolation leaves a "{0}" placeholder that string.Format then fills. For
+                // example, a menu text "Analyzer" with vault "Ops" gives "Analyzer - Ops". An
+                // empty vault name gives the menu text alone.
+                var title = string.IsNullOrEmpty(engine.Repository.Name)
+                    ? UIResources.mnuEntrySecurityAnalyzer
+                    : string.Format($"{UIResources.mnuEntrySecurityAnalyzer} - {{0}}", engine.Repository.Name);
+                view.SetTitle(title);
+                // The title is set on both the view and its view model so they show the same text.
+                viewModel.Title = title;
+                var icon = ImageResources.GetSvgSmallImage(SvgNames.EntrySecurityAnalyzer,
+                    ImagePaletteType.TreeIcon, ImageEffect.None);
+                EmbeddedViewManager.Open(engine, null, view, imageSurface: icon);
+            }
+        }
+
+		public static void ShowPasswordAnalyzer(ConnectionEngine engine)
+		{
+			EngineCurrencyManager.AssertNotNull(ref engine, true);
+
+			AnalyticsManager.AddOpenedReportEvent(ReportType.PasswordAnalyzer);
+
+			var viewModel = new CynoNor.PasswordAnalyzerViewModel(engine);
+			var resultControl =
+				new EmbeddedAvaloniaView<CynoNor.PasswordAnalyzerViewModel>(engine, null, viewModel);
+
+			// The repository name is added to the title only when it is non-empty.
+			if (string.IsNullOrEmpty(engine.Repository.Name))
+			{
+				resultControl.SetTitle(UIResources.mnuPasswordAnalyzer);
+			}
+			else
+			{
+				resultControl.SetTitle(string.Format(UIResources.mnuPasswordAnalyzer + " - {0}", engine.Repository.Name));
+			}
+
+			// The view model takes the title after SetTitle so both show the same text.
+			viewModel.Title = resultControl.Title;
+			EmbeddedViewManager.Open(engine, null, resultControl, false, OpenConnectionMode.Switch,
+			                         false, ImageResources.GetSvgSmallImage(SvgNames.PasswordAnalyser, ImagePaletteType.Default), true);
+		}
+
+		public static void ShowPrivilegedSessionMonitoring(ConnectionEngine engine)
+		{
+			EngineCurrencyManager.AssertNotNull(ref engine);
+			AnalyticsManager.AddFeatureEvent(FeatureType.PrivilegedSessionMonitoring, FeatureTypeMetadataAction.Open, "");
+			
+			try
+			{
+				UIManager.ShowWaitProgress(MsgResources.Processing);
+
+				EmbeddedPrivilegedSessionMonitoring view = new EmbeddedPrivilegedSessionMonitoring(engine);
+				EmbeddedViewManager.Open(engine, null, view, false, OpenConnectionMode.ReplaceCurrentSession, false, ImageResources.GetRibbonSmall(SvgNames.PrivilegedAccount), true);
+			}
+			finally
+			{
+				UIManager.HideWaitProgress();
+			}
+		}
+
+		/// <summary>
+		/// Group holds ';'-separated folder paths using '\' between levels. A path equal to an old
+		/// group becomes the new group. A path that only contains the first old group gets its
+		/// leading levels overwritten by the new group's levels, e.g. "A\B\C" moved from "A\B" to
+		/// "X\Y" becomes "X\Y\C". Any other path is dropped. When no old groups are found, only the
+		/// final clean-up runs.
+		/// </summary>
+		internal static Connection UpdateConnectionGroup(Connection newConnection, string group, string oldGroup)
+        {
+			var oldGroupArray = oldGroup == null ? GetSelectedOldGroups(newConnection, group) : oldGroup.ToSingleArray();
+
+			var currentGroupTab = newConnection.Group.Split(';');
+
+			for (int i = 0; i < currentGroupTab.Length; i++)
+			{
+				if (oldGroupArray != null)
+				{
+					if (oldGroupArray.Contains(currentGroupTab[i]))
+					{
+						if (newConnection.GroupMain == currentGroupTab[i])
+						{
+							// Keeps the main group pointing at the path being renamed.
+							newConnection.ResetGroupMain(group);
+						}
+						currentGroupTab[i] = group;
+					}
+					else
+					{
+						var names = currentGroupTab[i].Split('\\');
+						
+						if (!currentGroupTab[i].Contains(oldGroupArray[0]))
+						{
+							currentGroupTab[i] = string.Empty;
+						}
+						else
+						{
+                            var groupNames = group.Split('\\');
+                            for (int j = 0; j < groupNames.Length; j++)
+                            {
+                                names[j] = groupNames[j];
+                            }
+							// Distinct also merges repeated level names, so "X\Y\X" collapses to
+							// "X\Y".
+							currentGroupTab[i] = string.Join("\\", names.Distinct());
+						}
+					}
+				}
+			}
+
+			// Removes blank and duplicate paths left by the loop.
+			newConnection.Group = string.Join(";", currentGroupTab.Where(g => !string.IsNullOrWhiteSpace(g)).Distinct());
+			return newConnection;
+        }
+
+		internal static string[] GetSelectedOldGroups(Connection connection, string groupName)
+        {
+            var selectedNodes = UIManager.CurrentTreeConnectionSource?.CurrentSelectedNodes;
+
+			// A sub-connection's folder is its grandparent node; for other entries it is the
+			// parent node. Only nodes whose folder tag equals groupName are returned, and the
+			// result is null when there is no tree source.
+			if (connection.IsSubConnection)
+            {
+                return selectedNodes?
+                    .Where(x => x.ParentNode?.Tag != null && !string.IsNullOrWhiteSpace(x.ParentNode.ParentNode?.Tag as string) && (x.ParentNode?.ParentNode?.Tag as string)!.Equals(groupName))
+                    .Select(x =>  x.ParentNode?.ParentNode?.Tag ?? string.Empty)
+                    .OfType<string>()
+                    .ToArray();
+            }
+
+            return selectedNodes?
+				.Where(x => x.ParentNode?.Tag is not null && !string.IsNullOrWhiteSpace(x.ParentNode.Tag as string) && (x.ParentNode?.Tag as string)!.Equals(groupName))
+				.Select(x => ((ITagNode)x.ParentNode)?.Tag ?? string.Empty)
+				.OfType<string>()
+				.ToArray();
+        }
+
+        internal static Connection DuplicateFolder(ConnectionEngine engine, Connection currentConnection, IConnectionSource connectionSource)
+        {
+            Connection conn = ConnectionManager.CloneConnection(currentConnection);
+
+            if (!string.IsNullOrEmpty(conn.Group))
+            {
+				var tempGroups = GroupConnectionManager.SplitGroup(conn.Group, false).ToList();
+
+				// Drops the last level so the copy sits beside the original, e.g. "A\B\C" becomes
+				// "A\B". A single level becomes empty, which puts the copy at the root.
+				tempGroups.RemoveAt(tempGroups.Count - 1);
+				conn.Group = tempGroups.Count == 0 ? string.Empty : tempGroups.Aggregate((current, next) => current + "\\" + next);
+
+            }
+            
+            conn.Name = ConnectionManager.FormatCopyName(engine, conn, conn.Group);
+            
+            // Links the copy back to the folder it was made from.
+            conn.OriginalId = currentConnection.ID;
+            
+            using (BaseConnectionSettingsWindow editor = ConnectionEditorManager.GetEditor(engine, conn, showPowerShell: false,
+                       editMode: ConnectionEditMode.Edit, editMethod: ConnectionEditMethod.DuplicateConnection,
+                       noErrorSaving: true))
+            {
+                LogManager.LogConnectionPropertiesViewed(engine, currentConnection);
+
+                if (editor.Run() != (int)Gtk.ResponseType.Accept)
+                    return null;
+
+                engine.DataSource.DuplicateFolder(engine, conn);
+                // The view is refreshed and reloaded before selecting, so the new node exists when
+                // SelectConnection looks for it.
+                connectionSource.RefreshView(false);
+                UIManager.FrmMain.LoadAllConnectionView();
+                connectionSource.SelectConnection(conn);
+            }
+            return conn;
+        }
+    }
+}
