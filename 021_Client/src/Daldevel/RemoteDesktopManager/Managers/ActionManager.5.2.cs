@@ -415,12 +415,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 switch (TemporaryAccessManager.ValidateTemporaryAccess(currentConnection,
                             SecurityRoleRight.Execute, true, true, false))
                 {
-                    case TemporaryAccessResult.AccessGranted:
+                    case TemporaryAccessResult.Granted:
                         break;
-                    case TemporaryAccessResult.AccessDenied:
+                    case TemporaryAccessResult.UnableToExecute:
                         ShowUnableToExecute(currentConnection);
                         return;
-                    case TemporaryAccessResult.Cancel:
+                    case TemporaryAccessResult.PopupCancel:
                         return;
                 }
             }
@@ -430,12 +430,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 switch (TemporaryAccessManager.ValidateTemporaryAccess(sessionTool,
                             SecurityRoleRight.Execute, true, false, false))
                 {
-                    case TemporaryAccessResult.AccessGranted:
+                    case TemporaryAccessResult.Granted:
                         break;
-                    case TemporaryAccessResult.AccessDenied:
+                    case TemporaryAccessResult.UnableToExecute:
                         ShowUnableToExecute(sessionTool);
                         return;
-                    case TemporaryAccessResult.Cancel:
+                    case TemporaryAccessResult.PopupCancel:
                         return;
                 }
             }

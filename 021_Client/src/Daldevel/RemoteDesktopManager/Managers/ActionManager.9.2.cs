@@ -148,7 +148,7 @@ public static partial class ActionManager
 
     public static void ToggleRibbonMenu()
     {
-        OptionManager.Options.Style = OptionManager.Options.Style == WindowUIStyle.Ribbon ? WindowUIStyle.Legacy : WindowUIStyle.Ribbon;
+        OptionManager.Options.Style = OptionManager.Options.Style == WindowUIStyle.Ribbon ? WindowUIStyle.Menu : WindowUIStyle.Ribbon;
         UIManager.FrmMain.RefreshSectionVisibility();
     }
 
