@@ -448,7 +448,7 @@ public static partial class ActionManager
                 // The view is recorded only when a password was actually resolved.
                 if (!string.IsNullOrEmpty(credentialInfo.Password))
                 {
-                    DataEntryConnectionTypeManager.TouchViewPassword(connection, openSessionComment, credentialInfo.Description);
+                    DataEntryConnectionTypeManager.TouchViewPassword(engine, connection, openSessionComment, credentialInfo.Description);
                 }
             }
             else
