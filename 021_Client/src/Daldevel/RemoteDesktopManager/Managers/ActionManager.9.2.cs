@@ -148,7 +148,7 @@ public static partial class ActionManager
 
     public static void ToggleRibbonMenu()
     {
-        OptionManager.Options.Style = OptionManager.Options.Style == WindowUIStyle.Ribbon ? WindowUIStyle.Legacy : WindowUIStyle.Ribbon;
+        OptionManager.Options.Style = OptionManager.Options.Style == WindowUIStyle.Ribbon ? WindowUIStyle.Menu : WindowUIStyle.Ribbon;
         UIManager.FrmMain.RefreshSectionVisibility();
     }
 
@@ -448,7 +448,7 @@ public static partial class ActionManager
                 // The view is recorded only when a password was actually resolved.
                 if (!string.IsNullOrEmpty(credentialInfo.Password))
                 {
-                    DataEntryConnectionTypeManager.TouchViewPassword(connection, openSessionComment, credentialInfo.Description);
+                    DataEntryConnectionTypeManager.TouchViewPassword(engine, connection, openSessionComment, credentialInfo.Description);
                 }
             }
             else
