@@ -469,6 +469,11 @@ namespace Client.Windows
             return (contextID, newMsgID);
         }
 
+        public void CheckForUpdate()
+        {
+            ActionManager.CheckForUpdate(false);
+        }
+
         public void RefreshActionButtons(ConnectionControlStates states)
         {
             ActionButtons.ForEach(button => button.SetControlState(this, states));
@@ -553,7 +558,7 @@ namespace Client.Windows
             if (ConnectionManager.RefreshConnections(engine) || force || !firstloadedConnections || ForceRefreshConnectionView || !ds.IsReady)
             {
                 ConnectionStateManager.RefreshConnectionStates(engine);
-                LogActions.DoFlagAsClosedAutoRefresh(false);
+                LogActions.DoFlagAsClosedAutoRefresh();
                 firstloadedConnections = true;
 
                 // One-shot: cleared here so later refreshes only rebuild the list unless something
@@ -1379,7 +1384,7 @@ namespace Client.Windows
 
                 AutoOpenManager.Process();
 
-                MainFormManager.CheckRegistration(EngineCurrencyManager.DataSourceEngine, true);
+                MainFormManager.CheckRegistration(true);
                 statusBar.RefreshLicenseLabel(EngineCurrencyManager.DataSourceEngine);
 
                 // Refreshes only if nothing has refreshed the view during start-up already; no
