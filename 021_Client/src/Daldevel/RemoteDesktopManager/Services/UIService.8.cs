@@ -15,37 +15,40 @@ using Client.Windows;
 using Client.Windows.Overrides;
 using Client.Windows.Select;
 using Client.Windows.Messages;
+using Client.Windows.DataSources;
+using Client.Windows.Export;
+using Client.Windows.MyAccountSettings;
+using Client.Windows.Offboarding;
+using Client.Windows.PMPro;
+using Client.Windows.RDMO;
+using Client.Windows.RepositoryAccess;
+using Client.Windows.TemporaryAccess;
+using Client.Windows.TrueKey;
+using Client.Windows.TwoFactorAuthentication;
 using Core;
 using Daldevel.Cloud.ApiWrapper;
 using Daldevel.Cloud.ApiWrapper.Models;
-using Daldevel.Cloud.ApiWrapper.Models.V1.Users;
-using Daldevel.Cloud.ApiWrapper.Models.V2.Status;
 using Daldevel.Drawing;
 using Daldevel.Hub.Clients;
 using Daldevel.Hub.Lucid.Clients;
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Aws;
-using Daldevel.RemoteDesktopManager.Business.BusinessService.Hub;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Importers;
 using Daldevel.RemoteDesktopManager.Business.Models.DPS;
-using Daldevel.RemoteDesktopManager.Business.ProductLicense;
+using static Daldevel.RemoteDesktopManager.Business.ProductLicense;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
 using Daldevel.RemoteDesktopManager.Business.TwoFactorAuthentication;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.OAuth;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Send.Dotnet;
 using Daldevel.Server.ApiWrapper;
-using Daldevel.Server.ApiWrapper.Exceptions;
 using Daldevel.Server.ApiWrapper.Models;
-using Daldevel.Server.ApiWrapper.Models.Admin;
-using Daldevel.Server.ApiWrapper.Models.Admin.Security;
 using Daldevel.Server.Managers.Pam.Enums;
 using Dropbox.Api;
 using Google.Apis.Util;
@@ -64,14 +67,13 @@ using PasswordManagerAccess.TrueKey;
 using PasswordManagerAccess.ZohoVault;
 using RemoteDesktopManager.AddOn;
 using Daldevel.RemoteDesktopManager.Business.Extensions;
-using Daldevel.RemoteDesktopManager.Business.Models.Pam.Roles;
-using Daldevel.RemoteDesktopManager.Business.Services;
 using VaultSharp.V1.SystemBackend;
 using Console = System.Console;
 using Connection = Daldevel.RemoteDesktopManager.Business.Connection;
 using DataTable = Core.DataTable;
-using Extensions = Daldevel.RemoteDesktopManager.Business.Extensions.Extensions;
 using Image = Daldevel.Drawing.Image;
+using ITreeList = Client.ITreeList;
+using TwoFactorAuthenticationType = Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType;
 using ResponseType = Gtk.ResponseType;
 
 namespace Daldevel.RemoteDesktopManager.Services
@@ -369,7 +371,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             return UIManager.PromptForHostName();
         }
 
-        public (uint contextId, uint notificationId) PushStatusNotification(string message)
+        public (uint contextID, uint notificationID) PushStatusNotification(string message)
         {
             return UIManager.PushStatusNotification(message);
         }
@@ -568,7 +570,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             // nothing.
             DataSourceManager.DataSourceSelectionPrompted = true;
 
-            using var secondWindow = new SelectDataSourceWindow(EngineCurrencyManager.CurrentUIEngine, true);
+            using var secondWindow = new SelectDataSourceWindow(EngineCurrencyManager.CurrentUIEngine, true, true);
             // The response is ignored; the outcome comes only from the window's properties.
             secondWindow.Run();
 
@@ -854,7 +856,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             (UIManager.CurrentTreeConnectionSource as ConnectionTreeView)?.LoadEmptyTree(label, clearTree);
         }
 
-        public (bool Cancelled, BackupCleanUpOptions SelectedOption) ShowSelectBackupCleanUpOption()
+        public (bool, BackupCleanUpOptions) ShowSelectBackupCleanUpOption()
         {
             // Button order fixes the index mapping: 0 is MoveToNextRange, 1 is UploadToCloud, and
             // anything else, including the Cancel button at 2, is a cancel. A cancel still reports
