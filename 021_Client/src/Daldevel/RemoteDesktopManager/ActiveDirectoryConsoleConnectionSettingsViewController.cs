@@ -6,11 +6,9 @@ using Daldevel.Cloud.ApiWrapper;
 using Daldevel.NetworkManagement.LDAP;
 using Daldevel.RemoteDesktopManager.CynoNor.Helpers;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Core.Connector.Credential;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.UIGrid;
-using Daldevel.UIGrid.CocoaObjC;
 using Daldevel.Utils;
 using Foundation;
 
@@ -39,7 +37,7 @@ public class ActiveDirectoryConsoleConnectionSettingsViewController : BaseSettin
     {
     }
 
-    public ActiveDirectoryConsoleConnectionSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor)
+    public ActiveDirectoryConsoleConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor)
     {
     }
 
@@ -182,7 +180,7 @@ public class ActiveDirectoryConsoleConnectionSettingsViewController : BaseSettin
     /// </summary>
     private void CredentialSourceModeChanged()
     {
-        this.LoginEnabled = this.ConnectionModel.CredentialSourceModeValue is { } && this.ConnectionModel.CredentialSourceModeValue.Value == CredentialSourceMode.Manual && !this.BatchEdit;
+        this.LoginEnabled = this.ConnectionModel.CredentialSourceModeValue is { } && (CredentialSourceMode)this.ConnectionModel.CredentialSourceModeValue.Value == CredentialSourceMode.Manual && !this.BatchEdit;
     }
 
     /// <summary>
@@ -229,7 +227,7 @@ public class ActiveDirectoryConsoleConnectionSettingsViewController : BaseSettin
     /// </summary>
     private Boolean SslCertificateCallback(Object sender, System.Security.Cryptography.X509Certificates.X509Certificate certificate, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslpolicyerrors)
     {
-        return Kernel.UIService.PromptForCertificate(certificate, this.ConnectionModel.ActiveDirectoryConsole.Host, sslpolicyerrors);
+        return Kernel.UIService.PromptForCertificate(certificate, this.ConnectionModel.ActiveDirectoryConsole.Host);
     }
 
     /// <summary>

@@ -158,7 +158,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (!string.IsNullOrEmpty(selectedGroup))
                     {
-                        selectedGroup += DefaultValues.GroupSeparator;
+                        selectedGroup += DmMacStrings.GroupSeparator;
                     }
 
                     selectedGroup += selectedValue.Tag.ToString();
@@ -199,7 +199,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (!string.IsNullOrEmpty(selectedGroup))
                     {
-                        selectedGroup += DefaultValues.GroupSeparator;
+                        selectedGroup += DmMacStrings.GroupSeparator;
                     }
 
                     selectedGroup += selectedValue.Tag.ToString();
