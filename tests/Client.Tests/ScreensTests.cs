@@ -31,21 +31,37 @@ public class ScreensTests : IClassFixture<StartedProgram>
     [Fact]
     public void TheCyberArkDashboardEditorWritesIntoTheEntryAndStopsAtTheLicenceCheck()
     {
-        var entry = new Daldevel.RemoteDesktopManager.Business.Connection { ConnectionType = ConnectionType.CyberArkDashboard };
-        var editor = StartedProgram.OnMain(() =>
-        {
-            var created = ViewControllerFactories.SettingsView.CreateController(new Daldevel.RemoteDesktopManager.Business.CyberArkDashboardConnectionTypeDescriptor());
-            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
-            created.LoadConnectionInControls(entry);
-            _ = created.View;
-            return created;
-        });
-        Assert.IsType<CyberArkDashboardConnectionSettingsViewController>(editor);
+        var (editor, entry) = EditorFor<CyberArkDashboardConnectionSettingsViewController>(new Daldevel.RemoteDesktopManager.Business.CyberArkDashboardConnectionTypeDescriptor(), ConnectionType.CyberArkDashboard);
 
         StartedProgram.OnMain(() => editor.ConnectionModel.CyberArkDashboard.Host = "https://pvwa.example");
 
         Assert.Equal("https://pvwa.example", entry.CyberArkDashboard.Host);
         Assert.False(StartedProgram.OnMain(editor.OnBeforeOKClick));
+    }
+
+    [Fact]
+    public void TheActiveDirectoryConsoleEditorWritesTheTypedHostIntoTheEntry()
+    {
+        var (editor, entry) = EditorFor<ActiveDirectoryConsoleConnectionSettingsViewController>(new Daldevel.RemoteDesktopManager.Business.ActiveDirectoryConsoleConnectionTypeDescriptor(), ConnectionType.ActiveDirectoryConsole);
+
+        StartedProgram.OnMain(() => editor.ConnectionModel.ActiveDirectoryConsole.Host = "dc1.example");
+
+        Assert.Equal("dc1.example", entry.ActiveDirectoryConsole.Host);
+    }
+
+    /// <summary>The settings page the entry editor's factory finds for the kind, over a new entry of it, with its view loaded.</summary>
+    static (TEditor, Daldevel.RemoteDesktopManager.Business.Connection) EditorFor<TEditor>(object descriptor, ConnectionType kind) where TEditor : BaseSettingsViewController
+    {
+        var entry = new Daldevel.RemoteDesktopManager.Business.Connection { ConnectionType = kind };
+        var editor = StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(descriptor);
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            created.LoadConnectionInControls(entry);
+            _ = created.View;
+            return created;
+        });
+        return (Assert.IsType<TEditor>(editor), entry);
     }
 
     /// <summary>Runs action; when a dialog holding a TScreen becomes key, user acts on it.</summary>

@@ -55,7 +55,7 @@ public class ActiveDirectoryConsoleConnectionSettingsViewController : BaseSettin
 
     public override void LoadView()
     {
-        base.LoadView();
+        base.LoadView(new CoreGraphics.CGRect(0, 0, 600, 600));
 
         BindingOptions bindingOption = new BindingOptions { ContinuouslyUpdatesValue = true };
 
