@@ -49,8 +49,27 @@ public class ScreensTests : IClassFixture<StartedProgram>
         Assert.Equal("dc1.example", entry.ActiveDirectoryConsole.Host);
     }
 
-    /// <summary>The settings page the entry editor's factory finds for the kind, over a new entry of it, with its view loaded.</summary>
-    static (TEditor, Daldevel.RemoteDesktopManager.Business.Connection) EditorFor<TEditor>(object descriptor, ConnectionType kind) where TEditor : BaseSettingsViewController
+    [Fact]
+    public void TheAzureBastionVpnEditorSavesNoProxyEndpointForTheNativeProxy()
+    {
+        var (editor, _) = EditorFor<Daldevel.RemoteDesktopManager.AzureBastionSettingsViewController>(new Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors.AzureBastionVPNTypeDescriptor(), ConnectionType.RDPConfigured, loadView: false);
+        var saved = new Daldevel.RemoteDesktopManager.Business.Connection();
+        StartedProgram.OnMain(() =>
+        {
+            var bastion = editor.ConnectionModel.AzureBastion;
+            (bastion.ProxyHost, bastion.ProxyHostPort) = ("proxy.example", 3128);
+            bastion.SelectedProxyType = bastion.AvailableProxyType.ToManagedArray<Client.Scaffolds.EnumValueModel>().Single(m => m.Value == (int)AzureBastionProxyType.Native);
+            editor.SaveConnectionFromControls(saved);
+        });
+
+        Assert.Equal((AzureBastionProxyType.Native, "", 22), (saved.AzureBastion.ProxyType, saved.AzureBastion.ProxyHost, saved.AzureBastion.ProxyHostPort));
+    }
+
+    /// <summary>
+    /// The settings page the entry editor's factory finds for the kind, over a new entry of it, with its view loaded
+    /// (not for a page whose nested pages get their model through bindings, which the stand-in doesn't carry).
+    /// </summary>
+    static (TEditor, Daldevel.RemoteDesktopManager.Business.Connection) EditorFor<TEditor>(object descriptor, ConnectionType kind, bool loadView = true) where TEditor : BaseSettingsViewController
     {
         var entry = new Daldevel.RemoteDesktopManager.Business.Connection { ConnectionType = kind };
         var editor = StartedProgram.OnMain(() =>
@@ -58,7 +77,7 @@ public class ScreensTests : IClassFixture<StartedProgram>
             var created = ViewControllerFactories.SettingsView.CreateController(descriptor);
             created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
             created.LoadConnectionInControls(entry);
-            _ = created.View;
+            _ = loadView ? created.View : null;
             return created;
         });
         return (Assert.IsType<TEditor>(editor), entry);

@@ -682,6 +682,8 @@ public class AzureBastionConnectionModel : BaseConnectionModel
     [Foundation.ExportAttribute("selectedConnectionMode")]
     public EnumValueModel SelectedConnectionMode
     {
+        get => AvailableConnectionMode.ToManagedArray<EnumValueModel>().FirstOrDefault(IsSelectedConnectionMode);
+
         set
         {
             this.WillChangeValue("selectedConnectionMode");
@@ -702,6 +704,8 @@ public class AzureBastionConnectionModel : BaseConnectionModel
     [Foundation.ExportAttribute("selectedProxyType")]
     public EnumValueModel SelectedProxyType
     {
+        get => AvailableProxyType.ToManagedArray<EnumValueModel>().FirstOrDefault(IsSelectedProxyType);
+
         set
         {
             this.WillChangeValue("selectedProxyType");

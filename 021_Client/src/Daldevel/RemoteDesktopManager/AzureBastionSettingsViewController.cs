@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager
         readonly BindingOptions negateBooleans = new BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName };
         readonly BindingOptions updateContinuously = new BindingOptions() { ContinuouslyUpdatesValue = true };
 
-        public AzureBastionSettingsViewController (ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base (engine, descriptor)
+        public AzureBastionSettingsViewController (IConnectionTypeDescriptor descriptor) : base (EngineCurrencyManager.CurrentUIEngine, descriptor)
 		{
 		}
 
@@ -58,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public override void LoadView ()
 		{
-			base.LoadView ();
+			base.LoadView (new CoreGraphics.CGRect (0, 0, 600, 600));
 
 			this.CreateAdvancedVPNView ();
 
@@ -376,7 +376,7 @@ namespace Daldevel.RemoteDesktopManager
                                                                                                         c.Credentials.CredentialType != CredentialResolverConnectionType.AzAccessToken) ||
                                                                                                         c.Credentials.CredentialType == CredentialResolverConnectionType.VendorVariable)
                                                                                                         .ToArray();
-            var conn = ActionManager.BrowseCredentials(this.Engine, connections, allowNull: true, forceVisible: false);
+            var conn = ActionManager.BrowseCredentials(this.Engine, connections);
 
             // Cancelling, or choosing nothing (allowNull is true), clears the linked credential to
             // an empty string, which turns inline credentials back on at save time.
@@ -386,7 +386,7 @@ namespace Daldevel.RemoteDesktopManager
 
         void SelectHost(object sender, EventArgs e)
         {
-            using var controller = new SelectComputerViewController(Engine, false);
+            using var controller = new SelectComputerViewController(false);
 
             // Only an OK result replaces the host; a cancelled sheet leaves it unchanged.
             if (DialogHelper.RunSheetForController(controller, null, true) == System.Windows.Forms.DialogResult.OK)
