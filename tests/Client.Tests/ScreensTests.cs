@@ -29,6 +29,20 @@ public class ScreensTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
+    public void TheOffBoardingPromptHandsOnTheVaultTheUsersEntriesMoveTo()
+    {
+        var result = WhileTheDialogShows<OffBoardingViewController, Daldevel.RemoteDesktopManager.Services.IOffboardingResult>(
+            (dialog, prompt) =>
+            {
+                prompt.VaultName = "Bob's entries";
+                Press(dialog, "butDefaultOK_Click");
+            },
+            () => StartedProgram.OnMain(() => Kernel.UIService.ShowOffBoardingPrompt(new Daldevel.RemoteDesktopManager.Business.Entities.UserEntity(), true)));
+
+        Assert.Equal((false, true, "Bob's entries"), (result.Canceled, result.TransferVault, result.VaultName));
+    }
+
+    [Fact]
     public void TheCyberArkDashboardEditorWritesIntoTheEntryAndStopsAtTheLicenceCheck()
     {
         var (editor, entry) = EditorFor<CyberArkDashboardConnectionSettingsViewController>(new Daldevel.RemoteDesktopManager.Business.CyberArkDashboardConnectionTypeDescriptor(), ConnectionType.CyberArkDashboard);

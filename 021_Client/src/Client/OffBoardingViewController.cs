@@ -250,10 +250,9 @@ namespace Client
         [Action("AddVaultOwner:")]
         void AddVaultOwner(NSObject sender)
         {
-            // The current IDs are passed in so the browser opens with the existing owners already
+            // The current owners are passed in so the browser opens with the existing owners already
             // selected.
-            SecurityRoleBrowserViewController security = new SecurityRoleBrowserViewController(Engine,
-                this.vaultOwnerUsersAndRolesIDs.ToArray(), false, UIResources.gbChooseVaultOwners, false);
+            SecurityRoleBrowserViewController security = new SecurityRoleBrowserViewController(this.vaultOwnerUsersAndRoles.ToArray());
 
             try
             {
@@ -263,11 +262,9 @@ namespace Client
                     this.vaultOwnerUsersAndRoles.Clear();
                     this.vaultOwnerUsersAndRolesIDs.Clear();
 
-                    foreach (UserRoleModel role in security.SelectedRoles)
-                    {
-                        this.vaultOwnerUsersAndRoles.Add(role.Role);
-                        this.vaultOwnerUsersAndRolesIDs.Add(role.ID); 
-                    }
+                    // Roles and Keys are parallel: each selected role or user's name and ID.
+                    this.vaultOwnerUsersAndRoles.AddRange(security.Roles);
+                    this.vaultOwnerUsersAndRolesIDs.AddRange(security.Keys);
                 }
             }
             finally
