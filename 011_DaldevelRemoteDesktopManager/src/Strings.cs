@@ -35,6 +35,9 @@ namespace Daldevel.RemoteDesktopManager
 
         public static string lblResurrect => Properties.UIResources.lblResurrect;
 
+        // The embedded views' status text while they connect, read by its own name.
+        public static string EmbeddedView_ConnectingTo => nameof(EmbeddedView_ConnectingTo);
+
         // Nib names of the front end's settings pages, each its own name.
         public static string RDMFileConfigurationDialogTitle => nameof(RDMFileConfigurationDialogTitle);
 

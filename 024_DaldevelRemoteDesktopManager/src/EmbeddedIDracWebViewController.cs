@@ -4,6 +4,7 @@ using Foundation;
 using WebKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Managers;
 using Client.Controls;
 using Daldevel.RemoteDesktopManager.Services;
 using System.Timers;

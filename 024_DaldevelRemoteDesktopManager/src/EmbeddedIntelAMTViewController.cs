@@ -7,6 +7,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Utils;
 using Foundation;
 
 namespace Daldevel.RemoteDesktopManager
@@ -88,6 +89,14 @@ namespace Daldevel.RemoteDesktopManager
             // Frame changes are observed so the remote screen can be resized; ObserveValue passes
             // any other key on to the base class.
             View.AddObserver(this, Client.Controls.ManagedConstants.Frame, NSKeyValueObservingOptions.New, System.IntPtr.Zero);
+        }
+
+        /// <summary>
+        /// Starts the session the view was set up for (on the proxy path, through the proxy's loopback port).
+        /// </summary>
+        public override bool Connect()
+        {
+            return View.Connect();
         }
 
         public void PasteToDistantClipboard()
@@ -212,7 +221,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (connection.Intel.RenderingEngineMac == RenderingEngine.Default)
             {
-                if (connection.ConnectionType == ConnectionType.Ard)
+                if (connection.ConnectionType == ConnectionType.ARD)
                 {
                     return OptionManager.Options.ARDRenderingEngine;
                 }
@@ -239,7 +248,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             _Timer.Enabled = false;
 
-            if (Connection.PinEmbeddedMode != Business.DefaultBoolean.True)
+            if (Connection.PinEmbeddedMode != DefaultBoolean.True)
             {
                 Kernel.UIService.Invoke(() => ConnectionResult.Close());
             }

@@ -1,5 +1,6 @@
 using System;
 using Client;
+using CoreGraphics;
 using Foundation;
 using ObjCRuntime;
 
@@ -20,6 +21,13 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         [Export("initWithCoder:")]
         public EmbeddedWebBrowserPagerView(NSCoder coder) : base(coder)
+        {
+        }
+
+        /// <summary>
+        /// Used when the view is made in code, with its frame.
+        /// </summary>
+        public EmbeddedWebBrowserPagerView(CGRect frameRect) : base(frameRect)
         {
         }
     }

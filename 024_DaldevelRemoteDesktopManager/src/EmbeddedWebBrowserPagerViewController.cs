@@ -73,6 +73,15 @@ namespace Daldevel.RemoteDesktopManager
             set => _images = value;
         }
 
+        /// <summary>
+        /// The pager's view, as the nib named after the controller (EmbeddedWebBrowserPagerView) holds it; the page
+        /// views are added to it.
+        /// </summary>
+        public override void LoadView()
+        {
+            View = new EmbeddedWebBrowserPagerView(new CoreGraphics.CGRect(0, 0, 800, 600));
+        }
+
         public override void Close()
         {
             base.Close();
