@@ -1,5 +1,4 @@
 using Client;
-using Client.Core.Views.Dashboard;
 using Client.Views.Dashboard;
 using System;
 using System.Linq;
@@ -113,8 +112,9 @@ namespace Daldevel.RemoteDesktopManager
                 OpenConnectionMode.MainTab, false, ImageResources.GetSvgLargeImage(SvgNames.SessionRecording), true);
         }
 
-        public void OpenReportViewer(ConnectionEngine engine, ReportDescriptor descriptor, ReportResult reportResult, Image image)
+        public void OpenReportViewer(ReportDescriptor descriptor, ReportResult reportResult, Image image)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             // Unlike the recording player, this uses the default open mode and the caller's image.
             EmbeddedViewManager.Open(engine, null, new EmbeddedReportViewerView(descriptor, reportResult),
                                      false, OpenConnectionMode.Default, false, image, true);

@@ -1,15 +1,12 @@
 using System;
 using System.Windows.Forms;
 using Client;
-using Client.RPC;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Data.Sensitives;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Daldevel.RemoteDesktopManager.Repository;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -35,12 +32,13 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// Unlike the other wrappers, this one reads .Result from what ActionManager.AddConnection
         /// returns, and the caller only sees that bool.
         /// </summary>
-        public bool AddConnection(ConnectionEngine engine, Connection connection, bool refresh, bool prompt)
+        public bool AddConnection(Connection connection, bool refresh, bool prompt)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.AddConnection(engine, connection, refresh, prompt).Result;
         }
 
-        public bool AddSubConnection(ConnectionEngine engine, Connection parent, Connection connection, bool refresh)
+        public bool AddSubConnection(Connection parent, Connection connection, bool refresh, ConnectionEngine engine = null)
         {
             return ActionManager.AddSubConnection(engine, parent, connection, refresh);
         }
@@ -93,23 +91,25 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.CanCopyUserName(engine, currentConnection);
         }
 
-        public bool CanEdit(ConnectionEngine engine, Connection connection)
+        public bool CanEdit(Connection connection, ConnectionEngine engine)
         {
             return ActionManager.CanEdit(engine, connection);
         }
 
-        public bool CanUseCustomSensitiveFields(ConnectionEngine engine, Connection connection)
+        public bool CanUseCustomSensitiveFields(Connection connection)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.CanUseCustomSensitiveFields(engine, connection);
         }
 
-        public bool CanViewPassword(ConnectionEngine engine, Connection currentConnection, bool checkSupportCopyCredentials = true)
+        public bool CanViewPassword(Connection currentConnection, ConnectionEngine engine, bool checkSupportCopyCredentials = true)
         {
             return ActionManager.CanViewPassword(engine, currentConnection, checkSupportCopyCredentials);
         }
 
-        public bool ChangeMasterKey(ConnectionEngine engine)
+        public bool ChangeMasterKey()
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.ChangeMasterKey(engine);
         }
 
@@ -126,7 +126,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             ActionManager.CheckInAutomatically(engine, connection, connectionWatcherClosed);
         }
 
-        public void CheckOut(ConnectionEngine engine, Connection connection)
+        public void CheckOut(Connection connection, ConnectionEngine engine)
         {
             ActionManager.CheckOut(engine, connection);
         }
@@ -154,8 +154,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             ActionManager.DeleteOnlineDriveFile(baseConnectionDataSource);
         }
 
-        public Connection DoRefreshBeforeCopyFromEntry(ConnectionEngine engine, IConnectionSource source, Connection connection)
+        public Connection DoRefreshBeforeCopyFromEntry(IConnectionSource source, Connection connection)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.DoRefreshBeforeCopyFromEntry(engine, source, connection);
         }
 
@@ -261,7 +262,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             ActionManager.ExecuteMacroScriptTool(engine, currentConnection, sessionTool, mode, waitForExit, disableAutomaticallyOpenTargetConnection);
         }
 
-        public void ExecuteTypingMacro(ConnectionEngine engine, Connection currentConnection, ExecuteMacroScriptMode mode)
+        public void ExecuteTypingMacro(Connection currentConnection, ExecuteMacroScriptMode mode, ConnectionEngine engine = null)
         {
             ActionManager.ExecuteTypingMacro(engine, currentConnection, mode);
         }
@@ -276,28 +277,33 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.GetDefaultOpenConnectionMode(currentConnection);
         }
 
-        public void ManageLicenses(ConnectionEngine engine, bool licensesOnly = false, string licenseID = null)
+        public void ManageLicenses(bool licensesOnly = false, string licenseID = null)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             ActionManager.ManageLicenses(engine, licensesOnly, licenseID);
         }
 
-        public ConnectionResult OpenConnection(ConnectionEngine engine, Connection currentConnection, OpenConnectionParameter openConnectionParameter)
+        public ConnectionResult OpenConnection(Connection currentConnection, OpenConnectionParameter openConnectionParameter)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.OpenConnection(engine, currentConnection, openConnectionParameter);
         }
 
-        public ConnectionResult OpenConnections(ConnectionEngine engine, Connection[] currentConnections, OpenConnectionMode openConnectionMode, IConnectionSource source)
+        public ConnectionResult OpenConnections(Connection[] currentConnections, OpenConnectionMode openConnectionMode, IConnectionSource source)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.OpenConnections(engine, currentConnections, openConnectionMode, source);
         }
 
-        public void OpenDocumentation(ConnectionEngine engine, Connection connection)
+        public void OpenDocumentation(Connection connection)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             ActionManager.OpenDocumentation(engine, connection);
         }
 
-        public void ParentConnections(ConnectionEngine engine, Connection parent, Connection[] connections, bool useParentCredentials, bool useInheritedVPN)
+        public void ParentConnections(Connection parent, Connection[] connections, bool useParentCredentials, bool useInheritedVPN)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             ActionManager.ParentConnections(engine, parent, connections, useParentCredentials, useInheritedVPN);
         }
 
@@ -310,8 +316,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             ActionManager.Push(action);
         }
 
-        public void Reconnect(ConnectionEngine engine, Connection connection)
+        public void Reconnect(Connection connection)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             ActionManager.Reconnect(engine, connection);
         }
 
@@ -340,8 +347,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             ActionManager.RefreshTemplates();
         }
 
-        public void RegisterVersion(ConnectionEngine engine)
+        public void RegisterVersion()
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             ActionManager.RegisterVersion(engine);
         }
 
@@ -355,8 +363,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.ResolvePassword(engine, value);
         }
 
-        public string ResolvePasswordHistory(ConnectionEngine engine, Connection connection, PasswordHistory passwordHistory)
+        public string ResolvePasswordHistory(Connection connection, PasswordHistory passwordHistory)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.ResolvePasswordHistory(engine, connection, passwordHistory);
         }
 
@@ -364,13 +373,15 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// This overload forwards the open parameters, which may be null. The next one forwards an
         /// attachment instead.
         /// </summary>
-        public void ResolvePasswords(ConnectionEngine engine, Connection connectionToResolve, OpenConnectionParameter openConnectionParameters = null)
+        public void ResolvePasswords(Connection connectionToResolve, OpenConnectionParameter openConnectionParameters = null)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             ActionManager.ResolvePasswords(engine, connectionToResolve, openConnectionParameters);
         }
 
-        public void ResolvePasswords(ConnectionEngine engine, Connection connectionToResolve, AttachmentItem attachment)
+        public void ResolvePasswords(Connection connectionToResolve, AttachmentItem attachment)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             ActionManager.ResolvePasswords(engine, connectionToResolve, attachment);
         }
 
@@ -379,13 +390,15 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.ResolveSensitive(engine, value);
         }
 
-        public string ResolveSensitiveOrPasswordFromType(ConnectionEngine engine, string value)
+        public string ResolveSensitiveOrPasswordFromType(string value)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.ResolveSensitiveOrPasswordFromType(engine, value);
         }
 
-        public string ResolveSensitiveHistory(ConnectionEngine engine, Connection connection, PasswordHistory passwordHistory)
+        public string ResolveSensitiveHistory(Connection connection, PasswordHistory passwordHistory)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.ResolveSensitiveHistory(engine, connection, passwordHistory);
         }
 
@@ -394,16 +407,18 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.ResolveSensitiveOrPassword(engine, value);
         }
 
-        public void ResolveSensitives(ConnectionEngine engine, Connection connectionToResolve)
+        public void ResolveSensitives(Connection connectionToResolve)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             ActionManager.ResolveSensitives(engine, connectionToResolve);
         }
 
         /// <summary>
         /// The array form and the single-entry form below go to separate ActionManager overloads.
         /// </summary>
-        public void ResolveSensitivesAndPasswords(ConnectionEngine engine, Connection[] connections)
+        public void ResolveSensitivesAndPasswords(Connection[] connections)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             ActionManager.ResolveSensitivesAndPasswords(engine, connections);
         }
 
@@ -412,8 +427,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             ActionManager.ResolveSensitivesAndPasswords(engine, connectionToResolve);
         }
 
-        public bool SelectConnection(ConnectionEngine engine, string connectionId)
+        public bool SelectConnection(string connectionId)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.SelectConnection(engine, connectionId);
         }
         public void SelectDataSource(Guid dataSourceId)
@@ -430,8 +446,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.ShowUnableToExecute(new[] { connection });
         }
 
-        public bool SwitchConnectionRepository(ConnectionEngine engine, Connection currentConnection)
+        public bool SwitchConnectionRepository(Connection currentConnection)
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.SwitchConnectionRepository(engine, currentConnection);
         }
 
@@ -454,8 +471,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// Reads engine.DataSource before the call, so a null engine throws NullReferenceException
         /// here. The overload below takes the data source directly.
         /// </summary>
-        public bool ViewBackupConfiguration(ConnectionEngine engine)
+        public bool ViewBackupConfiguration()
         {
+            var engine = EngineCurrencyManager.CurrentUIEngine;
             return ActionManager.ViewBackupConfiguration(engine.DataSource);
         }
 
@@ -469,7 +487,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.ViewBackupConfiguration(dataSource);
         }
 
-        public void ViewPassword(ConnectionEngine engine, Connection currentConnection)
+        public void ViewPassword(Connection currentConnection, ConnectionEngine engine)
         {
             ActionManager.ViewPassword(engine, currentConnection);
         }
@@ -482,6 +500,84 @@ namespace Daldevel.RemoteDesktopManager.Services
         public void ExportDataEntry(ConnectionEngine engine, ConnectionExportType type, Connection[] connections)
         {
             ActionManager.ExportDataEntry(engine, type, connections);
+        }
+
+        // IActionService's forms of the members above that take the engine first: the interface's engine where it
+        // names one, otherwise the current UI engine.
+
+        public Connection BrowseCredentials(Connection[] connections = null)
+        {
+            return BrowseCredentials(EngineCurrencyManager.CurrentUIEngine, connections);
+        }
+
+        public void CheckIn(Connection connection, bool isAutomaticCheckIn, ConnectionEngine engine = null)
+        {
+            CheckIn(engine, connection, isAutomaticCheckIn);
+        }
+
+        public void CheckInAutomatically(Connection connection, ConnectionEngine engine = null)
+        {
+            CheckInAutomatically(engine, connection);
+        }
+
+        public void CreateRDMOAccount()
+        {
+            CreateRDMOAccount(null);
+        }
+
+        public bool EditConnection(Connection connection, ConnectionEngine engine, ConnectionEngine currentUIEngine)
+        {
+            return EditConnection(engine, connection);
+        }
+
+        public void ExecuteEntry(Connection currentConnection, OpenConnectionMode openConnectionMode, OpenConnectionParameter parameter = null)
+        {
+            ExecuteEntry(EngineCurrencyManager.CurrentUIEngine, currentConnection, openConnectionMode, parameter);
+        }
+
+        public void ExecuteMacroScriptTool(Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode, bool waitForExit = false, bool disableAutomaticallyOpenTargetConnection = false)
+        {
+            ExecuteMacroScriptTool(EngineCurrencyManager.CurrentUIEngine, currentConnection, sessionTool, mode, waitForExit, disableAutomaticallyOpenTargetConnection);
+        }
+
+        public void RefreshConnections(bool resetCache = false, bool resetUserInfo = false, bool goonline = true, bool changingRepository = false, ConnectionEngine engine = null, RefreshConnectionsMode mode = RefreshConnectionsMode.Normal)
+        {
+            RefreshConnections(engine, resetCache, resetUserInfo, goonline, changingRepository, mode);
+        }
+
+        public void RenameGroup(ITreeList treeList, string oldValue, string newValue, Guid ignoreID)
+        {
+            RenameGroup(EngineCurrencyManager.CurrentUIEngine, treeList, oldValue, newValue, ignoreID);
+        }
+
+        public string ResolvePassword(string value)
+        {
+            return ResolvePassword(EngineCurrencyManager.CurrentUIEngine, value);
+        }
+
+        public string ResolveSensitive(string value)
+        {
+            return ResolveSensitive(EngineCurrencyManager.CurrentUIEngine, value);
+        }
+
+        public string ResolveSensitiveOrPassword(string value)
+        {
+            return ResolveSensitiveOrPassword(EngineCurrencyManager.CurrentUIEngine, value);
+        }
+
+        public string ResolveSensitiveOrPassword(string value, bool isSensitive)
+        {
+            return ActionManager.ResolveSensitiveOrPassword(EngineCurrencyManager.CurrentUIEngine, value, isSensitive);
+        }
+
+        public void ResolveSensitivesAndPasswords(Connection connections)
+        {
+            ResolveSensitivesAndPasswords(EngineCurrencyManager.CurrentUIEngine, connections);
+        }
+
+        public DialogResult ShowConnectionEditor(Connection connection, bool isNew = false, bool showSidebar = true, ConnectionEditMode connectionEditmode = ConnectionEditMode.Default)
+        {
+            return ShowConnectionEditor(EngineCurrencyManager.CurrentUIEngine, connection, isNew, showSidebar, connectionEditmode);
         }
     }
 }
