@@ -46,19 +46,18 @@ public class UserJobsTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
-    public void TheNavigationTreeShowsWhatItsLoadGives()
+    public void TheFirstLoadFillsTheNavigationTreeOfTheViewTheWindowStartsIn()
     {
-        var rows = StartedProgram.OnMain(() =>
+        var (mode, rows) = StartedProgram.OnMain(() =>
         {
-            // The Refresh menu item's action, then the all-entries view's load (LoadAllConnectionView); the tree's
-            // first row is then selected in its outline view.
-            ActionManager.RefreshConnections(false, false, true, false);
-            MainWindow.LoadAllConnectionView(false);
+            // Nothing here loads the tree: the first load refreshed the view the window starts in; the tree's first
+            // row is then selected in its outline view.
             var tree = (ConnectionTreeViewController)MainWindow.CurrentAllConnectionTree;
             tree.SelectOutlineViewRow(0, false);
-            return tree.SelectedNodes.Select(n => n.Name).ToArray();
+            return (Kernel.UIService.ViewMode, tree.SelectedNodes.Select(n => n.Name).ToArray());
         });
 
+        Assert.Equal(ViewMode.AllConnection, mode);
         // No serial is registered: the licence check, which stays in force, leaves its one row in place of the entries.
         Assert.Equal(new[] { "lblNoEnterpriseLicenseFound" }, rows);
     }
