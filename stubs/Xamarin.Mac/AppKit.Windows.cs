@@ -882,9 +882,24 @@ namespace AppKit
 		// controller follows its observable; each model object keeps its one node.
 		(NSObject observable, string keyPath) contentBinding;
 		readonly System.Runtime.CompilerServices.ConditionalWeakTable<NSObject, NSTreeNode> nodes = new();
+		// The selection bound ("selectionIndexPaths", as a nib binds it) is written to its observable at each change;
+		// with AvoidsEmptySelection, content that arrives while nothing is selected gets its first node selected.
+		(NSObject observable, string keyPath) selectionBinding;
+		NSIndexPath[] selectionIndexPaths = Array.Empty<NSIndexPath>();
 		public override void Bind(NSString binding, NSObject observable, string keyPath, NSDictionary options)
 		{
-			if ((string)binding == "contentArray" || (string)binding == "content") contentBinding = (observable, keyPath);
+			if ((string)binding == "contentArray" || (string)binding == "content")
+			{
+				contentBinding = (observable, keyPath);
+				var keys = keyPath.Split('.');
+				var owner = keys.Length == 1 ? observable : observable.ValueForKeyPath(new NSString(string.Join(".", keys.SkipLast(1))));
+				owner?.AddObserver(this, keys[^1], NSKeyValueObservingOptions.Initial, IntPtr.Zero);
+			}
+			if ((string)binding == "selectionIndexPaths") selectionBinding = (observable, keyPath);
+		}
+		public override void ObserveValue(NSString keyPath, NSObject ofObject, NSDictionary change, IntPtr context)
+		{
+			if (AvoidsEmptySelection && selectionIndexPaths.Length == 0 && Roots.Count > 0) SelectionIndexPaths = new[] { NSIndexPath.FromIndex(0) };
 		}
 		public override NSObject Content { get => contentBinding.observable != null ? contentBinding.observable.ValueForKeyPath(new NSString(contentBinding.keyPath)) : base.Content; set => base.Content = value; }
 		public virtual string ChildrenKeyPath { get; set; }
@@ -899,9 +914,21 @@ namespace AppKit
 			return node;
 		}
 		public virtual NSObject[] SortDescriptors { get; set; } = Array.Empty<NSObject>();
-		public virtual bool AvoidsEmptySelection { get; set; }
+		public virtual bool AvoidsEmptySelection { get; set; } = true;
 		public virtual bool SelectsInsertedObjects { get; set; } = true;
-		public virtual NSIndexPath[] SelectionIndexPaths { get; set; } = Array.Empty<NSIndexPath>();
+		public virtual NSIndexPath[] SelectionIndexPaths
+		{
+			get => selectionIndexPaths;
+			set
+			{
+				selectionIndexPaths = value ?? Array.Empty<NSIndexPath>();
+				if (selectionBinding.observable == null) return;
+				selectionBinding.observable.SetValueForKeyPath(NSArray.FromNSObjects(selectionIndexPaths), new NSString(selectionBinding.keyPath));
+				var keys = selectionBinding.keyPath.Split('.');
+				var owner = keys.Length == 1 ? selectionBinding.observable : selectionBinding.observable.ValueForKeyPath(new NSString(string.Join(".", keys.SkipLast(1))));
+				owner?.DidChangeValue(keys[^1]);
+			}
+		}
 		public virtual NSIndexPath SelectionIndexPath { get => SelectionIndexPaths.FirstOrDefault(); set => SelectionIndexPaths = value == null ? Array.Empty<NSIndexPath>() : new[] { value }; }
 		public virtual NSTreeNode ArrangedObjects
 		{

@@ -29,6 +29,9 @@ namespace Daldevel.RemoteDesktopManager
         [Outlet]
         private NSOutlineView ovCategories { get; set; }
 
+        [Outlet]
+        private NSTreeController tcCategories { get; set; }
+
         private void ReleaseDesignerOutlets()
         {
             if (acDataSources != null)
@@ -121,6 +124,15 @@ namespace Daldevel.RemoteDesktopManager
             _imageList.Images.Add(ImageResources.NavDataSourcesSmall);
 
             ovCategories.Delegate = new AddDataSourceValueTemplatedOutlineViewDelegate(_imageList);
+
+            // The categories, as the nib binds them: the tree controller holds the model's nodes and its selection,
+            // and the outline view shows the controller's nodes and selection.
+            tcCategories.ChildrenKeyPath = "children";
+            tcCategories.LeafKeyPath = "isLeaf";
+            tcCategories.Bind("contentArray", this, "categoriesModel.content", ObjectHelper.NSDictionaryEmpty);
+            tcCategories.Bind("selectionIndexPaths", this, "categoriesModel.selectionIndexPaths", ObjectHelper.NSDictionaryEmpty);
+            ovCategories.Bind("content", tcCategories, "arrangedObjects", ObjectHelper.NSDictionaryEmpty);
+            ovCategories.Bind("selectionIndexPaths", tcCategories, "selectionIndexPaths", ObjectHelper.NSDictionaryEmpty);
 
 
             var allItemGroup = new TreeNode(UIResources.lblAll) { ImageIndex = 0 };
