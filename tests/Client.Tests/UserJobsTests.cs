@@ -46,19 +46,18 @@ public class UserJobsTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
-    public void TheNavigationTreeShowsWhatItsLoadGives()
+    public void TheFirstLoadFillsTheNavigationTreeOfTheViewTheWindowStartsIn()
     {
-        var rows = StartedProgram.OnMain(() =>
+        var (mode, rows) = StartedProgram.OnMain(() =>
         {
-            // The Refresh menu item's action, then the all-entries view's load (LoadAllConnectionView); the tree's
-            // first row is then selected in its outline view.
-            ActionManager.RefreshConnections(false, false, true, false);
-            MainWindow.LoadAllConnectionView(false);
+            // Nothing here loads the tree: the first load refreshed the view the window starts in; the tree's first
+            // row is then selected in its outline view.
             var tree = (ConnectionTreeViewController)MainWindow.CurrentAllConnectionTree;
             tree.SelectOutlineViewRow(0, false);
-            return tree.SelectedNodes.Select(n => n.Name).ToArray();
+            return (Kernel.UIService.ViewMode, tree.SelectedNodes.Select(n => n.Name).ToArray());
         });
 
+        Assert.Equal(ViewMode.AllConnection, mode);
         // No serial is registered: the licence check, which stays in force, leaves its one row in place of the entries.
         Assert.Equal(new[] { "lblNoEnterpriseLicenseFound" }, rows);
     }
@@ -209,6 +208,41 @@ public class UserJobsTests : IClassFixture<StartedProgram>
         finally
         {
             File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void TheNewDataSourceDialogListsTheTypesOfItsCategoryAndGivesTheXmlTypeChosen()
+    {
+        string[] listed = null;
+        // The user, once the dialog is key: the list shows the types of the category selected at first (All); the
+        // XML type is chosen and the dialog confirmed.
+        var observer = NSNotificationCenter.DefaultCenter.AddObserver(AppKit.NSWindow.DidBecomeKeyNotification, notification =>
+        {
+            if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController { ContentController: AddDataSourceViewController add } dialog)
+            {
+                var types = (AppKit.NSArrayController)typeof(AddDataSourceViewController).GetProperty("acDataSources", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(add);
+                var models = types.ArrangedObjects().Cast<Client.Scaffolds.BaseConnectionDataSourceModel>().ToArray();
+                listed = models.Select(m => m.DataSource.GetType().Name).ToArray();
+                types.SetSelectedObjects(models.Where(m => m.DataSource is Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource).ToArray());
+                typeof(DialogWindowController).GetMethod("butDefaultOK_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+            }
+        });
+        try
+        {
+            // As the Data Sources dialog's "New data source" button opens it, and what it takes from it.
+            var added = StartedProgram.OnMain(() =>
+            {
+                using var controller = new AddDataSourceViewController();
+                return DialogHelper.RunSheetForController(controller, (AppKit.NSWindow)null) == System.Windows.Forms.DialogResult.OK ? controller.CurrentDataSourceType.Clone() : null;
+            });
+
+            Assert.IsType<Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource>(added);
+            Assert.Contains("SQLiteConnectionDataSource", listed);
+        }
+        finally
+        {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
         }
     }
 }
