@@ -124,10 +124,10 @@ namespace Daldevel.RemoteDesktopManager {
         public override void AwakeFromNib()
         {
             base.AwakeFromNib();
-            // Custom compression applies to both SmartSizing encodings; JPEG quality applies only
-            // to SmartSizingJPEG.
-            CustomCompressionLevelEnabled = (ConnectionModel.VNC.VNCPreferredEncodingValue != null && (ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.SmartSizing || ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.SmartSizingJPEG));
-            JPEGCompressionLevelEnabled = (ConnectionModel.VNC.VNCPreferredEncodingValue != null && ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.SmartSizingJPEG);
+            // Custom compression applies to both Zlib and Tight; JPEG quality applies only
+            // to Tight.
+            CustomCompressionLevelEnabled = (ConnectionModel.VNC.VNCPreferredEncodingValue != null && (ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.Zlib || ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.Tight));
+            JPEGCompressionLevelEnabled = (ConnectionModel.VNC.VNCPreferredEncodingValue != null && ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.Tight);
             // Registered here and removed in Release; both sides must use the same key path.
             ConnectionModel.VNC.AddObserver (this, "vNCPreferredEncodingValue".ToNSString(), NSKeyValueObservingOptions.New, IntPtr.Zero);
         }
@@ -141,8 +141,8 @@ namespace Daldevel.RemoteDesktopManager {
                 // The new value comes through as an EnumValueModel; any other type, or null,
                 // disables both fields.
                 var value = change[AppkitConstants.NSKeyValueChangeNewKey] as EnumValueModel;
-                CustomCompressionLevelEnabled = (value != null && (value.Value == (int)VNCEncoding.SmartSizing || value.Value == (int) VNCEncoding.SmartSizingJPEG));
-                JPEGCompressionLevelEnabled = (value != null && value.Value == (int)VNCEncoding.SmartSizingJPEG);
+                CustomCompressionLevelEnabled = (value != null && (value.Value == (int)VNCEncoding.Zlib || value.Value == (int) VNCEncoding.Tight));
+                JPEGCompressionLevelEnabled = (value != null && value.Value == (int)VNCEncoding.Tight);
             }
             else
             {

@@ -142,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			bool result = base.OnBeforeOKClick();
 
-			if (this.ConnectionModel.Connection.ConnectionType != ConnectionType.VNC)
+			if (this.ConnectionModel.Connection.ConnectionType != ConnectionType.AppleRemoteDesktop)
 			{
 				this.ConnectionModel.Connection.VNC.Host = string.Empty;
 				this.ConnectionModel.Connection.VNC.Port = 0;
@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (!base.SaveConnectionFromControls(connection, connectionType, connectionSubType)) return false;
 
-			if (connectionType != ConnectionType.VNC) return true;
+			if (connectionType != ConnectionType.AppleRemoteDesktop) return true;
 
 			if (ConnectionEditMode == ConnectionEditMode.Add)
 			{

@@ -137,18 +137,18 @@ namespace Daldevel.RemoteDesktopManager
             UseDefaultCredentials = ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceMode.SpecifiedBelow;
 
             // The port selector falls back to 22 when no port is set.
-            psPort.Bind(nameof(psPort.ValueNsNumber), ConnectionModel.Putty, nameof(ConnectionModel.Putty.Port), ObjectHelper.NSDictionaryEmpty);
+            psPort.Bind("port", ConnectionModel.Putty, nameof(ConnectionModel.Putty.Port), ObjectHelper.NSDictionaryEmpty);
             psPort.DefaultPort = 22;
 
             pvPassword.ShowOptionButton = true;
             pvPassword.ShowToggleButton = true;
-            pvPassword.TextField.Bind(nameof(RDMTextField.Value), ConnectionModel.Putty, nameof(ConnectionModel.Putty.Password), ObjectHelper.NSDictionaryEmpty);
-            // Options is bound directly and Options1 through a negating transformer, so the two
-            // options are always opposite states of UseDefaultCredentials.
-            pvPassword.TextField.Bind(nameof(RDMTextField.Options), this, nameof(UseDefaultCredentials), ObjectHelper.NSDictionaryEmpty);
-            pvPassword.TextField.Bind(nameof(RDMTextField.Options1), this, nameof(UseDefaultCredentials), NSDictionary.FromObjectAndKey((NSObject)AppkitConstants.NSNegateBooleanTransformerName, (NSObject)AppkitConstants.NSValueTransformerNameBindingOption));
-            pvPassword.TextField.Bind(nameof(RDMTextField.Placeholder), ConnectionModel.Putty, nameof(ConnectionModel.Putty.SafePassword), NSDictionary.FromObjectAndKey((NSObject)AppkitConstants.NSNegateBooleanTransformerName, (NSObject)AppkitConstants.NSValueTransformerNameBindingOption));
-            pvPassword.Bind(nameof(pvPassword.Value), ConnectionModel, nameof(ConnectionModel.Value), ObjectHelper.NSDictionaryEmpty);
+            pvPassword.TextField.Bind("Value", ConnectionModel.Putty, nameof(ConnectionModel.Putty.Password), ObjectHelper.NSDictionaryEmpty);
+            // Enabled is bound directly and Hidden through a negating transformer, so the two
+            // bindings are always opposite states of UseDefaultCredentials.
+            pvPassword.TextField.Bind("TextFieldEnabled", this, nameof(UseDefaultCredentials), ObjectHelper.NSDictionaryEmpty);
+            pvPassword.TextField.Bind("Hidden", this, nameof(UseDefaultCredentials), NSDictionary.FromObjectAndKey((NSObject)AppkitConstants.NSNegateBooleanTransformerName, (NSObject)AppkitConstants.NSValueTransformerNameBindingOption));
+            pvPassword.TextField.Bind("Placeholder", ConnectionModel.Putty, nameof(ConnectionModel.Putty.SafePassword), NSDictionary.FromObjectAndKey((NSObject)AppkitConstants.NSNegateBooleanTransformerName, (NSObject)AppkitConstants.NSValueTransformerNameBindingOption));
+            pvPassword.Bind("Hidden", ConnectionModel, "Hidden", ObjectHelper.NSDictionaryEmpty);
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The key view is given the model path and property names, not values, so it binds to
             // the live Putty model.
-            pkPrivateKeyView.Initialize(this, nameof(ConnectionModel.Putty), nameof(Models.ConnectionModel.Putty.AuthenticationMethodValue), nameof(Models.ConnectionModel.Putty.PrivateKey));
+            pkPrivateKeyView.Initialize(this, nameof(ConnectionModel.Putty), nameof(ConnectionModel.Putty.PrivateKeyType), nameof(ConnectionModel.Putty.PrivateKeyData));
         }
 
         public override bool OnBeforeOKClick()

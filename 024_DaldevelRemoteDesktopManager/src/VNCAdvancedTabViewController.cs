@@ -6,6 +6,7 @@ namespace Daldevel.RemoteDesktopManager
     using Client.Scaffolds;
     using Foundation;
     using System;
+    using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
 
     /// <summary>
     /// VNC advanced settings tab; it enables the compression sliders according to the preferred
@@ -98,14 +99,14 @@ namespace Daldevel.RemoteDesktopManager
             // Custom compression applies to the compression-level, auto-select and JPEG encodings;
             // JPEG quality applies only to JPEG and auto-select. No encoding chosen disables both.
             this.CustomCompressionLevelEnabled = this.ConnectionModel.VNC.VNCPreferredEncodingValue != null && (
-                this.ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCPreferredEncodings.CompressionLevel ||
-                this.ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCPreferredEncodings.AutoSelect ||
-                this.ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCPreferredEncodings.JPEG
+                this.ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.Zlib ||
+                this.ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.Default ||
+                this.ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.Tight
             );
 
             this.JPEGCompressionLevelEnabled = this.ConnectionModel.VNC.VNCPreferredEncodingValue != null && (
-                this.ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCPreferredEncodings.JPEG ||
-                this.ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCPreferredEncodings.AutoSelect
+                this.ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.Tight ||
+                this.ConnectionModel.VNC.VNCPreferredEncodingValue.Value == (int)VNCEncoding.Default
             );
 
             // Observation is registered here and removed in Release; the two calls must stay
@@ -123,14 +124,14 @@ namespace Daldevel.RemoteDesktopManager
                     // NSKeyValueObservingOptions.New must remain on the registration.
                     EnumValueModel preferredEncoding = change[AppkitConstants.NSKeyValueChangeNewKey] as EnumValueModel;
                     this.CustomCompressionLevelEnabled = preferredEncoding != null && (
-                        preferredEncoding.Value == (int)VNCPreferredEncodings.CompressionLevel ||
-                        preferredEncoding.Value == (int)VNCPreferredEncodings.AutoSelect ||
-                        preferredEncoding.Value == (int)VNCPreferredEncodings.JPEG
+                        preferredEncoding.Value == (int)VNCEncoding.Zlib ||
+                        preferredEncoding.Value == (int)VNCEncoding.Default ||
+                        preferredEncoding.Value == (int)VNCEncoding.Tight
                     );
 
                     this.JPEGCompressionLevelEnabled = preferredEncoding != null && (
-                        preferredEncoding.Value == (int)VNCPreferredEncodings.JPEG ||
-                        preferredEncoding.Value == (int)VNCPreferredEncodings.AutoSelect
+                        preferredEncoding.Value == (int)VNCEncoding.Tight ||
+                        preferredEncoding.Value == (int)VNCEncoding.Default
                     );
                     return;
                 }

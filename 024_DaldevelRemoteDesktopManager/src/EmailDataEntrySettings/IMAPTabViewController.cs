@@ -133,14 +133,14 @@ namespace Daldevel.RemoteDesktopManager.EmailDataEntrySettings
 
             // Binds the password text to the entry's Password and pushes every keystroke to the
             // model instead of waiting for editing to end.
-            pvPassword.TextField.Bind(nameof(Password).ToNSString(), ConnectionModel.DataEntry, nameof(RDMDataEntryIMAP.Password), NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption)); 
+            pvPassword.TextField.Bind(nameof(Password).ToNSString(), ConnectionModel.DataEntry, nameof(DataEntryConnection.EmailIMAPPassword), NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption)); 
             // Binds the field's value to this controller's ConnectionModel property by key path.
             pvPassword.TextField.Bind(NSObjectExtensions.NSValueBindingKey, this, nameof(ConnectionModel), null);
             pvPassword.Bind(NSObjectExtensions.NSValueBindingKey, ConnectionModel, nameof(ConnectionModel), null);
 
-            // The bound name comes from the descriptor's PortFieldName, so the port selector must
-            // expose a binding by that name.
-            psPort.Bind(new NSString(ConnectionModel.Description.PortFieldName), ConnectionModel, nameof(Connection.Port), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            // The port selector binds its port to the entry's IMAP port, updating it on each
+            // keystroke.
+            psPort.Bind(new NSString("port"), ConnectionModel.DataEntry, nameof(DataEntryConnection.EmailIMAPPort), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 		}
 		#endregion
 	}

@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager.EmailDataEntrySettings
         #region Outlets
 
         [Outlet]
-        private PortSelectionView psPort { get; set; } = null;
+        private PortSelectorView psPort { get; set; } = null;
 
         [Outlet]
         private RDMPasswordView pvPassword { get; set; } = null;
@@ -136,13 +136,13 @@ namespace Daldevel.RemoteDesktopManager.EmailDataEntrySettings
 
             // Binds the password text to the POP3 entry's Password and updates the model on every
             // keystroke.
-            pvPassword.TextField.Bind(nameof(Password).ToNSString(), ConnectionModel.DataEntry, nameof(RDMDataEntryPOP3.Password), NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvPassword.TextField.Bind(nameof(Password).ToNSString(), ConnectionModel.DataEntry, nameof(DataEntryConnection.EmailPOP3Password), NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             pvPassword.TextField.Bind(NSObjectExtensions.NSValueBindingKey, this, nameof(ConnectionModel), null);
             pvPassword.Bind(NSObjectExtensions.NSValueBindingKey, ConnectionModel, nameof(ConnectionModel), null);
 
-            // Binds the port selector through the descriptor's PortFieldName, updating the model's
+            // Binds the port selector to the entry's POP3 port, updating the model's
             // Port continuously.
-            psPort.Bind(new NSString(ConnectionModel.Description.PortFieldName), ConnectionModel, nameof(Connection.Port), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            psPort.Bind(new NSString("port"), ConnectionModel.DataEntry, nameof(DataEntryConnection.EmailPOP3Port), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 		}
 
 		#endregion

@@ -131,21 +131,21 @@ namespace Daldevel.RemoteDesktopManager.EmailDataEntrySettings
 
             // Binds the password text to the SMTP entry's Password and pushes each keystroke to
             // the model.
-            pvPassword.TextField.Bind(nameof(Password).ToNSString(), ConnectionModel.DataEntry, nameof(RDMDataEntrySMTP.Password), NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvPassword.TextField.Bind(nameof(Password).ToNSString(), ConnectionModel.DataEntry, nameof(DataEntryConnection.EmailSMTPPassword), NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             pvPassword.TextField.Bind(NSObjectExtensions.NSValueBindingKey, this, nameof(ConnectionModel), null);
 
             // The value binding is set here and set again below; the later binding on the same key
             // replaces this one.
-            pvPassword.Bind(NSObjectExtensions.NSValueBindingKey, ConnectionModel.DataEntry, nameof(RDMDataEntrySMTP.SMTPAuthenticationDialog), null);
-            // Hides the password field while SMTPAuthenticationDialog is true, because the value
+            pvPassword.Bind(NSObjectExtensions.NSValueBindingKey, ConnectionModel.DataEntry, nameof(DataEntryConnection.EmailSMTPRequiresAuthentication), null);
+            // Hides the password field while EmailSMTPRequiresAuthentication is false, because the value
             // passes through the negate-Boolean transformer.
-            pvPassword.Bind(nameof(PasswordView.ShowPasswordField).ToNSString(), ConnectionModel.DataEntry, nameof(RDMDataEntrySMTP.SMTPAuthenticationDialog), NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+            pvPassword.Bind("Hidden".ToNSString(), ConnectionModel.DataEntry, nameof(DataEntryConnection.EmailSMTPRequiresAuthentication), NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 
             pvPassword.Bind(NSObjectExtensions.NSValueBindingKey, ConnectionModel, nameof(ConnectionModel), null);
 
-            // Binds the port selector through the descriptor's PortFieldName, updating the model's
+            // Binds the port selector to the entry's SMTP port, updating the model
             // Port continuously.
-            psPort.Bind(new NSString(ConnectionModel.Description.PortFieldName), ConnectionModel, nameof(Connection.Port), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            psPort.Bind(new NSString("port"), ConnectionModel.DataEntry, nameof(DataEntryConnection.EmailSMTPPort), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 		}
 
 		#endregion
