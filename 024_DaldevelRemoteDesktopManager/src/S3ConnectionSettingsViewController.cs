@@ -5,8 +5,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Foundation;
 using Client.Scaffolds;
 using Client.Controls;
-using Client.Core.Controls.iOS;
-using Daldevel.RemoteDesktopManager.Business.Resources;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 
@@ -100,8 +98,8 @@ namespace Daldevel.RemoteDesktopManager
             // option is turned on.
             ShowAllBuckets = String.IsNullOrEmpty(this.ConnectionModel.S3.ForcedBucket);
 
-            this.pvSecretAccessKey.TextField.Bind(new NSString(nameof(NSTextField.StringValue)), this.ConnectionModel.S3, nameof(S3ConnectionModel.SecretAccessKey), ObjectHelper.NSDictionaryEmpty);
-            this.pvSecretAccessKey.Bind(new NSString(nameof(pvSecretAccessKey.PasswordModes)), this.ConnectionModel, nameof(ConnectionModel.PasswordModes), ObjectHelper.NSDictionaryEmpty);
+            this.pvSecretAccessKey.TextField.Bind(new NSString(nameof(NSTextField.StringValue)), this.ConnectionModel.S3, nameof(S3ConnectionModel.SecretAccessKeyID), ObjectHelper.NSDictionaryEmpty);
+            this.pvSecretAccessKey.Bind(new NSString("Hidden"), this.ConnectionModel, "Hidden", ObjectHelper.NSDictionaryEmpty);
         }
 
         /// <summary>
@@ -125,10 +123,10 @@ namespace Daldevel.RemoteDesktopManager
             return true;
         }
 
-        async partial void butBrowse_Click(Foundation.NSObject sender)
+        partial void butBrowse_Click(Foundation.NSObject sender)
         {
-            var result = await Kernel.UIService.ShowFolderBrowserDialog();
-            OnFolderSelected(result);
+            var folder = Kernel.UIService.ShowSelectFolder(this.ConnectionModel.S3.LocalPath);
+            OnFolderSelected(string.IsNullOrEmpty(folder) ? null : new[] { folder });
         }
 
         /// <summary>
