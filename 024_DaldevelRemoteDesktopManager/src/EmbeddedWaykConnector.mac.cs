@@ -16,6 +16,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Wayk;
 using Daldevel.Wayk.Native.macOS;
 using Resource = Daldevel.RemoteDesktopManager.Properties.UIResources;
+using WaykAuthType = Daldevel.Hub.Interoperability.Common.WaykAuthType;
 
 
 namespace Daldevel.RemoteDesktopManager
@@ -37,8 +38,8 @@ namespace Daldevel.RemoteDesktopManager
 
             switch (waykAuthType)
             {
-                case WaykAuthType.Password:
-                case WaykAuthType.Totp:
+                case WaykAuthType.Default when !result.Connection.Wayk.UseSrdAuthentication:
+                case WaykAuthType.SecureRemotePassword when !result.Connection.Wayk.UseSrdAuthentication:
                     {
                         if (String.IsNullOrEmpty(result.Connection.Wayk.Password))
                         {
@@ -54,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager
                         }
                         break;
                     }
-                case WaykAuthType.UserPassword:
+                case var _ when result.Connection.Wayk.UseSrdAuthentication:
                     {
                         // If either value is missing, both are asked for, and both are overwritten
                         // with what the dialog returns.

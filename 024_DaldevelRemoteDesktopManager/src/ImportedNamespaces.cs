@@ -726,6 +726,10 @@ namespace Core.Models
 {
 }
 
+namespace Core.Models.Entry
+{
+}
+
 namespace Core.Objects
 {
 }
@@ -2931,6 +2935,10 @@ namespace Daldevel.Vnc.Linux
 }
 
 namespace Daldevel.Vnc.Linux.Native.glib
+{
+}
+
+namespace Daldevel.Wayk
 {
 }
 

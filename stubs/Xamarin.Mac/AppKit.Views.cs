@@ -103,7 +103,9 @@ namespace AppKit
 		/// <summary>Changes through the animator apply at once: it is the view itself.</summary>
 		public virtual dynamic Animator => this;
 		public virtual CALayer Layer { get; set; }
-		public virtual bool WantsLayer { get; set; }
+		bool wantsLayer;
+		/// <summary>A view that wants a layer gets its backing layer, as AppKit makes it.</summary>
+		public virtual bool WantsLayer { get => wantsLayer; set { wantsLayer = value; if (value) Layer ??= new CALayer(); } }
 		public virtual bool LayerUsesCoreImageFilters { get; set; }
 		public virtual bool NeedsDisplay { get; set; }
 		public virtual bool NeedsLayout { get; set; }
