@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Business.Plugin.Wayk;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 using WaykSharee;
@@ -27,6 +29,11 @@ namespace Daldevel.RemoteDesktopManager
         public ShareeViewController ShareeViewController { get; private set; }
 
         public WaykSharee.WaykSharee Sharee { get; private set; }
+
+        /// <summary>
+        /// The remote executions sent in this session, as the remote execution screen adds them.
+        /// </summary>
+        public List<RemoteCommand> Commands { get; } = new List<RemoteCommand>();
 
         public override void LoadView()
         {
@@ -107,6 +114,18 @@ namespace Daldevel.RemoteDesktopManager
             });
 
             return true;
+        }
+
+        /// <summary>
+        /// One remote execution: its kind, the text typed for it and whether the sharee sent it.
+        /// </summary>
+        public class RemoteCommand
+        {
+            public WaykExecType Type { get; set; }
+
+            public string Command { get; set; }
+
+            public bool Session { get; set; }
         }
 
         public override void Disconnecting()
