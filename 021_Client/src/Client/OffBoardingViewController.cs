@@ -250,10 +250,10 @@ namespace Client
         [Action("AddVaultOwner:")]
         void AddVaultOwner(NSObject sender)
         {
-            // The current IDs are passed in so the browser opens with the existing owners already
+            // The current names are passed in so the browser opens with the existing owners already
             // selected.
-            SecurityRoleBrowserViewController security = new SecurityRoleBrowserViewController(Engine,
-                this.vaultOwnerUsersAndRolesIDs.ToArray(), false, UIResources.gbChooseVaultOwners, false);
+            SecurityRoleBrowserViewController security = new SecurityRoleBrowserViewController(
+                this.vaultOwnerUsersAndRoles.ToArray());
 
             try
             {
@@ -263,10 +263,10 @@ namespace Client
                     this.vaultOwnerUsersAndRoles.Clear();
                     this.vaultOwnerUsersAndRolesIDs.Clear();
 
-                    foreach (UserRoleModel role in security.SelectedRoles)
+                    for (int i = 0; i < security.Roles.Length; i++)
                     {
-                        this.vaultOwnerUsersAndRoles.Add(role.Role);
-                        this.vaultOwnerUsersAndRolesIDs.Add(role.ID); 
+                        this.vaultOwnerUsersAndRoles.Add(security.Roles[i]);
+                        this.vaultOwnerUsersAndRolesIDs.Add(security.Keys[i]); 
                     }
                 }
             }

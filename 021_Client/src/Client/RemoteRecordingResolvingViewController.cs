@@ -43,7 +43,7 @@ namespace Client
                 // The dialog's OK button is relabelled as Cancel and the real Cancel button is
                 // hidden, so OnBeforeOKClick handles the user's cancel.
                 DialogHost.CancelButton.Hidden = true;
-                DialogHost.OKButton.Title = Properties.UIResources.lblCancel;
+                DialogHost.OKButton.Title = Daldevel.RemoteDesktopManager.Properties.UIResources.lblCancel;
             }
 
             PreferredContentSize = new CGSize(400, 72);
@@ -62,7 +62,7 @@ namespace Client
             this.View.AddSubview(imageView);
             
             var label = new NSTextField(new CGRect(100, 28, 280, 16));
-            label.StringValue = Properties.UIResources.mnuStartRecording;
+            label.StringValue = Daldevel.RemoteDesktopManager.Properties.UIResources.mnuStartRecording;
             label.Editable = false;
             label.Selectable = false;
             label.Bordered = false;
@@ -73,7 +73,7 @@ namespace Client
             // is marshalled back through ThreadManager.Invoke.
             Task.Run(() =>
             {
-                CanProceed = RecorderManager.StartRecording(Engine, controller, gatewayAnswer);
+                CanProceed = RecorderManager.StartRecording(controller);
                 
                 // isClosed is read after StartRecording returns, so a cancel during the call stops
                 // the second close, but a cancel made after this check is not seen.
