@@ -289,11 +289,6 @@ namespace Daldevel.RemoteDesktopManager.Services
 			return false;
 		}
 
-		public IOffboardingResult ShowOffBoardingPrompt(UserEntity userEntity, bool isOffboardingSupported)
-		{
-			return default;
-		}
-
 		public bool ShowPleasantPasswordServerMyAccountSettings(Connection connection, ConnectionEngine engine)
 		{
 			return false;
