@@ -151,30 +151,50 @@ public class UserJobsTests : IClassFixture<StartedProgram>
     public void AnXmlDataSourceIsSwitchedToAndBackThroughTheDataSourceManager()
     {
         var local = StartedProgram.OnMain(() => ConnectionManager.DataSource);
-        var xml = new Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource { ID = Guid.NewGuid(), Name = "XML", FileName = Path.Combine(Directory.CreateTempSubdirectory("xml").FullName, "Connections.xml") };
-        // A new XML data source in the list, as the dialog's Add button leaves it (that dialog's category list is a tree
-        // controller only its nib holds, which the stand-in doesn't make).
-        StartedProgram.OnMain(() => Kernel.OptionService.OptionSensitive.AddOrUpdateDataSource(xml));
-        var target = xml.ID;
-        // The user, in the data sources dialog as it becomes key: selects the target's row and confirms (any prompt
-        // that follows is confirmed too).
+        var file = Path.Combine(Directory.CreateTempSubdirectory("xml").FullName, "Connections.xml");
+        Guid? target = null;
+        var inManager = false;
+        // The user, in each dialog as it becomes key: in the data sources dialog, "New data source" (the first time) or
+        // the target's row; in the New data source dialog, the XML type; in its editor, the file; each is confirmed
+        // (and any prompt that follows).
         var observer = NSNotificationCenter.DefaultCenter.AddObserver(AppKit.NSWindow.DidBecomeKeyNotification, notification =>
         {
-            if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController dialog)
+            if ((notification.Object as AppKit.NSWindow)?.WindowController is not DialogWindowController dialog || (dialog.ContentController is DataSourceOptionsViewController && inManager))
             {
-                if (dialog.ContentController is DataSourceOptionsViewController options)
-                {
-                    Outlet<AppKit.NSOutlineView>(options, "ovDataSources").SelectRow(Array.FindIndex(options.DataSources, d => d.DataSource.ID == target), false);
-                }
-
-                typeof(DialogWindowController).GetMethod("butDefaultOK_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+                return;
             }
+
+            switch (dialog.ContentController)
+            {
+                case DataSourceOptionsViewController options:
+                    inManager = true;
+                    if (target == null)
+                    {
+                        var bar = (AppKit.NSView)typeof(Client.Controls.ActionBar).GetField("_container", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(Outlet<Client.Controls.ActionBar>(options, "abActions"));
+                        bar.Subviews.OfType<AppKit.NSButton>().First(b => b.ToolTip == Daldevel.RemoteDesktopManager.Properties.UIResources.lblNewDataSource).PerformClick();
+                    }
+                    else
+                    {
+                        Outlet<AppKit.NSOutlineView>(options, "ovDataSources").SelectRow(Array.FindIndex(options.DataSources, d => d.DataSource.ID == target), false);
+                    }
+                    break;
+                case AddDataSourceViewController add:
+                    var types = Outlet<AppKit.NSArrayController>(add, "acDataSources");
+                    types.SetSelectedObjects(types.ArrangedObjects().Cast<Client.Scaffolds.BaseConnectionDataSourceModel>().Where(m => m.DataSource is Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource).ToArray());
+                    break;
+                case DataSourceViewController editor:
+                    ((Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource)editor.DataSource).FileName = file;
+                    break;
+            }
+
+            typeof(DialogWindowController).GetMethod("butDefaultOK_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+            inManager &= dialog.ContentController is not DataSourceOptionsViewController;
         });
         try
         {
-            // The data source manager's action (the Manage button beside the data sources), to the XML one and back.
+            // The data source manager's action (the Manage button beside the data sources), to a new XML one and back.
             StartedProgram.OnMain(ActionManager.EditDataSource);
-            Assert.Equal((target, xml.FileName), StartedProgram.OnMain(() => (ConnectionManager.DataSource.ID, (ConnectionManager.DataSource as Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource)?.FileName)));
+            Assert.Equal(file, StartedProgram.OnMain(() => (ConnectionManager.DataSource as Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource)?.FileName));
             target = local.ID;
             StartedProgram.OnMain(ActionManager.EditDataSource);
         }

@@ -25,7 +25,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
 
-        public RDMSDataSourceViewController(RDMSConnectionDataSource dataSource) : base(dataSource)
+        public RDMSDataSourceViewController(ConnectionEngine engine, RDMSConnectionDataSource dataSource) : base(engine, dataSource)
         {
             // The clone holds the state before editing, for the offline cache comparison on OK.
             _cloneDataSource = dataSource.Clone();

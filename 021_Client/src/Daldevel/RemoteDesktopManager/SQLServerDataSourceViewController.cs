@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public SQLServerDataSourceViewController(SQLServerConnectionDataSource dataSource) : base(dataSource)
+        public SQLServerDataSourceViewController(RemoteDesktopManager.Managers.ConnectionEngine engine, SQLServerConnectionDataSource dataSource) : base(engine, dataSource)
         {
             // The clone captures the state before editing, so OfflineCacheDirty can tell what
             // changed.

@@ -24,7 +24,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         
-        public SQLiteDataSourceViewController(SQLiteConnectionDataSource model) : base(model)
+        public SQLiteDataSourceViewController(ConnectionEngine engine, SQLiteConnectionDataSource model) : base(engine, model)
         {
         }
 

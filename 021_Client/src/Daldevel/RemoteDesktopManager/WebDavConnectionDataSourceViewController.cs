@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public WebDavConnectionDataSourceViewController (RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource datasource) : base (datasource)
+        public WebDavConnectionDataSourceViewController (RemoteDesktopManager.Managers.ConnectionEngine engine, RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource datasource) : base (engine, datasource)
         {
         }
 

@@ -20,7 +20,7 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public XmlDataSourceViewController(RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource dataSource) : base(dataSource)
+        public XmlDataSourceViewController(RemoteDesktopManager.Managers.ConnectionEngine engine, RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource dataSource) : base(engine, dataSource)
         {
         }
 
