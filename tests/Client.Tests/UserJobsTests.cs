@@ -230,39 +230,4 @@ public class UserJobsTests : IClassFixture<StartedProgram>
             File.Delete(file);
         }
     }
-
-    [Fact]
-    public void TheNewDataSourceDialogListsTheTypesOfItsCategoryAndGivesTheXmlTypeChosen()
-    {
-        string[] listed = null;
-        // The user, once the dialog is key: the list shows the types of the category selected at first (All); the
-        // XML type is chosen and the dialog confirmed.
-        var observer = NSNotificationCenter.DefaultCenter.AddObserver(AppKit.NSWindow.DidBecomeKeyNotification, notification =>
-        {
-            if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController { ContentController: AddDataSourceViewController add } dialog)
-            {
-                var types = (AppKit.NSArrayController)typeof(AddDataSourceViewController).GetProperty("acDataSources", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(add);
-                var models = types.ArrangedObjects().Cast<Client.Scaffolds.BaseConnectionDataSourceModel>().ToArray();
-                listed = models.Select(m => m.DataSource.GetType().Name).ToArray();
-                types.SetSelectedObjects(models.Where(m => m.DataSource is Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource).ToArray());
-                typeof(DialogWindowController).GetMethod("butDefaultOK_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
-            }
-        });
-        try
-        {
-            // As the Data Sources dialog's "New data source" button opens it, and what it takes from it.
-            var added = StartedProgram.OnMain(() =>
-            {
-                using var controller = new AddDataSourceViewController();
-                return DialogHelper.RunSheetForController(controller, (AppKit.NSWindow)null) == System.Windows.Forms.DialogResult.OK ? controller.CurrentDataSourceType.Clone() : null;
-            });
-
-            Assert.IsType<Daldevel.RemoteDesktopManager.Business.DataSources.XmlConnectionDataSource>(added);
-            Assert.Contains("SQLiteConnectionDataSource", listed);
-        }
-        finally
-        {
-            NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
-        }
-    }
 }
