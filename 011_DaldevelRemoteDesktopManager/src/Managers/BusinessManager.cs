@@ -129,10 +129,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Like the security provider, these four are only set from outside (the front end's
+        /// Like the security provider, these five are only set from outside (the front end's
         /// ServiceInitializer) and stay null until then.
         /// </summary>
         public static IBusinessKeychainService KeychainService { get; set; }
+
+        public static IBusinessLinuxCredentialService LinuxCredentialService { get; set; }
 
         public static IBusinessOpenedConnectionService OpenedConnectionService { get; set; }
 

@@ -11,17 +11,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
     {
         private static readonly string[] SizeUnits = { "B", "KB", "MB", "GB", "TB", "PB" };
 
+        /// <summary>
+        /// The date and time formats the patterns below are read from, when the front end sets it
+        /// (ServiceInitializer); else the current culture's.
+        /// </summary>
+        public static Func<DateTimeFormatInfo> DateTimeFormatInfoGetter { get; set; }
+
+        private static DateTimeFormatInfo DateTimeFormatInfo => DateTimeFormatInfoGetter?.Invoke() ?? CultureInfo.CurrentCulture.DateTimeFormat;
+
         /// <summary>The culture's short date pattern, or its long one.</summary>
         public static string GetDateFormat(bool longFormat = false)
         {
-            var info = CultureInfo.CurrentCulture.DateTimeFormat;
+            var info = DateTimeFormatInfo;
             return longFormat ? info.LongDatePattern : info.ShortDatePattern;
         }
 
         /// <summary>The culture's time pattern, with or without seconds.</summary>
         public static string GetTimeFormat(bool showSeconds = false)
         {
-            var info = CultureInfo.CurrentCulture.DateTimeFormat;
+            var info = DateTimeFormatInfo;
             return showSeconds ? info.LongTimePattern : info.ShortTimePattern;
         }
 

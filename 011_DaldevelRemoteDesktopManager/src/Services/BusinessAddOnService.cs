@@ -7,6 +7,6 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// </summary>
     public class BusinessAddOnService : IBusinessAddOnService
     {
-        public global::RemoteDesktopManager.AddOn.IAddOnDescriptor Find(string subConnectionType) => ConnectionTypeManager.Find(ConnectionType.AddOn, subConnectionType) as global::RemoteDesktopManager.AddOn.IAddOnDescriptor;
+        public virtual global::RemoteDesktopManager.AddOn.IAddOnDescriptor Find(string subConnectionType) => ConnectionTypeManager.Find(ConnectionType.AddOn, subConnectionType) as global::RemoteDesktopManager.AddOn.IAddOnDescriptor;
     }
 }

@@ -7,6 +7,6 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// </summary>
     public class BusinessApplicationService : IBusinessApplicationService
     {
-        public Business.PolicyInformation Policy => PolicyManager.Policy;
+        public virtual Business.PolicyInformation Policy => PolicyManager.Policy;
     }
 }

@@ -9,10 +9,10 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// </summary>
     public class BusinessCertificateService : IBusinessCertificateService
     {
-        public byte[] DecryptData(byte[] data, X509Certificate2 certificate) => Kernel.CertificateService.DecryptData(data, certificate);
+        public virtual byte[] DecryptData(byte[] data, X509Certificate2 certificate) => Kernel.CertificateService.DecryptData(data, certificate);
 
-        public X509Certificate2 FindCertificate(CertificateSecurityProviderConfiguration configuration) => Kernel.CertificateService.FindCertificate(configuration);
+        public virtual X509Certificate2 FindCertificate(CertificateSecurityProviderConfiguration configuration) => Kernel.CertificateService.FindCertificate(configuration);
 
-        public bool IsValidateCertificate(CertificateSecurityProviderConfiguration configuration) => Kernel.CertificateService.IsValidateCertificate(configuration);
+        public virtual bool IsValidateCertificate(CertificateSecurityProviderConfiguration configuration) => Kernel.CertificateService.IsValidateCertificate(configuration);
     }
 }

@@ -10,10 +10,10 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// </summary>
     public class BusinessDataSourceService
     {
-        public Guid? DataSourceID => ConnectionManager.DataSourceIDGuid;
+        public virtual Guid? DataSourceID => ConnectionManager.DataSourceIDGuid;
 
-        public DataSourceSettings DataSourceSettings => ConnectionManager.DataSourceSettings;
+        public virtual DataSourceSettings DataSourceSettings => ConnectionManager.DataSourceSettings;
 
-        public string RepositoryID => RepositoryManager.RepositoryID;
+        public virtual string RepositoryID => RepositoryManager.RepositoryID;
     }
 }

@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// A vault's picture: its custom image (the small one at size 16), else its stored image bytes,
         /// else the repository icon; null for no vault.
         /// </summary>
-        public Image GetRepositoryImage(RepositoryEntity entity, int size)
+        public virtual Image GetRepositoryImage(RepositoryEntity entity, int size)
         {
             if (entity == null)
                 return null;
@@ -37,7 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// <summary>
         /// A vault known only by its name (a PAM vault): the avatar icon, small at size 16.
         /// </summary>
-        public Image GetRepositoryImage(string displayName, int size)
+        public virtual Image GetRepositoryImage(string displayName, int size)
         {
             return size == 16 ? ImageResources.GetSvgSmallImage(SvgNames.User, ImagePaletteType.UsersToolbar) : ImageResources.GetSvgLargeImage(SvgNames.User, ImagePaletteType.UsersToolbar);
         }

@@ -9,19 +9,21 @@ namespace Daldevel.RemoteDesktopManager.Services
     /// </summary>
     public class BusinessLogService
     {
-        public void LogDebug(string text, DebugLevel level = DebugLevel.Error) => LogManager.LogDebug(text, level);
+        public virtual void LogDebug(string text, DebugLevel level = DebugLevel.Error) => LogManager.LogDebug(text, level);
 
-        public void LogDebug(Exception exception) => LogManager.LogDebug(exception);
+        public virtual void LogDebug(Exception exception) => LogManager.LogDebug(exception);
+
+        public virtual void LogError(Exception exception) => LogManager.LogError(exception);
 
         /// <summary>
         /// Logs the error with its details on the following line.
         /// </summary>
         public void LogError(string error, string details, LogMessageCategory category) => LogManager.LogError(string.IsNullOrEmpty(details) ? error : error + Environment.NewLine + details);
 
-        public void LogInfo(string message) => LogManager.LogInfo(message);
+        public virtual void LogInfo(string message) => LogManager.LogInfo(message);
 
-        public void LogSilentError(string message) => LogManager.LogSilentError(message);
+        public virtual void LogSilentError(string message) => LogManager.LogSilentError(message);
 
-        public void LogSilentError(Exception exception) => LogManager.LogSilentError(exception);
+        public virtual void LogSilentError(Exception exception) => LogManager.LogSilentError(exception);
     }
 }

@@ -12,18 +12,18 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// <summary>
         /// The application password, held in memory only while the application is unlocked.
         /// </summary>
-        public SecureString ApplicationPassword { get; set; }
+        public virtual SecureString ApplicationPassword { get; set; }
 
-        public bool ApplicationPasswordEncrypt => OptionManager.Options.ApplicationPasswordEncrypt;
+        public virtual bool ApplicationPasswordEncrypt => OptionManager.Options.ApplicationPasswordEncrypt;
 
-        public string EncryptionInfo
+        public virtual string EncryptionInfo
         {
             get => OptionManager.Options.EncryptionInfo;
             set => OptionManager.Options.EncryptionInfo = value;
         }
 
-        public int NotificationExpiringDays => OptionManager.Options.NotificationExpiringDays;
+        public virtual int NotificationExpiringDays => OptionManager.Options.NotificationExpiringDays;
 
-        public bool IsProfilerLevel(ProfilerLevel level) => ProfileManager.IsProfilerLevel(level);
+        public virtual bool IsProfilerLevel(ProfilerLevel level) => ProfileManager.IsProfilerLevel(level);
     }
 }

@@ -39,6 +39,13 @@ namespace Daldevel.RemoteDesktopManager.Services
         bool SaveObjectToEncryptedKeychainPassword(string serviceName, string accountName, object value, string salt);
     }
 
+    public interface IBusinessLinuxCredentialService
+    {
+        bool TryGetPassword(string schemaName, string key, out System.Security.SecureString password);
+
+        bool TryStorePassword(string schemaName, string key, System.Security.SecureString password);
+    }
+
     public interface IBusinessOpenedConnectionService
     {
         bool CloseProcess(Process process, Connection connection);

@@ -8,6 +8,13 @@ public interface IApplicationService : IService
 {
     event EventHandler ApplicationClosing;
 
+    /// <summary>
+    /// True once the front end's main window has loaded (it calls ApplicationLoaded).
+    /// </summary>
+    static bool IsApplicationLoaded { get; private set; }
+
+    static void ApplicationLoaded() => IsApplicationLoaded = true;
+
     string ApplicationName { get; }
     string ApplicationInstallUniqueID { get; }
 

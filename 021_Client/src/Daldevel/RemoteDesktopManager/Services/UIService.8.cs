@@ -2490,6 +2490,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         
         public void ShowUpdateAvailable(Version version, string versionHistoryUrl, bool isBeta)
         {
+            UpdateManager.NewVersionFound = true;
             UIManager.ShowUpdateAvailable(version, versionHistoryUrl, isBeta);
         }
 
