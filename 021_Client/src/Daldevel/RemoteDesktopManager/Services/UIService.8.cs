@@ -790,7 +790,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         
         public void SelectImportSessionList(RDMImport rdmImport, CsvPasswordImporter importer = null)
         {
-            SessionMenuManager.SelectImportSessionList(rdmImport, importer);
+            SessionMenuManager.SelectImportSessionList(EngineCurrencyManager.CurrentUIEngine, rdmImport, importer);
         }
 
         public string SelectDaldevelHubBusinessUrl(string[] urls)
