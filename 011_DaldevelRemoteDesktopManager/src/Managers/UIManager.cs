@@ -56,7 +56,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// True once the application's start ran all its phases (the Linux start sets it; its UI service reads it).
         /// </summary>
         internal static bool AllPhasesInitialized { get; set; }
-        internal static IMainForm FrmMain { get { return UIService.FrmMain; } }
+        private static IMainForm frmMain;
+
+        /// <summary>
+        /// The main window the front end sets when it has made it (the Linux start's MainWindow, whose UI
+        /// service reads it here); else the UI service's.
+        /// </summary>
+        internal static IMainForm FrmMain { get { return frmMain ?? UIService.FrmMain; } set { frmMain = value; } }
         /// <summary>
         /// Setters write through to UIService, so this state is shared with every other user of the
         /// service.

@@ -533,7 +533,7 @@ namespace Client.Windows
                             connection.HostPassword = ds.BeforeConnectVPNPassword;
                         }
 
-                        ConnectionManager.OpenConnection(engine, connection, prm);
+                        ConnectionManager.OpenConnection(connection, prm);
                         VPNManager.OpenedVpnConnectionsWithLinkedDataSourceIDs.Add(new KeyValuePair<Guid, Connection>(ds.ID, connection));
                     }
                     catch (Exception ex)
