@@ -19,6 +19,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static bool ready;
 
+        private static bool isPromptingForCertificateAction;
+
+        private static bool willPromptForCertificate;
+
         /// <summary>
         /// Opens the chooser in startingFolder ("~" is the home folder, a file stands for its
         /// folder); a folder that doesn't exist leaves GTK's default.
@@ -64,6 +68,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         extension(UIManager)
         {
+            /// <summary>
+            /// True while the certificate prompt for one certificate is open.
+            /// </summary>
+            public static bool IsPromptingForCertificateAction
+            {
+                get => isPromptingForCertificateAction;
+                set => isPromptingForCertificateAction = value;
+            }
+
+            public static bool WillPromptForCertificate
+            {
+                get => willPromptForCertificate;
+                set => willPromptForCertificate = value;
+            }
+
             /// <summary>
             /// Set once the main window has loaded; the splash screen waits for it.
             /// </summary>
