@@ -790,7 +790,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         
         public void SelectImportSessionList(RDMImport rdmImport, CsvPasswordImporter importer = null)
         {
-            SessionMenuManager.SelectImportSessionList(rdmImport, importer);
+            SessionMenuManager.SelectImportSessionList(EngineCurrencyManager.CurrentUIEngine, rdmImport, importer);
         }
 
         public string SelectDaldevelHubBusinessUrl(string[] urls)
@@ -2490,6 +2490,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         
         public void ShowUpdateAvailable(Version version, string versionHistoryUrl, bool isBeta)
         {
+            UpdateManager.NewVersionFound = true;
             UIManager.ShowUpdateAvailable(version, versionHistoryUrl, isBeta);
         }
 
