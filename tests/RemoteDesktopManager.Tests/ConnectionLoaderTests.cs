@@ -1,46 +1,41 @@
-using System.Reflection;
-using System.Xml;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 
 namespace RemoteDesktopManager.Tests;
 
-/// <summary>
-/// The entry XML loader's per-kind readers (private parts of ConnectionLoaderManager that nothing outside it calls
-/// yet: they are reached by name).
-/// </summary>
+/// <summary>The entry XML loader: an entry file through its entry point, each kind's settings through the kind's reader.</summary>
 public class ConnectionLoaderTests
 {
-    private static void Load(string reader, XmlReader xml, object connection) =>
-        typeof(ConnectionLoaderManager).GetMethod(reader, BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new[] { xml, connection, Type.Missing });
-
     [Fact]
-    public void AnEntryFileOfHpRgsAndHyperVSettingsReadsBackIntoTheirKinds()
+    public void AnEntryFileOfAnFtpAndAGoogleCloudEntryReadsBackIntoTheirKinds()
     {
-        using var xml = XmlReader.Create(new StringReader("""
-            <Entries>
-              <HpRGSConnection>
-                <Server>rgs.lab.test</Server>
-                <Port>42966</Port>
-                <EnableUSB>true</EnableUSB>
-                <AudioQuality>High</AudioQuality>
-              </HpRGSConnection>
-              <HyperVConnection>
-                <Host>hv.lab.test</Host>
-                <InstanceCount>3</InstanceCount>
-                <MonitorVMCPUResource>True</MonitorVMCPUResource>
-              </HyperVConnection>
-            </Entries>
-            """));
-        var rgs = new HpRGSConnection();
-        var hyperV = new HyperVConnection();
+        var entries = ConnectionLoaderManager.LoadConnections("""
+            <?xml version="1.0" encoding="utf-8"?>
+            <ArrayOfConnection>
+              <Connection>
+                <ConnectionType>Ftp</ConnectionType>
+                <Name>files</Name>
+                <Ftp>
+                  <Host>ftp.lab.test</Host>
+                  <Port>2121</Port>
+                  <PassiveMode>true</PassiveMode>
+                  <SecurityType>ExplicitTLS</SecurityType>
+                </Ftp>
+              </Connection>
+              <Connection>
+                <ConnectionType>GoogleCloud</ConnectionType>
+                <Name>bucket</Name>
+                <GoogleCloud>
+                  <Directory>/backups</Directory>
+                  <UseProxy>true</UseProxy>
+                  <ProxyPort>3128</ProxyPort>
+                </GoogleCloud>
+              </Connection>
+            </ArrayOfConnection>
+            """);
 
-        xml.ReadToFollowing("HpRGSConnection");
-        Load("HpRGSConnectionLoader", xml, rgs);
-        xml.ReadToFollowing("HyperVConnection");
-        Load("HyperVConnectionLoader", xml, hyperV);
-
-        Assert.Equal(("rgs.lab.test", 42966, true, HpRGSAudio.High), (rgs.Server, rgs.Port, rgs.EnableUSB, rgs.AudioQuality));
-        Assert.Equal(("hv.lab.test", 3, true), (hyperV.Host, hyperV.InstanceCount, hyperV.MonitorVMCPUResource));
+        var (ftp, cloud) = (entries[0].Ftp, entries[1].GoogleCloud);
+        Assert.Equal(("files", "ftp.lab.test", 2121, true, FtpSecurityType.ExplicitTLS), (entries[0].Name, ftp.Host, ftp.Port, ftp.PassiveMode, ftp.SecurityType));
+        Assert.Equal(("bucket", "/backups", true, 3128), (entries[1].Name, cloud.Directory, cloud.UseProxy, cloud.ProxyPort));
     }
 }

@@ -1,6 +1,3 @@
-using Daldevel.RemoteDesktopManagerBll;
-using Daldevel.RemoteDesktopManagerBll.Business;
-using RemoteDesktopManager.Business.Helper.Various;
 using System;
 using System.IO;
 using System.Linq;
