@@ -181,6 +181,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             InitializeSecondaryPropertyTypes();
             InitializeNestedPropertyTypes();
             ResetDictionaryXmlReadertoConnectionLoaderProperty();
+            InitializePieceTables();
         }
 
         /// <summary>
