@@ -240,7 +240,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     {
                         // The item list is read into a new array and replaces any earlier value. A
                         // second CustomAutoFillHtmlItems element overwrites the first.
-                        c.CustomAutoFillHtmlItems = CitrixCustomAutoFillHtmlItems(r);
+                        c.CustomAutoFillHtmlItems = CustomAutoFillHtmlItems(r);
                     }
                     break;
                 default:
@@ -278,16 +278,16 @@ namespace Daldevel.RemoteDesktopManager.Business
                         switch (GetElementType(cb2e6dd7c1afbd3c9de85480315b637b3, reader.Name))
                         {
                             case ConnectionLoaderPropertyType.Bool:
-                                LoadBool(connection, reader);
+                                LoadCitrixConnectionBase(connection, reader);
                                 break;
                             case ConnectionLoaderPropertyType.ByteArray:
-                                LoadByteArray(connection, reader);
+                                LoadCitrixConnectionString(connection, reader);
                                 break;
                             case ConnectionLoaderPropertyType.Enum:
-                                LoadEnum(connection, reader);
+                                LoadCitrixConnectionNumeric(connection, reader);
                                 break;
                             case ConnectionLoaderPropertyType.Int:
-                                LoadInt(connection, reader);
+                                LoadCitrixConnectionInt(connection, reader);
                                 break;
                             case ConnectionLoaderPropertyType.Complex:
                                 // Elements classed as Complex go to LoadCustomProperty, which only
