@@ -138,14 +138,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
         /// <summary>
         /// Reads a setting built from child elements. The reader stays on the start tag here, and
-        /// LoadKeyValueList reads on from it.
+        /// CustomAutoFillHtmlItems reads on from it.
         /// </summary>
         private static void LoadWindowsAdminCenterX7B(WindowsAdminCenterConnection connection, XmlReader node)
         {
             // An empty element has no children and no closing tag, so reading its list is skipped
             // and the setting keeps its current value.
             if (node.IsEmptyElement) return;
-            if (node.Name == "CustomAutoFillHtmlItems") { connection.CustomAutoFillHtmlItems = LoadKeyValueList(node); return; }
+            if (node.Name == "CustomAutoFillHtmlItems") { connection.CustomAutoFillHtmlItems = CustomAutoFillHtmlItems(node); return; }
         }
         /// <summary>
         /// Fills a connection from the elements inside the current one, leaving the reader on the

@@ -27,6 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             { nameof(Connection.GoogleCloud), (reader, connection) => _readGoogleCloudConnection(reader, connection.GoogleCloud, nameof(Connection.GoogleCloud)) },
             { nameof(Connection.HpRGS), (reader, connection) => HpRGSConnectionLoader(reader, connection.HpRGS, nameof(Connection.HpRGS)) },
             { nameof(Connection.HyperV), (reader, connection) => HyperVConnectionLoader(reader, connection.HyperV, nameof(Connection.HyperV)) },
+            { nameof(Connection.WindowsAdminCenter), (reader, connection) => LoadWindowsAdminCenterConnection(reader, connection.WindowsAdminCenter, nameof(Connection.WindowsAdminCenter)) },
         };
 
         // Each Connection element of the text (at the depth the entry point reads them) is read again by _LoadConnection
