@@ -37,10 +37,10 @@ namespace Daldevel.RemoteDesktopManager.Business
                         switch (GetDataType(c7e26470dfbc2c0f0897fa09ff1e524af, reader.Name))
                         {
                             case ConnectionLoaderPropertyType.Complex:
-                                LoadPlayListComplexValues(connection, reader);
+                                LoadPlayGroup(connection, reader);
                                 break;
                             case ConnectionLoaderPropertyType.Enum:
-                                LoadPlayListEnumValues(connection, reader);
+                                LoadPlaylistProperty(connection, reader);
                                 break;
                             // Skip() moves past the whole subtree of the unknown element,
                             // including any nested children, so they are never mistaken for fields
