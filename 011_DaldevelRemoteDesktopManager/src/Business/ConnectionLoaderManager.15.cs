@@ -493,7 +493,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         // filled through the generic object loader up to its
                         // WebCustomAutoFillHtmlItem end tag.
                         var item = new WebCustomAutoFillHtmlItem();
-                        _LoadObject(xmlReader, item, "WebCustomAutoFillHtmlItem");
+                        ReadWebCustomAutoFillHtmlItem(xmlReader, item, "WebCustomAutoFillHtmlItem");
                         itemsList.Add(item);
                         break;
 

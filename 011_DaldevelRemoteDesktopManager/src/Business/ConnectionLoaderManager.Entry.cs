@@ -27,6 +27,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             { nameof(Connection.GoogleCloud), (reader, connection) => _readGoogleCloudConnection(reader, connection.GoogleCloud, nameof(Connection.GoogleCloud)) },
             { nameof(Connection.HpRGS), (reader, connection) => HpRGSConnectionLoader(reader, connection.HpRGS, nameof(Connection.HpRGS)) },
             { nameof(Connection.HyperV), (reader, connection) => HyperVConnectionLoader(reader, connection.HyperV, nameof(Connection.HyperV)) },
+            { nameof(Connection.Jump), (reader, connection) => _LoadJumpConnection(reader, connection.Jump, nameof(Connection.Jump)) },
+            { nameof(Connection.JumpDesktop), (reader, connection) => _LoadJumpDesktopConnection(reader, connection.JumpDesktop, nameof(Connection.JumpDesktop)) },
             { nameof(Connection.PowerShell), (reader, connection) => LoadPowerShell(reader, connection.PowerShell, nameof(Connection.PowerShell)) },
             { nameof(Connection.ProxyServer), (reader, connection) => LoadProxyServer(reader, connection.ProxyServer, nameof(Connection.ProxyServer)) },
             { nameof(Connection.WindowsAdminCenter), (reader, connection) => LoadWindowsAdminCenterConnection(reader, connection.WindowsAdminCenter, nameof(Connection.WindowsAdminCenter)) },
