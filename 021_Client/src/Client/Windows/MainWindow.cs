@@ -869,7 +869,7 @@ namespace Client.Windows
 
             butNavMyVault.Visible = OptionManager.Options.UILayoutOption.ShowTabPersonalConnections && PrivateConnectionManager.IsSupported(engine) && !isOfflineWithoutLogin;
             butNavPamVault.Visible = !LauncherManager.IsLauncher && OptionManager.Options.UILayoutOption.ShowTabPamVault && PamVaultManager.IsSupported(engine) && !isOfflineWithoutLogin;
-            butNavGlobalVault.Visible = !LauncherManager.IsLauncher && OptionManager.Options.UILayoutOption.ShowTabGlobalConnections && GlobalConnectionManager.IsVisible(engine) && !isOfflineWithoutLogin;
+            butNavGlobalVault.Visible = !LauncherManager.IsLauncher && OptionManager.Options.UILayoutOption.ShowTabGlobalConnections && GlobalConnectionManager.IsEditSupported(ds) && !isOfflineWithoutLogin;
             butNavOpenedSessions.Visible = !LauncherManager.IsLauncher && OptionManager.Options.UILayoutOption.ShowTabOpenedConnections && !isOfflineWithoutLogin;
             butNavSELROVIA.Visible = !LauncherManager.IsLauncher && OptionManager.Options.UILayoutOption.ShowTabSELROVIA && !isOfflineWithoutLogin;
             butNavFavorites.Visible = !LauncherManager.IsLauncher && OptionManager.Options.UILayoutOption.ShowTabFavorites && FavoriteManager.AllowLocalFavorites && !isOfflineWithoutLogin;
@@ -1349,7 +1349,7 @@ namespace Client.Windows
                         // Set only for the duration of this sign-in; the finally block resets it
                         // even if Login throws.
                         CloudManager.DisableGoOfflineFromLucidLogin = true;
-                        CloudManager.Login(EngineCurrencyManager.DataSourceEngine, showRefreshView: false, background: true);
+                        CloudManager.Login(false, true);
                     }
                     finally
                     {

@@ -40,6 +40,8 @@ namespace Client.Views.Navigation
 
         private readonly ConnectionEngine engine;
 
+        public ConnectionEngine Engine => engine;
+
         #region Components
 
         [Builder.Object] private readonly CheckButton chkShowEntriesFromAllUsers = null;
