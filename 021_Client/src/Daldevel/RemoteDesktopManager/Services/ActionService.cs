@@ -35,12 +35,12 @@ namespace Daldevel.RemoteDesktopManager.Services
         public bool AddConnection(Connection connection, bool refresh, bool prompt)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            return ActionManager.AddConnection(engine, connection, refresh, prompt).Result;
+            return ActionManager.AddConnection(connection, refresh, prompt).Result;
         }
 
         public bool AddSubConnection(Connection parent, Connection connection, bool refresh, ConnectionEngine engine = null)
         {
-            return ActionManager.AddSubConnection(engine, parent, connection, refresh);
+            return ActionManager.AddSubConnection(parent, connection, refresh, engine);
         }
 
         public Connection BrowseCredentials(ConnectionEngine engine, Connection[] connections = null, bool includeSealedCredentials = false)
@@ -60,7 +60,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public bool CanCopyDomain(Connection currentConnection, ConnectionEngine engine = null)
         {
-            return ActionManager.CanCopyDomain(engine, currentConnection);
+            return ActionManager.CanCopyDomain(currentConnection, engine);
         }
 
         /// <summary>
@@ -73,22 +73,22 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public bool CanCopyOTP(Connection currentConnection, ConnectionEngine engine = null)
         {
-            return ActionManager.CanCopyOTP(engine, currentConnection);
+            return ActionManager.CanCopyOTP(currentConnection, engine);
         }
 
         public bool CanCopyPassword(Connection currentConnection, ConnectionEngine engine = null)
         {
-            return ActionManager.CanCopyPassword(engine, currentConnection);
+            return ActionManager.CanCopyPassword(currentConnection, engine);
         }
 
         public bool CanCopySerial(Connection currentConnection, ConnectionEngine engine = null)
         {
-            return ActionManager.CanCopySerial(engine, currentConnection);
+            return ActionManager.CanCopySerial(currentConnection, engine);
         }
 
         public bool CanCopyUserName(Connection currentConnection, ConnectionEngine engine = null)
         {
-            return ActionManager.CanCopyUserName(engine, currentConnection);
+            return ActionManager.CanCopyUserName(currentConnection, engine);
         }
 
         public bool CanEdit(Connection connection, ConnectionEngine engine)
@@ -99,36 +99,36 @@ namespace Daldevel.RemoteDesktopManager.Services
         public bool CanUseCustomSensitiveFields(Connection connection)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            return ActionManager.CanUseCustomSensitiveFields(engine, connection);
+            return ActionManager.CanUseCustomSensitiveFields(connection);
         }
 
         public bool CanViewPassword(Connection currentConnection, ConnectionEngine engine, bool checkSupportCopyCredentials = true)
         {
-            return ActionManager.CanViewPassword(engine, currentConnection, checkSupportCopyCredentials);
+            return ActionManager.CanViewPassword(currentConnection, engine, checkSupportCopyCredentials);
         }
 
         public bool ChangeMasterKey()
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            return ActionManager.ChangeMasterKey(engine);
+            return ActionManager.ChangeMasterKey();
         }
 
         /// <summary>
-        /// An omitted userIDs is forwarded as null, not as an empty array.
+        /// This version's CheckIn takes no user list: userIDs is not handed on.
         /// </summary>
         public void CheckIn(ConnectionEngine engine, Connection connection, bool isAutomaticCheckIn, Guid[] userIDs = null)
         {
-            ActionManager.CheckIn(engine, connection, isAutomaticCheckIn, userIDs);
+            ActionManager.CheckIn(connection, isAutomaticCheckIn, engine);
         }
 
         public void CheckInAutomatically(ConnectionEngine engine, Connection connection, ConnectionWatcher connectionWatcherClosed = null)
         {
-            ActionManager.CheckInAutomatically(engine, connection, connectionWatcherClosed);
+            ActionManager.CheckInAutomatically(connection, engine);
         }
 
         public void CheckOut(Connection connection, ConnectionEngine engine)
         {
-            ActionManager.CheckOut(engine, connection);
+            ActionManager.CheckOut(connection, engine);
         }
 
         public void ClearOfflineCache(BaseConnectionDataSource baseConnectionDataSource)
@@ -146,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public void CreateRDMOAccount(string campaign = null, string trackingCode = null, string utmId = null, string memberStatus = null)
         {
-            ActionManager.CreateRDMOAccount(campaign, trackingCode, utmId, memberStatus);
+            ActionManager.CreateRDMOAccount();
         }
 
         public void DeleteOnlineDriveFile(BaseConnectionDataSource baseConnectionDataSource)
@@ -157,7 +157,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public Connection DoRefreshBeforeCopyFromEntry(IConnectionSource source, Connection connection)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            return ActionManager.DoRefreshBeforeCopyFromEntry(engine, source, connection);
+            return ActionManager.DoRefreshBeforeCopyFromEntry(source, connection);
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace Daldevel.RemoteDesktopManager.Services
                 ConnectionEditMode = connectionEditmode
             };
 
-            return ActionManager.ShowConnectionEditor(engine, parameters);
+            return ActionManager.ShowConnectionEditor(parameters);
         }
 
         public bool EditConnection(Connection connection, object editParameter = null)
@@ -229,7 +229,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public void EditMyPersonalCredentials(ConnectionEngine engine)
         {
-            TemplateManager.EditMyPersonalCredentials(engine);
+            TemplateManager.EditMyPersonalCredentials();
         }
 
         public void EditMyPrivilegedAccount(ConnectionEngine engine)
@@ -253,18 +253,18 @@ namespace Daldevel.RemoteDesktopManager.Services
         public void ExecuteEntry(ConnectionEngine engine, Connection currentConnection, OpenConnectionMode openConnectionMode,
             OpenConnectionParameter parameter = null)
         {
-            ActionManager.ExecuteEntry(engine, currentConnection, openConnectionMode, parameter);
+            ActionManager.ExecuteEntry(currentConnection, openConnectionMode, parameter, engine);
         }
 
         public void ExecuteMacroScriptTool(ConnectionEngine engine, Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode,
             bool waitForExit = false, bool disableAutomaticallyOpenTargetConnection = false)
         {
-            ActionManager.ExecuteMacroScriptTool(engine, currentConnection, sessionTool, mode, waitForExit, disableAutomaticallyOpenTargetConnection);
+            ActionManager.ExecuteMacroScriptTool(currentConnection, sessionTool, mode, waitForExit, disableAutomaticallyOpenTargetConnection, engine);
         }
 
         public void ExecuteTypingMacro(Connection currentConnection, ExecuteMacroScriptMode mode, ConnectionEngine engine = null)
         {
-            ActionManager.ExecuteTypingMacro(engine, currentConnection, mode);
+            ActionManager.ExecuteTypingMacro(currentConnection, mode, engine);
         }
 
         public void ForgotRDMOPassword()
@@ -280,7 +280,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public void ManageLicenses(bool licensesOnly = false, string licenseID = null)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            ActionManager.ManageLicenses(engine, licensesOnly, licenseID);
+            ActionManager.ManageLicenses(licensesOnly, licenseID);
         }
 
         public ConnectionResult OpenConnection(Connection currentConnection, OpenConnectionParameter openConnectionParameter)
@@ -298,13 +298,13 @@ namespace Daldevel.RemoteDesktopManager.Services
         public void OpenDocumentation(Connection connection)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            ActionManager.OpenDocumentation(engine, connection);
+            ActionManager.OpenDocumentation(connection);
         }
 
         public void ParentConnections(Connection parent, Connection[] connections, bool useParentCredentials, bool useInheritedVPN)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            ActionManager.ParentConnections(engine, parent, connections, useParentCredentials, useInheritedVPN);
+            ActionManager.ParentConnections(parent, connections, useParentCredentials, useInheritedVPN);
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public void Reconnect(Connection connection)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            ActionManager.Reconnect(engine, connection);
+            ActionManager.Reconnect(connection);
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public void RefreshConnections(ConnectionEngine engine, bool resetCache = false, bool resetUserInfo = false, bool goonline = true, bool changingRepository = false,
             RefreshConnectionsMode mode = RefreshConnectionsMode.None)
         {
-            ActionManager.RefreshConnections(engine, resetCache, resetUserInfo, goonline, changingRepository, mode);
+            ActionManager.RefreshConnections(resetCache, resetUserInfo, goonline, changingRepository, engine, mode);
         }
 
         public void DiagnosticAnalyseDataSource(BaseConnectionDataSource dataSource, Connection[] connections)
@@ -350,23 +350,23 @@ namespace Daldevel.RemoteDesktopManager.Services
         public void RegisterVersion()
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            ActionManager.RegisterVersion(engine);
+            ActionManager.RegisterVersion();
         }
 
         public void RenameGroup(ConnectionEngine engine, ITreeList treeList, string oldValue, string newValue, Guid ignoreID)
         {
-            ActionManager.RenameGroup(engine, oldValue, newValue, ignoreID);
+            ActionManager.RenameGroup(oldValue, newValue, ignoreID);
         }
 
         public string ResolvePassword(ConnectionEngine engine, string value)
         {
-            return ActionManager.ResolvePassword(engine, value);
+            return ActionManager.ResolvePassword(value);
         }
 
         public string ResolvePasswordHistory(Connection connection, PasswordHistory passwordHistory)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            return ActionManager.ResolvePasswordHistory(engine, connection, passwordHistory);
+            return ActionManager.ResolvePasswordHistory(connection, passwordHistory);
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public void ResolvePasswords(Connection connectionToResolve, OpenConnectionParameter openConnectionParameters = null)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            ActionManager.ResolvePasswords(engine, connectionToResolve, openConnectionParameters);
+            ActionManager.ResolvePasswords(connectionToResolve, openConnectionParameters);
         }
 
         public void ResolvePasswords(Connection connectionToResolve, AttachmentItem attachment)
@@ -387,30 +387,30 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string ResolveSensitive(ConnectionEngine engine, string value)
         {
-            return ActionManager.ResolveSensitive(engine, value);
+            return ActionManager.ResolveSensitive(value);
         }
 
         public string ResolveSensitiveOrPasswordFromType(string value)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            return ActionManager.ResolveSensitiveOrPasswordFromType(engine, value);
+            return ActionManager.ResolveSensitiveOrPasswordFromType(value);
         }
 
         public string ResolveSensitiveHistory(Connection connection, PasswordHistory passwordHistory)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            return ActionManager.ResolveSensitiveHistory(engine, connection, passwordHistory);
+            return ActionManager.ResolveSensitiveHistory(connection, passwordHistory);
         }
 
         public string ResolveSensitiveOrPassword(ConnectionEngine engine, string value)
         {
-            return ActionManager.ResolveSensitiveOrPassword(engine, value);
+            return ActionManager.ResolveSensitiveOrPasswordFromType(value);
         }
 
         public void ResolveSensitives(Connection connectionToResolve)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            ActionManager.ResolveSensitives(engine, connectionToResolve);
+            ActionManager.ResolveSensitives(connectionToResolve);
         }
 
         /// <summary>
@@ -424,7 +424,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public void ResolveSensitivesAndPasswords(ConnectionEngine engine, Connection connectionToResolve)
         {
-            ActionManager.ResolveSensitivesAndPasswords(engine, connectionToResolve);
+            ActionManager.ResolveSensitivesAndPasswords(connectionToResolve);
         }
 
         public bool SelectConnection(string connectionId)
@@ -489,7 +489,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public void ViewPassword(Connection currentConnection, ConnectionEngine engine)
         {
-            ActionManager.ViewPassword(engine, currentConnection);
+            ActionManager.ViewPassword(currentConnection, engine);
         }
 
         public void ShowProfiler()
@@ -499,7 +499,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public void ExportDataEntry(ConnectionEngine engine, ConnectionExportType type, Connection[] connections)
         {
-            ActionManager.ExportDataEntry(engine, type, connections);
+            ActionManager.ExportDataEntry(type, connections, engine);
         }
 
         // IActionService's forms of the members above that take the engine first: the interface's engine where it
