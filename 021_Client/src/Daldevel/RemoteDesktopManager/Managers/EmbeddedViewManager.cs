@@ -242,7 +242,7 @@ public static class EmbeddedViewManager
         {
             // Check-in uses the engine's copy of the connection, looked up by ID, rather than the
             // instance held by the view.
-            ActionManager.CheckInAutomatically(view.Engine, view.Engine.FindConnection(view.Connection.ID), null);
+            ActionManager.CheckInAutomatically(view.Engine.FindConnection(view.Connection.ID), view.Engine);
             
             if(ConnectionStateManager.IsRunningElsewhere(view.Engine, view.Connection))
                 ConnectionStateManager.RefreshConnectionStates(view.Engine);
@@ -268,7 +268,7 @@ public static class EmbeddedViewManager
         // new Guid throws FormatException if the stored ID is not a well-formed GUID. This runs
         // after the view has been torn down.
         if (view.Connection != null && !string.IsNullOrEmpty(view.Connection.VPN.SecureGatewayOpenedConnectionID))
-            OpenedConnectionManager.Close(view.Engine, new Guid(view.Connection.VPN.SecureGatewayOpenedConnectionID));
+            OpenedConnectionManager.Close(new Guid(view.Connection.VPN.SecureGatewayOpenedConnectionID));
 
         OpenedConnectionManager.UpdateOpenedConnections();
         RefreshDashboard(view.Engine, UIManager.FrmMain);
@@ -352,10 +352,10 @@ public static class EmbeddedViewManager
         if (connection == null)
             return;
 
-        if (ConnectionTypeService.Find(engine, connection) == null)
+        if (ConnectionTypeService.Find(connection) == null)
             return;
 
-        ConnectionManager.OpenConnection(engine, connection, OpenConnectionMode.NewThread);
+        ConnectionManager.OpenConnection(connection, OpenConnectionMode.NewThread);
     }
 
     public static void FocusDocumentation()
@@ -576,7 +576,7 @@ public static class EmbeddedViewManager
 
     public static void RefreshDashboard(ConnectionEngine engine, IConnectionSource source)
     {
-        Dashboard?.RefreshDashboard(engine, source);
+        Dashboard?.RefreshDashboard(source);
     }
 
     public static void TranslateDashboard()
@@ -687,7 +687,7 @@ public static class EmbeddedViewManager
                 form.EmbeddedView.Connection.GetSmallImage(form.EmbeddedView.Engine), true)
                 { OnClose = () => Close(embeddedGui) },
             _ => new TabHeader(page.Title, page.Image, true)
-                { OnClose = () => ActionManager.CloseConnection(form.EmbeddedView.Engine, form.EmbeddedView.Connection) },
+                { OnClose = () => ActionManager.CloseConnection(form.EmbeddedView.Connection) },
         };
 
         page.Header.ButtonPressEvent += (o, args) =>
@@ -1174,7 +1174,7 @@ public static class EmbeddedViewManager
 
     public static void SetControlStates(ConnectionControlStates states)
     {
-        Dashboard?.SetControlStates(states);
+        Dashboard?.SetControlStates();
     }
 
     /// <summary>
