@@ -724,6 +724,10 @@ namespace Daldevel.RemoteDesktopManager
 
 			switch (vncInfo.Encoding)
 			{
+				case VNCEncoding.TRLE:
+					_selectedEncoding = 6;
+					_colorDepth = 4;
+					break;
 				case VNCEncoding.Zrle:
 					_colorDepth = 2;
 					break;
@@ -732,6 +736,9 @@ namespace Daldevel.RemoteDesktopManager
 					break;
 				case VNCEncoding.Hextile:
 					_selectedEncoding = 5;
+					break;
+				case VNCEncoding.CopyRect:
+					_selectedEncoding = 16;
 					break;
 				case VNCEncoding.RRE:
 					_selectedEncoding = 0;

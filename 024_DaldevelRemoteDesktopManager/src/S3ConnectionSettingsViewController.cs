@@ -99,7 +99,6 @@ namespace Daldevel.RemoteDesktopManager
             ShowAllBuckets = String.IsNullOrEmpty(this.ConnectionModel.S3.ForcedBucket);
 
             this.pvSecretAccessKey.TextField.Bind(new NSString(nameof(NSTextField.StringValue)), this.ConnectionModel.S3, nameof(S3ConnectionModel.SecretAccessKeyID), ObjectHelper.NSDictionaryEmpty);
-            this.pvSecretAccessKey.Bind(new NSString("Hidden"), this.ConnectionModel, "Hidden", ObjectHelper.NSDictionaryEmpty);
         }
 
         /// <summary>

@@ -23,5 +23,7 @@ namespace Daldevel.Hub.Interoperability.Common
         Zlib16Gray = 11,
         ZlibThousands = 12,
         Zrle = 13,
+        TRLE = 14,
+        CopyRect = 15,
     }
 }
