@@ -45,6 +45,9 @@ namespace Daldevel.RemoteDesktopManager
         Xml,
         // The macOS document kind the GTK dashboard of another version names.
         AppleNotes,
+        // The document kinds the Linux front end's action states name.
+        Handbook,
+        Credital,
     }
 
 	/// <summary>
@@ -65,5 +68,9 @@ namespace Daldevel.RemoteDesktopManager
 		Text,
 		EmbeddedText,
 		None,
+		// The data modes the Linux front end's ActionManager names (offline copies, a new embedded document).
+		OfflineFileOfflineDatabase,
+		NewEmbedded,
+		OfflineConnectionFile,
 	}
 }

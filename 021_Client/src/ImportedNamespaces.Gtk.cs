@@ -385,3 +385,79 @@ namespace Daldevel.LaunchSessionService.Framework
 namespace Daldevel.LicensingServiceAccessor.Client
 {
 }
+
+namespace Daldevel.RemoteDesktopManager.Business.Vault.Credentials
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Forms.JetBrain.Forms.Dialogs
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Forms.Staging.Folder
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources.Attributes
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Pipes.Messaging
+{
+}
+
+namespace Daldevel.Server.ApiWrapper.Model
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.DataSources.Ssh
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Security.Ssh
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Forms.Desktop
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Forms.Material
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Forms.VerticalTabs
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Logs.Session.Folder
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Logs.Session.Connection
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Logs.Session.DataSource
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Logs.Session.MediaPlayer
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Business.Logs.Session.User
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Connectors.MicrosoftRemoteDesktop.Utils
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Handlers
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.Web.Licensing
+{
+}

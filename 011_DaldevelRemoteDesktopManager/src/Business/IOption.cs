@@ -723,6 +723,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool PlayListConfirmationAtStartup { get; set; }
         int NotificationDelay { get; set; }
         bool ForceFullReconnectWithRDPGateway { get; set; }
+        ReconnectMode RDPReconnectMode { get; set; }
         bool DisableCustomImages { get; set; }
         bool AutoRefreshXenServerVirtualMachines { get; set; }
         bool AutoRefreshWaykDenMachines { get; set; }

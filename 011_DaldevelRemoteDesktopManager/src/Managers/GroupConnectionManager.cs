@@ -8,7 +8,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// <summary>
     /// Gateway for folder lookups and for splitting folder paths.
     /// </summary>
-    static class GroupConnectionManager
+    static partial class GroupConnectionManager
     {
         /// <summary>
         /// Searches the private vault engine when isPrivateVault is set, otherwise the current UI

@@ -194,6 +194,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string FirefoxInstallationPath { get; set; }
         public bool FocusListByDefault { get; set; }
         public bool ForceFullReconnectWithRDPGateway { get; set; }
+        public ReconnectMode RDPReconnectMode { get; set; }
         public bool ForceRestoreWithDesktopShortcut { get; set; }
         public bool ForceShowSessionListAtStartup { get; set; }
         public bool ForceUpdate { get; set; }

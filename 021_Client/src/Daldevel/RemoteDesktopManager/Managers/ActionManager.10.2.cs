@@ -15,7 +15,6 @@ using Daldevel.RemoteDesktopManager.Business.Vault.VaultProvider;
 using Daldevel.RemoteDesktopManager.Excel;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.KpiTracker;
-using Daldevel.RemoteDesktopManager.Licensing;
 using Daldevel.RemoteDesktopManager.Managers.UserPopupManagers;
 using Daldevel.RemoteDesktopManager.PAM;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -48,12 +47,9 @@ using Daldevel.RemoteDesktopManager.Forms.JetBrain.Forms.Requests;
 using RemoteDesktopManager.AddOn;
 using Daldevel.RemoteDesktopManager.Forms.Staging.CaseLabel;
 using Gtk;
-using Daldevel.RemoteDesktopManager.App;
-using Daldevel.RemoteDesktopManager.Kernel.ConnectionState;
 using Daldevel.RemoteDesktopManager.Business.ExecutionTask;
 using Daldevel.RemoteDesktopManager.Session.FirstAid;
 using Daldevel.RemoteDesktopManager.Managers.DropBox;
-using Daldevel.RemoteDesktopManager.Kernel.Resource;
 using Daldevel.RemoteDesktopManager.Forms.Staging.ExecutionTask;
 using Daldevel.RemoteDesktopManager.Forms.AzureAD;
 using Daldevel.RemoteDesktopManager.Business.Vault.VaultProvider.KeePass;
@@ -61,8 +57,6 @@ using Daldevel.RemoteDesktopManager.Business.Vault.VaultProvider.PasswordState;
 using Daldevel.RemoteDesktopManager.Forms.Automation;
 using Daldevel.RemoteDesktopManager.Business.QuickConnect;
 using Daldevel.RemoteDesktopManager.Forms.JetBrain.Forms.VaultProvider.PasswordState;
-using Daldevel.RemoteDesktopManager.Kernel.Plugin.VaultProvider;
-using Daldevel.RemoteDesktopManager.Kernel.Plugin.ExternalTool;
 
 
 namespace Daldevel.RemoteDesktopManager.Managers

@@ -124,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     try
                     {
-                        string extension = FileUtils.GetExtension(file);
+                        string extension = Daldevel.Hub.Interoperability.Common.FileUtils.GetExtension(file);
                         
                         // The check uses Contains on the lower-cased extension rather than an
                         // exact match. Any extension containing "rtsx" goes to the V2 importer,
@@ -357,7 +357,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     break;
             }
 
-            Business.Connection selectedEntry = UIManager.ShowSelectEntry(connections, label, icon, content);
+            Business.Connection selectedEntry = UIManager.ShowSelectEntry(connections, false, label);
 
             if (selectedEntry == null)
             {
@@ -424,7 +424,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return c;
             }).ToArray();
 
-            using (CredentialSelectionWindow frm = new CredentialSelectionWindow(connections))
+            using (CredentialSelectionWindow frm = new CredentialSelectionWindow(EngineCurrencyManager.CurrentUIEngine, connections))
             {
                 return frm.Run() != (int)ResponseType.Accept ? null : frm.SelectedConnection;
             }
@@ -546,7 +546,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            if (!ConnectionTypeManager.SupportConnectionString(currentConnection))
+            if (!ConnectionTypeService.SupportConnectionString(currentConnection))
             {
                 return false;
             }

@@ -25,8 +25,6 @@ using Daldevel.RemoteDesktopManager.IPC.Objects;
 using System.Threading;
 using Client.Entities;
 using static Daldevel.RemoteDesktopManager.Managers.EngineCurrencyManager;
-using static Daldevel.RemoteDesktopManager.Business.OpenSessionViewer;
-using static Daldevel.RemoteDesktopManager.ProcessRelayParameters;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Microsoft.Win32;
 using Client.Accessibility;
@@ -94,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // This returns false only when the type is both unsupported and a credential type.
             if (!ConnectionTypeService.IsSupported(currentConnection) && 
-                ConnectionDefinitionManager.IsCredentialType(currentConnection, aurusWebBrowserIsCredential: false))
+                ConnectionDefinitionManager.IsCredentialType(currentConnection))
                 return false;
 
             CredentialResolverConnectionTypeDescriptor credentialResolverDescriptor = CredentialTypeManager.Find(currentConnection);
@@ -467,7 +465,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // check if comment is required
                 if (commentRequired)
                 {
-                    using var frm = new CheckOutSettingsPromptWindow(source.CurrentConnection, engine);
+                    using var frm = new CheckOutSettingsPromptWindow(engine, source.CurrentConnection, true);
                     
                     // user cancelled the operation
                     if (frm.Run() != (int)ResponseType.Ok)
@@ -559,7 +557,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // connection wasn't checked out and a comment is required, prompt the user
             if (state == null && ConnectionStateManager.IsCheckOutCommentRequired(connection, engine))
             {
-                using var checkOutPrompt = new CheckOutSettingsPromptWindow(connection, engine);
+                using var checkOutPrompt = new CheckOutSettingsPromptWindow(engine, connection, true);
                 
                 // user cancelled the operation
                 if (checkOutPrompt.Run() != (int)ResponseType.Ok)

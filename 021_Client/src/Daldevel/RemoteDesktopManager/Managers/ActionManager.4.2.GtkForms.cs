@@ -79,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 if (openFolder)
                 {
-                    FileManager.BrowseFolder(FileUtils.GetDirectoryName(selectedFile)); 
+                    FileManager.BrowseFolder(FileManager.GetDirectoryName(selectedFile)); 
                 }
 
                 LogManager.LogConnectionInformation(new LogConnectionInformationInfo(connection, ConnectionManager.DataSourceID, connection.RepositoryID, MsgResources.LogDocumentExported), true);

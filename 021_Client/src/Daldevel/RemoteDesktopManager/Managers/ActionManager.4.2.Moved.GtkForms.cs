@@ -488,7 +488,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 
                 using (var resultWindow = new Client.Windows.Result.GenericResultWindow(ImageResources.RibbonExportLarge, UIResources.gbDocumentationExportResult, string.Empty,
                     documentationSavedSuccessCount,
-                    failedAttachment.Count + failedHandbook.Count, failedString))
+                    failedAttachment.Count + failedHandbook.Count, failedString, false, false, true))
                 {
                     resultWindow.Run();
                 }

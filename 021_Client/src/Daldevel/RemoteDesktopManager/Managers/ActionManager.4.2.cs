@@ -37,14 +37,13 @@ using RemoteDesktopManager.Rpc.Models.Enums;
 using RemoteDesktopManager.Rpc.RemoteMachines.Models;
 using BatchActionResult = Daldevel.RemoteDesktopManager.Business.BatchActionResult;
 using BatchActionResults = Daldevel.RemoteDesktopManager.Business.BatchActionResults;
-using Utils = Daldevel.RemoteDesktopManager.Utils.Utils;
 using Daldevel.RemoteDesktopManager.Artifacts;
 using Daldevel.RemoteDesktopManager.Business.DataSources.Ssh;
 using Daldevel.RemoteDesktopManager.Security.Ssh;
 using System.ComponentModel;
 using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.Cloud.ApiWrapper.Model.Tenant.Modules;
-using Image = Daldevel.Image.Image;
+using Image = Daldevel.Drawing.Image;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -207,7 +206,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-                var win = ConnectionEditorManager.GetEditor(newConnection, ConnectionEditMode.New, ConnectionEditMethod.Duplicate, false, true, editingDefaultConnection: false, inheritingDefaultConnection: false, inheritingTemplate: false, deepInheritanceEnabled: false);
+                var win = ConnectionEditorManager.GetEditor(newConnection, ConnectionEditMode.New, ConnectionEditMethod.Duplicate, false);
             try
             {
                 if (hasSubConnections)

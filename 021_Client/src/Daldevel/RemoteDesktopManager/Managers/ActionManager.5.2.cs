@@ -10,7 +10,6 @@ using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Forms;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.PluginFramework;
-using Daldevel.RemoteDesktopManager.Constants;
 using Daldevel.RemoteDesktopManager.Standard;
 using Daldevel.RemoteDesktopManager.Drawing;
 using Daldevel.Protocols.Interfaces;
@@ -48,15 +47,11 @@ using Daldevel.RemoteDesktopManager.Business.Logs.Session.MacroScript;
 using System.Text.RegularExpressions;
 using Daldevel.RemoteDesktopManager.Business.Logs.Session.MediaPlayer;
 using Daldevel.RemoteDesktopManager.Business.Logs.Session.User;
-using Daldevel.RemoteDesktopManager.Business.Application;
 using Daldevel.RemoteDesktopManager.Business.Assistant;
 using Daldevel.RemoteDesktopManager.Business.CredentialProviderSDK;
 using Daldevel.RemoteDesktopManager.Business.Logs.Session.CredentialEntryLinked;
-using static Daldevel.RemoteDesktopManager.Business.KnownEntryTypes;
-using static Daldevel.RemoteDesktopManager.Constants.ApplicationConstants;
 using Daldevel.RemoteDesktopManager.Business.Updater;
 using global::Daldevel.RemoteDesktopManager.AddOn;
-using SecureInternet = Daldevel.RemoteDesktopManager.Business.SecureInternet;
 using Daldevel.RemoteDesktopManager.Business.Helpers;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -80,7 +75,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             string oldRoot = SerializationManager.SaveObjectToString(rootCloned);
 
             using (var edit = ConnectionEditorManager.GetEditor(rootCloned, ConnectionEditMode.Connection,
-                       ConnectionEditMethod.Edit))
+                       ConnectionEditMethod.Edit, false))
             {
                 // -3 is the value Run returns for an accepted dialog in this handler and in
                 // EditDataSource. Any other result leaves the root untouched.
@@ -397,7 +392,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             EventManager.ExecuteTypingMacro(currentConnection);
 
-            DataEntryConnectionTypeManager.TouchExecuteTypingMacro(currentConnection);
+            Kernel.DataEntryConnectionTypeService.TouchExecuteTypingMacro(currentConnection, null);
         }
 
         public static void ExecuteMacroScript(Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode, bool waitForExit = false, bool disableAutomaticallyOpenTargetConnection = false)

@@ -62,7 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // succeeds or fails.
             try
             {
-                if (window.Run() != (int)DialogResult.Save)
+                if (window.Run() != (int)ResponseType.Ok)
                 {
                     return;
                 }

@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var embeddedHandbook = new EmbeddedHandbookView(connection);
 
-            EmbeddedViewManager.Open(connection, embeddedHandbook);
+            EmbeddedViewManager.Open(connection.EngineOrDefault(), connection, embeddedHandbook, false, OpenConnectionMode.Default, false, null);
         }
     }
 }

@@ -84,7 +84,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static BaseConnectionDataSource NewDataSource(Func<BaseConnectionDataSource, bool> filter = null)
         {
             using var addDsWindows = new AddDataSourceWindow(DataSourceTypeManager.DataSourceTypes.Where(ds => filter?.Invoke(ds) ?? true).ToArray());
-            if (addDsWindows.Run() != (int)DialogResult.Ok)
+            if (addDsWindows.Run() != (int)ResponseType.Ok)
             {
                 return null;
             }
@@ -100,7 +100,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             using var dsWindows = new DataSourceWindow(dataSource);
-            return dsWindows.Run() == (int)DialogResult.Save ? dataSource : null;
+            return dsWindows.Run() == (int)ResponseType.Ok ? dataSource : null;
         }
 
 

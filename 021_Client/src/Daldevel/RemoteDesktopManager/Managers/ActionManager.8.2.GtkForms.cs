@@ -63,8 +63,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     var connectionTypeDescriptor = ConnectionTypeService.Find(connection);
 
                     var reconnectMode = connection.ReconnectMode;
-                    // ConnectionDefault defers to the global RDP reconnect option.
-                    if (reconnectMode == ReconnectMode.ConnectionDefault)
+                    // Default defers to the global RDP reconnect option.
+                    if (reconnectMode == ReconnectMode.Default)
                     {
                         reconnectMode = OptionManager.Options.RDPReconnectMode;
                     }
@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // The embedded view reconnects in place only when the type supports it, the
                     // mode is not a full Reconnect, and no full reconnect is forced. Any other
                     // case closes and reopens the session.
-                    if (connectionTypeDescriptor is not null && connectionTypeDescriptor.SupportReconnectEmbedded && reconnectMode != ReconnectMode.Reconnect && !ForceFullReconnect(connection))
+                    if (connectionTypeDescriptor is not null && connectionTypeDescriptor.SupportReconnectEmbedded && reconnectMode != ReconnectMode.Full && !ForceFullReconnect(connection))
                     {
                         embeddedView.Reconnect();
                         return;

@@ -30,14 +30,11 @@ using Daldevel.RemoteDesktopManager.Web.Licensing;
 using Daldevel.Utils;
 using Gdk;
 using Gtk;
-using Client.Windows.Action;
-using Client.Windows.Group;
 using Client.Windows;
 using Client.Windows.Select;
 using Client.Windows.Search;
 using Client.Windows.ConnectionSettings;
 using File = System.IO.File;
-using Image = Gdk.Image;
 using Path = System.IO.Path;
 
 namespace Daldevel.RemoteDesktopManager.Managers;
@@ -89,7 +86,7 @@ public static partial class ActionManager
             }
         }
 
-        var frmSelect = new BackupHistoryWindow(dataSource, mode);
+        var frmSelect = new BackupHistoryWindow(dataSource.Engine, mode);
         frmSelect.LoadBackupHistory();
         BackupHistory backupHistory;
 
@@ -330,7 +327,7 @@ public static partial class ActionManager
 
     public static void ViewConnections(ConnectionContent connectionContent, string svgName, string title)
     {
-        UIManager.ShowSelectEntry(PrivateConnectionManager.IsCurrent ? EngineCurrencyManager.PrivateVaultEngine.FindConnections(connectionContent) : EngineCurrencyManager.DataSourceEngine.FindConnections(connectionContent), title, ImageResources.GetSvgLargeImage(svgName, ImagePaletteType.MenuGroupConnections));
+        UIManager.ShowSelectEntry(PrivateConnectionManager.IsCurrent ? EngineCurrencyManager.PrivateVaultEngine.FindConnections(connectionContent) : EngineCurrencyManager.DataSourceEngine.FindConnections(connectionContent), false, title);
     }
 
     public static void ViewPassword(Connection currentConnection, ConnectionEngine engine, bool refresh = true)
@@ -506,7 +503,7 @@ public static partial class ActionManager
 
     public static void ViewPamDashboard()
     {
-        EmbeddedViewManager.FocusPamDashboard();
+        EmbeddedViewManager.FocusPamDashboard(EngineCurrencyManager.CurrentUIEngine);
     }
 
     public static void ViewSharedConnectionLogs()
@@ -516,12 +513,12 @@ public static partial class ActionManager
 
     public static void ViewAdministrationLogs()
     {
-        EmbeddedViewManager.FocusAdministrationLogs();
+        EmbeddedViewManager.FocusAdministrationLogs(EngineCurrencyManager.CurrentUIEngine);
     }
 
     public static void ViewConnectionHistory(Connection currentConnection, bool isRevertAllowed = true)
     {
-        using var frm = new ConnectionViewHistoryWindow(currentConnection, isRevertAllowed);
+        using var frm = new ConnectionViewHistoryWindow(currentConnection.EngineOrDefault(), currentConnection, isRevertAllowed);
         frm.Run();
 
         if (frm.NeedRefresh)

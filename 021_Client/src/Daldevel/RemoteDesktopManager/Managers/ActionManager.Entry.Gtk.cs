@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 LogManager.LogConnectionViewed(currentConnection, BusinessResources.ConnectionLogMessage_ConnectionViewed, prompt, ConnectionLogMessage.ConnectionView);
 
-                EmbeddedViewManager.OpenEmbeddedForm(currentConnection, editor);
+                EmbeddedViewManager.OpenEmbeddedForm(currentConnection.EngineOrDefault(), currentConnection, editor);
             }
         }
 

@@ -1,5 +1,6 @@
 // Members of ActionManager moved whole from ActionManager.3.cs, .4.cs, .9.cs, .10.cs and .14.cs (another version's pieces,
 // the engine first, that stay out of the Linux program as copies): no piece of the version it builds holds them.
+// At the end, the engine-first hand-ons the action states call.
 // The Linux program's only (listed in Client.Gtk.props); the macOS program builds its own forms in 024.
 using System;
 using System.Collections.Generic;
@@ -28,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void CopyCredentialsOTP(ConnectionEngine engine, Connection connection)
         {
             EngineCurrencyManager.AssertNotNull(ref engine, true);
-            connection = DoRefreshBeforeCopyFromEntry(engine, null, connection);
+            connection = DoRefreshBeforeCopyFromEntry(null, connection);
             connection = connection.Copy();
             if (!engine.Security.CanCopyOTP(connection))
             {
@@ -36,19 +37,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             OpenSessionComment promptMessage;
-            if (!ConnectionManager.TryGetMessagePasswordViewed(engine, connection, out promptMessage))
+            try
+            {
+                promptMessage = ConnectionManager.GetMessagePasswordViewed(connection, engine);
+            }
+            catch (UserCancelConnectionException)
             {
                 return;
             }
 
-            if (!ConnectionStatusUIManager.ProcessStatus(engine, connection, true))
+            if (!ConnectionStatusUIManager.ProcessStatus(connection, true, engine))
             {
                 return;
             }
 
            
             string sharedSecret = null;
-            OtpHelper.SetOTPInfo(engine, connection, ref sharedSecret);
+            OtpHelper.SetOTPInfo(connection, ref sharedSecret, engine);
 
             var otpResult = OtpHelper.Generate(engine, connection, true, false);
             if (otpResult == null)
@@ -65,17 +70,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             else if (ClipboardManager.Copy(engine, otpResult.Code, false, false))
             {
                 TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.OneTimePasswordWasCopiedInTheClipboard, ImageResources.GetSvgLargeImage(SvgNames.CopyPassword, ImagePaletteType.ErDarkLarge2));
-                DataEntryConnectionTypeManager.TouchCopyOneTimePassword(engine, connection, promptMessage, string.Empty);
+                DataEntryConnectionTypeManager.TouchCopyOneTimePassword(engine, connection, promptMessage);
             }
 
             // This check-in runs whatever the outcome of the copy above. It happens only when the
             // entry is checked out "in use" by the current user.
-            var info = ConnectionStateManager.GetCheckoutInfo(engine, connection, false, true);
+            var info = ConnectionStateManager.GetCheckoutInfo(engine, connection);
             var userId = engine.Context.User.UserID;
             if (info.CheckoutMode == CheckOutMode.InUse && info.IsCheckedOutByMe(userId)) 
             {
-                // With no current user id, null is passed as the user list.
-                CheckIn(engine, connection, true, userId.HasValue ? [userId.Value] : null);
+                CheckIn(connection, true, engine);
             }
         }
 
@@ -240,7 +244,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static Connection DuplicateFolder(ConnectionEngine engine, Connection currentConnection, IConnectionSource connectionSource)
         {
-            Connection conn = ConnectionManager.CloneConnection(currentConnection);
+            Connection conn = ConnectionManager.CloneConnection(currentConnection, false);
 
             if (!string.IsNullOrEmpty(conn.Group))
             {
@@ -253,7 +257,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             }
             
-            conn.Name = ConnectionManager.FormatCopyName(engine, conn, conn.Group);
+            conn.Name = ConnectionManager.FormatCopyName(conn, conn.Group, engine);
             
             // Links the copy back to the folder it was made from.
             conn.OriginalId = currentConnection.ID;
@@ -262,7 +266,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                        editMode: ConnectionEditMode.Edit, editMethod: ConnectionEditMethod.DuplicateConnection,
                        noErrorSaving: true))
             {
-                LogManager.LogConnectionPropertiesViewed(engine, currentConnection);
+                LogManager.LogConnectionPropertiesViewed(currentConnection, engine);
 
                 if (editor.Run() != (int)Gtk.ResponseType.Accept)
                     return null;
@@ -271,10 +275,39 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // The view is refreshed and reloaded before selecting, so the new node exists when
                 // SelectConnection looks for it.
                 connectionSource.RefreshView(false);
-                UIManager.FrmMain.LoadAllConnectionView();
+                UIManager.FrmMain.LoadAllConnectionView(true);
                 connectionSource.SelectConnection(conn);
             }
             return conn;
         }
+
+        // The forms the action states (the engine first) and the other version's pieces write, handing on to this
+        // edition's members (the engine after the entry); the macOS program builds its own (ActionStateCallForms.Mac.cs).
+        public static void ExportDataEntry(ConnectionEngine engine, ConnectionExportType connectionExportType, Connection[] connections) => ExportDataEntry(connectionExportType, connections, engine);
+
+        public static bool CopyDomain(ConnectionEngine engine, Connection connection) => CopyDomain(connection, engine);
+
+        public static void ViewPassword(ConnectionEngine engine, Connection connection) => ViewPassword(connection, engine);
+
+        public static void ViewOTPPassword(ConnectionEngine engine, Connection connection) => ViewOTPPassword(connection, engine);
+
+        public static void CheckOut(ConnectionEngine engine, IConnectionSource source) => CheckOut(source, engine);
+
+        public static bool CanViewPassword(ConnectionEngine engine, Connection connection) => CanViewPassword(connection, engine);
+
+        public static void ShowDiagnostic(ConnectionEngine engine) => ShowDiagnostic();
+
+        public static bool CopyUserNameAndPassword(Connection connection) => CopyUserNameAndPassword(connection, null);
+
+        public static void ViewConnectionHistory(ConnectionEngine engine, Connection currentConnection, bool isRevertAllowed) => ViewConnectionHistory(currentConnection, isRevertAllowed);
+
+        public static void ViewPamDashboard(ConnectionEngine engine) => ViewPamDashboard();
+
+        public static void ViewAdministrationLogs(ConnectionEngine engine) => ViewAdministrationLogs();
+
+        /// <summary>
+        /// The backup history of the current data source.
+        /// </summary>
+        public static void ShowBackupHistory() => ShowBackupHistory(ConnectionManager.DataSource);
     }
 }

@@ -7,12 +7,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// build holds, with the engine where the member takes one. Static extensions, so that the
     /// calls that bind now keep their overload.
     /// </summary>
-    internal static class ActionStateCallForms
+    internal static partial class ActionStateCallForms
     {
         extension(ActionManager)
         {
-            public static void ExportDataEntry(ConnectionEngine engine, ConnectionExportType connectionExportType, Connection[] connections) => ActionManager.ExportDataEntry(connectionExportType, connections, parentWindow: null);
-
             public static void ExecuteTypingMacro(ConnectionEngine engine, Connection connection, ExecuteMacroScriptMode mode) => ActionManager.ExecuteTypingMacro(connection, mode, engine);
 
             public static void ExecuteMacroScriptTool(ConnectionEngine engine, Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode, bool waitForExit = false, bool disableAutomaticallyOpenTargetConnection = false)
@@ -24,17 +22,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             public static void CopyPassword(ConnectionEngine engine, Connection connection) => ActionManager.CopyPassword(connection);
 
-            public static void CopyDomain(ConnectionEngine engine, Connection connection) => ActionManager.CopyDomain(connection);
-
             public static void CopyUrl(ConnectionEngine engine, Connection connection) => ActionManager.CopyUrl(connection);
 
             public static bool CanCopyUrl(ConnectionEngine engine, Connection connection) => ActionManager.CanCopyUrl(connection);
 
             public static void CopySerial(ConnectionEngine engine, Connection connection) => ActionManager.CopySerial(connection);
-
-            public static void ViewPassword(ConnectionEngine engine, Connection connection) => ActionManager.ViewPassword(connection);
-
-            public static void ViewOTPPassword(ConnectionEngine engine, Connection connection) => ActionManager.ViewOTPPassword(connection);
 
             public static void Reconnect(ConnectionEngine engine, Connection connection) => ActionManager.Reconnect(connection);
 
@@ -43,8 +35,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             public static void SwitchToConnectionRepository(ConnectionEngine engine, Connection connection, bool changeViewMode) => ActionManager.SwitchToConnectionRepository(connection, changeViewMode);
 
             public static void CheckIn(ConnectionEngine engine, IConnectionSource source) => ActionManager.CheckIn(source);
-
-            public static void CheckOut(ConnectionEngine engine, IConnectionSource source) => ActionManager.CheckOut(source);
 
             public static void EditConnectionOverride(ConnectionEngine engine, IConnectionSource source, OverrideMode overrideMode) => ActionManager.EditConnectionOverride(source, overrideMode);
 
@@ -60,10 +50,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             public static void ShowAdvancedSearch(ConnectionEngine engine) => ActionManager.ShowAdvancedSearch();
 
-            public static void ShowPasswordAnalyzer(ConnectionEngine engine) => ActionManager.ShowPasswordAnalyzer();
-
-            public static bool CanViewPassword(ConnectionEngine engine, Connection connection) => ActionManager.CanViewPassword(connection);
-
             public static void OpenDocumentation(ConnectionEngine engine, Connection connection) => ActionManager.OpenDocumentation(connection);
 
             public static void ViewPamConnectionPendingCheckouts(ConnectionEngine engine, Connection connection) => ActionManager.ViewPamConnectionPendingCheckouts(connection);
@@ -76,11 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             public static void ShowBackupRestoreWizard(ConnectionEngine engine) => ActionManager.ShowBackupRestoreWizard();
 
-            public static void ShowDiagnostic(ConnectionEngine engine) => GlobalManager.ShowDiagnostic();
-
             public static void ChangeMasterKey(ConnectionEngine engine) => ActionManager.ChangeMasterKey();
-
-            public static void ViewDeletedSessions(ConnectionEngine engine) => ActionManager.ViewDeletedSessions();
         }
 
         extension(OfflineManager)

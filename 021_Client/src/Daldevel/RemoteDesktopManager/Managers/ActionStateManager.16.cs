@@ -671,7 +671,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // The entry's export flag or admin/vault-owner status is required. Even then,
                     // a document with no filename stays hidden.
-                    if (states.SingleConnection.DocumentAllowExport || states.Engine.IsAdminOrVaultOwner)
+                    if (states.SingleConnection.Document.AllowExport || states.Engine.IsAdminOrVaultOwner)
                     {
                         return !string.IsNullOrEmpty(states.SingleConnection.Document.Filename);
                     }
@@ -685,7 +685,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // Exporting the document itself needs a PDF or a credentials entry plus the
                 // entry's own allow-export flag. A null Connection makes this false rather than
                 // throwing.
-                bool documentExportAllowed = states.Connection != null && (states.Connection.Document.DocumentType == DocumentConnectionType.Pdf || states.IsCredentials) && states.Connection.DocumentAllowExport;
+                bool documentExportAllowed = states.Connection != null && (states.Connection.Document.DocumentType == DocumentConnectionType.Pdf || states.IsCredentials) && states.Connection.Document.AllowExport;
                 // Access comes from the document's allow-export flag or from the Export role
                 // right. The null test is on Connection, while the role check receives
                 // SingleConnection.

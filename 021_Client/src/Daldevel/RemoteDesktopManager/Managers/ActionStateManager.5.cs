@@ -1,5 +1,4 @@
 using Daldevel.RemoteDesktopManager.Properties;
-using Client.Resources;
 using Client.Views.Controls;
 using Client.Windows.Select;
 using DaldevelToolkit.MessageDialog;
@@ -10,7 +9,6 @@ using Daldevel.RemoteDesktopManager.Business.DependencyInjection;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Importers;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Client.Kernel;
 using Daldevel.RemoteDesktopManager.Plugins;
 using Daldevel.RemoteDesktopManager.Presentations;
 using Daldevel.RemoteDesktopManager.Sessions;

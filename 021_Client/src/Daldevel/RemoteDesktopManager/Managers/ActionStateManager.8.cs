@@ -135,10 +135,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             Visible = (_, states) =>
             {
-                // Admins and vault owners see this without DocumentAllowExport, but an
+                // Admins and vault owners see this without Document.AllowExport, but an
                 // attachment-capable data source and a document filename are still required.
                 if (states.Engine.DataSource.Attachment.IsSupported && states.IsSingle && states.IsDocument
-                && (states.SingleConnection.DocumentAllowExport || states.Engine.IsAdminOrVaultOwner))
+                && (states.SingleConnection.Document.AllowExport || states.Engine.IsAdminOrVaultOwner))
                 {
                     return !string.IsNullOrEmpty(states.SingleConnection.Document.Filename);
                 }
@@ -146,9 +146,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             },
             Enabled = (_, states) =>
             {
-                // The null check inside the parentheses runs before DocumentAllowExport is read,
+                // The null check inside the parentheses runs before Document.AllowExport is read,
                 // so a null Connection yields false rather than throwing.
-                var canExport = (states.Connection != null && (states.Connection.Document.DocumentType == DocumentConnectionType.Credital || states.IsCredentials)) && states.Connection.DocumentAllowExport;
+                var canExport = (states.Connection != null && (states.Connection.Document.DocumentType == DocumentConnectionType.Credital || states.IsCredentials)) && states.Connection.Document.AllowExport;
                 var exportAllowed = states.Connection != null && (states.Connection.Document.AllowExport || states.Engine.Role.HasAccess(states.SingleConnection, SecurityRoleRight.ExportDocumentAs));
                 // Admins and vault owners skip the IsReady and export-right checks, but a single
                 // selection and the offline rule still apply to them.

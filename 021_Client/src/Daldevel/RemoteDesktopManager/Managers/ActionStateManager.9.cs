@@ -319,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				// ready.
 				return revokeTemporaryAccess ?? (revokeTemporaryAccess = new ActionState()
 				{
-					Visible = ((source, states) => GetTempAccessConnection(states) != null && TemporaryAccessManager.IsReady(states.Engine) && TemporaryAccessManager.GetActiveAccessRequests(states.Engine, GetTempAccessConnection(states).ID, states.Engine.Context.User?.UserID, false, false, true).Length > 0),
+					Visible = ((source, states) => GetTempAccessConnection(states) != null && TemporaryAccessManager.IsReady(states.Engine) && TemporaryAccessManager.GetActiveAccessRequests(GetTempAccessConnection(states).ID, states.Engine.Context.User?.UserID, false, false, states.Engine).Length > 0),
 					Enabled = ((source, states) => AllowEnabled(states)),
 					Command = (engine, source) =>{ ActionManager.RevokeTemporaryAccess(engine, source); }
 				});
