@@ -80,6 +80,7 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] IMPORT_FILTER_RDM_ONLY = { "RemoteDesktop Manager XML Profil files (*.rdm)|*.rdm" };
         public static readonly String[] XML_CONNECTION_FILTER = { "XML files (*.xml)|*.xml", "RemoteDesktop Manager XML Profil files (*.rdm)|*.rdm", "RemoteDesktop Manager XML Profil files (*.rde)|*.rde" };
         public static readonly String[] XML_FILTER = { "XML files (*.xml)|*.xml" };
+        public static readonly String[] YAML_FILTER = { "YAML files (*.yml;*.yaml)|*.yml;*.yaml" };
         public static readonly String[] ZIP_FILTER = { "Filters files (*.zip)|*.zip" };
 
         #endregion

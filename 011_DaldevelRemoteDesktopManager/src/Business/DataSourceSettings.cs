@@ -113,6 +113,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool DisableSendMessageInDashboard { get; set; }
 
+        public bool DisableTerminalCommandPalette { get; set; }
+
         [DefaultValue("")]
         public string DuoAPIHostname { get; set; } = string.Empty;
 

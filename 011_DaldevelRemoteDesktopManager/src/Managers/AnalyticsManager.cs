@@ -49,6 +49,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Add("Feature", new Dictionary<string, object> { ["Feature"] = feature.ToString(), ["Action"] = action, ["Value"] = value, ["Detail"] = detail });
         }
 
+        public static void AddOpenedReportEvent(ReportType report) => Add("OpenedReport", new Dictionary<string, object> { ["Type"] = report.ToString() });
+
         public static void AddOpenedConnectionEvent(Connection connection)
         {
             if (connection == null)

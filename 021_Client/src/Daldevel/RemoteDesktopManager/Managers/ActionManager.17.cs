@@ -520,7 +520,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     SyncTypeManager.Find(conn.Sync.SyncType, conn.Sync.ConnectionSubType);
                     break;
                 case ConnectionType.ToolTools:
-                    SessionToolTypeManager.Find(conn.Tools.ConnectionType, conn.Tools.ConnectionSubType);
+                    Kernel.SessionToolTypeService.Find(conn.Tools.ConnectionType, conn.Tools.ConnectionSubType);
                     break;
                 case ConnectionType.File:
                     Kernel.DocumentTypeService.Find(conn.Document.DocumentType, conn.Document.ConnectionSubType);

@@ -540,7 +540,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 sessionTool = SessionToolTypeManager.Prepare(sessionTool, currentConnection);
             }
 
-            var sessionToolRunner = SessionToolTypeManager.Find(sessionTool.Tools.ConnectionType, sessionTool.Tools.ConnectionSubType)?.CreateRunner();
+            var sessionToolRunner = Kernel.SessionToolTypeService.Find(sessionTool.Tools.ConnectionType, sessionTool.Tools.ConnectionSubType)?.CreateRunner();
 
             if (sessionTool.Tools.ConnectionType == SessionToolConnectionType.CodeExecuteFile && sessionTool.Terminal.PromptForCommandLine)
             {
@@ -571,12 +571,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             LogManager.LogMacroScriptToolExecution(currentConnection, sessionTool, false);
 
-            var result = SessionToolTypeManager.Execute(sessionTool, currentConnection, sessionToolRunner);
+            var result = sessionToolRunner?.Execute(sessionTool, currentConnection);
 
             // The wait is bounded at 60000 ms, which is 60 seconds, so a hung external process
             // cannot block the caller indefinitely.
             if(waitForExit)
-                result?.ExternalProcess?.WaitForExit(60000);
+                result?.Process?.WaitForExit(60000);
 
             ImageManager.GetSvgName(sessionTool);
 

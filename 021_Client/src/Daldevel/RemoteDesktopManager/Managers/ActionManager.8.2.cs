@@ -142,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             UIManager.FrmHandbookSearch?.GrabFocus();
             if (UIManager.FrmHandbookSearch?.IsFocus != true)
             {
-                UIManager.FrmHandbookSearch = new Windows.Handbook.HandbookSearchWindow();
+                UIManager.FrmHandbookSearch = new Client.Windows.Handbook.HandbookSearchWindow();
                 UIManager.FrmHandbookSearch.ShowAll();
             }
         }

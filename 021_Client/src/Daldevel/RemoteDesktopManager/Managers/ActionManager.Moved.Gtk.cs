@@ -10,6 +10,9 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using static Daldevel.RemoteDesktopManager.Kernel;
+using Client.Windows.Search;
+using Client.Windows.ConnectionSettings;
+using Client.Views.Embedded;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -237,7 +240,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return selectedNodes?
 				.Where(x => x.ParentNode?.Tag is not null && !string.IsNullOrWhiteSpace(x.ParentNode.Tag as string) && (x.ParentNode?.Tag as string)!.Equals(groupName))
-				.Select(x => ((ITagNode)x.ParentNode)?.Tag ?? string.Empty)
+				.Select(x => x.ParentNode?.Tag ?? string.Empty)
 				.OfType<string>()
 				.ToArray();
         }
@@ -262,9 +265,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Links the copy back to the folder it was made from.
             conn.OriginalId = currentConnection.ID;
             
-            using (BaseConnectionSettingsWindow editor = ConnectionEditorManager.GetEditor(engine, conn, showPowerShell: false,
-                       editMode: ConnectionEditMode.Edit, editMethod: ConnectionEditMethod.DuplicateConnection,
-                       noErrorSaving: true))
+            using (BaseConnectionSettingsWindow editor = ConnectionEditorManager.GetEditor(engine, conn, ConnectionOverrideMode.None,
+                       ConnectionEditMode.Edit, ConnectionEditMethod.DuplicateConnection, false))
             {
                 LogManager.LogConnectionPropertiesViewed(currentConnection, engine);
 
@@ -309,5 +311,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// The backup history of the current data source.
         /// </summary>
         public static void ShowBackupHistory() => ShowBackupHistory(ConnectionManager.DataSource);
+
+        /// <summary>
+        /// The action states name the engine's own data source; the options window opens on the current one.
+        /// </summary>
+        public static void EditDataSource(ConnectionEngine engine, string dataSourceID) => EditDataSource();
+
+        public static void ShowAbout()
+        {
+            var window = new Client.Windows.AboutWindow();
+            window.Run();
+            window.Dispose();
+        }
+
+        /// <summary>
+        /// The multi-vault search window on the current engine.
+        /// </summary>
+        public static void ShowMultiVaultAdvancedSearch() => ShowMultiVaultSearch(null);
     }
 }

@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             internal void PreferencesExecute(ConnectionEngine engine, IConnectionSource source)
             {
                 // The window is disposed once Run returns.
-                using (PreferencesWindow window = new PreferencesWindow(engine))
+                using (PreferencesWindow window = new PreferencesWindow())
                 {
                     window.Run();
                 }

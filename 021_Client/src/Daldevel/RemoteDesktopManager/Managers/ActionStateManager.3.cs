@@ -219,7 +219,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         var connection = ClipboardManager.Paste(engine, source.CurrentGroup);
                         if (connection != null)
                         {
-                            ActionManager.RefreshConnections(engine, refreshCredentials: true);
+                            ActionManager.RefreshConnections(engine);
                         }
                     }
                 };

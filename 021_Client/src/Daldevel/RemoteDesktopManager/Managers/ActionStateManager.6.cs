@@ -229,7 +229,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Command = (engine, _) =>
             {
                 // The window is disposed as soon as Run returns.
-                using var preferences = new PreferencesWindow(engine);
+                using var preferences = new PreferencesWindow();
                 preferences.Run();
             },
         };
