@@ -159,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			{
 				UIManager.ShowWaitProgress(MsgResources.Processing);
 
-				EmbeddedPrivilegedSessionMonitoring view = new EmbeddedPrivilegedSessionMonitoring(engine);
+				EmbeddedPrivilegedSessionMonitoring view = new EmbeddedPrivilegedSessionMonitoring(engine, null);
 				EmbeddedViewManager.Open(engine, null, view, false, OpenConnectionMode.ReplaceCurrentSession, false, ImageResources.GetRibbonSmall(SvgNames.PrivilegedAccount), true);
 			}
 			finally
@@ -328,5 +328,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// The multi-vault search window on the current engine.
         /// </summary>
         public static void ShowMultiVaultAdvancedSearch() => ShowMultiVaultSearch(null);
+
+        /// <summary>
+        /// The key generator on its own, for no entry.
+        /// </summary>
+        public static void ShowSShKeyGenerator()
+        {
+            var window = new Client.Windows.SSHKeyGeneratorWindow(null);
+            window.Run();
+            window.Destroy();
+        }
     }
 }

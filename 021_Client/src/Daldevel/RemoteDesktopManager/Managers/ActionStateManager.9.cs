@@ -339,7 +339,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 						// otherwise the current connection with its group. The Command and the
 						// grant action resolve it the same way.
 						var connection = source.IsConnectionRootSelected ? states.Engine.RootConnection : source.CurrentConnectionWithGroup;
-						return TemporaryAccessManager.CanRequestTemporaryAccess(states.Engine, connection);
+						return TemporaryAccessManager.IsTemporaryAccessAllowed(connection, states.Engine);
 					}),
 					Command = (engine, source) =>
 					{
