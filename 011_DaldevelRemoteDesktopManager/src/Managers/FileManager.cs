@@ -47,6 +47,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static string GetDirectoryName(string path) => Kernel.FileService.GetDirectoryName(path);
 
+        /// <summary>
+        /// Opens the folder in the system's file manager (xdg-open on Linux, Finder on macOS).
+        /// </summary>
+        internal static void BrowseFolder(string path) => System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
+
         internal static string DefaultConfigurationFileName => Kernel.FileService.DefaultConfigurationFileName;
 
         internal static string HtmlAssetPath => Kernel.FileService.HtmlAssetPath;

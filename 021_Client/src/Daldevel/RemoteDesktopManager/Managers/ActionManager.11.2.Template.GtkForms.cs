@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             }
                         }
 
-                        TemplateManager.SaveTemplate(connection);
+                        TemplateManager.AddTemplate(connection, true);
                     }
                 }
             }
@@ -183,7 +183,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
 
                     group.TemplateGroup = connections.ToArray();
-                    TemplateManager.SaveTemplate(group);
+                    TemplateManager.AddTemplate(group, true);
                 }
             }
         }

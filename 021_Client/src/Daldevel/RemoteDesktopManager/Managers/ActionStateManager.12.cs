@@ -56,7 +56,7 @@ internal static partial class ActionStateManager
                 // With the root selected, the engine's root connection is used instead of the
                 // selected entry's connection-with-group.
                 var connectionWithGroup = source.IsConnectionRootSelected ? engine.RootConnection : source.CurrentConnectionWithGroup;
-                EmbeddedViewManager.Open(engine, connectionWithGroup, new Client.Views.Embedded.EmbeddedRecordingView(connectionWithGroup));
+                EmbeddedViewManager.Open(engine, connectionWithGroup, new Client.Views.Embedded.EmbeddedRecordingView(connectionWithGroup), false, OpenConnectionMode.Default, false, null);
                 // Lets pending UI events run once the embedded recording view has been opened.
                 ApplicationManager.DoEvents();
             }
@@ -157,7 +157,7 @@ internal static partial class ActionStateManager
     internal static Client.Views.Controls.ActionState AddFromTemplateState => addFromTemplateState ??=
         new Client.Views.Controls.ActionState
         {
-            Visible = (_, states) => states.CanAdd && TemplateManager.GetTemplatesWithPermission(states.Engine).Count != 0,
+            Visible = (_, states) => states.CanAdd && TemplateManager.GetTemplatesWithPermission(SecurityRoleRight.Add).Length != 0,
             Enabled = (_, states) => Business.ConnectionControlStates.IsAllowedByPrivateVaultCredentialPolicy(states.Engine)
         };
 

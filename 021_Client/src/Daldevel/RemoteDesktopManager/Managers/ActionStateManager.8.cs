@@ -230,7 +230,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     {
                         return;
                     }
-                    PamVaultManager.ViewOTP(engine, source.CurrentConnection);
+                    PamVaultManager.ViewOTP(source.CurrentConnection);
                     return;
                 }
 
