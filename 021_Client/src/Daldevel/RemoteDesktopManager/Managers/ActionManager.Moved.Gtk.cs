@@ -120,7 +120,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 viewModel.Title = title;
                 var icon = ImageResources.GetSvgSmallImage(SvgNames.EntrySecurityAnalyzer,
                     ImagePaletteType.TreeIcon, ImageEffect.None);
-                EmbeddedViewManager.Open(engine, null, view, imageSurface: icon);
+                EmbeddedViewManager.Open(engine, null, view, false, OpenConnectionMode.Default, false, icon);
             }
         }
 
