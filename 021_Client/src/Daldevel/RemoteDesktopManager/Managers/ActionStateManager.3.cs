@@ -9,9 +9,6 @@ using Daldevel.RemoteDesktopManager.Data;
 using Daldevel.RemoteDesktopManager.Infrastructure;
 using Daldevel.RemoteDesktopManager.Infrastructure.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Kernel.Extensions;
-using Daldevel.RemoteDesktopManager.Kernel.SessionInterface;
-using Daldevel.RemoteDesktopManager.Kernel.Task.Tropes;
 using Daldevel.RemoteDesktopManager.Localization;
 using Daldevel.RemoteDesktopManager.Managers.Rdmo;
 using Daldevel.RemoteDesktopManager.Managers.Rdmo.Extensions;
@@ -29,10 +26,7 @@ using Daldevel.RemoteDesktopManager.View.Windows.RDPFile;
 using Client.Windows.Result;
 using Daldevel.RemoteDesktopManager.Views;
 using RemoteDesktopManager.RDPlayer;
-using Client.Core.Helper;
-using Client.Dialog;
 using Client.Localization;
-using Client.Resources;
 using Client.Source.Apps.Vault.PasswordList.Model;
 using Client.Views.Controls;
 using Client.Windows;
@@ -49,7 +43,6 @@ using Daldevel.RemoteDesktopManager.Data.DataSourceSettingsModels;
 using Daldevel.RemoteDesktopManager.Projector;
 using Daldevel.RemoteDesktopManager.Projector.IPC;
 using Client;
-using Client.Business;
 using Client.Interfaces.Vault;
 using Client.Services;
 using Client.Source.Apps.Vault.AttachmentsList.Model;
@@ -57,11 +50,8 @@ using Client.Source.Apps.Vault.PasswordList.Controls;
 using Client.Source.Utils;
 using Client.Templates.Actions;
 using Client.Templates.Entries;
-using Client.Vault.Models;
 using Client.Views.Entries;
-using Client.Views.Windows;
 using Daldevel.RemoteDesktopManager.Business.VaultManagement;
-using Daldevel.RemoteDesktopManager.IO;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Rdpd;
 using Daldevel.RemoteDesktopManager.Views.Entries.Exit;
@@ -229,7 +219,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         var connection = ClipboardManager.Paste(engine, source.CurrentGroup);
                         if (connection != null)
                         {
-                            ActionManager.RefreshConnections(engine, refreshCredentials: true);
+                            ActionManager.RefreshConnections(engine);
                         }
                     }
                 };

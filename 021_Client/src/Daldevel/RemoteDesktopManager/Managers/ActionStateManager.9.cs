@@ -319,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				// ready.
 				return revokeTemporaryAccess ?? (revokeTemporaryAccess = new ActionState()
 				{
-					Visible = ((source, states) => GetTempAccessConnection(states) != null && TemporaryAccessManager.IsReady(states.Engine) && TemporaryAccessManager.GetActiveAccessRequests(states.Engine, GetTempAccessConnection(states).ID, states.Engine.Context.User?.UserID, false, false, true).Length > 0),
+					Visible = ((source, states) => GetTempAccessConnection(states) != null && TemporaryAccessManager.IsReady(states.Engine) && TemporaryAccessManager.GetActiveAccessRequests(GetTempAccessConnection(states).ID, states.Engine.Context.User?.UserID, false, false, states.Engine).Length > 0),
 					Enabled = ((source, states) => AllowEnabled(states)),
 					Command = (engine, source) =>{ ActionManager.RevokeTemporaryAccess(engine, source); }
 				});
@@ -339,7 +339,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 						// otherwise the current connection with its group. The Command and the
 						// grant action resolve it the same way.
 						var connection = source.IsConnectionRootSelected ? states.Engine.RootConnection : source.CurrentConnectionWithGroup;
-						return TemporaryAccessManager.CanRequestTemporaryAccess(states.Engine, connection);
+						return TemporaryAccessManager.IsTemporaryAccessAllowed(connection, states.Engine);
 					}),
 					Command = (engine, source) =>
 					{
