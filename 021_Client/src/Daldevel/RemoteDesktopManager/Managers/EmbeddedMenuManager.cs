@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Client.Actions;
-using Client.Core;
 using Client.Utils;
 using Client.Views.Controls;
 using Client.Views.Controls.Ribbon;

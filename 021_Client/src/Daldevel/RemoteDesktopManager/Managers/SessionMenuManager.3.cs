@@ -11,7 +11,6 @@ using Daldevel.Hub.Clients;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Importers;
-using Daldevel.RemoteDesktopManager.Business.SSH;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -19,7 +18,6 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
 using Gtk;
-using Image = Client.Image;
 
 namespace Daldevel.RemoteDesktopManager.Managers;
 
@@ -69,22 +67,22 @@ public partial class SessionMenuManager : BaseMenuManager
 
     public static void ImportFromAsbru(ConnectionEngine engine)
     {
-        ImportConnections(ActionManager.ImportFromAsbru(engine));
+        ImportConnections(ActionManager.ImportFromAsbru());
     }
 
     public static void ImportFromRoyalTS(ConnectionEngine engine)
     {
-        ImportConnections(ActionManager.ImportFromRoyalTS(engine));
+        ImportConnections(ActionManager.ImportFromRoyalTS());
     }
 
     public static void ImportFromRDCM(ConnectionEngine engine)
     {
-        ImportConnections(ActionManager.ImportFromRDCM(engine));
+        ImportConnections(ActionManager.ImportFromRDCM());
     }
     
     public static void ImportFromCSV(ConnectionEngine engine)
     {
-        ImportConnections(ActionManager.ImportFromCSV(engine));
+        ImportConnections(ActionManager.ImportFromCSV());
     }
     #endregion
 
@@ -107,7 +105,7 @@ public partial class SessionMenuManager : BaseMenuManager
         // The view mode comes from the first entry's flags, with private checked before global.
         // With no entries, it comes from the engine's flags.
         ConnectionViewMode mode = engine.Connections.Length == 0
-            ? engine.IsUser
+            ? engine.IsPrivate
                 ? ConnectionViewMode.PrivateVault
                 : engine.IsGlobal
                     ? ConnectionViewMode.GlobalVault
@@ -325,7 +323,7 @@ public partial class SessionMenuManager : BaseMenuManager
 
         foreach (Connection connection in macroTools)
         {
-            if (!ConnectionTypeService.IsSupported(engine, connection))
+            if (!ConnectionTypeService.IsSupported(connection))
             {
                 continue;
             }

@@ -3,7 +3,6 @@ using Daldevel.RemoteDesktopManager.Business.Importers;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Public;
 using Daldevel.RemoteDesktopManager.DataSources;
-using Daldevel.RemoteDesktopManager.Managers.Connections;
 using Daldevel.RemoteDesktopManager.Properties;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.Cloud.ApiWrapper;
@@ -19,22 +18,16 @@ using System.IO.Pipes;
 using System.Linq;
 using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.Requests;
-using Daldevel.RemoteDesktopManager.Newtonsoft;
 using Daldevel.Utils;
-using ProtocolType = Daldevel.RemoteDesktopManager.ProtocolType;
-using MessageBoxButton = Daldevel.RemoteDesktopManager.MessageBoxButton;
-using MessageBoxImage = Daldevel.RemoteDesktopManager.MessageBoxImage;
 using Size = System.Drawing.Size;
 using Daldevel.RemoteDesktopManager.CommandLine;
 using Client.Windows.Import;
-using Daldevel.RemoteDesktopManager.Business.Security;
 using Client.Startup;
 using Daldevel.RemoteDesktopManager.Business.VirtualFolders;
 using Daldevel.RemoteDesktopManager.Compress;
 using Client.Remote.LauncherWrapper;
 using Daldevel.RemoteDesktopManager.Remote.LauncherWrapper;
 using Client.Utils.MenuStripForWindows.Helpers;
-using Client.Windows.Import.Csv;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager.ArbitraryCommand;
 using Avalonia;
@@ -42,7 +35,6 @@ using Avalonia.Controls;
 using Daldevel.RemoteDesktopManager.Backup;
 using Client.Managers;
 using Client.Views.Controls;
-using Client.Windows.Message;
 using Daldevel.Rpc;
 using Daldevel.Rpc.Services;
 
@@ -50,10 +42,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     public partial class SessionMenuManager : BaseMenuManager
     {
-        IConnectionSource source;
-        
-        string dynamicSessionToolStamp;
-        
         public void RefreshCustomClipboard(ConnectionControlStates states)
         {
             // Null text becomes an empty label. The Gtk widget is updated only when it is an

@@ -7,7 +7,6 @@ using Client.Utils;
 using Client.Views.Controls;
 using Daldevel.CredentialResolvers.Utils;
 using Daldevel.HardwareAuthentication;
-using Daldevel.Licensing.Keys;
 using Daldevel.Rpc;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers.MenuItems;
@@ -20,7 +19,6 @@ using Daldevel.Send.Dotnet;
 using Daldevel.Utils;
 using Gtk;
 using RemoteDesktopManager.Business;
-using RemoteDesktopManager.Business.DataSource;
 using RemoteDesktopManager.Core.Utils;
 using RemoteDesktopManager.DotNet;
 using RemoteDesktopManager.Rpc;
@@ -30,8 +28,6 @@ using Daldevel.Rpc.DotNet;
 using Daldevel.Send;
 using Daldevel.Generators;
 using MenuItem = Gtk.MenuItem;
-using SplitMenuItem = Client.Views.Controls.SplitMenuItem;
-using RemoteDesktopManager.Terminal;
 using Client.Utils.StickyKeys;
 using Daldevel.Cloud.ApiWrapper.Models;
 using Daldevel.Server.ApiWrapper.BusinessObjects;
@@ -41,8 +37,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public partial class SessionMenuManager : BaseMenuManager
     {
         #region Static Helper Methods
-        
-        IConnectionSource source;
         
         /// <summary>
         /// Moves each cleartext value a connection carries into its stored field, then blanks the

@@ -5,14 +5,11 @@ using Client.ViewInterfaces;
 using Client.Views;
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager.Base;
-using Daldevel.RemoteDesktopManager.Base.Enum;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Helper;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.UI;
 using Daldevel.RemoteDesktopManager.Views;
-using Daldevel.RemoteDesktopManager.Views.Controls;
-using Daldevel.RemoteDesktopManager.Views.Managers;
 using System.Collections.Generic;
 
 namespace Daldevel.RemoteDesktopManager.Managers
