@@ -404,6 +404,14 @@ namespace Daldevel.RemoteDesktopManager
 		AutoFillAddon,
 		LocalSpecialCredential,
 		ConnectionManagerLink,
+		// Entry kinds the GTK session, embedded-view and embedded menu managers of another version name.
+		FavoriteMgr,
+		FTPES,
+		FTPSSH,
+		CredentialUrl,
+		TelnetNG,
+		PluginProxy,
+		TelnetSsh,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

@@ -22,6 +22,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string DefaultMessage { get; }
 
+        /// <summary>
+        /// A status only administrators and vault owners may set (the GTK session menu offers no button for it).
+        /// </summary>
+        public bool IsAdminOrVaultOwnerOnly { get; set; }
+
         public ImagePaletteType ImagePaletteType { get; set; } = ImagePaletteType.Default;
 
         public Image LargeImage { get; }

@@ -1,6 +1,6 @@
 namespace Daldevel.RemoteDesktopManager.Managers
 {
-    internal static class RtfHelper
+    internal static partial class RtfHelper
     {
         /// <summary>
         /// Passes the note straight to the kernel service, which decides how empty or invalid input

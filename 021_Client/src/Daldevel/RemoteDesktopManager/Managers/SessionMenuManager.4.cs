@@ -123,15 +123,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             
             // Templates are skipped if shared templates are unsupported, if they are not marked
             // for add, if the usage profile rejects the type, or if they are unsupported globally.
-            foreach (Connection con in TemplateManager.GetTemplatesWithPermission(states.Engine, SecurityRoleRight.Add, false))
+            foreach (Connection con in TemplateManager.GetTemplatesWithPermission(SecurityRoleRight.Add))
             {
-                if (con.SharedTemplate && !TemplateManager.IsSharedTemplateSupported(states.Engine))
+                if (con.SharedTemplate && !TemplateManager.IsSharedTemplateSupported)
                     continue;
                 
                 if (!con.Template.UseInAdd)
                     continue;
                 
-                if (!UsageProfileManager.SupportType(states.Engine, con))
+                if (!UsageProfileManager.SupportType(con, states.Engine))
                     continue;
                 
                 if (states.Engine.IsGlobal && !GlobalConnectionManager.IsConnectionTypeSupported(con))
@@ -169,7 +169,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
 
             var engine = EngineCurrencyManager.CurrentUIEngine;
-            var connection = ConnectionManager.CreateNewConnection(engine, this.Source.CurrentGroup, idstring, ConnectionType.Regular);
+            var connection = ConnectionManager.CreateNewConnection(this.Source.CurrentGroup, idstring, engine: engine);
             SessionMenuManager.DoAddConnection(engine, this.Source, connection);
         }
 
@@ -262,7 +262,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         if (engine.FindConnectionGroup(path) != null) continue;
                         
                         //Create new group default
-                        var groupConnection = TemplateManager.CreateDefaultTypeTemplate(engine, GroupConnectionType.Folder, null, false, path);
+                        var groupConnection = TemplateManager.CreateDefaultTypeTemplate(GroupConnectionType.Folder, null, false, path);
                         groupConnection.Name = subGroup;
 
                         // Skips a folder already queued with the same Group and Name, so entries
@@ -312,7 +312,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         var alwaysSkipAll = false;
                         var replaceAll = false;
                         var newIdAll = false;
-                        var duplicateDialogResult = DuplicateAction.Undefined;
+                        var duplicateDialogResult = default(DuplicateAction);
                         var toAdd = new List<Connection>();
                         var toImport = new List<Connection>();
                         foreach (var importItem in importItems)
@@ -372,9 +372,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                 continue;
                             }
 
-                            duplicateDialogResult = UIService.ShowDuplicateActionMessage(string.Format(MsgResources.TheSessionXAlreadyExistsPleaseSelectAnAction, genericConnection.Name));
+                            duplicateDialogResult = UIService.ShowDuplicateActionMessage(string.Format(MsgResources.TheSessionXAlreadyExistsPleaseSelectAnAction, genericConnection.Name), true);
 
-                            // With no default case, Skip, Undefined and any other result leave the
+                            // With no default case, Ignore and any other result leave the
                             // entry out.
                             switch (duplicateDialogResult)
                             {
@@ -383,24 +383,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                     // this loop. Cancel therefore drops the whole import, and the
                                     // finally block still resets the flags and ends the batch.
                                     return false;
-                                case DuplicateAction.SkipAll:
+                                case DuplicateAction.IgnoreAll:
                                     alwaysSkipAll = true;
                                     break;
-                                case DuplicateAction.Skip:
+                                case DuplicateAction.Ignore:
                                     break;
-                                case DuplicateAction.ReplaceAll:
+                                case DuplicateAction.OverwriteAll:
                                     replaceAll = true;
                                     toAdd.Add(genericConnection);
                                     break;
-                                case DuplicateAction.Replace:
+                                case DuplicateAction.Overwrite:
                                     toAdd.Add(genericConnection);
                                     break;
-                                case DuplicateAction.NewIdAll:
+                                case DuplicateAction.AddAll:
                                     newIdAll = true;
                                     genericConnection.ID = Guid.NewGuid();
                                     toAdd.Add(genericConnection);
                                     break;
-                                case DuplicateAction.NewId:
+                                case DuplicateAction.Add:
                                     genericConnection.ID = Guid.NewGuid();
                                     toAdd.Add(genericConnection);
                                     break;
@@ -427,7 +427,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                 VerifyConnectionProperties(engine, connection);
                             }
 
-                            ConnectionManager.AddConnections(engine, toAdd);
+                            ConnectionManager.AddConnections(engine.DataSource, toAdd);
                         }
                         else
                         {
@@ -457,7 +457,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                         // and 20.
                                         if ((idx % count == 0) || (idx == toAdd.Count))
                                         {
-                                            ds.SaveConnections(engine, localBatchAddCon.ToArray());
+                                            ds.SaveConnections(localBatchAddCon.ToArray());
                                             localBatchAddCon.Clear();
                                         }
                                     }
@@ -527,7 +527,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 foreach (var group in groups)
                 {
-                    foreach (var groupConn in GroupConnectionManager.SplitInGroupConnections(engine, connections, group, conn.ConnectionType == ConnectionType.Group).Where(c => c.GroupDetails.IsVirtual))
+                    foreach (var groupConn in GroupConnectionManager.SplitInGroupConnections(connections, group, conn.ConnectionType == ConnectionType.Group).Where(c => c.GroupDetails.IsVirtual))
                     {
                         // A virtual folder is queued once per Name, and it is marked non-virtual
                         // so it is saved as a real folder.
@@ -556,7 +556,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     UIManager.ShowWaitProgress(MsgResources.Importing);
 
-                    failIdList.AddRange(dataSource.SaveConnectionsBatch(engine, toSaveTmp.ToArray(), connections.ToArray()));
+                    failIdList.AddRange(dataSource.SaveConnectionsBatch(toSaveTmp.ToArray(), connections.ToArray()));
                     toSaveTmp.Clear();
                 }
             }
@@ -647,14 +647,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 || connection.IsSessionScriptToolType() //always ask 
                 || connection.SharedTemplate)
             {
-                if (ActionManager.CanAddChild(engine, source))
+                if (ActionManager.CanAddChild(source))
                 {
                     // Ctrl+Shift forces adding as a child (Yes) and Ctrl alone forces a normal add
                     // (No). Without Ctrl, the user is asked, even if Shift is held.
                     var res = KeyboardManager.ControlPressed ? (KeyboardManager.ShiftPressed ? DialogResult.Yes : DialogResult.No) :  DialogResult.None;
                     if (res == DialogResult.None)
                     {
-                        res = UIManager.ShowItemTypeSelection(engine, connection);
+                        res = UIManager.ShowItemTypeSelection(connection);
                     }
 
                     // Yes adds as a child and stops here, and No falls through to the normal add
@@ -664,7 +664,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         case DialogResult.Yes:
                             if (source.CurrentConnection.IsChildLegacy)
                             {
-                                ActionManager.AddSubConnection(engine, source.CurrentConnection, connection, true);
+                                ActionManager.AddSubConnection(source.CurrentConnection, connection, true, engine);
                             }
                             else
                             {
@@ -680,7 +680,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                 connection.IsPrivate = engine.IsPrivate;
                                 ActionManager.PrepareAddConnection(source, connection); 
                                 
-                                if (ActionManager.AddConnection(engine, connection, true, true).Result)
+                                if (ActionManager.AddConnection(connection, true, true).Result)
                                     source.NotifyCurrentConnectionListChanged();
                             }
                             return;
@@ -692,7 +692,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            if (ActionManager.AddConnection(engine, connection, true, true).Result)
+            if (ActionManager.AddConnection(connection, true, true).Result)
                 source.NotifyCurrentConnectionListChanged();
         }
     }

@@ -19,6 +19,7 @@ using Daldevel.Send.Dotnet;
 using Daldevel.Utils;
 using Gtk;
 using RemoteDesktopManager.Business;
+using RemoteDesktopManager.AddOn;
 using RemoteDesktopManager.Core.Utils;
 using RemoteDesktopManager.DotNet;
 using RemoteDesktopManager.Rpc;
@@ -49,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // here.
             if (!string.IsNullOrEmpty(connection.ClearTextPassword))
             {
-                ConnectionTypeManager.SetHostPassword(engine, connection, connection.ClearTextPassword);
+                ConnectionTypeManager.SetHostPassword(connection, connection.ClearTextPassword);
                 connection.ClearTextPassword = string.Empty;
             }               
 
@@ -143,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // Exclude non-session type
                     if (GlobalConnectionManager.IsConnectionTypeSupported(connection))
-                        imports.Add(new ImportItem(connection.Group, connection.Name, connection.Host, connection, connection.ConnectionTypeName(engine)));
+                        imports.Add(new ImportItem(connection.Group, connection.Name, connection.Host, connection, connection.ConnectionTypeName));
                 }
                 else
                 {
