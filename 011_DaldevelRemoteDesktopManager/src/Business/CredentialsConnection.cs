@@ -1214,6 +1214,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string PasswordBoxUuid { get; set; }
 
         public PasswordListItem[] PasswordList { get; set; }
+
+        /// <summary>
+        /// The password list's item of that id (the reveal link's parameter), or null.
+        /// </summary>
+        public PasswordListItem GetPasswordListItem(string id) => System.Linq.Enumerable.FirstOrDefault(PasswordList ?? new PasswordListItem[0], item => item.Id == id);
         
         [System.ComponentModel.DefaultValueAttribute("")]
         public string PasswordListItemId { get; set; }

@@ -23,17 +23,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public const string ProtocolHandlerNameSessionUrl = "SessionUrl";
         public const string ConnectionCommand = "Connect";
 
-        public static string ExtractAccessRequestIDParameter(Uri url)
+        public static string ExtractAccessRequestIDParameter(this Uri url)
         {
             return ExtractUrlOpenParameter(url, "accessrequestID");
         }
 
-        public static string ExtractDataSourceUrlOpenParameter(Uri url)
+        public static string ExtractDataSourceUrlOpenParameter(this Uri url)
         {
             return ExtractUrlOpenParameter(url, "datasource");
         }
 
-        public static string ExtractPAMCredentialOpenParameter(Uri url)
+        public static string ExtractPAMCredentialOpenParameter(this Uri url)
         {
             return ExtractUrlOpenParameter(url, "pamcheckoutid");
         }
@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Session, Property, PasswordListId, PamAccountId. Each of the first four pairs must
         /// contain '='.
         /// </summary>
-        public static void ExtractDaldevelSendParameter(Uri url, out string connectionID, out string propertyName, out string passwordListID, out string pamAccountID)
+        public static void ExtractDaldevelSendParameter(this Uri url, out string connectionID, out string propertyName, out string passwordListID, out string pamAccountID)
         {
             connectionID = null;
             propertyName = null;
@@ -95,17 +95,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
             vaultID = param[1].Split('=')[1];
         }
 
-        public static string ExtractRepositoryUrlOpenParameter(Uri url)
+        public static string ExtractRepositoryUrlOpenParameter(this Uri url)
         {
             return ExtractUrlOpenParameter(url, "repository");
         }
 
-        public static string ExtractSessionUrlOpenParameter(Uri url)
+        public static string ExtractSessionUrlOpenParameter(this Uri url)
         {
             return ExtractUrlOpenParameter(url, "session");
         }
 
-        public static string ExtractUrlDefaultParameter(Uri url)
+        public static string ExtractUserIDUrlOpenParameter(this Uri url)
+        {
+            return ExtractUrlOpenParameter(url, "userid");
+        }
+
+        public static string ExtractUrlDefaultParameter(this Uri url)
         {
             return ExtractUrlOpenParameter(url, "parameter");
         }
@@ -214,7 +219,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return uri;
         }
 
-        public static string ExtractIDParameter(Uri url)
+        public static string ExtractIDParameter(this Uri url)
         {
             return ExtractUrlOpenParameter(url, "id");
         }

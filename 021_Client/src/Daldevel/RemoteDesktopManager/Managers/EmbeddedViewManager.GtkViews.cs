@@ -17,7 +17,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static EmbeddedLogFileView LogFileView { get; set; }
 
-        private static EmbeddedAdministrationLogsView AdministrationLogsView { get; set; }
+        private static EmbeddedAdministrationLogsView AdministrationLogsView { get => EmbeddedViewManager.AdministrationLogsView; set => EmbeddedViewManager.AdministrationLogsView = value; }
 
         private static void CloseEmbeddedLogsView()
         {

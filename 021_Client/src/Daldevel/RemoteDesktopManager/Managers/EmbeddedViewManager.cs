@@ -145,6 +145,8 @@ public static class EmbeddedViewManager
 
     public static Notebook MainTabContainer { get; set; }
 
+    public static EmbeddedAdministrationLogsView AdministrationLogsView { get; set; }
+
     private static EmbeddedUpdateAvailableView UpdateAvailableView { get; set; }
 
     public static void AddTabContainer(Notebook notebook)

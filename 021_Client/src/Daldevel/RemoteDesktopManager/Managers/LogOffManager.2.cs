@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void LogOff(Connection[] connections)
         {
-            var connectionWatchers = OpenedConnectionManager.GetOpenedConnectionsFromConnections(connections);
+            var connectionWatchers = OpenedConnectionManager.GetOpenedConnectionsFromConnections(connections, ConnectionType.RDPConfigured);
 
             //if no opened connections for given sessions, abort
             if (connectionWatchers.Length == 0)
@@ -67,21 +67,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var logoffMethod = connection.RDP.RDPLogOffMethod;
 
-            if (logoffMethod == RDPLogOffMethod.Inherited)
+            if (logoffMethod == RDPLogOffMethod.Default)
             {
                 logoffMethod = OptionManager.Options.RDPLogOffMethod;
             }
 
             if (view is IJumpView jumpView)
             {
-                if ((logoffMethod == RDPLogOffMethod.Always || logoffMethod == RDPLogOffMethod.AgentOnly) && jumpView.IsAgentLogOffAvailable)
+                if ((logoffMethod == RDPLogOffMethod.Automatic || logoffMethod == RDPLogOffMethod.Server) && jumpView.IsAgentLogOffAvailable)
                 {
                     jumpView.LogOff();
                     return;
                 }
             }
 
-            if (logoffMethod == RDPLogOffMethod.Always || logoffMethod == RDPLogOffMethod.MacroOnly)
+            if (logoffMethod == RDPLogOffMethod.Automatic || logoffMethod == RDPLogOffMethod.Macro)
             {
                 view.LogOffMacro();
                 return;
@@ -102,25 +102,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
 
-            var embeddedView = EmbeddedViewService.GetEmbeddedView(connection) as BaseEmbeddedView;
+            var embeddedView = Kernel.EmbeddedViewService.GetEmbeddedView(connection) as BaseEmbeddedView;
 
             var logoffMethod = connection.RDP.RDPLogOffMethod;
 
-            if (logoffMethod == RDPLogOffMethod.Inherited)
+            if (logoffMethod == RDPLogOffMethod.Default)
             {
                 logoffMethod = OptionManager.Options.RDPLogOffMethod;
             }
 
             if (embeddedView is IJumpView jumpView)
             {
-                if ((logoffMethod == RDPLogOffMethod.Always || logoffMethod == RDPLogOffMethod.AgentOnly) && jumpView.IsAgentLogOffAvailable)
+                if ((logoffMethod == RDPLogOffMethod.Automatic || logoffMethod == RDPLogOffMethod.Server) && jumpView.IsAgentLogOffAvailable)
                 {
                     jumpView.LogOff();
                     return;
                 }
             }
 
-            if (logoffMethod == RDPLogOffMethod.Always || logoffMethod == RDPLogOffMethod.MacroOnly)
+            if (logoffMethod == RDPLogOffMethod.Automatic || logoffMethod == RDPLogOffMethod.Macro)
             {
                 embeddedView?.LogOffMacro();
                 return;

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Business.Internal;
 using Daldevel.RemoteDesktopManager.Business.PasswordManager;
 using Daldevel.RemoteDesktopManager.Business.Rdm;
 using Daldevel.RemoteDesktopManager.Business.Shared.Dashboard;
+using RemoteDesktopManager.Business.Shared.Dashboard;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -109,12 +110,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 
                 case ProtocolHandlerAction.ManageAccessRequestForPendingList:
                 {
-                    ActionManager.ShowAccessRequestList(engine, AccessRequestStatus.Pending);
+                    ActionManager.ShowAccessRequestList(AccessRequestStatus.Pending);
                     break;
                 }
                 case ProtocolHandlerAction.ManageAccessRequestForHistory:
                 {
-                    ActionManager.ShowAccessRequestList(engine, AccessRequestStatus.History);
+                    ActionManager.ShowAccessRequestList(AccessRequestStatus.History);
                     break;
                 }
                 
@@ -155,7 +156,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 case ProtocolHandlerAction.ManageLicenses:
                 {
                     if (RegistrationManager.CanShowLicenses(engine))
-                        ActionManager.ManageLicenses(engine, true);
+                        ActionManager.ManageLicenses(true);
 
                     break;
                 }
@@ -170,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 case ProtocolHandlerAction.RegisterVersion:
                 {
-                    ActionManager.RegisterVersion(engine);
+                    ActionManager.RegisterVersion();
                     break;
                 }
                 case ProtocolHandlerAction.ReviveGoToUrl:
@@ -222,17 +223,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 
                 case ProtocolHandlerAction.UsersManagement:
                 {
-                    ActionManager.UsersManagement(engine);
+                    ActionManager.UsersManagement();
                     break;
                 }
                 case ProtocolHandlerAction.UserGroupsManagement:
                 {
-                    ActionManager.UserGroupsManagement(engine);
+                    ActionManager.UserGroupsManagement();
                     break;
                 }
                 case ProtocolHandlerAction.RepositoriesManagement:
                 {
-                    ActionManager.RepositoriesManagement(engine);
+                    ActionManager.RepositoriesManagement();
                     break;
                 }
                 case ProtocolHandlerAction.AccountSettings:
@@ -245,7 +246,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 case ProtocolHandlerAction.AdministrationLog:
                 {
-                    ActionManager.ViewAdministrationLogs(engine);
+                    ActionManager.ViewAdministrationLogs();
                     break;
                 }
 
@@ -263,13 +264,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 case ProtocolHandlerAction.ViewCertificate:
                 {
-                    ActionManager.ViewConnections(engine, ConnectionContent.Certificate, SvgNames.Certificate, UIResources.lblCertificate);
+                    ActionManager.ViewConnections(ConnectionContent.Certificate, SvgNames.Certificate, UIResources.lblCertificate);
                     break;
                 }
 
                 case ProtocolHandlerAction.ViewSSHKeys:
                 {
-                    ActionManager.ViewConnections(engine, ConnectionContent.SshKey, SvgNames.PrivateKey, UIResources.lblSSHKeys);
+                    ActionManager.ViewConnections(ConnectionContent.SshKey, SvgNames.PrivateKey, UIResources.lblSSHKeys);
                     break;
                 }
 
@@ -304,11 +305,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void CustomizeDashboardWidgets(ConnectionEngine engine)
         {
-            using (var window = new CustomizeWidgetsWindow(engine))
+            using (var window = new CustomizeWidgetsWindow())
             {
                 var dialogResult = window.Run();
 
-                if (dialogResult != WindowRunResult.Ok)
+                if (dialogResult != (int)Gtk.ResponseType.Ok)
                     return;
 
                 var layout = DashboardWidgetManager.CurrentDashboardWidgetLayout;
@@ -338,7 +339,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                 }
 
-                DashboardWidgetManager.SaveConfigurationAsCurrentLayout(engine, configs.ToArray());
+                DashboardWidgetManager.SaveConfigurationAsCurrentLayout(configs.ToArray());
             }
         }
 
@@ -450,7 +451,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             Connection connection = engine.FindConnection(parameter);
             UIManager.FrmMain.SelectDataSource(datasource.ToGuid());
-            ActionManager.CheckIn(engine, connection, false, new[] { userId.ToGuid() });
+            ActionManager.CheckIn(connection, false, engine);
         }
 
         private static void ProcessOpen(Uri uri, ConnectionEngine engine)
@@ -593,9 +594,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void ProcessDaldevelSend(ConnectionEngine engine, Uri uri)
         {
-            uri.ExtractDaldevelSendParameter(out string server, out string apikey, out string deleteApikey, out string accessKey);
+            uri.ExtractDaldevelSendParameter(out string connectionID, out string propertyName, out string passwordListID, out string pamAccountID);
 
-            DaldevelSendManager.ShowDialog(engine, server, apikey, deleteApikey, accessKey);
+            DaldevelSendManager.ShowDialog(connectionID, propertyName, passwordListID, pamAccountID);
         }
     }
 }

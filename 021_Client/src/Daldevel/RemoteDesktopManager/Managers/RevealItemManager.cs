@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (connection.Credentials.CredentialType == CredentialResolverConnectionType.Manual)
                     {
                         // Uses the current UI engine, not the engine passed in.
-                        ActionManager.ViewPassword(EngineCurrencyManager.CurrentUIEngine, connection, true);
+                        ActionManager.ViewPassword(connection, EngineCurrencyManager.CurrentUIEngine, true);
                     }
                     else if (connection.Credentials.CredentialType == CredentialResolverConnectionType.PasswordList)
                     {
@@ -51,7 +51,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Sensitive values are resolved before the read-only window opens. The window is
             // disposed once Run returns.
-            ActionManager.ResolveSensitivesAndPasswords(engine, connection);
+            ActionManager.ResolveSensitivesAndPasswords(new[] { connection }, engine);
 
             using (var pl = new PasswordListItemWindow(engine, connection, item))
             {

@@ -243,7 +243,7 @@ public static class RootDashboardOverviewManager
             yield return GenerateUpcomingTodoCard(upcomingTodos);
         }
 
-        if (IsCheckoutSupported && RegistrationManager.IsReady)
+        if (IsCheckoutSupported && RegistrationManager.IsReady())
         {
             // The checkout card is built from the full connection list, not from a precomputed
             // set, and only when checkout applies to the current vault.
@@ -267,7 +267,7 @@ public static class RootDashboardOverviewManager
 
         // Expired and expiring cards list at most 50 entries. The title shows an "X of Y" suffix
         // only when more exist.
-        if (expiredConnections is { Length: > 0 } && RegistrationManager.IsReady)
+        if (expiredConnections is { Length: > 0 } && RegistrationManager.IsReady())
         {
             yield return new DashboardEntryCard()
             {
@@ -282,7 +282,7 @@ public static class RootDashboardOverviewManager
             };
         }
 
-        if (expiringConnections is { Length: > 0 } && RegistrationManager.IsReady)
+        if (expiringConnections is { Length: > 0 } && RegistrationManager.IsReady())
         {
             yield return new DashboardEntryCard()
             {
@@ -420,7 +420,7 @@ public static class RootDashboardOverviewManager
         var defaultColor = ImagePaletteManager.ToHexColor(Color.FromArgb(31, 133, 235));
 
         // The vault count is hidden in the private vault and where repositories are not supported.
-        if (!isPrivateVault && RepositoryManager.IsSupported)
+        if (!isPrivateVault && RepositoryManager.IsSupported())
         {
             yield return new()
             {
@@ -556,7 +556,7 @@ public static class RootDashboardOverviewManager
             // skipped.
             if (checkout.ResolvedPermissions == null)
                 continue;
-            if (checkout.Status == CheckoutStatus.PendingApproval && checkout.ResolvedPermissions.CanApproveCheckoutRequest)
+            if (checkout.Status == PamCheckoutStatus.PendingApproval && checkout.ResolvedPermissions.CanApproveCheckoutRequest)
             {
                 items.Add(new()
                 {
@@ -566,7 +566,7 @@ public static class RootDashboardOverviewManager
                     Url = ProtocolHandlerManager.GeneratePamCheckoutUri(checkout, ProtocolHandlerAction.ApprovePamCheckout)
                 });
             }
-            else if (checkout.Status == CheckoutStatus.CheckedOut && checkout.ResolvedPermissions.CanForceCheckin) 
+            else if (checkout.Status == PamCheckoutStatus.CheckedOut && checkout.ResolvedPermissions.CanForceCheckin) 
             {
                 items.Add(new()
                 {
@@ -666,7 +666,7 @@ public static class RootDashboardOverviewManager
             PieSectors = GenerateEntryTypePieChartValues().ToArray(),
         };
 
-        if (ActionManager.SupportEntrySecurityAnalyzer)
+        if (ActionManager.SupportEntrySecurityAnalyzer(EngineCurrencyManager.CurrentUIEngine))
         {
             yield return new()
             {
