@@ -32,6 +32,9 @@ namespace Daldevel.Hub.Interoperability.Common
         Custom = 20,
         CurrentScreenSize = 21,
         CurrentWorkAreaSize = 22,
+        // The GTK embedded-view manager of another version opens these maximized (every screen) or full screen (the virtual screen).
+        AllScreen = 23,
+        VirtualScreen = 24,
     }
 
 }

@@ -23,6 +23,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public ReportCategory Category { get; protected set; }
         public string SvgName { get; protected set; }
         public Daldevel.Drawing.Image ImageLarge => ImageResources.GetSvgLargeImage(SvgName);
+        public Daldevel.Drawing.Image ImageSmall => ImageResources.GetSvgSmallImage(SvgName);
         public string CssName { get; protected set; }
         public virtual string Title => Name;
         /// <summary>Whether the report relies on the data source's security; set by reports that need it.</summary>

@@ -40,6 +40,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return EventService.ExecuteOnBeforeConnect(connection, prompt);
         }
 
+        internal static bool ExecuteOnBeforeDisconnect(Connection connection)
+        {
+            return EventService.ExecuteOnBeforeDisconnect(connection);
+        }
+
         internal static bool ExecuteOnConnectionInit(Connection connection)
         {
             return EventService.ExecuteOnConnectionInit(connection);

@@ -17,5 +17,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 		/// </summary>
 		bool ExecuteOnBeforeConnect(Connection connection, OpenSessionComment prompt);
 		bool ExecuteOnConnectionInit(Connection connection);
+		/// <summary>
+		/// The entry's before-disconnection event, run as an embedded session closes.
+		/// </summary>
+		bool ExecuteOnBeforeDisconnect(Connection connection);
 	}
 }

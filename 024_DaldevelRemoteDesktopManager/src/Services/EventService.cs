@@ -55,6 +55,13 @@ namespace Daldevel.RemoteDesktopManager.Mac
                 events.BeforeConnectionScriptFileName, events.BeforeConnectionCopyToClipboard);
         }
 
+        public bool ExecuteOnBeforeDisconnect(Connection connection)
+        {
+            var events = connection.Events;
+            return Execute(connection, events.BeforeDisconnectionEvent, events.BeforeDisconnectionPromptMessage, events.BeforeDisconnectionCommandLine,
+                events.BeforeDisconnectionScriptFileName, events.BeforeDisconnectionCopyToClipboard);
+        }
+
         /// <summary>
         /// The entry's settings hold no init event.
         /// </summary>

@@ -24,8 +24,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static EmbeddedDashboardView dashboard;
 
-        private static EmbeddedThumbnailOverview thumbnailOverview;
-
         /// <summary>
         /// Picks the notebook whose window has focus and which holds the focused widget. It falls
         /// back to the main notebook when none matches, so the result is non-null once
@@ -331,19 +329,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             /// </summary>
             public static void ConnectionDidChange(ConnectionEngine engine, IConnectionSource source) => ConnectionDidChange(source);
 
-            public static void CloseThumbnailOverview()
-            {
-                EmbeddedViewManager.MainTabContainer?.Remove(EmbeddedViewManager.ThumbnailOverview);
-                EmbeddedViewManager.ThumbnailOverview.Dispose();
-                EmbeddedViewManager.ThumbnailOverview = null;
-            }
-
-            public static EmbeddedThumbnailOverview ThumbnailOverview
-            {
-                get => thumbnailOverview;
-                private set => thumbnailOverview = value;
-            }
-
             public static void OpenDashboard()
             {
                 if (!OptionManager.Options.ShowDashboardSectionPane)
@@ -367,15 +352,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     EmbeddedViewManager.MainTabContainer.CurrentPage = 0;
                 }
-            }
-
-            public static void OpenThumbnailOverview()
-            {
-                // Always creates a new overview at index 1 without checking for an existing one.
-                // CloseThumbnailOverview expects it to be set.
-                EmbeddedViewManager.ThumbnailOverview = new EmbeddedThumbnailOverview { Visible = true };
-                var tabTitle = UIResources.gbThumbnailsOverview;
-                EmbeddedViewManager.MainTabContainer.InsertPage(EmbeddedViewManager.ThumbnailOverview, new TabHeader(tabTitle, ImageResources.RibbonThumbnailsSmall), position: 1);
             }
         }
     }

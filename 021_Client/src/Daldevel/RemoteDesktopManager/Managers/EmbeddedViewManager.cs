@@ -235,7 +235,7 @@ public static class EmbeddedViewManager
             return;
 
         // Raised before Disconnect, so handlers still see the session open.
-        EventManager.ExecuteOnBeforeDisconnect(view.Engine, view.Connection);
+        EventManager.ExecuteOnBeforeDisconnect(view.Connection);
 
         view.Disconnect();
         view.ConnectionResult?.Disconnect();
@@ -831,7 +831,7 @@ public static class EmbeddedViewManager
 
             if (connection != null)
             {
-                var screen = ScreenHelperService.GetDestinationScreen(connection.DisplayMonitor);
+                var screen = Kernel.ScreenHelperService.GetDestinationScreen(connection.DisplayMonitor);
 
                 var left = screen.Bounds.Left;
                 var top = screen.Bounds.Top;
@@ -1047,7 +1047,7 @@ public static class EmbeddedViewManager
         
         // NoShowAll keeps ShowAll on the tab container from showing the dashboard.
         if(Dashboard == null)
-            Dashboard = new EmbeddedDashboardView(EngineCurrencyManager.CurrentUIEngine){NoShowAll = true};
+            Dashboard = new EmbeddedDashboardView(){NoShowAll = true};
 
         // A dashboard without a parent is not in a notebook, so it is inserted as the first tab.
         if (Dashboard.Parent == null)
@@ -1115,7 +1115,6 @@ public static class EmbeddedViewManager
         else
         {
             LogFileView = new EmbeddedLogFileView{Visible = true};
-            LogFileView.LoadEngine(EngineCurrencyManager.CurrentUIEngine);
             
             var tabTitle = UIResources.lblApplicationLogs;
 

@@ -496,10 +496,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (sessionRecordingType is SessionRecordingType.Trp or SessionRecordingType.Asciicast &&
                     ConnectionManager.DataSource.SupportRemoteTRPRecording)
                 {
-                    return new TerminalPlaybackExternalSessionRecorder(view.Engine, view, dataSourceSettings.RecordingServerName, (ushort)dataSourceSettings.RecordingServerCommunicationPort, width, height, PLAYBACK_FRAME_RATE, connection.ID.ToString(), view.ConnectionResult.ID.ToString(), view.ConnectionResult.RepositoryID, connection.Host, (int)view.Connection.ConnectionType);
+                    return new TerminalPlaybackExternalSessionRecorder(view as IRecordingView, dataSourceSettings.RecordingServerName, (ushort)dataSourceSettings.RecordingServerCommunicationPort, width, height, PLAYBACK_FRAME_RATE, connection.ID.ToString(), view.ConnectionResult.ID.ToString(), view.ConnectionResult.RepositoryID, connection.Host, (int)view.Connection.ConnectionType);
                 }
 
-                return new VideoFrameExternalSessionRecorder(view.Engine, recordingTimer, dataSourceSettings.RecordingServerName, (ushort)dataSourceSettings.RecordingServerCommunicationPort, width, height, FRAME_RATE, PLAYBACK_FRAME_RATE, connection.ID.ToString(), view.ConnectionResult.ID.ToString(), view.ConnectionResult.RepositoryID, connection.Host, (int)view.Connection.ConnectionType);
+                return new VideoFrameExternalSessionRecorder(recordingTimer, dataSourceSettings.RecordingServerName, (ushort)dataSourceSettings.RecordingServerCommunicationPort, width, height, FRAME_RATE, PLAYBACK_FRAME_RATE, connection.ID.ToString(), view.ConnectionResult.ID.ToString(), view.ConnectionResult.RepositoryID, connection.Host, (int)view.Connection.ConnectionType);
             }
 
             return new LocalSessionRecorder(recordingTimer, width, height, PLAYBACK_FRAME_RATE, connection, view.ConnectionResult.SessionRecordingID, view.ConnectionResult.RepositoryID, connection.Host, (int)view.Connection.ConnectionType, view.ConnectionResult.SessionRecordingFileName, SessionRecordingManager.ResolveSessionRecordingType(connection));
