@@ -197,7 +197,10 @@ namespace Daldevel.RemoteDesktopManager
 		Scrollbar,
 		SmartSizing,
 		SmartReconnect,
-		Specific1Monitor
+		Specific1Monitor,
+		// The GTK embedded menu's and RDP view's modes: the session resized to the window on reconnect, and the work area (no smart mode).
+		SmartResolution,
+		WorkArea
 	}
 
 	/// <summary>

@@ -482,6 +482,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string WorkspaceId { get; set; }
 
+        /// <summary>The session's zoom, in percent (100: none); the GTK session menu offers smart sizing only at 100.</summary>
+        [DefaultValue(100)]
+        public int ZoomLevel { get; set; } = 100;
+
         public override void InitCredentialsConnection()
         {
             base.InitCredentialsConnection();

@@ -311,6 +311,57 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// One section per inner list, with a separator before every section but the first. Each
+        /// button gets its menu item (check or radio item for a toggle or radio button, a sub-menu for
+        /// its drop-down items) and its states for the engine and the source, as the session menu
+        /// fills its own.
+        /// </summary>
+        private static void FillMenu(ConnectionEngine engine, Menu menu, List<ControlActionButton>[] itemDropDownItems, IConnectionSource source)
+        {
+            var states = new ConnectionControlStates(engine, source);
+
+            for (int i = 0; i < itemDropDownItems.Length; i++)
+            {
+                if (i != 0)
+                {
+                    menu.Add(new SeparatorMenuItem() { Visible = true });
+                }
+
+                foreach (ControlActionButton data in itemDropDownItems[i])
+                {
+                    MenuItem item = data.ControlType switch
+                    {
+                        ControlType.Toggle => new CheckMenuItem(data.Text) { Name = data.Name, Visible = true, Sensitive = true },
+                        ControlType.Radio => new RadioMenuItem(data.Text) { Name = data.Name, Visible = true, Sensitive = true },
+                        _ => new MainMenuItem { Label = data.Text, Image = new Image((Pixbuf)data.RibbonSmallImage) }
+                    };
+
+                    if (item is MainMenuItem mainItem && data.DropDownItems is { Length: > 0 })
+                    {
+                        var subMenu = new Menu() { Visible = true, Sensitive = true };
+                        mainItem.Submenu = subMenu;
+
+                        FillMenu(engine, subMenu, data.DropDownItems, source);
+                    }
+
+                    data.Widget = item;
+                    data.SetControlState(source, states);
+                    data.ChangeSource(source);
+                    menu.Add(item);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The full-screen toggle of the settings sub-menu: the embedded view's window enters or
+        /// leaves full screen as the item is checked.
+        /// </summary>
+        private void OnFullScreen(object sender, EventArgs args)
+        {
+            embeddedView?.ToggleFullScreen(mnuToggleFullscreen.Active);
+        }
+
+        /// <summary>
         /// The menu item's Name is passed as the command identifier. Senders that are not a
         /// MenuItem are ignored.
         /// </summary>
@@ -355,13 +406,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Smart sizing takes precedence over smart resolution, and with neither active the
             // mode falls back to WorkArea. For example, turning on smart sizing while smart
-            // resolution is on turns resolution off and gives Sizing.
+            // resolution is on turns resolution off and gives SmartSizing.
             var mode = RDPScreenSizingMode.WorkArea;
 
             if (mnuToggleSmartSizing.Active)
-                mode = RDPScreenSizingMode.Sizing;
+                mode = RDPScreenSizingMode.SmartSizing;
             else if (mnuToggleSmartResolution.Active)
-                mode = RDPScreenSizingMode.Resolution;
+                mode = RDPScreenSizingMode.SmartResolution;
 
             // The display is changed first, then the mode is stored on the connection. Neither
             // happens unless the view is an EmbeddedRDPView.
