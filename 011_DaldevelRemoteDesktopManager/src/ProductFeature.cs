@@ -412,6 +412,7 @@ namespace Daldevel.RemoteDesktopManager
 		TelnetNG,
 		PluginProxy,
 		TelnetSsh,
+		Executable,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

@@ -1043,7 +1043,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // when the command runs, not when the menu is built.
                 mnuStatus.ActionState = new ActionState
                 {
-                    Command = source => ConnectionStatusUIManager.StatusClick(status, source.CurrentConnectionsWithGroups)
+                    Command = (_, source) => ConnectionStatusUIManager.StatusClick(status, source.CurrentConnectionsWithGroups)
                 };
 
                 // Adds to the list object already stored in DropDownItems, so no new array is
@@ -1301,7 +1301,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuImportSessionFromOtherApplication.Text = UIResources.mnuImportSessionFromOtherApplication + "...";
             // The parent's own command does nothing; the real actions are in its sub-items. The
             // state has no Visible rule set here.
-            MnuImportSessionFromOtherApplication.ActionState = new ActionState() { Command = _ => { } };
+            MnuImportSessionFromOtherApplication.ActionState = new ActionState() { Command = (_, _) => { } };
             
             MnuImportFromAsbru.Name = "mnuImportFromAsbru";
             // GetText appends the file extensions in parentheses and then an ellipsis. For
