@@ -651,6 +651,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         RenderingEngine RDPRenderingEngine { get; set; }
         RenderingEngine VNCRenderingEngine { get; set; }
         string SSHTerminalColorNormalYellow { get; set; }
+        /// <summary>The folder of the user's SSH keys (empty: the profile's .ssh folder).</summary>
+        string SSHKeyPath { get; set; }
         string SSHTerminalColorNormalWhite { get; set; }
         string SSHTerminalColorDefaultForeground { get; set; }
         string SSHTerminalColorDefaultBackground { get; set; }

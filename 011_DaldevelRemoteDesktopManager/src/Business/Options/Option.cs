@@ -410,6 +410,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public int SELROVIAPasswordPatternMaxItem { get; set; }
         public string SSHTerminalColorNormalWhite { get; set; }
         public string SSHTerminalColorNormalYellow { get; set; }
+        public string SSHKeyPath { get; set; }
         public string SafariInstallationPath { get; set; }
         public string SafeDaldevelAccountApplicationPassword { get; set; }
         public bool SaveViewPasswordMaskPasswordState { get; set; }

@@ -65,23 +65,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
                 switch (fileFormat)
                 {
-                    case KeyConverter.FileFormat.KDC:
-                    case KeyConverter.FileFormat.OpenSSHv1:
+                    case KeyConverter.FileFormat.OPEN_SSH:
+                    case KeyConverter.FileFormat.PUBLIC_OPEN_SSH:
                         localSSHKey.KeyFormat = SSHKeyFormat.OpenSSH;
                         break;
-                    case KeyConverter.FileFormat.RFC4716:
-                    case KeyConverter.FileFormat.OpenSSHv2:
+                    case KeyConverter.FileFormat.PUTTY:
+                    case KeyConverter.FileFormat.PUBLIC:
                         localSSHKey.KeyFormat = SSHKeyFormat.Putty;
                         break;
-                    case KeyConverter.FileFormat.XMLFileFormatCOMPATIBLE:
-                    case KeyConverter.FileFormat.XMLFileFormat:
-                        localSSHKey.KeyFormat = SSHKeyFormat.XML;
-                        break;
-                    case KeyConverter.FileFormat.PEM:
-                    case KeyConverter.FileFormat.PEMPublic:
+                    case KeyConverter.FileFormat.PKCS1_PEM:
+                    case KeyConverter.FileFormat.PKCS8_PEM:
+                    case KeyConverter.FileFormat.PUBLIC_PKCS1_PEM:
+                    case KeyConverter.FileFormat.PUBLIC_PKCS8_PEM:
                         localSSHKey.KeyFormat = SSHKeyFormat.PEM;
                         break;
-                    case KeyConverter.FileFormat.UnknownFormat:
+                    case KeyConverter.FileFormat.UNKNOWN:
                     default:
                         localSSHKey.KeyFormat = SSHKeyFormat.None;
                         break;
@@ -93,7 +91,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     string privateKeyContent = FileUtils.ReadAllText(localSSHKey.PrivateKeyFullPath);
                     // If the private key loads as public, the public file is never read.
-                    if (keyConverter.SetPrivateAsPublic(privateKeyContent) == CompletionCode.NoError)
+                    if (keyConverter.SetPrivateAsPublic(privateKeyContent) == CompletionCode.SUCCESS)
                     {
                         SetSSHKeyInformationProperties(localSSHKey, keyConverter);
                         needPublicInfo = false;
@@ -152,10 +150,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             switch (type)
             {
-                case SshKeyType.KeyRsa: return SSHKeyType.Rsa;
-                case SshKeyType.KeyDsa: return SSHKeyType.Dsa;
-                case SshKeyType.KeyEcdsa: return SSHKeyType.Ecdsa;
-                case SshKeyType.KeyEd25519: return SSHKeyType.Ed25519;
+                case SshKeyType.RSA: return SSHKeyType.Rsa;
+                case SshKeyType.DSA: return SSHKeyType.Dsa;
+                case SshKeyType.ECDSA: return SSHKeyType.Ecdsa;
+                case SshKeyType.ED25519: return SSHKeyType.Ed25519;
                 default: return SSHKeyType.Unknown;
             }
         }
