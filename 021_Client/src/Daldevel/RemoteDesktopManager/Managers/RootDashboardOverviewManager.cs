@@ -25,6 +25,69 @@ public static class RootDashboardOverviewManager
     private static bool IsCheckoutSupported => !PrivateConnectionManager.IsCurrent && ConnectionStateManager.IsCheckoutSupported;
 
     /// <summary>
+    /// The root dashboard of the current vault (or of the private vault): its counters, entry cards,
+    /// charts and warnings, rendered through the dashboard template as the administration dashboard
+    /// is. Checkouts, access requests and tasks are asked of the data source only when it is ready
+    /// and online (checkouts only when the caller asks for them); the private vault has none.
+    /// </summary>
+    public static string GenerateHtml(bool getPamCheckOuts = false)
+    {
+        var isPrivateVault = PrivateConnectionManager.IsCurrent;
+        var connections = (isPrivateVault ? PrivateConnectionManager.Connections : ConnectionManager.Connections) ?? Array.Empty<Connection>();
+        var dataSource = ConnectionManager.DataSource;
+        var online = !isPrivateVault && dataSource is { IsReady: true, IsOffline: false };
+
+        // Entries excluded from notifications are left out of both lists.
+        var expiredConnections = connections.Where(c => !c.ExcludeFromNotifications && ConnectionStatusManager.IsExpiredAny(c)).ToArray();
+        var expiringConnections = connections.Where(c => !c.ExcludeFromNotifications && ConnectionStatusManager.IsExpiringAny(c)).ToArray();
+
+        var pamCheckouts = getPamCheckOuts && online && dataSource is RDMSConnectionDataSource rdms
+            ? rdms.GetActivePendingPamCheckouts() ?? Array.Empty<PamCheckout>()
+            : Array.Empty<PamCheckout>();
+        var accessRequests = online && dataSource.IsAccessRequestSupported
+            ? TemporaryAccessManager.GetAccessRequests(true) ?? Array.Empty<Business.Entities.AccessRequestEntity>()
+            : Array.Empty<Business.Entities.AccessRequestEntity>();
+
+        // Active tasks with a due date: due today or later is upcoming, before today overdue.
+        var todos = online ? TodoManager.GetTodos(new TodoFilter { Active = true }).Where(t => t.DueDate != null).ToArray() : Array.Empty<Business.Entities.TodoEntity>();
+        var upcomingTodos = todos.Where(t => TodoManager.GetExpirationDays(t) >= 0).ToArray();
+        var overdueTodos = todos.Length - upcomingTodos.Length;
+
+        var title = isPrivateVault ? UIResources.mnuPrivateVault : RepositoryManager.RepositoryName;
+
+        var dashboard = new DashboardModel()
+        {
+            DashboardTitle = string.IsNullOrEmpty(title) ? UIResources.gbDashboard : UIResources.gbDashboard + " - " + title,
+            RefreshDashboard = ProtocolHandlerManager.GenerateUriAction(ProtocolHandlerAction.Refresh),
+            RefreshSVGData = ImageResources.GetSvgRaw(SvgNames.Refresh),
+            SaveAs = ProtocolHandlerManager.GenerateUriAction(ProtocolHandlerAction.SaveAs),
+            SaveAsSVGData = ImageResources.GetSvgRaw(SvgNames.Save),
+            DashboardWarnings = GenerateDashboardWarnings(),
+            InfoCards = GenerateInfoCards(expiringConnections, expiredConnections, pamCheckouts.Length, accessRequests.Length, upcomingTodos.Length, overdueTodos).ToArray(),
+            EntriesCards = GenerateEntriesCards(connections, expiringConnections, expiredConnections, pamCheckouts, accessRequests, upcomingTodos).ToArray(),
+            PieChartCards = GeneratePieCards(connections).ToArray(),
+        };
+
+        var cssText = HtmlAssetManager.GetAssetHtmlCss(ThemeManager.Theme == WindowsUITheme.Black
+            ? "Daldevel.RemoteDesktopManager.Resources.CSS.black.dashboard.min.css"
+            : "Daldevel.RemoteDesktopManager.Resources.CSS.dashboard.min.css");
+
+        // Rendered under the invariant culture, as the administration dashboard is.
+        var previousCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+
+        var handlebars = Handlebars.Create();
+        HtmlAssetManager.RegisterExternalCss(handlebars, "cssText", cssText);
+        HandlebarsHelper.RegisterHelpers(handlebars);
+        var template = handlebars.Compile(ReportManager.GetResourceContent("Daldevel.RemoteDesktopManager.Resources.Reports.Dashboard.hbs"));
+        var html = template(dashboard);
+
+        System.Threading.Thread.CurrentThread.CurrentCulture = previousCulture;
+
+        return html;
+    }
+
+    /// <summary>
     /// This builds one item per pending request. The requester sees a waiting status with no
     /// buttons. Any other user gets approve and cancel links bound to the request id.
     /// </summary>
