@@ -420,6 +420,14 @@ namespace Daldevel.RemoteDesktopManager
 		OfflineFile,
 		VaultAccountLinked,
 		SSHKeyAgent,
+		// Entry kinds the GTK session, embedded-view and embedded menu managers of another version name.
+		FavoriteMgr,
+		FTPES,
+		FTPSSH,
+		CredentialUrl,
+		TelnetNG,
+		PluginProxy,
+		TelnetSsh,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

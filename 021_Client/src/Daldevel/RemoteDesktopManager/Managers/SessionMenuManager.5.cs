@@ -7,7 +7,6 @@ using Client.Utils;
 using Client.Views.Controls;
 using Daldevel.CredentialResolvers.Utils;
 using Daldevel.HardwareAuthentication;
-using Daldevel.Licensing.Keys;
 using Daldevel.Rpc;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers.MenuItems;
@@ -20,7 +19,7 @@ using Daldevel.Send.Dotnet;
 using Daldevel.Utils;
 using Gtk;
 using RemoteDesktopManager.Business;
-using RemoteDesktopManager.Business.DataSource;
+using RemoteDesktopManager.AddOn;
 using RemoteDesktopManager.Core.Utils;
 using RemoteDesktopManager.DotNet;
 using RemoteDesktopManager.Rpc;
@@ -30,8 +29,6 @@ using Daldevel.Rpc.DotNet;
 using Daldevel.Send;
 using Daldevel.Generators;
 using MenuItem = Gtk.MenuItem;
-using SplitMenuItem = Client.Views.Controls.SplitMenuItem;
-using RemoteDesktopManager.Terminal;
 using Client.Utils.StickyKeys;
 using Daldevel.Cloud.ApiWrapper.Models;
 using Daldevel.Server.ApiWrapper.BusinessObjects;
@@ -41,8 +38,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public partial class SessionMenuManager : BaseMenuManager
     {
         #region Static Helper Methods
-        
-        IConnectionSource source;
         
         /// <summary>
         /// Moves each cleartext value a connection carries into its stored field, then blanks the
@@ -55,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // here.
             if (!string.IsNullOrEmpty(connection.ClearTextPassword))
             {
-                ConnectionTypeManager.SetHostPassword(engine, connection, connection.ClearTextPassword);
+                ConnectionTypeManager.SetHostPassword(connection, connection.ClearTextPassword);
                 connection.ClearTextPassword = string.Empty;
             }               
 
@@ -149,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // Exclude non-session type
                     if (GlobalConnectionManager.IsConnectionTypeSupported(connection))
-                        imports.Add(new ImportItem(connection.Group, connection.Name, connection.Host, connection, connection.ConnectionTypeName(engine)));
+                        imports.Add(new ImportItem(connection.Group, connection.Name, connection.Host, connection, connection.ConnectionTypeName));
                 }
                 else
                 {
