@@ -78,6 +78,7 @@ namespace Daldevel.RemoteDesktopManager
         /// The *.rde pattern also appears in VRE_VRD_RDE_CSV_FILTER.
         /// </summary>
         public static readonly String[] IMPORT_FILTER_RDM_ONLY = { "RemoteDesktop Manager XML Profil files (*.rdm)|*.rdm" };
+        public static readonly String[] IMPORT_FILTER_RDX_ONLY = { "RemoteDesktop Manager Export files (*.rdx)|*.rdx" };
         public static readonly String[] XML_CONNECTION_FILTER = { "XML files (*.xml)|*.xml", "RemoteDesktop Manager XML Profil files (*.rdm)|*.rdm", "RemoteDesktop Manager XML Profil files (*.rde)|*.rde" };
         public static readonly String[] XML_FILTER = { "XML files (*.xml)|*.xml" };
         public static readonly String[] ZIP_FILTER = { "Filters files (*.zip)|*.zip" };

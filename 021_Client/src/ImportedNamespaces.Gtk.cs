@@ -110,6 +110,10 @@ namespace Daldevel.RemoteDesktopManager.Business.QuickConnect
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.Business.SsoDataSources
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.Business.Tokens
 {
 }

@@ -7,5 +7,8 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class PamAdCheckoutJitElevationSettings : PamCredentialSettingsDto
     {
         public string[] SelectedGroups { get; set; }
+
+        /// <summary>The groups asked for, as the checkout windows list them.</summary>
+        public Daldevel.Server.Models.Shared.Pam.Dto.Active_Directory.PamAdDomainGroup[] GroupsRequested { get; set; }
     }
 }

@@ -22,6 +22,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static bool Is64Bit => ApplicationService.Is64Bit;
         internal static bool IsBRAROVANConsole => ApplicationService.IsBRAROVANConsole;
         internal static bool IsExiting => ApplicationService.IsExiting;
+        /// <summary>Set when the front end starts closing, so that waits still running end early.</summary>
+        internal static bool IsClosing { get; set; }
         internal static bool IsLauncher => ApplicationService.IsLauncher;
         internal static bool IsMac => ApplicationService.IsMac;
         internal static bool IsRemoteDesktopManager => ApplicationService.IsRemoteDesktopManager;

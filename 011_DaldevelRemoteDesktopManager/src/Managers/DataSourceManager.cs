@@ -23,6 +23,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             remove => DataSourceService.DataSourceChanging -= value;
         }
 
+        /// <summary>Set once the user has been asked to pick the data source to open.</summary>
+        internal static bool DataSourceSelectionPrompted { get; set; }
+
         internal static bool CanSaveDataSourcePassword(DataSources.BaseConnectionDataSource dataSource) => DataSourceService.CanSaveDataSourcePassword(dataSource);
 
         /// <summary>Lets the user pick the data source to open.</summary>

@@ -233,6 +233,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteTrial, TrackingManager.CampaignRegistration);
         }
 
+        /// <summary>
+        /// A licence is bought on the product's web site (the buy page): nothing is registered here.
+        /// </summary>
+        public static void Buy()
+        {
+            TrackingManager.OpenUrl(ApplicationManager.Descriptor.WebSiteBuy, TrackingManager.CampaignRegistration);
+        }
+
         public static bool IsTrialLicense(string serial)
         {
             return string.Equals(serial, TRIAL_SERIAL, StringComparison.OrdinalIgnoreCase);

@@ -34,6 +34,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public int DashboardConnectionSelectedTab { get; set; }
 
+        /// <summary>Set when the user asked not to be told again that the data source is of another major version.</summary>
+        public bool DontShowMajorVersionMismatchPrompt { get; set; }
+
         public int DashboardContactSelectedTab { get; set; }
 
         public GlobalVaultConnectionType GlobalVaultFilter { get; set; }

@@ -10,7 +10,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.Messages;
 using Daldevel.RemoteDesktopManager.Business.Options;
-using Daldevel.RemoteDesktopManager.Business.Shared.UserFeedback;
+using RemoteDesktopManager.Business.Shared.UserFeedback;
 using Daldevel.RemoteDesktopManager.Business.SsoDataSources;
 using Client.Views.Controls;
 using Client.Views.Dashboard;
@@ -31,7 +31,6 @@ using Client.Windows.TwoFactorAuthentication;
 using Core;
 using Daldevel.RemoteDesktopManager.Forms;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using Daldevel.RemoteDesktopManager.Kernel.EventArguments;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
@@ -420,10 +419,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             int generatedPort = -1;
             engine ??= EngineCurrencyManager.CurrentUIEngine;
-            var viewModel = new PortGeneratorViewModel(engine, excludedPorts);
-            if (ViewLocator.ShowDialog(viewModel) == DialogResult.OK && viewModel.SelectedPort is int port)
+            using var window = new PortGeneratorWindow(excludedPorts);
+            if (window.Run() == (int)ResponseType.Accept)
             { 
-                generatedPort = port;
+                generatedPort = window.SelectedPort;
             }
             
             return generatedPort;
@@ -520,7 +519,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void LoadRootDashboardOverView()
         {
-            DashboardSecondaryView.LoadRootOverview();
+            DashboardSecondaryView.LoadRootOverview(true);
         }
 
         public static void MaximizeApplication()
@@ -538,7 +537,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             mainWindow.Present();
             // Acts as a toggle: a maximized window is restored, anything else is maximized.
-            if (mainWindow.Maximized)
+            if (mainWindow.Window.State.HasFlag(Gdk.WindowState.Maximized))
             {
                 mainWindow.Unmaximize();
             }
@@ -728,7 +727,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
             
-            var window = new AlreadyOpenedConfirmationWindow(engine, connection)
+            var window = new AlreadyOpenedConfirmationWindow(connection)
             {
                 UserName = userName,
                 DatabaseUsername = databaseUsername,
@@ -773,7 +772,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The splash screen is hidden before any dialog in this class that calls
             // HideSplashScreen.
             SplashScreenManager.HideSplashScreen();
-            ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Error, ImagePaletteType.Red, ImageEffect.None), fullMessage, UIResources.butOk);
+            UIManager.ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Error, ImagePaletteType.Red, ImageEffect.None), fullMessage, UIResources.butOk);
             return false;
         }
 
@@ -853,7 +852,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             
             SplashScreenManager.HideSplashScreen();
-            ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Information, ImagePaletteType.Blue, ImageEffect.None), message, UIResources.butOk);
+            UIManager.ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Information, ImagePaletteType.Blue, ImageEffect.None), message, UIResources.butOk);
             return false;
         }
 
@@ -893,7 +892,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         
         public static Connection ShowSelectEntry(ConnectionEngine engine, Connection[] connections, string title = "", Image image = null, ConnectionContent connectionContent = ConnectionContent.ExternalCredentialList)
         {
-            using (var window = new SelectEntryWindow(engine, connectionContent))
+            using (var window = new SelectEntryWindow(connectionContent))
             {
                 if (!string.IsNullOrEmpty(title))
                 {
@@ -1023,7 +1022,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The flag stays true while this prompt is open. Only this single-certificate overload
             // sets it.
             IsPromptingForCertificateAction = true;
-            using (var win = new ValidateCertificateWindow(new X509Certificate2Collection(cert), chain))
+            using (var win = new ValidateCertificateWindow(cert, chain))
             {
                 var result = win.Run();
 
@@ -1045,7 +1044,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static DialogResult ShowCertificatePrompt(X509Certificate2Collection certificate2Collection, X509Chain chain)
         {
-            using (var win = new ValidateCertificateWindow(certificate2Collection, chain))
+            using (var win = new ValidateCertificateWindow(certificate2Collection[0], chain))
             {
                 var result = win.Run();
 
@@ -1063,7 +1062,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void ShowValidationMessage(string message)
         {
-            ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Warning, ImagePaletteType.Yellow, ImageEffect.None), message, UIResources.butOk);
+            UIManager.ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Warning, ImagePaletteType.Yellow, ImageEffect.None), message, UIResources.butOk);
         }
 
         public static void ShowValidationErrorMessage(string message, Gtk.Widget control)
@@ -1094,7 +1093,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Array.Resize(ref buttons, buttons.Length + 1); ;
             buttons[^1] = UIResources.lblCancel;
             
-            var selectedIndex = ShowActionsMessageWithInformativeText(icon, message, string.Empty, true, buttons);
+            var selectedIndex = UIManager.ShowActionsMessageWithInformativeText(icon, message, string.Empty, true, buttons);
 
             // Pressing Cancel, or closing the dialog (which ShowActionsMessageWithInformativeText
             // reports as the last index), gives (Cancel, -1). Any other choice gives (OK, index of
@@ -1116,7 +1115,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             SplashScreenManager.HideSplashScreen();
             // Only index 0 returns true. The second button and closing the dialog both return
             // false.
-            switch (ShowActionsMessage(image.ToPixbuf(), message, yesText, noText))
+            switch (UIManager.ShowActionsMessage(image.ToPixbuf(), message, yesText, noText))
             {
                 case 0:
                     return true;
@@ -1130,7 +1129,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool ShowYesNoQuestionMessage(string message)
         {
             SplashScreenManager.HideSplashScreen();
-            switch (ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Help, ImagePaletteType.Blue, ImageEffect.None), message, UIResources.lblYes, UIResources.lblNo))
+            switch (UIManager.ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Help, ImagePaletteType.Blue, ImageEffect.None), message, UIResources.lblYes, UIResources.lblNo))
             {
                 case 0:
                     return true;
@@ -1151,7 +1150,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             // Index 0 is Yes and 1 is No. Anything else, including closing a three-button dialog
             // (which yields index 2), is Cancel.
-            switch (ShowActionsMessageWithInformativeText(image, message, informativeText, yesButtonText, noButtonText, cancelButtonText))
+            switch (UIManager.ShowActionsMessageWithInformativeText(image, message, informativeText, yesButtonText, noButtonText, cancelButtonText))
             {
                 case 0:
                     return DialogResult.Yes;
@@ -1231,7 +1230,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             SplashScreenManager.HideSplashScreen();
             // Any index but 0, including closing the dialog, returns Cancel.
-            if (ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Information, ImagePaletteType.Blue, ImageEffect.None), message, UIResources.butOk, UIResources.lblCancel) != 0)
+            if (UIManager.ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Information, ImagePaletteType.Blue, ImageEffect.None), message, UIResources.butOk, UIResources.lblCancel) != 0)
             {
                 return DialogResult.Cancel;
             }
@@ -1284,7 +1283,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool ShowWarningMessage(string message)
         {
             SplashScreenManager.HideSplashScreen();
-            ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Warning, ImagePaletteType.Yellow, ImageEffect.None), message, UIResources.butOk);
+            UIManager.ShowActionsMessage(ImageResources.GetSvgLargeImage(SvgNames.Warning, ImagePaletteType.Yellow, ImageEffect.None), message, UIResources.butOk);
             return false;
         }
 
@@ -1661,7 +1660,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // combination returns Cancel without a prompt.
             if (!canEdit && !canContinue && canOK)
             {
-                Kernel.UIService.ShowErrorMessage(message, details, false, false);
+                Kernel.UIService.ShowErrorMessage(message, details, false);
                 return DialogResult.OK;
             }
 
@@ -1682,15 +1681,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static string ShowPasswordGenerator(ConnectionEngine engine, bool withSelectButton, PasswordComplexity complexity = null)
         {
-            var viewModel = new PasswordGeneratorViewModel(engine, withSelectButton, complexity);
+            using var window = new global::Client.Windows.PasswordGenerator.PasswordGeneratorWindow(withSelectButton, complexity, engine);
 
             // An empty string means the generator was not accepted.
-            if (ViewLocator.ShowDialog(viewModel)!= DialogResult.OK)
+            if (window.Run() != (int)ResponseType.Accept)
             {
                 return string.Empty;
             }
 
-            return viewModel.SelectedPassword;
+            return window.SelectedPassword;
         }
 
         public static PasswordPwnedValidationResult ShowPwndMessage(bool dontShowAlwaysIgnore)
@@ -1823,7 +1822,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return keyboardLayout != null;
         }
 
-        public static void ShowModuleNotLicensed(Product productType, ConnectionEngine engine)
+        public static void ShowModuleNotLicensed(Business.ProductLicense.ProductTypes productType, ConnectionEngine engine)
         {
             using (var window = new ModuleNotLicensedWindow(productType, engine))
             {
@@ -1840,7 +1839,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             // Index 0 buys, index 1 requests a trial, and index 2 (Close, or closing the window)
             // does nothing. The method always returns false.
-            switch (ShowActionsMessage(null, message, UIResources.lblBuyEnterpriseEdition, UIResources.butRequestTrial, UIResources.lblClose))
+            switch (UIManager.ShowActionsMessage(null, message, UIResources.lblBuyEnterpriseEdition, UIResources.butRequestTrial, UIResources.lblClose))
             {
                 case 0:
                     RegistrationManager.Buy();

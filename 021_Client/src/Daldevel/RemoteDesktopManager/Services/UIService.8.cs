@@ -16,6 +16,7 @@ using Client.Windows.Overrides;
 using Client.Windows.Select;
 using Client.Windows.Messages;
 using Client.Windows.DataSources;
+using Client.Windows.Login;
 using Client.Windows.Export;
 using Client.Windows.MyAccountSettings;
 using Client.Windows.Offboarding;
@@ -75,6 +76,8 @@ using Image = Daldevel.Drawing.Image;
 using ITreeList = Client.ITreeList;
 using TwoFactorAuthenticationType = Daldevel.Hub.Interoperability.Common.TwoFactorAuthenticationType;
 using ResponseType = Gtk.ResponseType;
+using PromptPAMCheckOutApprovalWindow = Client.Windows.PAM.PromptPAMCheckOutApprovalWindow;
+using PromptPAMCheckOutSettingsWindow = Client.Windows.PAM.PromptPAMCheckOutSettingsWindow;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
@@ -304,7 +307,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public IPamCheckOutResult PromptPamCheckoutSetting(PamEntryNextAction entryNextAction, Guid? userID, DataSourceSettings settings, PamSubDataSource pamSubDataSource, bool isForGrantCheckout = false)
         {
-            using var secondWindow = new PromptPAMCheckOutSettingsWindow(entryNextAction, userID, settings, pamSubDataSource, isForGrantCheckout);
+            using var secondWindow = new PromptPAMCheckOutSettingsWindow(EngineCurrencyManager.CurrentUIEngine, entryNextAction, userID, pamSubDataSource, isForGrantCheckout);
             if (secondWindow.Run() != (int)ResponseType.Ok)
             {
                 return new PamCheckOutResult
@@ -318,8 +321,8 @@ namespace Daldevel.RemoteDesktopManager.Services
             // case leaves JitSettings null.
             PamCredentialSettingsDto jitSettings = entryNextAction.CredentialType switch
             {
-                PamConnectionType.PamActiveDirectory when secondWindow.AdGroups is not null => new PamAdCheckoutJitElevationSettings { GroupsRequested = secondWindow.AdGroups },
-                PamConnectionType.PamAzureEntraId when secondWindow.AzureGroups is not null => new PamAzureCheckoutJitElevationSettings { GroupsRequested = secondWindow.AzureGroups },
+                PamCredentialType.ActiveDirectory when secondWindow.AdGroups is not null => new PamAdCheckoutJitElevationSettings { GroupsRequested = secondWindow.AdGroups },
+                PamCredentialType.AzureAD when secondWindow.AzureGroups is not null => new PamAzureCheckoutJitElevationSettings { GroupsRequested = secondWindow.AzureGroups },
                  _ => null
             };
 
@@ -403,7 +406,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public AccessRequestEntity PromptTemporaryAccessResponseDialog(AccessRequestEntity request, AccessRequestStatus action, ConnectionEngine engine)
         {
-            using var secondWindow = new TemporaryAccessResponseWindow(request, action, engine);
+            using var secondWindow = new TemporaryAccessResponseWindow(engine, request, action);
             // Null means the user cancelled; otherwise the window's possibly edited request is
             // returned.
             return secondWindow.Run() != (int)ResponseType.Ok ? null : secondWindow.Request;
@@ -780,7 +783,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         
         public string SelectGroup(string title, string group, Connection[] connections, bool showSessionGroupOnly, bool showCredentialGroupOnly, bool showCurrentGroupButton = true, ConnectionViewMode viewMode = ConnectionViewMode.Unknown)
         {
-            return UIManager.SelectGroup(title, group, connections, showSessionGroupOnly, showCredentialGroupOnly, showCurrentGroupButton, viewMode);
+            return UIManager.SelectGroup(EngineCurrencyManager.CurrentUIEngine, title, group, connections, showSessionGroupOnly, showCredentialGroupOnly, showCurrentGroupButton, viewMode);
         }
 
         public string SelectHost(IWindow window = null)
@@ -974,7 +977,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public bool ShowConnectionAlreadyOpenedConfirmation(Connection connection, string userName, string databaseUsername, string connectionUser, string computerName, string openedSince, string comment, string session, ConnectionEngine engine)
         {
-            return UIManager.ShowConnectionAlreadyOpenedConfirmation(connection, userName, databaseUsername, connectionUser, computerName, openedSince, comment, session, engine);
+            return UIManager.ShowConnectionAlreadyOpenedConfirmation(engine, connection, userName, databaseUsername, connectionUser, computerName, openedSince, comment, session);
         }
         
         public IConnectionEditorResult ShowConnectionEditor(IConnectionEditorParameters connectionEditorParameters)
@@ -1752,8 +1755,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public EmailInfo ShowRDMOSendErrorMessageView(EmailInfo emailInfo, IWindow window = null)
         {
-            using var sendMessageWindow = new RDMOSendSupportMessageWindow(true);
-            sendMessageWindow.LoadInControls(emailInfo);
+            using var sendMessageWindow = new RDMOSendSupportMessageWindow(emailInfo, true);
             // Null means cancelled; otherwise the edited email info is read back from the
             // controls.
             return sendMessageWindow.Run() != (int)ResponseType.Ok ? null : sendMessageWindow.SaveFromControls();
@@ -1761,9 +1763,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ISupportMessageResult ShowRDMOSendSupportMessageView(EmailInfo emailInfo, bool includeInfo, IWindow window = null)
         {
-            using var secondWindow = new RDMOSendSupportMessageWindow();
-            secondWindow.IncludeInfo = includeInfo;
-            secondWindow.LoadInControls(emailInfo);
+            using var secondWindow = new RDMOSendSupportMessageWindow(emailInfo, includeInfo);
             if (secondWindow.Run() != (int)ResponseType.Ok)
             {
                 return new SupportMessageResult
@@ -1862,7 +1862,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         
         public Connection ShowSelectCredentialsFromList(Connection[] credentials, string groupName, bool promptFromPrivateVault, bool isPrivateVaultSearch)
         {
-            return UIManager.ShowSelectCredentialsFromList(credentials, groupName, promptFromPrivateVault, isPrivateVaultSearch);
+            return UIManager.ShowSelectCredentialsFromList(EngineCurrencyManager.CurrentUIEngine, credentials, groupName, promptFromPrivateVault, isPrivateVaultSearch);
         }
         
         public CyberArkAccountV10 ShowSelectCyberArkAccount(CyberArkContext context)
@@ -1908,7 +1908,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public Connection ShowSelectEntry(Connection[] connections, bool disableLoadSubConnectionInTreeView = false, string title = null)
         {
-            return UIManager.ShowSelectEntry(connections);
+            return UIManager.ShowSelectEntry(EngineCurrencyManager.CurrentUIEngine, connections);
         }
 
         public void ShowSelectExportMode(SerializationFormat serializationFormat, string fileName, Action<IExportModeResult> processResult, bool canExcludeShortcuts = false, bool isAllVaultExport = false)
@@ -1983,7 +1983,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string ShowSelectFromAlternateHostList(string[] alternateHosts, bool alternateHostAllowCustomHost)
         {
-            return UIManager.ShowSelectFromAlternateHostList(alternateHosts, alternateHostAllowCustomHost);
+            return UIManager.ShowSelectFromAlternateHostList(EngineCurrencyManager.CurrentUIEngine, alternateHosts.Select(host => (host, host)).ToList(), alternateHostAllowCustomHost);
         }
 
         public ISelectAzureKeyVaultResult ShowSelectAzureKeyVaultEntry(string url, string tenantID, string clientID, string clientSecret)
@@ -2129,7 +2129,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public void ShowBRAROVANWebBasedReport(string url, bool undocked = false)
         {
-            EmbeddedViewManager.Open(null, new EmbeddedDaldevelServerView(DataSourceManager.CurrentUIDataSource as RDMSConnectionDataSource, url), false, OpenConnectionMode.Default, false, ImageResources.GetSvgLargeImage(SvgNames.SharedLog, ImagePaletteType.Color), !undocked);
+            EmbeddedViewManager.Open(EngineCurrencyManager.CurrentUIEngine, null, new EmbeddedDaldevelServerView(DataSourceManager.CurrentUIDataSource as RDMSConnectionDataSource, url), false, OpenConnectionMode.Default, false, ImageResources.GetSvgLargeImage(SvgNames.SharedLog, ImagePaletteType.Color), !undocked);
         }
 
         public ISelectRepositoryResult ShowSelectRepository(IEnumerable<RepositoryEntity> repositories)
@@ -2816,17 +2816,17 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public IDaldevelSendSecureMessageResult DaldevelSendSecureMessage(string password)
         {
-            return UIManager.DaldevelSendSecureMessage(password);
+            return UIManager.DaldevelSendSecureMessage(EngineCurrencyManager.CurrentUIEngine, password);
         }
 
         public bool DaldevelSendEmail(string password, Connection connection)
         {
-            return UIManager.DaldevelSendEmail(password, connection);
+            return UIManager.DaldevelSendEmail(EngineCurrencyManager.CurrentUIEngine, password, connection);
         }
 
         public void DaldevelSendShareableLink(string password, Connection connection)
         {
-            UIManager.DaldevelSendShareableLink(password, connection);
+            UIManager.DaldevelSendShareableLink(EngineCurrencyManager.CurrentUIEngine, password, connection);
         }
 
         public static void ShowLogFile(string text, string fileName, bool scrollToEnd, bool canClear)
