@@ -890,6 +890,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
         
+        /// <summary>Picks one of the entries in the current UI engine.</summary>
+        public static Connection ShowSelectEntry(Connection[] connections, bool disableLoadSubConnectionInTreeView = false, string title = null)
+        {
+            return ShowSelectEntry(EngineCurrencyManager.CurrentUIEngine, connections, title ?? "");
+        }
+
         public static Connection ShowSelectEntry(ConnectionEngine engine, Connection[] connections, string title = "", Image image = null, ConnectionContent connectionContent = ConnectionContent.ExternalCredentialList)
         {
             using (var window = new SelectEntryWindow(connectionContent))
@@ -1677,6 +1683,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             return DialogResult.Cancel;
+        }
+
+        /// <summary>The generator of the current UI engine, without the select button.</summary>
+        public static string ShowPasswordGenerator()
+        {
+            return ShowPasswordGenerator(EngineCurrencyManager.CurrentUIEngine, false);
+        }
+
+        /// <summary>A null engine means the current UI engine.</summary>
+        public static string ShowPasswordGenerator(bool withSelectButton, PasswordComplexity complexity = null, ConnectionEngine engine = null)
+        {
+            return ShowPasswordGenerator(engine ?? EngineCurrencyManager.CurrentUIEngine, withSelectButton, complexity);
         }
 
         public static string ShowPasswordGenerator(ConnectionEngine engine, bool withSelectButton, PasswordComplexity complexity = null)
