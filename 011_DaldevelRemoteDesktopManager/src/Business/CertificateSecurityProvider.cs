@@ -42,6 +42,23 @@ namespace Daldevel.RemoteDesktopManager.Business
             return Convert.ToBase64String(encryptedHash);
         }
 
+        /// <summary>
+        /// Reverses EncryptHash with the certificate's private key; null when the certificate can't
+        /// read it back.
+        /// </summary>
+        public static byte[] DecryptHash(string hash, X509Certificate2 certificate)
+        {
+            try
+            {
+                var encryptedHash = BusinessManager.EncryptionService.DecryptWithSalt(Convert.FromBase64String(hash), GetSalt(), certificate.Thumbprint);
+                return BusinessManager.CertificateService.DecryptData(encryptedHash, certificate);
+            }
+            catch (CryptographicException)
+            {
+                return null;
+            }
+        }
+
         public static X509Certificate2 FindCertificate(CertificateSecurityProviderConfiguration configuration)
         {
             return BusinessManager.CertificateService.FindCertificate(configuration);

@@ -22,6 +22,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(StoreName.My)]
         public StoreName StoreName { get; set; }
 
+        /// <summary>The master key, encrypted with the certificate's public key (Base64).</summary>
+        public string EncryptedKey { get; set; }
+
         public string Thumbprint { get; set; }
     }
 }

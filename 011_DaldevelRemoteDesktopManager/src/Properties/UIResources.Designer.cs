@@ -1787,6 +1787,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string lblHeartbeat => ResourceManager.GetString(nameof(lblHeartbeat), Culture);
         public static string lblHelp => ResourceManager.GetString(nameof(lblHelp), Culture);
         public static string lblHelp_CertificateSecurityProvider => ResourceManager.GetString(nameof(lblHelp_CertificateSecurityProvider), Culture);
+        public static string lblHelp_KeyfileSecurityProvider => ResourceManager.GetString(nameof(lblHelp_KeyfileSecurityProvider), Culture);
         public static string lblHelp_SharedPasswordSecurityProvider => ResourceManager.GetString(nameof(lblHelp_SharedPasswordSecurityProvider), Culture);
         public static string lblHelpLink => ResourceManager.GetString(nameof(lblHelpLink), Culture);
         public static string lblHelpTelephone => ResourceManager.GetString(nameof(lblHelpTelephone), Culture);

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Security.Cryptography;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Cadeau;
@@ -97,7 +98,7 @@ namespace Client
 
             // This runs for every connection type, including 77 and 74, which skip the recorder
             // setup.
-            SessionRecordingManager.ResolveSessionRecordingPath(this.connection, this.logID, Path.GetDirectoryName(this.fileName));
+            SessionRecordingManager.ResolveSessionRecordingPath(this.connection, this.logID, Path.GetDirectoryName(this.fileName), EngineCurrencyManager.FromConnection(this.connection));
 
             result.CanStartRecording = true;
             return result;

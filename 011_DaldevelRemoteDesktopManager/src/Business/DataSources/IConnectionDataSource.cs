@@ -17,6 +17,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 		/// <summary>The data source's entry store.</summary>
 		IConnectionEngine Engine { get; }
 
+		/// <summary>This machine's part of the security provider's configuration (the key file provider's file path).</summary>
+		string SecurityProviderClientConfiguration { get; set; }
+
 		Connection[] GetConnections();
 
 		/// <summary>

@@ -480,7 +480,7 @@ namespace Client.Menus
                             // never reaches the parent-ID path below.
                             if (Source.CurrentConnection.IsChildLegacy)
                             {
-                                ActionManager.AddSubConnection(Source.CurrentConnection, connection);
+                                ActionManager.AddSubConnection(Source.CurrentConnection, connection, true);
 
                                 return;
                             }
@@ -499,7 +499,7 @@ namespace Client.Menus
                             connection.IsPrivate = engine.IsPrivate;
 
                             ActionManager.PrepareAddConnection(Source, connection);
-                            if (ActionManager.AddConnection(connection, true))
+                            if (ActionManager.AddConnection(connection, true).Result)
                             {
                                 Source.NotifyCurrentConnectionListChanged();
                             }
@@ -515,7 +515,7 @@ namespace Client.Menus
 
             // This is reached for types that cannot be children, when children cannot be added, or
             // when the user chose No.
-            if (ActionManager.AddConnection(connection, true))
+            if (ActionManager.AddConnection(connection, true).Result)
             {
                 Source.NotifyCurrentConnectionListChanged();
             }

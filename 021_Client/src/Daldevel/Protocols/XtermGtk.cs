@@ -11,7 +11,8 @@ namespace Daldevel.Protocols
         extension(Xterm terminal)
         {
             /// <summary>SUCCESS for a clean disconnection, the failure's code, else FAIL.</summary>
-            public CompletionCode DisconnectionReason => TerminalControls.ReasonOf(terminal.DisconnectionCause);
+            public CompletionCode DisconnectionReason => terminal.DisconnectionCause == null ? CompletionCode.SUCCESS
+                : terminal.DisconnectionCause is FailException ? (CompletionCode)terminal.DisconnectionCause.HResult : CompletionCode.FAIL;
 
             public void JoinGroup() => terminal.JoinGroup(0);
 

@@ -10,6 +10,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using System;
 using System.Security.Cryptography.X509Certificates;
+using StartRecordingResult = Daldevel.RemoteDesktopManager.Business.Recording.StartRecordingResult;
 
 #nullable enable
 

@@ -446,6 +446,19 @@ namespace Daldevel.RemoteDesktopManager.Services
             return ActionManager.ShowUnableToExecute(new[] { connection });
         }
 
+        /// <summary>
+        /// The vault picker over the data source's vaults, starting on entity; null when cancelled.
+        /// </summary>
+        public Business.Entities.RepositoryEntity SelectRepository(Business.Entities.RepositoryEntity entity)
+        {
+            return ActionManager.SelectRepository(entity, RepositoryManager.Repositories);
+        }
+
+        public void ShowTrpPlayer(string fileName = null)
+        {
+            ActionManager.ShowTrpPlayer(fileName);
+        }
+
         public bool SwitchConnectionRepository(Connection currentConnection)
         {
             var engine = EngineCurrencyManager.CurrentUIEngine;

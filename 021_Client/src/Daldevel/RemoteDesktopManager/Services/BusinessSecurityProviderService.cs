@@ -5,7 +5,7 @@ using Daldevel.Cryptography;
 using Daldevel.Protocols;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Client.Windows;
+using Client.Windows;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -174,7 +174,7 @@ namespace Daldevel.RemoteDesktopManager.Services
                 var tempPassword = (source as SQLiteConnectionDataSource)?.AuthenticationPassword;
                 if (tempPassword == null)
                 {
-                    var result = UIService.ShowSharePasswordPrompt(Engine(source), source is RepositorySourceAdapter ? source.Name : passwordProvider.SourceName);
+                    var result = Kernel.UIService.ShowSharePasswordPrompt(source is RepositorySourceAdapter ? source.Name : passwordProvider.SourceName);
 
                     if (result.Canceled)
                     {
@@ -240,7 +240,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             }
             for (int i = 0; i < KEYFILE_PROVIDER_RETRY; i++)
             {
-                var result = UIService.ShowSharePasswordPrompt(Engine(dataSource));
+                var result = Kernel.UIService.ShowSharePasswordPrompt();
                 if (result.Canceled)
                 {
                     return false;
@@ -277,7 +277,7 @@ namespace Daldevel.RemoteDesktopManager.Services
             }
             for (int i = 0; i < KEYFILE_PROVIDER_RETRY; i++)
             {
-                var result = UIService.ShowSharePasswordPrompt(Engine(dataSource));
+                var result = Kernel.UIService.ShowSharePasswordPrompt();
                 if (result.Canceled)
                 {
                     return false;

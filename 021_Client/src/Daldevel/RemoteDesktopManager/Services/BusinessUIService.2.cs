@@ -13,11 +13,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         }
 
         /// <summary>
-        /// True when the user answers yes.
+        /// Yes when the user answers yes, else No.
         /// </summary>
-        public override bool ShowYesNoQuestionMessage(string message)
+        public override System.Windows.Forms.DialogResult ShowYesNoQuestionMessage(string message)
         {
-            return UIManager.ShowYesNoQuestionMessage(message);
+            return UIManager.ShowYesNoQuestionMessage(message) ? System.Windows.Forms.DialogResult.Yes : System.Windows.Forms.DialogResult.No;
         }
     }
 }
