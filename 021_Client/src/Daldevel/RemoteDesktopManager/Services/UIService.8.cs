@@ -212,7 +212,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public int GeneratePort(int[] excludedPorts = null, IWindow window = null)
         {
-            return UIManager.GeneratePort(excludedPorts);
+            return UIManager.GeneratePort(excludedPorts: excludedPorts);
         }
         public string GetAccessDeniedMessage(CanSaveResult result, bool includeMissingGroups = true)
         {
