@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager
         VaultInformation,
 
         // The same views under the names other callers use.
-        Global = AllConnection,
+        Global = GlobalVault,
         Tree = AllConnection,
         Normal = AllConnection,
         AllConnections = AllConnection,
@@ -95,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager
         User = PrivateVault,
         PrivateVaults = PrivateVault,
         CredentialManager = PrivateVault,
-        Sessions = Opened,
+        Sessions = AllConnection,
         OpenedSessions = Opened,
         Favorite = Favorites,
         Selrovia = SELROVIA,

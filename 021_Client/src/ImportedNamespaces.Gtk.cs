@@ -10,6 +10,10 @@ namespace Client.Accessibility
 {
 }
 
+namespace Client.Extensions
+{
+}
+
 namespace Client.Windows.ConnectionImporter
 {
 }

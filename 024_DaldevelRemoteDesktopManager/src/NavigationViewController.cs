@@ -83,9 +83,9 @@ namespace Daldevel.RemoteDesktopManager
 							return NavigationFavoriteViewController.CurrentConnectionSource;
 						case ViewMode.Selrovia:
 							return NavigationSELROVIAViewController;
-						// Sessions resolves to the main connection tree rather than to the
-						// opened-sessions controller.
-						case ViewMode.Sessions:
+						// The opened-sessions tab resolves to the main connection tree rather
+						// than to the opened-sessions controller.
+						case ViewMode.Opened:
 							return NavigationTreeViewController.ConnectionTreeViewController;
 					}
 				}
@@ -206,7 +206,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			_tabPageList.Add(new TabPage<BaseViewController>(UIResources.mnuOpenedConnection, _navigationOpenedSessionsViewController));
-			_viewModeList.Add(ViewMode.Sessions);
+			_viewModeList.Add(ViewMode.Opened);
 
 			_tabPageList.Add(new TabPage<BaseViewController>(UIResources.butFavoriteConnections, _navigationFavoriteViewController));
 			_viewModeList.Add(ViewMode.Favorites);

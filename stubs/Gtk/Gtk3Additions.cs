@@ -165,6 +165,13 @@ public static class Gtk3Additions
     extension(TreeView view)
     {
         public uint NColumns => gtk_tree_view_get_n_columns(view.Handle);
+
+        /// <summary>Whether a single click activates a row (GTK 3.8).</summary>
+        public bool ActivateOnSingleClick
+        {
+            get => gtk_tree_view_get_activate_on_single_click(view.Handle);
+            set => gtk_tree_view_set_activate_on_single_click(view.Handle, value);
+        }
     }
 
     extension(TargetFlags)
@@ -206,4 +213,6 @@ public static class Gtk3Additions
     [DllImport(Gtk3)] private static extern bool gtk_text_view_get_monospace(IntPtr raw);
     [DllImport(Gtk3)] private static extern void gtk_text_view_set_monospace(IntPtr raw, bool monospace);
     [DllImport(Gtk3)] private static extern uint gtk_tree_view_get_n_columns(IntPtr raw);
+    [DllImport(Gtk3)] private static extern bool gtk_tree_view_get_activate_on_single_click(IntPtr raw);
+    [DllImport(Gtk3)] private static extern void gtk_tree_view_set_activate_on_single_click(IntPtr raw, bool single);
 }

@@ -40,6 +40,17 @@ public class Popover : Bin
         set => gtk_popover_set_modal(Handle, value);
     }
 
+    /// <summary>The rectangle of RelativeTo that the popover points at.</summary>
+    public Gdk.Rectangle PointingTo
+    {
+        get
+        {
+            gtk_popover_get_pointing_to(Handle, out var rect);
+            return rect;
+        }
+        set => gtk_popover_set_pointing_to(Handle, in value);
+    }
+
     public void Popup() => gtk_popover_popup(Handle);
 
     public void Popdown() => gtk_popover_popdown(Handle);
@@ -59,6 +70,8 @@ public class Popover : Bin
     [DllImport(Gtk3)] private static extern void gtk_popover_set_position(IntPtr raw, PositionType position);
     [DllImport(Gtk3)] private static extern bool gtk_popover_get_modal(IntPtr raw);
     [DllImport(Gtk3)] private static extern void gtk_popover_set_modal(IntPtr raw, bool modal);
+    [DllImport(Gtk3)] private static extern bool gtk_popover_get_pointing_to(IntPtr raw, out Gdk.Rectangle rect);
+    [DllImport(Gtk3)] private static extern void gtk_popover_set_pointing_to(IntPtr raw, in Gdk.Rectangle rect);
     [DllImport(Gtk3)] private static extern void gtk_popover_popup(IntPtr raw);
     [DllImport(Gtk3)] private static extern void gtk_popover_popdown(IntPtr raw);
 }

@@ -162,6 +162,18 @@ namespace KeeperSecurity.Authentication.Async
         public KeeperEndpoint Endpoint { get; }
 
         public bool AlternatePassword { get; set; }
+
+        /// <summary>Signs in with the master password; Keeper's service can't be reached from here.</summary>
+        public Task Login(string username, params string[] passwords)
+        {
+            return Task.FromException(new KeeperAuthFailed("Keeper is not reachable: this build has no Keeper client."));
+        }
+
+        /// <summary>Signs in through the single sign-on provider; Keeper's service can't be reached from here.</summary>
+        public Task LoginSso(string providerName)
+        {
+            return Task.FromException(new KeeperAuthFailed("Keeper is not reachable: this build has no Keeper client."));
+        }
     }
 }
 

@@ -10,12 +10,22 @@ namespace KeeperSecurity.Vault
     /// <summary>A vault loaded from Keeper's service.</summary>
     public class VaultOnline
     {
+        public VaultOnline(KeeperSecurity.Authentication.Async.Auth auth)
+        {
+        }
+
         public FolderNode RootFolder { get; } = new FolderNode();
 
         public IEnumerable<FolderNode> Folders { get; } = new List<FolderNode>();
 
         /// <summary>The vault's records: PasswordRecord and TypedRecord objects.</summary>
         public IEnumerable<object> KeeperRecords { get; } = new List<object>();
+
+        /// <summary>Loads the vault's folders and records from Keeper's service; it can't be reached from here.</summary>
+        public Task SyncDown()
+        {
+            return Task.FromException(new Exception("Keeper is not reachable: this build has no Keeper client."));
+        }
 
         /// <summary>Tells Keeper's service that a record was opened; it can't be reached from here.</summary>
         public Task AuditLogRecordOpen(string recordUid)

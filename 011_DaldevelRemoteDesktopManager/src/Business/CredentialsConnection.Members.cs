@@ -526,6 +526,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool KeeperUseAlternatePassword { get; set; }
 
+        public KeeperRegion KeeperRegion { get; set; }
+
+        /// <summary>Whether the device name sent to Keeper describes this machine, user and entry.</summary>
+        public bool KeeperEnableExtendedDeviceInformation { get; set; }
+
         public bool KeePassAlwaysAskPassword { get; set; }
 
         [XmlIgnore]

@@ -37,5 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string KerberosRealm { get; set; }
 
         public DaldevelGateway[] Members { get; set; } = [];
+
+        public DaldevelGatewaySecurity Security { get; set; } = new DaldevelGatewaySecurity();
     }
 }

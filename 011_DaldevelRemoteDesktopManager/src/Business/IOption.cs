@@ -620,6 +620,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         // Options the Option class holds and the front end reads through this interface.
         string QuickConnectType { get; set; }
+        string QuickConnectGatewayID { get; set; }
         bool ShowTopSectionPane { get; set; }
         bool AutoCloseTabOnDisconnect { get; set; }
         string LocalLogVersion { get; set; }

@@ -34,6 +34,25 @@ namespace Daldevel.RemoteDesktopManager.Business
         public int PasswordAge => (int)(DateTime.Now - ModifiedDateTime).TotalDays;
 
         /// <summary>
+        /// When the password was set, where it is older than its change here (entered by hand); a
+        /// view over PasswordAgeDateTimeString, which is what is stored (round-trip format).
+        /// </summary>
+        [XmlIgnore]
+        public DateTime? PasswordAgeDateTime
+        {
+            get => DateTime.TryParse(PasswordAgeDateTimeString, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var date) ? date : null;
+            set => PasswordAgeDateTimeString = value?.ToString("o", CultureInfo.InvariantCulture);
+        }
+
+        public string PasswordAgeDateTimeString { get; set; }
+
+        /// <summary>
+        /// PasswordAgeDateTime as a relative "ago" text; empty without one.
+        /// </summary>
+        [XmlIgnore]
+        public string PasswordAgo => PasswordAgeDateTime.HasValue ? Managers.HtmlExportManager.GetRowValueDateAgo(PasswordAgeDateTime.Value) : string.Empty;
+
+        /// <summary>
         /// A view over SafePassword, which is what is stored (encrypted).
         /// </summary>
         [XmlIgnore]

@@ -60,6 +60,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string OTPQRCodeApplicationName { get; set; }
 
+        public RecoveryCodeItem[] OTPRecoveryCodes { get; set; }
+
         public int OTPTimeStep { get; set; }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// Loads a Keeper vault through the front end's sign-in window and lists its records for the
     /// credential entries.
     /// </summary>
-    public static class KeeperManager
+    public static partial class KeeperManager
     {
         // The protection that guards Keeper's stored device configuration; the key is the one
         // KeeperJsonConfigurationLoader uses.

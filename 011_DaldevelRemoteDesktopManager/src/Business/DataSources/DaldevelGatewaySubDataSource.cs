@@ -10,6 +10,11 @@ public class DaldevelGatewaySubDataSource : SubDataSource
     public virtual bool IsSupported => false;
 
     /// <summary>
+    /// Whether quick connections can go through this data source's gateways.
+    /// </summary>
+    public virtual bool SupportQuickConnect => false;
+
+    /// <summary>
     /// Fixed identifier for the default gateway.
     /// </summary>
     public static readonly Guid DEFAULT_GATEWAY_ID = Guid.Parse("6ccf937c-7a98-4106-b951-815471ec649b");

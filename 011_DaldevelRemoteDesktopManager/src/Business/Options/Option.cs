@@ -370,6 +370,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string QuickConnectPrefix { get; set; }
         public bool QuickConnectSorted { get; set; }
         public string QuickConnectType { get; set; }
+        /// <summary>The gateway quick connections go through (its ID); empty for none.</summary>
+        public string QuickConnectGatewayID { get; set; } = string.Empty;
         public string RDClientAdditionalParameters { get; set; }
         public string RDClientInstallationPath { get; set; }
         public bool RDMOAutomaticSignIn { get; set; }

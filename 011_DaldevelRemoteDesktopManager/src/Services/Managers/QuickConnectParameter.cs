@@ -28,6 +28,11 @@ namespace Daldevel.RemoteDesktopManager.Services.Managers
         /// Domain of the connection
         /// </summary>
         public string Domain { get; set; }
+
+        /// <summary>
+        /// The gateway the connection goes through; Guid.Empty for none.
+        /// </summary>
+        public Guid GatewayID { get; set; }
         public string DynamicCredentialID { get; set; }
         public string HostName { get; set; }
         public SecureString Password { get; set; }

@@ -11,7 +11,6 @@ using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager;
 using static Client.Helpers.BuilderHelper;
-using static Daldevel.RemoteDesktopManager.Action.Action;
 
 namespace Client.Windows
 {

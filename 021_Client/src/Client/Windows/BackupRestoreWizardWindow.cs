@@ -14,7 +14,6 @@ using Daldevel.Utils;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using static Client.Helpers.BuilderHelper;
-using static Daldevel.RemoteDesktopManager.Action.Action;
 
 namespace Client.Windows
 {
@@ -118,7 +117,7 @@ namespace Client.Windows
             Hide();
 
             // This reopens the history list in Restore mode so the user can pick another backup.
-            ActionManager.ShowBackupHistory(Engine, BackupHistoryWindow.BackupHistoryMode.Restore);
+            ActionManager.ShowBackupHistory(Engine.DataSource, BackupHistoryWindow.BackupHistoryMode.Restore);
         }
 
         private void OnOk(object sender, EventArgs args)
@@ -139,7 +138,7 @@ namespace Client.Windows
 				                MsgResources.BackupFailed + "\n" + MsgResources.DoYouWantToContinue) != System.Windows.Forms.DialogResult.Yes)
 				        return;
 
-			        BackupManager.Restore(Engine, History);
+			        BackupManager.Restore(History);
 			        Respond(ResponseType.Ok);
 			        Hide();
 			        return;
@@ -147,7 +146,7 @@ namespace Client.Windows
 
 		        if (radAddNewDataSource.Active)
 		        {
-			        BackupManager.RestoreToNewDatasource(Engine, History, txtName.Text);
+			        BackupManager.RestoreToNewDatasource(History, txtName.Text);
 			        Respond(ResponseType.Ok);
 			        Hide();
 			        return;
@@ -155,7 +154,7 @@ namespace Client.Windows
 
 		        if (radFileWithEncryption.Active)
 		        {
-			        if (!BackupManager.RestoreToSecureRdmFile(Engine, History, StringUtils.ToSecureString(txtMasterKey.Password)))
+			        if (!BackupManager.RestoreToSecureRdmFile(History, StringUtils.ToSecureString(txtMasterKey.Password)))
 			        {
 				        Respond(ResponseType.Ok);
 				        Hide();

@@ -144,7 +144,7 @@ namespace Client.Windows
         return null;
     }
 }";
-            var viewLogWindow = new ViewLogWindow(decryptString, cData: false);
+            var viewLogWindow = new ViewLogWindow(decryptString, null, scrollToEnd: false, canClear: false);
             viewLogWindow.SetMonospace();
             viewLogWindow.Run();
             viewLogWindow.Dispose();

@@ -19,6 +19,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Daldevel.Utils;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using static Daldevel.RemoteDesktopManager.Kernel;
 
@@ -99,6 +100,20 @@ public partial class DataSourceDiagnosticsWindow : BaseWindow
     [Gtk.Builder.ObjectAttribute] private readonly Gtk.ListStore storeEncryption;
 
 #pragma warning restore CS0649
+
+    /// <summary>
+    /// The notebook's pages in their order: the summary, the entry sizes, then one page per
+    /// summary line (its status opens it).
+    /// </summary>
+    private enum TabsDefinition
+    {
+        Summary,
+        Sizes,
+        SummaryDuplicateFolders,
+        SummaryVirtualFolders,
+        SummaryDeserialization,
+        SummaryEncryption,
+    }
 
     public class EntryAnalysisConnection
     {
@@ -441,7 +456,7 @@ public partial class DataSourceDiagnosticsWindow : BaseWindow
     {
         if (tvDeserialization.Selection.GetSelected(out Gtk.TreeIter selection) && storeDeserialization.GetValue(selection, TV_DESERIALIZATION_COLUMN_VALUE) is SessionStatus session)
         {
-            var toDelete = diagnosticData.AsEnumerable().Where(r => r["ID"].ToString() == session.ID);
+            var toDelete = diagnosticData.Rows.Cast<DataRow>().Where(r => r["ID"].ToString() == session.ID);
 
             if (UIService.ShowOKCancelConfirmationMessage(string.Format(MsgResources.DoYouReallyWantToDeleteX, toDelete.ElementAt(0)["Name"])))
             {
@@ -459,7 +474,7 @@ public partial class DataSourceDiagnosticsWindow : BaseWindow
     {
         if (tvDeserialization.Selection.GetSelected(out Gtk.TreeIter selection) && storeDeserialization.GetValue(selection, TV_DESERIALIZATION_COLUMN_VALUE) is SessionStatus session)
         {
-            var dr = diagnosticData.AsEnumerable().Where(r => r["ID"].ToString() == session.ID);
+            var dr = diagnosticData.Rows.Cast<DataRow>().Where(r => r["ID"].ToString() == session.ID);
             // The payload is shown exactly as stored, which means still encrypted when the
             // provider encrypts.
             new TextViewerWindow() { DocumentText = dr.ElementAt(0)["DATA"].ToString() }.Show();

@@ -67,7 +67,7 @@ namespace Client.Windows
         }
 
         /// <summary>
-        /// Rows store Clone(true) of each managed source, so edits in this dialog never touch the
+        /// Rows store Clone() of each managed source, so edits in this dialog never touch the
         /// live objects directly. If the model is not a ListStore, no row is added and the iter
         /// falls back to TreeIter.Zero.
         /// </summary>
@@ -85,7 +85,7 @@ namespace Client.Windows
                     ? ImageResources.GetSvgSmallImage(SvgNames.Unlock, ImagePaletteType.Dark)
                     : ImageResources.GetSvgSmallImage(SvgNames.Lock, ImagePaletteType.Dark);
 
-                var iter = list?.AppendValues(dataSource.ImageLarge.ToPixbuf(), icon, dataSource.Name, dataSource.Clone(true)) ?? TreeIter.Zero;
+                var iter = list?.AppendValues(dataSource.ImageLarge.ToPixbuf(), icon, dataSource.Name, dataSource.Clone()) ?? TreeIter.Zero;
 
                 if (dataSource == ConnectionManager.DataSource)
                 {
@@ -360,9 +360,9 @@ namespace Client.Windows
             // the original. It is never default, and its caches are reset so it does not reuse the
             // original's credentials or connection. A source named "Main" becomes "Main - " plus
             // the lblCopy text.
-            var copiedDataSource = activeDataSource.Clone(true);
+            var copiedDataSource = activeDataSource.Clone();
             copiedDataSource.ID = Guid.NewGuid();
-            copiedDataSource.Name += " - " + UIKit.lblCopy;
+            copiedDataSource.Name += " - " + UIResources.lblCopy;
             copiedDataSource.IsDefault = false;
             copiedDataSource.ResetCredentialCache(true);
             copiedDataSource.ResetConnectionCache(activeDataSource.Engine);
@@ -390,7 +390,7 @@ namespace Client.Windows
             {
                 // Cloned before Run, so on any response other than OK the row gets this copy back
                 // in place of the edited object.
-                var original = dataSource.Clone(true);
+                var original = dataSource.Clone();
 
                 if (window.Run() != (int)ResponseType.Ok)
                 {
@@ -434,7 +434,7 @@ namespace Client.Windows
                 if (string.IsNullOrEmpty(filePath))
                     return;
 
-                Kernel.ImportExportService.ExportDataSource(filePath, dataSource.Clone(true));
+                Kernel.ImportExportService.ExportDataSource(filePath, dataSource.Clone());
             });
         }
 
@@ -471,7 +471,7 @@ namespace Client.Windows
                             : ImageResources.GetSvgSmallImage(SvgNames.Lock, ImagePaletteType.Dark);
 
                         iter = list?.AppendValues(
-                            dataSource.ImageLarge.ToPixbuf(), icon, dataSource.Name, dataSource.Clone(true)) ?? TreeIter.Zero;
+                            dataSource.ImageLarge.ToPixbuf(), icon, dataSource.Name, dataSource.Clone()) ?? TreeIter.Zero;
                     }
 
                     // Selects the last source added from this file.
@@ -513,7 +513,7 @@ namespace Client.Windows
             {
                 ClearOffline(dataSource);
 
-                dataSources.Add(dataSource.Clone(true));
+                dataSources.Add(dataSource.Clone());
             }
 
             // The stored list is replaced as a whole by clones of the rows, in view order.
@@ -566,7 +566,7 @@ namespace Client.Windows
                 child2.Dispose();
             }
 
-            this.splitView.Add2(view ?? new Box(Orientation.Horizontal, 0) { Visible = true });
+            this.splitView.Add2((Widget)view ?? new Box(Orientation.Horizontal, 0) { Visible = true });
         }
 
         private void OnStartUpChanged(object sender, EventArgs args)

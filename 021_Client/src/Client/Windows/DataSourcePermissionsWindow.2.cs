@@ -51,11 +51,11 @@ namespace Client.Windows
 
       this.dataSource = dataSource;
 
-      this.stack.AddTitled(new DataSourcePermissionsView(this.dataSource, ENTRIES), ENTRIES, UIResources.lblEntries);
-      this.stack.AddTitled(new DataSourcePermissionsView(this.dataSource, MISCELLANEOUS), MISCELLANEOUS, UIResources.lblMiscellaneous);
-      this.stack.AddTitled(new DataSourcePermissionsView(this.dataSource, TOOLS), TOOLS, UIResources.lblTools);
-      this.stack.AddTitled(new DataSourcePermissionsView(this.dataSource, TEMPLATES), TEMPLATES, UIResources.lblTemplates);
-      this.stack.AddTitled(new DataSourcePermissionsView(this.dataSource, MANAGEMENT), MANAGEMENT, UIResources.lblManagement);
+      this.stack.AddTitled(new DataSourcePermissionsView(this.dataSource.Engine, ENTRIES), ENTRIES, UIResources.lblEntries);
+      this.stack.AddTitled(new DataSourcePermissionsView(this.dataSource.Engine, MISCELLANEOUS), MISCELLANEOUS, UIResources.lblMiscellaneous);
+      this.stack.AddTitled(new DataSourcePermissionsView(this.dataSource.Engine, TOOLS), TOOLS, UIResources.lblTools);
+      this.stack.AddTitled(new DataSourcePermissionsView(this.dataSource.Engine, TEMPLATES), TEMPLATES, UIResources.lblTemplates);
+      this.stack.AddTitled(new DataSourcePermissionsView(this.dataSource.Engine, MANAGEMENT), MANAGEMENT, UIResources.lblManagement);
 
     }
 
@@ -118,7 +118,7 @@ namespace Client.Windows
         // below.
         var batch = new BatchPermissionEdit();
 
-        using (var wnd = new BatchGrantDataSourcePermissionWindow(dataSource, null))
+        using (var wnd = new BatchGrantDataSourcePermissionWindow(dataSource.Engine, null))
         {
             if (wnd.Run() == (int)ResponseType.Ok)
             {

@@ -101,10 +101,10 @@ namespace Client.Windows
 
             // Insertion order is the section order in the stack. Each name constant must be
             // unique, because OpenedSection looks pages up by it.
-            this.stack.AddTitled(new VaultSystemSettingsView(dataSource), VAULT, UIResources.lblVault);
+            this.stack.AddTitled(new VaultSystemSettingsView(dataSource.Engine), VAULT, UIResources.lblVault);
             this.stack.AddTitled(new PrivateVaultSystemSettingsView(dataSource), PRIVATE_VAULT, UIResources.lblPrivateVault);
-            this.stack.AddTitled(new SecuritySystemSettingsView(dataSource), SECURITY, UIResources.lblSecuritySettings);
-            this.stack.AddTitled(new PermissionSetsSystemSettingsView(dataSource), PERMISSION_SETS, UIResources.gbPermissionSets);
+            this.stack.AddTitled(new SecuritySystemSettingsView(dataSource.Engine), SECURITY, UIResources.lblSecuritySettings);
+            this.stack.AddTitled(new PermissionSetsSystemSettingsView(dataSource.Engine), PERMISSION_SETS, UIResources.gbPermissionSets);
 
             // The vault settings page needs either system settings permissions or root template
             // support.
@@ -127,18 +127,18 @@ namespace Client.Windows
 
             if (hasCustomUserSupport)
             {
-                this.stack.AddTitled(new CustomUserSystemSettingsView(dataSource), CUSTOM_USER, UIResources.gbCustomUser);
+                this.stack.AddTitled(new CustomUserSystemSettingsView(dataSource.Engine), CUSTOM_USER, UIResources.gbCustomUser);
             }
 
             this.stack.AddTitled(new PasswordPolicySystemSettingsView(dataSource), PASSWORD_POLICY, UIResources.gbPasswordPolicy);
             this.stack.AddTitled(new PasswordTemplatesSystemSettingsView(dataSource), PASSWORD_TEMPLATES, UIResources.lblPasswordTemplates);
             this.stack.AddTitled(new ForbiddenPasswordsSystemSettingsView(dataSource), FORBIDDEN_PASSWORDS, UIResources.gbForbiddenPassword);
-            this.stack.AddTitled(new PasswordValidationSystemSettingsView(dataSource), PASSWORD_VALIDATION, UIResources.gbPasswordValidation);
+            this.stack.AddTitled(new PasswordValidationSystemSettingsView(dataSource.Engine), PASSWORD_VALIDATION, UIResources.gbPasswordValidation);
 
-            this.stack.AddTitled(new ApplicationsSystemSettingsView(dataSource), APPLICATIONS, UIResources.lblApplications);
+            this.stack.AddTitled(new ApplicationsSystemSettingsView(dataSource.Engine), APPLICATIONS, UIResources.lblApplications);
             this.stack.AddTitled(new OfflineSystemSettingsView(dataSource), OFFLINE, UIResources.gbCacheOffline);
             this.stack.AddTitled(new CustomVariablesSystemSettingsView(dataSource), CUSTOM_VARIABLES, UIResources.lblCustomVariables);
-            this.stack.AddTitled(new LogsSystemSettingsView(dataSource), LOGS, UIResources.lblLogs);
+            this.stack.AddTitled(new LogsSystemSettingsView(dataSource.Engine), LOGS, UIResources.lblLogs);
             this.stack.AddTitled(new PathsSystemSettingsView(dataSource), PATHS, UIResources.lblPaths);
             this.stack.AddTitled(new TypeSettingsSystemSettingsView(dataSource), TYPE_SETTINGS, UIResources.gbTypeSettings);
             this.stack.AddTitled(new TypeAvailabilitySystemSettingsView(dataSource), TYPE_AVAILABILITY, UIResources.gbTypeAvailability);

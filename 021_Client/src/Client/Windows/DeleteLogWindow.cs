@@ -62,22 +62,22 @@ namespace Client.Windows
 
 				if (this.chkDebug.Active == true)
 				{
-					filter.Type.Add((int)DaldevelLogItemType.Debug);
+					filter.Type.Add((int)LocalLogType.Debug);
 				}
 
 				if (this.chkError.Active == true)
 				{
-					filter.Type.Add((int)DaldevelLogItemType.Error);
+					filter.Type.Add((int)LocalLogType.Error);
 				}
 
 				if (this.chkErrorSilent.Active == true)
 				{
-					filter.Type.Add((int)DaldevelLogItemType.ErrorSilent);
+					filter.Type.Add((int)LocalLogType.ErrorSilent);
 				}
 
 				if (this.chkInfo.Active == true)
 				{
-					filter.Type.Add((int)DaldevelLogItemType.Information);
+					filter.Type.Add((int)LocalLogType.Information);
 				}
 
 				if (this.chkDate.Active == true)

@@ -122,7 +122,7 @@ namespace Client.Windows
             // Onboarding runs on the first launch or whenever the option asks for it.
             if (firstLaunch || OptionManager.Options.PromptOnboardingOnStartUp)
             {
-                Kernel.UIService.StartOnBoarding();
+                ActionManager.BeginOnboarding();
             }
 
             RestoreLayout();

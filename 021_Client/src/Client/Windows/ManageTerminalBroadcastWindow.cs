@@ -5,7 +5,7 @@ using Client.Views.Embedded;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using System.Collections.Generic;
-using UI = Client.Utils.UIAttribute;
+using UI = Client.Utils.UI;
 using IEmbeddedView = Client.Interfaces.IEmbeddedView;
 
 namespace Client.Windows

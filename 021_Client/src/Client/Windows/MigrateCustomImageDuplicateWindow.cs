@@ -67,30 +67,30 @@ namespace Client.Windows
         #region Event
 
         /// <summary>
-        /// Each handler responds with a DialogResult value cast to int, so the caller compares the
-        /// Run result against those values, not against ResponseType.
+        /// Each choice responds with its ImageMigrationHelper.EImageDuplicateAction value cast to int,
+        /// so the caller compares the Run result against those values; Cancel responds Cancel.
         /// </summary>
         private void OnCancel(object sender, EventArgs args)
         {
-            Respond((int)DialogResult.Cancel);
+            Respond(ResponseType.Cancel);
             Hide();
         }
 
         private void OnCreateCopy(object sender, EventArgs e)
         {
-            Respond((int)DialogResult.CreateCopy);
+            Respond((int)ImageMigrationHelper.EImageDuplicateAction.CreateCopy);
             Hide();
         }
 
         private void OnIgnore(object sender, EventArgs e)
         {
-            Respond((int)DialogResult.Ignore);
+            Respond((int)ImageMigrationHelper.EImageDuplicateAction.Ignore);
             Hide();
         }
 
         private void OnUseImage(object sender, EventArgs e)
         {
-            Respond((int)DialogResult.UseImage);
+            Respond((int)ImageMigrationHelper.EImageDuplicateAction.UseImageAlreadyInTheSystemVault);
             Hide();
         }
 

@@ -13,6 +13,7 @@ using Client.Views.Controls;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Microsoft.IdentityModel.Tokens;
+using Daldevel.Utils;
 
 
 namespace Client.Windows

@@ -19,10 +19,8 @@ using Client.Helpers;
 
 using Daldevel.RemoteDesktopManager.Services;
 
-using Queue = Client.Sdk.Helpers.Queue;
 using DateTime = System.DateTime;
 
-using HalfModalContext = Client.Views.HalfModalContext;
 using Client.Views.Controls;
 
 namespace Client.Windows
@@ -570,7 +568,7 @@ namespace Client.Windows
 
 		void OnButRolesOrUsers(object sender, EventArgs e)
 		{
-			using (var dialog = new SecurityRoleBrowserWindow(Engine, false))
+			using (var dialog = new SecurityRoleBrowserWindow(Engine))
 			{
 				dialog.LoadUserRolesToSelection(Roles);
 

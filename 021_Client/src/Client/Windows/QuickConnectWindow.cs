@@ -62,7 +62,7 @@ namespace Client.Windows
             txtPassword = new PasswordEntry(Builder.GetRawOwnedObject(nameof(txtPassword)), butPassword);
             
             // Port Button
-            (Builder.GetObject("boxPort") as Container)?.Add(butPort = new PortSelectorButton());
+            (Builder.GetObject("boxPort") as Container)?.Add(butPort = new PortSelectorButton(0));
 
             InitializeConnectTypes();
             InitializeGateways();
@@ -81,10 +81,10 @@ namespace Client.Windows
             else
             {
                 // The profiler measures until the end of this block.
-                using var profilerPersonalCredentialSessions = DebugStopwatchManager.Create(groupId: "FreConnectionGeneralCredentials.LoadPersonalCredentialSessions");
+                using var profilerPersonalCredentialSessions = DebugStopwatchManager.Create(name: "FreConnectionGeneralCredentials.LoadPersonalCredentialSessions");
                 UIHelper.LoadCredentialSessions(Engine, cbPersonalCredentialSession, PrivateConnectionManager.Engine.CredentialsAndCredentialDataEntries, true);
             }
-            using (var profilerCredentialSessions = DebugStopwatchManager.Create(groupId: "FreConnectionGeneralCredentials.LoadCredentialSessions"))
+            using (var profilerCredentialSessions = DebugStopwatchManager.Create(name: "FreConnectionGeneralCredentials.LoadCredentialSessions"))
             {
                 UIHelper.LoadCredentialSessions(Engine, cbCredentialSession);
             }
@@ -339,7 +339,7 @@ namespace Client.Windows
             menuType.Add(item);
 
             // Only templates that count as session types are offered as quick-connect types.
-            var templates = TemplateService.Templates(Engine, false).Where((template) => { return ConnectionDefinitionService.IsSessionType(template, false); }).ToArray();
+            var templates = TemplateService.Templates.Where((template) => { return ConnectionDefinitionService.IsSessionType(template, false); }).ToArray();
             // The separator is added once, before the first template. With no templates, no
             // separator appears.
             var addedSeparator = false;

@@ -361,13 +361,13 @@ namespace Client.Windows
 
             if (Engine.DataSource.IsBrarovan)
             {
-                // A recipient or group id that is not a valid GUID becomes Guid.Empty instead of
-                // failing the send.
-                w.Message.ToUserId = w.Recipients.Select(id => Guid.TryParse(id, out var userGuid) ? userGuid : Guid.Empty).ToArray();
-                w.Message.ToUserGroupId = w.UserGroups.Select(id => Guid.TryParse(id, out var userGuid) ? userGuid : Guid.Empty).ToArray();
-                
-                // This data source takes all users and groups in a single message.
-                DataSourceMessageManager.SendMessage(this.Engine, w.Message);
+                // A recipient id that is not a valid GUID becomes Guid.Empty instead of failing the
+                // send. A message holds one recipient, so one is sent per user.
+                foreach (var userId in w.Recipients.Select(id => Guid.TryParse(id, out var userGuid) ? userGuid : Guid.Empty))
+                {
+                    w.Message.ToUserId = userId;
+                    DataSourceMessageManager.SendMessage(this.Engine, w.Message);
+                }
             }
             else
             {
@@ -375,7 +375,7 @@ namespace Client.Windows
                 // with ToUserId overwritten. User groups are not sent in this branch.
                 foreach (var recipient in w.Recipients)
                 {
-                    w.Message.ToUserId = new[] { recipient.ToGuid() };
+                    w.Message.ToUserId = recipient.ToGuid();
 
                     DataSourceMessageManager.SendMessage(this.Engine, w.Message);
                 }

@@ -115,7 +115,7 @@ namespace Client.Windows
 
         public void LoadConnectionList(Connection[] connections)
         {
-            treeView.LoadConnectionList(connections);
+            treeView.LoadConnectionList(Engine, connections);
             treeView.ExpandAll();
         }
 
@@ -126,7 +126,7 @@ namespace Client.Windows
             // Keeps the check state of sub entries in step with their parent, so a checked parent
             // carries its sub entries into the transfer.
             treeView.ForceSubConnectionCheckSync = true;
-            treeView.LoadConnectionList(connections, load: true);
+            treeView.LoadConnectionList(Engine, connections);
 
             // totalConnection is filled with multi-group connections here but is not passed on,
             // unlike the overload below.
@@ -153,7 +153,7 @@ namespace Client.Windows
             // Sub entries are not loaded here, so only the groups built below and the given
             // entries show in the tree.
             treeView.DisableLoadSubConnectionInTreeView = true;
-            treeView.LoadConnectionList(connections, load:true);
+            treeView.LoadConnectionList(Engine, connections);
             var totalConnection = new List<Connection>(connections);
 
             var multiGroups = GroupConnectionTypeManager.GetMultiGroups(string.Empty);          

@@ -20,6 +20,22 @@ public partial class WaitingForGoogleDriveWindow : BaseModalDialog
     }
 
     /// <summary>
+    /// The sign-in runs in the background (its result is kept for the caller) while the timer polls
+    /// for the login code.
+    /// </summary>
+    private WaitingForGoogleDriveWindow(ConnectionEngine engine, Builder builder)
+        : base(engine, builder.GetRawOwnedObject(nameof(WaitingForGoogleDriveWindow)))
+    {
+        builder.Autoconnect(this);
+        BuilderHelper.Translate(this);
+
+        ThreadManager.ExecuteInBackground(_ => GoogleDriveAuthenticationResult = GoogleDriveManager.DoGoogleDriveAuthentication());
+        timer = new Timer(1000);
+        timer.Elapsed += TimerTick;
+        timer.Start();
+    }
+
+    /// <summary>
     /// Once a second the bar is pulsed and the login code checked; the dialog closes with Ok when a
     /// code is present.
     /// </summary>

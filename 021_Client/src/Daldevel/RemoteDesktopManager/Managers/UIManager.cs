@@ -648,20 +648,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        public static string ShowBrowseImageFolderWindow()
-        {
-            using (var window = new SelectImageFolderWindow())
-            {
-                var response = window.Run();
-                if (response != (int)ResponseType.Ok)
-                {
-                    return string.Empty;
-                }
-            
-                return window.SelectedFolder;             
-            }
-        }
-
         public static void ShowAccessDenied(CanSaveResult result)
         {
             ShowErrorMessage(GetAccessDeniedMessage(result));
@@ -915,21 +901,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
 
                 return window.SelectedConnection;
-            }
-        }
-
-        public static ISelectPasswordListEntryResult ShowSelectPasswordListEntry(IEnumerable<PasswordListItem> passwords, Connection owner, Connection credential)
-        {
-            // A null sequence is shown as an empty list.
-            using (var window = new SelectPasswordListEntryWindow(passwords?.ToArray() ?? Array.Empty<PasswordListItem>(), owner, credential))
-            {
-                var response = window.Run();
-                if (response != (int) ResponseType.Ok)
-                {
-                    return new SelectPasswordListEntryResult(){ Canceled = true};
-                }
-                
-                return new SelectPasswordListEntryResult() { Canceled = false, Result = window.CurrentItem};
             }
         }
 
@@ -2499,12 +2470,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             public bool Canceled { get; set; }
             public string MasterKey { get; set; }
-        }
-        
-        private class SelectPasswordListEntryResult : ISelectPasswordListEntryResult
-        {
-            public bool Canceled { get; set; }
-            public PasswordListItem Result { get; set; }
         }
         
         private class SQLiteLoginResult : ISQLiteLoginResult

@@ -1,0 +1,14 @@
+namespace Daldevel.RemoteDesktopManager.Managers
+{
+    /// <summary>
+    /// The state of the port knocking sequence that runs before a connection opens; the waiting dialog
+    /// polls it.
+    /// </summary>
+    public static class PortKnockManager
+    {
+        /// <summary>
+        /// Set once the knocking sequence has been sent.
+        /// </summary>
+        public static bool SequenceCompleted { get; set; }
+    }
+}
