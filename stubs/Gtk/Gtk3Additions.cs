@@ -162,6 +162,16 @@ public static class Gtk3Additions
         }
     }
 
+    extension(Window window)
+    {
+        /// <summary>The widget the window is attached to (GTK 3.4), for its placement and stacking.</summary>
+        public Widget AttachedTo
+        {
+            get => GLib.Object.GetObject(gtk_window_get_attached_to(window.Handle)) as Widget;
+            set => gtk_window_set_attached_to(window.Handle, value?.Handle ?? IntPtr.Zero);
+        }
+    }
+
     extension(TreeView view)
     {
         public uint NColumns => gtk_tree_view_get_n_columns(view.Handle);
@@ -213,6 +223,8 @@ public static class Gtk3Additions
     [DllImport(Gtk3)] private static extern bool gtk_text_view_get_monospace(IntPtr raw);
     [DllImport(Gtk3)] private static extern void gtk_text_view_set_monospace(IntPtr raw, bool monospace);
     [DllImport(Gtk3)] private static extern uint gtk_tree_view_get_n_columns(IntPtr raw);
+    [DllImport(Gtk3)] private static extern IntPtr gtk_window_get_attached_to(IntPtr raw);
+    [DllImport(Gtk3)] private static extern void gtk_window_set_attached_to(IntPtr raw, IntPtr widget);
     [DllImport(Gtk3)] private static extern bool gtk_tree_view_get_activate_on_single_click(IntPtr raw);
     [DllImport(Gtk3)] private static extern void gtk_tree_view_set_activate_on_single_click(IntPtr raw, bool single);
 }

@@ -31,8 +31,8 @@ namespace Client.Windows
             lblMessage.Text = ex.Message;
             lblExceptionType.Text = ex.GetType().Name;
             lblVersion.Text = UIManager.VersionLabel;
-            lblMemoryUsage.Text = ApplicationManager.MemoryUsageText;
-            lblRunningSince.Text = ApplicationManager.RunningSinceText;
+            lblMemoryUsage.Text = Daldevel.RemoteDesktopManager.Kernel.ApplicationService.MemoryUsageText;
+            lblRunningSince.Text = Daldevel.RemoteDesktopManager.Kernel.ApplicationService.RunningSinceText;
             txtStackTrace.Buffer.Text = ex.StackTrace;
 
             if (ex.InnerException != null)
@@ -63,7 +63,7 @@ namespace Client.Windows
         private void OnSendToSupport(object sender, EventArgs args)
         {
             // The dialog stays open when sending fails, so the user can try again.
-            if (CloudManager.SendErrorMessage(lblMessage.Text + "\n" + txtStackTrace.Buffer.Text))
+            if (CloudManager.SendErrorMessage(lblMessage.Text + "\n" + txtStackTrace.Buffer.Text, null))
             {
                 Hide();
                 UIManager.ShowMessage(MsgResources.YourErrorMessageWasSentToUsThankYou);

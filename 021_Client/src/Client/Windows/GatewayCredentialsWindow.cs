@@ -143,7 +143,7 @@ public class GatewayCredentialsWindow : BaseModalDialog
     {
         // The prompt entry uses an empty ID and is listed first, so it is the fallback selection
         // when no stored credential matches.
-        var prompt = ConnectionManager.CreateConnectionInstance(ConnectionType.Inherit);
+        var prompt = ConnectionManager.CreateConnectionInstance(ConnectionType.Credential);
         prompt.ID = Guid.Empty;
         prompt.Name = "--- " + LocalizationManager.Source.GetTranslationWithNull("lblPromptOnConnection", LocalizationManager.UICulture) + " ---";
         availableCredentials.Add(prompt);
@@ -160,7 +160,7 @@ public class GatewayCredentialsWindow : BaseModalDialog
 
         if (!string.IsNullOrEmpty(Connection.RDP.GatewayCredentialConnectionID))
         {
-            var credential = ConnectionManager.CreateConnectionInstance(ConnectionType.Inherit);
+            var credential = ConnectionManager.CreateConnectionInstance(ConnectionType.Credential);
             // Throws if the stored ID is not a valid GUID string.
             credential.ID = new Guid(Connection.RDP.GatewayCredentialConnectionID);
 
@@ -205,7 +205,7 @@ public class GatewayCredentialsWindow : BaseModalDialog
     private void Populate<T>(ComboBox comboBox, T[] list, Predicate<T> isDefault, Predicate<T> isPrompt)
     {
         var store = comboBox.Model as ListStore;
-        list.EachLocalizedValuesFromList((value, text) =>
+        EnumHelper.EachLocalizedValuesFromList(list, (value, text) =>
         {
             // With no ListStore model the values are not added and selection gets TreeIter.Zero.
             var iter = store?.AppendValues(text, value) ?? TreeIter.Zero;

@@ -406,7 +406,7 @@ namespace Client.Windows
                         ShowDateSelection = true,
                         ShowSecondSelection = false,
                         RelativeTo = sender as Widget,
-                        Date = currentPasswordHistory.PasswordAgeDateTime ?? currentPasswordHistory.ModifiedDateTime
+                        DateTime = currentPasswordHistory.PasswordAgeDateTime ?? currentPasswordHistory.ModifiedDateTime
                     };
 
                     this.selectorPopover.Hide();
@@ -440,7 +440,7 @@ namespace Client.Windows
                                 return;
                             }
 
-                            history.PasswordAgeDateTime = this.selectorPopover.Date;
+                            history.PasswordAgeDateTime = this.selectorPopover.DateTime;
                             // Saving a new age also stamps the row as modified now in UTC, by the
                             // current user.
                             history.ModifiedDateTime = DateTime.UtcNow;
@@ -470,7 +470,7 @@ namespace Client.Windows
                     return;
                 }
 
-                this.selectorPopover.Date = currentPasswordHistory.PasswordAgeDateTime ?? currentPasswordHistory.ModifiedDateTime;
+                this.selectorPopover.DateTime = currentPasswordHistory.PasswordAgeDateTime ?? currentPasswordHistory.ModifiedDateTime;
 
                 var area = this.tvPasswordHistory.GetCellArea(args.Path, this.colPasswordAge);
 

@@ -42,11 +42,11 @@ public class ProxySettingsWindow : BaseModalDialog
             proxyList.AddRange([ProxySettingType.NoProxy, ProxySettingType.CustomProxy]);
         }
         
-        EnumComboBox.Init<ProxyCredentialSettingType>(cbCredentialMode, ProxyCredentialSettingType.SystemDefaultCredentials, null, new Dictionary<ProxyCredentialSettingType, string>
+        EnumComboBox.Init<ProxyCredentialSettingType>(cbCredentialMode, ProxyCredentialSettingType.MatchProxy, null, new Dictionary<ProxyCredentialSettingType, string>
         {
-            { ProxyCredentialSettingType.SystemDefaultCredentials, UIResources.lblSystemDefault },
+            { ProxyCredentialSettingType.MatchProxy, UIResources.lblSystemDefault },
             { ProxyCredentialSettingType.NoCredentials, UIResources.lblNoCredentials },
-            { ProxyCredentialSettingType.CustomCredentials, UIResources.lblCustom }
+            { ProxyCredentialSettingType.Custom, UIResources.lblCustom }
         });
 
         EnumComboBox.Init<ProxySettingType>(cbProxyMode, ProxySettingType.SystemProxy, [..proxyList], null);
@@ -72,7 +72,7 @@ public class ProxySettingsWindow : BaseModalDialog
                 return false;
         }
 
-        if (cbCredentialMode.GetSelectedValue<ProxyCredentialSettingType>() == ProxyCredentialSettingType.CustomCredentials)
+        if (cbCredentialMode.GetSelectedValue<ProxyCredentialSettingType>() == ProxyCredentialSettingType.Custom)
         {
             if (string.IsNullOrEmpty(txtUsername.Text))
             {
@@ -119,12 +119,12 @@ public class ProxySettingsWindow : BaseModalDialog
 
         proxySettings.ProxyCredentialSettingType = credentialSettings;
 
-        if (credentialSettings != ProxyCredentialSettingType.CustomCredentials)
+        if (credentialSettings != ProxyCredentialSettingType.Custom)
         {
             return proxySettings;
         }
 
-        proxySettings.ProxyCredentialSettingType = ProxyCredentialSettingType.CustomCredentials;
+        proxySettings.ProxyCredentialSettingType = ProxyCredentialSettingType.Custom;
         proxySettings.Domain = txtDomain.Text;
         proxySettings.UserName = txtUsername.Text;
         proxySettings.Password = txtPassword.Password;
@@ -162,7 +162,7 @@ public class ProxySettingsWindow : BaseModalDialog
 
         // Custom credential fields are enabled only when custom credentials are selected, the
         // credential combo is enabled, and the policy does not force the system proxy.
-        var sens = !PolicyManager.Policy.ForceSystemProxy && cbCredentialMode.GetSelectedValue<ProxyCredentialSettingType>() == ProxyCredentialSettingType.CustomCredentials && cbCredentialMode.Sensitive;
+        var sens = !PolicyManager.Policy.ForceSystemProxy && cbCredentialMode.GetSelectedValue<ProxyCredentialSettingType>() == ProxyCredentialSettingType.Custom && cbCredentialMode.Sensitive;
         gridCredentials.Sensitive = sens;
     }
     

@@ -352,7 +352,7 @@ namespace Client.Windows
                     menuType.Add(new SeparatorMenuItem() { Visible = true, Sensitive = true });
                 }
 
-                item = new QuickConnectMenuItem() { Name = template.ID.ToString(), Image = ImageService.GetSmallImage(Engine, template).ToPixbuf(), Text = TemplateManager.GetTemplateName(template) };
+                item = new QuickConnectMenuItem() { Name = template.ID.ToString(), Image = ImageService.GetSmallImage(template).ToPixbuf(), Text = TemplateManager.GetTemplateName(template) };
                 item.Activated += OnQuickConnectSelectorActivated;
                 menuType.Add(item);
             }

@@ -69,7 +69,7 @@ namespace Client.Windows
             // Same five-digit padding and date layout as the history list, so IDs and dates read
             // alike in both windows.
             lblId.Text = History.ID.ToString(CultureInfo.InvariantCulture).PadLeft(5, '0');
-            lblDate.Text = $@"{History.UtcDate.ToLocalTime().ToString(FormatManager.GetDateFormat(addSeconds: false))} {History.UtcDate.ToLocalTime().ToShortTimeString()}";
+            lblDate.Text = $@"{History.UtcDate.ToLocalTime().ToString(FormatManager.GetDateFormat())} {History.UtcDate.ToLocalTime().ToShortTimeString()}";
             lblUsername.Text = History.UserName;
             lblMachineName.Text = History.MachineName;
             lblEntryCount.Text = History.EntryCount.ToString(CultureInfo.InvariantCulture);

@@ -54,13 +54,13 @@ namespace Client.Windows
             this.connection = connection;
             this.webAddress = webAddress;
 
-            // EnableWithoutCache is left out of the private-session choices here. The
+            // InsecureSingleInstance is left out of the private-session choices here. The
             // PrivateSessionMode setter adds it back only when it is the stored value. The
-            // GlobalSettingMode entry shows which global mode it currently resolves to.
+            // Default entry shows which global mode it currently resolves to.
             cbBrowser.PopulateLocalized<WebBrowserApplication>();
-            cbPrivateSession.PopulateLocalized<WebPrivateSessionMode>(null, new[] { WebPrivateSessionMode.EnableWithoutCache }, new System.Collections.Generic.Dictionary<WebPrivateSessionMode, string>()
+            cbPrivateSession.PopulateLocalized<WebPrivateSessionMode>(null, new[] { WebPrivateSessionMode.InsecureSingleInstance }, new System.Collections.Generic.Dictionary<WebPrivateSessionMode, string>()
             {
-                { WebPrivateSessionMode.GlobalSettingMode, BusinessResources.WebPrivateSessionMode_Default + " (" + LocalizationManager.GetEnumText(OptionManager.Options.WebPrivateSessionMode) + ")"}
+                { WebPrivateSessionMode.Default, BusinessResources.WebPrivateSessionMode_Default + " (" + LocalizationManager.GetEnumText(OptionManager.Options.WebPrivateSessionMode) + ")"}
             });
 
             // The view stays hidden. It exists only to load the page so its HTML can be read after
@@ -142,12 +142,12 @@ namespace Client.Windows
             set
             {
                 cbPrivateSession.ClearStore();
-                // The list is rebuilt so that EnableWithoutCache appears only when the value being
-                // set is EnableWithoutCache. An existing setting stays selectable, but it is not
+                // The list is rebuilt so that InsecureSingleInstance appears only when the value being
+                // set is InsecureSingleInstance. An existing setting stays selectable, but it is not
                 // offered as a new choice.
-                cbPrivateSession.PopulateLocalized(value, value == WebPrivateSessionMode.EnableWithoutCache ? Array.Empty<WebPrivateSessionMode>() : new[] { WebPrivateSessionMode.EnableWithoutCache }, new System.Collections.Generic.Dictionary<WebPrivateSessionMode, string>()
+                cbPrivateSession.PopulateLocalized(value, value == WebPrivateSessionMode.InsecureSingleInstance ? Array.Empty<WebPrivateSessionMode>() : new[] { WebPrivateSessionMode.InsecureSingleInstance }, new System.Collections.Generic.Dictionary<WebPrivateSessionMode, string>()
                 {
-                    { WebPrivateSessionMode.GlobalSettingMode, BusinessResources.WebPrivateSessionMode_Default + " (" + LocalizationManager.GetEnumText(OptionManager.Options.WebPrivateSessionMode) + ")"}
+                    { WebPrivateSessionMode.Default, BusinessResources.WebPrivateSessionMode_Default + " (" + LocalizationManager.GetEnumText(OptionManager.Options.WebPrivateSessionMode) + ")"}
                 });
             }
         }
@@ -451,7 +451,7 @@ namespace Client.Windows
 
         void OnPrivateSessionModeChange(object sender, EventArgs args)
         {
-            imgPrivateSessionWarning.Visible = cbPrivateSession.GetSelectedValue<WebPrivateSessionMode>() == WebPrivateSessionMode.EnableWithoutCache;
+            imgPrivateSessionWarning.Visible = cbPrivateSession.GetSelectedValue<WebPrivateSessionMode>() == WebPrivateSessionMode.InsecureSingleInstance;
         }
 
         void JsReadyHandler()
