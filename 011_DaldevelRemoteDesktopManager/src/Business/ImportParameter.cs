@@ -45,5 +45,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 		    get { return m_missingRightsAction; }
 		    set { m_missingRightsAction = value; }
 	    }
+
+        /// <summary>
+        /// The import that brings deleted entries back: each is added (it no longer exists) and
+        /// saved at once.
+        /// </summary>
+        public static ImportParameter GetResurrectionParameters()
+        {
+            return new ImportParameter(DuplicateAction.AddAll, true);
+        }
     }
 }

@@ -13,5 +13,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         public ConnectionHandbookPage[] ConnectionHandbookPages { get; set; } = Array.Empty<ConnectionHandbookPage>();
 
         public Connection[] Connections { get; set; } = Array.Empty<Connection>();
+
+        /// <summary>
+        /// The export that brings deleted entries back: their last saved versions.
+        /// </summary>
+        public static RDMExport GetResurrectionParameters(Connection[] connections)
+        {
+            return new RDMExport { Connections = connections ?? Array.Empty<Connection>() };
+        }
     }
 }

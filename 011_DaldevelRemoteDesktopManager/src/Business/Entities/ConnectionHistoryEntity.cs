@@ -67,6 +67,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
 		public DateTime? CreationDate { get; set; }
 
+		/// <summary>CreationDate (stored in UTC) in local time.</summary>
+		public DateTime? CreationDateLocal => this.CreationDate?.ToLocalTime();
+
 		[DefaultValue("")]
 		public string Data { get; set; }
 
@@ -172,6 +175,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 		}
 
 		public DateTime ModifiedDate { get; set; }
+
+		/// <summary>ModifiedDate (stored in UTC) in local time.</summary>
+		public DateTime ModifiedDateLocal => this.ModifiedDate.ToLocalTime();
 
 		[DefaultValue("")]
 		public string ModifiedLoggedUserName { get; set; }

@@ -13,6 +13,7 @@ using Gtk;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows
 {
@@ -632,7 +633,7 @@ namespace Client.Windows
                 {
                     var connectionExportParameters = RDMExport.GetResurrectionParameters(currentConnections);
 
-                    var result = ImportExportManager.ImportFromRDMFile(null, connectionExportParameters, false, ImportParameter.GetResurrectionParameters());
+                    var result = Kernel.ImportExportService.ImportFromRDMFile(null, connectionExportParameters, false, ImportParameter.GetResurrectionParameters());
 
                     if (result == null)
                     {
@@ -757,7 +758,7 @@ namespace Client.Windows
                     {
                         var doc = dataSource.Attachment.GetDocument(node.AttachmentHistoryID);
 
-                        connection.EmbeddedDataInfo = new RemoteDesktopManager.AddOn.EmbeddedDataInfo(doc, string.Empty);
+                        connection.EmbeddedDataInfo = new global::RemoteDesktopManager.AddOn.EmbeddedDataInfo(doc, string.Empty);
                     }
 
                     // The stored version is in a different folder from the live entry. Button 0
@@ -782,7 +783,7 @@ namespace Client.Windows
                     connection.MetaInformation.PasswordHistory = Connection.MetaInformation.PasswordHistory;
                     connection.MetaInformation.SavePasswordHistory(connection.HostPassword, true, SecurityManager.CurrentWindowsUserName, Engine.Context.User.CurrentLoggedUserName);
 
-                    ConnectionManager.SaveConnection(dataSource, connection, null, trackEvent: true);
+                    ConnectionManager.SaveConnection(dataSource, connection, null);
 
                     // Connection is replaced by the reverted version so later reverts and group
                     // comparisons use the saved entry.
@@ -831,7 +832,7 @@ namespace Client.Windows
             currentConnection.HostDomain = selected.HostDomain;
             currentConnection.HostPassword = selected.HostPassword;
 
-            ConnectionManager.SaveConnection(dataSource, currentConnection, null, trackEvent: true);
+            ConnectionManager.SaveConnection(dataSource, currentConnection, null);
 
             UIManager.ShowMessage(MsgResources.TheCredentialsBeenReverted);
             RefreshData();

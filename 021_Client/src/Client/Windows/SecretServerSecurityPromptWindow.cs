@@ -1,5 +1,7 @@
 using System;
 using Client.Helpers;
+using Client.Utils;
+using Daldevel.Utils;
 using Daldevel.RemoteDesktopManager;
 using Gdk;
 using Gtk;
@@ -37,6 +39,29 @@ namespace Client.Windows
 
         private readonly SecretServerAPICode apiCode;
 
+        /// <summary>
+        /// Each size group's rows follow the code: the double-lock password rows, the reason rows
+        /// (the codes that request something) and the duration rows.
+        /// </summary>
+        private SecretServerSecurityPromptWindow(SecretServerAPICode apiCode, Builder builder)
+            : base(builder.GetRawOwnedObject(nameof(SecretServerSecurityPromptWindow)))
+        {
+            builder.Autoconnect(this);
+            BuilderHelper.Translate(this);
+
+            this.apiCode = apiCode;
+            this.txtDoubleLockPassword = new PasswordEntry(builder.GetRawOwnedObject("txtDoubleLockPassword"));
+            this.txtDoubleLockPassword.Changed += this.OnSetControlStates;
+
+            this.cbDuration.PopulateLocalized<SecretServerApprovalDuration>(value => value == SecretServerApprovalDuration.Minute30);
+
+            this.sgDoubleLockPassword.Widgets.ForEach(this.OnSetControlVisibility);
+            this.sgReason.Widgets.ForEach(this.OnRequestOnlySecretServerAPICodes);
+            this.sgDuration.Widgets.ForEach(this.OnReasonOnlySecretServerAPICodes);
+
+            this.OnSetControlStates(this, EventArgs.Empty);
+        }
+
         public string DoubleLockPassword
         {
             get
@@ -59,26 +84,26 @@ namespace Client.Windows
 
                 switch ((SecretServerApprovalDuration)this.storeDuration.GetValue(iter, 1))
                 {
-                    case SecretServerApprovalDuration.ThirtyMinutes:
+                    case SecretServerApprovalDuration.Minute30:
                         return DateTime.UtcNow.AddMinutes(30);
-                    case SecretServerApprovalDuration.OneHour:
+                    case SecretServerApprovalDuration.Hour1:
                         return DateTime.UtcNow.AddHours(1);
-                    case SecretServerApprovalDuration.FourHours:
+                    case SecretServerApprovalDuration.Hours4:
                         return DateTime.UtcNow.AddHours(4);
-                    case SecretServerApprovalDuration.EightHours:
+                    case SecretServerApprovalDuration.Hours8:
                         return DateTime.UtcNow.AddHours(8);
-                    case SecretServerApprovalDuration.Today:
+                    case SecretServerApprovalDuration.Hours12:
                         // Ends at the last tick of the local day, then converts to UTC, so the
                         // approval ends at local midnight, not 24 hours from now.
                         return DateTime.Now.Date.AddDays(1).AddTicks(-1).ToUniversalTime();
-                    case SecretServerApprovalDuration.Twenty_Four_Hours:
+                    case SecretServerApprovalDuration.Hours24:
                         return DateTime.UtcNow.AddHours(24);
-                    case SecretServerApprovalDuration.TwoDays:
+                    case SecretServerApprovalDuration.Hours48:
                         // Ends at the last tick of tomorrow, local time.
                         return DateTime.Now.Date.AddDays(2).AddTicks(-1).ToUniversalTime();
-                    case SecretServerApprovalDuration.OneWeek:
+                    case SecretServerApprovalDuration.Day7:
                         return DateTime.UtcNow.AddDays(7);
-                    case SecretServerApprovalDuration.OneMonth:
+                    case SecretServerApprovalDuration.Day30:
                         return DateTime.UtcNow.AddDays(30);                    
                     default:
                         // This fallback returns local time, unlike the UTC values above.
