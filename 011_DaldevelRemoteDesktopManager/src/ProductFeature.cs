@@ -404,6 +404,8 @@ namespace Daldevel.RemoteDesktopManager
 		AutoFillAddon,
 		LocalSpecialCredential,
 		ConnectionManagerLink,
+		// The kind of a GTK form shown in a tab of the embedded views.
+		Form,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

@@ -275,6 +275,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public TicketingServiceFilterModes TicketingServiceFilterMode { get; set; }
 
+        public TicketingServiceEnforcement TicketingServiceEnforcement { get; set; }
+
+        public string TicketingServiceFilterID { get; set; } = string.Empty;
+
         [DefaultValue("")]
         public string TicketingServiceNowClientId { get; set; } = string.Empty;
 

@@ -437,7 +437,7 @@ namespace Client.Views.Controls
                     }
 
                     loadConnectionInTreeNode.Run(false);
-                    ProfileManager.LogDebug("*** WARNING [Load Connections Detailed] Enabled ***", DebugLevel.TreeView);
+                    LogManager.LogDebug("*** WARNING [Load Connections Detailed] Enabled ***", DebugLevel.TreeView);
                     // OrderBy is a stable sort. Every entry that is not a sub-connection is added
                     // before any sub-connection, and entries otherwise keep their array order.
                     foreach (var connection in connections.OrderBy(c => c.IsSubConnection ? 1 : 0))

@@ -336,7 +336,7 @@ namespace Client.Views.Controls
 
     private void SetNodeConnected(TreeIter node)
     {
-      ConnectionStore?.SetValue(node, TreeSchema.Icon, Daldevel.RemoteDesktopManager.Services.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.Focus, ImagePaletteType.Default, ImageEffect.None, null)));
+      ConnectionStore?.SetValue(node, TreeSchema.Icon, Daldevel.RemoteDesktopManager.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.Focus, ImagePaletteType.Default, ImageEffect.None, null)));
     }
 
     public (Daldevel.RemoteDesktopManager.Managers.ConnectionEngine, Connection) CurrentConnectionEx

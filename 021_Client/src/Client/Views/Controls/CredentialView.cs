@@ -15,6 +15,7 @@ using Container = Gtk.Container;
 namespace Client.Views.Controls
 {
     using UIHelper = Client.Helpers.UIHelper;
+    using LicenseManager = Daldevel.RemoteDesktopManager.Managers.LicenseManager;
 
     public class CredentialView : Views.Connections.BaseGeneralSettingsView,
         IConnectionSettingPage,
@@ -69,7 +70,7 @@ namespace Client.Views.Controls
         /// </summary>
         public bool ShowExistingCredentials { get; set; } = true;
 
-        public CredentialView(Managers.ConnectionEngine engine, Connection connection, IntPtr rawParentContainer) : base(engine, connection)
+        public CredentialView(ConnectionEngine engine, Connection connection, IntPtr rawParentContainer) : base(engine, connection)
         {
             Connection = connection;
             var parentContainer = new Container(rawParentContainer);
@@ -84,7 +85,7 @@ namespace Client.Views.Controls
 
                 // Left unfilled for this type, so the mode reads as Manual and the vault search
                 // text is loaded.
-                if (connection.ConnectionType != ConnectionType.MultipleRDPConnections)
+                if (connection.ConnectionType != ConnectionType.MultiRemoteDesktopConnection)
                 {
                     FillCredentialSource(cbCredentialSource);
                 }
@@ -379,12 +380,12 @@ namespace Client.Views.Controls
             if (!PAMManager.IsSupported(Engine)) return;
 
             var result = PAMManager.SelectPAMCredentialFromPrompt(Engine);
-            txtUserVaultSearch.Text = result.accountName;
+            txtUserVaultSearch.Text = result.entryName;
             // The field is set directly because the search box was already written on the line
             // above.
-            pamCredentialName = result.accountName;
-            pamCredentialID = result.pamConnectionID;
-            pamCredentialVaultID = result.pamVaultID;
+            pamCredentialName = result.entryName;
+            pamCredentialID = result.entryID;
+            pamCredentialVaultID = result.repositoryID;
         }
 
         private void BrowseCredentials()
@@ -427,7 +428,7 @@ namespace Client.Views.Controls
             // Edits a clone, so cancelling either dialog leaves the connection's credentials
             // unchanged. Only the credentials are copied back on Accept.
             var connection = Connection.Clone(true, false);
-            connection.ConnectionType = ConnectionType.ManualCredential;
+            connection.ConnectionType = ConnectionType.Credential;
 
             // Empty embedded credentials have no type yet, so one is picked from the session list
             // first.
@@ -451,8 +452,7 @@ namespace Client.Views.Controls
             }
 
             using var credentialWindow = ConnectionEditorManager.GetEditor(Engine,
-                connection,
-                engineAllowed: ConnectionOverrideMode.RunDataEngine);
+                new ConnectionEditorParameters { Connection = connection, ConnectionOverrideMode = ConnectionOverrideMode.RunDataEngine });
 
             var credentialResult = credentialWindow.Run();
             if (credentialResult != (int)ResponseType.Accept)
@@ -518,7 +518,7 @@ namespace Client.Views.Controls
         /// <summary>
         /// ConnectBefore runs this before the label's default link handler.
         /// </summary>
-        [ConnectBefore()]
+        [GLib.ConnectBefore()]
         private void OnCredentialDynamicParameter(object sender, ActivateLinkArgs args)
         {
             CredentialDynamicParameterBrowseResult result;
@@ -602,7 +602,7 @@ namespace Client.Views.Controls
             // supports dynamic values.
             butClearCredentialDynamicValue.Visible = false;
 
-            if (Connection.ConnectionType == ConnectionType.MultipleRDPConnections)
+            if (Connection.ConnectionType == ConnectionType.MultiRemoteDesktopConnection)
             {
                 lblCredentials.Visible = cbCredentials.Visible = cbCredentialSource.Visible = butCredentialSettings.Visible = false;
                 return;
@@ -795,7 +795,7 @@ namespace Client.Views.Controls
         {
             // This type never shows the credential controls (see SetControlStates), so its stored
             // credentials are left untouched.
-            if (connectionToSave.ConnectionType == ConnectionType.MultipleRDPConnections)
+            if (connectionToSave.ConnectionType == ConnectionType.MultiRemoteDesktopConnection)
             {
                 return true;
             }

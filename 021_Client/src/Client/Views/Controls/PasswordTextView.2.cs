@@ -224,7 +224,7 @@ namespace Client.Views.Controls
 
                 if (this.IsSensitiveOnly)
                 {
-                    DataEntryConnectionTypeManager.TouchViewSensitiveData(this.TouchConnection, opComment);
+                    DataEntryConnectionTypeManager.TouchViewSensitiveData(EngineCurrencyManager.EngineOrDefault(this.TouchConnection), this.TouchConnection, opComment);
                 }
                 else
                 {

@@ -267,6 +267,15 @@ namespace Client.Views.Controls
         }
         #endregion
 
+        /// <summary>
+        /// Refreshes each right's sensitivity, then lets the subscriber re-read CanSave.
+        /// </summary>
+        private void SetControlState()
+        {
+            this.checkButtons.ForEach(this.UpdateButtonSensitivity);
+            this.controlStatesCallback?.Invoke();
+        }
+
         private void UpdateButtonSensitivity(CheckButton button)
         {
             button.Sensitive = !this.ReadOnly;

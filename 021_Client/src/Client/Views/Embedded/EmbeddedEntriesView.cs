@@ -34,7 +34,7 @@ public class EmbeddedEntriesView : BaseEmbeddedView
         connectionListView = new ConnectionListView(builder.GetRawOwnedObject("tvEntries"));
         connectionListView.OnRightClick += (connectionSource) =>
         {
-            SessionMenu menu = Daldevel.RemoteDesktopManager.Managers.UIManager.SessionMenuManager.GetSessionMenu(Engine, connectionSource);
+            Gtk.Menu menu = Daldevel.RemoteDesktopManager.Managers.UIManager.SessionMenuManager.GetSessionMenu(Engine, connectionSource);
             menu.Popup();
         };
         connectionListView.OnDoubleClick += (connectionSource) =>

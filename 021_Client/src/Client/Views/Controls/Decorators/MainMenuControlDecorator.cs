@@ -476,7 +476,7 @@ public class MainMenuControlDecorator : BaseControlDecorator
     private void InitializeFileOnlineSection()
     {
         AddMenuItem(mnuFile, UIManager.MainMenuManager.MnuRDMO);
-        AddMenuItem(mnuFile, UIManager.MainMenuManager.MnuBackup);
+        AddMenuItem(mnuFile, UIManager.MainMenuManager.MnuRDMOBackup);
         AddMenuSeparator(mnuFile);
     }
 
@@ -685,7 +685,7 @@ public class MainMenuControlDecorator : BaseControlDecorator
         // when the choice already matches the stored setting.
         if (mnuRadioDataSourceSaveLocation.Active && ConnectionManager.DataSource.Context.UserSettings.GlobalSaveLocation != MyAccountSettingsSaveLocation.SaveLocation_DataSource)
         {
-            MyAccountSettingsManager.MigrateData(EngineCurrencyManager.DataSourceEngine, MyAccountSettingsSaveLocation.SaveLocation_DataSource);
+            MyAccountSettingsManager.MigrateData(MyAccountSettingsSaveLocation.SaveLocation_DataSource);
         }
     }
 
@@ -711,7 +711,7 @@ public class MainMenuControlDecorator : BaseControlDecorator
 
             if (confirmed)
             {
-                MyAccountSettingsManager.MigrateData(EngineCurrencyManager.DataSourceEngine, MyAccountSettingsSaveLocation.SaveLocation_Local);
+                MyAccountSettingsManager.MigrateData(MyAccountSettingsSaveLocation.SaveLocation_Local);
             }
             else
             {

@@ -703,7 +703,7 @@ namespace Client.Views.Controls.Decorators
             daldevelAccountPopup = new DaldevelAccountPopup();
             
             AddRDMOButtonItem(pageGroup, Managers.UIManager.MainMenuManager.MnuRDMO, daldevelAccountPopup);
-            AddBarMenuButtonItem(pageGroup, Managers.UIManager.MainMenuManager.MnuBackup);
+            AddBarMenuButtonItem(pageGroup, Managers.UIManager.MainMenuManager.MnuRDMOBackup);
         }
         
         private void InitializeFilePreferencesPageGroup()
@@ -758,7 +758,7 @@ namespace Client.Views.Controls.Decorators
                 // so reselecting the current choice does nothing.
                 if (mnuRadioDataSourceSaveLocation.Active && Managers.ConnectionManager.DataSource.Context.UserSettings.GlobalSaveLocation != MyAccountSettingsSaveLocation.DataSource)
                 {
-                    Managers.MyAccountSettingsManager.MigrateData(Managers.EngineCurrencyManager.DataSourceEngine, MyAccountSettingsSaveLocation.DataSource);
+                    Managers.MyAccountSettingsManager.MigrateData(MyAccountSettingsSaveLocation.DataSource);
                 }
             }
         }
@@ -784,7 +784,7 @@ namespace Client.Views.Controls.Decorators
                 {
                     if (Managers.UIManager.ShowConfirmationMessage(Properties.MsgResources.AreYouSureYouWantToSaveYourSettingsLocally))
                     {
-                        Managers.MyAccountSettingsManager.MigrateData(Managers.EngineCurrencyManager.DataSourceEngine, MyAccountSettingsSaveLocation.Local);
+                        Managers.MyAccountSettingsManager.MigrateData(MyAccountSettingsSaveLocation.Local);
                     }
                     else
                     {
