@@ -28,5 +28,9 @@ namespace Daldevel.RemoteDesktopManager
 
         /// <summary>The entry takes the global option's level (the RDP view reads it so).</summary>
         Default,
+
+        // The GTK RDP session's names for the same levels.
+        UseDefault = Default,
+        DoNotCheckCertificate = ConnectDontWarnMe,
     }
 }

@@ -89,6 +89,9 @@ namespace Daldevel.RemoteDesktopManager
 		Always = ModeDirect,
 		UseRDGateway = ModeDirect,
 		BypassRoutersOnLocal = ProxyModeDetect,
+		// The GTK RDP session's names for the same modes.
+		DoNotUseAGatewayServer = ProxyModeNoneDirect,
+		UseTheseRdsSettingsIfTheRdsServerIsUnavailableBypassGatewayForLocalAddresses = ProxyModeDetect,
 	}
 
 	/// <summary>
@@ -197,7 +200,13 @@ namespace Daldevel.RemoteDesktopManager
 		Scrollbar,
 		SmartSizing,
 		SmartReconnect,
-		Specific1Monitor
+		Specific1Monitor,
+		// The modes the GTK RDP session and its embedded view name.
+		SmartSizingOriginalRatio,
+		SmartResolution,
+		ActualSize,
+		Smart,
+		DynamicResolution
 	}
 
 	/// <summary>

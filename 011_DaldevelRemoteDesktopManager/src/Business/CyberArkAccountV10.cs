@@ -41,6 +41,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Username { get; set; }
 
         /// <summary>
+        /// The vault offers Connect among the actions it displays for the account.
+        /// </summary>
+        public bool CanConnect => DisplayedActions.Contains("Connect", StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
         /// Reads an Accounts response (camel-case names); the domain comes from the LogonDomain
         /// platform property, the custom domain from the property named by domainCustomField.
         /// </summary>

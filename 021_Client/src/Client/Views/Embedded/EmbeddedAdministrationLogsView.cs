@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Common;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -13,7 +12,6 @@ using Gdk;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Utils = Daldevel.RemoteDesktopManager.Utils;
-using UtilsMacLinux = Daldevel.RemoteDesktopManager.UtilsMacLinux;
 using Daldevel.Utils;
 
 namespace Client.Views.Embedded
@@ -111,7 +109,7 @@ namespace Client.Views.Embedded
                 if (!tvLogs.Selection.GetSelected(out var currentIter))
                     return null;
 
-                TreeModel store = tvLogs.Model;
+                ITreeModel store = tvLogs.Model;
 
                 return (ConnectionLogEntity)store.GetValue(currentIter, LOGS_TV_VALUE);
             }
@@ -366,7 +364,7 @@ namespace Client.Views.Embedded
             if (!tvLogs.Selection.GetSelected(out var currentIter))
                 return;
 
-            TreeModel store = tvLogs.Model;
+            ITreeModel store = tvLogs.Model;
 
             if (!(store.GetValue(currentIter, LOGS_TV_VALUE) is ConnectionLogEntity entity))
                 return;

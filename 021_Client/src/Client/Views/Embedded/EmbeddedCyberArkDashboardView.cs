@@ -309,12 +309,12 @@ namespace Client.Views.Embedded
             // constructor that leaves Token null, which shows the logged-out controls.
             try
             {
-                this.Context = CyberArkDashboardManager.LoginPVWA(this.Engine, this.Connection);
+                this.Context = CyberArkDashboardManager.Login(this.Connection.CyberArkDashboard);
             }
             catch (UserCancelConnectionException)
             {
             }
-            catch (CyberArkBadRequestException ex) when (!string.IsNullOrEmpty(ex.Message))
+            catch (CyberArkDashboardManager.BadRequestException ex) when (!string.IsNullOrEmpty(ex.Message))
             {
                 // Only bad-request errors that carry text are shown to the user; other errors are
                 // only logged.
@@ -408,7 +408,7 @@ namespace Client.Views.Embedded
                 // Asks for 11 safes so that "more than 10" can be detected. With 11 returned, only
                 // 5 rows are boxed and a Browse row is added; with 10 or fewer, every safe is
                 // listed and Browse is not added.
-                var safes = CyberArkManager.GetFirstDisplayedSafes(this.Engine, this.Context, 11, 0, out filteredCount, true);
+                var safes = CyberArkManager.GetFirstDisplayedSafes(this.Context, 11, 0, out filteredCount, true);
                 if (safes == null || safes.Length <= 0)
                     return;
 
@@ -428,7 +428,7 @@ namespace Client.Views.Embedded
                     // The configured default safe takes one of the boxed slots. With 11 safes
                     // returned and a default found, 4 are boxed plus the default, for 5 rows in
                     // all.
-                    var csSafe = CyberArkManager.GetSafe(this.Engine, this.Context, this.Connection.CyberArkDashboard.DefaultSafe, false, false);
+                    var csSafe = CyberArkManager.GetSafe(this.Context, this.Connection.CyberArkDashboard.DefaultSafe, false, false);
                     if (csSafe != null)
                     {
                         defaultSafe = this.cbSafe.AppendValues(csSafe.SafeName, new SafeComboItem(SafeComboItemType.Safe, csSafe), true);
@@ -525,12 +525,11 @@ namespace Client.Views.Embedded
                     {
                         // Each favourite is stored as a pair; its second item is what gets
                         // resolved to an account.
-                        var favorites = OptionManager.OptionExtension.CyberArkDashboardFavorites
+                        var favorites = OptionManager.OptionExtension.CyberArkDashboardFavoritesList
                             .Select(x => x.Item2);
                         foreach (var favorite in favorites)
                         {
                             CyberArkAccountV10 account = CyberArkManager.GetAccountExtended(
-                                this.Engine, 
                                 this.Context, 
                                 favorite, 
                                 this.Connection.CyberArkDashboard.CyberArkDomainSearchMethod, 
@@ -544,7 +543,6 @@ namespace Client.Views.Embedded
                     else
                     {
                         (accounts, _) = CyberArkManager.GetAccountsExtended(
-                            this.Engine, 
                             this.Context, 
                             showAll || string.IsNullOrEmpty(safe) ? string.Empty : safe, 
                             0, 
@@ -566,7 +564,7 @@ namespace Client.Views.Embedded
 
                     break;
                 }
-                catch (CyberArkUnauthorizedException)
+                catch (System.Net.WebException ex) when (ex.Response is System.Net.HttpWebResponse { StatusCode: System.Net.HttpStatusCode.Unauthorized })
                 {
                     if (retry)
                     {
@@ -752,7 +750,7 @@ namespace Client.Views.Embedded
             // A flow-box button is not a MenuItem, so a click on it passes a null componentId.
             string componentId = (sender as MenuItem)?.Name;
             AnalyticsManager.AddFeatureEvent(FeatureType.IPAM, "Connect", "PVWA");
-            CyberArkDashboardManager.ConnectPVWA(this.Engine, this.Connection, this.SelectedAccount, this.Context, componentId, this.CyberArkUserNameFormat, this.OpenConnectionMode, "");
+            CyberArkDashboardManager.ConnectPVWA(this.Connection, this.SelectedAccount, this.Context, componentId, this.CyberArkUserNameFormat, this.OpenConnectionMode, "");
            
         }
 
@@ -764,7 +762,6 @@ namespace Client.Views.Embedded
             var psmConnectionComponent = sender is MenuItem menuItem
                                          ? menuItem.Label
                                          : CyberArkDashboardManager.SelectComponent(
-                                             Engine, 
                                              this.psmServerComponents.Select(c => (c, c)).ToArray());            
             
             // Returns when the user cancels the choice or no component name is available.
@@ -774,19 +771,19 @@ namespace Client.Views.Embedded
 
             AnalyticsManager.AddFeatureEvent(FeatureType.IPAM, "Connect", "PSM");
             CyberArkDashboardManager.ConnectUsingPSM(
-                this.Engine, 
                 this.Connection, 
                 this.SelectedAccount, 
                 this.Context, 
                 psmConnectionComponent, 
                 this.CyberArkUserNameFormat, 
-                this.OpenConnectionMode);
+                this.OpenConnectionMode,
+                this.Engine);
         }
 
         private void OnConnectToHost(object sender, EventArgs args)
         {
             AnalyticsManager.AddFeatureEvent(FeatureType.IPAM, "Connect", "ToHost");
-            CyberArkDashboardManager.ConnectToHost(this.Engine, this.Connection, this.SelectedAccount, this.Context, this.CyberArkUserNameFormat, this.OpenConnectionMode);
+            CyberArkDashboardManager.ConnectToHost(this.Connection, this.SelectedAccount, this.Context, this.CyberArkUserNameFormat, this.OpenConnectionMode);
         }
 
         private CyberArkSafe oldSafe;

@@ -7,7 +7,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Server.ApiWrapper;
 using Daldevel.Utils;
-using Client.Constants;
 using Gtk;
 using System.Threading.Tasks;
 using System.Threading;

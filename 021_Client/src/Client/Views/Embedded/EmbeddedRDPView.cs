@@ -23,7 +23,6 @@ using Client.Interfaces;
 using Client.Views.Controls.Sessions;
 using Client.Views.DetailViews;
 
-using IObject = Daldevel.RemoteDesktopManager.Business.IObject;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 using RecorderManager = Daldevel.RemoteDesktopManager.Managers.RecorderManager;
 
@@ -187,7 +186,7 @@ namespace Client.Views.Embedded
 
         public void LogOff()
         {
-            if (!JumpManager.IsChannelOpened(this))
+            if (!JumpManager.IsChannelOpened(this, null))
                 return;
 
             LogManager.LogDebug("RDMAgent LogOff");
@@ -426,7 +425,7 @@ namespace Client.Views.Embedded
                 // A connection value of Default defers to the global option; an explicit True
                 // always applies.
                 if ((this.Connection.RDP.RDPLogOffWhenDisconnecting == DefaultBoolean.Default &&
-                     OptionManager.Options.RDPLogOffWhenDisconnecting == DefaultBoolean.True) ||
+                     OptionManager.Options.RDPLogOffWhenDisconnecting) ||
                     this.Connection.RDP.RDPLogOffWhenDisconnecting == DefaultBoolean.True)
                 {
                     this.isDisconnectingClient = true;

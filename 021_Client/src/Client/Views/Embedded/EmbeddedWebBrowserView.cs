@@ -4,7 +4,6 @@ using System.Timers;
 using Client.Controls;
 using Client.Interfaces;
 using Client.Managers;
-using Client.Resources;
 using Client.Views.Controls;
 using Client.Views.Controls.WebBrowser;
 using Daldevel.RemoteDesktopManager;

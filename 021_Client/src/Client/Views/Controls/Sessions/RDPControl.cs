@@ -473,8 +473,8 @@ namespace Client.Views.Controls.Sessions
             Configuration.PreConnectionBlob = GetPreConnectionBlob(connection, Configuration.Port);
 
             DisplayStyle = Configuration.ScreenSizingMode == RDPScreenSizingMode.SmartSizingOriginalRatio
-                ? DisplayStyle.Fit
-                : DisplayStyle.Normal;
+                ? DisplayStyle.Scale
+                : DisplayStyle.Scrollbar;
 
             this.connection = connection;
 
@@ -1205,7 +1205,7 @@ namespace Client.Views.Controls.Sessions
         {
             ResolveScreenSizing(configuration, configuration.ScreenSizingMode, false);
             
-            SessionView = new SessionView(RendererType.Cairo, configuration.ScreenSizingMode == RDPScreenSizingMode.SmartSizingOriginalRatio ? DisplayStyle.Fit : DisplayStyle.Normal);
+            SessionView = new SessionView(RendererType.Cairo, configuration.ScreenSizingMode == RDPScreenSizingMode.SmartSizingOriginalRatio ? DisplayStyle.Scale : DisplayStyle.Scrollbar);
 
             ResolveScreenSize(configuration, configuration.ScreenSize, false);
         }

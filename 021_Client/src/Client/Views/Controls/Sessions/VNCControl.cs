@@ -149,7 +149,7 @@ namespace Client.Views.Controls.Sessions
         {
             LoadEngine(engine);
 
-            DisplayStyle = connection.VNC.Scaled ? DisplayStyle.Fit : DisplayStyle.None;
+            DisplayStyle = connection.VNC.Scaled ? DisplayStyle.Scale : DisplayStyle.Scrollbar;
             SessionView = new SessionView(RendererType.Cairo, DisplayStyle);
 
             session = new VNCSession
