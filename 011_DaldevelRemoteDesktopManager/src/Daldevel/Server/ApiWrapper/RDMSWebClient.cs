@@ -279,6 +279,9 @@ namespace Daldevel.Server.ApiWrapper
         public BaseResultEntity GrantTemporaryAccess(AccessRequestEntity accessRequest, AccessRequestEntity[] linkedRequests) => Call<BaseResultEntity>(nameof(GrantTemporaryAccess), new { accessRequest, linkedRequests });
         public BaseResultEntity InvalidateCacheElement(ServerCacheElement cacheElement) => Call<BaseResultEntity>(nameof(InvalidateCacheElement), new { cacheElement });
         public InfoDataEntity<bool> IsPasswordProtected(Guid repositoryId) => Call<InfoDataEntity<bool>>(nameof(IsPasswordProtected), new { repositoryId });
+        public InfoDataEntity<bool> IsLogged() => Call<InfoDataEntity<bool>>(nameof(IsLogged), null);
+        /// <summary>Asks the server to renew the session without a sign-in prompt.</summary>
+        public System.Threading.Tasks.Task TrySilentReconnect(CancellationToken cancellationToken) => System.Threading.Tasks.Task.Run(() => Call<BaseResultEntity>(nameof(TrySilentReconnect), null, cancellationToken), cancellationToken);
         public BaseResultEntity LockAccessRequest(Guid id) => Call<BaseResultEntity>(nameof(LockAccessRequest), new { id });
         public BaseResultEntity LockEdit(Guid connectionID) => Call<BaseResultEntity>(nameof(LockEdit), new { connectionID });
         public BaseResultEntity LockRepositoryAccessRequest(Guid requestId, Guid lockedByID) => Call<BaseResultEntity>(nameof(LockRepositoryAccessRequest), new { requestId, lockedByID });

@@ -328,7 +328,7 @@ public class AvaloniaWidget<TViewModel> : AvaloniaWidget, IEngine where TViewMod
 
 		// GetObservable emits the current value right away, so the content subscription state is
 		// set from the start.
-		sizeToContentPropertySubscription = BaseView.GetObservable(Daldevel.CynoNor.BaseAvaloniaView.SizeToContentProperty).Subscribe(sizeToContent =>
+		sizeToContentPropertySubscription = Avalonia.AvaloniaObjectExtensions.GetObservable(BaseView, Daldevel.CynoNor.BaseAvaloniaView.SizeToContentProperty).Subscribe(sizeToContent =>
 		{
 			if (sizeToContent != Avalonia.Controls.SizeToContent.Manual)
 			{

@@ -166,7 +166,7 @@ namespace Client.Views.Embedded
             if (!NavigationInternalManager.IsInternal(url))
                 return false;
 
-            NavigationInternalManager.Navigate(url, engine);
+            NavigationInternalManager.Navigate(engine, url);
 
             // The current page load is halted unless a report refresh just set reloadPage. The
             // flag only covers one navigation.

@@ -47,11 +47,11 @@ namespace Client.Views.Embedded
             this.webView.AddScript(@$"sessionStorage.clear();
 sessionStorage.setItem('{dataSource.Server.Split('/')[^1]}--web-injected-access_token', '{dataSource.TokenStore.AccessToken}');
 sessionStorage.setItem('{dataSource.Server.Split('/')[^1]}--web-injected-id_token', '{dataSource.TokenStore.IdentityToken}');
-sessionStorage.setItem('{dataSource.Server.Split('/')[^1]}--web-injected-refresh_token', '{dataSource.TokenStore.RefreshToken}');", WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_END);
+sessionStorage.setItem('{dataSource.Server.Split('/')[^1]}--web-injected-refresh_token', '{dataSource.TokenStore.RefreshToken}');", WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_END, null, null);
 
             // Runs at document start so the kiosk and theme classes are set before the page draws.
             this.webView.AddScript(@$"document.documentElement.classList.remove('dark-theme');
-document.documentElement.classList.add('kiosk', '{(ThemeManager.Theme == Daldevel.RemoteDesktopManager.WindowsUITheme.Dark ? "dark-theme" : string.Empty)}')", WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START);
+document.documentElement.classList.add('kiosk', '{(ThemeManager.Theme == Daldevel.RemoteDesktopManager.WindowsUITheme.Dark ? "dark-theme" : string.Empty)}')", WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
 
             this.webView.OnDecidePolicyHandler += WebViewOnOnDecidePolicyHandler;
             this.webView.OnDecidePolicyForNewWindowActionHandler += WebViewOnOnDecideNewWindowPolicyHandler;
