@@ -7,6 +7,8 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		OnTheLocalComputer,
 		OnTheRemoteComputer,
-		InFullScreenMode
+		InFullScreenMode,
+		// The GTK RDP session's name for the full-screen mode.
+		FullScreenOnly = InFullScreenMode
 	}
 }

@@ -28,5 +28,19 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>The entry's choice of the legacy engine on macOS; Default follows the option.</summary>
         [DefaultValue(DefaultBoolean.Default)]
         public DefaultBoolean UseLegacyRDPEngineMac { get; set; }
+
+        public bool OptimizeForXRDP { get; set; }
+
+        public bool EnableMstscCredentialParsing { get; set; }
+
+        /// <summary>The entry's authentication package list; None follows the option.</summary>
+        [DefaultValue(RDPAuthenticationPackage.None)]
+        public RDPAuthenticationPackage RdpAuthenticationPackage { get; set; } = RDPAuthenticationPackage.None;
+
+        /// <summary>The TCP acknowledgement timeout; 0 follows the option.</summary>
+        public int TcpAcknowledgementTimeout { get; set; }
+
+        /// <summary>The SSPI module of the session; None follows the option.</summary>
+        public SspiModuleType SspiModuleType { get; set; }
     }
 }

@@ -8,6 +8,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     internal static class ClipboardManager
     {
+        /// <summary>
+        /// Hear each new text of the local clipboard (the sessions forward it to their remote end);
+        /// the front end's clipboard reports a change through OnClipboardChanged.
+        /// </summary>
+        internal static event EventHandler<string> Listeners;
+
+        internal static void OnClipboardChanged(object sender, string text) => Listeners?.Invoke(sender, text);
+
         internal static bool SetText(string text)
         {
             return ClipboardService.SetText(text);

@@ -134,10 +134,10 @@ namespace Client.Views.Embedded
             foreach (var input in inputs)
             {
                 var tmpInput = input;
-                var isDown = (tmpInput.Data.Keyboard.Flags & KeyboardShortcutPress.KEYEVENTF_KEYUP) == 0;
+                var isDown = (tmpInput.Data.Keyboard.Flags & KeyEventFlags.KEYEVENTF_KEYUP) == 0;
                 var key = (Key)tmpInput.Data.Keyboard.Scan;
                 
-                if (key == 0 && tmpInput.Data.Keyboard.KeyCode == 13)
+                if (key == 0 && tmpInput.Data.Keyboard.Vk == 13)
                 {
                     KeyboardManager.SendKey(Key.Return, isDown, webView);
                 }

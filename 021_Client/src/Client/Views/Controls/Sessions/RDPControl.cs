@@ -226,9 +226,9 @@ namespace Client.Views.Controls.Sessions
         {
             foreach (var input in inputs)
             {
-                var keydown = (input.Data.Keyboard.Flags & (uint)INPUTFlag.KEYEVENTF_KEYUP) == 0;
-                var scancode = input.Data.Keyboard.KeyCode;
-                var unicode = (input.Data.Keyboard.Flags & (uint)INPUTFlag.KEYEVENTF_UNICODE) != 0;
+                var keydown = (input.Data.Keyboard.Flags & (uint)KeyEventFlags.KEYEVENTF_KEYUP) == 0;
+                var scancode = input.Data.Keyboard.Vk;
+                var unicode = (input.Data.Keyboard.Flags & (uint)KeyEventFlags.KEYEVENTF_UNICODE) != 0;
 
                 if (unicode)
                 {
@@ -257,7 +257,7 @@ namespace Client.Views.Controls.Sessions
                 return;
 
             if (connection != null &&
-                connection.IsOfServerRole(Daldevel.RemoteDesktopManager.ServerFeatureRole.PrimaryServer))
+                connection.HasServerFeatureRole(Daldevel.RemoteDesktopManager.ServerFeatureRole.PrimaryServer))
             {
                 SendKeyWithModifier((uint)(ExtendedScanCode.KEY_C),
                     (uint)ExtendedScanCode.LEFT_CONTROL, 0);
@@ -1032,7 +1032,7 @@ namespace Client.Views.Controls.Sessions
                 var size = (int) (w * h) * 4;
                 var rgbData = new byte[size];
                 Marshal.Copy(data, rgbData, 0, size);
-                var pixbuf = new Gdk.Pixbuf(new GLib.Bytes(rgbData), Gdk.Colorspace.Rgb, true, 8, (int) w, (int) h,
+                var pixbuf = new Gdk.Pixbuf(rgbData, Gdk.Colorspace.Rgb, true, 8, (int) w, (int) h,
                     (int) w * 4);
 
                 cursor.data = data;
@@ -1126,7 +1126,7 @@ namespace Client.Views.Controls.Sessions
         {
             if (openConnectionMode == OpenConnectionMode.ConsoleMode)
             {
-                size = ScreenSize.NativeResolution;
+                size = ScreenSize.FullScreen;
             }
 
             switch (size)
@@ -1135,15 +1135,15 @@ namespace Client.Views.Controls.Sessions
                     configuration.Width = connection.RDP.CustomWidth;
                     configuration.Height = connection.RDP.CustomHeight;
                     break;
-                case ScreenSize.NativeResolution:
-                    var screen = ScreenHelperService.GetMainDestinationScreen();
+                case ScreenSize.FullScreen:
+                    var screen = Kernel.ScreenHelperService.GetMainDestinationScreen();
                     if (screen != null)
                     {
                         configuration.Width = (int)screen.Bounds.Width;
                         configuration.Height = (int)screen.Bounds.Height;
                     }
                     break;
-                case ScreenSize.UseCurrentScreenSize:
+                case ScreenSize.CurrentScreenSize:
                     var display = GetDisplaySize();
                     configuration.Width = display.Width;
                     configuration.Height = display.Height;
@@ -1157,7 +1157,7 @@ namespace Client.Views.Controls.Sessions
 
                     ResolveScreenSize(configuration, OptionManager.Options.RDPDisplaySize, true);
                     break;
-                case ScreenSize.UseCurrentWorkArea:
+                case ScreenSize.CurrentWorkAreaSize:
                     isCurrentWorkArea = true;
                     break;
                 default:
