@@ -260,7 +260,7 @@ namespace Client.Views.Controls
 
             var dataSource = Engine.DataSource;
 
-            if (!LicenseManager.HasValidPAMLicense(Engine))
+            if (!LicenseManager.HasValidPAMLicense(Engine.DataSource))
             {
                 comboBoxCredMode.Remove(CredentialSourceMode.PAM);
             }
@@ -304,7 +304,7 @@ namespace Client.Views.Controls
 
             var dataSource = Engine.DataSource;
 
-            if (!LicenseManager.HasValidPAMLicense(Engine))
+            if (!LicenseManager.HasValidPAMLicense(Engine.DataSource))
             {
                 comboBoxCredMode.Remove(CredentialSourceMode.PAM);
             }

@@ -431,7 +431,7 @@ namespace Client.Views.Embedded
         {
             // The suggested name is the log file name with today's date inserted before the
             // extension.
-            UIManager.ShowSavePanel(FilterConsts.LOG_FILTER, Path.GetFileNameWithoutExtension(FileManager.LogFileName) + FormatManager.FormatDate(DateTime.Today, false) + Path.GetExtension(FileManager.LogFileName), (selectedFile) =>
+            UIManager.ShowSavePanel(FilterConsts.LOG_FILTER, System.IO.Path.GetFileNameWithoutExtension(FileManager.LogFileName) + FormatManager.FormatDate(DateTime.Today, false) + System.IO.Path.GetExtension(FileManager.LogFileName), (selectedFile) =>
             {
                 if (string.IsNullOrEmpty(selectedFile))
                 {

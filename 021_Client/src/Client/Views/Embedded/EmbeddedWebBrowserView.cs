@@ -155,7 +155,7 @@ namespace Client.Views.Embedded
                 return;
             }
 
-            EventManager.ExecuteTypingMacro(Engine, Connection);
+            EventManager.ExecuteTypingMacro(Connection);
         }
 
         public void FillAutoLogin(bool alreadySubmitedValue)
