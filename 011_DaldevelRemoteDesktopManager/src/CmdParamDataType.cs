@@ -24,5 +24,8 @@ namespace Daldevel.RemoteDesktopManager
         PlainText = Text,
         HiddenValue = Secured,
         Sensitive = Secured,
+        // The kinds the GTK parameter editor shows in clear text.
+        Number = 3,
+        Boolean = 4,
     }
 }

@@ -152,7 +152,7 @@ namespace Client.Views
         private void SaveConnections(Connection[] connections)
         {
             // A cancelled repository choice saves nothing and shows no message.
-            var result = Kernel.UIService.ShowSelectRepository(this.Engine, RepositoryManager.GetRepositoriesUserCanSaveConnectionsTo());
+            var result = Kernel.UIService.ShowSelectRepository(RepositoryManager.GetRepositoriesUserCanSaveConnectionsTo());
             if (result.Canceled)
             {
                 return;

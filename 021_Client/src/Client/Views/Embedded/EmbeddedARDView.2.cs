@@ -1,7 +1,6 @@
 using System;
 using Client.Classes;
 using Client.Enums;
-using Client.Extensions;
 using Client.Views.Controls.Sessions;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;

@@ -140,7 +140,7 @@ namespace Client.Views.Embedded
 		{
 			using (X509Certificate2 certificate2 = new X509Certificate2(certificate))
 			{
-				return ApplicationManager.ValidateCertificate(certificate2, chain, contactTrustedIssuers: false) || ApplicationManager.ShowCertificatePrompt(certificate2, chain);
+				return ApplicationManager.ValidateCertificate(certificate2, chain, false) || ApplicationManager.ShowCertificatePrompt(certificate2, chain);
 			}
 		}
 
