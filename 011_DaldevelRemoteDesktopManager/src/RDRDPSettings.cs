@@ -71,7 +71,9 @@ namespace Daldevel.RemoteDesktopManager
 	public enum RDPGatewayProfileUsageMethod
 	{
 		Default,
-		Explicit
+		Explicit,
+		// The GTK RDP session's name for the default profile's settings.
+		UseProfileSettings = Default
 	}
 
 	/// <summary>

@@ -2375,13 +2375,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
         
-        public static void ShowAdministrationLogEntryView(ConnectionLogEntity log)
-        {
-            var window = new AdministrationLogEntryWindow(log);
-            window.Run();
-            window.Dispose();
-        }
-
         public static IRefactoringSelectParentResult ShowSelectParentConnection(Connection[] availableParents)
         {
             var window = new SelectParentConnectionWindow(availableParents);
