@@ -158,8 +158,9 @@ namespace Client.Views.Embedded
             EventManager.ExecuteTypingMacro(Connection);
         }
 
-        public void FillAutoLogin(bool alreadySubmitedValue)
+        public void FillAutoLogin(bool alreadySubmitedValue, out bool submited)
         {
+            submited = this.alreadySubmitted;
             if ((this.alreadyInjected && this.alreadySubmitted) & alreadySubmitedValue)
             {
                 return;
@@ -313,11 +314,11 @@ namespace Client.Views.Embedded
                 case WebView.WebKitLoadEvent.WEBKIT_LOAD_FINISHED:
                     if (webConnection?.AutoFillLogin == true && IsNotSubmittedExpired)
                     {
-                        FillAutoLogin(this.alreadySubmitted && this.OTPSetted);
+                        FillAutoLogin(this.alreadySubmitted && this.OTPSetted, out _);
                     }
                     else if (!OTPSetted && alreadyInjected)
                     {
-                        FillAutoLogin(false);
+                        FillAutoLogin(false, out _);
                     }
 
                     ResetAutoRefreshTimer();
