@@ -283,8 +283,8 @@ namespace Client.Views.Embedded
             void InjectScript()
             {
                 webView.RegisterScriptMessageHandler("autoFillListener");
-                webView.AddScript(WebBrowserManager.PrepareAutoFillScript(Engine, this.webConnection, Connection), WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START);
-                webView.AddScript(WebBrowserManager.FieldFinderScript, WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_ALL_FRAMES, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START);
+                webView.AddScript(WebBrowserManager.PrepareAutoFillScript(Engine, this.webConnection, Connection), WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
+                webView.AddScript(WebBrowserManager.FieldFinderScript, WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_ALL_FRAMES, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
                 alreadyInjected = true;
             }
             

@@ -11,6 +11,7 @@ using System.Text.Encodings.Web;
 using System.Timers;
 using Client.Interfaces;
 using Client.Managers;
+using WebView = Client.Controls.WebView;
 
 namespace Client.Views.Controls.WebBrowser
 {
@@ -193,7 +194,7 @@ namespace Client.Views.Controls.WebBrowser
                 var key = (Gdk.Key)input.Data.Keyboard.Scan;
 
                 // An entry with no scan value and key code 13 is sent as Return.
-                if (key == 0 && input.Data.Keyboard.KeyCode == 13)
+                if (key == 0 && input.Data.Keyboard.Vk == 13)
                 {
                     KeyboardManager.SendKey(Gdk.Key.Return, isKeyDown, webView);
                 }
@@ -213,11 +214,12 @@ namespace Client.Views.Controls.WebBrowser
 
             // Focus must be on the web view first, or the typed macro keys go to another widget.
             webView.GrabFocus();
-            EventManager.ExecuteTypingMacro(engine, connection);
+            EventManager.ExecuteTypingMacro(connection);
         }
 
-        public void FillAutoLogin(bool alreadySubmitedValue)
+        public void FillAutoLogin(bool alreadySubmitedValue, out bool submited)
         {
+            submited = alreadySubmitted;
             // Skips a refill only when the script is in, a submit was recorded and the caller asks
             // for a submitted fill.
             if (alreadyInjected && alreadySubmitted && alreadySubmitedValue)
@@ -415,8 +417,8 @@ namespace Client.Views.Controls.WebBrowser
                 webView.RegisterScriptMessageHandler("autoFillListener");
                 // The autofill script runs in the top frame only, while the field finder runs in
                 // every frame so fields inside iframes are found too.
-                webView.AddScript(WebBrowserManager.PrepareAutoFillScript(engine, webConnection, connection), WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START);
-                webView.AddScript(WebBrowserManager.FieldFinderScript, WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_ALL_FRAMES, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START);
+                webView.AddScript(WebBrowserManager.PrepareAutoFillScript(engine, webConnection, connection), WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
+                webView.AddScript(WebBrowserManager.FieldFinderScript, WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_ALL_FRAMES, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
                 alreadyInjected = true;
             }
 
@@ -473,11 +475,11 @@ namespace Client.Views.Controls.WebBrowser
                     {
                         // After a submit, the refill is passed as submitted only if the OTP step
                         // is also done.
-                        FillAutoLogin(alreadySubmitted && OTPSetted);
+                        FillAutoLogin(alreadySubmitted && OTPSetted, out _);
                     }
                     else if (canAutoFillForCurrentUrl && !OTPSetted && alreadyInjected)
                     {
-                        FillAutoLogin(false);
+                        FillAutoLogin(false, out _);
                     }
 
                     // Any finished load restarts the auto refresh interval, so a refresh happens
