@@ -428,6 +428,8 @@ namespace Daldevel.RemoteDesktopManager
 		TelnetNG,
 		PluginProxy,
 		TelnetSsh,
+		// The kind of a GTK form shown in a tab of the embedded views.
+		Form,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

@@ -71,7 +71,9 @@ namespace Daldevel.RemoteDesktopManager
 	public enum RDPGatewayProfileUsageMethod
 	{
 		Default,
-		Explicit
+		Explicit,
+		// The GTK RDP session's name for the default profile's settings.
+		UseProfileSettings = Default
 	}
 
 	/// <summary>
@@ -89,6 +91,9 @@ namespace Daldevel.RemoteDesktopManager
 		Always = ModeDirect,
 		UseRDGateway = ModeDirect,
 		BypassRoutersOnLocal = ProxyModeDetect,
+		// The GTK RDP session's names for the same modes.
+		DoNotUseAGatewayServer = ProxyModeNoneDirect,
+		UseTheseRdsSettingsIfTheRdsServerIsUnavailableBypassGatewayForLocalAddresses = ProxyModeDetect,
 	}
 
 	/// <summary>
@@ -201,6 +206,11 @@ namespace Daldevel.RemoteDesktopManager
 		// The GTK embedded menu's and RDP view's modes: the session resized to the window on reconnect, and the work area (no smart mode).
 		SmartResolution,
 		WorkArea
+		// The modes the GTK RDP session and its embedded view name.
+		SmartSizingOriginalRatio,
+		ActualSize,
+		Smart,
+		DynamicResolution
 	}
 
 	/// <summary>

@@ -4,7 +4,6 @@ using System.Timers;
 using Client.Controls;
 using Client.Interfaces;
 using Client.Managers;
-using Client.Resources;
 using Client.Views.Controls;
 using Client.Views.Controls.WebBrowser;
 using Daldevel.RemoteDesktopManager;
@@ -135,10 +134,10 @@ namespace Client.Views.Embedded
             foreach (var input in inputs)
             {
                 var tmpInput = input;
-                var isDown = (tmpInput.Data.Keyboard.Flags & KeyboardShortcutPress.KEYEVENTF_KEYUP) == 0;
+                var isDown = (tmpInput.Data.Keyboard.Flags & KeyEventFlags.KEYEVENTF_KEYUP) == 0;
                 var key = (Key)tmpInput.Data.Keyboard.Scan;
                 
-                if (key == 0 && tmpInput.Data.Keyboard.KeyCode == 13)
+                if (key == 0 && tmpInput.Data.Keyboard.Vk == 13)
                 {
                     KeyboardManager.SendKey(Key.Return, isDown, webView);
                 }
@@ -156,11 +155,12 @@ namespace Client.Views.Embedded
                 return;
             }
 
-            EventManager.ExecuteTypingMacro(Engine, Connection);
+            EventManager.ExecuteTypingMacro(Connection);
         }
 
-        public void FillAutoLogin(bool alreadySubmitedValue)
+        public void FillAutoLogin(bool alreadySubmitedValue, out bool submited)
         {
+            submited = this.alreadySubmitted;
             if ((this.alreadyInjected && this.alreadySubmitted) & alreadySubmitedValue)
             {
                 return;
@@ -283,8 +283,8 @@ namespace Client.Views.Embedded
             void InjectScript()
             {
                 webView.RegisterScriptMessageHandler("autoFillListener");
-                webView.AddScript(WebBrowserManager.PrepareAutoFillScript(Engine, this.webConnection, Connection), WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START);
-                webView.AddScript(WebBrowserManager.FieldFinderScript, WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_ALL_FRAMES, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START);
+                webView.AddScript(WebBrowserManager.PrepareAutoFillScript(Engine, this.webConnection, Connection), WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_TOP_FRAME, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
+                webView.AddScript(WebBrowserManager.FieldFinderScript, WebView.WebKitUserContentInjectedFrames.WEBKIT_USER_CONTENT_INJECT_ALL_FRAMES, WebView.WebKitUserScriptInjectionTime.WEBKIT_USER_SCRIPT_INJECT_AT_DOCUMENT_START, null, null);
                 alreadyInjected = true;
             }
             
@@ -314,11 +314,11 @@ namespace Client.Views.Embedded
                 case WebView.WebKitLoadEvent.WEBKIT_LOAD_FINISHED:
                     if (webConnection?.AutoFillLogin == true && IsNotSubmittedExpired)
                     {
-                        FillAutoLogin(this.alreadySubmitted && this.OTPSetted);
+                        FillAutoLogin(this.alreadySubmitted && this.OTPSetted, out _);
                     }
                     else if (!OTPSetted && alreadyInjected)
                     {
-                        FillAutoLogin(false);
+                        FillAutoLogin(false, out _);
                     }
 
                     ResetAutoRefreshTimer();
