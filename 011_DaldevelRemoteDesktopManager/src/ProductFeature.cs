@@ -404,6 +404,8 @@ namespace Daldevel.RemoteDesktopManager
 		AutoFillAddon,
 		LocalSpecialCredential,
 		ConnectionManagerLink,
+		// Entry kinds the GTK override views name.
+		SshKeyGenerator,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

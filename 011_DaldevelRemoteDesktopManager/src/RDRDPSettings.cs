@@ -207,7 +207,12 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Normal,
 		Azure,
-		HyperV		
+		HyperV,
+		// the external clients the GTK front end starts (RDPClientOptions.RDPType)
+		Default,
+		MSTSC,
+		Apache,
+		FreeRDP
 	}
 
 	/// <summary>

@@ -53,6 +53,9 @@ namespace Daldevel.Hub.Interoperability.Common
         InheritRecursively = 21,
         IgnoreRecursively = 22,
         OverrideOwner = 23,
+        // The GTK vault settings' modes: no vault override, or the top vault's roles.
+        Disabled = None,
+        InheritFromTop = 24,
     }
 
 }

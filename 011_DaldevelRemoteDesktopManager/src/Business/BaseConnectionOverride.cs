@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// A user's or a vault's override of an entry's settings (credentials, gateway, VPN, tool,
     /// private key, screen, resources): each Override flag says which group replaces the entry's.
     /// </summary>
-    public class BaseConnectionOverride
+    public partial class BaseConnectionOverride
     {
         public Guid ConnectionID { get; set; }
 
@@ -57,6 +57,19 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string CustomField4Value { get; set; }
 
         public string CustomField5Value { get; set; }
+
+        public string CustomField1Title { get; set; }
+
+        public string CustomField2Title { get; set; }
+
+        public string CustomField3Title { get; set; }
+
+        public string CustomField4Title { get; set; }
+
+        public string CustomField5Title { get; set; }
+
+        /// <summary>The custom fields beyond the first five.</summary>
+        public CustomFieldEntity[] CustomFieldEntities { get; set; } = [];
 
         public string Domain { get; set; }
 
@@ -145,6 +158,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool OverrideCredential { get; set; }
 
         public bool OverrideCustomFields { get; set; }
+
+        public bool OverrideDisplay { get; set; }
 
         public bool OverrideGateway { get; set; }
 

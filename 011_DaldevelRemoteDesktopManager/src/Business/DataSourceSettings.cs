@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// same policy fields, so this class builds on it and adds the ones only the client reads.
     /// </summary>
     [Serializable]
-    public class DataSourceSettings : RDMODataSourceSettings, IPermissionsProvider
+    public partial class DataSourceSettings : RDMODataSourceSettings, IPermissionsProvider
     {
         private DataSourceLicense[] licenses = Array.Empty<DataSourceLicense>();
         private DataSourcePermission[] permissions = Array.Empty<DataSourcePermission>();

@@ -18,6 +18,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		public MyAccountSettingsSaveLocation BitwardenSaveLocation { get; set; }
 
+		public BitwardenAuthenticationMode BitwardenAuthenticationMode { get; set; }
+
+		public MyAccountSettingsSaveLocation GoogleDriveSaveLocation { get; set; }
+
+		public MyAccountSettingsSaveLocation PleasantPasswordServerSaveLocation { get; set; }
+
 		public MyAccountSettingsSaveLocation CentrifySaveLocation { get; set; }
 
 		public MyAccountSettingsSaveLocation CyberArkSaveLocation { get; set; }

@@ -677,6 +677,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         AutoUpdateType CheckForUpdateType { get; set; }
         VNCSelectDisplayMode DefaultVNCSelectDisplayMode { get; set; }
         WebBrowserApplication DefaultWebBrowserApplication { get; set; }
+        RDPClientOptions DefaultRDPClientOptions { get; set; }
         bool DisableMenuBarAccelKey { get; set; }
         bool DontShowVaultContentTypeSelection { get; set; }
         DuoCapability DuoAutoCapability { get; set; }

@@ -6,6 +6,15 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// <summary>A named set of entry rights a temporary access request can ask for; Permissions lists the rights it grants.</summary>
     public class PermissionSet
     {
+        public PermissionSet()
+        {
+        }
+
+        public PermissionSet(string id)
+        {
+            ID = id;
+        }
+
         public string ID { get; set; }
 
         public string Name { get; set; }

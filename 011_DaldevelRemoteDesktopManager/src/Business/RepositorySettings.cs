@@ -22,6 +22,16 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public QuickAddEntry[] QuickAddEntries { get; set; }
 
+        /// <summary>The format version of the settings this version writes.</summary>
+        public const int CurrentVersion = 1;
+
+        /// <summary>The format version of the program that wrote the settings.</summary>
+        public int Version { get; set; } = CurrentVersion;
+
+        /// <summary>False when a newer version wrote the settings: saving them here may lose what it added.</summary>
+        [XmlIgnore, JsonIgnore]
+        public bool IsVersionCompatible => this.Version <= CurrentVersion;
+
         /// <summary>Set when the settings changed and the next save of the vault must write them.</summary>
         [XmlIgnore, JsonIgnore]
         public bool AllowSave { get; set; }

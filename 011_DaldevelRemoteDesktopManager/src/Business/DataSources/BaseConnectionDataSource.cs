@@ -1213,6 +1213,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual bool IsSystemSettingsPermissionsSupported => false;
 
+        /// <summary>Whether the data source hands out portable (offline) licenses.</summary>
+        public virtual bool SupportPortableLicense => false;
+
         public virtual bool IsTwoFactorAvailable
         {
             get

@@ -7,6 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
     public partial class Option
     {
         public AutoUpdateType CheckForUpdateType { get; set; }
+        public RDPClientOptions DefaultRDPClientOptions { get; set; }
         public VNCSelectDisplayMode DefaultVNCSelectDisplayMode { get; set; }
         public WebBrowserApplication DefaultWebBrowserApplication { get; set; }
         public bool DisableMenuBarAccelKey { get; set; }

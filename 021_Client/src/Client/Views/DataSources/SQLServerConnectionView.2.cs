@@ -34,6 +34,47 @@ namespace Client.Views.DataSources
             "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/DataSources/SQLServerConnectionView.cs"))
         { }
 
+        /// <summary>
+        /// Lays out the view from its builder, adds the private vault tab after the general page
+        /// and loads the data source; the password entries wrap builder objects and must exist
+        /// before LoadDataSource sets them.
+        /// </summary>
+        private SQLServerConnectionView(BaseConnectionDataSource dataSource, bool isReadOnly, Builder builder)
+            : base(builder.GetRawOwnedObject(nameof(SQLServerConnectionView)))
+        {
+            builder.Autoconnect(this);
+
+            ConnectionDataSource = dataSource;
+            availableSettings = new[]
+            {
+                "LoginTimeout",
+                "ConnectionTimeout",
+                "CommandTimeout",
+                "ConnectionStringEx",
+                "ConnectionStringExFormat",
+                "Encrypt",
+                "PoolEnabled",
+                "PoolMaxSize",
+                "PoolMinSize",
+                "PoolLifeTime",
+                "ApplicationName",
+            };
+
+            privateVaultView = new PrivateVaultDataSourceView(dataSource);
+            notebook.InsertPage(privateVaultView, new Label { Text = UIResources.lblPrivateVault }, 1);
+
+            BuilderHelper.Translate(this);
+            if (isReadOnly)
+            {
+                BuilderHelper.SetReadOnly(this);
+            }
+
+            txtPassword = new PasswordEntry(builder.GetRawOwnedObject("txtPassword"));
+            txtCustomPassword = new PasswordEntry(builder.GetRawOwnedObject("txtCustomPassword"));
+
+            LoadDataSource(ConnectionDataSource);
+        }
+
         public override DataSourceType DataSourceType => DataSourceType.SqlServer;
 
         #region Constants

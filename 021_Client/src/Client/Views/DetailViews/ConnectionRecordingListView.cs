@@ -501,7 +501,7 @@ namespace Client.Views.DetailViews
             var baseUrl = uri.AbsolutePath[..uri.AbsolutePath.IndexOf("/pull/", StringComparison.InvariantCulture)];
             var newUri = $"{uri.Scheme}://{uri.Host}:{uri.Port}{baseUrl}/play/index.html?recordingId={entity.ID}&sessionId={sessionId}&{tokenQueryString}";
 
-            EmbeddedViewManager.Open(this.Engine, embeddedView: new EmbeddedRecordingPlayerView(this.CurrentEpisode, new Uri(newUri)), imageIcon: ImageResources.GetSvgLargeImage(SvgNames.SessionRecording));
+            EmbeddedViewManager.Open(this.Engine, null, new EmbeddedRecordingPlayerView(this.CurrentEpisode, new Uri(newUri)), false, OpenConnectionMode.MainTab, false, ImageResources.GetSvgLargeImage(SvgNames.SessionRecording));
         }
 
         private void SetControlStates()

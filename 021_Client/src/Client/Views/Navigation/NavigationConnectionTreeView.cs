@@ -207,7 +207,7 @@ namespace Client.Views.Navigation
 
         private void OnDataSources(object sender, EventArgs args)
         {
-            ActionManager.EditDataSource(this.Engine, this.dataSourceList.GetSelectedValue<BaseConnectionDataSource>(DATASOURCE_LIST_COLUMN_DATASOURCE)?.IDString);
+            ActionManager.EditDataSource();
         }
 
         private void OnDataSourceChanged(object sender, EventArgs args)
@@ -250,8 +250,8 @@ namespace Client.Views.Navigation
 
         private void OnRepositorySearch(object sender, EventArgs args)
         {
-            var entity = ActionManager.SelectRepository(this.Engine, this.CurrentRepository?.Repository, RepositoryManager.Repositories,
-                RegistrationManager.IsReady(EngineCurrencyManager.CurrentUIEngine), asCategory: true);
+            var entity = ActionManager.SelectRepository(this.CurrentRepository?.Repository, RepositoryManager.Repositories,
+                RegistrationManager.IsReady(EngineCurrencyManager.CurrentUIEngine), engine: this.Engine);
             
             // Nothing happens when the picker returns null or the vault already in use.
             if (entity == null || entity.ID == this.CurrentRepository?.ID)

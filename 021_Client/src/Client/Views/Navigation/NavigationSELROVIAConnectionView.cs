@@ -254,7 +254,7 @@ namespace Client.Views.Navigation
 		private void OnClearMostRecentlyUsedSessions(object sender, EventArgs args)
 		{
 			if (RegistrationManager.IsLimitedMode(Engine)) return;
-			ActionManager.ClearSELROVIA(Engine);
+			ActionManager.ClearSELROVIA();
 		}
 
 		private void OnRowActivated(object sender, RowActivatedArgs args)

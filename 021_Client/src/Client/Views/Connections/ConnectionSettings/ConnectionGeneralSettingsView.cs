@@ -856,7 +856,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
 		private void OnHostSession(object sender, EventArgs args)
 		{
-			var browsedHostSession = ActionManager.BrowseHosts();
+			var browsedHostSession = ActionManager.BrowseHosts(this.Engine);
 
 			if (browsedHostSession == null)
 			{

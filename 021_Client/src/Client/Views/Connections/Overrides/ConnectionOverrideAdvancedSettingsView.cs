@@ -32,7 +32,7 @@ namespace Client.Views.Connections.Overrides
             else
             {
                 chkOverrideMore.Active = true;
-                chkKeepTabPageOpenedOnDisconnect.Active = (connectionOverride.PinEmbeddedMode == DefaultBoolean.DefaultTrue);
+                chkKeepTabPageOpenedOnDisconnect.Active = (connectionOverride.PinEmbeddedMode == DefaultBoolean.True);
             }
 			
             return true;
@@ -44,7 +44,7 @@ namespace Client.Views.Connections.Overrides
             // the keep-open box shows.
             if (chkOverrideMore.Active)
             {
-                newConnectionOverride.PinEmbeddedMode = (chkKeepTabPageOpenedOnDisconnect.Active) ? DefaultBoolean.DefaultTrue : DefaultBoolean.DefaultFalse;
+                newConnectionOverride.PinEmbeddedMode = (chkKeepTabPageOpenedOnDisconnect.Active) ? DefaultBoolean.True : DefaultBoolean.False;
             }
             else
             {

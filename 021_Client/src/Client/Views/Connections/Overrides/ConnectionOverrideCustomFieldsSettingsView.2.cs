@@ -314,11 +314,11 @@ namespace Client.Views.Connections.Overrides
             this.txtCustomTitle4.Text = GetCustomFieldTitle(4, connectionOverride.CustomField4Title!);
             this.txtCustomTitle5.Text = GetCustomFieldTitle(5, connectionOverride.CustomField5Title!);
 
-            this.txtCustomValue1.Password = connectionOverride.GetCustomField1ValueOrSensitive() ?? string.Empty;
-            this.txtCustomValue2.Password = connectionOverride.GetCustomField2ValueOrSensitive() ?? string.Empty;
-            this.txtCustomValue3.Password = connectionOverride.GetCustomField3ValueOrSensitive() ?? string.Empty;
-            this.txtCustomValue4.Buffer.Text = connectionOverride.GetCustomField4ValueOrSensitive() ?? string.Empty;
-            this.txtCustomValue5.Buffer.Text = connectionOverride.GetCustomField5ValueOrSensitive() ?? string.Empty;
+            this.txtCustomValue1.Password = connectionOverride.CustomField1Value ?? string.Empty;
+            this.txtCustomValue2.Password = connectionOverride.CustomField2Value ?? string.Empty;
+            this.txtCustomValue3.Password = connectionOverride.CustomField3Value ?? string.Empty;
+            this.txtCustomValue4.Buffer.Text = connectionOverride.CustomField4Value ?? string.Empty;
+            this.txtCustomValue5.Buffer.Text = connectionOverride.CustomField5Value ?? string.Empty;
 
             // The array is shared with the override, not copied.
             this.customFieldEntities = connectionOverride.CustomFieldEntities;
@@ -339,17 +339,37 @@ namespace Client.Views.Connections.Overrides
             connectionOverride.CustomField4Title = this.txtCustomTitle4.Text == UIResources.lblCustomFieldTitle4 ? string.Empty : this.txtCustomTitle4.Text;
             connectionOverride.CustomField5Title = this.txtCustomTitle5.Text == UIResources.lblCustomFieldTitle5 ? string.Empty : this.txtCustomTitle5.Text;
 
-            connectionOverride.SetCustomField1ValueOrSensitive(this.txtCustomValue1.Password);
-            connectionOverride.SetCustomField2ValueOrSensitive(this.txtCustomValue2.Password);
-            connectionOverride.SetCustomField3ValueOrSensitive(this.txtCustomValue3.Password);
-            connectionOverride.SetCustomField4ValueOrSensitive(this.txtCustomValue4.Buffer.Text);
-            connectionOverride.SetCustomField5ValueOrSensitive(this.txtCustomValue5.Buffer.Text);
+            connectionOverride.CustomField1Value = this.txtCustomValue1.Password;
+            connectionOverride.CustomField2Value = this.txtCustomValue2.Password;
+            connectionOverride.CustomField3Value = this.txtCustomValue3.Password;
+            connectionOverride.CustomField4Value = this.txtCustomValue4.Buffer.Text;
+            connectionOverride.CustomField5Value = this.txtCustomValue5.Buffer.Text;
 
             // Everything is written even when the override box is unchecked; OverrideCustomFields
             // alone decides whether it applies.
             connectionOverride.CustomFieldEntities = this.customFieldEntities;
             connectionOverride.OverrideCustomFields = this.chkOverrideCustomFields.Active;
             return true;
+        }
+
+        private void SetControlStates()
+        {
+            foreach (var widget in new Widget[] { this.txtCustomTitle1, this.txtCustomTitle2, this.txtCustomTitle3, this.txtCustomTitle4, this.txtCustomTitle5,
+                this.txtCustomValue4, this.txtCustomValue5, this.swCustomFieldType1, this.swCustomFieldType2, this.swCustomFieldType3, this.lnkMoreCustomFields })
+            {
+                this.EnableWidgetIfOverride(widget);
+            }
+            if (this.canReveal)
+            {
+                this.EnableWidgetIfOverride(this.txtCustomValue1);
+                this.EnableWidgetIfOverride(this.txtCustomValue2);
+                this.EnableWidgetIfOverride(this.txtCustomValue3);
+            }
+
+            this.lblCustomFieldType1.Text = this.swCustomFieldType1.Active ? UIResources.lblSensitive : UIResources.lblPlainText;
+            this.lblCustomFieldType2.Text = this.swCustomFieldType2.Active ? UIResources.lblSensitive : UIResources.lblPlainText;
+            this.lblCustomFieldType3.Text = this.swCustomFieldType3.Active ? UIResources.lblSensitive : UIResources.lblPlainText;
+            this.lblCustomFieldsCustom.Text = string.Format(UIResources.lblXMoreCustomFields, this.customFieldEntities.Length);
         }
 
         private void EnableWidgetIfOverride(Widget widget)

@@ -171,7 +171,7 @@ namespace Client.Views.Connections.Overrides
 
             this.chkOverrideJump.Active = connectionOverride.OverrideJump;
             this.JumpType = connectionOverride.Jump.JumpType;
-            this.JumpConnectionID = connectionOverride.Jump.ConnectionID;
+            this.JumpConnectionID = connectionOverride.Jump.ConnectionID.ToString();
             this.FilterIsJumpHost = connectionOverride.Jump.FilterIsJumpHost;
             this.PrivateVaultSearchString = connectionOverride.Jump.PrivateVaultSearchString;
 
@@ -206,7 +206,7 @@ namespace Client.Views.Connections.Overrides
             if (this.chkOverrideDisplay.Active)
             {
                 newConnectionOverride.Display = this.DisplayMode;
-                newConnectionOverride.DisplayMonitor = this.cbDisplayMonitor.GetSelectedValue(DisplayMonitor.Default);
+                newConnectionOverride.DisplayMonitor = this.cbDisplayMonitor.GetSelectedValue<DisplayMonitor>();
             }
 
             newConnectionOverride.OverrideJump = this.chkOverrideJump.Active;
@@ -214,7 +214,7 @@ namespace Client.Views.Connections.Overrides
             // override otherwise stay.
             if (newConnectionOverride.OverrideJump)
             {
-                newConnectionOverride.Jump.ConnectionID = this.JumpConnectionID;
+                newConnectionOverride.Jump.ConnectionID = this.JumpConnectionID.ToGuid();
                 newConnectionOverride.Jump.FilterIsJumpHost = this.FilterIsJumpHost;
                 newConnectionOverride.Jump.PrivateVaultSearchString = this.PrivateVaultSearchString;
                 newConnectionOverride.Jump.JumpType = this.JumpType;
@@ -234,6 +234,13 @@ namespace Client.Views.Connections.Overrides
         #endregion
 
         #region Display
+
+        private void FillDisplayMode()
+        {
+            (this.cbDisplayMode.Model as ListStore)?.Clear();
+            // The current override value is the one selected.
+            this.cbDisplayMode.PopulateLocalized<ConnectionDisplayMode>(this.IsOverrideDisplayMode);
+        }
 
         private void FillDisplayMonitor()
         {

@@ -41,7 +41,7 @@ namespace Client.Views.Connections.Overrides
                 vcTmp.Add(this);
             }
 
-            this.credentialView = new CredentialView(connection, this.Builder.GetRawOwnedObject("boxCredentialView")) { ShowLabelCredentials = false, IsCredentialOverride = true };
+            this.credentialView = new CredentialView(this.Engine, connection, this.Builder.GetRawOwnedObject("boxCredentialView")) { ShowLabelCredentials = false, IsCredentialOverride = true };
         }
 
         #endregion

@@ -128,7 +128,7 @@ namespace Client.Views.MyAccountSettings.Credentials
 		{
 			// A null or empty result from the generator leaves the current master password
 			// unchanged.
-			var password = UIManager.ShowPasswordGenerator( this.Engine, readOnly: true );
+			var password = UIManager.ShowPasswordGenerator( this.Engine, true );
 			if ( string.IsNullOrEmpty( password ) )
 				return;
 			this.txtMasterPassword.Password = password;
@@ -136,7 +136,7 @@ namespace Client.Views.MyAccountSettings.Credentials
 		void OnClientSecretGenerator( object sender, EventArgs args )
 		{
 			// Same rule as above: a null or empty result keeps the existing client secret.
-			var password = UIManager.ShowPasswordGenerator( this.Engine, readOnly: true );
+			var password = UIManager.ShowPasswordGenerator( this.Engine, true );
 			if ( string.IsNullOrEmpty( password ) )
 				return;
 			this.txtClientSecret.Password = password;

@@ -123,7 +123,7 @@ public class PasswordStateMyAccountSettingsView : BaseMyAccountSettingsView
 
     public override void ClearCredentials()
     {
-        cbCredentialsMode.SelectValue(value => value == CredentialMode.Default, -1);
+        cbCredentialsMode.SelectValue(CredentialMode.Default, -1);
         txtUsername.Text = string.Empty;
         txtDomain.Text = string.Empty;
         txtPassword.Password = string.Empty;
@@ -140,7 +140,7 @@ public class PasswordStateMyAccountSettingsView : BaseMyAccountSettingsView
 
     protected override void LoadSettings(DataSourceUserSettings userSettings)
     {
-        cbCredentialsMode.SelectValue(value => value == userSettings.PasswordstateCredentialMode, -1);
+        cbCredentialsMode.SelectValue(userSettings.PasswordstateCredentialMode, -1);
         // Default mode loads no fields, so the entries keep whatever they already held.
         switch (userSettings.PasswordstateCredentialMode)
         {

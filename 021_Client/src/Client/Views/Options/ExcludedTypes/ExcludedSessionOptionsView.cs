@@ -148,7 +148,7 @@ namespace Client.Views.Options.ExcludedTypes
                 // System types and the "VPN" type are never offered for exclusion.
                 if (!descriptor.IsSystem && descriptor.TypeID != "VPN")
                 {
-                    var exclusion = new ExclusionItem(descriptor, TemplateManager.CreateDefaultTypeTemplate(Engine, descriptor.TypeID))
+                    var exclusion = new ExclusionItem(descriptor, TemplateManager.CreateDefaultTypeTemplate(descriptor.ConnectionType, descriptor.SubType, false, string.Empty, Engine))
                         {SvgName = descriptor.SvgName, ImagePaletteType = descriptor.ImagePaletteType};
                     source.Add(exclusion);
                 }

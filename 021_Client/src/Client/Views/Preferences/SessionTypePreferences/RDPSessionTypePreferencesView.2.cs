@@ -82,7 +82,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
 
             sbAckTimeout.Value = OptionManager.Options.RDPTcpAcknowledgementTimeout;
 
-            cbAuthenticationLevel.PopulateLocalized(value => value == OptionManager.Options.RDPAuthenticationLevel, new[] { AuthentificationLevel.NegotiateSSLRequired });
+            cbAuthenticationLevel.PopulateLocalized(value => value == OptionManager.Options.RDPAuthenticationLevel, new[] { AuthentificationLevel.Default });
             cbGatewayTransport.PopulateLocalized(value => value == OptionManager.Options.FreeRDPGatewayTransport, new[] { FreeRDPGatewayTransport.Default });
             cbMacroType.PopulateLocalized(value => value == OptionManager.Options.RDPLogOffMacroType, new[] { RDPLogOffMacroType.Default });
 
@@ -99,7 +99,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
             cbMonitor.PopulateLocalized(value => value == OptionManager.Options.RDPDisplayMonitor, new[] { DisplayMonitor.MonitorNumber });
 
             // No default array here; Current is shown as "Automatic".
-            cbRemoteDesktopSize.PopulateLocalized(value => value == OptionManager.Options.RDPDisplaySize, null, new Dictionary<ScreenSize, string> { { ScreenSize.Current, UIResources.lblAutomatic } });
+            cbRemoteDesktopSize.PopulateLocalized(value => value == OptionManager.Options.RDPDisplaySize, null, new Dictionary<ScreenSize, string> { { ScreenSize.CurrentScreenSize, UIResources.lblAutomatic } });
 
             // Integration modes are shown with yes/no wording: always external reads as False,
             // always internal as True.
@@ -108,7 +108,7 @@ namespace Client.Views.Preferences.SessionTypePreferences
                 { ApplicationIntegrationMode.AlwaysExternal, LocalizationManager.GetEnumText(DefaultBoolean.False) },
                 { ApplicationIntegrationMode.AlwaysInternal, LocalizationManager.GetEnumText(DefaultBoolean.True) },
             });
-            cbScreenSizingMode.PopulateLocalized(value => value == OptionManager.Options.RDPScreenSizingMode, new[] { RDPScreenSizingMode.Default, RDPScreenSizingMode.Fit, RDPScreenSizingMode.Resize });
+            cbScreenSizingMode.PopulateLocalized(value => value == OptionManager.Options.RDPScreenSizingMode, new[] { RDPScreenSizingMode.Default, RDPScreenSizingMode.FitToWindow, RDPScreenSizingMode.SmartReconnect });
             cbUnicode.PopulateLocalized(value => value == OptionManager.Options.RDPSendInputAsUnicode, new[] { DefaultBoolean.Default });
 
             {

@@ -214,7 +214,7 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
                 cbFilter.SetActiveIter(res);
             }
 
-            WidgetUtils.PopulateLocalized(cbTicketingEnforcement, value => value == setting.TicketingServiceEnforcement);
+            WidgetUtils.PopulateLocalized<TicketingServiceEnforcement>(cbTicketingEnforcement, value => value == setting.TicketingServiceEnforcement);
         }
 
         /// <summary>
@@ -243,13 +243,13 @@ namespace Client.Views.SystemSettings.AdvancedSystemSettings
 
             foreach (var filter in filters)
             {
-                storeFilter.AppendValues(filter.Name, filter.Id);
+                storeFilter.AppendValues(filter.Name, filter.ID);
             }
 
             // The comparison ignores case. If the remembered id is missing from the fetched list,
             // the selection is reset through the Clear button, which also empties ticketID. An
             // empty ticketID falls into this branch unless some filter id is itself empty.
-            if (filters.FirstOrDefault(f => f.Id.ToLowerInvariant() == ticketID.ToLowerInvariant()) == null)
+            if (filters.FirstOrDefault(f => f.ID.ToLowerInvariant() == ticketID.ToLowerInvariant()) == null)
             {
                 butClear.Click();
             }

@@ -77,9 +77,8 @@ namespace Client.Views.SystemSettings.ApplicationSystemSettings
             this.twoFactorWarning.Visible = !dataSource.Security.IsTwoFactorServerSideSupported;
             this.chkPromptRefreshAllVaultsOnStartup.Visible = dataSource.Security.IsPromptRefreshAllVaultsOnStartupSupported;
 
-            // OfflineMode.Unset is passed as an excluded value, so it is not offered in the combo.
             // The entry equal to the stored mode is preselected.
-            WidgetUtils.PopulateLocalized(cbOfflineMode, value => value == settings.OfflineMode, new[] { OfflineMode.Unset });
+            WidgetUtils.PopulateLocalized<OfflineMode>(cbOfflineMode, value => value == settings.OfflineMode);
             // Expiration is set before notification. Setting it presumably fires
             // OnExpirationChanged, which lowers the notification upper bound first.
             this.sbExpiration.Value = settings.OfflineModeExpiration;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Client.Helpers;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -27,14 +28,14 @@ public class TagsSystemSettingsView : BaseSystemSettingsView
 
 	public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
 	{
-		dataSourceSettings.DefaultTags = this.txtTags.Buffer.Text;
+		dataSourceSettings.DefaultTags = KeywordsManager.GetKeywords(this.txtTags.Buffer.Text).Select(keyword => keyword.Value).ToArray();
 		return true;
 	}
 
 	private void LoadSettings(Daldevel.RemoteDesktopManager.Business.DataSources.BaseConnectionDataSource dataSource)
 	{ 
 		Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings = dataSource.GetEditDataSourceSettings();
-		this.txtTags.Buffer.Text = dataSourceSettings.DefaultTags;
+		this.txtTags.Buffer.Text = string.Join(" ", dataSourceSettings.DefaultTags ?? Array.Empty<string>());
 	}
 
 	private void OnEditTags(object sender, EventArgs args)

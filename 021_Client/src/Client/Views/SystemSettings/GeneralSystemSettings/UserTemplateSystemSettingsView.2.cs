@@ -5,7 +5,6 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
     using Client.Helpers;
     using Client.Utils;
     using Client.Views.Connections;
-    using Client.Windows.Input;
     using Client.Windows.Select;
     using Daldevel;
     using Daldevel.RemoteDesktopManager;
@@ -14,7 +13,6 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
     using Daldevel.RemoteDesktopManager.Business.Entities;
     using Daldevel.RemoteDesktopManager.Managers;
     using Gtk;
-    using static Client.Application;
     using Business = Daldevel.RemoteDesktopManager.Business;
 
     /// <summary>
@@ -62,14 +60,14 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
         {
             get
             {
-                // With no active row the getter falls back to DisableUnlessNamedInstanceMatch, so
-                // Save still writes a value.
+                // With no active row the getter falls back to Disabled, so Save still writes a
+                // value.
                 if (this.cbOfflineMode.GetActiveIter(out Gtk.TreeIter iter))
                 {
                     return (OfflineMode)this.cbOfflineMode.Model.GetValue(iter, COMBOBOX_COLUMN_VALUE);
                 }
 
-                return OfflineMode.DisableUnlessNamedInstanceMatch;
+                return OfflineMode.Disabled;
             }
         }
 
@@ -122,15 +120,14 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
 
             var isCentralizedUser = userInfoTemplate.UserType == UserType.Centralized;
 
-            // WindowsUserGroup is passed alongside the selection predicate; its effect depends on
-            // PopulateLocalized.
-            this.cbUserType.PopulateLocalized<UserType>(value => value == userInfoTemplate.UserType, UserType.WindowsUserGroup);
+            // WindowsUserGroup is not offered.
+            this.cbUserType.PopulateLocalized<UserType>(value => value == userInfoTemplate.UserType, new[] { UserType.WindowsUserGroup });
 
             var currentOfflineMode = userInfoTemplate.CustomSecurity.OfflineMode;
 
             // The offline mode is copied to a local first so the predicate does not reach into the
             // template for each value.
-            this.cbOfflineMode.PopulateLocalized<OfflineMode>(value => value == currentOfflineMode, OfflineMode.Auto);
+            this.cbOfflineMode.PopulateLocalized<OfflineMode>(value => value == currentOfflineMode, new[] { OfflineMode.Auto });
 
             this.chkAllowDragAndDrop.Active = userInfoTemplate.CustomSecurity.AllowDragAndDrop;
             this.chkContainedDatabaseUser.Active = userInfoTemplate.CustomSecurity.ContainedDatabaseUser;
@@ -180,7 +177,7 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
             using var form = new SelectUserDefaultVaultWindow(this.repositoryEntities, this.userDefaultVaultIDs);
 
             // A cancelled picker leaves the current vault IDs untouched.
-            if (form.Run() != (Int32)Constants.GtkResponseType.Ok)
+            if (form.Run() != (Int32)ResponseType.Ok)
             {
                 return;
             }

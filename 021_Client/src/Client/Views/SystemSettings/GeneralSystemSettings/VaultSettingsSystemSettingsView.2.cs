@@ -14,8 +14,8 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
     using Daldevel.RemoteDesktopManager.Services;
     using Daldevel.Utils;
     using Gtk;
-    using static Client.Application;
     using Res = Daldevel.RemoteDesktopManager.Properties.Resources;
+    using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
     using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     public partial class VaultSettingsSystemSettingsView : BaseSystemSettingsView
@@ -288,12 +288,35 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
             return true;
         }
 
-        private void AddTemplate(Connection template, [CAN_BE_NULL] out Gtk.TreeIter iter)
+        private void AddTemplate(Connection template, out Gtk.TreeIter iter)
         {
             iter = this.storeVaultTemplates.AppendValues(new object[] {
                 template.TemplateName,
                 template.ConnectionType == ConnectionType.Group ? template.Root?.Description ?? String.Empty : template.Template.Description,
                 template});
+        }
+
+        /// <summary>
+        /// Fills the override modes, the permission editors and the vault's templates from the data
+        /// source's edit copy of its settings, which Save later writes back.
+        /// </summary>
+        private void LoadSettings(BaseConnectionDataSource dataSource)
+        {
+            var settings = dataSource.GetEditDataSourceSettings();
+
+            global::Client.Utils.WidgetUtils.PopulateLocalizedFromList(this.cbSecurityRoleOverride,
+                new[] { SecurityRoleOverride.Disabled, SecurityRoleOverride.Inherit, SecurityRoleOverride.InheritFromTop, SecurityRoleOverride.Enabled },
+                settings.VaultSecurityRoleOverride);
+
+            foreach (var permissionsEditor in this.permissionEditors)
+            {
+                permissionsEditor.LoadPermission(settings, false);
+            }
+
+            foreach (var template in settings.VaultTemplates)
+            {
+                this.AddTemplate(template, out _);
+            }
         }
 
         private void SetControlStates()
@@ -320,9 +343,8 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
 
         private void OnAddTemplate(object sender, EventArgs args)
         {
-            // A new template is a Group instance built only as a template, not as a live
-            // connection.
-            var template = ConnectionManager.CreateConnectionInstance(ConnectionType.Group, createOnlyTemplateInstance: true);
+            // A new template is a Group instance.
+            var template = ConnectionManager.CreateConnectionInstance(ConnectionType.Group);
 
             if (ActionManager.ShowConnectionEditor(new ConnectionEditorParameters
             {

@@ -214,7 +214,7 @@ namespace Client.Views.SystemSettings.GeneralSystemSettings
             // 1572864 gives 1. For RDMS the server's upload limit is used, and the cast assumes
             // that type always means an RDMSConnectionDataSource.
             var maxFileSizeMByte = (dataSource.DataSourceType == DataSourceType.RDMS
-                                     ? (dataSource as RDMSConnectionDataSource)!.Context.ServerInfo
+                                     ? (dataSource as RDMSConnectionDataSource)!.ServerInfo
                                        .MaxUploadSizeByte
                                      : dataSourceSettings.FileSizeAboluteMaxBytes) / 1024 / 1024;
             // This caps how high the user can set the file size.

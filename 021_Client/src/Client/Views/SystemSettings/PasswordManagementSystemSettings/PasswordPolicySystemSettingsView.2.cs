@@ -140,7 +140,7 @@ namespace Client.Views.SystemSettings.PasswordManagementSystemSettings
             this.chkAllowPasswordVariableInMacros.Active = myDataSourceSettings.AllowSendKeyPassword;
             // None is left out of the choices. A stored None matches no row, so nothing starts
             // selected and Save falls back to ZXCVBN.
-            this.cbPasswordStrengthCalculator.PopulateLocalized(value => value == myDataSourceSettings.PasswordStrengthMethod, excludedTypes: new[] { PasswordStrengthCalculator.None });
+            this.cbPasswordStrengthCalculator.PopulateLocalized(value => value == myDataSourceSettings.PasswordStrengthMethod, excludedValues: new[] { PasswordStrengthCalculator.None });
             this.sbPasswordHistory.Value = myDataSourceSettings.PasswordHistory;
 
             // The three data-source variable options show only for File and EncryptionFile data

@@ -1,0 +1,39 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Daldevel.RemoteDesktopManager.Business
+{
+    /// <summary>
+    /// The data source settings the GTK system settings pages edit that DataSourceSettings.cs doesn't
+    /// list: the vault's role override and templates, the ticketing filter and enforcement, the
+    /// auto-lock on close and reconnect, and the portable licenses.
+    /// </summary>
+    public partial class DataSourceSettings
+    {
+        public SecurityRoleOverride VaultSecurityRoleOverride { get; set; }
+
+        /// <summary>The templates of the vault (its root templates).</summary>
+        public Connection[] VaultTemplates { get; set; } = Array.Empty<Connection>();
+
+        public string TicketingServiceFilterID { get; set; } = string.Empty;
+
+        public string TicketingServiceFilterName { get; set; } = string.Empty;
+
+        public TicketingServiceEnforcement TicketingServiceEnforcement { get; set; }
+
+        public DefaultBoolean AutoLockOnClose { get; set; }
+
+        public DefaultBoolean AutoLockAutomaticallyReconnectOnActivity { get; set; }
+
+        public bool AllowPortableLicense { get; set; }
+
+        public int PortableLicenseDurationInDays { get; set; }
+
+        /// <summary>
+        /// The largest attachment a data source without a server limit accepts: the default upload
+        /// limit of a server's information (WebServerInfo.MaxUploadSizeByte).
+        /// </summary>
+        [XmlIgnore]
+        public long FileSizeAboluteMaxBytes => 104857600;
+    }
+}
