@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string NameLabel { get; set; }
         public string Notes { get; set; }
         public string OS { get; set; }
-        public string OTPRecoveryCodes { get; set; }
+        public RecoveryCodeItem[] OTPRecoveryCodes { get; set; }
         public PasswordHistory[] PasswordHistory { get; set; }
         public string Phone { get; set; }
         public string PONumber { get; set; }

@@ -28,8 +28,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string QRCodeApplicationName { get; set; } = string.Empty;
 
-        [DefaultValue("")]
-        public string RecoveryCodes { get; set; } = string.Empty;
+        public RecoveryCodeItem[] RecoveryCodes { get; set; }
 
         [XmlIgnore]
         public string Code { get; set; }

@@ -117,7 +117,7 @@ namespace RemoteDesktopManager.AddOn
 
         public string OTPCode { get; set; }
 
-        public string OTPRecoveryCodes { get; set; }
+        public Daldevel.RemoteDesktopManager.Business.RecoveryCodeItem[] OTPRecoveryCodes { get; set; }
 
         public bool IsOTPEmpty => string.IsNullOrEmpty(OTPKey);
         

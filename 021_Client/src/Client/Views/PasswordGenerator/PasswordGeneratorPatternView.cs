@@ -38,7 +38,7 @@ namespace Client.Views.PasswordGenerator
 
             this.Translate();
 
-            imgPatternInfo.Pixbuf = ImageResources.GetSvgSmallImage(SvgNames.Information, ImagePaletteType.PaletteClassic) as Pixbuf;
+            imgPatternInfo.Pixbuf = ImageResources.GetSvgSmallImage(SvgNames.Information, ImagePaletteType.PaletteClassic).ToPixbuf();
             chkExcludeAmbiguousCharacters.TooltipText = $"{UIResources.lblExcludeAmbiguousCharacters}: O0l1I|,.;:";
 
             // The recent list only backs the drop-down. Load then sets the entry text, which need

@@ -10,7 +10,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using GtkSharp;
-using CredentialEntry = Daldevel.RemoteDesktopManager.CredentialEntry;
 
 namespace Client.Views.Connections.ConnectionSettings
 {

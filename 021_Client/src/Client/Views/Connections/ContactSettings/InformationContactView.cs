@@ -339,7 +339,7 @@ namespace Client.Views.Connections.ContactSettings
 
             // Subject and body come from the global options with variables expanded for this
             // entry.
-            ProtocolHandlerHelper.MailTo(txtEmail.Text, VariableManager.ReplaceVariables(OptionManager.Options.DefaultMailToSubject, false, connection: Connection, parseExpression: true), VariableManager.ReplaceVariables(OptionManager.Options.DefaultMailToBody, false, connection: Connection, parseExpression: true));
+            ProtocolHandlerHelper.MailTo(txtEmail.Text, VariableManager.ReplaceVariables(OptionManager.Options.DefaultMailToSubject, false, false, Connection, 0, false, false, true), VariableManager.ReplaceVariables(OptionManager.Options.DefaultMailToBody, false, false, Connection, 0, false, false, true));
 
             // Every mail opened from here is logged against the entry.
             LogManager.LogConnectionInformation(new LogConnectionInformationInfo(Connection, ConnectionManager.DataSourceID, Connection.RepositoryID, string.Format(BusinessResources.LogMessage_EmailCreatedForX, txtEmail.Text)));

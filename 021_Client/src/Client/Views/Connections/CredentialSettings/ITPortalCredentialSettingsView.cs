@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
-using UIService = Daldevel.RemoteDesktopManager.Managers.UIService;
+using UIService = Daldevel.RemoteDesktopManager.Services.UIService;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.CredentialSettings

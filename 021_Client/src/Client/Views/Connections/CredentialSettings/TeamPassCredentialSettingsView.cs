@@ -121,7 +121,7 @@ namespace Client.Views.Connections.CredentialSettings
         {
             // Uses the current unsaved field values. On cancel, both account fields stay
             // unchanged.
-            var selection = UIService.ShowTeamPassCredentialsSelection(Engine, txtHost.Text, txtKey.Password, txtUsername.Text, chkUsePersonalCredentials.Active);
+            var selection = UIService.ShowTeamPassCredentialsSelection(txtHost.Text, txtKey.Password, txtUsername.Text, chkUsePersonalCredentials.Active);
             if (selection.Cancel)
             {
                 return;

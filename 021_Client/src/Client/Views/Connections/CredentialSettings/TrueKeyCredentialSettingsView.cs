@@ -114,7 +114,7 @@ namespace Client.Views.Connections.CredentialSettings
             this.Connection.Credentials.TrueKeyEmail = this.txtEmail.Text;
             this.Connection.Credentials.TrueKeyPassword = this.txtPassword.Password;
 
-            var result = UIService.ShowSelectTrueKeyEntry(this.Engine, this.Connection.Credentials);
+            var result = UIService.ShowSelectTrueKeyEntry(this.Connection.Credentials);
 
             if (result.Canceled)
             {

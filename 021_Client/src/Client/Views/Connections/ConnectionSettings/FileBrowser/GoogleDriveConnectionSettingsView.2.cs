@@ -124,7 +124,7 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
         {
             // Whatever the validation returns replaces the token; an empty result puts the view
             // back to "not validated".
-            this.refreshToken = GoogleDriveManager.ValidateGoogleDriveAccount(this.Connection.GoogleDrive.ClientID, this.Connection.GoogleDrive.ClientSecret);
+            this.refreshToken = GoogleDriveManager.ValidateGoogleDriveAccount(GoogleDriveConnection.ClientID, GoogleDriveConnection.ClientSecret);
             SetControlStates();
         }
 

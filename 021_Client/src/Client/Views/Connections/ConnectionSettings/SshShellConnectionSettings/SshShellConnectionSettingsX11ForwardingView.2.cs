@@ -60,7 +60,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
                 if (cbProtocol.GetActiveIter(out var iter))
                     return (X11AuthenticationProtocol)(cbProtocol.Model.GetValue(iter, COMBOBOX_INDEX_VALUE));
                  
-                return X11AuthenticationProtocol.MIT_Magic_Cookie_1;
+                return X11AuthenticationProtocol.MITMagicCookie1;
             
             }
         }
