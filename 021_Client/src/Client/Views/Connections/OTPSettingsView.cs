@@ -263,6 +263,25 @@ namespace Client.Views.Connections
       }
     }
 
+    /// <summary>
+    /// The source rows show only while a credential may be selected; the key, account and
+    /// application rows for a key given here (None); the credential list for the two modes that
+    /// pick an entry; the search text for a private vault search.
+    /// </summary>
+    private void SetControlStates()
+    {
+      var credentialSourceMode = this.CurrentOTPCredentialSourceMode;
+
+      foreach (var widget in this.sgSource.Widgets)
+        widget.Visible = this.AllowSelectCredential;
+      foreach (var widget in this.sgDefault.Widgets)
+        widget.Visible = credentialSourceMode == OTPCredentialSourceMode.None;
+      foreach (var widget in this.sgCredentialRepository.Widgets)
+        widget.Visible = credentialSourceMode == OTPCredentialSourceMode.CredentialRepository || credentialSourceMode == OTPCredentialSourceMode.PrivateVaultDaldevel;
+      foreach (var widget in this.sgOTPPrivateVaultSearch.Widgets)
+        widget.Visible = credentialSourceMode == OTPCredentialSourceMode.PrivateVaultSearch;
+    }
+
     private void RefreshCredentialCombo()
     {
       var credentialSourceMode = CurrentOTPCredentialSourceMode;

@@ -1,7 +1,9 @@
+using System.Linq;
 using Client.Helpers;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 using Button = Gtk.Button;
 
@@ -34,7 +36,7 @@ namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
         }
         public override bool Save(Daldevel.RemoteDesktopManager.Business.DataSourceSettings dataSourceSettings)
         {
-            dataSourceSettings.DefaultTags = this.txtTags.Buffer.Text;
+            dataSourceSettings.DefaultTags = KeywordsManager.GetKeywords(this.txtTags.Buffer.Text).Select(keyword => keyword.Value).ToArray();
 
             return true;
         }
@@ -43,14 +45,14 @@ namespace Client.Views.DataSourceSettings.GeneralDataSourceSettings
         {
             var settings = dataSource.GetEditDataSourceSettings();
             
-            this.txtTags.Buffer.Text = settings.DefaultTags;
+            this.txtTags.Buffer.Text = string.Join(" ", settings.DefaultTags ?? System.Array.Empty<string>());
         }
 
 
         private void OnEditTags(object sender, System.EventArgs args)
         {
             // The dialog starts from the current text, so edits not yet saved carry over.
-            var window = new AddKeywordWindow(this.txtTags.Buffer.Text, true);
+            var window = new AddKeywordWindow(KeywordsManager.GetKeywords(this.txtTags.Buffer.Text));
             try
             {
                 // Cancelling or closing leaves the text unchanged; the finally block still
