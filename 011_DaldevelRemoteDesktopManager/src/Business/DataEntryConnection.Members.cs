@@ -163,6 +163,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string VehicleVINNumber { get; set; } = string.Empty;
 
+        /// <summary>Null while the vehicle has no purchase date.</summary>
+        public DateTime? VehiclePurchaseDate { get; set; }
+
+        public DateTime PassportDateOfBirth { get; set; }
+
+        public DateTime PassportDateOfIssue { get; set; }
+
         [DefaultValue("")]
         public string ApplicationSendKeyDomain { get; set; } = string.Empty;
 

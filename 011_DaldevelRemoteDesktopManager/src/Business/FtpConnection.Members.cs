@@ -38,5 +38,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string SshAlgorithmHostKeyList { get; set; }
         public string SshAlgorithmKexList { get; set; }
         public string SshAlgorithmMacList { get; set; }
+
+        /// <summary>Sends an empty password instead of prompting for one.</summary>
+        public bool SendEmptyPassword { get; set; }
+
+        /// <summary>The server's prompt text that asks for the one-time password.</summary>
+        public string ExpectedOTPPrompt { get; set; } = string.Empty;
+
+        /// <summary>Which SSH algorithms an SFTP session offers.</summary>
+        public TerminalAlgorithmSupportMode AlgorithmSupportMode { get; set; }
     }
 }

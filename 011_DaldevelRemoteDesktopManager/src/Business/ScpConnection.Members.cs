@@ -27,5 +27,17 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string SshAlgorithmMacList { get; set; }
         public int Timeout { get; set; }
         public bool UseSSHGateway { get; set; }
+
+        /// <summary>Sends an empty password instead of prompting for one.</summary>
+        public bool SendEmptyPassword { get; set; }
+
+        /// <summary>The server's prompt text that asks for the one-time password.</summary>
+        public string ExpectedOTPPrompt { get; set; } = string.Empty;
+
+        /// <summary>Which SSH algorithms an SCP session offers.</summary>
+        public TerminalAlgorithmSupportMode AlgorithmSupportMode { get; set; }
+
+        /// <summary>The SSH gateways the session goes through when UseSSHGateway is set.</summary>
+        public SSHGateway[] SSHGateways { get; set; } = Array.Empty<SSHGateway>();
     }
 }

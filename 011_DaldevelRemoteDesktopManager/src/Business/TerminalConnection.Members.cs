@@ -129,5 +129,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         // Milliseconds between pasted lines.
         public int PasteDelay { get; set; }
+
+        /// <summary>Sends an empty password instead of prompting for one.</summary>
+        public bool SendEmptyPassword { get; set; }
+
+        /// <summary>The server's prompt text that asks for the one-time password.</summary>
+        public string ExpectedOTPPrompt { get; set; } = string.Empty;
     }
 }

@@ -199,7 +199,7 @@ namespace Client.Views.DataSourceSettings.AdvancedDataSourceSettings
             // filter list empty.
             if (string.IsNullOrEmpty(this.txtUsername.Text) || string.IsNullOrEmpty(this.txtPassword.Password) || string.IsNullOrEmpty(this.txtTicketingServerUri.Text))
             {
-                UIService.ShowErrorMessage(MsgResources.YouMustFillAllFieldsBeforeContinuing, isSettingsMessage: false);
+                UIService.ShowErrorMessage(MsgResources.YouMustFillAllFieldsBeforeContinuing, false);
                 return;
             }
 
@@ -214,11 +214,11 @@ namespace Client.Views.DataSourceSettings.AdvancedDataSourceSettings
 
             foreach (TicketingServiceFilter filter in filters)
             {
-                this.storeFilter.AppendValues(filter.Name, filter.Id);
+                this.storeFilter.AppendValues(filter.Name, filter.ID);
             }
 
             // Ids match ignoring case, so for example "AB12" still matches a saved "ab12".
-            if (filters.FirstOrDefault(f => f.Id.ToLowerInvariant() == this.ticketID.ToLowerInvariant()) == null)
+            if (filters.FirstOrDefault(f => f.ID.ToLowerInvariant() == this.ticketID.ToLowerInvariant()) == null)
             {
                 // Reset filter since it doesn't exist
                 this.butClear.Click();
@@ -262,6 +262,19 @@ namespace Client.Views.DataSourceSettings.AdvancedDataSourceSettings
             this.ticketID = filterName ?? string.Empty;
 
             this.SetControlStates();
+        }
+
+        /// <summary>
+        /// The ticketing rows show only for a chosen service type; the filter can be cleared only
+        /// while one is set.
+        /// </summary>
+        private void SetControlStates()
+        {
+            foreach (var widget in this.sgTicketing.Widgets)
+            {
+                this.UpdateWidgetVisibility(widget);
+            }
+            this.butClear.Sensitive = !string.IsNullOrEmpty(this.ticketID);
         }
 
         private void UpdateWidgetVisibility(Widget w)
