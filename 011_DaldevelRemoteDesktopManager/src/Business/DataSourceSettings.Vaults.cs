@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// <summary>
     /// The data source settings the GTK system settings pages edit that DataSourceSettings.cs doesn't
     /// list: the vault's role override and templates, the ticketing filter and enforcement, the
-    /// auto-lock on close and reconnect, and the portable licenses.
+    /// auto-lock on close and reconnect, the portable licenses and the dashboard configuration.
     /// </summary>
     public partial class DataSourceSettings
     {
@@ -28,6 +28,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool AllowPortableLicense { get; set; }
 
         public int PortableLicenseDurationInDays { get; set; }
+
+        public Enums.DashboardConfigurationMode DashboardConfigurationMode { get; set; }
 
         /// <summary>
         /// The largest attachment a data source without a server limit accepts: the default upload

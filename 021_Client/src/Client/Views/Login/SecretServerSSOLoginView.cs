@@ -5,6 +5,7 @@ using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;
 using Client.Windows;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business.SecretServer;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;

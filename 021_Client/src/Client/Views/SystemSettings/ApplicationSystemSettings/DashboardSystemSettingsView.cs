@@ -2,6 +2,7 @@ using Client.Helpers;
 using Client.Utils;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Enums;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk;
 
