@@ -247,6 +247,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string PrivateKeySearchString { get; set; } = string.Empty;
 
+        /// <summary>The private key given by a dynamic (variable) value, and its description.</summary>
+        public string PrivateKeyDynamicValue { get; set; } = string.Empty;
+
+        public string PrivateKeyDynamicDescription { get; set; } = string.Empty;
+
         public SealState SealState { get; set; }
 
         public SecurityRoleOverride ShowDocumentationTab { get; set; }

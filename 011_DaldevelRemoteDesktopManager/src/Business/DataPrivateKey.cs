@@ -29,6 +29,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public string PrivateKeySearchString { get; set; }
 
+        /// <summary>The private key given by a dynamic (variable) value, and its description.</summary>
+        public string PrivateKeyDynamicValue { get; set; } = string.Empty;
+
+        public string PrivateKeyDynamicDescription { get; set; } = string.Empty;
+
         /// <summary>
         /// True when both keys hold the same values (two nulls are equal).
         /// </summary>

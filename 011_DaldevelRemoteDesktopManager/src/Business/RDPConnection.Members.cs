@@ -28,5 +28,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>The entry's choice of the legacy engine on macOS; Default follows the option.</summary>
         [DefaultValue(DefaultBoolean.Default)]
         public DefaultBoolean UseLegacyRDPEngineMac { get; set; }
+
+        /// <summary>The entry's connection timeout; 0 uses the option (RDPTcpAcknowledgementTimeout).</summary>
+        public int TcpAcknowledgementTimeout { get; set; }
     }
 }
