@@ -430,6 +430,8 @@ namespace Daldevel.RemoteDesktopManager
 		TelnetSsh,
 		// The kind of a GTK form shown in a tab of the embedded views.
 		Form,
+		// Entry kinds the GTK override views name.
+		SshKeyGenerator,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

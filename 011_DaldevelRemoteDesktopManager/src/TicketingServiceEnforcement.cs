@@ -10,3 +10,7 @@ namespace Daldevel.RemoteDesktopManager
         TicketingServiceEnforcementMandatory
     }
 }
+    /// When a ticket from the data source's ticketing service is required: only when a service is
+    /// configured (the default), never, or always; None when no service is set.
+        IfConfigured,
+        TicketingServiceEnforcementMandatory,

@@ -42,5 +42,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         /// <summary>The SSPI module of the session; None follows the option.</summary>
         public SspiModuleType SspiModuleType { get; set; }
+        /// <summary>The entry's connection timeout; 0 uses the option (RDPTcpAcknowledgementTimeout).</summary>
     }
 }
