@@ -205,7 +205,7 @@ namespace Daldevel.RemoteDesktopManager
 		Specific1Monitor,
 		// The GTK embedded menu's and RDP view's modes: the session resized to the window on reconnect, and the work area (no smart mode).
 		SmartResolution,
-		WorkArea
+		WorkArea,
 		// The modes the GTK RDP session and its embedded view name.
 		SmartSizingOriginalRatio,
 		ActualSize,

@@ -15,11 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>The templates of the vault (its root templates).</summary>
         public Connection[] VaultTemplates { get; set; } = Array.Empty<Connection>();
 
-        public string TicketingServiceFilterID { get; set; } = string.Empty;
-
         public string TicketingServiceFilterName { get; set; } = string.Empty;
-
-        public TicketingServiceEnforcement TicketingServiceEnforcement { get; set; }
 
         public DefaultBoolean AutoLockOnClose { get; set; }
 
