@@ -136,6 +136,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static ILinuxMainForm FrmMain { get; set; }
 
+        /// <summary>
+        /// The main form's GTK window (null before the main form is set).
+        /// </summary>
+        public static Window MainWindow => FrmMain as Window;
+
         public static bool IsShowGroupDetails
         {
             get { return true; }
