@@ -82,6 +82,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public readonly ControlActionButton MnuGoOnline = new(ControlType.Button);
         public readonly ControlActionButton MnuHashiCorpAccount = new (ControlType.Button);
         public readonly ControlActionButton MnuHelp = new (ControlType.Button);
+        /// <summary>The developer tools page (the main menu shows it on development computers only).</summary>
+        public readonly ControlActionButton MnuDevTools = new (ControlType.Button);
         public readonly ControlActionButton MnuDevoDocumentation = new (ControlType.Button);
         public readonly ControlActionButton MnuHomePage = new (ControlType.Button);
         public readonly ControlActionButton MnuKnowledgeBase = new (ControlType.Button);
@@ -140,6 +142,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public readonly ControlActionButton MnuQuickConnect = new (ControlType.Button);
         public readonly ControlActionButton MnuRDMO = new (ControlType.Button);
         public readonly ControlActionButton MnuRDMOBackup = new (ControlType.Button);
+        /// <summary>The backup menu, under the name the main menu and ribbon decorators read.</summary>
+        public ControlActionButton MnuBackup => MnuRDMOBackup;
         public readonly ControlActionButton MnuRDMOBackupExecute = new (ControlType.Button);
         public readonly ControlActionButton MnuRDMOBackupLogin = new (ControlType.Button);
         public readonly ControlActionButton MnuRDMOBackupLogout = new (ControlType.Button);
@@ -233,6 +237,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             InitToolsMenus();
             InitWindowMenus();
             InitHelpMenus();
+            InitDevToolsMenus();
         }
 
         public void SetControlStates()
@@ -653,6 +658,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuRoles.Name = nameof(MnuRoles);
             MnuRoles.Text = UIResources.lblUserGroups;
             MnuRoles.ActionState = ActionStateManager.UserGroupsState;
+        }
+
+        /// <summary>
+        /// No developer tool is among this version's commands: the page holds no item.
+        /// </summary>
+        private void InitDevToolsMenus()
+        {
+            MnuDevTools.DropDownItems = [];
+            MnuDevTools.Name = nameof(MnuDevTools);
+            MnuDevTools.Text = UIResources.lblDevOnly;
         }
 
         private void InitHelpMenus()
