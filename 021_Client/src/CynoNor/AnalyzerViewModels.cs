@@ -19,6 +19,9 @@ namespace Daldevel.RemoteDesktopManager.CynoNor
             LoadEngine(engine);
         }
 
+        /// <summary>The tab's title, with the vault's name (set by the action that opens it).</summary>
+        public string Title { get; set; }
+
         public override bool RequiresRecording => false;
 
         public override bool Setup(ConnectionEngine engine, Connection connection, OpenConnectionMode mode)
@@ -34,16 +37,6 @@ namespace Daldevel.RemoteDesktopManager.CynoNor
         public override void Close()
         {
         }
-    }
-
-    public class EntrySecurityAnalyzerViewModel : BaseAnalyzerViewModel
-    {
-        public EntrySecurityAnalyzerViewModel(ConnectionEngine engine) : base(engine)
-        {
-        }
-
-        /// <summary>The tab's title, with the vault's name (set by the action that opens it).</summary>
-        public string Title { get; set; }
 
         public override string GetTitle()
         {
@@ -51,16 +44,17 @@ namespace Daldevel.RemoteDesktopManager.CynoNor
         }
     }
 
+    public class EntrySecurityAnalyzerViewModel : BaseAnalyzerViewModel
+    {
+        public EntrySecurityAnalyzerViewModel(ConnectionEngine engine) : base(engine)
+        {
+        }
+    }
+
     public class PasswordAnalyzerViewModel : BaseAnalyzerViewModel
     {
         public PasswordAnalyzerViewModel(ConnectionEngine engine) : base(engine)
         {
-        }
-
-        /// <summary>None: the action that opens the tab titles it.</summary>
-        public override string GetTitle()
-        {
-            return null;
         }
     }
 }
