@@ -15,12 +15,13 @@ namespace Daldevel.Cryptography.Argon2
 
         public byte[] Salt { get; set; } = RandomNumberGenerator.GetBytes(SaltSize);
 
-        public int Iterations { get; set; } = 3;
+        public uint Iterations { get; set; } = 3;
 
         /// <summary>Memory cost in KiB.</summary>
-        public int MemorySize { get; set; } = 65536;
+        public uint Memory { get; set; } = 65536;
 
-        public int DegreeOfParallelism { get; set; } = 2;
+        /// <summary>Degree of parallelism.</summary>
+        public uint Lanes { get; set; } = 2;
 
         public int KeyLength { get; set; } = 32;
 
@@ -29,8 +30,8 @@ namespace Daldevel.Cryptography.Argon2
         {
             var result = new byte[16 + Salt.Length];
             BitConverter.TryWriteBytes(result.AsSpan(0, 4), Iterations);
-            BitConverter.TryWriteBytes(result.AsSpan(4, 4), MemorySize);
-            BitConverter.TryWriteBytes(result.AsSpan(8, 4), DegreeOfParallelism);
+            BitConverter.TryWriteBytes(result.AsSpan(4, 4), Memory);
+            BitConverter.TryWriteBytes(result.AsSpan(8, 4), Lanes);
             BitConverter.TryWriteBytes(result.AsSpan(12, 4), KeyLength);
             Salt.CopyTo(result, 16);
             return result;
@@ -43,9 +44,9 @@ namespace Daldevel.Cryptography.Argon2
 
             return new Argon2Parameters
             {
-                Iterations = BitConverter.ToInt32(bytes, 0),
-                MemorySize = BitConverter.ToInt32(bytes, 4),
-                DegreeOfParallelism = BitConverter.ToInt32(bytes, 8),
+                Iterations = BitConverter.ToUInt32(bytes, 0),
+                Memory = BitConverter.ToUInt32(bytes, 4),
+                Lanes = BitConverter.ToUInt32(bytes, 8),
                 KeyLength = BitConverter.ToInt32(bytes, 12),
                 Salt = bytes[16..],
             };
@@ -56,9 +57,9 @@ namespace Daldevel.Cryptography.Argon2
             using var argon2 = new Argon2id(password)
             {
                 Salt = Salt,
-                Iterations = Iterations,
-                MemorySize = MemorySize,
-                DegreeOfParallelism = DegreeOfParallelism,
+                Iterations = (int)Iterations,
+                MemorySize = (int)Memory,
+                DegreeOfParallelism = (int)Lanes,
             };
             return argon2.GetBytes(KeyLength);
         }

@@ -145,6 +145,9 @@ namespace Daldevel.Cryptography
         /// <summary>A 256-bit key derived from the password with Argon2id and these parameters.</summary>
         public static byte[] DeriveKey(byte[] password, Argon2Parameters parameters) => parameters.Derive(password);
 
+        /// <summary>The same derivation under the name the password security provider's window calls.</summary>
+        public static byte[] DeriveKeyArgon2(byte[] password, Argon2Parameters parameters) => DeriveKey(password, parameters);
+
         // With a key pair
 
         public static KeyPair GenerateKeyPair()

@@ -25,6 +25,10 @@ namespace Daldevel.Hub.Clients
         public AuthenticationResult PreLogin() => Send<AuthenticationResult>(Post, "api/v1/pre-login");
         public FileResponse Login() => SendFile(Post, "api/v1/login");
         public ProductLicenses GetProductLicenses() => Send<ProductLicenses>(Get, "api/v1/product-licenses");
+        /// <summary>Whether the signed-in account already has its personal Hub.</summary>
+        public bool HubPersonalExists() => Send<bool>(Get, "api/v1/hub-personal/exists");
+        /// <summary>Whether the personal Hub's migration from the legacy service is complete (the system settings say).</summary>
+        public bool HubPersonalIsMigrationCompleted() => GetSystemSettings().HubPersonalMigrationComplete;
 
         // Vaults
         public ICollection<Vault> GetVaults() => Send<List<Vault>>(Get, "api/v1/vaults");

@@ -9,5 +9,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
     internal static class DataSourceTypeManager
     {
         internal static BaseConnectionDataSource[] DataSourceTypes => DataSourceTypeService.DataSourceTypes;
+
+        /// <summary>
+        /// A new data source of a type that needs them gets its type's default settings.
+        /// </summary>
+        internal static void SetDefaultSettings(BaseConnectionDataSource dataSource)
+        {
+            if (dataSource.DefaultSettingsRequired)
+            {
+                dataSource.SetDefaultSettings();
+            }
+        }
     }
 }

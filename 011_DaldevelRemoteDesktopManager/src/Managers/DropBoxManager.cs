@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// key from IDropBoxService) and Dropbox Passwords for the credential resolver (the vault opened
     /// by Init, its accounts and the entry picker).
     /// </summary>
-    public static class DropBoxManager
+    public static partial class DropBoxManager
     {
         private const string TokenUrl = "https://api.dropboxapi.com/oauth2/token";
 

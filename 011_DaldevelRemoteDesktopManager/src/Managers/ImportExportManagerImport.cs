@@ -19,6 +19,29 @@ namespace Daldevel.RemoteDesktopManager.Managers
             /// <summary>The data sources a data source file (.rdd) holds.</summary>
             internal static BaseConnectionDataSource[] ImportDataSource(string fileName) => Kernel.ImportExportService.ImportDataSource(fileName);
 
+            /// <summary>
+            /// The entries of the RDM files, gathered into one export (null without files); under the current group
+            /// when one is given.
+            /// </summary>
+            internal static RDMExport GetConnectionFiles(string[] fileNames, string masterkey = null, string currentGroup = null)
+            {
+                if (fileNames == null || fileNames.Length == 0)
+                {
+                    return null;
+                }
+
+                var connections = fileNames.SelectMany(f => ImportExportManager.DeserializeRDMFile(f, masterkey)?.Connections ?? new Connection[0]).ToArray();
+                if (!string.IsNullOrEmpty(currentGroup))
+                {
+                    foreach (var connection in connections)
+                    {
+                        connection.Group = string.IsNullOrEmpty(connection.Group) ? currentGroup : currentGroup + "\\" + connection.Group;
+                    }
+                }
+
+                return new RDMExport { Connections = connections };
+            }
+
             /// <summary>The names of the entries whose host is the computer or the IP address.</summary>
             internal static string ExistList(string computer, string ip) => Kernel.ImportExportService.ExistList(computer, ip);
 

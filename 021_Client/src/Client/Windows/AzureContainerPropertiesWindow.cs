@@ -19,6 +19,20 @@ namespace Client.Windows
 		{
 		}
 
+		/// <summary>
+		/// The container's name, and its public access level as the container's access policy has it.
+		/// </summary>
+		private AzureContainerPropertiesWindow(BlobContainerClient blobContainer, Builder builder) : base(builder.GetRawOwnedObject(nameof(AzureContainerPropertiesWindow)))
+		{
+			builder.Autoconnect(this);
+			Helpers.BuilderHelper.Translate(this);
+
+			BlobContainer = blobContainer;
+			txtName.Text = blobContainer.Name;
+			cbACL.PopulateLocalized(blobContainer.GetAccessPolicy().Value.BlobPublicAccess);
+			OnContainerChange(this, EventArgs.Empty);
+		}
+
 		public BlobContainerClient BlobContainer { get; private set; }
 
 		public PublicAccessType SelectedBlobContainerPublicAccessType

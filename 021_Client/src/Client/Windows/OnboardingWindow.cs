@@ -95,9 +95,9 @@ namespace Client.Windows
 
         private void Finish(string menuDisplay, string theme)
         {
-            // Only the value "Menu" selects document tabs. Any other value, including an unknown
-            // one, selects docking.
-            OptionManager.Options.Style = menuDisplay == "Menu" ? WindowUIStyle.DocumentTabs : WindowUIStyle.Docking;
+            // Only the value "Menu" selects the menu. Any other value, including an unknown
+            // one, selects the ribbon.
+            OptionManager.Options.Style = menuDisplay == "Menu" ? WindowUIStyle.Menu : WindowUIStyle.Ribbon;
 
             // An unrecognised theme string falls back to following the system theme.
             OptionManager.Options.LinuxTheme = theme switch
@@ -546,7 +546,7 @@ namespace Client.Windows
 
                     if (!exists || !isMigrationCompleted)
                     {
-                        using var busyForm = new ActionsMessageDialog(
+                        using var busyForm = new Messages.ActionsMessageDialog(
                             ImageResources.GetRibbonLarge(SvgNames.HubPersonal),
                             exists ? MsgResources.YouAreCurrentlyUsingAnOlderVersionOfHubPersonalUpdateToProceedWithOnboarding : MsgResources.ToProceedFirstConfigureHubPersonalInYourBrowser,
                             false,

@@ -4,6 +4,7 @@ using Client.Helpers;
 using Client.Views;
 using Gtk;
 
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 
@@ -27,6 +28,43 @@ namespace Client.Windows
 
         public SelectVariableWindow(SelectVariableParameter parameter) : this(parameter, BuilderHelper.CreateBuilder())
         {
+        }
+
+        /// <summary>
+        /// One variable view a kind the parameter includes, each a page of the stack under the kind's name (the
+        /// views keep session variables when the parameter includes them); the search store then holds every
+        /// view's variables.
+        /// </summary>
+        private SelectVariableWindow(SelectVariableParameter parameter, Builder builder) : base(builder.GetRawOwnedObject(nameof(SelectVariableWindow)))
+        {
+            builder.Autoconnect(this);
+            BuilderHelper.Translate(this);
+            this.parameter = parameter;
+
+            var modes = new (bool Include, VariableMode Mode)[]
+            {
+                (parameter.IncludeSession, VariableMode.Session),
+                (parameter.IncludeGlobal, VariableMode.Global),
+                (parameter.IncludeEnvironment, VariableMode.Environment),
+                (parameter.IncludeCustom, VariableMode.Custom),
+                (parameter.IncludeParent, VariableMode.Parent),
+                (parameter.IncludeCompany, VariableMode.Company),
+                (parameter.IncludeComputer, VariableMode.Computer),
+                (parameter.IncludeCustomer, VariableMode.Customer),
+                (parameter.IncludeDatabase, VariableMode.Database),
+                (parameter.IncludeDomain, VariableMode.Domain),
+                (parameter.IncludeIdentity, VariableMode.Identity),
+                (parameter.IncludeSite, VariableMode.Site),
+                (parameter.IncludeSoftware, VariableMode.Software),
+            };
+
+            foreach (var (include, mode) in modes.Where(m => m.Include))
+            {
+                stackVariable.AddTitled(new SelectVariableView(mode, parameter.IncludeSession), mode.ToString(), mode.ToString());
+            }
+
+            filterSearchVariable.VisibleFunc = searchVariableFilterFunc;
+            stackVariable.Foreach(OnAddContainerToSearchStore);
         }
 
         private const int TREE_SEARCH_COLUMN_VARIABLE = 0;
