@@ -644,6 +644,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool LocalLogErrorSilentUsed { get; set; }
         bool LocalLogDateUsed { get; set; }
         DateFilter LocalLogDateFilter { get; set; }
+        DateFilter UserAccessDateFilter { get; set; }
+        ConnectionLogGridDateKind UserAccessDateKind { get; set; }
+        DateTime? UserAccessStartDate { get; set; }
+        DateTime? UserAccessEndDate { get; set; }
         string DownloadRecordingPath { get; set; }
         bool DisablePwnedCheck { get; set; }
         bool CheckCheckedOutConnectionOnClose { get; set; }

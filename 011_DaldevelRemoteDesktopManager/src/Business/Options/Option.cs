@@ -613,6 +613,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public DateFilter RemoteEventDateFilter { get; set; }
         public RemoteEventLog RemoteEventLog { get; set; }
         public RemoteEventType RemoteEventType { get; set; }
+        /// <summary>The user activity report's last date range (filter, kind of time, and the custom range's dates).</summary>
+        public DateFilter UserAccessDateFilter { get; set; }
+        public ConnectionLogGridDateKind UserAccessDateKind { get; set; }
+        public DateTime? UserAccessStartDate { get; set; }
+        public DateTime? UserAccessEndDate { get; set; }
         public RepositoryLocation RepositoryLocation { get; set; }
         public bool DisableDnsCachingForAuthentication { get; set; }
         public DuplicateEntrySuffixMethod DuplicateEntrySuffixMethod { get; set; }

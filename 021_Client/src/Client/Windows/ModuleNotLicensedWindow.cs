@@ -43,7 +43,7 @@ namespace Client.Windows
 
             imgInvalidLicense.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Error).ToPixbuf();
 
-            lblModuleIntegrationNotLicensed.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductType, ProductNames.Vault) + " " + MsgResources.PleaseEnterValidLicense;
+            lblModuleIntegrationNotLicensed.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductType) + " " + MsgResources.PleaseEnterValidLicense;
 
             // Managing licenses needs a connection and the manage-licences right, so the button is
             // hidden when offline or when the user lacks that right.

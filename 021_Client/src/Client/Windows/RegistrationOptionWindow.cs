@@ -382,12 +382,12 @@ namespace Client.Windows
                         {
                             dataSource = dataSource.Clone();
 
-                            OptionManager.OptionSensitive.AddDataSource(dataSource);
+                            OptionManager.OptionSensitive.AddOrUpdateDataSource(dataSource);
                             OptionManager.SaveOptions(true);
                             OptionManager.SaveOptionsSensitive();
 
                             ConnectionManager.DataSource = dataSource;
-                            SecurityManager.LoadSecurity(dataSource);
+                            dataSource.Engine.LoadSecurity();
                         }
 
                         return true;
@@ -482,19 +482,19 @@ namespace Client.Windows
                 {
                     ValidateLicenseOnlineResult resultSerialOnline = RDMOManager.SendRegistrationEnterprise(serial, name);
 
-                    if (resultSerialOnline == ValidateLicenseOnlineResult.OnlineInvalidEmail)
+                    if (resultSerialOnline == ValidateLicenseOnlineResult.NotFoundInvalidEmail)
                     {
                         UIManager.ShowValidationMessage(MsgResources.UnableToValidateSerialNumberOnlineInvalidEmail);
                         return false;
                     }
 
-                    if (resultSerialOnline == ValidateLicenseOnlineResult.OnlineInvalidSerial)
+                    if (resultSerialOnline == ValidateLicenseOnlineResult.NotFoundInvalidKey)
                     {
                         UIManager.ShowValidationMessage(MsgResources.UnableToValidateSerialNumberOnlineInvalidSerial);
                         return false;
                     }
 
-                    if (resultSerialOnline == ValidateLicenseOnlineResult.OnlineBlackListed)
+                    if (resultSerialOnline == ValidateLicenseOnlineResult.Blacklisted)
                     {
                         UIManager.ShowValidationMessage(MsgResources.UnableToValidateSerialNumberOnlineBlackListed);
                         return false;

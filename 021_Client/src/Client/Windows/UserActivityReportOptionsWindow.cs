@@ -68,7 +68,7 @@ namespace Client.Windows
                 Date = DateTime.Now.AddDays(7),
             };
 
-            this.cbDateFilter.PopulateLocalized(value => value == OptionManager.Options.UserAccessDateFilter, 
+            this.cbDateFilter.PopulateLocalized<DateFilter>(value => value == OptionManager.Options.UserAccessDateFilter, 
                 null, null);
             // Only Server and Local are offered here, although the getter and setter also handle
             // Utc and CurrentUserTimeZone.
@@ -184,9 +184,9 @@ namespace Client.Windows
         }
 
         /// <summary>
-        /// Falls back to Last30days when no row is active.
+        /// Falls back to Last30Days when no row is active.
         /// </summary>
-        private DateFilter CurrentDateFilter => this.cbDateFilter.GetActiveIter(out var iter) ? (DateFilter)this.cbDateFilter.Model.GetValue(iter, COMBOBOX_COLUMN_VALUE) : DateFilter.Last30days;
+        private DateFilter CurrentDateFilter => this.cbDateFilter.GetActiveIter(out var iter) ? (DateFilter)this.cbDateFilter.Model.GetValue(iter, COMBOBOX_COLUMN_VALUE) : DateFilter.Last30Days;
 
         /// <summary>
         /// Falls back to Utc when no row is active.
