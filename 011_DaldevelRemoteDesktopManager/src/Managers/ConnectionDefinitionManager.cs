@@ -503,6 +503,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return connection.ConnectionType == ConnectionType.Group;
         }
 
+        public static bool IsRootType(Connection connection)
+        {
+            return connection != null && connection.ConnectionType == ConnectionType.Root;
+        }
+
         public static bool IsPlaylistType(Connection connection, bool checkForTemplate = false)
         {
             if (connection == null) return false;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -16,6 +17,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             var found = string.IsNullOrEmpty(id) ? null : settings?.PermissionSets?.FirstOrDefault(s => string.Equals(s?.ID, id, StringComparison.OrdinalIgnoreCase));
             return found ?? requestPermissionSet;
+        }
+
+        /// <summary>
+        /// The sets every data source offers before its own: viewing, and for entries that hold a
+        /// password, viewing the password too.
+        /// </summary>
+        public static PermissionSet[] GenerateDefaultPermissionSets(PermissionSetType permissionSetType = PermissionSetType.AllowAll)
+        {
+            var view = new PermissionSet { ID = "Default.View", Name = UIResources.lblView, View = true };
+            if (permissionSetType == PermissionSetType.Vault)
+            {
+                return [view];
+            }
+
+            return [view, new PermissionSet { ID = "Default.ViewPassword", Name = UIResources.lblViewPassword, View = true, ViewPassword = true }];
         }
     }
 }

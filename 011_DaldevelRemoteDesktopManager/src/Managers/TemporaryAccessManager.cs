@@ -432,6 +432,25 @@ public static class TemporaryAccessManager
     }
 
     /// <summary>
+    /// The requested entry with its linked entries; for a group or the root, also every entry under it
+    /// with theirs. LinkedConnections gathers all of them once.
+    /// </summary>
+    public static Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntryStructure GenerateEntryStructure(ConnectionEngine engine, Daldevel.RemoteDesktopManager.Business.Connection connection)
+    {
+        var structure = new Daldevel.RemoteDesktopManager.Business.Entities.AccessRequestEntryStructure { Owner = (connection, GetLinkedConnections(connection, engine)) };
+        if (ConnectionDefinitionManager.IsGroupType(connection) || ConnectionDefinitionManager.IsRootType(connection))
+        {
+            structure.ConnectionsInGroup = engine.FindConnectionsInGroup(ConnectionDefinitionManager.IsRootType(connection) ? string.Empty : connection.Group)
+                .Where(c => c.ID != connection.ID)
+                .Select(c => (c, GetLinkedConnections(c, engine)))
+                .ToArray();
+        }
+
+        structure.LinkedConnections = structure.Owner.Item2.Concat(structure.ConnectionsInGroup.SelectMany(c => c.Item2)).DistinctBy(c => c.ID).ToArray();
+        return structure;
+    }
+
+    /// <summary>
     /// Collects every entry this one depends on, including credentials, private key, VPN, VPN
     /// credentials, host and OTP source. It recurses into each, so a credential that itself uses a
     /// VPN entry brings that in too.

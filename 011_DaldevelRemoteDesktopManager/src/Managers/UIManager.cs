@@ -86,6 +86,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             UIService.HideWaitProgress(mode);
         }
 
+        internal static void LoadRootDashboardOverView()
+        {
+            UIService.LoadRootDashboardOverView();
+        }
+
         internal static void RefreshView()
         {
             UIService.RefreshView();

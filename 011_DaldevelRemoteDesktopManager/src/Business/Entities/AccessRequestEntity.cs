@@ -115,6 +115,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         /// <summary>The date the access was requested, in local time.</summary>
         public DateTime? LocalRequestedDate => RequestedDate?.ToLocalTime();
 
+        public DateTime? LocalRequestedExpirationDate => RequestedExpirationDate?.ToLocalTime();
+
+        /// <summary>CreationDate (UTC) in local time, for display.</summary>
+        public DateTime LocalCreationDate => CreationDate.ToLocalTime();
+
         /// <summary>Whether the request still waits for a decision.</summary>
         public bool IsPending() => Status == AccessRequestStatus.Pending;
 

@@ -61,6 +61,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         /// <summary>CreationDate (UTC) in local time, for display.</summary>
         public DateTime LocalCreationDate => CreationDate.ToLocalTime();
 
+        public bool IsPending() => Status == AccessRequestStatus.Pending;
+
         /// <summary>The Hub's vault rights asked for or granted.</summary>
         public HubVaultPermission HubVaultPermission { get; set; }
 

@@ -223,7 +223,7 @@ namespace Client.Windows.RepositoryAccess
             // Approve and deny share one condition: the user may approve and the request is still
             // pending.
             var canApproveRequest = CurrentRequest != null &&
-                                    RepositoryAccessRequestManager.CanApproveRequest(CurrentRequest, Engine) &&
+                                    RepositoryAccessRequestManager.CanApproveRequest(Engine, CurrentRequest) &&
                                     CurrentRequest.IsPending();
 
             // Only the user who made the request may cancel it, compared without regard to case.
@@ -245,7 +245,7 @@ namespace Client.Windows.RepositoryAccess
         /// </summary>
         private void RefreshRequests()
         {
-            requestsCache = RepositoryAccessRequestManager.GetAccessRequests(Engine, true, DataSourceManager.IsHub).ToList();
+            requestsCache = RepositoryAccessRequestManager.GetAccessRequests(Engine).ToList();
 
             storeRequestsSent.Clear();
             storeRequestsReceived.Clear();
@@ -262,10 +262,10 @@ namespace Client.Windows.RepositoryAccess
                         request.VaultName,
                         request.RequestedUserName,
                         request.RequestedLoggedUserName,
-                        request.LocalCreationDate?.ToString(FormatManager.GetDateTimeFormat(false,false)),
+                        request.LocalCreationDate.ToString(FormatManager.GetDateTimeFormat(false,false)),
                         request);
                 }
-                else if (RepositoryAccessRequestManager.CanApproveRequest(request, Engine))
+                else if (RepositoryAccessRequestManager.CanApproveRequest(Engine, request))
                 {
                     // Value order must match the received column constants, with the entity last
                     // at index 7.
@@ -274,7 +274,7 @@ namespace Client.Windows.RepositoryAccess
                         request.VaultName,
                         request.RequestedUserName,
                         request.RequestedLoggedUserName,
-                        request.LocalCreationDate?.ToString(FormatManager.GetDateTimeFormat(false, false)),
+                        request.LocalCreationDate.ToString(FormatManager.GetDateTimeFormat(false, false)),
                         request.AuthorizedUserName,
                         request.AuthorizedLoggedUserName,
                         request);
@@ -290,7 +290,7 @@ namespace Client.Windows.RepositoryAccess
 
         private void OnViewMessages(object sender, EventArgs args)
         {
-            using var window = new ViewAccessRequestMessagesWindow(accessRequest: null, CurrentRequest);
+            using var window = new ViewAccessRequestMessagesWindow(null, CurrentRequest);
             window.Run();
         }
 
@@ -300,7 +300,7 @@ namespace Client.Windows.RepositoryAccess
         /// </summary>
         private void OnApprove(object sender, EventArgs args)
         {
-            if (!EngineCurrencyManager.DataSourceEngine.IsAdminOrVaultOwner || !RepositoryAccessRequestManager.CanApproveRequest(CurrentRequest, Engine))
+            if (!EngineCurrencyManager.DataSourceEngine.IsAdminOrVaultOwner || !RepositoryAccessRequestManager.CanApproveRequest(Engine, CurrentRequest))
             {
                 return;
             }
@@ -311,14 +311,14 @@ namespace Client.Windows.RepositoryAccess
 
             // The request is fetched again from the data source rather than acting on the cached
             // entity.
-            var request = RepositoryAccessRequestManager.GetAccessRequest(CurrentRequest.ID.ToGuid(), Engine.DataSource);
+            var request = RepositoryAccessRequestManager.GetAccessRequest(Engine, CurrentRequest.ID.ToGuid());
 
             if (request == null)
             {
                 return;
             }
 
-            RepositoryAccessRequestManager.ApproveRequest(request, Engine);
+            RepositoryAccessRequestManager.ApproveRequest(Engine, request);
             RefreshRequests();
 
             requestsModified = true;
@@ -329,7 +329,7 @@ namespace Client.Windows.RepositoryAccess
         /// </summary>
         private void OnDeny(object sender, EventArgs args)
         {
-            if (!EngineCurrencyManager.DataSourceEngine.IsAdminOrVaultOwner || !RepositoryAccessRequestManager.CanApproveRequest(CurrentRequest, Engine))
+            if (!EngineCurrencyManager.DataSourceEngine.IsAdminOrVaultOwner || !RepositoryAccessRequestManager.CanApproveRequest(Engine, CurrentRequest))
             {
                 return;
             }
@@ -338,14 +338,14 @@ namespace Client.Windows.RepositoryAccess
 
             if (CurrentRequest == null) return;
 
-            var request = RepositoryAccessRequestManager.GetAccessRequest(CurrentRequest.ID.ToGuid(), Engine.DataSource);
+            var request = RepositoryAccessRequestManager.GetAccessRequest(Engine, CurrentRequest.ID.ToGuid());
 
             if (request == null)
             {
                 return;
             }
 
-            RepositoryAccessRequestManager.DenyRequest(request, Engine);
+            RepositoryAccessRequestManager.DenyRequest(Engine, request);
             RefreshRequests();
 
             requestsModified = true;
@@ -363,14 +363,14 @@ namespace Client.Windows.RepositoryAccess
 
             if (CurrentRequest == null) return;
 
-            var request = RepositoryAccessRequestManager.GetAccessRequest(CurrentRequest.ID.ToGuid(), Engine.DataSource);
+            var request = RepositoryAccessRequestManager.GetAccessRequest(Engine, CurrentRequest.ID.ToGuid());
 
             if (request == null)
             {
                 return;
             }
 
-            RepositoryAccessRequestManager.CancelRequest(request, Engine);
+            RepositoryAccessRequestManager.CancelRequest(Engine, request);
             RefreshRequests();
 
             requestsModified = true;

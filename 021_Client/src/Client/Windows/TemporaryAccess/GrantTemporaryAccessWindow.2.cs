@@ -14,6 +14,7 @@ using Gtk;
 using System;
 using System.Linq;
 using UI = Client.Utils.UI;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.TemporaryAccess
 {
@@ -169,6 +170,17 @@ namespace Client.Windows.TemporaryAccess
 		private void SetControlStates(object sender, EventArgs args)
 		{
 			SetControlStates();
+		}
+
+		/// <summary>
+		/// The preset duration is chosen unless the custom time frame is checked; then the start and
+		/// end times show instead. The permission sets apply to the Use action only.
+		/// </summary>
+		private void SetControlStates()
+		{
+			sgCustomTime.Widgets.ForEach(widget => widget.Visible = chkSetCustomTimeFrame.Active);
+			cbDuration.Sensitive = !chkSetCustomTimeFrame.Active;
+			cbPermissionSets.Sensitive = cbAction.GetSelectedValue<AccessRequestAction>(1) == AccessRequestAction.Use;
 		}
 
 		#endregion Events

@@ -13,7 +13,7 @@ using Gtk;
 using Client.Helpers;
 using Client.Utils;
 using Client.Views.Controls;
-using Client.Abstractions;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows.TemporaryAccess
 {
@@ -194,7 +194,7 @@ namespace Client.Windows.TemporaryAccess
         private void LoadInControls()
         {
             // Duration
-            WidgetUtils.PopulateLocalized<TemporaryAccessDurationLength>(this.cbDuration, value => value == TemporaryAccessDurationLength.NoDuration);
+            WidgetUtils.PopulateLocalized<TemporaryAccessDurationLength>(this.cbDuration, value => value == TemporaryAccessDurationLength.Minute30);
 
             // The custom window starts at the current local time and ends 30 minutes later.
             // OnSendRequest converts both values to UTC.
@@ -277,7 +277,7 @@ namespace Client.Windows.TemporaryAccess
             // at GetActiveIter.
             switch (authorizer)
             {
-                case TemporaryAccessAuthorizer.Administrator:
+                case TemporaryAccessAuthorizer.All:
                     // Administrator only
                     this.cbSendRequestTo.Sensitive = false;
                     // The Administrator row carries no Authorizer object. ValidateParameters skips
@@ -286,7 +286,7 @@ namespace Client.Windows.TemporaryAccess
                     this.cbSendRequestTo.SetActiveIter(iter);
                     break;
 
-                case TemporaryAccessAuthorizer.Custom:
+                case TemporaryAccessAuthorizer.CustomRoles:
                 {
                     // Custom
                     var authorizers = new List<Authorizer>();
@@ -406,12 +406,12 @@ namespace Client.Windows.TemporaryAccess
             // or Custom leaves the recipient as the empty string.
             switch (TemporaryAccessManager.GetTemporaryAccessAuthorizer(this.loadedConnection, this.Engine))
             {
-                case TemporaryAccessAuthorizer.Administrator:
+                case TemporaryAccessAuthorizer.All:
                     // Administrator
                     recipient = "93CEF4C5-B871-45AA-912C-A6C8C6673E62";
                     break;
 
-                case TemporaryAccessAuthorizer.Custom:
+                case TemporaryAccessAuthorizer.CustomRoles:
                     // Custom
                     if (this.chkSendToAllUserRoles.Active)
                     {
@@ -463,7 +463,7 @@ namespace Client.Windows.TemporaryAccess
                 var action = (permissionSet != null) ? AccessRequestAction.SetupCustomSession : AccessRequestAction.RdpShadow;
                 // The connections come from the loaded entry's linked list, so InitializeRequest
                 // receives a non-null connection here.
-                var linkedRequest = this.InitializeRequest(connection, action, this.ParentRequest.CreationDate.Value, this.ParentRequest.ID);
+                var linkedRequest = this.InitializeRequest(connection, action, this.ParentRequest.CreationDate, this.ParentRequest.ID);
                 linkedRequest.CreationDate = requestDate;
                 linkedRequest.RequestedDate = startDate;
                 linkedRequest.RequestedExpirationDate = endDate;
@@ -484,6 +484,16 @@ namespace Client.Windows.TemporaryAccess
             this.SetControlStates();
         }
 
+        /// <summary>
+        /// The preset duration is chosen unless the custom time frame is checked; then the start and
+        /// end times show instead.
+        /// </summary>
+        private void SetControlStates()
+        {
+            this.sgCustomTime.Widgets.ForEach(widget => widget.Visible = this.chkSetCustomTimeFrame.Active);
+            this.cbDuration.Sensitive = !this.chkSetCustomTimeFrame.Active;
+        }
+
         private bool ValidateParameters()
         {
             if (!this.cbSendRequestTo.GetActiveIter(out var sendToIter))
@@ -495,7 +505,7 @@ namespace Client.Windows.TemporaryAccess
 
             // An explicit authorizer is required only in the non-hub Custom case when "send to all
             // user roles" is unchecked.
-            if (!this.chkSendToAllUserRoles.Active && TemporaryAccessManager.GetTemporaryAccessAuthorizer(this.loadedConnection, this.Engine) != TemporaryAccessAuthorizer.Administrator
+            if (!this.chkSendToAllUserRoles.Active && TemporaryAccessManager.GetTemporaryAccessAuthorizer(this.loadedConnection, this.Engine) != TemporaryAccessAuthorizer.All
                 && !this.Engine.DataSource.IsHub
                 && sendToValue == null)
             {

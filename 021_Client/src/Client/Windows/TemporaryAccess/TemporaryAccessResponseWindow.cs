@@ -223,7 +223,7 @@ namespace Client.Windows.TemporaryAccess
             this.txtRequestedBy.Text = this.Request.RequestedLoggedUserName;
             this.txtRequestedOn.Text = FormatManager.FormatDateTime(this.Request.LocalCreationDate);
 
-            this.cbDurationResponse.PopulateLocalized<TemporaryAccessDurationLength>(value => value == TemporaryAccessDurationLength.None);
+            this.cbDurationResponse.PopulateLocalized<TemporaryAccessDurationLength>(value => value == TemporaryAccessDurationLength.Minute30);
 
             if (this.isFixedDuration)
             {
@@ -290,6 +290,19 @@ namespace Client.Windows.TemporaryAccess
         private void SetControlStates(Object sender, EventArgs e)
         {
             SetControlStates();
+        }
+
+        /// <summary>
+        /// A request for a fixed duration is answered with a duration, one for a time frame with
+        /// its start and end; the permission sets show while the chosen action asks for one.
+        /// </summary>
+        private void SetControlStates()
+        {
+            this.sgRequestDuration.Widgets.ForEach(widget => widget.Visible = this.isFixedDuration);
+            this.sgResponseDuration.Widgets.ForEach(widget => widget.Visible = this.isFixedDuration);
+            this.sgRequestTimeFrame.Widgets.ForEach(widget => widget.Visible = !this.isFixedDuration);
+            this.sgResponseTimeFrame.Widgets.ForEach(widget => widget.Visible = !this.isFixedDuration);
+            this.sgResponsePermissions.Widgets.ForEach(widget => widget.Visible = this.cbAction.GetSelectedValue<AccessRequestAction>() == AccessRequestAction.RequestPermission);
         }
 
         private void OnStartTimeChange(Object sender, EventArgs args)
