@@ -6,7 +6,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     /// A user's or a vault's override of an entry's settings (credentials, gateway, VPN, tool,
     /// private key, screen, resources): each Override flag says which group replaces the entry's.
     /// </summary>
-    public class BaseConnectionOverride
+    public partial class BaseConnectionOverride
     {
         public Guid ConnectionID { get; set; }
 

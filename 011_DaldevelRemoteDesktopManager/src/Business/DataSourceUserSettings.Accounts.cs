@@ -34,6 +34,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		public MyAccountSettingsSaveLocation DropBoxSaveLocation { get; set; }
 
+		public MyAccountSettingsSaveLocation GoogleDriveSaveLocation { get; set; }
+
 		public MyAccountSettingsSaveLocation HashiCorpVaultSaveLocation { get; set; }
 
 		public MyAccountSettingsSaveLocation HubPamSaveLocation { get; set; }
@@ -59,6 +61,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public MyAccountSettingsSaveLocation PassPortalSaveLocation { get; set; }
 
 		public MyAccountSettingsSaveLocation PasswordstateSaveLocation { get; set; }
+
+		public MyAccountSettingsSaveLocation PleasantPasswordServerSaveLocation { get; set; }
 
 		public MyAccountSettingsSaveLocation RSASecurIDSaveLocation { get; set; }
 

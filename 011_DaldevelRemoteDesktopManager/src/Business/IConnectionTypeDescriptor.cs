@@ -30,6 +30,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 		/// </summary>
 		bool IsRemoved => false;
 
+		/// <summary>
+		/// The palette its images are drawn in (the descriptors' own, else none).
+		/// </summary>
+		Managers.ImagePaletteType ImagePaletteType => Managers.ImagePaletteType.None;
+
 		bool IsSystem { get; }
 		string[] Keywords { get; }
 

@@ -94,6 +94,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             internal static bool SupportSessionRecording(ConnectionEngine engine, ConnectionType connectionType, string connectionSubType) => ConnectionTypeManager.SupportSessionRecording(connectionType, connectionSubType);
 
             internal static bool SupportFullScreen(ConnectionEngine engine, ConnectionType connectionType, string connectionSubType) => ConnectionTypeManager.SupportFullScreen(connectionType, connectionSubType);
+
+            internal static BaseConnectionOverride CreateConnectionOverride(ConnectionEngine engine, ConnectionType connectionType, string connectionSubType) => Kernel.ConnectionTypeService.CreateConnectionOverride(connectionType, connectionSubType);
         }
 
         extension(ContactTypeManager)

@@ -18,7 +18,7 @@ using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
 using Builder = Gtk.Builder;
-using Extensions = Daldevel.RemoteDesktopManager.Services.Extensions;
+using Extensions = Daldevel.RemoteDesktopManager.Extensions;
 using Type = System.Type;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 using ConnectionRootSettingsView = Client.Views.Connections.ConnectionRootSettingsView;

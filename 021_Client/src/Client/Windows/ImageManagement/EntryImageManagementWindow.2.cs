@@ -13,7 +13,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.OpenSSH;
 using Daldevel.RemoteDesktopManager.Properties;
-using Client.Views.Security;
 using Daldevel.Server;
 using Client.Windows.Messages;
 using Daldevel.RemoteDesktopManager.Services;

@@ -219,7 +219,7 @@ namespace Client.Windows.MyAccountSettings
                 case MyAccountSettingsType.OnePassword:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.OnePassword, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.OnePassword;
-                    myAccountSettingsView = new OnePasswordMyAccountSettingsView();
+                    myAccountSettingsView = new OnePasswordMyAccountSettingsView(engine);
                     // OnePassword and HashiCorpVault get an extra UseGlobal entry, labelled with
                     // the current global location, for example "UseGlobal (LocalFile)". The other
                     // providers only get the default localized values.
@@ -230,31 +230,31 @@ namespace Client.Windows.MyAccountSettings
                 case MyAccountSettingsType.Passwordstate:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Passwordstate, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.Passwordstate;
-                    myAccountSettingsView = new PasswordStateMyAccountSettingsView();
+                    myAccountSettingsView = new PasswordStateMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.PasswordstateSaveLocation);
                     break;
                 case MyAccountSettingsType.PleasantPasswordServer:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.PleasantPasswordServer, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.PleasantPasswordServer;
-                    myAccountSettingsView = new PleasantPasswordServerMyAccountSettingsView();
+                    myAccountSettingsView = new PleasantPasswordServerMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.PleasantPasswordServerSaveLocation);
                     break;
                 case MyAccountSettingsType.CyberArk:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.CyberArk, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.CyberArk;
-                    myAccountSettingsView = new CyberArkMyAccountSettingsView();
+                    myAccountSettingsView = new CyberArkMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.CyberArkSaveLocation);
                     break;
                 case MyAccountSettingsType.PMPro:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.PMPro, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.PMProManager;
-                    myAccountSettingsView = new PMProMyAccountSettingsView();
+                    myAccountSettingsView = new PMProMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.PMProSaveLocation);
                     break;
                 case MyAccountSettingsType.DPS:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.DPS, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.BRAROVAN;
-                    myAccountSettingsView = new DPSMyAccountSettingsView();
+                    myAccountSettingsView = new DPSMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.DPSSaveLocation);
                     break;
                 case MyAccountSettingsType.Dashlane:
@@ -266,13 +266,13 @@ namespace Client.Windows.MyAccountSettings
                 case MyAccountSettingsType.TeamPass:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Teampass, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.TeamPass;
-                    myAccountSettingsView = new TeamPassMyAccountSettingsView();
+                    myAccountSettingsView = new TeamPassMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.TeamPassSaveLocation);
                     break;
                 case MyAccountSettingsType.Hub:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Hub, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.HubBusiness;
-                    myAccountSettingsView = new HubMyAccountSettingsView();
+                    myAccountSettingsView = new HubMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.HubSaveLocation);
                     break;
                 case MyAccountSettingsType.HubPersonal:
@@ -290,7 +290,7 @@ namespace Client.Windows.MyAccountSettings
                 case MyAccountSettingsType.Bitwarden:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Bitwarden, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.Bitwarden;
-                    myAccountSettingsView = new BitwardenMyAccountSettingsView();
+                    myAccountSettingsView = new BitwardenMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.BitwardenSaveLocation);
                     break;
                 case MyAccountSettingsType.HashiCorpVault:
@@ -304,7 +304,7 @@ namespace Client.Windows.MyAccountSettings
                 case MyAccountSettingsType.Keeper:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Keeper, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.Keeper;
-                    myAccountSettingsView = new KeeperMyAccountSettingsView();
+                    myAccountSettingsView = new KeeperMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.KeeperSaveLocation);
                     break;
                 case MyAccountSettingsType.DaldevelPasswordServerPAM:
@@ -316,39 +316,38 @@ namespace Client.Windows.MyAccountSettings
                 case MyAccountSettingsType.AzureKeyVault:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.AzureKeyVault, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.AzureKeyVault;
-                    myAccountSettingsView = new AzureKeyVaultMyAccountSettingsView();
+                    myAccountSettingsView = new AzureKeyVaultMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.AzureKeyVaultSaveLocation);
                     break;
                 case MyAccountSettingsType.RSASecurID:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.RSASecurID, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.RSASecurID;
-                    myAccountSettingsView = new RSASecurIDMyAccountSettingsView();
+                    myAccountSettingsView = new RSASecurIDMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.RSASecurIDSaveLocation);
                     break;
                 case MyAccountSettingsType.Kaspersky:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Kaspersky, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.KasperskyPasswordManager;
-                    myAccountSettingsView = new KasperskyMyAccountSettingsView();
+                    myAccountSettingsView = new KasperskyMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.KasperskySaveLocation);
                     break;
                 case MyAccountSettingsType.SecretServer:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.SecretServer, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.SecretServer;
-                    myAccountSettingsView = new SecretServerMyAccountSettingsView();
+                    myAccountSettingsView = new SecretServerMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.SecretServerSaveLocation);
                     break;
                 case MyAccountSettingsType.GoogleDriveAccount:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.GoogleDrive, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.GoogleDrive;
-                    // Only the GoogleDrive view receives the engine at construction. The other
-                    // views get it later through LoadDataInControls.
+                    // The views that read the data source take the engine at construction.
                     myAccountSettingsView = new GoogleDriveMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.GoogleDriveSaveLocation);
                     break;
                 case MyAccountSettingsType.BeyondTrustPasswordSafe:
                     imgHeader.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.BeyondTrustPasswordSafe, ImagePaletteType.DarkPalette);
                     lblTitle.Text = UIResources.gbMyAccountSettings + " - " + StaticResources.BeyondTrustPasswordSafe;
-                    myAccountSettingsView = new BeyondTrustPasswordSafeMyAccountSettingsView();
+                    myAccountSettingsView = new BeyondTrustPasswordSafeMyAccountSettingsView(engine);
                     cbMASSaveLocation.PopulateLocalized<MyAccountSettingsSaveLocation>(value => value == DataSourceManager.UserSettings.BeyondTrustPasswordSafeSaveLocation);
                     break;
                 // An unhandled type throws from the constructor, so adding a MyAccountSettingsType

@@ -87,7 +87,7 @@ namespace Client.Windows.Offboarding
         
         private void OnAddVaultOwner(object sender, EventArgs args)
         {
-            using (SecurityRoleBrowserWindow dialog = new SecurityRoleBrowserWindow(this.dataSource.Engine, false))
+            using (SecurityRoleBrowserWindow dialog = new SecurityRoleBrowserWindow(this.dataSource.Engine))
             {
                 // Preselects the current owners in the browser by their ids as strings.
                 dialog.LoadUserRolesToSelection(this.VaultOwnerUsersAndRolesIDs.Select(uid => uid.ToString()).ToArray());

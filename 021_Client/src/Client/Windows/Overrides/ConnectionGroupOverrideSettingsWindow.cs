@@ -27,7 +27,7 @@ namespace Client.Windows.Overrides
             var isTerminalConnectionSsh = connectionType == ConnectionType.Terminal;
             var connectionTypeDescriptor = ConnectionTypeManager.Find(Engine, connectionType, connectionSubType);
 
-            generalView = new ConnectionOverrideGeneralSettingsView(Engine, connection, ConnectionOverride, this.overrideMode);
+            generalView = new ConnectionOverrideGeneralSettingsView(connection, ConnectionOverride, this.overrideMode);
             generalView.ShowPamCredentials = this.supportPamCredentials;
             // The display section is never shown for groups.
             generalView.ShowDisplay = false;

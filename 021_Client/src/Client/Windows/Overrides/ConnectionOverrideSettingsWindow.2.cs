@@ -26,8 +26,8 @@ public class ConnectionOverrideSettingsWindow : BaseConnectionOverrideSettingsWi
             // Local console connections drop the settings, tools, VPN and advanced pages.
             // Guacamole connections drop the display, tools, VPN, custom-fields and advanced
             // pages. The general page always appears first.
-            var isConsolessConnection = connectionType == ConnectionType.LocalConsole;
-            var isGuacamoleConnection = connectionType == ConnectionType.Guacamole;
+            var isConsolessConnection = connectionType == ConnectionType.TerminalConsole;
+            var isGuacamoleConnection = connectionType == ConnectionType.ApacheGuac;
 
             var descriptor = ConnectionTypeManager.Find(connectionType, connectionSubType);
 
@@ -46,7 +46,7 @@ public class ConnectionOverrideSettingsWindow : BaseConnectionOverrideSettingsWi
             AddPage(
                 generalView,
                 UIResources.lblGeneral,
-                Daldevel.RemoteDesktopManager.Services.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.General)));
+                Daldevel.RemoteDesktopManager.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.General)));
 
             // The factory may give back no view, or one that is not a BaseConnectionOverrideView;
             // in that case the settings page is left out.
@@ -59,7 +59,7 @@ public class ConnectionOverrideSettingsWindow : BaseConnectionOverrideSettingsWi
                 AddPage(
                     specificView,
                     UIResources.lblSettings,
-                    Daldevel.RemoteDesktopManager.Services.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.GeneralSettings)));
+                    Daldevel.RemoteDesktopManager.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.GeneralSettings)));
             }
 
             if (!isConsolessConnection && !isGuacamoleConnection)
@@ -74,7 +74,7 @@ public class ConnectionOverrideSettingsWindow : BaseConnectionOverrideSettingsWi
                 AddPage(
                     toolsView,
                     UIResources.lblTools,
-                    Daldevel.RemoteDesktopManager.Services.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.ToolsSettings)));
+                    Daldevel.RemoteDesktopManager.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.ToolsSettings)));
 
                 vpnView = new CredentialOverrideSettingsView(connection, ConnectionOverride, overrideMode);
                 vpnView.ShowPamCredentials = this.supportPamCredentials;
@@ -83,7 +83,7 @@ public class ConnectionOverrideSettingsWindow : BaseConnectionOverrideSettingsWi
                 AddPage(
                     vpnView,
                     UIResources.gbVPNSettings,
-                    Daldevel.RemoteDesktopManager.Services.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.VPN)));
+                    Daldevel.RemoteDesktopManager.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.VPN)));
             }
 
             if (!isGuacamoleConnection)
@@ -96,17 +96,17 @@ public class ConnectionOverrideSettingsWindow : BaseConnectionOverrideSettingsWi
                 AddPage(
                     customFieldsSettingsView,
                     UIResources.gbCustomFields,
-                    Daldevel.RemoteDesktopManager.Services.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.CustomField)));
+                    Daldevel.RemoteDesktopManager.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.CustomField)));
             }
 
             if (!isConsolessConnection && !isGuacamoleConnection)
             {
-                advancedView = new ConnectionOverrideAdvancedSettingsView(connection, ConnectionOverride, overrideMode);
+                advancedView = new ConnectionOverrideAdvancedSettingsView(Engine, connection, ConnectionOverride, overrideMode);
                 advancedView.LoadConnectionInControls(ConnectionOverride);
                 AddPage(
                     advancedView,
                     UIResources.lblAdvanced,
-                    Daldevel.RemoteDesktopManager.Services.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.Advanced)));
+                    Daldevel.RemoteDesktopManager.Extensions.ToPixbuf(ImageResources.GetSvgSmallImage(SvgNames.Advanced)));
 
                 // The settings page is made visible only when the advanced page is also added.
                 if (specificView != null)

@@ -21,7 +21,7 @@ namespace Client.Windows.Overrides
         public DataEntryOverrideSettingsWindow(BaseConnectionOverride connectionOverride, Connection connection, ConnectionOverrideMode overrideMode, bool supportPamCredentials = false)
             : base(connectionOverride, connection, overrideMode, supportPamCredentials)
         {
-            credentialView = new CredentialOverrideSettingsView(Engine, connection, ConnectionOverride, this.overrideMode);
+            credentialView = new CredentialOverrideSettingsView(connection, ConnectionOverride, this.overrideMode);
             credentialView.ShowPamCredentials = this.supportPamCredentials;
             // The credential is copied into the view's data before the controls load, and Save
             // writes it back from that data.

@@ -70,9 +70,9 @@ namespace Client.Windows.RepositoryAccess
 
             txtName.Text = accessRequestVault.Name;
             
-            // NONE is filtered out of the preset durations, so a preset request always asks for
-            // some length of time.
-            WidgetUtils.PopulateLocalized<TemporaryAccessDurationLength>(cbDuration, (value) => value == TemporaryAccessDurationLength.NONE);
+            // The shortest preset is chosen first, so a preset request always asks for some length
+            // of time.
+            WidgetUtils.PopulateLocalized<TemporaryAccessDurationLength>(cbDuration, (value) => value == TemporaryAccessDurationLength.Minute30);
 
             dtsStartTime.Date = DateTime.Now;
             // The custom range opens as a 30 minute window starting now, in local time. It is

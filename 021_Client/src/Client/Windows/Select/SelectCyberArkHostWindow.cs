@@ -70,7 +70,7 @@ namespace Client.Windows.Select
             }
             else
             {
-                tvHosts.LoadConnectionList(loadedConnections);
+                tvHosts.LoadConnectionList(Engine, loadedConnections);
             }
 
             // The expand or collapse runs even when the tree was not loaded.

@@ -353,7 +353,7 @@ namespace Client.Windows.Select
                     break;
                 
                 case ConnectionType.Folder:
-                case ConnectionType.RemoteDesktopRootGroup:
+                case ConnectionType.Root:
                     includeEntryType = true;
                     break;
             }
@@ -452,7 +452,7 @@ namespace Client.Windows.Select
                     break;
 
                 case ConnectionType.Folder:
-                case ConnectionType.RemoteDesktopRootGroup:
+                case ConnectionType.Root:
                     includeEntryType = true;
                     break;
             }

@@ -136,7 +136,7 @@ namespace Client.Windows.Select
             var fiteredConnections = connections.Where((c) =>
                 (c.ConnectionType == ConnectionType.CredentialEntry && c.Credentials.CredentialType == CredentialResolverConnectionType.Manual)
                 || (c.ConnectionType == ConnectionType.DataEntry && c.DataEntry.HasType(DataEntryConnectionType.AdvancedCredentials))
-                || (c.ConnectionType == ConnectionType.Group || c.ConnectionType == ConnectionType.Folder || c.ConnectionType == ConnectionType.RemoteDesktopRootGroup)).ToList();
+                || (c.ConnectionType == ConnectionType.Group || c.ConnectionType == ConnectionType.Folder || c.ConnectionType == ConnectionType.Root)).ToList();
             // Sorting is culture-aware and case-insensitive on the formatted name, so "abc" and
             // "ABC" sort together.
             fiteredConnections.Sort((c1, c2) =>
