@@ -196,6 +196,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         bool ErrorIncludeDiagnostic { get; set; }
         /// <summary>
+        /// Include the application logs as default in the support message form
+        /// </summary>
+        bool ErrorIncludeApplicationLogs { get; set; }
+        /// <summary>
         /// Default Name of the account to be use in the report form
         /// </summary>
         string ErrorName { get; set; }
@@ -551,6 +555,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         RDPLogOffMethod RDPLogOffMethod { get; set; }
         bool RDMOAutomaticSignIn { get; set; }
         bool RefreshBeforeEdit { get; set; }
+        /// <summary>
+        /// Password Manager Pro's server is reached by its resolved IP address rather than its host name
+        /// </summary>
+        bool ResolvePMProURLIntoIPAddress { get; set; }
         string RegistrationEmail { get; set; }
         string RegistrationName { get; set; }
         string RegistrationSerial { get; set; }

@@ -36,8 +36,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             if (connection == null)
                 return null;
-            var client = new RestClient(StringUtils.AddPortToURL(connection.PMProWebUrl, connection.PMProPort));
-            var response = client.Execute(GetResourcesRequest(connection.PMProAuthToken));
+            return GetResources(StringUtils.AddPortToURL(connection.PMProWebUrl, connection.PMProPort), connection.PMProAuthToken);
+        }
+
+        /// <summary>
+        /// The resources the token sees on the Password Manager Pro server at url, as resource ID and resource
+        /// name; empty when the server answers with anything but a success.
+        /// </summary>
+        public static KeyValuePair<string, string>[] GetResources(string url, string authToken)
+        {
+            var client = new RestClient(url);
+            var response = client.Execute(GetResourcesRequest(authToken));
             if (!response.IsSuccessful || string.IsNullOrEmpty(response.Content))
                 return Array.Empty<KeyValuePair<string, string>>();
 

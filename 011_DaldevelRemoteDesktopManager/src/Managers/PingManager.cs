@@ -62,6 +62,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static bool IsValidIP(string fromIp) => Kernel.PingService.IsValidIP(fromIp);
 
         /// <summary>
+        /// The host's address in ip, as ResolveHostIP finds it; false when it can't be resolved.
+        /// </summary>
+        internal static bool GetResolvedConnetionIPAddress(string host, out System.Net.IPAddress ip)
+        {
+            ip = ResolveHostIP(host);
+            return ip != null;
+        }
+
+        /// <summary>
         /// The host's address, an IPv4 one first; null when the host can't be resolved, after a
         /// warning when showErrorMessage is set.
         /// </summary>

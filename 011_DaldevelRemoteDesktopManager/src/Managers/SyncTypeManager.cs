@@ -9,6 +9,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// </summary>
     internal static class SyncTypeManager
     {
+        /// <summary>
+        /// Set while a long operation (a data source migration) runs; the caller restores it
+        /// afterwards.
+        /// </summary>
+        internal static bool Disabled { get; set; }
 
         internal static SyncTypeDescriptor[] Descriptors { get { return SyncTypeService.Descriptors; } }
 

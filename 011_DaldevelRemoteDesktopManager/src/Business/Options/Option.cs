@@ -178,6 +178,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string ErrorCompany { get; set; }
         public string ErrorEmail { get; set; }
         public bool ErrorIncludeDiagnostic { get; set; }
+        public bool ErrorIncludeApplicationLogs { get; set; }
         public string ErrorName { get; set; }
         public bool ExpandSelectionTreeView { get; set; }
         public bool FavorLowPowerGPU { get; set; }
@@ -373,6 +374,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string RDClientAdditionalParameters { get; set; }
         public string RDClientInstallationPath { get; set; }
         public bool RDMOAutomaticSignIn { get; set; }
+        public bool ResolvePMProURLIntoIPAddress { get; set; }
         public string RDMOUrl { get; set; }
         public string RDMOUserName { get; set; }
         public string RDPApplicationPathOverride { get; set; }

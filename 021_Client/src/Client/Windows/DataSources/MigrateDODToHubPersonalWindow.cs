@@ -176,7 +176,7 @@ namespace Client.Windows.DataSources
             });
 
 
-            using(DODToHubPersonalMigrator migrator = new DODToHubPersonalMigrator(source, files.ToArray(), txtBackupPath.Text, StringUtils.ToSecureString(txtMasterkey.Password)))
+            using(DODToHubPersonalMigrator migrator = new DODToHubPersonalMigrator(source, files.ToArray()))
             { 
                 try
                 { 

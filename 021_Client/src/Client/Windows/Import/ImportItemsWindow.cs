@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
+using RemoteDesktopManager.AddOn;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -100,7 +101,7 @@ namespace Client.Windows.Import
 
                     storeImports.AppendValues(
                         item.Name,
-                        conn.ConnectionTypeName(Engine),
+                        conn.ConnectionTypeName,
                         item.Host,
                         conn.Group,
                         item.ExistList,
@@ -144,9 +145,9 @@ namespace Client.Windows.Import
 
             item.Group = connection.Group;
             item.Name = connection.Name;
-            // HttpAccount entries show their URL as the host. The existence check below still uses
+            // Web data entries show their URL as the host. The existence check below still uses
             // connection.Host.
-            item.Host = connection.ConnectionType == ConnectionType.HttpAccount
+            item.Host = connection.ConnectionType == ConnectionType.DataEntry && connection.DataEntry.HasConnectionType(DataEntryConnectionType.Web)
                 ? connection.DataEntry.Url
                 : connection.Host;
             item.ExistList = ImportExportService.ExistList(connection.Host, connection.Host);
@@ -155,7 +156,7 @@ namespace Client.Windows.Import
             // Keeps the row's current selection state.
             storeImports.SetValues(iter,
                 item.Name,
-                connection.ConnectionTypeName(Engine),
+                connection.ConnectionTypeName,
                 item.Host,
                 connection.Group,
                 item.ExistList,

@@ -12,6 +12,7 @@ using Daldevel.Utils;
 using GLib;
 using Gtk;
 using UI = Gtk.Builder.ObjectAttribute;
+using PamTreeItemType = Daldevel.Server.Managers.Pam.Enums.TreeItemType;
 
 namespace Client.Windows.Select
 {

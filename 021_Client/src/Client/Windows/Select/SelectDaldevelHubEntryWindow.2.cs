@@ -146,7 +146,7 @@ namespace Client.Windows.Select
             );
 
             // Create tree
-            tvConnectionTree.LoadConnectionList(fiteredConnections.ToArray(), ConnectionViewMode.ConnectionTree, true);
+            tvConnectionTree.LoadConnectionList(Engine, fiteredConnections.ToArray(), ConnectionViewMode.ConnectionTree, true);
 
         }
 

@@ -78,7 +78,7 @@ namespace Client.Windows.Select
 
         #region Constructor
         public SelectPMProEntryWindow(CredentialsConnection connection)
-            : this(connection, BuilderHelper.CreateBuilder(SourceFullPath))
+            : this(connection, BuilderHelper.CreateBuilder())
         {
         }
 

@@ -149,7 +149,7 @@ namespace Client.Windows.Select
                 // already exists.
                 if (this.requestUserResult == null || !fromCache)
                 {
-                    this.requestUserResult = PassPortalHelper.RequestUser(this.Engine, this.url, this.username, this.password, this.passphrase, string.Empty);
+                    this.requestUserResult = PassPortalHelper.RequestUser(this.url, this.username, this.password, this.passphrase, string.Empty);
                 }
 
                 if (this.requestUserResult == null)
@@ -240,7 +240,7 @@ namespace Client.Windows.Select
                 {
                     if (this.requestUserResult == null)
                     {
-                        this.requestUserResult = PassPortalHelper.RequestUser(this.Engine, this.url, this.username, this.password, this.passphrase, string.Empty);
+                        this.requestUserResult = PassPortalHelper.RequestUser(this.url, this.username, this.password, this.passphrase, string.Empty);
                     }
 
                     if (this.requestUserResult == null)
@@ -281,7 +281,7 @@ namespace Client.Windows.Select
                 // against folder id "0".
                 string folderId = SelectedFolder?.Id ?? "0";
                 foreach (PassPortalPassword p in passwordResult.Passwords
-                                                               .Where(p => p.ClientId == SelectedClient?.Id && p.FolderID == folderId)
+                                                               .Where(p => p.ClientId == SelectedClient?.Id && p.FolderId == folderId)
                                                                .ToArray())
                 {
                     // The last value sets the visibility flag from the current search text, so

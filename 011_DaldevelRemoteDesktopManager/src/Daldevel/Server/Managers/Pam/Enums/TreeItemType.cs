@@ -1,10 +1,11 @@
 namespace Daldevel.Server.Managers.Pam.Enums
 {
     /// <summary>
-    /// The kind of a node of the PAM brokering tree: a folder holds accounts and other folders.
+    /// The kind of a node of the PAM brokering tree: a folder holds accounts (entries) and other folders.
     /// </summary>
     public enum TreeItemType
     {
         Folder,
+        Entry,
     }
 }
