@@ -1,5 +1,6 @@
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
+using System.Linq;
 using Daldevel.Drawing;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -42,6 +43,43 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static Image LoadCustomSmallImage(string imageName)
         {
             return CustomImageService.LoadCustomSmallImage(imageName);
+        }
+
+        /// <summary>
+        /// The built-in images' names are the sample prefix, the icon's name and its colour, the default colour
+        /// being black (e.g. SampleLetterSBlack).
+        /// </summary>
+        internal const string DefaultSamplePrefix = "Sample";
+
+        internal const string DefaultColorName = "Black";
+
+        /// <summary>
+        /// An image's name without its colour (SampleLetterSBlack gives SampleLetterS).
+        /// </summary>
+        internal static string ExtractName(string imageName)
+        {
+            if (string.IsNullOrEmpty(imageName))
+            {
+                return imageName;
+            }
+
+            foreach (var colorName in Definitions.Select(d => d.Name).Append(DefaultColorName))
+            {
+                if (!string.IsNullOrEmpty(colorName) && imageName.EndsWith(colorName, System.StringComparison.Ordinal))
+                {
+                    return imageName.Substring(0, imageName.Length - colorName.Length);
+                }
+            }
+
+            return imageName;
+        }
+
+        /// <summary>
+        /// Custom images are managed where the engine's data source supports them.
+        /// </summary>
+        internal static bool IsImageManagementAvailable(ConnectionEngine engine)
+        {
+            return engine?.DataSource != null && engine.DataSource.IsCustomImageSupported;
         }
 
         /// <summary>

@@ -74,6 +74,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static bool IsDefaultColoredImage(Connection connection) => Kernel.ImageService.IsDefaultColoredImage(connection);
 
         /// <summary>
+        /// The same test on an image name alone, as the image pickers hold it.
+        /// </summary>
+        internal static bool IsDefaultColoredImage(string imageName) => Kernel.ImageService.IsDefaultColoredImage(new Connection { ImageName = imageName });
+
+        /// <summary>
         /// Resolves the default SVG name from type, sub type and master sub type, with no entry
         /// needed.
         /// </summary>

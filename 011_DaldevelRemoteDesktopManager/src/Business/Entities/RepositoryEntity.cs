@@ -210,6 +210,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         [DefaultValue("")]
         public String ImageName { get; set; }
 
+        /// <summary>Whether the vault holds an image of its own (stored bytes).</summary>
+        [XmlIgnore]
+        public bool HasCustomImage => this.ImageBytes != null && this.ImageBytes.Length > 0;
+
         /// <summary>
         /// A copy that can be changed without changing this one; the settings are copied through their XML.
         /// </summary>

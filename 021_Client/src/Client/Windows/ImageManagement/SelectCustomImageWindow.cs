@@ -550,7 +550,7 @@ namespace Client.Windows.ImageManagement
 
                     if (string.IsNullOrEmpty(imageSet.SvgImagePath))
                     {
-                        imageItem.Image = imageSet.LargeImage;
+                        imageItem.Image = imageSet.LargeImage as Image;
                     }
                     else
                     {
@@ -675,7 +675,7 @@ namespace Client.Windows.ImageManagement
                     var imageInfo = new CustomImageInfo
                     {
                         MD5 = imageSet.ImageMD5,
-                        Image = imageSet.LargeImage,
+                        Image = imageSet.LargeImage as Image,
                         ImageName = imageSet.ImageName,
                         Text = imageSet.ImageName.Replace(CustomImageManager.DefaultSamplePrefix, string.Empty)
                     };
@@ -731,7 +731,7 @@ namespace Client.Windows.ImageManagement
             {
                 return;
             }
-            var entryImageManagementWindow = new EntryImageManagementWindow(Engine);
+            var entryImageManagementWindow = new EntryImageManagementWindow();
             entryImageManagementWindow.Run();
             entryImageManagementWindow.Dispose();
             
