@@ -185,6 +185,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public DPSMethod DPSMethod { get; set; }
 
+        public DpsNameFilteringMode DPSNameFilteringMode { get; set; }
+
+        public DefaultBoolean DPSNameFilteringCaseSensitive { get; set; }
+
         public CredentialVaultMode CredentialVaultMode { get; set; }
 
         [DefaultValue("")]

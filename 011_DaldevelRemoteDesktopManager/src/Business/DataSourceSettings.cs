@@ -273,6 +273,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool TicketNumberIsRequiredOnOpen { get; set; }
 
+        /// <summary>The saved filter preselected when a ticket is picked.</summary>
+        [DefaultValue("")]
+        public string TicketingServiceFilterID { get; set; } = string.Empty;
+
         public TicketingServiceFilterModes TicketingServiceFilterMode { get; set; }
 
         [DefaultValue("")]

@@ -24,5 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		public string Name { get; set; }
 
 		public string Subject { get; set; }
+
+		public TicketType TicketType { get; set; }
 	}
 }

@@ -71,6 +71,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			}
 			return reportTextTable;
 		}
+
+		/// <summary>
+		/// Every application log line, one per line, as a support message's attachment carries them.
+		/// </summary>
+		public static string CreateReportLogsAttachement()
+		{
+			SelectLog(new LocalLogFilter());
+			return string.Join(Environment.NewLine, CreateReportText());
+		}
+
 		public static void DeleteAllLogs()
 		{
 			EnsureInitialized();

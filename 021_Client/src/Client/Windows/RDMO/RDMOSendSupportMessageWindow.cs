@@ -244,7 +244,7 @@ namespace Client.Windows.RDMO
             var fileName = string.Empty;
             // The callback sets fileName. If it yields nothing, nothing is written and no
             // attachment is added.
-            UIManager.ShowSavePanel(callback: s => fileName = s, filterName: FilterConsts.TEXT_FILE_FILTER, fileName: "message.txt");
+            UIManager.ShowSavePanel(new[] { FilterConsts.TEXT_FILE_FILTER }, "message.txt", s => fileName = s);
             if (string.IsNullOrEmpty(fileName))
             {
                 return;
@@ -274,7 +274,7 @@ namespace Client.Windows.RDMO
                 {
                     var ext = FileUtils.GetExtension(item.Name);
 
-                    UIManager.ShowSavePanel(new List<string> { ext }, item.Name, s => fileName = s);
+                    UIManager.ShowSavePanel(new[] { ext }, item.Name, s => fileName = s);
                     if (string.IsNullOrEmpty(fileName))
                     {
                         return;

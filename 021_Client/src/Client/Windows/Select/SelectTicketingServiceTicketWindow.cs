@@ -2,7 +2,7 @@ using Client.Helpers;
 using Client.Utils;
 
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Shared.Ticketing;
+using RemoteDesktopManager.Business.Shared.Ticketing;
 using Daldevel.RemoteDesktopManager.Business.TicketingSystems;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -145,7 +145,7 @@ namespace Client.Windows.Select
         private void LoadItemsInTreeView()
         {
             // With no filter chosen, or a filter without an id, the current list is kept as it is.
-            string filterId = this.CurrentFilter?.Id;
+            string filterId = this.CurrentFilter?.ID;
             if (String.IsNullOrEmpty(filterId))
             {
                 return;
@@ -179,7 +179,7 @@ namespace Client.Windows.Select
             var filters = this.ticketingSystem.GetFilters().ToList();
             // The saved default filter may not be among the listed ones. It is fetched by id and
             // added so it can still be preselected.
-            if (!filters.Exists(f => f.Id == this.defaultFilterID))
+            if (!filters.Exists(f => f.ID == this.defaultFilterID))
             {
                 TicketingServiceFilter defaultFilter = this.ticketingSystem.GetFilter(this.defaultFilterID);
                 if (defaultFilter != null)
@@ -202,7 +202,7 @@ namespace Client.Windows.Select
             {
                 TreeIter iter = this.storeFilter.AppendValues(f.Name, f);
 
-                if (f.Id == this.defaultFilterID)
+                if (f.ID == this.defaultFilterID)
                 {
                     this.cbFilter.SetActiveIter(iter);
                 }
