@@ -32,6 +32,8 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] INVENTORY_FILTER = { "Inventory File (*.rdminventory)|*.rdminventory" };
         public static readonly String[] JSON_FILTER = { "JSON files (*.json)|*.json" };
         public static readonly String[] JUMPDESKTOP_FILTER = { "JumpDesktop file (*.jdcfg)|*.jdcfg" };
+        /// <summary>A licence file (a token as text); its extension is not in the first commit, so any file.</summary>
+        public static readonly String[] LICENSE_FILTER = ALL_FILES_FILTER;
         public static readonly String[] LOG_FILTER = { "logs files (*.log)|*.log", "text files (*.txt)|*.txt" };
         /// <summary>The shared library extensions alone: the GTK file chooser makes "*.so" of each.</summary>
         public static readonly String[] LINUX_LIBRARY_FILTER = { "so" };

@@ -36,6 +36,29 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string SvgName => this.IsModule ? SvgNames.PAM : SvgNames.ApplicationRDM;
 
+        public Image LargeImage => ImageResources.GetSvgLargeImage(this.SvgName);
+
+        /// <summary>A licence with neither a serial nor a token.</summary>
+        public bool IsEmpty => string.IsNullOrEmpty(this.Serial) && string.IsNullOrEmpty(this.SerialJwt);
+
+        /// <summary>Whether the licence's token verifies (see RegistrationManager.ValidateLicenseJwt).</summary>
+        public bool IsValidJWT => !string.IsNullOrEmpty(this.SerialJwt) && RegistrationManager.ValidateLicenseJwt(this.SerialJwt);
+
+        public string ProductDescription => string.IsNullOrEmpty(this.Name) ? this.LicenseString : this.Name;
+
+        /// <summary>
+        /// A serial still being typed: empty, or with the input mask's placeholders ('_') left in it.
+        /// </summary>
+        public static bool IsIncompleteSerial(string serial)
+        {
+            return string.IsNullOrEmpty(serial) || serial.Contains('_');
+        }
+
+        public string GetCalculatedDescription()
+        {
+            return this.LicenseDescription;
+        }
+
         public string GetActiveUsersString()
         {
             return (this.ActiveUsersCount ?? this.GetActiveUserCount()).ToString();

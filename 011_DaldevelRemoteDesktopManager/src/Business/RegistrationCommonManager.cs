@@ -495,6 +495,20 @@ namespace Daldevel.RemoteDesktopManager.Business
             return string.IsNullOrEmpty(token) ? new JwtLicense[0] : new[] { new JwtLicense(token) };
         }
 
+        public static JwtLicense[] GetLicenseJwtModels(Daldevel.Licensing.Entities.DaldevelLicense license)
+        {
+            return GetLicenseJwtModels(license?.TokenMetadata?.RawToken);
+        }
+
+        /// <summary>
+        /// A licence file's token, as given: decoding it needs no key, but nothing in it counts until
+        /// RegistrationManager.ValidateTokenJWT verifies it.
+        /// </summary>
+        public static Daldevel.Licensing.Entities.DaldevelLicense GetDecodedLicense(string token, Daldevel.Licensing.Entities.EnvironmentValidation environmentValidation)
+        {
+            return new Daldevel.Licensing.Entities.DaldevelLicense { TokenMetadata = new Daldevel.Licensing.Entities.TokenMetadata { RawToken = token ?? string.Empty } };
+        }
+
         public static bool IsBlackListed(string serial)
         {
             // Linear scan over every entry and every serial it holds. The cost grows with the list

@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// source, so no serial or token does: the application stays unregistered (not ready, limited
     /// mode, no product licensed), whatever serial, setting or data source is given.
     /// </summary>
-    public static class RegistrationManager
+    public static partial class RegistrationManager
     {
         public const string TRIAL_SERIAL = "TRIAL";
 

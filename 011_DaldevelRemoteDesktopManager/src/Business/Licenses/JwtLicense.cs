@@ -19,6 +19,21 @@ namespace Daldevel.RemoteDesktopManager.Business.Licenses
 
         public bool IsSubscription { get; private set; }
 
+        /// <summary>
+        /// What the token says of its product (a licence of this product or of one of its modules, a
+        /// free or a client access licence, one that must stand alone in a data source) and the order
+        /// code it was issued under. A token's claims are read only once it verifies, so none are here.
+        /// </summary>
+        public bool IsRdmOrChildProduct { get; private set; }
+
+        public bool IsFree { get; private set; }
+
+        public bool IsCal { get; private set; }
+
+        public bool IsExclusive { get; private set; }
+
+        public string OSC { get; private set; } = string.Empty;
+
         public bool IsValid => false;
 
         public string ProductLicenseName { get; private set; } = string.Empty;

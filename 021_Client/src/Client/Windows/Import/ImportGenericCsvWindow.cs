@@ -243,9 +243,9 @@ namespace Client.Windows.Import
                 {
                     // Properties offered as alternatives in storeImportProperty are not given a
                     // generated row.
-                    if (!alternativeProperties.Contains(mapping.ImportProperty)) // will be alternative property
+                    if (!alternativeProperties.Contains(mapping.ImportProperty ?? ImportProperty.Skip)) // will be alternative property
                     {
-                        AddMappingControl(mapping.ImportProperty, mapping.MappingField);
+                        AddMappingControl(mapping.ImportProperty ?? ImportProperty.Skip, mapping.MappingField);
                     }
                 }
             }

@@ -19,7 +19,7 @@ using Gdk;
 using GLib;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
-using Client.Display;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 using Client.Utils;
 using Client.Views.Management.License;
 using Action = System.Action;
@@ -706,6 +706,55 @@ namespace Client.Windows.Management
             }
 
             return valid;
+        }
+
+        /// <summary>
+        /// Assigns the edited licence to every user (All) or to those without one for the same product
+        /// (Missing), as far as its seats go, or takes it from everyone (Clear); linked accounts follow.
+        /// </summary>
+        private void AssignLicense(AssignLicenseType assignLicenseType)
+        {
+            var users = this.storeUsers.Where<LicenseAssignmentEntity>(u => u != null, MODEL_ITEM_COLUMN_ID).ToList();
+            var seatsLeft = this.editedLicense.IsUnlimited ? int.MaxValue : this.editedLicense.MaximumUsers;
+
+            if (assignLicenseType == AssignLicenseType.Missing)
+            {
+                seatsLeft -= users.Count(u => u.IsAssigned());
+            }
+
+            foreach (var user in users)
+            {
+                switch (assignLicenseType)
+                {
+                    case AssignLicenseType.Clear:
+                        user.IsMember = false;
+                        break;
+                    case AssignLicenseType.All:
+                        user.IsMember = seatsLeft-- > 0;
+                        break;
+                    case AssignLicenseType.Missing:
+                        if (!user.IsAssigned() && !user.HasActiveLicenseForSameProduct && seatsLeft > 0)
+                        {
+                            user.IsMember = true;
+                            seatsLeft--;
+                        }
+                        break;
+                }
+
+                this.SynchronizeLinkedAccountChange(user);
+            }
+
+            this.storeUsers.Foreach((model, _, iter) =>
+            {
+                if (model.GetValue(iter, MODEL_ITEM_COLUMN_ID) is LicenseAssignmentEntity user)
+                {
+                    this.storeUsers.SetValue(iter, MODEL_ASSIGNED_COLUMN_ID, user.IsMember);
+                }
+
+                return false;
+            });
+
+            this.UpdateCounts(this.editedLicense);
         }
 
         private void OnAssignAll(object sender, EventArgs args)

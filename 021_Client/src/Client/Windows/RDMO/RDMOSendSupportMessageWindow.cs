@@ -244,7 +244,7 @@ namespace Client.Windows.RDMO
             var fileName = string.Empty;
             // The callback sets fileName. If it yields nothing, nothing is written and no
             // attachment is added.
-            UIManager.ShowSavePanel(new[] { FilterConsts.TEXT_FILE_FILTER }, "message.txt", s => fileName = s);
+            UIManager.ShowSavePanel(FilterConsts.TEXT_FILE_FILTER, "message.txt", s => fileName = s);
             if (string.IsNullOrEmpty(fileName))
             {
                 return;
@@ -260,7 +260,7 @@ namespace Client.Windows.RDMO
             if (this.SendApplicationLogs)
             {
                 var logs = LocalLogManager.CreateReportLogsAttachement();
-                this.Attachments.Add(new RDMOEmailAttachment { Name = "ApplicationLogs.txt", Bytes = logs.ToBytes() });
+                this.Attachments.Add(new RDMOEmailAttachment { Name = "ApplicationLogs.txt", Bytes = StringUtils.ToBytes(logs) });
             }
 
             // "<br />" tags in the built message become line breaks for the plain-text file.
