@@ -404,6 +404,9 @@ namespace Daldevel.RemoteDesktopManager
 		AutoFillAddon,
 		LocalSpecialCredential,
 		ConnectionManagerLink,
+		// Entry kinds the GTK entry pickers of another version name: a label in the tree, and the server's meta group.
+		Label,
+		MetaGroup,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

@@ -31,6 +31,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(false)]
         public bool AlwaysPromptForPassphrase { get; set; }
 
+        /// <summary>
+        /// The enforced default password template applies in the password generator tool too, even when it
+        /// is opened from an entry.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool ApplyForcedPasswordTemplateInPasswordGeneratorTool { get; set; }
+
         [DefaultValue(false)]
         public bool DashboardHideAllRecordingsPanels { get; set; }
 

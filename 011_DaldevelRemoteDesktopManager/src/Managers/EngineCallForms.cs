@@ -291,6 +291,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal static Connection CreateDefaultTypeTemplate(DataEntryConnectionType connectionType, string connectionSubType, bool allowNull, string currentGroup)
                 => Kernel.TemplateService.CreateDefaultTypeTemplate(connectionType, connectionSubType, allowNull, currentGroup);
+
+            /// <summary>
+            /// The default template of the kind with that type ID (any kind of entry).
+            /// </summary>
+            internal static Connection CreateDefaultTypeTemplate(ConnectionEngine engine, string typeID)
+                => Kernel.TemplateService.CreateDefaultTypeTemplate(typeID, string.Empty, false, null);
         }
 
         extension<T, D>(Services.IBaseConnectionTypeService<T, D> service) where D : IConnectionTypeDescriptor

@@ -35,7 +35,7 @@ public class ActiveDirectoryBitLockerFindWindow : BaseModalDialog
     private readonly LDAPConnection ldapConnection;
 
     public ActiveDirectoryBitLockerFindWindow(LDAPConnection ldapConnection) : this(ldapConnection,
-        BuilderHelper.CreateBuilder(GetBuilderFilename(typeof(ActiveDirectoryBitLockerFindWindow))))
+        BuilderHelper.CreateBuilder(nameof(ActiveDirectoryBitLockerFindWindow) + ".cs"))
     {
     }
 

@@ -43,7 +43,7 @@ public class ActiveDirectoryComputerPropertiesWindow : BaseModalDialog
 
     public ActiveDirectoryComputerPropertiesWindow(LDAPEntry activeDirectoryObject, LDAPConnection ldapConnection) :
         this(activeDirectoryObject, ldapConnection,
-            BuilderHelper.CreateBuilder(GetBuilderFilename(typeof(ActiveDirectoryComputerPropertiesWindow))))
+            BuilderHelper.CreateBuilder(nameof(ActiveDirectoryComputerPropertiesWindow) + ".cs"))
     {
     }
 

@@ -28,7 +28,7 @@ public class ActiveDirectoryGroupNewWindow : BaseModalDialog
 
     public ActiveDirectoryGroupNewWindow(string parentOU, LDAPConnection ldapConnection) : this(parentOU,
         ldapConnection,
-        BuilderHelper.CreateBuilder(GetBuilderFilename(typeof(ActiveDirectoryGroupNewWindow))))
+        BuilderHelper.CreateBuilder(nameof(ActiveDirectoryGroupNewWindow) + ".cs"))
     {
     }
 

@@ -10,6 +10,7 @@ namespace Client.Windows.AdvancedSearch
     using Gtk;
 
     using UI = Gtk.Builder.ObjectAttribute;
+    using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
     using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
     /// <summary>

@@ -9,7 +9,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
-using Req = Daldevel.RemoteDesktopManager.Business.Attributes.RequiresAttribute;
+using Daldevel.Utils;
 
 namespace Client.Windows.MyAccountSettings
 {

@@ -101,7 +101,7 @@ namespace Client.Windows.PasswordGenerator
             this.defaultPasswordConfigurations = new Dictionary<PasswordGeneratorMode, PasswordConfiguration>();
             // Every mode gets its own empty configuration before the mode combo is filled. Mode
             // changes can then always find an entry to save into.
-            EnumHelper.EachLocalizedValue((mode, value) =>
+            EnumHelper.EachLocalizedValue<PasswordGeneratorMode>((mode, value) =>
             {
                 this.defaultPasswordConfigurations.Add(mode, new PasswordConfiguration());
                 TreeIter iter = this.modeStore.AppendValues(value, mode);

@@ -4,7 +4,9 @@ namespace Client.Windows.RDMO;
 using System;
 using Business;
 using Managers;
-using Properties;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.Utils;
 using Utils;
 
 /// <summary>

@@ -56,7 +56,7 @@ namespace Client.Windows.Select
             builder.Autoconnect(this);
             BuilderHelper.Translate(this);
             credentialsConnection = connectionCredentials;
-            passwordstateReader = new PasswordstateReader(Engine, credentialsConnection);
+            passwordstateReader = new PasswordstateReader(credentialsConnection);
             InitializeTree();
         }
 
@@ -100,7 +100,7 @@ namespace Client.Windows.Select
             var passwordLists = passwordstateReader
                 .GetPasswordLists()
                 .Select(pl => new KeyValuePair<string, RDMPasswordList>(pl.ToString(), pl))
-                .Where(pl => pl.Value.ListName.ToUpper().Contains(txtSearch.Text.ToUpper()))
+                .Where(pl => pl.Value.Name.ToUpper().Contains(txtSearch.Text.ToUpper()))
                 .OrderBy(kv => kv.Key)
                 .ToArray();
 
