@@ -200,6 +200,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         bool ErrorIncludeApplicationLogs { get; set; }
         /// <summary>
+        /// The verbosity the SSH key agent is started with
+        /// </summary>
+        int DAgentVerboseLevel { get; set; }
+        /// <summary>
         /// Default Name of the account to be use in the report form
         /// </summary>
         string ErrorName { get; set; }

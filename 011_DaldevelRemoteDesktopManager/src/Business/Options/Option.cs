@@ -179,6 +179,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string ErrorEmail { get; set; }
         public bool ErrorIncludeDiagnostic { get; set; }
         public bool ErrorIncludeApplicationLogs { get; set; }
+        public int DAgentVerboseLevel { get; set; }
         public string ErrorName { get; set; }
         public bool ExpandSelectionTreeView { get; set; }
         public bool FavorLowPowerGPU { get; set; }

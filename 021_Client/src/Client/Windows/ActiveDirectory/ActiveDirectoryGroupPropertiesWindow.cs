@@ -50,7 +50,7 @@ namespace Client.Windows.ActiveDirectory
             // and nothing is loaded.
             this.activeDirectoryObject = ldapConnection.GetEntry(activeDirectoryObject.DistinguishedName);
 
-            WidgetUtils.PopulateLocalized(cbActiveDirectoryGroupScope, ActiveDirectoryGroupScope.Domain);
+            WidgetUtils.PopulateLocalized(cbActiveDirectoryGroupScope, ActiveDirectoryGroupScope.Local);
             WidgetUtils.PopulateLocalized(cbActiveDirectoryGroupType, ActiveDirectoryGroupType.Security);
 
             if (this.activeDirectoryObject == null)
@@ -95,11 +95,11 @@ namespace Client.Windows.ActiveDirectory
                 WidgetUtils.SetValue(cbActiveDirectoryGroupType, ActiveDirectoryGroupType.Distribution, -1);
             }
 
-            // Scope bits are checked in order 4, 2, 8; if none is set the combo keeps its Domain
+            // Scope bits are checked in order 4, 2, 8; if none is set the combo keeps its domain local
             // default.
             if (Convert.ToBoolean(groupType & 0x00000004))
             {
-                WidgetUtils.SetValue(cbActiveDirectoryGroupScope, ActiveDirectoryGroupScope.Domain, -1);
+                WidgetUtils.SetValue(cbActiveDirectoryGroupScope, ActiveDirectoryGroupScope.Local, -1);
             }
             else if (Convert.ToBoolean(groupType & 0x00000002))
             {
@@ -194,7 +194,7 @@ namespace Client.Windows.ActiveDirectory
 
                 switch (selectedScope)
                 {
-                    case ActiveDirectoryGroupScope.Domain:
+                    case ActiveDirectoryGroupScope.Local:
                         typeValue = 0x00000004;
                         break;
                     case ActiveDirectoryGroupScope.Global:

@@ -14,6 +14,8 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.Utils;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using Key = Daldevel.Protocols.DAgent.Key;
+using LocalSSHKeyManager = Daldevel.RemoteDesktopManager.LocalSSHKeyManager;
 
 namespace Client.Windows.KeyAgent
 {
@@ -309,7 +311,7 @@ namespace Client.Windows.KeyAgent
 
             foreach (var key in keys)
             {
-                KeyAgentManager.AddKeyFromFile(key);
+                KeyAgentManager.AddKeyFromFile(key, true, null, false);
             }
 
             RefreshKeys();
