@@ -219,12 +219,12 @@ namespace Client.Windows.PAM
 						// Maps each preset to minutes; for example, ThreeDays is 3 × 1440 = 4320.
 						return enumValue switch
 						{
-							TemporaryAccessDurationLength.ThirtyMinutes => 30,
-							TemporaryAccessDurationLength.OneHour => 60,
-							TemporaryAccessDurationLength.ThreeHours => 180,
-							TemporaryAccessDurationLength.OneDay => 1440,
-							TemporaryAccessDurationLength.ThreeDays => 4320,
-							TemporaryAccessDurationLength.SevenDays => 10080,
+							TemporaryAccessDurationLength.Minute30 => 30,
+							TemporaryAccessDurationLength.Hour => 60,
+							TemporaryAccessDurationLength.H3 => 180,
+							TemporaryAccessDurationLength.Day => 1440,
+							TemporaryAccessDurationLength.Days3 => 4320,
+							TemporaryAccessDurationLength.Week => 10080,
 							_ => (sbHours.ValueAsInt * 60) + sbMinutes.ValueAsInt
 						};
 					}
@@ -267,12 +267,12 @@ namespace Client.Windows.PAM
 		{
 			return duration switch
 			{
-				30 => TemporaryAccessDurationLength.ThirtyMinutes,
-				60 => TemporaryAccessDurationLength.OneHour,
-				180 => TemporaryAccessDurationLength.ThreeHours,
-				1440 => TemporaryAccessDurationLength.OneDay,
-				4320 => TemporaryAccessDurationLength.ThreeDays,
-				10080 => TemporaryAccessDurationLength.SevenDays,
+				30 => TemporaryAccessDurationLength.Minute30,
+				60 => TemporaryAccessDurationLength.Hour,
+				180 => TemporaryAccessDurationLength.H3,
+				1440 => TemporaryAccessDurationLength.Day,
+				4320 => TemporaryAccessDurationLength.Days3,
+				10080 => TemporaryAccessDurationLength.Week,
 				_ => (TemporaryAccessDurationLength)Enum.GetValues(typeof(TemporaryAccessDurationLength)).Length
 			};
 		}
@@ -323,7 +323,7 @@ namespace Client.Windows.PAM
 				{
 					// For a Custom request, the combo gets a harmless default because the checkbox
 					// disables it and the picked times take over.
-					this.cbDuration.SetValue(TemporaryAccessDurationLength.ThirtyMinutes);
+					this.cbDuration.SetValue(TemporaryAccessDurationLength.Minute30);
 					this.chkSetCustomTimeFrame.Active = true;
 
 					this.dtsStartTime.Date = this.pamCheckout.CheckoutDateTime.ConvertUtcToLocalTime() ?? DateTime.Now;

@@ -101,12 +101,12 @@ namespace Client.Windows.PAM
                         // Any other enum value falls back to the spinners.
                         return tempAccess switch
                         {
-                            TemporaryAccessDurationLength.Min30 => 30,
-                            TemporaryAccessDurationLength.Hour1 => 60,
-                            TemporaryAccessDurationLength.Hour3 => 3 * 60,
-                            TemporaryAccessDurationLength.Day1 => 24 * 60,
-                            TemporaryAccessDurationLength.Day3 => 3 * 24 * 60,
-                            TemporaryAccessDurationLength.Week1 => 7 * 24 * 60,
+                            TemporaryAccessDurationLength.Minute30 => 30,
+                            TemporaryAccessDurationLength.Hour => 60,
+                            TemporaryAccessDurationLength.H3 => 3 * 60,
+                            TemporaryAccessDurationLength.Day => 24 * 60,
+                            TemporaryAccessDurationLength.Days3 => 3 * 24 * 60,
+                            TemporaryAccessDurationLength.Week => 7 * 24 * 60,
                             _ => this.sbHours.ValueAsInt * 60 + this.sbMinutes.ValueAsInt,
                         };
                     }
@@ -366,48 +366,48 @@ namespace Client.Windows.PAM
             {
                 if (checkOutInformation.CheckoutMaxDefaultTime < 30)
                 {
-                    validDurations.Add(TemporaryAccessDurationLength.Min30);
+                    validDurations.Add(TemporaryAccessDurationLength.Minute30);
                 }
 
                 if (checkOutInformation.CheckoutMaxDefaultTime < 60)
                 {
-                    validDurations.Add(TemporaryAccessDurationLength.Hour1);
+                    validDurations.Add(TemporaryAccessDurationLength.Hour);
                 }
 
                 if (checkOutInformation.CheckoutMaxDefaultTime < 180)
                 {
-                    validDurations.Add(TemporaryAccessDurationLength.Hour3);
+                    validDurations.Add(TemporaryAccessDurationLength.H3);
                 }
 
                 if (checkOutInformation.CheckoutMaxDefaultTime < 1440)
                 {
-                    validDurations.Add(TemporaryAccessDurationLength.Day1);
+                    validDurations.Add(TemporaryAccessDurationLength.Day);
                 }
 
                 if (checkOutInformation.CheckoutMaxDefaultTime < 4320)
                 {
-                    validDurations.Add(TemporaryAccessDurationLength.Day3);
+                    validDurations.Add(TemporaryAccessDurationLength.Days3);
                 }
 
                 if (checkOutInformation.CheckoutMaxDefaultTime < 10080)
                 {
-                    validDurations.Add(TemporaryAccessDurationLength.Week1);
+                    validDurations.Add(TemporaryAccessDurationLength.Week);
                 }
             }
 
-            this.cbDuration.PopulateLocalized(TemporaryAccessDurationLength.Min30, validDurations);
+            this.cbDuration.PopulateLocalized(TemporaryAccessDurationLength.Minute30, validDurations);
 
             // Maps the policy default onto a preset's enum value, which the next lines use as a
             // row index. Any other default, such as 45, yields the enum count, one past the last
             // preset, and that value stands for the custom entry.
             var FindDurationIndexOfCheckoutInformation = checkOutInformation.CheckoutDefaultTime switch
                 {
-                    30 => (int)TemporaryAccessDurationLength.Min30,
-                    60 => (int)TemporaryAccessDurationLength.Hour1,
-                    180 => (int)TemporaryAccessDurationLength.Hour3,
-                    1440 => (int)TemporaryAccessDurationLength.Day1,
-                    4320 => (int)TemporaryAccessDurationLength.Day3,
-                    10080 => (int)TemporaryAccessDurationLength.Week1,
+                    30 => (int)TemporaryAccessDurationLength.Minute30,
+                    60 => (int)TemporaryAccessDurationLength.Hour,
+                    180 => (int)TemporaryAccessDurationLength.H3,
+                    1440 => (int)TemporaryAccessDurationLength.Day,
+                    4320 => (int)TemporaryAccessDurationLength.Days3,
+                    10080 => (int)TemporaryAccessDurationLength.Week,
                     _ => Enum.GetValues<TemporaryAccessDurationLength>().Length,
                 };
 
