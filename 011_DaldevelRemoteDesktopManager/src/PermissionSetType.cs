@@ -1,7 +1,8 @@
 namespace Daldevel.RemoteDesktopManager
 {
     /// <summary>
-    /// The kind of default permission sets generated for a list (PermissionSetManager.GenerateDefaultPermissionSets).
+    /// What the generated default permission sets are offered for: entries of every kind, password
+    /// entries, or vaults.
     /// </summary>
     public enum PermissionSetType
     {

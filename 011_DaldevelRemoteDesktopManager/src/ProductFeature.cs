@@ -432,6 +432,9 @@ namespace Daldevel.RemoteDesktopManager
 		Form,
 		// Entry kinds the GTK override views name.
 		SshKeyGenerator,
+		// Entry kinds the GTK entry pickers of another version name: a label in the tree, and the server's meta group.
+		Label,
+		MetaGroup,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

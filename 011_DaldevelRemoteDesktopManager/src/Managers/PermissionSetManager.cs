@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -21,24 +22,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private const string GeneratedDefaultPermissionSetPrefix = "DefaultPermissionSet.";
 
         /// <summary>
-        /// The set offered beside the data source's own ones: for the kind given, every right. Its ID
-        /// marks it as generated, so it is never saved with the data source's sets.
+        /// The sets every data source offers before its own: viewing, and for entries that hold a
+        /// password, viewing the password too. Their IDs mark them as generated, so they are never
+        /// saved with the data source's sets.
         /// </summary>
-        public static PermissionSet[] GenerateDefaultPermissionSets(PermissionSetType type = PermissionSetType.AllowAll)
+        public static PermissionSet[] GenerateDefaultPermissionSets(PermissionSetType permissionSetType = PermissionSetType.AllowAll)
         {
-            return
-            [
-                new PermissionSet(GeneratedDefaultPermissionSetPrefix + type)
-                {
-                    Name = type.ToString(),
-                    View = true, Add = true, Edit = true, Delete = true, Execute = true, Attachment = true, EditAttachment = true,
-                    Handbook = true, EditHandbook = true, DeleteHandbook = true, ConnectionHistory = true, ViewPassword = true,
-                    ViewSensitiveInformation = true, ReadLogs = true, ForceCheckin = true, ResetPassword = true, Checkout = true,
-                    Move = true, EditSecurity = true, PasswordHistory = true, EditInformation = true, RemoteTools = true,
-                    Inventory = true, ApproveCheckoutRequest = true, EditSessionRecordingConfiguration = true,
-                    EditVPNSSHGatewayConfiguration = true,
-                },
-            ];
+            var view = new PermissionSet(GeneratedDefaultPermissionSetPrefix + "View") { Name = UIResources.lblView, View = true };
+            if (permissionSetType == PermissionSetType.Vault)
+            {
+                return [view];
+            }
+
+            return [view, new PermissionSet(GeneratedDefaultPermissionSetPrefix + "ViewPassword") { Name = UIResources.lblViewPassword, View = true, ViewPassword = true }];
         }
 
         public static bool IsGeneratedDefaultPermissionSet(string id)

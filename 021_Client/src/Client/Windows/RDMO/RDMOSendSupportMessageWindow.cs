@@ -244,7 +244,7 @@ namespace Client.Windows.RDMO
             var fileName = string.Empty;
             // The callback sets fileName. If it yields nothing, nothing is written and no
             // attachment is added.
-            UIManager.ShowSavePanel(callback: s => fileName = s, filterName: FilterConsts.TEXT_FILE_FILTER, fileName: "message.txt");
+            UIManager.ShowSavePanel(FilterConsts.TEXT_FILE_FILTER, "message.txt", s => fileName = s);
             if (string.IsNullOrEmpty(fileName))
             {
                 return;
@@ -260,7 +260,7 @@ namespace Client.Windows.RDMO
             if (this.SendApplicationLogs)
             {
                 var logs = LocalLogManager.CreateReportLogsAttachement();
-                this.Attachments.Add(new RDMOEmailAttachment { Name = "ApplicationLogs.txt", Bytes = logs.ToBytes() });
+                this.Attachments.Add(new RDMOEmailAttachment { Name = "ApplicationLogs.txt", Bytes = StringUtils.ToBytes(logs) });
             }
 
             // "<br />" tags in the built message become line breaks for the plain-text file.
@@ -274,7 +274,7 @@ namespace Client.Windows.RDMO
                 {
                     var ext = FileUtils.GetExtension(item.Name);
 
-                    UIManager.ShowSavePanel(new List<string> { ext }, item.Name, s => fileName = s);
+                    UIManager.ShowSavePanel(new[] { ext }, item.Name, s => fileName = s);
                     if (string.IsNullOrEmpty(fileName))
                     {
                         return;
