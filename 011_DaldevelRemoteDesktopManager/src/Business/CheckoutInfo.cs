@@ -19,6 +19,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public ConnectionStateInformation[] CheckOuts { get; }
 
+        /// <summary>
+        /// The entry's check-out mode (its security settings).
+        /// </summary>
+        public CheckOutMode CheckoutMode => Connection?.Security?.CheckOutMode ?? CheckOutMode.Default;
+
         public bool IsCheckedOut => CheckOuts.Length > 0;
 
         public bool IsCheckedOutByMe(Guid? userId) => CheckOuts.Any(c => c.UserID == userId);

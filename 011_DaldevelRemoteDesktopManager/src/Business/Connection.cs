@@ -799,6 +799,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 			}
 		}
 
+		/// <summary>
+		/// Gives the main group a new value (the setter keeps only the first one).
+		/// </summary>
+		public void ResetGroupMain(string group) => groupMain = group;
+
 		public string GroupNameFormatted
 		{
 			get

@@ -1699,6 +1699,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual bool SupportPAMVault => false;
 
+        /// <summary>
+        /// The privileged-session monitoring view; no data source of this version offers it (its view model is in no file).
+        /// </summary>
+        public virtual bool SupportPrivilegedSessionMonitoring => false;
+
         public virtual bool SupportPingOnline => false;
 
         public virtual bool SupportPingOnlineVPN => false;

@@ -127,11 +127,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         string extension = Daldevel.Hub.Interoperability.Common.FileUtils.GetExtension(file);
                         
                         // The check uses Contains on the lower-cased extension rather than an
-                        // exact match. Any extension containing "rtsx" goes to the V2 importer,
+                        // exact match. Any extension containing "rtsx" goes to the .rtsx reader,
                         // and it is tested before "rtsz".
                         if (!string.IsNullOrEmpty(extension) && extension.ToLower().Contains("rtsx"))
                         {
-                            importedConnections.AddRange(RoyalTSV2Importer.Import(file));
+                            importedConnections.AddRange(RoyalTSImporter.Import(file));
                         }
                         else if (!string.IsNullOrEmpty(extension) && extension.ToLower().Contains("rtsz"))
                         {

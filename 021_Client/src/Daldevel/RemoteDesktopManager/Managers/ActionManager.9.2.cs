@@ -409,9 +409,7 @@ public static partial class ActionManager
         {
             if (connection.ConnectionType == ConnectionType.CredentialEntry)
             {
-                credentialInfo = CredentialTypeManager.GetCredentialResolved(connection.Clone(
-                    includeAttachments: true,
-                    includeHistory: false),
+                credentialInfo = CredentialTypeManager.GetCredentialResolved(connection.Clone(true, true),
                     connection.ID.ToString(),
                     CredentialRepositoryDestination.OpenConnectionParametersOverride,
                     resolveMode: canView.ToCredentialResolveMode());

@@ -330,6 +330,38 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void ShowMultiVaultAdvancedSearch() => ShowMultiVaultSearch(null);
 
         /// <summary>
+        /// The shared action states' names for this edition's data-source settings, permissions, security
+        /// management and log windows; the settings and permissions need the enterprise edition, as on macOS.
+        /// </summary>
+        public static void EditDataSourceSettings()
+        {
+            if (!RegistrationManager.ValidateEnterprise())
+                return;
+
+            DataSourceSystemSettings(ConnectionManager.DataSource.Engine);
+        }
+
+        public static void EditDataSourcePermissions()
+        {
+            if (!RegistrationManager.ValidateEnterprise())
+                return;
+
+            DataSourceSystemPermissions();
+        }
+
+        public static void EditUsers() => UsersManagement();
+
+        public static void EditSecurityGroups() => UserGroupsManagement();
+
+        public static void EditRepositories() => RepositoriesManagement();
+
+        public static void ViewApplicationLog() => ApplicationLogs();
+
+        public static void ViewLogGlobal() => ViewSharedConnectionLogs();
+
+        public static void Clone(IConnectionSource connectionSource) => DuplicateConnection(connectionSource);
+
+        /// <summary>
         /// The key generator on its own, for no entry.
         /// </summary>
         public static void ShowSShKeyGenerator()

@@ -162,7 +162,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Enabled = (_, s) => AllowEnabled(s) && IsNotReadOnlyMode(s),
             Command = (e, _) =>
             {
-                var window = new EntryImageManagementWindow(e);
+                var window = new EntryImageManagementWindow();
                 window.Run();
                 window.Dispose();
             }

@@ -306,7 +306,7 @@ internal static partial class ActionStateManager
     internal static Client.Views.Controls.ActionState PersonalPrivateKeyState => personalPrivateKeyState ??=
          new Client.Views.Controls.ActionState
          {
-             Enabled = (_, states) => AllowEnabled(states) && !PolicyManager.Policy.DisableMyPersonalCredentials && !PrivateKeyManager.GetExcludedKeyTypes(states.Engine).Contains(PrivateKeyType.MyPersonalKey),
+             Enabled = (_, states) => AllowEnabled(states) && !PolicyManager.Policy.DisableMyPersonalCredentials && !PrivateKeyManager.GetExludedKeyTypes(states.Engine.IsPrivate).Contains(PrivateKeyType.MyPersonalKey),
              Command = (engine, _) => ActionManager.EditMyPersonalPrivateKey(engine),
          };
 

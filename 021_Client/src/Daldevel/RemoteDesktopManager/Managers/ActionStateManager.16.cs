@@ -45,11 +45,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             internal void PreferencesExecute(ConnectionEngine engine, IConnectionSource source)
             {
-                // The window is disposed once Run returns.
-                using (PreferencesWindow window = new PreferencesWindow())
-                {
-                    window.Run();
-                }
+                // This version's preferences window is modeless: it stays open once shown.
+                PreferencesWindow window = new PreferencesWindow();
+                window.Show();
             }
 
             internal bool PreferencesEnabled(IConnectionSource source, ConnectionControlStates states)

@@ -333,21 +333,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             return;
                         }
 
-                        // Credential, identity, password, script, tag, pool and data collection
-                        // settings come from the selected entry. Connection type, nested templates
-                        // and the SSH key stay as the template defines them.
-                        TemplateService.ApplySpecificSettingsToTemplate(engine, template, connection,
-                                                                        applyCredential: true,
+                        // User name, domain, password and tags (and, by this version's defaults,
+                        // the host, description, group, information and name) come from the
+                        // selected entry; the rest stays as the template defines it.
+                        TemplateService.ApplySpecificSettingsToTemplate(template, connection,
                                                                         applyUsername: true,
                                                                         applyDomain: true,
-                                                                        applyTemplates: false,
-                                                                        applySshKey: false,
                                                                         applyPassword: true,
-                                                                        applyConnectionType: false,
-                                                                        applyScript: true,
-                                                                        applyTag: true,
-                                                                        applyPool: true,
-                                                                        applyDataCollection: true);
+                                                                        applyTags: true);
                         
                         // Setting this to True lets the session open even when another session
                         // from the same template is already running.

@@ -228,9 +228,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             Command = (engine, _) =>
             {
-                // The window is disposed as soon as Run returns.
-                using var preferences = new PreferencesWindow();
-                preferences.Run();
+                // This version's preferences window is modeless: it stays open once shown.
+                var preferences = new PreferencesWindow();
+                preferences.Show();
             },
         };
 
