@@ -412,7 +412,7 @@ public static partial class ActionManager
                 credentialInfo = CredentialTypeManager.GetCredentialResolved(connection.Clone(true, true),
                     connection.ID.ToString(),
                     CredentialRepositoryDestination.OpenConnectionParametersOverride,
-                    resolveMode: canView.ToCredentialResolveMode());
+                    credentialResolveMode: canView.ToCredentialResolveMode());
             }
             else
             {

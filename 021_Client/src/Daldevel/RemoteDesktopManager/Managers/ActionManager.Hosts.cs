@@ -7,12 +7,12 @@ using Gtk;
 namespace Daldevel.RemoteDesktopManager.Managers
 {
     /// <summary>
-    /// The host browser the GTK settings views call (its GTK copies in ActionManager.2.cs and .2.2.cs stay out
-    /// with the rest of those pieces): the engine's hosts, or the given entries, in the select-entry window.
+    /// The engine-first form of the host browser the GTK settings views call (ActionManager.2.2.cs holds the form
+    /// without the engine): the engine's hosts, or the given entries, in the select-entry window.
     /// </summary>
     public static partial class ActionManager
     {
-        public static Connection BrowseHosts(ConnectionEngine engine = null, Connection[] connections = null)
+        public static Connection BrowseHosts(ConnectionEngine engine, Connection[] connections = null)
         {
             EngineCurrencyManager.AssertNotNull(ref engine);
 
