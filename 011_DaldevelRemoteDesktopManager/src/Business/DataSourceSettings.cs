@@ -283,8 +283,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public TicketingServiceEnforcement TicketingServiceEnforcement { get; set; }
 
-        public string TicketingServiceFilterID { get; set; } = string.Empty;
-
         [DefaultValue("")]
         public string TicketingServiceNowClientId { get; set; } = string.Empty;
 

@@ -20,10 +20,6 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 		public BitwardenAuthenticationMode BitwardenAuthenticationMode { get; set; }
 
-		public MyAccountSettingsSaveLocation GoogleDriveSaveLocation { get; set; }
-
-		public MyAccountSettingsSaveLocation PleasantPasswordServerSaveLocation { get; set; }
-
 		public MyAccountSettingsSaveLocation CentrifySaveLocation { get; set; }
 
 		public MyAccountSettingsSaveLocation CyberArkSaveLocation { get; set; }

@@ -16,11 +16,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static Connection[] Images => EngineCurrencyManager.DataSourceEngine.GlobalCustomImages;
 
         /// <summary>
-        /// The image management is offered on data sources that hold custom images.
-        /// </summary>
-        internal static bool IsImageManagementAvailable(ConnectionEngine engine) => engine?.DataSource?.IsCustomImageSupported == true;
-
-        /// <summary>
         /// With cacheOnly set, the flag is passed on so the service can limit the save to its
         /// cache.
         /// </summary>
