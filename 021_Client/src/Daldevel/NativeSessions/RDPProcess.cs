@@ -11,6 +11,8 @@ using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.NativeSessions;
 
+using Server = Daldevel.Rpc.Rpc.Server;
+
 /// <summary>
 /// Hosts a loopback RPC server, starts the helper with the server's port and session ID, and waits
 /// for the helper to register.

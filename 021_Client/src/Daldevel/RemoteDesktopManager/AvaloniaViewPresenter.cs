@@ -2,6 +2,9 @@ using System.Windows.Forms;
 using Daldevel.RemoteDesktopManager.CynoNor;
 using Daldevel.RemoteDesktopManager.CynoNor.Interfaces;
 using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
+#if !__MACOS__
+using Client.Windows;
+#endif
 
 namespace Daldevel.RemoteDesktopManager;
 
@@ -18,7 +21,12 @@ public class AvaloniaViewPresenter : IAvaloniaViewPresenter
     public DialogResult ShowDialog<TViewModel>(TViewModel dialogViewModel) where TViewModel : BaseDialogViewModel
     {
         // Runs modally and returns the dialog result.
+#if __MACOS__
         var controller = new AvaloniaDialogViewController<TViewModel>(dialogViewModel, true);
         return controller.ShowDialog(null);
+#else
+        using var dialog = new AvaloniaDialog<TViewModel>(dialogViewModel);
+        return dialog.ShowDialog();
+#endif
     }
 }
