@@ -7,7 +7,7 @@ namespace Daldevel.NativeSessions;
 /// A buffer the sandboxed helper shares in POSIX shared memory ("/" + name), mapped here read-only: the frame
 /// buffer under the process ID, a cursor image under its id. It is a flat region of 4-byte pixels.
 /// </summary>
-public partial class SharedMemoryBuffer : IMemoryBuffer
+public class SharedMemoryBuffer : IMemoryBuffer
 {
     private const int O_RDONLY = 0;
     private const int PROT_READ = 1;
@@ -65,15 +65,15 @@ public partial class SharedMemoryBuffer : IMemoryBuffer
         }
     }
 
-    [LibraryImport("libc", StringMarshalling = StringMarshalling.Utf8)]
-    private static partial int shm_open(string name, int oflag, uint mode);
+    [DllImport("libc", CharSet = CharSet.Ansi)]
+    private static extern int shm_open(string name, int oflag, uint mode);
 
-    [LibraryImport("libc")]
-    private static partial IntPtr mmap(IntPtr addr, UIntPtr length, int prot, int flags, int fd, IntPtr offset);
+    [DllImport("libc")]
+    private static extern IntPtr mmap(IntPtr addr, UIntPtr length, int prot, int flags, int fd, IntPtr offset);
 
-    [LibraryImport("libc")]
-    private static partial int munmap(IntPtr addr, UIntPtr length);
+    [DllImport("libc")]
+    private static extern int munmap(IntPtr addr, UIntPtr length);
 
-    [LibraryImport("libc")]
-    private static partial int close(int fd);
+    [DllImport("libc")]
+    private static extern int close(int fd);
 }
