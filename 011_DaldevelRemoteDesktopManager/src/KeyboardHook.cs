@@ -9,6 +9,8 @@ namespace Daldevel.RemoteDesktopManager
 		OnTheRemoteComputer,
 		InFullScreenMode,
 		// The GTK RDP session's name for the full-screen mode.
-		FullScreenOnly = InFullScreenMode
+		FullScreenOnly = InFullScreenMode,
+		// The GTK VNC session's mode: the keyboard is grabbed while the pointer is over the session.
+		OnlyWhenFocus
 	}
 }

@@ -516,9 +516,9 @@ namespace Client.Views.Controls.Sessions
                 Configuration.GatewayBypassLocal= this.connection.RDP.GatewayUsageMethod != RDPGatewayUsageMethod.UseTheseRdsSettingsIfTheRdsServerIsUnavailableBypassGatewayForLocalAddresses;
             }
 
-            // A connection value of Default defers to the option; if the option is also Default,
+            // A connection value that is off defers to the option; if the option is Default,
             // Unicode input is off.
-            if (this.connection.RDP.SendInputAsUnicode == DefaultBoolean.Default)
+            if (!this.connection.RDP.SendInputAsUnicode)
             {
                 if (OptionManager.Options.RDPSendInputAsUnicode == DefaultBoolean.Default)
                 {
@@ -531,7 +531,7 @@ namespace Client.Views.Controls.Sessions
             }
             else
             {
-                Configuration.SendUnicode = this.connection.RDP.SendInputAsUnicode == DefaultBoolean.Yes;
+                Configuration.SendUnicode = this.connection.RDP.SendInputAsUnicode;
             }
 
             // int.MaxValue stands for "use the application default" codec level. Screen color is

@@ -582,7 +582,7 @@ namespace Client.Views.Controls.Sessions
                 Marshal.Copy(data, certBytes, 0, size);
 
                 // A null hostname pointer becomes an empty string before ResolveHostname runs.
-                string certHostname = hostname.IsNotZero() ? hostname.FromCString() : "";
+                string certHostname = hostname != IntPtr.Zero ? Marshal.PtrToStringUTF8(hostname) : "";
 
                 var certificate = X509CertificateLoader.LoadCertificate(certBytes);
                 CertificateHelper.ResolveHostname(ref certHostname, session, certificate);
@@ -666,7 +666,7 @@ namespace Client.Views.Controls.Sessions
                         // assigned to displayIndex from the callback.
                         ThreadManager.Invoke(() =>
                         {
-                            displayIndex = UIService.ShowSelectScreenDisplay(Engine, displaySource);
+                            displayIndex = UIService.ShowSelectScreenDisplay(displaySource);
                         });
                     }
                     break;
