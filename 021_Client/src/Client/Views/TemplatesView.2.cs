@@ -744,7 +744,7 @@ namespace Client.Views
                     }
                     TreeIter nodeIter = templateNode;
 
-                    IEnumerable<string> names = group.SplitGroup();
+                    IEnumerable<string> names = Connection.SplitGroup(group);
                     // A group entry's own name is the last part of its path, so that part is
                     // dropped here; otherwise the entry would create a duplicate virtual node for
                     // itself.
@@ -933,7 +933,7 @@ namespace Client.Views
 
             if (template == null || !template.IsTemplateGroup)
             {
-                TemplateManager.SaveTemplate(newTemplate, true);
+                TemplateManager.AddTemplate(newTemplate, true);
                 return newTemplate;
             }
 
@@ -957,15 +957,15 @@ namespace Client.Views
                 Connection sharedTemplate = template.Clone(true, true);
                 sharedTemplate.LocalTemplate = false;
                 sharedTemplate.SharedTemplate = true;
-                TemplateManager.SaveTemplate(sharedTemplate, true);
+                TemplateManager.AddTemplate(sharedTemplate, true);
             }
             else
             {
-                TemplateManager.RemoveLocalTemplate(template, false);
+                TemplateManager.RemoveLocalTemplate(template);
                 
                 template.LocalTemplate = true;
                 template.SharedTemplate = false;
-                TemplateManager.SaveTemplate(template, true);
+                TemplateManager.AddTemplate(template, true);
             }
             this.RefreshTemplates();
         }
@@ -999,7 +999,7 @@ namespace Client.Views
                 localTemplateList.Add(template);
             }
 
-            foreach (var connection in TemplateManager.GetTemplatesWithPermission())
+            foreach (var connection in TemplateManager.GetTemplatesWithPermission(SecurityRoleRight.View))
             {
                 if (OnlyShowGroupTemplates && connection.ConnectionType != ConnectionType.Group)
                 {
@@ -1259,11 +1259,11 @@ namespace Client.Views
             {
                 if (t.SharedTemplate)
                 {
-                    TemplateManager.DeleteSharedTemplate(t);
+                    TemplateManager.RemoveSharedTemplate(t);
                 }
                 else
                 {
-                    TemplateManager.RemoveLocalTemplate(t, true);
+                    TemplateManager.RemoveLocalTemplate(t);
                 }
             });
 
@@ -1326,7 +1326,7 @@ namespace Client.Views
 
         void ImportTemplate(object sender, EventArgs args)
         {
-            var fileTFD = Kernel.UIService.ShowOpenPanel(ApplicationManager.Descriptor.DefaultFilter);
+            var fileTFD = Kernel.UIService.ShowOpenPanel(ApplicationManager.Descriptor.DefaultFilter, true);
 
             if (fileTFD.IsNullOrEmpty())
             {
@@ -1395,7 +1395,7 @@ namespace Client.Views
                                 // saved in that case.
                                 var migratedConnection = MigrateSubConnectionsAction.MigrateTemplate(null, connection) ?? connection;
 
-                                TemplateManager.SaveTemplate(migratedConnection, true);
+                                TemplateManager.AddTemplate(migratedConnection, true);
                                 newTemplate = migratedConnection;
                             }
                         }
@@ -1433,7 +1433,7 @@ namespace Client.Views
             }
 
             // The file name is taken from the first template, even when several are exported.
-            var filePath = Kernel.UIService.ShowSavePanel(ApplicationManager.Descriptor.DefaultFilter, connections[0].TemplateName + ApplicationManager.Descriptor.DefaultExtension, false);
+            var filePath = Kernel.UIService.ShowSavePanel(ApplicationManager.Descriptor.DefaultFilter, connections[0].TemplateName + ApplicationManager.Descriptor.DefaultExtension, false, true);
             var exportSettings = new ConnectionExportSettings
             {
                 IncludeCredentials = true,
@@ -1444,7 +1444,7 @@ namespace Client.Views
                 Version = RDMExportVersion.RDMv2
             };
 
-            ImportExportManager.ExportToRDMFile(filePath, connections, exportSettings, true);
+            ImportExportManager.ExportToRDMFile(filePath, connections, exportSettings);
         }
 
         void DuplicateConnection()
@@ -1503,7 +1503,7 @@ namespace Client.Views
                 return;
             }
             
-            TemplateManager.SaveTemplate(newTemplate, true);
+            TemplateManager.AddTemplate(newTemplate, true);
             this.RefreshGlobalVault(newTemplate);
         }
 
