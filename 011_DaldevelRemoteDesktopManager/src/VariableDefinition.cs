@@ -18,6 +18,9 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>The built-in variables are expanded on an entry, so they are offered in the entry's (Session) mode.</summary>
         public bool IsSupportedMode(VariableMode mode) => mode == VariableMode.Session;
 
+        /// <summary>Whether the variable is expanded in an ad hoc value (a host typed to connect): the built-in ones all are.</summary>
+        public bool SupportAddhoc => true;
+
         /// <summary>The name as it is typed in a field: $NAME$.</summary>
         public string GetFormatedName(VariableMode mode) => "$" + Name + "$";
     }

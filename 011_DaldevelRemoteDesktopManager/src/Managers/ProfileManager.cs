@@ -14,7 +14,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		internal static bool IsRemoteEnabled => Kernel.ProfileService.IsRemoteEnabled;
 
-		internal static IProfilingViewer? Viewer => Kernel.ProfileService.Viewer;
+		internal static IProfilingViewer? Viewer { get => Kernel.ProfileService.Viewer; set => Kernel.ProfileService.Viewer = value; }
 
 		internal static bool IsProfilerLevel(ProfilerLevel level) => Kernel.ProfileService.IsProfilerLevel(level);
 

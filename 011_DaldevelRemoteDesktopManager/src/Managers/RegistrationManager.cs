@@ -191,6 +191,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>
+        /// The help button of the not-licensed window: as ModuleHelpAction, tells why the product isn't available
+        /// while it isn't licensed.
+        /// </summary>
+        public static void LaunchHelpForProduct(ProductLicense.ProductTypes productType)
+        {
+            if (!IsLicensed(productType))
+            {
+                UIManager.ShowWarningMessage(GetNotLicensedWarningMessage(productType));
+            }
+        }
+
         public static bool IsLimitedMode()
         {
             return !IsReady();

@@ -23,6 +23,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 [VariableManager.HostParentVariable] = UIResources.lblParent + " " + UIResources.lblHost,
             };
+
+            /// <summary>The variables a linked entry's values read from the entry that uses it, its owner (ResolveLinkedOwnerVariables).</summary>
+            public static Dictionary<string, string> GetLinkedOwnerVariables() => new Dictionary<string, string>(StringComparer.Ordinal)
+            {
+                [VariableManager.HostVariable] = UIResources.lblOwner + " " + UIResources.lblHost,
+                [VariableManager.NameVariable] = UIResources.lblOwner + " " + UIResources.lblName,
+                [VariableManager.GroupVariable] = UIResources.lblOwner + " " + UIResources.lblGroup,
+            };
+
+            /// <summary>Whether the engine's vault (the private vault's) holds variables of its own in its root.</summary>
+            public static bool HasPrivateVaultVariables(ConnectionEngine engine) => engine is not null && engine.HasRootConnection && engine.RootConnection.Root.Variables?.Length > 0;
         }
     }
 }

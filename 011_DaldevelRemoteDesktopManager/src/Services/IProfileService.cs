@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         string CLEAR { get; }
         bool IsEnabled { get; }
         bool IsRemoteEnabled { get; }
-        IProfilingViewer Viewer { get; }
+        IProfilingViewer Viewer { get; set; }
 
         bool IsProfilerLevel(ProfilerLevel level);
 

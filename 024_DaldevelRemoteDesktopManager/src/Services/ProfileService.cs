@@ -65,6 +65,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 			{
 				return ProfileManager.Viewer;
 			}
+			set => ProfileManager.Viewer = (ProfilingViewerWindowController)value;
 		}
 
 		/// <summary>

@@ -78,7 +78,7 @@ namespace Client.Views
             // order is private vault, data source root, data source settings, then options.
             if (variableMode == VariableMode.EmbeddedPlaceholder)
             {
-                if (VariableManager.HasPrivateVaultVariables(EngineCurrencyManager.PrivateConnectionEngine))
+                if (VariableManager.HasPrivateVaultVariables(EngineCurrencyManager.PrivateVaultEngine))
                 {
                     foreach (var variable in PrivateConnectionManager.Engine.RootConnection.Root.Variables)
                     {

@@ -55,6 +55,21 @@ namespace Client.Views.Connections
         [Builder.Object]
         private readonly Entry txtDocumentationTitle;
 
+        public ConnectionDocumentationSettingsView(ConnectionEngine engine, Connection connection) : base(engine, connection)
+        {
+            // Each combo selects the entry's own value; the Is* predicates pick the row.
+            this.cbShowDocumentationTab.PopulateLocalized<SecurityRoleOverride>(this.IsConnectionShowDocumentationTab);
+            this.cbDocumentationType.PopulateLocalized<DocumentationType>(this.IsConnectionDocumentationType);
+            this.cbDocumentationExternalType.PopulateLocalized<DocumentationExternalType>(this.IsConnectionDocumentationExternalType);
+            this.txtConfluenceDocumentation.Text = this.Connection.ConfluenceDocumentationUrl;
+            this.txtDocumentationTitle.Text = this.Connection.DocumentationTitle;
+            this.SetDocumentationTypeVisibility(this.cbDocumentationType);
+            this.SetDocumentationTypeVisibility(this.lblInheritedDocumentationType);
+            this.SetInheritedShowDocumentationTab();
+            this.SetInheritedDocumentationType();
+            this.SetControlStates();
+        }
+
         public override bool SaveInConnection(Connection connectionToSave)
         {
             // Mandatory template properties are only enforced for single-entry edits; batch edit

@@ -55,7 +55,7 @@ namespace Client.Views.Controls
                 label.UseMarkup = true;
                 // Needs a Label child, otherwise nothing happens. Turning bold off writes back the
                 // plain text.
-                label.LabelMarkup = value ? $"<b>{label.Text}</b>" : label.Text;
+                label.Markup = value ? $"<b>{label.Text}</b>" : label.Text;
             }
         }
     }

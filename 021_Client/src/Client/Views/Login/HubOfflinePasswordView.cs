@@ -74,10 +74,10 @@ namespace Client.Views.Login
 			// The derived key then decrypts the stored key. Both stored values are base64url text.
 			try
 			{
-				var passwordBytes = Utils.StringToUtf8ByteArray(this.Password);
-				var encryptedEncryptionKey = Utils.DecodeFromBase64Url(this.LucidEncryptionContext.PasswordPrivateKey);
+				var passwordBytes = Daldevel.Cryptography.Utils.StringToUtf8ByteArray(this.Password);
+				var encryptedEncryptionKey = Daldevel.Cryptography.Utils.DecodeFromBase64Url(this.LucidEncryptionContext.EncryptedPrivateKey);
 				var parameters = Argon2Parameters.FromByteArray(
-					Utils.DecodeFromBase64Url(this.LucidEncryptionContext.PasswordDerivationParams)
+					Daldevel.Cryptography.Utils.DecodeFromBase64Url(this.LucidEncryptionContext.DerivationParams)
 				);
 
 				var derivedKey = Managed.DeriveKeyArgon2(passwordBytes, parameters);

@@ -18,7 +18,6 @@ using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using SecurityRoleOverride = Daldevel.Hub.Interoperability.Common.SecurityRoleOverride;
 using Builder = Gtk.Builder;
-using Extensions = Daldevel.RemoteDesktopManager.Extensions;
 using Type = System.Type;
 using UIResources = Daldevel.RemoteDesktopManager.Properties.UIResources;
 using ConnectionRootSettingsView = Client.Views.Connections.ConnectionRootSettingsView;
@@ -27,6 +26,7 @@ using TypeDescriptorSelectionView = Client.Views.Connections.TypeDescriptorSelec
 
 namespace Client.Windows.ConnectionSettings
 {
+    using Extensions = Daldevel.RemoteDesktopManager.Extensions;
     public abstract class BaseConnectionSettingsWindow : BaseModalDialog, IPasswordGeneratorSettings, ITouchConnection, IOptionChangeDispatcher
     {
         /// <summary>

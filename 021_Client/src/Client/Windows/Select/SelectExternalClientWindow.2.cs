@@ -87,6 +87,14 @@ namespace Client.Windows.Select
         
         public string CustomArguments { get => this.txtArguments.Text; }
 
+        /// <summary>
+        /// The dialog's choice as RDP client options (no longer asking each time); null when the
+        /// clients listed are not RDP clients.
+        /// </summary>
+        public RDPClientOptions RDPClientOptions => this.client is RDPType rdpType
+            ? new RDPClientOptions { RDPType = rdpType, IsCustom = this.IsCustom, CustomClient = this.IsCustom ? this.CustomClient : null, CustomArguments = this.IsCustom ? this.CustomArguments : null, AlwaysAsk = false }
+            : null;
+
         private void LoadData()
         {
             RDPClientOptions rfClient = OptionManager.Options.DefaultRDPClientOptions;

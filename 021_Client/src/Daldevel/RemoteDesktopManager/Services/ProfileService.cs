@@ -16,7 +16,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public string ServiceName => "Profiling";
 
-        public IProfilingViewer Viewer => Managers.ProfileManager.Viewer;
+        /// <summary>The open profiling viewer, held here: ProfileManager reads and sets it through this service.</summary>
+        public IProfilingViewer Viewer { get; set; }
 
         public bool IsProfilerLevel(ProfilerLevel level)
         {

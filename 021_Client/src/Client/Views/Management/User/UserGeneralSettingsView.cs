@@ -795,7 +795,7 @@ public class UserGeneralSettingsView : BaseView, ISettingPage, IEngine
 
     private void ShowPasswordGenerator(object sender, EventArgs args)
     {
-        var pwd = UIManager.ShowPasswordGenerator(this.Engine);
+        var pwd = UIManager.ShowPasswordGenerator(this.Engine, true);
         // An empty result from the generator, such as a cancel, keeps the current password.
         this.txtPassword.Password = string.IsNullOrEmpty(pwd) ? this.txtPassword.Password : pwd;
     }
