@@ -81,7 +81,7 @@ namespace Client.Views.Login
 				);
 
 				var derivedKey = Managed.DeriveKeyArgon2(passwordBytes, parameters);
-				var decryptedEncryptionKey = Managed.Decrypt(encryptedEncryptionKey, derivedKey, null, null);
+				var decryptedEncryptionKey = Managed.Decrypt(encryptedEncryptionKey, derivedKey, null);
 
 				// A null result counts as a failure, and PrivateKeyBytes is left as it was.
 				if (decryptedEncryptionKey == null)
