@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// Holds every main-menu entry as a readonly field and wires each one's icon, text, name,
     /// ActionState and dropdown groups once, in the constructor.
     /// </summary>
-    public class MainMenuManager : BaseMenuManager
+    public partial class MainMenuManager : BaseMenuManager
     {
         /// <summary>
         /// Every entry is created by these field initializers before the constructor body runs, so
