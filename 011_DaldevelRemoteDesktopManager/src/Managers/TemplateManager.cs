@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// Static facade over TemplateService; a few wrappers fix arguments the service takes, noted on
     /// each.
     /// </summary>
-    internal static class TemplateManager
+    internal static partial class TemplateManager
     {
         internal static bool IsLocalTemplateSupported { get { return TemplateService.IsLocalTemplateSupported; } }
 

@@ -283,9 +283,9 @@ namespace Client.Views
             this.tvLocalTemplates.Selection.Changed += (_, _) => this.SetControlStates();
             this.tvSharedTemplates.Selection.Changed += (_, _) => this.SetControlStates();
 
-            menuTemplates = WidgetUtils.MakeMenuFromExistingButtons(this.butAddTemplate, this.mnuButtonAddTemplate, this.butEditTemplate, this.butDuplicateTemplate, this.butDeleteTemplate,
+            menuTemplates = WidgetUtils.MakeMenuFromExistingButtons(new IActionable[] { this.butAddTemplate, this.mnuButtonAddTemplate, this.butEditTemplate, this.butDuplicateTemplate, this.butDeleteTemplate,
                                                                     new SeparatorMenuItem(), this.butImportTemplate, this.butExportTemplate,
-                                                                    new SeparatorMenuItem(), this.butRefresh);
+                                                                    new SeparatorMenuItem(), this.butRefresh });
 
             WidgetUtils.SetContextMenu(this.tvLocalTemplates, this.menuTemplates);
             WidgetUtils.SetContextMenu(this.tvSharedTemplates, this.menuTemplates);
@@ -723,7 +723,7 @@ namespace Client.Views
                 return;
             }
 
-            var cpParams = new ConnectionCopyParameters { ResetGroupName = true };
+            var cpParams = new CloneOptions { ResetGroupName = true };
 
             // Group-type entries go first so that their rows exist before the entries that are
             // placed under them.
@@ -789,7 +789,7 @@ namespace Client.Views
 
             if (!isLocal)
             {
-                connection.RepositoryID = ConnectionDefinitionManager.GlobalRepositoryID.ToString();
+                connection.RepositoryID = RepositoryConsts.GlobalRepositoryID.ToString();
             }
 
             using var connWindow = new TemplateGroupSettingsWindow(connection);
@@ -910,7 +910,7 @@ namespace Client.Views
                 newTemplate.LocalTemplate = localTemplate;
                 // A local template keeps whatever repository it was given; a shared one is moved
                 // to the global repository.
-                newTemplate.RepositoryID = localTemplate ? newTemplate.RepositoryID : ConnectionDefinitionManager.GlobalRepositoryID.ToString();
+                newTemplate.RepositoryID = localTemplate ? newTemplate.RepositoryID : RepositoryConsts.GlobalRepositoryID.ToString();
             }
 
             if (groupOrParent != null)
@@ -986,7 +986,7 @@ namespace Client.Views
                 {
                     continue;
                 }
-                if (IsAddMode && (!template.Template.UseInAdd || !template.SupportType()))
+                if (IsAddMode && (!template.Template.UseInAdd || !UsageProfileManager.SupportType(template)))
                 {
                     continue;
                 }
@@ -1013,7 +1013,7 @@ namespace Client.Views
                 {
                     continue;
                 }
-                if (IsAddMode && (!connection.Template.UseInAdd || !connection.SupportType()))
+                if (IsAddMode && (!connection.Template.UseInAdd || !UsageProfileManager.SupportType(connection)))
                 {
                     continue;
                 }
@@ -1218,7 +1218,7 @@ namespace Client.Views
                             currentTemplateGroup = currentTemplateGroup.Where(t => t.ID != connection.ID).ToArray();
                             break;
                         case DialogResult.No:
-                            templateConnection.Group = templateConnection.Groups.Except(new[] { connection.GroupMain }).ToGroup();
+                            templateConnection.Group = string.Join(";", templateConnection.Groups.Except(new[] { connection.GroupMain }));
                             currentTemplateGroup = currentTemplateGroup.Where(t => t.ID != templateConnection.ID).Concat(new [] { templateConnection }).ToArray();
                             break;
                     }
