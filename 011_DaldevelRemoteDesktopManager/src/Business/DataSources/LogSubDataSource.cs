@@ -34,6 +34,10 @@ public class LogSubDataSource : SubDataSource, ILogMessageManager
     /// Master switch; LogTemporaryAccessRequestSent writes nothing while this is false.
     /// </summary>
     public virtual bool IsSupported => false;
+    /// <summary>
+    /// Whether the activity log grid shows the folder filter (and the folder and entry columns).
+    /// </summary>
+    public virtual bool IsFolderAndConnectionVisible => true;
     public virtual bool IsTicketNumberSupported => false;
     public virtual bool IsUserSpecificSettingsLogsSupported => true;
     public virtual bool IsVersionHistoryDeleteSupported => false;

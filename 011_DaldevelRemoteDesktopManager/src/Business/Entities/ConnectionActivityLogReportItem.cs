@@ -19,18 +19,23 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 
         public string ActiveTime => ConnectionLogEntity.ActiveTimeText;
         public string ClosePrompt => ConnectionLogEntity.ClosePrompt;
+        public Guid? ConnectionID => ConnectionLogEntity.ConnectionID;
         public string ConnectionName => ConnectionLogEntity.ConnectionName;
+        public string ConnectionUsername => ConnectionLogEntity.ConnectionUsername;
         public string ConnectionTypeName => ConnectionLogEntity.ConnectionTypeName;
         public string Duration => ConnectionLogEntity.DurationText;
         public DateTime? EndDateTime => ConnectionLogEntity.EndDateTime;
         public DateTime? EndDateTimeUTC => ConnectionLogEntity.EndDateTimeUTC;
         public string GroupName => ConnectionLogEntity.GroupName;
+        public Guid ID => ConnectionLogEntity.ID;
         public string LoggedUserName => ConnectionLogEntity.LoggedUserName;
         public string MachineName => ConnectionLogEntity.MachineName;
         public string Message => ConnectionLogEntity.Message;
         public string Prompt => ConnectionLogEntity.Prompt;
+        public string RepositoryName => ConnectionLogEntity.RepositoryName;
         public DateTime? StartDateTime => ConnectionLogEntity.StartDateTime;
         public DateTime? StartDateTimeUTC => ConnectionLogEntity.StartDateTimeUTC;
+        public string TicketNumber => ConnectionLogEntity.TicketNumber;
         public string Username => ConnectionLogEntity.Username;
     }
 

@@ -34,6 +34,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public int DashboardConnectionSelectedTab { get; set; }
 
+        /// <summary>
+        /// The page size last chosen in the shared activity log view ("All" is not saved).
+        /// </summary>
+        public int LogSharedPageSize { get; set; } = 100;
+
         /// <summary>Set when the user asked not to be told again that the data source is of another major version.</summary>
         public bool DontShowMajorVersionMismatchPrompt { get; set; }
 

@@ -55,6 +55,11 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
+        /// The date and time as FormatManager shows them; empty for none.
+        /// </summary>
+        public static string FormatDateTime(this DateTime? value) => Daldevel.RemoteDesktopManager.Managers.FormatManager.FormatDateTime(value);
+
+        /// <summary>
         /// The date in the current culture's short date pattern.
         /// </summary>
         public static string FormatDate(this DateTime value)

@@ -38,6 +38,8 @@ public class RDPConfiguration
 
     public RDPScreenSizingMode ScreenSizingMode { get; set; }
 
+    public bool SmartSizing { get; set; }
+
     public ScreenSize ScreenSize { get; set; }
 
     public bool AlwaysPromptCredential { get; set; }

@@ -12,7 +12,6 @@ using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using System;
 using System.Linq;
-using MessageType = Client.Utils.MessageType;
 
 namespace Client.Views.Embedded
 {
