@@ -47,6 +47,8 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] PASSWORD_FILTER = { "text file unprotected (*.txt)|*.txt", "text files (*.txt)|*.txt" };
         public static readonly String[] PBK_FILTER = { "PBK File (*.pbk)|*.pbk" };
         public static readonly String[] PDF_FILTER = { "PDF files (*.pdf)|*.pdf" };
+        public static readonly String[] PRIVATE_KEY_FILTER_PRI_PPK_ALL = { "Private key files (*.pri)|*.pri", "PuTTY private key files (*.ppk)|*.ppk", "All files (*.*)|*.*" };
+        public static readonly String[] PUBLIC_KEY_FILTER = { "Public key files (*.pub)|*.pub" };
         public static readonly String[] POWERPOINT_FILTER = { "Powerpoint 97-2003 files (*.ppt)|*.ppt", "Powerpoint files (*.pptx)|*.pptx" };
         public static readonly String[] RDCM_FILTER = { "RemoteDesktop Manager OVPN Profil files (*.rdcm)|*.rdcm" };
         public static readonly String[] RDD_FILTER = { "RemoteDesktop Manager Profil files (*.rdd)|*.rdd" };

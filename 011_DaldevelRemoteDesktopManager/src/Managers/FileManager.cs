@@ -72,6 +72,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static string ResourcesDirectory => Kernel.FileService.ResourcesDirectory;
 
+        /// <summary>The open source components' licence files, under the resources.</summary>
+        internal static string OpenSourceDirectory => System.IO.Path.Combine(ResourcesDirectory, "OpenSource");
+
         /// <summary>
         /// A null data source is passed through unchanged, so the service decides what null means.
         /// </summary>

@@ -23,14 +23,20 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// The ID is the underlying data source's, so every repository view over one data source
         /// shares it.
         /// </summary>
-        public Guid ID => engine.DataSource.ID;
+        public Guid ID { get => engine.DataSource.ID; set => engine.DataSource.ID = value; }
 
-        public string Name { get; private set; }
+        public string Name { get; set; }
 
         public Guid RepositoryID { get; private set; }
 
         public string SecurityProviderClientConfiguration { get; set; }
 
         public string SecurityProviderKey { get; private set; }
+
+        public Connection[] GetConnections() => ((IConnectionDataSource)engine.DataSource).GetConnections();
+
+        public bool? SaveConnection(Connection connection) => engine.DataSource.SaveConnection(connection, engine);
+
+        public bool DeleteConnection(Connection connection) => engine.DataSource.DeleteConnection(connection);
     }
 }

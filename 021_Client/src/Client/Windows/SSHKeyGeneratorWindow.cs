@@ -181,13 +181,13 @@ namespace Client.Windows
             {
                 default:
                 case SSHKeyType.RSA:
-                    return Daldevel.Protocols.SshKeyType.Rsa;
+                    return Daldevel.Protocols.SshKeyType.RSA;
                 case SSHKeyType.DSA:
-                    return Daldevel.Protocols.SshKeyType.Dsa;
+                    return Daldevel.Protocols.SshKeyType.DSA;
                 case SSHKeyType.EcDsa:
-                    return Daldevel.Protocols.SshKeyType.Ecdsa;
+                    return Daldevel.Protocols.SshKeyType.ECDSA;
                 case SSHKeyType.Ed25519:
-                    return Daldevel.Protocols.SshKeyType.Ed25519;
+                    return Daldevel.Protocols.SshKeyType.ED25519;
             }
         }
 
@@ -202,7 +202,7 @@ namespace Client.Windows
                 case SSHPkcs1EncryptionType.None:
                     return Daldevel.Protocols.SshPkcs1Encryption.None;
                 case SSHPkcs1EncryptionType.Aes128Cbc:
-                    return Daldevel.Protocols.SshPkcs1Encryption.Aes128Cbc;
+                    return Daldevel.Protocols.SshPkcs1Encryption.AES_128_CBC;
             }
         }
 
@@ -213,14 +213,14 @@ namespace Client.Windows
                 default:
                 case SSHPkcs8EncryptionType.None:
                     return Daldevel.Protocols.SshPkcs8Encryption.None;
-                case SSHPkcs8EncryptionType.Aes128Cbc:
-                    return Daldevel.Protocols.SshPkcs8Encryption.Aes128Cbc;
-                case SSHPkcs8EncryptionType.Aes192Cbc:
-                    return Daldevel.Protocols.SshPkcs8Encryption.Aes192Cbc;
-                case SSHPkcs8EncryptionType.Aes256Cbc:
-                    return Daldevel.Protocols.SshPkcs8Encryption.Aes256Cbc;
-                case SSHPkcs8EncryptionType.DesEde3Cbc:
-                    return Daldevel.Protocols.SshPkcs8Encryption.DesEde3Cbc;
+                case SSHPkcs8EncryptionType.Aes128Gcm:
+                    return Daldevel.Protocols.SshPkcs8Encryption.Aes128gcmOpenssh;
+                case SSHPkcs8EncryptionType.Aes256Gcm:
+                    return Daldevel.Protocols.SshPkcs8Encryption.Aes256gcmOpenssh;
+                case SSHPkcs8EncryptionType.Camellia128cbc:
+                    return Daldevel.Protocols.SshPkcs8Encryption.Camellia128cbcOpenssh;
+                case SSHPkcs8EncryptionType.Camellia256cbc:
+                    return Daldevel.Protocols.SshPkcs8Encryption.Camellia256cbcOpenssh;
             }
         }
 
@@ -345,6 +345,19 @@ namespace Client.Windows
                     cbEncryptionType.PopulateLocalized(value => value == SSHPkcs8EncryptionType.None, new SSHPkcs8EncryptionType[0], null);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Refills both format combos with the encodings the save and copy actions handle; OpenSSH
+        /// is chosen first in each.
+        /// </summary>
+        void LoadKeyFormats()
+        {
+            storePublicKeyFormat.Clear();
+            cbPublicKeyFormat.PopulateLocalizedFromList(new[] { SSHPublicKeyFormat.OpenSSH, SSHPublicKeyFormat.PKCS1, SSHPublicKeyFormat.PKCS8 }, SSHPublicKeyFormat.OpenSSH);
+
+            storePrivateKeyFormat.Clear();
+            cbPrivateKeyFormat.PopulateLocalizedFromList(new[] { SSHKeyFormat.OpenSSH, SSHKeyFormat.PKCS1, SSHKeyFormat.PKCS8, SSHKeyFormat.PuTTY }, SSHKeyFormat.OpenSSH);
         }
 
         /// <summary>
@@ -711,7 +724,7 @@ namespace Client.Windows
                     frmPrivateKey.Sensitive = false;
 
                     UIManager.ShowMessage(MsgResources.KeyWasSuccessfulyLoaded);
-                }, LocalSSHKeyManager.DefaultDirectory);
+                }, Daldevel.RemoteDesktopManager.LocalSSHKeyManager.DefaultDirectory);
         }
 
         /// <summary>

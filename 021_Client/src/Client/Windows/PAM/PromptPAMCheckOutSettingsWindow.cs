@@ -52,9 +52,9 @@ namespace Client.Windows.PAM
 
         private readonly TicketingServiceChooserView ticketingServiceChooserView;
 
-        private readonly PamCheckoutTicketNumberMode checkoutTicketNumberMode;
+        private readonly CheckoutTicketNumberMode checkoutTicketNumberMode;
         private readonly PamCheckoutApprovalMode pamPamCheckoutApprovalMode;
-        private readonly PamCheckoutReasonMode pamPamCheckoutReasonMode;
+        private readonly CheckoutReasonMode pamPamCheckoutReasonMode;
         private readonly PamSubDataSource pamDataSource;
 
         private readonly WidgetGroup jitElevationGroup;
@@ -278,7 +278,7 @@ namespace Client.Windows.PAM
 
             this.pamPamCheckoutApprovalMode = checkOutInformation.CheckoutApprovalMode;
             // Sources that do not support a reason mode always require a reason.
-            this.pamPamCheckoutReasonMode = this.pamDataSource.IsCheckoutReasonModeSupported ? checkOutInformation.CheckoutReasonMode : PamCheckoutReasonMode.Mandatory;
+            this.pamPamCheckoutReasonMode = this.pamDataSource.IsCheckoutReasonModeSupported ? checkOutInformation.CheckoutReasonMode : CheckoutReasonMode.Required;
             // InitForm later overwrites the hours using integer division. For a default of 90 this
             // line sets 1.5 and the next line sets 30.
             this.sbHours.Value = checkOutInformation.CheckoutDefaultTime / 60d;
@@ -306,12 +306,14 @@ namespace Client.Windows.PAM
             widgetGroup.InverseValue = true;
             widgetGroup.MainToggleWidget = this.chkSetCustomTimeFrame;
 
-            var widgetGroupForHourOrMinute = new WidgetGroup(this.sbMinutes, this.sbHours, this.lblHours, this.lblMinutes);
+            var widgetGroupForHourOrMinute = new WidgetGroup(this.sbMinutes, this.sbHours, this.lblHours, this.lblMinutes)
+            {
             // Only the custom entry carries a StringTag, while presets carry
             // TemporaryAccessDurationLength values. The hour and minute spinners therefore apply
             // to the custom entry only.
-            widgetGroupForHourOrMinute.Condition = () => WidgetUtils.GetSelectedValue<object>(this.cbDuration, -1) is StringTag;
-            widgetGroupForHourOrMinute.ChangeVisibilityOnToggle = true;
+            Condition = () => WidgetUtils.GetSelectedValue<object>(this.cbDuration, -1) is StringTag,
+            ChangeVisibilityOnToggle = true,
+            };
             widgetGroupForHourOrMinute.MainToggleWidget = this.cbDuration;
 
             // Normal checkouts list approvers unless approval is automatic. Grant checkouts list
@@ -349,6 +351,23 @@ namespace Client.Windows.PAM
         {
             var readers = checkOutInformation.ReaderList ?? new List<PamUserSummary>();
             FillUserComboBox(readers, userID);
+        }
+
+        /// <summary>
+        /// One row per user (its text, then the user); the row of userID, when listed, is selected.
+        /// </summary>
+        private void FillUserComboBox(List<PamUserSummary> users, Guid? userID)
+        {
+            foreach (var user in users)
+            {
+                var approver = new PAMApprover(user);
+                var iter = this.storeApprovers.AppendValues(approver.ToString(), approver);
+
+                if (user.ID == userID)
+                {
+                    this.cbApprovers.SetActiveIter(iter);
+                }
+            }
         }
 
         private void InitForm()
@@ -474,10 +493,10 @@ namespace Client.Windows.PAM
                 cbDuration.SelectValue(customTag);
             }
 
-            this.reasonGroup.Visible = pamPamCheckoutReasonMode != PamCheckoutReasonMode.None;
+            this.reasonGroup.Visible = pamPamCheckoutReasonMode != CheckoutReasonMode.Disabled;
             this.cbApprovers.Visible = this.pamPamCheckoutApprovalMode != PamCheckoutApprovalMode.Auto || this.isForGrantCheckOut;
             this.lblSendRequestTo.Visible = this.pamPamCheckoutApprovalMode != PamCheckoutApprovalMode.Auto || this.isForGrantCheckOut;
-            this.ticketServiceGroup.Visible = this.pamDataSource.IsTicketingSupported && checkOutInformation.CheckoutTicketNumberMode != PamCheckoutTicketNumberMode.None;
+            this.ticketServiceGroup.Visible = this.pamDataSource.IsTicketingSupported && checkOutInformation.CheckoutTicketNumberMode != CheckoutTicketNumberMode.Disabled;
             // Without JIT support or authorized groups, the elevation widgets stay hidden, since
             // their group was created with Visible false. The popover close handler is also never
             // attached.
@@ -486,25 +505,14 @@ namespace Client.Windows.PAM
                 return;
             }
 
-            if (checkOutInformation?.JitElevationSettings.PrivilegeSetsEnabled == true)
+            // AD settings list their groups; Azure AD settings list group names.
+            if (checkOutInformation?.JitElevationSettings is PamAdJitElevationSettings adSettings)
             {
-                // Each privilege set yields one (group, set name) pair for every external ID that
-                // matches an authorized group by ordinal comparison. IDs with no match become null
-                // and are dropped. Each set also appends a pair whose group part is null. That
-                // tuple is itself non-null, so every set contributes at least one entry.
-                elevatedAsPopover.LoadPamGroups(checkOutInformation
-                    ?.JitElevationSettings.PrivilegeSets.SelectMany(privilegeSet => privilegeSet.GroupExternalIds.Select<string, (object, string)?>(groupSid =>
-                    {
-                        var group = checkOutInformation.JitElevationSettings.AuthorizedGroups.FirstOrDefault(domainGroup => domainGroup.ExternalId.Equals(groupSid, StringComparison.Ordinal));
-                        return group == null ? null : (group, privilegeSet.PrivilegeSetName);
-                    })
-                    .Append(((object)null, privilegeSet.PrivilegeSetName)))
-                    .FilterOutNull()
-                    .Select(o => o.Value));
+                elevatedAsPopover.LoadPamGroups(adSettings.AuthorizedGroups);
             }
             else
             {
-                elevatedAsPopover.LoadPamGroups(checkOutInformation?.JitElevationSettings.AuthorizedGroups);
+                elevatedAsPopover.LoadPamGroups(((PamAzureAdJitElevationSettings)checkOutInformation.JitElevationSettings).AuthorizedGroups.Select(name => new PamAzureAdGroup { Name = name }).ToArray());
             }
 
             this.jitElevationGroup.Visible = true;
@@ -521,15 +529,20 @@ namespace Client.Windows.PAM
             // A field blocks OK only when policy makes it mandatory. Text is tested for emptiness
             // only, so whitespace counts as filled. An approver or reader is required in
             // ApprovalRequired mode and always for grant checkouts.
-            var reasonIsOk = this.pamPamCheckoutReasonMode != PamCheckoutReasonMode.Mandatory || !string.IsNullOrEmpty(txtReason.Buffer.Text);
+            var reasonIsOk = this.pamPamCheckoutReasonMode != CheckoutReasonMode.Required || !string.IsNullOrEmpty(txtReason.Buffer.Text);
             var approverIsOk = (this.pamPamCheckoutApprovalMode != PamCheckoutApprovalMode.ApprovalRequired && !this.isForGrantCheckOut) || this.PamUserAccountApprover != null;
-            var ticketIsOk = this.checkoutTicketNumberMode != PamCheckoutTicketNumberMode.Mandatory || !string.IsNullOrEmpty(this.TicketNumber);
+            var ticketIsOk = this.checkoutTicketNumberMode != CheckoutTicketNumberMode.Required || !string.IsNullOrEmpty(this.TicketNumber);
             this.butOk.Sensitive = reasonIsOk && approverIsOk && ticketIsOk;
         }
 
         private bool ShowAdJitElevation(PamEntryNextAction checkOutInformation)
         {
-            return pamDataSource.IsJitElevationSupported && checkOutInformation.JitElevationSettings.AuthorizedGroups?.Length > 0;
+            return pamDataSource.IsJitElevationSupported && checkOutInformation.JitElevationSettings switch
+            {
+                PamAdJitElevationSettings adSettings => adSettings.AuthorizedGroups?.Length > 0,
+                PamAzureAdJitElevationSettings azureSettings => azureSettings.AuthorizedGroups?.Length > 0,
+                _ => false,
+            };
         }
 
         private bool IsCheckoutValid()
@@ -548,8 +561,8 @@ namespace Client.Windows.PAM
                 this.pamDataSource,
                 out var checkoutPeriod))
             {
-                var fromStr = checkoutPeriod.Start?.ToLocalTime().ToShortDateString() + " " + checkoutPeriod.Start?.ToLocalTime().ToShortTimeString();
-                var toStr = checkoutPeriod.Until?.ToLocalTime().ToShortDateString() + " " + checkoutPeriod.Until?.ToLocalTime().ToShortTimeString();
+                var fromStr = checkoutPeriod.checkoutDate?.ToLocalTime().ToShortDateString() + " " + checkoutPeriod.checkoutDate?.ToLocalTime().ToShortTimeString();
+                var toStr = checkoutPeriod.endDate?.ToLocalTime().ToShortDateString() + " " + checkoutPeriod.endDate?.ToLocalTime().ToShortTimeString();
 
                 ShowErrorMessage(string.Format(MsgResources.ThisAccountHasAlreadyBeenApprovedWithinTheSpecifiedTimeFrameTheAccountIsCheckedOutFromXToY, fromStr, toStr));
 

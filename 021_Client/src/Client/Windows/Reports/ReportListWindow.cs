@@ -140,7 +140,7 @@ namespace Client.Windows.Reports {
 			model.AppendValues(UIResources.lblAll, ReportCategory.All);
 			
 			foreach (var report in ReportManager.Reports) {
-				report.LoadEngine(Engine);
+				report.CurrentEngine = Engine;
 
 				if (!report.IsVisible()) {
 					continue;
@@ -167,7 +167,7 @@ namespace Client.Windows.Reports {
 			// Every visible report gets a tile. Access, category and search text are applied later
 			// through FilterFunc.
 			foreach (var report in ReportManager.Reports) {
-				report.LoadEngine(Engine);
+				report.CurrentEngine = Engine;
 
 				if (report.IsVisible()) {
 					this.fbReportTypes.Add(new ReportTypeItem(report));

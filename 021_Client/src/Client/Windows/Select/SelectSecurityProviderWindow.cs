@@ -81,7 +81,7 @@ namespace Client.Windows.Select
 		{
 			var engine = EngineCurrencyManager.Engine(this.Engine.DataSource, this.repository);
 			this.engineSecurityProvider = engine.SecurityProvider;
-            this.currentSecurityProvider = this.engineSecurityProvider.Vault;
+            this.currentSecurityProvider = this.engineSecurityProvider.Current;
         }
 
 		private void SetControlState()
@@ -178,7 +178,7 @@ namespace Client.Windows.Select
 
 				// Cached secrets for the data source are cleared once the new provider is
 				// configured, before the user confirms.
-				BaseSecurityProvider.ClearDatasourceSecretCache(this.DataSource.ID);
+				this.Engine.SecurityProvider.Reset();
 			}
 
 			var message = string.Empty;
@@ -298,6 +298,6 @@ namespace Client.Windows.Select
 		private ISecurityProvider currentSecurityProvider;
 		private ISecurityProvider defaultSecurityProvider;
 		private bool isEditMode;
-		private SecurityProviderEngine engineSecurityProvider;
+		private ConnectionEngine.SecurityProviderEngine engineSecurityProvider;
 	}
 }
