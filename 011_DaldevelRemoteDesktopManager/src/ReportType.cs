@@ -23,5 +23,6 @@ namespace Daldevel.RemoteDesktopManager
         SecurityReport,
         SecurityDashboard,
         WebReport,
+        SharedConnectionLog,
     }
 }

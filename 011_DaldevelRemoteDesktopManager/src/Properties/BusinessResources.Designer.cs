@@ -464,6 +464,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string ReportType_PasswordAnalyzer => ResourceManager.GetString(nameof(ReportType_PasswordAnalyzer), Culture);
         public static string ReportType_SQLPermission => ResourceManager.GetString(nameof(ReportType_SQLPermission), Culture);
         public static string ReportType_SystemPermissions => ResourceManager.GetString(nameof(ReportType_SystemPermissions), Culture);
+        public static string ReportType_SharedConnectionLog => ResourceManager.GetString(nameof(ReportType_SharedConnectionLog), Culture);
         public static string ReportType_UserActivity => ResourceManager.GetString(nameof(ReportType_UserActivity), Culture);
         public static string ReportType_UserCentricGatewayPermissions => ResourceManager.GetString(nameof(ReportType_UserCentricGatewayPermissions), Culture);
         public static string ReportType_VaultPermissions => ResourceManager.GetString(nameof(ReportType_VaultPermissions), Culture);

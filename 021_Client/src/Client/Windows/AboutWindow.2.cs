@@ -1,7 +1,7 @@
 using Client.Helpers;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.CloudBase;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
