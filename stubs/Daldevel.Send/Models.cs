@@ -39,7 +39,11 @@ namespace Daldevel.Send.Dotnet
         public ApiException(int statusCode, string message) : base(message)
         {
             StatusCode = statusCode;
+            Response = message;
         }
+
+        /// <summary>The body the service answered with.</summary>
+        public string Response { get; }
 
         public int StatusCode { get; }
     }

@@ -170,6 +170,9 @@ public static class Gtk3Additions
             get => GLib.Object.GetObject(gtk_window_get_attached_to(window.Handle)) as Widget;
             set => gtk_window_set_attached_to(window.Handle, value?.Handle ?? IntPtr.Zero);
         }
+
+        /// <summary>Closes the window as its title bar's close button would (GTK 3.10): the delete event runs first.</summary>
+        public void Close() => gtk_window_close(window.Handle);
     }
 
     extension(TreeView view)
@@ -191,6 +194,7 @@ public static class Gtk3Additions
     }
 
     [DllImport(Gtk3)] private static extern IntPtr gtk_builder_get_object(IntPtr raw, string name);
+    [DllImport(Gtk3)] private static extern void gtk_window_close(IntPtr raw);
     [DllImport(GObject)] private static extern IntPtr g_object_ref(IntPtr raw);
     [DllImport(GObject)] private static extern void g_object_set_property(IntPtr raw, string name, in GLib.Value value);
     [DllImport(Gtk3)] private static extern int gtk_widget_get_margin_start(IntPtr raw);

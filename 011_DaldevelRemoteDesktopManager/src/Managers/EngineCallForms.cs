@@ -520,6 +520,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             public static void LogConnectionPasswordSentByEmailWithDaldevelSend(ConnectionEngine engine, Connection connection, string[] recipients = null)
                 => LogManager.LogConnectionPasswordSentByEmailWithDaldevelSend(connection, recipients);
+            public static void LogConnectionShareableLinkCreatedWithDaldevelSend(ConnectionEngine engine, Connection connection)
+                => LogManager.LogConnectionShareableLinkCreatedWithDaldevelSend(connection);
         }
 
         extension(PamVaultManager)

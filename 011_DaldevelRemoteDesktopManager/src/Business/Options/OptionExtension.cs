@@ -73,6 +73,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
 
         public int DashboardVPNSelectedTab { get; set; }
 
+        /// <summary>The link duration last chosen in the Send dialogs, a SendLinkDuration value (24 hours until one is chosen).</summary>
+        public int DaldevelSendDuration { get; set; } = (int)SendLinkDuration.OneDay;
+
+        /// <summary>The day count last entered for a custom Send link duration.</summary>
+        public int DaldevelSendCustomDuration { get; set; }
+
         /// <summary>
         /// Height of the remote events list as a fraction of the view; -1 while the user has not moved the splitter.
         /// </summary>

@@ -2,11 +2,14 @@ using System.Reflection.PortableExecutable;
 using System.Windows.Forms;
 using Avalonia.Controls;
 using Client.Views.Controls;
+using Daldevel.CynoNor;
 using Daldevel.RemoteDesktopManager.CynoNor;
+using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using GLib;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Windows
 {
@@ -25,7 +28,7 @@ namespace Client.Windows
 			: base(dialogViewModel.Engine, ApplicationManager.ApplicationName, UIManager.GetCurrentModalWindow(), DialogFlags.Modal | DialogFlags.DestroyWithParent)
 		{
 			this.avaloniaView = ViewLocator.GetViewForViewModel(dialogViewModel);
-			this.avaloniaView.DataContext.OnCloseDialog += this.CloseDialog;
+			this.avaloniaView.ViewModel.OnCloseDialog += this.CloseDialog;
 		}
 		
 		public DialogResult ShowDialog()
@@ -83,7 +86,7 @@ namespace Client.Windows
 		{
 			if (disposing)
 			{
-				this.avaloniaView.DataContext.OnCloseDialog -= this.CloseDialog;
+				this.avaloniaView.ViewModel.OnCloseDialog -= this.CloseDialog;
 				this.socket?.Dispose();
 			}
 

@@ -1,8 +1,9 @@
 using Avalonia;
 using Avalonia.Media;
 using Client.Views.Controls;
+using Daldevel.CynoNor;
 using Daldevel.RemoteDesktopManager.CynoNor;
-using Daldevel.RemoteDesktopManager.CynoNor.ViewModels.Dialogs;
+using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Gtk;
@@ -22,7 +23,7 @@ namespace Client.Windows
 		public AvaloniaWindow(TViewModel dialogViewModel) : base(ApplicationManager.ApplicationName)
 		{
 			this.dialogView = ViewLocator.GetViewForViewModel(dialogViewModel);
-			this.dialogView.DataContext.OnCloseDialog += this.Close;
+			this.dialogView.ViewModel.OnCloseDialog += this.Close;
 			
 			var vbox = new VBox();
 			socket = new AvaloniaXEmbedGtkSocket(vbox.StyleContext.GetBackgroundColor(StateFlags.Normal))
@@ -88,7 +89,7 @@ namespace Client.Windows
 		{
 			if (disposing)
 			{
-				this.dialogView.DataContext.OnCloseDialog -= this.Close;
+				this.dialogView.ViewModel.OnCloseDialog -= this.Close;
 				this.socket?.Dispose();
 			}
 
@@ -100,7 +101,7 @@ namespace Client.Windows
 		/// </summary>
 		private void Close(System.Windows.Forms.DialogResult dialogResult)
 		{
-			Close();
+			this.Close();
 		}
 
 		private void AvaloniaWindow_Notification(object o, GLib.NotifyArgs args)

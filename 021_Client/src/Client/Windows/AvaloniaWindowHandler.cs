@@ -2,6 +2,8 @@ using System;
 using System.Windows.Forms;
 using Avalonia.Controls;
 using Daldevel.RemoteDesktopManager.CynoNor;
+using Daldevel.RemoteDesktopManager.CynoNor.Interfaces;
+using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 
 namespace Client.Windows
 {

@@ -179,8 +179,13 @@ namespace Daldevel.Server.ApiWrapper.Models
         public SyncConnectionType SyncConnectionType { get; set; }
     }
 
+    /// <summary>A message sent by e-mail through the Send service: its text, recipients, passphrase and lifetime in seconds.</summary>
     public class DaldevelSendMessage
     {
+        public int Duration { get; set; }
+        public string Message { get; set; }
+        public string Passphrase { get; set; }
+        public string[] RecipientsEmails { get; set; }
     }
 
     /// <summary>Where a session recording is played from, and its kind.</summary>

@@ -14,6 +14,7 @@ using Daldevel.Send.Dotnet;
 using Daldevel.Utils;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
+using DaldevelSendMessage = Daldevel.Server.ApiWrapper.Models.DaldevelSendMessage;
 
 namespace Client.Windows.DaldevelSend;
 
@@ -45,7 +46,7 @@ public class DaldevelSendEmailWindow : BaseModalDialog
     private readonly string password;
 
     public DaldevelSendEmailWindow(ConnectionEngine engine, string password, Connection connection) 
-        : base(engine, Utils.BuilderHelper.GetBuilderFullPath())
+        : base(engine)
     {
         txtMessage = new PasswordTextView(Builder.GetRawOwnedObject("txtMessage"), (Button) new PasswordVisibilityButton(Builder.GetRawOwnedObject("butRevealMessage")));
         txtPassphrase = new PasswordEntry(Builder.GetRawOwnedObject("txtPassphrase"), (Button)new PasswordVisibilityButton(Builder.GetRawOwnedObject("butRevealPassphrase")));

@@ -38,7 +38,7 @@ public class DaldevelSendShareableLinkWindow : BaseModalDialog
     private readonly Connection connection;
     private readonly string password;
 
-    public DaldevelSendShareableLinkWindow(ConnectionEngine engine, string password, Connection connection) : base(engine, Utils.BuilderHelper.GetBuilderFullPath())
+    public DaldevelSendShareableLinkWindow(ConnectionEngine engine, string password, Connection connection) : base(engine)
     {
         txtPassphrase = new PasswordEntry(Builder.GetRawOwnedObject("txtPassphrase"), (Button) new PasswordVisibilityButton(Builder.GetRawOwnedObject("butRevealPassphrase")));
         txtMessage = new PasswordTextView(Builder.GetRawOwnedObject("txtMessage"), (Button) new PasswordVisibilityButton(Builder.GetRawOwnedObject("butRevealMessage")));
