@@ -19,6 +19,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsChildSelected => IsChildLegacySelected;
 
         /// <summary>
+        /// The status message of the selected entry may be edited while it waits for an approval.
+        /// </summary>
+        public bool CanEditPendingApprovalStatusMessage => HasValidConnection && CanEdit && ConnectionStatusManager.IsPendingApproval(Connection, Engine.IsAdminOrVaultOwner);
+
+        /// <summary>
         /// Every selected entry (or the selected group) has the check-out it requires.
         /// </summary>
         public bool IsRequiredCheckOutFulfilled =>

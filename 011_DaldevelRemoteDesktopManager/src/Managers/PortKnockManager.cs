@@ -10,5 +10,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Set once the knocking sequence has been sent.
         /// </summary>
         public static bool SequenceCompleted { get; set; }
+
+        /// <summary>
+        /// Ends the sequence when the user closes the waiting dialog: the dialog no longer waits on it.
+        /// </summary>
+        public static void EndSequence() => SequenceCompleted = true;
     }
 }

@@ -1,5 +1,5 @@
 // Part of the maker's Avalonia UI layer (Daldevel.CynoNor), which is not in the tree: the view models of the entry
-// security analyzer's and the password analyzer's tabs, with the members the actions that open them, the embedded
+// security analyzer's, the password analyzer's and the privileged session monitoring's tabs, with the members the actions that open them, the embedded
 // view manager and their GTK host (EmbeddedAvaloniaView) call. Their views are not in the tree either.
 using System.Threading.Tasks;
 using Daldevel.RemoteDesktopManager.Business;
@@ -47,6 +47,13 @@ namespace Daldevel.RemoteDesktopManager.CynoNor
     public class EntrySecurityAnalyzerViewModel : BaseAnalyzerViewModel
     {
         public EntrySecurityAnalyzerViewModel(ConnectionEngine engine) : base(engine)
+        {
+        }
+    }
+
+    public class PrivilegedSessionMonitoringViewModel : BaseAnalyzerViewModel
+    {
+        public PrivilegedSessionMonitoringViewModel(ConnectionEngine engine) : base(engine)
         {
         }
     }

@@ -46,6 +46,17 @@ public class TerminalPlaybackTRPWindow : BaseModalDialog
 		};
 	}
 	
+	/// <summary>
+	/// Loads a recording before the player is shown (ActionManager.ShowTrpPlayer with a file).
+	/// </summary>
+	public void LoadFile(string fileName)
+	{
+		if (!terminalPlaybackView.LoadFile(lblFilename.Text = fileName))
+		{
+			lblFilename.Text = string.Empty;
+		}
+	}
+
 	private void OnOpen(object sender, EventArgs args)
 	{
 		UIService.ShowOpenPanel(FilterConsts.TRP_ASCIICAST_FILTER, false, filenames =>

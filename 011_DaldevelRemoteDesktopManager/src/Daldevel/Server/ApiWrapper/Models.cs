@@ -16,6 +16,12 @@ namespace Daldevel.Server.ApiWrapper
         void SetTokens(Models.OAuthTokens tokens);
     }
 
+    /// <summary>The server refused the OAuth sign-in (RDMSWebClient.LoginOAuth).</summary>
+    public class OAuthAuthenticationException : System.Exception
+    {
+        public OAuthAuthenticationException(string message) : base(message) { }
+    }
+
     /// <summary>A pre-authentication proxy in front of the server, and the token it gave.</summary>
     public class PreAuthenticationProxyConfiguration
     {

@@ -128,6 +128,18 @@ namespace Daldevel.Server.ApiWrapper
             return result;
         }
 
+        /// <summary>Signs in through the server's OAuth route (the refresh token of the last sign-in, when there is one, with
+        /// the login hint); the tokens it gives are kept in the token store. A refused sign-in throws
+        /// OAuthAuthenticationException with the server's message.</summary>
+        public System.Threading.Tasks.Task<OAuthTokens> LoginOAuth(CancellationToken cancellationToken, int mode, OAuthTokens tokens, string loginHint, bool isWindowsAuth) => System.Threading.Tasks.Task.Run(() =>
+        {
+            var result = Call<InfoDataEntity<OAuthTokens>>(nameof(LoginOAuth), new { mode, tokens?.RefreshToken, loginHint, isWindowsAuth }, cancellationToken);
+            if (result?.Data == null)
+                throw new OAuthAuthenticationException(result?.ErrorMessage);
+            tokenStore?.SetTokens(result.Data);
+            return result.Data;
+        }, cancellationToken);
+
         /// <summary>The answer of the last sign-in.</summary>
         public InfoDataEntity<LoginEntity> LoginInfoData() => loginInfo;
 

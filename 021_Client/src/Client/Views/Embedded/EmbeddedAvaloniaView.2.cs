@@ -15,7 +15,7 @@ namespace Client.Views.Embedded;
 /// Tab that hosts an Avalonia connection view model inside a GTK widget. The view model is bound
 /// before the widget is built, so the widget always sees the loaded engine and connection.
 /// </summary>
-public sealed class EmbeddedAvaloniaView<TViewModel> : BaseEmbeddedView, IRecordingView
+public class EmbeddedAvaloniaView<TViewModel> : BaseEmbeddedView, IRecordingView
     where TViewModel : BaseEmbeddedConnectionViewModel
 {
     public TViewModel viewModel;
@@ -147,6 +147,15 @@ public sealed class EmbeddedAvaloniaView<TViewModel> : BaseEmbeddedView, IRecord
         this.viewModel.RequestClose = RequestClose;
 
         SetTitleFromViewModel();
+    }
+
+    public void SetTitle(string title)
+    {
+        // Null or empty titles are ignored, and the current title is kept.
+        if (string.IsNullOrEmpty(title))
+            return;
+
+        Title = title;
     }
 
     private void SetTitleFromViewModel()

@@ -688,7 +688,7 @@ namespace Client.Windows.Search
             // later calls pass the current source to GetSessionMenu.
             this.sessionMenuManager ??= new SessionMenuManager(SessionMenuMode.MultiVaultSearch)
             {
-                Source = source as Daldevel.RemoteDesktopManager.Forms.IConnectionSourceMac // the macOS manager keeps a macOS source only; GetSessionMenu binds the GTK menu to this one
+                Source = source
             };
 
             this.sessionMenuManager.GetSessionMenu(this.Engine, source).Popup();

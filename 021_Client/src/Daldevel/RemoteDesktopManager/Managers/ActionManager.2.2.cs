@@ -86,7 +86,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // The user is asked once per file whether it holds ciphered values, and the
                     // answer is passed to the importer for that file only.
-                    bool isCiphered = UIManager.ShowYesNoQuestionMessage(string.Format(Properties.MsgResources.DoesXContainsCipheredValues, file)) == System.Windows.Forms.DialogResult.Yes;
+                    bool isCiphered = UIManager.ShowYesNoQuestionMessage(string.Format(Properties.MsgResources.DoesXContainsCipheredValues, file));
 
                     try
                     {

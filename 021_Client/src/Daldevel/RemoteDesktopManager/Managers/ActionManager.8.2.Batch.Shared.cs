@@ -87,7 +87,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (UIManager.ShowYesNoQuestionMessage(MsgResources.ConfirmResetAllCredential) == DialogResult.Yes)
+            if (UIService.ShowYesNoQuestionMessage(MsgResources.ConfirmResetAllCredential) == DialogResult.Yes)
             {
                 BatchEdit(connectionsTobatchEdit, aConnection => aConnection.ClearCredential(), source);
             }
@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (UIManager.ShowYesNoQuestionMessage(MsgResources.ConfirmResetPassword) == DialogResult.Yes)
+            if (UIService.ShowYesNoQuestionMessage(MsgResources.ConfirmResetPassword) == DialogResult.Yes)
             {
                 BatchEdit(connectionsToBatchEdit, aConnection => aConnection.ClearPassword(), source);
             }

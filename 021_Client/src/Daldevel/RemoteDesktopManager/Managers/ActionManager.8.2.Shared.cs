@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // ForceClose only runs when the user answers yes; the result is true only if both
                 // the prompt and the close succeed.
-                return UIManager.ShowYesNoQuestionMessage(string.Format(MsgResources.DoYouWantToQuit, ApplicationManager.ApplicationName)) == DialogResult.Yes && ForceClose(true, true);
+                return UIService.ShowYesNoQuestionMessage(string.Format(MsgResources.DoYouWantToQuit, ApplicationManager.ApplicationName)) == DialogResult.Yes && ForceClose(true, true);
             }
             finally
             {

@@ -516,7 +516,7 @@ public static partial class ActionManager
 
     public static void ViewConnectionHistory(Connection currentConnection, bool isRevertAllowed = true)
     {
-        using var frm = new ConnectionViewHistoryWindow(currentConnection.EngineOrDefault(), currentConnection, isRevertAllowed);
+        using var frm = new ConnectionViewHistoryWindow(currentConnection, isRevertAllowed);
         frm.Run();
 
         if (frm.NeedRefresh)

@@ -106,8 +106,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void ShowEntrySecurityAnalyzer(ConnectionEngine engine)
         {
             AnalyticsManager.AddOpenedReportEvent(ReportType.EntrySecurityAnalyzer);
-            var viewModel = new EntrySecurityAnalyzerViewModel(engine);
-            using (var view = new EmbeddedAvaloniaView<EntrySecurityAnalyzerViewModel>(engine, null, viewModel))
+            var viewModel = new CynoNor.EntrySecurityAnalyzerViewModel(engine);
+            using (var view = new EmbeddedAvaloniaView<CynoNor.EntrySecurityAnalyzerViewModel>(engine, null, viewModel))
             {
                 // The interpolation leaves a "{0}" placeholder that string.Format then fills. For
                 // example, a menu text "Analyzer" with vault "Ops" gives "Analyzer - Ops". An
@@ -369,6 +369,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var window = new Client.Windows.SSHKeyGeneratorWindow(null);
             window.Run();
             window.Destroy();
+        }
+
+        /// <summary>
+        /// Opens the recorded terminal session player on the given file; null lets the player ask for one.
+        /// </summary>
+        public static void ShowTrpPlayer(string fileName = null)
+        {
+            using var window = new Client.Windows.TerminalPlaybackTRPWindow();
+            if (!string.IsNullOrEmpty(fileName))
+                window.LoadFile(fileName);
+            window.Run();
         }
     }
 }
