@@ -17,11 +17,13 @@ namespace Daldevel.RemoteDesktopManager
             INVALID_CREDENTIALS,
             KDC_UNREACHABLE,
             MSTSC_AUTH,
+            CONNECT_FAILED_PDU_AND_UNAUTH,
         }
 
         /// <summary>
         /// A refused logon or password is INVALID_CREDENTIALS; the engine's unreachable KDC is KDC_UNREACHABLE. The
-        /// engine has no code of its own for MSTSC_AUTH.
+        /// engine has no code of its own for MSTSC_AUTH. CONNECT_FAILED_PDU_AND_UNAUTH is a connect the other NLA
+        /// setting may pass: the server's negotiation failure PDU asking for NLA, or a failed NLA authentication.
         /// </summary>
         public static ConnectError GetConnectError(int code)
         {
@@ -32,6 +34,9 @@ namespace Daldevel.RemoteDesktopManager
                     return ConnectError.INVALID_CREDENTIALS;
                 case NativeRdp.ConnectErrors.KDC_UNREACHABLE:
                     return ConnectError.KDC_UNREACHABLE;
+                case NativeRdp.ConnectErrors.HYBRID_REQUIRED_BY_SERVER:
+                case NativeRdp.ConnectErrors.AUTHENTICATION_FAILED:
+                    return ConnectError.CONNECT_FAILED_PDU_AND_UNAUTH;
                 default:
                     return ConnectError.NONE;
             }

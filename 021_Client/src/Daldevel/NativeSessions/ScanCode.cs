@@ -9,7 +9,7 @@ public enum ScanCode : uint
 }
 
 /// <summary>
-/// Scan codes of the shortcut keys; LEFT_WINDOWS is sent with the extended flag.
+/// Scan codes of the shortcut keys; LEFT_WINDOWS and DELETE are sent with the extended flag.
 /// </summary>
 public enum ExtendedScanCode : uint
 {
@@ -17,5 +17,7 @@ public enum ExtendedScanCode : uint
     LEFT_CONTROL = 0x1D,
     KEY_A = 0x1E,
     KEY_C = 0x2E,
+    LEFT_ALT = 0x38,
+    DELETE = 0x53,
     LEFT_WINDOWS = 0x5B
 }

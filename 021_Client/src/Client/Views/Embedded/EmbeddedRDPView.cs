@@ -226,7 +226,7 @@ namespace Client.Views.Embedded
 
         public void SendCtrlAltDel()
         {
-            SendKeyManager.SendCtrlAltDelete();
+            this.control.SendCtrlAltDelete();
         }
 
         /// <summary>

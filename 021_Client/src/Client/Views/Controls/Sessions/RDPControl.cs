@@ -595,6 +595,16 @@ namespace Client.Views.Controls.Sessions
         }
 
         /// <summary>
+        /// Ctrl+Alt+Delete to the remote session: both modifiers held around the extended Delete key.
+        /// </summary>
+        internal void SendCtrlAltDelete()
+        {
+            session.SendKeyboardInput((uint)ExtendedScanCode.LEFT_CONTROL, RDPConstants.KBD_FLAGS_DOWN);
+            SendKeyWithModifier((uint)ExtendedScanCode.DELETE, (uint)ExtendedScanCode.LEFT_ALT, RDPConstants.KBD_FLAGS_EXTENDED);
+            session.SendKeyboardInput((uint)ExtendedScanCode.LEFT_CONTROL, RDPConstants.KBD_FLAGS_RELEASE);
+        }
+
+        /// <summary>
         /// Sends one character at a time with a 4 ms pause after each, so a 10-character command
         /// takes at least 40 ms.
         /// </summary>
