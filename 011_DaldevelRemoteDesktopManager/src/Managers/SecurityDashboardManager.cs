@@ -1,4 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 
 namespace Daldevel.RemoteDesktopManager.Managers
 {
@@ -23,6 +24,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 infoEntity.AddWeakness(new SecurityWeaknessCustomUserPasswordExpiration(settings.PasswordExpirationTime));
             }
 
+            if (engine.DataSource is BaseXmlConnectionDataSource xmlDataSource)
+            {
+                infoEntity.AddWeakness(new SecurityWeaknessMasterkeyConfigured(xmlDataSource.MasterKey?.Length > 0));
+            }
+
+            infoEntity.AddWeakness(new SecurityWeaknessApplicationPasswordEncryption(OptionManager.Options.ApplicationPasswordEncrypt));
             infoEntity.AddWeakness(new SecurityWeaknessAESForZipEncryption(OptionManager.Options.UseZipCryptoCompression));
             infoEntity.AddWeakness(new SecurityWeaknessRDPAuthenticationLevel(OptionManager.Options.RDPAuthenticationLevel));
             infoEntity.AddWeakness(new SecurityWeaknessInsecureSshAlgorithms());
