@@ -364,6 +364,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
         }
 
+        /// <summary>
+        /// A macro or session tool shown as a shortcut in another folder: its rights come from the folder it is shown in.
+        /// </summary>
+        public bool IsShortcutMacro => IsShortcut && (ConnectionType == ConnectionType.SessionTool || ConnectionType == ConnectionType.TypingMacro);
+
         public bool IsShortcutRoot
         {
             get

@@ -83,6 +83,78 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// Moves the images the vault's entries hold themselves into the system vault's custom images: the user picks
+        /// the images and the destination folder; an image the system vault already holds is used, copied or ignored
+        /// as the user answers; each entry showing a migrated image is then linked to it.
+        /// </summary>
+        internal static void MigrateCustomImages(ConnectionEngine engine)
+        {
+            var entries = engine.InternalConnectionList.List
+                .Where(c => c.ConnectionType != ConnectionType.Image && c.Image != null && c.Image.Length > 0 && !c.HasLinkedImage)
+                .ToList();
+            var selection = UIService.ShowMigrateCertainCustomImages(entries.Select(c => c.Image).ToList());
+            if (selection == null || selection.Canceled || selection.Images == null)
+            {
+                return;
+            }
+
+            int? answerForAll = null;
+            foreach (var info in selection.Images)
+            {
+                var image = engine.GlobalCustomImages.FirstOrDefault(i => i.ImageMD5 == info.MD5);
+                if (image != null)
+                {
+                    var answer = answerForAll;
+                    if (answer == null)
+                    {
+                        var duplicate = UIService.ShowMigrateDuplicateCustomImages(info.Image, selection.Folder);
+                        answer = duplicate.Result;
+                        if (duplicate.ApplyToAllDuplicates)
+                        {
+                            answerForAll = answer;
+                        }
+                    }
+
+                    if (answer == (int)ImageMigrationHelper.EImageDuplicateAction.Ignore)
+                    {
+                        continue;
+                    }
+
+                    if (answer == (int)ImageMigrationHelper.EImageDuplicateAction.CreateCopy)
+                    {
+                        image = null;
+                    }
+                    else if (answer != (int)ImageMigrationHelper.EImageDuplicateAction.UseImageAlreadyInTheSystemVault)
+                    {
+                        return;
+                    }
+                }
+
+                var users = entries.Where(c => EncryptionManager.CalculateMD5(c.Image) == info.MD5).ToList();
+                if (image == null)
+                {
+                    image = new Connection
+                    {
+                        ID = System.Guid.NewGuid(),
+                        ConnectionType = ConnectionType.Image,
+                        Name = users.Select(c => c.Name).FirstOrDefault() ?? info.Text,
+                        Group = selection.Folder,
+                        CustomImage = { Image = info.OriginalByteArray, ImageMD5 = info.MD5 }
+                    };
+                    engine.SaveImage(image);
+                }
+
+                foreach (var entry in users)
+                {
+                    entry.Image = null;
+                    entry.ImageMD5 = string.Empty;
+                    entry.CustomImageID = image.ID.ToString();
+                    engine.SaveConnection(entry);
+                }
+            }
+        }
+
+        /// <summary>
         /// The colour variants of the default images. The colour palette is art data the first commit doesn't hold,
         /// so no variant is defined: the default images only.
         /// </summary>

@@ -3,11 +3,9 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
-using AppKit;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Foundation;
 
 // In the macOS namespace, not in Services: under its Kernel property's name in Services, it would make that
 // name ambiguous in the files that import both Services and Kernel's members.
@@ -19,19 +17,11 @@ namespace Daldevel.RemoteDesktopManager.Mac
     /// has registered the services (BaseMacClient). The licence check stays where it is: the main window runs
     /// it when it appears (MainFormManager.CheckRegistration).
     /// </summary>
-    public class ApplicationService : IApplicationService
+    public partial class ApplicationService : IApplicationService
     {
         private readonly IApplicationDescriptor descriptor = new global::RemoteDesktopManager.RemoteDesktopManagerDescriptor();
 
         private readonly DateTime startTime = Process.GetCurrentProcess().StartTime;
-
-        public ApplicationService()
-        {
-            var center = NSWorkspace.SharedWorkspace.NotificationCenter;
-            center.AddObserver(new NSString("NSWorkspaceWillSleepNotification"), _ => IsSleeping = true);
-            center.AddObserver(new NSString("NSWorkspaceDidWakeNotification"), _ => IsSleeping = false);
-            NSNotificationCenter.DefaultCenter.AddObserver(NSApplication.WillTerminateNotification, _ => OnClosing());
-        }
 
         public event EventHandler ApplicationClosing;
 
@@ -81,12 +71,10 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         public string Version => Kernel.SystemService.AssemblyVersion;
 
-        public void DoEvents() => global::RemoteDesktopManager.Client.DoEvents(false);
-
         public void Exit()
         {
             OnClosing();
-            NSApplication.SharedApplication.Terminate(NSApplication.SharedApplication);
+            Terminate();
         }
 
         /// <summary>
@@ -103,7 +91,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
             if (doExit)
             {
-                NSApplication.SharedApplication.Terminate(NSApplication.SharedApplication);
+                Terminate();
             }
 
             return true;
@@ -122,17 +110,6 @@ namespace Daldevel.RemoteDesktopManager.Mac
             BusinessResources.Culture = LocalizationManager.UICulture;
 
             return ConsoleManager.ProcessArguments(args);
-        }
-
-        /// <summary>
-        /// The menus, after which GlobalManager.MainForm creates the main window on its first read; then the
-        /// application lock, as the Linux start takes it, so the window opens on its login view when locked. The
-        /// window asks for the data source and checks the registration on its first load.
-        /// </summary>
-        public void InitializePhaseTwo(string[] args, bool firstlaunch = false)
-        {
-            GlobalManager.InitialiseMainMenu();
-            Kernel.LockService.EnsureLockedIfNeeded();
         }
 
         public bool IsProfileLevel(ProfilerLevel level) => OptionManager.Options.IsProfilerLevel(level);

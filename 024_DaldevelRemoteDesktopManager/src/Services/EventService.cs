@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
                 case ConnectionEventType.NoEvent:
                     return true;
                 case ConnectionEventType.PromptMessage:
-                    return string.IsNullOrEmpty(message) || UIManager.ShowYesNoQuestionMessage(VariableManager.ReplaceVariables(message, connection)) == DialogResult.Yes;
+                    return string.IsNullOrEmpty(message) || Kernel.UIService.ShowYesNoQuestionMessage(VariableManager.ReplaceVariables(message, connection)) == DialogResult.Yes;
                 case ConnectionEventType.CommandLine:
                     return Run(VariableManager.ReplaceVariables(commandLine, connection));
                 case ConnectionEventType.Script:

@@ -339,7 +339,7 @@ namespace Client.Windows
             menuType.Add(item);
 
             // Only templates that count as session types are offered as quick-connect types.
-            var templates = TemplateService.Templates.Where((template) => { return ConnectionDefinitionService.IsSessionType(template, false); }).ToArray();
+            var templates = TemplateService.Templates.Where((template) => { return Kernel.ConnectionDefinitionService.IsSessionType(template, false); }).ToArray();
             // The separator is added once, before the first template. With no templates, no
             // separator appears.
             var addedSeparator = false;

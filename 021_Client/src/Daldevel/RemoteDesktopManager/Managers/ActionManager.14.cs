@@ -194,5 +194,44 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             OfflineManager.BackgroundSyncVaults(engine, repositories, mode);
         }
+
+        internal static Connection DuplicateFolder(ConnectionEngine engine, Connection currentConnection, IConnectionSource connectionSource)
+        {
+            Connection conn = ConnectionManager.CloneConnection(currentConnection);
+
+            if (!string.IsNullOrEmpty(conn.Group))
+            {
+				var tempGroups = GroupConnectionManager.SplitGroup(conn.Group, false).ToList();
+
+				// Drops the last level so the copy sits beside the original, e.g. "A\B\C" becomes
+				// "A\B". A single level becomes empty, which puts the copy at the root.
+				tempGroups.RemoveAt(tempGroups.Count - 1);
+				conn.Group = tempGroups.Count == 0 ? string.Empty : tempGroups.Aggregate((current, next) => current + "\\" + next);
+
+            }
+            
+            conn.Name = ConnectionManager.FormatCopyName(engine, conn, conn.Group);
+            
+            // Links the copy back to the folder it was made from.
+            conn.OriginalId = currentConnection.ID;
+            
+            using (BaseConnectionSettingsWindow editor = ConnectionEditorManager.GetEditor(engine, conn, showPowerShell: false,
+                       editMode: ConnectionEditMode.Edit, editMethod: ConnectionEditMethod.DuplicateConnection,
+                       noErrorSaving: true))
+            {
+                LogManager.LogConnectionPropertiesViewed(engine, currentConnection);
+
+                if (editor.Run() != (int)Gtk.ResponseType.Accept)
+                    return null;
+
+                engine.DataSource.DuplicateFolder(engine, conn);
+                // The view is refreshed and reloaded before selecting, so the new node exists when
+                // SelectConnection looks for it.
+                connectionSource.RefreshView(false);
+                UIManager.FrmMain.LoadAllConnectionView();
+                connectionSource.SelectConnection(conn);
+            }
+            return conn;
+        }
     }
 }

@@ -245,44 +245,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				.ToArray();
         }
 
-        internal static Connection DuplicateFolder(ConnectionEngine engine, Connection currentConnection, IConnectionSource connectionSource)
-        {
-            Connection conn = ConnectionManager.CloneConnection(currentConnection, false);
-
-            if (!string.IsNullOrEmpty(conn.Group))
-            {
-				var tempGroups = GroupConnectionManager.SplitGroup(conn.Group, false).ToList();
-
-				// Drops the last level so the copy sits beside the original, e.g. "A\B\C" becomes
-				// "A\B". A single level becomes empty, which puts the copy at the root.
-				tempGroups.RemoveAt(tempGroups.Count - 1);
-				conn.Group = tempGroups.Count == 0 ? string.Empty : tempGroups.Aggregate((current, next) => current + "\\" + next);
-
-            }
-            
-            conn.Name = ConnectionManager.FormatCopyName(conn, conn.Group, engine);
-            
-            // Links the copy back to the folder it was made from.
-            conn.OriginalId = currentConnection.ID;
-            
-            using (BaseConnectionSettingsWindow editor = ConnectionEditorManager.GetEditor(engine, conn, ConnectionOverrideMode.None,
-                       ConnectionEditMode.Edit, ConnectionEditMethod.DuplicateConnection, false))
-            {
-                LogManager.LogConnectionPropertiesViewed(currentConnection, engine);
-
-                if (editor.Run() != (int)Gtk.ResponseType.Accept)
-                    return null;
-
-                engine.DataSource.DuplicateFolder(engine, conn);
-                // The view is refreshed and reloaded before selecting, so the new node exists when
-                // SelectConnection looks for it.
-                connectionSource.RefreshView(false);
-                UIManager.FrmMain.LoadAllConnectionView(true);
-                connectionSource.SelectConnection(conn);
-            }
-            return conn;
-        }
-
         // The forms the action states (the engine first) and the other version's pieces write, handing on to this
         // edition's members (the engine after the entry); the macOS program builds its own (ActionStateCallForms.Mac.cs).
         public static void ExportDataEntry(ConnectionEngine engine, ConnectionExportType connectionExportType, Connection[] connections) => ExportDataEntry(connectionExportType, connections, engine);
