@@ -31,6 +31,7 @@ namespace Client
 
             // The services the GTK initializer leaves out, which the macOS start registers (the macOS program's
             // platform-free services, shared by both programs)
+            ServiceContainer.Register(typeof(IProfileService), new Daldevel.RemoteDesktopManager.Services.ProfileService());
             ServiceContainer.Register(typeof(ITemporaryAccessService), new Daldevel.RemoteDesktopManager.TemporaryAccessService());
             ServiceContainer.Register(typeof(IDomainService), new Daldevel.RemoteDesktopManager.Services.DomainService());
             ServiceContainer.Register(typeof(ISecurityProviderService), new Daldevel.RemoteDesktopManager.Services.SecurityProviderService());

@@ -61,7 +61,7 @@ namespace Client.Views.Controls
         private Tuple<object, ButtonPressEventArgs> storedButtonPressedArgs;
 
         private Guid? previousConnectionGuid;
-        private Gtk.TreePath[] selectedPaths;
+        private Gtk.TreePath[] selectedPaths = new Gtk.TreePath[0];
 
         private RepositoryEntity customRepository;
 

@@ -234,6 +234,8 @@ namespace Client.Views.Controls.Decorators
         
         private void InitializeAdminMigrationPageGroup()
         {
+            pnlAdminMigration = AddRibbonPageGroup("pnlAdminMigration", Properties.UIResources.lblMigrate);
+
             AddBarButtonItem(pnlAdminMigration, Managers.UIManager.MainMenuManager.MnuMigrateCustomImages);
         }
         
