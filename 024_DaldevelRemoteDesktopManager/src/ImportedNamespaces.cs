@@ -790,10 +790,6 @@ namespace Core.Windows.ViewControllers
 {
 }
 
-namespace Cytenia.SDK.DTOs
-{
-}
-
 namespace Cytenia.SDK.Mac
 {
 }

@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Services;
 
 namespace RemoteDesktopManager.Tests;
 
+[Collection("Kernel services")]
 public class CredentialHuduResolverTests
 {
     [Fact]

@@ -6,6 +6,7 @@ using Daldevel.RemoteDesktopManager.Services;
 
 namespace RemoteDesktopManager.Tests;
 
+[Collection("Kernel services")]
 public class PasswordVaultManagerIpcTests
 {
     [Fact]

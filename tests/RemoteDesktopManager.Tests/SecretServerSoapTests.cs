@@ -12,6 +12,8 @@ namespace RemoteDesktopManager.Tests;
 /// <summary>
 /// The vault's SOAP reader, as SecretServerReader picks it for a web service address, against the replacement web service (stubs/SecretServerSoap) on 127.0.0.1.
 /// </summary>
+// The classes that register Kernel's services run one after another.
+[Collection("Kernel services")]
 public class SecretServerSoapTests : IDisposable
 {
     private readonly SecretServerSoapServer _server = new();
@@ -82,6 +84,7 @@ public class SecretServerSoapTests : IDisposable
     public class Recorder : DispatchProxy
     {
         private readonly Option _options = new();
+        private readonly OptionSensitive _sensitive = new();
 
         public List<string> Errors { get; set; }
 
@@ -98,6 +101,10 @@ public class SecretServerSoapTests : IDisposable
             if (targetMethod.Name == "get_" + nameof(IOptionService.Options))
             {
                 return _options;
+            }
+            if (targetMethod.Name == "get_" + nameof(IOptionService.OptionSensitive))
+            {
+                return _sensitive;
             }
             return targetMethod.ReturnType.IsValueType && targetMethod.ReturnType != typeof(void) ? Activator.CreateInstance(targetMethod.ReturnType) : null;
         }

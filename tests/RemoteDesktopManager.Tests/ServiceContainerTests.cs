@@ -4,6 +4,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 
 namespace RemoteDesktopManager.Tests;
 
+[Collection("Kernel services")]
 public class ServiceContainerTests
 {
     public interface IGreeter

@@ -670,6 +670,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         string SSHTerminalColorNormalYellow { get; set; }
         /// <summary>The folder of the user's SSH keys (empty: the profile's .ssh folder).</summary>
         string SSHKeyPath { get; set; }
+        /// <summary>The Cytenia command-line tool (empty: looked up in PATH).</summary>
+        string CyteniaCLIPath { get; set; }
         string SSHTerminalColorNormalWhite { get; set; }
         string SSHTerminalColorDefaultForeground { get; set; }
         string SSHTerminalColorDefaultBackground { get; set; }

@@ -268,6 +268,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             return UIService.ShowTextFieldDialog(title, defaultValue, label, window, hideCancelButton, existingNames);
         }
 
+        /// <summary>
+        /// Asks for a verification code sent to the user (the message says where); empty when cancelled.
+        /// </summary>
+        internal static string ShowVerificationCodeDialog(string svgName, string label, string message)
+        {
+            return UIService.ShowTextFieldDialog(message, null, label);
+        }
+
         internal static bool ShowOKCancelConfirmationMessage(string message)
         {
             return UIService.ShowOKCancelConfirmationMessage(message);

@@ -537,6 +537,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         ISelectCentrifyPasswordEntryResult ShowSelectCentrifyPasswordEntry(Dictionary<string, object> accounts);
 
+        (bool cancel, Cytenia.SDK.DTOs.Account account) ShowSelectCyteniaEntry();
+
         ISelectLastPassResult ShowSelectLastPassEntry(IEnumerable<PasswordManagerAccess.LastPass.Account> accountList, string accountName);
 
         ISelectLastPassResult ShowSelectLastPassEntry(CredentialsConnection credentialsConnection);

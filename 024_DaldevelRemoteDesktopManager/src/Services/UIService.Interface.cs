@@ -488,6 +488,11 @@ namespace Daldevel.RemoteDesktopManager.Services
 			return default;
 		}
 
+		public (bool cancel, Cytenia.SDK.DTOs.Account account) ShowSelectCyteniaEntry()
+		{
+			return (true, null);
+		}
+
 		public string ShowSelectCyberArkComponent((string, string)[] components, string defaultComponentID)
 		{
 			return default;

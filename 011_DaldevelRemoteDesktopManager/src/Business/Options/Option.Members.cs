@@ -10,6 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public PasswordGeneratorSettings PasswordGenerator { get; set; } = new PasswordGeneratorSettings();
         public int SplitterDistance { get; set; }
         public string SNMPInstallationPath { get; set; }
+        public string CyteniaCLIPath { get; set; }
         public string SkypeInstallationPath { get; set; }
         public string SonicVPNClientInstallationPath { get; set; }
         public string SshAlgorithmCipherString { get; set; }

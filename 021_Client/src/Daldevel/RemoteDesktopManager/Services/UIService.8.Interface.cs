@@ -538,6 +538,11 @@ namespace Daldevel.RemoteDesktopManager.Services
             return null;
         }
 
+        public (bool cancel, Cytenia.SDK.DTOs.Account account) ShowSelectCyteniaEntry()
+        {
+            return (true, null);
+        }
+
         public ISelectOnePasswordEntryResult ShowSelectOnePasswordEntry(CredentialsConnection credentialsConnection)
         {
             return null;
