@@ -1,4 +1,5 @@
-// Stand-in for the maker's crypto library: PEM documents and the private keys they hold.
+// Stand-in for the maker's crypto library: PEM documents and the private keys they hold (its PKCS#12 part is in
+// PickyPkcs12.cs).
 using System.Security.Cryptography;
 
 namespace Daldevel.Picky
@@ -23,12 +24,47 @@ namespace Daldevel.Picky
         }
 
         public override string ToString() => new string(PemEncoding.Write(Label, Data));
+
+        public string ToRepr() => ToString();
+
+        public byte[] ToData() => Data;
+    }
+
+    /// <summary>The PEM documents of a text, in order.</summary>
+    public class PemCollection : List<Pem>
+    {
+    }
+
+    /// <summary>Reads every PEM document of a text.</summary>
+    public class PemReader
+    {
+        private readonly TextReader reader;
+
+        public PemReader(TextReader reader) => this.reader = reader;
+
+        public PemCollection Read()
+        {
+            var text = reader.ReadToEnd();
+            var pems = new PemCollection();
+            while (PemEncoding.TryFind(text, out var fields))
+            {
+                pems.Add(new Pem(text[fields.Label], Convert.FromBase64String(text[fields.Base64Data])));
+                text = text[fields.Location.End..];
+            }
+
+            if (pems.Count == 0)
+            {
+                throw new FormatException("No PEM document found.");
+            }
+
+            return pems;
+        }
     }
 
     /// <summary>An RSA or EC private key that signs tokens.</summary>
-    public class PrivateKey
+    public class PrivateKey : IDisposable
     {
-        private PrivateKey(AsymmetricAlgorithm key) => Key = key;
+        internal PrivateKey(AsymmetricAlgorithm key) => Key = key;
 
         public AsymmetricAlgorithm Key { get; }
 
@@ -56,5 +92,10 @@ namespace Daldevel.Picky
                 return new PrivateKey(ec);
             }
         }
+
+        /// <summary>The key as a PKCS#8 "PRIVATE KEY" document.</summary>
+        public Pem ToPem() => new Pem("PRIVATE KEY", Key.ExportPkcs8PrivateKey());
+
+        public void Dispose() => Key.Dispose();
     }
 }
