@@ -51,7 +51,11 @@ namespace Gtk
         private static IntPtr GetTypeFromName(IntPtr builder, IntPtr name)
         {
             var gtype = original(builder, name);
-            if (gtype != IntPtr.Zero) return gtype;
+            if (gtype != IntPtr.Zero)
+            {
+                Icon.Map(gtype, name);
+                return gtype;
+            }
             try
             {
                 var type = Find(Marshal.PtrToStringUTF8(name));

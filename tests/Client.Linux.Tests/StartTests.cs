@@ -1,3 +1,6 @@
+using System.Reflection;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.RemoteDesktopManager.Managers;
 using Gtk.Extras.Tests;
@@ -5,22 +8,29 @@ using Gtk.Extras.Tests;
 namespace Client.Linux.Tests;
 
 /// <summary>
-/// The Linux start as Main runs it, on the GTK thread of a private display, in a new application folder: the client
-/// registers the services and loads the options (a first start adds the local data source), then the main window
-/// opens on that data source and checks the registration: the free edition's trial is over, so it says so, and the
-/// test closes the warning as a user would. The application folder holds the log a start leaves, so
-/// the start isn't the first (whose onboarding is a web page).
+/// The Linux start as Main runs it, on the GTK thread of a private display, in a new application folder (once per
+/// test run): the client registers the services and loads the options (a first start adds the local data source),
+/// then the main window opens on that data source and checks the registration: the free edition's trial is over, so
+/// it says so, and the test closes the warning as a user would. The application folder holds the log a start leaves,
+/// so the start isn't the first (whose onboarding is a web page). The jobs then run from the main window's controls.
 /// </summary>
 public class StartTests(GtkDisplay gtk)
 {
-    [Fact]
-    public void MainOpensTheMainWindowOnTheLocalDataSourceBehindTheLicenceCheck()
+    static Client.Windows.MainWindow window;
+    static string home;
+
+    void Start()
     {
-        var home = Directory.CreateTempSubdirectory("linux-start").FullName;
+        if (window != null)
+        {
+            return;
+        }
+
+        home = Directory.CreateTempSubdirectory("linux-start").FullName;
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
         File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(home, "RemoteDesktopManager")).FullName, "RemoteDesktopManager.log"), "");
 
-        var window = gtk.Run(() =>
+        window = gtk.Run(() =>
         {
             var client = new LinuxClient();
             Assert.True(client.Initialize([]));
@@ -30,27 +40,54 @@ public class StartTests(GtkDisplay gtk)
             return main;
         });
 
-        var warning = NextDialog();
-        Assert.Contains("TrialIsExpired", gtk.Run(() => string.Join(" ", Labels(warning))));
+        var warning = NextDialog<Gtk.Dialog>();
+        Assert.Contains("TrialIsExpired", gtk.Run(() => string.Join(" ", Descendants(warning).OfType<Gtk.Label>().Select(l => l.Text))));
         gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
-
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => UIManager.Ready && ConnectionManager.DataSource?.Engine != null), TimeSpan.FromSeconds(30)));
+    }
+
+    [Fact]
+    public void MainOpensTheMainWindowOnTheLocalDataSourceBehindTheLicenceCheck()
+    {
+        Start();
+
         Assert.Same(window, UIManager.FrmMain);
         Assert.True(gtk.Run(() => window.Visible));
         Assert.StartsWith(home, Assert.IsType<SQLiteConnectionDataSource>(ConnectionManager.DataSource).Database);
     }
 
-    Gtk.Dialog NextDialog()
+    [Fact]
+    public void TheAddButtonStaysOffWithoutALicence()
     {
-        Gtk.Dialog dialog = null;
-        Assert.True(SpinWait.SpinUntil(() => (dialog = gtk.Run(() => Gtk.Window.ListToplevels().OfType<Gtk.Dialog>().FirstOrDefault(d => d.Visible))) != null, TimeSpan.FromSeconds(30)));
+        Start();
+
+        Assert.False(gtk.Run(() => ActionStateManager.AddEntryState.Enabled(window, new ConnectionControlStates(EngineCurrencyManager.CurrentUIEngine, window))));
+        gtk.Run(() => Field<Gtk.Button>(window, "butAdd").Click());
+        gtk.Settle();
+        Assert.DoesNotContain(gtk.Run(() => Gtk.Window.ListToplevels().Where(w => w.Visible).ToArray()), w => w is Gtk.Dialog);
+    }
+
+    T NextDialog<T>() where T : Gtk.Window
+    {
+        T dialog = null;
+        Assert.True(SpinWait.SpinUntil(() => (dialog = gtk.Run(() => Gtk.Window.ListToplevels().OfType<T>().FirstOrDefault(d => d.Visible))) != null, TimeSpan.FromSeconds(30)),
+            typeof(T).Name + " didn't open; open: " + gtk.Run(() => string.Join(", ", Gtk.Window.ListToplevels().Where(w => w.Visible).Select(w => w.GetType().Name + " " + string.Join(" ", Descendants(w).OfType<Gtk.Label>().Select(l => l.Text))))));
         return dialog;
     }
 
-    static IEnumerable<string> Labels(Gtk.Widget widget) => widget switch
+    static T Field<T>(object owner, string name)
     {
-        Gtk.Label label => [label.Text],
-        Gtk.Container container => container.Children.SelectMany(Labels),
-        _ => [],
-    };
+        for (var type = owner.GetType(); type != null; type = type.BaseType)
+        {
+            if (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) is { } field)
+            {
+                return (T)field.GetValue(owner);
+            }
+        }
+
+        throw new MissingFieldException(owner.GetType().Name, name);
+    }
+
+    static IEnumerable<Gtk.Widget> Descendants(Gtk.Widget widget) =>
+        widget is Gtk.Container container ? container.Children.SelectMany(c => Descendants(c).Prepend(c)) : [];
 }

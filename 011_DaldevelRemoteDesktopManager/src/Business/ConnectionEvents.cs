@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool AfterConnectionUseDefaultWorkingDirectory { get; set; }
         public int AfterConnectionWaitBeforeStart { get; set; }
         public bool AfterConnectionWaitForExit { get; set; }
-        public PortKnock[] AfterDisconnectionPortKnocks { get; set; }
+        public PortKnock[] AfterDisconnectionPortKnocks { get; set; } = [];
         public int AfterDisconnectionPortKnockInterval { get; set; }
         public int AfterDisconnectionPortKnockVerboseLevel { get; set; }
         // The IP version the port knocks go out on (the GTK editor's protocol combo).
@@ -88,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public ConnectionEventType AfterDisconnectionEvent { get; set; }
         public EventMessagePromptMode BeforeConnectionMessagePromptMode { get; set; }
         public string BeforeConnectionPassCode { get; set; }
-        public PortKnock[] BeforeConnectionPortKnocks { get; set; }
+        public PortKnock[] BeforeConnectionPortKnocks { get; set; } = [];
         public int BeforeConnectionPortKnockInterval { get; set; }
         public int BeforeConnectionPortKnockVerboseLevel { get; set; }
         public InternetProtocol BeforeConnectionPortKnockProtocol { get; set; }

@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public TemporaryAccessMode TemporaryAccessMode { get; set; }
 
-        public string[] TemporaryAccessAuthorizerIDs { get; set; }
+        public string[] TemporaryAccessAuthorizerIDs { get; set; } = [];
 
         public MultipleCheckoutsMode MultipleCheckoutsMode { get; set; }
 

@@ -73,6 +73,7 @@ namespace Client
             ServiceContainer.Register(typeof(IWebBrowserService), new Daldevel.RemoteDesktopManager.Mac.WebBrowserService());
             ServiceContainer.Register(typeof(ITrackingService), new Daldevel.RemoteDesktopManager.Mac.TrackingService());
             ServiceContainer.Register(typeof(ICustomImageService), new Daldevel.RemoteDesktopManager.Mac.CustomImageService());
+            ServiceContainer.Register(typeof(IImageService), new Daldevel.RemoteDesktopManager.Mac.ImageService());
             ServiceContainer.Register(typeof(ISupportService), new Daldevel.RemoteDesktopManager.Mac.SupportService());
             ServiceContainer.Register(typeof(IDataSourceService), new Daldevel.RemoteDesktopManager.Mac.DataSourceService());
             ServiceContainer.Register(typeof(IDocumentTypeService), new Daldevel.RemoteDesktopManager.Mac.DocumentTypeService());

@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
     /// its descriptor. The image lists hold each distinct entry image once, small and large at the same index,
     /// after the running overlay. It calls ImageManager nowhere (ImageManager hands on to it).
     /// </summary>
-    public class ImageService : IImageService
+    public partial class ImageService : IImageService
     {
         private readonly Dictionary<string, int> indexes = new Dictionary<string, int>();
 
@@ -118,11 +118,6 @@ namespace Daldevel.RemoteDesktopManager.Mac
         public ImagePaletteType GetImagePaletteType(Connection connection) => (connection == null ? null : ConnectionTypeManager.GetDescriptor(connection))?.ImagePaletteType ?? ImagePaletteType.None;
 
         public ImagePaletteType GetImagePaletteType(ConnectionType connectionType) => ConnectionTypeManager.Find(connectionType, null)?.ImagePaletteType ?? ImagePaletteType.None;
-
-        /// <summary>
-        /// The image's encoded bytes; an AppKit image's as TIFF.
-        /// </summary>
-        public byte[] GetImageBytes(Image image) => image == null ? null : image.Data ?? ((NSImage)image)?.AsTiff()?.ToArray();
 
         /// <summary>
         /// The entry image's index in the lists, added on first use. A selected entry shows the same image.

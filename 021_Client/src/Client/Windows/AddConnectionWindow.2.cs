@@ -1435,7 +1435,7 @@ namespace Client.Windows
             // Saves the current category and tile before responding, while the selection still
             // exists.
             this.SaveOptions();
-            this.Respond(ResponseType.Ok);
+            this.Respond(ResponseType.Accept);
             this.Hide();
         }
 

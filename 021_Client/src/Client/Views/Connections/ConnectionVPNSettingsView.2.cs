@@ -50,6 +50,7 @@ namespace Client.Views.Connections
         [UI] private readonly Button butConnectVPN = null;
         [UI] private readonly Button butDisconnectVPN = null;
         
+        // This version opens the advanced settings in their own window (OnAdvancedSettings): the embedded view stays null.
         private readonly AdvancedVPNSettingsView advancedVpnSettingsView = null;
 
         [UI] private readonly ComboBox cbCredentialMode = null;
@@ -271,7 +272,7 @@ namespace Client.Views.Connections
             {
                 return false;
             }
-            if (!advancedVpnSettingsView.Save())
+            if (advancedVpnSettingsView?.Save() == false)
             {
                 return false;
             }
@@ -537,8 +538,8 @@ namespace Client.Views.Connections
                 vpnView.SetControlStates();
             }
 
-            advancedVpnSettingsView.VPNEnabled = VPNEnabled;
-            advancedVpnSettingsView.SetControlStates();
+            advancedVpnSettingsView?.VPNEnabled = VPNEnabled;
+            advancedVpnSettingsView?.SetControlStates();
 
             bool installationPathVisible = CurrentVPNTypeDescriptor != null && CurrentVPNTypeDescriptor.InstallationPathInfos.Length != 0;
             frameInstallationPath.Visible = installationPathVisible;
@@ -675,8 +676,8 @@ namespace Client.Views.Connections
         /// </summary>
         private void OnVPNModeChange(object sender, EventArgs args)
         {
-            advancedVpnSettingsView.VPNEnabled = VPNEnabled;
-            advancedVpnSettingsView.SetControlStates();
+            advancedVpnSettingsView?.VPNEnabled = VPNEnabled;
+            advancedVpnSettingsView?.SetControlStates();
         }
     }
 }
