@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
 		private static IEmbeddedView NewFrame(ConnectionEngine engine, EmbeddedConnectionResult connectionResult)
 		{			
-			return new EmbeddedARDView(engine, connectionResult);
+			return new EmbeddedARDView(connectionResult);
 		}		
 	}
 }

@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 			}
 			
 			// A null container means the view was not placed, and the connector returns null.
-			connectionResult.EmbeddedContainer = Managers.EmbeddedViewManager.Open(Engine, connection, frame, true, openConnectionMode, connection.Undocked);
+			connectionResult.EmbeddedContainer = Managers.EmbeddedViewManager.Open(Engine, connection, frame, true, openConnectionMode, connection.Undocked, null);
 			
 			if (connectionResult.EmbeddedContainer != null)
 			{

@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 			
 			if (!RegistrationManager.IsLicensed(Engine, Product.CyberArkVault, true))
 			{
-				LogManager.LogInvalidLicense(Engine, result.Connection, Product.CyberArkVault);
+				LogManager.LogInvalidLicense(result.Connection, ProductLicense.ProductTypes.CyberArk);
 				return null;
 			}
 

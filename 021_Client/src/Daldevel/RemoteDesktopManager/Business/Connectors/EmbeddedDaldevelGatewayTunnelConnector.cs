@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 				return null;
 			}
 
-			return new EmbeddedDaldevelGatewayTunnelView(engine, result)
+			return new EmbeddedDaldevelGatewayTunnelView(result)
 			{
 				ConnectionResult = result,
 			};

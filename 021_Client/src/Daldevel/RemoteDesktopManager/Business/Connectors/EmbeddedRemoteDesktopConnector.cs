@@ -39,9 +39,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
     private static IEmbeddedView NewFrame(EmbeddedConnectionResult connectionResult)
     {
-      // OriginalSize is replaced on the entry itself by the global RDP display size. Custom width
+      // Default is replaced on the entry itself by the global RDP display size. Custom width
       // and height are copied only when that global size is Custom.
-      if (connectionResult.Connection.ScreenSize == ScreenSize.OriginalSize)
+      if (connectionResult.Connection.ScreenSize == ScreenSize.Default)
       {
         connectionResult.Connection.ScreenSize = Managers.OptionManager.Options.RDPDisplaySize;
         if (OptionManager.Options.RDPDisplaySize == ScreenSize.Custom)

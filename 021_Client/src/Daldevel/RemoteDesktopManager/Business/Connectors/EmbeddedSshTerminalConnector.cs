@@ -13,7 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
   /// Handles native SSH shell entries and PuTTY entries whose protocol is SSH.
   /// </summary>
   [ConnectorForConnectionTypeDescriptor(typeof(NativeSshShellConnectionTypeDescriptor), true)]
-  [ConnectorForConnectionTypeDescriptor(typeof(PuttyConnectionTypeDescriptor), (int)PuttyProtocol.SSH, true)]
+  [ConnectorForConnectionTypeDescriptor(typeof(PuttyConnectionTypeDescriptor), (int)PuttyProtocolType.SSH, true)]
   public class EmbeddedSshTerminalConnector : EmbeddedConnector
   {
     public EmbeddedSshTerminalConnector(ConnectionEngine engine)

@@ -13,7 +13,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
   /// Handles native Telnet entries and PuTTY entries whose protocol is TELNET.
   /// </summary>
   [ConnectorForConnectionTypeDescriptor(typeof(NativeTelnetConnectionTypeDescriptor), true)]
-  [ConnectorForConnectionTypeDescriptor(typeof(PuttyConnectionTypeDescriptor), (int)PuttyProtocol.TELNET, true)]
+  [ConnectorForConnectionTypeDescriptor(typeof(PuttyConnectionTypeDescriptor), (int)PuttyProtocolType.Telnet, true)]
   public class EmbeddedTelnetTerminalConnector : EmbeddedConnector
   {
     public EmbeddedTelnetTerminalConnector(ConnectionEngine engine)
