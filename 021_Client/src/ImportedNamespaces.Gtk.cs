@@ -142,6 +142,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Vault.VaultProvider.PasswordSta
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.CommonDataService
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.ConnectionTypeDescriptors
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.Details
 {
 }

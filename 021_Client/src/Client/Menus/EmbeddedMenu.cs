@@ -99,6 +99,12 @@ public partial class EmbeddedMenu : Menu, IActionButtonDisplay
 		EmbeddedViewManager.Close(embeddedView);
 	}
 
+	// The view's window enters or leaves full screen as the item is checked.
+	private void OnFullScreen(object sender, System.EventArgs args)
+	{
+		(embeddedView as BaseEmbeddedView)?.ToggleFullScreen(mnuFullscreen.Active);
+	}
+
 	private void OnSpecialCommand(object sender, System.EventArgs args)
 	{
 		// The command is picked by the menu item's Name, so only MenuItem senders are used.
@@ -152,8 +158,8 @@ public partial class EmbeddedMenu : Menu, IActionButtonDisplay
 			return;
 		}
 		
-		// Smart sizing wins over smart resolution; with both off the mode is Fixed.
-		RDPScreenSizingMode mode = RDPScreenSizingMode.Fixed;
+		// Smart sizing wins over smart resolution; with both off the session keeps its actual size.
+		RDPScreenSizingMode mode = RDPScreenSizingMode.ActualSize;
 		
 		if(mnuToggleSmartSizing.Active)
 		{

@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
     [ConnectorForConnectionTypeDescriptor(typeof(CitrixWebConnectionTypeDescriptor), false)]
     public class CitrixWebConnector : WebBrowserConnector
     {
-        public CitrixWebConnector()
+        public CitrixWebConnector(ConnectionEngine engine) : base(engine)
         {
         }
 

@@ -11,6 +11,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors;
 
@@ -29,7 +30,7 @@ public class CommandLineConnector : BaseConnector
         }
         catch (Exception e)
         {
-            UIService.ShowErrorMessage(MsgResources.UnableToCreateCommandLine + Environment.NewLine + e.Message);
+            Kernel.UIService.ShowErrorMessage(MsgResources.UnableToCreateCommandLine + Environment.NewLine + e.Message);
             return string.Empty;
         }
     }
@@ -122,13 +123,13 @@ public class CommandLineConnector : BaseConnector
             // This blocks the calling thread until the launched process exits.
             if (connection.CommandLineWaitForApplicationToExit) process?.WaitForExit();
 
-            return new ConnectionResult(ConnectionType.Command, connection, openConnectionMode, process, BusinessSessionRecordingParameters.Get());
+            return new ConnectionResult(ConnectionType.CommandLine, connection, openConnectionMode, process, BusinessSessionRecordingParameters.Get());
         }
         catch (Win32Exception e)
         {
             var message = string.Format(MsgResources.UnableToExecuteTheCommandLineXCrLfCrLfY, connection.CommandLine, e.Message);
             LogManager.LogInfo(message);
-            UIService.ShowErrorMessage(message);
+            Kernel.UIService.ShowErrorMessage(message);
             return null;
         }
     }

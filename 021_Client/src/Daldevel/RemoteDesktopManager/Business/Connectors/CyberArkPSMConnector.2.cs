@@ -132,7 +132,7 @@ public class CyberArkPSMConnector : BaseConnector
             }
             catch (Exception ex)
             {
-                if (!(ex is UserCancelConnectionException)) LogManager.LogDebug(ex, catchAsVerbose: false);
+                if (!(ex is UserCancelConnectionException)) LogManager.LogDebug(ex);
                 return null;
             }
 

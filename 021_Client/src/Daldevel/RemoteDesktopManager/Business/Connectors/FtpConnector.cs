@@ -185,7 +185,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 }
 
                 Process process = Process.Start(info);
-                return new ConnectionResult(ConnectionType.FtpClient, connection, openConnectionMode, process);
+                return new ConnectionResult(ConnectionType.Ftp, connection, openConnectionMode, process);
             }
             catch (Exception ex)
             {

@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
     [ConnectorForConnectionTypeDescriptor(typeof(IDracConnectionTypeDescriptor), false)]
     public class IDracConnector : WebBrowserConnector
     {
-        public IDracConnector()
+        public IDracConnector(ConnectionEngine engine) : base(engine)
         {
         }
 

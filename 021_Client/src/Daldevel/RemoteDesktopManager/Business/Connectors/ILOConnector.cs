@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
     [ConnectorForConnectionTypeDescriptor(typeof(ILOConnectionTypeDescriptor), false)]
     public class ILOConnector : WebBrowserConnector
     {
-        public ILOConnector()
+        public ILOConnector(ConnectionEngine engine) : base(engine)
         {
         }
 

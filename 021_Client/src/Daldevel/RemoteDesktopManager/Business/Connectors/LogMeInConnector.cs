@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
     [ConnectorForConnectionTypeDescriptor(typeof(LogMeInConnectionTypeDescriptor), false)]
     public class LogMeInConnector : WebBrowserConnector
     {
-        public LogMeInConnector() { }
+        public LogMeInConnector(ConnectionEngine engine) : base(engine) { }
 
         public override Results.ConnectionResult Connect(Business.Connection connection, OpenConnectionMode openConnectionMode)
         {
