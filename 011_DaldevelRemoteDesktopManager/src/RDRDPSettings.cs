@@ -225,7 +225,10 @@ namespace Daldevel.RemoteDesktopManager
 		Default,
 		MSTSC,
 		Apache,
-		FreeRDP
+		FreeRDP,
+		// the GTK external RDP connector's client choice: none picked yet, and FreeRDP with the display-resize channel
+		None,
+		FreeRDPXDisp
 	}
 
 	/// <summary>

@@ -11,6 +11,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
     [ConnectorForConnectionTypeDescriptor(typeof(NativeSshTunnelConnectionTypeDescriptor), true)]
     public class EmbeddedNativeSshTunnelConnector : EmbeddedConnector
     {
+        public EmbeddedNativeSshTunnelConnector(ConnectionEngine engine) : base(engine) { }
+
         /// <summary>
         /// Applies the shared SSH terminal setup; a null terminal is passed straight through.
         /// </summary>
@@ -19,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             DaldevelTerminalManager.SetupSshTerminal(terminal, connection);
         }
 
-        protected override IEmbeddedView CreateFrame(EmbeddedConnectionResult result)
+        protected override IEmbeddedView CreateFrame(ConnectionEngine engine, EmbeddedConnectionResult result)
         {
             // No null check on the connection here, unlike the file transfer connectors.
             return new EmbeddedNativeSSHTunnelView(result);
@@ -29,6 +31,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
     [ConnectorForConnectionTypeDescriptor(typeof(NativePortForwardConnectionTypeDescriptor), true)]
     public class EmbeddedPortForwardConnector : EmbeddedConnector
     {
+        public EmbeddedPortForwardConnector(ConnectionEngine engine) : base(engine) { }
+
         /// <summary>
         /// Same setup as the tunnel connector, but returns without effect when the terminal is
         /// null.
@@ -40,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             DaldevelTerminalManager.SetupSshTerminal(terminal, connection);
         }
 
-        protected override IEmbeddedView CreateFrame(EmbeddedConnectionResult result)
+        protected override IEmbeddedView CreateFrame(ConnectionEngine engine, EmbeddedConnectionResult result)
         {
             // The view is created even when the result has no connection.
             return new EmbeddedSSHPortForwardView(result);

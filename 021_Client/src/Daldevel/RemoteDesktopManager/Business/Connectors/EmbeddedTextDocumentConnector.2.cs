@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Properties;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {
@@ -16,7 +17,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
     [ConnectorForConnectionTypeDescriptor(typeof(TextPlainDocumentTypeDescriptor), embedded: false)]
     public class EmbeddedTextDocumentConnector : EmbeddedConnector
     {
-        protected override IEmbeddedView CreateFrame(EmbeddedConnectionResult result)
+        public EmbeddedTextDocumentConnector(ConnectionEngine engine) : base(engine) { }
+
+        protected override IEmbeddedView CreateFrame(ConnectionEngine engine, EmbeddedConnectionResult result)
         {
             try
             {
@@ -26,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 // the entry have no file to look for.
                 if (result.Connection.Document.DocumentDataMode == DocumentDataMode.File && !File.Exists(filename))
                 {
-                    UIService.ShowErrorMessage(string.Format(MsgResources.FileNotFound, filename), false);
+                    Kernel.UIService.ShowErrorMessage(string.Format(MsgResources.FileNotFound, filename), false);
                     return null;
                 }
 
@@ -41,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             }
             catch
             {
-                UIService.ShowErrorMessage(MsgResources.InvalidTextRtfDocument, false);
+                Kernel.UIService.ShowErrorMessage(MsgResources.InvalidTextRtfDocument, false);
                 return null;
             }
         }
@@ -51,7 +54,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
     [ConnectorForConnectionTypeDescriptor(typeof(TextRtfDocumentTypeDescriptor), embedded: true)]
     public class EmbeddedTextRtfDocumentConnector : EmbeddedConnector
     {
-        protected override IEmbeddedView CreateFrame(EmbeddedConnectionResult result)
+        public EmbeddedTextRtfDocumentConnector(ConnectionEngine engine) : base(engine) { }
+
+        protected override IEmbeddedView CreateFrame(ConnectionEngine engine, EmbeddedConnectionResult result)
         {
             try
             {
@@ -74,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             }
             catch
             {
-                UIService.ShowErrorMessage(MsgResources.InvalidTextRtfDocument, false);
+                Kernel.UIService.ShowErrorMessage(MsgResources.InvalidTextRtfDocument, false);
                 return null;
             }
         }

@@ -15,6 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.RemoteDesktopManager.Services;
     using Daldevel.Utils;
+    using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
     using Client;
     using Client.Windows;
@@ -127,7 +128,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     File.Delete(rdpFileName);
                 }
 
-                return new ConnectionResult(ConnectionType.RDP, connection, openConnectionMode, rdpProcess, BusinessSessionRecordingParameters.Get());
+                return new ConnectionResult(ConnectionType.RDPConfigured, connection, openConnectionMode, rdpProcess, BusinessSessionRecordingParameters.Get());
             }
             catch (Exception ex)
             {
@@ -144,7 +145,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
         /// </summary>
         private string CreateTempConnection(Connection connection, string name, OpenConnectionMode openConnectionMode)
         {
-            var rdpOpenOptions = string.IsNullOrEmpty(connection.Data) ? ImportExportService.WriteToRDP(this.Engine, connection, openConnectionMode) : Encoding.UTF8.GetString(connection.EmbeddedData);
+            var rdpOpenOptions = string.IsNullOrEmpty(connection.Data) ? ImportExportService.WriteToRDP(connection, openConnectionMode) : Encoding.UTF8.GetString(connection.EmbeddedData);
 
             return CreateTempConnectionConfigurationFile(rdpOpenOptions, name, ".rdp", new UnicodeEncoding());
         }
@@ -203,7 +204,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                     if (connection.ScreenSize == ScreenSize.FullScreen)
                     {
-                        var destinationScreenNumber = ScreenHelperService.GetDestinationScreenNumber(connection.DisplayMonitor);
+                        var destinationScreenNumber = Kernel.ScreenHelperService.GetDestinationScreenNumber(connection.DisplayMonitor);
 
                         // -1 means no destination screen was resolved, so no monitor arguments are
                         // added.
@@ -214,7 +215,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     }
                     else if (connection.DisplayMonitor != DisplayMonitor.All)
                     {
-                        var screen = ScreenHelperService.GetDestinationScreen(connection.DisplayMonitor);
+                        var screen = Kernel.ScreenHelperService.GetDestinationScreen(connection.DisplayMonitor);
 
                         double screenLeft = screen.Bounds.Left;
                         double screenTop = screen.Bounds.Top;
@@ -270,7 +271,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             {
                 ThreadManager.Invoke(() =>
                 {
-                    ActionManager.CloseConnection(this.Engine, connection);
+                    ActionManager.CloseConnection(connection);
                 });
             });
 

@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 // The wait gives TeamViewer time to start before the result is returned.
                 UIManager.Sleep(connection.TeamViewer.WaitTime);
 
-                return new TeamViewerConnectionResult(ConnectionType.TeamViewer, connection, openConnectionMode, proc);
+                return new TeamViewerConnectionResult(ConnectionType.TeamViewer, connection, openConnectionMode, proc, BusinessSessionRecordingParameters.Get());
             }
             catch (Exception ex)
             {
