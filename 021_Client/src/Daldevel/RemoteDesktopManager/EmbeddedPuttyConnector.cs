@@ -20,7 +20,7 @@ namespace Daldevel.RemoteDesktopManager
 			// embedded connector.
 			if (connection.Putty.UseSession || connection.Putty.UseEmbeddedSession)
 			{
-				return new ConnectionResult(ConnectionType.Terminal, connection, openConnectionMode);
+				return new ConnectionResult(ConnectionType.Terminal, connection, openConnectionMode, null);
 			}
 
 			BaseConnector connector;
@@ -33,23 +33,23 @@ namespace Daldevel.RemoteDesktopManager
 					// and more than one means a port-forward connector.
 					if (connection.Putty.PortFowardingArray == null || connection.Putty.PortFowarding.Length == 0)
 					{
-						connector = new EmbeddedSshTerminalConnector();
+						connector = new EmbeddedSshTerminalConnector(EngineCurrencyManager.CurrentUIEngine);
 					}
 					else if (connection.Putty.PortFowardingArray.Length == 1)
 					{
-						connector = new EmbeddedSshTerminalTunnelConnector();
+						connector = new EmbeddedNativeSshTunnelConnector(EngineCurrencyManager.CurrentUIEngine);
 					}
 					else
 					{
-						connector = new EmbeddedPortForwardConnector();
+						connector = new EmbeddedPortForwardConnector(EngineCurrencyManager.CurrentUIEngine);
 					}
 					break;
 				case PuttyProtocolType.Telnet:
-					connector = new EmbeddedTelnetTerminalConnector();
+					connector = new EmbeddedTelnetTerminalConnector(EngineCurrencyManager.CurrentUIEngine);
 					break;
 				// Unknown protocols fall back to the plain terminal result.
 				default:
-					return new ConnectionResult(ConnectionType.Terminal, connection, openConnectionMode);
+					return new ConnectionResult(ConnectionType.Terminal, connection, openConnectionMode, null);
 			}
 
 			// The PuTTY settings are converted into terminal settings before the chosen connector
