@@ -354,6 +354,10 @@ namespace Daldevel.SensitiveDataGenerator
 {
 }
 
+namespace Daldevel.Utils.Native
+{
+}
+
 namespace Dropbox.Api.Sharing
 {
 }

@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             {
                 // The result carries no process, since the playlist opens its own connections; any
                 // failure is logged and gives null.
-                PlayListManager.ExecutePlayList(connection.PlayList.ConnectionPlayList, openConnectionMode, false);
+                PlayListManager.ExecutePlayList(connection.PlayList.ConnectionPlayList, openConnectionMode == OpenConnectionMode.RunAsAdmin);
                 return new ConnectionResult(ConnectionType.PlayList, connection, openConnectionMode, null);
             }
             catch (Exception ex)
