@@ -142,6 +142,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Vault.VaultProvider.PasswordSta
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.CommonDataService
+{
+}
+
+namespace Daldevel.RemoteDesktopManager.ConnectionTypeDescriptors
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.Details
 {
 }
@@ -343,6 +351,10 @@ namespace Daldevel.Send.Dotnet.Services
 }
 
 namespace Daldevel.SensitiveDataGenerator
+{
+}
+
+namespace Daldevel.Utils.Native
 {
 }
 
