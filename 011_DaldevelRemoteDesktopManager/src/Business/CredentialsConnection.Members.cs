@@ -674,5 +674,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue("")]
         public string DPSClientCertificateThumbprint { get; set; } = string.Empty;
+
+        public ClientCertificateAuthentication DPSClientCertificateAuthentication { get; set; }
+
+        // Resolves through the open password server data source when one is open.
+        public bool DPSUseActiveDatasource { get; set; }
     }
 }

@@ -135,5 +135,24 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         /// <summary>The server's prompt text that asks for the one-time password.</summary>
         public string ExpectedOTPPrompt { get; set; } = string.Empty;
+
+        // Writes the session log into the terminal itself instead of a file.
+        public bool LogToTerminal { get; set; }
+
+        public bool TCPDisableNagle { get; set; }
+
+        // While true and OverrideTerminalName is empty, the session reports the default terminal type.
+        [DefaultValue(true)]
+        public bool UseDefaultOverrideTerminalName { get; set; } = true;
+
+        public DefaultBoolean RemoteMonitoring { get; set; }
+
+        [DefaultValue("")]
+        public string SFTPStartingSearchLocation { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string ZmodemDownloadDirectory { get; set; } = string.Empty;
+
+        public TerminalMinimumDiffieHellmanKeySizeMode MinimumDiffieHellmanKeySizeMode { get; set; }
     }
 }

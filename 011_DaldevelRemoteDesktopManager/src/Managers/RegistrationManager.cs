@@ -203,6 +203,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
+        /// <summary>
+        /// The help button of a credential integration's editor: tells why the integrations aren't available while
+        /// they aren't licensed.
+        /// </summary>
+        public static void LaunchHelpForIntegrations()
+        {
+            LaunchHelpForProduct(ProductLicense.ProductTypes.AdvancedCredentialResolver);
+        }
+
         public static bool IsLimitedMode()
         {
             return !IsReady();

@@ -48,7 +48,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
             butHelpAction.Clicked += (_, _) =>
             {
-                RegistrationManager.ModuleHelpAction(ProductLicense.ProductTypes.ConnectionType, ProductLicense.ProductNames.CyberArkPSM);
+                RegistrationManager.ModuleHelpAction(this.Engine, Daldevel.Licensing.Enums.Product.CyberArkPSM);
             };
 
             this.Connection = credentialConnection;

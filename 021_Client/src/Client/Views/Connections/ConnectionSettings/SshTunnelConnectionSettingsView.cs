@@ -870,7 +870,7 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
 
         // The key type is captured before the panel opens, and the callback checks it again. File
         // mode stores only the path, and any other type loads the file's text as key data.
-        UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PPK_ALL, false, (string[] filenames) =>
+        UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PRI_PPK_ALL, false, (string[] filenames) =>
         {
             // An empty or whitespace choice, such as a cancelled panel, changes nothing.
             if (ArrayUtils.IsNullOrEmpty(filenames) || string.IsNullOrWhiteSpace(filenames[0])) return;

@@ -11,6 +11,7 @@ using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
+using VNCCursorMode = Daldevel.Hub.Interoperability.Common.VNCCursorMode;
 
 namespace Client.Views.Connections.ConnectionSettings
 {
@@ -200,7 +201,7 @@ namespace Client.Views.Connections.ConnectionSettings
                 value => value == connection.VNC.PreferredEncoding);
             // KeyboardHook.Local is passed as an extra argument, apparently to limit or exclude
             // choices for this connection type.
-            WidgetUtils.PopulateLocalized(cbKeyboard, value => value == Connection.KeyboardHook, new[] { KeyboardHook.Local });
+            WidgetUtils.PopulateLocalized(cbKeyboard, value => value == Connection.KeyboardHook, new[] { KeyboardHook.OnTheLocalComputer });
             WidgetUtils.PopulateLocalizedFromList(cbAlt, availableVNCKeys,
                 value => value == connection.VNC.AltKeySymbol);
             WidgetUtils.PopulateLocalizedFromList(cbControl, availableVNCKeys,

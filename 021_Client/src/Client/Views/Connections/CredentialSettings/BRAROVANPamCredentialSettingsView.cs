@@ -12,7 +12,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
-using UIService = Daldevel.RemoteDesktopManager.Managers.UIService;
+using UIService = Daldevel.RemoteDesktopManager.Services.UIService;
 using ConnectionEditMode = Daldevel.RemoteDesktopManager.ConnectionEditMode;
 
 namespace Client.Views.Connections.CredentialSettings

@@ -159,7 +159,7 @@ namespace Client.Views.Connections.CredentialSettings
 			this.lblDomain.Sensitive = this.txtDomain.Sensitive = !chkUseMyAccountSettings.Active;
 			// The password is editable only when it comes from this entry and is not asked each
 			// time.
-			this.lblPassword.Sensitive = this.txtPassword.Sensitivity = !chkUseMyAccountSettings.Active && !chkAlwaysAskPassword.Active;
+			this.lblPassword.Sensitive = this.txtPassword.Sensitive = !chkUseMyAccountSettings.Active && !chkAlwaysAskPassword.Active;
 			this.chkAlwaysAskPassword.Sensitive = !chkUseMyAccountSettings.Active;
 			this.lblEntry.Sensitive = this.txtEntryName.Sensitive = this.butBrowseEntry.Sensitive = !chkAlwaysPromptWithList.Active;
 		}

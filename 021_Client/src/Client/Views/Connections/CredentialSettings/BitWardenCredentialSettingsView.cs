@@ -6,7 +6,7 @@ using Client.Views.Dialogs;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.Page;
+using Daldevel.RemoteDesktopManager.Managers.Pages;
 using Daldevel.RemoteDesktopManager.Presentation.Models;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Utils;
@@ -17,7 +17,6 @@ using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Action = System.Action;
 using static Daldevel.RemoteDesktopManager.Kernel;
-using BinaryFileOptions = Daldevel.RemoteDesktopManager.Business.BinaryFileOptions;
 using Daldevel.RemoteDesktopManager.Presentation;
 
 namespace Client.Views.Connections.CredentialSettings
@@ -273,7 +272,7 @@ namespace Client.Views.Connections.CredentialSettings
 				return;
 			}
 
-			var dialog = UIService.ShowSelectBitwardenEntry(Engine);
+			var dialog = UIService.ShowSelectBitwardenEntry();
 
 			// Cancelling or choosing nothing leaves the current item unchanged.
 			if (dialog.Canceled || dialog.SelectedAccount == null)

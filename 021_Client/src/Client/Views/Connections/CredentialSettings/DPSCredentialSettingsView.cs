@@ -212,7 +212,7 @@ namespace Client.Views.Connections.CredentialSettings
             // The array appears to list values left out of the combo, and the dictionary overrides
             // the display label of a value. Note that Default for case sensitivity is labelled
             // with the "False" text.
-            WidgetUtils.PopulateLocalized(cbNameFilteringMode, value => value == connection.Credentials.DPSNameFilteringMode, new[] { DpsNameFilteringMode.StartWith}, new Dictionary<DpsNameFilteringMode, string>
+            WidgetUtils.PopulateLocalized(cbNameFilteringMode, value => value == connection.Credentials.DPSNameFilteringMode, new[] { DpsNameFilteringMode.StartsWith}, new Dictionary<DpsNameFilteringMode, string>
             {
                 { DpsNameFilteringMode.Contains, BusinessResources.DpsNameFilteringMode_Contains }
             });

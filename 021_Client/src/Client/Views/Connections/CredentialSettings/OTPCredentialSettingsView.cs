@@ -127,7 +127,7 @@ namespace Client.Views.Connections.CredentialSettings
 			// after resolving.
 			if (!hasResolvedOTPCodes && Connection != null)
 			{
-				ActionManager.ResolvePasswords(Engine, Connection);
+				ActionManager.ResolvePasswords(Connection);
 
 				OTPRecoveryCodes = Connection.MetaInformation.OTPRecoveryCodes;
 				hasResolvedOTPCodes = true;

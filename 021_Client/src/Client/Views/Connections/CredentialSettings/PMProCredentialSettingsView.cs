@@ -144,7 +144,7 @@ namespace Client.Views.Connections.CredentialSettings
             {
                 bool selected = false;
                 var model = cbUsername.Model as ListStore;
-                availiablePmProTokens = PMProManager.GetPMProTokenComboArray(Engine, currentToken);
+                availiablePmProTokens = PMProManager.GetPMProTokenComboArray(currentToken);
                 foreach (PMProToken pmpToken in availiablePmProTokens)
                 {
                     TreeIter newIter = model.AppendValues(new object[] { pmpToken.UserName, pmpToken });
@@ -212,7 +212,7 @@ namespace Client.Views.Connections.CredentialSettings
         /// </summary>
         private bool ResolveLocalAuthToken()
         {
-            string pmproLocalAuthToken = PMProManager.ResolveLocalToken(Engine, CurrentToken);
+            string pmproLocalAuthToken = PMProManager.ResolveLocalToken(CurrentToken);
             if (pmproLocalAuthToken == null)
             {
                 Kernel.UIService.ShowErrorMessage(MsgResources.TheAccesTokenIsMissingForThisWorkstation);
@@ -250,7 +250,7 @@ namespace Client.Views.Connections.CredentialSettings
             if (!ResolveLocalAuthToken())
                 return;
 
-            ISelectPMProEntry form = Kernel.UIService.ShowSelectPMProEntry(Engine, this.Credentials);
+            ISelectPMProEntry form = Kernel.UIService.ShowSelectPMProEntry(this.Credentials);
 
             if (!form.Canceled)
             {

@@ -76,7 +76,7 @@ namespace Client.Views.Connections.CredentialSettings
 
         private void OnBrowseDatabase(object sender, System.EventArgs args)
 	    {
-            UIManager.ShowOpenPanel(fileTypes: new[] { "psafe3" }, multiple: false, actionOnOpen: (filenames) =>
+            UIManager.ShowOpenPanel(new[] { "psafe3" }, false, (filenames) =>
             {
                 if (filenames.IsNullOrEmpty())
                 {

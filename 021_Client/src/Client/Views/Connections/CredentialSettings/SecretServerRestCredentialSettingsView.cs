@@ -311,7 +311,7 @@ namespace Client.Views.Connections.CredentialSettings
             }
 
             var configuration = new SecretServerConfiguration(url, username, domain, password.ToSecureString(), twoFactorMode, alwaysAskPassword, usingWindowsAuthentication);
-            var reader = SecretServerManager.InitializeReader(Engine, configuration);
+            var reader = SecretServerManager.InitializeReader(configuration);
             try
             {
                 reader.Authenticate();
@@ -322,7 +322,7 @@ namespace Client.Views.Connections.CredentialSettings
             }
             catch (Exception exception)
             {
-                UIService.ShowErrorMessage(exception.Message, false, false);
+                UIService.ShowErrorMessage(exception.Message, false);
                 return;
             }
 

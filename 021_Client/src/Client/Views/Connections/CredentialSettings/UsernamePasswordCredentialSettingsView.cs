@@ -1,5 +1,4 @@
 using System;
-using Client.Views.Credentials;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;

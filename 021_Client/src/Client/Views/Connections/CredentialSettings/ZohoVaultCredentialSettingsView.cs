@@ -177,7 +177,7 @@ namespace Client.Views.Connections.CredentialSettings
 
             if (this.chkAskPassword.Active)
             {
-                var result = UIService.ShowZohoLogin(this.Engine);
+                var result = UIService.ShowZohoLogin();
 
                 if (result.Cancel)
                 {
@@ -188,12 +188,12 @@ namespace Client.Views.Connections.CredentialSettings
             }
 
             // A false result ends the browse with no change to the account fields.
-            if (!ZohoVaultService.InitializeVault(this.Engine, this.txtEmail.Text, password, this.txtPassphrase.Password))
+            if (!ZohoVaultService.InitializeVault(this.txtEmail.Text, password, this.txtPassphrase.Password))
             {
                 return;
             }
 
-            var entry = UIService.ShowSelectZohoVaulEntry(this.Engine, this.txtEmail.Text, password, this.txtPassphrase.Password);
+            var entry = UIService.ShowSelectZohoVaulEntry(this.txtEmail.Text, password, this.txtPassphrase.Password);
 
             if (entry.Canceled)
             {

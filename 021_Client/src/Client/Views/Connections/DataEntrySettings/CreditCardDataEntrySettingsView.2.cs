@@ -19,6 +19,9 @@ namespace Client.Views.Connections.DataEntrySettings
     [EditorForTypeDescriptor(typeof(DataEntryCreditCardConnectionTypeDescriptor))]
     public class CreditCardDataEntrySettingsView : BaseConnectionSettingsView
     {
+        // The columns UIHelper.LoadContactSessions fills: the contact name, then the contact.
+        private enum ContactCol { Name, Connection }
+
         [UI] private readonly ComboBox cbCreditCardOwner;
 
         [UI] private readonly ComboBox cbCardType;
@@ -260,7 +263,7 @@ namespace Client.Views.Connections.DataEntrySettings
             CREDIT_CARD_TYPES.ForEach(value => cardTypeStore.AppendValues(value));
             // The contacts must be loaded before the link ID is set, because the setter looks for
             // the contact among the rows already in the combo.
-            cbCreditCardOwner.LoadContactSessions();
+            UIHelper.LoadContactSessions(cbCreditCardOwner, Engine);
             CreditCardOwnerCustom = Connection.DataEntry.CreditCardOwner;
             CreditCardOwnerLinkID = Connection.DataEntry.CreditCardOwnerLinkID;
             cbCardType.Entry.Buffer.Text = Connection.DataEntry.CreditCardType;

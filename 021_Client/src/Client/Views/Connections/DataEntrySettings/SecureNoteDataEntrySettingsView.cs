@@ -64,7 +64,7 @@ namespace Client.Views.Connections.DataEntrySettings
 
 			if (DataSourceManager.CurrentUIDataSource.MustResolveSensitiveProperties & forceSecureFields)
 			{
-				ActionManager.ResolveSensitives(Engine, Connection);
+				ActionManager.ResolveSensitives(Connection);
 			}
 
 			// RichText is left out of the choices. The predicate preselects the stored type.

@@ -28,7 +28,7 @@ namespace Client.Views.Connections.DataEntrySettings
 
             // Only wallet data entries get a label and a loaded number. For any other connection
             // type the label keeps its builder text and the field stays empty.
-            if (Connection.ConnectionType == ConnectionType.WalletDataEntry)
+            if (Connection.ConnectionType == ConnectionType.DataEntry)
             {
                 // Each kind picks both its label text and the single wallet property the field
                 // edits.

@@ -57,7 +57,7 @@ namespace Client.Views.Connections.ShortcutSettings
         {
             // For any other entry type only the vault ID is cleared. The name and folder are left
             // as they were.
-            if (connectionToSave.ConnectionType != ConnectionType.RepositoryShortcut)
+            if (connectionToSave.ConnectionType != ConnectionType.Repository)
             {
                 connectionToSave.SwitchRepositoryID = string.Empty;
                 return true;

@@ -84,6 +84,11 @@ public class MarkDownEditorView : Gtk.Container
         set => this.txtView.Buffer.Text = value;
     }
 
+    /// <summary>
+    /// Shows every page of the notebook, the preview and the editor.
+    /// </summary>
+    public void ShowAllTabs() => this.notebook.ShowAll();
+
     public void SetViewOnlyMode()
     {
         this.Sensitive = true;

@@ -229,7 +229,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
 
             // The selector selects the saved type. Types excluded by the engine are left out of
             // the list.
-            this.cbPrivateKeyType.PopulateLocalized(value => value == this.Connection.Terminal.PrivateKeyType, PrivateKeyManager.GetExludedKeyTypes(this.Engine));
+            this.cbPrivateKeyType.PopulateLocalized(value => value == this.Connection.Terminal.PrivateKeyType, PrivateKeyManager.GetExludedKeyTypes(this.Engine.IsPrivate));
             // Both stores are filled whatever the saved type is, so switching between Vault and
             // Repository later needs no reload. A row is made active only when the saved type
             // matches its store and the saved ID matches the row.
@@ -382,7 +382,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
 
         private void OnFileBrowse(object sender, EventArgs args)
         {
-            UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PPK_ALL, false, filenames =>
+            UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PRI_PPK_ALL, false, filenames =>
             {
                 if (filenames.IsNullOrEmpty() == true)
                 {
@@ -459,7 +459,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
         {
             try
             {
-                UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PPK_ALL, false, filenames =>
+                UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PRI_PPK_ALL, false, filenames =>
                 {
                     if (filenames.IsNullOrEmpty() == false)
                     {

@@ -192,7 +192,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
 
             // fileName is only set if the panel callback runs; an empty result means the user
             // cancelled, and the method returns.
-            UIManager.ShowOpenPanel(FilterConsts.NO_EXTENSION_FILTER, false,  strings =>
+            UIManager.ShowOpenPanel(FilterConsts.ALL_FILES_FILTER, false,  strings =>
             {
                 fileName = strings[0];
             });

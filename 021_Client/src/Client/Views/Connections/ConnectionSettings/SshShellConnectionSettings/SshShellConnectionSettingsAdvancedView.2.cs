@@ -77,7 +77,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         {
             // With no active row this falls back to Simple, so the overwrite combo stays disabled
             // until a mode is picked.
-            get => cbLogMode.GetActiveIter(out TreeIter iter) ? (TerminalLogMode)logModeStore.GetValue(iter, 1) : TerminalLogMode.Simple;
+            get => cbLogMode.GetActiveIter(out TreeIter iter) ? (TerminalLogMode)logModeStore.GetValue(iter, 1) : TerminalLogMode.Event;
         }
 
         #endregion
@@ -259,14 +259,14 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         {
             butLogPathBrowse.Sensitive = txtLogPath.Sensitive = cbLogMode.Sensitive= ckbEnableLogging.Active;
             // Overwrite mode is enabled only when logging is on and the mode is Full.
-            cbLogOverwriteMode.Sensitive = ckbEnableLogging.Active && CurrentLogMode == TerminalLogMode.Full;
+            cbLogOverwriteMode.Sensitive = ckbEnableLogging.Active && CurrentLogMode == TerminalLogMode.AllPrintableOutput;
         }
 
         private void OnLogModeChange(object sender, EventArgs args)
         {
             // This does not check the logging checkbox, so changing the mode while logging is off
             // can enable the overwrite combo.
-            cbLogOverwriteMode.Sensitive = CurrentLogMode == TerminalLogMode.Full;
+            cbLogOverwriteMode.Sensitive = CurrentLogMode == TerminalLogMode.AllPrintableOutput;
         }
 
         private void OnLogPathBrowse(object sender, EventArgs args)

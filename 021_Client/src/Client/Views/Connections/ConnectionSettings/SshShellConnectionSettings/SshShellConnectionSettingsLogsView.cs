@@ -150,7 +150,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             ckbEnableLogging.Sensitive = !chkLogToTerminal.Active;
             cbLogPathType.Sensitive = txtLogFilename.Sensitive = imgInformation.Sensitive = txtLogPath.Sensitive = butLogPathBrowse.Sensitive = cbLogMode.Sensitive = ckbEnableLogging.Active && !chkLogToTerminal.Active;
             // The overwrite mode only applies in Detail mode.
-            cbLogOverwriteMode.Sensitive = ckbEnableLogging.Active && !chkLogToTerminal.Active && CurrentLogMode == TerminalLogMode.Detail;
+            cbLogOverwriteMode.Sensitive = ckbEnableLogging.Active && !chkLogToTerminal.Active && CurrentLogMode == TerminalLogMode.AllPrintableOutput;
         }
 
         #endregion

@@ -120,7 +120,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             switch (connectionToSave.Terminal.PrivateKeyType)
             {
                 case PrivateKeyType.Undefined:
-                case PrivateKeyType.MyPrivateKeys:
+                case PrivateKeyType.MyDefault:
                     connectionToSave.PrivateKeyConnectionID = string.Empty;
                     connectionToSave.PrivateKeySearchString = string.Empty;
                     connectionToSave.Terminal.PrivateKeyFileName = string.Empty;
@@ -128,7 +128,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 
                     break;
 
-                case PrivateKeyType.OnDisk:
+                case PrivateKeyType.File:
                     connectionToSave.PrivateKeyConnectionID = string.Empty;
                     connectionToSave.PrivateKeySearchString = string.Empty;
 
@@ -142,7 +142,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 
                     break;
 
-                case PrivateKeyType.StoredInConnection:
+                case PrivateKeyType.Data:
                     connectionToSave.PrivateKeyConnectionID = string.Empty;
                     connectionToSave.PrivateKeySearchString = string.Empty;
 
@@ -161,8 +161,8 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 
                     break;
 
-                case PrivateKeyType.VaultEntry:
-                case PrivateKeyType.RepositoryEntry:
+                case PrivateKeyType.PrivateVault:
+                case PrivateKeyType.Link:
                     // With no entry selected, the ID is saved as empty rather than null.
                     connectionToSave.PrivateKeyConnectionID = CurrentVaultOrRepository?.ID.ToString() ?? string.Empty;
                     connectionToSave.PrivateKeySearchString = string.Empty;
@@ -172,7 +172,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 
                     break;
 
-                case PrivateKeyType.FromSimpleList:
+                case PrivateKeyType.IdentityFromSearch:
                     connectionToSave.PrivateKeyConnectionID = string.Empty;
                     connectionToSave.PrivateKeySearchString = txtPrivateKeyName.Text;
 
@@ -196,7 +196,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             txtFile.Text = privateKeyFileName = Connection.Terminal.PrivateKeyFileName;
             txtVwPrivateKey.Buffer.Text = Connection.Terminal.PrivateKeyData;
 
-            cbPrivateKeyType.PopulateLocalized(value => value == Connection.Terminal.PrivateKeyType, PrivateKeyManager.GetExludedKeyTypes(Engine));
+            cbPrivateKeyType.PopulateLocalized(value => value == Connection.Terminal.PrivateKeyType, PrivateKeyManager.GetExludedKeyTypes(Engine.IsPrivate));
 
             PrivateConnectionManager.Engine.CredentialsWithSubConnections
                 .Where(CredentialTypeManager.SupportPrivateKey)
@@ -205,7 +205,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
                     TreeIter iter = vaultStore.AppendValues(value.GetNameFull(), value);
                     // Both stores are filled for every type. The saved entry is preselected only
                     // when its ID string matches and the saved type is the one this store serves.
-                    if (Connection.Terminal.PrivateKeyType == PrivateKeyType.VaultEntry && Connection.PrivateKeyConnectionID == value.ID.ToString())
+                    if (Connection.Terminal.PrivateKeyType == PrivateKeyType.PrivateVault && Connection.PrivateKeyConnectionID == value.ID.ToString())
                     {
                         cbVaultRepository.SetActiveIter(iter);
                     }
@@ -218,7 +218,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
                     TreeIter iter = repositoryStore.AppendValues(value.GetNameFull(), value);
                     // Same matching as the vault list, but only for RepositoryEntry. Which store
                     // the combo shows is decided later in OnPrivateKeyTypeChange.
-                    if (Connection.Terminal.PrivateKeyType == PrivateKeyType.RepositoryEntry && Connection.PrivateKeyConnectionID == value.ID.ToString())
+                    if (Connection.Terminal.PrivateKeyType == PrivateKeyType.Link && Connection.PrivateKeyConnectionID == value.ID.ToString())
                     {
                         cbVaultRepository.SetActiveIter(iter);
                     }
@@ -228,18 +228,18 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 
             switch (Connection.Terminal.PrivateKeyType)
             {
-                case PrivateKeyType.OnDisk:
+                case PrivateKeyType.File:
                     txtFile.Text = Connection.Terminal.PrivateKeyFileName;
                     break;
 
-                case PrivateKeyType.StoredInConnection:
+                case PrivateKeyType.Data:
                     // The stored key is not put in the text view. A placeholder is shown in its
                     // place, and SaveInConnection and OnPrivateKeyView both map it back to
                     // Connection.Terminal.PrivateKeyData.
                     txtVwPrivateKey.Buffer.Text = MsgResources.PrivateKeyPreviouslySaved;
                     break;
 
-                case PrivateKeyType.FromSimpleList:
+                case PrivateKeyType.IdentityFromSearch:
                     txtPrivateKeyName.Text = Connection.PrivateKeySearchString;
                     break;
             }
@@ -249,43 +249,43 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         {
             PrivateKeyType privateKeyType = CurrentPrivateKeyType;
 
-            butPrivateKeyTypeBrowse.Visible = privateKeyType == PrivateKeyType.MyPrivateKeys;
-            cbVaultRepository.Sensitive = privateKeyType == PrivateKeyType.RepositoryEntry || privateKeyType == PrivateKeyType.VaultEntry;
+            butPrivateKeyTypeBrowse.Visible = privateKeyType == PrivateKeyType.MyDefault;
+            cbVaultRepository.Sensitive = privateKeyType == PrivateKeyType.Link || privateKeyType == PrivateKeyType.PrivateVault;
 
             sgPassphrase.Widgets.ForEach(widget =>
             {
                 // Sensitivity here must agree with SaveInConnection: the passphrase is only saved
                 // for these two types when "always ask" is off.
-                widget.Sensitive = (privateKeyType == PrivateKeyType.StoredInConnection || privateKeyType == PrivateKeyType.OnDisk) && !ckbAlwaysAskPassphrase.Active;
+                widget.Sensitive = (privateKeyType == PrivateKeyType.Data || privateKeyType == PrivateKeyType.File) && !ckbAlwaysAskPassphrase.Active;
             });
 
-            ckbAlwaysAskPassphrase.Sensitive = privateKeyType == PrivateKeyType.StoredInConnection || privateKeyType == PrivateKeyType.OnDisk;
+            ckbAlwaysAskPassphrase.Sensitive = privateKeyType == PrivateKeyType.Data || privateKeyType == PrivateKeyType.File;
 
-            txtFile.Sensitive = privateKeyType == PrivateKeyType.OnDisk;
-            butFileBrowse.Sensitive = privateKeyType == PrivateKeyType.OnDisk;
+            txtFile.Sensitive = privateKeyType == PrivateKeyType.File;
+            butFileBrowse.Sensitive = privateKeyType == PrivateKeyType.File;
 
-            frmPrivateKey.Sensitive = privateKeyType == PrivateKeyType.StoredInConnection;
+            frmPrivateKey.Sensitive = privateKeyType == PrivateKeyType.Data;
 
             // The vault/repository row and the key name row are never visible together.
             // FromSimpleList shows only the name row.
             sgVault.Widgets.ForEach(widget =>
             {
-                widget.Visible = privateKeyType != PrivateKeyType.FromSimpleList;
+                widget.Visible = privateKeyType != PrivateKeyType.IdentityFromSearch;
             });
 
             sgPrivateKeyName.Widgets.ForEach(widget =>
             {
-                widget.Visible = privateKeyType == PrivateKeyType.FromSimpleList;
+                widget.Visible = privateKeyType == PrivateKeyType.IdentityFromSearch;
             });
 
             // The combo's model follows the type, so CurrentVaultOrRepository reads from the store
             // of the selected type. For other types it has no model and yields null.
             switch (privateKeyType)
             {
-                case PrivateKeyType.RepositoryEntry:
+                case PrivateKeyType.Link:
                     cbVaultRepository.Model = repositoryStore;
                     break;
-                case PrivateKeyType.VaultEntry:
+                case PrivateKeyType.PrivateVault:
                     cbVaultRepository.Model = vaultStore;
                     break;
                 default:
@@ -322,7 +322,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 
         private void OnFileBrowse(object sender, EventArgs args)
         {
-            UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PPK_ALL, false, filenames =>
+            UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PRI_PPK_ALL, false, filenames =>
             {
                 // A cancelled panel leaves the file path unchanged, and only the first chosen file
                 // is used.
@@ -407,7 +407,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         {
             try
             {
-                UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PPK_ALL, false, filenames =>
+                UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PRI_PPK_ALL, false, filenames =>
                 {
                     // A cancelled panel leaves the key text and file name unchanged.
                     if (filenames.IsNullOrEmpty())

@@ -92,7 +92,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 			var proxies = new List<Connection>();
 			// Only PSCommandHost entries are offered as linked proxies, the same filter the browse
 			// window uses.
-			ConnectionManager.Connections.Where(value => value.ConnectionType == ConnectionType.PSCommandHost).ForEach(credential => proxies.Add(credential));
+			ConnectionManager.Connections.Where(value => value.ConnectionType == ConnectionType.ProxyTunnel).ForEach(credential => proxies.Add(credential));
 			// Ordinal comparison of the display text keeps the list order stable regardless of the
 			// current culture.
 			proxies.Sort((a, b) => string.Compare(a.ToString(), b.ToString(), StringComparison.Ordinal));
@@ -107,7 +107,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 				}
 			});
 
-			cbProxyType.PopulateLocalized(value => value == connection.Terminal.ProxyType, new[] {TelnetTerminalProxyType.NoProxy, TelnetTerminalProxyType.CustomSocks5, TelnetTerminalProxyType.UserDefined});
+			cbProxyType.PopulateLocalized(value => value == connection.Terminal.ProxyType, new[] {TelnetTerminalProxyType.None, TelnetTerminalProxyType.Socks5, TelnetTerminalProxyType.Local});
 			// If the saved proxy type is not among the three offered values, the first entry is
 			// selected so the combo never saves an unset value.
 			if (cbProxyType.Active < 0)
@@ -135,7 +135,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 		private void OnProxyBrowse(object sender, EventArgs args)
 		{
 			var selectEntryWnd = new SelectEntryWindow(ConnectionContent.General) {HeaderTitle = UIResources.lblProxy};
-			selectEntryWnd.LoadConnectionList(ConnectionManager.Connections.Where(c => c.ConnectionType == ConnectionType.PSCommandHost).ToArray());
+			selectEntryWnd.LoadConnectionList(ConnectionManager.Connections.Where(c => c.ConnectionType == ConnectionType.ProxyTunnel).ToArray());
 			try
 			{
 				// Cancelling the window, or confirming it with nothing selected, leaves the
@@ -225,7 +225,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 
 		private void UpdateLinkedWidgetVisibility(Widget widget)
 		{
-			widget.Visible = CurrentProxyMode == ProxyMode.LinkedProxy;
+			widget.Visible = CurrentProxyMode == ProxyMode.Link;
 		}
 
 		#endregion

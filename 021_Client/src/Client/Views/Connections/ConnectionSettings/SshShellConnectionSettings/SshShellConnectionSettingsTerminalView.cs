@@ -217,7 +217,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         #endregion
 
         public SshShellConnectionSettingsTerminalView(Connection connection, ConnectionEngine engine) : base(engine,
-            connection, @namespace:"/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/Connections/ConnectionSettings/SshShellConnectionSettings/SshShellConnectionSettingsTerminalView.cs")
+            connection)
         {
             // In C# the base constructor runs before this body. LoadSettings therefore depends on
             // the base having bound the [UI] fields, which are declared null here.
@@ -577,7 +577,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         {
             // The font scroller is only visible for CustomMask. Any other mode hides it, but the
             // font button's value is still saved.
-            scrollFont.Visible = CurrentFontMode == TerminalFontMode.CustomMask;
+            scrollFont.Visible = CurrentFontMode == TerminalFontMode.Override;
         }
         
         private void OnColorModeChange(object sender, EventArgs args)
@@ -628,7 +628,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         {
             // The interval stays editable for every value except Disable.
             sbRemoteMonitoringInterval.Sensitive =
-                cbEnableRemoteMonitoring.GetSelectedValue<DefaultBoolean>() != DefaultBoolean.Disable;
+                cbEnableRemoteMonitoring.GetSelectedValue<DefaultBoolean>() != DefaultBoolean.No;
             
             // A disabled interval is reset to 1, and SaveInConnection stores that 1 with the
             // connection.
