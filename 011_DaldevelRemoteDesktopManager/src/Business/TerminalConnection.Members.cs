@@ -154,5 +154,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string ZmodemDownloadDirectory { get; set; } = string.Empty;
 
         public TerminalMinimumDiffieHellmanKeySizeMode MinimumDiffieHellmanKeySizeMode { get; set; }
+
+        // How the session reaches its SSH gateways: its own chain (SSHGateways) or a linked SSH gateway entry.
+        public SSHGatewayMode SSHGatewayMode { get; set; }
+
+        // The ID of the SSH gateway entry the session goes through in Linked mode.
+        [DefaultValue("")]
+        public string LinkedSSHGateway { get; set; } = string.Empty;
     }
 }

@@ -21,6 +21,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             internal static bool IsSupported(VPNConnection vpn) => VPNManager.Find(vpn.Application, vpn.ApplicationSubType)?.IsSupported ?? false;
 
             internal static bool IsSupported(ConnectionEngine engine, VPNConnection vpn) => VPNManager.IsSupported(vpn);
+
+            /// <summary>
+            /// Keeps the gateway mode the entry's gateway page chose on its terminal settings.
+            /// </summary>
+            internal static void SetCurrentSSHGatewayMode(Connection connection, SSHGatewayMode mode) => connection.Terminal.SSHGatewayMode = mode;
         }
     }
 }

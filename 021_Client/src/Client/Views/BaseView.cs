@@ -85,6 +85,11 @@ public abstract class BaseView : Container, IEngine
     /// </summary>
     protected static string GetGladeFilePath([CallerFilePath] string path = null) => path;
 
+    /// <summary>
+    /// The calling view's source file, whose name names its .glade.
+    /// </summary>
+    protected static string SourceFile([CallerFilePath] string path = null) => path;
+
     public void ClearEngine(bool doOnEngineChanged = true)
     {
         // A dummy engine instead of null keeps Engine usable after clearing.

@@ -162,8 +162,8 @@ namespace Client.Views
                         privateKey.PrivateKeyData = string.Empty;
                         privateKey.PrivateKeyPassPhrase = string.Empty;
                         break;
-                    case PrivateKeyType.CredentialResolver:
-                        privateKey.PrivateKeyType = PrivateKeyType.CredentialResolver;
+                    case PrivateKeyType.IdentityFromCredential:
+                        privateKey.PrivateKeyType = PrivateKeyType.IdentityFromCredential;
                         privateKey.PrivateKeyConnectionID = string.Empty;
                         // Only the typed search string identifies the key here; no connection id
                         // is stored.
@@ -369,7 +369,7 @@ namespace Client.Views
                 case PrivateKeyType.PrivateVault:
                     this.PrivateKeyConnectionID = privateKey.PrivateKeyConnectionID;
                     break;
-                case PrivateKeyType.CredentialResolver:
+                case PrivateKeyType.IdentityFromCredential:
                     this.txtPrivateKeyName.Text = privateKey.PrivateKeySearchString;
                     break;
             }
@@ -507,7 +507,7 @@ namespace Client.Views
                     this.txtPrivateKeyName.Visible = false;
                     break;
 
-                case PrivateKeyType.CredentialResolver:
+                case PrivateKeyType.IdentityFromCredential:
                     this.butEditPersonalPrivateKey.Visible = false;
                     this.txtPrivateKeyFilename.Sensitive = false;
                     this.butBrowsePrivateKeyFile.Sensitive = false;
@@ -716,7 +716,7 @@ namespace Client.Views
 
         private void OnBrowsePrivateKeyFile(object sender, EventArgs args)
         {
-            UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PRI_PPK_ALL, initialDirectory: null, action: filenames =>
+            UIManager.ShowOpenPanel(FilterConsts.PRIVATE_KEY_FILTER_PRI_PPK_ALL, false, filenames =>
             {
                 if (filenames.IsNullOrEmpty())
                 {

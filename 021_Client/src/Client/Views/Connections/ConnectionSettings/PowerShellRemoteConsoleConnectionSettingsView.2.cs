@@ -52,7 +52,7 @@ namespace Client.Views.Connections.ConnectionSettings
         {
             // The password entry and its reveal button wrap builder-owned widgets, so they are
             // created here rather than bound as [UI] fields.
-            txtPassword = new PasswordEntry(Builder.GetRawOwnedObject(nameof(txtPassword)), new PasswordVisibilityButton(Builder.GetRawOwnedObject(nameof(btnRevealPassword))));
+            txtPassword = new PasswordEntry(Builder.GetRawOwnedObject(nameof(txtPassword)), new PasswordVisibilityButton(Builder.GetRawOwnedObject("btnRevealPassword")));
 
             runAsConnectionSettingsGrid = new RunAsConnectionSettingsGrid();
             boxRunAs.Add(runAsConnectionSettingsGrid);

@@ -13,9 +13,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Business.Helpers;
-using Daldevel.RemoteDesktopManager.Utilities.UI.Types;
 using Daldevel.Utils;
-using Daldevel.Utils.UI.Interface;
 using UI = Gtk.Builder.ObjectAttribute;
 
 namespace Client.Views.Connections.CredentialSettings;
@@ -200,7 +198,7 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
         connectionToSave.Credentials.KeepassName = CurrentMethod == KeePassMethod.Uuid ? txtName.Text : string.Empty;
         connectionToSave.Credentials.KeePassNameFilteringMode = CurrentMethod == KeePassMethod.NameFiltering ? CurrentNameFilteringMode : KeePassNameFilteringMode.Contains;
         connectionToSave.Credentials.KeepassFilter = CurrentMethod == KeePassMethod.NameFiltering ? txtName.Text : string.Empty;
-        connectionToSave.Credentials.KeePassNameFilteringCaseSensitive = CurrentMethod == KeePassMethod.NameFiltering ? FilteringCaseSensitive : DefaultBoolean.None;
+        connectionToSave.Credentials.KeePassNameFilteringCaseSensitive = CurrentMethod == KeePassMethod.NameFiltering ? FilteringCaseSensitive : DefaultBoolean.Default;
 
         // Server credentials are persisted only with open-from-URL. That flag is already false
         // when account settings are used.
@@ -282,8 +280,8 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
             // credentials do not.
             accountSettings = new KeePassSettings()
             {
-                Database = VariableManager.ExpandVariables(Engine, userSettings.KeePassFilename),
-                Keyfile = VariableManager.ExpandVariables(Engine, userSettings.KeePassKeyfile),
+                Database = VariableManager.ExpandVariables(userSettings.KeePassFilename),
+                Keyfile = VariableManager.ExpandVariables(userSettings.KeePassKeyfile),
                 ServerPassword = userSettings.KeePassServerPassword,
                 ServerUsername = userSettings.KeePassServerUsername,
                 Password = userSettings.KeePassPassword,
@@ -310,8 +308,8 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
 
             accountSettings = new KeePassSettings()
             {
-                Database = VariableManager.ExpandVariables(Engine, txtDatabase.Text),
-                Keyfile = VariableManager.ExpandVariables(Engine, txtKeyFile.Text),
+                Database = VariableManager.ExpandVariables(txtDatabase.Text),
+                Keyfile = VariableManager.ExpandVariables(txtKeyFile.Text),
                 ServerPassword = ServerCredentialsPassword,
                 ServerUsername = ServerCredentialsUsername,
                 Password = password,
@@ -319,7 +317,7 @@ public class KeePassCredentialSettingsView : BaseConnectionSettingsView
             };
         }
 
-        var selected = Kernel.UIService.ShowSelectKeePassEntry(Engine, accountSettings);
+        var selected = Kernel.UIService.ShowSelectKeePassEntry(accountSettings);
 
         // A cancelled or empty selection leaves the current UUID and name untouched.
         if (selected.Canceled || selected.KeePassAccount == null)

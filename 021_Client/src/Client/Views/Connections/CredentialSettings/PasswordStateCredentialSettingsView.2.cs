@@ -275,7 +275,7 @@ namespace Client.Views.Connections.CredentialSettings
 			}
 			else
 			{
-				this.passwordListImage = RDMPasswordList.ConvertImage(this.Connection.Credentials.PasswordstatePasswordListCustomImage);
+				this.passwordListImage = new RDMPasswordList { CustomImage = this.Connection.Credentials.PasswordstatePasswordListCustomImage }.Image;
 				this.imgPasswordList.Pixbuf = this.passwordListImage.ToPixbuf();
 				this.imgPasswordList.Visible = true;
 			}
@@ -410,7 +410,7 @@ namespace Client.Views.Connections.CredentialSettings
 				return;
 			}
 
-			SelectPasswordStateListEntryWindow window = new SelectPasswordStateListEntryWindow(Credentials);
+			SelectPasswordStateListEntryWindow window = new SelectPasswordStateListEntryWindow(Engine, Credentials);
 			{
 				ResponseType result = (ResponseType)window.Run();
 

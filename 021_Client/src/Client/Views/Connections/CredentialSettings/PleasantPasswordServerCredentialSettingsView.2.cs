@@ -2,7 +2,6 @@ using System;
 using Client.Views.Controls;
 using Client.Views.PleasantPasswordServerData;
 using Core;
-using Daldevel.PassMan.PassManCore;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using static Daldevel.RemoteDesktopManager.Kernel;
@@ -263,7 +262,7 @@ namespace Client.Views.Connections.CredentialSettings
 			// When validation fails without a LastError, no message is shown.
 			if (reader.LastError != null)
 			{
-				UIService.ShowErrorMessage(reader.LastError.Message);
+				UIService.ShowErrorMessage(reader.LastError);
 			}
 		}
 

@@ -38,7 +38,7 @@ namespace Client.Views.Connections.VPNSettings
         /// </summary>
         private readonly PasswordEntry txtPassword;
 
-        public CustomVPNSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
+        public CustomVPNSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
         {
             // This must run before txtPasswordQuality.PasswordEntry is assigned below.
             txtPassword = new PasswordEntry(Builder.GetRawOwnedObject("txtPassword"), new PasswordVisibilityButton(Builder.GetRawOwnedObject("butPasswordVisibility")));
@@ -109,7 +109,7 @@ namespace Client.Views.Connections.VPNSettings
         {
             // Only the first chosen file is used. A null or empty result leaves the text as it
             // was. The current text is passed as the starting path.
-            UIManager.ShowOpenPanel(FilterConsts.NO_EXTENSION_FILTER, false, files =>
+            UIManager.ShowOpenPanel(FilterConsts.ALL_FILES_FILTER, false, files =>
             {
                 if (files != null && !files.IsEmpty())
                 {

@@ -7,7 +7,6 @@ using Daldevel.RemoteDesktopManager.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Window = Client.Windows.Window;
 
 namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 {
@@ -160,6 +159,26 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
             connection.Terminal.SSHGatewayPublicKeyComment = string.Empty;
 
             return true;
+        }
+
+        /// <summary>
+        /// Shows the entry's gateway mode, its own gateway chain (host, port, gateway) and the SSH gateway
+        /// entries it can link to, the linked one selected.
+        /// </summary>
+        private void LoadSettings(Connection connection)
+        {
+            cbGatewayMode.PopulateLocalized<SSHGatewayMode>(value => value == connection.Terminal.SSHGatewayMode, new[] { SSHGatewayMode.Custom, SSHGatewayMode.List });
+
+            foreach (var gateway in connection.Terminal.SSHGateways ?? Array.Empty<SSHGateway>())
+                storeTvSSHGateway.AppendValues(gateway.Host, gateway.Port, gateway);
+
+            foreach (var entry in ConnectionManager.Connections.Where(c => c.ConnectionType == ConnectionType.VPN && c.VPN.Application == VPNApplication.SSHGateway))
+            {
+                var iter = storeCBGateways.AppendValues(entry.Name, entry);
+
+                if (entry.ID.ToString() == connection.Terminal.LinkedSSHGateway)
+                    cbSSHGateways.SetActiveIter(iter);
+            }
         }
 
         #region GUI Events Handling

@@ -3,7 +3,6 @@ using Client.Classes.Controls;
 using Client.Utils;
 using Client.Utils.Builders;
 using Client.Views.Controls;
-using Client.Views.Utils;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -15,7 +14,6 @@ using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.IO;
 using System.Linq;
-using Utils = Daldevel.Utils.Utils;
 
 namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
 {
