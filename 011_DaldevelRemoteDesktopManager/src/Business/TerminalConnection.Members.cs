@@ -161,5 +161,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         // The ID of the SSH gateway entry the session goes through in Linked mode.
         [DefaultValue("")]
         public string LinkedSSHGateway { get; set; } = string.Empty;
+
+        // Default keeps the session's own size; Custom uses Columns and Rows.
+        public TerminalSize TerminalSize { get; set; }
+
+        // The return key sends a new line instead of a carriage return.
+        public bool SendTelnetNewLine { get; set; }
     }
 }

@@ -105,7 +105,7 @@ namespace Client.Views.Embedded
                 case ProxyTunnelType.Http: this.proxyTunnel.ProxyType = Daldevel.Protocols.ProxyType.Http; break;
                 case ProxyTunnelType.Socks5: this.proxyTunnel.ProxyType = Daldevel.Protocols.ProxyType.Socks5; break;
                 case ProxyTunnelType.Socks4: this.proxyTunnel.ProxyType = Daldevel.Protocols.ProxyType.Socks4; break;
-                case ProxyTunnelType.Socks4a: this.proxyTunnel.ProxyType = Daldevel.Protocols.ProxyType.Socks4a; break;
+                case ProxyTunnelType.Socks4a: this.proxyTunnel.ProxyType = Daldevel.Protocols.ProxyType.Socks4A; break;
                 default:
                     return false;
             }
@@ -175,7 +175,7 @@ namespace Client.Views.Embedded
         /// </summary>
         private void proxyTunnel_Disconnected(object sender, EventArgs e)
         {
-            string info = "proxyTunnel_Disconnected: " + this.proxyTunnel.TerminationCode;
+            string info = "proxyTunnel_Disconnected: " + this.proxyTunnel.DisconnectionCause?.Message;
 
             ThreadManager.Invoke(() =>
             {

@@ -11,11 +11,9 @@ using Client.Helpers;
 using Client.Interfaces;
 using Client.Utils;
 using Client.Views.Controls;
-using Client.Views.Passwords;
 using Client.Windows.Select;
 
 using Core;
-using Core.Window;
 
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -23,7 +21,6 @@ using static Daldevel.RemoteDesktopManager.Kernel;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
-using Daldevel.Utils.Shared.Interfaces;
 
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
@@ -557,7 +554,7 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
         // as empty or 0.
         bool useProxy = CurrentProxyType != TelnetTerminalProxyType.None;
         connectionToSave.Terminal.ProxyType = CurrentProxyType;
-        connectionToSave.Terminal.ProxyMode = ProxyMode.ConnectionSettings;
+        connectionToSave.Terminal.ProxyMode = ProxyMode.Custom;
         connectionToSave.Terminal.ProxyHost = useProxy ? txtProxyHost.Text : string.Empty;
         connectionToSave.Terminal.ProxyHostPort = useProxy ? portProxy : 0;
         connectionToSave.Terminal.ProxyUseCredentialRepository = chkProxyUseCredentialRepository.Active;
@@ -814,7 +811,7 @@ public class NativeTelnetConnectionSettingsView : BaseConnectionSettingsView, IO
         cbLogMode.Sensitive = chkEnableLogging.Active;
         lblLogMode.Sensitive = cbLogMode.Sensitive;
         // The overwrite mode only applies to the Overwrite log mode.
-        cbLogOverwriteMode.Sensitive = chkEnableLogging.Active && CurrentLogMode == TerminalLogMode.Overwrite;
+        cbLogOverwriteMode.Sensitive = chkEnableLogging.Active && CurrentLogMode == TerminalLogMode.AllPrintableOutput;
         lblLogOverwriteMode.Sensitive = cbLogOverwriteMode.Sensitive;
 
         cbLogPathType.Sensitive = chkEnableLogging.Active;

@@ -66,8 +66,8 @@ namespace Client.Views.Connections.ConnectionSettings
             {
                 if (!gatewayBypassLocalTempValue.HasValue)
                 {
-                    gatewayBypassLocalTempValue = Connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.UseDefinedSettings &&
-                                           Connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.NoLocalAddresses;
+                    gatewayBypassLocalTempValue = Connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.Explicit &&
+                                           Connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.ProxyModeDetect;
                 }
 
                 return gatewayBypassLocalTempValue.Value;
@@ -190,7 +190,7 @@ namespace Client.Views.Connections.ConnectionSettings
                     connectionToSave.RDP.AzureInstanceID = sbAzureID.ValueAsInt;
                 }
 
-                if (connectionToSave.RDP.RDPType == RDPType.HyperVEnhanced)
+                if (connectionToSave.RDP.RDPType == RDPType.HyperV)
                 {
                     connectionToSave.RDP.HyperVInstanceID = txtHyperVInstance.Text;
                     connectionToSave.RDP.UseEnhancedSessionMode = chkEnhancedSession.Active;
@@ -246,7 +246,7 @@ namespace Client.Views.Connections.ConnectionSettings
                 if (cbSendInputAsUnicode.GetActiveIter(out iter))
                 {
                     connectionToSave.RDP.SendInputAsUnicode =
-                        (DefaultBoolean)cbSendInputAsUnicode.Model.GetValue(iter, 1);
+                        (DefaultBoolean)cbSendInputAsUnicode.Model.GetValue(iter, 1) == DefaultBoolean.True;
                 }
 
                 // Comes from SelectKeyboardLayout. An empty name and ID mean no explicit layout.
@@ -317,22 +317,22 @@ namespace Client.Views.Connections.ConnectionSettings
                 if (rbGatewayAutoDetect.Active)
                 {
                     connectionToSave.RDP.GatewayProfileUsageMethod =
-                        RDPGatewayProfileUsageMethod.ApplyGatewayProfileConfigurationOfch;
-                    connectionToSave.RDP.GatewayUsageMethod = RDPGatewayUsageMethod.NoLocalAddresses;
+                        RDPGatewayProfileUsageMethod.Default;
+                    connectionToSave.RDP.GatewayUsageMethod = RDPGatewayUsageMethod.ProxyModeDetect;
                 }
 
                 if (rbGatewayDontUse.Active)
                 {
-                    connectionToSave.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.UseDefinedSettings;
-                    connectionToSave.RDP.GatewayUsageMethod = RDPGatewayUsageMethod.ForceNoGateway;
+                    connectionToSave.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.Explicit;
+                    connectionToSave.RDP.GatewayUsageMethod = RDPGatewayUsageMethod.ProxyModeNoneDirect;
                 }
 
                 if (rbGatewayUseTheseSettings.Active)
                 {
-                    connectionToSave.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.UseDefinedSettings;
+                    connectionToSave.RDP.GatewayProfileUsageMethod = RDPGatewayProfileUsageMethod.Explicit;
                     // This uses the bypass value held from before this save. The block at 299 then
                     // replaces the result with the current checkbox state.
-                    connectionToSave.RDP.GatewayUsageMethod = GatewayBypassLocalTemp ? RDPGatewayUsageMethod.NoLocalAddresses : RDPGatewayUsageMethod.AlwaysUseGateway;
+                    connectionToSave.RDP.GatewayUsageMethod = GatewayBypassLocalTemp ? RDPGatewayUsageMethod.ProxyModeDetect : RDPGatewayUsageMethod.ModeDirect;
                 }
 
                 connectionToSave.RDP.GatewayHostname = txtServerName.Text;
@@ -346,7 +346,7 @@ namespace Client.Views.Connections.ConnectionSettings
                 // The access token is kept only when the logon method is AccessToken. Any other
                 // source saves it empty.
                 connectionToSave.RDP.GatewayAccessToken = connectionToSave.RDP.GatewayCredentialsSource ==
-                                                          RDPGatewayCredentialsSource.AccessToken
+                                                          RDPGatewayCredentialsSource.GatewayAccessToken
                     ? txtGatewayAccessToken.Text
                     : string.Empty;
 
@@ -362,9 +362,9 @@ namespace Client.Views.Connections.ConnectionSettings
                 GatewayBypassLocalTemp = chkGatewayBybassLocal.Active;
                 // With "use these settings", the bypass checkbox decides the usage method:
                 // NoLocalAddresses when checked, AlwaysUseGateway otherwise.
-                if (connectionToSave.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.UseDefinedSettings && rbGatewayUseTheseSettings.Active)
+                if (connectionToSave.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.Explicit && rbGatewayUseTheseSettings.Active)
                 {
-                    connectionToSave.RDP.GatewayUsageMethod = chkGatewayBybassLocal.Active ? RDPGatewayUsageMethod.NoLocalAddresses : RDPGatewayUsageMethod.AlwaysUseGateway;
+                    connectionToSave.RDP.GatewayUsageMethod = chkGatewayBybassLocal.Active ? RDPGatewayUsageMethod.ProxyModeDetect : RDPGatewayUsageMethod.ModeDirect;
                 }
                 connectionToSave.RDP.PromptCredentialOnce = chkGatewayUseCredentialsForRemote.Active;
                 // Gateway user, domain, password and credential ID are not edited on this page.
@@ -420,7 +420,7 @@ namespace Client.Views.Connections.ConnectionSettings
             
             // The file-link page applies to both the configured and the file-link connection
             // types. The named file must exist after FileManager resolves its full path.
-            if (SubMode == 1 && connectionToSave.ConnectionType is ConnectionType.RDPConfigured or ConnectionType.RDPFileLink)
+            if (SubMode == 1 && connectionToSave.ConnectionType is ConnectionType.RDPConfigured or ConnectionType.RDPFilename)
             {
                 if (string.IsNullOrEmpty(txtRemoteDesktopFileName.Text))
                 {
@@ -623,8 +623,8 @@ namespace Client.Views.Connections.ConnectionSettings
             cbScreenSizingMode.PopulateLocalized((RDPScreenSizingMode value) => value == connection.RDP.ScreenSizingMode,
                 new[]
                 {
-                    RDPScreenSizingMode.MaintainDesktopRatio,
-                    RDPScreenSizingMode.Custom
+                    RDPScreenSizingMode.SmartSizingOriginalRatio,
+                    RDPScreenSizingMode.Specific1Monitor
                 }
             );
             
@@ -648,8 +648,8 @@ namespace Client.Views.Connections.ConnectionSettings
             // equal to 1, false the entry equal to 0.
             cbRemoteAudioRecording.PopulateLocalized((RDPAudioCaptureRedirectionMode value) => (int)value == (connection.RDP.AudioCaptureRedirectionMode ? 1 : 0));
            
-            cbKeyboard.PopulateLocalized((KeyboardHook value) => value == connection.KeyboardHook, new[] { KeyboardHook.None });
-            cbSendInputAsUnicode.PopulateLocalized((DefaultBoolean value) => value == connection.RDP.SendInputAsUnicode);
+            cbKeyboard.PopulateLocalized((KeyboardHook value) => value == connection.KeyboardHook, new[] { KeyboardHook.OnlyWhenFocus });
+            cbSendInputAsUnicode.PopulateLocalized((DefaultBoolean value) => value == (connection.RDP.SendInputAsUnicode ? DefaultBoolean.True : DefaultBoolean.False));
 
             this.keyboardLayoutName = connection.RDP.KeyboardLayoutText;
             this.keyboardLayoutID = connection.RDP.KeyboardLayoutStr;
@@ -740,10 +740,10 @@ namespace Client.Views.Connections.ConnectionSettings
             // Maps the stored methods onto the radio buttons. Defined settings with ForceNoGateway
             // means "don't use", any other defined usage means "use these settings", and the
             // profile method means auto-detect.
-            rbGatewayUseTheseSettings.Active = connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.UseDefinedSettings && !(connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.ForceNoGateway);
-            rbGatewayDontUse.Active = connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.UseDefinedSettings && connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.ForceNoGateway;
-            rbGatewayAutoDetect.Active = connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.ApplyGatewayProfileConfigurationOfch;
-            chkGatewayBybassLocal.Active = connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.UseDefinedSettings && !(connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.ForceNoGateway);
+            rbGatewayUseTheseSettings.Active = connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.Explicit && !(connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.ProxyModeNoneDirect);
+            rbGatewayDontUse.Active = connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.Explicit && connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.ProxyModeNoneDirect;
+            rbGatewayAutoDetect.Active = connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.Default;
+            chkGatewayBybassLocal.Active = connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.Explicit && !(connection.RDP.GatewayUsageMethod == RDPGatewayUsageMethod.ProxyModeNoneDirect);
             txtServerName.Text = connection.RDP.GatewayHostname;
             cbLogonMethod.PopulateLocalized((RDPGatewayCredentialsSource value) => value == connection.RDP.GatewayCredentialsSource);
             cbTransport.PopulateLocalized((FreeRDPGatewayTransport value) => value == connection.RDP.FreeRDPGatewayTransport);
@@ -751,10 +751,10 @@ namespace Client.Views.Connections.ConnectionSettings
             // This decides the bypass checkbox and supersedes the value assigned a few lines
             // above. With defined settings it follows the stored usage method. Otherwise the
             // remembered value is shown.
-            if (connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.UseDefinedSettings)
+            if (connection.RDP.GatewayProfileUsageMethod == RDPGatewayProfileUsageMethod.Explicit)
             {
                 chkGatewayBybassLocal.Active = connection.RDP.GatewayUsageMethod ==
-                                               RDPGatewayUsageMethod.NoLocalAddresses;
+                                               RDPGatewayUsageMethod.ProxyModeDetect;
             }
             else
             {
@@ -815,7 +815,7 @@ namespace Client.Views.Connections.ConnectionSettings
             {
                 txtGatewayAccessToken.Sensitive =
                     (RDPGatewayCredentialsSource) cbLogonMethod.Model.GetValue(iter, 1) ==
-                    RDPGatewayCredentialsSource.AccessToken;
+                    RDPGatewayCredentialsSource.GatewayAccessToken;
             }
         }
 
@@ -921,7 +921,7 @@ namespace Client.Views.Connections.ConnectionSettings
                         showAzure = true;
                         showHyperV = false;
                         break;
-                    case RDPType.HyperVEnhanced:      
+                    case RDPType.HyperV:      
                         showAzure = false;
                         showHyperV = true;
                         break;
