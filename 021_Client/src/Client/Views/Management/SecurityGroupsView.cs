@@ -278,7 +278,7 @@ namespace Client.Views.Management
                 return;
             }
 
-            if (UIManager.ShowYesNoQuestionMessage(string.Format(MsgResources.DoYouReallyWantToDeleteTheGroupX, groupInfo.Name)) != System.Windows.Forms.DialogResult.Yes)
+            if (!UIManager.ShowYesNoQuestionMessage(string.Format(MsgResources.DoYouReallyWantToDeleteTheGroupX, groupInfo.Name)))
             {
                 return;
             }

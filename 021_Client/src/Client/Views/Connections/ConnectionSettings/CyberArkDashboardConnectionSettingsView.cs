@@ -9,7 +9,6 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.ProductDescriptor;
 using Daldevel.RemoteDesktopManager.Managers;
-using Daldevel.RemoteDesktopManager.Managers.Credentials.PasswordFinder;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
@@ -523,7 +522,7 @@ namespace Client.Views.Connections.ConnectionSettings
             this.cbAuthenticationMode.PopulateLocalized<CyberArkAuthenticationMode>(v => v == this.Connection.CyberArkDashboard.AuthenticationMode);
             this.cbDashboardAuthenticationMode.PopulateLocalized<CyberArkDashboardAuthenticationMode>(v => v == this.Connection.CyberArkDashboard.DashboardAuthenticationMode);
             this.cbApiVersion.PopulateLocalized(value => value == CyberArkDashboardManager.GetAPIVersion(this.Connection.CyberArkDashboard),
-                CyberArkApiVersion.V96, CyberArkApiVersion.V10);
+                new[] { CyberArkApiVersion.V96, CyberArkApiVersion.V10 });
 
             // Columns 0 and 1 here are the name and value columns. The Auto row is relabelled so
             // it also shows what Auto resolves to, for example "Auto (Latest)". Returning true
@@ -685,7 +684,7 @@ namespace Client.Views.Connections.ConnectionSettings
         {
             var psmServerConnections = EngineCurrencyManager.CurrentUIEngine.Connections.Where((c) =>
             {
-                return c.ConnectionType == ConnectionType.CyberArkAppIdPSM;
+                return c.ConnectionType == ConnectionType.CyberArkPSM;
             }).ToArray();
 
             if (psmServerConnections.Length == 0)
@@ -756,7 +755,7 @@ namespace Client.Views.Connections.ConnectionSettings
         /// </summary>
         private void OnShowPasswordGenerator(object sender, EventArgs args)
         {
-            var password = UIManager.ShowPasswordGenerator(addToHistoryOnValidate: true);
+            var password = UIManager.ShowPasswordGenerator();
             if (!string.IsNullOrEmpty(password))
             {
                 this.txtPassword.Password = password;

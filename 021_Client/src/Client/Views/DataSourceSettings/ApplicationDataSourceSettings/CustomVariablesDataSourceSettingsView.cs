@@ -192,7 +192,7 @@ public class CustomVariablesDataSourceSettingsView : BgalvoTecSourceSettingsView
 
 	private void OnDelete(object sender, EventArgs args)
 	{
-		if (UIManager.ShowYesNoQuestionMessage(MsgResources.DoYouReallyWantToDeleteTheSelectedCustomVariables) != DialogResult.Yes)
+		if (!UIManager.ShowYesNoQuestionMessage(MsgResources.DoYouReallyWantToDeleteTheSelectedCustomVariables))
 		{
 			return;
 		}

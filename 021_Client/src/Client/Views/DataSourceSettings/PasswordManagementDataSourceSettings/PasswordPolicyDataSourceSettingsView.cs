@@ -95,7 +95,7 @@ namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
             chkAllowPasswordVariableInMacros.Active = dataSourceSettings.AllowSendKeyPassword;
 
             // HaveIBeenPwned is passed in the values argument of PopulateLocalized.
-            cbPasswordStrengthCalculator.PopulateLocalized(value => value == dataSourceSettings.PasswordStrengthMethod, values: new[] { PasswordStrengthCalculator.HaveIBeenPwned });
+            cbPasswordStrengthCalculator.PopulateLocalized(value => value == dataSourceSettings.PasswordStrengthMethod, excludedValues: new[] { PasswordStrengthCalculator.HaveIBeenPwned });
             sbPasswordHistory.Value = dataSourceSettings.PasswordHistory;
 
             // The three data source variable options are shown only for Database and
@@ -119,7 +119,7 @@ namespace Client.Views.DataSourceSettings.PasswordManagementDataSourceSettings
 
         private void OnAllowPasswordForExternalSystem(object sender, System.EventArgs args)
         {
-            var form = new ConnectionUnsafePasswordWindow();
+            var form = new ConnectionUnsafePasswordWindow(Daldevel.RemoteDesktopManager.Managers.ConnectionManager.DataSource);
             form.Run();
             form.Destroy();
         }
