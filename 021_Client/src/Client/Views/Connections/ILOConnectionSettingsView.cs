@@ -66,9 +66,9 @@ namespace Client.Views.Connections
 
         public override bool SaveInConnection(Connection connection)
         {
-            // Any type other than ILO50 clears only the URL and saves without validation. The
+            // Any type other than ILO clears only the URL and saves without validation. The
             // other ILO fields keep their previous values.
-            if (connection.ConnectionType != ConnectionType.ILO50)
+            if (connection.ConnectionType != ConnectionType.ILO)
             {
                 connection.ILO.Url = string.Empty;
                 return true;
@@ -84,7 +84,7 @@ namespace Client.Views.Connections
             
 
             // Nothing is shown from here when the check fails.
-            if (ConnectionEditMode == ConnectionEditMode.Creation && ! ValidationHelper.IsValidWebUrlWithMessage(txtUrl.Text, false))
+            if (ConnectionEditMode == ConnectionEditMode.Creation && ! ValidationHelper.IsValidWebUrlWithMessage(txtUrl.Text))
             {
                 return false;
             }

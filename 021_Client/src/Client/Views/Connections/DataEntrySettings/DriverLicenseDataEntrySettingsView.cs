@@ -23,7 +23,7 @@ namespace Client.Views.Connections.DataEntrySettings
       this.dtpExpirationDate = new DateTimeSelector(this.Builder.GetRawOwnedObject("tgExpirationDate"));
       // Controls are still built for other entry types but stay empty, so saving one would write
       // blank licence fields.
-      if (this.Connection.ConnectionType != ConnectionType.DataEntryDriverLicense) return;
+      if (this.Connection.ConnectionType != ConnectionType.DataEntry) return;
       this.txtStateOfIssue.Text = connection.DataEntry.WalletDriverStateOfIssue;
       this.txtDriverLicense.Password = connection.DataEntry.WalletDriverLicense;
       // A missing issue date leaves the selector at its own default.
