@@ -53,7 +53,8 @@ public class LayoutTests(GtkDisplay gtk)
             var builder = BuilderHelper.CreateBuilder("/" + Path.ChangeExtension(layout, ".cs"));
             var fileName = Path.GetFileNameWithoutExtension(layout);
             var problems = new List<string>();
-            if (builder.GetObject(view.Name) == null && builder.GetObject(fileName) == null)
+            // A view whose constructor takes "MainWidget" (GetRawOwnedObject("MainWidget"), 43 of them) has that root.
+            if (builder.GetObject(view.Name) == null && builder.GetObject(fileName) == null && builder.GetObject("MainWidget") == null)
             {
                 problems.Add("no root " + view.Name);
             }
