@@ -265,7 +265,7 @@ namespace Client.Views.Connections.CredentialSettings
 
                     if (isMigrationComplete)
                     {
-                        Guid vaultId = DaldevelHubCredentialManager.GetHubAuthInformation(server, username).VaultId;
+                        Guid vaultId = DaldevelHubCredentialManager.GetHubAuthInformation(server, username).UserId;
                         Daldevel.Hub.Clients.Vault vault = DaldevelHubCredentialManager.GetVault(server, username, vaultId);
                         if (vault != null)
                         {
