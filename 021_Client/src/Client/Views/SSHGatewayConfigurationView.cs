@@ -63,14 +63,13 @@ namespace Client.Views
             butClearPublicKey.HasTooltip = true;
 
             credentialModeView = new CredentialModeView(connection);
-            credentialModeView.LoadEngine(engine);
             boxCredentialMode.Add(credentialModeView);
 
             // Starts from the connection's FTP key settings; LoadConfiguration later replaces them
             // with the gateway's own key.
-            privateKeySettingsView = new PrivateKeySettingsView(Engine);
+            privateKeySettingsView = new PrivateKeySettingsView();
             boxPrivateKey.Add(privateKeySettingsView);
-            privateKeySettingsView.LoadPrivateKey(Engine, ToDataPrivateKey(connection), connection, false);
+            privateKeySettingsView.LoadPrivateKey(ToDataPrivateKey(connection), connection);
         }
 
         #region Public methods
@@ -122,7 +121,7 @@ namespace Client.Views
 
             // Replaces the key loaded in the constructor from connection.Ftp with the gateway's
             // own key.
-            privateKeySettingsView.LoadPrivateKey(Engine, sshGateway.ToPrivateKey(), connection, false);
+            privateKeySettingsView.LoadPrivateKey(sshGateway.ToPrivateKey(), connection);
             // Runs after the public key fields are loaded, so the clear and view-comment buttons
             // match the loaded values.
             credentialModeView.SetControlStates();
@@ -180,7 +179,7 @@ namespace Client.Views
             var extensions = new List<string>(FilterConsts.PBK_FILTER) { "pub", "pgp", "asc", "pem" };
             try
             {
-                UIManager.ShowOpenPanel(extensions, false, fileNames =>
+                UIManager.ShowOpenPanel(extensions.ToArray(), false, fileNames =>
                 {
                     // A cancelled or empty selection leaves the current public key unchanged.
                     if (fileNames.IsNullOrEmpty())
@@ -232,8 +231,8 @@ namespace Client.Views
                     dataPrivateKey.PrivateKeyDynamicDescription = string.Empty;
                     dataPrivateKey.PrivateKeyDynamicValue = string.Empty;
                     break;
-                case PrivateKeyType.Local:
-                    dataPrivateKey.PrivateKeyType = PrivateKeyType.Local;
+                case PrivateKeyType.File:
+                    dataPrivateKey.PrivateKeyType = PrivateKeyType.File;
                     dataPrivateKey.PrivateKeyConnectionID = string.Empty;
                     dataPrivateKey.PrivateKeySearchString = string.Empty;
                     dataPrivateKey.PrivateKeyFileName = connection.Ftp.PrivateKeyFileName;
@@ -245,8 +244,8 @@ namespace Client.Views
                     dataPrivateKey.PrivateKeyDynamicDescription = string.Empty;
                     dataPrivateKey.PrivateKeyDynamicValue = string.Empty;
                     break;
-                case PrivateKeyType.UserDefined:
-                    dataPrivateKey.PrivateKeyType = PrivateKeyType.UserDefined;
+                case PrivateKeyType.Data:
+                    dataPrivateKey.PrivateKeyType = PrivateKeyType.Data;
                     dataPrivateKey.PrivateKeyConnectionID = string.Empty;
                     dataPrivateKey.PrivateKeySearchString = string.Empty;
                     dataPrivateKey.PrivateKeyFileName = connection.Ftp.PrivateKeyFileName;
@@ -256,8 +255,8 @@ namespace Client.Views
                     dataPrivateKey.PrivateKeyDynamicDescription = string.Empty;
                     dataPrivateKey.PrivateKeyDynamicValue = string.Empty;
                     break;
-                case PrivateKeyType.BackendOrDynamic:
-                    dataPrivateKey.PrivateKeyType = PrivateKeyType.BackendOrDynamic;
+                case PrivateKeyType.Link:
+                    dataPrivateKey.PrivateKeyType = PrivateKeyType.Link;
                     // Dynamic key sources read their ID and values from the connection itself, not
                     // from its FTP settings.
                     dataPrivateKey.PrivateKeyConnectionID = connection.PrivateKeyConnectionID;
@@ -268,8 +267,8 @@ namespace Client.Views
                     dataPrivateKey.PrivateKeyDynamicDescription = connection.PrivateKeyDynamicDescription;
                     dataPrivateKey.PrivateKeyDynamicValue = connection.PrivateKeyDynamicValue;
                     break;
-                case PrivateKeyType.Prompt:
-                    dataPrivateKey.PrivateKeyType = PrivateKeyType.Prompt;
+                case PrivateKeyType.MyDefault:
+                    dataPrivateKey.PrivateKeyType = PrivateKeyType.MyDefault;
                     dataPrivateKey.PrivateKeyConnectionID = string.Empty;
                     dataPrivateKey.PrivateKeySearchString = string.Empty;
                     dataPrivateKey.PrivateKeyFileName = string.Empty;
@@ -278,8 +277,8 @@ namespace Client.Views
                     dataPrivateKey.PrivateKeyDynamicDescription = string.Empty;
                     dataPrivateKey.PrivateKeyDynamicValue = string.Empty;
                     break;
-                case PrivateKeyType.DynamicConnectionID:
-                    dataPrivateKey.PrivateKeyType = PrivateKeyType.DynamicConnectionID;
+                case PrivateKeyType.PrivateVault:
+                    dataPrivateKey.PrivateKeyType = PrivateKeyType.PrivateVault;
                     dataPrivateKey.PrivateKeyConnectionID = connection.PrivateKeyConnectionID;
                     dataPrivateKey.PrivateKeySearchString = string.Empty;
                     dataPrivateKey.PrivateKeyFileName = string.Empty;
@@ -288,8 +287,8 @@ namespace Client.Views
                     dataPrivateKey.PrivateKeyDynamicDescription = connection.PrivateKeyDynamicDescription;
                     dataPrivateKey.PrivateKeyDynamicValue = connection.PrivateKeyDynamicValue;
                     break;
-                case PrivateKeyType.SearchString:
-                    dataPrivateKey.PrivateKeyType = PrivateKeyType.SearchString;
+                case PrivateKeyType.IdentityFromSearch:
+                    dataPrivateKey.PrivateKeyType = PrivateKeyType.IdentityFromSearch;
                     dataPrivateKey.PrivateKeyConnectionID = string.Empty;
                     dataPrivateKey.PrivateKeySearchString = connection.PrivateKeySearchString;
                     dataPrivateKey.PrivateKeyFileName = string.Empty;
