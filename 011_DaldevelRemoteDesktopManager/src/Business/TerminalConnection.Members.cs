@@ -167,5 +167,14 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         // The return key sends a new line instead of a carriage return.
         public bool SendTelnetNewLine { get; set; }
+
+        // The certificate that goes with the private key: none, pasted data or a file.
+        public PrivateKeyCertificateType PrivateKeyCertificateType { get; set; }
+
+        [DefaultValue("")]
+        public string PrivateKeyCertificateFileName { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string PrivateKeyCertificateData { get; set; } = string.Empty;
     }
 }

@@ -135,7 +135,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
             switch (connectionToSave.Terminal.PrivateKeyType)
             {
                 case PrivateKeyType.None:
-                case PrivateKeyType.Locale:
+                case PrivateKeyType.MyDefault:
                     connectionToSave.PrivateKeyConnectionID = string.Empty;
                     connectionToSave.PrivateKeySearchString = string.Empty;
                     connectionToSave.Terminal.PrivateKeyFileName = string.Empty;
@@ -184,7 +184,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
                     connectionToSave.Terminal.PrivateKeyPassPhrase = string.Empty;
                     break;
 
-                case PrivateKeyType.SearchKeeper:
+                case PrivateKeyType.IdentityFromSearch:
                     connectionToSave.PrivateKeyConnectionID = string.Empty;
                     connectionToSave.PrivateKeySearchString = this.txtPrivateKeyName.Text;
                     connectionToSave.Terminal.PrivateKeyFileName = string.Empty;
@@ -273,13 +273,13 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
                     this.txtVwPrivateKey.Buffer.Text = MsgResources.PrivateKeyPreviouslySaved;
                     break;
 
-                case PrivateKeyType.SearchKeeper:
+                case PrivateKeyType.IdentityFromSearch:
                     this.txtPrivateKeyName.Text = this.Connection.PrivateKeySearchString;
                     break;
             }
 
             // The certificate type is filled last, after the key controls are set up.
-            this.cbPrivateKeyCertificateType.PopulateLocalized(value => value == this.Connection.Terminal.PrivateKeyCertificateType, default, default);
+            this.cbPrivateKeyCertificateType.PopulateLocalized<PrivateKeyCertificateType>(value => value == this.Connection.Terminal.PrivateKeyCertificateType, default, default);
         }
 
         private void OnCertificateTypeChanged(object sender, EventArgs args)
@@ -319,7 +319,7 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
         {
             PrivateKeyType privateKeyType = this.cbPrivateKeyType.GetSelectedValue<PrivateKeyType>();
 
-            this.butPrivateKeyTypeBrowse.Visible = privateKeyType == PrivateKeyType.Locale;
+            this.butPrivateKeyTypeBrowse.Visible = privateKeyType == PrivateKeyType.MyDefault;
 
             // The shared vault/repository combo can only be used for those two types. Its model is
             // swapped further down.
@@ -337,9 +337,9 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
             this.frmPrivateKey.Sensitive = privateKeyType == PrivateKeyType.Data;
 
             // The vault row and the search-name row take the same place. Exactly one group is
-            // visible, chosen by whether the type is SearchKeeper.
-            this.sgVault.Widgets.ForEach(widget => widget.Visible = privateKeyType != PrivateKeyType.SearchKeeper);
-            this.sgPrivateKeyName.Widgets.ForEach(widget => widget.Visible = privateKeyType == PrivateKeyType.SearchKeeper);
+            // visible, chosen by whether the type is IdentityFromSearch.
+            this.sgVault.Widgets.ForEach(widget => widget.Visible = privateKeyType != PrivateKeyType.IdentityFromSearch);
+            this.sgPrivateKeyName.Widgets.ForEach(widget => widget.Visible = privateKeyType == PrivateKeyType.IdentityFromSearch);
 
             switch (privateKeyType)
             {
