@@ -14,6 +14,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string WaitVPNCustomMessage { get; set; } = string.Empty;
 
+        // The SSH gateway VPN's chain of gateways, in the order the session goes through them.
+        public SSHGateway[] SSHGateways { get; set; } = Array.Empty<SSHGateway>();
+
         /// <summary>What the Tailscale opener adds after "up" (e.g. "--accept-routes").</summary>
         [DefaultValue("")]
         public string TailscaleAdditionalParameter { get; set; } = string.Empty;

@@ -10,7 +10,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
-using Application = Daldevel.RemoteDesktopManager.Application;
 using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
@@ -33,7 +32,7 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         [Builder.Object] private readonly TreeView tvSSHGateway;
         [Builder.Object] private readonly ListStore storeTvSSHGateway;
 
-        public SSHGatewayVPNSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
+        public SSHGatewayVPNSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
         {
             SetControlStates();
         }
@@ -205,6 +204,15 @@ namespace Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings
         }
         
         
+        /// <summary>
+        /// Lists the entry's gateway chain in its order.
+        /// </summary>
+        public override void LoadInControls(Connection connection)
+        {
+            foreach (var gateway in connection.VPN.SSHGateways ?? Array.Empty<SSHGateway>())
+                AppendSSHGatewayToStore(gateway);
+        }
+
         private void AppendSSHGatewayToStore(SSHGateway gateway)
         {
             this.storeTvSSHGateway.AppendValues(gateway.Host, gateway.Port.ToString(), gateway);
