@@ -135,5 +135,46 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         /// <summary>The server's prompt text that asks for the one-time password.</summary>
         public string ExpectedOTPPrompt { get; set; } = string.Empty;
+
+        // Writes the session log into the terminal itself instead of a file.
+        public bool LogToTerminal { get; set; }
+
+        public bool TCPDisableNagle { get; set; }
+
+        // While true and OverrideTerminalName is empty, the session reports the default terminal type.
+        [DefaultValue(true)]
+        public bool UseDefaultOverrideTerminalName { get; set; } = true;
+
+        public DefaultBoolean RemoteMonitoring { get; set; }
+
+        [DefaultValue("")]
+        public string SFTPStartingSearchLocation { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string ZmodemDownloadDirectory { get; set; } = string.Empty;
+
+        public TerminalMinimumDiffieHellmanKeySizeMode MinimumDiffieHellmanKeySizeMode { get; set; }
+
+        // How the session reaches its SSH gateways: its own chain (SSHGateways) or a linked SSH gateway entry.
+        public SSHGatewayMode SSHGatewayMode { get; set; }
+
+        // The ID of the SSH gateway entry the session goes through in Linked mode.
+        [DefaultValue("")]
+        public string LinkedSSHGateway { get; set; } = string.Empty;
+
+        // Default keeps the session's own size; Custom uses Columns and Rows.
+        public TerminalSize TerminalSize { get; set; }
+
+        // The return key sends a new line instead of a carriage return.
+        public bool SendTelnetNewLine { get; set; }
+
+        // The certificate that goes with the private key: none, pasted data or a file.
+        public PrivateKeyCertificateType PrivateKeyCertificateType { get; set; }
+
+        [DefaultValue("")]
+        public string PrivateKeyCertificateFileName { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string PrivateKeyCertificateData { get; set; } = string.Empty;
     }
 }
