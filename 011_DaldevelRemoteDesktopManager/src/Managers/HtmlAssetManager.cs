@@ -93,6 +93,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // A new GUID name per call, so each call writes a separate file.
             var fileName = Guid.NewGuid() + ".htm";
             var path = FileUtils.Combine(FileManager.HtmlAssetPath, fileName);
+            FileUtils.EnsureDirectoryExists(FileManager.HtmlAssetPath);
             File.WriteAllText(path, content);
             return path;
         }

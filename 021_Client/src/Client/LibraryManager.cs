@@ -17,15 +17,15 @@ namespace Client
         }
 
         /// <summary>
-        /// Whether the system holds the library (e.g. "libwebkit2gtk-4.1": libwebkit2gtk-4.1.so.0).
+        /// Whether the system holds the library (e.g. "libwebkit2gtk-4.1": libwebkit2gtk-4.1.so.0). A library found
+        /// stays loaded: WebKitGTK starts threads as it loads, which would crash once their code is unloaded.
         /// </summary>
         public static bool CheckInstalled(string libraryName)
         {
             foreach (var name in new[] { libraryName + ".so.0", libraryName + ".so" })
             {
-                if (NativeLibrary.TryLoad(name, out var handle))
+                if (NativeLibrary.TryLoad(name, out _))
                 {
-                    NativeLibrary.Free(handle);
                     return true;
                 }
             }
