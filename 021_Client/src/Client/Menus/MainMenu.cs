@@ -195,7 +195,7 @@ namespace Client.Menus
 
         public List<ActionButton> ActionButtons { get; } = new List<ActionButton>();
 
-        public MainMenu()
+        public MainMenu() : base()
         {
             TranslateMenus();
 
