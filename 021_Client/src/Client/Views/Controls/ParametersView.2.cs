@@ -59,7 +59,7 @@ namespace Client.Views.Controls
         public ParametersView() : base
                                    (
                                        "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views"
-                                       + "/Controls/ParametersView.cs"
+                                       + "/Controls/ParametersView.2.cs"
                                    )
         {
             // Each reveal button is prepared here, before LoadConnection wraps it in a
