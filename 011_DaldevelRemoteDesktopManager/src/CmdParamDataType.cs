@@ -27,5 +27,7 @@ namespace Daldevel.RemoteDesktopManager
         // The kinds the GTK parameter editor shows in clear text.
         Number = 3,
         Boolean = 4,
+        // Asked for when the entry opens (the GTK command line editor); it keeps no default.
+        Prompt = 5,
     }
 }

@@ -137,8 +137,8 @@ public class CommandLineConnectionSettingsView : BaseConnectionSettingsView
         this.cbParamType5.Changed += (sender, _) => ChangeParamType(sender, this.txtDefaultValueParam5, this.butViewParameter5, this.butGenerateSensitiveParameter5);
 
         this.butGenerateSensitiveParameter1.Clicked += (_, _) => this.GenerateParameterValue(this.txtDefaultValueParam1);
-        this.butGenerateSensitiveParameter2.Clicked += (_, _) => this.GenerateParameterValue(this.txtDefaultValueParam3);
-        this.butGenerateSensitiveParameter3.Clicked += (_, _) => this.GenerateParameterValue(this.txtDefaultValueParam2);
+        this.butGenerateSensitiveParameter2.Clicked += (_, _) => this.GenerateParameterValue(this.txtDefaultValueParam2);
+        this.butGenerateSensitiveParameter3.Clicked += (_, _) => this.GenerateParameterValue(this.txtDefaultValueParam3);
         this.butGenerateSensitiveParameter4.Clicked += (_, _) => this.GenerateParameterValue(this.txtDefaultValueParam4);
         this.butGenerateSensitiveParameter5.Clicked += (_, _) => this.GenerateParameterValue(this.txtDefaultValueParam5);
 
