@@ -21,7 +21,7 @@ namespace Client.Views.Connections.SessionToolSettings
 		[UI] readonly CheckButton chkPromptForCommandLine = null;
 		[UI] readonly Box boxParameters = null;
 		[UI] readonly ComboBox cbAvailability = null;
-		readonly ParametersView parametersView = new ParametersView();
+		readonly Controls.ParametersView parametersView = new Controls.ParametersView();
 
 		#region Constructors
 
