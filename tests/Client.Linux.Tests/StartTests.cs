@@ -67,6 +67,31 @@ public class StartTests(GtkDisplay gtk)
         Assert.DoesNotContain(gtk.Run(() => Gtk.Window.ListToplevels().Where(w => w.Visible).ToArray()), w => w is Gtk.Dialog);
     }
 
+    [Fact]
+    public void TheEntryEditorSavesANewEntryToTheLocalDataSource()
+    {
+        Start();
+
+        // The add action's steps once a type is chosen (ActionManager.AddEntry), past its licence-gated button.
+        var entry = new Connection { ConnectionType = ConnectionType.SSHShell };
+        gtk.Run(() => GLib.Idle.Add(() =>
+        {
+            entry.RepositoryID = EngineCurrencyManager.CurrentUIEngine.RepositoryID;
+            entry.IsPrivate = EngineCurrencyManager.CurrentUIEngine.IsPrivate;
+            ActionManager.PrepareAddConnection(window, entry);
+            ActionManager.AddConnection(entry, true, true, false);
+            return false;
+        }));
+        var editor = NextDialog<Client.Windows.ConnectionSettings.BaseConnectionSettingsWindow>();
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.ConnectionSettings.ConnectionGeneralSettingsView>().Single(), "bpd").Text = "Build server";
+            Field<Gtk.Button>(editor, "butSave").Click();
+        });
+
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID && c.Name == "Build server")), TimeSpan.FromSeconds(30)));
+    }
+
     T NextDialog<T>() where T : Gtk.Window
     {
         T dialog = null;
