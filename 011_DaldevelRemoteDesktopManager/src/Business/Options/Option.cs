@@ -693,7 +693,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public DefaultBoolean TerminalCommandPaletteAvailability { get; set; }
         public SortableBindingList<Connection> Templates { get; set; } = new SortableBindingList<Connection>();
         public ViewMode StartupViewMode { get; set; }
-        public TerminalOption Terminal { get; set; }
+        public TerminalOption Terminal { get; set; } = new TerminalOption();
         public TodoFilterOption TodoFilterOption { get; set; }
         public OptionVariable[] VariablesArray { get; set; }
         public int VideoQuality { get; set; }
