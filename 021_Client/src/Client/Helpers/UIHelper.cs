@@ -50,7 +50,9 @@ public static partial class UIHelper
     {
         var credentials = new List<Connection>();
 
-        engine.CredentialsAndCredentialDataEntries.Where(credential => credential.Credentials.CredentialType == CredentialResolverConnectionType.DataEntryTOTP).ForEach(credential =>
+        // The user's vault engine is null when the data source has no private vault (ConnectionEngine.UserVaultEngine);
+        // the editor's OTP page then lists no private entries.
+        engine?.CredentialsAndCredentialDataEntries.Where(credential => credential.Credentials.CredentialType == CredentialResolverConnectionType.DataEntryTOTP).ForEach(credential =>
         {
             credentials.Add(credential);
         });
