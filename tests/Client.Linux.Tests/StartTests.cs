@@ -86,10 +86,16 @@ public class StartTests(GtkDisplay gtk)
         gtk.Run(() =>
         {
             Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.ConnectionSettings.ConnectionGeneralSettingsView>().Single(), "bpd").Text = "Build server";
+            // The SSH page requires a host (TheHostIsRequired).
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings.SshShellConnectionSettingsGeneralView>().Single(), "txtHost").Text = "127.0.0.1";
             Field<Gtk.Button>(editor, "butSave").Click();
         });
 
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID && c.Name == "Build server")), TimeSpan.FromSeconds(30)));
+
+        // The refresh after the add checks the registration again; its warning is closed as at the start.
+        var warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
     }
 
     T NextDialog<T>() where T : Gtk.Window
