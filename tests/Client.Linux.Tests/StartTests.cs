@@ -67,6 +67,37 @@ public class StartTests(GtkDisplay gtk)
         Assert.DoesNotContain(gtk.Run(() => Gtk.Window.ListToplevels().Where(w => w.Visible).ToArray()), w => w is Gtk.Dialog);
     }
 
+    [Fact]
+    public void TheEntryEditorSavesANewEntryToTheLocalDataSource()
+    {
+        Start();
+
+        // The add action's steps once a type is chosen (ActionManager.AddEntry), past its licence-gated button.
+        var entry = new Connection { ConnectionType = ConnectionType.SSHShell };
+        gtk.Run(() => GLib.Idle.Add(() =>
+        {
+            entry.RepositoryID = EngineCurrencyManager.CurrentUIEngine.RepositoryID;
+            entry.IsPrivate = EngineCurrencyManager.CurrentUIEngine.IsPrivate;
+            ActionManager.PrepareAddConnection(window, entry);
+            ActionManager.AddConnection(entry, true, true, false);
+            return false;
+        }));
+        var editor = NextDialog<Client.Windows.ConnectionSettings.BaseConnectionSettingsWindow>();
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.ConnectionSettings.ConnectionGeneralSettingsView>().Single(), "bpd").Text = "Build server";
+            // The SSH page requires a host (TheHostIsRequired).
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings.SshShellConnectionSettingsGeneralView>().Single(), "txtHost").Text = "127.0.0.1";
+            Field<Gtk.Button>(editor, "butSave").Click();
+        });
+
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID && c.Name == "Build server")), TimeSpan.FromSeconds(30)));
+
+        // The refresh after the add checks the registration again; its warning is closed as at the start.
+        var warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
+    }
+
     T NextDialog<T>() where T : Gtk.Window
     {
         T dialog = null;
