@@ -11,8 +11,9 @@ namespace Client.Linux.Tests;
 /// The Linux start as Main runs it, on the GTK thread of a private display, in a new application folder (once per
 /// test run): the client registers the services and loads the options (a first start adds the local data source),
 /// then the main window opens on that data source and checks the registration: the free edition's trial is over, so
-/// it says so, and the test closes the warning as a user would. The application folder holds the log a start leaves,
-/// so the start isn't the first (whose onboarding is a web page). The jobs then run from the main window's controls.
+/// it says so, and the test closes the warning as a user would. The application folder holds the options a start
+/// leaves (several instances allowed, as the program's other tests may be running), so the start isn't the first
+/// (whose onboarding is a web page). The jobs then run from the main window's controls.
 /// </summary>
 public class StartTests(GtkDisplay gtk)
 {
@@ -28,7 +29,8 @@ public class StartTests(GtkDisplay gtk)
 
         home = Directory.CreateTempSubdirectory("linux-start").FullName;
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", home);
-        File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(home, "RemoteDesktopManager")).FullName, "RemoteDesktopManager.log"), "");
+        File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(home, "RemoteDesktopManager")).FullName, "RemoteDesktopManager.cfg"),
+            "<?xml version=\"1.0\"?><Option><AllowMultiInstance>true</AllowMultiInstance></Option>");
 
         window = gtk.Run(() =>
         {

@@ -97,6 +97,10 @@ namespace Client
             base.OnRegisterServices();
 
             RegistrationService.IsFreeEdition = true;
+
+            // The options (with the data sources: a first start adds the local one) load once the services are
+            // registered, as the macOS start's first phase loads them, before the start reads them.
+            OptionManager.LoadOptions();
         }
 
         public static void Main(string[] args)

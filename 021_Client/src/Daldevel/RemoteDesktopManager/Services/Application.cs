@@ -15,13 +15,11 @@ namespace Daldevel.RemoteDesktopManager.Services
 		}
 
 		/// <summary>
-		/// The Linux client calls it once its services are registered and the client is pushed: the
-		/// options load (with the data sources: a first start adds the local one), as the macOS
-		/// start's first phase loads them; the start then opens the main window and runs GTK's loop.
+		/// The Linux client calls it once its services are registered and the client is pushed;
+		/// the start then opens the main window and runs GTK's loop.
 		/// </summary>
 		public static void Run()
 		{
-			Kernel.OptionService.LoadOptions();
 		}
 
 		public static void PushClient(BaseClient client)
