@@ -13,9 +13,10 @@ namespace Client.Linux.Tests;
 /// then the main window opens on that data source and checks the registration: the free edition's trial is over, so
 /// it says so, and the test closes the warning as a user would. The application folder holds the options a start
 /// leaves (several instances allowed, as the program's other tests may be running), so the start isn't the first
-/// (whose onboarding is a web page). The jobs then run from the main window's controls.
+/// (whose onboarding is a web page). The jobs then run from the main window's controls; each job's tests are a part of
+/// this class in their own file (one class: the jobs share the one started program and run one after another).
 /// </summary>
-public class StartTests(GtkDisplay gtk)
+public partial class StartTests(GtkDisplay gtk)
 {
     static Client.Windows.MainWindow window;
     static string home;
