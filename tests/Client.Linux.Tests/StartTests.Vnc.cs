@@ -28,6 +28,7 @@ public partial class StartTests
         int display = Enumerable.Range(20, 80).First(d => !File.Exists($"/tmp/.X{d}-lock")), port = Peers.FreePort();
         Peers.Run("sh", $"-c \"echo secret12 | vncpasswd -f > {passwd}\"");
         using var xvnc = Process.Start(new ProcessStartInfo("Xvnc", $":{display} -rfbport {port} -interface 127.0.0.1 -rfbauth {passwd} -SecurityTypes VncAuth -geometry 320x240 -depth 24 -retro") { RedirectStandardError = true })!;
+        xvnc.BeginErrorReadLine();
         try
         {
             Peers.WaitPortAsync(port).GetAwaiter().GetResult();
