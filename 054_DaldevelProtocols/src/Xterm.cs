@@ -1233,7 +1233,7 @@ namespace Daldevel.Protocols
 				NSColor.FromRgb(0.333f, 0.333f, 1),
 				NSColor.FromRgb(1, 0.333f, 1),
 				NSColor.FromRgb(0.333f, 1, 1),
-				NSColor.FromRgb(1, 1, 1),
+				NSColor.FromRgb(1f, 1f, 1f),
 			};
 
 			DefaultBackground = TerminalColors[0];

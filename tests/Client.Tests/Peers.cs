@@ -8,11 +8,12 @@ namespace Client.Tests;
 /// The peers the opened entries talk to (sshd, telnetd, vsftpd), from Debian's packages, each started on 127.0.0.1 on a free port with its
 /// configuration in a temporary folder (as Daldevel.Protocols' tests start them). Logins use the local account
 /// "cltest" (not Daldevel.Protocols' tests' account, whose password those tests set at the same time), created when
-/// missing and given a fresh password (the tests run as root, as CI does).
+/// missing and given a fresh password (the tests run as root, as CI does); the Linux program's tests, which run at the same
+/// time, set their own account.
 /// </summary>
 public sealed class Peers : IAsyncLifetime
 {
-    public const string User = "cltest";
+    public static string User { get; set; } = "cltest";
 
     private readonly List<Process> processes = new();
 
