@@ -51,6 +51,7 @@ public static class BuilderHelper
         RuntimeHelpers.RunClassConstructor(typeof(PasswordEntry).TypeHandle);
         RuntimeHelpers.RunClassConstructor(typeof(VaultSelectorButton).TypeHandle);
         RuntimeHelpers.RunClassConstructor(typeof(CredentialSettingsView).TypeHandle);
+        RuntimeHelpers.RunClassConstructor(typeof(ProgressTracker).TypeHandle);
     }
 
     /// <summary>
