@@ -96,25 +96,23 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         view.Close();
     }
 
-    /// <summary>
-    /// An FTP entry opens the file view on its folder on vsftpd: the view connects, lists the folder as its tree's root
-    /// and lists the root's children (the folder's file) into it.
-    /// </summary>
-    [Fact]
-    public async Task AnFtpEntryListsItsFolderFromVsftpd()
+    /// <summary>A folder the peers' account reads, holding the file the views list.</summary>
+    private string Folder(string name)
     {
-        string folder = Path.Combine(peers.Dir, "ftp");
+        string folder = Path.Combine(peers.Dir, name);
         Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "listed.txt"), "listed");
         Peers.Run("chmod", "-R 755 " + folder);
-        var connection = new Connection { ConnectionType = ConnectionType.FtpNative };
-        connection.Ftp.Host = "127.0.0.1";
-        connection.Ftp.Port = peers.FtpPort;
-        connection.Ftp.UserName = Peers.User;
-        connection.Ftp.Password = peers.Password;
-        connection.Ftp.Directory = folder;
+        return folder;
+    }
 
-        var view = Assert.IsType<EmbeddedFtpNativeViewController>(Open(connection));
+    /// <summary>
+    /// Waits for the file view to list its folder: the view connects, lists the folder as its tree's root and lists the
+    /// root's children (the folder's file) into it; hands back the root's path and its children's names.
+    /// </summary>
+    private static async Task<(string Path, string[] Names)> ListedAsync(IEmbeddedView embedded)
+    {
+        var view = Assert.IsType<EmbeddedFtpNativeViewController>(embedded);
         var rootField = typeof(EmbeddedFtpNativeViewController).GetField("_rootNode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!;
         string[] names = [];
         for (int i = 0; i < 150 && !names.Contains("listed.txt"); i++)
@@ -124,8 +122,129 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
             names = root == null ? [] : Enumerable.Range(0, (int)root.Children.Count).Select(n => root.Children.GetItem<FtpNode>((nuint)n).Name).ToArray();
         }
 
+        string path = ((FtpNode)rootField.GetValue(view))?.Path;
+        view.Close();
+        return (path, names);
+    }
+
+    [Fact]
+    public async Task AnFtpEntryListsItsFolderFromVsftpd()
+    {
+        string folder = Folder("ftp");
+        var connection = new Connection { ConnectionType = ConnectionType.FtpNative };
+        connection.Ftp.Host = "127.0.0.1";
+        connection.Ftp.Port = peers.FtpPort;
+        connection.Ftp.UserName = Peers.User;
+        connection.Ftp.Password = peers.Password;
+        connection.Ftp.Directory = folder;
+
+        var (path, names) = await ListedAsync(Open(connection));
         Assert.Contains("listed.txt", names);
-        Assert.Equal(folder, ((FtpNode)rootField.GetValue(view)).Path);
+        Assert.Equal(folder, path);
+    }
+
+    [Fact]
+    public async Task AnSftpEntryListsItsFolderFromSshd()
+    {
+        string folder = Folder("sftp");
+        var connection = new Connection { ConnectionType = ConnectionType.Sftp };
+        connection.Ftp.Host = "127.0.0.1";
+        connection.Ftp.Port = peers.SshPort;
+        connection.Ftp.UserName = Peers.User;
+        connection.Ftp.Password = peers.Password;
+        connection.Ftp.Directory = folder;
+
+        // sshd's key is unknown here: the view asks whether to trust the server, and the user resumes.
+        var observer = Foundation.NSNotificationCenter.DefaultCenter.AddObserver(AppKit.NSWindow.DidBecomeKeyNotification, notification =>
+        {
+            if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController { ContentController: ServerMismatchViewController } dialog)
+            {
+                typeof(DialogWindowController).GetMethod("butDefaultOK_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+            }
+        });
+        try
+        {
+            var (path, names) = await ListedAsync(Open(connection));
+            Assert.Contains("listed.txt", names);
+            Assert.Equal(folder, path);
+        }
+        finally
+        {
+            Foundation.NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
+        }
+    }
+
+    /// <summary>The WebDAV entry's folder is under the server's root (lighttpd's WebDAV over the peers' folder).</summary>
+    [Fact]
+    public async Task AWebDavEntryListsItsFolderFromLighttpd()
+    {
+        Folder("webdav");
+        var connection = new Connection { ConnectionType = ConnectionType.WebDav };
+        connection.WebDav.Host = "127.0.0.1";
+        connection.WebDav.Port = peers.WebDavPort;
+        connection.WebDav.UserName = Peers.User;
+        connection.WebDav.Password = peers.Password;
+        connection.WebDav.Directory = "webdav";
+
+        var (path, names) = await ListedAsync(Open(connection));
+        Assert.Contains("listed.txt", names);
+        Assert.Equal("/webdav", path);
+    }
+
+    /// <summary>
+    /// TFTP lists nothing: its view reads the file named in its remote file field into the chosen local folder when the
+    /// Download button is pressed (tftpd serves the peers' folder).
+    /// </summary>
+    [Fact]
+    public async Task ATftpEntryDownloadsAFileFromTftpd()
+    {
+        Folder("tftp");
+        string local = Directory.CreateTempSubdirectory("tftp-").FullName;
+        var connection = new Connection { ConnectionType = ConnectionType.NativeTftp };
+        connection.Ftp.Host = "127.0.0.1";
+        connection.Ftp.Port = peers.TftpPort;
+
+        var view = Assert.IsType<EmbeddedNativeTftpViewController>(Open(connection));
+        StartedProgram.OnMain(() =>
+        {
+            view.SetValueForKey(new Foundation.NSString("tftp/listed.txt"), new Foundation.NSString("remoteFile"));
+            view.SetValueForKey(new Foundation.NSString(local), new Foundation.NSString("localFolder"));
+            view.PerformSelector(new ObjCRuntime.Selector("butDownloadClick:"), null, 0);
+        });
+        string file = Path.Combine(local, "listed.txt");
+        string read = null;
+        for (int i = 0; i < 150 && read != "listed"; i++)
+        {
+            await Task.Delay(100);
+            try { read = File.ReadAllText(file); } catch (IOException) { } // not there yet, or still written
+        }
+
+        Assert.Equal("listed", read);
+        view.Close();
+    }
+
+    /// <summary>
+    /// An SFTP entry whose host is empty: the connection fails, and the file view writes the disconnection's reason in
+    /// its log (a failure, which its error message follows).
+    /// </summary>
+    [Fact]
+    public async Task AnEntryWithAnEmptyHostShowsTheConnectionError()
+    {
+        var connection = new Connection { ConnectionType = ConnectionType.Sftp };
+        connection.Ftp.Host = "";
+        connection.Ftp.CommandReplyLogEnabled = true;
+
+        var view = Assert.IsType<EmbeddedFtpNativeViewController>(Open(connection));
+        var logs = typeof(EmbeddedFtpNativeViewController).GetProperty("txtLogs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!;
+        string log = string.Empty;
+        for (int i = 0; i < 150 && !log.Contains("Disconnected"); i++)
+        {
+            await Task.Delay(100);
+            log = StartedProgram.OnMain(() => ((AppKit.NSTextView)logs.GetValue(view)).String);
+        }
+
+        Assert.Contains("No host provided", log);
+        Assert.Contains($"Disconnected {(int)CompletionCode.FAIL}: ", log);
         view.Close();
     }
 

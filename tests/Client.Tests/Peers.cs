@@ -5,7 +5,7 @@ using System.Net.Sockets;
 namespace Client.Tests;
 
 /// <summary>
-/// The peers the opened entries talk to (sshd, telnetd, vsftpd), from Debian's packages, each started on 127.0.0.1 on a free port with its
+/// The peers the opened entries talk to (sshd, telnetd, vsftpd, tftpd-hpa, lighttpd's WebDAV over this folder), from Debian's packages, each started on 127.0.0.1 on a free port with its
 /// configuration in a temporary folder (as Daldevel.Protocols' tests start them). Logins use the local account
 /// "cltest" (not Daldevel.Protocols' tests' account, whose password those tests set at the same time), created when
 /// missing and given a fresh password (the tests run as root, as CI does).
@@ -26,6 +26,10 @@ public sealed class Peers : IAsyncLifetime
 
     public int FtpPort { get; private set; }
 
+    public int TftpPort { get; private set; }
+
+    public int WebDavPort { get; private set; }
+
     public async ValueTask InitializeAsync()
     {
         Run("chmod", "755 " + Dir);
@@ -38,6 +42,24 @@ public sealed class Peers : IAsyncLifetime
         await StartSshdAsync();
         await StartTelnetdAsync();
         await StartVsftpdAsync();
+        TftpPort = FreePort();
+        Start("/usr/sbin/in.tftpd", $"-L -a 127.0.0.1:{TftpPort} -s {Dir}");
+        await StartLighttpdAsync();
+    }
+
+    private async Task StartLighttpdAsync()
+    {
+        WebDavPort = FreePort();
+        string config = Path.Combine(Dir, "lighttpd.conf");
+        File.WriteAllText(config, $"""
+            server.document-root = "{Dir}"
+            server.bind = "127.0.0.1"
+            server.port = {WebDavPort}
+            server.modules = ("mod_webdav")
+            webdav.activate = "enable"
+            """ + "\n");
+        Start("/usr/sbin/lighttpd", $"-D -f {config}");
+        await WaitPortAsync(WebDavPort);
     }
 
     private async Task StartVsftpdAsync()
