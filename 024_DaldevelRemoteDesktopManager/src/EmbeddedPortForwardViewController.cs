@@ -54,9 +54,13 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public EmbeddedPortForwardViewController(EmbeddedConnectionResult embeddedConnectionResult) : base(embeddedConnectionResult, "EmbeddedPortForwardView")
+        /// <summary>The view (EmbeddedPortForwardView) loads on first use, as a nib named for it does.</summary>
+        public EmbeddedPortForwardViewController(EmbeddedConnectionResult embeddedConnectionResult) : base("EmbeddedPortForwardView")
         {
-
+            EmbeddedContainingWindow = (AppUIEditorTabControllerItem)embeddedConnectionResult?.EmbeddedContainingWindow;
+            EmbeddedContainer = embeddedConnectionResult?.EmbeddedContainer as IFormConnectionContainer;
+            ConnectionResult = embeddedConnectionResult;
+            Connection = embeddedConnectionResult?.Connection;
         }
 
         private void ReleaseDesignerOutlets()
@@ -300,7 +304,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 // Only abnormal endings are reported; a clean disconnect or a user cancel closes
                 // silently.
-                if (_terminal.DisconnectionReason != CompletionCode.Success && _terminal.DisconnectionReason != CompletionCode.UserCanceled)
+                if (_terminal.DisconnectionReason != CompletionCode.Success && _terminal.DisconnectionReason != CompletionCode.FAIL_ABORTED)
                 {
                     Kernel.UIService.ShowErrorMessage(UIResources.lblDisconnected, DaldevelProtocolsHelper.StringFromError(_terminal.DisconnectionReason));
                 }
@@ -422,11 +426,11 @@ namespace Daldevel.RemoteDesktopManager
             if (_closed)
             {
                 Sessions.Remove(this);
-                return SshServerAuthenticationResponse.RefuseAccess;
+                return SshServerAuthenticationResponse.CancelConnection;
             }
 
             // Refusal is the default, so a cancelled dialog denies the host.
-            SshServerAuthenticationResponse response = SshServerAuthenticationResponse.RefuseAccess;
+            SshServerAuthenticationResponse response = SshServerAuthenticationResponse.CancelConnection;
 
             Kernel.UIService.Invoke(() =>
             {
@@ -436,7 +440,7 @@ namespace Daldevel.RemoteDesktopManager
                     // Remembering the server caches its key so the check is not repeated.
                     if (mismatch.RememberServer)
                     {
-                        response = SshServerAuthenticationResponse.AcceptAndCacheRemote;
+                        response = SshServerAuthenticationResponse.AuthorizeAndRemember;
                     }
                     else
                     {

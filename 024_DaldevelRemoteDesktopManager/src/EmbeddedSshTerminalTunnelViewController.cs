@@ -43,9 +43,13 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
-		public EmbeddedSshTerminalTunnelViewController(EmbeddedConnectionResult embeddedConnectionResult) : base(embeddedConnectionResult, nameof(EmbeddedSshTerminalTunnelViewController))
+		/// <summary>The view loads on first use, as the nib named for the controller does.</summary>
+		public EmbeddedSshTerminalTunnelViewController(EmbeddedConnectionResult embeddedConnectionResult) : base(nameof(EmbeddedSshTerminalTunnelViewController))
 		{
-			
+			EmbeddedContainingWindow = (AppUIEditorTabControllerItem)embeddedConnectionResult?.EmbeddedContainingWindow;
+			EmbeddedContainer = embeddedConnectionResult?.EmbeddedContainer as IFormConnectionContainer;
+			ConnectionResult = embeddedConnectionResult;
+			Connection = embeddedConnectionResult?.Connection;
 		}
 		
 		[Outlet]
@@ -282,7 +286,7 @@ namespace Daldevel.RemoteDesktopManager
 		        // quietly.
 		        if (_terminal.DisconnectionReason != CompletionCode.None)
 		        {
-		            if (_terminal.DisconnectionReason != CompletionCode.UserAbortError)
+		            if (_terminal.DisconnectionReason != CompletionCode.FAIL_ABORTED)
 		            {
 		                var res = Kernel.UIService.ShowErrorMessage(UIResources.lblDisconnected, DaldevelProtocolsHelper.StringFromError(_terminal.DisconnectionReason));
 		            }
@@ -296,7 +300,7 @@ namespace Daldevel.RemoteDesktopManager
 		{			
 		    // Stays Reject unless the sheet returns OK, so cancelling the dialog refuses the
 		    // server key.
-		    SshServerAuthenticationResponse res = SshServerAuthenticationResponse.Reject;
+		    SshServerAuthenticationResponse res = SshServerAuthenticationResponse.CancelConnection;
 
             // When closing, the key is rejected without showing the sheet, and the controller
             // leaves OpenChildControllers.

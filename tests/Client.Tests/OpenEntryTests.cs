@@ -154,7 +154,14 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         connection.Ftp.Password = peers.Password;
         connection.Ftp.Directory = folder;
 
-        // sshd's key is unknown here: the view asks whether to trust the server, and the user resumes.
+        var (path, names) = await TrustingSshdAsync(() => ListedAsync(Open(connection)));
+        Assert.Contains("listed.txt", names);
+        Assert.Equal(folder, path);
+    }
+
+    /// <summary>Runs work while the user resumes at the view's question whether to trust sshd's key (unknown here).</summary>
+    private static async Task<T> TrustingSshdAsync<T>(Func<Task<T>> work)
+    {
         var observer = Foundation.NSNotificationCenter.DefaultCenter.AddObserver(AppKit.NSWindow.DidBecomeKeyNotification, notification =>
         {
             if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController { ContentController: ServerMismatchViewController } dialog)
@@ -164,9 +171,7 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         });
         try
         {
-            var (path, names) = await ListedAsync(Open(connection));
-            Assert.Contains("listed.txt", names);
-            Assert.Equal(folder, path);
+            return await work();
         }
         finally
         {
@@ -220,6 +225,38 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         }
 
         Assert.Equal("listed", read);
+        view.Close();
+    }
+
+    /// <summary>
+    /// An SSH port forwarding entry: its view logs in to sshd and forwards a local port to lighttpd, which answers through it.
+    /// </summary>
+    [Fact]
+    public async Task APortForwardEntryForwardsALocalPortThroughSshd()
+    {
+        Folder("forward");
+        int port = Peers.FreePort();
+        var connection = new Connection { ConnectionType = ConnectionType.PortForward };
+        connection.Terminal.Host = "127.0.0.1";
+        connection.Terminal.HostPort = peers.SshPort;
+        connection.HostUserName = Peers.User;
+        connection.HostPassword = peers.Password;
+        connection.Terminal.PortForwards = [new PortForward("127.0.0.1", port, "127.0.0.1", peers.WebDavPort, PortForwardMode.Local)];
+
+        using var http = new HttpClient();
+        var (view, text) = await TrustingSshdAsync(async () =>
+        {
+            var view = Assert.IsType<EmbeddedPortForwardViewController>(Open(connection));
+            string text = null;
+            for (int i = 0; i < 150 && text == null; i++)
+            {
+                await Task.Delay(100);
+                try { text = await http.GetStringAsync($"http://127.0.0.1:{port}/forward/listed.txt"); } catch (HttpRequestException) { } // not forwarded yet
+            }
+
+            return (view, text);
+        });
+        Assert.Equal("listed", text);
         view.Close();
     }
 
