@@ -24,7 +24,7 @@ public class EmbeddedPuttyConnector : BaseConnector
 	public override ConnectionResult Connect(Connection connection, OpenConnectionMode openConnectionMode)
 	{
 		if (connection.Putty.UseSession || connection.Putty.UseEmbeddedSession)
-			return new ConnectionResult(ConnectionType.PuttyConsole, connection, openConnectionMode, null);
+			return new ConnectionResult(ConnectionType.TerminalConsole, connection, openConnectionMode, null);
 		BaseConnector connector;
 
 		switch (connection.Putty.ProtocolType)
@@ -46,7 +46,7 @@ public class EmbeddedPuttyConnector : BaseConnector
 				connector = new EmbeddedTelnetTerminalConnector();
 				break;
 			default:
-				return new ConnectionResult(ConnectionType.PuttyConsole, connection, openConnectionMode, null);
+				return new ConnectionResult(ConnectionType.TerminalConsole, connection, openConnectionMode, null);
 		}
 
 		// The terminal settings are built from the PuTTY settings before delegating, because the

@@ -2554,6 +2554,10 @@ namespace Daldevel.RemoteDesktopManager.Services.Views
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.Shared.Types
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.SessionConnectionLog
 {
 }
