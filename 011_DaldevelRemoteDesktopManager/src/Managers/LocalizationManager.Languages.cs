@@ -17,9 +17,12 @@ namespace Daldevel.RemoteDesktopManager
             };
 
             /// <summary>
-            /// The culture name of the language the user chose, or of the user interface's culture while none is chosen.
+            /// The culture name of the language the user chose, or, while none is chosen, of the user interface's culture
+            /// when the application holds it, else of the first language it holds (the one it shows).
             /// </summary>
-            internal static string CurrentLanguage => string.IsNullOrEmpty(OptionManager.Options.CurrentLanguage) ? CultureInfo.CurrentUICulture.TwoLetterISOLanguageName : OptionManager.Options.CurrentLanguage;
+            internal static string CurrentLanguage => string.IsNullOrEmpty(OptionManager.Options.CurrentLanguage)
+                ? (LocalizationManager.LanguageInfos.FirstOrDefault(l => l.CultureName == CultureInfo.CurrentUICulture.TwoLetterISOLanguageName) ?? LocalizationManager.LanguageInfos[0]).CultureName
+                : OptionManager.Options.CurrentLanguage;
 
             /// <summary>
             /// Stores the chosen language in the options and makes it the user interface's culture; the caller

@@ -28,7 +28,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         /// <summary>
         /// The shortcut keys the user mapped to each named command, with their mapping mode.
         /// </summary>
-        public ShortcutDefinition[] ShortcutDefinitions { get; set; }
+        public ShortcutDefinition[] ShortcutDefinitions { get; set; } = Array.Empty<ShortcutDefinition>();
 
         /// <summary>
         /// The list in effect: the defaults (none are predefined) while UseDefaultIgnoredKeyCombinations

@@ -387,7 +387,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool RDPDisableExternalSessionPasswordAutoFill { get; set; }
         public bool RDPDisableRunDialogCheck { get; set; }
         public bool RDPEnableExternalSessionCertificateValidation { get; set; }
-        public string RDPKeyboardLayout { get; set; }
+        public string RDPKeyboardLayout { get; set; } = string.Empty;
         public KeyboardType KeyboardType { get; set; }
         public bool RDPLogOffDisableOnMultipleSelection { get; set; }
         public bool RDPLogOffWhenDisconnecting { get; set; }
@@ -586,7 +586,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string XLaunchInstallationPath { get; set; }
         public string XenCenterInstallationPath { get; set; }
         public bool AlwaysEmbedAssetsInHtml { get; set; }
-        public ConnectionCopyParameters CopyOptionParameters { get; set; }
+        public ConnectionCopyParameters CopyOptionParameters { get; set; } = new ConnectionCopyParameters();
         public List<string> ConsultedFeedbackIDList { get; set; }
         public DateTime CreationDate { get; set; }
         public string CustomRegex { get; set; }
@@ -625,7 +625,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public DateTime? UserAccessEndDate { get; set; }
         public RepositoryLocation RepositoryLocation { get; set; }
         public bool DisableDnsCachingForAuthentication { get; set; }
-        public DuplicateEntrySuffixMethod DuplicateEntrySuffixMethod { get; set; }
+        public DuplicateEntrySuffixMethod DuplicateEntrySuffixMethod { get; set; } = DuplicateEntrySuffixMethod.Increment;
         public EmptyUserVaultSearchPromptForCredentials EmptyUserVaultSearchPromptForCredentials { get; set; }
         public EnableMalwareScanning EnableAntiMalwareScanning { get; set; }
         public bool ExcludeDisabled { get; set; }

@@ -163,6 +163,20 @@ namespace Client.Windows
         }
 
         /// <summary>
+        /// The dialog is disposed to close it; GtkSharp 3.1.2's Dispose only drops the managed reference, so the
+        /// window is destroyed first.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Handle != IntPtr.Zero)
+            {
+                Destroy();
+            }
+
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
         /// The source path of the calling dialog, which locates its UI definition; the derived
         /// constructors call these in their initializers, where the compiler fills the path.
         /// </summary>
