@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Client.Utils;
 using Client.Windows;
 using Daldevel.RemoteDesktopManager;
@@ -59,7 +60,7 @@ namespace Client.Views
         /// </summary>
         public event ChangedHandler ContentChanged;
 
-        public JetsocatListener[] Listeners => tvListeners.GetValues<JetsocatListener>(TV_LISTENERS_VALUE);
+        public JetsocatListener[] Listeners => tvListeners.GetValues<JetsocatListener>(TV_LISTENERS_VALUE).ToArray();
 
         /// <summary>
         /// Null unless exactly one row is selected.
@@ -68,7 +69,7 @@ namespace Client.Views
         { 
             get
             {
-                var selectedListeners = tvListeners.GetSelectedValues<JetsocatListener>(TV_LISTENERS_VALUE);
+                var selectedListeners = tvListeners.GetSelectedValues<JetsocatListener>(TV_LISTENERS_VALUE).ToArray();
                 return selectedListeners.Length == 1 ? selectedListeners[0] : null;
             }
             set

@@ -92,7 +92,7 @@ namespace Client.Views.Connections.ConnectionSettings
                 }
 
                 var templates = new System.Collections.Generic.List<Connection>();
-                foreach (var c in TemplateManager.GetTemplatesWithPermission(SecurityRoleRight.View, false, null))
+                foreach (var c in TemplateManager.GetTemplatesWithPermission(SecurityRoleRight.View))
                 {
                     if (templateIDList.Contains(c.ID))
                     {
@@ -137,18 +137,18 @@ namespace Client.Views.Connections.ConnectionSettings
                 {
                     connectionToSave.HostDetails.DoubleClickAction = DoubleClickActions.defaut;
                     // Opening the host directly drops any template list, and a sub-entry of
-                    // Guid.Empty (the placeholder row) is still saved as its ID string.
+                    // Guid.Empty (the placeholder row) is still saved as its ID.
                     connectionToSave.HostDetails.TemplateIDList = Array.Empty<Guid>();
 
                     var selectedSubentry = cbSubEntry.GetSelectedValue<Connection>(-1);
-                    connectionToSave.HostDetails.SubConnectionToLaunch = selectedSubentry is null ? string.Empty : selectedSubentry.ID.ToString();
+                    connectionToSave.HostDetails.SubConnectionToLaunch = selectedSubentry is null ? Guid.Empty : selectedSubentry.ID;
                 }
                 else
                 {
                     connectionToSave.HostDetails.DoubleClickAction = DoubleClickActions.templates;
                     // May store null if the entry had no template list and none was chosen.
                     connectionToSave.HostDetails.TemplateIDList = templateIDList;
-                    connectionToSave.HostDetails.SubConnectionToLaunch = string.Empty;
+                    connectionToSave.HostDetails.SubConnectionToLaunch = Guid.Empty;
                 }
             }
 
@@ -260,7 +260,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
         private void OnSelectTemplate(object sender, EventArgs args)
         {
-            var selection = TemplateManager.SelectHostEntryTemplates(templateIDList);
+            var selection = Kernel.UIService.SelectHostEntryTemplates(templateIDList);
 
             // A cancelled or empty selection keeps the previous templates; the list is reloaded
             // either way.

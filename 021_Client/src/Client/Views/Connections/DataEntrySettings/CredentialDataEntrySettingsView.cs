@@ -138,13 +138,11 @@ namespace Client.Views.Connections.DataEntrySettings
 
         private void OnAdvancedSettings(object sender, EventArgs args)
         {
-            // When the PrivateSession flag is set, the window shows Always regardless of
-            // PrivateSessionMode.
+            // The window shows Enabled when the PrivateSession flag is set, else the default mode.
             var wnd = new WebAdvancedSettingsWindow(this.txtWebsite.Text, this.Connection, this.IsViewMode)
             {
-                CustomControlItems = null,
                 WebBrowser = this.Connection.DataEntry.BrowserApplication,
-                PrivateSessionMode = this.Connection.DataEntry.PrivateSession ? WebPrivateSessionMode.Always : this.Connection.DataEntry.PrivateSessionMode,
+                PrivateSessionMode = this.Connection.DataEntry.PrivateSession ? WebPrivateSessionMode.Enabled : WebPrivateSessionMode.Default,
                 Username = this.Connection.DataEntry.UsernameHtmlElementName,
                 Domain = this.Connection.DataEntry.DomainHtmlElementName,
                 Password = this.Connection.DataEntry.PasswordHtmlElementName,
@@ -154,14 +152,12 @@ namespace Client.Views.Connections.DataEntrySettings
             if (wnd.Run() == (int)ResponseType.Ok)
             {
                 this.Connection.DataEntry.BrowserApplication = wnd.WebBrowser;
-                this.Connection.DataEntry.PrivateSessionMode = wnd.PrivateSessionMode;
                 this.Connection.DataEntry.UsernameHtmlElementName = wnd.Username;
                 this.Connection.DataEntry.DomainHtmlElementName = wnd.Domain;
                 this.Connection.DataEntry.PasswordHtmlElementName = wnd.Password;
                 this.Connection.DataEntry.SubmitHtmlElementName = wnd.Submit;
-                // After OK the flag is cleared, so PrivateSessionMode alone carries the chosen
-                // mode from then on.
-                this.Connection.DataEntry.PrivateSession = false;
+                // The entry keeps the private session as its flag: set when Enabled is chosen.
+                this.Connection.DataEntry.PrivateSession = wnd.PrivateSessionMode == WebPrivateSessionMode.Enabled;
             }
 
             wnd.Dispose();
