@@ -156,7 +156,12 @@ namespace Client.Windows
         /// Only WebCustomHtmlItem children whose Save() returns true are included. Save() runs on
         /// every read of this property.
         /// </summary>
-        public WebCustomAutoFillHtmlItem[] CustomControlItems => fbCustom.Children.Where(c => c is WebCustomHtmlItem && ((WebCustomHtmlItem) c).Save()).Select(w => ((WebCustomHtmlItem) w).CustomControlItem).ToArray();
+        public WebCustomAutoFillHtmlItem[] CustomControlItems
+        {
+            get => fbCustom.Children.Where(c => c is WebCustomHtmlItem && ((WebCustomHtmlItem) c).Save()).Select(w => ((WebCustomHtmlItem) w).CustomControlItem).ToArray();
+            // Each item given is added as a row of its own; null adds none.
+            set => Array.ForEach(value ?? Array.Empty<WebCustomAutoFillHtmlItem>(), AddCustomControlItem);
+        }
 
         /// <summary>
         /// Fills the field boxes from a page's HTML. Returns true when a user or a password input

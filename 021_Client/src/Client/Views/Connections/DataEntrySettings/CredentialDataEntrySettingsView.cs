@@ -141,6 +141,7 @@ namespace Client.Views.Connections.DataEntrySettings
             // The window shows Enabled when the PrivateSession flag is set, else the default mode.
             var wnd = new WebAdvancedSettingsWindow(this.txtWebsite.Text, this.Connection, this.IsViewMode)
             {
+                CustomControlItems = null,
                 WebBrowser = this.Connection.DataEntry.BrowserApplication,
                 PrivateSessionMode = this.Connection.DataEntry.PrivateSession ? WebPrivateSessionMode.Enabled : WebPrivateSessionMode.Default,
                 Username = this.Connection.DataEntry.UsernameHtmlElementName,

@@ -17,7 +17,7 @@ using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Window = Client.Windows.Window;
+using Window = Gtk.Window;
 
 namespace Client.Views.Connections.DataEntrySettings
 {
@@ -104,8 +104,8 @@ namespace Client.Views.Connections.DataEntrySettings
             connectionToSave.DataEntry.WebDomain = txtDomain.Text;
             connectionToSave.DataEntry.WebPassword = txtPassword.Password;
 
-            connectionToSave.DataEntry.WebBrowserExtensionMode = CurrentWebBrowserExtensionMode;
-            // Always true on save; a disabled extension is carried by WebBrowserExtensionMode
+            connectionToSave.DataEntry.EnableWebBrowserExtension = CurrentWebBrowserExtensionMode != WebBrowserExtensionMode.Disabled;
+            // Always true on save; a disabled extension is carried by EnableWebBrowserExtension
             // instead. On load, a false value is still shown as Disabled, which keeps entries
             // saved before this flag existed working.
             connectionToSave.DataEntry.WebEnableWebBrowserExtension = true;
@@ -337,7 +337,7 @@ namespace Client.Views.Connections.DataEntrySettings
             }
             else
             {
-                cbWebBrowserExtensionMode.PopulateLocalized<WebBrowserExtensionMode>(value => value == Connection.DataEntry.WebBrowserExtensionMode);
+                cbWebBrowserExtensionMode.PopulateLocalized<WebBrowserExtensionMode>(value => value == ConnectionTypeService.GetWebBrowserExtensionMode(Connection.DataEntry));
             }
 
             // A null search string shows as empty.
@@ -547,7 +547,7 @@ namespace Client.Views.Connections.DataEntrySettings
             {
                 CustomControlItems = Connection.DataEntry.CustomAutoFillHtmlItems,
                 WebBrowser = Connection.DataEntry.WebBrowserApplication,
-                PrivateSessionMode = Connection.DataEntry.PrivateSession ? WebPrivateSessionMode.Incognito : Connection.DataEntry.PrivateSessionMode,
+                PrivateSessionMode = Connection.DataEntry.PrivateSession ? WebPrivateSessionMode.Enabled : WebPrivateSessionMode.Default,
                 FormID = Connection.DataEntry.WebFormIdHtmlElementName,
                 Username = Connection.DataEntry.WebUsernameHtmlElementName,
                 Domain = Connection.DataEntry.WebDomainHtmlElementName,
@@ -559,7 +559,6 @@ namespace Client.Views.Connections.DataEntrySettings
                 if ((ResponseType)win.Run() == ResponseType.Ok)
                 {
                     Connection.DataEntry.WebBrowserApplication = win.WebBrowser;
-                    Connection.DataEntry.PrivateSessionMode = win.PrivateSessionMode;
                     Connection.DataEntry.WebFormIdHtmlElementName = win.FormID;
                     Connection.DataEntry.WebUsernameHtmlElementName = win.Username;
                     Connection.DataEntry.WebDomainHtmlElementName = win.Domain;
@@ -567,9 +566,9 @@ namespace Client.Views.Connections.DataEntrySettings
                     Connection.DataEntry.WebOTPHtmlElementName = win.OneTimePassword;
                     Connection.DataEntry.WebSubmitHtmlElementName = win.Submit;
                     Connection.DataEntry.CustomAutoFillHtmlItems = win.CustomControlItems;
-                    // After Ok, the flag is cleared so PrivateSessionMode alone holds the choice.
+                    // The entry keeps the private session as its flag: set when Enabled is chosen.
                     // Like the other values here, it goes straight to Connection.
-                    Connection.DataEntry.PrivateSession = false;
+                    Connection.DataEntry.PrivateSession = win.PrivateSessionMode == WebPrivateSessionMode.Enabled;
                 }
             }
         }
