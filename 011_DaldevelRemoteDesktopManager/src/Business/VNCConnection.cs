@@ -228,6 +228,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(VNCColorDepth.CFull)]
         public VNCColorDepth ScreenColorDepth { get; set; }
 
+        [DefaultValue(VNCResolutionQuality.Default)]
+        public VNCResolutionQuality ResolutionQuality { get; set; }
+
         [DefaultValue(0)]
         public int SelectDisplayIndex { get; set; }
 

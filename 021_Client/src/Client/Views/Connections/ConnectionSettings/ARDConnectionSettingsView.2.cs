@@ -13,8 +13,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
 using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
-using ModelHelper = Client.Utils.ModelHelper;
-using StringExtension = Daldevel.Core.Extensions.StringExtension;
+using VNCCursorMode = Daldevel.Hub.Interoperability.Common.VNCCursorMode;
 using Utils = Daldevel.RemoteDesktopManager.Utils;
 using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
 
@@ -71,6 +70,54 @@ namespace Client.Views.Connections.ConnectionSettings
         private int port;
 
         private bool UseHostRepository { get; set; }
+
+        public ARDConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
+            : base(connection, connectionEditMode)
+        {
+            new PasswordVisibilityButton(Builder.GetRawOwnedObject("butRevealPassword"));
+            this.txtPassword = new PasswordEntry(Builder.GetRawOwnedObject("txtPassword"), butRevealPassword) { TouchConnection = Connection };
+            this.availableVNCKeys = (VNCKeySymbol[])Enum.GetValues(typeof(VNCKeySymbol));
+            LoadSettings(connection);
+        }
+
+        /// <summary>
+        /// Shows the entry's VNC settings as SaveInConnection writes them back: the Apple Remote
+        /// Desktop sign-in is the Ms user and password.
+        /// </summary>
+        private void LoadSettings(Connection connection)
+        {
+            WidgetUtils.PopulateLocalized<VNCSelectDisplayMode>(cbScreen, value => value == connection.VNC.SelectDisplayMode);
+            WidgetUtils.PopulateLocalized<VNCAuthentificationType>(cbAuthenticationType, value => value == connection.VNC.AuthentificationType, rejectListAuthTypes);
+            WidgetUtils.PopulateLocalized<VNCCursorMode>(cbMouseCursor, value => value == connection.VNC.MouseCursorMode);
+            WidgetUtils.PopulateLocalized<VNCEncoding>(cbPreferredEncoding, value => value == connection.VNC.PreferredEncoding);
+            WidgetUtils.PopulateLocalized<VNCResolutionQuality>(cbResolutionQuality, value => value == connection.VNC.ResolutionQuality);
+            WidgetUtils.PopulateLocalized<KeyboardHook>(cbKeyboard, value => value == Connection.KeyboardHook);
+            WidgetUtils.PopulateLocalizedFromList(cbAlt, availableVNCKeys, value => value == connection.VNC.AltKeySymbol);
+            WidgetUtils.PopulateLocalizedFromList(cbControl, availableVNCKeys, value => value == connection.VNC.CtrlKeySymbol);
+            WidgetUtils.PopulateLocalizedFromList(cbShift, availableVNCKeys, value => value == connection.VNC.ShiftKeySymbol);
+            WidgetUtils.PopulateLocalizedFromList(cbWindows, availableVNCKeys, value => value == connection.VNC.WindowskeySymbol);
+            WidgetUtils.PopulateLocalizedFromList(cbCommand, availableVNCKeys, value => value == connection.VNC.CommandKeySymbol);
+
+            this.txtHost.Text = connection.VNC.Host;
+            this.port = connection.VNC.Port;
+            if (this.port != DEFAULT_PORT)
+            {
+                this.btnPort.Label = this.port.ToString();
+            }
+            this.txtUsername.Text = connection.VNC.MsUser;
+            this.txtPassword.Password = connection.VNC.MsPassword;
+            this.chkScaled.Active = connection.VNC.Scaled;
+            this.sbDisplayNo.Value = connection.VNC.SelectDisplayIndex;
+            this.chkViewOnly.Active = connection.VNC.ViewOnly;
+            this.chkRequestSharedSession.Active = connection.VNC.RequestSharedSession;
+            this.chkDisableClipboard.Active = connection.VNC.DisableClipboard;
+            this.chkEmulateThreeButton.Active = connection.VNC.EmulateThreeButton;
+            this.chkSwapMouseButtons.Active = connection.VNC.SwapMouseButtons;
+            this.rbAskOtherLoginToShareDisplay.Active = connection.VNC.ARDSessionSelectRequestType == ARDSessionSelectRequestType.PromptOtherUser;
+            this.rbShareTheDisplay.Active = connection.VNC.ARDSessionSelectRequestType == ARDSessionSelectRequestType.ShareTheVirtualScreen;
+            this.rbConnectToVirtualDisplay.Active = connection.VNC.ARDSessionSelectRequestType == ARDSessionSelectRequestType.CreateVirtualScreen;
+            OnScreenChoiceChange(this, EventArgs.Empty);
+        }
 
         #region Events
 
