@@ -227,6 +227,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string CyteniaAccountID { get; set; } = string.Empty;
 
         [DefaultValue("")]
+        public string CyteniaAccountName { get; set; } = string.Empty;
+
+        [DefaultValue("")]
         public string AzureKeyVaultUsername { get; set; } = string.Empty;
 
         [DefaultValue("")]

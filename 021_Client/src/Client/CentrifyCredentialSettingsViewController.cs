@@ -33,7 +33,7 @@ namespace Client
         /// <summary>
         /// Passes an empty nib name and the main bundle, so the view is built in code by LoadView.
         /// </summary>
-        public CentrifyCredentialSettingsViewController (ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor, string.Empty, NSBundle.MainBundle)
+        public CentrifyCredentialSettingsViewController (IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor, string.Empty, NSBundle.MainBundle)
 		{
 
 		}
@@ -227,7 +227,7 @@ namespace Client
             {
                 try
                 {
-                    bool doBrowsing = CentrifyManager.StartAuthentication(this.Engine, this.ConnectionModel.Credentials.CentrifyTenantURL, username, password);
+                    bool doBrowsing = CentrifyManager.StartAuthentication(this.ConnectionModel.Credentials.CentrifyTenantURL, username, password);
                     // A false result from authentication ends browsing without an error message.
                     if (!doBrowsing)
                         return;
@@ -236,7 +236,7 @@ namespace Client
                     if (!result.Item1)
                         return;
 
-                    var response = UIService.ShowSelectCentrifyPasswordEntry(Engine, result.Item2);
+                    var response = UIService.ShowSelectCentrifyPasswordEntry(result.Item2);
 
                     // Cancelling the picker throws; the catch below then logs it and removes the
                     // connection like any failure.

@@ -309,6 +309,22 @@ namespace Client.Scaffolds
 			}
 		}
 
+		[Foundation.Export("cyteniaAccountName")]
+		public string CyteniaAccountName
+		{
+			get => _credentialsConnection == null ? null : _credentialsConnection.CyteniaAccountName ?? string.Empty;
+			set
+			{
+				if (_credentialsConnection.CyteniaAccountName != value)
+				{
+					WillChangeValue("cyteniaAccountName");
+					_credentialsConnection.CyteniaAccountName = value;
+					DidChangeValue("cyteniaAccountName");
+					OnPropertyChanged("CyteniaAccountName");
+				}
+			}
+		}
+
 		[Foundation.Export("cyteniaAlwaysPromptWithList")]
 		public bool CyteniaAlwaysPromptWithList
 		{

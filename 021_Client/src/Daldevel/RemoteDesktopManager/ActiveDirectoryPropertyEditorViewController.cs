@@ -112,7 +112,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (value == null || !Enum.IsDefined(typeof(ActiveDirectoryBooleanValue), value.Value))
                 {
-                    BoolPicked = ActiveDirectoryBooleanValue.NOSET;
+                    BoolPicked = ActiveDirectoryBooleanValue.None;
                 }
                 else
                 {
@@ -157,12 +157,12 @@ namespace Daldevel.RemoteDesktopManager
             // NOSET is returned as a single empty string, in the same way as an empty list.
             if (propertyType == LDAPSyntax.BOOLEAN)
             {
-                if (BoolPicked == ActiveDirectoryBooleanValue.TRUE)
+                if (BoolPicked == ActiveDirectoryBooleanValue.True)
                 {
                     return new[] {"TRUE"};
                 }
 
-                if (BoolPicked == ActiveDirectoryBooleanValue.FALSE)
+                if (BoolPicked == ActiveDirectoryBooleanValue.False)
                 {
                     return new[] {"FALSE"};
                 }
@@ -271,15 +271,15 @@ namespace Daldevel.RemoteDesktopManager
                         // becomes TRUE.
                         if (displayValue.ToLower().Contains("true"))
                         {
-                            BoolPicked = ActiveDirectoryBooleanValue.TRUE;
+                            BoolPicked = ActiveDirectoryBooleanValue.True;
                         }
                         else if (displayValue.ToLower().Contains("false"))
                         {
-                            BoolPicked = ActiveDirectoryBooleanValue.FALSE;
+                            BoolPicked = ActiveDirectoryBooleanValue.False;
                         }
                         else
                         {
-                            BoolPicked = ActiveDirectoryBooleanValue.NOSET;
+                            BoolPicked = ActiveDirectoryBooleanValue.None;
                         }
                         
                         box.CreateStandardRow(new UICell[]
@@ -406,7 +406,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                BoolPicked = ActiveDirectoryBooleanValue.FALSE;
+                BoolPicked = ActiveDirectoryBooleanValue.False;
             }
         }
 

@@ -20,13 +20,13 @@ namespace Daldevel.RemoteDesktopManager
 	[EditorForTypeDescriptor(typeof(CyteniaCredentialResolverConnectionTypeDescriptor))]
 	public class CyteniaCredentialSettingsViewController : BaseSettingsViewController
 	{
-		public CyteniaCredentialSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor)
+		public CyteniaCredentialSettingsViewController(IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor)
 		{
 		}
 
 		public override void LoadView()
 		{
-			base.LoadView();
+			base.LoadView(new CGRect(0, 0, 600, 600));
 
 			var grid = new UIGrid.UIGrid(this.Class.Name);
 			var box = grid.CreateBox(false);
@@ -92,10 +92,10 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 
 			// A failed or cancelled login ends the browse with the model unchanged.
-			if (!CyteniaManager.Login(this.Engine, url))
+			if (!CyteniaManager.Login(url))
 				return;
 
-			(bool cancel, Account result) = Kernel.UIService.ShowSelectCyteniaEntry(Engine);
+			(bool cancel, Account result) = Kernel.UIService.ShowSelectCyteniaEntry();
 			if (cancel)
 				return;
 

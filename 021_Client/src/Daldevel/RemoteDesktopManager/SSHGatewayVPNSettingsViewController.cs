@@ -59,7 +59,7 @@ public class SSHGatewayVPNSettingsViewController : VPNSettingsViewController
     {
     }
 
-    public SSHGatewayVPNSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor, "SSHGatewayVPNSettingsView", NSBundle.MainBundle)
+    public SSHGatewayVPNSettingsViewController(IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor, "SSHGatewayVPNSettingsView", NSBundle.MainBundle)
     {
     }
     
@@ -155,7 +155,7 @@ public class SSHGatewayVPNSettingsViewController : VPNSettingsViewController
     /// </summary>
     void AddSSHGateway_click(object sender, EventArgs args)
     {
-        var gatewayConfigurationViewController = new SSHGatewayConfigurationViewController(Engine, ConnectionModel.Connection);
+        var gatewayConfigurationViewController = new SSHGatewayConfigurationViewController(ConnectionModel.Connection);
         try
         {
             if (gatewayConfigurationViewController.ShowDialog(null) != DialogResult.Cancel)
@@ -187,7 +187,7 @@ public class SSHGatewayVPNSettingsViewController : VPNSettingsViewController
             return;
 
         var sshGatewayValue = acSSHGateway.SelectedObjects[0] as SSHGatewayData;
-        var gatewayConfigurationViewController = new SSHGatewayConfigurationViewController(Engine, ConnectionModel.Connection, sshGatewayValue.sshGateway);
+        var gatewayConfigurationViewController = new SSHGatewayConfigurationViewController(ConnectionModel.Connection, sshGatewayValue.sshGateway);
         try
         {
             if (gatewayConfigurationViewController.ShowDialog(null) != DialogResult.Cancel)
@@ -216,7 +216,7 @@ public class SSHGatewayVPNSettingsViewController : VPNSettingsViewController
 
         foreach (var gateway in gateways)
         {
-            gatewayData.Add(new SSHGatewayData(new SSHGatewayModel(Engine, gateway)));
+            gatewayData.Add(new SSHGatewayData(new SSHGatewayModel(gateway)));
         }
         
         acSSHGateway.Content = gatewayData;

@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// <summary>
 		/// Delays searching until typing pauses for 500 ms; each filter edit restarts the wait.
 		/// </summary>
-		private readonly Timer filterTimer = new Timer(500);
+		private readonly System.Timers.Timer filterTimer = new System.Timers.Timer(500);
 		
 		private readonly NSImage accountImage = ImageResources.GetSvgSmallImage("Credentials", ImagePaletteType.Auto);
 
