@@ -15,6 +15,7 @@ namespace Client.Views.Embedded
     {
         protected EmbeddedFileExplorerGenericView(EmbeddedConnectionResult result = null) : base(result)
         {
+            InitializeExplorer();
         }
 
         /// <summary>
@@ -49,6 +50,11 @@ namespace Client.Views.Embedded
             public bool IsDirectory { get; set; }
 
             public bool IsRoot { get; set; }
+
+            /// <summary>
+            /// The ".." row of a list, standing for the folder's parent.
+            /// </summary>
+            public bool IsParentDirectoryLink { get; set; }
 
             /// <summary>
             /// The placeholder child of a folder not listed yet.
@@ -97,6 +103,8 @@ namespace Client.Views.Embedded
             public bool IsDownload { get; set; }
 
             public bool Completed { get; set; }
+
+            public bool IsPaused { get; set; }
 
             public string Direction => IsDownload ? UIResources.lblDownloading : UIResources.lblUploading;
 

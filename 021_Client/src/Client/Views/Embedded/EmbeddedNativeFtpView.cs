@@ -105,7 +105,7 @@ namespace Client.Views.Embedded
                 client.ProxyPassword = sshFtpSshPassword;
                 // A port of 0 means unset and defaults to the standard SSH port 22.
                 client.ProxyPort = Connection.Ftp.FtpSshPort == 0 ? 22 : Connection.Ftp.FtpSshPort;
-                client.ProxyType = ProxyType.Ssh;
+                client.ProxyType = ProxyType.SSH;
                 if (Connection.Ftp.AlgorithmSupportMode == TerminalAlgorithmSupportMode.Manual)
                 {
                     client.SelectedAlgorithms = DaldevelTerminalManager.SshAlgorithmList(
@@ -143,11 +143,11 @@ namespace Client.Views.Embedded
                 }
                 else if (Connection.Ftp.ProxyType == FtpProxyType.HttpProxyWithConnect)
                 {
-                    client.ProxyType = ProxyType.HttpWithConnect;
+                    client.ProxyType = ProxyType.Http;
                 }
                 else if (Connection.Ftp.ProxyType == FtpProxyType.FtpProxy)
                 {
-                    client.ProxyType = ProxyType.Ftp;
+                    client.ProxyType = ProxyType.PROXY_TYPE_NONE;
                 }
             }
 
@@ -156,10 +156,10 @@ namespace Client.Views.Embedded
                 switch (Connection.Ftp.SecurityType)
                 {
                     case FtpSecurityType.FtpOverSSL:
-                        client.Security = FtpClient.SecurityType.FtpOverSSL;
+                        client.Security = FtpClient.SecurityType.Implicit;
                         break;
                     case FtpSecurityType.FtpOverTLS:
-                        client.Security = FtpClient.SecurityType.FtpOverTLS;
+                        client.Security = FtpClient.SecurityType.Explicit;
                         break;
                 }
 
@@ -415,7 +415,7 @@ namespace Client.Views.Embedded
                 {
                     switch (item.CommandType)
                     {
-                        case ResultType.ListCommand:
+                        case ResultType.List:
 
                             // Drops the "." and ".." entries and orders directories before files,
                             // then by name. The parent link is added separately by FillList.
@@ -446,7 +446,7 @@ namespace Client.Views.Embedded
                             }
 
                             break;
-                        case ResultType.Info:
+                        case ResultType.NewDir:
                             if (item.Result != CompletionCode.Success || item.Details == null)
                             {
                                 return;
@@ -935,7 +935,7 @@ namespace Client.Views.Embedded
                           UIResources.lblTheFingerprintSentByTheRemoteHostIs + " " + fingerprint;
             // The response is set inside a synchronous Invoke, so the value returned is the user's
             // choice. If anything goes wrong before that, it stays Deny.
-            var response = SshServerAuthenticationResponse.Deny;
+            var response = SshServerAuthenticationResponse.CancelConnection;
 
             ThreadManager.Invoke(() =>
             {
@@ -945,15 +945,15 @@ namespace Client.Views.Embedded
                 // Cancel or a closed dialog to Deny.
                 if (result == System.Windows.Forms.DialogResult.Yes)
                 {
-                    response = SshServerAuthenticationResponse.Fingerprint;
+                    response = SshServerAuthenticationResponse.AuthorizeOneTime;
                 }
                 else if (result == System.Windows.Forms.DialogResult.No)
                 {
-                    response = SshServerAuthenticationResponse.CacheAndFingerprint;
+                    response = SshServerAuthenticationResponse.AuthorizeAndRemember;
                 }
                 else
                 {
-                    response = SshServerAuthenticationResponse.Deny;
+                    response = SshServerAuthenticationResponse.CancelConnection;
                 }
             });
             return response;
@@ -964,7 +964,7 @@ namespace Client.Views.Embedded
         {
             var message =
                 $"The identity of {certificate.Issuer}. Can not be verified by {ApplicationManager.ApplicationName}";
-            var response = SslCertificateVerifyResponse.Deny;
+            var response = SslCertificateVerifyResponse.DENY;
 
             ThreadManager.Invoke(() =>
             {
@@ -974,15 +974,15 @@ namespace Client.Views.Embedded
                 // else to Deny.
                 if (result == System.Windows.Forms.DialogResult.Yes)
                 {
-                    response = SslCertificateVerifyResponse.Remember;
+                    response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ONE_TIME;
                 }
                 else if (result == System.Windows.Forms.DialogResult.No)
                 {
-                    response = SslCertificateVerifyResponse.CacheAndRemember;
+                    response = SslCertificateVerifyResponse.SSL_CERTIFICATE_REMEMBER;
                 }
                 else
                 {
-                    response = SslCertificateVerifyResponse.Deny;
+                    response = SslCertificateVerifyResponse.DENY;
                 }
             });
             return response;

@@ -1,0 +1,57 @@
+using Client.Interfaces;
+using Client.Tests;
+using Client.Views.Embedded;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace Client.Linux.Tests;
+
+public partial class StartTests
+{
+    /// <summary>
+    /// An FTP entry opened behind the registration check: the file view opens in a tab of the main window, connects to
+    /// Debian's vsftpd (the Linux tests' own account) and lists the entry's folder, with the file put there, in its list;
+    /// then the tab is closed.
+    /// </summary>
+    [Fact]
+    public async Task AnFtpEntryListsItsFolderFromVsftpd()
+    {
+        Start();
+        Peers.User = "cltestlinux";
+        await using var peers = new Peers();
+        await peers.InitializeAsync();
+        string folder = Path.Combine(peers.Dir, "ftp");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "listed.txt"), "listed");
+        Peers.Run("chmod", "-R 755 " + folder);
+
+        var connection = new Connection { ConnectionType = ConnectionType.FtpNative, Name = "Open FTP", OpenEmbedded = true };
+        connection.Ftp.Host = "127.0.0.1";
+        connection.Ftp.Port = peers.FtpPort;
+        connection.Ftp.UserName = Peers.User;
+        connection.Ftp.Password = peers.Password;
+        connection.Ftp.Directory = folder;
+        var view = gtk.Run(() =>
+        {
+            Assert.True(RegistrationManager.IsLimitedMode());
+            var descriptor = Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType);
+            var result = descriptor.CreateConnector(connection, OpenConnectionMode.Default).Connect(connection, OpenConnectionMode.Default, null);
+            return Assert.IsType<EmbeddedNativeFtpView>(Assert.IsAssignableFrom<IFormConnectionContainer>(Assert.IsType<EmbeddedConnectionResult>(result).EmbeddedContainer).EmbeddedView);
+        });
+        var list = Field<Gtk.TreeView>(view, "tvList");
+
+        string Listed() => gtk.Run(() =>
+        {
+            var names = new List<string>();
+            list.Model.Foreach((model, _, iter) => { names.Add((string)model.GetValue(iter, 1)); return false; });
+            return string.Join(" ", names);
+        });
+        Assert.True(SpinWait.SpinUntil(() => Listed().Contains("listed.txt"), TimeSpan.FromSeconds(30)), Listed());
+        Assert.Equal(folder, gtk.Run(() => view.CurrentListPath));
+
+        gtk.Run(() => EmbeddedViewManager.Close(view));
+        Assert.DoesNotContain(gtk.Run(() => EmbeddedViewManager.Children), page => page.EmbeddedView == view);
+    }
+}
