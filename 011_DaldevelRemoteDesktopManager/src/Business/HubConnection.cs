@@ -18,7 +18,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool HasPasswordChanged { get; set; }
 
-        public HubEntryPermissions HubEntryPermissions { get; set; }
+        public HubEntryPermissions HubEntryPermissions { get; set; } = new HubEntryPermissions();
 
         public byte[] PasswordKey { get; set; }
 
