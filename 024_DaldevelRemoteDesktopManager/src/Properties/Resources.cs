@@ -35,6 +35,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string UIHostInformationInformation => nameof(UIHostInformationInformation);
         public static string UseCurrentUserName => nameof(UseCurrentUserName);
         public static string SelectSessionTemplateToEdit => nameof(SelectSessionTemplateToEdit);
+        public static string ctlSessionTool => nameof(ctlSessionTool);
 
         /// <summary>
         /// The session recording settings page's nib.

@@ -917,6 +917,7 @@ namespace Client.Scaffolds
 		[Export("vncPreferredEncodingValue")]
 		public EnumValueModel VNCPreferredEncodingValue
 		{
+			get => AvailableVNCEncoding.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)intelConnection.PreferredEncoding);
 			set
 			{
 				WillChangeValue("vncPreferredEncodingValue");
