@@ -53,10 +53,11 @@ public class LayoutTests(GtkDisplay gtk)
             var builder = BuilderHelper.CreateBuilder("/" + Path.ChangeExtension(layout, ".cs"));
             var fileName = Path.GetFileNameWithoutExtension(layout);
             var problems = new List<string>();
-            // A view whose constructor takes "MainWidget" (GetRawOwnedObject("MainWidget"), 43 of them) has that root.
-            if (builder.GetObject(view.Name) == null && builder.GetObject(fileName) == null && builder.GetObject("MainWidget") == null)
+            // The root is the id the constructor asks for (GetRawOwnedObject("X")), else the class's or the file's name.
+            string[] roots = RootIds(view).ToArray() is { Length: > 0 } asked ? asked : [view.Name, fileName];
+            if (roots.All(r => builder.GetObject(r) == null))
             {
-                problems.Add("no root " + view.Name);
+                problems.Add("no root " + roots[0]);
             }
 
             foreach (var (field, id) in Fields(view))
@@ -82,6 +83,34 @@ public class LayoutTests(GtkDisplay gtk)
         catch (Exception e)
         {
             return e.GetType().Name + " " + e.Message;
+        }
+    }
+
+    /// <summary>The string constants the view's constructors hand to BuilderHelper.GetRawOwnedObject (ldstr, then call).</summary>
+    static IEnumerable<string> RootIds(Type view)
+    {
+        foreach (var constructor in view.GetConstructors(All & ~BindingFlags.Static))
+        {
+            var il = constructor.GetMethodBody()?.GetILAsByteArray() ?? [];
+            for (var i = 0; i + 10 <= il.Length; i++)
+            {
+                if (il[i] == 0x72 && il[i + 5] is 0x28 or 0x6F && Resolve(() => constructor.Module.ResolveMethod(BitConverter.ToInt32(il, i + 6)))?.Name == "GetRawOwnedObject")
+                {
+                    yield return constructor.Module.ResolveString(BitConverter.ToInt32(il, i + 1));
+                }
+            }
+        }
+    }
+
+    static T Resolve<T>(Func<T> token) where T : class
+    {
+        try
+        {
+            return token();
+        }
+        catch (ArgumentException)
+        {
+            return null;
         }
     }
 
