@@ -71,8 +71,8 @@ namespace Client.Views.Connections.ConnectionSettings
 
         private bool UseHostRepository { get; set; }
 
-        public ARDConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-            : base(connection, connectionEditMode)
+        public ARDConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
+            : base(engine, connection, connectionEditMode)
         {
             new PasswordVisibilityButton(Builder.GetRawOwnedObject("butRevealPassword"));
             this.txtPassword = new PasswordEntry(Builder.GetRawOwnedObject("txtPassword"), butRevealPassword) { TouchConnection = Connection };
@@ -113,9 +113,11 @@ namespace Client.Views.Connections.ConnectionSettings
             this.chkDisableClipboard.Active = connection.VNC.DisableClipboard;
             this.chkEmulateThreeButton.Active = connection.VNC.EmulateThreeButton;
             this.chkSwapMouseButtons.Active = connection.VNC.SwapMouseButtons;
-            this.rbAskOtherLoginToShareDisplay.Active = connection.VNC.ARDSessionSelectRequestType == ARDSessionSelectRequestType.PromptOtherUser;
-            this.rbShareTheDisplay.Active = connection.VNC.ARDSessionSelectRequestType == ARDSessionSelectRequestType.ShareTheVirtualScreen;
-            this.rbConnectToVirtualDisplay.Active = connection.VNC.ARDSessionSelectRequestType == ARDSessionSelectRequestType.CreateVirtualScreen;
+            // As the save reads the radios: any mode but the first two shows the virtual screen.
+            var sessionSelectRequestType = connection.VNC.ARDSessionSelectRequestType;
+            (sessionSelectRequestType == ARDSessionSelectRequestType.PromptOtherUser ? this.rbAskOtherLoginToShareDisplay
+                : sessionSelectRequestType == ARDSessionSelectRequestType.ShareTheVirtualScreen ? this.rbShareTheDisplay
+                : this.rbConnectToVirtualDisplay).Active = true;
             OnScreenChoiceChange(this, EventArgs.Empty);
         }
 

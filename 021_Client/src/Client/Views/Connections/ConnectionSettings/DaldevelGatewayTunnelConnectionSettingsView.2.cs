@@ -31,9 +31,9 @@ namespace Client.Views.Connections.ConnectionSettings
         private readonly DaldevelGatewayTunnelListenersView listenersView;
         private readonly DaldevelGatewayTunnelAllowRulesView allowRulesView;
 
-        public DaldevelGatewayTunnelConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : this(connection, connectionEditMode, BuilderHelper.CreateBuilder(BuilderHelper.GetSourceFile())) { }
+        public DaldevelGatewayTunnelConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : this(engine, connection, connectionEditMode, BuilderHelper.CreateBuilder(BuilderHelper.GetSourceFile())) { }
 
-        private DaldevelGatewayTunnelConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode, Builder builder) : base(connection, connectionEditMode, path: BuilderHelper.GetSourceFile())
+        private DaldevelGatewayTunnelConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode, Builder builder) : base(engine, connection, connectionEditMode, path: BuilderHelper.GetSourceFile())
         {                    
             listenersView = new DaldevelGatewayTunnelListenersView();
             allowRulesView = new DaldevelGatewayTunnelAllowRulesView();
