@@ -49,7 +49,7 @@ public partial class StartTests
         // The Export (.rdm XML) action on the vault (its button needs a selection, which the licence check's tree has
         // none of): its confirmation, the export options, then the save panel.
         gtk.Run(() => GLib.Idle.Add(() => { ActionStateManager.ExportAllConnectionsXmlState.Command(engine, window); return false; }));
-        var confirmation = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        var confirmation = NextMessage("AreYouSureYouWantToExportAllEntries");
         gtk.Run(() => confirmation.Respond((Gtk.ResponseType)0));
         var options = NextDialog<Client.Windows.Export.SelectExportModeWindow>();
         gtk.Run(() => options.Respond(Gtk.ResponseType.Ok));
@@ -60,8 +60,7 @@ public partial class StartTests
             save.CurrentName = Path.GetFileName(file);
             save.Respond(Gtk.ResponseType.Accept);
         });
-        Assert.True(SpinWait.SpinUntil(() => File.Exists(file), TimeSpan.FromSeconds(30)));
-        Assert.Contains("Exported server", File.ReadAllText(file));
+        Assert.True(SpinWait.SpinUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("Exported server"), TimeSpan.FromSeconds(30)));
 
         gtk.Run(() => ConnectionManager.DeleteConnection(engine.DataSource, entry));
         Assert.DoesNotContain(gtk.Run(() => engine.DataSource.GetConnections()), c => c.ID == entry.ID);
@@ -80,7 +79,15 @@ public partial class StartTests
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => engine.DataSource.GetConnections().Any(c => c.ID == entry.ID && c.Name == "Exported server")), TimeSpan.FromSeconds(30)));
 
         // The refresh after the import checks the registration again; its warning is closed as at the start.
-        var warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        var warning = NextMessage("TrialIsExpired");
         gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
+    }
+
+    Client.Windows.Messages.ActionsMessageDialog NextMessage(string text)
+    {
+        Client.Windows.Messages.ActionsMessageDialog dialog = null;
+        Assert.True(SpinWait.SpinUntil(() => (dialog = gtk.Run(() => Gtk.Window.ListToplevels().OfType<Client.Windows.Messages.ActionsMessageDialog>()
+            .FirstOrDefault(d => d.Visible && Descendants(d).OfType<Gtk.Label>().Any(l => l.Text.Contains(text))))) != null, TimeSpan.FromSeconds(30)), text + " wasn't shown");
+        return dialog;
     }
 }
