@@ -33,6 +33,10 @@ namespace Client.Views.Embedded
         private SftpClient client;
         private string homeDir;
         /// <summary>
+        /// The client's last log message.
+        /// </summary>
+        private string log;
+        /// <summary>
         /// Ids of list commands whose results replace the right-hand list, mapped to the path that
         /// was listed.
         /// </summary>
@@ -170,7 +174,7 @@ namespace Client.Views.Embedded
                 // Only these four proxy types are mapped. Any other value leaves the client's
                 // ProxyType as it was.
                 if (Connection.Ftp.ProxyType == FtpProxyType.NoProxyConfigured)
-                    client.ProxyType = Daldevel.Protocols.ProxyType.NoProxyConfigured;
+                    client.ProxyType = Daldevel.Protocols.ProxyType.PROXY_TYPE_NONE;
                 else if (Connection.Ftp.ProxyType == FtpProxyType.Socks4)
                     client.ProxyType = Daldevel.Protocols.ProxyType.Socks4;
                 else if (Connection.Ftp.ProxyType == FtpProxyType.Socks5)
@@ -182,16 +186,16 @@ namespace Client.Views.Embedded
             switch (Connection.Ftp.ServerType)
             {
                 default:
-                    client.ServerType = Daldevel.Protocols.ServerType.ServerUnknown;
+                    client.ServerType = Daldevel.Protocols.ServerType.AUTO;
                     break;
                 case ProtocolsServerType.WindowsServer:
-                    client.ServerType = Daldevel.Protocols.ServerType.WindowsServer;
+                    client.ServerType = Daldevel.Protocols.ServerType.WINDOWS;
                     break;
                 case ProtocolsServerType.UnixServer:
-                    client.ServerType = Daldevel.Protocols.ServerType.UnixServer;
+                    client.ServerType = Daldevel.Protocols.ServerType.UNIX;
                     break;
                 case ProtocolsServerType.Box:
-                    client.ServerType = Daldevel.Protocols.ServerType.Box;
+                    client.ServerType = Daldevel.Protocols.ServerType.AUTO;
                     break;
             }
             
@@ -219,10 +223,10 @@ namespace Client.Views.Embedded
                     
                     // Both linked-entry key types resolve the same way, through the referenced
                     // entry.
-                    if (sshGateway.PrivateKeyType == PrivateKeyType.UseRDMConnection)
+                    if (sshGateway.PrivateKeyType == PrivateKeyType.PrivateKeyConnection)
                         gatewayConnection = EngineCurrencyManager.DataSourceEngine.FindConnection(sshGateway.PrivateKeyConnectionID);
 
-                    if(sshGateway.PrivateKeyType == PrivateKeyType.UseRDMConnectionFile)
+                    if(sshGateway.PrivateKeyType == PrivateKeyType.PrivateKeyConnection)
                         gatewayConnection = EngineCurrencyManager.DataSourceEngine.FindConnection(sshGateway.PrivateKeyConnectionID);
 
                     // The gateway object itself is rewritten with the resolved key. Its key type
@@ -247,7 +251,7 @@ namespace Client.Views.Embedded
 
                     // This runs after the linked-entry resolution, so a linked entry whose
                     // resolved type is AskPrivateKey is also prompted for here.
-                    if (sshGateway.PrivateKeyType == PrivateKeyType.AskPrivateKey)
+                    if (sshGateway.PrivateKeyType == PrivateKeyType.MyPersonalPrivateKey)
                     {
                         var fakeEntry = TemplateManager.CreateMyPersonalPrivateKey(false);
                         sshGateway.PrivateKeyType = fakeEntry.Credentials.PrivateKeyType;
@@ -623,7 +627,7 @@ namespace Client.Views.Embedded
             {
                 // A configured start directory is normalized. For example, "data\\in" becomes
                 // "/data/in".
-                homeDir = Connection.Ftp.Directory.Replace("\\", "/").EnsureLeadingString("/");
+                homeDir = StringUtils.EnsureLeadingString(Connection.Ftp.Directory.Replace("\\", "/"), "/");
             }
             ThreadManager.Invoke(() => CreateRoot(homeDir));
 
@@ -901,7 +905,7 @@ namespace Client.Views.Embedded
         private void OnInteractive(object sender, Interactive interactive)
         {
             string keyData = string.Empty;
-            if (interactive.StringId == StringId.PrivateKeyPassPhrase)
+            if (interactive.StringId == StringId.SSH_KEY_PASSWORD)
             {
                 // The jump index is used only when it falls within client.Jumps. Otherwise keyData
                 // stays empty.
@@ -971,7 +975,7 @@ namespace Client.Views.Embedded
 
             var path = data.IsDirectory ? data.FullPath : System.IO.Path.GetDirectoryName(data.FullPath).NullToEmpty();
             path = ToUnixPath(path).EnsureTraillingString("/");
-            path = path.EnsureLeadingString("/");
+            path = StringUtils.EnsureLeadingString(path, "/");
             if (path != CurrentListPath)
                 GetList(path, false, true);
         }
@@ -995,9 +999,9 @@ namespace Client.Views.Embedded
                     UIResources.lblCancel);
 
                 if (result == System.Windows.Forms.DialogResult.Yes)
-                    response = SshServerAuthenticationResponse.Continue;
+                    response = SshServerAuthenticationResponse.AuthorizeOneTime;
                 else if (result == System.Windows.Forms.DialogResult.No)
-                    response = SshServerAuthenticationResponse.ContinueAndAdd;
+                    response = SshServerAuthenticationResponse.AuthorizeAndRemember;
                 else
                     response = SshServerAuthenticationResponse.Cancel;
             });
@@ -1011,7 +1015,7 @@ namespace Client.Views.Embedded
         private SslCertificateVerifyResponse OnSslCertificateVerify(object sender, SslCertificateVerifyCode code, X509Certificate certificate)
         {
             var message = string.Format("The identity of {0}. Can not be verified by {1}", certificate.Issuer, ApplicationManager.ApplicationName);
-            var response = SslCertificateVerifyResponse.Cancel;
+            var response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ABORT;
             ThreadManager.Invoke(() =>
             {
                 var result = UIManager.ShowYesNoCancelMessage(
@@ -1022,11 +1026,11 @@ namespace Client.Views.Embedded
                     UIResources.lblCancel);
 
                 if (result == System.Windows.Forms.DialogResult.Yes)
-                    response = SslCertificateVerifyResponse.Continue;
+                    response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ONE_TIME;
                 else if (result == System.Windows.Forms.DialogResult.No)
-                    response = SslCertificateVerifyResponse.ContinueAndAdd;
+                    response = SslCertificateVerifyResponse.SSL_CERTIFICATE_REMEMBER;
                 else
-                    response = SslCertificateVerifyResponse.Cancel;
+                    response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ABORT;
             });
 
             return response;
@@ -1063,7 +1067,7 @@ namespace Client.Views.Embedded
                         lock (changeActionLock)
                         {
                             data.Size = size;
-                            var id = client.Upload(tmpPath, ToUnixPath(FileUtils.GetDirectoryName(data.FullPath)), Daldevel.Protocols.TransferMode.Resume);
+                            var id = client.Upload(tmpPath, ToUnixPath(FileUtils.GetDirectoryName(data.FullPath)), Daldevel.Protocols.TransferMode.Overwrite);
                             if (currentTransfers.ContainsKey(id))
                                 currentTransfers.Remove(id);
                             currentTransfers.Add(id, ToUnixPath(FileUtils.GetDirectoryName(data.FullPath)));
@@ -1185,7 +1189,7 @@ namespace Client.Views.Embedded
 
                 var passphrase = dataPrivateKey.PrivateKeyPassPhrase;
                 var data = dataPrivateKey.PrivateKeyData;
-                if (dataPrivateKey.PrivateKeyType == PrivateKeyType.UsePrivateKeyFile)
+                if (dataPrivateKey.PrivateKeyType == PrivateKeyType.PrivateKeyFile)
                 {
                     try
                     {
