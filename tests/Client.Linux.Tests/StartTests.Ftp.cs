@@ -40,18 +40,18 @@ public partial class StartTests
             var result = descriptor.CreateConnector(connection, OpenConnectionMode.Default).Connect(connection, OpenConnectionMode.Default, null);
             return Assert.IsType<EmbeddedNativeFtpView>(Assert.IsAssignableFrom<IFormConnectionContainer>(Assert.IsType<EmbeddedConnectionResult>(result).EmbeddedContainer).EmbeddedView);
         });
-        var list = Field<Gtk.TreeView>(view, "tvList");
-
-        string Listed() => gtk.Run(() =>
-        {
-            var names = new List<string>();
-            list.Model.Foreach((model, _, iter) => { names.Add((string)model.GetValue(iter, 1)); return false; });
-            return string.Join(" ", names);
-        });
-        Assert.True(SpinWait.SpinUntil(() => Listed().Contains("listed.txt"), TimeSpan.FromSeconds(30)), Listed());
+        Assert.True(SpinWait.SpinUntil(() => Listed(view).Contains("listed.txt"), TimeSpan.FromSeconds(30)), Listed(view));
         Assert.Equal(folder, gtk.Run(() => view.CurrentListPath));
 
         gtk.Run(() => EmbeddedViewManager.Close(view));
         Assert.DoesNotContain(gtk.Run(() => EmbeddedViewManager.Children), page => page.EmbeddedView == view);
     }
+
+    /// <summary>The names a file view's list shows.</summary>
+    string Listed(EmbeddedFileExplorerGenericView view) => gtk.Run(() =>
+    {
+        var names = new List<string>();
+        Field<Gtk.TreeView>(view, "tvList").Model.Foreach((model, _, iter) => { names.Add((string)model.GetValue(iter, 1)); return false; });
+        return string.Join(" ", names);
+    });
 }
