@@ -47,8 +47,6 @@ namespace Client.Views.Embedded
 
         private ScrolledWindow swLocalFiles;
 
-        private ScrolledWindow swLogs;
-
         private FileTreeView localFiles;
 
         private Menu mExplorer;
@@ -88,8 +86,6 @@ namespace Client.Views.Embedded
         private ListStore storeTransfers;
 
         private TreeIter root = TreeIter.Zero;
-
-        private bool showLogs;
 
         private bool showLocalFiles;
 
@@ -137,18 +133,10 @@ namespace Client.Views.Embedded
 
         public bool ShowFileInTreeView { get; set; }
 
-        public bool ShowLogs
-        {
-            get => showLogs;
-            set
-            {
-                showLogs = value;
-                if (swLogs != null)
-                {
-                    swLogs.Visible = value;
-                }
-            }
-        }
+        /// <summary>
+        /// Whether the view's engine logs its commands and replies (the view writes them to its log file).
+        /// </summary>
+        public bool ShowLogs { get; set; }
 
         public bool ShowLocalFiles
         {
@@ -193,7 +181,6 @@ namespace Client.Views.Embedded
             tvList = (TreeView)builder.GetObject(nameof(tvList));
             tvTransfers = (TreeView)builder.GetObject(nameof(tvTransfers));
             swLocalFiles = (ScrolledWindow)builder.GetObject(nameof(swLocalFiles));
-            swLogs = (ScrolledWindow)builder.GetObject(nameof(swLogs));
             mExplorer = (Menu)builder.GetObject(nameof(mExplorer));
             mnuOpen = (MenuItem)builder.GetObject(nameof(mnuOpen));
             mnuEdit = (MenuItem)builder.GetObject(nameof(mnuEdit));
@@ -271,16 +258,14 @@ namespace Client.Views.Embedded
 
             Add(boxExplorer);
             boxExplorer.ShowAll();
-            ShowLogs = showLogs;
             ShowLocalFiles = showLocalFiles;
         }
 
         /// <summary>
-        /// Takes the explorer's settings: shows the panes the view asked for.
+        /// Takes the explorer's settings: shows the local files' pane if the view asked for it.
         /// </summary>
         protected void LoadSettings()
         {
-            ShowLogs = showLogs;
             ShowLocalFiles = showLocalFiles;
         }
 
