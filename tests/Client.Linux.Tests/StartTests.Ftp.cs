@@ -47,6 +47,39 @@ public partial class StartTests
         Assert.DoesNotContain(gtk.Run(() => EmbeddedViewManager.Children), page => page.EmbeddedView == view);
     }
 
+    /// <summary>
+    /// vsftpd refuses a wrong password: the FTP view learns it is disconnected and, as the options ask, marks its tab so.
+    /// </summary>
+    [Fact]
+    public async Task AnFtpEntryWithAWrongPasswordMarksItsTabDisconnected()
+    {
+        Start();
+        Peers.User = "cltestlinux";
+        await using var peers = new Peers();
+        await peers.InitializeAsync();
+        var connection = new Connection { ConnectionType = ConnectionType.FtpNative, Name = "Refused FTP", OpenEmbedded = true };
+        connection.Ftp.Host = "127.0.0.1";
+        connection.Ftp.Port = peers.FtpPort;
+        connection.Ftp.UserName = Peers.User;
+        connection.Ftp.Password = "wrong-" + peers.Password;
+        var behavior = Kernel.OptionService.Options.DisconnectedTabBehavior;
+        Kernel.OptionService.Options.DisconnectedTabBehavior = DisconnectedTabBehavior.Message;
+        try
+        {
+            var view = gtk.Run(() => (EmbeddedNativeFtpView)((IFormConnectionContainer)((EmbeddedConnectionResult)Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType)
+                .CreateConnector(connection, OpenConnectionMode.Default).Connect(connection, OpenConnectionMode.Default, null)).EmbeddedContainer).EmbeddedView);
+            string Tab() => gtk.Run(() => string.Join(" ", Descendants(EmbeddedViewManager.GetTabHeader((Client.Views.Controls.TabPage)EmbeddedViewManager.GetTabContainerForView(view).CurrentPageWidget)).OfType<Gtk.Label>().Select(l => l.Text)));
+
+            Assert.True(SpinWait.SpinUntil(() => Tab().Contains("lblDisconnected"), TimeSpan.FromSeconds(30)), Tab());
+            Assert.False(view.IsConnected);
+            gtk.Run(() => EmbeddedViewManager.Close(view));
+        }
+        finally
+        {
+            Kernel.OptionService.Options.DisconnectedTabBehavior = behavior;
+        }
+    }
+
     /// <summary>The names a file view's list shows.</summary>
     string Listed(EmbeddedFileExplorerGenericView view) => gtk.Run(() =>
     {
