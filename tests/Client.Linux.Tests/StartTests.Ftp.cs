@@ -40,18 +40,51 @@ public partial class StartTests
             var result = descriptor.CreateConnector(connection, OpenConnectionMode.Default).Connect(connection, OpenConnectionMode.Default, null);
             return Assert.IsType<EmbeddedNativeFtpView>(Assert.IsAssignableFrom<IFormConnectionContainer>(Assert.IsType<EmbeddedConnectionResult>(result).EmbeddedContainer).EmbeddedView);
         });
-        var list = Field<Gtk.TreeView>(view, "tvList");
-
-        string Listed() => gtk.Run(() =>
-        {
-            var names = new List<string>();
-            list.Model.Foreach((model, _, iter) => { names.Add((string)model.GetValue(iter, 1)); return false; });
-            return string.Join(" ", names);
-        });
-        Assert.True(SpinWait.SpinUntil(() => Listed().Contains("listed.txt"), TimeSpan.FromSeconds(30)), Listed());
+        Assert.True(SpinWait.SpinUntil(() => Listed(view).Contains("listed.txt"), TimeSpan.FromSeconds(30)), Listed(view));
         Assert.Equal(folder, gtk.Run(() => view.CurrentListPath));
 
         gtk.Run(() => EmbeddedViewManager.Close(view));
         Assert.DoesNotContain(gtk.Run(() => EmbeddedViewManager.Children), page => page.EmbeddedView == view);
     }
+
+    /// <summary>
+    /// vsftpd refuses a wrong password: the FTP view learns it is disconnected and, as the options ask, marks its tab so.
+    /// </summary>
+    [Fact]
+    public async Task AnFtpEntryWithAWrongPasswordMarksItsTabDisconnected()
+    {
+        Start();
+        Peers.User = "cltestlinux";
+        await using var peers = new Peers();
+        await peers.InitializeAsync();
+        var connection = new Connection { ConnectionType = ConnectionType.FtpNative, Name = "Refused FTP", OpenEmbedded = true };
+        connection.Ftp.Host = "127.0.0.1";
+        connection.Ftp.Port = peers.FtpPort;
+        connection.Ftp.UserName = Peers.User;
+        connection.Ftp.Password = "wrong-" + peers.Password;
+        var behavior = Kernel.OptionService.Options.DisconnectedTabBehavior;
+        Kernel.OptionService.Options.DisconnectedTabBehavior = DisconnectedTabBehavior.Message;
+        try
+        {
+            var view = gtk.Run(() => (EmbeddedNativeFtpView)((IFormConnectionContainer)((EmbeddedConnectionResult)Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType)
+                .CreateConnector(connection, OpenConnectionMode.Default).Connect(connection, OpenConnectionMode.Default, null)).EmbeddedContainer).EmbeddedView);
+            string Tab() => gtk.Run(() => string.Join(" ", Descendants(EmbeddedViewManager.GetTabHeader((Client.Views.Controls.TabPage)EmbeddedViewManager.GetTabContainerForView(view).CurrentPageWidget)).OfType<Gtk.Label>().Select(l => l.Text)));
+
+            Assert.True(SpinWait.SpinUntil(() => Tab().Contains("lblDisconnected"), TimeSpan.FromSeconds(30)), Tab());
+            Assert.False(view.IsConnected);
+            gtk.Run(() => EmbeddedViewManager.Close(view));
+        }
+        finally
+        {
+            Kernel.OptionService.Options.DisconnectedTabBehavior = behavior;
+        }
+    }
+
+    /// <summary>The names a file view's list shows.</summary>
+    string Listed(EmbeddedFileExplorerGenericView view) => gtk.Run(() =>
+    {
+        var names = new List<string>();
+        Field<Gtk.TreeView>(view, "tvList").Model.Foreach((model, _, iter) => { names.Add((string)model.GetValue(iter, 1)); return false; });
+        return string.Join(" ", names);
+    });
 }
