@@ -64,6 +64,9 @@ namespace Client
             ServiceContainer.Register(typeof(ISessionToolTypeService), new Daldevel.RemoteDesktopManager.Mac.SessionToolTypeService());
             ServiceContainer.Register(typeof(ISyncTypeService), new Daldevel.RemoteDesktopManager.Mac.SyncTypeService());
             ServiceContainer.Register(typeof(IDataSourceTypeService), new Daldevel.RemoteDesktopManager.Mac.DataSourceTypeService());
+            // The kinds the GTK data source windows can edit (the macOS service finds its own through its scaffold models).
+            foreach (var dataSource in Client.Views.DataSources.DataSourceConnectionFactory.DataSourceTypes)
+                Kernel.DataSourceTypeService.RegisterDataSource(dataSource);
             ServiceContainer.Register(typeof(IDataEntryConnectionTypeService), new Daldevel.RemoteDesktopManager.Mac.DataEntryConnectionTypeService());
             ServiceContainer.Register(typeof(IContactTypeService), new Daldevel.RemoteDesktopManager.Mac.ContactTypeService());
             ServiceContainer.Register(typeof(IConsoleService), new Daldevel.RemoteDesktopManager.Mac.ConsoleService());

@@ -207,7 +207,7 @@ public class BackupDataSourceView : CustomNotebook
     private void LoadBackupTypes()
     {
         List<BackupConnectionType> prefill = [BackupConnectionType.None];
-        BackupConnectionType[] deprecated = Enum.GetValues<BackupConnectionType>().Where(type => BackupManager.Find(type).IsDeprecated).ToArray();
+        BackupConnectionType[] deprecated = Enum.GetValues<BackupConnectionType>().Where(type => BackupManager.Find(type)?.IsDeprecated == true).ToArray();
         BackupConnectionType toLoad = BackupConnectionType.None;
         Dictionary<BackupConnectionType, string> specialNames = new();
         

@@ -31,6 +31,11 @@ public static class DataSourceConnectionFactory
 
     private static Dictionary<ValueTuple<Type,int>, Type> ModelViewMapping { get; }
 
+    /// <summary>
+    /// One new instance of each data source class a view is mapped for.
+    /// </summary>
+    internal static BaseConnectionDataSource[] DataSourceTypes => ModelViewMapping.Keys.Select(k => k.Item1).Distinct().Select(t => (BaseConnectionDataSource)Activator.CreateInstance(t)).ToArray();
+
     #endregion
 
     #region Internal

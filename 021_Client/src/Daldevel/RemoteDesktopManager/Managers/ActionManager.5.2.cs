@@ -244,7 +244,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             using (var form = new Client.Windows.DataSourceOptionsWindow())
             {
-                if (form.Run() != -3)
+                if (form.Run() != (int)Gtk.ResponseType.Ok)
                     return;
 
                 // Remove all current data sources
