@@ -44,12 +44,26 @@ public partial class StartTests
             Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => FilterManager.LastAppliedFilter) == "search targ", TimeSpan.FromSeconds(10)));
             Assert.True(gtk.Run(() => FilterManager.Include(match)));
             Assert.False(gtk.Run(() => FilterManager.Include(other)));
+            // No serial is registered: the licence check, which stays in force, leaves its one row in the tree in place of the entries.
+            Assert.Equal(["lblNoEnterpriseLicenseFound"], gtk.Run(Rows));
         }
         finally
         {
             gtk.Run(() => search.Text = string.Empty);
             Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => FilterManager.LastAppliedFilter) == string.Empty, TimeSpan.FromSeconds(10)));
         }
+    }
+
+    /// <summary>The entries the navigation tree shows (its filtered model's rows).</summary>
+    static List<string> Rows()
+    {
+        var names = new List<string>();
+        Field<Client.Views.Navigation.NavigationConnectionTreeView>(window, "connectionTreeView").ConnectionTree.Model.Foreach((model, _, iter) =>
+        {
+            names.Add(model.GetValue(iter, 2) is Connection connection ? connection.Name : model.GetValue(iter, 1)?.ToString());
+            return false;
+        });
+        return names;
     }
 
     [Fact]
