@@ -25,7 +25,7 @@ public partial class StartTests
     static Gtk.Button Named(Gtk.Widget window, string name) => Descendants(window).OfType<Gtk.Button>().First(b => b.Name == name);
 
     [Fact]
-    public void TheSearchFieldFiltersTheNavigationTreeToTheMatchingEntries()
+    public void TheSearchFieldsFilterIncludesTheMatchingEntries()
     {
         Start();
         var match = new Connection { Name = "Quick search target", ConnectionType = ConnectionType.SSHShell };
