@@ -32,26 +32,35 @@ public partial class StartTests
         connection.Terminal.AlwaysAcceptFingerprint = true;
         connection.HostUserName = Peers.User;
         connection.HostPassword = peers.Password;
+        OpensTerminalAndRuns<EmbeddedSshTerminalView>(connection, "$", "echo ssh-$((6*7))", "ssh-42");
+    }
+
+    /// <summary>
+    /// Opens the entry through its kind's connector (past the registration check), waits for the terminal's prompt, types
+    /// the command into the terminal's host, waits for its output in the terminal's buffer, then closes the tab.
+    /// </summary>
+    private void OpensTerminalAndRuns<TView>(Connection connection, string prompt, string command, string output) where TView : EmbeddedXtermView
+    {
         var view = gtk.Run(() =>
         {
             Assert.True(RegistrationManager.IsLimitedMode());
             var descriptor = Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType);
             var result = descriptor.CreateConnector(connection, OpenConnectionMode.Default).Connect(connection, OpenConnectionMode.Default, null);
-            return Assert.IsType<EmbeddedSshTerminalView>(Assert.IsAssignableFrom<IFormConnectionContainer>(Assert.IsType<EmbeddedConnectionResult>(result).EmbeddedContainer).EmbeddedView);
+            return Assert.IsType<TView>(Assert.IsAssignableFrom<IFormConnectionContainer>(Assert.IsType<EmbeddedConnectionResult>(result).EmbeddedContainer).EmbeddedView);
         });
         var container = Field<XtermContainer>(view, "xtermContainer");
 
-        Assert.True(SpinWait.SpinUntil(() => view.Terminal.GetTerminalOutput().Contains('$'), TimeSpan.FromSeconds(30)), view.Terminal.GetTerminalOutput());
+        Assert.True(SpinWait.SpinUntil(() => view.Terminal.GetTerminalOutput().Contains(prompt), TimeSpan.FromSeconds(30)), view.Terminal.GetTerminalOutput());
         gtk.Run(() =>
         {
-            foreach (char c in "echo ssh-$((6*7))")
+            foreach (char c in command)
             {
                 KeyboardManager.SendKey((Gdk.Key)c, true, container);
             }
 
             KeyboardManager.SendKey(Gdk.Key.Return, true, container);
         });
-        Assert.True(SpinWait.SpinUntil(() => view.Terminal.GetTerminalOutput().Contains("ssh-42"), TimeSpan.FromSeconds(30)), view.Terminal.GetTerminalOutput());
+        Assert.True(SpinWait.SpinUntil(() => view.Terminal.GetTerminalOutput().Contains(output), TimeSpan.FromSeconds(30)), view.Terminal.GetTerminalOutput());
 
         gtk.Run(() => EmbeddedViewManager.Close(view));
         Assert.DoesNotContain(gtk.Run(() => EmbeddedViewManager.Children), page => page.EmbeddedView == view);

@@ -202,6 +202,10 @@ internal class Telnet
             // The empty buffer tells the write loop to finish.
             outputQueue.Enqueue(outputBuffers.Get());
         }
+        catch (OperationCanceledException) when (upper.Graceful.IsCancellationRequested)
+        {
+            // The graceful stop Disconnect asks for ends the session without an error.
+        }
         catch (Exception ex)
         {
             upper.LogMessage(ex.Message);
