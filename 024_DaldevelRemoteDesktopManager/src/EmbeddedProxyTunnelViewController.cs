@@ -28,6 +28,17 @@ namespace Daldevel.RemoteDesktopManager
             this.tunnel = new ProxyTunnel();
         }
 
+        /// <summary>The connector's: the view (EmbeddedProxyTunnelView) loads on first use, as a nib named for it does.</summary>
+        public EmbeddedProxyTunnelViewController(Daldevel.RemoteDesktopManager.Business.Connectors.Results.EmbeddedConnectionResult embeddedConnectionResult) : base("EmbeddedProxyTunnelView")
+        {
+            this.LogsAttributes = NSDictionary.FromObjectsAndKeys(new NSObject[] { FontHelper.GetFont(FontHelper.CaptionFont, 11), NSColor.White }, new NSString[] { AppkitConstants.NSFontAttributeName, AppkitConstants.NSForegroundColorAttributeName });
+            this.tunnel = new ProxyTunnel();
+            EmbeddedContainingWindow = (AppUIEditorTabControllerItem)embeddedConnectionResult?.EmbeddedContainingWindow;
+            EmbeddedContainer = embeddedConnectionResult?.EmbeddedContainer as IFormConnectionContainer;
+            ConnectionResult = embeddedConnectionResult;
+            Connection = embeddedConnectionResult?.Connection;
+        }
+
 
         [Outlet]
         private NSTextView txtLogs { get; set; }
@@ -193,7 +204,7 @@ namespace Daldevel.RemoteDesktopManager
             this.tunnel.Completed -= this.OnConnectCompleted;
             this.tunnel.Disconnected -= this.OnDisconnected;
             this.tunnel.Log -= this.OnLog;
-            this.tunnel.NeedProxyPassword -= this.OnProxyPasswordNeeded;
+            this.tunnel.Interactive -= this.OnProxyPasswordNeeded;
 
             base.Disconnecting();
         }
@@ -223,7 +234,7 @@ namespace Daldevel.RemoteDesktopManager
             switch (connection.ProxyTunnel.ProxyType)
             {
                 case ProxyTunnelType.Direct:
-                    this.tunnel.ProxyType = Daldevel.Protocols.ProxyType.Direct;
+                    this.tunnel.ProxyType = Daldevel.Protocols.ProxyType.PROXY_TYPE_NONE;
                     break;
                 case ProxyTunnelType.Http:
                     this.tunnel.ProxyType = Daldevel.Protocols.ProxyType.HTTP;
@@ -261,7 +272,7 @@ namespace Daldevel.RemoteDesktopManager
             this.tunnel.Completed += this.OnConnectCompleted;
             this.tunnel.Disconnected += this.OnDisconnected;
             this.tunnel.Log += this.OnLog;
-            this.tunnel.NeedProxyPassword += this.OnProxyPasswordNeeded;
+            this.tunnel.Interactive += this.OnProxyPasswordNeeded;
 
             return true;
         }
@@ -307,7 +318,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 NSAttributedString attributedString =
                     new NSAttributedString(
-                        $"Proxy Disconnected: {this.tunnel.TerminationCode.ToString()}{Environment.NewLine}",
+                        $"Proxy Disconnected: {this.tunnel.DisconnectionCause?.Message}{Environment.NewLine}",
                         this.LogsAttributes);
 
                 // Exceptions here are swallowed so a late disconnect after the view is torn down
@@ -347,9 +358,9 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// Always returns null, so no password is supplied when the tunnel asks for one.
         /// </summary>
-        private SecretString OnProxyPasswordNeeded(object sender)
+        private void OnProxyPasswordNeeded(object sender, Interactive interactive)
         {
-            return null;
+            TerminalControls.Answer(interactive, null);
         }
     }
 }

@@ -228,6 +228,30 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         view.Close();
     }
 
+    /// <summary>An SSH port forwarding entry on sshd, with its one forward.</summary>
+    private Connection PortForwardEntry(PortForward forward)
+    {
+        var connection = new Connection { ConnectionType = ConnectionType.PortForward };
+        connection.Terminal.Host = "127.0.0.1";
+        connection.Terminal.HostPort = peers.SshPort;
+        connection.HostUserName = Peers.User;
+        connection.HostPassword = peers.Password;
+        connection.Terminal.PortForwards = [forward];
+        return connection;
+    }
+
+    /// <summary>The file lighttpd serves at path, fetched through the local port once that port forwards.</summary>
+    private static async Task<string> FetchAsync(int port, string path)
+    {
+        using var http = new HttpClient();
+        for (int i = 0; i < 150; i++)
+        {
+            try { return await http.GetStringAsync($"http://127.0.0.1:{port}/{path}"); } catch (HttpRequestException) { await Task.Delay(100); } // not forwarded yet
+        }
+
+        return null;
+    }
+
     /// <summary>
     /// An SSH port forwarding entry: its view logs in to sshd and forwards a local port to lighttpd, which answers through it.
     /// </summary>
@@ -236,28 +260,43 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
     {
         Folder("forward");
         int port = Peers.FreePort();
-        var connection = new Connection { ConnectionType = ConnectionType.PortForward };
-        connection.Terminal.Host = "127.0.0.1";
-        connection.Terminal.HostPort = peers.SshPort;
-        connection.HostUserName = Peers.User;
-        connection.HostPassword = peers.Password;
-        connection.Terminal.PortForwards = [new PortForward("127.0.0.1", port, "127.0.0.1", peers.WebDavPort, PortForwardMode.Local)];
-
-        using var http = new HttpClient();
         var (view, text) = await TrustingSshdAsync(async () =>
         {
-            var view = Assert.IsType<EmbeddedPortForwardViewController>(Open(connection));
-            string text = null;
-            for (int i = 0; i < 150 && text == null; i++)
-            {
-                await Task.Delay(100);
-                try { text = await http.GetStringAsync($"http://127.0.0.1:{port}/forward/listed.txt"); } catch (HttpRequestException) { } // not forwarded yet
-            }
-
-            return (view, text);
+            var view = Assert.IsType<EmbeddedPortForwardViewController>(Open(PortForwardEntry(new PortForward("127.0.0.1", port, "127.0.0.1", peers.WebDavPort, PortForwardMode.Local))));
+            return (view, await FetchAsync(port, "forward/listed.txt"));
         });
         Assert.Equal("listed", text);
         view.Close();
+    }
+
+    /// <summary>
+    /// A proxy tunnel entry through a SOCKS5 proxy (a port forwarding entry's dynamic forward, sshd's SOCKS proxy): the
+    /// tunnel's local port reaches lighttpd through it.
+    /// </summary>
+    [Fact]
+    public async Task AProxyTunnelEntryReachesItsHostThroughASocksProxy()
+    {
+        Folder("proxied");
+        int socks = Peers.FreePort(), local = Peers.FreePort();
+        var connection = new Connection { ConnectionType = ConnectionType.ProxyTunnel };
+        connection.ProxyTunnel.ProxyType = ProxyTunnelType.Socks5;
+        connection.ProxyTunnel.ProxyHost = "127.0.0.1";
+        connection.ProxyTunnel.ProxyPort = socks;
+        connection.ProxyTunnel.LocalHost = "127.0.0.1";
+        connection.ProxyTunnel.LocalPort = local;
+        connection.ProxyTunnel.Host = "127.0.0.1";
+        connection.ProxyTunnel.Port = peers.WebDavPort;
+
+        var (proxy, tunnel, text) = await TrustingSshdAsync(async () =>
+        {
+            var proxy = Open(PortForwardEntry(new PortForward("127.0.0.1", socks, null, 0, PortForwardMode.Dynamic)));
+            await Peers.WaitPortAsync(socks);
+            var tunnel = Assert.IsType<EmbeddedProxyTunnelViewController>(Open(connection));
+            return (proxy, tunnel, await FetchAsync(local, "proxied/listed.txt"));
+        });
+        Assert.Equal("listed", text);
+        tunnel.Close();
+        proxy.Close();
     }
 
     /// <summary>
