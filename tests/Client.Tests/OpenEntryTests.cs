@@ -299,6 +299,19 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         proxy.Close();
     }
 
+    /// <summary>A host entry set to open through a template that isn't there: its connector tells so and opens nothing.</summary>
+    [Fact]
+    public void AHostEntryWhoseTemplateIsMissingOpensNothing()
+    {
+        var connection = new Connection { ConnectionType = ConnectionType.Host, Name = "Open Host" };
+        connection.HostDetails.DoubleClickAction = DoubleClickActions.OpenUsingTemplate;
+        connection.HostDetails.TemplateIDList = [Guid.NewGuid()];
+
+        var connector = Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType).CreateConnector(connection, OpenConnectionMode.Default);
+        Assert.IsType<Daldevel.RemoteDesktopManager.Business.Connectors.HostConnector>(connector);
+        Assert.Null(connector.Connect(connection, OpenConnectionMode.Default, null));
+    }
+
     /// <summary>
     /// An SFTP entry whose host is empty: the connection fails, and the file view writes the disconnection's reason in
     /// its log (a failure, which its error message follows).

@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                 // If nothing is configured or the configured ID does not resolve, the user picks a
                 // child in a sheet. Cancelling opens nothing.
-                if (String.IsNullOrEmpty(connection.HostDetails.SubConnectionToLaunch) || target == null)
+                if (connection.HostDetails.SubConnectionToLaunch == Guid.Empty || target == null)
                 {
                    // no configured or selected connection, request an user input
                     var selectForm = new SelectEntryViewController();
@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 // A child set to inherit credentials gets the host's user, domain and password on
                 // a clone. Clearing its credential link keeps it from inheriting again, and the
                 // stored child is left untouched.
-                if (target.CredentialConnectionID == CredentialManager.CredentialConnectionInherit)
+                if (target.CredentialConnectionID == ConnectionGuid.CredLinkedInherit)
                 {
                     Connection copyTarget = target.Clone(false);
                     copyTarget.HostUserName = connection.HostUserName;
@@ -117,13 +117,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             }
             if (template == null)
             {
-                var result = MessageBoxUtility.Show(MsgResources.UnableToFindTheTemplatePleaseCheckYourSettings);
+                var result = MessageBoxHelper.Show(MsgResources.UnableToFindTheTemplatePleaseCheckYourSettings);
                 return null;
             }
             // Host settings are applied to a clone so the stored template is not changed. Each
             // UseTemplate* flag that is off lets the host's own value replace the template's.
             template = template.Clone(false);
-            TemplateManager.ApplySpecificSettingsToTemplate(template, connection, !connection.HostDetails.UseTemplateHost, !connection.HostDetails.UseTemplateCredentials, !connection.HostDetails.UseTemplateCredentials, !connection.HostDetails.UseTemplateCredentials, force: false, useEmbeddedData: true, autoLoad: false, copyInformation: !connection.HostDetails.UseTemplateInformation);
+            TemplateManager.ApplySpecificSettingsToTemplate(template, connection, !connection.HostDetails.UseTemplateHost, !connection.HostDetails.UseTemplateCredentials, !connection.HostDetails.UseTemplateCredentials, !connection.HostDetails.UseTemplateCredentials, applyInformation: !connection.HostDetails.UseTemplateInformation);
 
             return TryRetMacTab(ActionManager.OpenConnection(template, openConnectionMode));
         }
