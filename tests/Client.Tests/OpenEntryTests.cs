@@ -228,7 +228,7 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         view.Close();
     }
 
-    /// <summary>An SSH port forwarding entry on sshd, with its one forward.</summary>
+    /// <summary>An SSH port forwarding entry on sshd, with its one forward (an SSH tunnel entry keeps the same settings).</summary>
     private Connection PortForwardEntry(PortForward forward)
     {
         var connection = new Connection { ConnectionType = ConnectionType.PortForward };
@@ -264,6 +264,23 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         {
             var view = Assert.IsType<EmbeddedPortForwardViewController>(Open(PortForwardEntry(new PortForward("127.0.0.1", port, "127.0.0.1", peers.WebDavPort, PortForwardMode.Local))));
             return (view, await FetchAsync(port, "forward/listed.txt"));
+        });
+        Assert.Equal("listed", text);
+        view.Close();
+    }
+
+    /// <summary>An SSH tunnel entry: its terminal view logs in to sshd and opens the entry's forward to lighttpd.</summary>
+    [Fact]
+    public async Task AnSshTunnelEntryForwardsALocalPortThroughSshd()
+    {
+        Folder("tunnel");
+        int port = Peers.FreePort();
+        var connection = PortForwardEntry(new PortForward("127.0.0.1", port, "127.0.0.1", peers.WebDavPort, PortForwardMode.Local));
+        connection.ConnectionType = ConnectionType.SSHTunnel;
+        var (view, text) = await TrustingSshdAsync(async () =>
+        {
+            var view = Assert.IsType<EmbeddedSshTerminalTunnelViewController>(Open(connection));
+            return (view, await FetchAsync(port, "tunnel/listed.txt"));
         });
         Assert.Equal("listed", text);
         view.Close();
