@@ -143,7 +143,7 @@ namespace Daldevel.RemoteDesktopManager
 
 				// In File mode the terminal control writes the log itself, so the Log event path
 				// for this file is turned off.
-				if (connection.Terminal.LogMode == TerminalLogMode.File)
+				if (connection.Terminal.LogMode == TerminalLogMode.AllPrintableOutput)
 				{
 					terminalLogToFileArgs = false;
 					terminal.TerminalControl.LogFileName = connection.Terminal.LogFilename;
@@ -151,7 +151,7 @@ namespace Daldevel.RemoteDesktopManager
 					TerminalLogOverwriteMode logMode = connection.Terminal.LogOverwriteMode;
 
 					// Inherited falls back to the global terminal option.
-					if (logMode == TerminalLogOverwriteMode.Inherited)
+					if (logMode == TerminalLogOverwriteMode.Default)
 						logMode = OptionManager.Options.Terminal.LogOverwriteMode;
 
 					// Overwrite only on Yes; No and Cancel both append.
@@ -311,7 +311,7 @@ namespace Daldevel.RemoteDesktopManager
 			// Any code other than NoError is treated as a failure and reported.
 			CompletionCode exitCode = terminal.DisconnectionReason;
 
-			if (exitCode != CompletionCode.NoError)
+			if (exitCode != CompletionCode.Success)
 			{
 				string error	=	string.Format(MsgResources.AnUnexpectedErrorOccuredErrorCodeX, exitCode) + Environment.NewLine +
 									DaldevelProtocolsHelper.StringFromError(exitCode);
@@ -325,7 +325,7 @@ namespace Daldevel.RemoteDesktopManager
                 // Silent mode hides the dialog even when display is enabled.
                 if (!Connection.Terminal.SilentMode && show)
 				{
-                    DialogService.ShowOkDialog(error);
+                    DialogHelper.ShowMessage(error);
 				}
 			}
 

@@ -96,6 +96,32 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         view.Close();
     }
 
+    /// <summary>
+    /// A serial entry opens its terminal on the entry's line: a pseudo-terminal whose other end (python3) answers in capitals.
+    /// </summary>
+    [Fact]
+    public async Task ASerialEntryTalksOverItsLine()
+    {
+        using var peer = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("python3", "-u -c \"import pty,os,tty\nm,s=pty.openpty();tty.setraw(s);print(os.ttyname(s))\nwhile 1: os.write(m,os.read(m,99).upper())\"") { RedirectStandardOutput = true })!;
+        try
+        {
+            var connection = new Connection { ConnectionType = ConnectionType.NativeSerial };
+            connection.Terminal.SerialLine = await peer.StandardOutput.ReadLineAsync();
+
+            var view = Assert.IsType<EmbeddedNativeSerialViewController>(Open(connection));
+            var terminal = Assert.IsType<SerialTerminal>(view.Terminal);
+            await Task.Delay(500);
+            terminal.Send("serial-ok");
+            string output = await OutputAsync(terminal, "SERIAL-OK");
+            Assert.True(output.Contains("SERIAL-OK"), output);
+            view.Close();
+        }
+        finally
+        {
+            peer.Kill();
+        }
+    }
+
     /// <summary>A folder the peers' account reads, holding the file the views list.</summary>
     private string Folder(string name)
     {
