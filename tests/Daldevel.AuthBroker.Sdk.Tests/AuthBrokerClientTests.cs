@@ -14,7 +14,7 @@ public sealed class AuthBrokerClientTests : IDisposable
     private static readonly string NativeBroker = Path.Combine(AppContext.BaseDirectory, "Daldevel.AuthBroker");
     private readonly string? display = Environment.GetEnvironmentVariable("DISPLAY");
     private readonly List<AuthBrokerEvent> events = new();
-    private readonly TaskCompletionSource ready = new(TaskCreationOptions.RunContinuationsAsynchronously);
+    private readonly TaskCompletionSource loaded = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
     public void Dispose()
     {
@@ -32,7 +32,9 @@ public sealed class AuthBrokerClientTests : IDisposable
 
         var run = this.Client(AuthBrokerLocator.FindBrokerPath()!).RunAsync(
             new AuthBrokerRequest { Url = "https://login.example.test/start", Title = title }, TestContext.Current.CancellationToken);
-        await this.ready.Task.WaitAsync(TimeSpan.FromSeconds(60), TestContext.Current.CancellationToken);
+        // Closed only once its first page has loaded (here: failed to): closed while WebKitGTK still
+        // navigates, the web view's callbacks are cancelled with the app and the broker aborts (134).
+        await this.loaded.Task.WaitAsync(TimeSpan.FromSeconds(60), TestContext.Current.CancellationToken);
         // The window carries the request's title.
         X11.CloseWindow(xvnc.Display, title);
         var result = await run.WaitAsync(TimeSpan.FromSeconds(30), TestContext.Current.CancellationToken);
@@ -53,7 +55,7 @@ public sealed class AuthBrokerClientTests : IDisposable
         // The native launcher goes through the post-launch process check, which is skipped off macOS.
         using var cancel = new CancellationTokenSource();
         var run = this.Client(NativeBroker).RunAsync(new AuthBrokerRequest { Url = "https://login.example.test/" }, cancel.Token);
-        await this.ready.Task.WaitAsync(TimeSpan.FromSeconds(60), TestContext.Current.CancellationToken);
+        await this.loaded.Task.WaitAsync(TimeSpan.FromSeconds(60), TestContext.Current.CancellationToken);
         cancel.Cancel();
         var cancelled = await run.WaitAsync(TimeSpan.FromSeconds(30), TestContext.Current.CancellationToken);
 
@@ -105,9 +107,9 @@ public sealed class AuthBrokerClientTests : IDisposable
             this.events.Add(evt);
         }
 
-        if (evt.Event == AuthBrokerEventNames.Ready)
+        if (evt.Event == AuthBrokerEventNames.Navigated)
         {
-            this.ready.TrySetResult();
+            this.loaded.TrySetResult();
         }
     });
 
