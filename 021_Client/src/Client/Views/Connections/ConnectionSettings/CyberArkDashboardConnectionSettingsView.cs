@@ -155,7 +155,7 @@ namespace Client.Views.Connections.ConnectionSettings
         /// The licence grid is shown, and the settings notebook disabled, when the dashboard
         /// product is not licensed.
         /// </summary>
-        public CyberArkDashboardConnectionSettingsView(Daldevel.RemoteDesktopManager.Business.Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public CyberArkDashboardConnectionSettingsView(ConnectionEngine engine, Daldevel.RemoteDesktopManager.Business.Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             this.imgInvalidLicense.Pixbuf = ImageResources.GetSvgLargeImage(SvgNames.Error, ImagePaletteType.Error).ToPixbuf();
             this.lblTitle.Text = RegistrationManager.GetNotLicensedWarningMessage(ProductLicense.ProductTypes.Dashboard);

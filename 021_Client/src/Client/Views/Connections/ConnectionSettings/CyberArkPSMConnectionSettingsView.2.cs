@@ -38,7 +38,7 @@ namespace Client.Views.Connections.ConnectionSettings
         [Builder.Object] private readonly Entry txtHost;
         [Builder.Object] private readonly Entry txtPrivilegedAccount;
 
-        public CyberArkPSMConnectionSettingsView(Connection credentialConnection, ConnectionEditMode connectionEditMode) : base(credentialConnection, connectionEditMode, path: BuilderHelper.GetSourceFile())
+        public CyberArkPSMConnectionSettingsView(ConnectionEngine engine, Connection credentialConnection, ConnectionEditMode connectionEditMode) : base(engine, credentialConnection, connectionEditMode, path: BuilderHelper.GetSourceFile())
         {
             this.Translate();
 

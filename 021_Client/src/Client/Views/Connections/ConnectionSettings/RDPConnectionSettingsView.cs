@@ -81,7 +81,7 @@ namespace Client.Views.Connections.ConnectionSettings
         /// at the edited connection itself. They are only replaced when the gateway credentials
         /// dialog is applied.
         /// </summary>
-        public RDPConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode, "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/Connections/ConnectionSettings/RDPConnectionSettingsView.cs")
+        public RDPConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode, "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/Connections/ConnectionSettings/RDPConnectionSettingsView.cs")
         {
             new PasswordVisibilityButton(Builder.GetRawOwnedObject("butRevealPassword"));
             boxPasswordButtons = new PasswordbuttonBox(Builder.GetRawOwnedObject("boxPasswordButtons"),

@@ -65,8 +65,8 @@ namespace Client.Views.Connections.ConnectionSettings
         /// </summary>
         private int port;
 
-        public VNCConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-            : base(connection, connectionEditMode)
+        public VNCConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
+            : base(engine, connection, connectionEditMode)
         {
             new PasswordVisibilityButton(Builder.GetRawOwnedObject("butShowPassword"));
             this.txtPassword = new PasswordEntry(Builder.GetRawOwnedObject("txtPassword"), Builder.GetObject("butShowPassword") as Button) { TouchConnection = Connection };

@@ -38,7 +38,7 @@ namespace Client.Views.Connections.CredentialSettings
 		private readonly Gtk.SizeGroup sgSecret;
 		private readonly PasswordEntry txtClientSecret;
 
-		public AzureKeyVaultCredentialSettingsView(Connection connection, Daldevel.RemoteDesktopManager.ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode, GetGladeFilePath())
+		public AzureKeyVaultCredentialSettingsView(ConnectionEngine engine, Connection connection, Daldevel.RemoteDesktopManager.ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode, GetGladeFilePath())
 		{
 			var butVisibility = new PasswordVisibilityButton(this.Builder.GetRawOwnedObject("butVisibility"));
 			// The visibility button must be created before the entry looks it up by the same

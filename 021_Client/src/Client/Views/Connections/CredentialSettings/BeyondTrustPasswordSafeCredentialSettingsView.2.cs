@@ -61,7 +61,7 @@ namespace Client.Views.Connections.CredentialSettings
 		private string entryRequestId;
 		private string entryId;
 
-		public BeyondTrustPasswordSafeCredentialSettingsView(Connection connection, Daldevel.RemoteDesktopManager.ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode, GetGladeFilePath())
+		public BeyondTrustPasswordSafeCredentialSettingsView(ConnectionEngine engine, Connection connection, Daldevel.RemoteDesktopManager.ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode, GetGladeFilePath())
 		{
 			this.txtPassword = new PasswordEntry(this.Builder.GetRawOwnedObject("txtPassword"), new PasswordbuttonBox(this.Builder.GetRawOwnedObject("boxPasswordButtons"), true)) { TouchConnection = this.Connection };
 			this.txtApplicationAPIKey = new PasswordEntry(this.Builder.GetRawOwnedObject("txtApplicationAPIKey"), new PasswordVisibilityButton(this.Builder.GetRawOwnedObject("butPasswordAPIKey"))) { TouchConnection = this.Connection };

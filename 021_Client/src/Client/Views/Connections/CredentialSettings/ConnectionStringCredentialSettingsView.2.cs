@@ -21,8 +21,8 @@ namespace Client.Views.Connections.CredentialSettings
         [Gtk.Builder.Object] private readonly Gtk.ComboBox cbDataSource;
         private readonly PasswordEntry txtConnectionString;
 
-        public ConnectionStringCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode) :
-            base(connection, connectionEditMode)
+        public ConnectionStringCredentialSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) :
+            base(engine, connection, connectionEditMode)
         {
             // The visibility button is built from the raw object and the entry receives the same
             // widget looked up again, so both refer to one button.

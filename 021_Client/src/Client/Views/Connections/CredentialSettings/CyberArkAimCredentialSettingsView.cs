@@ -36,8 +36,8 @@ namespace Client.Views.Connections.CredentialSettings
         [UI] private readonly Gtk.Entry txtObject = null;
         [UI] private readonly Gtk.CheckButton chkPromptForReason = null;
 
-        public CyberArkAimCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-            : base(connection, connectionEditMode)
+        public CyberArkAimCredentialSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
+            : base(engine, connection, connectionEditMode)
         {
             // Built by hand from the builder object rather than through [UI], and it must exist
             // before LoadSettings, which writes its Password.

@@ -76,7 +76,7 @@ namespace Client.Views.Connections.CredentialSettings
         /// Unlike the other view, control states are not applied here and only update once a change
         /// handler fires.
         /// </summary>
-        public DPSCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode, "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/Connections/CredentialSettings/DPSCredentialSettingsView.cs")
+        public DPSCredentialSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode, "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/Connections/CredentialSettings/DPSCredentialSettingsView.cs")
         {
             this.LoadSettings(connection);
         }

@@ -36,7 +36,7 @@ namespace Client.Views.Connections.CredentialSettings
         /// Controls are filled before control states are set, because the states are derived from
         /// the loaded check boxes.
         /// </summary>
-        public DaldevelHubPersonalLegacyCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode, "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/Connections/CredentialSettings/DaldevelHubPersonalLegacyCredentialSettingsView.cs")
+        public DaldevelHubPersonalLegacyCredentialSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode, "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/Connections/CredentialSettings/DaldevelHubPersonalLegacyCredentialSettingsView.cs")
         {
             this.LoadDataInControls();
             this.SetControlStates();

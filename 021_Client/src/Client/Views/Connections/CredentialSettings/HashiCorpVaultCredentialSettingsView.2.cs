@@ -66,7 +66,7 @@ namespace Client.Views.Connections.CredentialSettings
             }
         }
 
-        public HashiCorpVaultCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public HashiCorpVaultCredentialSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             // The password and token fields are wrapped after base construction, since they need
             // the builder objects; LoadSettings must run after this or it would use null fields.

@@ -117,7 +117,7 @@ namespace Client.Views.Connections.CredentialSettings
         // Use to save selected account id.
         private string selectedAccountId;
 
-        public KeeperCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public KeeperCredentialSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             // The password entry is wrapped by hand rather than bound by Builder.Object, so it is
             // created here before LoadSettings writes into it.

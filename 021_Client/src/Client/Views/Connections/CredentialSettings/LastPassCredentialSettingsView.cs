@@ -47,7 +47,7 @@ namespace Client.Views.Connections.CredentialSettings
 
         #endregion
 
-        public LastPassCredentialSettingsView(Connection credentialsConnection, ConnectionEditMode connectionEditMode) : base(credentialsConnection, connectionEditMode)
+        public LastPassCredentialSettingsView(ConnectionEngine engine, Connection credentialsConnection, ConnectionEditMode connectionEditMode) : base(engine, credentialsConnection, connectionEditMode)
         {
             Connection = credentialsConnection;
             ConnectionEditMode = connectionEditMode;

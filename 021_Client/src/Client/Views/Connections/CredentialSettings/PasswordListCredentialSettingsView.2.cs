@@ -50,7 +50,7 @@ namespace Client.Views.Connections.CredentialSettings
 
         #region Constructors
 
-        public PasswordListCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public PasswordListCredentialSettingsView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             // isLoading suppresses the search and sort handlers while the combo and store are
             // populated, so they do not reorder or refilter a half-built list.

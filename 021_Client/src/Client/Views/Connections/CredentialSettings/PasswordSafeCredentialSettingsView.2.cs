@@ -33,7 +33,7 @@ namespace Client.Views.Connections.CredentialSettings
 
         #region Constructors
 
-        public PasswordSafeCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public PasswordSafeCredentialSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
 		{
 			LoadSettings();
         }

@@ -126,8 +126,8 @@ namespace Client.Views.Connections.CredentialSettings
 
 		// ReSharper restore InconsistentNaming
 		
-		public PasswordStateCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-			: base(connection, connectionEditMode, SourceFile())
+		public PasswordStateCredentialSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
+			: base(engine, connection, connectionEditMode, SourceFile())
 		{
 			new PasswordVisibilityButton(Builder.GetRawOwnedObject("butWindowsPassword"));
 			this.txtWindowsPassword = new PasswordEntry(Builder.GetRawOwnedObject("txtWindowsPassword"), this.Builder.GetObject("butWindowsPassword") as Button) { TouchConnection = this.Connection };

@@ -64,8 +64,8 @@ namespace Client.Views.Connections.CredentialSettings
 		// ReSharper restore InconsistentNaming
 		
 		
-		public PleasantPasswordServerCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-			: base(connection, connectionEditMode, SourceFile())
+		public PleasantPasswordServerCredentialSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
+			: base(engine, connection, connectionEditMode, SourceFile())
 		{
 			new PasswordVisibilityButton(Builder.GetRawOwnedObject("butPasswordVisibility"));
 			this.txtPassword = new PasswordEntry(Builder.GetRawOwnedObject("txtPassword"), Builder.GetObject("butPasswordVisibility") as Button) { TouchConnection = this.Connection };

@@ -25,7 +25,7 @@ namespace Client.Views.Connections.CredentialSettings
 
         private readonly PasswordEntry txtPIN;
 
-        public RSASecurIDCredentialSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public RSASecurIDCredentialSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             // The button object is not kept; its effect comes from wiring to the raw widget at
             // construction.

@@ -58,8 +58,8 @@ namespace Client.Views.Connections.DataEntrySettings
 
         private readonly PasswordEntry txtSecureCode;
 
-        public CreditCardDataEntrySettingsView(Connection connection, Daldevel.RemoteDesktopManager.ConnectionEditMode connectionEditMode) 
-            : base(connection, connectionEditMode)
+        public CreditCardDataEntrySettingsView(ConnectionEngine engine, Connection connection, Daldevel.RemoteDesktopManager.ConnectionEditMode connectionEditMode) 
+            : base(engine, connection, connectionEditMode)
         {
             // One visibility button is shared by every masked field, so a single toggle shows or
             // hides them all.

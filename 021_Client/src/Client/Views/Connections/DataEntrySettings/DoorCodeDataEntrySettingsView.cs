@@ -44,8 +44,8 @@ namespace Client.Views.Connections.DataEntrySettings
         [Builder.Object] private readonly TextView txtNoteEdit;
         private readonly PasswordEntry txtCodeEdit;
 
-        public DoorCodeDataEntrySettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-            : base(connection, connectionEditMode)
+        public DoorCodeDataEntrySettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
+            : base(engine, connection, connectionEditMode)
         {
             popAdd.Translate();
             popEdit.Translate();

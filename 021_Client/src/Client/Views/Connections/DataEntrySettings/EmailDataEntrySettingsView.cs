@@ -91,7 +91,7 @@ namespace Client.Views.Connections.DataEntrySettings
         private int portIMAP;
         private int portSMTP;
 
-        public EmailDataEntrySettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public EmailDataEntrySettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             // These visibility wrappers are only held in locals; the password entries below look
             // the same buttons up again by name.

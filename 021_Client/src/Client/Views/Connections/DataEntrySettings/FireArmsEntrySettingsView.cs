@@ -42,7 +42,7 @@ namespace Client.Views.Connections.DataEntrySettings
 		#endregion
 
 		#region constructor
-		public FireArmsEntrySettingsView(Connection connection, Daldevel.RemoteDesktopManager.ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+		public FireArmsEntrySettingsView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, Connection connection, Daldevel.RemoteDesktopManager.ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
 		{
 			// ClearSupported lets the user clear the date field.
 			this.dtsPurchaseDate = new DateTimeSelector(this.Builder.GetRawOwnedObject("dtsPurchaseDate")) { ClearSupported = true };

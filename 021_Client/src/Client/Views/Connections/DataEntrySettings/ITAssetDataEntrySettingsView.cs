@@ -24,7 +24,7 @@ namespace Client.Views.Connections.DataEntrySettings
 	{
 		private readonly ConnectionAssetSettingsView informationView;
 
-		public ITAssetDataEntrySettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+		public ITAssetDataEntrySettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
 		{
 			// The embedded view is built on this.Connection, the connection being edited, and
 			// added as this panel's content.

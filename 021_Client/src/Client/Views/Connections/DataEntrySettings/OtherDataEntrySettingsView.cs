@@ -69,7 +69,7 @@ namespace Client.Views.Connections.DataEntrySettings
         /// Both popovers are translated before use; the add and edit value fields are wrapped so
         /// their reveal buttons control visibility.
         /// </summary>
-        public OtherDataEntrySettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public OtherDataEntrySettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             BuilderHelper.Translate(this.popAdd);
             BuilderHelper.Translate(this.popEdit);
@@ -151,7 +151,7 @@ namespace Client.Views.Connections.DataEntrySettings
         /// </summary>
         private void LoadSettings()
         {
-            foreach (DataEntryOtherValue value in this.Connection.DataEntry.GetDataEntryOtherValues(null))
+            foreach (DataEntryOtherValue value in this.Connection.DataEntry.Others ?? this.Connection.DataEntry.GetDataEntryOtherValues())
             {
                 this.storeValues.AppendValues(value.Name, value.IsProtected ? HIDDEN_VALUE : value.Value, value);
                 this.orderList.Add(value);

@@ -36,7 +36,7 @@ namespace Client.Views.Connections.DataEntrySettings
 
         #pragma warning restore 0649
 
-        public PassportDataEntrySettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public PassportDataEntrySettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             _ = new PasswordVisibilityButton(Builder.GetRawOwnedObject("butVisibility"));
             this.txtPassportNumber = new PasswordEntry(Builder.GetRawOwnedObject("txtPassportNumber"), Builder.GetObject("butVisibility") as Button)

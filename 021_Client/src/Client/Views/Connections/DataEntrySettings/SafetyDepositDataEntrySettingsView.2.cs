@@ -22,7 +22,7 @@ namespace Client.Views.Connections.DataEntrySettings
 
         #pragma warning restore 0649
 
-        public SafetyDepositDataEntrySettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public SafetyDepositDataEntrySettingsView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             // Each masked entry gets its own visibility button built from the UI file.
             this.txtBoxNumber = new PasswordEntry(Builder.GetRawOwnedObject("txtBoxNumber"), new PasswordVisibilityButton(Builder.GetRawOwnedObject("butVisibilityBoxNumber")))

@@ -35,8 +35,8 @@ namespace Client.Views.Connections.DataEntrySettings
 
         private readonly DateTimeSelector tgPurchaseDate;
 
-        public VehicleDataEntrySettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(
-            connection, connectionEditMode)
+        public VehicleDataEntrySettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(
+            engine, connection, connectionEditMode)
         {
             tgPurchaseDate = new DateTimeSelector(Builder.GetRawOwnedObject("tgPurchaseDate"));
             

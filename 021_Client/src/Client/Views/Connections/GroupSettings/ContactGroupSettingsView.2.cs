@@ -36,8 +36,8 @@ namespace Client.Views.Connections.GroupSettings
 
         #region Constructors
 
-        public ContactGroupSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-            : base(connection, connectionEditMode)
+        public ContactGroupSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
+            : base(engine, connection, connectionEditMode)
         {
             PasswordVisibilityButton visibilityButton = new PasswordVisibilityButton(Builder.GetRawOwnedObject("butPasswordVisibility"));
             txtPassword                               = new PasswordEntry(Builder.GetRawOwnedObject("txtPassword"), Builder.GetObject("butPasswordVisibility") as Button)

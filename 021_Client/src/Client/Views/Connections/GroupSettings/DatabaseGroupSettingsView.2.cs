@@ -32,8 +32,8 @@ namespace Client.Views.Connections.GroupSettings
 
         #endregion
 
-        public DatabaseGroupSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-            : base(connection, connectionEditMode)
+        public DatabaseGroupSettingsView(Daldevel.RemoteDesktopManager.Managers.ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
+            : base(engine, connection, connectionEditMode)
         {
             PasswordVisibilityButton visibilityButton = new PasswordVisibilityButton(Builder.GetRawOwnedObject("butPasswordVisibility"));
             txtConnectionString                       = new PasswordEntry(Builder.GetRawOwnedObject("txtConnectionString"), Builder.GetObject("butPasswordVisibility") as Button)

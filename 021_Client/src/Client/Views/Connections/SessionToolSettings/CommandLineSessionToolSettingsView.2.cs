@@ -42,8 +42,8 @@ namespace Client.Views.Connections.SessionToolSettings
         /// </summary>
         private readonly Dictionary<PasswordEntry, string> valuesDictionary = new Dictionary<PasswordEntry, string>();
 
-        public CommandLineSessionToolSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(
-            connection, connectionEditMode)
+        public CommandLineSessionToolSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(
+            engine, connection, connectionEditMode)
         {
             // The reveal buttons are wrapped before the PasswordEntry instances that receive the
             // same button objects are created.

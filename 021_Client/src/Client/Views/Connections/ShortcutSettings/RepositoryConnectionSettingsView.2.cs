@@ -26,8 +26,8 @@ namespace Client.Views.Connections.ShortcutSettings
     {
         private readonly BaseConnectionDataSource dataSource;
         
-        public RepositoryConnectionSettingsView(Connection connection, ConnectionEditMode mode) : base(
-            connection, mode)
+        public RepositoryConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode mode) : base(
+            engine, connection, mode)
         {
             // The data source must be resolved before LoadSettings, because the lookup of the
             // saved vault goes through it.

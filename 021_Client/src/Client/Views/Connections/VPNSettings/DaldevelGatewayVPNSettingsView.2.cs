@@ -29,6 +29,10 @@ namespace Client.Views.Connections.VPNSettings
 
         [Builder.Object] private readonly Button butCheckHealth;
 
+        public DaldevelGatewayVPNSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : this(connection, connectionEditMode)
+        {
+        }
+
         public DaldevelGatewayVPNSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
         {
         }

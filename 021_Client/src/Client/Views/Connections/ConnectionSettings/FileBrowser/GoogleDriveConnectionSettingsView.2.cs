@@ -43,7 +43,7 @@ namespace Client.Views.Connections.ConnectionSettings.FileBrowser
 
         #endregion
 
-        public GoogleDriveConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode, BuilderHelper.GetSourceFile())
+        public GoogleDriveConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode, BuilderHelper.GetSourceFile())
         {
             this.LoadSettings();
             this.SetControlStates();

@@ -28,8 +28,8 @@ namespace Client.Views.Connections.ConnectionSettings.PortForward
 #pragma warning restore 649
 	    #endregion
         
-        public SshPortForwardConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-            : base(connection, connectionEditMode, BuilderHelper.GetSourceFile())
+        public SshPortForwardConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
+            : base(engine, connection, connectionEditMode, BuilderHelper.GetSourceFile())
 		{
 			stack.AddTitled(new SshPortForwardConnectionSettingsGeneralView(this.Connection, this.Engine), "general", UIResources.lblGeneral);
 			stack.AddTitled(new SshPortForwardConnectionSettingsSshSettingsView(this.Connection, this.Engine), "sshSettings", UIResources.gbSshSettings);
