@@ -60,11 +60,14 @@ public partial class StartTests
         gtk.Run(() =>
         {
             Field<Gtk.Entry>(Descendants(editor).OfType<ConnectionGeneralSettingsView>().Single(), "bpd").Text = "Terminal server";
-            Field<Gtk.CheckButton>(Descendants(editor).OfType<RDPConnectionSettingsView>().Single(), "chkConsole").Active = true;
+            var rdp = Descendants(editor).OfType<RDPConnectionSettingsView>().Single();
+            // A new entry's host mode (None) is its own host: the page keeps the host typed.
+            Field<Gtk.Entry>(rdp, "txtHost").Text = "terminal-server";
+            Field<Gtk.CheckButton>(rdp, "chkConsole").Active = true;
             Field<Gtk.Button>(editor, "butSave").Click();
         });
 
-        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID && c.Console)), TimeSpan.FromSeconds(30)));
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID && c.Console && c.Url == "terminal-server")), TimeSpan.FromSeconds(30)));
 
         var warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
         gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));

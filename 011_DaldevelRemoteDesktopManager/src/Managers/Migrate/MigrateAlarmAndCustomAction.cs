@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Managers.Migrate
 
             if (otherInformation != null && !string.IsNullOrEmpty(otherInformation.SafeData))
             {
-                connection.DataEntry.Others = connection.DataEntry.GetDataEntryOtherValues(null);
+                connection.DataEntry.Others = connection.DataEntry.GetDataEntryOtherValues(otherInformation);
                 otherInformation.SafeData = string.Empty;
                 ret = true;
             }

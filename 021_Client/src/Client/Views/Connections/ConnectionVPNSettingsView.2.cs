@@ -420,7 +420,7 @@ namespace Client.Views.Connections
 
             // The factory gets the connection and edit mode. A null result, for a type without a
             // settings view, still updates the logo and currentFrame, but no page is inserted.
-            BaseVPNSettingsView vpnSettingsView = SettingsViewFactories.SettingsView.Create(vpnTypeDescriptor, new object[] { Connection, ConnectionEditMode }) as BaseVPNSettingsView;
+            BaseVPNSettingsView vpnSettingsView = SettingsViewFactories.SettingsView.Create(vpnTypeDescriptor, new object[] { Engine, Connection, ConnectionEditMode }) as BaseVPNSettingsView;
             currentFrame = vpnSettingsView;
 
             imgLogo.Pixbuf = (Gdk.Pixbuf)vpnTypeDescriptor.DefaultLargeImage;

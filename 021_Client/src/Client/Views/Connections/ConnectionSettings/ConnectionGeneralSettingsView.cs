@@ -201,12 +201,13 @@ namespace Client.Views.Connections.ConnectionSettings
 		}
 
 		/// <summary>
-		/// Repository counts only once a host is actually picked; Stand_alone and other defined
-		/// modes count as using the host repository.
+		/// Repository counts only once a host is actually picked; None (a new entry's mode: its own
+		/// host) and Undefined don't use the host repository, Stand_alone and the other defined modes do.
 		/// </summary>
 		private bool UseHostRepository => this.HostSourceMode switch
 		{
 			HostSourceMode.Repository               => this.HostSession != null,
+			HostSourceMode.None                     => false,
 			HostSourceMode.Undefined                => false,
 			_                                       => true
 		};
