@@ -4,6 +4,7 @@ using System.Text;
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Utils;
+using Daldevel.Utils;
 #if XAMMAC
 using AppKit;
 #endif
@@ -37,10 +38,10 @@ namespace Daldevel.RemoteDesktopManager
                 }
                 #endregion
 
-                StringBuilder parameters = new StringBuilder("/Applications/Microsoft_Remote_Desktop.app/Contents/MacOS/Microsoft_Remote_Desktop " + Utils.Extensions.Escape("rdp://"));
-                parameters.Append(string.Format("{0}:{1}@{2}", Utils.Extensions.Escape(System.Web.HttpUtility.UrlEncode(username)),
-                                                               Utils.Extensions.Escape(System.Web.HttpUtility.UrlEncode(password)),
-                                                               Utils.Extensions.Escape(System.Web.HttpUtility.UrlEncode((connection.VNC.Host)))));
+                StringBuilder parameters = new StringBuilder("/Applications/Microsoft_Remote_Desktop.app/Contents/MacOS/Microsoft_Remote_Desktop " + StringUtils.Escape("rdp://"));
+                parameters.Append(string.Format("{0}:{1}@{2}", StringUtils.Escape(System.Web.HttpUtility.UrlEncode(username)),
+                                                               StringUtils.Escape(System.Web.HttpUtility.UrlEncode(password)),
+                                                               StringUtils.Escape(System.Web.HttpUtility.UrlEncode((connection.VNC.Host)))));
 
                 parameters.Append(" -z");
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
@@ -49,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager
                     Arguments = parameters.ToString(),
                     UseShellExecute = true
                 });
-                return new Business.Connectors.Results.ConnectionResult(this.ConnectionType, connection, openConnectionMode, null);
+                return new Business.Connectors.Results.ConnectionResult(connection.ConnectionType, connection, openConnectionMode, null);
             }
             catch (Exception ex)
             {

@@ -36,5 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsX86 { get; }
         public bool IsOptional { get; }
         public string Key { get; }
+        /// <summary>The application names the client is looked for by, the first found taken.</summary>
+        public string[] CheckFileNames { get; init; }
     }
 }

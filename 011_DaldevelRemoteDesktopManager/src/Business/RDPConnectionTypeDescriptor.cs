@@ -11,11 +11,19 @@ namespace Daldevel.RemoteDesktopManager.Business
     {
         public const int DefaultPort = 3389;
 
+        /// <summary>
+        /// The outside client an RDP entry opened externally runs in: its default folder, and the
+        /// application names the workspace finds it by.
+        /// </summary>
+        public static InstallationPathInfo InstallationPath { get; } = new InstallationPathInfo("Microsoft Remote Desktop", ConnectionType.RDPConfigured, null,
+            "/Applications/Microsoft Remote Desktop.app", null, "Microsoft Remote Desktop " + MsgResources.InstallationPath, string.Empty, string.Empty, SvgNames.RDP, true, false, true) { CheckFileNames = ["Microsoft Remote Desktop"] };
+
         public RDPConnectionTypeDescriptor()
             : base(BusinessResources.ConnectionType_RDPConfigured, ConnectionType.RDPConfigured, SvgNames.RDP)
         {
             ConnectionCategory = ConnectionCategory.RemoteConnection;
             SupportEmbedded = true;
+            InstallationPathInfoList.Add(InstallationPath);
         }
 
         public override int GetDefaultPort(Connection connection)

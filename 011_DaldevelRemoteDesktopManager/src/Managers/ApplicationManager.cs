@@ -30,6 +30,25 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static string Version => ApplicationService.Version;
 
         /// <summary>
+        /// Whether this program may drive other applications' windows (macOS's accessibility access); null where the
+        /// system has no such check.
+        /// </summary>
+        internal static bool? CheckAssistiveAccessEnabled()
+        {
+            try
+            {
+                return AXIsProcessTrusted();
+            }
+            catch (Exception e) when (e is DllNotFoundException or EntryPointNotFoundException)
+            {
+                return null;
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("/System/Library/Frameworks/ApplicationServices.framework/ApplicationServices")]
+        private static extern bool AXIsProcessTrusted();
+
+        /// <summary>
         /// Option values read once at launch; a later change of the option takes effect only after
         /// a restart, and the preferences compare against these to say so.
         /// </summary>

@@ -322,6 +322,15 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
+        /// The value ready to go between double quotes in a script or command line: backslashes are doubled, then
+        /// quotes escaped (a"b becomes a\"b). Null becomes an empty string.
+        /// </summary>
+        public static string Escape(this string value)
+        {
+            return value == null ? string.Empty : value.Replace("\\", "\\\\").Replace("\"", "\\\"");
+        }
+
+        /// <summary>
         /// The text with its HTML special characters encoded, for a message shown as HTML.
         /// </summary>
         public static string StringToHtml(this string value)

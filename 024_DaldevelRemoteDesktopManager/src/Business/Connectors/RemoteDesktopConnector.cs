@@ -11,6 +11,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using System.Text;
 using AppKit;
+using Daldevel.Utils;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {
@@ -53,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     connection.Console = true;
                     break;
                 case OpenConnectionMode.Normal:
-                    connection.ScreenSize = ScreenSize.Fullscreen;
+                    connection.ScreenSize = ScreenSize.FullScreen;
                     break;
                 case OpenConnectionMode.ForceNewSession:
                     connection.Console = false;                
@@ -66,13 +67,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
         {
             // With no client configured, the tooltip shows and the connection stops only when a
             // file name to check exists. Otherwise the connection is tried anyway.
-            if (!Managers.InstallationPathManager.EnsureConfigured(RDPConnectionTypeDescriptor.InstallationPath.Name))
+            if (!Managers.InstallationPathManager.EnsureConfigured(RDPConnectionTypeDescriptor.InstallationPath.ApplicationName))
             {
 
                 if (RDPConnectionTypeDescriptor.InstallationPath.CheckFileNames != null &&
                         RDPConnectionTypeDescriptor.InstallationPath.CheckFileNames[0] != null)
                 {
-                UserNotificationService.ShowStatusToolTip(MsgResources.UnableToFindMacMicrosoftRemoteDesktopClient, MsgResources.UnableToFindMacMicrosoftRemoteDesktopClient);
+                UserNotificationService.ShowStatusToolTip(MsgResources.UnableToFindMacMicrosoftRemoteDesktopClient, MsgResources.UnableToFindMacMicrosoftRemoteDesktopClient, null);
                 return null;
             }
 			}
@@ -125,7 +126,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                                 {
                                     var errorStr = error.ValueForKey(result).ToString();
                                     {
-                                        MessageBoxUtility.Show(string.Format(MsgResources.FailedToAutofillMicrosoftRemoteDesktopExternalSession, errorStr));
+                                        MsgBox.ShowMessage(string.Format(MsgResources.FailedToAutofillMicrosoftRemoteDesktopExternalSession, errorStr));
                                     }
                                 }
                             }
@@ -134,7 +135,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 }
             }
 
-            return new RemoteDesktopManager.Business.Connectors.Results.ConnectionResult(ConnectionType.RDP, connection, openConnectionMode, null);
+            return new RemoteDesktopManager.Business.Connectors.Results.ConnectionResult(ConnectionType.RDPConfigured, connection, openConnectionMode, null);
         }
 
         /// <summary>
