@@ -237,7 +237,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // CreateNewFolder has already refreshed the parent's children, so the new folder can
             // be found here by its exact path.
-            var node = parentNode.AllChildren.ToManagedArray ().FirstOrDefault (c => c.Path == pathNode);
+            var node = parentNode.AllChildren.ToManagedArray<PathNode> ().FirstOrDefault (c => c.Path == pathNode);
             if (node == null) return;
             if (!Directory.Exists (node.Path) && !File.Exists (node.Path))
                 return;
@@ -809,11 +809,11 @@ namespace Daldevel.RemoteDesktopManager
                 }
                 else
                 {
-                    if (pathNode.AllChildren.ToManagedArray () == null)
+                    if (pathNode.AllChildren.ToManagedArray<PathNode> () == null)
                         return null;
 
                     pathNode =
-                        pathNode.AllChildren.ToManagedArray ()
+                        pathNode.AllChildren.ToManagedArray<PathNode> ()
                             .FirstOrDefault (c => c.Path == folder);
                 }
 
@@ -854,7 +854,7 @@ namespace Daldevel.RemoteDesktopManager
             if (!ovFolders.IsItemExpanded (ovFolders.ItemAtRow (row)))
                 return;
 
-            foreach (var folder in node.Folders.ToManagedArray ())
+            foreach (var folder in node.Folders.ToManagedArray<PathNode> ())
             {
                 row++;
                 ItemRecursiveExpansion (folder, ref row);
@@ -1005,6 +1005,34 @@ namespace Daldevel.RemoteDesktopManager
                 NSWorkspace.SharedWorkspace.NotificationCenter.RemoveObserver (this);
                 mountedVolumeServerHost = null;
             }
+        }
+
+        /// <summary>
+        /// Copies (or moves) the paths copied from this panel into the target folder. A move empties
+        /// the pasteboard, since the copied paths are gone.
+        /// </summary>
+        private void MoveOrPasteFiles (PathNode target, bool move)
+        {
+            foreach (var path in FileHelper.GetPathsFromPasteboard (PathsPasteboardType))
+            {
+                var destination = Path.Combine (target.Path, Path.GetFileName (path));
+                if (destination == path || File.Exists (destination) || Directory.Exists (destination))
+                    continue;
+
+                NSError error;
+                if (move)
+                    NSFileManager.DefaultManager.Move (path, destination, out error);
+                else
+                    NSFileManager.DefaultManager.Copy (path, destination, out error);
+
+                if (error != null)
+                    Kernel.UIService.ShowErrorMessage (error.LocalizedFailureReason, error.LocalizedDescription, View.Window.ToIWindow (), false);
+            }
+
+            if (move)
+                FileHelper.ClearPathsFromPasteboard (PathsPasteboardType);
+
+            target.RefreshChildren ();
         }
 
         private bool CanCopyFolder ()

@@ -75,6 +75,15 @@ namespace Client
 		}
 
 		/// <summary>
+		/// Opens the Finder's information window of the file or folder.
+		/// </summary>
+		public static void GetInfo(string path)
+		{
+			var script = new NSAppleScript("tell application \"Finder\"\nactivate\nopen information window of (POSIX file \"" + path.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\" as alias)\nend tell");
+			script.ExecuteAndReturnError(out _);
+		}
+
+		/// <summary>
 		/// Puts the paths on the general pasteboard under the given type, one per line, in place of
 		/// what it held.
 		/// </summary>

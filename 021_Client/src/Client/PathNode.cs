@@ -44,6 +44,12 @@ namespace Client
             IsRoot = false;
         }
 
+        /// <summary>
+        /// The subfolders, then the files.
+        /// </summary>
+        [Export("children")]
+        public NSArray AllChildren => NSArray.FromNSObjects(_folders.Concat(_childrens).ToArray());
+
         [Export("childrenCount")]
         public nuint AllChildrenCount => _childrens.Count + _folders.Count;
 
