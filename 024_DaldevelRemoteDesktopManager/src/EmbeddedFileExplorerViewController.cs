@@ -93,8 +93,12 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public EmbeddedFileExplorerViewController (EmbeddedConnectionResult embeddedConnectionResult) : base (embeddedConnectionResult, "EmbeddedFileExplorerView")
+        public EmbeddedFileExplorerViewController (EmbeddedConnectionResult embeddedConnectionResult) : base ("EmbeddedFileExplorerView")
         {
+            EmbeddedContainingWindow = (AppUIEditorTabControllerItem) embeddedConnectionResult?.EmbeddedContainingWindow;
+            EmbeddedContainer = embeddedConnectionResult?.EmbeddedContainer as Managers.IFormConnectionContainer;
+            ConnectionResult = embeddedConnectionResult;
+            Connection = embeddedConnectionResult?.Connection;
         }
 
         #endregion
@@ -487,6 +491,36 @@ namespace Daldevel.RemoteDesktopManager
         #endregion
 
         #region Overriden Methods / Properties
+
+        /// <summary>
+        /// The nib's bindings: the folder tree starts at the root "/" (row 0) with each node's folders as
+        /// children, its selection is selectedFolders, and the grid lists the current folder's children.
+        /// </summary>
+        public override void AwakeFromNib ()
+        {
+            base.AwakeFromNib ();
+
+            rootPathNode = new PathNode ("/", "/", NSWorkspace.SharedWorkspace.IconForFile ("/"));
+            rootPathNode.RefreshChildren ();
+            tcFolders.ChildrenKeyPath = "folders";
+            tcFolders.Content = NSArray.FromNSObjects (rootPathNode);
+            tcFolders.Bind ("selectionIndexPaths", this, "selectedFolders", ObjectHelper.NSDictionaryEmpty);
+            ovFolders.Bind ("content", tcFolders, "arrangedObjects", ObjectHelper.NSDictionaryEmpty);
+            acFiles.Bind ("contentArray", this, "currentNode.children", ObjectHelper.NSDictionaryEmpty);
+            ovFolders.Delegate = new NSOutlineViewDelegateImpl ();
+            ovFoldersMenu.Delegate = new TreeViewMenuDelegate (this);
+            cvFilesMenu.Delegate = new NSMenuDelegateImpl (this);
+        }
+
+        /// <summary>
+        /// Shows the entry's folder.
+        /// </summary>
+        public override bool Connect ()
+        {
+            NavigateTo (Connection.FileExplorer.Folder);
+
+            return true;
+        }
 
         /// <summary>
         /// The terminated flag makes this method safe to call more than once. The workspace

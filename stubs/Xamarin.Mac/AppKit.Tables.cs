@@ -131,7 +131,8 @@ namespace AppKit
 		public virtual void ExpandItem(NSObject item) => ExpandItem(item, false);
 		public virtual void ExpandItem(NSObject item, bool expandChildren)
 		{
-			if (item != null) expanded.Add(item);
+			// The delegate is asked first and may refuse, as AppKit asks it (outlineView:shouldExpandItem:).
+			if (item != null && (Delegate as NSOutlineViewDelegate)?.ShouldExpandItem(this, item) != false) expanded.Add(item);
 			if (!expandChildren) return;
 			foreach (var c in Children(item)) if (c != null && IsExpandable(c)) ExpandItem(c, true);
 		}

@@ -156,8 +156,10 @@ namespace Foundation
 		{
 			if (KeyProperty(key) is not { CanWrite: true } p) { SetValueForUndefinedKey(value, key); return; }
 			var type = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
-			p.SetValue(this, value is null || value is NSNull ? null : type.IsInstanceOfType(value) ? value : value is NSNumber n ? Convert.ChangeType(n.DoubleValue, type) : type == typeof(string) ? value.ToString() : value);
+			p.SetValue(this, value is null || value is NSNull ? null : type.IsInstanceOfType(value) ? value : value is NSNumber n ? Convert.ChangeType(n.DoubleValue, type) : type == typeof(string) ? value.ToString() : type.IsArray && value is NSArray a ? Managed(a, type.GetElementType()) : value);
 		}
+		// An array property takes an NSArray as the managed array of its element type, as the registrar converts it.
+		static Array Managed(NSArray a, Type element) { var items = a.ToArray(); var r = Array.CreateInstance(element, items.Length); Array.Copy(items, r, items.Length); return r; }
 		public virtual NSObject ValueForKeyPath(NSString keyPath)
 		{
 			var keys = ((string)keyPath).Split('.').SkipWhile(k => k == "self").ToArray();

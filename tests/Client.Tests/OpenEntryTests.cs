@@ -153,6 +153,24 @@ public class OpenEntryTests : IClassFixture<StartedProgram>, IClassFixture<Peers
         return (path, names);
     }
 
+    /// <summary>
+    /// A file explorer entry shows its local folder: the grid's content (the current folder's children) lists its file.
+    /// </summary>
+    [Fact]
+    public void AFileExplorerEntryListsItsFolder()
+    {
+        string folder = Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "explorer-" + Guid.NewGuid())).FullName;
+        File.WriteAllText(Path.Combine(folder, "listed.txt"), "listed");
+        var connection = new Connection { ConnectionType = ConnectionType.FileExplorer };
+        connection.FileExplorer.Folder = folder;
+
+        var view = Assert.IsType<EmbeddedFileExplorerViewController>(Open(connection));
+        var listed = (Foundation.NSArray)view.ValueForKeyPath(new Foundation.NSString("currentNode.children"));
+        Assert.Contains(Path.Combine(folder, "listed.txt"), listed.OfType<Client.PathNode>().Select(n => n.Path));
+        view.Close();
+        Directory.Delete(folder, true);
+    }
+
     [Fact]
     public async Task AnFtpEntryListsItsFolderFromVsftpd()
     {
