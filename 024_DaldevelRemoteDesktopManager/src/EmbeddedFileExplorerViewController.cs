@@ -93,8 +93,12 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public EmbeddedFileExplorerViewController (EmbeddedConnectionResult embeddedConnectionResult) : base (embeddedConnectionResult, "EmbeddedFileExplorerView")
+        public EmbeddedFileExplorerViewController (EmbeddedConnectionResult embeddedConnectionResult) : base ("EmbeddedFileExplorerView")
         {
+            EmbeddedContainingWindow = (AppUIEditorTabControllerItem) embeddedConnectionResult?.EmbeddedContainingWindow;
+            EmbeddedContainer = embeddedConnectionResult?.EmbeddedContainer as Managers.IFormConnectionContainer;
+            ConnectionResult = embeddedConnectionResult;
+            Connection = embeddedConnectionResult?.Connection;
         }
 
         #endregion
@@ -237,7 +241,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // CreateNewFolder has already refreshed the parent's children, so the new folder can
             // be found here by its exact path.
-            var node = parentNode.AllChildren.ToManagedArray ().FirstOrDefault (c => c.Path == pathNode);
+            var node = parentNode.AllChildren.ToManagedArray<PathNode> ().FirstOrDefault (c => c.Path == pathNode);
             if (node == null) return;
             if (!Directory.Exists (node.Path) && !File.Exists (node.Path))
                 return;
@@ -487,6 +491,36 @@ namespace Daldevel.RemoteDesktopManager
         #endregion
 
         #region Overriden Methods / Properties
+
+        /// <summary>
+        /// The nib's bindings: the folder tree starts at the root "/" (row 0) with each node's folders as
+        /// children, its selection is selectedFolders, and the grid lists the current folder's children.
+        /// </summary>
+        public override void AwakeFromNib ()
+        {
+            base.AwakeFromNib ();
+
+            rootPathNode = new PathNode ("/", "/", NSWorkspace.SharedWorkspace.IconForFile ("/"));
+            rootPathNode.RefreshChildren ();
+            tcFolders.ChildrenKeyPath = "folders";
+            tcFolders.Content = NSArray.FromNSObjects (rootPathNode);
+            tcFolders.Bind ("selectionIndexPaths", this, "selectedFolders", ObjectHelper.NSDictionaryEmpty);
+            ovFolders.Bind ("content", tcFolders, "arrangedObjects", ObjectHelper.NSDictionaryEmpty);
+            acFiles.Bind ("contentArray", this, "currentNode.children", ObjectHelper.NSDictionaryEmpty);
+            ovFolders.Delegate = new NSOutlineViewDelegateImpl ();
+            ovFoldersMenu.Delegate = new TreeViewMenuDelegate (this);
+            cvFilesMenu.Delegate = new NSMenuDelegateImpl (this);
+        }
+
+        /// <summary>
+        /// Shows the entry's folder.
+        /// </summary>
+        public override bool Connect ()
+        {
+            NavigateTo (Connection.FileExplorer.Folder);
+
+            return true;
+        }
 
         /// <summary>
         /// The terminated flag makes this method safe to call more than once. The workspace
@@ -809,11 +843,11 @@ namespace Daldevel.RemoteDesktopManager
                 }
                 else
                 {
-                    if (pathNode.AllChildren.ToManagedArray () == null)
+                    if (pathNode.AllChildren.ToManagedArray<PathNode> () == null)
                         return null;
 
                     pathNode =
-                        pathNode.AllChildren.ToManagedArray ()
+                        pathNode.AllChildren.ToManagedArray<PathNode> ()
                             .FirstOrDefault (c => c.Path == folder);
                 }
 
@@ -854,7 +888,7 @@ namespace Daldevel.RemoteDesktopManager
             if (!ovFolders.IsItemExpanded (ovFolders.ItemAtRow (row)))
                 return;
 
-            foreach (var folder in node.Folders.ToManagedArray ())
+            foreach (var folder in node.Folders.ToManagedArray<PathNode> ())
             {
                 row++;
                 ItemRecursiveExpansion (folder, ref row);
@@ -1005,6 +1039,34 @@ namespace Daldevel.RemoteDesktopManager
                 NSWorkspace.SharedWorkspace.NotificationCenter.RemoveObserver (this);
                 mountedVolumeServerHost = null;
             }
+        }
+
+        /// <summary>
+        /// Copies (or moves) the paths copied from this panel into the target folder. A move empties
+        /// the pasteboard, since the copied paths are gone.
+        /// </summary>
+        private void MoveOrPasteFiles (PathNode target, bool move)
+        {
+            foreach (var path in FileHelper.GetPathsFromPasteboard (PathsPasteboardType))
+            {
+                var destination = Path.Combine (target.Path, Path.GetFileName (path));
+                if (destination == path || File.Exists (destination) || Directory.Exists (destination))
+                    continue;
+
+                NSError error;
+                if (move)
+                    NSFileManager.DefaultManager.Move (path, destination, out error);
+                else
+                    NSFileManager.DefaultManager.Copy (path, destination, out error);
+
+                if (error != null)
+                    Kernel.UIService.ShowErrorMessage (error.LocalizedFailureReason, error.LocalizedDescription, View.Window.ToIWindow (), false);
+            }
+
+            if (move)
+                FileHelper.ClearPathsFromPasteboard (PathsPasteboardType);
+
+            target.RefreshChildren ();
         }
 
         private bool CanCopyFolder ()
