@@ -59,6 +59,7 @@ namespace Client.Views.Connections.ConnectionSettings
 
             // Registered so that DispatchSignal receives VPN type changes.
             OptionChangeManager.RegisterDispatcher(this, true);
+            Destroyed += (sender, args) => OptionChangeManager.UnregisterDispatcher(this);
         }
 
         private void LoadConnectionInControls()
