@@ -79,7 +79,7 @@ namespace Client
 		/// </summary>
 		public static void GetInfo(string path)
 		{
-			var script = new NSAppleScript("tell application \"Finder\"\nactivate\nopen information window of (POSIX file \"" + path.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\" as alias)\nend tell");
+			var script = new NSAppleScript("tell application \"Finder\"\nactivate\nopen information window of (POSIX file \"" + Daldevel.Utils.StringUtils.Escape(path) + "\" as alias)\nend tell");
 			script.ExecuteAndReturnError(out _);
 		}
 
