@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager
             nativeObject = new NativeObject(this);
 
             // 5000 ms is how long a finished session stays on screen before auto-close. The timer
-            // starts disabled and is turned on only by the Finished status.
+            // starts disabled and is turned on only by the Disconnected status.
             lateCloseTimer = new Timer(5000);
             lateCloseTimer.Enabled = false;
             lateCloseTimer.Elapsed += OnLateCloseTimerElapsed;
@@ -528,7 +528,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Runs at PreInit. The session view gets the host view's bounds and resizes with it on
+        /// Runs at Connected. The session view gets the host view's bounds and resizes with it on
         /// both axes, so later resizes only need the terminal to be told to redraw.
         /// </summary>
         private void StartSession()
@@ -583,18 +583,18 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Called by the terminal whenever its session status changes. PreInit puts the session
-        /// view into the tab, and Finished takes it out. The processing flag is cleared on every
+        /// Called by the terminal whenever its session status changes. Connected puts the session
+        /// view into the tab, and Disconnected takes it out. The processing flag is cleared on every
         /// status change, including ones not handled in the switch.
         /// </summary>
         private void OnSessionChangeStatus(object sender, EventArgs e)
         {
             switch (terminal.SessionStatus)
             {
-                case SessionStatus.PreInit:
+                case SessionStatus.Connected:
                     StartSession();
                     break;
-                case SessionStatus.Finished:
+                case SessionStatus.Disconnected:
                     FinishSession();
 
                     // The tab is not closed right away. The late-close timer waits 5000 ms and

@@ -49,6 +49,11 @@ namespace Client
 
 		public event Action DidEndLiveResize;
 
+		/// <summary>
+		/// Offered each key equivalent first; a handler that answers true has handled it.
+		/// </summary>
+		public event Func<NSEvent, bool> DidPerformKeyEquivalent;
+
 		protected virtual void Initialize()
 		{
 		}
@@ -57,6 +62,11 @@ namespace Client
 		{
 			base.ViewDidMoveToWindow();
 			DidMoveToWindow?.Invoke();
+		}
+
+		public override bool PerformKeyEquivalent(NSEvent theEvent)
+		{
+			return (DidPerformKeyEquivalent?.Invoke(theEvent) ?? false) || base.PerformKeyEquivalent(theEvent);
 		}
 
 		public override void ViewDidEndLiveResize()

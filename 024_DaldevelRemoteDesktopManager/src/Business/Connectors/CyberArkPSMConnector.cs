@@ -28,7 +28,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             if (!Daldevel.RemoteDesktopManager.Managers.RegistrationManager.IsSiteOrBetter(RegistrationManager.Serial))
             {
                 Kernel.UIService.ShowMessageWithAction(UIResources.FrmCyberArkInvalidLicense_WizardTitle, MsgResources.TheCyberArkIntegrationRequiresAtLeastASiteLicense, UIResources.butHelp, (sender, e) => System.Diagnostics.Process.Start("http://docs.example/rdm_manual.aspx#cyberark_integration"));
-                CyberArkManager.LogInavalidLicenseError(connection);
+                LogManager.LogInvalidLicense(connection, ProductLicense.ProductTypes.CyberArk);
 
                 return null;
             }
@@ -129,7 +129,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                 try
                 {
-                    if (!aam.Execute(cyberArkAAMServer, null, CredentialRepositoryDestination.This))
+                    if (!aam.Execute(cyberArkAAMServer, null, CredentialRepositoryDestination.This, EngineCurrencyManager.DataSourceEngine))
                     {
                         return null;
                     }

@@ -37,7 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 {
                     if (!String.IsNullOrEmpty(result.Connection.HyperV.UserName))
                     {
-                        SessionToolManager.PrepareCredentials(result.Connection, ToolCredentialSource.ToolCredential, ConnectionUserNameFormat.Default);
+                        SessionToolManager.PrepareCredentials(result.Connection, ToolCredentialSource.HostConnection, ConnectionUserNameFormat.Default);
                     }
                     else
                     {
