@@ -5,6 +5,7 @@ using WebKit;
 using WebView = WebKit.WebView;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
 using Client.Controls;
 using Foundation;
 
@@ -176,7 +177,7 @@ namespace Daldevel.RemoteDesktopManager
                         {
                             // The password form is filled only in non-Default modes, using the
                             // dashboard credentials derived from the connection.
-                            IWebConnection webConnect = _Connection.LogMeIn.ToDashboard(Connection);
+                            IWebConnection webConnect = _Connection.LogMeIn.GetAutoFillLoginInfo(Connection);
 
                             Kernel.UIService.Sleep(250);
                             bool toggleTA = WebBrowserManager.FillAutoLogin(WebBrowser, webConnect, _IsInputDashboardPasswordAttempt, out updatedFlag);

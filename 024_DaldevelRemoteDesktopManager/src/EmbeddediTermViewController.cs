@@ -226,6 +226,19 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
+        /// Builds a new terminal for the connection and mode, replacing the current one: the iTerm
+        /// view controller is created with this controller's native object as its broadcasting
+        /// delegate, and its status changes reach OnSessionChangeStatus.
+        /// </summary>
+        public override bool Setup(Connection connection, OpenConnectionMode openConnectionMode)
+        {
+            connectionMode = openConnectionMode;
+            terminal = new NativeContainer((owner, settings) => new iTermViewController(owner, settings, nativeObject), options);
+            AttachSessionStatusChanged();
+            return true;
+        }
+
+        /// <summary>
         /// Removes this terminal from broadcast so it stops getting input typed in other sessions
         /// once it starts disconnecting.
         /// </summary>

@@ -11,6 +11,24 @@ namespace Daldevel.RemoteDesktopManager.Business
             SupportEmbedded = true;
         }
 
+        /// <summary>The entry's user name and password are its PuTTY login's.</summary>
+        public override string GetHostUserName(Connection connection) => connection?.Putty.LoginName;
+
+        public override void SetHostUserName(Connection connection, string userName) => connection.Putty.LoginName = userName;
+
+        public override string GetHostPassword(Connection connection, CredentialResolveMode resolving = CredentialResolveMode.Default) => connection?.Putty.Password;
+
+        public override bool SetHostPassword(Connection connection, string password)
+        {
+            if (connection == null)
+            {
+                return false;
+            }
+
+            connection.Putty.Password = password;
+            return true;
+        }
+
         /// <summary>
         /// Types the entry's commands (Putty.Scripting) into the focused terminal, each followed by Enter when the
         /// entry asks so, with the entry's delay between the commands.

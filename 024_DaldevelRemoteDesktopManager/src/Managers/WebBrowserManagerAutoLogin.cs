@@ -47,6 +47,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 return filled;
             }
+
+            /// <summary>True when the page has the input named by the control id (as an id, else as a name).</summary>
+            public static bool HtmlInputExists(string controlId, WebKit.WebFrame frame)
+            {
+                string script = "(function(){var e=document.getElementById(" + Js(controlId) + ")||document.getElementsByName(" + Js(controlId) + ")[0];" +
+                    "return e&&e.tagName=='INPUT'?'true':'false';})()";
+                return frame?.WebView?.WindowScriptObject.EvaluateWebScript(script)?.ToString() == "true";
+            }
         }
 
         /// <summary>The value as a JavaScript string literal (null when there is none).</summary>

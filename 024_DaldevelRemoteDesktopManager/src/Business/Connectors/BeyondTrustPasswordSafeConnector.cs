@@ -63,7 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 }
                 if (beyondTrustPasswordSafeConsoleAccount == null)
                 {
-                    MessageBoxWrapper.Show(MsgResources.UnableToFindTheSelectedAccountHasItBeenDeleted, null, null);
+                    MessageBox.Show(MsgResources.UnableToFindTheSelectedAccountHasItBeenDeleted, null, null);
                     result = null;
                 }
                 else
@@ -124,14 +124,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     // message attributes to permissions.
                     if (latestRequest == null)
                     {
-                        MessageBoxWrapper.Show(MsgResources.TheRequestIdIsNullOrEmptyPleaseMakeSureTheAccountHasThePermissionsToMakeARequest, null, null);
+                        MessageBox.Show(MsgResources.TheRequestIdIsNullOrEmptyPleaseMakeSureTheAccountHasThePermissionsToMakeARequest, null, null);
                         result = null;
                     }
                     else
                     {
                         beyondTrustPasswordSafeConsoleAccount.RequestId = latestRequest.RequestId;
                         beyondTrustPasswordSafeConsoleAccount.RequestStatus = latestRequest.Status;
-                        connection2.Name = beyondTrustPasswordSafeConsoleAccount.System;
+                        connection2.Name = beyondTrustPasswordSafeConsoleAccount.System.SystemName;
                         if (beyondTrustPasswordSafeConsoleConnection.ConnectionMode == BeyondTrustPasswordSafeConsoleConnectionMode.Credential)
                         {
                             BeyondTrustPasswordSafeConsoleCredential credential = BeyondTrustPasswordSafeConsoleHelper.GetCredential(apicredential, latestRequest.RequestId);
@@ -139,18 +139,18 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                             // other status stop with a message.
                             if (credential.Status == BeyondTrustPasswordSafeConsoleRequestStatus.Unknown)
                             {
-                                MessageBoxWrapper.Show(MsgResources.TheRequestStatusIsUnknownPleaseMakeSureTheRemoteHostCanBeAccessed);
+                                MessageBox.Show(MsgResources.TheRequestStatusIsUnknownPleaseMakeSureTheRemoteHostCanBeAccessed);
                                 result = null;
                             }
                             else if (credential.Status != BeyondTrustPasswordSafeConsoleRequestStatus.Approved)
                             {
-                                MessageBoxWrapper.Show(MsgResources.TheRequestIsPendingPleaseWaitUntilItIsApprovedCanceledOrExpires);
+                                MessageBox.Show(MsgResources.TheRequestIsPendingPleaseWaitUntilItIsApprovedCanceledOrExpires);
                                 result = null;
                             }
                             else
                             {
                                 string credentialFormatted = credential.CredentialFormatted;
-                                connection2.Host = beyondTrustPasswordSafeConsoleAccount.System;
+                                connection2.Host = beyondTrustPasswordSafeConsoleAccount.System.SystemName;
                                 // A port of zero or less leaves the default port of the new
                                 // connection in place.
                                 if (beyondTrustPasswordSafeConsoleAccount.Port > 0)
@@ -173,17 +173,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                             // so it gets its own message.
                             if (beyondTrustPasswordSafeConsoleSession.Status == BeyondTrustPasswordSafeConsoleRequestStatus.Locked)
                             {
-                                MessageBoxWrapper.Show(MsgResources.TheSessionHasBeenLockedPleaseContactYourAdministrator);
+                                MessageBox.Show(MsgResources.TheSessionHasBeenLockedPleaseContactYourAdministrator);
                                 result = null;
                             }
                             else if (beyondTrustPasswordSafeConsoleSession.Status == BeyondTrustPasswordSafeConsoleRequestStatus.Unknown)
                             {
-                                MessageBoxWrapper.Show(MsgResources.TheRequestStatusIsUnknownPleaseMakeSureTheRemoteHostCanBeAccessed);
+                                MessageBox.Show(MsgResources.TheRequestStatusIsUnknownPleaseMakeSureTheRemoteHostCanBeAccessed);
                                 result = null;
                             }
                             else if (beyondTrustPasswordSafeConsoleSession.Status != BeyondTrustPasswordSafeConsoleRequestStatus.Approved)
                             {
-                                MessageBoxWrapper.Show(MsgResources.TheRequestIsPendingPleaseWaitUntilItIsApprovedCanceledOrExpires);
+                                MessageBox.Show(MsgResources.TheRequestIsPendingPleaseWaitUntilItIsApprovedCanceledOrExpires);
                                 result = null;
                             }
                             else
