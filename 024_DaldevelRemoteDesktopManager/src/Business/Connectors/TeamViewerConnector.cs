@@ -8,6 +8,7 @@ using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using AppKit;
+using Client;
 
 namespace Daldevel.RemoteDesktopManager.Business.Connectors
 {  
@@ -30,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             // A path to the host-only edition is rejected along with an empty path.
             if (string.IsNullOrWhiteSpace(tvPath) || tvPath.Contains("TeamViewer Host"))
             {
-                var result = MessageBoxUtility.Show(MsgResources.UnableToFindTheTeamViewerApplicationMakeSureItSInstalledAndCheckTheConfiguredPathInTheRemoteDesktopManagerOptions);
+                var result = MessageBox.Show(MsgResources.UnableToFindTheTeamViewerApplicationMakeSureItSInstalledAndCheckTheConfiguredPathInTheRemoteDesktopManagerOptions);
                 return null;
             }
 
@@ -69,14 +70,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 var prc = Process.Start(psi);
                 // Blocks the calling thread for WaitTime before the result is returned.
                 System.Threading.Thread.Sleep(connection.TeamViewer.WaitTime); //connecting to a target and having it appear is async. This waits.
-                return new TeamViewerConnectionResult(ConnectionType.TeamViewer, connection, openConnectionMode, prc);
+                return new TeamViewerConnectionResult(ConnectionType.TeamViewer, connection, openConnectionMode, prc, BusinessSessionRecordingParameters.Get());
             }
             catch (Exception err)
             {
                 LogManager.LogInfo(err.ToString());
                 // The message shows the tool's path and arguments together, including any quoted
                 // password.
-                MessageBoxUtility.Show(String.Format(MsgResources.UnableToExecuteTeamViewerX, tvPath + " " + cmd));                
+                MessageBox.Show(String.Format(MsgResources.UnableToExecuteTeamViewerX, tvPath + " " + cmd));                
                 return null;
             }
         }
