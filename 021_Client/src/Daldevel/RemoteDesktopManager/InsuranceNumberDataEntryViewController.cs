@@ -21,8 +21,8 @@ namespace Daldevel.RemoteDesktopManager
         const int LABEL_WIDTH = 200;
         const int TEXTFIELD_WIDTH = 320;
 
-        public InsuranceNumberDataEntryViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) 
-            : base(engine, descriptor)
+        public InsuranceNumberDataEntryViewController(IConnectionTypeDescriptor descriptor) 
+            : base(EngineCurrencyManager.DataSourceEngine, descriptor)
 		{
 
 		}
@@ -33,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager
             // pickers are bound without these options.
             var bindingOptions = new BindingOptions { ContinuouslyUpdatesValue = true };
 
-			base.LoadView();
+			base.LoadView(new CGRect(0, 0, 700, 600));
 
             UIGrid.UIGrid grid = new UIGrid.UIGrid(this.Class.Name);
 

@@ -1,0 +1,32 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Client.Tests;
+
+/// <summary>
+/// Issue 38's screens (021's macOS files A to L), opened in the started program as it opens them.
+/// </summary>
+public class ScreensTests38M1 : IClassFixture<StartedProgram>
+{
+    [Fact]
+    public void TheInsuranceNumberEditorSavesTheCompanyAndAgentIntoTheEntry()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.DataEntry };
+        var editor = Assert.IsType<InsuranceNumberDataEntryViewController>(StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(new DataEntryInsuranceNumberConnectionTypeDescriptor());
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            created.LoadConnectionInControls(entry);
+            _ = created.View;
+            return created;
+        }));
+
+        StartedProgram.OnMain(() =>
+        {
+            editor.ConnectionModel.DataEntry.InsuranceCompanyOwner = "Acme Insurance";
+            editor.ConnectionModel.DataEntry.InsuranceAgentNameOwnerLinkID = "contact-1";
+        });
+
+        Assert.Equal(("Acme Insurance", "contact-1"), (entry.DataEntry.InsuranceCompanyOwner, entry.DataEntry.InsuranceAgentNameOwnerLinkID));
+    }
+}
