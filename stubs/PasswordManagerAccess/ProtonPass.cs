@@ -20,6 +20,8 @@ namespace PasswordManagerAccess.ProtonPass
 
     public class Account
     {
+        public string Id { get; set; }
+
         public string Name { get; set; }
 
         public string Email { get; set; }

@@ -29,4 +29,27 @@ public class ScreensTests38M1 : IClassFixture<StartedProgram>
 
         Assert.Equal(("Acme Insurance", "contact-1"), (entry.DataEntry.InsuranceCompanyOwner, entry.DataEntry.InsuranceAgentNameOwnerLinkID));
     }
+
+    [Fact]
+    public void TheProtonPassEditorsOkDropsTheFixedAccountWhenTheListIsAlwaysShown()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.Credential };
+        var editor = Assert.IsType<ProtonPassCredentialSettingsViewController>(StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(new ProtonPassCredentialResolverConnectionTypeDescriptor());
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            created.LoadConnectionInControls(entry);
+            return created;
+        }));
+
+        Assert.True(StartedProgram.OnMain(() =>
+        {
+            editor.ConnectionModel.Credentials.ProtonPassAccountId = "acc-1";
+            editor.ConnectionModel.Credentials.ProtonPassAccountName = "Mail";
+            editor.ConnectionModel.Credentials.ProtonPassAlwaysPromptWithList = true;
+            return editor.OnBeforeOKClick();
+        }));
+
+        Assert.Equal(("", "", true), (entry.Credentials.ProtonPassAccountId, entry.Credentials.ProtonPassAccountName, entry.Credentials.ProtonPassAlwaysPromptWithList));
+    }
 }

@@ -162,7 +162,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (userSettings.ProtonPassKeepPasswordInMemory)
                 {
-                    if (!InMemoryFieldManager.SetupInMemoryFields(this.Engine, this.ConnectionModel.Connection, null))
+                    if (!InMemoryFieldManager.SetupInMemoryFields(this.Engine, this.ConnectionModel.Connection))
                     {
                         return;
                     }
