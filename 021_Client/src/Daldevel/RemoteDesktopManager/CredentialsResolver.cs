@@ -17,7 +17,7 @@ namespace Daldevel.RemoteDesktopManager
     [EditorForTypeDescriptor(typeof(PasskeyCredentialResolverConnectionTypeDescriptor))]
     public class PasskeySettingsViewController : BaseSettingsViewController
     {
-        public PasskeySettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor)
+        public PasskeySettingsViewController(IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor)
         {
 
         }
@@ -93,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager
     [EditorForTypeDescriptor(typeof(ProtonPassCredentialResolverConnectionTypeDescriptor))]
     public class ProtonPassCredentialSettingsViewController : BaseSettingsViewController
     {
-        public ProtonPassCredentialSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor)
+        public ProtonPassCredentialSettingsViewController(IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor)
         {
 
         }
@@ -329,7 +329,7 @@ namespace Daldevel.RemoteDesktopManager
         private const int LABEL_WIDTH = 200;
         private const int PASSWORD_WIDTH = 320;
 
-        public SecretCodeCredentialSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor)
+        public SecretCodeCredentialSettingsViewController(IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor)
         {
 
         }
@@ -362,7 +362,7 @@ namespace Daldevel.RemoteDesktopManager
         private const int LABEL_WIDTH = 200;
         private const int TEXTFIELD_WIDTH = 320;
 
-        public FireArmDataEntryViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor)
+        public FireArmDataEntryViewController(IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor)
         {
            
         }

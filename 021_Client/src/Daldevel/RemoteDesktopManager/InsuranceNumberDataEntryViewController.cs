@@ -21,8 +21,8 @@ namespace Daldevel.RemoteDesktopManager
         const int LABEL_WIDTH = 200;
         const int TEXTFIELD_WIDTH = 320;
 
-        public InsuranceNumberDataEntryViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) 
-            : base(engine, descriptor)
+        public InsuranceNumberDataEntryViewController(IConnectionTypeDescriptor descriptor) 
+            : base(EngineCurrencyManager.CurrentUIEngine, descriptor)
 		{
 
 		}
