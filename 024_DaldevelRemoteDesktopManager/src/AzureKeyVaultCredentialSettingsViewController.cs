@@ -36,24 +36,24 @@ namespace Daldevel.RemoteDesktopManager {
 				clientSecret = ConnectionModel.Credentials.AzureKeyVaultClientSecret;
 			}
 			
-			var result = Kernel.UIService.ShowSelectAzureKeyVaultEntry(url, clientID, clientSecret);
+			var result = Kernel.UIService.ShowSelectAzureKeyVaultEntry(url, ConnectionModel.Credentials.AzureKeyVaultTenantID, clientID, clientSecret);
 
 			// Cancel and an empty selection both leave the stored secret name unchanged.
 			if (result.Canceled || result.SelectedItem == null)
 				return;
 
 			var secret = result.SelectedItem;
-			ConnectionModel.Credentials.AzureKeyVaultSecretName = secret.Id;
+			ConnectionModel.Credentials.AzureKeyVaultSecretName = secret.Name;
 		}
 
 		public override void AwakeFromNib()
 		{
 			base.AwakeFromNib();
-			pvClientSecret.TextField.Bind(BaseBaseModel.BaseBaseModelName, ConnectionModel.Credentials, nameof(CredentialsModel.AzureKeyVaultClientSecret), new NSObjectExtensions.BindingOptions(){ ContinuouslyUpdatesValue = true });
+			pvClientSecret.TextField.Bind("value", ConnectionModel.Credentials, nameof(Client.Scaffolds.CredentialsConnectionModel.AzureKeyVaultClientSecret), new NSObjectExtensions.BindingOptions(){ ContinuouslyUpdatesValue = true });
 
-			// The second binding ties the field to the negated "use my account settings" flag, so
-			// the field follows that flag instead of the connection's own client secret.
-			pvClientSecret.TextField.Bind(BaseBaseModel.BaseBaseModelName, ConnectionModel.Credentials, nameof(CredentialsModel.AzureKeyVaultUseMyAccountSettings), new NSObjectExtensions.BindingOptions(){ ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			// The second binding ties the field's enabled state to the negated "use my account
+			// settings" flag, so the entry's own client secret is editable only while that flag is off.
+			pvClientSecret.TextField.Bind("enabled", ConnectionModel.Credentials, nameof(Client.Scaffolds.CredentialsConnectionModel.AzureKeyVaultUseMyAccountSettings), new NSObjectExtensions.BindingOptions(){ ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 
 			pvClientSecret.ShowToggleButton = true;
 			pvClientSecret.ShowOptionButton = false;

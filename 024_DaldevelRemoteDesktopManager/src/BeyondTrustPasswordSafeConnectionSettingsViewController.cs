@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager
         [Export("initWithCoder:")]
         public BeyondTrustPasswordSafeConnectionSettingsViewController(NSCoder coder) : base(coder) { }
 
-        public BeyondTrustPasswordSafeConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, NibName, NSBundle.MainBundle) { }
+        public BeyondTrustPasswordSafeConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, "BeyondTrustPasswordSafeConnectionSettingsViewController", NSBundle.MainBundle) { }
 
         [Outlet]
         Client.Controls.RDMPasswordView pvAPIKey { get; set; }
@@ -106,7 +106,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 Account = ConnectionModel.Connection.BeyondTrustPasswordSafeConsole.AccountName,
                 AccountID = ConnectionModel.Connection.BeyondTrustPasswordSafeConsole.AccountID,
-                System = ConnectionModel.Connection.BeyondTrustPasswordSafeConsole.SystemName,
+                SystemName = ConnectionModel.Connection.BeyondTrustPasswordSafeConsole.SystemName,
                 SystemID = ConnectionModel.Connection.BeyondTrustPasswordSafeConsole.SystemID
             });
 
@@ -116,7 +116,7 @@ namespace Daldevel.RemoteDesktopManager
             ConnectionModel.BeyondTrust.Account = account;
 
             // A null mode counts as not BeyondTrust, which sets loginEnabled to false.
-            loginEnabled = (ConnectionModel.CredentialSourceModeValue != null) && (ConnectionModel.CredentialSourceModeValue.Value == (int) BeyondTrustPasswordSafeConnectionCredentialSourceMode.BeyondTrust);
+            loginEnabled = (ConnectionModel.CredentialSourceModeValue != null) && (ConnectionModel.CredentialSourceModeValue.Value == (int) CredentialSourceMode.BeyondTrust);
             // Observers are added only after the initial values are set. If they were added
             // earlier, setting SelectedSystem above would clear the saved account. Each one must
             // be removed in Release.
@@ -138,7 +138,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     var value = change[Client.AppkitConstants.NSKeyValueChangeNewKey] as EnumValueModel;
                     // A missing or non-EnumValueModel new value turns loginEnabled off.
-                    loginEnabled = ((value != null) && (value.Value == (int)BeyondTrustPasswordSafeConnectionCredentialSourceMode.BeyondTrust)); 
+                    loginEnabled = ((value != null) && (value.Value == (int)CredentialSourceMode.BeyondTrust)); 
                     return;
                 }
             }

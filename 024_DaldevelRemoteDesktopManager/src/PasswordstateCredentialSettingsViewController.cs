@@ -252,7 +252,7 @@ namespace Daldevel.RemoteDesktopManager
             CanBrowsePassword = HasPasswordstateWebUrl && !string.IsNullOrEmpty(ConnectionModel.Credentials.PasswordstateAPIKey) && !string.IsNullOrEmpty(ConnectionModel.Credentials.PasswordstatePasswordListName);
 
             // Tab 0 is shown for password-list API mode, tab 1 for every other mode.
-            if (ConnectionModel.Credentials.PasswordstateApiMode.Value == PasswordstateApiMode.PasswordList)
+            if (ConnectionModel.Credentials.PasswordstateApiMode.Value == (int)PasswordStateApiMode.ApiKey)
             {
                 tabView.Select(tabView.Item(0));
             }
@@ -397,7 +397,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (string.IsNullOrEmpty(ConnectionModel.Credentials.PasswordstateAPIKey))
             {
-                if (ConnectionModel.Credentials.PasswordstateApiMode.Value == PasswordstateApiMode.PasswordList)
+                if (ConnectionModel.Credentials.PasswordstateApiMode.Value == (int)PasswordStateApiMode.ApiKey)
                 {
                     Kernel.UIService.ShowErrorMessage(MsgResources.PasswordstateApiKeyIsRequired, false);
                     return false;

@@ -140,7 +140,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
-        public TunnelblickVPNSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, NibName, NSBundle.MainBundle)
+        public TunnelblickVPNSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, "TunnelblickVPNSettingsView", NSBundle.MainBundle)
 		{
 		}
 
@@ -170,7 +170,7 @@ namespace Daldevel.RemoteDesktopManager
 			// Shared Tunnelblick entries keep the credential source mode on the connection model
 			// itself. Other entries keep it on the VPN sub-model. UpdateLoginEnabled must read the
 			// same object that is observed here.
-			if (this.ConnectionModel.Connection.ConnectionType == ConnectionType.TunnelblickShared)
+			if (this.ConnectionModel.Connection.ConnectionType == ConnectionType.VPN)
 			{
 				this.ObservingHandler.StartObserving(this.ConnectionModel, "CredentialSourceMode", NSKeyValueObservingOptions.New, this.ObserveChangeOptionChanged);
 			}
@@ -307,15 +307,15 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void UpdateLoginEnabled()
 		{
-			if (this.ConnectionModel.Connection.ConnectionType == ConnectionType.TunnelblickShared)
+			if (this.ConnectionModel.Connection.ConnectionType == ConnectionType.VPN)
 			{
 				// Login fields are editable only when credentials are entered manually. Any other
 				// source mode disables them.
-				this.LoginEnabled = this.ConnectionModel.CredentialSourceModeValue.Value == (int)VPNCredentialSourceMode.Manually;
+				this.LoginEnabled = this.ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceMode.SessionSpecific;
 			}
 			else
 			{
-				this.LoginEnabled = this.ConnectionModel.VPN.CredentialSourceModeValue.Value == (int)VPNCredentialSourceMode.Manually;
+				this.LoginEnabled = this.ConnectionModel.VPN.CredentialSourceModeValue.Value == (int)CredentialSourceMode.SessionSpecific;
 			}
 		}
 

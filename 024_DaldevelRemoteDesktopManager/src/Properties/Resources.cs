@@ -34,6 +34,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string NibXenServerVirtualMachines => nameof(NibXenServerVirtualMachines);
         public static string UIHostInformationInformation => nameof(UIHostInformationInformation);
         public static string UseCurrentUserName => nameof(UseCurrentUserName);
+        public static string TunnelblickVPNSettingsViewController_Error => nameof(TunnelblickVPNSettingsViewController_Error);
         public static string SelectSessionTemplateToEdit => nameof(SelectSessionTemplateToEdit);
         public static string ctlSessionTool => nameof(ctlSessionTool);
 

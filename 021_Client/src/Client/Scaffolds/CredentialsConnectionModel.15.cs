@@ -73,6 +73,7 @@ namespace Client.Scaffolds
 		[Export("passwordstateApiMode")]
 		public EnumValueModel PasswordstateApiMode
 		{
+			get { return AvailablePasswordStateApiModes.ToManagedArray<EnumValueModel>().FirstOrDefault(IsActivePasswordstateApiMode); }
 			set
 			{
 				WillChangeValue("passwordstateApiMode");
