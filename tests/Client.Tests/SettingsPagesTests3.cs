@@ -45,6 +45,21 @@ public class SettingsPagesTests3 : IClassFixture<StartedProgram>
         Assert.Equal(("", "", "phrase"), (entry.VPN.UserName, entry.VPN.Password, entry.VPN.Passphrase));
     }
 
+    [Fact]
+    public void TheBeyondTrustPageRefusesAHostWithoutSchemeAndKeepsAnHttpsOne()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.BeyondTrustPasswordSafe };
+        (entry.BeyondTrustPasswordSafeConsole.AccountID, entry.BeyondTrustPasswordSafeConsole.SystemID) = ("7", "3");
+        var editor = Assert.IsType<BeyondTrustPasswordSafeConnectionSettingsViewController>(Open(new BeyondTrustPasswordSafeConnectionTypeDescriptor(), entry));
+        StartedProgram.OnMain(() => (editor.ConnectionModel.BeyondTrust.Host, editor.ConnectionModel.BeyondTrust.UserName, editor.ConnectionModel.BeyondTrust.ApplicationAPIKey) = ("vault.example", "admin", "key"));
+
+        Assert.False(StartedProgram.OnMain(editor.OnBeforeOKClick));
+
+        StartedProgram.OnMain(() => editor.ConnectionModel.BeyondTrust.Host = "https://vault.example");
+        Assert.True(StartedProgram.OnMain(editor.OnBeforeOKClick));
+        Assert.Equal("https://vault.example", entry.BeyondTrustPasswordSafeConsole.Host);
+    }
+
     static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(descriptor);
