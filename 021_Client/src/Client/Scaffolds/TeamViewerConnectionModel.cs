@@ -208,6 +208,11 @@ namespace Client.Scaffolds
 		[Export("connectionType")]
 		public CustomEnumValueModel ConnectionType
 		{
+			get
+			{
+				__connectionType_CustomValues ??= NSArray.FromNSObjects(UIHelper.GetEnumValues<Daldevel.RemoteDesktopManager.TeamViewerConnectionType>().ToManagedArray<EnumValueModel>().Select(m => new CustomEnumValueModel(m)).ToArray());
+				return __connectionType_CustomValues.ToManagedArray<CustomEnumValueModel>().FirstOrDefault(m => m.Value == (int)this.teamViewerConnection.ConnectionType);
+			}
 			set
 			{
 				// WillChangeValue must come before the write and DidChangeValue after, so
