@@ -47,5 +47,54 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         /// <summary>Which SSH algorithms an SFTP session offers.</summary>
         public TerminalAlgorithmSupportMode AlgorithmSupportMode { get; set; }
+
+        /// <summary>
+        /// The SCP settings of an FTP entry that becomes an SCP entry (the SCP page and view migrate one): the settings
+        /// both kinds hold; the proxy type (another enum) keeps SCP's default.
+        /// </summary>
+        public ScpConnection ToScpConnection()
+        {
+            return new ScpConnection
+            {
+                AllowCopy = AllowCopy,
+                AlwaysAskForPassword = AlwaysAskForPassword,
+                Anonymous = Anonymous,
+                CertificatePath = CertificatePath,
+                ProxyUrl = ProxyUrl,
+                ClearCommandChannel = ClearCommandChannel,
+                Directory = Directory,
+                Host = Host,
+                LocalPath = LocalPath,
+                LogPath = LogPath,
+                LogToFile = LogToFile,
+                OtherParams = OtherParams,
+                PassiveMode = PassiveMode,
+                Password = Password,
+                Port = Port,
+                PrivateKeyData = PrivateKeyData,
+                PrivateKeyFileName = PrivateKeyFileName,
+                PrivateKeyOverridePassword = PrivateKeyOverridePassword,
+                PrivateKeyOverrideUsername = PrivateKeyOverrideUsername,
+                PrivateKeyPassPhrase = PrivateKeyPassPhrase,
+                PrivateKeyPromptForPassPhrase = PrivateKeyPromptForPassPhrase,
+                PrivateKeyType = PrivateKeyType,
+                ProxyAuthentication = ProxyAuthentication,
+                ProxyBypassOnLocal = ProxyBypassOnLocal,
+                ProxyDomain = ProxyDomain,
+                ProxyPassword = ProxyPassword,
+                ProxyPort = ProxyPort,
+                ProxyUserName = ProxyUserName,
+                SecureTransfers = SecureTransfers,
+                ShowFilesInTreeView = ShowFilesInTreeView,
+                ShowHiddenFiles = ShowHiddenFiles,
+                ShowLocalFiles = ShowLocalFiles,
+                UseProxy = UseProxy,
+                UserName = UserName,
+                UseSshAuthenticationAgent = UseSshAuthenticationAgent,
+                VerboseLevel = VerboseLevel,
+                ExpectedOTPPrompt = ExpectedOTPPrompt,
+                ShowLogs = CommandReplyLogEnabled,
+            };
+        }
     }
 }

@@ -108,7 +108,7 @@ namespace Client.Views.Connections.ConnectionSettings
         private const int COLUMN_COMBOBOX_VALUE = 1;
         private const int COLUMN_STORESSH_VALUE = 2;
 
-        public NativeSFTPConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public NativeSFTPConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             this.isLoading = true;
 
@@ -322,9 +322,9 @@ namespace Client.Views.Connections.ConnectionSettings
             // neither written nor cleared.
             if (connectionToSave.ConnectionType == ConnectionType.SFTP) 
             {
-                connectionToSave.ConnectionType = ConnectionType.NativeSFTP;
+                connectionToSave.ConnectionType = ConnectionType.Sftp;
             }
-            else if (connectionToSave.ConnectionType != ConnectionType.NativeSFTP)
+            else if (connectionToSave.ConnectionType != ConnectionType.Sftp)
             {
                 connectionToSave.Ftp.Host = string.Empty;
                 connectionToSave.Ftp.UserName = string.Empty;
@@ -488,7 +488,7 @@ namespace Client.Views.Connections.ConnectionSettings
             this.chkLogToFile.Active = connection.Ftp.LogToFile;
             this.txtLogPath.Text = connection.Ftp.LogPath;
             this.chkUseSshAuthenticationAgent.Active = connection.Ftp.UseSshAuthenticationAgent;
-            this.cbAlgorithmSupportMode.PopulateLocalized(value => value == connection.Ftp.AlgorithmSupportMode);
+            this.cbAlgorithmSupportMode.PopulateLocalized<TerminalAlgorithmSupportMode>(value => value == connection.Ftp.AlgorithmSupportMode);
 
             this.chkShowLocalFiles.Active = connection.Ftp.ShowLocalFiles;
             this.txtLocalPath.Text = connection.Ftp.LocalPath;
@@ -660,8 +660,8 @@ namespace Client.Views.Connections.ConnectionSettings
             if (window.Run() == (int)ResponseType.Ok)
             {
                 var values = window.SaveConnectionFromControls();
-                sshAlgorithmLists.Ciphers = values.ciphers;
-                sshAlgorithmLists.Host = values.host;
+                sshAlgorithmLists.Ciphers = values.cipher;
+                sshAlgorithmLists.Host = values.hostKey;
                 sshAlgorithmLists.Kex = values.kex;
                 sshAlgorithmLists.Mac = values.mac;
             }
@@ -795,8 +795,8 @@ namespace Client.Views.Connections.ConnectionSettings
             // An unrecognised type leaves only the type and an empty passphrase set.
             switch (privateKey.PrivateKeyType)
             {
-                case PrivateKeyType.DefaultKey:
-                    privateKey.PrivateKeyType = PrivateKeyType.DefaultKey;
+                case PrivateKeyType.NoKey:
+                    privateKey.PrivateKeyType = PrivateKeyType.NoKey;
                     privateKey.PrivateKeyConnectionID = string.Empty;
                     privateKey.PrivateKeyFileName = string.Empty;
                     privateKey.PrivateKeyData = string.Empty;
@@ -821,32 +821,32 @@ namespace Client.Views.Connections.ConnectionSettings
                     privateKey.PrivateKeyPassPhrase = !connection.Ftp.PrivateKeyPromptForPassPhrase ? connection.Ftp.PrivateKeyPassPhrase : string.Empty;
                     privateKey.PrivateKeySearchString = string.Empty;
                     break;
-                case PrivateKeyType.ApplicationKeyList:
-                    privateKey.PrivateKeyType = PrivateKeyType.ApplicationKeyList;
+                case PrivateKeyType.Link:
+                    privateKey.PrivateKeyType = PrivateKeyType.Link;
                     privateKey.PrivateKeyConnectionID = connection.PrivateKeyConnectionID;
                     privateKey.PrivateKeyFileName = string.Empty;
                     privateKey.PrivateKeyData = string.Empty;
                     privateKey.PrivateKeyPassPhrase = string.Empty;
                     privateKey.PrivateKeySearchString = string.Empty;
                     break;
-                case PrivateKeyType.ApplicationKeyListByName:
-                    privateKey.PrivateKeyType = PrivateKeyType.ApplicationKeyListByName;
+                case PrivateKeyType.PrivateVault:
+                    privateKey.PrivateKeyType = PrivateKeyType.PrivateVault;
                     privateKey.PrivateKeyConnectionID = connection.PrivateKeyConnectionID;
                     privateKey.PrivateKeyFileName = string.Empty;
                     privateKey.PrivateKeyData = string.Empty;
                     privateKey.PrivateKeyPassPhrase = string.Empty;
                     privateKey.PrivateKeySearchString = string.Empty;
                     break;
-                case PrivateKeyType.PrivateKeyFromCredentialEntries:
-                    privateKey.PrivateKeyType = PrivateKeyType.PrivateKeyFromCredentialEntries;
+                case PrivateKeyType.IdentityFromCredential:
+                    privateKey.PrivateKeyType = PrivateKeyType.IdentityFromCredential;
                     privateKey.PrivateKeyConnectionID = string.Empty;
                     privateKey.PrivateKeyFileName = string.Empty;
                     privateKey.PrivateKeyData = string.Empty;
                     privateKey.PrivateKeyPassPhrase = string.Empty;
                     privateKey.PrivateKeySearchString = string.Empty;
                     break;
-                case PrivateKeyType.ExternalApplication:
-                    privateKey.PrivateKeyType = PrivateKeyType.ExternalApplication;
+                case PrivateKeyType.IdentityFromSearch:
+                    privateKey.PrivateKeyType = PrivateKeyType.IdentityFromSearch;
                     privateKey.PrivateKeyConnectionID = string.Empty;
                     privateKey.PrivateKeyFileName = string.Empty;
                     privateKey.PrivateKeyData = string.Empty;

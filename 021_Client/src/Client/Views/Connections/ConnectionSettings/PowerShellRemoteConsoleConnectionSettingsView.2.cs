@@ -48,7 +48,7 @@ namespace Client.Views.Connections.ConnectionSettings
             }
         }
 
-        public PowerShellRemoteConsoleConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public PowerShellRemoteConsoleConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             // The password entry and its reveal button wrap builder-owned widgets, so they are
             // created here rather than bound as [UI] fields.

@@ -57,8 +57,8 @@ namespace Client.Views.Connections.ConnectionSettings
         private readonly RunAsConnectionSettingsGrid runAsConnectionSettingsGrid;
         private string embeddedScript;
 
-        public PowershellConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditorMode)
-            : base(connection, connectionEditorMode)
+        public PowershellConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditorMode)
+            : base(engine, connection, connectionEditorMode)
         {
             ConnectionEditMode = connectionEditorMode;
             

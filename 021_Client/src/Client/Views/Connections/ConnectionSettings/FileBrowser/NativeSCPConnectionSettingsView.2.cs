@@ -11,6 +11,7 @@ using Client.Utils;
 using Client.Windows;
 using Client.Windows.Select;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 
 namespace Client.Views.Connections.ConnectionSettings.FileBrowser;
 
@@ -126,7 +127,7 @@ public class NativeSCPConnectionSettingsView: BaseConnectionSettingsView, IOptio
 
     private (string Ciphers, string HostKeys, string Kex, string Macs) sshAlgorithmLists;
 
-    public NativeSCPConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode): base(connection, connectionEditMode, userInterfaceXmlPath: "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/Connections/ConnectionSettings/FileBrowser/NativeSCPConnectionSettingsView.cs")
+    public NativeSCPConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode): base(engine, connection, connectionEditMode)
     {
         this.isLoading = true;
 
@@ -196,9 +197,9 @@ public class NativeSCPConnectionSettingsView: BaseConnectionSettingsView, IOptio
             // Saving an FTP entry completes the migration that LoadSettings began, so the entry is
             // stored as native SCP from then on.
             case (Daldevel.RemoteDesktopManager.ConnectionType.Ftp):
-                connectionToSave.ConnectionType = ConnectionType.NativeScp;
+                connectionToSave.ConnectionType = ConnectionType.Scp;
                 break;
-            case (Daldevel.RemoteDesktopManager.ConnectionType.NativeScp):
+            case (Daldevel.RemoteDesktopManager.ConnectionType.Scp):
                 break;
             default:
                 // This branch runs when the connection being saved is neither FTP nor SCP. It
@@ -753,8 +754,8 @@ public class NativeSCPConnectionSettingsView: BaseConnectionSettingsView, IOptio
                 result.PrivateKeyPassPhrase = !connection.Scp.PrivateKeyPromptForPassPhrase ? connection.Scp.PrivateKeyPassPhrase : string.Empty;
                 break;
 
-            case PrivateKeyType.CredentialConnection:
-                result.PrivateKeyType = PrivateKeyType.CredentialConnection;
+            case PrivateKeyType.Link:
+                result.PrivateKeyType = PrivateKeyType.Link;
                 result.PrivateKeyConnectionID = connection.PrivateKeyConnectionID;
                 result.PrivateKeySearchString = string.Empty;
                 result.PrivateKeyFileName = string.Empty;
@@ -762,8 +763,8 @@ public class NativeSCPConnectionSettingsView: BaseConnectionSettingsView, IOptio
                 result.PrivateKeyPassPhrase = string.Empty;
                 break;
 
-            case PrivateKeyType.SystemSshAgent:
-                result.PrivateKeyType = PrivateKeyType.SystemSshAgent;
+            case PrivateKeyType.MyDefault:
+                result.PrivateKeyType = PrivateKeyType.MyDefault;
                 result.PrivateKeyConnectionID = string.Empty;
                 result.PrivateKeySearchString = string.Empty;
                 result.PrivateKeyFileName = string.Empty;
@@ -771,8 +772,8 @@ public class NativeSCPConnectionSettingsView: BaseConnectionSettingsView, IOptio
                 result.PrivateKeyPassPhrase = string.Empty;
                 break;
 
-            case PrivateKeyType.CredentialRepository:
-                result.PrivateKeyType = PrivateKeyType.CredentialRepository;
+            case PrivateKeyType.PrivateVault:
+                result.PrivateKeyType = PrivateKeyType.PrivateVault;
                 result.PrivateKeyConnectionID = connection.PrivateKeyConnectionID;
                 result.PrivateKeySearchString = string.Empty;
                 result.PrivateKeyFileName = string.Empty;
@@ -780,8 +781,8 @@ public class NativeSCPConnectionSettingsView: BaseConnectionSettingsView, IOptio
                 result.PrivateKeyPassPhrase = string.Empty;
                 break;
 
-            case PrivateKeyType.GlobalCatalog:
-                result.PrivateKeyType = PrivateKeyType.GlobalCatalog;
+            case PrivateKeyType.IdentityFromSearch:
+                result.PrivateKeyType = PrivateKeyType.IdentityFromSearch;
                 result.PrivateKeyConnectionID = string.Empty;
                 result.PrivateKeySearchString = connection.PrivateKeySearchString;
                 result.PrivateKeyFileName = string.Empty;
