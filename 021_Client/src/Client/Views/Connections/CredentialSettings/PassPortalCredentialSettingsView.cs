@@ -235,8 +235,8 @@ namespace Client.Views.Connections.CredentialSettings
             connectionToSave.Credentials.PassPortalPromptWithPasswordList = this.chkPromptList.Active;
             // When prompting with the list, the stored selection is cleared, because the password
             // is chosen at use time.
-            connectionToSave.Credentials.PassPortalPasswordClientID = !connectionToSave.Credentials.PassPortalPromptWithPasswordList ? this.clientId : string.Empty;
-            connectionToSave.Credentials.PassPortalPasswordID = !connectionToSave.Credentials.PassPortalPromptWithPasswordList ? this.id : string.Empty;
+            connectionToSave.Credentials.PassPortalPasswordClientID = !connectionToSave.Credentials.PassPortalPromptWithPasswordList && int.TryParse(this.clientId, out var clientID) ? clientID : -1;
+            connectionToSave.Credentials.PassPortalPasswordID = !connectionToSave.Credentials.PassPortalPromptWithPasswordList && int.TryParse(this.id, out var passwordID) ? passwordID : -1;
             connectionToSave.Credentials.PassPortalPasswordDescription = !connectionToSave.Credentials.PassPortalPromptWithPasswordList ? this.Description : string.Empty;
             connectionToSave.Credentials.PassPortalPasswordClientName = !connectionToSave.Credentials.PassPortalPromptWithPasswordList ? this.ClientName : string.Empty;
             connectionToSave.Credentials.PassPortalPasswordUserName = !connectionToSave.Credentials.PassPortalPromptWithPasswordList ? this.Username : string.Empty;
@@ -257,8 +257,8 @@ namespace Client.Views.Connections.CredentialSettings
             this.txtPassphrase.Password = Connection.Credentials.PassPortalOrganizationPassphrase;
             this.chkPromptPassphrase.Active = Connection.Credentials.PassPortalPromptForOrganizationPassphrase;
             this.chkPromptList.Active = Connection.Credentials.PassPortalPromptWithPasswordList;
-            this.id = Connection.Credentials.PassPortalPasswordID;
-            this.clientId = Connection.Credentials.PassPortalPasswordClientID;
+            this.id = Connection.Credentials.PassPortalPasswordID >= 0 ? Connection.Credentials.PassPortalPasswordID.ToString() : string.Empty;
+            this.clientId = Connection.Credentials.PassPortalPasswordClientID >= 0 ? Connection.Credentials.PassPortalPasswordClientID.ToString() : string.Empty;
             this.ClientName = Connection.Credentials.PassPortalPasswordClientName;
             this.CredentialType = Connection.Credentials.PassPortalPasswordCredentialName;
             this.Username = Connection.Credentials.PassPortalPasswordUserName;
@@ -345,7 +345,7 @@ namespace Client.Views.Connections.CredentialSettings
             if (this.chkPromptPassphrase.Active)
             {
                 // An empty or cancelled passphrase prompt aborts the browse.
-                passphrase = UIService.ShowPassPortalOrganizationPassphrase(Engine);
+                passphrase = UIService.ShowPassPortalOrganizationPassphrase();
 
                 if (string.IsNullOrEmpty(passphrase))
                 {
@@ -357,7 +357,7 @@ namespace Client.Views.Connections.CredentialSettings
                 passphrase = this.txtPassphrase.Password;
             }
 
-            var result = UIService.ShowSelectPassPortalEntry(Engine, this.Url, this.txtEmail.Text, txtMasterPassword.Password, passphrase, string.Empty);
+            var result = UIService.ShowSelectPassPortalEntry(this.Url, this.txtEmail.Text, txtMasterPassword.Password, passphrase, string.Empty, null);
 
             // Cancelling keeps the previous selection.
             if (result.Canceled)
