@@ -52,7 +52,7 @@ namespace Client.Views.Connections.VPNSettings
 
         public ExistingSessionVPNSettingsView(ConnectionEngine engine, CoreConnection connection,
             ConnectionEditMode connectionEditMode)
-            : base(engine, connection, connectionEditMode)
+            : base(connection, connectionEditMode)
         {
         }
 
@@ -130,7 +130,7 @@ namespace Client.Views.Connections.VPNSettings
         /// gateway in its current embedded or external mode.
         /// </summary>
         private bool IsSecureGatewayAvailable => CurrentConnection != null && Connection != null
-                                                                          && ConnectionTypeManager
+                                                                          && Kernel.ConnectionTypeService
                                                                               .SupportSecureGatewayUsage(
                                                                                   Connection.ConnectionType,
                                                                                   !Connection.OpenEmbedded)
@@ -162,7 +162,7 @@ namespace Client.Views.Connections.VPNSettings
 
             // With override off, the combo is insensitive and visibility is stored as None.
             connectionToSave.VPN.Visibility =
-                cbVPNVisibility.Sensitive ? (DefaultBoolean)storeVPNVisibility.GetValue(visibilityIter, 1) : DefaultBoolean.None;
+                cbVPNVisibility.Sensitive ? (DefaultBoolean)storeVPNVisibility.GetValue(visibilityIter, 1) : DefaultBoolean.Default;
             connectionToSave.VPN.OverrideParent = chkOverrideParentParentHost.Active;
             connectionToSave.VPN.OverrideVisibility = chkOverrideVisibility.Active;
             connectionToSave.VPN.UseDynamicPort = chkUseDynamicPort.Active;
@@ -175,7 +175,7 @@ namespace Client.Views.Connections.VPNSettings
             // Over the secure gateway, the localhost setting doesn't apply and is stored as None.
             connectionToSave.VPN.ForceLocalhostWithDynamicPort = !chkUseOverSecureGateway.Active
                 ? (DefaultBoolean)storeForceLocalHost.GetValue(forceLocalHostIter, 1)
-                : DefaultBoolean.None;
+                : DefaultBoolean.Default;
 
             // The checkbox can stay active while hidden, so availability is checked again here.
             connectionToSave.VPN.UseOverSecureGateway = chkUseOverSecureGateway.Active && IsSecureGatewayAvailable;
@@ -287,8 +287,8 @@ namespace Client.Views.Connections.VPNSettings
 
                 // This SSH filter has one more VPN-entry condition than the private list, which
                 // keeps only the three SSH connection types.
-                if (IsSSHOnly && conn.ConnectionType != ConnectionType.PuTTYSSH &&
-                    conn.ConnectionType != ConnectionType.OpenSSHLegacy &&
+                if (IsSSHOnly && conn.ConnectionType != ConnectionType.Putty &&
+                    conn.ConnectionType != ConnectionType.Ssh &&
                     conn.ConnectionType != ConnectionType.SSHShell &&
                     conn.ConnectionType != ConnectionType.VPN &&
                     conn.VPN.Application != VPNApplication.SSHTunnel)
@@ -327,8 +327,8 @@ namespace Client.Views.Connections.VPNSettings
                     continue;
                 }
 
-                if (IsSSHOnly && conn.ConnectionType != ConnectionType.PuTTYSSH &&
-                    conn.ConnectionType != ConnectionType.OpenSSHLegacy &&
+                if (IsSSHOnly && conn.ConnectionType != ConnectionType.Putty &&
+                    conn.ConnectionType != ConnectionType.Ssh &&
                     conn.ConnectionType != ConnectionType.SSHShell)
                 {
                     continue;
