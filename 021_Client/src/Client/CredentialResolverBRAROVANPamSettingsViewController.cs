@@ -20,14 +20,14 @@ namespace Client
     public class CredentialResolverBRAROVANPamSettingsViewController : Daldevel.RemoteDesktopManager.BaseSettingsViewController
     {
 
-        public CredentialResolverBRAROVANPamSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor)
+        public CredentialResolverBRAROVANPamSettingsViewController(IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor)
 		{
 
 		}
 
         public override void LoadView()
         {
-            base.LoadView();
+            base.LoadView(new CoreGraphics.CGRect(0, 0, 600, 600));
             this.BuildUIGRid();  
         }
 
@@ -130,7 +130,7 @@ namespace Client
 
             // On a non-shared engine in vault mode the parent data source is preferred, since it
             // holds the BRAROVAN connection.
-            var parentDataSource = !engine.IsShared && engine.DataSource.VaultModeParentDataSource != null ? engine.DataSource.VaultModeParentDataSource : engine.DataSource;
+            var parentDataSource = !engine.IsCurrentSharedVault() && engine.DataSource.VaultModeParentDataSource != null ? engine.DataSource.VaultModeParentDataSource : engine.DataSource;
 
 			RDMSConnectionDataSource dataSource;
             
@@ -183,13 +183,13 @@ namespace Client
 				var result = PAMManager.SelectPAMCredentialFromPrompt(dataSource.Engine);
 
 				// An empty ID means nothing was picked; the stored account stays unchanged.
-				if (string.IsNullOrEmpty(result.CredentialID))
+				if (string.IsNullOrEmpty(result.entryID))
 				{
                     return;
 				}
 
-                this.ConnectionModel.Credentials.DpsPamCredentialID = result.CredentialID;
-                this.ConnectionModel.Credentials.DpsPamCredentialName = result.CredentialName;
+                this.ConnectionModel.Credentials.DpsPamCredentialID = result.entryID;
+                this.ConnectionModel.Credentials.DpsPamCredentialName = result.entryName;
 			}
 			catch (Exception ex)
 			{
