@@ -35,4 +35,24 @@ public class RemainingScreensTests : IClassFixture<StartedProgram>
         Assert.True(StartedProgram.OnMain(editor.OnBeforeOKClick));
         Assert.Equal(("https://pam.example", "admin", true, true), (entry.Credentials.DPSServer, entry.Credentials.DPSUsername, entry.Credentials.DPSPamAlwaysPromptWithList, entry.Credentials.AllowOTPRetrieval));
     }
+
+    [Fact]
+    public void TheGatewayVpnPageSavesThePickedGatewaysID()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.RDPConfigured };
+        var gateway = new DaldevelGateway { ID = Guid.NewGuid(), Name = "Main" };
+        var page = StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(new Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors.DaldevelGatewayVPNTypeDescriptor());
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            // what the gateway popup's selectedObject binding writes when the user picks a row
+            var row = (Foundation.NSObject)Activator.CreateInstance(created.GetType().GetNestedType("GatewayModel", System.Reflection.BindingFlags.NonPublic)!, gateway)!;
+            created.SetValueForKey(row, new Foundation.NSString("selectedGateway"));
+            ((VPNSettingsViewController)created).SaveConnectionFromControls(entry);
+            return created;
+        });
+
+        Assert.IsType<DaldevelGatewayVPNSettingsViewController>(page);
+        Assert.Equal(gateway.ID.ToString(), entry.VPN.DaldevelGatewayID);
+    }
 }

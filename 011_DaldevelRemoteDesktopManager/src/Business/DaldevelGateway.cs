@@ -39,5 +39,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public DaldevelGateway[] Members { get; set; } = [];
 
         public DaldevelGatewaySecurity Security { get; set; } = new DaldevelGatewaySecurity();
+
+        /// <summary>A member-by-member copy (the VPN page lists the default gateway again under the default ID).</summary>
+        public DaldevelGateway Clone() => (DaldevelGateway)MemberwiseClone();
     }
 }

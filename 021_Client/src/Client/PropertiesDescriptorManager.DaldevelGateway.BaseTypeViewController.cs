@@ -43,7 +43,7 @@ namespace Client
         {
         }
 
-        public DaldevelGatewayVPNSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor, "DaldevelGatewayVPNSettingsView", NSBundle.MainBundle)
+        public DaldevelGatewayVPNSettingsViewController(IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor, "DaldevelGatewayVPNSettingsView", NSBundle.MainBundle)
         {
         }
 
@@ -76,6 +76,8 @@ namespace Client
         [Outlet]
         NSTabView tvVPN { get; set; }
 
+        [Export("selectedGateway")] GatewayModel SelectedGateway { get; set; }
+
         public override void AwakeFromNib()
         {
             base.AwakeFromNib();
@@ -93,7 +95,7 @@ namespace Client
 
             boxIntegratedSecurity.CreateStandardRow(new UILabelCell(StaticResources.DaldevelGateway, 200, true), pp);
 
-            butCheckHealth = new UIButtonCell(UIResources.lblCheckHealth, 150);
+            butCheckHealth = new UIButtonCell(UIResources.lblCheckHealth, 150, false);
             butCheckHealth.NativeButton.Activated += butCheckHealth_Activated;
             boxIntegratedSecurity.CreateStandardRow(new UISpaceCell(200), butCheckHealth);
 
@@ -183,7 +185,7 @@ namespace Client
                 // An exception is logged and its message shown; a null result or one that is not
                 // up shows the returned message, or a not-found message naming the gateway ID when
                 // that is empty.
-                var health = ConnectionManager.DataSource.DaldevelGateway.CheckHealth(gateway.ID, true);
+                var health = ConnectionManager.DataSource.DaldevelGateway.CheckHealth(gateway.ID);
 
                 if (health?.Up == true)
                 {
@@ -218,7 +220,7 @@ namespace Client
                 return new NSArray();
             }
 
-            var gateways = ConnectionManager.DataSource.DaldevelGateway.GetGateways(null, string.Empty, false).ToArray().ToList();
+            var gateways = ConnectionManager.DataSource.DaldevelGateway.GetGateways().ToArray().ToList();
             // Only the first gateway flagged as default is taken.
             var defaultGateway = gateways.FirstOrDefault(p => p != null && p.IsDefault == true);
 
