@@ -57,6 +57,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         internal static string IsOnlineAlternateHostList(Connection connection, IEnumerable<string> alternateHostList, PingConnectionMethod method) => Kernel.PingService.IsOnlineAlternateHostList(connection, alternateHostList, method);
 
+        /// <summary>
+        /// Whether the host's TCP port accepts a connection within the timeout, in seconds.
+        /// </summary>
+        internal static bool ExecutePortScan(string host, int port, int timeout) => Core.TcpHelper.IsPortOpen(host, port, timeout * 1000);
+
         internal static bool IsUrlOnline(string url) => Kernel.PingService.IsUrlOnline(url);
 
         internal static bool IsValidIP(string fromIp) => Kernel.PingService.IsValidIP(fromIp);

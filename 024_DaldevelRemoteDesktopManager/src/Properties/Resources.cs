@@ -174,6 +174,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static NSImage ShortcutTemplate => Image(nameof(ShortcutTemplate));
         public static NSImage ShutdownTemplate => Image(nameof(ShutdownTemplate));
         public static NSImage SoftwareTemplate => Image(nameof(SoftwareTemplate));
+        public static NSImage StatisticsTemplate => Image(nameof(StatisticsTemplate));
         public static NSImage StopServiceTemplate => Image(nameof(StopServiceTemplate));
         public static NSImage SuspendServiceTemplate => Image(nameof(SuspendServiceTemplate));
         public static NSImage SystemTemplate => Image(nameof(SystemTemplate));

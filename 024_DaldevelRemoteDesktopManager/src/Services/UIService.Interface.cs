@@ -229,6 +229,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public void ShowEmbeddedPing(string address, int port, int pingTimeout, bool pingUntilClosed, PingMode pingMode, Connection connection)
 		{
+			var controller = new EmbeddedPingViewController(address, port, pingTimeout, pingUntilClosed, pingMode, connection);
+			EmbeddedViewManager.Open(connection, controller);
 		}
 
 		public FileExistsResult ShowFileExists(string filename, params FileExistsResult[] exclude)

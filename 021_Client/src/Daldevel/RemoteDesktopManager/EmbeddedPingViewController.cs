@@ -11,6 +11,7 @@ namespace Daldevel.RemoteDesktopManager
     using System.Text;
     using System.Threading;
     using AppKit;
+    using Business;
     using Client;
     using Client.Scaffolds;
     using Core;
@@ -44,6 +45,19 @@ namespace Daldevel.RemoteDesktopManager
         public EmbeddedPingViewController(NSCoder coder)
             : base(coder)
         {
+        }
+
+        /// <summary>The view (EmbeddedPingView) loads on first use, as a nib named for it does; the ping starts when it appears.</summary>
+        public EmbeddedPingViewController(string address, int port, int pingTimeout, bool pingUntilClosed, PingMode pingMode, Connection connection)
+            : base("EmbeddedPingView")
+        {
+            this.Connection = connection;
+            this.address = address;
+            this.port = port;
+            this.pingTimeout = pingTimeout;
+            this.pingUntilClosed = pingUntilClosed;
+            this.pingMode = pingMode;
+            this.portEnabled = pingMode == PingMode.PortScan;
         }
 
         [Export("address")]
@@ -141,6 +155,8 @@ namespace Daldevel.RemoteDesktopManager
         [Export("selectedPingMode")]
         public EnumValueModel SelectedPingMode
         {
+            get => this.AvailablePingMode.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)this.pingMode);
+
             set
             {
                 this.WillChangeValue("selectedPingMode");
@@ -613,7 +629,7 @@ namespace Daldevel.RemoteDesktopManager
         [Action("butComputerList:")]
         private void butComputerList(NSObject sender)
         {
-            var targetComputer = UIService.SelectHost(this.Engine, null);
+            var targetComputer = UIService.SelectHost(null);
 
             if (!string.IsNullOrEmpty(targetComputer))
             {
