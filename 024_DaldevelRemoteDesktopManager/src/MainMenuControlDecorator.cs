@@ -651,7 +651,7 @@ using Daldevel.Images;
             if (!Kernel.EmbeddedViewService.IsDashboardCurrent &&
                 (EmbeddedViewManager.CurrentConnection != null ||
                  EmbeddedViewManager.CurrentEmbeddedView is BaseEmbeddedViewController embeddedViewController &&
-                 embeddedViewController.ContextualActions.Any()))
+                 embeddedViewController.ContextualActions?.Any() == true))
             {
                 //Add Actions menu
                 if (_nsMenu.IndexOf(_nsMenuItemActions) < 0)
