@@ -128,7 +128,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            // Only the XML export type writes a file here, as a zip chosen in the save panel.
+            // The XML export type writes a zip chosen in the save panel, the CSV type a CSV file.
             if (selectedConnections.Any())
             {
                 string fileName = "EntryList.zip";
@@ -145,6 +145,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (!string.IsNullOrWhiteSpace(fileName))
                     {
                         ImportExportManager.ExportConnectionToXmlFile(selectedConnections, fileName, password);
+                    }
+                }
+                else if (connectionExportType == ConnectionExportType.Csv)
+                {
+                    // Only a name the save panel gives back is written; a cancel writes nothing.
+                    string csvFileName = null;
+                    Kernel.UIService.ShowSavePanel(FilterConsts.CSV_FILTER, "EntryList.csv", false, true, (s) =>
+                    {
+                        csvFileName = s;
+                    }, true);
+
+                    if (!string.IsNullOrWhiteSpace(csvFileName))
+                    {
+                        Kernel.ImportExportService.ExportConnectionToCsvFile(selectedConnections, csvFileName, password);
                     }
                 }
             }
