@@ -72,6 +72,7 @@ namespace Daldevel.RemoteDesktopManager
         public static readonly String[] VIDEO_FILTER_WEBM = { "Webm Video files (*.webm)|*.webm" };
         public static readonly String[] VIDEO_FILTER = { "MP4 Video files (*.mp4)|*.mp4", "Webm Video files (*.webm)|*.webm", "OGG Video files (*.ogg)|*.ogg" };
         public static readonly String[] VISIO_FILTER = { "Visio 2013+ files (*.vsdx)|*.vsdx" };
+        public static readonly String[] VNC_FILTER = { "VNC files (*.vnc)|*.vnc" };
         /// <summary>
         /// Mixes profile formats with CSV; the index of the chosen entry is what tells the formats
         /// apart.

@@ -963,6 +963,8 @@ namespace Client.Scaffolds
 		[Export("vncEmbeddedType")]
 		public EnumValueModel VNCEmbeddedTypeValue
 		{
+			// The choice of AvailableVNCEmbeddedType that holds the stored value.
+			get => AvailableVNCEmbeddedType.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)this._vncConnection.VNCEmbeddedType);
 			set
 			{
 				WillChangeValue("vncEmbeddedType");
@@ -1052,6 +1054,8 @@ namespace Client.Scaffolds
 		[Export("vncType")]
 		public EnumValueModel VNCTypeValue
 		{
+			// The choice of AvailableVNCTypes that holds the stored value.
+			get => AvailableVNCTypes.ToManagedArray<EnumValueModel>().FirstOrDefault(c => c.Value == (int)this._vncConnection.VNCType);
 			set
 			{
 				WillChangeValue("vncType");

@@ -62,6 +62,9 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.LoadConnectionInControls(connection);
 
+            // The tabs edit the same ConnectionModel as this editor.
+            tabs.ForEach(p => p.ViewController.ConnectionModel = ConnectionModel);
+
             // In batch edit the host is cleared so no single host is shown for many connections;
             // the save step then also skips the host.
             if (BatchEdit)

@@ -6,7 +6,6 @@ namespace Daldevel.RemoteDesktopManager
 	using Client;
 	using Client.Scaffolds;
 	using Foundation;
-	using Protocols.VNC;
 	using Properties;
 	using Models;
 
@@ -176,15 +175,15 @@ namespace Daldevel.RemoteDesktopManager
 
 			if (this.ConnectionModel.Connection.DisplayMode == ConnectionDisplayMode.Integrated)
 			{
-				VNCApplicationSupported = ConnectionModel.Connection.VNC.VNCEmbeddedType == VNCEmbeddedType.Internal;
+				VNCApplicationSupported = ConnectionModel.Connection.VNC.VNCEmbeddedType == VNCEmbeddedType.Default;
 			}
 			else
 			{
 				var vncType = ConnectionModel.Connection.VNC.VNCType;
 
-				// Only FMX and RealVNC count as supported in non-integrated modes; every other
+				// Only RealVNC counts as supported in non-integrated modes; every other
 				// type turns the flag off.
-				if (vncType == VNCType.FMX || vncType == VNCType.RealVNC)
+				if (vncType == Daldevel.Hub.Interoperability.Common.VNCType.RealVNC)
 				{
 					VNCApplicationSupported = true;
 				}

@@ -1,0 +1,29 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Foundation;
+using VNCType = Daldevel.Hub.Interoperability.Common.VNCType;
+
+namespace Client.Tests;
+
+/// <summary>The VNC entry's editor, as the settings-page factory hands it out for the VNC kind.</summary>
+public class ScreensTestsM2 : IClassFixture<StartedProgram>
+{
+    [Fact]
+    public void TheVncEditorSavesItsGeneralTabIntoTheEntry()
+    {
+        var editor = ViewControllerFactories.SettingsView.CreateController(new VNCConnectionTypeDescriptor());
+        Assert.IsType<VNCConnectionSettingsViewController>(editor);
+        var edited = new Connection { ConnectionType = ConnectionType.VNC };
+        editor.ConnectionModel = new Client.Scaffolds.ConnectionModel(edited);
+        editor.LoadConnectionInControls(edited);
+
+        editor.ConnectionModel.VNC.Host = "vnchost";
+        editor.ConnectionModel.VNC.Port = 5901;
+        editor.ConnectionModel.VNC.VNCTypeValue = editor.ConnectionModel.VNC.AvailableVNCTypes.ToManagedArray<Client.Scaffolds.EnumValueModel>().Single(c => c.Value == (int)VNCType.UltraVNC);
+        Assert.Equal((int)VNCType.UltraVNC, editor.ConnectionModel.VNC.VNCTypeValue.Value);
+        var entry = new Connection { ConnectionType = ConnectionType.VNC };
+        Assert.True(editor.SaveConnectionFromControls(entry, entry.ConnectionType, entry.ConnectionSubType));
+
+        Assert.Equal(("vnchost", 5901, VNCType.UltraVNC), (entry.VNC.Host, entry.VNC.Port, entry.VNC.VNCType));
+    }
+}
