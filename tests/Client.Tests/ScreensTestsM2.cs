@@ -5,7 +5,7 @@ using VNCType = Daldevel.Hub.Interoperability.Common.VNCType;
 
 namespace Client.Tests;
 
-/// <summary>The VNC entry's editor, as the settings-page factory hands it out for the VNC kind.</summary>
+/// <summary>Entry editors as the settings-page factory hands them out for their kind; each reads back what it wrote.</summary>
 public class ScreensTestsM2 : IClassFixture<StartedProgram>
 {
     [Fact]
@@ -25,5 +25,21 @@ public class ScreensTestsM2 : IClassFixture<StartedProgram>
         Assert.True(editor.SaveConnectionFromControls(entry, entry.ConnectionType, entry.ConnectionSubType));
 
         Assert.Equal(("vnchost", 5901, VNCType.UltraVNC), (entry.VNC.Host, entry.VNC.Port, entry.VNC.VNCType));
+    }
+
+    /// <summary>The vehicle data entry's page, as the settings-page factory hands it out for its kind: its fields write into the entry.</summary>
+    [Fact]
+    public void TheVehiclePageRaisesAnUnsetYearAndKeepsTheTypedOwner()
+    {
+        var editor = ViewControllerFactories.SettingsView.CreateController(new DataEntryVehicleConnectionTypeDescriptor());
+        Assert.IsType<VehicleDataEntryViewController>(editor);
+        var edited = new Connection { ConnectionType = ConnectionType.DataEntry };
+        editor.ConnectionModel = new Client.Scaffolds.ConnectionModel(edited);
+        editor.LoadConnectionInControls(edited);
+        _ = editor.View;
+
+        editor.ConnectionModel.DataEntry.VehicleOwnerCustom = "Fleet";
+
+        Assert.Equal((1950, "Fleet"), (edited.DataEntry.VehicleYear, edited.DataEntry.VehicleOwnerCustom));
     }
 }

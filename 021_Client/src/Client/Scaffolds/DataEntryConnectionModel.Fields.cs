@@ -20,6 +20,54 @@ namespace Client.Scaffolds
 
 		private Daldevel.RemoteDesktopManager.Business.DataEntryConnection c7fefcbe7046d61dcd505bb725d953fbd => baseObject;
 
+		[Foundation.Export("vehicleYear")]
+		public int VehicleYear
+		{
+			get => baseObject == null ? 0 : baseObject.VehicleYear;
+			set
+			{
+				if (baseObject.VehicleYear != value)
+				{
+					WillChangeValue("vehicleYear");
+					baseObject.VehicleYear = value;
+					DidChangeValue("vehicleYear");
+					OnPropertyChanged("VehicleYear");
+				}
+			}
+		}
+
+		[Foundation.Export("vehicleOwnerCustom")]
+		public string VehicleOwnerCustom
+		{
+			get => baseObject == null ? null : baseObject.VehicleOwnerCustom ?? string.Empty;
+			set
+			{
+				if (baseObject.VehicleOwnerCustom != value)
+				{
+					WillChangeValue("vehicleOwnerCustom");
+					baseObject.VehicleOwnerCustom = value;
+					DidChangeValue("vehicleOwnerCustom");
+					OnPropertyChanged("VehicleOwnerCustom");
+				}
+			}
+		}
+
+		[Foundation.Export("vehicleOwnerLinkID")]
+		public string VehicleOwnerLinkID
+		{
+			get => baseObject == null ? null : baseObject.VehicleOwnerLinkID ?? string.Empty;
+			set
+			{
+				if (baseObject.VehicleOwnerLinkID != value)
+				{
+					WillChangeValue("vehicleOwnerLinkID");
+					baseObject.VehicleOwnerLinkID = value;
+					DidChangeValue("vehicleOwnerLinkID");
+					OnPropertyChanged("VehicleOwnerLinkID");
+				}
+			}
+		}
+
 		[Foundation.Export("credentialConnectionID")]
 		public string CredentialConnectionID
 		{

@@ -24,7 +24,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		#region Constructor
 
-		public VehicleDataEntryViewController (ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor)
+		public VehicleDataEntryViewController (IConnectionTypeDescriptor descriptor) : base(EngineCurrencyManager.CurrentUIEngine, descriptor)
 		{
 
 		}
@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager
 				ContinuouslyUpdatesValue = true,
 			};
 
-			base.LoadView();
+			base.LoadView(new CoreGraphics.CGRect(0, 0, 700, 600));
 
 			var grid = new UIGrid.UIGrid(Class.Name);
 
@@ -210,6 +210,28 @@ namespace Daldevel.RemoteDesktopManager
                 ConnectionModel.DataEntry.VehicleOwnerCustom = selectedContact.Name;
                 ConnectionModel.DataEntry.VehicleOwnerLinkID = selectedContact.ID.ToString();
             }
+        }
+
+        /// <summary>
+        /// The age label shows the whole years since the purchase date, and nothing while no purchase date is set.
+        /// </summary>
+        private void UpdateVehicleAge()
+        {
+            var purchaseDate = ConnectionModel?.DataEntry.DataEntryConnection.VehiclePurchaseDate;
+            if (!HasPurchaseDate || purchaseDate == null)
+            {
+                VehicleAge = string.Empty;
+                return;
+            }
+
+            var today = DateTime.Today;
+            var years = today.Year - purchaseDate.Value.Year;
+            if (purchaseDate.Value.Date > today.AddYears(-years))
+            {
+                years--;
+            }
+
+            VehicleAge = years.ToString();
         }
 
         private void SelectedOwnerChanged()
