@@ -765,6 +765,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool RDPEnableExternalSessionCertificateValidation { get; set; }
         bool RDPDisableExternalSessionPasswordAutoFill { get; set; }
         bool PreResolveHostname { get; set; }
+        PowerShellExecutionMode PowerShellExecutionMode { get; set; }
         int PingContinuousWaitTime { get; set; }
         bool PingBeforeLoadFromInventory { get; set; }
         bool FindRDPGatewayInWindowsVault { get; set; }

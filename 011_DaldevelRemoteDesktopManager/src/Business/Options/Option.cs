@@ -359,6 +359,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public int PortScanTimeout { get; set; }
         public int PowerShellBufferSizeCols { get; set; }
         public int PowerShellBufferSizeRows { get; set; }
+        public PowerShellExecutionMode PowerShellExecutionMode { get; set; }
         public string PowerShellInstallationPath { get; set; }
         public int PowerShellWindowSizeCols { get; set; }
         public int PowerShellWindowSizeRows { get; set; }

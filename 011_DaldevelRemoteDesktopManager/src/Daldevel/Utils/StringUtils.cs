@@ -14,7 +14,7 @@ namespace Daldevel.Utils
     /// method says otherwise. Entry group paths and DOMAIN\user names use the backslash, so the
     /// slash helpers add a backslash and accept either slash as already there.
     /// </summary>
-    public static class StringUtils
+    public static partial class StringUtils
     {
         /// <summary>
         /// The value with its URL escapes (%XX and +) decoded.
@@ -64,7 +64,7 @@ namespace Daldevel.Utils
             return Concat(values, separator);
         }
 
-        public static string EncodeBase64(byte[] bytes)
+        public static string EncodeBase64(this byte[] bytes)
         {
             return bytes == null ? null : Convert.ToBase64String(bytes);
         }

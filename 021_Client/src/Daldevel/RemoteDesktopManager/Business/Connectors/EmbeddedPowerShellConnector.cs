@@ -36,9 +36,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
         return null;
 
       var convert = PowerShellConnector.BuildArguments(connection);
-      var connector = new PowerShellConnector(base.Engine);
       // The connector gets base.Engine, not the engine parameter.
-      connector.LoadEngine(base.Engine);
+      var connector = new PowerShellConnector(base.Engine);
 
       string pass, cred, arg;
       var cmd = connector.BuildCommand(connection,convert, out pass, out cred, out arg).ToString();

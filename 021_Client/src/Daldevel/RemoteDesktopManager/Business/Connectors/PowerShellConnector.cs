@@ -18,6 +18,7 @@ using Client;
 using Client.Windows;
 using Client.Views.Preferences.SessionTypePreferences;
 using Daldevel.RemoteDesktopManager;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 #pragma warning disable CS0618 // Type or member is obsolete
 
@@ -437,7 +438,7 @@ public class PowerShellConnector : BaseCoreConnector
             powerShellArguments.AddSwitch("-NoProfile");
         }
 
-        if (connection.PowerShell.OutputFormat != PowerShellOutputFormat.Undefined)
+        if (connection.PowerShell.OutputFormat != PowerShellInputFormat.Undefined)
         {
             powerShellArguments.AddSwitch("-OutputFormat ", connection.PowerShell.OutputFormat.ToString());
         }
@@ -462,7 +463,7 @@ public class PowerShellConnector : BaseCoreConnector
 
             // Load commands are split on unquoted ';' and each is re-terminated on its own line,
             // so the pipe client runs each one as a separate statement.
-            PowerShellManager.GetLoadCommand(out bool newAdmin, connection.PowerShell.ExecutionMode).SplitWithQuotedSupport(';', StringSplitOptions.RemoveEmptyEntries).
+            PowerShellManager.GetLoadCommand(out bool newAdmin, connection.PowerShell.PowerShellMode, connection.PowerShell.ExecutionMode, null).SplitWithQuotedSupport(';', StringSplitOptions.RemoveEmptyEntries).
                 ForEach(s =>
                 {
                     command.AppendLine(s + ";");
@@ -551,23 +552,23 @@ public class PowerShellConnector : BaseCoreConnector
             case PowerShellVersion.PowerShell7x:
                 if (string.IsNullOrEmpty(powershellExecutable))
                 {
-                    UIService.ShowErrorMessage(string.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, "PowerShell"));
+                    Kernel.UIService.ShowErrorMessage(string.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, "PowerShell"));
                     return false;
                 }
                 if (!embedded && string.IsNullOrEmpty(OptionManager.Options.DefaultTerminalEmulator))
                 {
-                    UIService.ShowErrorMessage(string.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, UIResources.lblTerminalEmulator));
-                    using (var preferencesWindow = new PreferencesWindow(engine))
+                    Kernel.UIService.ShowErrorMessage(string.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, UIResources.lblTerminalEmulator));
                     {
+                        var preferencesWindow = new PreferencesWindow();
                         preferencesWindow.OpenPage(typeof(OthersSessionTypePreferencesView));
-                        preferencesWindow.Run();
+                        preferencesWindow.Show();
                         return false;
                     }
                 }
                 return true;
         }
 
-        UIService.ShowErrorMessage(string.Format(MsgResources.XIsNotSupportedOnTheXPlatform, LocalizationManager.GetEnumText(connection.PowerShell.Version), ApplicationPlatform.Linux));
+        Kernel.UIService.ShowErrorMessage(string.Format(MsgResources.XIsNotSupportedOnTheXPlatform, LocalizationManager.GetEnumText(connection.PowerShell.Version), ApplicationPlatform.Linux));
         return false;
     }
 
@@ -575,7 +576,7 @@ public class PowerShellConnector : BaseCoreConnector
     {
         if (string.IsNullOrEmpty(terminalEmulatorPath))
         {
-            UIService.ShowErrorMessage(string.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, OptionManager.Options.DefaultTerminalEmulator));
+            Kernel.UIService.ShowErrorMessage(string.Format(MsgResources.UnableToFindTheXApplicationMakeSureItSInstalled, OptionManager.Options.DefaultTerminalEmulator));
             return false;
         }
         return true;
