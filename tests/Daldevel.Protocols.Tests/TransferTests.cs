@@ -54,7 +54,10 @@ public class TransferTests(Servers servers)
         byte[] content = new byte[1500];
         Random.Shared.NextBytes(content);
         Assert.Equal(CompletionCode.SUCCESS, (await Wait.ResultAsync(tftp, tftp.Upload(content, "t.bin"))).Result);
-        Assert.Equal(content, File.ReadAllBytes(Path.Combine(servers.TftpRoot, "t.bin")));
+        // tftpd acknowledges the last block before it closes the file: wait for the whole file.
+        string uploaded = Path.Combine(servers.TftpRoot, "t.bin");
+        SpinWait.SpinUntil(() => new FileInfo(uploaded).Length == content.Length, TimeSpan.FromSeconds(10));
+        Assert.Equal(content, File.ReadAllBytes(uploaded));
 
         MemoryStream downloaded = new();
         Assert.Equal(CompletionCode.SUCCESS, (await Wait.ResultAsync(tftp, tftp.Download("t.bin", downloaded))).Result);
