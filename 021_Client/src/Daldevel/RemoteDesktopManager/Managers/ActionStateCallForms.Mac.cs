@@ -25,6 +25,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             public static void ShowDiagnostic(ConnectionEngine engine) => GlobalManager.ShowDiagnostic();
 
             public static void ViewDeletedSessions(ConnectionEngine engine) => ActionManager.ViewDeletedSessions();
+
+            public static void EditDataSource(ConnectionEngine engine, string dataSourceID) => ActionManager.EditDataSource();
+
+            public static void ApplicationLogs() => ActionManager.ViewApplicationLog();
         }
     }
 }

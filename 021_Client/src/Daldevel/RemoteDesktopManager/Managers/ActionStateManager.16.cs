@@ -43,13 +43,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 ActionManager.EditDataSource(engine, engine.DataSource.IDString);
             }
 
-            internal void PreferencesExecute(ConnectionEngine engine, IConnectionSource source)
-            {
-                // This version's preferences window is modeless: it stays open once shown.
-                PreferencesWindow window = new PreferencesWindow();
-                window.Show();
-            }
-
             internal bool PreferencesEnabled(IConnectionSource source, ConnectionControlStates states)
             {
                 // Preferences need a ready engine outside limited mode.
@@ -542,11 +535,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // Shown only to administrators while online, and only when the data source
                 // supports session monitoring.
                 return states.Engine.DataSource.SupportPrivilegedSessionMonitoring && states.Engine.Context.IsAdministrator && !states.Engine.IsOffline;
-            }
-
-            internal void PrivilegedSessionMonitoringExecute(ConnectionEngine engine, IConnectionSource source)
-            {
-                ActionManager.ShowPrivilegedSessionMonitoring(engine);
             }
 
             internal bool PasswordHistoryVisible(IConnectionSource source, ConnectionControlStates states)

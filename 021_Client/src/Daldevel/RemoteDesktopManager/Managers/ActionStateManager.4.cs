@@ -251,35 +251,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
         }
 
-        internal static ActionState ViewScriptState
-        {
-            get
-            {
-                return viewScriptState ??= new ActionState()
-                {
-                    Visible = (_, states) => AllowEnabledEvenOffline(states) && states.CanViewEmbeddedScript && states.CanEdit,
-                    Command = (engine, source) =>
-                    {
-                        // For PAM entries, the PAM document is shown here, not an embedded script.
-                        if (ConnectionDefinitionManager.IsPamType(source.CurrentConnection))
-                        {
-                            PamVaultManager.ViewDocument(engine, source.CurrentConnection);
-                        }
-                        else
-                        {
-                            // The editor is disposed when this block exits, after Run returns.
-                            using var embeddedScript = new CodeEditorWindow(ImageResources.GetSvgLargeImage(SvgNames.TextCode, ImagePaletteType.Opacity), UIResources.gbEditor);
-                            embeddedScript.Editor.Source = source.CurrentConnection.Script.EmbeddedScript;
-                            // The script is shown read-only, so changes in the editor are not
-                            // applied back to the entry.
-                            embeddedScript.ReadOnly = true;
-                            embeddedScript.Run();
-                        }
-                    }
-                };
-            }
-        }
-
         internal static ActionState OpenFullscreenState
         {
             get

@@ -137,11 +137,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Command = (engine, source) => ConnectionStatusUIManager.StatusEdit(engine, source.CurrentConnectionsWithGroups, source.IsGroupSelected)
         };
 
-        internal static ActionState ResetLayoutState => resetLayoutState ??= new ActionState
-        {
-            Command = (session, source) => UIManager.FrmMain.ReinitializeWindow(),
-        };
-
         /// <summary>
         /// The null check on DataSource must stay ahead of the SupportReports access.
         /// </summary>
@@ -150,16 +145,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Visible = (source, states) => ReportManager.IsSupported && states.Engine.DataSource != null && states.Engine.DataSource.SupportReports && states.Engine.Role.HasAccess(SecurityRoleDataSourceRight.AccessReports) && IsNotReadOnlyMode(states),
             Enabled = (source, states) => AllowEnabled(states),
             Command = (engine, source) => ReportManager.SelectReport(engine),
-        };
-
-        /// <summary>
-        /// Also disabled while the engine is offline, even when AllowEnabled passes.
-        /// </summary>
-        internal static ActionState AdministrationLogsState => administrationLogsState ??= new ActionState
-        {
-            Visible = (source, states) => states.Engine.DataSource != null && states.Engine.DataSource.Log.IsAdministrationLogSupported && states.Engine.Role.HasAccess(SecurityRoleDataSourceRight.AccessAdministrationLogs),
-            Enabled = (source, states) => AllowEnabled(states) && !states.Engine.IsOffline,
-            Command = (engine, source) => ActionManager.ViewAdministrationLogs(engine),
         };
 
         /// <summary>
@@ -172,24 +157,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Command = (engine, source) => ActionManager.ViewDeletedSessions(EngineCurrencyManager.CurrentUIEngine),
         };
 
-        internal static ActionState SecurityProviderState => securityProviderState ??= new ActionState()
-        {
-            Visible = (source, states) => SupportSecurity(states) && states.Engine.Context.IsAdministrator && !states.Engine.DataSource.MustResolveSensitiveProperties && states.Engine.DataSource.Security.IsSecurityProviderSupported,
-            Enabled = (source, states) => AllowEnabled(states) && IsNotReadOnlyMode(states),
-            Command = (engine, source) =>
-            {
-                // If enterprise validation fails, the command returns without opening the window.
-                if (!RegistrationManager.ValidateEnterprise())
-                {
-                    return;
-                }
-                                
-                using SelectSecurityProviderWindow selectSecurityProviderWindow = new(EngineCurrencyManager.CurrentUIEngine, null);
-                // The using declaration disposes the window once Run returns.
-                selectSecurityProviderWindow.Run();
-            },
-        };
-
         /// <summary>
         /// This parent entry has no command. Its children carry the import actions.
         /// </summary>
@@ -197,85 +164,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             Visible = (source, states) => VisibleImportExportOption(states) && states.Feature.Import.IsSupported && !IsFavoritesVault,
             Enabled = (source, states) => CanImport(states),
-        };
-
-        /// <summary>
-        /// With a null filter and a null start path, DoImport receives no preset file type or
-        /// folder.
-        /// </summary>
-        internal static ActionState ImportConnectionState => importConnectionState ??= new ActionState
-        {
-            Enabled = (source, states) => CanImport(states),
-            Command = (engine, source) => SessionMenuManager.DoImport(engine, null, null),
-        };
-
-        internal static ActionState ImportRDPState => importRDPState ??= new ActionState
-        {
-            Enabled = (source, states) => CanImport(states),
-            Command = (engine, source) => SessionMenuManager.DoImport(engine, FilterConsts.RDP_FILTER, null),
-        };
-
-        internal static ActionState ImportJsonState => importJsonState ??= new ActionState
-        {
-            Enabled = (source, states) => CanImport(states),
-            Command = (engine, source) =>
-            {
-                // An expired data source stops the import before any file picker opens.
-                if (ConnectionManager.DataSource.IsExpired)
-                {
-                    UIManager.ShowExpiredSubscriptionMessage();
-                    return;
-                }
-
-                UIService.ShowOpenPanel(FilterConsts.JSON_FILTER, false, files =>
-                {
-                    // A null or empty list means no file was chosen, so nothing happens.
-                    if (files == null || files.Length < 1)
-                    {
-                        return;
-                    }
-
-                    // Only the first selected file is imported.
-                    string fileName = files[0];
-
-                    // The try/catch is inside the invoked delegate, so import failures become a
-                    // message instead of escaping the callback.
-                    ThreadManager.Invoke(() =>
-                                         {
-                                             try
-                                             {
-                                                 // Imported entries target the source's current
-                                                 // group.
-                                                 RDMExport rdmExport = JsonImportManager.Import(engine, fileName, source.CurrentGroup, null);
-                                                 if (rdmExport == null)
-                                                 {
-                                                     // A null result ends the import here without a
-                                                     // message.
-                                                     return;
-                                                 }
-
-                                                 // The file parsed but held no entries, so the
-                                                 // message names the file.
-                                                 if (rdmExport.Connections.IsNullOrEmpty())
-                                                 {
-                                                     UIManager.ShowMessage(MsgResources.NoSessionFound + "\n\n" + fileName);
-                                                     return;
-                                                 }
-
-                                                 // The user then picks which parsed entries to keep.
-                                                 SessionMenuManager.SelectImportSessionList(engine, rdmExport.Connections);
-                                             }
-                                             catch (Exception ex)
-                                             {
-                                                 // Any exception is reported as an invalid file
-                                                 // format with its message attached.
-                                                 UIManager.ShowErrorMessage(MsgResources.InvalidFileFormat + "\n" + ex.Message);
-                                             }
-                                         });
-
-                }, true);
-
-            }
         };
 
         /// <summary>
@@ -287,33 +175,5 @@ namespace Daldevel.RemoteDesktopManager.Managers
             Visible = (source, states) => !IsGlobalVault(states),
             Enabled = (source, states) => CanImport(states) && !IsGlobalVault(states),
         };
-
-        internal static ActionState ImportRemminaState => importRemminaState ??= new ActionState
-        {
-            Enabled = (source, states) => CanImport(states),
-            Command = (engine, source) => SessionMenuManager.DoImport(engine, FilterConsts.REMMINA_FILTER, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local/share/remmina")),
-        };
-
-        #region Remote SettingsManager.ExternalApps
-
-        internal static ActionState ImportFromSSHConfigFileState => importFromSSHConfigFileState ??= new ActionState
-        {
-            Enabled = (source, states) => CanImport(states),
-            Command = (engine, source) => SessionMenuManager.ImportFromSSHConfigFile(),
-        };
-
-        internal static ActionState ImportFromAsbruState => importFromAsbruState ??= new ActionState
-        {
-            Enabled = (source, states) => CanImport(states),
-            Command = (engine, source) => SessionMenuManager.ImportFromAsbru(engine),
-        };
-
-        internal static ActionState ImportFromRoyalTSState => importFromRoyalTSState ??= new ActionState
-        {
-            Enabled = (source, states) => CanImport(states),
-            Command = (engine, source) => SessionMenuManager.ImportFromRoyalTS(engine),
-        };
-
-        #endregion
     }
 }

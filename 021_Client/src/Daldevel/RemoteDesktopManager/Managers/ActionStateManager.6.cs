@@ -11,22 +11,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 {
     internal static partial class ActionStateManager
     {
-        /// <summary>
-        /// Each state is built on first access, stored in its backing field and reused after that.
-        /// The delegates are read on every query, so they see the current states.
-        /// </summary>
-        internal static ActionState ImportFromRDCMState => importFromRDCMState ??= new ()
-        {
-            Enabled = (_, states) => CanImport(states),
-            Command = (engine, _) => SessionMenuManager.ImportFromRDCM(engine),
-        };
-
-        internal static ActionState ImportFromCSVState => importFromCSVState ??= new ()
-        {
-            Enabled = (_, states) => CanImport(states),
-            Command = (engine, _) => SessionMenuManager.ImportFromCSV(engine),
-        };
-
         internal static ActionState ExportState => exportState ??= new ()
         {
             Visible = (_, states) => VisibleImportExportOption(states) && states.Feature.Export.IsSupported,
@@ -222,16 +206,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static ActionState DataSourcesState => dataSourcesState ??= new ()
         {
             Command = (engine, _) => ActionManager.EditDataSource(engine, engine.DataSource.IDString),
-        };
-
-        internal static ActionState OptionsState => optionsState ??= new ()
-        {
-            Command = (engine, _) =>
-            {
-                // This version's preferences window is modeless: it stays open once shown.
-                var preferences = new PreferencesWindow();
-                preferences.Show();
-            },
         };
 
         /// <summary>

@@ -34,12 +34,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         };
 
 
-        internal static ActionState PrivilegeSessionMonitoringState => privilegeSessionMonitoringState ??= new ActionState()
-        {
-            Visible = (_, states) => states.Engine.DataSource.SupportPrivilegedSessionMonitoring && states.Engine.Context.IsAdministrator && !states.Engine.IsOffline,
-            Command = (engine, _) => ActionManager.ShowPrivilegedSessionMonitoring(engine)
-        };
-
         internal static ActionState ViewPasswordHistoryState => viewPasswordHistoryState ??= new ActionState()
         {
             Enabled = (_, states) => ActionManager.CanViewPasswordHistory(states.Engine, states.ConnectionWithGroup) && IsNotLimitedMode(states),

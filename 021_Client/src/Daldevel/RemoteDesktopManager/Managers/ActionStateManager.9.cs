@@ -45,23 +45,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			}
 		}
 
-		private static ActionState? entrySecurityAnalyzerState;
-		internal static ActionState EntrySecurityAnalyzerState
-		{
-			get
-			{
-				return entrySecurityAnalyzerState ?? (entrySecurityAnalyzerState = new ActionState()
-				{
-					Visible = (source, states) => AllowEnabled(states) && states.Engine.Security.SupportEntrySecurityAnalyzer() && IsNotReadOnlyMode(states),
-					Enabled = ((IConnectionSource source, ConnectionControlStates states) => states.Engine.Security.SupportEntrySecurityAnalyzer()),
-					Command = (engine, source) =>
-					{
-						ActionManager.ShowEntrySecurityAnalyzer(engine);
-					}
-				});
-			}
-		}
-
 		private static ActionState? passwordAnalyzerState;
 		internal static ActionState PasswordAnalyzerState
 		{
