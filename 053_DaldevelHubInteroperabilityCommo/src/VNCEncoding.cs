@@ -25,5 +25,9 @@ namespace Daldevel.Hub.Interoperability.Common
         Zrle = 13,
         TRLE = 14,
         CopyRect = 15,
+        TightQuality0 = 16,
+        TightQuality1 = 17,
+        TightQuality9 = 18,
+        Hexagon = 19,
     }
 }

@@ -15,5 +15,6 @@ namespace Daldevel.Hub.Interoperability.Common
         Configured = 3,
         DefaultEmbeddedConfiguration = 4,
         RealVNCPlus = 5,
+        TigerVNC = 6,
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the native VNC session library's session interface (not in the first commit, can't be had): the
-// members the GTK VNC control calls.
+// members the GTK VNC and ARD controls call.
 using Daldevel.Sessions.Memory;
 
 namespace Daldevel.Vnc
@@ -33,5 +33,8 @@ namespace Daldevel.Vnc
         void SendMouseInput(int buttonMask, int x, int y);
 
         void SendClipboard(string text);
+
+        /// <summary>Shows or hides the remote screen to its local user (ARD's curtain), with the text shown while hidden.</summary>
+        void SetSessionVisibility(bool visible, string message);
     }
 }

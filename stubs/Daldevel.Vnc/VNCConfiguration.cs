@@ -1,5 +1,6 @@
 // Stand-in for the native VNC session library's session settings (not in the first commit, can't be had): what the
-// GTK VNC control sets and reads. The key replacements are kept as given; VNCSession hands the rest to IronVnc.
+// GTK VNC and ARD controls set and read. The key replacements, the ARD picture quality and the kind of session
+// request are kept as given; VNCSession hands the rest to IronVnc.
 using System.Security;
 using Daldevel.RemoteDesktopManager;
 
@@ -44,5 +45,33 @@ namespace Daldevel.Vnc
         public VNCSelectDisplayMode DisplayMode { get; set; }
 
         public int SelectDisplayIndex { get; set; }
+
+        /// <summary>ARD's picture quality, 1 (lowest) to 5 (full).</summary>
+        public uint Quality { get; set; }
+
+        /// <summary>ARD's resolution: 1 optimizes for speed (a lower resolution), otherwise full.</summary>
+        public uint ResolutionQuality { get; set; }
+
+        public SessionSelectRequestType SessionSelectRequestType { get; set; }
+
+        /// <summary>The security type to ask for; None lets the server's list decide (Apple's for an ARD entry).</summary>
+        public VncAuthenticationType AuthenticationType { get; set; }
+    }
+
+    public enum SessionSelectRequestType
+    {
+        USERNAME_AND_PASSWORD,
+        GNOME,
+        MACOS,
+    }
+
+    public enum VncAuthenticationType
+    {
+        None,
+        VNC,
+        ARD,
+        ARDVNC,
+        RSAAES,
+        Plain,
     }
 }

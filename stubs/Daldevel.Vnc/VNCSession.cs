@@ -1,5 +1,5 @@
 // Stand-in for the native VNC session library's session (not in the first commit, can't be had): the members the
-// GTK VNC control calls. Each session is one PririLix.IronVnc VncSession, which does the RFB work; it draws into a
+// GTK VNC and ARD controls call. Each session is one PririLix.IronVnc VncSession, which does the RFB work; it draws into a
 // frame buffer of 32-bit BGRX pixels (a new buffer for each desktop size) that the control's renderer reads, and
 // calls the control's callbacks: updated regions (once StartUpdateProcess has run), desktop size changes, server
 // clipboard text and certificates the platform doesn't trust. The proxy host is kept, but the connection goes
@@ -67,9 +67,17 @@ namespace Daldevel.Vnc
                 CertificateValidationCallback = ValidateCertificate,
             };
 
-            if (Configuration.IsAppleRemoteDesktop)
+            settings.ForcedSecurityType = Configuration.AuthenticationType switch
             {
-                settings.ForcedSecurityType = VncSecurityType.DiffieHellman;
+                VncAuthenticationType.VNC or VncAuthenticationType.ARDVNC => VncSecurityType.VncAuthentication,
+                VncAuthenticationType.ARD => VncSecurityType.DiffieHellman,
+                VncAuthenticationType.RSAAES => VncSecurityType.RsaAes,
+                VncAuthenticationType.None when Configuration.IsAppleRemoteDesktop => VncSecurityType.DiffieHellman,
+                _ => null,
+            };
+            if (Configuration.ResolutionQuality == 1)
+            {
+                settings.ResolutionQuality = VncResolutionQuality.Low;
             }
 
             try
@@ -153,6 +161,8 @@ namespace Daldevel.Vnc
 
             buttonMask = mask;
         }
+
+        public void SetSessionVisibility(bool visible, string message) => vncSession?.SetArdSessionVisibility(visible, message);
 
         public void SendClipboard(string text)
         {

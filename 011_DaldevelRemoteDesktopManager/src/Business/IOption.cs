@@ -132,6 +132,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         bool DisableStackTrace { get; set; }
 
         bool DisableUserGravatar { get; set; }
+        bool EnableDaldevelTerminalLogging { get; set; }
         bool EnableSessionLogging { get; set; }
         bool EnableSessionRecording { get; set; }
         bool FavorLowPowerGPU { get; set; }

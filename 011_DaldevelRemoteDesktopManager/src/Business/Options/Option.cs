@@ -162,6 +162,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public int EmbeddedDelay { get; set; }
         public int EmbeddedSplitterDistance { get; set; }
         public bool EnableOfflineReadWriteLocks { get; set; }
+        public bool EnableDaldevelTerminalLogging { get; set; }
         public bool EnablePluginsInEmbeddedChrome { get; set; }
         public bool EnableRebexLogging { get; set; }
         public bool EnableSelectionInDescription { get; set; }

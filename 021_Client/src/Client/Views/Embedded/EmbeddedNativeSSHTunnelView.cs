@@ -15,7 +15,6 @@ using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Services.Common.Extensions.UI;
 using Services.Helpers;
 using static Client.Helpers.BuilderHelper;
 using static Daldevel.RemoteDesktopManager.Extensions;
@@ -79,7 +78,7 @@ namespace Client.Views.Embedded
             //This covers the old connection type Terminal + SSH. Newer connection will be using this connection type 
             if (Connection != null && Connection.ConnectionType == ConnectionType.SSHTunnel)
             {
-                Connection.Terminal = Connection.Putty.ToTerminalConnection();
+                Connection.Terminal = DaldevelTerminalManager.FromPuttyConnection(Connection.Putty);
                 Connection.ConnectionType = ConnectionType.Terminal;
             }
 
@@ -269,7 +268,7 @@ namespace Client.Views.Embedded
             });
             var reason = terminal.DisconnectionReason;
 
-            if (reason != CompletionCode.CompletionCode_SUCCESS)
+            if (reason != CompletionCode.SUCCESS)
             {
                 var message = string.Format(Daldevel.RemoteDesktopManager.Properties.MsgResources.AnUnexpectedErrorOccuredErrorCodeX, reason) + "\r\n" + DaldevelProtocolsHelper.StringFromError(reason);
                 LogManager.LogDebug(message);
@@ -280,7 +279,7 @@ namespace Client.Views.Embedded
 
                 // Key-exchange and remote-session failures are always shown, even in silent mode,
                 // together with the last logged error.
-                if (reason == CompletionCode.CompletionCode_E_TERM_SSH_KEYEXCH || reason == CompletionCode.CompletionCode_E_TERM_SSH_REMOTEFAILCONNECTSESSION)
+                if (reason == CompletionCode.SSH_FAIL_NO_ALGO || reason == CompletionCode.SSH_FAIL_NO_MATCH)
                 {
                     UIManager.ShowErrorMessage(message, $"{lastLogMessage}{Environment.NewLine}{Daldevel.RemoteDesktopManager.Properties.MsgResources.ToConfigureAlgorithmSupportSee}{Environment.NewLine}https://docs.example/redirection/ssh-algorithms");
                 }
@@ -295,7 +294,7 @@ namespace Client.Views.Embedded
             var disconnectBehavior = Connection.Terminal.DisconnectAction;
             if (!Connection.Terminal.CloseOnDisconnect)
             {
-                disconnectBehavior = TerminalDisconnectAction.Nothing;
+                disconnectBehavior = TerminalDisconnectAction.KeepOpen;
             }
 
             if (disconnectBehavior == TerminalDisconnectAction.Default)
@@ -305,7 +304,7 @@ namespace Client.Views.Embedded
 
             switch (disconnectBehavior)
             {
-                case TerminalDisconnectAction.Nothing:
+                case TerminalDisconnectAction.KeepOpen:
                     break;
                 // Every action other than Nothing and Reconnect closes the connection. This
                 // includes a global option still set to Default.
@@ -343,7 +342,7 @@ namespace Client.Views.Embedded
 
                                 // The view or terminal may have been destroyed during the delay,
                                 // and a destroyed terminal must not be reconnected.
-                                if (InDestruction() || terminal == null || terminal.InDestruction())
+                                if (InDestruction() || terminal == null || boxTerminal.InDestruction())
                                 {
                                     return;
                                 }
@@ -378,12 +377,12 @@ namespace Client.Views.Embedded
                 return;
             }
 
-            if (logtype == LogType.LogError)
+            if (logtype == LogType.LOG_TYPE_MESSAGE)
             {
                 lastLogMessage = logMessage;
             }
 
-            if (!Connection.Terminal.EnableLogging || Connection.Terminal.LogMode == TerminalLogMode.Off)
+            if (!Connection.Terminal.EnableLogging || Connection.Terminal.LogMode != TerminalLogMode.Event)
             {
                 return;
             }
@@ -463,28 +462,28 @@ namespace Client.Views.Embedded
 
                     if (result == DialogResult.Yes)
                     {
-                        return LogOverwriteResponse.LogOverwriteResponse_OVERWRITE;
+                        return LogOverwriteResponse.Overwrite;
                     }
 
                     if (result == DialogResult.No)
                     {
-                        return LogOverwriteResponse.LogOverwriteResponse_APPEND;
+                        return LogOverwriteResponse.Append;
                     }
 
                     // Cancelling still has to return a response, so the session is disconnected
                     // and Append is returned.
                     terminal.Disconnect();
-                    return LogOverwriteResponse.LogOverwriteResponse_APPEND;
+                    return LogOverwriteResponse.Append;
 
                 case TerminalLogOverwriteMode.Append:
-                    return LogOverwriteResponse.LogOverwriteResponse_APPEND;
+                    return LogOverwriteResponse.Append;
 
                 case TerminalLogOverwriteMode.Overwrite:
-                    return LogOverwriteResponse.LogOverwriteResponse_OVERWRITE;
+                    return LogOverwriteResponse.Overwrite;
 
                 default:
                     terminal.Disconnect();
-                    return LogOverwriteResponse.LogOverwriteResponse_APPEND;
+                    return LogOverwriteResponse.Append;
             }
         }
 
@@ -586,16 +585,16 @@ namespace Client.Views.Embedded
         {
             if (Connection == null || string.IsNullOrEmpty(Connection.Terminal.PublicKeyValue))
             {
-                return SshIsServerKnownResponse.SshIsServerKnownResponse_UNKNOWN;
+                return SshIsServerKnownResponse.NOT_KNOWN;
             }
 
             if (Connection.Terminal.PublicKeyValue == key)
             {
-                return SshIsServerKnownResponse.SshIsServerKnownResponse_KNOWN;
+                return SshIsServerKnownResponse.ACCEPTED;
             }
 
             UIManager.ShowErrorMessage(Daldevel.RemoteDesktopManager.Properties.MsgResources.UnableToEstablishConnectionTheEntrysPublicKeyDoesntMatchTheServersKey);
-            return SshIsServerKnownResponse.SshIsServerKnownResponse_ERROR;
+            return SshIsServerKnownResponse.DENIED;
         }
 
         /// <summary>
@@ -612,12 +611,12 @@ namespace Client.Views.Embedded
             // Check if we have been authorized to always accept the SSH fingerprint
             if (Connection != null && ((Connection.Terminal.AlwaysAcceptFingerprintDefaultBoolean == DefaultBoolean.True) || ((Connection.Terminal.AlwaysAcceptFingerprintDefaultBoolean == DefaultBoolean.Default) && (OptionManager.Options.Terminal.AlwaysAcceptFingerprint == DefaultBoolean.True))))
             {
-                return SshServerAuthenticationResponse.SshServerAuthenticationResponse_ACCEPT;
+                return SshServerAuthenticationResponse.Accept;
             }
 
             if (Connection == null)
             {
-                return SshServerAuthenticationResponse.SshServerAuthenticationResponse_REJECT;
+                return SshServerAuthenticationResponse.Abort;
             }
 
             var message = string.Format(Daldevel.RemoteDesktopManager.Properties.MsgResources.SSHCheckFingerPrintWarning, Connection.Host, fingerprint);
@@ -628,16 +627,16 @@ namespace Client.Views.Embedded
 
             if (dialogRes == DialogResult.Cancel)
             {
-                return SshServerAuthenticationResponse.SshServerAuthenticationResponse_REJECT;
+                return SshServerAuthenticationResponse.Abort;
             }
 
             // Button index 0 abandons the connection, 1 accepts once without storing, and 2 stores
             // the fingerprint and accepts. Any other index rejects.
             return i switch
             {
-                1 => SshServerAuthenticationResponse.SshServerAuthenticationResponse_ACCEPT,
-                2 => SshServerAuthenticationResponse.SshServerAuthenticationResponse_STORE,
-                _ => SshServerAuthenticationResponse.SshServerAuthenticationResponse_REJECT,
+                1 => SshServerAuthenticationResponse.Accept,
+                2 => SshServerAuthenticationResponse.AcceptAndSave,
+                _ => SshServerAuthenticationResponse.Abort,
             };
         }
 

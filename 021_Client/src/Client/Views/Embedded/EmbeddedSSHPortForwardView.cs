@@ -56,7 +56,7 @@ namespace Client.Views.Embedded
         private int reconnectCount;
         private XtermSsh terminal;
 
-        public EmbeddedSSHPortForwardView(EmbeddedConnectionResult result) : this(result, BuilderHelper.CreateBuilder(GetSourceFilePath()))
+        public EmbeddedSSHPortForwardView(EmbeddedConnectionResult result) : this(result, BuilderHelper.CreateBuilder())
         {
         }
 
@@ -68,7 +68,7 @@ namespace Client.Views.Embedded
             // below reads only Connection.Terminal.
             if (Connection != null && Connection.ConnectionType == ConnectionType.Putty)
             {
-                Connection.Terminal = Connection.Putty.ToTerminalConnection();
+                Connection.Terminal = DaldevelTerminalManager.FromPuttyConnection(Connection.Putty);
                 Connection.ConnectionType = ConnectionType.SSH;
             }
 
@@ -316,7 +316,7 @@ namespace Client.Views.Embedded
             // says, so it decides before the Default fallback.
             if (!Connection.Terminal.CloseOnDisconnect)
             {
-                disconnectAction = TerminalDisconnectAction.StayOpen;
+                disconnectAction = TerminalDisconnectAction.KeepOpen;
             }
 
             // Default defers to the global terminal options; only StayOpen, Reconnect and a
@@ -326,7 +326,7 @@ namespace Client.Views.Embedded
                 disconnectAction = OptionManager.Options.Terminal.DisconnectAction;
             }
 
-            if (disconnectAction == TerminalDisconnectAction.StayOpen)
+            if (disconnectAction == TerminalDisconnectAction.KeepOpen)
             {
                 return;
             }
@@ -352,7 +352,7 @@ namespace Client.Views.Embedded
                         lblConnectionStatusConnecting.StyleContext.AddClass("connectionStatusConnecting");
                         // The view or terminal may have been destroyed during the wait, so Connect
                         // is skipped in that case.
-                        if (InDestruction() || terminal == null || terminal.InDestruction())
+                        if (InDestruction() || terminal == null || boxTerminal.InDestruction())
                         {
                             return;
                         }
@@ -395,14 +395,14 @@ namespace Client.Views.Embedded
             }
 
             // Only error lines are kept, for the algorithm-support message shown on disconnect.
-            if (logtype == LogType.Error)
+            if (logtype == LogType.LOG_TYPE_MESSAGE)
             {
                 lastLogMessage = logMessage;
             }
 
             // In SessionWindow mode the log is only shown in the window, so nothing is written to
             // the file here.
-            if (!Connection.Terminal.EnableLogging || Connection.Terminal.LogMode == TerminalLogMode.SessionWindow)
+            if (!Connection.Terminal.EnableLogging || Connection.Terminal.LogMode != TerminalLogMode.Event)
             {
                 return;
             }
@@ -473,7 +473,7 @@ namespace Client.Views.Embedded
             switch (mode)
             {
                 case TerminalLogOverwriteMode.Default:
-                case TerminalLogOverwriteMode.Ask:
+                case TerminalLogOverwriteMode.Prompt:
 
                     // Closing the dialog any other way leaves Cancel, which disconnects.
                     var result = DialogResult.Cancel;
@@ -483,29 +483,29 @@ namespace Client.Views.Embedded
                     });
                     if (result == DialogResult.Yes)
                     {
-                        return LogOverwriteResponse.Yes;
+                        return LogOverwriteResponse.Overwrite;
                     }
                     else if (result == DialogResult.No)
                     {
-                        return LogOverwriteResponse.No;
+                        return LogOverwriteResponse.Append;
                     }
                     else
                     {
                         // Cancel disconnects the terminal and still answers No, which is the same
                         // answer as appending.
                         terminal.Disconnect();
-                        return LogOverwriteResponse.No;
+                        return LogOverwriteResponse.Append;
                     }
 
                 case TerminalLogOverwriteMode.Append:
-                    return LogOverwriteResponse.No;
+                    return LogOverwriteResponse.Append;
 
                 case TerminalLogOverwriteMode.Overwrite:
-                    return LogOverwriteResponse.Yes;
+                    return LogOverwriteResponse.Overwrite;
                 // An unknown mode is handled like Cancel: the terminal disconnects.
                 default:
                     terminal.Disconnect();
-                    return LogOverwriteResponse.No;
+                    return LogOverwriteResponse.Append;
             }
         }
 
@@ -601,18 +601,18 @@ namespace Client.Views.Embedded
             // fingerprint prompt below.
             if (Connection == null || String.IsNullOrEmpty(Connection.Terminal.PublicKeyValue))
             {
-                return SshIsServerKnownResponse.Missing;
+                return SshIsServerKnownResponse.NOT_KNOWN;
             }
 
             // A stored key that does not match is refused, and the connection fails with an error.
             if (Connection.Terminal.PublicKeyValue == key)
             {
-                return SshIsServerKnownResponse.Ok;
+                return SshIsServerKnownResponse.ACCEPTED;
             }
 
             UIManager.ShowErrorMessage(MsgResources.UnableToEstablishConnectionTheEntrysPublicKeyDoesntMatchTheServersKey);
 
-            return SshIsServerKnownResponse.Invalid;
+            return SshIsServerKnownResponse.DENIED;
         }
 
         private SshServerAuthenticationResponse TerminalSshServerAuthentication(object sender, SshServerAuthenticationCode sshServerAuthenticationCode, string fingerprint)
@@ -639,7 +639,7 @@ namespace Client.Views.Embedded
             // abandoned.
             if (Connection == null)
             {
-                return SshServerAuthenticationResponse.Abandon;
+                return SshServerAuthenticationResponse.Abort;
             }
 
 
@@ -651,14 +651,14 @@ namespace Client.Views.Embedded
             // saving, 2 saves the fingerprint, and anything else abandons.
             if (result.Item1 == DialogResult.Cancel)
             {
-                return SshServerAuthenticationResponse.Abandon;
+                return SshServerAuthenticationResponse.Abort;
             }
 
             return result.Item2 switch
             {
                 1 => SshServerAuthenticationResponse.Accept,
                 2 => SshServerAuthenticationResponse.AcceptAndSave,
-                _ => SshServerAuthenticationResponse.Abandon
+                _ => SshServerAuthenticationResponse.Abort
             };
         }
     }

@@ -10,6 +10,7 @@ using Daldevel.Utils;
 using Daldevel.Vnc;
 using Gtk;
 using VNCEncoding = Daldevel.Hub.Interoperability.Common.VNCEncoding;
+using SessionSelectRequestType = Daldevel.Vnc.SessionSelectRequestType;
 
 namespace Client.Views.Controls.Sessions;
 
@@ -66,7 +67,7 @@ public class ARDControl : EventBox
     {
         foreach (INPUT input in inputs)
         {
-            bool isKeyDown = (input.Data.Keyboard.Flags & (uint)Dut.KeyEventF.KeyUp) == 0;
+            bool isKeyDown = (input.Data.Keyboard.Flags & KeyboardFlag.KEYUP) == 0;
             ushort virtualKeyCode = input.Data.Keyboard.Scan;
 
             if (virtualKeyCode == '\n')
@@ -99,7 +100,7 @@ public class ARDControl : EventBox
 
     public bool Setup(Connection connection)
     {
-        DisplayStyle = connection.VNC.Scaled ? DisplayStyle.Scaled : DisplayStyle.Original;
+        DisplayStyle = connection.VNC.Scaled ? DisplayStyle.Scale : DisplayStyle.Scrollbar;
         SessionView = new SessionView(RendererType.Cairo, DisplayStyle);
 
         session = new VNCSession
@@ -203,7 +204,7 @@ public class ARDControl : EventBox
 
     protected override bool OnEnterNotifyEvent(Gdk.EventCrossing evnt)
     {
-        if (keyboardHook == KeyboardHook.Always)
+        if (keyboardHook == KeyboardHook.OnlyWhenFocus)
         {
             Display.DefaultSeat.Grab(Window, Gdk.SeatCapabilities.Keyboard, true, null, null, null);
         }
@@ -213,7 +214,7 @@ public class ARDControl : EventBox
 
     protected override bool OnLeaveNotifyEvent(Gdk.EventCrossing evnt)
     {
-        if (keyboardHook == KeyboardHook.Always)
+        if (keyboardHook == KeyboardHook.OnlyWhenFocus)
         {
             Display.DefaultSeat.Ungrab();
         }
@@ -485,7 +486,7 @@ public class ARDControl : EventBox
         ClipboardManager.SetText(text);
     }
 
-    private int VerifyCertificate(nint data, int size)
+    private int VerifyCertificate(nint data, int size, nint hostname, ushort port, uint flags)
     {
         return 0;
     }
