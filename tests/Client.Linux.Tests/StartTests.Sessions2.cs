@@ -15,7 +15,7 @@ using Daldevel.RemoteDesktopManager.Renderers;
 namespace Client.Linux.Tests;
 
 /// <summary>
-/// The ARD and SSH tunnel jobs, opened from the started program behind the registration check through their kinds'
+/// The ARD, SSH tunnel and SCP jobs, opened from the started program behind the registration check through their kinds'
 /// connectors, against Debian's peers on 127.0.0.1.
 /// </summary>
 public partial class StartTests
@@ -126,6 +126,36 @@ public partial class StartTests
         await Peers.WaitPortAsync(local);
         using var client = new TcpClient("127.0.0.1", local);
         Assert.StartsWith("SSH-2.0-OpenSSH", await new StreamReader(client.GetStream()).ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(30)));
+        gtk.Run(() => EmbeddedViewManager.Close(view));
+    }
+
+    /// <summary>
+    /// An SCP entry opens the SCP file view in a tab; the user accepts sshd's host key once in the question the view asks,
+    /// and the view lists the entry's folder, with the file put there.
+    /// </summary>
+    [Fact]
+    public async Task AnScpEntryListsItsFolderFromSshd()
+    {
+        Start();
+        Peers.User = "cltestlinux";
+        await using var peers = new Peers();
+        await peers.InitializeAsync();
+        string folder = Path.Combine(peers.Dir, "scp");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "listed-scp.txt"), "listed");
+        Peers.Run("chmod", "-R 755 " + folder);
+
+        var connection = new Connection { ConnectionType = ConnectionType.Scp, Name = "Open SCP", OpenEmbedded = true };
+        connection.Scp.Host = "127.0.0.1";
+        connection.Scp.Port = peers.SshPort;
+        connection.Scp.UserName = Peers.User;
+        connection.Scp.Password = peers.Password;
+        connection.Scp.Directory = folder;
+        var view = Assert.IsType<EmbeddedNativeScpView>(Open(connection));
+
+        var question = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        gtk.Run(() => question.Respond((Gtk.ResponseType)0));
+        Assert.True(SpinWait.SpinUntil(() => Listed(view).Contains("listed-scp.txt"), TimeSpan.FromSeconds(30)), Listed(view));
         gtk.Run(() => EmbeddedViewManager.Close(view));
     }
 

@@ -17,7 +17,6 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
-using Utils;
 using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 namespace Client.Views.Embedded
@@ -56,7 +55,7 @@ namespace Client.Views.Embedded
         /// </summary>
         public EmbeddedNativeScpView(EmbeddedConnectionResult result) : base(result)
         {
-            ShowLogs = Connection.Scp.VerboseLevel != SshSessionParameters.SESSION_LOG_LEVEL.NONE;
+            ShowLogs = Connection.Scp.VerboseLevel != 0;
             LoadSettings();
         }
 
@@ -65,7 +64,7 @@ namespace Client.Views.Embedded
 
         public override bool Connect()
         {
-            return client.Connect() == CompletionCode.RDP_OK;
+            return client.Connect() == CompletionCode.SUCCESS;
         }
 
         public override void Disconnect()
@@ -115,7 +114,7 @@ namespace Client.Views.Embedded
             }
             else
             {
-                client.Password = Connection.Scp.Password.FromString();
+                client.Password = SecretStringUtils.FromString(Connection.Scp.Password);
             }
 
 
@@ -144,7 +143,7 @@ namespace Client.Views.Embedded
                 client.ProxyHost = Connection.Scp.ProxyUrl;
                 client.ProxyUser = Connection.Scp.ProxyUserName;
 
-                var _password = Connection.Scp.ProxyPassword.FromString();
+                var _password = SecretStringUtils.FromString(Connection.Scp.ProxyPassword);
                 client.ProxyPassword = _password;
 
                 client.ProxyPort = Connection.Scp.ProxyPort;
@@ -158,20 +157,20 @@ namespace Client.Views.Embedded
                 else if (Connection.Scp.ProxyType == ProxyTunnelType.Socks5)
                     client.ProxyType = ProxyType.Socks5;
                 else if (Connection.Scp.ProxyType == ProxyTunnelType.Socks4a)
-                    client.ProxyType = ProxyType.Socks4a;
+                    client.ProxyType = ProxyType.Socks4A;
             }
 
-            if (Connection.Scp.ServerType == ProtocolsServerType.SFTP)
+            if (Connection.Scp.ServerType == ProtocolsServerType.WindowsServer)
             {
-                client.ServerType = ServerType.Sftp;
+                client.ServerType = ServerType.WINDOWS;
             }
-            else if(Connection.Scp.ServerType == ProtocolsServerType.SCP)
+            else if(Connection.Scp.ServerType == ProtocolsServerType.UnixServer)
             {
-                client.ServerType = ServerType.Scp;
+                client.ServerType = ServerType.UNIX;
             }
             else
             {
-                client.ServerType = ServerType.Auto;
+                client.ServerType = ServerType.AUTO;
             }
 
 
@@ -199,16 +198,16 @@ namespace Client.Views.Embedded
                     }
                     if (!string.IsNullOrEmpty(_cred.Password))
                     {
-                        _jump.Password = _cred.Password.FromString();
+                        _jump.Password = SecretStringUtils.FromString(_cred.Password);
                     }
 
 
                     // Both the connection-key and the connection-file key types look up the
                     // referenced entry in the same way.
                     Connection connectionToPrivateKey = null;
-                    if (gateway.PrivateKeyType == PrivateKeyType.ExistingConnection)
+                    if (gateway.PrivateKeyType == PrivateKeyType.PrivateKeyConnection)
                         connectionToPrivateKey = EngineCurrencyManager.DataSourceEngine.FindConnection(gateway.PrivateKeyConnectionID);
-                    if (gateway.PrivateKeyType == PrivateKeyType.ExistingConnectionFile)
+                    if (gateway.PrivateKeyType == PrivateKeyType.PrivateKeyConnection)
                         connectionToPrivateKey = EngineCurrencyManager.DataSourceEngine.FindConnection(gateway.PrivateKeyConnectionID);
 
                     if (connectionToPrivateKey != null)
@@ -231,7 +230,7 @@ namespace Client.Views.Embedded
 
                         if (!string.IsNullOrEmpty(_key.PrivateKeyOverridePassword))
                         {
-                            _jump.Password = _key.PrivateKeyOverridePassword.FromString();
+                            _jump.Password = SecretStringUtils.FromString(_key.PrivateKeyOverridePassword);
                         }
                     }
 
@@ -253,7 +252,7 @@ namespace Client.Views.Embedded
 
                         if (!string.IsNullOrEmpty(_key.Credentials.PrivateKeyOverridePassword))
                         {
-                            _jump.Password = _key.Credentials.PrivateKeyOverridePassword.FromString();
+                            _jump.Password = SecretStringUtils.FromString(_key.Credentials.PrivateKeyOverridePassword);
                         }
                     }
 
@@ -283,7 +282,7 @@ namespace Client.Views.Embedded
             // The log path is checked only for having an existing root. If that check fails, or
             // the path throws, file logging is turned off on the connection object for this
             // session, after a single warning.
-            if (Connection.Scp.VerboseLevel != SshSessionParameters.SESSION_LOG_LEVEL.NONE && Connection.Scp.LogToFile)
+            if (Connection.Scp.VerboseLevel != 0 && Connection.Scp.LogToFile)
             {
                 try
                 {
@@ -304,11 +303,7 @@ namespace Client.Views.Embedded
                 }
             }
 
-            client.NeedKeyPassword += OnNeedKeyPassword;
-            client.NeedPassword += OnNeedPassword;
-            client.NeedProxyPassword += OnNeedProxyPassword;
-            client.NeedJumpKeyPassword += OnNeedJumpKeyPassword;
-            client.NeedJumpPassword += OnNeedJumpPassword;
+            client.Interactive += (sender, interactive) => DaldevelTerminalManager.OnInteractive(sender, interactive, new TerminalInteractiveParameters { KeyData = client.SshKeyData, Connection = Connection });
             client.SshServerAuthentication += OnSshServerAuthentication;
             client.SslCertificateVerify += OnSslCertificateVerify;
 
@@ -379,8 +374,8 @@ namespace Client.Views.Embedded
 
             try
             {
-                IntPtr out_transfer_id = client.Download(ToUnixPath(item.FullPath), localPath, Daldevel.Protocols.TransferMode.NORMAL);
-                AddProgress(out_transfer_id, item.Name, ToUnixPath(item.FullPath), localPath, item.Size.ToUInt64(), true);
+                IntPtr out_transfer_id = client.Download(ToUnixPath(item.FullPath), localPath, Daldevel.Protocols.TransferMode.TRANSFER_MODE_NORMAL);
+                AddProgress(out_transfer_id, item.Name, ToUnixPath(item.FullPath), localPath, (ulong)item.Size, true);
             }
             catch (Exception e)
             {
@@ -513,12 +508,12 @@ namespace Client.Views.Embedded
                 {
                     switch (ret.CommandType)
                     {
-                        case ResultType.LIST:
+                        case ResultType.List:
                             //Remove .. and . and alway get folder before file
                             var filtered = ret.List.ToList().Where(x => x.Name != "." && x.Name != "..").OrderBy(x => !x.IsDirectory).ThenBy(x => x.Name).ToArray();
 
                             // On a failed list, the tree and list maps keep this id.
-                            if (ret.Result != CompletionCode.RDP_OK)
+                            if (ret.Result != CompletionCode.SUCCESS)
                                 break; 
                             if (currentTreeCommands.ContainsKey(ret.Id))
                             {
@@ -533,15 +528,15 @@ namespace Client.Views.Embedded
                                 currentListCommands.Remove(ret.Id);
                             }
                             break;
-                        case ResultType.NEW_DIR:
-                            if (ret.Result != CompletionCode.RDP_OK || ret.Details == null)
+                        case ResultType.NewDir:
+                            if (ret.Result != CompletionCode.SUCCESS || ret.Details == null)
                                 return;
 
                             RefreshFileList();
                             break;
-                        case ResultType.DOWNLOAD:
-                        case ResultType.UPLOAD:
-                            if (ret.Result != CompletionCode.RDP_OK)
+                        case ResultType.Download:
+                        case ResultType.Upload:
+                            if (ret.Result != CompletionCode.SUCCESS)
                             {
                                 RemoveProgress(ret.Id);
                                 if (currentTransfers.ContainsKey(ret.Id))
@@ -573,17 +568,17 @@ namespace Client.Views.Embedded
                             RefreshFileList();
                             break;
 
-                        case ResultType.DELETE:
-                        case ResultType.RENAME:
-                            if (ret.Result != CompletionCode.RDP_OK || ret.Details == null)
+                        case ResultType.Delete:
+                        case ResultType.Rename:
+                            if (ret.Result != CompletionCode.SUCCESS || ret.Details == null)
                                 return;
 
                             RefreshFileList();
                             break;
                         // Paste and delete register their ids in the tree map. Only results whose
                         // id is found there trigger a refresh.
-                        case ResultType.RECURSIVE_MOVE:
-                        case ResultType.RECURSIVE_COPY:
+                        case ResultType.Move:
+                        case ResultType.Copy:
                             if (!currentTreeCommands.ContainsKey(ret.Id))
                                 return;
 
@@ -622,7 +617,7 @@ namespace Client.Views.Embedded
             {
                 // A configured start folder is turned into an absolute Unix path. For example,
                 // "data\\in" becomes "/data/in".
-                homeDir = Connection.Scp.Directory.Replace("\\", "/").EnsureLeadingString("/");
+                homeDir = StringUtils.EnsureLeadingString(Connection.Scp.Directory.Replace("\\", "/"), "/");
             }
 
             ThreadManager.Invoke(() => { CreateRoot(homeDir); });
@@ -644,7 +639,7 @@ namespace Client.Views.Embedded
                     // A trailing slash marks a local folder, so that it is uploaded as a folder.
                     IntPtr out_rdp_transfer_id =
                         client.Upload(data.IsDirectory ? data.FullPath.EnsureTraillingSlash() : data.FullPath,
-                            CurrentListPath.EnsureTraillingString("/"), Daldevel.Protocols.TransferMode.NORMAL);
+                            CurrentListPath.EnsureTraillingString("/"), Daldevel.Protocols.TransferMode.TRANSFER_MODE_NORMAL);
 
                     // An id the client hands out again may still be in the map from an earlier
                     // transfer. It is removed before Add so that Add does not throw.
@@ -654,7 +649,7 @@ namespace Client.Views.Embedded
                     currentTransfers.Add(out_rdp_transfer_id, CurrentListPath);
 
                     AddProgress(out_rdp_transfer_id, System.IO.Path.GetFileName(data.FullPath), data.FullPath, CurrentListPath,
-                        data.Size.ToUInt64(),
+                        (ulong)data.Size,
                         false);
                 }
             }
@@ -686,7 +681,7 @@ namespace Client.Views.Embedded
             if (string.IsNullOrWhiteSpace(message))
                 return;
 
-            if (type == LogType.ERROR)
+            if (type == LogType.LOG_TYPE_MESSAGE)
             {
                 lastLogMessage = message;
             }
@@ -747,7 +742,7 @@ namespace Client.Views.Embedded
                 RemoveNode(data.FullPath);
                 if (System.IO.Path.GetDirectoryName(data.FullPath).EnsureTraillingString("/") ==
                     CurrentListPath.EnsureTraillingString("/"))
-                    RemoveListItem(data.FullPath, null);
+                    RemoveListItem(data.FullPath);
             }
         }
 
@@ -778,8 +773,8 @@ namespace Client.Views.Embedded
 
                     foreach (ItemData data in itemsData)
                     {
-                        IntPtr out_rdp_transfer_id = client.Download(ToUnixPath(data.FullPath), filename, Daldevel.Protocols.TransferMode.NORMAL);
-                        AddProgress(out_rdp_transfer_id, data.Name, ToUnixPath(data.FullPath), filename, data.Size.ToUInt64(), true);
+                        IntPtr out_rdp_transfer_id = client.Download(ToUnixPath(data.FullPath), filename, Daldevel.Protocols.TransferMode.TRANSFER_MODE_NORMAL);
+                        AddProgress(out_rdp_transfer_id, data.Name, ToUnixPath(data.FullPath), filename, (ulong)data.Size, true);
                     }
                 });
             }
@@ -828,7 +823,7 @@ namespace Client.Views.Embedded
             }
 
 
-            IntPtr intPtr = client.Upload(tmpFilePath, ToUnixPath(FileUtils.Combine(path, fileName)), Daldevel.Protocols.TransferMode.NORMAL);
+            IntPtr intPtr = client.Upload(tmpFilePath, ToUnixPath(FileUtils.Combine(path, fileName)), Daldevel.Protocols.TransferMode.TRANSFER_MODE_NORMAL);
 
             GetList(path, true, true);
             Task.Run(() =>
@@ -887,10 +882,10 @@ namespace Client.Views.Embedded
             switch (itemData.Mode)
             {
                 case TransferMode.Copy:
-                    out_rdp_transfer_id = client.Copy(paths.ToArray(), destinationFolder, Daldevel.Protocols.TransferMode.NORMAL);
+                    out_rdp_transfer_id = client.Copy(paths.ToArray(), destinationFolder, Daldevel.Protocols.TransferMode.TRANSFER_MODE_NORMAL);
                     break;
                 case TransferMode.Cut:
-                    out_rdp_transfer_id = client.Move(paths.ToArray(), destinationFolder, Daldevel.Protocols.TransferMode.NORMAL);
+                    out_rdp_transfer_id = client.Move(paths.ToArray(), destinationFolder, Daldevel.Protocols.TransferMode.TRANSFER_MODE_NORMAL);
                     // On a cut, the source nodes are removed from the tree at once. The list
                     // refreshes when the move completes.
                     foreach (ItemData data in itemData.SelectedData)
@@ -915,7 +910,7 @@ namespace Client.Views.Embedded
 
             // A trailing slash tells the client the target is a folder.
             string path = data.IsDirectory ? ToUnixPath(data.FullPath) + "/" : ToUnixPath(data.FullPath);
-            client.Rename(path, newName, Daldevel.Protocols.TransferMode.NORMAL);
+            client.Rename(path, newName, Daldevel.Protocols.TransferMode.TRANSFER_MODE_NORMAL);
         }
 
         private SecretString OnNeedJumpKeyPassword(object sender, SshJump sshjump)
@@ -925,7 +920,7 @@ namespace Client.Views.Embedded
                 if (passwordWindow.Run() != (int)ResponseType.Ok)
                     return null;
 
-                return passwordWindow.Passphrase.FromString();
+                return SecretStringUtils.FromString(passwordWindow.Passphrase);
             }
         }
 
@@ -935,7 +930,7 @@ namespace Client.Views.Embedded
             {
                 if (passwordWindow.Run() != (int)ResponseType.Ok)
                     return null;
-                return passwordWindow.Password.FromString();
+                return SecretStringUtils.FromString(passwordWindow.Password);
             }
         }
 
@@ -946,7 +941,7 @@ namespace Client.Views.Embedded
             if (_passwordResult.Canceled) return null;
 
 
-            return _passwordResult.Passphrase.FromString();
+            return SecretStringUtils.FromString(_passwordResult.Passphrase);
         }
 
         private SecretString OnNeedPassword(object sender)
@@ -955,7 +950,7 @@ namespace Client.Views.Embedded
             if (loginPasswordWindow.Run() != (int)ResponseType.Ok)
                 return null;
 
-            return loginPasswordWindow.Password.FromString();
+            return SecretStringUtils.FromString(loginPasswordWindow.Password);
         }
 
         private SecretString OnNeedProxyPassword(object sender)
@@ -964,7 +959,7 @@ namespace Client.Views.Embedded
             if (loginPasswordWindow.Run() != (int)ResponseType.Ok)
                 return null;
 
-            return loginPasswordWindow.Password.FromString();
+            return SecretStringUtils.FromString(loginPasswordWindow.Password);
         }
 
         /// <summary>
@@ -996,7 +991,7 @@ namespace Client.Views.Embedded
             // folder already shown.
             string folder = data.IsDirectory ? data.FullPath : StringUtils.NullToEmpty(System.IO.Path.GetDirectoryName(data.FullPath));
 
-            folder = ToUnixPath(folder).EnsureTraillingString("/").EnsureLeadingString("/");
+            folder = StringUtils.EnsureLeadingString(ToUnixPath(folder).EnsureTraillingString("/"), "/");
             if (folder != CurrentListPath)
                 GetList(folder, false, true);
         }
@@ -1010,7 +1005,7 @@ namespace Client.Views.Embedded
         {
             var message = UIResources.lblItIsPossibleThatTheHostKeyHasBeenChanged + " " + UIResources.lblTheFingerprintSentByTheRemoteHostIs + " " + fingerprint;
 
-            var response = SshServerAuthenticationResponse.DECLINE;
+            var response = SshServerAuthenticationResponse.Abort;
 
             ThreadManager.Invoke(() =>
             {
@@ -1018,11 +1013,11 @@ namespace Client.Views.Embedded
                     UIResources.butResumeAndRememberServer, UIResources.lblCancel);
 
                 if (dialogResult == System.Windows.Forms.DialogResult.Yes)
-                    response = SshServerAuthenticationResponse.ACCEPT;
+                    response = SshServerAuthenticationResponse.Accept;
                 else if (dialogResult == System.Windows.Forms.DialogResult.No)
-                    response = SshServerAuthenticationResponse.ACCEPT_AND_REMEMBER;
+                    response = SshServerAuthenticationResponse.AcceptAndRemember;
                 else
-                    response = SshServerAuthenticationResponse.DECLINE;
+                    response = SshServerAuthenticationResponse.Abort;
             });
 
             return response;
@@ -1038,16 +1033,16 @@ namespace Client.Views.Embedded
 
             switch (code)
             {
-                case SslCertificateVerifyCode.BAD_HOST:
+                case SslCertificateVerifyCode.SSL_CERTIFICATE_HOST_CHANGED:
                     detail = MsgResources.SSLInvalidCertificateHostChanged;
                     break;
-                case SslCertificateVerifyCode.UNKNOWN_CA:
+                case SslCertificateVerifyCode.SSL_CERTIFICATE_NOT_KNOWN:
                     detail = MsgResources.SSLInvalidCertificateNotKnown;
                     break;
-                case SslCertificateVerifyCode.CHECK_REVOCATION_ERROR:
+                case SslCertificateVerifyCode.SSL_CERTIFICATE_REVOCATION_ERROR:
                     detail = MsgResources.SSLInvalidCertificateRevocationError;
                     break;
-                case SslCertificateVerifyCode.SELF_SIGNED:
+                case SslCertificateVerifyCode.SSL_CERTIFICATE_SELF_SIGNED:
                     detail = MsgResources.SSLInvalidCertificateSelfSigned;
                     break;
             }
@@ -1056,7 +1051,7 @@ namespace Client.Views.Embedded
             // arguments.
             string message = string.Format(MsgResources.SSLInvalidCertificate + " " + detail, certificate.Issuer, ApplicationManager.ApplicationName);
 
-            var response = SslCertificateVerifyResponse.DECLINE;
+            var response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ABORT;
 
             ThreadManager.Invoke(() =>
             {
@@ -1064,11 +1059,11 @@ namespace Client.Views.Embedded
 
 
                 if (dialogResult == System.Windows.Forms.DialogResult.Yes)
-                    response = SslCertificateVerifyResponse.ACCEPT;
+                    response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ONE_TIME;
                 else if (dialogResult == System.Windows.Forms.DialogResult.No)
-                    response = SslCertificateVerifyResponse.ACCEPT_AND_REMEMBER;
+                    response = SslCertificateVerifyResponse.SSL_CERTIFICATE_REMEMBER;
                 else
-                    response = SslCertificateVerifyResponse.DECLINE;
+                    response = SslCertificateVerifyResponse.SSL_CERTIFICATE_ABORT;
             });
 
             return response;
@@ -1104,7 +1099,7 @@ namespace Client.Views.Embedded
                         {
                             data.Size = size;
                             IntPtr out_rdp_transfer_id = client.Upload(tmpPath,
-                                ToUnixPath(FileUtils.GetDirectoryName(data.FullPath)), Daldevel.Protocols.TransferMode.OVERWRITE);
+                                ToUnixPath(FileUtils.GetDirectoryName(data.FullPath)), Daldevel.Protocols.TransferMode.Overwrite);
 
                             if (currentTransfers.ContainsKey(out_rdp_transfer_id))
                                 currentTransfers.Remove(out_rdp_transfer_id);
@@ -1113,7 +1108,7 @@ namespace Client.Views.Embedded
 
                             ThreadManager.Invoke(delegate
                             {
-                                AddProgress(out_rdp_transfer_id, System.IO.Path.GetFileName(data.FullPath), tmpPath, data.FullPath, data.Size.ToUInt64(),
+                                AddProgress(out_rdp_transfer_id, System.IO.Path.GetFileName(data.FullPath), tmpPath, data.FullPath, (ulong)data.Size,
                                     false);
                             });
                         }
@@ -1188,8 +1183,8 @@ namespace Client.Views.Embedded
                     File.Delete(tmpPath);
 
 
-                IntPtr out_rdp_transfer_id = client.Download(ToUnixPath(item.FullPath), FileManager.TempDirectory, Daldevel.Protocols.TransferMode.NORMAL);
-                AddProgress(out_rdp_transfer_id, item.Name, ToUnixPath(item.FullPath), FileManager.TempDirectory, item.Size.ToUInt64(), true);
+                IntPtr out_rdp_transfer_id = client.Download(ToUnixPath(item.FullPath), FileManager.TempDirectory, Daldevel.Protocols.TransferMode.TRANSFER_MODE_NORMAL);
+                AddProgress(out_rdp_transfer_id, item.Name, ToUnixPath(item.FullPath), FileManager.TempDirectory, (ulong)item.Size, true);
 
                 if (edit)
                     listEdit.Add(out_rdp_transfer_id, item);
@@ -1265,12 +1260,12 @@ namespace Client.Views.Embedded
             if (sshJump == null)
             {
                 client.SshKeyData = privateKeyUnsecureString;
-                client.SshKeyPassword = passphrase.FromString();
+                client.SshKeyPassword = SecretStringUtils.FromString(passphrase);
                 return;
             }
 
             sshJump.KeyData = privateKeyUnsecureString;
-            sshJump.KeyFilePassword = passphrase.FromString();
+            sshJump.KeyFilePassword = SecretStringUtils.FromString(passphrase);
         }
     }
 }
