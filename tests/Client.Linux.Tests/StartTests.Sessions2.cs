@@ -15,7 +15,7 @@ using Daldevel.RemoteDesktopManager.Renderers;
 namespace Client.Linux.Tests;
 
 /// <summary>
-/// The ARD, SSH tunnel and SCP jobs, opened from the started program behind the registration check through their kinds'
+/// The external VNC, ARD, SSH tunnel and SCP jobs, opened from the started program behind the registration check through their kinds'
 /// connectors, against Debian's peers on 127.0.0.1.
 /// </summary>
 public partial class StartTests
@@ -157,6 +157,37 @@ public partial class StartTests
         gtk.Run(() => question.Respond((Gtk.ResponseType)0));
         Assert.True(SpinWait.SpinUntil(() => Listed(view).Contains("listed-scp.txt"), TimeSpan.FromSeconds(30)), Listed(view));
         gtk.Run(() => EmbeddedViewManager.Close(view));
+    }
+
+    /// <summary>
+    /// A TigerVNC entry opened outside the program: its embedded configuration is written to a .vnc file that goes to the
+    /// system's handler for it (xdg-open, here a script on the PATH that keeps the file it is handed).
+    /// </summary>
+    [Fact]
+    public void ATigerVncEntryHandsItsConfigurationFileToTheSystemsHandler()
+    {
+        Start();
+        string bin = Directory.CreateTempSubdirectory("xdg-").FullName, opened = Path.Combine(bin, "opened.vnc"), path = Environment.GetEnvironmentVariable("PATH");
+        File.WriteAllText(Path.Combine(bin, "xdg-open"), $"#!/bin/sh\ncp \"$1\" {opened}\n");
+        Peers.Run("chmod", "755 " + Path.Combine(bin, "xdg-open"));
+        Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+        try
+        {
+            var connection = new Connection { ConnectionType = ConnectionType.VNC, Name = "Open TigerVNC", OpenEmbedded = false };
+            connection.VNC.VNCType = Daldevel.Hub.Interoperability.Common.VNCType.TigerVNC;
+            connection.VNC.EmbeddedConfiguration = "[Connection]\nHost=127.0.0.1:5901\n";
+            var result = gtk.Run(() => Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType)
+                .CreateConnector(connection, OpenConnectionMode.Default).Connect(connection, OpenConnectionMode.Default, null));
+
+            Assert.IsNotType<EmbeddedConnectionResult>(result);
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(opened), TimeSpan.FromSeconds(15)));
+            Assert.Equal(connection.VNC.EmbeddedConfiguration, File.ReadAllText(opened));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+            Directory.Delete(bin, true);
+        }
     }
 
     /// <summary>The entry opened through its kind's connector (past the registration check): the view of its tab.</summary>

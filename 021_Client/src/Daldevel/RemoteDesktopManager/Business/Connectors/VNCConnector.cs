@@ -45,6 +45,20 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
         }
 
         /// <summary>
+        /// The other VNC types hand the entry's configuration file to the VNC viewer command, vncviewer.
+        /// </summary>
+        private ConnectionResult DoConnect(Connection connection, VNCType vncType, OpenConnectionMode openConnectionMode)
+        {
+            filename = "vncviewer";
+            if (!ChecklForVNCApp(filename))
+            {
+                return null;
+            }
+
+            return DoConnectToConfigFileName(connection, filename, GetConfigurationFile(connection), openConnectionMode);
+        }
+
+        /// <summary>
         /// With no executable, the file is handed to the shell so the system's handler for .vnc
         /// opens it. Errors are logged and shown, and null is returned.
         /// </summary>
