@@ -115,7 +115,7 @@ namespace Daldevel.RemoteDesktopManager
 			// An empty or null host blocks OK and keeps the dialog open.
 			if (string.IsNullOrEmpty(ConnectionModel.JumpDesktop.Host))
 			{
-				DialogService.PrivateShowMessage(MsgResources.TheHostIsRequired);
+				Kernel.UIService.ShowValidationMessage(MsgResources.TheHostIsRequired);
 				return false;
 			}
 

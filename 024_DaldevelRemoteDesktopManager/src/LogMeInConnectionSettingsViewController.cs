@@ -1,5 +1,4 @@
 using System;
-using Core.Types.Session;
 using Foundation;
 using AppKit;
 using Client;
@@ -83,11 +82,11 @@ namespace Daldevel.RemoteDesktopManager
 			// The first three observers use the Initial option, so ObserveValue runs once right
 			// away and sets the derived flags before the view is shown.
 			ConnectionModel.LogMeIn.AddObserver(this, "isPortalCustomCredentials".ToNSString(), NSKeyValueObservingOptions.Initial, IntPtr.Zero);
-			ConnectionModel.LogMeIn.AddObserver(this, "webBrowser".ToNSString(), NSKeyValueObservingOptions.Initial, IntPtr.Zero);
+			ConnectionModel.LogMeIn.AddObserver(this, "webBrowserValue".ToNSString(), NSKeyValueObservingOptions.Initial, IntPtr.Zero);
 			ConnectionModel.AddObserver(this, "isEmbeddedInRDM".ToNSString(), NSKeyValueObservingOptions.Initial, IntPtr.Zero);
 			// The credential-source observer only uses the New option, so its starting value is
 			// set by hand here.
-			LoginEnabled = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == CredentialSourceMode.UseCredentialConnection;
+			LoginEnabled = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceMode.UseCredentialConnection;
 			ConnectionModel.AddObserver(this, "credentialSourceModeValue".ToNSString(), NSKeyValueObservingOptions.New, IntPtr.Zero);
 
 			pvPortalLoginPassword.Bind("credential", ConnectionModel, "password", ObjectHelper.NSDictionaryEmpty);
@@ -126,14 +125,14 @@ namespace Daldevel.RemoteDesktopManager
 					return;
 				}
 			}
-			else if (keyPath == "webBrowser".ToNSString())
+			else if (keyPath == "webBrowserValue".ToNSString())
 			{
 				if (control == ConnectionModel.LogMeIn)
 				{
-					ConnectionModel.LogMeIn.IsSafariBrowser = ConnectionModel.LogMeIn.WebBrowserValue.Value == LogMeInWebBrowser.Safari;
+					ConnectionModel.LogMeIn.IsSafariBrowser = ConnectionModel.LogMeIn.WebBrowserValue.Value == (int)WebBrowserApplication.Safari;
 					// Script errors can only be hidden when the entry is embedded and Safari is
 					// the chosen browser.
-					ConnectionModel.LogMeIn.CanHideScriptErrors = ConnectionModel.EmbeddedMode && ConnectionModel.LogMeIn.WebBrowserValue.Value == LogMeInWebBrowser.Safari;
+					ConnectionModel.LogMeIn.CanHideScriptErrors = ConnectionModel.EmbeddedMode && ConnectionModel.LogMeIn.WebBrowserValue.Value == (int)WebBrowserApplication.Safari;
 					return;
 				}
 			}
@@ -141,12 +140,12 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				if (control == ConnectionModel)
 				{
-					ConnectionModel.LogMeIn.CanHideScriptErrors = ConnectionModel.EmbeddedMode && ConnectionModel.LogMeIn.WebBrowserValue.Value == LogMeInWebBrowser.Safari;
+					ConnectionModel.LogMeIn.CanHideScriptErrors = ConnectionModel.EmbeddedMode && ConnectionModel.LogMeIn.WebBrowserValue.Value == (int)WebBrowserApplication.Safari;
 					if (ConnectionModel.EmbeddedMode)
 					{
 						// Embedded mode forces the Safari choice; if no Safari entry is in the
 						// list, the browser becomes null.
-						ConnectionModel.LogMeIn.WebBrowserValue = ConnectionModel.LogMeIn.WebBrowsers.ToManagedArray<EnumValueModel>().FirstOrDefault(webBrowser => webBrowser.Value == LogMeInWebBrowser.Safari);
+						ConnectionModel.LogMeIn.WebBrowserValue = ConnectionModel.LogMeIn.WebBrowsers.ToManagedArray<EnumValueModel>().FirstOrDefault(webBrowser => webBrowser.Value == (int)WebBrowserApplication.Safari);
 					}
 					return;
 				}
@@ -156,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager
 				if (keyPath == "credentialSourceModeValue")
 				{
 					var newState = change[AppkitConstants.NSKeyValueChangeNewKey as NSString] as EnumValueModel;
-					LoginEnabled = (newState != null && newState.Value == Daldevel.RemoteDesktopManager.CredentialSourceMode.UseCredentialConnection);
+					LoginEnabled = (newState != null && newState.Value == (int)Daldevel.RemoteDesktopManager.CredentialSourceMode.UseCredentialConnection);
 					return;
 				}
 			}
@@ -172,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager
 			// Each removal matches an AddObserver call in AwakeFromNib; a missing pair would leave
 			// a dangling observer after release.
 			ConnectionModel.LogMeIn.RemoveObserver(this, "isPortalCustomCredentials", IntPtr.Zero);
-			ConnectionModel.LogMeIn.RemoveObserver(this, "webBrowser", IntPtr.Zero);
+			ConnectionModel.LogMeIn.RemoveObserver(this, "webBrowserValue", IntPtr.Zero);
 			ConnectionModel.RemoveObserver(this, "isEmbeddedInRDM", IntPtr.Zero);
 			ConnectionModel.RemoveObserver(this, "credentialSourceModeValue", IntPtr.Zero);
 			

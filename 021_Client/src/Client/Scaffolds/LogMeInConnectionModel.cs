@@ -1936,6 +1936,15 @@ namespace Client.Scaffolds
 			{ 
 				return _isPortalCustomCredentials;
             }
+			set
+			{
+				if (_isPortalCustomCredentials != value)
+				{
+					WillChangeValue("isPortalCustomCredentials");
+					_isPortalCustomCredentials = value;
+					DidChangeValue("isPortalCustomCredentials");
+				}
+			}
 		}
 
 		/// <summary>
@@ -1958,13 +1967,14 @@ namespace Client.Scaffolds
 		}
 
 		/// <summary>
-		/// Write-only. The value must be non-null. Its integer Value is cast straight to
+		/// The value set must be non-null. Its integer Value is cast straight to
 		/// WebBrowserApplication, and an enum cast does not check the number, so an integer with no
 		/// matching member is stored unchanged.
 		/// </summary>
 		[Export ("webBrowserValue")] 
 		public EnumValueModel WebBrowserValue 
 		{ 
+			get => WebBrowsers.ToManagedArray<EnumValueModel>().FirstOrDefault(WebBrowserValueFunc);
 			set
 			{
 				WillChangeValue("webBrowserValue");

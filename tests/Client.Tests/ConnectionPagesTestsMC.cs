@@ -1,0 +1,63 @@
+using Client.Scaffolds;
+using Foundation;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Client.Tests;
+
+/// <summary>
+/// macOS entry pages brought into the build (lane MC), opened in the started program as the entry editor opens them
+/// (the settings-view factory finds a kind's page by its descriptor); each test reads back what the page wrote.
+/// </summary>
+public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
+{
+    [Fact]
+    public void TheJumpDesktopPageStoresTheProtocolAndFollowsItsVncChoice()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.JumpDesktop };
+        entry.JumpDesktop.Protocol = JumpDesktopProtocol.VNC;
+        var page = Assert.IsType<JumpDesktopConnectionSettingsViewController>(Open(new JumpDesktopConnectionTypeDescriptor(), entry));
+        Assert.True(page.VncSelected);
+
+        StartedProgram.OnMain(() => page.ConnectionModel.JumpDesktop.JumpDesktopProtocolValue = JumpDesktopProtocolValue.Values
+            .ToManagedArray<EnumValueModel>().Single(v => v.Value == (int)JumpDesktopProtocol.RDP));
+
+        Assert.False(page.VncSelected);
+        Assert.Equal(JumpDesktopProtocol.RDP, entry.JumpDesktop.Protocol);
+        Assert.False(StartedProgram.OnMain(page.OnBeforeOKClick));
+    }
+
+    [Fact]
+    public void TheLogMeInPageMarksSafariWhenItIsChosen()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.LogMeIn };
+        var page = Assert.IsType<LogMeInConnectionSettingsViewController>(Open(new LogMeInConnectionTypeDescriptor(), entry));
+
+        StartedProgram.OnMain(() => page.ConnectionModel.LogMeIn.WebBrowserValue = page.ConnectionModel.LogMeIn.WebBrowsers
+            .ToManagedArray<EnumValueModel>().Single(v => v.Value == (int)WebBrowserApplication.Safari));
+
+        Assert.True(page.ConnectionModel.LogMeIn.IsSafariBrowser);
+        Assert.Equal(WebBrowserApplication.Safari, entry.LogMeIn.WebBrowserApplication);
+    }
+
+    [Fact]
+    public void TheIloPageTurnsTheLoginOffWhenTheEntryTakesNoCredentialsOfItsOwn()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.ILO };
+        var page = Assert.IsType<ILOWebConnectionSettingsViewController>(Open(new ILOConnectionTypeDescriptor(), entry));
+        StartedProgram.OnMain(() => page.LoginEnabled = true);
+
+        StartedProgram.OnMain(() => page.ConnectionModel.CredentialSourceMode = CredentialSourceMode.None);
+
+        Assert.False(page.LoginEnabled);
+    }
+
+    static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
+    {
+        var created = ViewControllerFactories.SettingsView.CreateController(descriptor);
+        created.ConnectionModel = new ConnectionModel(entry);
+        created.LoadConnectionInControls(entry);
+        _ = created.View;
+        return created;
+    });
+}
