@@ -52,6 +52,22 @@ public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
         Assert.False(page.LoginEnabled);
     }
 
+    [Fact]
+    public void TheSshTerminalPageKeepsItsCommandsAndClearsTheUnusedGateway()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.SSHShell };
+        (entry.Terminal.Host, entry.Terminal.AfterConnectMacros) = ("", ["uptime"]);
+        (entry.Terminal.UseSSHGateway, entry.Terminal.SSHGatewayHost, entry.Terminal.SSHGatewayUsername) = (false, "gw.example", "jump");
+        var page = Assert.IsType<SshTerminalConnectionSettingsViewController>(Open(new NativeSshShellConnectionTypeDescriptor(), entry));
+        Assert.False(StartedProgram.OnMain(page.OnBeforeOKClick));
+
+        StartedProgram.OnMain(() => page.ConnectionModel.Terminal.Host = "srv.example");
+
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+        Assert.Equal(["uptime"], entry.Terminal.AfterConnectMacros);
+        Assert.Equal(("", ""), (entry.Terminal.SSHGatewayHost, entry.Terminal.SSHGatewayUsername));
+    }
+
     static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(descriptor);

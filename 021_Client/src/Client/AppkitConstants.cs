@@ -45,6 +45,9 @@ namespace Client
 		public const string NSAlphaValue = "alphaValue";
 		public const string ContentObjects = "contentObjects";
 		public const string NSEditable = "editable";
+		public const string HiddenBindingName = "hidden";
+		public const string CanEditBindingName = "editable";
+		public const string MaxLengthBindingName = "maxLength";
 
 		// Bindings of the credential views (connection string, password field): the shown fields and their values.
 		public const string NSUsername = "username";

@@ -35,6 +35,11 @@ public class PrivateKeyView : NSView
     public PrivateKeyModel PrivateKey { get; private set; } = new PrivateKeyModel(new DataPrivateKey());
 
     /// <summary>
+    /// Whether the view offers to override the user name with the key's (the gateway's key view does not).
+    /// </summary>
+    public bool CanOverrideUsername { get; set; } = true;
+
+    /// <summary>
     /// Ties the view to the owner's properties that hold the key settings, by their key paths.
     /// </summary>
     public void Initialize(NSObject owner, params string[] ownerKeyPaths)

@@ -134,7 +134,7 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public SshTerminalConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, Consts.Xib.SshTerminalConnectionSettingsViewController, NSBundle.MainBundle)
+        public SshTerminalConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, nameof(SshTerminalConnectionSettingsViewController), NSBundle.MainBundle)
         {
         }
 
@@ -216,7 +216,7 @@ namespace Daldevel.RemoteDesktopManager
             pkGatewayPrivateKeyView.CanOverrideUsername = false;
             // The gateway key is loaded from the stored connection here; it is written back in
             // OnBeforeOKClick only when a gateway is used.
-            pkGatewayPrivateKeyView.Initialize(ConnectionModel.Terminal.TerminalConnection.ToSSHGatewayPrivateKey(), null, null);
+            pkGatewayPrivateKeyView.Initialize(ConnectionModel.Terminal.TerminalConnection.GetPrivateKeyGateway(), null, null);
             pkGatewayPrivateKeyView.Bind(AppkitConstants.EnableBindingName, ConnectionModel.Terminal, "AlwaysAskForSSHGatewayPrivateKey", null);
 
             // The stored commands are plain strings; wrapping each one in a CommandString gives
@@ -330,7 +330,7 @@ namespace Daldevel.RemoteDesktopManager
                 // The gateway key is copied back only after its view accepts it.
                 if (!pkGatewayPrivateKeyView.OnBeforeOKClick()) return false;
 
-                ConnectionModel.Terminal.TerminalConnection.SetSSHGatewayPrivateKey(pkGatewayPrivateKeyView.PrivateKey.DataPrivateKey);
+                ConnectionModel.Terminal.TerminalConnection.SetPrivateKeyGateway(pkGatewayPrivateKeyView.PrivateKey.DataPrivateKey);
             }
             else
             {
@@ -341,12 +341,12 @@ namespace Daldevel.RemoteDesktopManager
                 ConnectionModel.Terminal.SSHGatewayPort = 0;
                 ConnectionModel.Terminal.SSHGatewayUsername = string.Empty;
                 ConnectionModel.Terminal.SSHGatewayPassword = string.Empty;
-                ConnectionModel.Terminal.TerminalConnection.SSHGatewayCredentialSource = Daldevel.RemoteDesktopManager.ToolCredentialSource.Internal;
+                ConnectionModel.Terminal.TerminalConnection.SSHGatewayCredentialSource = ToolCredentialSource.Custom;
                 ConnectionModel.Terminal.SSHGatewayCredentialConnectionID = String.Empty;
                 ConnectionModel.Terminal.SSHGatewayCredentialDynamicValue = String.Empty;
                 ConnectionModel.Terminal.SSHGatewayCredentialDynamicDescription = String.Empty;
                 ConnectionModel.Terminal.SSHGatewayCredentialConnectionGroup = String.Empty;
-                ConnectionModel.Terminal.TerminalConnection.SSHGatewayPrivateKeyType = PrivateKeyType.PrivateKeyNone;
+                ConnectionModel.Terminal.TerminalConnection.SSHGatewayPrivateKeyType = PrivateKeyType.NoKey;
                 ConnectionModel.Terminal.SSHGatewayPrivateKeyConnectionID = string.Empty;
                 ConnectionModel.Terminal.SSHGatewayPrivateKeyFileName = string.Empty;
                 ConnectionModel.Terminal.SSHGatewayPrivateKeyData = string.Empty;
@@ -467,7 +467,7 @@ namespace Daldevel.RemoteDesktopManager
         [Action ("butEditMyPersonalCredentialsClick:")]
         private void OnEditMyPersonalCredentialsClick(NSObject sender)
         {
-            Kernel.ActionService.EditMyPersonalCredentials();
+            Kernel.ActionService.EditMyPersonalCredentials(Engine);
         }
 
         [Action ("butOpenXAuthorityFileClick:")]
