@@ -68,6 +68,21 @@ public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
         Assert.Equal(("", ""), (entry.Terminal.SSHGatewayHost, entry.Terminal.SSHGatewayUsername));
     }
 
+    [Fact]
+    public void ThePortForwardPageWantsAForwardAndDropsAPasswordAskedEachTime()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.PortForward };
+        (entry.Terminal.Host, entry.Terminal.PortForwards) = ("srv.example", []);
+        var page = Assert.IsType<PortForwardConnectionSettingsViewController>(Open(new NativePortForwardConnectionTypeDescriptor(), entry));
+        Assert.False(StartedProgram.OnMain(page.OnBeforeOKClick));
+
+        entry.Terminal.PortForwards = [new PortForward()];
+        StartedProgram.OnMain(() => (page.ConnectionModel.Terminal.Password, page.ConnectionModel.Terminal.AlwaysAskForPassword) = ("secret", true));
+
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+        Assert.Equal("", entry.Terminal.Password);
+    }
+
     static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(descriptor);

@@ -136,24 +136,24 @@ namespace Daldevel.RemoteDesktopManager
 
 			pkPrivateKeyView.Initialize(this, "PrivateKeyFiles", "PrivateKeyPassword", "PrivateKeyPublicKeyThumbprint");
 
-			psPort.Bind(NSObject.PropertyChangedEvent, ConnectionModel.Terminal, "Port", ObjectHelper.NSDictionaryEmpty);
+			psPort.Bind("value", ConnectionModel.Terminal, "Port", ObjectHelper.NSDictionaryEmpty);
 			psPort.DefaultPortLabel = 22;
 
 			pvPassword.ShowOptionButton = true;
 			pvPassword.ShowToggleButton = true;
 			pvPassword.TextField.Bind(NSObject.StringValueBinding, ConnectionModel.Terminal, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-			pvPassword.Bind(NSObject.PropertyChangedEvent, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
-			pvPassword.Bind(NSObject.KeyValuePath, this, "sharedPasswordEnabled", ObjectHelper.NSDictionaryEmpty);
+			pvPassword.Bind(AppkitConstants.EnableBindingName, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
+			pvPassword.Bind(AppkitConstants.HiddenBindingName, this, "sharedPasswordEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(NSObject.EnabledBinding, ConnectionModel.Terminal, "AlwaysAskForPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 			pvPassword.Bind(NSObject.HiddenBinding, ConnectionModel, "IsInstantiated", ObjectHelper.NSDictionaryEmpty);
 
 			pvSmartcardPin.ShowOptionButton = true;
 			pvSmartcardPin.ShowToggleButton = true;
 			pvSmartcardPin.TextField.Bind(NSObject.StringValueBinding, this, "SmartcardPin", null);
-			pvSmartcardPin.Bind(NSObject.PropertyChangedEvent, this, "loginEnabled", null);
+			pvSmartcardPin.Bind(AppkitConstants.EnableBindingName, this, "loginEnabled", null);
 			pvSmartcardPin.Bind(NSObject.HiddenBinding, ConnectionModel, "IsInstantiated", null);
-			ObservingHandler.StartObserving(ConnectionModel, ConnectionModel.PropertyChangedEvent, NSKeyValueObservingOptions.New, HandleCredentialSourceModeChanged);
-			LoginEnabled = ConnectionModel.CredentialSourceModeValue?.Value == CredentialSourceMode.Connection;
+			ObservingHandler.StartObserving(ConnectionModel, "credentialSourceModeValue", NSKeyValueObservingOptions.New, HandleCredentialSourceModeChanged);
+			LoginEnabled = ConnectionModel.CredentialSourceModeValue?.Value == (int)CredentialSourceMode.Connection;
 
 			acPortForwards.SelectionIndexes = new NSIndexSet();
 			abActions.AddActionButton(HandleAddPortForward, NSImage.ImageNamed(NSImageName.AddTemplate), UIResources.butAdd).Bind(NSObject.EnabledBinding, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
@@ -177,7 +177,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			ObservingHandler.StartObserving(
 				ConnectionModel.Terminal,
-				NSObject.PropertyChangedEvent,
+				"AlgoSupport",
 				NSKeyValueObservingOptions.Initial,
 				() => 
 				{
@@ -229,7 +229,7 @@ namespace Daldevel.RemoteDesktopManager
 		private void HandleCredentialSourceModeChanged(string keyPath, NSObject target, NSDictionary change)
 		{
 			EnumValueModel credentialSourceMode = change[AppkitConstants.NSKeyValueChangeNewKey] as EnumValueModel;
-			LoginEnabled = credentialSourceMode?.Value == CredentialSourceMode.Connection;
+			LoginEnabled = credentialSourceMode?.Value == (int)CredentialSourceMode.Connection;
 		}
 
 		#endregion
