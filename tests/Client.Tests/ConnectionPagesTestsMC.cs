@@ -83,6 +83,18 @@ public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
         Assert.Equal("", entry.Terminal.Password);
     }
 
+    [Fact]
+    public void TheActiveDirectorySyncPageWritesWhichFieldsItSynchronizes()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.Sync };
+        var page = Assert.IsType<SyncActiveDirectoryConnectionSettingsViewController>(Open(new ActiveDirectorySyncDescriptor(), entry));
+
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+
+        Assert.Equal([ADSyncFieldName.SessionName, ADSyncFieldName.SessionHost, ADSyncFieldName.SessionGroup, ADSyncFieldName.SessionDescription],
+            entry.Sync.ADFields.Select(f => f.Field));
+    }
+
     static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(descriptor);

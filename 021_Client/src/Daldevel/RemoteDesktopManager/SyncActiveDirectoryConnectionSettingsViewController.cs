@@ -201,7 +201,7 @@ namespace Daldevel.RemoteDesktopManager {
             {
                 if (con.ConnectionType == template.ConnectionType && con.ConnectionSubType == template.ConnectionSubType)
                 {
-                    if (string.Compare(con.NameToString, connectionName, StringComparison.OrdinalIgnoreCase) == 0)
+                    if (string.Compare(con.Name, connectionName, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         return true;
                     }
@@ -247,7 +247,7 @@ namespace Daldevel.RemoteDesktopManager {
         {
             // A blank template ID is treated as a cancel. In that case the stored template and its
             // label stay unchanged.
-            string templateId = Kernel.UIService.ShowSelectTemplate(this.Engine, this.Engine.Templates,false,false,false).TemplateId;
+            string templateId = Kernel.UIService.ShowSelectTemplate(this.Engine.Templates,false,false,false).TemplateId;
 
             if (!string.IsNullOrEmpty(templateId))
             {
@@ -258,7 +258,7 @@ namespace Daldevel.RemoteDesktopManager {
                 
         private void BrowseTemplateGroup(object sender, EventArgs e)
         {
-            string templateId = Kernel.UIService.ShowSelectTemplate(this.Engine, this.Engine.Templates,false,false,false).TemplateId;
+            string templateId = Kernel.UIService.ShowSelectTemplate(this.Engine.Templates,false,false,false).TemplateId;
 
             if (!string.IsNullOrEmpty(templateId))
             {
@@ -315,14 +315,14 @@ namespace Daldevel.RemoteDesktopManager {
                     case 0:
                         // When the directory fetch fails, showMessageBox is true. The error is
                         // shown and nothing is listed.
-                        var (result, showMessageBox) = sync.CreateConnections(syncCon);
+                        var (result, showMessageBox) = sync.CreateConnections(engine, syncCon);
                         if (showMessageBox)
                         {
                             UIManager.ShowErrorMessage(MsgResources.FailedToFetchComputersFromYourActiveDirectory);
                             return;
                         }
                         
-                        var preview = sync.GetSyncResults(syncCon, result);
+                        var preview = sync.GetSyncResults(engine, syncCon, result);
                         var log = new SyncConnectionLog();
 
                         foreach (Connection sessionsForDelete in preview.DeletedConnections)
@@ -373,10 +373,10 @@ namespace Daldevel.RemoteDesktopManager {
                             log.AddMessage(message);
                         }
                         
-                        SyncTypeManager.ShowSyncResult(log, false, SyncConnectionType.ActiveDirectory);
+                        Kernel.UIService.ShowSyncResult(log.Message);
                         break;
                     case 1:
-                        var (sessions, showMsgBox) = sync.CreateConnections(syncCon);
+                        var (sessions, showMsgBox) = sync.CreateConnections(engine, syncCon);
                         if (showMsgBox)
                         {
                             UIManager.ShowErrorMessage(MsgResources.FailedToFetchComputersFromYourActiveDirectory);
@@ -391,7 +391,7 @@ namespace Daldevel.RemoteDesktopManager {
 
                         foreach (Connection con in sessions)
                         {
-                            if (IsImported(syncCon, engine, con.NameToString, template))
+                            if (IsImported(syncCon, engine, con.Name, template))
                             {
                                 continue;
                             } 
@@ -514,20 +514,20 @@ namespace Daldevel.RemoteDesktopManager {
             // The preview combines the computer type, the OU and the extra filter text. The extra
             // filter is read straight from the text field, not from the model, so unsaved typing
             // is reflected.
-            ActiveDirectoryFilter activeDirectoryFilter = new ActiveDirectoryFilter(this.ConnectionModel.Connection.Sync.ActiveDirectoryComputerType, this.ConnectionModel.Sync.OrganizationalUnit, this.otherFilter.NativeTextField.StringValue);
+            ActiveDirectoryFilter activeDirectoryFilter = new ActiveDirectoryFilter(this.ConnectionModel.Connection.Sync.ActiveDirectoryComputerType, this.ConnectionModel.Sync.OrganizationalUnit, this.otherFilter.NativeTextField.StringValue, ActiveDirectoryFilterMode.Back);
 
-            this.preview.NativeTextView.Value = ActiveDirectoryManager.CreateComputersFilter(activeDirectoryFilter);
+            this.preview.NativeTextView.Value = Managers.ActiveDirectoryManager.CreateComputersFilter(activeDirectoryFilter);
         }
         
         private void SetGroupTemplateText()
         {
-            Connection con = TemplateManager.FindTemplate(this.Engine, this.ConnectionModel.Sync.GroupTemplateID, false);
+            Connection con = TemplateManager.FindTemplate(this.ConnectionModel.Sync.GroupTemplateID);
             this.folderTemplate.NativeTextField.StringValue = TemplateManager.GetTemplateName(con);
         }
         
         private void SetTemplateText()
         {
-            Connection con = TemplateManager.FindTemplate(this.Engine, this.ConnectionModel.Sync.TemplateID, false);
+            Connection con = TemplateManager.FindTemplate(this.ConnectionModel.Sync.TemplateID);
             this.templateField.NativeTextField.StringValue = TemplateManager.GetTemplateName(con);
         }
         
@@ -547,7 +547,7 @@ namespace Daldevel.RemoteDesktopManager {
         /// </summary>
         private bool SslCertificateCallback(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslpolicyerrors)
         {
-            return Kernel.UIService.PromptForCertificate(certificate, this.ConnectionModel.Sync.Host, sslpolicyerrors);
+            return Kernel.UIService.PromptForCertificate(certificate, this.ConnectionModel.Sync.Host);
         }
         
         private void TestConnection(object sender, EventArgs e)
