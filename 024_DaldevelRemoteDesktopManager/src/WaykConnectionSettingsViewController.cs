@@ -2,11 +2,10 @@ using System;
 using System.Linq;
 using Client;
 using Client.Controls;
-using Client.Core.Controls.iOS;
 using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Business.Business.Types;
 using Foundation;
+using WaykAuthType = Daldevel.Hub.Interoperability.Common.WaykAuthType;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -39,14 +38,14 @@ namespace Daldevel.RemoteDesktopManager
         partial void butBrowseWaykDen_Click (Foundation.NSObject sender)
         {
             // Get Entry from EntryView
-            var entry = Kernel.UIService.ShowSelectEntry (ConnectionModel.Wayk.AvailableDenSources.ToManagedArray ().Skip (1).Select (t => t.Connection).ToArray (), true);
+            var entry = Kernel.UIService.ShowSelectEntry (ConnectionModel.Wayk.AvailableDenSources.ToManagedArray<ConnectionModel> ().Skip (1).Select (t => t.Connection).ToArray (), true);
             // A cancelled picker returns null and leaves the current source unchanged.
             if (entry == null)
                 return;
 
             // Matches by connection ID, not by reference. If no source has that ID, DenSource
             // becomes null.
-            ConnectionModel.Wayk.DenSource = ConnectionModel.Wayk.AvailableDenSources.ToManagedArray ().Where (t => t.Connection.ID == entry.ID).FirstOrDefault ();
+            ConnectionModel.Wayk.DenSource = ConnectionModel.Wayk.AvailableDenSources.ToManagedArray<ConnectionModel> ().Where (t => t.Connection.ID == entry.ID).FirstOrDefault ();
         }
 
         #region Methods
@@ -58,7 +57,7 @@ namespace Daldevel.RemoteDesktopManager
             // them. Without this call, both flags stay false until the user changes the mode.
             HandleTypeSelection ();
 
-            psWaykPort.Bind (nameof(PortSelectorView.Value).ToNSString (), ConnectionModel.Wayk, nameof(WaykConnectionModel.Port), ObjectHelper.NSDictionaryEmpty);
+            psWaykPort.Bind (nameof(PortSelectorView.Port).ToNSString (), ConnectionModel.Wayk, nameof(WaykConnectionModel.Port), ObjectHelper.NSDictionaryEmpty);
 
             // bind password view and option
             pvWaykPassword.ShowToggleButton = true;
@@ -66,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager
             // Continuous updates push each keystroke into the model, not only when editing ends.
             pvWaykPassword.TextField.Bind (nameof(pvWaykPassword.TextField.StringValue).ToNSString (), ConnectionModel.Wayk, nameof(WaykConnectionModel.Password), NSDictionary.FromObjectAndKey (NSNumber.FromBoolean (true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
-            pvWaykPassword.Bind (nameof(pvWaykPassword.PasswordModes).ToNSString (), ConnectionModel, nameof(ConnectionModel.PasswordModes), ObjectHelper.NSDictionaryEmpty);
+            pvWaykPassword.Bind (nameof(pvWaykPassword.Security).ToNSString (), ConnectionModel, nameof(ConnectionModel.Security), ObjectHelper.NSDictionaryEmpty);
             // The handler is attached after the initial sync, so HandleTypeSelection runs once at
             // load and then on each user change.
             cbType.Activated += CbType_Activated;
@@ -91,18 +90,18 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Relies on the popup's item order matching the WaykMode values. At most one of IsPfp and
+        /// Relies on the popup's item order matching the WaykAuthType values. At most one of IsPfp and
         /// IsSrd is true, and any other index clears both.
         /// </summary>
         void HandleTypeSelection ()
         {
             // connection type
-            if (cbType.IndexOfSelectedItem == (int)WaykMode.PFP)
+            if (cbType.IndexOfSelectedItem == (int)WaykAuthType.PromptForPermission)
             {
                 IsPfp = true;
                 IsSrd = false;
             }
-            else if (cbType.IndexOfSelectedItem == (int)WaykMode.SRD)
+            else if (cbType.IndexOfSelectedItem == (int)WaykAuthType.SecureRemotePassword)
             {
                 IsSrd = true;
                 IsPfp = false;

@@ -95,6 +95,18 @@ public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
             entry.Sync.ADFields.Select(f => f.Field));
     }
 
+    [Fact]
+    public void TheWaykPageTurnsTheCentralServerIntoTheLocalOneOnOk()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.Wayk };
+        (entry.Wayk.WaykDenSource, entry.Wayk.UseWaykDen, entry.Wayk.DenAddress) = (WaykDenSource.CentralDen, true, "den.example");
+        var page = Assert.IsType<WaykConnectionSettingsViewController>(Open(new WaykConnectionTypeDescriptor(), entry));
+
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+
+        Assert.Equal((false, "localhost"), (entry.Wayk.UseWaykDen, entry.Wayk.DenAddress));
+    }
+
     static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(descriptor);
