@@ -7,8 +7,8 @@ namespace Daldevel.RemoteDesktopManager
     /// <summary>
     /// Creates the view controller that a class attribute marks for a model: the first concrete subclass of
     /// TController in this assembly carrying a TAttribute that matches the model. The controller is built with
-    /// the model when it has a constructor taking it, else with the current UI engine and the model when it has a
-    /// constructor taking both, else with its parameterless constructor; null when no class is marked for the model.
+    /// the model when it has a constructor taking it, else with the current engine and the model when it has
+    /// a constructor taking both, else with its parameterless constructor; null when no class is marked for the model.
     /// </summary>
     public class ViewControllerFactory<TController, TAttribute, TModel> where TController : class where TAttribute : Attribute
     {
