@@ -10,10 +10,10 @@ namespace Daldevel.RemoteDesktopManager
 
         public const string ModelKeyEditedPassword = "value";
 
-        public const string ModelKeyPassword = "ILO.password";
+        public const string ModelKeyPassword = "ilo.password";
 
         public const string ModelKeyPasswordEnabled = "enabled";
 
-        public const string ModelKeyUsername = "ILO.userName";
+        public const string ModelKeyUsername = "ilo.userName";
     }
 }
