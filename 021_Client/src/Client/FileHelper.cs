@@ -104,6 +104,15 @@ namespace Client
 		}
 
 		/// <summary>
+		/// How many of the paths have a file or folder of the same name in the destination folder.
+		/// </summary>
+		public static int GetNumberOfConflicts(string destinationPath, string[] paths)
+		{
+			return paths.Count(path => System.IO.File.Exists(System.IO.Path.Combine(destinationPath, System.IO.Path.GetFileName(path.TrimEnd('/'))))
+				|| System.IO.Directory.Exists(System.IO.Path.Combine(destinationPath, System.IO.Path.GetFileName(path.TrimEnd('/')))));
+		}
+
+		/// <summary>
 		/// Empties the general pasteboard when it holds paths under the type.
 		/// </summary>
 		public static void ClearPathsFromPasteboard(string pasteboardType)

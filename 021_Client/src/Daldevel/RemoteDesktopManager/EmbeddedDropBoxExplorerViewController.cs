@@ -54,8 +54,12 @@ namespace Daldevel.RemoteDesktopManager
         {
         }
 
-        public EmbeddedDropBoxExplorerViewController(EmbeddedConnectionResult embeddedConnectionResult) : base(embeddedConnectionResult, "EmbeddedDropBoxExplorerViewController")
+        public EmbeddedDropBoxExplorerViewController(EmbeddedConnectionResult embeddedConnectionResult) : base("EmbeddedDropBoxExplorerViewController")
         {
+            EmbeddedContainingWindow = (AppUIEditorTabControllerItem)embeddedConnectionResult?.EmbeddedContainingWindow;
+            EmbeddedContainer = embeddedConnectionResult?.EmbeddedContainer as IFormConnectionContainer;
+            ConnectionResult = embeddedConnectionResult;
+            Connection = embeddedConnectionResult?.Connection;
         }
         #endregion
 
@@ -91,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             get
             {
-                NSInteger clickedRow = ovLocalFiles.ClickedRow;
+                nint clickedRow = ovLocalFiles.ClickedRow;
 
                 return ((clickedRow > -1) && (clickedRow < ovLocalFiles.RowCount));
             }
@@ -101,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             get
             {
-                NSInteger clickedRow = ovRemoteFiles.ClickedRow;
+                nint clickedRow = ovRemoteFiles.ClickedRow;
 
                 return ((clickedRow > -1) && (clickedRow < ovRemoteFiles.RowCount));
             }
@@ -111,7 +115,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             get
             {
-                NSInteger clickedRow = ovLocalFiles.ClickedRow;
+                nint clickedRow = ovLocalFiles.ClickedRow;
 
                 if ((clickedRow > -1) && (clickedRow < ovLocalFiles.RowCount))
                 {
@@ -126,7 +130,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             get
             {
-                NSInteger clickedRow = ovRemoteFiles.ClickedRow;
+                nint clickedRow = ovRemoteFiles.ClickedRow;
 
                 if ((clickedRow > -1) && (clickedRow < ovRemoteFiles.RowCount))
                 {
@@ -445,6 +449,35 @@ namespace Daldevel.RemoteDesktopManager
             // Callers treat the result as non-null. An empty node has no parent, which later makes
             // RefreshRemote fall back to the default directory.
             return new FtpNode();
+        }
+
+        /// <summary>
+        /// Searches the local tree loaded so far; null when no node has the path.
+        /// </summary>
+        private PathNode GetLocalPathNodeAtPath(string path)
+        {
+            var items = (NSArray)tcLocalFiles.Content;
+            var nodes = new List<PathNode>();
+            for (nuint i = 0; i < items.Count; i++)
+            {
+                nodes.Add(items.GetItem<PathNode>(i));
+            }
+
+            for (int i = 0; i < nodes.Count; i++)
+            {
+                if (nodes[i].Path?.TrimEnd('/') == path?.TrimEnd('/'))
+                {
+                    return nodes[i];
+                }
+
+                NSArray children = nodes[i].AllChildren;
+                for (nuint j = 0; j < children.Count; j++)
+                {
+                    nodes.Add(children.GetItem<PathNode>(j));
+                }
+            }
+
+            return null;
         }
 
         private int GetRemoteNodeRow(string path)

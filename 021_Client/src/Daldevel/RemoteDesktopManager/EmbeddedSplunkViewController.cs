@@ -5,6 +5,7 @@ using Client.Controls;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Managers;
 using static Daldevel.RemoteDesktopManager.Resources;
 using Daldevel.RemoteDesktopManager.Services;
 using WebKit;

@@ -1,0 +1,86 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
+
+namespace Client.Tests;
+
+/// <summary>
+/// Entries of the kinds whose connectors came in with their views (TeamViewer, Splunk, Dropbox, ...), opened from the
+/// started program behind the registration check, as OpenEntryTests open the others.
+/// </summary>
+public class ConnectorsTestsME : IClassFixture<StartedProgram>
+{
+    public ConnectorsTestsME(StartedProgram program)
+    {
+    }
+
+    static ConnectionResult Open(Connection connection, bool embedded = true, bool onMain = false)
+    {
+        connection.Name = "Open " + connection.ConnectionType;
+        connection.OpenEmbedded = embedded;
+        var dataSource = ConnectionManager.DataSource;
+        ConnectionManager.AddConnection(dataSource, connection);
+        try
+        {
+            Assert.True(RegistrationManager.IsLimitedMode());
+            var connector = Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType).CreateConnector(connection, OpenConnectionMode.Default);
+            return !onMain ? connector.Connect(connection, OpenConnectionMode.Default, null) : StartedProgram.OnMain(() => connector.Connect(connection, OpenConnectionMode.Default, null));
+        }
+        finally
+        {
+            ConnectionManager.DeleteConnection(dataSource, connection, ConnectionDataSourceDestination.Default);
+        }
+    }
+
+    static T View<T>(ConnectionResult result)
+    {
+        var embedded = Assert.IsType<EmbeddedConnectionResult>(result);
+        return Assert.IsType<T>(Assert.IsAssignableFrom<IFormConnectionContainer>(embedded.EmbeddedContainer).EmbeddedView);
+    }
+
+    static object Outlet(object view, string name) =>
+        view.GetType().GetProperty(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.GetValue(view);
+
+    /// <summary>The TeamViewer connector starts the TeamViewer application, which isn't installed here: it says so and
+    /// opens nothing.</summary>
+    [Fact]
+    public void ATeamViewerEntryFindsNoTeamViewerApplication()
+    {
+        var connection = new Connection { ConnectionType = ConnectionType.TeamViewer };
+        connection.TeamViewer.ID = "123456789";
+        Assert.Null(Open(connection, false, true));
+    }
+
+    /// <summary>A Splunk entry opens its web page in a tab, on the entry's host (the stand-in's web view loads no page).</summary>
+    [Fact]
+    public void ASplunkEntryOpensItsPageOnTheEntrysHost()
+    {
+        string url = $"https://127.0.0.1:{Peers.FreePort()}/";
+        var connection = new Connection { ConnectionType = ConnectionType.Splunk };
+        connection.Splunk.Host = url;
+        var view = View<EmbeddedSplunkViewController>(Open(connection));
+
+        Assert.Equal(url, StartedProgram.OnMain(() => view.WebBrowser?.MainFrameUrl));
+        StartedProgram.OnMain(view.Close);
+    }
+
+    /// <summary>A Dropbox entry (its connector is registered as the external one) opens the Dropbox explorer in a tab: the local tree shows the entry's folder, and the
+    /// account can't be reached (Dropbox isn't here), so the view shows it is not connected and logs why.</summary>
+    [Fact]
+    public void ADropboxEntryOpensItsExplorerAndShowsItIsNotConnected()
+    {
+        string folder = Directory.CreateTempSubdirectory().FullName;
+        var connection = new Connection { ConnectionType = ConnectionType.DropBoxExplorer };
+        connection.DropBox.UserToken = "token";
+        connection.DropBox.LocalPath = folder;
+        var view = View<EmbeddedDropBoxExplorerViewController>(Open(connection, false));
+
+        Assert.Equal(folder, view.LocalRootNode.Path);
+        Assert.Equal(UIResources.lblNotConnected, StartedProgram.OnMain(() => ((AppKit.NSTextField)Outlet(view, "lblUserCreds")).StringValue));
+        Assert.Contains("Dropbox is not reachable", StartedProgram.OnMain(() => ((AppKit.NSTextView)Outlet(view, "txtLogs")).Value));
+        StartedProgram.OnMain(view.Close);
+    }
+}
