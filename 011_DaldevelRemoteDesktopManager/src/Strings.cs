@@ -47,5 +47,8 @@ namespace Daldevel.RemoteDesktopManager
 
         // The default name offered for a connections file, a resource read by its own name.
         public static string rdConnectionsFilenameField => nameof(rdConnectionsFilenameField);
+
+        // The S3 explorer's name of its folder deletion, read by its own name.
+        public static string DeleteFolder() => nameof(DeleteFolder);
     }
 }

@@ -1,3 +1,4 @@
+using Foundation;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors;
@@ -81,6 +82,47 @@ public class ConnectorsTestsME : IClassFixture<StartedProgram>
         Assert.Equal(folder, view.LocalRootNode.Path);
         Assert.Equal(UIResources.lblNotConnected, StartedProgram.OnMain(() => ((AppKit.NSTextField)Outlet(view, "lblUserCreds")).StringValue));
         Assert.Contains("Dropbox is not reachable", StartedProgram.OnMain(() => ((AppKit.NSTextView)Outlet(view, "txtLogs")).Value));
+        StartedProgram.OnMain(view.Close);
+    }
+
+    /// <summary>An S3 entry (its connector is registered as the external one) opens the S3 explorer in a tab, whose
+    /// root lists the buckets, with their region, of the entry's service address (a small S3 answering on 127.0.0.1).</summary>
+    [Fact]
+    public async Task AnS3EntryOpensItsExplorerAndListsTheBuckets()
+    {
+        using var s3 = new System.Net.HttpListener();
+        int port = Peers.FreePort();
+        s3.Prefixes.Add($"http://127.0.0.1:{port}/");
+        s3.Start();
+        _ = Task.Run(async () =>
+        {
+            while (s3.IsListening)
+            {
+                var context = await s3.GetContextAsync();
+                string body = context.Request.Url!.Query.Contains("location")
+                    ? "<LocationConstraint xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\">eu-west-1</LocationConstraint>"
+                    : "<ListAllMyBucketsResult xmlns=\"http://s3.amazonaws.com/doc/2006-03-01/\"><Owner><ID>1</ID></Owner><Buckets><Bucket><Name>photos</Name><CreationDate>2024-01-01T00:00:00.000Z</CreationDate></Bucket></Buckets></ListAllMyBucketsResult>";
+                var bytes = System.Text.Encoding.UTF8.GetBytes(body);
+                context.Response.ContentType = "application/xml";
+                await context.Response.OutputStream.WriteAsync(bytes);
+                context.Response.Close();
+            }
+        });
+        var connection = new Connection { ConnectionType = ConnectionType.S3Browser };
+        connection.S3.S3Provider = S3ProviderType.CreditCloud;
+        connection.S3.ServiceURL = $"http://127.0.0.1:{port}";
+        connection.S3.ForcePathStyle = true;
+        connection.S3.AccessKeyId = "key";
+        connection.S3.SecretAccessKeyID = "secret";
+        var view = View<EmbeddedS3ViewController>(Open(connection, false));
+        var root = (FtpNode)typeof(EmbeddedS3ViewController).GetField("rootNode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.GetValue(view)!;
+        for (int i = 0; i < 100 && StartedProgram.OnMain(() => root.ChildrenCount) == 0; i++)
+        {
+            await Task.Delay(100);
+        }
+
+        var bucket = StartedProgram.OnMain(() => root.Children.ToManagedArray<FtpNode>().Single());
+        Assert.Equal(("photos (eu-west-1)", "photos/"), (bucket.Name, bucket.Path));
         StartedProgram.OnMain(view.Close);
     }
 }

@@ -39,9 +39,12 @@ namespace Daldevel.RemoteDesktopManager
 		public EmbeddedS3ViewController (IntPtr handle) : base (handle)
 		{
 		}
-		public EmbeddedS3ViewController(EmbeddedConnectionResult embeddedConnectionResult) : base(embeddedConnectionResult, Strings.InitializingView())
+		public EmbeddedS3ViewController(EmbeddedConnectionResult embeddedConnectionResult) : base("EmbeddedS3ViewController")
 		{
-
+			EmbeddedContainingWindow = (AppUIEditorTabControllerItem)embeddedConnectionResult?.EmbeddedContainingWindow;
+			EmbeddedContainer = embeddedConnectionResult?.EmbeddedContainer as IFormConnectionContainer;
+			ConnectionResult = embeddedConnectionResult;
+			Connection = embeddedConnectionResult?.Connection;
 		}
 		#endregion
 
@@ -259,6 +262,12 @@ namespace Daldevel.RemoteDesktopManager
 			feLocalFileExplorer.PasteFromOutside += PasteFromOutside;
 			feLocalFileExplorer.OnDragDrop += OnDragDrop;
 			feLocalFileExplorer.OnValidateDrop += OnValidateDrop;
+
+			// The root stands for the account; its refresh makes the client and lists the buckets.
+			s3Connection = Connection.S3;
+			rootNode = new FtpNode(Connection.Name, "/", _folderImage, RefreshRootFiles);
+			tcRemoteFiles.AddObject(rootNode);
+			rootNode.RefreshChildren();
 		}
 
 		#endregion
@@ -591,7 +600,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (nodes == null || nodes.Length < 1)
 				return;
 
-			if (UIManager.ShowYesNoQuestionMessage(MsgResources.AreYouSureYouWantToDeleteTheSelectedItems, false) == System.Windows.Forms.DialogResult.No)
+			if (UIManager.ShowYesNoQuestionMessage(MsgResources.AreYouSureYouWantToDeleteTheSelectedItems) == System.Windows.Forms.DialogResult.No)
 				return;
 
 			var parents = new List<FtpNode>();
@@ -679,7 +688,7 @@ namespace Daldevel.RemoteDesktopManager
 
 
 						request.Marker = response.NextMarker;
-					} while (response.IsTruncated);
+					} while (response.IsTruncated == true);
 
 					var deleteBucketRequest = new DeleteBucketRequest
 					{
@@ -830,7 +839,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void RefreshEmbeddedS3View()
 		{
-			awsClient.Dispose();
+			awsClient?.Dispose();
 			awsClient = S3Manager.GetS3Client(s3Connection, S3Manager.AmazonRegionEndpointToRegionEndpoint(s3Connection.AmazonRegionEndpoint));
 		}
 
@@ -917,12 +926,12 @@ namespace Daldevel.RemoteDesktopManager
 								{
 									addedList.Add(currentKey);
 									stationNode = new FtpNode(
-										path: currentKey.TrimEnd('/'),
-										displayPath: Path.Combine(bucketName, folderName, currentKey),
-										icon: _folderImage,
-										parent: node,
-										onButtonClick: AddButtonClick,
-										onNameChange: ChangeNodeName);
+										currentKey.TrimEnd('/'),
+										Path.Combine(bucketName, folderName, currentKey),
+										_folderImage,
+										node,
+										AddButtonClick,
+										ChangeNodeName);
 								}
 								else
 								{
@@ -933,25 +942,25 @@ namespace Daldevel.RemoteDesktopManager
 									// keeps DateTime.MinValue.
 									try
 									{
-										lastModified = obj.LastModified;
+										lastModified = obj.LastModified.GetValueOrDefault();
 									}
 									catch (Exception)
 									{
 									}
 									stationNode = new FtpNode(
-										path: currentKey,
-										displayPath: Path.Combine(bucketName, folderName, currentKey),
-										icon: NSWorkspace.SharedWorkspace.IconForFileType(extension),
-										parent: node,
-										size: size,
-										lastModified: lastModified,
-										onButtonClick: AddButtonClick,
-										onNameChange: ChangeNodeName);
+										currentKey,
+										Path.Combine(bucketName, folderName, currentKey),
+										NSWorkspace.SharedWorkspace.IconForFileType(extension),
+										node,
+										size.GetValueOrDefault(),
+										lastModified,
+										AddButtonClick,
+										ChangeNodeName);
 								}
 
 								results.Add(stationNode);
 							}
-							if (response.IsTruncated)
+							if (response.IsTruncated == true)
 							{
 								request.Marker = response.NextMarker;
 							}
@@ -1071,6 +1080,61 @@ namespace Daldevel.RemoteDesktopManager
 			return true;
 		}
 
+		/// <summary>
+		/// Renaming a node in the outline renames its object (RenameNode: copy, then delete).
+		/// </summary>
+		private void ChangeNodeName(object sender, FtpNode.RenameEventArgs e)
+		{
+			RenameNode(sender as FtpNode, e.NewName);
+		}
+
+		/// <summary>
+		/// The loaded node of the remote tree whose path is the given one; null when none is.
+		/// </summary>
+		private FtpNode FindNode(string path)
+		{
+			var nodes = new List<FtpNode> { rootNode };
+			for (var i = 0; i < nodes.Count; i++)
+			{
+				if (nodes[i] == null)
+					continue;
+				if (string.Equals(nodes[i].Path, path))
+					return nodes[i];
+				nodes.AddRange(nodes[i].Children.ToManagedArray<FtpNode>());
+			}
+
+			return null;
+		}
+
+		/// <summary>
+		/// Uploads the local files and folders into the node's bucket and folder, then refreshes the node.
+		/// </summary>
+		private void UploadPaths(FtpNode fileOrDirectoryNode, string[] paths)
+		{
+			foreach (var path in paths)
+			{
+				if (Directory.Exists(path))
+					UploadDirectory(path, GetBucket(fileOrDirectoryNode), GetKey(fileOrDirectoryNode));
+				else
+					UploadFile(path, GetBucket(fileOrDirectoryNode), GetKey(fileOrDirectoryNode));
+			}
+
+			ThreadManager.Invoke(() => fileOrDirectoryNode.RefreshChildren(), false, false);
+		}
+
+		/// <summary>
+		/// Remote nodes dropped on the local explorer are downloaded into the folder they were dropped on.
+		/// </summary>
+		private bool OnDragDrop(NSDraggingInfo info, PathNode node)
+		{
+			var paths = info?.DraggingPasteboard?.GetStringForType(CopyDragUTI);
+			if (node == null || string.IsNullOrEmpty(paths))
+				return false;
+
+			DownloadToLocal(node, paths.Split('\n', StringSplitOptions.RemoveEmptyEntries));
+			return true;
+		}
+
 		private bool UploadDirectory(string directoryPath, string bucketName, string saveToPath)
 		{
 			return false;
@@ -1171,7 +1235,7 @@ namespace Daldevel.RemoteDesktopManager
 						result.Add(s3Object.Key);
 					}
 
-					if (response.IsTruncated)
+					if (response.IsTruncated == true)
 						request.Marker = response.NextMarker;
 					else
 						request = null;
