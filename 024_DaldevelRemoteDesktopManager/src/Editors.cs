@@ -10,8 +10,6 @@ using Client.Controls;
 using Client.Scaffolds;
 using Client.Services;
 using Client.ViewControllers;
-using Daldevel.RemoteDesktopManager.Business.Connectors.Terminal;
-using Daldevel.RemoteDesktopManager.Business.File;
 using Daldevel.RemoteDesktopManager.Services.Mac;
 using ObjCRuntime;
 using System.Linq;
@@ -23,7 +21,6 @@ using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Restful;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Awake;
 using Daldevel.RemoteDesktopManager.Business.Connectors.PasswordManagement;
-using Daldevel.RemoteDesktopManager.Business.Connectors.RDPConnection;
 using Daldevel.RemoteDesktopManager.Business.Connectors.SNMP;
 using Daldevel.RemoteDesktopManager.Business.Connectors.TeamViewer;
 using Newtonsoft.Json;
@@ -45,7 +42,6 @@ using Daldevel.RemoteDesktopManager.Business.Connectors.LogMeIn;
 using Daldevel.RemoteDesktopManager.Business.Connectors.LogMeInPro;
 using Daldevel.RemoteDesktopManager.Business.Connectors.ManageEngine.AssetsExplorer;
 using Daldevel.RemoteDesktopManager.Business.Connectors.ManageEngine.PAM360;
-using Daldevel.RemoteDesktopManager.Business.Connectors.Network;
 using Daldevel.RemoteDesktopManager.Business.Connectors.OnePasswordManagementConnector;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Personnal.Email;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Personnal.PhoneCall;
@@ -265,13 +261,13 @@ namespace Daldevel.RemoteDesktopManager
             {
                 switch (ConnectionModel.Document.DocumentConnection.DocumentDataMode)
                 {
-                    case DocumentDataMode.External:
+                    case DocumentDataMode.Link:
                         tabView.Select(linkTabItem);
                         break;
                     case DocumentDataMode.Url:
                         tabView.Select(urlTabItem);
                         break;
-                    // Any mode other than External or Url, including Embedded, shows the embedded
+                    // Any mode other than Link or Url, including Embedded, shows the embedded
                     // attachment tab.
                     default:
                         tabView.Select(embeddedInAttachmentTabItem);

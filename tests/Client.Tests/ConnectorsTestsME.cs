@@ -125,4 +125,26 @@ public class ConnectorsTestsME : IClassFixture<StartedProgram>
         Assert.Equal(("photos (eu-west-1)", "photos/"), (bucket.Name, bucket.Path));
         StartedProgram.OnMain(view.Close);
     }
+
+    /// <summary>The RTF document entry's editor (the settings-view factory's page for its kind) shows the entry's text and
+    /// saves an edited text back into the entry under a new embedded-data id.</summary>
+    [Fact]
+    public void TheRtfDocumentEditorSavesTheEditedTextUnderANewId()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.Document };
+        (entry.Document.EmbeddedData, entry.Document.EmbeddedDataID) = (System.Text.Encoding.UTF8.GetBytes("old text"), "id1");
+        var editor = Assert.IsType<TextRtfDocumentSettingsViewController>(StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(new TextRtfDocumentTypeDescriptor());
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            created.LoadConnectionInControls(entry);
+            return created;
+        }));
+
+        Assert.Equal("old text", StartedProgram.OnMain(() => { _ = editor.View; return editor.EditedText.Value; }));
+        StartedProgram.OnMain(() => editor.EditedText = new NSAttributedString("new text"));
+        Assert.True(StartedProgram.OnMain(editor.OnBeforeOKClick));
+        Assert.NotEqual("id1", entry.Document.EmbeddedDataID);
+        Assert.Equal("new text", System.Text.Encoding.UTF8.GetString(entry.Document.EmbeddedData));
+    }
 }
