@@ -249,8 +249,8 @@ namespace Daldevel.RemoteDesktopManager
 
 			// The port selector shows vpnEnabled as its enabled state, so it follows whether the
 			// VPN is turned on.
-			psPort.Bind(Client.Controls.PortSelectorView.Port, this, "port", ObjectHelper.NSDictionaryEmpty);
-			psPort.Bind(Client.Controls.PortSelectorView.Enabled, this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
+			psPort.Bind("port", this, "port", ObjectHelper.NSDictionaryEmpty);
+			psPort.Bind("enabled", this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
 
 			// This is called once at load so the default port label matches the current proxy type
 			// before any change is observed.
@@ -265,11 +265,11 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.Bind(Client.Controls.PasswordView.UsageProperty, this, "vpnLoginEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(Client.Controls.PasswordView.CellValue, this.ConnectionModel, Client.Controls.PasswordView.CellValue, ObjectHelper.NSDictionaryEmpty);
 
-			this.psLocalPort.Bind(Client.Controls.PortSelectorView.Port, this, "vpnConfiguration.localPort", ObjectHelper.NSDictionaryEmpty);
-			this.psLocalPort.Bind(Client.Controls.PortSelectorView.Enabled, this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
+			this.psLocalPort.Bind("port", this, "vpnConfiguration.localPort", ObjectHelper.NSDictionaryEmpty);
+			this.psLocalPort.Bind("enabled", this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
 			
-			this.psRemotePort.Bind(Client.Controls.PortSelectorView.Port, this, "vpnProxyType.port", ObjectHelper.NSDictionaryEmpty);
-			this.psRemotePort.Bind(Client.Controls.PortSelectorView.Enabled, this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
+			this.psRemotePort.Bind("port", this, "vpnProxyType.port", ObjectHelper.NSDictionaryEmpty);
+			this.psRemotePort.Bind("enabled", this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
 
 			this.ObservingHandler.StartObserving(this.ConnectionModel, "credentialSourceMode", NSKeyValueObservingOptions.New, WhenCredentialModeChanged);
 

@@ -147,4 +147,30 @@ public class ConnectorsTestsME : IClassFixture<StartedProgram>
         Assert.NotEqual("id1", entry.Document.EmbeddedDataID);
         Assert.Equal("new text", System.Text.Encoding.UTF8.GetString(entry.Document.EmbeddedData));
     }
+
+    /// <summary>The proxy tunnel entry's editor refuses a tunnel without a local port (not opened as a VPN with a
+    /// dynamic port) and saves a complete one into the entry.</summary>
+    [Fact]
+    public void TheProxyTunnelEditorRequiresALocalPort()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.ProxyTunnel };
+        var editor = Assert.IsType<ProxyTunnelConnectionSettingsViewController>(StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(new ProxyTunnelConnectionTypeDescriptor());
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            created.LoadConnectionInControls(entry);
+            _ = created.View;
+            return created;
+        }));
+        StartedProgram.OnMain(() =>
+        {
+            var tunnel = editor.ConnectionModel.ProxyTunnel;
+            (tunnel.ProxyHost, tunnel.LocalHost, tunnel.Host, tunnel.Port) = ("127.0.0.1", "127.0.0.1", "server", 22);
+        });
+
+        Assert.False(StartedProgram.OnMain(editor.OnBeforeOKClick));
+        StartedProgram.OnMain(() => editor.ConnectionModel.ProxyTunnel.LocalPort = 8080);
+        Assert.True(StartedProgram.OnMain(editor.OnBeforeOKClick));
+        Assert.Equal(("127.0.0.1", 8080, "server"), (entry.ProxyTunnel.ProxyHost, entry.ProxyTunnel.LocalPort, entry.ProxyTunnel.Host));
+    }
 }

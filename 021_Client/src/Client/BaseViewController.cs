@@ -17,6 +17,11 @@ namespace Client
 	[Register("BaseViewController")]
 	public partial class BaseViewController : NSViewController
 	{
+		/// <summary>
+		/// The name a settings page's kind descriptor (BaseSettingsViewController.ConnectionTypeDescriptor) is bound by.
+		/// </summary>
+		public const string ConnectionTypeDescriptorProperty = "ConnectionTypeDescriptor";
+
 		private bool released;
 
 		public BaseViewController()

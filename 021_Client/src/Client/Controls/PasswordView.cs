@@ -120,6 +120,16 @@ namespace Client.Controls
             set { _clientTouchConnection = value; }
         }
 
+        /// <summary>
+        /// The names the entry pages bind a password view by: its value and enabled state, and the VPN
+        /// page's VPN state, usage and cell value.
+        /// </summary>
+        public const string ValueProperty = "value";
+        public const string EnabledProperty = "enabled";
+        public const string VpnEnabledProperty = "vpnEnabled";
+        public const string UsageProperty = "usage";
+        public const string CellValue = "cellValue";
+
         [Export("value")]
         public string Value => _passwordTextField.StringValue;
 
