@@ -78,20 +78,20 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.TextField.Bind(nameof(ConnectionModel.VPN.SonicPassword), this, nameof(ConnectionModel.VPN.SonicPassword), ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(nameof(Client.Controls.RDMPasswordView.CredentialProfile), this, nameof(Client.Controls.RDMPasswordView.CredentialProfile), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			pvPassword.Bind(nameof(Client.Controls.RDMPasswordView.ShowPasswordList), this, nameof(LoginEnabled), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-			// A SonicWall connection keeps its credential source mode on the connection model
-			// itself; any other connection type keeps it under its VPN settings, so the observed
-			// object depends on the type.
-			if (ConnectionModel.Connection.ConnectionType == ConnectionType.SonicWall)
+			// A VPN entry (a SonicWall entry here) keeps its credential source mode on the connection
+			// model itself; any other connection type keeps it under its VPN settings, so the
+			// observed object depends on the type.
+			if (ConnectionModel.Connection.ConnectionType == ConnectionType.VPN)
 			{
 				ObservingHandler.StartObserving(ConnectionModel, nameof(ConnectionModel.CredentialSourceMode), NSKeyValueObservingOptions.New, CredentialSourceModeObserver);
 				// Set once from the current value because the observer only reports later changes
 				// (only the New option, no Initial). Login fields are enabled only in Prompt mode.
-				LoginEnabled = ConnectionModel.CredentialSourceModeValue.Value == (int)VPNCredentialMode.Prompt;
+				LoginEnabled = ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceMode.Prompt;
 			}
 			else
 			{
 				ObservingHandler.StartObserving(ConnectionModel.VPN, nameof(ConnectionModel.VPN.CredentialSourceMode), NSKeyValueObservingOptions.New, CredentialSourceModeObserver);
-				LoginEnabled = ConnectionModel.VPN.CredentialSourceModeValue.Value == (int)VPNCredentialMode.Prompt;
+				LoginEnabled = ConnectionModel.VPN.CredentialSourceModeValue.Value == (int)CredentialSourceMode.Prompt;
 			}
 
 			// Runs last so the advanced controller is created and bound after the outlets and
@@ -144,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager
 			var credentialSourceModeModel = change[AppkitConstants.NSKeyValueChangeNewKey] as EnumValueModel;
 			// A missing or non-enum new value disables login, the same as any mode other than
 			// Prompt.
-			LoginEnabled = credentialSourceModeModel != null && credentialSourceModeModel.Value == (int)VPNCredentialMode.Prompt;
+			LoginEnabled = credentialSourceModeModel != null && credentialSourceModeModel.Value == (int)CredentialSourceMode.Prompt;
 		}
 
 		private void ReleaseDesignerOutlets()

@@ -173,4 +173,24 @@ public class ConnectorsTestsME : IClassFixture<StartedProgram>
         Assert.True(StartedProgram.OnMain(editor.OnBeforeOKClick));
         Assert.Equal(("127.0.0.1", 8080, "server"), (entry.ProxyTunnel.ProxyHost, entry.ProxyTunnel.LocalPort, entry.ProxyTunnel.Host));
     }
+
+    /// <summary>The SonicWall VPN page's reset clears the SonicWall settings of the entry it shows (its view, whose tabs
+    /// the nib holds, isn't loaded: the stand-in has no nib).</summary>
+    [Fact]
+    public void TheSonicWallVpnPageResetClearsItsSettings()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.VPN };
+        (entry.VPN.SonicServer, entry.VPN.SonicUserName, entry.VPN.SonicRealm) = ("vpn.example", "alice", "realm");
+        var editor = Assert.IsType<SonicWallVPNSettingsViewController>(StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(new Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors.SonicWallVPNTypeDescriptor());
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            created.LoadConnectionInControls(entry);
+            return created;
+        }));
+
+        Assert.Equal("vpn.example", StartedProgram.OnMain(() => editor.ConnectionModel.VPN.SonicServer));
+        StartedProgram.OnMain(editor.SetToDefault);
+        Assert.Equal(("", "", ""), (entry.VPN.SonicServer, entry.VPN.SonicUserName, entry.VPN.SonicRealm));
+    }
 }

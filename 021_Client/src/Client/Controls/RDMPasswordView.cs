@@ -50,6 +50,16 @@ namespace Client.Controls
             set { _security = value; }
         }
 
+        /// <summary>
+        /// The credential profile the password is taken from, and whether the password list shows: the VPN
+        /// pages bind them (the SonicWall page shows the list while its login is entered).
+        /// </summary>
+        [Export("CredentialProfile")]
+        public NSObject CredentialProfile { get; set; }
+
+        [Export("ShowPasswordList")]
+        public bool ShowPasswordList { get; set; }
+
         #endregion
 
         #region Events Members

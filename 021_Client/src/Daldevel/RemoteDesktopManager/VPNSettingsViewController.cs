@@ -54,6 +54,12 @@ namespace Daldevel.RemoteDesktopManager
         public VPNApplication Application { get; private set; }
         public string ApplicationSubType { get; private set; }
 
+        /// <summary>
+        /// The password list the page and its advanced page share (the SonicWall page binds the advanced page's to it).
+        /// </summary>
+        [Export("PasswordList")]
+        public NSObject PasswordList { get; set; }
+
         private NSObject _vpnConfiguration;
         [Export("vpnConfiguration")]
         new public NSObject VpnConfiguration
