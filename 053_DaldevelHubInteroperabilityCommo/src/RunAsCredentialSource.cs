@@ -14,5 +14,10 @@ namespace Daldevel.Hub.Interoperability.Common
         CredentialRepository = 3,
         MyDefault = 4,
         SameAsManagement = 5,
+        YourPersonalCredentials = 6,
+        SharedCredentials = 7,
+        PrivilegedAccountCheckIn = 8,
+        PrivilegedAccountCheckOut = 9,
+        CurrentCredentialAccount = 10,
     }
 }

@@ -143,6 +143,7 @@ namespace Daldevel.Hub.Clients
 
         // Users, groups and the current user's data
         public AuthenticatedUser GetCurrentUser() => Send<AuthenticatedUser>(Get, "api/v1/users/me");
+        public Task<User> GetCurrentUserAsync() => SendAsync<User>(Get, "api/v1/users/me", null, CancellationToken.None);
         public ICollection<User> GetUsers() => Send<List<User>>(Get, "api/v1/users");
         public ICollection<UserHistory> GetUsersHistory() => Send<List<UserHistory>>(Get, "api/v1/users/history");
         public ICollection<Group> GetGroups() => Send<List<Group>>(Get, "api/v1/groups");

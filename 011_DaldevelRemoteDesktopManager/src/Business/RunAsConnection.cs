@@ -100,6 +100,16 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// The name searched for in the user vault when the credentials are found by name.
+        /// </summary>
+        [DefaultValue("")]
+        public string UserVaultSearchString
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
         /// Clears every credential field except CredentialSource, PromptForCredentials and NetOnly,
         /// which stay as set.
         /// </summary>

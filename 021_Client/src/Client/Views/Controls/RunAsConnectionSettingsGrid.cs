@@ -78,7 +78,7 @@ namespace Client.Views.Controls
         {
             get
             {
-				if (CurrentCredentialSource != RunAsCredentialSource.Credentials)
+				if (CurrentCredentialSource != RunAsCredentialSource.CredentialRepository)
 				{
 					return string.Empty;
 				}
@@ -134,7 +134,7 @@ namespace Client.Views.Controls
 
             // For Cmd connections, each RunAs field that is empty falls back to the matching Cmd
             // value on its own, so the two sources can be mixed.
-            if (connection.ConnectionType == ConnectionType.Cmd)
+            if (connection.ConnectionType == ConnectionType.CommandLine)
             {
                 txtUserName.Text = string.IsNullOrEmpty(connection.RunAsConnection.UserName) ? connection.Cmd.RunAsUsername : connection.RunAsConnection.UserName;
                 txtDomain.Text = string.IsNullOrEmpty(connection.RunAsConnection.Domain) ? connection.Cmd.RunAsDomain : connection.RunAsConnection.Domain;
@@ -178,7 +178,7 @@ namespace Client.Views.Controls
 						connection.RunAsConnection.Password = txtPassword.Password;
 					}
                     break;
-                case RunAsCredentialSource.Credentials:
+                case RunAsCredentialSource.CredentialRepository:
                     connection.RunAsConnection.CredentialConnectionID = CredentialConnectionID;
                     break;
                 case RunAsCredentialSource.CurrentCredentialAccount:
@@ -206,7 +206,7 @@ namespace Client.Views.Controls
                 {
                     if (!ConnectionManager.DataSourceSettings.AllowCredentialRepositoryInPrivateVault)
                     {
-                        exclude.Add(RunAsCredentialSource.Credentials);
+                        exclude.Add(RunAsCredentialSource.CredentialRepository);
                     }
                 }
             }
@@ -221,7 +221,7 @@ namespace Client.Views.Controls
         /// </summary>
         public void SetControlStates()
         {
-            sgLinked.SetVisible(CurrentCredentialSource == RunAsCredentialSource.Credentials);
+            sgLinked.SetVisible(CurrentCredentialSource == RunAsCredentialSource.CredentialRepository);
             sgCustom.SetVisible(CurrentCredentialSource == RunAsCredentialSource.Custom);
             sgFindByName.SetVisible(CurrentCredentialSource == RunAsCredentialSource.CurrentCredentialAccount);
             

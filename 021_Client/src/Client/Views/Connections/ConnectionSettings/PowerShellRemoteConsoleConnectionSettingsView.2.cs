@@ -54,7 +54,7 @@ namespace Client.Views.Connections.ConnectionSettings
             // created here rather than bound as [UI] fields.
             txtPassword = new PasswordEntry(Builder.GetRawOwnedObject(nameof(txtPassword)), new PasswordVisibilityButton(Builder.GetRawOwnedObject("btnRevealPassword")));
 
-            runAsConnectionSettingsGrid = new RunAsConnectionSettingsGrid();
+            runAsConnectionSettingsGrid = new RunAsConnectionSettingsGrid(engine);
             boxRunAs.Add(runAsConnectionSettingsGrid);
 
             // Row sensitivity is switched on before the states are set, so disabled controls also

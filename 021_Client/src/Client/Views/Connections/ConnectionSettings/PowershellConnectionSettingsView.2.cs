@@ -62,7 +62,7 @@ namespace Client.Views.Connections.ConnectionSettings
         {
             ConnectionEditMode = connectionEditorMode;
             
-            runAsConnectionSettingsGrid = new RunAsConnectionSettingsGrid(connection);
+            runAsConnectionSettingsGrid = new RunAsConnectionSettingsGrid(engine, connection);
             boxRunAs.Add(runAsConnectionSettingsGrid);
             
             txtPassword = new PasswordEntry(this.Builder.GetRawOwnedObject("txtPassword"), new PasswordVisibilityButton(this.Builder.GetRawOwnedObject("butShowPassword"))) ;

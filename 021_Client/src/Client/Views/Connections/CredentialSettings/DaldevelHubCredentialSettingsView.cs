@@ -18,7 +18,6 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using Vault = Daldevel.Hub.Clients.Vault;
-using UIService = Daldevel.RemoteDesktopManager.Kernel.UIService;
 
 namespace Client.Views.Connections.CredentialSettings
 {
@@ -124,7 +123,7 @@ namespace Client.Views.Connections.CredentialSettings
             if (chkUseMyAccountSettings.Active && !PolicyManager.Policy.DisableMyAccountSettings)
             {
                 if (string.IsNullOrEmpty(DataSourceManager.UserSettings.HubUsername) &&
-                    !UIService.ShowMyAccountSettings(Engine, MyAccountSettingsType.DaldevelHub))
+                    !Kernel.UIService.ShowMyAccountSettings(Engine, MyAccountSettingsType.DaldevelHub))
                     return string.Empty;
 
                 username = DataSourceManager.UserSettings.HubUsername;
@@ -182,7 +181,7 @@ namespace Client.Views.Connections.CredentialSettings
                 return;
             }
 
-            SelectDaldevelHubEntryWindow window = new SelectDaldevelHubEntryWindow(Engine, Host, username, vault, false, false);
+            SelectDaldevelHubEntryWindow window = new SelectDaldevelHubEntryWindow(Host, username, vault, false, false);
 
             if (window.Run() == (int)ResponseType.Ok)
             {
@@ -248,7 +247,7 @@ namespace Client.Views.Connections.CredentialSettings
                 // plus their personal vaults regardless of permission.
                 hubVaults = hubVaults
                     .Select(vault => (vault, vaultPermission: HubClientUtils.GetUserVaultPermission(currentUserId, HubClientUtils.GetGroups(hubClient, version), vault)))
-                    .Where(a => a.vaultPermission is { ViewPassword: true } || a.vault.Type == VaultType.Personal)
+                    .Where(a => a.vaultPermission is { ViewPassword: true } || a.vault.Type == HubVaultType.Personal)
                     .Select(a => a.vault)
                     .ToArray();
             }
@@ -271,7 +270,7 @@ namespace Client.Views.Connections.CredentialSettings
                 repositoryObjects.Add(repository);
             }
 
-            ISelectRepositoryResult repositorySelectResult = UIService.ShowSelectRepository(Engine, repositoryObjects);
+            ISelectRepositoryResult repositorySelectResult = Kernel.UIService.ShowSelectRepository(repositoryObjects);
 
             if (repositorySelectResult.Canceled)
             {

@@ -1,0 +1,95 @@
+using Client.Utils;
+using Client.Views.Connections.ConnectionSettings;
+using Client.Views.Controls;
+using Client.Windows.ConnectionSettings;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using RunAsCredentialSource = Daldevel.Hub.Interoperability.Common.RunAsCredentialSource;
+
+namespace Client.Linux.Tests;
+
+public partial class StartTests
+{
+    /// <summary>Adds a new entry of the kind through the add action's steps and returns its open editor.</summary>
+    BaseConnectionSettingsWindow OpenNewEntryEditor(Connection entry)
+    {
+        Start();
+        gtk.Run(() => GLib.Idle.Add(() =>
+        {
+            entry.RepositoryID = EngineCurrencyManager.CurrentUIEngine.RepositoryID;
+            entry.IsPrivate = EngineCurrencyManager.CurrentUIEngine.IsPrivate;
+            ActionManager.PrepareAddConnection(window, entry);
+            ActionManager.AddConnection(entry, true, true, false);
+            return false;
+        }));
+        return NextDialog<BaseConnectionSettingsWindow>();
+    }
+
+    /// <summary>Saves the editor, waits for the entry to be saved as the check says and closes the trial warning.</summary>
+    void SaveAndFind(BaseConnectionSettingsWindow editor, Connection entry, Func<Connection, bool> saved)
+    {
+        gtk.Run(() => Field<Gtk.Button>(editor, "butSave").Click());
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID && saved(c))), TimeSpan.FromSeconds(30)));
+        var warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
+    }
+
+    /// <summary>
+    /// The PowerShell pages (local and remote console) each hold the run-as grid: the page's own field and the run-as
+    /// user typed under the Custom source are saved into the entry.
+    /// </summary>
+    [Theory]
+    [InlineData(ConnectionType.PowerShell)]
+    [InlineData(ConnectionType.PowerShellRemoteConsole)]
+    public void TheEntryEditorSavesAPowerShellPageWithItsRunAsCredentials(ConnectionType kind)
+    {
+        var entry = new Connection { ConnectionType = kind };
+        var editor = OpenNewEntryEditor(entry);
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<ConnectionGeneralSettingsView>().Single(), "bpd").Text = "PowerShell " + kind;
+            if (kind == ConnectionType.PowerShell)
+            {
+                var page = Descendants(editor).OfType<PowershellConnectionSettingsView>().Single();
+                Field<Gtk.ComboBox>(page, "cbPowerShellType").SetValue(PowerShellType.Command);
+                Field<Gtk.Entry>(page, "txtCommand").Text = "Get-Date";
+            }
+            else
+            {
+                Field<Gtk.Entry>(Descendants(editor).OfType<PowerShellRemoteConsoleConnectionSettingsView>().Single(), "txtHost").Text = "ps-host";
+            }
+
+            var runAs = Descendants(editor).OfType<RunAsConnectionSettingsGrid>().Single();
+            Field<Gtk.ComboBox>(runAs, "cbCredentialMode").SetValue(RunAsCredentialSource.Custom);
+            Field<Gtk.Entry>(runAs, "txtUserName").Text = "runner";
+        });
+
+        SaveAndFind(editor, entry, c => c.RunAsConnection.CredentialSource == RunAsCredentialSource.Custom && c.RunAsConnection.UserName == "runner"
+            && (kind == ConnectionType.PowerShell ? c.PowerShell.Command == "Get-Date" : c.PowerShell.Host == "ps-host"));
+    }
+
+    /// <summary>
+    /// The Hub credential entry's page: the server chosen, the user, the vault and the entry typed are saved into the
+    /// entry's Hub credential settings.
+    /// </summary>
+    [Fact]
+    public void TheEntryEditorSavesAHubCredentialEntrysPage()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.Credential };
+        entry.Credentials.CredentialType = CredentialResolverConnectionType.Hub;
+        var editor = OpenNewEntryEditor(entry);
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<ConnectionGeneralSettingsView>().Single(), "bpd").Text = "Hub credential";
+            var page = Descendants(editor).OfType<Client.Views.Connections.CredentialSettings.DaldevelHubCredentialSettingsView>().Single();
+            Field<Gtk.ComboBox>(page, "cbHost").SetActiveIter(Field<Gtk.ListStore>(page, "storeHosts").AppendValues("https://hub.example"));
+            Field<Gtk.Entry>(page, "txtUsername").Text = "hubuser";
+            Field<Gtk.Entry>(page, "txtVaultName").Text = "Shared";
+            Field<Gtk.Entry>(page, "txtEntryName").Text = "Router";
+        });
+
+        SaveAndFind(editor, entry, c => c.Credentials.DaldevelHubServer == "https://hub.example" && c.Credentials.DaldevelHubUsername == "hubuser"
+            && c.Credentials.DaldevelHubVaultName == "Shared" && c.Credentials.DaldevelHubEntryName == "Router");
+    }
+}
