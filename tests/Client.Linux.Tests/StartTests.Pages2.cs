@@ -81,7 +81,7 @@ public partial class StartTests
         var editor = OpenNewEntryEditor(entry);
         gtk.Run(() =>
         {
-            Field<Gtk.Entry>(Descendants(editor).OfType<ConnectionGeneralSettingsView>().Single(), "bpd").Text = "Hub credential";
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.BaseGeneralSettingsView>().Single(), "bpd").Text = "Hub credential";
             var page = Descendants(editor).OfType<Client.Views.Connections.CredentialSettings.DaldevelHubCredentialSettingsView>().Single();
             Field<Gtk.ComboBox>(page, "cbHost").SetActiveIter(Field<Gtk.ListStore>(page, "storeHosts").AppendValues("https://hub.example"));
             Field<Gtk.Entry>(page, "txtUsername").Text = "hubuser";
