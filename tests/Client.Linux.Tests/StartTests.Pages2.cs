@@ -92,4 +92,26 @@ public partial class StartTests
         SaveAndFind(editor, entry, c => c.Credentials.DaldevelHubServer == "https://hub.example" && c.Credentials.DaldevelHubUsername == "hubuser"
             && c.Credentials.DaldevelHubVaultName == "Shared" && c.Credentials.DaldevelHubEntryName == "Router");
     }
+
+    /// <summary>
+    /// The software data entry's page: the software, its version and its licence portal typed are saved into the
+    /// entry's data.
+    /// </summary>
+    [Fact]
+    public void TheEntryEditorSavesASoftwareDataEntrysPage()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.DataEntry };
+        entry.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo(DataEntryConnectionType.Software, string.Empty));
+        var editor = OpenNewEntryEditor(entry);
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.BaseGeneralSettingsView>().Single(), "bpd").Text = "Office licence";
+            var page = Descendants(editor).OfType<Client.Views.Connections.DataEntrySettings.SoftwareDataEntrySettingsView>().Single();
+            Field<Gtk.Entry>(page, "txtSoftware").Text = "Office";
+            Field<Gtk.Entry>(page, "txtVersion").Text = "2024";
+            Field<Gtk.Entry>(page, "txtLicensePortal").Text = "https://licences.example";
+        });
+
+        SaveAndFind(editor, entry, c => c.DataEntry.Software == "Office" && c.DataEntry.SoftwareVersion == "2024" && c.DataEntry.SoftwareLicensePortal == "https://licences.example");
+    }
 }

@@ -170,6 +170,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             SecureNoteType = SecureNoteType.Markdown;
             DelayedRefreshTime = 0;
             DownloadUrl = string.Empty;
+            SoftwareLicensePortal = string.Empty;
             Urls = string.Empty;
             ZoomFactor = 100;
         }
@@ -509,6 +510,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue("")]
         public string DownloadUrl { get; set; }
+
+        [DefaultValue("")]
+        public string SoftwareLicensePortal { get; set; }
 
         [DefaultValue("")]
         public string Email { get; set; }

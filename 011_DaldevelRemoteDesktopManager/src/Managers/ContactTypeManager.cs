@@ -34,5 +34,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             return ContactTypeService.GetTypeID(connectionType, connectionSubType);
         }
+
+        /// <summary>
+        /// The name a software licence's contact shows: its own name when custom, else the linked contact's.
+        /// </summary>
+        internal static string GetSoftwareContactName(ConnectionEngine engine, SoftwareContactItem softwareContact)
+        {
+            return softwareContact.GetFormattedName(engine);
+        }
     }
 }

@@ -170,7 +170,7 @@ public class SoftwareDataEntrySettingsView : BaseConnectionSettingsView
 		// Sensitive values are resolved before the serials are read into the controls below.
 		if (dataSource.ForceSecureFieldsWhenAvailable && dataSource.MustResolveSensitiveProperties)
 		{
-			ActionManager.ResolveSensitives(this.Engine, Connection);
+			ActionManager.ResolveSensitives(Connection);
 		}
 
 		txtSoftware.Text = Connection.DataEntry.Software;
@@ -187,7 +187,7 @@ public class SoftwareDataEntrySettingsView : BaseConnectionSettingsView
 		chkRenewalDate.Active = Connection.DataEntry.SoftwareExpiration.HasValue;
 		dtsRenewalDate.Date = Connection.DataEntry.SoftwareExpiration ?? DateTime.Today;
 		LocalizationManager.LoadLanguages(cbLanguage, Connection.DataEntry.SoftwareLanguage);
-		foreach (var language in SoftwareManager.GetAllSoftwareLanguages(this.Engine, this.Engine.ConnectionWithSubConnections, this.cbLanguage.GetValues<LocalizationManager.LanguageInfo>().Select(languageInfo => languageInfo.ToString()).ToArray()))
+		foreach (var language in SoftwareManager.GetAllSoftwareLanguages(this.Engine.ConnectionWithSubConnections, this.cbLanguage.GetValues<LocalizationManager.LanguageInfo>().Select(languageInfo => languageInfo.ToString()).ToArray()))
 		{
 			storeLanguage.AppendValues(language, language);
 		}
@@ -283,7 +283,7 @@ public class SoftwareDataEntrySettingsView : BaseConnectionSettingsView
 
 			case DialogResult.No:
 				// Each line of the serials box is offered as a separate licence.
-				var dialogResults = UIService.ShowAssignLicense(this.txtVwLicenses.Password.SplitLines());
+				(DialogResult result, SoftwareContactItem info) dialogResults = UIService.ShowAssignLicense(StringUtils.SplitLines(this.txtVwLicenses.Password));
 				if (dialogResults.result != DialogResult.OK)
 				{
 					return;
@@ -314,7 +314,7 @@ public class SoftwareDataEntrySettingsView : BaseConnectionSettingsView
 		{
 			return;
 		}
-		var dialogResults = UIService.ShowAssignLicense(txtVwLicenses.Password.SplitLines(), curSoftwareContact.ContactID, ContactTypeManager.GetSoftwareContactName(this.Engine, curSoftwareContact), curSoftwareContact.License, curSoftwareContact.Description);
+		(DialogResult result, SoftwareContactItem info) dialogResults = UIService.ShowAssignLicense(StringUtils.SplitLines(txtVwLicenses.Password), curSoftwareContact.ContactID, ContactTypeManager.GetSoftwareContactName(this.Engine, curSoftwareContact), curSoftwareContact.License, curSoftwareContact.Description);
 
 		if (dialogResults.result != DialogResult.OK)
 		{
