@@ -114,4 +114,33 @@ public partial class StartTests
 
         SaveAndFind(editor, entry, c => c.DataEntry.Software == "Office" && c.DataEntry.SoftwareVersion == "2024" && c.DataEntry.SoftwareLicensePortal == "https://licences.example");
     }
+
+    /// <summary>
+    /// A CyberArk PSM entry's override, edited in the override window: the privileged account typed on the entry's
+    /// own override page, with its override checked, comes back in the override the window returns.
+    /// </summary>
+    [Fact]
+    public void TheOverrideWindowReturnsACyberArkPsmEntrysPrivilegedAccount()
+    {
+        Start();
+        var entry = new Connection { ConnectionType = ConnectionType.CyberArkPSM, Name = "PSM" };
+        var edited = new TaskCompletionSource<BaseConnectionOverride>();
+        gtk.Run(() => GLib.Idle.Add(() =>
+        {
+            ConnectionOverrideManager.TryEditConnectionOverride(entry, null, ConnectionOverrideMode.UserSpecific, false, out var result);
+            edited.SetResult(result);
+            return false;
+        }));
+        var window = NextDialog<Client.Windows.Overrides.ConnectionOverrideSettingsWindow>();
+        gtk.Run(() =>
+        {
+            var page = Descendants(window).OfType<Client.Views.Connections.Overrides.CyberArkPSMConnectionOverrideSettingsView>().Single();
+            Field<Gtk.CheckButton>(page, "chkOverridePrivilegedAccount").Active = true;
+            Field<Gtk.Entry>(page, "txtPrivilegedAccount").Text = "psm-admin";
+            Descendants(window).OfType<Gtk.Button>().Single(b => b.Name == "butSave").Click();
+        });
+
+        Assert.True(edited.Task.Wait(TimeSpan.FromSeconds(30)));
+        Assert.True(edited.Task.Result is { OverrideCyberArkPrivilegedAccount: true, CyberArkPrivilegedAccount: "psm-admin", IsEmpty: false });
+    }
 }

@@ -16,7 +16,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// <summary>True when no group is overridden, so the override changes nothing.</summary>
         public bool IsEmpty => !(this.OverrideCredential || this.OverrideCustomFields || this.OverrideGateway || this.OverrideJump
             || this.OverrideKeyboardHook || this.OverridePrinters || this.OverridePrivateKey || this.OverrideResources
-            || this.OverrideScreenSize || this.OverrideToolCredential || this.OverrideVPNCredential || this.OverrideWebBrowserApplication);
+            || this.OverrideScreenSize || this.OverrideToolCredential || this.OverrideVPNCredential || this.OverrideWebBrowserApplication
+            || this.OverrideCyberArkPrivilegedAccount || this.OverrideCyberArkJumpConnectionID);
 
         public DateTime CreationDateTime { get; set; }
 
@@ -202,7 +203,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public ConnectionDisplayMode Display { get; set; }
 
-        public JumpConnection Jump { get; set; }
+        public JumpConnection Jump { get; set; } = new JumpConnection();
 
         public KeyboardHook KeyboardHook { get; set; }
 

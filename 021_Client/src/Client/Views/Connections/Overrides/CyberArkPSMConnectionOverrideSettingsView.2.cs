@@ -6,8 +6,8 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Gtk;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Client.Helpers;
-using Client.Views.Main;
 
 namespace Client.Views.Connections.Overrides
 {
