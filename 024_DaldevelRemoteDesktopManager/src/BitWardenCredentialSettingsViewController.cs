@@ -35,9 +35,9 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				// Will/Did change notifications let bindings on "isCustomUrl" refresh when the
 				// host mode changes.
-				WillChangeValue("IsCustomUrl");
+				WillChangeValue("isCustomUrl");
 				_isCustomUrl = value;
-				DidChangeValue("IsCustomUrl");
+				DidChangeValue("isCustomUrl");
 			}
 		}
 		private bool _isCustomUrl;
@@ -58,9 +58,9 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Initial makes the handler run once right away, so IsCustomUrl is set before any
 			// change to the host mode.
-			ObservingHandler.StartObserving(ConnectionModel.Credentials, "CurrentBitWardenHostMode", NSKeyValueObservingOptions.Initial, () =>
+			ObservingHandler.StartObserving(ConnectionModel.Credentials, "bitWardenHostMode", NSKeyValueObservingOptions.Initial, () =>
 			{
-				switch (ConnectionModel.Credentials.CurrentBitWardenHostMode.Value)
+				switch ((BitwardenHostMode)ConnectionModel.Credentials.CurrentBitWardenHostMode.Value)
 				{
 					// Default maps to true and Custom to false; any other mode leaves IsCustomUrl
 					// unchanged.
@@ -118,7 +118,7 @@ namespace Daldevel.RemoteDesktopManager
 			// The custom URL is passed only in Custom host mode, otherwise an empty string.
 			if (!BitwardenManager.Initialize(email, password, (this.ConnectionModel.Connection.Credentials.BitwardenHostMode == BitwardenHostMode.Custom ? this.ConnectionModel.Credentials.BitwardenCustomUrl : string.Empty)))
 			{
-				AppkitHelpers.ShowError(string.Format(MsgResources.UnableToRetrieveXCredentials, BusinessResources.CredentialResolverConnectionType_Bitwarden), null, null);
+				UIManager.ShowErrorMessage(string.Format(MsgResources.UnableToRetrieveXCredentials, BusinessResources.CredentialResolverConnectionType_Bitwarden));
 				return;
 			}
 

@@ -9,6 +9,7 @@ using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
+using BaseMessageBox = Daldevel.RemoteDesktopManager.AppKitMessageBox;
 
 namespace Daldevel.RemoteDesktopManager
 {

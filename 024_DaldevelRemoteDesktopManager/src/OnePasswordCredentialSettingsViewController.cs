@@ -18,6 +18,11 @@ namespace Daldevel.RemoteDesktopManager
     [Register("OnePasswordCredentialSettingsViewController"), EditorForTypeDescriptor(typeof (OnePasswordCredentialResolverConnectionTypeDescriptor))]
 	public class OnePasswordCredentialSettingsViewController : BaseSettingsViewController
     {
+        /// <summary>
+        /// The keychain format the open panel offers (the resolver refuses .opvault files).
+        /// </summary>
+        private const string RDM1PasswordKeychainFileType = "agilekeychain";
+
         public OnePasswordCredentialSettingsViewController(IntPtr handle) : base (handle)
         {
         }
@@ -130,6 +135,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             var webEndpoint = ConnectionModel.Connection.Credentials.OnePasswordWebEndpoint;
+            var loginMethod = ConnectionModel.Credentials.OnePasswordUseMyAccountSettings ? DataSourceManager.UserSettings.OnePasswordLoginMethod : ConnectionModel.Connection.Credentials.OnePasswordLoginMethod;
 
             var uuid = ConnectionModel.Connection.Credentials.OnePasswordUuid;
             // A UUID is created and stored on first browse, so later sessions for this entry reuse
@@ -146,7 +152,7 @@ namespace Daldevel.RemoteDesktopManager
             switch (ConnectionModel.Connection.Credentials.OnePasswordWebHostMode)
             {
                 case OnePasswordWebHostMode.Predefined:
-                    session = OnePasswordManager.Initialize(username, pwd, sk, uuid, webEndpoint);
+                    session = OnePasswordManager.Initialize(username, pwd, sk, uuid, webEndpoint, loginMethod);
                     // A null session means the sign-in failed. The error names the 1Password
                     // resolver type.
                     if (session == null)
@@ -166,7 +172,7 @@ namespace Daldevel.RemoteDesktopManager
                         return;
                     }
 
-                    session = OnePasswordManager.Initialize(username, pwd, sk, uuid, ConnectionModel.Credentials.OnePasswordWebUrl);
+                    session = OnePasswordManager.Initialize(username, pwd, sk, uuid, ConnectionModel.Credentials.OnePasswordWebUrl, loginMethod);
 
                     if (session == null)
                     {

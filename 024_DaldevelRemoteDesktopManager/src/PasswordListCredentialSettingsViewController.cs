@@ -10,7 +10,6 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.Utils;
 using Foundation;
-using Client.Resources;
 using Client.Localization;
 using Daldevel.Mac;
 using Daldevel.Utils;
@@ -227,7 +226,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// The Initial option fires the handler at once, so items get sorted as soon as
 			// observation starts and again whenever the sort priority changes.
-			ObservingHandler.StartObserving(this, "PasswordListSortPriority", NSKeyValueObservingOptions.Initial, delegate
+			ObservingHandler.StartObserving(this, "PasswordListSortPriority", NSKeyValueObservingOptions.Initial, delegate ()
 			{
 				SortItems();
 			});
@@ -340,7 +339,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Sorting works on a copy of the full list; only the filtered list takes the new
             // order, while _passwordList keeps its insertion order.
-            var items = PasswordListHelper.SortPasswordListItems(_passwordList.ToArray(), (PasswordListSortPriority)(int)ConnectionModel.Credentials.PasswordListSortPriority);
+            var items = PasswordListHelper.SortPasswordListItems(_passwordList.ToArray(), (PasswordListSortPriority)ConnectionModel.Credentials.PasswordListSortPriority.Value);
             _filteredPasswordList.Clear();
             _filteredPasswordList.AddRange(GetVisibleItems(items));
             tvPasswordList.ReloadData();

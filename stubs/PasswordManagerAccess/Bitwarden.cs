@@ -28,6 +28,12 @@ namespace PasswordManagerAccess.Bitwarden
             throw Service.NotReachable("Bitwarden");
         }
 
+        /// <summary>Signs in with the account's e-mail and master password; the UI answers second-factor prompts.</summary>
+        public static Vault Open(ClientInfoBrowser clientInfo, string baseUrl, Ui.IUi ui, ISecureStorage storage)
+        {
+            throw Service.NotReachable("Bitwarden");
+        }
+
         /// <summary>A new device id, as Bitwarden expects one: a random UUID.</summary>
         public static string GenerateRandomDeviceId()
         {
@@ -105,6 +111,23 @@ namespace PasswordManagerAccess.Bitwarden
         public string ClientId { get; }
 
         public string ClientSecret { get; }
+
+        public string Password { get; }
+
+        public string DeviceId { get; }
+    }
+
+    /// <summary>Signs in with the account's e-mail and master password (the browser extension's way).</summary>
+    public class ClientInfoBrowser
+    {
+        public ClientInfoBrowser(string username, string password, string deviceId)
+        {
+            Username = username;
+            Password = password;
+            DeviceId = deviceId;
+        }
+
+        public string Username { get; }
 
         public string Password { get; }
 

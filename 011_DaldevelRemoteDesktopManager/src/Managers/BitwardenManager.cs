@@ -92,6 +92,34 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			}
 		}
 
+		/// <summary>
+		/// Signs in with the account's e-mail and master password. The sign-in runs on a worker
+		/// thread while second-factor prompts come back to this one; any exception is logged and
+		/// returned as false, keeping the previous vault.
+		/// </summary>
+		public static bool Initialize(string email, string password, string customUrl = "")
+		{
+			UIManager.ShowWaitProgress(MsgResources.LoadingAccountList);
+
+			try
+			{
+				var invokingTask = new Core.InvokingTask();
+				Vault? vault = null;
+				invokingTask.RunAndWait(() => vault = Vault.Open(new ClientInfoBrowser(email, password, OptionManager.OptionExtension.BitwardenDeviceId), customUrl, new BitwardenTwoFactor(invokingTask), new BitwardenSecureStorage(email)));
+				Vault = vault;
+				return true;
+			}
+			catch (Exception e)
+			{
+				LogManager.LogError(e);
+				return false;
+			}
+			finally
+			{
+				UIManager.HideWaitProgress();
+			}
+		}
+
 		public static string[]? GetFolders()
 		{
 			if (IsInitialized)

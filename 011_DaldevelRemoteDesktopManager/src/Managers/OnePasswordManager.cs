@@ -23,5 +23,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		internal static Session Initialize(string username, string password, string accountKey, string uuid, string url, OnePasswordLoginMethod loginMethod) => Kernel.OnePasswordService.Initialize(username, password, accountKey, uuid, url, loginMethod);
 
 		internal static Session Initialize(string username, string password, string accountKey, string uuid, OnePasswordWebEndpoint endpoint, OnePasswordLoginMethod loginMethod) => Kernel.OnePasswordService.Initialize(username, password, accountKey, uuid, endpoint, loginMethod);
+
+		/// <summary>
+		/// The vaults of the last opened session.
+		/// </summary>
+		internal static VaultInfo[] Vaults => Kernel.OnePasswordService.Vaults;
 	}
 }

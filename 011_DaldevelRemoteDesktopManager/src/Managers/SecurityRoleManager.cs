@@ -41,6 +41,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static string FormatRoles(string[] roles) => ConnectionManager.DataSource.Context.Role.FormatRoles(roles);
 
+        public static bool UserHasRole(string[] roles, string userInfoID, string userName) => ConnectionManager.DataSource.Context.Role.UserHasRole(roles, userInfoID, userName);
+
         public static bool CanViewPasswordHistory(Business.Connection connection) => connection.EngineOrDefault().Role.CanViewPasswordHistory(connection);
 
         public static bool CanViewConnectionHistory(Business.Connection connection) => connection.EngineOrDefault().Role.CanViewConnectionHistory(connection);

@@ -14,6 +14,11 @@ namespace Client
 	[Register("BaseView")]
 	public partial class BaseView : NSView
 	{
+		/// <summary>
+		/// The binding pages make to a control's hidden state.
+		/// </summary>
+		public const string BindingKeyHidden = "hidden";
+
 		private bool released;
 
 		public BaseView()

@@ -20,6 +20,10 @@ namespace Daldevel.RemoteDesktopManager
 			public bool ShowRSASecurIDMyAccountSettings() => (service as Services.UIService)?.ShowRSASecurIDMyAccountSettings() ?? false;
 
 			public bool ShowKeeperMyAccountSettings() => (service as Services.UIService)?.ShowKeeperMyAccountSettings() ?? false;
+
+			public bool ShowBitwardenMyAccountSettings() => (service as Services.UIService)?.ShowBitwardenMyAccountSettings() ?? false;
+
+			public bool ShowDPSMyAccountSettings() => (service as Services.UIService)?.ShowDPSMyAccountSettings() ?? false;
 		}
 	}
 }

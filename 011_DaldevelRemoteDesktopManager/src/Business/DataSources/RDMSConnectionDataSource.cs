@@ -29,7 +29,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     [Serializable]
     [XmlSerializerAssembly("Core.XmlSerializers")]
     [XmlType("RDMSConnectionDataSource")]
-    public class RDMSConnectionDataSource : BaseConnectionDataSource
+    public class RDMSConnectionDataSource : BaseConnectionDataSource, IRDMSConnectionDataSource
     {
         private const string POPUP_LICENSE_EXPIRATION = "PopupLicenseExpiration";
 
@@ -788,6 +788,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         [DefaultValue(false)]
         public bool UseWindowsAuthentication { get; set; }
+
+        [DefaultValue(false)]
+        public bool UseAzureADAuthentication { get; set; }
+
+        [DefaultValue(false)]
+        public bool CanShowOffline { get; set; }
 
         protected RDMSWebApiClient ClientWebApi
         {

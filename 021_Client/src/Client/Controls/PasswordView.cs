@@ -18,6 +18,16 @@ namespace Client.Controls
     [Register("PasswordView")]
     public class PasswordView : NSView
     {
+        #region Binding Keys
+
+        /// <summary>
+        /// The bindings pages make to the field's text and to its enabled state.
+        /// </summary>
+        public const string ValueKey = "value";
+        public const string EnabledKey = "enabled";
+
+        #endregion
+
         #region Private Fields
 
         private readonly ObservingHandler _observingHandler = new ObservingHandler();

@@ -674,6 +674,7 @@ public partial class CredentialsConnectionModel : NSObject
 	[Export("bitWardenHostMode")]
 	public EnumValueModel CurrentBitWardenHostMode
 	{
+		get { return AvailableBitWardenHostsModes.ToManagedArray<EnumValueModel>().FirstOrDefault(IsActiveBitwardenHostMode); }
 		set
 		{
 			WillChangeValue("bitWardenHostMode");

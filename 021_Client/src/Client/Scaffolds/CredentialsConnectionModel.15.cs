@@ -50,6 +50,7 @@ namespace Client.Scaffolds
 		[Export("passwordListSortPriority")]
 		public EnumValueModel PasswordListSortPriority
 		{
+			get { return AvailablePasswordListSortPriority.ToManagedArray<EnumValueModel>().FirstOrDefault(IsActivePasswordListSortPriority); }
 			set
 			{
 				WillChangeValue("passwordListSortPriority");
