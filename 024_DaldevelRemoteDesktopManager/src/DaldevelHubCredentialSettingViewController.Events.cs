@@ -148,7 +148,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            var hubClient = DaldevelHubCredentialManager.GetHubClient(host, username);
+            var (hubClient, serverVersion) = DaldevelHubCredentialManager.GetHubClientWithVersion(host, username);
             if (hubClient == null)
             {
                 if (isLastAttempt)
@@ -160,7 +160,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            var vaults = DaldevelHubCredentialManager.GetVaults(host, username);
+            var vaults = DaldevelHubCredentialManager.GetVaults(host, username, false);
             if (vaults == null)
             {
                 return;
@@ -174,17 +174,17 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // Administrators see every vault; others are filtered by permission below.
-            var currentUser = await hubClient.GetCurrentUserAsync();
+            var currentUser = hubClient.GetCurrentUser();
 
             if (!currentUser.IsAdministrator)
             {
                 // Keeps vaults where the user's permission allows viewing passwords, plus every
                 // personal vault; a null permission drops the vault unless it is personal.
                 vaults = vaults
-                    .Select(vault => new { vault = vault, vaultPermission = HubClientUtils.GetUserVaultPermission(userId, HubClientUtils.GetGroups(hubClient), vault) })
+                    .Select(vault => new { vault = vault, vaultPermission = HubClientUtils.GetUserVaultPermission(userId, HubClientUtils.GetGroups(hubClient, serverVersion), vault) })
                     .Where(vault =>
                         vault.vaultPermission != null && vault.vaultPermission.ViewPassword ||
-                             vault.vault.Type == VaultType.Personal)
+                             vault.vault.Type == HubVaultType.Personal)
                     .Select(vault => vault.vault).ToArray();
             }
 
@@ -254,7 +254,7 @@ namespace Daldevel.RemoteDesktopManager
                     var webHubAuthenticate = new HubCredentialWebAuthentication(host, username);
 
                     // The returned token is not used here; success is judged only by IsLogged.
-                    var bearerToken = webHubAuthenticate.Login();
+                    var bearerToken = webHubAuthenticate.Login(new HubClient(webHubAuthenticate.Host, new System.Net.Http.HttpClient()).GetServerConfiguration());
                     if (!webHubAuthenticate.IsLogged)
                     {
                         throw new UserCancelConnectionException();
@@ -266,13 +266,13 @@ namespace Daldevel.RemoteDesktopManager
             }
             catch (LucidTokensIsInvalidHubException)
             {
-                var nsalert = UIResources.AlertMessage(MsgResources.FailedToConnectToDaldevelCloud);
+                UIResources.AlertMessage(MsgResources.FailedToConnectToDaldevelCloud);
             }
             catch (Exception ex)
             {
                 if (!(ex is UserCancelConnectionException))
                 {
-                    var nsalert = UIResources.AlertMessage(ex.Message);
+                    UIResources.AlertMessage(ex.Message);
                 }
             }
 

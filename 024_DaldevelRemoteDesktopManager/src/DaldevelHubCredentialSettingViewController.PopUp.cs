@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (string.IsNullOrEmpty(refreshToken))
                 {
-                    Daldevel.Cloud.ApiWrapper.DaldevelLoginCredentials daldevelLoginCredentials = webAuthentication.Authenticate(username, true);
+                    Business.LucidAuthentication.LucidAuthenticatedUser daldevelLoginCredentials = webAuthentication.Authenticate(username, true);
                     bearerToken = daldevelLoginCredentials.BearerToken;
                 }
                 else
@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager
 
                     if (string.IsNullOrEmpty(accessToken) || string.IsNullOrEmpty(newRefreshToken))
                     {
-                        Daldevel.Cloud.ApiWrapper.DaldevelLoginCredentials daldevelLoginCredentials = webAuthentication.Authenticate(username, true);
+                        Business.LucidAuthentication.LucidAuthenticatedUser daldevelLoginCredentials = webAuthentication.Authenticate(username, true);
                         bearerToken = daldevelLoginCredentials.BearerToken;
                     }
                     else

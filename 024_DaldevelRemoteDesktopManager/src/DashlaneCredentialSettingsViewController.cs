@@ -113,7 +113,7 @@ namespace Daldevel.RemoteDesktopManager
 					deviceId = DashlaneHelper.GetDeviceID(username, encPassword);
 				}
 				
-				var vault = Vault.Open(username, encPassword, deviceId, new DashlaneUI());
+				var vault = Vault.Open(username, encPassword, new DashlaneUI(), new DashlaneSecureStorage());
 				var account = DashlaneHelper.BrowseVault(vault);
 
 				// Cancelled browse leaves the stored entry and device key unchanged.
@@ -132,7 +132,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				// Any failure, including bad credentials, shows a generic warning and logs only
 				// the exception message.
-				bool? dialogResult = Kernel.UIService.ShowMessage(MsgResources.AnUnknownErrorOccuredPleaseCheckTheApplicationLogsForMoreInformation, null, null, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+				Kernel.UIService.ShowWarningMessage(MsgResources.AnUnknownErrorOccuredPleaseCheckTheApplicationLogsForMoreInformation);
 				LogManager.LogError(ex.Message);
 			}
 		}
@@ -174,7 +174,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvPassword.Bind("Enabled", this, "PreferenceEnabled", null); 
 			// Password field is hidden while shared account settings are used.
 			this.pvPassword.Bind("Hidden", this.ConnectionModel.Credentials, "DashlaneUseMyAccountSettings", new NSObjectExtensions.BindingOptions {ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
-			this.pvPassword.Bind(Client.Constants.InheritedOptionsBindingName, ConnectionModel, Client.Constants.InheritedOptionsBindingName, null);
+			this.pvPassword.Bind(Constants.InheritedOptionsBindingName, ConnectionModel, Constants.InheritedOptionsBindingName, null);
 
 			this.pvUKI.ShowOptionButton = true;
 			this.pvUKI.ShowToggleButton = true;
@@ -183,7 +183,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvUKI.Bind("Enabled", this, "PreferenceEnabled", null); 
 			// Device key field follows the same visibility rule as the password field.
 			this.pvUKI.Bind("Hidden", this.ConnectionModel.Credentials, "DashlaneUseMyAccountSettings", new NSObjectExtensions.BindingOptions {ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
-			this.pvUKI.Bind(Client.Constants.InheritedOptionsBindingName, ConnectionModel, Client.Constants.InheritedOptionsBindingName, null);
+			this.pvUKI.Bind(Constants.InheritedOptionsBindingName, ConnectionModel, Constants.InheritedOptionsBindingName, null);
 			
 		}
 
@@ -192,7 +192,7 @@ namespace Daldevel.RemoteDesktopManager
 			if(!base.OnBeforeOKClick()) return false;
 
 			// Checks run only for this credential type; other types pass through.
-			if (this.ConnectionModel.Connection.Credentials.CredentialType == CredentialResolverConnectionType.DashlaneEntry)
+			if (this.ConnectionModel.Connection.Credentials.CredentialType == CredentialResolverConnectionType.Dashlane)
 			{
 				if (!this.ConnectionModel.Credentials.DashlaneUseMyAccountSettings)
 				{

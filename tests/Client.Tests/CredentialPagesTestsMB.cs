@@ -5,7 +5,7 @@ using Foundation;
 namespace Client.Tests;
 
 /// <summary>
-/// The credential entries' pages (Bitwarden, the password server, 1Password, password list), opened in
+/// The credential entries' pages (Bitwarden, the password server, 1Password, password list, Dashlane, the Hub), opened in
 /// the started program as the entry editor opens them: the settings-view factory finds the page by its descriptor,
 /// and the page's view is loaded as the editor shows it.
 /// </summary>
@@ -71,6 +71,33 @@ public class CredentialPagesTestsMB : IClassFixture<StartedProgram>
 
         Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
         Assert.Equal(new[] { "alice", "bob" }, entry.Credentials.PasswordList.Select(i => i.User));
+    }
+
+    [Fact]
+    public void TheDashlanePageDropsTheEntrysOwnLoginWhenTheAccountSettingsServe()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.Credential };
+        entry.Credentials.CredentialType = CredentialResolverConnectionType.Dashlane;
+        (entry.Credentials.DashlaneUsername, entry.Credentials.DashlanePassword, entry.Credentials.DashlaneUKI) = ("alice", "secret", "device-1");
+        (entry.Credentials.DashlaneUseMyAccountSettings, entry.Credentials.DashlaneAlwaysPromptWithList) = (true, true);
+        var page = Assert.IsType<DashlaneCredentialSettingsViewController>(Open(new DashlaneCredentialResolverConnectionTypeDescriptor(), entry));
+
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+        Assert.Equal(("", "", ""), (entry.Credentials.DashlaneUsername, entry.Credentials.DashlanePassword, entry.Credentials.DashlaneUKI));
+    }
+
+    [Fact]
+    public void TheHubPageRefusesOkWithoutAnEntryAndDropsTheEntryWhenTheListIsShown()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.Credential };
+        entry.Credentials.CredentialType = CredentialResolverConnectionType.Hub;
+        var page = Assert.IsType<DaldevelHubCredentialSettingViewController>(Open(new DaldevelHubCredentialResolverConnectionTypeDescriptor(), entry, c => c.LoadConnectionInControls(entry)));
+
+        Assert.False(StartedProgram.OnMain(page.OnBeforeOKClick));
+
+        StartedProgram.OnMain(() => (page.ConnectionModel.Credentials.DaldevelHubEntryID, page.ConnectionModel.Credentials.DaldevelHubEntryName, page.ConnectionModel.Credentials.DaldevelHubAlwaysPromptWithList) = (Guid.NewGuid().ToString(), "Admin", true));
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+        Assert.Equal(("", ""), (entry.Credentials.DaldevelHubEntryID, entry.Credentials.DaldevelHubEntryName));
     }
 
     /// <summary>As the entry editor opens a page: its model, then the entry in its controls and its view (a page that

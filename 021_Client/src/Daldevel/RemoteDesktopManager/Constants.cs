@@ -31,6 +31,8 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>The value binding of a text field, which follows its current text.</summary>
         public const string NSBindingObserveCurrentValue = "value";
         public const string NSEnabledBinding = "enabled";
+        /// <summary>The binding of a password field to the options its entry inherits.</summary>
+        public const string InheritedOptionsBindingName = "inheritedOptions";
         public static readonly NSString NSValueTransformerBindingOption = AppkitConstants.NSValueTransformerBindingOption;
 
         /// <summary>The KVO key of an array model's selected object.</summary>
