@@ -33,7 +33,6 @@ using Daldevel.RemoteDesktopManager.Helpers;
 using Client.Controls;
 using Client.Helpers;
 using Client.ViewModels;
-using Client.View;
 using Client.ViewModels.Wizard;
 using Client.Managers;
 using Core.Collections;
@@ -62,7 +61,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
-		public CyberArkCredentialSettingsViewController (Daldevel.RemoteDesktopManager.Business.IConnectionTypeDescriptor descriptor) : base(descriptor, Extensions.GetName(), NSBundle.MainBundle)
+		public CyberArkCredentialSettingsViewController (Daldevel.RemoteDesktopManager.Business.IConnectionTypeDescriptor descriptor) : base(descriptor, "CyberArkCredentialSettingsView", NSBundle.MainBundle)
 		{
 		}
 
@@ -282,18 +281,18 @@ namespace Daldevel.RemoteDesktopManager
 			// Only V10 honours the configured authentication mode; every other API version signs
 			// in by password.
 			var authenticationMode = resolveMethod == CyberArkApiVersion.V10 ? ConnectionModel.Credentials.CredentialsConnection.CyberArkAuthenticationMode : CyberArkAuthenticationMode.Password;
-			string sessionToken = null;
+			CyberArkContext sessionToken = null;
 
 			try
 			{
 				sessionToken = CyberArkManager.Login(ConnectionModel.Credentials.CyberArkUrl, appId, resolveMethod, authenticationMode, username, password);
 
-				if (String.IsNullOrEmpty(sessionToken))
+				if (sessionToken == null)
 				{
 					MessageBox.ShowErrorMessage(MsgResources.CyberArkUnableToConnectToServer);
 				}
 
-				var safes = CyberArkManager.GetSafes(ConnectionModel.Credentials.CyberArkUrl, appId, sessionToken);
+				var (safes, _) = CyberArkManager.GetSafes(sessionToken, 4000, 0);
 
 				// A null result and an empty result are treated alike. The finally block still
 				// logs off.
@@ -303,14 +302,12 @@ namespace Daldevel.RemoteDesktopManager
 					return;
 				}
 
-				using (var dlg = new SelectCyberArkAccountViewController(safes, ConnectionModel.Credentials.CyberArkUrl, appId, sessionToken))
 				{
-					if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
-						var account = dlg.SelectedAccount;
+						var account = Kernel.UIService.ShowSelectCyberArkAccount(sessionToken);
 
-						// The dialog can return OK with no account selected, so nothing is written
-						// in that case.
+						// A cancelled picker returns no account, so nothing is written in that
+						// case.
 						if (account != null)
 						{
 							ConnectionModel.Credentials.CyberArkKeywords = account.Name;
@@ -324,7 +321,7 @@ namespace Daldevel.RemoteDesktopManager
 				// A null token means the login failed or threw, and there is no session to end.
 				if (sessionToken != null)
 				{
-					CyberArkManager.Logoff(ConnectionModel.Credentials.CyberArkUrl, appId, resolveMethod, sessionToken);
+					CyberArkManager.Logoff(sessionToken);
 				}
 			}
 		}

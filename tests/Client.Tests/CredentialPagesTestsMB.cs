@@ -5,7 +5,7 @@ using Foundation;
 namespace Client.Tests;
 
 /// <summary>
-/// The credential entries' pages (Bitwarden, the password server, 1Password, password list, Dashlane, the Hub), opened in
+/// The credential entries' pages (Bitwarden, the password server, 1Password, password list, Dashlane, the Hub, CyberArk), opened in
 /// the started program as the entry editor opens them: the settings-view factory finds the page by its descriptor,
 /// and the page's view is loaded as the editor shows it.
 /// </summary>
@@ -98,6 +98,19 @@ public class CredentialPagesTestsMB : IClassFixture<StartedProgram>
         StartedProgram.OnMain(() => (page.ConnectionModel.Credentials.DaldevelHubEntryID, page.ConnectionModel.Credentials.DaldevelHubEntryName, page.ConnectionModel.Credentials.DaldevelHubAlwaysPromptWithList) = (Guid.NewGuid().ToString(), "Admin", true));
         Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
         Assert.Equal(("", ""), (entry.Credentials.DaldevelHubEntryID, entry.Credentials.DaldevelHubEntryName));
+    }
+
+    [Fact]
+    public void TheCyberArkPageKeepsItsEntryBehindTheSiteLicence()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.Credential };
+        entry.Credentials.CredentialType = CredentialResolverConnectionType.CyberArk;
+        (entry.Credentials.CyberArkUrl, entry.Credentials.CyberArkUsername, entry.Credentials.CyberArkPassword) = ("https://vault.example", "alice", "secret");
+        (entry.Credentials.CyberArkAlwaysPromptWithList, entry.Credentials.CyberArkSafeName) = (true, "Main");
+        var page = Assert.IsType<CyberArkCredentialSettingsViewController>(Open(new CyberArkCredentialResolverConnectionTypeDescriptor(), entry, c => c.LoadConnectionInControls(entry)));
+
+        Assert.False(StartedProgram.OnMain(page.OnBeforeOKClick));
+        Assert.Equal("Main", entry.Credentials.CyberArkSafeName);
     }
 
     /// <summary>As the entry editor opens a page: its model, then the entry in its controls and its view (a page that

@@ -11,6 +11,15 @@ namespace Daldevel.RemoteDesktopManager;
 /// </summary>
 public static partial class Extensions
 {
+    /// <summary>
+    /// A resource class's text by its name, read through the class's ResourceManager; null when the class has none.
+    /// </summary>
+    public static string GetResourceValue<T>(string name)
+    {
+        var manager = typeof(T).GetProperty("ResourceManager")?.GetValue(null) as System.Resources.ResourceManager;
+        return manager?.GetString(name);
+    }
+
     public static NSString ToNSString(string value)
     {
         return new NSString(value);
