@@ -97,6 +97,41 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public AzureResourceInfo AzureResourceInfo { get; set; } = new AzureResourceInfo();
 
+        // The custom PowerShell VPN's scripts (VPNCustomPowerShellOpener): each the entry's own script, or in Linked mode
+        // the embedded script of the entry its link ID names; $PARAMETER1$ to $PARAMETER5$ in them take the parameters.
+        [DefaultValue("")]
+        public string EmbeddedConnectScript { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string EmbeddedDisconnectScript { get; set; } = string.Empty;
+
+        public CustomPowerShellVPNMode CustomPowerShellVPNConnectMode { get; set; }
+
+        public CustomPowerShellVPNMode CustomPowerShellVPNDisconnectMode { get; set; }
+
+        [DefaultValue("")]
+        public string CustomPowerShellVPNConnectLinkID { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string CustomPowerShellVPNDisconnectLinkID { get; set; } = string.Empty;
+
+        public bool RunAsAdministrator { get; set; }
+
+        [DefaultValue("")]
+        public string CustomScriptParameter1 { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string CustomScriptParameter2 { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string CustomScriptParameter3 { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string CustomScriptParameter4 { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string CustomScriptParameter5 { get; set; } = string.Empty;
+
         [XmlIgnore]
         public VPNTypeDescriptor VPNTypeDescriptor => Managers.VPNManager.Find(this.Application, this.ApplicationSubType);
     }

@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// <summary>
     /// Powershell manager class
     /// </summary>
-    public static class PowerShellManager
+    public static partial class PowerShellManager
     {
         #region variables
 

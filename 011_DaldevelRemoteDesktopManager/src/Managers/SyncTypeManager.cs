@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     /// Static facade over SyncTypeService; every member forwards unchanged, so any behaviour lives
     /// in the service.
     /// </summary>
-    internal static class SyncTypeManager
+    internal static partial class SyncTypeManager
     {
         /// <summary>
         /// Set while a long operation (a data source migration) runs; the caller restores it

@@ -274,7 +274,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                         break;
 
                     case "title":
-                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Title && f.Enabled))
+                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Name && f.Enabled))
                         {
                             continue;
                         }
@@ -283,7 +283,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                         break;
 
                     case "username":
-                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.UserName && f.Enabled))
+                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Username && f.Enabled))
                         {
                             continue;
                         }
@@ -301,7 +301,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                         break;
 
                     case "notes":
-                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Notes && f.Enabled))
+                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Description && f.Enabled))
                         {
                             continue;
                         }
@@ -312,7 +312,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                     case "url":
                         // An empty URL is ignored here, unlike in the website conversion, where an
                         // empty value still clears WebBrowserUrl.
-                        if (fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Url && f.Enabled) &&
+                        if (fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.URL && f.Enabled) &&
                             !string.IsNullOrEmpty(value))
                         {
                             connection.Url = value;
@@ -362,7 +362,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                 switch (groupEntryString.Key.ToLower())
                 {
                     case "title":
-                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Title && f.Enabled))
+                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Name && f.Enabled))
                         {
                             continue;
                         }
@@ -371,7 +371,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                         break;
 
                     case "username":
-                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.UserName && f.Enabled))
+                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Username && f.Enabled))
                         {
                             continue;
                         }
@@ -389,7 +389,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                         break;
 
                     case "notes":
-                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Notes && f.Enabled))
+                        if (!fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Description && f.Enabled))
                         {
                             continue;
                         }
@@ -398,7 +398,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                         break;
 
                     case "url":
-                        if (fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.Url && f.Enabled))
+                        if (fieldsToSynchronize.Any(f => f is not null && f.Field == SyncFieldName.URL && f.Enabled))
                         {
                             connection.WebBrowserUrl = value;
                         }

@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 	{
 		public override VPNApplication Application => VPNApplication.CustomPowerShell;
 
-		public override bool Close(VPNAddOnCloseParameters closeParameters)
+		public override bool Close(string vpnName, Connection vpn)
 		{
 			// The wait dialog is shown before the script runs and the finally hides it even if the
 			// script throws.
@@ -20,8 +20,8 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
 			try
 			{
-				var connection = closeParameters.Session.VPN;
-				return Execute((ConnectionEngine)closeParameters.Engine, closeParameters.Session, connection.EmbeddedDisconnectScript, connection.CustomPowerShellVPNDisconnectMode, connection.CustomPowerShellVPNDisconnectLinkID, connection.RunAsAdministrator, connection.ForceBackground);
+				var connection = vpn.VPN;
+				return Execute(null, vpn, connection.EmbeddedDisconnectScript, connection.CustomPowerShellVPNDisconnectMode, connection.CustomPowerShellVPNDisconnectLinkID, connection.RunAsAdministrator, connection.ForceBackground);
 			}
 			finally
 			{
@@ -29,17 +29,17 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 			}
 		}
 
-		public override VpnResult Open(ConnectionEngine engine, Connection vpn, OpenConnectionParameter parameter = null)
+		public override VpnResult Open(Connection vpn, OpenConnectionParameter parameter = null)
 		{
 			var connection = vpn.VPN;
-			var result = Execute(engine, vpn, connection.EmbeddedConnectScript, connection.CustomPowerShellVPNConnectMode, connection.CustomPowerShellVPNConnectLinkID, connection.RunAsAdministrator, connection.ForceBackground);
+			var result = Execute(null, vpn, connection.EmbeddedConnectScript, connection.CustomPowerShellVPNConnectMode, connection.CustomPowerShellVPNConnectLinkID, connection.RunAsAdministrator, connection.ForceBackground);
 
 			return new VpnResult(vpn, vpn, vpn.Name, result, null, this.Application, this.ApplicationSubType);
 		}
 
 		private static bool Execute(ConnectionEngine engine, Connection connection, string scriptText, CustomPowerShellVPNMode mode, string linkID, bool runAsAdministrator, bool hideWindow)
 		{
-			engine.AssertNotNull();
+			EngineCurrencyManager.AssertNotNull(ref engine);
 
 			// In linked mode the embedded script is ignored and the linked script is used instead.
 			if (mode is CustomPowerShellVPNMode.Linked)
@@ -63,12 +63,12 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
 		static string ResolveScriptVariables(ConnectionEngine engine, string customScript, Connection connection)
 		{
-			engine.AssertNotNull();
+			EngineCurrencyManager.AssertNotNull(ref engine);
 
-			// Unknown variables become empty. Each $ in a parameter is escaped with a backtick so
+			// Unknown variables stay as written. Each $ in a parameter is escaped with a backtick so
 			// PowerShell takes it literally; for example a$b is inserted as a`$b. A null parameter
 			// throws here.
-			return VariableManager.ReplaceVariables(engine, customScript, connection, replaceUnknownWithNull: true)
+			return VariableManager.ReplaceVariables(engine, customScript, connection)
 				.Replace("$PARAMETER1$", connection.VPN.CustomScriptParameter1.Replace("$", "`$"))
 				.Replace("$PARAMETER2$", connection.VPN.CustomScriptParameter2.Replace("$", "`$"))
 				.Replace("$PARAMETER3$", connection.VPN.CustomScriptParameter3.Replace("$", "`$"))
