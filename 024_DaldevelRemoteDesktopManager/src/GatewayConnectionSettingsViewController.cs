@@ -56,6 +56,10 @@ namespace Daldevel.RemoteDesktopManager
 		public GatewayConnectionSettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor, "GatewayConnectionSettingsView", NSBundle.MainBundle)
 		{
 		}
+
+		public GatewayConnectionSettingsViewController(Managers.ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor, "GatewayConnectionSettingsView", NSBundle.MainBundle)
+		{
+		}
 		#endregion
 
 		#region Properties
@@ -85,6 +89,19 @@ namespace Daldevel.RemoteDesktopManager
 		}
 		#endregion
 		#region Methods
+		/// <summary>
+		/// The gateway's host and credentials go back to a new entry's.
+		/// </summary>
+		public void SetToDefault()
+		{
+			var defaults = new Connection().RDP;
+			var rdp = this.ConnectionModel.Connection.RDP;
+			rdp.GatewayHostname = defaults.GatewayHostname;
+			rdp.GatewayUserName = defaults.GatewayUserName;
+			rdp.GatewayDomain = defaults.GatewayDomain;
+			rdp.GatewayPassword = defaults.GatewayPassword;
+		}
+
 		void ReleaseDesignerOutlets()
 		{
 		}

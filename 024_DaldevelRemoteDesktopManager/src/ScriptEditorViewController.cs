@@ -55,6 +55,11 @@ namespace Daldevel.RemoteDesktopManager
 			}
 		}
 
+		/// <summary>
+		/// Set for a script that isn't AppleScript: the editor then doesn't compile it.
+		/// </summary>
+		public bool HideCompileBtn { get; set; }
+
 		public ScriptEditorView View
 		{
 			get
@@ -76,6 +81,14 @@ namespace Daldevel.RemoteDesktopManager
 
 		public ScriptEditorViewController() : base("ScriptEditorView", NSBundle.MainBundle)
 		{
+		}
+
+		/// <summary>
+		/// An editor of another language's script (PowerShell, ...), titled for it; its image goes with the title.
+		/// </summary>
+		public ScriptEditorViewController(Managers.ConnectionEngine engine, string title, Daldevel.Drawing.Image image) : base(engine, "ScriptEditorView", NSBundle.MainBundle)
+		{
+			this.Title = title;
 		}
 		#endregion
 
@@ -109,7 +122,8 @@ namespace Daldevel.RemoteDesktopManager
 
 			this.seEditor.Source = this.Script;
 			// The first compile is silent, so opening a script with errors shows no message.
-			this.Compile(false);
+			if (!this.HideCompileBtn)
+				this.Compile(false);
 			this.seEditor.AutomaticQuoteSubstitutionEnabled = false;
 			this.seEditor.AutomaticDashSubstitutionEnabled = false;
 			this.seEditor.UsesScriptAssistant = true;

@@ -50,6 +50,22 @@ namespace Client
 		}
 
 		/// <summary>
+		/// A controller built in code (no nib) gets a plain view to build on: its LoadView calls this first, then fills
+		/// View.
+		/// </summary>
+		public override void LoadView()
+		{
+			if (NibName == null)
+			{
+				View = new NSView();
+			}
+			else
+			{
+				base.LoadView();
+			}
+		}
+
+		/// <summary>
 		/// For controllers built in code (no nib): their LoadView gives the view its first frame here.
 		/// </summary>
 		protected void LoadView(CGRect frame)

@@ -312,7 +312,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public RepositoryAccessRequestEntity ShowRepositoryAccessRequest(RepositoryEntity vault, RepositoryAccessRequestType accessRequestType)
 		{
-			return default;
+			var vc = new RepositoryAccessRequestViewController(EngineCurrencyManager.CurrentUIEngine, vault, accessRequestType);
+			return DialogHelper.RunSheetForController(vc) == DialogResult.OK ? vc.VaultAccessRequest : null;
 		}
 
 		public IRepositoryAccessRequestEntityResult ShowRepositoryAccessResponse(RepositoryAccessRequestEntity request, AccessRequestStatus status)
@@ -327,7 +328,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public string ShowSecretServerSSOLogin(Uri url)
 		{
-			return default;
+			var vc = new SecretServerSSOLoginViewController(url);
+			return DialogHelper.RunSheetForController(vc) == DialogResult.OK ? vc.AccessTokenInfo?.AccessToken : null;
 		}
 
 		public ISecretServerSecurityPromptResult ShowSecretServerSecurityPrompt(SecretServerAPICode apiCode)

@@ -18,6 +18,7 @@ namespace Daldevel.RemoteDesktopManager
         public const string RemoteDesktopConnectionGatewayCredentialsViewController = nameof(RemoteDesktopConnectionGatewayCredentialsViewController);
         public const string RepositoryConnectionSettingsViewController = nameof(RepositoryConnectionSettingsViewController);
         public const string SSHShellSessionTypePreferencesViewController = nameof(SSHShellSessionTypePreferencesViewController);
+        public const string VPNLinkVPNSettingsViewController = nameof(VPNLinkVPNSettingsViewController);
 
         public const string RemoteDesktopConnectionGatewayCredentialsViewController_CanClearPassword = "canClearPassword";
         public const string RemoteDesktopConnectionGatewayCredentialsViewController_CanSavePassword = "canSavePassword";

@@ -121,7 +121,7 @@ namespace Daldevel.RemoteDesktopManager
 
         void EditEmbeddedScript(object sender, EventArgs e)
         {
-            var controller = new ScriptEditorViewController(Engine, UIResources.lblPowerShellScript, ImageResources.GetSvgLargeImage(ImageResources.PowerShell)) { HideCompileBtn = true };
+            var controller = new ScriptEditorViewController(Engine, UIResources.lblPowerShellScript, ImageResources.GetSvgLargeImage(SvgNames.PowerShell)) { HideCompileBtn = true };
 
             // The editor starts from the current script; the model changes only when the sheet
             // returns OK, so Cancel discards edits.

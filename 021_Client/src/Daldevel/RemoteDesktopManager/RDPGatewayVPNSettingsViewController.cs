@@ -85,9 +85,9 @@ namespace Daldevel.RemoteDesktopManager
 
         public override void SaveConnectionFromControls(Connection connection)
         {
-            // The gateway editor saves the connection as the RDPGatewayVPN type, then the advanced
+            // The gateway editor saves the connection as the Gateway type, then the advanced
             // settings are applied.
-            controller.SaveConnectionFromControls(connection, ConnectionType.RDPGatewayVPN, string.Empty);
+            controller.SaveConnectionFromControls(connection, ConnectionType.Gateway, string.Empty);
             advancedVPNSettingsViewController.SaveConnectionFromControls(connection);
         }
 

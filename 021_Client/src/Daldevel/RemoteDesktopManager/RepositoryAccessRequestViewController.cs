@@ -102,6 +102,36 @@ namespace Daldevel.RemoteDesktopManager
             }
         }
 
+        /// <summary>
+        /// The owner chosen in the owner popup; the request is addressed to its authorizer.
+        /// </summary>
+        [Export("selectedOwner")]
+        private AuthorizerModel SelectedOwner
+        {
+            get => selectedOwner;
+            set
+            {
+                WillChangeValue("selectedOwner");
+                selectedOwner = value;
+                DidChangeValue("selectedOwner");
+            }
+        }
+
+        /// <summary>
+        /// The Hub role chosen in the permissions popup.
+        /// </summary>
+        [Export("selectedHubEntryRole")]
+        private HubRoleModel SelectedHubEntryRole
+        {
+            get => new HubRoleModel(selectedHubVaultRole);
+            set
+            {
+                WillChangeValue("selectedHubEntryRole");
+                selectedHubVaultRole = value?.Role;
+                DidChangeValue("selectedHubEntryRole");
+            }
+        }
+
         [Export("isHub")] private bool IsHub { get { return DataSourceManager.IsHub; } }
 
         [Export("message")]
@@ -148,7 +178,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 TranslatesAutoresizingMaskIntoConstraints = false,
                 Title = UIResources.lblVaultAccessRequest,
-                Image = ImageResources.GetSvgImage(nameof(ImagesCatalog.TemporaryAccess), ImagePaletteType.Dark,32)
+                Image = ImageResources.GetSvgImage(nameof(SvgNames.TemporaryAccess), ImagePaletteType.Dark,32)
             };
 
             headerView.EmbedUnder(View);
@@ -224,7 +254,7 @@ namespace Daldevel.RemoteDesktopManager
             // The row height follows the text view's own minimum so the multi-line cell is not
             // clipped.
             double height = messageCell.GetMinimumRowHeight();
-            uiBox.CreateRow(height, new UIGrid.UICell[] { new UILabelCell(UIResources.lblMessage, 150, true), messageCell });
+            uiBox.CreateRow((float)height, new UIGrid.UICell[] { new UILabelCell(UIResources.lblMessage, 150, true), messageCell });
 
             return grid;
         }

@@ -4,7 +4,6 @@ using Daldevel.UIGrid;
 using Foundation;
 using ObjCRuntime;
 using Services;
-using Client.Properties;
 using Daldevel.RemoteDesktopManager.CynoNor.Interfaces;
 using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Business;

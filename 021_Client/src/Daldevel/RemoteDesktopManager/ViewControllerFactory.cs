@@ -7,8 +7,8 @@ namespace Daldevel.RemoteDesktopManager
     /// <summary>
     /// Creates the view controller that a class attribute marks for a model: the first concrete subclass of
     /// TController in this assembly carrying a TAttribute that matches the model. The controller is built with
-    /// the model when it has a constructor taking it, else with its parameterless constructor; null when no
-    /// class is marked for the model.
+    /// the model when it has a constructor taking it, else with the current engine and the model when it has
+    /// a constructor taking both, else with its parameterless constructor; null when no class is marked for the model.
     /// </summary>
     public class ViewControllerFactory<TController, TAttribute, TModel> where TController : class where TAttribute : Attribute
     {
@@ -40,7 +40,14 @@ namespace Daldevel.RemoteDesktopManager
 
             var withModel = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == 1 && c.GetParameters()[0].ParameterType.IsInstanceOfType(model));
 
-            return (TController)(withModel != null ? withModel.Invoke(new object[] { model }) : Activator.CreateInstance(type));
+            if (withModel != null)
+            {
+                return (TController)withModel.Invoke(new object[] { model });
+            }
+
+            var withEngine = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == 2 && c.GetParameters()[0].ParameterType == typeof(Managers.ConnectionEngine) && c.GetParameters()[1].ParameterType.IsInstanceOfType(model));
+
+            return (TController)(withEngine != null ? withEngine.Invoke(new object[] { Managers.EngineCurrencyManager.CurrentUIEngine, model }) : Activator.CreateInstance(type));
         }
     }
 }

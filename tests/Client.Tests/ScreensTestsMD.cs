@@ -1,0 +1,136 @@
+using System.Reflection;
+using AppKit;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Entities;
+using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
+using Foundation;
+
+namespace Client.Tests;
+
+/// <summary>
+/// 021's macOS pages and dialogs brought in (VPN and PowerShell pages, the vault access request, the vault's single
+/// sign-on), opened as the program opens them (the settings-view factory by descriptor, UIService), in the started
+/// program; each test reads back what the screen saved or answered.
+/// </summary>
+public class ScreensTestsMD : IClassFixture<StartedProgram>
+{
+    [Fact]
+    public void TheVaultAccessRequestDialogAnswersARequestWithTheTypedMessage()
+    {
+        var vault = new RepositoryEntity { ID = Guid.NewGuid(), Name = "Servers" };
+        var request = WhileShown<RepositoryAccessRequestViewController, RepositoryAccessRequestEntity>((dialog, page) =>
+        {
+            page.SetValueForKey(new NSString("let me in"), new NSString("message"));
+            Press(dialog, "butDefaultOK_Click");
+        }, () => StartedProgram.OnMain(() => Kernel.UIService.ShowRepositoryAccessRequest(vault, RepositoryAccessRequestType.VaultAccess)));
+
+        Assert.Equal(("Servers", vault.ID.ToString(), "let me in", AccessRequestStatus.Sent), (request.VaultName, request.RepositoryID, request.RequestMessage, request.Status));
+    }
+
+    [Fact]
+    public void TheSecretServerSingleSignOnAnswersTheAccessTokenTheLoginPagePosts()
+    {
+        var token = WhileShown<SecretServerSSOLoginViewController, string>((_, page) =>
+        {
+            // what the login page's script posts to the web view's "scriptListener" handler
+            var handler = (WebKit.IWKScriptMessageHandler)Activator.CreateInstance(typeof(SecretServerSSOLoginViewController).GetNestedType("ScriptMessageHandler", BindingFlags.NonPublic)!, page)!;
+            handler.DidReceiveScriptMessage(null, new WebKit.WKScriptMessage { Body = new NSString("access1:refresh1:3600") });
+        }, () => StartedProgram.OnMain(() => Kernel.UIService.ShowSecretServerSSOLogin(new Uri("https://127.0.0.1/SecretServer"))));
+
+        Assert.Equal("access1", token);
+    }
+
+    [Fact]
+    public void TheTailscalePageSavesTheParametersItLoaded()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.VPN };
+        entry.VPN.TailscaleAdditionalParameter = "--accept-routes";
+        var page = Assert.IsType<TailscaleVPNSettingsViewController>(Open(new TailscaleVPNTypeDescriptor(), entry));
+        var saved = new Connection { ConnectionType = ConnectionType.VPN };
+
+        StartedProgram.OnMain(() => page.SaveConnectionFromControls(saved));
+
+        Assert.Equal("--accept-routes", saved.VPN.TailscaleAdditionalParameter);
+    }
+
+    [Fact]
+    public void ThePowerShellLocalPageRefusesAnEmptyEmbeddedScriptAndKeepsACommand()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.SessionTool };
+        entry.PowerShell.Command = "Get-Date";
+        var page = Assert.IsType<PowerShellLocalConnectionSettingsViewController>(Open(new PowerShellLocalSessionToolConnectionTypeDescriptor(), entry));
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+        Assert.False(entry.PowerShell.IsEmbeddedScript);
+
+        var refused = StartedProgram.OnMain(() =>
+        {
+            var choices = ((NSArray)page.ValueForKey(new NSString("availableCommandScripts"))).ToManagedArray<Client.Scaffolds.EnumValueModel>();
+            page.SetValueForKey(choices.Single(c => c.Value == (int)CommandScript.Embedded), new NSString("commandScript"));
+            return !page.OnBeforeOKClick();
+        });
+        Assert.True(refused);
+    }
+
+    [Fact]
+    public void TheRdpGatewayVpnPageResetsTheGatewayItEdits()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.RDPConfigured };
+        (entry.RDP.GatewayHostname, entry.RDP.GatewayUserName) = ("gw.example", "alice");
+        var page = Assert.IsType<RDPGatewayVPNSettingsViewController>(Open(new RDPGatewayVPNTypeDescriptor(), entry));
+
+        StartedProgram.OnMain(page.SetToDefault);
+
+        Assert.Equal(("", ""), (entry.RDP.GatewayHostname ?? "", entry.RDP.GatewayUserName ?? ""));
+    }
+
+    [Fact]
+    public void TheVpnLinkPageSavesTheLinkedEntriesAndClearsThem()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.VPN };
+        (entry.VPN.VPNLinkMacID, entry.VPN.VPNLinkWindowsID) = ("mac-vpn", "windows-vpn");
+        var page = Assert.IsType<VPNLinkVPNSettingsViewController>(Open(new VPNLinkTypeDescriptor(), entry));
+        var saved = new Connection { ConnectionType = ConnectionType.VPN };
+
+        StartedProgram.OnMain(() => page.SaveConnectionFromControls(saved));
+        Assert.Equal(("mac-vpn", "windows-vpn"), (saved.VPN.VPNLinkMacID, saved.VPN.VPNLinkWindowsID));
+
+        StartedProgram.OnMain(page.SetToDefault);
+        Assert.Equal(("", ""), (entry.VPN.VPNLinkMacID, entry.VPN.VPNLinkWindowsID));
+    }
+
+    static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
+    {
+        var created = ViewControllerFactories.SettingsView.CreateController(descriptor);
+        created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+        created.LoadConnectionInControls(entry);
+        _ = created.View;
+        return created;
+    });
+
+    static TResult WhileShown<TScreen, TResult>(Action<DialogWindowController, TScreen> user, Func<TResult> action)
+    {
+        var shown = false;
+        var observer = NSNotificationCenter.DefaultCenter.AddObserver(NSWindow.DidBecomeKeyNotification, notification =>
+        {
+            if ((notification.Object as NSWindow)?.WindowController is DialogWindowController { ContentController: TScreen screen } dialog)
+            {
+                shown = true;
+                user(dialog, screen);
+            }
+        });
+        try
+        {
+            var result = action();
+            Assert.True(shown);
+            return result;
+        }
+        finally
+        {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
+        }
+    }
+
+    static void Press(DialogWindowController dialog, string button) =>
+        typeof(DialogWindowController).GetMethod(button, BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+}
