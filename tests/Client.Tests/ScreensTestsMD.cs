@@ -99,12 +99,24 @@ public class ScreensTestsMD : IClassFixture<StartedProgram>
         Assert.Equal(("", ""), (entry.VPN.VPNLinkMacID, entry.VPN.VPNLinkWindowsID));
     }
 
-    static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
+    [Fact]
+    public void TheActiveDirectoryPamProviderPageWantsADomainControllerWithAGateway()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.PAMProvider };
+        (entry.PAMProvider.DomainName, entry.PAMProvider.DaldevelGatewayID) = ("corp.example", Guid.NewGuid().ToString());
+        var page = Assert.IsType<ActiveDirectoryPamProviderConnectionSettingsViewController>(Open(new ActiveDirectoryPamProviderTypeDescriptor(), entry, loadView: false));
+
+        Assert.False(StartedProgram.OnMain(page.OnBeforeOKClick));
+        entry.PAMProvider.DomainController = "dc1.corp.example";
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+    }
+
+    static BaseSettingsViewController Open(object descriptor, Connection entry, bool loadView = true) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(descriptor);
         created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
         created.LoadConnectionInControls(entry);
-        _ = created.View;
+        _ = loadView ? created.View : null;
         return created;
     });
 

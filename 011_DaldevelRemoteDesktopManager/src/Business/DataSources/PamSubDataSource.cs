@@ -87,6 +87,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public virtual Connection[] GetGlobalPamProviders() => Array.Empty<Connection>();
 
+        /// <summary>
+        /// The domain controllers the server finds for a domain with the given account (the entry's ID, or Guid.Empty
+        /// for a new one); none where the data source has no PAM.
+        /// </summary>
+        public virtual string[] GetDomainController(Guid connectionId, string domain, string userName, string password) => Array.Empty<string>();
+
         public virtual OtpResult GetOTPInfo(Guid credentialPamId)
         {
             return new OtpResult();

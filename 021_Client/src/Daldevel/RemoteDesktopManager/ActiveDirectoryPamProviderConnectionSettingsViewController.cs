@@ -361,12 +361,12 @@ public partial class ActiveDirectoryPamProviderConnectionSettingsViewController 
             return notSupported;
         }
 
-        var allGateways = DaldevelGatewayManager.GetSelectableGateways(Engine)
+        var allGateways = Engine.DataSource.DaldevelGateway.GetGateways()
             .OrderBy(g => g.Name)
             .ToList();
 
         // Get default gateway and insert it at the beginning with a "Default" prefix
-        DaldevelGateway defaultGateway = allGateways.FirstOrDefault(g => g is not null && g.IsDefault.GetValueOrDefault(false));
+        DaldevelGateway defaultGateway = allGateways.FirstOrDefault(g => g is not null && g.IsDefault);
         if (defaultGateway is not null)
         {
             // Create a copy with a "Default" prefix in name
@@ -445,6 +445,25 @@ public partial class ActiveDirectoryPamProviderConnectionSettingsViewController 
             connection.PAMProvider.CredentialConnectionID = ConnectionModel.Connection.PAMProvider.CredentialConnectionID ?? string.Empty;
             return true;
         });
+    }
+
+    /// <summary>
+    /// Shows or hides the gateway row to follow the checkbox; unchecking clears the stored gateway.
+    /// </summary>
+    void OnGatewayCheckboxChanged(object sender, EventArgs e)
+    {
+        if (chkUseDaldevelGateway is null || gatewayRow is null)
+        {
+            return;
+        }
+
+        var isChecked = chkUseDaldevelGateway.State == NSCellStateValue.On;
+        gatewayRow.Visible = isChecked;
+
+        if (!isChecked && (ConnectionModel?.Connection?.PAMProvider) is not null)
+        {
+            ConnectionModel.Connection.PAMProvider.DaldevelGatewayID = string.Empty;
+        }
     }
 
     /// <summary>
