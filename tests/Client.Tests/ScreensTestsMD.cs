@@ -111,6 +111,20 @@ public class ScreensTestsMD : IClassFixture<StartedProgram>
         Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
     }
 
+    [Fact]
+    public void ThePamAccountLifecycleSectionWritesBackThePolicyItLoaded()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.PAMProvider };
+        (entry.PAMProvider.AccountLifecyclePolicy.PolicyMode, entry.PAMProvider.AccountLifecyclePolicy.PolicyID) = (Daldevel.Server.Managers.Pam.Enums.AccountLifecyclePolicyMode.Custom, "policy-7");
+        var descriptor = new AnyIdentityPamProviderTypeDescriptor(new Daldevel.Server.Models.Shared.Pam.PamProviderTemplateSummary { Id = Guid.NewGuid(), Name = "Linux" });
+        var section = Assert.IsType<PamAccountLifecyclePolicySectionViewController>(Open(descriptor, entry));
+        entry.PAMProvider.AccountLifecyclePolicy = new PamAccountLifecyclePolicyInfo();
+
+        Assert.True(StartedProgram.OnMain(section.OnBeforeOKClick));
+
+        Assert.Equal((Daldevel.Server.Managers.Pam.Enums.AccountLifecyclePolicyMode.Custom, "policy-7"), (entry.PAMProvider.AccountLifecyclePolicy.PolicyMode, entry.PAMProvider.AccountLifecyclePolicy.PolicyID));
+    }
+
     static BaseSettingsViewController Open(object descriptor, Connection entry, bool loadView = true) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(descriptor);
