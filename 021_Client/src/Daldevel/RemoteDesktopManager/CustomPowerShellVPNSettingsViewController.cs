@@ -163,7 +163,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         public CustomPowerShellVPNSettingsViewController(ConnectionEngine engine, IConnectionTypeDescriptor descriptor) : base(engine, descriptor, 
-            nibNameOrNil: "CustomPowerShellVPNSettingsView", nibBundleOrNil: NSBundle.MainBundle)
+            nibName: "CustomPowerShellVPNSettingsView", bundle: NSBundle.MainBundle)
         {
         }
         
@@ -190,7 +190,7 @@ namespace Daldevel.RemoteDesktopManager
         [Action("BrowseHosts:")]
         void butBrowseHosts_click(NSObject sender)
         {
-            var host = UIService.SelectHost(this.Engine, null);
+            var host = UIService.SelectHost(null);
             if (host != null)
             {
                 ConnectionModel.VPN.Name = host;
