@@ -91,8 +91,8 @@ namespace Client
 				lastItem.BottomConstraint = null;
 			}
 
-			// The view holds item.Clone() rather than the caller's instance.
-			WebCustomAutoFillSettingsItemView view = new WebCustomAutoFillSettingsItemView(item.Clone());
+			// The view holds item.Duplicate() rather than the caller's instance.
+			WebCustomAutoFillSettingsItemView view = new WebCustomAutoFillSettingsItemView(item.Duplicate());
 			view.Bind(new NSString("enabled"), this, "enabled", ObjectHelper.NSDictionaryEmpty);
 			view.OnDelete += View_OnDelete;
 			items.Add(view);
@@ -195,7 +195,7 @@ namespace Client
 
 			actionBar = new ActionBar();
 			NSImage addImage = NSImage.ImageNamed(NSImageName.AddTemplate);
-			ActionBarButton addButton = actionBar.AddActionButton((_, __) => AddItem(new WebCustomAutoFillHtmlItem { Name = UIResources.lblName }), addImage, UIResources.butAdd);
+			NSButton addButton = actionBar.AddActionButton((_, __) => AddItem(new WebCustomAutoFillHtmlItem { Name = UIResources.lblName }), addImage, UIResources.butAdd);
 			addButton.Bind(new NSString("enabled"), this, "enabled", ObjectHelper.NSDictionaryEmpty);
 			actionBar.TranslatesAutoresizingMaskIntoConstraints = false;
 			AddSubview(actionBar);
