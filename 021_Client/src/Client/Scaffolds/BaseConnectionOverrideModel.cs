@@ -39,6 +39,57 @@ namespace Client.Scaffolds
             }
         }
 
+        private NSArray availableScreenSizes;
+
+        [Export("availableScreenSizes")]
+        public NSArray AvailableScreenSizes => availableScreenSizes ??= UIHelper.GetEnumValues<Daldevel.Hub.Interoperability.Common.ScreenSize>();
+
+        /// <summary>
+        /// The choice of AvailableScreenSizes that holds the override's ScreenSize; a null choice stores Default.
+        /// </summary>
+        [Export("ScreenSizeValue")]
+        public EnumValueModel ScreenSizeValue
+        {
+            get => AvailableScreenSizes.ToManagedArray<EnumValueModel>().FirstOrDefault(size => size.Value == (int)BaseConnectionOverride.ScreenSize);
+            set
+            {
+                WillChangeValue("ScreenSizeValue");
+                BaseConnectionOverride.ScreenSize = value == null ? Daldevel.Hub.Interoperability.Common.ScreenSize.Default : (Daldevel.Hub.Interoperability.Common.ScreenSize)value.Value;
+                DidChangeValue("ScreenSizeValue");
+            }
+        }
+
+        /// <summary>
+        /// The redirected folders as the drives sheet's array controller edits them (a mutable array of paths); the
+        /// override keeps them as a string array.
+        /// </summary>
+        [Export("redirectedDrivesMac")]
+        public NSMutableArray RedirectedDrivesMac
+        {
+            get
+            {
+                var drives = new NSMutableArray();
+                foreach (var drive in BaseConnectionOverride.RedirectedDrivesMac ?? System.Array.Empty<string>())
+                    drives.Add(new NSString(drive));
+                return drives;
+            }
+            set
+            {
+                WillChangeValue("redirectedDrivesMac");
+                BaseConnectionOverride.RedirectedDrivesMac = value == null ? null : NSArray.FromArray<NSString>(value).Select(drive => drive.ToString()).ToArray();
+                DidChangeValue("redirectedDrivesMac");
+            }
+        }
+
+        /// <summary>
+        /// Ends the editing of the override (the override pages call it on OK). Every setter of this model writes
+        /// straight to the override, so nothing is pending and the commit succeeds.
+        /// </summary>
+        public bool CommitChanges()
+        {
+            return true;
+        }
+
         /// <summary>
         /// The override's jump settings (created empty on first use).
         /// </summary>

@@ -88,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.AwakeFromNib();
 
-            EnableCustomScreenSize = ConnectionOverrideModel.ScreenSizeValue.Value == UAA_Screen.Custom;
+            EnableCustomScreenSize = ConnectionOverrideModel.ScreenSizeValue.Value == (int)Daldevel.Hub.Interoperability.Common.ScreenSize.Custom;
 
             ConnectionOverrideModel.AddObserver(this, "ScreenSizeValue", Foundation.NSKeyValueObservingOptions.New, IntPtr.Zero);
         }
@@ -103,7 +103,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if ((string)keyPath == "ScreenSizeValue")
                 {
-                    EnableCustomScreenSize = ConnectionOverrideModel.ScreenSizeValue.Value == UAA_Screen.Custom;
+                    EnableCustomScreenSize = ConnectionOverrideModel.ScreenSizeValue.Value == (int)Daldevel.Hub.Interoperability.Common.ScreenSize.Custom;
                     return;
                 }
             }
