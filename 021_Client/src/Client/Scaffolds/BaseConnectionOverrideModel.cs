@@ -192,6 +192,102 @@ namespace Client.Scaffolds
             }
         }
 
+        [Export("gatewayCredentialConnectionGroup")]
+        public string GatewayCredentialConnectionGroup
+        {
+            get => BaseConnectionOverride.GatewayCredentialConnectionGroup;
+            set
+            {
+                WillChangeValue("gatewayCredentialConnectionGroup");
+                BaseConnectionOverride.GatewayCredentialConnectionGroup = value;
+                DidChangeValue("gatewayCredentialConnectionGroup");
+            }
+        }
+
+        [Export("gatewayCredentialConnectionID")]
+        public string GatewayCredentialConnectionID
+        {
+            get => BaseConnectionOverride.GatewayCredentialConnectionID;
+            set
+            {
+                WillChangeValue("gatewayCredentialConnectionID");
+                BaseConnectionOverride.GatewayCredentialConnectionID = value;
+                DidChangeValue("gatewayCredentialConnectionID");
+            }
+        }
+
+        [Export("gatewayCredentialDynamicDescription")]
+        public string GatewayCredentialDynamicDescription
+        {
+            get => BaseConnectionOverride.GatewayCredentialDynamicDescription;
+            set
+            {
+                WillChangeValue("gatewayCredentialDynamicDescription");
+                BaseConnectionOverride.GatewayCredentialDynamicDescription = value;
+                DidChangeValue("gatewayCredentialDynamicDescription");
+            }
+        }
+
+        [Export("gatewayCredentialDynamicValue")]
+        public string GatewayCredentialDynamicValue
+        {
+            get => BaseConnectionOverride.GatewayCredentialDynamicValue;
+            set
+            {
+                WillChangeValue("gatewayCredentialDynamicValue");
+                BaseConnectionOverride.GatewayCredentialDynamicValue = value;
+                DidChangeValue("gatewayCredentialDynamicValue");
+            }
+        }
+
+        [Export("gatewayDomain")]
+        public string GatewayDomain
+        {
+            get => BaseConnectionOverride.GatewayDomain;
+            set
+            {
+                WillChangeValue("gatewayDomain");
+                BaseConnectionOverride.GatewayDomain = value;
+                DidChangeValue("gatewayDomain");
+            }
+        }
+
+        [Export("gatewayPassword")]
+        public string GatewayPassword
+        {
+            get => BaseConnectionOverride.GatewayPassword;
+            set
+            {
+                WillChangeValue("gatewayPassword");
+                BaseConnectionOverride.GatewayPassword = value;
+                DidChangeValue("gatewayPassword");
+            }
+        }
+
+        [Export("gatewayPersonalConnectionID")]
+        public string GatewayPersonalConnectionID
+        {
+            get => BaseConnectionOverride.GatewayPersonalConnectionID;
+            set
+            {
+                WillChangeValue("gatewayPersonalConnectionID");
+                BaseConnectionOverride.GatewayPersonalConnectionID = value;
+                DidChangeValue("gatewayPersonalConnectionID");
+            }
+        }
+
+        [Export("gatewayUserName")]
+        public string GatewayUserName
+        {
+            get => BaseConnectionOverride.GatewayUserName;
+            set
+            {
+                WillChangeValue("gatewayUserName");
+                BaseConnectionOverride.GatewayUserName = value;
+                DidChangeValue("gatewayUserName");
+            }
+        }
+
         [Export("overrideJump")]
         public bool OverrideJump
         {

@@ -1,3 +1,4 @@
+using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using System;
 using System.Linq;
@@ -83,67 +84,39 @@ namespace Daldevel.RemoteDesktopManager
             credentialOverrideTabViewController = new CredentialOverrideTabViewController(false);
 
             // We bind the 'credentialOverrideTabViewController' regular fields to our ConnectionOverrideModel's one.
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.VaultConnection),
+            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind("credentialConnectionID",
                                                                                  ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.VaultConnectionCredentialOverride),
+                                                                                 "gatewayCredentialConnectionID",
                                                                                  new NSDictionary() );
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.IsSharedCredentials),
+            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind("userName",
                                                                                  ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.IsSharedCredentials),
+                                                                                 "gatewayUserName",
                                                                                  new NSDictionary() );
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.UserName),
+            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind("domain",
                                                                                  ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.UserName),
+                                                                                 "gatewayDomain",
                                                                                  new NSDictionary() );
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.Domain),
+            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind("password",
                                                                                  ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.Domain),
-                                                                                 new NSDictionary() );
-            // The account type is bound to GatewayAccountType, not to a property with the same
-            // name as the source.
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.CurrentAccountType),
-                                                                                 ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.GatewayAccountType),
+                                                                                 "gatewayPassword",
                                                                                  new NSDictionary() );
 
             // We bind the 'credentialOverrideTabViewController' credential Override fields to our ConnectionOverrideModel's one.
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.ConnectionID),
+            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind("personalCredentialConnectionID",
                                                                                  ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.ConnectionID),
+                                                                                 "gatewayPersonalConnectionID",
                                                                                  new NSDictionary() );
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.FileBased),
+            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind("credentialConnectionGroup",
                                                                                  ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.FileBased),
+                                                                                 "gatewayCredentialConnectionGroup",
                                                                                  new NSDictionary() );
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.DaldevelPasswordServer),
+            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind("credentialDynamicDescription",
                                                                                  ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.DaldevelPasswordServer),
+                                                                                 "gatewayCredentialDynamicDescription",
                                                                                  new NSDictionary() );
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.WindowsVault),
+            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind("credentialDynamicValue",
                                                                                  ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.WindowsVault),
-                                                                                 new NSDictionary() );
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.KeePass),
-                                                                                 ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.KeePass),
-                                                                                 new NSDictionary() );
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.OnePassword),
-                                                                                 ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.OnePassword),
-                                                                                 new NSDictionary() );
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.PasswordList),
-                                                                                 ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.PasswordList),
-                                                                                 new NSDictionary() );
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.DelineaSecretServer),
-                                                                                 ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.DelineaSecretServer),
-                                                                                 new NSDictionary() );
-            // DelineaConnectionID is bound to SecretServerConnectionID; the names differ on
-            // purpose.
-            credentialOverrideTabViewController.CredentialOverrideDataModel.Bind(nameof(Controls.CredentialOverrideDataModel.DelineaConnectionID),
-                                                                                 ConnectionOverrideModel,
-                                                                                 nameof(Business.RDPGatewayOverrideModel.SecretServerConnectionID),
+                                                                                 "gatewayCredentialDynamicValue",
                                                                                  new NSDictionary() );
 
             // Hides the embedded-credentials option so it does not appear for the gateway.

@@ -1,0 +1,59 @@
+using System.Reflection;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Foundation;
+
+namespace Client.Tests;
+
+/// <summary>
+/// Pages opened in the started program as the program opens them: the RDP override tab (what the override dialog's
+/// factory builds for an RDP entry) with the gateway sheet its Credentials button opens.
+/// </summary>
+public class ScreensTestsRG : IClassFixture<StartedProgram>
+{
+    /// <summary>
+    /// Runs the action the user starts, answering each dialog it opens with the given step (then OK).
+    /// </summary>
+    static void WithDialogs(Action action, Action<BaseViewController> step)
+    {
+        var observer = NSNotificationCenter.DefaultCenter.AddObserver(AppKit.NSWindow.DidBecomeKeyNotification, notification =>
+        {
+            if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController { ContentController: BaseViewController content } dialog)
+            {
+                step(content);
+                typeof(DialogWindowController).GetMethod("butDefaultOK_Click", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+            }
+        });
+        try
+        {
+            StartedProgram.OnMain(action);
+        }
+        finally
+        {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
+        }
+    }
+
+    [Fact]
+    public void TheRdpOverridesGatewaySheetWritesTheGatewayCredentialsIntoTheOverride()
+    {
+        var connectionOverride = new BaseConnectionOverride();
+        var tab = Assert.IsType<RemoteDesktopOverrideTabViewController>(StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.OverrideSettingsView.CreateController(new RDPConnectionTypeDescriptor());
+            created.ConnectionOverride = connectionOverride;
+            _ = created.View;
+            return created;
+        }));
+
+        // The user presses Credentials and, in the gateway sheet's credential editor, types the gateway's account.
+        WithDialogs(() => tab.PerformSelector(new ObjCRuntime.Selector("butCredentialsClick:"), null, 0), sheet =>
+        {
+            var editor = (CredentialOverrideTabViewController)typeof(RDPGatewayOverrideViewController)
+                .GetField("credentialOverrideTabViewController", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(Assert.IsType<RDPGatewayOverrideViewController>(sheet))!;
+            (editor.CredentialOverrideDataModel.UserName, editor.CredentialOverrideDataModel.Domain, editor.CredentialOverrideDataModel.Password) = ("gwuser", "corp", "secret");
+        });
+
+        Assert.Equal(("gwuser", "corp", "secret"), (connectionOverride.GatewayUserName, connectionOverride.GatewayDomain, connectionOverride.GatewayPassword));
+    }
+}
