@@ -146,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager
         private NSView GetView()
         {
             // Four 32-point rows are created, but the option row never receives a cell.
-            var grid = new UIGrid.UIGrid(DockStyle.Fill);
+            var grid = new UIGrid.UIGrid("WaykDenGridView");
 
             var box = grid.CreateBox(null);
             var serverRow = box.CreateRow(32, null);

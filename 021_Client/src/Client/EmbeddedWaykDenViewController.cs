@@ -302,11 +302,11 @@ namespace Client
 			
             if(newEntry)
 			{
-				item = ConnectionManager.CreateConnectionInstance(ConnectionType.Wayk, group: true);
+				item = ConnectionManager.CreateConnectionInstance(ConnectionType.Wayk);
 			}
 			else
 			{
-				item = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.Wayk, group: true);
+				item = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.Wayk);
 			}
 
 			item.Name = machine.Name;
@@ -316,7 +316,7 @@ namespace Client
 			item.Wayk.Host = machine.DenId;
 			item.Wayk.UseWaykDen = true;
 			item.Wayk.WaykAuthenticationMode = Daldevel.RemoteDesktopManager.WaykAuthenticationMode.Basic;
-			item.Wayk.PreferredAuthType = Daldevel.RemoteDesktopManager.WaykAuthType.Token;
+			item.Wayk.PreferredAuthType = Daldevel.Hub.Interoperability.Common.WaykAuthType.Default;
 			item.Wayk.DenAddress = Connection.WaykDen.Host;
 			item.Wayk.WaykDenConnectionId = Connection.ID.ToString();
 

@@ -190,6 +190,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static NSImage UserSpecificTemplate => Image(nameof(UserSpecificTemplate));
         public static NSImage VMRCTemplate => Image(nameof(VMRCTemplate));
         public static NSImage ViewTemplate => Image(nameof(ViewTemplate));
+        public static NSImage WaykTemplate => Image(nameof(WaykTemplate));
         public static NSImage YosemiteTabCloseFront => Image(nameof(YosemiteTabCloseFront));
         public static NSImage YosemiteTabCloseFrontPressed => Image(nameof(YosemiteTabCloseFrontPressed));
         public static NSImage YosemiteTabCloseFrontRollover => Image(nameof(YosemiteTabCloseFrontRollover));

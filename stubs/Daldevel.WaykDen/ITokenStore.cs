@@ -1,3 +1,4 @@
+// Stand-in (stubs/Daldevel.WaykDen): the Wayk Den client library's token interfaces, which the core's TokenStore and LoginToken implement.
 namespace Daldevel.WaykDen.Credentials
 {
     /// <summary>
