@@ -21,7 +21,7 @@ namespace Client.Scaffolds
 			get
 			{
 				if (_addOnInfos == null)
-					_addOnInfos = AddOnManager.AddOnInfos.Where(f => f.AddOnCategoryService.HasService(AddOnCategory.SupportVPN))
+					_addOnInfos = VPNService.Descriptors.OfType<AddOnVPNTypeDescriptor>().Select(f => AddOnManager.GetAddOnInfo(f.AddOn.AddOnID))
 						.ToArray();
 				return _addOnInfos;
 			}
@@ -30,6 +30,7 @@ namespace Client.Scaffolds
 		[Export("application")]
 		public AddOnValueModel Application
 		{
+			get => AvailableApplications.ToManagedArray<AddOnValueModel>().FirstOrDefault(m => _selectApplication(m) && _selectApplicationSubType(m));
 			set
 			{
 				WillChangeValue(@"application");
@@ -87,18 +88,18 @@ namespace Client.Scaffolds
 				if (_availableApplications == null)
 				{
 					var mutableArray = new NSMutableArray();
-					mutableArray.AddObjects(GetDefaultApplications());
-					mutableArray.AddObjects(GetAddOnApplications());
+					mutableArray.AddObjects(BuildApplications());
+					mutableArray.AddObjects(BuildApplicationsAddons());
 
 					// If a stored subtype matches no known entry, an Other entry labelled Unknown
 					// is appended. This lets the current choice still appear in the list.
 					if (!string.IsNullOrEmpty(((VPNConnection)Connection).ApplicationSubType))
 					{
-						var selectedAddOn = AddOnInfos.FirstOrDefault(f => VPNService.IsVPNCategory(((VPNConnection)Connection).ApplicationSubType));
+						var selectedAddOn = AddOnInfos.FirstOrDefault(_selectFromVpnAddons);
 						if (selectedAddOn == null &&
-						    VPNService.Descriptors.FirstOrDefault(f => f.AddOnData == ((VPNConnection)Connection).ApplicationSubType) == null)
+						    VPNService.Descriptors.FirstOrDefault(_selectFromVpnDescriptor) == null)
 						{
-							var model = new AddOnValueModel(typeof(VPNApplication), VPNApplication.Other.ToString(), Locale.Localize("Unknown"), ((VPNConnection)Connection).ApplicationSubType);
+							var model = new AddOnValueModel(typeof(VPNApplication), VPNApplication.Other.ToString(), Daldevel.RemoteDesktopManager.Properties.UIResources.lblUnknown, ((VPNConnection)Connection).ApplicationSubType);
 							mutableArray.Add(model);
 						}
 					}
@@ -141,7 +142,7 @@ namespace Client.Scaffolds
 						CredentialSourceMode.LingeringPrivateVaultServerCredential
 					};
 
-					_availableCredentialModes = UIHelper.GetEnumValues(arr);
+					_availableCredentialModes = UIHelper.GetEnumValuesIncluded(arr);
 				}
 				return _availableCredentialModes;
 			}
@@ -250,6 +251,7 @@ namespace Client.Scaffolds
 		[Export("currentCategoryVPNType")]
 		public EnumValueModel CurrentCategoryVPNType
 		{
+			get => _currentCategoryVPNType ?? Application;
 			set
 			{
 				WillChangeValue(@"currentCategoryVPNType");
@@ -480,7 +482,7 @@ namespace Client.Scaffolds
 			{
 				// Connect is the only open mode offered.
 				if (_vPNOpenModes == null)
-					_vPNOpenModes = UIHelper.GetEnumValues(new[] { VPNMode.Connect });
+					_vPNOpenModes = UIHelper.GetEnumValuesIncluded(new[] { VPNMode.Connect });
 				return _vPNOpenModes;
 			}
 		}
