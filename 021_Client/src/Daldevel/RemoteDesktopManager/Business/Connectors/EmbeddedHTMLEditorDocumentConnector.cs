@@ -30,7 +30,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 		{
 			try
 			{
-				byte[] data = DocumentTypeService.ExportDocumentToBytes(Engine, result.Connection);
+				byte[] data = DocumentTypeService.ExportDocumentToBytes(result.Connection);
 
 				return new EmbeddedHTMLEditorView(result, data);
 			}
