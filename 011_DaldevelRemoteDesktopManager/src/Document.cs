@@ -48,6 +48,10 @@ namespace Daldevel.RemoteDesktopManager
         // The document kinds the Linux front end's action states name.
         Handbook,
         Credital,
+        // The document kinds the GTK document page saves without a file (a group's, a link's) and keeps in the XML (KeePass).
+        Group,
+        Link,
+        KeePassKdbx,
     }
 
 	/// <summary>

@@ -17,7 +17,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public bool IsEmpty => !(this.OverrideCredential || this.OverrideCustomFields || this.OverrideGateway || this.OverrideJump
             || this.OverrideKeyboardHook || this.OverridePrinters || this.OverridePrivateKey || this.OverrideResources
             || this.OverrideScreenSize || this.OverrideToolCredential || this.OverrideVPNCredential || this.OverrideWebBrowserApplication
-            || this.OverrideCyberArkPrivilegedAccount || this.OverrideCyberArkJumpConnectionID);
+            || this.OverrideCyberArkPrivilegedAccount || this.OverrideCyberArkJumpConnectionID
+            || this.OverrideRemoteSound || this.OverridePorts || this.OverrideLocation || this.OverrideClipboard || this.OverrideSmartCards);
 
         public DateTime CreationDateTime { get; set; }
 

@@ -1,4 +1,5 @@
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Properties;
 using static Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager.Managers
@@ -58,6 +59,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
         internal static string GetTypeID(DocumentConnectionType connectionType, string subType)
         {
             return DocumentTypeService.GetTypeID(connectionType, subType);
+        }
+
+        /// <summary>
+        /// A document kept in the data source (database or embedded) that is to be synchronized to the offline cache
+        /// but is larger than the data source's offline maximum (in MB) is not synchronized: the user is told the maximum.
+        /// </summary>
+        internal static void CheckForOfflineSyncMaxFileSize(Connection connection, DocumentDataMode dataMode, SynchronizeDocumentToOfflineMode syncMode)
+        {
+            int maxSize = ConnectionManager.DataSourceSettings?.OfflineModeDocumentSyncMaximumFileSize ?? 0;
+            if (dataMode is DocumentDataMode.Database or DocumentDataMode.Embedded && syncMode == SynchronizeDocumentToOfflineMode.Enabled
+                && maxSize > 0 && FileManager.GetFileSizeInMB(connection.Document.Size) > maxSize)
+            {
+                UIService.ShowWarningMessage(string.Format(MsgResources.MaximumFileSize, ((long)maxSize * 1024 * 1024).FormatByteToString(false, false)));
+            }
         }
     }
 }

@@ -4,7 +4,6 @@ using Client.Utils;
 using Client.Views.Controls;
 using Client.Windows.Select;
 using Daldevel.RemoteDesktopManager.Business;
-using Daldevel.RemoteDesktopManager.Kernel.Contracts;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
@@ -112,7 +111,7 @@ namespace Client.Views.Connections.CredentialSettings
 
         #region Constructors
 
-        public CyberArkCredentialSettingsView(Connection credentialConnection, ConnectionEditMode connectionEditMode) : base(credentialConnection, connectionEditMode)
+        public CyberArkCredentialSettingsView(ConnectionEngine engine, Connection credentialConnection, ConnectionEditMode connectionEditMode) : base(engine, credentialConnection, connectionEditMode)
         {
             this.imgInvalidLicense.Pixbuf = Daldevel.RemoteDesktopManager.Managers.ImageResources.GetSvgLargeImage(SvgNames.Error, Daldevel.RemoteDesktopManager.Managers.ImagePaletteType.All).ToPixbuf();
 
@@ -338,7 +337,7 @@ namespace Client.Views.Connections.CredentialSettings
             // Only vault-type credential-provider entries can serve as the linked login
             // credential. The selection is restored further down, only when the AAM branch is
             // taken.
-            foreach (var cyberArkConnection in ConnectionManager.Connections.Where(conn => conn.ConnectionType == ConnectionType.CredentialProvider && conn.Credentials.CredentialType == CredentialResolverConnectionType.CyberArk))
+            foreach (var cyberArkConnection in ConnectionManager.Connections.Where(conn => conn.ConnectionType == ConnectionType.Credential && conn.Credentials.CredentialType == CredentialResolverConnectionType.CyberArk))
             {
                 this.storeAuthenticationCredentials.AppendValues(cyberArkConnection.GetNameFull(), cyberArkConnection);
             }
@@ -346,7 +345,7 @@ namespace Client.Views.Connections.CredentialSettings
             // Static-credential entries are offered as the one-time-code source. The stored ID is
             // matched by string comparison of the GUID text.
             foreach (var cyberArkConnection in ConnectionManager.Connections.Where(conn =>
-                conn.ConnectionType == ConnectionType.CredentialProvider && conn.Credentials.CredentialType == CredentialResolverConnectionType.StaticCredentials))
+                conn.ConnectionType == ConnectionType.Credential && conn.Credentials.CredentialType == CredentialResolverConnectionType.StaticCredentials))
             {
                 var iter = this.storeRSASecurID.AppendValues(cyberArkConnection.GetNameFull(), cyberArkConnection);
                 if (cyberArkConnection.ID.ToString() == this.Connection.Credentials.CyberArkRSASecurIDConnectionID)

@@ -159,7 +159,7 @@ namespace Client.Views.Connections.CredentialSettings
                     OnePasswordWebHostMode hostMode = CurrentHostMode;
                     // Only the URL format is checked here, before any other field. The emptiness
                     // check below is skipped in template or default-settings mode.
-                    if (hostMode == OnePasswordWebHostMode.EntireURL && !ValidationHelper.IsValidWebUrlWithMessage(txtUrl.Text, false))
+                    if (hostMode == OnePasswordWebHostMode.EntireURL && !ValidationHelper.IsValidWebUrlWithMessage(txtUrl.Text))
                     {
                         return false;
                     }
@@ -414,7 +414,7 @@ namespace Client.Views.Connections.CredentialSettings
 			switch (CurrentHostMode)
 			{
 				case OnePasswordWebHostMode.Cloud:
-					result = OnePasswordManager.Initialize(Engine, email, password, keyFile, uuid, region, loginMethod);
+					result = OnePasswordManager.Initialize(email, password, keyFile, uuid, region, loginMethod);
 					break;
 				case OnePasswordWebHostMode.EntireURL:
 					if (String.IsNullOrEmpty(newUrl))
@@ -423,7 +423,7 @@ namespace Client.Views.Connections.CredentialSettings
 						return;
 					} 
 					else {
-						result = OnePasswordManager.Initialize(Engine, email, password, keyFile, uuid, newUrl, loginMethod);
+						result = OnePasswordManager.Initialize(email, password, keyFile, uuid, newUrl, loginMethod);
 					}
 					break;
 			}
@@ -435,7 +435,7 @@ namespace Client.Views.Connections.CredentialSettings
 				return;
 			}
 
-			var select = Kernel.UIService.ShowSelectOnePasswordWebEntry(Engine, OnePasswordManager.Vaults, result, Connection.Credentials.AllowSSHKeyRetrieval);
+			var select = Kernel.UIService.ShowSelectOnePasswordWebEntry(OnePasswordManager.Vaults, result);
 			
 			// On cancel the previously chosen title, account id and vault id are kept.
 			if (!select.Canceled)

@@ -70,8 +70,8 @@ namespace Client.Views.Connections.DocumentSettings
         private bool hasOfflineEmbeddedDataInfoData;
         private bool isUpdate;
 
-        public DefaultDocumentSettingsView(Connection connection, ConnectionEditMode connectionEditMode)
-            : base(connection, connectionEditMode)
+        public DefaultDocumentSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode)
+            : base(engine, connection, connectionEditMode)
         {
             if (this.isNew && (this.Connection.IsPrivate && PrivateConnectionManager.PrivateDataSource.Attachment.IsPrivateAttachmentSupported || !this.Connection.IsPrivate && ConnectionManager.DataSource.Attachment.IsPrivateAttachmentSupported) || this.Connection.Document.DocumentDataMode == DocumentDataMode.Embedded)
             {
@@ -178,7 +178,7 @@ namespace Client.Views.Connections.DocumentSettings
                     connectionToSave.Document.Size = -1;
                     break;
                 default:
-                    connectionToSave.Document.DocumentDataMode = DocumentDataMode.Local;
+                    connectionToSave.Document.DocumentDataMode = DocumentDataMode.File;
                     connectionToSave.Document.Filename = this.txtURI.Text;
                     // A local path that does not exist leaves Size unchanged instead of failing
                     // the save.
@@ -211,13 +211,13 @@ namespace Client.Views.Connections.DocumentSettings
         /// </summary>
         private bool CanSaveConnection()
         {
-            DocumentDataMode selectedMode = WidgetUtils.GetSelectedValue(this.cbMode, DocumentDataMode.Undefined);
+            DocumentDataMode selectedMode = WidgetUtils.GetSelectedValue<DocumentDataMode>(this.cbMode);
 
             // Group, Link and Credential document types may be saved in Local mode without a file.
-            if (!this.IsTemplateOrDefaultSettingsMode && selectedMode == DocumentDataMode.Local
+            if (!this.IsTemplateOrDefaultSettingsMode && selectedMode == DocumentDataMode.File
                                                        && this.Connection.Document.DocumentType != DocumentConnectionType.Group
                                                        && this.Connection.Document.DocumentType != DocumentConnectionType.Link
-                                                       && this.Connection.Document.DocumentType != DocumentConnectionType.Credential)
+                                                       && this.Connection.Document.DocumentType != DocumentConnectionType.Credital)
             {
                 // An existing document only needs a non-empty path; a new one needs the file to
                 // exist on disk.
@@ -388,7 +388,7 @@ namespace Client.Views.Connections.DocumentSettings
             this.butSaveAs.Visible = this.butUpdateDocument.Visible = isEmbeddedOrDatabase && !this.isNew;
             // Replaces the Browse visibility set above: existing stored documents use Update
             // Document instead, and Local always allows browsing.
-            this.butBrowse.Visible = this.isNew && isEmbeddedOrDatabase || this.documentDataMode == DocumentDataMode.Local;
+            this.butBrowse.Visible = this.isNew && isEmbeddedOrDatabase || this.documentDataMode == DocumentDataMode.File;
 
             // Tells other option editors listening for "documentDataMode" about the new mode.
             OptionChangeManager.SignalChanges(sender, "documentDataMode", this.documentDataMode);

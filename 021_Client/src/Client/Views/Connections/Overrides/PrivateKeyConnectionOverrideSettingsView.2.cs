@@ -103,8 +103,8 @@ namespace Client.Views.Connections.Overrides
                         key.PrivateKeyData = string.Empty; 
                         key.PrivateKeyPassPhrase = string.Empty;
                         break;
-                    case PrivateKeyType.File_PPK:
-                        key.PrivateKeyType = PrivateKeyType.File_PPK;
+                    case PrivateKeyType.IdentityFromSearch:
+                        key.PrivateKeyType = PrivateKeyType.IdentityFromSearch;
                         key.PrivateKeyConnectionID = string.Empty;
                         key.PrivateKeySearchString = txtPrivateKeyName.Text;
                         key.PrivateKeyFileName = string.Empty;
@@ -479,7 +479,7 @@ namespace Client.Views.Connections.Overrides
 
             store.Clear();
 
-            List<PrivateKeyType> keyTypeExcludedSessionType = new List<PrivateKeyType> { PrivateKeyType.File_PPK };
+            List<PrivateKeyType> keyTypeExcludedSessionType = new List<PrivateKeyType> { PrivateKeyType.IdentityFromSearch };
             if (!ShowNoKey)
             {
                 keyTypeExcludedSessionType.Add(PrivateKeyType.None);

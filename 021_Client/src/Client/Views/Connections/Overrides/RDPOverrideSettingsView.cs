@@ -69,7 +69,7 @@ public sealed class RDPOverrideSettingsView : BaseConnectionOverrideView
 
     private bool? gatewayBypassLocalTempValue = false;
 
-    public RDPOverrideSettingsView(ConnectionEngine engine, Connection connection,
+    public RDPOverrideSettingsView(Connection connection,
         BaseConnectionOverride connectionOverride, ConnectionOverrideMode overrideMode) : base(connection,
         connectionOverride, overrideMode, BuilderHelper.GetSourceFile())
     {
@@ -84,8 +84,8 @@ public sealed class RDPOverrideSettingsView : BaseConnectionOverrideView
         cbScreenSizingMode.PopulateLocalized(
             (value => value == connectionOverride.RDPScreenSizingMode), new[]
             {
-                RDPScreenSizingMode.UseCurrentWindowSize,
-                RDPScreenSizingMode.UseDesktopSize
+                RDPScreenSizingMode.SmartResolution,
+                RDPScreenSizingMode.WorkArea
             });
         (cbRemoteDesktopSize.Model as ListStore)?.Clear();
         cbRemoteDesktopSize.PopulateLocalized<ScreenSize>(value => value == connectionOverride.ScreenSize);
@@ -102,13 +102,13 @@ public sealed class RDPOverrideSettingsView : BaseConnectionOverrideView
         cbKeyboard.PopulateLocalized(value => value == connectionOverride.KeyboardHook,
             new[]
             {
-                KeyboardHook.LocalKeyboard
+                KeyboardHook.OnTheLocalComputer
             });
         // The credential subview is created on the first load only and reused afterwards. It binds
         // to the "gridCredential" widget from the builder file.
         if (this.credentialView == null)
         {
-            this.credentialView = new CredentialOverrideSettingsView(this.Engine, this.Connection,
+            this.credentialView = new CredentialOverrideSettingsView(this.Connection,
                 connectionOverride, this.OverrideMode, this.Builder.GetRawOwnedObject("gridCredential"));
         }
 
