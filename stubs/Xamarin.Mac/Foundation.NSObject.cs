@@ -179,14 +179,16 @@ namespace Foundation
 		public void SetNullValueForKeyPath(NSString keyPath, bool value) => SetValueForKeyPath(null, keyPath);
 		public void SetNullValueForKeyPath(string keyPath, bool value) => SetNullValueForKeyPath(new NSString(keyPath), value);
 		// AppKit gives a bound key the observed value at once: a view controller's property exported under the binding's
-		// name (as pages bind a child page's connectionModel to their own) takes that value when bound; later changes
-		// are not followed, and other bindings do nothing here.
+		// name (as pages bind a child page's connectionModel to their own; as KVC finds its set<Key>: setter, the name's
+		// first letter may be either case) takes that value when bound; later changes are not followed, and other
+		// bindings do nothing here.
 		public virtual void Bind(NSString binding, NSObject observable, string keyPath, NSDictionary options)
 		{
-			if (this is AppKit.NSViewController && observable != null && KeyProperty((string)binding) is { CanWrite: true } p && p.GetCustomAttributes(typeof(ExportAttribute), true).OfType<ExportAttribute>().Any(e => e.Selector == (string)binding))
+			if (this is AppKit.NSViewController && observable != null && KeyProperty((string)binding) is { CanWrite: true } p && p.GetCustomAttributes(typeof(ExportAttribute), true).OfType<ExportAttribute>().Any(e => SetterKey(e.Selector) == SetterKey((string)binding)))
 				SetValueForKey(observable.ValueForKeyPath(new NSString(keyPath)), binding);
 		}
 		public virtual void Bind(string binding, NSObject observable, string keyPath, NSDictionary options) => Bind((NSString)binding, observable, keyPath, options);
+		static string SetterKey(string key) => string.IsNullOrEmpty(key) ? key : char.ToUpperInvariant(key[0]) + key[1..];
 		public virtual void Unbind(NSString binding) { }
 		public virtual void Unbind(string binding) => Unbind((NSString)binding);
 		public virtual NSDictionary GetBindingInfo(NSString binding) => null;

@@ -49,6 +49,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static Version GetLastExtensionVersion(string extensionId) => null;
 
+        /// <summary>
+        /// Whether the browser has one of the extensions above.
+        /// </summary>
+        public static bool IsSupported(WebBrowserApplication browser) => browser is WebBrowserApplication.Safari or WebBrowserApplication.Chrome or WebBrowserApplication.Firefox or WebBrowserApplication.Opera;
+
         public static ExtensionStatus SafariPluginState() => ExtensionStatus.NotInstalled;
 
         public static ExtensionStatus ChromePluginState() => ExtensionStatus.NotInstalled;

@@ -2169,6 +2169,7 @@ namespace Client.Scaffolds
         private WebBrowserHtmlProfile _Profile;
         [Export("profile")]
         public EnumValueModel Profile { 
+            get => AvailableProfiles.ToManagedArray<EnumValueModel>().FirstOrDefault(ProfileIsSelected);
             set
             {
                 WillChangeValue("profile");

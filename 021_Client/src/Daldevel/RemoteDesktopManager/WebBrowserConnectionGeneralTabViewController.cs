@@ -136,7 +136,7 @@ namespace Daldevel.RemoteDesktopManager
             ObservingHandler.StartObserving(this.ConnectionModel, "WebBrowserUrl", NSKeyValueObservingOptions.Initial, this.updateShowRegex);
             ObservingHandler.StartObserving(this.ConnectionModel.Web, "EnableWebBrowserExtension", NSKeyValueObservingOptions.Initial, this.updateShowRegex);
 
-            this.IsExternal = (DisplayMode)this.ConnectionModel.DisplayModeValue.Value == DisplayMode.External;
+            this.IsExternal = (ConnectionDisplayMode)this.ConnectionModel.DisplayModeValue.Value == ConnectionDisplayMode.External;
             this.applyExternWebsite();
 
             // ContinuouslyUpdatesValue pushes every keystroke into ViewModel.PasswordString. The
@@ -292,7 +292,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private void displayModeValue_PropertyChanged(String key, NSObject sender, NSDictionary e)
         {
-            this.IsExternal = (DisplayMode)this.ConnectionModel.DisplayModeValue.Value == DisplayMode.External;
+            this.IsExternal = (ConnectionDisplayMode)this.ConnectionModel.DisplayModeValue.Value == ConnectionDisplayMode.External;
             this.applyExternWebsite();
         }
 

@@ -167,12 +167,12 @@ namespace Daldevel.RemoteDesktopManager
 				OnDisplayModePropertyChanged);
 			ObservingHandler.StartObserving(ConnectionModel, nameof(Connection.WebBrowserUrl), NSKeyValueObservingOptions.New,
 				OnWebBrowserUrlPropertyChanged);
-			ObservingHandler.StartObserving(ConnectionModel.Web, nameof(WebConnection.Profile), NSKeyValueObservingOptions.New,
+			ObservingHandler.StartObserving(ConnectionModel.Web, "profile", NSKeyValueObservingOptions.New,
 				OnProfilePropertyChanged);
 
 			EnableControlChanged();
 
-			IsExternal = ConnectionModel.DisplayModeValue.Value == (long)ConnectionWebBrowserLocation.External;
+			IsExternal = ConnectionModel.DisplayModeValue.Value == (long)ConnectionDisplayMode.External;
 
 			// Discovery waits for a 500 ms quiet period after the last main-frame load, because
 			// pages can keep loading frames after the first load finishes.
@@ -205,7 +205,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// The default ids go to the desktop or mobile fields depending on the profile. The
 			// email check is only reset for the desktop profile.
-			if (ConnectionModel.Web.Profile.Value == (long)WebBrowserProfile.Desktop)
+			if (ConnectionModel.Web.Profile.Value == (long)WebBrowserHtmlProfile.Desktop)
 			{
 				ConnectionModel.Web.UserNameControlId = "username";
 				ConnectionModel.Web.PasswordControlId = "password";
@@ -232,18 +232,18 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void OnWebBrowserUrlPropertyChanged(string s, NSObject n, NSDictionary d)
 		{
-			IsExternal = ConnectionModel.DisplayModeValue.Value == (long)ConnectionWebBrowserLocation.External;
+			IsExternal = ConnectionModel.DisplayModeValue.Value == (long)ConnectionDisplayMode.External;
 		}
 
 		private void EnableControlChanged()
 		{
 			// Controls are off in batch edit, and also when credentials follow the group.
-			EnableControl = ConnectionEditMode != ConnectionEditMode.BatchEdit && ConnectionModel.CredentialSourceModeValue.Value != (long)PreferencesMode.FollowGroup;
+			EnableControl = ConnectionEditMode != ConnectionEditMode.BatchEdit && ConnectionModel.CredentialSourceModeValue.Value != (long)CredentialSourceMode.Inherited;
 		}
 
 		private void OnProfilePropertyChanged(string s, NSObject n, NSDictionary d)
 		{
-			isProfileDefault = ConnectionModel.Web.Profile.Value == (long)WebBrowserProfile.Desktop;
+			isProfileDefault = ConnectionModel.Web.Profile.Value == (long)WebBrowserHtmlProfile.Desktop;
 		}
 
 		public override bool OnBeforeOKClick()
