@@ -310,7 +310,7 @@ namespace Client.Views.Connections.DocumentSettings
 
             // A present but empty byte array (IsEmptyBytes) also counts as existing data, so the
             // save does not replace it.
-            this.hasOfflineEmbeddedDataInfoData = !ArrayUtils.IsNullOrEmpty(this.Connection.OfflineEmbeddedDataInfo.Data) || this.Connection.OfflineEmbeddedDataInfo.IsEmptyBytes;
+            this.hasOfflineEmbeddedDataInfoData = !ArrayUtils.IsNullOrEmpty(this.Connection.OfflineEmbeddedDataInfo?.Data) || this.Connection.OfflineEmbeddedDataInfo?.IsEmptyBytes == true;
         }
 
         private void OnButBrowse(object sender, EventArgs args)
