@@ -28,6 +28,9 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         [DefaultValue("")]
+        public string DefaultTemplateID { get; set; } = string.Empty;
+
+        [DefaultValue("")]
         public string Domain { get; set; }
 
         [DefaultValue(DoubleClickActions.SelectTemplate)]
@@ -117,6 +120,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         [DefaultValue(false)]
         public bool UseTemplateInformation { get; set; }
+
+        [DefaultValue(VPNOpenMode.Always)]
+        public VPNOpenMode VPNOpenMode { get; set; }
 
         /// <summary>
         /// Domain is cleared along with the user name; the password is left for

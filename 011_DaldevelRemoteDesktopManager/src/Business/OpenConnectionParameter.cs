@@ -37,6 +37,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             set;
         }
 
+        /// <summary>Opens the entry without its VPN.</summary>
+        public bool NoVPN { get; set; }
+
         public bool WarnOnMultipleOpen
         {
             get;

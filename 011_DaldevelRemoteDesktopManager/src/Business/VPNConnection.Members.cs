@@ -32,6 +32,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string DaldevelGatewayID { get; set; } = string.Empty;
 
+        /// <summary>The gateway token requested for the entry ahead of its opening (not saved).</summary>
+        [XmlIgnore]
+        public DaldevelGatewayToken GatewayToken { get; set; }
+
         [DefaultValue("")]
         public string VPNLinkLinuxID { get; set; } = string.Empty;
 

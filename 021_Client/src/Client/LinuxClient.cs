@@ -90,6 +90,7 @@ namespace Client
             ServiceContainer.Register(typeof(IRDPService), new Daldevel.RemoteDesktopManager.Mac.RDPService());
             ServiceContainer.Register(typeof(IEventService), new Daldevel.RemoteDesktopManager.Mac.EventService());
             ServiceContainer.Register(typeof(ICertificateService), new Daldevel.RemoteDesktopManager.Mac.CertificateService());
+            ServiceContainer.Register(typeof(IUserNotificationService), new Daldevel.RemoteDesktopManager.Services.UserNotificationService());
             BusinessManager.FormatService = new BusinessFormatService();
             BusinessManager.LocalizationService = new BusinessLocalizationService();
             BusinessManager.ProfilerService = new BusinessProfilerService();

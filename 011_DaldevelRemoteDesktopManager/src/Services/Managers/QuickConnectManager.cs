@@ -1,3 +1,5 @@
+using System;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Daldevel.RemoteDesktopManager.Services.Managers
@@ -15,6 +17,14 @@ namespace Daldevel.RemoteDesktopManager.Services.Managers
         public static bool QuickConnect(ConnectionEngine engine, QuickConnectParameter parameter)
         {
             return QuickConnect(parameter);
+        }
+
+        /// <summary>
+        /// A token of the data source's gateway for the entry (the gateway its VPN names); null when the data source gives none.
+        /// </summary>
+        public static DaldevelGatewayToken GetGatewayAccessToken(ConnectionEngine engine, Connection connection, Guid gatewayId)
+        {
+            return engine.DataSource.DaldevelGateway.GenerateToken(connection, null).token;
         }
     }
 }

@@ -9,5 +9,7 @@ namespace Daldevel.RemoteDesktopManager
     /// </summary>
     public class Resources : Properties.Resources
     {
+        /// <summary>The VMware Remote Console's image (the status tooltip of its opening); its art is not in the first commit.</summary>
+        public static Daldevel.Drawing.Image VMRCTemplate => new Daldevel.Drawing.Image(nameof(VMRCTemplate), Managers.ImageResources.LargeSize);
     }
 }

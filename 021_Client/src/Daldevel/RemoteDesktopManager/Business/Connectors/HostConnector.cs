@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 openParameters.NoVPN = true;
             }
 
-            if (connection.HostDetails.DoubleClickAction == DoubleClickActions.OpenSubConnection)
+            if (connection.HostDetails.DoubleClickAction == DoubleClickActions.defaut)
             {
                 if (!connection.HasChildrenLegacy && !this.Engine.HasSubConnections(connection))
                 {
@@ -69,20 +69,20 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 Guid subConnectionToLaunch = Guid.Empty;
                 Connection subConn = null;
 
-                if (!string.IsNullOrEmpty(connectionToLaunch))
+                if (connectionToLaunch != Guid.Empty)
                 {
-                    subConnectionToLaunch = connectionToLaunch.ToGuid();
+                    subConnectionToLaunch = connectionToLaunch;
                     subConn = children?.FirstOrDefault(x => x.ID == subConnectionToLaunch)?.Clone(true);
                 }
 
                 // The picker is shown when no sub-entry is preset or when the preset ID matches
                 // none of the children.
-                if (string.IsNullOrEmpty(connection.HostDetails.SubConnectionToLaunch) || subConn == null)
+                if (connection.HostDetails.SubConnectionToLaunch == Guid.Empty || subConn == null)
                 {
-                    using (var selectWindow = new SelectEntryWindow(this.Engine, ConnectionContent.Templates))
+                    using (var selectWindow = new SelectEntryWindow(ConnectionContent.Templates))
                     {
                         selectWindow.LoadConnectionList(children);
-                        if (selectWindow.Run() != ResponseConstants.OK)
+                        if (selectWindow.Run() != (int)Gtk.ResponseType.Ok)
                         {
                             return null;
                         }
@@ -90,7 +90,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                         var conn = selectWindow.SelectedConnection?.Clone(true);
                         if (this.Engine.DataSource.MustResolveSensitiveProperties)
                         {
-                            conn.HostPassword = ActionManager.ResolvePassword(this.Engine, conn.HostPassword);
+                            conn.HostPassword = ActionManager.ResolvePassword(conn.HostPassword);
                         }
 
                         SetGatewayAccessToken(conn, connection);
@@ -135,24 +135,24 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
                 Connection templateConnection = null;
 
-                if (connection.HostDetails.DoubleClickAction == DoubleClickActions.OpenDefaultTemplate)
+                if (connection.HostDetails.DoubleClickAction == DoubleClickActions.templates)
                 {
                     // In any mode other than Default, a set default template wins. Otherwise a
                     // single listed template is used directly, and any other count goes to the
                     // picker.
                     if (openConnectionMode != OpenConnectionMode.Default && connection.HostDetails.DefaultTemplateID.ToGuid() != Guid.Empty)
                     {
-                        templateConnection = TemplateManager.FindTemplate(this.Engine, connection.HostDetails.DefaultTemplateID);
+                        templateConnection = TemplateManager.FindTemplate(connection.HostDetails.DefaultTemplateID);
                     }
                     else
                     {
                         if (!ArrayUtils.IsNullOrEmpty(connection.HostDetails.TemplateIDList) && connection.HostDetails.TemplateIDList.Length == 1)
                         {
-                            templateConnection = TemplateManager.FindTemplate(this.Engine, connection.HostDetails.TemplateIDList[0].ToString());
+                            templateConnection = TemplateManager.FindTemplate(connection.HostDetails.TemplateIDList[0].ToString());
                         }
                         else
                         {
-                            templateConnection = TemplateManager.SelectHostConnectorTemplate(this.Engine, connection.HostDetails.TemplateIDList, TemplateManager.IsLocalTemplateSupported(this.Engine));
+                            templateConnection = TemplateManager.SelectHostConnectorTemplate(connection.HostDetails.TemplateIDList, TemplateManager.IsLocalTemplateSupported);
 
                             // The picker path opens the connection itself and returns, so the
                             // error below only covers a cancelled picker or a failed lookup.
@@ -208,16 +208,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
         void ApplyTemplateSettings(Connection templateConnection, Connection connection)
         {
             // The flags are inverted: a set UseTemplate* option keeps the template's own value.
-            // User, password and credential all follow the single UseTemplateCredentials option.
-            TemplateManager.ApplySpecificSettingsToTemplate(this.Engine, templateConnection, connection,
-                useHost: !connection.HostDetails.UseTemplateHost,
-                useHostCredential: !connection.HostDetails.UseTemplateCredentials,
-                useHostUser: !connection.HostDetails.UseTemplateCredentials,
-                usePassword: !connection.HostDetails.UseTemplateCredentials,
-                useVpn: connection.HostDetails.VPNOpenMode == VPNOpenMode.Optionnal,
-                gatewayOnly: connection.HostDetails.VPNOpenMode == VPNOpenMode.UseTemplate,
-                useGeneral: !connection.HostDetails.UseTemplateInformation,
-                useAuthCertificate: false);
+            // User, domain and password all follow the single UseTemplateCredentials option.
+            TemplateManager.ApplySpecificSettingsToTemplate(templateConnection, connection,
+                applyHost: !connection.HostDetails.UseTemplateHost,
+                applyDomain: !connection.HostDetails.UseTemplateCredentials,
+                applyUsername: !connection.HostDetails.UseTemplateCredentials,
+                applyPassword: !connection.HostDetails.UseTemplateCredentials,
+                applyVPN: connection.HostDetails.VPNOpenMode == VPNOpenMode.Optionnal,
+                applyInformation: !connection.HostDetails.UseTemplateInformation);
 
             // This runs after the template settings are applied, so the token is requested for the
             // VPN settings the connection will really use.
