@@ -286,7 +286,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             bool? continueWithoutVpn = null;
             VpnResult vpnResult = null;
 
-            if (parameter.Mode != OpenConnectionMode.EditReadOnly && !jumpPrepared && !parameter.NoVPN && CheckOpenVPN(connection, ref vpnResult))
+            if (parameter.Mode != OpenConnectionMode.EditReadOnly && !jumpPrepared && CheckOpenVPN(connection, ref vpnResult))
             {
                 var vpnDescriptor = VPNManager.Find(connection.VPN.Application, connection.VPN.ApplicationSubType);
                 var isAzureBastion = false;

@@ -266,7 +266,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             bool? promptVPNResult = null;
             VpnResult vpnResult = null;
             //---------
-            if (parameter.Mode != OpenConnectionMode.Document && !isJumpConnection && CheckOpenVPN(connection, ref vpnResult))
+            if (parameter.Mode != OpenConnectionMode.Document && !isJumpConnection && !parameter.NoVPN && CheckOpenVPN(connection, ref vpnResult))
             {
                 // RDP marks Azure Bastion, DG marks Daldevel Gateway, and Proxy marks the proxy
                 // tunnel and CyberArk PSM. Proxy types never call OpenVPN and never reach the
