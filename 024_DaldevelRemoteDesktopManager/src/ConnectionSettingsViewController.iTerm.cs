@@ -56,11 +56,11 @@ namespace Daldevel.RemoteDesktopManager
 
             View.AddSubview(_tabView);
 
-            // Every child controller is bound to this controller's ConnectionTypeDescriptor, so
-            // replacing the descriptor here reaches all tabs.
+            // Every child controller is bound to this controller's connection model, so all tabs
+            // edit the same entry.
             _tabPageViewController.ForEach(tabPage =>
             {
-                    tabPage.ViewController.Bind(Extensions.ToNSString(nameof(ConnectionTypeDescriptor)), this, nameof(ConnectionTypeDescriptor), ObjectHelper.NSDictionaryEmpty);
+                    tabPage.ViewController.Bind(Extensions.ToNSString("connectionModel"), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
             });
 
             // Every tab page gets the same size, that of the widest and the tallest child view, so

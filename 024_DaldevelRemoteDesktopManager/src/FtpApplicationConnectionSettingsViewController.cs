@@ -1,6 +1,7 @@
 namespace Daldevel.RemoteDesktopManager
 {
 	using System;
+	using System.Linq;
 	using Client;
 	using Foundation;
 	using Managers;
@@ -25,7 +26,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
-		public FtpApplicationConnectionSettingsViewController (IConnectionTypeDescriptor descriptor) : base (descriptor, Model, NSBundle.MainBundle)
+		public FtpApplicationConnectionSettingsViewController (IConnectionTypeDescriptor descriptor) : base (descriptor, "FtpApplicationConnectionSettingsView", NSBundle.MainBundle)
 		{
 		}
 
@@ -66,9 +67,9 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.Bind(new NSString("Value3"), this, "SharedPasswordEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(new NSString("Value4"), ConnectionModel, "DbHasSharedPassword", ObjectHelper.NSDictionaryEmpty);
 			ChangeSessionViewBasedOnType();
-			// Observes SessionId so the session list is refreshed whenever it changes; removed
-			// again in Release.
-			this.ConnectionModel.FTP.AddObserver(this, FtpConnectionTypeDescriptor.NSStringFromClass(_ => _.SessionId), NSKeyValueObservingOptions.New, IntPtr.Zero);
+			// Observes the selected application so the session list follows it; removed again in
+			// Release.
+			this.ConnectionModel.FTP.AddObserver(this, "selectedApplication", NSKeyValueObservingOptions.New, IntPtr.Zero);
 		}
 
 		[Action("butBrowseClick:")]
@@ -115,7 +116,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (control == ConnectionModel.FTP)
 			{
-				if (keyPath == FtpConnectionTypeDescriptor.NSStringFromClass(_ => _.SessionId))
+				if (keyPath == "selectedApplication")
 				{
 					ChangeSessionViewBasedOnType();
 					return;
@@ -133,7 +134,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			// Skipped when base.Release fails, mirroring the observer check in the parent editor.
-			ConnectionModel.FTP.RemoveObserver(this, FtpConnectionTypeDescriptor.NSStringFromClass(_ => _.SessionId), IntPtr.Zero);
+			ConnectionModel.FTP.RemoveObserver(this, "selectedApplication", IntPtr.Zero);
 
 			return true;
 		}
@@ -151,6 +152,21 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				SessionsList = new NSArray();
 			}
+		}
+
+		/// <summary>
+		/// The session names the current vault's other FTP entries already use, each once, sorted.
+		/// </summary>
+		void FillComboBox()
+		{
+			var sessionNames = EngineCurrencyManager.CurrentUIEngine.ConnectionWithSubConnections
+				.Where(c => c.ConnectionType == ConnectionType.FTP && c != ConnectionModel.Connection && !string.IsNullOrEmpty(c.Ftp.SessionName))
+				.Select(c => c.Ftp.SessionName)
+				.Distinct()
+				.OrderBy(n => n)
+				.ToArray();
+
+			SessionsList = NSArray.FromStrings(sessionNames);
 		}
 	}
 }

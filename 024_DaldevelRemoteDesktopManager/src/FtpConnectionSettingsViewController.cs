@@ -172,7 +172,7 @@ namespace Daldevel.RemoteDesktopManager
 			    subSettings.IsNew = IsNew;
 				// The child binds its ConnectionModel to this controller's, so both edit the same
 				// model.
-				subSettings.Bind(new NSString("ConnectionModel"), this, "ConnectionModel", ObjectHelper.NSDictionaryEmpty);
+				subSettings.Bind(new NSString("connectionModel"), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
 			}
 
 			// Add throws on a duplicate key; the ContainsKey check above keeps each mode added

@@ -82,9 +82,8 @@ namespace Daldevel.RemoteDesktopManager
 
 			imageHeader.Image = Managers.ImageResources.DataEntryWebLarge;
 
-			// The change callback on regexVisible runs whenever the property is set, including
-			// from the handlers here.
-			ObservingHandler.StartObserving(this, "regexVisible", NSKeyValueObservingOptions.New, (path, ofObj, change) =>
+			// Re-evaluated whenever the entry's whole data entry model is replaced.
+			ObservingHandler.StartObserving(ConnectionModel, "dataEntry", NSKeyValueObservingOptions.New, (path, ofObj, change) =>
 			{
 				regexVisible = ConnectionModel.DataEntry.WebEnableWebBrowserExtension && (ConnectionModel.Connection.DataEntry.BrowserExtensionLinkerCompareTypeWeb == BrowserExtensionLinkerCompareType.Regex || ConnectionModel.Connection.DataEntry.BrowserExtensionLinkerCompareTypeWeb == BrowserExtensionLinkerCompareType.RegexAndRequestUrl);
 			});

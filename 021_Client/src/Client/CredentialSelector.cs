@@ -19,7 +19,7 @@ namespace Client
 	/// The registered name lets the nib and the Objective-C runtime find this class.
 	/// </summary>
 	[Register("CredentialSelector")]
-	public class CredentialSelector : BaseView
+	public class CredentialSelector : BaseCredentialSelector
 	{
 		public Connection Connection { get; set; }
 

@@ -116,6 +116,7 @@ namespace Client.Scaffolds
 			case "safeProxyPassword":
 			case "scpPort":
 			case "secureTransfers":
+			case "selectedApplication":
 			case "serverCommand":
 			case "sessionName":
 			case "showFilesInTreeView":
@@ -258,6 +259,24 @@ namespace Client.Scaffolds
 		}
 
 		NSArray _availableApplications = null;
+
+		/// <summary>
+		/// The stored application as one of AvailableApplications (the same object, so a pop-up
+		/// bound to both selects it), or as its own value when the list doesn't offer it. Null
+		/// stores Default.
+		/// </summary>
+		[Export ("selectedApplication")]
+		public EnumValueModel SelectedApplication {
+			get {
+				return this.AvailableApplications.ToManagedArray<EnumValueModel> ().FirstOrDefault (v => v.Value == (int) this._ftpConnection.Application)
+					?? UIHelper.GetEnumValuesIncluded (new [] { this._ftpConnection.Application }).ToManagedArray<EnumValueModel> ().FirstOrDefault ();
+			}
+			set {
+				this.WillChangeValue ("selectedApplication");
+				this._ftpConnection.Application = value == null ? FtpApplication.Default : (FtpApplication) value.Value;
+				this.DidChangeValue ("selectedApplication");
+			}
+		}
 
 		[Export ("availableEncryptions")]
 		public NSArray AvailableEncryptions {
