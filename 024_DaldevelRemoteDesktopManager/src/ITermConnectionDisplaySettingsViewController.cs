@@ -1,4 +1,6 @@
+using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
+using Foundation;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -7,14 +9,17 @@ namespace Daldevel.RemoteDesktopManager
 	/// </summary>
 	public class ITermConnectionDisplaySettingsViewController : ITermConnectionSettingsPageViewController
 	{
+		NSTextField fontName;
+		NSTextField fontSize;
+
 		public ITermConnectionDisplaySettingsViewController(IConnectionTypeDescriptor descriptor) : base(descriptor)
 		{
 		}
 
 		protected override void AddRows()
 		{
-			Text(nameof(ITermConnection.FontName), () => ITerm.FontName, v => ITerm.FontName = v);
-			Number(nameof(ITermConnection.FontSize), () => ITerm.FontSize, v => ITerm.FontSize = v);
+			fontName = Text(nameof(ITermConnection.FontName), () => ITerm.FontName, v => ITerm.FontName = v);
+			fontSize = Number(nameof(ITermConnection.FontSize), () => ITerm.FontSize, v => ITerm.FontSize = v);
 			Check(nameof(ITermConnection.FontAntiAliased), () => ITerm.FontAntiAliased, v => ITerm.FontAntiAliased = v);
 			Text(nameof(ITermConnection.NonAsciiFontName), () => ITerm.NonAsciiFontName, v => ITerm.NonAsciiFontName = v);
 			Number(nameof(ITermConnection.NonAsciiFontSize), () => ITerm.NonAsciiFontSize, v => ITerm.NonAsciiFontSize = v);
@@ -25,6 +30,18 @@ namespace Daldevel.RemoteDesktopManager
 			Number(nameof(ITermConnection.BackgroundTransparency), () => ITerm.BackgroundTransparency, v => ITerm.BackgroundTransparency = v);
 			Number(nameof(ITermConnection.ScrollbackLines), () => ITerm.ScrollbackLines, v => ITerm.ScrollbackLines = v);
 			Check(nameof(ITermConnection.UnlimitedScrollback), () => ITerm.UnlimitedScrollback, v => ITerm.UnlimitedScrollback = v);
+		}
+
+		/// <summary>
+		/// The font panel's choice, passed on by the editor while this tab shows, fills the font fields (saved on OK).
+		/// </summary>
+		[Export("changeFont:")]
+		public void ChangeFont(NSObject fontPanel)
+		{
+			var current = NSFont.FromFontName(fontName.StringValue, fontSize.IntValue) ?? NSFont.UserFixedPitchFontOfSize(fontSize.IntValue);
+			var font = NSFontManager.SharedFontManager.ConvertFont(current);
+			fontName.StringValue = font.FontName;
+			fontSize.IntValue = (int)font.PointSize;
 		}
 	}
 }

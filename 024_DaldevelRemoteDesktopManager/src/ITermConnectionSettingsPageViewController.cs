@@ -75,16 +75,18 @@ namespace Daldevel.RemoteDesktopManager
 			return true;
 		}
 
-		protected void Text(string name, Func<string> get, Action<string> set)
+		protected NSTextField Text(string name, Func<string> get, Action<string> set)
 		{
 			var field = new NSTextField();
 			rows.Add(new Row(name, field, () => field.StringValue = get() ?? string.Empty, () => set(field.StringValue)));
+			return field;
 		}
 
-		protected void Number(string name, Func<int> get, Action<int> set)
+		protected NSTextField Number(string name, Func<int> get, Action<int> set)
 		{
 			var field = new NSTextField();
 			rows.Add(new Row(name, field, () => field.IntValue = get(), () => set(field.IntValue)));
+			return field;
 		}
 
 		protected void Check(string name, Func<bool> get, Action<bool> set)
