@@ -59,4 +59,31 @@ public partial class StartTests
         Assert.True(SpinWait.SpinUntil(() => (title = gtk.Run(() => view.WebView.EvaluateJavaScript("document.title", out _))) == "Shown page", TimeSpan.FromSeconds(30)), title);
         gtk.Run(() => EmbeddedViewManager.Close(view));
     }
+    /// <summary>
+    /// An Azure Blob storage entry on the local storage emulator, where none listens (127.0.0.1:10000): opening it through its
+    /// kind's connector, its view tries the account (on the GTK thread, with the client's retries), shows the error the
+    /// code gives and opens no tab.
+    /// </summary>
+    [Fact]
+    public void AnUnreachableAzureBlobStorageAccountShowsTheError()
+    {
+        Start();
+        var entry = new Connection { ConnectionType = ConnectionType.AzureBlobStorage, Name = "Blob store", OpenEmbedded = true };
+        entry.AzureStorage.AccountName = "cltestnoaccount";
+        entry.AzureStorage.AccountSharedKey = Convert.ToBase64String(new byte[64]);
+        entry.AzureStorage.UseDevelopmentStorage = true;
+
+        object result = entry;
+        gtk.Run(() => GLib.Idle.Add(() =>
+        {
+            result = Kernel.ConnectionTypeService.FindConnector(entry.ConnectionType, entry.ConnectionSubType).CreateConnector(entry, OpenConnectionMode.Default).Connect(entry, OpenConnectionMode.Default, null);
+            return false;
+        }));
+        Assert.True(SpinWait.SpinUntil(() => { try { return gtk.Run(() => true); } catch (TimeoutException) { return false; } }, TimeSpan.FromSeconds(60)));
+        var error = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        Assert.Contains("ConnectionCannotOpenedCurrentConfiguration", gtk.Run(() => string.Join(" ", Descendants(error).OfType<Gtk.Label>().Select(l => l.Text))));
+        gtk.Run(() => error.Respond(Gtk.ResponseType.Ok));
+        Assert.True(SpinWait.SpinUntil(() => result == null, TimeSpan.FromSeconds(30)));
+        Assert.DoesNotContain(gtk.Run(() => EmbeddedViewManager.Children), page => page.EmbeddedView is EmbeddedAzureBlobStorageView);
+    }
 }

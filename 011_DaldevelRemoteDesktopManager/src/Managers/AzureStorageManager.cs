@@ -376,8 +376,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return null;
 
             var credential = new StorageSharedKeyCredential(accountInfo.AccountName, accountInfo.AccountSharedKey);
-            // The endpoint is always the public blob.core.windows.net host. UseSSL only decides
-            // between http and https, and UseDevelopmentStorage is not read here.
+            // The endpoint is the public blob.core.windows.net host, or with UseDevelopmentStorage the local storage
+            // emulator's (127.0.0.1:10000, the account in the path). UseSSL decides between http and https.
+            if (accountInfo.UseDevelopmentStorage)
+                return new BlobServiceClient(new Uri($"http://127.0.0.1:10000/{accountInfo.AccountName}"), credential);
             return new BlobServiceClient(new Uri($"http{(accountInfo.UseSSL ? "s" : string.Empty)}://{accountInfo.AccountName}.blob.core.windows.net"), credential);
         }
 

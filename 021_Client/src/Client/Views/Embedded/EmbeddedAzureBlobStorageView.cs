@@ -4,10 +4,12 @@ using System.Linq;
 using Azure.Storage.Blobs;
 using Azure.Storage.Blobs.Models;
 using Client.Windows;
+using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using static Daldevel.RemoteDesktopManager.Managers.AzureStorageManager;
+using AccountInfo = Daldevel.RemoteDesktopManager.Managers.AzureStorageManager.AccountInfo;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Gdk;
@@ -493,7 +495,7 @@ namespace Client.Views.Embedded
                             itemData.Name = substractAccount;
                             itemData.FullPath = uri.LocalPath.Substring(0, uri.LocalPath.LastIndexOf("$$DIR$$", 
                                     StringComparison.OrdinalIgnoreCase)).Trim('/');
-                            itemData.LastModified = null;
+                            itemData.LastModified = default;
                         }
                         else
                         {
@@ -510,7 +512,7 @@ namespace Client.Views.Embedded
                             // level keeps its inner slashes.
                             itemData.Name = name;
                             itemData.FullPath = uri.LocalPath.Trim('/');
-                            itemData.LastModified = blobItem.Properties.LastModified?.LocalDateTime;
+                            itemData.LastModified = blobItem.Properties.LastModified?.LocalDateTime ?? default;
                         }
                         itemData.ContainerName = containerName;
                         itemData.ContainerPath = fullPath;

@@ -359,13 +359,13 @@ namespace Client.Views.Embedded
                 return;
             }
 
-            var parentIter = FindTreeNode(System.IO.Path.GetDirectoryName(itemData.FullPath));
+            var parentIter = FindTreeNode(System.IO.Path.GetDirectoryName(itemData.TreePath));
             if (parentIter.Equals(TreeIter.Zero))
             {
                 return;
             }
 
-            var itr = storeTree.AppendValues(parentIter, itemData.IsDirectory ? FolderImage() : FileImage(), itemData.Name, itemData);
+            var itr = storeTree.AppendValues(parentIter, ItemImage(itemData), itemData.Name, itemData);
             itemData.Iter = itr;
             if (itemData.IsDirectory)
             {
@@ -429,7 +429,7 @@ namespace Client.Views.Embedded
             storeTree.Foreach((model, _, currentIter) =>
             {
                 var itemData = (ItemData)model.GetValue(currentIter, VALUE_ID);
-                if (!itemData.IsDummy && SamePath(itemData.FullPath) == path)
+                if (!itemData.IsDummy && (SamePath(itemData.FullPath) == path || SamePath(itemData.TreePath) == path))
                 {
                     found = currentIter;
                     return true;
@@ -461,7 +461,7 @@ namespace Client.Views.Embedded
         protected void AddListItem(ItemData itemData)
         {
             itemData.Iter = storeList.AppendValues(
-                itemData.IsDirectory ? FolderImage() : FileImage(),
+                ItemImage(itemData),
                 itemData.Name,
                 itemData.IsDirectory ? string.Empty : FormatManager.FormatFileSize(itemData.Size).Trim(),
                 itemData.IsParentDirectoryLink ? string.Empty : itemData.LastModified.ToString(),
@@ -564,7 +564,7 @@ namespace Client.Views.Embedded
 
         #region Transfers
 
-        protected void AddProgress(nint id, string filename, string originPath, string destinationPath, ulong fileSize, bool isDownload)
+        protected ItemTransferProgress AddProgress(nint id, string filename, string originPath, string destinationPath, ulong fileSize, bool isDownload = true)
         {
             var progress = new ItemTransferProgress
             {
@@ -576,6 +576,7 @@ namespace Client.Views.Embedded
                 IsDownload = isDownload
             };
             storeTransfers.AppendValues(filename, progress.Direction, progress.Percent, progress.EstimatedTime, progress);
+            return progress;
         }
 
         protected void SetProgress(nint id, ulong progress, ulong size)

@@ -45,7 +45,7 @@ namespace Client.Views.Embedded
             /// <summary>
             /// The path the row stands for in the tree.
             /// </summary>
-            public string TreePath => FullPath;
+            public virtual string TreePath => FullPath;
 
             public bool IsDirectory { get; set; }
 
@@ -105,6 +105,8 @@ namespace Client.Views.Embedded
             public bool Completed { get; set; }
 
             public bool IsPaused { get; set; }
+
+            public bool Canceled { get; set; }
 
             public string Direction => IsDownload ? UIResources.lblDownloading : UIResources.lblUploading;
 
