@@ -1,4 +1,5 @@
 using Client;
+using Client.Scaffolds;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -109,7 +110,7 @@ namespace Daldevel.RemoteDesktopManager
 				new SshTerminalTunnelConnectionSettingsViewController(new NativeSshTunnelConnectionTypeDescriptor());
 
             _vpnTerminalAccount.Bind(new NSString(nameof(Connection)), this, nameof(Connection), ObjectHelper.NSDictionaryEmpty);
-            _vpnTerminalAccount.Bind(new NSString(nameof(Model)), this, nameof(Model), ObjectHelper.NSDictionaryEmpty);
+            _vpnTerminalAccount.Bind(new NSString("connectionModel"), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
 
             _vpnTerminalAccount.IsVpn = true;
             // The embedded view takes the size of the nib placeholder before it replaces it in tab
@@ -118,9 +119,9 @@ namespace Daldevel.RemoteDesktopManager
                                                                  tvVPN.Items[0].View.Frame.Height);
 			tvVPN.Items[0].View = _vpnTerminalAccount.View;
 
-            // For WebRadAccess, the login state follows the connection's credential source. For
+            // For an SSH tunnel, the login state follows the connection's credential source. For
             // every other type it follows the VPN's own credential source.
-            if (ConnectionModel.Connection.ConnectionType == ConnectionType.WebRadAccess)
+            if (ConnectionModel.Connection.ConnectionType == ConnectionType.SSHTunnel)
 			{
 				ObservingHandler.StartObserving(ConnectionModel, nameof(ConnectionModel.CredentialSourceModeValue),
 				                                NSKeyValueObservingOptions.New, OnCredentialSourceChanged);
@@ -159,12 +160,12 @@ namespace Daldevel.RemoteDesktopManager
 		}
 
         /// <summary>
-        /// The tunnel editor saves as SshTunnelNative with an empty string argument. The advanced
+        /// The tunnel editor saves as SSHTunnel with an empty string argument. The advanced
         /// settings are saved afterwards into the same connection.
         /// </summary>
         public override void SaveConnectionFromControls(Connection connection)
         {
-			bool result = _vpnTerminalAccount.SaveConnectionFromControls(connection, ConnectionType.SshTunnelNative, string.Empty);
+			bool result = _vpnTerminalAccount.SaveConnectionFromControls(connection, ConnectionType.SSHTunnel, string.Empty);
 			
 			_advancedVPNSettingsViewController.SaveConnectionFromControls(connection);
         }
@@ -179,7 +180,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			_advancedVPNSettingsViewController = new AdvancedVPNSettingsViewController(ConnectionTypeDescriptor);
             _advancedVPNSettingsViewController.Bind(new NSString(nameof(Connection)), this, nameof(Connection), ObjectHelper.NSDictionaryEmpty);
-            _advancedVPNSettingsViewController.Bind(new NSString(nameof(Model)), this, nameof(Model), ObjectHelper.NSDictionaryEmpty);
+            _advancedVPNSettingsViewController.Bind(new NSString("connectionModel"), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
 
             tvVPN.Items[1].View = _advancedVPNSettingsViewController.View;
 		}

@@ -56,4 +56,27 @@ public class ScreensTestsRG : IClassFixture<StartedProgram>
 
         Assert.Equal(("gwuser", "corp", "secret"), (connectionOverride.GatewayUserName, connectionOverride.GatewayDomain, connectionOverride.GatewayPassword));
     }
+
+    [Fact]
+    public void TheSshTunnelPageWantsARemoteHostAndSavesItsOneForward()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.SSHTunnel };
+        (entry.Terminal.Host, entry.Terminal.PortForwards) = ("ssh.example", []);
+        var page = Assert.IsType<SshTerminalTunnelConnectionSettingsViewController>(StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(new NativeSshTunnelConnectionTypeDescriptor());
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            created.LoadConnectionInControls(entry);
+            _ = created.View;
+            return created;
+        }));
+        Assert.False(StartedProgram.OnMain(page.OnBeforeOKClick));
+
+        // The user types the remote host in the page's remote port field (bound to portForward.destination).
+        StartedProgram.OnMain(() => page.SetValueForKeyPath(new NSString("db.example"), new NSString("portForward.destination")));
+
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+        var forward = Assert.Single(entry.Terminal.PortForwards);
+        Assert.Equal(("localhost", 3390, "db.example", 3389), (forward.Source, forward.SourcePort, forward.Destination, forward.DestinationPort));
+    }
 }

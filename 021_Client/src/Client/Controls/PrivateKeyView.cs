@@ -59,6 +59,17 @@ public class PrivateKeyView : NSView
     }
 
     /// <summary>
+    /// The ID of the key entry the view links to (a key kept as an entry of the vault): the owner's value at the
+    /// first key path it was initialized with.
+    /// </summary>
+    public string RepositoryID => ownerKeyPaths.Length == 0 ? null : owner?.ValueForKeyPath(new NSString(ownerKeyPaths[0]))?.ToString();
+
+    /// <summary>
+    /// The ID of the key entry the view links to in the user's private vault: the same linked entry.
+    /// </summary>
+    public string PrivateVaultRepositoryID => RepositoryID;
+
+    /// <summary>
     /// Nothing here refuses the page's OK: the page itself writes the key back.
     /// </summary>
     public bool OnBeforeOKClick() => true;

@@ -8,7 +8,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.Utils;
 using Foundation;
-using Kernel = Client.Kernel;
+using Kernel = Daldevel.RemoteDesktopManager.Kernel;
 
 namespace Daldevel.RemoteDesktopManager
 {
@@ -245,9 +245,9 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.AwakeFromNib();
 
-            // The unified key view reads the key data from Terminal by relative names. The macOS
-            // view below uses full key paths that go through ConnectionModel.
-            this.pkPrivateKeyView.Initialize(this, nameof(ConnectionModel.PrivateKeyConnectionID), nameof(ConnectionModel.Terminal),
+            // Both key views use full key paths that go through ConnectionModel: the unified one
+            // reads Terminal, the macOS one TerminalMac.
+            this.pkPrivateKeyView.Initialize(this, "ConnectionModel.PrivateKeyConnectionID", "ConnectionModel.Terminal",
                 nameof(TerminalConnection.PrivateKeyData));
             this.pkPrivateKeyView.Bind(new NSString("enabled"), this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
 
@@ -389,9 +389,9 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            // The mode is forced to Forward before saving. This changes the shared model object as
+            // The mode is forced to Local before saving. This changes the shared model object as
             // well, so a Dynamic choice is replaced on save.
-            this.PortForwardUnified.PortForward.Mode = PortForwardMode.Forward;
+            this.PortForwardUnified.PortForward.Mode = PortForwardMode.Local;
             connection.Terminal.PortForwards = new PortForward[]{PortForwardUnified.PortForward};
             connection.Terminal.Host = this.ConnectionModel.Connection.Terminal.Host;
             connection.Terminal.HostPort = this.ConnectionModel.Connection.Terminal.HostPort;
@@ -414,8 +414,8 @@ namespace Daldevel.RemoteDesktopManager
                     connection.Terminal.PrivateKeyData = string.Empty;
                     connection.Terminal.PrivateKeyPassPhrase = string.Empty;
                     break;
-                case PrivateKeyType.PublicKeyFile:
-                    connection.Terminal.PrivateKeyType = PrivateKeyType.PublicKeyFile;
+                case PrivateKeyType.File:
+                    connection.Terminal.PrivateKeyType = PrivateKeyType.File;
                     connection.PrivateKeyConnectionID = string.Empty;
                     connection.Terminal.PrivateKeyFileName = this.ConnectionModel.Connection.Terminal.PrivateKeyFileName;
                     connection.Terminal.PrivateKeyData = string.Empty;
@@ -423,15 +423,15 @@ namespace Daldevel.RemoteDesktopManager
                     // the passphrase.
                     connection.Terminal.PrivateKeyPassPhrase = this.ConnectionModel.Connection.Terminal.PrivateKeyPromptForPassPhrase ? string.Empty : this.ConnectionModel.Connection.Terminal.PrivateKeyPassPhrase;
                     break;
-                case PrivateKeyType.PrivateKeyFile:
-                    connection.Terminal.PrivateKeyType = PrivateKeyType.PrivateKeyFile;
+                case PrivateKeyType.Data:
+                    connection.Terminal.PrivateKeyType = PrivateKeyType.Data;
                     connection.PrivateKeyConnectionID = string.Empty;
                     connection.Terminal.PrivateKeyFileName = this.ConnectionModel.Connection.Terminal.PrivateKeyFileName;
                     connection.Terminal.PrivateKeyData = this.ConnectionModel.Connection.Terminal.PrivateKeyData;
                     connection.Terminal.PrivateKeyPassPhrase = this.ConnectionModel.Connection.Terminal.PrivateKeyPromptForPassPhrase ? string.Empty : this.ConnectionModel.Connection.Terminal.PrivateKeyPassPhrase;
                     break;
-                case PrivateKeyType.PrivateKeyDocument:
-                    connection.Terminal.PrivateKeyType = PrivateKeyType.PrivateKeyDocument;
+                case PrivateKeyType.Link:
+                    connection.Terminal.PrivateKeyType = PrivateKeyType.Link;
                     // For the unified set, the document ID goes to
                     // connection.PrivateKeyConnectionID. The macOS set stores its ID on
                     // TerminalMac instead.
@@ -440,15 +440,15 @@ namespace Daldevel.RemoteDesktopManager
                     connection.Terminal.PrivateKeyData = string.Empty;
                     connection.Terminal.PrivateKeyPassPhrase = string.Empty;
                     break;
-                case PrivateKeyType.Yubikey:
-                    connection.Terminal.PrivateKeyType = PrivateKeyType.Yubikey;
+                case PrivateKeyType.MyDefault:
+                    connection.Terminal.PrivateKeyType = PrivateKeyType.MyDefault;
                     connection.PrivateKeyConnectionID = string.Empty;
                     connection.Terminal.PrivateKeyFileName = string.Empty;
                     connection.Terminal.PrivateKeyData = string.Empty;
                     connection.Terminal.PrivateKeyPassPhrase = string.Empty;
                     break;
-                case PrivateKeyType.PrivateVaultDocument:
-                    connection.Terminal.PrivateKeyType = PrivateKeyType.PrivateVaultDocument;
+                case PrivateKeyType.PrivateVault:
+                    connection.Terminal.PrivateKeyType = PrivateKeyType.PrivateVault;
                     connection.PrivateKeyConnectionID = this.pkPrivateKeyView.PrivateVaultRepositoryID;
                     connection.Terminal.PrivateKeyFileName = string.Empty;
                     connection.Terminal.PrivateKeyData = string.Empty;
@@ -457,7 +457,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // Mac
-            this.PortForwardMac.PortForward.Mode = PortForwardMode.Forward;
+            this.PortForwardMac.PortForward.Mode = PortForwardMode.Local;
             connection.TerminalMac.PortForwards = new PortForward[]{PortForwardMac.PortForward};
             connection.TerminalMac.Host = this.ConnectionModel.Connection.TerminalMac.Host;
             connection.TerminalMac.HostPort = this.ConnectionModel.Connection.TerminalMac.HostPort;
@@ -476,36 +476,36 @@ namespace Daldevel.RemoteDesktopManager
                     connection.TerminalMac.PrivateKeyData = string.Empty;
                     connection.TerminalMac.PrivateKeyPassPhrase = string.Empty;
                     break;
-                case PrivateKeyType.PublicKeyFile:
-                    connection.TerminalMac.PrivateKeyType = PrivateKeyType.PublicKeyFile;
+                case PrivateKeyType.File:
+                    connection.TerminalMac.PrivateKeyType = PrivateKeyType.File;
                     connection.TerminalMac.PrivateKeyConnectionID = string.Empty;
                     connection.TerminalMac.PrivateKeyFileName = this.ConnectionModel.Connection.TerminalMac.PrivateKeyFileName;
                     connection.TerminalMac.PrivateKeyData = string.Empty;
                     connection.TerminalMac.PrivateKeyPassPhrase = this.ConnectionModel.Connection.TerminalMac.PrivateKeyPromptForPassPhrase ? string.Empty : this.ConnectionModel.Connection.TerminalMac.PrivateKeyPassPhrase;
                     break;
-                case PrivateKeyType.PrivateKeyFile:
-                    connection.TerminalMac.PrivateKeyType = PrivateKeyType.PrivateKeyFile;
+                case PrivateKeyType.Data:
+                    connection.TerminalMac.PrivateKeyType = PrivateKeyType.Data;
                     connection.TerminalMac.PrivateKeyConnectionID = string.Empty;
                     connection.TerminalMac.PrivateKeyFileName = this.ConnectionModel.Connection.TerminalMac.PrivateKeyFileName;
                     connection.TerminalMac.PrivateKeyData = this.ConnectionModel.Connection.TerminalMac.PrivateKeyData;
                     connection.TerminalMac.PrivateKeyPassPhrase = this.ConnectionModel.Connection.TerminalMac.PrivateKeyPromptForPassPhrase ? string.Empty : this.ConnectionModel.Connection.TerminalMac.PrivateKeyPassPhrase;
                     break;
-                case PrivateKeyType.PrivateKeyDocument:
-                    connection.TerminalMac.PrivateKeyType = PrivateKeyType.PrivateKeyDocument;
+                case PrivateKeyType.Link:
+                    connection.TerminalMac.PrivateKeyType = PrivateKeyType.Link;
                     connection.TerminalMac.PrivateKeyConnectionID = this.pkMacPrivateKeyView.RepositoryID;
                     connection.TerminalMac.PrivateKeyFileName = string.Empty;
                     connection.TerminalMac.PrivateKeyData = string.Empty;
                     connection.TerminalMac.PrivateKeyPassPhrase = string.Empty;
                     break;
-                case PrivateKeyType.Yubikey:
-                    connection.TerminalMac.PrivateKeyType = PrivateKeyType.Yubikey;
+                case PrivateKeyType.MyDefault:
+                    connection.TerminalMac.PrivateKeyType = PrivateKeyType.MyDefault;
                     connection.TerminalMac.PrivateKeyConnectionID = string.Empty;
                     connection.TerminalMac.PrivateKeyFileName = string.Empty;
                     connection.TerminalMac.PrivateKeyData = string.Empty;
                     connection.TerminalMac.PrivateKeyPassPhrase = string.Empty;
                     break;
-                case PrivateKeyType.PrivateVaultDocument:
-                    connection.TerminalMac.PrivateKeyType = PrivateKeyType.PrivateVaultDocument;
+                case PrivateKeyType.PrivateVault:
+                    connection.TerminalMac.PrivateKeyType = PrivateKeyType.PrivateVault;
                     connection.TerminalMac.PrivateKeyConnectionID = this.pkMacPrivateKeyView.PrivateVaultRepositoryID;
                     connection.TerminalMac.PrivateKeyFileName = string.Empty;
                     connection.TerminalMac.PrivateKeyData = string.Empty;
@@ -530,15 +530,15 @@ namespace Daldevel.RemoteDesktopManager
             PortForwardUnified.DestinationPort = 3389;
             PortForwardUnified.Source = "localhost";
             PortForwardUnified.SourcePort = 3390;
-            PortForwardUnified.Mode = PortForwardUnified.AvailableModes.ToManagedArray().FirstOrDefault(x => x.Value == (int)PortForwardMode.Forward);
+            PortForwardUnified.Mode = PortForwardUnified.AvailableModes.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)PortForwardMode.Local);
             ConnectionModel.Terminal.Host = string.Empty;
             ConnectionModel.Terminal.HostPort = 0;
             ConnectionModel.Terminal.Username = string.Empty;
             ConnectionModel.Terminal.Password = string.Empty;
-            ConnectionModel.Terminal.InternetProtocolValue = ConnectionModel.Terminal.AvailableInternetProtocols.ToManagedArray().FirstOrDefault(x => x.Value == (int)InternetProtocol.Ipv4);
+            ConnectionModel.Terminal.InternetProtocolValue = ConnectionModel.Terminal.AvailableInternetProtocols.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)InternetProtocol.IPv4);
             ConnectionModel.Terminal.ShowLogs = true;
             ConnectionModel.Terminal.PrivateKeyPassPhrase = string.Empty;
-            ConnectionModel.Terminal.PrivateKeyTypeValue = ConnectionModel.Terminal.AvailablePrivateKeyTypes.ToManagedArray().FirstOrDefault(x => x.Value == (int)PrivateKeyType.None);
+            ConnectionModel.Terminal.PrivateKeyTypeValue = ConnectionModel.Terminal.AvailablePrivateKeyTypes.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)PrivateKeyType.None);
             ConnectionModel.PrivateKeyConnectionID = string.Empty;
             ConnectionModel.Terminal.PrivateKeyFileName = string.Empty;
             ConnectionModel.Terminal.PrivateKeyData = string.Empty;
@@ -549,15 +549,15 @@ namespace Daldevel.RemoteDesktopManager
             PortForwardMac.DestinationPort = 3389;
             PortForwardMac.Source = "localhost";
             PortForwardMac.SourcePort = 3390;
-            PortForwardMac.Mode = PortForwardMac.AvailableModes.ToManagedArray().FirstOrDefault(x => x.Value == (int)PortForwardMode.Forward);
+            PortForwardMac.Mode = PortForwardMac.AvailableModes.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)PortForwardMode.Local);
             ConnectionModel.TerminalMac.Host = string.Empty;
             ConnectionModel.TerminalMac.HostPort = 0;
             ConnectionModel.TerminalMac.Username = string.Empty;
             ConnectionModel.TerminalMac.Password = string.Empty;
-            ConnectionModel.TerminalMac.InternetProtocolValue = ConnectionModel.TerminalMac.AvailableInternetProtocols.ToManagedArray().FirstOrDefault(x => x.Value == (int)InternetProtocol.Ipv4);
+            ConnectionModel.TerminalMac.InternetProtocolValue = ConnectionModel.TerminalMac.AvailableInternetProtocols.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)InternetProtocol.IPv4);
             ConnectionModel.TerminalMac.ShowLogs = true;
             ConnectionModel.TerminalMac.PrivateKeyPassPhrase = string.Empty;
-            ConnectionModel.TerminalMac.PrivateKeyTypeValue = ConnectionModel.TerminalMac.AvailablePrivateKeyTypes.ToManagedArray().FirstOrDefault(x => x.Value == (int)PrivateKeyType.None);
+            ConnectionModel.TerminalMac.PrivateKeyTypeValue = ConnectionModel.TerminalMac.AvailablePrivateKeyTypes.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)PrivateKeyType.None);
             // Both sets clear the same connection-level PrivateKeyConnectionID.
             ConnectionModel.PrivateKeyConnectionID = string.Empty;
             ConnectionModel.TerminalMac.PrivateKeyFileName = string.Empty;
@@ -646,7 +646,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // When nothing is stored, the default forwards local port 3390 on localhost to
                 // remote port 3389, with an empty destination host.
-                var port = new PortForward("localhost", 3390, string.Empty, 3389, PortForwardMode.Forward, string.Empty);
+                var port = new PortForward("localhost", 3390, string.Empty, 3389, PortForwardMode.Local, string.Empty);
                 this.PortForwardUnified = new PortForwardModel(port);
             }
 
@@ -661,7 +661,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                var port = new PortForward("localhost", 3390, string.Empty, 3389, PortForwardMode.Forward, string.Empty);
+                var port = new PortForward("localhost", 3390, string.Empty, 3389, PortForwardMode.Local, string.Empty);
                 this.PortForwardMac = new PortForwardModel(port);
             }
 
