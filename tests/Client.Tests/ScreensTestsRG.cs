@@ -1,13 +1,15 @@
 using System.Reflection;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Foundation;
 
 namespace Client.Tests;
 
 /// <summary>
 /// Pages opened in the started program as the program opens them: the RDP override tab (what the override dialog's
-/// factory builds for an RDP entry) with the gateway sheet its Credentials button opens.
+/// factory builds for an RDP entry) with the gateway sheet its Credentials button opens, the SSH tunnel editor and the
+/// native SSH VPN page that embeds it (what the settings-view factory builds for their descriptors).
 /// </summary>
 public class ScreensTestsRG : IClassFixture<StartedProgram>
 {
@@ -78,5 +80,33 @@ public class ScreensTestsRG : IClassFixture<StartedProgram>
         Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
         var forward = Assert.Single(entry.Terminal.PortForwards);
         Assert.Equal(("localhost", 3390, "db.example", 3389), (forward.Source, forward.SourcePort, forward.Destination, forward.DestinationPort));
+    }
+
+    [Fact]
+    public void TheNativeSshVpnPageSavesTheTunnelItsEmbeddedEditorTakes()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.RDPConfigured };
+        entry.Terminal.Host = "ssh.example";
+        var page = Assert.IsType<SSHNativeVPNSettingsViewController>(StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(new NativeSshVPNTypeDescriptor());
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            // its nib's tab view, with the settings and advanced tabs the page fills
+            var tabs = new AppKit.NSTabView();
+            tabs.Add(new AppKit.NSTabViewItem { View = new AppKit.NSView() });
+            tabs.Add(new AppKit.NSTabViewItem { View = new AppKit.NSView() });
+            created.GetType().GetProperty("tvVPN", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(created, tabs);
+            created.LoadConnectionInControls(entry);
+            _ = created.View;
+            return created;
+        }));
+        var tunnel = (SshTerminalTunnelConnectionSettingsViewController)typeof(SSHNativeVPNSettingsViewController)
+            .GetField("_vpnTerminalAccount", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(page)!;
+
+        StartedProgram.OnMain(() => tunnel.SetValueForKeyPath(new NSString("db.example"), new NSString("portForward.destination")));
+        StartedProgram.OnMain(() => page.SaveConnectionFromControls(entry));
+
+        Assert.True(tunnel.IsVpn);
+        Assert.Equal(("db.example", PortForwardMode.Local), (Assert.Single(entry.Terminal.PortForwards).Destination, entry.Terminal.PortForwards[0].Mode));
     }
 }
