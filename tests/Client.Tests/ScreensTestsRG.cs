@@ -9,7 +9,8 @@ namespace Client.Tests;
 /// <summary>
 /// Pages opened in the started program as the program opens them: the RDP override tab (what the override dialog's
 /// factory builds for an RDP entry) with the gateway sheet its Credentials button opens, the SSH tunnel editor and the
-/// native SSH VPN page that embeds it (what the settings-view factory builds for their descriptors).
+/// native SSH VPN page that embeds it, and the script dashboard page (what the settings-view factory builds for their
+/// descriptors).
 /// </summary>
 public class ScreensTestsRG : IClassFixture<StartedProgram>
 {
@@ -108,5 +109,27 @@ public class ScreensTestsRG : IClassFixture<StartedProgram>
 
         Assert.True(tunnel.IsVpn);
         Assert.Equal(("db.example", PortForwardMode.Local), (Assert.Single(entry.Terminal.PortForwards).Destination, entry.Terminal.PortForwards[0].Mode));
+    }
+
+    [Fact]
+    public void TheScriptDashboardPageStoresTheSharedScriptsConfirmedInItsBrowseDialog()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.ScriptDashboard };
+        entry.ScriptDashboard.SharedScriptsIDs = [Guid.NewGuid().ToString()];
+        var page = Assert.IsType<ScriptDashboardConnectionSettingsViewController>(StartedProgram.OnMain(() =>
+        {
+            var created = ViewControllerFactories.SettingsView.CreateController(new ScriptDashboardConnectionTypeDescriptor());
+            created.ConnectionModel = new Client.Scaffolds.ConnectionModel(entry);
+            created.LoadConnectionInControls(entry);
+            _ = created.View;
+            return created;
+        }));
+
+        // The user presses the shared scripts' browse button and confirms; without a registration the picker's
+        // tree lists no entry (the licence check stays in force), so none is checked.
+        WithDialogs(() => typeof(ScriptDashboardConnectionSettingsViewController).GetMethod("BrowseSharedEntries", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(page, new object[] { null, EventArgs.Empty }), dialog => Assert.IsType<SelectConnectionsWithCheckBoxViewController>(dialog));
+
+        Assert.Empty(entry.ScriptDashboard.SharedScriptsIDs);
     }
 }

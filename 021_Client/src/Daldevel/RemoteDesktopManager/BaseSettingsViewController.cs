@@ -24,6 +24,14 @@ namespace Daldevel.RemoteDesktopManager
 		private ConnectionEditMode connectionEditMode;
 		private bool enableSettings = true;
 
+		/// <summary>
+		/// The width of a page's standard cell (a check box or field of a UIGrid row), and the space above a row that
+		/// starts a group: the check box row of the clipboard preferences page uses the same.
+		/// </summary>
+		protected const float BaseWidth = 250f;
+
+		protected const float BaseSpacing = 9f;
+
 		public BaseSettingsViewController(IntPtr handle) : base(handle)
 		{
 		}

@@ -98,9 +98,8 @@ namespace Daldevel.RemoteDesktopManager
 		private void BrowseSharedEntries(object sender, EventArgs e)
 		{
 			var engine = Engine;
-			// Shared scripts come from this controller's Engine, and the current IDs pre-check the
-			// list.
-			SelectConnectionsWithCheckBoxViewController fileNameController = new SelectConnectionsWithCheckBoxViewController(engine, EmbeddedScriptDashboardViewController.GetScripts(engine), ConnectionModel.Connection.ScriptDashboard.SharedScriptsIDs);
+			// Shared scripts come from this controller's Engine; the list starts all checked.
+			SelectConnectionsWithCheckBoxViewController fileNameController = new SelectConnectionsWithCheckBoxViewController(engine.ScriptDashboardItems);
 
 			// Any result other than OK, including cancel, leaves the stored IDs unchanged.
 			if (fileNameController.ShowDialog(null) != System.Windows.Forms.DialogResult.OK)
@@ -116,7 +115,7 @@ namespace Daldevel.RemoteDesktopManager
 			// System scripts are listed from the global engine rather than the one for this
 			// connection.
 			var engine = EngineCurrencyManager.GlobalEngine;
-			SelectConnectionsWithCheckBoxViewController fileNameController = new SelectConnectionsWithCheckBoxViewController(engine, EmbeddedScriptDashboardViewController.GetScripts(engine), ConnectionModel.Connection.ScriptDashboard.SystemScriptsIDs);
+			SelectConnectionsWithCheckBoxViewController fileNameController = new SelectConnectionsWithCheckBoxViewController(engine.ScriptDashboardItems);
 
 			if (fileNameController.ShowDialog(null) != System.Windows.Forms.DialogResult.OK)
 				return;
