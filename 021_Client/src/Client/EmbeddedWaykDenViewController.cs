@@ -32,6 +32,16 @@ namespace Client
             : base(result, "EmbeddedWaykDenView")
         {
         }
+
+        /// <summary>
+        /// This version's embedded base takes no nib and calls LoadView: the view is the nib's top view, and the
+        /// nib, loaded by name, gives the outlets and AwakeFromNib.
+        /// </summary>
+        public override void LoadView()
+        {
+            base.View = new EmbeddedWaykDenView(new NSCoder());
+            NSBundle.MainBundle.LoadNibNamed("EmbeddedWaykDenView", this, out _);
+        }
         #endregion
 
         #region Property
