@@ -41,7 +41,7 @@ namespace Daldevel.WaykDen.Credentials
         /// <summary>
         /// Signs in to the server: the stored refresh token (unless ForcePrompt), else the provider's sign-in, is
         /// exchanged for an access token, and the refresh token the server gives back is stored. With neither, the
-        /// credential stays unauthenticated. A refused exchange throws WaykDenResponseException.
+        /// credential stays unauthenticated. A refused or failed exchange throws WaykDenResponseException.
         /// </summary>
         public void Init(Uri server, string defaultUser = null)
         {
@@ -59,11 +59,20 @@ namespace Daldevel.WaykDen.Credentials
             }
 
             using var http = new HttpClient();
-            var response = http.PostAsync(new Uri(server, "auth/token"), new FormUrlEncodedContent(new Dictionary<string, string>
+            HttpResponseMessage response;
+            try
             {
-                ["grant_type"] = "refresh_token",
-                ["refresh_token"] = refreshToken,
-            })).GetAwaiter().GetResult();
+                response = http.PostAsync(new Uri(server, "auth/token"), new FormUrlEncodedContent(new Dictionary<string, string>
+                {
+                    ["grant_type"] = "refresh_token",
+                    ["refresh_token"] = refreshToken,
+                })).GetAwaiter().GetResult();
+            }
+            catch (HttpRequestException e)
+            {
+                throw new WaykDenResponseException(e.Message);
+            }
+
             WaykDenResponseException.ThrowIfFailed(response);
             var token = response.Content.ReadFromJsonAsync<TokenResponse>().GetAwaiter().GetResult();
             _tokenStore.Store(token.RefreshToken ?? refreshToken);

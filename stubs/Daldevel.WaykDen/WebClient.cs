@@ -42,22 +42,19 @@ namespace Daldevel.WaykDen
     }
 
     /// <summary>
-    /// The server answered a request with an error status.
+    /// The server answered a request with an error status, or could not be reached.
     /// </summary>
     public class WaykDenResponseException : WaykDenException
     {
-        public WaykDenResponseException(System.Net.HttpStatusCode statusCode, string message) : base(message)
+        public WaykDenResponseException(string message) : base(message)
         {
-            StatusCode = statusCode;
         }
-
-        public System.Net.HttpStatusCode StatusCode { get; }
 
         internal static void ThrowIfFailed(HttpResponseMessage response)
         {
             if (!response.IsSuccessStatusCode)
             {
-                throw new WaykDenResponseException(response.StatusCode, $"{(int)response.StatusCode} {response.ReasonPhrase}: {response.RequestMessage?.RequestUri}");
+                throw new WaykDenResponseException($"{(int)response.StatusCode} {response.ReasonPhrase}: {response.RequestMessage?.RequestUri}");
             }
         }
     }
