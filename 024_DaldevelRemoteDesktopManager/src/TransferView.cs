@@ -34,6 +34,14 @@ namespace Client
 			return transfer;
 		}
 
+		/// <summary>A transfer known by its GUID (the Google Drive explorer's action IDs).</summary>
+		public Transfer AddTransfer(Guid guid, string source, string target, bool download)
+		{
+			var transfer = AddTransfer(IntPtr.Zero, source, target, download);
+			transfer.GUID = guid;
+			return transfer;
+		}
+
 		public void Abort(Transfer transfer)
 		{
 			OnAbort?.Invoke(transfer);
@@ -60,6 +68,8 @@ namespace Client
 			}
 
 			public IntPtr ID { get; }
+
+			public Guid GUID { get; internal set; }
 
 			public string Source { get; }
 

@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Text;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Business.WaykDen;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -14,7 +15,7 @@ namespace Client.Tests;
 /// <summary>
 /// Wayk Den entries from the started program (lane WD): the dashboard connector opens the machine list of a small Wayk
 /// Den server on 127.0.0.1 (it exchanges the entry's stored refresh token for an access token, then lists machines and
-/// groups with it), and the entry's page clears a validation.
+/// groups with it), and the entry's page clears a validation; and a Google Drive entry's explorer.
 /// </summary>
 public class ConnectorsTestsWD : IClassFixture<StartedProgram>
 {
@@ -65,6 +66,18 @@ public class ConnectorsTestsWD : IClassFixture<StartedProgram>
         Assert.Equal((UIResources.butValidateWithWaykDen, null), (Title(), new TokenStore(entry.ID).Get()));
         entry.WaykDen.Host = "ftp://den.example";
         Assert.False(StartedProgram.OnMain(page.OnBeforeOKClick));
+    }
+
+    /// <summary>The Google Drive explorer is built (its nib's outlets wired) and, the entry's account not validated (no
+    /// refresh token), opens no tab: the Drive client is never asked.</summary>
+    [Fact]
+    public void AGoogleDriveEntryNotValidatedOpensNoExplorer()
+    {
+        var connection = new Connection { ConnectionType = ConnectionType.GoogleDrive, Name = "Drive", OpenEmbedded = true };
+        var connector = Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType).CreateConnector(connection, OpenConnectionMode.Default);
+
+        Assert.IsType<EmbeddedGoogleDriveConnector>(connector);
+        Assert.Null(StartedProgram.OnMain(() => connector.Connect(connection, OpenConnectionMode.Default, null)));
     }
 
     /// <summary>A Wayk Den server: one refresh token, one group holding one machine; lists only with its access token.</summary>

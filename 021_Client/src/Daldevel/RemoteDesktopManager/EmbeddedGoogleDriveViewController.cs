@@ -14,7 +14,7 @@ using Foundation;
 using Google.Apis.Drive.v3.Data;
 using RemoteDesktopManager;
 using RemoteDesktopManager.GoogleDrive;
-using ObjectHelper = Daldevel.UIGrid.ObjectHelper;
+using ObjectHelper = Daldevel.RemoteDesktopManager.ObjectHelper;
 using File = Google.Apis.Drive.v3.Data.File;
 using Client;
 
@@ -339,7 +339,7 @@ namespace Daldevel.RemoteDesktopManager
 				var status = TransferView.Transfer.CompletionStatus.Success;
 				if (result.Result.Result != GoogleDriveResultType.Success)
 				{
-					status = TransferView.Transfer.CompletionStatus.Fail;
+					status = TransferView.Transfer.CompletionStatus.Failure;
 				}
 
 				Kernel.UIService.Invoke(() =>
@@ -394,7 +394,7 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			var id = transfer.GUID.Stringify();
+			var id = transfer.GUID.ToString();
 
 			_CloudClient.Abort(id);
 			_TransferActionIDNode.Remove(id);

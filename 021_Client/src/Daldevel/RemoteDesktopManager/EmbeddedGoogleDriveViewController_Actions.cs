@@ -68,7 +68,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			Task.Run(() =>
 			{
-				foreach (PathNode path in nodes)
+				foreach (GoogleDriveNode path in nodes)
 				{
 					_CloudClient.Delete(path.ID);
 				}
