@@ -3,6 +3,10 @@ using System.Xml.Linq;
 using Client.Helpers;
 using Gtk.Extras.Tests;
 
+// The program's views share one GTK thread: a job that holds it (the Azure storage client's retries) would time out
+// another class's calls on it, so the classes take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Client.Linux.Tests;
 
 /// <summary>
