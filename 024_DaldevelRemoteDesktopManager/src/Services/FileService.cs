@@ -89,7 +89,10 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         public string ResourcesDirectory => AppContext.BaseDirectory;
 
-        public string TempDirectory => Path.Combine(Path.GetTempPath(), SubDirectory);
+        /// <summary>
+        /// The program's own temporary folder, which always exists, as macOS's per-application temporary folder does.
+        /// </summary>
+        public string TempDirectory => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), SubDirectory)).FullName;
 
         public string CurrentFavoriteRepositoryListFileName(BaseConnectionDataSource dataSource = null) =>
             Path.Combine(GetLocalAppDataDataSourceDirectory(dataSource), "FavoriteRepositories" + ExtensionConsts.XML_EXTENSION);
