@@ -6,6 +6,7 @@
  * The managed enums are ordinals: WebKitAuthenticationScheme counts from 0 (WebKit's from 1) and
  * WebKitWebsiteDataTypes names one bit by its position; both are mapped here.
  */
+#include <stdlib.h>
 #include <string.h>
 #include <stdint.h>
 #include <webkit2/webkit2.h>
@@ -54,6 +55,18 @@ typedef struct webview {
 } webview;
 
 #define LOG(w, ...) do { if ((w)->logging) g_printerr("WebView: " __VA_ARGS__); } while (0)
+
+/*
+ * JavaScriptCore, which WebKit loads into this process, would install its own SIGSEGV handlers (for its VM traps and
+ * WebAssembly's guard pages) in front of the .NET runtime's, which turns a managed NullReferenceException into
+ * "stack smashing detected" and ends the program. Its polling traps and no WebAssembly fault handler keep the
+ * runtime's handler in place; set as the library is loaded, before JavaScriptCore reads its options.
+ */
+__attribute__((constructor)) static void keep_runtime_signal_handlers(void)
+{
+    setenv("JSC_usePollingTraps", "1", 0);
+    setenv("JSC_useWasmFaultSignalHandler", "0", 0);
+}
 
 static WebKitSettings *settings_of(webview *w)
 {
