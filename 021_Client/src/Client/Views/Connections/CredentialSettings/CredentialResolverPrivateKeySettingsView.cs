@@ -72,7 +72,7 @@ namespace Client.Views.Connections.CredentialSettings
         /// </summary>
         private string privateKeyData;
         
-        public CredentialResolverPrivateKeySettingsView(Daldevel.RemoteDesktopManager.Business.Connection connection, Daldevel.RemoteDesktopManager.ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+        public CredentialResolverPrivateKeySettingsView(ConnectionEngine engine, Daldevel.RemoteDesktopManager.Business.Connection connection, Daldevel.RemoteDesktopManager.ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode)
         {
             {
                 // The password entries are wrapped by hand rather than bound by attribute, so each
@@ -122,7 +122,7 @@ namespace Client.Views.Connections.CredentialSettings
             var privateKeyType = CurrentPrivateKeyType;
             // The file name is not required in template or default-settings mode, so a template
             // can be saved with ByFile and no path.
-            if (!this.IsTemplateOrDefaultSettingsMode && privateKeyType == PrivateKeyType.ByFile && string.IsNullOrEmpty(txtFile.Text))
+            if (!this.IsTemplateOrDefaultSettingsMode && privateKeyType == PrivateKeyType.File && string.IsNullOrEmpty(txtFile.Text))
             {
                 UIManager.ShowValidationMessage(MsgResources.PrivateKeyFilenameIsRequired);
                 return false;
@@ -142,8 +142,8 @@ namespace Client.Views.Connections.CredentialSettings
             // key text.
             switch (connectionToSave.Credentials.PrivateKeyType)
             {
-                case PrivateKeyType.SSHAgent:
-                    connectionToSave.Credentials.PrivateKeyType = PrivateKeyType.SSHAgent;
+                case PrivateKeyType.NoKey:
+                    connectionToSave.Credentials.PrivateKeyType = PrivateKeyType.NoKey;
                     connectionToSave.PrivateKeyConnectionID = String.Empty;
                     connectionToSave.Credentials.PrivateKeyFileName = String.Empty;
                     connectionToSave.Credentials.PrivateKeyData = String.Empty;
@@ -152,8 +152,8 @@ namespace Client.Views.Connections.CredentialSettings
                     connectionToSave.Credentials.PrivateKeyOverridePassword = String.Empty;
                     connectionToSave.Credentials.PublicKey = String.Empty;
                     break;
-                case PrivateKeyType.ByFile:
-                    connectionToSave.Credentials.PrivateKeyType = PrivateKeyType.ByFile;
+                case PrivateKeyType.File:
+                    connectionToSave.Credentials.PrivateKeyType = PrivateKeyType.File;
                     connectionToSave.PrivateKeyConnectionID = String.Empty;
                     connectionToSave.Credentials.PrivateKeyFileName = txtFile.Text;
                     connectionToSave.Credentials.PrivateKeyData = String.Empty;
@@ -165,8 +165,8 @@ namespace Client.Views.Connections.CredentialSettings
                         connectionToSave.Credentials.PrivateKeyPassPhrase = this.txtPassphrase.Password;
                     }
                     break;
-                case PrivateKeyType.ByData:
-                    connectionToSave.Credentials.PrivateKeyType = PrivateKeyType.ByData;
+                case PrivateKeyType.Data:
+                    connectionToSave.Credentials.PrivateKeyType = PrivateKeyType.Data;
                     connectionToSave.PrivateKeyConnectionID = String.Empty;
                     connectionToSave.Credentials.PrivateKeyFileName = String.Empty;
                     connectionToSave.Credentials.PrivateKeyData = this.privateKeyData;
@@ -178,8 +178,8 @@ namespace Client.Views.Connections.CredentialSettings
                         connectionToSave.Credentials.PrivateKeyPassPhrase = this.txtPassphrase.Password;
                     }
                     break;
-                case PrivateKeyType.Inherited:
-                    connectionToSave.Credentials.PrivateKeyType = PrivateKeyType.Inherited;
+                case PrivateKeyType.MyDefault:
+                    connectionToSave.Credentials.PrivateKeyType = PrivateKeyType.MyDefault;
                     connectionToSave.PrivateKeyConnectionID = String.Empty;
                     connectionToSave.Credentials.PrivateKeyFileName = String.Empty;
                     connectionToSave.Credentials.PrivateKeyData = String.Empty;
@@ -190,7 +190,7 @@ namespace Client.Views.Connections.CredentialSettings
                     break;
             }
 
-            // This is written for every private-key type, including SSHAgent and Inherited.
+            // This is written for every private-key type, including NoKey and MyDefault.
             connectionToSave.Credentials.PrivateKeyAutomaticallyLoadToKeyAgent = chkAutomaticallyLoadToKeyAgent.Active;
             return true;
         }
@@ -216,16 +216,16 @@ namespace Client.Views.Connections.CredentialSettings
                     switch (action)
                     {
                         case 0: //Generate SSH key
-                            connection.Credentials.PrivateKeyType = Daldevel.RemoteDesktopManager.PrivateKeyType.ByData;
+                            connection.Credentials.PrivateKeyType = Daldevel.RemoteDesktopManager.PrivateKeyType.Data;
                             connection.Credentials.PrivateKeyFileName = GENERATE_KEY_TAG;
                             break;
                         case 1: //Import SSH key from file system
-                            connection.Credentials.PrivateKeyType = Daldevel.RemoteDesktopManager.PrivateKeyType.ByData;
+                            connection.Credentials.PrivateKeyType = Daldevel.RemoteDesktopManager.PrivateKeyType.Data;
                             break;
                         // Any result other than 0 or 1 links a local key. Only result 2 also opens
                         // the file browser below.
                         default: //Link local SSH key from file system
-                            connection.Credentials.PrivateKeyType = Daldevel.RemoteDesktopManager.PrivateKeyType.LocalSSHKey;
+                            connection.Credentials.PrivateKeyType = Daldevel.RemoteDesktopManager.PrivateKeyType.File;
                             break;
                     }
                 }
@@ -287,9 +287,9 @@ namespace Client.Views.Connections.CredentialSettings
                     // row, not from the visible text.
                     return (PrivateKeyType) storePrivateKeyType.GetValue(iter, COMBOBOX_INDEX_VALUE);
                 }
-                // With no active row, SSHAgent is the fallback, so SaveInConnection then clears
+                // With no active row, NoKey is the fallback, so SaveInConnection then clears
                 // every key field for this entry.
-                return PrivateKeyType.SSHAgent;
+                return PrivateKeyType.NoKey;
             }
         }
 
@@ -330,7 +330,7 @@ namespace Client.Views.Connections.CredentialSettings
             var privateKey = this.privateKeyData;
             // For ByFile the key is read from disk at this moment and cached in privateKeyData, so
             // export and view then use the file's current contents.
-            if (this.CurrentPrivateKeyType == PrivateKeyType.ByFile && File.Exists(txtFile.Text))
+            if (this.CurrentPrivateKeyType == PrivateKeyType.File && File.Exists(txtFile.Text))
             {
                 privateKey = this.privateKeyData = File.ReadAllText(txtFile.Text);
             }
@@ -404,7 +404,7 @@ namespace Client.Views.Connections.CredentialSettings
 
             // In file mode only the path is stored and the key content is not cached here. In the
             // other modes the file's content is loaded into the panel.
-            if (WidgetUtils.GetSelectedValue<PrivateKeyType>(cbPrivateKeyType, -1) == PrivateKeyType.ByFile)
+            if (WidgetUtils.GetSelectedValue<PrivateKeyType>(cbPrivateKeyType, -1) == PrivateKeyType.File)
             {
                 txtFile.Text = fileName;
                 LoadPublicKeyInformationFromPrivateKey(fileName);
@@ -462,7 +462,7 @@ namespace Client.Views.Connections.CredentialSettings
             var filters = Daldevel.RemoteDesktopManager.FilterConsts.PRIVATE_KEY_FILTER_PRI_PPK_ALL;
             Array.Reverse(filters);
             
-            UIManager.ShowSavePanel(filters, 
+            UIManager.ShowSavePanel(filters, string.Empty,
                 action: (selectedFile) =>
                 {
                     // An empty or whitespace path means the save dialog was dismissed.
@@ -490,7 +490,7 @@ namespace Client.Views.Connections.CredentialSettings
             {
                 return;
             }
-            UIManager.ShowSavePanel(Daldevel.RemoteDesktopManager.FilterConsts.PUBLIC_KEY_FILTER, 
+            UIManager.ShowSavePanel(Daldevel.RemoteDesktopManager.FilterConsts.PUBLIC_KEY_FILTER, string.Empty,
                 action: (selectedFile) =>
                 {
                     if (string.IsNullOrEmpty(selectedFile))
