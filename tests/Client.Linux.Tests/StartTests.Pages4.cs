@@ -42,4 +42,53 @@ public partial class StartTests
         SaveAndFind(editor, entry, c => c.Credentials.PrivateKeyType == PrivateKeyType.File
             && c.Credentials.PrivateKeyFileName == "/home/deploy/.ssh/id_ed25519" && c.Credentials.PrivateKeyOverrideUsername == "deploy");
     }
+
+    /// <summary>
+    /// The SSH tunnel entry's page: the host, the user and the forward's destination typed are saved into the
+    /// entry's terminal settings and its one forward (from the loopback address the page offers).
+    /// </summary>
+    [Fact]
+    public void TheEntryEditorSavesAnSshTunnelEntrysPage()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.SSHTunnel };
+        var editor = OpenNewEntryEditor(entry);
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.BaseGeneralSettingsView>().Single(), "bpd").Text = "Jump host tunnel";
+            var page = Descendants(editor).OfType<Client.Views.Connections.ConnectionSettings.SshTunnelConnectionSettingsView>().Single();
+            Field<Gtk.Entry>(page, "txtHost").Text = "jump.example";
+            Field<Gtk.Entry>(page, "txtUsername").Text = "tunnel";
+            Field<Gtk.Entry>(page, "txtDestinationHost").Text = "db.internal";
+        });
+
+        SaveAndFind(editor, entry, c => c.Terminal.Host == "jump.example" && c.Terminal.Username == "tunnel"
+            && c.Terminal.PortForwards is [{ Source: "127.0.0.1", Destination: "db.internal", DestinationPort: 3389, Mode: PortForwardMode.Local }]);
+    }
+
+    /// <summary>
+    /// The native SSH VPN's page, made as an entry's VPN tab makes it (the factory, then LoadInControls): it saves
+    /// through the SSH tunnel page in VPN mode, which keeps the dynamic port (a tunnel entry's own page doesn't).
+    /// </summary>
+    [Fact]
+    public void TheNativeSshVpnPageSavesTheTunnelWithItsDynamicPort()
+    {
+        Start();
+        var entry = new Connection { ConnectionType = ConnectionType.RDPConfigured };
+        var saved = gtk.Run(() =>
+        {
+            var vpn = (Client.Views.Connections.VPNSettings.BaseVPNSettingsView)SettingsViewFactories.SettingsView.Create(
+                new Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors.NativeSshVPNTypeDescriptor(), EngineCurrencyManager.CurrentUIEngine, entry, ConnectionEditMode.New);
+            vpn.LoadInControls(entry);
+            var tunnel = Descendants(vpn).OfType<Client.Views.Connections.ConnectionSettings.SshTunnelConnectionSettingsView>().Single();
+            Field<Gtk.Entry>(tunnel, "txtHost").Text = "vpn-gateway";
+            Field<Gtk.Entry>(tunnel, "txtDestinationHost").Text = "intranet";
+            Field<Gtk.CheckButton>(tunnel, "chkUseDynamicPort").Active = true;
+            var result = vpn.SaveInConnection(entry);
+            vpn.Destroy();
+            return result;
+        });
+
+        Assert.True(saved);
+        Assert.True(entry is { VPN.UseDynamicPort: true, Terminal.Host: "vpn-gateway" } && entry.Terminal.PortForwards[0].Destination == "intranet");
+    }
 }

@@ -286,12 +286,12 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
             // column layout.
             switch ((PrivateKeyType)this.storePrivateKeyType.GetValue(privateKeyTypeIter, COMBOBOX_VALUE))
             {
-                case PrivateKeyType.Default:
+                case PrivateKeyType.MyDefault:
                 case PrivateKeyType.File:
-                case PrivateKeyType.Contents:
+                case PrivateKeyType.Data:
                     return string.Empty;
                 case PrivateKeyType.Repository:
-                case PrivateKeyType.Personal:
+                case PrivateKeyType.PrivateVault:
                     if (!this.cbPrivateKeyConnectionID.GetActiveIter(out TreeIter privateKeyIter) ||
                         (this.storePrivateKeyConnectionID.GetValue(privateKeyIter, COMBOBOX_VALUE) is not Connection connection))
                         return null;
@@ -366,7 +366,7 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
         }
     }
 
-    public SshTunnelConnectionSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode, "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/Connections/ConnectionSettings/SshTunnelConnectionSettingsView.cs")
+    public SshTunnelConnectionSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(engine, connection, connectionEditMode, "/home/runner/work/RDM/RDM/Linux/RemoteDesktopManager/Core/Client/Views/Connections/ConnectionSettings/SshTunnelConnectionSettingsView.cs")
     {
         // Default ports: 22 for SSH, 3390 for the local source and 3389 for the destination. Port
         // 0 for the proxy means no proxy port is set.
@@ -402,10 +402,8 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
     {
         if (!this.CanSave()) return false;
 
-        // An entry stored under the misspelt type value is rewritten to SshTunnel on save, so it
-        // is upgraded the first time it is edited.
-        if (connectionToSave.ConnectionType == ConnectionType.SshTunnelTypo)
-            connectionToSave.ConnectionType = ConnectionType.SshTunnel;
+        // (Another version rewrote a misspelt SSH tunnel type here; this version has the one type,
+        // SSHTunnel, and nothing to upgrade.)
 
         string       connectionToHost = this.txtDestinationHost.Text;
         int          connectionToPort = this.butDestinationPort.Port;
@@ -426,7 +424,7 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
         // single entry.
         connectionToSave.Terminal.PortForwards = new[]
         {
-            new PortForward(this.cbSourceAddress.Entry.Text, this.butSourcePort.Port, connectionToHost, connectionToPort, portForwardMode, string.Empty)
+            new Daldevel.RemoteDesktopManager.Business.PortForward(this.cbSourceAddress.Entry.Text, this.butSourcePort.Port, connectionToHost, connectionToPort, portForwardMode, string.Empty)
         };
 
         connectionToSave.Terminal.Host = this.txtHost.Text;
@@ -469,7 +467,7 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
         connectionToSave.Terminal.PrivateKeyType = (PrivateKeyType)this.storePrivateKeyType.GetValue(privateKeyIter, COMBOBOX_VALUE);
         // Prompting for the passphrase applies only to the File and Contents key types. It is
         // forced off for every other type.
-        connectionToSave.Terminal.PrivateKeyPromptForPassPhrase = this.chkAlwaysPromptForPassphrase.Active && (connectionToSave.Terminal.PrivateKeyType == PrivateKeyType.File || connectionToSave.Terminal.PrivateKeyType == PrivateKeyType.Contents);
+        connectionToSave.Terminal.PrivateKeyPromptForPassPhrase = this.chkAlwaysPromptForPassphrase.Active && (connectionToSave.Terminal.PrivateKeyType == PrivateKeyType.File || connectionToSave.Terminal.PrivateKeyType == PrivateKeyType.Data);
         // The passphrase is cleared first, then set again only by the File and Contents cases. Any
         // type not listed in the switch therefore saves no passphrase.
         connectionToSave.Terminal.PrivateKeyPassPhrase = string.Empty;
@@ -478,8 +476,8 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
         // key type never survive a save. When adding a key type, clear the same set of fields.
         switch (connectionToSave.Terminal.PrivateKeyType)
         {
-            case PrivateKeyType.Default:
-                connectionToSave.Terminal.PrivateKeyType = PrivateKeyType.Default;
+            case PrivateKeyType.MyDefault:
+                connectionToSave.Terminal.PrivateKeyType = PrivateKeyType.MyDefault;
                 connectionToSave.PrivateKeyConnectionID  = string.Empty;
                 connectionToSave.PrivateKeySearchString  = string.Empty;
                 connectionToSave.Terminal.PrivateKeyFileName = string.Empty;
@@ -495,8 +493,8 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
                 // If the user chose to be prompted for the passphrase, it is not stored.
                 connectionToSave.Terminal.PrivateKeyPassPhrase = this.chkAlwaysPromptForPassphrase.Active ? string.Empty : this.txtPrivateKeyPassPhrase.Password;
                 break;
-            case PrivateKeyType.Contents:
-                connectionToSave.Terminal.PrivateKeyType = PrivateKeyType.Contents;
+            case PrivateKeyType.Data:
+                connectionToSave.Terminal.PrivateKeyType = PrivateKeyType.Data;
                 connectionToSave.PrivateKeyConnectionID  = string.Empty;
                 connectionToSave.PrivateKeySearchString  = string.Empty;
                 // Contents takes its text and file name from the private fields, not from the text
@@ -514,24 +512,24 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
                 connectionToSave.Terminal.PrivateKeyData       = string.Empty;
                 connectionToSave.Terminal.PrivateKeyPassPhrase = string.Empty;
                 break;
-            case PrivateKeyType.Agent:
-                connectionToSave.Terminal.PrivateKeyType = PrivateKeyType.Agent;
+            case PrivateKeyType.NoKey:
+                connectionToSave.Terminal.PrivateKeyType = PrivateKeyType.NoKey;
                 connectionToSave.PrivateKeyConnectionID  = string.Empty;
                 connectionToSave.PrivateKeySearchString  = string.Empty;
                 connectionToSave.Terminal.PrivateKeyFileName   = string.Empty;
                 connectionToSave.Terminal.PrivateKeyData       = string.Empty;
                 connectionToSave.Terminal.PrivateKeyPassPhrase = string.Empty;
                 break;
-            case PrivateKeyType.Personal:
-                connectionToSave.Terminal.PrivateKeyType = PrivateKeyType.Personal;
+            case PrivateKeyType.PrivateVault:
+                connectionToSave.Terminal.PrivateKeyType = PrivateKeyType.PrivateVault;
                 connectionToSave.PrivateKeyConnectionID  = this.PrivateKeyConnectionID;
                 connectionToSave.PrivateKeySearchString  = string.Empty;
                 connectionToSave.Terminal.PrivateKeyFileName   = string.Empty;
                 connectionToSave.Terminal.PrivateKeyData       = string.Empty;
                 connectionToSave.Terminal.PrivateKeyPassPhrase = string.Empty;
                 break;
-            case PrivateKeyType.Auto:
-                connectionToSave.Terminal.PrivateKeyType = PrivateKeyType.Auto;
+            case PrivateKeyType.IdentityFromSearch:
+                connectionToSave.Terminal.PrivateKeyType = PrivateKeyType.IdentityFromSearch;
                 connectionToSave.PrivateKeyConnectionID  = string.Empty;
                 // Auto mode stores a search string instead of a linked entry ID.
                 connectionToSave.PrivateKeySearchString  = this.txtPrivateKeyName.Text;
@@ -550,7 +548,7 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
         // source stays populated.
         switch (connectionToSave.Terminal.ProxyMode)
         {
-            case ProxyMode.GlobalDefault:
+            case ProxyMode.None:
                 connectionToSave.Terminal.LinkedProxyID = string.Empty;
                 connectionToSave.Terminal.ProxyType = TelnetTerminalProxyType.Socks5;
                 connectionToSave.Terminal.ProxyHost = string.Empty;
@@ -559,7 +557,7 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
                 connectionToSave.Terminal.ProxyPassword = string.Empty;
                 connectionToSave.Terminal.ProxyPromptForPassword = false;
                 connectionToSave.Terminal.ProxyLocalHostConnections = false;
-                connectionToSave.Terminal.ProxyDnsLookupType = TelnetTerminalDnsLookupType.Both;
+                connectionToSave.Terminal.ProxyDnsLookupType = TelnetTerminalDnsLookupType.Automatic;
                 connectionToSave.Terminal.ProxyTelnetCommand = string.Empty;
                 connectionToSave.Terminal.ProxyExcludedHosts = string.Empty;
                 break;
@@ -576,11 +574,11 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
                 connectionToSave.Terminal.ProxyPassword = string.Empty;
                 connectionToSave.Terminal.ProxyPromptForPassword = false;
                 connectionToSave.Terminal.ProxyLocalHostConnections = false;
-                connectionToSave.Terminal.ProxyDnsLookupType = TelnetTerminalDnsLookupType.Both;
+                connectionToSave.Terminal.ProxyDnsLookupType = TelnetTerminalDnsLookupType.Automatic;
                 connectionToSave.Terminal.ProxyTelnetCommand = string.Empty;
                 connectionToSave.Terminal.ProxyExcludedHosts = string.Empty;
                 break;
-            case ProxyMode.Manual:
+            case ProxyMode.Custom:
                 // When a combo has no active row, the proxy type and DNS lookup type keep their
                 // previous values instead of being reset.
                 if (this.cbProxyType.GetActiveIter(out TreeIter proxyTypeIter))
@@ -613,12 +611,12 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
         connectionToSave.Terminal.SSHGatewayPort             = 0;
         connectionToSave.Terminal.SSHGatewayUsername         = string.Empty;
         connectionToSave.Terminal.SSHGatewayPassword         = string.Empty;
-        connectionToSave.Terminal.SSHGatewayCredentialSource = ToolCredentialSource.Inherit;
+        connectionToSave.Terminal.SSHGatewayCredentialSource = ToolCredentialSource.Inherited;
         connectionToSave.Terminal.SSHGatewayCredentialConnectionID = string.Empty;
         connectionToSave.Terminal.SSHGatewayCredentialDynamicValue = string.Empty;
         connectionToSave.Terminal.SSHGatewayCredentialDynamicDescription = string.Empty;
         connectionToSave.Terminal.SSHGatewayCredentialConnectionGroup = string.Empty;
-        connectionToSave.Terminal.SSHGatewayPrivateKeyType       = PrivateKeyType.Default;
+        connectionToSave.Terminal.SSHGatewayPrivateKeyType       = PrivateKeyType.MyDefault;
         connectionToSave.Terminal.SSHGatewayPrivateKeyConnectionID = string.Empty;
         connectionToSave.Terminal.SSHGatewayPrivateKeyFileName   = string.Empty;
         connectionToSave.Terminal.SSHGatewayPrivateKeyData       = string.Empty;
@@ -741,16 +739,16 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
 
         // Contents is checked against the text view, but Save writes the privateKeyData field. The
         // two are kept in step only by the data handlers.
-        if (privateKeySelection == PrivateKeyType.Contents && string.IsNullOrEmpty(this.txtPrivateKeyData.Buffer.Text))
+        if (privateKeySelection == PrivateKeyType.Data && string.IsNullOrEmpty(this.txtPrivateKeyData.Buffer.Text))
         {
-            ((Notebook)this).Page = 1;
+            this.notebook.Page = 1;
             UIManager.ShowValidationMessage(MsgResources.PrivateKeyDataIsRequired);
             return false;
         }
 
         if (privateKeySelection == PrivateKeyType.File && string.IsNullOrEmpty(this.txtPrivateKeyFilename.Text))
         {
-            ((Notebook)this).Page = 1;
+            this.notebook.Page = 1;
             UIManager.ShowValidationMessage(MsgResources.PrivateKeyFilenameIsRequired);
             return false;
         }
@@ -759,7 +757,7 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
         // resolved before the existence check.
         if (privateKeySelection == PrivateKeyType.File && !File.Exists(VariableManager.ExpandVariables(this.txtPrivateKeyFilename.Text)))
         {
-            ((Notebook)this).Page = 1;
+            this.notebook.Page = 1;
             UIManager.ShowValidationMessage(MsgResources.PrivateKeyFileDoesNotExist);
             return false;
         }
@@ -775,11 +773,11 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
                 // Page 5 holds the logging settings and page 1 the private key settings. These
                 // indexes must follow the notebook layout.
                 case TerminalLogPathType.File when string.IsNullOrEmpty(this.txtLogPath.Text):
-                    ((Notebook)this).Page = 5;
+                    this.notebook.Page = 5;
                     UIManager.ShowValidationMessage(MsgResources.TheLogFilePathIsRequired);
                     return false;
                 case TerminalLogPathType.GeneratedName when string.IsNullOrEmpty(this.txtLogFilename.Text):
-                    ((Notebook)this).Page = 5;
+                    this.notebook.Page = 5;
                     UIManager.ShowValidationMessage(MsgResources.TheLogFileNameIsRequired);
                     return false;
             }
@@ -941,7 +939,7 @@ public partial class SshTunnelConnectionSettingsView : BaseConnectionSettingsVie
     private void OnBrowseProxyLink(object sender, EventArgs args)
     {
         using var selectWindow = new SelectEntryWindow(ConnectionContent.SSH) {HeaderTitle = UIResources.lblProxy};
-        selectWindow.LoadConnectionList(ConnectionManager.Connections.Where(c => c.ConnectionType == ConnectionType.Proxy).ToArray());
+        selectWindow.LoadConnectionList(ConnectionManager.Connections.Where(c => c.ConnectionType == ConnectionType.ProxyTunnel).ToArray());
 
         // Only entries of type Proxy are offered. Cancelling, or pressing OK with nothing
         // selected, leaves the link as it was.

@@ -2,6 +2,7 @@ using Client.Views.Connections.ConnectionSettings;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Views.Connections.VPNSettings;
 
@@ -16,11 +17,11 @@ public class NativeSshVPNSettingsView : BaseVPNSettingsView
     /// </summary>
     private readonly SshTunnelConnectionSettingsView sshConnectionSettingsView;
     
-    public NativeSshVPNSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
+    public NativeSshVPNSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(connection, connectionEditMode)
     {
         // The SSH tunnel editor is created with the same connection and edit mode, and added as
         // this view's content.
-        sshConnectionSettingsView = new SshTunnelConnectionSettingsView(connection, connectionEditMode);
+        sshConnectionSettingsView = new SshTunnelConnectionSettingsView(engine, connection, connectionEditMode);
         Add(sshConnectionSettingsView);
     }
     
