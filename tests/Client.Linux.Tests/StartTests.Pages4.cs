@@ -91,4 +91,28 @@ public partial class StartTests
         Assert.True(saved);
         Assert.True(entry is { VPN.UseDynamicPort: true, Terminal.Host: "vpn-gateway" } && entry.Terminal.PortForwards[0].Destination == "intranet");
     }
+
+    /// <summary>
+    /// The website entry's page: the address, the user, the private session mode and the external browser's user
+    /// data folder (checked) typed are saved into the entry.
+    /// </summary>
+    [Fact]
+    public void TheEntryEditorSavesAWebsiteEntrysPage()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.WebBrowser };
+        var editor = OpenNewEntryEditor(entry);
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.BaseGeneralSettingsView>().Single(), "bpd").Text = "Intranet";
+            var page = Descendants(editor).OfType<Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettings.WebBrowserConnectionSettingsView>().Single();
+            Field<Gtk.Entry>(page, "txtUrl").Text = "https://intranet.example/login";
+            Field<Gtk.Entry>(page, "txtUsername").Text = "webuser";
+            Field<Gtk.ComboBox>(page, "cbPrivateSession").SetValue(WebPrivateSessionMode.NonPersistent);
+            Field<Gtk.CheckButton>(page, "chkUserDataPath").Active = true;
+            Field<Gtk.Entry>(page, "txtUserDataPath").Text = "/tmp/intranet-profile";
+        });
+
+        SaveAndFind(editor, entry, c => c.WebBrowserUrl == "https://intranet.example/login" && c.Web.UserName == "webuser"
+            && c.Web.PrivateSessionMode == WebPrivateSessionMode.NonPersistent && c.Web.UserDataPath == "/tmp/intranet-profile");
+    }
 }

@@ -76,5 +76,28 @@ namespace Daldevel.RemoteDesktopManager.Business
         // Read and written by the macOS editors (Client.Scaffolds models).
         public string EquivalentURLs { get; set; }
         public bool SkipCredentialConfirmationBasicAuth { get; set; }
+
+        // Read and written by the GTK website editor (WebBrowserConnectionSettingsView) and read by the web views.
+        public Daldevel.RemoteDesktopManager.Managers.WebBrowserExtensionMode WebBrowserExtensionMode { get; set; }
+
+        public WebPrivateSessionMode PrivateSessionMode { get; set; }
+
+        /// <summary>
+        /// The external browser's user data folder and profile (empty: the browser's own).
+        /// </summary>
+        [DefaultValue("")]
+        public string UserDataPath { get; set; } = string.Empty;
+
+        [DefaultValue("")]
+        public string ProfileFolderName { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Where the custom script the website runs comes from: the entry's own text (CustomJavaScript, kept for
+        /// NoScript and Embedded) or a JavaScript session tool (CustomJavaScriptLinkID, for LinkedSessionTool).
+        /// </summary>
+        public WebBrowserCustomScriptType CustomJavaScriptType { get; set; }
+
+        [DefaultValue("")]
+        public string CustomJavaScriptLinkID { get; set; } = string.Empty;
     }
 }

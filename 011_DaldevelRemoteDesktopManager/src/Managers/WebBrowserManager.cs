@@ -35,6 +35,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
+        /// The address a typed url stands for, as the web browser service reads it.
+        /// </summary>
+        internal static string ExtractUrl(string url)
+        {
+            return WebBrowserService.ExtractUrl(url);
+        }
+
+        /// <summary>
         /// The time is expected in UTC, as its name says, and is passed on without conversion.
         /// </summary>
         internal static ModifiedSinceResponse ReadBytesFromWebIfModifiedSince(string url, DateTime lastModifiedUtc)

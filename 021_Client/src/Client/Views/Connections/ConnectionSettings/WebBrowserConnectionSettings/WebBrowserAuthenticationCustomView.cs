@@ -15,6 +15,16 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
 
         public Connection Connection { get; set; }
 
+        public WebBrowserAuthenticationCustomView(ConnectionEngine engine, Connection connection)
+            : base(engine, connection, Daldevel.RemoteDesktopManager.ConnectionEditMode.OBSOLETE)
+        {
+            // One item per stored autofill field, in the stored order.
+            foreach (var item in connection.Web.CustomAutoFillHtmlItems ?? new WebCustomAutoFillHtmlItem[0])
+            {
+                this.AddCustomItem(item);
+            }
+        }
+
         public bool Save()
         {
             return this.SaveInConnection(this.Connection);

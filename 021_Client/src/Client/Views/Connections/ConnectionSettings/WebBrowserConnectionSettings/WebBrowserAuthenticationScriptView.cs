@@ -123,7 +123,7 @@ namespace Client.Views.Connections.ConnectionSettings.WebBrowserConnectionSettin
 
         private void OnBrowseScript(object sender, EventArgs args)
         {
-            using (var selectWindow = new SelectEntryWindow(this.Engine, ConnectionContent.Local))
+            using (var selectWindow = new SelectEntryWindow(ConnectionContent.Local))
             {
                 // Offers JavaScript session tools from both the current and the global engine.
                 // Entries found in both appear twice.

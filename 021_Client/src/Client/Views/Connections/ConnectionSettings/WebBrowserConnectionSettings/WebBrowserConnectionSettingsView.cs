@@ -118,7 +118,7 @@ public class WebBrowserConnectionSettingsView : BaseConnectionSettingsView, IOpt
 		// rejected URL still leaves everything above written.
 		string url = WebBrowserManager.ExtractUrl(txtUrl.Text);
 
-		return ValidationHelper.IsValidWebUrlWithMessage(VariableManager.FormatAddhoc(Engine, url, true, connectionToSave));
+		return ValidationHelper.IsValidWebUrlWithMessage(VariableManager.FormatAddhoc(url, true, connectionToSave));
 	}
 
 	public void OptionChanged(string optionName, object option)
@@ -195,12 +195,12 @@ public class WebBrowserConnectionSettingsView : BaseConnectionSettingsView, IOpt
 		chkForceHttps.Active = Connection.Web.ForceHttps;
 		chkShowToolbar.Active = Connection.Web.ShowToolbar;
 
-		// The legacy private-session flag wins over the stored mode and shows as Private.
-		var privateMode = connection.Web.PrivateSession ? WebPrivateSessionMode.Private : connection.Web.PrivateSessionMode;
-		// Legacy is offered only when it is already the current mode. The Default label appends
+		// The legacy private-session flag wins over the stored mode and shows as Enabled.
+		var privateMode = connection.Web.PrivateSession ? WebPrivateSessionMode.Enabled : connection.Web.PrivateSessionMode;
+		// The insecure single instance (legacy) mode is offered only when it is already the current mode. The Default label appends
 		// the global option, for example "Default (Private)".
 		cbPrivateSession.PopulateLocalized(privateMode,
-			privateMode == WebPrivateSessionMode.Legacy ? Array.Empty<WebPrivateSessionMode>() : new[] { WebPrivateSessionMode.Legacy },
+			privateMode == WebPrivateSessionMode.InsecureSingleInstance ? Array.Empty<WebPrivateSessionMode>() : new[] { WebPrivateSessionMode.InsecureSingleInstance },
 			new Dictionary<WebPrivateSessionMode, string>(){
 				{WebPrivateSessionMode.Default, $"{BusinessResources.WebPrivateSessionMode_Default} ({Daldevel.RemoteDesktopManager.Managers.LocalizationManager.GetEnumText(OptionManager.Options.WebPrivateSessionMode)})"}
 			});
@@ -243,8 +243,8 @@ public class WebBrowserConnectionSettingsView : BaseConnectionSettingsView, IOpt
 		externalSettings.Visible = displayMode == ConnectionDisplayMode.External;
 		// Chrome profile options appear only in external display mode with Chrome selected.
 		chromeSettings.Visible = externalSettings.Visible && WebBrowserApplication == WebBrowserApplication.Chrome;
-		// The warning marks the Legacy private-session mode.
-		imgPrivateSessionWarning.Visible = cbPrivateSession.GetSelectedValue<WebPrivateSessionMode>() == WebPrivateSessionMode.Legacy;
+		// The warning marks the insecure single instance (legacy) private-session mode.
+		imgPrivateSessionWarning.Visible = cbPrivateSession.GetSelectedValue<WebPrivateSessionMode>() == WebPrivateSessionMode.InsecureSingleInstance;
 	}
 
 	private void OnAuthenticationModeChanged(object sender, EventArgs args)
