@@ -23,6 +23,9 @@ namespace Client
 
         protected override void OnRegisterServices()
         {
+            // The Avalonia application the GTK views host (AvaloniaWidget's XEmbed plug), on GTK's loop and thread
+            LinuxAvaloniaApplication.Setup();
+
             // ThreadManager's main-thread tool, which the macOS client's first initializer registers in its form
             ThreadManager.RegisterTool(new ThreadTool());
 
