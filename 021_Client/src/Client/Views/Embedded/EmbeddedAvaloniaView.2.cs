@@ -130,6 +130,14 @@ public class EmbeddedAvaloniaView<TViewModel> : BaseEmbeddedView, IRecordingView
         base.Dispose(disposing);
     }
 
+    /// <summary>
+    /// Runs on the connect worker: the view model's connection, which the worker waits for.
+    /// </summary>
+    protected override void OnConnect()
+    {
+        viewModel.ConnectAsync().GetAwaiter().GetResult();
+    }
+
     protected override bool OnConnectCompleted()
     {
         FocusContent();
