@@ -1,5 +1,9 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using Avalonia.Controls;
+using Avalonia.LogicalTree;
+using Daldevel.Protocols;
 using Client.Interfaces;
 using Client.Managers;
 using Client.Views.Controls;
@@ -36,6 +40,42 @@ public partial class StartTests
         Assert.Contains("refused", view.viewModel.ErrorMessage, StringComparison.OrdinalIgnoreCase);
         gtk.Run(() => EmbeddedViewManager.Close(view));
     }
+
+    /// <summary>
+    /// A serial entry opened behind the registration check: its terminal tab opens the entry's line (a pseudo-terminal
+    /// whose other end the test holds, as the device) and shows what the device writes.
+    /// </summary>
+    [Fact]
+    public void ASerialEntryOpensItsLineAndShowsWhatTheDeviceWrites()
+    {
+        Start();
+        int device = posix_openpt(2 | 0x100); // O_RDWR | O_NOCTTY
+        Assert.True(device >= 0 && grantpt(device) == 0 && unlockpt(device) == 0);
+        try
+        {
+            var connection = new Connection { ConnectionType = ConnectionType.NativeSerial, Name = "Open serial", OpenEmbedded = true };
+            connection.Terminal.SerialLine = Marshal.PtrToStringAnsi(ptsname(device));
+            var view = OpenAvaloniaTab<EmbeddedNativeSerialViewModel>(connection);
+            Assert.True(SpinWait.SpinUntil(() => view.viewModel.Terminal.State == ConnectionState.Connected, TimeSpan.FromSeconds(30)), view.viewModel.Terminal.GetTerminalOutput());
+
+            var text = "device-says-42\r\n"u8.ToArray();
+            Assert.Equal(text.Length, write(device, text, text.Length));
+            var shown = gtk.Run(() => Field<AvaloniaWidget<EmbeddedNativeSerialViewModel>>(view, "avaloniaWidget").View.GetLogicalDescendants().OfType<TextBlock>().Single());
+            Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => shown.Text ?? "").Contains("device-says-42"), TimeSpan.FromSeconds(30)), gtk.Run(() => shown.Text));
+            gtk.Run(() => EmbeddedViewManager.Close(view));
+        }
+        finally
+        {
+            close(device);
+        }
+    }
+
+    [DllImport("libc")] private static extern int posix_openpt(int flags);
+    [DllImport("libc")] private static extern int grantpt(int fd);
+    [DllImport("libc")] private static extern int unlockpt(int fd);
+    [DllImport("libc")] private static extern IntPtr ptsname(int fd);
+    [DllImport("libc")] private static extern int write(int fd, byte[] buffer, int count);
+    [DllImport("libc")] private static extern int close(int fd);
 
     /// <summary>
     /// Opens the entry through its kind's connector (past the registration check): the tab's Avalonia view is shown in

@@ -104,7 +104,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             terminal.SerialLine = settings.SerialLine;
             terminal.BaudRate = settings.SerialSpeed;
             terminal.DataBitCount = settings.SerialDataBits;
-            terminal.StopBitCount = settings.SerialStopBits;
+            terminal.StopBitCount = settings.SerialStopBits * 2; // the library counts half stop bits (2: one, 4: two), as the core's copy passes them
             terminal.Parity = settings.SerialParity switch
             {
                 SerialParityMode.Even => SerialParity.Even,

@@ -3,7 +3,6 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
 using Client;
-using Client.Connectors;
 using Client.Interfaces;
 using Client.Views.Embedded;
 using Daldevel.RemoteDesktopManager.CynoNor;
