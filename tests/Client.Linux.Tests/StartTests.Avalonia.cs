@@ -13,6 +13,7 @@ using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.CynoNor.ViewModels;
 using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Client.Linux.Tests;
 
@@ -68,6 +69,57 @@ public partial class StartTests
         {
             close(device);
         }
+    }
+
+    /// <summary>
+    /// An SMB entry's page in the entry editor (an Avalonia editor in the GTK window) saves the server and user typed.
+    /// </summary>
+    [Fact]
+    public void TheEntryEditorSavesAnSmbEntrysPage()
+    {
+        Start();
+
+        var entry = new Connection { ConnectionType = ConnectionType.SMB };
+        gtk.Run(() => GLib.Idle.Add(() =>
+        {
+            entry.RepositoryID = EngineCurrencyManager.CurrentUIEngine.RepositoryID;
+            entry.IsPrivate = EngineCurrencyManager.CurrentUIEngine.IsPrivate;
+            ActionManager.PrepareAddConnection(window, entry);
+            ActionManager.AddConnection(entry, true, true, false);
+            return false;
+        }));
+        var editor = NextDialog<Client.Windows.ConnectionSettings.BaseConnectionSettingsWindow>();
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.ConnectionSettings.ConnectionGeneralSettingsView>().Single(), "bpd").Text = "Shares";
+            var page = Descendants(editor).OfType<Client.Views.Connections.ConnectionSettings.FileBrowser.SMBConnectionSettingsView>().Single();
+            var fields = Field<AvaloniaWidget<SMBConnectionSettingsViewModel>>(page, "avaloniaWidget").View.GetLogicalDescendants().OfType<TextBox>().ToArray();
+            fields[0].Text = "files.example";
+            fields[1].Text = @"CORP\deploy";
+            Field<Gtk.Button>(editor, "butSave").Click();
+        });
+
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID && c.SMB.Host == "files.example" && c.SMB.UserName == @"CORP\deploy")), TimeSpan.FromSeconds(30)));
+        var warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
+    }
+
+    /// <summary>
+    /// An SMB entry opened behind the registration check: its file explorer tab opens and, with no server on the entry's
+    /// host, shows that the shares couldn't be listed.
+    /// </summary>
+    [Fact]
+    public void AnSmbEntryOpensItsExplorerAndShowsTheUnreachableServer()
+    {
+        Start();
+        var connection = new Connection { ConnectionType = ConnectionType.SMB, Name = "Open SMB", OpenEmbedded = true };
+        connection.SMB.Host = "127.0.0.1";
+        var view = OpenAvaloniaTab<EmbeddedFileExplorerViewModel>(connection);
+
+        Assert.True(SpinWait.SpinUntil(() => view.viewModel.ErrorMessage != null, TimeSpan.FromSeconds(30)));
+        Assert.Equal(MsgResources.SMBListFailed, view.viewModel.ErrorMessage);
+        Assert.Empty(view.viewModel.Items);
+        gtk.Run(() => EmbeddedViewManager.Close(view));
     }
 
     [DllImport("libc")] private static extern int posix_openpt(int flags);
