@@ -63,7 +63,10 @@ public partial class StartTests
             Assert.Equal(text.Length, write(device, text, text.Length));
             var shown = gtk.Run(() => Field<AvaloniaWidget<EmbeddedNativeSerialViewModel>>(view, "avaloniaWidget").View.GetLogicalDescendants().OfType<TextBlock>().Single());
             Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => shown.Text ?? "").Contains("device-says-42"), TimeSpan.FromSeconds(30)), gtk.Run(() => shown.Text));
+
+            // Closing the tab closes the line.
             gtk.Run(() => EmbeddedViewManager.Close(view));
+            Assert.True(SpinWait.SpinUntil(() => view.viewModel.Terminal.State == ConnectionState.Disconnected, TimeSpan.FromSeconds(10)));
         }
         finally
         {

@@ -84,6 +84,20 @@ public class EmbeddedAvaloniaView<TViewModel> : BaseEmbeddedView, IRecordingView
         return avaloniaWidget;
     }
 
+    /// <summary>
+    /// Ends the view model's session (the tab closes); later calls do nothing.
+    /// </summary>
+    public override void Disconnect()
+    {
+        if (!closeRequestSent)
+        {
+            base.Disconnect();
+            viewModel.Close();
+        }
+
+        closeRequestSent = true;
+    }
+
     public override void FocusContent()
     {
         avaloniaWidget.GrabFocus();
