@@ -17,11 +17,11 @@ namespace Client
 
         /// <summary>
         /// Sets up the application once, on the calling thread (GTK's), without a loop of its own: GTK's main loop runs
-        /// Avalonia's dispatcher.
+        /// Avalonia's dispatcher. Not on a display other than X11, where the GTK hosts show their notice instead.
         /// </summary>
         public static void Setup()
         {
-            if (Current != null)
+            if (Current != null || !Gdk.Display.Default.NativeType.ToString().Contains("X11", System.StringComparison.InvariantCultureIgnoreCase))
             {
                 return;
             }
