@@ -84,6 +84,20 @@ public class EmbeddedAvaloniaView<TViewModel> : BaseEmbeddedView, IRecordingView
         return avaloniaWidget;
     }
 
+    /// <summary>
+    /// Ends the view model's session (the tab closes); later calls do nothing.
+    /// </summary>
+    public override void Disconnect()
+    {
+        if (!closeRequestSent)
+        {
+            base.Disconnect();
+            viewModel.Close();
+        }
+
+        closeRequestSent = true;
+    }
+
     public override void FocusContent()
     {
         avaloniaWidget.GrabFocus();
@@ -128,6 +142,14 @@ public class EmbeddedAvaloniaView<TViewModel> : BaseEmbeddedView, IRecordingView
         }
 
         base.Dispose(disposing);
+    }
+
+    /// <summary>
+    /// Runs on the connect worker: the view model's connection, which the worker waits for.
+    /// </summary>
+    protected override void OnConnect()
+    {
+        viewModel.ConnectAsync().GetAwaiter().GetResult();
     }
 
     protected override bool OnConnectCompleted()
