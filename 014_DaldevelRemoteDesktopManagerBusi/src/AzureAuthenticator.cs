@@ -63,6 +63,13 @@ public sealed class AzureAuthenticator : ITokenAuthenticator
         return authenticator;
     }
 
+    /// <summary>
+    /// An Azure Bastion entry's authenticator: the entry's sign-in options, or the user's My Account ones when the
+    /// entry uses them.
+    /// </summary>
+    public static AzureAuthenticator Create(Connection connection, AzureBastionConnection azureBastionConnection) =>
+        Create(new AzureBastionAuthenticatorContext(connection, azureBastionConnection), connection);
+
     public static AzureAuthenticator CreateAzureVMsAuthenticator(IAzureAuthenticatorExecutionContext context, Connection connection)
     {
         return new AzureAuthenticator(context)
@@ -88,6 +95,7 @@ public sealed class AzureAuthenticator : ITokenAuthenticator
         // The key is recorded before any attempt, so InvalidateCachedCredentials targets this
         // request even if it fails.
         LastRequest = key;
+        AzureCredentialCache.Track(Connection?.IDString, key);
         var credential = ownCredential;
 
         // With caching on, the cache lookup replaces ownCredential as the candidate.

@@ -17,6 +17,11 @@ internal sealed class AzureCredentialCache
     private static readonly Dictionary<AzureCredentialKey, AzureCredential> Credentials = new();
 
     /// <summary>
+    /// The keys each entry's sign-ins asked for (by entry ID), so FlushCredential can drop that entry's credentials.
+    /// </summary>
+    private static readonly Dictionary<string, HashSet<AzureCredentialKey>> ConnectionKeys = new();
+
+    /// <summary>
     /// Store a credential under the supplied key. Credentials that were not
     /// interactively authenticated are skipped.
     /// </summary>
@@ -44,6 +49,49 @@ internal sealed class AzureCredentialCache
         using (CacheLock.EnterScope())
         {
             Credentials.Clear();
+        }
+    }
+
+    /// <summary>
+    /// Drops every credential the entry's sign-ins cached, so its next open signs in again.
+    /// </summary>
+    internal static void FlushCredential(string connectionID)
+    {
+        if (string.IsNullOrEmpty(connectionID))
+        {
+            return;
+        }
+
+        using (CacheLock.EnterScope())
+        {
+            if (ConnectionKeys.Remove(connectionID, out var keys))
+            {
+                foreach (var key in keys)
+                {
+                    Credentials.Remove(key);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Records that the entry asked for a token under this key.
+    /// </summary>
+    internal static void Track(string connectionID, AzureCredentialKey key)
+    {
+        if (string.IsNullOrEmpty(connectionID))
+        {
+            return;
+        }
+
+        using (CacheLock.EnterScope())
+        {
+            if (!ConnectionKeys.TryGetValue(connectionID, out var keys))
+            {
+                ConnectionKeys[connectionID] = keys = new HashSet<AzureCredentialKey>();
+            }
+
+            keys.Add(key);
         }
     }
 

@@ -109,6 +109,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue("")]
         public string EmbeddedDisconnectScript { get; set; } = string.Empty;
 
+        // The existing-session VPN's source (VPNExistingAzureBastionOpener): the session ExistingSessionID names, or in
+        // NamedAccount mode the private vault entry this search string names.
+        public ExistingSessionSourceMode ExistingSessionSourceMode { get; set; }
+
+        [DefaultValue("")]
+        public string ExistingSessionUserVaultSearchString { get; set; } = string.Empty;
+
         public CustomPowerShellVPNMode CustomPowerShellVPNConnectMode { get; set; }
 
         public CustomPowerShellVPNMode CustomPowerShellVPNDisconnectMode { get; set; }

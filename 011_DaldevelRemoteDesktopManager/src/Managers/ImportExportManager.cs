@@ -81,6 +81,42 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         internal static void ImportOrLinkFiles(ConnectionEngine engine, string[] fileNames, string currentGroup) => ImportOrLinkFiles(fileNames, currentGroup);
 
+        /// <summary>
+        /// Reads an Azure Bastion host's .rdp contents ("key:type:value" lines) into the entry: its address, alternate
+        /// address and gateway (host, access token, credentials source, usage methods); false when they name no address.
+        /// </summary>
+        public static bool ImportFromRDPStringAzure(Connection connection, string rdpContent)
+        {
+            var fullAddress = string.Empty;
+
+            foreach (var line in (rdpContent ?? string.Empty).Split('\n'))
+            {
+                var parts = line.TrimEnd('\r').Split(':', 3);
+                if (parts.Length < 3)
+                    continue;
+
+                var value = parts[2];
+                int.TryParse(value, out var number);
+
+                switch (parts[0].Trim().ToLowerInvariant())
+                {
+                    case "full address": fullAddress = value; break;
+                    case "alternate full address": connection.RDP.AlternateFullAddress = value; break;
+                    case "gatewayhostname": connection.RDP.GatewayHostname = value; break;
+                    case "gatewayaccesstoken": connection.RDP.GatewayAccessToken = value; break;
+                    case "gatewaycredentialssource": connection.RDP.GatewayCredentialsSource = (RDPGatewayCredentialsSource)number; break;
+                    case "gatewayusagemethod": connection.RDP.GatewayUsageMethod = (RDPGatewayUsageMethod)number; break;
+                    case "gatewayprofileusagemethod": connection.RDP.GatewayProfileUsageMethod = (RDPGatewayProfileUsageMethod)number; break;
+                }
+            }
+
+            if (string.IsNullOrEmpty(fullAddress))
+                return false;
+
+            connection.HostWithPort = fullAddress;
+            return true;
+        }
+
         /// <summary>The XML element for a value, as the XML export writes it.</summary>
         public static string GetXmlNode(string name, object value) => ExportXmlManager.GetXmlNode(name, value);
     }

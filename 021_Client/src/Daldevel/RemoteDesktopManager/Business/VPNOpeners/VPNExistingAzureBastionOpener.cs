@@ -11,25 +11,25 @@ public class VPNExistingAzureBastionOpener : VPNAzureBastionOpener
 {
 	public override VPNApplication Application => VPNApplication.ExistingAzureBastion;
 
-    public override VpnResult Open(ConnectionEngine engine, Connection vpn, OpenConnectionParameter parameter = null)
+    public override VpnResult Open(Connection vpn, OpenConnectionParameter parameter = null)
     {
         Connection connectedConnection;
 
         // A null lookup falls back to a fresh bastion open; the result then has no connected
         // session and reports failure.
-        if ((connectedConnection = GetExistingConnection(engine, vpn)) == null)
+        if ((connectedConnection = GetExistingConnection(vpn)) == null)
         {
-            base.Open(engine, vpn, parameter);
+            base.Open(vpn, parameter);
 
             return new VpnResult(null, vpn, "", false, null, Application, this.ApplicationSubType);
         }
 
         // Work on a copy so the live session's connection is not changed by this tunnel.
         connectedConnection = connectedConnection.Copy();
-        return DoOpen(engine, vpn, connectedConnection);
+        return DoOpen(vpn, connectedConnection);
     }
 
-    protected virtual Connection GetExistingConnection(ConnectionEngine engine, Connection vpn)
+    protected virtual Connection GetExistingConnection(Connection vpn)
     {
         if (vpn == null)
             return null;
@@ -43,11 +43,11 @@ public class VPNExistingAzureBastionOpener : VPNAzureBastionOpener
                 // An empty ID means no session to reuse, so a new one gets opened.
                 if (string.IsNullOrEmpty(vpn.VPN.ExistingSessionID))
                     return null;
-                return engine.FindConnection(vpn.VPN.ExistingSessionID);
+                return EngineCurrencyManager.DataSourceEngine.FindConnection(vpn.VPN.ExistingSessionID);
             // NamedAccount searches the private vault by the entry's search string instead of a
             // stored ID.
             case ExistingSessionSourceMode.NamedAccount:
-                return PrivateConnectionManager.GetConnectionByName(engine, vpn,
+                return PrivateConnectionManager.GetConnectionByName(vpn,
                     new PrivateVaultSearchParameter() {
                         SearchString = vpn.VPN.ExistingSessionUserVaultSearchString,
                         VPNApplication = Application});

@@ -14,7 +14,7 @@ using RemoteDesktopManager.AddOn;
 namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 {
     [Client.OpenerForVPNTypeDescriptor(typeof(AzureBastionVPNTypeDescriptor))]
-    public class vpnAzureBastionOpener : VPNOpener
+    public class VPNAzureBastionOpener : VPNOpener
     {
         /// <summary>
         /// Open tunnels keyed by their context Id. The Id string is returned as the VPN name so
@@ -25,7 +25,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
         public override RemoteDesktopManager.VPNApplication Application => RemoteDesktopManager.VPNApplication.AzureBastion;
 
-        public override VpnResult Open(Connection vpn, OpenConnectionParameter parameter = null, ConnectionEngine engine = null)
+        public override VpnResult Open(Connection vpn, OpenConnectionParameter parameter = null)
         {
             // The entry serves as both the target connection and the one holding the Bastion
             // settings.
@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 vpnType.SetUserName(azbConnection, userOverride.UserName);
             }
 
-            ConnectionOverrideManager.ApplyOverride(azbConnection);
+            ConnectionOverrideManager.ApplyOverride(azbConnection, OverrideMode.Credentials, true);
 
             CredentialTypeManager.PrepareCredentials(azbConnection, azbConnection.CredentialConnectionID,
                 CredentialRepositoryDestination.AzureBastion);
@@ -116,7 +116,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                                     // client connects through the Bastion gateway. No tunnel is
                                     // kept, so DoClose has nothing to release for this mode.
                                     var connectionString = az.GetRdpFile(host, vm, cts.Token).Result;
-                                    var conn = ConnectionManager.CreateConnectionInstance(ConnectionType.RemoteDesktop_MSTSC);
+                                    var conn = ConnectionManager.CreateConnectionInstance(ConnectionType.RemoteDesktop);
                                     if (!ImportExportManager.ImportFromRDPStringAzure(conn, connectionString))
                                     {
                                         LogManager.LogSilentError("Invalid .rdp contents", true);
@@ -168,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                                                 {
                                                     using (var cert = new System.Security.Cryptography.X509Certificates.X509Certificate2(certificate))
                                                     {
-                                                        valid = ApplicationManager.ShowCertificatePrompt(cert);
+                                                        valid = ApplicationManager.ShowCertificatePrompt(cert, chain);
                                                     }
                                                 }
                                             }

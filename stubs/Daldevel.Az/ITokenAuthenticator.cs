@@ -1,4 +1,6 @@
-namespace Daldevel.RemoteDesktopManager.Business;
+// Stand-in for Daldevel.Az (the maker's Azure library, not published): the token source its clients are
+// handed (the core's AzureAuthenticator implements it).
+namespace Daldevel.Az;
 
 /// <summary>Hands out bearer tokens for a scope (AzureAuthenticator is the implementation).</summary>
 public interface ITokenAuthenticator

@@ -1,6 +1,7 @@
+// Stand-in for Daldevel.Az (the maker's Azure library, not published): where a token is asked for.
 using System;
 
-namespace Daldevel.RemoteDesktopManager.Business;
+namespace Daldevel.Az;
 
 /// <summary>
 /// Where a token is asked for: the authority host and the tenant; null for the defaults.
