@@ -199,7 +199,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         /// <summary>
         /// Opens the entry's VPN (inherited settings applied to a copy, so an entry being edited keeps its own) through
-        /// its kind's opener; an opened result is kept
+        /// its kind's opener, also for the kinds the user can't open on their own (SupportVPNOpen: the menu's Open VPN,
+        /// not the entry's open); an opened result is kept
         /// for IsOpened and CloseVPN. Null when no kind or opener serves it.
         /// </summary>
         public VpnResult OpenVPN(Connection connection, OpenConnectionParameter parameter = null)
@@ -216,7 +217,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
             }
 
             var descriptor = Find(connection.VPN.Application, connection.VPN.ApplicationSubType);
-            var opener = descriptor?.SupportVPNOpen == true ? descriptor.CreateOpener() : null;
+            var opener = descriptor?.CreateOpener();
             var result = opener?.Open(connection, parameter);
             if (result != null && result.Opened)
             {

@@ -1,6 +1,8 @@
 // Stand-in for Daldevel.Az.Bastion (the maker's Azure Bastion client, not published): looks bastion hosts
 // up through Azure Resource Manager and asks a host for its .rdp file, with the bearer token of the
 // authenticator it is handed; failed calls become AzHttpException (status, resource, Azure's message).
+// The calls run before their task is handed back, so a caller waiting on .Result gets these exceptions
+// themselves (the openers catch them by type), not wrapped in an AggregateException.
 using System;
 using System.Net;
 using System.Net.Http;
@@ -35,12 +37,12 @@ public sealed class Client : IDisposable
     /// <summary>
     /// The bastion host of that name; throws BastionNotProvisionedException when it is not in the Succeeded state.
     /// </summary>
-    public async Task<BastionHost> GetHost(string subscriptionID, string resourceGroup, string name, CancellationToken cancellationToken)
+    public Task<BastionHost> GetHost(string subscriptionID, string resourceGroup, string name, CancellationToken cancellationToken)
     {
         var id = $"/subscriptions/{Uri.EscapeDataString(subscriptionID ?? "")}/resourceGroups/{Uri.EscapeDataString(resourceGroup ?? "")}/providers/Microsoft.Network/bastionHosts/{Uri.EscapeDataString(name ?? "")}";
         var uri = new Uri(Cloud.ResourceManagerUrl, id.TrimStart('/') + "?api-version=" + ApiVersion);
 
-        using var json = JsonDocument.Parse(await SendAsync(HttpMethod.Get, uri, id, cancellationToken).ConfigureAwait(false));
+        using var json = JsonDocument.Parse(Send(HttpMethod.Get, uri, id, cancellationToken));
         var root = json.RootElement;
         root.TryGetProperty("properties", out var properties);
 
@@ -60,7 +62,7 @@ public sealed class Client : IDisposable
             throw new BastionNotProvisionedException(host.ProvisioningState);
         }
 
-        return host;
+        return Task.FromResult(host);
     }
 
     /// <summary>
@@ -72,7 +74,7 @@ public sealed class Client : IDisposable
 
         var uri = new Uri($"https://{host.DnsName}/api/rdpfile?resourceId={Uri.EscapeDataString(vm.ResourceID)}&format=rdp");
 
-        return SendAsync(HttpMethod.Get, uri, vm.ResourceID, cancellationToken);
+        return Task.FromResult(Send(HttpMethod.Get, uri, vm.ResourceID, cancellationToken));
     }
 
     /// <summary>
@@ -107,13 +109,14 @@ public sealed class Client : IDisposable
         return token;
     }
 
-    private async Task<string> SendAsync(HttpMethod method, Uri uri, string resourceID, CancellationToken cancellationToken)
+    private string Send(HttpMethod method, Uri uri, string resourceID, CancellationToken cancellationToken)
     {
         using var request = new HttpRequestMessage(method, uri);
         request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", GetToken(resourceID));
 
-        using var response = await http.SendAsync(request, cancellationToken).ConfigureAwait(false);
-        var body = await response.Content.ReadAsStringAsync(cancellationToken).ConfigureAwait(false);
+        using var response = http.Send(request, cancellationToken);
+        using var reader = new System.IO.StreamReader(response.Content.ReadAsStream(cancellationToken));
+        var body = reader.ReadToEnd();
 
         if (!response.IsSuccessStatusCode)
         {
