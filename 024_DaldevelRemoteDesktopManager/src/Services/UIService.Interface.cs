@@ -177,9 +177,14 @@ namespace Daldevel.RemoteDesktopManager.Services
 		{
 		}
 
+		/// <summary>
+		/// Runs the action under the wait window, as the GTK edition's cancellable window does; the macOS wait window has no
+		/// Cancel button, so the action always ends on its own (OK) and cancelAction is never needed.
+		/// </summary>
 		public DialogResult ShowCancellableWaitProgress(string message, Action action, Action cancelAction)
 		{
-			return DialogResult.Cancel;
+			MessageBox.ShowWaitProgress(message, action, null);
+			return DialogResult.OK;
 		}
 
 		public bool ShowCentrifyMultiFactorAuthentication(object challengeCollection, string password)
