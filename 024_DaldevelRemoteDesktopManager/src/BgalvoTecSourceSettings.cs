@@ -170,12 +170,12 @@ namespace Daldevel.RemoteDesktopManager
             var offlineExpirationCell = new UINumFieldCell(75, 0, 30){RightPadding = 1};
             var offlineExpirationStepper = new UIStepperCell(0, 30);
 
-            // The text field and the stepper below are bound to the same "offlineExpiration" key,
+            // The text field and the stepper below are bound to the same "offlineModeExpiration" key,
             // so editing either one updates the other through the model. The transformer turns an
             // empty field into 0 rather than null, which keeps the stepper from being pushed a
             // null value.
-            offlineExpirationCell.NativeTextField.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("offlineExpiration"), new NSObjectExtensions.BindingOptions{ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer()});
-            offlineExpirationStepper.NativeStepper.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("offlineExpiration"), null);
+            offlineExpirationCell.NativeTextField.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("offlineModeExpiration"), new NSObjectExtensions.BindingOptions{ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer()});
+            offlineExpirationStepper.NativeStepper.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("offlineModeExpiration"), null);
             row1.AddCell(offlineExpirationCell);
             row1.AddCell(offlineExpirationStepper);
 
@@ -192,7 +192,7 @@ namespace Daldevel.RemoteDesktopManager
             row2.AddCell(promptRefreshAllVaultsCell);
 
             UICheckBoxCell promptForCredentialsCell = new UICheckBoxCell(UIResources.lblPromptForCredentialsBeforeGoingOffline, 400);
-            promptForCredentialsCell.NativeButton.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("promptOfflineCredentials"), null);
+            promptForCredentialsCell.NativeButton.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("promptForCredentialsBeforeGoingOffline"), null);
             promptForCredentialsCell.NativeButton.Bind(new NSString("enabled"), this, new NSString("showPromptForCredentials"), negativeBool);
             row3.AddCell(promptForCredentialsCell);
 

@@ -191,6 +191,8 @@ namespace Daldevel.RemoteDesktopManager
             // Binds each page's enabled state to this controller, so disabling the dialog disables
             // every page.
             tabPage.ViewController.Bind(NSBinding.EnabledKey.ToNSString(), this, NSBinding.EnabledKey, ObjectHelper.NSDictionaryEmpty);
+            // Every page edits this controller's settings model, the one OK saves.
+            tabPage.ViewController.Bind("dataSourceSettingsModel".ToNSString(), this, "dataSourceSettingsModel", ObjectHelper.NSDictionaryEmpty);
 
 			tabViewItem.View = tabPage.ViewController.View;
 

@@ -66,6 +66,8 @@ namespace Daldevel.RemoteDesktopManager
 				tvPreferencesTabs.Add (item);
 			}
 			View.SetFrameSize(new CGSize(minWidth, minHeight));
+			// The nib's binding: the sidebar's tree controller lists the pages' names (and selects the first).
+			tcPreferencesTabs.Bind("contentArray", this, "preferencesTabsModel.content", ObjectHelper.NSDictionaryEmpty);
 			// Mirrors the tree controller's first selected index so the tab view, bound to
 			// currentTabIndex, shows the matching page.
 			currentTabIndex = (nuint)tcPreferencesTabs.SelectionIndexPath.IndexAtPosition (0);

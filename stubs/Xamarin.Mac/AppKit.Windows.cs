@@ -210,6 +210,8 @@ namespace AppKit
 				table.AddColumn(column);
 				if (table is NSOutlineView outline) outline.OutlineTableColumn ??= column;
 			}
+			// A scroll view comes with the document view Interface Builder gives it.
+			if (o is NSScrollView scroll && scroll.DocumentView == null) scroll.DocumentView = new NSView();
 			// A split view comes with the two panes Interface Builder gives it.
 			if (o is NSSplitView split && split.Subviews.Length == 0)
 			{

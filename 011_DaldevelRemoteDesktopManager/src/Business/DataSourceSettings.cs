@@ -486,7 +486,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string CustomUserPasswordTemplateID { get; set; }
 
-        public PasswordComplexityTemplateUsage CustomUserPasswordTemplateUsage { get; set; }
+        public PasswordComplexityTemplateUsage CustomUserPasswordTemplateUsage { get; set; } = PasswordComplexityTemplateUsage.None;
 
         public DataSourceVariable[] DataSourceVariables { get; set; }
 

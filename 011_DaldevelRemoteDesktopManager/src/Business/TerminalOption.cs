@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public string SmartCardPKCSProviderPathMac { get; set; }
 
-        public SyntaxHighlightingItem[] SyntaxHighlightingItemArray { get; set; }
+        public SyntaxHighlightingItem[] SyntaxHighlightingItemArray { get; set; } = Array.Empty<SyntaxHighlightingItem>();
 
         public SyntaxHighlightingProfile[] SyntaxHighlightingProfileArray { get; set; }
 
