@@ -415,6 +415,11 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
             return false;
         }
 
+        protected virtual void Dispose(bool disposing)
+        {
+            this._webService?.Dispose();
+        }
+
         /// <summary>
         /// Each folder id with its path from the top folder.
         /// </summary>
@@ -449,11 +454,6 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
             return (result.SecretSummaries ?? new SecretSummary[0]).Where(s => s.FolderId == folderId)
                 .Select(s => new SecretServerEntry(s.SecretId, s.FolderId, s.SecretName, s.SecretTypeId, s.SecretTypeName, folderName))
                 .ToArray();
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
-            this._webService?.Dispose();
         }
     }
 }
