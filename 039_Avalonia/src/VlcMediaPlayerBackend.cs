@@ -712,9 +712,8 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
 
     private void AttachMedia(Media2 media)
     {
-        // Parsing starts before the media is assigned to the player. The ParsedChanged handler is
-        // attached afterwards on the same call.
-        media.Parse(Permissions.Read, 0);
+        // Parsing starts once the ParsedChanged handler and the completion source are in place, so
+        // a parse that ends at once is not missed.
         string? location;
         if (_libVlcArgs is { Length: > 0 })
             media.AddOptions(_libVlcArgs);
@@ -728,13 +727,8 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
         // Only file-scheme media gets a completion source, so PrepareCoreAsync waits for parsing
         // on local files only. Streams and network addresses proceed without waiting. Location
         // must parse as an absolute URI here, or the Uri constructor throws.
-        if (location != null && new Uri(location).Scheme == "file")
-        {
-            _mediaParseCompletionSource = new TaskCompletionSource();
-            return;
-        }
-
-        _mediaParseCompletionSource = null;
+        _mediaParseCompletionSource = location != null && new Uri(location).Scheme == "file" ? new TaskCompletionSource() : null;
+        media.Parse(Permissions.Read, 0);
     }
 
     private async Task OpenStorageFileAsync(StorageFileSource storageFileSource)
