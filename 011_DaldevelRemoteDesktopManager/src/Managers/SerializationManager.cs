@@ -19,10 +19,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static class SerializationManager
     {
         /// <summary>
-        /// IsXml and IsEmptyXml compare against this exact text, so a declaration with an encoding
-        /// attribute or single quotes does not match it.
+        /// IsEmptyXml compares against this exact text; IsXml and ExtractXmlHeader take any declaration
+        /// that starts as XmlDeclarationStart, as the writer's (with its encoding attribute) does.
         /// </summary>
         private const string XmlHeader = "<?xml version=\"1.0\"?>";
+        private const string XmlDeclarationStart = "<?xml version=\"1.0\"";
         private static readonly string _emptyXml = XmlHeader;
         #region Properties
 
@@ -166,7 +167,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            return content.StartsWith(XmlHeader);
+            return content.StartsWith(XmlDeclarationStart);
         }
 
         public static object LoadObjectFromBytes(byte[] data, Type type)
@@ -623,6 +624,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
+            // The file's folder (a data source's own, for its favourites and recent entries) is made when first written.
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(fileName)));
+
             // Up to three attempts. An IOException waits one second and is rethrown only on the
             // last attempt. A write that raises no error but leaves an invalid file is retried at
             // once, and after the third such attempt the method returns without an error.
@@ -788,7 +792,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             xml = xml.TrimStart();
 
-            if (!xml.StartsWith(XmlHeader))
+            if (!xml.StartsWith(XmlDeclarationStart))
             {
                 return xml;
             }
