@@ -198,6 +198,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 					MergeConnections(engine, dataSource, entries);
 					engine.ResetNameFormatted();
+					FavoriteManager.LoadFolders(engine);
 				}
 				else
 				{
