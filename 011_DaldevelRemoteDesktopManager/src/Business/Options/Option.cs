@@ -9,7 +9,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
     /// <summary>
     /// The application's options: the settings the preference screens edit (through the front end's OptionModel)
     /// and the program reads. A plain serializable object; a value never set is its type's default, except where its
-    /// readers imply another (the filter includes every kind of entry; the password templates start as an empty list).
+    /// readers imply another (the filter includes every kind of entry; lists start empty; the count limits and the opened
+    /// sessions' refresh interval have the values the README names).
     /// </summary>
     [Serializable]
     public partial class Option : IOption
@@ -190,7 +191,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string FilezillaInstallationPath { get; set; }
         public bool FilterIgnoreDiacriticalMarks { get; set; }
         public int FilterInterval { get; set; }
-        public int FilterMaxItem { get; set; }
+        public int FilterMaxItem { get; set; } = 3;
         public bool FilterTreeListOnlyOnEnterKey { get; set; }
         public bool FilterTreeListOnlyOnEnterKeySearchOption { get; set; }
         public bool FindRDPGatewayInWindowsVault { get; set; }
@@ -307,9 +308,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string LogGlobalOnOpenComments { get; set; }
         public string LogGlobalUserName { get; set; }
         public int LogMeInProcessTime { get; set; }
-        public int LogMessageFilterMaxItem { get; set; }
-        public int LogOnCloseCommentsFilterMaxItem { get; set; }
-        public int LogOnOpenCommentsFilterMaxItem { get; set; }
+        public int LogMessageFilterMaxItem { get; set; } = 1;
+        public int LogOnCloseCommentsFilterMaxItem { get; set; } = 1;
+        public int LogOnOpenCommentsFilterMaxItem { get; set; } = 1;
         public bool LoginAttemptDateUsed { get; set; }
         public string LoginAttemptFailType { get; set; }
         public string LoginAttemptIP { get; set; }
@@ -337,7 +338,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string OfflineSafePassword { get; set; }
         public bool OpenSessionShortcutSilent { get; set; }
         public bool OpenUndockedSessionsInLastCreatedUndockedWindow { get; set; }
-        public int OpenedConnectionAutoRefreshInterval { get; set; }
+        public int OpenedConnectionAutoRefreshInterval { get; set; } = 2000;
         public string OptionMigrationVersion { get; set; }
         public bool OptionsLoaded { get; set; }
         public string PCAnywhereInstallationPath { get; set; }
@@ -371,7 +372,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool PromptForCredentialsOnEmptyPrivateVaultSearchResult { get; set; }
         public bool PromptForOfflineAccess { get; set; }
         public string PuttyInstallationPath { get; set; }
-        public int QuickConnectMaxItem { get; set; }
+        public int QuickConnectMaxItem { get; set; } = 1;
         public string QuickConnectPrefix { get; set; }
         public bool QuickConnectSorted { get; set; }
         public string QuickConnectType { get; set; }
@@ -414,7 +415,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool ResetWindowsLayout { get; set; }
         public bool RibbonExpanded { get; set; }
         public string RoboFormDevideId { get; set; }
-        public int SELROVIAMaxItem { get; set; }
+        public int SELROVIAMaxItem { get; set; } = 10;
         public int SELROVIAPasswordPatternMaxItem { get; set; }
         public string SSHTerminalColorNormalWhite { get; set; }
         public string SSHTerminalColorNormalYellow { get; set; }
@@ -589,7 +590,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string XenCenterInstallationPath { get; set; }
         public bool AlwaysEmbedAssetsInHtml { get; set; }
         public ConnectionCopyParameters CopyOptionParameters { get; set; } = new ConnectionCopyParameters();
-        public List<string> ConsultedFeedbackIDList { get; set; }
+        public List<string> ConsultedFeedbackIDList { get; set; } = new List<string>();
         public DateTime CreationDate { get; set; }
         public string CustomRegex { get; set; }
         public string DashlaneDeviceUKI { get; set; }
@@ -610,12 +611,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public VaultRootLabel DefaultVaultRootLabel { get; set; }
         public VNCType DefaultVNCApplication { get; set; }
         public ProxySettings DefaultProxy { get; set; }
-        public List<string> DeleteOnStartUp { get; set; }
+        public List<string> DeleteOnStartUp { get; set; } = new List<string>();
         public bool DisableAllGravatar { get; set; }
         public bool DisableAutoFocusRDMAfterLogin { get; set; }
         public bool DisableReadOnlyModeFromMajorVersionMismatch { get; set; }
         public JumpDisplayClue JumpDisplayClue { get; set; }
-        public string[] LogMessageFiltersArray { get; set; }
+        public string[] LogMessageFiltersArray { get; set; } = Array.Empty<string>();
         public OpenConnectionMode NavBarDefaultOpenConnectionMode { get; set; }
         public DateFilter RemoteEventDateFilter { get; set; }
         public RemoteEventLog RemoteEventLog { get; set; }
@@ -656,7 +657,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool IncludeTabGroupInFilter { get; set; }
         public bool IncludeUrlInFilterAllVaults { get; set; }
         public bool IncludeUsernameInFilterAllVaults { get; set; }
-        public InventoryOption Inventory { get; set; }
+        public InventoryOption Inventory { get; set; } = new InventoryOption();
         public TriStateBoolean KeePassFileChecking { get; set; }
         public KeePassListPromptBehavior KeePassListPromptBehavior { get; set; }
         public KeePassNameFilteringMode KeePassNameFilteringMode { get; set; }
@@ -679,15 +680,17 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public ConnectionDisplayMode RDPDisplayMode { get; set; }
         public DisplayMonitor RDPDisplayMonitor { get; set; }
         public bool RedirectLicenseToStaging { get; set; }
-        public List<SearchItemParameters> SavedSearchItemParametersList { get; set; }
-        public SearchItemParameters[] SavedSearchItemParametersArray { get; set; }
+        public List<SearchItemParameters> SavedSearchItemParametersList { get; set; } = new List<SearchItemParameters>();
+        /// <summary>The saved searches of the list above, as an array.</summary>
+        [XmlIgnore]
+        public SearchItemParameters[] SavedSearchItemParametersArray => SavedSearchItemParametersList.ToArray();
         public bool SearchBasedOnSelectionFilter { get; set; }
         public SecretServerVersion SecretServerVersion { get; set; }
         public ScreenSize SessionRecordingResolution { get; set; }
         public ScreenSize RDPDisplaySize { get; set; }
         public DefaultBoolean UseLegacyRDPEngine { get; set; }
         public TerminalCopyMode TerminalCopyMode { get; set; }
-        public MappedShortcut[] RDPMappedShortcutsArray { get; set; }
+        public MappedShortcut[] RDPMappedShortcutsArray { get; set; } = Array.Empty<MappedShortcut>();
         public DefaultBoolean SFTPPreserveTimestamps { get; set; }
         /// <summary>
         /// Whether terminal entries are offered in the command palette when the entry leaves it at Default.
@@ -696,8 +699,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public SortableBindingList<Connection> Templates { get; set; } = new SortableBindingList<Connection>();
         public ViewMode StartupViewMode { get; set; }
         public TerminalOption Terminal { get; set; } = new TerminalOption();
-        public TodoFilterOption TodoFilterOption { get; set; }
-        public OptionVariable[] VariablesArray { get; set; }
+        public TodoFilterOption TodoFilterOption { get; set; } = new TodoFilterOption();
+        public OptionVariable[] VariablesArray { get; set; } = Array.Empty<OptionVariable>();
         public int VideoQuality { get; set; }
         public UsageProfile UsageProfile { get; set; }
         public bool UseZipCryptoCompression { get; set; }
@@ -716,7 +719,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public DataSourceLocation NavigationTabLocation { get; set; }
         public NavigationToggleLocation NavigationToggleLocation { get; set; }
         public WindowUIStyle Style { get; set; }
-        public List<string> QuickConnect { get; set; }
+        public List<string> QuickConnect { get; set; } = new List<string>();
         public RDPLogOffMethod RDPLogOffMethod { get; set; }
         public StartupFormState StartupFormState { get; set; }
         public UIElementVisibility TaskbarVisibility { get; set; }
