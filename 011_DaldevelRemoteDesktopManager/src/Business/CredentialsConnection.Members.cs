@@ -20,7 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool DaldevelHubPersonalAlwaysPromptWithList { get; set; }
 
-        public bool CanCopyPassword { get; set; }
+        public bool CanCopyPassword { get; set; } = true;
 
         public bool AzureKeyVaultAlwaysPromptWithList { get; set; }
 
