@@ -225,6 +225,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				case GenericCsvImportMode.CsvTemplate:
 					newConnection = TemplateManager.CreateFromTemplate(settings.TemplateId.ToString(), true, ConnectionType.RDPConfigured);
 					break;
+				case GenericCsvImportMode.Custom:
 				case GenericCsvImportMode.Generic:
 					var templateMap = settings.ImportMappings.FirstOrDefault(x => x.ImportProperty == ImportProperty.Template);
 					var connectionTypeMap = settings.ImportMappings.FirstOrDefault(x => x.ImportProperty == ImportProperty.ConnectionType);
@@ -389,6 +390,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 						newConnection.Group = resolvedString;
 						break;
 
+					case ImportProperty.ConnectionName:
 					case ImportProperty.Name:
 
 						newConnection.Name = resolvedString;
@@ -450,6 +452,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 						newConnection.HostPort = port;
 						break;
 
+					case ImportProperty.Username:
 					case ImportProperty.UserName:
 
 						if (!hasResolvedAccount)
