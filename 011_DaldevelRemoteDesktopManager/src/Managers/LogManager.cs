@@ -1140,8 +1140,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             try
             {
-                // FileOnly or All writes to the file, and DBOnly or All writes to the local log
-                // database. Any other value records nothing.
                 if (OptionManager.Options.LocalLogRecord == LocalLogRecordType.FileOnly || OptionManager.Options.LocalLogRecord == LocalLogRecordType.All)
                     WriteToFile(FileManager.LogFileName, text);
 
