@@ -33,13 +33,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// The folders of the current data source's session logs, session recordings and saved
-        /// workspaces.
+        /// workspaces (the workspaces' is made when first asked for, as the workspace list reads it).
         /// </summary>
         internal static string CurrentDataSourceSessionLogsDirectory => System.IO.Path.Combine(CurrentDataSourceDirectory, "SessionLogs");
 
         internal static string CurrentDataSourceSessionRecordingsDirectory => System.IO.Path.Combine(CurrentDataSourceDirectory, "SessionRecordings");
 
-        internal static string CurrentWorkspacesDirectory => System.IO.Path.Combine(CurrentDataSourceDirectory, "Workspaces");
+        internal static string CurrentWorkspacesDirectory => System.IO.Directory.CreateDirectory(System.IO.Path.Combine(CurrentDataSourceDirectory, "Workspaces")).FullName;
 
         internal static string CurrentOptionFileName => Kernel.FileService.CurrentOptionFileName;
 
