@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
     public static class SerializationManager
     {
         /// <summary>
-        /// IsEmptyXml compares against this exact text; IsXml and ExtractXmlHeader take any declaration
+        /// IsEmptyXml and ExtractXmlHeader compare against this exact text; IsXml takes any declaration
         /// that starts as XmlDeclarationStart, as the writer's (with its encoding attribute) does.
         /// </summary>
         private const string XmlHeader = "<?xml version=\"1.0\"?>";
@@ -792,7 +792,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             xml = xml.TrimStart();
 
-            if (!xml.StartsWith(XmlDeclarationStart))
+            if (!xml.StartsWith(XmlHeader))
             {
                 return xml;
             }
