@@ -24,6 +24,7 @@ public class SecretServerSoapTests : IDisposable
         Register<IUIService>();
         Register<IErrorService>();
         Register<IOptionService>();
+        Register<IFileService>();
         Register<IProfileService>();
     }
 
@@ -80,10 +81,11 @@ public class SecretServerSoapTests : IDisposable
         Assert.Equal(3, _errors.Count);
     }
 
-    /// <summary>The services the reader reaches (user interface, errors, options, profiler): records the errors shown or handled and answers every prompt with its default.</summary>
+    /// <summary>The services the reader reaches (user interface, errors, options, the local log's files, profiler): records the errors shown or handled and answers every prompt with its default.</summary>
     public class Recorder : DispatchProxy
     {
-        private readonly Option _options = new();
+        // The local log goes to its file only (the file service answers no file name, so nothing is written).
+        private readonly Option _options = new() { LocalLogRecord = LocalLogRecordType.File };
         private readonly OptionSensitive _sensitive = new();
 
         public List<string> Errors { get; set; }
