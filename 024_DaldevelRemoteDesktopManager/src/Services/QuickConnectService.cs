@@ -28,7 +28,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
             var types = Kernel.ConnectionTypeService;
             if (!string.IsNullOrEmpty(parameter.HostName))
             {
-                types.SetHost(connection, parameter.HostName);
+                types.SetHostWithPort(connection, parameter.HostName);
                 connection.Name = parameter.HostName;
             }
 
