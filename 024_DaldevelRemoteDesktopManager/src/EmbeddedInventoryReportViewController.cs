@@ -161,13 +161,13 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			
 			var tempFileName = string.Format(MsgResources.InventoryReport_XFilterName, _inventoryDict.ComputerName);
-			DialogHelper.ShowSavePanel(new[] {FilterConsts.HTML_FILTER}, tempFileName, true, true, filename =>
+			DialogHelper.ShowSavePanel(FilterConsts.HTML_FILTER, tempFileName, true, true, filename =>
 			{
 				if (filename == null)
 					return;
 
 				File.WriteAllText(filename, wvReport.GetDocumentText());
-			}, View.Window);
+			}, parentWindow: View.Window);
 		}
 
 		[Action("butSaveToConnectionClick:")]
@@ -314,7 +314,7 @@ namespace Daldevel.RemoteDesktopManager
 					return;
 				
 				SerializationManager.SaveObjectToFile(filename, _inventoryDict);
-			}, View.Window);
+			}, parentWindow: View.Window);
 		}
 
 		void CleanupOutlets()
@@ -598,7 +598,7 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					if (e.Error != null)
 					{
-						UIService.Invoke(() => MessageBoxHelper.ShowInformation(MsgResources.UnableToAccessInventoryReport));
+						Kernel.UIService.Invoke(() => MessageBoxHelper.ShowInformation(MsgResources.UnableToAccessInventoryReport));
 						LogManager.LogDebug(e.Error, false, true);
 						return;
 					}
@@ -819,6 +819,12 @@ namespace Daldevel.RemoteDesktopManager
 			
 			InventoryHistoryManager.SaveHistory(connection, inventorySystemInformation);
 		}
+
+		/// <summary>
+		/// A report of an entry needs that entry in the data source; a report of no entry (My inventory) has none to find.
+		/// </summary>
+		static bool ValidateParentConnection(Connection connection) =>
+			string.IsNullOrWhiteSpace(connection.InventoryReport.ParentConnectionID) || EngineCurrencyManager.DataSourceEngine.FindConnection(connection.InventoryReport.ParentConnectionID) != null;
 
 		void UpdateTitle(Connection connection)
 		{

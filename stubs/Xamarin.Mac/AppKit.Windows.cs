@@ -128,7 +128,17 @@ namespace AppKit
 			}
 			set => view = value;
 		}
-		public virtual void LoadView() => view ??= NibStandIn.Instantiate<NSView>(this, NibName);
+		/// <summary>A controller with no nib name loads the nib named after its class, as AppKit does (here: where it reads its view as a
+		/// class of its own), and gets its outlets from it.</summary>
+		public virtual void LoadView()
+		{
+			if (view == null && NibStandIn.Instantiate<NSView>(this, NibName ?? GetType().Name) is { } top)
+			{
+				view = top;
+				if (NibName == null) NibStandIn.ConnectOutlets(this, view);
+			}
+		}
+		public virtual bool ViewLoaded => view != null;
 		public virtual void ViewDidLoad() { }
 		public virtual void ViewWillAppear() { }
 		public virtual void ViewDidAppear() { }

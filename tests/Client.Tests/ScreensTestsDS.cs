@@ -85,4 +85,30 @@ public class ScreensTestsDS : IClassFixture<StartedProgram>, IClassFixture<Peers
             Foundation.NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
         }
     }
+
+    /// <summary>
+    /// Tools > My inventory (SessionToolManager.StartInventoryReport's dynamic entry of the host "*", no parent entry,
+    /// the options' sections, without the options prompt): the inventory report connector opens its view in a tab, whose
+    /// worker reads the inventory (no command runs for "*", which names no entry's OS) and loads its report page.
+    /// </summary>
+    [Fact]
+    public void MyInventoryOpensItsReport()
+    {
+        var connection = StartedProgram.OnMain(() =>
+        {
+            var inventory = ConnectionManager.CreateConnectionDynamicInstance(ConnectionType.InventoryReport);
+            inventory.Name = Daldevel.RemoteDesktopManager.Properties.UIResources.mnuMyInventory;
+            inventory.InventoryReport.Host = "*";
+            inventory.IsDynamic = true;
+            inventory.InventoryReport.ShowSystemInformations = true;
+            return inventory;
+        });
+
+        var result = Assert.IsType<EmbeddedConnectionResult>(StartedProgram.OnMain(() => OpenBehindTheCheck(connection, OpenConnectionMode.Default)));
+        var view = Assert.IsType<EmbeddedInventoryReportViewController>(Assert.IsAssignableFrom<IFormConnectionContainer>(result.EmbeddedContainer).EmbeddedView);
+        // The report page (InventoryManager's HTML) is loaded in the view's web view once the worker is done.
+        var page = (WebKit.WebView)typeof(EmbeddedInventoryReportViewController).GetProperty("wvReport", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.GetValue(view);
+        Assert.True(SpinWait.SpinUntil(() => StartedProgram.OnMain(() => !view.Generating && page.MainFrameDocument != null), TimeSpan.FromSeconds(30)));
+        StartedProgram.OnMain(() => view.Close());
+    }
 }

@@ -60,6 +60,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Whether the host's TCP port accepts a connection within the timeout, in seconds.
         /// </summary>
+        /// <summary>
+        /// Pings the address up to count times, each waiting timeout milliseconds; true once one is answered.
+        /// </summary>
+        internal static bool ExecutePing(System.Net.IPAddress ip, int timeout, int count)
+        {
+            using var ping = new System.Net.NetworkInformation.Ping();
+            return System.Linq.Enumerable.Any(System.Linq.Enumerable.Range(0, count), _ => ping.Send(ip, timeout).Status == System.Net.NetworkInformation.IPStatus.Success);
+        }
+
         internal static bool ExecutePortScan(string host, int port, int timeout) => Core.TcpHelper.IsPortOpen(host, port, timeout * 1000);
 
         internal static bool IsUrlOnline(string url) => Kernel.PingService.IsUrlOnline(url);

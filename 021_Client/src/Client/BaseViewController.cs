@@ -55,14 +55,18 @@ namespace Client
 		}
 
 		/// <summary>
-		/// A controller built in code (no nib) gets a plain view to build on: its LoadView calls this first, then fills
-		/// View.
+		/// A controller with no nib name loads the nib named after its class when there is one; one built in code gets
+		/// a plain view to build on: its LoadView calls this first, then fills View.
 		/// </summary>
 		public override void LoadView()
 		{
 			if (NibName == null)
 			{
-				View = new NSView();
+				base.LoadView();
+				if (!ViewLoaded)
+				{
+					View = new NSView();
+				}
 			}
 			else
 			{

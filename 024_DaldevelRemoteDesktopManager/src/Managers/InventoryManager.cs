@@ -156,7 +156,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // also returned.
                 if (systemInformation == null)
                 {
-                    MessageBox.Show(MsgResources.CouldnTLoadInventoryFile, UIResources.Error, Common.MessageBoxButtons.OK);
+                    MessageBox.ShowErrorMessage(MsgResources.CouldnTLoadInventoryFile);
                     return;
                 }
             }

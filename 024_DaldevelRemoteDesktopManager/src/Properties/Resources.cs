@@ -37,6 +37,7 @@ namespace Daldevel.RemoteDesktopManager.Properties
         public static string TunnelblickVPNSettingsViewController_Error => nameof(TunnelblickVPNSettingsViewController_Error);
         public static string SelectSessionTemplateToEdit => nameof(SelectSessionTemplateToEdit);
         public static string ctlSessionTool => nameof(ctlSessionTool);
+        public static string UI_ConnectionType_InventoryReport => nameof(UI_ConnectionType_InventoryReport);
 
         /// <summary>
         /// The session recording settings page's nib.

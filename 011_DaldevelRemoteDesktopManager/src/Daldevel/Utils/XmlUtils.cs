@@ -28,14 +28,14 @@ namespace Daldevel.Utils
         public static string ToXml(this object value) => SerializationManager.SaveObjectToString(value);
 
         /// <summary>
-        /// The XML without the elements of that name (and what they hold); XML that can't be parsed gives null.
+        /// The XML without the elements of those names (and what they hold); XML that can't be parsed gives null.
         /// </summary>
-        public static string RemoveNodes(string xml, string nodeName)
+        public static string RemoveNodes(string xml, params string[] nodeNames)
         {
             try
             {
                 var document = XDocument.Parse(xml, LoadOptions.PreserveWhitespace);
-                document.Descendants(nodeName).ToList().ForEach(e => e.Remove());
+                document.Descendants().Where(e => nodeNames.Contains(e.Name.LocalName)).ToList().ForEach(e => e.Remove());
                 return document.Declaration == null ? document.ToString(SaveOptions.DisableFormatting) : document.Declaration + document.ToString(SaveOptions.DisableFormatting);
             }
             catch (System.Xml.XmlException)
