@@ -10,7 +10,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     [Serializable]
     public class HubConnection
     {
-        public HubEntryPermission? AggregatedUserPermissions { get; set; }
+        public HubEntryPermission? AggregatedUserPermissions { get; set; } = new HubEntryPermission();
 
         public string EncryptedPasswordKey { get; set; }
 

@@ -129,6 +129,24 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         [XmlIgnore]
         public HubWebAuthentication WebAuthentication { get; }
 
+        public override void Assign(BaseConnectionDataSource dataSource)
+        {
+            base.Assign(dataSource);
+
+            if (dataSource is HubConnectionDataSource hubDataSource)
+            {
+                hubDataSource.HubHost = HubHost;
+                hubDataSource.HttpClientTimeoutSeconds = HttpClientTimeoutSeconds;
+                hubDataSource.HubContextJson = HubContextJson;
+                hubDataSource.LucidEncryptionContextJson = LucidEncryptionContextJson;
+                hubDataSource.UserName = UserName;
+                hubDataSource.UseDefaultDaldevelOnlineCredentials = UseDefaultDaldevelOnlineCredentials;
+                hubDataSource.PromptForMasterKeyPassword = PromptForMasterKeyPassword;
+                hubDataSource.SafeMasterKeyPassword = SafeMasterKeyPassword;
+                hubDataSource.UserVaultId = UserVaultId;
+            }
+        }
+
         public override BaseConnectionDataSource CreateUserVaultDataSource()
         {
             var result = new HubPrivateConnectionDataSource(this);
