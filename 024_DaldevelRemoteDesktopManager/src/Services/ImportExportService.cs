@@ -11,10 +11,13 @@ using CsvHelper;
 using Daldevel.Cryptography;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
+using Daldevel.RemoteDesktopManager.Business.Importers;
 using Daldevel.RemoteDesktopManager.Business.Options;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 // In the macOS namespace, not in Services: under its Kernel property's name in Services, it would make that
 // name ambiguous in the files that import both Services and Kernel's members.
@@ -90,6 +93,16 @@ namespace Daldevel.RemoteDesktopManager.Mac
         /// </summary>
         private static readonly Lazy<XmlSerializer> DataSourceSerializer = new Lazy<XmlSerializer>(() => new XmlSerializer(typeof(BaseConnectionDataSource[]),
             typeof(OptionSensitive).GetProperty(nameof(OptionSensitive.DataSources)).GetCustomAttributes<XmlArrayItemAttribute>().Select(a => a.Type).ToArray()));
+
+        /// <summary>
+        /// JSON exports hold what entries files hold: the members the XML serializer writes (read/write, not
+        /// XmlIgnore), not the computed ones, which read the engine.
+        /// </summary>
+        private static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
+        {
+            NullValueHandling = NullValueHandling.Ignore,
+            ContractResolver = new StoredMembersResolver(),
+        };
 
         public string ServiceName => "ImportExportService";
 
@@ -193,8 +206,9 @@ namespace Daldevel.RemoteDesktopManager.Mac
         }
 
         /// <summary>
-        /// The entries as an entries file holds them, protected with the settings' master key when one is set; without
-        /// IncludeCredentials, credential entries are left out and host passwords cleared.
+        /// The entries as an entries file holds them (as JSON when the settings ask for JSON), protected with the
+        /// settings' master key when one is set; without IncludeCredentials, credential entries are left out and host
+        /// passwords cleared.
         /// </summary>
         public string ExportToRDMString(Connection[] connections, ConnectionExportSettings connectionExportSettings, bool showWaitProgress = true)
         {
@@ -217,7 +231,10 @@ namespace Daldevel.RemoteDesktopManager.Mac
                 copies = copies.Where(c => !ConnectionDefinitionManager.IsCredentialType(c)).Select(c => { c.HostPassword = string.Empty; c.ClearTextPassword = string.Empty; return c; });
             }
 
-            var content = SerializationManager.SaveObjectToString(new RDMExport { Connections = copies.ToArray() });
+            var export = new RDMExport { Connections = copies.ToArray() };
+            var content = settings.ExportSerializationFormat == SerializationFormat.Json
+                ? JsonConvert.SerializeObject(export, Formatting.Indented, JsonSettings)
+                : SerializationManager.SaveObjectToString(export);
             return settings.MasterKey.IsNullOrEmpty() ? content : Protect(content, settings.MasterKey.FromSecureString());
         }
 
@@ -320,7 +337,9 @@ namespace Daldevel.RemoteDesktopManager.Mac
         }
 
         /// <summary>
-        /// Entries files are imported, RDP files linked (an RDP entry opening the file, named after it), into the
+        /// Entries files (.rdm, and the XML export's .xml, which holds the same document) are imported, RDP and
+        /// Remmina files linked (an RDP entry, or a VNC entry of the kind the VNC connector opens from its
+        /// configuration file, opening the file, named after it), RDCMan files read by their importer, into the
         /// group; silently, or through the import list where the user picks what is added.
         /// </summary>
         public void ImportOrLinkFiles(IEnumerable<string> fileNames, bool silent, string currentGroup)
@@ -329,7 +348,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
             {
                 var extension = Path.GetExtension(fileName);
                 Connection[] connections;
-                if (string.Equals(extension, ExtensionConsts.RDM_EXTENSION, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(extension, ExtensionConsts.RDM_EXTENSION, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(extension, ExtensionConsts.XML_EXTENSION, StringComparison.OrdinalIgnoreCase))
                 {
                     if (silent)
                     {
@@ -346,14 +366,29 @@ namespace Daldevel.RemoteDesktopManager.Mac
                     connection.Name = Path.GetFileNameWithoutExtension(fileName);
                     connection.RDPFileName = fileName;
                     connections = new[] { connection };
-                    if (silent)
-                    {
-                        ImportFromRDMFile(currentGroup, new RDMExport { Connections = connections }, false);
-                        continue;
-                    }
+                }
+                else if (string.Equals(extension, ".remmina", StringComparison.OrdinalIgnoreCase))
+                {
+                    var connection = ConnectionManager.CreateConnectionInstance(ConnectionType.VNC);
+                    connection.Name = Path.GetFileNameWithoutExtension(fileName);
+                    // The VNC connector's kind that opens VNC.ConfigFileName with the file's own handler
+                    // (VNCConnector.2.cs names it RemminaVNC).
+                    connection.VNC.VNCType = VNCType.TigerVNC;
+                    connection.VNC.ConfigFileName = fileName;
+                    connections = new[] { connection };
+                }
+                else if (string.Equals(extension, ".rdcm", StringComparison.OrdinalIgnoreCase) || string.Equals(extension, ".rdg", StringComparison.OrdinalIgnoreCase))
+                {
+                    connections = RDCMImporter.Import(fileName);
                 }
                 else
                 {
+                    continue;
+                }
+
+                if (silent)
+                {
+                    ImportFromRDMFile(currentGroup, new RDMExport { Connections = connections }, false);
                     continue;
                 }
 
@@ -519,6 +554,16 @@ namespace Daldevel.RemoteDesktopManager.Mac
         private static string Protect(string content, string key)
         {
             return string.IsNullOrEmpty(key) ? content : Managed.EncryptWithPasswordAsBase64String(content, key, KeyIterations, null, CipherTextVersion.Version2);
+        }
+
+        private sealed class StoredMembersResolver : DefaultContractResolver
+        {
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                property.Ignored |= !property.Writable || member.IsDefined(typeof(XmlIgnoreAttribute));
+                return property;
+            }
         }
     }
 }

@@ -128,7 +128,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            // The XML export type writes a zip chosen in the save panel, the CSV type a CSV file.
+            // The XML export type writes a zip chosen in the save panel, the CSV and HTML types a CSV or HTML file.
             if (selectedConnections.Any())
             {
                 string fileName = "EntryList.zip";
@@ -159,6 +159,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (!string.IsNullOrWhiteSpace(csvFileName))
                     {
                         Kernel.ImportExportService.ExportConnectionToCsvFile(selectedConnections, csvFileName, password);
+                    }
+                }
+                else if (connectionExportType == ConnectionExportType.Html)
+                {
+                    string htmlFileName = null;
+                    Kernel.UIService.ShowSavePanel(FilterConsts.HTML_FILTER, "EntryList.html", false, true, (s) =>
+                    {
+                        htmlFileName = s;
+                    }, true);
+
+                    if (!string.IsNullOrWhiteSpace(htmlFileName))
+                    {
+                        Kernel.ImportExportService.ExportConnectionToHtmlFile(selectedConnections, htmlFileName, password);
                     }
                 }
             }
