@@ -44,6 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 switch (connectionExportType)
                 {
+                    case ConnectionExportType.Csv:
                     case ConnectionExportType.Rdm:
                         {
                             string filename = DialogHelper.ShowSavePanel(FilterConsts.ZIP_FILTER, selectedConnectionName, true, true, parentWindow);
