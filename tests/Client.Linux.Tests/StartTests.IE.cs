@@ -69,7 +69,7 @@ public partial class StartTests
         SaveAs(file);
 
         Assert.True(SpinWait.SpinUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("Json server"), TimeSpan.FromSeconds(30)));
-        Assert.Contains(gtk.Run(() => JsonImportManager.Import(engine, file, null).Connections), c => c.ID == entry.ID && c.Name == "Json server");
+        Assert.Contains(JsonImportManager.Import(engine, file, null).Connections, c => c.ID == entry.ID && c.Name == "Json server");
         gtk.Run(() => ConnectionManager.DeleteConnection(engine.DataSource, entry));
     }
 
