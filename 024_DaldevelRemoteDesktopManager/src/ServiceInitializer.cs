@@ -130,6 +130,16 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(IRDPService), new global::Daldevel.RemoteDesktopManager.Mac.RDPService());
             ServiceContainer.Register(typeof(IEventService), new global::Daldevel.RemoteDesktopManager.Mac.EventService());
             ServiceContainer.Register(typeof(ICertificateService), new global::Daldevel.RemoteDesktopManager.Mac.CertificateService());
+            ServiceContainer.Register(typeof(IReportService), new global::Daldevel.RemoteDesktopManager.Mac.ReportService());
+            ServiceContainer.Register(typeof(IConnectionStringService), new global::Daldevel.RemoteDesktopManager.Mac.ConnectionStringService());
+            ServiceContainer.Register(typeof(ITeamPassService), new global::Daldevel.RemoteDesktopManager.Mac.TeamPassService());
+            ServiceContainer.Register(typeof(ILastPassService), new global::Daldevel.RemoteDesktopManager.Mac.LastPassService());
+            ServiceContainer.Register(typeof(IOnePasswordService), new global::Daldevel.RemoteDesktopManager.Mac.OnePasswordService());
+            ServiceContainer.Register(typeof(IStickyPasswordService), new global::Daldevel.RemoteDesktopManager.Mac.StickyPasswordService());
+            ServiceContainer.Register(typeof(IZohoVaultService), new global::Daldevel.RemoteDesktopManager.Mac.ZohoVaultService());
+            ServiceContainer.Register(typeof(IActiveDirectoryService), new global::Daldevel.RemoteDesktopManager.Mac.ActiveDirectoryService());
+            ServiceContainer.Register(typeof(ITunnelblickService), new global::Daldevel.RemoteDesktopManager.Mac.TunnelblickService());
+            ServiceContainer.Register(typeof(IUpdateService), new global::Daldevel.RemoteDesktopManager.Mac.UpdateService());
 
             // ApplicationServices initialization
            

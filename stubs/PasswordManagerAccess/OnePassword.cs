@@ -18,6 +18,17 @@ namespace PasswordManagerAccess.OnePassword
             return new string(chars);
         }
 
+        /// <summary>Signs in to the account's server (its domain) as the device named by the UUID.</summary>
+        public static Session LogIn(string username, string password, string accountKey, string uuid, string domain)
+        {
+            throw Service.NotReachable("1Password");
+        }
+
+        public static VaultInfo[] ListAllVaults(Session session)
+        {
+            throw Service.NotReachable("1Password");
+        }
+
         public static Vault OpenVault(VaultInfo vaultInfo, Session session)
         {
             throw Service.NotReachable("1Password");

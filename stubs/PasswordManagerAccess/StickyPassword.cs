@@ -1,12 +1,19 @@
 // Stand-in for PasswordManagerAccess.StickyPassword (not served by NuGet): the Sticky Password vault and
-// its accounts, which can't be opened from here.
+// its accounts, which can't be opened from here: signing in fails as not reachable.
 using System;
+using PasswordManagerAccess.Common;
 
 namespace PasswordManagerAccess.StickyPassword
 {
     public class Vault
     {
         public Account[] Accounts { get; } = Array.Empty<Account>();
+
+        /// <summary>Signs in with the account's user name and master password.</summary>
+        public static Vault Open(string username, string password)
+        {
+            throw Service.NotReachable("Sticky Password");
+        }
     }
 
     public class Account

@@ -1,6 +1,8 @@
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -16,6 +18,22 @@ namespace Daldevel.RemoteDesktopManager.Business
             // Embedded resource name of the stylesheet used for the export; it must match the
             // resource path exactly.
             this.CssName = "Daldevel.RemoteDesktopManager.Resources.CSS.ExportHtmlStyle.css";
+        }
+
+        /// <summary>
+        /// The page the core's HTML export writes of the entries (ConnectionReportDescriptor's list).
+        /// </summary>
+        protected override ReportResult Generate(object data, ReportParameterInfo parameter)
+        {
+            return new ReportResult(this, HtmlExportManager.Export((List<Connection>)data, this.Title, new HtmlExportParameters()), parameter);
+        }
+
+        protected override object GetData(ReportParameterInfo parameter)
+        {
+            return EngineCurrencyManager.CurrentUIEngine.ConnectionWithSubConnections
+                .Where(connection => ConnectionDefinitionManager.IsGroupType(connection, false) == false)
+                .OrderBy(connection => connection.GroupMain).ThenBy(connection => connection.GetNameExpanded())
+                .ToList();
         }
     }
 }

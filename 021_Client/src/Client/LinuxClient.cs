@@ -93,7 +93,23 @@ namespace Client
             ServiceContainer.Register(typeof(IRDPService), new Daldevel.RemoteDesktopManager.Mac.RDPService());
             ServiceContainer.Register(typeof(IEventService), new Daldevel.RemoteDesktopManager.Mac.EventService());
             ServiceContainer.Register(typeof(ICertificateService), new Daldevel.RemoteDesktopManager.Mac.CertificateService());
-            ServiceContainer.Register(typeof(IUserNotificationService), new Daldevel.RemoteDesktopManager.Services.UserNotificationService());
+            // One notification service serves the user notices and the tray notifier's tooltips, as in the macOS program.
+            var notifications = new Daldevel.RemoteDesktopManager.Services.UserNotificationService();
+            ServiceContainer.Register(typeof(IUserNotificationService), notifications);
+            ServiceContainer.Register(typeof(ITrayNotifierService), notifications);
+            ServiceContainer.Register(typeof(IClipboardService), new Daldevel.RemoteDesktopManager.Mac.ClipboardService());
+            ServiceContainer.Register(typeof(IInstallationPathService), new Daldevel.RemoteDesktopManager.Mac.InstallationPathService());
+            ServiceContainer.Register(typeof(IRtfHelperService), new Daldevel.RemoteDesktopManager.Mac.RtfHelperService());
+            ServiceContainer.Register(typeof(ITwoFactorService), new Daldevel.RemoteDesktopManager.Mac.TwoFactorService());
+            ServiceContainer.Register(typeof(IReportService), new Daldevel.RemoteDesktopManager.Mac.ReportService());
+            ServiceContainer.Register(typeof(IConnectionStringService), new Daldevel.RemoteDesktopManager.Mac.ConnectionStringService());
+            ServiceContainer.Register(typeof(ITeamPassService), new Daldevel.RemoteDesktopManager.Mac.TeamPassService());
+            ServiceContainer.Register(typeof(ILastPassService), new Daldevel.RemoteDesktopManager.Mac.LastPassService());
+            ServiceContainer.Register(typeof(IOnePasswordService), new Daldevel.RemoteDesktopManager.Mac.OnePasswordService());
+            ServiceContainer.Register(typeof(IStickyPasswordService), new Daldevel.RemoteDesktopManager.Mac.StickyPasswordService());
+            ServiceContainer.Register(typeof(IZohoVaultService), new Daldevel.RemoteDesktopManager.Mac.ZohoVaultService());
+            ServiceContainer.Register(typeof(IActiveDirectoryService), new Daldevel.RemoteDesktopManager.Mac.ActiveDirectoryService());
+            ServiceContainer.Register(typeof(ITunnelblickService), new Daldevel.RemoteDesktopManager.Mac.TunnelblickService());
             BusinessManager.FormatService = new BusinessFormatService();
             BusinessManager.LocalizationService = new BusinessLocalizationService();
             BusinessManager.ProfilerService = new BusinessProfilerService();

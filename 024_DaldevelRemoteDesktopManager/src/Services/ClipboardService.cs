@@ -1,33 +1,23 @@
 using System;
 using System.Linq;
-using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
 using Daldevel.Utils;
-using Foundation;
 
 // In the macOS namespace, not in Services: under its Kernel property's name in Services, it would make that
 // name ambiguous in the files that import both Services and Kernel's members.
 namespace Daldevel.RemoteDesktopManager.Mac
 {
     /// <summary>
-    /// The clipboard service Kernel hands out, over the general pasteboard. Entries are copied as the
+    /// The clipboard service Kernel hands out (the system clipboard is each program's own piece: the general
+    /// pasteboard in ClipboardService.Mac.cs, GTK's clipboard in 021's ClipboardService.Gtk.cs). Entries are copied as the
     /// serialized text the copy options' preview shows (same steps), and pasted back into a folder of the
     /// current engine. It calls ClipboardManager nowhere (ClipboardManager hands on to it).
     /// </summary>
-    public class ClipboardService : IClipboardService
+    public partial class ClipboardService : IClipboardService
     {
-        private const string StringType = "public.utf8-plain-text";
-
-        /// <summary>
-        /// The pasteboard type by which macOS clipboard tools know a value they must not record or show.
-        /// </summary>
-        private const string ConcealedType = "org.nspasteboard.ConcealedType";
-
-        private static NSPasteboard Pasteboard => NSPasteboard.GeneralPasteboard;
-
         private nint entriesChangeCount = -1;
 
         private Connection[] entries;
@@ -35,23 +25,12 @@ namespace Daldevel.RemoteDesktopManager.Mac
         public string ServiceName => "ClipboardService";
 
         /// <summary>
-        /// True when the pasteboard holds entries, read once per pasteboard change.
+        /// True when the clipboard holds entries, read once per clipboard change.
         /// </summary>
         public bool CanPaste => !ReadEntries().IsNullOrEmpty();
 
-        public string GetText() => Pasteboard.GetStringForType(StringType) ?? string.Empty;
-
         /// <summary>
-        /// Puts the text on the pasteboard as it is: an empty text leaves the pasteboard empty of text.
-        /// </summary>
-        public bool SetText(string value)
-        {
-            Pasteboard.DeclareTypes(new[] { StringType }, null);
-            return Pasteboard.SetStringForType(value ?? string.Empty, StringType);
-        }
-
-        /// <summary>
-        /// Puts the value on the pasteboard in place of what it held; with the clear delay of the options set,
+        /// Puts the value on the clipboard in place of what it held; with the clear delay of the options set,
         /// the value is taken off after that many seconds unless something else was copied meanwhile.
         /// </summary>
         public bool Copy(string value, bool isSensitive = false, bool showEmptyMessage = false, ClipboardCopyMethod forceMethod = ClipboardCopyMethod.Auto)
@@ -66,32 +45,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
                 return false;
             }
 
-            var pasteboard = Pasteboard;
-            pasteboard.DeclareTypes(isSensitive ? new[] { StringType, ConcealedType } : new[] { StringType }, null);
-            if (!pasteboard.SetStringForType(value, StringType))
-            {
-                return false;
-            }
-
-            if (isSensitive)
-            {
-                pasteboard.SetStringForType(string.Empty, ConcealedType);
-            }
-
-            var delay = (OptionManager.Options as Business.Options.Option)?.ClearClipboardDelay ?? 0;
-            if (delay > 0)
-            {
-                var changeCount = pasteboard.ChangeCount;
-                NSTimer.CreateScheduledTimer(delay, false, _ =>
-                {
-                    if (pasteboard.ChangeCount == changeCount)
-                    {
-                        pasteboard.ClearContents();
-                    }
-                });
-            }
-
-            return true;
+            return Put(value, isSensitive, (OptionManager.Options as Business.Options.Option)?.ClearClipboardDelay ?? 0);
         }
 
         /// <summary>
@@ -133,7 +87,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
         }
 
         /// <summary>
-        /// Adds the entries on the pasteboard to the current engine, each of their folders placed under the group;
+        /// Adds the entries on the clipboard to the current engine, each of their folders placed under the group;
         /// entries whose ID the engine already holds get new IDs. Returns the entries added, or null.
         /// </summary>
         public Connection[] Paste(string currentGroup)
@@ -168,11 +122,11 @@ namespace Daldevel.RemoteDesktopManager.Mac
         }
 
         /// <summary>
-        /// The entries the pasteboard's text holds, or null when it holds other text.
+        /// The entries the clipboard's text holds, or null when it holds other text.
         /// </summary>
         private Connection[] ReadEntries()
         {
-            var changeCount = Pasteboard.ChangeCount;
+            var changeCount = ChangeCount;
             if (changeCount != entriesChangeCount)
             {
                 var text = GetText().TrimStart();

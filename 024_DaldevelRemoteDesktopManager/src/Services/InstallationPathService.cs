@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using AppKit;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Foundation;
 
 // In the macOS namespace, not in Services, beside the other Kernel services of this program (its Kernel property
 // has the same name).
@@ -16,9 +14,10 @@ namespace Daldevel.RemoteDesktopManager.Mac
     /// <summary>
     /// Where the outside applications are: the installation paths the entry kinds declare (InstallationPathInfos of
     /// the session, credential and VPN kinds), each kept in the option its SettingName names, with the kind's default
-    /// path after it; and macOS applications by name or URL scheme, found by the workspace.
+    /// path after it; and the system's applications by name (each program's own piece: InstallationPathService.Mac.cs,
+    /// 021's InstallationPathService.Gtk.cs).
     /// </summary>
-    public class InstallationPathService : IInstallationPathService
+    public partial class InstallationPathService : IInstallationPathService
     {
         public string ServiceName => "InstallationPathService";
 
@@ -43,22 +42,6 @@ namespace Daldevel.RemoteDesktopManager.Mac
             }
 
             return false;
-        }
-
-        /// <summary>
-        /// An application by name ("Script Editor.app", "WaykClient") or by the URL scheme it opens ("scheme://...").
-        /// </summary>
-        public string GetFullPathForApplication(string applicationName)
-        {
-            if (string.IsNullOrEmpty(applicationName))
-            {
-                return null;
-            }
-
-            var workspace = NSWorkspace.SharedWorkspace;
-            return applicationName.Contains("://")
-                ? workspace.UrlForApplication(new NSUrl(applicationName))?.Path
-                : workspace.FullPathForApplication(applicationName);
         }
 
         /// <summary>

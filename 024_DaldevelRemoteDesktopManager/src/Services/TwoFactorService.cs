@@ -12,9 +12,10 @@ namespace Daldevel.RemoteDesktopManager.Mac
 {
     /// <summary>
     /// The two-factor methods Kernel hands out (every BaseTwoFactorDescriptor class of the core and of this program
-    /// with a constructor taking nothing) and the data source's two-factor check through the method it is set to.
+    /// with a constructor taking nothing) and the data source's two-factor check through the method it is set to; the
+    /// data source's settings are edited in each program's own window (TwoFactorService.Mac.cs, 021's TwoFactorService.Gtk.cs).
     /// </summary>
-    public class TwoFactorService : ITwoFactorService
+    public partial class TwoFactorService : ITwoFactorService
     {
         private BaseTwoFactorDescriptor[] descriptors;
 
@@ -27,27 +28,6 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         public BaseTwoFactorDescriptor FindByName(string name)
             => Descriptors.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
-
-        /// <summary>
-        /// The data source's two-factor settings in the configuration sheet, as its settings page opens it (data
-        /// source mode, the data source's own kind of model: the sheet's own Save changes its settings in place); once
-        /// closed, the data sources are saved with the sensitive options, where they are kept.
-        /// </summary>
-        public void EditDataSourceMFA(BaseConnectionDataSource dataSource)
-        {
-            var type = dataSource?.GetType();
-            var modelType = type == null ? null : typeof(Client.Scaffolds.IConnectionDataSourceModel).Assembly.GetTypes().FirstOrDefault(t =>
-                typeof(Client.Scaffolds.IConnectionDataSourceModel).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(new[] { type }) != null);
-            if (modelType == null)
-            {
-                return;
-            }
-
-            var controller = new TwoFactorConfigurationViewController(SecurityManager.DefaultManager, TwoFactorAuthenticationType.None);
-            controller.InitializeDataSourceMode((Client.Scaffolds.IConnectionDataSourceModel)modelType.GetConstructor(new[] { type }).Invoke(new object[] { dataSource }));
-            controller.RunSheetForController();
-            Kernel.OptionService.SaveOptionsSensitive();
-        }
 
         /// <summary>
         /// No two-factor method set passes; else the set method's own data source check decides (one without such a

@@ -2,13 +2,16 @@
 // center): each notice goes to the observers that the views add.
 using System.Collections.Generic;
 using Core;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager.Services
 {
     /// <summary>
-    /// The user notifications: each notice (a status tooltip among them) goes to the observers added.
+    /// The user notifications: each notice (a status tooltip among them) goes to the observers added. The tray
+    /// notifier's tooltips are such notices, as in the macOS program.
     /// </summary>
-    public class UserNotificationService : IUserNotificationService
+    public class UserNotificationService : IUserNotificationService, ITrayNotifierService
     {
         private readonly List<UserNotificationDelegate> observers = new List<UserNotificationDelegate>();
 
@@ -26,5 +29,11 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public void ShowStatusToolTip(string title, string message, Daldevel.Drawing.Image image)
             => Post(new SimpleUserNotification { Title = title, Message = message, Image = image });
+
+        public void ShowStatusToolTip(string title, string message, Daldevel.Drawing.Image image, bool isCredentials)
+            => ShowStatusToolTip(title, message, image);
+
+        public void NotifyTrial()
+            => ShowStatusToolTip(ApplicationManager.Descriptor.ApplicationName, MsgResources.NotiticationUsingTrialVersion, ImageResources.GetSvgLargeImage(SvgNames.ApplicationRDM));
     }
 }
