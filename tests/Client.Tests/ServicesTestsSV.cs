@@ -9,8 +9,8 @@ namespace Client.Tests;
 
 /// <summary>
 /// The jobs that reach the services the start registers beside the first commit's: a report's templates (the report
-/// service) shown in the report viewer, and credentials resolved through the password managers' services (a TeamPass
-/// server's item; LastPass, which can't be reached, refuses).
+/// service) shown in the report viewer, and credentials resolved through the services (a connection string's user and
+/// password; a TeamPass server's item; LastPass, which can't be reached, refuses).
 /// </summary>
 public class ServicesTestsSV : IClassFixture<StartedProgram>
 {
@@ -44,6 +44,17 @@ public class ServicesTestsSV : IClassFixture<StartedProgram>
 
         Assert.True(resolver.Execute(entry, entry, CredentialRepositoryDestination.Session, EngineCurrencyManager.CurrentUIEngine));
         Assert.Equal(("admin", "s3cret"), (resolver.UserName, resolver.Password));
+    }
+
+    [Fact]
+    public void AConnectionStringCredentialResolvesItsUserAndPassword()
+    {
+        var entry = new Connection();
+        entry.Credentials.ConnectionString = "Server=db01;Database=Sales;uid=sa;Pwd=\"p;w\"";
+        var resolver = new CredentialConnectionStringResolver(entry.Credentials);
+
+        Assert.True(resolver.Execute(entry, entry, CredentialRepositoryDestination.Session, EngineCurrencyManager.CurrentUIEngine));
+        Assert.Equal(("sa", "p;w"), (resolver.UserName, resolver.Password));
     }
 
     [Fact]

@@ -12,7 +12,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
     /// The reports' templates: each is a Handlebars template the core holds as a resource
     /// (Daldevel.RemoteDesktopManager.Resources.Reports.NAME.hbs, read by its manifest name). The reports whose models
     /// have the same fields share one (the passport and warranty expiry reports; the shared and user activity logs).
-    /// The templates the built reports read are written; the others' names lead to no resource.
+    /// The templates the report list's reports read are written (with the security report's partials, by their names);
+    /// the other names (the administration dashboard's among them) lead to no resource.
     /// </summary>
     public class ReportService : IReportService
     {
