@@ -115,4 +115,23 @@ public partial class StartTests
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => !editor.Visible && manager.CurrentDataSource is SQLiteConnectionDataSource { Name: "Team file" }), TimeSpan.FromSeconds(10)));
         gtk.Run(() => manager.Respond(Gtk.ResponseType.Cancel));
     }
+
+    /// <summary>
+    /// The keychain is the desktop keyring, which runs only in a desktop session (a session bus with a secret service):
+    /// a data source's key saved, read back, and dropped as a new data source's save drops it.
+    /// </summary>
+    [Fact]
+    public void TheKeychainKeepsADataSourcesKeyInTheDesktopKeyring()
+    {
+        Assert.SkipWhen(Environment.GetEnvironmentVariable("DBUS_SESSION_BUS_ADDRESS") == null, "No desktop session here: no keyring runs.");
+        Start();
+        var service = Guid.NewGuid().ToString();
+        var keychain = Kernel.KeychainService;
+
+        Assert.True(keychain.SaveByteArrayToKeychain(service, Kernel.ApplicationService.ApplicationName, [1, 2, 3]));
+        Assert.Equal([1, 2, 3], keychain.LoadByteArrayFromKeychain(service, Kernel.ApplicationService.ApplicationName));
+        Assert.True(keychain.SaveByteArrayToKeychain(service, Kernel.ApplicationService.ApplicationName, []));
+        Assert.Empty(keychain.LoadByteArrayFromKeychain(service, Kernel.ApplicationService.ApplicationName));
+        Assert.Null(keychain.LoadByteArrayFromKeychain(Guid.NewGuid().ToString(), Kernel.ApplicationService.ApplicationName));
+    }
 }
