@@ -83,6 +83,22 @@ public partial class StartTests
     }
 
     /// <summary>
+    /// The data source's two-factor settings (the menu's command past its enterprise check): the configuration window
+    /// opens in data source mode, on the data source's settings, and closes with its Close.
+    /// </summary>
+    [Fact]
+    public void TheDataSourcesTwoFactorSettingsOpenInTheirWindow()
+    {
+        Start();
+        var dataSource = gtk.Run(() => ConnectionManager.DataSource);
+
+        var settings = Run<Client.Windows.TwoFactorAuthentication.TwoFactorConfigurationWindow>(() => ActionManager.EditDataSourceMFA(dataSource));
+        Assert.Same(dataSource, gtk.Run(() => settings.DataSource));
+        gtk.Run(() => Field<Gtk.Button>(settings, "butClose").Click());
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => !settings.Visible), TimeSpan.FromSeconds(10)));
+    }
+
+    /// <summary>
     /// A new SQLite file asks for its password each time by default, so its save drops the keychain's saved key (the
     /// desktop keyring, which this machine doesn't run: the keyring answers that it holds nothing).
     /// </summary>
