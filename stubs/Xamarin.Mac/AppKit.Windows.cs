@@ -846,6 +846,15 @@ namespace AppKit
 		protected NSArrayController(NSObjectFlag t) : base(t) { }
 		public NSArrayController(NSObject content) : base(content) { }
 		NSMutableArray Items => Content as NSMutableArray ?? (NSMutableArray)(Content = Content is NSArray a ? Copy(a) : new NSMutableArray());
+		// The content bound ("contentArray", as a nib binds it) is read again at each use, as AppKit's controller follows
+		// its observable.
+		(NSObject observable, string keyPath) contentBinding;
+		public override void Bind(NSString binding, NSObject observable, string keyPath, NSDictionary options)
+		{
+			if ((string)binding == "contentArray") contentBinding = (observable, keyPath);
+			else base.Bind(binding, observable, keyPath, options);
+		}
+		public override NSObject Content { get => contentBinding.observable != null ? contentBinding.observable.ValueForKeyPath(new NSString(contentBinding.keyPath)) : base.Content; set => base.Content = value; }
 		static NSMutableArray Copy(NSArray a) { var m = new NSMutableArray(); foreach (var o in a) m.Add(o); return m; }
 		public virtual NSObject[] SortDescriptors { get; set; } = Array.Empty<NSObject>();
 		public virtual NSPredicate FilterPredicate { get; set; }

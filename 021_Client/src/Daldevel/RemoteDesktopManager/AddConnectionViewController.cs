@@ -255,6 +255,17 @@ namespace Daldevel.RemoteDesktopManager
             
             ovCategories.Delegate = new ImageListOutlineViewDelegate(m_connectionItemListViewModel.CategoryImages);
 
+            // The categories and types, as the nib binds them: the tree controller holds the categories model's nodes
+            // and its selection, the outline view shows the controller's nodes and selection, and the types controller
+            // holds the types model's content.
+            tcCategories.ChildrenKeyPath = "children";
+            tcCategories.LeafKeyPath = "isLeaf";
+            tcCategories.Bind("contentArray", this, "categoriesModel.content", ObjectHelper.NSDictionaryEmpty);
+            tcCategories.Bind("selectionIndexPaths", this, "categoriesModel.selectionIndexPaths", ObjectHelper.NSDictionaryEmpty);
+            ovCategories.Bind("content", tcCategories, "arrangedObjects", ObjectHelper.NSDictionaryEmpty);
+            ovCategories.Bind("selectionIndexPaths", tcCategories, "selectionIndexPaths", ObjectHelper.NSDictionaryEmpty);
+            acTypes.Bind("contentArray", this, "typesModel.content", ObjectHelper.NSDictionaryEmpty);
+
 
             cvTypes.OnDoubleClick += (sender, e) => { AcceptDialog(); };
             // The OK button is enabled only while the types controller reports canAdd.
