@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		#region Private Fields
 
-		private Queue<string> logsQueue = new Queue<string>();
+		private System.Collections.Concurrent.ConcurrentQueue<string> logsQueue = new System.Collections.Concurrent.ConcurrentQueue<string>();
 		private System.Timers.Timer tmrLogs = new System.Timers.Timer(100);
 
 		private readonly NSImage imgFolder = NSImage.ImageNamed(NSImageName.Folder);
@@ -847,9 +847,8 @@ namespace Daldevel.RemoteDesktopManager
 			tmrLogs.Stop();
 			try
 			{
-				while (logsQueue.Count > 0)
+				while (logsQueue.TryDequeue(out var message))
 				{
-					var message = logsQueue.Dequeue();
 					Kernel.UIService.Invoke(() =>
 					{
 						// The text view is made editable only for the append and set back
