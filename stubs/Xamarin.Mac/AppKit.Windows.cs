@@ -65,7 +65,8 @@ namespace AppKit
 		public virtual NSMenu MainMenu { get; set; }
 		public virtual NSMenu WindowsMenu { get; set; }
 		public virtual NSMenu ServicesMenu { get; set; }
-		public virtual NSImage ApplicationIconImage { get; set; }
+		// The application's icon, as the bundle gives it on macOS: here a blank 128x128 placeholder (no bundle, no art).
+		public virtual NSImage ApplicationIconImage { get; set; } = new NSImage(new CGSize(128, 128));
 		public virtual NSAppearance Appearance { get; set; }
 		public virtual NSAppearance EffectiveAppearance => Appearance ?? NSAppearance.CurrentAppearance;
 		public virtual NSApplicationPresentationOptions PresentationOptions { get; set; }
