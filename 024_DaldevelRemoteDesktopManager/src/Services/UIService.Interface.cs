@@ -43,7 +43,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 	/// <summary>
 	/// The IUIService members that the macOS front end has no screen for. Each one answers the way the
 	/// dismissed dialog would: cancelled, nothing chosen, nothing shown. The few that the macOS front end
-	/// has in an older form hand on to that form.
+	/// has in an older form hand on to that form, and those whose screen stands among the built view
+	/// controllers run it in the dialog sheet and read its choice back.
 	/// </summary>
 	public partial class UIService
 	{
@@ -214,12 +215,24 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public ICyberArkAskOptionResult ShowCyberArkAskOptions(CyberArkPrerequisites prerequisites)
 		{
-			return default;
+			var vc = new CyberArkAskOptionsViewController(prerequisites);
+			if (DialogHelper.RunSheetForController(vc) != DialogResult.OK)
+			{
+				return new CyberArkAskOptionResult { Canceled = true };
+			}
+
+			return new CyberArkAskOptionResult { Reason = vc.Reason, TicketingSystem = vc.TicketingSystem, TicketNumber = vc.TicketNumber };
 		}
 
+		/// <summary>
+		/// The identity provider's page in a web view: the SAML response it posts (the dialog closes on it), the access
+		/// token and the cookies of a cloud sign-in, as the caller tells a cloud address (".cyberark.cloud").
+		/// </summary>
 		public (string, string, System.Net.CookieCollection) ShowCyberArkSSOLogin(string idpSignInURL)
 		{
-			return default;
+			var vc = new CyberArkSSOLoginViewController(EngineCurrencyManager.CurrentUIEngine, idpSignInURL, idpSignInURL.Contains(".cyberark.cloud"));
+			DialogHelper.RunSheetForController(vc);
+			return (vc.SAMLResponse, vc.AccessToken, vc.Cookies);
 		}
 
 		public IDaldevelSendResult ShowDaldevelSend(bool sendByEmailEnabled)
@@ -250,7 +263,8 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public IHashiCorpVaultUnsealResult ShowHashiCorpVaultUnseal(SealStatus sealStatus)
 		{
-			return default;
+			var vc = new HashiCorpVaultUnsealViewController(EngineCurrencyManager.CurrentUIEngine, sealStatus);
+			return DialogHelper.RunSheetForController(vc) == DialogResult.OK ? new HashiCorpVaultUnsealResult { Key = vc.Key } : new HashiCorpVaultUnsealResult { Canceled = true };
 		}
 
 		public DialogResult ShowHelpYesNoMessage(string message, string helpUrl)
@@ -361,9 +375,16 @@ namespace Daldevel.RemoteDesktopManager.Services
 			return default;
 		}
 
+		/// <summary>
+		/// The account picker over the vault's safes, as the CyberArk credential page opens it.
+		/// </summary>
 		public CyberArkAccountV10 ShowSelectCyberArkAccount(CyberArkContext context)
 		{
-			return default;
+			var (safes, _) = CyberArkManager.GetSafes(context, 4000, 0);
+			using (var vc = new SelectCyberArkAccountViewController(safes, context.Url, context.VirtualAppName, context))
+			{
+				return vc.ShowDialog() == DialogResult.OK ? vc.SelectedAccount : null;
+			}
 		}
 
 		public ISelectDisplayMonitorResult ShowSelectDisplayMonitor(string headerTitle, string labelText, DisplayMonitor defaultValue, DisplayMonitor[] excluded = null)
@@ -378,12 +399,19 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public ISelectHashiCorpVaultEntryResult ShowSelectHashiCorpVaultEntry(HashiCorpVaultAuthenticationMethod authenticationMethod, string server, string vaultNamespace, string username, string password, string token, string mountPoint)
 		{
-			return default;
+			var vc = new SelectHashiCorpVaultEntryViewController(EngineCurrencyManager.CurrentUIEngine, authenticationMethod, server, vaultNamespace, username, password, token, mountPoint);
+			if (DialogHelper.RunSheetForController(vc) != DialogResult.OK)
+			{
+				return new SelectHashiCorpVaultEntryResult { Canceled = true };
+			}
+
+			return new SelectHashiCorpVaultEntryResult { EngineType = vc.SelectedEngineType, Key = vc.SelectedKey, MountPoint = vc.SelectedEnginePath, Path = vc.SelectedVersionPath, Value = vc.SelectedValue };
 		}
 
 		public ISelectITGlueEntryResult ShowSelectITGlueEntry(string apiKey, ITGlueRegion region, string organizationID, string organizationName)
 		{
-			return default;
+			var vc = new SelectITGlueEntryViewController(EngineCurrencyManager.CurrentUIEngine, apiKey, region, organizationID, organizationName);
+			return DialogHelper.RunSheetForController(vc) == DialogResult.OK ? new SelectITGlueEntryResult { ITGlueCredential = vc.SelectedCredential } : new SelectITGlueEntryResult { Canceled = true };
 		}
 
 		public ISelectITGlueOrganizationResult ShowSelectITGlueOrganization(string apiKey, ITGlueRegion region)
@@ -403,7 +431,13 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public ISelectKeePassEntry ShowSelectKeePassEntry(KeePassSettings settings)
 		{
-			return default;
+			var vc = new SelectKeePassCredentialsViewController(settings);
+			if (DialogHelper.RunSheetForController(vc) != DialogResult.OK)
+			{
+				return new SelectKeePassEntryResult { Canceled = true };
+			}
+
+			return new SelectKeePassEntryResult { KeePassAccount = vc.SelectedAccount, IsCustomCredentials = vc.IsCustomCredentials, CustomCredentials = vc.CustomCredentials };
 		}
 
 		public ISelectKeeperEntry ShowSelectKeeperEntry(VaultOnline vault, IKeeperRecord[] records, KeeperLoginType loginType, string userName, string password, bool useAlternatePassword, Connection credConnection)
@@ -494,7 +528,13 @@ namespace Daldevel.RemoteDesktopManager.Services
 
 		public ISelectCentrifyPasswordEntryResult ShowSelectCentrifyPasswordEntry(Dictionary<string, object> accounts)
 		{
-			return default;
+			var vc = new SelectCentrifyEntryViewController(EngineCurrencyManager.CurrentUIEngine, accounts);
+			if (DialogHelper.RunSheetForController(vc) != DialogResult.OK)
+			{
+				return new SelectCentrifyPasswordEntryResult { Canceled = true };
+			}
+
+			return new SelectCentrifyPasswordEntryResult { CentrifyCredential = vc.SelectedCredential, CredentialID = vc.SelectedCredential?.Id, CredentialName = vc.SelectedCredential?.Name };
 		}
 
 		public (bool cancel, Cytenia.SDK.DTOs.Account account) ShowSelectCyteniaEntry()
@@ -510,6 +550,51 @@ namespace Daldevel.RemoteDesktopManager.Services
 		public Connection ShowSelectEntry(Dictionary<string, Connection[]> entrySets, bool disableLoadSubConnectionInTreeView = false)
 		{
 			return ShowSelectEntry(entrySets?.Values.SelectMany(c => c).ToArray() ?? new Connection[0], disableLoadSubConnectionInTreeView);
+		}
+		private class CyberArkAskOptionResult : ICyberArkAskOptionResult
+		{
+			public bool Canceled { get; set; }
+			public string TicketNumber { get; set; }
+			public string TicketingSystem { get; set; }
+			public string Reason { get; set; }
+		}
+
+		private class HashiCorpVaultUnsealResult : IHashiCorpVaultUnsealResult
+		{
+			public bool Canceled { get; set; }
+			public string Key { get; set; }
+		}
+
+		private class SelectHashiCorpVaultEntryResult : ISelectHashiCorpVaultEntryResult
+		{
+			public bool Canceled { get; set; }
+			public HashiCorpVaultEngineType? EngineType { get; set; }
+			public string Key { get; set; }
+			public string MountPoint { get; set; }
+			public string Path { get; set; }
+			public string Value { get; set; }
+		}
+
+		private class SelectITGlueEntryResult : ISelectITGlueEntryResult
+		{
+			public bool Canceled { get; set; }
+			public ITGlueCredential ITGlueCredential { get; set; }
+		}
+
+		private class SelectKeePassEntryResult : ISelectKeePassEntry
+		{
+			public CredentialInfo CustomCredentials { get; set; }
+			public bool IsCustomCredentials { get; set; }
+			public KeePassAccount KeePassAccount { get; set; }
+			public bool Canceled { get; set; }
+		}
+
+		private class SelectCentrifyPasswordEntryResult : ISelectCentrifyPasswordEntryResult
+		{
+			public bool Canceled { get; set; }
+			public string CredentialID { get; set; }
+			public string CredentialName { get; set; }
+			public CentrifyCredential CentrifyCredential { get; set; }
 		}
 	}
 }
