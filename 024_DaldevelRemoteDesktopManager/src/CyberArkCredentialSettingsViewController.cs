@@ -302,12 +302,14 @@ namespace Daldevel.RemoteDesktopManager
 					return;
 				}
 
+				using (var dlg = new SelectCyberArkAccountViewController(safes, ConnectionModel.Credentials.CyberArkUrl, appId, sessionToken))
 				{
+					if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 					{
-						var account = Kernel.UIService.ShowSelectCyberArkAccount(sessionToken);
+						var account = dlg.SelectedAccount;
 
-						// A cancelled picker returns no account, so nothing is written in that
-						// case.
+						// The dialog can return OK with no account selected, so nothing is written
+						// in that case.
 						if (account != null)
 						{
 							ConnectionModel.Credentials.CyberArkKeywords = account.Name;

@@ -78,7 +78,7 @@ namespace Client
 		{
 			private static readonly NSImage DefaultImage = ImageResources.GroupFolderSmall;
 			
-			private readonly string _appId;
+			private readonly CyberArkContext _appId;
 			private readonly string _url;
 			private readonly string _virtualApp;
 			private bool _isComplete = false;
@@ -88,7 +88,7 @@ namespace Client
 			private readonly List<InternalAccount> _originals = new List<InternalAccount>();
 			private InternalAccount[] _children = new InternalAccount[0];
 			
-			public InternalSafe(CyberArkSafe safe, string url, string virtualApp, string appId)
+			public InternalSafe(CyberArkSafe safe, string url, string virtualApp, CyberArkContext appId)
 			{
 				Safe = safe;
 				_url = url;
@@ -183,7 +183,7 @@ namespace Client
 			{
 				if (!_isComplete)
 				{
-					var accounts = CyberArkManager.GetAccounts(_url, _virtualApp, _appId, Safe.SafeName, _page * 500);
+					var accounts = CyberArkManager.GetAccounts(_appId, Safe.SafeName, _page * 500).Item1;
 
 					// A page holds 500 accounts, so a short page marks the last one. With 1200
 					// accounts the fetches start at offsets 0, 500 and 1000, and the third returns
@@ -216,7 +216,7 @@ namespace Client
 
 		private readonly CyberArkSafe[] _safes;
 		private readonly InternalSafe[] _providers;
-		private readonly string _appId;
+		private readonly CyberArkContext _appId;
 		private readonly string _url;
 		private readonly string _virtualAppName;
 		
@@ -250,7 +250,7 @@ namespace Client
 		{
 		}
 		
-		public SelectCyberArkAccountViewController(CyberArkSafe[] safes, string url, string virtualAppName, string token) : base("SelectCyberArkAccountView", NSBundle.MainBundle)
+		public SelectCyberArkAccountViewController(CyberArkSafe[] safes, string url, string virtualAppName, CyberArkContext token) : base("SelectCyberArkAccountView", NSBundle.MainBundle)
 		{
 			_safes = safes;
 			_url = url;
@@ -307,6 +307,14 @@ namespace Client
 			
 			outlineView.Delegate = new OutlineDelegate(this);
 			outlineView.DoubleClick += DoubleClickOutline;
+
+			// The safes and their accounts, as the nib binds them: the tree controller reads each node's "children",
+			// "leaf" and "count", and the outline view shows the controller's nodes and selection.
+			treeController.ChildrenKeyPath = "children";
+			treeController.LeafKeyPath = "leaf";
+			treeController.CountKeyPath = "count";
+			outlineView.Bind("content", treeController, "arrangedObjects", null);
+			outlineView.Bind("selectionIndexPaths", treeController, "selectionIndexPaths", null);
 			
 			if (_providers != null)
 			{
