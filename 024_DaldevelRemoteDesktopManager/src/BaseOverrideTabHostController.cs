@@ -43,6 +43,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// Created on first read when the constructor received null, so tabs always bind to a
 		/// non-null override.
 		/// </summary>
+		[Export("connectionOverride")]
 		public BaseConnectionOverride ConnectionOverride
 		{
 			get

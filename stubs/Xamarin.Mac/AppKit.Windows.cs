@@ -124,12 +124,21 @@ namespace AppKit
 		{
 			get
 			{
-				if (view == null) { LoadView(); view ??= new NSView(); if (NibName != null) NibStandIn.ConnectOutlets(this, view); ViewDidLoad(); }
+				if (view == null) { LoadView(); view ??= new NSView(); if (NibName != null && !outletsConnected) NibStandIn.ConnectOutlets(this, view); ViewDidLoad(); }
 				return view;
 			}
 			set => view = value;
 		}
-		public virtual void LoadView() => view ??= NibStandIn.Instantiate<NSView>(this, NibName);
+		// Loading the nib joins the owner's outlets (and sends awakeFromNib) within loadView, as AppKit does, so a
+		// LoadView override finds them after base.LoadView().
+		bool outletsConnected;
+		public virtual void LoadView()
+		{
+			view ??= NibStandIn.Instantiate<NSView>(this, NibName);
+			if (NibName == null || view == null || outletsConnected) return;
+			outletsConnected = true;
+			NibStandIn.ConnectOutlets(this, view);
+		}
 		public virtual void ViewDidLoad() { }
 		public virtual void ViewWillAppear() { }
 		public virtual void ViewDidAppear() { }

@@ -156,7 +156,7 @@ namespace Foundation
 		{
 			if (KeyProperty(key) is not { CanWrite: true } p) { SetValueForUndefinedKey(value, key); return; }
 			var type = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
-			p.SetValue(this, value is null || value is NSNull ? null : type.IsInstanceOfType(value) ? value : value is NSNumber n ? Convert.ChangeType(n.DoubleValue, type) : type == typeof(string) ? value.ToString() : type.IsArray && value is NSArray a ? Managed(a, type.GetElementType()) : value);
+			p.SetValue(this, value is null || value is NSNull ? null : type.IsInstanceOfType(value) ? value : value is ManagedValue m && type.IsInstanceOfType(m.Value) ? m.Value : value is NSNumber n ? Convert.ChangeType(n.DoubleValue, type) : type == typeof(string) ? value.ToString() : type.IsArray && value is NSArray a ? Managed(a, type.GetElementType()) : value);
 		}
 		// An array property takes an NSArray as the managed array of its element type, as the registrar converts it.
 		static Array Managed(NSArray a, Type element) { var items = a.ToArray(); var r = Array.CreateInstance(element, items.Length); Array.Copy(items, r, items.Length); return r; }
@@ -221,8 +221,13 @@ namespace Foundation
 			string s => new NSString(s),
 			bool b => NSNumber.FromBoolean(b),
 			int or long or short or byte or uint or ulong or ushort or sbyte or float or double or nint or nuint => new NSNumber(Convert.ToDouble(obj)),
-			_ => new NSObject(),
+			// An array of objects is handed over as an NSArray, as the registrar marshals it.
+			NSObject[] a => NSArray.FromNSObjects(a),
+			_ => new ManagedValue(obj),
 		};
+		// A value of another managed type (an exported property of a managed class) kept in a plain NSObject, which
+		// key-value coding hands back to a property of that type.
+		sealed class ManagedValue : NSObject { internal readonly object Value; internal ManagedValue(object value) { Value = value; } }
 		public static bool AutomaticallyNotifiesObserversForKey(string key) => true;
 		public static NSSet GetKeyPathsForValuesAffecting(NSString key) => new NSSet();
 		public static readonly NSString ChangeNewKey = new NSString("new");
