@@ -131,6 +131,17 @@ namespace Daldevel.RemoteDesktopManager {
 		public override void AwakeFromNib() {
 			this.ovGroups.Delegate = new OutlineViewDelegate(Kernel.ImageService.SmallImageList);
 
+			// The folders, as the nib binds them: the controller holds the model's nodes ("treeNodes", each with its
+			// "children" and "isLeaf"), and the outline view shows the controller's nodes and selection.
+			this.tcGroups.ChildrenKeyPath = "children";
+			this.tcGroups.LeafKeyPath = "isLeaf";
+			this.tcGroups.Bind("contentArray", this, "arrangedObjects.treeNodes", ObjectHelper.NSDictionaryEmpty);
+			this.ovGroups.Bind("content", this.tcGroups, "arrangedObjects", ObjectHelper.NSDictionaryEmpty);
+			this.ovGroups.Bind("selectionIndexPaths", this.tcGroups, "selectionIndexPaths", ObjectHelper.NSDictionaryEmpty);
+			// The list is loaded before the dialog loads this view (LoadConnectionList, then RunSheetForController):
+			// it is expanded once the outline view is there.
+			PerformSelector(new Selector("expandAll"), null, 0.0f);
+
 			// A zero delay queues the call on the run loop instead of running it now, so it runs
 			// after nib loading has finished. If no row was clicked, it does nothing.
 			PerformSelector(new Selector("SelectClickedRow"), null, 0.0f);
@@ -289,7 +300,9 @@ namespace Daldevel.RemoteDesktopManager {
 			// Groups are loaded after the entries and the tree is expanded before the event fires,
 			// so handlers see the full, expanded tree.
 			this.ConnectionListViewModel.LoadGroups(connections);
-			this.ExpandAll();
+			if (this.ovGroups != null) {
+				this.ExpandAll();
+			}
 			this.OnAfterLoadConnections?.Invoke(this, EventArgs.Empty);
 		}
 		public void RefreshConnectionList(Connection[] connections, bool saveState = true) {
