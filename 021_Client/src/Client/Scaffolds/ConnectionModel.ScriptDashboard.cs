@@ -10,6 +10,6 @@ namespace Client.Scaffolds
 		private ScriptDashboardConnectionModel _scriptDashboardModel;
 
 		[Export("scriptDashboard")]
-		public ScriptDashboardConnectionModel ScriptDashboard => _scriptDashboardModel ??= new ScriptDashboardConnectionModel(_connection.ScriptDashboard);
+		public ScriptDashboardConnectionModel ScriptDashboard => _scriptDashboardModel ??= new ScriptDashboardConnectionModel(_engine, _connection.ScriptDashboard);
 	}
 }
