@@ -54,9 +54,9 @@ public class ScreensTestsMU : IClassFixture<StartedProgram>
         var log = (NSTextView)typeof(EmbeddedFtpNativeViewController).GetProperty("txtLogs", Private)!.GetValue(view)!;
 
         // The protocol engine logs from its own threads while the view's timer empties the queue into the log.
-        Parallel.For(0, 8, t => { for (var i = 0; i < 500; i++) view.OnLog(null, default, $"line {t}.{i}"); });
+        Parallel.For(0, 16, t => { for (var i = 0; i < 1000; i++) { view.OnLog(null, default, $"line {t}.{i}"); if (i % 10 == 0) Thread.Sleep(1); } });
 
-        Assert.True(SpinWait.SpinUntil(() => StartedProgram.OnMain(() => log.String.Split('\n').Count(l => l.StartsWith("line "))) == 4000, TimeSpan.FromSeconds(30)));
+        Assert.True(SpinWait.SpinUntil(() => StartedProgram.OnMain(() => log.String.Split('\n').Count(l => l.StartsWith("line "))) == 16000, TimeSpan.FromSeconds(30)));
         view.Close();
     }
 
