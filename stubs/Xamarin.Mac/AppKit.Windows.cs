@@ -65,7 +65,8 @@ namespace AppKit
 		public virtual NSMenu MainMenu { get; set; }
 		public virtual NSMenu WindowsMenu { get; set; }
 		public virtual NSMenu ServicesMenu { get; set; }
-		public virtual NSImage ApplicationIconImage { get; set; }
+		// The application's icon, as the bundle gives it on macOS: here a blank 128x128 placeholder (no bundle, no art).
+		public virtual NSImage ApplicationIconImage { get; set; } = new NSImage(new CGSize(128, 128));
 		public virtual NSAppearance Appearance { get; set; }
 		public virtual NSAppearance EffectiveAppearance => Appearance ?? NSAppearance.CurrentAppearance;
 		public virtual NSApplicationPresentationOptions PresentationOptions { get; set; }
@@ -123,20 +124,21 @@ namespace AppKit
 		{
 			get
 			{
-				if (view == null) { LoadView(); view ??= new NSView(); if (NibName != null) NibStandIn.ConnectOutlets(this, view); ViewDidLoad(); }
+				if (view == null) { LoadView(); view ??= new NSView(); if (NibName != null && !outletsConnected) NibStandIn.ConnectOutlets(this, view); ViewDidLoad(); }
 				return view;
 			}
 			set => view = value;
 		}
-		/// <summary>A controller with no nib name loads the nib named after its class, as AppKit does (here: where it reads its view as a
-		/// class of its own), and gets its outlets from it.</summary>
+		// Loading the nib joins the owner's outlets (and sends awakeFromNib) within loadView, as AppKit does, so a
+		// LoadView override finds them after base.LoadView(). A controller with no nib name loads the nib named after its
+		// class, as AppKit does (here: where it reads its view as a class of its own).
+		bool outletsConnected;
 		public virtual void LoadView()
 		{
-			if (view == null && NibStandIn.Instantiate<NSView>(this, NibName ?? GetType().Name) is { } top)
-			{
-				view = top;
-				if (NibName == null) NibStandIn.ConnectOutlets(this, view);
-			}
+			if (view == null && NibStandIn.Instantiate<NSView>(this, NibName ?? GetType().Name) is { } top) view = top;
+			if (view == null || outletsConnected) return;
+			outletsConnected = true;
+			NibStandIn.ConnectOutlets(this, view);
 		}
 		public virtual bool ViewLoaded => view != null;
 		public virtual void ViewDidLoad() { }
@@ -856,6 +858,15 @@ namespace AppKit
 		protected NSArrayController(NSObjectFlag t) : base(t) { }
 		public NSArrayController(NSObject content) : base(content) { }
 		NSMutableArray Items => Content as NSMutableArray ?? (NSMutableArray)(Content = Content is NSArray a ? Copy(a) : new NSMutableArray());
+		// The content bound ("contentArray", as a nib binds it) is read again at each use, as AppKit's controller follows
+		// its observable.
+		(NSObject observable, string keyPath) contentBinding;
+		public override void Bind(NSString binding, NSObject observable, string keyPath, NSDictionary options)
+		{
+			if ((string)binding == "contentArray") contentBinding = (observable, keyPath);
+			else base.Bind(binding, observable, keyPath, options);
+		}
+		public override NSObject Content { get => contentBinding.observable != null ? contentBinding.observable.ValueForKeyPath(new NSString(contentBinding.keyPath)) : base.Content; set => base.Content = value; }
 		static NSMutableArray Copy(NSArray a) { var m = new NSMutableArray(); foreach (var o in a) m.Add(o); return m; }
 		public virtual NSObject[] SortDescriptors { get; set; } = Array.Empty<NSObject>();
 		public virtual NSPredicate FilterPredicate { get; set; }
