@@ -857,7 +857,7 @@ namespace Client.Windows
             var engine = ds.Engine;
             var states = new ConnectionControlStates(engine, this);
 
-            decorator.SetControlStates(states);
+            decorator?.SetControlStates(states);
             EmbeddedViewManager.SetControlStates(states);
 
             var isLogged = ds != null && ds.IsLogged;
