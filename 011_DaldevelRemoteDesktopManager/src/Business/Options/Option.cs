@@ -9,7 +9,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
     /// <summary>
     /// The application's options: the settings the preference screens edit (through the front end's OptionModel)
     /// and the program reads. A plain serializable object; a value never set is its type's default, except where its
-    /// readers imply another (the filter includes every kind of entry; the password templates start as an empty list).
+    /// readers imply another (the filter includes every kind of entry; the password templates start as an empty list; the main window's
+    /// navigation pane, top pane and status bar show, as its ReinitializeWindow restores them).
     /// </summary>
     [Serializable]
     public partial class Option : IOption
@@ -452,9 +453,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool ShowPingTimeStamps { get; set; }
         public bool ShowRepositoryImageInTreeView { get; set; }
         public bool ShowRootLines { get; set; }
-        public bool ShowSessionSectionPane { get; set; }
+        public bool ShowSessionSectionPane { get; set; } = true;
         public bool ShowSplashscreen { get; set; }
-        public bool ShowStatusBar { get; set; }
+        public bool ShowStatusBar { get; set; } = true;
         public bool HideUsernameLabel { get; set; }
         public bool ShowSubTemplateInAddEntry { get; set; }
         public bool ShowSyncSubConnections { get; set; }
@@ -464,7 +465,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool ShowTabbedGroupSectionPane { get; set; }
         public bool ShowTabbedSectionPane { get; set; }
         public bool ShowTabsOnUndockedWindows { get; set; }
-        public bool ShowTopSectionPane { get; set; }
+        public bool ShowTopSectionPane { get; set; } = true;
         public bool ShowTreeViewGroupLast { get; set; }
         public bool ShowTreeViewLines { get; set; }
         public bool ShowWelcomePage { get; set; }

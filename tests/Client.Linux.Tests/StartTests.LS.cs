@@ -1,0 +1,22 @@
+using Client.Views.Controls;
+
+namespace Client.Linux.Tests;
+
+/// <summary>
+/// The main window as a new user sees it: its panes on screen, the first start through the onboarding, and the
+/// windows its buttons and the GTK UI service open.
+/// </summary>
+public partial class StartTests
+{
+    [Fact]
+    public void TheMainWindowShowsItsNavigationTreeContentAreaAndStatusBar()
+    {
+        Start();
+        gtk.Settle();
+
+        // The options of a new application folder (only AllowMultiInstance set) show every pane.
+        var shown = gtk.Run(() => new Gtk.Widget[] { Field<Gtk.Box>(window, "navigationPanel"), (Gtk.Widget)window.CurrentAllConnectionTree, Field<Gtk.Notebook>(window, "tabContainer"), Field<RDMStatusBar>(window, "statusBar") }
+            .Select(w => w.IsMapped && w.AllocatedWidth > 1 && w.AllocatedHeight > 1).ToArray());
+        Assert.Equal([true, true, true, true], shown);
+    }
+}
