@@ -1,4 +1,5 @@
 using Client.Views.Controls;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Linux.Tests;
 
@@ -18,5 +19,16 @@ public partial class StartTests
         var shown = gtk.Run(() => new Gtk.Widget[] { Field<Gtk.Box>(window, "navigationPanel"), (Gtk.Widget)window.CurrentAllConnectionTree, Field<Gtk.Notebook>(window, "tabContainer"), Field<RDMStatusBar>(window, "statusBar") }
             .Select(w => w.IsMapped && w.AllocatedWidth > 1 && w.AllocatedHeight > 1).ToArray());
         Assert.Equal([true, true, true, true], shown);
+    }
+
+    [Fact]
+    public void QuickConnectOpensItsWindow()
+    {
+        Start();
+
+        // The Quick Connect button's command, past its licence check (QuickConnectWindow's layout is found from its source path).
+        Later(() => ActionStateManager.ShowQuickConnectState.Command(EngineCurrencyManager.CurrentUIEngine, window));
+        var quick = NextDialog<Client.Windows.QuickConnectWindow>();
+        gtk.Run(() => quick.Respond(Gtk.ResponseType.Cancel));
     }
 }

@@ -23,7 +23,7 @@ namespace Client.Windows
         private readonly DataSourceVariable[] currentVariables;
         private readonly DataSourceVariable editedVariable;
 
-        public EditDataSourceVariablesWindow(DataSourceVariable[] currentVariables, DataSourceVariable dataSourceVariable = null)
+        public EditDataSourceVariablesWindow(DataSourceVariable[] currentVariables, DataSourceVariable dataSourceVariable = null) : base()
         {
             this.currentVariables = currentVariables;
             this.editedVariable = dataSourceVariable;

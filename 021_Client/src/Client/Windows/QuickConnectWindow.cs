@@ -55,7 +55,7 @@ namespace Client.Windows
         private readonly PortSelectorButton  butPort            = null;
 
         #endregion
-        public QuickConnectWindow()
+        public QuickConnectWindow() : base()
         {
             new PasswordVisibilityButton(Builder.GetRawOwnedObject(nameof(butPassword)));
             // The visibility button is passed in so the entry can be linked to it.

@@ -51,7 +51,7 @@ namespace Client.Views.Embedded
         private IBaseDashoardView currentDashboard;
         private IConnectionSource loadedSource;
 
-        public EmbeddedDashboardView()
+        public EmbeddedDashboardView() : base()
         {
             AddSecondaryView();
         }
