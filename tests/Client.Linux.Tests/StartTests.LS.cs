@@ -31,4 +31,22 @@ public partial class StartTests
         var quick = NextDialog<Client.Windows.QuickConnectWindow>();
         gtk.Run(() => quick.Respond(Gtk.ResponseType.Cancel));
     }
+
+    [Fact]
+    public void TheAddButtonsTypePickerOffersTheEntryKinds()
+    {
+        Start();
+
+        // The Add button's command, past its licence check.
+        Later(() => ActionStateManager.AddEntryState.Command(EngineCurrencyManager.CurrentUIEngine, window));
+        var picker = NextDialog<Client.Windows.AddConnectionWindow>();
+        try
+        {
+            Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => Field<Gtk.FlowBox>(picker, "fbConnectionTypes").Children.Length) > 0, TimeSpan.FromSeconds(10)));
+        }
+        finally
+        {
+            gtk.Run(() => picker.Respond(Gtk.ResponseType.Cancel));
+        }
+    }
 }

@@ -110,7 +110,7 @@ namespace Client.Windows
 
         /// <summary>
         /// Setting a single type first clears every CanLoad flag and then enables only the matching
-        /// one. General, Templates and Sync stay off for any value other than All. An enum value
+        /// one. General, Templates and Sync stay off for any value other than All and Entry. An enum value
         /// with no case below leaves every flag false, and the dialog then shows only the All
         /// category.
         /// </summary>
@@ -121,8 +121,9 @@ namespace Client.Windows
             {
                 this.addConnectionType = value;
 
-                // All enables every category, including Popular, templates and synchronizers.
-                if (value == AddConnectionType.All)
+                // All, and Entry (the Add button's entry of any kind), enable every category, including Popular,
+                // templates and synchronizers.
+                if (value is AddConnectionType.All or AddConnectionType.Entry)
                 {
                     this.InitializeCanLoadTypes(true);
                     return;
@@ -144,6 +145,7 @@ namespace Client.Windows
                         this.CanLoadDocumentTypes = true;
                         break;
                     case AddConnectionType.Group:
+                    case AddConnectionType.Folder:
                         this.CanLoadGroupTypes = true;
                         break;
                     case AddConnectionType.Import:
