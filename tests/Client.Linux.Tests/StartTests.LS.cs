@@ -1,4 +1,6 @@
 using Client.Views.Controls;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Linux.Tests;
@@ -48,5 +50,38 @@ public partial class StartTests
         {
             gtk.Run(() => picker.Respond(Gtk.ResponseType.Cancel));
         }
+    }
+
+    [Fact]
+    public void TheEntryEditorSavesTheVpnLinkPage()
+    {
+        Start();
+
+        var office = new Connection { Name = "Office VPN", ConnectionType = ConnectionType.VPN };
+        office.VPN.Application = VPNApplication.OpenVPN;
+        gtk.Run(() => ConnectionManager.AddConnection(ConnectionManager.DataSource, office));
+
+        // The add action's steps once a type is chosen, as in the other entry pages' tests.
+        var entry = new Connection { ConnectionType = ConnectionType.VPN };
+        entry.VPN.Application = VPNApplication.VPNLink;
+        Later(() =>
+        {
+            entry.RepositoryID = EngineCurrencyManager.CurrentUIEngine.RepositoryID;
+            ActionManager.PrepareAddConnection(window, entry);
+            ActionManager.AddConnection(entry, true, true, false);
+        });
+        var editor = NextDialog<Client.Windows.ConnectionSettings.BaseConnectionSettingsWindow>();
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.VPNSettings.VPNGeneralSettingsView>().Single(), "bpd").Text = "Linked VPN";
+            // The page lists the VPN entries a link may point at; the Linux one is chosen.
+            var link = Descendants(editor).OfType<Client.Views.Connections.VPNSettings.VPNLinkSettingsView>().Single();
+            Field<Gtk.ComboBox>(link, "cbLinuxVPN").Active = 0;
+            Field<Gtk.Button>(editor, "butSave").Click();
+        });
+
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID && c.VPN.VPNLinkLinuxID == office.ID.ToString())), TimeSpan.FromSeconds(30)));
+        var warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
     }
 }

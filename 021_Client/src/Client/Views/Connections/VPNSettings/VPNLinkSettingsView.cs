@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 
+using Client.Utils;
+using UIManager = Daldevel.RemoteDesktopManager.Managers.UIManager;
 using Gdk;
 using Gtk;
 using Daldevel.RemoteDesktopManager;
@@ -9,7 +11,6 @@ using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
 using Daldevel.RemoteDesktopManager.Managers;
 using Daldevel.RemoteDesktopManager.Properties;
 using Daldevel.RemoteDesktopManager.Services;
-using Daldevel.RemoteDesktopManager.Services.Flow;
 
 namespace Client.Views.Connections.VPNSettings
 {
@@ -24,7 +25,7 @@ namespace Client.Views.Connections.VPNSettings
         private const int COMBOBOX_COLUMN_NAME = 1;
         private const int COMBOBOX_COLUMN_VALUE = 2;
 
-        public VPNLinkSettingsView(Connection connection, ConnectionEditMode connectionEditMode) : base(
+        public VPNLinkSettingsView(ConnectionEngine engine, Connection connection, ConnectionEditMode connectionEditMode) : base(
            connection, connectionEditMode)
         {
         }
@@ -103,6 +104,27 @@ namespace Client.Views.Connections.VPNSettings
                     return true;
                 });
             }
+        }
+
+        /// <summary>
+        /// Fills each system's list with the VPN entries a link may point at (image, name and ID) and selects the
+        /// entries the connection links.
+        /// </summary>
+        public override void LoadInControls(Connection connection)
+        {
+            foreach (var store in new[] { this.storeLinux, this.storeWindows, this.storeMacOS })
+            {
+                store.Clear();
+
+                foreach (var vpn in this.GetAvailableConnections())
+                {
+                    store.AppendValues(vpn.GetSmallImage(Engine).ToPixbuf(), vpn.Name, vpn.ID);
+                }
+            }
+
+            this.SelectedLinuxVPN = connection.VPN.VPNLinkLinuxID;
+            this.SelectedWindowsVPN = connection.VPN.VPNLinkWindowsID;
+            this.SelectedMacVPN = connection.VPN.VPNLinkMacID;
         }
 
         /// <summary>
