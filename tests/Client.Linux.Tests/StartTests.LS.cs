@@ -1,6 +1,7 @@
 using Client.Views.Controls;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Core;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Linux.Tests;
@@ -83,5 +84,21 @@ public partial class StartTests
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID && c.VPN.VPNLinkLinuxID == office.ID.ToString())), TimeSpan.FromSeconds(30)));
         var warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
         gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
+    }
+
+    [Fact]
+    public void TheUIServiceOpensThePleasantPasswordServerEntryPicker()
+    {
+        Start();
+
+        // A Pleasant Password Server credential's entry is picked in the GTK window (no server address: its tree stays empty).
+        var credential = new Connection { Name = "Pleasant", ConnectionType = ConnectionType.Credential };
+        ISelectPleasantPasswordServerEntry picked = null;
+        Later(() => picked = Kernel.UIService.ShowSelectPleasantPasswordServerEntry(credential));
+        var picker = NextDialog<Client.Windows.Select.SelectPleasantPasswordServerEntryWindow>();
+        gtk.Run(() => picker.Respond(Gtk.ResponseType.Cancel));
+
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => picked) != null, TimeSpan.FromSeconds(10)));
+        Assert.True(picked.Canceled);
     }
 }

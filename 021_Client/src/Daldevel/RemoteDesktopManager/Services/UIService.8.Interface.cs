@@ -471,9 +471,19 @@ namespace Daldevel.RemoteDesktopManager.Services
             UIManager.ShowMessage(message);
         }
 
+        /// <summary>
+        /// The new password, asked as the macOS program asks it (not a custom user's, so without the data source's
+        /// complexity rules).
+        /// </summary>
         public IResetPasswordResult ShowResetPassword()
         {
-            return null;
+            using var secondWindow = new ResetPasswordWindow(false);
+            if (secondWindow.Run() == (int)Gtk.ResponseType.Ok)
+            {
+                return new ResetPasswordResult { Password = secondWindow.NewPassword };
+            }
+
+            return new ResetPasswordResult { Canceled = true };
         }
 
         public bool ShowRetryMessage(string message)
@@ -565,7 +575,17 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public ISelectPleasantPasswordServerEntry ShowSelectPleasantPasswordServerEntry(Connection connection)
         {
-            return null;
+            using var secondWindow = new Client.Windows.Select.SelectPleasantPasswordServerEntryWindow(connection);
+            if (secondWindow.Run() == (int)Gtk.ResponseType.Ok)
+            {
+                return new SelectPleasantPasswordServerEntry
+                {
+                    ID = secondWindow.SelectedPleasantPasswordServerEntry?.Id.ToString(),
+                    Name = secondWindow.SelectedPleasantPasswordServerEntry?.Name
+                };
+            }
+
+            return new SelectPleasantPasswordServerEntry { Canceled = true };
         }
 
         public PMProToken ShowSelectPMProAccount()
@@ -680,6 +700,12 @@ namespace Daldevel.RemoteDesktopManager.Services
         public Guid[] SelectHostEntryTemplates(Guid[] selectedTemplates)
         {
             return null;
+        }
+
+        private class ResetPasswordResult : IResetPasswordResult
+        {
+            public bool Canceled { get; set; }
+            public string Password { get; set; }
         }
     }
 }
