@@ -18,8 +18,9 @@ public partial class StartTests
         Start();
         gtk.Settle();
 
-        // The options of a new application folder (only AllowMultiInstance set) show every pane.
-        var shown = gtk.Run(() => new Gtk.Widget[] { Field<Gtk.Box>(window, "navigationPanel"), (Gtk.Widget)window.CurrentAllConnectionTree, Field<Gtk.Notebook>(window, "tabContainer"), Field<RDMStatusBar>(window, "statusBar") }
+        // The options of a new application folder (only AllowMultiInstance set) show every pane (the content area holds
+        // the tabs, its notebook hidden while no tab is open).
+        var shown = gtk.Run(() => new Gtk.Widget[] { Field<Gtk.Box>(window, "navigationPanel"), (Gtk.Widget)window.CurrentAllConnectionTree, Field<AdvancedPaned>(window, "advancedPaned"), Field<RDMStatusBar>(window, "statusBar") }
             .Select(w => w.IsMapped && w.AllocatedWidth > 1 && w.AllocatedHeight > 1).ToArray());
         Assert.Equal([true, true, true, true], shown);
     }
