@@ -7,8 +7,7 @@ using Daldevel.RemoteDesktopManager.Managers;
 namespace Client.Linux.Tests;
 
 /// <summary>
-/// The main window as a new user sees it: its panes on screen, the first start through the onboarding, and the
-/// windows its buttons and the GTK UI service open.
+/// The main window as a new user sees it: its panes on screen, and the windows its buttons and the GTK UI service open.
 /// </summary>
 public partial class StartTests
 {
@@ -19,7 +18,7 @@ public partial class StartTests
         gtk.Settle();
 
         // The options of a new application folder (only AllowMultiInstance set) show every pane (the content area holds
-        // the tabs, its notebook hidden while no tab is open).
+        // the tabs; its notebook hides once its last tab closes).
         var shown = gtk.Run(() => new Gtk.Widget[] { Field<Gtk.Box>(window, "navigationPanel"), (Gtk.Widget)window.CurrentAllConnectionTree, Field<AdvancedPaned>(window, "advancedPaned"), Field<RDMStatusBar>(window, "statusBar") }
             .Select(w => w.IsMapped && w.AllocatedWidth > 1 && w.AllocatedHeight > 1).ToArray());
         Assert.Equal([true, true, true, true], shown);
