@@ -16,10 +16,10 @@ namespace Daldevel.RemoteDesktopManager
         SshKey,
         Template,
         Typical,
-        Username,
         UsernameTunnel,
         UsernameTunnelAuthentificationCode,
         UseTemplate,
         Website,
+        Username = Generic,
     }
 }

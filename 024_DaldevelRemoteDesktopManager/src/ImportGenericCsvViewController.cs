@@ -226,6 +226,9 @@ namespace Daldevel.RemoteDesktopManager
         public override void AwakeFromNib()
         {
             base.AwakeFromNib();
+            // The nib's tab views hold their tabs in this order (Next and Back move by index; the template tab is 1).
+            foreach (var tab in new[] {sourceTab, templateTab, delimiterTab, mappingsTab}) tabView.Add(tab);
+            foreach (var tab in new[] {databaseTab, localTab}) templateTabView.Add(tab);
             headerView.Title = UIResources.gbImportGenericCsvWizard;
             headerView.NSImage = ImageResources.DashboardImportLarge.ToNSImage();
 
@@ -537,30 +540,30 @@ namespace Daldevel.RemoteDesktopManager
                         continue;
                     if (mapping.ImportProperty == ImportProperty.MultiValue && _importMode != GenericCsvImportMode.Generic)
                         continue;
-                    // Mapping fields and column choices are wrapped in braces, so a header "Host"
-                    // becomes "{Host}" on both sides and they match.
-                    mapping.MappingField = $"{{{mapping.MappingField}}}";
-                    CreateImportGenericCsvMappingView(mapping, _columnNames?.Select(name => $"{{{name}}}").ToArray());
+                    // Mapping fields and column choices are wrapped in dollar signs, as the import reads
+                    // variables, so a header "Host" becomes "$Host$" on both sides and they match.
+                    mapping.MappingField = $"${mapping.MappingField}$";
+                    CreateImportGenericCsvMappingView(mapping, _columnNames?.Select(name => $"${name}$").ToArray());
                 }
                 return;
             }
-            // Without a header row, three default rows are offered. Their fields have no braces,
+            // Without a header row, three default rows are offered. Their fields have no dollar signs,
             // and _columnNames holds generated names such as "Column 1".
             CreateImportGenericCsvMappingView(new CsvImportMapping()
             {
                 ImportProperty = ImportProperty.Title,
                 MappingField = "Name",
-            }, _columnNames?.Select(name => $"{{{name}}}").ToArray());
+            }, _columnNames?.Select(name => $"${name}$").ToArray());
             CreateImportGenericCsvMappingView(new CsvImportMapping()
             {
                 ImportProperty = ImportProperty.Url,
                 MappingField = "Host"
-            }, _columnNames?.Select(name => $"{{{name}}}").ToArray());
+            }, _columnNames?.Select(name => $"${name}$").ToArray());
             CreateImportGenericCsvMappingView(new CsvImportMapping()
             {
                 ImportProperty = ImportProperty.Password,
                 MappingField = "Password"
-            }, _columnNames?.Select(name => $"{{{name}}}").ToArray());
+            }, _columnNames?.Select(name => $"${name}$").ToArray());
         }
 
         [Action("BrowseCsvFile:")]
@@ -584,7 +587,7 @@ namespace Daldevel.RemoteDesktopManager
         void btn_AddMapping(NSObject sender)
         {
             var mapping = new CsvImportMapping();
-            var newMapping = CreateImportGenericCsvMappingView(mapping, _columnNames?.Select(name => $"{{{name}}}").ToArray());
+            var newMapping = CreateImportGenericCsvMappingView(mapping, _columnNames?.Select(name => $"${name}$").ToArray());
             if (newMapping != null)
             {
                 mappingView.ScrollRectToVisible(newMapping.Frame);
