@@ -30,7 +30,8 @@ internal sealed class XvncServer : IDisposable
         }
 
         // Another test run may take the same display or port at the same moment: then Xvnc exits
-        // and the next free ones are tried.
+        // and the next free ones are tried. The log is written under a lock: a stopped attempt's
+        // stderr reader may still be handing over lines when the next attempt's reader starts.
         var log = new System.Text.StringBuilder();
         for (var attempt = 0; attempt < 5; attempt++)
         {
@@ -45,7 +46,13 @@ internal sealed class XvncServer : IDisposable
             _server = Start("Xvnc", [Display, "-rfbport", Port.ToString(), "-interface", "127.0.0.1",
                 "-rfbauth", passwordFile, "-SecurityTypes", securityTypes, "-geometry", "320x240", "-depth", "24",
                 "-retro", "-AlwaysShared", .. options]);
-            _server.ErrorDataReceived += (_, e) => log.AppendLine(e.Data);
+            _server.ErrorDataReceived += (_, e) =>
+            {
+                lock (log)
+                {
+                    log.AppendLine(e.Data);
+                }
+            };
             _server.BeginErrorReadLine();
             var deadline = DateTime.UtcNow.AddSeconds(15);
             while (!_server.HasExited && DateTime.UtcNow < deadline)
@@ -61,7 +68,10 @@ internal sealed class XvncServer : IDisposable
             Stop(_server, () => _server.Kill());
         }
 
-        throw new InvalidOperationException("Xvnc did not start: " + log);
+        lock (log)
+        {
+            throw new InvalidOperationException("Xvnc did not start: " + log);
+        }
     }
 
     public int Port { get; private set; }
