@@ -4,7 +4,6 @@ namespace Daldevel.RemoteDesktopManager
     {
         Unknown,
         ACCEPTED,
-        Accepted,
         All,
         Any,
         Approved,
@@ -20,12 +19,13 @@ namespace Daldevel.RemoteDesktopManager
         Invalid,
         New,
         Pending,
-        PENDING,
         Refused,
         Request,
         Requested,
         Revoked,
         Sent,
         View,
+        PENDING = Pending,
+        Accepted = ACCEPTED,
     }
 }

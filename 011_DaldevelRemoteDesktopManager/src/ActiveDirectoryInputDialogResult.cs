@@ -74,6 +74,6 @@ namespace Daldevel.RemoteDesktopManager
         OneLevel = 0,
         Subtree = 1,
         SingleLevel,
-        Onelevel,
+        Onelevel = OneLevel,
     }
 }

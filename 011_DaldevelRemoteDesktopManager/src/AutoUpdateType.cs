@@ -23,9 +23,9 @@ namespace Daldevel.RemoteDesktopManager
         Default,
         LocalBackup,
         OnlineBackup,
-        Undefined,
         RDMO,
         Wallix,
+        Undefined = undefined,
     }
 
     /// <summary>

@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager
         CustomField,
         StateName,
         PublicDnsName,
-        IpAddress,
-        PrivateIpAddress,
+        IpAddress = IPAddress,
+        PrivateIpAddress = PrivateIPAddress,
     }
 }

@@ -19,7 +19,6 @@ namespace Daldevel.RemoteDesktopManager
         PowerShellWsManHttps,
         PuttySsh,
         Rdp,
-        RDP,
         RemoteDesktopServices,
         RemoteDesktopServicesJet,
         ScriptSql,
@@ -29,5 +28,6 @@ namespace Daldevel.RemoteDesktopManager
         Vnc,
         WebBrowser,
         WinSCP,
+        RDP = Rdp,
     }
 }

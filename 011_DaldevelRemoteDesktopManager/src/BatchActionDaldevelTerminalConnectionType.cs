@@ -10,8 +10,8 @@ namespace Daldevel.RemoteDesktopManager
         SSHTunnel = 2,
         Telnet = 3,
         PortForward = 4,
-        Ssh,
         Default,
         SSH,
+        Ssh = SSH,
     }
 }

@@ -26,7 +26,7 @@ namespace Daldevel.RemoteDesktopManager
         RDP,
         SSH,
         SSHShellViaPuTTY,
-        Ssh,
+        Ssh = SSH,
     }
 
     public enum BeyondTrustPasswordSafeConsoleConnectionMode

@@ -9,7 +9,6 @@ namespace Daldevel.RemoteDesktopManager
         Domain,
         Exact,
         RegexHost,
-        RegexUrl,
         HostAndPort,
         StartsWith,
         Equal,
@@ -27,5 +26,6 @@ namespace Daldevel.RemoteDesktopManager
         FullRegex,
         NoValidation,
         RegexAndRequestUrl,
+        RegexUrl = RegexURL,
     }
 }

@@ -11,8 +11,8 @@ namespace Daldevel.RemoteDesktopManager
         Socks4a,
         Socks5,
         TCP,
-        SOCKS5,
         ProxySettings,
         FixedServer,
+        SOCKS5 = Socks5,
     }
 }

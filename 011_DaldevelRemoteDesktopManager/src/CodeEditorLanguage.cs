@@ -18,6 +18,6 @@ namespace Daldevel.RemoteDesktopManager
         VBScript,
         [Description("CSS")]
         CSS,
-        Powershell,
+        Powershell = PowerShell,
     }
 }

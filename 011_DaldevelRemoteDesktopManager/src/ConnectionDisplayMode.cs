@@ -43,7 +43,6 @@ namespace Daldevel.RemoteDesktopManager
         SpanMonitors,
         Windowed,
         VirtualFullScreen,
-        Fullscreen,
         Auto,
         DefaultSize,
         AllMonitors,
@@ -68,5 +67,6 @@ namespace Daldevel.RemoteDesktopManager
         EmbeddedWithToolbar,
         DetachedEmbedded,
         WindowEmbedded,
+        Fullscreen = FullScreen,
     }
 }

@@ -6,7 +6,6 @@ namespace Daldevel.RemoteDesktopManager
         Html,
         Xls,
         Xml,
-        CSV,
         Xlsx,
         Excel,
         Json,
@@ -23,5 +22,6 @@ namespace Daldevel.RemoteDesktopManager
         FolderShare,
         ExportServer,
         Rdp,
+        CSV = Csv,
     }
 }

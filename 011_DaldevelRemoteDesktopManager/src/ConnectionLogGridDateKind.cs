@@ -37,7 +37,6 @@ namespace Daldevel.RemoteDesktopManager
         UtcTime,
         UpdateDate,
         Session,
-        UTC,
         System,
         __TIMESTAMP__UTC,
         NONE,
@@ -50,5 +49,6 @@ namespace Daldevel.RemoteDesktopManager
         File,
         Ascending,
         InterfacePreferences,
+        UTC = Utc,
     }
 }

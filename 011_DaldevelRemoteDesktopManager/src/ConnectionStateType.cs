@@ -12,7 +12,6 @@ namespace Daldevel.RemoteDesktopManager
         LockEdit,
         [Description("Running")]
         Running,
-        RUNNING,
         TAKEN,
         EDITING,
         Open,
@@ -20,5 +19,6 @@ namespace Daldevel.RemoteDesktopManager
         EditByUser,
         EditInProgress,
         EditLock,
+        RUNNING = Running,
     }
 }

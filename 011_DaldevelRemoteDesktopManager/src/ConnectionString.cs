@@ -45,11 +45,11 @@ namespace Daldevel.RemoteDesktopManager
         MicrosoftSql,
         Excel,
         SybaseAse,
-        MicrosoftSqlServer,
         Inherit,
         Database,
-        MySQL,
         None,
+        MicrosoftSqlServer = MicrosoftSQLServer,
+        MySQL = MySql,
     }
 
     public enum ConnectionStringMode

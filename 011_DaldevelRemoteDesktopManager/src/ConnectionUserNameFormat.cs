@@ -23,12 +23,12 @@ namespace Daldevel.RemoteDesktopManager
 		UPN,
 		DownLevelLogonName,
 		Domain,
-		UserNameDomain,
 		PathDomainAccount,
 		PlainDomainAccount,
 		DomainUsername,
 		UsernameAtDomain,
 		XDomain,
 		XDomain2,
+		UserNameDomain = UsernameDomain,
 	}
 }

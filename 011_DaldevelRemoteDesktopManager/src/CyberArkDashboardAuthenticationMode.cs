@@ -3,7 +3,6 @@ namespace Daldevel.RemoteDesktopManager
     public enum CyberArkDashboardAuthenticationMode
     {
         Aam,
-        AAM,
         AAMConnector,
         AAMUserVault,
         Custom,
@@ -13,5 +12,6 @@ namespace Daldevel.RemoteDesktopManager
         NoCredentials,
         PSM,
         UsernameAndPassword,
+        AAM = Aam,
     }
 }

@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager
 		Version4,
 		Version5,
 		iLO5,
-		ILO5,
+		ILO5 = iLO5,
 	}
 
 	public enum CustomInstallerSearchType

@@ -37,10 +37,10 @@ namespace Daldevel.RemoteDesktopManager
 		PromptForDatasource,
 		ReOpenLastConnection,
 		PromptDataSource,
-		UseDefaultDataSource,
 		ReOpenLast,
 		Prompt,
 		UseSpecific,
+		UseDefaultDataSource = UseDefaultDatasource,
 	}
 
 	/// <summary>
@@ -91,16 +91,11 @@ namespace Daldevel.RemoteDesktopManager
 		PrivateVaultDataSource,
 		CyberArk,
 		DaldevelOnline,
-		SqlServer,
-		MySql,
 		Database,
-		Dropbox,
 		Virtual,
 		HubPersonalLegacy,
 		DODatabase,
-		SFTP,
 		HTTP,
-		WebDAV,
 		Hub,
 		AzureTable,
 		USERLOCAL,
@@ -129,7 +124,6 @@ namespace Daldevel.RemoteDesktopManager
 		Lab,
 		None,
 		Local,
-		Rdms,
 		DaldevelHub,
 		DaldevelHubPreview,
 		RemoteDesktopManagerOnline,
@@ -149,7 +143,6 @@ namespace Daldevel.RemoteDesktopManager
 		ThirdParty,
 		Cloud,
 		DeprecatedDataSource,
-		BRAROVAN,
 		SQLServerConnection,
 		DaldevelServerOnline,
 		DeviceSync,
@@ -158,6 +151,13 @@ namespace Daldevel.RemoteDesktopManager
 		Online,
 		IcesFile,
 		Delinea,
+		SqlServer = SQLServer,
+		Rdms = RDMS,
+		MySql = MySQL,
+		BRAROVAN = Brarovan,
+		Dropbox = DropBox,
+		SFTP = Sftp,
+		WebDAV = WebDav,
 	}
 
 

@@ -36,8 +36,6 @@ namespace Daldevel.RemoteDesktopManager
         DocumentationAttachment,
         HtmlString,
         None,
-        Pdf,
-        Phonebook,
         RDD,
         Standard,
         Template,
@@ -52,6 +50,8 @@ namespace Daldevel.RemoteDesktopManager
         Group,
         Link,
         KeePassKdbx,
+        Pdf = PDF,
+        Phonebook = PhoneBook,
     }
 
 	/// <summary>

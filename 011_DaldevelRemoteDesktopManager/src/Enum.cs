@@ -40,12 +40,9 @@ namespace Daldevel.RemoteDesktopManager
         Radius,
         CyberArkSso,
         WebAccess,
-        LDAP,
         Certificate,
         AWSIAMRole,
-        Cyberark,
         WindowsNT,
-        RADIUS,
         SAML,
         PKI,
         Invalid,
@@ -53,6 +50,9 @@ namespace Daldevel.RemoteDesktopManager
         Sql,
         Native,
         Password,
+        Cyberark = CyberArk,
+        LDAP = Ldap,
+        RADIUS = Radius,
     }
 
     public enum CyberArkDomainField
@@ -342,7 +342,7 @@ namespace Daldevel.RemoteDesktopManager
         HasValue,
         Value,
         ItAssetManagement,
-        ITAssetManagement,
+        ITAssetManagement = ItAssetManagement,
     }
 
     [ProductFeatureTarget]
@@ -443,7 +443,6 @@ namespace Daldevel.RemoteDesktopManager
         OfflineDataEntry,
         TeleportOffline,
         SocialSecurity,
-        Website,
         Browsing,
         Password,
         LoginValue,
@@ -478,6 +477,7 @@ namespace Daldevel.RemoteDesktopManager
         TravelInsurance,
         DriverLicence,
         WalletSocialSecurity,
+        Website = WebSite,
     }
 
     public enum DataEntryLoginType
@@ -677,8 +677,8 @@ namespace Daldevel.RemoteDesktopManager
         Url,
         Html,
         None,
-        Rtf,
         RichText,
+        Rtf = RTF,
     }
 
     public enum DirectoryServicesResultStatus
@@ -756,13 +756,13 @@ namespace Daldevel.RemoteDesktopManager
         Push,
         Phone,
         Sms,
-        SMS,
         Call,
         Passcode,
         Null,
-        push,
-        phone,
-        sms,
+        push = Push,
+        phone = Phone,
+        SMS = Sms,
+        sms = Sms,
     }
 
     public enum DuoEnrollStatus
@@ -789,7 +789,7 @@ namespace Daldevel.RemoteDesktopManager
         AuthorizationAndOrDateHeadersWereMissingOrInvalid,
         Error,
         Success,
-        Ok,
+        Ok = OK,
     }
 
     public enum DuplicateEntryReportComparisonType

@@ -44,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager
 		RPC = 2,
 		Auto = 3,
 		None = 4,
-		Rpc = 8,
+		Rpc = RPC,
 		OSDefault = 16,
 	}
 
@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager
 		Filezilla = 1,
 		WinSCP = 2,
 		Configured = 3,
-		FileZilla = 4,
+		FileZilla = Filezilla,
 		Internal = 8,
 		Native = 16,
 		Integrated = 32,
@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		Ascii,
 		Binary,
-		ASCII,
+		ASCII = Ascii,
 	}
 
 	/// <summary>
@@ -119,13 +119,13 @@ namespace Daldevel.RemoteDesktopManager
         Session = 5,
         Http = 6,
         Https = 7,
-		Sftp,
 		SessionFtp,
-		Scp,
 		LocalShell,
 		Custom,
 		SerialRemoteShell,
 		Putty,
+		Sftp = SFtp,
+		Scp = SCP,
 	}
 
 	/// <summary>
@@ -141,14 +141,9 @@ namespace Daldevel.RemoteDesktopManager
 		FtpSite = 4,
 		FtpUser = 5,
 		FtpOpen = 6,
-		Http,
 		UsingHost,
 		HttpProxy,
 		HTTP,
-		SOCKS4,
-		SOCKS4A,
-		SOCKS5,
-		SOCKS4a,
 		None,
 		ProxySocks,
 		HttpProxyWithConnect,
@@ -156,5 +151,10 @@ namespace Daldevel.RemoteDesktopManager
 		NoProxyConfigured,
 		HTTPS,
 		Custom,
+		Http = HTTP,
+		SOCKS4 = Socks4,
+		SOCKS4A = Socks4a,
+		SOCKS4a = Socks4a,
+		SOCKS5 = Socks5,
 	}
 }

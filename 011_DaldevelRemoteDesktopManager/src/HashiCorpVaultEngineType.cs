@@ -6,6 +6,6 @@ namespace Daldevel.RemoteDesktopManager
         KeyValue2,
         KeyValueVersion2,
         KVV2,
-        KvV2,
+        KvV2 = KVV2,
     }
 }

@@ -7,6 +7,6 @@ namespace Daldevel.RemoteDesktopManager
         Maximized,
         Fullscreen,
         Iconified,
-        FullScreen,
+        FullScreen = Fullscreen,
     }
 }

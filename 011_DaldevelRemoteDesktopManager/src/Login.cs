@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager
     {
         CSV,
         ScreenConnect,
-        Csv,
+        Csv = CSV,
     }
 
 }

@@ -14,7 +14,6 @@ namespace Daldevel.RemoteDesktopManager
         KeyParsingError,
         NoOTP,
         NoPassphraseAccess,
-        OK,
         OTPAttachmentNotFound,
         OTPGenerationError,
         ParseDataFailed,
@@ -24,6 +23,7 @@ namespace Daldevel.RemoteDesktopManager
         Success,
         UnableToFindOTPStatus,
         UserCancel,
-        Valid,
+        OK = Success,
+        Valid = Success,
     }
 }

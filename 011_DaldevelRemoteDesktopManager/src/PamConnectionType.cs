@@ -13,7 +13,6 @@ namespace Daldevel.RemoteDesktopManager
         AwsIam,
         AzureAccount,
         AzureAD,
-        AzureAd,
         AzureAD_Account,
         AzureADUser,
         BeyondTrust,
@@ -68,5 +67,6 @@ namespace Daldevel.RemoteDesktopManager
         WindowsDomainAdmin,
         WindowsLocalAccount,
         WindowsPam,
+        AzureAd = AzureAD,
     }
 }

@@ -4,7 +4,6 @@ namespace Daldevel.RemoteDesktopManager
     {
         Authenticator,
         Duo,
-        DUO,
         DuoSecurityOTP,
         Email,
         EmailToken,
@@ -15,9 +14,10 @@ namespace Daldevel.RemoteDesktopManager
         MicrosoftAuthenticator,
         MicrosoftOTP,
         OUTOFBAND_EMAIL,
-        YubiKey,
-        YUBIKEY,
         Yubikey,
         YubiKeyOtp,
+        YubiKey = Yubikey,
+        DUO = Duo,
+        YUBIKEY = Yubikey,
     }
 }

@@ -40,7 +40,6 @@ namespace Daldevel.RemoteDesktopManager
                 case PasswordStrengthCalculator.ZxcvbnUpdate:
                 case PasswordStrengthCalculator.Zxcvbn1:
                 case PasswordStrengthCalculator.Zxcvbn2:
-                case PasswordStrengthCalculator.ZXCVBN:
                 case PasswordStrengthCalculator.ZxcvbnWithBruteForce:
                 case PasswordStrengthCalculator.ZxcvbnWithWordList:
                     return Business.PasswordStrengthCalculator.GetPasswordStrengthScoreBasedOnZxcvbn(password);

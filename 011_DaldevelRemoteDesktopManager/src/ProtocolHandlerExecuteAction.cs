@@ -23,7 +23,6 @@ namespace Daldevel.RemoteDesktopManager
         CopyHost,
         copyotp,
         CopyPassword,
-        copypassword,
         copypasswordhost,
         CopyPasswordListPassword,
         CopyPasswordShow,
@@ -35,8 +34,6 @@ namespace Daldevel.RemoteDesktopManager
         CopyUrl,
         copyuserdomain,
         CopyUsername,
-        CopyUserName,
-        copyusername,
         CopyUserName2,
         CredentialsDomain,
         CredentialsPassword,
@@ -69,5 +66,8 @@ namespace Daldevel.RemoteDesktopManager
         ViewPassword,
         WalletDriverLicense,
         WalletDriverLicense2,
+        CopyUserName = CopyUsername,
+        copyusername = CopyUsername,
+        copypassword = CopyPassword,
     }
 }

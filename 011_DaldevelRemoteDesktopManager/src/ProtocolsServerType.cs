@@ -16,11 +16,11 @@ namespace Daldevel.RemoteDesktopManager
         ProtocolServerWayk,
         SCP,
         SerNet,
-        SFTP,
         Sftp,
         TightVNC,
         UnixServer,
         WellConnectum,
         WindowsServer,
+        SFTP = Sftp,
     }
 }

@@ -74,7 +74,7 @@ namespace Daldevel.RemoteDesktopManager
 		LogMessage,
 		ConnectionStopped,
 		AgentLogoff,
-		Logoff,
+		Logoff = LogOff,
 	}
 
 	/// <summary>

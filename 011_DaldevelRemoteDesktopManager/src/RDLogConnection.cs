@@ -25,10 +25,10 @@ namespace Daldevel.RemoteDesktopManager
 		Xls,
 		Dcl,
 		JSON,
-		XML,
 		LEGACYRDM,
-		Json,
 		Rdm,
+		XML = Xml,
+		Json = JSON,
 	}
 
 	/// <summary>

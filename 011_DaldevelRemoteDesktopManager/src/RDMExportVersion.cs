@@ -8,8 +8,8 @@ namespace Daldevel.RemoteDesktopManager
         RDM_v2,
         RDMV1,
         RDMv2,
-        RDMV2,
         UriLink,
         V2,
+        RDMV2 = RDMv2,
     }
 }

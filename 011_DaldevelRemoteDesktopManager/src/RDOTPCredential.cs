@@ -15,8 +15,8 @@ namespace Daldevel.RemoteDesktopManager
 		Minimal,
 		Size6,
 		SixDigits,
-		SIX,
 		Unknown,
+		SIX = Six,
 	}
 	public enum OTPCredentialSourceMode
 	{
@@ -41,10 +41,10 @@ namespace Daldevel.RemoteDesktopManager
 		SHA1 =0,
 		SHA256=1,
 		SHA512=2,
-		Sha1,
-		Sha256,
-		Sha512,
 		Default,
 		Unknown,
+		Sha1 = SHA1,
+		Sha256 = SHA256,
+		Sha512 = SHA512,
 	}
 }

@@ -131,7 +131,6 @@ namespace Daldevel.RemoteDesktopManager
 		Windowed,
 		ConnectAfter,
 		NewWindow,
-		FullScreen,
 		AuthenticationAdmin,
 		ConnectNoConsoleNoAdmin,
 		CustomSize,
@@ -191,7 +190,6 @@ namespace Daldevel.RemoteDesktopManager
 		ExternalNative,
 		DoNothing,
 		Execute,
-		WithoutVPN,
 		Session,
 		ViewDocumentFromContextualMenu,
 		OpenEmbedded,
@@ -229,9 +227,11 @@ namespace Daldevel.RemoteDesktopManager
 		ExternalView,
 		ConsoleNoCredentialLogon,
 		NoCredentialLogon,
-		NoVpn,
 		PromptHost,
 		NewTabOrEmbedded,
+		FullScreen = Fullscreen,
+		NoVpn = NoVPN,
+		WithoutVPN = WithoutVpn,
 	}
 
 	/// <summary>

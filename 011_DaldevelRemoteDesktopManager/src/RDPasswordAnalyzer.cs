@@ -53,7 +53,6 @@ namespace Daldevel.RemoteDesktopManager
 		UseTemplate,
 		CompliantWithAnAzureTenantPasswordPolicy,
 		PasswordGenerator,
-		PredefinedTemplate,
 		Constraints,
 		RDM,
 		UserDefined,
@@ -78,6 +77,7 @@ namespace Daldevel.RemoteDesktopManager
 		ExistingTemplate,
 		NoTemplate,
 		Configured,
+		PredefinedTemplate = PreDefinedTemplate,
 	}
 
 	/// <summary>

@@ -146,8 +146,8 @@ namespace Daldevel.RemoteDesktopManager
 		WindowsApi,
 		ApiKey,
 		WinLogon,
-		APIKey,
 		WindowsIntegration,
+		APIKey = ApiKey,
 	}
 
 	/// <summary>
@@ -171,12 +171,12 @@ namespace Daldevel.RemoteDesktopManager
 		Zxcvbn1,
 		Zxcvbn2,
 		HaveIBeenPwned,
-		ZXCVBN,
 		Entropy,
 		deprecated,
 		ZxcvbnWithBruteForce,
 		PasswordScoreTxt,
 		ZxcvbnWithWordList,
+		ZXCVBN = Zxcvbn,
 	}
 
 	/// <summary>
@@ -281,11 +281,11 @@ namespace Daldevel.RemoteDesktopManager
 		PortBool,
 		Tcp,
 		Unknown,
-		TCP,
 		ICMP,
 		DoNotCheck,
 		TcpOpenSocket,
 		UsePing,
+		TCP = Tcp,
 	}
 
 	/// <summary>

@@ -82,11 +82,11 @@ namespace Daldevel.RemoteDesktopManager
 		IpEndpoint,
 		VirtualMachineName,
 		VirtualMachineGuid,
-		SSH,
 		Remote,
 		Uri,
 		VM,
 		VMGUID,
+		SSH = ssh,
 	}
 
 	/// <summary>

@@ -23,9 +23,9 @@ namespace Daldevel.RemoteDesktopManager
 		RAW,
 		Serial,
 		mosh,
-		telnet,
-		Ssh,
 		Auto,
 		Local,
+		Ssh = SSH,
+		telnet = Telnet,
 	}
 }

@@ -124,12 +124,10 @@ namespace Daldevel.RemoteDesktopManager
 		ShutdownForce,
 		Logoff,
 		BothApp,
-		LogOff,
 		ForceLogOff,
 		WindowsSignOut,
 		TypeOut,
 		FocusTaskbar,
-		ShutDown,
 		RestartComputer,
 		LogOffUser,
 		LSuperClick,
@@ -138,6 +136,8 @@ namespace Daldevel.RemoteDesktopManager
 		Left,
 		Right,
 		Down,
+		ShutDown = Shutdown,
+		LogOff = Logoff,
 	}
 
 	/// <summary>

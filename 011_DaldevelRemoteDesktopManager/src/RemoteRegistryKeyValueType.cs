@@ -13,12 +13,12 @@ namespace Daldevel.RemoteDesktopManager
         REG_QWORD = 11,
         REG_SZ = 1,
         Binary,
-        DWord,
         MultiString,
-        QWord,
         ExpandString,
         String,
         DWORD,
         QWORD,
+        DWord = DWORD,
+        QWord = QWORD,
     }
 }

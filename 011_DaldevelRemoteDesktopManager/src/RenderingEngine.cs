@@ -9,7 +9,7 @@ namespace Daldevel.RemoteDesktopManager
         DefaultLowest,
         Gdi,
         Metal,
-        OpenGl,
         OpenGL,
+        OpenGl = OpenGL,
     }
 }

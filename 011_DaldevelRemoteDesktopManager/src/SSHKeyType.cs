@@ -4,13 +4,13 @@ namespace Daldevel.RemoteDesktopManager
     {
         Unknown,
         DSA,
-        Dsa,
         ECDSA,
-        EcDsa,
-        Ecdsa,
-        ED25519,
         Ed25519,
         RSA,
-        Rsa,
+        Dsa = DSA,
+        EcDsa = ECDSA,
+        Ecdsa = ECDSA,
+        ED25519 = Ed25519,
+        Rsa = RSA,
     }
 }

@@ -120,12 +120,12 @@ namespace Daldevel.RemoteDesktopManager
         Url,
         UrlStringDescriptor,
         UserName,
-        Username,
         UserNameTokenSearch,
         Version,
         WebBrowserUrl,
         WebUrlDomainName,
         WindowUrl,
         WindowUsername,
+        Username = UserName,
     }
 }

@@ -6,7 +6,6 @@ namespace Daldevel.RemoteDesktopManager
         Editor,
         Generic,
         Markdown,
-        MarkDown,
         Masked,
         Multiline,
         MultipleFields,
@@ -14,8 +13,9 @@ namespace Daldevel.RemoteDesktopManager
         RichEditControl,
         RichText,
         Rtf,
-        RTF,
         RtfBase64,
         Text,
+        MarkDown = Markdown,
+        RTF = Rtf,
     }
 }

@@ -16,12 +16,12 @@ namespace Daldevel.RemoteDesktopManager
         Terminal,
         TerminalServer,
         VMware,
-        Vmware,
         VMwareESXi,
         VMwareESXServer,
         VMwareServer,
         Windows,
         Xen,
         XenServer,
+        Vmware = VMware,
     }
 }

@@ -36,9 +36,7 @@ namespace Daldevel.RemoteDesktopManager
         MfaActiveDirectory,
         Mixed,
         Native,
-        NONE,
         Rdm,
-        RDM,
         RdmInvisibleUser,
         SecurityIdentifier,
         SqlAndWindowsAuthenticated,
@@ -46,7 +44,6 @@ namespace Daldevel.RemoteDesktopManager
         SqlAuthentication,
         SqlAzureMfaAuthentication,
         SqlServer,
-        SQLServer,
         SQLServerAuthenticationRequiringWindows,
         SqlServerOnly,
         Standard,
@@ -58,5 +55,8 @@ namespace Daldevel.RemoteDesktopManager
         WindowsLoginSlashUser,
         WindowsUserMapped,
         WindowsUserOnly,
+        NONE = None,
+        SQLServer = SqlServer,
+        RDM = Rdm,
     }
 }

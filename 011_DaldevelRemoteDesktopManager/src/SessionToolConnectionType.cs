@@ -16,9 +16,7 @@ namespace Daldevel.RemoteDesktopManager
         DatabaseQuery,
         JAVA_SCRIPT,
         JavaScript,
-        Javascript,
         JitBit,
-        Jitbit,
         Macro,
         ManagedSession,
         Native,
@@ -45,5 +43,7 @@ namespace Daldevel.RemoteDesktopManager
         Wasp,
         WASPPowerShell,
         WMI,
+        Jitbit = JitBit,
+        Javascript = JavaScript,
     }
 }

@@ -4,13 +4,13 @@ namespace Daldevel.RemoteDesktopManager
     {
         assignment,
         Dashboard,
-        device,
         Device,
         group,
-        Group,
         HelpDesk,
         Inventory,
         user,
         Wall,
+        device = Device,
+        Group = group,
     }
 }

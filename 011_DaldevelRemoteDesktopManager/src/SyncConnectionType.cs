@@ -12,7 +12,6 @@ namespace Daldevel.RemoteDesktopManager
         HyperV,
         Jamf,
         KeePassXML,
-        KeePassXml,
         Lansweeper,
         NetBox,
         Proxmox,
@@ -21,5 +20,6 @@ namespace Daldevel.RemoteDesktopManager
         ScreenConnect,
         Spiceworks,
         VMWare,
+        KeePassXml = KeePassXML,
     }
 }

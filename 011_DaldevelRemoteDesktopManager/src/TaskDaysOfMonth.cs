@@ -148,10 +148,10 @@ namespace Daldevel.RemoteDesktopManager
         hours,
         days,
         Minute,
-        HOURS,
-        SECONDS,
-        MINUTES,
-        DAYS,
+        SECONDS = seconds,
+        MINUTES = minutes,
+        HOURS = hours,
+        DAYS = days,
     }
 
     /// <summary>

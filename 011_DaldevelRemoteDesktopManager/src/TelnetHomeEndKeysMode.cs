@@ -4,9 +4,9 @@ namespace Daldevel.RemoteDesktopManager
     {
         Default,
         Normal,
-        Rxvt,
         RXVT,
         Standard,
         TerminalDecides,
+        Rxvt = RXVT,
     }
 }

@@ -7,7 +7,6 @@ namespace Daldevel.RemoteDesktopManager
         File,
         FileBased,
         FileName,
-        Filename,
         FilenameOnly,
         Fixed,
         FolderPath,
@@ -18,5 +17,6 @@ namespace Daldevel.RemoteDesktopManager
         NameBased,
         PopUp,
         TERM_FILE,
+        Filename = FileName,
     }
 }

@@ -14,7 +14,6 @@ namespace Daldevel.RemoteDesktopManager
         Datasource,
         DaysOfWeekOnly,
         Everyday,
-        EveryDay,
         False,
         Inherit,
         Inherited,
@@ -23,12 +22,13 @@ namespace Daldevel.RemoteDesktopManager
         Specific,
         True,
         WeekDays,
-        Weekdays,
         Weekend,
         WeekEnds,
-        Weekends,
         WeekendsOnly,
         WeeklySelectedDays,
         WorkingDays,
+        Weekdays = WeekDays,
+        Weekends = WeekEnds,
+        EveryDay = Everyday,
     }
 }

@@ -19,7 +19,6 @@ namespace Daldevel.RemoteDesktopManager
         External,
         ExternalBrowser,
         Firefox,
-        FireFox,
         FireFoxMozNetControl,
         GoogleChrome,
         IE,
@@ -33,5 +32,6 @@ namespace Daldevel.RemoteDesktopManager
         Safari,
         WebView2,
         WebWindow,
+        FireFox = Firefox,
     }
 }

@@ -166,7 +166,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Rows are built from every enum value, combined or zero values included.
             var items = ((ProfilerLevel[])Enum.GetValues(typeof(ProfilerLevel)))
-                .ToList()
+                .Distinct()
                 .Select(u => new ProfilerLevelViewModel(LocalizationManager.TranslateEnum(u), u, this));
             acProfilerLevels.AddObjects(NSArray.FromNSObjects(items.ToArray()));
         }

@@ -7,7 +7,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         AppRole,
         HashiCorpVaultHelper,
         LDAP,
-        Ldap,
         NotSet,
         OKTA,
         OktaUserPassword,
@@ -17,7 +16,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         UserAndPasswordKerberos,
         UserAndPasswordLdap,
         UserPass,
-        Userpass,
         UserPassword,
+        Ldap = LDAP,
+        Userpass = UserPass,
     }
 }

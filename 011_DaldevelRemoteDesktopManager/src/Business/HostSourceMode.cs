@@ -8,7 +8,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         Connection,
         ConnectionInfo,
         CurrentUser,
-        DataSource,
         Datasource,
         DBSources,
         Dynamic,
@@ -29,5 +28,6 @@ namespace Daldevel.RemoteDesktopManager.Business
         Session,
         Stand_alone,
         Value,
+        DataSource = Datasource,
     }
 }

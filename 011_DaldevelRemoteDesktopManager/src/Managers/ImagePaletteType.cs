@@ -45,7 +45,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         BrownB78D68,
         BW,
         Color,
-        color,
         Color1Dark,
         Color2,
         Color3,
@@ -136,7 +135,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
         Inverted,
         Large,
         Light,
-        light,
         Light11,
         LightGoldenrodYellow,
         LightModeIconColor,
@@ -262,5 +260,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         Yellow,
         YellowColor425,
         YellowE2B92F,
+        color = Color,
+        light = Light,
     }
 }

@@ -56,7 +56,7 @@ namespace Client
 
             list = new List<EnumValue>();
 
-            foreach (var taskState in Enum.GetValues(type).Cast<T>().ToArray())
+            foreach (var taskState in Enum.GetValues(type).Cast<T>().Distinct().ToArray())
             {
                 var name = Enum.GetName(type, taskState);
                 // The key is "TypeName_ValueName", e.g. "Color_Red" for Color.Red.

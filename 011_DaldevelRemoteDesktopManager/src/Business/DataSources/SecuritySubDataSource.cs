@@ -793,14 +793,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			switch (result)
 			{
 				case SaveDataRowResult.Add:
-				case SaveDataRowResult.ADD:
 				case SaveDataRowResult.Added:
 				case SaveDataRowResult.Create:
 				case SaveDataRowResult.Created:
 				case SaveDataRowResult.Edit:
 				case SaveDataRowResult.Edited:
 				case SaveDataRowResult.Insert:
-				case SaveDataRowResult.INSERT:
 				case SaveDataRowResult.Inserted:
 				case SaveDataRowResult.Modified:
 				case SaveDataRowResult.Modify:
@@ -810,7 +808,6 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				case SaveDataRowResult.SavedOrUpdated:
 				case SaveDataRowResult.Success:
 				case SaveDataRowResult.Update:
-				case SaveDataRowResult.UPDATE:
 				case SaveDataRowResult.Updated:
 					return true;
 				default:

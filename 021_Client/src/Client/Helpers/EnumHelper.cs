@@ -16,7 +16,7 @@ namespace Client.Helpers
         /// </summary>
         public static void EachValue<T>(Action<T> callback, IList<T> excluded = null)
         {
-            foreach (T value in Enum.GetValues(typeof(T)).Cast<T>())
+            foreach (T value in Enum.GetValues(typeof(T)).Cast<T>().Distinct())
             {
                 if (excluded == null || !excluded.Contains(value))
                 {
@@ -31,7 +31,7 @@ namespace Client.Helpers
         /// </summary>
         public static void EachLocalizedValue<T>(Action<T, string> callback, IList<T> excluded = null, Dictionary<T, string> overridenStrings = null)
         {
-            foreach (T value in Enum.GetValues(typeof(T)).Cast<T>())
+            foreach (T value in Enum.GetValues(typeof(T)).Cast<T>().Distinct())
             {
                 if (excluded == null || !excluded.Contains(value))
                 {
@@ -88,7 +88,7 @@ namespace Client.Helpers
         public static string[] GetEnumStringArray<T>(IList<T> excluded = null, Dictionary<T, string> overridenStrings = null)
         {
             List<string> strings = new List<string>();
-            foreach (T value in Enum.GetValues(typeof(T)).Cast<T>())
+            foreach (T value in Enum.GetValues(typeof(T)).Cast<T>().Distinct())
             {
                 if (excluded == null || !excluded.Contains(value))
                 {

@@ -17,7 +17,7 @@ namespace Client.Views
         {
             // Every ProfilerLevel member is listed with its translated name. Keys are boxed to
             // object because CheckButtonList works with object values.
-            Dictionary<object, string> dict = ((ProfilerLevel[])Enum.GetValues(typeof(ProfilerLevel))).ToDictionary(level => (object)level, LocalizationManager.TranslateEnum);
+            Dictionary<object, string> dict = ((ProfilerLevel[])Enum.GetValues(typeof(ProfilerLevel))).Distinct().ToDictionary(level => (object)level, LocalizationManager.TranslateEnum);
 
             checkButtonList.LoadValues(dict);
             checkButtonList.RefreshAction = o =>

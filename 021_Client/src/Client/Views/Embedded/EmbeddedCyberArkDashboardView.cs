@@ -486,7 +486,7 @@ namespace Client.Views.Embedded
         {
             // Labels are built for every enum value, but only UPN and DownLevelLogonName are
             // offered. The connection's saved format is preselected.
-            var localizedValues = ((Daldevel.RemoteDesktopManager.ConnectionUserNameFormat[]) Enum.GetValues(typeof (Daldevel.RemoteDesktopManager.ConnectionUserNameFormat)))
+            var localizedValues = ((Daldevel.RemoteDesktopManager.ConnectionUserNameFormat[]) Enum.GetValues(typeof (Daldevel.RemoteDesktopManager.ConnectionUserNameFormat))).Distinct()
                 .Select(value => new
                 {
                     value,
