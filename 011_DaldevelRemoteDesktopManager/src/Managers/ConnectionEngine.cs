@@ -781,7 +781,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // If global or not global but the setting is cached
             if (!dataSource.IsGlobalVaultSupported)
             {
-                dataSource = dataSource.VaultModeParentDataSource;
+                dataSource = dataSource.VaultModeParentDataSource ?? dataSource;
                 engine = dataSource.Engine;
             }
 

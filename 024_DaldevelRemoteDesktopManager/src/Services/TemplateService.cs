@@ -25,14 +25,15 @@ namespace Daldevel.RemoteDesktopManager.Mac
         public string ServiceName => "TemplateService";
 
         /// <summary>
-        /// Local templates unless the data source's settings turn them off.
+        /// Local templates unless the data source's settings turn them off (a data source without settings, such as
+        /// the local SQLite one, has none to turn them off).
         /// </summary>
         public bool IsLocalTemplateSupported
         {
             get
             {
                 var dataSource = ConnectionManager.DataSource;
-                return dataSource == null || !dataSource.IsDataSourceSettingsLoaded || dataSource.Context.DataSourceSettings.AllowLocalTemplates;
+                return dataSource == null || !dataSource.IsDataSourceSettingsSupported || !dataSource.IsDataSourceSettingsLoaded || dataSource.Context.DataSourceSettings.AllowLocalTemplates;
             }
         }
 
@@ -157,6 +158,11 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
             var connection = template.Clone(false, true);
             InitializeTemplateInstance(connection);
+
+            // An entry of the engine it is made in, as one made without a template (CreateConnectionInstance).
+            engine ??= EngineCurrencyManager.CurrentUIEngine;
+            connection.RepositoryID = engine.RepositoryID;
+            connection.IsPrivate = engine.IsPrivate;
             return connection;
         }
 
@@ -291,9 +297,12 @@ namespace Daldevel.RemoteDesktopManager.Mac
             {
                 engine?.SaveTemplate(connection);
             }
-            else
+
+            // The template cache the engine's Templates read is its global vault's; a data source without a global
+            // vault keeps a saved template there too (SaveTemplate clears the cache only where one is supported).
+            if (!b || engine?.DataSource.IsGlobalVaultSupported == false)
             {
-                engine?.LegacyAddTemplate(connection);
+                engine?.DataSource.GlobalVaultDataSource.Engine.LegacyAddTemplate(connection);
             }
         }
 

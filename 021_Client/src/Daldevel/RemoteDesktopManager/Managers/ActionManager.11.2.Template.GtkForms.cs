@@ -88,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 connection.SharedTemplate = !localTemplate;
                 connection.RepositoryID = GlobalConnectionManager.GlobalRepositoryID.ToString();
                 
-                using (var frmNewEntrySimple = ConnectionEditorManager.GetEditor(new ConnectionEditorParameters { Connection = connection, ConnectionEditMode = ConnectionEditMode.Edit, ConnectionEditMethod = ConnectionEditMethod.NewConnection }))
+                using (var frmNewEntrySimple = ConnectionEditorManager.GetEditor(new ConnectionEditorParameters { Connection = connection, ConnectionEditMode = ConnectionEditMode.Template, ConnectionEditMethod = ConnectionEditMethod.NewConnection }))
                 {
                     var result = frmNewEntrySimple.Run();
                     if (result == (int) ResponseType.Accept)
