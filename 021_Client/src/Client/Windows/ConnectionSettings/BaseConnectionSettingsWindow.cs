@@ -80,7 +80,7 @@ namespace Client.Windows.ConnectionSettings
             this.Connection = connection;
             builder.Autoconnect(this);
             this.Translate();
-            OptionChangeManager.RegisterDispatcher(this);
+            OptionChangeManager.RegisterDispatcher(this, false);
 
             if (connectionEditMethod == ConnectionEditMethod.Edit)
             {

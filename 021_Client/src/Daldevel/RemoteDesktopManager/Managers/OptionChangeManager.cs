@@ -45,6 +45,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void RegisterDispatcher(IOptionChangeDispatcher dispatcher, bool ready = true)
         {
             dispatcher.IsReady = ready;
+            allDispatchersReady &= ready;
 
             if (!dispatchers.Contains(dispatcher))
                 dispatchers.Add(dispatcher);
