@@ -1,3 +1,4 @@
+using Client.Utils;
 using Client.Windows.ConnectionSettings;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -36,5 +37,35 @@ public partial class StartTests
         {
             GLib.ExceptionManager.UnhandledException -= handler;
         }
+    }
+
+    /// <summary>
+    /// Batch edit of two entries' general settings: the window opens on its general page, and the display mode chosen
+    /// under its override is saved into both entries.
+    /// </summary>
+    [Fact]
+    public void BatchEditSavesTheGeneralSettingsIntoEachEntry()
+    {
+        Start();
+        var engine = gtk.Run(() => EngineCurrencyManager.CurrentUIEngine);
+        var entries = new[] { "Batch one", "Batch two" }.Select(name => new Connection { ConnectionType = ConnectionType.SSHShell, Name = name, RepositoryID = engine.RepositoryID }).ToArray();
+        gtk.Run(() => entries.ToList().ForEach(e => ConnectionManager.AddConnection(engine, e)));
+
+        gtk.Run(() => GLib.Idle.Add(() => { ActionStateManager.EditEntriesGeneralSettingsState.Command(engine, new VirtualConnectionSource(entries)); return false; }));
+        var warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
+        var batch = NextDialog<Client.Windows.BatchEdit.BatchEditGeneralSettingsWindow>();
+        gtk.Run(() =>
+        {
+            var page = Descendants(batch).OfType<Client.Views.BatchEditViews.BatchEditGeneralSettingsView>().Single();
+            Field<Gtk.CheckButton>(page, "chkOverrideDisplay").Active = true;
+            Field<Gtk.ComboBox>(page, "cbDisplayMode").SetValue(ConnectionDisplayMode.External);
+            Descendants(batch).OfType<Gtk.Button>().Single(b => b.Name == "butSave").Click();
+        });
+
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => entries.All(e => engine.FindConnection(e.ID.ToString())?.DisplayMode == ConnectionDisplayMode.External)), TimeSpan.FromSeconds(30)));
+        warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
+        gtk.Run(() => entries.ToList().ForEach(e => ConnectionManager.DeleteConnection(engine.DataSource, e)));
     }
 }
