@@ -68,4 +68,43 @@ public partial class StartTests
         gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
         gtk.Run(() => entries.ToList().ForEach(e => ConnectionManager.DeleteConnection(engine.DataSource, e)));
     }
+
+    /// <summary>
+    /// The import menu's "SSH config file" item imports the hosts of the user's ~/.ssh/config: its selection list
+    /// offers them as SSH entries.
+    /// </summary>
+    [Fact]
+    public void TheSshConfigFileItemOffersTheHostsOfTheUsersSshConfig()
+    {
+        Start();
+        var home = Environment.GetEnvironmentVariable("HOME");
+        var userHome = Directory.CreateTempSubdirectory("ssh-config-home").FullName;
+        File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(userHome, ".ssh")).FullName, "config"), "Host build-box\n    HostName build.example\n    User deploy\n");
+        Environment.SetEnvironmentVariable("HOME", userHome);
+        try
+        {
+            gtk.Run(() => GLib.Idle.Add(() => { UIManager.SessionMenuManager.MnuImportFromSSHConfigFile.ActionState.Command(EngineCurrencyManager.CurrentUIEngine, window); return false; }));
+            var list = NextDialog<Gtk.Dialog>();
+            var offered = gtk.Run(() =>
+            {
+                var rows = new List<Connection>();
+                Field<Gtk.ListStore>(list, "storeImports").Foreach((model, _, iter) =>
+                {
+                    rows.Add((Connection)((RemoteDesktopManager.AddOn.ImportItem)model.GetValue(iter, 7)).Tag);
+                    return false;
+                });
+                list.Respond(Gtk.ResponseType.Cancel);
+                return rows;
+            });
+
+            Assert.Contains(offered, c => c.ConnectionType == ConnectionType.SSHShell && c.Terminal.Host == "build.example");
+            // The refresh after the import checks the registration again.
+            var warning = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+            gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("HOME", home);
+        }
+    }
 }

@@ -1326,7 +1326,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuImportFromSSHConfigFile.SvgName = SvgNames.Ssh;
             MnuImportFromSSHConfigFile.Name = "mnuImportFromSSHConfigFile";
             MnuImportFromSSHConfigFile.Text = UIResources.mnuImportFromSSHConfigFile + "...";
-            MnuImportFromSSHConfigFile.ActionState = ActionStateManager.ImportRemminaState;
+            MnuImportFromSSHConfigFile.ActionState = ActionStateManager.ImportFromSSHConfigFileState;
 
             MnuExportConnectionList.SvgName = SvgNames.RDM;
             MnuExportConnectionList.Name = "MnuExportConnectionList";
