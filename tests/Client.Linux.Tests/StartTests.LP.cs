@@ -107,4 +107,26 @@ public partial class StartTests
             Environment.SetEnvironmentVariable("HOME", home);
         }
     }
+
+    /// <summary>
+    /// Certificates, for a user who has no .NET certificate store yet: the window opens on an empty list.
+    /// </summary>
+    [Fact]
+    public void CertificatesOpensOnAnEmptyListWithoutACertificateStore()
+    {
+        Start();
+        var home = Environment.GetEnvironmentVariable("HOME");
+        Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("no-cert-store").FullName);
+        try
+        {
+            gtk.Run(() => GLib.Idle.Add(() => { ActionStateManager.EditCertificates.Command(EngineCurrencyManager.CurrentUIEngine, window); return false; }));
+            var certificates = NextDialog<Client.Windows.Select.SelectCertificateThumbprintWindow>();
+            Assert.Equal(0, gtk.Run(() => Field<Gtk.TreeView>(certificates, "tvCertificates").Model.IterNChildren()));
+            gtk.Run(() => certificates.Respond(Gtk.ResponseType.Cancel));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("HOME", home);
+        }
+    }
 }

@@ -34,7 +34,7 @@ namespace Client.Windows.Select
 
             using (var store = new X509Store(storeName, storeLocation))
             {
-                store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
+                store.Open(OpenFlags.ReadOnly);
                 foreach (var certificate in store.Certificates)
                 {
                     this.certificates.AppendValues(certificate.Subject, certificate.Issuer, certificate.Thumbprint, certificate.NotAfter.ToString("d"));
