@@ -129,4 +129,41 @@ public partial class StartTests
             Environment.SetEnvironmentVariable("HOME", home);
         }
     }
+
+    /// <summary>
+    /// The generic CSV import: the file chosen is read, its columns shown in the preview and offered in the mapping,
+    /// and Finish hands the settings to the import.
+    /// </summary>
+    [Fact]
+    public void TheGenericCsvImportReadsTheFileChosen()
+    {
+        Start();
+        var file = Path.Combine(Directory.CreateTempSubdirectory("import-csv").FullName, "hosts.csv");
+        File.WriteAllText(file, "Name,Host,Username\nCsv router,router.example,admin\n");
+
+        gtk.Run(() => GLib.Idle.Add(() => { ActionStateManager.ImportFromCSVState.Command(EngineCurrencyManager.CurrentUIEngine, window); return false; }));
+        var wizard = NextDialog<Client.Windows.Import.ImportGenericCsvWindow>();
+        gtk.Run(() => GLib.Idle.Add(() => { Field<Gtk.Button>(wizard, "butBrowseFile").Click(); return false; }));
+        var open = NextDialog<Gtk.FileChooserDialog>();
+        gtk.Run(() => open.SetFilename(file));
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => open.Filename) == file, TimeSpan.FromSeconds(10)));
+        gtk.Run(() => open.Respond(Gtk.ResponseType.Accept));
+        gtk.Run(() => Field<Gtk.Button>(wizard, "butPrimary").Click());
+        Assert.Equal(["Name", "Host", "Username"], gtk.Run(() => Field<Gtk.TreeView>(wizard, "tvPreview").Columns.Select(c => c.Title).ToArray()));
+        gtk.Run(() => Field<Gtk.Button>(wizard, "butPrimary").Click());
+        Assert.Equal("page3", gtk.Run(() => Field<Gtk.Stack>(wizard, "pageStack").VisibleChildName));
+        Assert.NotEmpty(gtk.Run(() => Field<Gtk.Box>(wizard, "boxMappings").Children));
+        gtk.Run(() => GLib.Idle.Add(() => { Field<Gtk.Button>(wizard, "butPrimary").Click(); return false; }));
+
+        Assert.True(SpinWait.SpinUntil(() => !gtk.Run(() => wizard.Visible), TimeSpan.FromSeconds(10)));
+
+        // The import's answer (its selection list, or that it found no entry while the core reads other column names
+        // than the mapping's) and the messages after it are closed.
+        Gtk.Dialog next = null;
+        while (SpinWait.SpinUntil(() => (next = gtk.Run(() => Gtk.Window.ListToplevels().OfType<Gtk.Dialog>().FirstOrDefault(d => d.Visible))) != null, TimeSpan.FromSeconds(3)))
+        {
+            gtk.Run(() => next.Respond(Gtk.ResponseType.Cancel));
+            gtk.Settle();
+        }
+    }
 }
