@@ -1,4 +1,7 @@
+using Avalonia.LogicalTree;
 using Client.Utils;
+using Daldevel.CynoNor;
+using Daldevel.RemoteDesktopManager.CynoNor;
 using Client.Windows.ConnectionSettings;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
@@ -165,5 +168,61 @@ public partial class StartTests
             gtk.Run(() => next.Respond(Gtk.ResponseType.Cancel));
             gtk.Settle();
         }
+    }
+
+    /// <summary>The port generator opens from its menu item and gives a free port.</summary>
+    [Fact]
+    public void ThePortGeneratorGivesAPort()
+    {
+        Start();
+        gtk.Run(() => ActionStateManager.PortGeneratorState.Command(EngineCurrencyManager.CurrentUIEngine, window));
+        var tool = NextDialog<Client.Windows.AvaloniaWindow<PortGeneratorViewModel>>();
+        var view = gtk.Run(() => Field<BaseAvaloniaView<PortGeneratorViewModel>>(tool, "dialogView"));
+        gtk.Run(() => view.GetLogicalDescendants().OfType<Avalonia.Controls.Button>().First().RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Avalonia.Controls.Button.ClickEvent)));
+
+        var port = gtk.Run(() => view.ViewModel.GeneratedPort);
+        Assert.InRange(port, 1, 65535);
+        Assert.Contains(port, gtk.Run(() => view.GetLogicalDescendants().OfType<Avalonia.Controls.ListBox>().Single().Items.Cast<int>().ToArray()));
+        gtk.Run(tool.Close);
+    }
+
+    /// <summary>
+    /// TLS diagnostics opens from its menu item and reports the handshake with a local TLS server (a throw-away
+    /// self-signed certificate): its protocol and the server's certificate.
+    /// </summary>
+    [Fact]
+    public async Task TlsDiagnosticsReportsTheHandshakeWithALocalServer()
+    {
+        Start();
+        using var key = System.Security.Cryptography.RSA.Create(2048);
+        var request = new System.Security.Cryptography.X509Certificates.CertificateRequest("CN=tls.test", key, System.Security.Cryptography.HashAlgorithmName.SHA256, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+        using var created = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+        using var certificate = System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadPkcs12(created.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pfx), null);
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var server = Task.Run(async () =>
+        {
+            using var client = await listener.AcceptTcpClientAsync();
+            using var tls = new System.Net.Security.SslStream(client.GetStream());
+            await tls.AuthenticateAsServerAsync(certificate);
+        });
+
+        gtk.Run(() => ActionStateManager.TlsDiagnosticsState.Command(EngineCurrencyManager.CurrentUIEngine, window));
+        var tool = NextDialog<Client.Windows.AvaloniaWindow<TlsDiagnosticViewModel>>();
+        var view = gtk.Run(() => Field<BaseAvaloniaView<TlsDiagnosticViewModel>>(tool, "dialogView"));
+        var shown = gtk.Run(() =>
+        {
+            var fields = view.GetLogicalDescendants().OfType<Avalonia.Controls.TextBox>().ToArray();
+            fields[0].Text = "localhost";
+            fields[1].Text = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            view.GetLogicalDescendants().OfType<Avalonia.Controls.Button>().Single().RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Avalonia.Controls.Button.ClickEvent));
+            return view.GetLogicalDescendants().OfType<Avalonia.Controls.TextBlock>().Last();
+        });
+        await server.WaitAsync(TimeSpan.FromSeconds(30));
+        listener.Stop();
+
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => shown.Text ?? "").Contains("CN=tls.test"), TimeSpan.FromSeconds(30)), gtk.Run(() => shown.Text));
+        Assert.Contains("Tls", gtk.Run(() => shown.Text));
+        gtk.Run(tool.Close);
     }
 }

@@ -90,6 +90,9 @@ namespace Client.Windows
 			if (disposing)
 			{
 				this.dialogView.ViewModel.OnCloseDialog -= this.Close;
+				// GtkSharp's Dispose only drops the managed reference: the window is destroyed first, so the signals of
+				// its closing (its socket's among them) find no native widget without its managed one.
+				Destroy();
 				this.socket?.Dispose();
 			}
 
