@@ -225,4 +225,23 @@ public partial class StartTests
         Assert.Contains("Tls", gtk.Run(() => shown.Text));
         gtk.Run(tool.Close);
     }
+
+    /// <summary>The FTP entry's page: the host, port, user and starting folder typed are saved into the entry's FTP settings.</summary>
+    [Fact]
+    public void TheEntryEditorSavesAnFtpEntrysPage()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.FTP };
+        var editor = OpenNewEntryEditor(entry);
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.BaseGeneralSettingsView>().Single(), "bpd").Text = "Files FTP";
+            var page = Descendants(editor).OfType<Client.Views.Connections.ConnectionSettings.FileBrowser.FtpConnectionSettingsView>().Single();
+            Field<Gtk.Entry>(page, "txtHost").Text = "ftp.example";
+            Field<Client.Views.Controls.PortSelectorButton>(page, "portSelectorButton").Port = 2121;
+            Field<Gtk.Entry>(page, "txtUsername").Text = "uploader";
+            Field<Gtk.Entry>(page, "txtStartingLocation").Text = "/incoming";
+        });
+
+        SaveAndFind(editor, entry, c => c.Ftp.Host == "ftp.example" && c.Ftp.Port == 2121 && c.Ftp.UserName == "uploader" && c.Ftp.Directory == "/incoming");
+    }
 }
