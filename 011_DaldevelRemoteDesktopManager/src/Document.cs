@@ -52,6 +52,9 @@ namespace Daldevel.RemoteDesktopManager
         Group,
         Link,
         KeePassKdbx,
+        // The document kinds the macOS document editor keeps with the entry, with no linked file to check.
+        EmbeddedFile,
+        AttachmentFile,
     }
 
 	/// <summary>

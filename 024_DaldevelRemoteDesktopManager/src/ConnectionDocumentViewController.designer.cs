@@ -30,6 +30,7 @@ using System.IO;
 using Daldevel.Server.ApiWrapper.Model;
 using Daldevel.Images;
 using RemoteDesktopManager.AddOn;
+using FileUtils = Daldevel.Hub.Interoperability.Common.FileUtils;
 
 
 namespace Daldevel.RemoteDesktopManager
@@ -290,7 +291,7 @@ namespace Daldevel.RemoteDesktopManager
 					return false;
 				}
 			}
-			if (!IsTemplateMode && this.ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.Uri &&
+			if (!IsTemplateMode && this.ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.Url &&
 				string.IsNullOrEmpty(this.ConnectionModel.Document.Filename))
 			{
 				if (this.ConnectionModel.Document.DocumentType != DocumentConnectionType.EmbeddedFile)
@@ -300,8 +301,8 @@ namespace Daldevel.RemoteDesktopManager
 				}
 			}
 
-			if (!IsTemplateMode && (this.ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.PrivateAttachment ||
-				this.ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.Attachment))
+			if (!IsTemplateMode && (this.ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.EmbeddedInAttachment ||
+				this.ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.EmbeddedInConnection))
 			{
 				if (this.ConnectionModel.Document.DocumentType != DocumentConnectionType.EmbeddedFile &&
 					this.ConnectionModel.Document.DocumentType != DocumentConnectionType.AttachmentFile &&
@@ -359,7 +360,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		private EmbeddedDataInfo AddEmbeddedData(string docPath)
 		{
-			if (this.IsNew && ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.PrivateAttachment)
+			if (this.IsNew && ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.EmbeddedInAttachment)
 			{
 				return new EmbeddedDataInfo(docPath, null);
 			}
@@ -381,16 +382,16 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					if (!ConnectionModel.IsChild)
 					{
-						ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.PrivateAttachment);
+						ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.EmbeddedInAttachment);
 					}
 					else
 					{
-						ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.Attachment);
+						ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.EmbeddedInConnection);
 					}
 				}
 				else
 				{
-					ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.Attachment);
+					ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.EmbeddedInConnection);
 				}
 
 			}
@@ -403,13 +404,13 @@ namespace Daldevel.RemoteDesktopManager
         {
             var filename = ConnectionModel.Document.Filename;
 
-            if (ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.PrivateAttachment)
+            if (ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.EmbeddedInAttachment)
             {
                 if (this.IsNew)
                 {
                     if (EmbedDataInXml)
                     {
-                        ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.Attachment);
+                        ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.EmbeddedInConnection);
                         ConnectionModel.Document.Data = FileUtils.ReadAllBytes(ConnectionModel.Document.Filename);
                     }
 
@@ -417,7 +418,7 @@ namespace Daldevel.RemoteDesktopManager
                     ConnectionModel.Document.Size = FileUtils.GetFileSize(filename);
                 }
             }
-            else if (ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.Uri)
+            else if (ConnectionModel.Document.DocumentConnection.DocumentDataMode == DocumentDataMode.Url)
             {
                 ConnectionModel.Document.Size = -1;
             }
@@ -441,7 +442,7 @@ namespace Daldevel.RemoteDesktopManager
                 displayModeToSkip.Add(ConnectionDisplayMode.External);
                 if (ConnectionModel.DisplayModeValue.Value == (int)ConnectionDisplayMode.External)
                 {
-                    var allValue = ConnectionModel.AvailableDisplayModes.ToManagedArray();
+                    var allValue = ConnectionModel.AvailableDisplayModes.ToManagedArray<EnumValueModel>();
                     ConnectionModel.DisplayModeValue = allValue.FirstOrDefault(a => a.Value == (int)ConnectionDisplayMode.Embedded);
                 }
             }
@@ -452,12 +453,12 @@ namespace Daldevel.RemoteDesktopManager
                 
                 if (ConnectionModel.DisplayModeValue.Value != (int)ConnectionDisplayMode.External)
                 {
-                    var allValue = ConnectionModel.AvailableDisplayModes.ToManagedArray();
+                    var allValue = ConnectionModel.AvailableDisplayModes.ToManagedArray<EnumValueModel>();
                     ConnectionModel.DisplayModeValue = allValue.FirstOrDefault(a => a.Value == (int)ConnectionDisplayMode.External);
                 }
             }
 
-            var enumValues = ConnectionModel.AvailableDisplayModes.ToManagedArray().Where(a => !displayModeToSkip.Contains((ConnectionDisplayMode)a.Value)).ToArray();
+            var enumValues = ConnectionModel.AvailableDisplayModes.ToManagedArray<EnumValueModel>().Where(a => !displayModeToSkip.Contains((ConnectionDisplayMode)a.Value)).ToArray();
 
             this.AvailableDisplayModes = NSArray.FromNSObjects(enumValues);
         }

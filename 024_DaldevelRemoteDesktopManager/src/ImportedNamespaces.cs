@@ -870,11 +870,19 @@ namespace Daldevel.Cloud.ApiWrapper.Messages
 {
 }
 
+namespace Daldevel.Cloud.ApiWrapper.Model
+{
+}
+
 namespace Daldevel.Cloud.ApiWrapper.TeamPassGroupService
 {
 }
 
 namespace Daldevel.Cloud.ApiWrapper.V2
+{
+}
+
+namespace Daldevel.Cloud.Model
 {
 }
 
@@ -2654,6 +2662,10 @@ namespace Daldevel.RemoteDesktopManager.Types
 {
 }
 
+namespace Daldevel.RemoteDesktopManager.TypeServices
+{
+}
+
 namespace Daldevel.RemoteDesktopManager.Updater
 {
 }
@@ -2786,6 +2798,26 @@ namespace Daldevel.RemoteEntryPipeMsg
 {
 }
 
+namespace Daldevel.RemoutDesktopManager
+{
+}
+
+namespace Daldevel.RemoutDesktopManager.Business.Mac
+{
+}
+
+namespace Daldevel.RemoutDesktopManager.Client.Mac
+{
+}
+
+namespace Daldevel.RemoutDesktopManager.Managers.Mac
+{
+}
+
+namespace Daldevel.RemoutDesktopManager.Native.Mac
+{
+}
+
 namespace Daldevel.ResourcesManagement
 {
 }
@@ -2823,6 +2855,10 @@ namespace Daldevel.Server.ApiWrapper.ApiModel.Response.Pass.Dto
 }
 
 namespace Daldevel.Server.ApiWrapper.DTO
+{
+}
+
+namespace Daldevel.Server.ApiWrapper.Model
 {
 }
 
