@@ -435,6 +435,8 @@ namespace Daldevel.RemoteDesktopManager
 		// Entry kinds the GTK entry pickers of another version name: a label in the tree, and the server's meta group.
 		Label,
 		MetaGroup,
+		// The entry kind the macOS script dashboard can't run, beside PowerShell scripts and session tools.
+		Sequence,
 		SSH = SSHShell,
 		SshShell = SSHShell,
 	}

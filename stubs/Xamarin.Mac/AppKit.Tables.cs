@@ -238,7 +238,15 @@ namespace AppKit
 		public virtual void RegisterClassForItem(Type itemClass, string identifier) => itemClasses[identifier] = itemClass;
 		public virtual void RegisterClassForSupplementaryView(Type viewClass, NSString kind, string identifier) => supplementaryClasses[kind + "/" + identifier] = viewClass;
 		public void RegisterClassForSupplementaryView(Type viewClass, NSCollectionElementKind kind, string identifier) => supplementaryClasses[kind + "/" + identifier] = viewClass;
-		public virtual NSCollectionViewItem MakeItem(string identifier, NSIndexPath indexPath) => itemClasses.TryGetValue(identifier, out var t) ? (NSCollectionViewItem)Activator.CreateInstance(t) : null;
+		// An item of a registered class is made as AppKit makes it: a new object (wrapped from its handle where the class
+		// has no bare constructor) with its view loaded.
+		public virtual NSCollectionViewItem MakeItem(string identifier, NSIndexPath indexPath)
+		{
+			if (!itemClasses.TryGetValue(identifier, out var t)) return null;
+			var item = (NSCollectionViewItem)(t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : Activator.CreateInstance(t, NSObject.NewHandle()));
+			_ = item.View;
+			return item;
+		}
 		public virtual NSView MakeSupplementaryView(NSString elementKind, string identifier, NSIndexPath indexPath) => supplementaryClasses.TryGetValue(elementKind + "/" + identifier, out var t) ? (NSView)Activator.CreateInstance(t) : null;
 		public NSView MakeSupplementaryView(NSCollectionElementKind elementKind, string identifier, NSIndexPath indexPath) => supplementaryClasses.TryGetValue(elementKind + "/" + identifier, out var t) ? (NSView)Activator.CreateInstance(t) : null;
 		public virtual NSCollectionViewItem GetItem(NSIndexPath indexPath) => (DataSource as NSCollectionViewDataSource)?.GetItem(this, indexPath);

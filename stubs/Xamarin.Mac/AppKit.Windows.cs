@@ -924,7 +924,12 @@ namespace AppKit
 		{
 			if (AvoidsEmptySelection && selectionIndexPaths.Length == 0 && Roots.Count > 0) SelectionIndexPaths = new[] { NSIndexPath.FromIndex(0) };
 		}
-		public override NSObject Content { get => contentBinding.observable != null ? contentBinding.observable.ValueForKeyPath(new NSString(contentBinding.keyPath)) : base.Content; set => base.Content = value; }
+		// Content set directly while nothing is selected gets its first node selected too, with AvoidsEmptySelection.
+		public override NSObject Content
+		{
+			get => contentBinding.observable != null ? contentBinding.observable.ValueForKeyPath(new NSString(contentBinding.keyPath)) : base.Content;
+			set { base.Content = value; if (AvoidsEmptySelection && selectionIndexPaths.Length == 0 && contentBinding.observable == null && value is NSArray { Count: > 0 }) SelectionIndexPaths = new[] { NSIndexPath.FromIndex(0) }; }
+		}
 		public virtual string ChildrenKeyPath { get; set; }
 		public virtual string LeafKeyPath { get; set; }
 		public virtual string CountKeyPath { get; set; }

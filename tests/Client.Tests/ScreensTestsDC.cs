@@ -2,14 +2,16 @@ using System.Reflection;
 using AppKit;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
 using Daldevel.RemoteDesktopManager.Managers;
 using Foundation;
 
 namespace Client.Tests;
 
 /// <summary>
-/// The document entry's editor, added and edited through the actions the menu items call (acting on the editor while its
-/// dialog is key), in the started program.
+/// The document entry's editor (added and edited through the actions the menu items call, acting on the editor while its
+/// dialog is key) and the script dashboard entry's view (opened behind the registration check, as OpenEntryTests open
+/// entries), in the started program.
 /// </summary>
 public class ScreensTestsDC : IClassFixture<StartedProgram>
 {
@@ -32,6 +34,33 @@ public class ScreensTestsDC : IClassFixture<StartedProgram>
 
         Assert.True(WhileTheEditorShows(stored, editor => editor.ConnectionModel.Name = "Renamed notes", () => ActionManager.EditConnection(stored)));
         Assert.Equal("Renamed notes", Assert.Single(Reloaded(), c => c.ID == connection.ID).Name);
+    }
+
+    [Fact]
+    public void AScriptDashboardEntryOpensItsViewInATab()
+    {
+        var script = new Connection { Name = "Clean up", ConnectionType = ConnectionType.SessionScript };
+        var connection = new Connection { Name = "Scripts", ConnectionType = ConnectionType.ScriptDashboard, OpenEmbedded = true };
+        connection.ScriptDashboard.IncludeSharedVaultEntries = true;
+        connection.ScriptDashboard.SharedScriptsMode = ScriptDashboardScriptsMode.AllEntries;
+        ConnectionManager.AddConnection(ConnectionManager.DataSource, script);
+        ConnectionManager.AddConnection(ConnectionManager.DataSource, connection);
+        try
+        {
+            Assert.True(RegistrationManager.IsLimitedMode());
+            var result = StartedProgram.OnMain(() => Kernel.ConnectionTypeService.FindConnector(connection.ConnectionType, connection.ConnectionSubType)
+                .CreateConnector(connection, OpenConnectionMode.Default).Connect(connection, OpenConnectionMode.Default, null));
+            var container = Assert.IsAssignableFrom<IFormConnectionContainer>(Assert.IsType<EmbeddedConnectionResult>(result).EmbeddedContainer);
+            var view = Assert.IsType<EmbeddedScriptDashboardViewController>(container.EmbeddedView);
+            // The view lists the data source's script and selects it: it may be run.
+            Assert.True(StartedProgram.OnMain(() => ((NSNumber)view.ValueForKey(new NSString("canExecute"))).BoolValue));
+            StartedProgram.OnMain(() => view.Close());
+        }
+        finally
+        {
+            ConnectionManager.DeleteConnection(ConnectionManager.DataSource, connection, ConnectionDataSourceDestination.Default);
+            ConnectionManager.DeleteConnection(ConnectionManager.DataSource, script, ConnectionDataSourceDestination.Default);
+        }
     }
 
     /// <summary>Runs action; when the entry's editor dialog becomes key, the user types into the editor and presses OK.</summary>

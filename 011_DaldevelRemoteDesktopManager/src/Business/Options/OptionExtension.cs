@@ -232,6 +232,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         /// </summary>
         public List<PamVaultOpenedNodesEntry> PamVaultOpenedNodes { get; set; } = new List<PamVaultOpenedNodesEntry>();
 
+        /// <summary>
+        /// The IDs of the scripts the user marked as favourites in the script dashboard.
+        /// </summary>
+        public List<string> ScriptDashboardFavorites { get; set; } = new List<string>();
+
         public void AddHiddenWarning(string warningId)
         {
             if (!HiddenWarnings.Contains(warningId))

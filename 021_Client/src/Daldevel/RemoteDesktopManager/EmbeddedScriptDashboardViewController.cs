@@ -10,8 +10,8 @@ namespace Daldevel.RemoteDesktopManager {
     using Daldevel.RemoteDesktopManager.Business;
     using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
     using Daldevel.RemoteDesktopManager.Business.DataSources;
+    using Daldevel.RemoteDesktopManager.Business.Entities;
     using Daldevel.RemoteDesktopManager.Managers;
-    using Daldevel.RemoteDesktopManager.Managers.OptionManager;
     using Daldevel.RemoteDesktopManager.Properties;
     using Daldevel.RemoteDesktopManager.Services;
     using Daldevel.UIGrid;
@@ -26,7 +26,6 @@ namespace Daldevel.RemoteDesktopManager {
     using NSView = AppKit.NSView;
     using NSViewController = AppKit.NSViewController;
     using Rectangle = System.Drawing.Rectangle;
-    using Range = Daldevel.UIGrid.Range;
 
     [Register(nameof(EmbeddedScriptDashboardViewController))]
     [EditorForTypeDescriptor(typeof(ScriptDashboardConnectionTypeDescriptor))]
@@ -148,8 +147,8 @@ namespace Daldevel.RemoteDesktopManager {
             this.privateEngine = this.Engine.UserEngine;
             this.systemEngine = this.Engine.GlobalEngine;
             this.supportUserVault = ScriptDashboardManager.SupportUserVaultEntries(this.Connection) && this.sharedEngine.Context.IsUserVaultSupported;
-            this.supportSystemVault = ScriptDashboardManager.SupportSystemVaultEntries(this.sharedEngine, this.Connection) && this.sharedEngine.DataSource.IsGlobalVaultSupported;
-            this.supportSharedVault = ScriptDashboardManager.SupportSharedVaultEntries(this.sharedEngine, this.Connection);
+            this.supportSystemVault = ScriptDashboardManager.SupportSystemVaultEntries(this.Connection, this.sharedEngine) && this.sharedEngine.DataSource.IsGlobalVaultSupported;
+            this.supportSharedVault = ScriptDashboardManager.SupportSharedVaultEntries(this.Connection, this.sharedEngine);
 
             this.data = new List<SectionModel>();
             this.treeObjects = new List<TreeObject>();
@@ -180,6 +179,10 @@ namespace Daldevel.RemoteDesktopManager {
             ObservingHandler.StartObserving(this.treeController, "selectionIndexPaths", NSKeyValueObservingOptions.New, this.RefreshCollection);
             ObservingHandler.StartObserving(this.collectionView, "selectionIndexPaths", NSKeyValueObservingOptions.New, this.RefreshSelectedScript);
 
+            // The nib's details pane, third after the tree and the collection, with its overview and execution logs tabs.
+            this.splitView.AddArrangedSubview(new NSView());
+            this.detailsTab.Add(new NSTabViewItem { Label = UIResources.gbOverview });
+            this.detailsTab.Add(new NSTabViewItem { Label = UIResources.gbExecutionLogs });
             // The split view is arranged as tree, collection, details. These references are kept
             // so ToggleSetting can remove and restore the side panes.
             this.treeView = this.splitView.ArrangedSubviews[0];
@@ -237,19 +240,19 @@ namespace Daldevel.RemoteDesktopManager {
                         img = ImageManager.GetDefaultLargeImage(Engine, connection.VPN.Application, connection.VPN.ApplicationSubType);
                         break;
                     case ConnectionType.Document:
-                        img = ImageManager.GetDefaultLargeImage(Engine, connection.Document.DocumentType, connection.Document.ConnectionSubType);
+                        img = Kernel.ImageService.GetDefaultLargeImage(connection.Document.DocumentType, connection.Document.ConnectionSubType);
                         break;
                     case ConnectionType.Group:
                         img = ImageManager.GetDefaultLargeImage(connection.GroupDetails.GroupType, connection.GroupDetails.ConnectionSubType);
                         break;
-                    case ConnectionType.Tools:
-                        img = ImageManager.GetDefaultLargeImage(Engine, connection.Tools.ConnectionType, connection.Tools.ConnectionSubType);
+                    case ConnectionType.SessionTool:
+                        img = Kernel.ImageService.GetDefaultLargeImage(connection.Tools.ConnectionType, connection.Tools.ConnectionSubType);
                         break;
                     case ConnectionType.DataEntry:
-                        img = ImageManager.GetDefaultLargeImage(Engine, connection.DataEntry);
+                        img = ImageManager.GetDefaultLargeImage(connection.DataEntry.CommonConnectionType(), connection.DataEntry.CommonConnectionSubType());
                         break;
                     default:
-                        img = ImageManager.GetDefaultLargeImage(Engine, connection.ConnectionType, connection.ConnectionSubType);
+                        img = ImageManager.GetDefaultLargeImage(connection.ConnectionType, connection.ConnectionSubType);
                         break;
                 }
                 return (NSImage)img;
@@ -257,7 +260,7 @@ namespace Daldevel.RemoteDesktopManager {
             else {
                 if (!string.IsNullOrEmpty(connection.ImageName)) {
                     if (ImageManager.IsDefaultColoredImage(connection)) {
-                        var coloredImage = ImageManager.GetDefaultColoredImage(Engine, connection, ImageSizeType.Large);
+                        var coloredImage = ImageManager.GetLargeImage(Engine, connection);
                         if (coloredImage is not null) {
                             return (NSImage)coloredImage;
                         }
@@ -356,7 +359,7 @@ namespace Daldevel.RemoteDesktopManager {
                 return null;
             }
 
-            var indexPath = (NSIndexPath)this.collectionView.SelectionIndexPaths.First();
+            var indexPath = this.collectionView.SelectionIndexPaths.First<NSIndexPath>();
             if (this.collectionView.GetItem(indexPath) is not CollectionScriptItem) {
                 return null;
             }
@@ -438,7 +441,7 @@ namespace Daldevel.RemoteDesktopManager {
                         return null;
                     }
 
-                    return ScriptDashboardManager.IsIncluded(this.Engine, this.Connection, conn) ? conn : null;
+                    return ScriptDashboardManager.IsIncluded(this.Connection, conn) ? conn : null;
                 })
                 .FilterOutNull().ToArray();
 
@@ -514,7 +517,7 @@ namespace Daldevel.RemoteDesktopManager {
                     // empty query keeps every script.
                     if (!string.IsNullOrEmpty(query)) {
                         for (var i = filtered.Count - 1; i >= 0; i--) {
-                            if (!filtered[i].Name.ToLower().Contains(query) && !filtered[i].ConnectionTypeName(this.Engine).ToLower().Contains(query)) {
+                            if (!filtered[i].Name.ToLower().Contains(query) && !filtered[i].ConnectionTypeName.ToLower().Contains(query)) {
                                 filtered.RemoveAt(i);
                             }
                         }
@@ -560,7 +563,7 @@ namespace Daldevel.RemoteDesktopManager {
                 // its title row. RefreshCollection only adds a folder to data when it has at least
                 // one script, so this path points at a real script whenever data is not empty.
                 var selection = NSIndexPath.Create(1, 0);
-                this.collectionView.SelectionIndexPaths = NSSet.MakeNSObjectSet(selection);
+                this.collectionView.SelectionIndexPaths = new NSSet<NSIndexPath>(selection);
                 this.RefreshSelectedScript();
             }
         }
@@ -702,7 +705,7 @@ namespace Daldevel.RemoteDesktopManager {
             nameLabel.AddConstraint(NSLayoutConstraint.Create(nameLabel, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, 20));
             detailsView.AddSubview(nameLabel);
 
-            var typeLabel = new NSTextField() { Editable = false, Selectable = false, DrawsBackground = false, Bordered = false, TranslatesAutoresizingMaskIntoConstraints = false, StringValue = selectedConnection.ConnectionTypeName(this.Engine) };
+            var typeLabel = new NSTextField() { Editable = false, Selectable = false, DrawsBackground = false, Bordered = false, TranslatesAutoresizingMaskIntoConstraints = false, StringValue = selectedConnection.ConnectionTypeName };
             typeLabel.AddConstraint(NSLayoutConstraint.Create(typeLabel, NSLayoutAttribute.Height, NSLayoutRelation.Equal, 1, 20));
             detailsView.AddSubview(typeLabel);
 
@@ -907,7 +910,7 @@ namespace Daldevel.RemoteDesktopManager {
                 // A name such as "A\B\Run" produces the folder paths "A" and "A\B", and the script
                 // is filed under "A\B". A name without a backslash gives an empty parent, which is
                 // the vault root.
-                var sourcePath = scriptConnectionTuple.connection.NameToString;
+                var sourcePath = scriptConnectionTuple.connection.ToString();
                 var splittedPath = sourcePath.Split(@"\");
                 var parent = string.Join('\\', splittedPath.SkipLast(1));
                 // Missing ancestor nodes are created from the top down. When a path is created,
@@ -1058,7 +1061,7 @@ namespace Daldevel.RemoteDesktopManager {
                 this.Connection = connection;
                 this.titleLabel.StringValue = connection.Name;
                 if (tilesStyle) {
-                    this.typeLabel.StringValue = connection.ConnectionTypeName(this.Controller.Engine);
+                    this.typeLabel.StringValue = connection.ConnectionTypeName;
                     this.imgSizeConstraints[0].Constant = 40;
                     this.imgSizeConstraints[1].Constant = 40;
                     this.titleCenterYConstraint.Constant = -10;

@@ -99,7 +99,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			var engine = Engine;
 			// Shared scripts come from this controller's Engine; the list starts all checked.
-			SelectConnectionsWithCheckBoxViewController fileNameController = new SelectConnectionsWithCheckBoxViewController(engine.ScriptDashboardItems);
+			SelectConnectionsWithCheckBoxViewController fileNameController = new SelectConnectionsWithCheckBoxViewController(EmbeddedScriptDashboardViewController.GetScripts(engine));
 
 			// Any result other than OK, including cancel, leaves the stored IDs unchanged.
 			if (fileNameController.ShowDialog(null) != System.Windows.Forms.DialogResult.OK)
@@ -115,7 +115,7 @@ namespace Daldevel.RemoteDesktopManager
 			// System scripts are listed from the global engine rather than the one for this
 			// connection.
 			var engine = EngineCurrencyManager.GlobalEngine;
-			SelectConnectionsWithCheckBoxViewController fileNameController = new SelectConnectionsWithCheckBoxViewController(engine.ScriptDashboardItems);
+			SelectConnectionsWithCheckBoxViewController fileNameController = new SelectConnectionsWithCheckBoxViewController(EmbeddedScriptDashboardViewController.GetScripts(engine));
 
 			if (fileNameController.ShowDialog(null) != System.Windows.Forms.DialogResult.OK)
 				return;
