@@ -50,6 +50,9 @@ namespace Daldevel.RemoteDesktopManager
         Group,
         Link,
         KeePassKdbx,
+        // The document kinds the macOS document editor keeps with the entry, with no linked file to check.
+        EmbeddedFile,
+        AttachmentFile,
         Pdf = PDF,
         Phonebook = PhoneBook,
     }
