@@ -105,7 +105,8 @@ namespace Daldevel.Hub.Clients
             }
 
             request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            var response = HttpClient.Send(request);
+            // Through SendAsync, which the callers' delegating handlers (the bearer token) override; off the caller's context.
+            var response = Task.Run(() => HttpClient.SendAsync(request)).GetAwaiter().GetResult();
             var status = (int)response.StatusCode;
             if (status < 200 || status >= 300)
             {

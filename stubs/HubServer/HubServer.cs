@@ -9,7 +9,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 
-public static class HubServer
+public static partial class HubServer
 {
     // SaveResult values of the Hub's data model.
     private const int Success = 1, NotFound = 6, InvalidMasterKey = 12;
@@ -32,11 +32,14 @@ public static class HubServer
         var entries = new ConcurrentDictionary<Guid, JsonObject>();
         var pages = new ConcurrentDictionary<Guid, JsonObject>();
 
-        // The sign-in service: discovery, and a new access token for the known refresh token.
-        app.MapGet("/.well-known/openid-configuration", (HttpRequest r) => Results.Json(new { token_endpoint = $"{r.Scheme}://{r.Host}/connect/token" }));
+        // The sign-in service: discovery, the device grant (HubServer.Api.cs), and a new access token for the known refresh token.
+        var hub = MapHubApi(app, rsa);
+        app.MapGet("/.well-known/openid-configuration", (HttpRequest r) => Results.Json(Discovery($"{r.Scheme}://{r.Host}")));
         app.MapPost("/connect/token", async (HttpRequest r) =>
         {
             var form = await r.ReadFormAsync();
+            if (form["grant_type"] == DeviceGrant)
+                return DeviceToken(hub, rsa, $"{r.Scheme}://{r.Host}", form);
             lock (accessTokens)
             {
                 // An unknown refresh token gets no tokens, and no content.
@@ -153,7 +156,9 @@ public static class HubServer
 
     private static IResult Answer(int result, JsonNode data = null) => Results.Json(new JsonObject { ["result"] = result, ["data"] = data });
 
-    private static async Task<JsonObject> Body(HttpRequest request) => (JsonObject)JsonNode.Parse(await new StreamReader(request.Body).ReadToEndAsync());
+    // Names as clients send them, in any case (the Hub client SDK's are Pascal case).
+    private static async Task<JsonObject> Body(HttpRequest request) =>
+        (JsonObject)JsonNode.Parse(await new StreamReader(request.Body).ReadToEndAsync(), new JsonNodeOptions { PropertyNameCaseInsensitive = true });
 
     private static IResult Store(ConcurrentDictionary<Guid, JsonObject> store, Guid id, JsonObject item)
     {

@@ -1,5 +1,7 @@
+using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 
 namespace Daldevel.RemoteDesktopManager.Business
 {
@@ -12,8 +14,29 @@ namespace Daldevel.RemoteDesktopManager.Business
         private static readonly JsonSerializerSettings settings = new JsonSerializerSettings
         {
             NullValueHandling = NullValueHandling.Ignore,
-            ReferenceLoopHandling = ReferenceLoopHandling.Ignore
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            ContractResolver = new StoredMembersResolver()
         };
+
+        /// <summary>
+        /// Leaves out a computed text or value (a read-only property that isn't an auto-property, such as an entry's
+        /// labels): it can't be read back, and an entry's may need what isn't loaded. An object or a collection is kept,
+        /// as it is filled in place when read.
+        /// </summary>
+        private sealed class StoredMembersResolver : DefaultContractResolver
+        {
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                if (!property.Writable && member is PropertyInfo info && (info.PropertyType == typeof(string) || info.PropertyType.IsValueType)
+                    && info.DeclaringType.GetField($"<{info.Name}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic) == null)
+                {
+                    property.ShouldSerialize = _ => false;
+                }
+
+                return property;
+            }
+        }
 
         public static T LoadObjectFromString<T>(string json)
         {

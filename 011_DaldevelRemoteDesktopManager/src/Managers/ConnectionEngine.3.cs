@@ -477,7 +477,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return false;
                 }
 
-                Context.Role.CurrentRoles = user.Roles.Concat(Context.Role.GetRoleNames(Context.CustomSecurity.CustomRoles)).ToArray();
+                Context.Role.CurrentRoles = ArrayUtils.Concat(user.Roles, Context.Role.GetRoleNames(Context.CustomSecurity.CustomRoles));
                 Context.UserRepositoryInfos = user.UserSecurity.GetRepositories();
                 Context.RefreshRepositories();
                 // Vault ownership must be computed before the Allow flags, since vault owners get

@@ -29,6 +29,10 @@ namespace Client
             // ThreadManager's main-thread tool, which the macOS client's first initializer registers in its form
             ThreadManager.RegisterTool(new ThreadTool());
 
+            // A GTK callback's exception goes to the program's handler, as the macOS windows' SendEvent hands it on (a
+            // user's cancel, which ends a data source's load, is only logged there).
+            GLib.ExceptionManager.UnhandledException += e => LogManager.HandleException((Exception)e.ExceptionObject);
+
             global::Client.ServiceStack.ServiceInitializer.Initialize();
             Daldevel.RemoteDesktopManager.ServiceInitializer.Initialize();
 

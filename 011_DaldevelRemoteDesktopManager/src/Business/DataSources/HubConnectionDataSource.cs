@@ -74,8 +74,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool IsIntelligentCachingEnabled => true;
 
-        /// <summary>Ordinal, case-sensitive suffix test on the Hub's address, like the personal Hub's.</summary>
-        public bool IsProd => HubHost?.TrimEnd('/').EndsWith(".com", StringComparison.Ordinal) ?? false;
+        /// <summary>
+        /// Ordinal, case-sensitive suffix test on the Hub's address, like the personal Hub's; staging only on a development
+        /// computer, as the sign-in (LucidAuthentication.Authenticate) stores its user, which the user lookup must match.
+        /// </summary>
+        public bool IsProd => !SystemManager.IsDevelopmentComputer || (HubHost?.TrimEnd('/').EndsWith(".com", StringComparison.Ordinal) ?? false);
 
         /// <summary>The encryption context of the last sign-in, as JSON; empty when the encryption service holds it.</summary>
         public string LucidEncryptionContextJson { get; set; }
