@@ -27,7 +27,7 @@ public static partial class HubServer
         public readonly Guid UserID = Guid.NewGuid(), UserVaultID = Guid.NewGuid(), SystemID = Guid.NewGuid();
         public readonly KeyPair Keys = Managed.GenerateKeyPair();
         public string EncryptedHubKey;
-        // Device code -> (user code, the session's public key, approved); access and refresh tokens; device keys.
+        // Device code -> (user code, the session's public key, approved); access tokens; device key ID -> private key.
         public readonly ConcurrentDictionary<string, (string UserCode, string PublicKey, bool Approved)> Devices = new();
         public readonly HashSet<string> Tokens = new();
         public readonly ConcurrentDictionary<string, string> DeviceKeys = new();
@@ -49,13 +49,12 @@ public static partial class HubServer
             return token;
         }
 
-        public JsonObject AddVault(Guid id, JsonObject vault)
+        public void AddVault(Guid id, JsonObject vault)
         {
             vault["id"] = id;
             Vaults[id] = vault;
-            Entries.TryAdd(id, new());
-            Ticks.TryAdd(id, 1);
-            return vault;
+            Entries[id] = new();
+            Ticks[id] = 1;
         }
     }
 
@@ -132,7 +131,6 @@ public static partial class HubServer
         // No user groups (the one account belongs to none), roles or system-wide grants (it is the administrator).
         app.MapGet("/api/v1/groups", () => Results.Json(Array.Empty<object>()));
         app.MapGet("/api/v1/entry-roles", () => Results.Json(Array.Empty<object>()));
-        app.MapGet("/api/v1/vault-roles", () => Results.Json(Array.Empty<object>()));
         app.MapGet("/api/v1/system-settings", () => Results.Json(new { }));
         app.MapGet("/api/v1/users/history", () => Results.Json(new[] { new { id = hub.UserID, name = hub.User, email = hub.User } }));
         app.MapGet("/api/v1/transaction-states", () => Results.Json(new
@@ -151,14 +149,11 @@ public static partial class HubServer
 
         app.MapGet("/api/v1/vaults", () => Results.Json(hub.Vaults.Values.Select(Vault)));
         app.MapGet("/api/v1/vaults/{id:guid}", (Guid id) => hub.Vaults.TryGetValue(id, out var vault) ? Results.Json(Vault(vault)) : Results.NotFound());
-        app.MapPut("/api/v1/vaults/{id:guid}", async (Guid id, HttpRequest r) => Results.Json(Vault(hub.AddVault(id, await Body(r)))));
 
         // Entries, each with its version, audit and keys; a change moves its vault's tick on.
         ConcurrentDictionary<Guid, JsonObject> VaultEntries(Guid vaultId) => hub.Entries.GetValueOrDefault(vaultId) ?? new();
         app.MapGet("/api/v1/vaults/{id:guid}/entries", (Guid id) => Results.Json(VaultEntries(id).Values));
         app.MapGet("/api/v1/vaults/{id:guid}/entry-states", () => Results.Json(Array.Empty<object>()));
-        app.MapGet("/api/v1/vaults/{id:guid}/entries/{entryId:guid}", (Guid id, Guid entryId) =>
-            VaultEntries(id).TryGetValue(entryId, out var entry) ? Results.Json(entry) : Results.NotFound());
         app.MapGet("/api/v1/vaults/{id:guid}/entries/{entryId:guid}/state", (Guid id, Guid entryId) =>
             VaultEntries(id).TryGetValue(entryId, out var entry) ? Results.Json(new { vaultId = id, entryId, entryName = entry["metadata"]?["name"]?.DeepClone() }) : Results.NotFound());
         app.MapGet("/api/v1/vaults/{id:guid}/entries/{entryId:guid}/password-key", (Guid id, Guid entryId) => Key(VaultEntries(id), entryId, "passwordKey", "sensitiveKey"));
