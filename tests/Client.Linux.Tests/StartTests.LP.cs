@@ -134,17 +134,18 @@ public partial class StartTests
     }
 
     /// <summary>
-    /// The generic CSV import: the file chosen is read, its columns shown in the preview and offered in the mapping,
-    /// and Finish hands the settings to the import.
+    /// The generic CSV import: the file chosen is read, its columns shown in the preview and offered in the mapping;
+    /// Finish with the mappings offered lists the file's rows, and confirming that list adds them to the data source.
     /// </summary>
     [Fact]
-    public void TheGenericCsvImportReadsTheFileChosen()
+    public void TheGenericCsvImportAddsTheRowsOfTheFileChosen()
     {
         Start();
+        var engine = gtk.Run(() => EngineCurrencyManager.CurrentUIEngine);
         var file = Path.Combine(Directory.CreateTempSubdirectory("import-csv").FullName, "hosts.csv");
-        File.WriteAllText(file, "Name,Host,Username\nCsv router,router.example,admin\n");
+        File.WriteAllText(file, "Name,Host,UserName\nCsv router,router.example,admin\nCsv switch,switch.example,operator\n");
 
-        gtk.Run(() => GLib.Idle.Add(() => { ActionStateManager.ImportFromCSVState.Command(EngineCurrencyManager.CurrentUIEngine, window); return false; }));
+        gtk.Run(() => GLib.Idle.Add(() => { UIManager.SessionMenuManager.MnuImportSessionGenericCsv.ActionState.Command(engine, window); return false; }));
         var wizard = NextDialog<Client.Windows.Import.ImportGenericCsvWindow>();
         gtk.Run(() => GLib.Idle.Add(() => { Field<Gtk.Button>(wizard, "butBrowseFile").Click(); return false; }));
         var open = NextDialog<Gtk.FileChooserDialog>();
@@ -152,22 +153,26 @@ public partial class StartTests
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => open.Filename) == file, TimeSpan.FromSeconds(10)));
         gtk.Run(() => open.Respond(Gtk.ResponseType.Accept));
         gtk.Run(() => Field<Gtk.Button>(wizard, "butPrimary").Click());
-        Assert.Equal(["Name", "Host", "Username"], gtk.Run(() => Field<Gtk.TreeView>(wizard, "tvPreview").Columns.Select(c => c.Title).ToArray()));
+        Assert.Equal(["Name", "Host", "UserName"], gtk.Run(() => Field<Gtk.TreeView>(wizard, "tvPreview").Columns.Select(c => c.Title).ToArray()));
         gtk.Run(() => Field<Gtk.Button>(wizard, "butPrimary").Click());
         Assert.Equal("page3", gtk.Run(() => Field<Gtk.Stack>(wizard, "pageStack").VisibleChildName));
         Assert.NotEmpty(gtk.Run(() => Field<Gtk.Box>(wizard, "boxMappings").Children));
         gtk.Run(() => GLib.Idle.Add(() => { Field<Gtk.Button>(wizard, "butPrimary").Click(); return false; }));
 
-        Assert.True(SpinWait.SpinUntil(() => !gtk.Run(() => wizard.Visible), TimeSpan.FromSeconds(10)));
-
-        // The import's answer (its selection list, or that it found no entry while the core reads other column names
-        // than the mapping's) and the messages after it are closed.
-        Gtk.Dialog next = null;
-        while (SpinWait.SpinUntil(() => (next = gtk.Run(() => Gtk.Window.ListToplevels().OfType<Gtk.Dialog>().FirstOrDefault(d => d.Visible))) != null, TimeSpan.FromSeconds(3)))
+        var list = NextDialog<Client.Windows.Import.ImportItemsWindow>();
+        gtk.Run(() => Descendants(list).OfType<Gtk.Button>().Single(b => b.Name == "butOk").Click());
+        Connection[] added = null;
+        Assert.True(SpinWait.SpinUntil(() => (added = gtk.Run(() => engine.DataSource.GetConnections().Where(c => c.Name.StartsWith("Csv ")).OrderBy(c => c.Name).ToArray())).Length == 2, TimeSpan.FromSeconds(30)));
+        Assert.Equal([("Csv router", "router.example", "admin"), ("Csv switch", "switch.example", "operator")], added.Select(c => (c.Name, c.Host, c.HostUserName)));
+        // The refreshes after the import check the registration again; their warnings are closed.
+        Gtk.Dialog warning = null;
+        while (SpinWait.SpinUntil(() => (warning = gtk.Run(() => Gtk.Window.ListToplevels().OfType<Client.Windows.Messages.ActionsMessageDialog>().FirstOrDefault(d => d.Visible))) != null, TimeSpan.FromSeconds(3)))
         {
-            gtk.Run(() => next.Respond(Gtk.ResponseType.Cancel));
+            gtk.Run(() => warning.Respond(Gtk.ResponseType.Ok));
             gtk.Settle();
         }
+
+        gtk.Run(() => added.ToList().ForEach(c => ConnectionManager.DeleteConnection(engine.DataSource, c)));
     }
 
     /// <summary>The port generator opens from its menu item and gives a free port.</summary>
