@@ -28,7 +28,7 @@ public partial class StartTests
             result = ConnectionManager.PrepareAzureBastionVPN(entry, entry.VPN) ? Kernel.VPNService.OpenVPN(entry) : null;
             return false;
         }));
-        var error = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        var error = NextMessage("AzureBastionAccessToResourceXNotAuthorized");
         string text = gtk.Run(() => string.Join(" ", Descendants(error).OfType<Gtk.Label>().Select(l => l.Text)));
         Assert.Contains("AzureBastionAccessToResourceXNotAuthorized", text);
         Assert.Contains("No access token for https://management.azure.com/.default", text);

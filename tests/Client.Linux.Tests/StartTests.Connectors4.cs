@@ -80,7 +80,7 @@ public partial class StartTests
             return false;
         }));
         Assert.True(SpinWait.SpinUntil(() => { try { return gtk.Run(() => true); } catch (TimeoutException) { return false; } }, TimeSpan.FromSeconds(60)));
-        var error = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        var error = NextMessage("ConnectionCannotOpenedCurrentConfiguration");
         Assert.Contains("ConnectionCannotOpenedCurrentConfiguration", gtk.Run(() => string.Join(" ", Descendants(error).OfType<Gtk.Label>().Select(l => l.Text))));
         gtk.Run(() => error.Respond(Gtk.ResponseType.Ok));
         Assert.True(SpinWait.SpinUntil(() => result == null, TimeSpan.FromSeconds(30)));

@@ -87,7 +87,8 @@ public partial class StartTests
     {
         Client.Windows.Messages.ActionsMessageDialog dialog = null;
         Assert.True(SpinWait.SpinUntil(() => (dialog = gtk.Run(() => Gtk.Window.ListToplevels().OfType<Client.Windows.Messages.ActionsMessageDialog>()
-            .FirstOrDefault(d => d.Visible && Descendants(d).OfType<Gtk.Label>().Any(l => l.Text.Contains(text))))) != null, TimeSpan.FromSeconds(30)), text + " wasn't shown");
+            .FirstOrDefault(d => d.Visible && Descendants(d).OfType<Gtk.Label>().Any(l => l.Text.Contains(text))))) != null, TimeSpan.FromSeconds(30)),
+            text + " wasn't shown; open: " + gtk.Run(() => string.Join(", ", Gtk.Window.ListToplevels().Where(w => w.Visible && w is not Client.Windows.MainWindow).Select(w => w.GetType().Name + " " + string.Join(" ", Descendants(w).OfType<Gtk.Label>().Select(l => l.Text))))));
         return dialog;
     }
 }

@@ -121,7 +121,7 @@ public partial class StartTests
         connection.Putty.PortFowardingArray = [$"{local}:127.0.0.1:{peers.SshPort}"];
         var view = Assert.IsType<EmbeddedNativeSSHTunnelView>(Open(connection));
 
-        var prompt = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        var prompt = NextMessage("SSHCheckFingerPrintWarning");
         gtk.Run(() => prompt.Respond((Gtk.ResponseType)1));
         await Peers.WaitPortAsync(local);
         using var client = new TcpClient("127.0.0.1", local);
@@ -153,7 +153,7 @@ public partial class StartTests
         connection.Scp.Directory = folder;
         var view = Assert.IsType<EmbeddedNativeScpView>(Open(connection));
 
-        var question = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        var question = NextMessage("lblTheFingerprintSentByTheRemoteHostIs");
         gtk.Run(() => question.Respond((Gtk.ResponseType)0));
         Assert.True(SpinWait.SpinUntil(() => Listed(view).Contains("listed-scp.txt"), TimeSpan.FromSeconds(30)), Listed(view));
         gtk.Run(() => EmbeddedViewManager.Close(view));
@@ -168,7 +168,7 @@ public partial class StartTests
     {
         Start();
         string bin = Directory.CreateTempSubdirectory("xdg-").FullName, opened = Path.Combine(bin, "opened.vnc"), path = Environment.GetEnvironmentVariable("PATH");
-        File.WriteAllText(Path.Combine(bin, "xdg-open"), $"#!/bin/sh\ncp \"$1\" {opened}\n");
+        File.WriteAllText(Path.Combine(bin, "xdg-open"), $"#!/bin/sh\ncp \"$1\" {opened}.part && mv {opened}.part {opened}\n");
         Peers.Run("chmod", "755 " + Path.Combine(bin, "xdg-open"));
         Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
         try

@@ -40,7 +40,7 @@ public partial class StartTests
             return Assert.IsType<EmbeddedNativeSftpView>(Assert.IsAssignableFrom<IFormConnectionContainer>(Assert.IsType<EmbeddedConnectionResult>(result).EmbeddedContainer).EmbeddedView);
         });
 
-        var question = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        var question = NextMessage("lblTheFingerprintSentByTheRemoteHostIs");
         gtk.Run(() => question.Respond((Gtk.ResponseType)0));
         Assert.True(SpinWait.SpinUntil(() => Listed(view).Contains("listed-sftp.txt"), TimeSpan.FromSeconds(30)), Listed(view));
 

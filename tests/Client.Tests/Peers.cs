@@ -15,6 +15,12 @@ public sealed class Peers : IAsyncLifetime
 {
     public static string User { get; set; } = "cltest";
 
+    /// <summary>
+    /// Each test process keeps its own known_hosts: Daldevel.Protocols holds the file with no sharing while the view asks
+    /// whether to trust sshd's key, and the two programs' tests open entries side by side.
+    /// </summary>
+    static Peers() => Daldevel.Protocols.DaldevelProtocols.SshKnownHostsPath = Path.Combine(Directory.CreateTempSubdirectory("known-hosts-").FullName, "known_hosts");
+
     private readonly List<Process> processes = new();
 
     public string Dir { get; } = Directory.CreateTempSubdirectory("peers-").FullName;
