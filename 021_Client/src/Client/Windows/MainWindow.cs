@@ -257,7 +257,7 @@ namespace Client.Windows
 
         public IConnectionSource Source => (UIManager.ViewMode == ViewMode.Account ? LastViewModeBeforeAccount : UIManager.ViewMode) switch
         {
-            ViewMode.Sessions or ViewMode.Vault or ViewMode.Account => connectionTreeView.ConnectionTree,
+            ViewMode.Sessions or ViewMode.Vault or ViewMode.Account => connectionTreeView?.ConnectionTree,
             ViewMode.Favorites => FavoriteConnectionSource,
             ViewMode.PersonalVault => personalConnectionTreeView.ConnectionTree,
             ViewMode.OpenedSessions => TreeSource,
