@@ -27,7 +27,7 @@ public partial class StartTests
             return false;
         }));
         // Generate, import, link, cancel: the last button.
-        var prompt = NextDialog<Client.Windows.Messages.ActionsMessageDialog>();
+        var prompt = NextMessage("lblConfigurationMode");
         gtk.Run(() => prompt.Respond((Gtk.ResponseType)3));
         var editor = NextDialog<BaseConnectionSettingsWindow>();
         gtk.Run(() =>
