@@ -195,9 +195,23 @@ namespace AppKit
 						made.Add((NSObject)o);
 						if (o is NSView v && top != null && v != top) top.AddSubview(v is NSTableView ? InScrollView(v) : v);
 					}
+			if (Contents.TryGetValue(owner.GetType().Name, out var contents))
+			{
+				var split = (NSSplitView)owner.GetType().GetProperty(contents.SplitView, Members).GetValue(owner);
+				while (split.ArrangedSubviews.Length < contents.Panes) split.AddArrangedSubview(new NSView());
+				var tabs = (NSTabView)owner.GetType().GetProperty(contents.TabView, Members).GetValue(owner);
+				while (tabs.Items.Length < contents.Tabs) tabs.Add(new NSTabViewItem());
+			}
 			foreach (var o in made) o.AwakeFromNib();
 			owner.AwakeFromNib();
 		}
+
+		/// <summary>What a nib holds beyond its owner's outlets, by owner class: its split view's panes and its tab view's
+		/// items (the script dashboard: tree, scripts and details panes; the details' overview and execution logs tabs).</summary>
+		static readonly Dictionary<string, (string SplitView, int Panes, string TabView, int Tabs)> Contents = new()
+		{
+			["EmbeddedScriptDashboardViewController"] = ("splitView", 3, "detailsTab", 2),
+		};
 
 		/// <summary>A table sits in a scroll view, as Interface Builder puts it.</summary>
 		static NSScrollView InScrollView(NSView table)

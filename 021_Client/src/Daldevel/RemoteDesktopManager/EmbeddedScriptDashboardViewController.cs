@@ -179,10 +179,6 @@ namespace Daldevel.RemoteDesktopManager {
             ObservingHandler.StartObserving(this.treeController, "selectionIndexPaths", NSKeyValueObservingOptions.New, this.RefreshCollection);
             ObservingHandler.StartObserving(this.collectionView, "selectionIndexPaths", NSKeyValueObservingOptions.New, this.RefreshSelectedScript);
 
-            // The nib's details pane, third after the tree and the collection, with its overview and execution logs tabs.
-            this.splitView.AddArrangedSubview(new NSView());
-            this.detailsTab.Add(new NSTabViewItem { Label = UIResources.gbOverview });
-            this.detailsTab.Add(new NSTabViewItem { Label = UIResources.gbExecutionLogs });
             // The split view is arranged as tree, collection, details. These references are kept
             // so ToggleSetting can remove and restore the side panes.
             this.treeView = this.splitView.ArrangedSubviews[0];
