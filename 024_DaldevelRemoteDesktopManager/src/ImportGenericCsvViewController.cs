@@ -226,9 +226,6 @@ namespace Daldevel.RemoteDesktopManager
         public override void AwakeFromNib()
         {
             base.AwakeFromNib();
-            // The nib's tab views hold their tabs in this order (Next and Back move by index; the template tab is 1).
-            foreach (var tab in new[] {sourceTab, templateTab, delimiterTab, mappingsTab}) tabView.Add(tab);
-            foreach (var tab in new[] {databaseTab, localTab}) templateTabView.Add(tab);
             headerView.Title = UIResources.gbImportGenericCsvWizard;
             headerView.NSImage = ImageResources.DashboardImportLarge.ToNSImage();
 

@@ -160,8 +160,6 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             TableViewExportHelper.AddTableViewExportMenus(this.tvSessions.Menu, this.tvSessions);
-            // The pwned-count column, as the nib gives the table.
-            this.tvSessions.AddColumn(new NSTableColumn("PwnedCount"));
             // Must run after the nib is loaded, because the ShowPwned setter looks up a column in
             // tvSessions.
             this.ShowPwned = false;

@@ -195,23 +195,42 @@ namespace AppKit
 						made.Add((NSObject)o);
 						if (o is NSView v && top != null && v != top) top.AddSubview(v is NSTableView ? InScrollView(v) : v);
 					}
-			if (Contents.TryGetValue(owner.GetType().Name, out var contents))
-			{
-				var split = (NSSplitView)owner.GetType().GetProperty(contents.SplitView, Members).GetValue(owner);
-				while (split.ArrangedSubviews.Length < contents.Panes) split.AddArrangedSubview(new NSView());
-				var tabs = (NSTabView)owner.GetType().GetProperty(contents.TabView, Members).GetValue(owner);
-				while (tabs.Items.Length < contents.Tabs) tabs.Add(new NSTabViewItem());
-			}
+			if (Contents.TryGetValue(owner.GetType().Name, out var contents)) contents(owner);
 			foreach (var o in made) o.AwakeFromNib();
 			owner.AwakeFromNib();
 		}
 
-		/// <summary>What a nib holds beyond its owner's outlets, by owner class: its split view's panes and its tab view's
-		/// items (the script dashboard: tree, scripts and details panes; the details' overview and execution logs tabs).</summary>
-		static readonly Dictionary<string, (string SplitView, int Panes, string TabView, int Tabs)> Contents = new()
+		/// <summary>What a nib holds beyond its owner's outlets, by owner class: split view panes, tab view items (in the
+		/// nib's order, which the code moves through by index) and table columns that the owner's code reads.</summary>
+		static readonly Dictionary<string, Action<NSObject>> Contents = new()
 		{
-			["EmbeddedScriptDashboardViewController"] = ("splitView", 3, "detailsTab", 2),
+			// Tree, scripts and details panes; the details' overview and execution logs tabs.
+			["EmbeddedScriptDashboardViewController"] = owner => { Panes(owner, "splitView", 3); Tabs(owner, "detailsTab", 2); },
+			// General, then the VPN type's settings and advanced views.
+			["ConnectionVPNViewController"] = owner => Tabs(owner, "tabVPN", 3),
+			// Source, template, delimiter and mappings pages; the template page's database and local tabs.
+			["ImportGenericCsvViewController"] = owner =>
+			{
+				foreach (var tab in new[] { "sourceTab", "templateTab", "delimiterTab", "mappingsTab" }) Outlet<NSTabView>(owner, "tabView").Add(Outlet<NSTabViewItem>(owner, tab));
+				foreach (var tab in new[] { "databaseTab", "localTab" }) Outlet<NSTabView>(owner, "templateTabView").Add(Outlet<NSTabViewItem>(owner, tab));
+			},
+			// The pwned-count column beside the one a table comes with.
+			["PasswordAnalyzerReportViewController"] = owner => Outlet<NSTableView>(owner, "tvSessions").AddColumn(new NSTableColumn("PwnedCount")),
 		};
+
+		static T Outlet<T>(NSObject owner, string name) => (T)owner.GetType().GetProperty(name, Members).GetValue(owner);
+
+		static void Panes(NSObject owner, string splitView, int count)
+		{
+			var split = Outlet<NSSplitView>(owner, splitView);
+			while (split.ArrangedSubviews.Length < count) split.AddArrangedSubview(new NSView());
+		}
+
+		static void Tabs(NSObject owner, string tabView, int count)
+		{
+			var tabs = Outlet<NSTabView>(owner, tabView);
+			while (tabs.Items.Length < count) tabs.Add(new NSTabViewItem());
+		}
 
 		/// <summary>A table sits in a scroll view, as Interface Builder puts it.</summary>
 		static NSScrollView InScrollView(NSView table)

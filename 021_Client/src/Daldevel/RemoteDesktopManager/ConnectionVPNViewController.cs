@@ -305,10 +305,6 @@ namespace Daldevel.RemoteDesktopManager
         public override void AwakeFromNib()
         {
             base.AwakeFromNib();
-            // The tabs, as the nib gives them: general, then the VPN type's settings and advanced views (1 and 2).
-            this.tabVPN.Add(new NSTabViewItem { Label = Properties.UIResources.gbGeneral });
-            this.tabVPN.Add(new NSTabViewItem { Label = Properties.UIResources.lblSettings });
-            this.tabVPN.Add(new NSTabViewItem { Label = Properties.UIResources.gbAdvanced });
             // The Initial option runs each handler once during registration, so the visibility and
             // enabled flags are set before the panel first shows.
             ObservingHandler.StartObserving(this.ConnectionModel.VPN, "credentialDynamicValue", NSKeyValueObservingOptions.Initial, CredentialDataContextChange);
