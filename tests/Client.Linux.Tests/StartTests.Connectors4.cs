@@ -74,12 +74,16 @@ public partial class StartTests
         entry.AzureStorage.UseDevelopmentStorage = true;
 
         object result = entry;
+        var started = false;
         gtk.Run(() => GLib.Idle.Add(() =>
         {
+            started = true;
             result = Kernel.ConnectionTypeService.FindConnector(entry.ConnectionType, entry.ConnectionSubType).CreateConnector(entry, OpenConnectionMode.Default).Connect(entry, OpenConnectionMode.Default, null);
             return false;
         }));
-        Assert.True(SpinWait.SpinUntil(() => { try { return gtk.Run(() => true); } catch (TimeoutException) { return false; } }, TimeSpan.FromSeconds(60)));
+        // The client's five retries hold the GTK thread about 25 s; it answers again once the error shows.
+        Assert.True(SpinWait.SpinUntil(() => started, TimeSpan.FromSeconds(30)));
+        Assert.True(SpinWait.SpinUntil(() => { try { return gtk.Run(() => true); } catch (TimeoutException) { return false; } }, TimeSpan.FromSeconds(90)));
         var error = NextMessage("ConnectionCannotOpenedCurrentConfiguration");
         Assert.Contains("ConnectionCannotOpenedCurrentConfiguration", gtk.Run(() => string.Join(" ", Descendants(error).OfType<Gtk.Label>().Select(l => l.Text))));
         gtk.Run(() => error.Respond(Gtk.ResponseType.Ok));
