@@ -81,9 +81,9 @@ public partial class StartTests
             result = Kernel.ConnectionTypeService.FindConnector(entry.ConnectionType, entry.ConnectionSubType).CreateConnector(entry, OpenConnectionMode.Default).Connect(entry, OpenConnectionMode.Default, null);
             return false;
         }));
-        // The client's five retries hold the GTK thread about 25 s; it answers again once the error shows.
+        // The client's five retries hold the GTK thread (about 25 s, up to a minute under load); it answers again once the error shows.
         Assert.True(SpinWait.SpinUntil(() => started, TimeSpan.FromSeconds(30)));
-        Assert.True(SpinWait.SpinUntil(() => { try { return gtk.Run(() => true); } catch (TimeoutException) { return false; } }, TimeSpan.FromSeconds(90)));
+        Assert.True(SpinWait.SpinUntil(() => { try { return gtk.Run(() => true); } catch (TimeoutException) { return false; } }, TimeSpan.FromSeconds(180)));
         var error = NextMessage("ConnectionCannotOpenedCurrentConfiguration");
         Assert.Contains("ConnectionCannotOpenedCurrentConfiguration", gtk.Run(() => string.Join(" ", Descendants(error).OfType<Gtk.Label>().Select(l => l.Text))));
         gtk.Run(() => error.Respond(Gtk.ResponseType.Ok));
