@@ -40,7 +40,8 @@ public partial class StartTests
 
         // The Export (HTML) action on the vault: its confirmation, the export dialog, then the save panel.
         gtk.Run(() => GLib.Idle.Add(() => { ActionStateManager.ExportAllConnectionsHtmlState.Command(engine, window); return false; }));
-        gtk.Run(() => NextMessage("AreYouSureYouWantToExportAllEntries").Respond((Gtk.ResponseType)0));
+        var confirmation = NextMessage("AreYouSureYouWantToExportAllEntries");
+        gtk.Run(() => confirmation.Respond((Gtk.ResponseType)0));
         Gtk.Dialog options = null;
         Assert.True(SpinWait.SpinUntil(() => (options = gtk.Run(() => Gtk.Window.ListToplevels().OfType<Gtk.Dialog>().FirstOrDefault(d => d.Visible
             && d is Client.Windows.Export.ExportMultipleConnectionsWindow or Client.Windows.Export.ExportSingleConnectionWindow))) != null, TimeSpan.FromSeconds(30)));
@@ -63,7 +64,8 @@ public partial class StartTests
 
         // The Export (JSON) action on the vault: its confirmation, the export options, then the save panel.
         gtk.Run(() => GLib.Idle.Add(() => { ActionStateManager.ExportAllConnectionsState.Command(engine, window); return false; }));
-        gtk.Run(() => NextMessage("AreYouSureYouWantToExportAllEntries").Respond((Gtk.ResponseType)0));
+        var confirmation = NextMessage("AreYouSureYouWantToExportAllEntries");
+        gtk.Run(() => confirmation.Respond((Gtk.ResponseType)0));
         var options = NextDialog<Client.Windows.Export.SelectExportModeWindow>();
         gtk.Run(() => options.Respond(Gtk.ResponseType.Ok));
         SaveAs(file);
