@@ -107,8 +107,13 @@ namespace Daldevel.Vnc
             var session = Interlocked.Exchange(ref vncSession, null);
             if (session != null)
             {
-                session.DisconnectAsync().GetAwaiter().GetResult();
-                session.Dispose();
+                // The control disconnects on the UI thread, where the session's loop may be handing it a frame and
+                // waiting (the control's callbacks run there): the session is ended without waiting for its loops.
+                _ = Task.Run(async () =>
+                {
+                    await session.DisconnectAsync();
+                    session.Dispose();
+                });
             }
         }
 

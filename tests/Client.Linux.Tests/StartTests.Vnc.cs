@@ -59,7 +59,14 @@ public partial class StartTests
             Assert.True(SpinWait.SpinUntil(() => Pixel(3)[0] == 255, TimeSpan.FromSeconds(15)));
             Assert.Equal(new byte[] { 255, 255, 255 }, Pixel(3)[..3]);
             Assert.Equal(new byte[] { 0, 0, 0 }, Pixel(0)[..3]);
-            gtk.Run(() => EmbeddedViewManager.Close(view));
+            // It is closed while a frame is on its way (the screen repainted while the UI thread is busy): the session
+            // hands its frames to the UI thread and waits there, so closing mustn't wait for the session's loops.
+            gtk.Run(() =>
+            {
+                Peers.Run("xsetroot", $"-display :{display} -solid red");
+                Thread.Sleep(1000);
+                EmbeddedViewManager.Close(view);
+            });
         }
         finally
         {
