@@ -30,13 +30,7 @@ public partial class StartTests
         Assert.True(SpinWait.SpinUntil(() => (options = gtk.Run(() => Gtk.Window.ListToplevels().OfType<Gtk.Dialog>().FirstOrDefault(d => d.Visible
             && d is Client.Windows.Export.ExportMultipleConnectionsWindow or Client.Windows.Export.ExportSingleConnectionWindow))) != null, TimeSpan.FromSeconds(30)));
         gtk.Run(() => options.Respond(Gtk.ResponseType.Ok));
-        var save = NextDialog<Gtk.FileChooserDialog>();
-        gtk.Run(() =>
-        {
-            save.SetCurrentFolder(Path.GetDirectoryName(file));
-            save.CurrentName = Path.GetFileName(file);
-            save.Respond(Gtk.ResponseType.Accept);
-        });
+        SaveAs(file);
 
         Assert.True(SpinWait.SpinUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("Csv server"), TimeSpan.FromSeconds(30)));
         Assert.StartsWith("Name,Group,Host", File.ReadAllText(file));

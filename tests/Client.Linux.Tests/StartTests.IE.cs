@@ -18,6 +18,8 @@ public partial class StartTests
         return entry;
     }
 
+    // The save panel drops an Accept that comes while it is still changing folder (nothing is saved and it stays open):
+    // it is answered once it shows the folder, as a user answers it.
     void SaveAs(string file)
     {
         var save = NextDialog<Gtk.FileChooserDialog>();
@@ -25,8 +27,9 @@ public partial class StartTests
         {
             save.SetCurrentFolder(Path.GetDirectoryName(file));
             save.CurrentName = Path.GetFileName(file);
-            save.Respond(Gtk.ResponseType.Accept);
         });
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => save.CurrentFolder) == Path.GetDirectoryName(file), TimeSpan.FromSeconds(30)));
+        gtk.Run(() => save.Respond(Gtk.ResponseType.Accept));
     }
 
     [Fact]
@@ -89,7 +92,8 @@ public partial class StartTests
         var import = NextDialog<Client.Windows.SelectImportFileWindow>();
         gtk.Run(() => GLib.Idle.Add(() => { Descendants(import).OfType<Gtk.Button>().Single(b => b.Name == "butAdd").Click(); return false; }));
         var open = NextDialog<Gtk.FileChooserDialog>();
-        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => open.SelectFilename(file) && open.Filename == file), TimeSpan.FromSeconds(30)));
+        gtk.Run(() => open.SetFilename(file));
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => open.Filename) == file, TimeSpan.FromSeconds(30)));
         gtk.Run(() => open.Respond(Gtk.ResponseType.Accept));
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => import.FilesList.Length == 1), TimeSpan.FromSeconds(30)));
         gtk.Run(() => import.Respond(Gtk.ResponseType.Accept));

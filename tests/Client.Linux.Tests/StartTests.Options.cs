@@ -53,13 +53,7 @@ public partial class StartTests
         gtk.Run(() => confirmation.Respond((Gtk.ResponseType)0));
         var options = NextDialog<Client.Windows.Export.SelectExportModeWindow>();
         gtk.Run(() => options.Respond(Gtk.ResponseType.Ok));
-        var save = NextDialog<Gtk.FileChooserDialog>();
-        gtk.Run(() =>
-        {
-            save.SetCurrentFolder(Path.GetDirectoryName(file));
-            save.CurrentName = Path.GetFileName(file);
-            save.Respond(Gtk.ResponseType.Accept);
-        });
+        SaveAs(file);
         Assert.True(SpinWait.SpinUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("Exported server"), TimeSpan.FromSeconds(30)));
 
         gtk.Run(() => ConnectionManager.DeleteConnection(engine.DataSource, entry));
@@ -71,7 +65,8 @@ public partial class StartTests
         var import = NextDialog<Client.Windows.SelectImportFileWindow>();
         gtk.Run(() => GLib.Idle.Add(() => { Descendants(import).OfType<Gtk.Button>().Single(b => b.Name == "butAdd").Click(); return false; }));
         var open = NextDialog<Gtk.FileChooserDialog>();
-        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => open.SelectFilename(file) && open.Filename == file), TimeSpan.FromSeconds(30)));
+        gtk.Run(() => open.SetFilename(file));
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => open.Filename) == file, TimeSpan.FromSeconds(30)));
         gtk.Run(() => open.Respond(Gtk.ResponseType.Accept));
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => import.FilesList.Length == 1), TimeSpan.FromSeconds(30)));
         gtk.Run(() => import.Respond(Gtk.ResponseType.Accept));
