@@ -58,7 +58,8 @@ public class SshAgent
 
     public void ClearLog()
     {
-        log.Clear();
+        lock (log)
+            log.Clear();
     }
 
     public void Close()
@@ -234,7 +235,8 @@ public class SshAgent
 
     public string GetLog()
     {
-        return log.ToString();
+        lock (log)
+            return log.ToString();
     }
 
     private void OnCallback(Callback args)
@@ -243,11 +245,15 @@ public class SshAgent
         {
             case Callback.Method.LOG when args is CallbackLog log:
 
-                // Every entry ends with a newline, whether or not the core's text already had one.
-                if (log.Text.EndsWith('\n'))
-                    this.log.Append(log.Text);
-                else
-                    this.log.AppendLine(log.Text);
+                // Every entry ends with a newline, whether or not the core's text already had one. Without a UI
+                // context the callbacks run on the thread pool, several at once (one per client): the log is locked.
+                lock (this.log)
+                {
+                    if (log.Text.EndsWith('\n'))
+                        this.log.Append(log.Text);
+                    else
+                        this.log.AppendLine(log.Text);
+                }
                 break;
         }
     }
@@ -260,7 +266,8 @@ public class SshAgent
     {
         ArgumentNullException.ThrowIfNull(connectionName);
 
-        log.Clear();
+        lock (log)
+            log.Clear();
         this.connectionName = connectionName;
 
         if (OperatingSystem.IsWindows())

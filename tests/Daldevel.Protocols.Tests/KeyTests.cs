@@ -98,6 +98,28 @@ public class KeyTests(Servers servers)
     }
 
     [Fact]
+    public async Task SshAgentLogsEveryClientOfManyAtOnce()
+    {
+        SshAgent agent = new() { VerboseLevel = 2 };
+        string socket = NewFile(".sock");
+        agent.Open(socket);
+        for (int i = 0; i < 50 && !File.Exists(socket); i++)
+        {
+            await Task.Delay(50);
+        }
+
+        // Each client is logged as accepted and as closed; with no UI context those logs reach the agent on the
+        // thread pool, several at once.
+        await Task.WhenAll(Enumerable.Range(0, 200).Select(_ => Task.Run(() =>
+        {
+            using var client = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.Unix, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Unspecified);
+            client.Connect(new System.Net.Sockets.UnixDomainSocketEndPoint(socket));
+        })));
+        Assert.True(SpinWait.SpinUntil(() => agent.GetLog().Split('\n').Count(l => l == "Client closed connection") == 200, TimeSpan.FromSeconds(30)), agent.GetLog());
+        agent.Close();
+    }
+
+    [Fact]
     public async Task DAgentLoadsKeyIntoOpenSshAgent()
     {
         string socket = NewFile(".agent");
