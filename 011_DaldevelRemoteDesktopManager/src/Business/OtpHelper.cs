@@ -407,7 +407,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         // ignored.
                         return connectionFound;
                     }
-                case CredentialSourceMode.Private:
+                case CredentialSourceMode.Specify:
                     return linkedConnection;
                 case CredentialSourceMode.ClientSide:
                     // No entry linked with OTP
@@ -1337,7 +1337,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     }
 
                     break;
-                case CredentialSourceMode.Private:
+                case CredentialSourceMode.Specify:
                     otpInfo = new OTPInfo()
                     {
                         Key = outLinkedConnection.OTP.Key,
