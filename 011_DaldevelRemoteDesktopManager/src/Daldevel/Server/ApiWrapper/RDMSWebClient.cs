@@ -129,16 +129,37 @@ namespace Daldevel.Server.ApiWrapper
         }
 
         /// <summary>Signs in through the server's OAuth route (the refresh token of the last sign-in, when there is one, with
-        /// the login hint); the tokens it gives are kept in the token store. A refused sign-in throws
-        /// OAuthAuthenticationException with the server's message.</summary>
-        public System.Threading.Tasks.Task<OAuthTokens> LoginOAuth(CancellationToken cancellationToken, int mode, OAuthTokens tokens, string loginHint, bool isWindowsAuth) => System.Threading.Tasks.Task.Run(() =>
+        /// the login hint). Unless the server takes the refresh token, it answers the address where the user signs in, which
+        /// is opened in the browser, and a code; the route is asked again with the code until the user has signed in there.
+        /// The tokens it gives are kept in the token store, and the signed-in user for LoginInfoData. A sign-in the server
+        /// refused throws InvalidCredentialException with the server's message.</summary>
+        public System.Threading.Tasks.Task<OAuthTokens> LoginOAuth(CancellationToken cancellationToken, int mode, OAuthTokens tokens, string loginHint, bool isWindowsAuth) => System.Threading.Tasks.Task.Run(async () =>
         {
-            var result = Call<InfoDataEntity<OAuthTokens>>(nameof(LoginOAuth), new { mode, tokens?.RefreshToken, loginHint, isWindowsAuth }, cancellationToken);
-            if (result?.Data == null)
-                throw new OAuthAuthenticationException(result?.ErrorMessage);
-            tokenStore?.SetTokens(result.Data);
-            return result.Data;
+            var result = Call<OAuthLogin>(nameof(LoginOAuth), new { mode, tokens?.RefreshToken, loginHint, isWindowsAuth }, cancellationToken);
+            if (result.SignInUrl != null)
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(result.SignInUrl) { UseShellExecute = true })?.Dispose();
+            while (result.Result == SaveResult.Busy)
+            {
+                await System.Threading.Tasks.Task.Delay(500, cancellationToken);
+                result = Call<OAuthLogin>(nameof(LoginOAuth), new { result.Code }, cancellationToken);
+            }
+
+            if (result.Tokens == null)
+                throw new System.Security.Authentication.InvalidCredentialException(result.ErrorMessage);
+            tokenStore?.SetTokens(result.Tokens);
+            loginInfo = new InfoDataEntity<LoginEntity>(result.Login);
+            return result.Tokens;
         }, cancellationToken);
+
+        /// <summary>The answer of the OAuth route: the tokens and the signed-in user, or, while the user has not signed in
+        /// (Busy), the code to ask again with and, first, the address to sign in at.</summary>
+        private class OAuthLogin : BaseResultEntity
+        {
+            public string Code { get; set; }
+            public LoginEntity Login { get; set; }
+            public string SignInUrl { get; set; }
+            public OAuthTokens Tokens { get; set; }
+        }
 
         /// <summary>The answer of the last sign-in.</summary>
         public InfoDataEntity<LoginEntity> LoginInfoData() => loginInfo;
