@@ -4,16 +4,16 @@ using Client.Windows;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
-using Daldevel.RemoteDesktopManager.Business.LucidAuthentication;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Linux.Tests;
 
 /// <summary>
 /// A Hub data source added through File > Data Sources and made current, against stubs/HubServer on 127.0.0.1 (the
-/// Hub and its sign-in service): the device sign-in opens the sign-in address in the browser (here a stand-in
-/// xdg-open on PATH that keeps the address) and the user signs in there; the data source then lists its default
-/// vault's entries, and an entry added there reads back after switching to the local data source and back.
+/// Hub and its sign-in service, at the sign-in address a run sets: StartTests.HubServer.cs): the device sign-in opens
+/// the sign-in address in the browser (here a stand-in xdg-open on PATH that keeps the address) and the user signs in
+/// there; the data source then lists its default vault's entries, and an entry added there reads back after switching
+/// to the local data source and back.
 /// </summary>
 public partial class StartTests
 {
@@ -22,17 +22,9 @@ public partial class StartTests
     {
         Start();
         var local = ConnectionManager.DataSource;
-        var server = HubServer.Create(["--urls", "http://127.0.0.1:0", "--user", "hubuser@example.test", "--password", "hub password",
-            "--version", "2024.3.0.0", "--Logging:LogLevel:Default=Warning"]);
-        server.StartAsync().GetAwaiter().GetResult();
+        var server = StartHubServer("hubuser@example.test");
         var url = server.Urls.First();
-        LucidAuthenticationConstants.Authority = url;
-        var browser = Directory.CreateTempSubdirectory("browser").FullName;
-        var opened = Path.Combine(browser, "opened");
-        File.WriteAllText(Path.Combine(browser, "xdg-open"), $"#!/bin/sh\necho \"$1\" > '{opened}'\n");
-        File.SetUnixFileMode(Path.Combine(browser, "xdg-open"), UnixFileMode.UserRead | UnixFileMode.UserExecute);
-        var path = Environment.GetEnvironmentVariable("PATH");
-        Environment.SetEnvironmentVariable("PATH", browser + ":" + path);
+        var opened = StandInBrowser();
 
         Later(() => UIManager.MainMenuManager.MnuDataSources.Execute(null, EventArgs.Empty));
         var manager = NextDialog<DataSourceOptionsWindow>();
@@ -58,11 +50,7 @@ public partial class StartTests
         Later(() => Named(manager, "butOk").Click());
 
         // The user signs in at the address the program opened.
-        Assert.True(SpinWait.SpinUntil(() => File.Exists(opened) && File.ReadAllText(opened).Contains('\n'), TimeSpan.FromSeconds(30)));
-        Environment.SetEnvironmentVariable("PATH", path);
-        using var http = new HttpClient();
-        var signIn = http.PostAsync(File.ReadAllText(opened).Trim(), new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = "hubuser@example.test", ["password"] = "hub password" })).Result;
-        Assert.True(signIn.IsSuccessStatusCode);
+        SignInAtBrowser(opened, "hubuser@example.test");
         Loaded(() => ConnectionManager.DataSource is HubConnectionDataSource { IsLogged: true } && ConnectionManager.DataSource.Engine.Connections.Length > 0);
         Assert.Equal("Default", gtk.Run(() => ConnectionManager.DataSource.Engine.Context.Repositories.Single(r => r.IDString == ConnectionManager.DataSource.RepositoryID).Name));
 
@@ -89,7 +77,6 @@ public partial class StartTests
         var saved = gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Single(c => c.ID == entry.ID));
         Assert.Equal(("Hub server", "10.0.0.5"), (saved.Name, saved.Terminal.Host));
         SwitchTo(local.IDString);
-        server.DisposeAsync().AsTask().Wait();
     }
 
     /// <summary>The data source chosen in File > Data Sources becomes current.</summary>

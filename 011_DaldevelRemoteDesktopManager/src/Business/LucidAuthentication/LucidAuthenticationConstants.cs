@@ -2,13 +2,14 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
 {
     /// <summary>
     /// The sign-in service the Hubs trust: its address (production or staging), the client id this program signs
-    /// in as, and the scopes it asks for. The addresses are settings, so a test can point them at this machine.
+    /// in as, and the scopes it asks for. The addresses are settings: the environment variables RDM_SIGN_IN_URL and
+    /// RDM_SIGN_IN_STAGING_URL, where a run sets them, point them elsewhere (this machine's stubs/HubServer).
     /// </summary>
     public static class LucidAuthenticationConstants
     {
-        public static string Authority { get; set; } = "https://login.daldevel.example";
+        public static string Authority { get; set; } = Environment.GetEnvironmentVariable("RDM_SIGN_IN_URL") ?? "https://login.daldevel.example";
 
-        public static string StagingAuthority { get; set; } = "https://login-staging.daldevel.example";
+        public static string StagingAuthority { get; set; } = Environment.GetEnvironmentVariable("RDM_SIGN_IN_STAGING_URL") ?? "https://login-staging.daldevel.example";
 
         public static string ClientId { get; set; } = "remote-desktop-manager";
 
