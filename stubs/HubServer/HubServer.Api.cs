@@ -221,7 +221,8 @@ public static partial class HubServer
 
     /// <summary>
     /// The device grant: pending until the account approves the device sign-in, then an access token, a refresh token
-    /// and an ID token (RS256) whose private_key claim is the account's private key encrypted with the session's key.
+    /// and an ID token (RS256) whose private_key claim is the account's private key encrypted with the session's key,
+    /// where the sign-in sent one.
     /// </summary>
     private static IResult DeviceToken(Hub hub, RSA rsa, string issuer, IFormCollection form)
     {
@@ -232,11 +233,14 @@ public static partial class HubServer
         hub.Devices.TryRemove(form["device_code"], out _);
 
         var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        var id = Jwt(rsa, new JsonObject
+        var claims = new JsonObject
         {
             ["iss"] = issuer, ["sub"] = hub.UserID.ToString(), ["aud"] = (string)form["client_id"], ["iat"] = now, ["exp"] = now + 3600, ["username"] = hub.User,
-            ["private_key"] = Managed.EncryptAsymmetric(hub.Keys.PrivateKey, device.PublicKey.DecodeFromBase64Url()).EncodeToBase64UrlString(),
-        });
+        };
+        // A sign-in that sent no session key (the online drive's) gets no private key.
+        if (!string.IsNullOrEmpty(device.PublicKey))
+            claims["private_key"] = Managed.EncryptAsymmetric(hub.Keys.PrivateKey, device.PublicKey.DecodeFromBase64Url()).EncodeToBase64UrlString();
+        var id = Jwt(rsa, claims);
         // The refresh token is a signed token too, naming its account (rsub).
         var refresh = Jwt(rsa, new JsonObject { ["iss"] = issuer, ["rsub"] = hub.UserID.ToString(), ["iat"] = now, ["jti"] = Guid.NewGuid().ToString() });
         return Results.Json(new

@@ -2,7 +2,8 @@
 // bearer tokens it accepts. The real server can't be had. Everything is kept in memory, as the client sends it.
 // Settings: --urls (e.g. http://127.0.0.1:5080), --masterkey, --version (major 1: the client signs in with an
 // RSA-wrapped session key and the master key, checked here; otherwise a V2 server, which hands out the company
-// key encrypted with the master key), --refresh-token (the one refresh token the sign-in service knows).
+// key encrypted with the master key), --refresh-token (the one refresh token the sign-in service knows), --signing-key
+// (the sign-in service's RSA key, PKCS#8 in Base64, which signs its tokens; a new one at start otherwise).
 // Values sent encrypted stay encrypted: V1 values are encrypted with the sending session's key.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
@@ -25,6 +26,8 @@ public static partial class HubServer
         var refreshToken = app.Configuration["refresh-token"];
         var accessTokens = new HashSet<string>();
         var rsa = RSA.Create(2048);
+        if (app.Configuration["signing-key"] is { } signingKey)
+            rsa.ImportPkcs8PrivateKey(Convert.FromBase64String(signingKey), out _);
         var publicKey = rsa.ExportParameters(false);
         var encryptedCompanyKey = EncryptWithPassword(RandomNumberGenerator.GetBytes(32), masterKey ?? "");
         var userID = Guid.NewGuid();
@@ -34,6 +37,8 @@ public static partial class HubServer
 
         // The sign-in service: discovery, the device grant (HubServer.Api.cs), and a new access token for the known refresh token.
         var hub = MapHubApi(app, rsa);
+        MapDrive(app, hub);
+        MapHubPersonal(app, hub);
         app.MapGet("/.well-known/openid-configuration", (HttpRequest r) => Results.Json(Discovery($"{r.Scheme}://{r.Host}")));
         app.MapPost("/connect/token", async (HttpRequest r) =>
         {

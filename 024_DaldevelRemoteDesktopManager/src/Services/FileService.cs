@@ -102,7 +102,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
         public string GetCurrentFavoriteFolderListFileName(BaseConnectionDataSource dataSource = null) =>
             Path.Combine(GetLocalAppDataDataSourceDirectory(dataSource), "FavoriteFolders" + ExtensionConsts.XML_EXTENSION);
 
-        public string GetDataSourceDirectory(BaseConnectionDataSource dataSource) => Path.Combine(ApplicationDirectory, DataSourceFolder(dataSource));
+        /// <summary>A data source's folder, made when missing: its callers write, list and watch files in it.</summary>
+        public string GetDataSourceDirectory(BaseConnectionDataSource dataSource) => Directory.CreateDirectory(Path.Combine(ApplicationDirectory, DataSourceFolder(dataSource))).FullName;
 
         public string GetDirectoryName(string path) => Path.GetDirectoryName(path);
 

@@ -1092,9 +1092,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             get
             {
+                // The environment variable RDM_ONLINE_DRIVE_URL, where a run sets it, points the default elsewhere.
                 if (string.IsNullOrEmpty(server))
                 {
-                    return "https://drive-service.example";
+                    return Environment.GetEnvironmentVariable("RDM_ONLINE_DRIVE_URL") ?? "https://drive-service.example";
                 }
 
                 return this.server;

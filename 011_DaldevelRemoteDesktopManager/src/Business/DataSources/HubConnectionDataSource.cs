@@ -19,9 +19,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     public class HubConnectionDataSource : BaseConnectionDataSource, IHubExceptionHandler
     {
         /// <summary>
-        /// The personal Hub server a credential entry uses when it names none.
+        /// The personal Hub server a credential entry uses when it names none (the legacy personal Hub's address setting).
         /// </summary>
-        public const string HubPersonalServer = "https://hub-server.example";
+        public static string HubPersonalServer => HubPersonalConnectionDataSource.DefaultServer;
 
         public HubConnectionDataSource()
         {

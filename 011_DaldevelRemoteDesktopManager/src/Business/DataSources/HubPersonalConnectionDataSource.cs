@@ -19,7 +19,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     [Serializable]
     public class HubPersonalConnectionDataSource : BaseConnectionDataSource, ICloudDataSource, IHubPersonalLegacyApiExceptionHandler
     {
-        public const string DefaultServer = "https://hub-server.example";
+        /// <summary>
+        /// The personal Hub's address; the environment variable RDM_HUB_PERSONAL_URL, where a run sets it, points it elsewhere.
+        /// </summary>
+        public static string DefaultServer => Environment.GetEnvironmentVariable("RDM_HUB_PERSONAL_URL") ?? "https://hub-server.example";
 
         private string server;
 

@@ -383,7 +383,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string RDClientInstallationPath { get; set; }
         public bool RDMOAutomaticSignIn { get; set; }
         public bool ResolvePMProURLIntoIPAddress { get; set; }
-        public string RDMOUrl { get; set; }
+        public string RDMOUrl { get; set; } = Managers.CloudManager.DefaultServer;
         public string RDMOUserName { get; set; }
         public string RDPApplicationPathOverride { get; set; }
         public int RDPCustomHeight { get; set; }

@@ -1,0 +1,37 @@
+// Stand-in for the online drive's web API, part of HubServer (see HubServer.cs): the calls its data source makes, in the
+// wire form of the online-account SDK's stand-in (011 src/Daldevel/Cloud/ApiWrapper/CloudWebClient.cs): a JSON POST to
+// api/<call> with the arguments as the body, a bearer token the sign-in service issued, answered with a result entity
+// (result: 1 success, 2 not found) holding its data. The drive's files are those of the folder --drive names.
+using System.Text.Json.Nodes;
+
+public static partial class HubServer
+{
+    private static void MapDrive(WebApplication app, Hub hub)
+    {
+        var drive = app.Configuration["drive"];
+        const string NotOnTheDrive = "The file was not found in the online drive.";
+
+        IResult Call(HttpRequest r, Func<IResult> answer) =>
+            hub.Knows(r.Headers.Authorization.ToString().Replace("Bearer ", "")) ? answer() : Results.Unauthorized();
+        async Task<string> FileName(HttpRequest r) => Path.Combine(drive ?? "", Path.GetFileName((string)(await Body(r))["fileName"] ?? ""));
+        IResult Result(JsonNode data) => Results.Json(new JsonObject { ["result"] = 1, ["data"] = data });
+        IResult NotFound() => Results.Json(new JsonObject { ["result"] = 2, ["errorMessage"] = NotOnTheDrive });
+
+        // Signed in: the login result (1, success) with the account's user record.
+        app.MapPost("/api/Login", (HttpRequest r) => Call(r, () => Result(new JsonObject
+        {
+            ["result"] = 1,
+            ["userEntity"] = new JsonObject { ["userAccount"] = new JsonObject { ["id"] = hub.UserID, ["email"] = hub.User, ["isEnabled"] = true } },
+        })));
+        app.MapPost("/api/GetOnlineDriveModifiedDate", async (HttpRequest r) =>
+        {
+            var file = await FileName(r);
+            return Call(r, () => File.Exists(file) ? Result(File.GetLastWriteTimeUtc(file)) : NotFound());
+        });
+        app.MapPost("/api/GetOnlineDrive", async (HttpRequest r) =>
+        {
+            var file = await FileName(r);
+            return Call(r, () => File.Exists(file) ? Result(new JsonObject { ["data"] = Convert.ToBase64String(File.ReadAllBytes(file)) }) : NotFound());
+        });
+    }
+}
