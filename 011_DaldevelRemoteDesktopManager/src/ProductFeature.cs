@@ -165,7 +165,6 @@ namespace Daldevel.RemoteDesktopManager
 		ConnectionFolder,
 		ConnectionList,
 		Connections,
-		CredentialEntry,
 		CredentialPrivateKey,
 		CredentialResolver,
 		CredentialRSASecure,
@@ -190,7 +189,6 @@ namespace Daldevel.RemoteDesktopManager
 		DataSourceUpdateGenerator,
 		DellIDrac,
 		DockerShell,
-		DropBoxExplorer,
 		EmbeddedApplication,
 		EmbeddedDocument,
 		Entry,
@@ -308,7 +306,6 @@ namespace Daldevel.RemoteDesktopManager
 		TeraTerm,
 		Terminal,
 		TN3270,
-		Tool,
 		Tunnel,
 		UIEmbedded,
 		UnixTerminal,
@@ -439,5 +436,8 @@ namespace Daldevel.RemoteDesktopManager
 		SFTP = Sftp,
 		PAMConnection = PamConnection,
 		Ssh = SSH,
+		CredentialEntry = Credential,
+		Tool = SessionTool,
+		DropBoxExplorer = DropBox,
 	}
 }

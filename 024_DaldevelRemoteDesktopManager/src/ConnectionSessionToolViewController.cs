@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager
     /// name must match the class name used in the XIB.
     /// </summary>
     [Register("ConnectionSessionToolViewController")]
-    [Client.ViewForConnectionTypeAttribute(ConnectionType.Tool)]
+    [ViewForConnectionTypeAttribute(ConnectionType.Tool)]
     public class ConnectionSessionToolViewController : BaseConnectionViewController
     {
         #region Constructors

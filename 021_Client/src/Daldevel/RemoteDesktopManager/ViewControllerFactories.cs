@@ -25,11 +25,12 @@ namespace Daldevel.RemoteDesktopManager
                     : descriptor is AddOnVPNTypeDescriptor vpn ? vpn.AddOn?.GetType() : null));
 
         /// <summary>
-        /// The editor page of an entry, marked for its kind.
+        /// The editor page of an entry, marked for its kind; a kind no page is marked for gets the general editor
+        /// (marked for Generic), as the Linux editor manager gives any kind it doesn't list its generic window.
         /// </summary>
         public static ViewControllerFactory<BaseConnectionViewController, ViewForConnectionTypeAttribute, Connection> ConnectionView =>
             connectionView ??= new ViewControllerFactory<BaseConnectionViewController, ViewForConnectionTypeAttribute, Connection>(
-                (attribute, connection) => attribute.ConnectionType == connection.ConnectionType);
+                (attribute, connection) => attribute.ConnectionType == connection.ConnectionType, attribute => attribute.ConnectionType == ConnectionType.Generic);
 
         /// <summary>
         /// The information view of a data source, marked for its data source type.

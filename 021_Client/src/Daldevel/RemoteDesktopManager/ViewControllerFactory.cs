@@ -6,18 +6,21 @@ namespace Daldevel.RemoteDesktopManager
 {
     /// <summary>
     /// Creates the view controller that a class attribute marks for a model: the first concrete subclass of
-    /// TController in this assembly carrying a TAttribute that matches the model. The controller is built with
+    /// TController in this assembly carrying a TAttribute that matches the model, else the one carrying the default's
+    /// TAttribute (a model no class is marked for gets the default's controller). The controller is built with
     /// the model when it has a constructor taking it, else with the current engine and the model when it has
-    /// a constructor taking both, else with its parameterless constructor; null when no class is marked for the model.
+    /// a constructor taking both, else with its parameterless constructor; null when no class is marked for either.
     /// </summary>
     public class ViewControllerFactory<TController, TAttribute, TModel> where TController : class where TAttribute : Attribute
     {
         private static Type[] types;
         private readonly Func<TAttribute, TModel, bool> matches;
+        private readonly Func<TAttribute, bool> byDefault;
 
-        public ViewControllerFactory(Func<TAttribute, TModel, bool> matches)
+        public ViewControllerFactory(Func<TAttribute, TModel, bool> matches, Func<TAttribute, bool> byDefault = null)
         {
             this.matches = matches;
+            this.byDefault = byDefault;
         }
 
         private static Type[] Types => types ??= typeof(TController).Assembly.GetTypes()
@@ -31,7 +34,8 @@ namespace Daldevel.RemoteDesktopManager
                 return null;
             }
 
-            var type = Types.FirstOrDefault(t => t.GetCustomAttributes<TAttribute>(false).Any(a => matches(a, model)));
+            var type = Types.FirstOrDefault(t => t.GetCustomAttributes<TAttribute>(false).Any(a => matches(a, model)))
+                ?? Types.FirstOrDefault(t => byDefault != null && t.GetCustomAttributes<TAttribute>(false).Any(byDefault));
 
             if (type == null)
             {
