@@ -16,7 +16,7 @@ namespace Daldevel.Server.ApiWrapper
         void SetTokens(Models.OAuthTokens tokens);
     }
 
-    /// <summary>The server refused the OAuth sign-in (RDMSWebClient.LoginOAuth).</summary>
+    /// <summary>A refused OAuth sign-in, as the front ends catch it (RDMSWebClient.LoginOAuth throws InvalidCredentialException for a refused password).</summary>
     public class OAuthAuthenticationException : System.Exception
     {
         public OAuthAuthenticationException(string message) : base(message) { }
