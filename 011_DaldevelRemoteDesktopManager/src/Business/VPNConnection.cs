@@ -99,6 +99,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             // mismatch changes what a reloaded entry holds.
             OverrideParent = true;
             UseUnifiedVPN = true;
+            Application = VPNApplication.Microsoft;
 
             PrivateVaultSearchString = string.Empty;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Client.Helpers;
+using Client.Utils;
 using Client.Presenters.Connections;
 using Client.Views.Connections.VPNSettings;
 using Client.Windows.Select;
@@ -82,6 +83,20 @@ namespace Client.Views.Connections
         {
             advancedSettings = new VPNConnectionAdvancedSettings();
             advancedSettings.LoadFromConnection(Connection);
+
+            // The entry's own modes, group and VPN type are shown selected; its type's page follows (OnTypeChange).
+            cbVPNOpenMode.PopulateLocalized<VPNMode>(mode => mode == Connection.VPN.Mode);
+            cbVPNCloseMode.PopulateLocalized<VPNCloseMode>(mode => mode == Connection.VPN.CloseMode);
+            cbVPNGroupName.Entry.Text = Connection.VPN.VPNGroupName;
+            foreach (VPNTypeDescriptor descriptor in VPNService.Descriptors)
+            {
+                TreeIter iter = storeVPNType.AppendValues((Gdk.Pixbuf)descriptor.DefaultSmallImage, descriptor.DisplayName, descriptor);
+                if (descriptor.Application == Connection.VPN.Application && descriptor.ApplicationSubType == Connection.VPN.ApplicationSubType)
+                {
+                    cbVPNType.SetActiveIter(iter);
+                }
+            }
+
             SetControlStates();
         }
 
