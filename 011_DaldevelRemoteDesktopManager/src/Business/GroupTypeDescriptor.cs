@@ -48,6 +48,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             return connection.GroupDetails.ToDataConnectionString();
         }
 
+        public override string GetHost(Connection connection)
+        {
+            return GroupConnectionTypeManager.GetHost(connection);
+        }
+
         public override string GetHostDomain(Connection connection)
         {
             return GroupConnectionTypeManager.GetHostDomain(connection);
@@ -80,6 +85,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (connection == null) return;
             if (connection.ConnectionType != ConnectionType.Group) return;
             connection.GroupDetails.SetConnectionString(connectionString);
+        }
+
+        public override void SetHost(Connection connection, string host)
+        {
+            GroupConnectionTypeManager.SetHost(connection, host);
         }
 
         public override void SetHostDomain(Connection connection, string domain)

@@ -12,5 +12,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             SupportExternal = true;
         }
+
+        /// <summary>
+        /// The host typed on the kind's page, kept in its HostDetails settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.HostDetails.Host;
+
+        public override void SetHost(Connection connection, string host) => connection.HostDetails.Host = host;
     }
 }

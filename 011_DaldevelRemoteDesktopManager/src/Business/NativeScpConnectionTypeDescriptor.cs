@@ -12,5 +12,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             SupportEmbedded = true;
             SupportExternal = true;
         }
+
+        /// <summary>
+        /// The host typed on the kind's page, kept in its Scp settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.Scp.Host;
+
+        public override void SetHost(Connection connection, string host) => connection.Scp.Host = host;
     }
 }

@@ -12,5 +12,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             SupportExternal = true;
         }
+
+        /// <summary>
+        /// The host as the entry's VPN type keeps it (a native SSH tunnel's in its terminal settings).
+        /// </summary>
+        public override string GetHost(Connection connection) => connection == null ? null : VPNManager.Find(connection.VPN.Application, connection.VPN.ApplicationSubType)?.GetHost(connection);
+
+        public override void SetHost(Connection connection, string host) => VPNManager.Find(connection.VPN.Application, connection.VPN.ApplicationSubType)?.SetHost(connection, host);
     }
 }
