@@ -91,6 +91,7 @@ namespace Daldevel.RemoteDesktopManager
             ServiceContainer.Register(typeof(IRtfHelperService), new RtfHelperService());
             ServiceContainer.Register(typeof(IPortService), new PortService());
             ServiceContainer.Register(typeof(IPingService), new PingService());
+            ServiceContainer.Register(typeof(IPlayListService), new PlayListService());
             ServiceContainer.Register(typeof(INetworkService), new NetworkService());
             ServiceContainer.Register(typeof(IOptionService), new OptionService());
             ServiceContainer.Register(typeof(IGroupConnectionService), new GroupConnectionService());

@@ -61,6 +61,7 @@ namespace Client
             ServiceContainer.Register(typeof(IUnsafeEncryptionService), new Daldevel.RemoteDesktopManager.Mac.UnsafeEncryptionService());
             ServiceContainer.Register(typeof(IPortService), new Daldevel.RemoteDesktopManager.Services.PortService());
             ServiceContainer.Register(typeof(IPingService), new Daldevel.RemoteDesktopManager.Services.PingService());
+            ServiceContainer.Register(typeof(IPlayListService), new Daldevel.RemoteDesktopManager.Services.PlayListService());
             ServiceContainer.Register(typeof(INetworkService), new Daldevel.RemoteDesktopManager.Services.NetworkService());
             ServiceContainer.Register(typeof(IOptionService), new Daldevel.RemoteDesktopManager.Mac.OptionService());
             ServiceContainer.Register(typeof(IGroupConnectionService), new Daldevel.RemoteDesktopManager.Mac.GroupConnectionService());
