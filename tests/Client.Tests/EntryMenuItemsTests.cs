@@ -37,6 +37,22 @@ public class EntryMenuItemsTests : IClassFixture<StartedProgram>
         Assert.DoesNotContain(StartedProgram.OnMain(Kernel.PlayList.GetPlayLists), p => p.Name == name);
     }
 
+    [Fact]
+    public void BatchEditOfTheSessionsSettingsSavesTheSettingChangedOnItsPage()
+    {
+        var (build, web) = (Saved("Build box", ConnectionType.SSHShell, "build1"), Saved("Web server", ConnectionType.RDPConfigured, "web1"));
+
+        Click("MnuBatchEditSession_Click:", (dialog, screen) =>
+        {
+            // The SSH entry's page (the RDP kind has no batch edit) shows its settings; the user changes its port.
+            var page = ((List<BaseSettingsViewController>)typeof(BatchEditViewController).GetField("_viewControllers", Private)!.GetValue(screen)!).Single();
+            page.ConnectionModel.Connection.Terminal.HostPort = 2222;
+            Press(dialog, "butDefaultOK_Click");
+        }, build, web);
+
+        Assert.Equal(2222, Reloaded().Single(c => c.ID == build.ID).Terminal.HostPort);
+    }
+
     static Connection Saved(string name, ConnectionType kind, string host)
     {
         var entry = new Connection { Name = name, ConnectionType = kind, Url = host };

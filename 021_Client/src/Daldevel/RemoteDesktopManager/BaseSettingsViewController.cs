@@ -121,8 +121,12 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		public virtual string DefaultName => string.Empty;
 
+		/// <summary>
+		/// The editor's page edits the entry it is loaded with (a batch edit's first entry).
+		/// </summary>
 		public virtual void LoadConnectionInControls(Connection connection)
 		{
+			ConnectionModel = new ConnectionModel(connection);
 		}
 
 		public virtual bool SaveConnectionFromControls(Connection connection, ConnectionType connectionType, string connectionSubType)
