@@ -53,6 +53,21 @@ public class EntryMenuItemsTests : IClassFixture<StartedProgram>
         Assert.Equal(2222, Reloaded().Single(c => c.ID == build.ID).Terminal.HostPort);
     }
 
+    [Fact]
+    public void ImportComputersOpensItsAssistant()
+    {
+        var entry = Saved("Web server", ConnectionType.RDPConfigured, "web1");
+        BaseViewController opened = null;
+
+        Click("mnuImportComputers_Click:", (dialog, screen) =>
+        {
+            opened = screen;
+            Press(dialog, "butDefaultCancel_Click");
+        }, entry);
+
+        Assert.IsType<ImportAssistantViewController>(opened);
+    }
+
     static Connection Saved(string name, ConnectionType kind, string host)
     {
         var entry = new Connection { Name = name, ConnectionType = kind, Url = host };

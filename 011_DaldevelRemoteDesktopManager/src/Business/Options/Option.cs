@@ -430,7 +430,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool SecureNoteRenderHtmlInPlaintext { get; set; }
         public string SelectedNewEntryItem { get; set; }
         public bool ServerRemoteManagementWebBrowserEmbedded { get; set; }
-        public int ServicesSearchTimeout { get; set; }
+        public int ServicesSearchTimeout { get; set; } = 5000;
         public int SessionLoggingSSHVerboseLevel { get; set; }
         public bool SessionPanelRightAligned { get; set; }
         public bool ShareUsageData { get; set; }
