@@ -11,6 +11,10 @@ namespace Daldevel.RemoteDesktopManager
     {
         private BaseView connectionControl;
 
+        public BaseEmbeddedView()
+        {
+        }
+
         public BaseEmbeddedView(IntPtr handle) : base(handle)
         {
         }

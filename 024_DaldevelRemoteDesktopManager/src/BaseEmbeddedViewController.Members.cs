@@ -106,6 +106,19 @@ namespace Daldevel.RemoteDesktopManager
             DoFocusContent();
         }
 
+        /// <summary>
+        /// The embedded views' root is a BaseEmbeddedView, which holds the session's view (ConnectionView): a controller
+        /// whose nib or code gives it no view of its own (the one that hosts a list in a tab) gets one.
+        /// </summary>
+        public override void LoadView()
+        {
+            base.LoadView();
+            if (!ViewLoaded || View is not BaseView)
+            {
+                View = new BaseEmbeddedView();
+            }
+        }
+
         public virtual void LoadSessionTools()
         {
         }

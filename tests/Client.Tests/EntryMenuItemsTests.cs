@@ -68,6 +68,28 @@ public class EntryMenuItemsTests : IClassFixture<StartedProgram>
         Assert.IsType<ImportAssistantViewController>(opened);
     }
 
+    [Fact]
+    public void ViewAttachmentsOpensTheEntrysAttachmentListInATab()
+    {
+        var entry = Saved("Web server", ConnectionType.RDPConfigured, "web1");
+
+        StartedProgram.OnMain(() => GlobalManager.MainMenuManager.EditMenuManager.Source = Selection(entry));
+        try
+        {
+            StartedProgram.OnMain(() => GlobalManager.MainMenuManager.EditMenuManager.PerformSelector(new ObjCRuntime.Selector("MnuViewAttachments_Click:"), null, 0));
+        }
+        finally
+        {
+            GlobalManager.MainMenuManager.EditMenuManager.Source = null;
+        }
+
+        var tab = StartedProgram.OnMain(() => EmbeddedViewManager.Children.Last());
+        var view = Assert.IsType<BaseEmbeddedViewController>(tab.EmbeddedView);
+        Assert.Equal(entry.ID, view.Connection.ID);
+        Assert.Single(StartedProgram.OnMain(() => view.View.Subviews));
+        StartedProgram.OnMain(() => EmbeddedViewManager.Close(tab));
+    }
+
     static Connection Saved(string name, ConnectionType kind, string host)
     {
         var entry = new Connection { Name = name, ConnectionType = kind, Url = host };
