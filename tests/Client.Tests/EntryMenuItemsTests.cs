@@ -90,6 +90,21 @@ public class EntryMenuItemsTests : IClassFixture<StartedProgram>
         StartedProgram.OnMain(() => EmbeddedViewManager.Close(tab));
     }
 
+    [Fact]
+    public void PasswordHistoryOfANewEntryShowsAnEmptyHistory()
+    {
+        var entry = Saved("Web server", ConnectionType.RDPConfigured, "web1");
+        var rows = -1;
+
+        Click("MnuViewPasswordHistory_Click:", (dialog, screen) =>
+        {
+            rows = ((NSArrayController)typeof(PasswordHistoryViewController).GetProperty("acPasswordHistory", Private)!.GetValue(screen)!).ArrangedObjects().Length;
+            Press(dialog, "butDefaultCancel_Click");
+        }, entry);
+
+        Assert.Equal(0, rows);
+    }
+
     static Connection Saved(string name, ConnectionType kind, string host)
     {
         var entry = new Connection { Name = name, ConnectionType = kind, Url = host };

@@ -103,7 +103,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string Notes { get; set; }
         public string OS { get; set; }
         public RecoveryCodeItem[] OTPRecoveryCodes { get; set; }
-        public PasswordHistory[] PasswordHistory { get; set; }
+        public PasswordHistory[] PasswordHistory { get; set; } = [];
         public string Phone { get; set; }
         public string PONumber { get; set; }
         public string Prefix { get; set; }
