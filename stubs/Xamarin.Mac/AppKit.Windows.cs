@@ -23,7 +23,8 @@ namespace AppKit
 		public static readonly NSString DidChangeScreenParametersNotification = new NSString("NSApplicationDidChangeScreenParametersNotification");
 		public static readonly NSString WillTerminateNotification = new NSString("NSApplicationWillTerminateNotification");
 		/// <summary>No window server to connect to here: points the bindings' libobjc at the runtime's stand-in
-		/// (native/objc.c), built beside this assembly.</summary>
+		/// (native/objc.c), and the Security and CoreFoundation frameworks at the keychain's (native/security.c), built
+		/// beside this assembly.</summary>
 		public static void Init()
 		{
 			if (initialized) return;
@@ -31,6 +32,8 @@ namespace AppKit
 			System.Runtime.Loader.AssemblyLoadContext.Default.ResolvingUnmanagedDll += (assembly, name) =>
 				name.Contains("libobjc")
 					? NativeLibrary.Load(Path.Combine(Path.GetDirectoryName(typeof(NSApplication).Assembly.Location), "libobjc-standin.so"))
+					: name.Contains("/Security.framework/") || name.Contains("/CoreFoundation.framework/")
+					? NativeLibrary.Load(Path.Combine(Path.GetDirectoryName(typeof(NSApplication).Assembly.Location), "libsecurity-standin.so"))
 					: IntPtr.Zero;
 		}
 		static bool initialized;
