@@ -23,7 +23,6 @@ namespace Daldevel.RemoteDesktopManager
         Quick,
         SelectSession,
         All,
-        Credential,
         VPN,
         Standard,
         Web,
@@ -46,5 +45,6 @@ namespace Daldevel.RemoteDesktopManager
         QuickConn,
         CreateGroup,
         ImportSession,
+        Credential = Credentials,
     }
 }

@@ -19,7 +19,6 @@ namespace Daldevel.RemoteDesktopManager
         FileStorage,
         Browser,
         Monitoring,
-        Others,
         Password,
         Vault,
         Devops,
@@ -66,5 +65,6 @@ namespace Daldevel.RemoteDesktopManager
         OtherConnection,
         Dynamic,
         Embedded,
+        Others = Other,
     }
 }

@@ -136,7 +136,6 @@ namespace Daldevel.RemoteDesktopManager
         Vault,
         Connection,
         Private,
-        Favorite,
         ConnectionSelection,
         FavoriteCustomFolder,
         Global,
@@ -150,6 +149,7 @@ namespace Daldevel.RemoteDesktopManager
         PasswordList,
         PrivateVaultPasswordList,
         AddSavedSessionSelector,
+        Favorite = Favorites,
     }
 
     public enum ConnectionViewMode
@@ -181,7 +181,6 @@ namespace Daldevel.RemoteDesktopManager
         PowerShell,
         Tree,
         Dashboard,
-        Favorite,
         RawConnectionList,
         AllSessions,
         None,
@@ -196,6 +195,7 @@ namespace Daldevel.RemoteDesktopManager
         Mixed,
         Unknown,
         Name,
+        Favorite = Favorites,
     }
 
     public enum ConnectionWatch
@@ -381,12 +381,10 @@ namespace Daldevel.RemoteDesktopManager
         ITAsset,
         InsuranceNumber,
         Vehicle,
-        SecureNotes,
         WebLogin,
         Software,
         RemoteDesktop,
         OTP,
-        Credentials,
         WebCredentials,
         Server,
         Computer,
@@ -400,7 +398,6 @@ namespace Daldevel.RemoteDesktopManager
         SendKey,
         Inherit,
         DoorAccess,
-        Others,
         LinkedConnection,
         LinkedSendKeys,
         AlarmInformation,
@@ -478,6 +475,9 @@ namespace Daldevel.RemoteDesktopManager
         DriverLicence,
         WalletSocialSecurity,
         Website = WebSite,
+        Credentials = Credential,
+        SecureNotes = SecureNote,
+        Others = Other,
     }
 
     public enum DataEntryLoginType

@@ -44,7 +44,6 @@ namespace Daldevel.RemoteDesktopManager
         Local = 3,
         All,
         Favorites,
-        Favorite,
         QuickConnect,
         MergedBoth,
         Tile,
@@ -52,5 +51,6 @@ namespace Daldevel.RemoteDesktopManager
         List,
         Trayicon,
         Connection,
+        Favorite = Favorites,
     }
 }

@@ -14,6 +14,6 @@ namespace Daldevel.RemoteDesktopManager
         Rename,
         Cancel,
         Retry,
-        OverwriteIfSizeDiffers,
+        OverwriteIfSizeDiffers = OverwriteIfSizeDiffer,
     }
 }

@@ -27,7 +27,6 @@ namespace Daldevel.RemoteDesktopManager
         Custom2,
         CustomField,
         CustomFieldKeyValue,
-        CustomFields,
         Date_Time,
         Description,
         DescriptionTokenSearch,
@@ -66,7 +65,6 @@ namespace Daldevel.RemoteDesktopManager
         ItemHost,
         Keyword,
         KeywordDescriptor,
-        Keywords,
         Last_Connection,
         LastAccess,
         LastModified,
@@ -127,5 +125,7 @@ namespace Daldevel.RemoteDesktopManager
         WindowUrl,
         WindowUsername,
         Username = UserName,
+        Keywords = Keyword,
+        CustomFields = CustomField,
     }
 }

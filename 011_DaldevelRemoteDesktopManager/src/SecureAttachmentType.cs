@@ -5,7 +5,6 @@ namespace Daldevel.RemoteDesktopManager
         File,
         Password,
         Connection,
-        Connections,
         ConnectionObjects,
         Credential,
         Document,
@@ -21,5 +20,6 @@ namespace Daldevel.RemoteDesktopManager
         StandardEntry,
         TemporaryAccess,
         UsernamePasswordAttachment,
+        Connections = Connection,
     }
 }

@@ -197,7 +197,6 @@ namespace Daldevel.RemoteDesktopManager
         Role,
         RoleManager,
         RolePermissions,
-        Roles,
         RolesManagement,
         Root,
         RootContainerProperties,
@@ -247,7 +246,6 @@ namespace Daldevel.RemoteDesktopManager
         User,
         UserGroupsOrTeams,
         UserProfile,
-        Users,
         UsersAndGroupsManagement,
         UsersManagement,
         UsersPermissions,
@@ -256,7 +254,6 @@ namespace Daldevel.RemoteDesktopManager
         UseWebManagement,
         Vault,
         VaultManagement,
-        Vaults,
         Video,
         View,
         View_Manage_License,
@@ -292,5 +289,8 @@ namespace Daldevel.RemoteDesktopManager
         ViewUsers,
         WebManagementTools,
         WebTools,
+        Roles = Role,
+        Users = User,
+        Vaults = Vault,
     }
 }

@@ -12,7 +12,6 @@ namespace Daldevel.RemoteDesktopManager
         Business,
         Contact,
         Credential,
-        Credentials,
         CredentialVault,
         Document,
         Documents,
@@ -21,12 +20,13 @@ namespace Daldevel.RemoteDesktopManager
         IdentityTemplate,
         Passwords,
         Secret,
-        Secrets,
         Shared,
         SharedLink,
         SystemBackup,
         UserVault,
         VaultUsers,
         PAM,
+        Credentials = Credential,
+        Secrets = Secret,
     }
 }
