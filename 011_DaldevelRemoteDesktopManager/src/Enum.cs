@@ -170,7 +170,6 @@ namespace Daldevel.RemoteDesktopManager
         Raw,
         Normal,
         Search,
-        CustomFolder,
         ConnectionPicker,
         Vault,
         Standard,
@@ -196,6 +195,7 @@ namespace Daldevel.RemoteDesktopManager
         Unknown,
         Name,
         Favorite = Favorites,
+        CustomFolder = Favorites,
     }
 
     public enum ConnectionWatch

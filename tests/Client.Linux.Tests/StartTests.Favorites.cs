@@ -8,7 +8,8 @@ public partial class StartTests
 {
     /// <summary>
     /// Two entries marked as favourites (their IDs saved in the favourite folders): the main window's Favorites button
-    /// opens the favourites view; the favourites it asks for (FavoriteView.Favorite) are the two marked entries.
+    /// opens the favourites view, whose tree holds the licence check's one row (no serial is registered); behind that
+    /// check, the favourites the view asks for (FavoriteView.Favorite) are the two marked entries.
     /// </summary>
     [Fact]
     public void TheFavoritesViewAsksForTheMarkedEntries()
@@ -34,7 +35,13 @@ public partial class StartTests
         Assert.True(SpinWait.SpinUntil(() => gtk.Run(() =>
         {
             Gtk.Window.ListToplevels().OfType<Client.Windows.Messages.ActionsMessageDialog>().Where(d => d.Visible).ToList().ForEach(d => d.Respond(Gtk.ResponseType.Ok));
-            return Field<Client.Views.Navigation.NavigationFavoritesConnectionTreeView>(window, "navigationFavoritesView")?.IsMapped == true;
+            var rows = new List<string>();
+            Field<Client.Views.Navigation.NavigationFavoritesConnectionTreeView>(window, "navigationFavoritesView")?.ConnectionTree.Model.Foreach((model, _, iter) =>
+            {
+                rows.Add(model.GetValue(iter, 1)?.ToString());
+                return false;
+            });
+            return rows.SequenceEqual(["lblNoEnterpriseLicenseFound"]);
         }), TimeSpan.FromSeconds(30)));
         Assert.Equal(["Favourite one", "Favourite two"], gtk.Run(() => ConnectionManager.Connections.Where(c => FavoriteManager.IsFavorite(c, FavoriteView.Favorite)).Select(c => c.Name).Order().ToArray()));
 
