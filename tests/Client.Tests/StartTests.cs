@@ -11,7 +11,9 @@ namespace Client.Tests;
 /// The program started once as `dotnet run` starts it: Main, through the macOS stand-in, in a new application folder
 /// (once per test run: every test class that takes this fixture shares the one started program). Main runs the main
 /// loop on its own thread until the process ends; the fixture is ready once the launch and the main window's first load
-/// are done. Work the code expects on the main thread goes there through <see cref="OnMain{T}"/>.
+/// are done. Work the code expects on the main thread goes there through <see cref="OnMain{T}"/>. The shared core's GTK
+/// pieces (GDK's keyboard, the terminal emulators it starts) get this machine's display: a private Xvfb (Debian's xvfb)
+/// started first, which ends with the run.
 /// </summary>
 public sealed class StartedProgram
 {
@@ -21,6 +23,15 @@ public sealed class StartedProgram
     static StartedProgram()
     {
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory("start").FullName);
+        // Xvfb picks a free display and writes its number to stdout (-displayfd 1) once it accepts clients.
+        var display = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 1280x1024x24 -nolisten tcp") { RedirectStandardOutput = true })!;
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => display.Kill();
+        // Both the native environment (GDK reads it) and .NET's (the processes the program starts get it).
+        foreach (var (name, value) in new[] { ("DISPLAY", ":" + display.StandardOutput.ReadLine()), ("NO_AT_BRIDGE", "1") })
+        {
+            setenv(name, value, 1);
+            Environment.SetEnvironmentVariable(name, value);
+        }
         Exception failure = null;
         var main = new Thread(() =>
         {
@@ -65,6 +76,9 @@ public sealed class StartedProgram
     }
 
     public static void OnMain(Action work) => new Foundation.NSObject().InvokeOnMainThread(work);
+
+    [System.Runtime.InteropServices.DllImport("libc")]
+    static extern int setenv(string name, string value, int overwrite);
 }
 
 /// <summary>

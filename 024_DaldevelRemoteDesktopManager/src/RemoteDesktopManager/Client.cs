@@ -105,6 +105,11 @@ namespace RemoteDesktopManager
             // the process.
             AppDomain.CurrentDomain.UnhandledException += delegate (object sender, UnhandledExceptionEventArgs e) { HandleError((Exception)e.ExceptionObject); };
 
+            // The shared core's GTK pieces (GLib's processes, GDK's keyboard) run on this machine, as in the Linux
+            // start: GtkSharp's library names are mapped and GTK is set up on the display, where there is one.
+            global::Gtk.GtkExtras.Init();
+            global::Gtk.Application.InitCheck(string.Empty, ref args);
+
             NSApplication.Init();
           
             // If RDM was not stoppped correctly during last execution (HTTP-BL issue), kill RDML instance if started
