@@ -3,7 +3,6 @@ namespace Daldevel.RemoteDesktopManager
     using Client;
     using Daldevel.Cryptography;
     using Daldevel.RemoteDesktopManager.Business;
-    using Daldevel.RemoteDesktopManager.Business.AccountManagement;
     using Daldevel.RemoteDesktopManager.Business.Connectors;
     using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
     using Daldevel.RemoteDesktopManager.Managers;
@@ -36,9 +35,9 @@ namespace Daldevel.RemoteDesktopManager
 
             string passwordUnlockString = string.Empty;
 
-            // A terminal entry is converted into the Putty settings so the rest of the method
-            // reads one shape. Its expected password prompt is passed to the script.
-            if (connection.ConnectionType == ConnectionType.Terminal)
+            // An SSH shell entry (its settings in Terminal) is converted into the Putty settings so
+            // the rest of the method reads one shape. Its expected password prompt is passed to the script.
+            if (connection.ConnectionType == ConnectionType.SSHShell)
             {
                 if(!string.IsNullOrEmpty(connection.Terminal.ExpectedPasswordPrompt))
                 {

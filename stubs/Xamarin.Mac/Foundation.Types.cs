@@ -622,15 +622,22 @@ namespace Foundation
 		public virtual void SetEventHandler(NSObject handler, Selector handleEventSelector, AEEventClass eventClass, AEEventID eventID) { }
 	}
 
-	/// <summary>No AppleScript runs here: execution fails with an error.</summary>
+	/// <summary>
+	/// No AppleScript engine or scripted application (the terminal application among them) is here: executing a
+	/// script records its source in Executed, in order, and answers an empty reply, doing nothing else.
+	/// </summary>
 	public class NSAppleScript : NSObject
 	{
+		static readonly List<string> executed = new();
 		public NSAppleScript(string source) { Source = source; }
 		public virtual string Source { get; }
+		/// <summary>The sources of the scripts executed so far.</summary>
+		public static string[] Executed { get { lock (executed) return executed.ToArray(); } }
 		public virtual NSAppleEventDescriptor ExecuteAndReturnError(out NSDictionary errorInfo)
 		{
-			errorInfo = NSDictionary.FromObjectAndKey(new NSString("AppleScript is not available on this system"), new NSString("NSAppleScriptErrorMessage"));
-			return null;
+			lock (executed) executed.Add(Source);
+			errorInfo = null;
+			return new NSAppleEventDescriptor();
 		}
 	}
 

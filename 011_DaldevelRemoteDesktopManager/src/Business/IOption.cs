@@ -458,6 +458,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         ScreenSize RDPDisplaySize { get; set; }
         DefaultBoolean UseLegacyRDPEngine { get; set; }
         TerminalCopyMode TerminalCopyMode { get; set; }
+        TerminalApplication TerminalApplication { get; set; }
         MappedShortcut[] RDPMappedShortcutsArray { get; set; }
         bool ShareUsageData { get; set; }
         DefaultBoolean SFTPPreserveTimestamps { get; set; }

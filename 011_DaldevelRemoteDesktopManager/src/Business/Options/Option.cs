@@ -691,6 +691,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public ScreenSize RDPDisplaySize { get; set; }
         public DefaultBoolean UseLegacyRDPEngine { get; set; }
         public TerminalCopyMode TerminalCopyMode { get; set; }
+        public TerminalApplication TerminalApplication { get; set; }
         public MappedShortcut[] RDPMappedShortcutsArray { get; set; } = Array.Empty<MappedShortcut>();
         public DefaultBoolean SFTPPreserveTimestamps { get; set; }
         /// <summary>
