@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 using AppKit;
@@ -5,18 +6,23 @@ using CoreGraphics;
 
 using Client;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
 
 namespace Daldevel.RemoteDesktopManager
 {
 	/// <summary>
 	/// Hosts a connection's editor controller (the entry's settings, its credentials, a template...) in a dialog
-	/// or in another controller's view: the editor's view fills the host's, and the dialog's buttons ask the
-	/// editor. The callers set what the host offers (sidebar, general tab, changing the entry's type); they
-	/// release the editor themselves.
+	/// or in another controller's view, and the dialog's buttons ask the editor. The callers set what the host
+	/// offers: with the sidebar, the settings page of the kind the entry is edited as comes beside the editor's
+	/// general page (each in a tab), edits the editor's model and saves into the entry on OK; without the general
+	/// tab, the settings page shows alone. The callers release the editor themselves.
 	/// </summary>
 	public class ConnectionHostViewController : BaseViewController
 	{
 		private readonly BaseViewController editor;
+
+		private BaseSettingsViewController settings;
 
 		public ConnectionHostViewController(BaseViewController editor, Connection connection, ConnectionOverrideMode overrideMode, ConnectionEditMode editMode = ConnectionEditMode.Default, bool isNew = false)
 			: this(editor, connection, connection.ConnectionType, overrideMode, editMode, isNew)
@@ -55,15 +61,46 @@ namespace Daldevel.RemoteDesktopManager
 
 		public override void LoadView()
 		{
-			LoadView(new CGRect(0, 0, editor.View.Frame.Width, editor.View.Frame.Height));
-			editor.View.Frame = View.Bounds;
-			editor.View.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
-			View.AddSubview(editor.View);
+			if (ShowSidebar)
+			{
+				settings = ViewControllerFactories.SettingsView.CreateController(ConnectionTypeManager.Find(ConnectionType, Connection.ConnectionSubType));
+			}
+
+			if (settings == null)
+			{
+				LoadView(editor.View);
+				return;
+			}
+
+			settings.ConnectionModel = ((BaseConnectionViewController)editor).ConnectionModel;
+			settings.ConnectionEditMode = EditMode;
+			settings.IsNew = IsNew;
+			settings.LoadConnectionInControls(Connection);
+
+			if (!HasGeneralTab)
+			{
+				LoadView(settings.View);
+				return;
+			}
+
+			var tabs = new NSTabView(new CGRect(0, 0, Math.Max(editor.View.Frame.Width, settings.View.Frame.Width), Math.Max(editor.View.Frame.Height, settings.View.Frame.Height)));
+			tabs.Add(new NSTabViewItem { Label = UIResources.gbGeneral, View = editor.View });
+			tabs.Add(new NSTabViewItem { Label = UIResources.gbSettings, View = settings.View });
+			LoadView(tabs);
+		}
+
+		private void LoadView(NSView page)
+		{
+			LoadView(new CGRect(0, 0, page.Frame.Width, page.Frame.Height));
+			page.Frame = View.Bounds;
+			page.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
+			View.AddSubview(page);
 		}
 
 		public override IEnumerable<NSControl> AdditionalDialogControls => editor.AdditionalDialogControls;
 
-		public override bool OnBeforeOKClick() => editor.OnBeforeOKClick();
+		public override bool OnBeforeOKClick() => editor.OnBeforeOKClick()
+			&& (settings == null || settings.OnBeforeOKClick() && settings.SaveConnectionFromControls(Connection, Connection.ConnectionType, Connection.ConnectionSubType));
 
 		protected override bool OnBeforeCancelClick() => editor.CanCancel();
 
@@ -72,5 +109,11 @@ namespace Daldevel.RemoteDesktopManager
 		public override void OnClose() => editor.OnClose();
 
 		public override void SaveOptions() => editor.SaveOptions();
+
+		public override bool Release()
+		{
+			settings?.Release();
+			return base.Release();
+		}
 	}
 }

@@ -36,7 +36,9 @@ public class ScreensTestsMU : IClassFixture<StartedProgram>
             }
             else if (screen is ConnectionHostViewController host)
             {
-                ((BaseConnectionViewController)typeof(ConnectionHostViewController).GetField("editor", Private)!.GetValue(host)!).ConnectionModel.Name = name;
+                // The name on the general page, the host (which the SSH page requires) on the kind's page beside it.
+                var model = ((BaseConnectionViewController)typeof(ConnectionHostViewController).GetField("editor", Private)!.GetValue(host)!).ConnectionModel;
+                (model.Name, model.Terminal.Host) = (name, "build");
                 Press(dialog, "butDefaultOK_Click");
             }
         }, () => StartedProgram.OnMain(() => ActionManager.AddEntry(new VirtualConnectionSource())));

@@ -16,7 +16,8 @@ public class TemplateTestsEN : IClassFixture<StartedProgram>
     [Fact]
     public void AnFtpEntryOpensInTheEntryEditor()
     {
-        var connection = new Connection { Name = "Files", ConnectionType = ConnectionType.Ftp };
+        // With its host, which the FTP page beside the general page requires.
+        var connection = new Connection { Name = "Files", ConnectionType = ConnectionType.Ftp, Ftp = { Host = "files" } };
         ConnectionManager.AddConnection(ConnectionManager.DataSource, connection);
 
         Assert.True(WhileTheEditorShows(connection.ID, (dialog, editor) =>
