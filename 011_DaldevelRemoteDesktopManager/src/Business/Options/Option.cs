@@ -383,7 +383,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public string RDClientInstallationPath { get; set; }
         public bool RDMOAutomaticSignIn { get; set; }
         public bool ResolvePMProURLIntoIPAddress { get; set; }
-        public string RDMOUrl { get; set; }
+        public string RDMOUrl { get; set; } = Managers.CloudManager.DefaultServer;
         public string RDMOUserName { get; set; }
         public string RDPApplicationPathOverride { get; set; }
         public int RDPCustomHeight { get; set; }
@@ -430,7 +430,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Options
         public bool SecureNoteRenderHtmlInPlaintext { get; set; }
         public string SelectedNewEntryItem { get; set; }
         public bool ServerRemoteManagementWebBrowserEmbedded { get; set; }
-        public int ServicesSearchTimeout { get; set; }
+        public int ServicesSearchTimeout { get; set; } = 5000;
         public int SessionLoggingSSHVerboseLevel { get; set; }
         public bool SessionPanelRightAligned { get; set; }
         public bool ShareUsageData { get; set; }
