@@ -10,14 +10,18 @@ namespace Client.Tests;
 
 /// <summary>
 /// Every kind the add dialog lists, added from the menu's action in the started program as a new user would: the type
-/// clicked in the dialog, OK, the name typed in the entry's editor, OK, and the entry read back from the data source.
+/// clicked in the dialog, OK, the name typed in the entry's editor (and the host on its kind's page), OK, and the entry
+/// read back from the data source.
 /// </summary>
 public class AddDialogKindsTests : IClassFixture<StartedProgram>
 {
     const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+    const string RefusedByItsPage = "refused by its page";
 
-    /// <summary>Each kind opens an editor and is stored under the name typed; a contact's editor refuses it while it
-    /// has no first name (nor last or company name), and takes its name from the first name typed.</summary>
+    /// <summary>Each kind opens an editor and is stored under the name typed, but for a kind whose page beside the
+    /// general one refuses OK (its own validation, asking for more than a host: a URL, a key, an account chosen from its
+    /// server, a listener or port forward added, a licence), which is then not stored; a contact's editor refuses it
+    /// while it has no first name (nor last or company name), and takes its name from the first name typed.</summary>
     [Fact]
     public void EveryKindTheAddDialogListsOpensAnEditorAndIsStoredUnderTheNameTyped()
     {
@@ -26,13 +30,18 @@ public class AddDialogKindsTests : IClassFixture<StartedProgram>
 
         var names = new Dictionary<string, string>();
         var failed = new List<string>();
+        var refused = new HashSet<string>();
         for (var i = 0; i < offered.Count; i++)
         {
             var name = "Kind " + i + " " + Guid.NewGuid();
             try
             {
                 var fault = AddTheKindAt(i, null, name);
-                if (fault != null)
+                if (fault == RefusedByItsPage)
+                {
+                    refused.Add(name);
+                }
+                else if (fault != null)
                 {
                     failed.Add(offered[i] + ": " + fault);
                 }
@@ -45,7 +54,8 @@ public class AddDialogKindsTests : IClassFixture<StartedProgram>
         }
 
         var stored = Reloaded().Select(c => c.Name).ToHashSet();
-        failed.AddRange(names.Where(n => !stored.Contains(n.Key) && !failed.Any(f => f.StartsWith(n.Value + ":"))).Select(n => n.Value + ": not stored"));
+        failed.AddRange(names.Where(n => stored.Contains(n.Key) == refused.Contains(n.Key) && !failed.Any(f => f.StartsWith(n.Value + ":")))
+            .Select(n => n.Value + (refused.Contains(n.Key) ? ": stored though its page refused" : ": not stored")));
         Assert.True(offered.Count > 100, offered.Count + " kinds listed");
         Assert.True(failed.Count == 0, failed.Count + " of " + offered.Count + ": " + string.Join(", ", failed));
     }
@@ -86,7 +96,10 @@ public class AddDialogKindsTests : IClassFixture<StartedProgram>
                 else
                 {
                     editor.ConnectionModel.Name = name;
+                    TypeHostsAndPorts(editor.ConnectionModel);
                 }
+                var page = (BaseSettingsViewController)typeof(ConnectionHostViewController).GetField("settings", Private)!.GetValue(host);
+                fault ??= page?.OnBeforeOKClick() == false ? RefusedByItsPage : null;
                 Press(dialog, "butDefaultOK_Click");
             }
         });
@@ -98,6 +111,26 @@ public class AddDialogKindsTests : IClassFixture<StartedProgram>
         finally
         {
             NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
+        }
+    }
+
+    /// <summary>What a user types on the kind's page beside the general page: every empty host, and every port not
+    /// set, of the model's settings.</summary>
+    static void TypeHostsAndPorts(ConnectionModel model)
+    {
+        foreach (var settings in typeof(ConnectionModel).GetProperties().Where(p => typeof(NSObject).IsAssignableFrom(p.PropertyType) && p.GetIndexParameters().Length == 0).Select(p => p.GetValue(model)).Append(model))
+        {
+            foreach (var field in settings?.GetType().GetProperties().Where(p => p.CanWrite && p.GetIndexParameters().Length == 0) ?? [])
+            {
+                if (field.Name.EndsWith("Host") && field.PropertyType == typeof(string) && string.IsNullOrEmpty((string)field.GetValue(settings)))
+                {
+                    field.SetValue(settings, "127.0.0.1");
+                }
+                else if (field.Name.EndsWith("Port") && field.PropertyType == typeof(int) && (int)field.GetValue(settings)! <= 0)
+                {
+                    field.SetValue(settings, 22);
+                }
+            }
         }
     }
 
