@@ -1,0 +1,51 @@
+using Client.Views.Connections;
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+
+namespace Client.Linux.Tests;
+
+public partial class StartTests
+{
+    /// <summary>Per kind the Linux program opens: a new entry, its page (by class name), the page's main field and where its connector reads it.</summary>
+    static readonly Dictionary<string, (Func<Connection> Entry, string Page, string Field, Func<Connection, string> Read)> KindPages = new()
+    {
+        ["Putty"] = (() => new Connection { ConnectionType = ConnectionType.Putty }, "PuttyConnectionSettingsView", "txtHost", c => c.Putty.Host),
+    };
+
+    static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
+
+    /// <summary>
+    /// A kind with a built connector but only macOS pages: a new entry's editor, from the Add path, shows the kind's page;
+    /// the main field typed there is saved where the connector reads it.
+    /// </summary>
+    [Theory]
+    [InlineData("Putty")]
+    public void TheEntryEditorSavesTheKindsOwnPage(string kind)
+    {
+        var (newEntry, pageName, field, read) = KindPages[kind];
+        var entry = newEntry();
+        var editor = OpenNewEntryEditor(entry);
+        string value = "kind-field.example";
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(editor).OfType<BaseGeneralSettingsView>().Single(), "bpd").Text = kind + " entry";
+            var page = Descendants(editor).Single(w => w.GetType().Name == pageName);
+            switch (page.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page))
+            {
+                case Gtk.TextView text:
+                    text.Buffer.Text = value;
+                    break;
+                case Gtk.ComboBoxText list:
+                    list.Active = 0;
+                    value = list.ActiveId;
+                    break;
+                case Gtk.Entry typed:
+                    typed.Text = value;
+                    break;
+            }
+        });
+
+        Assert.False(string.IsNullOrEmpty(value));
+        SaveAndFind(editor, entry, c => read(c) == value);
+    }
+}
