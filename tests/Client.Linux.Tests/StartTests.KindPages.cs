@@ -10,6 +10,7 @@ public partial class StartTests
     static readonly Dictionary<string, (Func<Connection> Entry, string Page, string Field, Func<Connection, string> Read)> KindPages = new()
     {
         ["Putty"] = (() => new Connection { ConnectionType = ConnectionType.Putty }, "PuttyConnectionSettingsView", "txtHost", c => c.Putty.Host),
+        ["WebDav"] = (() => new Connection { ConnectionType = ConnectionType.WebDav }, "WebDavConnectionSettingsView", "txtHost", c => c.WebDav.Host),
     };
 
     static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
@@ -20,6 +21,7 @@ public partial class StartTests
     /// </summary>
     [Theory]
     [InlineData("Putty")]
+    [InlineData("WebDav")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
