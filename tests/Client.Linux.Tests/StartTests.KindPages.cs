@@ -11,6 +11,7 @@ public partial class StartTests
     {
         ["Putty"] = (() => new Connection { ConnectionType = ConnectionType.Putty }, "PuttyConnectionSettingsView", "txtHost", c => c.Putty.Host),
         ["WebDav"] = (() => new Connection { ConnectionType = ConnectionType.WebDav }, "WebDavConnectionSettingsView", "txtHost", c => c.WebDav.Host),
+        ["Serial"] = (() => new Connection { ConnectionType = ConnectionType.NativeSerial }, "NativeSerialConnectionSettingsView", "txtSerialLine", c => c.Terminal.SerialLine),
     };
 
     static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
@@ -22,6 +23,7 @@ public partial class StartTests
     [Theory]
     [InlineData("Putty")]
     [InlineData("WebDav")]
+    [InlineData("Serial")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
