@@ -12,6 +12,7 @@ public partial class StartTests
         ["Putty"] = (() => new Connection { ConnectionType = ConnectionType.Putty }, "PuttyConnectionSettingsView", "txtHost", c => c.Putty.Host),
         ["WebDav"] = (() => new Connection { ConnectionType = ConnectionType.WebDav }, "WebDavConnectionSettingsView", "txtHost", c => c.WebDav.Host),
         ["Serial"] = (() => new Connection { ConnectionType = ConnectionType.NativeSerial }, "NativeSerialConnectionSettingsView", "txtSerialLine", c => c.Terminal.SerialLine),
+        ["HyperV"] = (() => new Connection { ConnectionType = ConnectionType.HyperV }, "HyperVConnectionSettingsView", "txtHost", c => c.HyperV.Host),
     };
 
     static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
@@ -24,6 +25,7 @@ public partial class StartTests
     [InlineData("Putty")]
     [InlineData("WebDav")]
     [InlineData("Serial")]
+    [InlineData("HyperV")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
