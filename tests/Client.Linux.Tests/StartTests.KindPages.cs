@@ -13,6 +13,7 @@ public partial class StartTests
         ["WebDav"] = (() => new Connection { ConnectionType = ConnectionType.WebDav }, "WebDavConnectionSettingsView", "txtHost", c => c.WebDav.Host),
         ["Serial"] = (() => new Connection { ConnectionType = ConnectionType.NativeSerial }, "NativeSerialConnectionSettingsView", "txtSerialLine", c => c.Terminal.SerialLine),
         ["HyperV"] = (() => new Connection { ConnectionType = ConnectionType.HyperV }, "HyperVConnectionSettingsView", "txtHost", c => c.HyperV.Host),
+        ["VMRC"] = (() => new Connection { ConnectionType = ConnectionType.VMWare }, "VMwareVmrcConnectionSettingsView", "txtHost", c => c.VMRC.Hostname),
     };
 
     static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
@@ -26,6 +27,7 @@ public partial class StartTests
     [InlineData("WebDav")]
     [InlineData("Serial")]
     [InlineData("HyperV")]
+    [InlineData("VMRC")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
