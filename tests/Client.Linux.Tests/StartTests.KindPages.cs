@@ -14,6 +14,7 @@ public partial class StartTests
         ["Serial"] = (() => new Connection { ConnectionType = ConnectionType.NativeSerial }, "NativeSerialConnectionSettingsView", "txtSerialLine", c => c.Terminal.SerialLine),
         ["HyperV"] = (() => new Connection { ConnectionType = ConnectionType.HyperV }, "HyperVConnectionSettingsView", "txtHost", c => c.HyperV.Host),
         ["VMRC"] = (() => new Connection { ConnectionType = ConnectionType.VMWare }, "VMwareVmrcConnectionSettingsView", "txtHost", c => c.VMRC.Hostname),
+        ["IDrac"] = (() => new Connection { ConnectionType = ConnectionType.IDrac }, "IDracConnectionSettingsView", "txtUrl", c => c.IDrac.Url),
     };
 
     static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
@@ -28,6 +29,7 @@ public partial class StartTests
     [InlineData("Serial")]
     [InlineData("HyperV")]
     [InlineData("VMRC")]
+    [InlineData("IDrac")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
