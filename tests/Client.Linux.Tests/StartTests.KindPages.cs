@@ -15,6 +15,7 @@ public partial class StartTests
         ["HyperV"] = (() => new Connection { ConnectionType = ConnectionType.HyperV }, "HyperVConnectionSettingsView", "txtHost", c => c.HyperV.Host),
         ["VMRC"] = (() => new Connection { ConnectionType = ConnectionType.VMWare }, "VMwareVmrcConnectionSettingsView", "txtHost", c => c.VMRC.Hostname),
         ["IDrac"] = (() => new Connection { ConnectionType = ConnectionType.IDrac }, "IDracConnectionSettingsView", "txtUrl", c => c.IDrac.Url),
+        ["HPIntegratedLightsOut"] = (() => new Connection { ConnectionType = ConnectionType.HPIntegratedLightsOut }, "HPIntegratedLightsOutConnectionSettingsView", "txtHost", c => c.HPIntegratedLightsOut.Host),
     };
 
     static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
@@ -30,6 +31,7 @@ public partial class StartTests
     [InlineData("HyperV")]
     [InlineData("VMRC")]
     [InlineData("IDrac")]
+    [InlineData("HPIntegratedLightsOut")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
