@@ -16,6 +16,7 @@ public partial class StartTests
         ["VMRC"] = (() => new Connection { ConnectionType = ConnectionType.VMWare }, "VMwareVmrcConnectionSettingsView", "txtHost", c => c.VMRC.Hostname),
         ["IDrac"] = (() => new Connection { ConnectionType = ConnectionType.IDrac }, "IDracConnectionSettingsView", "txtUrl", c => c.IDrac.Url),
         ["HPIntegratedLightsOut"] = (() => new Connection { ConnectionType = ConnectionType.HPIntegratedLightsOut }, "HPIntegratedLightsOutConnectionSettingsView", "txtHost", c => c.HPIntegratedLightsOut.Host),
+        ["ProxyTunnel"] = (() => new Connection { ConnectionType = ConnectionType.ProxyTunnel }, "ProxyTunnelConnectionSettingsView", "txtHost", c => c.ProxyTunnel.Host),
     };
 
     static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
@@ -32,6 +33,7 @@ public partial class StartTests
     [InlineData("VMRC")]
     [InlineData("IDrac")]
     [InlineData("HPIntegratedLightsOut")]
+    [InlineData("ProxyTunnel")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
