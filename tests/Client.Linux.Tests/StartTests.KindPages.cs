@@ -17,6 +17,7 @@ public partial class StartTests
         ["IDrac"] = (() => new Connection { ConnectionType = ConnectionType.IDrac }, "IDracConnectionSettingsView", "txtUrl", c => c.IDrac.Url),
         ["HPIntegratedLightsOut"] = (() => new Connection { ConnectionType = ConnectionType.HPIntegratedLightsOut }, "HPIntegratedLightsOutConnectionSettingsView", "txtHost", c => c.HPIntegratedLightsOut.Host),
         ["ProxyTunnel"] = (() => new Connection { ConnectionType = ConnectionType.ProxyTunnel }, "ProxyTunnelConnectionSettingsView", "txtHost", c => c.ProxyTunnel.Host),
+        ["VPN ProxyTunnel"] = (() => Vpn(VPNApplication.ProxyTunnel), "ProxyTunnelVPNSettingsView", "txtHost", c => c.ProxyTunnel.Host),
     };
 
     static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
@@ -34,6 +35,7 @@ public partial class StartTests
     [InlineData("IDrac")]
     [InlineData("HPIntegratedLightsOut")]
     [InlineData("ProxyTunnel")]
+    [InlineData("VPN ProxyTunnel")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
