@@ -17,6 +17,7 @@ public partial class StartTests
         ["IDrac"] = (() => new Connection { ConnectionType = ConnectionType.IDrac }, "IDracConnectionSettingsView", "txtUrl", c => c.IDrac.Url),
         ["HPIntegratedLightsOut"] = (() => new Connection { ConnectionType = ConnectionType.HPIntegratedLightsOut }, "HPIntegratedLightsOutConnectionSettingsView", "txtHost", c => c.HPIntegratedLightsOut.Host),
         ["ProxyTunnel"] = (() => new Connection { ConnectionType = ConnectionType.ProxyTunnel }, "ProxyTunnelConnectionSettingsView", "txtHost", c => c.ProxyTunnel.Host),
+        ["VPN CustomPowerShell"] = (() => Vpn(VPNApplication.CustomPowerShell), "CustomPowerShellVPNSettingsView", "txtConnectScript", c => c.VPN.EmbeddedConnectScript),
         ["VPN ProxyTunnel"] = (() => Vpn(VPNApplication.ProxyTunnel), "ProxyTunnelVPNSettingsView", "txtHost", c => c.ProxyTunnel.Host),
     };
 
@@ -35,6 +36,7 @@ public partial class StartTests
     [InlineData("IDrac")]
     [InlineData("HPIntegratedLightsOut")]
     [InlineData("ProxyTunnel")]
+    [InlineData("VPN CustomPowerShell")]
     [InlineData("VPN ProxyTunnel")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
