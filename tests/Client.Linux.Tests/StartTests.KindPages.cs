@@ -18,6 +18,7 @@ public partial class StartTests
         ["HPIntegratedLightsOut"] = (() => new Connection { ConnectionType = ConnectionType.HPIntegratedLightsOut }, "HPIntegratedLightsOutConnectionSettingsView", "txtHost", c => c.HPIntegratedLightsOut.Host),
         ["ProxyTunnel"] = (() => new Connection { ConnectionType = ConnectionType.ProxyTunnel }, "ProxyTunnelConnectionSettingsView", "txtHost", c => c.ProxyTunnel.Host),
         ["VPN CustomPowerShell"] = (() => Vpn(VPNApplication.CustomPowerShell), "CustomPowerShellVPNSettingsView", "txtConnectScript", c => c.VPN.EmbeddedConnectScript),
+        ["VPN Tailscale"] = (() => Vpn(VPNApplication.Tailscale), "TailscaleVPNSettingsView", "txtAdditionalParameter", c => c.VPN.TailscaleAdditionalParameter),
         ["VPN ProxyTunnel"] = (() => Vpn(VPNApplication.ProxyTunnel), "ProxyTunnelVPNSettingsView", "txtHost", c => c.ProxyTunnel.Host),
     };
 
@@ -37,6 +38,7 @@ public partial class StartTests
     [InlineData("HPIntegratedLightsOut")]
     [InlineData("ProxyTunnel")]
     [InlineData("VPN CustomPowerShell")]
+    [InlineData("VPN Tailscale")]
     [InlineData("VPN ProxyTunnel")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
