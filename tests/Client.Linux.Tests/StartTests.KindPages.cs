@@ -19,6 +19,7 @@ public partial class StartTests
         ["ProxyTunnel"] = (() => new Connection { ConnectionType = ConnectionType.ProxyTunnel }, "ProxyTunnelConnectionSettingsView", "txtHost", c => c.ProxyTunnel.Host),
         ["VPN CustomPowerShell"] = (() => Vpn(VPNApplication.CustomPowerShell), "CustomPowerShellVPNSettingsView", "txtConnectScript", c => c.VPN.EmbeddedConnectScript),
         ["VPN Tailscale"] = (() => Vpn(VPNApplication.Tailscale), "TailscaleVPNSettingsView", "txtAdditionalParameter", c => c.VPN.TailscaleAdditionalParameter),
+        ["VPN AzureBastion"] = (() => Vpn(VPNApplication.AzureBastion), "AzureBastionVPNSettingsView", "txtHost", c => c.AzureBastion.Host),
         ["VPN ProxyTunnel"] = (() => Vpn(VPNApplication.ProxyTunnel), "ProxyTunnelVPNSettingsView", "txtHost", c => c.ProxyTunnel.Host),
     };
 
@@ -39,6 +40,7 @@ public partial class StartTests
     [InlineData("ProxyTunnel")]
     [InlineData("VPN CustomPowerShell")]
     [InlineData("VPN Tailscale")]
+    [InlineData("VPN AzureBastion")]
     [InlineData("VPN ProxyTunnel")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
