@@ -21,6 +21,7 @@ public partial class StartTests
         ["VPN Tailscale"] = (() => Vpn(VPNApplication.Tailscale), "TailscaleVPNSettingsView", "txtAdditionalParameter", c => c.VPN.TailscaleAdditionalParameter),
         ["VPN AzureBastion"] = (() => Vpn(VPNApplication.AzureBastion), "AzureBastionVPNSettingsView", "txtHost", c => c.AzureBastion.Host),
         ["VPN ProxyTunnel"] = (() => Vpn(VPNApplication.ProxyTunnel), "ProxyTunnelVPNSettingsView", "txtHost", c => c.ProxyTunnel.Host),
+        ["VPN SonicWall"] = (() => Vpn(VPNApplication.SonicWall), "SonicWallVPNSettingsView", "txtServer", c => c.VPN.SonicServer),
     };
 
     static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
@@ -42,6 +43,7 @@ public partial class StartTests
     [InlineData("VPN Tailscale")]
     [InlineData("VPN AzureBastion")]
     [InlineData("VPN ProxyTunnel")]
+    [InlineData("VPN SonicWall")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
