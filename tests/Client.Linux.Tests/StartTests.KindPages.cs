@@ -22,6 +22,7 @@ public partial class StartTests
         ["VPN AzureBastion"] = (() => Vpn(VPNApplication.AzureBastion), "AzureBastionVPNSettingsView", "txtHost", c => c.AzureBastion.Host),
         ["VPN ProxyTunnel"] = (() => Vpn(VPNApplication.ProxyTunnel), "ProxyTunnelVPNSettingsView", "txtHost", c => c.ProxyTunnel.Host),
         ["VPN SonicWall"] = (() => Vpn(VPNApplication.SonicWall), "SonicWallVPNSettingsView", "txtServer", c => c.VPN.SonicServer),
+        ["VPN Tunnelblick"] = (() => Vpn(VPNApplication.Tunnelblick), "TunnelblickVPNSettingsView", "txtConfiguration", c => c.VPN.TunnelblickConfiguration),
     };
 
     static Connection Vpn(VPNApplication application) => new Connection { ConnectionType = ConnectionType.VPN, VPN = { Application = application } };
@@ -44,6 +45,7 @@ public partial class StartTests
     [InlineData("VPN AzureBastion")]
     [InlineData("VPN ProxyTunnel")]
     [InlineData("VPN SonicWall")]
+    [InlineData("VPN Tunnelblick")]
     public void TheEntryEditorSavesTheKindsOwnPage(string kind)
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
