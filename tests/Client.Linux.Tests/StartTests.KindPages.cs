@@ -17,6 +17,7 @@ public partial class StartTests
         ["IDrac"] = (() => new Connection { ConnectionType = ConnectionType.IDrac }, "IDracConnectionSettingsView", "txtUrl", c => c.IDrac.Url),
         ["HPIntegratedLightsOut"] = (() => new Connection { ConnectionType = ConnectionType.HPIntegratedLightsOut }, "HPIntegratedLightsOutConnectionSettingsView", "txtHost", c => c.HPIntegratedLightsOut.Host),
         ["ProxyTunnel"] = (() => new Connection { ConnectionType = ConnectionType.ProxyTunnel }, "ProxyTunnelConnectionSettingsView", "txtHost", c => c.ProxyTunnel.Host),
+        ["CitrixWeb"] = (() => new Connection { ConnectionType = ConnectionType.CitrixWeb }, "CitrixWebConnectionSettingsView", "txtUrl", c => c.Citrix.Url),
         ["VPN CustomPowerShell"] = (() => Vpn(VPNApplication.CustomPowerShell), "CustomPowerShellVPNSettingsView", "txtConnectScript", c => c.VPN.EmbeddedConnectScript),
         ["VPN Tailscale"] = (() => Vpn(VPNApplication.Tailscale), "TailscaleVPNSettingsView", "txtAdditionalParameter", c => c.VPN.TailscaleAdditionalParameter),
         ["VPN AzureBastion"] = (() => Vpn(VPNApplication.AzureBastion), "AzureBastionVPNSettingsView", "txtHost", c => c.AzureBastion.Host),
@@ -40,6 +41,7 @@ public partial class StartTests
     [InlineData("IDrac")]
     [InlineData("HPIntegratedLightsOut")]
     [InlineData("ProxyTunnel")]
+    [InlineData("CitrixWeb")]
     [InlineData("VPN CustomPowerShell")]
     [InlineData("VPN Tailscale")]
     [InlineData("VPN AzureBastion")]
