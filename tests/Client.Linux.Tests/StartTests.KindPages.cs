@@ -18,6 +18,7 @@ public partial class StartTests
         ["HPIntegratedLightsOut"] = (() => new Connection { ConnectionType = ConnectionType.HPIntegratedLightsOut }, "HPIntegratedLightsOutConnectionSettingsView", "txtHost", c => c.HPIntegratedLightsOut.Host),
         ["ProxyTunnel"] = (() => new Connection { ConnectionType = ConnectionType.ProxyTunnel }, "ProxyTunnelConnectionSettingsView", "txtHost", c => c.ProxyTunnel.Host),
         ["CitrixWeb"] = (() => new Connection { ConnectionType = ConnectionType.CitrixWeb }, "CitrixWebConnectionSettingsView", "txtUrl", c => c.Citrix.Url),
+        ["LogMeIn"] = (() => new Connection { ConnectionType = ConnectionType.LogMeIn }, "LogMeInConnectionSettingsView", "txtUrl", c => c.LogMeIn.Url),
         ["VPN CustomPowerShell"] = (() => Vpn(VPNApplication.CustomPowerShell), "CustomPowerShellVPNSettingsView", "txtConnectScript", c => c.VPN.EmbeddedConnectScript),
         ["VPN Tailscale"] = (() => Vpn(VPNApplication.Tailscale), "TailscaleVPNSettingsView", "txtAdditionalParameter", c => c.VPN.TailscaleAdditionalParameter),
         ["VPN AzureBastion"] = (() => Vpn(VPNApplication.AzureBastion), "AzureBastionVPNSettingsView", "txtHost", c => c.AzureBastion.Host),
@@ -42,6 +43,7 @@ public partial class StartTests
     [InlineData("HPIntegratedLightsOut")]
     [InlineData("ProxyTunnel")]
     [InlineData("CitrixWeb")]
+    [InlineData("LogMeIn")]
     [InlineData("VPN CustomPowerShell")]
     [InlineData("VPN Tailscale")]
     [InlineData("VPN AzureBastion")]
