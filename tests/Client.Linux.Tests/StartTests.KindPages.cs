@@ -14,6 +14,7 @@ public partial class StartTests
         ["Serial"] = (() => new Connection { ConnectionType = ConnectionType.NativeSerial }, "NativeSerialConnectionSettingsView", "txtSerialLine", c => c.Terminal.SerialLine),
         ["HyperV"] = (() => new Connection { ConnectionType = ConnectionType.HyperV }, "HyperVConnectionSettingsView", "txtHost", c => c.HyperV.Host),
         ["VMRC"] = (() => new Connection { ConnectionType = ConnectionType.VMWare }, "VMwareVmrcConnectionSettingsView", "txtHost", c => c.VMRC.Hostname),
+        ["DataSource"] = (() => new Connection { ConnectionType = ConnectionType.DataSource }, "DataSourceConnectionSettingsView", "cbDataSource", c => c.SwitchDataSourceID),
         ["IDrac"] = (() => new Connection { ConnectionType = ConnectionType.IDrac }, "IDracConnectionSettingsView", "txtUrl", c => c.IDrac.Url),
         ["HPIntegratedLightsOut"] = (() => new Connection { ConnectionType = ConnectionType.HPIntegratedLightsOut }, "HPIntegratedLightsOutConnectionSettingsView", "txtHost", c => c.HPIntegratedLightsOut.Host),
         ["ProxyTunnel"] = (() => new Connection { ConnectionType = ConnectionType.ProxyTunnel }, "ProxyTunnelConnectionSettingsView", "txtHost", c => c.ProxyTunnel.Host),
@@ -44,6 +45,7 @@ public partial class StartTests
     [InlineData("ProxyTunnel")]
     [InlineData("CitrixWeb")]
     [InlineData("LogMeIn")]
+    [InlineData("DataSource")]
     [InlineData("VPN CustomPowerShell")]
     [InlineData("VPN Tailscale")]
     [InlineData("VPN AzureBastion")]
