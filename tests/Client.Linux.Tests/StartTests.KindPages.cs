@@ -1,6 +1,7 @@
 using Client.Views.Connections;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
 
 namespace Client.Linux.Tests;
 
@@ -15,6 +16,7 @@ public partial class StartTests
         ["HyperV"] = (() => new Connection { ConnectionType = ConnectionType.HyperV }, "HyperVConnectionSettingsView", "txtHost", c => c.HyperV.Host),
         ["VMRC"] = (() => new Connection { ConnectionType = ConnectionType.VMWare }, "VMwareVmrcConnectionSettingsView", "txtHost", c => c.VMRC.Hostname),
         ["DataSource"] = (() => new Connection { ConnectionType = ConnectionType.DataSource }, "DataSourceConnectionSettingsView", "cbDataSource", c => c.SwitchDataSourceID),
+        ["PlayList"] = (() => new Connection { ConnectionType = ConnectionType.PlayList }, "PlayListConnectionSettingsView", "boxEntries", c => c.PlayList.ConnectionPlayList.List.FirstOrDefault()?.ConnectionID.ToString()),
         ["IDrac"] = (() => new Connection { ConnectionType = ConnectionType.IDrac }, "IDracConnectionSettingsView", "txtUrl", c => c.IDrac.Url),
         ["HPIntegratedLightsOut"] = (() => new Connection { ConnectionType = ConnectionType.HPIntegratedLightsOut }, "HPIntegratedLightsOutConnectionSettingsView", "txtHost", c => c.HPIntegratedLightsOut.Host),
         ["ProxyTunnel"] = (() => new Connection { ConnectionType = ConnectionType.ProxyTunnel }, "ProxyTunnelConnectionSettingsView", "txtHost", c => c.ProxyTunnel.Host),
@@ -46,6 +48,7 @@ public partial class StartTests
     [InlineData("CitrixWeb")]
     [InlineData("LogMeIn")]
     [InlineData("DataSource")]
+    [InlineData("PlayList")]
     [InlineData("VPN CustomPowerShell")]
     [InlineData("VPN Tailscale")]
     [InlineData("VPN AzureBastion")]
@@ -56,6 +59,12 @@ public partial class StartTests
     {
         var (newEntry, pageName, field, read) = KindPages[kind];
         var entry = newEntry();
+        if (kind == "PlayList")
+        {
+            Start();
+            SavedEntry(gtk.Run(() => EngineCurrencyManager.CurrentUIEngine), "Played entry");
+        }
+
         var editor = OpenNewEntryEditor(entry);
         string value = "kind-field.example";
         gtk.Run(() =>
@@ -70,6 +79,11 @@ public partial class StartTests
                 case Gtk.ComboBoxText list:
                     list.Active = 0;
                     value = list.ActiveId;
+                    break;
+                case Gtk.Box checks:
+                    var first = checks.Children.OfType<Gtk.CheckButton>().First();
+                    first.Active = true;
+                    value = Field<Dictionary<Gtk.CheckButton, Connection>>(page, "entries")[first].ID.ToString();
                     break;
                 case Gtk.Entry typed:
                     typed.Text = value;
