@@ -71,7 +71,7 @@ public partial class StartTests
         {
             Field<Gtk.Entry>(Descendants(editor).OfType<BaseGeneralSettingsView>().Single(), "bpd").Text = kind + " entry";
             var page = Descendants(editor).Single(w => w.GetType().Name == pageName);
-            switch (page.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page))
+            switch (Field<object>(page, field))
             {
                 case Gtk.TextView text:
                     text.Buffer.Text = value;
