@@ -57,6 +57,12 @@ namespace Daldevel.RemoteDesktopManager.Mac
 
         public bool ExecuteOnBeforeDisconnect(Connection connection)
         {
+            // A view with no entry (a report's tab) has no events to run.
+            if (connection == null)
+            {
+                return true;
+            }
+
             var events = connection.Events;
             return Execute(connection, events.BeforeDisconnectionEvent, events.BeforeDisconnectionPromptMessage, events.BeforeDisconnectionCommandLine,
                 events.BeforeDisconnectionScriptFileName, events.BeforeDisconnectionCopyToClipboard);
