@@ -50,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
                 return;
             }
 
-            var holder = GetInheritedVPNConnection(connection);
+            var holder = GetVPNHolder(connection);
             var vpn = holder != null && holder != connection ? holder.VPN : connection.VPN.Application == VPNApplication.InheritFromDataSource ? EngineCurrencyManager.FromConnection(connection)?.DataSource?.VPN : null;
             if (vpn == null)
             {
@@ -108,10 +108,23 @@ namespace Daldevel.RemoteDesktopManager.Mac
         }
 
         /// <summary>
+        /// The entry the entry depends on as its VPN (TemporaryAccessManager.GetLinkedConnections): the session named by
+        /// the VPN settings that apply (the entry's own, else its folder's), for the kinds that open through another
+        /// entry (those VPNConnection.VPNName looks up); null for the other kinds.
+        /// </summary>
+        public Connection GetInheritedVPNConnection(Connection connection, Connection[] inheritedGroups = null, ConnectionEngine engine = null)
+        {
+            var vpn = GetVPNHolder(connection, inheritedGroups, engine)?.VPN;
+            return vpn?.Application is VPNApplication.ExistingSession or VPNApplication.SSH or VPNApplication.ExistingProxyTunnel
+                ? (engine ?? EngineCurrencyManager.FromConnection(connection))?.FindConnection(vpn.ExistingSessionID)
+                : null;
+        }
+
+        /// <summary>
         /// The entry whose VPN settings apply: the entry itself, else the nearest parent folder that doesn't inherit
         /// (groups walked from the last, as the credential inheritance does); null when none holds one.
         /// </summary>
-        public Connection GetInheritedVPNConnection(Connection connection, Connection[] inheritedGroups = null, ConnectionEngine engine = null)
+        private static Connection GetVPNHolder(Connection connection, Connection[] inheritedGroups = null, ConnectionEngine engine = null)
         {
             if (connection == null)
             {
@@ -141,7 +154,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
         /// </summary>
         public Connection GetInheritedVPNCredentialConnection(Connection connection, Connection[] inheritedGroups = null, ConnectionEngine engine = null)
         {
-            var vpnConnection = GetInheritedVPNConnection(connection, inheritedGroups, engine);
+            var vpnConnection = GetVPNHolder(connection, inheritedGroups, engine);
             var id = vpnConnection?.VPN.VPNCredentialConnectionID;
             if (string.IsNullOrEmpty(id))
             {
@@ -264,7 +277,7 @@ namespace Daldevel.RemoteDesktopManager.Mac
                 return connection;
             }
 
-            var holder = GetInheritedVPNConnection(connection);
+            var holder = GetVPNHolder(connection);
             if (holder != null || connection.VPN.Application != VPNApplication.InheritFromDataSource)
             {
                 return holder;
