@@ -162,7 +162,8 @@ namespace Daldevel.RemoteDesktopManager.Mac
         }
 
         /// <summary>
-        /// "open" with the page, and "-a" with the browser's application name when one is chosen.
+        /// "open" with the page, and "-a" with the browser's application name when one is chosen (macOS); xdg-open with
+        /// the page (Linux).
         /// </summary>
         private static ConnectionResult Open(Connection connection, string url, WebBrowserApplication application, OpenConnectionMode mode)
         {
@@ -171,8 +172,14 @@ namespace Daldevel.RemoteDesktopManager.Mac
                 return null;
             }
 
+#if __MAC__
             var startInfo = new ProcessStartInfo("open") { UseShellExecute = false };
             var applicationName = GetApplicationName(application);
+#else
+            // The Linux program: the desktop's handler for the page, as its own code opens files and links.
+            var startInfo = new ProcessStartInfo("xdg-open") { UseShellExecute = false };
+            string applicationName = null;
+#endif
             if (applicationName != null)
             {
                 startInfo.ArgumentList.Add("-a");
