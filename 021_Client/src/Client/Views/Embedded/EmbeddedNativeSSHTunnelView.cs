@@ -76,10 +76,10 @@ namespace Client.Views.Embedded
             this.Translate();
 
             //This covers the old connection type Terminal + SSH. Newer connection will be using this connection type 
-            if (Connection != null && Connection.ConnectionType == ConnectionType.SSHTunnel)
+            if (Connection != null && Connection.ConnectionType == ConnectionType.Terminal)
             {
                 Connection.Terminal = DaldevelTerminalManager.FromPuttyConnection(Connection.Putty);
-                Connection.ConnectionType = ConnectionType.Terminal;
+                Connection.ConnectionType = ConnectionType.SSHTunnel;
             }
 
             CreateTerminal();
