@@ -46,7 +46,7 @@ namespace Client.Views.Embedded
 		[UI] private readonly TreeView tvObjects = null;
 		[UI] private readonly SearchEntry txtSearch = null;
 
-		private readonly string[] containers;
+		private readonly string[] containers = IActiveDirectoryService.containers;
 		private readonly string[] defaultAttributes;
 		private readonly LDAPControl[] nameSortControls;
 		private readonly LDAPFilter objectClassPresenceFilter;
