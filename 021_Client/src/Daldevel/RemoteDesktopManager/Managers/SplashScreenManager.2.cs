@@ -29,6 +29,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 lock (splashWindow)
                 {
+                    // GtkSharp 3.1.2's Dispose only drops the managed reference: the window is destroyed to close it.
+                    splashWindow.Destroy();
                     splashWindow.Dispose();
                     splashWindow = null;
                 }
