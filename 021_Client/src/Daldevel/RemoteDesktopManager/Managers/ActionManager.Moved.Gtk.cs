@@ -107,7 +107,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             AnalyticsManager.AddOpenedReportEvent(ReportType.EntrySecurityAnalyzer);
             var viewModel = new CynoNor.EntrySecurityAnalyzerViewModel(engine);
-            using (var view = new EmbeddedAvaloniaView<CynoNor.EntrySecurityAnalyzerViewModel>(engine, null, viewModel))
+            // Not disposed once opened: GtkSharp 3.1.2's Dispose drops the wrappers of the tab's live widgets.
+            var view = new EmbeddedAvaloniaView<CynoNor.EntrySecurityAnalyzerViewModel>(engine, null, viewModel);
             {
                 // The interpolation leaves a "{0}" placeholder that string.Format then fills. For
                 // example, a menu text "Analyzer" with vault "Ops" gives "Analyzer - Ops". An
