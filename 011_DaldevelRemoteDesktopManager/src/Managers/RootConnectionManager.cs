@@ -22,9 +22,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static bool IsShortcutAllowed => EngineCurrencyManager.DataSourceEngine?.DataSource?.Security?.IsAllowShortcutSupported ?? false;
 
         /// <summary>
-        /// The current data source's root entry, or null when it has none.
+        /// The current data source's root entry, made on demand by its engine when it has none yet (null when the engine
+        /// declines to make one).
         /// </summary>
-        public static Connection RootConnection => HasRootConnection ? EngineCurrencyManager.DataSourceEngine.RootConnection : null;
+        public static Connection RootConnection => EngineCurrencyManager.DataSourceEngine?.RootConnection;
 
         /// <summary>
         /// Creates a root whose permissions hold one entry per data-source right, and no right is
