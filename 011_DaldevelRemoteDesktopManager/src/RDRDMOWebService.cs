@@ -130,8 +130,8 @@ namespace Daldevel.RemoteDesktopManager
 		UserDoesNotExists,
 		NoSubscription,
 		InvalideDS,
-		Logged,
 		Failed,
+		Logged = Success,
 	}
 
 	/// <summary>

@@ -23,6 +23,9 @@ public static partial class HubServer
             ["result"] = 1,
             ["userEntity"] = new JsonObject { ["userAccount"] = new JsonObject { ["id"] = hub.UserID, ["email"] = hub.User, ["isEnabled"] = true } },
         })));
+        // The drive's data files, by name.
+        app.MapPost("/api/GetDriveDataSources", (HttpRequest r) => Call(r, () => Result(new JsonArray(
+            (drive != null && Directory.Exists(drive) ? Directory.GetFiles(drive) : []).Select(file => (JsonNode)new JsonObject { ["name"] = Path.GetFileName(file) }).ToArray()))));
         app.MapPost("/api/GetOnlineDriveModifiedDate", async (HttpRequest r) =>
         {
             var file = await FileName(r);

@@ -1,6 +1,8 @@
 using Client.Views.Controls;
 using Client.Views.DataSources;
 using Client.Windows;
+using Client.Windows.DataSources;
+using Client.Windows.Messages;
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.DataSources;
@@ -15,7 +17,7 @@ namespace Client.Linux.Tests;
 /// </summary>
 public partial class StartTests
 {
-    [Fact(Skip = "not done: once loaded, the deprecated drive opens its migration to the personal Hub (DODMigrationManager), whose window lists the drive's data sources (GetDriveDataSources, not served) and signs in again, refused (401)")]
+    [Fact]
     public void AnOnlineDriveDataSourceSignsInAndListsTheEntriesOfItsDriveFile()
     {
         Start();
@@ -54,10 +56,36 @@ public partial class StartTests
         Later(() => Named(manager, "butOk").Click());
 
         SignInAtBrowser(opened, "driveuser@example.test");
-        // Loaded, the data source asks for a master key for its file, as an XML file data source with none does; the user sets none.
-        var masterKey = NextDialog<ChangeMasterKeyWindow>();
-        gtk.Run(() => masterKey.Respond(Gtk.ResponseType.Cancel));
-        Loaded(() => ConnectionManager.DataSource is DaldevelOnlineDriveConnectionDataSource { IsLogged: true } && ConnectionManager.DataSource.Engine.Connections.Length > 0);
+        // Each load asks for a master key for its file, as an XML file data source with none does (the user sets none), and
+        // checks the registration (its warning closed as at the start). The first offers the deprecated drive's migration to
+        // the personal Hub: the user says yes, sees the drive's files listed in its window (signed in again), and cancels.
+        string[] listed = null;
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() =>
+        {
+            var open = Gtk.Window.ListToplevels().Where(w => w.Visible).OfType<Gtk.Dialog>().ToArray();
+            foreach (var dialog in open)
+            {
+                switch (dialog)
+                {
+                    case MigrateDODToHubPersonalWindow migration:
+                        var files = new List<string>();
+                        Field<Gtk.ListStore>(migration, "storeSelectDataSources").Foreach((model, _, row) => { files.Add((string)model.GetValue(row, 0)); return false; });
+                        listed = files.ToArray();
+                        Field<Gtk.Button>(migration, "butCancel").Click();
+                        break;
+                    case DontAskAgainActionsMessageDialog question:
+                        question.Respond(0);
+                        break;
+                    case ChangeMasterKeyWindow or ActionsMessageDialog:
+                        dialog.Respond(dialog is ChangeMasterKeyWindow ? Gtk.ResponseType.Cancel : Gtk.ResponseType.Ok);
+                        break;
+                }
+            }
+
+            return open.Length == 0 && listed != null && UIManager.Ready
+                && ConnectionManager.DataSource is DaldevelOnlineDriveConnectionDataSource { IsLogged: true, Client.IsLogged: true } && ConnectionManager.DataSource.Engine.Connections.Length > 0;
+        }), TimeSpan.FromSeconds(60)), "open: " + gtk.Run(() => string.Join(", ", Gtk.Window.ListToplevels().Where(w => w.Visible).Select(w => w.GetType().Name))));
+        Assert.Equal(["team.dod"], listed);
         Assert.Equal(["Drive mail", "Drive web"], gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Select(c => c.Name).Order().ToArray()));
         SwitchTo(local.IDString);
     }
