@@ -1547,13 +1547,12 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public IDontAskAgainYesNoQuestionResult ShowDontAskAgainYesNoQuestion(string title, Image icon, string message)
         {
-            // Title and icon are not forwarded. Cancel is true only for an explicit Cancel result;
-            // No is reported as not cancelled.
+            // Title and icon are not forwarded. No (or closing the question) is reported as cancelled.
             var (dontAskAgain, dialogResult) = UIManager.ShowDontAskAgainYesNoQuestion(message);
             return new DontAskYesNoQuestionResult
             {
                 DontAskAgain = dontAskAgain,
-                Cancel = dialogResult == DialogResult.Cancel
+                Cancel = dialogResult == DialogResult.No
             };
         }
 
