@@ -726,8 +726,9 @@ internal partial class VlcMediaPlayerBackend : MediaBackend<PlayerOperation>, ID
         _mediaParsed = false;
         // Only file-scheme media gets a completion source, so PrepareCoreAsync waits for parsing
         // on local files only. Streams and network addresses proceed without waiting. Location
-        // must parse as an absolute URI here, or the Uri constructor throws.
-        _mediaParseCompletionSource = location != null && new Uri(location).Scheme == "file" ? new TaskCompletionSource() : null;
+        // must parse as an absolute URI here, or the Uri constructor throws. The waiter resumes off
+        // libvlc's event thread, as work queued after it may release the media that thread reports on.
+        _mediaParseCompletionSource = location != null && new Uri(location).Scheme == "file" ? new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously) : null;
         media.Parse(Permissions.Read, 0);
     }
 
