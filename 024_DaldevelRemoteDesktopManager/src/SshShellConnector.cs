@@ -3,6 +3,7 @@ namespace Daldevel.RemoteDesktopManager
     using Client;
     using Daldevel.Cryptography;
     using Daldevel.RemoteDesktopManager.Business;
+    using Daldevel.RemoteDesktopManager.Business.AccountManagement;
     using Daldevel.RemoteDesktopManager.Business.Connectors;
     using Daldevel.RemoteDesktopManager.Business.Connectors.Results;
     using Daldevel.RemoteDesktopManager.Managers;
