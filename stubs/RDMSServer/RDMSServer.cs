@@ -2,7 +2,7 @@
 // stand-in calls it (011 src/Daldevel/Server/ApiWrapper/RDMSWebClient.cs): one JSON POST to api/<call name> with the
 // call's arguments as the body, answered with the call's result. Only the calls a server data source makes to sign in
 // and to list, add and delete its entries (and the entry states, data source information and sign-out its load asks
-// for). One account (--user, --password) and one vault, Default, kept in memory.
+// for, and the entry states a delete clears). One account (--user, --password) and one vault, Default, kept in memory.
 // Sign-in: LoginOAuth with a refresh token the server gave answers new tokens; without one it answers a code and the
 // address where the user signs in (a POST of username and password there, as the browser's form would send them);
 // asked again with the code it answers Busy until then, the tokens once the account signed in, and a refusal for a
@@ -105,6 +105,10 @@ public static class RDMSServer
             cacheID = Guid.NewGuid().ToString();
             return Answer(Success);
         });
+        // The entry states a delete clears first (check-out, open sessions, edit lock): the server keeps none
+        // (GetAllConnectionStates), so an entry it holds has none to clear.
+        foreach (var call in new[] { "CheckIn", "MarkAsClosedRunnings", "ReleaseLockEdit" })
+            app.MapPost("/api/" + call, async (HttpRequest r) => Answer(entries.ContainsKey((Guid)(await Body(r))["connectionID"]) ? Success : NotFound));
         app.MapPost("/api/DeleteConnection", async (HttpRequest r) =>
         {
             if (!entries.TryRemove(Guid.Parse((string)(await Body(r))["connectionId"]), out _))

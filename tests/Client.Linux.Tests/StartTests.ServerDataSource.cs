@@ -18,7 +18,7 @@ namespace Client.Linux.Tests;
 /// the sign-in opens the server's sign-in address in the browser (a stand-in xdg-open on PATH that keeps the address)
 /// and the user signs in there. A wrong password is refused and the waiting window shows the server's refusal; the load
 /// then asks again, and signed in with the right password the data source lists its vault. Signed in, it saves new entries
-/// on the server and lists them again after a switch away and back.
+/// on the server, lists them again after a switch away and back, and deletes one there.
 /// </summary>
 public partial class StartTests
 {
@@ -48,8 +48,8 @@ public partial class StartTests
         server.DisposeAsync().AsTask().Wait();
     }
 
-    [Fact(Skip = "not done: its engine holds the data source by a weak reference and, once the instance it loaded is collected, finds another instance of it in DataSourceManager.DataSources whose context never loaded security (AllowAdd, AllowDelete false): a save is then sometimes not listed, and a delete is refused (AccessDatasourceDenied) without calling the server")]
-    public void AServerDataSourceSavesTwoNewEntriesAndListsThemAgain()
+    [Fact]
+    public void AServerDataSourceSavesTwoNewEntriesListsThemAgainAndDeletesOne()
     {
         Start();
         var local = ConnectionManager.DataSource;
@@ -57,7 +57,7 @@ public partial class StartTests
         server.StartAsync().GetAwaiter().GetResult();
         var path = Environment.GetEnvironmentVariable("PATH");
         SignIn(AddServerDataSource(server), "server password");
-        Loaded(() => ConnectionManager.DataSource is RDMSConnectionDataSource { IsLogged: true } && ConnectionManager.DataSource.Engine != null);
+        ServerLoaded(() => ConnectionManager.DataSource is RDMSConnectionDataSource { IsLogged: true });
         Environment.SetEnvironmentVariable("PATH", path);
         var serverId = gtk.Run(() => ConnectionManager.DataSource.IDString);
 
@@ -78,16 +78,38 @@ public partial class StartTests
                 Field<Gtk.Entry>(Descendants(editor).OfType<SshShellConnectionSettingsGeneralView>().Single(), "txtHost").Text = "10.0.0.5";
                 Field<Gtk.Button>(editor, "butSave").Click();
             });
-            Loaded(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID));
+            ServerLoaded(() => ConnectionManager.DataSource.Engine.Connections.Any(c => c.ID == entry.ID));
         }
 
         // Away to the local data source and back: the server lists both.
         SwitchTo(local.IDString);
         SwitchTo(serverId);
+        ServerLoaded(() => true);
         Assert.Equal(["Mail server", "Web server"], gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Select(c => c.Name).Order().ToArray()));
+
+        // One deleted, through the delete action's steps (past its licence-gated button), with no instance of the data
+        // source left but the loaded one (its engine holds it weakly): the server no longer lists it.
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        var mail = gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Single(c => c.Name == "Mail server"));
+        var question = Run<ActionsMessageDialog>(() => ActionStateManager.DeleteConnectionState.Command(EngineCurrencyManager.CurrentUIEngine, new VirtualConnectionSource(mail)));
+        gtk.Run(() => Descendants(question).OfType<Gtk.Button>().Single(b => b.Label == "lblYes").Click());
+        ServerLoaded(() => ConnectionManager.DataSource.Engine.Connections.All(c => c.ID != mail.ID));
+        SwitchTo(local.IDString);
+        SwitchTo(serverId);
+        ServerLoaded(() => true);
+        Assert.Equal(["Web server"], gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Select(c => c.Name).ToArray()));
         SwitchTo(local.IDString);
         server.DisposeAsync().AsTask().Wait();
     }
+
+    /// <summary>
+    /// Waits for the current server data source's load to have run to its end: a switch's stays on the engine's entries of
+    /// the last load while it signs in and checks the licence (its warning and window are closed as a user would), and the
+    /// instance it loads has its user's rights once its security is loaded, at the end.
+    /// </summary>
+    void ServerLoaded(Func<bool> done) =>
+        Loaded(() => ConnectionManager.IsReady && ConnectionManager.DataSource.Engine is { Loading: false, Context.AllowDelete: true } && done());
 
     /// <summary>
     /// Adds a server data source for the stand-in through File > Data Sources and makes it current; its sign-in address
