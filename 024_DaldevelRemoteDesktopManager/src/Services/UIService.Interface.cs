@@ -169,8 +169,48 @@ namespace Daldevel.RemoteDesktopManager.Services
 			return (DialogResult.Cancel, default);
 		}
 
+		/// <summary>
+		/// Signs in through the server's OAuth route (mode 3, with the last refresh token) on a worker task while the waiting
+		/// view is shown, the main run loop turning until the task ends (the user signs in in the browser); its button
+		/// cancels the sign-in. The refresh token is updated only when the sign-in succeeds; a refused sign-in leaves the
+		/// server's message in the view, whose button then closes it.
+		/// </summary>
 		public bool ShowBRAROVANOauthAuthentication(RDMSWebClient webClient, ref string refreshToken, string loginHint = null, bool isWindowsAuth = false)
 		{
+			var source = new CancellationTokenSource();
+			var oldRefreshToken = refreshToken;
+			var waitingView = new BRAROVANAuthenticationWaitingViewController();
+			waitingView.OnCancel += () =>
+			{
+				source.Cancel();
+				webClient.UserCanceled = true;
+			};
+			DialogHelper.RunNonModalSheetForController(waitingView, null, null);
+
+			var task = System.Threading.Tasks.Task.Run(() => webClient.LoginOAuth(source.Token, 3, new Daldevel.Server.ApiWrapper.Models.OAuthTokens { RefreshToken = oldRefreshToken }, loginHint, isWindowsAuth), source.Token);
+			while (!task.IsCompleted)
+			{
+				Foundation.NSRunLoop.Main.RunUntil(Foundation.NSDate.FromTimeIntervalSinceNow(0.1));
+			}
+
+			if (task.IsCompletedSuccessfully && task.Result != null)
+			{
+				waitingView.Close(DialogResult.OK);
+				refreshToken = task.Result.RefreshToken;
+				return true;
+			}
+
+			if (task.Exception?.InnerException is System.Security.Authentication.InvalidCredentialException e)
+			{
+				waitingView.Exception = e;
+				waitingView.ProcessError(e.Message);
+			}
+			else
+			{
+				LogManager.LogError(task.Exception);
+				waitingView.Close(DialogResult.Cancel);
+			}
+
 			return false;
 		}
 
