@@ -147,7 +147,7 @@ namespace Daldevel.RemoteDesktopManager
             // repository, and the option does not hide it. With exactly one repository it is
             // collapsed.
             bool repositoryViewSupported =
-                RepositoryManager.IsSupported() && RepositoryManager.RepositorySwitchSupported(Engine) && RepositoryManager.Repositories.Length > 1 &&
+                RepositoryManager.IsSupported() && RepositoryManager.RepositorySwitchSupported(EngineCurrencyManager.DataSourceEngine) && RepositoryManager.Repositories.Length > 1 &&
                 OptionManager.Options.RepositoryLocation != RepositoryLocation.Hidden;
 
             if (OptionManager.Options.DataSourceLocation == DataSourceLocation.Top)
