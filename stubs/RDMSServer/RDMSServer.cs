@@ -1,7 +1,7 @@
 // Stand-in for the maker's server (the server data source's), which can't be had: its web API as the core's client
 // stand-in calls it (011 src/Daldevel/Server/ApiWrapper/RDMSWebClient.cs): one JSON POST to api/<call name> with the
 // call's arguments as the body, answered with the call's result. Only the calls a server data source makes to sign in
-// and to list, add and delete its entries (and the entry states, data source information and sign-out its load asks
+// and to list, add and delete its entries (and the entry states, data source information, user and application lists and sign-out its load asks
 // for). One account (--user, --password) and one vault, Default, kept in memory.
 // Sign-in: LoginOAuth with a refresh token the server gave answers new tokens; without one it answers a code and the
 // address where the user signs in (a POST of username and password there, as the browser's form would send them);
@@ -88,6 +88,8 @@ public static class RDMSServer
         app.MapPost("/api/GetDataSourceInfo", () => Answer(Success, new JsonObject()));
         app.MapPost("/api/GetAllConnectionStates", () => Answer(Success, new JsonArray()));
         app.MapPost("/api/LogOut", (HttpRequest r) => Answer(accessTokens.TryRemove(r.Headers.Authorization.ToString().Replace("Bearer ", ""), out _) ? Success : NotFound));
+        app.MapPost("/api/GetUsersList", () => Answer(Success, new JsonArray(new JsonObject { ["ID"] = userID, ["Name"] = user, ["IsAdministrator"] = true, ["IsEnabled"] = true })));
+        app.MapPost("/api/GetApplicationsList", () => Answer(Success, new JsonArray()));
         app.MapPost("/api/GetRepositories", () => Answer(Success, new JsonArray(vault.DeepClone())));
         app.MapPost("/api/GetRepository", () => Answer(Success, vault.DeepClone()));
         app.MapPost("/api/GetCacheValues", () => Answer(Success, new JsonObject { ["ConnectionCacheID"] = cacheID }));

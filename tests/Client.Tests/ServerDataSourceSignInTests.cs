@@ -13,7 +13,7 @@ namespace Client.Tests;
 /// </summary>
 public class ServerDataSourceSignInTests : IClassFixture<StartedProgram>
 {
-    [Fact(Skip = "not done: signed in, the load lists the server's vaults and changes to the first (RDMSConnectionDataSource.GetDataSourceSettings -> RepositoryManager.ChangeRepository); the main window's refresh then throws NullReferenceException in RepositoryManager.RepositorySwitchSupported, since NavigationConnectionTreeViewController.RepositionToolbars passes its Engine, which nothing ever gives that controller (NavigationViewController creates it without one)")]
+    [Fact(Skip = "not done: signed in, the load's licence check (ConnectionManager.LoadConnectionsFromDataSource -> CheckRegistration -> ActionManager.RegisterVersion -> ManageLicenses(true)) opens security management on licensing only; when it closes, SecurityManagementViewController.Release releases every tab, and SecurityManagementGroupsTabViewController.Release (:240) unhooks tvList.DoubleClick on a tab whose view was never loaded (tvList null: NullReferenceException)")]
     public void AServerDataSourceRefusesAWrongPasswordThenSignsInAndListsItsVault()
     {
         var local = StartedProgram.OnMain(() => ConnectionManager.DataSource);
