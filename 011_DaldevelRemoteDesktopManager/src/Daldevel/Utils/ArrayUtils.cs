@@ -22,11 +22,11 @@ namespace Daldevel.Utils
         }
 
         /// <summary>
-        /// Runs the action on each item and answers the same array.
+        /// Runs the action on each item (none for a null array) and answers the same array.
         /// </summary>
         public static T[] ForEach<T>(this T[] values, System.Action<T> action)
         {
-            foreach (var value in values)
+            foreach (var value in values ?? [])
                 action(value);
             return values;
         }
