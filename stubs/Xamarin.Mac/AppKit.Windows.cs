@@ -204,7 +204,7 @@ namespace AppKit
 		}
 
 		/// <summary>What a nib holds beyond its owner's outlets, by owner class: split view panes, tab view items (in the
-		/// nib's order, which the code moves through by index) and table columns that the owner's code reads.</summary>
+		/// nib's order, which the code moves through by index), table columns that the owner's code reads, and the bindings it reads through.</summary>
 		static readonly Dictionary<string, Action<NSObject>> Contents = new()
 		{
 			// Tree, scripts and details panes; the details' overview and execution logs tabs.
@@ -219,6 +219,12 @@ namespace AppKit
 			},
 			// The pwned-count column beside the one a table comes with.
 			["PasswordAnalyzerReportViewController"] = owner => Outlet<NSTableView>(owner, "tvSessions").AddColumn(new NSTableColumn("PwnedCount")),
+			// The tabs' names: the tree controller lists the owner's model, the outline view shows it and gives it its selection.
+			["SecurityManagementViewController"] = owner =>
+			{
+				Outlet<NSTreeController>(owner, "tcSecurityManagementTabs").Bind("contentArray", owner, "securityManagementTabsNameModel.content", null);
+				Outlet<NSOutlineView>(owner, "ovSecurityManagementTabsNames").Bind("content", Outlet<NSTreeController>(owner, "tcSecurityManagementTabs"), "arrangedObjects", null);
+			},
 		};
 
 		static T Outlet<T>(NSObject owner, string name) => (T)owner.GetType().GetProperty(name, Members).GetValue(owner);

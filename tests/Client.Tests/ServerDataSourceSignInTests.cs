@@ -13,7 +13,7 @@ namespace Client.Tests;
 /// </summary>
 public class ServerDataSourceSignInTests : IClassFixture<StartedProgram>
 {
-    [Fact(Skip = "not done: signed in, the load's licence check (ConnectionManager.LoadConnectionsFromDataSource -> CheckRegistration -> ActionManager.RegisterVersion -> ManageLicenses(true)) opens security management; its AwakeFromNib selects the tab row in the outline view and reads the tree controller's selection (SecurityManagementViewController.cs:275, tcSecurityManagementTabs.SelectionIndexPath), which the nib's bindings tie to the outline view: the macOS stand-in connects no bindings, so the selection stays empty (NullReferenceException)")]
+    [Fact(Skip = "not done: signed in, the load's licence check (ConnectionManager.LoadConnectionsFromDataSource -> CheckRegistration -> ActionManager.RegisterVersion -> ManageLicenses(true)) opens security management, which now loads; when its dialog ends, ActionManager.InternalOpenSecurityManagement (ActionManager.6.cs:213) runs RefreshConnections(true), whose load checks the registration again and opens security management again, without end (stack overflow, the test process aborts)")]
     public void AServerDataSourceRefusesAWrongPasswordThenSignsInAndListsItsVault()
     {
         var local = StartedProgram.OnMain(() => ConnectionManager.DataSource);
