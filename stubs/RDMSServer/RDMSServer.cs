@@ -1,8 +1,9 @@
 // Stand-in for the maker's server (the server data source's), which can't be had: its web API as the core's client
 // stand-in calls it (011 src/Daldevel/Server/ApiWrapper/RDMSWebClient.cs): one JSON POST to api/<call name> with the
 // call's arguments as the body, answered with the call's result. Only the calls a server data source makes to sign in
-// and to list, add and delete its entries (and the entry states, data source information, user and application lists and sign-out its load asks
-// for, and the entry states a delete clears). One account (--user, --password) and one vault, Default, kept in memory.
+// and to list, add and delete its entries (and the entry states, data source information, user and application
+// lists and sign-out its load asks for, and the entry states a delete clears). One account (--user, --password) and
+// one vault, Default, kept in memory.
 // Sign-in: LoginOAuth with a refresh token the server gave answers new tokens; without one it answers a code and the
 // address where the user signs in (a POST of username and password there, as the browser's form would send them);
 // asked again with the code it answers Busy until then, the tokens once the account signed in, and a refusal for a

@@ -204,7 +204,8 @@ namespace AppKit
 		}
 
 		/// <summary>What a nib holds beyond its owner's outlets, by owner class: split view panes, tab view items (in the
-		/// nib's order, which the code moves through by index), table columns that the owner's code reads, and the bindings it reads through.</summary>
+		/// nib's order, which the code moves through by index), table columns that the owner's code reads, and the
+		/// bindings it reads through.</summary>
 		static readonly Dictionary<string, Action<NSObject>> Contents = new()
 		{
 			// Tree, scripts and details panes; the details' overview and execution logs tabs.
