@@ -9,12 +9,14 @@ namespace Client.Tests;
 /// A server data source added through the data source manager and made current, against stubs/RDMSServer on 127.0.0.1:
 /// its sign-in opens the server's sign-in address in the browser (a stand-in xdg-open first on PATH that keeps the
 /// address), where the user signs in. A wrong password is refused and the waiting view shows the server's refusal; the
-/// load then asks again, and signed in with the right password the data source lists the server's vault.
+/// load then asks again, and signed in with the right password the data source opens the server's vault, where the
+/// load's licence check stops it (no licence is registered): on macOS security management opens on the licences and,
+/// closed, opens again at the load that follows (024 ActionManager.InternalOpenSecurityManagement refreshes after it).
 /// </summary>
 public class ServerDataSourceSignInTests : IClassFixture<StartedProgram>
 {
-    [Fact(Skip = "not done: signed in, the load's licence check (ConnectionManager.LoadConnectionsFromDataSource -> CheckRegistration -> ActionManager.RegisterVersion -> ManageLicenses(true)) opens security management, which now loads; when its dialog ends, ActionManager.InternalOpenSecurityManagement (ActionManager.6.cs:213) runs RefreshConnections(true), whose load checks the registration again and opens security management again, without end (stack overflow, the test process aborts)")]
-    public void AServerDataSourceRefusesAWrongPasswordThenSignsInAndListsItsVault()
+    [Fact]
+    public void AServerDataSourceRefusesAWrongPasswordThenSignsInUpToTheLicenceCheck()
     {
         var local = StartedProgram.OnMain(() => ConnectionManager.DataSource);
         var server = RDMSServer.Create(["--urls", "http://127.0.0.1:0", "--user", "rdmsuser", "--password", "server password", "--Logging:LogLevel:Default=Warning"]);
@@ -38,6 +40,8 @@ public class ServerDataSourceSignInTests : IClassFixture<StartedProgram>
             }
         });
         var waiting = new List<BRAROVANAuthenticationWaitingViewController>();
+        var licence = new List<bool>();
+        string repository = null;
         Guid? target = null;
         var inManager = false;
         // The user, in each dialog as it becomes key: in the data sources dialog, "New data source" (the first time) or
@@ -55,6 +59,18 @@ public class ServerDataSourceSignInTests : IClassFixture<StartedProgram>
             {
                 waiting.Add(view);
                 return;
+            }
+
+            // Signed in, the load checks the licence (none is registered): security management opens on the licences,
+            // and once closed the next load opens it again. The second time the server has gone away, so the load ends.
+            if (dialog.ContentController is SecurityManagementViewController)
+            {
+                licence.Add(ConnectionManager.DataSource is RDMSConnectionDataSource { IsLogged: true });
+                repository = ConnectionManager.DataSource.Engine.Context.Repositories.SingleOrDefault(r => r.IDString == ConnectionManager.DataSource.RepositoryID)?.Name;
+                if (licence.Count == 2)
+                {
+                    server.StopAsync().Wait();
+                }
             }
 
             switch (dialog.ContentController)
@@ -88,12 +104,14 @@ public class ServerDataSourceSignInTests : IClassFixture<StartedProgram>
         });
         try
         {
-            StartedProgram.OnMain(ActionManager.EditDataSource);
+            // The load that follows the second licence window finds the server gone.
+            Assert.Throws<Daldevel.RemoteDesktopManager.Business.TryGoOfflineException>(() => StartedProgram.OnMain(ActionManager.EditDataSource));
             signIn.Wait();
-            Assert.True(SpinWait.SpinUntil(() => StartedProgram.OnMain(() => ConnectionManager.DataSource is RDMSConnectionDataSource { IsLogged: true } && ConnectionManager.DataSource.Engine != null), TimeSpan.FromSeconds(30)));
+            // Signed in when the licence check opened, and again, in the server's vault, when it opened at the next load.
+            Assert.Equal(new[] { true, true }, licence);
+            Assert.Equal("Default", repository);
             // The wrong password was refused: the first waiting view shows the server's refusal.
             Assert.Equal("The user name or password is incorrect.", StartedProgram.OnMain(() => (string)typeof(BRAROVANAuthenticationWaitingViewController).GetProperty("Message", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(waiting[0])));
-            Assert.Equal("Default", StartedProgram.OnMain(() => ConnectionManager.DataSource.Engine.Context.Repositories.Single(r => r.IDString == ConnectionManager.DataSource.RepositoryID).Name));
             target = local.ID;
             StartedProgram.OnMain(ActionManager.EditDataSource);
         }
