@@ -116,6 +116,29 @@ public partial class StartTests
     }
 
     /// <summary>
+    /// The web data entry's security questions: a question and its answer typed in their window are kept when its OK
+    /// closes it, and saved into the entry.
+    /// </summary>
+    [Fact]
+    public void TheEntryEditorSavesAWebDataEntrysSecurityQuestions()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.DataEntry };
+        entry.DataEntry.ConnectionTypes.Add(new DataEntryConnectionTypeInfo(DataEntryConnectionType.Web, string.Empty));
+        var editor = OpenNewEntryEditor(entry);
+        gtk.Run(() => Field<Gtk.Entry>(Descendants(editor).OfType<Client.Views.Connections.BaseGeneralSettingsView>().Single(), "bpd").Text = "Bank site");
+        Later(() => Field<Gtk.Button>(Descendants(editor).OfType<Client.Views.Connections.DataEntrySettings.WebDataEntrySettingsView>().Single(), "butSecurityQuestions").Click());
+        var questions = NextDialog<Client.Windows.WebDataEntrySecurityQuestionsWindow>();
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(questions, "txtQuestion1").Text = "First pet?";
+            Field<PasswordEntry>(questions, "txtAnswer1").Password = "Rex";
+        });
+        Later(() => Descendants(questions).OfType<Gtk.Button>().Single(b => b.Name == "butOk").Click());
+        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() => !questions.Visible), TimeSpan.FromSeconds(30)));
+        SaveAndFind(editor, entry, c => c.DataEntry.SecurityQuestion1 == "First pet?" && c.DataEntry.SecurityAnswer1 == "Rex");
+    }
+
+    /// <summary>
     /// A CyberArk PSM entry's override, edited in the override window: the privileged account typed on the entry's
     /// own override page, with its override checked, comes back in the override the window returns.
     /// </summary>
