@@ -220,6 +220,13 @@ namespace AppKit
 			},
 			// The pwned-count column beside the one a table comes with.
 			["PasswordAnalyzerReportViewController"] = owner => Outlet<NSTableView>(owner, "tvSessions").AddColumn(new NSTableColumn("PwnedCount")),
+			// Local, shared and private vault tabs; each tab's list controller lists the owner's model of its play lists.
+			["PlayListManagerViewController"] = owner =>
+			{
+				Tabs(owner, "tvPlayList", 3);
+				foreach (var (list, model) in new[] { ("acLocalPlayLists", "localPlayListsModel"), ("acSharedPlayLists", "sharedPlayListsModel"), ("acPrivateVaultPlayLists", "privateVaultPlayListsModel") })
+					Outlet<NSArrayController>(owner, list).Bind("contentArray", owner, model + ".content", null);
+			},
 			// The tabs' names: the tree controller lists the owner's model, the outline view shows it and gives it its selection.
 			["SecurityManagementViewController"] = owner =>
 			{

@@ -38,6 +38,29 @@ public class EntryMenuItemsTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
+    public void PlayListManagerListsTheSavedPlayListWithItsEntriesAndDeletesIt()
+    {
+        var (web, build) = (Saved("Web server", ConnectionType.RDPConfigured, "web1"), Saved("Build box", ConnectionType.SSHShell, "build1"));
+        var name = "Servers " + Guid.NewGuid();
+        StartedProgram.OnMain(() => Kernel.PlayList.SavePlayList(new ConnectionPlayList(name, new[] { web, build })));
+        Guid[] listed = null;
+
+        Click("MnuPlayListManager_Click:", (dialog, screen) =>
+        {
+            // The user selects the play list in the local tab, then deletes it with the action bar's remove button.
+            var list = (NSArrayController)typeof(PlayListManagerViewController).GetProperty("acLocalPlayLists", Private)!.GetValue(screen)!;
+            list.SetSelectedObjects(list.ArrangedObjects().Where(node => ((BindingNode)node).Text == name).ToArray());
+            listed = ((PlayListManagerViewController)screen).SelectedPlayList.ConnectionIDs;
+            var bar = (NSView)typeof(Client.Controls.ActionBar).GetField("_container", Private)!.GetValue(typeof(PlayListManagerViewController).GetProperty("actionBar", Private)!.GetValue(screen))!;
+            bar.Subviews.OfType<NSButton>().First(b => b.ToolTip == Daldevel.RemoteDesktopManager.Properties.UIResources.butRemove).PerformClick();
+            Press(dialog, "butDefaultOK_Click");
+        }, web, build);
+
+        Assert.Equal([web.ID, build.ID], listed);
+        Assert.DoesNotContain(StartedProgram.OnMain(Kernel.PlayList.GetPlayLists), p => p.Name == name);
+    }
+
+    [Fact]
     public void BatchEditOfTheSessionsSettingsSavesTheSettingChangedOnItsPage()
     {
         var (build, web) = (Saved("Build box", ConnectionType.SSHShell, "build1"), Saved("Web server", ConnectionType.RDPConfigured, "web1"));
