@@ -227,6 +227,8 @@ namespace AppKit
 				foreach (var (list, model) in new[] { ("acLocalPlayLists", "localPlayListsModel"), ("acSharedPlayLists", "sharedPlayListsModel"), ("acPrivateVaultPlayLists", "privateVaultPlayListsModel") })
 					Outlet<NSArrayController>(owner, list).Bind("contentArray", owner, model + ".content", null);
 			},
+			// The play lists to pick from: the array controller lists the owner's model.
+			["PlayListSelectorViewController"] = owner => Outlet<NSArrayController>(owner, "acTypes").Bind("contentArray", owner, "typesModel.content", null),
 			// The tabs' names: the tree controller lists the owner's model, the outline view shows it and gives it its selection.
 			["SecurityManagementViewController"] = owner =>
 			{

@@ -24,10 +24,8 @@ public class EntryMenuItemsTests : IClassFixture<StartedProgram>
 
         Click("MnuAddToPlayList_Click:", (dialog, screen) =>
         {
-            // The user picks the play list among those listed (the nib binds the list to the model).
-            var selector = (PlayListSelectorViewController)screen;
-            var list = (NSArrayController)typeof(PlayListSelectorViewController).GetProperty("acTypes", Private)!.GetValue(selector)!;
-            list.Content = selector.TypesModel.ContentArray;
+            // The user picks the play list among those listed.
+            var list = (NSArrayController)typeof(PlayListSelectorViewController).GetProperty("acTypes", Private)!.GetValue(screen)!;
             list.SetSelectedObjects(list.ArrangedObjects().Where(node => ((BindingNode)node).Text == name).ToArray());
             Press(dialog, "butDefaultOK_Click");
         }, web, build);
