@@ -1,4 +1,5 @@
 using Client.Views.Connections.ConnectionSettings;
+using Client.Views.Connections.ConnectionSettings.SshShellConnectionSettings;
 using Client.Windows.ConnectionSettings;
 using Client.Windows.Messages;
 using Daldevel.RemoteDesktopManager;
@@ -27,6 +28,30 @@ public partial class StartTests
         });
 
         Assert.True(SpinWait.SpinUntil(() => Stored().Any(c => c.ID == entry.ID && c.Name == "Web server 2"), TimeSpan.FromSeconds(30)));
+    }
+
+    [Fact]
+    public void AChangedPasswordIsKeptInThePasswordHistoryOnce()
+    {
+        Start();
+        var entry = Saved("Vault server");
+        var changed = DateTime.Now;
+
+        foreach (var name in new[] { "Vault server", "Vault server 2" })
+        {
+            var editor = Run<BaseConnectionSettingsWindow>(() => ActionStateManager.EditConnectionState.Command(EngineCurrencyManager.CurrentUIEngine, new VirtualConnectionSource(entry)));
+            gtk.Run(() =>
+            {
+                Field<Gtk.Entry>(Descendants(editor).OfType<ConnectionGeneralSettingsView>().Single(), "bpd").Text = name;
+                Field<Client.Views.Controls.PasswordEntry>(Descendants(editor).OfType<SshShellConnectionSettingsGeneralView>().Single(), "txtPassword").Password = "secret-1";
+                Field<Gtk.Button>(editor, "butSave").Click();
+            });
+            Assert.True(SpinWait.SpinUntil(() => Stored().Any(c => c.ID == entry.ID && c.Name == name && c.Terminal.Password == "secret-1"), TimeSpan.FromSeconds(30)));
+        }
+
+        var history = Stored().Single(c => c.ID == entry.ID).MetaInformation.PasswordHistory;
+        Assert.Equal("secret-1", Assert.Single(history).Password);
+        Assert.InRange(history[0].ModifiedDateTime, changed, DateTime.Now);
     }
 
     [Fact]

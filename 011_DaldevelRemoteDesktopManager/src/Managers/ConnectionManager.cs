@@ -1196,6 +1196,7 @@ public static partial class ConnectionManager
     /// </summary>
     private static void DoSaveConnection(ConnectionEngine engine, Business.Connection connection, Business.Connection originalConnection = null)
     {
+        BeforeSaveConnection(engine.DataSource, connection);
         engine.DataSource.SaveConnection(connection, engine);
     }
 
