@@ -9,5 +9,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public BeyondTrustPasswordSafeConsoleConnectionTypeDescriptor() : base(nameof(ConnectionType.BeyondTrustPasswordSafeConsole), ConnectionType.BeyondTrustPasswordSafeConsole, nameof(ConnectionType.BeyondTrustPasswordSafeConsole))
         {
         }
+
+        /// <summary>
+        /// The host typed on the kind's page, kept in its BeyondTrustPasswordSafeConsole settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.BeyondTrustPasswordSafeConsole.Host;
+
+        public override void SetHost(Connection connection, string host) => connection.BeyondTrustPasswordSafeConsole.Host = host;
     }
 }

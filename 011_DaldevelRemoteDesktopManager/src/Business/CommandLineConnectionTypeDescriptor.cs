@@ -11,5 +11,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public CommandLineConnectionTypeDescriptor() : base(UIResources.lblCommandLine, ConnectionType.CommandLine, SvgNames.CommandLine)
         {
         }
+
+        /// <summary>
+        /// The host typed on the kind's page, kept in its Cmd settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.Cmd.Host;
+
+        public override void SetHost(Connection connection, string host) => connection.Cmd.Host = host;
     }
 }

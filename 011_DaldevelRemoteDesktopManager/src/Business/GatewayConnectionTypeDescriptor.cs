@@ -11,5 +11,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         public GatewayConnectionTypeDescriptor() : base(nameof(ConnectionType.Gateway), ConnectionType.Gateway, SvgNames.Gateway)
         {
         }
+
+        /// <summary>
+        /// The gateway host typed on the kind's page, kept in its RDP settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.RDP.GatewayHostname;
+
+        public override void SetHost(Connection connection, string host) => connection.RDP.GatewayHostname = host;
     }
 }

@@ -16,6 +16,13 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
+        /// The host typed on the kind's page, kept in its HyperV settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.HyperV.Host;
+
+        public override void SetHost(Connection connection, string host) => connection.HyperV.Host = host;
+
+        /// <summary>
         /// A remote desktop entry to the Hyper-V host, with the entry's credentials; null when the
         /// entry names no host.
         /// </summary>

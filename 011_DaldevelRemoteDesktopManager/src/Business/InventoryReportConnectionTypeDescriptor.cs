@@ -11,5 +11,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             SupportEmbedded = true;
             SupportExternal = true;
         }
+
+        /// <summary>
+        /// The host typed on the kind's page, kept in its InventoryReport settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.InventoryReport.Host;
+
+        public override void SetHost(Connection connection, string host) => connection.InventoryReport.Host = host;
     }
 }

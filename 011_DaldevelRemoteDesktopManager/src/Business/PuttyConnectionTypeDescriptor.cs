@@ -11,6 +11,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             SupportEmbedded = true;
         }
 
+        /// <summary>
+        /// The host typed on the kind's page, kept in its Putty settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.Putty.Host;
+
+        public override void SetHost(Connection connection, string host) => connection.Putty.Host = host;
+
         /// <summary>The entry's user name and password are its PuTTY login's.</summary>
         public override string GetHostUserName(Connection connection) => connection?.Putty.LoginName;
 

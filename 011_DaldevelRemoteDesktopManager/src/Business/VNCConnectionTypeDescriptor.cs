@@ -14,5 +14,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             SupportEmbedded = true;
             SupportExternal = true;
         }
+
+        /// <summary>
+        /// The host typed on the kind's page, kept in its VNC settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.VNC.Host;
+
+        public override void SetHost(Connection connection, string host) => connection.VNC.Host = host;
     }
 }

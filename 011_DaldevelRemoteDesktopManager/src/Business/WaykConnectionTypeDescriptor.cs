@@ -23,5 +23,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             // Marks the type as retired while leaving all of its support flags set.
             IsDeprecated = true;
         }
+
+        /// <summary>
+        /// The host typed on the kind's page, kept in its Wayk settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.Wayk.Host;
+
+        public override void SetHost(Connection connection, string host) => connection.Wayk.Host = host;
     }
 }

@@ -13,5 +13,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             SupportEmbedded = true;
             SupportExternal = true;
         }
+
+        /// <summary>
+        /// The host typed on the kind's page, kept in its WebDav settings.
+        /// </summary>
+        public override string GetHost(Connection connection) => connection?.WebDav.Host;
+
+        public override void SetHost(Connection connection, string host) => connection.WebDav.Host = host;
     }
 }

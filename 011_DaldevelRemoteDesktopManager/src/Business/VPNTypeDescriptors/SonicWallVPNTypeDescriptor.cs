@@ -24,6 +24,24 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors
         public override bool SupportCredentials => true;
 
         /// <summary>
+        /// The host is the server typed on the type's page (SonicServer).
+        /// </summary>
+        public override string GetHost(Connection connection)
+        {
+            return connection?.VPN.SonicServer;
+        }
+
+        public override void SetHost(Connection connection, string host)
+        {
+            if (connection == null)
+            {
+                return;
+            }
+
+            connection.VPN.SonicServer = host;
+        }
+
+        /// <summary>
         /// Reads SonicPassword, not VPN.Password. Values set through another type are therefore not
         /// seen here.
         /// </summary>

@@ -121,6 +121,24 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors
         public override bool SupportVPNOpen => false;
 
         /// <summary>
+        /// The host typed on the type's page, kept in the entry's AzureBastion settings.
+        /// </summary>
+        public override string GetHost(Connection connection)
+        {
+            return connection?.AzureBastion.Host;
+        }
+
+        public override void SetHost(Connection connection, string host)
+        {
+            if (connection == null)
+            {
+                return;
+            }
+
+            connection.AzureBastion.Host = host;
+        }
+
+        /// <summary>
         /// The dynamic port is stored as the connection's own host port; vpn must not be null.
         /// </summary>
         public override void SetDynamicPort(Connection vpn, int port)
