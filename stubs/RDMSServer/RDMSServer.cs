@@ -2,8 +2,8 @@
 // stand-in calls it (011 src/Daldevel/Server/ApiWrapper/RDMSWebClient.cs): one JSON POST to api/<call name> with the
 // call's arguments as the body, answered with the call's result. Only the calls a server data source makes to sign in
 // and to list, add and delete its entries (and the entry states, data source information, user and application
-// lists and sign-out its load asks for, and the entry states a delete clears). One account (--user, --password) and
-// one vault, Default, kept in memory.
+// lists and sign-out its load asks for, the entry states a delete clears and the log entry it writes). One account
+// (--user, --password), one vault, Default, and the log entries written, kept in memory.
 // Sign-in: LoginOAuth with a refresh token the server gave answers new tokens; without one it answers a code and the
 // address where the user signs in (a POST of username and password there, as the browser's form would send them);
 // asked again with the code it answers Busy until then, the tokens once the account signed in, and a refusal for a
@@ -27,6 +27,7 @@ public static class RDMSServer
         var userID = Guid.NewGuid();
         var vault = new JsonObject { ["ID"] = Guid.NewGuid(), ["Name"] = "Default", ["Description"] = "" };
         var entries = new ConcurrentDictionary<Guid, JsonObject>();
+        var log = new ConcurrentQueue<JsonObject>();
         var cacheID = Guid.NewGuid().ToString();
         // Sign-ins under way by code: null while the user hasn't signed in, else whether the password was right.
         var signIns = new ConcurrentDictionary<string, bool?>();
@@ -117,6 +118,12 @@ public static class RDMSServer
             if (!entries.TryRemove(Guid.Parse((string)(await Body(r))["connectionId"]), out _))
                 return Answer(NotFound);
             cacheID = Guid.NewGuid().ToString();
+            return Answer(Success);
+        });
+        // The entry of the server's log a delete writes (the entry, who, when, what).
+        app.MapPost("/api/AddLogEntry", async (HttpRequest r) =>
+        {
+            log.Enqueue((JsonObject)(await Body(r))["logEntry"]?.DeepClone());
             return Answer(Success);
         });
 

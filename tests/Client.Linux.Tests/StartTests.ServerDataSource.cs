@@ -88,13 +88,14 @@ public partial class StartTests
         Assert.Equal(["Mail server", "Web server"], gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Select(c => c.Name).Order().ToArray()));
 
         // One deleted, through the delete action's steps (past its licence-gated button), with no instance of the data
-        // source left but the loaded one (its engine holds it weakly): the server no longer lists it.
+        // source left but the loaded one (its engine holds it weakly): the delete runs to its end (its wait window closes;
+        // the server's log of the deletion taken), and the server no longer lists it.
         GC.Collect();
         GC.WaitForPendingFinalizers();
         var mail = gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Single(c => c.Name == "Mail server"));
         var question = Run<ActionsMessageDialog>(() => ActionStateManager.DeleteConnectionState.Command(EngineCurrencyManager.CurrentUIEngine, new VirtualConnectionSource(mail)));
         gtk.Run(() => Descendants(question).OfType<Gtk.Button>().Single(b => b.Label == "lblYes").Click());
-        ServerLoaded(() => ConnectionManager.DataSource.Engine.Connections.All(c => c.ID != mail.ID));
+        ServerLoaded(() => ConnectionManager.DataSource.Engine.Connections.All(c => c.ID != mail.ID) && !Gtk.Window.ListToplevels().OfType<WaitProgressWindow>().Any(w => w.Visible));
         SwitchTo(local.IDString);
         SwitchTo(serverId);
         ServerLoaded(() => true);
