@@ -143,18 +143,35 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Replaces the engine's entries with the list, without the cache merge: null entries are
-        /// skipped, an attached-file entry becomes the engine's root as in the merge, and the whole
-        /// list is written to the offline copy.
+        /// skipped, an attached-file entry becomes the engine's root and a data source without a
+        /// global vault sets its shared templates and global images apart as in the merge, and the
+        /// whole list is written to the offline copy.
         /// </summary>
         private static void DoSetConnections(ConnectionEngine engine, Connection[] connectionList)
         {
             var connections = connectionList?.Where(c => c != null).ToArray() ?? [];
+            var dataSource = engine.DataSource;
+            // As in the merge: outside an embedded vault, a data source without a global vault reads
+            // its shared templates and global images with its entries; they go to the templates and
+            // the images, not among the entries.
+            var setApart = dataSource.VaultMode != VaultMode.Embedded && !dataSource.IsGlobalVaultSupported;
 
             engine.InternalConnectionList.Clear();
             foreach (var root in connections.Where(c => c.ConnectionType == ConnectionType.AttachedFile))
                 engine.RootConnection = root;
 
-            engine.InternalConnectionList.AddRange(connections.Where(c => c.ConnectionType != ConnectionType.AttachedFile).ToArray());
+            var entries = new List<Connection>();
+            foreach (var connection in connections.Where(c => c.ConnectionType != ConnectionType.AttachedFile))
+            {
+                if (setApart && connection.SharedTemplate)
+                    TemplateManager.LegacyAddTemplate(connection, false);
+                else if (setApart && connection.IsGlobalCustomImage())
+                    CustomImageManager.SaveImage(connection, true);
+                else
+                    entries.Add(connection);
+            }
+
+            engine.InternalConnectionList.AddRange(entries.ToArray());
             OfflineManager.SynchronizeToOffline(engine, connections);
         }
 
