@@ -23,7 +23,8 @@ public partial class StartTests
 
     /// <summary>
     /// Save as template (shared, on the local data source) through the template editor: the template is listed in the Add
-    /// from template menu and no entry is added; the menu's item then adds an entry of its kind and host.
+    /// from template menu and no entry is added, also once the data source is read again whole; the menu's item then adds
+    /// an entry of its kind and host.
     /// </summary>
     [Fact]
     public void AnEntrySavedAsATemplateIsListedAndAddsAnEntry()
@@ -45,13 +46,18 @@ public partial class StartTests
         // warnings are closed as at the start.
         var menu = UIManager.MainMenuManager.EditMenuManager;
         Gtk.MenuItem item = null;
-        Assert.True(SpinWait.SpinUntil(() => gtk.Run(() =>
+        bool Listed() => gtk.Run(() =>
         {
             Gtk.Window.ListToplevels().OfType<Client.Windows.Messages.ActionsMessageDialog>().Where(d => d.Visible).ToList().ForEach(d => d.Respond(Gtk.ResponseType.Ok));
             menu.RefreshTemplates(new ConnectionControlStates(EngineCurrencyManager.CurrentUIEngine, window));
             item = ((Gtk.Menu)((Gtk.MenuItem)menu.MnuAddFromTemplate.Widget).Submenu).Children.OfType<Gtk.MenuItem>().FirstOrDefault(i => (string)i.Data["tag"] == templateID.ToString());
             return item != null;
-        }), TimeSpan.FromSeconds(30)));
+        });
+        Assert.True(SpinWait.SpinUntil(Listed, TimeSpan.FromSeconds(30)));
+
+        // The data source read again whole, as File > Data Sources (or the start) reads it: the template is listed, no entry.
+        SwitchTo(gtk.Run(() => ConnectionManager.DataSource.IDString));
+        Assert.True(SpinWait.SpinUntil(Listed, TimeSpan.FromSeconds(30)));
         Assert.Equal("Gateway template", gtk.Run(() => item.Label));
         Assert.DoesNotContain(gtk.Run(() => ConnectionManager.DataSource.Engine.Connections), c => c.ID == templateID);
 
