@@ -1,9 +1,10 @@
 // Stand-in for the maker's server (the server data source's), which can't be had: its web API as the core's client
 // stand-in calls it (011 src/Daldevel/Server/ApiWrapper/RDMSWebClient.cs): one JSON POST to api/<call name> with the
 // call's arguments as the body, answered with the call's result. Only the calls a server data source makes to sign in
-// and to list, add and delete its entries (and the entry states, data source information, user and application
-// lists and sign-out its load asks for, the entry states a delete clears and the log entry it writes). One account
-// (--user, --password), one vault, Default, and the log entries written, kept in memory.
+// and to list, add, edit and delete its entries (and the entry states, data source information, user and application
+// lists and sign-out its load asks for, the edit lock and check-out an edit reads and the lock it takes and releases,
+// the entry states a delete clears and the log entry it writes). One account (--user, --password), one vault, Default,
+// the entries' edit locks and the log entries written, kept in memory.
 // Sign-in: LoginOAuth with a refresh token the server gave answers new tokens; without one it answers a code and the
 // address where the user signs in (a POST of username and password there, as the browser's form would send them);
 // asked again with the code it answers Busy until then, the tokens once the account signed in, and a refusal for a
@@ -15,8 +16,8 @@ using System.Text.Json.Nodes;
 
 public static class RDMSServer
 {
-    // SaveResult and ServerLoginResult values of the core's data model.
-    private const int Success = 1, AccessDenied = 2, NotFound = 6, Busy = 14;
+    // SaveResult and ServerLoginResult values of the core's data model, and its edit lock's ConnectionStateType.
+    private const int Success = 1, AccessDenied = 2, NotFound = 6, Busy = 14, LockEdit = 1;
 
     public static void Main(string[] args) => Create(args).Run();
 
@@ -88,7 +89,6 @@ public static class RDMSServer
 
         app.MapPost("/api/GetPrivateWebInstanceInformation", () => Answer(Success, new JsonObject()));
         app.MapPost("/api/GetDataSourceInfo", () => Answer(Success, new JsonObject()));
-        app.MapPost("/api/GetAllConnectionStates", () => Answer(Success, new JsonArray()));
         app.MapPost("/api/LogOut", (HttpRequest r) => Answer(accessTokens.TryRemove(r.Headers.Authorization.ToString().Replace("Bearer ", ""), out _) ? Success : NotFound));
         app.MapPost("/api/GetUsersList", () => Answer(Success, new JsonArray(new JsonObject { ["ID"] = userID, ["Name"] = user, ["IsAdministrator"] = true, ["IsEnabled"] = true })));
         app.MapPost("/api/GetApplicationsList", () => Answer(Success, new JsonArray()));
@@ -109,9 +109,33 @@ public static class RDMSServer
             cacheID = Guid.NewGuid().ToString();
             return Answer(Success);
         });
-        // The entry states a delete clears first (check-out, open sessions, edit lock): the server keeps none
-        // (GetAllConnectionStates), so an entry it holds has none to clear.
-        foreach (var call in new[] { "CheckIn", "MarkAsClosedRunnings", "ReleaseLockEdit" })
+        // Entry states: the edit lock an entry's editor takes (LockEdit) until it is closed or the entry deleted
+        // (ReleaseLockEdit), who and when, as the core's ConnectionStateInformationDetail is read; the server keeps no
+        // check-outs and no open sessions (CheckOut and the session states aren't served), so CheckIn and
+        // MarkAsClosedRunnings, which a delete calls first, have none to clear, and GetCheckOut answers none.
+        var locks = new ConcurrentDictionary<Guid, JsonObject>();
+        app.MapPost("/api/LockEdit", async (HttpRequest r) =>
+        {
+            var id = (Guid)(await Body(r))["connectionID"];
+            if (!entries.ContainsKey(id))
+                return Answer(NotFound);
+            locks[id] = new JsonObject
+            {
+                ["ConnectionID"] = id, ["State"] = LockEdit, ["UserID"] = userID, ["CreationUsername"] = user, ["CreationLoggedUserName"] = user,
+                ["CreationDate"] = DateTime.UtcNow, ["RepositoryID"] = vault["ID"]?.DeepClone()
+            };
+            return Answer(Success);
+        });
+        app.MapPost("/api/GetLockEdit", async (HttpRequest r) => Answer(Success, locks.GetValueOrDefault((Guid)(await Body(r))["connectionID"])?.DeepClone()));
+        app.MapPost("/api/GetCheckOut", () => Answer(Success));
+        app.MapPost("/api/GetAllConnectionStates", () => Answer(Success, new JsonArray(locks.Values.Select(l => l.DeepClone()).ToArray())));
+        app.MapPost("/api/ReleaseLockEdit", async (HttpRequest r) =>
+        {
+            var id = (Guid)(await Body(r))["connectionID"];
+            locks.TryRemove(id, out _);
+            return Answer(entries.ContainsKey(id) ? Success : NotFound);
+        });
+        foreach (var call in new[] { "CheckIn", "MarkAsClosedRunnings" })
             app.MapPost("/api/" + call, async (HttpRequest r) => Answer(entries.ContainsKey((Guid)(await Body(r))["connectionID"]) ? Success : NotFound));
         app.MapPost("/api/DeleteConnection", async (HttpRequest r) =>
         {

@@ -18,7 +18,8 @@ namespace Client.Linux.Tests;
 /// the sign-in opens the server's sign-in address in the browser (a stand-in xdg-open on PATH that keeps the address)
 /// and the user signs in there. A wrong password is refused and the waiting window shows the server's refusal; the load
 /// then asks again, and signed in with the right password the data source lists its vault. Signed in, it saves new entries
-/// on the server, lists them again after a switch away and back, and deletes one there.
+/// on the server, lists them again after a switch away and back, edits one under the server's edit lock (its new name
+/// and password kept there, the lock released on closing), and deletes the other there.
 /// </summary>
 public partial class StartTests
 {
@@ -49,7 +50,7 @@ public partial class StartTests
     }
 
     [Fact]
-    public void AServerDataSourceSavesTwoNewEntriesListsThemAgainAndDeletesOne()
+    public void AServerDataSourceSavesTwoNewEntriesListsThemAgainEditsOneAndDeletesTheOther()
     {
         Start();
         var local = ConnectionManager.DataSource;
@@ -87,6 +88,35 @@ public partial class StartTests
         ServerLoaded(() => true);
         Assert.Equal(["Mail server", "Web server"], gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Select(c => c.Name).Order().ToArray()));
 
+        // One edited through the edit action's steps (past its licence-gated button): the editor opens under the server's
+        // edit lock; its name and password changed and saved, the server lists the new name after a switch away and back,
+        // the password history shows the change, and the entry opens again (the lock was released on closing).
+        var web = gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Single(c => c.Name == "Web server"));
+        var edit = Run<BaseConnectionSettingsWindow>(() => ActionStateManager.EditConnectionState.Command(EngineCurrencyManager.CurrentUIEngine, new VirtualConnectionSource(web)));
+        gtk.Run(() =>
+        {
+            Field<Gtk.Entry>(Descendants(edit).OfType<ConnectionGeneralSettingsView>().Single(), "bpd").Text = "Web server 2";
+            Field<PasswordEntry>(Descendants(edit).OfType<SshShellConnectionSettingsGeneralView>().Single(), "txtPassword").Password = "secret-1";
+            Field<Gtk.Button>(edit, "butSave").Click();
+        });
+        ServerLoaded(() => !edit.Visible);
+        SwitchTo(local.IDString);
+        SwitchTo(serverId);
+        ServerLoaded(() => true);
+        Assert.Equal(["Mail server", "Web server 2"], gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Select(c => c.Name).Order().ToArray()));
+        web = gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Single(c => c.ID == web.ID));
+        var history = Run<PasswordHistoryWindow>(() => ActionStateManager.ViewPasswordHistoryState.Command(EngineCurrencyManager.CurrentUIEngine, new VirtualConnectionSource(web)));
+        var changes = new List<Daldevel.RemoteDesktopManager.Business.PasswordHistory>();
+        gtk.Run(() =>
+        {
+            Field<Gtk.ListStore>(history, "storePasswordHistory").Foreach((model, _, row) => { changes.Add((Daldevel.RemoteDesktopManager.Business.PasswordHistory)model.GetValue(row, 6)); return false; });
+            Field<Gtk.Button>(history, "butOk").Click();
+        });
+        Assert.Equal("secret-1", Assert.Single(changes).Password);
+        edit = Run<BaseConnectionSettingsWindow>(() => ActionStateManager.EditConnectionState.Command(EngineCurrencyManager.CurrentUIEngine, new VirtualConnectionSource(web)));
+        gtk.Run(() => Named(edit, "butCancel").Click());
+        ServerLoaded(() => !edit.Visible);
+
         // One deleted, through the delete action's steps (past its licence-gated button), with no instance of the data
         // source left but the loaded one (its engine holds it weakly): the delete runs to its end (its wait window closes;
         // the server's log of the deletion taken), and the server no longer lists it.
@@ -99,7 +129,7 @@ public partial class StartTests
         SwitchTo(local.IDString);
         SwitchTo(serverId);
         ServerLoaded(() => true);
-        Assert.Equal(["Web server"], gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Select(c => c.Name).ToArray()));
+        Assert.Equal(["Web server 2"], gtk.Run(() => ConnectionManager.DataSource.Engine.Connections.Select(c => c.Name).ToArray()));
         SwitchTo(local.IDString);
         server.DisposeAsync().AsTask().Wait();
     }
