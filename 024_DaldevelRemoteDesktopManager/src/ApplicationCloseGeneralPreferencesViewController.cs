@@ -30,6 +30,15 @@ namespace Daldevel.RemoteDesktopManager
         
         public override AppKit.NSImage Icon => AppKit.NSImage.ImageNamed(NSImageNamePreferencesGeneral);
 
+        [Export("ConfirmExit")]
+        public bool ConfirmExit { get => Model.ConfirmExit; set => Model.ConfirmExit = value; }
+
+        [Export("CheckOpenedConnectionOnClose")]
+        public bool CheckOpenedConnectionOnClose { get => Model.CheckOpenedConnectionOnClose; set => Model.CheckOpenedConnectionOnClose = value; }
+
+        [Export("CheckCheckedOutConnectionOnClose")]
+        public bool CheckCheckedOutConnectionOnClose { get => Model.CheckCheckedOutConnectionOnClose; set => Model.CheckCheckedOutConnectionOnClose = value; }
+
         public override void LoadView()
         {
             UIBox box = grid.CreateBox(UIResources.gbApplicationClose);

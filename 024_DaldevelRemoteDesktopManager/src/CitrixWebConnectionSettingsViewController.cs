@@ -65,7 +65,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// Exported for key-value coding so the password view's "hidden" binding can observe it.
         /// </summary>
-        [Export("loginEnabled")]
+        [Export("LoginEnabled")]
         public bool LoginEnabled
         {
             get { return _loginEnabled; }

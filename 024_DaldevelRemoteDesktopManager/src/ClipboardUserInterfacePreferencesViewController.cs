@@ -28,6 +28,32 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public override NSImage Icon => NSImage.ImageNamed(AppkitConstants.NSImageNameComputer);
 
+        /// <summary>
+        /// The clear delay option as the page binds it: a negative delay keeps its length while clearing is
+        /// off; turned on without a delay it takes the field's least, 10 seconds.
+        /// </summary>
+        [Export("Clipboard")]
+        public ClipboardUserInterfacePreferencesViewController Clipboard => this;
+
+        [Export("ClearClipboardEnabled")]
+        public bool ClearClipboardEnabled
+        {
+            get => Model.ClearClipboardDelay > 0;
+            set
+            {
+                WillChangeValue("ClearClipboardDelay");
+                Model.ClearClipboardDelay = value ? System.Math.Max(Model.AbsoluteClearClipboardDelay, 10) : -Model.AbsoluteClearClipboardDelay;
+                DidChangeValue("ClearClipboardDelay");
+            }
+        }
+
+        [Export("ClearClipboardDelay")]
+        public int ClearClipboardDelay
+        {
+            get => Model.AbsoluteClearClipboardDelay;
+            set => Model.ClearClipboardDelay = ClearClipboardEnabled ? value : -value;
+        }
+
         public override void LoadView()
         {
             UIGrid.UIGrid grid = new UIGrid.UIGrid("clipboardGridView");

@@ -80,9 +80,9 @@ namespace Daldevel.RemoteDesktopManager
             // the handbook one take effect.
             tabView.RefreshButtons();
 
-            // Binds the information view to this controller's "Connection" key so it follows the
+            // Binds the information view to this controller's "connectionModel" key so it follows the
             // selection without explicit reloads.
-            _connectionMetaInformationViewController.Bind(new NSString("Connection"), this, "Connection", ObjectHelper.NSDictionaryEmpty);
+            _connectionMetaInformationViewController.Bind(new NSString("connectionModel"), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
 
             // Without an edit menu manager no action buttons are added and saved options are not
             // loaded; base.AwakeFromNib is also skipped on this path.

@@ -48,6 +48,26 @@ namespace Daldevel.RemoteDesktopManager
 		}
 
 		/// <summary>
+		/// The options as the page binds them ("option.AutoFocusOnDashboard"), answered from its Model.
+		/// </summary>
+		[Export("option")]
+		public DashboardUserInterfacePreferencesViewController Option => this;
+
+		[Export("AutoFocusOnDashboard")]
+		public bool AutoFocusOnDashboard
+		{
+			get => Model.Option.AutoFocusDashboard;
+			set => Model.Option.AutoFocusDashboard = value;
+		}
+
+		[Export("AllowSpecialOpenOptionsInDashboard")]
+		public bool AllowSpecialOpenOptionsInDashboard
+		{
+			get => Model.AllowSpecialOpenInDashboard;
+			set => Model.AllowSpecialOpenInDashboard = value;
+		}
+
+		/// <summary>
 		/// Loads the view.
 		/// </summary>
 		public override void LoadView()

@@ -191,7 +191,7 @@ namespace Daldevel.RemoteDesktopManager
 		public void Disable()
 		{
 			// Unbinds in the reverse order of Enable: header first, then this controller, then
-			// drops the frame observer.
+			// drops the connection model observer.
 			this.connectionHeaderViewController.Unbind(ObjectHelper.Frame);
 			Unbind(ObjectHelper.Frame);
 
@@ -200,7 +200,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		public void Enable()
 		{
-			// Frame changes refresh the details view, but not while the source is loading, to
+			// Connection model changes refresh the details view, but not while the source is loading, to
 			// avoid switching views on partial data.
 			this.observingHandler.StartObserving(this, ObjectHelper.Frame, NSKeyValueObservingOptions.New, (keyPath, ofObject, change) =>
 			{
@@ -454,7 +454,7 @@ namespace Daldevel.RemoteDesktopManager
 					if (this.detailsViewController != null)
 					{
 						// The previous controller is unbound before the new one is bound, so only
-						// one details controller follows this frame.
+						// one details controller follows this connection model.
 						this.detailsViewController.Unbind(ObjectHelper.Frame);
 					}
 

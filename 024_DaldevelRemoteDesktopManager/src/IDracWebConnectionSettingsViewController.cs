@@ -106,7 +106,7 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.ShowToggleButton = true;
 
             pvPassword.TextField.Bind(new NSString("ForceSavePassword"), ConnectionModel.IDrac, "ForceSavePassword", ObjectHelper.NSDictionaryEmpty);
-            pvPassword.TextField.Bind(new NSString("enabled"), this, "userNameEmpty", ObjectHelper.NSDictionaryEmpty);
+            pvPassword.TextField.Bind(new NSString("enabled"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
             pvPassword.Bind(new NSString("PasswordOptionExtended"), ConnectionModel, "PasswordOptionExtended", ObjectHelper.NSDictionaryEmpty);
         }
 

@@ -32,6 +32,9 @@ namespace Daldevel.RemoteDesktopManager
             get { return NSImage.ImageNamed(AppkitConstants.NSImageNameComputer); }
         }
 
+        [Export("availableKeyboardTypes")]
+        NSArray AvailableKeyboardTypes => Model.AvailableKeyboardTypes;
+
         NSArray _availableDefaultBooleans;
 
         [Export("availableDefaultBooleans")]

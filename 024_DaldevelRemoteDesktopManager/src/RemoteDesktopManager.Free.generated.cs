@@ -249,7 +249,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// The port selector shows vpnEnabled as its enabled state, so it follows whether the
 			// VPN is turned on.
-			psPort.Bind("port", this, "port", ObjectHelper.NSDictionaryEmpty);
+			psPort.Bind("port", this, "vpnProxyType.proxyPort", ObjectHelper.NSDictionaryEmpty);
 			psPort.Bind("enabled", this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
 
 			// This is called once at load so the default port label matches the current proxy type
@@ -259,7 +259,7 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.ShowToggleButton = true;
 			pvPassword.ShowOptionButton = true;
 
-			pvPassword.TextField.Bind(Client.Controls.PasswordView.ValueProperty, this, Client.Controls.PasswordView.ValueProperty, ObjectHelper.NSDictionaryEmpty);
+			pvPassword.TextField.Bind(Client.Controls.PasswordView.ValueProperty, this, "vpnProxyType.password", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(Client.Controls.PasswordView.EnabledProperty, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(Client.Controls.PasswordView.VpnEnabledProperty, this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(Client.Controls.PasswordView.UsageProperty, this, "vpnLoginEnabled", ObjectHelper.NSDictionaryEmpty);

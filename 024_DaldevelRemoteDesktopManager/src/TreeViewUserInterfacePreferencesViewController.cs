@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using Foundation;
 using AppKit;
 using CoreGraphics;
@@ -29,6 +30,73 @@ namespace Daldevel.RemoteDesktopManager
 
 		#endregion
 
+		#region Bindings
+
+		// The options as the page binds them, answered from its Model: each pop-up's values are the option's enum
+		// value models, its descriptions their texts and its selection the model of the option's value.
+		static NSArray Texts(NSArray values) => NSArray.FromStrings(values.ToManagedArray<Client.Scaffolds.EnumValueModel>().Select(x => x.Text).ToArray());
+
+		static Client.Scaffolds.EnumValueModel Selected(NSArray values, int value) => values.ToManagedArray<Client.Scaffolds.EnumValueModel>().FirstOrDefault(x => x.Value == value);
+
+		[Export("ShortcutOverlayValues")]
+		NSArray ShortcutOverlayValues => Model.AvailableShortcutOverlayMode;
+
+		[Export("ShortcutOverlayDescriptions")]
+		NSArray ShortcutOverlayDescriptions => Texts(Model.AvailableShortcutOverlayMode);
+
+		[Export("ShortcutOverlay")]
+		Client.Scaffolds.EnumValueModel ShortcutOverlay
+		{
+			get => Selected(Model.AvailableShortcutOverlayMode, (int)Model.Option.ShortcutOverlayMode);
+			set => Model.Option.ShortcutOverlayMode = (ShortcutOverlayMode)value.Value;
+		}
+
+		[Export("JumpDisplayClueValues")]
+		NSArray JumpDisplayClueValues => Model.AvailableJumpDisplayClues;
+
+		[Export("JumpDisplayClueDescriptions")]
+		NSArray JumpDisplayClueDescriptions => Texts(Model.AvailableJumpDisplayClues);
+
+		[Export("JumpDisplayClue")]
+		Client.Scaffolds.EnumValueModel JumpDisplayClue
+		{
+			get => Selected(Model.AvailableJumpDisplayClues, (int)Model.Option.JumpDisplayClue);
+			set => Model.Option.JumpDisplayClue = (Daldevel.RemoteDesktopManager.JumpDisplayClue)value.Value;
+		}
+
+		[Export("DefaultVaultRootValues")]
+		NSArray DefaultVaultRootValues => Model.AvailableDefaultVaultRootLabels;
+
+		[Export("DefaultVaultRootDescriptions")]
+		NSArray DefaultVaultRootDescriptions => Texts(Model.AvailableDefaultVaultRootLabels);
+
+		[Export("DefaultVaultRoot")]
+		Client.Scaffolds.EnumValueModel DefaultVaultRoot
+		{
+			get => Selected(Model.AvailableDefaultVaultRootLabels, (int)Model.Option.DefaultVaultRootLabel);
+			set => Model.Option.DefaultVaultRootLabel = (VaultRootLabel)value.Value;
+		}
+
+		[Export("AutoFocusTabOnItemSelect")]
+		bool AutoFocusTabOnItemSelect { get => Model.AutoFocusTabOnItemSelect; set => Model.AutoFocusTabOnItemSelect = value; }
+
+		[Export("AutoFocusTabContentOnSelect")]
+		bool AutoFocusTabContentOnSelect { get => Model.AutoFocusTabContentOnSelect; set => Model.AutoFocusTabContentOnSelect = value; }
+
+		[Export("AutoFocusItemOnTabSelect")]
+		bool AutoFocusItemOnTabSelect { get => Model.AutoFocusItemOnTabSelect; set => Model.AutoFocusItemOnTabSelect = value; }
+
+		[Export("DragAndDropDisabled")]
+		bool DragAndDropDisabled { get => Model.DisableDragAndDrop; set => Model.DisableDragAndDrop = value; }
+
+		[Export("LoadCredentialsInSessions")]
+		bool LoadCredentialsInSessions { get => Model.LoadCredentialsInSessions; set => Model.LoadCredentialsInSessions = value; }
+
+		[Export("LoadSessionToolInSessions")]
+		bool LoadSessionToolInSessions { get => Model.LoadSessionToolInSessions; set => Model.LoadSessionToolInSessions = value; }
+
+		#endregion
+
 		#region Protected Methods
 
 		public override NSImage Icon
@@ -47,13 +115,11 @@ namespace Daldevel.RemoteDesktopManager
 
 			UILabelCell lblShortcutOverlay = new UILabelCell(UIResources.lblShortcutOverlay, 250f, true);
 			UIPopUpButtonCell cboShortcutOverlay = new UIPopUpButtonCell(260f);
-			// The menu's entries come from ShortcutOverlay while its descriptions come from
+			// The menu's entries come from ShortcutOverlayValues while its descriptions come from
 			// ShortcutOverlayDescriptions, so both properties must return lists of the same length
 			// and order.
-			cboShortcutOverlay.NativeButton.Bind("contentValues", this, "ShortcutOverlay", null);
+			cboShortcutOverlay.NativeButton.Bind("contentValues", this, "ShortcutOverlayValues", null);
 			cboShortcutOverlay.NativeButton.Bind("contentValuesDescriptions", this, "ShortcutOverlayDescriptions", null);
-			// selectValue is bound to the same ShortcutOverlay key as contentValues, unlike the
-			// other pop-ups, which use a separate values key and a selection key.
 			cboShortcutOverlay.NativeButton.Bind("selectValue", this, "ShortcutOverlay", null);
 
 			UIRow rowShortcutOverlay = boxGeneral.CreateStandardRow(lblShortcutOverlay, cboShortcutOverlay);

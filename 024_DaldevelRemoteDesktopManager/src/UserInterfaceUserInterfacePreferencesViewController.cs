@@ -38,6 +38,79 @@ namespace Daldevel.RemoteDesktopManager
 
         public override AppKit.NSImage Icon => AppKit.NSImage.ImageNamed(NSImageNameComputer);
 
+        // The options under the names the page binds, answered from its Model.
+
+        [Export("AllowRearrangingTabs")]
+        public bool AllowRearrangingTabs { get => Model.AllowRearrangingTabs; set => Model.AllowRearrangingTabs = value; }
+
+        [Export("AllowLeftTabStripToDock")]
+        public bool AllowLeftTabStripToDock { get => Model.AllowLeftTabStripToDock; set => Model.AllowLeftTabStripToDock = value; }
+
+        [Export("PasswordHide")]
+        public bool PasswordHide { get => Model.PasswordHide; set => Model.PasswordHide = value; }
+
+        [Export("ShowGroupInTabTitle")]
+        public bool ShowGroupInTabTitle { get => Model.ShowGroupInTabTitle; set => Model.ShowGroupInTabTitle = value; }
+
+        [Export("ShowTabStripUndockedWindows")]
+        public bool ShowTabStripUndockedWindows { get => Model.ShowTabStripUndockedWindows; set => Model.ShowTabStripUndockedWindows = value; }
+
+        [Export("HideStatusBar")]
+        public bool HideStatusBar { get => Model.HideStatusBar; set => Model.HideStatusBar = value; }
+
+        [Export("UseOverlappingNavigation")]
+        public bool UseOverlappingNavigation { get => Model.UseOverlappingNavigation; set => Model.UseOverlappingNavigation = value; }
+
+        [Export("BoldSelectedTab")]
+        public bool BoldSelectedTab { get => Model.BoldSelectedTab; set => Model.BoldSelectedTab = value; }
+
+        [Export("CloseButtonDisplaySearch")]
+        public bool CloseButtonDisplaySearch => Model.CloseButtonDisplaySearch;
+
+        [Export("UserInterfaceThemeSelectIndex")]
+        public int UserInterfaceThemeSelectIndex { get => Model.UserInterfaceThemeSelectIndex; set => Model.UserInterfaceThemeSelectIndex = value; }
+
+        [Export("UserInterfaceThemeList")]
+        public NSArray UserInterfaceThemeList => Model.UserInterfaceThemeList;
+
+        [Export("LanguageList")]
+        public NSArray LanguageList => Model.LanguageList;
+
+        /// <summary>The chosen language's position in LanguageList.</summary>
+        [Export("Language")]
+        public int Language
+        {
+            get => Array.FindIndex(LocalizationManager.LanguageInfos, li => li.CultureName == Model.Language.CultureName);
+            set => Model.Language = LocalizationManager.LanguageInfos[value];
+        }
+
+        [Export("ToggleTreeLocationList")]
+        public NSArray ToggleTreeLocationList => Model.ToggleTreeLocationList;
+
+        [Export("ToggleTreeLocation")]
+        public int ToggleTreeLocation { get => Model.ToggleTreeLocation; set => Model.ToggleTreeLocation = value; }
+
+        [Export("TabTreeLocationList")]
+        public NSArray TabTreeLocationList => Model.TabTreeLocationList;
+
+        [Export("TabTreeLocation")]
+        public int TabTreeLocation { get => Model.TabTreeLocation; set => Model.TabTreeLocation = value; }
+
+        [Export("RecentlyUsedTreeLocationList")]
+        public NSArray RecentlyUsedTreeLocationList => Model.RecentlyUsedTreeLocationList;
+
+        [Export("RecentlyUsedTreeLocation")]
+        public int RecentlyUsedTreeLocation { get => Model.RecentlyUsedTreeLocation; set => Model.RecentlyUsedTreeLocation = value; }
+
+        [Export("RepositoryTreeLocationList")]
+        public NSArray RepositoryTreeLocationList => Model.RepositoryTreeLocationList;
+
+        [Export("RepositoryTreeLocation")]
+        public int RepositoryTreeLocation { get => Model.RepositoryTreeLocation; set => Model.RepositoryTreeLocation = value; }
+
+        [Export("TabMaxWidth")]
+        public int TabMaxWidth { get => Model.TabMaxWidth; set => Model.TabMaxWidth = value; }
+
         public override void LoadView()
         {
             // The language observer is started here and removed in Release, so each LoadView must

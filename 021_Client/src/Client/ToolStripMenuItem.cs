@@ -679,6 +679,7 @@ namespace Client
 			}
 		}
 
+		[Export("visible")]
 		public bool Visible
 		{
 			get { return !Hidden; }

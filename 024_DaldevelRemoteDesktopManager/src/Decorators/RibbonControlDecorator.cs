@@ -2311,9 +2311,9 @@ namespace Daldevel.RemoteDesktopManager.Decorators
 			//Tab Page Actions > Settings
 			{
 				RibbonPageActionSettings = AddRibbonPageGroup (StringTables.ApplicationToolbar.RibbonGroupTabPageActionsSettings.Key, Properties.UIResources.pnlActionsSettings);
-				// The check state binds to the menu item's "IsPinnedTabAvailable" key, not to one
+				// The check state binds to the menu item's "state" key, not to one
 				// of this decorator's keys.
-				ChkTogglePinned =  AddBarCheckItem(RibbonPageActionSettings, Program.EmbeddedMenuManager.MnuTogglePinned, Program.EmbeddedMenuManager.MnuTogglePinned as NSObject, "IsPinnedTabAvailable", RibbonItemStyles.Default);
+				ChkTogglePinned =  AddBarCheckItem(RibbonPageActionSettings, Program.EmbeddedMenuManager.MnuTogglePinned, Program.EmbeddedMenuManager.MnuTogglePinned as NSObject, "state", RibbonItemStyles.Default);
 			}
 				
 			RibbonPageActions = CreateRibbonTabPage(StringTables.ApplicationToolbar.RibbonTabPageActions.Key, Properties.UIResources.gbActions, new RibbonPageGroup[] { RibbonPageActionConnection, 

@@ -1398,7 +1398,7 @@ namespace RemoteDesktopManager
 
 			ribbonItems.DrawBackground = false;
 
-			NavigationViewController.NavigationTabs.Bind(new NSString("selectedSegement"), ribbonItems, "selectedSegement", ObjectHelper.NSDictionaryEmpty);
+			NavigationViewController.NavigationTabs.Bind(new NSString("selectedIndex"), ribbonItems, "selectedIndex", ObjectHelper.NSDictionaryEmpty);
 
 			var defaultViewMode = NavigationViewController.ViewMode;
 			// A saved private-vault mode falls back to all connections when private connections
@@ -1407,7 +1407,7 @@ namespace RemoteDesktopManager
 			{
 				defaultViewMode = ViewMode.AllConnection;
 			}
-			NavigationViewController.Bind(new NSString("ViewMode"), ribbonItems, "selectedSegement", ObjectHelper.NSDictionaryEmpty);
+			NavigationViewController.Bind(new NSString("ViewMode"), ribbonItems, "selectedIndex", ObjectHelper.NSDictionaryEmpty);
 			ObservingHandler.StartObserving(NavigationViewController, "ViewMode", NSKeyValueObservingOptions.New, NavigationConnectionListSelectionDidChange);
 			// ViewMode is set after the binding and observation are in place, so the selected
 			// segment and selection handler follow the initial mode.

@@ -42,6 +42,9 @@ namespace Client.Controls
 
         #endregion
 
+        [Export("Checked")]
+        public bool Checked { get => State == NSCellStateValue.On; set => State = value ? NSCellStateValue.On : NSCellStateValue.Off; }
+
         /// <summary>
         /// Like the push item's copy, but Checked is bound as well, so every copy tracks the
         /// source's check state along with its action name, visibility, style, enabled state and

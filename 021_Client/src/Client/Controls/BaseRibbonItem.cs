@@ -13,6 +13,7 @@ namespace Client.Controls
     /// </summary>
     public class BaseRibbonItem : NSView
     {
+        private string _actionName;
         private NSImage _glyph;
         private bool _isResponding;
         private NSImage _largeGlyph;
@@ -51,6 +52,9 @@ namespace Client.Controls
         {
             this.Init();
         }
+
+        [Export("ActionName")]
+        public string ActionName { get => _actionName; set => _actionName = value; }
 
         public EventHandler Activated { get => _activated; set => _activated = value; }
 
@@ -133,6 +137,7 @@ namespace Client.Controls
 
         public string Name { get => _name; set => _name = value; }
 
+        [Export(RibbonConstants.ribbonStyleProperty)]
         public RibbonItemStyles RibbonStyle { get => _ribbonStyle; set => _ribbonStyle = value; }
 
         [Export("state")]
@@ -148,6 +153,9 @@ namespace Client.Controls
         }
 
         public object Tag { get => _tag; set => _tag = value; }
+
+        [Export("Visible")]
+        public bool Visible { get => !Hidden; set => Hidden = !value; }
 
         /// <summary>
         /// Returns null here. Items placed in a RibbonPageGroup need an override, because the group

@@ -44,6 +44,7 @@ namespace Client.Controls
         {
         }
 
+        [Export("selectedPage")]
         public RibbonPage SelectedPage
         {
             get { return _selectedPage; }

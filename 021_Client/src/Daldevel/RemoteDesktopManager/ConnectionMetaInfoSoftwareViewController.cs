@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager
 			var menu = abActions.AddActionButton(EditRoleParameter, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.butEdit);
 			// The Edit button is enabled only while the bound selection reports isFixed. The empty
 			// dictionary means the binding has no options.
-			menu.Bind(new NSString("enabled"), this, "selection.isFixed", ObjectHelper.NSDictionaryEmpty);
+			menu.Bind(new NSString("enabled"), acServerRoles, "selection.isFixed", ObjectHelper.NSDictionaryEmpty);
 		}
 
 		#region Constructors

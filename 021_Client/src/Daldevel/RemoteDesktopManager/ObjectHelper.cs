@@ -33,10 +33,11 @@ namespace Daldevel.RemoteDesktopManager
 		public static readonly NSObject NSNil = null;
 
 		/// <summary>
-		/// Key names the views observe and bind.
+		/// Key names the views observe and bind: the dashboard's and its header's and details views' connection
+		/// model, and the connection source's current one.
 		/// </summary>
-		public const string Frame = "frame";
+		public const string Frame = "connectionModel";
 
-		public const string IsConnected = "isConnected";
+		public const string IsConnected = "currentConnectionModel";
 	}
 }

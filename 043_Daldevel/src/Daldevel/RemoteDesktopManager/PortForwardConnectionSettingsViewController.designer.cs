@@ -116,6 +116,13 @@ namespace Daldevel.RemoteDesktopManager
 			set { WillChangeValue("loginEnabled"); loginEnabled = value; DidChangeValue("loginEnabled"); }
 		}
 
+		[Export("SmartcardPin")]
+		string SmartcardPin
+		{
+			get => ConnectionModel.Connection.Terminal.SmartcardPin;
+			set => ConnectionModel.Connection.Terminal.SmartcardPin = value;
+		}
+
 		[Export("sharedPasswordEnabled")]
 		bool SharedPasswordEnabled
 		{
