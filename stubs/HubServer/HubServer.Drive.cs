@@ -1,7 +1,8 @@
 // Stand-in for the online drive's web API, part of HubServer (see HubServer.cs): the calls its data source makes, in the
 // wire form of the online-account SDK's stand-in (011 src/Daldevel/Cloud/ApiWrapper/CloudWebClient.cs): a JSON POST to
 // api/<call> with the arguments as the body, a bearer token the sign-in service issued, answered with a result entity
-// (result: 1 success, 2 not found) holding its data. The drive's files are those of the folder --drive names.
+// (result: 1 success, 2 not found) holding its data. The drive's files are those of the folder --drive names; the legacy
+// API's file address is served here too (GET and PUT under /drive/).
 using System.Text.Json.Nodes;
 
 public static partial class HubServer
@@ -35,6 +36,35 @@ public static partial class HubServer
         {
             var file = await FileName(r);
             return Call(r, () => File.Exists(file) ? Result(new JsonObject { ["data"] = Convert.ToBase64String(File.ReadAllBytes(file)) }) : NotFound());
+        });
+        // A save: the file written under its name, answered with the save's result (RDMOSaveResult: 1, success).
+        app.MapPost("/api/UploadToOnlineDrive", async (HttpRequest r) =>
+        {
+            var body = await Body(r);
+            var file = Path.Combine(drive ?? "", Path.GetFileName((string)body["fileName"] ?? ""));
+            return Call(r, () =>
+            {
+                File.WriteAllBytes(file, Convert.FromBase64String((string)body["data"] ?? ""));
+                return Result(1);
+            });
+        });
+        // The legacy API: the file's own address (carrying the caller's token, as a signed address does), which a GET reads
+        // (answering 304 when not modified since If-Modified-Since) and a PUT writes.
+        app.MapPost("/api/GetDriveConnectionsFileUrl", async (HttpRequest r) =>
+        {
+            var file = await FileName(r);
+            return Call(r, () => Result($"{r.Scheme}://{r.Host}/drive/{Uri.EscapeDataString(Path.GetFileName(file))}?token={Uri.EscapeDataString(r.Headers.Authorization.ToString().Replace("Bearer ", ""))}"));
+        });
+        string DriveFile(string name, string token) => hub.Knows(token) ? Path.Combine(drive ?? "", Path.GetFileName(name)) : null;
+        app.MapGet("/drive/{name}", (string name, string token) => DriveFile(name, token) is not { } file ? Results.StatusCode(403)
+            : File.Exists(file) ? Results.File(File.ReadAllBytes(file), "application/octet-stream", lastModified: File.GetLastWriteTimeUtc(file)) : Results.NotFound());
+        app.MapPut("/drive/{name}", async (string name, string token, HttpRequest r) =>
+        {
+            if (DriveFile(name, token) is not { } file)
+                return Results.StatusCode(403);
+            using (var stream = File.Create(file))
+                await r.Body.CopyToAsync(stream);
+            return Results.Ok();
         });
     }
 }

@@ -900,7 +900,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             try
             {
-                this.UploadText(content);
+                this.Client.UploadToOnlineDrive(this.FileName, Encoding.UTF8.GetBytes(content));
                 return true;
             }
             catch (Exception ex)
