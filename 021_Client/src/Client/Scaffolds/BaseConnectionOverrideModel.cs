@@ -324,15 +324,15 @@ namespace Client.Scaffolds
             }
         }
 
-        [Export("overridePrivateKey")]
+        [Export("OverridePrivateKey")]
         public bool OverridePrivateKey
         {
             get => BaseConnectionOverride.OverridePrivateKey;
             set
             {
-                WillChangeValue("overridePrivateKey");
+                WillChangeValue("OverridePrivateKey");
                 BaseConnectionOverride.OverridePrivateKey = value;
-                DidChangeValue("overridePrivateKey");
+                DidChangeValue("OverridePrivateKey");
             }
         }
 
@@ -453,6 +453,151 @@ namespace Client.Scaffolds
                 WillChangeValue("usesPrinters");
                 BaseConnectionOverride.UsesPrinters = value;
                 DidChangeValue("usesPrinters");
+            }
+        }
+    
+
+        [Export("Domain")]
+        public string Domain
+        {
+            get => BaseConnectionOverride.Domain;
+            set
+            {
+                WillChangeValue("Domain");
+                BaseConnectionOverride.Domain = value;
+                DidChangeValue("Domain");
+            }
+        }
+
+        [Export("Username")]
+        public string Username
+        {
+            get => BaseConnectionOverride.UserName;
+            set
+            {
+                WillChangeValue("Username");
+                BaseConnectionOverride.UserName = value;
+                DidChangeValue("Username");
+            }
+        }
+
+        [Export("Password")]
+        public string Password
+        {
+            get => BaseConnectionOverride.Password;
+            set
+            {
+                WillChangeValue("Password");
+                BaseConnectionOverride.Password = value;
+                DidChangeValue("Password");
+            }
+        }
+
+        [Export("OverridePassword")]
+        public bool OverridePassword
+        {
+            get => BaseConnectionOverride.OverrideCredential;
+            set
+            {
+                WillChangeValue("OverridePassword");
+                BaseConnectionOverride.OverrideCredential = value;
+                DidChangeValue("OverridePassword");
+            }
+        }
+
+        [Export("CredentialConnection")]
+        public string CredentialConnection
+        {
+            get => BaseConnectionOverride.CredentialConnectionID;
+            set
+            {
+                WillChangeValue("CredentialConnection");
+                BaseConnectionOverride.CredentialConnectionID = value;
+                DidChangeValue("CredentialConnection");
+            }
+        }
+
+        [Export("PrivateKeyPassword")]
+        public string PrivateKeyPassword
+        {
+            get => BaseConnectionOverride.PrivateKeyPassPhrase;
+            set
+            {
+                WillChangeValue("PrivateKeyPassword");
+                BaseConnectionOverride.PrivateKeyPassPhrase = value;
+                DidChangeValue("PrivateKeyPassword");
+            }
+        }
+
+        [Export("OverrideVPNConnection")]
+        public bool OverrideVPNConnection
+        {
+            get => BaseConnectionOverride.OverrideVPNCredential;
+            set
+            {
+                WillChangeValue("OverrideVPNConnection");
+                BaseConnectionOverride.OverrideVPNCredential = value;
+                DidChangeValue("OverrideVPNConnection");
+            }
+        }
+
+        [Export("VPNConnection")]
+        public string VPNConnection
+        {
+            get => BaseConnectionOverride.VPNCredentialConnectionID;
+            set
+            {
+                WillChangeValue("VPNConnection");
+                BaseConnectionOverride.VPNCredentialConnectionID = value;
+                DidChangeValue("VPNConnection");
+            }
+        }
+
+        [Export("vPNCredentialOverrideConnectionId")]
+        public string VPNCredentialOverrideConnectionId
+        {
+            get => BaseConnectionOverride.VPNCredentialConnectionID;
+            set
+            {
+                WillChangeValue("vPNCredentialOverrideConnectionId");
+                BaseConnectionOverride.VPNCredentialConnectionID = value;
+                DidChangeValue("vPNCredentialOverrideConnectionId");
+            }
+        }
+
+        [Export("vPNDomain")]
+        public string VPNDomain
+        {
+            get => BaseConnectionOverride.VPNDomain;
+            set
+            {
+                WillChangeValue("vPNDomain");
+                BaseConnectionOverride.VPNDomain = value;
+                DidChangeValue("vPNDomain");
+            }
+        }
+
+        [Export("vPNPassword")]
+        public string VPNPassword
+        {
+            get => BaseConnectionOverride.VPNPassword;
+            set
+            {
+                WillChangeValue("vPNPassword");
+                BaseConnectionOverride.VPNPassword = value;
+                DidChangeValue("vPNPassword");
+            }
+        }
+
+        [Export("vPNUsername")]
+        public string VPNUsername
+        {
+            get => BaseConnectionOverride.VPNUserName;
+            set
+            {
+                WillChangeValue("vPNUsername");
+                BaseConnectionOverride.VPNUserName = value;
+                DidChangeValue("vPNUsername");
             }
         }
     }

@@ -292,6 +292,22 @@ namespace Client.Scaffolds
 			}
 		}
 
+		[Export("Password")]
+		public string Password
+		{
+			get => _rDPConnection == null ? null : _rDPConnection.Password ?? string.Empty;
+			set
+			{
+				if (_rDPConnection.Password != value)
+				{
+					WillChangeValue("Password");
+					_rDPConnection.Password = value;
+					DidChangeValue("Password");
+					OnPropertyChanged("Password");
+				}
+			}
+		}
+
 		[Export("gatewayUserNameFull")]
 		public string GatewayUserNameFull => _rDPConnection == null ? null : _rDPConnection.GatewayUserNameFull ?? string.Empty;
 	}

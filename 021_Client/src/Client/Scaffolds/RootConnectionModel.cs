@@ -49,5 +49,21 @@ namespace Client.Scaffolds
 				OnPropertyChanged("HandbookTemplates");
 			}
 		}
+
+		[Export("Password")]
+		public string Password
+		{
+			get => _rootConnection == null ? null : _rootConnection.Password ?? string.Empty;
+			set
+			{
+				if (_rootConnection.Password != value)
+				{
+					WillChangeValue("Password");
+					_rootConnection.Password = value;
+					DidChangeValue("Password");
+					OnPropertyChanged("Password");
+				}
+			}
+		}
 	}
 }
