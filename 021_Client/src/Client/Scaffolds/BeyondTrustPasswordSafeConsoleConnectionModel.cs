@@ -254,6 +254,42 @@ namespace Client.Scaffolds
 			
 		}
 
+		const string CCAPIKeyConst = @"APIKey";
+		[Export(CCAPIKeyConst)]
+		public string APIKey
+		{
+			get
+			{
+				if (this._dataConnection == null)
+				{
+					return null;
+				}
+				else
+				{
+					
+					if (this._dataConnection.ApplicationAPIKey == null)
+					{
+						return string.Empty;
+					}
+					else
+					{
+						return this._dataConnection.ApplicationAPIKey;
+					}
+				}
+			}
+			set
+			{
+				if (this._dataConnection.ApplicationAPIKey != value)
+				{
+					this.WillChangeValue(CCAPIKeyConst);
+					this._dataConnection.ApplicationAPIKey = value;
+					this.DidChangeValue(CCAPIKeyConst);
+					OnPropertyChanged("ApplicationAPIKey");
+				}
+			}
+			
+		}
+
 		/// <summary>
 		/// Read-only list of choices for the connection mode picker. It has no setter and sends no
 		/// change notification.
@@ -3198,6 +3234,7 @@ namespace Client.Scaffolds
 				case CCAccountNameConst:
 				case CCAlwaysLaunchOnProtocolRequestConst:
 				case CCApplicationAPIKeyConst:
+				case CCAPIKeyConst:
 				case CCAutoFillDelayConst:
 				case CCAutoFillLoginConst:
 				case CCAutomaticRefreshConst:

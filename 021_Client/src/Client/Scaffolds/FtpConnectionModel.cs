@@ -82,6 +82,7 @@ namespace Client.Scaffolds
 			case "ftpSshAlwaysAskForPassword":
 			case "ftpSshHost":
 			case "ftpSshPassword":
+			case "SSHPassword":
 			case "ftpSshPort":
 			case "ftpSshUserName":
 			case "host":
@@ -447,6 +448,21 @@ namespace Client.Scaffolds
 					this._ftpConnection.FtpSshPassword = value;
 
 					this.DidChangeValue ("ftpSshPassword");
+					this.OnPropertyChanged (nameof(FtpSshPassword));
+				}
+			}
+		}
+
+		[Export ("SSHPassword")]
+		public string SSHPassword {
+			get { return this._ftpConnection == null ? null : this._ftpConnection.FtpSshPassword ?? string.Empty; }
+			set {
+				if (this._ftpConnection.FtpSshPassword != value) {
+				    this.WillChangeValue ("SSHPassword");
+
+					this._ftpConnection.FtpSshPassword = value;
+
+					this.DidChangeValue ("SSHPassword");
 					this.OnPropertyChanged (nameof(FtpSshPassword));
 				}
 			}

@@ -309,6 +309,25 @@ namespace Client.Scaffolds
 			}
 		}
  
+		[Export ("loginPassword")] 
+		public string LoginPassword 
+		{ 
+			get 
+			{ 
+				return LogMeInConnection == null ? null : LogMeInConnection.DashboardPassword ?? string.Empty;
+            }
+			set
+			{
+				if (LogMeInConnection.DashboardPassword != value)
+				{
+					WillChangeValue("loginPassword");
+					LogMeInConnection.DashboardPassword = value;
+					DidChangeValue("loginPassword");
+					OnPropertyChanged("DashboardPassword");
+				}
+			}
+		}
+ 
 		[Export ("defaultDownloadPath")] 
 		public string DefaultDownloadPath 
 		{ 
@@ -970,6 +989,25 @@ namespace Client.Scaffolds
 					LogMeInConnection.OverrideDefaultDownloadPath = value;
 					DidChangeValue("overrideDefaultDownloadPath");
 					OnPropertyChanged("OverrideDefaultDownloadPath");
+				}
+			}
+		}
+ 
+		[Export ("hostLoginPassword")] 
+		public string HostLoginPassword 
+		{ 
+			get 
+			{ 
+				return LogMeInConnection == null ? null : LogMeInConnection.Password ?? string.Empty;
+            }
+			set
+			{
+				if (LogMeInConnection.Password != value)
+				{
+					WillChangeValue("hostLoginPassword");
+					LogMeInConnection.Password = value;
+					DidChangeValue("hostLoginPassword");
+					OnPropertyChanged("Password");
 				}
 			}
 		}
@@ -2006,6 +2044,6 @@ namespace Client.Scaffolds
         /// Entries must equal the Export names exactly. Their order does not matter, and Contains
         /// scans the whole array on each lookup.
         /// </summary>
-        static readonly string[] _nonAutomaticNotificationKeysFor_LogMeInConnectionModel = new string[] { "alwaysLaunchOnProtocolRequest", "autoFillDelay", "autoFillLogin", "automaticRefresh", "automaticRefreshTime", "autoSubmit", "availableCredentials", "canAutoFill", "clearCache", "customJavaScript", "dashboardCredentialConnection", "dashboardCredentialConnectionID", "dashboardEmail", "dashboardHostUrl", "dashboardPassword", "defaultDownloadPath", "delayedRefreshTime", "disableAutoFillOnNewTab", "disableAutoSubmit", "disableLoadingMessages", "disableSameOriginPolicy", "domain", "domainControlId", "enableAutoFillDelay", "enableKeyboardShortcuts", "enableWebBrowserExtension", "equivalentURLs", "force32Bit", "forceHttps", "formId", "ignoreCertificateAuthentication", "ignoreCertificateErrors", "isDashboardHost", "isPortalCustomCredentials", "isSafariBrowser", "languageCode", "mobileDomainControlId", "mobileFormId", "mobileOTPControlId", "mobilePasswordControlId", "mobileSubmitControlId", "mobileUserNameControlId", "noMerge", "onlySendPasswordInPasswordField", "openInNewWindow", "oTPAccount", "oTPApplication", "oTPControlId", "oTPCredentialId", "oTPKey", "oTPPrivateVaultSearchString", "oTPTimeStep", "overrideDefaultDownloadPath", "password", "passwordControlId", "privateSession", "promptForCredentials", "proxyCredentialConnectionGroup", "proxyCredentialConnectionID", "proxyCredentialDynamicDescription", "proxyCredentialDynamicValue", "proxyDomain", "proxyEnabled", "proxyExcludedList", "proxyPassword", "proxyPort", "proxyPromptForCredentials", "proxyUrl", "proxyUsername", "regularExpression", "resubmitTimeout", "rssChannel", "rssImportName", "rssUrl", "safeOTPKey", "safePassword", "safePasswordDashboard", "safeProxyPassword", "safeRssUrl", "sandboxProcess", "scriptErrorsSuppressed", "showFavicon", "showToolbar", "showUrl", "skipCredentialConfirmationBasicAuth", "submitControlId", "submitWithoutUserName", "url", "urlEncodeBasicAuthentication", "useBasicAuthentication", "useRegularExpression", "userName", "userNameControlId", "webBrowserValue", "webBrowsers", "zoomFactor", "canHideScriptErrors" };
+        static readonly string[] _nonAutomaticNotificationKeysFor_LogMeInConnectionModel = new string[] { "alwaysLaunchOnProtocolRequest", "autoFillDelay", "autoFillLogin", "automaticRefresh", "automaticRefreshTime", "autoSubmit", "availableCredentials", "canAutoFill", "clearCache", "customJavaScript", "dashboardCredentialConnection", "dashboardCredentialConnectionID", "dashboardEmail", "dashboardHostUrl", "dashboardPassword", "loginPassword", "defaultDownloadPath", "delayedRefreshTime", "disableAutoFillOnNewTab", "disableAutoSubmit", "disableLoadingMessages", "disableSameOriginPolicy", "domain", "domainControlId", "enableAutoFillDelay", "enableKeyboardShortcuts", "enableWebBrowserExtension", "equivalentURLs", "force32Bit", "forceHttps", "formId", "ignoreCertificateAuthentication", "ignoreCertificateErrors", "isDashboardHost", "isPortalCustomCredentials", "isSafariBrowser", "languageCode", "mobileDomainControlId", "mobileFormId", "mobileOTPControlId", "mobilePasswordControlId", "mobileSubmitControlId", "mobileUserNameControlId", "noMerge", "onlySendPasswordInPasswordField", "openInNewWindow", "oTPAccount", "oTPApplication", "oTPControlId", "oTPCredentialId", "oTPKey", "oTPPrivateVaultSearchString", "oTPTimeStep", "overrideDefaultDownloadPath", "hostLoginPassword", "password", "passwordControlId", "privateSession", "promptForCredentials", "proxyCredentialConnectionGroup", "proxyCredentialConnectionID", "proxyCredentialDynamicDescription", "proxyCredentialDynamicValue", "proxyDomain", "proxyEnabled", "proxyExcludedList", "proxyPassword", "proxyPort", "proxyPromptForCredentials", "proxyUrl", "proxyUsername", "regularExpression", "resubmitTimeout", "rssChannel", "rssImportName", "rssUrl", "safeOTPKey", "safePassword", "safePasswordDashboard", "safeProxyPassword", "safeRssUrl", "sandboxProcess", "scriptErrorsSuppressed", "showFavicon", "showToolbar", "showUrl", "skipCredentialConfirmationBasicAuth", "submitControlId", "submitWithoutUserName", "url", "urlEncodeBasicAuthentication", "useBasicAuthentication", "useRegularExpression", "userName", "userNameControlId", "webBrowserValue", "webBrowsers", "zoomFactor", "canHideScriptErrors" };
 	}
 }
