@@ -74,7 +74,7 @@ namespace Daldevel.RemoteDesktopManager
 		public override void AwakeFromNib()
 		{
 			cvPasswordRemote.TextField.Bind(new NSString("value"), ConnectionModel.FileExplorer, "password", ObjectHelper.NSDictionaryEmpty);
-			cvPasswordRemote.Bind(new NSString("editable"), ConnectionModel, "editable", ObjectHelper.NSDictionaryEmpty);
+			cvPasswordRemote.Bind(new NSString("editable"), this, "isEditable", ObjectHelper.NSDictionaryEmpty);
 		}
 	}
 }

@@ -241,6 +241,28 @@ namespace Client.Scaffolds
 			}
 		}
 
+		[Export("IsFavorite")]
+		public bool IsFavorite
+		{
+			get
+			{
+				if (c776a41b8682456bb5342249892ced939 == null)
+					return false;
+
+				return c776a41b8682456bb5342249892ced939.IsFavorite;
+			}
+			set
+			{
+				if (c776a41b8682456bb5342249892ced939.IsFavorite != value)
+				{
+					WillChangeValue("IsFavorite");
+					c776a41b8682456bb5342249892ced939.IsFavorite = value;
+					DidChangeValue("IsFavorite");
+					OnPropertyChanged("IsFavorite");
+				}
+			}
+		}
+
 		[Export("iPAddressLabel")]
 		public string IPAddressLabel
 		{

@@ -133,6 +133,8 @@ namespace Client.Scaffolds
 			case "useFtpOverSsh":
 			case "useLargeBuffers":
 			case "useProxy":
+			case "ProxyEnabled":
+			case "HasProxy":
 			case "userName":
 			case "useSshAuthenticationAgent":
 			case "useSSHGateway":
@@ -1400,6 +1402,36 @@ namespace Client.Scaffolds
 					this._ftpConnection.UseProxy = value;
 
 					this.DidChangeValue ("useProxy");
+					this.OnPropertyChanged (nameof(UseProxy));
+				}
+			}
+		}
+
+		[Export ("ProxyEnabled")]
+		public bool ProxyEnabled {
+			get { return this._ftpConnection == null ? false : this._ftpConnection.UseProxy; }
+			set {
+				if (this._ftpConnection.UseProxy != value) {
+				    this.WillChangeValue ("ProxyEnabled");
+
+					this._ftpConnection.UseProxy = value;
+
+					this.DidChangeValue ("ProxyEnabled");
+					this.OnPropertyChanged (nameof(UseProxy));
+				}
+			}
+		}
+
+		[Export ("HasProxy")]
+		public bool HasProxy {
+			get { return this._ftpConnection == null ? false : this._ftpConnection.UseProxy; }
+			set {
+				if (this._ftpConnection.UseProxy != value) {
+				    this.WillChangeValue ("HasProxy");
+
+					this._ftpConnection.UseProxy = value;
+
+					this.DidChangeValue ("HasProxy");
 					this.OnPropertyChanged (nameof(UseProxy));
 				}
 			}

@@ -944,6 +944,25 @@ namespace Client.Scaffolds
 			}
 		}
 
+		[Export("EnableProxy")]
+		public bool EnableProxy
+		{
+			get
+			{
+				return _scpConnection?.UseProxy ?? false;
+			}
+			set
+			{
+				if (_scpConnection.UseProxy != value)
+				{
+					WillChangeValue("EnableProxy");
+					_scpConnection.UseProxy = value;
+					DidChangeValue("EnableProxy");
+					OnPropertyChanged(nameof(UseProxy));
+				}
+			}
+		}
+
 		[Export("userName")]
 		public string UserName
 		{

@@ -337,6 +337,27 @@ namespace Client.Scaffolds
                 }
             }
         }
+
+        [Export("isLogEnabled")]
+        public bool IsLogEnabled
+        {
+            get
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+                    return false;
+                return cd086811d5d8f7c62d7377123c5ff2e40.EnableLogging;
+            }
+            set
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40.EnableLogging != value)
+                {
+                    WillChangeValue("isLogEnabled");
+                    cd086811d5d8f7c62d7377123c5ff2e40.EnableLogging = value;
+                    DidChangeValue("isLogEnabled");
+                    OnPropertyChanged("EnableLogging");
+                }
+            }
+        }
         #endregion
 
         #region EnableTCPKeepalives
@@ -567,6 +588,27 @@ namespace Client.Scaffolds
                 }
             }
         }
+
+        [Export("isForceNonDestructiveBackspace")]
+        public bool IsForceNonDestructiveBackspace
+        {
+            get
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+                    return false;
+                return cd086811d5d8f7c62d7377123c5ff2e40.ForceNonDestructiveBackspace;
+            }
+            set
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40.ForceNonDestructiveBackspace != value)
+                {
+                    WillChangeValue("isForceNonDestructiveBackspace");
+                    cd086811d5d8f7c62d7377123c5ff2e40.ForceNonDestructiveBackspace = value;
+                    DidChangeValue("isForceNonDestructiveBackspace");
+                    OnPropertyChanged("ForceNonDestructiveBackspace");
+                }
+            }
+        }
         #endregion
 
         #region GssApiAuthentication
@@ -690,6 +732,48 @@ namespace Client.Scaffolds
                 }
             }
         }
+
+        [Export("port")]
+        public int TelnetPort
+        {
+            get
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+                    return 0;
+                return cd086811d5d8f7c62d7377123c5ff2e40.HostPort;
+            }
+            set
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40.HostPort != value)
+                {
+                    WillChangeValue("port");
+                    cd086811d5d8f7c62d7377123c5ff2e40.HostPort = value;
+                    DidChangeValue("port");
+                    OnPropertyChanged("HostPort");
+                }
+            }
+        }
+
+        [Export("Port")]
+        public int Port
+        {
+            get
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+                    return 0;
+                return cd086811d5d8f7c62d7377123c5ff2e40.HostPort;
+            }
+            set
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40.HostPort != value)
+                {
+                    WillChangeValue("Port");
+                    cd086811d5d8f7c62d7377123c5ff2e40.HostPort = value;
+                    DidChangeValue("Port");
+                    OnPropertyChanged("HostPort");
+                }
+            }
+        }
         #endregion
 
         #region ImplicitCRinLF
@@ -717,6 +801,27 @@ namespace Client.Scaffolds
                 }
             }
         }
+
+        [Export("isImplicitCarriageReturnInLinefeed")]
+        public bool IsImplicitCarriageReturnInLinefeed
+        {
+            get
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+                    return false;
+                return cd086811d5d8f7c62d7377123c5ff2e40.ImplicitCRinLF;
+            }
+            set
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40.ImplicitCRinLF != value)
+                {
+                    WillChangeValue("isImplicitCarriageReturnInLinefeed");
+                    cd086811d5d8f7c62d7377123c5ff2e40.ImplicitCRinLF = value;
+                    DidChangeValue("isImplicitCarriageReturnInLinefeed");
+                    OnPropertyChanged("ImplicitCRinLF");
+                }
+            }
+        }
         #endregion
 
         #region ImplicitLFinCR
@@ -736,6 +841,27 @@ namespace Client.Scaffolds
                     WillChangeValue("implicitLFinCR");
                     cd086811d5d8f7c62d7377123c5ff2e40.ImplicitLFinCR = value;
                     DidChangeValue("implicitLFinCR");
+                    OnPropertyChanged("ImplicitLFinCR");
+                }
+            }
+        }
+
+        [Export("isImplicitLinefeedInCarriageReturn")]
+        public bool IsImplicitLinefeedInCarriageReturn
+        {
+            get
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+                    return false;
+                return cd086811d5d8f7c62d7377123c5ff2e40.ImplicitLFinCR;
+            }
+            set
+            {
+                if (cd086811d5d8f7c62d7377123c5ff2e40.ImplicitLFinCR != value)
+                {
+                    WillChangeValue("isImplicitLinefeedInCarriageReturn");
+                    cd086811d5d8f7c62d7377123c5ff2e40.ImplicitLFinCR = value;
+                    DidChangeValue("isImplicitLinefeedInCarriageReturn");
                     OnPropertyChanged("ImplicitLFinCR");
                 }
             }

@@ -679,6 +679,52 @@ namespace Client.Scaffolds
 			}
 		}
 
+		[Export("proxyPort")]
+		public int TelnetProxyPort
+		{
+			get
+			{
+				if(this.cd086811d5d8f7c62d7377123c5ff2e40 == null)
+				{
+					return 0;
+				}
+				return this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyHostPort;
+			}
+			set
+			{
+				if (this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyHostPort != value)
+				{
+					this.WillChangeValue("proxyPort");
+					this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyHostPort = value;
+					this.DidChangeValue("proxyPort");
+					this.OnPropertyChanged("ProxyHostPort");
+				}
+			}
+		}
+
+		[Export("ProxyPort")]
+		public int ProxyPort
+		{
+			get
+			{
+				if(this.cd086811d5d8f7c62d7377123c5ff2e40 == null)
+				{
+					return 0;
+				}
+				return this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyHostPort;
+			}
+			set
+			{
+				if (this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyHostPort != value)
+				{
+					this.WillChangeValue("ProxyPort");
+					this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyHostPort = value;
+					this.DidChangeValue("ProxyPort");
+					this.OnPropertyChanged("ProxyHostPort");
+				}
+			}
+		}
+
 		[Export("proxyLocalHostConnections")]
 		public bool ProxyLocalHostConnections
 		{
@@ -754,6 +800,29 @@ namespace Client.Scaffolds
 					this.WillChangeValue("proxyPromptForPassword");
 					this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyPromptForPassword = value;
 					this.DidChangeValue("proxyPromptForPassword");
+					this.OnPropertyChanged("ProxyPromptForPassword");
+				}
+			}
+		}
+
+		[Export("AlwaysAskForProxyPassword")]
+		public bool AlwaysAskForProxyPassword
+		{
+			get
+			{
+				if(this.cd086811d5d8f7c62d7377123c5ff2e40 == null)
+				{
+					return false;
+				}
+				return this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyPromptForPassword;
+			}
+			set
+			{
+				if (this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyPromptForPassword != value)
+				{
+					this.WillChangeValue("AlwaysAskForProxyPassword");
+					this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyPromptForPassword = value;
+					this.DidChangeValue("AlwaysAskForProxyPassword");
 					this.OnPropertyChanged("ProxyPromptForPassword");
 				}
 			}

@@ -402,6 +402,28 @@ namespace Client.Scaffolds
 			}
 		}
 
+		[Export("dataBits")]
+		public int DataBits
+		{
+			get
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+					return 0;
+				return cd086811d5d8f7c62d7377123c5ff2e40.SerialDataBits;
+			}
+			set
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40.SerialDataBits != value)
+				{
+					WillChangeValue("dataBits");
+					cd086811d5d8f7c62d7377123c5ff2e40.SerialDataBits = value;
+					DidChangeValue("dataBits");
+
+					OnPropertyChanged(nameof(SerialDataBits));
+				}
+			}
+		}
+
 		[Export("serialLine")]
 		public string SerialLine
 		{
@@ -450,6 +472,28 @@ namespace Client.Scaffolds
 			}
 		}
 
+		[Export("speedBaud")]
+		public int SpeedBaud
+		{
+			get
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+					return 0;
+				return cd086811d5d8f7c62d7377123c5ff2e40.SerialSpeed;
+			}
+			set
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40.SerialSpeed != value)
+				{
+					WillChangeValue("speedBaud");
+					cd086811d5d8f7c62d7377123c5ff2e40.SerialSpeed = value;
+					DidChangeValue("speedBaud");
+
+					OnPropertyChanged(nameof(SerialSpeed));
+				}
+			}
+		}
+
 		/// <summary>
 		/// Stop bits are kept as a plain int. Any mapping to a serial-port setting happens outside
 		/// this model.
@@ -470,6 +514,28 @@ namespace Client.Scaffolds
 					WillChangeValue(nameof(SerialStopBits));
 					cd086811d5d8f7c62d7377123c5ff2e40.SerialStopBits = value;
 					DidChangeValue(nameof(SerialStopBits));
+
+					OnPropertyChanged(nameof(SerialStopBits));
+				}
+			}
+		}
+
+		[Export("stopBits")]
+		public int StopBits
+		{
+			get
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+					return 0;
+				return cd086811d5d8f7c62d7377123c5ff2e40.SerialStopBits;
+			}
+			set
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40.SerialStopBits != value)
+				{
+					WillChangeValue("stopBits");
+					cd086811d5d8f7c62d7377123c5ff2e40.SerialStopBits = value;
+					DidChangeValue("stopBits");
 
 					OnPropertyChanged(nameof(SerialStopBits));
 				}
@@ -640,6 +706,28 @@ namespace Client.Scaffolds
 					WillChangeValue(nameof(SmartcardPin));
 					cd086811d5d8f7c62d7377123c5ff2e40.SmartcardPin = value;
 					DidChangeValue(nameof(SmartcardPin));
+
+					OnPropertyChanged(nameof(SmartcardPin));
+				}
+			}
+		}
+
+		[Export("SmartCardPassword")]
+		public string SmartCardPassword
+		{
+			get
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+					return null;
+				return cd086811d5d8f7c62d7377123c5ff2e40.SmartcardPin ?? string.Empty;
+			}
+			set
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40.SmartcardPin != value)
+				{
+					WillChangeValue("SmartCardPassword");
+					cd086811d5d8f7c62d7377123c5ff2e40.SmartcardPin = value;
+					DidChangeValue("SmartCardPassword");
 
 					OnPropertyChanged(nameof(SmartcardPin));
 				}

@@ -472,6 +472,29 @@ namespace Client.Scaffolds
 			}
 		}
 
+		[Export("AlwaysAskForSSHGatewayPassword")]
+		public bool AlwaysAskForSSHGatewayPassword
+		{
+			get
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+				{
+					return false;
+				}
+			    return cd086811d5d8f7c62d7377123c5ff2e40.SSHGatewayPromptForCredentials;
+			}
+			set
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40.SSHGatewayPromptForCredentials != value)
+				{
+					WillChangeValue("AlwaysAskForSSHGatewayPassword");
+					cd086811d5d8f7c62d7377123c5ff2e40.SSHGatewayPromptForCredentials = value;
+					DidChangeValue("AlwaysAskForSSHGatewayPassword");
+					OnPropertyChanged("SSHGatewayPromptForCredentials");
+				}
+			}
+		}
+
 		[Export("sSHGatewayPublicKeyComment")]
 		public string SSHGatewayPublicKeyComment
 		{
