@@ -82,6 +82,7 @@ namespace Client.Scaffolds
 			case "ftpSshAlwaysAskForPassword":
 			case "ftpSshHost":
 			case "ftpSshPassword":
+			case "SSHPassword":
 			case "ftpSshPort":
 			case "ftpSshUserName":
 			case "host":
@@ -132,6 +133,8 @@ namespace Client.Scaffolds
 			case "useFtpOverSsh":
 			case "useLargeBuffers":
 			case "useProxy":
+			case "ProxyEnabled":
+			case "HasProxy":
 			case "userName":
 			case "useSshAuthenticationAgent":
 			case "useSSHGateway":
@@ -447,6 +450,21 @@ namespace Client.Scaffolds
 					this._ftpConnection.FtpSshPassword = value;
 
 					this.DidChangeValue ("ftpSshPassword");
+					this.OnPropertyChanged (nameof(FtpSshPassword));
+				}
+			}
+		}
+
+		[Export ("SSHPassword")]
+		public string SSHPassword {
+			get { return this._ftpConnection == null ? null : this._ftpConnection.FtpSshPassword ?? string.Empty; }
+			set {
+				if (this._ftpConnection.FtpSshPassword != value) {
+				    this.WillChangeValue ("SSHPassword");
+
+					this._ftpConnection.FtpSshPassword = value;
+
+					this.DidChangeValue ("SSHPassword");
 					this.OnPropertyChanged (nameof(FtpSshPassword));
 				}
 			}
@@ -1384,6 +1402,36 @@ namespace Client.Scaffolds
 					this._ftpConnection.UseProxy = value;
 
 					this.DidChangeValue ("useProxy");
+					this.OnPropertyChanged (nameof(UseProxy));
+				}
+			}
+		}
+
+		[Export ("ProxyEnabled")]
+		public bool ProxyEnabled {
+			get { return this._ftpConnection == null ? false : this._ftpConnection.UseProxy; }
+			set {
+				if (this._ftpConnection.UseProxy != value) {
+				    this.WillChangeValue ("ProxyEnabled");
+
+					this._ftpConnection.UseProxy = value;
+
+					this.DidChangeValue ("ProxyEnabled");
+					this.OnPropertyChanged (nameof(UseProxy));
+				}
+			}
+		}
+
+		[Export ("HasProxy")]
+		public bool HasProxy {
+			get { return this._ftpConnection == null ? false : this._ftpConnection.UseProxy; }
+			set {
+				if (this._ftpConnection.UseProxy != value) {
+				    this.WillChangeValue ("HasProxy");
+
+					this._ftpConnection.UseProxy = value;
+
+					this.DidChangeValue ("HasProxy");
 					this.OnPropertyChanged (nameof(UseProxy));
 				}
 			}
