@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (t.ViewController != null)
                 {
-                    t.ViewController.Bind(nameof(BaseSettingsViewController.ConnectionModel), this, nameof(BaseSettingsViewController.ConnectionModel), null);
+                    t.ViewController.Bind(nameof(BaseSettingsViewController.ConnectionModel), this, "connectionModel", null);
                     t.ViewController.IsNew = this.IsNew;
 
                     tabViewItem.View = t.ViewController.View;

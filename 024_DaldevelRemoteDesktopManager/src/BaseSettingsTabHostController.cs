@@ -98,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager
             var item = new NSTabViewItem();
             item.Label = label;
             _items.Add(controller);
-            controller.Bind (nameof(ConnectionModel), this, nameof(ConnectionModel), ObjectHelper.NSDictionaryEmpty);
+            controller.Bind (nameof(ConnectionModel), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
             item.View = controller.View;
 
             // The maximum only grows, so the host fits the largest tab added so far.

@@ -190,7 +190,7 @@ namespace Daldevel.RemoteDesktopManager
             if (ipImage != null)
             {
                 ipImage.Bind("source", this.ConnectionOverride, "Image", null);
-                ipImage.Bind("sourceDefault", this.ConnectionOverride, "sourceDefault", null);
+                ipImage.Bind("imageName", this.ConnectionOverride, "imageName", null);
 
                 // A delegate is passed so the default list is rebuilt from the connection type
                 // whenever the picker asks for it.

@@ -88,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager
             pvAPIKey.ShowToggleButton = true;
             pvAPIKey.ShowOptionButton = true;
             
-            pvPassword.TextField.Bind(@"value", ConnectionModel.BeyondTrust, "Password", null);
+            pvPassword.TextField.Bind(@"value", ConnectionModel.BeyondTrust, "password", null);
             // The password view's hidden state follows loginEnabled through KVO, so loginEnabled
             // must keep posting change notifications.
             pvPassword.Bind(@"hidden", this, "loginEnabled", null);

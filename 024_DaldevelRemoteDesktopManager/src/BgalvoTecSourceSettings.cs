@@ -154,8 +154,8 @@ namespace Daldevel.RemoteDesktopManager
             UIPopUpButtonCell popupButtonCell = new UIPopUpButtonCell(100);
             // The "values" binding has to come before the selection bindings, so the popup already
             // holds its items when "selectedValue" and "selectedIndex" try to select one.
-            popupButtonCell.NativeButton.Bind(new NSString("values"), DataSourceSettingsModel, new NSString("offlineModeValues"), null);
-            popupButtonCell.NativeButton.Bind(new NSString("selectedValue"), DataSourceSettingsModel, new NSString("offlineModel"), null);
+            popupButtonCell.NativeButton.Bind(new NSString("values"), DataSourceSettingsModel, new NSString("availableOfflineModes"), null);
+            popupButtonCell.NativeButton.Bind(new NSString("selectedValue"), DataSourceSettingsModel, new NSString("offlineMode"), null);
             // Both "selectedValue" and "selectedIndex" are bound, so the model sees a selection
             // change through two key paths; each of those properties must stay consistent with the
             // other.
@@ -404,7 +404,7 @@ namespace Daldevel.RemoteDesktopManager
             typeSettingsrow3.AddCell(loadSessionToolInSessionsCell);
 
             UICheckBoxCell autoCloseCell = new UICheckBoxCell(UIResources.lblAutomaticallyClose, 300){TopPadding = 9};
-            autoCloseCell.NativeButton.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("automaticallyClose"), null);
+            autoCloseCell.NativeButton.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("isAutomaticCloseSessionAfter"), null);
             typeSettingsrow4.AddCell(autoCloseCell);
 
             // The range 0 to 60000 is repeated on the stepper below; change both together. The
@@ -413,9 +413,9 @@ namespace Daldevel.RemoteDesktopManager
             var automaticallyCloseStepperCell = new UIStepperCell(0, 60000);
             
             // The same arrangement as the offline expiry: the field and the stepper share
-            // "automaticallyCloseValue", and an empty field is stored as 0.
-            automaticallyCloseNumberCell.NativeTextField.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("automaticallyCloseValue"), new NSObjectExtensions.BindingOptions{ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer()});
-            automaticallyCloseStepperCell.NativeStepper.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("automaticallyCloseValue"), null);
+            // "automaticallyCloseSessionAfter", and an empty field is stored as 0.
+            automaticallyCloseNumberCell.NativeTextField.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("automaticallyCloseSessionAfter"), new NSObjectExtensions.BindingOptions{ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer()});
+            automaticallyCloseStepperCell.NativeStepper.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("automaticallyCloseSessionAfter"), null);
             typeSettingsrow4.AddCell(automaticallyCloseNumberCell);
             typeSettingsrow4.AddCell(automaticallyCloseStepperCell);
 
@@ -423,9 +423,7 @@ namespace Daldevel.RemoteDesktopManager
             typeSettingsrow4.AddCell(minutesLabelCell);
 
             UICheckBoxCell enableSynchronizationByNonAdministratorsCell = new UICheckBoxCell(UIResources.lblEnableSynchronizationByNonAdministrators);
-            // This checkbox is bound to the model's "showPromptForCredentials" key, which is a
-            // different object from the offline tab's exported property of the same name.
-            enableSynchronizationByNonAdministratorsCell.NativeButton.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("showPromptForCredentials"), null);
+            enableSynchronizationByNonAdministratorsCell.NativeButton.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("enableSynchronizationByNonAdministrators"), null);
             synchronizerrow1.AddCell(enableSynchronizationByNonAdministratorsCell);
 
             return uiGrid.GetView();

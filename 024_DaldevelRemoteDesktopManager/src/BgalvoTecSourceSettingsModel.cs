@@ -11,7 +11,7 @@ namespace Daldevel.RemoteDesktopManager
         public const string MmapDs_AllowAccessLinuxRDM_Property = "allowAccessLinuxRDM";
         public const string MmapDs_AllowAccessMacRDM_Property = "allowAccessMacRDM";
         public const string MmapDs_AllowAccessWindowsRDM_Property = "allowAccessWindowsRDM";
-        public const string MmapDs_AllowLocalPasswordTemplate_Property = "allowLocalPasswordTemplate";
+        public const string MmapDs_AllowLocalPasswordTemplate_Property = "allowLocalPasswordTemplates";
         public const string MmapDs_AllowLocalSpecificSettings_Property = "allowLocalSpecificSettings";
         public const string MmapDs_AllowLocalTemplates_Property = "allowLocalTemplates";
         public const string MmapDs_DisableDataSourcePassword_Property = "disableDataSourcePassword";
@@ -20,15 +20,15 @@ namespace Daldevel.RemoteDesktopManager
         public const string MmapDs_DisableQuickConnect_Property = "disableQuickConnect";
         public const string MmapDs_DisableRdmAgentAndJump_Property = "disableRdmAgentAndJump";
         public const string MmapDs_DisableStackTrace_Property = "disableStackTrace";
-        public const string MmapDs_DurationIdle_Property = "durationIdle";
-        public const string MmapDs_ForceApplicationPasswordGoogle_Property = "forceApplicationPasswordGoogle";
+        public const string MmapDs_DurationIdle_Property = "autoLockTimeOut";
+        public const string MmapDs_ForceApplicationPasswordGoogle_Property = "forceApplicationGoogleAuthentification";
         public const string MmapDs_ForceApplicationPasswordWindows_Property = "forceApplicationPasswordWindows";
-        public const string MmapDs_HtmlWelcomePage_Property = "htmlWelcomePage";
-        public const string MmapDs_OnGoOfflineDataSource_Property = "onGoOfflineDataSource";
-        public const string MmapDs_OnIdleDataSource_Property = "onIdleDataSource";
-        public const string MmapDs_OnMinimizeDataSource_Property = "onMinimizeDataSource";
-        public const string MmapDs_OnStandbyDataSource_Property = "onStandbyDataSource";
-        public const string MmapDs_OnWindowsLockDataSource_Property = "onWindowsLockDataSource";
-        public const string MmapDs_UseHtmlWelcomePage_Property = "useHtmlWelcomePage";
+        public const string MmapDs_HtmlWelcomePage_Property = "defaultHtmlWelcomePage";
+        public const string MmapDs_OnGoOfflineDataSource_Property = "autoLockOnGoOfflineBool";
+        public const string MmapDs_OnIdleDataSource_Property = "autoLockOnIdle";
+        public const string MmapDs_OnMinimizeDataSource_Property = "autoLockOnMinimize";
+        public const string MmapDs_OnStandbyDataSource_Property = "autoLockOnStandbyBool";
+        public const string MmapDs_OnWindowsLockDataSource_Property = "autoLockOnWindowsLockBool";
+        public const string MmapDs_UseHtmlWelcomePage_Property = "forceDefaultHtmlWelcomePage";
     }
 }

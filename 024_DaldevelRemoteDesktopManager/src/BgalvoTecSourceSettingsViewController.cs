@@ -52,5 +52,21 @@ namespace Daldevel.RemoteDesktopManager
                 DidChangeValue(nameof(DataSourceSettingsModel));
             }
         }
+
+        private bool enabled = true;
+
+        /// <summary>
+        /// Whether the page is enabled: the settings dialog binds each page's "enabled" to its own.
+        /// </summary>
+        [Export("enabled")]
+        public bool Enabled
+        {
+            get => enabled; set
+            {
+                WillChangeValue("enabled");
+                enabled = value;
+                DidChangeValue("enabled");
+            }
+        }
     }
 }

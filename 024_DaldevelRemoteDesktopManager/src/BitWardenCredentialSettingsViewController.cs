@@ -47,14 +47,14 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			base.AwakeFromNib();
 
-			passwordTxt.TextField.Bind("Value", ConnectionModel.Credentials, "BitwardenPassword", new NSObjectExtensions.BindingOptions() { ContinuouslyUpdatesValue = true });
+			passwordTxt.TextField.Bind("Value", ConnectionModel.Credentials, "bitwardenPassword", new NSObjectExtensions.BindingOptions() { ContinuouslyUpdatesValue = true });
 			passwordTxt.ShowToggleButton = true;
 			passwordTxt.ShowOptionButton = false;
 			
 			// Both bindings negate the flag, so the password box is hidden and disabled whenever
 			// the user is asked for the password at each use.
-			this.passwordTxt.Bind("hidden", ConnectionModel.Credentials, "BitwardenAlwaysPromptForPassword", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
-			this.passwordTxt.Bind("enabled", ConnectionModel.Credentials, "BitwardenAlwaysPromptForPassword", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			this.passwordTxt.Bind("hidden", ConnectionModel.Credentials, "bitwardenAlwaysPromptForPassword", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			this.passwordTxt.Bind("enabled", ConnectionModel.Credentials, "bitwardenAlwaysPromptForPassword", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 
 			// Initial makes the handler run once right away, so IsCustomUrl is set before any
 			// change to the host mode.

@@ -93,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager
             ConnectionModel.AddObserver(this, "CredentialSourceModeValue", NSKeyValueObservingOptions.New, IntPtr.Zero);
             ConnectionModel.Citrix.AddObserver(this, "AutoFillLogin", NSKeyValueObservingOptions.New, IntPtr.Zero);
 
-            pvPassword.Bind(new NSString("value"), ConnectionModel, "Citrix.CredentialModeCredentialValueEncrypted", NSDictionary.FromObjectsAndKeys(new object[0] { }, new object[0] { }));
+            pvPassword.Bind(new NSString("value"), ConnectionModel, "citrix.password", NSDictionary.FromObjectsAndKeys(new object[0] { }, new object[0] { }));
             // The password view's hidden state follows LoginEnabled.
             pvPassword.Bind(new NSString("hidden"), this, "LoginEnabled", NSDictionary.FromObjectsAndKeys(new object[0] { }, new object[0] { }));
 
@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.ShowOptionButton = IsEditable;
             pvPassword.ShowToggleButton = true;
 
-            pvPassword.TextField.Bind(new NSString("value"), ConnectionModel.Citrix, "Password", NSDictionary.FromObjectsAndKeys(new object[0] { }, new object[0] { }));
+            pvPassword.TextField.Bind(new NSString("value"), ConnectionModel.Citrix, "password", NSDictionary.FromObjectsAndKeys(new object[0] { }, new object[0] { }));
             pvPassword.TextField.Bind(new NSString("toolTip"), this, "LoginTooltip", NSDictionary.FromObjectsAndKeys(new object[0] { }, new object[0] { }));
 
             pvPassword.Bind(new NSString("IsParseCredential"), ConnectionModel, "IsParseCredential", NSDictionary.FromObjectsAndKeys(new object[0] { }, new object[0] { }));

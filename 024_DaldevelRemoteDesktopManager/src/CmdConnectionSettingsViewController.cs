@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (t.ViewController != null)
                 {
-                    t.ViewController.Bind(nameof(BaseSettingsViewController.ConnectionModel), this, nameof(BaseSettingsViewController.ConnectionModel), null);
+                    t.ViewController.Bind(nameof(BaseSettingsViewController.ConnectionModel), this, "connectionModel", null);
 
                     tabViewItem.View = t.ViewController.View;
 

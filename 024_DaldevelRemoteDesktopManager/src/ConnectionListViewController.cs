@@ -372,9 +372,9 @@ namespace Daldevel.RemoteDesktopManager
             ovItems.DoubleClick += outlItems_DoubleClick;
             ovItems.Menu = connectionContextMenu;
 
-            // Both branches of the condition yield "arrangedObjects", so the binding path is
-            // always "arrangedObjects.Group" whatever ShowGroups is.
-            var connectionListText = string.Format("{0}.Group", ShowGroups ? "arrangedObjects" : "arrangedObjects");
+            // With groups shown the tree holds the list's groups (each with its items as children),
+            // otherwise the list's items.
+            var connectionListText = string.Format("arrangedObjects.{0}", ShowGroups ? "listGroupCollection.groups" : "listItemCollection.items");
             tcItems.Bind("content".ToNSString(), this, connectionListText, ObjectHelper.NSDictionaryEmpty);
 
             if (!columnHeaderVisible)

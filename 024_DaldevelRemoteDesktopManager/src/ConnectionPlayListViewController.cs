@@ -206,7 +206,7 @@ namespace Daldevel.RemoteDesktopManager
             if (ipImage != null)
             {
                 ipImage.Bind(new NSString("Image"), ConnectionModel, "Image", ObjectHelper.NSDictionaryEmpty);
-                ipImage.Bind(new NSString("ImagePath"), ConnectionModel, "ImagePath", ObjectHelper.NSDictionaryEmpty);
+                ipImage.Bind(new NSString("imageName"), ConnectionModel, "imageName", ObjectHelper.NSDictionaryEmpty);
                 
 
                 // Default images are not offered while editing a template.

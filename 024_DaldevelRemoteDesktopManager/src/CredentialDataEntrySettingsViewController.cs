@@ -64,14 +64,14 @@ namespace Daldevel.RemoteDesktopManager
             this.pvPassword.ShowOptionButton = true;
             this.pvPassword.ShowToggleButton = true;
 
-            // The continuous-update option pushes every keystroke into ConnectionModel.Password,
+            // The continuous-update option pushes every keystroke into the data entry's password,
             // instead of waiting for the field to end editing.
-            this.pvPassword.TextField.Bind(new NSString("value"), this, "ConnectionModel.Password", new NSDictionary(AppkitConstants.NSContinuouslyUpdatesValueBindingOption, 1));
-            this.pvPassword.TextField.Bind(new NSString("value"), this, "ConnectionModel.Password", new NSDictionary());
+            this.pvPassword.TextField.Bind(new NSString("value"), this, "connectionModel.dataEntry.password", new NSDictionary(AppkitConstants.NSContinuouslyUpdatesValueBindingOption, 1));
+            this.pvPassword.TextField.Bind(new NSString("value"), this, "connectionModel.dataEntry.password", new NSDictionary());
             // The quality meter observes the same key path, so its rating follows the password as
             // it is typed.
-            this.pqvPasswordQuality.Bind(new NSString("password"), this, "ConnectionModel.Password", new NSDictionary());
-            this.pvPassword.Bind(new NSString("Password"), this.ConnectionModel, "Password", new NSDictionary());
+            this.pqvPasswordQuality.Bind(new NSString("password"), this, "connectionModel.dataEntry.password", new NSDictionary());
+            this.pvPassword.Bind(new NSString("Password"), this.ConnectionModel, "dataEntry.password", new NSDictionary());
 
             base.AwakeFromNib();
         }

@@ -45,13 +45,13 @@ namespace Daldevel.RemoteDesktopManager
 			base.AwakeFromNib();
 			// Continuous updates write every keystroke to the model, so the quality meter bound to
 			// the same key stays in step while typing.
-			pvPassword.TextField.Bind("value", ConnectionModel.Credentials, "DPSPassword", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
+			pvPassword.TextField.Bind("value", ConnectionModel.Credentials, "dPSPassword", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
 			// The field is hidden while the password is asked for at each connection.
-			pvPassword.Bind("hidden", ConnectionModel.Credentials, "DPSAlwaysAskPassword", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
-			pvPassword.Bind("Enabled", ConnectionModel.Credentials, "DPSUseAzureADAuthentication", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
-			pvPassword.Bind("Enabled", ConnectionModel.Credentials, "DPSUseMyAccountSettings", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
-			pvPassword.Bind("Enabled", ConnectionModel.Credentials, "DPSUseWindowsAuthentication", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
-			pqvPassword.Bind("value", ConnectionModel.Credentials, "DPSPassword", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
+			pvPassword.Bind("hidden", ConnectionModel.Credentials, "dPSAlwaysAskPassword", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			pvPassword.Bind("Enabled", ConnectionModel.Credentials, "dPSUseAzureADAuthentication", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			pvPassword.Bind("Enabled", ConnectionModel.Credentials, "dPSUseMyAccountSettings", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			pvPassword.Bind("Enabled", ConnectionModel.Credentials, "dPSUseWindowsAuthentication", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			pqvPassword.Bind("value", ConnectionModel.Credentials, "dPSPassword", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
 			((PasswordView)pvPassword).ShowToggleButton = true;
 			((PasswordView)pvPassword).ShowOptionButton = false;
 		}

@@ -169,20 +169,20 @@ namespace Daldevel.RemoteDesktopManager
 
 			this.pvPassword.ShowOptionButton = true;
 			this.pvPassword.ShowToggleButton = true;
-			this.pvPassword.TextField.Bind("Value", this.ConnectionModel.Credentials, "DashlanePassword", new NSObjectExtensions.BindingOptions {ContinuouslyUpdatesValue = true});
-			this.pvPassword.Bind("Editable", this, "PreferenceEnabled", null);
-			this.pvPassword.Bind("Enabled", this, "PreferenceEnabled", null); 
+			this.pvPassword.TextField.Bind("Value", this.ConnectionModel.Credentials, "dashlanePassword", new NSObjectExtensions.BindingOptions {ContinuouslyUpdatesValue = true});
+			this.pvPassword.Bind("Editable", this, "isEditable", null);
+			this.pvPassword.Bind("Enabled", this, "isEditable", null); 
 			// Password field is hidden while shared account settings are used.
-			this.pvPassword.Bind("Hidden", this.ConnectionModel.Credentials, "DashlaneUseMyAccountSettings", new NSObjectExtensions.BindingOptions {ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
+			this.pvPassword.Bind("Hidden", this.ConnectionModel.Credentials, "dashlaneUseMyAccountSettings", new NSObjectExtensions.BindingOptions {ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
 			this.pvPassword.Bind(Constants.InheritedOptionsBindingName, ConnectionModel, Constants.InheritedOptionsBindingName, null);
 
 			this.pvUKI.ShowOptionButton = true;
 			this.pvUKI.ShowToggleButton = true;
-			this.pvUKI.TextField.Bind("Value", this.ConnectionModel.Credentials, "DashlaneUKI", new NSObjectExtensions.BindingOptions {ContinuouslyUpdatesValue = true});
-			this.pvUKI.Bind("Editable", this, "PreferenceEnabled", null);
-			this.pvUKI.Bind("Enabled", this, "PreferenceEnabled", null); 
+			this.pvUKI.TextField.Bind("Value", this.ConnectionModel.Credentials, "dashlaneUKI", new NSObjectExtensions.BindingOptions {ContinuouslyUpdatesValue = true});
+			this.pvUKI.Bind("Editable", this, "isEditable", null);
+			this.pvUKI.Bind("Enabled", this, "isEditable", null); 
 			// Device key field follows the same visibility rule as the password field.
-			this.pvUKI.Bind("Hidden", this.ConnectionModel.Credentials, "DashlaneUseMyAccountSettings", new NSObjectExtensions.BindingOptions {ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
+			this.pvUKI.Bind("Hidden", this.ConnectionModel.Credentials, "dashlaneUseMyAccountSettings", new NSObjectExtensions.BindingOptions {ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
 			this.pvUKI.Bind(Constants.InheritedOptionsBindingName, ConnectionModel, Constants.InheritedOptionsBindingName, null);
 			
 		}

@@ -86,9 +86,9 @@ namespace Daldevel.RemoteDesktopManager
             this._manageButton.Action = new Selector("manage:");
             
             this._popup.Cell.ControlSize = NSControlSize.Small;
-            // The popup content is bound to the model's listModel, but OnDataSourceModelLoaded
+            // The popup content is bound to the model's content, but OnDataSourceModelLoaded
             // also adds menu items by hand.
-            this._popup.Bind("content".ToNSString(), this.DataSourceModel, "listModel", ObjectHelper.NSDictionaryEmpty);
+            this._popup.Bind("content".ToNSString(), this.DataSourceModel, "content", ObjectHelper.NSDictionaryEmpty);
             this._popup.Bordered = false;
             this._popup.Alignment = NSTextAlignment.Justified;
             this._popup.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.MaxXMargin;

@@ -80,13 +80,13 @@ namespace Daldevel.RemoteDesktopManager
             var numFieldPasswordHistory = new UINumFieldCell(150, 0, 30) { RightPadding = 1 };
             // ContinuouslyUpdatesValue writes every keystroke to the model; the transformer shows
             // a null PasswordHistory as 0 instead of an empty field.
-            numFieldPasswordHistory.NativeTextField.Bind("intValue",  DataSourceSettingsModel, "PasswordHistory", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
+            numFieldPasswordHistory.NativeTextField.Bind("intValue",  DataSourceSettingsModel, "passwordHistory", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
 
             
             var stepperPasswordHistory = new UIStepperCell(0, 30);
             // The stepper is bound to the same key, so stepping updates the text field through the
             // model, and typing moves the stepper.
-            stepperPasswordHistory.NativeStepper.Bind("intValue", DataSourceSettingsModel, "PasswordHistory");
+            stepperPasswordHistory.NativeStepper.Bind("intValue", DataSourceSettingsModel, "passwordHistory");
             
             row1.AddCell(numFieldPasswordHistory);
             row1.AddCell(stepperPasswordHistory);
@@ -99,31 +99,31 @@ namespace Daldevel.RemoteDesktopManager
             row2.AddCell(labelPwdStrengthCalculator);
 
             var popUpButtonCellStrengthCalculator = new UIPopUpButtonCell(200);
-            // The selection, the choices and the enabled state are all bound, so the model decides
-            // what the list offers and when it can be changed.
-            popUpButtonCellStrengthCalculator.NativeButton.Bind("selectedValue", DataSourceSettingsModel, "MfaPolicyOverride");
-            popUpButtonCellStrengthCalculator.NativeButton.Bind("contentValues", DataSourceSettingsModel, "MfaPolicyOverrideObjectValues");
-            popUpButtonCellStrengthCalculator.NativeButton.Bind("enabled", DataSourceSettingsModel, "MfaPolicyOverrideEnabled");
+            // The selection and the choices are bound to the model, which decides what the list
+            // offers; the enabled state follows the page's.
+            popUpButtonCellStrengthCalculator.NativeButton.Bind("selectedValue", DataSourceSettingsModel, "selectedPasswordStrengthMethod");
+            popUpButtonCellStrengthCalculator.NativeButton.Bind("contentValues", DataSourceSettingsModel, "availablePasswordStrengthMethods");
+            popUpButtonCellStrengthCalculator.NativeButton.Bind("enabled", this, "enabled");
             row2.AddCell(popUpButtonCellStrengthCalculator);
             
             
             var checkBoxDisableSharedPassword = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblDisableSharedPassword, 600);
-            checkBoxDisableSharedPassword.NativeButton.Bind("intValue", DataSourceSettingsModel, "DisablePasswordSharedCredential");
+            checkBoxDisableSharedPassword.NativeButton.Bind("intValue", DataSourceSettingsModel, "disableSharedPassword");
             row3.AddCell(checkBoxDisableSharedPassword);
             
             
             var checkBoxDisableToolPassword = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblDisableToolPassword, 600);
-            checkBoxDisableToolPassword.NativeButton.Bind("intValue", DataSourceSettingsModel, "DisablePasswordSharedTool");
+            checkBoxDisableToolPassword.NativeButton.Bind("intValue", DataSourceSettingsModel, "disableToolPassword");
             row4.AddCell(checkBoxDisableToolPassword);
             
             
             var checkBoxUserSpecificSettings = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblDisableUserSpecificSettingsPassword, 600);
-            checkBoxUserSpecificSettings.NativeButton.Bind("intValue", DataSourceSettingsModel, "DisablePasswordSharedUserSpecific");
+            checkBoxUserSpecificSettings.NativeButton.Bind("intValue", DataSourceSettingsModel, "disableUserSpecificSettingsPassword");
             row5.AddCell(checkBoxUserSpecificSettings);
             
             
             var checkBoxDisablePasswordVariableInCommandLine = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblDisablePasswordVariableInCommandLine, 600);
-            checkBoxDisablePasswordVariableInCommandLine.NativeButton.Bind("intValue", DataSourceSettingsModel, "DisablePasswordVariableInCommandLine");
+            checkBoxDisablePasswordVariableInCommandLine.NativeButton.Bind("intValue", DataSourceSettingsModel, "disablePasswordVariable");
             row6.AddCell(checkBoxDisablePasswordVariableInCommandLine);
             
             // Rows 7 and 11 hold only a 10-point spacer, which splits the checkboxes into three
@@ -132,34 +132,34 @@ namespace Daldevel.RemoteDesktopManager
 
             
             var checkBoxAllowRevealPasswordForAdmin = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblAllowRevealPasswordForAdminAndAuthorizedUsers, 600);
-            checkBoxAllowRevealPasswordForAdmin.NativeButton.Bind("intValue", DataSourceSettingsModel, "AllowRevealPasswordForAdmin");
+            checkBoxAllowRevealPasswordForAdmin.NativeButton.Bind("intValue", DataSourceSettingsModel, "allowRevealPassword");
             row8.AddCell(checkBoxAllowRevealPasswordForAdmin);
             
             
             var checkBoxAllowClipboardPassword = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblAllowClipboardPassword, 600);
-            checkBoxAllowClipboardPassword.NativeButton.Bind("intValue", DataSourceSettingsModel, "AllowExportToClipboardVariable");
+            checkBoxAllowClipboardPassword.NativeButton.Bind("intValue", DataSourceSettingsModel, "allowClipboardPassword");
             row9.AddCell(checkBoxAllowClipboardPassword);
             
             
             var checkBoxAllowSendKeyPassword = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblAllowSendKeyPassword, 600);
-            checkBoxAllowSendKeyPassword.NativeButton.Bind("intValue", DataSourceSettingsModel, "AllowSendKeyVariable");
+            checkBoxAllowSendKeyPassword.NativeButton.Bind("intValue", DataSourceSettingsModel, "allowSendKeyPassword");
             row10.AddCell(checkBoxAllowSendKeyPassword);
 
             row11.AddCell(new UISpaceCell(10));
             
             
             var checkBoxAllowDSUsernameVariable = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblAllowDatasourceUsernameVariable, 600);
-            checkBoxAllowDSUsernameVariable.NativeButton.Bind("intValue", DataSourceSettingsModel, "DatasourceUsernameVariableAllowed");
+            checkBoxAllowDSUsernameVariable.NativeButton.Bind("intValue", DataSourceSettingsModel, "allowDatasourceUsernameVariable");
             row12.AddCell(checkBoxAllowDSUsernameVariable);
             
             
             var checkBoxAllowDSDomainVariable = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblAllowDatasourceDomainVariable, 600);
-            checkBoxAllowDSDomainVariable.NativeButton.Bind("intValue", DataSourceSettingsModel, "DatasourceDomainVariableAllowed");
+            checkBoxAllowDSDomainVariable.NativeButton.Bind("intValue", DataSourceSettingsModel, "allowDatasourceDomainVariable");
             row13.AddCell(checkBoxAllowDSDomainVariable);
             
             
             var checkBoxAllowDSPasswordVariable = new UICheckBoxCell(Daldevel.RemoteDesktopManager.Properties.UIResources.lblAllowDatasourcePasswordVariable, 600);
-            checkBoxAllowDSPasswordVariable.NativeButton.Bind("intValue", DataSourceSettingsModel, "DatasourcePasswordVariableAllowed");
+            checkBoxAllowDSPasswordVariable.NativeButton.Bind("intValue", DataSourceSettingsModel, "allowDatasourcePasswordVariable");
             row14.AddCell(checkBoxAllowDSPasswordVariable);
 
             return uiGrid.GetView();

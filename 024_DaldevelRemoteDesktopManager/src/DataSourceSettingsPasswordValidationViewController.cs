@@ -104,10 +104,10 @@ namespace Daldevel.RemoteDesktopManager
             var col2 = new UIPopUpButtonCell(200);
             // The key names are strings resolved by key-value coding at run time, so renaming a
             // model property breaks the binding without a compile error. Title shows the current
-            // value, Enabled lets the model lock the setting, and SelectedTag keeps the choice in
+            // value, Enabled follows the page's enabled state, and SelectedTag keeps the choice in
             // step with the model index.
             col2.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.Title, DataSourceSettingsModel, "PasswordValidationType", null);
-            col2.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.Enabled, DataSourceSettingsModel, "IsPasswordValidationTypeSettingEnabled", null);
+            col2.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.Enabled, this, "enabled", null);
             col2.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.SelectedTag, DataSourceSettingsModel, "PasswordValidationTypeIndex", null);
             row1.AddCell(col2);
 
@@ -115,9 +115,9 @@ namespace Daldevel.RemoteDesktopManager
             row2.AddCell(col3);
             var col4 = new UIPopUpButtonCell(200);
             // Same three bindings as the first row, pointed at the template-check properties; the
-            // model must expose all three keys.
+            // model must expose the title and index keys.
             col4.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.Title, DataSourceSettingsModel, "PasswordValidationTemplateEntryType", null);
-            col4.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.Enabled, DataSourceSettingsModel, "IsPasswordValidationTemplateEntryTypeSettingEnabled", null);
+            col4.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.Enabled, this, "enabled", null);
             col4.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.SelectedTag, DataSourceSettingsModel, "PasswordValidationTemplateEntryTypeIndex", null);
             row2.AddCell(col4);
 
@@ -126,7 +126,7 @@ namespace Daldevel.RemoteDesktopManager
             var col6 = new UIPopUpButtonCell(200);
             // Same three bindings for the breached-password check.
             col6.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.Title, DataSourceSettingsModel, "IgnorePwned", null);
-            col6.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.Enabled, DataSourceSettingsModel, "IsIgnorePwnedSettingEnabled", null);
+            col6.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.Enabled, this, "enabled", null);
             col6.NativeButton.Bind(AppKit.NSObjectExtensions.BindingNames.SelectedTag, DataSourceSettingsModel, "IgnorePwnedIndex", null);
             row3.AddCell(col6);
 

@@ -64,24 +64,24 @@ namespace Daldevel.RemoteDesktopManager
             var box1Section4 = box1.CreateCheckboxRow();
 
             var privateVaultCell = new UICheckBoxCell(UIResources.lblAllowPrivateVault);
-            // Negated binding: "allow private vault" is checked when the repository is not
-            // confidential, so checking the box stores false.
-            privateVaultCell.NativeButton.Bind(nameof(Model.DataSource), DataSourceSettingsModel, $"{nameof(Model.DataSource)}.Security.IsCredentialRepositoryConfidential", new NSObjectExtensions.BindingOptions
+            // Negated binding: "allow private vault" is checked when the private vault is not
+            // disabled, so checking the box stores false.
+            privateVaultCell.NativeButton.Bind(AppkitConstants.NSValue, DataSourceSettingsModel, "disablePrivateVault", new NSObjectExtensions.BindingOptions
             {
                 ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName                
             });
             box1Section1.AddCell(privateVaultCell);
 
             var usePrivateRepositoryCell = new UICheckBoxCell(UIResources.lblAllowCredentialRepositoryInPrivateVault);
-            usePrivateRepositoryCell.NativeButton.Bind(nameof(Model.DataSource), DataSourceSettingsModel, $"{nameof(Model.DataSource)}.Security.IsPrivateDataSourceCredentialRepositoryUsed", null);
+            usePrivateRepositoryCell.NativeButton.Bind(AppkitConstants.NSValue, DataSourceSettingsModel, "allowCredentialRepositoryInPrivateVault", null);
             box1Section2.AddCell(usePrivateRepositoryCell);
 
             var includeprivateVaultLogsCell = new UICheckBoxCell(UIResources.lblIncludePrivateVaultLogs);
-            includeprivateVaultLogsCell.NativeButton.Bind(nameof(Model.DataSource), DataSourceSettingsModel, $"{nameof(Model.DataSource)}.Security.IsPrivateVaultLogsAllowed", null);
+            includeprivateVaultLogsCell.NativeButton.Bind(AppkitConstants.NSValue, DataSourceSettingsModel, "includePrivateVaultLogs", null);
             box1Section3.AddCell(includeprivateVaultLogsCell);
 
             var allowMacroScriptExecutionFromPrivateVaultCell = new UICheckBoxCell(UIResources.lblAllowMacroScriptToolUsageFromPrivateVault);
-            allowMacroScriptExecutionFromPrivateVaultCell.NativeButton.Bind(nameof(Model.DataSource), DataSourceSettingsModel, $"{nameof(Model.DataSource)}.Security.IsPrivateVaultMacroScriptAllowed", null);
+            allowMacroScriptExecutionFromPrivateVaultCell.NativeButton.Bind(AppkitConstants.NSValue, DataSourceSettingsModel, "allowMacroScriptToolUsageFromPrivateVault", null);
             box1Section4.AddCell(allowMacroScriptExecutionFromPrivateVaultCell);
 
             return uiGridView.GetView();

@@ -10,9 +10,8 @@ using Foundation;
 namespace Daldevel.RemoteDesktopManager
 {
     /// <summary>
-    /// Settings page for the shared vault; every control is bound through key paths rooted at
-    /// "DataSource.Security", so renaming a security property silently breaks its binding rather
-    /// than the build.
+    /// Settings page for the shared vault; every control is bound to a key of the settings model,
+    /// so renaming a model property silently breaks its binding rather than the build.
     /// </summary>
     public class DataSourceSettingsVaultViewController : BgalvoTecSourceSettingsViewController
     {
@@ -79,7 +78,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             var commentsBox = uiGrid.CreateBox(UIResources.gbComments);
             var allowEditingCommentCell = new UICheckBoxCell(UIResources.lblAllowLogCommentsEditing);
-            allowEditingCommentCell.NativeButton.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAllowCommentEdition", null);
+            allowEditingCommentCell.NativeButton.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "allowLogCommentsEditing", null);
             commentsBox.CreateCheckboxRow(allowEditingCommentCell);
 
             // The text field and the stepper below share one property and must keep the same 0 to
@@ -87,9 +86,9 @@ namespace Daldevel.RemoteDesktopManager
             var minimumSzieCell = new UINumFieldCell(50, 0, 500) { RightPadding = 1 };
             // Continuous updates push each keystroke to the model; the transformer turns an
             // emptied field into zero instead of a null.
-            minimumSzieCell.NativeTextField.Bind(nameof(Model.DataSource), this, "DataSource.Security.CommentMinimumSize", new AppKit.NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
+            minimumSzieCell.NativeTextField.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "commentMinimumLength", new AppKit.NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
             var minimumSzieStepperCell = new UIStepperCell(0, 500);
-            minimumSzieStepperCell.NativeStepper.Bind(nameof(Model.DataSource), this, "DataSource.Security.CommentMinimumSize", null);
+            minimumSzieStepperCell.NativeStepper.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "commentMinimumLength", null);
             var minimumSizeRow = commentsBox.CreateStandardRow(new UILabelCell(UIResources.lblMinimumLengthChar, 300f, true), minimumSzieCell, minimumSzieStepperCell);
         }
 
@@ -99,9 +98,9 @@ namespace Daldevel.RemoteDesktopManager
 
             // Field and stepper both cover 0 to 100 for the same property and must stay in step.
             var maxBackupSizeCell = new UINumFieldCell(50, 0, 100) { RightPadding = 1 };
-            maxBackupSizeCell.NativeTextField.Bind(nameof(Model.DataSource), this, "DataSource.Security.MaxBackupFileSize", new AppKit.NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
+            maxBackupSizeCell.NativeTextField.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "maxFileSizeMByte", new AppKit.NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
             var maxFileBackupSizeStepperCell = new UIStepperCell(0, 100);
-            maxFileBackupSizeStepperCell.NativeStepper.Bind(nameof(Model.DataSource), this, "DataSource.Security.MaxBackupFileSize", null);
+            maxFileBackupSizeStepperCell.NativeStepper.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "maxFileSizeMByte", null);
             var minimumSizeRow = fileSizeBox.CreateStandardRow(new UILabelCell(UIResources.lblMaxFileSizeMB, 300f, true), maxBackupSizeCell, maxFileBackupSizeStepperCell);
         }
 
@@ -112,20 +111,20 @@ namespace Daldevel.RemoteDesktopManager
             // The top padding lines the checkbox text up with the numeric field beside it in the
             // same row.
             var flagInactiveAncConnectionAfterCell = new UICheckBoxCell(UIResources.lblAutomaticFlagAsClosedAfter, 300) { TopPadding = 9 };
-            flagInactiveAncConnectionAfterCell.NativeButton.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAutomaticallyFlagInactivatedConnection", null);
+            flagInactiveAncConnectionAfterCell.NativeButton.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "flagAsClosedAutomatically", null);
 
             // Range starts at 1, not 0, so a zero day count cannot be typed or stepped to.
             var automaticallyInactivatedConnectionAfterNumFieldCell = new UINumFieldCell(50, 1, 365) { RightPadding = 1 };
-            automaticallyInactivatedConnectionAfterNumFieldCell.NativeTextField.Bind(nameof(Model.DataSource), this, "DataSource.Security.AutomaticallyInactivatedConnectionAfter", new AppKit.NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
+            automaticallyInactivatedConnectionAfterNumFieldCell.NativeTextField.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "flagAsClosedAutomaticallyDays", new AppKit.NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
             // A second binding on the same field ties its state to the checkbox flag, so the day
             // count follows whether the automatic flag is on.
-            automaticallyInactivatedConnectionAfterNumFieldCell.NativeTextField.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAutomaticallyFlagInactivatedConnection", null);
+            automaticallyInactivatedConnectionAfterNumFieldCell.NativeTextField.Bind(NSControl.EnabledBinding, DataSourceSettingsModel, "flagAsClosedAutomatically", null);
 
             var automaticallyInactivatedConnectionAfterStepperCell = new UIStepperCell(1, 365);
-            automaticallyInactivatedConnectionAfterStepperCell.NativeStepper.Bind(nameof(Model.DataSource), this, "DataSource.Security.AutomaticallyInactivatedConnectionAfter", null);
+            automaticallyInactivatedConnectionAfterStepperCell.NativeStepper.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "flagAsClosedAutomaticallyDays", null);
             // Same flag binding as the text field, so both day controls follow the checkbox
             // together.
-            automaticallyInactivatedConnectionAfterStepperCell.NativeStepper.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAutomaticallyFlagInactivatedConnection", null);
+            automaticallyInactivatedConnectionAfterStepperCell.NativeStepper.Bind(NSControl.EnabledBinding, DataSourceSettingsModel, "flagAsClosedAutomatically", null);
 
             var dayLabelCell = new UILabelCell(UIResources.lblDaysLowercase);
             dayLabelCell.NativeLabel.Alignment = NSTextAlignment.Left;
@@ -138,15 +137,15 @@ namespace Daldevel.RemoteDesktopManager
             var vaultBox = uiGrid.CreateBox(UIResources.gbVault);
 
             var isAllowUserSpecificSettingsCell = new UICheckBoxCell(UIResources.lblAllowUserSpecificSettings);
-            isAllowUserSpecificSettingsCell.NativeButton.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAllowUserSpecificSettings", null);
+            isAllowUserSpecificSettingsCell.NativeButton.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "allowUserSpecificSettings", null);
             var isAllowUserSpecificSettingsRow = vaultBox.CreateCheckboxRow(isAllowUserSpecificSettingsCell);
 
             var isAllowDatabaseMaintenance = new UICheckBoxCell(UIResources.lblAllowDatabaseCleanUp);
-            isAllowDatabaseMaintenance.NativeButton.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAllowDatabaseMaintenance", null);
+            isAllowDatabaseMaintenance.NativeButton.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "allowDatabaseCleanUp", null);
             var isAllowDatabaseMaintenanceRow = vaultBox.CreateCheckboxRow(isAllowDatabaseMaintenance);
 
             var isAllowConnectionStateChange = new UICheckBoxCell(UIResources.lblAllowConnectionStates);
-            isAllowConnectionStateChange.NativeButton.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsConnectionStateChangeAllowed", null);
+            isAllowConnectionStateChange.NativeButton.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "allowConnectionStates", null);
             var isAllowConnectionStateChangeRow = vaultBox.CreateCheckboxRow(isAllowConnectionStateChange);
 
             // The shortcuts row is only created when the loaded security settings report shortcut
@@ -155,23 +154,23 @@ namespace Daldevel.RemoteDesktopManager
             if (Kernel.DataSourceService.DataSource.Security.IsAllowShortcutSupported)
             {
                 var allowShortcuts = new UICheckBoxCell(UIResources.lblAllowShortcuts);
-                allowShortcuts.NativeButton.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAllowShortcuts", null);
+                allowShortcuts.NativeButton.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "allowShortcuts", null);
                 vaultBox.CreateCheckboxRow(allowShortcuts);
             }
 
             var automaticallyCheckOutCell = new UICheckBoxCell(UIResources.lblAutomaticCheckInAfter, 300) { TopPadding = 9 };
-            automaticallyCheckOutCell.NativeButton.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAutomaticCheckInAllowed", null);
+            automaticallyCheckOutCell.NativeButton.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "isAutoCheckIn", null);
 
             // Field and stepper share the range 1 to 60000 minutes and must be changed together.
             var automaticCheckInAfterCell = new UINumFieldCell(50, 1, 60000) { RightPadding = 1 };
-            automaticCheckInAfterCell.NativeTextField.Bind(nameof(Model.DataSource), this, "DataSource.Security.AutomaticCheckInAfter", new AppKit.NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
+            automaticCheckInAfterCell.NativeTextField.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "autoCheckInAfter", new AppKit.NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer() });
             // Ties the minutes field to the check-in flag, as done for the day count in the logs
             // section.
-            automaticCheckInAfterCell.NativeTextField.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAutomaticCheckInAllowed", null);
+            automaticCheckInAfterCell.NativeTextField.Bind(NSControl.EnabledBinding, DataSourceSettingsModel, "isAutoCheckIn", null);
 
             var automaticCheckInAfterStepperCell = new UIStepperCell(1, 60000);
-            automaticCheckInAfterStepperCell.NativeStepper.Bind(nameof(Model.DataSource), this, "DataSource.Security.AutomaticCheckInAfter", null);
-            automaticCheckInAfterStepperCell.NativeStepper.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAutomaticCheckInAllowed", null);
+            automaticCheckInAfterStepperCell.NativeStepper.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "autoCheckInAfter", null);
+            automaticCheckInAfterStepperCell.NativeStepper.Bind(NSControl.EnabledBinding, DataSourceSettingsModel, "isAutoCheckIn", null);
 
             var minuteLabelCell = new UILabelCell(UIResources.lblMinutesLowercase);
             minuteLabelCell.NativeLabel.Alignment = NSTextAlignment.Left;
@@ -181,37 +180,35 @@ namespace Daldevel.RemoteDesktopManager
             if(IsRdsImportFolderVisible)
             {
                 var isAllowVirtualFoldersCell = new UICheckBoxCell(UIResources.lblAllowVirtualFolders);
-                isAllowVirtualFoldersCell.NativeButton.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsAllowVirtualFolders", null);
+                isAllowVirtualFoldersCell.NativeButton.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "allowVirtualGroups", null);
                 vaultBox.CreateCheckboxRow(isAllowVirtualFoldersCell);
             }
 
             var allowLocalFavoritesCell = new UICheckBoxCell(UIResources.lblAllowLocalFavorites);
             // The checkbox shows the negation of the stored flag: checked means favorites are not
             // forced onto the local machine, and unchecking it sets the flag to true.
-            allowLocalFavoritesCell.NativeButton.Bind(nameof(Model.DataSource), this, "DataSource.Security.IsForceSavedFavoritesOnLocalMachine", new NSObjectExtensions.BindingOptions{ ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+            allowLocalFavoritesCell.NativeButton.Bind(NSControl.ValueBinding, DataSourceSettingsModel, "disableLocalFavorites", new NSObjectExtensions.BindingOptions{ ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
             var allowLocalFavoritesRow = vaultBox.CreateCheckboxRow(allowLocalFavoritesCell);
 
             // Each pop-up takes three bindings: the selected value, the list of values, and a
             // parallel list of display strings; the values and display lists must have the same
             // length and order.
             var allowSubConnectionCell = new UIPopUpButtonCell(280);
-            // The key path is built from the model's property name, which resolves to the same
-            // "DataSource" root the string paths above use.
-            allowSubConnectionCell.NativeButton.Bind(NSControl.ValueNotification, this, $"{nameof(Model.DataSource)}.Security.AllowSubConnectionsMode", null);
-            allowSubConnectionCell.NativeButton.Bind(NSControl.ContentValuesBinding, this, $"{nameof(Model.DataSource)}.Security.DataAllowSubConnectionsModes", null);
-            allowSubConnectionCell.NativeButton.Bind(NSControl.ContentObjectsBinding, this, $"{nameof(Model.DataSource)}.Security.DataAllowSubConnectionsModesDisplay", null);
+            allowSubConnectionCell.NativeButton.Bind(NSControl.ValueNotification, DataSourceSettingsModel, "selectedSubConnectionOption", null);
+            allowSubConnectionCell.NativeButton.Bind(NSControl.ContentValuesBinding, DataSourceSettingsModel, "availableSubConnectionOptions", null);
+            allowSubConnectionCell.NativeButton.Bind(NSControl.ContentObjectsBinding, DataSourceSettingsModel, "availableSubConnectionOptions.text", null);
             var allowSubConnectionRow = vaultBox.CreateStandardRow(new UILabelCell(UIResources.lblAllowSubConnections, 300f, true), allowSubConnectionCell);
 
             var selectAddEntryModeCell = new UIPopUpButtonCell(280);
-            selectAddEntryModeCell.NativeButton.Bind(NSControl.ValueNotification, this, $"{nameof(Model.DataSource)}.Security.AddEntryModeSelectedItem", null);
-            selectAddEntryModeCell.NativeButton.Bind(NSControl.ContentValuesBinding, this, $"{nameof(Model.DataSource)}.Security.AddEntryModes", null);
-            selectAddEntryModeCell.NativeButton.Bind(NSControl.ContentObjectsBinding, this, $"{nameof(Model.DataSource)}.Security.AddEntryModesDisplay", null);
+            selectAddEntryModeCell.NativeButton.Bind(NSControl.ValueNotification, DataSourceSettingsModel, "selectedDataEntryMode", null);
+            selectAddEntryModeCell.NativeButton.Bind(NSControl.ContentValuesBinding, DataSourceSettingsModel, "availableDataEntryMode", null);
+            selectAddEntryModeCell.NativeButton.Bind(NSControl.ContentObjectsBinding, DataSourceSettingsModel, "availableDataEntryMode.text", null);
             var selectAddEntryModeRow = vaultBox.CreateStandardRow(new UILabelCell(UIResources.lblAddEntryMode, 300f, true), selectAddEntryModeCell);
 
             var defaultVaultRootLocationCell = new UIPopUpButtonCell(280);
-            defaultVaultRootLocationCell.NativeButton.Bind(NSControl.ValueNotification, this, $"{nameof(Model.DataSource)}.Security.DataDefaultVaultRootLocationModesSelectedItem", null);
-            defaultVaultRootLocationCell.NativeButton.Bind(NSControl.ContentValuesBinding, this, $"{nameof(Model.DataSource)}.Security.DataDefaultVaultRootLocationModes", null);
-            defaultVaultRootLocationCell.NativeButton.Bind(NSControl.ContentObjectsBinding, this, $"{nameof(Model.DataSource)}.Security.DataDefaultVaultRootLocationModesDisplay", null);
+            defaultVaultRootLocationCell.NativeButton.Bind(NSControl.ValueNotification, DataSourceSettingsModel, "defaultVaultRootLabel", null);
+            defaultVaultRootLocationCell.NativeButton.Bind(NSControl.ContentValuesBinding, DataSourceSettingsModel, "availableDefaultVaultRootLabels", null);
+            defaultVaultRootLocationCell.NativeButton.Bind(NSControl.ContentObjectsBinding, DataSourceSettingsModel, "availableDefaultVaultRootLabels.text", null);
             var defaultVaultRootLocationModesRow = vaultBox.CreateStandardRow(new UILabelCell(UIResources.lblDefaultVaultRootLabel, 300f, true), defaultVaultRootLocationCell);
         }
     }

@@ -355,13 +355,13 @@ namespace Daldevel.RemoteDesktopManager
 			var terminateButton = abActions.AddActionButton(butTerminateProcessClick, RdmResources.StopServiceTemplate, UIResources.butTerminateProcess);
 			// The button has two enabled bindings; AppKit enables it only when both are true, so
 			// it needs no fetch running and a selection.
-			terminateButton.Bind(new NSString(AppkitConstants.NSEnabled), this, nameof(LoadingProcesses), new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
-			terminateButton.Bind(new NSString(AppkitConstants.NSEnabled2), this, nameof(HasSelection), ObjectHelper.NSDictionaryEmpty);
+			terminateButton.Bind(new NSString(AppkitConstants.NSEnabled), this, "loadingProcesses", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
+			terminateButton.Bind(new NSString(AppkitConstants.NSEnabled2), this, "hasSelection", ObjectHelper.NSDictionaryEmpty);
 			
-			abActions.AddActionButton(mnuOpenConnectionClick, RdmResources.ConnectTemplate, UIResources.mnuOpenConnection).Bind(new NSString(AppkitConstants.NSEnabled), this, nameof(SupportOpen), ObjectHelper.NSDictionaryEmpty);
-			abActions.AddActionButton(mnuCloseConnectionClick, RdmResources.DisconnectTemplate, UIResources.mnuClose).Bind(new NSString(AppkitConstants.NSEnabled), this, nameof(CanCloseConnection), ObjectHelper.NSDictionaryEmpty);
+			abActions.AddActionButton(mnuOpenConnectionClick, RdmResources.ConnectTemplate, UIResources.mnuOpenConnection).Bind(new NSString(AppkitConstants.NSEnabled), this, "supportOpen", ObjectHelper.NSDictionaryEmpty);
+			abActions.AddActionButton(mnuCloseConnectionClick, RdmResources.DisconnectTemplate, UIResources.mnuClose).Bind(new NSString(AppkitConstants.NSEnabled), this, "canCloseConnection", ObjectHelper.NSDictionaryEmpty);
 
-			abActions.AddActionButton(butRefreshClick, NSImage.ImageNamed(NSImageName.RefreshTemplate), UIResources.butRefresh).Bind(new NSString(AppkitConstants.NSEnabled), this, nameof(LoadingProcesses), new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
+			abActions.AddActionButton(butRefreshClick, NSImage.ImageNamed(NSImageName.RefreshTemplate), UIResources.butRefresh).Bind(new NSString(AppkitConstants.NSEnabled), this, "loadingProcesses", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
 
 			
 			TableViewExportHelper.AddTableViewExportMenus(tvProcessesMenu, tvProcesses);

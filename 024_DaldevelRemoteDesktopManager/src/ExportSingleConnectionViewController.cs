@@ -182,19 +182,19 @@ namespace Daldevel.RemoteDesktopManager
             // while typing rather than on end of editing.
             passwordView.TextField.Bind(@"value",
                 this,
-                nameof(Password),
+                "password",
                 NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1),
                     AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             
             confirmationPasswordView.TextField.Bind(@"value",
                 this,
-                nameof(ConfirmationPassword),
+                "confirmationPassword",
                 NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1),
                     AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
             // The quality view reads Password through this binding, not the text field, so it only
             // sees values the binding has written.
-            passwordQualityView.Bind(@"password", this, nameof(Password), ObjectHelper.NSDictionaryEmpty);
+            passwordQualityView.Bind(@"password", this, "password", ObjectHelper.NSDictionaryEmpty);
         }
 
         /// <summary>

@@ -60,12 +60,12 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.ShowToggleButton = true;
 			// The text field edits the password directly; the Value1–Value4 bindings below pass
 			// the stored and shared password states to the password view.
-			pvPassword.TextField.Bind(new NSString("Value"), ConnectionModel.FTP, "Password", ObjectHelper.NSDictionaryEmpty);
+			pvPassword.TextField.Bind(new NSString("Value"), ConnectionModel.FTP, "password", ObjectHelper.NSDictionaryEmpty);
 			// Negated so the bound value is true when the database holds no password.
 			pvPassword.Bind(new NSString("Value1"), ConnectionModel.FTP, "DbHasPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 			pvPassword.Bind(new NSString("Value2"), ConnectionModel.FTP, "DbHasStoredPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-			pvPassword.Bind(new NSString("Value3"), this, "SharedPasswordEnabled", ObjectHelper.NSDictionaryEmpty);
-			pvPassword.Bind(new NSString("Value4"), ConnectionModel, "DbHasSharedPassword", ObjectHelper.NSDictionaryEmpty);
+			pvPassword.Bind(new NSString("Value3"), this, "sharedPasswordEnabled", ObjectHelper.NSDictionaryEmpty);
+			pvPassword.Bind(new NSString("Value4"), this, "sharedPasswordEnabled", ObjectHelper.NSDictionaryEmpty);
 			ChangeSessionViewBasedOnType();
 			// Observes the selected application so the session list follows it; removed again in
 			// Release.

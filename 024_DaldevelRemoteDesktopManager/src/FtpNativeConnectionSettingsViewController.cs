@@ -242,14 +242,14 @@ namespace Daldevel.RemoteDesktopManager
 			this.cvMessage.Hidden = !this.ConnectionModel.FTP.UseSshAuthenticationAgent;
 
 			// The password updates the model on every keystroke instead of only when editing ends.
-			this.pvFTPPassword.TextField.Bind("value", ConnectionModel.FTP, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			this.pvFTPPassword.TextField.Bind("value", ConnectionModel.FTP, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			this.pvFTPPassword.Bind("LoginOverride", this, "loginEnabled", null);
 			// The password view is hidden while AlwaysAskForPassword is on, because the negate
 			// transformer inverts the flag.
-			this.pvFTPPassword.Bind("hidden", ConnectionModel.FTP, "AlwaysAskForPassword",	NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-			this.pvFTPPassword.Bind("visible", ConnectionModel,	"AskPasswordWhenOpenningConnection", null);
+			this.pvFTPPassword.Bind("hidden", ConnectionModel.FTP, "alwaysAskForPassword",	NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			this.pvFTPPassword.Bind("visible", ConnectionModel.FTP,	"alwaysAskForPassword", null);
 			this.psFTPPort.DefaultPort = 21;
-			this.psFTPPort.Bind("enabled", ConnectionModel.FTP, "PortOverride", null);
+			this.psFTPPort.Bind("port", ConnectionModel.FTP, "port", null);
 
 			// The SSH controls may be absent from the nib. When they are, the SSH password, SSH
 			// port and private key setup is skipped.
@@ -259,13 +259,13 @@ namespace Daldevel.RemoteDesktopManager
 				this.pvSSHPassword.ShowOptionButton = true;
 
 				this.pvSSHPassword.TextField.Bind("value", ConnectionModel.FTP, "SSHPassword", null);
-				this.pvSSHPassword.Bind("LoginOverride", ConnectionModel.FTP, "SshPasswordOverride", null);
-				this.pvSSHPassword.Bind("visible", ConnectionModel, "AskPasswordWhenOpenningConnection", null);
+				this.pvSSHPassword.Bind("LoginOverride", ConnectionModel.FTP, "useSshAuthenticationAgent", null);
+				this.pvSSHPassword.Bind("visible", ConnectionModel.FTP, "ftpSshAlwaysAskForPassword", null);
 				this.psSSHPort.DefaultPort = 22;
-				this.psSSHPort.Bind("visible", ConnectionModel.FTP, "SshPasswordOverride", null);
-				this.psSSHPort.Bind("enabled", ConnectionModel.FTP, "PortOverride", null);
+				this.psSSHPort.Bind("visible", ConnectionModel.FTP, "useSshAuthenticationAgent", null);
+				this.psSSHPort.Bind("port", ConnectionModel.FTP, "ftpSshPort", null);
 
-				pkSSHPrivateKey.Bind("visible", ConnectionModel.FTP, "SshPasswordOverride", null);
+				pkSSHPrivateKey.Bind("visible", ConnectionModel.FTP, "useSshAuthenticationAgent", null);
 				// The key view reads its state from this controller through the named keys, so
 				// renaming those properties would break it.
 				pkSSHPrivateKey.Initialize(this, "IsSSHPasswordOverride", "SshUseKey", "SshKeyPassphrase");
@@ -274,15 +274,15 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvProxyPassword.ShowToggleButton = true;
 			this.pvProxyPassword.ShowOptionButton = true;
 
-			this.pvProxyPassword.TextField.Bind("value", ConnectionModel.FTP, "ProxyPassword", null);
+			this.pvProxyPassword.TextField.Bind("value", ConnectionModel.FTP, "proxyPassword", null);
 			this.pvProxyPassword.Bind("LoginOverride", ConnectionModel.FTP, "HasProxy", null);
-			this.pvProxyPassword.Bind("visible", ConnectionModel, "AskPasswordWhenOpenningConnection", null);
+			this.pvProxyPassword.Bind("visible", ConnectionModel.FTP, "proxyAlwaysAskForPassword", null);
 
 			// 3128 is the default proxy port shown when no override is set. 21 above is for FTP
 			// and 22 is for SSH.
 			this.psProxyPort.DefaultPort = 3128;
 			this.psProxyPort.Bind("visible", ConnectionModel.FTP, "HasProxy", null);
-			this.psProxyPort.Bind("enabled", ConnectionModel.FTP, "PortOverride", null);
+			this.psProxyPort.Bind("port", ConnectionModel.FTP, "proxyPort", null);
 
 			// Login fields start enabled only when the credential source is Self; a null mode
 			// value counts as not Self. Later changes arrive through ObserveValue, using the same

@@ -212,16 +212,16 @@ namespace Daldevel.RemoteDesktopManager
             // The checkbox and the path controls share the LocalPath key path. The negated
             // bindings switch the path controls as the checkbox changes.
             var check = new UICheckBoxCell(UIResources.lblShowLocalFiles)
-                .Bind("Value", this, "ConnectionModel.GoogleDrive.LocalPath");
+                .Bind("Value", this, "connectionModel.googleDrive.localPath");
             var showLocalFilesCheckRow = boxAdvanced.CreateCheckboxRow(check);
             var localPathLabel = new UILabelCell(UIResources.lblLocalPath, 200)
-                .Bind("Value", this, "ConnectionModel.GoogleDrive.LocalPath", opt);
+                .Bind("Value", this, "connectionModel.googleDrive.localPath", opt);
             var localPathTextField = new UITextFieldCell(LifeTextFIeldWidth)
-                .Bind("Value", this, "ConnectionModel.GoogleDrive.LocalPath")
-                .Bind("Enabled", this, "ConnectionModel.GoogleDrive.LocalPath", opt);
+                .Bind("Value", this, "connectionModel.googleDrive.localPath")
+                .Bind("Enabled", this, "connectionModel.googleDrive.localPath", opt);
             localPathTextField.RightPadding = 1;
             browseLocalPathBtn = new UIButtonCell(NSImage.ImageNamed(NSImageName.ActionTemplate), true)
-            .Bind("Enabled", this, "ConnectionModel.GoogleDrive.LocalPath", opt);
+            .Bind("Enabled", this, "connectionModel.googleDrive.localPath", opt);
             browseLocalPathBtn.Activated += BrowseLocalPathBtnOnActivated;
             var localPathRow = boxAdvanced.CreateStandardRow(localPathLabel, localPathTextField, browseLocalPathBtn);
             var advancedNSView = addAdvancedGrid.EmbedUnder(tabAdvanced.View);
@@ -238,25 +238,25 @@ namespace Daldevel.RemoteDesktopManager
             };
 
             // Every bound account control uses the negated option, so it is enabled only when
-            // OverridePersonalSettings is false.
+            // useMyAccountSettings is false.
             var checkMyAccountToOverride = new UICheckBoxCell(UIResources.lblUseMyAccountSettings)
-                .Bind("Value", this, "ConnectionModel.GoogleDrive.OverridePersonalSettings");
+                .Bind("Value", this, "connectionModel.googleDrive.useMyAccountSettings");
             var overRideCheckRow = boxAccount.CreateCheckboxRow(new UISpaceCell(LifeSpace), checkMyAccountToOverride);
 
             var emailLabel = new UILabelCell(UIResources.lblEmail, 200);
             // Updates the model on each keystroke instead of at end of editing, so UserName is
             // current when validation runs.
             var emailTextField = new UITextFieldCell(LifeTextFIeldWidth)
-                .Bind("Value", this, "ConnectionModel.GoogleDrive.UserName", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true })
-                .Bind("Enabled", this, "ConnectionModel.GoogleDrive.OverridePersonalSettings", opt);
+                .Bind("Value", this, "connectionModel.googleDrive.userName", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true })
+                .Bind("Enabled", this, "connectionModel.googleDrive.useMyAccountSettings", opt);
             var attachmentHolderRow = boxAccount.CreateStandardRow(emailLabel, emailTextField);
 
             var accountStateLabel = new UILabelCell(UIResources.lblAccountStatus, 200)
-                .Bind("Value", this, "ConnectionModel.GoogleDrive.OverridePersonalSettings");
+                .Bind("Value", this, "connectionModel.googleDrive.useMyAccountSettings");
 
             var accountValidationNameLabel = new UILabelCell(string.Empty, 400, false)
                 .Bind("Value", this, "accountStatus")
-                .Bind("Enabled", this, "ConnectionModel.GoogleDrive.OverridePersonalSettings");
+                .Bind("Enabled", this, "connectionModel.googleDrive.useMyAccountSettings");
             accountValidationNameLabel.NativeLabel.Alignment = NSTextAlignment.Left;
             accountValidationNameLabel.NativeLabel.TextColor = NSColor.LinkColor;
             var validateStateRow = boxAccount.CreateStandardRow(accountStateLabel, accountValidationNameLabel);
@@ -265,11 +265,11 @@ namespace Daldevel.RemoteDesktopManager
             validateBtn = new UIButtonCell(UIResources.butValidateGoogleDrive, 150, false);
 
             validateBtn.Activated += ValidateBtnOnActivated;
-            validateBtn.Bind("Enabled", this, "ConnectionModel.GoogleDrive.OverridePersonalSettings", opt);
+            validateBtn.Bind("Enabled", this, "connectionModel.googleDrive.useMyAccountSettings", opt);
             // The row is stored because its visibility depends on the refresh token.
             authenticateBtnRow = boxAccount.CreateStandardRow(new UISpaceCell(LifeSpace), validateBtn);
             clearValidationBtn = new UIButtonCell(UIResources.butClearValidation, 150, false)
-                .Bind("Enabled", this, "ConnectionModel.GoogleDrive.OverridePersonalSettings", opt);
+                .Bind("Enabled", this, "connectionModel.googleDrive.useMyAccountSettings", opt);
             clearValidationBtn.Activated += ClearValidationBtnOnActivated;
             accountEmailRow = boxAccount.CreateStandardRow(new UISpaceCell(LifeSpace), clearValidationBtn);
 

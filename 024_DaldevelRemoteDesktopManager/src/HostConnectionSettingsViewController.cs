@@ -84,7 +84,7 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.ShowToggleButton = true;
 			pvPassword.TextField.Bind("value", ConnectionModel.HostDetails, "password", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind("value", this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
-			pvPassword.Bind("credential", ConnectionModel, "password", ObjectHelper.NSDictionaryEmpty);
+			pvPassword.Bind("credential", ConnectionModel.HostDetails, "password", ObjectHelper.NSDictionaryEmpty);
 
 			// Assumes TemplateIDList is not null when the view wakes.
 			ConnectionModel.HostDetails.SetTemplatesNumber(ConnectionModel.HostDetails.TemplateIDList.Length);

@@ -158,9 +158,9 @@ namespace Daldevel.RemoteDesktopManager
             var pView = (PasswordView)this.pvPassword;
             pView.ShowOptionButton = true;
             pView.ShowToggleButton = true;
-            pView.TextField.Bind(new NSString("value"), ConnectionModel.HyperV, "Password".ToNSString(), ObjectHelper.NSDictionaryEmpty);
+            pView.TextField.Bind(new NSString("value"), ConnectionModel.HyperV, "password".ToNSString(), ObjectHelper.NSDictionaryEmpty);
             pView.Bind(new NSString("enabled"), this, "loginEnabled".ToNSString(), ObjectHelper.NSDictionaryEmpty);
-            pView.Bind(new NSString("HasCredentialPlaceHolder"), ConnectionModel, "HasCredentialPlaceHolder".ToNSString(), ObjectHelper.NSDictionaryEmpty);
+            pView.Bind(new NSString("HasCredentialPlaceHolder"), ConnectionModel, "hasCredentials".ToNSString(), ObjectHelper.NSDictionaryEmpty);
 
             ConnectionModel.AddObserver(this, "CredentialSourceModeValue", NSKeyValueObservingOptions.New, IntPtr.Zero);
 

@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.ShowOptionButton = IsEditable;
             pvPassword.ShowToggleButton = true;
 
-            pvPassword.TextField.Bind(new NSString("ForceSavePassword"), ConnectionModel.IDrac, "ForceSavePassword", ObjectHelper.NSDictionaryEmpty);
+            pvPassword.TextField.Bind(new NSString("value"), ConnectionModel.IDrac, "password", ObjectHelper.NSDictionaryEmpty);
             pvPassword.TextField.Bind(new NSString("enabled"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
             pvPassword.Bind(new NSString("PasswordOptionExtended"), ConnectionModel, "PasswordOptionExtended", ObjectHelper.NSDictionaryEmpty);
         }

@@ -243,9 +243,9 @@ namespace Daldevel.RemoteDesktopManager
             pView.ShowToggleButton = true;
             // Binds the password text straight to the model, so typing updates
             // InventoryReport.Password with no save step.
-            pView.TextField.Bind("value".ToNSString(), ConnectionModel.InventoryReport, "Password".ToNSString(), ObjectHelper.NSDictionaryEmpty);
+            pView.TextField.Bind("value".ToNSString(), ConnectionModel.InventoryReport, "password".ToNSString(), ObjectHelper.NSDictionaryEmpty);
             pView.Bind("enabled".ToNSString(), this, "loginEnabled".ToNSString(), ObjectHelper.NSDictionaryEmpty);
-            pView.Bind("hasCredentialPlaceHolder".ToNSString(), ConnectionModel, "HasCredentialPlaceHolder".ToNSString(), ObjectHelper.NSDictionaryEmpty);
+            pView.Bind("hasCredentialPlaceHolder".ToNSString(), ConnectionModel, "hasCredentials".ToNSString(), ObjectHelper.NSDictionaryEmpty);
 
             // Observer added here must be removed in Release; a missing mode value turns login off
             // rather than leaving it on.

@@ -62,10 +62,10 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvPassword.ShowOptionButton = true;
 			this.pvPassword.ShowToggleButton = true;
 
-			this.psPort.Bind(nameof(ConnectionModel.JumpDesktop.Port), ConnectionModel.JumpDesktop, nameof(ConnectionModel.JumpDesktop.Port), null);
+			this.psPort.Bind(nameof(ConnectionModel.JumpDesktop.Port), ConnectionModel.JumpDesktop, "port", null);
 			// Continuous updates push each keystroke into the model instead of waiting for editing
 			// to end.
-			this.pvPassword.TextField.Bind(new NSString(nameof(pvPassword.TextField.StringValue)), ConnectionModel.JumpDesktop, nameof(ConnectionModel.JumpDesktop.Password), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			this.pvPassword.TextField.Bind(new NSString(nameof(pvPassword.TextField.StringValue)), ConnectionModel.JumpDesktop, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			// VNC is detected by comparing protocol text with the VNC value; any other protocol
 			// gets the RDP default port.
 			this.VncSelected = ConnectionModel.JumpDesktop.JumpDesktopProtocolValue.Text == JumpDesktopProtocolValue.VncValue.Text;

@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager
 			LoginEnabled = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == (int)CredentialSourceMode.UseCredentialConnection;
 			ConnectionModel.AddObserver(this, "credentialSourceModeValue".ToNSString(), NSKeyValueObservingOptions.New, IntPtr.Zero);
 
-			pvPortalLoginPassword.Bind("credential", ConnectionModel, "password", ObjectHelper.NSDictionaryEmpty);
+			pvPortalLoginPassword.Bind("credential", ConnectionModel.LogMeIn, "loginPassword", ObjectHelper.NSDictionaryEmpty);
 			pvPortalLoginPassword.Bind("value", ConnectionModel.LogMeIn, "loginPassword", ObjectHelper.NSDictionaryEmpty);
 			pvPortalLoginPassword.Bind("isCustomEnabled", ConnectionModel.LogMeIn, "isPortalCustomCredentials", ObjectHelper.NSDictionaryEmpty);
 			
@@ -99,9 +99,9 @@ namespace Daldevel.RemoteDesktopManager
 			pvPortalLoginPassword.TextField.Bind("value", ConnectionModel.LogMeIn, "loginPassword", ObjectHelper.NSDictionaryEmpty);
 			// This rebinds "value" on the portal password view; the binding made a few lines above
 			// is replaced by this one.
-			pvPortalLoginPassword.Bind("value", ConnectionModel, "password", ObjectHelper.NSDictionaryEmpty);
+			pvPortalLoginPassword.Bind("value", ConnectionModel.LogMeIn, "loginPassword", ObjectHelper.NSDictionaryEmpty);
 			
-			pvHostLoginPassword.Bind("credential", ConnectionModel, "password", ObjectHelper.NSDictionaryEmpty);
+			pvHostLoginPassword.Bind("credential", ConnectionModel.LogMeIn, "hostLoginPassword", ObjectHelper.NSDictionaryEmpty);
 			pvHostLoginPassword.Bind("value", this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 
 			pvHostLoginPassword.ShowOptionButton = true;
@@ -110,7 +110,7 @@ namespace Daldevel.RemoteDesktopManager
 			
 			pvHostLoginPassword.TextField.Bind("value", ConnectionModel.LogMeIn, "hostLoginPassword", ObjectHelper.NSDictionaryEmpty);
 			// Rebinds "credential" with the same target as the earlier call.
-			pvHostLoginPassword.Bind("credential", ConnectionModel, "password", ObjectHelper.NSDictionaryEmpty);
+			pvHostLoginPassword.Bind("credential", ConnectionModel.LogMeIn, "hostLoginPassword", ObjectHelper.NSDictionaryEmpty);
 		}
 
 		public override void ObserveValue(NSString keyPath, NSObject control, NSDictionary change, IntPtr context)

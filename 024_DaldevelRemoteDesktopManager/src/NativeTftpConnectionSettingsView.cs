@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Two-way binding; edits in the selector write straight to ConnectionModel.FTP.Port.
             psPort.Bind("Port",
-                ConnectionModel.FTP, "Port");
+                ConnectionModel.FTP, "port");
 
             // The selector is enabled only while this controller's "StandardPort" key is true.
             psPort.Bind("enabled",

@@ -165,10 +165,10 @@ namespace Daldevel.RemoteDesktopManager
         public override void AwakeFromNib()
         {
             // Bind visibility menu checkbox
-            miShowAll.Bind(nameof(miShowAll.State), this, nameof(ShowAll), null);
-            miShowCheckOut.Bind(nameof(miShowCheckOut.State), this, nameof(CanShowCheckOut), null);
-            miShowLockEdit.Bind(nameof(miShowLockEdit.State), this, nameof(CanShowEditLock), null);
-            miShowRunning.Bind(nameof(miShowRunning.State), this, nameof(CanShowRunning), null);
+            miShowAll.Bind(nameof(miShowAll.State), this, "canShowAll", null);
+            miShowCheckOut.Bind(nameof(miShowCheckOut.State), this, "canShowCheckOut", null);
+            miShowLockEdit.Bind(nameof(miShowLockEdit.State), this, "canShowEditLock", null);
+            miShowRunning.Bind(nameof(miShowRunning.State), this, "canShowRunning", null);
 
             // The image column is bound to an index into the small image list and converted to an
             // image by this transformer.

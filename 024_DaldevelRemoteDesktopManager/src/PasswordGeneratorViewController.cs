@@ -488,7 +488,7 @@ namespace Daldevel.RemoteDesktopManager
 			butForbiddenPassword.SetButtonType(NSButtonType.MomentaryPushIn);
 			// The forbidden-password button is enabled only while mode selection is disabled,
 			// because the binding negates EnableMode.
-			butForbiddenPassword.Bind(NSButton.EnabledBinding, this, "EnableMode", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			butForbiddenPassword.Bind(NSButton.EnabledBinding, this, "enableMode", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			butForbiddenPassword.Activated += (sender2, e2) =>
 			{
 				using (var forbiddenPasswordViewController = new ForbiddenPasswordViewController())

@@ -217,7 +217,7 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					baseSettingsViewController.ConnectionEditMode = ConnectionEditMode;
 					baseSettingsViewController.IsNew = IsNew;
-					baseSettingsViewController.Bind("ConnectionModel", this, "ConnectionModel", ObjectHelper.NSDictionaryEmpty);
+					baseSettingsViewController.Bind("ConnectionModel", this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
 				}
 
 				mViewControllerSource.Add(value, newViewController);

@@ -263,9 +263,9 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.Bind(Client.Controls.PasswordView.EnabledProperty, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(Client.Controls.PasswordView.VpnEnabledProperty, this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(Client.Controls.PasswordView.UsageProperty, this, "vpnLoginEnabled", ObjectHelper.NSDictionaryEmpty);
-			pvPassword.Bind(Client.Controls.PasswordView.CellValue, this.ConnectionModel, Client.Controls.PasswordView.CellValue, ObjectHelper.NSDictionaryEmpty);
+			pvPassword.Bind(Client.Controls.PasswordView.CellValue, this, "vpnProxyType.password", ObjectHelper.NSDictionaryEmpty);
 
-			this.psLocalPort.Bind("port", this, "vpnConfiguration.localPort", ObjectHelper.NSDictionaryEmpty);
+			this.psLocalPort.Bind("port", this, "vpnProxyType.localPort", ObjectHelper.NSDictionaryEmpty);
 			this.psLocalPort.Bind("enabled", this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
 			
 			this.psRemotePort.Bind("port", this, "vpnProxyType.port", ObjectHelper.NSDictionaryEmpty);
@@ -442,7 +442,7 @@ namespace Daldevel.RemoteDesktopManager
 		private void ObserveVpnTypeChanged(string observedProperty, Foundation.NSObject observedObj, Foundation.NSDictionary change)
 		{
 			// Setting both properties through their setters raises change notifications, so the
-			// key paths "vpnConfiguration.localPort" and "vpnProxyType.port" rebind to the newly
+			// key paths "vpnProxyType.localPort" and "vpnProxyType.port" rebind to the newly
 			// chosen model.
 			if (this.ConnectionModel.Connection.VPN.UseUnifiedVPN)
 			{

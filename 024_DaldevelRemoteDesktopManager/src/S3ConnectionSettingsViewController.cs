@@ -98,7 +98,7 @@ namespace Daldevel.RemoteDesktopManager
             // option is turned on.
             ShowAllBuckets = String.IsNullOrEmpty(this.ConnectionModel.S3.ForcedBucket);
 
-            this.pvSecretAccessKey.TextField.Bind(new NSString(nameof(NSTextField.StringValue)), this.ConnectionModel.S3, nameof(S3ConnectionModel.SecretAccessKeyID), ObjectHelper.NSDictionaryEmpty);
+            this.pvSecretAccessKey.TextField.Bind(new NSString(nameof(NSTextField.StringValue)), this.ConnectionModel.S3, "secretAccessKeyID", ObjectHelper.NSDictionaryEmpty);
         }
 
         /// <summary>

@@ -104,12 +104,12 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			base.AwakeFromNib();
 
-			// The embedded tunnel editor is bound to this controller's Connection and Model, so
-			// both editors share one model.
+			// The embedded tunnel editor is bound to this controller's terminal configuration and
+			// model, so both editors share one model.
 			_vpnTerminalAccount =
 				new SshTerminalTunnelConnectionSettingsViewController(new NativeSshTunnelConnectionTypeDescriptor());
 
-            _vpnTerminalAccount.Bind(new NSString(nameof(Connection)), this, nameof(Connection), ObjectHelper.NSDictionaryEmpty);
+            _vpnTerminalAccount.Bind(new NSString("vpnTerminalConfiguration"), this, "vpnTerminalConfiguration", ObjectHelper.NSDictionaryEmpty);
             _vpnTerminalAccount.Bind(new NSString("connectionModel"), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
 
             _vpnTerminalAccount.IsVpn = true;
@@ -179,7 +179,7 @@ namespace Daldevel.RemoteDesktopManager
 		void AddAdvancedTab()
 		{
 			_advancedVPNSettingsViewController = new AdvancedVPNSettingsViewController(ConnectionTypeDescriptor);
-            _advancedVPNSettingsViewController.Bind(new NSString(nameof(Connection)), this, nameof(Connection), ObjectHelper.NSDictionaryEmpty);
+            _advancedVPNSettingsViewController.Bind(new NSString("vpnTerminalConfiguration"), this, "vpnTerminalConfiguration", ObjectHelper.NSDictionaryEmpty);
             _advancedVPNSettingsViewController.Bind(new NSString("connectionModel"), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
 
             tvVPN.Items[1].View = _advancedVPNSettingsViewController.View;

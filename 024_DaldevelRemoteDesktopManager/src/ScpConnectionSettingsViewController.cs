@@ -92,26 +92,26 @@ namespace Daldevel.RemoteDesktopManager
 			pvSCPPassword.ShowOptionButton = true;
 			// Continuous updates push each keystroke into the model, so the password is current
 			// even if OK is pressed before the field loses focus.
-			pvSCPPassword.TextField.Bind(new NSString("value"), ConnectionModel.SCP, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			pvSCPPassword.TextField.Bind(new NSString("value"), ConnectionModel.SCP, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			pvSCPPassword.Bind(new NSString("enabled"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 			// Negated binding: the password view is enabled only while OverrideCredentials is
 			// false.
 			pvSCPPassword.Bind(new NSString("isEnabled"), ConnectionModel.SCP, "OverrideCredentials", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-			pvSCPPassword.Bind(new NSString("Connection"), ConnectionModel, "Connection", ObjectHelper.NSDictionaryEmpty);
+			pvSCPPassword.Bind(new NSString("Connection"), ConnectionModel, "connection", ObjectHelper.NSDictionaryEmpty);
 
 			psSCPPort.DefaultPort = 22;
-			psSCPPort.Bind(new NSString("Port"),ConnectionModel.SCP, "Port", ObjectHelper.NSDictionaryEmpty);
+			psSCPPort.Bind(new NSString("Port"),ConnectionModel.SCP, "port", ObjectHelper.NSDictionaryEmpty);
 
 			pvProxyPassword.ShowToggleButton = true;
 			pvProxyPassword.ShowOptionButton = true;
-			pvProxyPassword.TextField.Bind(new NSString("value"), ConnectionModel.SCP, "ProxyPassword", ObjectHelper.NSDictionaryEmpty);
+			pvProxyPassword.TextField.Bind(new NSString("value"), ConnectionModel.SCP, "proxyPassword", ObjectHelper.NSDictionaryEmpty);
 			pvProxyPassword.Bind(new NSString("enabled"), ConnectionModel.SCP, "EnableProxy", ObjectHelper.NSDictionaryEmpty);
 
 			// Proxy port defaults to 80, while the SCP port above defaults to 22.
 			psProxyPort.DefaultPort = 80;
 			psProxyPort.Bind(new NSString("enabled"), ConnectionModel.SCP, "EnableProxy", ObjectHelper.NSDictionaryEmpty);
-			psProxyPort.Bind(new NSString("Port"), ConnectionModel.SCP, "ProxyPort", ObjectHelper.NSDictionaryEmpty);
-			pvProxyPassword.Bind(new NSString("Connection"), ConnectionModel, "Connection", ObjectHelper.NSDictionaryEmpty);
+			psProxyPort.Bind(new NSString("Port"), ConnectionModel.SCP, "proxyPort", ObjectHelper.NSDictionaryEmpty);
+			pvProxyPassword.Bind(new NSString("Connection"), ConnectionModel, "connection", ObjectHelper.NSDictionaryEmpty);
             
 			// The key is edited on a copy and written back to the connection only in
 			// OnBeforeOKClick, so cancelling leaves the stored key unchanged.

@@ -249,7 +249,7 @@ namespace Daldevel.RemoteDesktopManager
             this._selectionMethodLabel.Selectable = false;
 
             this._selectionMethod.Bind("availableValues", this, "availableHostValues", Client.UIHelper.defaultBindingOptions);
-            this._selectionMethod.Bind("title", this, "availableHostValues.title", Client.UIHelper.defaultBindingOptions);
+            this._selectionMethod.Bind("title", this, "availableHostValues.text", Client.UIHelper.defaultBindingOptions);
             this._selectionMethod.Bind("selectedValue", this, "selectedHostValue",Client.UIHelper.defaultBindingOptions);
 
             // Rows are sorted by the "name" key exported by Host.

@@ -130,12 +130,12 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvFTPPassword.ShowOptionButton = true;
             // Continuous updates push each keystroke to the model's Password instead of waiting
             // for editing to end.
-            this.pvFTPPassword.TextField.Bind(new NSString("Value"), this.ConnectionModel.FTP, "Password", new NSDictionary(AppkitConstants.NSContinuouslyUpdatesValueBindingOption, NSNumber.FromBoolean(true)));
+            this.pvFTPPassword.TextField.Bind(new NSString("Value"), this.ConnectionModel.FTP, "password", new NSDictionary(AppkitConstants.NSContinuouslyUpdatesValueBindingOption, NSNumber.FromBoolean(true)));
             this.pvFTPPassword.Bind("enabled", this, "loginEnabled", null);
             // Negated binding: the password view's loginEnabled is true only while
             // AlwaysAskForPassword is false.
-            this.pvFTPPassword.Bind(new NSString("loginEnabled"), this.ConnectionModel.FTP, nameof(this.ConnectionModel.FTP.AlwaysAskForPassword), new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
-            this.pvFTPPassword.Bind("LoginEnabled", this.ConnectionModel, "LoginEnabled", null);
+            this.pvFTPPassword.Bind(new NSString("loginEnabled"), this.ConnectionModel.FTP, "alwaysAskForPassword", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
+            this.pvFTPPassword.Bind("LoginEnabled", this, "loginEnabled", null);
 
             //FTP
             this.psFTPPort.DefaultPort = 22;
@@ -154,12 +154,12 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvProxyPassword.ShowOptionButton = true;
             // The proxy password and port are usable only while ProxyEnabled is true.
             this.pvProxyPassword.Bind("enabled", this.ConnectionModel.FTP, "ProxyEnabled", null);
-            this.pvProxyPassword.Bind("LoginEnabled", this.ConnectionModel, "LoginEnabled", null);
+            this.pvProxyPassword.Bind("LoginEnabled", this, "loginEnabled", null);
 
 			// An empty proxy port shows 3128 as its default.
 			this.psProxyPort.DefaultPort = 3128;
             this.psProxyPort.Bind("enabled", this.ConnectionModel.FTP, "ProxyEnabled", null);
-            this.psProxyPort.Bind("port", this.ConnectionModel.FTP, "ProxyPort", null);
+            this.psProxyPort.Bind("port", this.ConnectionModel.FTP, "proxyPort", null);
             
             // Computed once from the model's current credential mode; later changes arrive through
             // ObserveValue, which applies the same rule.

@@ -53,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		public override NSImage Icon => NSImage.ImageNamed(AppkitConstants.NSImageNameComputer);
 
-		[Export("keyCombination")]
+		[Export("KeyCombination")]
 		public MappedShortcutModel KeyCombination => mKeyCombination ?? (mKeyCombination = new MappedShortcutModel(new MappedShortcut()));
 
 		public ShortcutUserInterfacePreferencesView View => (ShortcutUserInterfacePreferencesView)base.View;
@@ -220,7 +220,7 @@ namespace Daldevel.RemoteDesktopManager
 			shortcutOutlineView.DataSource = this;
 			keyCodeView.Mode = KeyCodeView.DataMode.KeyEquivalent;
 
-			keyCodeView.Bind("keyEquivalent", selectedShortcutObjectController, "value", null);
+			keyCodeView.Bind("keyEquivalent", selectedShortcutObjectController, "selection.keyEquivalent", null);
 			keyCodeView.FlagsDidChange += KeyCodeView_FlagsDidChange;
 			// Initial fires once right away, so the detail pane starts cleared when nothing is
 			// selected.

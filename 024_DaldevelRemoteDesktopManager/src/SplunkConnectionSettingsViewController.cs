@@ -75,9 +75,9 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.Bind("toolTip", this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
             // Continuous updates push each keystroke into the model, so the password is current
             // even if OK is pressed before the field loses focus.
-            pvPassword.TextField.Bind("value", ConnectionModel.Splunk, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvPassword.TextField.Bind("value", ConnectionModel.Splunk, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             pvPassword.TextField.Bind("enabled", this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
-            pvPassword.Bind("visible", ConnectionModel, "cred", ObjectHelper.NSDictionaryEmpty);
+            pvPassword.Bind("visible", this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
         }
 
         public override void ObserveValue(NSString keyPath, NSObject control, NSDictionary change, IntPtr context)

@@ -28,6 +28,13 @@ namespace Daldevel.RemoteDesktopManager
             get { return NSImage.ImageNamed(AppkitConstants.NSImageNameNetwork); }
         }
 
+        /// <summary>
+        /// The default pause as the page binds it, answered from its Model: the wait for an existing VPN session, used by
+        /// an entry whose own wait is -1.
+        /// </summary>
+        [Export("DefaultValue")]
+        public int DefaultValue { get => Model.VPNExistingSessionWaitTime; set => Model.VPNExistingSessionWaitTime = value; }
+
         #region NSViewController
 
         public override void LoadView()

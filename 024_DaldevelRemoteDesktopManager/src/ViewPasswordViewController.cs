@@ -253,7 +253,7 @@ namespace Daldevel.RemoteDesktopManager
         [Export("domain")]
         private string Domain => this._domain;
 
-        [Export("maskPassword")]
+        [Export("MaskPassword")]
         private bool MaskPassword
         {
            // Defaults to true, so the password starts masked unless a saved state overrides it.
@@ -280,7 +280,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private bool _maskPassword = true;
 
-        [Export("showPasswordHint")]
+        [Export("ShowPasswordHint")]
         private bool ShowPasswordHint
         {
             // The hint setting is stored in the shared options and is always saved, unlike the

@@ -57,15 +57,15 @@ namespace Daldevel.RemoteDesktopManager
             // them. Without this call, both flags stay false until the user changes the mode.
             HandleTypeSelection ();
 
-            psWaykPort.Bind (nameof(PortSelectorView.Port).ToNSString (), ConnectionModel.Wayk, nameof(WaykConnectionModel.Port), ObjectHelper.NSDictionaryEmpty);
+            psWaykPort.Bind (nameof(PortSelectorView.Port).ToNSString (), ConnectionModel.Wayk, "port", ObjectHelper.NSDictionaryEmpty);
 
             // bind password view and option
             pvWaykPassword.ShowToggleButton = true;
             pvWaykPassword.ShowOptionButton = true;
             // Continuous updates push each keystroke into the model, not only when editing ends.
-            pvWaykPassword.TextField.Bind (nameof(pvWaykPassword.TextField.StringValue).ToNSString (), ConnectionModel.Wayk, nameof(WaykConnectionModel.Password), NSDictionary.FromObjectAndKey (NSNumber.FromBoolean (true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvWaykPassword.TextField.Bind (nameof(pvWaykPassword.TextField.StringValue).ToNSString (), ConnectionModel.Wayk, "password", NSDictionary.FromObjectAndKey (NSNumber.FromBoolean (true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
-            pvWaykPassword.Bind (nameof(pvWaykPassword.Security).ToNSString (), ConnectionModel, nameof(ConnectionModel.Security), ObjectHelper.NSDictionaryEmpty);
+            pvWaykPassword.Bind (nameof(pvWaykPassword.Security).ToNSString (), ConnectionModel, "security", ObjectHelper.NSDictionaryEmpty);
             // The handler is attached after the initial sync, so HandleTypeSelection runs once at
             // load and then on each user change.
             cbType.Activated += CbType_Activated;

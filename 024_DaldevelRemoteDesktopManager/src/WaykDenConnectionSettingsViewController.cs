@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager
 
         #region Property
 
-        [Export("accountStatus")]
+        [Export("AccountStatus")]
         string AccountStatus
         {
             get { return _accountStatus; }
@@ -50,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager
             }
         }
 
-        [Export("buttonTitle")]
+        [Export("ButtonTitle")]
         string ButtonTitle
         {
             get { return _buttonTitle; }
@@ -164,7 +164,7 @@ namespace Daldevel.RemoteDesktopManager
 
             UITextFieldCell serverValue = new UITextFieldCell(400);
 
-            serverValue.NativeTextField.Bind("value", this.ConnectionModel.WaykDen, "Host", hostOptions);
+            serverValue.NativeTextField.Bind("value", this.ConnectionModel.WaykDen, "host", hostOptions);
             serverRow.AddCell(serverValue);
 
             UILabelCell labelStatus = new UILabelCell(UIResources.lblAccountStatus, 250, true);

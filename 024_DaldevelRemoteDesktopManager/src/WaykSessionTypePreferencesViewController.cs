@@ -142,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager
 			var label = new UIGrid.UILabelCell(UIResources.lblDefaultFriendlyName, 200f, true);
 			row1.AddCell(label);
 			var text1 = new UIGrid.UITextFieldCell(300f);
-			text1.NativeTextField.Bind(new NSString("value"), Model, "WaykNowDefaultFriendlyName", continously);
+			text1.NativeTextField.Bind(new NSString("value"), Model, "waykNowDefaultFriendlyName", continously);
 			row1.AddCell(text1);
 
 			var cellSpace = new UIGrid.UISpaceCell(200);
@@ -156,7 +156,7 @@ namespace Daldevel.RemoteDesktopManager
 			row3.AddCell(label3);
 			var text2 = new UIGrid.UITextFieldCell(300f);
 			text2.RightPadding = 0; //Make way for browse button
-			text2.NativeTextField.Bind(new NSString("value"), Model, "WaykNowLogPath", continously);
+			text2.NativeTextField.Bind(new NSString("value"), Model, "waykNowLogPath", continously);
 			text2.NativeTextField.Bind("enabled", this, "logToFile", null);
 			row3.AddCell(text2);
 
@@ -169,7 +169,7 @@ namespace Daldevel.RemoteDesktopManager
             var label4 = new UIGrid.UILabelCell(UIResources.lblLogFilter, 200f, true);
 			row4.AddCell(label4);
 			var text3 = new UIGrid.UITextFieldCell(300f);
-			text3.NativeTextField.Bind(new NSString("value"), Model, "WaykNowLogFilter", continously);
+			text3.NativeTextField.Bind(new NSString("value"), Model, "waykNowLogFilter", continously);
 			text3.NativeTextField.Bind("enabled", this, "logToFile", null);
 			row4.AddCell(text3);
 

@@ -113,27 +113,27 @@ namespace Daldevel.RemoteDesktopManager
 
 			// The password binding updates the model on every keystroke rather than only when
 			// editing ends.
-			this.pvWebDavPassword.TextField.Bind("value", this.ConnectionModel.WebDav, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			this.pvWebDavPassword.TextField.Bind("value", this.ConnectionModel.WebDav, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             this.pvWebDavPassword.Bind("loginEnabled", this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
             // The negate transformer hides the WebDAV password field while the SSH authentication
             // agent is off and shows it once the agent is on.
-            this.pvWebDavPassword.Bind("hidden", this.ConnectionModel.WebDav, "UseSshAuthenticationAgent", NSDictionary.FromObjectAndKey((NSString)AppkitConstants.NSNegateBooleanTransformerName, (NSString)AppkitConstants.NSValueTransformerNameBindingOption));
-            this.pvWebDavPassword.Bind("CredentialEntry", this.ConnectionModel, "CredentialEntry", ObjectHelper.NSDictionaryEmpty);
+            this.pvWebDavPassword.Bind("hidden", this.ConnectionModel.WebDav, "useSshAuthenticationAgent", NSDictionary.FromObjectAndKey((NSString)AppkitConstants.NSNegateBooleanTransformerName, (NSString)AppkitConstants.NSValueTransformerNameBindingOption));
+            this.pvWebDavPassword.Bind("CredentialEntry", this.ConnectionModel, "CredentialConnection", ObjectHelper.NSDictionaryEmpty);
 
             this.psWebDavPort.DefaultPortLabel = 80;
-			this.psWebDavPort.Bind("Port", this.ConnectionModel.WebDav, "Port", ObjectHelper.NSDictionaryEmpty);
+			this.psWebDavPort.Bind("Port", this.ConnectionModel.WebDav, "port", ObjectHelper.NSDictionaryEmpty);
 
             this.pvSSHPassword.ShowToggleButton = true;
 			this.pvSSHPassword.ShowOptionButton = true;
 			//Bind UI KVO
-			this.pvSSHPassword.TextField.Bind("value", this.ConnectionModel.WebDav, "SshPassword", ObjectHelper.NSDictionaryEmpty);
-            this.pvSSHPassword.Bind("loginEnabled", this.ConnectionModel.WebDav, "UseSshAuthenticationAgent", ObjectHelper.NSDictionaryEmpty);
-            this.pvSSHPassword.Bind("CredentialEntry", this.ConnectionModel, "CredentialEntry", ObjectHelper.NSDictionaryEmpty);
+			this.pvSSHPassword.TextField.Bind("value", this.ConnectionModel.WebDav, "sshPassword", ObjectHelper.NSDictionaryEmpty);
+            this.pvSSHPassword.Bind("loginEnabled", this.ConnectionModel.WebDav, "useSshAuthenticationAgent", ObjectHelper.NSDictionaryEmpty);
+            this.pvSSHPassword.Bind("CredentialEntry", this.ConnectionModel, "CredentialConnection", ObjectHelper.NSDictionaryEmpty);
             this.psSSHPort.DefaultPortLabel = 22;
-			this.psSSHPort.Bind("loginEnabled", this.ConnectionModel.WebDav, "UseSshAuthenticationAgent", ObjectHelper.NSDictionaryEmpty);
+			this.psSSHPort.Bind("loginEnabled", this.ConnectionModel.WebDav, "useSshAuthenticationAgent", ObjectHelper.NSDictionaryEmpty);
 			this.psSSHPort.Bind("Port", this.ConnectionModel.WebDav, "SSHPort", ObjectHelper.NSDictionaryEmpty);
 
-            this.pkSSHPrivateKey.Bind("loginEnabled", this.ConnectionModel.WebDav, "UseSshAuthenticationAgent", ObjectHelper.NSDictionaryEmpty);
+            this.pkSSHPrivateKey.Bind("loginEnabled", this.ConnectionModel.WebDav, "useSshAuthenticationAgent", ObjectHelper.NSDictionaryEmpty);
             // The private key view is given the key names on this controller for its use-key flag,
             // key and key password.
             this.pkSSHPrivateKey.Initialize(this, "SshUsePrivateKey", "SshPrivateKey", "SshPrivateKeyPassword");
@@ -142,14 +142,14 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvProxyPassword.ShowOptionButton = true;
 
 			//Bind UI KVO
-			this.pvProxyPassword.TextField.Bind("value", this.ConnectionModel.WebDav, "ProxyPassword", ObjectHelper.NSDictionaryEmpty);
-			this.pvProxyPassword.Bind("loginEnabled", this.ConnectionModel.WebDav, "UseWindowsCredentials", ObjectHelper.NSDictionaryEmpty);
+			this.pvProxyPassword.TextField.Bind("value", this.ConnectionModel.WebDav, "proxyPassword", ObjectHelper.NSDictionaryEmpty);
+			this.pvProxyPassword.Bind("loginEnabled", this.ConnectionModel.WebDav, "useProxy", ObjectHelper.NSDictionaryEmpty);
 			
             this.psProxyPort.DefaultPortLabel = 80;
-			this.psProxyPort.Bind("loginEnabled", this.ConnectionModel.WebDav, "UseWindowsCredentials", ObjectHelper.NSDictionaryEmpty);
-			this.psProxyPort.Bind("Port", this.ConnectionModel.WebDav, "ProxyPort", ObjectHelper.NSDictionaryEmpty);
+			this.psProxyPort.Bind("loginEnabled", this.ConnectionModel.WebDav, "useProxy", ObjectHelper.NSDictionaryEmpty);
+			this.psProxyPort.Bind("Port", this.ConnectionModel.WebDav, "proxyPort", ObjectHelper.NSDictionaryEmpty);
 
-            this.pvProxyPassword.Bind("CredentialEntry", this.ConnectionModel, "CredentialEntry", ObjectHelper.NSDictionaryEmpty);
+            this.pvProxyPassword.Bind("CredentialEntry", this.ConnectionModel, "CredentialConnection", ObjectHelper.NSDictionaryEmpty);
             // Login is enabled only when a credential source mode is set and its value is 0; a
             // null mode disables it. The same rule runs again in ObserveValue, so change both
             // together.

@@ -102,6 +102,12 @@ namespace CoreImage
 		public virtual void SetDefaults() { }
 		public virtual CIImage OutputImage => new CIImage();
 		public virtual CIImage InputImage { get; set; }
+		// A filter's inputs are its key-value coding keys ("inputRadius", ...), as Core Image's: each keeps the value set
+		// for it (inputImage is InputImage).
+		readonly Dictionary<string, NSObject> inputs = new();
+		public override NSObject ValueForKey(NSString key) => IsInput(key) ? inputs.GetValueOrDefault((string)key) : base.ValueForKey(key);
+		public override void SetValueForKey(NSObject value, NSString key) { if (IsInput(key)) inputs[(string)key] = value; else base.SetValueForKey(value, key); }
+		static bool IsInput(NSString key) => ((string)key).StartsWith("input") && (string)key != "inputImage";
 	}
 
 	public class CIColorControls : CIFilter

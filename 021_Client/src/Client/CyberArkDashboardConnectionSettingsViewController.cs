@@ -238,6 +238,9 @@ namespace Client
 				DidChangeValue("selectedRsaConnection");
 			}
 		}
+
+		[Export("sharedPasswordEnabled")]
+		public bool SharedPasswordEnabled => !DRDMKERNEL.ConnectionService.DataSourceSettings.DisableSharedPassword;
 		
 		public new CyberArkDashboardConnectionSettingsView View
 		{

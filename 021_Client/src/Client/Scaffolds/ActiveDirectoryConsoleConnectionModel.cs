@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Foundation;
 using Daldevel.RemoteDesktopManager;
 
 namespace Client.Scaffolds;
@@ -602,13 +603,15 @@ public class ActiveDirectoryConsoleConnectionModel : BaseConnectionModel
     }
 
     /// <summary>
-    /// Write-only binding for the selected domain type. A null selection, or a value outside the
+    /// Binding for the selected domain type: reads the choice of AvailableDomainTypes that holds the
+    /// stored selection. A null selection, or a value outside the
     /// enum, falls back to Auto, so the entry never stores an undefined controller selection.
     /// Observers are notified on every write, even when the value does not change.
     /// </summary>
     [Foundation.ExportAttribute("domainType")]
     public EnumValueModel DomainTypeValue
     {
+        get => this.AvailableDomainTypes.ToManagedArray<EnumValueModel>().FirstOrDefault(this.IsSelectedDomainType);
         set
         {
             this.WillChangeValue("domainType");

@@ -517,6 +517,30 @@ namespace Client.Scaffolds
             }
         }
 
+        [Export("PrivateKey")]
+        public string PrivateKey
+        {
+            get => BaseConnectionOverride.PrivateKeyData;
+            set
+            {
+                WillChangeValue("PrivateKey");
+                BaseConnectionOverride.PrivateKeyData = value;
+                DidChangeValue("PrivateKey");
+            }
+        }
+
+        [Export("OverrideCredentialConnection")]
+        public bool OverrideCredentialConnection
+        {
+            get => BaseConnectionOverride.OverrideCredential;
+            set
+            {
+                WillChangeValue("OverrideCredentialConnection");
+                BaseConnectionOverride.OverrideCredential = value;
+                DidChangeValue("OverrideCredentialConnection");
+            }
+        }
+
         [Export("PrivateKeyPassword")]
         public string PrivateKeyPassword
         {
@@ -598,6 +622,58 @@ namespace Client.Scaffolds
                 WillChangeValue("vPNUsername");
                 BaseConnectionOverride.VPNUserName = value;
                 DidChangeValue("vPNUsername");
+            }
+        }
+
+        /// <summary>
+        /// The VPN credential tab's per-field override flags: the override keeps one flag for its VPN credential
+        /// (source, user name, domain and password together).
+        /// </summary>
+        [Export("vPNCredentialResolverTypeOverridden")]
+        public bool VPNCredentialResolverTypeOverridden
+        {
+            get => BaseConnectionOverride.OverrideVPNCredential;
+            set
+            {
+                WillChangeValue("vPNCredentialResolverTypeOverridden");
+                BaseConnectionOverride.OverrideVPNCredential = value;
+                DidChangeValue("vPNCredentialResolverTypeOverridden");
+            }
+        }
+
+        [Export("vPNDomainOverridden")]
+        public bool VPNDomainOverridden
+        {
+            get => BaseConnectionOverride.OverrideVPNCredential;
+            set
+            {
+                WillChangeValue("vPNDomainOverridden");
+                BaseConnectionOverride.OverrideVPNCredential = value;
+                DidChangeValue("vPNDomainOverridden");
+            }
+        }
+
+        [Export("vPNPasswordOverridden")]
+        public bool VPNPasswordOverridden
+        {
+            get => BaseConnectionOverride.OverrideVPNCredential;
+            set
+            {
+                WillChangeValue("vPNPasswordOverridden");
+                BaseConnectionOverride.OverrideVPNCredential = value;
+                DidChangeValue("vPNPasswordOverridden");
+            }
+        }
+
+        [Export("vPNUsernameOverridden")]
+        public bool VPNUsernameOverridden
+        {
+            get => BaseConnectionOverride.OverrideVPNCredential;
+            set
+            {
+                WillChangeValue("vPNUsernameOverridden");
+                BaseConnectionOverride.OverrideVPNCredential = value;
+                DidChangeValue("vPNUsernameOverridden");
             }
         }
     }

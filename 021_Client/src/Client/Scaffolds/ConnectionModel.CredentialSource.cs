@@ -48,6 +48,8 @@ namespace Client.Scaffolds
 		/// <summary>The entry's credential source; a credential entry chosen before its entry reads as CredentialEntry.</summary>
 		public CredentialSourceMode CredentialSourceMode
 		{
+			// Read under the key the pages observe; set through credentialSourceMode, whose setter selector it would share.
+			[Export("CredentialSourceMode")]
 			get
 			{
 				var id = ConnectionDefinitionManager.GetCredentialConnectionId(_connection);

@@ -9,7 +9,7 @@ namespace Client.Scaffolds
 		/// The image stored in the entry (its encoded bytes); setting null removes it. The entry's
 		/// cached image hash is dropped on each change, so it is worked out again from the new image.
 		/// </summary>
-		[Export("image")]
+		[Export("Image")]
 		public NSImage Image
 		{
 			get
@@ -19,10 +19,10 @@ namespace Client.Scaffolds
 			}
 			set
 			{
-				WillChangeValue("image");
+				WillChangeValue("Image");
 				_connection.Image = value?.AsTiff()?.ToArray();
 				_connection.ImageMD5 = null;
-				DidChangeValue("image");
+				DidChangeValue("Image");
 				OnPropertyChanged("Image");
 			}
 		}

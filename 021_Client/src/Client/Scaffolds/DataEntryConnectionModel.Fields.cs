@@ -1,5 +1,7 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
+using Foundation;
 
 namespace Client.Scaffolds
 {
@@ -112,6 +114,138 @@ namespace Client.Scaffolds
 					baseObject.CredentialDynamicDescription = value;
 					DidChangeValue("credentialDynamicDescription");
 					OnPropertyChanged("CredentialDynamicDescription");
+				}
+			}
+		}
+
+		[Foundation.Export("vehicleBrand")]
+		public string VehicleBrand
+		{
+			get => baseObject == null ? null : baseObject.VehicleBrand ?? string.Empty;
+			set
+			{
+				if (baseObject.VehicleBrand != value)
+				{
+					WillChangeValue("vehicleBrand");
+					baseObject.VehicleBrand = value;
+					DidChangeValue("vehicleBrand");
+					OnPropertyChanged("VehicleBrand");
+				}
+			}
+		}
+
+		[Foundation.Export("vehicleModel")]
+		public string VehicleModel
+		{
+			get => baseObject == null ? null : baseObject.VehicleModel ?? string.Empty;
+			set
+			{
+				if (baseObject.VehicleModel != value)
+				{
+					WillChangeValue("vehicleModel");
+					baseObject.VehicleModel = value;
+					DidChangeValue("vehicleModel");
+					OnPropertyChanged("VehicleModel");
+				}
+			}
+		}
+
+		[Foundation.Export("vehicleColor")]
+		public string VehicleColor
+		{
+			get => baseObject == null ? null : baseObject.VehicleColor ?? string.Empty;
+			set
+			{
+				if (baseObject.VehicleColor != value)
+				{
+					WillChangeValue("vehicleColor");
+					baseObject.VehicleColor = value;
+					DidChangeValue("vehicleColor");
+					OnPropertyChanged("VehicleColor");
+				}
+			}
+		}
+
+		private Foundation.NSArray _availableVehicleTypes;
+
+		[Foundation.Export("availableVehicleTypes")]
+		public Foundation.NSArray AvailableVehicleTypes => _availableVehicleTypes ??= UIHelper.GetEnumValues<Daldevel.RemoteDesktopManager.VehicleType>();
+
+		/// <summary>The choice of AvailableVehicleTypes that holds the stored VehicleType; a null or unknown choice stores None.</summary>
+		[Foundation.Export("vehicleType")]
+		public EnumValueModel VehicleType
+		{
+			get => AvailableVehicleTypes.ToManagedArray<EnumValueModel>().FirstOrDefault(m => m.Value == (int)baseObject.VehicleType);
+			set
+			{
+				WillChangeValue("vehicleType");
+				baseObject.VehicleType = value == null || !System.Enum.IsDefined(typeof(Daldevel.RemoteDesktopManager.VehicleType), value.Value) ? Daldevel.RemoteDesktopManager.VehicleType.None : (Daldevel.RemoteDesktopManager.VehicleType)value.Value;
+				DidChangeValue("vehicleType");
+				OnPropertyChanged("VehicleType");
+			}
+		}
+
+		[Foundation.Export("vehicleLicensePlateNumber")]
+		public string VehicleLicensePlateNumber
+		{
+			get => baseObject == null ? null : baseObject.VehicleLicensePlateNumber ?? string.Empty;
+			set
+			{
+				if (baseObject.VehicleLicensePlateNumber != value)
+				{
+					WillChangeValue("vehicleLicensePlateNumber");
+					baseObject.VehicleLicensePlateNumber = value;
+					DidChangeValue("vehicleLicensePlateNumber");
+					OnPropertyChanged("VehicleLicensePlateNumber");
+				}
+			}
+		}
+
+		[Foundation.Export("vehicleVINNumber")]
+		public string VehicleVINNumber
+		{
+			get => baseObject == null ? null : baseObject.VehicleVINNumber ?? string.Empty;
+			set
+			{
+				if (baseObject.VehicleVINNumber != value)
+				{
+					WillChangeValue("vehicleVINNumber");
+					baseObject.VehicleVINNumber = value;
+					DidChangeValue("vehicleVINNumber");
+					OnPropertyChanged("VehicleVINNumber");
+				}
+			}
+		}
+
+		[Foundation.Export("vehicleInsuranceNumber")]
+		public string VehicleInsuranceNumber
+		{
+			get => baseObject == null ? null : baseObject.VehicleInsuranceNumber ?? string.Empty;
+			set
+			{
+				if (baseObject.VehicleInsuranceNumber != value)
+				{
+					WillChangeValue("vehicleInsuranceNumber");
+					baseObject.VehicleInsuranceNumber = value;
+					DidChangeValue("vehicleInsuranceNumber");
+					OnPropertyChanged("VehicleInsuranceNumber");
+				}
+			}
+		}
+
+		[Foundation.Export("vehiclePurchaseDate")]
+		public Foundation.NSDate VehiclePurchaseDate
+		{
+			get => baseObject?.VehiclePurchaseDate?.ToNSDate();
+			set
+			{
+				var date = value?.ToDateTime();
+				if (baseObject.VehiclePurchaseDate != date)
+				{
+					WillChangeValue("vehiclePurchaseDate");
+					baseObject.VehiclePurchaseDate = date;
+					DidChangeValue("vehiclePurchaseDate");
+					OnPropertyChanged("VehiclePurchaseDate");
 				}
 			}
 		}

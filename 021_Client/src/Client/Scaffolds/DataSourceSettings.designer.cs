@@ -198,6 +198,7 @@ namespace Client.Scaffolds
 		}
 		[Export ("selectedDataEntryMode")]
 		EnumValueModel selectedDataEntryMode {
+			get => availableDataEntryMode.ToManagedArray<EnumValueModel> ().FirstOrDefault (v => v.Value == (int)DataSourceSettings.AddEntryMode);
 			set {
 				WillChangeValue ("selectedDataEntryMode");
 
@@ -237,6 +238,7 @@ namespace Client.Scaffolds
 		}
 		[Export ("selectedPasswordStrengthMethod")]
 		EnumValueModel selectedPasswordStrengthMethod {
+			get => availablePasswordStrengthMethods.ToManagedArray<EnumValueModel> ().FirstOrDefault (v => v.Value == (int)DataSourceSettings.PasswordStrengthMethod);
 			set {
 				WillChangeValue ("selectedPasswordStrengthMethod");
 
@@ -250,6 +252,7 @@ namespace Client.Scaffolds
 		}
 		[Export ("selectedSubConnectionOption")]
 		EnumValueModel selectedSubConnectionOption {
+			get => AvailableSubConnectionOptions.ToManagedArray<EnumValueModel> ().FirstOrDefault (v => v.Value == (int)DataSourceSettings.AllowSubConnection);
 			set {
 				WillChangeValue ("selectedSubConnectionOption");
 

@@ -253,6 +253,7 @@ namespace Client.Scaffolds
         [Export("defaultVaultRootLabel")]
         public EnumValueModel DefaultVaultRootLabelValue
         {
+            get => availableDefaultVaultRootLabels.ToManagedArray<EnumValueModel>().FirstOrDefault(hasDefaultPwTemplate);
             set
             {
                 WillChangeValue(nameof(DefaultVaultRootLabelValue));
@@ -278,6 +279,22 @@ namespace Client.Scaffolds
                 else
                     c638285fe64dc17bf089f4eceb826d2cb.OfflineMode = (OfflineMode)value.Value;
                 DidChangeValue(nameof(OfflineModeValue));
+            }
+        }
+
+        /// <summary>
+        /// The position of the stored offline mode in AvailableOfflineModes (the offline page's selected index); -1 when
+        /// it is not offered.
+        /// </summary>
+        [Export("offlineModeIndex")]
+        public int OfflineModeIndex
+        {
+            get => Array.FindIndex(AvailableOfflineModes.ToManagedArray<EnumValueModel>(), c => c.Value == (int)c638285fe64dc17bf089f4eceb826d2cb.OfflineMode);
+            set
+            {
+                WillChangeValue("offlineModeIndex");
+                OfflineModeValue = value < 0 ? null : AvailableOfflineModes.ToManagedArray<EnumValueModel>()[value];
+                DidChangeValue("offlineModeIndex");
             }
         }
 

@@ -68,6 +68,12 @@ namespace Client.Scaffolds
 			}
 		}
 
+		/// <summary>The choice's text as the pop-ups that list choices by display name read it.</summary>
+		[Export ("displayName")]
+		public string DisplayName {
+			get { return this.Text; }
+		}
+
 		[Export ("value")]
 		public int Value {
 			get {

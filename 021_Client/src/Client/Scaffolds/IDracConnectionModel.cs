@@ -61,5 +61,21 @@ namespace Client.Scaffolds
 				}
 			}
 		}
+
+		[Export("password")]
+		public string Password
+		{
+			get => _iDracConnection == null ? null : _iDracConnection.Password ?? string.Empty;
+			set
+			{
+				if (_iDracConnection.Password != value)
+				{
+					WillChangeValue("password");
+					_iDracConnection.Password = value;
+					DidChangeValue("password");
+					OnPropertyChanged("Password");
+				}
+			}
+		}
 	}
 }

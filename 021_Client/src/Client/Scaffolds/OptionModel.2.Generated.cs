@@ -111,7 +111,7 @@ namespace Client.Scaffolds
 		/// checkbox then looks unchecked until a backing object exists, and it cannot be told apart
 		/// from a stored false.
 		/// </summary>
-		[Foundation.ExportAttribute("reOpenLastDatasource")]
+		[Foundation.ExportAttribute("ReOpenLastDatasource")]
 		public bool ReOpenLastDatasource
 		{
 			get

@@ -5,8 +5,8 @@ using Daldevel.RemoteDesktopManager;
 namespace Client.Scaffolds
 {
 	/// <summary>
-	/// The RDP and terminal preference pages' settings: the mapped shortcuts as editable models, the legacy RDP engine
-	/// choice and the terminal copy mode, over the wrapped options.
+	/// The RDP, terminal and proxy preference pages' settings: the mapped shortcuts as editable models, the legacy RDP
+	/// engine choice, the terminal copy mode and the default proxy's port, over the wrapped options.
 	/// </summary>
 	public partial class OptionModel
 	{
@@ -39,6 +39,20 @@ namespace Client.Scaffolds
 				options.TerminalCopyMode = value == null ? default : (TerminalCopyMode)value.Value;
 				DidChangeValue("terminalCopyModeValue");
 				OnPropertyChanged("TerminalCopyModeValue");
+			}
+		}
+
+		/// <summary>The default proxy's port (the default proxy is created on the first write when the options have none).</summary>
+		[Export("DefaultProxyPort")]
+		public int DefaultProxyPort
+		{
+			get => options.DefaultProxy?.Port ?? 0;
+			set
+			{
+				WillChangeValue("DefaultProxyPort");
+				(options.DefaultProxy ??= new Daldevel.RemoteDesktopManager.Business.ProxySettings()).Port = value;
+				DidChangeValue("DefaultProxyPort");
+				OnPropertyChanged("DefaultProxyPort");
 			}
 		}
 	}

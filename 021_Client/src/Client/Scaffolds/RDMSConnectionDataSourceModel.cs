@@ -100,7 +100,7 @@ namespace Client.Scaffolds
 		[Export("Enabled")]
 		public bool Enabled => true;
 
-		[Export("availableSessionCachingType")]
+		[Export("AvailableSessionCachingType")]
 		public NSArray AvailableSessionCachingType => availableSessionCachingType ??= UIHelper.GetEnumValues<SessionCachingType>();
 
 		[Export("sessionCachingTypeValue")]
@@ -127,8 +127,50 @@ namespace Client.Scaffolds
 		[Export("OfflineModeValue")]
 		public bool OfflineModeValue => rdmsConnectionDataSource != null && rdmsConnectionDataSource.OfflineMode != OfflineMode.Disabled;
 
-		[Export("availableReachableMethod")]
+		[Export("AvailableReachableMethod")]
 		public NSArray AvailableReachableMethod => availableReachableMethod ??= UIHelper.GetEnumValues<PingOnlineMethod>();
+
+		[Export("PingOnlineMethod")]
+		public EnumValueModel PingOnlineMethod
+		{
+			get => rdmsConnectionDataSource == null ? null : AvailableReachableMethod.ToManagedArray<EnumValueModel>().FirstOrDefault(v => v.Value == (int)rdmsConnectionDataSource.PingOnlineMethod);
+			set => ChangeValue("PingOnlineMethod", () =>
+			{
+				rdmsConnectionDataSource.PingOnlineMethod = value == null || !Enum.IsDefined(typeof(PingOnlineMethod), value.Value)
+					? default
+					: (PingOnlineMethod)value.Value;
+			});
+		}
+
+		[Export("AutoGoOffline")]
+		public bool AutoGoOffline
+		{
+			get => rdmsConnectionDataSource?.AutoGoOffline ?? false;
+			set => ChangeValue("AutoGoOffline", () => rdmsConnectionDataSource.AutoGoOffline = value);
+		}
+
+		[Export("AutoDetectServerReachability")]
+		public bool AutoDetectServerReachability
+		{
+			get => rdmsConnectionDataSource?.AutoDetectServerReachability ?? false;
+			set => ChangeValue("AutoDetectServerReachability", () => rdmsConnectionDataSource.AutoDetectServerReachability = value);
+		}
+
+		/// <summary>Connection timeout, in seconds.</summary>
+		[Export("Timeout")]
+		public int Timeout
+		{
+			get => rdmsConnectionDataSource?.Timeout ?? 0;
+			set => ChangeValue("Timeout", () => rdmsConnectionDataSource.Timeout = value);
+		}
+
+		/// <summary>Automatic refresh interval, in seconds.</summary>
+		[Export("AutoRefreshInterval")]
+		public int AutoRefreshInterval
+		{
+			get => rdmsConnectionDataSource?.AutoRefreshInterval ?? 0;
+			set => ChangeValue("AutoRefreshInterval", () => rdmsConnectionDataSource.AutoRefreshInterval = value);
+		}
 
 		public string DuoApiHostname
 		{

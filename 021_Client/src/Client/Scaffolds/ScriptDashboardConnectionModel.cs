@@ -185,8 +185,8 @@ namespace Client.Scaffolds
         [Export(keySharedScriptMode)]
         private EnumValueModel SharedScriptModeValue
         {
-            // Write-only from the binding side, so the popup pushes a choice but reading the key
-            // goes through no getter shown here.
+            // The choice of AvailableScriptModes that holds the stored mode.
+            get { return AvailableScriptModes.ToManagedArray<EnumValueModel>().FirstOrDefault(IsCurrentSharedScriptMode); }
             set
             {
                 this.WillChangeValue(keySharedScriptMode);
@@ -228,6 +228,7 @@ namespace Client.Scaffolds
         [Export(keySystemScriptMode)]
         private EnumValueModel SystemScriptModeValue
         {
+            get { return AvailableScriptModes.ToManagedArray<EnumValueModel>().FirstOrDefault(IsCurrentSystemScriptMode); }
             set
             {
                 this.WillChangeValue(keySystemScriptMode);

@@ -495,6 +495,29 @@ namespace Client.Scaffolds
 			}
 		}
 
+		[Export("AlwaysAskForSSHGatewayPrivateKey")]
+		public bool AlwaysAskForSSHGatewayPrivateKey
+		{
+			get
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
+				{
+					return false;
+				}
+			    return cd086811d5d8f7c62d7377123c5ff2e40.SSHGatewayPrivateKeyPromptForPassPhrase;
+			}
+			set
+			{
+				if (cd086811d5d8f7c62d7377123c5ff2e40.SSHGatewayPrivateKeyPromptForPassPhrase != value)
+				{
+					WillChangeValue("AlwaysAskForSSHGatewayPrivateKey");
+					cd086811d5d8f7c62d7377123c5ff2e40.SSHGatewayPrivateKeyPromptForPassPhrase = value;
+					DidChangeValue("AlwaysAskForSSHGatewayPrivateKey");
+					OnPropertyChanged("SSHGatewayPrivateKeyPromptForPassPhrase");
+				}
+			}
+		}
+
 		[Export("sSHGatewayPublicKeyComment")]
 		public string SSHGatewayPublicKeyComment
 		{

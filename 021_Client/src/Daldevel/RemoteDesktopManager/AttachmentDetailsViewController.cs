@@ -90,7 +90,7 @@ namespace Daldevel.RemoteDesktopManager
 			base.AwakeFromNib();
 			pvPassword.ShowToggleButton = true;
 			pvPassword.ShowOptionButton = IsEditable;
-			pvPassword.TextField.Bind(Extensions.ToNSString(nameof(pvPassword.TextField.StringValue)), this, "AttachmentItemModel.Password", ObjectHelper.NSDictionaryEmpty);
+			pvPassword.TextField.Bind(Extensions.ToNSString(nameof(pvPassword.TextField.StringValue)), this, "attachmentItemModel.Password", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.TextField.Bind(Extensions.ToNSString(nameof(pvPassword.TextField.Editable)), this, "isEditable", ObjectHelper.NSDictionaryEmpty);
 		}
 

@@ -213,6 +213,16 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			/// <summary>
+			/// Whether OK has an action to take: the selected item is a batch or refactoring action, as OK and a
+			/// double-click require; it changes with the selection.
+			/// </summary>
+			[Export ("canOk")]
+			public bool CanOk => Container.Action != null;
+
+			[Export ("keyPathsForValuesAffectingCanOk")]
+			public static NSSet KeyPathsForValuesAffectingCanOk () => new NSSet ("selectionIndexes");
+
+			/// <summary>
 			/// Keeps only the actions the view model allows for the selected category; with no
 			/// category selected, category stays null and is passed as is.
 			/// </summary>

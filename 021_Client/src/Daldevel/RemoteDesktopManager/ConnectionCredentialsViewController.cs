@@ -104,7 +104,7 @@ namespace Daldevel.RemoteDesktopManager
             base.AwakeFromNib();
 
             ipEntryImage.Bind("value", ConnectionModel, "Image");
-            ipEntryImage.Bind("ImageColor", ConnectionModel, "ImageColor");
+            ipEntryImage.Bind("imageName", ConnectionModel, "imageName");
 
             ipEntryImage.AddDefaultImageList(GetDefaultImages);
 

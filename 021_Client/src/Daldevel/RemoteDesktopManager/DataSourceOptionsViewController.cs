@@ -148,11 +148,11 @@ namespace Daldevel.RemoteDesktopManager
             chkOnStartUp.Font = NSFont.SystemFontOfSize(NSFont.SystemFontSize);
 
             popupOnStartUp.Bind(new NSString("enabled"), OptionModel, "ReOpenLastDatasource", ObjectHelper.NSDictionaryEmpty);
-            popupOnStartUp.Bind(new NSString("hidden"), OptionModel, "PromptDataSourceOnStartUp", ObjectHelper.NSDictionaryEmpty);
+            popupOnStartUp.Bind(new NSString("hidden"), OptionModel, "promptDataSourceOnStartUp", ObjectHelper.NSDictionaryEmpty);
             popupOnStartUp.Bind(new NSString("value"), OptionModel, "DefaultDataSource", ObjectHelper.NSDictionaryEmpty);
 
             popLogLevel.Bind(new NSString("enabled"), OptionModel, "ReOpenLastDatasource", ObjectHelper.NSDictionaryEmpty);
-            popLogLevel.Bind(new NSString("hidden"), OptionModel, "PromptDataSourceOnStartUp", Foundation.NSDictionary.FromObjectAndKey(new Foundation.NSString("NSSelectionPlaceholder"), AppkitConstants.NSNullPlaceholderBindingOption));
+            popLogLevel.Bind(new NSString("hidden"), OptionModel, "promptDataSourceOnStartUp", Foundation.NSDictionary.FromObjectAndKey(new Foundation.NSString("NSSelectionPlaceholder"), AppkitConstants.NSNullPlaceholderBindingOption));
             popLogLevel.Bind(new NSString("value"), OptionModel, "DefaultDataSource", ObjectHelper.NSDictionaryEmpty);
             popLogLevel.Bind(new NSString("content"), OptionModel, "LogLevelModel", ObjectHelper.NSDictionaryEmpty);
             popLogLevel.Bind(new NSString("selectedValue"), OptionModel, "LogLevel", ObjectHelper.NSDictionaryEmpty);
@@ -245,7 +245,7 @@ namespace Daldevel.RemoteDesktopManager
             }, NSImage.ImageNamed("RemoveServerSmallTemplate"), UIResources.lblDeleteDataSource);
 
             removeDataSourceActionButton.Bind(new NSString("enabled"), tcDataSources, "selectedObjects.@count", Foundation.NSDictionary.FromObjectAndKey(AppkitConstants.NSIsNotNilTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-            removeDataSourceActionButton.Bind(new NSString("hidden"), this, "DataSourcesModel.@count", Foundation.NSDictionary.FromObjectAndKey(new MultipleCountValueTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+            removeDataSourceActionButton.Bind(new NSString("hidden"), this, DataSourcesModelKey + ".content.@count", Foundation.NSDictionary.FromObjectAndKey(new MultipleCountValueTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 
             var editDataSourceActionButton = abActions.AddActionButton((sender, args) => {
                 EditCurrentDataSource();

@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager
             _nstLoggedOnAsValue.DrawsBackground = false;
             _nstLoggedOnAsValue.Editable = false;
             _nstLoggedOnAsValue.Selectable = true;
-            _nstLoggedOnAsValue.Bind("value", this, "DataSource.CachedCloudSubscription.UserValue", null);
+            _nstLoggedOnAsValue.StringValue = DataSource.ID.ToString();
             _nstLoggedOnAsValue.SizeToFit();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using AppKit;
 using Client;
 using Daldevel.RemoteDesktopManager.Properties;
@@ -23,6 +24,7 @@ namespace Daldevel.RemoteDesktopManager
         [Export("commandScript")]
         Client.Scaffolds.EnumValueModel CommandScriptValue
         {
+            get => AvailableCommandScripts.ToManagedArray<Client.Scaffolds.EnumValueModel>().FirstOrDefault(m => m.Value == (int)commandScript);
             set
             {
                 // Manual KVO notifications around the change keep the bound pop-up's

@@ -20,6 +20,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// This hides the base property with a typed cast. It yields null when the base model is of
 		/// another type, and every binding below reads through it.
 		/// </summary>
+		[Export ("ConnectionDataSource")]
 		public new RDMSConnectionDataSourceModel ConnectionDataSource {
 			get { return base.ConnectionDataSource as RDMSConnectionDataSourceModel; }
 			set { base.ConnectionDataSource = value; }
@@ -64,16 +65,16 @@ namespace Daldevel.RemoteDesktopManager
 			// The content binding supplies the objects, and contentValues supplies the Description
 			// text that is shown in the menu.
 			cachingModePopUp.NativeButton.Bind ("content", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AvailableSessionCachingType), null);
-			cachingModePopUp.NativeButton.Bind ("contentValues", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AvailableSessionCachingType) + ".Description", null);
-			cachingModePopUp.NativeButton.Bind ("selectedValue", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.SessionCachingTypeValue), null);
+			cachingModePopUp.NativeButton.Bind ("contentValues", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AvailableSessionCachingType) + ".text", null);
+			cachingModePopUp.NativeButton.Bind ("selectedValue", this, nameof(ConnectionDataSource) + ".sessionCachingTypeValue", null);
 			// The hidden bindings in this view all go through the negate transformer. Each control
 			// is therefore shown only while Enabled is true.
-			cachingModePopUp.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			cachingModePopUp.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			row1.CreateStandardRow (cachingModeLabel, cachingModePopUp);
 
 			var promptOfflineCheckBox = new UICheckBoxCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblPromptForOfflineModeOnStartup);
 			promptOfflineCheckBox.NativeButton.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AskOfflineMode), null);
-			promptOfflineCheckBox.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			promptOfflineCheckBox.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			// The checkbox is enabled only while OfflineModeValue is truthy, so it is disabled
 			// whenever offline mode is off.
 			promptOfflineCheckBox.NativeButton.Bind ("enabled", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.OfflineModeValue), null);
@@ -84,21 +85,21 @@ namespace Daldevel.RemoteDesktopManager
 			var pingMethodLabel = new UILabelCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblPingOnlineMethod, 230);
 			var pingMethodPopUp = new UIPopUpButtonCell (210);
 			pingMethodPopUp.NativeButton.Bind ("content", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AvailableReachableMethod), null);
-			pingMethodPopUp.NativeButton.Bind ("contentValues", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AvailableReachableMethod) + ".Description", null);
-			pingMethodPopUp.NativeButton.Bind ("selectedValue", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.PingOnlineMethod), null);
-			pingMethodPopUp.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			pingMethodPopUp.NativeButton.Bind ("contentValues", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AvailableReachableMethod) + ".text", null);
+			pingMethodPopUp.NativeButton.Bind ("selectedValue", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.PingOnlineMethod), null);
+			pingMethodPopUp.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			row1.CreateStandardRow (pingMethodLabel, pingMethodPopUp);
 
 			var autoGoOfflineCheckBox = new UICheckBoxCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblAutoGoOffline);
-			autoGoOfflineCheckBox.NativeButton.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutoGoOffline), null);
-			autoGoOfflineCheckBox.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			autoGoOfflineCheckBox.NativeButton.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AutoGoOffline), null);
+			autoGoOfflineCheckBox.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			row1.CreateCheckboxRow (
 				new UISpaceCell (230),
 				autoGoOfflineCheckBox);
 
 			var autoDetectCheckBox = new UICheckBoxCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblAutoDetectServerReachability);
-			autoDetectCheckBox.NativeButton.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutoDetectServerReachability), null);
-			autoDetectCheckBox.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			autoDetectCheckBox.NativeButton.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AutoDetectServerReachability), null);
+			autoDetectCheckBox.NativeButton.Bind ("hidden", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			row1.CreateCheckboxRow (
 				new UISpaceCell (230),
 				autoDetectCheckBox);
@@ -107,11 +108,11 @@ namespace Daldevel.RemoteDesktopManager
 			// The field range of 1 to 100 matches the stepper below. Both bind
 			// Timeout, so either control updates the other.
 			var timeoutField = new UINumFieldCell (50, 1, 100) { RightPadding = 1 };
-			timeoutField.NativeTextField.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.Timeout), new NSObjectExtensions.BindingOptions { ValueTransformer = new NullToZeroTransformer () });
-			timeoutField.NativeTextField.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			timeoutField.NativeTextField.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Timeout), new NSObjectExtensions.BindingOptions { ValueTransformer = new NullToZeroTransformer () });
+			timeoutField.NativeTextField.Bind ("hidden", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			var timeoutStepper = new UIStepperCell (1, 100);
-			timeoutStepper.NativeStepper.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.Timeout), null);
-			timeoutStepper.NativeStepper.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			timeoutStepper.NativeStepper.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Timeout), null);
+			timeoutStepper.NativeStepper.Bind ("hidden", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			var secondsLabel = new UILabelCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblSeconds, false);
 			secondsLabel.NativeLabel.Alignment = NSTextAlignment.Left;
 			row1.CreateStandardRow (
@@ -124,11 +125,11 @@ namespace Daldevel.RemoteDesktopManager
 			// ContinuouslyUpdatesValue writes AutoRefreshInterval on each keystroke instead of at end
 			// of editing. The range of 0 to 1000 matches the stepper.
 			var autoRefreshField = new UINumFieldCell (50, 0, 1000) { RightPadding = 1 };
-			autoRefreshField.NativeTextField.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutoRefreshInterval), new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer () });
-			autoRefreshField.NativeTextField.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			autoRefreshField.NativeTextField.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AutoRefreshInterval), new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true, ValueTransformer = new NullToZeroTransformer () });
+			autoRefreshField.NativeTextField.Bind ("hidden", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			var autoRefreshStepper = new UIStepperCell (0, 1000);
-			autoRefreshStepper.NativeStepper.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.DataSource) + "." + nameof(ConnectionDataSource.DataSource.AutoRefreshInterval), null);
-			autoRefreshStepper.NativeStepper.Bind ("hidden", this, nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			autoRefreshStepper.NativeStepper.Bind ("value", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.AutoRefreshInterval), null);
+			autoRefreshStepper.NativeStepper.Bind ("hidden", this, nameof(ConnectionDataSource) + "." + nameof(ConnectionDataSource.Enabled), new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 			var secLabel = new UILabelCell (Daldevel.RemoteDesktopManager.Properties.UIResources.lblSec, false);
 			secLabel.NativeLabel.Alignment = NSTextAlignment.Left;
 			row1.CreateStandardRow (

@@ -61,6 +61,7 @@ namespace Daldevel.RemoteDesktopManager
         /// Uses a cast with "as", so this returns null for any other model type. LoadView reads it
         /// without a check, so the model must be an RDMSConnectionDataSourceModel.
         /// </summary>
+        [Export("ConnectionDataSource")]
         public new Client.Scaffolds.RDMSConnectionDataSourceModel ConnectionDataSource
         {
             get => base.ConnectionDataSource as Client.Scaffolds.RDMSConnectionDataSourceModel;

@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Two-way binding: typing in the password field writes
             // ConnectionModel.Spiceworks.Password, with no extra handler needed.
-            pvPassword.TextField.Bind(new NSString("stringValue"), ConnectionModel.Spiceworks, "Password", new NSDictionary());
+            pvPassword.TextField.Bind(new NSString("stringValue"), ConnectionModel.Spiceworks, "password", new NSDictionary());
 
             UpdateRadioStates();
         }

@@ -80,14 +80,14 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.ShowOptionButton = true;
 			pvPassword.ShowToggleButton = true;
 
-			pvPassword.Bind("StringValue", ConnectionModel, "StringValue", ObjectHelper.NSDictionaryEmpty);
+			pvPassword.Bind("StringValue", ConnectionModel.TeamViewer, "password", ObjectHelper.NSDictionaryEmpty);
 
 			// Continuous updates push each keystroke into the model rather than only on end of
 			// editing.
-			pvPassword.TextField.Bind("value", ConnectionModel.TeamViewer, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			pvPassword.TextField.Bind("value", ConnectionModel.TeamViewer, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			// Negated binding: the password field is hidden exactly when prompting for the
 			// password is on.
-			pvPassword.Bind("hidden", ConnectionModel.TeamViewer, "PromptForPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			pvPassword.Bind("hidden", ConnectionModel.TeamViewer, "promptForPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 
 			tfId.Changed += (t, e) =>
 			{

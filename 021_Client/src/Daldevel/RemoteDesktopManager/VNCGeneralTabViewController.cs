@@ -116,7 +116,7 @@ namespace Daldevel.RemoteDesktopManager
             this.ObservingHandler.StartObserving(this.ConnectionModel, "Connection.DisplayMode", NSKeyValueObservingOptions.New, this.VNCTypeChanged);
             this.ObservingHandler.StartObserving(this.ConnectionModel.VNC, "VNCType", NSKeyValueObservingOptions.New, this.VNCTypeChanged);
 
-            this.psPort.Bind("Port".ToNSString(), ConnectionModel.VNC, "Port", ObjectHelper.NSDictionaryEmpty);
+            this.psPort.Bind("Port".ToNSString(), ConnectionModel.VNC, "port", ObjectHelper.NSDictionaryEmpty);
             // Only the label shown as the default changes; the bound Port value is left as it is.
             psPort.DefaultPortLabel = 5900;
         }

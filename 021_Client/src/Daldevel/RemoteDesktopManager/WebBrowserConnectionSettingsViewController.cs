@@ -71,7 +71,7 @@ namespace Daldevel.RemoteDesktopManager
                     {
                         // Each page binds ConnectionModel and Connection to this controller, so
                         // all pages edit the same model.
-                        t.ViewController.Bind(new NSString(nameof(ConnectionModel)), this, nameof(ConnectionModel), ObjectHelper.NSDictionaryEmpty);
+                        t.ViewController.Bind(new NSString(nameof(ConnectionModel)), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
                         t.ViewController.Bind(new NSString("Connection"), this, nameof(Connection), ObjectHelper.NSDictionaryEmpty);
 
                         tabItem.View = t.ViewController.View;

@@ -148,10 +148,10 @@ namespace Daldevel.RemoteDesktopManager
 
 			pvPassword.ShowOptionButton = true;
 			pvPassword.ShowToggleButton = true;
-			pvPassword.TextField.Bind(NSObject.StringValueBinding, ConnectionModel.Terminal, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			pvPassword.TextField.Bind(NSObject.StringValueBinding, ConnectionModel.Terminal, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			pvPassword.Bind(AppkitConstants.EnableBindingName, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(AppkitConstants.HiddenBindingName, this, "sharedPasswordEnabled", ObjectHelper.NSDictionaryEmpty);
-			pvPassword.Bind(NSObject.EnabledBinding, ConnectionModel.Terminal, "AlwaysAskForPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			pvPassword.Bind(NSObject.EnabledBinding, ConnectionModel.Terminal, "alwaysAskForPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 			pvPassword.Bind(NSObject.HiddenBinding, ConnectionModel, "IsInstantiated", ObjectHelper.NSDictionaryEmpty);
 
 			pvSmartcardPin.ShowOptionButton = true;
@@ -166,10 +166,10 @@ namespace Daldevel.RemoteDesktopManager
 			abActions.AddActionButton(HandleAddPortForward, NSImage.ImageNamed(NSImageName.AddTemplate), UIResources.butAdd).Bind(NSObject.EnabledBinding, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 			NSObject editPortForwardActionButton = abActions.AddActionButton(HandleEditPortForward, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.butEdit);
 			editPortForwardActionButton.Bind(NSObject.EnabledBinding, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
-			editPortForwardActionButton.Bind(NSObject.EnabledBinding, acPortForwards, "hasSelection", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+			editPortForwardActionButton.Bind(NSObject.EnabledBinding, acPortForwards, "selectionIndexes", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 			NSObject removeActionButton = abActions.AddActionButton(HandleRemovePortForward, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.butRemove);
 			removeActionButton.Bind(NSObject.EnabledBinding, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
-			removeActionButton.Bind(NSObject.EnabledBinding, acPortForwards, "hasSelection", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+			removeActionButton.Bind(NSObject.EnabledBinding, acPortForwards, "selectionIndexes", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 
 			tvPortForwards.DoubleClick += HandleEditPortForward;
 			tvPortForwards.SetDeleteAction(

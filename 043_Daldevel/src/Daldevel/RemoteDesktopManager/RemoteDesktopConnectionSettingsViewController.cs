@@ -111,7 +111,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     // Each tab binds its own ConnectionModel to this controller's, so every page
                     // edits the same model; the binding must exist before the tab's View is read.
-                    tabPage.ViewController.Bind("ConnectionModel".ToNSString(), this, "ConnectionModel", ObjectHelper.NSDictionaryEmpty);
+                    tabPage.ViewController.Bind("ConnectionModel".ToNSString(), this, "connectionModel", ObjectHelper.NSDictionaryEmpty);
                     var baseView = tabPage.ViewController.View;
 
                     tabItem.View = baseView;

@@ -175,11 +175,11 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.ShowOptionButton = true;
             pvPassword.ShowToggleButton = true;
             // Continuous updates push each keystroke into the model, not only when editing ends.
-            pvPassword.TextField.Bind(AppkitConstants.StringValue, ConnectionModel.Terminal, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvPassword.TextField.Bind(AppkitConstants.StringValue, ConnectionModel.Terminal, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             pvPassword.Bind(AppkitConstants.EnableBindingName, this, "loginEnabled", null);
             pvPassword.Bind(AppkitConstants.HiddenBindingName, this, "sharedPasswordEnabled", null);
             // The negate transformer makes the field read-only while AlwaysAskForPassword is true.
-            pvPassword.Bind(AppkitConstants.CanEditBindingName, ConnectionModel.Terminal, "AlwaysAskForPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+            pvPassword.Bind(AppkitConstants.CanEditBindingName, ConnectionModel.Terminal, "alwaysAskForPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
             pvPassword.Bind(AppkitConstants.MaxLengthBindingName, ConnectionModel, "PasswordMaxLength", null);
 
 
@@ -199,17 +199,17 @@ namespace Daldevel.RemoteDesktopManager
 
             pvProxyPassword.ShowToggleButton = true;
             pvProxyPassword.ShowOptionButton = true;
-            pvProxyPassword.TextField.Bind(AppkitConstants.StringValue, ConnectionModel.Terminal, "ProxyPassword", null);
+            pvProxyPassword.TextField.Bind(AppkitConstants.StringValue, ConnectionModel.Terminal, "proxyPassword", null);
             // The proxy password is disabled while AlwaysAskForProxyPassword is true.
             pvProxyPassword.Bind(AppkitConstants.EnableBindingName, ConnectionModel.Terminal, "AlwaysAskForProxyPassword", new AppKit.NSObjectExtensions.BindingOptions{ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
 
-            psGatewayPort.Bind("value", ConnectionModel.Terminal, "SSHGatewayPort", null);
+            psGatewayPort.Bind("value", ConnectionModel.Terminal, "sSHGatewayPort", null);
             psGatewayPort.DefaultPortLabel = 22;
             psGatewayPort.Bind(AppkitConstants.EnableBindingName, ConnectionModel.Terminal, "AlwaysAskForSSHGatewayPrivateKey", null);
 
             pvGatewayPassword.ShowToggleButton = true;
             pvGatewayPassword.ShowOptionButton = false;
-            pvGatewayPassword.TextField.Bind(AppkitConstants.StringValue, ConnectionModel.Terminal, "SSHGatewayPassword", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvGatewayPassword.TextField.Bind(AppkitConstants.StringValue, ConnectionModel.Terminal, "sSHGatewayPassword", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             pvGatewayPassword.Bind(AppkitConstants.EnableBindingName, ConnectionModel.Terminal, "AlwaysAskForSSHGatewayPrivateKey", null);
             pvGatewayPassword.Bind(AppkitConstants.CanEditBindingName, ConnectionModel.Terminal, "AlwaysAskForSSHGatewayPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 

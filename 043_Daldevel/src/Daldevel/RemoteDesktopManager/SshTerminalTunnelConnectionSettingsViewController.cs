@@ -255,7 +255,7 @@ namespace Daldevel.RemoteDesktopManager
                 nameof(TerminalConnection.PrivateKeyData));
             this.pkMacPrivateKeyView.Bind(new NSString("enabled"), this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
 
-            this.psPort.Bind(new NSString("host"), this, "ConnectionModel.Terminal.Host", ObjectHelper.NSDictionaryEmpty);
+            this.psPort.Bind(new NSString("host"), this, "connectionModel.terminal.host", ObjectHelper.NSDictionaryEmpty);
             this.psPort.Bind(new NSString("enabled"), this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
             // Only the label shows 22. The stored HostPort keeps the value the model holds, which
             // is 0 after SetToDefault.
@@ -265,29 +265,29 @@ namespace Daldevel.RemoteDesktopManager
             this.pvPassword.ShowToggleButton = true;
             // With continuous updates on, the password reaches the model on every keystroke
             // instead of only when editing ends.
-            this.pvPassword.TextField.Bind(new NSString("value"), this, "ConnectionModel.Terminal.Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            this.pvPassword.TextField.Bind(new NSString("value"), this, "connectionModel.terminal.password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             this.pvPassword.Bind(new NSString("enabled"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
             this.pvPassword.Bind(new NSString("hidden"), this, "sharedPasswordEnabled", ObjectHelper.NSDictionaryEmpty);
             this.pvPassword.Bind(new NSString("enabled2"), this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
             this.pvPassword.Bind(new NSString("enabled3"), this, "vpnLoginEnabled", ObjectHelper.NSDictionaryEmpty);
             // Editable is bound to the negated shared password flag.
             this.pvPassword.Bind(new NSString("editable"), this, "sharedPasswordEnabled", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-            this.pvPassword.Bind(new NSString("isSecure"), this.ConnectionModel, "isSecure", ObjectHelper.NSDictionaryEmpty);
+            this.pvPassword.Bind(new NSString("security"), this.ConnectionModel, "security", ObjectHelper.NSDictionaryEmpty);
 
             this.pvSmartcardPin.ShowOptionButton = true;
             this.pvSmartcardPin.ShowToggleButton = true;
-            NSObjectExtensions.Bind(this.pvSmartcardPin.TextField, "value", this, "ConnectionModel.Terminal.SmartCardPassword", null);
+            NSObjectExtensions.Bind(this.pvSmartcardPin.TextField, "value", this, "connectionModel.terminal.SmartCardPassword", null);
             NSObjectExtensions.Bind(this.pvSmartcardPin, "enabled", this, "unifiedPrivakeKeyHidden", null);
-            NSObjectExtensions.Bind(this.pvSmartcardPin, "isSecure", this.ConnectionModel, "isSecure", null);
+            NSObjectExtensions.Bind(this.pvSmartcardPin, "security", this.ConnectionModel, "security", null);
 
-            this.psLocalPort.Bind(new NSString("host"), this, "PortForward.Source", ObjectHelper.NSDictionaryEmpty);
+            this.psLocalPort.Bind(new NSString("host"), this, "portForward.source", ObjectHelper.NSDictionaryEmpty);
             this.psLocalPort.Bind(new NSString("enabled"), this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
             this.psLocalPort.Bind(new NSString("hidden"), this, "isDynamic", ObjectHelper.NSDictionaryEmpty);
             // These defaults match the 3390 local and 3389 remote ports used in SetToDefault and
             // SetPortForwardProperty.
             this.psLocalPort.DefaultPort = 3390;
 
-            this.psRemotePort.Bind(new NSString("host"), this, "PortForward.Destination", ObjectHelper.NSDictionaryEmpty);
+            this.psRemotePort.Bind(new NSString("host"), this, "portForward.destination", ObjectHelper.NSDictionaryEmpty);
             this.psRemotePort.Bind(new NSString("enabled"), this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
             this.psRemotePort.Bind(new NSString("hidden"), this, "isDynamic", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
             this.psRemotePort.DefaultPort = 3389;
