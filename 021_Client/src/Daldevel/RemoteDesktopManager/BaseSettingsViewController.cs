@@ -74,6 +74,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 		}
 
+		[Export("ConnectionEditMode")]
 		public ConnectionEditMode ConnectionEditMode
 		{
 			get { return connectionEditMode; }

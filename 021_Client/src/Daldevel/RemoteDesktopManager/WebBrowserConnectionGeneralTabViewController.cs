@@ -139,11 +139,11 @@ namespace Daldevel.RemoteDesktopManager
             this.IsExternal = (ConnectionDisplayMode)this.ConnectionModel.DisplayModeValue.Value == ConnectionDisplayMode.External;
             this.applyExternWebsite();
 
-            // ContinuouslyUpdatesValue pushes every keystroke into ViewModel.PasswordString. The
+            // ContinuouslyUpdatesValue pushes every keystroke into the entry's web password. The
             // quality view bound to the same key path then rescores as the user types.
-            this.pvPassword.TextField.Bind("value", this, "ViewModel.PasswordString", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
+            this.pvPassword.TextField.Bind("value", this, "connectionModel.web.password", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
 
-			this.pqvQuality.Bind("securityScore", this, "ViewModel.PasswordString", null);
+			this.pqvQuality.Bind("password", this, "connectionModel.web.password", null);
 		}
 
 
