@@ -107,8 +107,8 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Continuous updates write the password to the model on every keystroke rather than
 			// only when editing ends.
-			pvMsPassword.TextField.Bind("value".ToNSString(), this.ConnectionModel.VNC, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-			pvMsPassword.Bind("optionEnabled".ToNSString(), this.ConnectionModel, "optionEnabled", ObjectHelper.NSDictionaryEmpty);
+			pvMsPassword.TextField.Bind("value".ToNSString(), this.ConnectionModel.VNC, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			pvMsPassword.Bind("optionEnabled".ToNSString(), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvMsPassword.Bind("enabled".ToNSString(), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 		}
 		

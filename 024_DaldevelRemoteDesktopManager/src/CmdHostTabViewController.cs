@@ -48,12 +48,11 @@ namespace Daldevel.RemoteDesktopManager {
         {
             base.AwakeFromNib();
 
-            // The host is bound to the password view's text field, while the password itself is
-            // bound to the view's data below; continuous updates push each keystroke into the
-            // model.
-            this.pvPassword.TextField.Bind("value", this.ConnectionModel.Cmd, "Host", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            // The password view's text field and its data are both bound to the command line's
+            // password; continuous updates push each keystroke into the model.
+            this.pvPassword.TextField.Bind("value", this.ConnectionModel.Cmd, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
-            this.pvPassword.Bind("data", this.ConnectionModel, "Password", ObjectHelper.NSDictionaryEmpty);
+            this.pvPassword.Bind("data", this.ConnectionModel.Cmd, "password", ObjectHelper.NSDictionaryEmpty);
             this.pvPassword.ShowOptionButton = true;
 
             this.pvPassword.ShowToggleButton = true;

@@ -41,19 +41,19 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.AwakeFromNib();
 
-            this.pvParameter1Value.TextField.Bind("value", this.ConnectionModel.Cmd, "Parameter1DefaultValue", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-            this.pvParameter2Value.TextField.Bind("value", this.ConnectionModel.Cmd, "Parameter2DefaultValue", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-            this.pvParameter3Value.TextField.Bind("value", this.ConnectionModel.Cmd, "Parameter3DefaultValue", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-            this.pvParameter4Value.TextField.Bind("value", this.ConnectionModel.Cmd, "Parameter4DefaultValue", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-            this.pvParameter5Value.TextField.Bind("value", this.ConnectionModel.Cmd, "Parameter5DefaultValue", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            this.pvParameter1Value.TextField.Bind("value", this.ConnectionModel.Cmd, "parameter1DefaultValue", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            this.pvParameter2Value.TextField.Bind("value", this.ConnectionModel.Cmd, "parameter2DefaultValue", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            this.pvParameter3Value.TextField.Bind("value", this.ConnectionModel.Cmd, "parameter3DefaultValue", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            this.pvParameter4Value.TextField.Bind("value", this.ConnectionModel.Cmd, "parameter4DefaultValue", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            this.pvParameter5Value.TextField.Bind("value", this.ConnectionModel.Cmd, "parameter5DefaultValue", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
-            // All five parameter views share the entry's Password as their data binding; only
-            // their text fields are bound to separate parameter values.
-            this.pvParameter1Value.Bind("data", this.ConnectionModel, "Password", ObjectHelper.NSDictionaryEmpty);
-            this.pvParameter2Value.Bind("data", this.ConnectionModel, "Password", ObjectHelper.NSDictionaryEmpty);
-            this.pvParameter3Value.Bind("data", this.ConnectionModel, "Password", ObjectHelper.NSDictionaryEmpty);
-            this.pvParameter4Value.Bind("data", this.ConnectionModel, "Password", ObjectHelper.NSDictionaryEmpty);
-            this.pvParameter5Value.Bind("data", this.ConnectionModel, "Password", ObjectHelper.NSDictionaryEmpty);
+            // All five parameter views share the command line's password as their data binding;
+            // only their text fields are bound to separate parameter values.
+            this.pvParameter1Value.Bind("data", this.ConnectionModel.Cmd, "password", ObjectHelper.NSDictionaryEmpty);
+            this.pvParameter2Value.Bind("data", this.ConnectionModel.Cmd, "password", ObjectHelper.NSDictionaryEmpty);
+            this.pvParameter3Value.Bind("data", this.ConnectionModel.Cmd, "password", ObjectHelper.NSDictionaryEmpty);
+            this.pvParameter4Value.Bind("data", this.ConnectionModel.Cmd, "password", ObjectHelper.NSDictionaryEmpty);
+            this.pvParameter5Value.Bind("data", this.ConnectionModel.Cmd, "password", ObjectHelper.NSDictionaryEmpty);
 
 
             // Changing a parameter's data type must restyle its field at once, so each type

@@ -174,7 +174,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvPassword.Bind("Enabled", this, "isEditable", null); 
 			// Password field is hidden while shared account settings are used.
 			this.pvPassword.Bind("Hidden", this.ConnectionModel.Credentials, "dashlaneUseMyAccountSettings", new NSObjectExtensions.BindingOptions {ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
-			this.pvPassword.Bind(Constants.InheritedOptionsBindingName, ConnectionModel, Constants.InheritedOptionsBindingName, null);
+			this.pvPassword.Bind(Constants.InheritedOptionsBindingName, ConnectionModel, "security", null);
 
 			this.pvUKI.ShowOptionButton = true;
 			this.pvUKI.ShowToggleButton = true;
@@ -183,7 +183,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvUKI.Bind("Enabled", this, "isEditable", null); 
 			// Device key field follows the same visibility rule as the password field.
 			this.pvUKI.Bind("Hidden", this.ConnectionModel.Credentials, "dashlaneUseMyAccountSettings", new NSObjectExtensions.BindingOptions {ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName});
-			this.pvUKI.Bind(Constants.InheritedOptionsBindingName, ConnectionModel, Constants.InheritedOptionsBindingName, null);
+			this.pvUKI.Bind(Constants.InheritedOptionsBindingName, ConnectionModel, "security", null);
 			
 		}
 

@@ -99,7 +99,7 @@ namespace Daldevel.RemoteDesktopManager
             ConnectionModel.AddObserver(this, new NSString("CredentialSourceModeValue"), NSKeyValueObservingOptions.New, IntPtr.Zero);
             ConnectionModel.IDrac.AddObserver(this, "AutoFillLogin", NSKeyValueObservingOptions.New, IntPtr.Zero);
 
-            pvPassword.Bind(new NSString("Password"), ConnectionModel, "Password", ObjectHelper.NSDictionaryEmpty);
+            pvPassword.Bind(new NSString("Password"), ConnectionModel.IDrac, "password", ObjectHelper.NSDictionaryEmpty);
             pvPassword.Bind(new NSString("userNameEmpty"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 
             pvPassword.ShowOptionButton = IsEditable;
@@ -107,7 +107,7 @@ namespace Daldevel.RemoteDesktopManager
 
             pvPassword.TextField.Bind(new NSString("value"), ConnectionModel.IDrac, "password", ObjectHelper.NSDictionaryEmpty);
             pvPassword.TextField.Bind(new NSString("enabled"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
-            pvPassword.Bind(new NSString("PasswordOptionExtended"), ConnectionModel, "PasswordOptionExtended", ObjectHelper.NSDictionaryEmpty);
+            pvPassword.Bind(new NSString("PasswordOptionExtended"), ConnectionModel, "security", ObjectHelper.NSDictionaryEmpty);
         }
 
         public override void ObserveValue(NSString keyPath, NSObject control, NSDictionary change, IntPtr context)

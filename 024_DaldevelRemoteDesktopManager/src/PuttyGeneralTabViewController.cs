@@ -116,7 +116,7 @@ namespace Daldevel.RemoteDesktopManager
 	        
 	        // The port selector writes straight into the Putty model through KVC. An empty port
 	        // shows the default of 22.
-	        psPort.Bind("port", ConnectionModel.Putty, nameof(ConnectionModel.Putty.Port), null);
+	        psPort.Bind("port", ConnectionModel.Putty, "port", null);
 	        psPort.DefaultPort = 22;
 
 	        pvPassword.ShowOptionButton = true;
@@ -124,9 +124,9 @@ namespace Daldevel.RemoteDesktopManager
 
 	        // Editing is enabled only while credentials come from the connection itself, which is
 	        // what LoginEnabled tracks.
-	        pvPassword.TextField.Bind("Value", ConnectionModel.Putty, nameof(ConnectionModel.Putty.Password), null);
-	        pvPassword.TextField.Bind("TextFieldEnabled", this, nameof(LoginEnabled), null);
-	        pvPassword.Bind("Hidden", ConnectionModel, "Hidden", null);
+	        pvPassword.TextField.Bind("Value", ConnectionModel.Putty, "password", null);
+	        pvPassword.TextField.Bind("TextFieldEnabled", this, "loginEnabled", null);
+	        pvPassword.Bind("Hidden", ConnectionModel.Putty, "alwaysAskForPassword", null);
 	        
 	        // Each observer added here must be matched by a RemoveObserver in Release. Otherwise
 	        // the model keeps notifying a released controller.

@@ -223,14 +223,14 @@ using Client.Utils.Extensions;
             // Continuous updates write the model on every keystroke, so OK sees the latest text
             // even while the field still has focus.
             this.pvPassword.TextField.Bind("value".ToNSString(), this, "connectionModel.events.beforeConnectionPassCode", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), Client.AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-            this.pvPassword.Bind("optionToConnection", this.ConnectionModel, "optionToConnection", null);
+            this.pvPassword.Bind("optionToConnection", this.ConnectionModel, "connection", null);
 
             this.pvMacroPassword.ShowOptionButton = true;
             this.pvMacroPassword.ShowToggleButton = true;
 
             this.pvMacroPassword.Bind("enabled", this, "enabled", null);
             this.pvMacroPassword.TextField.Bind("value".ToNSString(), this, "connectionModel.events.afterConnectionTypingMacroPassword", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), Client.AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-            this.pvMacroPassword.Bind("optionToConnection".ToNSString(), this.ConnectionModel, "optionToConnection", ObjectHelper.NSDictionaryEmpty);
+            this.pvMacroPassword.Bind("optionToConnection".ToNSString(), this.ConnectionModel, "connection", ObjectHelper.NSDictionaryEmpty);
         }
 
         [Action("butHelpTypingMacro_Click:")]

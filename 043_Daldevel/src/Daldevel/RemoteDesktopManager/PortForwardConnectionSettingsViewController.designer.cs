@@ -152,13 +152,13 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.Bind(AppkitConstants.EnableBindingName, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(AppkitConstants.HiddenBindingName, this, "sharedPasswordEnabled", ObjectHelper.NSDictionaryEmpty);
 			pvPassword.Bind(NSObject.EnabledBinding, ConnectionModel.Terminal, "alwaysAskForPassword", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-			pvPassword.Bind(NSObject.HiddenBinding, ConnectionModel, "IsInstantiated", ObjectHelper.NSDictionaryEmpty);
+			pvPassword.Bind(NSObject.HiddenBinding, ConnectionModel.Terminal, "alwaysAskForPassword", ObjectHelper.NSDictionaryEmpty);
 
 			pvSmartcardPin.ShowOptionButton = true;
 			pvSmartcardPin.ShowToggleButton = true;
 			pvSmartcardPin.TextField.Bind(NSObject.StringValueBinding, this, "SmartcardPin", null);
 			pvSmartcardPin.Bind(AppkitConstants.EnableBindingName, this, "loginEnabled", null);
-			pvSmartcardPin.Bind(NSObject.HiddenBinding, ConnectionModel, "IsInstantiated", null);
+			pvSmartcardPin.Bind(NSObject.HiddenBinding, ConnectionModel.Terminal, "alwaysAskForPassword", null);
 			ObservingHandler.StartObserving(ConnectionModel, "credentialSourceModeValue", NSKeyValueObservingOptions.New, HandleCredentialSourceModeChanged);
 			LoginEnabled = ConnectionModel.CredentialSourceModeValue?.Value == (int)CredentialSourceMode.Connection;
 

@@ -168,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager
 			// The password field's "secure" state follows loginEnabled, so it changes with
 			// credential mode and batch editing.
 			pvDatabasePassword.Bind("secure", this, "loginEnabled", null);
-			pvDatabasePassword.Bind("toggleSecure", ConnectionModel, "fieldHiddenPasswordToggle", null);
+			pvDatabasePassword.Bind("toggleSecure", ConnectionModel, "allowViewPasswordAction", null);
 
 			InitializeHostValue();
 
