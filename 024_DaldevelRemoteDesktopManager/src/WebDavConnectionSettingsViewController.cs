@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager
             this.pvSSHPassword.Bind("CredentialEntry", this.ConnectionModel, "CredentialConnection", ObjectHelper.NSDictionaryEmpty);
             this.psSSHPort.DefaultPortLabel = 22;
 			this.psSSHPort.Bind("loginEnabled", this.ConnectionModel.WebDav, "useSshAuthenticationAgent", ObjectHelper.NSDictionaryEmpty);
-			this.psSSHPort.Bind("Port", this.ConnectionModel.WebDav, "SSHPort", ObjectHelper.NSDictionaryEmpty);
+			this.psSSHPort.Bind("Port", this.ConnectionModel.WebDav, "sshPort", ObjectHelper.NSDictionaryEmpty);
 
             this.pkSSHPrivateKey.Bind("loginEnabled", this.ConnectionModel.WebDav, "useSshAuthenticationAgent", ObjectHelper.NSDictionaryEmpty);
             // The private key view is given the key names on this controller for its use-key flag,

@@ -754,26 +754,6 @@ namespace Client.Scaffolds
             }
         }
 
-        [Export("Port")]
-        public int Port
-        {
-            get
-            {
-                if (cd086811d5d8f7c62d7377123c5ff2e40 == null)
-                    return 0;
-                return cd086811d5d8f7c62d7377123c5ff2e40.HostPort;
-            }
-            set
-            {
-                if (cd086811d5d8f7c62d7377123c5ff2e40.HostPort != value)
-                {
-                    WillChangeValue("Port");
-                    cd086811d5d8f7c62d7377123c5ff2e40.HostPort = value;
-                    DidChangeValue("Port");
-                    OnPropertyChanged("HostPort");
-                }
-            }
-        }
         #endregion
 
         #region ImplicitCRinLF

@@ -702,29 +702,6 @@ namespace Client.Scaffolds
 			}
 		}
 
-		[Export("ProxyPort")]
-		public int ProxyPort
-		{
-			get
-			{
-				if(this.cd086811d5d8f7c62d7377123c5ff2e40 == null)
-				{
-					return 0;
-				}
-				return this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyHostPort;
-			}
-			set
-			{
-				if (this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyHostPort != value)
-				{
-					this.WillChangeValue("ProxyPort");
-					this.cd086811d5d8f7c62d7377123c5ff2e40.ProxyHostPort = value;
-					this.DidChangeValue("ProxyPort");
-					this.OnPropertyChanged("ProxyHostPort");
-				}
-			}
-		}
-
 		[Export("proxyLocalHostConnections")]
 		public bool ProxyLocalHostConnections
 		{

@@ -295,22 +295,6 @@ namespace Client.Scaffolds
 			}
 		}
 
-		[Export("MSPassword")]
-		public string MSPassword
-		{
-			get { return this._vncConnection == null ? null : this._vncConnection.MsPassword == null ? string.Empty : this._vncConnection.MsPassword; }
-			set
-			{
-				if (this._vncConnection.MsPassword != value)
-				{
-					WillChangeValue("MSPassword");
-					this._vncConnection.MsPassword = value;
-					DidChangeValue("MSPassword");
-					OnPropertyChanged("MsPassword");
-				}
-			}
-		}
-
 		[Export("msSafePassword")]
 		public string MsSafePassword
 		{
@@ -386,22 +370,6 @@ namespace Client.Scaffolds
 					WillChangeValue("password");
 					this._vncConnection.Password = value;
 					DidChangeValue("password");
-					OnPropertyChanged("Password");
-				}
-			}
-		}
-
-		[Export("VNCPassword")]
-		public string VNCPassword
-		{
-			get { return this._vncConnection == null ? null : this._vncConnection.Password == null ? string.Empty : this._vncConnection.Password; }
-			set
-			{
-				if (this._vncConnection.Password != value)
-				{
-					WillChangeValue("VNCPassword");
-					this._vncConnection.Password = value;
-					DidChangeValue("VNCPassword");
 					OnPropertyChanged("Password");
 				}
 			}
@@ -631,7 +599,6 @@ namespace Client.Scaffolds
 				case "jPEGCompressionLevel":
 				case "logPath":
 				case "msDomain":
-				case "MSPassword":
 				case "msPassword":
 				case "msSafePassword":
 				case "msUser":
@@ -650,7 +617,6 @@ namespace Client.Scaffolds
 				case "trackMouseMovement":
 				case "useConfigFile":
 				case "viewOnly":
-				case "VNCPassword":
 					return false;
 			}
 			// Keys not listed keep automatic notification. This includes the enum choice keys such

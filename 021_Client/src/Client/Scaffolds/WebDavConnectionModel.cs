@@ -123,7 +123,6 @@ namespace Client.Scaffolds
 				case "sshHost":
 				case "sshPassword":
 				case "sshPort":
-				case "SSHPort":
 				case "sshUserName":
 				case "useProxy":
 				case "userName":
@@ -1006,25 +1005,6 @@ namespace Client.Scaffolds
 					WillChangeValue("sshPort");
 					_webDavConnection.SshPort = value;
 					DidChangeValue("sshPort");
-					OnPropertyChanged("SshPort");
-				}
-			}
-		}
-
-		[Export("SSHPort")]
-		public int SSHPort
-		{
-			get
-			{
-				return _webDavConnection?.SshPort ?? 0;
-			}
-			set
-			{
-				if (_webDavConnection.SshPort != value)
-				{
-					WillChangeValue("SSHPort");
-					_webDavConnection.SshPort = value;
-					DidChangeValue("SSHPort");
 					OnPropertyChanged("SshPort");
 				}
 			}

@@ -135,14 +135,14 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Continuous updates push each keystroke to the model instead of waiting for editing
 			// to end.
-			this.pvVNCPassword.TextField.Bind("value".ToNSString(), ConnectionModel.VNC, "VNCPassword", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			this.pvVNCPassword.TextField.Bind("value".ToNSString(), ConnectionModel.VNC, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			// Both password views share one enabled flag, so they always unlock and lock together.
 			this.pvVNCPassword.Bind("enabled".ToNSString(), this, "passwordEnabled", ObjectHelper.NSDictionaryEmpty);
-            this.pvVNCPassword.Bind("Password".ToNSString(), ConnectionModel.VNC, "VNCPassword", ObjectHelper.NSDictionaryEmpty);
+            this.pvVNCPassword.Bind("Password".ToNSString(), ConnectionModel.VNC, "password", ObjectHelper.NSDictionaryEmpty);
 
-            this.pvMsPassword.TextField.Bind("value".ToNSString(), ConnectionModel.VNC, "MSPassword", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            this.pvMsPassword.TextField.Bind("value".ToNSString(), ConnectionModel.VNC, "msPassword", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             this.pvMsPassword.Bind("enabled".ToNSString(), this, "passwordEnabled", ObjectHelper.NSDictionaryEmpty);
-			this.pvMsPassword.Bind("Password".ToNSString(), ConnectionModel.VNC, "MSPassword", ObjectHelper.NSDictionaryEmpty);
+			this.pvMsPassword.Bind("Password".ToNSString(), ConnectionModel.VNC, "msPassword", ObjectHelper.NSDictionaryEmpty);
 
             // Sets the initial enabled state before observing, since the observer reports only
             // later changes.

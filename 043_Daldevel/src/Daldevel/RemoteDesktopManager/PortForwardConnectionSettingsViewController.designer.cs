@@ -143,7 +143,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			pkPrivateKeyView.Initialize(this, "PrivateKeyFiles", "PrivateKeyPassword", "PrivateKeyPublicKeyThumbprint");
 
-			psPort.Bind("value", ConnectionModel.Terminal, "Port", ObjectHelper.NSDictionaryEmpty);
+			psPort.Bind("value", ConnectionModel.Terminal, "port", ObjectHelper.NSDictionaryEmpty);
 			psPort.DefaultPortLabel = 22;
 
 			pvPassword.ShowOptionButton = true;

@@ -169,7 +169,7 @@ namespace Daldevel.RemoteDesktopManager
             // and the public-key install flag.
             pkPrivateKeyView.Initialize(this, "../data/privatekey", "../data/passphrase", "../data/installpublickey");
 
-            psPort.Bind("value", ConnectionModel.Terminal, "Port", null);
+            psPort.Bind("value", ConnectionModel.Terminal, "port", null);
             psPort.DefaultPortLabel = 22;
 
             pvPassword.ShowOptionButton = true;
@@ -195,7 +195,7 @@ namespace Daldevel.RemoteDesktopManager
             // and AcceptDrop, or reordering by drag stops working.
             tvCommands.RegisterForDraggedTypes(new string[1] { "commands" });
 
-            psProxyPort.Bind("value", ConnectionModel.Terminal, "ProxyPort", null);
+            psProxyPort.Bind("value", ConnectionModel.Terminal, "proxyPort", null);
 
             pvProxyPassword.ShowToggleButton = true;
             pvProxyPassword.ShowOptionButton = true;
