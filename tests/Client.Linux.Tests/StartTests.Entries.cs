@@ -27,7 +27,15 @@ public partial class StartTests
             Field<Gtk.Button>(editor, "butSave").Click();
         });
 
-        Assert.True(SpinWait.SpinUntil(() => Stored().Any(c => c.ID == entry.ID && c.Name == "Web server 2"), TimeSpan.FromSeconds(30)));
+        // The refresh the edit action runs on its source after its save, on the main window (its edit button's source):
+        // the program takes the saved entry in with no switch, in its list and in the editor opened again from it.
+        gtk.Run(() => GLib.Idle.Add(() => { UIManager.FrmMain.RefreshView(false); return false; }));
+        CloseTheRegistrationWarning();
+        Assert.Contains(gtk.Run(() => ConnectionManager.DataSource.Engine.Connections), c => c.ID == entry.ID && c.Name == "Web server 2");
+        var again = Run<BaseConnectionSettingsWindow>(() => ActionStateManager.EditConnectionState.Command(EngineCurrencyManager.CurrentUIEngine, new VirtualConnectionSource(ConnectionManager.DataSource.Engine.Connections.Single(c => c.ID == entry.ID))));
+        Assert.Equal("Web server 2", gtk.Run(() => Field<Gtk.Entry>(Descendants(again).OfType<ConnectionGeneralSettingsView>().Single(), "bpd").Text));
+        gtk.Run(() => again.Respond(Gtk.ResponseType.Cancel));
+        Assert.Contains(Stored(), c => c.ID == entry.ID && c.Name == "Web server 2");
     }
 
     [Fact]

@@ -75,8 +75,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         /// <summary>
         /// The tables a new file gets: the data source's own row (its schema version, the cache ID a load
-        /// compares and its settings), the entries, their attachments and to-dos, their log and history, with the
-        /// columns their load, save and delete read and write.
+        /// compares, new whenever an entry is added, saved or deleted, and its settings), the entries, their
+        /// attachments and to-dos, their log and history, with the columns their load, save and delete read and write.
         /// </summary>
         private const string SchemaScript = @"
 CREATE TABLE DatabaseInfo (
@@ -101,6 +101,9 @@ CREATE TABLE Connections (
     AttachmentCount INT,
     AttachmentPrivateCount INT
 );
+CREATE TRIGGER ConnectionsInserted AFTER INSERT ON Connections BEGIN UPDATE DatabaseInfo SET ConnectionCacheID = randomblob(16); END;
+CREATE TRIGGER ConnectionsUpdated AFTER UPDATE ON Connections BEGIN UPDATE DatabaseInfo SET ConnectionCacheID = randomblob(16); END;
+CREATE TRIGGER ConnectionsDeleted AFTER DELETE ON Connections BEGIN UPDATE DatabaseInfo SET ConnectionCacheID = randomblob(16); END;
 CREATE TABLE Attachment (
     ID UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
     ConnectionID UNIQUEIDENTIFIER,
