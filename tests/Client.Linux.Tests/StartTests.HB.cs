@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Client.Views.Controls;
 using Client.Views.DataSources;
 using Client.Windows;
@@ -94,16 +95,31 @@ public partial class StartTests
 
     /// <summary>
     /// Waits for a load, closing the licence check's warnings and the licence window it opens for the hub's administrator
-    /// (the free edition's trial is over), as a user would.
+    /// (the free edition's trial is over), as a user would, until the program has stayed idle for a second (its data
+    /// source ready, its engine not loading): a server or hub data source's first load, which opens on a vault the data
+    /// source doesn't have, ends by selecting its first vault 100 ms later (ConnectionManager.LoadConnectionsFromDataSource),
+    /// and that vault's load checks the licence again; an entry added while a load runs is dropped.
     /// </summary>
-    void Loaded(Func<bool> done) => Assert.True(SpinWait.SpinUntil(() => gtk.Run(() =>
+    void Loaded(Func<bool> done)
     {
-        var open = Gtk.Window.ListToplevels().Where(w => w.Visible && w is Client.Windows.Messages.ActionsMessageDialog or Client.Windows.Management.UserAndSecurityManagementWindow).Cast<Gtk.Dialog>().ToArray();
-        foreach (var dialog in open)
+        var idle = Stopwatch.StartNew();
+        Assert.True(SpinWait.SpinUntil(() =>
         {
-            dialog.Respond(dialog is Client.Windows.Messages.ActionsMessageDialog ? Gtk.ResponseType.Ok : Gtk.ResponseType.Cancel);
-        }
+            if (!gtk.Run(() =>
+            {
+                var open = Gtk.Window.ListToplevels().Where(w => w.Visible && w is Client.Windows.Messages.ActionsMessageDialog or Client.Windows.Management.UserAndSecurityManagementWindow).Cast<Gtk.Dialog>().ToArray();
+                foreach (var dialog in open)
+                {
+                    dialog.Respond(dialog is Client.Windows.Messages.ActionsMessageDialog ? Gtk.ResponseType.Ok : Gtk.ResponseType.Cancel);
+                }
 
-        return open.Length == 0 && UIManager.Ready && done();
-    }), TimeSpan.FromSeconds(30)), "open: " + gtk.Run(() => string.Join(", ", Gtk.Window.ListToplevels().Where(w => w.Visible).Select(w => w.GetType().Name))));
+                return open.Length == 0 && UIManager.Ready && ConnectionManager.IsReady && ConnectionManager.DataSource.Engine is { Loading: false } && done();
+            }))
+            {
+                idle.Restart();
+            }
+
+            return idle.Elapsed > TimeSpan.FromSeconds(1);
+        }, TimeSpan.FromSeconds(30)), "open: " + gtk.Run(() => string.Join(", ", Gtk.Window.ListToplevels().Where(w => w.Visible).Select(w => w.GetType().Name))));
+    }
 }

@@ -140,7 +140,7 @@ public partial class StartTests
     /// instance it loads has its user's rights once its security is loaded, at the end.
     /// </summary>
     void ServerLoaded(Func<bool> done) =>
-        Loaded(() => ConnectionManager.IsReady && ConnectionManager.DataSource.Engine is { Loading: false, Context.AllowDelete: true } && done());
+        Loaded(() => ConnectionManager.DataSource.Engine.Context.AllowDelete && done());
 
     /// <summary>
     /// Adds a server data source for the stand-in through File > Data Sources and makes it current; its sign-in address
