@@ -19,7 +19,7 @@ namespace Daldevel.Hub.Interoperability.Api
     public partial class RestClient
     {
         #region Fields
-        private const string Accept = "Accept-application/json";
+        private const string Accept = "application/json";
         private const string Authorization_Header = "Authorization";
         private const string Bearer_Prefix = "Bearer ";
         private const string ContentType = "text/json";
@@ -424,10 +424,10 @@ namespace Daldevel.Hub.Interoperability.Api
                     return false;
 
                 // Form body for the OAuth refresh_token grant; client id and refresh token are
-                // appended as they are, and the whole body is ASCII-encoded.
+                // form-escaped before appending, and the whole body is ASCII-encoded.
                 var postData = "grant_type=" + Uri.EscapeDataString("refresh_token");
-                postData += "&client_id=" + LucidContext.ClientID;
-                postData += "&refresh_token=" + LucidContext.Tokens.RefreshToken;
+                postData += "&client_id=" + Uri.EscapeDataString(LucidContext.ClientID ?? string.Empty);
+                postData += "&refresh_token=" + Uri.EscapeDataString(LucidContext.Tokens.RefreshToken ?? string.Empty);
 
                 var dataStream = Encoding.ASCII.GetBytes(postData);
 
@@ -454,8 +454,15 @@ namespace Daldevel.Hub.Interoperability.Api
                     // try to clear then access token endpoint then get from Oauth endpoints
                     LucidTokenEndPointRetry = true;
                     LucidContext.LucidTokenEndPoint = string.Empty;
-                    // ReSharper disable once TailRecursiveCall
-                    RefreshAccessToken();
+                    try
+                    {
+                        // ReSharper disable once TailRecursiveCall
+                        return RefreshAccessToken();
+                    }
+                    finally
+                    {
+                        LucidTokenEndPointRetry = false;
+                    }
                 }
                 // Reset so the next refresh may retry once again.
                 LucidTokenEndPointRetry = false;
