@@ -69,7 +69,7 @@ namespace Daldevel.Hub.Interoperability.Api
                 // set up our request and response objects
                 var request = (HttpWebRequest)WebRequest.Create(apiUrl);
                 request.ContentType = "text/json";
-                request.Accept = "Accept-application/json";
+                request.Accept = "application/json";
                 request.Method = verb;
                 // Five-second timeout, so an unreachable server fails fast with a WebException.
                 request.Timeout = 5000;
