@@ -82,7 +82,7 @@ namespace Daldevel.Hub.Interoperability.Entities.Authentication
                 return null;
             }
 
-            return !parsed.TryGetValue("token_endpoint", out JToken token) ? null : token.Value<string>();
+            return parsed == null || !parsed.TryGetValue("token_endpoint", out JToken token) ? null : token.Value<string>();
         }
     }
 }
