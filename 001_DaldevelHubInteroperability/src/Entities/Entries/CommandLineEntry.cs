@@ -51,9 +51,8 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
                     case "!WorkingDirec": this.WorkingDirectory = p.StringValues.First(); break;
                     case "!ProcessName": this.ProcessName = p.StringValues.First(); break;
                     case "!EmbeddedWait": this.EmbeddedWaitTime = p.IntegerValues.First(); break;
-                    // Returning false stops All at the first unknown key, so any later properties,
-                    // even known ones, are left unassigned.
-                    default: return false;
+                    // Unknown keys are skipped so that later properties are still assigned.
+                    default: break;
                 }
                 return true;
             });
