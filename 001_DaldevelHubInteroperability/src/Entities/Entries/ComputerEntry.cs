@@ -35,8 +35,8 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
 
         public ComputerEntry(AssetEntry assetEntry) : base(assetEntry)
         {
-            // All stops at the first property that returns false, so any property other than
-            // "!Hostname" ends the scan and later properties are never read.
+            // All stops at the first property that returns false, so every property returns true
+            // and the whole list is read.
             assetEntry.Properties.All(p =>
             {
                 switch (p.PropertyDefinitionKey)
@@ -47,7 +47,7 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
                         Computer = p.StringValues.First();
                         break;
                     default:
-                        return false;
+                        break;
                 }
                 return true;
             });
