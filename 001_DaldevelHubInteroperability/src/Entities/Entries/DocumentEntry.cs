@@ -53,6 +53,7 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
                 MediaType = assetEntry.DocumentWithContent.MediaType;
                 Filename = assetEntry.DocumentWithContent.Filename;
                 File = assetEntry.DocumentWithContent.Content;
+                Extension = System.IO.Path.GetExtension(Filename) ?? "";
             }
         }
         
