@@ -67,7 +67,7 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries.Property
 
             if ((Password is not null) && (Password != String.Empty))
             {
-                desc += "Password: " + Password + " , ";
+                desc += "Password: ******** , ";
             }
 
             if (SourceCredentialID != Guid.Empty)
