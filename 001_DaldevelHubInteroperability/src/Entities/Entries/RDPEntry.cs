@@ -55,6 +55,9 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
 					case "!AdminMode":
 						AdminMode = p.BooleanValues.First();
 						break;
+					case "!NwLvlAuth":
+						EnableNetworkLevelAuthentication = p.BooleanValues.First();
+						break;
 				}
 
 				return true;
