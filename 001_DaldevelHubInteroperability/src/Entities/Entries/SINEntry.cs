@@ -28,8 +28,8 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
 
 		public SINEntry(AssetEntry assetEntry) : base(assetEntry)
 		{
-			// Returning false ends All() at the first property whose key is not "!SIN", so
-			// properties after it are never read.
+			// Every property returns true, so All() reads the whole list and finds "!SIN"
+			// wherever it sits.
 			assetEntry.Properties.All(p =>
 			{
 				if (p.PropertyDefinitionKey == "!SIN")
@@ -38,7 +38,7 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
 				}
 				else
 				{
-					return false;
+					return true;
 				}
 
 				return true;
