@@ -88,9 +88,9 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries
 
         public override string UpdateDescription()
         {
-            // Port 22 and 0 are omitted from the description, e.g. "vnc-host" with port 5900 gives
-            // "vnc-host:5900".
-            return Description = Host + (Port != 22L && Port != 0 ? $":{Port}" : "");
+            // Port 5900 and 0 are omitted from the description, e.g. "vnc-host" with port 5901 gives
+            // "vnc-host:5901".
+            return Description = Host + (Port != 5900L && Port != 0 ? $":{Port}" : "");
         }
 
         /// <summary>
