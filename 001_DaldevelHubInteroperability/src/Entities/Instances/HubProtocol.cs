@@ -203,8 +203,10 @@ namespace Daldevel.Hub.Interoperability.Entities.Instances
         private byte[] GenerateRandomKey(int size)
         {
             var key = new byte[size];
-            var rand = new RNGCryptoServiceProvider();
-            rand.GetBytes(key);
+            using (var rand = new RNGCryptoServiceProvider())
+            {
+                rand.GetBytes(key);
+            }
             return key;
         }
 
