@@ -112,9 +112,9 @@ namespace Daldevel.NativeHelper
 		[Export ("init")]
 		public CertificateView () : base (NSObjectFlag.Empty)
 		{
-			// Every constructor sets this, so messages go straight to this.Handle unless a
-			// subclass clears the flag afterwards.
-			IsDirectBinding = true;
+			// Every constructor sets this, so messages go straight to this.Handle only for this
+			// exact type; managed subclasses send to the native superclass instead.
+			IsDirectBinding = GetType () == typeof (CertificateView);
 
 			if (IsDirectBinding) {
 				// InitializeHandle adopts the pointer that the native init returns. The selector
@@ -135,7 +135,7 @@ namespace Daldevel.NativeHelper
 		[Export ("initWithCoder:")]
 		public CertificateView (NSCoder coder) : base (NSObjectFlag.Empty)
 		{
-			IsDirectBinding = true;
+			IsDirectBinding = GetType () == typeof (CertificateView);
 			if (IsDirectBinding) {
 				InitializeHandle (API.Messaging.IntPtr_objc_msgSend_IntPtr (this.Handle, Selector.GetHandle ("initWithCoder:"), coder.Handle), "initWithCoder:");
 			} else {
@@ -151,7 +151,7 @@ namespace Daldevel.NativeHelper
 		[EditorBrowsable (EditorBrowsableState.Advanced)]
 		public CertificateView (NSObjectFlag t) : base (t)
 		{
-			IsDirectBinding = true;
+			IsDirectBinding = GetType () == typeof (CertificateView);
 		}
 
 		/// <summary>
@@ -162,7 +162,7 @@ namespace Daldevel.NativeHelper
 		[EditorBrowsable (EditorBrowsableState.Advanced)]
 		public CertificateView (IntPtr handle) : base (handle)
 		{
-			IsDirectBinding = true;
+			IsDirectBinding = GetType () == typeof (CertificateView);
 		}
 
 		[Export ("saveTrustSettings")]
