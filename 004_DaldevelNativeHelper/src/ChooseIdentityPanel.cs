@@ -68,7 +68,7 @@ namespace Daldevel.NativeHelper {
 		{
 			// This must be set before the branch below, which sends init straight to this.Handle
 			// when it is true.
-			IsDirectBinding = true;
+			IsDirectBinding = GetType () == typeof (ChooseIdentityPanel);
 
 			if (IsDirectBinding) {
 				// The base constructor allocates without initializing. InitializeHandle keeps
@@ -85,7 +85,7 @@ namespace Daldevel.NativeHelper {
 		public ChooseIdentityPanel (NSObjectFlag t) : base (t)
 		{
 			// Skips the native init call, for subclasses that run their own initializer.
-			IsDirectBinding = true;
+			IsDirectBinding = GetType () == typeof (ChooseIdentityPanel);
 		}
 
 		[BindingImpl (BindingImplOptions.GeneratedCode | BindingImplOptions.Optimizable)]
@@ -93,7 +93,7 @@ namespace Daldevel.NativeHelper {
 		public ChooseIdentityPanel (IntPtr handle) : base (handle)
 		{
 			// Wraps an existing native instance; no message is sent here.
-			IsDirectBinding = true;
+			IsDirectBinding = GetType () == typeof (ChooseIdentityPanel);
 			}
 
 		/// <summary>
