@@ -44,11 +44,11 @@ interface MMTabBarViewDelegate
 
 	// -(NSString *)accessibilityStringForTabView:(NSTabView *)aTabView objectCount:(NSInteger)objectCount;
 	[Export("accessibilityStringForTabView:objectCount:")]
-	string AccessibilityStringForTabViewObjectCount(NSTabView aTabView, int objectCount);
+	string AccessibilityStringForTabViewObjectCount(NSTabView aTabView, nint objectCount);
 
 	// @optional -(NSImage *)tabView:(NSTabView *)aTabView imageForTabViewItem:(NSTabViewItem *)tabViewItem offset:(NSSize *)offset styleMask:(NSUInteger *)styleMask;
 	[Export("tabView:imageForTabViewItem:offset:styleMask:")]
-	NSImage ImageForTabViewItemOffsetStyleMask(NSTabView aTabView, NSTabViewItem tabViewItem, CGSize offset, uint styleMask);
+	NSImage ImageForTabViewItemOffsetStyleMask(NSTabView aTabView, NSTabViewItem tabViewItem, ref CGSize offset, ref nuint styleMask);
 
 	// @optional -(void)tabView:(NSTabView *)aTabView tabViewItem:(NSTabViewItem *)tabViewItem isInOverflowMenu:(BOOL)inOverflowMenu;
 	[Export("tabView:tabViewItem:isInOverflowMenu:")]
@@ -100,7 +100,7 @@ interface MMTabBarViewDelegate
 
 	// @optional -(NSDragOperation)tabView:(NSTabView *)aTabView validateSlideOfProposedItem:(NSTabViewItem *)tabViewItem proposedIndex:(NSUInteger)proposedIndex inTabBarView:(MMTabBarView *)tabBarView;
 	[Export("tabView:validateSlideOfProposedItem:proposedIndex:inTabBarView:")]
-	NSDragOperation ValidateSlideOfProposedItemProposedIndexInTabBarView(NSTabView aTabView, NSTabViewItem tabViewItem, uint proposedIndex, MMTabBarView tabBarView);
+	NSDragOperation ValidateSlideOfProposedItemProposedIndexInTabBarView(NSTabView aTabView, NSTabViewItem tabViewItem, nuint proposedIndex, MMTabBarView tabBarView);
 
 	// @optional -(void)tabView:(NSTabView *)aTabView willCloseTabViewItem:(NSTabViewItem *)tabViewItem;
 	[Export("tabView:willCloseTabViewItem:")]
@@ -162,5 +162,5 @@ interface MMTabPasteboardItem
 {
 	// @property (nonatomic) NSInteger sourceIndex;
 	[Export("sourceIndex")]
-	int SourceIndex { get; set; }
+	nint SourceIndex { get; set; }
 }
