@@ -197,7 +197,7 @@ public class MMTabBarView : NSView
     {
         // This flag must be set before the branch below, because it chooses between a direct
         // message and a message to the superclass.
-        IsDirectBinding = true;
+        IsDirectBinding = GetType() == typeof(MMTabBarView);
         if (IsDirectBinding)
         {
             // InitializeHandle takes the object that init returns and keeps it as this wrapper's
@@ -220,7 +220,7 @@ public class MMTabBarView : NSView
     [Export("initWithCoder:")]
     public MMTabBarView(NSCoder coder) : base(NSObjectFlag.Empty)
     {
-        IsDirectBinding = true;
+        IsDirectBinding = GetType() == typeof(MMTabBarView);
         if (IsDirectBinding)
         {
             // coder is dereferenced for its handle without a null check, so a null coder fails
@@ -241,7 +241,7 @@ public class MMTabBarView : NSView
     [EditorBrowsable(EditorBrowsableState.Advanced)]
     public MMTabBarView(NSObjectFlag t) : base(t)
     {
-        IsDirectBinding = true;
+        IsDirectBinding = GetType() == typeof(MMTabBarView);
     }
 
     /// <summary>
@@ -252,7 +252,7 @@ public class MMTabBarView : NSView
     [EditorBrowsable(EditorBrowsableState.Advanced)]
     public MMTabBarView(IntPtr handle) : base(handle)
     {
-        IsDirectBinding = true;
+        IsDirectBinding = GetType() == typeof(MMTabBarView);
     }
 
     // bool allowsBackgroundTabClosing
