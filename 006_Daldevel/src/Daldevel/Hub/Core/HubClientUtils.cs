@@ -519,19 +519,20 @@ public static class HubClientUtils
                 return (null, null);
             }
 
-            var httpClient = Utils.HttpUtils.CreateHttpClient(new HttpClientHandler
+            using var handler = new HttpClientHandler
             {
                 AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate,
-            });
+            };
+            using var httpClient = Utils.HttpUtils.CreateHttpClient(handler);
 
             var cloudApiUri = $"{cloudUrl.TrimEnd('/')}/api/";
 
             httpClient.BaseAddress = new Uri(cloudApiUri);
 
-            var tokenRequestMessage = new HttpRequestMessage(HttpMethod.Post, "login/jwt");
+            using var tokenRequestMessage = new HttpRequestMessage(HttpMethod.Post, "login/jwt");
             tokenRequestMessage.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", accessToken);
 
-            var tokenResponse = await httpClient.SendAsync(tokenRequestMessage);
+            using var tokenResponse = await httpClient.SendAsync(tokenRequestMessage);
             // The token id arrives as a JSON string, so the surrounding quotes are trimmed before
             // it is used as a header.
             var tokenResponseStr = (await tokenResponse.Content.ReadAsStringAsync()).Trim('"');
