@@ -90,9 +90,9 @@ namespace Daldevel.Sparkle {
 		[Export ("init")]
 		public SUAppcast () : base (NSObjectFlag.Empty)
 		{
-			// Set before the branch, so the constructor always takes the objc_msgSend path; the
-			// SuperHandle branch is reached only when a subclass clears IsDirectBinding.
-			IsDirectBinding = true;
+			// Set before the branch; types from this binding assembly take the objc_msgSend path,
+			// while managed subclasses from other assemblies take the SuperHandle branch.
+			IsDirectBinding = GetType ().Assembly == API.Messaging.this_assembly;
 
 			if (IsDirectBinding) {
 				// The flag-taking base constructor allocates the native object without
@@ -110,7 +110,7 @@ namespace Daldevel.Sparkle {
 		[EditorBrowsable (EditorBrowsableState.Advanced)]
 		public SUAppcast (NSObjectFlag t) : base (t)
 		{
-			IsDirectBinding = true;
+			IsDirectBinding = GetType ().Assembly == API.Messaging.this_assembly;
 		}
 
 		/// <summary>
@@ -119,7 +119,7 @@ namespace Daldevel.Sparkle {
 		[EditorBrowsable (EditorBrowsableState.Advanced)]
 		public SUAppcast (IntPtr handle) : base (handle)
 		{
-			IsDirectBinding = true;
+			IsDirectBinding = GetType ().Assembly == API.Messaging.this_assembly;
 		}
 
 		static readonly IntPtr selFetchAppcastFromURL_InBackground_CompletionBlock_Handle = Selector.GetHandle ("fetchAppcastFromURL:inBackground:completionBlock:");
