@@ -18,8 +18,8 @@ namespace Daldevel.Sparkle {
 		[Export ("init")]
 		public SUAppcastItem () : base (NSObjectFlag.Empty)
 		{
-			// Always true here, so the SuperHandle branch only runs for subclasses that change it.
-			IsDirectBinding = true;
+			// True only for this exact type, so subclasses take the SuperHandle branch.
+			IsDirectBinding = GetType () == typeof (SUAppcastItem);
 
 			if (IsDirectBinding) {
 				// InitializeHandle adopts the pointer returned by init, which may differ from the
@@ -33,13 +33,13 @@ namespace Daldevel.Sparkle {
 		[EditorBrowsable (EditorBrowsableState.Advanced)]
 		public SUAppcastItem (NSObjectFlag t) : base (t)
 		{
-			IsDirectBinding = true;
+			IsDirectBinding = GetType () == typeof (SUAppcastItem);
 		}
 
 		[EditorBrowsable (EditorBrowsableState.Advanced)]
 		public SUAppcastItem (IntPtr handle) : base (handle)
 		{
-			IsDirectBinding = true;
+			IsDirectBinding = GetType () == typeof (SUAppcastItem);
 		}
 
 		static readonly IntPtr selContentLengthHandle = Selector.GetHandle ("contentLength");
