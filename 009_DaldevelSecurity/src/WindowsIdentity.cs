@@ -44,6 +44,10 @@ public class WindowsIdentity
         {
             currentIdentity = new WindowsIdentity(windowsIdentity);
         }
+        else
+        {
+            windowsIdentity.Dispose();
+        }
 
         return currentIdentity;
     }
