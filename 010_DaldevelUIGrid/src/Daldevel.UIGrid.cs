@@ -929,7 +929,7 @@ namespace Daldevel.UIGrid {
             {
                 BorderType = NSBorderType.NoBorder,
                 HasVerticalScroller = true,
-                HasHorizontalRuler = true,
+                HasHorizontalScroller = true,
                 DrawsBackground = false,
                 AutohidesScrollers = true,
                 TranslatesAutoresizingMaskIntoConstraints = false,
