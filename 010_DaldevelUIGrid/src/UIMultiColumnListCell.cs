@@ -31,7 +31,7 @@ namespace Daldevel.UIGrid
         {
             this.height = height;
             this.columns = columns;
-            this.Initialize(height, sort: sort);
+            this.Initialize(sort: sort);
         }
         /// <summary>
         /// This overload passes the width but not the height to Initialize, so column widths are
@@ -200,9 +200,9 @@ namespace Daldevel.UIGrid
             {
                 var view = new NSTableCellView(new CGRect(0, 0, 40, 24));
 
-                // Rows are taken from the unsorted rows array, not the arranged objects, so after
-                // sorting a cell can show data from a different row than its binding.
-                var dataObject = this.container.rows[(nuint)row];
+                // Rows are taken from the arranged objects so the cell matches its binding after
+                // sorting.
+                var dataObject = (ListObject)this.container.nsArrayController.ArrangedObjects()[(nuint)row];
 
                 // A stored button is added as the view itself, so one button instance can only be
                 // shown in one place at a time.
