@@ -90,7 +90,7 @@ namespace Daldevel.UIGrid
             {
                 bottomConstraint = NSLayoutConstraint.Create(this.NativeTabView, NSLayoutAttribute.Bottom,
                     NSLayoutRelation.Equal, bottomView, NSLayoutAttribute.Top, 1,
-                    this.isTabless ? 0 : PADDING);
+                    this.isTabless ? 0 : -PADDING);
             }
             else
             {
