@@ -223,15 +223,15 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// UserName and Domain are cleared after every load, so values read from storage for them
-        /// do not survive deserialization.
+        /// UserName and Domain are kept after every load; a missing value is normalised to an empty
+        /// string.
         /// </summary>
         public override void AfterDeserialization()
         {
             base.AfterDeserialization();
 
-            this.UserName = string.Empty;
-            this.Domain = string.Empty;
+            if (this.UserName == null) this.UserName = string.Empty;
+            if (this.Domain == null) this.Domain = string.Empty;
         }
 
         /// <summary>
