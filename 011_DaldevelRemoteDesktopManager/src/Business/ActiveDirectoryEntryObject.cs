@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string DisplayName => this.Entry.Properties["DisplayName"][0].StringValue;
         public string DistinguishedName => this.Entry.DistinguishedName;
 
-        public string Email => this.Entry.Properties["email"][0].StringValue;
+        public string Email => this.Entry.Properties["mail"][0].StringValue;
 
         public LDAPEntry Entry { get; set; }
         public bool IsLocked => this.Entry.IsLocked;
