@@ -81,6 +81,10 @@ namespace Daldevel.RemoteDesktopManager.Business
                 BusinessManager.LogService.LogDebug(ex);
                 return group;
             }
+            finally
+            {
+                de?.Dispose();
+            }
         }
 
         public Image ObjectImage { get; set; } = ImageResources.GetSvgSmallImage(SvgNames.AddOn, ImagePaletteType.BiColor);
