@@ -289,6 +289,8 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
                 return (Array.Empty<Connection>(), true);
             }
 
+            try
+            {
             // Load Root DSE
             connection.LoadRootDSE();
 
@@ -359,8 +361,11 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
             var groups = groupsearchResults.Entries;
 
             connectionResult.AddRange(CreateConnections(syncConnection, template, groupTemplate, computers, groups, resultAttribute));
-
-            connection.Close();
+            }
+            finally
+            {
+                connection.Close();
+            }
         }
 
         return (connectionResult.ToArray(), false);
@@ -774,11 +779,9 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
                                 // GroupConnection description logic
                                 if (GetImportDescription(syncConnection, fields).Item1 && groupConnection.Group.Length >= syncConnection.Sync.DestinationGroup.Length + groupConnection.Name.Length)
                                 {
-                                    string groupToFind;
+                                    string groupToFind = groupConnection.Group.EndsWith("\\" + groupConnection.Name, StringComparison.Ordinal) ? groupConnection.Group[..^(groupConnection.Name.Length + 1)] : groupConnection.Group;
                                     if (!string.IsNullOrEmpty(syncConnection.Sync.DestinationGroup))
-                                        groupToFind = groupConnection.Group.Replace("\\" + groupConnection.Name, string.Empty).Replace(syncConnection.Sync.DestinationGroup + "\\", string.Empty).Replace(syncConnection.Sync.DestinationGroup, string.Empty);
-                                    else
-                                        groupToFind = groupConnection.Group.Replace("\\" + groupConnection.Name, string.Empty);
+                                        groupToFind = groupToFind.StartsWith(syncConnection.Sync.DestinationGroup + "\\", StringComparison.Ordinal) ? groupToFind[(syncConnection.Sync.DestinationGroup.Length + 1)..] : groupToFind == syncConnection.Sync.DestinationGroup ? string.Empty : groupToFind;
 
 
                                     // GroupConnection description logic : Imports the description from the source as the group connection description
@@ -788,7 +791,7 @@ public class ActiveDirectorySyncDescriptor : SyncTypeDescriptor
                                         // to agree with the folder. The first hit wins.
                                         if (groupConnectionInSource.Properties["cn"].First().StringValue == groupConnection.Name && GetContainerOUs(groupConnectionInSource) == groupToFind)
                                         {
-                                            groupConnection.Description = groupConnectionInSource.Properties["Description"].First().StringValue;
+                                            groupConnection.Description = groupConnectionInSource.Properties[descriptionAttribute].First().StringValue;
                                             break;
                                         }
                                     }
