@@ -93,8 +93,11 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (connection == null)
                 return;
 
-            // The port is written into the Host string rather than the Port property, and the old
-            // suffix is trimmed first so ports never stack.
+            // The port is written into the Host string, and also into the Port property when that
+            // is set, since it takes precedence; the old suffix is trimmed first so ports never stack.
+            if (connection.AppleRemoteManagement.Port > 0)
+                connection.AppleRemoteManagement.Port = port;
+
             connection.AppleRemoteManagement.Host = ConnectionBusinessHelper.BuildHost(
                 ConnectionBusinessHelper.TrimPort(connection.AppleRemoteManagement.Host), port);
         }
