@@ -33,7 +33,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Aws
             get
             {
                 if (this.GeoLocation != null)
-                    return this.GeoLocation.ContinentCode;
+                    return this.GeoLocation.ContinentCode
+                        ?? (this.GeoLocation.SubdivisionCode != null
+                            ? this.GeoLocation.CountryCode + "-" + this.GeoLocation.SubdivisionCode
+                            : this.GeoLocation.CountryCode);
                 if (this.Region != null)
                     return this.Region.Value;
                 // A weight of zero counts as not weighted here, so a weighted record with weight 0
