@@ -33,6 +33,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             QuickConnectPrivateKeyType = PrivateKeyType.NoKey;
             QuickConnectPrivateKeyConnectionID = String.Empty;
             QuickConnectPrivateKeyFileName = String.Empty;
+            QuickConnectPrivateKeyPromptForPassPhrase = true;
 
             QuickConnectUsername = String.Empty;
             SafeQuickConnectPassword = String.Empty;
