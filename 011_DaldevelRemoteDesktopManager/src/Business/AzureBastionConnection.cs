@@ -36,8 +36,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             // When account settings are used, each of their non-null values replaces the entry's
-            // own, field by field. The PowerShell option is read but never added to
-            // AuthenticationTypes.
+            // own, field by field. The PowerShell option is added to AuthenticationTypes like the
+            // others.
             var options = (LoginHint: myAccountSettings?.AzureLoginHint ?? azureBastionConnection.LoginHint,
                 CliAuth: myAccountSettings?.AzureUseAzCliAuthentication ?? azureBastionConnection.AzCliAuthentication, InteractiveAuth: myAccountSettings?.AzureUseInteractiveAuthentication ?? azureBastionConnection.InteractiveAuthentication, PowerShellAuth: myAccountSettings?.AzureUsePowerShellAuthentication ?? azureBastionConnection.PowerShellAuthentication);
 
@@ -46,6 +46,11 @@ namespace Daldevel.RemoteDesktopManager.Business
                 ConnectionID = connection.IDString, LoginHint = options.LoginHint
             };
             
+            if (options.PowerShellAuth)
+            {
+                authenticator.AuthenticationTypes |= AzureAuthenticationType.AzurePowerShell;
+            }
+
             if (options.CliAuth)
             {
                 authenticator.AuthenticationTypes |= AzureAuthenticationType.AzureCLI;
