@@ -110,9 +110,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.AccountName = config.AccountName;
             this.Container = config.Container;
             this.LocalPath = config.LocalPath;
-            // Copies the encrypted text as it is without encrypting it again, so it can only be
-            // read if the config encrypted it with the same key.
-            this.SafeAccountSharedKey = config.SafeAccountSharedKey;
+            // Takes the plain shared key from the config and encrypts it again with this class's key.
+            this.AccountSharedKey = config.AccountSharedKey;
             this.ShowFilesInTreeView = config.ShowFilesInTreeView;
             this.ShowLocalFiles = config.ShowLocalFiles;
             this.UseDevelopmentStorage = config.UseDevelopmentStorage;
