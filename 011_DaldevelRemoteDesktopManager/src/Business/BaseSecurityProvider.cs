@@ -116,7 +116,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             if (configurationResult == null)
             {
-                return false;
+                return true;
             }
 
             return Initialize(dataSource, configurationResult.Configuration);
