@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string RequestAccessTypeString { 
             get
             {
-                if (string.IsNullOrEmpty(requestStatus))
+                if (string.IsNullOrEmpty(requestStatus) || RequestAccessType == null)
                 {
                     return string.Empty;
                 }
@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
             set
             {
-                requestStatus = value;
+                RequestAccessType = value;
             }
         }
 
