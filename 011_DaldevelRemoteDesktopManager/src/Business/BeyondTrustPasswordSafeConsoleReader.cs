@@ -360,8 +360,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 		}
 
 		/// <summary>
-		/// Returns the request for this system and account that has the smallest
-		/// RequestReleaseDate. Requests with no date sort before dated ones. Returns null when the
+		/// Returns the request for this system and account that has the largest
+		/// RequestReleaseDate. Requests with no date sort after dated ones. Returns null when the
 		/// cache is empty or nothing matches. It reads the cache only, so RefreshRequests should
 		/// run first for current data.
 		/// </summary>
@@ -377,7 +377,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			var request = requests.Where(r => r.SystemId == systemId && r.AccountId == accountId).ToArray();
 			if (request.Length == 0) { return null; }
 
-			return request.OrderBy(r => r.RequestReleaseDate).First();
+			return request.OrderByDescending(r => r.RequestReleaseDate).First();
 		}
 
 		public BeyondTrustPasswordSafeConsoleAccount[] GetManagedAccounts()
@@ -740,7 +740,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				// A second-factor challenge arrives as an error response that carries the
 				// WWW-Authenticate-2FA header. Without headers there is nothing to check, so the
 				// method stops here.
-				if (wex.Response?.Headers == null) { LogManager.LogDebug(string.Format("{0}{1}", DEBUG_HEADER, "Login exception: Response null")); LogManager.LogDebug(wex); return; }
+				if (wex.Response?.Headers == null) { LogManager.LogDebug(string.Format("{0}{1}", DEBUG_HEADER, "Login exception: Response null")); LogManager.LogDebug(wex); wex.Response?.Dispose(); return; }
 
 				for (int i = 0; i < wex.Response.Headers.Count; i++)
 				{
@@ -752,6 +752,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 					// The challenge header was found, so the user is prompted and Login runs again
 					// with the code. Any other header is only logged.
+					wex.Response.Dispose();
 					this.DoLogin();
 
 					return;
@@ -759,6 +760,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 				LogManager.LogDebug(string.Format("{0}{1}", DEBUG_HEADER, "Login exception: No 2fa header found")); 
 				LogManager.LogDebug(wex);
+				wex.Response.Dispose();
 			}
 			catch (Exception e)
 			{
