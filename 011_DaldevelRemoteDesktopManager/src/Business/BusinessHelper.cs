@@ -115,7 +115,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// An address with more than two colons is treated as IPv6, and its port is read only from
+        /// An address with more than one colon is treated as IPv6, and its port is read only from
         /// a "]:" suffix. Otherwise the text after the last colon is parsed. Example:
         /// "[fe80::1]:3389" and "srv:3389" both give 3389, while "fe80::1" and "srv" give
         /// defaultValue.
@@ -126,7 +126,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return defaultValue;
 
             //IPV6?
-            if (address.IndexOfAll(":").Length > 2)
+            if (address.IndexOfAll(":").Length > 1)
             {
                 var index = address.LastIndexOf("]");
                 if (index != -1)
@@ -498,7 +498,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     if (customStartDate != null)
                         return DateUtils.GetStartOfDay(customStartDate.GetValueOrDefault());
                     break;
-                case DateFilter.Last3Days: return DateUtils.GetStartOfDay(DateTime.Now.AddDays(-7));
+                case DateFilter.Last3Days: return DateUtils.GetStartOfDay(DateTime.Now.AddDays(-3));
                 // Example: on 15 March of a non-leap year this starts at 13 February 00:00, and
                 // GetEndDate ends it at the end of 15 March.
                 case DateFilter.Last30Days: return DateUtils.GetStartOfDay(DateTime.Now.AddDays(-30));
@@ -706,7 +706,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (commands.Length > 1)
             {
-                argument =  VariableManager.ExpandVariables(commands[1]);
+                argument =  commands[1];
             }
 
             try
@@ -922,7 +922,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// An address with more than two colons is treated as IPv6 and loses only a "]:port"
+        /// An address with more than one colon is treated as IPv6 and loses only a "]:port"
         /// suffix. Otherwise everything from the last colon on is cut. Example: "[fe80::1]:3389"
         /// gives "[fe80::1]", and "srv:3389" gives "srv".
         /// </summary>
@@ -932,7 +932,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return address;
 
             //IPV6?
-            if (address.IndexOfAll(":").Length > 2)
+            if (address.IndexOfAll(":").Length > 1)
             {
                 var index = address.LastIndexOf("]");
                 if (index != -1)
