@@ -47,9 +47,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// PIN carries no XmlIgnore, so XmlSerializer writes its decrypted value alongside SafePIN
-        /// and on load runs the setter, which encrypts it into SafePIN again.
+        /// Plain-text view over SafePIN; set encrypts, get decrypts, and only SafePIN
+        /// reaches the XML.
         /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         [System.ComponentModel.DefaultValue("")]
         public string PIN
         {
