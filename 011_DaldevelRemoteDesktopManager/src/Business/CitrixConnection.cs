@@ -204,6 +204,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             this.EnableCompression = true;
             this.EnableAudioMapping = true;
             this.BitmapCaching = true;
+            this.DisableCtrlAltDel = true;
             this.CustomUserNameControlId = string.Empty;
         }
         #endregion 
