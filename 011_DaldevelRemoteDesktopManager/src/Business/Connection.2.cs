@@ -1284,7 +1284,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 if (webBrowserUrl.ToLowerInvariant().StartsWith("http://"))
                 {
-                    webBrowserUrl = Regex.Replace(webBrowserUrl, "http://", "https://", RegexOptions.IgnoreCase);
+                    webBrowserUrl = "https://" + webBrowserUrl.Substring("http://".Length);
                 }
                 return webBrowserUrl;
             }
