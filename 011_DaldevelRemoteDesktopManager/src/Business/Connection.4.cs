@@ -395,7 +395,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			if (ConnectionType == ConnectionType.SessionTool)
 				return false;
 
-            return !ShowInTrayIcon;
+            return ShowInTrayIcon;
         }
 
         public bool IsSkyDriveConnection()
@@ -425,7 +425,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public bool IsSerializationModeCompare()
         {
-            return SerializationMode != SerializationMode.Compare;
+            return SerializationMode == SerializationMode.Compare;
         }
 
         public bool IsSerializationModeOfflineStats()
