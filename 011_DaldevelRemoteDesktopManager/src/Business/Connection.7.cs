@@ -165,7 +165,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 	                //need coma to keep format
 	                if (!String.IsNullOrEmpty(serverFeatureRoleLabel))
 	                {
-	                    if (tmp.Count > 0)
+	                    if (!ArrayUtils.IsNullOrEmpty(MetaInformation.ServerFeatureRoles))
 	                    {
 	                       serverFeatureRoleLabel += ", ";
 	                    }
@@ -313,10 +313,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
 	    public void ResetParameter()
 	    {
-	        // Clears the cached value to an empty string, not null. Because the Parameter getter
-	        // only recomputes when the field is null, the value will not be resolved again after
-	        // this call.
-	        parameter = string.Empty;
+	        // Clears the cached value to null. Because the Parameter getter recomputes when the
+	        // field is null, the value will be resolved again on the next read after this call.
+	        parameter = null;
 	    }
 
 	    public void SetConnectedState(bool value, Func<Daldevel.Drawing.Image> connectedIcon, Func<Daldevel.Drawing.Image> connectedImage)
