@@ -624,6 +624,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                   virtualPC,
                   wayk,
                   web,
+                  windowsAdminCenter,
+                  reportTool,
                   windowsVirtualPC,
                   vmrc,
                   vmware,
@@ -728,6 +730,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             googleDrive = null;
             googleCloud = null;
             boxNet = null;
+            windowsAdminCenter = null;
+            reportTool = null;
+            fileExplorer = null;
             windowsVirtualPC = null;
             vmrc = null;
             vmware = null;
