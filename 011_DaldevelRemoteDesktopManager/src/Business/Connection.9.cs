@@ -113,6 +113,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             entry.CloudBerryRemoteAssistant = cloudBerryRemoteAssistant == null ? null : cloudBerryRemoteAssistant.Clone();
             entry.SmartFolder = smartFolder == null ? null : smartFolder.Clone();
             entry.CyberArkPSM = cyberArkPSM == null ? null : cyberArkPSM.Clone();
+
+            entry.activeDirectoryConsole = activeDirectoryConsole == null ? null : activeDirectoryConsole.Clone();
+            entry.aws = aws == null ? null : aws.Clone();
+            entry.windowsAdminCenter = windowsAdminCenter == null ? null : windowsAdminCenter.Clone();
+            entry.spiceworks = spiceworks == null ? null : (SpiceworksConnection)spiceworks.Clone();
+            entry.splunk = splunk == null ? null : (SplunkConnection)splunk.Clone();
+            entry.deskRoll = deskRoll == null ? null : (DeskRollConnection)deskRoll.Clone();
+            entry.terminalConsole = terminalConsole == null ? null : terminalConsole.Clone();
+            entry.controlUp = controlUp == null ? null : (ControlUpConnection)controlUp.Clone();
+            entry.rdcommander = rdcommander == null ? null : rdcommander.Clone();
         }
 
         /// <summary>
