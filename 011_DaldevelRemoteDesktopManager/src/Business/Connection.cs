@@ -657,7 +657,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			}
 			set
 			{
-				// External and any other value not listed leave both flags as they are.
+				// External clears OpenEmbedded; any other value not listed leaves both flags as they are.
 				switch (value)
 				{
 					case ConnectionDisplayMode.Unknown:
@@ -671,6 +671,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 					case ConnectionDisplayMode.Undocked:
 						OpenEmbedded = true;
 						Undocked = true;
+						break;
+					case ConnectionDisplayMode.External:
+						OpenEmbedded = false;
 						break;
 					default:
 						break;
