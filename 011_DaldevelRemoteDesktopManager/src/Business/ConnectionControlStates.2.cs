@@ -212,6 +212,7 @@ public class ConnectionControlStates
             // Starts from the single-entry answer and is recomputed only when the group-aware
             // entry is a different reference from SingleConnection. That happens when a group is
             // selected, when several entries are selected, or when there is no single entry.
+            CanCopyUserNameWithGroup = CanCopyUserName;
             CanCopyPasswordWithGroup = CanCopyPassword;
 
             if (ConnectionWithGroup != SingleConnection)
