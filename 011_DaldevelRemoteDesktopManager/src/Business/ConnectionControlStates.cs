@@ -229,6 +229,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // recomputed only when the group entry differs from the single entry, for example
                 // when a group or several entries are selected.
                 CanCopyPasswordWithGroup = CanCopyPassword;
+                CanCopyUserNameWithGroup = CanCopyUserName;
 
                 if (ConnectionWithGroup != SingleConnection)
                 {
