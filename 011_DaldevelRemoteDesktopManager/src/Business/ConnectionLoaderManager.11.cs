@@ -90,14 +90,17 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (!reader.IsEmptyElement)
             {
                 var searchingEndNode = false;
+                var advanced = false;
 
                 // The loop stops either on the matching end tag or when Read returns false at the
                 // end of the input.
-                while (!searchingEndNode && reader.Read())
+                while (!searchingEndNode && (advanced ? !reader.EOF : reader.Read()))
                 {
+                    advanced = false;
                     switch (reader.NodeType)
                     {
                         case XmlNodeType.Element:
+                            advanced = true;
 
                             // The property kind is looked up from the element name alone. Any name
                             // that does not map to a handled kind falls to the default branch.
@@ -208,12 +211,15 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (!reader.IsEmptyElement)
             {
                 var searchingEndNode = false;
+                var advanced = false;
 
-                while (!searchingEndNode && reader.Read())
+                while (!searchingEndNode && (advanced ? !reader.EOF : reader.Read()))
                 {
+                    advanced = false;
                     switch (reader.NodeType)
                     {
                         case XmlNodeType.Element:
+                            advanced = true;
 
                             // Elements are routed by name through a lookup that is separate from
                             // the one used for ConnectionEvents, so the same tag can map to a
