@@ -171,8 +171,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             // Setting this flag to true stops the loop once the closing root tag is reached. The
             // loop also stops if the reader runs out of input first.
             bool bKeepOnReading = false;
-            while (!bKeepOnReading && xmlReader.Read())
+            bool bAdvanced = false;
+            while (!bKeepOnReading && (bAdvanced || xmlReader.Read()))
             {
+                bAdvanced = false;
                 switch (xmlReader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -207,6 +209,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 xmlReader.Skip();
                                 break;
                         }
+                        bAdvanced = true;
                         break;
                     case XmlNodeType.EndElement:
                         // Closing tags with any other name, such as those of nested elements, are
@@ -485,8 +488,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             bool bKeepOnReading = false;
-            while (!bKeepOnReading && xmlReader.Read())
+            bool bAdvanced = false;
+            while (!bKeepOnReading && (bAdvanced || xmlReader.Read()))
             {
+                bAdvanced = false;
                 switch (xmlReader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -512,11 +517,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                             case ConnectionLoaderPropertyType.Undefined:
                             default:
                                 logUndefinedProperty(xmlReader.Name);
-                                // Skip consumes the element itself, so the next Read lands on what
+                                // Skip consumes the element itself, so the reader lands on what
                                 // follows it.
                                 xmlReader.Skip();
                                 break;
                         }
+                        bAdvanced = true;
                         break;
                     case XmlNodeType.EndElement:
                         // Only the root's own closing tag ends the read, and nested closing tags
