@@ -144,8 +144,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             // The loop also ends if the reader reaches end of input before the closing tag. In
             // that case the properties read so far stay set on the connection and no error is
             // raised.
-            while (!eof && reader.Read())
+            bool advanced = false;
+            while (!eof && (advanced || reader.Read()))
             {
+                advanced = false;
                 switch (reader.NodeType)
                 {
                     case System.Xml.XmlNodeType.Element:
@@ -153,13 +155,15 @@ namespace Daldevel.RemoteDesktopManager.Business
                         // value category. A name that the table does not classify falls to the
                         // default branch, gets logged and is skipped, so nothing on the connection
                         // changes for it.
+                        // Every branch below moves the reader past the whole element.
+                        advanced = true;
                         switch (GetElementType(cd413ece672b3fc2a7feb22e62fb5f9e5, reader.Name))
                         {
                             case ConnectionLoaderPropertyType.Bool:
                                 // Each treatment method reads the element content with
                                 // ReadElementContentAsString, which leaves the reader on the node
-                                // after the end tag. The following Read in the loop condition then
-                                // moves one node further.
+                                // after the end tag. The loop condition then skips its Read, so
+                                // that node is handled next.
                                 GoogleDriveConnectionBoolTreatment(connection, reader);
                                 break;
                             case ConnectionLoaderPropertyType.Enum:
@@ -173,10 +177,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 break;
                             default:
                                 LogMissingTag(reader.Name);
-                                // Skip moves past the whole unknown element, children included.
-                                // Without it, the next Read would step into its content, and a
-                                // nested element could be dispatched as though it were a property
-                                // of this connection.
+                                // Skip moves past the whole unknown element, children included,
+                                // and leaves the reader on the node after it. Without it, the
+                                // loop would not move past the element's content.
                                 reader.Skip();
                                 break;
                         }
@@ -251,12 +254,16 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool eof = false;
+            bool advanced = false;
 
-            while (!eof && reader.Read())
+            while (!eof && (advanced || reader.Read()))
             {
+                advanced = false;
                 switch (reader.NodeType)
                 {
                     case System.Xml.XmlNodeType.Element:
+                        // Every branch below moves the reader past the whole element.
+                        advanced = true;
                         // GoToAssist entries have only Enum and String categories in this
                         // dispatch. Elements classified as Bool, Int or Guid fall to the default
                         // branch and are logged as missing.
@@ -382,12 +389,16 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool eof = false;
+            bool advanced = false;
 
-            while (!eof && reader.Read())
+            while (!eof && (advanced || reader.Read()))
             {
+                advanced = false;
                 switch (reader.NodeType)
                 {
                     case System.Xml.XmlNodeType.Element:
+                        // Every branch below moves the reader past the whole element.
+                        advanced = true;
                         // Group entries support Bool, Enum and String. Other categories reported
                         // by the type table are logged and skipped.
                         switch (GetElementType(c2f971fa1d6e9f25d65f4ce7c16de6cbb, reader.Name))
@@ -516,12 +527,16 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool eof = false;
+            bool advanced = false;
 
-            while (!eof && reader.Read())
+            while (!eof && (advanced || reader.Read()))
             {
+                advanced = false;
                 switch (reader.NodeType)
                 {
                     case System.Xml.XmlNodeType.Element:
+                        // Every branch below moves the reader past the whole element.
+                        advanced = true;
                         // Host entries are the only kind here that dispatch Guid and GuidArray
                         // categories. The two are separate because an array is read from child
                         // nodes while a single Guid is read from text.
