@@ -479,10 +479,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool metaInformationLoadComplete = false;
+            bool readerAdvanced = false;
             // The flag is checked before Read, so once the end tag is found, no further node is
             // read. The reader stays on the closing tag of this element for the caller.
-            while (!metaInformationLoadComplete && reader.Read())
+            while (!metaInformationLoadComplete && (readerAdvanced || reader.Read()))
             {
+                readerAdvanced = false;
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -527,6 +529,10 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 break;
                         }
 
+                        // Every handler but the complex one consumes the element and leaves the
+                        // reader on the following node, which must be processed without another
+                        // Read. The complex one stops on the element's end tag or stays on it.
+                        readerAdvanced = type != ConnectionLoaderPropertyType.Complex;
                         break;
                     case XmlNodeType.EndElement:
                         // Only the end tag whose name equals elementName ends the loop. End tags
@@ -578,9 +584,11 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool loadingComplete = false;
+            bool readerAdvanced = false;
             // Stops on the first end tag named elementName. The reader is left on that end tag.
-            while (!loadingComplete && reader.Read())
+            while (!loadingComplete && (readerAdvanced || reader.Read()))
             {
+                readerAdvanced = false;
                 var nodeType = reader.NodeType;
                 switch (nodeType)
                 {
@@ -599,6 +607,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                             reader.Skip();
                         }
 
+                        // Both branches leave the reader on the node after the element.
+                        readerAdvanced = true;
                         break;
                     case System.Xml.XmlNodeType.EndElement:
                         if (reader.Name == elementName)
