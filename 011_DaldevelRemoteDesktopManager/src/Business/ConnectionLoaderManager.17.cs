@@ -23,11 +23,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool exitLoop = false;
+            bool consumed = false;
 
             // Read() returning false at end of input also ends the loop, so a truncated document
             // returns quietly with whatever was loaded.
-            while (!exitLoop && reader.Read())
+            while (!exitLoop && (consumed || reader.Read()))
             {
+                consumed = false;
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -41,6 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 break;
                             case ConnectionLoaderPropertyType.Enum:
                                 LoadPlaylistProperty(connection, reader);
+                                consumed = true;
                                 break;
                             // Skip() moves past the whole subtree of the unknown element,
                             // including any nested children, so they are never mistaken for fields
@@ -48,6 +51,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                             default:
                                 LoadWarning(reader.Name);
                                 reader.Skip();
+                                consumed = true;
                                 break;
                         }
                         break;
@@ -325,9 +329,11 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool exitLoop = false;
+            bool consumed = false;
 
-            while (!exitLoop && reader.Read())
+            while (!exitLoop && (consumed || reader.Read()))
             {
+                consumed = false;
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -357,6 +363,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 reader.Skip();
                                 break;
                         }
+                        // Each branch has already moved the reader to the next node.
+                        consumed = true;
                         break;
                     case XmlNodeType.EndElement:
                         // Only the first end tag whose name equals stopKeyword stops reading.
@@ -403,9 +411,11 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool exitLoop = false;
+            bool consumed = false;
 
-            while (!exitLoop && reader.Read())
+            while (!exitLoop && (consumed || reader.Read()))
             {
+                consumed = false;
                 XmlNodeType nType = reader.NodeType;
                 switch (nType)
                 {
@@ -425,6 +435,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 reader.Skip();
                                 break;
                         }
+                        // Each branch has already moved the reader to the next node.
+                        consumed = true;
                         break;
                     case XmlNodeType.EndElement:
                         // Reading stops at the first matching end tag.
@@ -527,9 +539,11 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool exitLoop = false;
+            bool consumed = false;
 
-            while (!exitLoop && reader.Read())
+            while (!exitLoop && (consumed || reader.Read()))
             {
+                consumed = false;
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -555,6 +569,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 reader.Skip();
                                 break;
                         }
+                        // Each branch has already moved the reader to the next node.
+                        consumed = true;
                         break;
                     case XmlNodeType.EndElement:
                         // Reading ends at the first end tag named stopKeyword.
