@@ -286,15 +286,19 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             var finish = false;
+            var readNext = true;
 
             // Stops at the end tag whose name matches elementName, or when the reader runs out of
             // input. Property elements are consumed whole by the handlers, so the end tags seen
             // here normally belong to the container itself.
-            while (!finish && reader.Read())
+            while (!finish && (!readNext || reader.Read()))
             {
+                readNext = true;
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
+                        // The handlers leave the reader on the node after the element.
+                        readNext = false;
 
                         // The table maps an element name to how its text is converted. A name not
                         // in the table gets the default property type, which lands in the warning
@@ -437,12 +441,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             var finish = false;
+            var readNext = true;
 
-            while (!finish && reader.Read())
+            while (!finish && (!readNext || reader.Read()))
             {
+                readNext = true;
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
+                        // The handlers leave the reader on the node after the element.
+                        readNext = false;
 
                         // Names absent from the script table fall to the warning-and-skip branch.
                         var propertyType = GetValueOrDefault(c38d7f98d6852f3b3df13b07cf8c9cd0e, reader.Name);
@@ -619,12 +627,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             var finish = false;
+            var readNext = true;
 
-            while (!finish && reader.Read())
+            while (!finish && (!readNext || reader.Read()))
             {
+                readNext = true;
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
+                        // The handlers leave the reader on the node after the element.
+                        readNext = false;
 
                         // Names absent from this table are logged and skipped rather than failing
                         // the import.
