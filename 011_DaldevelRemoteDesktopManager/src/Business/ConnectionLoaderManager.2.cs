@@ -75,12 +75,14 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             bool done = false;
+            bool consumed = false;
 
             // The loop ends at the first end tag whose name equals cancelState, or when the input
             // runs out. On truncated input it returns quietly, with whatever was read so far
             // applied.
-            while (!done && xmlReader.Read())
+            while (!done && (consumed || xmlReader.Read()))
             {
+                consumed = false;
                 switch (xmlReader.NodeType)
             {
                 case System.Xml.XmlNodeType.Element:
@@ -90,8 +92,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                             switch (GetPropertyType(c416981d6135ac873dce9a136308602b0, xmlReader.Name))
                             {
                                 case ConnectionLoaderPropertyType.String:
-                                    // This consumes the element, so the next Read starts after its
-                                    // end tag.
+                                    // This consumes the element and leaves the reader on the node
+                                    // after its end tag.
                                     ReadDvlPropSettingsZone(connection, xmlReader);
                                     break;
 
@@ -105,6 +107,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                     break;
                             }
                         }
+                        consumed = true;
                         break;
 
                     case System.Xml.XmlNodeType.EndElement:
