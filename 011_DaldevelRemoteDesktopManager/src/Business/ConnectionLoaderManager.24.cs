@@ -36,10 +36,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 			}
 
             bool finish = false;
+            bool moved = false;
             // The loop stops at the first end tag named endString, or when the input runs out. A
             // nested element with that same name would end the loop early.
-            while (!finish && reader.Read())
+            while (!finish && (moved || reader.Read()))
             {
+                moved = false;
                 switch (reader.NodeType)
 				{
 					case XmlNodeType.Element:
@@ -64,6 +66,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 								reader.Skip();
 								break;
 						}
+						moved = true;
 						break;
 					case XmlNodeType.EndElement:
 
@@ -92,8 +95,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 			}
 
             bool finish = false;
-            while (!finish && reader.Read())
+            bool moved = false;
+            while (!finish && (moved || reader.Read()))
             {
+                moved = false;
                 switch (reader.NodeType)
 				{
 					case XmlNodeType.Element:
@@ -116,6 +121,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 								reader.Skip();
 								break;
 						}
+						moved = true;
 						break;
 					case XmlNodeType.EndElement:
 
@@ -224,8 +230,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 			}
 			
             bool finish = false;
-            while (!finish && reader.Read())
+            bool moved = false;
+            while (!finish && (moved || reader.Read()))
             {
+                moved = false;
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -251,6 +259,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 reader.Skip();
                                 break;
                         }
+                        moved = true;
                         break;
                     case XmlNodeType.EndElement:
 
