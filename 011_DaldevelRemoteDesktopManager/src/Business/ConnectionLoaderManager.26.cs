@@ -369,7 +369,15 @@ namespace Daldevel.RemoteDesktopManager.Business
 								// whole subtree, so their children are not mistaken for properties
 								// of this connection.
 								LogUnknownElement(reader.Name);
-								reader.Skip();
+								// The reader stops on the unknown element's own end tag, so the
+								// next Read of the loop reaches the following node.
+								if (!reader.IsEmptyElement)
+								{
+									int depth = reader.Depth;
+									while (reader.Read() && reader.Depth > depth)
+									{
+									}
+								}
 								break;
 						}
 
