@@ -450,7 +450,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             bool done = false;
             // The loop stops either at the end tag named lastEndNode or when the reader runs out
             // of input, so a truncated document ends the load without an error.
-            while (!done && xml.Read())
+            xml.Read();
+            while (!done && !xml.EOF)
             {
                 switch (xml.NodeType)
                 {
@@ -496,8 +497,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                         {
                             done = true;
                         }
+                        else
+                        {
+                            xml.Read();
+                        }
                         break;
                     default:
+                        xml.Read();
                         break;
                 }
             }
