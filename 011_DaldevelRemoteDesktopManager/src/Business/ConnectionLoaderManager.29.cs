@@ -153,14 +153,17 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             var end = false;
+            var advanced = false;
 
             // The loop also ends at end of input. A truncated document therefore leaves the
             // connection partly filled instead of throwing here.
-            while (!end && pReader.Read())
+            while (!end && (advanced || pReader.Read()))
             {
+                advanced = false;
                 switch (pReader.NodeType)
                 {
                     case XmlNodeType.Element:
+                        advanced = true;
                         // The element name is looked up in a per-type map. A name missing from the
                         // map falls to the default branch, and the value mapped to it decides
                         // which parser consumes the element.
@@ -177,6 +180,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 break;
                             case ConnectionLoaderPropertyType.Complex:
                                 ParseComplexProperty(webConnection, pReader);
+                                advanced = false;
                                 break;
                             case ConnectionLoaderPropertyType.String:
                                 ParseStringProperty(webConnection, pReader);
@@ -406,12 +410,15 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             var end = false;
+            var advanced = false;
 
-            while (!end && pReader.Read())
+            while (!end && (advanced || pReader.Read()))
             {
+                advanced = false;
                 switch (pReader.NodeType)
                 {
                     case XmlNodeType.Element:
+                        advanced = true;
                         // This uses the WebDAV map, not the web one, because the two types share
                         // some names (for example UserName and SafePassword) that belong to
                         // different setting sets.
