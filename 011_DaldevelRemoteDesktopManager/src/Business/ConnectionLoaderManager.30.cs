@@ -158,11 +158,12 @@ namespace Daldevel.RemoteDesktopManager.Business
             // would wait for an end tag that never comes and read into the following elements.
             if (node.IsEmptyElement) return;
             bool endOfTheXMLString = false;
-            // The reader is advanced only inside the loop; the per-type loaders and Skip each
-            // consume a whole element, so the next Read lands on the following sibling or the
-            // closing tag.
-            while (!endOfTheXMLString && node.Read())
+            bool alreadyAdvanced = false;
+            // The per-type loaders and Skip each consume a whole element and leave the reader on
+            // the following sibling or the closing tag, so no further Read is made after them.
+            while (!endOfTheXMLString && (alreadyAdvanced ? !node.EOF : node.Read()))
             {
+                alreadyAdvanced = false;
                 switch (node.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -172,24 +173,29 @@ namespace Daldevel.RemoteDesktopManager.Business
                         {
                             case ConnectionLoaderPropertyType.Bool:
                                 LoadWindowsAdminCenterX2C(connection, node);
+                                alreadyAdvanced = true;
                                 break;
                             case ConnectionLoaderPropertyType.Enum:
                                 LoadWindowsAdminCenterX2E(connection, node);
+                                alreadyAdvanced = true;
                                 break;
                             case ConnectionLoaderPropertyType.Int:
                                 LoadWindowsAdminCenterX2T(connection, node);
+                                alreadyAdvanced = true;
                                 break;
                             case ConnectionLoaderPropertyType.Complex:
                                 LoadWindowsAdminCenterX7B(connection, node);
                                 break;
                             case ConnectionLoaderPropertyType.String:
                                 LoadWindowsAdminCenterX2S(connection, node);
+                                alreadyAdvanced = true;
                                 break;
                             // An unknown element is logged and skipped whole, children included,
                             // so the loop resumes on the next sibling.
                             default:
                                 LogProperty(node.Name);
                                 node.Skip();
+                                alreadyAdvanced = true;
                                 break;
                         }
                         break;
