@@ -37,11 +37,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             { return; }
 
             bool endElementReferenceFound = false;
+            bool advanced = false;
             // The loop ends on the end element named sourceElementName and leaves the reader
             // positioned on it, or it ends when the stream runs out. Running out of input ends the
             // loop quietly, without an error.
-            while (!endElementReferenceFound && reader.Read())
+            while (!endElementReferenceFound && (advanced || reader.Read()))
             {
+                advanced = false;
                 switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -51,8 +53,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                         // not names that are missing from the table.
                         switch (DictionaryXmlReaderToConnectionType[reader.Name])
                         {
-                            // Each reader is expected to consume the element it is given. Whatever
-                            // it leaves unread is seen again by this loop.
+                            // Each reader is expected to consume the element it is given and
+                            // leave the reader on the node after it, which this loop handles next.
                             case ConnectionLoaderPropertyType.Enum:
                                 ReadXmlElementEnum(conn, reader);
                                 break;
@@ -70,6 +72,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 reader.Skip();
                                 break;
                         }
+                        advanced = true;
                         break;
 
                     // End elements with any other name belong to child elements and are passed
