@@ -21,7 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             c337dd8b34f71b4880f7f608699bc7ba7.Add(Daldevel.RemoteDesktopManager.Business.DBFields.HelpLauncherUser, ConnectionLoaderPropertyType.String);
             // A field's type here decides how its stored value is read back. Changing a type
             // changes how values that are already saved get interpreted.
-            c337dd8b34f71b4880f7f608699bc7ba7.Add(Daldevel.RemoteDesktopManager.Business.DBFields.HelpLauncherHost, ConnectionLoaderPropertyType.Int);
+            c337dd8b34f71b4880f7f608699bc7ba7.Add(Daldevel.RemoteDesktopManager.Business.DBFields.HelpLauncherHost, ConnectionLoaderPropertyType.String);
             c337dd8b34f71b4880f7f608699bc7ba7.Add(Daldevel.RemoteDesktopManager.Business.DBFields.HelpLauncherPort, ConnectionLoaderPropertyType.Enum);
             c337dd8b34f71b4880f7f608699bc7ba7.Add(Daldevel.RemoteDesktopManager.Business.DBFields.HelpLauncherPassword, ConnectionLoaderPropertyType.String);
             // The encryption choice and the password it governs are separate entries, each with
