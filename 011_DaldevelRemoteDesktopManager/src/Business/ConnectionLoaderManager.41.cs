@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             cfbfea862633dfe0bf49931c4fc953505.Add(nameof(Session.CredentialType), ConnectionLoaderPropertyType.String);
             cfbfea862633dfe0bf49931c4fc953505.Add(nameof(Session.Url), ConnectionLoaderPropertyType.String);
             cfbfea862633dfe0bf49931c4fc953505.Add(nameof(Session.VirtualConsole), ConnectionLoaderPropertyType.Bool);
-            cfbfea862633dfe0bf49931c4fc953505.Add(nameof(Session.FolderName), ConnectionLoaderPropertyType.Bool);
+            cfbfea862633dfe0bf49931c4fc953505.Add(nameof(Session.FolderName), ConnectionLoaderPropertyType.String);
             cfbfea862633dfe0bf49931c4fc953505.Add(nameof(Session.FileNameWithExtraParams), ConnectionLoaderPropertyType.Bool);
             cfbfea862633dfe0bf49931c4fc953505.Add(nameof(Session.VaultId), ConnectionLoaderPropertyType.String);
         }
