@@ -82,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             c3662e96108338eeb28ab96f84a9e9c90.Add("DesktopScale", ConnectionLoaderPropertyType.Int);
             c3662e96108338eeb28ab96f84a9e9c90.Add("GatewayMode", ConnectionLoaderPropertyType.Enum);
             c3662e96108338eeb28ab96f84a9e9c90.Add("Layout", ConnectionLoaderPropertyType.String);
-            c3662e96108338eeb28ab96f84a9e9c90.Add("GatewayPort", ConnectionLoaderPropertyType.Bool);
+            c3662e96108338eeb28ab96f84a9e9c90.Add("GatewayPort", ConnectionLoaderPropertyType.Int);
             c3662e96108338eeb28ab96f84a9e9c90.Add("GatewayProfile", ConnectionLoaderPropertyType.String);
         }
 
@@ -100,7 +100,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             c24cbc5fbb1de86b89a41d9bf282f3f8e.Add("DesktopScale", ConnectionLoaderPropertyType.Int);
             c24cbc5fbb1de86b89a41d9bf282f3f8e.Add("GatewayMode", ConnectionLoaderPropertyType.Enum);
             c24cbc5fbb1de86b89a41d9bf282f3f8e.Add("Layout", ConnectionLoaderPropertyType.String);
-            c24cbc5fbb1de86b89a41d9bf282f3f8e.Add("GatewayPort", ConnectionLoaderPropertyType.Bool);
+            c24cbc5fbb1de86b89a41d9bf282f3f8e.Add("GatewayPort", ConnectionLoaderPropertyType.Int);
             c24cbc5fbb1de86b89a41d9bf282f3f8e.Add("GatewayProfile", ConnectionLoaderPropertyType.String);
         }
     }
