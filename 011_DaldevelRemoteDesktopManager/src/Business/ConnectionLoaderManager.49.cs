@@ -209,6 +209,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         private static void InitializeRawConnectionMigrationProperties()
         {
             c38d7f98d6852f3b3df13b07cf8c9cd0e.Add("Q.DS.PrefixCMD", ConnectionLoaderPropertyType.String);
+            c38d7f98d6852f3b3df13b07cf8c9cd0e.Add("SessionProtocol", ConnectionLoaderPropertyType.Enum);
             c38d7f98d6852f3b3df13b07cf8c9cd0e.Add("Q.DS.SuffixCMD", ConnectionLoaderPropertyType.String);
             // ColorScheme is a ByteArray here but an Int in the terminal table.
             c38d7f98d6852f3b3df13b07cf8c9cd0e.Add("ColorScheme", ConnectionLoaderPropertyType.ByteArray);
