@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             // The kind listed for each key is the only guide to how its value gets parsed.
             // Changing a kind changes how existing imported definitions are read, even when the
             // name seems to suggest a different kind.
-            c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_UserName, ConnectionLoaderPropertyType.Bool);
+            c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_UserName, ConnectionLoaderPropertyType.String);
             c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_Credentials, ConnectionLoaderPropertyType.String);
             c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_LogicalRectangleStartX, ConnectionLoaderPropertyType.String);
             c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_LogicalRectangleStartY, ConnectionLoaderPropertyType.Bool);
@@ -87,9 +87,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_QueryInformationPath, ConnectionLoaderPropertyType.String);
             c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_QueryVersionString, ConnectionLoaderPropertyType.String);
             c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_IsQueryInformationPathToggled, ConnectionLoaderPropertyType.String);
-            // The kind here is Int. A value that does not fit that kind has to be handled by the
+            // The kind here is String. A value that does not fit that kind has to be handled by the
             // parsing code that consults this table.
-            c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_SCPLocalDirectory, ConnectionLoaderPropertyType.Int);
+            c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_SCPLocalDirectory, ConnectionLoaderPropertyType.String);
             c58dc3f224f5f2072531028298d02297c.Add(Resources.ConnectionLoader_SCPUserName, ConnectionLoaderPropertyType.String);
             // This key is separate from ConnectionLoader_Password, so the two resource strings
             // must resolve to different text. If they match, the Add above throws.
