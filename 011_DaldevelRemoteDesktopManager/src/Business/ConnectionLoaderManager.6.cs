@@ -627,11 +627,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             bool endLoop = false;
+            bool advanced = false;
 
             // Ends at the closing tag named xmlName or at end of input, whichever comes first; a
             // truncated file leaves the connection partly filled with no error raised here.
-            while (!endLoop && xmlReader.Read())
+            while (!endLoop && (advanced || xmlReader.Read()))
             {
+                advanced = false;
                 switch (xmlReader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -643,21 +645,25 @@ namespace Daldevel.RemoteDesktopManager.Business
                             case ConnectionLoaderPropertyType.Bool:
                                 // The Format methods read the element content with
                                 // ReadElementContentAsString, which leaves the reader on the node
-                                // after the element; the next Read call then moves one node
-                                // further.
+                                // after the element; that node is handled next without another
+                                // Read call.
                                 FormatBoolElement(controlUpConnection, xmlReader);
+                                advanced = true;
                                 break;
                             case ConnectionLoaderPropertyType.Enum:
                                 FormatEnumElement(controlUpConnection, xmlReader);
+                                advanced = true;
                                 break;
                             case ConnectionLoaderPropertyType.Int:
                                 FormatIntElement(controlUpConnection, xmlReader);
+                                advanced = true;
                                 break;
                             case ConnectionLoaderPropertyType.Complex:
                                 FormatComplexElement(controlUpConnection, xmlReader);
                                 break;
                             case ConnectionLoaderPropertyType.String:
                                 FormatStringElement(controlUpConnection, xmlReader);
+                                advanced = true;
                                 break;
                             default:
                                 LogAndTraceUnDefinedLoaderPropertyType(xmlReader.Name);
@@ -665,6 +671,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 // included, so child elements of an unknown element are never
                                 // mistaken for connection settings.
                                 xmlReader.Skip();
+                                advanced = true;
                                 break;
                         }
                         break;
