@@ -61,7 +61,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
             get
             {
-                if (this.Override != SecurityRoleOverride.Custom)
+                if (this.Override != SecurityRoleOverride.Custom || this.Roles == null)
                     return string.Empty;
 
                 // Sorting ignoring case keeps the saved string stable whatever order the roles
