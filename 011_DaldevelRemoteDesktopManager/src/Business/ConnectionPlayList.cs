@@ -252,7 +252,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public object Clone()
         {
-            return new ConnectionPlayList() { Description = this.Description, ImageName = this.ImageName, Image = this.Image, ImageMD5 = this.ImageMD5, List = this.List, Name = this.Name, WaitTime = this.WaitTime };
+            return new ConnectionPlayList() { Description = this.Description, ImageName = this.ImageName, Image = this.Image, ImageMD5 = this.ImageMD5, List = this.List, MacroExecutionMode = this.MacroExecutionMode, Name = this.Name, WaitTime = this.WaitTime };
         }
 
         public void DeleteImage()
