@@ -53,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connections
 				if (this.Name == @"Home") {
 					return Properties.UIResources.lblHome;
 				} else if (this.Name.EndsWith(".rdm")) {
-                    return this.Name.Substring(0, this.Name.Length - 5);
+                    return this.Name.Substring(0, this.Name.Length - 4);
                 } else {
                     return this.Name;
                 }
