@@ -49,7 +49,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (connections == null) return false;
             var result = ConvertWithTemplate(connections);
             // When the dialog is canceled or no template is found, result is default and both
-            // arrays are null, yet true is still returned.
+            // arrays are null, so false is returned without marking anything.
+            if (result.newConnections == null) return false;
             MarkAsEdited(result.newConnections);
             MarkAsDeleted(result.currentSubConnectionsToDelete);
             return true;
