@@ -44,6 +44,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                 engine = EngineCurrencyManager.EngineOrDefault(connections);
 
             var result = ConvertWithTemplate(connections, engine);
+            if (result.Item1 == null)
+                return false;
             // Item1 holds the rebuilt entries and Item2 the sub-connections to delete.
             MarkAsEdited(result.Item1);
             MarkAsDeleted(result.Item2);
