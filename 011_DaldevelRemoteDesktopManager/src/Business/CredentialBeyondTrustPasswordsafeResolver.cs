@@ -21,6 +21,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             credentialConnection.PromptForCredential = false;
             credentialConnection.BeyondTrustPasswordSafeAlwaysPromptWithList = false;
+            credentialConnection.BeyondTrustPasswordSafeAlwaysAskPassword = false;
         }
 
         /// <summary>
@@ -60,12 +61,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                             return false;
                         }
 
-                        // A true result from the settings dialog cancels the connection here, and
-                        // the rest runs with the unchanged settings.
-                        if (UIService.ShowMyAccountSettings(MyAccountSettingsType.BeyondTrustPasswordSafeAccount, engine))
+                        // A false result from the settings dialog cancels the connection here, and
+                        // otherwise the settings are read again.
+                        if (!UIService.ShowMyAccountSettings(MyAccountSettingsType.BeyondTrustPasswordSafeAccount, engine))
                         {
                             throw new UserCancelConnectionException();
                         }
+
+                        userSettings = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.BeyondTrustPasswordSafeSaveLocation, engine);
                     }
 
                     username = userSettings.BeyondTrustPasswordSafeUsername;
