@@ -118,7 +118,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     // The connection string is treated like a password: it is masked or revealed
                     // and gets the same actions. It only appears when passwords are included.
                     ret.Add(new OverviewRowPassword(UIResources.lblConnectionString, connection.Credentials.ConnectionString, parameters.Password, exportPassword,
-                        OverviewRow.CreateRevealItemButton(canCopyPassword, ProtocolHandlerExecuteAction.CopyPasswordListPassword), OverviewRow.CreateSendButton(canSendPassword, connection, nameof(connection.Credentials) + "." + nameof(connection.Credentials.ConnectionString)),
+                        OverviewRow.CreateRevealItemButton(canCopyPassword, ProtocolHandlerExecuteAction.RevealPassword), OverviewRow.CreateSendButton(canSendPassword, connection, nameof(connection.Credentials) + "." + nameof(connection.Credentials.ConnectionString)),
                         OverviewRow.CreateCopyButton(canCopyPassword, ProtocolHandlerExecuteAction.CopyCredentialPassword)));
                 }
             }
@@ -132,9 +132,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                     ret.Add(isSubConnection ? new OverviewRow { ClassName = nameof(connection.Credentials.UserName), Label = UIResources.lblUserName, Value = credentialInfo.UserName } :
                         new OverviewRowHref { ClassName = nameof(connection.Credentials.UserName), Label = UIResources.lblUserName, Value = credentialInfo.UserName, Href = ProtocolHandlerManager.GenerateUriExecuteAction(ProtocolHandlerExecuteAction.CopyUsername), ButtonSvg = ImageResources.GetSvgRaw(SvgNames.Copy2, HtmlExportManager.ActionButtonColor) });
 
-                    // The domain text is used as the link target for the home button.
+                    // The domain row gets a copy button for top-level entries.
                     ret.Add(isSubConnection ? new OverviewRow { ClassName = nameof(connection.Credentials.Domain), Label = UIResources.lblDomain, Value = credentialInfo.Domain } :
-                        new OverviewRowHref { ClassName = nameof(connection.Credentials.Domain), Label = UIResources.lblDomain, Value = credentialInfo.Domain, Href = credentialInfo.Domain, ButtonSvg = ImageResources.GetSvgRaw(SvgNames.Home, HtmlExportManager.ActionButtonColor) });
+                        new OverviewRowHref { ClassName = nameof(connection.Credentials.Domain), Label = UIResources.lblDomain, Value = credentialInfo.Domain, Href = ProtocolHandlerManager.GenerateUriExecuteAction(ProtocolHandlerExecuteAction.CopyDomain), ButtonSvg = ImageResources.GetSvgRaw(SvgNames.Copy2, HtmlExportManager.ActionButtonColor) });
 
                     // The password row also requires view rights and a non-empty password, beyond
                     // the export flag.
