@@ -48,7 +48,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 					var userSettings = Managers.MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.CyberArkAimSaveLocation, engine);
 
 					// Completeness is judged from the data source's current user settings, while
-					// the values below come from userSettings, which was read before the dialog.
+					// the values below come from userSettings, which is read again after the dialog.
 					if (string.IsNullOrEmpty(Kernel.DataSourceService.UserSettings.CyberArkAimApplicationID) || string.IsNullOrEmpty(Kernel.DataSourceService.UserSettings.CyberArkAimCertificateThumbprint))
 					{
 						var successLogin = Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.CyberArkAim, engine);
@@ -57,6 +57,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 						{
 							return false;
 						}
+
+						userSettings = Managers.MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.CyberArkAimSaveLocation, engine);
 					}
 
 					parameter.AppID = userSettings.CyberArkAimApplicationID;
