@@ -134,10 +134,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                             {
                                 throw new UserCancelConnectionException();
                             }
+
+                            userSettings = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.CyberArkSaveLocation, engine);
                         }
 
-                        // These values are read from the object fetched before the dialog, so a
-                        // user name entered in the dialog is not picked up here.
+                        // These values are read from the settings as they stand after any dialog,
+                        // so a user name entered in the dialog is picked up here.
                         userName = userSettings.CyberArkUsername;
                         password = userSettings.CyberArkPassword;
 
