@@ -101,15 +101,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                     if (shouldLogin)
                     {
-                        try
-                        {
-                            // If the settings request fails, the error is swallowed and migration
-                            // is treated as incomplete, which routes to the legacy server.
-                            var settings = client.GetSystemSettings();
-                            migrationComplete = settings.HubPersonalMigrationComplete;
-                        }
-                        catch (Exception) 
-                        { }         
+                        // If the settings request fails, the error is passed on and the
+                        // credentials are not resolved.
+                        var settings = client.GetSystemSettings();
+                        migrationComplete = settings.HubPersonalMigrationComplete;
                     }
                 }
                 else
