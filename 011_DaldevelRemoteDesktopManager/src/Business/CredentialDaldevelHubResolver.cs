@@ -91,10 +91,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (DaldevelHubCredentialManager.GetHubClient(cc.DaldevelHubServer, hubUserName) == null)
                 {
                     var authentication = new HubCredentialWebAuthentication(cc.DaldevelHubServer, hubUserName);
-                    var httpClient = new HttpClient();
-                    var serverConfiguration = new HubClient(authentication.Host, httpClient).GetServerConfiguration();
+                    using (var httpClient = new HttpClient())
+                    {
+                        var serverConfiguration = new HubClient(authentication.Host, httpClient).GetServerConfiguration();
 
-                    authentication.Login(serverConfiguration);
+                        authentication.Login(serverConfiguration);
+                    }
 
                     // A login that ends without a session is treated as the user cancelling.
                     if (!authentication.IsLogged)
