@@ -109,6 +109,10 @@ namespace Daldevel.RemoteDesktopManager.Business
                 Password = account.Password;
                 return true;
             }
+            catch (UserCancelConnectionException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
 	            LogSilentErrorWithoutErrorHandling(ex);
@@ -128,7 +132,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				return false;
 			}
 
-			return credentialsConnection.PromptForPassword || credentialsConnection.PassPortalPromptForOrganizationPassphrase || credentialsConnection.PassPortalPromptWithPasswordList;
+			return credentialsConnection.PromptForCredential || credentialsConnection.DashlaneAlwaysPromptWithList;
 		}
 
 		public override bool InjectDynamicValue(Connection credentialConnection, Connection owner, CredentialRepositoryDestination destination)
