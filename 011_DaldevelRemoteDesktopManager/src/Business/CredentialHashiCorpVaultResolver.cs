@@ -60,12 +60,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                     {
                         // Without forced resolution no dialog is shown and nothing is resolved.
                         if (CredentialResolveMode != CredentialResolveMode.ForceCredential) { return false; }
-                        // The settings read above are not read again after the dialog, so values
-                        // entered in it are not used by this call.
+                        // The settings are read again after the dialog, so values entered in it
+                        // are used by this call.
                         if (!Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.HashiCorpVault, engine))
                         {
                             throw new UserCancelConnectionException();
                         }
+
+                        userSettings = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.HashiCorpVaultSaveLocation, engine);
                     }
 
                     // Methods not listed here leave all values empty and are passed on with those
