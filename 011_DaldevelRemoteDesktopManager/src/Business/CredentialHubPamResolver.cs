@@ -59,10 +59,10 @@ namespace Daldevel.RemoteDesktopManager.Business
                 var settings =
                     MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.HubPamSaveLocation, engine);
 
-                // Cancels when the stored username is empty and the settings dialog returns true;
-                // otherwise an empty username flows on to the hub lookups.
+                // Cancels when the stored username is empty and the settings dialog is not
+                // confirmed.
                 if (string.IsNullOrEmpty(settings.HubPamUsername) &&
-                    UIService.ShowMyAccountSettings(MyAccountSettingsType.PAM, engine))
+                    !UIService.ShowMyAccountSettings(MyAccountSettingsType.PAM, engine))
                 {
                     throw new UserCancelConnectionException();
                 }
@@ -86,7 +86,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     var hubWebAuth = new HubCredentialWebAuthentication(credentialConnection.DaldevelHubServer,
                         userName);
-                    var client = new HttpClient();
+                    using var client = new HttpClient();
                     var hubClient = new HubClient(hubWebAuth.Host, client);
 
                     var serverConfiguration = hubClient.GetServerConfiguration();
@@ -155,9 +155,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                         selectionResult.SelectedEntry.ID, true);
                 }
 
-                // A null entry that is still accessible passes this check, so hubEntry can be null
-                // below; the checkout path dereferences it without a null guard.
-                if (hubEntry == null && !isAccessible)
+                // A null entry ends the attempt here, so hubEntry is non-null below.
+                if (hubEntry == null)
                 {
                     UIManager.ShowMessage(MsgResources.UnableToRetrieveCredentialsPleaseCheckTheApplicationLogsForMoreInformation);
                     throw new UserCancelConnectionException();
