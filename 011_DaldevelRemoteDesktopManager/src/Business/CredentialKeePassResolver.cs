@@ -111,14 +111,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                         if (Kdbx == null)
                         {
-                            string newPassword = Kernel.UIService.ShowLoginPassword(BusinessResources.CredentialResolverConnectionType_KeePass, ImageResources.GetSvgLargeImage(SvgNames.Keepass, ImagePaletteType.OutlineColor), null, null, true);
-                            // The dialog is shown before the mode check, so in modes other than
-                            // automatic retrieval the user is still prompted, and the call then
-                            // returns false.
+                            // In modes other than automatic retrieval the call returns false
+                            // before the user is prompted.
                             if (CredentialResolveMode != CredentialResolveMode.AutomaticCredentialRetrieval)
                             {
                                 return false;
                             }
+                            string newPassword = Kernel.UIService.ShowLoginPassword(BusinessResources.CredentialResolverConnectionType_KeePass, ImageResources.GetSvgLargeImage(SvgNames.Keepass, ImagePaletteType.OutlineColor), null, null, true);
 
                             if (string.IsNullOrEmpty(newPassword))
                             {
@@ -154,7 +153,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (OptionManager.Options.KeePassFileChecking != TriStateBoolean.Disable && !string.IsNullOrEmpty(dbPath))
                 {
                     bool existFile = false;
-                    if (!credentials.KeepassOpenFromUrl)
+                    if (!openFromUrl)
                     {
                         foreach (var s in dbPath.Split(';'))
                         {
@@ -271,9 +270,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 switch (defaultBoolean)
                                 {
                                     case DefaultBoolean.True:
-                                        // Variables are expanded after lowercasing in the
-                                        // case-insensitive branch, so expanded values keep their
-                                        // own case there.
+                                        // Variables are expanded before lowercasing in the
+                                        // case-insensitive branch, so expanded values are
+                                        // lowercased there too.
                                         if (!accountName.Contains(VariableManager.ExpandVariables(credentials.KeepassFilter)))
                                         {
                                             continue;
@@ -281,7 +280,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                         filteredAccountList.Add(account);
                                         break;
                                     case DefaultBoolean.False:
-                                        if (!accountName.ToLower().Contains(VariableManager.ExpandVariables(credentials.KeepassFilter.ToLower())))
+                                        if (!accountName.ToLower().Contains(VariableManager.ExpandVariables(credentials.KeepassFilter).ToLower()))
                                         {
                                             continue;
                                         }
@@ -522,6 +521,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 // Only references of the "@I:" kind are looked up. Any other recorded piece ends
                 // the whole resolution with an empty result, not just that piece.
+                string textBeforePass = keepassWithRef;
                 foreach (var reference in referenceList)
                 {
                     // Internal refs
@@ -549,7 +549,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         string item = GetKeePassItem(settings, keepassUuid, targetID, vault);
 
                         // A reference whose entry or field comes back empty stays in the text as
-                        // written, so the recursive call below sees it again.
+                        // written.
                         if (!String.IsNullOrEmpty(item))
                         {
                             keepassWithRef = keepassWithRef.Replace(reference, item);
@@ -567,7 +567,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
 
                 //recursive call to resolve nested references
-                if (keepassWithRef.Contains("{REF:"))
+                if (keepassWithRef.Contains("{REF:") && keepassWithRef != textBeforePass)
                 {
                     return KeePassResolveREF(settings, keepassWithRef, credentialResolveMode, vault, otpInfo);
                 }
