@@ -79,10 +79,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                             bool setAccount = UIService.ShowMyAccountSettings(MyAccountSettingsType.KeeperSecurity, CurrentResolverEngine);
                             if (!setAccount)
                                 return false;
+
+                            userSettings = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.KeeperSaveLocation, engine);
                         }
 
-                        // These values come from the settings read before the dialog, so after the
-                        // dialog they may still be the empty ones.
+                        // These values come from the settings read again after the dialog when it
+                        // was shown.
                         username = userSettings.KeeperUsername;
                         password = userSettings.KeeperPassword;
                     }
