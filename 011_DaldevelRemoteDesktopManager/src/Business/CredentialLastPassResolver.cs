@@ -53,6 +53,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                     bool setAccount = UIService.ShowMyAccountSettings(MyAccountSettingsType.LastPass, engine);
                     if (!setAccount)
                         return false;
+
+                    userSettings = MyAccountSettingsManager.GetUserSettings(DataSourceManager.UserSettings.LastPassSaveLocation, engine);
                 }
 
                 // Account settings replace the login details on the connection itself, and the
