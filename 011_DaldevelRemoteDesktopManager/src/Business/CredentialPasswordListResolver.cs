@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     //If it's not an admin user, we will only keep password with roles set to this user.
                     //There might scenario where data entity have user set with roles
                     ContextSubDataSource context = ConnectionManager.DataSource.Context;
-                    availablePasswords = credentialConnection.PasswordList.Where(x =>
+                    availablePasswords = availablePasswords.Where(x =>
                             (x.Roles == null || x.Roles.Length == 0) ||
                             context.Role.UserHasRole(x.Roles, context.UserInfoID, engine.Context.User.CurrentLoggedUserName))
                         .ToArray();
