@@ -187,6 +187,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
             catch (System.Runtime.Remoting.RemotingException)
             {
+                if (!doNotShowErrorMessage)
+                {
+                    Kernel.UIService.ShowWarningMessage(MsgResources.UnableToFindPasswordVaultManager, false);
+                }
             }
 
 
