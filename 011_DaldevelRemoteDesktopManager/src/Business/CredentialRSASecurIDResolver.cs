@@ -43,11 +43,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (string.IsNullOrEmpty(userSettings.RSASecurIDUsername))
                 {
                     // Opens the settings dialog when no username is stored there. The values are
-                    // then read from the userSettings object fetched before the dialog opened.
+                    // then read from the settings fetched again after the dialog closes.
                     if (Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.RSASecurID, engine) == false)
                     {
                         return false;
                     }
+
+                    userSettings = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.RSASecurIDSaveLocation, engine);
                     
                 }
 
