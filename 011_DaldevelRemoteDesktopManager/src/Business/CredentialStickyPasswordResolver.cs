@@ -140,9 +140,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             var accountId = credentialId[0];
             var username = credentialId[1];
 
-            // Convert.ToInt64 throws on a non-numeric account ID, so that part must be a whole
+            // A non-numeric account ID is rejected, so that part must be a whole
             // number.
-            credentialConnection.Credentials.StickyPasswordAccountId = Convert.ToInt64(accountId);
+            long parsedAccountId;
+            if (!long.TryParse(accountId, out parsedAccountId))
+                return false;
+
+            credentialConnection.Credentials.StickyPasswordAccountId = parsedAccountId;
             credentialConnection.Credentials.StickyPasswordCredentialUsername = username;
 
             //Since we are already injecting the entry id, we should not prompt for entry.
