@@ -40,8 +40,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 var myAccountSetting = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.TeamPassSaveLocation, engine);
 
-                // After the settings dialog, the key is read again from the object fetched before
-                // it, so it may still be empty.
+                // After the settings dialog, the settings are fetched again so the key entered there
+                // is used.
                 if (string.IsNullOrEmpty(myAccountSetting.TeamPassApiKey))
                 {
                     if (CredentialResolveMode != CredentialResolveMode.Interactive)
@@ -51,6 +51,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                     {
                         throw new UserCancelConnectionException();
                     }
+
+                    myAccountSetting = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.TeamPassSaveLocation, engine);
                 }
 
                 apiKey = myAccountSetting.TeamPassApiKey;
@@ -66,12 +68,15 @@ namespace Daldevel.RemoteDesktopManager.Business
                     return false;
 
                 var result = UIService.ShowTeamPassCredentialsSelection(credentialsConnection.TeamPassHost, apiKey, credentialsConnection.TeamPassUsername, credentialsConnection.TeamPassUsePersonalCredential);
-                // A cancelled selection leaves the user name and password unset, yet the method
-                // still returns true.
+                // A cancelled selection cancels the connection.
                 if (!result.Cancel)
                 {
                     UserName = result.Login;
                     Password = result.Password;
+                }
+                else
+                {
+                    throw new UserCancelConnectionException();
                 }
             }
             else
