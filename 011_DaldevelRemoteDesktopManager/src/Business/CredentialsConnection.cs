@@ -2051,6 +2051,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             result.PrivateKeyPassPhrase = this.PrivateKeyPassPhrase;
             result.PrivateKeyPromptForPassPhrase = this.PrivateKeyPromptForPassPhrase && string.IsNullOrEmpty(this.PrivateKeyPassPhrase);
             result.PrivateKeyOverrideUsername = this.PrivateKeyOverrideUsername;
+            result.PrivateKeyOverridePassword = this.PrivateKeyOverridePassword;
             return result;
         }
 
