@@ -56,7 +56,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                             }
                             else if (connection.ConnectionType == Daldevel.RemoteDesktopManager.ConnectionType.Group)
                             {
-                                currentGroup += "\\" + group + "\\" + connection.Name;
+                                currentGroup += "\\" + group;
                             }
                             else
                             {
