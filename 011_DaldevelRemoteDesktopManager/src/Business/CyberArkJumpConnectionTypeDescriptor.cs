@@ -53,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public override void SetHost(Connection connection, string host)
         {
-            connection.CyberArkPSM.Host = host;
+            connection.CyberArkPSM.CyberArkServer = host;
         }
 
         public override void SetHostDomain(Connection connection, string domain)
