@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         public string[] ComponentList { get; set; }
 
         [XmlIgnore()]
-        public bool ComponentArraySpecified
+        public bool ComponentListSpecified
         {
             get
             {
