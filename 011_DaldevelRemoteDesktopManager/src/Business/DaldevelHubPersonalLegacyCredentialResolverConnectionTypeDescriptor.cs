@@ -43,6 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 username = credentialsConnection.DaldevelHubPersonalUsername;
             }
             
+            HttpClient httpClient = null;
             try
             {
                 // An empty server on the entry falls back to the default personal server.
@@ -52,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 
                 var clientDelegate = new HubCredentialWebAuthentication(server, username);
                 
-                var httpClient = new HttpClient(new HubClientCredentialDelegate(clientDelegate));
+                httpClient = new HttpClient(new HubClientCredentialDelegate(clientDelegate));
                 var client = new HubClient(clientDelegate.Host, httpClient);
                 
                 bool login = true;
@@ -137,6 +138,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 LogManager.LogDebug(ex);
                 return new CredentialDynamicParameterBrowseResult(false);
+            }
+            finally
+            {
+                httpClient?.Dispose();
             }
         }
 
