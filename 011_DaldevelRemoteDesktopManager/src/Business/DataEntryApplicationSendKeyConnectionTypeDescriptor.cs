@@ -78,7 +78,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     credentials.Password,
                     parameters.Password,
                     parameters.Mode != HtmlExportMode.Web && !engine.Context.RevealPasswordDisabled && engine.Security.AllowRevealPassword(connection, false),
-                    OverviewRow.CreateRevealItemButton(canViewPassword, ProtocolHandlerExecuteAction.RevealSslKeyPassword),
+                    OverviewRow.CreateRevealItemButton(canViewPassword, ProtocolHandlerExecuteAction.RevealPassword),
                     OverviewRow.CreateSendButton(allowDaldevelSend, connection, "DataEntry.ApplicationSendKeyPassword")),
             }.ToArray();
         }
