@@ -260,6 +260,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             var others = connection.DataEntry.GetDataEntryOtherValues();
 
+            var engine = EngineCurrencyManager.EngineOrDefault(connection);
+
             // Inject extra data values
             System.Text.StringBuilder xml = new System.Text.StringBuilder();
             xml.AppendLine("<Other>");
@@ -269,7 +271,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 xml.AppendLine("<Item>");
                 xml.AppendLine(ExportXmlManager.GetXmlNode("OtherName", dataEntryOtherValue.Name));
-                xml.AppendLine(ExportXmlManager.GetXmlNode("OtherValue", dataEntryOtherValue.Value));
+                if (!dataEntryOtherValue.IsProtected || (!engine.Context.RevealPasswordDisabled && engine.Security.AllowRevealPassword(connection, false)))
+                    xml.AppendLine(ExportXmlManager.GetXmlNode("OtherValue", dataEntryOtherValue.Value));
                 xml.AppendLine("</Item>");
             });
 
