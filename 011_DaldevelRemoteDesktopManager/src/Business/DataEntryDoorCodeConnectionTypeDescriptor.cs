@@ -117,7 +117,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public override string[] GetCsvColumns(Connection connection)
         {
-            return new string[]{ "Employee", "AlarmCode", "EmployeeCode" };
+            return new string[]{ "DoorLocation", "DoorCode" };
         }
 
         public override int GetCsvRowCount(Connection connection)
