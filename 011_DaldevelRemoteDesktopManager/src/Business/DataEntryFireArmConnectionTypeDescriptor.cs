@@ -141,6 +141,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             sb.AppendLine(ExportXmlManager.GetXmlNode("FireArmMagazineCapacity", connection.DataEntry.FireArmMagazineCapacity));
             sb.AppendLine(ExportXmlManager.GetXmlNode("FireArmAmmoHomeDefense", connection.DataEntry.FireArmAmmoHomeDefense));
             sb.AppendLine(ExportXmlManager.GetXmlNode("FireArmAmmoRange", connection.DataEntry.FireArmAmmoRange));
+            sb.AppendLine(ExportXmlManager.GetXmlNode("FireArmPhoneNumber", connection.DataEntry.FireArmPhoneNumber));
             sb.AppendLine(ExportXmlManager.GetXmlNode("FireArmEmail", connection.DataEntry.FireArmEmail));
             sb.AppendLine(ExportXmlManager.GetXmlNode("FireArmWebsite", connection.DataEntry.FireArmWebsite));
             sb.AppendLine(ExportXmlManager.GetXmlNode("FireArmFFLDealer", connection.DataEntry.FireArmFFLDealer));
@@ -170,6 +171,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 "DataEntry.FireArmMagazineCapacity",
                 "DataEntry.FireArmAmmoHomeDefense",
                 "DataEntry.FireArmAmmoRange",
+                "DataEntry.FireArmPhoneNumber",
                 "DataEntry.FireArmEmail",
                 "DataEntry.FireArmWebsite",
                 "DataEntry.FireArmFFLDealer",
@@ -201,6 +203,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 dataEntry.FireArmMagazineCapacity,
                 dataEntry.FireArmAmmoHomeDefense,
                 dataEntry.FireArmAmmoRange,
+                dataEntry.FireArmPhoneNumber,
                 dataEntry.FireArmEmail,
                 dataEntry.FireArmWebsite,
                 dataEntry.FireArmFFLDealer,
