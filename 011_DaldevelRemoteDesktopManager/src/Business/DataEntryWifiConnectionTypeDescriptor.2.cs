@@ -56,8 +56,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                 Value = connData.WifiBaseStationUsername
             });
             // The base station and attached storage rows share one reveal button instance. It is
-            // enabled for every top-level entry.
-            var revealButton = OverviewRow.CreateRevealItemButton(!isSubConnection, ProtocolHandlerExecuteAction.RevealItem);
+            // enabled only when the password may be copied.
+            var revealButton = OverviewRow.CreateRevealItemButton(canCopyPassword, ProtocolHandlerExecuteAction.RevealItem);
 
             fields.Add(new OverviewRowPassword(Properties.UIResources.lblBaseStationPassword, 
                 connData.WifiBaseStationPassword, 
