@@ -48,8 +48,8 @@ namespace Daldevel.RemoteDesktopManager.Business
             rows.Add(new OverviewRow() { ClassName = "WifiBaseStationName", Label = UIResources.lblBaseStationName, Value = entry.WifiBaseStationName });
             rows.Add(new OverviewRow() { ClassName = "WifiBaseStationUsername", Label = UIResources.lblBaseStationUsername, Value = entry.WifiBaseStationUsername });
             // This one button is shared by the base-station and attached-storage password rows. It
-            // is enabled for any top-level connection, whatever the copy permission.
-            var revealAction = OverviewRow.CreateRevealItemButton(!isSubConnection, ProtocolHandlerExecuteAction.ExecuteAction15);
+            // is enabled only when the password may be copied.
+            var revealAction = OverviewRow.CreateRevealItemButton(canCopy, ProtocolHandlerExecuteAction.ExecuteAction15);
             // The field path passed to the send button matches the CSV column name for the same
             // value.
             rows.Add(new OverviewRowPassword(UIResources.lblBaseStationPassword, entry.WifiBaseStationPassword, parameters.Password, canViewSensitiveInformation,
