@@ -134,7 +134,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				}
 				if (string.IsNullOrEmpty(filteredConnectionString))
 				{
-					this.SafePassword = string.Empty;
+					this.SafePassword = string.IsNullOrEmpty(value) ? string.Empty : Managers.EncryptionManager.EncryptBasic(value, GetTdesKey());
 					return;
 				}
 				this.ConnectionString = filteredConnectionString;
