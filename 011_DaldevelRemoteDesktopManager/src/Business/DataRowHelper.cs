@@ -12,8 +12,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static byte[] GetBinaryField(DataRow dataRow, string fieldName)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return null;
             }
@@ -41,8 +41,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static DateTime GetDateTimeField(DataRow dataRow, string fieldName)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 // A missing date comes back as DateTime.MinValue, not null. Use
                 // GetNullableDateTimeField to tell a missing date from a real one.
@@ -55,8 +55,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static decimal GetDecimalField(DataRow dataRow, string fieldName, decimal defaultValue = 0)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return defaultValue;
             }
@@ -67,8 +67,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static double GetDoubleField(DataRow dataRow, string fieldName, double defaultValue = 0)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return defaultValue;
             }
@@ -110,8 +110,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static int GetIntField(DataRow dataRow, string fieldName, int defaultValue = 0)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return defaultValue;
             }
@@ -124,8 +124,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static long GetLongField(DataRow dataRow, string fieldName, long defaultValue = 0)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return defaultValue;
             }
@@ -136,8 +136,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static Nullable<bool> GetNullableBoolField(DataRow dataRow, string fieldName)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return null;
             }
@@ -150,8 +150,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static Nullable<DateTime> GetNullableDateTimeField(DataRow dataRow, string fieldName)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return null;
             }
@@ -162,8 +162,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static Nullable<decimal> GetNullableDecimalField(DataRow dataRow, string fieldName)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return null;
             }
@@ -174,8 +174,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static Nullable<double> GetNullableDoubleField(DataRow dataRow, string fieldName)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return null;
             }
@@ -186,8 +186,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static Nullable<Guid> GetNullableGuidField(DataRow dataRow, string fieldName)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return null;
             }
@@ -212,8 +212,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static Nullable<int> GetNullableIntField(DataRow dataRow, string fieldName)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return null;
             }
@@ -224,8 +224,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         public static Nullable<long> GetNullableLongField(DataRow dataRow, string fieldName)
         {
             if (!dataRow.Table.Columns.Contains(fieldName) ||
-                dataRow[fieldName] == DBNull.Value ||
-                dataRow.RowState == System.Data.DataRowState.Deleted)
+                dataRow.RowState == System.Data.DataRowState.Deleted ||
+                dataRow[fieldName] == DBNull.Value)
             {
                 return null;
             }
