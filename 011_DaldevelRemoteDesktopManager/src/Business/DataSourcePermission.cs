@@ -62,7 +62,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
             get
             {
-                if (this.Override != SecurityRoleOverride.Custom)
+                if (this.Override != SecurityRoleOverride.Custom || Roles == null)
                     return string.Empty;
 
                 return StringUtils.Concat(Roles.OrderBy(x => x, StringComparer.OrdinalIgnoreCase).ToArray(), "||");
