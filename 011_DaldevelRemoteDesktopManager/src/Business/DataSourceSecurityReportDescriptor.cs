@@ -113,7 +113,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 			{
 				Title = this.Name,
 				SemicircleCharts = this.GenerateSemicircleCharts(infoEntity),
-				Recommentations = this.GenerateRecommendations(infoEntity).OrderByDescending(entity => entity.SeverityEnum).ToArray(),
+				Recommentations = this.GenerateRecommendations(infoEntity),
 				KbUrl = KbRdmUrl,
 				Resources = new SecurityReportModel.TemplateResources
 				{
@@ -170,7 +170,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 					weaknesses = infoEntity.Weakness.OrderBy(x => x.Severity).ToArray();
 					break;
 				case SecurityDashboardSortOrder.Category:
-					weaknesses = infoEntity.Weakness.OrderByDescending(x => x.Category).ToArray();
+					weaknesses = infoEntity.Weakness.OrderBy(x => x.Category).ToArray();
 					break;
 				case SecurityDashboardSortOrder.SeverityDescending:
 				default:
