@@ -55,10 +55,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (string.IsNullOrEmpty(Server))
                 return;
 
-            // Null tokens get past the access-token check here but fail on tokens.RefreshToken.
-            LogManager.LogDebug($"[BRAROVAN] Save and sync refresh token for url: { Server } key: { Key}, HasAccessToken: { !string.IsNullOrWhiteSpace(tokens?.AccessToken) }, HasRefreshTokens: { !string.IsNullOrWhiteSpace(tokens.RefreshToken) }");
+            // Null tokens pass both the access-token and refresh-token checks here.
+            LogManager.LogDebug($"[BRAROVAN] Save and sync refresh token for url: { Server } key: { Key}, HasAccessToken: { !string.IsNullOrWhiteSpace(tokens?.AccessToken) }, HasRefreshTokens: { !string.IsNullOrWhiteSpace(tokens?.RefreshToken) }");
             DaldevelServerManager.SetTokensCache(Server, Key, tokens);
-            DaldevelServerManager.SyncDataSourcesRefreshToken(Server, Key, tokens.RefreshToken);
+            DaldevelServerManager.SyncDataSourcesRefreshToken(Server, Key, tokens?.RefreshToken);
         }
     }
 }
