@@ -313,6 +313,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     }
 
                     UIManager.ShowErrorMessage(MsgResources.TheEnteredMasterkeyIsInvalid + "\r\n\r\n" + ex.Message);
+                    if (OldMasterKey.IsNullOrEmpty())
+                    {
+                        MasterKey = null;
+                    }
                     continue;
                 }
             }
