@@ -1027,6 +1027,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             private System.Guid[] getUsersWithSubscriptionCache;
 
+            private string getUsersWithSubscriptionCacheID;
+
             private Daldevel.RemoteDesktopManager.Business.Entities.UserEntity user = null;
 
             public UserContext(ContextSubDataSource context) : base(context)
@@ -1191,7 +1193,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     return (UserEntity[])getUsersCache.Clone();
 
                 getUsersCache = security.GetUsers();
-                getUsersListCache = getUsersCache.Select(u => UserListItem.Create(u));
+                getUsersListCache = getUsersCache?.Select(u => UserListItem.Create(u)).ToArray();
                 getApplicationsCache = security.GetApplications();
 
                 SetOfflineUsers(getUsersCache);
@@ -1415,7 +1417,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     return security.GetUsersWithSubscription();
                 }
 
-                if (getUsersWithSubscriptionCache != null && !string.IsNullOrEmpty(dataSource.Engine.ConnectionCacheID) && getUsersCacheID == dataSource.Engine.ConnectionCacheID)
+                if (getUsersWithSubscriptionCache != null && !string.IsNullOrEmpty(dataSource.Engine.ConnectionCacheID) && getUsersWithSubscriptionCacheID == dataSource.Engine.ConnectionCacheID)
                     return (Guid[])getUsersWithSubscriptionCache.Clone();
 
                 getUsersWithSubscriptionCache = security.GetUsersWithSubscription();
@@ -1423,7 +1425,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 if (getUsersWithSubscriptionCache == null)
                     return Array.Empty<Guid>();
 
-                getUsersCacheID = dataSource.Engine.ConnectionCacheID;
+                getUsersWithSubscriptionCacheID = dataSource.Engine.ConnectionCacheID;
 
                 return (Guid[])getUsersWithSubscriptionCache.Clone();
             }
@@ -1432,6 +1434,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 getUsersCache = null;
                 getUsersCacheID = null;
+                getUsersWithSubscriptionCacheID = null;
                 getUsersListCache = null;
                 getUsersListCacheID = null;
                 getApplicationsCache = null;
@@ -1701,7 +1704,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             private void SetOfflineUsersList(IEnumerable<UserListItem> usersList)
             {
                 if (DataSource.AllowOffline(null, OfflineMode.Limited, true))
-                    DataSource.Engine.OfflineEngine.UsersList = usersList.ToArray();
+                    DataSource.Engine.OfflineEngine.UsersList = usersList?.ToArray();
             }
         }
 
