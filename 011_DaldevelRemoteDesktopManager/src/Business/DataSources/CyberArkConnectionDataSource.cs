@@ -50,7 +50,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override DataSourceUsage DataSourceUsage => DataSourceUsage.SecretVault;
 
-        public string Host => cyberArkConnection.Host;
+        public string Host => cyberArkConnection?.Host;
 
         public override bool IsAdvancedDataSource => true;
 
@@ -139,6 +139,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         public override bool DeleteConnection(Connection connection)
         {
             var acc = GetAccount(connection.ID);
+            if (acc == null)
+            {
+                return false;
+            }
             return CyberArkManager.DeleteAccount(CyberArkContext, acc.ID);
         }
 
@@ -232,7 +236,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                                       .SelectMany(a => a.RemoteMachines, (Account, MachineName) => new { Account, MachineName })
                                       .Where(g => !string.IsNullOrEmpty(g.MachineName))
                                       .GroupBy(g => g.MachineName, t => t.Account, StringComparer.OrdinalIgnoreCase)
-                                      .ToDictionary(g => g.Key, t => t.ToArray());
+                                      .ToDictionary(g => g.Key, t => t.ToArray(), StringComparer.OrdinalIgnoreCase);
 
                 var machines = machineDictionary.Keys.Select(m => ToCyberArkMachine(m)).ToArray();
 
@@ -382,7 +386,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                               .ForEach(id =>
                               {
                                   var guid = new Guid(id);
-                                  var fav = this.accountDictionary[guid];
+                                  if (!this.accountDictionary.TryGetValue(guid, out var fav))
+                                  {
+                                      return;
+                                  }
                                   CyberArkManager.AddFavoriteAccount(this.CyberArkContext, fav);
                                   this.favoriteDictionary.Add(id, fav);
                               });
