@@ -159,15 +159,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                         
 
-                        // Node entries are prefixed with the folder path unconditionally, so an
-                        // empty Group yields "Name\\".
+                        // Node entries are prefixed with the folder path; an empty Group becomes
+                        // just the folder name.
                         foreach (var connection in sourceConnections.Where(c => c.ConnectionType == ConnectionType.Node))
                         {
                             connection.CreationSource = creationSourceRootID;
 
                             if (!string.IsNullOrEmpty(finalName))
                             {
-                                connection.Group = finalName + "\\" + connection.Group;
+                                connection.Group = !string.IsNullOrEmpty(connection.Group) ? finalName + "\\" + connection.Group : finalName;
                             }
 
                             connectionsToAdd.Add(connection);
