@@ -95,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             _typeEquivalents.Add(new DataSourceMigratorTypeEquivalent("binary", "binary"));
             _typeEquivalents.Add(new DataSourceMigratorTypeEquivalent("bit", "bit"));
             _typeEquivalents.Add(new DataSourceMigratorTypeEquivalent("char", "char"));
-            _typeEquivalents.Add(new DataSourceMigratorTypeEquivalentDateTime("datetime2", "datetime2", () => DateTime.UtcNow));
+            _typeEquivalents.Add(new DataSourceMigratorTypeEquivalent("datetime2", "datetime2", () => DateTime.UtcNow));
             _typeEquivalents.Add(new DataSourceMigratorTypeEquivalent("money", "money"));
             _typeEquivalents.Add(new DataSourceMigratorTypeEquivalent("nchar", "nchar"));
             _typeEquivalents.Add(new DataSourceMigratorTypeEquivalent("nvarchar(4)", "nvarchar(4)"));
