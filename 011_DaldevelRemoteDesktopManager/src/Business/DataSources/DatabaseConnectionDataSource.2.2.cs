@@ -711,7 +711,7 @@ WHERE a.RequestedUserID = @RequestedUserID AND a.Status = 1";
                 return true;
             }
 
-            if (OfflineEngine != null)
+            if (offlineEngine != null)
             {
                 var currentUser = CurrentLoggedUserName;
                 if (!string.IsNullOrEmpty(currentUser))
