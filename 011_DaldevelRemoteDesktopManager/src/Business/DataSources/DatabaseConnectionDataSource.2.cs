@@ -639,7 +639,7 @@ WHERE a.RequestedUserID = @RequestedUserID AND a.Status = 1", parameter);
 				return true;
 			}
 
-			if (OfflineEngine != null)
+			if (offlineEngine != null)
 			{
 				string currentLoggedUserName = CurrentLoggedUserName;
 
