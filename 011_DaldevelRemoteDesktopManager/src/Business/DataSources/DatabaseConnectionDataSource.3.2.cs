@@ -149,9 +149,9 @@ public abstract partial class DatabaseConnectionDataSource : BaseConnectionDataS
         }
         catch (Exception)
         {
-            // The exception is not rethrown, so a failed approval returns to the caller as if it
-            // had completed.
+            // The exception is rethrown after the rollback, so the caller sees the failed approval.
             Rollback(dbTransaction);
+            throw;
         }
     }
 
