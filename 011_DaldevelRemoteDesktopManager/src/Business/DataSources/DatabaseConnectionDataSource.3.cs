@@ -70,7 +70,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
           // Only this status update runs inside the transaction; the membership change below goes
           // through Security, which is not handed the transaction, and any exception rolls back
-          // and is swallowed, so the caller is never told the approval failed.
+          // and is passed on to the caller.
           try
           {
             this.ExecuteNonQuery($"UPDATE {this.SQLTablePrefix}RepositoryAccessRequest SET Status = ?, AuthorizationDate = ?, AuthorizationMessage = ?, AuthorizationExpirationDate = ?, AuthorizedUserID = ?, AuthorizedUserName = ?, AuthorizedLoggedUserName = ? WHERE ID = ?", (IDbTransaction) connection2, new IDbDataParameter[] { this.CreateParameter("@Status", (object) 2), this.CreateParameter("@AuthorizationDate", (object) accessRequest.AuthorizationDate), this.CreateParameter("@AuthorizationMessage", (object) accessRequest.AuthorizationMessage), this.CreateParameter("@AuthorizationExpirationDate", (object) accessRequest.AuthorizationExpirationDate), this.CreateParameter("@AuthorizedUserID", this.GetGuidDBValue((object) this.Context.User.UserID)), this.CreateParameter("@AuthorizedUserName", (object) authorizedUserName), this.CreateParameter("@AuthorizedLoggedUserName", (object) this.Context.User.CurrentLoggedUserName), this.CreateParameter("@ID", this.GetGuidDBValue((object) id)) });
@@ -100,6 +100,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
           catch (Exception ex)
           {
             this.Rollback(connection2);
+            throw;
           }
         }
       }
