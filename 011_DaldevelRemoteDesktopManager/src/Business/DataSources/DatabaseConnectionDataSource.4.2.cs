@@ -967,6 +967,11 @@ WHERE c.ID != ? AND c.ConnectionType = ?{1}";
                 var rootConnections = new List<Connection>();
                 DecryptAndDeserializeConnections(engine, connections, rootConnections);
 
+                foreach (var info in connections)
+                {
+                    info.Dispose();
+                }
+
                 if (rootConnections.Count > 0)
                 {
                     return rootConnections[0];
