@@ -813,7 +813,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             // The query returns two version columns in one row. No row, or a null first column,
             // gives MinVersion.
-            var reader = this.ExecuteReader(this.SQLMaxVersion, connection, parameters);
+            using var reader = this.ExecuteReader(this.SQLMaxVersion, connection, parameters);
             if (reader.Read())
             {
                 var version = ConvertVersionToBytes(reader[0]);
