@@ -58,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 					{
 						return i.Key != null;
 					}
-					return e.Key != i.Key;
+					return !string.Equals(e.Key, i.Key, StringComparison.OrdinalIgnoreCase);
 				}))
 				{
 					output.Add(i);
