@@ -349,7 +349,7 @@ $"{UIResources.lblDatabaseUpgradeRequired}\n\n{UIResources.lblDataSourceName}: {
         /// One GUID is written to every cache marker so they all change together, and each count is
         /// incremented.
         /// </summary>
-        public virtual string ForceSecurityChangeSQL => $@"DECLARE @CacheID = {SQLNewGuid};
+        public virtual string ForceSecurityChangeSQL => $@"DECLARE @CacheID UNIQUEIDENTIFIER = {SQLNewGuid};
 
 UPDATE {SQLTablePrefix}DatabaseInfo
 SET {CONNECTIONCACHEID} = @CacheID
@@ -629,7 +629,7 @@ WHERE Name IN ('{CacheName.Appearance}', '{CacheName.Security}', '{CacheName.Glo
 
         public override bool ConnectionIDExists(Guid id)
         {
-            string sql = "SELECT 1 FROM " + SQLTablePrefix + "Connections WHERE ID = ?;";
+            string sql = "SELECT 1 FROM " + SQLTablePrefix + "Connections WHERE ID = @ID;";
 
             IDbDataParameter[] parameters = new IDbDataParameter[]
             {
