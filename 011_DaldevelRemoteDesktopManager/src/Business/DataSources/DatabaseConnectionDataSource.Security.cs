@@ -604,7 +604,7 @@ WHERE ID > @HistoryID AND UserInfoID = @UserID;";
 
             // The cache is reused only when its name matches the login name or its alias, ignoring
             // case.
-            if (cachedUserEntity != null)
+            if (cachedUserEntity != null && !refreshUser)
             {
                 if (cachedUserEntity.UserSecurity.Name.Equals(userName, StringComparison.OrdinalIgnoreCase) ||
                     cachedUserEntity.UserSecurity.Name.Equals(alias, StringComparison.OrdinalIgnoreCase))
@@ -686,8 +686,8 @@ WHERE s.UserType = 0
             {
                 LogManager.LogDebug($"{nameof(SecuritySubDataSource)}.{nameof(this.GetUser)}() no rows returned value [{this.CurrentLoggedUserName}].", DebugLevel.Verbose);
             }
-            // When no row matches, the earlier cached value, which may be null, is returned.
-            return cachedUserEntity;
+            // When no row matches, null is returned.
+            return user;
         }
 
         /// <summary>
@@ -1236,7 +1236,7 @@ WHERE ID = ?";
             // Three commands are prepared once with a throwaway GUID for @RoleID. The loop only
             // swaps the parameter values, so each command is planned a single time.
             sql = "SELECT 1 FROM {0}UserRole WHERE UserID = @UserID AND RoleID = @RoleID";
-            var selectIdCommand = this.DataSource.CreateDbCommand(
+            using var selectIdCommand = this.DataSource.CreateDbCommand(
                 string.Format(sql, this.DataSource.SQLTablePrefix), dbTransaction.Connection);
             selectIdCommand.Transaction = dbTransaction;
             selectIdCommand.Parameters.Add(DataSource.CreateParameter("@UserID",
@@ -1247,7 +1247,7 @@ WHERE ID = ?";
 
 
             sql = "UPDATE {0}UserRole SET IsCustom = 1, ModifiedDate = {1} WHERE UserID = @UserID AND RoleID = @RoleID AND IsCustom = 0";
-            var updateIdCommand = this.DataSource.CreateDbCommand(
+            using var updateIdCommand = this.DataSource.CreateDbCommand(
                 string.Format(sql, this.DataSource.SQLTablePrefix, this.DataSource.SQLGetUtcDate), dbTransaction.Connection);
             updateIdCommand.Transaction = dbTransaction;
             updateIdCommand.Parameters.Add(DataSource.CreateParameter("@UserID",
@@ -1257,7 +1257,7 @@ WHERE ID = ?";
             this.DataSource.PrepareDbCommand(updateIdCommand);
 
             sql = "INSERT INTO {0}UserRole (UserID, RoleID, IsCustom, CreationDate) VALUES (@UserID, @RoleID, 1, {1});";
-            var insertCommand = this.DataSource.CreateDbCommand(
+            using var insertCommand = this.DataSource.CreateDbCommand(
                 string.Format(sql, this.DataSource.SQLTablePrefix, this.DataSource.SQLGetUtcDate), dbTransaction.Connection);
             insertCommand.Transaction = dbTransaction;
             insertCommand.Parameters.Add(DataSource.CreateParameter("@UserID",
@@ -1586,7 +1586,7 @@ WHERE s.UserType = @UserType AND (s.AuthenticationType IS NULL OR s.Authenticati
                 this.DataSource.CreateParameter("@ModifiedLoggedUserName", this.DataSource.Context.User.CurrentLoggedUserName.ToDBString()),
                 this.DataSource.CreateParameter("@AuthenticationType", authenticationType),
                 this.DataSource.CreateParameter("@HasAccessRDM", user.UserSecurity.HasAccessRDM),
-                this.DataSource.CreateParameter("@HasAccessPVM", user.UserSecurity.HasAccessRDM),
+                this.DataSource.CreateParameter("@HasAccessPVM", user.UserSecurity.HasAccessPVM),
                 this.DataSource.CreateParameter("@HasAccessWeb", user.UserSecurity.HasAccessWeb),
                 this.DataSource.CreateParameter("@HasAccessWebLogin", user.UserSecurity.HasAccessWebLogin),
                 this.DataSource.CreateParameter("@HasAccessLauncher", user.UserSecurity.HasAccessLauncher),
@@ -1947,7 +1947,7 @@ WHERE ID = ?;";
                 this.DataSource.CreateParameter("@ModifiedUserName", SecurityManager.CurrentWindowsUserName.ToDBString()),
                 this.DataSource.CreateParameter("@ModifiedLoggedUserName", this.DataSource.Context.User.CurrentLoggedUserName.ToDBString()),
                 this.DataSource.CreateParameter("@HasAccessRDM", user.UserSecurity.HasAccessRDM),
-                this.DataSource.CreateParameter("@HasAccessPVM", user.UserSecurity.HasAccessRDM),
+                this.DataSource.CreateParameter("@HasAccessPVM", user.UserSecurity.HasAccessPVM),
                 this.DataSource.CreateParameter("@HasAccessWeb", user.UserSecurity.HasAccessWeb),
                 this.DataSource.CreateParameter("@HasAccessWebLogin", user.UserSecurity.HasAccessWebLogin),
                 this.DataSource.CreateParameter("@HasAccessLauncher", user.UserSecurity.HasAccessLauncher),
