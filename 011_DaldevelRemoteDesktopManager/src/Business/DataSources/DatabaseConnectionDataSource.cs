@@ -158,7 +158,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         /// Cache rows) is set to one new GUID in a single batch. Counts are incremented, never
         /// reset.
         /// </summary>
-        public virtual string ForceSecurityChangeSQL => $@"DECLARE @CacheID = {this.SQLNewGuid};
+        public virtual string ForceSecurityChangeSQL => $@"DECLARE @CacheID UNIQUEIDENTIFIER = {this.SQLNewGuid};
 
 UPDATE {this.SQLTablePrefix}DatabaseInfo
 SET {CONNECTIONCACHEID} = @CacheID
@@ -391,6 +391,9 @@ WHERE Name IN ('{CacheName.Connections}', '{CacheName.DataSourceSettings}', '{Ca
                     currentPart.Add(c);
                 }
             }
+
+            if (currentPart.Count > 0)
+                parts.Add(new string(currentPart.ToArray()));
 
             return parts.ToArray();
         }
