@@ -82,10 +82,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public string Value { get; set; }
 
-        private static void VerifyDecryption(ConnectionEngine engine, IEnumerable<DatabaseConnectionInformation> connections)
+        private static void VerifyDecryption(ConnectionEngine engine, IEnumerable<DatabaseConnectionInformation> connections, SharedPasswordSecurityProvider customProvider)
         {
-            connections.Where(x => x.Data == string.Empty && x.Value != string.Empty)
-                .ForEach(c => c.DecryptData(engine));
+            connections.Where(x => string.IsNullOrEmpty(x.Data) && x.Value != string.Empty)
+                .ForEach(c => c.DecryptData(engine, customProvider: customProvider));
         }
 
         public static Connection[] DecryptAndDeserializeData(ConnectionEngine engine, IEnumerable<DatabaseConnectionInformation> connections, SharedPasswordSecurityProvider customProvider = null)
@@ -111,7 +111,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     // Parallel decryption runs with allowFail false, so failures are silent.
                     // Entries left with empty Data but non-empty Value are retried here one at a
                     // time.
-                    VerifyDecryption(engine, connections);
+                    VerifyDecryption(engine, connections, customProvider);
                 }
                 else
                 {
@@ -299,13 +299,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
                 catch
                 {
-                    try
-                    {
-                        // This retries after stripping a byte order mark. A second failure is
-                        // swallowed and Connection stays unset.
-                        this.Connection = SerializationManager.LoadObjectFromString<Connection>(StringUtils.RemoveBOM(this.Data));
-                    }
-                    catch { }
+                    // This retries after stripping a byte order mark. A second failure is
+                    // passed to the outer handler and Connection stays unset.
+                    this.Connection = SerializationManager.LoadObjectFromString<Connection>(StringUtils.RemoveBOM(this.Data));
                 }
             }
             catch (Exception e)
