@@ -315,11 +315,12 @@ WHERE c.RepositoryID = @{2};";
                 DataSource.CreateParameter("@ModifiedDate", handbookPage.ModifiedDate),
                 DataSource.CreateParameter("@ModifiedUsername", handbookPage.ModifiedUsername),
                 DataSource.CreateParameter("@ModifiedLoggedUserName", handbookPage.ModifiedLoggedUsername),
+                DataSource.CreateParameter("@DocumentationType", handbookPage.DocumentationType),
                 DataSource.CreateParameter("@ID", handbookPage.ID)
             };
 
             //Update handbook count in the connection table, this is expensive but it will be used to check if handbook are in syncs
-            DataSource.ExecuteNonQuery($@"UPDATE {DataSource.SQLTablePrefix}ConnectionHandbook SET ConnectionID = ?, Name = ?, Data = ?, SortPriority = ?, IsDefault = ?, ModifiedDate = ?, ModifiedUsername = ?, ModifiedLoggedUserName = ? WHERE ID = ?;
+            DataSource.ExecuteNonQuery($@"UPDATE {DataSource.SQLTablePrefix}ConnectionHandbook SET ConnectionID = ?, Name = ?, Data = ?, SortPriority = ?, IsDefault = ?, ModifiedDate = ?, ModifiedUsername = ?, ModifiedLoggedUserName = ?, DocumentationType = ? WHERE ID = ?;
 UPDATE {DataSource.SQLTablePrefix}Connections SET HandbookCount = HandbookCount WHERE ID = @ConnectionID", 
                 parameters.ToArray());
 
