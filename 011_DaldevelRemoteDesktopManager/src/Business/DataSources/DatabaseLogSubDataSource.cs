@@ -277,6 +277,7 @@ WHERE chd.ConnectionID IS NULL AND ch.ModifiedDate <= @ModifiedDate";
             {
                 whereText += where;
                 whereText += "ch.ID = @ID";
+                where = " AND ";
                 systemParameters.Add(this.DataSource.CreateParameter("@ID", filter.HistoryID.Value));
             }
 
@@ -1653,6 +1654,8 @@ WHERE ({prefix}CreationDate <= @Date)";
                         else
                             parameters.Add(this.DataSource.CreateParameter("@RepositoryID", engine.DataSource.UserVaultDataSource.Engine.RepositoryID));
                     }
+                    else
+                        sql += " AND ((1 = 0)";
                     break;
                 // Rows whose repository is not in the Repository table count as shared history
                 // here.
@@ -1661,6 +1664,8 @@ WHERE ({prefix}CreationDate <= @Date)";
                     {
                         sql += " AND ((r.ID IS NULL AND cl.ConnectionID IS NOT NULL)";
                     }
+                    else
+                        sql += " AND ((" + prefix + "ConnectionID IS NOT NULL)";
                     break;
             }
 
