@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (connection == null) return false;
             if (connection.ID == Guid.Empty) return false;
 
-            // Any existing check-out row for this entry blocks a new one, and the caller gets
+            // Any unexpired check-out row for this entry blocks a new one, and the caller gets
             // false, the same result as in the disabled or offline cases.
             if (CheckOutExists(connection.ID))
                 return false;
@@ -457,10 +457,11 @@ where ConnectionID = ? and State = ? and UserID = ? and MachineName = ?";
             {
                 DataSource.CreateParameter("@ConnectionID", connectionID),
                 DataSource.CreateParameter("@State", ConnectionStateType.CheckOut),
+                DataSource.CreateParameter("@DateTimeUtcNow", DateTime.UtcNow),
             };
 
             // Any matching row makes the scalar non-null; no rows give null and therefore false.
-            return DataSource.ExecuteScalar<object>($"select 1 from {DataSource.SQLTablePrefix}ConnectionState where ConnectionID = ? and State = ?", args) != null;
+            return DataSource.ExecuteScalar<object>($"select 1 from {DataSource.SQLTablePrefix}ConnectionState where ConnectionID = ? and State = ? and (ExpirationDate is null or ExpirationDate > ?)", args) != null;
         }
 
         private bool ReleaseConnectionState(Guid connectionID, ConnectionStateType stateType)
