@@ -400,7 +400,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 if (NeedsRefresh(serverModifiedDate))
                 {
-                    var content = dropBoxClient.Files.DownloadAsync(fullPath).Result.GetContentAsByteArrayAsync().Result;
+                    byte[] content;
+                    using (var response = dropBoxClient.Files.DownloadAsync(fullPath).Result)
+                    {
+                        content = response.GetContentAsByteArrayAsync().Result;
+                    }
                     
                     // A flagged file is never written and the stored date is unchanged, so the
                     // next call checks it again. The cancel exception passes through the catch
