@@ -213,6 +213,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 					password = result.Passphrase;
 				});
 			}
+			else
+			{
+				ThreadManager.Invoke(() =>
+				{
+					var result = UIService.ShowPrivateKeyPassphrase(privateKey, FtpConnection.Host);
+					password = result.Passphrase;
+				}, false);
+			}
 
 			return password;
 		}
@@ -257,6 +265,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 		public override bool DeleteConnection(Connection connection)
 		{
 			connections = GetConnections();
+			if (connections == null) return false;
 
 			var indexToDelete = new List<int>();
 			var connectionList = connections.ToList();
@@ -276,7 +285,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				}
 			}
 
-			foreach (var i in indexToDelete)
+			foreach (var i in indexToDelete.OrderByDescending(x => x))
 			{
 				connectionList.RemoveAt(i);
 			}
@@ -294,7 +303,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 		public override Connection[] GetConnections(ConnectionEngine engine = null)
 		{
-			// Null, not an empty array, means not connected; SaveConnection relies on this to
+			// Null, not an empty array, means not connected or not downloaded; SaveConnection relies on this to
 			// avoid uploading an empty list.
 			if (client == null || !isConnected) return null;
 
@@ -313,7 +322,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			var data = new byte[file.Size];
 			var downFilename = GetFileDirectory + Path.GetFileName(Filename);
 			var downActionId = client.Download(downFilename, data);
-			WaitUntilActionCompleted(downActionId);
+			var downResult = WaitUntilActionCompleted(downActionId);
+			if (downResult?.Result == null || downResult.Result.Result != CompletionCode.Success) return null;
 
 			// A buffer still all zeros is treated as empty rather than parsed as XML.
 			if (data.Length == 0 || data.All(x => x == (byte)0)) return Array.Empty<Connection>();
@@ -480,7 +490,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			{
 				// OnCompleted may run while a caller is waiting; results are matched to waiters by
 				// action Id, and failed results are logged even when nobody waits on them.
-				currentActions.Where(x => x.Id == result.Id).ForEach(x => { x.Result = result; });
+				lock (currentActionsLock)
+				{
+					currentActions.Where(x => x.Id == result.Id).ForEach(x => { x.Result = result; });
+				}
 				if (result.Result != CompletionCode.Success)
 				{
 					LogManager.LogSilentError("FTP Error - " + result.Result.ToString());
