@@ -211,7 +211,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             MemoryStream stream = new MemoryStream();
 
             // The progress handler maps the final download status to true or false. A failed
-            // download returns an empty list instead of throwing.
+            // download cancels the operation.
             var tcs = new TaskCompletionSource<bool>();
 
             req.MediaDownloader.ProgressChanged += progress =>
@@ -233,7 +233,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             if (!tcs.Task.Result)
             {
-                return Array.Empty<Connection>();
+                stream.Dispose();
+                this.canceled = true;
+                throw new UserCancelConnectionException();
             }
 
             // Decoded as UTF-8 to match the encoding used for every upload.
@@ -370,14 +372,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 var fileList = request.Execute();
 
-                // Errors also yield an empty list. Callers can't tell this from an empty folder
-                // and will try to create the item.
+                // Errors cancel the operation, so they are not mistaken for an empty folder.
                 return fileList.Files == null ? new List<File>() : fileList.Files.ToList();
             }
             catch (Exception e)
             {
                 LogManager.LogError(e);
-                return new List<File>();
+                this.canceled = true;
+                throw new UserCancelConnectionException();
             }
         }
 
@@ -444,7 +446,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }, null);
 
             ConnectionsResult = connectionsResult;
-            return SaveConnectionsToGoogleDrive(xmlContent);
+            return !string.IsNullOrEmpty(xmlContent) && SaveConnectionsToGoogleDrive(xmlContent);
         }
 
         private File GetFile()
