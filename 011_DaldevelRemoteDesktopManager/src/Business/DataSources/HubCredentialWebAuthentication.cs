@@ -84,15 +84,22 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
                 if (!string.IsNullOrEmpty(serverConfiguration.EncryptionServiceUrl))
                 {
-                    var client = new System.Net.Http.HttpClient();
-                    // The health check runs synchronously; a failed status simply leaves the
-                    // encryption-service flag out.
-                    var httpMessage = Task.Run(() => client.GetAsync($"{serverConfiguration.EncryptionServiceUrl.TrimEnd('/')}/healthz")).Result;
-
-                    if (httpMessage.IsSuccessStatusCode)
+                    using var client = new System.Net.Http.HttpClient();
+                    // The health check runs synchronously; a failed status or an unreachable
+                    // service simply leaves the encryption-service flag out.
+                    try
                     {
-                        lucidParams.ExtraAuthenticationParameters ??= new System.Collections.Generic.Dictionary<string, string>();
-                        lucidParams.ExtraAuthenticationParameters.Add("use_encryption_service", "true");
+                        using var httpMessage = Task.Run(() => client.GetAsync($"{serverConfiguration.EncryptionServiceUrl.TrimEnd('/')}/healthz")).Result;
+
+                        if (httpMessage.IsSuccessStatusCode)
+                        {
+                            lucidParams.ExtraAuthenticationParameters ??= new System.Collections.Generic.Dictionary<string, string>();
+                            lucidParams.ExtraAuthenticationParameters.Add("use_encryption_service", "true");
+                        }
+                    }
+                    catch (AggregateException e)
+                    {
+                        LogManager.LogSilentErrorWithoutErrorHandling(e);
                     }
                 }
 
