@@ -368,7 +368,7 @@ public class HubDaldevelGatewaySubDataSource : DaldevelGatewaySubDataSource
                 {
                     if (connection.DaldevelGatewayTunnel.AllowRules.IsEmpty())
                     {
-                        return (null, MsgResources.ResourceManager.GetString(MsgResources.AtLeastOneJmuxRuleIsExpected));
+                        return (null, MsgResources.AtLeastOneJmuxRuleIsExpected);
                     }
 
                     var firstTargetFilter = connection.DaldevelGatewayTunnel.AllowRules.First().TargetFilter;
