@@ -113,10 +113,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             // success status; a network failure here propagates out of Login.
             if (!string.IsNullOrEmpty(serverConfiguration.EncryptionServiceUrl))
             {
-                var client = new System.Net.Http.HttpClient();
+                using var client = new System.Net.Http.HttpClient();
                 // Blocks on the async call from this synchronous method; running it through
                 // Task.Run keeps it off the caller's synchronization context.
-                var encryptionServiceHealth = Task.Run(() => client.GetAsync(serverConfiguration.EncryptionServiceUrl.TrimEnd('/') + "/healthz")).Result;
+                using var encryptionServiceHealth = Task.Run(() => client.GetAsync(serverConfiguration.EncryptionServiceUrl.TrimEnd('/') + "/healthz")).Result;
                 if (encryptionServiceHealth.IsSuccessStatusCode)
                 {
                     useEncryptionService = true;
