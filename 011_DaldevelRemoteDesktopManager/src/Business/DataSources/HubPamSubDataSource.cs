@@ -342,7 +342,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 return DaldevelHubDataSourceManager.GetPamVaults(dataSourceId);
             }
-            catch (ApiException ex)
+            catch (Exception ex)
             {
                 HandleException(ex);
                 return new PamPagedResult<PamTeamFolderViewModel>();
