@@ -58,9 +58,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             catch (Exception e)
             {
                 HandleException(e);
-                // The fallback ignores passwordListItemId and returns the base history for the
-                // whole connection.
-                return base.Get(connection);
+                // On failure no history is returned for the password list item.
+                return Array.Empty<PasswordHistory>();
             }
         }
 
