@@ -459,8 +459,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 DaldevelHubPersonalLegacyDataSourceManager.ResolvePasswords(ID, connection);
             }
-            catch
+            catch (HubPersonalApiException e)
             {
+                HandleApiException(e);
             }
         }
 
