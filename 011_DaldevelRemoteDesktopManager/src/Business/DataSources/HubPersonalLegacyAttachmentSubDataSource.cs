@@ -88,10 +88,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return null;
             }
 
-            // Unlike GetEmbeddedAttachment, Nothing is not turned into an empty string here, so it
-            // matches the enum name itself.
+            // As in GetEmbeddedAttachment, Nothing is turned into an empty string here, so it
+            // matches items whose PrivateSubType is empty.
             var privateSubTypeAsString =
-                Enum.GetName(typeof(PrivateAttachmentType), privateSubType);
+                privateSubType == PrivateAttachmentType.Nothing ?
+                    string.Empty :
+                    Enum.GetName(typeof(PrivateAttachmentType), privateSubType);
 
             try
             {
