@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override bool IsCustomImageSupported => Parent.IsCustomImageSupported;
         public override bool IsCustomOffline => Parent.IsCustomOffline;
-        public override bool IsCustomOfflineModeAvailable => Parent.IsCustomOffline;
+        public override bool IsCustomOfflineModeAvailable => Parent.IsCustomOfflineModeAvailable;
         protected override OfflineMode OfflineModeOverride => Parent.OfflineMode;
         public override bool IsDataSourceSettingsSupported => Parent.IsDataSourceSettingsSupported;
         public override bool IsEnterpriseDataSource => LicenseManager.IsDataSourceLicensed(this);
