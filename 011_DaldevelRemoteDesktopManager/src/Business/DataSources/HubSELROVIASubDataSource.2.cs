@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override void ClearMRUs()
         {
-            if (Parent?.Context?.User == null)
+            if (Parent?.Context?.User == null || this.Context.User.UserEntity == null)
             {
                 return;
             }
@@ -52,7 +52,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             Guid dataSourceId = this.Parent.ID;
-            // Only the user is checked here, not UserEntity as in AddSELROVIA.
+            // The user and UserEntity are checked above, as in AddSELROVIA.
             Guid userId = this.Context.User.UserEntity.ID;
 
             try
@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override List<SELROVIAConnection> GetMRUs()
         {
-            if (Parent?.Context?.User == null)
+            if (Parent?.Context?.User == null || this.Context.User.UserEntity == null)
             {
                 return new List<SELROVIAConnection>();
             }
