@@ -37,8 +37,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override void ClearMRUs()
         {
-            // Only User is checked here, not UserEntity, before reading UserEntity.ID.
-            if (Parent?.Context?.User == null)
+            // Both User and UserEntity are checked here before reading UserEntity.ID.
+            if (Parent?.Context?.User == null || Context?.User?.UserEntity == null)
                 return;
 
             if (Parent.IsOffline)
