@@ -283,15 +283,15 @@ public class HubSecuritySubDataSource : SecuritySubDataSource
 
             // Keeps administrators and users listed in either this vault's permissions or the
             // system vault permissions. Keys are compared as the ID's string form. The Where and
-            // Select run only when the caller enumerates the result, after this method has
-            // returned.
+            // Select run before this method returns.
             return DaldevelHubDataSourceManager.GetAllUsers(Parent.ID)
                 .Where(u =>
                     u.UserSecurity.IsAdministrator ||
                     vault.VaultPermissions.Users.ContainsKey(u.ID.ToString()) ||
                     systemSettings.SystemVaultPermissions.Users.ContainsKey(u.ID.ToString())
                 )
-                .Select(u => UserListItem.Create(u));
+                .Select(u => UserListItem.Create(u))
+                .ToList();
         }
         catch (Exception ex)
         {
