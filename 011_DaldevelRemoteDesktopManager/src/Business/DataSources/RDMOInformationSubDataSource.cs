@@ -93,6 +93,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             // Both calls go through HandleWebException, and ?.Data reads Data only when a response
             // object is returned.
             var dataSourceInfoEntity = rdmDataSource.HandleWebException(() => rdmDataSource.Client.GetDataSourceInfo()?.Data);
+            if (dataSourceInfoEntity == null) return;
             var detailInfo = rdmDataSource.HandleWebException(() => rdmDataSource.Client.GetDataSourceDetailInfo()?.Data);
 
             // The header and BeginTable come before any row, and EndTable closes the table after
@@ -134,15 +135,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
 			// Multiplying by 100d makes the division floating point, so 3 of 8 sessions gives 37.5
 			// instead of an integer-truncated 37.
-			var perc = (dataSourceInfoEntity.ConnectionCount * 100d) / dataSourceInfoEntity.MaxConnectionCount;
+			var perc = dataSourceInfoEntity.MaxConnectionCount > 0 ? (dataSourceInfoEntity.ConnectionCount * 100d) / dataSourceInfoEntity.MaxConnectionCount : 0d;
 			var text = GetProgressDisplayText(dataSourceInfoEntity.ConnectionCount, dataSourceInfoEntity.MaxConnectionCount, DataSourceInfoUnitDisplayType.NumberOnly);
             DataSourceInformationManager.AddRowBarChart(sb, UIResources.lblSessions, perc, text);
 
-            perc = (dataSourceInfoEntity.UserCount * 100d) / dataSourceInfoEntity.MaxUserCount;
+            perc = dataSourceInfoEntity.MaxUserCount > 0 ? (dataSourceInfoEntity.UserCount * 100d) / dataSourceInfoEntity.MaxUserCount : 0d;
             text = GetProgressDisplayText(dataSourceInfoEntity.UserCount, dataSourceInfoEntity.MaxUserCount, DataSourceInfoUnitDisplayType.NumberOnly);
             DataSourceInformationManager.AddRowBarChart(sb, UIResources.lblUsers, perc, text);
 
-            perc = (dataSourceInfoEntity.AttachmentSize * 100d) / dataSourceInfoEntity.MaxAttachmentSize;
+            perc = dataSourceInfoEntity.MaxAttachmentSize > 0 ? (dataSourceInfoEntity.AttachmentSize * 100d) / dataSourceInfoEntity.MaxAttachmentSize : 0d;
             // The bar gets the raw percentage while the label uses All, combining the percentage
             // with used and maximum size.
             text = GetProgressDisplayText(dataSourceInfoEntity.AttachmentSize, dataSourceInfoEntity.MaxAttachmentSize, DataSourceInfoUnitDisplayType.All);
