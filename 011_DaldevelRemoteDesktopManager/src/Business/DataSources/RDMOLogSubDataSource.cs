@@ -66,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             if (OfflineManager.IsOffline)
                 return null;
 
-            string data = DataSource.HandleWebException(() => DataSource.Client.GetHistoryData(connectionID, historyID).Data);
+            string data = DataSource.HandleWebException(() => DataSource.Client.GetHistoryData(connectionID, historyID)?.Data);
             if (string.IsNullOrEmpty(data))
                 return null;
 
