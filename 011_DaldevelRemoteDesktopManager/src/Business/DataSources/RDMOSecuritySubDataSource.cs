@@ -241,6 +241,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
 
                 bool ok = securityProvider.Initialize(Parent, configurationResult);
+                if (!ok)
+                {
+                    return false;
+                }
                 
                 settings.SecurityProviderName = securityProvider.Name;
                 settings.SecurityProviderSettings = configurationResult.Configuration;
