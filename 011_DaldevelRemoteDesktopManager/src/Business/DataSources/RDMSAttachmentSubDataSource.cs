@@ -205,6 +205,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 // A new token source is made per call. The cancel callback of the progress dialog
                 // cancels the token handed to the client.
                 CancellationTokenSource cancelTokenSource = new CancellationTokenSource();
+                bool uploadFailed = false;
                 UIManager.ShowCancellableWaitProgress(MsgResources.UploadingDocument, () =>
                 {
                     try
@@ -213,16 +214,25 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     }
                     catch (Exception ex)
                     {   
-                        // Upload errors are swallowed so the progress dialog closes normally.
-                        // Offline-switch exceptions are expected and left unlogged.
+                        // Upload errors are caught so the progress dialog closes normally, and are
+                        // reported once it has closed.
+                        // Offline-switch exceptions are expected and left unlogged and unreported.
                         if(!ErrorManager.IsException<TryGoOfflineException>(ex))
+                        {
+                                uploadFailed = true;
                                 LogManager.LogSilentError(ex);
+                        }
                     }
                 },
                     () =>
                 {
                     cancelTokenSource.Cancel();
                 });
+
+                if (uploadFailed)
+                {
+                    UIManager.ShowErrorMessage(MsgResources.UnableToSaveTheDocumentAnUnknownErrorOccurred);
+                }
             }
             else if (result.Result == SaveResult.MaxSizeAttachmentReached)
             {
