@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         private ConnectionInfoEntity[] dataSourceSettingsConnectionData;
         private BRAROVANOauthConnector oauthConnector;
         private string oAuthRefreshToken;
-        private byte[] lastCurrentMaxVersion = new byte[8];
+        private byte[] lastCurrentMaxVersion;
 
         public BRAROVANOauthTokenStore TokenStore { get; } = new BRAROVANOauthTokenStore();
 
@@ -1993,7 +1993,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override string GetConnectionCacheID(string repositoryID)
         {
-            var cacheValue = this.Client.GetCacheValues(Engine.RepositoryID);
+            var cacheValue = this.Client.GetCacheValues(repositoryID);
             if (cacheValue == null)
             {
                 return string.Empty;
