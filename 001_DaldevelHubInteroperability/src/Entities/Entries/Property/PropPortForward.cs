@@ -17,9 +17,9 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries.Property
         }
 
         /// <summary>
-        /// Reads known property keys into fields. All stops at the first unknown key, so properties
-        /// after it are not read, and the result is discarded. An empty value array for a known key
-        /// makes First throw.
+        /// Reads known property keys into fields. Unknown keys are skipped, so properties after them
+        /// are still read, and the result is discarded. An empty value array for a known key makes
+        /// First throw.
         /// </summary>
         public PropPortForward(AssetEmbeddedOrReferencedEntry assetEmbeddedOrReferencedEntry) : this()
         {
@@ -48,7 +48,7 @@ namespace Daldevel.Hub.Interoperability.Entities.Entries.Property
                         break;
 
                     default:
-                        return false;
+                        break;
                 }
 
                 return true;
