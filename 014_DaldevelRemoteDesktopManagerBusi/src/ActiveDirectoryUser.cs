@@ -76,7 +76,7 @@ public sealed class ActiveDirectoryUser : ActiveDirectorySamAccountObject
             }
 
             //Extended properties.
-            Email = user.Properties["email"].Value?.ToString() ?? string.Empty;
+            Email = user.Properties["mail"].Value?.ToString() ?? string.Empty;
             DisplayName = user.Properties["displayName"].Value?.ToString() ?? string.Empty;
             SAMAccountName = user.Properties["SamAccountName"].Value?.ToString() ?? string.Empty;
             IsLocked = isLockedFunc?.Invoke(user) ?? false;
