@@ -1,0 +1,51 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace RemoteDesktopManager.Tests;
+
+public class ConnectionSettingsSaveFaultTests
+{
+    [Fact]
+    public void SettingsLeftAtTheirDeclaredDefaultAreTheSameAfterSaveAndLoad()
+    {
+        var connection = new Connection { Name = "Entry" };
+        connection.Aws.QuickConnectPrivateKeyPromptForPassPhrase = true;
+        connection.Citrix.DisableCtrlAltDel = true;
+
+        var loaded = SerializationManager.LoadObjectFromString<Connection>(SerializationManager.SaveObjectToString(connection), false);
+
+        Assert.True(loaded.Aws.QuickConnectPrivateKeyPromptForPassPhrase);
+        Assert.True(loaded.Citrix.DisableCtrlAltDel);
+    }
+
+    [Fact]
+    public void AChromeRemoteDesktopPinIsSavedOnlyEncrypted()
+    {
+        var connection = new Connection { Name = "Entry", ConnectionType = ConnectionType.ChromeRemoteDesktop };
+        connection.ChromeRemoteDesktop.PIN = "482913";
+
+        var xml = SerializationManager.SaveObjectToString(connection);
+
+        Assert.DoesNotContain("482913", xml);
+        Assert.Equal("482913", SerializationManager.LoadObjectFromString<Connection>(xml, false).ChromeRemoteDesktop.PIN);
+    }
+
+    [Fact]
+    public void AnIPv6HostWithTwoColonsKeepsItsAddress()
+    {
+        Assert.Equal("[fe80::1]", BusinessHelper.TrimPort("[fe80::1]"));
+        Assert.Equal("[fe80::1]:3389", BusinessHelper.BuildHost("[fe80::1]", 3389));
+        Assert.Equal(-1, BusinessHelper.ExtractPort("fe80::1"));
+    }
+
+    [Fact]
+    public void AnEmbeddedEntrySetToExternalOpensExternally()
+    {
+        var connection = new Connection { Name = "Entry", DisplayMode = ConnectionDisplayMode.Undocked };
+
+        connection.DisplayMode = ConnectionDisplayMode.External;
+
+        Assert.Equal(ConnectionDisplayMode.External, connection.DisplayMode);
+    }
+}
