@@ -23,8 +23,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 			}
 
 			bool done = false;
-			while (!done && xmlReader.Read())
+			bool advanced = false;
+			while (!done && (advanced || xmlReader.Read()))
 			{
+				advanced = false;
 				switch (xmlReader.NodeType)
 				{
 					case XmlNodeType.Element:
@@ -53,6 +55,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 								break;
 						}
 
+						// Each branch leaves the reader on the node after the element.
+						advanced = true;
 						break;
 
 					case XmlNodeType.EndElement:
@@ -74,8 +78,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 		private static void HpRGSConnectionPropertyLoader_Int(HpRGSConnection pConnection, XmlReader xmlReader)
 		{
 			string key = xmlReader.Name;
-			// ReadElementContentAsString leaves the reader after the end tag, so the outer Read
-			// moves straight to the next sibling.
+			// ReadElementContentAsString leaves the reader after the end tag, on the next sibling,
+			// which the outer loop handles without another Read.
 			string value = xmlReader.ReadElementContentAsString();
 
 			if (key == "Port")
@@ -149,10 +153,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 			}
 
 			bool done = false;
+			bool advanced = false;
 			// If the stream ends before endElement, Read returns false and the loop exits with the
 			// properties read so far.
-			while (!done && xmlReader.Read())
+			while (!done && (advanced || xmlReader.Read()))
 			{
+				advanced = false;
 				switch (xmlReader.NodeType)
 				{
 					case XmlNodeType.Element:
@@ -173,6 +179,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 								break;
 						}
 
+						// Each branch leaves the reader on the node after the element.
+						advanced = true;
 						break;
 
 					case XmlNodeType.EndElement:
