@@ -77,10 +77,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool stop = false;
+            bool advanced = false;
             // Reading stops at the first end tag named endElementName, or when the input runs out.
             // End tags with other names are passed over.
-            while (!stop && xmlReader.Read())
+            while (!stop && (advanced || xmlReader.Read()))
             {
+                advanced = false;
                 switch (xmlReader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -112,6 +114,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 break;
                         }
 
+                        // Each branch leaves the reader on the node after the element.
+                        advanced = true;
                         break;
 
                     case XmlNodeType.EndElement:
@@ -419,10 +423,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             bool stop = false;
+            bool advanced = false;
             // The loop ends only on the end tag named endElementName. The child elements read
             // above are closed by their own end tags, which have other names.
-            while (!stop && xmlReader.Read())
+            while (!stop && (advanced || xmlReader.Read()))
             {
+                advanced = false;
                 switch (xmlReader.NodeType)
                 {
                     case XmlNodeType.Element:
@@ -456,6 +462,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 break;
                         }
 
+                        // Each branch leaves the reader on the node after the element.
+                        advanced = true;
                         break;
 
                     case XmlNodeType.EndElement:
