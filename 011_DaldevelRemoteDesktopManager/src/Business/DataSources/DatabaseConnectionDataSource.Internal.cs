@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
     {
         /// <summary>
         /// Merges key=value parts, keeping the first value of each key. The connection string wins
-        /// over AdvancedParameters, and key comparison is case-sensitive. Example:
+        /// over AdvancedParameters, whose keys are compared ignoring case. Example:
         /// "Server=a;Server=b" with "Timeout=30\nServer=c" gives "Server=a;Timeout=30;".
         /// </summary>
         protected virtual string InjectAdvancedSettings(string connectionString)
@@ -44,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             
             advancedSettings.Select(t => new KeyValuePair<string, string>(t.Split('=').FirstOrDefault() ?? string.Empty, t))
                 .Where(t => !string.IsNullOrEmpty(t.Key)).ToList()
-                .ForEach(i => { if (output.All(p => p.Key != i.Key)) output.Add(i); });
+                .ForEach(i => { if (output.All(p => !string.Equals(p.Key, i.Key, StringComparison.OrdinalIgnoreCase))) output.Add(i); });
             
             return StringUtils.EnsureTraillingString(output.Select(p => p.Value).Aggregate((p, n) => p + ";" + n), ";");
         }
