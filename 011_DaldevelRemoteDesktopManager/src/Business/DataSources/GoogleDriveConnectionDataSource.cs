@@ -147,7 +147,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             //Remove all unwanted connections from the collection
-            foreach (var indice in indices)
+            foreach (var indice in indices.OrderByDescending(x => x))
             {
                 connections.RemoveAt(indice);
             }
