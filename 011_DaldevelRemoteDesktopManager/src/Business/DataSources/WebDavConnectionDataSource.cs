@@ -238,7 +238,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
             }
 
-            foreach (int i in index)
+            foreach (int i in index.OrderByDescending(x => x))
             {
                 connList.RemoveAt(i);
             }
