@@ -244,7 +244,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
             }
 
-            foreach (var index in indexList)
+            foreach (var index in indexList.OrderByDescending(x => x))
             {
                 connectionslist.RemoveAt(index);
             }
