@@ -110,17 +110,24 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             bool useEncryptionService = false;
             // The encryption service is requested only when its /healthz endpoint answers with a
-            // success status; a network failure here propagates out of Login.
+            // success status; a network failure here simply leaves it out.
             if (!string.IsNullOrEmpty(serverConfiguration.EncryptionServiceUrl))
             {
                 using var client = new System.Net.Http.HttpClient();
-                // Blocks on the async call from this synchronous method; running it through
-                // Task.Run keeps it off the caller's synchronization context.
-                using var encryptionServiceHealth = Task.Run(() => client.GetAsync(serverConfiguration.EncryptionServiceUrl.TrimEnd('/') + "/healthz")).Result;
-                if (encryptionServiceHealth.IsSuccessStatusCode)
+                try
                 {
-                    useEncryptionService = true;
-                    extraAuthenticationParams.Add("use_encryption_service", "true");
+                    // Blocks on the async call from this synchronous method; running it through
+                    // Task.Run keeps it off the caller's synchronization context.
+                    using var encryptionServiceHealth = Task.Run(() => client.GetAsync(serverConfiguration.EncryptionServiceUrl.TrimEnd('/') + "/healthz")).Result;
+                    if (encryptionServiceHealth.IsSuccessStatusCode)
+                    {
+                        useEncryptionService = true;
+                        extraAuthenticationParams.Add("use_encryption_service", "true");
+                    }
+                }
+                catch (AggregateException e)
+                {
+                    LogManager.LogSilentErrorWithoutErrorHandling(e);
                 }
             }
 
