@@ -82,13 +82,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     try
                     {
-                        // A failure reading system settings is only logged and leaves newVersion
-                        // false, so the old vault is used.
+                        // A failure reading system settings is logged and ends the browse.
                         newVersion = client.GetSystemSettings().HubPersonalMigrationComplete;
                     }
                     catch (Exception e)
                     {
                         LogManager.LogDebug(e);
+                        return new CredentialDynamicParameterBrowseResult(false);
                     }
                 }
                
