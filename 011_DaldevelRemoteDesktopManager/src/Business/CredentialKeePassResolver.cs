@@ -66,12 +66,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                     DataSourceUserSettings myAccountSettings = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.KeePassSaveLocation, engine);
                     if (string.IsNullOrEmpty(myAccountSettings.KeePassFilename))
                     {
-                        // A true result from the settings dialog cancels the connection. A false
-                        // one goes on with whatever filename the settings hold, even an empty one.
-                        if (Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.KeePassSSO, engine))
+                        // A false result from the settings dialog cancels the connection, and
+                        // otherwise the settings are read again.
+                        if (!Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.KeePassSSO, engine))
                         {
                             throw new UserCancelConnectionException();
                         }
+
+                        myAccountSettings = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.KeePassSaveLocation, engine);
                     }
 
                     dbPath = VariableManager.ExpandVariables(myAccountSettings.KeePassFilename);
