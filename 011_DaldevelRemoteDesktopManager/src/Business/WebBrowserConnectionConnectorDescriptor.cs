@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                             : new OverviewRowHref() { ClassName = "UserName", Label = UIResources.lblUserName, Value = credInfo.UserName, Href = ProtocolHandlerManager.GenerateUriExecuteAction(ProtocolHandlerExecuteAction.Username), ButtonSvg = ImageResources.GetSvgRaw(SvgNames.Copy2, HtmlExportManager.ActionButtonColor) });
 
                         htmlBuilder.Add(isSubConnection? new OverviewRow() { ClassName = "Domain", Label = UIResources.lblDomain, Value = credInfo.Domain }
-                            : new OverviewRowHref() { ClassName = "Domain", Label = UIResources.lblDomain, Value = credInfo.Domain, Href = credInfo.Domain, ButtonSvg = ImageResources.GetSvgRaw(SvgNames.Home, HtmlExportManager.ActionButtonColor) });
+                            : new OverviewRowHref() { ClassName = "Domain", Label = UIResources.lblDomain, Value = credInfo.Domain, Href = ProtocolHandlerManager.GenerateUriExecuteAction(ProtocolHandlerExecuteAction.CopyDomain), ButtonSvg = ImageResources.GetSvgRaw(SvgNames.Copy2, HtmlExportManager.ActionButtonColor) });
 
 
                         // The reveal button is offered only outside Full mode, when the context
