@@ -66,12 +66,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                     DataSourceUserSettings myAccountSettings = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.KeePassSaveLocation, engine);
                     if (string.IsNullOrEmpty(myAccountSettings.KeePassFilename))
                     {
-                        // A true result from the settings dialog cancels the connection. A false
-                        // one goes on with whatever filename the settings hold, even an empty one.
-                        if (Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.KeePassSSO, engine))
+                        // A false result from the settings dialog cancels the connection, and
+                        // otherwise the settings are read again.
+                        if (!Kernel.UIService.ShowMyAccountSettings(MyAccountSettingsType.KeePassSSO, engine))
                         {
                             throw new UserCancelConnectionException();
                         }
+
+                        myAccountSettings = MyAccountSettingsManager.GetUserSettings(engine.Context.UserSettings.KeePassSaveLocation, engine);
                     }
 
                     dbPath = VariableManager.ExpandVariables(myAccountSettings.KeePassFilename);
@@ -111,14 +113,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                         if (Kdbx == null)
                         {
-                            string newPassword = Kernel.UIService.ShowLoginPassword(BusinessResources.CredentialResolverConnectionType_KeePass, ImageResources.GetSvgLargeImage(SvgNames.Keepass, ImagePaletteType.OutlineColor), null, null, true);
-                            // The dialog is shown before the mode check, so in modes other than
-                            // automatic retrieval the user is still prompted, and the call then
-                            // returns false.
+                            // In modes other than automatic retrieval the call returns false
+                            // before the user is prompted.
                             if (CredentialResolveMode != CredentialResolveMode.AutomaticCredentialRetrieval)
                             {
                                 return false;
                             }
+                            string newPassword = Kernel.UIService.ShowLoginPassword(BusinessResources.CredentialResolverConnectionType_KeePass, ImageResources.GetSvgLargeImage(SvgNames.Keepass, ImagePaletteType.OutlineColor), null, null, true);
 
                             if (string.IsNullOrEmpty(newPassword))
                             {
@@ -154,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (OptionManager.Options.KeePassFileChecking != TriStateBoolean.Disable && !string.IsNullOrEmpty(dbPath))
                 {
                     bool existFile = false;
-                    if (!credentials.KeepassOpenFromUrl)
+                    if (!openFromUrl)
                     {
                         foreach (var s in dbPath.Split(';'))
                         {
@@ -271,9 +272,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 switch (defaultBoolean)
                                 {
                                     case DefaultBoolean.True:
-                                        // Variables are expanded after lowercasing in the
-                                        // case-insensitive branch, so expanded values keep their
-                                        // own case there.
+                                        // Variables are expanded before lowercasing in the
+                                        // case-insensitive branch, so expanded values are
+                                        // lowercased there too.
                                         if (!accountName.Contains(VariableManager.ExpandVariables(credentials.KeepassFilter)))
                                         {
                                             continue;
@@ -281,7 +282,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                         filteredAccountList.Add(account);
                                         break;
                                     case DefaultBoolean.False:
-                                        if (!accountName.ToLower().Contains(VariableManager.ExpandVariables(credentials.KeepassFilter.ToLower())))
+                                        if (!accountName.ToLower().Contains(VariableManager.ExpandVariables(credentials.KeepassFilter).ToLower()))
                                         {
                                             continue;
                                         }
@@ -522,6 +523,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 // Only references of the "@I:" kind are looked up. Any other recorded piece ends
                 // the whole resolution with an empty result, not just that piece.
+                string textBeforePass = keepassWithRef;
                 foreach (var reference in referenceList)
                 {
                     // Internal refs
@@ -549,7 +551,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                         string item = GetKeePassItem(settings, keepassUuid, targetID, vault);
 
                         // A reference whose entry or field comes back empty stays in the text as
-                        // written, so the recursive call below sees it again.
+                        // written.
                         if (!String.IsNullOrEmpty(item))
                         {
                             keepassWithRef = keepassWithRef.Replace(reference, item);
@@ -567,7 +569,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
 
                 //recursive call to resolve nested references
-                if (keepassWithRef.Contains("{REF:"))
+                if (keepassWithRef.Contains("{REF:") && keepassWithRef != textBeforePass)
                 {
                     return KeePassResolveREF(settings, keepassWithRef, credentialResolveMode, vault, otpInfo);
                 }

@@ -43,6 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 username = credentialsConnection.DaldevelHubPersonalUsername;
             }
             
+            HttpClient httpClient = null;
             try
             {
                 // An empty server on the entry falls back to the default personal server.
@@ -52,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 
                 var clientDelegate = new HubCredentialWebAuthentication(server, username);
                 
-                var httpClient = new HttpClient(new HubClientCredentialDelegate(clientDelegate));
+                httpClient = new HttpClient(new HubClientCredentialDelegate(clientDelegate));
                 var client = new HubClient(clientDelegate.Host, httpClient);
                 
                 bool login = true;
@@ -81,13 +82,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     try
                     {
-                        // A failure reading system settings is only logged and leaves newVersion
-                        // false, so the old vault is used.
+                        // A failure reading system settings is logged and ends the browse.
                         newVersion = client.GetSystemSettings().HubPersonalMigrationComplete;
                     }
                     catch (Exception e)
                     {
                         LogManager.LogDebug(e);
+                        return new CredentialDynamicParameterBrowseResult(false);
                     }
                 }
                
@@ -137,6 +138,10 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 LogManager.LogDebug(ex);
                 return new CredentialDynamicParameterBrowseResult(false);
+            }
+            finally
+            {
+                httpClient?.Dispose();
             }
         }
 
