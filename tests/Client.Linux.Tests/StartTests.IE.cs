@@ -74,6 +74,9 @@ public partial class StartTests
         SaveAs(file);
 
         Assert.True(SpinWait.SpinUntil(() => File.Exists(file) && File.ReadAllText(file).Contains("Json server"), TimeSpan.FromSeconds(30)));
+        // The main thread writes the file in one call (ImportExportService.ExportToRDMFile): its next turn comes once the
+        // whole file is written.
+        gtk.Run(() => 0);
         Assert.Contains(JsonImportManager.Import(engine, file, null).Connections, c => c.ID == entry.ID && c.Name == "Json server");
         gtk.Run(() => ConnectionManager.DeleteConnection(engine.DataSource, entry));
     }
