@@ -605,6 +605,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (credentialInfo is null)
                     return false;
 
+                if (!credentialInfo.CanUseInsecure)
+                {
+                    TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.UnableToCopyToTheClipboardTheValueIsProtected, ImageResources.GetSvgLargeImage(SvgNames.Warning, ImagePaletteType.Small, ImageEffect.None));
+                    return false;
+                }
+
                 password = credentialInfo.Password;
                 description = credentialInfo.Description;
             }
