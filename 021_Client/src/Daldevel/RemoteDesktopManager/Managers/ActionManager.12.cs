@@ -203,19 +203,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
             string webUrl = currentConnection.DataEntry.Url;
             if (webUrl != null)
             {
-                // Each replacement starts again from DataEntry.Url, not from the already replaced
-                // webUrl.
+                // Each replacement continues from the already replaced webUrl.
                 if (webUrl.Contains(VariableManager.HostVariable))
                 {
-                    webUrl = currentConnection.DataEntry.Url.Replace(VariableManager.HostVariable, currentConnection.DataEntry.Host);
+                    webUrl = webUrl.Replace(VariableManager.HostVariable, currentConnection.DataEntry.Host);
                 }
                 if (webUrl.Contains(VariableManager.HostParentVariable))
                 {
-                    webUrl = currentConnection.DataEntry.Url.Replace(VariableManager.HostParentVariable, currentConnection.ParentLegacy?.Host);
+                    webUrl = webUrl.Replace(VariableManager.HostParentVariable, currentConnection.ParentLegacy?.Host);
                 }
                 if (webUrl.Contains(VariableManager.HostWithoutDomainVariable))
                 {
-                    webUrl = currentConnection.DataEntry.Url.Replace(VariableManager.HostWithoutDomainVariable, VariableManager.GetHostWithoutDomain(currentConnection.DataEntry.Host));
+                    webUrl = webUrl.Replace(VariableManager.HostWithoutDomainVariable, VariableManager.GetHostWithoutDomain(currentConnection.DataEntry.Host));
                 }
             }
             conn.WebBrowserUrl = webUrl;
