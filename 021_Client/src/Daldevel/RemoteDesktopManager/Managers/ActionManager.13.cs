@@ -266,7 +266,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     try
                     {
-                        subs.ForEach(c => c.Group = connection.Group);
+                        subs.ForEach(c =>
+                        {
+                            c.Group = connection.Group;
+                            ConnectionManager.SaveConnection(engine.DataSource, c);
+                        });
                     }
                     finally
                     {
