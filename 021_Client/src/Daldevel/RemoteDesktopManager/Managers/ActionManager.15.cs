@@ -51,7 +51,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // view. Each must also be editable, or the source must be a personal hub, and must not
             // be sealed. Entries whose legacy parent is one of the selected groups are left out of
             // the list.
-            var connectionList = currentConnections.Where(c => engine.Security.CanViewPassword(c, false, false) && engine.Role.CanViewSensitiveInformation(c) && (engine.Security.EnableEdit(c) || engine.DataSource.IsHubPersonal) && (c.ParentLegacy == null || (c.ParentLegacy != null && !currentConnectionsWithGroups.Contains(c.ParentLegacy))) && c.SealState != SealState.Sealed).ToList();
+            var connectionList = currentConnections.Where(c => engine.Security.CanExport(c, true, false) && engine.Security.CanViewPassword(c, false, false) && engine.Role.CanViewSensitiveInformation(c) && (engine.Security.EnableEdit(c) || engine.DataSource.IsHubPersonal) && (c.ParentLegacy == null || (c.ParentLegacy != null && !currentConnectionsWithGroups.Contains(c.ParentLegacy))) && c.SealState != SealState.Sealed).ToList();
             // The dialog opens when at least one entry in the whole selection may be exported,
             // even if connectionList is empty.
             if (currentConnections.Any(c => engine.Security.CanExport(c, true, false)))
@@ -180,19 +180,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void BackupFile(ConnectionEngine engine)
         {
-            // .Result blocks the calling thread until each backup call finishes. Nothing is shown
-            // when the first call returns false.
+            // .Result blocks the calling thread until the backup call finishes.
             if (BackupManager.BackupForceAsync(engine.DataSource, true).Result)
             {
-                if (BackupManager.BackupForceAsync(engine.DataSource, true).Result)
-                {
-                    UIManager.ShowMessage(MsgResources.BackupCreated);
-                }
-                else
-                {
-                    UIManager.ShowErrorMessage(MsgResources.BackupFailed);
-                }
-
+                UIManager.ShowMessage(MsgResources.BackupCreated);
+            }
+            else
+            {
+                UIManager.ShowErrorMessage(MsgResources.BackupFailed);
             }
         }
 
@@ -346,13 +341,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void RefreshAllVaults(ConnectionEngine engine, bool differOnIdle = true)
         {
-            // When true, the refresh is queued on the GTK main loop. Otherwise it runs on the
+            // When true, the refresh is started from the GTK main loop. Either way it runs on the
             // thread pool.
             if (differOnIdle)
             {
                 Gtk.Application.Invoke((e, args) =>
                 {
-                    RefreshAllVaultsAsync(engine);
+                    Task.Run(() => RefreshAllVaultsAsync(engine));
                 });
             }
             else
@@ -1151,7 +1146,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     connection.MetaInformation.Shortcuts = new ListToStringConverter<(Guid, string, string)>(RDMConvert.ToStrings).ConvertShortcut(selectedShortcut);
 
-                    if (favoriteDataSource.Any())
+                    if (favoriteDataSource.Any() && selectedShortcuts.Any(sc => sc.Item1 == connection.ID))
                     {
                         connection.Group = selectedShortcuts.First(sc => sc.Item1 == connection.ID).Item2;
                     }
@@ -1313,7 +1308,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                   {
                                       return ConnectionManager.SaveConnectionAsync(data.Engine.DataSource, c.Entry,
                                           skipLog: true);
-                                  })
+                                  }).Unwrap()
                               ?? Task.CompletedTask
                             : ConnectionManager.SaveConnectionAsync(data.Engine.DataSource, c.Entry, skipLog: true);
                     }
@@ -1439,7 +1434,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     if(s.UseVault)
                     {
-                        var connectionVault = engine.DataSource.AllVaultConnections.First(x => x.ID.ToString() == s.VaultID);
+                        var connectionVault = engine.DataSource.AllVaultConnections.FirstOrDefault(x => x.ID.ToString() == s.VaultID);
                         s.VaultID = connectionVault?.ID.ToString();
                         newConnections.Add(s);
                     }
