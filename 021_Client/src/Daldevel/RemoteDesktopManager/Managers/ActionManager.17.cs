@@ -476,7 +476,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             AddConnectionWindow sl = new AddConnectionWindow();
             // The group is captured before the selection dialog runs, so an entry with no group
             // lands in the folder that was current when the action started.
-            var oldGroup = source.CurrentGroup;
+            var oldGroup = source?.CurrentGroup;
 
             try
             {
