@@ -480,7 +480,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }).ToArray();
 
 
-            var win = new SelectEntryWindow(engine, ConnectionContent.Any)
+            using var win = new SelectEntryWindow(engine, ConnectionContent.Any)
             {
                 HeaderTitle = UIResources.lblHostList,
                 HeaderImage = (Gdk.Pixbuf)ImageResources.GetSvgLargeImage(SvgNames.Host, ImagePaletteType.Settings)
@@ -624,7 +624,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             var credentialType = CredentialTypeManager.Find(engine, currentConnection);
-            if (credentialType != null && !credentialType.SupportCopyCredentials)
+            if (credentialType != null && (!credentialType.SupportCopyCredentials || !credentialType.SupportCopyDomain))
             {
                 return false;
             }
