@@ -155,7 +155,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             using var window = new ChangeMasterKeyWindow();
 
-            if (window.Run() != (int)ResponseType.Cancel)
+            var response = window.Run();
+            if (response == (int)ResponseType.Ok || response == (int)ResponseType.Reject)
             {
                 // The old key is kept while saving so the data can be moved from the old key to
                 // the new one; it is cleared right after the save.
