@@ -339,7 +339,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (source.CurrentConnections?.Length == 0)
+            if ((source.CurrentConnections?.Length ?? 0) == 0)
             {
                 return;
             }
@@ -702,7 +702,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
                 else if (engine.DataSourceSettings.IsAutoCheckIn)
                 {
-                    expiration = DateTime.UtcNow.AddMinutes(ConnectionManager.DataSourceSettings.AutoCheckInAfter);
+                    expiration = DateTime.UtcNow.AddMinutes(engine.DataSourceSettings.AutoCheckInAfter);
                 }
 
                 AnalyticsManager.AddFeatureEvent(FeatureType.CheckOut, "", "", "");
