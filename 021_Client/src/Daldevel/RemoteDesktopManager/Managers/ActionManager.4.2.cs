@@ -216,7 +216,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         subConnection.ParentID = newConnection.ID.ToString();
                         subConnection.Group = newConnection.Group;
                         subConnection.Name = ConnectionManager.FormatCopyName(subConnection, subConnection.Group);
-                        ConnectionManager.AddConnection(dataSource, subConnection);
                     }
                 }
 
