@@ -315,7 +315,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static void ExecuteMacroScriptTool(Connection currentConnection, Connection sessionTool, ExecuteMacroScriptMode mode, bool waitForExit = false, bool disableAutomaticallyOpenTargetConnection = false, ConnectionEngine engine = null)
         {
-            ExecuteTypingMacro(sessionTool, mode, engine, currentConnection);
+            ExecuteMacroScript(currentConnection, sessionTool, mode, waitForExit, disableAutomaticallyOpenTargetConnection);
         }
 
         public static void ExecuteTypingMacro(Connection currentConnection, ExecuteMacroScriptMode mode, ConnectionEngine engine, Connection connection = null)
