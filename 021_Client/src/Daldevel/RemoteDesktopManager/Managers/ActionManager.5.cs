@@ -102,6 +102,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         // On this data source the folder is duplicated with a single
                         // DuplicateFolder call. Sub-entries are not added one by one, as they are
                         // in the path further down.
+                        var folderCanEdit = engine.Security.CanEdit(currentConnection);
+                        if (!folderCanEdit.Result)
+                        {
+                            UIManager.ShowAccessDenied(folderCanEdit);
+                            return null;
+                        }
+
                         return DuplicateBRAROVANFolder(engine, currentConnection, connectionSource);
                     }
                 
@@ -362,8 +369,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var exportWindow = new ExportDocumentationMarkdownWindow();
             try
             {
-                // Only Cancel aborts. Any other response goes ahead with the export.
-                if (exportWindow.Run() == (int)Gtk.ResponseType.Cancel) return;
+                // Cancel or closing the window aborts. Any other response goes ahead with the export.
+                var exportResponse = exportWindow.Run();
+                if (exportResponse == (int)Gtk.ResponseType.Cancel || exportResponse == (int)Gtk.ResponseType.DeleteEvent) return;
 
                 var imageFailed = new List<AttachmentItem>();
                 var markdownFailed = new List<ConnectionHandbookPage>();
@@ -413,21 +421,21 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         }
                     }
 
-                    foreach (var markdown in markdownFailed)
-                    {
-                        failedText += markdown.DisplayName + " " + UIResources.lblFailed + "\n";
-                    }
-
-                    foreach (var image in imageFailed)
-                    {
-                        failedText += image.Filename + " " + UIResources.lblFailed + "\n";
-                    }
-
                     // The export is logged only when at least one page of this entry was written.
                     if (hasSuccess)
                     {
                         LogManager.LogConnectionDocumentationExported(engine, connection);
                     }
+                }
+
+                foreach (var markdown in markdownFailed)
+                {
+                    failedText += markdown.DisplayName + " " + UIResources.lblFailed + "\n";
+                }
+
+                foreach (var image in imageFailed)
+                {
+                    failedText += image.Filename + " " + UIResources.lblFailed + "\n";
                 }
 
                 // The failure count adds failed images and failed pages together.
