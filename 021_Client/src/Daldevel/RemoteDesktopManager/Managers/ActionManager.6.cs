@@ -136,16 +136,19 @@ public static partial class ActionManager
         ConnectionOverrideManager.EditConnectionOverride(engine, connection, overrideMode);
     }
 
+    private static string editDataSourcePendingId;
+
     public static void EditDataSource(ConnectionEngine engine, string dataSourceID = null)
     {
         // This timer re-enters EditDataSource every 50 ms until neither the synchronizers nor the
         // refresh timer are running. System.Timers.Timer raises Elapsed on a thread-pool thread,
-        // not the GTK thread.
+        // so the tick hands the call to the GTK thread.
         if (editDataSourceTimer == null)
         {
             editDataSourceTimer = new System.Timers.Timer();
             editDataSourceTimer.Elapsed += RefreshTimerOnTick;
             editDataSourceTimer.Interval = 50;
+            editDataSourceTimer.AutoReset = false;
         }
 
         SyncTypeManager.Disabled = true;
@@ -154,6 +157,7 @@ public static partial class ActionManager
         if (SyncTypeManager.Running || ConnectionManager.RefreshTimerRunning)
         {
             UIManager.ShowWaitProgress(MsgResources.WaitingForSynchronizers);
+            editDataSourcePendingId = dataSourceID;
             editDataSourceTimer.Enabled = true;
             // The flags set above stay set during the wait, so no new synchronization or refresh
             // starts. Only the finally block below clears them once the dialog path actually runs.
@@ -236,7 +240,8 @@ public static partial class ActionManager
     {
         // The engine is passed as null because EditDataSource replaces it with the chosen data
         // source's engine before using it.
-        EditDataSource(null);
+        var pendingId = editDataSourcePendingId;
+        Gtk.Application.Invoke((s, a) => EditDataSource(null, pendingId));
     }
 
     public static void EditDataSourceMFA(BaseConnectionDataSource dataSource)
