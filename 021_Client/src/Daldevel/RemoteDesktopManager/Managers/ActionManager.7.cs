@@ -407,7 +407,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			// the UI.
 			Task.Run(() =>
 			{
-				if (BackupManager.BackupForceAsync(engine.DataSource, true).Result)
 				{
 					if (BackupManager.BackupForceAsync(engine.DataSource, true).Result)
 					{
