@@ -345,7 +345,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     var result = DoOpenConnection(engine, UIManager.FrmMain, new[] { currentConnection }, openConnectionParameter);
 
-                    CheckCollapseOnOpen(currentConnection);
+                    CheckMinimizeOnOpen(currentConnection, openConnectionParameter.Mode);
 
                     return result;
                 }
@@ -359,13 +359,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                         var result = DoOpenConnection(engine, UIManager.FrmMain, new[] { currentConnection }, openConnectionParameter);
 
-                        CheckCollapseOnOpen(currentConnection);
+                        CheckMinimizeOnOpen(currentConnection, openConnectionParameter.Mode);
 
                         return result;
                     }
                     catch (Exception ex)
                     {
                         LogManager.LogDebug(ex);
+                        UIManager.ShowErrorMessage(ex.Message);
                     }
 
                     return null;
@@ -457,14 +458,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (batchEditInformation)
             {
-                if (!ValidateBatchEditInformation(engine, refreshedConnections))
+                if (!ValidateBatchEditInformation(engine, connectionToSend))
                 {
                     return Array.Empty<Connection>();
                 }
             }
             else
             {
-                if (!ValidateBatchEdit(engine, refreshedConnections))
+                if (!ValidateBatchEdit(engine, connectionToSend))
                 {
                     return Array.Empty<Connection>();
                 }
