@@ -435,7 +435,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var dialog = new Windows.AddConnectionWindow(engine);
             // Captured before the dialog runs and used as the group when the chosen entry has
             // none.
-            var currentGroup = source.CurrentGroup;
+            var currentGroup = source?.CurrentGroup;
             try
             {
                 if (dialog.Run() != -3)
@@ -494,14 +494,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             using var dialogProperty = ConnectionEditorManager.GetEditor(engine, item);
 
             int response;
-            // The editor runs again as long as it returns -2. A response of -6 cancels, and every
-            // other response saves.
+            // The editor runs again as long as it returns -2. Only a response of -3 saves, and
+            // every other response cancels.
             do
             {
                 response = dialogProperty.Run();
             } while (response == -2);
 
-            if (response == -6)
+            if (response != -3)
             {
                 return;
             }
