@@ -271,7 +271,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             RegisterActionState(FileMenuGroup.OnlineAccount, true);
             RegisterActionState(FileMenuGroup.OnlineAccount, true);
             RegisterActionState(FileMenuGroup.DataSourceBackup, true, (source, states) => OnlineBackupEnabled(states) || LocalBackupEnabled(states));
-            RegisterActionState(FileMenuGroup.DataSourceLocalBackup, true, (source, states) => OnlineBackupEnabled(states));
+            RegisterActionState(FileMenuGroup.DataSourceLocalBackup, true, (source, states) => LocalBackupEnabled(states));
             // Offered only while no cloud account is logged in and policy allows the online
             // account.
             RegisterActionState(FileMenuGroup.DataSourceCloudLogin, true, (source, states) => OnlineBackupEnabled(states) && !CloudManager.IsLogged && !PolicyManager.Policy.DisableOnlineAccount, (engine, source) =>
