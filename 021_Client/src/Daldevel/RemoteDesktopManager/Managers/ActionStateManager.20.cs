@@ -595,8 +595,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         #region AddCredential
 
         /// <summary>
-        /// Visible is the negation of AreCredentialsAvailable, so this item shows only when that
-        /// helper returns false. Enabled omits the child-selection and private-vault checks used by
+        /// Visible follows AreCredentialsAvailable, so this item shows only when that
+        /// helper returns true. Enabled omits the child-selection and private-vault checks used by
         /// the other add actions.
         /// </summary>
         public static ActionState AddCredentialState
@@ -607,7 +607,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     addCredentialState = new ActionState()
                     {
-                        Visible = (source, states) => { return AreCredentialsAvailable(states) == false; },
+                        Visible = (source, states) => { return AreCredentialsAvailable(states); },
                         Enabled = (source, states) => { return AllowEnabledEvenOffline(states) && states.Engine.DefaultEngine.IsOnlineOrWritableOffline && states.CanAdd; },
                         Command = (source) => { ActionManager.AddEntry(source, AddConnectionType.Credential); }
                     };
