@@ -39,8 +39,8 @@ public static partial class ActionStateManager
             if (!ActionManager.CanViewPassword(connection, EngineCurrencyManager.EngineOrDefault(connection)))
             {
                 // Blocked entries are cloned with their ids and children. The clone serves only to
-                // build the name list shown in the result window; the copy works on the original
-                // objects in copiableConnections.
+                // build the name list shown in the result window; copiable entries are cloned too,
+                // so the copy never changes the stored objects.
                 notCopiableConnections.Add((connection.Clone(copyId: true, copyChildren: true), SecurityRoleRight.CanViewPassword));
             }
             else if (!EngineCurrencyManager.CurrentUIEngine.Role.CanViewSensitiveInformation(connection))
@@ -53,7 +53,7 @@ public static partial class ActionStateManager
             }
             else
             {
-                copiableConnections.Add(connection);
+                copiableConnections.Add(connection.Clone(copyId: true, copyChildren: true));
             }
         }
 
@@ -84,7 +84,7 @@ public static partial class ActionStateManager
         foreach (Business.Connection connection in copiableConnections)
         {
             // Entries that passed the view-password check can still be barred from revealing it.
-            // Their credentials are cleared on the connection object itself before sensitive
+            // Their credentials are cleared on the cloned copy before sensitive
             // values are resolved, so nothing that cannot be revealed is put on the clipboard.
             if (!EngineCurrencyManager.EngineOrDefault(connection).Security.AllowRevealPassword(connection))
             {
@@ -99,10 +99,6 @@ public static partial class ActionStateManager
         var initialParams = OptionManager.Options.CopyOptionParameters;
         using var window = new Windows.CopyOptionsWindow(copiableConnections.ToArray());
 
-        // Each entry is logged as copied once the options window is built, before the user
-        // confirms it, so an entry is logged even if the dialog is cancelled.
-        copiableConnections.ForEach(LogManager.LogConnectionCopied);
-
         // The wait indicator is hidden before the options dialog opens so the dialog can take
         // input. It is shown again just before the copy, and the finally block hides it on every
         // path out, including the early returns.
@@ -114,6 +110,9 @@ public static partial class ActionStateManager
         }
 
         UIManager.ShowWaitProgress($"{MsgResources.Copying}...");
+
+        // Each entry is logged as copied only once the user has confirmed the copy.
+        copiableConnections.ForEach(LogManager.LogConnectionCopied);
 
         ClipboardManager.Copy(items: copiableConnections.ToArray(), parameters: window.CopyParameters);
     }
