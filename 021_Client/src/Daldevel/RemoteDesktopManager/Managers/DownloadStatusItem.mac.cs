@@ -250,6 +250,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 IsDownloading = false;
                 DownloadSpeed = 0;
+                CurrentSize = cachedCurrentSize;
                 Message = errorMessage;
             }, false, false);
         }
