@@ -916,8 +916,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The view is remembered only after Open returns. Close(IEmbeddedView) clears it
             // again.
             var dashboardView = new EmbeddedBRAROVANPamDashboardView(null, new PamDashboardManager(rdmsConDataSource.Pam), true);
-            Open(dashboardView.DashboardConnection, dashboardView, false, OpenConnectionMode.Normal, false, null);
-            PamDashboardView = dashboardView;
+            if (Open(dashboardView.DashboardConnection, dashboardView, false, OpenConnectionMode.Normal, false, null) != null)
+            {
+                PamDashboardView = dashboardView;
+            }
         }
 
         public static void FocusSharedConnectionLogs()
