@@ -863,9 +863,9 @@ public static class EmbeddedViewManager
         }
         else
         {
-            // A connection whose Visibility is True gets no tab at all, yet the page is still
+            // A connection whose Visibility is False gets no tab at all, yet the page is still
             // added to children below.
-            if(connection?.Visibility != DefaultBoolean.True)
+            if(connection?.Visibility != DefaultBoolean.False)
             {
                 AddTab(embeddedContainer);
             }
