@@ -61,13 +61,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             AppendDevices(tree, remoteSystemInformation, title, html);
 
             // LogicalDrives
-            AppendSection(tree, remoteSystemInformation?.LogicalDrives?.ToArray(), html, UIResources.gbLogicalDrives, title, "Name", "CDRom", SvgNames.Drive);
+            AppendSection(tree, remoteSystemInformation?.LogicalDrives?.ToArray(), html, UIResources.gbLogicalDrives, title, "Name", "LogicalDrives", SvgNames.Drive);
 
             // NetworkAdapters
-            AppendSection(tree, remoteSystemInformation?.NetworkAdapters?.ToArray(), html, UIResources.gbNetworkAdapters, title, "Description", "CDRom", SvgNames.Network);
+            AppendSection(tree, remoteSystemInformation?.NetworkAdapters?.ToArray(), html, UIResources.gbNetworkAdapters, title, "Description", "NetworkAdapters", SvgNames.Network);
 
             // Shares
-            AppendSection(tree, remoteSystemInformation?.Shares?.ToArray(), html, UIResources.lblShares, title, "Name", "CDRom", SvgNames.Share);
+            AppendSection(tree, remoteSystemInformation?.Shares?.ToArray(), html, UIResources.lblShares, title, "Name", "Shares", SvgNames.Share);
 
             // StartUps
             AppendSection(tree, remoteSystemInformation?.StartUps?.ToArray(), html, UIResources.gbStartUp, title, "Name", "StartUp", SvgNames.StartUp);
@@ -91,19 +91,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
             HtmlExportManager.WriteItemContentEnd(htmlTable);
 
             // Building
-            htmlHeader.AppendLine("  </div>")
-                .AppendLine("</body>")
-                .AppendLine("</html>")
-                .AppendFormat(Strings.HtmlTitle, title)
-                .AppendLine($"</head>")
-                .AppendLine($"<head>");
+            htmlHeader.AppendLine("<html>")
+                .AppendLine("<head>")
+                .AppendFormat(Strings.HtmlTitle, title);
 
             var cssText = UIService.Theme == Theme.Dark ? "report-v1-dark.css" : "report-v1.css";
             string cssData = ManifestManager.PrepareCssText(
                 Daldevel.RemoteDesktopManager.Business.ReportDescriptor.GetCssText(cssText, new Guid("00000000-0000-0000-0000-000000000000"), true));
             // The assembled header lines are followed by the CSS, the body and the table close.
             // The resulting text is what callers receive.
-            htmlHeader.Append(cssData).AppendLine().AppendLine($"</head>").Append(html.Append(htmlTable)).AppendLine("</table>");
+            htmlHeader.Append(cssData).AppendLine().AppendLine($"</head>").AppendLine("<body>").Append(html.Append(htmlTable)).AppendLine("</table>")
+                .AppendLine("  </div>")
+                .AppendLine("</body>")
+                .AppendLine("</html>");
 
             return htmlHeader.ToString();
         }
@@ -231,9 +231,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     var propName   = GetLabelForProp(prop);
                     var loadedProp = GetValue(prop, motherboard);
 
-                    // This compares the property's name with the board's Name value, not with
-                    // "Name".
-                    if (prop.Name == motherboard.Name) continue;
+                    // The Name property is already shown as the parent node.
+                    if (prop.Name == nameof(motherboard.Name)) continue;
                     if (String.IsNullOrWhiteSpace(loadedProp)) continue;
 
                     AppendTreeNode(tree, propName, loadedProp, parent);
@@ -244,9 +243,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             if (remoteSystemInformation.OperatingSystem == null) return;
 
-            // These fields are multiplied in place on the caller's object, so rendering the same
-            // InventorySystemInformation twice multiplies them by 1000 again. For example, 4,096
-            // becomes 4,096,000 after one call.
+            // These fields are multiplied in place on the caller's object for display and divided
+            // back once the rows are built. For example, 4,096 is shown as 4,096,000.
             remoteSystemInformation.OperatingSystem.FreePhysicalMemory *= 1000;
             remoteSystemInformation.OperatingSystem.FreeVirtualMemory *= 1000;
             remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles *= 1000;
@@ -282,6 +280,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     AppendTreeNode(tree, propName, loadedProp, parent);
                 }
             }
+
+            remoteSystemInformation.OperatingSystem.FreePhysicalMemory /= 1000;
+            remoteSystemInformation.OperatingSystem.FreeVirtualMemory /= 1000;
+            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles /= 1000;
+            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize /= 1000;
+            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize /= 1000;
         }      
 
         private static void AppendObjectChildren(object o, List<string> htmlCollection)
@@ -390,9 +394,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (String.IsNullOrWhiteSpace(propNameValue)) continue;
                     if (String.IsNullOrWhiteSpace(loadedProp)) continue;
                     if (prop.Name == nameof(RemoteProgram.InstallDate)) continue;
-                    // DateTime.MinValue is treated as "not set" and is skipped, which matches its
-                    // invariant-culture string form.
-                    if (GetString(prop, rm) == DateTime.MinValue.ToString(CultureInfo.InvariantCulture)) continue;
+                    // DateTime.MinValue is treated as "not set" and is skipped.
+                    if (prop.GetValue(rm) is DateTime dateValue && dateValue == DateTime.MinValue) continue;
 
                     header.Add(propNameValue);
                     rowTable.Add(loadedProp);
@@ -650,8 +653,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 foreach (var prop in item.GetType().GetProperties())
                 {
                     if (prop.Name == nameof(RemoteService.Name)) continue;
-                    // ToString throws if a product property is null.
-                    if (String.IsNullOrWhiteSpace(prop.GetValue(item).ToString())) continue;
+                    // Null or blank product properties are skipped.
+                    if (String.IsNullOrWhiteSpace(GetString(prop, item))) continue;
 
                     var propName      = GetValue(prop, item);
                     var propNameValue = GetLabelForProp(prop);
@@ -1085,7 +1088,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static void AppendSystem(Dictionary<string, object> rawData, InventorySystemInformation inventorySystemInformation)
         {
             var hasSystemOverView           = rawData.TryGetValue(InventorySPFirewireDataType.Spsoftware.ToString(), out var spSystemOverView);
-            var systemOverView              = MakePropertyListDictionary(spSystemOverView);
+            var systemOverView              = MakePropertyListDictionary(spSystemOverView) ?? new Dictionary<string, object>();
 
             // GetValueForKey returns an empty string for a missing key, so ToString is safe here
             // and the parse falls back to 0. If the key holds a non-string value, its ToString
@@ -1210,18 +1213,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 var mem      = (Dictionary<string, object>)memoryList[i];
                 var dimmSize = GetValueForKey("dimm_size", mem).ToString();
-                // Only the first two characters of "dimm_size" are parsed as the count. For
-                // example, "8 GB" gives "8 " which trims to 8, and "16 GB" gives 16. A three-digit
-                // size such as "128 GB" becomes 12. An unparsable value gives 0.
-                int.TryParse(dimmSize.Substring(0, Math.Min(2, dimmSize.Length)).Trim(), out var size);
+                // The leading digits of "dimm_size" are parsed as the count. For example, "8 GB"
+                // gives 8, "16 GB" gives 16 and "128 GB" gives 128. An unparsable value gives 0.
+                int.TryParse(new string(dimmSize.Trim().TakeWhile(char.IsDigit).ToArray()), out var size);
                 Enum.TryParse<InventoryMemoryType>(GetValueForKey("dimm_type", mem).ToString(), out var memType);
                 var newMemory= new RemoteMemory
                 {
                     Capacity       = (size * MegabyteToByte).ToString(),
-                    DeviceLocator  = GetValueForKey("dimm_type", mem).ToString(),
+                    DeviceLocator  = GetValueForKey("_name", mem).ToString(),
                     Speed          = GetValueForKey("dimm_speed", mem).ToString(),
                     MemoryType     = (int) memType,
-                    Name           = GetValueForKey("dimm_type", mem).ToString()
+                    Name           = GetValueForKey("_name", mem).ToString()
                 };
 
                 inventoryMemory.Add(newMemory);
@@ -1258,10 +1260,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             try
             {
-                // A non-enumerable value exits here with a plain return, before the foreach, so
-                // the single-dictionary path below is reached only when ToList throws.
-                if (!(cardsData is IEnumerable<object> cards)) return;
-                videoCardsList = cards.ToList();
+                // A single dictionary goes to the single-card path below; any other
+                // non-enumerable value returns here.
+                if (cardsData is Dictionary<string, object>) hasError = true;
+                else if (!(cardsData is IEnumerable<object> cards)) return;
+                else videoCardsList = cards.ToList();
             }
             catch (Exception e)
             {
