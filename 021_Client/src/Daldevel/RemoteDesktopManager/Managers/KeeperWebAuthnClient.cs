@@ -59,6 +59,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// between the check and the start of a request.
         /// </summary>
         private static bool isCancelRequested;
+        /// <summary>
+        /// Guarded by PendingDeviceLock; counts cancels so an attempt can tell whether one arrived
+        /// while it waited for the gate.
+        /// </summary>
+        private static int cancelGeneration;
         private static bool isInitialized;
         /// <summary>
         /// Non-zero only while a device is open for a request; CancelPending reads it to abort that
@@ -252,6 +257,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             lock (PendingDeviceLock)
             {
                 isCancelRequested = true;
+                cancelGeneration++;
 
                 if (pendingDevice == IntPtr.Zero)
                 {
@@ -482,6 +488,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             // Waits at most five seconds for an earlier attempt before giving up with null, so a
             // stuck authenticator cannot hang a new prompt forever.
+            int startGeneration;
+            lock (PendingDeviceLock)
+            {
+                startGeneration = cancelGeneration;
+            }
+
             if (!AttemptGate.Wait(TimeSpan.FromSeconds(GateWaitSeconds)))
             {
                 IServiceExtensions.Instance.LogDebug(
@@ -494,9 +506,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 lock (PendingDeviceLock)
                 {
-                    // The flag is reset only after this thread holds the gate, so a cancel aimed
-                    // at the previous attempt cannot leak into this one.
-                    isCancelRequested = false;
+                    // The flag is set only after this thread holds the gate, so a cancel made
+                    // before this attempt started cannot leak into it, while one made during the
+                    // wait is kept.
+                    isCancelRequested = cancelGeneration != startGeneration;
                 }
 
                 return AuthenticateOnce(request);
