@@ -102,8 +102,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 if (localSSHKey.HasPublicKey && needPublicInfo)
                 {
                     string publicKeyContent = FileUtils.ReadAllText(localSSHKey.PublicKeyFullPath);
-                    keyConverter.SetPublic(publicKeyContent);
-                    SetSSHKeyInformationProperties(localSSHKey, keyConverter);
+                    if (keyConverter.SetPublic(publicKeyContent) == CompletionCode.SUCCESS)
+                        SetSSHKeyInformationProperties(localSSHKey, keyConverter);
                 }
                 // Unrecognised files drop out here, e.g. an extensionless "config" first
                 // classified as private.
