@@ -91,6 +91,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             
             var view = Kernel.EmbeddedViewService.GetEmbeddedView(connection) as BaseEmbeddedView;
+            if (view == null) return;
 
             var method = connection.RDP.RDPLogOffMethod;
             if (method == RDPLogOffMethod.Untouched)
