@@ -339,7 +339,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var connection = engine.FindConnection(sessionID);
 
-            UIService.FrmMain.SelectDataSource(new Guid(dataSourceID));
+            if (Guid.TryParse(dataSourceID, out var dataSourceGuid))
+                UIService.FrmMain.SelectDataSource(dataSourceGuid);
             ((IConnectionSource)UIService.FrmMain).SelectConnection(connection);
         }
 
