@@ -276,10 +276,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 case ProtocolHandlerAction.Search:
                 {
-                    var connection = EngineCurrencyManager.DataSourceEngine.FindConnection(uri.ExtractSessionUrlOpenParameter());
+                    var connection = FindConnection(uri.ExtractSessionUrlOpenParameter());
 
                     if (connection is not null)
-                        ActionManager.SelectConnection(engine, connection.IDString);
+                        UIService.FrmMain.SelectConnection(connection);
 
                     break;
                 }
@@ -463,7 +463,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             
             Connection connection = engine.FindConnection(parameter);
-            UIService.FrmMain.SelectDataSource(new Guid(datasource));
+            if (!String.IsNullOrEmpty(datasource))
+                UIService.FrmMain.SelectDataSource(new Guid(datasource));
             UIService.FrmMain.SelectConnection(connection);
         }
 
