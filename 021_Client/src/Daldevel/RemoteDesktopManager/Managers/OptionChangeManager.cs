@@ -70,8 +70,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void SendAllChanges()
         {
-            foreach (var change in changes.ToArray()) 
-                SignalChanges(change.Sender, change.OptionName, change.Option);
+            foreach (var change in changes.ToArray())
+            {
+                SendChange(change);
+                changes.Remove(change);
+            }
         }
     }
 
