@@ -178,6 +178,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
+            if (!view.ConnectionResult.HasSessionRecording)
+                return true;
+
             if (ConnectionManager.DataSourceSettings.SSHSessionRecordingType == SessionRecordingType.TrpDynamic
                 || ConnectionManager.DataSourceSettings.SSHSessionRecordingType == SessionRecordingType.TrpStatic)
             {
@@ -305,7 +308,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // The view is registered before the timer starts, so the first tick finds it in
             // Recorders. A view that is already registered would make Add throw.
-            Recorders.Add(recordingView, recorder);
+            lock (Recorders)
+            {
+                Recorders.Add(recordingView, recorder);
+            }
 
             if (!usesSSHTRPRecording || !ConnectionManager.DataSource.SupportRemoteTRPRecording)
                 timer.Start();
@@ -320,13 +326,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // StopRecording may be called for views whose recording never started, so a missing
             // entry is ignored.
-            if (!Recorders.ContainsKey(view)) 
-                return;
+            ISessionRecorder recorder;
 
-            ISessionRecorder recorder = Recorders[view];
-            // The entry is removed before the timer stops, so any tick that is still in flight
-            // returns early in RecordFrameTick.
-            Recorders.Remove(view);
+            lock (Recorders)
+            {
+                if (!Recorders.TryGetValue(view, out recorder)) 
+                    return;
+
+                // The entry is removed before the timer stops, so any tick that is still in flight
+                // returns early in RecordFrameTick.
+                Recorders.Remove(view);
+            }
 
             bool usesSSHTRPRecording = view is EmbeddedXtermView && (ConnectionManager.DataSourceSettings.SSHSessionRecordingType == SessionRecordingType.TrpDynamic || ConnectionManager.DataSourceSettings.SSHSessionRecordingType == SessionRecordingType.TrpStatic);
 
@@ -459,7 +469,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     DataSourceSettings dataSourceSettings = ConnectionManager.DataSourceSettings;
 
-                    if (!dataSourceSettings.RecordingServerEnabled)
+                    if (!dataSourceSettings.RecordingServerEnabled && !dataSourceSettings.DaldevelGatewayRecordingEnabled)
                     {
                         UIManager.ShowErrorMessage(Properties.MsgResources.EnableRecordingServerToUseRemoteSessionRecording);
                         return null;
@@ -492,16 +502,24 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (view == null) 
                 return;
 
-            if (!Recorders.ContainsKey(view))
-                return;
+            lock (Recorders)
+            {
+                if (!Recorders.ContainsKey(view))
+                    return;
+            }
 
             RecordData(view);
         }
 
         static void RecordTrpData(IRecordingView view)
         {
-            if (!Recorders.ContainsKey(view)) 
-                return;
+            ISessionRecorder sessionRecorder;
+
+            lock (Recorders)
+            {
+                if (!Recorders.TryGetValue(view, out sessionRecorder)) 
+                    return;
+            }
 
             if (view.ConnectionResult.SessionRecordingTarget != SessionRecordingTarget.RecordingServer
                 || (ConnectionManager.DataSourceSettings.SSHSessionRecordingType != SessionRecordingType.TrpDynamic
@@ -509,7 +527,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 || !ConnectionManager.DataSource.SupportRemoteTRPRecording) 
                 return;
 
-            TerminalPlaybackExternalSessionRecorder recorder = Recorders[view] as TerminalPlaybackExternalSessionRecorder;
+            TerminalPlaybackExternalSessionRecorder recorder = sessionRecorder as TerminalPlaybackExternalSessionRecorder;
 
             if (recorder == null)
                 return;
@@ -524,15 +542,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         static void RecordWebMData(IRecordingView view)
         {
-            if (!Recorders.ContainsKey(view))
-                return;
+            ISessionRecorder sessionRecorder;
+
+            lock (Recorders)
+            {
+                if (!Recorders.TryGetValue(view, out sessionRecorder))
+                    return;
+            }
             
             BaseEmbeddedView embeddedView = view as BaseEmbeddedView;
             
             if(embeddedView==null)
                 return;
 
-            ISessionRecorder recorder = Recorders[view];
+            ISessionRecorder recorder = sessionRecorder;
             recorder.UpdateRecordingTime();
 
             // The thumbnail is taken on the UI thread because Gtk widgets must not be touched from
