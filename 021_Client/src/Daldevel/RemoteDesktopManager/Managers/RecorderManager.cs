@@ -166,7 +166,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return false;
             }
 
-            if (view.Connection.Recording.SessionRecordingTarget == SessionRecordingTarget.Remote && !CanRemoteRecord(view))
+            if (SessionRecordingManager.ResolveSessionRecordingTarget(view.Engine, view.Connection) == SessionRecordingTarget.Remote && !CanRemoteRecord(view))
             {
                 return false;
             }
@@ -303,7 +303,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Added only after the recorder has started, and before the timer starts, so every
             // tick finds the entry. A second StartRecording for the same view would throw here,
             // because Add rejects duplicate keys.
-            Recorders.Add(embeddedView, recorder);
+            lock (Recorders)
+            {
+                Recorders.Add(embeddedView, recorder);
+            }
 
             if (startTimer)
             {
@@ -320,16 +323,19 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            if (!Recorders.ContainsKey(view))
+            ISessionRecorder recorder;
+
+            lock (Recorders)
             {
-                return;
+                if (!Recorders.TryGetValue(view, out recorder))
+                {
+                    return;
+                }
+
+                // Removing the entry before stopping the timer makes any tick that is already in
+                // flight return early in RecordFrameTick.
+                Recorders.Remove(view);
             }
-
-            var recorder = Recorders[view];
-
-            // Removing the entry before stopping the timer makes any tick that is already in
-            // flight return early in RecordFrameTick.
-            Recorders.Remove(view);
 
             // Must stay identical to the startTimer condition in StartRecording; otherwise Stop
             // and Dispose would run on a timer that was never started, or a running timer would be
@@ -515,9 +521,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (view == null) { return; }
 
-            if (!Recorders.ContainsKey(view))
+            lock (Recorders)
             {
-                return;
+                if (!Recorders.ContainsKey(view))
+                {
+                    return;
+                }
             }
 
             RecordData(view);
@@ -525,9 +534,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void RecordTrpData(IRecordingView view)
         {
-            if (!Recorders.ContainsKey(view))
+            ISessionRecorder sessionRecorder;
+
+            lock (Recorders)
             {
-                return;
+                if (!Recorders.TryGetValue(view, out sessionRecorder))
+                {
+                    return;
+                }
             }
 
             if (view.ConnectionResult.SessionRecordingTarget != SessionRecordingTarget.Remote ||
@@ -539,7 +553,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Only the terminal playback recorder accepts raw terminal bytes; other recorder types
             // skip this tick.
-            if (!(Recorders[view] is TerminalPlaybackExternalSessionRecorder recorder))
+            if (!(sessionRecorder is TerminalPlaybackExternalSessionRecorder recorder))
             {
                 return;
             }
@@ -557,17 +571,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void RecordWebMData(IRecordingView view)
         {
-            if (!Recorders.ContainsKey(view))
+            ISessionRecorder recorder;
+
+            lock (Recorders)
             {
-                return;
+                if (!Recorders.TryGetValue(view, out recorder))
+                {
+                    return;
+                }
             }
 
             if (!(view is BaseEmbeddedView embeddedView))
             {
                 return;
             }
-
-            var recorder = Recorders[view];
 
             // Recording time is updated even when the thumbnail below turns out to be null and no
             // frame is written.
