@@ -99,8 +99,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return;
             }
 
-            SaveAsJpeg(screenshot, selectedFilePath, OptionManager.Options.ScreenshotJpegQuality);
-            screenshot.Dispose();
+            try
+            {
+                SaveAsJpeg(screenshot, selectedFilePath, OptionManager.Options.ScreenshotJpegQuality);
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogSilentError(ex);
+                UIManager.ShowErrorMessage(ex.Message);
+                return;
+            }
+            finally
+            {
+                screenshot.Dispose();
+            }
 
             if (open)
             {
@@ -141,7 +153,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var cgImage = image.CGImage;
             
             if (cgImage == null)
-                return;
+                throw new InvalidOperationException("Unable to create an image for the screenshot.");
 
             var rep = new NSBitmapImageRep(cgImage);
 
@@ -157,14 +169,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (jpegData == null)
             {
                 rep.Dispose();
-                return;
+                throw new InvalidOperationException("Unable to encode the screenshot as JPEG.");
             }
 
-            // The save is not atomic. A failure is only logged and is not shown to the user.
+            // The save is not atomic. A failure raises an exception that the caller reports to the user.
             bool success = jpegData.Save(filePath, false, out NSError error);
             if (!success)
             {
-                LogManager.LogSilentError($"Failed to save screenshot: {error?.LocalizedDescription}");
+                jpegData.Dispose();
+                rep.Dispose();
+                throw new System.IO.IOException($"Failed to save screenshot: {error?.LocalizedDescription}");
             }
 
             jpegData.Dispose();
