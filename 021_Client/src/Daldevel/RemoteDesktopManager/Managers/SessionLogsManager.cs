@@ -26,9 +26,16 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Shared 32x32 RGBA placeholder used for every file whose connection can't be found; its
-        /// pixels are never set here.
+        /// pixels are filled fully transparent.
         /// </summary>
-        private static readonly Pixbuf unknownImage = new Pixbuf(Colorspace.Rgb, true, 8, 32, 32);
+        private static readonly Pixbuf unknownImage = CreateUnknownImage();
+
+        private static Pixbuf CreateUnknownImage()
+        {
+            Pixbuf pixbuf = new Pixbuf(Colorspace.Rgb, true, 8, 32, 32);
+            pixbuf.Fill(0);
+            return pixbuf;
+        }
 
         public static void DeleteLogFile(Connection connection)
         {
