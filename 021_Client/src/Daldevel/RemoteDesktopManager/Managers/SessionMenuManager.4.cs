@@ -529,9 +529,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     foreach (var groupConn in GroupConnectionManager.SplitInGroupConnections(connections, group, conn.ConnectionType == ConnectionType.Group).Where(c => c.GroupDetails.IsVirtual))
                     {
-                        // A virtual folder is queued once per Name, and it is marked non-virtual
+                        // A virtual folder is queued once per path, and it is marked non-virtual
                         // so it is saved as a real folder.
-                        if (toSave.FirstOrDefault(c => c.Name == groupConn.Name) == null)
+                        if (toSave.FirstOrDefault(c => c.Group == groupConn.Group && c.Name == groupConn.Name && c.ConnectionType == ConnectionType.Group) == null)
                         {
                             groupConn.GroupDetails.IsVirtual = false; //Groups imported from CSV were false by default
                             toSave.Add(groupConn);
