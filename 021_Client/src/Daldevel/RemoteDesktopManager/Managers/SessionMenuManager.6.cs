@@ -126,7 +126,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             this.MnuBatchEditGeneral.Text = UIResources.mnuBatchEditGeneral + "...";
             this.MnuBatchEditGeneral.ActionState = ActionStateManager.EditEntriesGeneralSettingsState;
 
-            this.MnuBatchEditAssetInformation.Name = "MnuBatchEditGeneral";
+            this.MnuBatchEditAssetInformation.Name = "MnuBatchEditAssetInformation";
             this.MnuBatchEditAssetInformation.Text = UIResources.mnuBatchEditInformation + "...";
             this.MnuBatchEditAssetInformation.ActionState = ActionStateManager.EditEntriesAssetState;
 
