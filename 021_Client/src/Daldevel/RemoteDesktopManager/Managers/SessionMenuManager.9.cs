@@ -140,7 +140,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             // When only one kind of template is supported, that kind is used with no prompt.
-            var isSharedTemplate = !TemplateManager.IsSharedTemplateSupported;
+            var isSharedTemplate = TemplateManager.IsSharedTemplateSupported;
             if (TemplateManager.IsLocalTemplateSupported && TemplateManager.IsSharedTemplateSupported)
             {
                 var dialogResult = UIManager.ShowYesNoCancelMessage(ImageResources.RibbonTemplateLarge,
@@ -243,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return;
                 }
 
-                var useSelectItemOnTreeViewNoKeyword = source is ITreeConnectionSource || UIManager.FrmMain.TreeSource != null;
+                var useSelectItemOnTreeViewNoKeyword = source is ITreeConnectionSource;
 
                 var treeSource = source as ITreeConnectionSource ?? UIManager.FrmMain.TreeSource;
                 using (new UIBeginUpdate())
@@ -551,6 +551,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             for (var i = 1; i <= toAdd.Count; i++)
                             {
                                 var connection = toAdd[i - 1];
+                                VerifyConnectionProperties(connection);
                                 // Marks each group as a real group before it is sent to these
                                 // source types.
                                 GroupConnectionTypeManager.EnsureNonVirtualGroup(connection);
@@ -625,9 +626,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     foreach (var parent in GroupConnectionManager.SplitInGroupConnections(connectionList, group, connection.ConnectionType == ConnectionType.SessionGroup).Where(c => c.GroupDetails.IsVirtual))
                     {
-                        // Parents are matched by Name only, so two virtual groups with the same
-                        // name under different paths yield only the first.
-                        if (toCreateOrUpdate.FirstOrDefault(c => c.Name == parent.Name) is null)
+                        // Parents are matched by Name and parent path, so two virtual groups with
+                        // the same name under different paths are both added.
+                        if (toCreateOrUpdate.FirstOrDefault(c => c.Name == parent.Name && c.Group == parent.Group) is null)
                         {
                             parent.GroupDetails.IsVirtual = false;
                             toCreateOrUpdate.Add(parent);
