@@ -903,7 +903,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // The key used here is the full trimmed group path.
                 if (groupMenus.ContainsKey(groupName))
-                    return;
+                    continue;
 
 
                 // "A\B\C" is built as "A", then "A\B", then "A\B\C"; each prefix is a key in
