@@ -603,7 +603,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static DialogResult ShowAddEntryAsChild(Connection connection)
         {
-            var window = new AddEntryAsChildWindow(connection);
+            using var window = new AddEntryAsChildWindow(connection);
             switch (window.Run())
             {
                 case (int)ResponseType.Cancel:
