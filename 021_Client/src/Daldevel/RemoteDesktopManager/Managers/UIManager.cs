@@ -659,7 +659,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static DialogResult ShowAddEntryAsChild(Connection connection)
         {
-            var window = new AddEntryAsChildWindow(connection);
+            using var window = new AddEntryAsChildWindow(connection);
             // Accept maps to Yes, Reject to No and Cancel to Cancel. Any other response, such as
             // closing the window, gives None.
             switch (window.Run())
@@ -1690,7 +1690,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             switch (Kernel.UIService.ShowYesNoQuestionMessage((Image)null, UIResources.lblPasswordPwnedFound, UIResources.lblEdit, UIResources.butIgnore))
             {
-                case DialogResult.OK:
+                case DialogResult.Yes:
                     return PasswordPwnedValidationResult.Edit;
                 case DialogResult.Cancel:
                 default:
@@ -2205,6 +2205,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // Only a name that begins with the private-vault prefix is rewritten. Replace then
                 // removes every occurrence of that prefix text in it.
+                bool hideSharedCredentials = promptFromPrivateVault && PrivateConnectionManager.IsCurrent || !string.IsNullOrEmpty(groupName) && groupName.StartsWith("(PrivateVault)\\", StringComparison.Ordinal);
                 if (groupName.StartsWith("(PrivateVault)\\", StringComparison.Ordinal))
                 {
                     groupName = groupName.Replace("(PrivateVault)\\", string.Empty);
@@ -2212,7 +2213,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 using (var window = new SelectCredentialWindow(engine, credentials, null, groupName, true, true, true, false)
                                     {
-                                        HideSharedCredentials = promptFromPrivateVault && PrivateConnectionManager.IsCurrent || !string.IsNullOrEmpty(groupName) && groupName.StartsWith("(PrivateVault)\\", StringComparison.Ordinal)
+                                        HideSharedCredentials = hideSharedCredentials
                                     })
                 {
                     if (window.Run() != (int)ResponseType.Accept)
