@@ -278,7 +278,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // original in place.
                 if (SaveLayout(engine, workspace, false))
                 {
-                    DeleteLayout(engine, oldName);
+                    // A name differing only by case may map to the same file, which must be kept;
+                    // the old file is deleted only when it is a separate entry.
+                    if (!string.Equals(oldName, newName, StringComparison.OrdinalIgnoreCase) || Array.FindAll(Directory.GetFiles(FileManager.CurrentWorkspacesDirectory), f => string.Equals(Path.GetFileName(f), Path.GetFileName(GetLayoutFileName(oldName)), StringComparison.OrdinalIgnoreCase)).Length > 1)
+                    {
+                        DeleteLayout(engine, oldName);
+                    }
                     return true;
                 }
 
