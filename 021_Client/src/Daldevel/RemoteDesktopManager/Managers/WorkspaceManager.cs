@@ -187,11 +187,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return false;
 
                 workspace.Name = newName;
+                // A rename that changes only letter case may address the same file, so it is saved
+                // in place and the old file is deleted only when it is a separate entry.
+                var caseOnly = string.Equals(oldName, newName, StringComparison.OrdinalIgnoreCase);
                 // The workspace is saved under the new name without silent overwrite; the old file
                 // is deleted only after that save succeeds, so a failed save keeps the original.
-                if(SaveWorkspace(workspace, false))
+                if(SaveWorkspace(workspace, caseOnly))
                 {
-                    DeleteWorkspace(oldName);
+                    if (!caseOnly || Array.FindAll(Directory.GetFiles(FileManager.CurrentWorkspacesDirectory), f => string.Equals(Path.GetFileNameWithoutExtension(f), oldName, StringComparison.OrdinalIgnoreCase)).Length > 1)
+                        DeleteWorkspace(oldName);
                     return true;
                 }
 
