@@ -64,8 +64,19 @@ namespace Daldevel.RemoteDesktopManager
         #endregion
 
         #region Properties
+        private string butMaximizeToolTip;
+
         [Export("butMaximizeToolTip")]
-        public string ButMaximizeToolTip { get; set; }
+        public string ButMaximizeToolTip
+        {
+            get => this.butMaximizeToolTip;
+            set
+            {
+                WillChangeValue("butMaximizeToolTip");
+                this.butMaximizeToolTip = value;
+                DidChangeValue("butMaximizeToolTip");
+            }
+        }
 
         public string Text
         {
@@ -81,7 +92,7 @@ namespace Daldevel.RemoteDesktopManager
             get => this.text;
             set
             {
-                WillChangeValue("Text");
+                WillChangeValue("textValue");
                 this.text = value;
                 if (this.TextChanged != null)
                 {
@@ -105,13 +116,13 @@ namespace Daldevel.RemoteDesktopManager
 
                         // Web views must be updated on the main thread, so the render is
                         // marshalled there.
-                        NSApplication.SharedApplication.InvokeOnMainThread(() => { this.OnTextChanged(); });
                         this.updateTaskWatch.Stop();
                         this.updateTask = null;
+                        NSApplication.SharedApplication.InvokeOnMainThread(() => { this.OnTextChanged(); });
                     });
                 }
 
-                DidChangeValue("Text");
+                DidChangeValue("textValue");
             }
         }
 
@@ -158,7 +169,7 @@ namespace Daldevel.RemoteDesktopManager
 
         partial void butBulletedListClick(NSObject sender)
         {
-            this.AddListItem("-");
+            this.AddListItem("- ");
         }
 
         partial void butCodeClick(NSObject sender)
@@ -178,7 +189,7 @@ namespace Daldevel.RemoteDesktopManager
 
         partial void butHeaderClick(NSObject sender)
         {
-            this.AddListItem("##");
+            this.AddListItem("## ");
         }
 
         partial void butHorizontalLineClick(NSObject sender)
@@ -229,7 +240,7 @@ namespace Daldevel.RemoteDesktopManager
 
         partial void butNumberedListClick(NSObject sender)
         {
-            this.AddListItem("1.");
+            this.AddListItem("1. ");
         }
 
         partial void butQuoteClick(NSObject sender)
