@@ -55,7 +55,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// <summary>
 		/// Only the first selected index is used.
 		/// </summary>
-		public string SelectedLanguage => this._supportedLanguages[this._selectionIndexes.FirstIndex];
+		public string SelectedLanguage => this._selectionIndexes == null || this._selectionIndexes.Count == 0 ? null : this._supportedLanguages[this._selectionIndexes.FirstIndex];
 
 		/// <summary>
 		/// Stores the choice in the options before the base OK handling runs.
