@@ -221,7 +221,7 @@ public class MultiMonitorInputView : NSView
         => SendMouseEvent(theEvent, NativeRdp.PTRFLAGS_MBUTTON);
 
     public override void OtherMouseDragged(NSEvent theEvent)
-        => SendMouseEvent(theEvent, NativeRdp.PTRFLAGS_MOVE | NativeRdp.PTRFLAGS_MBUTTON);
+        => SendMouseEvent(theEvent, NativeRdp.PTRFLAGS_MOVE);
 
     public override void MouseMoved(NSEvent theEvent)
     {
@@ -262,10 +262,10 @@ public class MultiMonitorInputView : NSView
     }
 
     public override void MouseDragged(NSEvent theEvent)
-        => SendMouseEvent(theEvent, NativeRdp.PTRFLAGS_MOVE | NativeRdp.PTRFLAGS_LBUTTON);
+        => SendMouseEvent(theEvent, NativeRdp.PTRFLAGS_MOVE);
 
     public override void RightMouseDragged(NSEvent theEvent)
-        => SendMouseEvent(theEvent, NativeRdp.PTRFLAGS_MOVE | NativeRdp.PTRFLAGS_RBUTTON);
+        => SendMouseEvent(theEvent, NativeRdp.PTRFLAGS_MOVE);
 
     public override void MouseExited(NSEvent theEvent)
     {
@@ -306,6 +306,8 @@ public class MultiMonitorInputView : NSView
         }
 
         int wheelSteps = wheelDelta;
+        if (wheelSteps == 0)
+            return;
         // The step value is capped at 0xFF because it must fit the low byte of the flags.
         if (wheelSteps > 0xFF)
             wheelSteps = 0xFF;
