@@ -40,6 +40,8 @@ public class MultiMonitorSessionController : IDisposable
 
 	private int disposed;
 
+	private readonly object renderersLock = new object();
+
 	private volatile bool settingUp;
 
 	private volatile bool pendingTearDown;
@@ -93,7 +95,7 @@ public class MultiMonitorSessionController : IDisposable
 			{
 				NSScreen screen = screens[(int)md.OrigScreen];
 				CGRect frame = screen.Frame;
-				NSWindow nSWindow = new NSWindow(CGRect.Empty, NSWindowStyle.Borderless, NSBackingStore.Buffered, deferCreation: false);
+				NSWindow nSWindow = new KeyableWindow(CGRect.Empty, NSWindowStyle.Borderless, NSBackingStore.Buffered, deferCreation: false);
 				nSWindow.IsOpaque = true;
 				nSWindow.BackgroundColor = NSColor.Black;
 				nSWindow.AcceptsMouseMovedEvents = true;
@@ -218,19 +220,27 @@ public class MultiMonitorSessionController : IDisposable
 	{
 		// Snapshot so a concurrent TearDown clearing the list does not disturb the loop or the UI
 		// callback.
-		ViewportMetalRendererView[] currentRenderers = renderers.ToArray();
-		if (currentRenderers.Length == 0)
+		ViewportMetalRendererView[] currentRenderers;
+		lock (renderersLock)
 		{
-			return;
-		}
-		CGRect rect = new CGRect(x, y, width, height);
-		ViewportMetalRendererView[] array = currentRenderers;
-		foreach (ViewportMetalRendererView viewportMetalRendererView in array)
-		{
-			viewportMetalRendererView.RegionUpdated(rect);
+			currentRenderers = renderers.ToArray();
+			if (currentRenderers.Length == 0)
+			{
+				return;
+			}
+			CGRect rect = new CGRect(x, y, width, height);
+			ViewportMetalRendererView[] array = currentRenderers;
+			foreach (ViewportMetalRendererView viewportMetalRendererView in array)
+			{
+				viewportMetalRendererView.RegionUpdated(rect);
+			}
 		}
 		Kernel.UIService.Invoke((Action)delegate
 		{
+			if (Interlocked.CompareExchange(ref disposed, 0, 0) != 0)
+			{
+				return;
+			}
 			ViewportMetalRendererView[] array2 = currentRenderers;
 			foreach (ViewportMetalRendererView viewportMetalRendererView2 in array2)
 			{
@@ -262,7 +272,10 @@ public class MultiMonitorSessionController : IDisposable
 		NSObject observerToRemove = screenParametersObserver;
 		screenParametersObserver = null;
 		windows.Clear();
-		renderers.Clear();
+		lock (renderersLock)
+		{
+			renderers.Clear();
+		}
 		inputViews.Clear();
 		activeMonitors.Clear();
 		Kernel.UIService.Invoke((Action)delegate
@@ -277,9 +290,12 @@ public class MultiMonitorSessionController : IDisposable
 			{
 				item.CancelPendingTimers();
 			}
-			foreach (ViewportMetalRendererView item2 in renderersToDispose)
+			lock (renderersLock)
 			{
-				((NSObject)item2).Dispose();
+				foreach (ViewportMetalRendererView item2 in renderersToDispose)
+				{
+					((NSObject)item2).Dispose();
+				}
 			}
 			foreach (NSWindow item3 in windowsToClose)
 			{
@@ -331,5 +347,15 @@ public class MultiMonitorSessionController : IDisposable
 	{
 		TearDown();
 		OnUserRequestedClose?.Invoke();
+	}
+
+	private class KeyableWindow : NSWindow
+	{
+		public KeyableWindow(CGRect contentRect, NSWindowStyle aStyle, NSBackingStore bufferingType, bool deferCreation)
+			: base(contentRect, aStyle, bufferingType, deferCreation)
+		{
+		}
+
+		public override bool CanBecomeKeyWindow => true;
 	}
 }
