@@ -391,11 +391,12 @@ namespace Daldevel.RemoteDesktopManager
             if (connectionListModel == null)
                 return;
 
-            var totalRow = connectionListModel.Length;
+            var arrangedModels = acConnections.ArrangedObjects().Cast<ConnectionModel>().ToArray();
+            var totalRow = arrangedModels.Length;
 
             for (var row = 0; row < totalRow; row++)
             {
-                var connection = connectionListModel[row].Connection;
+                var connection = arrangedModels[row].Connection;
 
                 if (connection.ConnectionType == ConnectionType.Group)
                 {
@@ -658,9 +659,17 @@ namespace Daldevel.RemoteDesktopManager
 
             // Keeps only the entries from the first entry's vault, since the main window can show
             // just one repository at a time.
-            connections = connections.Where(c => c.RepositoryID == connections[0].RepositoryID).ToArray();
+            connections = connections.Where(c => c.IsPrivate == connections[0].IsPrivate && (c.IsPrivate || c.RepositoryID == connections[0].RepositoryID)).ToArray();
 
-            var selectRep = RepositoryManager.ChangeRepository(new Guid(connections[0].RepositoryID));
+            if (connections[0].IsPrivate)
+            {
+                UIManager.ViewMode = ViewMode.PrivateVault;
+            }
+            else
+            {
+                UIManager.ViewMode = ViewMode.Default;
+                var selectRep = RepositoryManager.ChangeRepository(new Guid(connections[0].RepositoryID));
+            }
 
             SelectConnections(connections);
         }
