@@ -90,8 +90,8 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.ShowOptionButton = false;
             pvPassword.ShowToggleButton = false;
             // Continuous updates push every keystroke into Password through key-value coding, so
-            // the "Password" key must match the exported property.
-            pvPassword.TextField.Bind(new NSString("value"), this, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            // the "password" key must match the exported property.
+            pvPassword.TextField.Bind(new NSString("value"), this, "password", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
             // DialogHost can be null when the view is not hosted in a dialog; then the OK button
             // title is left as it is.
