@@ -402,9 +402,9 @@ namespace Daldevel.RemoteDesktopManager
 			popupCellLogOverwriteMode.NativeControl.Bind("selectedValue", ConnectionModel.Terminal, "LogOverwriteMode", genericBindingOption);
 			popupCellLogOverwriteMode.NativeControl.Bind("selectedIndex", ConnectionModel.Terminal, "LogOverwriteModeIndex", genericBindingOption);
 			popupCellLogOverwriteMode.NativeControl.Bind("enabled", ConnectionModel.Terminal, "EnableLogging", genericBindingOption);
-			// "hidden" is bound directly to enableLogOverwriteMode without negation: the popup is
-			// hidden exactly when LogMode is TERM_OVERWRITE.
-			popupCellLogOverwriteMode.NativeControl.Bind("hidden", this, "enableLogOverwriteMode", genericBindingOption);
+			// "hidden" is bound to enableLogOverwriteMode through the negate transformer: the popup is
+			// shown only when LogMode is TERM_OVERWRITE.
+			popupCellLogOverwriteMode.NativeControl.Bind("hidden", this, "enableLogOverwriteMode", negateBoolBindingOption);
 			rowLogOverwriteMode.AddCells(spaceCellLogOverwriteMode, popupCellLogOverwriteMode);
 
 			uiGrid.EmbedUnder(uiTabViewItem.View, null, null);
