@@ -318,9 +318,9 @@ namespace Daldevel.RemoteDesktopManager
             // or the lazy default of Remote only, stays in place.
             if (ConnectionManager.DataSource is object)
             {
-                // A log that is supported hides the Log choice and one that is not offers it. Both
-                // lists always include Remote.
-                if (ConnectionManager.DataSource.Log.IsSupported)
+                // A log that is not supported hides the Log choice and one that is supported offers
+                // it. Both lists always include Remote.
+                if (!ConnectionManager.DataSource.Log.IsSupported)
                 {
                     this.availableOpenedConnectionSources = UIHelper.GetEnumValues(new[] { OpenedConnectionSource.Remote }, null);
                 }
