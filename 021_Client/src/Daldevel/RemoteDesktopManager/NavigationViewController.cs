@@ -162,6 +162,12 @@ namespace Daldevel.RemoteDesktopManager
             get => viewModeIndexes[currentViewModeIndex];
             set
             {
+                // Bring the mode list in line with current vault support before looking up the index.
+                if (Kernel.PrivateConnectionService.IsSupported() != viewModeIndexes.Contains(ViewMode.PrivateVault))
+                {
+                    ReloadViews();
+                }
+
                 // A mode with no tab, such as PrivateVault when unsupported, falls back to index
                 // 0, which is always Normal.
                 if(viewModeIndexes.Contains(value))
