@@ -84,11 +84,11 @@ namespace Daldevel.RemoteDesktopManager
             hvHeaderFile.Title = UIResources.FrmNewFavoriteFolder_WizardTitle;
             if (DialogHost != null)
             {
-                // Two bindings target the same "enabled" binding; the second replaces the first,
-                // so the button follows only the invalid-character check.
+                // Two bindings target "enabled" and "enabled2"; AppKit combines them with AND,
+                // so the button follows both the blank-name and the invalid-character checks.
                 DialogHost.OKButton.Bind(new NSString("enabled"), this, nameof(Folder), NSDictionary.FromObjectAndKey(
                     new IsNotNullNorEmptyNorWhitespacesTransformer(), AppkitConstants.NSValueTransformerBindingOption));
-                DialogHost.OKButton.Bind(new NSString("enabled"), this, nameof(Folder), NSDictionary.FromObjectAndKey(
+                DialogHost.OKButton.Bind(new NSString("enabled2"), this, nameof(Folder), NSDictionary.FromObjectAndKey(
                     new HasNoInvalidCharactersTransformer(), AppkitConstants.NSValueTransformerBindingOption));
             }
         }
