@@ -263,12 +263,17 @@ namespace Daldevel.RemoteDesktopManager
             }
             set
             {
+                bool sourceChanged = sourceIndex != value;
                 WillChangeValue(TypeResolver.ParseProperty(() => _sourceIndex));
                 sourceIndex = value;
                 DidChangeValue(TypeResolver.ParseProperty(() => _sourceIndex));
-                // The empty Will/Did pair makes bindings re-read selectedCredential after a source
-                // switch; the selection itself is not reset here.
+                // The Will/Did pair makes bindings re-read selectedCredential after a source
+                // switch; a changed source clears the selection so it defaults for the new source.
                 WillChangeValue(TypeResolver.ParseProperty(() => selectedCredential));
+                if (sourceChanged)
+                {
+                    _selectedCredential = null;
+                }
                 DidChangeValue(TypeResolver.ParseProperty(() => selectedCredential));
             }
         }
@@ -294,7 +299,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             // Resets the source to 0 first. An empty id, or an id FindConnection cannot resolve,
             // leaves it there. The source follows connection.IsPrivate. If the id is not in that
-            // repository, the previous selection is kept.
+            // repository, the selection is not taken from it.
             set
             {
                 //Default
