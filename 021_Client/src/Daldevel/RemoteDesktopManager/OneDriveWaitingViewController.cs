@@ -82,6 +82,9 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
             progress.StopAnimation(this);
+            _timer.Stop();
+            _timer.Elapsed -= OnAuthenticationCheck;
+            _timer.Dispose();
             DialogHost?.Close(System.Windows.Forms.DialogResult.Cancel);
             return false;
         }
