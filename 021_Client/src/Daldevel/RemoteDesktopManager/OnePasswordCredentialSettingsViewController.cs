@@ -100,12 +100,12 @@ namespace Daldevel.RemoteDesktopManager
             // show the same value.
             this.pvWebPassword.TextField.Bind("StringValue", this.ConnectionModel.Credentials, "OnePasswordDatabasePassword", null);
             this.pvWebPassword.TextField.Bind("Enabled", this.ConnectionModel.Credentials, "OnePasswordUseMyAccountSettings", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
-            // The web password field is hidden unless the user is always prompted for the
+            // The web password field is hidden while the user is always prompted for the
             // password.
-            this.pvWebPassword.TextField.Bind("Hidden", this.ConnectionModel.Credentials, "OnePasswordAlwaysPromptForPassword", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+            this.pvWebPassword.TextField.Bind("Hidden", this.ConnectionModel.Credentials, "OnePasswordAlwaysPromptForPassword", null);
 
             this.pvSecretKey.TextField.Bind("StringValue", this.ConnectionModel.Credentials, "OnePasswordSecretKey", new NSObjectExtensions.BindingOptions { ContinuouslyUpdatesValue = true });
-            this.pvSecretKey.TextField.Bind("Enabled", this.ConnectionModel.Credentials, "OnePasswordAlwaysPromptForPassword", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+            this.pvSecretKey.TextField.Bind("Enabled", this.ConnectionModel.Credentials, "OnePasswordUseMyAccountSettings", new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 
             // A new entry starts in web-host mode; existing entries keep their stored mode.
             if (IsNew)
