@@ -185,17 +185,24 @@ namespace Daldevel.RemoteDesktopManager
             GL.ActiveTexture(TextureUnit.Texture0);
             GL.BindTexture(TextureTarget.Texture2D, texHandle);
 
-            var handle = MemoryBuffer.Handle;
-            // This is the byte offset of the region's first pixel. For x=10 and y=2 in a 100-wide
-            // buffer it is (10 + 200) * 4 = 840.
-            var skippedPixels = (nint)(rect.X + rect.Y * cachedWidth) * (nint)4;
-            var startHeight = (nint) handle + skippedPixels;
-            // The row length is the full buffer width, so each region row starts one whole buffer
-            // row after the previous one. It is reset afterwards so other uploads read tightly
-            // packed rows.
-            GL.PixelStore(PixelStoreParameter.UnpackRowLength, cachedWidth);
-            GL.TexSubImage2D (TextureTarget.Texture2D, 0, (int) rect.X, (int) rect.Y, (int) rect.Width, (int) rect.Height, OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, (IntPtr)startHeight);
-            GL.PixelStore(PixelStoreParameter.UnpackRowLength, 0);
+            var buffer = MemoryBuffer;
+            lock (buffer.Lock)
+            {
+                if (buffer == MemoryBuffer && buffer.Handle != IntPtr.Zero)
+                {
+                    var handle = buffer.Handle;
+                    // This is the byte offset of the region's first pixel. For x=10 and y=2 in a 100-wide
+                    // buffer it is (10 + 200) * 4 = 840.
+                    var skippedPixels = (nint)(rect.X + rect.Y * cachedWidth) * (nint)4;
+                    var startHeight = (nint) handle + skippedPixels;
+                    // The row length is the full buffer width, so each region row starts one whole buffer
+                    // row after the previous one. It is reset afterwards so other uploads read tightly
+                    // packed rows.
+                    GL.PixelStore(PixelStoreParameter.UnpackRowLength, cachedWidth);
+                    GL.TexSubImage2D (TextureTarget.Texture2D, 0, (int) rect.X, (int) rect.Y, (int) rect.Width, (int) rect.Height, OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, (IntPtr)startHeight);
+                    GL.PixelStore(PixelStoreParameter.UnpackRowLength, 0);
+                }
+            }
             GL.BindTexture(TextureTarget.Texture2D, 0);
         }
     }
