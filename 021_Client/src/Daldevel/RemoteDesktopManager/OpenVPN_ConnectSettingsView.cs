@@ -293,8 +293,11 @@ namespace Daldevel.RemoteDesktopManager
 
         public override void SaveConnectionFromControls(Daldevel.RemoteDesktopManager.Business.Connection connection)
         {
-            // This always writes to VPN, whatever UseUnifiedVPN says, unlike OnBeforeOKClick.
-            connection.VPN.AddOn.Properties = ConfigurationModel.ToXml();
+            // Like OnBeforeOKClick, this writes to the store that UseUnifiedVPN selects.
+            if (ConnectionModel.Connection.VPN.UseUnifiedVPN)
+                connection.VPN.AddOn.Properties = ConfigurationModel.ToXml();
+            else
+                connection.VPNMac.AddOn.Properties = ConfigurationModel.ToXml();
 
             // The advanced child saves its own part of the same connection.
             advancedVPNSettingsViewController.SaveConnectionFromControls(connection);
