@@ -137,9 +137,9 @@ namespace Daldevel.RemoteDesktopManager
 
             set
             {
-                WillChangeValue("_CurrentTabIndex");
+                WillChangeValue("currentTabIndex");
                 _currentTabIndex = value;
-                DidChangeValue("_CurrentTabIndex");
+                DidChangeValue("currentTabIndex");
             }
         }
 
