@@ -812,6 +812,10 @@ namespace Daldevel.RemoteDesktopManager
                 policy.MaxCheckoutTime = maxCheckoutTimePopup.NativeButton.SelectedTag == 1
                     ? maxCheckoutTimeField.NativeTextField.IntValue
                     : 0;
+
+                // A custom checkout time is saved within a custom max checkout time.
+                if (checkoutTimePopup is not null && policy.CheckoutTime > 0 && policy.MaxCheckoutTime > 0)
+                    policy.CheckoutTime = Math.Min(policy.CheckoutTime, policy.MaxCheckoutTime);
             }
 
             if (ticketNumberModePopup is not null)
