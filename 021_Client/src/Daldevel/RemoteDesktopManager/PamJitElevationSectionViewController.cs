@@ -41,6 +41,9 @@ public class PamJitElevationSectionViewController : BaseSettingsViewController
     private UIButtonCell editPrivilegeSetButton;
     private UIButtonCell selectGroupsButton;
     private UICheckBoxCell privilegeSetsCheckbox;
+    private NSObject? groupsSelectionObserver;
+    private NSObject? privilegeSetsSelectionObserver;
+    private nint selectedTimeUnitTag = 1;
     
 #pragma warning disable CS8625
     public PamJitElevationSectionViewController(NativeHandle handle) : base(handle) { }
@@ -124,7 +127,7 @@ public class PamJitElevationSectionViewController : BaseSettingsViewController
         var groupsTableView = this.groupsTableViewController.GetTableView();
         // The observer is limited to this table view as sender, so selection in the other table
         // does not trigger this handler.
-        NSNotificationCenter.DefaultCenter.AddObserver(
+        this.groupsSelectionObserver = NSNotificationCenter.DefaultCenter.AddObserver(
             NSTableView.SelectionDidChangeNotification,
             OnGroupsSelectionChanged,
             groupsTableView);
@@ -196,7 +199,7 @@ public class PamJitElevationSectionViewController : BaseSettingsViewController
 
         // Subscribe to table selection changes
         var privilegeSetsTableView = this.privilegeSetsTableViewController.GetTableView();
-        NSNotificationCenter.DefaultCenter.AddObserver(
+        this.privilegeSetsSelectionObserver = NSNotificationCenter.DefaultCenter.AddObserver(
             NSTableView.SelectionDidChangeNotification,
             this.OnPrivilegeSetsSelectionChanged,
             privilegeSetsTableView);
@@ -362,22 +365,16 @@ public class PamJitElevationSectionViewController : BaseSettingsViewController
             if (this.deleteGroupButton?.NativeButton != null)
                 this.deleteGroupButton.NativeButton.Activated -= this.OnDeleteGroupClicked;
             
-            if (this.privilegeSetsTableViewController != null)
+            if (this.privilegeSetsSelectionObserver != null)
             {
-                var tableView = this.privilegeSetsTableViewController.GetTableView();
-                NSNotificationCenter.DefaultCenter.RemoveObserver(
-                    this,
-                    NSTableView.SelectionDidChangeNotification,
-                    tableView);
+                NSNotificationCenter.DefaultCenter.RemoveObserver(this.privilegeSetsSelectionObserver);
+                this.privilegeSetsSelectionObserver = null;
             }
             
-            if (this.groupsTableViewController != null)
+            if (this.groupsSelectionObserver != null)
             {
-                var tableView = this.groupsTableViewController.GetTableView();
-                NSNotificationCenter.DefaultCenter.RemoveObserver(
-                    this,
-                    NSTableView.SelectionDidChangeNotification,
-                    tableView);
+                NSNotificationCenter.DefaultCenter.RemoveObserver(this.groupsSelectionObserver);
+                this.groupsSelectionObserver = null;
             }
 
             if (this.timeUnitPopup?.NativeButton != null)
@@ -453,10 +450,12 @@ public class PamJitElevationSectionViewController : BaseSettingsViewController
                     this.delayField.NativeTextField.IntValue = delaySeconds;
                     this.timeUnitPopup.NativeButton.SelectItemWithTag(1);
                 }
+                this.selectedTimeUnitTag = this.timeUnitPopup.NativeButton.SelectedTag;
             }
 
             this.groupsTableViewController?.UpdateData(pamConnection.JitElevation.AuthorizedGroups);
             this.privilegeSetsTableViewController?.UpdateData(pamConnection.JitElevation.PrivilegeSets);
+            this.UpdatePrivilegeSetsVisibility();
         }
         
         this.UpdateSectionsVisibility();
@@ -749,6 +748,9 @@ public class PamJitElevationSectionViewController : BaseSettingsViewController
         
         var currentValue = this.delayField.NativeTextField.IntValue;
         var newTag = this.timeUnitPopup.NativeButton.SelectedTag;
+        if (newTag == this.selectedTimeUnitTag)
+            return;
+        this.selectedTimeUnitTag = newTag;
         
         // Convert value based on the change in units
         if (newTag == 60) // Changed to Minutes
