@@ -113,7 +113,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     queryParameter.PageNumber++;
                     var pamFolderModelData = EngineCurrencyManager.DataSourceEngine.DataSource.Pam?.GetTeamFolders(queryParameter);
-                    if (pamFolderModelData?.Data is null || pamFolderModelData.TotalCount < 1)
+                    if (pamFolderModelData?.Data is null || pamFolderModelData.TotalCount < 1 || !pamFolderModelData.Data.Any())
                     {
                         break;
                     }
