@@ -75,7 +75,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Continuous updates keep MasterPassword current on every keystroke, so OK sees the
             // typed value even if the field still has focus.
-            passPortalPasswordView.TextField.Bind(nameof(_masterPassword), this, nameof(MasterPassword), new NSObjectExtensions.BindingOptions() { ContinuouslyUpdatesValue = true });
+            passPortalPasswordView.TextField.Bind("value", this, "masterPassword", new NSObjectExtensions.BindingOptions() { ContinuouslyUpdatesValue = true });
             passPortalPasswordView.ShowToggleButton = true;
             passPortalPasswordView.ShowOptionButton = false;
 
