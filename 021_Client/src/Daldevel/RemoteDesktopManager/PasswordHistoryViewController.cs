@@ -218,7 +218,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Fires on changes to a model's Password; when it is revealed, the view is logged and the
+        /// Fires on changes to a model's IsRevealed; when it is revealed, the view is logged and the
         /// real value resolved into the model.
         /// </summary>
         private void OnAcPasswordHistoryKeyPath(string path, NSObject ofObject, NSDictionary change)
@@ -266,13 +266,13 @@ namespace Daldevel.RemoteDesktopManager
 
         private void StopObserving()
         {
-            this.SelectedPasswordHistoryModels.ForEach(x => ObservingHandler.StopObserving(x, "Password", this.OnAcPasswordHistoryKeyPath));
+            this.SelectedPasswordHistoryModels.ForEach(x => ObservingHandler.StopObserving(x, "isRevealed", this.OnAcPasswordHistoryKeyPath));
             this.acPasswordHistory.Clear();
         }
 
         private void StartObserving(PasswordHistoryModel model)
         {
-            ObservingHandler.StartObserving(model, "Password", NSKeyValueObservingOptions.New | NSKeyValueObservingOptions.Old, OnAcPasswordHistoryKeyPath);
+            ObservingHandler.StartObserving(model, "isRevealed", NSKeyValueObservingOptions.New | NSKeyValueObservingOptions.Old, OnAcPasswordHistoryKeyPath);
         }
 
 		private PasswordHistory[] GetPasswordListPasswordHistory()
@@ -335,8 +335,9 @@ namespace Daldevel.RemoteDesktopManager
                     return;
                 }
 
-                // Rows can be added again as the table scrolls, so the same button may get this
-                // handler more than once.
+                // Rows can be added again as the table scrolls, so any earlier attachment of this
+                // handler is removed before it is added.
+                button.Activated -= ButtonOnActivated;
                 button.Activated += ButtonOnActivated;
             }
 
