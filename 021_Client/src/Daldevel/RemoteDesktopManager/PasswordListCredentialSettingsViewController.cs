@@ -111,9 +111,9 @@ namespace Daldevel.RemoteDesktopManager
 			var removeButton = abActions.AddActionButton(OnRemoveClicked, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.butRemove);
 			var editButton = abActions.AddActionButton(OnEditClicked, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.butEdit);
 
-			addButton.Bind(NSButton.ValuePropertyKey, this, "enableAdd", ObjectHelper.NSDictionaryEmpty);
-			removeButton.Bind(NSButton.ValuePropertyKey, this, "enableDelete", ObjectHelper.NSDictionaryEmpty);
-			editButton.Bind(NSButton.ValuePropertyKey, this, "enableEdit", ObjectHelper.NSDictionaryEmpty);
+			addButton.Bind("enabled", this, "enableAdd", ObjectHelper.NSDictionaryEmpty);
+			removeButton.Bind("enabled", this, "enableDelete", ObjectHelper.NSDictionaryEmpty);
+			editButton.Bind("enabled", this, "enableEdit", ObjectHelper.NSDictionaryEmpty);
 
 			tvPasswordList.DataSource = new PasswordListDataSource(this);
 			tvPasswordList.DoubleClick += OnEditClicked;
@@ -192,7 +192,8 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		private void ReadAndSetList()
 		{
-			var list = PasswordListHelper.SortPasswordListItems(m_PasswordListSelection.ToArray(), (PasswordListSortPriority)ConnectionModel.Credentials.PasswordListSortPriority.Value);
+			RefreshPasswordList();
+			var list = PasswordListHelper.SortPasswordListItems(m_PasswordList.ToArray(), (PasswordListSortPriority)ConnectionModel.Credentials.PasswordListSortPriority.Value);
 			m_PasswordList.Clear();
 			m_PasswordList.AddRange(list);
 			tvPasswordList.ReloadData();
@@ -274,7 +275,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (!string.IsNullOrEmpty(m_filter))
 			{
 				// Matching is case-insensitive on user and description only; host is not searched.
-				if (i.User.ToLower().Contains(m_filter.ToLower()) || i.Description.ToLower().Contains(m_filter.ToLower()))
+				if (StringUtils.NullToEmpty(i.User).ToLower().Contains(m_filter.ToLower()) || StringUtils.NullToEmpty(i.Description).ToLower().Contains(m_filter.ToLower()))
 				{
 					return true;
 				}
