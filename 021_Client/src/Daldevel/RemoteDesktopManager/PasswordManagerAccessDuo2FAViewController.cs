@@ -83,6 +83,7 @@ namespace Daldevel.RemoteDesktopManager
             base("PasswordManagerAccessDuo2FAView", NSBundle.MainBundle)
         {
             _availableDuoDevices = devices;
+            _selectedDuoDevice = devices?.FirstOrDefault();
             _showUsePasscode = showUsePasscode;
             _showRememberMe = showRememberMe;
             _showPhone = showPhone;
