@@ -115,7 +115,7 @@ namespace Daldevel.RemoteDesktopManager
             };
             // ContinuouslyUpdatesValue pushes each keystroke into Password, so the value is
             // current even if OK is clicked while the field still has focus.
-            pvPassword.TextField.Bind ("Value0".ToNSString (), this, "password", new NSObjectExtensions.BindingOptions
+            pvPassword.TextField.Bind ("value".ToNSString (), this, "password", new NSObjectExtensions.BindingOptions
             {
                 ContinuouslyUpdatesValue = true,
             });
