@@ -221,6 +221,10 @@ namespace Daldevel.RemoteDesktopManager
 						return;
 					}
                 }
+                catch (Exception ex)
+				{
+					Kernel.UIService.ShowErrorMessage(ex.Message, false);
+				}
                 finally
 				{
 					SetControlStates();
@@ -535,6 +539,8 @@ namespace Daldevel.RemoteDesktopManager
 
 			ConnectionModel.Credentials.PasswordstatePasswordListName = string.Empty;
 			ConnectionModel.Credentials.PasswordstatePasswordListID = -1;
+			ConnectionModel.Credentials.PasswordstatePasswordListCustomImage = null;
+			PasswordListImage = null;
            
 			ConnectionModel.Credentials.PasswordstatePasswordName = string.Empty;
 			ConnectionModel.Credentials.PasswordstatePasswordID = -1;
