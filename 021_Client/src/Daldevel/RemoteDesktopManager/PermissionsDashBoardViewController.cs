@@ -191,7 +191,7 @@ namespace Daldevel.RemoteDesktopManager
                         return $"{UIResources.lblAllowed} ({UIResources.lblInherited})";
 
                     case PermissionBucketRightType.DisallowedDefaultValue:
-                        return $"{UIResources.lblAllowed} ({UIResources.lblDefault})";
+                        return $"{UIResources.lblDisallowed} ({UIResources.lblDefault})";
 
                     case PermissionBucketRightType.AllowedCustom:
                         return $"{UIResources.lblAllowed} ({UIResources.lblCustom})";
