@@ -113,10 +113,9 @@ namespace Daldevel.RemoteDesktopManager
 
             SetTextFromControlPlayList();
 
-            // Here an empty name makes the flag false, but a null name passes this check;
-            // OnBeforeOKClick treats null and empty alike.
+            // A null or empty name makes the flag false, as in OnBeforeOKClick.
             ValidConnectionPlayList = ConnectionModel.PlayList.ConnectionPlayList != null
-                                      && ConnectionModel.PlayList.ConnectionPlayList.Name != string.Empty;
+                                      && !string.IsNullOrEmpty(ConnectionModel.PlayList.ConnectionPlayList.Name);
         }
 
         #region IObjectBindingProperties 
@@ -156,14 +155,14 @@ namespace Daldevel.RemoteDesktopManager
             // Recomputed after the sheet closes, because import may replace the playlist or leave
             // it unchanged on cancel.
             ValidConnectionPlayList = ConnectionModel.PlayList.ConnectionPlayList != null
-                                      && ConnectionModel.PlayList.ConnectionPlayList.Name != string.Empty;
+                                      && !string.IsNullOrEmpty(ConnectionModel.PlayList.ConnectionPlayList.Name);
         }
 
         partial void butPlayListClick(NSObject sender)
         {
             OpenPlayListEditor();
             ValidConnectionPlayList = ConnectionModel.PlayList.ConnectionPlayList != null
-                                      && ConnectionModel.PlayList.ConnectionPlayList.Name != string.Empty;
+                                      && !string.IsNullOrEmpty(ConnectionModel.PlayList.ConnectionPlayList.Name);
         }
         #endregion
 
