@@ -248,9 +248,9 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            // Only the tree currently shown is checked for selections, although the playlist is
-            // built from both the local and private trees.
-            if (this.sessionTreeViewController.SelectedConnections.Length == 0)
+            // Both the local and private trees are checked for selections, since the playlist is
+            // built from both trees.
+            if (this.localSessionViewController.SelectedConnections.Length == 0 && this.privateSessionViewController.SelectedConnections.Length == 0)
             {
                 Kernel.UIService.ShowErrorMessage(MsgResources.NoSessionSelected);
                 return false;
