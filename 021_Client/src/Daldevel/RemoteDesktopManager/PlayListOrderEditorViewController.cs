@@ -151,8 +151,9 @@ namespace Daldevel.RemoteDesktopManager
         [Action("but_MoveDown:")]
         void MoveDown(NSObject sender)
         {
-            // Index zero of SelectedObjects is read without a check, so this assumes a row is
-            // selected.
+            // Nothing happens when no row is selected.
+            if (acPlayList.SelectedObjects.Length == 0)
+                return;
             var selectedItem = acPlayList.SelectedObjects[0] as PLObject;
             // The index is read before the remove, so the insert lands one place further down; the
             // last row stays put.
@@ -167,6 +168,8 @@ namespace Daldevel.RemoteDesktopManager
         [Action("but_MoveUp:")]
         void MoveUp(NSObject sender)
         {
+            if (acPlayList.SelectedObjects.Length == 0)
+                return;
             var selectedItem = acPlayList.SelectedObjects[0] as PLObject;
             // Row 0 cannot move up; other rows go back one place above where they were.
             int index = (int)acPlayList.SelectionIndex;
