@@ -181,6 +181,7 @@ namespace Daldevel.RemoteDesktopManager
                         this.ConnectionModel.Credentials.PleasantPasswordServerPassword = string.Empty;
 
                     }
+                    SetControlStates();
                     return;
                 }
             }
@@ -357,25 +358,27 @@ namespace Daldevel.RemoteDesktopManager
 
             // The reader works on a clone, so validating does not touch the edited credentials
             // directly.
-            var reader = new PleasantPasswordServerReader(ConnectionModel.Connection.Credentials.Clone());
-            if (reader.Validate())
+            using (var reader = new PleasantPasswordServerReader(ConnectionModel.Connection.Credentials.Clone()))
             {
-                // SetKeys copies the personal settings back into the model, and the input is then
-                // checked again before success is reported.
-                this.SetKeys();
-
-                if (this.ValidateInput(false) == true)
+                if (reader.Validate())
                 {
-                    Kernel.UIService.ShowMessage(MsgResources.ValidationSuccessful);
-                    return;
-                }
-            }
+                    // SetKeys copies the personal settings back into the model, and the input is then
+                    // checked again before success is reported.
+                    this.SetKeys();
 
-            // LastError is shown only if the reader set it; a failure without an error shows
-            // nothing.
-            if (reader.LastError != null)
-            {
-                Kernel.UIService.ShowErrorMessage(reader.LastError.Message, false);
+                    if (this.ValidateInput(false) == true)
+                    {
+                        Kernel.UIService.ShowMessage(MsgResources.ValidationSuccessful);
+                        return;
+                    }
+                }
+
+                // LastError is shown only if the reader set it; a failure without an error shows
+                // nothing.
+                if (reader.LastError != null)
+                {
+                    Kernel.UIService.ShowErrorMessage(reader.LastError.Message, false);
+                }
             }
         }
 
