@@ -185,7 +185,7 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.Bind(new NSString("hidden"), this, "sharedPasswordEnabled", new NSDictionary());
 			// This second "hidden" binding joins the sharedPasswordEnabled one, so both conditions
 			// decide visibility.
-			pvPassword.Bind(new NSString("hidden"), ConnectionModel.Terminal, "AlwaysAskForPassword", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
+			pvPassword.Bind(new NSString("hidden2"), ConnectionModel.Terminal, "AlwaysAskForPassword", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
 			pvPassword.Bind(new NSString("textId"), ConnectionModel, "textId", new NSDictionary());
 
 			pvSmartcardPin.ShowOptionButton = true;
