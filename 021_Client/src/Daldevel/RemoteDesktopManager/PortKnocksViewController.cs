@@ -204,7 +204,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			//can't move last entry down
-			if ((int)portKnockArrayController.SelectionIndex == objects.Length - 1)
+			if ((int)portKnockArrayController.SelectionIndex < 0 || (int)portKnockArrayController.SelectionIndex == objects.Length - 1)
 			{
 				return;
 			}
@@ -243,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			//can't move first entry up
-			if ((int)portKnockArrayController.SelectionIndex == 0)
+			if ((int)portKnockArrayController.SelectionIndex <= 0)
 			{
 				return;
 			}
