@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager
             var hasPK = string.IsNullOrWhiteSpace(this.ConnectionModel.Credentials.PrivateKeyData);
             this.svPrivateKeyData.Hidden = !hasPK;
             this.svMessage.Hidden = hasPK;
-            if (hasPK)
+            if (!hasPK)
             {
                 this.tvMessage.Value = MsgResources.PrivateKeyPreviouslySaved;
             }
