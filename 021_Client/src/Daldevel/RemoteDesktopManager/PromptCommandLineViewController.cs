@@ -29,9 +29,9 @@ namespace Daldevel.RemoteDesktopManager
             get { return _commandLine; }
             set
             {
-                WillChangeValue(nameof(CommandLine));
+                WillChangeValue("commandLine");
                 _commandLine = value;
-                DidChangeValue(nameof(CommandLine));
+                DidChangeValue("commandLine");
             }
         }
 
@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // OK stays disabled while CommandLine is null or empty, through the NSNotEmptyString
             // value transformer applied to the binding.
-            DialogHost.OKButton.Bind(nameof(DialogHost.OKButton.Enabled), this, nameof(CommandLine), NSDictionary.FromObjectAndKey(new NSString("NSNotEmptyString"), AppkitConstants.NSValueTransformerNameBindingOption));
+            DialogHost.OKButton.Bind("enabled", this, "commandLine", NSDictionary.FromObjectAndKey(new NSString("NSNotEmptyString"), AppkitConstants.NSValueTransformerNameBindingOption));
         }
     }
 }
