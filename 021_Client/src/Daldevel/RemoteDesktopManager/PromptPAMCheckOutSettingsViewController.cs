@@ -695,7 +695,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Elevation is offered only when the data source supports it and at least one
 			// authorized group exists.
-			if (!pamDataSource.IsJitElevationSupported || checkOutInformation.JitElevationSettings == null) return false;
+			if (!pamDataSource.IsJitElevationSupported || checkOutInformation?.JitElevationSettings == null) return false;
 			if (checkOutInformation?.JitElevationSettings?.AuthorizedGroups == null || checkOutInformation?.JitElevationSettings?.AuthorizedGroups.Length == 0) return false;
 
 			return true;
