@@ -159,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.UpdateDefaultLocalPort();
 			pvPassword.ShowToggleButton = true;
 			pvPassword.ShowOptionButton = true;
-			this.pvPassword.TextField.Bind("ReadOnly", this, "LoginEnabled", null);
+			this.pvPassword.TextField.Bind("ReadOnly", this, "loginEnabled", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
 			this.pvPassword.Bind("LocalModified", this, "loginEnabled", null);
 			this.pvPassword.Bind("ShowModified", this, "vpnEnabled", null);
 			this.pvPassword.Bind("VPNLoginEnabled", this, "vpnLoginEnabled", null);
@@ -182,9 +182,13 @@ namespace Daldevel.RemoteDesktopManager
 			// The observer reports only later changes, so the initial state is set here.
 			this.LoginEnabled = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == CredentialSourceMode.ConnectionCredentials;
 
-			// Only the unified ProxyTunnel's type is observed, so the default port label follows
-			// that model even when ProxyTunnelMac is in use.
+			// Both the unified ProxyTunnel's and ProxyTunnelMac's types are observed, so the default
+			// port label follows the model in use.
 			ObservingHandler.StartObserving(this.ConnectionModel.ProxyTunnel, "ProxyType", NSKeyValueObservingOptions.New, (keyPath, ofObject, change) => {
+
+				this.UpdateDefaultLocalPort();
+			});
+			ObservingHandler.StartObserving(this.ConnectionModel.ProxyTunnelMac, "ProxyType", NSKeyValueObservingOptions.New, (keyPath, ofObject, change) => {
 
 				this.UpdateDefaultLocalPort();
 			});
@@ -203,6 +207,7 @@ namespace Daldevel.RemoteDesktopManager
 					this.VpnConfiguration = this.ConnectionModel.VPNMac;
 					this.VpnProxyType = this.ConnectionModel.ProxyTunnelMac;
 				}
+				this.UpdateDefaultLocalPort();
 
 			});
 		}
@@ -316,7 +321,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Sets the port hint to 80 for HTTP and 1080 for the SOCKS variants; any other type
 			// keeps the previous label.
-			switch (this.ConnectionModel.ProxyTunnel.ProxyTunnelConnection.ProxyType)
+			var proxyType = this.ConnectionModel.VPN.UseUnifiedVPN ? this.ConnectionModel.ProxyTunnel.ProxyTunnelConnection.ProxyType : this.ConnectionModel.ProxyTunnelMac.ProxyTunnelConnectionMac.ProxyType;
+			switch (proxyType)
 			{
 				case ProxyTunnelType.Http:
 					{
