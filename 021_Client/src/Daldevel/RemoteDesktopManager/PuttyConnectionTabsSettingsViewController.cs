@@ -38,9 +38,9 @@ namespace Daldevel.RemoteDesktopManager
 
         public override bool OnBeforeOKClick()
         {
-            // Any type but PuttySessions drops the stored session fields and skips base
+            // Any type but Putty drops the stored session fields and skips base
             // validation.
-            if (ConnectionModelValue != ConnectionType.PuttySessions)
+            if (ConnectionModelValue != ConnectionType.Putty)
             {
                 ConnectionModel.Connection.Putty.SessionHost = String.Empty;
                 ConnectionModel.Connection.Putty.SessionPort = 0;
