@@ -68,7 +68,7 @@ namespace Daldevel.RemoteDesktopManager
             var onlineCacheMode = new UIPopUpButtonCell(220);
             onlineCacheMode.NativeButton.Bind("SelectedObject", this, "DataSource.SessionCachingType", null);
             onlineCacheMode.NativeButton.Bind("ContentArray", this, "DataSource.AvailableCachingType", null);
-            onlineCacheMode.NativeButton.Bind("SelectedObject", this, "offlineModeAvailable", null);
+            onlineCacheMode.NativeButton.Bind("SelectedObject", this, "DataSource.SessionCachingType", null);
             onlineCacheMode.NativeButton.Bind("Enabled", this, "isReadOnly", bindingOptionsNegate);
 
             var tabOrderRow = section1.CreateStandardRow(
@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager
 			var onlinePingMethod = new UIPopUpButtonCell(220);
 			onlinePingMethod.NativeButton.Bind("SelectedObject", this, "DataSource.CachePingMethod", null);
 			onlinePingMethod.NativeButton.Bind("ContentArray", this, "DataSource.AvailableCachePing", null);
-			onlinePingMethod.NativeButton.Bind("SelectedObject", this, "DataSource.AvailableCachePingValues", null);
+			onlinePingMethod.NativeButton.Bind("SelectedObject", this, "DataSource.CachePingMethod", null);
 			onlinePingMethod.NativeButton.Bind("Enabled", this, "isReadOnly", bindingOptionsNegate);
 
 			var cachePingMethodRow = section1.CreateStandardRow(
@@ -141,7 +141,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (this.purgeCache != null)
             {
-				this.purgeCache.Activated -= HandlePurgeCachedActivated;
+				this.purgeCache.NativeButton.Activated -= HandlePurgeCachedActivated;
 			}
         
 			return true;
