@@ -120,6 +120,8 @@ namespace Daldevel.RemoteDesktopManager
 
             var info = dataSource.Client.GetDataSourceInfo()?.Data;
             var detailInfo = dataSource.Client.GetDataSourceDetailInfo()?.Data;
+            if (info == null || detailInfo == null)
+                return;
 
             DataSourceInfo.Database = info.Name;
             DataSourceInfo.DataSourceDescription = info.Description;
