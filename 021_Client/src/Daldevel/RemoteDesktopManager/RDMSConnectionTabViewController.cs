@@ -181,8 +181,8 @@ namespace Daldevel.RemoteDesktopManager
             // The password view has three "enabled" bindings. Each one uses the negated value of
             // its own flag.
             passwordViewCell.NativePasswordView.Bind("enabled", this, "ConnectionDataSource.HasSetLocalCredentialsToUse", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
-            passwordViewCell.NativePasswordView.Bind("enabled", this, "ConnectionDataSource.UseAzureADAuthentication", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
-            passwordViewCell.NativePasswordView.Bind("enabled", this, "ConnectionDataSource.PromptForPassword", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+            passwordViewCell.NativePasswordView.Bind("enabled2", this, "ConnectionDataSource.UseAzureADAuthentication", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+            passwordViewCell.NativePasswordView.Bind("enabled3", this, "ConnectionDataSource.PromptForPassword", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 
             UIGrid.UIRow passwordRow = mainBox.CreateStandardRow(
                                                                 new UIGrid.UILabelCell(UIResources.lblPassword, 140F, true),
@@ -192,7 +192,7 @@ namespace Daldevel.RemoteDesktopManager
             checkboxAlwaysAsk.NativeButton.Bind("value", this, "ConnectionDataSource.HasSetLocalCredentialsToUse", null);
             checkboxAlwaysAsk.NativeButton.Bind("editable", this, "ConnectionDataSource.HasInterface", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
             checkboxAlwaysAsk.NativeButton.Bind("enabled", this, "ConnectionDataSource.UseAzureADAuthentication", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
-            checkboxAlwaysAsk.NativeButton.Bind("enabled", this, "ConnectionDataSource.PromptForPassword", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+            checkboxAlwaysAsk.NativeButton.Bind("enabled2", this, "ConnectionDataSource.PromptForPassword", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
 
             UIGrid.UIRow askPasswordRow = mainBox.CreateCheckboxRow(
                                                                    new UIGrid.UISpaceCell(140),
