@@ -198,9 +198,8 @@ namespace Daldevel.RemoteDesktopManager
 				}
 			};
             
-			// The negate transformer inverts the value, so the button is enabled when
-			// showGoOffline is false.
-			this._goOfflineButton.Bind(new NSString("enabled"), this, "showGoOffline", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			// The button is enabled when showGoOffline is true.
+			this._goOfflineButton.Bind(new NSString("enabled"), this, "showGoOffline", null);
 			this._goOfflineButton.Bind(new NSString("hidden"), this, "unlockMode", null);
 
 			this.pvPassword.ShowOptionButton = false;
