@@ -42,11 +42,15 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         private static readonly Dictionary<(string host, int port), List<(string proxyHost, int proxyPort)>> _allowedUrls = new Dictionary<(string host, int port), List<(string proxyHost, int proxyPort)>>();
         private static bool _enablePlugin = false;
+        private static readonly object _allowedUrlsLock = new object();
 
         [Export("canInitWithRequest:")]
         public static bool CanInitWithRequest(NSUrlRequest request)
         {
-            return (request?.Url != null) && _allowedUrls.ContainsKey((request.Url.Host, request.Url.Port));
+            lock (_allowedUrlsLock)
+            {
+                return (request?.Url != null) && _allowedUrls.ContainsKey((request.Url.Host, request.Url.Port));
+            }
         }
 
 		/// <summary>
@@ -63,6 +67,8 @@ namespace Daldevel.RemoteDesktopManager
 			// The class is registered with the URL loading system once, on the first proxy
 			// registration. It stays registered after every proxy is removed, and
 			// CanInitWithRequest then declines every request.
+			lock (_allowedUrlsLock)
+			{
 			if (!_enablePlugin)
 			{
                 _enablePlugin = true;
@@ -77,10 +83,13 @@ namespace Daldevel.RemoteDesktopManager
             {
                 _allowedUrls.Add((host, port), new List<(string proxyHost, int proxyPort)> { (proxyHost, proxyPort) });
             }
+			}
 		}
 
 		public static void UnregisterProxy(string host, int port, string proxyHost, int proxyPort)
 		{
+			lock (_allowedUrlsLock)
+			{
 			if (_allowedUrls.TryGetValue((host, port), out List<(string proxyHost, int proxyPort)> proxies))
 			{
 				var res = proxies.Remove((proxyHost, proxyPort));
@@ -89,6 +98,7 @@ namespace Daldevel.RemoteDesktopManager
 				{
                     bool success = _allowedUrls.Remove((host, port));
 				}
+			}
 			}
 		}
 
@@ -143,6 +153,7 @@ namespace Daldevel.RemoteDesktopManager
 		public override void StartLoading()
         {
 			if (Request?.Url != null)
+			lock (_allowedUrlsLock)
 			{
                 if (_allowedUrls.TryGetValue((Request.Url.Host, Request.Url.Port), out List<(string proxyHost, int proxyPort)> proxies))
 				{
@@ -196,12 +207,12 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Invalidation is needed because a session holds a strong reference to its delegate
             // until it is invalidated.
-            _session?.InvalidateAndCancel();
-            _session?.Dispose();
-            _session = null;
-
             lock (_taskLock)
             {
+                _session?.InvalidateAndCancel();
+                _session?.Dispose();
+                _session = null;
+
                 if (_task != null)
                 {
                     _task.Dispose();
