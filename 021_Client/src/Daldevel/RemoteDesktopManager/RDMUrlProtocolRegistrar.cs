@@ -161,7 +161,7 @@ public class RDMUrlProtocolRegistrar : IDisposable
             return false;
         }
         
-        if (Uri.TryCreate(proxyUrl, UriKind.Absolute, out var uri))
+        if (Uri.TryCreate(proxyUrl, UriKind.Absolute, out var uri) && !string.IsNullOrEmpty(uri.Host))
         {
             host = uri.Host;
             // For a URI with no explicit port this is the scheme default, e.g. 80 for http, or -1
