@@ -91,11 +91,11 @@ namespace Daldevel.RemoteDesktopManager
 			// counts as empty.
 			if (string.IsNullOrWhiteSpace(Username))
             {
-                txtUserName.BecomeFirstResponder();
+                txtUserName.Window?.MakeFirstResponder(txtUserName);
             }
             else
             {
-                txtPassword.BecomeFirstResponder();
+                txtPassword.Window?.MakeFirstResponder(txtPassword);
             }
         }
 
