@@ -80,9 +80,9 @@ namespace Daldevel.RemoteDesktopManager
 			set
 			{
 				// Notifies observers around the change so bindings on this key refresh.
-				WillChangeValue("_IsCustomScreenSize");
+				WillChangeValue("isCustomScreenSize");
                 _isCustomScreenSize = value;
-				DidChangeValue("_IsCustomScreenSize");
+				DidChangeValue("isCustomScreenSize");
 			}
 		}
 
@@ -119,9 +119,9 @@ namespace Daldevel.RemoteDesktopManager
 				acMappedShortcuts.RemoveObject(opt);
 			}, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.butRemove);
 
-			// Enabled state comes from the transformer applied to the arranged objects, so it
+			// Enabled state comes from the transformer applied to the selection indexes, so it
 			// reflects whether a row is selected.
-			removeButton.Bind(new NSString(@"enabled"), acMappedShortcuts, "arrangedObjects", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+			removeButton.Bind(new NSString(@"enabled"), acMappedShortcuts, "selectionIndexes", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 
 			var editButton = abActions.AddActionButton((s, e) =>
 			{ 
@@ -153,7 +153,7 @@ namespace Daldevel.RemoteDesktopManager
 				opt.RemoteAlternateDown = ctrl.MappedShortcut.RemoteAlternateDown;
 			}, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.butEdit);
 
-			editButton.Bind(new NSString(@"enabled"), acMappedShortcuts, "arrangedObjects", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+			editButton.Bind(new NSString(@"enabled"), acMappedShortcuts, "selectionIndexes", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 
 			var shortcuts = Model.MappedShortcutModels;
 			if (shortcuts != null)
