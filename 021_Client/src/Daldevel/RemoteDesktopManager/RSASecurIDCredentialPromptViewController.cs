@@ -15,7 +15,7 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		private string m_otp;
 
-		[Export("oTP")]
+		[Export("OTP")]
 		public string OTP
 		{
 			get => this.m_otp;
