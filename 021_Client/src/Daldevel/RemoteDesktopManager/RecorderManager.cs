@@ -24,6 +24,7 @@ namespace Daldevel.RemoteDesktopManager
         public const int FRAME_RATE = 1;
         public const int PLAYBACK_FRAME_RATE = 5;
         public static readonly Dictionary<IRecordingViewController, ISessionRecorder> Recorders = new Dictionary<IRecordingViewController, ISessionRecorder>();
+        private static readonly object RecordersLock = new object();
         private static readonly int WIDTH = 1024;
         private static readonly int HEIGHT = 768;
 
@@ -170,8 +171,11 @@ namespace Daldevel.RemoteDesktopManager
             if (controller == null)
                 return;
 
-            if (!Recorders.ContainsKey(controller))
-                return;
+            lock (RecordersLock)
+            {
+                if (!Recorders.ContainsKey(controller))
+                    return;
+            }
 
             var webmController = controller as IWebMRecordingViewController;
             if (webmController != null)
@@ -208,13 +212,17 @@ namespace Daldevel.RemoteDesktopManager
             if (controller == null || controller.ConnectionResult == null || !controller.ConnectionResult.HasSessionRecording)
                 return;
 
-            if (!Recorders.ContainsKey(controller))
-                return;
+            ISessionRecorder recorder;
+            lock (RecordersLock)
+            {
+                if (!Recorders.ContainsKey(controller))
+                    return;
 
-            // The entry is removed before the recorder is ended, so any timer tick that is still
-            // in flight finds no recorder and stops.
-            ISessionRecorder recorder = Recorders[controller];
-            Recorders.Remove(controller);
+                // The entry is removed before the recorder is ended, so any timer tick that is still
+                // in flight finds no recorder and stops.
+                recorder = Recorders[controller];
+                Recorders.Remove(controller);
+            }
 
             if (controller is ITrpRecordingViewController)
             {
@@ -241,15 +249,26 @@ namespace Daldevel.RemoteDesktopManager
 
         private static void RecordThumbnail(IWebMRecordingViewController controller)
         {
-            if (!Recorders.ContainsKey(controller))
-                return;
+            ISessionRecorder recorder;
+            lock (RecordersLock)
+            {
+                if (!Recorders.ContainsKey(controller))
+                    return;
 
-            var recorder = Recorders[controller];
-            // The recording time is updated on the timer thread. The frame itself is captured on
-            // the UI thread, because getting the thumbnail touches the view.
-            recorder.UpdateRecordingTime();
+                recorder = Recorders[controller];
+                // The recording time is updated on the timer thread. The frame itself is captured on
+                // the UI thread, because getting the thumbnail touches the view.
+                recorder.UpdateRecordingTime();
+            }
             ThreadManager.Invoke(() =>
             {
+                lock (RecordersLock)
+                {
+                    ISessionRecorder current;
+                    if (!Recorders.TryGetValue(controller, out current) || current != recorder)
+                        return;
+                }
+
                 // The thumbnail is requested at the recorder's own size, so that frames match the
                 // 1024x768 stream.
                 ThumbnailInfo t = controller.GetThumbnailInfo((int)recorder.Width, (int)recorder.Height);
@@ -296,7 +315,8 @@ namespace Daldevel.RemoteDesktopManager
             }
             // Adding a controller that is already present throws. Callers must not start recording
             // twice for the same controller without stopping it first.
-            Recorders.Add(controller, recorder);
+            lock (RecordersLock)
+                Recorders.Add(controller, recorder);
 
             if (controller.EmbeddedContainer != null)
                 controller.EmbeddedContainer.IsRecording = true;
@@ -372,7 +392,8 @@ namespace Daldevel.RemoteDesktopManager
                 // session only for DatasourceAssigned.
                 return !(controller.ConnectionResult.SessionRecordingMode == SessionRecordingMode.DatasourceAssigned);
             }
-            Recorders.Add(controller, recorder);
+            lock (RecordersLock)
+                Recorders.Add(controller, recorder);
 
             // A black frame is written first, so the recording has a frame before the first tick
             // about one second later.
