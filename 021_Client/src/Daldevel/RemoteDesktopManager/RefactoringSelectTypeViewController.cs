@@ -142,7 +142,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         public RefactoringSelectTypeViewController()
-            : base("RefactoringSelectType View", NSBundle.MainBundle)
+            : base("RefactoringSelectTypeView", NSBundle.MainBundle)
         {
         }
 
