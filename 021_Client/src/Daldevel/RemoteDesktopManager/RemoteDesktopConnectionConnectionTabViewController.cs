@@ -28,13 +28,13 @@ namespace Daldevel.RemoteDesktopManager
         {
             get { return _editGatewayInBatch; }
             set {
-                WillChangeValue("EditGatewayInBatch");
+                WillChangeValue("editGatewayInBatch");
                 _editGatewayInBatch = value;
                 // In batch edit, the gateway controls follow the batch checkbox; otherwise they
                 // are always enabled. The dependent change notice fires inside this property's own
                 // change notice.
                 GatewayEnabled = BatchEdit ? EditGatewayInBatch : true;
-                DidChangeValue("EditGatewayInBatch");
+                DidChangeValue("editGatewayInBatch");
             }
         }
 
@@ -44,9 +44,9 @@ namespace Daldevel.RemoteDesktopManager
             get { return _gatewayEnabled; }
             set {
                 // Change notices let the bound controls refresh.
-                WillChangeValue("GatewayEnabled");
+                WillChangeValue("gatewayEnabled");
                 _gatewayEnabled = value;
-                DidChangeValue("GatewayEnabled");
+                DidChangeValue("gatewayEnabled");
             }
         }
 
