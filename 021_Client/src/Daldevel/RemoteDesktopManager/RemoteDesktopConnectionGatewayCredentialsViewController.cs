@@ -348,9 +348,10 @@ namespace Daldevel.RemoteDesktopManager
             }
             catch (Exception e)
             {
-                // A failed write is logged without surfacing; the Clear and Save states then stay
+                // A failed write is logged and shown to the user; the Clear and Save states then stay
                 // as they were.
                 LogManager.LogSilentError(e, true);
+                Kernel.UIService.ShowValidationMessage(e.Message);
             }
            
         }
