@@ -260,12 +260,12 @@ namespace Daldevel.RemoteDesktopManager
 			// An Azure role name is kept only for the Azure Remote Desktop type, and a Hyper-V
 			// instance ID only for the Hyper-V type, so a value left over from an earlier type is
 			// cleared.
-			if (ConnectionModel.RDPConnection.RDPTypeValue.Value != (int)TSConnectionType.AzureRemoteDesktop)
+			if (ConnectionModel.RDPConnection.RDPTypeValue is object && ConnectionModel.RDPConnection.RDPTypeValue.Value != (int)TSConnectionType.AzureRemoteDesktop)
 			{
 				ConnectionModel.RDPConnection.AzureRoleName = string.Empty;
 			}
 
-			if (ConnectionModel.RDPConnection.RDPTypeValue.Value != (int)TSConnectionType.HyperV)
+			if (ConnectionModel.RDPConnection.RDPTypeValue is object && ConnectionModel.RDPConnection.RDPTypeValue.Value != (int)TSConnectionType.HyperV)
 			{
 				ConnectionModel.RDPConnection.HyperVInstanceID = string.Empty;
 			}
