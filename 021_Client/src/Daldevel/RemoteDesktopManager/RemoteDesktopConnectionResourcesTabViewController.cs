@@ -37,9 +37,9 @@ namespace Daldevel.RemoteDesktopManager
             set {
                 // Manual change notices are needed because the field is set directly and bindings
                 // observe the exported key.
-                WillChangeValue("IsModernEngine");
+                WillChangeValue("isModernEngine");
                 _isModernEngine = value;
-                DidChangeValue("IsModernEngine");
+                DidChangeValue("isModernEngine");
             }
         }
         
