@@ -294,9 +294,8 @@ namespace Daldevel.RemoteDesktopManager
             this.securityGroupAssignments = securityManager.GetSecurityGroupAssignments(Model.GroupInfoEntity.ID).ToArray();
 
             this.securityGroupAssignments.ForEach(AddSecurityGroup);
-            // The key is prefixed with "this." so the sort descriptor resolves Membership through
-            // the model's own key path; items sort ascending by membership.
-            this.acValues.SortDescriptors = new [] { new NSSortDescriptor($"this.{nameof(SecurityGroupAssignmentModel.Membership)}", true) };
+            // The key names Membership directly on the model; items sort ascending by membership.
+            this.acValues.SortDescriptors = new [] { new NSSortDescriptor(nameof(SecurityGroupAssignmentModel.Membership), true) };
         }
         
         public override bool OnBeforeOKClick()
