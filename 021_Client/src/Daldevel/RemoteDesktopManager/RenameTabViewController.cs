@@ -56,7 +56,7 @@ namespace Daldevel.RemoteDesktopManager
 			get { return NameInternal; }
 			set
 			{
-				this.WillChangeValue(nameof(Name));
+				this.WillChangeValue("name");
 
 				NameInternal = value;
 				
@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager
 					}
 				}
 				
-				this.DidChangeValue(nameof(Name));
+				this.DidChangeValue("name");
 			}
 		}
 		#endregion
@@ -113,7 +113,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.View.AddSubview(this._textField);
 
 			// Continuous updates make Name, and so the panel width, follow every keystroke.
-			this._textField.Bind(nameof(NSTextField.Value).ToNSString(), this, nameof(Name), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			this._textField.Bind(nameof(NSTextField.Value).ToNSString(), this, "name", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
 			// Runs after the text field exists, because the Name setter reads _textField.Frame.
 			this.Name = StringUtils.NullToEmpty(this._initialName);
