@@ -194,9 +194,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			this.ovCategories.ExpandAll();
 
-			// Selects the first row only when more than one row exists; with a single row nothing
-			// is selected here.
-			if (this.ovCategories.RowCount > 1)
+			// Selects the first row whenever at least one row exists.
+			if (this.ovCategories.RowCount > 0)
 			{
 				this.ovCategories.SelectRow(0, false);
 			}
