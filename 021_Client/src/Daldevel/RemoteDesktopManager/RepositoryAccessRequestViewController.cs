@@ -147,12 +147,13 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Write-only for the popup binding; a null selection or a value outside the enum stores
+        /// Read and set by the popup binding; a null selection or a value outside the enum stores
         /// the enum's default instead.
         /// </summary>
         [Export("selectedAuthorizedAccessDuration")]
         private EnumValueModel SelectedAuthorizedAccessDuration
         {
+            get => NSArray.FromArray<EnumValueModel>(AvailableAccessDurations).FirstOrDefault(m => (TemporaryAccessDurationLength)m.Value == selectedAuthorizedAccessDuration);
             set
             {
                 WillChangeValue("selectedAuthorizedAccessDuration");
@@ -183,15 +184,15 @@ namespace Daldevel.RemoteDesktopManager
 
             headerView.EmbedUnder(View);
 
+            // DurationVisible is set before BuildUIGrid runs, so the duration row is added for
+            // temporary access requests.
+            DurationVisible = accessRequestType == RepositoryAccessRequestType.TemporaryAccess;
             var uiGrid = BuildUIGrid();
             uiGrid.EmbedUnder(View, headerView, null);
 
             var minSize = uiGrid.GetMinimumSize(false);
             View.PreferredSize = new CGSize(minSize.Width, minSize.Height + 75);
 
-            // DurationVisible is set after BuildUIGrid has run, so at build time it still holds
-            // false and the duration row is not added here.
-            DurationVisible = accessRequestType == RepositoryAccessRequestType.TemporaryAccess;
             // DialogHost is dereferenced without a null check, so this view expects to be shown
             // inside a dialog host.
             DialogHost.OKButton.Title = UIResources.butSendRequest;
@@ -274,7 +275,8 @@ namespace Daldevel.RemoteDesktopManager
                 ID = Guid.NewGuid().ToString(),
                 VaultName = accessRequestVault.Name,
                 RepositoryID = accessRequestVault.ID.ToString(),
-                AccessRequestType = RepositoryAccessRequestType.VaultAccess,
+                AccessRequestType = accessRequestType,
+                RequestedDuration = DurationVisible ? (int)TemporaryAccessManager.GetTimeSpanFromEnumValue(selectedAuthorizedAccessDuration).TotalMinutes : 0,
                 AccessRequestVaultType = accessRequestVault.IsPamEnabled() ? RepositoryAccessRequestVaultType.Pam : RepositoryAccessRequestVaultType.Standard,
                 RequestMessage = message,
                 RequestedUserID = Engine.DataSource.Context.User?.UserID.ToString(),
@@ -440,7 +442,7 @@ namespace Daldevel.RemoteDesktopManager
             public HubVaultRole Role { get; }
 
             [Export("name")]
-            private string Name => Role.Name;
+            private string Name => Role?.Name ?? string.Empty;
         }
     }
 }
