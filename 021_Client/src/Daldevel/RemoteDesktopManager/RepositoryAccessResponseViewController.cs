@@ -136,7 +136,7 @@ namespace Daldevel.RemoteDesktopManager
 		}
 
 		[Export("selectedPamRole")]
-		public EnumValueModel SelectedPamRole { set => SetSelectedPamRole((PamRoleType)value.Value); }
+		public EnumValueModel SelectedPamRole { get => NSArray.FromArray<EnumValueModel>(this.AvailablePamRoles).FirstOrDefault(m => (PamRoleType)m.Value == this.PamRoleToGrant); set => SetSelectedPamRole((PamRoleType)value.Value); }
 
 		/// <summary>
 		/// The Hub vault role picked in the roles popup (bound to selectedObject).
