@@ -108,6 +108,6 @@ public sealed class RustDeskConnectionSettingsViewController : BaseSettingsViewC
         }
 
         bool? saved = this.viewModel?.SaveConnection(connection, connectionType, connectionSubType);
-        return saved.Value;
+        return saved ?? true;
     }
 }
