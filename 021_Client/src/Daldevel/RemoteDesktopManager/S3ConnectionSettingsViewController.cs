@@ -102,6 +102,8 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 DidChangeValue("selectedAmazonBucketSelection");
+
+                ZEnableBucketName();
             }
         }
 
