@@ -83,7 +83,7 @@ namespace Daldevel.RemoteDesktopManager
             this.headerView.Image = ImageResources.RibbonS3Large;
 
             // Email is copied into the field once; later changes to Email do not update the field.
-            this.txtEmail.StringValue = Email;
+            this.txtEmail.StringValue = Email ?? string.Empty;
 
             // Recolours the logo with a fixed blue (45, 109, 181); assumes the outlet already
             // holds an image.
