@@ -48,9 +48,9 @@ namespace Daldevel.RemoteDesktopManager
 			get { return this._offlineModeAvailable; }
 			set
 			{
-				WillChangeValue(nameof(OfflineModeAvailable));
+				WillChangeValue("offlineModeAvailable");
 				this._offlineModeAvailable = value;
-				DidChangeValue(nameof(OfflineModeAvailable));
+				DidChangeValue("offlineModeAvailable");
 			}
 		}
 
