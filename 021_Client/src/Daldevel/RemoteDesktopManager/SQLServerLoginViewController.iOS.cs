@@ -94,9 +94,9 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.ShowOptionButton = false;
             pvPassword.ShowToggleButton = false;
 
-            // The key path "Password" must match the property name for the continuous binding to
+            // The key path "password" must match the exported property name for the continuous binding to
             // update it.
-            pvPassword.TextField.Bind(new NSString("value"), this, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvPassword.TextField.Bind(new NSString("value"), this, "password", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
             // DialogHost is null when the controller is not hosted in a dialog, and the OK title
             // is then skipped.
