@@ -33,7 +33,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
-		[Export ("isNew")]
+		[Export ("IsNew")]
 		public bool IsNew
 		{
 			get
@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				// The setter only writes a field, so bindings on "this.IsNew" are told of the
+				// The setter only writes a field, so bindings on "self.IsNew" are told of the
 				// change by hand.
 				this.WillChangeValue ("IsNew");
 				isNew = value;
@@ -218,14 +218,14 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.ShowToggleButton = false;
 
 			// The negated binding shows the password view only when the file already exists.
-			pvPassword.Bind ("visible".ToNSString (), this, "this.IsNew", NSDictionary.FromObjectAndKey (AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			pvPassword.Bind ("visible".ToNSString (), this, "self.IsNew", NSDictionary.FromObjectAndKey (AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 			// The password field is hidden while the password is asked each time.
 			pvPassword.Bind ("passwordvisible".ToNSString (), DataSourceController, "selection.AlwaysAskForPassword", NSDictionary.FromObjectAndKey (AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 			// Continuous updates put the typed text in the model even if OK is pressed before the
 			// field loses focus.
 			pvPassword.TextField.Bind ("value".ToNSString (), DataSourceController, "selection.Password", NSDictionary.FromObjectAndKey (NSNumber.FromBoolean (true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			twoFactorDataSourceView.Bind ("twoFactorFrame".ToNSString(), this, "this.twoFactorFrame", ObjectHelper.NSDictionaryEmpty);
-			twoFactorDataSourceView.Bind ("visible".ToNSString (), this, "this.IsNew", NSDictionary.FromObjectAndKey (AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			twoFactorDataSourceView.Bind ("visible".ToNSString (), this, "self.IsNew", NSDictionary.FromObjectAndKey (AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 			twoFactorDataSourceView.Bind ("datasource".ToNSString (), this, "this.TwoFactorDataSource", ObjectHelper.NSDictionaryEmpty);
 
 			// The observer fires only on later changes, so the initial state is set by the call
