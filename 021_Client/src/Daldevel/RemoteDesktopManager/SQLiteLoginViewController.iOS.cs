@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.ShowToggleButton = false;
             // Binds the field continuously to the exported "password" key, so Password tracks each
             // keystroke without a commit step.
-            pvPassword.TextField.Bind("value".ToNSString(), this, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            pvPassword.TextField.Bind("value".ToNSString(), this, "password", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
             // Without a hosting dialog there is no OK button to retitle.
             if (DialogHost != null)
