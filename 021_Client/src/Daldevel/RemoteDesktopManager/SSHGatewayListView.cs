@@ -102,28 +102,28 @@ namespace Daldevel.RemoteDesktopManager
             };
 
             this.actionBar.AddActionButton(this.buttonAdd_Click, NSImage.ImageNamed(NSImageName.AddTemplate), UIResources.butAdd)
-                .Bind("enabled", this, "hasSelection");
+                .Bind("enabled", this, "enabled");
 
             var removeButton = this.actionBar.AddActionButton(this.buttonRemove_Click, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.butRemove);
-            removeButton.Bind("enabled", this, "hasSelection");
+            removeButton.Bind("enabled", this, "enabled");
             // AppKit combines "enabled", "enabled2" and so on with a logical AND. Remove is
             // enabled only when the view allows selection and at least one row is selected.
             removeButton.Bind("enabled2", this.arrayController, "selectedObjects", hasSelectionOptions);
 
             var editButton = this.actionBar.AddActionButton(this.buttonEdit_Click, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.butEdit);
-            editButton.Bind("enabled", this, "hasSelection");
+            editButton.Bind("enabled", this, "enabled");
             editButton.Bind("enabled2", this.arrayController, "selectedObjects", hasSelectionOptions);
             // Edit and the move buttons also need exactly one selected row, because their handlers
             // act on a single model and a single SelectionIndex.
             editButton.Bind("enabled3", this.arrayController, "selectedObjects", hasSingleSelectionOptions);
 
             var moveUpButton = this.actionBar.AddActionButton(this.buttonMoveUp_Click, '▲', UIResources.butMoveUp);
-            moveUpButton.Bind("enabled", this, "hasSelection");
+            moveUpButton.Bind("enabled", this, "enabled");
             moveUpButton.Bind("enabled2", this.arrayController, "selectedObjects", hasSelectionOptions);
             moveUpButton.Bind("enabled3", this.arrayController, "selectedObjects", hasSingleSelectionOptions);
 
             var moveDownButton = this.actionBar.AddActionButton(this.buttonMoveDown_Click, '▼', UIResources.butMoveDown);
-            moveDownButton.Bind("enabled", this, "hasSelection");
+            moveDownButton.Bind("enabled", this, "enabled");
             moveDownButton.Bind("enabled2", this.arrayController, "selectedObjects", hasSelectionOptions);
             moveDownButton.Bind("enabled3", this.arrayController, "selectedObjects", hasSingleSelectionOptions);
         }
