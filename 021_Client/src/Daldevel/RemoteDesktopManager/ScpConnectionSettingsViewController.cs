@@ -149,7 +149,7 @@ namespace Daldevel.RemoteDesktopManager
 
             pvProxyPassword.ShowToggleButton = true;
             pvProxyPassword.ShowOptionButton = true;
-            pvProxyPassword.TextField.Bind(new NSString("stringValue"), ConnectionModel.SCP, "ProxyUser", ObjectHelper.NSDictionaryEmpty);
+            pvProxyPassword.TextField.Bind(new NSString("stringValue"), ConnectionModel.SCP, "ProxyPassword", ObjectHelper.NSDictionaryEmpty);
             pvProxyPassword.Bind(new NSString("value"), ConnectionModel.SCP, "ProxyType", ObjectHelper.NSDictionaryEmpty);
 
             // Default proxy port is 80.
