@@ -482,6 +482,7 @@ namespace Daldevel.RemoteDesktopManager
             if (serverInfos.ServerVersion == 0)
             {
                 Kernel.UIService.ShowErrorMessage(MsgResources.ServerConnectedSuccessfullyButUnableToRetrieveServerInformations, false);
+                serverInfos = null;
                 return null;
             }
 
