@@ -49,12 +49,12 @@ namespace Daldevel.RemoteDesktopManager
 			sharedScriptModeCell.NativeButton.Bind("content", this, "self.connectionModel.scriptDashboard.availableScriptModes");
 			sharedScriptModeCell.NativeButton.Bind("contentValues", this, "self.connectionModel.scriptDashboard.availableScriptModes.text");
 			sharedScriptModeCell.NativeButton.Bind("selectedObject", this, "self.connectionModel.scriptDashboard.sharedScriptMode");
-			// The mode pop-up and browse button follow the include checkbox, so both are dead
-			// while shared entries are excluded.
+			// The mode pop-up follows the include checkbox, so it is dead while shared entries
+			// are excluded; the browse button is set in SetControlStates.
 			sharedScriptModeCell.NativeButton.Bind("enabled", this, "self.connectionModel.scriptDashboard.includeSharedVaultEntries");
 
 			browseSharedEntries = new UIButtonCell(NSImage.ImageNamed(NSImageName.ActionTemplate));
-			browseSharedEntries.NativeButton.Bind("enabled", this, "self.connectionModel.scriptDashboard.includeSharedVaultEntries");
+
 			// Subscribed through EventSubscriptionHandler, which is given both the add and remove
 			// lambdas.
 			EventSubscriptionHandler.RegisterEventHandler(BrowseSharedEntries, handler => browseSharedEntries.NativeButton.Activated += handler, handler => browseSharedEntries.NativeButton.Activated -= handler);
@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager
 			systemScriptModeCell.NativeButton.Bind("enabled", this, "self.connectionModel.scriptDashboard.includeSystemVaultEntries");
 
 			browseSystemEntries = new UIButtonCell(NSImage.ImageNamed(NSImageName.ActionTemplate));
-			browseSystemEntries.NativeButton.Bind("enabled", this, "self.connectionModel.scriptDashboard.includeSystemVaultEntries");
+
 			EventSubscriptionHandler.RegisterEventHandler(BrowseSystemEntries, handler => browseSystemEntries.NativeButton.Activated += handler, handler => browseSystemEntries.NativeButton.Activated -= handler);
 
 			scriptModeBox.CreateStandardRow(includeSystemVaultEntriesCell, systemScriptModeCell, browseSystemEntries);
@@ -93,6 +93,8 @@ namespace Daldevel.RemoteDesktopManager
 			// uses a hand-picked list.
 			ObservingHandler.StartObserving(this, "self.connectionModel.scriptDashboard.sharedScriptMode", NSKeyValueObservingOptions.New, SetControlStates);
 			ObservingHandler.StartObserving(this, "self.connectionModel.scriptDashboard.systemScriptMode", NSKeyValueObservingOptions.New, SetControlStates);
+			ObservingHandler.StartObserving(this, "self.connectionModel.scriptDashboard.includeSharedVaultEntries", NSKeyValueObservingOptions.New, SetControlStates);
+			ObservingHandler.StartObserving(this, "self.connectionModel.scriptDashboard.includeSystemVaultEntries", NSKeyValueObservingOptions.New, SetControlStates);
 		}
 
 		private void BrowseSharedEntries(object sender, EventArgs e)
@@ -125,10 +127,14 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void SetControlStates()
 		{
-			// Setting Enabled here sits alongside the enabled binding on the same button; which
-			// one wins over the other is not settled in this file.
-			browseSharedEntries.Enabled = ConnectionModel.Connection.ScriptDashboard.SharedScriptsMode == ScriptDashboardScriptsMode.File;
-			browseSystemEntries.Enabled = ConnectionModel.Connection.ScriptDashboard.SystemScriptsMode == ScriptDashboardScriptsMode.File;
+			// A browse button is enabled only while its entries are included and the mode is File.
+			browseSharedEntries.Enabled = IsIncluded("self.connectionModel.scriptDashboard.includeSharedVaultEntries") && ConnectionModel.Connection.ScriptDashboard.SharedScriptsMode == ScriptDashboardScriptsMode.File;
+			browseSystemEntries.Enabled = IsIncluded("self.connectionModel.scriptDashboard.includeSystemVaultEntries") && ConnectionModel.Connection.ScriptDashboard.SystemScriptsMode == ScriptDashboardScriptsMode.File;
+		}
+
+		private bool IsIncluded(string keyPath)
+		{
+			return (ValueForKeyPath(new NSString(keyPath)) as NSNumber)?.BoolValue ?? false;
 		}
 	}
 }
