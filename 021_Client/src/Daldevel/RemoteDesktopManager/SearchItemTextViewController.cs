@@ -64,6 +64,17 @@ namespace Daldevel.RemoteDesktopManager
         [Export("selectedSearchExpression")]
         public EnumValueModel SelectedSearchExpression
         {
+            get
+            {
+                for (nuint i = 0; i < SearchExpressions.Count; i++)
+                {
+                    var item = SearchExpressions.GetItem<EnumValueModel>(i);
+                    if (item != null && ExpressionOptionEquals(item))
+                        return item;
+                }
+
+                return null;
+            }
             set
             {
                 WillChangeValue("selectedSearchExpression");
