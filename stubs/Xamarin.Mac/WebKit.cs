@@ -129,6 +129,7 @@ namespace WebKit
 		readonly Dictionary<string, IWKScriptMessageHandler> handlers = new();
 		public virtual void AddUserScript(WKUserScript userScript) => scripts.Add(userScript);
 		public virtual void AddScriptMessageHandler(IWKScriptMessageHandler scriptMessageHandler, string name) => handlers[name] = scriptMessageHandler;
+		public virtual void RemoveScriptMessageHandler(string name) => handlers.Remove(name);
 	}
 
 	public class WKUserScript : NSObject

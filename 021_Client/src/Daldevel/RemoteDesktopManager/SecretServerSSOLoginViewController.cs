@@ -82,6 +82,20 @@ namespace Daldevel.RemoteDesktopManager
 			return false;
 		}
 
+		public override void ViewWillAppear()
+		{
+			base.ViewWillAppear();
+			var userContentController = webView?.Configuration?.UserContentController;
+			userContentController?.RemoveScriptMessageHandler("scriptListener");
+			userContentController?.AddScriptMessageHandler(new ScriptMessageHandler(this), "scriptListener");
+		}
+
+		public override void ViewDidDisappear()
+		{
+			base.ViewDidDisappear();
+			webView?.Configuration?.UserContentController?.RemoveScriptMessageHandler("scriptListener");
+		}
+
 		void SetupWebView()
 		{
 			var secretServerAccountInfo = (EngineCurrencyManager.DataSourceEngine.DataSource as Business.DataSources.RDMSConnectionDataSource);
