@@ -114,6 +114,17 @@ namespace Daldevel.RemoteDesktopManager
         [Export("duration")]
         private EnumValueModel DurationValue
         {
+            get
+            {
+                for (nuint i = 0; i < this.AvailableDurations.Count; i++)
+                {
+                    var item = this.AvailableDurations.GetItem<EnumValueModel>(i);
+                    if (item != null && (SecretServerApprovalDuration) item.Value == this.duration)
+                        return item;
+                }
+
+                return null;
+            }
             set
             {
                 this.WillChangeValue("duration");
