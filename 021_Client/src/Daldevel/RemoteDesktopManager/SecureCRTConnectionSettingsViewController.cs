@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager
 		[Export("keyPathsForValuesAffectingIsSharedSession")]
 		public static NSSet KeyPathForValuesAffectingIsSharedSession() 
 		{
-			return new NSSet("ConfigurationModel.SecureCRTConfiguration.ConnectMode");
+			return new NSSet("configurationModel.SecureCRTConfiguration.ConnectMode");
 		}
 
 		public override void AwakeFromNib()
