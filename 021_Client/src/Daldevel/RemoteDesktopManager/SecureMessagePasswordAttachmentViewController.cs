@@ -96,8 +96,8 @@ namespace Daldevel.RemoteDesktopManager
             UIBox mainBox = grid.CreateBox(false);
 
             UITextFieldCell titleFieldCell = new UITextFieldCell(200);
-            // This binds to self.title, not messageTitle, and the OK checks read Title as well.
-            titleFieldCell.NativeTextField.Bind("value", this, "self.title", bindingOptions);
+            // This binds to messageTitle, which the OK checks read as well.
+            titleFieldCell.NativeTextField.Bind("value", this, "self.messageTitle", bindingOptions);
 
             mainBox.CreateStandardRow(
                 new UILabelCell(UIResources.lblTitle, 150, true),
@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Kept alongside the button state because OK can still be triggered before any field
             // has been edited.
-            if (string.IsNullOrEmpty(this.Title) || string.IsNullOrEmpty(this.Username) || string.IsNullOrEmpty(this.Password))
+            if (string.IsNullOrEmpty(this.MessageTitle) || string.IsNullOrEmpty(this.Username) || string.IsNullOrEmpty(this.Password))
             {
                 UIService.ShowErrorMessage(MsgResources.YouMustFillAllFieldsBeforeContinuing);
                 return false;
@@ -154,7 +154,7 @@ namespace Daldevel.RemoteDesktopManager
             if (this.DialogHost == null)
                 return;
 
-            this.DialogHost.OKButton.Enabled = !string.IsNullOrEmpty(this.Title) &&
+            this.DialogHost.OKButton.Enabled = !string.IsNullOrEmpty(this.MessageTitle) &&
                 !string.IsNullOrEmpty(this.Username) &&
                 !string.IsNullOrEmpty(this.Password);
         }
