@@ -110,9 +110,7 @@ namespace Daldevel.RemoteDesktopManager
 			butRemove.Bind(new NSString("enabled"), this.acList, "selectedObjects", NSDictionary.FromObjectAndKey(
 				new HasSelectionTransformer(),
 				AppkitConstants.NSValueTransformerBindingOption));
-			butRemove.Bind(new NSString("hidden"), this, "isDefault", NSDictionary.FromObjectAndKey(
-				AppkitConstants.NSNegateBooleanTransformerName,
-				AppkitConstants.NSValueTransformerNameBindingOption));
+			butRemove.Bind(new NSString("hidden"), this, "isDefault", null);
 
 			var butEdit = this.abActions.AddActionButton(TableViewOnDoubleClick, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.butEdit);
 			butEdit.Bind(new NSString("enabled"), this.acList, "selectedObjects", NSDictionary.FromObjectAndKey(
