@@ -254,10 +254,17 @@ namespace Daldevel.RemoteDesktopManager
 
             var ctr = new RoleInfoAssignViewController(new RoleEntityModel(roleEntity), this.SecurityManager);
 
-            // The parent is refreshed only when the assign dialog ends with OK.
-            if (DialogHelper.RunSheetForController(ctr, this.View.Window) == System.Windows.Forms.DialogResult.OK)
+            try
             {
-                Parent.RefreshData();
+                // The parent is refreshed only when the assign dialog ends with OK.
+                if (DialogHelper.RunSheetForController(ctr, this.View.Window) == System.Windows.Forms.DialogResult.OK)
+                {
+                    Parent.RefreshData();
+                }
+            }
+            finally
+            {
+                ctr.Release();
             }
         }
 
@@ -305,9 +312,9 @@ namespace Daldevel.RemoteDesktopManager
                     return;
                 }
 
-                // Only a NothingToDo result is logged as an edit and reloads the list. Any other
+                // Only a Success result is logged as an edit and reloads the list. Any other
                 // result shows the save error.
-                if (this.SecurityManager.SaveRole(ctr.Model.RoleEntity, ctr.UserGroupInfos) == SaveDataRowResult.NothingToDo)
+                if (this.SecurityManager.SaveRole(ctr.Model.RoleEntity, ctr.UserGroupInfos) == SaveDataRowResult.Success)
                 {
                     this.SecurityManager.LogRoleEdited(ctr.Model.RoleEntity);
                     this.RefreshDataList(true);
