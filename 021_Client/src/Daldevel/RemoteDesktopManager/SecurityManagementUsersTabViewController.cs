@@ -191,11 +191,11 @@ namespace Daldevel.RemoteDesktopManager
 			item2.NativeItem.Bind("Enabled", acList, "HasSelection", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 			// KVO binding on the exported canRenameLogin key; the setter must raise change
 			// notifications or this item's state will not update.
-			item2.NativeItem.Bind("Hidden", this, "canRenameLogin", ObjectHelper.NSDictionaryEmpty);
+			item2.NativeItem.Bind("Hidden", this, "canRenameLogin", NSDictionary.FromObjectAndKey(NSValueTransformer.GetValueTransformer("NSNegateBoolean"), AppkitConstants.NSValueTransformerBindingOption));
 			
 			var item3 = new ActionBar.MenuItem(UIResources.mnuChangePassword, Delegate_OnResetPassword);
 			item3.NativeItem.Bind("Enabled", acList, "HasSelection", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));			
-			item3.NativeItem.Bind("Hidden", this, "canChangePassword", ObjectHelper.NSDictionaryEmpty);
+			item3.NativeItem.Bind("Hidden", this, "canChangePassword", NSDictionary.FromObjectAndKey(NSValueTransformer.GetValueTransformer("NSNegateBoolean"), AppkitConstants.NSValueTransformerBindingOption));
 
 			NSPopUpButton menu = abActions.AddMenuButton(NSImage.ImageNamed(NSImageName.ActionTemplate), item1, ActionBar.MenuItem.SeparatorItem, item2, item3);
 
