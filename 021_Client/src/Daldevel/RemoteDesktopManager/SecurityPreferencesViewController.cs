@@ -486,6 +486,7 @@ namespace Daldevel.RemoteDesktopManager
             //This is to handle the case where the manager doesn't save anything if the password is not changed
             if (OptionManager.Options.OfflineSecurity == SelectedOfflineSecurity && String.IsNullOrEmpty(txtEnhancedSecurityPassword.StringValue))
             {
+                OptionManager.Options.PromptForOfflineAccess = _promptForOfflineAccess;
                 HasChanges = false;
             }
             else
@@ -518,6 +519,7 @@ namespace Daldevel.RemoteDesktopManager
             WillAppear();
 
             ApplicationPasswordChanged = false;
+            OfflinePasswordChanged = false;
             // Despite its name, this flag is true when an application password is now in force;
             // ValidateChanges relies on that to let the password field stay empty when nothing
             // else changed.
