@@ -227,9 +227,9 @@ namespace Daldevel.RemoteDesktopManager
             this.GetParametersFromControls();
 
             // Rejects a setting where memory divided by lanes, using integer division, is under 8;
-            // for example 60 memory over 8 lanes gives 7 and fails. Zero lanes would make this
-            // division throw.
-            if ((this.Parameters.Memory / this.Parameters.Lanes) < 8)
+            // for example 60 memory over 8 lanes gives 7 and fails. Zero lanes is rejected before
+            // the division.
+            if (this.Parameters.Lanes == 0 || (this.Parameters.Memory / this.Parameters.Lanes) < 8)
             {
                 UIManager.ShowErrorMessage(Properties.MsgResources.TheSpecifiedArgon2idParametersAreInvalid);
                 return false;
