@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager
         /// Both tables accept only this type. The payload is an archived NSIndexSet of dragged
         /// rows, not text.
         /// </summary>
-        private static readonly string DataInfoType = NSPasteboard.NSPasteboardTypeString;
+        private static readonly string DataInfoType = "SecurityRoleBrowserRowIndexes";
 
         private List<RoleOrUser> UserAndRoles = new List<RoleOrUser>();
         private string searchText;
