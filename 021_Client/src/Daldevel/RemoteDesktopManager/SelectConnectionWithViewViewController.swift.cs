@@ -84,6 +84,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (!base.OnBeforeOKClick())
 				return false;
+			foreach (var key in connectionsDictToSelect.Keys)
+				ResultFromSelection.Remove(key);
 			var hostDataContent = acHostData?.Content as NSMutableArray;
 			if (hostDataContent != null)
 			{
@@ -91,8 +93,8 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					if (dataItem is HostData hostData && hostData.SelectedConnection != null)
 					{
-						// TryAdd keeps any entry already present, so a host resolved earlier is
-						// not overwritten or rejected as a duplicate key.
+						// Entries for the listed hosts were cleared above, so each OK records the
+						// current picks.
 						ResultFromSelection.TryAdd(hostData.Host, hostData.SelectedConnection.Connection);
 					}
 				}
