@@ -137,11 +137,10 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				// Notifies under "value" rather than "title", so observers of "title" get no
-				// change notification.
-				this.WillChangeValue("value");
+				// Notifies under "title", so observers of "title" get the change notification.
+				this.WillChangeValue("title");
 				m_title = value;
-				this.DidChangeValue("value");
+				this.DidChangeValue("title");
 			}
 		}
 
