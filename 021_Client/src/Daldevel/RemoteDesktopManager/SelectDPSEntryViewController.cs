@@ -109,11 +109,10 @@ namespace Daldevel.RemoteDesktopManager
                             tcCredsTree.SelectedObjects[0] as
                             SelectDPSEntryViewController_VM;
 
-                        // This condition is true for every entry type, so any selection enables
-                        // OK; the real type check happens in ValidateSelection.
+                        // Group entries keep OK disabled; the full type check happens in
+                        // ValidateSelection.
                         if (DialogHost != null)
-                            DialogHost.OKButton.Enabled = selected.Entry.ConnectionType != ConnectionType.Group ||
-                                                          selected.Entry.ConnectionType == ConnectionType.Group;
+                            DialogHost.OKButton.Enabled = selected.Entry.ConnectionType != ConnectionType.Group;
                     }
                     else
                     {
