@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager
             foreach (var gateway in accessibleGateways)
             {
                 // INFO: Prompt with list mode: only show enabled gateways from the list (policy)
-                if (promptWithListMode && !enabledList.Contains(gateway.ID.ToString()))
+                if (promptWithListMode && !enabledList.Contains(gateway.ID.ToString(), StringComparer.OrdinalIgnoreCase))
                 {
                     continue;
                 }
@@ -162,7 +162,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 var item = new AlternateGatewayListGridItems(gateway);
-                item.Enabled = enabledList.Contains(gateway.ID.ToString());
+                item.Enabled = enabledList.Contains(gateway.ID.ToString(), StringComparer.OrdinalIgnoreCase);
                 item.SortPriority = sortPriority;
                 sortPriority++;
 
@@ -178,9 +178,8 @@ namespace Daldevel.RemoteDesktopManager
             {
                 foreach (var item in alternateGatewayDataSource)
                 {
-                    // The ID match ignores case here, but the Contains checks above compare
-                    // exactly, so an ID that differs only in case is not marked Enabled yet is
-                    // still moved to the top.
+                    // The ID match ignores case here, as the Contains checks above do, so an ID
+                    // that differs only in case is both marked Enabled and moved to the top.
                     if (item.Gateway.ID.ToString().Equals(gateway, StringComparison.OrdinalIgnoreCase))
                     {
                         item.SortPriority = sortPriority;
