@@ -93,6 +93,7 @@ namespace Daldevel.RemoteDesktopManager
 			public HubCredentialsViewNode(Guid vaultID)
 			{
 				mName = Strings.All;
+				EntryDefinitionKey = Strings.All;
 				ID = vaultID;
 				Connection = null;
 				mIsLeaf = false;
@@ -317,7 +318,7 @@ namespace Daldevel.RemoteDesktopManager
             // The lookup uses the full mConnections list rather than the filtered tree, so the
             // entry can still be found while a filter is active.
             var connection = mConnections.FirstOrDefault(item => item.ID == hvn.ID);
-            if (connection == null)
+            if (connection == null || connection.ConnectionType == ConnectionType.SectionDirectory)
             {
                 return false;
             }
