@@ -230,6 +230,10 @@ namespace Daldevel.RemoteDesktopManager
 
 			// The search field no longer calls back into this controller after release.
 			this.searchField.Delegate = null;
+
+			this.delayFilterTimer.Stop();
+			this.delayFilterTimer.Elapsed -= this.DelayFilterTimer_Elapsed;
+			this.delayFilterTimer.Dispose();
 			
 			return true;
 		}
@@ -259,6 +263,11 @@ namespace Daldevel.RemoteDesktopManager
 					row = 0;
                 }
 
+				if (row >= this.ovEntries.RowCount)
+				{
+					return true;
+				}
+
 				this.ovEntries.SelectRow(row, false);
 				this.ovEntries.ScrollRowToVisible(row);
 
@@ -275,6 +284,11 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					row = this.ovEntries.RowCount - 1;
                 }
+
+				if (row < 0)
+				{
+					return true;
+				}
 
 				this.ovEntries.SelectRow(row, false);
 				this.ovEntries.ScrollRowToVisible(row);
