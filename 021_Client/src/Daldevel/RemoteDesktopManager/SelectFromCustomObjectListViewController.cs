@@ -79,6 +79,7 @@ namespace Daldevel.RemoteDesktopManager
 		[Export("selectedItem")]
 		private new NSObject SelectedItem
 		{
+			get { return this.selectedItem; }
 			set
 			{
 				// Bracketing the change with will/did notifications keeps the "selectedObject"
