@@ -299,7 +299,7 @@ namespace Daldevel.RemoteDesktopManager {
 
 			// Groups are loaded after the entries and the tree is expanded before the event fires,
 			// so handlers see the full, expanded tree.
-			this.ConnectionListViewModel.LoadGroups(connections);
+			this.ConnectionListViewModel.LoadGroups(filteredConnections.ToArray());
 			if (this.ovGroups != null) {
 				this.ExpandAll();
 			}
@@ -380,6 +380,7 @@ namespace Daldevel.RemoteDesktopManager {
 			this.ovGroups.ExpandAll();
 		}
 
+		[Export("SelectClickedRow")]
 		public void SelectClickedRow() {
 			// Right-clicked a row, select it
 			nint row = this.ovGroups.ClickedRow;
