@@ -374,8 +374,8 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Base for folder and secret nodes. The controller argument is not stored by this
-        /// constructor, so Controller is null unless set afterwards.
+        /// Base for folder and secret nodes. The controller argument is stored by this
+        /// constructor and exposed as Controller.
         /// </summary>
         private abstract class Container : NSObject
         {
@@ -393,6 +393,7 @@ namespace Daldevel.RemoteDesktopManager
                 this.path = path;
                 this.engineType = engineType;
                 MountPoint = mountPoint;
+                this.controller = controller;
                 // The icon follows the trailing-slash folder convention of the path, not the
                 // concrete subclass.
                 if (this.path.EndsWith("/"))
@@ -786,8 +787,8 @@ namespace Daldevel.RemoteDesktopManager
                 try
                 {
                     ThreadManager.Invoke(() => Loading = true);
-                    // Controller comes from the Container base, which this class's constructor
-                    // never assigns, so it is null unless set elsewhere.
+                    // Controller comes from the Container base, which stores the controller
+                    // passed to this class's constructor.
                     children = Controller.LoadVersions(Path, MountPoint, EngineType).ToArray();
                 }
                 catch (Exception ex)
