@@ -199,7 +199,7 @@ public class SelectJitGroupsController : Client.BaseViewController
 				ExternalId = obj.Sid,
 				IsChecked = currentlySelectedExternalIds.Contains(obj.Sid)
 			};
-			allGroups.Add(item);
+			InvokeOnMainThread(() => allGroups.Add(item));
 		}
 	}
 
@@ -222,18 +222,17 @@ public class SelectJitGroupsController : Client.BaseViewController
 				ExternalId = group.ID,
 				IsChecked = currentlySelectedExternalIds.Contains(group.ID)
 			};
-			allGroups.Add(item);
+			InvokeOnMainThread(() => allGroups.Add(item));
 		}
 	}
 
 	private async Task LoadGroupsAsync()
 	{
-		// Clears the list on the background thread before the main-thread refresh below empties
+		// Clears the list on the main thread before the refresh below empties
 		// the table.
-		allGroups.Clear();
-
 		InvokeOnMainThread(() =>
 		{
+			allGroups.Clear();
 			// Copies the list so later filtering never mutates allGroups.
 			filteredGroups = new List<GroupItem>(allGroups);
 			tableView?.ReloadData();
