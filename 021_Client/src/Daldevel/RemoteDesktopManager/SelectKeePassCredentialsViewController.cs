@@ -302,12 +302,9 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            if (SelectedNode == null)
+            if (SelectedNode == null || SelectedNode.KeePassAccount == null)
             {
-                if (SelectedNode.KeePassAccount == null)
-                {
-                    return false;
-                }
+                return IsCustomCredentials;
             }
 
             SelectedAccount = SelectedNode.KeePassAccount;
@@ -320,8 +317,9 @@ namespace Daldevel.RemoteDesktopManager
 
         private TreeControllerNode GenerateTcKeePassEntries()
         {
-            // With no loaded accounts, the method returns before clearing the tree controller, so
-            // any previous tree stays on screen.
+            // The tree controller is cleared first, so with no loaded accounts the tree is left
+            // empty.
+            tcKeePassEntries.Content = new NSMutableArray();
             if (ArrayUtils.IsNullOrEmpty(_filteredAccounts))
             {
                 return null;
@@ -514,13 +512,12 @@ namespace Daldevel.RemoteDesktopManager
                 foreach (var account in _filteredAccounts)
                 {
                     // The settings filter is matched only against the last path segment, after
-                    // lowercasing it. The filter is lowercased before its variables are expanded,
-                    // so the expanded text is compared with its own casing.
+                    // lowercasing it. The filter is lowercased after its variables are expanded.
                     var split = account.Name.Split('\\');
                     var acctName = split[split.Length - 1];
                     LogManager.LogDebug("acctName.ToLower(): " + acctName.ToLower(), DebugLevel.Debug);
 
-                    if (acctName.ToLower().Contains(VariableManager.ExpandVariables(_settings.Filter.ToLower())))
+                    if (acctName.ToLower().Contains(VariableManager.ExpandVariables(_settings.Filter).ToLower()))
                     {
                         LogManager.LogDebug("acctName.ToLower().Contains(VariableManager.ExpandVariables(_settings.FilterVariableExpanded.ToLower()))", DebugLevel.Debug);
                         filteredList.Add(account);
