@@ -186,6 +186,9 @@ namespace Daldevel.RemoteDesktopManager
 
 		private KeeperRecord[] FilterRecords()
 		{
+			if (_keeperRecords == null)
+				return new KeeperRecord[0];
+
 			if (string.IsNullOrEmpty(_searchString))
 				return _keeperRecords.ToArray();
 
@@ -237,12 +240,15 @@ namespace Daldevel.RemoteDesktopManager
 				var t = KeeperManager.GetAccounts(_loginType, _email, _password);
 				_vault = t.Item1;
 				_keeperRecords = t.Item2;
+				if (_vault != null)
+					_folderNodes = _vault.Folders.ToArray();
 			}
 			catch (Exception exception)
 			{
-				// Failure is only logged; the previous vault and records stay in place and the
-				// reload below shows them.
+				// Failure is logged and reported; the previous vault and records stay in place.
 				LogManager.LogDebug(exception);
+				Kernel.UIService.ShowErrorMessage(MsgResources.ConnectionFailed, false);
+				return;
 			}
 
 			if (_keeperRecords != null)
@@ -331,7 +337,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				_folderNode = item;
 				// Shared folders get a suffix with the shared label appended to their name.
-				_name = item.FolderType == FolderType.SharedFolder ? $"{item.Name} ({UIResources.lblKeeperShared}" : item.Name;
+				_name = item.FolderType == FolderType.SharedFolder ? $"{item.Name} ({UIResources.lblKeeperShared})" : item.Name;
 				Uid = item.FolderUid;
 				_isFolder = true;
 			}
