@@ -144,6 +144,8 @@ namespace Daldevel.RemoteDesktopManager
             if (!base.Release())
                 return false;
 
+            m_timer.Stop();
+            m_timer.Dispose();
             m_nodes.ForEach(n => n.Release());
             return true;
         }
