@@ -101,7 +101,7 @@ namespace Daldevel.RemoteDesktopManager
             acAccounts.SortDescriptors = new NSSortDescriptor[] { new NSSortDescriptor("UserName", true) };
             
             if (DialogHost != null)
-                DialogHost.OKButton.Bind(new NSString("enabled"), acAccounts, "selection.@count", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+                DialogHost.OKButton.Bind(new NSString("enabled"), acAccounts, "selectionIndexes", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
         }
 
         public void LoadPMProTokens(PMProToken[] pmproTokens)
