@@ -223,7 +223,10 @@ namespace Daldevel.RemoteDesktopManager
                 
                 var node = this.GetNodeForGroup(root, group);
 
-                node?.AddChild(ench);
+                if (ench != null)
+                {
+                    node?.AddChild(ench);
+                }
 
             }
             // The whole tree is added as one root object, then expanded so every match is visible.
