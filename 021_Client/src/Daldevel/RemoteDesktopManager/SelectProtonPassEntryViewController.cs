@@ -208,7 +208,7 @@ public partial class SelectProtonPassEntryViewController : BaseViewController
     }
 
     /// <summary>
-    /// With no vault selected it returns early, so the account list keeps its old content.
+    /// With no vault selected it clears the account list and returns early.
     /// </summary>
     private void RefreshDataSourceAccounts()
     {
@@ -216,6 +216,7 @@ public partial class SelectProtonPassEntryViewController : BaseViewController
 
         if (vault == null)
         {
+            acAccounts.Clear();
             return;
         }
 
