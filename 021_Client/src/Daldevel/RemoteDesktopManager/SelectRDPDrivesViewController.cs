@@ -82,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager
             var openPanel = new NSOpenPanel();
             openPanel.CanChooseFiles = false;
             openPanel.CanChooseDirectories = true;
-            openPanel.ReleasedWhenClosed = true;
+            openPanel.ReleasedWhenClosed = false;
 
             // The panel runs as a sheet on this view's window, and a folder is added only when the
             // sheet ends with result 1.
