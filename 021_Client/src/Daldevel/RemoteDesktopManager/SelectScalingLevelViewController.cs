@@ -28,9 +28,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // The Will/Did pair raises key-value change notices, so anything bound to
                 // "scalingLevel" updates when the setter runs.
-                WillChangeValue(nameof(ScalingLevel));
+                WillChangeValue("scalingLevel");
                 _scalingLevel = value;
-                DidChangeValue(nameof(ScalingLevel));
+                DidChangeValue("scalingLevel");
             }
         }
 
