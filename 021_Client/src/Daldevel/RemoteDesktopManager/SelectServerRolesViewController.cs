@@ -158,9 +158,9 @@ namespace Daldevel.RemoteDesktopManager
 		private ServerRole[] SelectedUserRoles {
 			get => serverRoles;
 			set {
-				WillChangeValue("selectedUserRoles");
+				WillChangeValue("serverRoles");
 				serverRoles = value;
-				DidChangeValue("selectedUserRoles");
+				DidChangeValue("serverRoles");
 			}
 		}
 
