@@ -300,6 +300,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		private void SelectAllNodes(TreeListNode node, bool select)
 		{
+			bool wasIgnoringSelection = this.ignoreSelection;
 			try
 			{
 				this.ignoreSelection = true;
@@ -327,9 +328,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			finally
 			{
-				// Nested calls also reset the flag on exit, so it is false once any recursive call
-				// returns; the observer relies on the outermost change having come first.
-				this.ignoreSelection = false;
+				// Nested calls restore the value they found on entry, so the flag stays set until
+				// the outermost call returns.
+				this.ignoreSelection = wasIgnoringSelection;
 			}
 		}
 		
