@@ -120,6 +120,8 @@ public partial class SelectTeamFolderViewController : BaseViewController
         // Handlers are removed so the timer and collection view no longer reference this
         // controller.
         filterTimer.Elapsed -= FilterTimerElapsed;
+        filterTimer.Stop();
+        filterTimer.Dispose();
         cvTeamFolders.OnDoubleClick -= cvTeamFoldersDoubleClick;
 
         return true;
