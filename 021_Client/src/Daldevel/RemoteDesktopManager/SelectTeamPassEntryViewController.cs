@@ -120,9 +120,9 @@ namespace Daldevel.RemoteDesktopManager
         {
             public override bool ItemExpandable(NSOutlineView outlineView, NSObject item)
             {
-                // Reports entry nodes, not folders, as expandable.
-                var node = (CredentialNode)item;
-                if (node.Leaf)
+                // Reports folder nodes, not entries, as expandable.
+                var node = (CredentialNode)((NSTreeNode)item).RepresentedObject;
+                if (!node.Leaf)
                 {
                     return true;
                 }
