@@ -727,7 +727,8 @@ namespace Daldevel.RemoteDesktopManager
 
             this.userSettings.ServiceNowAssignedToMe = !userSettings.ServiceNowAssignedToMe;
 
-            // Paging is not reset here, unlike a refresh or a filter change.
+            // Paging is reset here, as for a refresh or a filter change.
+            this.ResetPaging();
             this.acTickets.Clear();
             LoadTickets();
         }
