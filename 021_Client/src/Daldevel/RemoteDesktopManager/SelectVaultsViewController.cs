@@ -30,10 +30,10 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Returns every arranged item, not only the checked ones; the result follows the
+        /// Returns the checked arranged items; the result follows the
         /// controller's current sort and filter.
         /// </summary>
-        public RepositoryEntity[] SelectedVaults => acVaults.ArrangedObjects().Cast<RepositoryEntityModel>().Select(x => x.Repository).ToArray();
+        public RepositoryEntity[] SelectedVaults => acVaults.ArrangedObjects().Cast<RepositoryEntityModel>().Where(x => x.Selected).Select(x => x.Repository).ToArray();
 
         public new SelectVaultsView View => (SelectVaultsView)base.View;
 
