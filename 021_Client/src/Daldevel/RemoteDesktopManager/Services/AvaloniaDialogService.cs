@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             // Blocks this worker until the panel callback fires; the callback never running would
             // hang the call forever.
-            var autoResetEvent = new System.Threading.AutoResetEvent(false);
+            using var autoResetEvent = new System.Threading.AutoResetEvent(false);
             string[] selectedFiles = null;
 
             ThreadManager.Invoke(() =>
