@@ -127,9 +127,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             // shows an error and tries again.
             for (int index = 0; index < 5; ++index)
             {
-                // A SQLite source that already holds its authentication password skips the prompt;
-                // for any other source this is null.
-                var passphraseString = (source as SQLiteConnectionDataSource)?.AuthenticationPassword;
+                // A SQLite source that already holds its authentication password skips the first prompt;
+                // for any other source, or on a later try, this is null.
+                var passphraseString = index == 0 ? (source as SQLiteConnectionDataSource)?.AuthenticationPassword : null;
                 if (passphraseString == null)
                 {
                     // Repository adapters are shown to the user by their own name; other sources
