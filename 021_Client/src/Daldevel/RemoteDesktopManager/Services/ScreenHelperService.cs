@@ -41,6 +41,9 @@ namespace Daldevel.RemoteDesktopManager.Services
         /// </summary>
         public IScreen GetDestinationScreen(DisplayMonitor displayMonitor)
         {
+            if (displayMonitor == DisplayMonitor.Default)
+                displayMonitor = OptionManager.Options.DefaultDisplayMonitor;
+
             if (displayMonitor == DisplayMonitor.MainClient)
                 return GetMainDestinationScreen();
 
@@ -153,10 +156,13 @@ namespace Daldevel.RemoteDesktopManager.Services
             if (displayMonitor == DisplayMonitor.Default)
                 displayMonitor = OptionManager.Options.DefaultDisplayMonitor;
 
-            // Returns 0 even when the primary monitor is not first in sorted order, so this index
-            // and GetDestinationScreen may point at different monitors.
+            // Returns the sorted position of the primary monitor, or 0 when none is primary, matching
+            // GetDestinationScreen.
             if (displayMonitor == DisplayMonitor.SameAsMRDM)
-                return 0;
+            {
+                var primaryIndex = System.Array.FindIndex(screens, s => s.IsPrimary);
+                return primaryIndex >= 0 ? primaryIndex : 0;
+            }
 
             if (displayMonitor == DisplayMonitor.MonitorAboveMRDM && screens.Length > 1)
             {
@@ -219,9 +225,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             if (destinationScreen == null)
                 return;
 
-            // Moves the main window to the destination's top left corner, not the window passed
-            // in, and casts the double coordinates to int.
-            UIManager.FrmMain.GetMainWindow().Move((int)destinationScreen.Bounds.X, (int)destinationScreen.Bounds.Y);
+            // Moves the window passed in to the destination's top left corner, and casts the double
+            // coordinates to int.
+            gdkWindow.Move((int)destinationScreen.Bounds.X, (int)destinationScreen.Bounds.Y);
         }
 
         private class ConvertedScreen : IScreen
