@@ -736,6 +736,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     return false;
                 }
+
+                if (!credInfo.CanUseInsecure)
+                {
+                    TrayNotifierService.ShowStatusToolTip(MsgResources.ClipboardNotification, MsgResources.UnableToCopyToTheClipboardTheValueIsProtected, ImageResources.WarningLarge);
+                    return false;
+                }
                 
                 password = credInfo.Password;
                 otpDescription = credInfo.Description;
