@@ -79,7 +79,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     OfflineManager.BeginBatch(engine);
                     try
                     {
-                        subConnections.ForEach(c => c.Group = connection.Group);
+                        subConnections.ForEach(c =>
+                        {
+                            c.Group = connection.Group;
+                            ConnectionManager.SaveConnection(engine.DataSource, c);
+                        });
                     }
                     finally
                     {
