@@ -535,14 +535,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
             using (var setting = ConnectionEditorManager.GetEditor(conn, ConnectionEditMode.New, ConnectionEditMethod.Standard, true))
             {
                 int response;
-                // Reject reopens the same editor, and only Cancel abandons the entry. Any other
-                // response saves it.
+                // Reject reopens the same editor, and only Accept saves the entry. Any other
+                // response abandons it.
                 do
                 {
                     response = setting.Run();
                 } while (response == (int)ResponseType.Reject);
 
-                if (response == (int)ResponseType.Cancel)
+                if (response != (int)ResponseType.Accept)
                 {
                     return;
                 }
