@@ -452,7 +452,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return c;
             }).ToArray();
 
-            SelectEntryWindow frm = new SelectEntryWindow()
+            using SelectEntryWindow frm = new SelectEntryWindow()
             {
                 HeaderTitle = UIResources.lblHostList,
                 HeaderImage = ImageResources.GetSvgLargeImage(SvgNames.Host)

@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return c;
             }).ToArray();
 
-            var win = new SelectEntryWindow(ConnectionContent.Any)
+            using var win = new SelectEntryWindow(ConnectionContent.Any)
             {
                 HeaderTitle = UIResources.lblHostList,
                 HeaderImage = ImageResources.GetSvgLargeImage(SvgNames.Host, ImagePaletteType.Settings).ToPixbuf()
