@@ -271,8 +271,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             using (var window = new ChangeMasterKeyWindow())
             {
-                // Any result other than Cancel applies the new key.
-                if (window.Run() != (int)ResponseType.Cancel)
+                // Ok applies the new key and Reject (no master key) removes it. Cancel or closing
+                // the window keeps the current key.
+                var response = window.Run();
+                if (response == (int)ResponseType.Ok || response == (int)ResponseType.Reject)
                 {
                     // OldMasterKey holds the previous key only while SaveConnection runs and is
                     // cleared right after. Keep both assignments around the save in this order.
