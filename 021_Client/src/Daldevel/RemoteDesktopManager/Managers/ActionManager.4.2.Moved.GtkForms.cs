@@ -416,7 +416,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             using (var win = new Client.Windows.Export.ExportDocumentationMarkdownWindow())
             {
-                if (win.Run() == (int)ResponseType.Cancel)
+                var response = win.Run();
+                if (response == (int)ResponseType.Cancel || response == (int)ResponseType.DeleteEvent)
                     return;
 
                 var failedAttachment = new List<AttachmentItem>();
