@@ -52,8 +52,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             connectionsToBatchEdit.Clear();
-            // Narrows the cloned set to types that support batch edit. Validation below still runs
-            // on the full cloned set, so one unsupported entry can make the whole result empty.
+            // Narrows the cloned set to types that support batch edit. Validation below runs only
+            // on these supported entries.
             connectionsToBatchEdit = connections.Where(connection => ConnectionTypeManager.SupportBatchEdit(connection.ConnectionType, connection.ConnectionSubType)).ToList();
 
             if (connectionsToBatchEdit.Count == 0)
@@ -70,10 +70,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // When validation fails the result is an empty array, not null, so callers see
                 // "nothing to edit" without a second message.
-                return ValidateBatchEditInformation(connections) ? connectionsTobatchEdit : Array.Empty<Connection>();
+                return ValidateBatchEditInformation(connectionsTobatchEdit) ? connectionsTobatchEdit : Array.Empty<Connection>();
             }
 
-            return ValidateBatchEdit(connections) ? connectionsTobatchEdit : Array.Empty<Connection>();
+            return ValidateBatchEdit(connectionsTobatchEdit) ? connectionsTobatchEdit : Array.Empty<Connection>();
         }
 
         public static void ResetAllSavedCredentials(IConnectionSource source)
