@@ -71,7 +71,7 @@ internal static partial class ActionStateManager
 
     internal static ActionState AddCredentialState => addCredentialState ??= new ActionState
     {
-        Visible = (source, states) => !AreCredentialsAvailable(states),
+        Visible = (source, states) => AreCredentialsAvailable(states),
         Enabled = (source, states) => AllowEnabledEvenOffline(states) && states.Engine.IsOnlineOrWritableOffline && states.CanAdd,
         Command = (engine, source) =>
         {
