@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                     else
                     {
-                        allowedConnections.Add(connection);
+                        allowedConnections.Add(connection.Clone(true, true));
                     }
                 }
 
@@ -75,8 +75,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
 
                 // An entry may pass the view-password check and still not allow revealing its
-                // password. It is then copied with its credential cleared on this same object, not
-                // on a clone.
+                // password. It is then copied with its credential cleared on its clone, so the
+                // stored object keeps it.
                 foreach (var connection in allowedConnections)
                 {
                     if (!engine.Security.AllowRevealPassword(connection, false))
@@ -91,9 +91,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 var copyParameters = OptionManager.Options.CopyOptionParameters;
                 using (var copyOptionsWindow = new Client.Windows.CopyOptionsWindow(allowedConnections.ToArray()))
                 {
-                    // Entries are logged as copied before the options dialog is answered. A
-                    // cancelled dialog therefore still leaves a log entry for each allowed entry.
-                    allowedConnections.ForEach(connection => LogManager.LogConnectionCopied(engine, connection));
                     // The progress is hidden so it is not showing while the modal options dialog
                     // runs. It is shown again before the actual copy.
                     UIManager.HideWaitProgress();
@@ -106,6 +103,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
 
                     UIManager.ShowWaitProgress(MsgResources.Copying + "...", null);
+                    // Entries are logged as copied only once the copy is confirmed.
+                    allowedConnections.ForEach(connection => LogManager.LogConnectionCopied(engine, connection));
                     ClipboardManager.Copy(engine, allowedConnections.ToArray(), null, copyOptionsWindow.CopyParameters);
                 }
             }

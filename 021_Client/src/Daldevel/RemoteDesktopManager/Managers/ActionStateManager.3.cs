@@ -110,7 +110,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                     }
                                     else
                                     {
-                                        copyableConnections.Add(connection);
+                                        copyableConnections.Add(connection.Clone(true, true));
                                     }
                                 }
 
@@ -142,9 +142,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                         }
                                     }
 
-                                    // These are the same objects taken from
-                                    // CurrentConnectionsWithGroups, not the clones built for the
-                                    // report. Entries whose password may not be revealed lose
+                                    // These are clones of the entries taken from
+                                    // CurrentConnectionsWithGroups, so the stored objects are never
+                                    // changed. Entries whose password may not be revealed lose
                                     // their credentials before anything is resolved or copied.
                                     foreach (var connection in copyableConnections)
                                     {
@@ -161,10 +161,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                     // because its CopyParameters are used for the copy in both
                                     // cases.
                                     using var window = new CopyOptionsWindow(copyableConnections.ToArray());
-                                    // Logging happens before the options dialog runs, so the
-                                    // entries are logged as copied even if that dialog is then
-                                    // cancelled.
-                                    copyableConnections.ForEach(connection => { LogManager.LogConnectionCopied(connection); });
                                     // The progress is hidden while the modal options window is up.
                                     // It is shown again for the copy itself and hidden once more
                                     // by the finally.
@@ -174,6 +170,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                     if (copyOptionParameters.DontShowAgain || window.Run() == (int)Gtk.ResponseType.Ok)
                                     {
                                         UIManager.ShowWaitProgress($"{MsgResources.Copying}...");
+                                        // Entries are logged as copied only once the copy is confirmed.
+                                        copyableConnections.ForEach(connection => { LogManager.LogConnectionCopied(connection); });
                                         ClipboardManager.Copy(engine, copyableConnections.ToArray(), null, window.CopyParameters);
                                     }
                                 }
