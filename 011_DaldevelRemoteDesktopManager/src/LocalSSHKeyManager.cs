@@ -277,8 +277,8 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (sshKeyInformation.HasPublicKey & isPrimary)
                 {
-                    converter.SetPublic(FileUtils.ReadAllText(sshKeyInformation.PublicKeyFullPath));
-                    SetSSHKeyInformationProperties(sshKeyInformation, converter);
+                    if (converter.SetPublic(FileUtils.ReadAllText(sshKeyInformation.PublicKeyFullPath)) == Protocols.CompletionCode.Success)
+                        SetSSHKeyInformationProperties(sshKeyInformation, converter);
                 }
 
                 // Keys with an unrecognized format are excluded from the result.
