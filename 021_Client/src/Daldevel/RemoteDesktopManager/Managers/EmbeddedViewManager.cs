@@ -937,9 +937,8 @@ public static class EmbeddedViewManager
         {
             var view = new EmbeddedBRAROVANPamDashboardView(null, new PamDashboardManager(dataSource.Pam));
 
-            Open(engine, view.DashboardConnection, view, false, OpenConnectionMode.Undetermined, false, null);
-            
-            PamDashboardView = view; 
+            if (Open(engine, view.DashboardConnection, view, false, OpenConnectionMode.Undetermined, false, null) != null)
+                PamDashboardView = view; 
         }
     }
 
