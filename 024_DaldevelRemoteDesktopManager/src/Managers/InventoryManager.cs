@@ -253,9 +253,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     var name = GetPropertyInfoName(propertyInfo);
                     var value = GetDisplayValue(propertyInfo, motherboard);
 
-                    // This compares the property name with the motherboard's Name value, not with
-                    // the literal "Name".
-                    if (propertyInfo.Name == motherboard.Name)
+                    // The Name property is already shown as the parent node.
+                    if (propertyInfo.Name == nameof(motherboard.Name))
                     {
                         continue;
                     }
@@ -320,6 +319,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     AppendNodeText(tree, fieldName, fieldValue, osNode);
                 }
             }
+
+            remoteSystemInformation.OperatingSystem.FreePhysicalMemory /= 1000;
+            remoteSystemInformation.OperatingSystem.FreeVirtualMemory /= 1000;
+            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles /= 1000;
+            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize /= 1000;
+            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize /= 1000;
         }
 
         /// <summary>
@@ -613,7 +618,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                     else if (!string.IsNullOrWhiteSpace(name) && !string.IsNullOrWhiteSpace(value)
                              && propertyInfo.Name != "InstallDate"
-                             && FormatGetValue(propertyInfo, item) != DateTime.MinValue.ToString(CultureInfo.InvariantCulture))
+                             && !(propertyInfo.GetValue(item) is DateTime dateValue && dateValue == DateTime.MinValue))
                     {
                         headList.Add(name);
                         line.Add(WebUtility.HtmlEncode(value));
@@ -1449,12 +1454,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 Dictionary<string, object> value = (Dictionary<string, object>)ramSlotsCollectionItems[i];
 
                 int valueInt = 0;
-                // Use the first 2 characters of the size ("8 GB") to get an int value.
+                // Use the leading digits of the size ("8 GB") to get an int value.
                 var dimmSize = GetDictionaryValue("dimm_size", value).ToString();
-                // Only the first two characters of "dimm_size" become the number of GiB. "8 GB"
-                // gives "8 " and then 8, and "16 GB" gives 16. A size of three or more digits
-                // keeps only its first two, and a failed parse leaves 0.
-                bool isTryGetValueInt = int.TryParse((dimmSize.Length > 2 ? dimmSize.Substring(0, 2) : dimmSize).Trim(), out valueInt);
+                // The leading digits of "dimm_size" become the number of GiB. "8 GB" gives 8,
+                // "16 GB" gives 16 and "128 GB" gives 128, and a failed parse leaves 0.
+                bool isTryGetValueInt = int.TryParse(new string(dimmSize.Trim().TakeWhile(char.IsDigit).ToArray()), out valueInt);
 
                 InventoryMemoryType inventoryMemoryType = default(InventoryMemoryType);
                 // Without ignoreCase the type string must match a member exactly. Otherwise the
