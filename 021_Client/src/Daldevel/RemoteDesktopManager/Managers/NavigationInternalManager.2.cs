@@ -181,12 +181,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     ActionManager.ViewConnections(ConnectionContent.PrivateKeys, SvgNames.PrivateKey, UIResources.lblSSHKeys);
                     break;
                 case ProtocolHandlerAction.showconnection:
-                    var connection = EngineCurrencyManager.DataSourceEngine.FindConnection(ProtocolHandlerManager.ExtractSessionUrlOpenParameter(uri));
+                    var connection = FindConnection(ProtocolHandlerManager.ExtractSessionUrlOpenParameter(uri));
                     if (connection == null)
                     {
                         return;
                     }
-                    ActionManager.SelectConnection(connection.IDString);
+                    ((IConnectionSource)UIService.FrmMain).SelectConnection(connection);
                     break;
                 case ProtocolHandlerAction.sendwarning:
                     UIManager.ShowMessage(MsgResources.SharingNetWorkDrivesIsNotSupportedForFreeVersionUsers);
