@@ -43,8 +43,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     string connectionId = ProtocolHandlerManager.ExtractSessionUrlOpenParameter(uri);
                     string sourceId = ProtocolHandlerManager.ExtractDataSourceUrlOpenParameter(uri);
-                    // Only the connection id is checked here; the data source id is parsed by the
-                    // Guid constructor below, which throws if it is null or not a valid Guid.
+                    // Only the connection id is required; a missing or invalid data source id
+                    // leaves the current data source selected.
                     if (string.IsNullOrEmpty(connectionId))
                         break;
                     
@@ -52,7 +52,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // holds this id.
                     var con = FindConnection(connectionId);
                     
-                    UIService.FrmMain.SelectDataSource(new Guid(sourceId));
+                    if (Guid.TryParse(sourceId, out var sourceGuid))
+                        UIService.FrmMain.SelectDataSource(sourceGuid);
                     ((IConnectionSource)UIService.FrmMain).SelectConnection(con);
                     
                     break;
