@@ -117,7 +117,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // These remote prerequisites are checked before any recorder is built. Each failure
             // clears HasSessionRecording, so a later StopRecording returns early.
-            if (c.Connection.Recording.SessionRecordingTarget == SessionRecordingTarget.Remote)
+            if (SessionRecordingManager.ResolveSessionRecordingTarget(c.Connection) == SessionRecordingTarget.Remote)
             {
                 if (OfflineManager.IsOffline)
                 {
