@@ -764,7 +764,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuBatchEditGeneral.Text = (UIResources.mnuBatchEditGeneral + "...");
             MnuBatchEditGeneral.ActionState = ActionStateManager.EditEntriesGeneralSettingsState;
 
-            MnuBatchEditAssetInformation.Name = "MnuBatchEditGeneral";
+            MnuBatchEditAssetInformation.Name = "MnuBatchEditAssetInformation";
             MnuBatchEditAssetInformation.Text = (UIResources.mnuBatchEditInformation + "...");
             MnuBatchEditAssetInformation.ActionState = ActionStateManager.EditEntriesAssetState;
             
