@@ -114,7 +114,7 @@ public partial class SessionMenuManager
             return;
         }
 
-        bool saveAsShared = !TemplateManager.IsSharedTemplateSupported;
+        bool saveAsShared = TemplateManager.IsSharedTemplateSupported;
 
         if (TemplateManager.IsLocalTemplateSupported && TemplateManager.IsSharedTemplateSupported)
         {
