@@ -2086,8 +2086,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             
             UIService.Invoke(() =>
             {
-                // The private-vault prefix is stripped before the window is built, so the
-                // HideSharedCredentials check below only matches on the private-vault condition.
+                // The private-vault prefix is tested before it is stripped for the window.
+                bool hideSharedCredentials = promptFromPrivateVault && PrivateConnectionManager.IsCurrent || !string.IsNullOrEmpty(groupName) && groupName.StartsWith("(PrivateVault)\\", StringComparison.Ordinal);
                 if (groupName.StartsWith("(PrivateVault)\\", StringComparison.Ordinal))
                 {
                     groupName = groupName.Replace("(PrivateVault)\\", string.Empty);
@@ -2095,7 +2095,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 var window = new SelectCredentialWindow(credentials, null, groupName, true, true, true, false)
                 {
-                    HideSharedCredentials = promptFromPrivateVault && PrivateConnectionManager.IsCurrent || !string.IsNullOrEmpty(groupName) && groupName.StartsWith("(PrivateVault)\\", StringComparison.Ordinal)
+                    HideSharedCredentials = hideSharedCredentials
                 };
                 try
                 {
