@@ -156,9 +156,9 @@ namespace Daldevel.RemoteDesktopManager
             get { return m_txtButMaximizeToolTip; }
             set
             {
-                WillChangeValue("ButMaximizeToolTip");
+                WillChangeValue("butMaximizeToolTip");
                 m_txtButMaximizeToolTip = value;
-                DidChangeValue("ButMaximizeToolTip");
+                DidChangeValue("butMaximizeToolTip");
             }
         }
 
