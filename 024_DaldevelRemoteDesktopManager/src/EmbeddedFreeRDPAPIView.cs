@@ -934,7 +934,7 @@ namespace Daldevel.RemoteDesktopManager
         public override void OtherMouseDragged(NSEvent theEvent)
         {
             base.OtherMouseDragged(theEvent);
-            MapMouseEvent((RDPConstants.PTRFLAGS_MOVE | RDPConstants.PTRFLAGS_MBUTTON), (int)theEvent.LocationInWindow.X, (int)theEvent.LocationInWindow.Y);
+            MapMouseEvent((RDPConstants.PTRFLAGS_MOVE), (int)theEvent.LocationInWindow.X, (int)theEvent.LocationInWindow.Y);
         }
 
         public override void OtherMouseUp(NSEvent theEvent)
@@ -1073,7 +1073,7 @@ namespace Daldevel.RemoteDesktopManager
         public override void RightMouseDragged(NSEvent theEvent)
         {
             base.RightMouseDragged(theEvent);
-            MapMouseEvent((RDPConstants.PTRFLAGS_MOVE | RDPConstants.PTRFLAGS_RBUTTON), (int)theEvent.LocationInWindow.X, (int)theEvent.LocationInWindow.Y);
+            MapMouseEvent((RDPConstants.PTRFLAGS_MOVE), (int)theEvent.LocationInWindow.X, (int)theEvent.LocationInWindow.Y);
         }
 
         public override void RightMouseUp(NSEvent theEvent)

@@ -582,7 +582,7 @@ namespace Daldevel.RemoteDesktopManager
         public override void OtherMouseDragged(NSEvent theEvent)
         {
             base.OtherMouseDragged(theEvent);
-            SendMouseEvent(RDPConstants.PTRFLAGS_MOVE | RDPConstants.PTRFLAGS_MBUTTON, (int)theEvent.LocationInWindow.X, (int)theEvent.LocationInWindow.Y);
+            SendMouseEvent(RDPConstants.PTRFLAGS_MOVE, (int)theEvent.LocationInWindow.X, (int)theEvent.LocationInWindow.Y);
         }
 
         public override void OtherMouseUp(NSEvent theEvent)
@@ -692,7 +692,7 @@ namespace Daldevel.RemoteDesktopManager
         public override void RightMouseDragged(NSEvent theEvent)
         {
             base.RightMouseDragged(theEvent);
-            SendMouseEvent(RDPConstants.PTRFLAGS_MOVE | RDPConstants.PTRFLAGS_RBUTTON, (int)theEvent.LocationInWindow.X, (int)theEvent.LocationInWindow.Y);
+            SendMouseEvent(RDPConstants.PTRFLAGS_MOVE, (int)theEvent.LocationInWindow.X, (int)theEvent.LocationInWindow.Y);
         }
 
         public override void RightMouseUp(NSEvent theEvent)
