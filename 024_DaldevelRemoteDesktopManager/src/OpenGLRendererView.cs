@@ -207,16 +207,23 @@ namespace Daldevel.RemoteDesktopManager
             GL.ActiveTexture(TextureUnit.Texture0);
             GL.BindTexture(TextureTarget.Texture2D, screenTexture);
 
-            // Byte offset of the region's first pixel at 4 bytes per pixel. With width 1024, rect
-            // (10,2) gives (10 + 2*1024)*4 = 8232.
-            var offset = MemoryBuffer.Handle + (IntPtr) (rect.X + rect.Y * width)*4;
+            var buffer = MemoryBuffer;
+            lock (buffer.Lock)
+            {
+                if (buffer == MemoryBuffer && buffer.Handle != IntPtr.Zero)
+                {
+                    // Byte offset of the region's first pixel at 4 bytes per pixel. With width 1024, rect
+                    // (10,2) gives (10 + 2*1024)*4 = 8232.
+                    var offset = buffer.Handle + (IntPtr) (rect.X + rect.Y * width)*4;
 
-            // Rows in the buffer are width pixels long, not rect.Width, so the row length must be
-            // set for the sub-upload; it is reset to 0 afterwards so other uploads are not
-            // affected.
-            GL.PixelStore(PixelStoreParameter.UnpackRowLength, width);
-            GL.TexSubImage2D(TextureTarget.Texture2D, 0, (int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height, OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, offset);
-            GL.PixelStore(PixelStoreParameter.UnpackRowLength, 0);
+                    // Rows in the buffer are width pixels long, not rect.Width, so the row length must be
+                    // set for the sub-upload; it is reset to 0 afterwards so other uploads are not
+                    // affected.
+                    GL.PixelStore(PixelStoreParameter.UnpackRowLength, width);
+                    GL.TexSubImage2D(TextureTarget.Texture2D, 0, (int)rect.X, (int)rect.Y, (int)rect.Width, (int)rect.Height, OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, offset);
+                    GL.PixelStore(PixelStoreParameter.UnpackRowLength, 0);
+                }
+            }
             GL.BindTexture(TextureTarget.Texture2D, 0);
         }
     }
