@@ -531,7 +531,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (ConnectionManager.DataSource != null)
             {
-                if (ConnectionManager.DataSource.Log.IsSupported)
+                if (!ConnectionManager.DataSource.Log.IsSupported)
                 {
                     AvailableOpenedConnectionSources = Client.UIHelper.GetEnumValues(new[] { OpenedConnectionSource.Local });
                 }
