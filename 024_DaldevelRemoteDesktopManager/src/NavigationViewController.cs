@@ -164,6 +164,12 @@ namespace Daldevel.RemoteDesktopManager
 			get { return _viewModeList[_currentViewModeIndex]; }
 			set
 			{
+				// Bring the mode list in line with current vault support before looking up the index.
+				if (Kernel.PrivateConnectionService.IsSupported() != _viewModeList.Contains(ViewMode.PrivateVault))
+				{
+					ReloadViews();
+				}
+
 				if (_viewModeList.Contains(value))
 				{
 					CurrentViewModeIndex = _viewModeList.IndexOf(value);
