@@ -89,6 +89,9 @@ namespace Daldevel.RemoteDesktopManager
             // Always returns false so the host's own OK handling never runs; the dialog is closed
             // here with Cancel instead.
             progress.StopAnimation(this);
+            timer.Stop();
+            timer.Elapsed -= Timer_Elapsed;
+            timer.Dispose();
             DialogHost?.Close(System.Windows.Forms.DialogResult.Cancel);
 
             return false;
