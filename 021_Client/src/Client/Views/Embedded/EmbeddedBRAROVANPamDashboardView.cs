@@ -341,7 +341,7 @@ public partial class EmbeddedBRAROVANPamDashboardView: BaseEmbeddedView, IPAMDas
 
             var pageResult = this.dashboardManager.GetTeamFolders(getTeamFoldersParameters);
             // Just a security step to prevent a forever loop
-            if (pageResult?.Data == null || pageResult.TotalCount < 1)
+            if (pageResult?.Data == null || pageResult.TotalCount < 1 || !pageResult.Data.Any())
             {
                 break;
             }
