@@ -361,8 +361,16 @@ namespace Daldevel.RemoteDesktopManager
             }
             // Only sessions from the first session's vault are kept, because the navigation pane
             // can show one vault at a time.
-            connections = connections.Where(connection => connection.RepositoryID == connections[0].RepositoryID).ToArray();
-            bool successfullyLoaded = RepositoryManager.ChangeRepository(new Guid(connections[0].RepositoryID));
+            connections = connections.Where(connection => connection.IsPrivate == connections[0].IsPrivate && (connection.IsPrivate || connection.RepositoryID == connections[0].RepositoryID)).ToArray();
+            if (connections[0].IsPrivate)
+            {
+                Kernel.ConnectionViewMode = ViewMode.PrivateRepository;
+            }
+            else
+            {
+                Kernel.ConnectionViewMode = ViewMode.Multiple;
+                bool successfullyLoaded = RepositoryManager.ChangeRepository(new Guid(connections[0].RepositoryID));
+            }
 
             // Selection runs after the vault switch so the main form looks up the sessions in the
             // newly loaded vault.
@@ -523,9 +531,11 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            for (int i = 0; i < this.ConnectionListModel.Length; i++)
+            var arrangedModels = this.acConnections.ArrangedObjects().Cast<ConnectionModel>().ToArray();
+
+            for (int i = 0; i < arrangedModels.Length; i++)
             {
-                Connection connection = this.ConnectionListModel[i].Connection;
+                Connection connection = arrangedModels[i].Connection;
 
                 if (connection.ConnectionType == ConnectionType.Group)
                 {
