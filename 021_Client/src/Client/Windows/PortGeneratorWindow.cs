@@ -123,7 +123,7 @@ namespace Client.Windows
                 maxPort = sbMax.ValueAsInt;
             }
 
-            int[] randomPorts = PortManager.RandomPorts(minPort, maxPort, chkIncludeWellKnownPorts.Active, chkIncludeRegisteredPorts.Active, chkIncludePortsUsedByOthersSessions.Active, excludedPorts);
+            int[] randomPorts = PortManager.RandomPorts(minPort, maxPort, !chkIncludeWellKnownPorts.Active, !chkIncludeRegisteredPorts.Active, !chkIncludePortsUsedByOthersSessions.Active, excludedPorts);
 
             // On an empty result the old list has already been cleared, so the dialog is left
             // showing no ports.
