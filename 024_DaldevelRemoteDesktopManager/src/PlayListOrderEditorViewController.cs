@@ -96,7 +96,8 @@ namespace Daldevel.RemoteDesktopManager
         [Action("but_MoveDown:")]
         void but_MoveDown(Foundation.NSObject sender)
         {
-            // Assumes a row is selected; with no selection, indexing SelectedObjects fails.
+            // Nothing happens when no row is selected.
+            if (this.acPlayList.SelectedObjects.Length == 0) return;
             PlayListOrderEditorViewControllerObject obj = this.acPlayList.SelectedObjects[0] as PlayListOrderEditorViewControllerObject;
             int index = (int)this.acPlayList.SelectionIndex;
             // The last row cannot move further down; removing and reinserting at index + 1 moves
@@ -111,6 +112,7 @@ namespace Daldevel.RemoteDesktopManager
         [Action("but_MoveUp:")]
         void but_MoveUp(Foundation.NSObject sender)
         {
+            if (this.acPlayList.SelectedObjects.Length == 0) return;
             PlayListOrderEditorViewControllerObject obj = this.acPlayList.SelectedObjects[0] as PlayListOrderEditorViewControllerObject;
             int index = (int)this.acPlayList.SelectionIndex;
             // The first row cannot move up; it is reinserted at index - 1 after removal.
