@@ -140,7 +140,7 @@ namespace Daldevel.RemoteDesktopManager
             // Worked out again after each pick or edit, because those actions can replace the
             // playlist.
             ValidConnectionPlayList = ConnectionModel.PlayList.ConnectionPlayList != null &&
-                                      ConnectionModel.PlayList.ConnectionPlayList.Name != string.Empty;
+                                      !string.IsNullOrEmpty(ConnectionModel.PlayList.ConnectionPlayList.Name);
         }
 
         [Action("butExportClick:")]
@@ -166,7 +166,7 @@ namespace Daldevel.RemoteDesktopManager
             SelectPlayList();
 
             ValidConnectionPlayList = ConnectionModel.PlayList.ConnectionPlayList != null &&
-                                      ConnectionModel.PlayList.ConnectionPlayList.Name != string.Empty;
+                                      !string.IsNullOrEmpty(ConnectionModel.PlayList.ConnectionPlayList.Name);
         }
 
         [Action(@"butPlayListClick:")]
@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager
             EditPlayList();
 
             ValidConnectionPlayList = ConnectionModel.PlayList.ConnectionPlayList != null &&
-                                      ConnectionModel.PlayList.ConnectionPlayList.Name != string.Empty;
+                                      !string.IsNullOrEmpty(ConnectionModel.PlayList.ConnectionPlayList.Name);
         }
 
         private void SelectPlayList()
