@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager
             svPrivateKeyData.Hidden = !hasPrivateKey;
 			svMessage.Hidden = hasPrivateKey;
 
-            if (hasPrivateKey)
+            if (!hasPrivateKey)
             {
 				tvMessage.Value = MsgResources.PrivateKeyPreviouslySaved;
 			}
