@@ -203,8 +203,8 @@ namespace Daldevel.RemoteDesktopManager
 		private IEnumerable<PasswordListItem> GetVisibleItems(IEnumerable<PasswordListItem> items)
 		{
 			// Matching is a case-insensitive substring test on User or Description; Host is not
-			// searched. A null User or Description throws here.
-			var tmp = items.Where(item => string.IsNullOrEmpty(Filter) || item.User.ToLower().Contains(Filter.ToLower()) || item.Description.ToLower().Contains(Filter.ToLower()));
+			// searched. A null User or Description counts as empty.
+			var tmp = items.Where(item => string.IsNullOrEmpty(Filter) || StringUtils.NullToEmpty(item.User).ToLower().Contains(Filter.ToLower()) || StringUtils.NullToEmpty(item.Description).ToLower().Contains(Filter.ToLower()));
 
 			// Administrators see every entry that passes the filter, whatever its roles.
 			if (SecurityManager.IsAdministrator)
