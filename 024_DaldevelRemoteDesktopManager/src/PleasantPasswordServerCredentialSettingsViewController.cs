@@ -121,7 +121,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
 
             // The reader gets a clone, so validating does not change the entry's own credentials.
-            PleasantPasswordServerReader reader = new PleasantPasswordServerReader(this.ConnectionModel.Connection.Credentials.Clone());
+            using PleasantPasswordServerReader reader = new PleasantPasswordServerReader(this.ConnectionModel.Connection.Credentials.Clone());
 
             if (reader.Validate())
             {
@@ -235,6 +235,7 @@ namespace Daldevel.RemoteDesktopManager
                         ConnectionModel.Credentials.PleasantPasswordServerUserName = string.Empty;
                         ConnectionModel.Credentials.PleasantPasswordServerPassword = string.Empty;
                     }
+                    SetControlStates();
                     return;
                 }
             }
