@@ -515,6 +515,8 @@ namespace Daldevel.RemoteDesktopManager
             // Clearing the list also clears the password, which depends on it.
             ConnectionModel.Credentials.PasswordstatePasswordListName = string.Empty;
             ConnectionModel.Credentials.PasswordstatePasswordListID = -1;
+            ConnectionModel.Credentials.PasswordstatePasswordListCustomImage = null;
+            PasswordListImage = null;
             ConnectionModel.Credentials.PasswordstatePasswordName = string.Empty;
             ConnectionModel.Credentials.PasswordstatePasswordID = -1;
 
