@@ -95,6 +95,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             var dataSourceInfoEntity = rdmDataSource.HandleWebException(() => rdmDataSource.Client.GetDataSourceInfo()?.Data);
             if (dataSourceInfoEntity == null) return;
             var detailInfo = rdmDataSource.HandleWebException(() => rdmDataSource.Client.GetDataSourceDetailInfo()?.Data);
+            if (detailInfo == null) return;
 
             // The header and BeginTable come before any row, and EndTable closes the table after
             // the last row.
