@@ -175,11 +175,11 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (String.IsNullOrWhiteSpace(Username))
 			{
-				bool result = txtUserName.BecomeFirstResponder();
+				txtUserName.Window?.MakeFirstResponder(txtUserName);
 			}
 			else
 			{
-				bool result = txtPassword.BecomeFirstResponder();
+				txtPassword.Window?.MakeFirstResponder(txtPassword);
 			}
 		}
 
