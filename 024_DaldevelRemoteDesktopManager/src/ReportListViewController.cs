@@ -225,8 +225,8 @@ namespace Daldevel.RemoteDesktopManager
         public void InitializeTree()
 	    {
 	        ovCategories.ExpandAll();
-	        // Selects the first row only when more than one row exists after expanding.
-	        if (ovCategories.RowCount > 1)
+	        // Selects the first row whenever at least one row exists after expanding.
+	        if (ovCategories.RowCount > 0)
 	        {
 	            ovCategories.SelectRow(0, false);
 	        }
