@@ -237,12 +237,12 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Role name and virtual machine ID are kept only for the type that uses them, so
 			// switching type does not leave stale values saved.
-			if (ConnectionModel.RDPConnection.RDPTypeValue.Value != 1)
+			if (ConnectionModel.RDPConnection.RDPTypeValue != null && ConnectionModel.RDPConnection.RDPTypeValue.Value != 1)
 			{
 				ConnectionModel.RDPConnection.AzureRoleName = string.Empty;
 			}
 
-			if (ConnectionModel.RDPConnection.RDPTypeValue.Value != 2)
+			if (ConnectionModel.RDPConnection.RDPTypeValue != null && ConnectionModel.RDPConnection.RDPTypeValue.Value != 2)
 			{
 				ConnectionModel.RDPConnection.HyperVInstanceID = string.Empty;
 			}
