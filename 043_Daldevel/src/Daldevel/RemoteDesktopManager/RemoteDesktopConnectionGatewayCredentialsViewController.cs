@@ -317,6 +317,7 @@ namespace Daldevel.RemoteDesktopManager
 			catch(Exception ex)
 			{
 				LogManager.LogSilentError(ex);
+				Kernel.UIService.ShowValidationMessage(ex.Message);
 			}
 		}
 
