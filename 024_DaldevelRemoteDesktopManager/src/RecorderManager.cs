@@ -32,6 +32,7 @@ namespace Daldevel.RemoteDesktopManager
         /// and timer_Elapsed treat a missing key as "not recording" and return quietly.
         /// </summary>
         public static readonly Dictionary<IRecordingViewController, ISessionRecorder> Recorders = new Dictionary<IRecordingViewController, ISessionRecorder>();
+        private static readonly object RecordersLock = new object();
         /// <summary>
         /// Builds the first frame written by StartRecording, 1024 x 768 at 4 bytes per pixel (a
         /// 4096-byte row stride); the caller receives ownership of the context.
@@ -57,9 +58,13 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public static void RecordData(IRecordingViewController controller)
         {
-            if (!(Recorders.ContainsKey(controller)))
+            ISessionRecorder recorderBase;
+            lock (RecordersLock)
             {
-                return;
+                if (!Recorders.TryGetValue(controller, out recorderBase))
+                {
+                    return;
+                }
             }
 
             // Terminal sessions sent to the server as TRP skip image capture entirely and stream
@@ -74,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager
                         {
                             // If the stored recorder is not the TRP type, nothing is recorded for
                             // this tick rather than falling back to a video frame.
-                            if (!(Recorders[controller] is TerminalPlaybackExternalSessionRecorder recorder))
+                            if (!(recorderBase is TerminalPlaybackExternalSessionRecorder recorder))
                             {
                                 return;
                             }
@@ -105,16 +110,29 @@ namespace Daldevel.RemoteDesktopManager
                 }
             }
 
-            var recorderBase = Recorders[controller];
-
             // The recording time advances on every tick, even when the thumbnail capture below
             // yields nothing.
-            recorderBase.UpdateRecordingTime();
+            lock (RecordersLock)
+            {
+                if (!Recorders.TryGetValue(controller, out var current) || current != recorderBase)
+                {
+                    return;
+                }
+                recorderBase.UpdateRecordingTime();
+            }
 
             // The thumbnail is read from the view, so it runs through ThreadManager; the
             // conversion to CGImage only serves as a check that a usable image exists.
             ThreadManager.Invoke(() =>
              {
+                 lock (RecordersLock)
+                 {
+                     if (!Recorders.TryGetValue(controller, out var current) || current != recorderBase)
+                     {
+                         return;
+                     }
+                 }
+
                  var image = controller.GetThumbnailInfo(recorderBase.Width, recorderBase.Height);
                  if (image == null)
                  {
@@ -261,7 +279,10 @@ namespace Daldevel.RemoteDesktopManager
 
             // Registered only after a successful start, so StopRecording never sees a recorder
             // that failed to start.
-            Recorders.Add(controller, recorder);
+            lock (RecordersLock)
+            {
+                Recorders.Add(controller, recorder);
+            }
 
             // A black frame is written first, before the timer delivers any real frames.
             recorder.RecordData(InsertBlackScreen());
@@ -448,15 +469,19 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            if (!(Recorders.ContainsKey(controller)))
+            ISessionRecorder recorder;
+            lock (RecordersLock)
             {
-                return;
-            }
+                if (!(Recorders.ContainsKey(controller)))
+                {
+                    return;
+                }
 
-            ISessionRecorder recorder = Recorders[controller];
-            // Removed before shutdown so any timer tick already running finds no entry and records
-            // nothing more.
-            Recorders.Remove(controller);
+                recorder = Recorders[controller];
+                // Removed before shutdown so any timer tick already running finds no entry and records
+                // nothing more.
+                Recorders.Remove(controller);
+            }
 
             // The timer is disposed here only for non-terminal views, or when the data source has
             // no remote TRP support.
@@ -517,9 +542,12 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            if (!(Recorders.ContainsKey(controller)))
+            lock (RecordersLock)
             {
-                return;
+                if (!(Recorders.ContainsKey(controller)))
+                {
+                    return;
+                }
             }
 
             RecordData(controller);
