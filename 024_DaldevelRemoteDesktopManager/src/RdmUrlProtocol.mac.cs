@@ -41,6 +41,7 @@ namespace Daldevel.RemoteDesktopManager
         /// loading system only on the first RegisterProxy.
         /// </summary>
         static bool _firstRegister;
+        static readonly object _proxiesLock = new object();
 
         [Export("canInitWithRequest:")]
         public static bool CanInitWithRequest(NSUrlRequest request)
@@ -50,7 +51,10 @@ namespace Daldevel.RemoteDesktopManager
                 // Only requests whose exact host and port have a registered proxy are claimed; a
                 // URL without an explicit port gives whatever Port reports, so it must match the
                 // registered port value.
-                return _proxies.ContainsKey((request.Url.Host, (int)request.Url.Port));
+                lock (_proxiesLock)
+                {
+                    return _proxies.ContainsKey((request.Url.Host, (int)request.Url.Port));
+                }
             }
 
             return false;
@@ -65,33 +69,39 @@ namespace Daldevel.RemoteDesktopManager
 
         public static void RegisterProxy(string host, int port, string proxyHost, int proxyPort)
         {
-            if (!_firstRegister)
+            lock (_proxiesLock)
             {
-                _firstRegister = true;
-                NSUrlProtocol.RegisterClass(new Class(typeof(RDMUrlProtocol)));
-            }
+                if (!_firstRegister)
+                {
+                    _firstRegister = true;
+                    NSUrlProtocol.RegisterClass(new Class(typeof(RDMUrlProtocol)));
+                }
 
-            // Registering the same proxy twice adds a duplicate entry, and each copy needs its own
-            // UnregisterProxy call.
-            if (_proxies.ContainsKey((host, port)))
-            {
-                _proxies[(host, port)].Add((proxyHost, proxyPort));
-            }
-            else
-            {
-                _proxies.Add((host, port), new List<(string host, int port)>() { (proxyHost, proxyPort) });
+                // Registering the same proxy twice adds a duplicate entry, and each copy needs its own
+                // UnregisterProxy call.
+                if (_proxies.ContainsKey((host, port)))
+                {
+                    _proxies[(host, port)].Add((proxyHost, proxyPort));
+                }
+                else
+                {
+                    _proxies.Add((host, port), new List<(string host, int port)>() { (proxyHost, proxyPort) });
+                }
             }
         }
 
         public static void UnregisterProxy(string host, int port, string proxyHost, int proxyPort)
         {
-            if (_proxies.TryGetValue((host, port), out var value))
+            lock (_proxiesLock)
             {
-                // Remove drops only the first matching entry; the key is deleted once the list is
-                // empty so CanInitWithRequest stops claiming that host.
-                value.Remove((proxyHost, proxyPort));
-                if(value.Count <= 0)
-                { _proxies.Remove((host, port)); }
+                if (_proxies.TryGetValue((host, port), out var value))
+                {
+                    // Remove drops only the first matching entry; the key is deleted once the list is
+                    // empty so CanInitWithRequest stops claiming that host.
+                    value.Remove((proxyHost, proxyPort));
+                    if(value.Count <= 0)
+                    { _proxies.Remove((host, port)); }
+                }
             }
         }
 
@@ -150,6 +160,7 @@ namespace Daldevel.RemoteDesktopManager
         public override void StartLoading()
         {
             if (this.Request?.Url != null)
+            lock (_proxiesLock)
             {
                 if (_proxies.TryGetValue((this.Request.Url.Host, (int)this.Request.Url.Port), out var proxies))
                 {
@@ -205,12 +216,12 @@ namespace Daldevel.RemoteDesktopManager
         {
             // InvalidateAndCancel cancels outstanding tasks and lets the session release its
             // delegate reference to this object.
-            _session?.InvalidateAndCancel();
-            _session?.Dispose();
-            _session = null;
-
             lock (_dataTaskSyncObject)
             {
+                _session?.InvalidateAndCancel();
+                _session?.Dispose();
+                _session = null;
+
                 if (_dataTask != null)
                 {
                     _dataTask.Dispose();
