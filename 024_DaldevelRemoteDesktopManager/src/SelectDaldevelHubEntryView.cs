@@ -261,6 +261,7 @@ namespace Daldevel.RemoteDesktopManager
             public HubConnection(Guid id)
             {
                 _name = INDETERMINATE_ID;
+                EntryDefinitionKey = INDETERMINATE_ID;
                 ID = id;
 
                 _dataSource = null;
