@@ -338,7 +338,8 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		private void SetSelectedState(TreeListNode node, bool selected)
 		{
-			// Reset in finally so an exception cannot leave observer callbacks switched off.
+			// Restored in finally so an exception cannot leave observer callbacks switched off.
+			var wasHandlingSelection = _handlingSelection;
 			_handlingSelection = true;
 
 			try
@@ -369,7 +370,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			finally
 			{
-				_handlingSelection = false;
+				_handlingSelection = wasHandlingSelection;
 			}
 		}
 
