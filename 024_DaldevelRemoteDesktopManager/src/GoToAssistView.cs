@@ -478,9 +478,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
             public override bool ItemExpandable(NSOutlineView outlineView, NSObject item)
 			{
-                // Cast assumes the item is a CredentialNode itself; this returns true for leaves,
-                // the reverse of the folder/credential split used by the delegate.
-                if (((CredentialNode)item).Leaf) { return true; }
+                // Items arrive as tree-controller nodes; folders, not credentials, are expandable.
+                if (!((CredentialNode)((NSTreeNode)item).RepresentedObject).Leaf) { return true; }
                 return false;
             }
         }
