@@ -107,7 +107,7 @@ namespace Daldevel.RemoteDesktopManager
                 CanChooseFiles = false,
                 CanChooseDirectories = true  
             };
-            openPanel.ReleasedWhenClosed = true;
+            openPanel.ReleasedWhenClosed = false;
             
             openPanel.BeginSheet(this.View.Window, (result) =>
             {
