@@ -171,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager.Services
 
             for (int i = 0; i < KEYFILE_PROVIDER_RETRY; i++)
             {
-                var tempPassword = (source as SQLiteConnectionDataSource)?.AuthenticationPassword;
+                var tempPassword = i == 0 ? (source as SQLiteConnectionDataSource)?.AuthenticationPassword : null;
                 if (tempPassword == null)
                 {
                     var result = Kernel.UIService.ShowSharePasswordPrompt(source is RepositorySourceAdapter ? source.Name : passwordProvider.SourceName);
