@@ -139,6 +139,8 @@ namespace Daldevel.RemoteDesktopManager
 
             // Drops each node's back-reference to this controller so the bound tree no longer
             // holds it.
+            _filterTimer.Stop();
+            _filterTimer.Dispose();
             _vaultFolderList.ForEach(c => c.PrepareRelease());
             return true;
         }
