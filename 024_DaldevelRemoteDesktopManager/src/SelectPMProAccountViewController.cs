@@ -84,10 +84,10 @@ namespace Daldevel.RemoteDesktopManager
 			
 			this.acAccounts.SortDescriptors = new[] {new NSSortDescriptor("userName", true)};
 
-			// The OK button is enabled only while the array controller reports a removable
-			// selection, so OK is disabled with no row selected.
+			// The OK button is enabled only while the array controller has a selection, so OK is
+			// disabled with no row selected.
 			if (this.DialogHost != null)
-				this.DialogHost.OKButton.Bind(new NSString("enabled"), this.acAccounts, "canRemove", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+				this.DialogHost.OKButton.Bind(new NSString("enabled"), this.acAccounts, "selectionIndexes", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 		}
 
 		public void LoadPMProTokens(PMProToken[] pmproTokens)
