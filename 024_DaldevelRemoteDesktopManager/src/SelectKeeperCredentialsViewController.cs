@@ -161,6 +161,11 @@ namespace Daldevel.RemoteDesktopManager
 
         private IKeeperRecord[] GetAccounts()
         {
+            if (_accounts == null)
+            {
+                return new IKeeperRecord[0];
+            }
+
             // The search is a case-insensitive substring match on the title only; an empty or null
             // search returns every record.
             if (!string.IsNullOrEmpty(SearchString))
@@ -187,13 +192,14 @@ namespace Daldevel.RemoteDesktopManager
         {
             try
             {
-                // Any failure is only logged; _accounts then keeps its earlier value, which is
-                // null on the first load and shows the connection error.
+                // Any failure is logged and reported; _accounts then keeps its earlier value.
                 _accounts = KeeperManager.GetAccounts(KeeperLoginType.Default, _email, this._password, false, null).records;
             }
             catch (Exception e)
             {
                 LogManager.LogDebug(e);
+                Kernel.UIService.ShowErrorMessage(MsgResources.ConnectionFailed, false);
+                return;
             }
 
             if (_accounts != null)
