@@ -181,12 +181,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     ActionManager.ViewConnections(ConnectionContent.PrivateKeys, SvgNames.PrivateKey, UIResources.lblSSHKeys);
                     break;
                 case ProtocolHandlerAction.showconnection:
-                    var connection = EngineCurrencyManager.DataSourceEngine.FindConnection(ProtocolHandlerManager.ExtractSessionUrlOpenParameter(uri));
+                    var connection = FindConnection(ProtocolHandlerManager.ExtractSessionUrlOpenParameter(uri));
                     if (connection == null)
                     {
                         return;
                     }
-                    ActionManager.SelectConnection(connection.IDString);
+                    ((IConnectionSource)UIService.FrmMain).SelectConnection(connection);
                     break;
                 case ProtocolHandlerAction.sendwarning:
                     UIManager.ShowMessage(MsgResources.SharingNetWorkDrivesIsNotSupportedForFreeVersionUsers);
@@ -339,7 +339,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var connection = engine.FindConnection(sessionID);
 
-            UIService.FrmMain.SelectDataSource(new Guid(dataSourceID));
+            if (Guid.TryParse(dataSourceID, out var dataSourceGuid))
+                UIService.FrmMain.SelectDataSource(dataSourceGuid);
             ((IConnectionSource)UIService.FrmMain).SelectConnection(connection);
         }
 
