@@ -137,10 +137,10 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            // Drops each node's back-reference to this controller so the bound tree no longer
-            // holds it.
             _filterTimer.Stop();
             _filterTimer.Dispose();
+            // Drops each node's back-reference to this controller so the bound tree no longer
+            // holds it.
             _vaultFolderList.ForEach(c => c.PrepareRelease());
             return true;
         }
