@@ -246,10 +246,12 @@ namespace Daldevel.RemoteDesktopManager.Services
                 switch (result.GetEntriesCount())
                 {
                     case 0:
+                        result.Dispose();
                         ShowErrorMessage(MsgResources.CannotFindAnyMatchingCredentials, false, false);
                         throw new UserCancelConnectionException();
                     case 1:
-                        return result.GetFilteredEntry();
+                        using (result)
+                            return result.GetFilteredEntry();
                 }
             }
 
