@@ -1063,11 +1063,13 @@ namespace Daldevel.RemoteDesktopManager.Services
                 // after the call returns. That requires Invoke to finish before returning.
                 ThreadManager.Invoke(() =>
                 {
-                    // The empty value set on a non-Ok response is overwritten by the next line, so
-                    // a cancel still returns whatever SAMLResponse the view holds.
+                    // A non-Ok response returns an empty SAML response and no token, without
+                    // reading the view; the caller takes the empty response as a user cancel.
                     if (cyberArkSSOLoginWindow.Run() != (int)ResponseType.Ok)
                     {
                         samlResponse = string.Empty;
+                        accessToken = null;
+                        return;
                     }
                     samlResponse = cyberArkSSOLoginWindow.SAMLResponse;
                     cookies = cyberArkSSOLoginWindow.Cookies;
@@ -1284,7 +1286,7 @@ namespace Daldevel.RemoteDesktopManager.Services
                             throw;
                         }
 
-                        ThreadManager.Invoke((Action)brarovanWaitingView.Cancel);
+                        ThreadManager.BeginInvoke((Action)brarovanWaitingView.Cancel);
                         BusinessManager.LogService.LogError(e);
                         return (false, null);
                     }
