@@ -147,6 +147,7 @@ namespace Daldevel.RemoteDesktopManager
 			// A frame-rate change only needs a new size; a quality change also goes through
 			// VideoqualityChanged, which recomputes the size too.
 			ObservingHandler.StartObserving(this, "self.model.frameRate", NSKeyValueObservingOptions.Initial, FileSizeChanged);
+			ObservingHandler.StartObserving(this, "self.model.selectedScreenSize", NSKeyValueObservingOptions.New, FileSizeChanged);
 		}
 
 		protected override void Initialize()
