@@ -110,8 +110,8 @@ namespace Daldevel.RemoteDesktopManager
 
             psProxyPort.DefaultPort = 3128;
             psProxyPort.Bind(RdmBindingKeys.CredentialModeAccessValue, ConnectionModel.FTP, RdmBindingKeys.ProxyIsHostValue);
-            // The proxy port value is bound to ProxyEnabledRetain, not to a port property.
-            psProxyPort.Bind(RdmBindingKeys.Value, ConnectionModel.FTP, RdmBindingKeys.ProxyEnabledRetain);
+            // The proxy port value is bound to the proxy port property.
+            psProxyPort.Bind(RdmBindingKeys.Value, ConnectionModel.FTP, "proxyPort");
 
             LoginEnabled = ConnectionModel.CredentialSourceModeValue?.Value == (int)CredentialSourceMode.Inherited;
 
