@@ -158,10 +158,10 @@ namespace Daldevel.RemoteDesktopManager
             if (this.DialogHost != null)
             {
                 IsNotNullNorEmptyTransformer isNotNullNorEmptyTransformer = new IsNotNullNorEmptyTransformer();
-                // Two bindings on the same Enabled property are combined by AppKit, so OK is
+                // The enabled and enabled2 bindings are combined by AppKit, so OK is
                 // enabled only when both name and folder path are non-empty.
-                this.DialogHost.OKButton.Bind(nameof(NSControl.Enabled), this, "shareName", NSDictionary.FromObjectAndKey(isNotNullNorEmptyTransformer, AppkitConstants.NSValueTransformerBindingOption));
-                this.DialogHost.OKButton.Bind(nameof(NSControl.Enabled), this, "folderPath", NSDictionary.FromObjectAndKey(isNotNullNorEmptyTransformer, AppkitConstants.NSValueTransformerBindingOption));
+                this.DialogHost.OKButton.Bind("enabled", this, "shareName", NSDictionary.FromObjectAndKey(isNotNullNorEmptyTransformer, AppkitConstants.NSValueTransformerBindingOption));
+                this.DialogHost.OKButton.Bind("enabled2", this, "folderPath", NSDictionary.FromObjectAndKey(isNotNullNorEmptyTransformer, AppkitConstants.NSValueTransformerBindingOption));
             }
         }
 
