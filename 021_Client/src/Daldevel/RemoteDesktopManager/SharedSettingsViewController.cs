@@ -66,9 +66,9 @@ public class SharedSettingsViewController(ConnectionEngine engine) : BaseViewCon
     [Export("selectedPamAutomaticCheckIn")]
     private Client.Scaffolds.EnumValueModel SelectedPamAutomaticCheckIn
     {
-        // Write-only: the pop-up's selected object is pushed in here, and the initial value is set
-        // on the field directly in LoadView, so the pop-up gets no initial selection through this
-        // binding.
+        // The pop-up's selected object is pushed in here. The initial value is set on the field
+        // directly in LoadView, and the getter maps it back to the matching entry.
+        get => Array.Find(NSArray.FromArray<Client.Scaffolds.EnumValueModel>(AvailablePamAutomaticCheckin), IsSelectedPamAutomaticCheckIn);
         set {
             WillChangeValue(nameof(selectedPamAutomaticCheckIn));
             // A null selection or a number outside the enum falls back to the enum's zero value,
