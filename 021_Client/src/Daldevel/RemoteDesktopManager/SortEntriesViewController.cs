@@ -25,6 +25,8 @@ namespace Daldevel.RemoteDesktopManager
         readonly List<ConnectionModel> connections;
 
         bool connectionsOverflow;
+
+        bool saveFailed;
         public bool ConnectionsOverflow
         {
             get => connectionsOverflow;
@@ -107,7 +109,7 @@ namespace Daldevel.RemoteDesktopManager
             // Saves the new order before the dialog closes.
             SaveAsync(false);
 
-            return true;
+            return !saveFailed;
         }
 
         void OnDown()
@@ -175,6 +177,8 @@ namespace Daldevel.RemoteDesktopManager
         {
             var resets = reset;
 
+            saveFailed = false;
+
             var entries = acEntries.ArrangedObjects();
 
             int value = 0;
@@ -212,6 +216,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // Save errors are logged without a message to the user.
                 LogManager.LogSilentError(exception);
+                saveFailed = true;
             }
             finally
             {
