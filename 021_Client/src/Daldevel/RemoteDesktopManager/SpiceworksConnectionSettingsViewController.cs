@@ -181,7 +181,8 @@ namespace Daldevel.RemoteDesktopManager
 
                 txtDevice.StringValue = choice;
                 // A device is stored together with the group it was picked from, so GroupName and
-                // GroupId are overwritten too; txtGroup is not updated here.
+                // GroupId are overwritten too, and txtGroup shows that group.
+                txtGroup.StringValue = view.SelectedGroup.Name;
                 ConnectionModel.Spiceworks.GroupName = view.SelectedGroup.Name;
                 ConnectionModel.Spiceworks.GroupId = view.SelectedGroup.Id;
                 ConnectionModel.Spiceworks.DeviceName = choice;
