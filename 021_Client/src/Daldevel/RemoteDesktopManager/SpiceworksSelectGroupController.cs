@@ -166,7 +166,6 @@ namespace Daldevel.RemoteDesktopManager
                     }
 
                     var spiceworksGroups = groupsResult.SpiceworksGroups;
-                    _groups = spiceworksGroups;
 
                     if (spiceworksGroups == null)
                     {
@@ -182,10 +181,15 @@ namespace Daldevel.RemoteDesktopManager
 
                     var objects = GenerateGroupsTable(spiceworksGroups);
 
-                    ListModel = new DataTableModel(objects);
+                    InvokeOnMainThread(() =>
+                    {
+                        _groups = spiceworksGroups;
+                        ListModel = new DataTableModel(objects);
+                    });
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    InvokeOnMainThread(() => Kernel.UIService.ShowErrorMessage(Properties.MsgResources.UnableToRetrieveTheGroups + Environment.NewLine + ex.Message));
                 }
             });
         }
