@@ -566,8 +566,6 @@ namespace Daldevel.RemoteDesktopManager
 
             if (tabContainer != null)
             {
-                tabContainer.RemoveTab(viewToRemove);
-
                 if (!batch)
                 {
                     if (tabContainer.TabViews.Count() == 1)
@@ -578,6 +576,8 @@ namespace Daldevel.RemoteDesktopManager
                         }
                     }
                 }
+
+                tabContainer.RemoveTab(viewToRemove);
 
                 if (tabContainer.TabViews.Count() <= 0)
                 {
@@ -740,9 +740,9 @@ namespace Daldevel.RemoteDesktopManager
                     {
                         var unused3 = SetFocusOn(_containers[index - 1], false);
                     }
-                    else if (index > _containers.Count)
+                    else if (index < _containers.Count - 1)
                     {
-                        var unused2 = SetFocusOn(_containers[index], false);
+                        var unused2 = SetFocusOn(_containers[index + 1], false);
                     }
                     else
                     {
@@ -752,11 +752,11 @@ namespace Daldevel.RemoteDesktopManager
                     }
                 }
 
+                var root = Root;
                 RemoveContainer(container);
 
                 using (new SetControlStatesDisabler(true))
                 {
-                    var root = Root;
                     var activeContainer = root.ActiveTabContainer;
                     if (activeContainer != null)
                     {
@@ -848,7 +848,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (s._containers.Count > 0)
                 {
-                    var result = s.SetFocusOn(s._containers[reverse ? s._containers.Count - 1 : 0]);
+                    var result = s.SetFocusOn(s._containers[reverse ? s._containers.Count - 1 : 0], reverse);
                     if (result)
                     {
                         return true;
@@ -1062,7 +1062,7 @@ namespace Daldevel.RemoteDesktopManager
 
                         // The node is left with no children and no parent, so it is no longer part
                         // of the tree.
-                        _containers.RemoveAt(0);
+                        RemoveContainerAt(0, false);
 
                         _parent.RefreshDisplay();
 
