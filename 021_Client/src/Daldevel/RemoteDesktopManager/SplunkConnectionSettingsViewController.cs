@@ -110,7 +110,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvPassword.Bind("enabled".ToNSString(), this, "loginEnabled", new NSDictionary());
 			// Continuous updates push every keystroke into the model, so OnBeforeOKClick sees the
 			// current text without the field losing focus.
-			this.pvPassword.TextField.Bind("value".ToNSString(), ConnectionModel.Splunk, "Document.DataStore.SelectedConnection.MacroConverter.RDM-Mac:BindingSource[0]", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), Client.AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+			this.pvPassword.TextField.Bind("value".ToNSString(), ConnectionModel.Splunk, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), Client.AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			this.pvPassword.TextField.Bind("editable".ToNSString(), this, "loginEnabled", new NSDictionary());
 			// This second "enabled" binding replaces the earlier one to loginEnabled; only the
 			// model's enabled state drives the view's enabled flag.
