@@ -451,9 +451,9 @@ namespace Daldevel.RemoteDesktopManager
 
             pvPassword.Bind(AppkitConstants.Enabled, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
             pvPassword.Bind(AppkitConstants.Required, this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
-            // The password field is hidden while AlwaysAskForPassword is true; the negate
-            // transformer inverts that flag for the Hidden binding.
-            pvPassword.Bind(AppkitConstants.Hidden, ConnectionModel.Terminal, nameof(ConnectionModel.Terminal.AlwaysAskForPassword), NSDictionary.FromObjectAndKey((NSString) AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+            // The password field is hidden while AlwaysAskForPassword is true; the flag drives
+            // the Hidden binding directly.
+            pvPassword.Bind(AppkitConstants.Hidden, ConnectionModel.Terminal, nameof(ConnectionModel.Terminal.AlwaysAskForPassword), ObjectHelper.NSDictionaryEmpty);
             pvPassword.Bind(Extensions.ToNSString("handler"), ConnectionModel, "handler", ObjectHelper.NSDictionaryEmpty);
 
             pvSmartcardPin.ShowOptionButton = true;
@@ -471,12 +471,9 @@ namespace Daldevel.RemoteDesktopManager
             pvProxyPassword.ShowToggleButton = true;
             pvProxyPassword.ShowOptionButton = true;
             pvProxyPassword.TextField.Bind(AppkitConstants.Value, ConnectionModel.Terminal, nameof(ConnectionModel.Terminal.ProxyPassword), null);
-            // The proxy password is enabled through the negated UseProxy value, so Enabled is the
-            // inverse of UseProxy.
-            pvProxyPassword.Bind(AppkitConstants.Enabled, ConnectionModel.Terminal, nameof(ConnectionModel.Terminal.UseProxy), new NSObjectExtensions.BindingOptions
-            {
-                ValueTransformerName = (string) AppkitConstants.NSNegateBooleanTransformerName
-            });
+            // The proxy password is enabled through the UseProxy value, so Enabled follows
+            // UseProxy.
+            pvProxyPassword.Bind(AppkitConstants.Enabled, ConnectionModel.Terminal, nameof(ConnectionModel.Terminal.UseProxy), ObjectHelper.NSDictionaryEmpty);
 
             // Autoresizing-mask constraints stay on so the gateway list keeps the frame-based
             // layout it gets.
