@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager
 		[Export ("duration")]
 		public NSNumber Duration {
 			get { return duration; }
-			set { WillChangeValue ("unitCount"); duration = value; DidChangeValue ("unitCount"); }
+			set { WillChangeValue ("duration"); duration = value; DidChangeValue ("duration"); }
 		}
 
 		/// <summary>
