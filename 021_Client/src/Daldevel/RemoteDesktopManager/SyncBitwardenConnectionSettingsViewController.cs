@@ -891,7 +891,7 @@ namespace Daldevel.RemoteDesktopManager
 
         /// <summary>
         /// A node counts as selected only while the Organization root is checked. The root itself
-        /// and its direct children are always selected in that case. Deeper nodes follow the check
+        /// is always selected in that case, and its direct children follow their own check. Deeper nodes follow the check
         /// of their ancestor that is a direct child of the root.
         /// </summary>
         private bool IsOrganizationSelected(FilterNode collectionNode)
@@ -903,7 +903,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (collectionNode == organizationNode || collectionNode.ParentNode == organizationNode)
             {
-                return true;
+                return collectionNode == organizationNode || collectionNode.Checked;
             }
 
             // Collects the chain from the parent up to the top, so that the ancestor sitting just
