@@ -89,12 +89,12 @@ namespace Daldevel.RemoteDesktopManager
         public new SyncEC2ConnectionSettingsView View => (SyncEC2ConnectionSettingsView)base.View;
 
         /// <summary>
-        /// Only the "template" key path updates IsMoveTo; notifications for any other key are
-        /// ignored.
+        /// Only the entry-mismatch action's key path updates IsMoveTo; notifications for any other
+        /// key are ignored.
         /// </summary>
         public override void ObserveValue(NSString keyPath, NSObject ofObject, NSDictionary change, IntPtr context)
         {
-            if ((string)keyPath == "template")
+            if ((string)keyPath == "connectionModel.sync.entryMismatchAction")
             {                
                 OnModelChange();
             }
@@ -113,9 +113,9 @@ namespace Daldevel.RemoteDesktopManager
 
             pvSecretAccessKey.ShowToggleButton = true;
             pvSecretAccessKey.TextField.Bind(new NSString("value"), ConnectionModel.Sync, "SecretAccessKey", ObjectHelper.NSDictionaryEmpty);
-            // The observer is added after the bindings are set up, so later template changes
-            // refresh the model-derived state.
-            AddObserver(this, (NSString)"template", NSKeyValueObservingOptions.New, IntPtr.Zero);            
+            // The observer is added after the bindings are set up, so later mismatch action
+            // changes refresh the model-derived state.
+            AddObserver(this, (NSString)"connectionModel.sync.entryMismatchAction", NSKeyValueObservingOptions.New, IntPtr.Zero);            
         }
         
         private void OnModelChange()
