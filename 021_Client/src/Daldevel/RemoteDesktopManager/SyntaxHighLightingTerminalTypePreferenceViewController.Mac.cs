@@ -260,8 +260,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			catch(Exception ex)
 			{
-				// A write failure is only logged; the user gets no message.
+				// A write failure is logged and reported to the user.
 				LogManager.LogSilentError(ex, true);
+				UIManager.ShowErrorMessage(ex.Message);
 			}
 
 			
@@ -328,9 +329,9 @@ namespace Daldevel.RemoteDesktopManager
 			var item = this.CurrentItem;
 			if (item == null) return;
 
-			// Up is disabled on the first row by the selection observer. This guard does not stop
+			// Up is disabled on the first row by the selection observer. This guard also stops
 			// index 0, where selectedIndex would become -1.
-			if (this.acHighlightingItems.SelectionIndex <= (ulong)(this.acHighlightingItems.ArrangedObjects().Length - 1))
+			if (this.acHighlightingItems.SelectionIndex > 0 && this.acHighlightingItems.SelectionIndex <= (ulong)(this.acHighlightingItems.ArrangedObjects().Length - 1))
 			{
 				var selectedIndex = (int) this.acHighlightingItems.SelectionIndex - 1;
 
