@@ -334,6 +334,7 @@ namespace Daldevel.RemoteDesktopManager
 			catch (Exception ex)
 			{
 				LogManager.LogSilentError(ex);
+				UIManager.ShowErrorMessage(ex.Message);
 			}
 		}
 
