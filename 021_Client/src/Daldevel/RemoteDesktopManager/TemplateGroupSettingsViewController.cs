@@ -30,6 +30,7 @@ namespace Daldevel.RemoteDesktopManager
 		public TemplateGroupSettingsViewController(Connection template) : base("TemplateGroupSettingsView", NSBundle.MainBundle)
 		{
 			this._template = template;
+			this._templateName = template?.TemplateName;
 		}
 		
 		[Outlet]
