@@ -116,8 +116,8 @@ namespace Daldevel.RemoteDesktopManager
             get
             {
                 // Both Add and Import bind to this. It is true when either kind of template can be
-                // stored, even while offline.
-                return TemplateManager.IsLocalTemplateSupported || TemplateManager.IsSharedTemplateSupported;
+                // stored; a shared template counts only while online.
+                return TemplateManager.IsLocalTemplateSupported || (TemplateManager.IsSharedTemplateSupported && !OfflineManager.IsOffline);
             }
         }
 
@@ -128,8 +128,8 @@ namespace Daldevel.RemoteDesktopManager
             {
                 return _canEditSharedTemplate;
             }
-            // Bound to the Hidden key of Delete, Edit and Clone, so a true value hides those
-            // buttons rather than enabling them.
+            // Bound through a negate transformer to the Hidden key of Delete, Edit and Clone, so
+            // a false value hides those buttons.
             set
             {
                 WillChangeValue("canEditSharedTemplate");
@@ -167,17 +167,17 @@ namespace Daldevel.RemoteDesktopManager
 
             btnAdd.Bind(NSObjectExtensions.ENABLED_KEY, this, "canAddTemplate", null);
             btnDelete.Bind(new NSString(NSObjectExtensions.ENABLED_KEY), this, "templates.hasSelection", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, new NSString("AllowFileToURLTransformer")));
-            btnDelete.Bind(NSObjectExtensions.HIDDEN_KEY, this, "canEditSharedTemplate", null);
+            btnDelete.Bind(NSObjectExtensions.HIDDEN_KEY, this, "canEditSharedTemplate", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
 
             btnEdit.Bind(new NSString(NSObjectExtensions.ENABLED_KEY), this, "templates.hasSelection", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, new NSString("AllowFileToURLTransformer")));
             // Edit carries two Hidden bindings, one on isGroupTemplate with a negate transformer
             // and one on canEditSharedTemplate. Both must be kept in mind when changing either
             // property.
             btnEdit.Bind(new NSString(NSObjectExtensions.HIDDEN_KEY), this, "isGroupTemplate", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
-            btnEdit.Bind(NSObjectExtensions.HIDDEN_KEY, this, "canEditSharedTemplate", null);
+            btnEdit.Bind(NSObjectExtensions.HIDDEN_KEY, this, "canEditSharedTemplate", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
 
             btnClone.Bind(new NSString(NSObjectExtensions.ENABLED_KEY), this, "templates.hasSelection", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, new NSString("AllowFileToURLTransformer")));
-            btnClone.Bind(NSObjectExtensions.HIDDEN_KEY, this, "canEditSharedTemplate", null);
+            btnClone.Bind(NSObjectExtensions.HIDDEN_KEY, this, "canEditSharedTemplate", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
 
             btnImport.Bind(NSObjectExtensions.ENABLED_KEY, this, "canAddTemplate", null);
             btnExport.Bind(new NSString(NSObjectExtensions.ENABLED_KEY), this, "templates.hasSelection", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, new NSString("AllowFileToURLTransformer")));
@@ -410,10 +410,11 @@ namespace Daldevel.RemoteDesktopManager
 
             if (ArrayUtils.IsNullOrEmpty(filenames)) { return; }
 
-            // The yes/no answer is not used; imports go through AddTemplate either way.
+            // The yes/no answer decides whether the imported templates are stored as shared or local.
+            bool? importAsShared = null;
             if ((TemplateManager.IsSharedTemplateSupported && !OfflineManager.IsOffline))
             {
-                UIManager.ShowYesNoQuestionMessage(MsgResources.DoYouWantToImportTemplateAsSharedTemplates, false);
+                importAsShared = UIManager.ShowYesNoQuestionMessage(MsgResources.DoYouWantToImportTemplateAsSharedTemplates, false) == DialogResult.Yes;
             }
 
             Connection lastTemplate = null;
@@ -433,6 +434,12 @@ namespace Daldevel.RemoteDesktopManager
                             template.Name = string.Empty;
 
                             Connection clone = template.Clone(false, true);
+
+                            if (importAsShared.HasValue)
+                            {
+                                clone.SharedTemplate = importAsShared.Value;
+                                clone.LocalTemplate = !importAsShared.Value;
+                            }
 
                             if (clone.ConnectionType == ConnectionType.Group)
                             {
