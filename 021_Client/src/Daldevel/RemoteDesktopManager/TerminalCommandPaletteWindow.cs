@@ -205,10 +205,9 @@ public class TerminalCommandPaletteWindow : NSPanel, INSTableViewDelegate, IEngi
             return;
         }
 
-        // Returns early only when the vertical separator is already attached and the list
-        // container is not a subview. In every other case a separator is obtained and attached
-        // again with new constraints.
-        if (verticalSeparator is not null && ContentView.Subviews.Contains(verticalSeparator) && !ContentView.Subviews.Contains(listViewContainer))
+        // Returns early when the vertical separator is already attached. Otherwise a separator is
+        // obtained and attached with new constraints.
+        if (verticalSeparator is not null && ContentView.Subviews.Contains(verticalSeparator))
         {
             return;
         }
