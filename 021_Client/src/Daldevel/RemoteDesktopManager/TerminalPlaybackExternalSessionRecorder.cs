@@ -36,6 +36,7 @@ namespace Daldevel.RemoteDesktopManager
         private DucStreamer streamer;
         object streamLock = new object();
         private IntPtr streamCtxt;
+        private bool recordingEnded;
 
         public TerminalPlaybackExternalSessionRecorder(ConnectionEngine engine, IRecordingView view, string serverAddress,
             ushort serverPort, int width, int height, uint frameRate, string connectionId, string connectionLogId,
@@ -65,7 +66,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 lock (this.streamLock)
                 {
-                    if (streamer.Connected)
+                    if (!recordingEnded && streamer.Connected)
                     {
                         try
                         {
@@ -128,6 +129,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 // Stopped and disposed before disconnecting, so no further keep-alive is sent
                 // during or after the disconnect.
+                recordingEnded = true;
                 this.keepAliveTimer.Stop();
                 this.keepAliveTimer.Dispose();
 
@@ -140,7 +142,10 @@ namespace Daldevel.RemoteDesktopManager
                     {
                         var cts = new CancellationTokenSource();
                         cts.CancelAfter(TimeSpan.FromSeconds(3));
-                        streamer.Disconnect(cts.Token);
+                        lock (streamLock)
+                        {
+                            streamer.Disconnect(cts.Token);
+                        }
                     }
                     catch (OperationCanceledException)
                     {
@@ -182,7 +187,7 @@ namespace Daldevel.RemoteDesktopManager
 
                     RecorderManager.StopRecording(view as EmbeddedSshTerminalView);
 
-                    if (((ConnectionResult)view.ConnectionResult).SessionRecordingMode == SessionRecordingMode.Mandatory)
+                    if (((ConnectionResult)view?.ConnectionResult)?.SessionRecordingMode == SessionRecordingMode.Mandatory)
                     {
                         OpenedConnectionManager.Close(engine, this.connectionID.ToGuid());
                     }
