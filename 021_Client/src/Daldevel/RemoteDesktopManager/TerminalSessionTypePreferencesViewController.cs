@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -183,10 +184,10 @@ namespace Daldevel.RemoteDesktopManager
 
                     foreach (KeyValuePair<NSObject, NSObject> colorPair in (NSDictionary)pair.Value)
                     {
-                        if (colorPair.Key.ToString() == "Red Component") { red = float.Parse(colorPair.Value.ToString()); }
-                        if (colorPair.Key.ToString() == "Green Component") { green = float.Parse(colorPair.Value.ToString()); }
-                        if (colorPair.Key.ToString() == "Blue Component") { blue = float.Parse(colorPair.Value.ToString()); }
-                        if (colorPair.Key.ToString() == "Alpha Component") { alpha = float.Parse(colorPair.Value.ToString()); }
+                        if (colorPair.Key.ToString() == "Red Component") { red = float.Parse(colorPair.Value.ToString(), CultureInfo.InvariantCulture); }
+                        if (colorPair.Key.ToString() == "Green Component") { green = float.Parse(colorPair.Value.ToString(), CultureInfo.InvariantCulture); }
+                        if (colorPair.Key.ToString() == "Blue Component") { blue = float.Parse(colorPair.Value.ToString(), CultureInfo.InvariantCulture); }
+                        if (colorPair.Key.ToString() == "Alpha Component") { alpha = float.Parse(colorPair.Value.ToString(), CultureInfo.InvariantCulture); }
                     }
 
                     switch (pair.Key.ToString())
