@@ -85,7 +85,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.SetButtonInActionBar();
 			this.RefreshList();
 			// Passing the stored default ID makes the combo reselect it; later refreshes pass no
-			// ID and fall back to the first entry.
+			// ID and keep the current selection, or fall back to the first entry.
 			this.RefreshDefaultProfileCombo(DataSourceSettingsModel.SyntaxhighlightingDefaultProfileID);
 
 			// Initial makes the handler fire at once, so Edit, Duplicate and Delete start in the
@@ -227,8 +227,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			catch (Exception ex)
 			{
-				// Write failures are only logged; the user sees no message.
+				// Write failures are logged and shown to the user.
 				LogManager.LogSilentError(ex);
+				UIManager.ShowErrorMessage(ex.Message);
 			}
 		}
 
@@ -275,8 +276,9 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void RefreshDefaultProfileCombo(string id = null)
 		{
-			// Builds a new menu on every call; the item whose ID matches id is selected, otherwise
-			// the first item.
+			// Builds a new menu on every call; the item whose ID matches id (or, without id, the
+			// currently selected profile) is selected, otherwise the first item.
+			id ??= popProfiles.SelectedItem is ProfileMenuItem current ? current.SyntaxProfile.ID : null;
 			ProfileMenuItem selectMenu = null;
 			popProfiles.Menu = new NSMenu();
 
