@@ -63,7 +63,7 @@ namespace Daldevel.RemoteDesktopManager
 		int Current
 		{
 			get { return _current; }
-			set { WillChangeValue(nameof(Current)); _current = value; DidChangeValue(nameof(Current)); }
+			set { WillChangeValue("current"); _current = value; DidChangeValue("current"); }
 		}
 
 		NSImage _icon;
@@ -103,6 +103,20 @@ namespace Daldevel.RemoteDesktopManager
 		    base.AwakeFromNib();
 
 		    DialogHost.CancelButton.Hidden = _hideCancelButton;
+	    }
+
+	    public override void ViewDidAppear()
+	    {
+		    base.ViewDidAppear();
+
+		    _timer.Start();
+	    }
+
+	    public override void ViewDidDisappear()
+	    {
+		    base.ViewDidDisappear();
+
+		    _timer.Stop();
 	    }
 
         /// <summary>
