@@ -169,11 +169,11 @@ namespace Daldevel.RemoteDesktopManager
             if (_todo == null)
                 return;
             
-            // The panel takes the placeholder's frame and is added inside cvTask, so it occupies
+            // The panel takes the placeholder's bounds and is added inside cvAssignments, so it occupies
             // the area laid out in the XIB.
-            _todoAssignment.View.Frame = cvTask.Frame;
+            _todoAssignment.View.Frame = cvAssignments.Bounds;
             _todoAssignment.LoadDataInControls (UserManager.GetUserNamesForComboBox (), _todo);
-            cvTask.AddSubview (_todoAssignment.View);
+            cvAssignments.AddSubview (_todoAssignment.View);
         }
 
         /// <summary>
