@@ -163,6 +163,8 @@ namespace Daldevel.RemoteDesktopManager
 		[Export("selectedDateFilter")]
 		public Client.Scaffolds.EnumValueModel SelectedDateFilter
 		{
+			get => NSArray.FromArray<Client.Scaffolds.EnumValueModel>(DateFilters).FirstOrDefault(IsDateFilterValue);
+
 			set
 			{
 				WillChangeValue("selectedDateFilter");
