@@ -246,7 +246,7 @@ namespace Daldevel.RemoteDesktopManager
                     // is only opened after load.
                     if (_viewLoaded)
                     {
-                        PerformSelector(new ObjCRuntime.Selector("OnButBrowse1Click:"), null, 0);
+                        PerformSelector(new ObjCRuntime.Selector("butBrowse1_Click:"), null, 0);
                     }
                 }
             }
@@ -269,7 +269,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (_viewLoaded)
                     {
-                        PerformSelector(new ObjCRuntime.Selector("OnButBrowse2Click:"), null, 0);
+                        PerformSelector(new ObjCRuntime.Selector("butBrowse2_Click:"), null, 0);
                     }
                 }
             }
