@@ -432,6 +432,8 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
 
             acTodos.RemoveObserver(this, "selectionIndexes", IntPtr.Zero);
+            refreshTimer.Enabled = false;
+            refreshTimer.Elapsed -= RefreshTimer_Elapsed;
             return true;
         }
 
