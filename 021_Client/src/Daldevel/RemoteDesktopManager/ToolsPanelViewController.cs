@@ -179,23 +179,22 @@ namespace Daldevel.RemoteDesktopManager
             {
                 SectionModel currentSection = null;
 
-                // With exactly one non-empty section, index 0 is mapped to the next dictionary
-                // entry when entry 0 has no buttons. This only lines up when the single visible
-                // section is section 1.
+                // Each collection section index is mapped to the matching non-empty dictionary
+                // entry, skipping entries that have no displayable buttons.
                 if (GetNumberOfSections(collectionView) == 1)
                 {
                     if (data[(int)indexPath.Section].ButtonList.Count == 0)
                     {
-                        currentSection = data[(int)indexPath.Section + 1];
+                        currentSection = this.GetVisibleSection((int)indexPath.Section);
                     }
                     else
                     {
-                        currentSection = data[(int)indexPath.Section];
+                        currentSection = this.GetVisibleSection((int)indexPath.Section);
                     }
                 }
                 else
                 {
-                    currentSection = data[(int)indexPath.Section];
+                    currentSection = this.GetVisibleSection((int)indexPath.Section);
                 }
 
                 // The visible count can be smaller than ButtonList, so an index past the list gets
@@ -248,16 +247,16 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (data[(int)section].ButtonList.Count == 0)
                     {
-                        currentSection = data[(int)section + 1];
+                        currentSection = this.GetVisibleSection((int)section);
                     }
                     else
                     {
-                        currentSection = data[(int)section];
+                        currentSection = this.GetVisibleSection((int)section);
                     }
                 }
                 else
                 {
-                    currentSection = data[(int)section];
+                    currentSection = this.GetVisibleSection((int)section);
                 }
 
                 for (int i = 0; i < currentSection.ButtonList.Count; i++)
@@ -297,6 +296,24 @@ namespace Daldevel.RemoteDesktopManager
                 return sectionCount;
             }
 
+            private SectionModel GetVisibleSection(int section)
+            {
+                int visibleIndex = -1;
+                for (int i = 0; i < data.Count; i++)
+                {
+                    if (data[i].ButtonList.Any(b => b.Item.Visible && b.SectionIndex == i && (b.ShouldDisplay == null || b.ShouldDisplay())))
+                    {
+                        visibleIndex++;
+                        if (visibleIndex == section)
+                        {
+                            return data[i];
+                        }
+                    }
+                }
+
+                return data[section];
+            }
+
             /// <summary>
             /// In compact mode no headers are made; the layout delegate also gives them zero size.
             /// </summary>
@@ -316,16 +333,16 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (data[(int)indexPath.Section].ButtonList.Count == 0)
                     {
-                        currentSection = data[(int)indexPath.Section + 1];
+                        currentSection = this.GetVisibleSection((int)indexPath.Section);
                     }
                     else
                     {
-                        currentSection = data[(int)indexPath.Section];
+                        currentSection = this.GetVisibleSection((int)indexPath.Section);
                     }
                 }
                 else
                 {
-                    currentSection = data[(int)indexPath.Section];
+                    currentSection = this.GetVisibleSection((int)indexPath.Section);
                 }
 
                 if (currentSection.ButtonList.Count == 0)
@@ -396,9 +413,9 @@ namespace Daldevel.RemoteDesktopManager
                     return new CGSize(0, 0);
                 }
 
-                // Indexes the dictionary directly, without the single-section remapping the data
-                // source uses.
-                SectionModel currentSection = data[(int)section];
+                // Maps the section to a dictionary entry the same way the data source does,
+                // skipping empty entries.
+                SectionModel currentSection = this.GetVisibleSection((int)section);
 
                 if (currentSection.ButtonList.Count == 0)
                 {
@@ -406,6 +423,24 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 return new CGSize(collectionView.Frame.Width, 20);
+            }
+
+            private SectionModel GetVisibleSection(int section)
+            {
+                int visibleIndex = -1;
+                for (int i = 0; i < data.Count; i++)
+                {
+                    if (data[i].ButtonList.Any(b => b.Item.Visible && b.SectionIndex == i && (b.ShouldDisplay == null || b.ShouldDisplay())))
+                    {
+                        visibleIndex++;
+                        if (visibleIndex == section)
+                        {
+                            return data[i];
+                        }
+                    }
+                }
+
+                return data[section];
             }
 
             public override CGSize SizeForItem(NSCollectionView collectionView, NSCollectionViewLayout collectionViewLayout, NSIndexPath indexPath)
