@@ -141,6 +141,13 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (fileName != _currentFile)
                 {
+                    if (_playerTerminal == null)
+                    {
+                        _currentFile = fileName;
+                        AwakeFromNib();
+                        return;
+                    }
+
                     _playerTerminal.Stop();
                     _playerTerminal.MoveTo(0);
 
@@ -180,7 +187,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             var timeText = string.Empty;
 
-            if (time.Hours > 0)
+            if (time.TotalHours >= 1)
             {
                 // Hours are shown only when present, using TotalHours so a span over a day is not
                 // wrapped, for example 1 day 2 hours 3 minutes 4 seconds gives 26'03'04.
