@@ -202,9 +202,9 @@ namespace Daldevel.RemoteDesktopManager
             EnableEmail = false;
             EnableResend = false;
             EnabledPushToDevice = false;
-            // The backing field is written directly, so observers bound to "enableDeviceCombo" get
-            // no change notification here.
-            _enabledDeviceCombo = false;
+            // The property is set, so observers bound to "enableDeviceCombo" get a change
+            // notification here.
+            EnableDeviceCombo = false;
 
             foreach(var answer in answers)
             {
@@ -228,7 +228,7 @@ namespace Daldevel.RemoteDesktopManager
                     EnabledPushToDevice = true;
                     // The device combo is enabled together with push-to-device, because a device
                     // must be chosen for that answer.
-                    _enabledDeviceCombo = true;
+                    EnableDeviceCombo = true;
                 }
             }
         }
