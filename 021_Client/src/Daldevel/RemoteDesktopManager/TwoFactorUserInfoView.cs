@@ -128,10 +128,10 @@ namespace Daldevel.RemoteDesktopManager
         {
             var twoFactorInfo = Manager.GetTwoFactorInfo(UserEntity.UserEntity.UserSecurity.ID);
 
-            // The sheet opens only when the manager already has two-factor info for this user.
+            // A user without two-factor info starts the sheet from an empty one.
             if (twoFactorInfo == null)
             {
-                return;
+                twoFactorInfo = new TwoFactorInfo();
             }
 
             var controller = new TwoFactorConfigurationViewController(Manager, Manager.DefaultTwoFactorAuthentication);
