@@ -67,8 +67,8 @@ namespace Daldevel.RemoteDesktopManager
         {
             var copy = (UserInfoRoleGrid)Clone();
             // Returned copies are expected to be owned by the caller, so an extra retain is
-            // balanced by an autorelease.
-            copy.DangerousRetain().DangerousAutorelease();
+            // added.
+            copy.DangerousRetain();
             return copy;
         }
 
