@@ -125,9 +125,9 @@ namespace Daldevel.RemoteDesktopManager
         public override bool OnBeforeOKClick()
         {
             List<string> members = new List<string>();
-            // ListRoleModel must have been filled by LoadRoles before OK; the loop reads it
-            // directly.
-            for (nuint i = 0; i < ListRoleModel.Count; i++)
+            // ListRoleModel may still be null if LoadRoles found no roles; the loop then adds
+            // nothing.
+            for (nuint i = 0; ListRoleModel != null && i < ListRoleModel.Count; i++)
             {
                 var role = ListRoleModel.GetItem<UserInfoRoleGrid>(i);
                 if (role.IsMember)
