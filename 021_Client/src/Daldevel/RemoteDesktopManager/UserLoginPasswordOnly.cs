@@ -132,10 +132,15 @@ namespace Daldevel.RemoteDesktopManager
 			base.AwakeFromNib();
 			this.headerView.Title = Properties.UIResources.FrmUserLogin_WizardTitle;
 			this.headerView.Image = Managers.ImageResources.RibbonCredentialsLarge;
-			
+		}
+
+		public override void ViewDidAppear()
+		{
+			base.ViewDidAppear();
+
 			// Puts keyboard focus in the password field so the user can type at once; this depends
-			// on the outlet already being connected when AwakeFromNib runs.
-			this.TextFieldPassword.BecomeFirstResponder();
+			// on the view already being in its window when ViewDidAppear runs.
+			this.TextFieldPassword.Window?.MakeFirstResponder(this.TextFieldPassword);
 		}
 	}
 
