@@ -126,13 +126,13 @@ namespace Daldevel.RemoteDesktopManager
             headerView.Title = UIResources.FrmUserLogin_WizardTitle;
 			headerView.Image = ImageResources.RibbonCredentialsLarge;
 
-            // Both bindings target the same "Enabled" property with a not-null-or-empty
-            // transformer, so the OK button depends on both user name and password being filled
+            // The "enabled" and "enabled2" bindings each use a not-null-or-empty transformer and
+            // are combined, so the OK button depends on both user name and password being filled
             // in.
             if (DialogHost != null)
             {
-                DialogHost.OKButton.Bind("Enabled", this, "userName", NSDictionary.FromObjectAndKey(new StringNotNullOrEmptyValueTransformer(), Client.AppkitConstants.NSValueTransformerBindingOption));
-                DialogHost.OKButton.Bind("Enabled", this, "password", NSDictionary.FromObjectAndKey(new StringNotNullOrEmptyValueTransformer(), Client.AppkitConstants.NSValueTransformerBindingOption));
+                DialogHost.OKButton.Bind("enabled", this, "userName", NSDictionary.FromObjectAndKey(new StringNotNullOrEmptyValueTransformer(), Client.AppkitConstants.NSValueTransformerBindingOption));
+                DialogHost.OKButton.Bind("enabled2", this, "password", NSDictionary.FromObjectAndKey(new StringNotNullOrEmptyValueTransformer(), Client.AppkitConstants.NSValueTransformerBindingOption));
             }
 
             // Focus is set by a zero-delay perform so it runs after the current pass; during
