@@ -285,9 +285,10 @@ namespace Daldevel.RemoteDesktopManager
             }
             catch (Exception ex)
             {
-                // Import errors are logged silently, unlike export which shows a message; the list
+                // Import errors are logged and reported to the user, as export does; the list
                 // is reloaded either way.
                 LogManager.LogSilentError(ex);
+                UIManager.ShowErrorMessage(MsgResources.TheSpecificSettingsCouldntBeImportedPleaseVerifyYourPassword);
             }
 
             LoadConnectionList();
