@@ -132,8 +132,8 @@ namespace Daldevel.RemoteDesktopManager
         {
             bool result = base.OnBeforeOKClick();
 
-            // For a non-VNC type the VNC fields are cleared and true is returned without running
-            // the tabs' validation.
+            // For a non-VNC type the VNC fields are cleared and the base result is returned without
+            // running the tabs' validation.
             if (ConnectionModel.Connection.ConnectionType != ConnectionType.VNC)
             {
                 ConnectionModel.Connection.VNC.Host = string.Empty;
@@ -141,7 +141,7 @@ namespace Daldevel.RemoteDesktopManager
                 ConnectionModel.Connection.VNC.VNCType = VNCType.RealVNC;
                 ConnectionModel.Connection.VNC.ConfigFileName = string.Empty;
 
-                return true;
+                return result;
             }
             
             // Every tab's OnBeforeOKClick runs, even after one fails, so each tab gets to
