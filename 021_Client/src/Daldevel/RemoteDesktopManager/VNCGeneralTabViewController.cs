@@ -60,8 +60,7 @@ namespace Daldevel.RemoteDesktopManager
         }
         /// <summary>
         /// Reads and writes the external type only in External mode and the embedded type
-        /// otherwise, but the setter writes the embedded type only in Integrated mode, so any other
-        /// display mode reads one field and writes the other.
+        /// otherwise.
         /// </summary>
         [Export("vncType")]
 		public EnumValueModel VNCType
@@ -80,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager
 				// VNCTypeChanged runs between the two notifications, so observers of vncType see
 				// the refreshed type list and application support flag together.
 				WillChangeValue("vncType");
-				if (this.ConnectionModel.Connection.DisplayMode == ConnectionDisplayMode.Integrated)
+				if (this.ConnectionModel.Connection.DisplayMode != ConnectionDisplayMode.External)
 				{
 					this.ConnectionModel.VNC.VNCEmbeddedTypeValue = value;
 				}
