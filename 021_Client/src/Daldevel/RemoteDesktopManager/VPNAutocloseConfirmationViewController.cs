@@ -124,8 +124,8 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (CurrentValue < Maximum)
             {
-                // Set from the timer thread, so the change notice goes out on that thread.
-                CurrentValue++;
+                // Set on the main thread, so the change notice goes out on that thread.
+                ThreadManager.Invoke(new Action(() => CurrentValue++));
             }
             else
             {
@@ -136,6 +136,7 @@ namespace Daldevel.RemoteDesktopManager
 
         void ButCancel_Activated(object sender, EventArgs e)
         {
+            uxTimer.Enabled = false;
             DialogHost.Close();
         }
 
