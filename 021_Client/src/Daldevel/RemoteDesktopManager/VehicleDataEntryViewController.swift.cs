@@ -190,9 +190,9 @@ namespace Daldevel.RemoteDesktopManager
 			grid.EmbedUnder(View, null, null);
 
 			// Any change to the free-text owner, including typing, drops the linked contact ID, so
-			// a stale link never survives a hand-edited name. The Initial option also runs this
-			// once at load.
-			ObservingHandler.StartObserving(this, "self.connectionModel.dataEntry.vehicleOwnerCustom", NSKeyValueObservingOptions.Initial, SelectedOwnerChanged);
+			// a stale link never survives a hand-edited name. It does not run at load, so the
+			// stored link is kept.
+			ObservingHandler.StartObserving(this, "self.connectionModel.dataEntry.vehicleOwnerCustom", NSKeyValueObservingOptions.New, SelectedOwnerChanged);
 			// The Initial option computes the age label as soon as the view loads, not only after
 			// the date changes.
 			ObservingHandler.StartObserving(this, "self.connectionModel.dataEntry.vehiclePurchaseDate", NSKeyValueObservingOptions.Initial, UpdateVehicleAge);
