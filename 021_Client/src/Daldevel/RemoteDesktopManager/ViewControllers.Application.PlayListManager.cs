@@ -747,8 +747,8 @@ namespace Daldevel.RemoteDesktopManager
 
         /// <summary>
         /// From the local tab, cancelling the playlist editor aborts the copy. From shared or
-        /// private vault, the connection is cloned, and the connection editor's result is not
-        /// checked, so it is saved even if the editor is cancelled.
+        /// private vault, the connection is cloned and saved only when the connection editor
+        /// returns OK.
         /// </summary>
         void CopyToPrivateVaultAction()
         {
@@ -789,6 +789,11 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     Connection = newConnection
                 });
+
+                if (result != DialogResult.OK)
+                {
+                    return;
+                }
             }
 
             ConnectionManager.SaveConnection(PrivateConnectionManager.PrivateDataSource, newConnection, null, ConnectionDataSourceDestination.PrivateVault, true, false);
@@ -796,8 +801,8 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Unlike the other copies, this one saves only when the connection editor returns OK.
-        /// Afterwards it refreshes the main window as well as this list.
+        /// Every source goes through the connection editor, and the copy is saved only when it
+        /// returns OK. Afterwards it refreshes the main window as well as this list.
         /// </summary>
         void CopyToSharedAction()
         {
