@@ -124,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager
                 Bordered = true,
                 Font = NSFont.SystemFontOfSize(13),
             };
-            btCopy.SetButtonType(NSButtonType.MomentaryPushIn);
+            btClearLog.SetButtonType(NSButtonType.MomentaryPushIn);
             btClearLog.Activated += _btClearLog_Activated;
 
             btOpen = new NSButton
@@ -134,7 +134,7 @@ namespace Daldevel.RemoteDesktopManager
                 Bordered = true,
                 Font = NSFont.SystemFontOfSize(13),
             };
-            btCopy.SetButtonType(NSButtonType.MomentaryPushIn);
+            btOpen.SetButtonType(NSButtonType.MomentaryPushIn);
             btOpen.Activated += _btOpen_Activated;
 
             if (DialogHost != null)
