@@ -57,6 +57,8 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         [Export("isExpiring")] private bool IsExpiring => message.ExpiresOn.HasValue;
 
+        [Export("expiresOn")] private NSDate ExpiresOn => message.ExpiresOn.HasValue ? (NSDate)message.ExpiresOn.Value.ToUniversalTime() : null;
+
         [Export("messageText")] private string MessageText => message.Message;
 
         [Export("subject")] private string MessageTitle => message.Subject;
@@ -119,8 +121,7 @@ namespace Daldevel.RemoteDesktopManager
             expirationDateCell.NativePicker.Bind("hidden", this, "isExpiring",
                 new BindingOptions { ValueTransformerName = Client.AppkitConstants.NSNegateBooleanTransformerName });
             expirationDateCell.Enabled = false;
-            // Bound to "expiresOn", a key this class does not export, unlike the others bound
-            // here.
+            // Bound to "expiresOn", exported like the others bound here.
             expirationDateCell.NativePicker.Bind("value", this, "expiresOn", null);
             box.CreateStandardRow(expirationCheckBoxCell, expirationDateCell);
 
@@ -271,18 +272,16 @@ namespace Daldevel.RemoteDesktopManager
                     DialogHost.OKButton.Enabled = false;
                 }
 
-                // The += also writes the suffix into message.FromName itself, not only into the
-                // displayed value.
-                Sender = message.FromName += $" ({UIResources.lblDisabled})";
+                // The suffix is added only to the displayed value, not to message.FromName.
+                Sender = message.FromName + $" ({UIResources.lblDisabled})";
             }
             else
             {
                 Sender = message.FromName;
-
-                // Only reached for an enabled or unknown sender; it does nothing when no Deny
-                // button was created.
-                SetControlStates();
             }
+
+            // Runs for every sender; it does nothing when no Deny button was created.
+            SetControlStates();
         }
 
         /// <summary>
