@@ -22,13 +22,14 @@ namespace Daldevel.RemoteDesktopManager
         private readonly Connection _connection;
         private readonly OpenSessionComment _prompt;
         /// <summary>
-        /// Started in ViewDidLoad and never stopped here, so the dialog closes five minutes after
-        /// loading even while it is hidden.
+        /// Started in ViewDidLoad and not stopped when the view disappears, so the dialog closes
+        /// five minutes after loading even while it is hidden.
         /// </summary>
         private System.Timers.Timer _closeTimer;
         private string _code;
         private string _remainingSeconds;
         private System.Timers.Timer _refreshTimer;
+        private bool _isVisible;
         /// <summary>
         /// Cached after the first successful lookup so later refreshes regenerate from it instead
         /// of resolving the connection again.
@@ -134,12 +135,14 @@ namespace Daldevel.RemoteDesktopManager
             base.ViewDidAppear();
             // The refresh timer exists only after ViewDidLoad, so this relies on the view having
             // loaded before it appears.
+            _isVisible = true;
             _refreshTimer.Start();
         }
 
         public override void ViewDidDisappear()
         {
             base.ViewDidDisappear();
+            _isVisible = false;
             _refreshTimer.Stop();
         }
 
@@ -158,6 +161,7 @@ namespace Daldevel.RemoteDesktopManager
             _closeTimer = new System.Timers.Timer();
             // 60000 ms times 5 is 300000 ms, five minutes.
             _closeTimer.Interval = 60000 * 5;
+            _closeTimer.AutoReset = false;
             _closeTimer.Elapsed += CloseTimerElapsed;
             _closeTimer.Start();
 
@@ -171,14 +175,15 @@ namespace Daldevel.RemoteDesktopManager
                 DialogHost.CancelButton.Hidden = true;
             }
 
-            // The first code is generated before the view appears; errors here are not passed to
-            // HandleStatus, so a failure leaves the view empty until the first timer tick reports
-            // it.
+            // The first code is generated before the view appears; errors here are passed to
+            // HandleStatus, which reports them and closes the dialog.
             var status = GenerateCode();
+            HandleStatus(status);
         }
 
         private void CloseDialog()
         {
+            _closeTimer?.Stop();
             DialogHost?.Close();
         }
 
@@ -300,7 +305,10 @@ namespace Daldevel.RemoteDesktopManager
             // changed on the main thread.
             NSApplication.SharedApplication.InvokeOnMainThread(() =>
             {
-                RefreshCode();
+                if (_isVisible)
+                {
+                    RefreshCode();
+                }
             });
         }
 
