@@ -136,9 +136,10 @@ public class ViewRepositoryAccessRequestsViewController : BaseViewController
     [Export("selectedAccessRequestStatus")]
     private EnumValueModel SelectedAccessRequestStatus
     {
-        // There is no getter, so the popup binding can only write it. A null or undefined value
-        // falls back to Pending rather than Any, so clearing the popup shows only pending
+        // The popup binding reads the matching entry and writes the new one. A null or undefined
+        // value falls back to Pending rather than Any, so clearing the popup shows only pending
         // requests.
+        get => NSArray.FromArray<EnumValueModel>(AvailableAccessRequestStatus).FirstOrDefault(model => (AccessRequestStatus)model.Value == selectedAccessRequestStatus);
         set
         {
             WillChangeValue(nameof(selectedAccessRequestStatus));
