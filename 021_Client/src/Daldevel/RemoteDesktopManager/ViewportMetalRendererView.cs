@@ -222,9 +222,11 @@ namespace Daldevel.RemoteDesktopManager
                 // have more than one level.
                 if (dirtyUpdate && frameTexture?.MipmapLevelCount > 1)
                 {
-                    using var blitEncoder = commandBuffer.CreateBlitCommandEncoder(new MTLBlitPassDescriptor());
+                    using IMTLCommandBuffer blitCommandBuffer = commandQueue.CommandBuffer();
+                    using var blitEncoder = blitCommandBuffer.CreateBlitCommandEncoder(new MTLBlitPassDescriptor());
                     blitEncoder.GenerateMipmapsForTexture(frameTexture);
                     blitEncoder.EndEncoding();
+                    blitCommandBuffer.Commit();
                 }
 
                 MTLRenderPassDescriptor renderPassDescriptor = CurrentRenderPassDescriptor;
