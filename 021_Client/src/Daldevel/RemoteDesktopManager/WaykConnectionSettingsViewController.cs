@@ -163,9 +163,9 @@ namespace Daldevel.RemoteDesktopManager
 
 			_WaykPassword.ShowToggleButton = true;
 			_WaykPassword.ShowOptionButton = true;
-			// The field's "enabled" state is bound to the model's password value; continuous
+			// The field's value is bound to the model's password value; continuous
 			// updates push changes on each keystroke rather than only when editing ends.
-			_WaykPassword.TextField.Bind("enabled", ConnectionModel.Wayk, "password", new NSDictionary(AppkitConstants.NSContinuouslyUpdatesValueBindingOption, NSNumber.FromBoolean(true)));
+			_WaykPassword.TextField.Bind("value", ConnectionModel.Wayk, "password", new NSDictionary(AppkitConstants.NSContinuouslyUpdatesValueBindingOption, NSNumber.FromBoolean(true)));
 			_WaykPassword.Bind("connectionModel", ConnectionModel, "connectionModel", new NSDictionary());
 
 			// The handler is attached after the initial sync, so that first call is the only one
@@ -189,7 +189,6 @@ namespace Daldevel.RemoteDesktopManager
 			else if (ConnectionModel.Connection.Wayk.WaykDenSource == WaykDenSource.Custom)
 			{
 				ConnectionModel.Connection.Wayk.UseWaykDen = false;
-				ConnectionModel.Connection.Wayk.DenAddress = WaykNow.RDM_WAYK_DEN_ADDRESS;
 			}
 			
 			return true;
