@@ -37,7 +37,7 @@ namespace Daldevel.RemoteDesktopManager
                     applicationName = WaykConnector.ClientPlatformExecutable;
                     fullPathForApplication = Kernel.InstallationPathService.GetFullPathForApplication(applicationName);
                 }
-                if (string.IsNullOrEmpty(fullPathForApplication) || fullPathForApplication.Trim().Length == 0 || fullPathForApplication.Contains(WaykConnector.ClientPlatformExecutable))
+                if (string.IsNullOrEmpty(fullPathForApplication) || fullPathForApplication.Trim().Length == 0)
                 {
 					// The error message always names WaykClient, even when the lookup fell back to
 					// the other name.
