@@ -120,15 +120,15 @@ namespace Daldevel.RemoteDesktopManager
 				var start = this._sharee.SendCommand (this.txtCommand.StringValue);
 			} else if (this.cbType.TitleOfSelectedItem == this._sharee.T ("common.process")) {
 				cmd.Type = WaykExecType.Process;
-				cmd.Command = this.txtCommand.StringValue;
+				cmd.Command = this.txtFilename.StringValue;
 				var start = this._sharee.SendStartProcess (this.txtFilename.StringValue, this.txtParams.StringValue, this.txtDirectory.StringValue);
 			} else if (this.cbType.TitleOfSelectedItem == this._sharee.T ("common.file")) {
 				cmd.Type = WaykExecType.Batch;
-				cmd.Command = this.txtCommand.StringValue;
+				cmd.Command = this.txtFilenameBatch.StringValue;
 				var start = this._sharee.SendBatch (this.txtFilenameBatch.StringValue);
 			} else if (this.cbType.TitleOfSelectedItem == this._sharee.T ("common.script")) {
 				cmd.Type = WaykExecType.PowerShell;
-				cmd.Command = this.txtCommand.StringValue;
+				cmd.Command = this.txtFilenameBatch.StringValue;
 				var start = this._sharee.SendPowerShell (this.txtFilenameBatch.StringValue);
 			}
 		}
