@@ -147,6 +147,7 @@ namespace Daldevel.RemoteDesktopManager
 				NSNumber.FromBoolean(true),
 				AppkitConstants.NSContinuouslyUpdatesValueBindingOption
 				);
+			var negate = NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName"));
 
 			// 1st row
 			var labelCell = new UIGrid.UILabelCell(Properties.UIResources.lblDefaultFriendlyName, 200f, true);
@@ -179,11 +180,11 @@ namespace Daldevel.RemoteDesktopManager
 			// field and folder button next to each other.
 			cell2.RightPadding = 0f;
 			cell2.NativeTextField.Bind(new NSString("Value"), Model, nameof(Model.WaykNowLogPath), opts);
-			cell2.NativeTextField.Bind(AppkitConstants.BindingHidden, this, "logToFile");
+			cell2.NativeTextField.Bind(AppkitConstants.BindingHidden, this, "logToFile", negate);
 			eRow.AddCell(cell2);
 
 			var button2Cell = new UIGrid.UIButtonCell(NSImage.ImageNamed(NSImageName.Folder), true	);
-			button2Cell.NativeButton.Bind(AppkitConstants.BindingHidden, this, "logToFile");
+			button2Cell.NativeButton.Bind(AppkitConstants.BindingHidden, this, "logToFile", negate);
 			button2Cell.LeftPadding = 1f;
 			button2Cell.Activated += OnSelectPath;
 			eRow.AddCell(button2Cell);
@@ -195,7 +196,7 @@ namespace Daldevel.RemoteDesktopManager
 			var cell3 = new UIGrid.UITextFieldCell(300);
 
 			cell3.NativeTextField.Bind(new NSString("Value"), Model, nameof(Model.WaykNowLogFilter), opts);
-			cell3.NativeTextField.Bind(AppkitConstants.BindingHidden, this, "logToFile");
+			cell3.NativeTextField.Bind(AppkitConstants.BindingHidden, this, "logToFile", negate);
 
 			hRow.AddCell(cell3);
 
@@ -209,7 +210,7 @@ namespace Daldevel.RemoteDesktopManager
 			logPopUp.NativeButton.Bind(AppkitConstants.BindingContent, Model, nameof(Model.WaykNowLogLevels));
 			logPopUp.NativeButton.Bind(AppkitConstants.BindingSelectedObject, Model, nameof(Model.WaykNowLogLevelSelected));
 			logPopUp.NativeButton.Bind(AppkitConstants.BindingContentValues, Model, nameof(Model.WaykNowLogLevelContentValues));
-			logPopUp.NativeButton.Bind(AppkitConstants.BindingHidden, this, "logToFile");
+			logPopUp.NativeButton.Bind(AppkitConstants.BindingHidden, this, "logToFile", negate);
 			qpRow.AddCell(logPopUp);
 
 			return grid;
