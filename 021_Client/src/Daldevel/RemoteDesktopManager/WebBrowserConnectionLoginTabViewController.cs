@@ -198,6 +198,7 @@ namespace Daldevel.RemoteDesktopManager
 		private void OnDisplayModePropertyChanged(string s, NSObject n, NSDictionary d)
 		{
 			EnableControlChanged();
+			IsExternal = ConnectionModel.DisplayModeValue.Value == (long)ConnectionDisplayMode.External;
 		}
 
 		[Action("butDefault_clicked:")]
@@ -294,16 +295,17 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		private void FinishLoadDelayTimerTick(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			if (webView.IsLoading)
-			{
-				return;
-			}
-
 			// Stopping the timer here means discovery runs once per quiet period.
 			webLoadFinishDelayTimer.Stop();
 
 			ThreadManager.Invoke(() =>
 			{
+				if (webView.IsLoading)
+				{
+					webLoadFinishDelayTimer.Start();
+					return;
+				}
+
 				var discoverResult = HtmlDiscoverHelper.Discover(webView.MainFrame, ConnectionModel.Connection, null, CheckUserNameAsEmail);
 				
 				// Set even when discovery fails, so the list always matches the last analysed
