@@ -87,13 +87,13 @@ namespace Daldevel.RemoteDesktopManager
             // Re-evaluates regex visibility whenever the whole DataEntry model is replaced, not
             // only when its fields change.
             ObservingHandler.StartObserving(this, ConnectionModel.DataEntryPropertyName, NSKeyValueObservingOptions.New, OnRegexVisibleChanged);
+            // This first value is overwritten by the Initial callback below; afterwards only
+            // NoValidation or Regex with the extension enabled keep it true.
+            this.regexVisible = (this.ConnectionModel.DataEntry.DataEntryConnection.BrowserExtensionLinkerCompareTypeWeb) != Business.BrowserExtensionLinkerCompareType.Undefined;
+
             // Initial fires the handler once right away, so regexVisible reflects the current
             // extension setting before any edit.
             ObservingHandler.StartObserving(this.ConnectionModel.DataEntry, nameof(DataEntryConnectionModel.WebEnableWebBrowserExtension), NSKeyValueObservingOptions.Initial, OnRegexVisibleChanged);
-
-            // This first value is overwritten by the Initial callback above; afterwards only
-            // NoValidation or Regex with the extension enabled keep it true.
-            this.regexVisible = (this.ConnectionModel.DataEntry.DataEntryConnection.BrowserExtensionLinkerCompareTypeWeb) != Business.BrowserExtensionLinkerCompareType.Undefined;
 
             this.credentialSelector.Connection = this.ConnectionModel.Connection;
             // Fixed label width in points for the selector's caption column.
@@ -163,6 +163,7 @@ namespace Daldevel.RemoteDesktopManager
                 ConnectionModel.DataEntry.DataEntryConnection.WebBrowserApplication = WebBrowserApplication.Undefined;
                 ConnectionModel.DataEntry.WebSubmitHtmlElementName = string.Empty;
                 ConnectionModel.DataEntry.WebDomainHtmlElementName = string.Empty;
+                ConnectionModel.DataEntry.WebFormIdHtmlElementName = string.Empty;
                 ConnectionModel.DataEntry.WebOTPKey = string.Empty;
                 // Defaults mirror the common TOTP settings: 30-second step, six digits, SHA1.
                 ConnectionModel.DataEntry.WebOTPTimeStep = 30;
