@@ -114,6 +114,7 @@ namespace Daldevel.RemoteDesktopManager
             // The row starts hidden; later changes to the gateway ID drive its visibility through
             // the observer.
             gatewayRow.Visible = false; // Hidden by default
+            UpdateGatewayVisibility();
 
             // Username field
             UITextFieldCell usernameCell = new UITextFieldCell(300f);
