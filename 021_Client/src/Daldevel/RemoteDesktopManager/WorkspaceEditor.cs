@@ -41,7 +41,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		public WorkspaceEditorViewController(BusWorkspace workspace) : base("WorkspaceEditorViewController", NSBundle.MainBundle)
 		{
-			// With a null workspace the model stays null, so bindings below target a null object.
+			// With a null workspace the model stays null, so the image bindings below are skipped.
 			if (workspace != null)
 				_workspace = new Scaffolds.WorkspaceModel(workspace);
 		}
@@ -73,8 +73,11 @@ namespace Daldevel.RemoteDesktopManager
 			hvHeaderView.Title = UIResources.FrmWorkspaceEditor_WizardTitle;
 
 			ipImage.Mode = RDMImagePickerMode.Workspace;
-			ipImage.Bind("value", Workspace, "image", ObjectHelper.NSDictionaryEmpty);
-			ipImage.Bind("imageKey", Workspace, "imageKey", ObjectHelper.NSDictionaryEmpty);
+			if (Workspace != null)
+			{
+				ipImage.Bind("value", Workspace, "image", ObjectHelper.NSDictionaryEmpty);
+				ipImage.Bind("imageKey", Workspace, "imageKey", ObjectHelper.NSDictionaryEmpty);
+			}
 			ipImage.AddDefaultImageList(() => 
 			{
 				var img = ImageResources.RibbonLayoutLarge;
