@@ -96,11 +96,11 @@ namespace Daldevel.RemoteDesktopManager
             this.pvPassword.TextField.Bind("stringValue".ToNSString(), ConnectionModel.Credentials, "ZohoVaultPassword", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             // The password field is enabled only when the password is not always prompted for, via
             // the negate-boolean transformer.
-            this.pvPassword.Bind("value".ToNSString(), ConnectionModel.Credentials, "ZohoVaultAlwaysPromptForPassword", NSDictionary.FromObjectAndKey((Foundation.NSObject)AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+            this.pvPassword.Bind("enabled".ToNSString(), ConnectionModel.Credentials, "ZohoVaultAlwaysPromptForPassword", NSDictionary.FromObjectAndKey((Foundation.NSObject)AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
             // The hidden and value bindings use "loginEnabled", which must be a key that this
             // controller answers to.
             this.pvPassword.Bind("hidden".ToNSString(), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
-            // This second "value" binding on the same view replaces the one made just above.
+            // The "value" binding on the same view also follows "loginEnabled".
             this.pvPassword.Bind("value".ToNSString(), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
             this.pvPassword.Bind("Password".ToNSString(), ConnectionModel, "Password", ObjectHelper.NSDictionaryEmpty);
 
@@ -115,7 +115,7 @@ namespace Daldevel.RemoteDesktopManager
             this.pvPassphrase.TextField.Bind("stringValue".ToNSString(), ConnectionModel.Credentials, "ZohoVaultPassphrase", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             this.pvPassphrase.Bind("value".ToNSString(), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
             this.pvPassphrase.Bind("hidden".ToNSString(), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
-            this.pvPassphrase.Bind("Password".ToNSString(), ConnectionModel, "Password", ObjectHelper.NSDictionaryEmpty);
+            this.pvPassphrase.Bind("Password".ToNSString(), ConnectionModel.Credentials, "ZohoVaultPassphrase", ObjectHelper.NSDictionaryEmpty);
 
         }
 
