@@ -357,7 +357,7 @@ namespace Daldevel.UIGrid
             else
             {
                 checkboxListViewController.Reset();
-                popover.Show(NativeCheckboxListButton.Frame, NativeCheckboxListButton, NSRectEdge.MaxYEdge);
+                popover.Show(NativeCheckboxListButton.Bounds, NativeCheckboxListButton, NSRectEdge.MaxYEdge);
             }
         }
     }
