@@ -153,7 +153,7 @@ namespace Daldevel.UIGrid
                 // Only Done clears the flag, so every other way of closing reverts to this
                 // snapshot.
                 treeViewController.Reset();
-                popover.Show(NativeCheckboxListButton.Frame, NativeCheckboxListButton, NSRectEdge.MaxYEdge);
+                popover.Show(NativeCheckboxListButton.Bounds, NativeCheckboxListButton, NSRectEdge.MaxYEdge);
             }
         }
 
