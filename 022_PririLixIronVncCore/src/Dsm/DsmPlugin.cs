@@ -347,6 +347,16 @@ internal sealed class DsmPlugin : IDisposable
 
         try
         {
+            // Slot 0 is the interface's deleting destructor; flag 1 also frees the object.
+            TryVtableSlot<DisposeFn>(SlotDispose)?.Invoke(self, 1);
+        }
+        catch
+        {
+            // The plugin is being torn down regardless.
+        }
+
+        try
+        {
             shutdown();
         }
         catch
@@ -532,6 +542,9 @@ internal sealed class DsmPlugin : IDisposable
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
     private delegate nint CreateIntegratedPluginInterfaceFn();
+
+    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+    private delegate void DisposeFn(nint self, uint flags);
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
     private delegate int StartupFn();
