@@ -41,7 +41,7 @@ public static class VncKeysym
     public const uint AltRight = 0xffea;
     public const uint SuperLeft = 0xffeb;
     public const uint SuperRight = 0xffec;
-    public const uint Menu = 0xffee;
+    public const uint Menu = 0xff67;
     /// <summary>
     /// CapsLock, NumLock and ScrollLock are the lock keys governed by
     /// IVncKeyboardVariant.ForwardLockKeys.
