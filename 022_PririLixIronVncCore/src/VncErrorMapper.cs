@@ -30,8 +30,8 @@ internal static class VncErrorMapper
         or IronVncErrorKind.NotConnected => SessionErrorKind.Connection,
         IronVncErrorKind.TlsHandshakeFailed => SessionErrorKind.TlsHandshake,
         IronVncErrorKind.ProtocolError
-        or IronVncErrorKind.UnexpectedServerResponse
-        or IronVncErrorKind.MissingPublicKey => SessionErrorKind.Unsupported,
+        or IronVncErrorKind.UnexpectedServerResponse => SessionErrorKind.Protocol,
+        IronVncErrorKind.MissingPublicKey => SessionErrorKind.Unsupported,
         IronVncErrorKind.ServerRequestedReconnect => SessionErrorKind.Reconnect,
         IronVncErrorKind.ServerBusy
         or IronVncErrorKind.TooManyConnections => SessionErrorKind.ServerUnavailable,
