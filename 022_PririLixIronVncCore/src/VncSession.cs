@@ -2126,7 +2126,7 @@ public class VncSession : ISession, IDisposable
         // The handshake filter is handed to the session before the first poll and disposed either
         // way. FindIDracFrameLength must not be called after this point.
         HandOverIDracFilter(_session);
-        var writeBuf = WriteBuf.New();
+        using var writeBuf = WriteBuf.New();
         var pollResult = PollSessionEvents(mustPoll, writeBuf);
         // The first poll's output is written before the loops start, so it precedes any user
         // input.
@@ -3662,7 +3662,7 @@ public class VncSession : ISession, IDisposable
 
                 case FileTransferContentEnum.Drives:
                 {
-                    var drives = FfiRequired(content.TakeDrives(), "drive list");
+                    using var drives = FfiRequired(content.TakeDrives(), "drive list");
                     var result = new List<VncRemoteDrive>((int)drives.Remaining);
                     while (drives.Next() is { } drive)
                     {

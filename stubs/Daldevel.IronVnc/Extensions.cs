@@ -310,11 +310,12 @@ public sealed class Drive
     public DriveKind Kind { get; }
 }
 
-public sealed class DriveIterator
+public sealed class DriveIterator : IDisposable
 {
     private DriveIterator() { }
     public nuint Remaining { get; }
     public Drive Next() => null;
+    public void Dispose() { }
 }
 
 public sealed class FileTransferCommandResponse
