@@ -979,7 +979,7 @@ internal static class AvocentConnector
     /// </summary>
     private static TimeSpan GetHeartbeatInterval(ushort keepaliveTimeout)
     {
-        return keepaliveTimeout <= 15
+        return keepaliveTimeout / 3 <= 15
             ? TimeSpan.FromSeconds(15)
             : TimeSpan.FromSeconds(keepaliveTimeout / 3);
     }
