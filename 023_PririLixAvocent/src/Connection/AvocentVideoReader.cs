@@ -27,6 +27,11 @@ internal sealed class AvocentVideoReader
     private readonly CancellationTokenSource ownCancellation = new();
     private readonly Queue<byte[]> pendingDvcFrames = [];
     private readonly object sync = new();
+    /// <summary>
+    /// Serialises decoder use between the attach replay and the reader loop, so frames reach the
+    /// decoder in arrival order. Taken before sync, never while sync is held.
+    /// </summary>
+    private readonly object decodeSync = new();
     private CancellationTokenSource? linkedCancellation;
     private TaskCompletionSource<AvspVideoConnectStatus>? connectStatusWaiter;
     private AvspVideoConnectStatus? pendingConnectStatus;
@@ -152,22 +157,25 @@ internal sealed class AvocentVideoReader
         Action<AvspVideoMessage>? onPacket,
         Action<AvocentVideoDecoder>? onFrameReady)
     {
-        byte[][] pending;
-        lock (this.sync)
+        lock (this.decodeSync)
         {
-            if (this.consumerAttached)
-                throw new InvalidOperationException("an Avocent video consumer is already attached");
+            byte[][] pending;
+            lock (this.sync)
+            {
+                if (this.consumerAttached)
+                    throw new InvalidOperationException("an Avocent video consumer is already attached");
 
-            this.decoder = decoder;
-            this.videoPacketReceived = onPacket;
-            this.frameReady = onFrameReady;
-            this.consumerAttached = true;
-            pending = [.. this.pendingDvcFrames];
-            this.pendingDvcFrames.Clear();
+                this.decoder = decoder;
+                this.videoPacketReceived = onPacket;
+                this.frameReady = onFrameReady;
+                this.consumerAttached = true;
+                pending = [.. this.pendingDvcFrames];
+                this.pendingDvcFrames.Clear();
+            }
+
+            foreach (var message in pending)
+                ProcessAttachedFrame(message, decoder, onPacket, onFrameReady);
         }
-
-        foreach (var message in pending)
-            ProcessAttachedFrame(message, decoder, onPacket, onFrameReady);
     }
 
     /// <summary>
@@ -311,7 +319,10 @@ internal sealed class AvocentVideoReader
         }
 
         // Not null here because consumerAttached is set only together with the decoder.
-        ProcessAttachedFrame(message, currentDecoder!, onPacket, onFrameReady);
+        lock (this.decodeSync)
+        {
+            ProcessAttachedFrame(message, currentDecoder!, onPacket, onFrameReady);
+        }
     }
 
     private async Task<byte[]> ReadWithTimersAsync(CancellationToken cancellationToken)
