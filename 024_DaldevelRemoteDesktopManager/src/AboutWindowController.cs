@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -230,6 +231,7 @@ namespace Daldevel.RemoteDesktopManager
         private class DataSource : NSTableViewDelegate
         {
             private readonly AboutWindowController _c;
+            private readonly HashSet<RDMWebLink> _clickWired = new HashSet<RDMWebLink>();
 
             public DataSource(AboutWindowController c)
             {
@@ -258,10 +260,11 @@ namespace Daldevel.RemoteDesktopManager
                                 textField.DrawsBackground = false;
                                 textField.Editable = false;
                                 textField.Selectable = false;
-                                // Each cell view from MakeView gets another Click handler, so a
-                                // recycled cell can fire several handlers per click. The handler
+                                // Each text field gets its Click handler only once, even when its
+                                // cell view is recycled. The handler
                                 // reads the tooltip, which is bound to WebLink, so it acts on the
                                 // current row's value.
+                                if (this._clickWired.Add(textField))
                                 textField.Click += (object s, EventArgs e) => {
                                     if (textField == null)
                                     {
