@@ -81,9 +81,9 @@ namespace Daldevel.RemoteDesktopManager
 			// and bindings see the change.
 			set
 			{
-				this.WillChangeValue(nameof(RestartRequiredForAUGS));
+				this.WillChangeValue("restartRequiredForAUGS");
 				restartRequiredForAUGS = value;
-				this.DidChangeValue(nameof(RestartRequiredForAUGS));
+				this.DidChangeValue("restartRequiredForAUGS");
 			}
 		}
 
