@@ -228,6 +228,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // A length difference after trimming means the name contains illegal characters,
                 // e.g. "a/b" (3) trimmed to "ab" (2) turns the name red.
+                WillChangeValue("nameColor");
                 if (_name.Length != FileUtils.TrimIllegalChars(_name).Length)
                 {
                     _nameColor = NSColor.Red;
@@ -236,6 +237,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     _nameColor = NSColor.ControlText;
                 }
+                DidChangeValue("nameColor");
 
                 // A whitespace-only name such as "   " trims to empty and keeps the button
                 // disabled even though it is not red.
