@@ -242,7 +242,7 @@ namespace Daldevel.RemoteDesktopManager
             this.headerView.Title = UIResources.FrmAdvancedSearchManager_WizardTitle;
             this.headerView.Image = ImageResources.RibbonAdvancedSearchLarge;
             // DialogHost is null when the view is not hosted in a dialog; the Activated handler
-            // below does not check for that.
+            // below checks for that too.
             if (this.DialogHost != null)
             {
                 this.DialogHost.OKButton.Title = UIResources.butLoad;
@@ -256,7 +256,10 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     this.hasSelection = this.acList.SelectedObjects.Length > 0;
                     this.EnableLoadEdit = this._hasSelection && this.acList.SelectedObjects.Length < 2;
-                    this.DialogHost.OKButton.Enabled = _enableLoadEdit;
+                    if (this.DialogHost != null)
+                    {
+                        this.DialogHost.OKButton.Enabled = _enableLoadEdit;
+                    }
                 };
             
         }
@@ -320,9 +323,9 @@ namespace Daldevel.RemoteDesktopManager
             nint row = tvList.ClickedRow;
             // ClickedRow is -1 when the double-click lands outside any row.
             if (row == -1) return;
-            // Indexes the controller content by the clicked row, which assumes content order
-            // matches the table rows.
-            var items = ((Foundation.NSArray)this.acList.Content).ToManagedArray<SearchItemParametersModel>();
+            // Indexes the controller's arranged objects by the clicked row, so the current sort
+            // order of the table is respected.
+            var items = Foundation.NSArray.FromNSObjects(this.acList.ArrangedObjects()).ToManagedArray<SearchItemParametersModel>();
             SearchItemParametersModel model = items[(long)row];
             SelectedSearchItemParameters = model.SearchParameters;
             this.DialogHost.Close(System.Windows.Forms.DialogResult.OK);
