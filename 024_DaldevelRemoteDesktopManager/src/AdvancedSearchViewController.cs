@@ -546,7 +546,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			var keyPaths = new NSMutableSet(NSObject.GetKeyPathsForValuesAffecting(key));
 
-			if (key == (NSString)"CountText")
+			if (key == (NSString)"countText")
 			{
 				keyPaths.AddObjects((NSString)"searchExecuted");
 			}
@@ -1012,9 +1012,9 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				return;
 			}
-			// This indexes Content, not ArrangedObjects, with the clicked row. The result matches
-			// the clicked row only while the arranged order equals the content order.
-			var model = ((NSArray)acConnections.Content).ToManagedArray<ConnectionModel>()[(int)row];
+			// ClickedRow indexes the arranged (sorted/filtered) objects, so the lookup goes through
+			// ArrangedObjects to get the row the user actually clicked.
+			var model = acConnections.ArrangedObjects().Cast<ConnectionModel>().ToArray()[(int)row];
 			if (model != null)
 			{
 				var result = ActionManager.OpenConnection(model.Connection, OptionManager.Options.NavBarDefaultOpenConnectionMode);
