@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
-        public AdvancedSearchWindowController() : base("EditScanFoldersView")
+        public AdvancedSearchWindowController() : base("AdvancedSearchWindow")
         {
             // The content controller must exist before AwakeFromNib, which reads its View to embed
             // it into vwContent.
