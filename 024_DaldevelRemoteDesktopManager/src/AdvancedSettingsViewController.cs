@@ -205,11 +205,11 @@ namespace Daldevel.RemoteDesktopManager
 			get => AvailableBrowserApplications.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int) WebBrowser);
 			set
 			{
-				WillChangeValue (nameof (BrowserApplication));
+				WillChangeValue ("browserApplication");
                 // A null selection or an integer outside the enum falls back to the default value,
                 // which also marks the browser unsupported.
                 WebBrowser = value != null && Enum.IsDefined (typeof(WebBrowserApplication), value.Value) ? (WebBrowserApplication)value.Value : default(WebBrowserApplication);
-                DidChangeValue (nameof (BrowserApplication));
+                DidChangeValue ("browserApplication");
 			}
 		}
 
