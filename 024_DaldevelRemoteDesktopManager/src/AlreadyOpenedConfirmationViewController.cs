@@ -114,8 +114,8 @@ namespace Daldevel.RemoteDesktopManager
             _logTable = new ConnectionLogListViewController(Connection);
             
             _logTable.LoadData();
-            // The table takes the placeholder's frame so it fills the same area.
-            _logTable.View.Frame = logListView.Frame;
+            // The table takes the placeholder's bounds so it fills the same area.
+            _logTable.View.Frame = logListView.Bounds;
 
             logListView.AddSubview(_logTable.View);
         }
