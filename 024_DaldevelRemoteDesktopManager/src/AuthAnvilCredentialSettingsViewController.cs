@@ -97,11 +97,26 @@ namespace Daldevel.RemoteDesktopManager
 				// The Will/Did change pair is what notifies bound controls; assigning the field
 				// directly would leave the views out of date.
 				this.WillChangeValue("useMyAccountSettings");
+				this.WillChangeValue("privateVaultKeyControlsEnabled");
 				_useMyAccountSettings = value;
+				this.DidChangeValue("privateVaultKeyControlsEnabled");
 				this.DidChangeValue("useMyAccountSettings");				
 			}
 		}
 		private bool _useMyAccountSettings = false;
+
+		/// <summary>
+		/// The private vault key field is editable only when account defaults are not in use and
+		/// the key is switched on; the key's flag is observed through the key path below.
+		/// </summary>
+		[Export("privateVaultKeyControlsEnabled")]
+		private bool PrivateVaultKeyControlsEnabled => !_useMyAccountSettings && ConnectionModel.Credentials.AuthAnvilPrivateVaultKeyEnabled;
+
+		[Export("keyPathsForValuesAffectingPrivateVaultKeyControlsEnabled")]
+		private static NSSet KeyPathsForValuesAffectingPrivateVaultKeyControlsEnabled()
+		{
+			return new NSSet((NSString)"connectionModel.credentials.authAnvilPrivateVaultKeyEnabled");
+		}
 		#endregion
 		
 		public new AuthAnvilCredentialSettingsView View
@@ -200,10 +215,9 @@ namespace Daldevel.RemoteDesktopManager
 			pvPrivateVaultKey.ShowToggleButton = true;
 			pvPrivateVaultKey.Bind("secure", ConnectionModel, "secure", null);
 			pvPrivateVaultKey.TextField.Bind("value", ConnectionModel.Credentials, "authAnvilDaldevelServerPrivateVaultKey", null);
-			pvPrivateVaultKey.Bind("enabled", this, "useMyAccountSettings", Foundation.NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-			// A second "enabled" binding on the same view requires the private vault key to be
-			// switched on as well.
-			pvPrivateVaultKey.Bind("enabled", ConnectionModel.Credentials, "authAnvilPrivateVaultKeyEnabled", null);
+			// One "enabled" binding on the combined key: a second "enabled" binding would replace
+			// this one, and the password view, not a control, has no "enabled2" binding.
+			pvPrivateVaultKey.Bind("enabled", this, "privateVaultKeyControlsEnabled", null);
 			pvPrivateVaultKey.ToggleStateField.Bind("enabled", this, "useMyAccountSettings", null);
 			pvPrivateVaultKey.ToggleStateField.Bind("value", ConnectionModel.Credentials, "authAnvilPrivateVaultKeyEnabled", null);
 			pvPrivateVaultKey.OptionButton.Bind("enabled", this, "useMyAccountSettings", null);
