@@ -99,8 +99,11 @@ namespace Daldevel.RemoteDesktopManager
             get => this._ControlsEnabled;
             // Manual KVO notifications let the enabled bindings on both password views refresh
             // when this changes.
-            set { this.WillChangeValue ("controlsEnabled"); this._ControlsEnabled = value; this.DidChangeValue ("controlsEnabled"); }
+            set { this.WillChangeValue ("controlsEnabled"); this.WillChangeValue ("privateVaultKeyControlsEnabled"); this._ControlsEnabled = value; this.DidChangeValue ("privateVaultKeyControlsEnabled"); this.DidChangeValue ("controlsEnabled"); }
         }
+
+        [Export("privateVaultKeyControlsEnabled")]
+        bool PrivateVaultKeyControlsEnabled => this._ControlsEnabled && this.PrivateVaultKeyEnabled;
 
         [Export("mode")]
         EnumValueModel Mode
@@ -170,9 +173,9 @@ namespace Daldevel.RemoteDesktopManager
             this.pvPrivateVaultKey.ShowOptionButton = true;
             this.pvPrivateVaultKey.TextField.Bind("value", this, "privateVaultKey", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             this.pvPrivateVaultKey.Bind("enabled", this, "controlsEnabled", ObjectHelper.NSDictionaryEmpty);
-            // This second enabled binding also covers the key field, so it is enabled only when
-            // both controlsEnabled and privateVaultKeyEnabled are true.
-            this.pvPrivateVaultKey.Bind("enabled", this, "privateVaultKeyEnabled", ObjectHelper.NSDictionaryEmpty);
+            // This second enabled binding replaces the first and combines both conditions, so the
+            // key field is enabled only when both controlsEnabled and privateVaultKeyEnabled are true.
+            this.pvPrivateVaultKey.Bind("enabled", this, "privateVaultKeyControlsEnabled", ObjectHelper.NSDictionaryEmpty);
 
             // Bindings above may not fire setters, so the OK state is evaluated explicitly once
             // DialogHost is available.
@@ -285,10 +288,12 @@ namespace Daldevel.RemoteDesktopManager
             // its binding must refresh together with it.
             this.WillChangeValue("mode");
             this.WillChangeValue("privateVaultKeyEnabled");
+            this.WillChangeValue("privateVaultKeyControlsEnabled");
             this._Mode = mode;
             // Called between Will and Did so the OK state already reflects the new mode when
             // observers are notified.
             this.UpdateOKButToggle();
+            this.DidChangeValue("privateVaultKeyControlsEnabled");
             this.DidChangeValue("privateVaultKeyEnabled");
             this.DidChangeValue("mode");
         }
