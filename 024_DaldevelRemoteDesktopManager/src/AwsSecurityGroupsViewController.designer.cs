@@ -121,13 +121,13 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			this.securityGroupsTableView = securityGroups.Select (p => new NSSecurityGroup (p)).ToArray ();
-
 			var selectedSecurityGroup = this.CurrentSecurityGroup;
 			string currentSecurityGroupName = null;
 
 			if (selectedSecurityGroup != null)
 				currentSecurityGroupName = selectedSecurityGroup.GroupId;
+
+			this.securityGroupsTableView = securityGroups.Select (p => new NSSecurityGroup (p)).ToArray ();
 
 			if (securityGroupsTableView != null)
 				this.acSecurityGroups.SelectedObjects = securityGroupsTableView.Where (p => p.AwsSecurityGroup.GroupId == currentSecurityGroupName).ToArray ();
@@ -167,8 +167,10 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void ResetIpPermissionsTableView (SecurityGroup currentSecurityGroup)
 		{
-			if (currentSecurityGroup == null)
+			if (currentSecurityGroup == null) {
+				ipPermissionsTableView = new NSIpPermission[] { };
 				return;
+			}
 
 			var hasIpPermissions = currentSecurityGroup.IpPermissions.Count > 0;
 
@@ -235,7 +237,7 @@ namespace Daldevel.RemoteDesktopManager
 			[Export ("userIdGroupPairs")]
 			string UserIdGroupPairs {
 				get {
-					return string.Join (", ", AwsIpPermission.UserIdGroupPairs);
+					return string.Join (", ", AwsIpPermission.UserIdGroupPairs.Select (p => p.GroupId ?? p.UserId).ToArray ());
 				}
 			}
 		}
