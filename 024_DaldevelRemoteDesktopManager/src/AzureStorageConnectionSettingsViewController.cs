@@ -87,13 +87,12 @@ namespace Daldevel.RemoteDesktopManager
         [Action("butBrowse_Click:")]
         private void OnBrowseMenuClick(NSObject sender)
         {
-            // Only the first selected path is used; the panel starts from the documents folder
-            // name.
+            // Only the first selected path is used; the panel starts from the documents folder.
             DialogHelper.ShowOpenDirectoryPanel(false, false, path =>
             {
                 ConfigurationModel.LocalPath = path[0];
                 txtLocalPath.StringValue = path[0];
-            }, Environment.SpecialFolder.MyDocuments.ToString(), false);    
+            }, Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), false);    
         }
 
         [Action("butTestConnection_Click:")]
