@@ -89,6 +89,7 @@ namespace Daldevel.RemoteDesktopManager
             // controller after release.
             pvPin.TextField.Unbind("value");
             pvPin.TextField.Unbind("hidden");
+            pvPin.Unbind("adapter");
                         
             return true;
         }
