@@ -65,14 +65,15 @@ namespace Daldevel.RemoteDesktopManager
 
             var group = string.Empty;
 
-            // Selected node tags are joined with backslashes, so picking "A" then "B" gives "A\B".
+            // Selected node tags are joined with the group separator, so picking "A" and "B" puts
+            // the entries in both groups ("A;B").
             // Nodes without a parent are skipped, so a root alone yields an empty group.
             foreach (var node in dialog.SelectedNodes)
             {
                 if (node.ParentNode != null)
                 {
                     if (!String.IsNullOrEmpty(group))
-                        group += "\\";
+                        group += Separators.Group;
                     group += node.Tag.ToString();
                 }
             }
