@@ -203,15 +203,15 @@ namespace Daldevel.RemoteDesktopManager
             DescriptionModeChanged();
 
             // With no expiration, a date one year from now is prefilled while Expires stays false.
-            // An existing date turns Expires on by setting the field directly, which sends no
-            // change notification.
+            // An existing date turns Expires on through the property, which notifies bound
+            // controls.
             if (ConnectionOverride.MetaInformation.Expiration == null)
             {
                 ConnectionOverride.MetaInformation.Expiration = DateTime.Now.AddYears(1).ToNSDate();
             }
             else
             {
-                insExpires = true;
+                Expires = true;
             }
         }
         
