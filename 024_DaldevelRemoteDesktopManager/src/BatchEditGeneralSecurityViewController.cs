@@ -46,9 +46,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				WillChangeValue("OverrideGeneral");
+				WillChangeValue("overrideGeneral");
 				_OverrideGeneral = value;
-				DidChangeValue("OverrideGeneral");
+				DidChangeValue("overrideGeneral");
 			}
 		}
 
@@ -61,9 +61,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				WillChangeValue("OverridePermission");
+				WillChangeValue("overridePermission");
 				_OverridePermission = value;
-				DidChangeValue("OverridePermission");
+				DidChangeValue("overridePermission");
 			}
 		}
 
@@ -76,9 +76,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				WillChangeValue("OverrideTemplates");
+				WillChangeValue("overrideTemplates");
 				_OverrideTemplates = value;
-				DidChangeValue("OverrideTemplates");
+				DidChangeValue("overrideTemplates");
 			}
 		}
 
