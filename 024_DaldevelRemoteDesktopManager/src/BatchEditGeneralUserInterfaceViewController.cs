@@ -31,9 +31,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				WillChangeValue("OverridePinEmbeddedMode");
+				WillChangeValue("overridePinEmbeddedMode");
 				_OverridePinEmbeddedMode = value;
-				DidChangeValue("OverridePinEmbeddedMode");
+				DidChangeValue("overridePinEmbeddedMode");
 			}
 		}
 
@@ -46,9 +46,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				WillChangeValue("OverrideSortPriority");
+				WillChangeValue("overrideSortPriority");
 				_OverrideSortPriority = value;
-				DidChangeValue("OverrideSortPriority");
+				DidChangeValue("overrideSortPriority");
 			}
 		}
 
@@ -61,9 +61,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				WillChangeValue("OverrideTabTitle");
+				WillChangeValue("overrideTabTitle");
 				_OverrideTabTitle = value;
-				DidChangeValue("OverrideTabTitle");
+				DidChangeValue("overrideTabTitle");
 			}
 		}
 
