@@ -91,7 +91,7 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.TextField.Bind(@"value", ConnectionModel.BeyondTrust, "password", null);
             // The password view's hidden state follows loginEnabled through KVO, so loginEnabled
             // must keep posting change notifications.
-            pvPassword.Bind(@"hidden", this, "loginEnabled", null);
+            pvPassword.Bind(@"hidden", this, "loginEnabled", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
 
             pvAPIKey.TextField.Bind(@"value", ConnectionModel.BeyondTrust, "APIKey", null);
 
@@ -318,6 +318,7 @@ namespace Daldevel.RemoteDesktopManager
             catch (Exception e)
             {
                 LogManager.LogDebug(e);
+                Kernel.UIService.ShowErrorMessage(e.Message);
             }
             finally
             {
