@@ -20,10 +20,10 @@ namespace Daldevel.RemoteDesktopManager
         public string Reason => txtReason.Value;
 
         /// <summary>
-        /// The popup omits the first enum member, so index 0 maps to the first member only through
-        /// this cast; adding or reordering enum members shifts the mapping.
+        /// The popup omits the first enum member, so this cast offsets the index by one;
+        /// adding or reordering enum members shifts the mapping.
         /// </summary>
-        public BeyondTrustPasswordSafeConsoleSessionType SessionType => (BeyondTrustPasswordSafeConsoleSessionType) (int) cbConnectionType.IndexOfSelectedItem;
+        public BeyondTrustPasswordSafeConsoleSessionType SessionType => (BeyondTrustPasswordSafeConsoleSessionType) ((int) cbConnectionType.IndexOfSelectedItem + 1);
 
         public bool SessionTypeOnly
         {
