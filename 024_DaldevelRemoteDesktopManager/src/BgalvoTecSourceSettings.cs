@@ -137,7 +137,7 @@ namespace Daldevel.RemoteDesktopManager
         private NSView InitUI()
         {
             // Shared options that pass a bound boolean through the platform's negate transformer;
-            // the three prompt checkboxes below use it for their "enabled" bindings.
+            // the three prompt checkboxes below bind "enabled" directly, without it.
             NSObjectExtensions.BindingOptions negativeBool = new NSObjectExtensions.BindingOptions { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName };
 
             Daldevel.UIGrid.UIGrid uiGrid = new Daldevel.UIGrid.UIGrid(string.Empty);
@@ -185,20 +185,20 @@ namespace Daldevel.RemoteDesktopManager
 
             UICheckBoxCell promptRefreshAllVaultsCell = new UICheckBoxCell(UIResources.lblPromptRefreshAllVaultsOnStartup, 400);
             promptRefreshAllVaultsCell.NativeButton.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("promptRefreshAllVaultsOnStartup"), null);
-            // Binding "enabled" through the negate transformer inverts the flag, so this box is
-            // enabled only when the data source reports the feature as NOT supported; the same
-            // pattern applies to the two checkboxes below.
-            promptRefreshAllVaultsCell.NativeButton.Bind(new NSString("enabled"), this, new NSString("showRefreshAllVaultPrompt"), negativeBool);
+            // Binding "enabled" directly to the flag means this box is enabled only when the data
+            // source reports the feature as supported; the same pattern applies to the two
+            // checkboxes below.
+            promptRefreshAllVaultsCell.NativeButton.Bind(new NSString("enabled"), this, new NSString("showRefreshAllVaultPrompt"), null);
             row2.AddCell(promptRefreshAllVaultsCell);
 
             UICheckBoxCell promptForCredentialsCell = new UICheckBoxCell(UIResources.lblPromptForCredentialsBeforeGoingOffline, 400);
             promptForCredentialsCell.NativeButton.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("promptForCredentialsBeforeGoingOffline"), null);
-            promptForCredentialsCell.NativeButton.Bind(new NSString("enabled"), this, new NSString("showPromptForCredentials"), negativeBool);
+            promptForCredentialsCell.NativeButton.Bind(new NSString("enabled"), this, new NSString("showPromptForCredentials"), null);
             row3.AddCell(promptForCredentialsCell);
 
             UICheckBoxCell promptForTwoFactorCell = new UICheckBoxCell(UIResources.lblPromptForTwoFactorBeforeGoingOffline);
             promptForTwoFactorCell.NativeButton.Bind(new NSString("value"), DataSourceSettingsModel, new NSString("promptForTwoFactorBeforeGoingOffline"), null);
-            promptForTwoFactorCell.NativeButton.Bind(new NSString("enabled"), this, new NSString("showTwoFactorPrompt"), negativeBool);
+            promptForTwoFactorCell.NativeButton.Bind(new NSString("enabled"), this, new NSString("showTwoFactorPrompt"), null);
             row4.AddCell(promptForTwoFactorCell);
 
             return uiGrid.GetView();
