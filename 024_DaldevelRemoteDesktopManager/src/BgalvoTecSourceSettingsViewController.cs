@@ -47,9 +47,9 @@ namespace Daldevel.RemoteDesktopManager
             // assigned.
             get => dataSourceSettingsModel; set
             {
-                WillChangeValue(nameof(DataSourceSettingsModel));
+                WillChangeValue("dataSourceSettingsModel");
                 dataSourceSettingsModel = value;
-                DidChangeValue(nameof(DataSourceSettingsModel));
+                DidChangeValue("dataSourceSettingsModel");
             }
         }
 
