@@ -115,7 +115,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             set
             {
-                WillChangeValue(nameof(CurrentMfaMethod));
+                WillChangeValue("currentMfaMethod");
 
                 // A null or undefined value falls back to the first available method instead of
                 // keeping the previous one.
@@ -128,7 +128,7 @@ namespace Daldevel.RemoteDesktopManager
                     _currentMfaMethods = (MfaMethod)value.Value;
                 }
 
-                DidChangeValue(nameof(CurrentMfaMethod));
+                DidChangeValue("currentMfaMethod");
             }
         }
 
