@@ -81,11 +81,11 @@ namespace Daldevel.RemoteDesktopManager
             {
                 WillChangeValue("blobContainerPublicAccessType");
 
-                // Numbers outside the enum, such as an unbound popup index, fall back to full
-                // container access.
+                // Numbers outside the enum, such as an unbound popup index, fall back to no
+                // public access.
                 if (!Enum.IsDefined(typeof (BlobContainerPublicAccessType), value))
                 {
-                    _blobContainerPermissions.PublicAccess = BlobContainerPublicAccessType.Container;
+                    _blobContainerPermissions.PublicAccess = BlobContainerPublicAccessType.Off;
                 }
                 else
                 {
