@@ -98,12 +98,14 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             {
                 if (!string.IsNullOrEmpty(connection.CommandLineWorkingDirectory))
                 {
-                    psStartInfo.AppendFormat(" cd '{0}'; ", ConvertQuotedStringAndCleanIt(connection.CommandLineWorkingDirectory));
+                    psStartInfo.AppendFormat(" cd {0}; ", ConvertQuotedStringAndCleanIt(connection.CommandLineWorkingDirectory));
                 }
             }
 
             psStartInfo.AppendFormat(" {0} {1}", executable, args);
-            psStartInfo.Append(" |");
+            // Converted arguments already end with ';'; a second one would be a shell syntax error.
+            if (string.IsNullOrWhiteSpace(args))
+                psStartInfo.Append(";");
             psStartInfo.Append(" sleep 0.2;");
 
             psStartInfo.Append(" osascript -e \'");
@@ -177,7 +179,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 value = value + "'";
             }
 
-            return value.Replace("'", "''");
+            return value.Length > 1 ? "'" + value.Substring(1, value.Length - 2).Replace("'", "'\\''") + "'" : "''";
         }
 
         private static string ConvertStringQuotedSemiColonCharToSingleQuote(string arguments)
@@ -207,7 +209,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     currentArg = string.Empty;
                 }
                 else if (currentArg.Length == 0)
-                    arguments = arguments + ConvertQuotedStringAndCleanIt(argument) + ";";
+                    arguments = arguments + argument + ";";
             }
 
             return arguments;
