@@ -63,9 +63,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     }
 
                     // The passphrase is left unset when the user is to be prompted for it.
-                    if (!connectionResult.Connection.Ftp.PrivateKeyPromptForPassPhrase)
+                    if (!key.PrivateKeyPromptForPassPhrase)
                     {
-                        client.SshKeyPassword = connectionResult.Connection.Ftp.PrivateKeyPassPhrase.ToSecretString();    
+                        client.SshKeyPassword = key.PrivateKeyPassPhrase.ToSecretString();    
                     }
                 }
 
