@@ -78,11 +78,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             }
 
             string host = connection.Ftp.Host;
-            // The host is upper-cased while the prefix is lower-case, so this comparison matches
-            // only when the prefix has no letters.
-            if (host.ToUpper().StartsWith(BuildProtocol(connection.Ftp.Protocol, application)))
+            // A scheme prefix already present on the host is removed, ignoring case.
+            string protocolPrefix = BuildProtocol(connection.Ftp.Protocol, application);
+            if (host.StartsWith(protocolPrefix, StringComparison.OrdinalIgnoreCase))
             {
-                host = host.Substring(6);
+                host = host.Substring(protocolPrefix.Length);
             }
 
             url += host;
@@ -188,7 +188,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             }
             
             if (app == FtpApplication.Filezilla)
-                return DoConnect(connection, "FileZilla.app", "filezilla", connection.Ftp.Application, openConnectionMode);
+                return DoConnect(connection, "FileZilla.app", "filezilla", app, openConnectionMode);
 
             return null;
         }
