@@ -187,8 +187,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                 rdpBinary = NSWorkspace.SharedWorkspace.FullPathForApplication(appName);
             }
 
-            // The file path is quoted. The app path is inserted unquoted.
-            return "-g 125x50 -a " + rdpBinary + " " + QuoteArgument(rdpFile);
+            // The file path is quoted, and so is the app path when one resolved; an empty one
+            // adds no argument.
+            return "-g 125x50 -a " + (string.IsNullOrEmpty(rdpBinary) ? rdpBinary : QuoteArgument(rdpBinary)) + " " + QuoteArgument(rdpFile);
         }
 
         /// <summary>
