@@ -107,6 +107,13 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                     foundProcess =
                         processes.Where(x => x.ProcessName.Contains("ScreenConnect.ClientSetup") &&
                                              x.MainWindowTitle.Contains(sessionMachineName)).FirstOrDefault();
+                    foreach (Process p in processes)
+                    {
+                        if (p != foundProcess)
+                        {
+                            p.Dispose();
+                        }
+                    }
                     Thread.Sleep(100);
                 }
 
