@@ -39,6 +39,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
             // must go through Kernel.UIService.Invoke.
             Task.Run(() =>
             {
+                try
+                {
                 client = new VMwareClient(connection.VMRC.Hostname, connection.VMRC.UserName, connection.VMRC.Password);
                 switch (connection.VMRC.VMWareConsole)
                 {
@@ -94,16 +96,20 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
                         }
                         break;
                     case VMWareConsoleType.VMWareWorkstation:
-                        // This message is shown directly from the background task, not through
-                        // Invoke.
-                        Kernel.UIService.ShowErrorMessage(MsgResources.VMwareRemoteConsoleVersionNotSupportedAnymorePleaseChangeSettings);
+                        // This message is shown through Invoke so it runs on the UI thread.
+                        Kernel.UIService.Invoke(() => { Kernel.UIService.ShowErrorMessage(MsgResources.VMwareRemoteConsoleVersionNotSupportedAnymorePleaseChangeSettings); });
                         break;
                     case VMWareConsoleType.VMWarePlayer:
-                        Kernel.UIService.ShowErrorMessage(MsgResources.VMwarePlayerNotSupportedMac);
+                        Kernel.UIService.Invoke(() => { Kernel.UIService.ShowErrorMessage(MsgResources.VMwarePlayerNotSupportedMac); });
                         break;
                     // Fusion does nothing here.
                     case VMWareConsoleType.VMWareFusion:
                         break;
+                }
+                }
+                catch (Exception ex)
+                {
+                    Kernel.UIService.Invoke(() => { Kernel.UIService.ShowErrorMessage(ex.Message); LogManager.LogError(ex); });
                 }
             });
 
