@@ -96,18 +96,25 @@ namespace Daldevel.RemoteDesktopManager.Business.Recording
         /// </summary>
         public void RecordFrame(CGBitmapContext buffer)
         {
+            CGBitmapContext resized = null;
             if (buffer.Width != 1024 || buffer.Height != 768)
             {
-                buffer = ResizeBuffer(buffer);
+                buffer = resized = ResizeBuffer(buffer);
             }
 
 
             // Payload size is the whole bitmap, rows times stride. For 1024x768 at 4 bytes per
             // pixel that is 768 * 4096 = 3,145,728 bytes.
             var data_size = (int)(buffer.Height * buffer.BytesPerRow);
+            int sendResult;
+            lock (_lock)
+            {
+                sendResult = Streamer.SendPayload(_ptrRecorder, (uint)Environment.TickCount, buffer.Data, data_size);
+            }
+            resized?.Dispose();
             // A return of -1 means the server link dropped. Recording is stopped, and the user is
             // told.
-            if (Streamer.SendPayload(_ptrRecorder, (uint)Environment.TickCount, buffer.Data, data_size) == -1)
+            if (sendResult == -1)
             {
                 var conn = ConnectionManager.FindConnection(_connectionId);
 
@@ -248,9 +255,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Recording
                     width * 4, colorSpace, CGBitmapFlags.NoneSkipFirst | CGBitmapFlags.ByteOrder32Little);
             }
            
-            CGImage content = buffer.ToImage();
-                
-            canva.DrawImage(drawingRect, content);
+            using (CGImage content = buffer.ToImage())
+            {
+                canva.DrawImage(drawingRect, content);
+            }
 
             return canva;
         }
