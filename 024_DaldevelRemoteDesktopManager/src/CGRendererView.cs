@@ -42,6 +42,9 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public void Initialize(IMemoryBuffer memoryBuffer, int newWidth, int newHeight)
         {
+            bitmapContext?.Dispose();
+            bitmapContext = null;
+
             if (MemoryBuffer != null)
             {
                 MemoryBuffer.Dispose();
@@ -89,6 +92,9 @@ namespace Daldevel.RemoteDesktopManager
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
+
+            bitmapContext?.Dispose();
+            bitmapContext = null;
 
             if (MemoryBuffer != null)
             {
