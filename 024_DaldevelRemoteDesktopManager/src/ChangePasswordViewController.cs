@@ -189,8 +189,8 @@ namespace Daldevel.RemoteDesktopManager
                 var pwnResult = PwnedManager.IsPasswordPwned(this.NewPassword);
 
                 // The password is blocked only under the OnlyOffline policy when the lookup
-                // returns Valid; any other policy or result lets it continue.
-                if (dataSettings.CustomUserPasswordPwnedUsage == PasswordPwnedUsage.OnlyOffline && pwnResult == PasswordPwnedResult.Valid)
+                // returns Pwned; any other policy or result lets it continue.
+                if (dataSettings.CustomUserPasswordPwnedUsage == PasswordPwnedUsage.OnlyOffline && pwnResult == PasswordPwnedResult.Pwned)
                 {
                     NSAlert alert = NSAlert.WithMessage(MsgResources.ThisPasswordHasBeenPwnedPleaseChooseADifferentPassword, null, null, null, null);
                     alert.RunModal();
