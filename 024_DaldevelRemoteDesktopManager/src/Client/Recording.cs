@@ -60,8 +60,8 @@ namespace Client
                 ducRecorder.End();
 
             // Length is the number of UpdateRecordingTime calls and start is always 0; the
-            // checksum reads ducRecorder.Filename, which only Begin sets.
-            createRecordingInfo(currentConnectionId, logID, repoId, 0, timeCount, ducRecorder.Filename, host, currentConnectionType, this.recordingType);
+            // checksum reads the recorder's file path, which is set for every connection type.
+            createRecordingInfo(currentConnectionId, logID, repoId, 0, timeCount, filename, host, currentConnectionType, this.recordingType);
         }
 
         public void RecordData(object data)
