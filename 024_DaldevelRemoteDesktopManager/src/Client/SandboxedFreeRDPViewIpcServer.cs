@@ -30,11 +30,12 @@ namespace Client {
 			get {
 				if (token == null) {
 					// remove / and + from a random base64 id and keep the first 22 chars
-					var id = Convert.ToBase64String (Guid.NewGuid ().ToByteArray ());
-					id = id.Replace ("/", "").Replace ("+", "");
-					// Base64 of 16 bytes is 24 characters with two padding marks; after removing
-					// '/' and '+' at least 22 remain, so the cut is always in range. The value is
-					// made once and reused.
+					var id = "";
+					while (id.Length < 22)
+						id += Convert.ToBase64String (Guid.NewGuid ().ToByteArray ()).TrimEnd ('=').Replace ("/", "").Replace ("+", "");
+					// Base64 of 16 bytes is 24 characters with two padding marks; random ids are
+					// appended until at least 22 characters remain, so the cut is always in range.
+					// The value is made once and reused.
 					token = id.Substring (0, 22);
 				}
 				return token;
