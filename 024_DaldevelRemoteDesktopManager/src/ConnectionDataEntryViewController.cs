@@ -298,7 +298,7 @@ namespace Daldevel.RemoteDesktopManager
                     break;  
                 }
 
-                image = loopImage;
+                image = loopImage ?? image;
             }
 
             if (image == null)
