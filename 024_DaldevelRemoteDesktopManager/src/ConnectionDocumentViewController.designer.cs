@@ -370,8 +370,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void InitializeWebBrowser()
 		{
-			displayMonitorEnabled = ConnectionModel.Connection.DisplayMode != ConnectionDisplayMode.Embedded &&
-				ConnectionModel.Connection.DisplayMode != ConnectionDisplayMode.Monitor;
+			displayMonitorEnabled = ConnectionModel.Connection.DisplayMode == ConnectionDisplayMode.Monitor;
 			unsupportedDisplayMode = ConnectionModel.Connection.DisplayMode != ConnectionDisplayMode.External;
 			EmbedDataInXml = ConnectionModel.Document.DocumentType == DocumentConnectionType.WebPage;
 
