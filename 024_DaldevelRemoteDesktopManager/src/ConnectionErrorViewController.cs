@@ -177,7 +177,7 @@ namespace Daldevel.RemoteDesktopManager
 
 	        if (DialogHost != null)
 	        {
-		        DialogHost.CancelButton.Bind (new NSString ("Hidden"), this, "offlineModeAvailable", ObjectHelper.NSDictionaryEmpty);
+		        DialogHost.CancelButton.Bind (new NSString ("Hidden"), this, "offlineModeAvailable", NSDictionary.FromObjectAndKey (AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 		        // The cancel button doubles as the offline button: it shows only when offline mode
 		        // is available for the data source, this dialog allows it, and the failure is not
 		        // a user-security error.
@@ -195,9 +195,9 @@ namespace Daldevel.RemoteDesktopManager
 	        btnDetails.Font = NSFont.SystemFontOfSize (13);
 	        btnDetails.SetButtonType (NSButtonType.PushOnPushOff);
 	        btnDetails.Activated += (sender, e) => { DetailsVisible = !DetailsVisible; };
-	        // Bound with a negating transformer to "canShowDetails", so the button's enabled state
-	        // is the inverse of that flag.
-	        btnDetails.Bind (new NSString ("enabled"), this, "canShowDetails", NSDictionary.FromObjectAndKey (AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+	        // Bound to "canShowDetails", so the button's enabled state
+	        // follows that flag.
+	        btnDetails.Bind (new NSString ("enabled"), this, "canShowDetails", ObjectHelper.NSDictionaryEmpty);
         }
 
         public new ConnectionErrorView View => (ConnectionErrorView)base.View;
