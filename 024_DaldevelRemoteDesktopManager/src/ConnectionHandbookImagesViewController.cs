@@ -197,8 +197,10 @@ namespace Daldevel.RemoteDesktopManager
                         SelectedItem = Images.FirstOrDefault(s => s.Item.Filename == imageItem.Filename);
                     });
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    LogManager.LogError(ex);
+                    Kernel.UIService.ShowErrorMessage(ex.Message);
                     return;
                 }
             }, true, true);
