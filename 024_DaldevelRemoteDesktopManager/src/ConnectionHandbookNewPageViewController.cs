@@ -70,9 +70,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				this.WillChangeValue(nameof(IsCustomTemplate));
+				this.WillChangeValue("isCustomTemplate");
 				this._isCustomTemplate = value;
-				this.DidChangeValue(nameof(IsCustomTemplate));
+				this.DidChangeValue("isCustomTemplate");
 			}
 		}
 		
@@ -100,9 +100,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				this.WillChangeValue(nameof(SelectedTemplate));
+				this.WillChangeValue("selectedTemplate");
 				this._selectedTemplate = value;
-				this.DidChangeValue(nameof(SelectedTemplate));
+				this.DidChangeValue("selectedTemplate");
 			}
 		}
 
@@ -163,12 +163,12 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				this.WillChangeValue(nameof(SelectedTemplateType));
+				this.WillChangeValue("templateType");
 				this._selectedTemplateType = value;
 				// Keeps IsCustomTemplate in step with the type so any UI bound to it updates in
 				// the same change.
 				this.UpdateIsCustomTemplate();
-				this.DidChangeValue(nameof(SelectedTemplateType));
+				this.DidChangeValue("templateType");
 			}
 		}
 
@@ -181,10 +181,10 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				// Notifies under "templatesToDisplay", not the exported key "templates".
-				this.WillChangeValue("templatesToDisplay");
+				// Notifies under the exported key "templates".
+				this.WillChangeValue("templates");
 				this._templates = value;
-				this.DidChangeValue("templatesToDisplay");
+				this.DidChangeValue("templates");
 			}
 		}
 
