@@ -205,7 +205,7 @@ namespace Daldevel.RemoteDesktopManager
             // selecting the new item has no effect.
             changed = true;
             HandbookPages = pageCollection.ToArray();
-            acPages.SelectedObjects = new NSObject[] {item};
+            acPages.SelectedObjects = new NSObject[] {items.First(_ => ReferenceEquals(_.Page, currentPage))};
         }
 
         [Action("butDeleteClick:")]
