@@ -168,9 +168,9 @@ namespace Daldevel.RemoteDesktopManager
             get { return m_blnChanged; }
             set
             {
-                WillChangeValue("Changed");
+                WillChangeValue("changed");
                 m_blnChanged = value;
-                DidChangeValue("Changed");
+                DidChangeValue("changed");
             }
         }
 
@@ -246,7 +246,7 @@ namespace Daldevel.RemoteDesktopManager
         [Action("butBoldClick:")]
         private void OnBoldButtonClick(NSObject sender)
         {
-            OnFormatClick("<b>", "<b>");
+            OnFormatClick("<b>", "</b>");
         }
 
         [Action("butBulletedListClick:")]
@@ -455,9 +455,8 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             m_lstHandbookPages.Add(newPage);
-            // The backing field is set directly here, so no key-value change notice is sent for
-            // "changed" as it would be through the Changed property.
-            m_blnChanged = true;
+            // Set through the Changed property so a key-value change notice is sent for "changed".
+            Changed = true;
 
             RefreshHandbookPageList();
             UpdateButtonStates();
@@ -670,6 +669,7 @@ namespace Daldevel.RemoteDesktopManager
                         // Update current page in collection before save
                         if (!SaveCurrentPage())
                             return;
+                        UpdateCurrentPageData();
 
                         foreach (var ManualUserConnectionPage in m_lstHandbookPages)
                         {
@@ -678,14 +678,14 @@ namespace Daldevel.RemoteDesktopManager
                         }
 						try
 						{
-							// A save error is only logged. The history is still refreshed and
-							// Changed is cleared below, so a failed save is not reported as
-							// pending.
+							// A save error is logged and the method returns, so Changed stays
+							// set and the changes remain pending.
 							HandbookManager.SaveHandbookPagesToConnection(m_lstHandbookPages.ToArray(), m_connection);
 						}
 						catch (Exception e)
 						{
 							LogHelper.LogException(e);
+							return;
 						}
 
                         RefreshHistoryList();
@@ -714,6 +714,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
 
             acHistory.RemoveObserver(this, "selectedObjects", IntPtr.Zero);
+            Daldevel.RemoteDesktopManager.Managers.ConnectionManager.CurrentConnectionChanged -= OnCurrentConnectionChanged;
             return true;
         }
 
@@ -893,7 +894,7 @@ namespace Daldevel.RemoteDesktopManager
                 // A GUID in its standard "D" form is 36 characters long. The text after the prefix
                 // is read as an id only when it fits; otherwise the whole remainder is treated as
                 // a page name.
-                if (index + 36 < url.Length)
+                if (index + "Pages://page?id=".Length + 36 <= url.Length)
                 {
                     if (Guid.TryParse(url.Substring(index + "Pages://page?id=".Length, 36), out selectedPageId))
                     {
@@ -1222,17 +1223,16 @@ namespace Daldevel.RemoteDesktopManager
 
         private void OnPreviewDelayElapsed(Task task)
         {
-            // The preview reload is queued to the main thread, but the stopwatch stop and the
-            // clearing of m_previewTask below run right away on the continuation thread, before
-            // that reload happens.
+            // The stopwatch stop, the clearing of m_previewTask, the page data update and the
+            // preview reload all run together on the main thread, in order with edits.
             NSApplication.SharedApplication.InvokeOnMainThread(() =>
             {
+                m_previewDelay.Stop();
+                m_previewTask = null;
+                UpdateCurrentPageData();
                 UpdatePreviews();
                 UpdateButtonStates();
             });
-
-            m_previewDelay.Stop();
-            m_previewTask = null;
         }
 
         private void SplitButtonAction()
