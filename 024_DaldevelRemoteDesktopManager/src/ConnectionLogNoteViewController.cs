@@ -83,7 +83,8 @@ namespace Daldevel.RemoteDesktopManager
 
             // Run once at load so OK starts disabled when there is no initial message.
             ValidateOK();
-            Title = UIResources.FrmConnectionLogNote_WizardTitle;
+            if (Title == null)
+                Title = UIResources.FrmConnectionLogNote_WizardTitle;
         }
 
         /// <summary>
