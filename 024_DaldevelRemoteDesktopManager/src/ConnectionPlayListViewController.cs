@@ -82,7 +82,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             SelectGroupController ctrl = new SelectGroupController();
             ctrl.ShowSessionGroup = true;
-            // Several groups may be picked; their names are joined into one group path below.
+            // Several groups may be picked; their paths are joined with the group separator below.
             ctrl.AllowsMultipleSelection = true;
 
             // The picker lists the private connections when that vault is current, otherwise the
@@ -108,9 +108,9 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (!string.IsNullOrEmpty(groupText))
                     {
-                        // Separator goes only between names, e.g. "A" and "B" give "A\B" with no
-                        // leading or trailing backslash.
-                        groupText += "\\";
+                        // Separator goes only between paths, e.g. "A" and "B" give "A;B" with no
+                        // leading or trailing separator.
+                        groupText += Separators.Group;
                     }
 
                     groupText += groupNode.Tag.ToString();
