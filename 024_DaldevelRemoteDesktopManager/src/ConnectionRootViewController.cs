@@ -329,7 +329,7 @@ namespace Daldevel.RemoteDesktopManager
         public bool ShowPrivateVault
         {
             get { return pvCredentialsShowPrivateVault; }
-            set { this.WillChangeValue("showPrivateVault"); pvCredentialsShowPrivateVault = value; this.DidChangeValue("showPrivateVault"); }
+            set { this.WillChangeValue("showPrivateVaultText"); pvCredentialsShowPrivateVault = value; this.DidChangeValue("showPrivateVaultText"); }
         }
 
         [Export("showSelectFromList")]
