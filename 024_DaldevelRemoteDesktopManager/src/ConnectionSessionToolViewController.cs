@@ -154,9 +154,13 @@ namespace Daldevel.RemoteDesktopManager
 
             if (ConnectionModel.Image == null)
             {
-                // Assumes GetDefaultImages returns at least one image here; an empty result would
-                // throw.
-                ipImage.Image = GetDefaultImages()[0].Image.ToNSImage();
+                // GetDefaultImages may return no image here; the image is then left unset.
+                RDMImage[] defaultImages = GetDefaultImages();
+
+                if (defaultImages.Length > 0)
+                {
+                    ipImage.Image = defaultImages[0].Image.ToNSImage();
+                }
             }
 
             //unable to use the base class event since it is raise too early
@@ -180,7 +184,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // Verify that name is not empty
-            if (string.IsNullOrEmpty(ConnectionModel.Name))
+            if (string.IsNullOrWhiteSpace(ConnectionModel.Name))
             {
                 // An empty name passes only when a default name exists, which is filled in below.
                 if (string.IsNullOrWhiteSpace(DefaultName))
