@@ -83,13 +83,12 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			get
 			{
-                if (this.acDataProviders.SelectedObjects == null) 
+                if (this.acDataProviders.SelectedObjects == null || this.acDataProviders.SelectedObjects.Length == 0) 
                 {
                     return string.Empty;
                 }
 			    
-			    // Only the first selected object is used. An empty but non-null selection array
-			    // would throw here.
+			    // Only the first selected object is used.
 			    return (string)((ListItem)this.acDataProviders.SelectedObjects[0]).Text;
 			}
 			set
@@ -256,7 +255,7 @@ namespace Daldevel.RemoteDesktopManager
                     {
 						string value;
 						
-						if (this.acDataSources.SelectedObjects == null) 
+						if (this.acDataSources.SelectedObjects == null || this.acDataSources.SelectedObjects.Length == 0) 
 						{
 							value = string.Empty;
 						}
@@ -281,7 +280,7 @@ namespace Daldevel.RemoteDesktopManager
                     {
 						string value;
 						
-						if (this.acDataProviders.SelectedObjects == null) 
+						if (this.acDataProviders.SelectedObjects == null || this.acDataProviders.SelectedObjects.Length == 0) 
 						{
 							value = string.Empty;
 						}
