@@ -339,6 +339,15 @@ namespace Daldevel.RemoteDesktopManager
             pvVerifiedBy.TextField.Unbind("editable");
             pvVerifiedBy.TextField.Unbind("value");
             pvVerifiedBy.TextField.Unbind("placeholderString");
+            pvValidFromMonth.TextField.Unbind("editable");
+            pvValidFromMonth.TextField.Unbind("value");
+            pvValidFromMonth.TextField.Unbind("placeholderString");
+            pvValidFromYear.TextField.Unbind("editable");
+            pvValidFromYear.TextField.Unbind("value");
+            pvValidFromYear.TextField.Unbind("placeholderString");
+            pvSecureCode.TextField.Unbind("editable");
+            pvSecureCode.TextField.Unbind("value");
+            pvSecureCode.TextField.Unbind("placeholderString");
 
             return true;
         }
