@@ -33,11 +33,11 @@ namespace Daldevel.RemoteDesktopManager
 				// Raises key-value change notices around the assignment so Cocoa bindings on
 				// "reason" see the new value; setting the field directly would leave bound
 				// controls stale.
-				WillChangeValue(nameof(Reason));
+				WillChangeValue("reason");
 				
 				_reason = value;
 
-				DidChangeValue(nameof(Reason));
+				DidChangeValue("reason");
 			}
 		}
 
