@@ -132,11 +132,11 @@ namespace Daldevel.RemoteDesktopManager
 			passwordView.ShowToggleButton = true;
 
 			// When "use my account settings" is on, the password box is hidden, because the
-			// per-user vault login is used instead. The Hidden binding negates the same key so
-			// that both bindings stay in step.
+			// per-user vault login is used instead. The Hidden binding uses the same key
+			// directly, without negation.
 			passwordView.TextField.Bind("Value", this, "ConnectionModel.Credentials.CyberArkPassword", null);
 			passwordView.Bind("Visible", this, "ConnectionModel.Credentials.CyberArkUseMyAccountSettings",null);
-			passwordView.Bind("Hidden", this, "ConnectionModel.Credentials.CyberArkUseMyAccountSettings", new NSObjectExtensions.BindingOptions() { ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName });
+			passwordView.Bind("Hidden", this, "ConnectionModel.Credentials.CyberArkUseMyAccountSettings", null);
 
 			// Either key changing can flip both edit flags, so both keys are observed and
 			// recomputed together.
@@ -290,6 +290,7 @@ namespace Daldevel.RemoteDesktopManager
 				if (sessionToken == null)
 				{
 					MessageBox.ShowErrorMessage(MsgResources.CyberArkUnableToConnectToServer);
+					return;
 				}
 
 				var (safes, _) = CyberArkManager.GetSafes(sessionToken, 4000, 0);
