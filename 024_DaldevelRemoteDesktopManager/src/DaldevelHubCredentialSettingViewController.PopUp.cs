@@ -108,8 +108,11 @@ namespace Daldevel.RemoteDesktopManager
 
             var t = await HubClientUtils.GetPasswordHubUrls(OptionManager.Options.RDMOUrl, username, bearerToken);
 
-            // Emptied before the error checks, so a failed lookup leaves the pop-up with no items.
-            this._pbHost.NativeButton.RemoveAllItems();
+            // Emptied only after a successful lookup, so a failed lookup keeps the current items.
+            if (t.Item2 == null && t.Item1 != null)
+            {
+                this._pbHost.NativeButton.RemoveAllItems();
+            }
 
             if (t.Item2 != null)
             {
