@@ -76,9 +76,9 @@ namespace Daldevel.RemoteDesktopManager
 
             UILabelCell lblHost = new UILabelCell(UIResources.lblHost, 200f, true);
             _pbHost = new UIPopUpButtonCell(250f);
-            // Binds the pop-up to the hub server string; the selected item is written back through
-            // SelectHost.
-            _pbHost.NativeButton.Bind("PopUpHosts", this, nameof(ConnectionModel) + "." + nameof(ConnectionModel.Credentials) + "." + nameof(ConnectionModel.Credentials.DaldevelHubServer));
+            // Binds the pop-up's selected value to the hub server; the selected item is written back through
+            // selectedHost.
+            _pbHost.NativeButton.Bind("selectedValue", this, "selectedHost");
             _pbHost.RightPadding = 1f;
 
             _btnShowHost = new UIButtonCell(NSImage.ImageNamed(NSImageName.RefreshTemplate), false);
