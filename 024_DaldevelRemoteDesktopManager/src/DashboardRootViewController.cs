@@ -33,6 +33,11 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         string html = string.Empty;
 
+        /// <summary>
+        /// Counts LoadHtml calls so that only the most recent admin build replaces the page.
+        /// </summary>
+        int htmlGeneration;
+
         public DashboardRootViewController(IntPtr handle) : base(handle)
         {
         }
@@ -187,6 +192,7 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         public void LoadHtml(bool doQuickLoad)
         {
+            var generation = ++this.htmlGeneration;
             if (doQuickLoad)
             {
                 using (var sw = DebugStopwatchManager.Create("LOADING BASE HTML", true, ProfilerLevel.DEBUG))
@@ -202,11 +208,17 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     using (var sw = DebugStopwatchManager.Create("Thread: LoadAllAdminData", true, ProfilerLevel.DEBUG))
                     {
-                        this.html = RootDashboardOverviewManager.GenerateHtml(true);
+                        var adminHtml = RootDashboardOverviewManager.GenerateHtml(true);
                         // WebView must be touched on the main thread, so the load is marshalled
                         // back after the HTML is built off-thread.
                         ThreadManager.Invoke(() =>
                         {
+                            if (generation != this.htmlGeneration)
+                            {
+                                return;
+                            }
+
+                            this.html = adminHtml;
                             this.wvAdminPanel.MainFrame.LoadHtmlString(this.html, null);
                         });
                     }
