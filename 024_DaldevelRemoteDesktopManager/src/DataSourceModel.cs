@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager
                         this.selectionIndex = i;    
                     }      
                 }
-                else if (item.ID == Program.Properties.AutoOpenDataSourceID)
+                else if (dataSourceId == null && item.ID == Program.Properties.AutoOpenDataSourceID)
                 {
                     dataSourceId = item.ID;
                     this.selectionIndex = i;
