@@ -87,8 +87,16 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (!string.IsNullOrEmpty(filePath))
                 {
-                    // One password per line; ReadAllLines on import reads the same format back.
-                    IO.File.WriteAllLines(filePath, _passwords.ToArray());
+                    try
+                    {
+                        // One password per line; ReadAllLines on import reads the same format back.
+                        IO.File.WriteAllLines(filePath, _passwords.ToArray());
+                    }
+                    catch (Exception ex)
+                    {
+                        LogManager.LogSilentError(ex);
+                        Kernel.UIService.ShowErrorMessage(ex.Message, false);
+                    }
                 }
             }, true, null);
 	    }
