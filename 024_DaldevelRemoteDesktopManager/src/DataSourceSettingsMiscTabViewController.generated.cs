@@ -79,9 +79,9 @@ namespace Daldevel.RemoteDesktopManager
 				foreach (var keyword in frm.Keywords.Where(keyword => keyword.Selected))
 				{
 					if (keyword.Text.Contains(RemoteConstants.Separator))
-						res += string.Format(RemoteConstants.Separator + keyword.Text + RemoteConstants.Separator, new string[] { }) + RemoteConstants.Separator;
+						res += RemoteConstants.Separator + keyword.Text + RemoteConstants.Separator + RemoteConstants.Separator;
 					else
-						res += string.Format(keyword.Text) + RemoteConstants.Separator;
+						res += keyword.Text + RemoteConstants.Separator;
 				}
 				
 				res = res.TrimEnd();
