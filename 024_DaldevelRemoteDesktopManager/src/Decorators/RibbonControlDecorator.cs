@@ -1930,8 +1930,8 @@ namespace Daldevel.RemoteDesktopManager.Decorators
 				ButResetLayout =  AddBarButtonItem(RibbonPageWindowWindows, Program.MainMenuManager.MnuResetLayout, RibbonItemStyles.Default);
 			}
 
-			// The Windows group is passed twice in this array.
-			RibbonPage page = CreateRibbonTabPage(StringTables.ApplicationToolbar.RibbonTabPageWindow.Key, Properties.UIResources.mnuWindow, new RibbonPageGroup[] { RibbonPageWindowWindows, RibbonPageWindowWindows, RibbonPageWindowTreeView });
+			// The Windows group comes before the Tree View group in this array.
+			RibbonPage page = CreateRibbonTabPage(StringTables.ApplicationToolbar.RibbonTabPageWindow.Key, Properties.UIResources.mnuWindow, new RibbonPageGroup[] { RibbonPageWindowWindows, RibbonPageWindowTreeView });
 		}
 		public BarButtonItem ButChangeCurrentPassword {
 			get {
