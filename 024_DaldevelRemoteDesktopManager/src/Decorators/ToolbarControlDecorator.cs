@@ -193,7 +193,7 @@ namespace Daldevel.RemoteDesktopManager.Decorators
             };
 
             // mandatory for having a mouse down 
-            templateItem.Bind(new NSString("enabled"), button, new NSString("enabled"), null);
+            button.Bind(new NSString("enabled"), templateItem, new NSString("enabled"), null);
             
             return new ToolbarItemInfo()
             {
