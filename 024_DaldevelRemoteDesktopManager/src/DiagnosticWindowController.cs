@@ -583,8 +583,8 @@ namespace Daldevel.RemoteDesktopManager
                 // OS is supported.
                 infoMessage.AppendLine(String.Format("{0}: {1}", this.OSInfo, this.FormatYesNo(this.IsSupportedOS)));
                 infoMessage.AppendLine(String.Format("{0}: {1}", Properties.UIResources.lblIsAdministrator, this.FormatYesNo(SecurityManager.IsAdministrator)));
-                infoMessage.AppendLine(String.Format("{0}: {1}", Properties.UIResources.lblIsSystemAdministrator, this.FormatYesNo(ConnectionManager.DataSource != null && ConnectionManager.DataSource.IsAdvancedDataSource && ConnectionManager.DataSource.Security.IsSystemAdministrator)));
-                infoMessage.AppendLine(String.Format("{0}: {1}", Properties.UIResources.lblIsDatabaseAdministrator, this.FormatYesNo(ConnectionManager.DataSource != null && ConnectionManager.DataSource.IsAdvancedDataSource && ConnectionManager.DataSource.Security.IsDatabaseAdministrator)));
+                infoMessage.AppendLine(String.Format("{0}: {1}", Properties.UIResources.lblIsSystemAdministrator, this.FormatYesNo(this.IsSystemAdministrator)));
+                infoMessage.AppendLine(String.Format("{0}: {1}", Properties.UIResources.lblIsDatabaseAdministrator, this.FormatYesNo(this.IsDatabaseAdministrator)));
                 infoMessage.AppendLine(String.Format("{0}: {1}", Properties.UIResources.lblWorkspaceSize, this.WorkspaceSize));
                 infoMessage.AppendLine(String.Format("{0}: {1}", Properties.UIResources.lblSupportsAutomaticGraphicsSwitching, this.FormatYesNo(OptionManager.Options.SupportsAutomaticGraphicsSwitching)));
                 infoMessage.AppendLine(String.Format("{0}: {1}", Properties.UIResources.lblIsInternetConnected, this.FormatYesNo(Kernel.ApplicationService.IsInternetConnected)));
