@@ -113,7 +113,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (File.Exists(_destinationPath))
             {
-                NSWorkspace.SharedWorkspace.SelectFile(_destinationPath, _destinationPath);
+                NSWorkspace.SharedWorkspace.SelectFile(_destinationPath, Path.GetDirectoryName(_destinationPath));
             }
         }
 
@@ -193,7 +193,7 @@ namespace Daldevel.RemoteDesktopManager
             if (_rate > 0 )
             {
                 var time = secondLeft / _rate;
-                _progressInfo_ = string.Format("{0} of {1} ({2}/{3}), {4}",
+                _progressInfo_ = string.Format("{0} {1} {2} ({3}/s), {4}",
                     FormatManager.FormatByteToString(_progress_, false, false),
                     UIResources.lblOf,
                     FormatManager.FormatByteToString(_expectedSize, false, false),
@@ -256,6 +256,14 @@ namespace Daldevel.RemoteDesktopManager
 
             private void _rateTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
             {
+                // A cancelled download reports nothing further, so the timer ends itself here.
+                if (_parentControl._canceled)
+                {
+                    _rateTimer.Stop();
+                    _rateTimer.Dispose();
+                    return;
+                }
+
                 var progress = _parentControl._progress_;
                 var diff = progress - this._lastProgress;
                 this._lastProgress = progress;
@@ -310,6 +318,7 @@ namespace Daldevel.RemoteDesktopManager
                 { 
                     // A response can come again after a redirect, so the count restarts.
                     _parentControl._progress_ = 0;
+                    this._lastProgress = 0;
                     _parentControl._expectedSize = response.ExpectedContentLength;
                     _parentControl.RefreshProgressInfo();
                 });
