@@ -75,7 +75,7 @@ namespace Daldevel.RemoteDesktopManager
 
         void LoadValues()
         {
-            UserToken = ConnectionModel.DropBox.UserToken;
+            UserToken = _userToken = ConnectionModel.DropBox.UserToken;
             txtEmail.StringValue = ConnectionModel.DropBox.Email;
         }
 
@@ -98,8 +98,10 @@ namespace Daldevel.RemoteDesktopManager
 	            ConnectionModel.DropBox.UserToken = _userToken;
                 this.lblAccountStatus.StringValue = string.Format(MsgResources.TheAccountHasBeenValidatedShouldWorkProperly, this.txtEmail.StringValue);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.lblAccountStatus.StringValue = MsgResources.TheAccountNotValidatedYet;
+                ModernMessageBox.ShowMessage(ex.GetBaseException().Message, null, MessageBoxIcon.Warning);
             }
         }
 
