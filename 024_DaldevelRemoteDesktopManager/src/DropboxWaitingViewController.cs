@@ -59,6 +59,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Closes with Cancel itself and returns false so the host does not also treat this as
 			// OK.
+			_timer.Dispose();
 			this.progressIndicator.StopAnimation(this);
 			DialogHost?.Close(System.Windows.Forms.DialogResult.Cancel);
 			return false;
