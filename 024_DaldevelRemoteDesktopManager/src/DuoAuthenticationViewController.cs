@@ -303,19 +303,23 @@ namespace Daldevel.RemoteDesktopManager
 
 		partial void butDuoPushClick(NSObject sender)
 		{
+			if (_backgroundWorker.IsBusy)
+				return;
 			DuoPushText = UIResources.butSending;
 			DuoPushEnabled = false;
 			Capability = DuoCapability.Push;
 			// The previous result is reset, or the polling loop would exit at once on a stale
 			// Allow or Deny.
 			authenticationStatusResult = null;
-			// RunWorkerAsync throws if the worker is still busy; disabling the clicked button does
-			// not stop the other buttons from starting a second run.
+			// RunWorkerAsync throws if the worker is still busy, so a click during a run is
+			// ignored above.
 			_backgroundWorker.RunWorkerAsync();
 		}
 		
 		partial void butPhoneClick(NSObject sender)
 		{
+			if (_backgroundWorker.IsBusy)
+				return;
 			PhoneText = UIResources.butCalling;
 			PhoneEnabled = false;
 			Capability = DuoCapability.Phone;
@@ -413,6 +417,8 @@ namespace Daldevel.RemoteDesktopManager
 
 		partial void butSendSMSClick(NSObject sender)
 		{
+			if (_backgroundWorker.IsBusy)
+				return;
 			SendSMSText = UIResources.lblSent;
 			SendSMSEnabled = false;
 			Capability = DuoCapability.Sms;
