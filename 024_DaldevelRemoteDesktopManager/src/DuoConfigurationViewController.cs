@@ -388,9 +388,9 @@ namespace Daldevel.RemoteDesktopManager
 			_txid = result.TxID;
 
 			// RunWorkerAsync throws InvalidOperationException if the worker is still busy, so a
-			// second auth button pressed while polling reaches this call with the first poll still
-			// running.
-			_duoPoussePasscodeListener.RunWorkerAsync();
+			// running poll is left to continue with the new transaction id.
+			if (!_duoPoussePasscodeListener.IsBusy)
+				_duoPoussePasscodeListener.RunWorkerAsync();
 		}
 
 		/// <summary>
@@ -615,8 +615,9 @@ namespace Daldevel.RemoteDesktopManager
 			Process.Start(_wlEnrollUrl);
 
 			// Polls preauthentication in the background until the user finishes enrolling in the
-			// browser; a second click while it runs makes RunWorkerAsync throw.
-			_duoStatusListener.RunWorkerAsync();
+			// browser; a second click while it runs leaves the running poll in place.
+			if (!_duoStatusListener.IsBusy)
+				_duoStatusListener.RunWorkerAsync();
 		}
 	}
 }
