@@ -64,9 +64,8 @@ namespace Daldevel.RemoteDesktopManager
 			// Continuous updates push each keystroke into AlarmCode, so the OK check sees current
 			// text without the field losing focus.
 			pvAlarmCode.TextField.Bind("Value".ToNSString(), this, "alarmValueModel.AlarmCode", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-			// Goes through the negate transformer, so the field is enabled when isEditable is
-			// false.
-			pvAlarmCode.TextField.Bind("Enabled".ToNSString(), this, "isEditable", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			// The field is enabled when isEditable is true.
+			pvAlarmCode.TextField.Bind("Enabled".ToNSString(), this, "isEditable", ObjectHelper.NSDictionaryEmpty);
 			pvAlarmCode.TextField.Bind("ResourceId".ToNSString(), this, "isEditable", ObjectHelper.NSDictionaryEmpty);
 			pvAlarmCode.TouchConnection = connectionGateway;
 		}
@@ -100,9 +99,10 @@ namespace Daldevel.RemoteDesktopManager
 			if (!base.Release())
 				return false;
 
-			// Unbinds Value and Enabled but not ResourceId.
+			// Unbinds Value, Enabled and ResourceId.
 			pvAlarmCode.TextField.Unbind("Value".ToNSString());
 			pvAlarmCode.TextField.Unbind("Enabled".ToNSString());
+			pvAlarmCode.TextField.Unbind("ResourceId".ToNSString());
 
 			return true;
 		}
