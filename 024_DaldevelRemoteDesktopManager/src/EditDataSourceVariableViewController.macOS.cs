@@ -40,7 +40,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (dataSourceVariable != null)
             {
-                CurrentVariable.Name = dataSourceVariable.Name;
+                CurrentVariable.Name = dataSourceVariable.Name.Replace("$", string.Empty);
                 CurrentVariable.DataSourceVariableDescription = dataSourceVariable.DataSourceVariableDescription;
                 CurrentVariable.Value = dataSourceVariable.Value;
             }
