@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager {
 			// Protected codes cannot be typed into, because the negated isProtected value drives
 			// "editable".
 			pvDoorCode.TextField.Bind("editable", this, "doorCodeValueModel.isProtected", new NSDictionary(AppkitConstants.NSValueTransformerNameBindingOption, AppkitConstants.NSNegateBooleanTransformerName));
-			pvDoorCode.TextField.Bind("hidden", this, "self", ObjectHelper.NSDictionaryEmpty);
+			pvDoorCode.TextField.Bind("enabled", this, "isEditable", ObjectHelper.NSDictionaryEmpty);
 			pvDoorCode.TouchConnection = connection;
 		}
 
@@ -117,6 +117,7 @@ namespace Daldevel.RemoteDesktopManager {
 			// observing it.
 			pvDoorCode.TextField.Unbind ("value");
 			pvDoorCode.TextField.Unbind ("editable");
+			pvDoorCode.TextField.Unbind ("enabled");
 			return true;
 		}
 
