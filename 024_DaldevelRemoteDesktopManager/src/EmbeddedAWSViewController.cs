@@ -553,7 +553,6 @@ namespace Daldevel.RemoteDesktopManager
         public override void ViewDidLoad()
         {
             InitViewControllers();
-            CreateTreeNodes();
 
             // One entry per region the SDK knows. The default region is matched against these by
             // endpoint identity.
@@ -561,10 +560,12 @@ namespace Daldevel.RemoteDesktopManager
             var defaultRegion = GetAwsDefaultRegion(Connection.Aws.DefaultRegionEndpoint);
             SelectedRegion = Regions.FirstOrDefault(region => region.Endpoint == defaultRegion);
 
+            CreateTreeNodes();
+
             // Assigns the stored value back to itself so the setter enables the timer when auto
             // refresh was left on.
             AutoRefresh = OptionManager.Options.AutoRefreshAwsVirtualMachines;
-            _timerAutoRefresh.Elapsed += (sender, e) => { UpdateViewController(); };
+            _timerAutoRefresh.Elapsed += (sender, e) => { BeginInvokeOnMainThread(UpdateViewController); };
         }
 
         /// <summary>
@@ -577,6 +578,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
+            _timerAutoRefresh.Dispose();
             Terminate();
             return true;
         }
@@ -850,7 +852,7 @@ namespace Daldevel.RemoteDesktopManager
                 // The unfiltered list is kept in _instances so later filtering works from the full
                 // set.
                 _instances = AwsManager.GetRunningInstancesWrapped(AwsApiCallInfo, out awsErrorInfo);
-                _awsInstanceViewController.LoadDataInControls(_instances);
+                FilterList();
 
                 // A dialog appears only when the error info carries an error code. Error info
                 // without a code is ignored.
