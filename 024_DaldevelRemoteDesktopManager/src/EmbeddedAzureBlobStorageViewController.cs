@@ -414,6 +414,13 @@ namespace Daldevel.RemoteDesktopManager
 
                     foreach (var node in cnodes)
                     {
+                        // An item moved into the folder or container that already holds it would
+                        // be copied onto itself and then deleted, so it is left where it is.
+                        if (move && !string.IsNullOrEmpty(node.Path) && string.Equals(node.Container, targetNode.Container) && string.Equals(StringUtils.NullToEmpty(Path.GetDirectoryName(node.Path.TrimEnd('/'))), StringUtils.NullToEmpty(targetNode.Path).TrimEnd('/')))
+                        {
+                            continue;
+                        }
+
                         bool success = false;
                         if (node.Directory)
                         {
@@ -497,13 +504,13 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     // The finally block removes the entry even if the loop throws, so
                     // taskCollection only tracks running work.
-                    taskCollection.Remove(currentGuid);
+                    lock (taskCollection) { taskCollection.Remove(currentGuid); }
                 }
             });
 
             // The task is registered before Start, so the Remove in its finally block always finds
             // the entry.
-            taskCollection.Add(currentGuid, task);
+            lock (taskCollection) { taskCollection.Add(currentGuid, task); }
             task.Start();
         }
 
@@ -589,11 +596,11 @@ namespace Daldevel.RemoteDesktopManager
                 }
                 finally
                 {
-                    taskCollection.Remove(currentGuid);
+                    lock (taskCollection) { taskCollection.Remove(currentGuid); }
                 }
             });
 
-            taskCollection.Add(currentGuid, task);
+            lock (taskCollection) { taskCollection.Add(currentGuid, task); }
             task.Start();
         }
 
@@ -724,7 +731,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
                 finally
                 {
-                    taskCollection.Remove(currentGuid);
+                    lock (taskCollection) { taskCollection.Remove(currentGuid); }
                     // The transfer row is completed on the UI thread from the finally block, so it
                     // leaves the in-progress state even when an exception escapes the loop.
                     var transfer = trTransfers.GetTransfer(currentGuid);
@@ -738,7 +745,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
             });
 
-            taskCollection.Add(currentGuid, task);
+            lock (taskCollection) { taskCollection.Add(currentGuid, task); }
             // The transfer row is added before Start, so GetTransfer in the finally block can find
             // it.
             trTransfers.AddTransfer(currentGuid, targetNode.Path, string.Join(Environment.NewLine, cnodes.Select((item) => item.Path)), true, UIResources.lblDownloading);
@@ -896,7 +903,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
                 finally
                 {
-                    taskCollection.Remove(currentGuid);
+                    lock (taskCollection) { taskCollection.Remove(currentGuid); }
                     var transfer = trTransfers.GetTransfer(currentGuid);
                     if (transfer != null)
                     {
@@ -908,7 +915,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
             });
 
-            taskCollection.Add(currentGuid, task);
+            lock (taskCollection) { taskCollection.Add(currentGuid, task); }
             trTransfers.AddTransfer(currentGuid, string.Join(Environment.NewLine, cpaths), Path.Combine(targetNode.Container, targetNode.Path), false, UIResources.lblUploading);
             task.Start();
         }
@@ -959,8 +966,8 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Returns false when the local file is missing or the upload throws. The return value of
-        /// Upload itself is not checked.
+        /// Returns false when the local file is missing, the upload throws or Upload itself
+        /// returns false.
         /// </summary>
         private bool RemoteUploadFile(string path, string container, string remotedir)
         {
@@ -974,6 +981,10 @@ namespace Daldevel.RemoteDesktopManager
             try
             {
                 bool uploaded = AzureStorageManager.Upload(AccountInfo, container, path, Path.Combine(remotedir, fileName));
+                if (!uploaded)
+                {
+                    return false;
+                }
             }
             catch (Exception ex)
             {
@@ -1206,8 +1217,19 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
+            List<IListBlobItem> items;
+            try
+            {
+                items = AzureStorageManager.ListAll(AccountInfo, node.Container, node.Path).Cast<IListBlobItem>().ToList();
+            }
+            catch (Exception ex)
+            {
+                this.LogAsync(GetExceptionErrorMessage(ex));
+                return;
+            }
+
             List<AzureNode> nodes = new List<AzureNode>();
-            foreach (IListBlobItem item in AzureStorageManager.ListAll(AccountInfo, node.Container, node.Path))
+            foreach (IListBlobItem item in items)
             {
                 // Entries with the configured file extension are hidden from the tree.
                 if (item.Uri.LocalPath.EndsWith(Properties.Settings.FileExtension, StringComparison.OrdinalIgnoreCase))
@@ -1318,13 +1340,22 @@ namespace Daldevel.RemoteDesktopManager
                         node.Parent.RefreshChildren();
                     });
                 }
+                catch (Exception ex)
+                {
+                    Managers.LogManager.LogError(ex);
+                    this.LogAsync(GetExceptionErrorMessage(ex));
+                    ThreadManager.Invoke(() =>
+                    {
+                        node.Parent.RefreshChildren();
+                    });
+                }
                 finally
                 {
-                    taskCollection.Remove(currentGuid);
+                    lock (taskCollection) { taskCollection.Remove(currentGuid); }
                 }
             });
 
-            taskCollection.Add(currentGuid, task);
+            lock (taskCollection) { taskCollection.Add(currentGuid, task); }
             task.Start();
         }
 
@@ -1545,9 +1576,13 @@ namespace Daldevel.RemoteDesktopManager
         [Action("mnuRenameClick:")]
         private void mnuRenameClick(NSObject sender)
         {
-            // This dereferences the clicked node without a null check, so it assumes the menu was
-            // opened on a row.
-            int selectedRow = ListViewFindRow2(FileUtils.Combine(ovRemoteFilesClickedNode.Container, ovRemoteFilesClickedNode.Path));
+            // Without a clicked row, the first selected node is used instead.
+            AzureNode clickedNode = ovRemoteFilesClickedNode ?? ovRemoteFilesSelectedNodes.FirstOrDefault();
+            if (clickedNode == null)
+            {
+                return;
+            }
+            int selectedRow = ListViewFindRow2(FileUtils.Combine(clickedNode.Container, clickedNode.Path));
             if (selectedRow > -1)
             {
                 //Get the AzureNode representing this row
