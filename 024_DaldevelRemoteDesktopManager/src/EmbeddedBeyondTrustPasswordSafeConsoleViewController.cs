@@ -192,9 +192,8 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			// Check-in needs an existing request that is no longer pending. A request with an id
-			// but a null status would throw here, so status and id are always set and cleared
-			// together elsewhere.
-			btCheckInRequest.Enabled = CurrentAccount != null && !string.IsNullOrEmpty(CurrentAccount.RequestId) && CurrentAccount.RequestStatus.ToLowerInvariant() != "pending";
+			// but no status yet is treated as not pending.
+			btCheckInRequest.Enabled = CurrentAccount != null && !string.IsNullOrEmpty(CurrentAccount.RequestId) && CurrentAccount.RequestStatus?.ToLowerInvariant() != "pending";
 
 			// Plain open is offered only while the request's access type is neither RDP nor SSH,
 			// which includes accounts with no request yet (a null type).
@@ -205,7 +204,7 @@ namespace Daldevel.RemoteDesktopManager
 			// same request.
 			miTileOpenThroughProxy.Enabled = CurrentAccount != null && CurrentAccount.RequestAccessType != "WebSite";
 
-			mnuActionsRequest.Enabled = CurrentAccount != null && !string.IsNullOrEmpty(CurrentAccount.RequestId) && CurrentAccount.RequestStatus.ToLowerInvariant() != "pending";
+			mnuActionsRequest.Enabled = CurrentAccount != null && !string.IsNullOrEmpty(CurrentAccount.RequestId) && CurrentAccount.RequestStatus?.ToLowerInvariant() != "pending";
 
 			mnuActionsOpen.Enabled = CurrentAccount != null && (CurrentAccount.RequestAccessType != "RDP" && CurrentAccount.RequestAccessType != "SSH");
 			mnuActionsOpenProxy.Enabled = CurrentAccount != null && CurrentAccount.RequestAccessType != "WebSite";
@@ -243,7 +242,7 @@ namespace Daldevel.RemoteDesktopManager
                     pbLoading.StartAnimation(null);
                     // The bindings are cleared on the UI thread before the new list arrives. The
                     // table itself reads _accounts, not the bindings, so rows stay visible until
-                    // ReloadTable runs.
+                    // the new list is in place.
                     _bindings.Clear();
                     if (EmbeddedContainer != null)
                     {
@@ -258,8 +257,13 @@ namespace Daldevel.RemoteDesktopManager
                 // source and delegate look it up again on each call, so they see the new list
                 // after the reload. If login or the fetch throws, _accounts keeps the previous
                 // list and the error is only logged.
-                _accounts = BeyondTrustPasswordSafeConsoleHelper.GetManagedAccounts(cred).ToList();
-                _bindings.AddRange(_accounts);
+                var accounts = BeyondTrustPasswordSafeConsoleHelper.GetManagedAccounts(cred).ToList();
+                ThreadManager.Invoke(() =>
+                {
+                    _accounts = accounts;
+                    TxtSearch_Changed(null, EventArgs.Empty);
+                }, false, false);
+                _bindings.AddRange(accounts);
             }
             catch (Exception ex)
             {
@@ -284,8 +288,8 @@ namespace Daldevel.RemoteDesktopManager
 
                 // Log out runs after the UI is reset, whether the fetch succeeded or not. It runs
                 // outside the try, so an exception thrown here is not caught by this method.
-                BeyondTrustPasswordSafeConsoleHelper.LogOut(cred);
                 _workerLoopDone = false;
+                BeyondTrustPasswordSafeConsoleHelper.LogOut(cred);
             }
         }
 
@@ -298,8 +302,11 @@ namespace Daldevel.RemoteDesktopManager
 
         private void ReloadTable()
         {
-            ThreadManager.Invoke(() => tvConsole.ReloadData(), false, false);
-            SetControlStates();
+            ThreadManager.Invoke(() =>
+            {
+                tvConsole.ReloadData();
+                SetControlStates();
+            }, false, false);
         }
 
         private void mnuActionNew_Click(object sender, EventArgs e)
@@ -485,8 +492,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (!string.IsNullOrEmpty(CurrentAccount.RequestId))
             {
-                // An exception in this block returns before the outer try, so LogOut is not called
-                // on this path either.
+                // An exception in this block logs out and returns before the outer try.
                 try
                 {
                     // The request list is refreshed before the lookup so the status is current
@@ -505,6 +511,7 @@ namespace Daldevel.RemoteDesktopManager
 
 						if (Locator.Current.GetService<IMessageService>().ShowYesNo(MsgResources.TheRequestHasExpiredOrHasBeenDeniedDoYouWantToSubmitANewRequest, false) != System.Windows.Forms.DialogResult.Yes)
                         {
+                            BeyondTrustPasswordSafeConsoleHelper.LogOut(cred);
                             return;
                         }
                     }
@@ -519,6 +526,7 @@ namespace Daldevel.RemoteDesktopManager
                         if (req.Status.ToLowerInvariant() == "pending")
                         {
                             Locator.Current.GetService<IMessageService>().ShowMessage(MsgResources.TheRequestIsPendingPleaseWaitUntilItIsApprovedCanceledOrExpires);
+                            BeyondTrustPasswordSafeConsoleHelper.LogOut(cred);
                             return;
                         }
                         else if (req.Status.ToLowerInvariant() == "approved")
@@ -537,18 +545,20 @@ namespace Daldevel.RemoteDesktopManager
                                     break;
                                 default:
                                     BeyondTrustPasswordSafeConsoleCreateRequestSettingsViewController dialogCurrent = new BeyondTrustPasswordSafeConsoleCreateRequestSettingsViewController(false);
-									var result = DialogHelper.RunSheetForController(dialogCurrent);
-                                    // SetConnectionType and SessionTypeOnly are called after the
-                                    // sheet has already returned. The dialog's SessionType is read
-                                    // afterwards.
+                                    // SetConnectionType and SessionTypeOnly are called before the
+                                    // sheet runs, once the view is loaded so the popup and duration
+                                    // field exist. The dialog's SessionType is read afterwards.
+                                    _ = dialogCurrent.View;
                                     dialogCurrent.SetConnectionType(CurrentAccount.DefaultAccessType);
                                     dialogCurrent.SessionTypeOnly = true;
+									var result = DialogHelper.RunSheetForController(dialogCurrent);
                                     switch (result)
                                     {
                                         case System.Windows.Forms.DialogResult.OK:
                                             requestTypeSwitch = dialogCurrent.SessionType;
                                             break;
                                         default:
+                                            BeyondTrustPasswordSafeConsoleHelper.LogOut(cred);
                                             return;
                                     }
                                     break;
@@ -559,6 +569,7 @@ namespace Daldevel.RemoteDesktopManager
                 catch (Exception ex)
                 {
                     LogManager.LogSilentError(ex);
+                    BeyondTrustPasswordSafeConsoleHelper.LogOut(cred);
                     return;
                 }
             }
@@ -566,13 +577,14 @@ namespace Daldevel.RemoteDesktopManager
             if (createRequest)
             {
                 BeyondTrustPasswordSafeConsoleCreateRequestSettingsViewController currentCreateReqestVC = new BeyondTrustPasswordSafeConsoleCreateRequestSettingsViewController(false);
-				var responseCode = DialogHelper.RunSheetForController(currentCreateReqestVC);
-
-				// The default duration and access type are set only after the sheet returns.
+				// The default duration and access type are set before the sheet runs, once the view
+				// is loaded so its fields exist.
 				// Duration, reason and session type are read from the controller only on OK; any
 				// other result cancels the connect.
+				_ = currentCreateReqestVC.View;
 				currentCreateReqestVC.SetDuration(CurrentAccount.DefaultReleaseDuration);
                 currentCreateReqestVC.SetConnectionType(CurrentAccount.DefaultAccessType);
+				var responseCode = DialogHelper.RunSheetForController(currentCreateReqestVC);
                 
                 switch (responseCode)
                 {
@@ -582,6 +594,7 @@ namespace Daldevel.RemoteDesktopManager
                         duration = currentCreateReqestVC.Duration;
                         break;
                     default:
+                        BeyondTrustPasswordSafeConsoleHelper.LogOut(cred);
                         return;
                 }
             }
@@ -612,8 +625,8 @@ namespace Daldevel.RemoteDesktopManager
                 if (createRequest)
                 {
                     // The new request id is stored on the account right away, so if GetRequest
-                    // returns null the row has an id but no status. SetControlStates would then
-                    // throw on the null status when it is called.
+                    // returns null the row has an id but no status. SetControlStates then treats
+                    // the request as not pending.
                     var req = BeyondTrustPasswordSafeConsoleHelper.CreateRequest(cred, CurrentAccount.SystemID, CurrentAccount.AccountID, duration, reason, systemDetails);
                     requestID = req;
                     CurrentAccount.RequestId = req;
@@ -959,7 +972,7 @@ namespace Daldevel.RemoteDesktopManager
                     }
 
                     // Columns are matched by title, so renaming a column header in the nib leaves
-                    // its cells empty. Platform is the only column shown without NullToEmpty.
+                    // its cells empty.
                     switch (tableColumn.Title)
                     {
                         case "Status":
@@ -983,7 +996,7 @@ namespace Daldevel.RemoteDesktopManager
                             break;
 
                         case "Platform":
-                            view.StringValue = _accounts[(int)row].Platform;
+                            view.StringValue = StringUtils.NullToEmpty(_accounts[(int)row].Platform);
                             break;
                     }
                 }
