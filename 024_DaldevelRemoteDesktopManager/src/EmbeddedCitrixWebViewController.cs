@@ -64,8 +64,9 @@ namespace Daldevel.RemoteDesktopManager
             // the old timing.
             _logMeInTimer.Stop();
             _logMeInTimer.Interval = Kernel.OptionService.LogMeInProcessTime;
-            // Each call adds another Elapsed handler to the same timer, so repeated calls make one
-            // tick run the login step several times.
+            // The Elapsed handler is removed before it is added so the timer holds one handler
+            // however many times this runs.
+            _logMeInTimer.Elapsed -= OnLogMeInTimer_Tick;
             _logMeInTimer.Elapsed += OnLogMeInTimer_Tick;
             _logMeInTimer.Start();
         }
