@@ -353,6 +353,8 @@ namespace Daldevel.RemoteDesktopManager
 
 			Terminate();
 
+			connectionSource.OnAfterLoadConnections -= ConnectionSource_OnAfterLoadConnections;
+
 			// Disposed only after Terminate has cleared the observations.
 			this.observingHandler.Dispose();
 			return true;
