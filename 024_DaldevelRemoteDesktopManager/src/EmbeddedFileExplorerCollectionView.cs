@@ -37,10 +37,14 @@ namespace Daldevel.RemoteDesktopManager
 			var result = base.HitTest(thePoint);
 
 			// A hit on the collection view itself means an empty area, so the recorded view is
-			// left alone.
+			// cleared.
 			if (SelectOnRightClick && result != null && result != this)
 			{
 				rightClickedView = TopLevelView(result);
+			}
+			else if (SelectOnRightClick)
+			{
+				rightClickedView = null;
 			}
 
 			return result;
@@ -85,7 +89,8 @@ namespace Daldevel.RemoteDesktopManager
 							// This only runs while the field is in a window. Without one there is
 							// no responder chain to join.
 							var r = res.Window.MakeFirstResponder(res);
-							res.CurrentEditor.SelectAll(this);
+							if (r)
+								res.CurrentEditor.SelectAll(this);
 						}
 					};
 				}
