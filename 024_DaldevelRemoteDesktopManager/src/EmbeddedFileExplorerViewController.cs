@@ -203,7 +203,7 @@ namespace Daldevel.RemoteDesktopManager
             foreach (var node in nodes)
             {
                 if (!Directory.Exists (node.Path) && !System.IO.File.Exists (node.Path))
-                    break;
+                    continue;
 
                 FileHelper.GetInfo (node.Path);
             }
@@ -801,7 +801,7 @@ namespace Daldevel.RemoteDesktopManager
             if (Directory.Exists (node.Path))
                 NavigateTo (node.Path);
             else if (System.IO.File.Exists (node.Path))
-                Process.Start ("/usr/bin/open", string.Format ("\"{0}\"", node.Path.Replace ("\"", "\\\"")));
+                NSWorkspace.SharedWorkspace.OpenFile (node.Path);
         }
 
         /// <summary>
