@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     // Reports disconnected once the session was cleaned up, even though the client
                     // object still exists.
-                    return Client != null && !_terminated;
+                    return Client != null && !_terminated && Client.Connected > 0;
                 }
                 catch (Exception e)
                 {
