@@ -78,10 +78,11 @@ namespace Daldevel.RemoteDesktopManager
             base.ProcessAction();
 
             // The timer is stopped before being re-armed so a load cannot fire while the interval
-            // changes. Each call adds another Elapsed handler, so repeated loads can run AutoFill
-            // more than once per tick.
+            // changes. The Elapsed handler is removed before being added so each tick runs AutoFill
+            // only once.
             m_timer.Stop();
             m_timer.Interval = 500;
+            m_timer.Elapsed -= OnTimedEvent;
             m_timer.Elapsed += OnTimedEvent;
             m_timer.Start();
         }
