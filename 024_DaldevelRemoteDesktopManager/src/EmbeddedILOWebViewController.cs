@@ -76,10 +76,11 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.ProcessAction();
 
-            // The timer is re-armed with a 1000 ms interval after each page load. Each call adds
-            // another Elapsed handler.
+            // The timer is re-armed with a 1000 ms interval after each page load. The Elapsed
+            // handler is removed before it is added, so the timer holds it once.
             m_timer.Stop();
             m_timer.Interval = 1000;
+            m_timer.Elapsed -= OnTimedEvent;
             m_timer.Elapsed += OnTimedEvent;
             m_timer.Start();
         }
