@@ -166,6 +166,8 @@ namespace Daldevel.RemoteDesktopManager.Services
                     if (cyberArkSSOLoginWindow.Run() != (int)Gtk.ResponseType.Ok)
                     {
                         samlResponse = string.Empty;
+                        accessToken = null;
+                        return;
                     }
 
                     samlResponse = cyberArkSSOLoginWindow.SAMLResponse;
