@@ -139,7 +139,7 @@ namespace Daldevel.RemoteDesktopManager
                 // Binds the button's enabled state to shareName through the transformer, so an
                 // empty name can disable OK.
                 this.DialogHost.OKButton.Bind("enabled", this, "shareName", NSDictionary.FromObjectAndKey(transformer, AppkitConstants.NSValueTransformerBindingOption));
-                this.DialogHost.OKButton.Bind("enabled", this, "folderPath", NSDictionary.FromObjectAndKey(transformer, AppkitConstants.NSValueTransformerBindingOption));
+                this.DialogHost.OKButton.Bind("enabled2", this, "folderPath", NSDictionary.FromObjectAndKey(transformer, AppkitConstants.NSValueTransformerBindingOption));
             }
         }
 
