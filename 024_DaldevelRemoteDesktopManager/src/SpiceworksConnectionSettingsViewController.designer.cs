@@ -110,6 +110,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 var selectedDevice = vcDevice.SelectedObject;
                 txtDevice.StringValue = selectedDevice;
+                txtGroup.StringValue = vcDevice.SelectedGroup.Name;
                 ConnectionModel.Spiceworks.GroupName = vcDevice.SelectedGroup.Name;
                 ConnectionModel.Spiceworks.GroupId = vcDevice.SelectedGroup.Id;
                 ConnectionModel.Spiceworks.DeviceName = selectedDevice;
