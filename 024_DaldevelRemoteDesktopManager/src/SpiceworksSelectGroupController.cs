@@ -147,22 +147,23 @@ namespace Daldevel.RemoteDesktopManager
 
                     SpiceworksGroup[] groups = result.SpiceworksGroups;;
 
-                    // Assigned before the empty check, so an empty result clears the selection
-                    // lookup but leaves the old list model displayed.
-                    _groups = groups;
-
+                    // An empty result leaves the old list model displayed, and the selection
+                    // lookup keeps the groups that list shows.
                     if (groups == null || !groups.Any())
                     {
                         return;
                     }
+
+                    _groups = groups;
 
                     DataTable dataBoundItems = GetData(groups);
                     // Setting the property raises the listModel KVO notifications the array
                     // controller binds to.
                     ListModel = new DataTableModel(dataBoundItems);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    InvokeOnMainThread(() => Kernel.UIService.ShowErrorMessage(MsgResources.UnableToRetrieveTheGroups + ": " + ex.Message, false));
                 }
             });
         }
