@@ -424,12 +424,12 @@ namespace Daldevel.RemoteDesktopManager
                     return;
                 }
 
-                _spiceworksGroupResult = spiceworksGroupsResult.SpiceworksGroups;
-
-                // With no groups the earlier group model stays in place.
-                if (_spiceworksGroupResult == null || !_spiceworksGroupResult.Any())
+                // With no groups the earlier group model stays in place, and so do the groups it
+                // shows.
+                if (spiceworksGroupsResult.SpiceworksGroups == null || !spiceworksGroupsResult.SpiceworksGroups.Any())
                     return;
 
+                _spiceworksGroupResult = spiceworksGroupsResult.SpiceworksGroups;
 
                 var dataTable = DataTableFromResult(_spiceworksGroupResult);
 
@@ -439,7 +439,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             catch (Exception ex)
             {
-                
+                InvokeOnMainThread(() => { bool res = UIService.ShowErrorMessage(MsgResources.UnableToRetrieveTheGroups + "\n" + ex.Message); });
             }
 
         }
