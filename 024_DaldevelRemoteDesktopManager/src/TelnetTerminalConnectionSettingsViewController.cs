@@ -156,9 +156,8 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.TextField.Bind(new NSString("value"), ConnectionModel.Terminal, "password", new NSDictionary(AppKitConstants.NSContinuouslyUpdatesValueBindingOption, new NSNumber(true)));
             pvPassword.Bind(new NSString("enabled"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
             pvPassword.Bind(new NSString("sharedPasswordEnabled"), this, "sharedPasswordEnabled", ObjectHelper.NSDictionaryEmpty);
-            // The negate transformer hides the password field while "always ask for password" is
-            // on.
-            pvPassword.Bind(new NSString("hidden"), ConnectionModel.Terminal, "alwaysAskForPassword", new NSDictionary(AppKitConstants.NSValueTransformerNameBindingOption, AppKitConstants.NSNegateBooleanTransformerName));
+            // The password field is hidden while "always ask for password" is on.
+            pvPassword.Bind(new NSString("hidden"), ConnectionModel.Terminal, "alwaysAskForPassword", ObjectHelper.NSDictionaryEmpty);
             pvPassword.Bind(new NSString("credentialSourceMode"), ConnectionModel, "credentialSourceMode", ObjectHelper.NSDictionaryEmpty);
 
             pvProxyPassword.ShowOptionButton = true;
