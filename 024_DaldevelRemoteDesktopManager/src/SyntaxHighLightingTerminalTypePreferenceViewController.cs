@@ -258,7 +258,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			var data = SerializationManager.SaveObjectToString(givt);
 
-			// A failed write is only logged. The user gets no message.
+			// A failed write is logged and reported to the user.
 			try
 			{
 				System.IO.File.WriteAllText(path, data);
@@ -266,6 +266,7 @@ namespace Daldevel.RemoteDesktopManager
 			catch (Exception ex)
 			{
 				LogManager.LogSilentError(ex);
+				Client.MessageBox.ShowErrorMessage(ex.Message);
 			}
 		}
 
