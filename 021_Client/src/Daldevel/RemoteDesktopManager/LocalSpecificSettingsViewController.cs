@@ -256,9 +256,9 @@ namespace Daldevel.RemoteDesktopManager
             }
             catch (Exception ex)
             {
-                // Other failures, such as an unreadable file, are logged without any message to
-                // the user.
+                // Other failures, such as an unreadable file, are logged and reported to the user.
                 LogManager.LogSilentError(ex, true);
+                Kernel.UIService.ShowErrorMessage(MsgResources.TheSpecificSettingsCouldntBeImportedPleaseVerifyYourPassword);
             }
 
             // Reloaded even after a failed import so the list matches the stored state.
