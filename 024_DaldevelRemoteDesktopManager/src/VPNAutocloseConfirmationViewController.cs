@@ -127,7 +127,7 @@ namespace Daldevel.RemoteDesktopManager
             // Counts up once per second; after reaching 60 the next tick closes, so closing
             // happens about 61 s after start.
             if (CurrentValue < Maximum)
-                CurrentValue++;
+                ThreadManager.Invoke(() => CurrentValue++, false, false);
             else
             {
                 // Disabled first so a later tick cannot click OK a second time.
@@ -142,7 +142,9 @@ namespace Daldevel.RemoteDesktopManager
         
         void PostponeVPN(object sender, EventArgs e)
         {
-	        // Postponing closes the dialog without the OK click, so the VPN stays open.
+	        // Postponing stops the countdown and closes the dialog without the OK click, so the
+	        // VPN stays open.
+	        this._timer.Enabled = false;
 	        this.DialogHost.Close();
         }
         
