@@ -130,9 +130,10 @@ namespace Daldevel.RemoteDesktopManager
 			grid.EmbedUnder(View);
 
             // Any change to either name, including typing, clears its contact link, so a
-            // hand-edited name is not left pointing at a contact.
-            ObservingHandler.StartObserving(this, "self.connectionModel.dataEntry.insuranceCompanyOwner", NSKeyValueObservingOptions.Initial, SelectedOwnerChanged);
-            ObservingHandler.StartObserving(this, "self.connectionModel.dataEntry.insuranceAgentNameOwner", NSKeyValueObservingOptions.Initial, SelectedAgentChanged);
+            // hand-edited name is not left pointing at a contact. It does not run at load, so the
+            // stored links are kept.
+            ObservingHandler.StartObserving(this, "self.connectionModel.dataEntry.insuranceCompanyOwner", NSKeyValueObservingOptions.New, SelectedOwnerChanged);
+            ObservingHandler.StartObserving(this, "self.connectionModel.dataEntry.insuranceAgentNameOwner", NSKeyValueObservingOptions.New, SelectedAgentChanged);
         }
 
         private void BrowseContactAgent(object sender, EventArgs e)
