@@ -602,10 +602,13 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            // Connections cloned from the shared or vault lists are shown in the editor, but the
-            // copy is still added whatever the editor returns.
+            // Connections cloned from the shared or vault lists are shown in the editor, and the
+            // copy is added only when the editor returns OK.
             if (selectedTab == TabSharedConnections || selectedTab == TabPrivatevaultConnections) {
                 var connectionToSessionDialogResult = ActionManager.ShowConnectionEditor(new ConnectionEditorParameters() {Connection = con});
+                if (connectionToSessionDialogResult != DialogResult.OK) {
+                    return;
+                }
             }
 
             items.Add(con);
