@@ -99,7 +99,7 @@ namespace Daldevel.RemoteDesktopManager
                 Bordered = true,
                 Font = NSFont.SystemFontOfSize(13)
             };
-            this._btnCopy.SetButtonType(NSButtonType.MomentaryPushIn);
+            this._btnClear.SetButtonType(NSButtonType.MomentaryPushIn);
             this._btnClear.Activated += (sender, e) =>
             {
                 // A file that is already gone is a no-op, so the view keeps its current text in
@@ -123,7 +123,7 @@ namespace Daldevel.RemoteDesktopManager
                 Bordered = true,
                 Font = NSFont.SystemFontOfSize(13)
             };
-            this._btnCopy.SetButtonType(NSButtonType.MomentaryPushIn);
+            this._btnOpen.SetButtonType(NSButtonType.MomentaryPushIn);
             this._btnOpen.Activated += (sender, e) =>
             {
                 FileHelper.RevealInFinder(this._fileName);
