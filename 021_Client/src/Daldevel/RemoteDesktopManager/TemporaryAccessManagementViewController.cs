@@ -117,8 +117,9 @@ namespace Daldevel.RemoteDesktopManager
         [Export( "selectedAccessRequestStatus" )]
         private EnumValueModel SelectedAccessRequestStatus
         {
-            // Write-only for bindings; a null or unknown enum value falls back to Pending, not to
-            // Any.
+            // The popup binding reads the matching entry and writes the new one; a null or unknown
+            // enum value falls back to Pending, not to Any.
+            get { return AvailableAccessRequestStatus.ToManagedArray<EnumValueModel>().FirstOrDefault( EnumModelPredicate ); }
             set
             {
                 WillChangeValue( "selectedAccessRequestStatus" );
