@@ -305,9 +305,9 @@ namespace Daldevel.RemoteDesktopManager
 				var command = new EmbeddedWaykViewController.RemoteCommand();
 
 				command.Type = WaykExecType.StartProcess;
-				command.Command = txtCommand.StringValue;	
-				// Process launches take their values from the process panel, while Command still
-				// records the console text field.
+				command.Command = txtFilename.StringValue;	
+				// Process launches take their values from the process panel, and Command records
+				// the file name sent.
 				command.Session = sharee.SendStartProcess(txtFilename.StringValue, txtParams.StringValue, txtDirectory.StringValue);
 
 				this.embeddedWaykViewController.Commands.Add(command);
@@ -319,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager
 				var command = new EmbeddedWaykViewController.RemoteCommand();
 
 				command.Type = WaykExecType.RunBatch;
-				command.Command = txtCommand.StringValue;
+				command.Command = txtFilenameBatch.StringValue;
 				// Batch and PowerShell both send the path chosen in the batch panel's file field.
 				command.Session = sharee.SendBatch(txtFilenameBatch.StringValue);
 
@@ -332,7 +332,7 @@ namespace Daldevel.RemoteDesktopManager
 				var command = new EmbeddedWaykViewController.RemoteCommand();
 
 				command.Type = WaykExecType.RunPowerShell;
-				command.Command = txtCommand.StringValue;
+				command.Command = txtFilenameBatch.StringValue;
 				command.Session = sharee.SendPowerShell(txtFilenameBatch.StringValue);
 
 				this.embeddedWaykViewController.Commands.Add(command);
