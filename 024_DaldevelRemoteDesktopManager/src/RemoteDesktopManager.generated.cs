@@ -87,6 +87,8 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				regexVisible = ConnectionModel.DataEntry.WebEnableWebBrowserExtension && (ConnectionModel.Connection.DataEntry.BrowserExtensionLinkerCompareTypeWeb == BrowserExtensionLinkerCompareType.Regex || ConnectionModel.Connection.DataEntry.BrowserExtensionLinkerCompareTypeWeb == BrowserExtensionLinkerCompareType.RegexAndRequestUrl);
 			});
+			// This first value is overwritten by the Initial callback below.
+			regexVisible = ConnectionModel.DataEntry.DataEntryConnection.BrowserExtensionLinkerCompareTypeWeb != BrowserExtensionLinkerCompareType.Default;
 			// Initial makes this callback run once immediately, so regexVisible is set before the
 			// first change of WebEnableWebBrowserExtension. The value is true only with the
 			// extension on and a Regex or RegexAndRequestUrl compare type.
@@ -94,10 +96,6 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				regexVisible = ConnectionModel.DataEntry.WebEnableWebBrowserExtension && (ConnectionModel.Connection.DataEntry.BrowserExtensionLinkerCompareTypeWeb == BrowserExtensionLinkerCompareType.Regex || ConnectionModel.Connection.DataEntry.BrowserExtensionLinkerCompareTypeWeb == BrowserExtensionLinkerCompareType.RegexAndRequestUrl);
 			});
-			// This runs after the Initial callback above, so its result, true for any compare type
-			// other than Default, is what the view shows until WebEnableWebBrowserExtension next
-			// changes.
-			regexVisible = ConnectionModel.DataEntry.DataEntryConnection.BrowserExtensionLinkerCompareTypeWeb != BrowserExtensionLinkerCompareType.Default;
 
 			credentialSelector.Connection = ConnectionModel.Connection;
 			credentialSelector.LabelWidth = 174;
@@ -158,6 +156,7 @@ namespace Daldevel.RemoteDesktopManager
 				ConnectionModel.DataEntry.DataEntryConnection.WebBrowserApplication = WebBrowserApplication.None;
 				ConnectionModel.DataEntry.WebSubmitHtmlElementName = string.Empty;
 				ConnectionModel.DataEntry.WebDomainHtmlElementName = string.Empty;
+				ConnectionModel.DataEntry.WebFormIdHtmlElementName = string.Empty;
 				ConnectionModel.DataEntry.WebOTPKey = string.Empty;
 				ConnectionModel.DataEntry.WebOTPTimeStep = 30;
 				ConnectionModel.DataEntry.DataEntryConnection.WebOTPCodeSize = OTPCodeSize.Default;
