@@ -230,6 +230,7 @@ public partial class ActiveDirectoryPamProviderConnectionSettingsViewController 
 
         // Hidden until a gateway ID is set or the checkbox is ticked.
         gatewayRow.Visible = false;
+        UpdateGatewayVisibility();
 
         credentialSelector = new PamProviderCredentialSelector(Engine);
         credentialSelector.Setup(Engine, ConnectionModel.PamProvider, IsNew);
