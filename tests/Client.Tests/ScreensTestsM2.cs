@@ -42,4 +42,19 @@ public class ScreensTestsM2 : IClassFixture<StartedProgram>
 
         Assert.Equal((1950, "Fleet"), (edited.DataEntry.VehicleYear, edited.DataEntry.VehicleOwnerCustom));
     }
+
+    /// <summary>The vehicle page opened on an entry whose owner is linked to a contact: opening it leaves the link as stored.</summary>
+    [Fact]
+    public void TheVehiclePageKeepsTheStoredOwnerLinkWhenItOpens()
+    {
+        var editor = ViewControllerFactories.SettingsView.CreateController(new DataEntryVehicleConnectionTypeDescriptor());
+        var edited = new Connection { ConnectionType = ConnectionType.DataEntry };
+        edited.DataEntry.VehicleOwnerCustom = "Fleet";
+        edited.DataEntry.VehicleOwnerLinkID = "contact-1";
+        editor.ConnectionModel = new Client.Scaffolds.ConnectionModel(edited);
+        editor.LoadConnectionInControls(edited);
+        _ = editor.View;
+
+        Assert.Equal(("Fleet", "contact-1"), (edited.DataEntry.VehicleOwnerCustom, edited.DataEntry.VehicleOwnerLinkID));
+    }
 }
