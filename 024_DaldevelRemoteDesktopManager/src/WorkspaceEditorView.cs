@@ -97,8 +97,11 @@ namespace Daldevel.RemoteDesktopManager
 
 			ipImage.Mode = RDMImagePickerMode.Workspace;
 			// Binds through the model's "Workspace" key path, not to the model's own property.
-			ipImage.Bind(new NSString("defaultIconImage"), Workspace, "Workspace.DefaultIconImage", ObjectHelper.NSDictionaryEmpty);
-			ipImage.Bind(new NSString("image"), Workspace, "image", ObjectHelper.NSDictionaryEmpty);
+			if (Workspace != null)
+			{
+				ipImage.Bind(new NSString("defaultIconImage"), Workspace, "Workspace.DefaultIconImage", ObjectHelper.NSDictionaryEmpty);
+				ipImage.Bind(new NSString("image"), Workspace, "image", ObjectHelper.NSDictionaryEmpty);
+			}
 
 			ipImage.AddDefaultImageList(DefaultImageList);
 
