@@ -3012,7 +3012,7 @@ public class VncSession : ISession, IDisposable
 
     private async Task RunServerAsync(CancellationToken token)
     {
-        var writeBuf = WriteBuf.New();
+        using var writeBuf = WriteBuf.New();
         while (!token.IsCancellationRequested)
         {
             try
@@ -3082,7 +3082,7 @@ public class VncSession : ISession, IDisposable
 
     private async Task RunUserActionsAsync(CancellationToken token)
     {
-        var writeBuf = WriteBuf.New();
+        using var writeBuf = WriteBuf.New();
         while (!token.IsCancellationRequested)
         {
             UserAction action = default;
@@ -3290,7 +3290,7 @@ public class VncSession : ISession, IDisposable
                     return;
                 }
 
-                var buf = WriteBuf.New();
+                using var buf = WriteBuf.New();
                 _session.Shutdown(buf);
                 farewell = DrainWriteBuf(buf);
             }
