@@ -307,6 +307,7 @@ namespace Daldevel.RemoteDesktopManager
 						webLink.DrawsBackground = false;
 						webLink.Editable = false;
 						webLink.Selectable = false;
+						webLink.Click -= OnLinkClick;
 						webLink.Click += OnLinkClick;
 						break;
 
