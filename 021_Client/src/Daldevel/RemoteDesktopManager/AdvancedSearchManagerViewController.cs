@@ -178,8 +178,7 @@ namespace Daldevel.RemoteDesktopManager
             _enableLoadEdit = false;
             headerView.Title = UIResources.FrmAdvancedSearchManager_WizardTitle;
             headerView.Image = ImageResources.RibbonAdvancedSearchLarge;
-            // DialogHost is checked for null here, but the Activated handler below uses it without
-            // a check.
+            // DialogHost is checked for null here and in the Activated handler below.
             if (DialogHost != null)
                 DialogHost.OKButton.Title = UIResources.butLoad;
             LoadList();
@@ -208,7 +207,8 @@ namespace Daldevel.RemoteDesktopManager
                     EnableLoadEdit = false;
                 }
                     
-                DialogHost.OKButton.Enabled = _enableLoadEdit;
+                if (DialogHost != null)
+                    DialogHost.OKButton.Enabled = _enableLoadEdit;
             };
         }
         #endregion
