@@ -801,9 +801,9 @@ namespace Daldevel.RemoteDesktopManager
                 // Switches to the session's vault before opening, so the open runs against the
                 // vault that owns the session.
                 this.RepositoryChanged();
-                // Indexes Content, not the arranged objects, so the clicked row matches the right
-                // session only while the table shows the content unsorted and unfiltered.
-                ConnectionModel connection = ((NSArray)this.acConnections.Content).ToManagedArray<ConnectionModel>()[(long)rowIndex];
+                // ClickedRow indexes the arranged (sorted/filtered) objects, so the lookup goes
+                // through them to get the row the user clicked.
+                ConnectionModel connection = this.acConnections.ArrangedObjects().Cast<ConnectionModel>().ToArray()[(long)rowIndex];
                 if (connection != null)
                 {
                     var connectionResult = ActionManager.OpenConnection(connection.Connection, OptionManager.Options.NavBarDefaultOpenConnectionMode);
