@@ -351,9 +351,9 @@ namespace Daldevel.RemoteDesktopManager
                     return;
                 }
 
-                // ClickedRow indexes the table's sorted arrangement, but this indexes the unsorted
-                // Content array; the two line up only while the sort leaves the order unchanged.
-                var item = ((NSArray)this.acConnections.Content).ToManagedArray<ConnectionListModel>()[(int)row];
+                // ClickedRow indexes the table's sorted arrangement, so the lookup goes through the
+                // arranged objects too.
+                var item = this.acConnections.ArrangedObjects().Cast<ConnectionListModel>().ToArray()[(int)row];
                 item.Selected = !item.Selected;
             };
 
