@@ -80,6 +80,7 @@ namespace Daldevel.RemoteDesktopManager
 
             pvPin.TextField.Unbind("Value2".ToNSString());
             pvPin.TextField.Unbind("Value".ToNSString());
+            pvPin.Unbind("Password".ToNSString());
             return true;
         }
 
