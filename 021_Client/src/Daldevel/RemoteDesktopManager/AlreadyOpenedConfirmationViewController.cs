@@ -138,8 +138,8 @@ namespace Daldevel.RemoteDesktopManager
 
             _logViewController = new ConnectionLogListViewController(Connection);
 			_logViewController.LoadData();
-			// The log list takes the placeholder's frame and is added inside it.
-			_logViewController.View.Frame = logListView.Frame;
+			// The log list takes the placeholder's bounds and is added inside it.
+			_logViewController.View.Frame = logListView.Bounds;
 			logListView.AddSubview(_logViewController.View);
 		}
 		#endregion
