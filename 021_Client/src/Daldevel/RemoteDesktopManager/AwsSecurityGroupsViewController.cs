@@ -136,14 +136,11 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            // Replacing the array makes the array controller rebuild its arranged objects, so any
-            // previous selection is no longer valid.
-            securityGroupsTableView = awsItems.Select(awsItem => new securityGroupsProxy(awsItem)).ToArray();
-
-            // The selection is read after the table was replaced, so this id comes from whatever
-            // the controller holds at this point; when it is null, no group matches and the
-            // selection is cleared.
+            // The selection is read before the table is replaced: replacing the array makes the
+            // array controller rebuild its arranged objects, so the previous selection is lost.
             var currentSecurityGroupId = CurrentSecurityGroup?.GroupId;
+
+            securityGroupsTableView = awsItems.Select(awsItem => new securityGroupsProxy(awsItem)).ToArray();
 
             if (securityGroupsTableView != null)
             {
@@ -183,9 +180,10 @@ namespace Daldevel.RemoteDesktopManager
 
         private void LoadDataPermissionsInControls(SecurityGroup awsItem)
         {
-            // With no group selected the rules table keeps showing the last group's rules.
+            // With no group selected the rules table is emptied.
             if (awsItem == null)
             {
+                ipPermissionsTableView = new ipPermissionsProxy[] { };
                 return;
             }
 
@@ -259,9 +257,8 @@ namespace Daldevel.RemoteDesktopManager
             {
                 get
                 {
-                    // Joins each pair's ToString output with spaces; how a pair renders is up to
-                    // the SDK type.
-                    return string.Join(" ", AwsIpPermission.UserIdGroupPairs);
+                    // Each pair shows as its group id, or its user id when it has no group.
+                    return string.Join(" ", AwsIpPermission.UserIdGroupPairs.Select(pair => pair.GroupId ?? pair.UserId).ToArray());
                 }
             }
         }
