@@ -134,9 +134,10 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			catch (Exception e)
 			{
-				// A failure is only logged. The previous system and account lists stay as they
-				// were.
+				// A failure is logged and shown. The previous system and account lists stay as
+				// they were.
 				LogManager.LogDebug(e, false, true);
+				Kernel.UIService.ShowErrorMessage(e.Message);
 			}
 			finally
 			{
