@@ -55,8 +55,8 @@ namespace Daldevel.RemoteDesktopManager
         {
             get
             {
-                // This value is bound through NSNegateBoolean, so the checkbox is enabled when
-                // validation is not supported. Keep that in mind before changing either side.
+                // The checkbox's "enabled" is bound to this value directly, so it is enabled
+                // when validation is supported.
                 return DataSourceManager.DataSource.Security.IsOfflinePasswordValidationSupported;
             }
         }
@@ -109,8 +109,8 @@ public override void LoadView()
         {
             get
             {
-                // Shared by the three prompt checkboxes. It inverts the exported capability flag
-                // before the flag drives "enabled".
+                // Inverts a bound flag; the three prompt checkboxes bind "enabled" directly,
+                // without it.
                 NSObjectExtensions.BindingOptions inverseTransformationOption = new NSObjectExtensions.BindingOptions
                 {
                     ValueTransformerName = AppkitConstants.NSNegateBooleanTransformerName
@@ -160,17 +160,17 @@ public override void LoadView()
 
                 var promptRefreshAllVaultsOnStartup = new UICheckBoxCell(UIResources.lblPromptRefreshAllVaultsOnStartup, 400f);
                 promptRefreshAllVaultsOnStartup.NativeButton.Bind("value", DataSourceSettingsModel, "IsPromptRefreshAllVaultsOnStartup", null);
-                promptRefreshAllVaultsOnStartup.NativeButton.Bind("enabled", this, "showRefreshAllVaultPrompt", inverseTransformationOption);
+                promptRefreshAllVaultsOnStartup.NativeButton.Bind("enabled", this, "showRefreshAllVaultPrompt", null);
                 adminRow.AddCell(promptRefreshAllVaultsOnStartup);
 
                 var promptForCredentialsBeforeGoingOffline = new UICheckBoxCell(UIResources.lblPromptForCredentialsBeforeGoingOffline, 400f);
                 promptForCredentialsBeforeGoingOffline.NativeButton.Bind("value", DataSourceSettingsModel, "OfflinePasswordEnable", null);
-                promptForCredentialsBeforeGoingOffline.NativeButton.Bind("enabled", this, "showPromptForCredentials", inverseTransformationOption);
+                promptForCredentialsBeforeGoingOffline.NativeButton.Bind("enabled", this, "showPromptForCredentials", null);
                 syncRow.AddCell(promptForCredentialsBeforeGoingOffline);
 
                 var twoFactorCredentialsBeforeGoingOffline = new UICheckBoxCell(UIResources.lblPromptForTwoFactorBeforeGoingOffline);
                 twoFactorCredentialsBeforeGoingOffline.NativeButton.Bind("value", DataSourceSettingsModel, "OfflineTwoFactorEnable", null);
-                twoFactorCredentialsBeforeGoingOffline.NativeButton.Bind("enabled", this, "showTwoFactorPrompt", inverseTransformationOption);
+                twoFactorCredentialsBeforeGoingOffline.NativeButton.Bind("enabled", this, "showTwoFactorPrompt", null);
                 pathRow.AddCell(twoFactorCredentialsBeforeGoingOffline);
 
 
