@@ -112,10 +112,10 @@ namespace Daldevel.RemoteDesktopManager
 				this.WillChangeValue("blobContainerPublicAccessType");
 				
 				// A value outside the enum, for example -1 from an empty selection, is mapped to
-				// Container (full public read) rather than rejected.
+				// Off (no public access) rather than rejected.
 				if (!Enum.IsDefined(typeof (BlobContainerPublicAccessType), value))
 				{
-					this._blobContainerPermissions.PublicAccess = BlobContainerPublicAccessType.Container;
+					this._blobContainerPermissions.PublicAccess = BlobContainerPublicAccessType.Off;
 				}
 				else
 				{
