@@ -40,9 +40,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Connectors
 
             if (ftpApplication == FtpApplication.FileZilla)
             {
-                // Passes the entry's stored application rather than the resolved one, so a Default
-                // entry reaches DoConnect and BuildUrl as Default, not FileZilla.
-                return DoConnect(connection, "FileZilla", "filezilla.exe", connection.Ftp.Application, openConnectionMode);
+                // Passes the resolved application, so a Default entry reaches DoConnect and
+                // BuildUrl as the application chosen above, not as Default.
+                return DoConnect(connection, "FileZilla", "filezilla.exe", ftpApplication, openConnectionMode);
             }
             
             return null;
