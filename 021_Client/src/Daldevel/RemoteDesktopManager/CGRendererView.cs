@@ -41,6 +41,8 @@ namespace Daldevel.RemoteDesktopManager
         public void Initialize(IMemoryBuffer memoryBuffer, int newWidth, int newHeight) {
             // The view owns its buffer, so any previous buffer is disposed before the new one is
             // taken.
+            bitmap?.Dispose ();
+            bitmap = null;
             if (MemoryBuffer != null) {
                 MemoryBuffer.Dispose ();
                 MemoryBuffer = null;
@@ -83,6 +85,8 @@ namespace Daldevel.RemoteDesktopManager
         protected override void Dispose (bool disposing)
         {
             base.Dispose (disposing);
+            bitmap?.Dispose ();
+            bitmap = null;
             if (MemoryBuffer != null) {
                 MemoryBuffer.Dispose ();
                 MemoryBuffer = null;
