@@ -206,7 +206,7 @@ namespace Daldevel.RemoteDesktopManager
                     break;
                 }
 
-                icon = currentIcon;
+                icon = currentIcon ?? icon;
             }
 
             if (icon == null)
