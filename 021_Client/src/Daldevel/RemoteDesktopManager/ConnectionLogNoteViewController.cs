@@ -124,7 +124,8 @@ namespace Daldevel.RemoteDesktopManager
             // DialogHost may still be null at this point, in which case the button is updated on
             // the next Message change instead.
             UpdateOKButtonState();
-            Title = UIResources.FrmConnectionLogNote_WizardTitle;
+            if (Title == null)
+                Title = UIResources.FrmConnectionLogNote_WizardTitle;
         }
 
         #endregion
