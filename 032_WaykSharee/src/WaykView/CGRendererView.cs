@@ -35,6 +35,7 @@ namespace WaykView
       /// </summary>
       public void Initialize(IMemoryBuffer memoryBuffer, int newWidth, int newHeight)
       {
+         bmpContext?.Dispose();
          if (MemoryBuffer != null) { MemoryBuffer.Dispose(); };
 
          MemoryBuffer = memoryBuffer;
@@ -76,6 +77,7 @@ namespace WaykView
 
          if (disposing)
          {
+            bmpContext?.Dispose();
             if (MemoryBuffer != null) MemoryBuffer.Dispose();
          }
       }
