@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			get
 			{
-                if (this.acDataSources.SelectedObjects == null)
+                if (this.acDataSources.SelectedObjects == null || this.acDataSources.SelectedObjects.Length == 0)
                 {
                     return string.Empty;
                 }
