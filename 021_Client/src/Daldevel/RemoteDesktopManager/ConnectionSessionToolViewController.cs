@@ -71,11 +71,16 @@ namespace Daldevel.RemoteDesktopManager
                 this.ipImage.AddDefaultImageList(DefaultColoredLargeImages);
             }
 
-            // The first default image is the plain large image for the tool type; this indexing
-            // throws if that list is empty.
+            // The first default image is the plain large image for the tool type; when that list is
+            // empty the image is left unset.
             if (this.ConnectionModel.Image == null)
             {
-                this.ipImage.Image = (NSImage)this.DefaultColoredLargeImages()[0].Image;
+                var defaultImages = this.DefaultColoredLargeImages();
+
+                if (defaultImages.Length > 0)
+                {
+                    this.ipImage.Image = (NSImage)defaultImages[0].Image;
+                }
             }
 
             // Focus is set once the view is in a window, since becoming first responder needs a
@@ -102,7 +107,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            if (string.IsNullOrEmpty(this.ConnectionModel.Name))
+            if (string.IsNullOrWhiteSpace(this.ConnectionModel.Name))
             {
                 if (string.IsNullOrWhiteSpace(this.DefaultName))
                 {
@@ -116,8 +121,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            // Whitespace-only names also count as blank here, though the earlier check uses
-            // IsNullOrEmpty.
+            // Whitespace-only names also count as blank here, as in the earlier check.
             if (string.IsNullOrWhiteSpace(this.ConnectionModel.Name))
             {
                 this.ConnectionModel.Name = this.DefaultName;
