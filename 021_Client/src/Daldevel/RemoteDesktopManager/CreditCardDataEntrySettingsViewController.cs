@@ -365,6 +365,21 @@ namespace Daldevel.RemoteDesktopManager
             pvVerifiedBy.TextField.Unbind("enabled");
             pvVerifiedBy.Unbind("visible");
 
+            pvValidFromMonth.TextField.Unbind("editable");
+            pvValidFromMonth.TextField.Unbind("value");
+            pvValidFromMonth.TextField.Unbind("enabled");
+            pvValidFromMonth.Unbind("visible");
+
+            pvValidFromYear.TextField.Unbind("editable");
+            pvValidFromYear.TextField.Unbind("value");
+            pvValidFromYear.TextField.Unbind("enabled");
+            pvValidFromYear.Unbind("visible");
+
+            pvSecureCode.TextField.Unbind("editable");
+            pvSecureCode.TextField.Unbind("value");
+            pvSecureCode.TextField.Unbind("enabled");
+            pvSecureCode.Unbind("visible");
+
             return true;
         }
 
