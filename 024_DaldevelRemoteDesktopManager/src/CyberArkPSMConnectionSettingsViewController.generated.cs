@@ -81,6 +81,7 @@ namespace Daldevel.RemoteDesktopManager
 		void ShowHelp(global::Foundation.NSObject obj)
 		{
 			var p = global::System.Diagnostics.Process.Start(StringTable.Get(7829), StringTable.Get(91491));
+			p?.Dispose();
 		}
 
 		void ReleaseOutlets()
