@@ -450,10 +450,6 @@ namespace Daldevel.RemoteDesktopManager
             var (userServices, exception) = await HubClientUtils.GetPasswordHubUrls(url, username, token);
 
 
-            // Runs right after the await; the list is cleared again inside the invoked block
-            // before refilling, so the refill does not depend on this call.
-            cmbHost.NativeButton.RemoveAllItems();
-
             if (exception != null)
             {
                 UIManager.ShowErrorMessage(MsgResources.FailedToGetHubUrls);
