@@ -90,6 +90,8 @@ namespace Daldevel.RemoteDesktopManager
 
         private readonly ActionPanelViewController viewController = new ActionPanelViewController();
         private string html = string.Empty;
+        // Counts LoadHtml calls so that only the most recent admin build replaces the page.
+        private int htmlGeneration;
 
         #region Properties
 
@@ -150,6 +152,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public void LoadHtml(bool doQuickLoad)
         {
+            var generation = ++htmlGeneration;
             if (doQuickLoad)
             {
                 using (DebugStopwatchManager.Create("Quick Html Load"))
@@ -165,9 +168,18 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     using (DebugStopwatchManager.Create("Final Html Load"))
                     {
-                        html = RootDashboardOverviewManager.GenerateHtml(true);
+                        var adminHtml = RootDashboardOverviewManager.GenerateHtml(true);
 
-                        ThreadManager.Invoke(delegate { wvAdminPanel.MainFrame.LoadHtmlString(html, null); }, false, false);
+                        ThreadManager.Invoke(delegate
+                        {
+                            if (generation != htmlGeneration)
+                            {
+                                return;
+                            }
+
+                            html = adminHtml;
+                            wvAdminPanel.MainFrame.LoadHtmlString(html, null);
+                        }, false, false);
                     }
                 }
             });
