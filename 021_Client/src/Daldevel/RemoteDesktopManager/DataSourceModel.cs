@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager
                     IDToSelect = source.ID;
                     selectionIndex = i;
                 }
-                else if (source.ID == UIManager.AutoOpenDataSourceID)
+                else if (IDToSelect == null && source.ID == UIManager.AutoOpenDataSourceID)
                 {
                     IDToSelect = source.ID;
                     selectionIndex = i;
