@@ -143,9 +143,9 @@ namespace Daldevel.RemoteDesktopManager
 						// reads it back as one token, e.g. web and my server give: web "my
 						// server".
 						if (item.Text.Contains(" "))
-							stKeyword += string.Format("\"{0}\"", string.Format(item.Text)) + " ";
+							stKeyword += string.Format("\"{0}\"", item.Text) + " ";
 						else
-							stKeyword += string.Format(item.Text) + " ";
+							stKeyword += item.Text + " ";
 					}
 				}
 
