@@ -1489,10 +1489,9 @@ namespace Daldevel.RemoteDesktopManager.Decorators
 	        this.InitializeWindowTabPageWindowsList();
 	        this.InitializeWindowTabPageTreeView();
 
-	        // This array lists the windows-list group twice, before the tree view group.
+	        // This array lists the windows-list group before the tree view group.
 	        var _pageGroups = new RibbonPageGroup[]
 	        {
-		        this._groupWindowWindowsList,
 		        this._groupWindowWindowsList,
 		        this._groupWindowTreeView,
 	        };
