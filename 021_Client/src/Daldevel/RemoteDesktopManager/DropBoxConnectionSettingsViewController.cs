@@ -99,7 +99,7 @@ namespace Daldevel.RemoteDesktopManager
 
         void load()
         {
-            UserToken = ConnectionModel.DropBox.UserToken;
+            UserToken = accessToken = ConnectionModel.DropBox.UserToken;
             txtEmail.StringValue = ConnectionModel.DropBox.Email;
         }
 
@@ -134,9 +134,10 @@ namespace Daldevel.RemoteDesktopManager
 
                 lblAccountStatus.StringValue = string.Format(MsgResources.TheAccountHasBeenValidatedShouldWorkProperly, txtEmail.StringValue);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                lblAccountStatus.StringValue = MsgResources.TheAccountNotValidatedYet;
+                UIManager.ShowWarningMessage(ex.GetBaseException().Message);
             }
         }
 
