@@ -64,6 +64,22 @@ public class EntryEditorTests : IClassFixture<StartedProgram>
     }
 
     [Fact]
+    public void ASessionToolWithoutImageWhoseKindHasNoDefaultImageOpensInTheEditor()
+    {
+        var connection = new Connection { Name = "Tool", ConnectionType = ConnectionType.Tool };
+        connection.Tools.ConnectionType = SessionToolConnectionType.ShellScript;
+        connection.Tools.ConnectionSubType = "NoSuchKind";
+        ConnectionManager.AddConnection(ConnectionManager.DataSource, connection);
+        var edited = WhileTheEditorShows(connection, (dialog, editor) =>
+        {
+            Assert.IsType<ConnectionSessionToolViewController>(editor);
+            Press(dialog, "butDefaultCancel_Click");
+        }, () => ActionManager.EditConnection(connection));
+
+        Assert.False(edited);
+    }
+
+    [Fact]
     public void TheRemoteDesktopSettingsEditorSavesItsFieldsIntoTheEntry()
     {
         var edited = new Connection { ConnectionType = ConnectionType.RDPConfigured, Url = "old" };
