@@ -49,11 +49,12 @@ namespace Daldevel.RemoteDesktopManager
             base.ProcessAction();
 
             // Stop before changing the interval so a run already going is reset. The handler is
-            // attached again on every call.
+            // removed before it is attached, so the timer holds it once.
             this._timer.Stop();
             // The delay comes from the LogMeInProcessTime option, also used as the interval
             // between later runs.
             this._timer.Interval = Kernel.OptionService.LogMeInProcessTime;
+            this._timer.Elapsed -= TimerEvent;
             this._timer.Elapsed += TimerEvent;
             this._timer.Start();
         }
