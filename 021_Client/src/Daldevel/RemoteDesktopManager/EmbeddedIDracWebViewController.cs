@@ -73,8 +73,8 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Each call adds another Elapsed handler, so repeated calls make AutoFillLoginForm run
-        /// several times per tick.
+        /// The Elapsed handler is removed before it is added, so AutoFillLoginForm runs once per
+        /// tick however many times this is called.
         /// </summary>
         public override void ProcessAction()
         {
@@ -82,6 +82,7 @@ namespace Daldevel.RemoteDesktopManager
 
             this.timer.Stop();
             this.timer.Interval = 500;
+            this.timer.Elapsed -= this.timer_Elapsed;
             this.timer.Elapsed += this.timer_Elapsed;
             this.timer.Start();
         }
