@@ -67,7 +67,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Each call adds another Elapsed handler to the same timer.
+        /// The Elapsed handler is removed before it is added, so the timer holds it once.
         /// </summary>
         public override void ProcessAction()
         {
@@ -75,6 +75,7 @@ namespace Daldevel.RemoteDesktopManager
 
             this.timer.Stop();
             this.timer.Interval = 1000;
+            this.timer.Elapsed -= this.timer_Elapsed;
             this.timer.Elapsed += this.timer_Elapsed;
             this.timer.Start();
         }
