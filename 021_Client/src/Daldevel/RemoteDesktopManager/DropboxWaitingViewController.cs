@@ -62,6 +62,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 return false;
             }
+            _timer.Dispose();
             progressIndicator.StopAnimation(this);
             DialogHost?.Close(System.Windows.Forms.DialogResult.Cancel);
 
