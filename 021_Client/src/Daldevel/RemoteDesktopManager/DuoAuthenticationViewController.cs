@@ -135,20 +135,24 @@ namespace Daldevel.RemoteDesktopManager
         [Action("butDuoPushClick:")]
         private void butDuoPushClick(NSObject sender)
         {
+            if (_workerDoAction.IsBusy)
+                return;
             duoPushText = UIResources.butSending;
             duoPushEnabled = false;
             _duoCapability = DuoCapability.Push;
             // The previous status is cleared so the polling loop runs again instead of ending on
             // an old result.
             _duoAuthenticationStatusResponse = null;
-            // RunWorkerAsync throws if the worker is still busy; the clicked button is disabled
-            // first, but the other buttons remain enabled.
+            // RunWorkerAsync throws if the worker is still busy, so a click during a run is
+            // ignored above.
             _workerDoAction.RunWorkerAsync();
         }
 
         [Action("butPhoneClick:")]
         private void butPhoneClick(NSObject sender)
         {
+            if (_workerDoAction.IsBusy)
+                return;
             phoneText = UIResources.butCalling;
             phoneEnabled = false;
             _duoCapability = DuoCapability.Phone;
@@ -159,6 +163,8 @@ namespace Daldevel.RemoteDesktopManager
         [Action("butSendSMSClick:")]
         private void butSendSMSClick(NSObject sender)
         {
+            if (_workerDoAction.IsBusy)
+                return;
             sendSMSText = UIResources.lblSent;
             sendSMSEnabled = false;
             _duoCapability = DuoCapability.Sms;
