@@ -310,7 +310,7 @@ namespace Daldevel.RemoteDesktopManager
             var defaultRegion = RegionForIndex(Connection.Aws.DefaultRegionEndpoint);
             SelectedRegion = Regions.FirstOrDefault(x => x.Endpoint == defaultRegion);
             AutoRefresh = OptionManager.Options.AutoRefreshAwsVirtualMachines;
-            _refreshTimer.Elapsed += (sender, args) => { ReloadView(); };
+            _refreshTimer.Elapsed += (sender, args) => { BeginInvokeOnMainThread(ReloadView); };
 
             InstantiateServicesVcs();
             FillNodesController();
@@ -323,6 +323,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (!base.Release())
                 return false;
+            _refreshTimer.Dispose();
             Terminate();
             return true;
         }
@@ -550,7 +551,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 _awsVirtualMachines =
                     AwsManager.GetRunningInstancesWrapped(AwsApiCallInfo, out var awsErrorInfo);
-                _awsInstancesViewController.LoadDataInControls(_awsVirtualMachines);
+                ReloadVirtualMachines();
                 if (awsErrorInfo != null)
                     if (!string.IsNullOrEmpty(awsErrorInfo.ErrorCode))
                         UIManager.ShowErrorMessage(MsgResources.TheServerReturnedAnError, awsErrorInfo.Message);
