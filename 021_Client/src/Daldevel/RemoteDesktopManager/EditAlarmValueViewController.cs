@@ -84,9 +84,8 @@ namespace Daldevel.RemoteDesktopManager
             // The Value binding targets this controller's IsEditable key, not the model, with
             // continuous updates so each keystroke is pushed at once.
             this.pvAlarmCode.TextField.Bind("Value", this, "IsEditable", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-            // Enabled is bound through the negate transformer, so the field is enabled exactly
-            // when IsEditable is false.
-            this.pvAlarmCode.TextField.Bind("Enabled", this, "IsEditable", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+            // The field is enabled when IsEditable is true.
+            this.pvAlarmCode.TextField.Bind("Enabled", this, "IsEditable", ObjectHelper.NSDictionaryEmpty);
 
             this.pvAlarmCode.TextField.Bind("Editable", this, "IsEditable", ObjectHelper.NSDictionaryEmpty);
 
