@@ -81,9 +81,8 @@ namespace Daldevel.RemoteDesktopManager
 			// Continuous updates push each keystroke into the model, so it is current when OK is
 			// validated.
 			this.pvDoorCode.TextField.Bind("Value".ToNSString(), this, "doorCodeValueModel.doorCode", NSDictionary.FromObjectAndKey(NSObject.FromObject(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-			// The binding runs through a negate-boolean transformer, so "enabled" receives the
-			// inverse of isEditable.
-			this.pvDoorCode.TextField.Bind("enabled".ToNSString(), this, "isEditable", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			// The field is enabled when isEditable is true.
+			this.pvDoorCode.TextField.Bind("enabled".ToNSString(), this, "isEditable", ObjectHelper.NSDictionaryEmpty);
 
 			this.pvDoorCode.TextField.Bind("textColor".ToNSString(), this, "doorCodeValueModel.textColor", ObjectHelper.NSDictionaryEmpty);
 
