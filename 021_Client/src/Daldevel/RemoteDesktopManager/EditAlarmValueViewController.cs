@@ -123,9 +123,10 @@ namespace Daldevel.RemoteDesktopManager
 	            return false;
 	        }
 
-	        // Only Value and Enabled are unbound here; Editable stays bound.
+	        // Unbinds Value, Enabled and Editable.
 	        this.pvAlarmCode.TextField.Unbind("Value");
 	        this.pvAlarmCode.TextField.Unbind("Enabled");
+	        this.pvAlarmCode.TextField.Unbind("Editable");
             return true;
 	    }
 	}
