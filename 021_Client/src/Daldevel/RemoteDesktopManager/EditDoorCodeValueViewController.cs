@@ -125,9 +125,10 @@ namespace Daldevel.RemoteDesktopManager
 				return false;
 			}
 
-			// Only Value and enabled are unbound here; the textColor binding is left as is.
+			// Unbinds Value, enabled and textColor.
 			this.pvDoorCode.TextField.Unbind("Value".ToNSString());
 			this.pvDoorCode.TextField.Unbind("enabled".ToNSString());
+			this.pvDoorCode.TextField.Unbind("textColor".ToNSString());
 
 			return true;
 		}
