@@ -55,8 +55,8 @@ namespace Daldevel.RemoteDesktopManager
         #endregion
 
         /// <summary>
-        /// Subscribes to the source for the lifetime of this controller; the handler is never
-        /// removed in the code shown.
+        /// Subscribes to the source for the lifetime of this controller; Release removes the
+        /// handler.
         /// </summary>
         public EmbeddedDashboardViewController(IConnectionSourceMac source)
         {
@@ -283,6 +283,7 @@ namespace Daldevel.RemoteDesktopManager
 				return false;
 
             Terminate();
+            connectionSource.OnAfterLoadConnections -= ConnectionSource_AfterLoadConnections;
             observingHandler.Dispose();
 
             return true;
