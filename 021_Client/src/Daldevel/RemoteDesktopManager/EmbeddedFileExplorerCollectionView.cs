@@ -42,6 +42,10 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     ClickNSView = GetCollectionViewItemView(view);
                 }
+                else
+                {
+                    ClickNSView = null;
+                }
             }
 
             return view;
@@ -93,7 +97,8 @@ namespace Daldevel.RemoteDesktopManager
                                 if (oNSTextField.Window != null)
                                 {
                                     var success = oNSTextField.Window.MakeFirstResponder(oNSTextField);
-                                    oNSTextField.CurrentEditor.SelectAll(this);
+                                    if (success)
+                                        oNSTextField.CurrentEditor.SelectAll(this);
                                 }
                             }
                         }
