@@ -148,9 +148,8 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (!Directory.Exists(node.Path) && !File.Exists(node.Path))
                 {
-                    // A single missing path stops the loop, so items after it get no info window
-                    // either.
-                    return;
+                    // A missing path is skipped; items after it still get their info window.
+                    continue;
                 }
 
                 FileHelper.GetInfo(node.Path);
