@@ -110,9 +110,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 try
                 {
-                    // The session counts as connected while a client exists and DisconnectRdp has
-                    // not run. The client's own connection state is not checked here.
-                    return (Client != null && !mDisconnectedByUser);
+                    // The session counts as connected while a client exists, DisconnectRdp has
+                    // not run and the client reports itself connected.
+                    return (Client != null && !mDisconnectedByUser && Client.Connected > 0);
                 }
                 catch (Exception ex)
                 {
