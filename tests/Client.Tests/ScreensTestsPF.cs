@@ -62,4 +62,47 @@ public class ScreensTestsPF : IClassFixture<StartedProgram>
 
         Assert.Equal(7, dataSource.GetDataSourceSettings().OfflineModeExpiration);
     }
+
+    [Fact]
+    public void TheDataSourceSettingsCustomVariableEditorAcceptsAStoredVariablesName()
+    {
+        var dataSource = ConnectionManager.DataSource;
+        Client.Scaffolds.DataSourceVariableModel variable = null;
+        bool? okEnabled = null;
+        var observer = NSNotificationCenter.DefaultCenter.AddObserver(AppKit.NSWindow.DidBecomeKeyNotification, notification =>
+        {
+            if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController { ContentController: DataSourceSettingsViewController settings } dialog)
+            {
+                // The Custom Variables page lists a variable stored as the editor stores it ("$SERVER$"); the user
+                // selects it and clicks Edit, then closes the settings with Cancel.
+                var pages = (Dictionary<string, Dictionary<string, BgalvoTecSourceSettingsViewController>>)typeof(DataSourceSettingsViewController)
+                    .GetField("allSettings", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(settings)!;
+                var tab = pages.Values.SelectMany(p => p.Values).OfType<DataSourceSettingsCustomVariablesTabViewController>().Single();
+                var list = (AppKit.NSArrayController)typeof(DataSourceSettingsCustomVariablesTabViewController)
+                    .GetProperty("acCustomVariables", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(tab)!;
+                variable = new Client.Scaffolds.DataSourceVariableModel(new DataSourceVariable { Name = "$SERVER$", Value = "srv01" });
+                list.AddObject(variable);
+                list.SetSelectedObjects(new NSObject[] { variable });
+                typeof(DataSourceSettingsCustomVariablesTabViewController).GetMethod("OnEditCustomVariablesClick", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(tab, new object[] { null });
+                typeof(DialogWindowController).GetMethod("butDefaultCancel_Click", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(dialog, new object[] { null });
+            }
+            else if ((notification.Object as AppKit.NSWindow)?.WindowController is DialogWindowController { ContentController: EditDataSourceVariableViewController } editor)
+            {
+                // The edit dialog opens on the stored variable unchanged: its OK button is enabled, and OK keeps the name.
+                okEnabled = editor.OKButton.Enabled;
+                typeof(DialogWindowController).GetMethod("butDefaultOK_Click", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(editor, new object[] { null });
+            }
+        });
+        try
+        {
+            StartedProgram.OnMain(() => new DataSourceSettingsViewController(dataSource).RunSheetForController());
+        }
+        finally
+        {
+            NSNotificationCenter.DefaultCenter.RemoveObserver(observer);
+        }
+
+        Assert.True(okEnabled);
+        Assert.Equal("$SERVER$", variable.Name);
+    }
 }
