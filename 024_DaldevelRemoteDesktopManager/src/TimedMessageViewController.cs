@@ -142,6 +142,20 @@ namespace Daldevel.RemoteDesktopManager
 			DialogHost.CancelButton.Hidden = hideCancelButton;
 		}
 
+		public override void ViewDidAppear()
+		{
+			base.ViewDidAppear();
+
+			timer.Start();
+		}
+
+		public override void ViewDidDisappear()
+		{
+			base.ViewDidDisappear();
+
+			timer.Stop();
+		}
+
 		private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
 			// The timer fires on a thread-pool thread, so all KVO-bound property changes are
