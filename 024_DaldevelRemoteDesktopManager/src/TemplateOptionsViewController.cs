@@ -93,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         [Export("canAddTemplate")]
-        bool CanAddTemplate => TemplateManager.IsLocalTemplateSupported || TemplateManager.IsSharedTemplateSupported;
+        bool CanAddTemplate => TemplateManager.IsLocalTemplateSupported || (TemplateManager.IsSharedTemplateSupported && !OfflineManager.IsOffline);
 
         [Export("canEditSharedTemplate")]
         bool CanEditSharedTemplate
@@ -214,9 +214,9 @@ namespace Daldevel.RemoteDesktopManager
             // template. Folder templates get no editor here; they are only renamed when duplicated
             // or imported.
             editTemplateBtn.Bind(new NSString("Enabled"), this, "isGroupTemplate", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-            // The edit button is hidden while canEditSharedTemplate is true. A maintainer changing
+            // The edit button is hidden while canEditSharedTemplate is false. A maintainer changing
             // this should check it against the Enabled bindings above.
-            editTemplateBtn.Bind("Hidden", this, "canEditSharedTemplate", null);
+            editTemplateBtn.Bind("Hidden", this, "canEditSharedTemplate", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
             // Each button's Enabled is bound to two keys: the selected row must be non-nil, and
             // canEditSharedTemplate must be true.
             duplicateTemplateBtn.Bind(new NSString("Enabled"), this, "templates.CurrentRow", NSDictionary.FromObjectAndKey(new NSString("NSIsNotNil"), AppkitConstants.NSValueTransformerNameBindingOption));
@@ -473,12 +473,13 @@ namespace Daldevel.RemoteDesktopManager
             if (urls.IsNullOrEmpty())
                 return;
 
-            // Online, when sharing is supported, the user is shown the shared-import message. Its
-            // answer is not used here.
+            // Online, when sharing is supported, the user is asked whether to import as shared
+            // templates; the answer decides whether the imported templates are shared or local.
+            bool? importAsShared = null;
             if (TemplateManager.IsSharedTemplateSupported)
             {
                 if (!OfflineManager.IsOffline)
-                    DialogHelper.RunAlertForWindow(View.Window, NSAlertStyle.Informational, RemoteDesktopManager.Properties.MsgResources.DoYouWantToImportTemplateAsSharedTemplates);
+                    importAsShared = Kernel.UIService.ShowYesNoQuestionMessage(RemoteDesktopManager.Properties.MsgResources.DoYouWantToImportTemplateAsSharedTemplates, false) == DialogResult.Yes;
             }
 
             Connection importResult = null;
@@ -498,6 +499,12 @@ namespace Daldevel.RemoteDesktopManager
                             connection.Name = string.Empty;
 
                             Connection clone = connection.Clone(false, true);
+
+                            if (importAsShared.HasValue)
+                            {
+                                clone.SharedTemplate = importAsShared.Value;
+                                clone.LocalTemplate = !importAsShared.Value;
+                            }
 
                             if (clone.ConnectionType == ConnectionType.TemplateGroup)
                             {
