@@ -47,6 +47,7 @@ namespace Daldevel.RemoteDesktopManager
 			NSBundle.MainBundle)
 		{
 			this._connection = template;
+			this._templateName = template?.TemplateName;
 		}
 		//
 		// This method is called to initialize our controller after all our UI
