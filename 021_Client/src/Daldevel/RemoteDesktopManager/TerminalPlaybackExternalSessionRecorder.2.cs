@@ -194,7 +194,7 @@ namespace Daldevel.RemoteDesktopManager
                     IEmbeddedView embeddedView = EmbeddedViewManager.GetEmbeddedView(connection);
                     RecorderManager.StopRecording(embeddedView as EmbeddedSshTerminalView);
                     // Throws if the view's ConnectionResult is not a ConnectionResult.
-                    if (((ConnectionResult)embeddedView.ConnectionResult).SessionRecordingMode == SessionRecordingMode.Remote)
+                    if (((ConnectionResult)embeddedView?.ConnectionResult)?.SessionRecordingMode == SessionRecordingMode.Remote)
                     {
                         OpenedConnectionManager.Close(connectionID.ToGuid());
                     }
