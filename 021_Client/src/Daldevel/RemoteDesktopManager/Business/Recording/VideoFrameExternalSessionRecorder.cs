@@ -40,6 +40,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Recording
             playbackFrameRate;
         // most interface client must be locked before access Stream because the keepAlive timer will access stream as well from different thread.
         private readonly object streamLock = new object();
+        private bool recordingEnded;
 
         private readonly ConnectionEngine engine;
 
@@ -115,6 +116,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Recording
                 }
                 else
                 {
+                    recordingEnded = true;
                     this.keepAliveTimer.Stop();
                     this.keepAliveTimer.Elapsed -= KeepAliveTimer_Elapsed;
                     this.keepAliveTimer.Dispose();
@@ -130,7 +132,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Recording
                         using (var cts = new System.Threading.CancellationTokenSource())
                         {
                             cts.CancelAfter(TimeSpan.FromSeconds(3));
-                            this.streamer.Disconnect(cts.Token);
+                            lock (this.streamLock)
+                            {
+                                this.streamer.Disconnect(cts.Token);
+                            }
                         }
                     }
                     catch (OperationCanceledException)
@@ -336,7 +341,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Recording
 
             lock(this.streamLock)
             {
-                if(this.streamer.Connected)
+                if(!recordingEnded && this.streamer.Connected)
                 {
                     try
                     {
