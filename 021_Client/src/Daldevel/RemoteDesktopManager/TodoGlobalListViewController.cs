@@ -123,6 +123,8 @@ namespace Daldevel.RemoteDesktopManager
         [Export("selectedDateFilter")]
         public EnumValueModel SelectedDateFilter
         {
+            get => NSArray.FromArray<EnumValueModel>(DateFilters).FirstOrDefault(IsSelectedDateFilter);
+
             set
             {
                 WillChangeValue("selectedDateFilter");
