@@ -159,7 +159,7 @@ namespace Daldevel.RemoteDesktopManager
 				// after the binding change completes and not inside the setter.
 				if (EnableBrowse1 && appearFinished)
 				{
-					PerformSelector(new ObjCRuntime.Selector(nameof(ButBrowse1_Click)), null, 0);
+					PerformSelector(new ObjCRuntime.Selector("butBrowse1_Click:"), null, 0);
 				}
 			}
 		}
@@ -208,7 +208,7 @@ namespace Daldevel.RemoteDesktopManager
 				// and only after loading has finished.
 				if (EnableBrowse2 && appearFinished)
 				{
-					PerformSelector(new ObjCRuntime.Selector(nameof(ButBrowse2_Click)), null, 0);
+					PerformSelector(new ObjCRuntime.Selector("butBrowse2_Click:"), null, 0);
 				}
 			}
 		}
