@@ -691,6 +691,8 @@ namespace Daldevel.RemoteDesktopManager
             // This matches the observer added in AwakeFromNib. It is only removed when the base
             // release succeeds.
             acTodos.RemoveObserver(this, "arrangedObjects", IntPtr.Zero);
+            _refreshTimer.Enabled = false;
+            _refreshTimer.Elapsed -= TimerTick;
             return true;
         }
 
