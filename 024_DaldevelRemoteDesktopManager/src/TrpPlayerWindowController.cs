@@ -155,6 +155,14 @@ namespace Daldevel.RemoteDesktopManager
             // reselecting the file already loaded.
             if (!string.IsNullOrEmpty(fileName) && fileName != _file)
             {
+                // Opened without a file, the player has no terminal yet; it is created for this one.
+                if (_terminal == null)
+                {
+                    _file = fileName;
+                    AwakeFromNib();
+                    return;
+                }
+
                 _terminal.Stop();
                 _terminal.MoveTo(0);
 
