@@ -181,9 +181,9 @@ namespace Daldevel.RemoteDesktopManager
 			EnableEmail = false;
 			EnableResend = false;
 			EnabledPushToDevice = false;
-			// Written to the field, not the property, so no KVO change is raised for
-			// enableDeviceCombo here or below.
-			_enableDeviceCombo = false;
+			// Set through the property, so a KVO change is raised for enableDeviceCombo here and
+			// below.
+			EnableDeviceCombo = false;
 
 			foreach (PasswordManagerAccess.TrueKey.Ui.Answer answer in answers)
 			{
@@ -199,7 +199,7 @@ namespace Daldevel.RemoteDesktopManager
 				if (answer == PasswordManagerAccess.TrueKey.Ui.Answer.PushToDevice)
 				{
 					EnabledPushToDevice = true;
-					_enableDeviceCombo = true;
+					EnableDeviceCombo = true;
 				}
 			}
 		}
