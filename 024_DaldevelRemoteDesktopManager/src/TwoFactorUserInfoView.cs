@@ -127,11 +127,10 @@ namespace Daldevel.RemoteDesktopManager
         {
             var oldInfo = Manager.GetTwoFactorInfo(UserEntity.UserEntity.UserSecurity.ID);
 
-            // The sheet opens only when the user already has two-factor info; clicking does
-            // nothing otherwise.
+            // A user without two-factor info starts the sheet from an empty one.
             if (oldInfo == null)
             {
-                return;
+                oldInfo = new TwoFactorInfo();
             }
 
             var controller = new TwoFactorConfigurationViewController(Manager, Manager.DefaultTwoFactorAuthentication);
