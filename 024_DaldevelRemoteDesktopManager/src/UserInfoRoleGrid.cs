@@ -78,10 +78,9 @@ namespace Daldevel.RemoteDesktopManager
 		public virtual NSObject CopyWithZone(IntPtr zone)
 		{
 			var inst = (UserInfoRoleGrid)Clone();
-			// The retain and autorelease keep the copy alive after the managed reference is
-			// dropped, since copyWithZone callers expect to own the result.
+			// The retain keeps the copy alive after the managed reference is dropped, since
+			// copyWithZone callers expect to own the result.
 			inst.DangerousRetain();
-			inst.DangerousAutorelease();
 			return inst;
 		}
     }    
