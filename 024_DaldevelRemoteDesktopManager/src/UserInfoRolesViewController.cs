@@ -83,8 +83,8 @@ namespace Daldevel.RemoteDesktopManager
             RoleEntity[] allRole = securityManager.GetAllRoles(false);
 
 
-            // With no roles ListRoleModel is left as it was, possibly null, and OnBeforeOKClick
-            // reads its Count.
+            // With no roles ListRoleModel is left as it was, possibly null; OnBeforeOKClick then
+            // adds nothing.
             if (allRole.IsNullOrEmpty())
                 return;
 
@@ -108,7 +108,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             var listRoles = new List<string>();
 
-            for (nuint i = 0; i < ListRoleModel.Count; i++)
+            for (nuint i = 0; ListRoleModel != null && i < ListRoleModel.Count; i++)
             {
                 var roleModel = ListRoleModel.GetItem<UserInfoRoleGrid>(i);
                 if (roleModel.IsMember)
