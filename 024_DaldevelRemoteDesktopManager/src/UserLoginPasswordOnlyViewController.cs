@@ -71,10 +71,15 @@ namespace Daldevel.RemoteDesktopManager
 
 			headerView.Title = Daldevel.RemoteDesktopManager.Properties.UIResources.FrmUserLogin_WizardTitle;
 			headerView.Image = Daldevel.RemoteDesktopManager.Managers.ImageResources.RibbonCredentialsLarge;
-
-			// Puts keyboard focus in the password field once the nib has loaded. txtPassword must
-			// be connected in the nib, or this line throws.
-			txtPassword.BecomeFirstResponder ();
 		} 
+
+		public override void ViewDidAppear ()
+		{
+			base.ViewDidAppear ();
+
+			// Puts keyboard focus in the password field once the view is in its window. txtPassword
+			// must be connected in the nib, or this line throws.
+			txtPassword.Window?.MakeFirstResponder (txtPassword);
+		}
 	}
 }
