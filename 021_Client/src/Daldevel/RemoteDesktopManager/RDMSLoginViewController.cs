@@ -214,10 +214,10 @@ namespace Daldevel.RemoteDesktopManager
 		        // Title is chosen once here; changing UnlockMode after the view loads leaves it
 		        // unchanged.
 		        this.DialogHost.OKButton.Title = this.UnlockMode ? UIResources.butUnlock : UIResources.butOk;
-                // Two bindings on the same enabled key: AppKit adds the second as enabled2 and
-                // ANDs them, so OK needs both a user name and a password.
+                // The enabled and enabled2 bindings are ANDed by AppKit, so OK needs both a user
+                // name and a password.
                 this.DialogHost.OKButton.Bind(new NSString("enabled"), this, "userName", NSDictionary.FromObjectAndKey(new IsNotNullNorEmptyTransformer(), AppkitConstants.NSValueTransformerBindingOption));
-                this.DialogHost.OKButton.Bind(new NSString("enabled"), this, "password", NSDictionary.FromObjectAndKey(new IsNotNullNorEmptyTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+                this.DialogHost.OKButton.Bind(new NSString("enabled2"), this, "password", NSDictionary.FromObjectAndKey(new IsNotNullNorEmptyTransformer(), AppkitConstants.NSValueTransformerBindingOption));
             }
 
             this.hvHeaderView.Image = this.IsOfflinePrompt ? ImageResources.RibbonGoOfflineLarge : ImageResources.DataSourceDPSLarge;
