@@ -2126,7 +2126,7 @@ public class VncSession : ISession, IDisposable
         // The handshake filter is handed to the session before the first poll and disposed either
         // way. FindIDracFrameLength must not be called after this point.
         HandOverIDracFilter(_session);
-        var writeBuf = WriteBuf.New();
+        using var writeBuf = WriteBuf.New();
         var pollResult = PollSessionEvents(mustPoll, writeBuf);
         // The first poll's output is written before the loops start, so it precedes any user
         // input.
@@ -3012,7 +3012,7 @@ public class VncSession : ISession, IDisposable
 
     private async Task RunServerAsync(CancellationToken token)
     {
-        var writeBuf = WriteBuf.New();
+        using var writeBuf = WriteBuf.New();
         while (!token.IsCancellationRequested)
         {
             try
@@ -3082,7 +3082,7 @@ public class VncSession : ISession, IDisposable
 
     private async Task RunUserActionsAsync(CancellationToken token)
     {
-        var writeBuf = WriteBuf.New();
+        using var writeBuf = WriteBuf.New();
         while (!token.IsCancellationRequested)
         {
             UserAction action = default;
@@ -3290,7 +3290,7 @@ public class VncSession : ISession, IDisposable
                     return;
                 }
 
-                var buf = WriteBuf.New();
+                using var buf = WriteBuf.New();
                 _session.Shutdown(buf);
                 farewell = DrainWriteBuf(buf);
             }
@@ -3662,7 +3662,7 @@ public class VncSession : ISession, IDisposable
 
                 case FileTransferContentEnum.Drives:
                 {
-                    var drives = FfiRequired(content.TakeDrives(), "drive list");
+                    using var drives = FfiRequired(content.TakeDrives(), "drive list");
                     var result = new List<VncRemoteDrive>((int)drives.Remaining);
                     while (drives.Next() is { } drive)
                     {

@@ -123,6 +123,8 @@ namespace Daldevel.RemoteDesktopManager
         [Export("selectedDateFilter")]
         public EnumValueModel SelectedDateFilter
         {
+            get => NSArray.FromArray<EnumValueModel>(DateFilters).FirstOrDefault(IsSelectedDateFilter);
+
             set
             {
                 WillChangeValue("selectedDateFilter");
@@ -246,7 +248,7 @@ namespace Daldevel.RemoteDesktopManager
                     // is only opened after load.
                     if (_viewLoaded)
                     {
-                        PerformSelector(new ObjCRuntime.Selector("OnButBrowse1Click:"), null, 0);
+                        PerformSelector(new ObjCRuntime.Selector("butBrowse1_Click:"), null, 0);
                     }
                 }
             }
@@ -269,7 +271,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (_viewLoaded)
                     {
-                        PerformSelector(new ObjCRuntime.Selector("OnButBrowse2Click:"), null, 0);
+                        PerformSelector(new ObjCRuntime.Selector("butBrowse2_Click:"), null, 0);
                     }
                 }
             }
