@@ -31,6 +31,28 @@ namespace Daldevel.RemoteDesktopManager
         /// </summary>
         private readonly Dictionary<int, SectionModel> data = new Dictionary<int, SectionModel>();
 
+        /// <summary>
+        /// Maps a collection section index to its dictionary entry, skipping entries with no
+        /// displayable button, as GetNumberOfSections counts them.
+        /// </summary>
+        private static SectionModel GetVisibleSection(Dictionary<int, SectionModel> data, int section)
+        {
+            int visibleIndex = -1;
+            for (int i = 0; i < data.Count; i++)
+            {
+                if (data[i].ButtonList.Any(b => b.Item.Visible && b.SectionIndex == i && (b.ShouldDisplay == null || b.ShouldDisplay())))
+                {
+                    visibleIndex++;
+                    if (visibleIndex == section)
+                    {
+                        return data[i];
+                    }
+                }
+            }
+
+            return data[section];
+        }
+
         private readonly ObservingHandler observingHandler = new ObservingHandler();
 
         /// <summary>
@@ -177,25 +199,9 @@ namespace Daldevel.RemoteDesktopManager
 
             public override NSCollectionViewItem GetItem(NSCollectionView collectionView, NSIndexPath indexPath)
             {
-                SectionModel currentSection = null;
-
                 // Each collection section index is mapped to the matching non-empty dictionary
                 // entry, skipping entries that have no displayable buttons.
-                if (GetNumberOfSections(collectionView) == 1)
-                {
-                    if (data[(int)indexPath.Section].ButtonList.Count == 0)
-                    {
-                        currentSection = this.GetVisibleSection((int)indexPath.Section);
-                    }
-                    else
-                    {
-                        currentSection = this.GetVisibleSection((int)indexPath.Section);
-                    }
-                }
-                else
-                {
-                    currentSection = this.GetVisibleSection((int)indexPath.Section);
-                }
+                SectionModel currentSection = GetVisibleSection(data, (int)indexPath.Section);
 
                 // The visible count can be smaller than ButtonList, so an index past the list gets
                 // no item.
@@ -241,23 +247,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 int itemCount = 0;
 
-                SectionModel currentSection = null;
-
-                if (GetNumberOfSections(collectionView) == 1)
-                {
-                    if (data[(int)section].ButtonList.Count == 0)
-                    {
-                        currentSection = this.GetVisibleSection((int)section);
-                    }
-                    else
-                    {
-                        currentSection = this.GetVisibleSection((int)section);
-                    }
-                }
-                else
-                {
-                    currentSection = this.GetVisibleSection((int)section);
-                }
+                SectionModel currentSection = GetVisibleSection(data, (int)section);
 
                 for (int i = 0; i < currentSection.ButtonList.Count; i++)
                 {
@@ -296,24 +286,6 @@ namespace Daldevel.RemoteDesktopManager
                 return sectionCount;
             }
 
-            private SectionModel GetVisibleSection(int section)
-            {
-                int visibleIndex = -1;
-                for (int i = 0; i < data.Count; i++)
-                {
-                    if (data[i].ButtonList.Any(b => b.Item.Visible && b.SectionIndex == i && (b.ShouldDisplay == null || b.ShouldDisplay())))
-                    {
-                        visibleIndex++;
-                        if (visibleIndex == section)
-                        {
-                            return data[i];
-                        }
-                    }
-                }
-
-                return data[section];
-            }
-
             /// <summary>
             /// In compact mode no headers are made; the layout delegate also gives them zero size.
             /// </summary>
@@ -327,23 +299,7 @@ namespace Daldevel.RemoteDesktopManager
                     return null;
                 }
 
-                SectionModel currentSection = null;
-
-                if (GetNumberOfSections(collectionView) == 1)
-                {
-                    if (data[(int)indexPath.Section].ButtonList.Count == 0)
-                    {
-                        currentSection = this.GetVisibleSection((int)indexPath.Section);
-                    }
-                    else
-                    {
-                        currentSection = this.GetVisibleSection((int)indexPath.Section);
-                    }
-                }
-                else
-                {
-                    currentSection = this.GetVisibleSection((int)indexPath.Section);
-                }
+                SectionModel currentSection = GetVisibleSection(data, (int)indexPath.Section);
 
                 if (currentSection.ButtonList.Count == 0)
                 {
@@ -415,7 +371,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 // Maps the section to a dictionary entry the same way the data source does,
                 // skipping empty entries.
-                SectionModel currentSection = this.GetVisibleSection((int)section);
+                SectionModel currentSection = GetVisibleSection(data, (int)section);
 
                 if (currentSection.ButtonList.Count == 0)
                 {
@@ -423,24 +379,6 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 return new CGSize(collectionView.Frame.Width, 20);
-            }
-
-            private SectionModel GetVisibleSection(int section)
-            {
-                int visibleIndex = -1;
-                for (int i = 0; i < data.Count; i++)
-                {
-                    if (data[i].ButtonList.Any(b => b.Item.Visible && b.SectionIndex == i && (b.ShouldDisplay == null || b.ShouldDisplay())))
-                    {
-                        visibleIndex++;
-                        if (visibleIndex == section)
-                        {
-                            return data[i];
-                        }
-                    }
-                }
-
-                return data[section];
             }
 
             public override CGSize SizeForItem(NSCollectionView collectionView, NSCollectionViewLayout collectionViewLayout, NSIndexPath indexPath)
