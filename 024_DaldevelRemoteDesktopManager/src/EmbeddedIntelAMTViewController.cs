@@ -67,10 +67,10 @@ namespace Daldevel.RemoteDesktopManager
 
             if (UseProxy)
             {
-                if (RedirectionProxy != null)
+                AmtProxy proxy = System.Threading.Interlocked.Exchange(ref RedirectionProxy, null);
+                if (proxy != null)
                 {
-                    RedirectionProxy.Stop();
-                    RedirectionProxy = null;
+                    proxy.Stop();
                 }
             }
 
@@ -196,6 +196,7 @@ namespace Daldevel.RemoteDesktopManager
             View.OnConnected -= View_OnConnected;
             View.OnDisconnect -= View_OnDisconnect;
             View.OnConnectionLost -= View_OnConnectionLost;
+            View.RemoveObserver(this, Client.Controls.ManagedConstants.Frame);
             View.Release();
 
             return true;
@@ -263,10 +264,10 @@ namespace Daldevel.RemoteDesktopManager
             #region stop and dispose proxy
             if (UseProxy)
             {
-                if (RedirectionProxy != null)
+                AmtProxy proxy = System.Threading.Interlocked.Exchange(ref RedirectionProxy, null);
+                if (proxy != null)
                 {
-                    RedirectionProxy.Stop();
-                    RedirectionProxy = null;
+                    proxy.Stop();
                 }
             }
             #endregion stop and dispose proxy
