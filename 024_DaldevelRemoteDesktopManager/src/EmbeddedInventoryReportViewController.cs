@@ -187,7 +187,7 @@ namespace Daldevel.RemoteDesktopManager
 			
 			connection.MetaInformation.Domain = _inventoryDict.System.Domain;
 			connection.MetaInformation.MAC = _inventoryDict.MACAddress;
-			connection.MetaInformation.IP = PingManager.ResolveHostIP(Connection.InventoryReport.Host, true).ToString();
+			connection.MetaInformation.IP = PingManager.ResolveHostIP(Connection.InventoryReport.Host, true)?.ToString();
 			connection.MetaInformation.OS = _inventoryDict.OSName;
 			connection.MetaInformation.Architecture = _inventoryDict.System.SystemType;
 			
@@ -658,8 +658,16 @@ namespace Daldevel.RemoteDesktopManager
 				};
 				var started = process.Start();
 				process.WaitForExit();
+				process.Dispose();
 
-				inventory = InventoryManager.LoadInventoryPList(Connection.InventoryReport, tempFilePath);
+				try
+				{
+					inventory = InventoryManager.LoadInventoryPList(Connection.InventoryReport, tempFilePath);
+				}
+				finally
+				{
+					File.Delete(tempFilePath);
+				}
 			}
 			else
 			{
