@@ -91,9 +91,9 @@ namespace Daldevel.RemoteDesktopManager
 
             _Timer.Enabled = false;
             // The interval comes from the LogMeIn process time option. The Elapsed handler is
-            // attached again on every call, so after several loads a single tick runs
-            // KeepTimerRunning more than once.
+            // detached before being attached, so a single tick runs KeepTimerRunning once.
             _Timer.Interval = Kernel.OptionService.LogMeInProcessTime;
+            _Timer.Elapsed -= _Timer_Elapsed;
             _Timer.Elapsed += _Timer_Elapsed;
             _Timer.Enabled = true;
         }
