@@ -155,7 +155,7 @@ namespace Daldevel.RemoteDesktopManager
 						logMode = OptionManager.Options.Terminal.LogOverwriteMode;
 
 					// Overwrite only on Yes; No and Cancel both append.
-					if (logMode == TerminalLogOverwriteMode.Prompt)
+					if (logMode == TerminalLogOverwriteMode.Prompt && File.Exists(connection.Terminal.LogFilename))
 					{
 						overwrite = (Kernel.UIService.ShowYesNoCancelMessage(null, MsgResources.TheLogFileAlreadyExistsWhatDoYouWantToDo, MsgResources.OverwriteTheExistingFile, MsgResources.AppendToTheExistingFile, MsgResources.Cancel) == DialogResult.Yes);
 					}
