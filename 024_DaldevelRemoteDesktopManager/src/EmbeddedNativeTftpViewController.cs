@@ -173,7 +173,8 @@ namespace Daldevel.RemoteDesktopManager {
 		{
 			// Every entry ends with exactly one newline, so lines in the log view never run
 			// together.
-			logQueue.Enqueue("[LOG]:" + (message.EndsWith(Environment.NewLine, StringComparison.Ordinal) ? message : message + Environment.NewLine));
+			lock (logQueue)
+				logQueue.Enqueue("[LOG]:" + (message.EndsWith(Environment.NewLine, StringComparison.Ordinal) ? message : message + Environment.NewLine));
 
 			if (Connection != null)
 			{
@@ -208,7 +209,8 @@ namespace Daldevel.RemoteDesktopManager {
 			{
 				var current = transfers[i];
 
-				this.logQueue.Enqueue("[COMMAND] Result [" + current.Result.ToString() + Environment.NewLine);
+				lock (this.logQueue)
+					this.logQueue.Enqueue("[COMMAND] Result [" + current.Result.ToString() + Environment.NewLine);
 
 				ProtocolsCommandDetails commandDetails = null;
 				if (this.transfers.ContainsKey(current.Id))
@@ -357,9 +359,15 @@ namespace Daldevel.RemoteDesktopManager {
 			this.timer.Stop();
 			try
 			{
-				while (logQueue.Count > 0)
+				while (true)
 				{
-					string msg = logQueue.Dequeue();
+					string msg;
+					lock (logQueue)
+					{
+						if (logQueue.Count == 0)
+							break;
+						msg = logQueue.Dequeue();
+					}
 
 					// Each message is copied into its own local, so every queued UI call appends
 					// its own line and not whichever value the loop holds when the call runs.
@@ -390,7 +398,8 @@ namespace Daldevel.RemoteDesktopManager {
 		{
 			if (!disconnecting)
 			{
-				logQueue.Enqueue(string.Format("Connection closed: [{0}]({1})\n", (int)tftp.DisconnectionReason, tftp.DisconnectionReason));
+				lock (logQueue)
+					logQueue.Enqueue(string.Format("Connection closed: [{0}]({1})\n", (int)tftp.DisconnectionReason, tftp.DisconnectionReason));
 			}
 		}
 
