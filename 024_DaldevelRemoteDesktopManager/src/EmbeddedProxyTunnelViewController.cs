@@ -249,12 +249,12 @@ namespace Daldevel.RemoteDesktopManager
                     return false;
             }
 
-            // A zero proxy port falls back by type: 80 for Direct, 1080 for HTTP and both SOCKS
-            // kinds.
+            // A zero proxy port falls back by type: 80 for HTTP, 1080 for both SOCKS kinds and
+            // Direct.
             int proxyPort = connection.ProxyTunnel.ProxyPort;
             if (proxyPort == 0)
             {
-                proxyPort = connection.ProxyTunnel.ProxyType == ProxyTunnelType.Direct ? 80 : 1080;
+                proxyPort = connection.ProxyTunnel.ProxyType == ProxyTunnelType.Http ? 80 : 1080;
             }
 
             this.tunnel.ProxyHost = connection.ProxyTunnel.ProxyHost;
