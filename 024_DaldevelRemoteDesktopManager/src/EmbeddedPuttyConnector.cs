@@ -34,7 +34,7 @@ public class EmbeddedPuttyConnector : BaseConnector
 			{
 				// No forwarding entries opens a plain SSH terminal, exactly one opens a tunnel,
 				// and more than one opens the port-forward connector.
-				if (connection.Putty.PortFowardingArray == null || 0 == connection.Putty.PortFowarding.Length)
+				if (connection.Putty.PortFowardingArray == null || 0 == connection.Putty.PortFowardingArray.Length)
 					connector = new EmbeddedSshTerminalConnector();
 				else if (1 == connection.Putty.PortFowardingArray.Length)
 					connector = new EmbeddedSshTerminalTunnelConnector();
