@@ -520,11 +520,12 @@ namespace Daldevel.RemoteDesktopManager
 					}
 				}
 
-				// Spins until the client reports zero connections; the loop has no delay or
-				// timeout, so it blocks the calling thread for as long as the client stays
-				// connected.
-				while (Client.Connected > 0)
+				// Waits until the client reports zero connections, letting pending run loop
+				// events run between checks, and gives up after ten seconds.
+				DateTime waitDeadline = DateTime.UtcNow.AddSeconds(10);
+				while (Client.Connected > 0 && DateTime.UtcNow < waitDeadline)
 				{
+					NSRunLoop.Current.RunUntil(NSDate.FromTimeIntervalSinceNow(0.05));
 				}
 			}
 			catch (AccessViolationException ex)
