@@ -507,6 +507,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			catch (Exception ex)
 			{
+				_remoteProcesses = null;
 				bool isErrorSilent = LogManager.LogSilentError(ex);
 
 				if (!IsSilent)
@@ -609,7 +610,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Singular label only for exactly one process; zero uses the plural label, e.g. "0
 			// processes", "1 process", "2 processes".
-			ProcessesCount = _remoteProcesses.Length + " " + (_remoteProcesses.Length > 1 ? UIResources.lblProcesses : UIResources.lblProcess);
+			ProcessesCount = _remoteProcesses.Length + " " + (_remoteProcesses.Length == 1 ? UIResources.lblProcess : UIResources.lblProcesses);
 			// The visible count reflects the models currently bound, i.e. after the filter was
 			// applied.
 			VisiblesCount = ProcessModels.Length + " " + UIResources.lblVisible;
