@@ -23,6 +23,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private readonly BackgroundWorker backgroundLoader = new BackgroundWorker();
         private readonly BackgroundWorker backgroundUninstaller = new BackgroundWorker();
+        private readonly Queue<Business.RemoteProgram> pendingUninstalls = new Queue<Business.RemoteProgram>();
         private bool canCloseConnection;
         private bool caseSensitive = false;
         private bool executingAction;
@@ -316,7 +317,7 @@ namespace Daldevel.RemoteDesktopManager
             // The uninstall button is enabled only while no load is running, and it is hidden
             // during an uninstall.
             refreshButton.Bind(new NSString("enabled"), this, "loadingPrograms", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-            refreshButton.Bind(new NSString("hidden"), this, "executingAction",NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+            refreshButton.Bind(new NSString("hidden"), this, "executingAction", ObjectHelper.NSDictionaryEmpty);
             // enabled2 is combined with enabled, so a single selected program is also required.
             refreshButton.Bind(new NSString("enabled2"), this, "hasValidSelection", ObjectHelper.NSDictionaryEmpty);
             
@@ -329,7 +330,7 @@ namespace Daldevel.RemoteDesktopManager
             NSButton butrefresh = this.abActions.AddActionButton((sender, e) => this.refreshbutton(), NSImage.ImageNamed(NSImageName.RefreshTemplate), UIResources.butRefresh);
             // Refresh is disabled during a load and hidden during an uninstall.
             butrefresh.Bind(new NSString("enabled"), this, "loadingPrograms", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-            butrefresh.Bind(new NSString("hidden"), this, "executingAction", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+            butrefresh.Bind(new NSString("hidden"), this, "executingAction", ObjectHelper.NSDictionaryEmpty);
 
             TableViewExportHelper.AddTableViewExportMenus(this.tvProgramsMenu, this.tvPrograms);
             
@@ -535,9 +536,25 @@ namespace Daldevel.RemoteDesktopManager
 
         private void Background_CompletedUninstallProgram(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled) return;
+            if (e.Cancelled)
+            {
+                this.pendingUninstalls.Clear();
+                return;
+            }
 
             this.ExecutingAction = false;
+
+            if (this.pendingUninstalls.Count > 0)
+            {
+                this.UninstallProgram(this.pendingUninstalls.Dequeue());
+            }
+
+            if (e.Error != null)
+            {
+                LogManager.LogSilentError(e.Error);
+                FormHelper.ShowError(MsgResources.UnableToUninstallProgram + "\n" + e.Error.Message);
+                return;
+            }
 
             Tuple<uint, Business.RemoteProgram> resultBg = e.Result as Tuple<uint, Business.RemoteProgram>;
             
@@ -547,17 +564,17 @@ namespace Daldevel.RemoteDesktopManager
             // 5 shows the unknown-error text followed by " (5)".
             this.DisplayMessageUninstallProgram(resultBg.Item1, MsgResources.UnableToUninstallProgram, resultBg.Item2.Name);
 
-            // With auto-refresh, success triggers a full remote reload. Without it, only the local
-            // copy is updated.
+            // With auto-refresh, success triggers a full remote reload. Without it, or while more
+            // uninstalls are pending, only the local copy is updated.
             if (this.AutoRefresh)
             {
-                if (resultBg.Item1 == 0)
+                if (resultBg.Item1 == 0 && !this.backgroundUninstaller.IsBusy)
                 {
                     this.RefreshData();
                 }
             }
 
-            if (!this.AutoRefresh)
+            if (!this.AutoRefresh || this.backgroundUninstaller.IsBusy)
             {
                 if (resultBg.Item1 == 0)
                 {
@@ -647,7 +664,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The singular label is used only for exactly one program; 0 and 2 or more use the
             // plural.
-            this.ProgramsCount = this.ListPrograms.Length.ToString() + @" " + (this.ListPrograms.Length > 1 ? UIResources.lblPrograms : UIResources.lblProgram);
+            this.ProgramsCount = this.ListPrograms.Length.ToString() + @" " + (this.ListPrograms.Length == 1 ? UIResources.lblProgram : UIResources.lblPrograms);
             // The visible count is the number of models after filtering, e.g. "12 visible" out of
             // "40 programs".
             this.VisiblesCount = this.ProgramModels.Length.ToString() + @" " + UIResources.lblVisible;
@@ -723,7 +740,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (errorExtra != null)
             {
-                FormHelper.ShowError(errorMessage + @" - " + currentProgramName + @"\n" + errorExtra);
+                FormHelper.ShowError(errorMessage + @" - " + currentProgramName + "\n" + errorExtra);
             }
         }
 
@@ -773,6 +790,12 @@ namespace Daldevel.RemoteDesktopManager
             // ExecutingAction hides the refresh and uninstall buttons and shows the progress
             // indicator until the worker completes.
             this.ExecutingAction = true;
+
+            if (this.backgroundUninstaller.IsBusy)
+            {
+                this.pendingUninstalls.Enqueue(remoteProgram);
+                return;
+            }
 
             this.backgroundUninstaller.RunWorkerAsync(remoteProgram);
         }
