@@ -823,13 +823,13 @@ namespace Daldevel.RemoteDesktopManager
 				catch (Exception ex)
 				{
 					LogManager.LogSilentError(ex);
-					// In silent mode the exception is only logged, and the row is still removed
-					// from the list.
+					// In silent mode the exception is only logged, and the row is kept in the
+					// list.
 					if (!IsSilent)
 					{
 						Kernel.UIService.ShowMessage(string.Format(MsgResources.UnableToConnectToHostX, _connectionHost) + ": " + ex.Message);
-						break;
 					}
+					break;
 				}
 				// The row and the cached entry are removed only after the host delete succeeded.
 				acKeyValues.RemoveObject(keyValue);
@@ -1269,8 +1269,8 @@ namespace Daldevel.RemoteDesktopManager
 				return false;
 			}
 
-			// No subkeys returned means only the "None" placeholder is taken out, so the node
-			// stops showing as expandable.
+			// No subkeys returned means the "None" placeholder is taken out, and on a forced
+			// refresh any old children too, so the node stops showing as expandable.
 			if (remoteKey == null || remoteKey.Length == 0)
 			{
 				// no subkeys found: just remove the placeholder node
@@ -1280,6 +1280,12 @@ namespace Daldevel.RemoteDesktopManager
 					{
 						rootKeyNode.Nodes.RemoveNodeAt(0);
 					}
+				}
+
+				if (force)
+				{
+					rootKeyNode.Nodes.Clear();
+					rootKey?.SubRemoteRegistryKeys.Clear();
 				}
 
 				return true;
@@ -1756,6 +1762,13 @@ namespace Daldevel.RemoteDesktopManager
 					// The check is exact and case-sensitive against the cached values of the
 					// selected key.
 					bool nameAlreadyExist = keyValue.RemoteRegistryKeyValues.Any(key => key.Name == keyName);
+					// Ending a rename with the value's own name is not a clash; the row keeps its
+					// name.
+					if (!valueModel.IsNew && keyName == registryKeyValue.Name)
+					{
+						valueModel.FormattedName = registryKeyValue.Name;
+						return;
+					}
 					if (nameAlreadyExist)
 					{
 						// An empty name counts as a clash when the key already has its unnamed
@@ -1851,13 +1864,15 @@ namespace Daldevel.RemoteDesktopManager
 						valueModel.CommitNameChange();
 						valueModel.SetKeyValueType(type);
 						valueModel.SetData(data);
-						// The committed value is appended without removing any earlier entry for
-						// the same object, so after a rename the cached list can hold it more than
-						// once until the key is reloaded.
-						keyValue.RemoteRegistryKeyValues.Add(valueModel.UIRegistryKeyValue);
+						// The committed value is appended only when the cached list does not
+						// already hold the same object.
+						if (!keyValue.RemoteRegistryKeyValues.Contains(valueModel.UIRegistryKeyValue))
+						{
+							keyValue.RemoteRegistryKeyValues.Add(valueModel.UIRegistryKeyValue);
+						}
 						// A rename is a write of the value under the new name followed by a delete
-						// of the old name; a new value has no old name to delete. The delete's
-						// result is not checked, so a failure there leaves both names on the host.
+						// of the old name; a new value has no old name to delete. A failure of the
+						// delete is reported, and both names then remain on the host.
 						if (!valueModel.IsNew)
 						{
 							var registryKeyValue1 = new RemoteRegistryKeyValue
@@ -1866,8 +1881,20 @@ namespace Daldevel.RemoteDesktopManager
 									SubKeyName = keyValue.Path,
 									ValueName = oldName
 								};
-							RemoteCommandManager.Execute<uint, RemoteRegistryKeyValue>(_helper.Connection, RemoteCommands.RemoteRegistryKeyValueDelete,
-								_helper.GetConnectionContext(), registryKeyValue1);
+							try
+							{
+								var deleteResponse = RemoteCommandManager.Execute<uint, RemoteRegistryKeyValue>(_helper.Connection, RemoteCommands.RemoteRegistryKeyValueDelete,
+									_helper.GetConnectionContext(), registryKeyValue1);
+								_helper.CheckError(deleteResponse, MsgResources.UnableToDeleteKeyValue, oldName);
+							}
+							catch (Exception ex)
+							{
+								LogManager.LogSilentError(ex);
+								if (!_helper.IsSilent)
+								{
+									Kernel.UIService.ShowMessage(string.Format(MsgResources.UnableToConnectToHostX, _helper._connectionHost) + ": " + ex.Message);
+								}
+							}
 						}
 					}
 					else if (valueModel.IsNew)
