@@ -755,6 +755,7 @@ namespace Daldevel.RemoteDesktopManager
             catch (Exception e)
             {
                 LogManager.LogSilentError(e);
+                MessageBoxHelper.ShowError(MsgResources.UnableToStartService + "\n\n" + e.Message);
             }
         }
 
@@ -809,6 +810,7 @@ namespace Daldevel.RemoteDesktopManager
             catch (Exception e)
             {
                 LogManager.LogSilentError(e);
+                MessageBoxHelper.ShowError(MsgResources.UnableToStopService + "\n\n" + e.Message);
             }
         }
 
