@@ -268,13 +268,13 @@ namespace Daldevel.RemoteDesktopManager
 
             NSButton deleteButton = abActions.AddActionButton(butDeleteShareClick, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.butDeleteShare);
             deleteButton.Bind(new NSString(AppkitConstants.Enabled), this, "loadingShares", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-            // The Hidden binding on hasSelection uses the value as it stands, without a
-            // transformer.
-            deleteButton.Bind(new NSString(AppkitConstants.Hidden), this, "hasSelection", ObjectHelper.NSDictionaryEmpty);
+            // The Hidden binding on hasSelection is negated, so the button shows only when a
+            // selection exists.
+            deleteButton.Bind(new NSString(AppkitConstants.Hidden), this, "hasSelection", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 
             NSButton openButton = abActions.AddActionButton(butOpenShareClick, Resources.RemoteShareTemplate, UIResources.butOpenInFinder);
             openButton.Bind(new NSString(AppkitConstants.Enabled), this, "loadingShares", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-            openButton.Bind(new NSString(AppkitConstants.Hidden), this, "hasSingleSelection", ObjectHelper.NSDictionaryEmpty);
+            openButton.Bind(new NSString(AppkitConstants.Hidden), this, "hasSingleSelection", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 
             abActions.AddActionButton(mnuOpenConnectionClick, Resources.ConnectTemplate, UIResources.mnuOpenConnection).Bind(new NSString(AppkitConstants.Enabled), this, "supportOpen", ObjectHelper.NSDictionaryEmpty);
             abActions.AddActionButton(mnuCloseClick, Resources.DisconnectTemplate, UIResources.mnuClose).Bind(new NSString(AppkitConstants.Enabled), this, "canCloseConnection", ObjectHelper.NSDictionaryEmpty);
@@ -531,10 +531,10 @@ namespace Daldevel.RemoteDesktopManager
 
         private void DeleteShare()
         {
+            int deleteCount = 0;
             try
             {
                 OverrideMessageAction response = OverrideMessageAction.Yes;
-                int deleteCount = 0;
 
                 // SelectedRemoteShares is re-evaluated on each access, so the Count() in the loop
                 // reads the selection again; the selection is not changed while the sheets are
@@ -554,6 +554,7 @@ namespace Daldevel.RemoteDesktopManager
                         switch (response)
                         {
                             case OverrideMessageAction.No: continue;
+                            case OverrideMessageAction.NoToAll: continue;
                             // Cancel ends the whole loop; shares already stopped stay stopped, and
                             // no refresh happens even if some were removed.
                             case OverrideMessageAction.Cancel: return;
@@ -579,6 +580,9 @@ namespace Daldevel.RemoteDesktopManager
             catch (Exception ex)
             {
                 LogManager.LogSilentError(ex);
+                DialogHelper.ShowErrorMessage(MsgResources.UnableToDeleteShare + "\n" + ex.Message);
+                if (AutoRefresh && deleteCount > 0)
+                    RefreshData();
             }
         }
 
@@ -646,9 +650,9 @@ namespace Daldevel.RemoteDesktopManager
                     // the host part of the cifs URL early; a null value becomes an empty segment
                     // rather than the text "null".
                     string path = $@"cifs://{Uri.EscapeDataString(UserName ?? string.Empty)}:{Uri.EscapeDataString(Password.FromSecureString() ?? string.Empty)}@{_host}/{Uri.EscapeDataString(remoteShares[0].Name ?? string.Empty)}";
-                    // The URL is passed to the macOS "open" command, which hands it to whichever
+                    // The URL is handed to the workspace, which passes it to whichever
                     // application handles the cifs scheme, normally the file browser.
-                    Process.Start("open", path);
+                    NSWorkspace.SharedWorkspace.OpenUrl(new NSUrl(path));
                 }
             }
         }
