@@ -779,7 +779,7 @@ namespace Daldevel.RemoteDesktopManager
             // Total and visible counts differ. For example, 40 fetched tasks with 12 remaining
             // after filtering shows "40 tasks" and "12 visible". The singular label is used only
             // for exactly 1 task; 0 uses the plural.
-            TasksCount = $@"{_tasks.Length} {(_tasks.Length > 1 ? UIResources.lblTasks : UIResources.lblTask)}";
+            TasksCount = $@"{_tasks.Length} {(_tasks.Length == 1 ? UIResources.lblTask : UIResources.lblTasks)}";
             VisiblesCount = $@"{_taskModels.Length} {UIResources.lblVisible}";
         }
 
