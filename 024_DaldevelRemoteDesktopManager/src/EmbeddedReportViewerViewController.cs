@@ -151,11 +151,18 @@ namespace Daldevel.RemoteDesktopManager
         {
             public override void DecidePolicyForNavigation(WebView webView, NSDictionary actionInformation, NSUrlRequest request, WebFrame frame, NSObject decisionToken)
             {
-                // Only link clicks are routed to the connection handler; every navigation, clicked
-                // or not, is still allowed afterwards.
+                // Only link clicks are routed to the connection handler; clicked protocol-handler
+                // links are not followed, every other navigation is allowed afterwards.
                 if (((NSNumber) actionInformation.ValueForKey((WebPolicyDelegate.WebActionNavigationTypeKey))).Int32Value == (int) WebNavigationType.LinkClicked)
                 {
-                    HandleHyperLinkClickNavigation(new Uri(request.Url.ToString()));
+                    var uri = new Uri(request.Url.ToString());
+                    HandleHyperLinkClickNavigation(uri);
+                    if (uri.Host == ProtocolHandlerManager.ProtocolHandlerName ||
+                        uri.Host == ProtocolHandlerManager.ProtocolHandlerNameGateway)
+                    {
+                        WebView.DecideIgnore(decisionToken);
+                        return;
+                    }
                 }
 
                 WebView.DecideUse(decisionToken);
