@@ -149,7 +149,10 @@ namespace Daldevel.RemoteDesktopManager
 #pragma warning disable CS0618 // Type or member is obsolete
                     // Routes requests for this page's host and port through the configured proxy;
                     // must run before the first navigation below.
-                    RDMUrlProtocol.RegisterProxy(m_wsHostFilter, m_wsPortFilter, Connection.Web.ProxyUrl, Connection.Web.ProxyPort);
+                    if (!String.IsNullOrEmpty(m_wsHostFilter))
+                    {
+                        RDMUrlProtocol.RegisterProxy(m_wsHostFilter, m_wsPortFilter, Connection.Web.ProxyUrl, Connection.Web.ProxyPort);
+                    }
 #pragma warning restore CS0618 // Type or member is obsolete
                 }
             }
@@ -388,7 +391,10 @@ namespace Daldevel.RemoteDesktopManager
                             {
                                 ThreadManager.Invoke(() =>
                                 {
-                                    this.m_controller.FreEmbeddedWebBrowserPager.EmbeddedContainer.Title = this.m_controller.webBrowser.MainFrameTitle;
+                                    if (this.m_controller.webBrowser != null)
+                                    {
+                                        this.m_controller.FreEmbeddedWebBrowserPager.EmbeddedContainer.Title = this.m_controller.webBrowser.MainFrameTitle;
+                                    }
                                 }, false, false);
                             });
                         }
