@@ -179,10 +179,11 @@ namespace Daldevel.RemoteDesktopManager
 		    else
 		    {
 		        // If disconnected before the Connected or Disconnected callback has cleared
-		        // _constructing, the controller stays in OpenChildControllers. The terminal
-		        // callback that sees closing is what removes it.
+		        // _constructing, the handlers are detached, so no terminal callback will
+		        // remove the controller from OpenChildControllers; it is removed here.
 		        RemoveEventHandlers();
 		        closing = true;
+		        OpenChildControllers.Remove(this);
 		    }
 		    
         }
@@ -221,8 +222,8 @@ namespace Daldevel.RemoteDesktopManager
 				this._logFile = SessionLogsManager.GetLogFilePath(connection);
 			}
 
-			// Returns true even when base.Setup reports the connection as not configured.
-			return true;
+			// Returns whether base.Setup reports the connection as configured.
+			return isConfigured;
 		}
 
 
@@ -432,6 +433,7 @@ namespace Daldevel.RemoteDesktopManager
 	        _terminal.Log -= OnTerminalLog;
 	        _terminal.NeedKeyPassword -= OnNeedKeyPassword;
 	        _terminal.NeedPassword -= OnNeedPassword;
+	        _terminal.NeedUser -= OnNeedUsername;
 	    }
 
     }
