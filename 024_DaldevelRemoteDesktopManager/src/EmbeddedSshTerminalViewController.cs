@@ -133,15 +133,16 @@ namespace Daldevel.RemoteDesktopManager
             base.Disconnecting();
             TerminalBroadcastManager.UnregisterTerminal(this);
 
-            // Disconnecting while the connect is still in flight only detaches the event handlers
-            // and sets _clearConnection. The list entry stays, and the next Connected,
-            // Disconnected or host-key callback removes it instead. Removing it here would leave
-            // those late callbacks running against a torn-down session.
+            // Disconnecting while the connect is still in flight detaches the event handlers
+            // and sets _clearConnection. With the handlers detached no later Connected,
+            // Disconnected or host-key callback can remove the list entry, so it is removed
+            // here as well.
             if (!_isConnecting) {
                 Sessions.Remove(this);
             } else {
                 RemoveObservers();
                 _clearConnection = true;
+                Sessions.Remove(this);
             }
         }
 
@@ -247,6 +248,9 @@ namespace Daldevel.RemoteDesktopManager
         public override bool Setup(Connection connection, OpenConnectionMode openConnectionMode)
         {
             bool result = base.Setup(connection, openConnectionMode);
+            if (!result) {
+                return false;
+            }
 
             EmbeddedSshTerminalConnector.SetTerminal(_terminalControl, this.ConnectionResult.Connection);
             TerminalBroadcastManager.RegisterTerminal(this.EmbeddedContainer as IEmbeddedContainerView);
@@ -702,6 +706,7 @@ namespace Daldevel.RemoteDesktopManager
             _terminalControl.NeedKeyPassword -= SshTerminal_NeedKeyPassword;
             _terminalControl.NeedPassword -= SshTerminal_NeedPassword;
             _terminalControl.NeedProxyPassword -= quicTerminal_NeedProxyPassword;
+            _terminalControl.NeedUser -= SshTerminal_NeedUser;
         }
     }
 }
