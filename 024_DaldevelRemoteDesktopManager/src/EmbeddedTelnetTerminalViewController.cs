@@ -75,10 +75,8 @@ namespace Daldevel.RemoteDesktopManager
 				return;
 			}
 
-			// During a connection attempt the handlers are detached and the instance is flagged,
+			// During a connection attempt the log and password handlers are detached and the instance is flagged,
 			// so a later Connected or Disconnected event only removes it from the active list.
-			this._telnetTerminal.Connected -= this.TelnetConnected;
-			this._telnetTerminal.Disconnected -= this.TelnetDisconnected;
 			this._telnetTerminal.Log -= this.TelnetLog;
 			this._telnetTerminal.NeedPassword -= this.TelnetNeedPassword;
 			this._activeInstance = true;
@@ -201,6 +199,14 @@ namespace Daldevel.RemoteDesktopManager
 
 		public void TelnetConnected(object sender, EventArgs args)
 		{
+			if (this._activeInstance)
+			{
+				this._telnetTerminal.Connected -= this.TelnetConnected;
+				this._telnetTerminal.Disconnected -= this.TelnetDisconnected;
+				var removed = ActiveInstances.Remove(this);
+				return;
+			}
+
 			// When recording cannot start, the session is closed 100 ms later instead of running
 			// unrecorded.
 			if (!RecorderManager.StartRecording(this))
@@ -235,6 +241,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (this._activeInstance)
 			{
+				this._telnetTerminal.Connected -= this.TelnetConnected;
+				this._telnetTerminal.Disconnected -= this.TelnetDisconnected;
                 var r = EmbeddedTelnetTerminalViewController.ActiveInstances.Remove(this);
 				return;
 			}
