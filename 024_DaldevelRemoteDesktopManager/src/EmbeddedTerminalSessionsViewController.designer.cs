@@ -358,10 +358,10 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			base.AwakeFromNib();
 			this.abActions.TranslatesAutoresizingMaskIntoConstraints = false;
-			this.abActions.AddActionButton(butLogOffClick, Daldevel.RemoteDesktopManager.Properties.Resources.LogOffTemplate, Daldevel.RemoteDesktopManager.Properties.UIResources.butLogOff).Bind(AppkitConstants.NSHidden, this, "selection", NSDictionary.FromObjectAndKey(AppkitConstants.NSIsNotNilTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			this.abActions.AddActionButton(butLogOffClick, Daldevel.RemoteDesktopManager.Properties.Resources.LogOffTemplate, Daldevel.RemoteDesktopManager.Properties.UIResources.butLogOff).Bind(AppkitConstants.NSHidden, this, "selection", NSDictionary.FromObjectAndKey(NSValueTransformer.IsNilTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 			this.abActions.AddActionButton(butShutdownClick, Daldevel.RemoteDesktopManager.Properties.Resources.ShutdownTemplate, Daldevel.RemoteDesktopManager.Properties.UIResources.butShutdown).Bind(AppkitConstants.NSHidden, this, "server", ObjectHelper.NSDictionaryEmpty);
-			this.abActions.AddActionButton(butRebootClick, Daldevel.RemoteDesktopManager.Properties.Resources.ResetTemplate, Daldevel.RemoteDesktopManager.Properties.UIResources.butReboot).Bind(AppkitConstants.NSHidden, this, "selection", NSDictionary.FromObjectAndKey(AppkitConstants.NSIsNotNilTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
-			this.abActions.AddActionButton(butSendMessageClick, Daldevel.RemoteDesktopManager.Properties.Resources.SendMessageTemplate, Daldevel.RemoteDesktopManager.Properties.UIResources.butSendMessage).Bind(AppkitConstants.NSHidden, this, "selection", NSDictionary.FromObjectAndKey(AppkitConstants.NSIsNotNilTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			this.abActions.AddActionButton(butRebootClick, Daldevel.RemoteDesktopManager.Properties.Resources.ResetTemplate, Daldevel.RemoteDesktopManager.Properties.UIResources.butReboot).Bind(AppkitConstants.NSHidden, this, "selection", NSDictionary.FromObjectAndKey(NSValueTransformer.IsNilTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			this.abActions.AddActionButton(butSendMessageClick, Daldevel.RemoteDesktopManager.Properties.Resources.SendMessageTemplate, Daldevel.RemoteDesktopManager.Properties.UIResources.butSendMessage).Bind(AppkitConstants.NSHidden, this, "selection", NSDictionary.FromObjectAndKey(NSValueTransformer.IsNilTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 			
 			TableViewExportHelper.AddTableViewExportMenus(this.tvSessionsMenu, this.tvSessions);
 			TableViewExportHelper.AddTableViewExportMenus(this.tvProcessesMenu, this.tvProcesses);
@@ -479,7 +479,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			var context = new Daldevel.RemoteDesktopManager.Business.ConnectionContext
 			{
-				Host = this.serverName,
+				Host = this.host,
 				HostUsername = this.hostUsername,
 				HostDomain = this.hostDomain,
 				HostPassword = this.hostPassword
@@ -588,7 +588,7 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		private void RefreshTerminalSessionsAsync()
 		{
-			var sessions = new ServerSessions(serverName);
+			var sessions = new ServerSessions(this.host);
 			try
 			{
 				var list = Daldevel.RemoteDesktopManager.Managers.RemoteCommandManager.Execute<Daldevel.RemoteDesktopManager.Business.TerminalSession[], object>(this.Connection, Daldevel.RemoteDesktopManager.Business.RemoteCommands.TerminalSessionGetList, this.GetConnectionContext(), null);
@@ -598,8 +598,10 @@ namespace Daldevel.RemoteDesktopManager
 					sessions.opened = true;
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				Daldevel.RemoteDesktopManager.Managers.LogManager.LogSilentError(ex);
+				sessions = null;
 			}
 
 			Daldevel.RemoteDesktopManager.Managers.ThreadManager.Invoke(() => this.DoRefreshTerminalSessions(sessions), false, false);
@@ -762,6 +764,11 @@ namespace Daldevel.RemoteDesktopManager
 
 		void DelayedEventsTimer(object sender, System.Timers.ElapsedEventArgs e)
 		{
+			if (string.IsNullOrEmpty(this.Host_Export))
+			{
+				return;
+			}
+
 			RefreshTerminalSessions();
 		}
 		#endregion
