@@ -101,7 +101,7 @@ namespace Daldevel.RemoteDesktopManager
 			if (_RichText)
 			{
 				_TextView.RichText = true;
-				_TextView.Bind("textStorage", this, "attributedText", null);    // bind to attributedText
+				_TextView.Bind("attributedString", this, "attributedText", null);    // bind to attributedText
 			}
 			else
 			{
