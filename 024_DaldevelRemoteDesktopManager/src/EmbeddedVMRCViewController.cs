@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Returns false without touching the host when there is no VMRC configuration on the
             // connection.
-            if (!base.Setup(connection, openConnectionMode) || Connection?.VMRC == null)
+            if (!base.Setup(connection, openConnectionMode) || Connection?.VMRC == null || !this.WillConnect)
                 return false;
 
             var vmware = new VMwareClient(Connection.VMRC.Hostname, Connection.VMRC.UserName, Connection.VMRC.Password);
