@@ -239,9 +239,9 @@ namespace Daldevel.RemoteDesktopManager
             }
             set
             {
-                WillChangeValue("isRefreshing");
+                WillChangeValue("isLoadingVMRC");
                 isLoadingVMRC = value;
-                DidChangeValue("isRefreshing");
+                DidChangeValue("isLoadingVMRC");
             }
         }
 
@@ -503,7 +503,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private NSImage GuestImage(VirtualMachineGuestSummary guest)
         {
-            if (guest.toolsVersionStatus2 != "guestToolsNotInstalled")
+            if (guest.toolsVersionStatus2 == "guestToolsNotInstalled")
             {
                 return Managers.ImageResources.StatusVMToolsNotReadySmall;
             }
@@ -518,7 +518,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private string GuestToolTip(VirtualMachineGuestSummary guest)
         {
-            if (guest.toolsVersionStatus2 != "guestToolsNotInstalled")
+            if (guest.toolsVersionStatus2 == "guestToolsNotInstalled")
             {
                 return BusinessResources.VirtualMachineToolsVersionStatus_guestToolsNotInstalled;
             }
@@ -621,8 +621,8 @@ namespace Daldevel.RemoteDesktopManager
                     vm = this.Client.GetVM(selectedRow.id);
                 }
 
-                // When a selection id is remembered, it takes priority over the right-clicked row.
-                if (!String.IsNullOrEmpty(LastSelectedId))
+                // When no row was right-clicked, the remembered selection id is used.
+                if (vm == null && !String.IsNullOrEmpty(LastSelectedId))
                 {
                     vm = this.Client.GetVM(LastSelectedId);
                 }
