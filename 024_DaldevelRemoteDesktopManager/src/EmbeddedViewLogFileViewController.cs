@@ -412,9 +412,9 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     try
                     {
-                        // The written path is rebuilt from the log file name plus ".txt" inside
-                        // the chosen directory. The name typed in the panel is not used.
-                        File.WriteAllText(FileUtils.Combine(savedlg.Directory, Path.GetFileNameWithoutExtension(ToExportName(Managers.FileManager.LogFileName)) + ".txt"), txtLogAll.Value);
+                        // The written path is the name typed in the panel plus ".txt" inside
+                        // the chosen directory.
+                        File.WriteAllText(FileUtils.Combine(savedlg.Directory, Path.GetFileNameWithoutExtension(savedlg.NameFieldStringValue) + ".txt"), txtLogAll.Value);
                     }
                     catch (Exception ex)
                     {
@@ -602,6 +602,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             versions.Sort();
+            cbVersion.RemoveAllItems();
             cbVersion.AddItems(versions.ToArray());
         }
 
