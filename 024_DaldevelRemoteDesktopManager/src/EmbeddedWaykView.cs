@@ -35,9 +35,9 @@ namespace Daldevel.RemoteDesktopManager
             // The old area is removed first so areas don't pile up each time AppKit asks for an
             // update.
             if (area != null) { this.RemoveTrackingArea(this.area); }
-            // Bounds converted to window coordinates with a null target view; this rect is then
+            // Bounds are already in the view's own coordinate space; this rect is then
             // used for the tracking area.
-            var frame = this.ConvertRectToView(this.Bounds, null);
+            var frame = this.Bounds;
             var rect = new CGRect(frame.X, frame.Y, frame.Width, frame.Height);
             // ActiveAlways delivers enter and exit events even when the app or window is not key.
             this.area = new NSTrackingArea(rect, NSTrackingAreaOptions.MouseEnteredAndExited |
