@@ -125,8 +125,8 @@ namespace Daldevel.RemoteDesktopManager
             this.ImageList.Images.Add(ImageResources.SessionIESmall);
             _browserCtrl = new EmbeddedSafariWebBrowserPageViewController(pageUrl, this, this.ImageList, this.Connection, this.WebConnection);
             _browserCtrl.View.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
-            // Sized to this view's frame and set to resize with it, so the page fills the tab.
-            _browserCtrl.View.Frame = this.View.Frame;
+            // Sized to this view's bounds and set to resize with it, so the page fills the tab.
+            _browserCtrl.View.Frame = this.View.Bounds;
 
             this.View.AddSubview(_browserCtrl.View);
 
@@ -164,7 +164,7 @@ namespace Daldevel.RemoteDesktopManager
             if (!base.Release())
                 return false;
 
-            _browserCtrl.Release();
+            _browserCtrl?.Release();
             
             _browserCtrl = null;
 
