@@ -342,8 +342,15 @@ namespace Daldevel.RemoteDesktopManager
         {
             if (!closed)
             {
-                View.DidEndLiveResize -= OnViewDidLiveResize;
-                View.DidPerformKeyEquivalent -= OnDidPerformKeyEquivalent;
+                var view = View;
+                if (view != null)
+                {
+                    view.DidEndLiveResize -= OnViewDidLiveResize;
+                    view.DidPerformKeyEquivalent -= OnDidPerformKeyEquivalent;
+                }
+                lateCloseTimer.Stop();
+                lateCloseTimer.Elapsed -= OnLateCloseTimerElapsed;
+                lateCloseTimer.Dispose();
                 // The terminal is disconnected before the status handler is detached, so a status
                 // change raised by the disconnect can still reach OnSessionChangeStatus. It is
                 // disposed only after that.
