@@ -122,21 +122,21 @@ namespace Daldevel.RemoteDesktopManager
 		            
 		            // Set even when SendErrorMessage returned false; only an exception leaves
 		            // ReportSent false.
-		            ReportSent = true;   
+		            InvokeOnMainThread(() => ReportSent = true);
 		        }
 		        catch (Exception ex)
 		        {
                     report = "Error: Report failed";
 		            LogManager.LogError(ex);
 		            
-		            ReportSent = false;
+		            InvokeOnMainThread(() => ReportSent = false);
 		        }
 		        finally
 		        {
 		            // The label is an AppKit control and must be updated on the main thread;
 		            // report holds either the success text or the failure text by this point.
 		            InvokeOnMainThread(() => lblReportStatus.StringValue = report);
-		            ReportSending = false;
+		            InvokeOnMainThread(() => ReportSending = false);
                 }
 		        
 		    }).Start();
