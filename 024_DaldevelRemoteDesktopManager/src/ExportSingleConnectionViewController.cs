@@ -170,9 +170,8 @@ namespace Daldevel.RemoteDesktopManager
             passwordView.ShowOptionButton = true;
             passwordView.ShowToggleButton = true;
 
-            // The Csv title is set here whatever the export type; HeaderText is the one that
-            // varies with it.
-            headerView.Title = UIResources.FrmExportConnections_WizardTitle_Csv;
+            // The title follows the export type through HeaderText.
+            headerView.Title = HeaderText;
             headerView.Image = ImageResources.RibbonExportLarge;
 
             confirmationPasswordView.ShowToggleButton = true;
