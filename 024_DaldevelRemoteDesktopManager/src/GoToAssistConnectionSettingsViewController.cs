@@ -32,13 +32,14 @@ namespace Daldevel.RemoteDesktopManager
             set
             {
                 // The KVO notifications wrap the model change so bound controls refresh.
-                WillChangeValue("Mode");
+                WillChangeValue("mode");
 
-                // A null or undefined value falls back to Classic, and ShowComputerSelection keeps
-                // its previous value in that case.
+                // A null or undefined value falls back to Classic, and the computer picker is
+                // hidden in that case.
                 if (value == null || !Enum.IsDefined(typeof(GoToAssistOpenSessionModes), value.Value))
                 {
                     ConnectionModel.GoToAssist.OpenSessionMode = GoToAssistOpenSessionModes.Classic;
+                    this.ShowComputerSelection = false;
                 }
                 else
                 {
@@ -55,7 +56,7 @@ namespace Daldevel.RemoteDesktopManager
                     }
                 }
 
-                DidChangeValue("Mode");
+                DidChangeValue("mode");
             }
         }
 
