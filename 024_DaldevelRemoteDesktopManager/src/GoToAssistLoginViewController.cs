@@ -171,9 +171,9 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Sets the first email, password and submit elements in the order shown; submit is
 			// clicked last so both values are in place first.
-			elements.FirstOrDefault(x => x.GetAttribute("type") == "email").SetAttribute("value", _username);
-			elements.FirstOrDefault(x => x.GetAttribute("type") == "password").SetAttribute("value", _password);
-			elements.FirstOrDefault(x => x.GetAttribute("type") == "submit").Click(wvWebView);
+			elements.FirstOrDefault(x => x.GetAttribute("type") == "email")?.SetAttribute("value", _username);
+			elements.FirstOrDefault(x => x.GetAttribute("type") == "password")?.SetAttribute("value", _password);
+			elements.FirstOrDefault(x => x.GetAttribute("type") == "submit")?.Click(wvWebView);
 		}
 
 		[Outlet]
