@@ -156,11 +156,11 @@ namespace Daldevel.RemoteDesktopManager
             headerView.Image = Managers.ImageResources.RibbonGoogleAuthenticatorLarge;
 
             DialogHost.OKButton.Title = Properties.UIResources.butValidate;
-            DialogHost.OKButton.Bind(nameof(canSave).ToNSString(), this, nameof(canSave), ObjectHelper.NSDictionaryEmpty);
+            DialogHost.OKButton.Bind("enabled".ToNSString(), this, nameof(canSave), ObjectHelper.NSDictionaryEmpty);
 
             canConfigureLater.SetButtonType(NSButtonType.Switch);
             canConfigureLater.Title = Properties.UIResources.lblConfigureLaterByUser;
-            canConfigureLater.Bind(nameof(CanConfigureLater).ToNSString(), this, nameof(CanConfigureLater), ObjectHelper.NSDictionaryEmpty);
+            canConfigureLater.Bind("value".ToNSString(), this, "canConfigureLater", ObjectHelper.NSDictionaryEmpty);
 
             // Relies on Initialize having already set key and AccountName; the image is built
             // once, so later changes to AccountName do not redraw it.
