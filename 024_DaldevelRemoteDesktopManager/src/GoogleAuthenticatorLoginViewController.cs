@@ -75,11 +75,11 @@ namespace Daldevel.RemoteDesktopManager
             get { return _showTrustThisDevice; }
             set
             {
-                // The notified key differs from the exported key, so bindings on the exported name
-                // may not be told of this change.
-                WillChangeValue("ShowTrustThisDevice");
+                // The notified key matches the exported key, so bindings on the exported name
+                // are told of this change.
+                WillChangeValue("showTrustThisDefice");
                 _showTrustThisDevice = value;
-                DidChangeValue("ShowTrustThisDevice");
+                DidChangeValue("showTrustThisDefice");
             }
         }
 
@@ -90,10 +90,10 @@ namespace Daldevel.RemoteDesktopManager
             get { return _trustThisDevice; }
             set
             {
-                // As above, the notified key is not the exported "trustThisDevice".
-                WillChangeValue("TrustThisDevice");
+                // As above, the notified key is the exported "trustThisDevice".
+                WillChangeValue("trustThisDevice");
                 _trustThisDevice = value;
-                DidChangeValue("TrustThisDevice");
+                DidChangeValue("trustThisDevice");
             }
         }
 
