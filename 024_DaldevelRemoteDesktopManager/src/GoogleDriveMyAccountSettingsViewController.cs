@@ -91,7 +91,7 @@ namespace Daldevel.RemoteDesktopManager
 		[Action("butValidateWithGoogleDriveClick:")]
 		private void butValidateWithGoogleDriveClick(NSObject sender)
 		{
-			_refreshToken = GoogleDriveManager.ValidateGoogleDriveAccount();
+			RefreshToken = GoogleDriveManager.ValidateGoogleDriveAccount();
 		}
 
 		public override void AwakeFromNib()
