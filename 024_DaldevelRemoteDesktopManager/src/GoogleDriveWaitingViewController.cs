@@ -82,6 +82,8 @@ namespace Daldevel.RemoteDesktopManager
 			if (!base.OnBeforeOKClick())
 				return false;
 
+			_timer.Stop();
+			_timer.Dispose();
 			this.progressIndicator.StopAnimation(this);
 			return true;
 		}
