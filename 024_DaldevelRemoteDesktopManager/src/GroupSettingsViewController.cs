@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager
             this.pvPassword.ShowOptionButton = true;
             this.pvPassword.ShowToggleButton = true;
             // Continuous updating writes each keystroke into the group's Password.
-            this.pvPassword.TextField.Bind(new NSString("stringValue"), this.ConnectionModel.GroupDetails, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            this.pvPassword.TextField.Bind(new NSString("value"), this.ConnectionModel.GroupDetails, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             this.pvPassword.TextField.Bind(new NSString("passwordValue"), this, "PasswordGenerator", ObjectHelper.NSDictionaryEmpty);
             // The password view's value binds to the connection model's value key.
             this.pvPassword.Bind(new NSString("value"), this.ConnectionModel, "value", ObjectHelper.NSDictionaryEmpty);
