@@ -86,6 +86,8 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
+                this.ConnectionModel.Document.Data = Encoding.UTF8.GetBytes(this.Text);
+
                 this.ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.File);
             }
 
