@@ -38,9 +38,9 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				// Change notifications keep the field bound to "username" in step with this
 				// property, including after Clear.
-				WillChangeValue("Username");
+				WillChangeValue("username");
 				_Username = value;
-				DidChangeValue("Username");
+				DidChangeValue("username");
 			}
 		}
 		private string _Username;
