@@ -79,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager
             // The text field is bound to the ILO dynamic input, separately from the password
             // binding on the password view itself.
             pvPassword.TextField.Bind(new NSString(LoginBootstrap.ModelKeyEditedPassword), ConnectionModel.ILO, ILOBootstrap.ModelKeyILODynamicInput, ObjectHelper.NSDictionaryEmpty);
-            pvPassword.TextField.Bind(new NSString("toolTip"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
+            pvPassword.TextField.Bind(new NSString("enabled"), this, "loginEnabled", ObjectHelper.NSDictionaryEmpty);
 
             pvPassword.Bind(new NSString(LoginBootstrap.ModelKeyUsername), ConnectionModel, LoginBootstrap.ModelKeyUsername, ObjectHelper.NSDictionaryEmpty);
         }
