@@ -202,7 +202,7 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				// OK stays hidden until a filename is set, is enabled only if that file exists,
 				// and is editable only while canComplete holds.
-				base.DialogHost.OKButton.Bind(new NSString("hidden"), this, "filename", NSDictionary.FromObjectAndKey(new IsNotNullNorEmptyTransformer(), AppkitConstants.NSValueTransformerBindingOption));
+				base.DialogHost.OKButton.Bind(new NSString("hidden"), this, "filename", NSDictionary.FromObjectAndKey(new IsNullOrEmptyTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 				base.DialogHost.OKButton.Bind(new NSString("enabled"), this, "filename", NSDictionary.FromObjectAndKey(new FileExistsTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 				base.DialogHost.OKButton.Bind(new NSString("editable"), this, "canComplete", ObjectHelper.NSDictionaryEmpty);
 			}
