@@ -385,7 +385,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // Finish is enabled only on the mappings tab; DialogHost is used here without the null
             // check made in AwakeFromNib.
-            DialogHost.OKButton.Enabled = tabView.Selected == mappingsTab;
+            DialogHost.OKButton.Enabled = tabView.Selected == mappingsTab && !string.IsNullOrEmpty(GetDelimiterValue(_delimiterOption));
             _backButton.Enabled = tabView.Selected != sourceTab;
         }
 
@@ -674,9 +674,9 @@ namespace Daldevel.RemoteDesktopManager
                 return ";";
             }
 
-            // Any option other than Comma or Semicolon uses the custom text, which throws here
-            // while it is still null.
-            return _customDelimiter.ToString();
+            // Any option other than Comma or Semicolon uses the custom text, which may still be
+            // null.
+            return _customDelimiter;
         }
 
         #endregion
