@@ -117,11 +117,10 @@ namespace Daldevel.RemoteDesktopManager
             var lablEnablePressHold = new UILabelCell(UIResources.lblEnabledSuggestionOnKeyPressAndHold, 240, true);
             var comboEnablePressAndHold = new UIPopUpButtonCell(300);
 
+            comboEnablePressAndHold.NativeButton.Bind("content", this, "availableDefaultBooleans", null);
             comboEnablePressAndHold.NativeButton.Bind("contentValues", this, "availableDefaultBooleans", null);
-            comboEnablePressAndHold.NativeButton.Bind("contentValues", this, "availableDefaultBooleans", null);
-            // This binds the contentValues binding rather than selection, to the
-            // pressAndHoldEnabled key.
-            comboEnablePressAndHold.NativeButton.Bind("contentValues", this, "pressAndHoldEnabled", null);
+            // This binds the selection to the pressAndHoldEnabled key.
+            comboEnablePressAndHold.NativeButton.Bind("selectedObject", this, "pressAndHoldEnabled", null);
 
             rowPressAndHold.AddCells(lablEnablePressHold, comboEnablePressAndHold);
 
