@@ -92,6 +92,8 @@ using Daldevel.Images;
                 (Kernel.MainMenuManager.MnuAdmin as NSObject).RemoveObserver(this, "Visible", IntPtr.Zero);
             }
 
+            EmbeddedViewManager.ActiveMdiHostChanged -= EmbeddedViewManagerActiveMdiHostChanged;
+
             base.Dispose(disposing);
         }
 
