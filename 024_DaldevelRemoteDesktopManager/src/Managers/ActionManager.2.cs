@@ -325,7 +325,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 // This asks the user before a checkout that also takes the parent and all its
                 // sub-connections. Answering No aborts the whole batch.
-                List<Connection> cstView = connectionsView.Where(c => !ConnectionStateManager.IsConnetionTypeAllowedForCheckOut(c)).ToList();
+                List<Connection> cstView = connectionsView.Where(c => c.IsChild).ToList();
                 //Check if child connection
                 if (cstView.Count > 0)
                 {
