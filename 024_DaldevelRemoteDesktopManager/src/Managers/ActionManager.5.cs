@@ -109,18 +109,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Copies user name and password together. It goes on when either value may be copied, and
-        /// stops only when neither may.
+        /// Copies user name and password together. It goes on only when both values may be
+        /// copied.
         /// </summary>
         private static void CopyDataEntryUserNameAndPassword(Connection connection)
         {
             if (connection == null) return;
-            if (!CanCopyUserName(connection))
+            if (!CanCopyUserName(connection) || !CanCopyPassword(connection))
             {
-                if (!CanCopyPassword(connection))
-                {
-                    return;
-                }
+                return;
             }
 
             if (connection.ConnectionType == ConnectionType.DataEntry)
@@ -177,12 +174,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static void CopyCredentialUserNameAndPassword(Connection connection)
         {
             if (connection == null) return;
-            if (!CanCopyUserName(connection))
+            if (!CanCopyUserName(connection) || !CanCopyPassword(connection))
             {
-                if (!CanCopyPassword(connection))
-                {
-                    return;
-                }
+                return;
             }
 
             if (connection.ConnectionType == ConnectionType.Credential ||
