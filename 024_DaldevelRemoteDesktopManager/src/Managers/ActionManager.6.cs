@@ -63,7 +63,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             // "Web01.html".
                             if (connections.Count() == 1)
                             {
-                                selectedConnectionName = Path.ChangeExtension(connections.First().NameExpanded, ".html");
+                                selectedConnectionName = connections.First().NameExpanded + ".html";
                             }
 
                             string filename = DialogHelper.ShowSavePanel(FilterConsts.HTML_FILTER, selectedConnectionName, true, true, parentWindow);
