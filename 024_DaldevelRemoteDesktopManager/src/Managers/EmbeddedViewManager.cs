@@ -703,6 +703,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             embeddedContainerViewController.Image = image;
 
             Frms.Add(embeddedContainerViewController);
+            UndockedContainerWindowController undockedWindow = null;
 
             // A connection set to undocked opens in its own window except when duplicated;
             // explicit Undocked or FullScreen modes always open a window.
@@ -720,6 +721,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 embeddedContainerViewController.SetTabHost(window, false);
                 _undockedWindows.Add(window);
+                undockedWindow = window;
 
                 Kernel.ScreenHelperService.MoveToDisplayMonitor(window.Window.ToIWindow(), connection.DisplayMonitor);
 
@@ -759,13 +761,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // release), so the caller only ever gets a fully connected container or null.
             if (!frame.Setup(connection, openConnectionMode))
             {
-                CloseEmbedded(embeddedContainerViewController);
+                if (undockedWindow != null) { CloseUndocked(undockedWindow); undockedWindow.Close(); } else CloseEmbedded(embeddedContainerViewController);
                 return null;
             }
                 
             if (!frame.Connect())
             {
-                CloseEmbedded(embeddedContainerViewController);
+                if (undockedWindow != null) { CloseUndocked(undockedWindow); undockedWindow.Close(); } else CloseEmbedded(embeddedContainerViewController);
                 return null;
             }
 
