@@ -64,7 +64,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (result == DialogResult.OK)
             {
-                pamCheckout.CheckoutDateTime = DateTime.UtcNow;
+                pamCheckout.CheckInDateTime = DateTime.UtcNow;
                 UpdatePAMStatus(pamCheckout, Server.Managers.Pam.Enums.CheckoutStatus.CheckedIn);
             }
 
