@@ -603,7 +603,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 	        MnuWorkspaces.Visible = Kernel.ApplicationService.IsRemoteDesktopManager;
 	        // Create Workspace needs the key window to be a splitable form, which is the same
 	        // check its click handler makes.
-	        MnuWorkspacesCreate.Enabled = AppKit.NSApplication.SharedApplication.KeyWindow is Forms.ISplitableForm;
+	        MnuWorkspacesCreate.Enabled = AppKit.NSApplication.SharedApplication.KeyWindow?.WindowController is Forms.ISplitableForm splitableForm && splitableForm.SplitableTabContainer != null;
 
 			// Offline switching has to be allowed for the user mode. Go Offline and Go Online are
 			// never shown together, since IsOffline picks which one applies.
