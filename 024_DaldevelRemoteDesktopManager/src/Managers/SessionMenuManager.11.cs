@@ -83,6 +83,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // The steps run in order: merge the group into the entry, persist to the active data
             // source, log the new shortcut, then redraw. The log and the view then only show a
             // shortcut that was actually saved.
+            if (selectedConnection == null)
+            {
+                return;
+            }
+
             GroupConnectionTypeManager.MergeMultiGroups(selectedConnection, form.CurrentGroup);
             ConnectionManager.SaveConnection(ConnectionManager.DataSource, selectedConnection);
             LogManager.LogConnectionShortcutAdded(selectedConnection);
