@@ -260,13 +260,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     string msg = string.Format(MsgResources.TheEntryXHasShortcutsItIsInYDifferentGroupsYouHaveToChooseToDeleteTheSelectedEntryOrAllOfThem, connection.Name, connection.Groups.Length);
                     var answer = DialogHelper.RunAlert(NSAlertStyle.Informational, msg, SharedResources.Cancel, CoreResources.DeleteSelection, SharedResources.DeleteAllEntries);
-                    // Here OK means a full delete and None means removing only the shortcut. Any
-                    // other answer deletes nothing, but progress still advances.
-                    if (answer == System.Windows.Forms.DialogResult.OK)
+                    // Here No means removing only the shortcut and Cancel deletes nothing, but
+                    // progress still advances. Any other answer means a full delete.
+                    if (answer != System.Windows.Forms.DialogResult.Cancel && answer != System.Windows.Forms.DialogResult.No)
                     {
                         var status = ConnectionManager.DeleteConnection(ConnectionManager.DataSource, connection, ConnectionDataSourceDestination.Default);
                     }
-                    if (answer == System.Windows.Forms.DialogResult.None)
+                    if (answer == System.Windows.Forms.DialogResult.No)
                     {
                         var status = ConnectionManager.DeleteConnectionShortcut(ConnectionManager.DataSource, connection);
                     }
