@@ -81,7 +81,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             this.MnuAddDataEntry.SvgName = SvgNames.Account;
             this.MnuAddDataEntry.TemplateImage = Resources.NewTemplate.ToDrawingImage();
-            this.MnuAddDataEntry.Name = nameof(MnuAddCredential);
+            this.MnuAddDataEntry.Name = nameof(MnuAddDataEntry);
             this.MnuAddDataEntry.Text = UIResources.mnuAddDataEntry;
             this.MnuAddDataEntry.Command = new Command() { Target = this, Handler = MnuAddDataEntry_Click };
 
