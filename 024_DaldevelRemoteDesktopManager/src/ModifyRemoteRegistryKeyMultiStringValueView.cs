@@ -73,7 +73,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			get
 			{
-				return ((this._exportData == string.Empty) ? new string[] { } : this._exportData.Split('\n'));
+				return (string.IsNullOrEmpty(this._exportData) ? new string[] { } : this._exportData.Split('\n'));
 			}
 			set
 			{
