@@ -21,6 +21,7 @@ namespace Daldevel.RemoteDesktopManager
         private ConnectionType selectedItemData;
         readonly ConnectionType[] data;
         private NSArray comboContent;
+        private bool dataLoaded;
 
 		#endregion
 
@@ -56,9 +57,12 @@ namespace Daldevel.RemoteDesktopManager
                     // Keeps only the connection types passed in, in the order the enum values are
                     // listed; if none match, contents is empty and contents[0] throws.
                     var contents = UIHelper.GetEnumValues<ConnectionType>(null).ToManagedArray<EnumValueModel>().Where(f => data.Contains((ConnectionType)f.Value)).ToArray<EnumValueModel>();
-                    // Selecting the first entry here replaces any value loaded earlier by LoadData
-                    // on the first read of this list.
-                    this.ComboSelectedValue = contents[0];
+                    // The first entry is selected on the first read of this list unless a value
+                    // loaded earlier by LoadData is among the entries.
+                    if (!dataLoaded || !contents.Any(f => f.Value == (int)selectedItemData))
+                    {
+                        this.ComboSelectedValue = contents[0];
+                    }
                     comboContent = NSArray.FromObjects(contents);
                     return comboContent;
                 }
@@ -100,6 +104,7 @@ namespace Daldevel.RemoteDesktopManager
             // item.Value must hold a ConnectionType name or number; any other text makes
             // Enum.Parse throw.
             this.selectedItemData = (ConnectionType)Enum.Parse(typeof(ConnectionType), item.Value);
+            this.dataLoaded = true;
 		}
 		
         public override ISearchData SaveDataFromControls()
