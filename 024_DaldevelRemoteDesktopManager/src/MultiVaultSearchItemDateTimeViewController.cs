@@ -53,7 +53,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             var keyPaths = new NSMutableSet(NSObject.GetKeyPathsForValuesAffecting(key));
 
-            if (key == "startDate" || key == "startDateTime" || key == "endDateTime")
+            if (key == "startDate" || key == "startDateTime" || key == "endDateTime" || key == "useCustomDate")
             {
                 keyPaths.AddObjects(new NSString("selectedDateFilter"));
             }
