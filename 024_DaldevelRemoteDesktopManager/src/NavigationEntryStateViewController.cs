@@ -153,10 +153,21 @@ namespace Daldevel.RemoteDesktopManager
         {
             get
             {
+                // A clicked row (for example a right-click) is the one every menu action works on.
+                nint clickedRow = tvStateEntries != null ? tvStateEntries.ClickedRow : -1;
+                if (clickedRow > -1 && acStateEntries != null)
+                {
+                    var arranged = acStateEntries.ArrangedObjects().Cast<ConnectionStateInformationItem>().ToArray();
+                    if (clickedRow < arranged.Length)
+                    {
+                        return EngineCurrencyManager.DataSourceEngine.FindConnection(arranged[clickedRow].ConnectionID);
+                    }
+                }
+
                 var entries = GetStateEntriesConnections();
 
-                // The first selected connection is the one every menu action works on; null when
-                // nothing is selected or no selected entry still resolves.
+                // Otherwise the first selected connection is used; null when nothing is selected
+                // or no selected entry still resolves.
                 return entries.Length > 0 ? entries[0] : null;
             }
         }
@@ -339,8 +350,8 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
             }
 
-            tvStateEntries.Dispose();
             tvStateEntries.Menu.Dispose();
+            tvStateEntries.Dispose();
             return true;
         }
 
@@ -356,6 +367,10 @@ namespace Daldevel.RemoteDesktopManager
         void SelectCurrentConnectionInNavPane()
         {
             var connection = CurrentConnection;
+            if (connection == null)
+            {
+                return;
+            }
             // Private entries live in the personal view, all others in the sessions view; the mode
             // is set before selecting so the connection is looked up in the matching source.
             if (connection.IsPrivate)
@@ -412,8 +427,9 @@ namespace Daldevel.RemoteDesktopManager
         [Action("miRefresh_Click:")]
         void RefreshClick(NSObject sender)
         {
-            // Only refreshes the shared state list; the rows are rebuilt by LoadStateConnections.
+            // Refreshes the shared state list, then rebuilds the rows from it.
             ConnectionStateManager.RefreshConnectionStates();
+            LoadStateConnections();
         }
 
         // ------------------------------------------------------------------------
