@@ -176,6 +176,7 @@ namespace Daldevel.RemoteDesktopManager
             // Adding folders only makes sense in the folder tree, and the sub-connection option
             // only in the list.
             addFolderButton.Hidden = !UseCustomFolders;
+            removeFolderButton.Hidden = !UseCustomFolders || !ConnectionTreeViewController.CurrentCustomFolderIsEmpty;
             showSubConnectionsMenuItem.Hidden = UseCustomFolders;
         }
     }
