@@ -103,6 +103,7 @@ namespace Daldevel.RemoteDesktopManager
 			set
 			{
 				WillChangeValue("currentViewModeIndex");
+				ViewMode lRequestedMode = _viewModeList[value];
 
 				//When connecting to remove source we need to add the private vault tab, otherwise we need to remove it.
 				if (Kernel.PrivateConnectionService.IsSupported())
@@ -116,6 +117,8 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					ReloadViews();
 				}
+
+				value = _viewModeList.Contains(lRequestedMode) ? _viewModeList.IndexOf(lRequestedMode) : 0;
 
 				bool lModeMatches = OptionManager.Options.StartupViewMode == _viewModeList[value];
 
