@@ -188,7 +188,7 @@ namespace Daldevel.RemoteDesktopManager
 			UpdateCustomScreenSize();
 
 			ObservingHandler.StartObserving(Model, "option.RDPDefaultScreenSizeSetting", NSKeyValueObservingOptions.Initial, UpdateCustomScreenSize);
-            ObservingHandler.StartObserving(this, "isCustomScreenSize", NSKeyValueObservingOptions.Initial, HandleUseLegacyRDPEngine);
+            ObservingHandler.StartObserving(Model, "option.UseLegacyRDPEngine", NSKeyValueObservingOptions.New, HandleUseLegacyRDPEngine);
 		}
 
 		/// <summary>
