@@ -51,9 +51,6 @@ namespace Daldevel.RemoteDesktopManager
             // Continuous updates push each keystroke into the credentials, so the key is stored
             // even if editing never ends.
             this.pvKey.TextField.Bind(NSTextFieldBindingNameKeyForConstant.ValueProperty.ToNSString(), this.ConnectionModel.Credentials, NSBindingNameKeyForConstant.ObjectValue, NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1),AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-            // A second binding ties the field's value to this controller as well, besides the
-            // credentials binding above.
-            this.pvKey.TextField.Bind(NSBindingNameKeyForConstant.ValueProperty.ToNSString(), this, NSBindingNameKeyForConstant.ValueProperty, ObjectHelper.NSDictionaryEmpty);
         }
 	}
 }
