@@ -100,8 +100,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.DialogHost.OKButton.Title = "Close";
 
 			var ofString = " of ";
-			// The initial label uses the same four-slot layout as updateProgressBar, filled with
-			// placeholder text.
+			// The initial label is filled with placeholder text.
 			this.lblProcessing.StringValue = string.Format("{0}{1}{2}{0}", ofString, UIResources.lblOf, ofString);
 			this.lblSpaceSaved.StringValue = string.Format("Space saved: {0}{1} {2} {3}", FormatManager.FormatByteToString(0), ofString, UIResources.lblOf, FormatManager.FormatByteToString(0));
 		}
@@ -190,7 +189,11 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void SplitAndOptimizeDatabase(bool zip, bool hash, int whichIndex = -1)
 		{
-			this.analyzeButton.Enabled = false;
+			if (!this.analyzeButton.Enabled)
+			{
+				return;
+			}
+			this.SetButtonsEnabled(false);
 
 			this.InitializeProgressBar();
 			// InitializeProgressBar has already cleared the counters and log. Savings and totals
@@ -201,27 +204,53 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				if (whichIndex != -1)
 				{
+					// The clicked table row is matched to its DataTable row by entry ID.
+					var rowIndex = this.FindConnectionRowIndex(this.tvDataSource[whichIndex][0]);
+					if (rowIndex == -1)
+					{
+						this.WriteLog("Unable to find the selected entry.");
+						this.SetButtonsEnabled(true);
+						return;
+					}
 					// Work runs on a background thread. All UI and counter updates from it go
 					// through BeginInvokeOnMainThread.
-					Thread t = new Thread(() => { this.SplitAndOptimizeDatabase2(this.connections, zip, hash, whichIndex); });
+					Thread t = new Thread(() => { try { this.SplitAndOptimizeDatabase2(this.connections, zip, hash, rowIndex); } finally { this.BeginInvokeOnMainThread(() => this.SetButtonsEnabled(true)); } });
 					t.Start();
 				}
 				else
 				{
 					this.tvDataSource.Clear();
-					Thread t = new Thread(() => { this.SplitAndOptimizeDatabase2(this.connections, zip, hash); });
+					Thread t = new Thread(() => { try { this.SplitAndOptimizeDatabase2(this.connections, zip, hash); } finally { this.BeginInvokeOnMainThread(() => this.SetButtonsEnabled(true)); } });
 					t.Start();
 				}
 			}
 			else
 			{
 				this.WriteLog("Unable to connect to the data source.");
+				this.SetButtonsEnabled(true);
 			}
 
-			// This is re-enabled right after the thread starts, not when it finishes, so a second
-			// run can be started while one is still running.
-			this.analyzeButton.Enabled = true;
+			// The buttons are re-enabled when the worker finishes.
 
+		}
+
+		private void SetButtonsEnabled(bool enabled)
+		{
+			this.analyzeButton.Enabled = enabled;
+			this.optimizeButton.Enabled = enabled;
+		}
+
+		private int FindConnectionRowIndex(string id)
+		{
+			var guid = new Guid(id);
+			for (var i = 0; i < this.connections.Rows.Count; i++)
+			{
+				if (this.toGuid(this.connections.Rows[i]["ID"]) == guid)
+				{
+					return i;
+				}
+			}
+			return -1;
 		}
 
 		private void SplitAndOptimizeDatabase2(DataTable connectionTable, bool optimizeDatabase, bool forceUpdate, int whichIndex = -1)
@@ -231,9 +260,8 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				var list = new List<string>();
 				// The single-entry path reuses the full table that was freshly loaded by
-				// SplitAndOptimizeDatabase. whichIndex is the clicked table row, which lines up
-				// with the DataTable row only if the table was filled by a full pass over the same
-				// rows that skipped no entries.
+				// SplitAndOptimizeDatabase. whichIndex is the DataTable row whose ID matches the
+				// clicked table row.
 				this.ProgressBarRefreshPosition(whichIndex+1, this.progressBarMax);
 				try
 				{
@@ -309,6 +337,7 @@ namespace Daldevel.RemoteDesktopManager
 				catch (Exception ex)
 				{
 					Console.WriteLine(ex);
+					this.WriteLog(string.Format("Error: {0}", ex.Message));
 				}
 				this.ProgressBarRefreshPosition(this.progressBarMax, this.progressBarMax);
 			}
@@ -403,6 +432,7 @@ namespace Daldevel.RemoteDesktopManager
 					catch (Exception ex)
 					{
 						Console.WriteLine(ex);
+						this.WriteLog(string.Format("Error: {0}", ex.Message));
 					}
 					// This moves the bar to full after every entry. It then drops back to p + 2 at
 					// the top of the next iteration.
@@ -473,9 +503,8 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void updateProgressBar()
 		{
-			// The format places the position at both ends, "{0}{1}{2}{0}", so the max appears in
-			// the middle.
-			this.lblProcessing.StringValue = string.Format("{0}{1}{2}{0}", this.packDataSourcePosition, UIResources.lblOf, this.progressBarMax);
+			// The format shows the position, then the max.
+			this.lblProcessing.StringValue = string.Format("{0} {1} {2}", this.packDataSourcePosition, UIResources.lblOf, this.progressBarMax);
 			this.lblOptimizedEntries.StringValue = this.optimizedEntriesCount.ToString();
 
 			var percent = string.Empty;
@@ -579,10 +608,14 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				var view = tableView.MakeView(tableColumn.Identifier, this) as NSTableCellView;
 
-				// Row 0 is tinted. Cell views are reused, so other rows may keep this color.
+				// Row 0 is tinted. Other rows get the default color, since cell views are reused.
 				if (row == 0)
 				{
 					view.TextField.TextColor = NSColor.FromRgb(66,134,244);
+				}
+				else
+				{
+					view.TextField.TextColor = NSColor.ControlText;
 				}
 				if (tableColumn.Identifier == "ID")
 				{
