@@ -52,9 +52,9 @@ namespace Daldevel.RemoteDesktopManager
             get => email;
             set
             {
-                WillChangeValue(nameof(Email));
+                WillChangeValue("email");
                 email = value;
-                DidChangeValue(nameof(Email));
+                DidChangeValue("email");
             }
         }
         private string email;
@@ -69,9 +69,9 @@ namespace Daldevel.RemoteDesktopManager
             get => masterPassword;
             set
             {
-                WillChangeValue(nameof(MasterPassword));
+                WillChangeValue("masterPassword");
                 masterPassword = value;
-                DidChangeValue(nameof(MasterPassword));
+                DidChangeValue("masterPassword");
             }
         }
         private string masterPassword;
@@ -94,7 +94,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // ContinuouslyUpdatesValue copies every keystroke into MasterPassword, so OK sees the
             // current text even if the field never lost focus.
-            passPortalPasswordView.TextField.Bind("Value", this, nameof(MasterPassword), new BindingOptions() { ContinuouslyUpdatesValue = true });
+            passPortalPasswordView.TextField.Bind("Value", this, "masterPassword", new BindingOptions() { ContinuouslyUpdatesValue = true });
             passPortalPasswordView.ShowToggleButton = true;
             passPortalPasswordView.ShowOptionButton = false;
 
