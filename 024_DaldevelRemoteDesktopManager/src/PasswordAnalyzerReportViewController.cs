@@ -83,10 +83,10 @@ namespace Daldevel.RemoteDesktopManager
             this.btnForbiddenPass.Title = UIResources.butForbiddenPassword;
             this.btnForbiddenPass.Activated += (sender, e) => this.NewForbiddenPass();
 
-            // Both switches bind "hidden" to their own flag, so turning showAll or showPwned on
-            // hides the matching switch.
-            this.btnShowAll.Bind("hidden".ToNSString(), this, "showAll", null);
-            this.btnShowCompromise.Bind("hidden".ToNSString(), this, "showPwned", null);
+            // Both switches bind "value" to their own flag, so ticking a switch turns showAll or
+            // showPwned on.
+            this.btnShowAll.Bind("value".ToNSString(), this, "showAll", null);
+            this.btnShowCompromise.Bind("value".ToNSString(), this, "showPwned", null);
         }
 
         #endregion
@@ -249,9 +249,12 @@ namespace Daldevel.RemoteDesktopManager
 
                 if (this.tableViewSelectRow)
                 {
-                    // Takes the first selected object. A row that is only clicked while nothing is
-                    // selected would make index 0 fail.
-                    return ((PasswordAnalyzeInfoModel)this.acSessions.SelectedObjects[0]).PasswordAnalyzeInfo.Connection;
+                    // Takes the first selected object, or the clicked row when nothing is
+                    // selected.
+                    var selected = this.acSessions.SelectedObjects.Any()
+                        ? this.acSessions.SelectedObjects[0]
+                        : this.acSessions.ArrangedObjects()[(long)this.tvSessions.ClickedRow];
+                    return ((PasswordAnalyzeInfoModel)selected).PasswordAnalyzeInfo.Connection;
                 }
                 
                 return null;
