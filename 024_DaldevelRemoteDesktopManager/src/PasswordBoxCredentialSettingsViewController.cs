@@ -47,7 +47,7 @@ namespace Daldevel.RemoteDesktopManager
 			// Continuous updates write the account name to the model on each keystroke, not only
 			// when editing ends.
 			this.pvPassword.TextField.Bind(new NSString("value"), this.ConnectionModel.Credentials, nameof(RemoteDesktopManager.Credentials.PasswordBoxAccountName), NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-			this.pvPassword.TextField.Bind(new NSString("editable"), this, nameof(AlwaysPromptForPassword), ObjectHelper.NSDictionaryEmpty);
+			this.pvPassword.TextField.Bind(new NSString("editable"), this, nameof(AlwaysPromptForPassword), NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 			// Negated binding: the password control is disabled whenever the connection uses a
 			// credential repository.
 			this.pvPassword.Bind(new NSString(RDMPasswordView.BindingNames.Enabled), this.ConnectionModel.Credentials, nameof(RemoteDesktopManager.Credentials.UseCredentialRepository), NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
