@@ -53,9 +53,9 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				// Each exported property raises change notifications so nib bindings on "details",
 				// "largeImage" and "message" update.
-				WillChangeValue("Details");
+				WillChangeValue("details");
 				_details = value;
-				DidChangeValue("Details");
+				DidChangeValue("details");
 			}
 		}
 		string _details;
@@ -66,9 +66,9 @@ namespace Daldevel.RemoteDesktopManager
 			get { return _largeImage; }
 			set
 			{
-				WillChangeValue("LargeImage");
+				WillChangeValue("largeImage");
 				_largeImage = value;
-				DidChangeValue("LargeImage");
+				DidChangeValue("largeImage");
 			}
 		}
 		NSImage _largeImage;
@@ -79,9 +79,9 @@ namespace Daldevel.RemoteDesktopManager
 			get { return _message; }
 			set
 			{
-				WillChangeValue("Message");
+				WillChangeValue("message");
 				_message = value;
-				DidChangeValue("Message");
+				DidChangeValue("message");
 			}
 		}
 		string _message;
