@@ -302,6 +302,7 @@ namespace Daldevel.RemoteDesktopManager
         private class ModifiedCustomNSTableViewDelegate : NSTableViewDelegate
         {
             private readonly PasswordHistoryViewController controller;
+            private readonly HashSet<NSButton> handledButtons = new HashSet<NSButton>();
 
             public ModifiedCustomNSTableViewDelegate(PasswordHistoryViewController controller)
             {
@@ -326,7 +327,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 var button = cellView.Subviews[0] as NSButton;
-                if (button == null)
+                if (button == null || !this.handledButtons.Add(button))
                 {
                     return;
                 }
