@@ -26,10 +26,10 @@ namespace Daldevel.RemoteDesktopManager
 			set
 			{
 				// Raises key-value change notices around the store so Cocoa bindings on this key
-				// refresh; the notices use the C# name rather than the exported key.
-				this.WillChangeValue(nameof(Description));
+				// refresh; the notices use the exported key.
+				this.WillChangeValue("description");
 				_description = value;
-				this.DidChangeValue(nameof(Description));
+				this.DidChangeValue("description");
 			}
 		}
 
@@ -213,10 +213,10 @@ namespace Daldevel.RemoteDesktopManager
 			passwordView.ShowOptionButton = true;
 			// Continuous updating pushes each keystroke into Password, which keeps the OK button
 			// current while typing.
-			passwordView.TextField.Bind(new NSString(nameof(Password)), this, "password",
+			passwordView.TextField.Bind(new NSString("value"), this, "password",
 				NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 			// The negate transformer makes the field editable exactly when readOnly is false.
-			passwordView.TextField.Bind(new NSString(nameof(User)), this, "readOnly",
+			passwordView.TextField.Bind(new NSString("editable"), this, "readOnly",
 				NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 
 			// Without role support the roles tab is taken out so no roles can be picked.
