@@ -107,7 +107,7 @@ namespace Daldevel.RemoteDesktopManager
 			hvHeader.Title = Properties.UIResources.gbTwoFactor;
 			// ContinuouslyUpdatesValue pushes every keystroke into Passcode, so the value is
 			// current even if the dialog closes without the field losing focus.
-			pvPasscode.TextField.Bind("value2", this, "passcode", new AppKit.NSObjectExtensions.BindingOptions
+			pvPasscode.TextField.Bind("value", this, "passcode", new AppKit.NSObjectExtensions.BindingOptions
 			{
 				ContinuouslyUpdatesValue = true
 			});
