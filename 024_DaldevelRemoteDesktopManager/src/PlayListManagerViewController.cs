@@ -310,6 +310,11 @@ namespace Daldevel.RemoteDesktopManager
             }
         }
 
+        private static NSDictionary NegateBindingOptions ()
+        {
+            return NSDictionary.FromObjectAndKey (NSValueTransformer.NegateBooleanTransformerName, new NSString ("NSValueTransformerName"));
+        }
+
         /// <summary>
         /// The exported selector ties localTabSelected to selectedTab, so bindings on
         /// localTabSelected refresh whenever the tab changes.
@@ -333,9 +338,9 @@ namespace Daldevel.RemoteDesktopManager
             actionBar.AddActionButton (CmdAddClick, NSImage.ImageNamed (NSImageName.AddTemplate), UIResources.butAdd);
             // Remove, edit and copy are bound to hasSelection through the "hidden" binding, so
             // they change visibility with the selection in the current tab.
-            actionBar.AddActionButton (CmdRemoveClick, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.butRemove).Bind("hidden", this, "hasSelection");
-            actionBar.AddActionButton (CmdEditClick, NSImage.ImageNamed (NSImageName.ActionTemplate), UIResources.butEdit).Bind ("hidden", this, "hasSelection");
-            actionBar.AddActionButton (CmdCopyToClick, Resources.CopyTemplate, UIResources.butCopyTo).Bind("hidden", this, "hasSelection");
+            actionBar.AddActionButton (CmdRemoveClick, NSImage.ImageNamed(NSImageName.RemoveTemplate), UIResources.butRemove).Bind("hidden", this, "hasSelection", NegateBindingOptions ());
+            actionBar.AddActionButton (CmdEditClick, NSImage.ImageNamed (NSImageName.ActionTemplate), UIResources.butEdit).Bind ("hidden", this, "hasSelection", NegateBindingOptions ());
+            actionBar.AddActionButton (CmdCopyToClick, Resources.CopyTemplate, UIResources.butCopyTo).Bind("hidden", this, "hasSelection", NegateBindingOptions ());
             var refreshButton = actionBar.AddActionButton (CmdRefreshClick, NSImage.ImageNamed (NSImageName.RefreshTemplate), UIResources.butRefresh);
 
             // The load order matters: the startup combo is built from the local model, and the
@@ -369,9 +374,9 @@ namespace Daldevel.RemoteDesktopManager
             DialogHost.OKButton.Title = UIResources.butClose;
             DialogHost.CancelButton.Hidden = true;
 
-            this.btnSelectInNavigationPane.Bind("hidden", this, "hasSelection", ObjectHelper.NSDictionaryEmpty);
-            this.btnOpenEmbedded.Bind("hidden", this, "hasSelection", ObjectHelper.NSDictionaryEmpty);
-            this.btnOpen.Bind("hidden", this, "hasSelection", ObjectHelper.NSDictionaryEmpty);
+            this.btnSelectInNavigationPane.Bind("hidden", this, "hasSelection", NegateBindingOptions ());
+            this.btnOpenEmbedded.Bind("hidden", this, "hasSelection", NegateBindingOptions ());
+            this.btnOpen.Bind("hidden", this, "hasSelection", NegateBindingOptions ());
 
             // The selection state is computed once here because the observers registered above
             // only fire on later changes.
