@@ -203,6 +203,7 @@ namespace Daldevel.RemoteDesktopManager
             // These observers must be removed in Release with the same key paths, or the model
             // keeps notifying a released controller.
             this.CredentialsConnectionModel.AddObserver(this, Extensions.ToNSString("pleasantPasswordServerPort"), NSKeyValueObservingOptions.New, IntPtr.Zero);
+            this.CredentialsConnectionModel.AddObserver(this, Extensions.ToNSString("pleasantPasswordServerUserName"), NSKeyValueObservingOptions.New, IntPtr.Zero);
             this.CredentialsConnectionModel.AddObserver(this, Extensions.ToNSString("pleasantPasswordServerPassword"), NSKeyValueObservingOptions.New, IntPtr.Zero);
             this.CredentialsConnectionModel.AddObserver(this, Extensions.ToNSString("pleasantPasswordServerWebUrl"), NSKeyValueObservingOptions.New, IntPtr.Zero);
 
@@ -213,7 +214,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             // Only the observed model keys are handled here; anything else goes to the base
             // implementation.
-            if (keyPath == "pleasantPasswordServerPort" || keyPath == "pleasantPasswordServerPassword" ||  keyPath == "pleasantPasswordServerWebUrl")
+            if (keyPath == "pleasantPasswordServerPort" || keyPath == "pleasantPasswordServerUserName" || keyPath == "pleasantPasswordServerPassword" ||  keyPath == "pleasantPasswordServerWebUrl")
             {
                 if (ofObject == CredentialsConnectionModel)
                 {
@@ -290,6 +291,7 @@ namespace Daldevel.RemoteDesktopManager
                 return false;
 
             this.CredentialsConnectionModel.RemoveObserver(this, "pleasantPasswordServerPort", IntPtr.Zero);
+            this.CredentialsConnectionModel.RemoveObserver(this, "pleasantPasswordServerUserName", IntPtr.Zero);
             this.CredentialsConnectionModel.RemoveObserver(this, "pleasantPasswordServerPassword", IntPtr.Zero);
             this.CredentialsConnectionModel.RemoveObserver(this, "pleasantPasswordServerWebUrl", IntPtr.Zero);
 
