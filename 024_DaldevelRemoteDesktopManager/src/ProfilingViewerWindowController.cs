@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager
     {
         /// <summary>
         /// Filled from any thread by LogDebug and drained on the UI thread. Queue&lt;T&gt; is not
-        /// thread-safe, so enqueue and dequeue can overlap.
+        /// thread-safe, so enqueue and dequeue lock on the queue itself.
         /// </summary>
         private readonly Queue<string> waitingDebugMessages = new Queue<string>();
 
@@ -248,7 +248,8 @@ namespace Daldevel.RemoteDesktopManager
             if (!Visible)
                 return;
 
-            waitingDebugMessages.Enqueue(text);
+            lock (waitingDebugMessages)
+                waitingDebugMessages.Enqueue(text);
             waitingDebugMessagesTimer.Stop();
             waitingDebugMessagesTimer.Start();
         }
@@ -309,9 +310,15 @@ namespace Daldevel.RemoteDesktopManager
             // the UI service.
             Kernel.UIService.Invoke((Action)(() =>
             {
-                while (waitingDebugMessages.Count > 0)
+                while (true)
                 {
-                    string logitem = waitingDebugMessages.Dequeue();
+                    string logitem;
+                    lock (waitingDebugMessages)
+                    {
+                        if (waitingDebugMessages.Count == 0)
+                            break;
+                        logitem = waitingDebugMessages.Dequeue();
+                    }
                     // Each queued message becomes its own line; "\r\n" is appended here, so
                     // callers pass text without line endings.
                     AppendDebugText(logitem + "\r\n");
