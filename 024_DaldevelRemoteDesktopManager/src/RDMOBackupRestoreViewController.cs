@@ -237,12 +237,12 @@ namespace Daldevel.RemoteDesktopManager
 			pvMasterKey.ShowToggleButton = true;
 			// Continuous updates push each keystroke into MasterKey, so canFinish follows the
 			// typed key rather than waiting for editing to end.
-			pvMasterKey.TextField.Bind(nameof(MasterKey).ToNSString(), this, "masterKey", new NSDictionary(AppkitConstants.NSContinuouslyUpdatesValueBindingOption, NSNumber.FromBoolean(true)));
+			pvMasterKey.TextField.Bind("value".ToNSString(), this, "masterKey", new NSDictionary(AppkitConstants.NSContinuouslyUpdatesValueBindingOption, NSNumber.FromBoolean(true)));
 			pvMasterKey.Bind(nameof(fileWithEncryption).ToNSString(), this, nameof(fileWithEncryption), ObjectHelper.NSDictionaryEmpty);
 			// Binds the OK button's enabled state to canFinish, which has no backing field.
 			// SetControlStates fires its change notification by hand whenever an input it depends
 			// on changes.
-			DialogHost.OKButton.Bind(nameof(fileWithEncryption).ToNSString(), this, "canFinish", ObjectHelper.NSDictionaryEmpty);
+			DialogHost.OKButton.Bind("enabled".ToNSString(), this, "canFinish", ObjectHelper.NSDictionaryEmpty);
 
 			SetControlStates();
 		}
