@@ -171,7 +171,7 @@ namespace Daldevel.RemoteDesktopManager
             // Jo"; when only one is set, it alone becomes CompanyName. Name itself is left as is.
             if (!string.IsNullOrEmpty(EmailInfo.CompanyName) && !string.IsNullOrEmpty(EmailInfo.Name))
             {
-                EmailInfo.CompanyName = (EmailInfo.CompanyName + " / " + EmailInfo.Name).Trim();
+                EmailInfo.CompanyName = EmailInfo.CompanyName.Trim() + " / " + EmailInfo.Name.Trim();
             }
             else if (!string.IsNullOrEmpty(EmailInfo.CompanyName) && string.IsNullOrEmpty(EmailInfo.Name))
             {
