@@ -212,7 +212,7 @@ namespace Daldevel.RemoteDesktopManager
 				// button.
 				DialogHost.OKButton.Title = UnlockMode ? UIResources.butUnlock : UIResources.butOk;
 				DialogHost.OKButton.Bind(new NSString("enabled"), this, "userName", new NSDictionary(AppkitConstants.NSValueTransformerBindingOption, new IsNotNullNorEmptyTransformer()));
-				DialogHost.OKButton.Bind(new NSString("hidden"), this, "password", new NSDictionary(AppkitConstants.NSValueTransformerBindingOption, new IsNotNullNorEmptyTransformer()));
+				DialogHost.OKButton.Bind(new NSString("enabled2"), this, "password", new NSDictionary(AppkitConstants.NSValueTransformerBindingOption, new IsNotNullNorEmptyTransformer()));
 			}
 
 			// Header image and title come from IsOfflinePrompt at load time only.
