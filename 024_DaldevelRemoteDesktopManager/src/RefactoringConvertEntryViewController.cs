@@ -79,7 +79,7 @@ namespace Daldevel.RemoteDesktopManager
 				// change OK.
 				if (DialogHost != null)
 				{
-					DialogHost.OKButton.Enabled = this.entryName != null && !string.IsNullOrEmpty(this.title.Trim());
+					DialogHost.OKButton.Enabled = this.entryName != null && !string.IsNullOrWhiteSpace(this.title);
 				}
 			}
 		}
