@@ -124,7 +124,7 @@ namespace Daldevel.RemoteDesktopManager
             
             // The expand is queued with a zero delay instead of being called directly, so it runs
             // on a later run-loop pass, after the tree controller has picked up the loaded items.
-            this.PerformSelector(new Selector("ExpandAll"), null, 0);
+            this.PerformSelector(new Selector("initializeTree"), null, 0);
             
             // The buttons are created here, not in the XIB, and handed to the dialog host through
             // AdditionalDialogControls.
