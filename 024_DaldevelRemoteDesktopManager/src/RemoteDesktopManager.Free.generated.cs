@@ -563,13 +563,13 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				this.ObservingHandler.StartObserving(this.ConnectionModel, "credentialSourceMode", NSKeyValueObservingOptions.New, ObserveNativeVPNNewValue);
 
-				this.proxyTunnelConnectionSettingsViewController.VPNLoginEnabled = this.ConnectionModel.CredentialSourceModeValue.Value == ConnectionCredentialSourceMode.Captured;
+				this.proxyTunnelConnectionSettingsViewController.VPNLoginEnabled = this.ConnectionModel.CredentialSourceModeValue?.Value == ConnectionCredentialSourceMode.Captured;
 			}
 			else
 			{
 				this.ObservingHandler.StartObserving(this.ConnectionModel.VPN, "credentialSourceMode", NSKeyValueObservingOptions.New, ObserveNativeVPNNewValue);
 
-				this.proxyTunnelConnectionSettingsViewController.VPNLoginEnabled = this.ConnectionModel.VPN.CredentialSourceModeValue.Value == ConnectionCredentialSourceMode.Captured;
+				this.proxyTunnelConnectionSettingsViewController.VPNLoginEnabled = this.ConnectionModel.VPN.CredentialSourceModeValue?.Value == ConnectionCredentialSourceMode.Captured;
 			}
 
             InitializeAdvancedVPN();
