@@ -37,8 +37,8 @@ namespace RemoteDesktopManager
 
 		public AppDelegate()
 		{
-			//_urlEventParameter gets derived from the ASCII represenation of "keyDirectObject"
-			_urlEventParameter = ('k' << 24 | 'y' << 16 | 'D' << 8 | 'i');
+			//_urlEventParameter is the four-character code of keyDirectObject, '----'
+			_urlEventParameter = ('-' << 24 | '-' << 16 | '-' << 8 | '-');
 		}
 
 		private string[] _arguments;
@@ -357,10 +357,10 @@ namespace RemoteDesktopManager
 			var paste = appMenu.AddItem(UIResources.mnuPaste, new Selector("paste:"), "v");
 			// Command-Option-V item marked as the alternate, so AppKit shows it in place of the
 			// plain Paste item while Option is held.
-			var pasteAndMatchStyle = appMenu.AddItem(UIResources.mnuMove, new Selector("pasteAndMatchStyle:"), "v");
-			pasteAndMatchStyle.KeyEquivalentModifierMask = NSEventModifierMask.CommandKeyMask | NSEventModifierMask.AlternateKeyMask;
-			pasteAndMatchStyle.Alternate = true;
-            appMenu.AddItem(UIResources.mnuPasteAndMatchStyle, new Selector("paste:"), "v").KeyEquivalentModifierMask =
+			var move = appMenu.AddItem(UIResources.mnuMove, new Selector("paste:"), "v");
+			move.KeyEquivalentModifierMask = NSEventModifierMask.CommandKeyMask | NSEventModifierMask.AlternateKeyMask;
+			move.Alternate = true;
+            appMenu.AddItem(UIResources.mnuPasteAndMatchStyle, new Selector("pasteAndMatchStyle:"), "v").KeyEquivalentModifierMask =
                 NSEventModifierMask.CommandKeyMask | NSEventModifierMask.AlternateKeyMask;
 
 			var delete = appMenu.AddItem(UIResources.butDelete, new Selector("delete:"), "d");
