@@ -419,6 +419,13 @@ namespace RemoteDesktopManager.FreeMac
 
             lock (textureLock)
             {
+                // The dirty rect is cleared before the upload, so a region marked dirty while the
+                // upload runs stays set for the next draw.
+                lock (pixelLock)
+                {
+                    DirtyRect = CGRect.Empty;
+                }
+
                 // The whole desktop image is uploaded, not just the dirty rect. The row stride is
                 // the texture width times 4 bytes per BGRA pixel; for example, a 1920-pixel-wide
                 // desktop gives 7680 bytes per row. This assumes the texture width still equals
@@ -427,13 +434,6 @@ namespace RemoteDesktopManager.FreeMac
                     new MTLRegion(
                         new MTLOrigin(0, 0, 0),
                         new MTLSize(mirror.DesktopWidth, mirror.DesktopHeight, 1)), 0, mirror.Buffer, (nuint)(Texture.Width * 4));
-
-                // The dirty rect is cleared only after the upload succeeds, inside textureLock, so
-                // the upload and the reset happen together.
-                lock (pixelLock)
-                {
-                    DirtyRect = CGRect.Empty;
-                }
             }
 
             MetalPerformOperations();
@@ -492,6 +492,16 @@ namespace RemoteDesktopManager.FreeMac
                 if (CurrentDrawable != null)
                 {
                     commandBuffer.PresentDrawable(CurrentDrawable);
+                }
+            }
+            else
+            {
+                lock (pixelLock)
+                {
+                    if (DirtyRect.IsEmpty)
+                    {
+                        DirtyRect = Bounds;
+                    }
                 }
             }
             commandBuffer.Commit();
