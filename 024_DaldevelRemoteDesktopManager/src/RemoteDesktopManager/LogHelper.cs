@@ -50,7 +50,7 @@ namespace RemoteDesktopManager
 
             // The message and stack trace are joined with CRLF; nothing is appended after the
             // trace, so consecutive file entries run together.
-            string text = string.Format(exception.Message + "\r\n" + exception.StackTrace);
+            string text = string.Format("{0}\r\n{1}", exception.Message, exception.StackTrace);
 
             try
             {
