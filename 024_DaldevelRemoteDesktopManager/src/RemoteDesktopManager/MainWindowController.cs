@@ -139,9 +139,9 @@ namespace RemoteDesktopManager
 			if (this.Window == null) return true;
 
 			NSView mainView = null;
-			// The walk starts from the content view's superview, which is the window frame view,
-			// because the base view is not a direct child of the content view.
-			foreach (var item in this.Window.ContentView.Superview.Subviews)
+			// The walk starts from the content view, because the base view is a direct child of
+			// the content view.
+			foreach (var item in this.Window.ContentView.Subviews)
 			{
 				if (item == null) continue;
 				if (item.Class.Name == "RDMBaseView")
@@ -436,7 +436,7 @@ namespace RemoteDesktopManager
 			MainFormManager.RegisterFrameConnectionView(this, NavigationViewController.NavigationPersonalConnectionTreeViewController.ConnectionTreeViewController);
 			ObservingHandler.StartObserving(NavigationViewController.NavigationTreeViewController.ConnectionTreeViewController, NavigationViewController.NavigationTreeViewController.ConnectionTreeViewController.SelectedNodeKey, NSKeyValueObservingOptions.New, NavigationConnectionListSelectionDidChange);
 			ObservingHandler.StartObserving(NavigationViewController.NavigationPersonalConnectionTreeViewController.ConnectionTreeViewController, NavigationViewController.NavigationPersonalConnectionTreeViewController.ConnectionTreeViewController.SelectedNodeKey, NSKeyValueObservingOptions.New, NavigationConnectionListSelectionDidChange);
-			ObservingHandler.StartObserving(NavigationViewController.NavigationFavoriteViewController.ConnectionListViewController, "arragedObjects", NSKeyValueObservingOptions.New, NavigationConnectionListSelectionDidChange);
+			ObservingHandler.StartObserving(NavigationViewController.NavigationFavoriteViewController.ConnectionListViewController, "arrangedObjects", NSKeyValueObservingOptions.New, NavigationConnectionListSelectionDidChange);
 			ObservingHandler.StartObserving(NavigationViewController.NavigationFavoriteViewController.ConnectionTreeViewController, NavigationViewController.NavigationFavoriteViewController.ConnectionTreeViewController.SelectedNodeKey, NSKeyValueObservingOptions.New, NavigationConnectionListSelectionDidChange);
 			mainContentView = new RDMBaseView(Window.ContentView.Bounds);
 			mainContentView.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
