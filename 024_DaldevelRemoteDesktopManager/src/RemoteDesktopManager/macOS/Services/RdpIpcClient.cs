@@ -424,9 +424,10 @@ namespace RemoteDesktopManager.macOS.Services
                 // up here without copying. Its length is the size the service passed in, and
                 // Dispose unmaps with that same stored size.
                 PixelBuffer = SystemCall.mmap(IntPtr.Zero, (ulong)pixelBufferSize, MmapProts.PROT_READ, MmapFlags.MAP_SHARED, bufferFd, 0);
-                if (PixelBuffer == IntPtr.Zero)
+                if (PixelBuffer == IntPtr.Zero || PixelBuffer == new IntPtr(-1))
                 {
                     LogManager.LogError("Failed to map shared memory region");
+                    PixelBuffer = IntPtr.Zero;
                     failed = true;
                 }
 
@@ -534,11 +535,12 @@ namespace RemoteDesktopManager.macOS.Services
         [Export("setFrameSize:")]
         private void SetFrameSize(CGSize size)
         {
-            // The handler is read again inside the main-thread callback. If the last subscriber
-            // leaves in between, that call throws NullReferenceException.
-            if (DesktopPixelChanged != null)
+            // The handler is captured before switching threads, so it is still called even if it
+            // unsubscribes in the meantime.
+            var handler = DesktopPixelChanged;
+            if (handler != null)
             {
-                InvokeOnMainThread(() => DesktopPixelChanged(this, new RdpIpcFrameResizedEventArgs(size)));
+                InvokeOnMainThread(() => handler(this, new RdpIpcFrameResizedEventArgs(size)));
             }
         }
 
