@@ -211,6 +211,9 @@ namespace Daldevel.RemoteDesktopManager
 						return;
 
 					success = RepositoryManager.ChangeRepository(Repository.ID);
+
+					if (!success)
+						Repository = RepositoryManager.Repository;
 				}
 				finally
 				{
