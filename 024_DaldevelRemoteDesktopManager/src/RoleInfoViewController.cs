@@ -371,6 +371,7 @@ namespace Daldevel.RemoteDesktopManager {
 			}
 
 			this.Model = null;
+			this.ReleaseDesignerOutlets ();
 			return true;
 		}
 
@@ -464,6 +465,7 @@ namespace Daldevel.RemoteDesktopManager {
 					gridItem.Bind (new NSString ("selected"), this, "IsAdministrator", ObjectHelper.NSDictionaryEmpty);
 					gridItem.Bind (new NSString ("canAddEnabled"), this, "canAdd", ObjectHelper.NSDictionaryEmpty);
 					gridItem.Bind (new NSString ("canEditEnabled"), this, "canEdit", ObjectHelper.NSDictionaryEmpty);
+					gridItem.Bind (new NSString ("canDeleteEnabled"), this, "canDelete", ObjectHelper.NSDictionaryEmpty);
 					
 				}
 
