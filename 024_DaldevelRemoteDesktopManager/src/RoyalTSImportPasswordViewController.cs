@@ -46,9 +46,9 @@ namespace Daldevel.RemoteDesktopManager
 			private set {
 				// Without the will-change and did-change calls, the binding on the OK button would
 				// never re-evaluate when the password changes.
-				WillChangeValue ("Password");
+				WillChangeValue ("password");
 				_password = value;
-				DidChangeValue ("Password");
+				DidChangeValue ("password");
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace Daldevel.RemoteDesktopManager
 				DialogHost.OKButton.Title = Daldevel.RemoteDesktopManager.Properties.UIResources.butOpen;
 				// The OK button is enabled only while Password is neither null nor empty.
 				// _password starts null, so the button starts disabled.
-				DialogHost.OKButton.Bind ("IsEnabled", this, "Password", NSDictionary.FromObjectAndKey (new Client.IsNotNullNorEmptyTransformer (), Client.AppkitConstants.NSValueTransformerBindingOption));
+				DialogHost.OKButton.Bind ("enabled", this, "password", NSDictionary.FromObjectAndKey (new Client.IsNotNullNorEmptyTransformer (), Client.AppkitConstants.NSValueTransformerBindingOption));
 			}
 		}
 	}
