@@ -35,7 +35,7 @@ namespace Daldevel.RemoteDesktopManager
         /// <summary>
         /// ShowAllBuckets and ShowSpecificBucket are radio-button state, kept as opposites. Each
         /// setter sets the other to !value, and the equality guard stops the mutual recursion after
-        /// one step. The change notices use the field names, not the exported keys.
+        /// one step. The change notices use the exported keys.
         /// </summary>
         [Export("showAllBuckets")]
         public bool ShowAllBuckets
@@ -48,9 +48,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (_showAllBuckets != value)
                 {
-                    WillChangeValue(nameof(_showAllBuckets));
+                    WillChangeValue("showAllBuckets");
                     this._showAllBuckets = value;
-                    DidChangeValue(nameof(_showAllBuckets));
+                    DidChangeValue("showAllBuckets");
 
                     // Choosing "all buckets" clears the forced bucket, so only one bucket is used
                     // only while that option is on.
@@ -75,9 +75,9 @@ namespace Daldevel.RemoteDesktopManager
                 // end.
                 if (_showSpecificBucket != value)
                 {
-                    WillChangeValue(nameof(_showSpecificBucket));
+                    WillChangeValue("showSpecificBucket");
                     this._showSpecificBucket = value;
-                    DidChangeValue(nameof(_showSpecificBucket));
+                    DidChangeValue("showSpecificBucket");
 
                     ShowAllBuckets = !value;
                 }
