@@ -88,9 +88,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				WillChangeValue(nameof(VpnTerminalConfiguration));
+				WillChangeValue("vpnTerminalConfiguration");
 				_vpnTerminalConfiguration = value;
-				DidChangeValue(nameof(VpnTerminalConfiguration));
+				DidChangeValue("vpnTerminalConfiguration");
 			}
         }
 
