@@ -28,10 +28,11 @@ namespace Daldevel.RemoteDesktopManager
     public class ScreenConnectConnectionSettingsViewController : BaseSettingsViewController
     {
         /// <summary>
-        /// Cached server connection from the first successful GetServer call. Later calls reuse it
-        /// without checking whether host or credentials have changed since.
+        /// Cached server connection from the last successful GetServer call. Later calls reuse it
+        /// only while the host and credentials match the ones it was made with.
         /// </summary>
         private ScreenConnectServer m_Server = null;
+        private string m_ServerKey = null;
         const string loginEnabledKey = "loginEnabled";
         const string extensionVersionSelectedKey = "extensionVersionSelected";
         const string secureCodeSelectedKey = "secureCodeSelected";
@@ -472,11 +473,6 @@ namespace Daldevel.RemoteDesktopManager
                 this.HostColor = NSColor.Red;
                 return null;
             }
-            if (this.m_Server != null)
-            {
-                return this.m_Server;
-            }
-
             CredentialInfo credential = new CredentialInfo();
             if (this.LoginEnabled)
             {
@@ -491,6 +487,14 @@ namespace Daldevel.RemoteDesktopManager
                     return null;
                 }
             }
+
+            var serverKey = string.Join("\n", this.ConnectionModel.ScreenConnect.Host, credential.UserName, credential.Password,
+                                        this.ConnectionModel.ScreenConnect.UseOneTimePassword, this.ConnectionModel.ScreenConnect.VersionValue.Value);
+            if (this.m_Server != null && serverKey == this.m_ServerKey)
+            {
+                return this.m_Server;
+            }
+            this.m_Server = null;
 
             String username = credential.UserName;
             String password = credential.Password;
@@ -515,6 +519,7 @@ namespace Daldevel.RemoteDesktopManager
             this.m_Server = ScreenConnectHelper.ConnectServer(this.ConnectionModel.ScreenConnect.Host, username, password,
                                                             this.ConnectionModel.ScreenConnect.UseOneTimePassword,
                                                             (ScreenConnectVersion)this.ConnectionModel.ScreenConnect.VersionValue.Value);
+            this.m_ServerKey = serverKey;
 
             if (this.m_Server == null)
             {
@@ -522,11 +527,12 @@ namespace Daldevel.RemoteDesktopManager
                 return null;
             }
 
-            // A connection that reports version 0 is still cached in m_Server, so later calls
-            // return it without showing this message again.
+            // A connection that reports version 0 is not kept in m_Server, so later calls
+            // connect again.
             if (this.m_Server.ServerVersion == 0)
             {
                 Kernel.UIService.ShowErrorMessage(MsgResources.ServerConnectedSuccessfullyButUnableToRetrieveServerInformations);
+                this.m_Server = null;
                 return null;
             }
 
