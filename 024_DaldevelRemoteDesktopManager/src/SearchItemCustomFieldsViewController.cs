@@ -83,9 +83,9 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			get{ return customComboSelectedIndex; }
 			set { 
-				WillChangeValue ("customComboSelectedIndex");
+				WillChangeValue ("customComboSelectedValue");
 				customComboSelectedIndex = value;
-				DidChangeValue ("customComboSelectedIndex");
+				DidChangeValue ("customComboSelectedValue");
 				ItemChanged ();
 			}
 		}
