@@ -40,9 +40,9 @@ namespace Daldevel.RemoteDesktopManager
 			get => _caseSensitive;
 			set
 			{
-				WillChangeValue(nameof(CaseSensitive));
+				WillChangeValue("caseSensitive");
 				_caseSensitive = value;
-				DidChangeValue(nameof(CaseSensitive));
+				DidChangeValue("caseSensitive");
 				ItemChanged();
 			}
 		}
@@ -54,11 +54,11 @@ namespace Daldevel.RemoteDesktopManager
 			get => AvailableOperators.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)_expressionLogicalOperator);
 			set
 			{
-				WillChangeValue(nameof(ExpressionOperator));
+				WillChangeValue("expressionOperator");
 				// A null model or a value outside the enum falls back to the enum's zero value, so
 				// the field always holds a defined operator.
 				_expressionLogicalOperator = value == null || !Enum.IsDefined(typeof(SearchItemLogicalOperator), value.Value) ? (SearchItemLogicalOperator)0 : (SearchItemLogicalOperator)value.Value;
-				DidChangeValue(nameof(ExpressionOperator));
+				DidChangeValue("expressionOperator");
 				ItemChanged();
 			}
 		}
@@ -69,11 +69,11 @@ namespace Daldevel.RemoteDesktopManager
 			get => AvailableExpressionOptions.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == (int)_expressionOption);
 			set
 			{
-				WillChangeValue(nameof(ExpressionOption));
+				WillChangeValue("expressionOption");
 				// Same fallback as ExpressionOperator: null or an undefined value stores the zero
 				// member.
 				_expressionOption = value == null || !Enum.IsDefined(typeof(SearchItemText), value.Value) ? (SearchItemText)0 : (SearchItemText)value.Value;
-				DidChangeValue(nameof(ExpressionOption));
+				DidChangeValue("expressionOption");
 				ItemChanged();
 			}
 		}
@@ -88,9 +88,9 @@ namespace Daldevel.RemoteDesktopManager
 			get => _keywords;
 			set
 			{
-				WillChangeValue(nameof(Keywords));
+				WillChangeValue("keywords");
 				_keywords = value;
-				DidChangeValue(nameof(Keywords));
+				DidChangeValue("keywords");
 			}
 		}
 
@@ -100,9 +100,9 @@ namespace Daldevel.RemoteDesktopManager
 			get => _textValue;
 			set
 			{
-				WillChangeValue(nameof(TextValue));
+				WillChangeValue("text");
 				_textValue = value;
-				DidChangeValue(nameof(TextValue));
+				DidChangeValue("text");
 				ItemChanged();
 			}
 		}
@@ -167,11 +167,11 @@ namespace Daldevel.RemoteDesktopManager
 				{
 					if (keyword.Text.Contains("'"))
 					{
-						Keywords += string.Format("([Number] ='{0}')", keyword.Text) + "'";
+						Keywords += string.Format("([Number] ='{0}')", keyword.Text) + " ";
 					}
 					else
 					{
-						Keywords += keyword.Text + "'";
+						Keywords += keyword.Text + " ";
 					}
 				}
 			}
