@@ -88,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager
 			pvPassword.TextField.Bind("value".ToNSString(), this, "password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
 
 			pvRadiusPassword.ShowOptionButton = false;
-			pvRadiusPassword.ShowOptionButton = false;
+			pvRadiusPassword.ShowToggleButton = false;
 			pvRadiusPassword.TextField.Bind("value".ToNSString(), this, "radiusPassword", ObjectHelper.NSDictionaryEmpty);
 
 			// DialogHost is used without a null check here, so this controller must be awakened
