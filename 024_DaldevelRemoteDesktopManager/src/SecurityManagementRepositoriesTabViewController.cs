@@ -129,7 +129,7 @@ namespace Daldevel.RemoteDesktopManager
             // Remove is enabled only while the array controller has a selection.
             removeButton.Bind(new NSString("enabled"), acList, "selectedObjects", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
             // Bound through the negate transformer, so the button sees the inverse of IsDefault.
-            removeButton.Bind(new NSString("isDefault"), this, "isDefault", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+            removeButton.Bind(new NSString("enabled2"), this, "isDefault", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 
             abActions.AddActionButton(cmdEdit_OnClick, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.butEdit).Bind(new NSString("enabled"), acList, "selectedObjects", NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
 
