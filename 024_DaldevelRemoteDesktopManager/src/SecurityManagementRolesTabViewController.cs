@@ -222,11 +222,15 @@ namespace Daldevel.RemoteDesktopManager {
 				return;
 			}
 
-			// Like the users tab, this hands over the live entity and does not release the
-			// controller.
+			// Like the users tab, this hands over the live entity; the controller is released
+			// when the sheet closes.
 			RoleInfoAssignViewController viewController = new RoleInfoAssignViewController(new RoleEntityModel(selectedRole), SecurityManager);
-			if (DialogHelper.RunSheetForController(viewController, View.Window) == DialogResult.OK) {
-				Parent.RefreshData();
+			try {
+				if (DialogHelper.RunSheetForController(viewController, View.Window) == DialogResult.OK) {
+					Parent.RefreshData();
+				}
+			} finally {
+				viewController.Release();
 			}
 		}
 
