@@ -51,12 +51,12 @@ namespace Daldevel.RemoteDesktopManager
 
             ActionBar.MenuItem mniRenameLogin = new ActionBar.MenuItem(UIResources.mnuRenameLogin, OnMnuRenameLoginClick);
             mniRenameLogin.NativeItem.Bind(new NSString(AppkitConstants.Enabled), acList, AppkitConstants.CanRemove, NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
-            // Hidden is bound straight to canRenameLogin with no transformer.
-            mniRenameLogin.NativeItem.Bind(new NSString(AppkitConstants.Hidden), this, nameof(canRenameLogin), ObjectHelper.NSDictionaryEmpty);
+            // Hidden is bound to canRenameLogin through the negate-boolean transformer.
+            mniRenameLogin.NativeItem.Bind(new NSString(AppkitConstants.Hidden), this, nameof(canRenameLogin), NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 
             ActionBar.MenuItem mniChangePassword = new ActionBar.MenuItem(UIResources.mnuChangePassword, this.OnChangePassword);
             mniChangePassword.NativeItem.Bind(new NSString(AppkitConstants.Enabled), acList, AppkitConstants.CanRemove, NSDictionary.FromObjectAndKey(new HasSelectionTransformer(), AppkitConstants.NSValueTransformerBindingOption));
-            mniChangePassword.NativeItem.Bind(new NSString(AppkitConstants.Hidden), this, nameof(canChangePassword), ObjectHelper.NSDictionaryEmpty);
+            mniChangePassword.NativeItem.Bind(new NSString(AppkitConstants.Hidden), this, nameof(canChangePassword), NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 
             NSPopUpButton btnMore = abActions.AddMenuButton(NSImage.ImageNamed(NSImageName.ActionTemplate),
                                                    mniEdit,
