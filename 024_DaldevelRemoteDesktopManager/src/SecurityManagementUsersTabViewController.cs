@@ -260,11 +260,14 @@ namespace Daldevel.RemoteDesktopManager {
 				return;
 			}
 
-			// Unlike add and edit, this passes the live entity rather than a clone, and the
-			// controller is not released here.
+			// Unlike add and edit, this passes the live entity rather than a clone.
 			RoleInfoUserViewController viewController = new RoleInfoUserViewController(new UserEntityModel(selectedUser), SecurityManager);
-			if (DialogHelper.RunSheetForController(viewController, View.Window) == DialogResult.OK) {
-				Parent.RefreshData();
+			try {
+				if (DialogHelper.RunSheetForController(viewController, View.Window) == DialogResult.OK) {
+					Parent.RefreshData();
+				}
+			} finally {
+				viewController.Release();
 			}
 		}
 
