@@ -73,6 +73,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             private readonly NSImage _image;
             private BitWardenEntryContainer[] _children = new BitWardenEntryContainer[0];
+            private bool _childrenRequested;
 
 
             public BitWardenEntryElement(string name, NSImage image, NSImage icon, SelectBitWardenEntryViewController container, Vault account) : base(name, image, container)
@@ -88,8 +89,9 @@ namespace Daldevel.RemoteDesktopManager
                     // Loads children once, in the background, the first time the tree asks; while
                     // loading, or if the vault has no accounts, the current empty array is
                     // returned.
-                    if (Vault != null && _children.Length == 0 && !IsLoading) // Vault is loaded, but we did not load the children
+                    if (Vault != null && !_childrenRequested && !IsLoading) // Vault is loaded, but we did not load the children
                     {
+                        _childrenRequested = true;
                         IsLoading = true;
                         Task.Run(() =>
                         {
@@ -261,6 +263,14 @@ namespace Daldevel.RemoteDesktopManager
         public void RefreshVault()
         {
             _accounts = BitwardenManager.GetAccounts();
+            if (_root == null)
+            {
+                return;
+            }
+            _root.Dispose();
+            _root = new BitWardenEntryElement(UIResources.lblHome, _folderImage, _credentialImage, this, BitwardenManager.Vault);
+            treeController.Content = NSArray.FromNSObjects(_root);
+            _btnExpandAll_Click(null, new EventArgs());
         }
 
         public override bool Release()
