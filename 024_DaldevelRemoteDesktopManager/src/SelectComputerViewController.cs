@@ -271,6 +271,7 @@ namespace Daldevel.RemoteDesktopManager
             // the search runs.
             this.LoadingList = true;
             ClearHosts();
+            networkBrowser?.Stop();
             // A fresh browser is created on every refresh. Every browser shares the same delegate,
             // so the delegate's timer and browser list carry over between searches.
             networkBrowser = new NSNetServiceBrowser();
@@ -423,8 +424,8 @@ namespace Daldevel.RemoteDesktopManager
                     newResolver.SearchForServices(serviceDomain, domainsToSearch);
                 }
 
-                // The timer starts only after the last result of a batch, so LoadingList stays
-                // true until the first batch has fully arrived.
+                // The timer is also started after the last result of a batch; it is normally
+                // already running from SearchStarted.
                 if (!moreComing)
                 {
                     _resolverTimer.Start();
@@ -432,12 +433,18 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             /// <summary>
-            /// Browsers from an earlier search are dropped from the list here without being
-            /// stopped.
+            /// Browsers from an earlier search are stopped and dropped from the list here, and
+            /// the timer is started so loading ends even when nothing is found.
             /// </summary>
             public override void SearchStarted(NSNetServiceBrowser sender)
             {
+                foreach (var browser in NetworkBrowsers)
+                {
+                    browser.Stop();
+                }
                 NetworkBrowsers.Clear();
+                _resolverTimer.Enabled = false;
+                _resolverTimer.Enabled = true;
             }
 
             /// <summary>
@@ -485,7 +492,6 @@ namespace Daldevel.RemoteDesktopManager
 
                     // Turning the timer off and on restarts its interval, so the loading state
                     // ends only after a full ServicesSearchTimeout passes with no new results.
-                    if (moreComing)
                     {
                         _owner._resolverTimer.Enabled = false;
                         _owner._resolverTimer.Enabled = true;
