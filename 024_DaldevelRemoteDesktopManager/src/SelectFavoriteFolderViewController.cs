@@ -236,14 +236,12 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			tcFolders.Content = new NSMutableArray ();
 
-			_rootFolder = null;
+			_rootFolder = new FavoritesFolder (UIResources.lblFavorites);
 
-            // The first folder in the list only triggers creation of the root and is not itself
-            // added as a child.
+            // The root exists before the loop and stands for the unnamed folder, so every named folder
+            // in the list is added under it.
             foreach (var file in FavoriteManager.Folders) {
-                if (_rootFolder == null) {
-						 _rootFolder = new FavoritesFolder (UIResources.lblFavorites);
-				} else {
+                if (!string.IsNullOrEmpty (file.Name)) {
 					var sel = RecursiveData (_rootFolder, file.Name);
 				}
 			}
