@@ -106,11 +106,11 @@ namespace Daldevel.RemoteDesktopManager
         {
             _companies = new SortableBindingList<GoToAssistCompany>(GoToAssistHelper.GetCompanies(_accessToken));
 
-            // An empty result closes the dialog, yet the code below still runs and binds an empty
-            // table.
+            // An empty result closes the dialog without building or binding a model.
             if (_companies.Count == 0)
             {
                 DialogHost.Close();
+                return;
             }
 
             DataTable table = GetData(_companies);
