@@ -173,9 +173,9 @@ namespace Daldevel.RemoteDesktopManager
 				new NSSortDescriptor("Tag.Name", true, new Selector("localizedCompare:")),
 			};
 
-			// Deferred with zero delay to the next run-loop pass, so expandAll runs after the nib
+			// Deferred with zero delay to the next run-loop pass, so initializeTree runs after the nib
 			// is fully set up.
-			PerformSelector(new Selector("expandAll"), null, 0);
+			PerformSelector(new Selector("initializeTree"), null, 0);
 
 			if (DialogHost != null)
 			{
