@@ -195,7 +195,7 @@ namespace Daldevel.RemoteDesktopManager
                 // re-applies IsMatch with the current Filter.
                 _vaultFolderList.ForEach(c => c.ReloadChildren());
                 // Expanded so matches inside collapsed vaults are visible after filtering.
-                ovCredentialList.ExpandAll();
+                ovCredentialList?.ExpandAll();
             }
         }
 
@@ -243,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager
 
                     // IsMatch is re-evaluated on every read, so the returned array always reflects
                     // the current filter.
-                    return _credentials.Where(c => IsMatch(c)).ToArray();
+                    return _credentials?.Where(c => IsMatch(c)).ToArray() ?? new SelectOnePasswordWebEntryViewController_Account[] { };
                 }
             }
 
@@ -268,13 +268,13 @@ namespace Daldevel.RemoteDesktopManager
             public override void PrepareRelease()
             {
                 base.PrepareRelease();
-                _credentials.ForEach(c => c.PrepareRelease());
+                _credentials?.ForEach(c => c.PrepareRelease());
             }
 
             public void ReloadChildren()
             {
-                WillChangeValue(nameof(Children));
-                DidChangeValue(nameof(Children));
+                WillChangeValue("children");
+                DidChangeValue("children");
             }
 
             private void CreateChildren()
