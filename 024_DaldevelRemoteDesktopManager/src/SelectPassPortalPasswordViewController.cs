@@ -426,7 +426,7 @@ namespace Daldevel.RemoteDesktopManager
 
                 foreach (var password in passwords)
                 {
-                    if (password.Description.ToLower().Contains(filter) || password.Username.ToLower().Contains(filter))
+                    if (Daldevel.Utils.StringUtils.NullToEmpty(password.Description).ToLower().Contains(filter) || Daldevel.Utils.StringUtils.NullToEmpty(password.Username).ToLower().Contains(filter))
                     {
                         itemPasswords.Add(new ItemPassword(password));
                     }
