@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager
 			// inside collapsed groups.
 			set
 			{
-				WillChangeValue(nameof(TreeItems));
+				WillChangeValue("treeItems");
 				_treeModel.Filter = value;
 				_treeModel.FilterEntries();
 
@@ -97,7 +97,7 @@ namespace Daldevel.RemoteDesktopManager
 				this.ovEntryTree.ExpandAll();
 #pragma warning restore CS0612 // Type or member is obsolete
 
-				DidChangeValue(nameof(TreeItems));
+				DidChangeValue("treeItems");
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace Daldevel.RemoteDesktopManager
 		[Export("keyPathsForValuesAffectingTreeItems")]
 		public static NSSet GetKeyValuePathsForValuesAffectingTreeItems()
 		{
-            return new NSSet(nameof(Filter));
+            return new NSSet("filter");
 		}
 
         #endregion
@@ -221,7 +221,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// Deferred with a zero delay so the tree is loaded on a later run-loop pass, after the
 			// nib is wired up and the dialog is in place.
-			this.PerformSelector(new Selector(nameof(InitializeTree)), null, 0.0);
+			this.PerformSelector(new Selector("initializeTree"), null, 0.0);
 
 			if (this.DialogHost != null)
 			{
