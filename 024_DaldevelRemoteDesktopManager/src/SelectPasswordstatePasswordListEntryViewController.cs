@@ -169,7 +169,7 @@ namespace Daldevel.RemoteDesktopManager
 
             this.ovEntryTree.Delegate = new PasswordListDelegate(this._treeSource.ImageList);
             // Children are sorted by title, case-insensitive and in the current locale.
-            this.tcEntryTree.SortDescriptors = new[] { new NSSortDescriptor("Children.title", true, new Selector("localizedCaseInsensitiveCompare:")) };
+            this.tcEntryTree.SortDescriptors = new[] { new NSSortDescriptor("title", true, new Selector("localizedCaseInsensitiveCompare:")) };
 
             this.InitData();
 
@@ -257,8 +257,8 @@ namespace Daldevel.RemoteDesktopManager
 
                 // The cell's text and image are bound to the node's title and imageIndex, and the
                 // image index is turned into an image through the image list.
-                view.TextField.Bind("Value".ToNSString(), item, "title", ObjectHelper.NSDictionaryEmpty);
-                view.ImageView.Bind("Value".ToNSString(), item, "imageIndex", NSDictionary.FromObjectAndKey(this._transformer, AppkitConstants.NSValueTransformerBindingOption));
+                view.TextField.Bind("value".ToNSString(), item, "title", ObjectHelper.NSDictionaryEmpty);
+                view.ImageView.Bind("value".ToNSString(), item, "imageIndex", NSDictionary.FromObjectAndKey(this._transformer, AppkitConstants.NSValueTransformerBindingOption));
 
                 return view;
             }
