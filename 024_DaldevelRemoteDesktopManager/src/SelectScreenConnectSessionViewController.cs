@@ -449,7 +449,7 @@ namespace Daldevel.RemoteDesktopManager
                 // into an image.
                 vi.Bind("objectValue", item, "nodeValue", ObjectHelper.NSDictionaryEmpty);
                 vi.TextField.Bind("displayPatternValue", item,"nodeValue", ObjectHelper.NSDictionaryEmpty);
-                vi.ImageView.Bind("displayPatternValue", item, "nodeValue", NSDictionary.FromObjectAndKey(this._imageListIndexToImageTransform, AppkitConstants.NSValueTransformerBindingOption));
+                vi.ImageView.Bind("value", item, "nodeValue", NSDictionary.FromObjectAndKey(this._imageListIndexToImageTransform, AppkitConstants.NSValueTransformerBindingOption));
 				return vi;
 			}
 		}
