@@ -118,7 +118,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // OK stays enabled exactly while the array controller has a selection, whatever the
             // selection mode.
-            DialogHost.OKButton.Bind("Enabled".ToNSString(), acList, "selectedObjects.@count > 0", new NSDictionary());
+            DialogHost.OKButton.Bind("enabled".ToNSString(), acList, "selectedObjects.@count", new NSDictionary());
             tvList.AllowsMultipleSelection = _multiSelect;
         }
 
@@ -144,11 +144,10 @@ namespace Daldevel.RemoteDesktopManager
 
         private static void RemoveNSButtonEventHandlers(NSButton button)
         {
-            // This reaches NSButton's private Activated event store by reflection, because the
-            // handlers were attached by callers and cannot be removed by reference.
-            object eventKey = (typeof(NSButton)).GetField("ActivatedEvent", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(button);
-            var events = (EventHandlerList)button.GetType().GetProperty("Events", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(button, null);
-            events.RemoveHandler(eventKey, events[eventKey]);
+            // This clears the button's target and action, which hold the Activated handlers,
+            // because the handlers were attached by callers and cannot be removed by reference.
+            button.Target = null;
+            button.Action = null;
         }
 
         private void bindColumn(ColumnBinding detail)
