@@ -138,10 +138,11 @@ namespace Daldevel.RemoteDesktopManager
 			// Cleared only after the credential check, so a failed check keeps the previous list.
 			this._allAccounts.Clear();
 			IOpenTrueKeyResult trueKeyResult = Kernel.UIService.ShowTrueKeyUI(this._connection);
-			// A null vault, such as from a cancelled login, leaves the list empty without
-			// refreshing Accounts.
+			// A null vault, such as from a cancelled login, leaves the list empty and refreshes
+			// Accounts.
 			if (trueKeyResult.Vault == null)
 			{
+				this.ApplyFilter();
 				return;
 			}
 			Account[] accounts = trueKeyResult.Vault.Accounts;
