@@ -563,9 +563,9 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     if (variable.IsSupportedMode(_mode))
                     {
-                        // Without session variables, only variables in the "Session" group are
-                        // kept for this mode; all others are skipped.
-                        if (!_includeSession && variable.GroupName != "Session")
+                        // Without session variables, variables in the "Session" group are
+                        // skipped for this mode; all others are kept.
+                        if (!_includeSession && variable.GroupName == "Session")
                             continue;
 
                         table.Rows.Add(variable.GetFormatedName(_mode), variable.Description, 0, false);
