@@ -69,7 +69,7 @@ namespace Daldevel.RemoteDesktopManager
 			get
 			{
                 string authenticityOfHostXCantBeEstablished = Daldevel.RemoteDesktopManager.Properties.UIResources.lblTheAuthenticityOfHostXCantBeEstablished;
-				string hostString = "{0}:{1}";
+				string hostString = "{0}{1}";
 				string portString = string.Empty;
                 if (_port > 0)
 				{
@@ -77,8 +77,7 @@ namespace Daldevel.RemoteDesktopManager
 				}
 
 				// With a positive port the placeholder gets ":" plus the port, e.g. host "srv" and
-				// port 22 give "srv:22". The format string "{0}:{1}" adds its own colon, so the
-				// result reads "srv::22"; with port 0 or less it reads "srv:".
+				// port 22 give "srv:22"; with port 0 or less it reads "srv".
 				return string.Format(authenticityOfHostXCantBeEstablished, string.Format(hostString, _host, portString));
 			}
         }
