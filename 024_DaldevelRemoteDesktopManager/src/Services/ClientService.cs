@@ -129,9 +129,9 @@ namespace Daldevel.RemoteDesktopManager.Services
 
         public void ConnectionTreeViewPaste()
         {
-            // The presence test uses the Copy item, not the Paste item, before calling
+            // The presence test uses the Paste item before calling
             // ClipboardPaste.
-            var pasteMenu = MainWindowController.MainMenuManager.EditMenuManager.MnuClipboardCopy as Client.ToolStripMenuItem;
+            var pasteMenu = MainWindowController.MainMenuManager.EditMenuManager.MnuClipboardPaste as Client.ToolStripMenuItem;
 
             if (pasteMenu != null)
             {
