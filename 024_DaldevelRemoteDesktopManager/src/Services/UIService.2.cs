@@ -182,11 +182,11 @@ namespace Daldevel.RemoteDesktopManager.Services
         public string SelectGoToAssistComputer(string companyId, string acessToken)
         {
             var vc = new SelectGoToAssistComputerViewController(companyId, acessToken);
-            // The dialog result is not checked; the machine id is read from the selected machine
-            // whatever button closed the sheet.
+            // Only an OK result with a selected machine returns its id; any other result returns
+            // null.
             var resultDialog = DialogHelper.RunSheetForController(vc);
 
-            return vc.SelectedMachine.MachineUuid;
+            return resultDialog == DialogResult.OK ? vc.SelectedMachine?.MachineUuid : null;
         }
 
         /// <summary>
