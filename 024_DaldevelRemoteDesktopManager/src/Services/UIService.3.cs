@@ -509,9 +509,8 @@ namespace Daldevel.RemoteDesktopManager.Services
         public bool ShowPackDataSource()
         {
             var controller = new PackDataSourceViewController();
-            // This returns true when the sheet did not end with OK, so callers get the inverse of
-            // the dialog's success.
-            return DialogHelper.RunSheetForController(controller) != DialogResult.OK;
+            // This returns true only when the sheet ended with OK.
+            return DialogHelper.RunSheetForController(controller) == DialogResult.OK;
         }
 
         public string ShowPassPortalOrganizationPassphrase()
