@@ -48,10 +48,9 @@ namespace Daldevel.RemoteDesktopManager.Services
             var response = controller.Questions.ToManagedArray<DynamicQuestion>();
             for (int i = 0; i < response.Length; i++)
             {
-                // Answers are matched to items by prompt text, not by position. If two items share
-                // a prompt, both answers go to the first of them and the later answer wins, so the
-                // second item gets no answer.
-                var item = items.FirstOrDefault(x => x.Prompt == response[i].Question);
+                // Answers are matched to items by position, since the questions were built in item
+                // order, so items that share a prompt each get their own answer.
+                var item = i < items.Count && items[i].Prompt == response[i].Question ? items[i] : null;
                 // An answer whose prompt matches no item is dropped without error.
                 if (item != null)
                 {
@@ -264,7 +263,7 @@ namespace Daldevel.RemoteDesktopManager.Services
         public IRDMS2FLoginResult ShowRDMSTwoFactorLogin(Business.TwoFactorInfo twoFactorInfo, bool showGoOffline, bool isTwoFactor, bool firstAttempt)
         {
             RDMS2FAViewController dialog = new RDMS2FAViewController(twoFactorInfo, firstAttempt);
-            dialog.ShowGoOffline = false;
+            dialog.ShowGoOffline = showGoOffline;
             dialog.IsTwoFactor = isTwoFactor;
 
             var result = DialogHelper.RunSheetForController(dialog);
