@@ -94,8 +94,8 @@ namespace Daldevel.RemoteDesktopManager.Services
             };
 
             var frm = new SelectFromListViewController(data, bindings);
-            // A cancelled sheet returns an empty string rather than null.
-            if (frm.RunSheetForController() == DialogResult.Cancel)
+            // A cancelled sheet, or OK with no row selected, returns an empty string rather than null.
+            if (frm.RunSheetForController() == DialogResult.Cancel || frm.ListModel.SelectionIndexes.Count == 0)
                 return string.Empty;
             // Rows were added in the same order as alternateHosts, so the first selected row index
             // maps straight back into the array.
