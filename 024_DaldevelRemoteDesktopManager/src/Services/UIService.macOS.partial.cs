@@ -55,10 +55,10 @@ namespace Daldevel.RemoteDesktopManager.Services
                         // even when their connection matches.
                         if (b == null)
                         {
-                            // A view with no connection matches any requested connection, so the
-                            // first unbound non-dashboard view found is returned. A null con
+                            // A view with no connection never matches; only a view whose
+                            // connection ID equals the requested one is returned. A null con
                             // throws here once a bound view is reached.
-                            if (d.Connection == null || d.Connection.ID == con.ID)
+                            if (d.Connection != null && d.Connection.ID == con.ID)
                             {
                                 return d;
                             }
