@@ -41,6 +41,8 @@ namespace Daldevel.RemoteDesktopManager
 		/// </summary>
 		private readonly Timer mFilterTimer = new Timer(250);
 		private readonly List<ApplicationRootNodeItem> mRootItems = new List<ApplicationRootNodeItem>();
+		private bool mRootItemsLoaded;
+		private int mIgnoredKeyCombinationsGeneration;
 
 		[Export("initWithCoder:")]
 		public ShortcutUserInterfacePreferencesViewController(NSCoder coder) : base(coder)
@@ -307,6 +309,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			// Rebuilt from scratch on each filter change. Only root nodes with at least one
 			// visible child are shown, so an empty group disappears.
+			if (!mRootItemsLoaded) return;
+
 			shortcutTreeController.Content = new NSMutableArray();
 			foreach (var node in mRootItems)
 			{
@@ -392,6 +396,7 @@ namespace Daldevel.RemoteDesktopManager
 			// The table is emptied at once and refilled asynchronously. For a short time it shows
 			// no rows.
 			ignoredKeyCombinationArrayController.Clear();
+			System.Threading.Interlocked.Increment(ref mIgnoredKeyCombinationsGeneration);
 
 			var _ = Task.Run(LoadIgnoredKeyCombinations);
 		}
@@ -556,11 +561,16 @@ namespace Daldevel.RemoteDesktopManager
 				}
 			}
 
-			ThreadManager.Invoke(FilterContent, false, false);
+			ThreadManager.Invoke(delegate
+			{
+				mRootItemsLoaded = true;
+				FilterContent();
+			}, false, false);
 		}
 
 		private void LoadIgnoredKeyCombinations()
 		{
+			var generation = System.Threading.Volatile.Read(ref mIgnoredKeyCombinationsGeneration);
 			var keyCombinationItems = new List<ApplicationKeyCombinationNodeItem>();
 
 			foreach (var keyCombination in OptionManager.Options.ResolvedIgnoredKeyCombinations)
@@ -570,6 +580,9 @@ namespace Daldevel.RemoteDesktopManager
 
 			ThreadManager.Invoke(delegate
 			{
+				if (generation != mIgnoredKeyCombinationsGeneration) return;
+
+				ignoredKeyCombinationArrayController.Clear();
 				ignoredKeyCombinationArrayController.AddObjects(NSArray.FromObjects(keyCombinationItems.ToArray()));
 				ignoredKeyCombinationArrayController.SelectionIndexes = new NSIndexSet();
 			}, false, false);
