@@ -91,7 +91,7 @@ namespace Daldevel.RemoteDesktopManager
             cbApplyToAll.Title = UIResources.lblApplyToAll;
 
             // The binding keeps the checkbox state and ApplyToAll in step in both directions.
-            cbApplyToAll.Bind("Value", this, "applyToAll", ObjectHelper.NSDictionaryEmpty);
+            cbApplyToAll.Bind("value", this, "applyToAll", ObjectHelper.NSDictionaryEmpty);
         }
 
         public override bool OnBeforeOKClick()
