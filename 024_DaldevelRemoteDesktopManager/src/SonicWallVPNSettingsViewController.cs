@@ -141,8 +141,10 @@ namespace Daldevel.RemoteDesktopManager
 
 		private void CredentialSourceModeObserver(string keyPath, NSObject ofObj, NSDictionary change)
 		{
-			var credentialSourceModeModel = change[AppkitConstants.NSKeyValueChangeNewKey] as EnumValueModel;
-			// A missing or non-enum new value disables login, the same as any mode other than
+			var credentialSourceModeModel = ConnectionModel.Connection.ConnectionType == ConnectionType.VPN
+				? ConnectionModel.CredentialSourceModeValue
+				: ConnectionModel.VPN.CredentialSourceModeValue;
+			// A missing mode value disables login, the same as any mode other than
 			// Prompt.
 			LoginEnabled = credentialSourceModeModel != null && credentialSourceModeModel.Value == (int)CredentialSourceMode.Prompt;
 		}
