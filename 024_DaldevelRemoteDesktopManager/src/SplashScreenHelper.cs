@@ -29,6 +29,7 @@ namespace Daldevel.RemoteDesktopManager
             // first output line.
             process.WaitForExit();
             var pid = process.StandardOutput.ReadLine();
+            process.Dispose();
 
             // If no pid is read, nothing is stored, so HideSplashScreen does nothing and a later
             // Show tries again.
@@ -44,6 +45,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
 
             Process process = Process.Start("kill", _resViewerPid.Value.ToString());
+            process?.Dispose();
 
             // The pid is cleared without waiting for the kill to finish.
             _resViewerPid = null;
