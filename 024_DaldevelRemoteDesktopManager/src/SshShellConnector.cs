@@ -106,7 +106,7 @@ namespace Daldevel.RemoteDesktopManager
 
             if (!string.IsNullOrWhiteSpace(connection.Putty.SshArgumentsMac))
             {
-                sshArguments.Append($"{connection.Putty.SshArgumentsMac.Escape()}");
+                sshArguments.Append($" {connection.Putty.SshArgumentsMac.Escape()}");
             }
 
             // The user@ prefix is left out when there is no login name, so ssh uses its default
