@@ -201,9 +201,9 @@ namespace Daldevel.RemoteDesktopManager
 
             if (DialogHost != null)
             {
-                // With Go Offline shown the cancel button is hidden, so the title set below does
-                // not appear.
-                DialogHost.CancelButton.Hidden = ShowGoOffline;
+                // The cancel button stays visible so the title set below, Go Offline or Cancel,
+                // appears.
+                DialogHost.CancelButton.Hidden = false;
             }
 
             if (DialogHost != null)
