@@ -50,8 +50,8 @@ namespace Daldevel.RemoteDesktopManager
         #region Properties
 
         /// <summary>
-        /// Bound to the check box's "hidden" binding in AwakeFromNib, so setting this to true hides
-        /// the check box rather than checking it.
+        /// Bound to the check box's "value" binding in AwakeFromNib, so setting this to true checks
+        /// the check box, and ticking the check box sets this to true.
         /// </summary>
         [Export("dontShowMessageAgain")]
         public bool DontShowMessageAgain
@@ -158,7 +158,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The binding targets "dontShowMessageAgain", the exported key, not the C# property
             // name.
-            this.btnDoNotShowAgain.Bind("hidden".ToNSString(), this, "dontShowMessageAgain", null);
+            this.btnDoNotShowAgain.Bind("value".ToNSString(), this, "dontShowMessageAgain", null);
         }
 
         #endregion
