@@ -34,15 +34,15 @@ namespace Daldevel.RemoteDesktopManager
                 EscapeTcl(connection.Putty.Host),
                 connection.Putty.Port == 0 ? string.Empty : connection.Putty.Port.ToString());
 
-            // With no login name and no password, the script only spawns telnet and then exits,
-            // with no expect or interact step.
+            // With no login name and no password, the script only spawns telnet and then hands it
+            // over to interact, with no expect step.
             if (!string.IsNullOrWhiteSpace(connection.Putty.LoginName) || !string.IsNullOrWhiteSpace(connection.Putty.Password))
             {
                 script.Append("set timeout 5\n");
                 script.Append("expect {\n");
-                // If no expected prompt appears within 5 seconds, the script prints a message and
-                // exits with status 1.
-                script.Append("timeout { send_user \"\nTimeout exceeded!\\n\"; exit 1 }\n");
+                // If no further expected prompt appears within 5 seconds, the script stops waiting
+                // and goes on to interact.
+                script.Append("timeout { }\n");
                 if (!string.IsNullOrWhiteSpace(connection.Putty.Password))
                 {
                     script.AppendFormat("\"{0}: \"\n", EscapeTcl(connection.Putty.PasswordIdString));
@@ -51,9 +51,8 @@ namespace Daldevel.RemoteDesktopManager
                 }
                 if (!string.IsNullOrWhiteSpace(connection.Putty.LoginName))
                 {
-                    // A leading | is emitted when a password branch precedes this one.
-                    script.AppendFormat("\"{0}{1}: \"\n",
-                        !string.IsNullOrWhiteSpace(connection.Putty.Password) ? "|" : string.Empty,
+                    // Each pattern is its own branch; expect needs no separator between them.
+                    script.AppendFormat("\"{0}: \"\n",
                         EscapeTcl(connection.Putty.LoginIdString));
                     // exp_continue keeps waiting after each answer, so the login and password
                     // prompts can come in either order.
@@ -61,13 +60,16 @@ namespace Daldevel.RemoteDesktopManager
                     script.Append("exp_continue }\n");
                 }
                 script.Append("}\n");
-                script.Append("interact\n");
             }
 
+            script.Append("interact\n");
             script.Append("exit");
 
-            // The whole script is passed to expect as its argument string.
-            return new ProcessStartInfo("expect", script.ToString());
+            // The whole script is handed to expect through the environment and run with -c.
+            ProcessStartInfo startInfo = new ProcessStartInfo("expect", "-c \"eval $env(TELNET_EXPECT_SCRIPT)\"");
+            startInfo.UseShellExecute = false;
+            startInfo.EnvironmentVariables["TELNET_EXPECT_SCRIPT"] = script.ToString();
+            return startInfo;
         }
 
         /// <summary>
