@@ -337,9 +337,9 @@ namespace Daldevel.RemoteDesktopManager
             base.AwakeFromNib();
 
             hvHeader.Title = Resources.TemporaryAccessManagementForm_gbPendingAccessRequest;
-            acBarReceived.AddActionButton(this, new ObjCRuntime.Selector("mnuApprove_Click:"), Resources.ApprovedTemplate, Resources.butApprove).Bind("hidden", this, "canDoActionReceived", null);
-            acBarReceived.AddActionButton(this, new ObjCRuntime.Selector("mnuDeny_Click:"), Resources.RefusedTemplate, Resources.butDeny).Bind("hidden", this, "canDoActionReceived", null);
-            acBarReceived.AddActionButton(this, new ObjCRuntime.Selector("mnuViewReceivedMessage_Click:"), NSImage.ImageNamed(NSImageName.TouchBarTagIcon), Resources.butViewMessages).Bind("hidden", this, "canViewMessagesReceived", null);
+            acBarReceived.AddActionButton(this, new ObjCRuntime.Selector("mnuApprove_Click:"), Resources.ApprovedTemplate, Resources.butApprove).Bind("hidden", this, "canDoActionReceived", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
+            acBarReceived.AddActionButton(this, new ObjCRuntime.Selector("mnuDeny_Click:"), Resources.RefusedTemplate, Resources.butDeny).Bind("hidden", this, "canDoActionReceived", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
+            acBarReceived.AddActionButton(this, new ObjCRuntime.Selector("mnuViewReceivedMessage_Click:"), NSImage.ImageNamed(NSImageName.TouchBarTagIcon), Resources.butViewMessages).Bind("hidden", this, "canViewMessagesReceived", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
             var receivedRefresh = acBarReceived.AddActionButton(OnToolbarButtonRefresh, NSImage.ImageNamed(NSImageName.StatusAvailable), Resources.butRefresh);
 
             acBarSent.AddActionButton(this, new ObjCRuntime.Selector("mnuViewSentMessage_Click:"), NSImage.ImageNamed(NSImageName.TouchBarTagIcon), Resources.butViewMessages).Bind("hidden", this, "canViewMessagesSent", null);
