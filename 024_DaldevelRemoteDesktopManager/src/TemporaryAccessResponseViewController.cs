@@ -41,9 +41,9 @@ namespace Daldevel.RemoteDesktopManager
 			get => _CanChangeDuration;
 			set
 			{
-				WillChangeValue(nameof(CanChangeDuration));
+				WillChangeValue("canChangeDuration");
 				_CanChangeDuration = value;
-				DidChangeValue(nameof(CanChangeDuration));
+				DidChangeValue("canChangeDuration");
 			}
 		}
 		private bool _CanChangeDuration;
