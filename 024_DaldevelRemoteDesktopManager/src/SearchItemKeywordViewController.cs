@@ -113,9 +113,9 @@ namespace Daldevel.RemoteDesktopManager
 			get => _useFreeSearch;
 			set
 			{
-				WillChangeValue(nameof(UseFreeSearch));
+				WillChangeValue("useFreeSearch");
 				_useFreeSearch = value;
-				DidChangeValue(nameof(UseFreeSearch));
+				DidChangeValue("useFreeSearch");
 				ItemChanged();
 			}
 		}
