@@ -409,7 +409,7 @@ namespace RemoteDesktopManager
         }
 
         /// <summary>
-        /// Walks three levels of subviews from the window's frame view, matching each by
+        /// Walks three levels of subviews from the window's content view, matching each by
         /// Objective-C class name, to find a button whose enabled state decides whether quitting is
         /// allowed. If any level is not found, the answer is true.
         /// </summary>
@@ -424,9 +424,9 @@ namespace RemoteDesktopManager
             var index = 0;
             // Takes the first matching subview at each level. The loop stops as soon as one is
             // found.
-            while (containerView == null && index < Window.ContentView.Superview.Subviews.Length)
+            while (containerView == null && index < Window.ContentView.Subviews.Length)
             {
-                var subview = Window.ContentView.Superview.Subviews[index];
+                var subview = Window.ContentView.Subviews[index];
                 if (subview != null && subview.Class.Name == "")
                 {
                     containerView = subview;
