@@ -676,9 +676,10 @@ namespace Client
                 this.PixelBuffer = SystemCall.mmap(IntPtr.Zero, (ulong)shmSize, MmapProts.PROT_READ, MmapFlags.MAP_SHARED, (int)fd, 0);
                 // Failure is logged and flagged, but the descriptor is still closed before
                 // returning false.
-                if (this.PixelBuffer == IntPtr.Zero)
+                if (this.PixelBuffer == IntPtr.Zero || this.PixelBuffer == new IntPtr(-1))
                 {
                     LogManager.LogError("Failed to map shared memory location");
+                    this.PixelBuffer = IntPtr.Zero;
                     error = true;
                 }
                 SystemCall.close(fd);
@@ -779,9 +780,10 @@ namespace Client
         [Export("setFrameSize:")]
         void SetFrameSize(CGSize size)
         {
-            if (this.FrameResized != null)
+            var handler = this.FrameResized;
+            if (handler != null)
             {
-                this.InvokeOnMainThread(() => { this.FrameResized(this, new SizeFEventArgs(size)); });
+                this.InvokeOnMainThread(() => { handler(this, new SizeFEventArgs(size)); });
             }
         }
 
