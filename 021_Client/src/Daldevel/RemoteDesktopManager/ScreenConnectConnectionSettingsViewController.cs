@@ -56,10 +56,11 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Cached result of the first successful server connection; once set, later checks reuse it
-        /// instead of connecting again, even if host or credentials change afterwards.
+        /// Cached result of the last successful server connection; later checks reuse it only while
+        /// the host and credentials match the ones it was made with.
         /// </summary>
         private ScreenConnectServer serverInfos;
+        private string serverKey;
         private bool secureCodeSelected;
         /// <summary>
         /// True when the session type is Existing; bindings use it to show the secure code field.
@@ -427,11 +428,6 @@ namespace Daldevel.RemoteDesktopManager
                 return null;
             }
 
-            if (this.serverInfos != null)
-            {
-                return this.serverInfos;
-            }
-
 			string username;
 			string password;
 
@@ -450,6 +446,14 @@ namespace Daldevel.RemoteDesktopManager
                     return null;
                 }
             }
+
+            var key = string.Join("\n", ConnectionModel.ScreenConnect.Host, creds.UserName, creds.Password,
+                                  ConnectionModel.ScreenConnect.UseOneTimePassword, ConnectionModel.ScreenConnect.VersionValue.Value);
+            if (this.serverInfos != null && key == this.serverKey)
+            {
+                return this.serverInfos;
+            }
+            this.serverInfos = null;
 
             username = creds.UserName;
             password = creds.Password;
@@ -472,6 +476,7 @@ namespace Daldevel.RemoteDesktopManager
 
             // The version enum is cast from the raw stored value, so 0 reaches the helper as-is.
             serverInfos = ScreenConnectHelper.ConnectServer(ConnectionModel.ScreenConnect.Host, username, password, ConnectionModel.ScreenConnect.UseOneTimePassword, (ScreenConnectVersion)ConnectionModel.ScreenConnect.VersionValue.Value);
+            this.serverKey = key;
 
             if (serverInfos == null)
             {
