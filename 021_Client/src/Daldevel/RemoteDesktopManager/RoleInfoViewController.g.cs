@@ -222,6 +222,7 @@ namespace Daldevel.RemoteDesktopManager
 				return false;
 
 			Model = null;
+			ReleaseDesignerOutlets();
 			return true;
 		}
 
