@@ -54,10 +54,9 @@ namespace Daldevel.RemoteDesktopManager
 
             // The proxy only exists in proxy mode; stopping it here frees its local port before
             // the view tears down its own connection.
-            if (_useProxy && _amtProxy != null)
+            if (_useProxy)
             {
-                _amtProxy.Stop();
-                _amtProxy = null;
+                System.Threading.Interlocked.Exchange(ref _amtProxy, null)?.Stop();
             }
             
             View.Disconnecting();
@@ -176,6 +175,7 @@ namespace Daldevel.RemoteDesktopManager
             View.OnConnected -= View_OnConnected;
             View.OnDisconnect -= View_OnDisconnect;
             View.OnConnectionLost -= ViewOnConnectionLost;
+            View.RemoveObserver(this, "preferredSize");
 
             var connectionReleased = View.Release();
 
@@ -242,11 +242,7 @@ namespace Daldevel.RemoteDesktopManager
         {
 	        if (_useProxy)
 	        {
-		        if (_amtProxy != null)
-		        {
-			        _amtProxy.Stop();
-			        _amtProxy = null;
-		        }
+		        System.Threading.Interlocked.Exchange(ref _amtProxy, null)?.Stop();
 	        }
 	        Kernel.UIService.Invoke(() =>
 			{
