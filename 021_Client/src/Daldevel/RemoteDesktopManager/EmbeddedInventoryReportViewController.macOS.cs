@@ -739,7 +739,7 @@ namespace Daldevel.RemoteDesktopManager
 
             connection.MetaInformation.Domain = m_systemInformation.System.Domain;
             connection.MetaInformation.MAC = m_systemInformation.MACAddress;
-            connection.MetaInformation.IP = PingManager.ResolveHostIP(Connection.InventoryReport.Host, true).ToString();
+            connection.MetaInformation.IP = PingManager.ResolveHostIP(Connection.InventoryReport.Host, true)?.ToString();
             connection.MetaInformation.OS = m_systemInformation.OSName;
             connection.MetaInformation.Architecture = m_systemInformation.System.SystemType;
 
