@@ -20,6 +20,7 @@ namespace Daldevel.RemoteDesktopManager
 
         public EmbeddedSpiceworksViewController (EmbeddedConnectionResult embeddedConnectionResult) : base(embeddedConnectionResult, embeddedConnectionResult.Connection)
         {
+            _Timer.Elapsed += delegate { TimerTick(); };
 		}
 
 		private bool _HasConnect = false;
@@ -80,9 +81,6 @@ namespace Daldevel.RemoteDesktopManager
 
             _Timer.Stop();
             _Timer.Interval = 500;
-            // A new handler is added on every call and never removed, so after several calls one
-            // tick runs TimerTick more than once.
-            _Timer.Elapsed += delegate { TimerTick(); };
             _Timer.Start();
 		}
 
