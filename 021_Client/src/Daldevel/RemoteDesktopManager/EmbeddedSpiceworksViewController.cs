@@ -92,13 +92,13 @@ namespace Daldevel.RemoteDesktopManager
         {
             base.ProcessAction();
 
-            // Stopped before restarting so an earlier tick cannot fire with the old interval. Each
-            // call adds one more Elapsed handler, so repeated calls make Start run several times
-            // per tick.
+            // Stopped before restarting so an earlier tick cannot fire with the old interval. The
+            // Elapsed handler is removed before it is added, so each tick runs Start once.
             tmrStart.Stop();
             // Interval in milliseconds: the login attempt starts half a second after the action.
             tmrStart.Interval = 500;
 
+            tmrStart.Elapsed -= tmrStart_Tick;
             tmrStart.Elapsed += tmrStart_Tick;
             tmrStart.Start();
 
