@@ -116,9 +116,9 @@ namespace Daldevel.RemoteDesktopManager
 					if (mode == TerminalLogOverwriteMode.Inherit)
 						mode = OptionManager.Options.Terminal.LogOverwriteMode;
 
-					// Prompt asks every time, without checking whether the file exists; Yes
+					// Prompt asks only when the file exists; Yes
 					// overwrites, while No and Cancel both append.
-					if (mode == TerminalLogOverwriteMode.Prompt)
+					if (mode == TerminalLogOverwriteMode.Prompt && File.Exists(connection.Terminal.LogFilename))
 					{
 						shouldDeleteLogFile =
 							Kernel.UIService.ShowYesNoCancelMessage(null,
