@@ -212,7 +212,7 @@ namespace Client.Views.Embedded
                         logOverwriteMode = OptionManager.Options.Terminal.LogOverwriteMode;
                     }
 
-                    if (logOverwriteMode == TerminalLogOverwriteMode.Prompt)
+                    if (logOverwriteMode == TerminalLogOverwriteMode.Prompt && File.Exists(logFile))
                     {
                         // Only Yes overwrites. Append and Cancel both keep the existing file.
                         delete = UIService.ShowYesNoCancelMessage(null, MsgResources.TheLogFileAlreadyExistsWhatDoYouWantToDo, MsgResources.OverwriteTheExistingFile, MsgResources.AppendToTheExistingFile, UIResources.lblCancel) == System.Windows.Forms.DialogResult.Yes;
