@@ -168,7 +168,7 @@ namespace Client.Views.Embedded
 
                     // Choosing "Cancel" in this prompt gives the same result as "Append", since
                     // only Yes counts as overwrite.
-                    if (mode == TerminalLogOverwriteMode.Ask)
+                    if (mode == TerminalLogOverwriteMode.Ask && File.Exists(logFile))
                     {
                         answer = UIService.ShowYesNoCancelMessage(null,
                                                                   MsgResources
