@@ -282,7 +282,7 @@ namespace Daldevel.RemoteDesktopManager
                         case TerminalLogOverwriteMode.Prompt:
                             // Only an explicit Yes overwrites. Both "append" and Cancel leave
                             // startLogging false, so the existing file is kept.
-                            startLogging = Kernel.UIService.ShowYesNoCancelMessage(null, Properties.MsgResources.TheLogFileAlreadyExistsWhatDoYouWantToDo, Properties.MsgResources.OverwriteTheExistingFile, Properties.MsgResources.AppendToTheExistingFile, Properties.MsgResources.Cancel) == System.Windows.Forms.DialogResult.Yes;
+                            startLogging = !System.IO.File.Exists(connection.Terminal.LogPath) || Kernel.UIService.ShowYesNoCancelMessage(null, Properties.MsgResources.TheLogFileAlreadyExistsWhatDoYouWantToDo, Properties.MsgResources.OverwriteTheExistingFile, Properties.MsgResources.AppendToTheExistingFile, Properties.MsgResources.Cancel) == System.Windows.Forms.DialogResult.Yes;
                             break;
                         case TerminalLogOverwriteMode.Append:
                             startLogging = false;
