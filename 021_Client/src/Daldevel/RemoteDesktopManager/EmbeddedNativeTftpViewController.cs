@@ -34,7 +34,7 @@ namespace Daldevel.RemoteDesktopManager
         private string _localFolder;
         private string _remoteFile;
         private bool _disconnecting;
-        private readonly Queue<string> _logQueue = new Queue<string>();
+        private readonly System.Collections.Concurrent.ConcurrentQueue<string> _logQueue = new System.Collections.Concurrent.ConcurrentQueue<string>();
         private readonly System.Timers.Timer _logTimer = new System.Timers.Timer(100);
         private readonly Dictionary<IntPtr, ProtocolsCommandDetails> _commands = new Dictionary<IntPtr, ProtocolsCommandDetails>();
 
@@ -430,10 +430,8 @@ namespace Daldevel.RemoteDesktopManager
             
             try
             {
-                while (_logQueue.Count > 0)
+                while (_logQueue.TryDequeue(out var log))
                 {
-                    var log = _logQueue.Dequeue();
-
                     // ReSharper disable once ImplicitlyCapturedClosure
                     Kernel.UIService.Invoke(() =>
                     {
