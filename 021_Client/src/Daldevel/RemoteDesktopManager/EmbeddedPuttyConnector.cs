@@ -31,7 +31,7 @@ namespace Daldevel.RemoteDesktopManager
 				case PuttyProtocolType.SSH:
 					// No forwards means a plain SSH terminal, exactly one forward means a tunnel,
 					// and more than one means a port-forward connector.
-					if (connection.Putty.PortFowardingArray == null || connection.Putty.PortFowarding.Length == 0)
+					if (connection.Putty.PortFowardingArray == null || connection.Putty.PortFowardingArray.Length == 0)
 					{
 						connector = new EmbeddedSshTerminalConnector(EngineCurrencyManager.CurrentUIEngine);
 					}
