@@ -25,6 +25,7 @@ namespace Daldevel.RemoteDesktopManager
 	{
 		private readonly BackgroundWorker _bwLoadPrograms = new BackgroundWorker();
 		private readonly BackgroundWorker _bwManageProgram = new BackgroundWorker();
+		private readonly Queue<RemoteProgram> _pendingUninstalls = new Queue<RemoteProgram>();
 
 		private readonly System.Timers.Timer _tDelayedSetControlStates = new System.Timers.Timer(250);
 		private readonly System.Timers.Timer _tDelayedSearch = new System.Timers.Timer(250);
@@ -613,6 +614,18 @@ namespace Daldevel.RemoteDesktopManager
 			
 			this.ExecutingAction = false;
 
+			if (this._pendingUninstalls.Count > 0)
+			{
+				this.UninstallProgram(this._pendingUninstalls.Dequeue());
+			}
+
+			if (e.Error != null)
+			{
+				LogManager.LogSilentError(e.Error);
+				UIManager.ShowWarningMessage(MsgResources.UnableToUninstallProgram + "\n" + e.Error.Message);
+				return;
+			}
+
 			// Result is null when DoWork returned early for a missing argument. In that case no
 			// message is shown and nothing is refreshed.
 			var result = e.Result as Tuple<uint, RemoteProgram>;
@@ -624,16 +637,16 @@ namespace Daldevel.RemoteDesktopManager
 			
 			this.DisplayMessage(result.Item1, MsgResources.UnableToUninstallProgram, result.Item2.Name);
 
-			// With AutoRefresh the whole list is fetched again. Otherwise the uninstalled entry is
-			// removed from the cached list, which depends on RemoteProgram equality matching the
-			// instance that was passed to the worker.
-			if (AutoRefresh && result.Item1 == 0)
+			// With AutoRefresh the whole list is fetched again once no uninstall is running.
+			// Otherwise the uninstalled entry is removed from the cached list, which depends on
+			// RemoteProgram equality matching the instance that was passed to the worker.
+			if (AutoRefresh && result.Item1 == 0 && !this._bwManageProgram.IsBusy)
             {
                 this.RefreshData();
                 return;
             }
 
-            if (!AutoRefresh && result.Item1 == 0)
+            if (result.Item1 == 0)
             {
                 var tempList = this._locallyListPrograms.ToList();
 
@@ -774,10 +787,10 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			// The singular label is used only for exactly one program. For example, 1 gives "1 " +
-			// lblProgram, 3 gives "3 " + lblPrograms, and 0 gives "0 " + lblProgram. The visible
+			// lblProgram, 3 gives "3 " + lblPrograms, and 0 gives "0 " + lblPrograms. The visible
 			// count is the number of filtered models.
 			this.ProgramsCount = this._locallyListPrograms.Length + " " + 
-				(this._locallyListPrograms.Length > 1 ? UIResources.lblPrograms : UIResources.lblProgram);
+				(this._locallyListPrograms.Length == 1 ? UIResources.lblProgram : UIResources.lblPrograms);
 			this.VisiblesCount = this.ProgramModels.Length + " " + UIResources.lblVisible;
         }
 
@@ -857,8 +870,8 @@ namespace Daldevel.RemoteDesktopManager
                         }
                     }
 
-					// Each uninstall runs on the single _bwManageProgram worker, started once per
-					// confirmed program in this loop.
+					// Each uninstall runs on the single _bwManageProgram worker; a program confirmed
+					// while it is busy waits in _pendingUninstalls.
 					this.UninstallProgram(tempProgram);
 				}
 			}
@@ -871,6 +884,12 @@ namespace Daldevel.RemoteDesktopManager
         private void UninstallProgram(RemoteProgram service)
         {
             this.ExecutingAction = true;
+            if (this._bwManageProgram.IsBusy)
+            {
+                this._pendingUninstalls.Enqueue(service);
+                return;
+            }
+
             this._bwManageProgram.RunWorkerAsync(service);
         }
 
