@@ -845,18 +845,17 @@ namespace Daldevel.RemoteDesktopManager
 				}
 				catch (Exception ex)
 				{
-					// When IsSilent is set, an exception does not stop the loop, and the value is
-					// still removed from the list.
+					// An exception stops the loop, and the value is kept in the list.
 					var silentError = LogManager.LogSilentError(ex);
 					if (!IsSilent)
 					{
 						UIManager.ShowMessage(string.Format(MsgResources.UnableToConnectToHostX, hostText) + ": " + ex.Message);
-						break;
 					}
+					break;
 				}
 
 				// The entry is removed from the list and the cache only after the remote delete
-				// succeeds, or after an exception in silent mode.
+				// succeeds.
 				acKeyValues.RemoveObject(i);
 
 				if (remoteRegistryKeyValue != null)
@@ -1222,6 +1221,12 @@ namespace Daldevel.RemoteDesktopManager
 					{
 						node.Nodes.RemoveNodeAt(0);
 					}
+				}
+
+				if (force)
+				{
+					node.Nodes.Clear();
+					regKeyData?.SubRemoteRegistryKeys.Clear();
 				}
 				
 				return true;
@@ -1594,6 +1599,12 @@ namespace Daldevel.RemoteDesktopManager
 						return;
 					}
 
+					if (!kv.IsNew && newName == rkv.Name)
+					{
+						kv.FormattedName = rkv.Name;
+						return;
+					}
+
 					// verify name not in use
 					if (rk.RemoteRegistryKeyValues.Any(k => k.Name == newName))
 					{
@@ -1693,7 +1704,10 @@ namespace Daldevel.RemoteDesktopManager
 						kv.CommitNameChange();
 						kv.SetKeyValueType(kvType);
 						kv.SetData(data);
-						rk.RemoteRegistryKeyValues.Add(kv.UIRegistryKeyValue);
+						if (!rk.RemoteRegistryKeyValues.Contains(kv.UIRegistryKeyValue))
+						{
+							rk.RemoteRegistryKeyValues.Add(kv.UIRegistryKeyValue);
+						}
 						
 						if (!kv.IsNew)
 						{
@@ -1705,9 +1719,21 @@ namespace Daldevel.RemoteDesktopManager
 							};
 
 							// The old name is deleted only after the new one is written, so a
-							// failure leaves both names on the host rather than neither. The
-							// result of the delete is not checked.
-							RemoteCommandManager.Execute<uint, RemoteRegistryKeyValue>(owner.Connection, RemoteCommands.RemoteRegistryKeyValueDelete, owner.GetConnectionContext(), regKeyValName);
+							// failure, which is reported, leaves both names on the host rather
+							// than neither.
+							try
+							{
+								var res = RemoteCommandManager.Execute<uint, RemoteRegistryKeyValue>(owner.Connection, RemoteCommands.RemoteRegistryKeyValueDelete, owner.GetConnectionContext(), regKeyValName);
+								owner.remoteRegUnsuccessfulAlert(res, MsgResources.UnableToDeleteKeyValue, oldKvName);
+							}
+							catch (Exception ex)
+							{
+								LogManager.LogSilentError(ex);
+								if (!owner.IsSilent)
+								{
+									UIManager.ShowMessage(string.Format(MsgResources.UnableToConnectToHostX, owner.hostText) + ": " + ex.Message);
+								}
+							}
 						}
 					}
 					else
