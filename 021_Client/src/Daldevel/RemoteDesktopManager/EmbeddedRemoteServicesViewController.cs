@@ -783,6 +783,7 @@ namespace Daldevel.RemoteDesktopManager
 				// An exception ends the loop, so the remaining selected services are not processed
 				// and no refresh happens.
 				LogManager.LogSilentError(ex);
+				DialogHelper.ShowErrorMessage(MsgResources.UnableToStartService + "\n\n" + ex.Message);
 			}
 		}
 
@@ -824,6 +825,7 @@ namespace Daldevel.RemoteDesktopManager
 			catch (Exception ex)
 			{
 				LogManager.LogSilentError(ex);
+				DialogHelper.ShowErrorMessage(MsgResources.UnableToStopService + "\n\n" + ex.Message);
 			}
 		}
 
