@@ -626,7 +626,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // The singular label is used only for exactly one service; zero gets the plural label.
-            ServicesCount = _services.Length + " " + (_services.Length > 1 ? Properties.UIResources.lblServices : Properties.UIResources.lblService);
+            ServicesCount = _services.Length + " " + (_services.Length == 1 ? Properties.UIResources.lblService : Properties.UIResources.lblServices);
             VisiblesCount = ServiceModels.Length + " " + Properties.UIResources.lblVisible;
         }
 
