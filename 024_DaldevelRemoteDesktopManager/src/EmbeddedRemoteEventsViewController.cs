@@ -623,7 +623,7 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			// Picks the singular label only for exactly one event. Zero uses the plural form.
-			EventsCount = _remoteEvents.Length.ToString() + " " + (_remoteEvents.Length > 1 ? UIResources.lblEvents : UIResources.lblEvent);
+			EventsCount = _remoteEvents.Length.ToString() + " " + (_remoteEvents.Length == 1 ? UIResources.lblEvent : UIResources.lblEvents);
 			// VisiblesCount counts the filtered models, while EventsCount counts everything the
 			// query returned.
 			VisiblesCount = _eventModels.Length.ToString() + " " + UIResources.lblVisible;
