@@ -546,7 +546,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			// The singular label is used only for exactly one printer; 0 and 2 or more use the
 			// plural. The visible count comes from PrinterModels, meaning after filtering.
-			PrintersCount = _listPrinters.Length + Environment.NewLine + (_listPrinters.Length > 1 ? UIResources.lblPrinters : UIResources.lblPrinter);
+			PrintersCount = _listPrinters.Length + Environment.NewLine + (_listPrinters.Length == 1 ? UIResources.lblPrinter : UIResources.lblPrinters);
 			VisiblesCount = PrinterModels.Length + Environment.NewLine + UIResources.lblVisible;
 		}
 
