@@ -554,10 +554,10 @@ namespace Daldevel.RemoteDesktopManager
 
         private void DeleteShares()
         {
+            var count = 0;
             try
             {
                 var overrideOption = OverrideMessageAction.AskForAction;
-                var count = 0;
                 foreach (RemoteShare share in _selectedRemoteShares)
                 {
                     if (overrideOption != OverrideMessageAction.YesToAll)
@@ -572,6 +572,7 @@ namespace Daldevel.RemoteDesktopManager
                         switch (overrideOption)
                         {
                             case OverrideMessageAction.No:
+                            case OverrideMessageAction.NoToAll:
                                 continue;
                             case OverrideMessageAction.Cancel:
                                 return;
@@ -593,6 +594,9 @@ namespace Daldevel.RemoteDesktopManager
             catch (Exception ex)
             {
                 LogManager.LogSilentError(ex, true);
+                DialogHelper.ShowErrorMessage(MsgResources.UnableToDeleteShare + "\n" + ex.Message);
+                if (this.ExportAutoRefresh && count > 0)
+                    RefreshData();
             }
         }
 
@@ -618,7 +622,7 @@ namespace Daldevel.RemoteDesktopManager
                         Uri.EscapeDataString(StringUtils.FromSecureString(Password) ?? string.Empty),
                         _host,
                         Uri.EscapeDataString(remoteShare[0].Name ?? string.Empty));
-                    Process.Start("open", args);
+                    NSWorkspace.SharedWorkspace.OpenUrl(new NSUrl(args));
                 }
             }
         }
