@@ -605,7 +605,7 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            tasksCount = this._tasks.Length.ToString() + " " + (this._tasks.Length > 1 ? UIResources.lblTasks : UIResources.lblTask);
+            tasksCount = this._tasks.Length.ToString() + " " + (this._tasks.Length == 1 ? UIResources.lblTask : UIResources.lblTasks);
             visiblesCount = this._taskModels.Length.ToString() + " " + UIResources.lblVisible;
         }
 
