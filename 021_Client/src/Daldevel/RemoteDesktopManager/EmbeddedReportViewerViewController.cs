@@ -147,10 +147,16 @@ namespace Daldevel.RemoteDesktopManager
 
 				if (actionIndicatorInt == 0)
 				{
-					LinkClick(new Uri(request.Url.ToString()));
+					var url = new Uri(request.Url.ToString());
+					LinkClick(url);
+					if (url.Host == "SessionUrl" || url.Host == "SessionUrlOpen")
+					{
+						WebView.DecideIgnore(decisionToken);
+						return;
+					}
 				}
-				// Every navigation is allowed to continue, including link clicks that were also
-				// handled as commands.
+				// Every other navigation is allowed to continue; link clicks handled as commands
+				// are not followed.
 				WebView.DecideUse(decisionToken);
 			}
 
