@@ -111,7 +111,8 @@ namespace Daldevel.RemoteDesktopManager
 
 			        // Registration must happen before Navigate below, otherwise the first request
 			        // bypasses the proxy.
-			        RDMUrlProtocol.RegisterProxy(_proxyWebHost, _proxyWebPort, Connection.Web.ProxyUrl, Connection.Web.ProxyPort);
+			        if (!string.IsNullOrEmpty(_proxyWebHost))
+				        RDMUrlProtocol.RegisterProxy(_proxyWebHost, _proxyWebPort, Connection.Web.ProxyUrl, Connection.Web.ProxyPort);
 		        }
 
 	        }
@@ -393,7 +394,8 @@ namespace Daldevel.RemoteDesktopManager
                             {
                                 ThreadManager.Invoke(() =>
                                 {
-                                    _page.FreEmbeddedWebBrowserPager.EmbeddedContainer.Title = _page.webBrowser.MainFrameTitle;
+                                    if (_page.webBrowser != null)
+                                        _page.FreEmbeddedWebBrowserPager.EmbeddedContainer.Title = _page.webBrowser.MainFrameTitle;
                                 }, false, false);
                             });
                         }
