@@ -214,7 +214,7 @@ namespace Daldevel.RemoteDesktopManager
                 _logFile = SessionLogsManager.GetLogFilePath(connection);
             }
 
-            return true;
+            return result;
         }
 
         public void SshTerminalConnected(object sender, EventArgs args)
@@ -412,10 +412,6 @@ namespace Daldevel.RemoteDesktopManager
             }, false, false);
 		}
 
-		/// <summary>
-		/// NeedUser is not detached here, so it stays subscribed after the other events are
-		/// removed.
-		/// </summary>
 		private void DetachSshTerminalEvents()
         {
             _terminal.Connected -= SshTerminalConnected;
@@ -424,6 +420,7 @@ namespace Daldevel.RemoteDesktopManager
 			_terminal.Log -= TerminalLog;
 			_terminal.NeedKeyPassword -= TerminalNeedKeyPassword;
 			_terminal.NeedPassword -= TerminalNeedPassword;
+			_terminal.NeedUser -= TerminalNeedUsername;
 		}
 
 		#pragma warning disable 169, 414, 649
