@@ -63,11 +63,13 @@ namespace Daldevel.RemoteDesktopManager
                 }
                 else
                 {
+                    ConnectionModel.Document.Data = Encoding.UTF8.GetBytes(Text);
                     ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.Data);
                 }
             }
             else
             {
+                ConnectionModel.Document.Data = Encoding.UTF8.GetBytes(Text);
                 ConnectionModel.Document.SetDocumentDataMode(DocumentDataMode.Data);
             }
 
