@@ -502,9 +502,9 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                // Every option other than Tab and Semicolon falls through to the custom text, so a
-                // null custom delimiter throws here.
-                return _customDelimiter.ToString();
+                // Every option other than Tab and Semicolon falls through to the custom text, which
+                // may still be null.
+                return _customDelimiter;
             }
         }
 
@@ -646,7 +646,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // DialogHost is dereferenced without a null check here, unlike in AwakeFromNib.
-            DialogHost.OKButton.Enabled = tabView.Selected == mappingsTab;
+            DialogHost.OKButton.Enabled = tabView.Selected == mappingsTab && !string.IsNullOrEmpty(GetDelimiterChar(_delimiter));
             _previousButton.Enabled = tabView.Selected != sourceTab;
         }
 
