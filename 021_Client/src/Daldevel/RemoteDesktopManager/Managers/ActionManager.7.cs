@@ -297,7 +297,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 							// This uses the filtered input count, not the dialog selection. For
 							// example, an entry named "Web Server" suggests "Web Server.html",
 							// with illegal characters replaced by "_".
-							fileName = Path.ChangeExtension(connections.First().GetNameExpanded(engine).TrimIllegalChars("_"), ".html");
+							fileName = connections.First().GetNameExpanded(engine).TrimIllegalChars("_") + ".html";
 						}
 
 						UIService.ShowSavePanel(FilterConsts.HTML_FILTER, fileName, false, true, s => fileName = s);
