@@ -275,11 +275,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             // Convert kilobytes into Bytes
-            remoteSystemInformation.OperatingSystem.FreePhysicalMemory *= 1000;
-            remoteSystemInformation.OperatingSystem.FreeVirtualMemory *= 1000;
-            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles *= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize *= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize *= 1000;
+            remoteSystemInformation.OperatingSystem.FreePhysicalMemory *= 1024;
+            remoteSystemInformation.OperatingSystem.FreeVirtualMemory *= 1024;
+            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles *= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize *= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize *= 1024;
 
             treeList.Add(HtmlExportManager.GetItemContentStart("os-list"));
             treeList.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbOS), null));
@@ -320,11 +320,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            remoteSystemInformation.OperatingSystem.FreePhysicalMemory /= 1000;
-            remoteSystemInformation.OperatingSystem.FreeVirtualMemory /= 1000;
-            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles /= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize /= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize /= 1000;
+            remoteSystemInformation.OperatingSystem.FreePhysicalMemory /= 1024;
+            remoteSystemInformation.OperatingSystem.FreeVirtualMemory /= 1024;
+            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles /= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize /= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize /= 1024;
         }
 
         /// <summary>
@@ -576,23 +576,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var treeStrings = new List<string>();
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             var itemsNode = AppendNodeText(tree, header);
             foreach (var item in items)
             {
-                // A type without the name property gets an empty label. A null name value makes
-                // ToString throw.
+                // A type without the name property, or a null name value, gets an empty label.
                 var namePropertyInfo = item.GetType().GetProperty(namePropertyName);
                 var itemName = string.Empty;
                 if (namePropertyInfo != null)
                 {
-                    itemName = namePropertyInfo.GetValue(item).ToString();
+                    itemName = namePropertyInfo.GetValue(item)?.ToString() ?? string.Empty;
                 }
 
                 var child = AppendNodeText(tree, itemName, string.Empty, itemsNode);
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(itemName));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(itemName);
 
                 foreach (var propertyInfo in item.GetType().GetProperties())
                 {
@@ -621,14 +620,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                              && !(propertyInfo.GetValue(item) is DateTime dateValue && dateValue == DateTime.MinValue))
                     {
                         headList.Add(name);
-                        line.Add(WebUtility.HtmlEncode(value));
+                        line[name] = WebUtility.HtmlEncode(value);
                         AppendNodeText(tree, GetPropertyInfoName(propertyInfo), GetDisplayValue(propertyInfo, item), child);
                     }
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
 
-            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
             WriteSection(cssClass, header, title, treeStrings, html, svgName);
         }
 
@@ -1110,8 +1109,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     break;
             }
 
-            // This plain fallback throws when the value is null.
-            return propertyInfo.GetValue(information).ToString();
+            // This plain fallback gives an empty string when the value is null.
+            return FormatGetValue(propertyInfo, information);
         }
 
         private static string FormatGetValue(PropertyInfo propertyInfo, object information)
@@ -1276,7 +1275,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var processorSpeed = FormatGetValue(GetDictionaryValue("current_processor_speed", root).ToString());
             // Only the first four characters of the speed are parsed. "2.6 GHz" gives "2.6 " and
             // then 2.6, and "2.66 GHz" gives 2.66. A failed parse leaves 0.0.
-            bool isOSClockGHZ = double.TryParse(processorSpeed.Length > 4 ? processorSpeed.Substring(0, 4) : processorSpeed, out OsClockGHZ);
+            bool isOSClockGHZ = double.TryParse(processorSpeed.Length > 4 ? processorSpeed.Substring(0, 4) : processorSpeed, NumberStyles.Float, CultureInfo.InvariantCulture, out OsClockGHZ);
 
             uint currentClockSpeed = 0;
             int L2CacheSize, L3CacheSize;
@@ -1333,11 +1332,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             for (int i = 0; i < networkItemsCollectionItems.Count; i++)
             {
                 Dictionary<string, object> value = (Dictionary<string, object>)networkItemsCollectionItems[i];
+                var ipAddresses = GetDictionaryValue("IPv4Addresses", value) as IEnumerable<object>;
 
                 RemoteNetworkAdapter remoteNetwork = new RemoteNetworkAdapter()
                 {
                     Description = GetDictionaryValue("_name", value).ToString(),
-                    IPAddress = new string[] { GetDictionaryValue("IPv4Addresses", value).ToString() },
+                    IPAddress = ipAddresses != null ? ipAddresses.Select(address => address?.ToString()).ToArray() : new string[] { GetDictionaryValue("IPv4Addresses", value).ToString() },
                     MACAddress = GetDictionaryValue("MACAddress", value).ToString()
                 };
 
@@ -1468,7 +1468,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 RemoteMemory val = new RemoteMemory()
                 {
                     Capacity = "" + (valueInt * ram),
-                    DeviceLocator = GetDictionaryValue("dimm_manufacturer", value).ToString(),
+                    DeviceLocator = GetDictionaryValue("_name", value).ToString(),
                     Speed = GetDictionaryValue("dimm_speed", value).ToString(),
                     MemoryType = (int)inventoryMemoryType,
                     Name = GetDictionaryValue("dimm_manufacturer", value).ToString()
