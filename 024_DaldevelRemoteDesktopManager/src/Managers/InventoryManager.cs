@@ -362,21 +362,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var tsr = AppendNodeText(tree, UIResources.gbPointingDevice);
             // The header set adds the Name column once and each other label the first time it
-            // appears. A row only holds the values that were present, so rows can be shorter than
-            // the header list.
+            // appears. A row leaves a value that is not present empty under its column.
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             treeList.Add(HtmlExportManager.GetItemContentStart("device-list"));
             treeList.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbPointingDevice), null));
 
             foreach (var pointing in remoteSystemInformation.Devices.PointingDevices)
             {
                 var child = AppendNodeText(tree, pointing.Name, string.Empty, tsr);
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 // The Name column is added before the property loop so it is always the first cell
                 // of every row.
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(pointing.Name));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(pointing.Name);
                 foreach (var propertyInfo in pointing.GetType().GetProperties())
                 {
                     var name = GetPropertyInfoName(propertyInfo);
@@ -394,13 +393,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         continue;
                     }
                     headList.Add(name);
-                    line.Add(WebUtility.HtmlEncode(value));
+                    line[name] = WebUtility.HtmlEncode(value);
                     AppendNodeText(tree, GetPropertyInfoName(propertyInfo), GetDisplayValue(propertyInfo, pointing), child);
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
 
-            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
         }
 
         private static void AddTreeSimpleDevice(TreeList tree, InventorySystemInformation remoteSystemInformation, List<string> treeList)
@@ -412,14 +411,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var tsr = AppendNodeText(tree, UIResources.gbOther);
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             treeList.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbOther), null));
             foreach (var simpleDevice in remoteSystemInformation.Devices.SimpleDevice)
             {
                 var child = AppendNodeText(tree, simpleDevice.Name, string.Empty, tsr);
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(simpleDevice.Name));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(simpleDevice.Name);
 
                 foreach (var propertyInfo in simpleDevice.GetType().GetProperties())
                 {
@@ -437,14 +436,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
 
                     headList.Add(name);
-                    line.Add(WebUtility.HtmlEncode(value));
+                    line[name] = WebUtility.HtmlEncode(value);
 
                     AppendNodeText(tree, GetPropertyInfoName(propertyInfo), GetDisplayValue(propertyInfo, simpleDevice), child);
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
 
-            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
         }
 
         private static void AddTreeKeyboards(TreeList tree, InventorySystemInformation remoteSystemInformation, List<string> treeList)
@@ -456,15 +455,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var tsr = AppendNodeText(tree, UIResources.gbKeyboard);
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             treeList.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbKeyboard), null));
 
             foreach (var keyboard in remoteSystemInformation.Devices.Keyboards)
             {
                 var child = AppendNodeText(tree, keyboard.Name, string.Empty, tsr);
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(keyboard.Name));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(keyboard.Name);
 
                 foreach (var propertyInfo in keyboard.GetType().GetProperties())
                 {
@@ -483,14 +482,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
 
                     headList.Add(name);
-                    line.Add(WebUtility.HtmlEncode(value));
+                    line[name] = WebUtility.HtmlEncode(value);
 
                     AppendNodeText(tree, GetPropertyInfoName(propertyInfo), GetDisplayValue(propertyInfo, keyboard), child);
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
 
-            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
         }
 
         private static void AddTreeComputerSystem(TreeList tree, InventorySystemInformation remoteSystemInformation, List<string> treeList)
@@ -788,7 +787,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var treeStrings = new List<String>();
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             // The total row comes before the per-slot table.
             treeStrings.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.lblTotalPhysicalMemory, "", ""), HtmlExportManager.GetRowValue(totalMemory, string.Empty)));
             foreach (var slot in remoteSystemInformation.Memory)
@@ -798,9 +797,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 var capacity = GetDisplayValue(slot.GetType().GetProperty("Capacity"), slot);
                 var slotNode = AppendNodeText(tree, slot.Name, capacity, memoryNode);
 
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(slot.Name));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(slot.Name);
 
                 foreach (var propertyInfo in slot.GetType().GetProperties())
                 {
@@ -816,14 +815,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (!(string.IsNullOrWhiteSpace(name) || string.IsNullOrWhiteSpace(value)))
                     {
                         headList.Add(name);
-                        line.Add(WebUtility.HtmlEncode(value));
+                        line[name] = WebUtility.HtmlEncode(value);
 
                         AppendNodeText(tree, name, value, slotNode);
                     }
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
-            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
 
             WriteSection("memory-icon", UIResources.gbMemory, title, treeStrings, html, SvgNames.Memory);
         }
@@ -839,14 +838,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var treeStrings = new List<String>();
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             foreach (var printer in remoteSystemInformation.Printers)
             {
                 var slotNode = AppendNodeText(tree, printer.Name, string.Empty, printerNode);
 
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(printer.Name));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(printer.Name);
 
                 foreach (var propertyInfo in printer.GetType().GetProperties())
                 {
@@ -877,15 +876,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             value = FormatManager.FormatDate((DateTime)propertyInfo.GetValue(printer));
                         }
                         headList.Add(name);
-                        line.Add(WebUtility.HtmlEncode(value));
+                        line[name] = WebUtility.HtmlEncode(value);
 
                         AppendNodeText(tree, name, value, slotNode);
                     }
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
 
-            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
 
             WriteSection("printer-icon", UIResources.gbPrinter, title, treeStrings, html, SvgNames.Printer);
         }
