@@ -244,12 +244,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             if (remoteSystemInformation.OperatingSystem == null) return;
 
             // These fields are multiplied in place on the caller's object for display and divided
-            // back once the rows are built. For example, 4,096 is shown as 4,096,000.
-            remoteSystemInformation.OperatingSystem.FreePhysicalMemory *= 1000;
-            remoteSystemInformation.OperatingSystem.FreeVirtualMemory *= 1000;
-            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles *= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize *= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize *= 1000;
+            // back once the rows are built. For example, 4,096 is shown as 4,194,304.
+            remoteSystemInformation.OperatingSystem.FreePhysicalMemory *= 1024;
+            remoteSystemInformation.OperatingSystem.FreeVirtualMemory *= 1024;
+            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles *= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize *= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize *= 1024;
 
             htmlCol.Add(HtmlExportManager.GetItemContentStart("OperatingSystem"));
             htmlCol.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbOS, "", ""), null, "", ""));
@@ -281,11 +281,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            remoteSystemInformation.OperatingSystem.FreePhysicalMemory /= 1000;
-            remoteSystemInformation.OperatingSystem.FreeVirtualMemory /= 1000;
-            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles /= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize /= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize /= 1000;
+            remoteSystemInformation.OperatingSystem.FreePhysicalMemory /= 1024;
+            remoteSystemInformation.OperatingSystem.FreeVirtualMemory /= 1024;
+            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles /= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize /= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize /= 1024;
         }      
 
         private static void AppendObjectChildren(object o, List<string> htmlCollection)
@@ -344,7 +344,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             List<string> collection = new List<string>();
 
             HashSet<string> header = new HashSet<string>(); ;
-            List<string[]> rows = new List<string[]>();
+            List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
 
             TreeListNode parent = AppendTreeNode(tree, sectionTitle);
 
@@ -355,18 +355,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 if (nameProp != null)
                 {
-                    // ToString throws if the name property is null.
-                    NameValue = nameProp.GetValue(rm).ToString();
+                    // A null name gives an empty label.
+                    NameValue = nameProp.GetValue(rm)?.ToString() ?? String.Empty;
                 }
 
                 TreeListNode node = AppendTreeNode(tree, NameValue, String.Empty, parent);
 
-                List<string> rowTable = new List<string>();
+                Dictionary<string, string> rowTable = new Dictionary<string, string>();
 
                 // The HashSet keeps header order by first insertion only. A row that skips a
-                // property shifts its later cells under the wrong header.
+                // property leaves that cell empty under its header.
                 header.Add(UIResources.lblName);
-                rowTable.Add(NameValue);
+                rowTable[UIResources.lblName] = NameValue;
 
                 foreach (var prop in rm.GetType().GetProperties())
                 {
@@ -398,15 +398,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (prop.GetValue(rm) is DateTime dateValue && dateValue == DateTime.MinValue) continue;
 
                     header.Add(propNameValue);
-                    rowTable.Add(loadedProp);
+                    rowTable[propNameValue] = loadedProp;
 
                     AppendTreeNode(tree, propNameValue, loadedProp, node);
                 }
 
-                rows.Add(rowTable.ToArray());
+                rows.Add(rowTable);
             }
 
-            collection.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.ToArray(), false));
+            collection.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.Select(row => header.Select(head => row.ContainsKey(head) ? row[head] : String.Empty).ToArray()).ToArray(), false));
 
             WriteItemContentHtmlCol(uniqueId, sectionTitle, training, collection, html, resourceName);
         }
@@ -543,12 +543,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         break;
                     }
                 default:
-                    // The default case and the fall-through both call ToString on the value, which
-                    // throws for a null property without a Format.
-                    return prop.GetValue(o).ToString();
+                    // The default case and the fall-through both give an empty string for a null
+                    // value.
+                    return GetString(prop, o);
             }
 
-            return prop.GetValue(o).ToString();
+            return GetString(prop, o);
         }
 
         private static string GetString(PropertyInfo prop, object o)
@@ -571,17 +571,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
             List<string> collection = new List<string>();
 
             HashSet<string> header = new HashSet<string>(); ;
-            List<string[]> rows = new List<string[]>();
+            List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
 
             // RemotePrinter
             foreach (var rm in remoteSystemInformation.Printers)
             {
                 TreeListNode node = AppendTreeNode(tree, rm.Name, String.Empty, parent);
 
-                List<string> rowTable = new List<string>();
+                Dictionary<string, string> rowTable = new Dictionary<string, string>();
 
                 header.Add(UIResources.lblName);
-                rowTable.Add(rm.Name);
+                rowTable[UIResources.lblName] = rm.Name;
 
                 foreach (var prop in rm.GetType().GetProperties())
                 {
@@ -602,15 +602,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
 
                     header.Add(propNameValue);
-                    rowTable.Add(loadedProp);
+                    rowTable[propNameValue] = loadedProp;
 
                     AppendTreeNode(tree, propNameValue, loadedProp, node);
                 }
 
-                rows.Add(rowTable.ToArray());
+                rows.Add(rowTable);
             }
 
-            collection.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.ToArray(), false));
+            collection.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.Select(row => header.Select(head => row.ContainsKey(head) ? row[head] : String.Empty).ToArray()).ToArray(), false));
 
             WriteItemContentHtmlCol(uniqueId: "Printers", UIResources.gbPrinter, title, collection, htmlCol, resourceName: SvgNames.Printer);
         }
@@ -816,7 +816,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             List<string> collection = new List<string>();
 
             HashSet<string> header = new HashSet<string>();
-            List<string[]> rows = new List<string[]>();
+            List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
 
             collection.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.lblTotalPhysicalMemory, "", ""), HtmlExportManager.GetRowValue(memorySize, String.Empty), "", ""));
             foreach (var mem in remoteSystemInformation.Memory)
@@ -824,10 +824,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 var memoryCapacity = GetValue(mem.GetType().GetProperty(nameof(mem.Capacity)), mem);
                 TreeListNode node  = AppendTreeNode(tree, mem.Name, memoryCapacity, parent);
 
-                List<string> rowTable = new List<string>();
+                Dictionary<string, string> rowTable = new Dictionary<string, string>();
 
                 header.Add(UIResources.lblName);
-                rowTable.Add(mem.Name);
+                rowTable[UIResources.lblName] = mem.Name;
 
                 foreach (var prop in mem.GetType().GetProperties().Where(ct => ct.Name != nameof(mem.Name)))
                 {
@@ -838,15 +838,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (String.IsNullOrWhiteSpace(loadedProp)) continue;
 
                     header.Add(propNameValue);
-                    rowTable.Add(loadedProp);
+                    rowTable[propNameValue] = loadedProp;
 
                     AppendTreeNode(tree,propNameValue, loadedProp, node);
                 }
 
-                rows.Add(rowTable.ToArray());
+                rows.Add(rowTable);
             }
 
-            collection.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.ToArray(), false));
+            collection.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.Select(row => header.Select(head => row.ContainsKey(head) ? row[head] : String.Empty).ToArray()).ToArray(), false));
 
             WriteItemContentHtmlCol(uniqueId: "Memory", UIResources.gbMemory, title, collection, html, resourceName: SvgNames.Memory);
         }
@@ -873,7 +873,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Devices Informations
             HashSet<string> header = new HashSet<string>();
-            List<string[]> rows = new List<string[]>();
+            List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
 
             htmlCol.Add(HtmlExportManager.GetItemContentStart("PointingDevice"));
             htmlCol.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbPointingDevice, "", ""), null, "", ""));
@@ -881,10 +881,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 TreeListNode node = AppendTreeNode(tree, pd.Name, String.Empty, parent);
 
-                List<string> rowTable = new List<string>();
+                Dictionary<string, string> rowTable = new Dictionary<string, string>();
 
                 header.Add(UIResources.lblName);
-                rowTable.Add(pd.Name);
+                rowTable[UIResources.lblName] = pd.Name;
 
                 foreach (var prop in pd.GetType().GetProperties())
                 {
@@ -896,15 +896,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (String.IsNullOrWhiteSpace(propName)) continue;
 
                     header.Add(propNameValue);
-                    rowTable.Add(propName);
+                    rowTable[propNameValue] = propName;
 
                     AppendTreeNode(tree, propNameValue, propName, node);
                 }
 
-                rows.Add(rowTable.ToArray());
+                rows.Add(rowTable);
             }
 
-            htmlCol.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.ToArray(), false));
+            htmlCol.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.Select(row => header.Select(head => row.ContainsKey(head) ? row[head] : String.Empty).ToArray()).ToArray(), false));
         }
 
         private static void AppendDeviceSimpleDevice(TreeList tree, InventorySystemInformation remoteSystemInformation, List<string> htmlCol)
@@ -915,17 +915,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Devices Informations
             HashSet<string> header = new HashSet<string>();
-            List<string[]> rows = new List<string[]>();
+            List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
 
             htmlCol.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbOther, "", ""), null, "", ""));
             foreach (var sd in remoteSystemInformation.Devices.SimpleDevice)
             {
                 TreeListNode node = AppendTreeNode(tree, sd.Name, String.Empty, parent);
 
-                List<string> rowTable = new List<string>();
+                Dictionary<string, string> rowTable = new Dictionary<string, string>();
 
                 header.Add(UIResources.lblName);
-                rowTable.Add(sd.Name);
+                rowTable[UIResources.lblName] = sd.Name;
 
                 foreach (var prop in sd.GetType().GetProperties())
                 {
@@ -937,15 +937,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (String.IsNullOrWhiteSpace(propName)) continue;
 
                     header.Add(propNameValue);
-                    rowTable.Add(propName);
+                    rowTable[propNameValue] = propName;
 
                     AppendTreeNode(tree, propNameValue, propName, node);
                 }
 
-                rows.Add(rowTable.ToArray());
+                rows.Add(rowTable);
             }
 
-            htmlCol.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.ToArray(), false));
+            htmlCol.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.Select(row => header.Select(head => row.ContainsKey(head) ? row[head] : String.Empty).ToArray()).ToArray(), false));
         }
         private static void AppendDeviceKeyboard(TreeList tree, InventorySystemInformation remoteSystemInformation, List<string> htmlCol)
         {
@@ -955,17 +955,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Devices Informations
             HashSet<string> header = new HashSet<string>();
-            List<string[]> rows = new List<string[]>();
+            List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
 
             htmlCol.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbKeyboard, "", ""), null, "", ""));
             foreach (var pd in remoteSystemInformation.Devices.Keyboards)
             {
                 TreeListNode node = AppendTreeNode(tree, pd.Name, String.Empty, parent);
 
-                List<string> rowTable = new List<string>();
+                Dictionary<string, string> rowTable = new Dictionary<string, string>();
 
                 header.Add(UIResources.lblName);
-                rowTable.Add(pd.Name);
+                rowTable[UIResources.lblName] = pd.Name;
 
                 foreach (var prop in pd.GetType().GetProperties())
                 {
@@ -977,13 +977,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (String.IsNullOrWhiteSpace(propName)) continue;
 
                     header.Add(propNameValue);
-                    rowTable.Add(propName);
+                    rowTable[propNameValue] = propName;
                     AppendTreeNode(tree, propNameValue, propName, node);
                 }
 
-                rows.Add(rowTable.ToArray());
+                rows.Add(rowTable);
             }
-            htmlCol.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.ToArray(), false));
+            htmlCol.Add(HtmlExportManager.GetRowTable(header.ToArray(), rows.Select(row => header.Select(head => row.ContainsKey(head) ? row[head] : String.Empty).ToArray()).ToArray(), false));
         }
 
         /// <summary>
@@ -1116,9 +1116,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var cpuSpeedText = GetStringValueForKey(GetValueForKey("cpu_speed", systemOverView).ToString());
             // Only the first four characters of the speed text are parsed. For example, "2.66 GHz"
-            // gives "2.66", which times 1000 is 2660 for CurrentClockSpeed. The parse uses the
-            // current culture, while the uint re-parse below uses invariant text.
-            double.TryParse(cpuSpeedText.Substring(0, Math.Min(4, cpuSpeedText.Length)), out var cpuSpeed);
+            // gives "2.66", which times 1000 is 2660 for CurrentClockSpeed. Both parses use
+            // invariant text.
+            double.TryParse(cpuSpeedText.Substring(0, Math.Min(4, cpuSpeedText.Length)), NumberStyles.Float, CultureInfo.InvariantCulture, out var cpuSpeed);
 
             // A product with a fractional part, such as 2.6667 * 1000 = 2666.7, fails the uint
             // parse and leaves Speed at 0.
