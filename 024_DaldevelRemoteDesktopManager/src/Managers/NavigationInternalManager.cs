@@ -106,7 +106,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     UIService.FrmMain?.RefreshDashboard();
                     // The embedded dashboard is reloaded as well as the main window's dashboard,
                     // so both show the updated request.
-                    EmbeddedViewManager.FreEmbeddedDashboard.LoadHtml();
+                    EmbeddedViewManager.FreEmbeddedDashboard?.LoadHtml();
 
                     break;
                 }
@@ -125,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     ConnectionStateManager.RefreshConnectionStates();
                     
                     UIService.FrmMain?.RefreshDashboard();
-                    EmbeddedViewManager.FreEmbeddedDashboard.LoadHtml();
+                    EmbeddedViewManager.FreEmbeddedDashboard?.LoadHtml();
 	                break;
                 }
                 case ProtocolHandlerAction.ActionSaveAsRootDashboard:
