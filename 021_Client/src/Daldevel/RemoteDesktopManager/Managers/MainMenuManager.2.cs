@@ -592,9 +592,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             this.MnuDataSources.Enabled = true;
 
             this.MnuWorkspaces.Visible = Kernel.ApplicationService.IsRemoteDesktopManager;
-            // Create is enabled only when the key window itself is a splitable form. This matches
-            // the first checks in the create handler.
-            this.MnuWorkspacesCreate.Enabled = NSApplication.SharedApplication.KeyWindow != null && NSApplication.SharedApplication.KeyWindow is ISplitableForm;
+            // Create is enabled only when the key window's controller is a splitable form with a
+            // tab container. This matches the first checks in the create handler.
+            this.MnuWorkspacesCreate.Enabled = NSApplication.SharedApplication.KeyWindow?.WindowController is ISplitableForm splitableForm && splitableForm.SplitableTabContainer != null;
 
             var isOfflineModeSupport = OfflineManager.AllowOffline(OfflineMode.Menu);
             // Go offline shows only while online and connected, and go online only while offline.
