@@ -453,7 +453,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             MnuViewConnection.ActionState = ActionStateManager.ViewState;
             
             MnuAddDataEntry.SvgName = SvgNames.Account;
-            MnuAddDataEntry.Name = "MnuAddCredential";
+            MnuAddDataEntry.Name = "MnuAddDataEntry";
             MnuAddDataEntry.Text = UIResources.mnuAddDataEntry;
             MnuAddDataEntry.ActionState = ActionStateManager.AddDataEntryState;
 
