@@ -251,7 +251,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             MnuAddDataEntry.SvgName = SvgNames.Account;
             // This item uses the same widget name as MnuAddCredential.
-            MnuAddDataEntry.Name = "MnuAddCredential";
+            MnuAddDataEntry.Name = "MnuAddDataEntry";
             MnuAddDataEntry.Text = UIResources.mnuAddDataEntry;
             MnuAddDataEntry.ActionState = ActionStateManager.AddDataEntryState;
 
