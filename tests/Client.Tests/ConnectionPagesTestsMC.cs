@@ -107,6 +107,18 @@ public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
         Assert.Equal((false, "localhost"), (entry.Wayk.UseWaykDen, entry.Wayk.DenAddress));
     }
 
+    [Fact]
+    public void TheHtmlEditorPageWritesTheEditedTextIntoAnExistingEntry()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.Document };
+        entry.Document.DocumentType = DocumentConnectionType.HtmlEditor;
+        var page = Assert.IsType<HtmlEditorDocumentSettingsViewController>(Open(new HtmlEditorDocumentTypeDescriptor(), entry));
+        StartedProgram.OnMain(() => (page.ConnectionEditMode, page.Text) = (ConnectionEditMode.Edit, "<p>Notes</p>"));
+
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+        Assert.Equal("<p>Notes</p>", System.Text.Encoding.UTF8.GetString(entry.Document.Data ?? []));
+    }
+
     static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(descriptor);
