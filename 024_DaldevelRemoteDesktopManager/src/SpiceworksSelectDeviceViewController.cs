@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager
         private SimpleArrayModel _listModelDevices;
         /// <summary>
         /// Kept so a group selection change can refilter without signing in and downloading devices
-        /// again; only LoadDevices with useCache set reads or writes it.
+        /// again; LoadDevices with useCache set reads it, and each successful device load writes it.
         /// </summary>
         private SpiceworksDevicesResult _spiceworksDevicesResultCache;
 
@@ -295,7 +295,8 @@ namespace Daldevel.RemoteDesktopManager
                     spiceworksRes = result.WebClient.GetDevices();
                     // Cached only after a successful fetch, so a failed sign-in is retried on the
                     // next selection change.
-                    _spiceworksDevicesResultCache = spiceworksRes;
+                    if (spiceworksRes.SpiceworksDevices != null)
+                        _spiceworksDevicesResultCache = spiceworksRes;
                 }
 
                 // A null device array is treated as an API failure; the message and XML are shown
@@ -325,7 +326,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             catch (Exception ex)
             {
-                
+                InvokeOnMainThread(() => { bool res = UIService.ShowErrorMessage(ex.Message); });
             }
         }
 
@@ -335,8 +336,8 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Uncached device load used by Refresh; it always signs in and fetches, and does not
-        /// update the cache.
+        /// Uncached device load used by Refresh; it always signs in and fetches, and refreshes
+        /// the cache.
         /// </summary>
         private void LoadInternalDevices()
         {
@@ -369,6 +370,7 @@ namespace Daldevel.RemoteDesktopManager
 
 
                 _spiceworksDeviceResult = spiceworksDevicesResult.SpiceworksDevices;
+                _spiceworksDevicesResultCache = spiceworksDevicesResult;
 
 
                 // With no devices the earlier model stays in place.
@@ -384,7 +386,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             catch (Exception ex)
             {
-
+                InvokeOnMainThread(() => { bool res = UIService.ShowErrorMessage(ex.Message); });
             }
         }
 
