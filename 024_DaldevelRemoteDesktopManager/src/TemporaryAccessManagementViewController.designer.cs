@@ -342,8 +342,8 @@ namespace Daldevel.RemoteDesktopManager
             acBarReceived.AddActionButton(this, new ObjCRuntime.Selector("mnuViewReceivedMessage_Click:"), NSImage.ImageNamed(NSImageName.TouchBarTagIcon), Resources.butViewMessages).Bind("hidden", this, "canViewMessagesReceived", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
             var receivedRefresh = acBarReceived.AddActionButton(OnToolbarButtonRefresh, NSImage.ImageNamed(NSImageName.StatusAvailable), Resources.butRefresh);
 
-            acBarSent.AddActionButton(this, new ObjCRuntime.Selector("mnuViewSentMessage_Click:"), NSImage.ImageNamed(NSImageName.TouchBarTagIcon), Resources.butViewMessages).Bind("hidden", this, "canViewMessagesSent", null);
-            acBarSent.AddActionButton(this, new ObjCRuntime.Selector("mnuCancel_Click:"), NSImage.ImageNamed(NSImageName.StopProgressFreestandingTemplate), Resources.butCancel).Bind("hidden", this, "canDoActionSent", null);
+            acBarSent.AddActionButton(this, new ObjCRuntime.Selector("mnuViewSentMessage_Click:"), NSImage.ImageNamed(NSImageName.TouchBarTagIcon), Resources.butViewMessages).Bind("hidden", this, "canViewMessagesSent", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
+            acBarSent.AddActionButton(this, new ObjCRuntime.Selector("mnuCancel_Click:"), NSImage.ImageNamed(NSImageName.StopProgressFreestandingTemplate), Resources.butCancel).Bind("hidden", this, "canDoActionSent", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
             var sentRefresh = acBarSent.AddActionButton(OnToolbarButtonRefresh, NSImage.ImageNamed(NSImageName.StatusAvailable), Resources.butRefresh);
 						
             SelectedAccessRequestStatus = AvailableAccessRequestStatus.ToManagedArray<EnumValueModel>().FirstOrDefault(x => x.Value == 1);
