@@ -72,8 +72,8 @@ namespace Daldevel.RemoteDesktopManager
 		#region Properties
 
 		/// <summary>
-		/// Bound to the Add button's Hidden binding, so the value is used as "hidden", not
-		/// "enabled".
+		/// Bound to the Add button's Hidden binding through a negating transformer, so the value is
+		/// used as "enabled".
 		/// </summary>
 		[Export("enableAdd")]
 		public bool EnableAdd => IsEditable;
@@ -158,9 +158,9 @@ namespace Daldevel.RemoteDesktopManager
 			NSButton butEdit = abActions.AddActionButton(Edit_OnClick, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.butEdit);
 
 
-			butAdd.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableAdd", ObjectHelper.NSDictionaryEmpty);
-			butRemove.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableDelete", ObjectHelper.NSDictionaryEmpty);
-			butEdit.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableEdit", ObjectHelper.NSDictionaryEmpty);
+			butAdd.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableAdd", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
+			butRemove.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableDelete", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
+			butEdit.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableEdit", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
 
 			// The data source reads _filteredPasswordList, so that list must be rebuilt before
 			// every ReloadData.
