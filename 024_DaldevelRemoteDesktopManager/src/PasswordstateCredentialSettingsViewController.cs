@@ -216,6 +216,9 @@ namespace Daldevel.RemoteDesktopManager
                             return;
                         }
                     }
+                    catch (Exception)
+                    {
+                    }
                     finally
                     {
                         // Runs on every exit path, including the early returns above and any
