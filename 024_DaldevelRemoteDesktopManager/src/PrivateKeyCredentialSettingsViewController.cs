@@ -171,9 +171,9 @@ namespace Daldevel.RemoteDesktopManager
 
 			pvPassphrase.TextField.Bind(AppkitConstants.NSValue, ConnectionModel.Credentials, nameof(ConnectionModel.Credentials.PrivateKeyPassPhrase), ObjectHelper.NSDictionaryEmpty);
             pvPassphrase.Bind(AppkitConstants.NSAlphaValue, this, nameof(passphraseEnabled), ObjectHelper.NSDictionaryEmpty);
-            // The passphrase view is hidden whenever the prompt option is on, through the negating
-            // transformer, so the stored passphrase is not shown while a prompt is requested.
-            pvPassphrase.Bind(AppkitConstants.NSHidden, ConnectionModel.Credentials, nameof(ConnectionModel.Credentials.PrivateKeyPromptForPassPhrase), NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+            // The passphrase view is hidden whenever the prompt option is on, so the stored
+            // passphrase is not shown while a prompt is requested.
+            pvPassphrase.Bind(AppkitConstants.NSHidden, ConnectionModel.Credentials, nameof(ConnectionModel.Credentials.PrivateKeyPromptForPassPhrase), ObjectHelper.NSDictionaryEmpty);
             
             pvPassphrase.Bind(AppkitConstants.NSEnabled, this, nameof(myDefaultEnabled), ObjectHelper.NSDictionaryEmpty);
             pvPassphrase.Bind(AppkitConstants.NSEnabled, this, nameof(overrideUsernameEnabled), ObjectHelper.NSDictionaryEmpty);
