@@ -49,11 +49,10 @@ namespace Daldevel.RemoteDesktopManager
             if (request?.Url != null)
             {
                 // Only requests whose exact host and port have a registered proxy are claimed; a
-                // URL without an explicit port gives whatever Port reports, so it must match the
-                // registered port value.
+                // URL without an explicit port counts as port 0, as the page registers it.
                 lock (_proxiesLock)
                 {
-                    return _proxies.ContainsKey((request.Url.Host, (int)request.Url.Port));
+                    return _proxies.ContainsKey((request.Url.Host, request.Url.Port?.Int32Value ?? 0));
                 }
             }
 
@@ -162,7 +161,7 @@ namespace Daldevel.RemoteDesktopManager
             if (this.Request?.Url != null)
             lock (_proxiesLock)
             {
-                if (_proxies.TryGetValue((this.Request.Url.Host, (int)this.Request.Url.Port), out var proxies))
+                if (_proxies.TryGetValue((this.Request.Url.Host, this.Request.Url.Port?.Int32Value ?? 0), out var proxies))
                 {
                     // With several proxies for one host, the most recently registered wins.
                     var proxy = proxies.Last();
