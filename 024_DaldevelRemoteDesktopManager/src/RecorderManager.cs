@@ -546,6 +546,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 if (!(Recorders.ContainsKey(controller)))
                 {
+                    timer.Stop();
+                    timer.Elapsed -= timer_Elapsed;
+                    timer.Dispose();
                     return;
                 }
             }
