@@ -144,7 +144,7 @@ namespace Client.Windows
         /// Holds debug lines that arrive while another page is shown. They are replayed when the
         /// debug page becomes current.
         /// </summary>
-        private Queue<string> pendingDebugLogs = new Queue<string>();
+        private System.Collections.Concurrent.ConcurrentQueue<string> pendingDebugLogs = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
         private ProfilingViewerWindow(Gtk.Builder builder) : base(builder.GetRawOwnedObject(nameof(ProfilingViewerWindow)))
         {
