@@ -85,12 +85,12 @@ namespace Daldevel.RemoteDesktopManager
 				ObservingHandler.StartObserving(ConnectionModel, "CredentialMode", NSKeyValueObservingOptions.New, OnCredentialModeChange);
 				// Login fields start enabled only for credential mode 0; later changes arrive
 				// through OnCredentialModeChange.
-				_sshSettingsView.VPNLoginEnabled = (this.ConnectionModel.CredentialSourceModeValue.Value == 0);
+				_sshSettingsView.VPNLoginEnabled = (this.ConnectionModel.CredentialSourceModeValue?.Value == 0);
 			}
 			else
 			{
 				ObservingHandler.StartObserving(this.ConnectionModel.VPN, "CredentialMode", NSKeyValueObservingOptions.New, OnCredentialModeChange);
-				_sshSettingsView.VPNLoginEnabled = (this.ConnectionModel.VPN.CredentialSourceModeValue.Value == 0);
+				_sshSettingsView.VPNLoginEnabled = (this.ConnectionModel.VPN.CredentialSourceModeValue?.Value == 0);
 
 			}
 
