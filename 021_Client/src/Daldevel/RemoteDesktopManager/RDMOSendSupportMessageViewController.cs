@@ -172,7 +172,7 @@ namespace Daldevel.RemoteDesktopManager
 			// The reverse of the split in LoadInControls: both present gives "Company / Contact",
 			// and a single value is used alone. When both are empty the field is left as it is.
 			if (!string.IsNullOrEmpty(EmailInfo.CompanyName) && !string.IsNullOrEmpty(EmailInfo.Name))
-				EmailInfo.CompanyName = (EmailInfo.CompanyName + " / " + EmailInfo.Name).Trim();
+				EmailInfo.CompanyName = EmailInfo.CompanyName.Trim() + " / " + EmailInfo.Name.Trim();
 			else if (!string.IsNullOrEmpty(EmailInfo.CompanyName) && string.IsNullOrEmpty(EmailInfo.Name))
 				EmailInfo.CompanyName = (EmailInfo.CompanyName).Trim();
 			else if (string.IsNullOrEmpty(EmailInfo.CompanyName) && !string.IsNullOrEmpty(EmailInfo.Name))
