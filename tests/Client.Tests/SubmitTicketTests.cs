@@ -37,4 +37,17 @@ public class SubmitTicketTests : IClassFixture<StartedProgram>
 
         Assert.True(shown);
     }
+
+    [Fact]
+    public void TheTicketKeepsAStoredCompanyAndNameAsTheyWereWhenSavedAgain()
+    {
+        var saved = StartedProgram.OnMain(() =>
+        {
+            var page = new RDMOSendSupportMessageViewController();
+            page.LoadInControls(new Daldevel.RemoteDesktopManager.Business.EmailInfo { CompanyName = "Acme / Jo" });
+            return page.SaveFromControls().CompanyName;
+        });
+
+        Assert.Equal("Acme / Jo", saved);
+    }
 }
