@@ -284,7 +284,7 @@ namespace Daldevel.RemoteDesktopManager
         {
             return new ConnectionContext()
             {
-                Host = _serverName,
+                Host = _host,
                 HostUsername = _hostUsername,
                 HostDomain = _hostDomain,
                 HostPassword = _hostPassword
@@ -429,13 +429,12 @@ namespace Daldevel.RemoteDesktopManager
                 return;
             }
 
-            // The remote call runs off the UI thread. Any exception is swallowed, and a null list
-            // leaves the server with no sessions and opened false. In both cases UpdateServer
-            // still receives a non-null server, so the credential message is shown only for an
-            // empty host.
+            // The remote call runs off the UI thread. A null list leaves the server with no
+            // sessions and opened false. A failed call gives UpdateServer a null server, so the
+            // credential message is shown.
             ThreadManager.Execute(() =>
             {
-                var server = new ServerModel(_serverName);
+                var server = new ServerModel(_host);
 
                 try
                 {
@@ -447,8 +446,10 @@ namespace Daldevel.RemoteDesktopManager
                         server.CSelection = true;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LogManager.LogSilentError(ex);
+                    server = null;
                 }
 
                 // The result is applied on the UI thread because UpdateServer touches bindings and
@@ -473,11 +474,16 @@ namespace Daldevel.RemoteDesktopManager
 
             var view = View;
 
-            // Every 1000 ms while enabled, this calls RefreshTerminalSessions on a pool thread.
-            // The fetch itself runs through ThreadManager and the result is applied through
-            // Invoke.
+            // Every 1000 ms while enabled and a host is set, this calls RefreshTerminalSessions on
+            // a pool thread. The fetch itself runs through ThreadManager and the result is applied
+            // through Invoke.
             _autoRefreshTimer.Elapsed += (sender, e) =>
             {
+                if (string.IsNullOrEmpty(CHost))
+                {
+                    return;
+                }
+
                 RefreshTerminalSessions();
             };
         }
