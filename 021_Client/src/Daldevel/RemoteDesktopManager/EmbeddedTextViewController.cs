@@ -80,7 +80,7 @@ namespace Daldevel.RemoteDesktopManager
             if (isRichText)
             {
                 textView.RichText = true;
-                textView.Bind("textStorage".ToNSString(), this, "attributedText", null);
+                textView.Bind("attributedString".ToNSString(), this, "attributedText", null);
             }
             else
             {
