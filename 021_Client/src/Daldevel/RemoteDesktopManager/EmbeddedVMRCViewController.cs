@@ -82,9 +82,9 @@ namespace Daldevel.RemoteDesktopManager
 
         public override bool Setup(Business.Connection connection, OpenConnectionMode openConnectionMode)
         {
-            // Fails early when the base setup fails or the connection has no VMRC settings, before
-            // any host call is made.
-            if (!base.Setup(connection, openConnectionMode) || this.Connection?.VMRC == null)
+            // Fails early when the base setup fails, the connection has no VMRC settings or the VM
+            // id prompt was cancelled, before any host call is made.
+            if (!base.Setup(connection, openConnectionMode) || this.Connection?.VMRC == null || !WillConnect)
             {
                 return false;
             }
