@@ -72,11 +72,8 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				RemoveTrackingArea(area);
 			}
-			// Bounds are in this view's own coordinates; passing null converts them to window
-			// coordinates. NSTrackingArea expects a rect in the view's coordinate system, so a
-			// view whose frame is not at the window origin may get a tracking rect offset from its
-			// visible area.
-			var r = ConvertRectToView(Bounds, null);
+			// Bounds are in this view's own coordinates, the system NSTrackingArea expects.
+			var r = Bounds;
 			var r1 = new CGRect(r.X, r.Y, r.Width, r.Height);
 			area = new NSTrackingArea(r1, NSTrackingAreaOptions.MouseEnteredAndExited | NSTrackingAreaOptions.ActiveAlways, this, null);
 			AddTrackingArea(area);
