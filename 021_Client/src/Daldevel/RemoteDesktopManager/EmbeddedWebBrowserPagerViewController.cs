@@ -132,8 +132,8 @@ namespace Daldevel.RemoteDesktopManager
             pageViewController = new EmbeddedSafariWebBrowserPageViewController(pageUrl, this, ImageList, Connection, WebConnection);
 
             pageViewController.View.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
-            // The page takes the current frame and then follows resizes through its mask.
-            pageViewController.View.Frame = View.Frame;
+            // The page takes the current bounds and then follows resizes through its mask.
+            pageViewController.View.Frame = View.Bounds;
             View.AddSubview(pageViewController.View);
 
             return pageViewController;
@@ -161,15 +161,12 @@ namespace Daldevel.RemoteDesktopManager
             return true;
         }
 
-        /// <summary>
-        /// Assumes Setup already created a page; releasing without one fails on the null page.
-        /// </summary>
         public override bool Release()
         {
             if (!base.Release())
                 return false;
 
-            pageViewController.Release();
+            pageViewController?.Release();
             pageViewController = null;
             return true;
         }
