@@ -212,8 +212,15 @@ namespace Daldevel.RemoteDesktopManager
             // disposed twice, while base.Terminate still runs every time.
             if(!_isTerminated)
             {
-                View.DidEndLiveResize -= View_DidEndLiveResize;
-                this.View.DidPerformKeyEquivalent -= Handle_DidPerformKeyEquivalent;
+                var view = View;
+                if (view != null)
+                {
+                    view.DidEndLiveResize -= View_DidEndLiveResize;
+                    view.DidPerformKeyEquivalent -= Handle_DidPerformKeyEquivalent;
+                }
+                this._lateCloseTimer.Stop();
+                this._lateCloseTimer.Elapsed -= this.lateCloseTimer_Elapsed;
+                this._lateCloseTimer.Dispose();
                 this._nativeContainer.Disconnect();
                 RemoveOperationEvents();
                 this._nativeContainer.Dispose();
