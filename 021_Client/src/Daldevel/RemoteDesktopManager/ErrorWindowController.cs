@@ -210,22 +210,20 @@ namespace Daldevel.RemoteDesktopManager
 		                    lblStatus = "";
                     }, false, false);
 
-                    ReportSent = true;
+                    InvokeOnMainThread(() => ReportSent = true);
                 }
                 catch (Exception ex2)
                 {
                     lblStatus = "";
                     LogManager.LogError(ex2);
-                    ReportSent = false;
+                    InvokeOnMainThread(() => ReportSent = false);
                 }
                 finally
                 {
                     // The label is an AppKit control, so its text is set on the main thread;
                     // lblStatus stays empty when the send fails or throws.
                     InvokeOnMainThread(() => lblReportStatus.StringValue = lblStatus);
-                    // ReportSending is cleared from the worker thread, so its change notifications
-                    // are raised off the main thread.
-                    ReportSending = false;
+                    InvokeOnMainThread(() => ReportSending = false);
                 }
 
             }).Start();
