@@ -327,9 +327,8 @@ namespace Daldevel.RemoteDesktopManager
             this.confirmPasswordView.ShowToggleButton = true;
             this.confirmPasswordView.ShowOptionButton = false;
 
-            // Sets the Csv title whatever the chosen type; the HeaderText property gives the title
-            // for the type actually chosen.
-            this.headerView.Title = UIResources.FrmExportConnections_WizardTitle_Csv;
+            // The HeaderText property gives the title for the type actually chosen.
+            this.headerView.Title = this.HeaderText;
             this.headerView.Image = ImageResources.RibbonExportLarge;
 
             ((NSObject)this.passwordView.TextField).Bind(new NSString("value"), this, "password", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
