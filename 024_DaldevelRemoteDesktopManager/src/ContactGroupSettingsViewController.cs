@@ -62,7 +62,7 @@ namespace Daldevel.RemoteDesktopManager
             this.pvPassword.ShowToggleButton = true;
             // Continuous updating writes each keystroke into the group's Password, so the model
             // changes before editing ends.
-            this.pvPassword.TextField.Bind("stringValue", this.ConnectionModel.GroupDetails, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
+            this.pvPassword.TextField.Bind("value", this.ConnectionModel.GroupDetails, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
             // The field's generated-password value comes from this controller's PasswordGenerator,
             // not from the group details.
             this.pvPassword.TextField.Bind("passwordValue", this, "PasswordGenerator", ObjectHelper.NSDictionaryEmpty);
