@@ -106,7 +106,7 @@ namespace Daldevel.RemoteDesktopManager
 
             pvPassword.ShowToggleButton = true;
             pvPassword.ShowOptionButton = false;
-            pvPassword.TextField.Bind(new NSString("StringValue"), ConnectionModel.GoToAssist, "Password", ObjectHelper.NSDictionaryEmpty);            
+            pvPassword.TextField.Bind(new NSString("value"), ConnectionModel.GoToAssist, "Password", ObjectHelper.NSDictionaryEmpty);            
         }
 
         #region Events
