@@ -45,7 +45,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		/// <summary>
 		/// Write-only for bindings; an unknown or null value resets the mode to the enum's zero
-		/// value and leaves ShowComputerSelection as it was.
+		/// value and hides the computer picker.
 		/// </summary>
 		[Export("mode")]
 		public EnumValueModel Mode
@@ -58,6 +58,7 @@ namespace Daldevel.RemoteDesktopManager
 				if (value == null || !Enum.IsDefined(typeof(GoToAssistOpenSessionModes), value.Value))
 				{
 					ConnectionModel.GoToAssist.OpenSessionMode = 0;
+					ShowComputerSelection = false;
 				}
 				else
 				{
