@@ -319,7 +319,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 		}
 
-		public SelectTeamPassEntryViewController (string host, string apikey, string username) : base (UIResources.FrmSelectTeamPasswordEntry_WizardTitle, NSBundle.MainBundle)
+		public SelectTeamPassEntryViewController (string host, string apikey, string username) : base ("SelectTeamPassEntry", NSBundle.MainBundle)
 		{
 			m_host = host;
 			m_apiKey = apikey;
