@@ -112,6 +112,8 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			if (!base.OnBeforeOKClick()) { return false; }
 
+			this._timer.Stop();
+			this._timer.Dispose();
 			this.progressIndicator.StopAnimation(this);
 
 			return true;
