@@ -34,6 +34,18 @@ public class ScreensTestsWB : IClassFixture<StartedProgram>
         Assert.False(StartedProgram.OnMain(editor.OnBeforeOKClick));
     }
 
+    /// <summary>The embedded web page's pager released before it opened its page (a tab closed before its setup): the
+    /// release goes through.</summary>
+    [Fact]
+    public void AWebPagerReleasedBeforeItOpensItsPageIsReleased()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.WebBrowser, WebBrowserUrl = "https://intranet.example/login" };
+        var pager = StartedProgram.OnMain(() => new EmbeddedWebBrowserPagerViewController(new Daldevel.RemoteDesktopManager.Business.Connectors.Results.EmbeddedConnectionResult(
+            entry.ConnectionType, entry, OpenConnectionMode.Default, BusinessSessionRecordingParameters.Get()), entry));
+
+        Assert.True(StartedProgram.OnMain(pager.Release));
+    }
+
     static BaseSettingsViewController Open(Connection entry) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(new WebBrowserConnectionTypeDescriptor());
