@@ -119,6 +119,21 @@ public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
         Assert.Equal("<p>Notes</p>", System.Text.Encoding.UTF8.GetString(entry.Document.Data ?? []));
     }
 
+    /// <summary>The GoToAssist page in Filtered mode shows its computer picker; a mode cleared to none falls back to
+    /// Classic and hides it.</summary>
+    [Fact]
+    public void TheGoToAssistPageHidesTheComputerPickerWhenTheModeFallsBackToClassic()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.GoToAssist };
+        var page = Assert.IsType<GoToAssistConnectionSettingsViewController>(Open(new GoToAssistConnectionTypeDescriptor(), entry));
+        StartedProgram.OnMain(() => page.Mode = page.AvailableModes.ToManagedArray<EnumValueModel>().Single(v => v.Value == (int)GoToAssistOpenSessionModes.Filtered));
+        Assert.True(page.ShowComputerSelection);
+
+        StartedProgram.OnMain(() => page.Mode = null);
+
+        Assert.Equal((GoToAssistOpenSessionModes.Classic, false), (page.ConnectionModel.GoToAssist.OpenSessionMode, page.ShowComputerSelection));
+    }
+
     static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(descriptor);
