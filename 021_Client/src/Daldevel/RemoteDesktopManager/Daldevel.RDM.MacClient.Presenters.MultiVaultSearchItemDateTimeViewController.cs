@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			NSMutableSet keyPaths = new NSMutableSet(NSObject.GetKeyPathsForValuesAffecting(key));
 
-			if (key == "selectedVaultType" || key == "searchItemGroupName" || key == "searchItemText")
+			if (key == "selectedVaultType" || key == "searchItemGroupName" || key == "searchItemText" || key == "useCustomDate")
 			{
 				var newKeyPathsSet = new NSObject[] { (NSString)"selectedDateFilter" };
 				keyPaths.AddObjects(newKeyPathsSet);
