@@ -267,6 +267,7 @@ namespace Daldevel.RemoteDesktopManager
 			// New-folder exists only in folder mode and the sub-entry option only in list mode.
 			tabView.Select(UseCustomFolders ? contentTreeTab : contentListTab);
 			btnNewFolder.Hidden = !UseCustomFolders;
+			btnRemove.Hidden = !UseCustomFolders || !ConnectionTreeViewController.CurrentCustomFolderIsEmpty;
 			menuShowSubCon.Hidden = UseCustomFolders;
 		}
 
