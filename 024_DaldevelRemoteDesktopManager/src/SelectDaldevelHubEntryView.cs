@@ -223,9 +223,10 @@ namespace Daldevel.RemoteDesktopManager
             // Runs from AwakeFromNib too, so the tree fills as soon as the view loads.
             _dataSources = DaldevelHubCredentialManager.GetConnections(_host, _username, _hubVault.Id).ToArray();
 
-            // On an empty result it returns early and the tree keeps its previous content.
+            // On an empty result it clears the tree to the bare root and returns early.
             if (_dataSources == null || _dataSources.Length < 1)
             {
+                FilterDataSource();
                 return;
             }
 
