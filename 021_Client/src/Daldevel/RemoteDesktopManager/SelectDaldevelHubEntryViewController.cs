@@ -380,10 +380,11 @@ namespace Daldevel.RemoteDesktopManager
 		private void RefreshData()
 		{
 			// ToArray would already have thrown on a null result, so the check below only matters
-			// for an empty vault. On that early return the tree keeps its previous content.
+			// for an empty vault. On that early return the tree is cleared to the bare vault node.
 			mConnections = DaldevelHubCredentialManager.GetConnections(mHost, mUsername, mHubVault.Id).ToArray();
 			if (mConnections == null || mConnections.Length < 1)
 			{
+				RefreshCredentials();
 				return;
 			}
 
