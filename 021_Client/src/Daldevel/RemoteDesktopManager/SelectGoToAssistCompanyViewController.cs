@@ -112,9 +112,9 @@ namespace Daldevel.RemoteDesktopManager
 
 			if (companies.Count == 0)
 			{
-				// An empty result closes the dialog, but the code still goes on to build an empty
-				// table afterwards.
+				// An empty result closes the dialog without building a table.
 				DialogHost.Close();
+				return;
 			}
 
 			var dt = BuildDataSource(companies);
