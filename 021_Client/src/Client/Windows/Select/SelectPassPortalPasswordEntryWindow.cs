@@ -288,8 +288,8 @@ namespace Client.Windows.Select
                     // rows loaded after a search stay filtered. Matching is case-insensitive
                     // because both sides are uppercased.
                     storePassword.AppendValues(p.Username, p.Description, p.CredentialName, p,
-                                               p.Description.ToUpper().Contains(this.txtSearch.Text.ToUpper()) ||
-                                               p.Username.ToUpper().Contains(this.txtSearch.Text.ToUpper()));
+                                               Daldevel.Utils.StringUtils.NullToEmpty(p.Description).ToUpper().Contains(this.txtSearch.Text.ToUpper()) ||
+                                               Daldevel.Utils.StringUtils.NullToEmpty(p.Username).ToUpper().Contains(this.txtSearch.Text.ToUpper()));
                 }
             }
             catch (Exception error)
@@ -343,8 +343,8 @@ namespace Client.Windows.Select
                 string description = (string)this.storePassword.GetValue(iter, LIST_COLUMN_DESCRIPTION);
 
                 // Only the visibility flag changes. Rows stay in the store and no request is sent.
-                this.storePassword.SetValue(iter, LIST_COLUMN_VISIBLE, name.ToUpper().Contains(this.txtSearch.Text.ToUpper()) ||
-                                                                       description.ToUpper().Contains(this.txtSearch.Text.ToUpper()));
+                this.storePassword.SetValue(iter, LIST_COLUMN_VISIBLE, Daldevel.Utils.StringUtils.NullToEmpty(name).ToUpper().Contains(this.txtSearch.Text.ToUpper()) ||
+                                                                       Daldevel.Utils.StringUtils.NullToEmpty(description).ToUpper().Contains(this.txtSearch.Text.ToUpper()));
             }
             while (this.storePassword.IterNext(ref iter));
         }
