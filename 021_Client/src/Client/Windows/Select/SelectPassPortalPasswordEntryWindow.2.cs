@@ -280,9 +280,8 @@ public partial class SelectPassPortalPasswordEntryWindow : BaseModalDialog
 			foreach (var pass in result.Passwords.Where(p => p.ClientId == this.SelectedClient?.Id && p.FolderID == folderId).ToArray())
 			{
 				// The visibility flag is computed when the row is added, so a search typed before
-				// the refresh still applies. A null Description or Username throws, which the
-				// catch logs, and the remaining rows are not added.
-				this.storePassword.AppendValues(pass.Username, pass.Description, pass.CredentialName, pass, pass.Description.ToUpper().Contains(this.txtSearch.Text.ToUpper()) || pass.Username.ToUpper().Contains(this.txtSearch.Text.ToUpper()));
+				// the refresh still applies. A null Description or Username matches as empty.
+				this.storePassword.AppendValues(pass.Username, pass.Description, pass.CredentialName, pass, Daldevel.Utils.StringUtils.NullToEmpty(pass.Description).ToUpper().Contains(this.txtSearch.Text.ToUpper()) || Daldevel.Utils.StringUtils.NullToEmpty(pass.Username).ToUpper().Contains(this.txtSearch.Text.ToUpper()));
 			}
 		}
 		catch (Exception ex)
@@ -337,7 +336,7 @@ public partial class SelectPassPortalPasswordEntryWindow : BaseModalDialog
 
 			// Comparison by uppercasing both sides makes it case-insensitive under the current
 			// culture.
-			this.storePassword.SetValue(iter, LIST_COLUMN_VISIBLE, prop_0.ToUpper().Contains(this.txtSearch.Text.ToUpper()) || prop_1.ToUpper().Contains(this.txtSearch.Text.ToUpper()));
+			this.storePassword.SetValue(iter, LIST_COLUMN_VISIBLE, Daldevel.Utils.StringUtils.NullToEmpty(prop_0).ToUpper().Contains(this.txtSearch.Text.ToUpper()) || Daldevel.Utils.StringUtils.NullToEmpty(prop_1).ToUpper().Contains(this.txtSearch.Text.ToUpper()));
 		} while (this.storePassword.IterNext(ref iter));
 	}
 
