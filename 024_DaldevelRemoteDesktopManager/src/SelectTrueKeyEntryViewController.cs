@@ -75,9 +75,9 @@ namespace Daldevel.RemoteDesktopManager
 			}
 			set
 			{
-				this.WillChangeValue(nameof(Accounts));
+				this.WillChangeValue("accounts");
 				this._accounts = value;
-				this.DidChangeValue(nameof(Accounts));
+				this.DidChangeValue("accounts");
 			}
 		}
 		
