@@ -366,8 +366,8 @@ namespace Daldevel.RemoteDesktopManager
             /// </summary>
             public void RefreshChildrenNodes()
             {
-                WillChangeValue(nameof(Children));
-                DidChangeValue(nameof(Children));
+                WillChangeValue("children");
+                DidChangeValue("children");
             }
         }
 
