@@ -130,10 +130,9 @@ namespace Daldevel.RemoteDesktopManager
 
 		private static void ClearButtonEvents(NSButton b)
 		{
-			// Removes the handlers attached to the button through its internal event list.
-			object itKey = 	typeof(NSButton).GetField("ListenerKey", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(b);
-			var ell = (System.ComponentModel.EventHandlerList)b.GetType().GetProperty("Events", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(b, null);
-			ell.RemoveHandler(itKey, ell[itKey]);
+			// Detaches the handlers attached to the button by clearing its target and action.
+			b.Target = null;
+			b.Action = null;
 		}
 
 		private void CreateColumn(ColumnBinding binding)
