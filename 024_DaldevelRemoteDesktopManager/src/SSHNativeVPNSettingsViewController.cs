@@ -126,9 +126,8 @@ namespace Daldevel.RemoteDesktopManager
 				ObservingHandler.StartObserving(ConnectionModel, nameof(ConnectionModel.CredentialSourceModeValue),
 				                                NSKeyValueObservingOptions.New, OnCredentialSourceChanged);
 
-                // Unlike the handler, this reads Value without a null check, so the mode must
-                // already be set.
-                _vpnTerminalAccount.VPNLoginEnabled = ConnectionModel.CredentialSourceModeValue.Value ==
+                // As in the handler, an unset mode leaves the login off.
+                _vpnTerminalAccount.VPNLoginEnabled = ConnectionModel.CredentialSourceModeValue?.Value ==
 				                                        (long) CredentialSourceMode.CredentialSourceModeConnection;
 			}
 			else
@@ -136,7 +135,7 @@ namespace Daldevel.RemoteDesktopManager
 				ObservingHandler.StartObserving(ConnectionModel.VPN, nameof(ConnectionModel.VPN.CredentialSourceModeValue),
 				                                NSKeyValueObservingOptions.New, OnCredentialSourceChanged);
 
-                _vpnTerminalAccount.VPNLoginEnabled = ConnectionModel.VPN.CredentialSourceModeValue.Value ==
+                _vpnTerminalAccount.VPNLoginEnabled = ConnectionModel.VPN.CredentialSourceModeValue?.Value ==
 				                                        (long) CredentialSourceMode.CredentialSourceModeConnection;
 			}
 
