@@ -107,6 +107,33 @@ public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
         Assert.Equal((false, "localhost"), (entry.Wayk.UseWaykDen, entry.Wayk.DenAddress));
     }
 
+    [Fact]
+    public void TheHtmlEditorPageWritesTheEditedTextIntoAnExistingEntry()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.Document };
+        entry.Document.DocumentType = DocumentConnectionType.HtmlEditor;
+        var page = Assert.IsType<HtmlEditorDocumentSettingsViewController>(Open(new HtmlEditorDocumentTypeDescriptor(), entry));
+        StartedProgram.OnMain(() => (page.ConnectionEditMode, page.Text) = (ConnectionEditMode.Edit, "<p>Notes</p>"));
+
+        Assert.True(StartedProgram.OnMain(page.OnBeforeOKClick));
+        Assert.Equal("<p>Notes</p>", System.Text.Encoding.UTF8.GetString(entry.Document.Data ?? []));
+    }
+
+    /// <summary>The GoToAssist page in Filtered mode shows its computer picker; a mode cleared to none falls back to
+    /// Classic and hides it.</summary>
+    [Fact]
+    public void TheGoToAssistPageHidesTheComputerPickerWhenTheModeFallsBackToClassic()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.GoToAssist };
+        var page = Assert.IsType<GoToAssistConnectionSettingsViewController>(Open(new GoToAssistConnectionTypeDescriptor(), entry));
+        StartedProgram.OnMain(() => page.Mode = page.AvailableModes.ToManagedArray<EnumValueModel>().Single(v => v.Value == (int)GoToAssistOpenSessionModes.Filtered));
+        Assert.True(page.ShowComputerSelection);
+
+        StartedProgram.OnMain(() => page.Mode = null);
+
+        Assert.Equal((GoToAssistOpenSessionModes.Classic, false), (page.ConnectionModel.GoToAssist.OpenSessionMode, page.ShowComputerSelection));
+    }
+
     static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
     {
         var created = ViewControllerFactories.SettingsView.CreateController(descriptor);

@@ -275,11 +275,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
 
             // Convert kilobytes into Bytes
-            remoteSystemInformation.OperatingSystem.FreePhysicalMemory *= 1000;
-            remoteSystemInformation.OperatingSystem.FreeVirtualMemory *= 1000;
-            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles *= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize *= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize *= 1000;
+            remoteSystemInformation.OperatingSystem.FreePhysicalMemory *= 1024;
+            remoteSystemInformation.OperatingSystem.FreeVirtualMemory *= 1024;
+            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles *= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize *= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize *= 1024;
 
             treeList.Add(HtmlExportManager.GetItemContentStart("os-list"));
             treeList.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbOS), null));
@@ -320,11 +320,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            remoteSystemInformation.OperatingSystem.FreePhysicalMemory /= 1000;
-            remoteSystemInformation.OperatingSystem.FreeVirtualMemory /= 1000;
-            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles /= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize /= 1000;
-            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize /= 1000;
+            remoteSystemInformation.OperatingSystem.FreePhysicalMemory /= 1024;
+            remoteSystemInformation.OperatingSystem.FreeVirtualMemory /= 1024;
+            remoteSystemInformation.OperatingSystem.SizeStoredInPagingFiles /= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVirtualMemorySize /= 1024;
+            remoteSystemInformation.OperatingSystem.TotalVisibleMemorySize /= 1024;
         }
 
         /// <summary>
@@ -362,21 +362,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var tsr = AppendNodeText(tree, UIResources.gbPointingDevice);
             // The header set adds the Name column once and each other label the first time it
-            // appears. A row only holds the values that were present, so rows can be shorter than
-            // the header list.
+            // appears. A row leaves a value that is not present empty under its column.
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             treeList.Add(HtmlExportManager.GetItemContentStart("device-list"));
             treeList.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbPointingDevice), null));
 
             foreach (var pointing in remoteSystemInformation.Devices.PointingDevices)
             {
                 var child = AppendNodeText(tree, pointing.Name, string.Empty, tsr);
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 // The Name column is added before the property loop so it is always the first cell
                 // of every row.
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(pointing.Name));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(pointing.Name);
                 foreach (var propertyInfo in pointing.GetType().GetProperties())
                 {
                     var name = GetPropertyInfoName(propertyInfo);
@@ -394,13 +393,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         continue;
                     }
                     headList.Add(name);
-                    line.Add(WebUtility.HtmlEncode(value));
+                    line[name] = WebUtility.HtmlEncode(value);
                     AppendNodeText(tree, GetPropertyInfoName(propertyInfo), GetDisplayValue(propertyInfo, pointing), child);
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
 
-            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
         }
 
         private static void AddTreeSimpleDevice(TreeList tree, InventorySystemInformation remoteSystemInformation, List<string> treeList)
@@ -412,14 +411,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var tsr = AppendNodeText(tree, UIResources.gbOther);
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             treeList.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbOther), null));
             foreach (var simpleDevice in remoteSystemInformation.Devices.SimpleDevice)
             {
                 var child = AppendNodeText(tree, simpleDevice.Name, string.Empty, tsr);
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(simpleDevice.Name));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(simpleDevice.Name);
 
                 foreach (var propertyInfo in simpleDevice.GetType().GetProperties())
                 {
@@ -437,14 +436,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
 
                     headList.Add(name);
-                    line.Add(WebUtility.HtmlEncode(value));
+                    line[name] = WebUtility.HtmlEncode(value);
 
                     AppendNodeText(tree, GetPropertyInfoName(propertyInfo), GetDisplayValue(propertyInfo, simpleDevice), child);
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
 
-            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
         }
 
         private static void AddTreeKeyboards(TreeList tree, InventorySystemInformation remoteSystemInformation, List<string> treeList)
@@ -456,15 +455,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var tsr = AppendNodeText(tree, UIResources.gbKeyboard);
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             treeList.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.gbKeyboard), null));
 
             foreach (var keyboard in remoteSystemInformation.Devices.Keyboards)
             {
                 var child = AppendNodeText(tree, keyboard.Name, string.Empty, tsr);
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(keyboard.Name));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(keyboard.Name);
 
                 foreach (var propertyInfo in keyboard.GetType().GetProperties())
                 {
@@ -483,14 +482,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
 
                     headList.Add(name);
-                    line.Add(WebUtility.HtmlEncode(value));
+                    line[name] = WebUtility.HtmlEncode(value);
 
                     AppendNodeText(tree, GetPropertyInfoName(propertyInfo), GetDisplayValue(propertyInfo, keyboard), child);
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
 
-            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeList.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
         }
 
         private static void AddTreeComputerSystem(TreeList tree, InventorySystemInformation remoteSystemInformation, List<string> treeList)
@@ -576,23 +575,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var treeStrings = new List<string>();
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             var itemsNode = AppendNodeText(tree, header);
             foreach (var item in items)
             {
-                // A type without the name property gets an empty label. A null name value makes
-                // ToString throw.
+                // A type without the name property, or a null name value, gets an empty label.
                 var namePropertyInfo = item.GetType().GetProperty(namePropertyName);
                 var itemName = string.Empty;
                 if (namePropertyInfo != null)
                 {
-                    itemName = namePropertyInfo.GetValue(item).ToString();
+                    itemName = namePropertyInfo.GetValue(item)?.ToString() ?? string.Empty;
                 }
 
                 var child = AppendNodeText(tree, itemName, string.Empty, itemsNode);
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(itemName));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(itemName);
 
                 foreach (var propertyInfo in item.GetType().GetProperties())
                 {
@@ -621,14 +619,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                              && !(propertyInfo.GetValue(item) is DateTime dateValue && dateValue == DateTime.MinValue))
                     {
                         headList.Add(name);
-                        line.Add(WebUtility.HtmlEncode(value));
+                        line[name] = WebUtility.HtmlEncode(value);
                         AppendNodeText(tree, GetPropertyInfoName(propertyInfo), GetDisplayValue(propertyInfo, item), child);
                     }
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
 
-            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
             WriteSection(cssClass, header, title, treeStrings, html, svgName);
         }
 
@@ -789,7 +787,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var treeStrings = new List<String>();
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             // The total row comes before the per-slot table.
             treeStrings.Add(HtmlExportManager.GetRow(HtmlExportManager.GetRowLabel(UIResources.lblTotalPhysicalMemory, "", ""), HtmlExportManager.GetRowValue(totalMemory, string.Empty)));
             foreach (var slot in remoteSystemInformation.Memory)
@@ -799,9 +797,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 var capacity = GetDisplayValue(slot.GetType().GetProperty("Capacity"), slot);
                 var slotNode = AppendNodeText(tree, slot.Name, capacity, memoryNode);
 
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(slot.Name));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(slot.Name);
 
                 foreach (var propertyInfo in slot.GetType().GetProperties())
                 {
@@ -817,14 +815,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (!(string.IsNullOrWhiteSpace(name) || string.IsNullOrWhiteSpace(value)))
                     {
                         headList.Add(name);
-                        line.Add(WebUtility.HtmlEncode(value));
+                        line[name] = WebUtility.HtmlEncode(value);
 
                         AppendNodeText(tree, name, value, slotNode);
                     }
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
-            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
 
             WriteSection("memory-icon", UIResources.gbMemory, title, treeStrings, html, SvgNames.Memory);
         }
@@ -840,14 +838,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var treeStrings = new List<String>();
             var headList = new HashSet<string>();
-            var valueList = new List<string[]>();
+            var valueList = new List<Dictionary<string, string>>();
             foreach (var printer in remoteSystemInformation.Printers)
             {
                 var slotNode = AppendNodeText(tree, printer.Name, string.Empty, printerNode);
 
-                var line = new List<string>();
+                var line = new Dictionary<string, string>();
                 headList.Add(UIResources.lblName);
-                line.Add(WebUtility.HtmlEncode(printer.Name));
+                line[UIResources.lblName] = WebUtility.HtmlEncode(printer.Name);
 
                 foreach (var propertyInfo in printer.GetType().GetProperties())
                 {
@@ -878,15 +876,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             value = FormatManager.FormatDate((DateTime)propertyInfo.GetValue(printer));
                         }
                         headList.Add(name);
-                        line.Add(WebUtility.HtmlEncode(value));
+                        line[name] = WebUtility.HtmlEncode(value);
 
                         AppendNodeText(tree, name, value, slotNode);
                     }
                 }
-                valueList.Add(line.ToArray());
+                valueList.Add(line);
             }
 
-            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.ToArray(), false));
+            treeStrings.Add(HtmlExportManager.GetRowTable(headList.ToArray(), valueList.Select(row => headList.Select(head => row.ContainsKey(head) ? row[head] : string.Empty).ToArray()).ToArray(), false));
 
             WriteSection("printer-icon", UIResources.gbPrinter, title, treeStrings, html, SvgNames.Printer);
         }
@@ -1110,8 +1108,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     break;
             }
 
-            // This plain fallback throws when the value is null.
-            return propertyInfo.GetValue(information).ToString();
+            // This plain fallback gives an empty string when the value is null.
+            return FormatGetValue(propertyInfo, information);
         }
 
         private static string FormatGetValue(PropertyInfo propertyInfo, object information)
@@ -1276,7 +1274,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var processorSpeed = FormatGetValue(GetDictionaryValue("current_processor_speed", root).ToString());
             // Only the first four characters of the speed are parsed. "2.6 GHz" gives "2.6 " and
             // then 2.6, and "2.66 GHz" gives 2.66. A failed parse leaves 0.0.
-            bool isOSClockGHZ = double.TryParse(processorSpeed.Length > 4 ? processorSpeed.Substring(0, 4) : processorSpeed, out OsClockGHZ);
+            bool isOSClockGHZ = double.TryParse(processorSpeed.Length > 4 ? processorSpeed.Substring(0, 4) : processorSpeed, NumberStyles.Float, CultureInfo.InvariantCulture, out OsClockGHZ);
 
             uint currentClockSpeed = 0;
             int L2CacheSize, L3CacheSize;
@@ -1333,11 +1331,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
             for (int i = 0; i < networkItemsCollectionItems.Count; i++)
             {
                 Dictionary<string, object> value = (Dictionary<string, object>)networkItemsCollectionItems[i];
+                var ipAddresses = GetDictionaryValue("IPv4Addresses", value) as IEnumerable<object>;
 
                 RemoteNetworkAdapter remoteNetwork = new RemoteNetworkAdapter()
                 {
                     Description = GetDictionaryValue("_name", value).ToString(),
-                    IPAddress = new string[] { GetDictionaryValue("IPv4Addresses", value).ToString() },
+                    IPAddress = ipAddresses != null ? ipAddresses.Select(address => address?.ToString()).ToArray() : new string[] { GetDictionaryValue("IPv4Addresses", value).ToString() },
                     MACAddress = GetDictionaryValue("MACAddress", value).ToString()
                 };
 
@@ -1468,7 +1467,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 RemoteMemory val = new RemoteMemory()
                 {
                     Capacity = "" + (valueInt * ram),
-                    DeviceLocator = GetDictionaryValue("dimm_manufacturer", value).ToString(),
+                    DeviceLocator = GetDictionaryValue("_name", value).ToString(),
                     Speed = GetDictionaryValue("dimm_speed", value).ToString(),
                     MemoryType = (int)inventoryMemoryType,
                     Name = GetDictionaryValue("dimm_manufacturer", value).ToString()
