@@ -113,19 +113,19 @@ namespace Daldevel.RemoteDesktopManager
 			
 			btnMoveUp = this.abActions.AddActionButton(this.OnMoveUp, NSImage.ImageNamed("Up.pdf"), @UIResources.butMoveUp);
 			btnMoveUp.Bind("Enabled", this, "ConnectionModel.DataEntry.CanUpdate", ObjectHelper.NSDictionaryEmpty);
-			btnMoveUp.Bind("Hidden", this.acOthers, "selectedObjects.@count", NSDictionary.FromObjectAndKey(NSValueTransformer.NegateBooleanTransformerName, new NSString("NSValueTransformerName")));
+			btnMoveUp.Bind("Hidden", this.acOthers, "selectedObjects.@count", NSDictionary.FromObjectAndKey(NSValueTransformer.NegateBooleanTransformerName, Client.AppkitConstants.NSValueTransformerNameBindingOption));
 			
 			btnMoveDown = this.abActions.AddActionButton(this.OnMoveDown, NSImage.ImageNamed("Down.pdf"), @UIResources.butMoveDown);
 			btnMoveDown.Bind("Enabled", this, "ConnectionModel.DataEntry.CanUpdate", ObjectHelper.NSDictionaryEmpty);
-			btnMoveDown.Bind("Hidden", this.acOthers, "selectedObjects.@count", NSDictionary.FromObjectAndKey(NSValueTransformer.NegateBooleanTransformerName, new NSString("NSValueTransformerName")));
+			btnMoveDown.Bind("Hidden", this.acOthers, "selectedObjects.@count", NSDictionary.FromObjectAndKey(NSValueTransformer.NegateBooleanTransformerName, Client.AppkitConstants.NSValueTransformerNameBindingOption));
 			
 			btnRemove = this.abActions.AddActionButton(this.OnRemove, NSImage.ImageNamed("remove.pdf"), @UIResources.butRemove);
 			btnRemove.Bind("Enabled", this, "ConnectionModel.DataEntry.CanUpdate", ObjectHelper.NSDictionaryEmpty);
-			btnRemove.Bind("Hidden", this.acOthers, "selectedObjects.@count", NSDictionary.FromObjectAndKey(NSValueTransformer.NegateBooleanTransformerName, new NSString("NSValueTransformerName")));
+			btnRemove.Bind("Hidden", this.acOthers, "selectedObjects.@count", NSDictionary.FromObjectAndKey(NSValueTransformer.NegateBooleanTransformerName, Client.AppkitConstants.NSValueTransformerNameBindingOption));
 
 			btnEdit = this.abActions.AddActionButton(this.OnEdit, NSImage.ImageNamed("edit.pdf"), @UIResources.butEdit);
 			btnEdit.Bind("Enabled", this, "ConnectionModel.DataEntry.CanUpdate", ObjectHelper.NSDictionaryEmpty);
-			btnEdit.Bind("Hidden", this.acOthers, "selectedObjects.@count", NSDictionary.FromObjectAndKey(NSValueTransformer.NegateBooleanTransformerName, new NSString("NSValueTransformerName")));
+			btnEdit.Bind("Hidden", this.acOthers, "selectedObjects.@count", NSDictionary.FromObjectAndKey(NSValueTransformer.NegateBooleanTransformerName, Client.AppkitConstants.NSValueTransformerNameBindingOption));
 
 			btnView = this.abActions.AddActionButton(this.OnView, Resources.ViewTemplate, @UIResources.butView);
 			btnView.Bind("Enabled", this, "ConnectionModel.DataEntry.CanUpdate", ObjectHelper.NSDictionaryEmpty);

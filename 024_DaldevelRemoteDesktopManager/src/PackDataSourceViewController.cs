@@ -231,7 +231,6 @@ namespace Daldevel.RemoteDesktopManager
 			}
 
 			// The buttons are re-enabled when the worker finishes.
-
 		}
 
 		private void SetButtonsEnabled(bool enabled)

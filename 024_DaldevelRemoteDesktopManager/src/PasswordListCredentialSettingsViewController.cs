@@ -158,9 +158,9 @@ namespace Daldevel.RemoteDesktopManager
 			NSButton butEdit = abActions.AddActionButton(Edit_OnClick, NSImage.ImageNamed(NSImageName.ActionTemplate), UIResources.butEdit);
 
 
-			butAdd.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableAdd", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
-			butRemove.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableDelete", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
-			butEdit.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableEdit", NSDictionary.FromObjectAndKey(new NSString("NSNegateBoolean"), new NSString("NSValueTransformerName")));
+			butAdd.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableAdd", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			butRemove.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableDelete", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+			butEdit.Bind(new NSString(BaseView.BindingKeyHidden), this, "enableEdit", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
 
 			// The data source reads _filteredPasswordList, so that list must be rebuilt before
 			// every ReloadData.

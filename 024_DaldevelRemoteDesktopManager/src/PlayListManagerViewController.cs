@@ -312,7 +312,7 @@ namespace Daldevel.RemoteDesktopManager
 
         private static NSDictionary NegateBindingOptions ()
         {
-            return NSDictionary.FromObjectAndKey (NSValueTransformer.NegateBooleanTransformerName, new NSString ("NSValueTransformerName"));
+            return NSDictionary.FromObjectAndKey (NSValueTransformer.NegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption);
         }
 
         /// <summary>
