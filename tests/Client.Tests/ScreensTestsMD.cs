@@ -4,6 +4,8 @@ using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
 using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors;
+using Daldevel.RemoteDesktopManager.Managers;
+using Daldevel.RemoteDesktopManager.Properties;
 using Foundation;
 
 namespace Client.Tests;
@@ -11,7 +13,8 @@ namespace Client.Tests;
 /// <summary>
 /// 021's macOS pages and dialogs brought in (VPN and PowerShell pages, the vault access request, the vault's single
 /// sign-on), opened as the program opens them (the settings-view factory by descriptor, UIService), in the started
-/// program; each test reads back what the screen saved or answered.
+/// program, and three of 024's dialogs (the alternate host picker and the offline changes dialog from UIService, the
+/// Pleasant account dialog run as a sheet); each test reads back what the screen saved or answered.
 /// </summary>
 public class ScreensTestsMD : IClassFixture<StartedProgram>
 {
@@ -123,6 +126,49 @@ public class ScreensTestsMD : IClassFixture<StartedProgram>
         Assert.True(StartedProgram.OnMain(section.OnBeforeOKClick));
 
         Assert.Equal((Daldevel.Server.Managers.Pam.Enums.AccountLifecyclePolicyMode.Custom, "policy-7"), (entry.PAMProvider.AccountLifecyclePolicy.PolicyMode, entry.PAMProvider.AccountLifecyclePolicy.PolicyID));
+    }
+
+    /// <summary>The alternate host picker closed with OK while no row is selected answers no host, as a cancel does.</summary>
+    [Fact]
+    public void TheAlternateHostPickerAnswersNoHostWhenOkIsPressedWithNoRowSelected()
+    {
+        var host = WhileShown<SelectFromListViewController, string>((dialog, _) => Press(dialog, "butDefaultOK_Click"),
+            () => StartedProgram.OnMain(() => Kernel.UIService.ShowSelectFromAlternateHostList(new[] { "host1", "host2" }, false)));
+
+        Assert.Equal(string.Empty, host);
+    }
+
+    /// <summary>The offline changes dialog offered with Go Offline shows that button; pressing it answers false.</summary>
+    [Fact]
+    public void TheOfflineChangesDialogShowsItsGoOfflineButton()
+    {
+        (bool hidden, string title) cancel = default;
+        var synced = WhileShown<SyncOfflineChangesViewController, bool>((dialog, _) =>
+        {
+            cancel = (dialog.CancelButton.Hidden, dialog.CancelButton.Title);
+            Press(dialog, "butDefaultCancel_Click");
+        }, () => StartedProgram.OnMain(() => Kernel.UIService.ShowSyncOfflineChanges(new List<OfflineChange>(), true)));
+
+        Assert.Equal((false, UIResources.butGoOffline), cancel);
+        Assert.False(synced);
+    }
+
+    /// <summary>The Pleasant account dialog for an entry with no user name enables OK once the user name is typed.</summary>
+    [Fact]
+    public void ThePleasantAccountDialogAllowsOkOnceTheMissingUserNameIsTyped()
+    {
+        var connection = new CredentialsConnection { PleasantPasswordServerWebUrl = "https://vault.example", PleasantPasswordServerPassword = "secret" };
+        bool? before = null, after = null;
+        WhileShown<PleasantPasswordServerMyAccountSettingsViewController, System.Windows.Forms.DialogResult>((dialog, page) =>
+        {
+            before = page.DialogHost.OKButton.Enabled;
+            page.CredentialsConnectionModel.PleasantPasswordServerUserName = "alice";
+            after = page.DialogHost.OKButton.Enabled;
+            Press(dialog, "butDefaultCancel_Click");
+        }, () => StartedProgram.OnMain(() => DialogHelper.RunSheetForController(new PleasantPasswordServerMyAccountSettingsViewController(connection))));
+
+        Assert.False(before);
+        Assert.True(after);
     }
 
     static BaseSettingsViewController Open(object descriptor, Connection entry, bool loadView = true) => StartedProgram.OnMain(() =>
