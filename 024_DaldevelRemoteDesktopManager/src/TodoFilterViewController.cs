@@ -522,7 +522,7 @@ namespace Daldevel.RemoteDesktopManager
 		private void FireDateFilterChanged()
         {
 	        // When the date is custom, do not overwrite.
-			if(OptionManager.Options.TodoFilterOption.DueDateFilter == DateFilter.CustomDate) {
+			if(selectedDateFilter == DateFilter.CustomDate) {
 		        return;
 	        }
 
