@@ -377,10 +377,10 @@ namespace Daldevel.RemoteDesktopManager
 
             UseDueDate = OptionManager.Options.TodoFilterOption.DueDateChecked;
             SelectedDateFilter = dates.FirstOrDefault(d => d.Value == (int)OptionManager.Options.TodoFilterOption.DueDateFilter);
-            if (OptionManager.Options.TodoFilterOption.DueDateChecked)
+            if (OptionManager.Options.TodoFilterOption.DueDateChecked || OptionManager.Options.TodoFilterOption.DueDateFilter == DateFilter.Custom)
             {
                 // Missing saved dates fall back to the current time. These override the preset
-                // range set just above, and only when the due-date filter was enabled.
+                // range set just above, and only when the due-date filter was enabled or Custom was saved.
                 StartDateTime = (OptionManager.Options.TodoFilterOption.DueStartDateTime ?? DateTime.Now).ToNSDate();
                 EndDateTime = (OptionManager.Options.TodoFilterOption.DueEndDateTime ?? DateTime.Now).ToNSDate();
             }
@@ -447,6 +447,7 @@ namespace Daldevel.RemoteDesktopManager
             PerformSelector(new ObjCRuntime.Selector("RefreshData"), null, 0);
         }
         
+        [Export("RefreshData")]
         public void RefreshData()
         {
             if (todoTableViewController != null)
