@@ -125,8 +125,6 @@ namespace Daldevel.RemoteDesktopManager
             if (DialogHost != null)
                 DialogHost.OKButton.Title = UIResources.butTransfer;
 
-            SetupTabView();
-            
             // The entry tree starts with the entries passed as selected already checked; the
             // second argument is passed as true.
             _entrySelectionController = new SelectSessionViewController(_connections, true)
@@ -141,6 +139,8 @@ namespace Daldevel.RemoteDesktopManager
             // Checking or unchecking entries reruns the button logic so OK reflects whether
             // anything is selected.
             _entrySelectionController.OnSelectedStateChanged += OnSessionSelectionChanged;
+
+            SetupTabView();
         }
 
         public override bool OnBeforeOKClick()
@@ -271,7 +271,7 @@ namespace Daldevel.RemoteDesktopManager
                 DialogHost.OKButton.Title = tabView.Selected == resultTabViewItem ? UIResources.butFinish : UIResources.butTransfer;
                 // OK requires at least one checked entry and a page past the vault list, so a
                 // transfer never starts with an empty selection.
-                DialogHost.OKButton.Enabled = tabView.Selected != vaultsTabViewItem && !_entrySelectionController.SelectedConnections.IsNullOrEmpty() && !Transfering;
+                DialogHost.OKButton.Enabled = tabView.Selected != vaultsTabViewItem && CurrentRepositoryEntity != null && !_entrySelectionController.SelectedConnections.IsNullOrEmpty() && !Transfering;
                 // Cancel is disabled on the result page, leaving Finish as the only way to close
                 // once entries have moved.
                 DialogHost.CancelButton.Enabled = tabView.Selected != resultTabViewItem && !Transfering;
@@ -356,6 +356,8 @@ namespace Daldevel.RemoteDesktopManager
 
             Task.Run(() =>
             {
+                try
+                {
                 var selecteConnections = _entrySelectionController.SelectedConnections;
                 // Captured before the transfer so the original vault can be reopened afterwards,
                 // since the transfer may change the active data source.
@@ -383,6 +385,16 @@ namespace Daldevel.RemoteDesktopManager
                     TransferCompletedLabelValue = string.Format(UIResources.lblTransferCompleted, _currentRepositoryName, CurrentRepositoryEntity?.Name ?? UIResources.lblNA);
                     FromEntriesToResult();
                 });
+                }
+                catch (Exception ex)
+                {
+                    LogManager.LogError(ex);
+                    ThreadManager.Invoke(() =>
+                    {
+                        Transfering = false;
+                        OnSelectedTabViewItemChanged();
+                    });
+                }
             });
         }
     #endregion
