@@ -113,9 +113,9 @@ namespace Daldevel.RemoteDesktopManager
 	    {
 	        public override void DecidePolicyForNavigation(WebView webView, NSDictionary actionInformation, NSUrlRequest request, WebFrame frame, NSObject decisionToken)
 	        {
-	            // Only navigations whose type number is 0 are allowed. Any other type, or a
-	            // missing key, is ignored.
-	            if ((actionInformation.ValueForKey("WebActionNavigationTypeKey".ToNSString()) as NSNumber)?.Int32Value == 0)
+	            // Only navigations of type Other (the initial page load) are allowed. Any other
+	            // type, such as a clicked link, or a missing key, is ignored.
+	            if ((actionInformation.ValueForKey("WebActionNavigationTypeKey".ToNSString()) as NSNumber)?.Int32Value == (int)WebNavigationType.Other)
 	            {
 	                decisionToken.PerformSelector(new Selector("use"), null, 0);
 	            }
