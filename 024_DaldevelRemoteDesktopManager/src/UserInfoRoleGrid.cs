@@ -54,10 +54,11 @@ namespace Daldevel.RemoteDesktopManager
 		}
 
 		/// <summary>
-		/// The copy does not carry over ID, so a clone has an empty Guid.
+		/// The copy carries over ID, so a clone keeps the same role identity.
 		/// </summary>
 		public UserInfoRoleGrid(UserInfoRoleGrid userInfoRoleGrid)
         {
+            ID = userInfoRoleGrid.ID;
             Name = userInfoRoleGrid.Name;
             Description = userInfoRoleGrid.Description;
             IsMember = userInfoRoleGrid.IsMember;
