@@ -498,9 +498,9 @@ namespace Daldevel.RemoteDesktopManager
 					return (ServerUserType)SelectedServerUserType.Value;
 				}
 
-				// With no type list loaded this is an undefined value, not NONE, so comparisons
-				// against NONE in validation do not catch it.
-				return (ServerUserType) (-1);
+				// With no type list loaded or no matching entry this is NONE, which validation
+				// rejects when user profiles are supported.
+				return ServerUserType.NONE;
 			}
 		}
 
@@ -1250,7 +1250,7 @@ namespace Daldevel.RemoteDesktopManager
 					// A backslash in a new name is rejected only for these two data source types.
 					if (DataSourceManager.DataSource.DataSourceType == DataSourceType.IcesFile || DataSourceManager.DataSource.DataSourceType == DataSourceType.Delinea)
 					{
-						AppKitExtension.ShowMessage(string.Format(MsgResources.TheNameContainsTheFollowingInvalidCharacters, @""""));
+						AppKitExtension.ShowMessage(string.Format(MsgResources.TheNameContainsTheFollowingInvalidCharacters, @"\"));
 						return false;
 					}
 				}
