@@ -53,9 +53,9 @@ namespace Daldevel.RemoteDesktopManager
 			set {
 				// These notifications tell bound controls to refresh when Password is set from
 				// code.
-				WillChangeValue ("Password");
+				WillChangeValue ("password");
 				_password = value;
-				DidChangeValue ("Password");
+				DidChangeValue ("password");
 			}
 		}
 
