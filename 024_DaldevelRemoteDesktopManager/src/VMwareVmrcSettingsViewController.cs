@@ -72,11 +72,11 @@ namespace Daldevel.RemoteDesktopManager
 		{
 			get { return _displayDropDown; }
 			set {
-				// This notifies the key "DisplayDropDown", while the export is "displayDropDown";
+				// This notifies the exported key "displayDropDown";
 				// key-value observing compares keys case-sensitively.
-				this.WillChangeValue ("DisplayDropDown");
+				this.WillChangeValue ("displayDropDown");
 				this._displayDropDown = value;
-                this.DidChangeValue ("DisplayDropDown");
+                this.DidChangeValue ("displayDropDown");
 			}
 		}
 
@@ -88,7 +88,7 @@ namespace Daldevel.RemoteDesktopManager
 			this.pvPassword.ShowToggleButton = true;
 			// The field's content binds to the model's password through this controller's key
 			// path, so ConfigurationModel must stay exported.
-			this.pvPassword.TextField.Bind(new NSString("content"), this, "ConfigurationModel.Password", ObjectHelper.NSDictionaryEmpty);
+			this.pvPassword.TextField.Bind(new NSString("value"), this, "ConfigurationModel.Password", ObjectHelper.NSDictionaryEmpty);
 
 			// A change of either the console type or the connection type re-runs the same tab
 			// selection.
