@@ -47,7 +47,7 @@ namespace Daldevel.RemoteDesktopManager
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
                 {
                     FileName = "/bin/bash",
-                    Arguments = parameters.ToString(),
+                    Arguments = "-c \"" + StringUtils.Escape(parameters.ToString()) + "\"",
                     UseShellExecute = true
                 });
                 return new Business.Connectors.Results.ConnectionResult(connection.ConnectionType, connection, openConnectionMode, null);
