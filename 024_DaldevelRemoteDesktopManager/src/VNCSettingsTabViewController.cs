@@ -120,14 +120,14 @@ namespace Daldevel.RemoteDesktopManager
 			UpdateCredentialUIVisibility();
 			// This observer must be removed in Release; the removal there uses the same key path
 			// and context.
-			ConnectionModel.AddObserver(this, nameof(ConnectionModel.CredentialTypeValue), NSKeyValueObservingOptions.New, IntPtr.Zero);
+			ConnectionModel.AddObserver(this, nameof(ConnectionModel.CredentialSourceModeValue), NSKeyValueObservingOptions.New, IntPtr.Zero);
 		}
 
 		public override void ObserveValue(NSString keyPath, NSObject observedObject, NSDictionary change, IntPtr context)
 		{
 			if (observedObject == ConnectionModel)
 			{
-				if (((string)keyPath) == nameof(ConnectionModel.CredentialTypeValue))
+				if (((string)keyPath) == nameof(ConnectionModel.CredentialSourceModeValue))
 				{
 					UpdateCredentialUIVisibility();
 					return;
@@ -141,7 +141,7 @@ namespace Daldevel.RemoteDesktopManager
 			// The observer is removed only when the base release succeeds, so it is never removed
 			// twice.
 			if (!base.Release()) return false;
-			ConnectionModel.RemoveObserver(this, nameof(ConnectionModel.CredentialTypeValue), IntPtr.Zero);
+			ConnectionModel.RemoveObserver(this, nameof(ConnectionModel.CredentialSourceModeValue), IntPtr.Zero);
 			return true;
 		}
 
