@@ -14,6 +14,7 @@ namespace Daldevel.RemoteDesktopManager
 	public class WaitingForAgentViewController : BaseViewController, Managers.IWaitingForAgent
 	{
 		private Boolean _released;
+		private Boolean _hidden;
 		private int Progress_Storage;
 		private string Remaining_Storage;
 		private int Delay_Storage = 30;
@@ -103,6 +104,7 @@ namespace Daldevel.RemoteDesktopManager
 
 		public void Hide()
 		{
+			_hidden = true;
 			progressTimer.Stop();
 			DialogHost?.Close();
 		}
@@ -128,9 +130,9 @@ namespace Daldevel.RemoteDesktopManager
 
 				ThreadManager.Invoke(() =>
 				{
-					// Checked on the UI thread when the delay ends, so a cancel or release during
+					// Checked on the UI thread when the delay ends, so a cancel, hide or release during
 					// the wait keeps the dialog from opening.
-					if (Canceled || _released)
+					if (Canceled || _released || _hidden)
 						return;
 
 					try
