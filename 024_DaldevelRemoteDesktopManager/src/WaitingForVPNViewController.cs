@@ -49,11 +49,12 @@ namespace Daldevel.RemoteDesktopManager
             set
             {
                 this.WillChangeValue("maxTime");
+                // remainingTime is derived from maxTime, so both keys are announced together.
+                this.WillChangeValue("remainingTime");
 
                 _maxTime = value;
 
-                // Notifies remainingTime, not maxTime, so observers of maxTime never get the
-                // matching DidChange.
+                this.DidChangeValue("maxTime");
                 this.DidChangeValue("remainingTime");
             }
         }
