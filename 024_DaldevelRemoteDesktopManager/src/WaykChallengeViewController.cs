@@ -40,9 +40,9 @@ namespace Daldevel.RemoteDesktopManager
 			// Sends key-value change notifications so bound labels update when the name is changed
 			// later.
 			set {
-				WillChangeValue ("FriendlyName");
+				WillChangeValue ("friendlyName");
 				_friendlyName = value;
-				DidChangeValue ("FriendlyName");
+				DidChangeValue ("friendlyName");
 			}
 		}
 
