@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager
 				var parameters =  WaykHelper.BuildWaykParameters(connection, executableFilename).Trim();
 
 				// The parameters are handed to the macOS open command, which launches the client.
-				Process.Start("open", parameters.Trim());
+				using (Process.Start("open", parameters.Trim())) { }
 
 				return new ConnectionResult(ConnectionType.Wayk, connection, openConnectionMode, null);
 			}
