@@ -179,9 +179,9 @@ namespace Daldevel.RemoteDesktopManager
 			pop2.NativeButton.Bind("content", Model, "WaykNowLogLevels", null);
 			pop2.NativeButton.Bind("enabled", Model, "WaykNowLogEditable", null);
 			pop2.NativeButton.Bind("selectedValue", Model, "WaykNowLogLevel", null);
-			// Both this binding and the one to WaykNowLogEditable target "enabled"; which one
-			// governs the pop-up depends on how AppKit treats a second binding to the same name.
-			pop2.NativeButton.Bind("enabled", this, "logToFile", null);
+			// This binding and the one to WaykNowLogEditable are combined by AppKit; the pop-up
+			// is enabled only when both are true.
+			pop2.NativeButton.Bind("enabled2", this, "logToFile", null);
 			row5.AddCell(pop2);
 
 			return grid;
