@@ -85,9 +85,9 @@ namespace Daldevel.RemoteDesktopManager
 			// bound.
 			if (DialogHost != null)
 			{
-				// OK is enabled only when the transformer reports "workspace.HasValidationErrors"
-				// as not null and not empty.
-				DialogHost.OKButton.Bind(new NSString("enabled"), this, "workspace.HasValidationErrors", NSDictionary.FromObjectAndKey(new IsNotNullNorEmptyTransformer(), Client.AppkitConstants.NSValueTransformerBindingOption
+				// OK is enabled only when the transformer reports "workspace.name" as not null
+				// and not empty.
+				DialogHost.OKButton.Bind(new NSString("enabled"), this, "workspace.name", NSDictionary.FromObjectAndKey(new IsNotNullNorEmptyTransformer(), Client.AppkitConstants.NSValueTransformerBindingOption
 					));
 			}
 
