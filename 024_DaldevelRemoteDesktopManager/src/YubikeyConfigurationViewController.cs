@@ -109,7 +109,7 @@ namespace Daldevel.RemoteDesktopManager
 
             canConfigureLater.SetButtonType(NSButtonType.Switch);
             canConfigureLater.Title = Properties.UIResources.lblConfigureLaterByUser;
-            canConfigureLater.Bind(nameof(CanConfigureLater).ToNSString(), this, nameof(CanConfigureLater), ObjectHelper.NSDictionaryEmpty);
+            canConfigureLater.Bind("value".ToNSString(), this, "canConfigureLater", ObjectHelper.NSDictionaryEmpty);
         }
 
         public override bool OnBeforeOKClick()
