@@ -48,11 +48,13 @@ namespace FreeRDPSandboxed
 			NSWorkspace.SharedWorkspace.NotificationCenter.AddObserver (this, new ObjCRuntime.Selector ("appTerminated:"), new NSString ("NSWorkspaceDidTerminateApplicationNotification"), null);
 
 			// Expects the IPC id in argument 1 and the parent process id in argument 2; with
-			// exactly two arguments the index of argument 2 throws, and with none both keep their
+			// exactly two arguments the process id keeps its default, and with none both keep their
 			// defaults.
 			if (args.Length > 1) {
 				ipcID = args [1];
-				processID = int.Parse (args [2]);
+				if (args.Length > 2) {
+					processID = int.Parse (args [2]);
+				}
 			}
 
 			session.IPCContainer = true;
