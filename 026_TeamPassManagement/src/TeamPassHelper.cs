@@ -113,7 +113,7 @@ namespace TeamPassManagement
 			// Roles are joined by ",". With {"r1","r2"} the data ends ";0;r1,r2;" after the trim.
 			// With null the extra ";" is trimmed back off, which leaves an empty roles field:
 			// ";0;;".
-			if (roles != null) {
+			if (roles != null && roles.Length > 0) {
 				foreach (string role in roles) {
 					data = data + role + ",";
 				}
