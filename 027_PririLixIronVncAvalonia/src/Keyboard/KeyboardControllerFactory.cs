@@ -109,6 +109,11 @@ internal sealed class LinuxKeyTranslator
 
         if (!XkbKeyboard.TryResolveKeysym(physicalKey, modifiers, out uint keysym))
         {
+            // A held key whose first press resolved stays down under its recorded keysym.
+            if (_downKeys.ContainsKey(physicalKey))
+            {
+                return true;
+            }
             _fallbackKeys.Add(physicalKey);
             return false;
         }
