@@ -483,6 +483,13 @@ internal class WindowsKeyTranslator
 
     private static bool TryMapKeySym(uint charCode, out uint keysym)
     {
+        // Control characters have no printable keysym; the caller falls back instead.
+        if (charCode is < 0x20 or (>= 0x7F and <= 0x9F))
+        {
+            keysym = 0;
+            return false;
+        }
+
         // X11 maps printables below 0x100 to themselves; everything above
         // takes the Unicode-bit-24 form.
         keysym = charCode is >= 0x00 and <= 0xFF
