@@ -61,13 +61,18 @@ public sealed class VncSessionHandoff : IDisposable
 
         // The awaited disconnect and disposal run outside the lock, so a slow disconnect never
         // blocks Take.
-        if (session is not null)
+        try
         {
-            await session.DisconnectAsync();
-            session.Dispose();
+            if (session is not null)
+            {
+                await session.DisconnectAsync();
+            }
         }
-
-        renderer?.Dispose();
+        finally
+        {
+            session?.Dispose();
+            renderer?.Dispose();
+        }
     }
 
     /// <summary>
