@@ -783,14 +783,14 @@ namespace Daldevel.RemoteConnections
         }
 
         /// <summary>
-        /// Unlike the server callback, stored gateway credentials make this return false instead of
-        /// true.
+        /// Like the server callback, stored gateway credentials make this return true without
+        /// prompting.
         /// </summary>
         private bool OnGatewayAuthenticateCallback(ref string username, ref string password, ref string domain, ref CredentialParsingBehaviour parsingBehaviour, NativeRdp.AuthReason reason)
         {
             parsingBehaviour = CredentialParsingBehaviour.ParseMstsc;
             if (!string.IsNullOrEmpty(settings.GatewayUsername) && !string.IsNullOrEmpty(settings.GatewayPassword) && (reason == NativeRdp.AuthReason.Server || reason == NativeRdp.AuthReason.BrokerRedirect))
-                return false;
+                return true;
 
             return OnGatewayAuthentication?.Invoke(ref username, ref password, ref domain) ?? false;
         }
