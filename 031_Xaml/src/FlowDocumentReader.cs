@@ -969,7 +969,7 @@ internal sealed class FlowDocumentReader
         string text2 = GetAttribute("StartIndex");
         // Defaults when absent are a Disc marker and numbering from 1.
         TextMarkerStyle style = ((text != null) ? FlowDocumentStringConverters.ParseTextMarkerStyle(text) : TextMarkerStyle.Disc);
-        int startIndex = ((text2 != null) ? int.Parse(text2) : 1);
+        int startIndex = ((text2 != null && int.TryParse(text2, NumberStyles.Integer, CultureInfo.InvariantCulture, out var parsedStartIndex)) ? parsedStartIndex : 1);
         bool isEmptyElement = _reader.IsEmptyElement;
         _builder.StartList(style, startIndex);
         if (!isEmptyElement)
