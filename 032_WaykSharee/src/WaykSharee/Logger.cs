@@ -85,7 +85,7 @@ namespace WaykSharee
 
                     if (Settings.LogThread)
                     {
-                        string threadName = Thread.CurrentThread.ManagedThreadId == 0 ? "MainThread" : (Thread.CurrentThread.IsBackground ? "Background Thread" : "Thread");
+                        string threadName = Thread.CurrentThread.ManagedThreadId == 1 ? "MainThread" : (Thread.CurrentThread.IsBackground ? "Background Thread" : "Thread");
                         logString += string.Format("[{0}({1})] ", threadName, Thread.CurrentThread.ManagedThreadId);
                     }
                     if (Settings.LogTime)
@@ -291,9 +291,12 @@ namespace WaykSharee
 
         public static void PrintLogsToConsole()
         {
-            foreach(string log in logs)
+            lock (logLock)
             {
-                Console.WriteLine(log);
+                foreach(string log in logs)
+                {
+                    Console.WriteLine(log);
+                }
             }
         }
 
