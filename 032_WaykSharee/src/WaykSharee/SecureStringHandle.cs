@@ -28,7 +28,10 @@ namespace WaykSharee
         /// </summary>
         public IntPtr CreateCopy()
         {
-            return Marshal.SecureStringToGlobalAllocUnicode(SecureString.Copy());
+            using (var copy = SecureString.Copy())
+            {
+                return Marshal.SecureStringToGlobalAllocUnicode(copy);
+            }
         }
 
         IntPtr InitializeHandle()
