@@ -42,7 +42,7 @@ namespace WaykSharee
                 RemoveTrackingArea (tracking);
             }
 
-            CGRect frame = ConvertRectToView (Bounds, null);            
+            CGRect frame = Bounds;
             tracking = new NSTrackingArea (frame, NSTrackingAreaOptions.MouseEnteredAndExited | NSTrackingAreaOptions.ActiveAlways, this, null);
 
             AddTrackingArea (tracking);
