@@ -670,7 +670,12 @@ namespace WaykSharee
       public void SetSurface(ushort id)
       {
          nowSurfaceManager.SurfaceId = id;
-         InitializeRender(SurfaceWidth, SurfaceHeight);
+         var w = SurfaceWidth;
+         var h = SurfaceHeight;
+         Renderer.Width = w;
+         Renderer.Height = h;
+         InitializeRender(w, h);
+         nowCodec.SetSize(w, h);
       }
 
       public void ToggleViewOnlyMode()
