@@ -45,6 +45,12 @@ namespace Daldevel.Sessions
 
         private void StartUpdateThread()
         {
+            // Cancels any token left from an earlier loop before making a new one and clears any
+            // stale exit signal; done here so Disconnect right after Connect sees the new source.
+            this.updateProcessCancellationToken?.Cancel();
+            this.updateProcessCancellationToken = new CancellationTokenSource();
+            this.disconnectEvent.Reset();
+
             // Background so it never keeps the process alive; highest priority keeps ticks
             // responsive.
             var updateProcessThread = new Thread(this.UpdateProcessThreadMain)
@@ -59,11 +65,6 @@ namespace Daldevel.Sessions
         private void UpdateProcessThreadMain()
         {
             var userDisconnection = false;
-
-            // Cancels any token left from an earlier loop before making a new one; the source is
-            // created on this thread, so Disconnect right after Connect may still see the old one.
-            this.updateProcessCancellationToken?.Cancel();
-            this.updateProcessCancellationToken = new CancellationTokenSource();
 
             this.UpdateProcessStart();
 
