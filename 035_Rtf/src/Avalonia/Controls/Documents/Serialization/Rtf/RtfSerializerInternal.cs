@@ -312,6 +312,7 @@ internal sealed partial class RtfTokenizer : IDisposable
     }
 
     private int _unicodeSkipCount = 1;
+    private readonly Stack<int> _unicodeSkipStack = new Stack<int>();
 
     /// <summary>
     /// Creates a tokenizer over a <see cref="TextReader"/>.
@@ -349,9 +350,12 @@ internal sealed partial class RtfTokenizer : IDisposable
         switch (ch)
         {
             case '{':
+                _unicodeSkipStack.Push(_unicodeSkipCount);
                 return RtfToken.GroupStart;
 
             case '}':
+                if (_unicodeSkipStack.Count > 0)
+                    _unicodeSkipCount = _unicodeSkipStack.Pop();
                 return RtfToken.GroupEnd;
 
             case '\\':
