@@ -6,7 +6,7 @@ namespace Avalonia.Controls.Documents.Serialization.Rtf;
 /// </summary>
 internal sealed record SectionFormatMetadata : RtfNodeMetadata {
     /// <summary>Section page width in twips.</summary>
-    public new int? UnknownControlWords { get; init; }
+    public int? PageWidthTwips { get; init; }
     /// <summary>Section page height in twips.</summary>
     public int? PageHeightTwips { get; init; }
     /// <summary>Section left margin in twips.</summary>
@@ -25,7 +25,6 @@ internal sealed record SectionFormatMetadata : RtfNodeMetadata {
     public int? HeaderDistanceTwips { get; init; }
     /// <summary>Footer distance from page edge in twips.</summary>
     public int? FooterDistanceTwips { get; init; }
-    public int? PageWidthTwips { get; init; }
 
     // The names the writer reads these values by.
     public int? PageWidth { get => PageWidthTwips; init => PageWidthTwips = value; }
