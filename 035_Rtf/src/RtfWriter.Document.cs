@@ -247,10 +247,10 @@ internal sealed partial class RtfWriter
             return;
         }
 
-        // Container nodes: paragraphs are written one by one
-        foreach (SnapshotNode child in FlattenParagraphs(node))
+        // Container nodes: paragraphs, lists and tables are written one by one
+        foreach (SnapshotNode child in FlattenBlockChildren(node))
         {
-            WriteTableOrBlockPararaph(
+            WriteTopLevelNode(
                 documentSnapshot, child, ref prevFmt, ref isFirstInlineInParagraph, fallbackFormatting);
         }
     }
