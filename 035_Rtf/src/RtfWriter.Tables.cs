@@ -66,10 +66,10 @@ internal sealed partial class RtfWriter
         if (columnEdges.Length != 0)
         {
             int tableWidth = columnEdges[^1];
-            _writer.Write("\\trwWidthA");
+            _writer.Write("\\trwWidth");
             WriteNum(tableWidth);
             // Width type 3 means twips.
-            _writer.Write("\\trftsWidthA3");
+            _writer.Write("\\trftsWidth3");
         }
 
         if (tableBlockFormatting is { } tableFormatting &&
