@@ -658,11 +658,31 @@ internal sealed partial class RtfWriter
             WriteNum(i);
             // Every font is declared \fnil with charset 0, so readers pick the font by name only.
             _writer.Write("\\fnil\\fcharset0 ");
-            _writer.Write(_fontList[i]);
+            WriteFontName(_fontList[i]);
             _writer.Write(";}");
         }
 
         _writer.Write('}');
+    }
+
+    /// <summary>
+    /// Writes a font table name with RTF escaping; ';' ends the entry, so it is written as a hex
+    /// escape.
+    /// </summary>
+    private void WriteFontName(string name)
+    {
+        int start = 0;
+        for (int i = 0; i < name.Length; i++)
+        {
+            if (name[i] == ';')
+            {
+                WriteRtfString(name.AsSpan(start, i - start));
+                _writer.Write("\\'3b");
+                start = i + 1;
+            }
+        }
+
+        WriteRtfString(name.AsSpan(start));
     }
 
     private int GetOrCreateFontIndex(string fontName)
@@ -1990,9 +2010,9 @@ internal sealed partial class RtfWriter
     {
         Span<char> buf = stackalloc char[16];
         buf[0] = '\\'; buf[1] = 'u';
-        // The code is written unsigned, so characters at 32768 and above give values above the
-        // signed 16-bit range.
-        int code = c;
+        // The code is written as a signed 16-bit value, so characters at 32768 and above give
+        // negative values.
+        int code = (short)c;
         _ = code.TryFormat(buf.Slice(2), out int wi); // digits only, always succeeds
         buf[2 + wi] = '?';
         _writer.Write(buf.Slice(0, 3 + wi));
