@@ -327,7 +327,7 @@ internal sealed partial class DocxDocumentConverter
         foreach (var reference in sectionProperties.Elements<HeaderReference>())
         {
             var id = reference.Id?.Value;
-            if (id is not null && mainPart.GetPartById(id) is HeaderPart headerPart)
+            if (id is not null && mainPart.TryGetPartById(id, out var headerCandidate) && headerCandidate is HeaderPart headerPart)
             {
                 // References with an unknown type fall into the default rule.
                 _pageBandPartsByRule[(true, RuleFromFurnitureValue(reference.Type))] = headerPart;
@@ -337,7 +337,7 @@ internal sealed partial class DocxDocumentConverter
         foreach (var reference in sectionProperties.Elements<FooterReference>())
         {
             var id = reference.Id?.Value;
-            if (id is not null && mainPart.GetPartById(id) is FooterPart footerPart)
+            if (id is not null && mainPart.TryGetPartById(id, out var footerCandidate) && footerCandidate is FooterPart footerPart)
             {
                 _pageBandPartsByRule[(false, RuleFromFurnitureValue(reference.Type))] = footerPart;
             }
@@ -1167,15 +1167,15 @@ internal sealed partial class DocxDocumentConverter
         {
             // Either fresh entry or switching list families.
             CloseActiveList();
-            // The list opens directly at the paragraph's level, so the level counter starts there
-            // rather than at 0.
-            var (markerStyle, startIndex) = ResolveNumbering(numId, listLevel);
+            // The list opens at level 0, so the level counter starts there and deeper levels are
+            // opened as nested lists below.
+            var (markerStyle, startIndex) = ResolveNumbering(numId, 0);
             _builder.StartList(markerStyle, startIndex);
             PublishListFormatMetadata(numId);
-            ApplyListLevelFormatting(numId, listLevel, properties);
+            ApplyListLevelFormatting(numId, 0, properties);
             _listOpen = true;
             _activeListNumId = numId;
-            _activeListLevel = listLevel;
+            _activeListLevel = 0;
         }
 
         // Stepping back up ends nested lists one level at a time.
@@ -1564,7 +1564,9 @@ internal sealed partial class DocxDocumentConverter
         }
 
         // Only embedded images are read; linked or missing relationship targets yield no image.
-        if (_document.MainDocumentPart?.GetPartById(embedId) is not ImagePart imagePart)
+        if (_document.MainDocumentPart is not { } mainPart ||
+            !mainPart.TryGetPartById(embedId, out var imageCandidate) ||
+            imageCandidate is not ImagePart imagePart)
         {
             return null;
         }
