@@ -87,6 +87,8 @@ internal sealed partial class DocxWriter
     private EffectiveBands? _effectiveBandsCache;
     private Dictionary<string, string>? _imageRelationshipIds;
     private uint _nextDocPropertyId = 1u;
+    private InlineFormatting _inheritedInlineFormatting;
+    private TextElementFormatting _inheritedTextElementFormatting;
 
     public DocxWriter(DocumentSerializerOptions? options = null)
     {
@@ -548,12 +550,13 @@ internal sealed partial class DocxWriter
                 Id = 0
             });
 
+        var writtenNoteIds = new HashSet<int>();
         foreach (var footnote in snapshot.Footnotes)
         {
             cancellationToken.ThrowIfCancellationRequested();
-            // A second footnote with the same NoteId is still written, as another note with the
-            // same ordinal.
-            if (!_footnoteOrdinals.TryGetValue(footnote.NoteId, out var ordinal))
+            // A second footnote with the same NoteId is skipped, since a note with that ordinal is
+            // already written.
+            if (!_footnoteOrdinals.TryGetValue(footnote.NoteId, out var ordinal) || !writtenNoteIds.Add(footnote.NoteId))
                 continue;
 
             var docxFootnote = new W.Footnote { Id = ordinal };
@@ -982,6 +985,8 @@ internal sealed partial class DocxWriter
             // below.
             if (child is HyperlinkSnapshotNode hyperlinkNode)
             {
+                _inheritedInlineFormatting = hyperlinkInlineFormatting;
+                _inheritedTextElementFormatting = hyperlinkTextElementFormatting;
                 WriteHyperlink(snapshot, hyperlinkNode, parent);
             }
             else if (child is InlineSnapshotNode inlineNode)
@@ -1219,7 +1224,7 @@ internal sealed partial class DocxWriter
         if (string.IsNullOrEmpty(url))
         {
             // A hyperlink without a URI keeps its content as plain runs.
-            WriteInlineChildren(snapshot, node, parent);
+            WriteInlineChildren(snapshot, node, parent, _inheritedInlineFormatting, _inheritedTextElementFormatting);
             return;
         }
 
@@ -1235,7 +1240,7 @@ internal sealed partial class DocxWriter
         // export.
         if (!TryCreateHyperlinkRelationship(url, out var relationshipId))
         {
-            WriteInlineChildren(snapshot, node, parent);
+            WriteInlineChildren(snapshot, node, parent, _inheritedInlineFormatting, _inheritedTextElementFormatting);
             return;
         }
 
@@ -1248,7 +1253,7 @@ internal sealed partial class DocxWriter
         OpenXmlCompositeElement parent,
         W.Hyperlink hyperlink)
     {
-        WriteInlineChildren(snapshot, node, hyperlink);
+        WriteInlineChildren(snapshot, node, hyperlink, _inheritedInlineFormatting, _inheritedTextElementFormatting);
         parent.Append(hyperlink);
     }
 
@@ -1557,7 +1562,15 @@ internal sealed partial class DocxWriter
         }
         else
         {
-            abstractNum.Append(CreateDefaultLevel(markerStyle, startIndex));
+            // OOXML list levels run from 0 to 8; nested lists reference the deeper ones.
+            for (var levelIndex = 0; levelIndex < 9; levelIndex++)
+            {
+                var defaultLevel = CreateDefaultLevel(markerStyle, levelIndex == 0 ? startIndex : 1);
+                defaultLevel.LevelIndex = levelIndex;
+                if (!DocxFormatConverter.IsBulletMarker(markerStyle))
+                    defaultLevel.LevelText = new W.LevelText { Val = $"%{levelIndex + 1}." };
+                abstractNum.Append(defaultLevel);
+            }
         }
 
         var numberingInstance = new W.NumberingInstance { NumberID = numId };
@@ -1622,7 +1635,7 @@ internal sealed partial class DocxWriter
         else
         {
             level.NumberingFormat = new W.NumberingFormat { Val = DocxFormatConverter.ToMarkerNumberFormat(definition.MarkerStyle) };
-            level.LevelText = new W.LevelText { Val = "%1." };
+            level.LevelText = new W.LevelText { Val = $"%{definition.Level + 1}." };
             level.StartNumberingValue = new W.StartNumberingValue
             {
                 Val = definition.StartIndex > 0 ? definition.StartIndex : 1
