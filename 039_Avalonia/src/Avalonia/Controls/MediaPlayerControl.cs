@@ -390,7 +390,15 @@ public class MediaPlayerControl : TemplatedControl
 
     protected override async void OnAttachedToVisualTree(VisualTreeAttachmentEventArgs e)
     {
-        await SetPlayerSourceAsync(Source);
+        try
+        {
+            await SetPlayerSourceAsync(Source);
+        }
+        catch (Exception ex)
+        {
+            Logger.TryGet(LogEventLevel.Error, "Control")?
+                .Log(this, "Failed to set the media source: {Message}", ex.Message);
+        }
         _idleTimer.Tick += IdleTimer_Tick;
         // Tunnel routing lets the control see input before child controls can mark it handled, so
         // activity over buttons still resets the idle clock.
@@ -577,8 +585,16 @@ public class MediaPlayerControl : TemplatedControl
     {
         if (Player != null)
         {
-            if (Source is not null)
-                await SetPlayerSourceAsync(Source);
+            try
+            {
+                if (Source is not null)
+                    await SetPlayerSourceAsync(Source);
+            }
+            catch (Exception ex)
+            {
+                Logger.TryGet(LogEventLevel.Error, "Control")?
+                    .Log(this, "Failed to set the media source: {Message}", ex.Message);
+            }
 
             Player.Volume = Volume;
             Player.IsLoopingEnabled = IsLoopingEnabled;
@@ -760,7 +776,7 @@ public class MediaPlayerControl : TemplatedControl
     {
         // Playback is stopped and the source cleared when the control leaves the tree. Reattaching
         // sets the source again through OnAttachedToVisualTree.
-        Player?.StopAsync();
+        if (Player is not null) await Player.StopAsync();
         await SetPlayerSourceAsync(null);
 
         _idleTimer.Tick -= IdleTimer_Tick;
@@ -904,9 +920,10 @@ public class MediaPlayerControl : TemplatedControl
         public void Dispose()
         {
             // Only unsubscribes when an object is being watched.
-            if (_isDisposed || _watchedObject is null) return;
-            _watchedObject.PropertyChanged -= WatchedObjectPropertyChanged;
+            if (_isDisposed) return;
             _isDisposed = true;
+            if (_watchedObject is not null)
+                _watchedObject.PropertyChanged -= WatchedObjectPropertyChanged;
         }
     }
 
