@@ -321,6 +321,7 @@ public sealed class MediaPlayer : IMediaPlayer, IMediaRendererProvider, INotifyP
         if (_backend.CurrentState == PlayerState.Releasing)
         {
             RaiseErrorOccurred("Cannot call InitializeAsync when the media player is in Error state.");
+            return;
         }
         await _backend.InitializeAsync();
     }
@@ -345,6 +346,7 @@ public sealed class MediaPlayer : IMediaPlayer, IMediaRendererProvider, INotifyP
         if (_backend.CurrentState == PlayerState.Releasing)
         {
             RaiseErrorOccurred("Cannot call PrepareAsync when the media player is in Error state.");
+            return;
         }
         await _backend.PrepareAsync();
     }
@@ -359,6 +361,7 @@ public sealed class MediaPlayer : IMediaPlayer, IMediaRendererProvider, INotifyP
         if (_backend.CurrentState == PlayerState.Releasing)
         {
             RaiseErrorOccurred("Cannot call PlayAsync when the media player is in Error state.");
+            return;
         }
         await _backend.PlayAsync();
     }
@@ -373,6 +376,7 @@ public sealed class MediaPlayer : IMediaPlayer, IMediaRendererProvider, INotifyP
         if (_backend.CurrentState == PlayerState.Releasing)
         {
             RaiseErrorOccurred("Cannot call PauseAsync when the media player is in Error state.");
+            return;
         }
         await _backend.PauseAsync();
     }
@@ -387,6 +391,7 @@ public sealed class MediaPlayer : IMediaPlayer, IMediaRendererProvider, INotifyP
         if (_backend.CurrentState == PlayerState.Releasing)
         {
             RaiseErrorOccurred("Cannot call StopAsync when the media player is in Error state.");
+            return;
         }
         await _backend.StopAsync();
     }
@@ -401,6 +406,7 @@ public sealed class MediaPlayer : IMediaPlayer, IMediaRendererProvider, INotifyP
         if (_backend.CurrentState == PlayerState.Releasing)
         {
             RaiseErrorOccurred("Cannot seek when the media player is in Error state.");
+            return;
         }
         // The position is clamped to 0..Duration, with no upper bound when Duration is null. For
         // example, with a Duration of 90 s, -5 s becomes 0 and 120 s becomes 90 s.
