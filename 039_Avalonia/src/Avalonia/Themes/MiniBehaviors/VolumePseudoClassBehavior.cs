@@ -36,12 +36,13 @@ internal class VolumePseudoClassBehavior : MiniBehavior
     {
         base.OnAttached();
         isAttached = true;
+        UpdatePseudoClasses(CurrentVolume);
     }
 
     private static void CurrentVolumePropertyChanged(VolumePseudoClassBehavior sender)
     {
-        // Changes before attach are ignored. The classes are first set on the next volume change
-        // after attaching.
+        // Changes before attach are ignored. The classes are first set from the current volume
+        // when attaching.
         if (!sender.isAttached)
             return;
 
