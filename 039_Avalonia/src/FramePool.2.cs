@@ -13,11 +13,13 @@ internal abstract class FramePool<TRendererFrame, TRenderData>
             return _frame!;
 
         var oldFrame = _frame;
-        _arg = renderData;
+        _frame = default;
+        _arg = default;
         try
         {
             var newFrame = CreateResource(renderData);
             _frame = newFrame;
+            _arg = renderData;
             return newFrame;
         }
         finally
