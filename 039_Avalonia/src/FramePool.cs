@@ -220,7 +220,7 @@ internal abstract partial class FramePool<T0, T1> : IFrameChain
             {
                 // Takes the oldest slot that the producer has not reserved and that has not been
                 // taken yet. If none is ready, it returns false and the current frame is kept.
-                FrameSlot? nextFrame = _parent._frames.Find(f => f is { IsPublished: false, IsReserved: false });
+                FrameSlot? nextFrame = _parent._frames.Find(f => f is { IsPublished: false, IsReserved: false, Value: not null });
                 if (nextFrame is null)
                     return false;
 
