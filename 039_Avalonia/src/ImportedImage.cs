@@ -98,9 +98,9 @@ internal class ImportedImage : IDisposable
 			commandBuffer,
 			this,
 			fromLayout,
-			VkAccessFlags.VK_ACCESS_COLOR_ATTACHMENT_READ_BIT,
+			VkAccessFlags.VK_ACCESS_COLOR_ATTACHMENT_READ_BIT | VkAccessFlags.VK_ACCESS_TRANSFER_WRITE_BIT,
 			toLayout,
-			VkAccessFlags.VK_ACCESS_COLOR_ATTACHMENT_READ_BIT,
+			VkAccessFlags.VK_ACCESS_COLOR_ATTACHMENT_READ_BIT | VkAccessFlags.VK_ACCESS_TRANSFER_READ_BIT | VkAccessFlags.VK_ACCESS_TRANSFER_WRITE_BIT | VkAccessFlags.VK_ACCESS_SHADER_READ_BIT,
 			MipLevels);
 	}
 
@@ -154,10 +154,10 @@ internal class ImportedImage : IDisposable
 		bool exportable = false,
 		uint mipLevels = 0)
 	{
-		// Zero asks for a computed count. For example, 1920x1080 gives floor(log2(1920)) = 10
+		// Zero asks for a computed count. For example, 1920x1080 gives floor(log2(1920)) + 1 = 11
 		// levels.
 		mipLevels = mipLevels == 0
-			? (uint)Math.Floor(Math.Log(Math.Max(width, height), 2))
+			? (uint)Math.Floor(Math.Log(Math.Max(width, height), 2)) + 1
 			: mipLevels;
 		var device = VulkanContext.Instance!.Device;
 		// Memory imported from a handle cannot also be exported, so this combination is refused.
@@ -185,17 +185,19 @@ internal class ImportedImage : IDisposable
 			        | VkImageUsageFlags.VK_IMAGE_USAGE_COLOR_ATTACHMENT_BIT,
 			sharingMode = VkSharingMode.VK_SHARING_MODE_EXCLUSIVE,
 			samples = VkSampleCountFlags.VK_SAMPLE_COUNT_1_BIT,
-			pNext = &externalMemoryInfo
+			pNext = externalMemoryInfo.sType != 0 ? &externalMemoryInfo : null
 		};
 		VkImage image;
 		vkCreateImage(device, &imageCreateInfo, null, &image).ThrowIfFailed();
-
+		VkDeviceMemory memory = default;
+		ulong size = 0;
+		VkImageView imageView = default;
+		try
+		{
 		var physicalDevice = VulkanContext.Instance!.PhysicalDevice;
 		VkMemoryRequirements memoryRequirements;
 		vkGetImageMemoryRequirements(device, image, &memoryRequirements);
 
-		VkDeviceMemory memory = default;
-		ulong size = 0;
 		// Import path: the memory comes from importInfo.handle and gets the size the image
 		// requires.
 		if ((nint)importInfo.handle != 0)
@@ -285,8 +287,16 @@ internal class ImportedImage : IDisposable
 			},
 			viewType = VkImageViewType.VK_IMAGE_VIEW_TYPE_2D
 		};
-		VkImageView imageView;
 		vkCreateImageView(device, &imageViewCreateInfo, null, &imageView).ThrowIfFailed();
+		}
+		catch
+		{
+			// Null handles are ignored by these calls, so this is safe at any point of the setup.
+			vkDestroyImageView(device, imageView, null);
+			vkDestroyImage(device, image, null);
+			vkFreeMemory(device, memory, null);
+			throw;
+		}
 
 		return new ImportedImage(
 			device,

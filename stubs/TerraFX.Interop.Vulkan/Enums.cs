@@ -67,7 +67,10 @@ public enum VkPipelineStageFlags : uint
 [Flags]
 public enum VkAccessFlags : uint
 {
+    VK_ACCESS_SHADER_READ_BIT = 0x20,
     VK_ACCESS_COLOR_ATTACHMENT_READ_BIT = 0x80,
+    VK_ACCESS_TRANSFER_READ_BIT = 0x800,
+    VK_ACCESS_TRANSFER_WRITE_BIT = 0x1000,
 }
 
 public enum VkImageLayout
