@@ -36,9 +36,9 @@ internal sealed class MainDispatchQueue : NativeObject
         if (symbol == nint.Zero)
             throw new EntryPointNotFoundException("Unable to resolve '_dispatch_main_q' from libdispatch.");
 
-        // The symbol is the address of the queue variable, so it is dereferenced once to get the
-        // queue itself.
-        nint mainQueue = Marshal.ReadIntPtr(symbol);
+        // The symbol is the address of the queue object itself, so it is used directly as the
+        // queue handle.
+        nint mainQueue = symbol;
         if (mainQueue == nint.Zero)
             throw new InvalidOperationException("Resolved '_dispatch_main_q' but it was null.");
 
