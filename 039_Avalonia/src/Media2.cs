@@ -194,6 +194,9 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
         var ptr = NativeLogBinder.hk(library.Handle, _openCallback, _readCallback, _seekCallback, _closeCallback, null);
         if (ptr == null)
         {
+            FreeHandles();
+            _backingStream.Dispose();
+            _backingStream = null;
             throw new MediaException("Fail to create media.");
         }
 
@@ -313,20 +316,28 @@ internal unsafe class Media2 : IManagedHandle, IOwnedHandle, IHandle, IDisposabl
     /// </summary>
     private int OnOpen(void* opaque, void** data, ulong* size)
     {
-        if (_backingStream is null)
+        try
         {
-            return -1;
+            if (_backingStream is null)
+            {
+                return -1;
+            }
+            if (_backingStream.CanSeek)
+            {
+                _backingStream.Seek(0, SeekOrigin.Begin);
+                *size = (ulong)_backingStream.Length;
+            }
+            else
+            {
+                *size = ulong.MaxValue;
+            }
+            return 0;
         }
-        if (_backingStream.CanSeek)
+        catch (Exception ex)
         {
-            _backingStream.Seek(0, SeekOrigin.Begin);
-            *size = (ulong)_backingStream.Length;
+            MediaPlayerLogDispatcher.Log(LogEventLevel.Error, typeof(Media2), "Stream open callback failed.", ex, null);
         }
-        else
-        {
-            *size = ulong.MaxValue;
-        }
-        return 0;
+        return -1;
     }
 
     /// <summary>
