@@ -74,7 +74,7 @@ internal abstract partial class MediaBackend<T> : IVisualHost,
     /// <summary>
     /// Marks an empty cachedDouble.
     /// </summary>
-    private const long NoValue = long.MinValue;
+    private const long NoValue = long.MaxValue;
 
     /// <summary>
     /// SingleReader is set because only the one consumer loop reads. Any thread may write.
@@ -149,7 +149,7 @@ internal abstract partial class MediaBackend<T> : IVisualHost,
 
     /// <summary>
     /// The nullable double is kept as its 64-bit pattern, so one atomic exchange keeps value and
-    /// presence together. long.MinValue marks null. That pattern is a NaN, so it is assumed no real
+    /// presence together. long.MaxValue marks null. That pattern is a NaN, so it is assumed no real
     /// value uses it.
     /// </summary>
     protected void SetCachedDouble(double? value)
@@ -956,14 +956,14 @@ internal abstract partial class MediaBackend<T> : IVisualHost,
     }
 
     /// <summary>
-    /// Renderers are created lazily only in explicit mode. This uses CreateRenderer, whereas
-    /// InitRenderer uses CreateExplicitRenderer in this mode.
+    /// Renderers are created lazily only in explicit mode. This uses CreateExplicitRenderer, as
+    /// InitRenderer does in this mode.
     /// </summary>
     public void InitRendererIfNeeded()
     {
         if (Renderer2 == null && HasExplicitRenderer)
         {
-            Renderer2 = CreateRenderer(OnRendererReady, OnRendererDetached);
+            Renderer2 = CreateExplicitRenderer();
         }
     }
 
