@@ -141,7 +141,10 @@ internal class MediaFoundationPlayer2 : IDisposable
                     break;
                 case MediaEngineEvent.CanPlay:
                     // Seekable means the engine reports at least one seekable range.
-                    _isSeekable = _mediaEngineEx.Seekable.Length > 0;
+                    using (var seekable = _mediaEngineEx.Seekable)
+                    {
+                        _isSeekable = seekable.Length > 0;
+                    }
                     break;
                 case MediaEngineEvent.FormatChange:
                     _currentTime = _mediaEngineEx.CurrentTime;
@@ -260,10 +263,12 @@ internal class MediaFoundationPlayer2 : IDisposable
     {
         _isDisposing = true;
         // _isDisposing makes Statistics return null from this point on.
+        var engineShutDown = _mediaEngineEx != null;
         _mediaEngineEx?.Shutdown();
         _mediaEngineEx?.Dispose();
         _mediaEngineEx = null;
-        _mediaEngine?.Shutdown();
+        if (!engineShutDown)
+            _mediaEngine?.Shutdown();
         _mediaEngine?.Dispose();
         _mediaEngine = null;
         _byteStream?.Dispose();
@@ -295,7 +300,7 @@ internal class MediaFoundationPlayer2 : IDisposable
             return 0;
         }
 
-        var buff = _mediaEngineEx.Buffered;
+        using var buff = _mediaEngineEx.Buffered;
         double bufferedDuration = 0;
 
         for (var i = 0; i < buff.Length; i++)
@@ -339,7 +344,7 @@ internal class MediaFoundationPlayer2 : IDisposable
 
                     if (!string.IsNullOrEmpty(filePath))
                     {
-                        _mediaEngineEx?.SetSource(WebUtility.UrlDecode(filePath));
+                        _mediaEngineEx?.SetSource(Uri.UnescapeDataString(filePath));
                         _mediaEngineEx?.Load();
                     }
                     else
