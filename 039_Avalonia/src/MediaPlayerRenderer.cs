@@ -217,8 +217,9 @@ class MediaPlayerRenderer : MediaRenderer
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.TryGet(LogEventLevel.Error, LogArea.Visual)?.Log(this, "Failed to render frame: {Exception}", ex);
             }
         }
     }
