@@ -131,7 +131,7 @@ internal sealed class MetalSharedSurface : IAsyncDisposable
         // Only one submission runs at a time. A failed earlier submission is swallowed so that it
         // can't block later frames.
         var existingTask = _submitTask;
-        if (existingTask != null && !existingTask.IsCompleted)
+        while (existingTask != null && !existingTask.IsCompleted)
         {
             try
             {
@@ -140,6 +140,7 @@ internal sealed class MetalSharedSurface : IAsyncDisposable
             catch
             {
             }
+            existingTask = _submitTask;
         }
 
         // Checked again because DisposeAsync may run while the previous submission is being
@@ -199,7 +200,26 @@ internal sealed class MetalSharedSurface : IAsyncDisposable
     public void Suspend()
     {
         _showing = true;
+        var pending = _submitTask;
+        if (pending != null && !pending.IsCompleted && _presentingBuffer != null)
+        {
+            _ = DisposeAfterAsync(pending, _presentingBuffer);
+            _presentingBuffer = null;
+            return;
+        }
         DisposePresentingBuffer();
+    }
+
+    private static async Task DisposeAfterAsync(Task pending, PixelBuffer buffer)
+    {
+        try
+        {
+            await pending;
+        }
+        catch
+        {
+        }
+        buffer.Dispose();
     }
 
     public void Resume()
@@ -226,6 +246,17 @@ internal sealed class MetalSharedSurface : IAsyncDisposable
             return;
 
         _disposed = true;
+        var pendingTask = _submitTask;
+        if (pendingTask != null && !pendingTask.IsCompleted)
+        {
+            try
+            {
+                await pendingTask;
+            }
+            catch
+            {
+            }
+        }
         DisposePresentingBuffer();
 
         foreach (var importedImage in _importedImages.Values)
