@@ -37,6 +37,10 @@ internal sealed class NativeCallbackObserver : NativeObjectBase
         IntPtr context)
     {
         var observer = GetInstance<NativeCallbackObserver>(self);
+        if (observer is null)
+        {
+            return;
+        }
         // Key path and context are matched by handle, not by text. Registration must use this
         // exact key string and this object's handle as context, or notifications fall through to
         // the superclass.
