@@ -5,7 +5,7 @@ using System.Text;
 /// Sequential and packed, with fields in X, Y, Width, Height order.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, Pack = 1)]
-internal record struct NativeRect(float X, float Y, float Width, float Height)
+internal record struct NativeRect(double X, double Y, double Width, double Height)
 {
     /// <summary>
     /// Yields e.g. "CGRect { X = 1, Y = 2, Width = 3, Height = 4 }"; numbers use the current
