@@ -13,12 +13,12 @@ internal class NativeUrl : NativeObject
     /// URLWithString: returns nil for a malformed string, leaving the wrapper with a zero handle.
     /// </summary>
     public NativeUrl(NativeString url)
-        : this(MarshalInterop.objc_msgSend_ptr(NSUrlClass, SelectUrlWithString, url.Handle), true)
+        : this(MarshalInterop.objc_msgSend_ptr(NSUrlClass, SelectUrlWithString, url.Handle), false)
     {
     }
 
     public NativeUrl(string url)
-        : this(MarshalInterop.objc_msgSend_ptr(NSUrlClass, SelectUrlWithString, NativeString.FromString(url).Handle), true)
+        : this(MarshalInterop.objc_msgSend_ptr(NSUrlClass, SelectUrlWithString, NativeString.FromString(url).Handle), false)
     {
     }
 
