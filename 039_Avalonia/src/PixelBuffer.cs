@@ -86,6 +86,7 @@ internal partial class PixelBuffer : IDisposable
         if (_ownsHandle)
         {
             CVPixelBufferRelease(Handle);
+            _ownsHandle = false;
         }
     }
 }
