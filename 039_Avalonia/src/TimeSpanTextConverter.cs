@@ -28,8 +28,8 @@ internal class TimeSpanTextConverter : IValueConverter
     {
         if (value is string timeString)
         {
-            // Same three shapes Convert emits; unparsable or non-string input gives zero.
-            var formats = new[] { @"d\:hh\:mm\:ss", @"hh\:mm\:ss", @"mm\:ss" };
+            // Same shapes Convert emits, hour with or without its leading zero; unparsable or non-string input gives zero.
+            var formats = new[] { @"d\:hh\:mm\:ss", @"hh\:mm\:ss", @"h\:mm\:ss", @"mm\:ss" };
 
             if (TimeSpan.TryParseExact(timeString, formats, culture, out var result))
                 return result;
