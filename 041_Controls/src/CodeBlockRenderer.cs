@@ -29,8 +29,8 @@ internal sealed class CodeBlockRenderer : ObjectRenderer<CodeBlock>
     }
 
     /// <summary>
-    /// Appends every line as a single slice of the shared source text, from the start of the first
-    /// line to the end of the last non-empty line. Line breaks between lines stay in the text.
+    /// Appends each line up to the last non-empty line as its own slice of the shared source text,
+    /// with a line break between lines.
     /// </summary>
     private static void AppendLeafText(DocumentSnapshotBuilder builder, LeafBlock block)
     {
@@ -48,12 +48,12 @@ internal sealed class CodeBlockRenderer : ObjectRenderer<CodeBlock>
 
         // The slice is taken by ref, so the struct is read in place and not copied.
         ref var firstSlice = ref lines.Lines[0].Slice;
-        if (firstSlice.Text == null || firstSlice.Start > firstSlice.End)
+        if (firstSlice.Text == null)
         {
             return;
         }
 
-        var endIndex = firstSlice.End;
+        var lastIndex = 0;
 
         // Walks back from the end and skips trailing slices where Start > End, which are empty. If
         // all of them are empty, only the first line is used.
@@ -62,14 +62,26 @@ internal sealed class CodeBlockRenderer : ObjectRenderer<CodeBlock>
             ref var slice = ref lines.Lines[i].Slice;
             if (slice.Start <= slice.End)
             {
-                endIndex = slice.End;
+                lastIndex = i;
                 break;
             }
         }
 
-        // The length is inclusive, since End is the index of the last character. For example,
-        // Start 10 and End 14 gives 5 characters.
-        builder.AddText(firstSlice.Text.AsMemory(firstSlice.Start, endIndex - firstSlice.Start + 1));
+        for (var i = 0; i <= lastIndex; i++)
+        {
+            ref var slice = ref lines.Lines[i].Slice;
+            if (i > 0)
+            {
+                builder.AddText("\n".AsMemory());
+            }
+
+            if (slice.Text != null && slice.Start <= slice.End)
+            {
+                // The length is inclusive, since End is the index of the last character. For example,
+                // Start 10 and End 14 gives 5 characters.
+                builder.AddText(slice.Text.AsMemory(slice.Start, slice.End - slice.Start + 1));
+            }
+        }
     }
 
     /// <summary>
