@@ -683,7 +683,7 @@ internal sealed partial class MarkdownWriter
                     sb.Append(EscapeText(segment.Text2, atStart, escapePipe));
                     break;
                 case SegmentType.CodeInline:
-                    AppendCodeInline(sb, segment.Text2);
+                    AppendCodeInline(sb, escapePipe ? segment.Text2.Replace("|", "\\|", StringComparison.Ordinal) : segment.Text2);
                     break;
                 case SegmentType.Image:
                     AppendImageInline(sb, segment.Node!);
