@@ -191,11 +191,14 @@ public partial class ILoSession
 
         // The all-zero reports released everything on the host, so keys the user still holds are
         // sent again here.
-        if (keyboard.AnyPressed)
+        lock (inputLock)
             {
-            dvcChannel?.Send(IrcMessages.Build(
-                IrcMessages.Commands.KeyEvents,
-                keyboard.CurrentReport()));
+            if (keyboard.AnyPressed)
+                {
+                dvcChannel?.Send(IrcMessages.Build(
+                    IrcMessages.Commands.KeyEvents,
+                    keyboard.CurrentReport()));
+                }
             }
 
         return Task.CompletedTask;
