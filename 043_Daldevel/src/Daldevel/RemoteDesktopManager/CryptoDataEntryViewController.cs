@@ -63,7 +63,7 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.ShowOptionButton = false;
             // Continuous updates push every keystroke into DataEntry.BitcoinPrivateKey, so
             // OnBeforeOKClick validates the text as typed even if the field never lost focus.
-            pvPassword.TextField.Bind(new NSString("_value"), this, "DataEntry.BitcoinPrivateKey",
+            pvPassword.TextField.Bind(new NSString("value"), this, "DataEntry.BitcoinPrivateKey",
                 NSDictionary.FromObjectAndKey(NSNumber.FromBoolean(true), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
         }
 
