@@ -172,7 +172,7 @@ namespace Daldevel.RemoteDesktopManager
 			// Select the stored level before observing, so the popup matches the model when first
 			// shown.
 			SetDesktopScalingLevel (ConnectionModel.RDPConnection.DesktopScalingLevel);
-			ObservingHandler.StartObserving(this.ConnectionModel.RDPConnection, "DesktopScalingLevel", NSKeyValueObservingOptions.New, OnRDPOptimizeForRetinaDisplaysArrived);
+			ObservingHandler.StartObserving(this.ConnectionModel.RDPConnection, "OptimizeForRetinaDisplays", NSKeyValueObservingOptions.New, OnRDPOptimizeForRetinaDisplaysArrived);
 			// Called directly once so the scale factor enable state is right before any change
 			// arrives.
 			this.OnRDPOptimizeForRetinaDisplaysArrived ();
