@@ -127,11 +127,11 @@ namespace Daldevel.RemoteDesktopManager
                 ConnectionModel.DisableBitmapCache = false;
 				break;
 			case RDPNetworkConnectionType.LANsAbove_10Mbps:
-				ConnectionModel.DisableWallpaper = true;
-				ConnectionModel.FontSmoothing = false;
+				ConnectionModel.DisableWallpaper = false;
+				ConnectionModel.FontSmoothing = true;
 				ConnectionModel.DesktopComposition = true;
-				ConnectionModel.DisableFullWindowDrag = true;
-				ConnectionModel.DisableMenuAnims = true;
+				ConnectionModel.DisableFullWindowDrag = false;
+				ConnectionModel.DisableMenuAnims = false;
 				ConnectionModel.DisableThemes = false;
                 ConnectionModel.DisableBitmapCache = false;
 				break;
