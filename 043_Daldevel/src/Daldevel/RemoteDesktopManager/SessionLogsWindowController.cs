@@ -38,6 +38,7 @@ namespace Daldevel.RemoteDesktopManager
         bool recordingEnabled;
         bool recordingSelected;
         CancellationTokenSource cancellationTokenSource;
+        readonly object cancellationLock = new object();
         SessionLogsManager.SessionFile[] allLogs;
 
         #region Constructors
@@ -447,9 +448,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // Cancel the load still running for the previous selection so that its text is
                 // never written into txtLog after the newer one.
-                lock (cancellationTokenSource)
+                lock (cancellationLock)
                 {
-                    cancellationTokenSource.Cancel();
+                    cancellationTokenSource?.Cancel();
                     cancellationTokenSource = null;
                 }
             }
@@ -537,7 +538,7 @@ namespace Daldevel.RemoteDesktopManager
                         // Only the run that is still current clears the busy flag and publishes
                         // isRecording and tooLarge; a cancelled, older run leaves the flags to the
                         // newer one.
-                        lock (cancellationTokenSource)
+                        lock (cancellationLock)
                         {
                             if (cancellationTokenSource == currentCancellationToken)
                             {
@@ -701,7 +702,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                popover.Show(butSettings.View.Frame, butSettings.View, NSRectEdge.MaxYEdge);
+                popover.Show(butSettings.View.Bounds, butSettings.View, NSRectEdge.MaxYEdge);
             }
         }
 
