@@ -232,7 +232,7 @@ namespace Daldevel.RemoteDesktopManager
             }
 
             // Listen the changes in order to update the login fields
-            ObservingHandler.StartObserving(ConnectionModel, "AlwaysAskForPasswordValue", NSKeyValueObservingOptions.New, (keyPath, ofObject, change) =>
+            ObservingHandler.StartObserving(ConnectionModel, "credentialSourceModeValue", NSKeyValueObservingOptions.New, (keyPath, ofObject, change) =>
             {
                 // The new value arrives as an EnumValueModel; a null or non-model value disables
                 // login.
