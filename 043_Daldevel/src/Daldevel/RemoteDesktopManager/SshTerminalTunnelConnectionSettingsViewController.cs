@@ -289,7 +289,7 @@ namespace Daldevel.RemoteDesktopManager
 
             this.psRemotePort.Bind(new NSString("host"), this, "portForward.destination", ObjectHelper.NSDictionaryEmpty);
             this.psRemotePort.Bind(new NSString("enabled"), this, "vpnEnabled", ObjectHelper.NSDictionaryEmpty);
-            this.psRemotePort.Bind(new NSString("hidden"), this, "isDynamic", NSDictionary.FromObjectAndKey(AppkitConstants.NSNegateBooleanTransformerName, AppkitConstants.NSValueTransformerNameBindingOption));
+            this.psRemotePort.Bind(new NSString("hidden"), this, "isDynamic", ObjectHelper.NSDictionaryEmpty);
             this.psRemotePort.DefaultPort = 3389;
 
             this.ObservingHandler.StartObserving(ConnectionModel, "CredentialSourceModeValue", NSKeyValueObservingOptions.New, Handler_ObserveValue);
@@ -301,17 +301,17 @@ namespace Daldevel.RemoteDesktopManager
             // current IsVpn value.
             this.UnifiedPrivateKeyHidden = (true == ConnectionModel.VPN.UseUnifiedVPN) ? false : this.IsVpn;
 
-            // This observes this controller's own PortForward key. It fires only through the
+            // This observes this controller's own portForward key. It fires only through the
             // PortForward setter, and not when _portForward is assigned directly.
-            this.ObservingHandler.StartObserving(this, nameof(PortForward), NSKeyValueObservingOptions.New, OnChangePortForwardMode);
+            this.ObservingHandler.StartObserving(this, "portForward", NSKeyValueObservingOptions.New, OnChangePortForwardMode);
 
             // The Initial option makes the handler run once at registration, so the algorithm
             // support button starts in the right state without a separate call.
             this.ObservingHandler.StartObserving(ConnectionModel.Terminal, nameof(TerminalConnection.AlgorithmSupportMode), NSKeyValueObservingOptions.Initial, OnChangeSupportMode);
 
             // This runs last because the port fields above are already bound to PortForward and
-            // the observer is registered. _portForward is assigned without notification, so
-            // bindings see the value when they next read it.
+            // the observer is registered. PortForward is assigned through its setter, so bindings
+            // and observers are told about the value.
             this.SetPortForwardProperty();
         }
 
@@ -667,15 +667,15 @@ namespace Daldevel.RemoteDesktopManager
 
             // The active port forward is the unified one unless this is a VPN entry with separate
             // macOS values. Bindings read PortForward, so this choice decides which pair of values
-            // the local and remote port fields edit. The backing field is set directly, so no
-            // change notification for portForward is raised here.
-            this._portForward = (this.ConnectionModel.VPN.UseUnifiedVPN || !this.IsVpn) ? this.PortForwardUnified : this.PortForwardMac;
+            // the local and remote port fields edit. The setter is used, so a change
+            // notification for portForward is raised here.
+            this.PortForward = (this.ConnectionModel.VPN.UseUnifiedVPN || !this.IsVpn) ? this.PortForwardUnified : this.PortForwardMac;
         }
 
         private void OnChangePortForwardMode(String keyPath, NSObject ofObject, NSDictionary change)
         {
-            // This throws if PortForward is still null. The dynamic mode hides the local port
-            // field and shows the remote one through the isDynamic bindings.
+            // This throws if PortForward is still null. The dynamic mode hides the local and
+            // remote port fields through the isDynamic bindings.
             this.IsDynamic = this.PortForward.PortForward.Mode == PortForwardMode.Dynamic;
         }
 
@@ -685,16 +685,16 @@ namespace Daldevel.RemoteDesktopManager
             {
                 this.VpnConfiguration = this.ConnectionModel.VPN;
                 this.VpnTerminalConfiguration = this.ConnectionModel.Terminal;
-                // Assigning the field skips WillChangeValue and DidChangeValue, so the port fields
-                // bound to PortForward.Source and PortForward.Destination are not told about the
-                // switch, and isDynamic is not recomputed.
-                this._portForward = PortForwardUnified;
+                // Assigning through the setter raises WillChangeValue and DidChangeValue, so the
+                // port fields bound to PortForward.Source and PortForward.Destination are told
+                // about the switch, and isDynamic is recomputed.
+                this.PortForward = PortForwardUnified;
             }
             else
             {
                 this.VpnConfiguration = this.ConnectionModel.VPNMac;
                 this.VpnTerminalConfiguration = this.ConnectionModel.TerminalMac;
-                this._portForward = PortForwardMac;
+                this.PortForward = PortForwardMac;
             }
 
             // The smartcard PIN field is bound to this value as its enabled state. It is true only
