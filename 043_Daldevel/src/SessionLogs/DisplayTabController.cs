@@ -157,6 +157,7 @@ namespace SessionLogs
 
             this.Connection.AddObserver(this, "ObserverChanged", NSKeyValueObservingOptions.New, IntPtr.Zero); 
             this.Connection.AddObserver(this, "CredentialType", NSKeyValueObservingOptions.New, IntPtr.Zero);
+            this.Connection.AddObserver(this, "DesktopSize", NSKeyValueObservingOptions.New, IntPtr.Zero);
             // Initial makes KVO call ObserveValue once right away, so availability is worked out
             // again as soon as this observer is registered.
             this.Connection.RemoteDesktopSettings.AddObserver(this, "ScreenMode", NSKeyValueObservingOptions.Initial, IntPtr.Zero); 
@@ -170,7 +171,7 @@ namespace SessionLogs
         }
 
         /// <summary>
-        /// Removes the same four observers that AwakeFromNib adds, on the same objects. If an
+        /// Removes the same five observers that AwakeFromNib adds, on the same objects. If an
         /// addition in AwakeFromNib is changed, this list must change with it.
         /// </summary>
         protected override void Dispose(bool disposing)
@@ -178,6 +179,7 @@ namespace SessionLogs
             // Cleanup your observers
             this.Connection.RemoveObserver(this, "ObserverChanged");
             this.Connection.RemoveObserver(this, "CredentialType");
+            this.Connection.RemoveObserver(this, "DesktopSize");
             this.Connection.RemoteDesktopSettings.RemoveObserver(this, "ScreenMode");
             this.Connection.RemoveObserver(this, "ScreenColor");
 
@@ -200,13 +202,13 @@ namespace SessionLogs
 
             if (observed == this.Connection)
             {
-                if (keyPath == "CredentialType")
+                if (keyPath == "CredentialType" || keyPath == "DesktopSize")
                 {
-                    CandidateSession newValue = change[ChangeKeys.NewKey] as CandidateSession;
+                    var newValue = this.Connection.DesktopSize;
                     this.UpdateScreenColorsAvailablilty();
                     this.CustomSizeEnabled = newValue != null && newValue.Value == 20;
-                    // Uses the new value from the change dictionary instead of reading it again
-                    // from the connection. A null new value turns both options off.
+                    // Reads the desktop size from the connection. A null desktop size turns both
+                    // options off.
                     this.FitEmbeddedEnabled = this.Connection.UseCredentialSSPI && newValue != null && newValue.Value == 0;
                     return;
                 }
