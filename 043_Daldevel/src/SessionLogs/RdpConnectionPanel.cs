@@ -261,7 +261,7 @@ namespace SessionLogs
 			connection.Span = Connection.Descriptor.Span;
 			connection.RDP.MultiMonitors = Connection.Descriptor.RDP.MultiMonitors;
 			connection.RDP.UseWinposstr = Connection.Descriptor.RDP.UseWinposstr;
-			connection.RDP.AccomodateWindowChromeMac = Connection.Descriptor.RDP.UseWinposstr;
+			connection.RDP.AccomodateWindowChromeMac = Connection.Descriptor.RDP.AccomodateWindowChromeMac;
 			connection.RDP.Winposstr = Connection.Descriptor.RDP.Winposstr;
 			
 			connection.ScreenColor = Connection.Descriptor.ScreenColor;
