@@ -165,7 +165,7 @@ namespace SessionLogs
             {
                 if ((string)keyPath == "UseCurrentCredential")
                 {
-                    var newValue = change[ChangeKeys.NewKey] as CandidateSession;
+                    var newValue = DataContext.CredentialConnectionModeCore;
 
                     // Login is enabled only in the default credential mode; in batch edit it
                     // additionally requires EditLogonInBatch. A null value disables it.
