@@ -637,7 +637,7 @@ namespace SessionLogs {
             else {
                 VpnConfiguration = base.Context.MacVpn;
                 VpnTerminalConfiguration = base.Context.MacTerminal;
-                PortForward = PortForwardMac;
+                PortForward = (IsVpn ? PortForwardMac : PortForwardUnified);
             }
             // Same hiding rule as in AwakeFromNib and IsVpn. It runs after PortForward is switched
             // so that bindings see the new forward and the new visibility together.
