@@ -29,6 +29,7 @@ namespace SessionLogs
     public sealed class OverrideTabViewController : NativeViewController
     {
         private bool _enableCustomScreenSize;
+        private bool _observingScalingLevel;
 
         public OverrideTabViewController(IntPtr handle) : base(handle)
         {
@@ -104,12 +105,17 @@ namespace SessionLogs
 
             EnableCustomScreenSize = model.rdpSettings.scalingLevel == 20;
             model.AddObserver(this, (NSString)"scalingLevel", NSKeyValueObservingOptions.New, IntPtr.Zero);
+            _observingScalingLevel = true;
         }
 
 
         protected override void Dispose(bool disposing)
         {
-            model.RemoveObserver(this, "scalingLevel", IntPtr.Zero);
+            if (disposing && _observingScalingLevel)
+            {
+                _observingScalingLevel = false;
+                model.RemoveObserver(this, "scalingLevel", IntPtr.Zero);
+            }
             base.Dispose(disposing);
         }
 
