@@ -111,9 +111,9 @@ namespace SessionLogs
                 // needlessly.
                 if (value != loggingEnabled)
                 {
-                    WillChangeValue(nameof(LoggingEnabled));
+                    WillChangeValue("loggingEnabled");
                     loggingEnabled = value;
-                    DidChangeValue(nameof(LoggingEnabled));
+                    DidChangeValue("loggingEnabled");
                 }
 
                 // The setting is saved only when it differs from the stored preference. This keeps
@@ -138,9 +138,9 @@ namespace SessionLogs
             {
                 if (value != recordingEnabled)
                 {
-                    WillChangeValue(nameof(RecordingEnabled));
+                    WillChangeValue("recordingEnabled");
                     recordingEnabled = value;
-                    DidChangeValue(nameof(RecordingEnabled));
+                    DidChangeValue("recordingEnabled");
                 }
 
                 if (recordingEnabled != Preferences.SessionPreferences.EnableSessionRecording)
@@ -159,9 +159,9 @@ namespace SessionLogs
             get => recordingSelected;
             set
             {
-                this.WillChangeValue(nameof(RecordingSelected));
+                this.WillChangeValue("recordingSelected");
                 recordingSelected = value;
-                this.DidChangeValue(nameof(RecordingSelected));
+                this.DidChangeValue("recordingSelected");
             }
         }
 
@@ -471,7 +471,7 @@ namespace SessionLogs
                     cancelToken.ThrowIfCancellationRequested();
                     // Recordings have no text preview. The flag lets bindings show other content
                     // instead.
-                    this.RecordingSelected = logEntry.Type == SessionFileManager.FileType.Recording;
+                    MainThread.Invoke(() => this.RecordingSelected = logEntry.Type == SessionFileManager.FileType.Recording, false);
                     if (this.RecordingSelected)
                     {
                         return;
@@ -823,7 +823,17 @@ namespace SessionLogs
                                 }
 
                                 // The whole file is read into memory for the attachment.
-                                var datas = File.ReadAllBytes(url.Path);
+                                byte[] datas;
+                                try
+                                {
+                                    datas = File.ReadAllBytes(url.Path);
+                                }
+                                catch (Exception exception)
+                                {
+                                    ErrorLogger.ManageException(exception);
+                                    email = string.Empty;
+                                    continue;
+                                }
 
                                 attachments.Add(new RDMOEmailAttachment()
                                 {
