@@ -215,7 +215,7 @@ namespace SessionLogs
             browseWindow.LoadConnectionPath(Mode.Session.SSHGatewayRemotePath, ConnectionRegistry.DefaultDataSource);
             if (DialogPresenter.ShowDialog(browseWindow) == System.Windows.Forms.DialogResult.OK)
             {
-                Mode.Session.SSHGatewayInitialRemoteFilePath = browseWindow.ConnectionPath;
+                Mode.Session.SSHGatewayRemotePath = browseWindow.ConnectionPath;
             }
         }
 
@@ -231,7 +231,7 @@ namespace SessionLogs
         [Action("butGatewaySelectFromListClick:")]
         private void GatewaySelectFromListClicked(NSObject sender)
         {
-            var connection = AppSettings.CredentialStore.GetRepositoryEntry(Mode.Connection, ConnectionRegistry.Decrypt(Mode.Session.SSHGatewayCredentialRepositoryKey), Mode.Session.SSHGatewayCredentialConnectionID = string.Empty, Mode.Session.SSHGatewayCredentialApplicationKey);
+            var connection = AppSettings.CredentialStore.GetRepositoryEntry(Mode.Connection, ConnectionRegistry.Decrypt(Mode.Session.SSHGatewayCredentialRepositoryKey), Mode.Session.SSHGatewayCredentialConnectionID, Mode.Session.SSHGatewayCredentialApplicationKey);
             // A cancelled or failed lookup leaves the stored ID and key unchanged.
             if (connection == null || !connection.Result)
             {
