@@ -170,9 +170,9 @@ public class Image : IDisposable
 			return false;
 		}
 
-		// With owner false, Dispose frees only the image struct, not the pixel data read from the
-		// caller's buffer.
-		image!.owner = false; /* ownership of the buffer is managed externally, it must not be freed here! */
+		// The native reader allocates its own pixel data, so Dispose frees it together with the
+		// image struct.
+		image!.owner = true; /* the decoded pixel data is owned by this image, not by the caller's buffer */
 		if (Ffi.winpr_image_read_buffer(image.handle, buffer.Handle, buffer.Length) > 0)
 		{
 			return true;
