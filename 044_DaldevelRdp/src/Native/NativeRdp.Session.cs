@@ -709,7 +709,8 @@ public partial class NativeRdp : IDisposable
     {
         if (clipboardChannel is CliprdrImpl clip)
         {
-            var data = clip.Clipboard.GetData(NativeMethods.ERRCONNECT_CONNECT_TRANSPORT_FAILED);
+            // 13 is the standard CF_UNICODETEXT clipboard format id.
+            var data = clip.Clipboard.GetData(13);
             if (data is null) return;
             // The data is decoded as UTF-16 and cut at the first zero character, which drops the
             // terminator and anything after it.
@@ -820,10 +821,11 @@ public partial class NativeRdp : IDisposable
                 this.clipboardChannel.OnClipboardOperationFailed -= OnClipboardOperationFailedEventHandler;
             }
 
-            // The field is disposed but keeps its reference, so the type checks in SendClipboard
-            // and SetClipboard still see the disposed instance.
+            // The field is disposed and cleared, so the type checks in SendClipboard and
+            // SetClipboard no longer see the disposed instance.
             channelDisconnected = this.clipboardChannel is not null;
             this.clipboardChannel?.Dispose();
+            this.clipboardChannel = null;
         }
 
         return (uint) (channelDisconnected ? 1 : 0);
