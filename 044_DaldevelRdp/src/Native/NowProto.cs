@@ -15,8 +15,8 @@ internal struct NowProtoClientContext
 {
 	internal IntPtr handle;
 	internal IntPtr custom;
-	[MarshalAs(UnmanagedType.FunctionPtr)]
+	[MarshalAs(UnmanagedType.SysInt)]
 	internal IntPtr Write;
-	[MarshalAs(UnmanagedType.FunctionPtr)]
+	[MarshalAs(UnmanagedType.SysInt)]
 	internal IntPtr Read;
 }
