@@ -384,7 +384,7 @@ namespace Daldevel.Rdp.Native
                 }
 
                 clipboardBuffer = ClipboardBuffer.WithLength(size);
-                srcData.CopyTo(clipboardBuffer.Handle, (int)size, (int)size);
+                srcData.CopyTo(clipboardBuffer.Handle, (int)size, data.Length);
                 Marshal.WriteByte(clipboardBuffer.Handle, (int)size - 1, 0);
             }
 
@@ -730,7 +730,7 @@ namespace Daldevel.Rdp.Native
                     return false;
                 }
 
-                if (SupportLargeFiles)
+                if (!SupportLargeFiles)
                 {
                     if (Utilities.HighDWORD(size) > 0 || Utilities.LowDWORD(size) >= MAX_FILE_SIZE) {
                         NativeRdp.WLog_DBG(Tag, $"cliprdr does not support files over 2GB");
@@ -762,9 +762,9 @@ namespace Daldevel.Rdp.Native
         {
             var result = new List<(string file, CLIPRDR_FILEDESCRIPTOR fileDescriptor)>();
 
-            try
+            foreach (string fileDrop in fileDropList)
             {
-                foreach (string fileDrop in fileDropList)
+                try
                 {
                     if (File.GetAttributes(fileDrop).HasFlag(FileAttributes.Directory))
                     {
@@ -788,10 +788,10 @@ namespace Daldevel.Rdp.Native
                         }
                     }
                 }
-            }
-            catch (Exception e)
-            {
-                NativeRdp.WLog_DBG(Tag, $"failed to process file drop list: {e}");
+                catch (Exception e)
+                {
+                    NativeRdp.WLog_DBG(Tag, $"failed to process file drop list: {e}");
+                }
             }
 
             return result;
@@ -1145,7 +1145,7 @@ namespace Daldevel.Rdp.Native
                         if (e != null)
                         {
                             NativeRdp.WLog_WARN(Tag, $"Failed to seek handle ({e})");
-                            return (ChannelError)SendFileContentsResponse(response);
+                            return (ChannelError)SendFileContentsResponseError(fileContentsRequest.streamId);
                         }
 
                         using (var data = handle.Read(fileContentsRequest.cbRequested, ref e))
@@ -1153,7 +1153,7 @@ namespace Daldevel.Rdp.Native
                             if (e != null)
                             {
                                 NativeRdp.WLog_WARN(Tag, $"Failed to read from handle ({e})");
-                                return (ChannelError)SendFileContentsResponse(response);
+                                return (ChannelError)SendFileContentsResponseError(fileContentsRequest.streamId);
                             }
 
                             response.cbRequested = (uint)data.Length;
