@@ -49,6 +49,12 @@ namespace Daldevel.Rdp
         /// </summary>
         private static readonly Dictionary<IntPtr, RdpSession> sessionByContext = new Dictionary<IntPtr, RdpSession>();
 
+        private static bool TryGetSession(IntPtr context, out RdpSession session)
+        {
+            lock (sessionByContext)
+                return sessionByContext.TryGetValue(context, out session);
+        }
+
         public delegate void ChannelDataReceivedEventHandler(RdpSession session, string channelName, string data);
         public delegate bool AuthenticationEventHandler(ref string username, ref string password, ref string domain);
         public delegate void DesktopSizeChangedEventHandler(int width, int height);
@@ -104,7 +110,8 @@ namespace Daldevel.Rdp
             }
 
             // Dictionary.Add throws if the same context pointer is already mapped.
-            sessionByContext.Add(this.context, this);
+            lock (sessionByContext)
+                sessionByContext.Add(this.context, this);
 
             // A size of zero or below falls back to 1024x768, and the renderer is resized to match
             // before the buffer handle is passed to native code.
@@ -148,7 +155,8 @@ namespace Daldevel.Rdp
         {
             this.UnregisterCallbacks();
             NativeRdp.Disconnect(this.context);
-            sessionByContext.Remove(this.context);
+            lock (sessionByContext)
+                sessionByContext.Remove(this.context);
         }
 
         private void RegisterCallbacks()
@@ -185,13 +193,13 @@ namespace Daldevel.Rdp
         /// </summary>
         private static bool GatewayAuthenticateCallback(IntPtr context, ref string username, ref string password, ref string domain)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return false;
+            if (!TryGetSession(context, out RdpSession session)) return false;
             return session.OnGatewayAuthentication?.Invoke(ref username, ref password, ref domain) ?? false;
         }
 
         private static bool AuthenticateCallback(IntPtr context, ref string username, ref string password, ref string domain)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return false;
+            if (!TryGetSession(context, out RdpSession session)) return false;
             return session.OnAuthentication?.Invoke(ref username, ref password, ref domain) ?? false;
         }
 
@@ -201,7 +209,7 @@ namespace Daldevel.Rdp
         /// </summary>
         private static void ClipboardUpdateCallback(IntPtr context, IntPtr buffer, int length)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return;
+            if (!TryGetSession(context, out RdpSession session)) return;
             session.OnServerClipboard?.Invoke(Marshal.PtrToStringAuto(buffer, length - 1));
         }
 
@@ -211,19 +219,19 @@ namespace Daldevel.Rdp
         /// </summary>
         private static void DefaultCursorCallback(IntPtr context)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return;
+            if (!TryGetSession(context, out RdpSession session)) return;
             (session as IRdpCursorHandler)?.SetDefaultCursor();
         }
 
         private static IntPtr FreeCursorCallback(IntPtr context, uint id)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return IntPtr.Zero;
+            if (!TryGetSession(context, out RdpSession session)) return IntPtr.Zero;
             return (session as IRdpCursorHandler)?.FreeCursor(id) ?? IntPtr.Zero;
         }
 
         private static void NewCursorCallback(IntPtr context, uint id, IntPtr data, int x, int y, int w, int h, int hotX, int hotY)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return;
+            if (!TryGetSession(context, out RdpSession session)) return;
             (session as IRdpCursorHandler)?.RegisterNewCursor(id, data, x, y, w, h, hotX, hotY);
         }
 
@@ -232,7 +240,7 @@ namespace Daldevel.Rdp
         /// </summary>
         private static IntPtr DesktopSizeChangedCallback(IntPtr context, int width, int height)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return IntPtr.Zero;
+            if (!TryGetSession(context, out RdpSession session)) return IntPtr.Zero;
             return IntPtr.Zero;
         }
 
@@ -242,38 +250,38 @@ namespace Daldevel.Rdp
         /// </summary>
         private static void ChannelReceivedDataCallback(IntPtr context, string channelName, IntPtr buffer, uint size)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return;
+            if (!TryGetSession(context, out RdpSession session)) return;
 
             var data = Marshal.PtrToStringUni(buffer, (int)size / 2);
         }
 
         private static void SetCursorCallback(IntPtr context, uint id)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return;
+            if (!TryGetSession(context, out RdpSession session)) return;
             (session as IRdpCursorHandler)?.SetCursor(id);
         }
 
         private static void ErrorCallback(IntPtr context, int code)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return;
+            if (!TryGetSession(context, out RdpSession session)) return;
             session.OnError?.Invoke(code);
         }
 
         private static void RegionUpdatedCallback(IntPtr context, int x, int y, int width, int height)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return;
+            if (!TryGetSession(context, out RdpSession session)) return;
             session.Renderer.UpdateRegion(x, y, width, height);
         }
 
         private static bool VerifyCertificateCallback(IntPtr context, string subject, string issuer, string fingerprint)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return false;
+            if (!TryGetSession(context, out RdpSession session)) return false;
             return session.OnVerifyCertificate?.Invoke(subject, issuer, fingerprint) ?? false;
         }
 
         private static bool VerifyX509CertificateCallback(IntPtr context, IntPtr data, int length, string hostname, int port, uint flags)
         {
-            if (!sessionByContext.TryGetValue(context, out RdpSession session)) return false;
+            if (!TryGetSession(context, out RdpSession session)) return false;
             return session.OnVerifyX509Certificate?.Invoke(Marshal.PtrToStringAuto(data, length), hostname, port, flags) ?? false;
         }
 
