@@ -362,7 +362,7 @@ internal sealed partial class DocumentLayoutBuilder
                 right = Math.Max(right, cellBorder.Right);
             }
 
-            if (cell.Row + cell.RowSpan == rowCount)
+            if (cell.Row + cell.RowSpan >= rowCount)
             {
                 bottom = Math.Max(bottom, cellBorder.Bottom);
             }
