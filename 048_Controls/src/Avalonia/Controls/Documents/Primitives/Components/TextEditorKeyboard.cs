@@ -141,7 +141,7 @@ public sealed partial class TextEditorKeyboard : TextViewKeyboard
 
             case Key.Tab when !IsReadOnly:
             {
-                var direction = hasShift ? DeleteDirection.Forward : DeleteDirection.Backward;
+                var direction = hasShift ? DeleteDirection.Backward : DeleteDirection.Forward;
                 if (TryDeleteTableSelection(direction, hasShift))
                 {
                     e.Handled = true;
