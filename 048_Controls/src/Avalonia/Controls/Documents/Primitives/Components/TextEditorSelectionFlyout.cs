@@ -211,7 +211,7 @@ public sealed class TextEditorSelectionFlyout : TextViewComponentBase
         flyout.PlacementGravity = placeAbove ? PopupGravity.Top : PopupGravity.Bottom;
         flyout.HorizontalOffset = -6;
         // Offset sign follows the side: the gap is 8 either above or below the selection.
-        flyout.VerticalOffset = placeAbove ? ToolbarGap : -ToolbarGap;
+        flyout.VerticalOffset = placeAbove ? -ToolbarGap : ToolbarGap;
         // FlipY lets the positioner move the toolbar to the other side when the chosen side is
         // clipped.
         flyout.PlacementConstraintAdjustment =
