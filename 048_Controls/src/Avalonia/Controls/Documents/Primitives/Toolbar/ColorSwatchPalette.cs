@@ -181,11 +181,13 @@ public class ColorSwatchPalette : TemplatedControl
     private void OnFillClicked(object? sender, RoutedEventArgs e)
     {
         RaiseEvent(new ColorSwatchSelectedEventArgs(ColorSelectedEvent, _lastFillColor));
+        UpdateToggleStates();
     }
 
     private void OnNoFillClicked(object? sender, RoutedEventArgs e)
     {
         RaiseEvent(new ColorSwatchSelectedEventArgs(ColorSelectedEvent, null));
+        UpdateToggleStates();
     }
 
     /// <summary>
