@@ -152,9 +152,9 @@ public abstract class ColorTool : ActionTool
             else
             {
                 IsUnset = true;
-                // With no color, the local value is cleared so SelectedColor falls back to its
-                // default, and IsUnset tells subclasses the default is not a real reading.
-                ClearValue(SelectedColorProperty);
+                // With no color, SelectedColor is set back to its default without removing any
+                // binding, and IsUnset tells subclasses the default is not a real reading.
+                SetCurrentValue(SelectedColorProperty, default(Avalonia.Media.Color));
             }
 
             OnSelectedColorRefreshed(currentColor);
