@@ -80,7 +80,7 @@ public class ComboBoxTool : ActionTool
         }
         else if (change.Property == ItemsSourceProperty && _comboBox != null)
         {
-            _comboBox.ItemsSource = ItemsSource;
+            InitializeItemsSource();
         }
         else if (change.Property == ItemTemplateProperty && _comboBox != null)
         {
