@@ -59,6 +59,16 @@ internal sealed class DifferentFirstPageAction : EditorAction, IToggleAction
                 // The band is removed only after editing has left it.
                 bands.Remove(first);
             }
+            // The active section's own first-page header and footer count as on, so clear them too.
+            if (PageBandHelpers.GetActiveSection(host) is { } section)
+            {
+                var active = PageBandHelpers.GetActivePageBand(host);
+                if (active is not null
+                    && (ReferenceEquals(active, section.FirstPageHeader) || ReferenceEquals(active, section.FirstPageFooter)))
+                    host.ActivateDocument(null, null);
+                section.FirstPageHeader = null;
+                section.FirstPageFooter = null;
+            }
         }
     }
 }
