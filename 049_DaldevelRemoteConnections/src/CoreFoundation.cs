@@ -14,8 +14,13 @@ namespace Daldevel.RemoteConnections
         /// </summary>
         public static readonly int kCFNumberSInt32Type = 3;
 
-        [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation")]
-        public static extern int CFNumberGetValue(IntPtr number, int type, out int val);
+        [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFNumberGetValue")]
+        private static extern byte CFNumberGetValueNative(IntPtr number, int type, out int val);
+
+        public static int CFNumberGetValue(IntPtr number, int type, out int val)
+        {
+            return CFNumberGetValueNative(number, type, out val);
+        }
 
         [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation")]
         public static extern int CFRelease(IntPtr obj);
