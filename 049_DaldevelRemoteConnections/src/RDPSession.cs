@@ -14,7 +14,7 @@ namespace Daldevel.RemoteConnections
 		/// <summary>
 		/// Delegates are held in static fields so the garbage collector keeps them alive while
 		/// native code holds their function pointers; each Connect overwrites them with the same
-		/// static methods or instance targets.
+		/// static methods, while the cursor delegates are created once and then kept.
 		/// </summary>
 		private static NativeRdp.AuthenticateCallback authenticateCallback;
 		private static NativeRdp.ClipboardUpdateCallback clipboardUpdateCallback;
@@ -118,7 +118,7 @@ namespace Daldevel.RemoteConnections
 
 		/// <summary>
 		/// Native callbacks look up their session by instance pointer; entries are added in Connect
-		/// and removed when the update loop ends.
+		/// and removed when the update loop ends or the native connect fails.
 		/// </summary>
 		private static readonly Dictionary<IntPtr, RDPSession> SessionsByContext = new Dictionary<IntPtr, RDPSession>();
 
@@ -177,12 +177,16 @@ namespace Daldevel.RemoteConnections
 
 			if (Instance == IntPtr.Zero)
 			{
+				MemoryBuffer.Dispose();
 				return int.MaxValue;
 			}
 
 			// Registration comes before any callback is installed, so a callback fired during
 			// connect already finds this session.
-			SessionsByContext.Add(Instance, this);
+			lock (SessionsByContext)
+			{
+				SessionsByContext.Add(Instance, this);
+			}
 
 			NativeRdp.SetInitialBuffer(Instance, MemoryBuffer.Handle);
 			NativeRdp.SetPaths(Instance, Environment.GetFolderPath(Environment.SpecialFolder.Personal));
@@ -244,10 +248,10 @@ namespace Daldevel.RemoteConnections
 			clipboardUpdateCallback = OnClipboardUpdateCallback;
 			verifyCertificateCallback = OnVerifyCertificateCallback;
 			verifyX509CertificateCallback = OnVerifyX509CertificateCallback;
-			newCursorCallback = OnNewCursorCallback;
-			freeCursorCallback = OnFreeCursorCallback;
-			setCursorCallback = OnSetCursorCallback;
-			defaultCursorCallback = OnDefaultCursorCallback;
+			newCursorCallback = newCursorCallback ?? new NativeRdp.NewCursorCallback(OnNewCursorCallback);
+			freeCursorCallback = freeCursorCallback ?? new NativeRdp.FreeCursorCallback(OnFreeCursorCallback);
+			setCursorCallback = setCursorCallback ?? new NativeRdp.SetCursorCallback(OnSetCursorCallback);
+			defaultCursorCallback = defaultCursorCallback ?? new NativeRdp.DefaultCursorCallback(OnDefaultCursorCallback);
 
 			NativeRdp.SetOnRegionUpdated(Instance, regionUpdatedCallback);
 			NativeRdp.SetOnDesktopSizeChanged(Instance, desktopSizeChangedCallback);
@@ -276,7 +280,12 @@ namespace Daldevel.RemoteConnections
 			if (NativeRdp.Connect(Instance) <= 0)
 			{
 				int code = GetLastError();
+				lock (SessionsByContext)
+				{
+					SessionsByContext.Remove(Instance);
+				}
 				NativeRdp.FreeInstance(Instance);
+				MemoryBuffer.Dispose();
 
 				if (code != 0)
 				{
@@ -292,9 +301,9 @@ namespace Daldevel.RemoteConnections
 
 		private void OnNewCursorCallback(IntPtr instance, uint id, IntPtr data, int x, int y, int w, int h, int hotX, int hotY)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return;
 
 			if (session.OnNewCursor != null)
 			{
@@ -304,9 +313,9 @@ namespace Daldevel.RemoteConnections
 
 		private void OnDefaultCursorCallback(IntPtr instance)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return;
 
 			if (session.OnDefaultCursor != null)
 			{
@@ -316,9 +325,9 @@ namespace Daldevel.RemoteConnections
 
 		private void OnSetCursorCallback(IntPtr instance, uint id)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return;
 
 			if (session.OnSetCursor != null)
 			{
@@ -328,9 +337,9 @@ namespace Daldevel.RemoteConnections
 
 		private IntPtr OnFreeCursorCallback(IntPtr instance, uint id)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return IntPtr.Zero;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return IntPtr.Zero;
 
 			if (session.OnFreeCursor != null)
 			{
@@ -407,6 +416,16 @@ namespace Daldevel.RemoteConnections
 			return NativeRdp.GetLastError(Instance);
 		}
 
+		private static RDPSession FindSession(IntPtr instance)
+		{
+			lock (SessionsByContext)
+			{
+				RDPSession session;
+				SessionsByContext.TryGetValue(instance, out session);
+				return session;
+			}
+		}
+
 		#endregion
 
 		#region CallBack
@@ -414,18 +433,18 @@ namespace Daldevel.RemoteConnections
 		private static bool OnAuthenticateCallback(IntPtr instance, ref string username, ref string password,
 			ref string domain)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return false;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return false;
 			bool result = (session.OnAuthentication != null && session.OnAuthentication(ref username, ref password, ref domain));
 			return result;
 		}
 
 		private static void OnChannelReceivedDataCallback(IntPtr instance, string channelName, IntPtr buffer, uint size)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return;
 			// The size is in bytes of UTF-16 data, so it is halved to get characters: 20 bytes
 			// become 10 chars.
 			string data = System.Runtime.InteropServices.Marshal.PtrToStringUni(buffer, (int) size/2);
@@ -446,9 +465,9 @@ namespace Daldevel.RemoteConnections
 
 		private static void OnClipboardUpdateCallback(IntPtr instance, IntPtr buffer, int length)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return;
 
 			if (session.OnServerClipboard == null) return;
 
@@ -470,9 +489,9 @@ namespace Daldevel.RemoteConnections
 		/// </summary>
 		private static IntPtr OnDesktopSizeChangedCallback(IntPtr instance, int width, int height)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return IntPtr.Zero;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return IntPtr.Zero;
 
 			session.Width = width;
 			session.Height = height;
@@ -492,9 +511,9 @@ namespace Daldevel.RemoteConnections
 
 		private static void OnErrorCallback(IntPtr instance, int code)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return;
 
 			if (session.OnError != null)
 			{
@@ -505,18 +524,18 @@ namespace Daldevel.RemoteConnections
 		private static bool OnGatewayAuthenticateCallback(IntPtr instance, ref string username,
 			ref string password, ref string domain)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return false;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return false;
 			bool result = (session.OnGatewayAuthentication != null && session.OnGatewayAuthentication(ref username, ref password, ref domain));
 			return result;
 		}
 
 		private static void OnRegionUpdatedCallback(IntPtr instance, int x, int y, int width, int height)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return;
 
 			if (session.OnRegionUpdated != null)
 			{
@@ -527,9 +546,9 @@ namespace Daldevel.RemoteConnections
 		private static bool OnVerifyCertificateCallback(IntPtr instance, string subject, string issuer,
 			string fingerprint)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return false;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return false;
 			bool result = (session.OnVerifyCertificate != null && session.OnVerifyCertificate(subject, issuer, fingerprint));
 			return result;
 		}
@@ -537,9 +556,9 @@ namespace Daldevel.RemoteConnections
 		private static bool OnVerifyX509CertificateCallback(IntPtr instance, IntPtr data,
 			int length, string hostname, int port, uint flags)
 		{
-			if (!SessionsByContext.ContainsKey(instance)) return false;
+			RDPSession session = FindSession(instance);
 
-			RDPSession session = SessionsByContext[instance];
+			if (session == null) return false;
 
 			if (session.OnVerifyX509Certificate == null)
 			{
@@ -561,7 +580,7 @@ namespace Daldevel.RemoteConnections
 		{
 			if (SessionsByContext != null && SessionsByContext.Count > 0)
 			{
-				RDPSession session = SessionsByContext[this.Instance];
+				RDPSession session = FindSession(this.Instance);
 
 				while(this.running)
 				{
@@ -598,7 +617,7 @@ namespace Daldevel.RemoteConnections
 
 				}
 
-				if (SessionsByContext.ContainsKey(this.Instance))
+				lock (SessionsByContext)
 				{
 					SessionsByContext.Remove(this.Instance);
 				}
