@@ -825,6 +825,12 @@ namespace Daldevel.RemoteConnections
                 this.process.Shutdown();
                 this.process.Stop();
             }
+
+            if (this.MemoryBuffer != null)
+            {
+                this.MemoryBuffer.Dispose();
+                this.MemoryBuffer = null;
+            }
         }
 
         /// <summary>
@@ -840,9 +846,15 @@ namespace Daldevel.RemoteConnections
             {
                 // The buffer holds 4 bytes per pixel and is keyed by the process ID shared with
                 // the helper, for example 1920 x 1080 x 4 = 8,294,400 bytes.
+                if (this.MemoryBuffer != null)
+                {
+                    this.MemoryBuffer.Dispose();
+                }
+
                 this.MemoryBuffer = SharedMemoryBuffer.NewInstanceRead(this.process.ID, this.Width * this.Height * 4);
 
                 this.connected = true;
+                this.disconnecting = false;
             }
 
             return status;
