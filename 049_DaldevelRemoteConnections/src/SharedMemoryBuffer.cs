@@ -55,6 +55,7 @@ namespace Daldevel.RemoteConnections
 
 			if(fd < 0)
 			{
+				NativeRdp.DestroySharedBuffer(instance.Name);
 				return null;
 			}
 
@@ -62,6 +63,8 @@ namespace Daldevel.RemoteConnections
 
 			if(instance.Handle == IntPtr.Zero)
 			{
+				SystemCall.close(fd);
+				NativeRdp.DestroySharedBuffer(instance.Name);
 				return null;
 			}
 
@@ -93,6 +96,7 @@ namespace Daldevel.RemoteConnections
 
 			if(instance.Handle == IntPtr.Zero)
 			{
+				SystemCall.close(fd);
 				return null;
 			}
 
