@@ -346,7 +346,7 @@ public class AlluvialChart : ChartBase
                 totalStepValue += SanitizeValue(node.Value);
             }
 
-            var currentY = NodePadding; // Top padding
+            var currentY = plotBounds.Y + NodePadding; // Top padding
 
             foreach (var node in nodesInStep)
             {
@@ -359,7 +359,7 @@ public class AlluvialChart : ChartBase
                         ? availableHeight / nodesInStep.Count
                         : 0;
 
-                var x = NodePadding + ((stepIndex + 1) * stepSpacing);
+                var x = plotBounds.X + NodePadding + ((stepIndex + 1) * stepSpacing);
 
                 nodeLayouts[node.Id] = (x, currentY, nodeHeight);
                 currentY += nodeHeight + NodeGap;
@@ -387,6 +387,8 @@ public class AlluvialChart : ChartBase
         var bounds = new Rect(Bounds.Size);
         DrawTitle(context, bounds);
 
+        HitRegions.Clear();
+
         if (Nodes == null || Links == null)
         {
             return;
@@ -408,8 +410,6 @@ public class AlluvialChart : ChartBase
 
         // Without animation everything is drawn at full progress.
         var easedProgress = IsAnimationEnabled ? EasedProgress : 1.0;
-
-        HitRegions.Clear();
 
         // Links are drawn before nodes, so the node rectangles cover the ends of the curves.
         for (var i = 0; i < links.Count; i++)
