@@ -76,6 +76,7 @@ public class BeeswarmPlotChart : ChartBase
         ValuePathProperty.Changed.AddClassHandler<BeeswarmPlotChart>((x, _) => x.InvalidateBeeswarmCachesForLayoutAndReflection());
         // The cached series stores a brush per column, so a palette change must rebuild it.
         PaletteProperty.Changed.AddClassHandler<BeeswarmPlotChart>((x, _) => x.InvalidateBeeswarmCachesForLayoutAndReflection());
+        FillProperty.Changed.AddClassHandler<BeeswarmPlotChart>((x, _) => x.InvalidateBeeswarmCachesForLayoutAndReflection());
         // Radius sets the packing step, so the dots must be repositioned.
         PointRadiusProperty.Changed.AddClassHandler<BeeswarmPlotChart>((x, _) => x.InvalidateBeeswarmCachesForLayoutAndReflection());
     }
