@@ -303,7 +303,7 @@ public class CalendarHeatmapChart : HighlightableChartBase
         SolidColorBrush maxCellBrush = SolidBrushCache.GetSolidBrush(GetColorOrDefault(MaxBrush, DefaultMaxColor), 1);
 
         // Calculate total grid dimensions
-        double totalWeeks = (int)Math.Ceiling((endDate - startDate).TotalDays / 7) + 1;
+        double totalWeeks = (int)Math.Floor((endDate - startDate).TotalDays / 7) + 1;
         // Each column takes CellSize + CellGap, but the last column has no gap after it. So one
         // gap is taken off the total.
         double totalWidth = totalWeeks * baseEffectiveCellSize - CellGap;
@@ -525,7 +525,7 @@ public class CalendarHeatmapChart : HighlightableChartBase
             return GetColorOrDefault(EmptyCellBrush, DefaultEmptyColor);
         }
 
-        bool isDark = Avalonia.Application.Current?.RequestedThemeVariant == Avalonia.Styling.ThemeVariant.Dark;
+        bool isDark = ActualThemeVariant == Avalonia.Styling.ThemeVariant.Dark;
         return isDark ? DarkCellColor : DefaultEmptyColor;
     }
 
@@ -656,7 +656,8 @@ public class CalendarHeatmapChart : HighlightableChartBase
         // Keys are reduced to their date part, so items with different times on the same day share
         // one key.
         var dict = GetDateValuePairs()
-            .ToDictionary(d => d.Date.Date, d => d.Value);
+            .GroupBy(d => d.Date.Date)
+            .ToDictionary(g => g.Key, g => g.Sum(d => d.Value));
 
         _cache = dict;
 
