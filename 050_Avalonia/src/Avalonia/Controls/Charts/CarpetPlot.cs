@@ -356,6 +356,9 @@ namespace Avalonia.Controls.Charts
                     double a = ReadCarpetValue(_cachedAGetter, AAxisPath, item);
                     double b = ReadCarpetValue(_cachedBGetter, BAxisPath, item);
                     double y = ReadCarpetValue(_cachedYGetter, YAxisPath, item);
+                    // Items with a value that cannot be read are skipped and add no point.
+                    if (double.IsNaN(a) || double.IsNaN(b) || double.IsNaN(y))
+                        continue;
                     _dataPoints.Add((a, b, y));
                 }
             }
