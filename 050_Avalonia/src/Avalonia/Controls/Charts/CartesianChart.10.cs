@@ -157,7 +157,7 @@ public partial class CartesianChart : AxisGridPlotAreaChartBase
             {
                 scratch.maxY = Math.Max(scratch.maxY, total);
                 // The Y range is pulled to include zero whenever an index has a value.
-                scratch.minY = Math.Min(scratch.minY, 0);
+                scratch.minY = Math.Min(scratch.minY, Math.Min(0, total));
                 scratch.hasDataY = true;
             }
         }
