@@ -610,7 +610,7 @@ namespace Avalonia.Controls.Charts
             {
                 var titleBrush = HorizontalAxis.TitleForeground ?? HorizontalAxis.LabelForeground ?? GetEffectiveLabelForeground();
                 var titleFontSize = HorizontalAxis.TitleFontSize;
-                var formattedText = FormattedTextCache.GetFormattedText(horizontalTitle, titleFontSize, titleBrush, typeface);
+                var formattedText = FormattedTextCache.GetFormattedText(horizontalTitle, titleFontSize, titleBrush, GetAxisLabelTypeface(HorizontalAxis!));
                 var titleX = plotArea.Center.X;
 
                 // Vertically center in the bottom edge strip
@@ -626,7 +626,7 @@ namespace Avalonia.Controls.Charts
             {
                 var titleBrush = SecondaryVerticalAxis.TitleForeground ?? SecondaryVerticalAxis.LabelForeground ?? GetEffectiveLabelForeground();
                 var titleFontSize = SecondaryVerticalAxis.TitleFontSize;
-                var formattedText = FormattedTextCache.GetFormattedText(secondaryVerticalTitle, titleFontSize, titleBrush, typeface);
+                var formattedText = FormattedTextCache.GetFormattedText(secondaryVerticalTitle, titleFontSize, titleBrush, GetAxisLabelTypeface(SecondaryVerticalAxis!));
                 var titleX = bounds.Width - 10;
 
                 // Position closer to text if legend is on the right
