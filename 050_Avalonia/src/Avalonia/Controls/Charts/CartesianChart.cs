@@ -339,6 +339,7 @@ public partial class CartesianChart : AxisGridPlotAreaChartBase
             LogicalChildren.Add(newAxis);
         }
 
+        IsSecondaryRangeCached = false;
         RequestUpdate();
     }
 
