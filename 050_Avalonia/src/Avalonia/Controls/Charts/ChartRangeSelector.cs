@@ -459,6 +459,8 @@ namespace Avalonia.Controls.Charts
                 _track.Margin = new Thickness(offset, 0, 0, 0);
                 _track.Width = usable;
                 _track.HorizontalAlignment = HorizontalAlignment.Left;
+                _track.ClearValue(HeightProperty);
+                _track.ClearValue(VerticalAlignmentProperty);
             }
 
             if (_thumb != null)
@@ -466,6 +468,8 @@ namespace Avalonia.Controls.Charts
                 _thumb.Margin = new Thickness(x1, 0, 0, 0);
                 _thumb.Width = thumbWidth;
                 _thumb.HorizontalAlignment = HorizontalAlignment.Left;
+                _thumb.ClearValue(HeightProperty);
+                _thumb.ClearValue(VerticalAlignmentProperty);
             }
 
             if (_startGrip != null)
@@ -512,6 +516,8 @@ namespace Avalonia.Controls.Charts
                 _track.Margin = new Thickness(0, offset, 0, 0);
                 _track.Height = usable;
                 _track.VerticalAlignment = VerticalAlignment.Top;
+                _track.ClearValue(WidthProperty);
+                _track.ClearValue(HorizontalAlignmentProperty);
             }
 
             if (_thumb != null)
@@ -520,6 +526,8 @@ namespace Avalonia.Controls.Charts
                 _thumb.Margin = new Thickness(0, y2Unclamped, 0, 0);
                 _thumb.Height = thumbHeight;
                 _thumb.VerticalAlignment = VerticalAlignment.Top;
+                _thumb.ClearValue(WidthProperty);
+                _thumb.ClearValue(HorizontalAlignmentProperty);
             }
 
             if (_startGrip != null)
@@ -528,6 +536,7 @@ namespace Avalonia.Controls.Charts
                 _startGrip.Height = GripSize;
                 _startGrip.Margin = new Thickness(0, y1Unclamped - half, 0, 0);
                 _startGrip.VerticalAlignment = VerticalAlignment.Top;
+                _startGrip.ClearValue(HorizontalAlignmentProperty);
             }
 
             if (_endGrip != null)
@@ -536,6 +545,7 @@ namespace Avalonia.Controls.Charts
                 _endGrip.Height = GripSize;
                 _endGrip.Margin = new Thickness(0, y2Unclamped - half, 0, 0);
                 _endGrip.VerticalAlignment = VerticalAlignment.Top;
+                _endGrip.ClearValue(HorizontalAlignmentProperty);
             }
         }
 
