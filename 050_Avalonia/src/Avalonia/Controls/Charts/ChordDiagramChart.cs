@@ -257,6 +257,7 @@ public class ChordDiagramChart : ChartBase
         }
 
         // The title is drawn even without data, so an empty chart still shows its heading.
+        HitRegions.Clear();
         if (ItemsSource == null) return;
 
         var titleHeight = MeasureTitleHeight();
@@ -527,10 +528,11 @@ public class ChordDiagramChart : ChartBase
             currentAngle = endAngle + totalArcSpace;
         }
 
-        // Both dictionaries start at the arc start. An entity that is both a source and a target
-        // places its outgoing and incoming bands from the same origin.
+        // Outgoing bands start at the arc start. Incoming bands start after the span taken by the
+        // entity's outgoing bands, so the two never overlap.
         var remainingSourceAngles = entities.ToDictionary(node => node, node => nodeArcs[node].StartAngle);
-        var remainingTargetAngles = entities.ToDictionary(node => node, node => nodeArcs[node].StartAngle);
+        var remainingTargetAngles = entities.ToDictionary(node => node, node => nodeArcs[node].StartAngle +
+            (flows.Where(f => f.Source == node && f.Target != node).Sum(f => f.Value) / (totalValue * 2)) * availableArcLength);
 
         _chordConnections = new List<(string, string, double, double, double, double, double, (IBrush Brush, int SeriesIndex, object DataContext, StreamGeometry ChordGeometry))>(flows.Count);
         foreach (var flow in flows)
