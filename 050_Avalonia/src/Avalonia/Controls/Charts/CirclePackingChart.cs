@@ -114,6 +114,7 @@ public class CirclePackingChart : ChartBase
         if (!string.IsNullOrEmpty(Title))
             DrawTitle(context, bounds);
 
+        HitRegions.Clear();
         if (ItemsSource == null) return;
 
         // Reserve space for title
