@@ -167,6 +167,8 @@ public class EventTimelineChart : GridLineChartBase
             DrawTitle(context, rect);
         }
 
+        HitRegions.Clear();
+
         if (ItemsSource == null)
             return;
 
@@ -458,8 +460,8 @@ public class EventTimelineChart : GridLineChartBase
             // 200 entries triggers it.
             if (_parsedColors.Count > MaxParsedColorCacheSize)
                 _parsedColors.Clear();
-            // Color.Parse throws on an unrecognised string, and here that happens during Render.
-            _parsedColors[color] = parsed = Color.Parse(color);
+            // An unrecognised string falls back to blue, so Render never fails on it.
+            _parsedColors[color] = parsed = Color.TryParse(color, out var c) ? c : Colors.Blue;
         }
 
         return parsed;
