@@ -218,7 +218,7 @@ namespace Avalonia.Controls.Charts
 
                     // Labels are only attempted on boxes wider than 20 px, and the font scales
                     // with the row height but stays between 8 and 12.
-                    if (!string.IsNullOrEmpty(item.Label) && box.Width > 20)
+                    if (!string.IsNullOrEmpty(item.Label) && box.Width > 20 && box.Height > 2)
                     {
                         var typeface = CachedTypeface;
                         var fontSize = Math.Clamp(box.Height * 0.6, 8, 12);
