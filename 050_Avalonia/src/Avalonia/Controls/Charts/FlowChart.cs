@@ -540,17 +540,17 @@ public class FlowChart : GridLineChartBase
         // Draw groups (batch-revealed, each after its preceding node batch)
         if (Groups != null)
         {
-            // Groups are revealed in turn. Group i starts at progress 0.1·i, and each fade then
-            // runs over a span of 0.9. Example: group 2 starts at 0.2 and is fully shown at
-            // progress 1.1, which is clamped to 1.
+            // Groups are revealed in turn. Group i starts at progress 0.1·i, capped at 0.9, and
+            // each fade then runs until progress 1. Example: group 2 starts at 0.2 and is fully
+            // shown at progress 1.
             const double lag = 0.1;
             const double range = 1 - lag;
             int groupIndex = 0;
             foreach (var group in Groups)
             {
                 if (group is null) continue;
-                var groupThreshold = groupIndex * lag;
-                var groupProgress = Math.Clamp((progress - groupThreshold) / range, 0, 1);
+                var groupThreshold = Math.Min(groupIndex * lag, range);
+                var groupProgress = Math.Clamp((progress - groupThreshold) / (1 - groupThreshold), 0, 1);
                 // Groups with almost no progress are not drawn, but the index still advances so
                 // later groups keep their place in the sequence.
                 if (groupProgress < 0.01) { groupIndex++; continue; }
@@ -793,7 +793,7 @@ public class FlowChart : GridLineChartBase
     /// </summary>
     private IBrush ComputeContrastBrush(IBrush fill)
     {
-        if (fill is not SolidColorBrush scb) return GetThemeAwareForeground();
+        if (fill is not ISolidColorBrush scb) return GetThemeAwareForeground();
         var c = scb.Color;
         if (c.A == 0) return GetThemeAwareForeground();
         // Rec. 601 luma weights are used. A fill brighter than 0.55 gets black text, and a darker
@@ -817,11 +817,12 @@ public class FlowChart : GridLineChartBase
 
         if (groups != null)
         {
-            // ToDictionary throws on duplicate ids. The drawing path builds its own nodesById map
+            // Duplicate ids keep the first node. The drawing path builds its own nodesById map
             // separately.
             var nodeMap = nodes
                 .Where(n => !string.IsNullOrEmpty(n.Id))
-                .ToDictionary(n => n.Id!, n => n);
+                .GroupBy(n => n.Id!)
+                .ToDictionary(g => g.Key, g => g.First());
             foreach (var group in groups)
             {
                 var groupBounds = group.Bounds;
