@@ -367,6 +367,15 @@ namespace Avalonia.Controls.Charts
                 StopAnimation();
                 StartAnimation();
             }
+            else if (!IsAnimationEnabled)
+            {
+                // Without animation the layout is run to completion at once.
+                while (_iterations < MaxIterations)
+                {
+                    SimulateStep();
+                    _iterations++;
+                }
+            }
         }
 
         private void PrepareNodesSubscription(IEnumerable? collection, bool subscribe)
@@ -448,10 +457,10 @@ namespace Avalonia.Controls.Charts
         /// <inheritdoc />
         public override void ReplayAnimation()
         {
-            // This does not reset the iteration counter, so after a finished run the next tick
-            // finds MaxIterations reached and stops at once.
+            // The iteration counter is reset so that a finished run goes through MaxIterations again.
             if (IsAnimationEnabled)
             {
+                _iterations = 0;
                 StartAnimation();
             }
         }
