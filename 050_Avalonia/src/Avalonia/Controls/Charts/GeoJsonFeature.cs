@@ -118,14 +118,18 @@ public class GeoJsonFeature
     {
         var geometry = new StreamGeometry();
         using var ctx = geometry.Open();
-        // Even-odd filling makes nested hole rings draw as gaps whatever their winding.
-        ctx.SetFillRule(FillRule.EvenOdd);
-        foreach (var path in Paths)
+        // Non-zero filling with outer rings wound one way and holes the other makes holes draw as
+        // gaps whatever their input winding, while separate polygons overlap as a union.
+        ctx.SetFillRule(FillRule.NonZero);
+        foreach (var polygon in _polygonParts)
+        for (var r = 0; r < polygon.Rings.Count; r++)
         {
+            var path = polygon.Rings[r];
             if (path.Count < 3) continue;
-            ctx.BeginFigure(path[0], true);
+            var reverse = (CalculateSignedArea(path) < 0) == (r == 0);
+            ctx.BeginFigure(reverse ? path[^1] : path[0], true);
             for (var i = 1; i < path.Count; i++)
-                ctx.LineTo(path[i], true);
+                ctx.LineTo(reverse ? path[path.Count - 1 - i] : path[i], true);
             ctx.EndFigure(true);
         }
 
