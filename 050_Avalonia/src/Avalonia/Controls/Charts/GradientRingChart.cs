@@ -558,13 +558,13 @@ public class GradientRingChart : ChartBase
         var strokeKey = (colorPair.Start, colorPair.End);
         if (!_strokeBrushCache.TryGetValue(strokeKey, out var strokeBrush))
         {
-            // Absolute points 0,0 to 1,1 span a single unit, so colours past that point take the
-            // end colour; the brush is cached per colour pair and cleared in
+            // Relative points 0,0 to 1,1 span each arc's own bounds, so the gradient fits every
+            // ring; the brush is cached per colour pair and cleared in
             // InvalidateRenderCache.
             strokeBrush = new LinearGradientBrush
             {
-                StartPoint = new RelativePoint(0, 0, RelativeUnit.Absolute),
-                EndPoint = new RelativePoint(1, 1, RelativeUnit.Absolute)
+                StartPoint = new RelativePoint(0, 0, RelativeUnit.Relative),
+                EndPoint = new RelativePoint(1, 1, RelativeUnit.Relative)
             };
             strokeBrush.GradientStops.Add(new GradientStop(colorPair.Start, 0));
             strokeBrush.GradientStops.Add(new GradientStop(colorPair.End, 1));
