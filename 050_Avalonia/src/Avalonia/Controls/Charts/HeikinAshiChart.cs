@@ -168,12 +168,14 @@ public class HeikinAshiChart : ChartBase
 
         if (ItemsSource == null)
         {
+            HitRegions.Clear();
             return;
         }
 
         var haData = CalculateHeikinAshi();
         if (haData.Count == 0)
         {
+            HitRegions.Clear();
             return;
         }
 
