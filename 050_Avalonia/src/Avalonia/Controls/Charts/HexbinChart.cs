@@ -139,6 +139,7 @@ namespace Avalonia.Controls.Charts
         public override void Render(DrawingContext context)
         {
             base.Render(context);
+            HitRegions.Clear();
 
             var bounds = new Rect(Bounds.Size);
             var titleHeight = MeasureTitleHeight();
@@ -265,8 +266,8 @@ namespace Avalonia.Controls.Charts
                 var yPixel = chartRect.Bottom - ((point.Y - minY) / yRange) * chartRect.Height;
 
                 // Calculate hexagon grid coordinates
-                var col = (int)Math.Round((xPixel - chartRect.Left) / hexWidth);
                 var row = (int)Math.Round((yPixel - chartRect.Top) / hexHeight);
+                var col = (int)Math.Round((xPixel - chartRect.Left - (row % 2 == 1 ? hexWidth / 2 : 0)) / hexWidth);
 
                 // Adjust for offset rows (staggered layout)
                 var centerX = chartRect.Left + col * hexWidth + (row % 2 == 1 ? hexWidth / 2 : 0);
