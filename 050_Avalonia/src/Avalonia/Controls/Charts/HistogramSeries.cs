@@ -212,7 +212,7 @@ static HistogramSeries()
     {
         // The maximum lands exactly on the upper edge of the last bin, so it is forced into that
         // bin rather than one past the end.
-        if (value >= max)
+        if (value >= max && max > min)
             return count - 1;
         // The clamp keeps floating-point rounding and values outside the scanned range from
         // indexing past either end of the counts array.
