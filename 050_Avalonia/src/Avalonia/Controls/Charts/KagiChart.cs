@@ -217,6 +217,7 @@ public partial class KagiChart : ChartBase
         var animatedClipWidth = contentRect.Width * AnimationProgress;
         var collectHitRegions = IsInteractive();
         var hitIndex = 0;
+        var lastVerticalRose = false;
 
         using (context.PushClip(new Avalonia.Rect(contentRect.Left, contentRect.Top, animatedClipWidth, contentRect.Height)))
         {
@@ -238,7 +239,7 @@ public partial class KagiChart : ChartBase
                             segmentBounds,
                             series: null,
                             hitIndex,
-                            tooltip: seg.IsYang ? "Yang shoulder" : "Yin waist",
+                            tooltip: (seg.IsYang ? "Yang" : "Yin") + (lastVerticalRose ? " shoulder" : " waist"),
                             value: seg.EndValue));
                     }
 
@@ -247,6 +248,7 @@ public partial class KagiChart : ChartBase
                 else
                 {
                     context.DrawLine(pen, new Avalonia.Point(lastX, startY), new Avalonia.Point(lastX, endY));
+                    lastVerticalRose = seg.EndValue > seg.StartValue;
                     if (collectHitRegions)
                     {
                         var segmentBounds = CreateKagiVerticalSegmentBounds(lastX, startY, lastX, endY, pen.Thickness);
