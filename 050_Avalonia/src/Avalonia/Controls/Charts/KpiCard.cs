@@ -370,6 +370,8 @@ internal class KpiCardAutomationPeer : ChartAutomationPeer
         var kpi = (KpiCard)Owner;
         if (!double.IsFinite(kpi.Delta))
             return $"KPI card showing value {kpi.Value:N0}";
-        return $"KPI card showing value {kpi.Value:N0} with delta {kpi.Delta:+0.0;-0.0}%";
+        return kpi.DeltaType == KpiDeltaType.Percentage
+            ? $"KPI card showing value {kpi.Value:N0} with delta {kpi.Delta:+0.0;-0.0}%"
+            : $"KPI card showing value {kpi.Value:N0} with delta {kpi.Delta:+0;-0}";
     }
 }
