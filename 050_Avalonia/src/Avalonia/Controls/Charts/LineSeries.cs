@@ -50,7 +50,8 @@ public override void RenderSeries(in SeriesRenderContext context)
         if (points.Count < 2)
         {
             chart.CountRenderedPrimitive();
-            return;
+            if (points.Count == 0)
+                return;
         }
 
         // Check if we need to use multi-colored rendering
@@ -140,12 +141,13 @@ public override void RenderSeries(in SeriesRenderContext context)
                 }
             }
 
-            dc.DrawGeometry(null, pen, geometry);
+            if (points.Count >= 2)
+                dc.DrawGeometry(null, pen, geometry);
         }
         }
 
         // Diagnostic: count for render diagnostics
-        if (chart.AreRenderDiagnosticsEnabled)
+        if (chart.AreRenderDiagnosticsEnabled && points.Count >= 2)
             chart.RecordDiagnosticCounts(points.Count, isMultiColored ? Math.Max(1, (geometryResolvedPoints?.Count ?? points.Count) - 1) : 1);
 
         // Estimate the visible point count to pick the level of detail
