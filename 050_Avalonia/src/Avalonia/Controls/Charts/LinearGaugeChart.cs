@@ -440,6 +440,11 @@ namespace Avalonia.Controls.Charts
         {
             // A duplicate reference only raises the count. A second handler would make each change
             // redraw twice.
+            if (range is null)
+            {
+                return;
+            }
+
             if (subscribedRanges.TryGetValue(range, out var count))
             {
                 subscribedRanges[range] = count + 1;
@@ -453,7 +458,7 @@ namespace Avalonia.Controls.Charts
         private void UnsubscribeRange(LinearGaugeRange range)
         {
             // Ranges never counted are ignored, so removing one twice is harmless.
-            if (!subscribedRanges.TryGetValue(range, out var count))
+            if (range is null || !subscribedRanges.TryGetValue(range, out var count))
             {
                 return;
             }
