@@ -33,7 +33,7 @@ public class MatrixChart : HighlightableChartBase
     /// </summary>
     private List<MatrixRowData>? _cachedRows;
     /// <summary>
-    /// Snapshot of ItemsSource taken at the last rebuild; Render indexes it by row to attach each
+    /// Snapshot of the non-null ItemsSource items taken at the last rebuild; Render indexes it by row to attach each
     /// source item to its hit regions.
     /// </summary>
     private List<object>? _cachedRowSource;
@@ -374,7 +374,7 @@ public class MatrixChart : HighlightableChartBase
         {
             // Materialised once so Count and indexing do not re-enumerate the source on every
             // frame.
-            _cachedRowSource = ItemsSource.Cast<object>().ToList();
+            _cachedRowSource = ItemsSource.Cast<object>().Where(item => item is not null).ToList();
             // An empty source skips binding and caches an empty list.
             _cachedRows = _cachedRowSource.Count > 0 ? BindDataPointsCollection(_cachedRowSource) : new List<MatrixRowData>();
             _containerGeometryDirty = false;
@@ -394,7 +394,7 @@ public class MatrixChart : HighlightableChartBase
         var typeface = CachedTypeface;
 
         var rows = _cachedRows;
-        // Rows can be empty even when items are not, because binding skips null items.
+        // Null items are excluded from both lists, so rows and items stay aligned by index.
         if (rows.Count == 0)
             return;
 
@@ -642,7 +642,7 @@ public class MatrixChart : HighlightableChartBase
                         animatedCellRadius, animatedCellRadius);
                 }
 
-                // Add hit region for cell. Use the cell's square area for hit detection so pointer
+                // Add hit region for cell. Use the cell's drawn area for hit detection so pointer
                 // events anywhere inside a cell resolve to this cell, even outside the circle.
                 if (emitHitRegions)
                 {
@@ -652,7 +652,7 @@ public class MatrixChart : HighlightableChartBase
                         dataPointIndex = row * columnCount + col;
                     }
 
-                    var cellBounds = new Rect(x, y, CellSize, CellSize);
+                    var cellBounds = new Rect(x, y, cellWidth - CellGap, cellHeight - CellGap);
                     var tooltip = $"{rowData.Label}: {columns[col]}";
 
                     // Cell regions carry the chart as their source, 1 or 0 as their value, and the
