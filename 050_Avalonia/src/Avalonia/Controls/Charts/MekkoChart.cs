@@ -220,6 +220,7 @@ public class MekkoChart : ChartBase
             DrawTitle(context, bounds);
         }
 
+        HitRegions.Clear();
         if (ItemsSource == null)
         {
             return;
