@@ -145,6 +145,8 @@ public class MirrorBarChart : HighlightableChartBase
             DrawTitle(context, bounds);
         }
 
+        HitRegions.Clear();
+
         if (ItemsSource == null) return;
 
         if (_renderCacheDirty || _renderData == null)
