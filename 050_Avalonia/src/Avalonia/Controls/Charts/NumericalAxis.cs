@@ -277,7 +277,7 @@ namespace Avalonia.Controls.Charts
             }
 
             // Callers get the cached list itself and must not change it.
-            if (hasCachedSortedScaleBreaks && cachedSortedScaleBreaks != null)
+            if (hasCachedSortedScaleBreaks && cachedSortedScaleBreaks != null && source is INotifyCollectionChanged)
                 return cachedSortedScaleBreaks;
 
             cachedSortedScaleBreaks = new List<ScaleBreak>(source);
