@@ -961,7 +961,7 @@ internal sealed class ParallelCoordinatesChartAutomationPeer : ChartAutomationPe
 
     protected override AutomationControlType GetAutomationControlTypeCore()
     {
-        return AutomationControlType.ListItem;
+        return AutomationControlType.Custom;
     }
 
     protected override string GetClassNameCore()
