@@ -184,6 +184,8 @@ public class ParetoChart : HighlightableChartBase
             DrawTitle(context, bounds);
         }
 
+        HitRegions.Clear();
+
         if (ItemsSource == null)
         {
             return;
