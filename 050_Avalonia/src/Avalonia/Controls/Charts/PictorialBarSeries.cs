@@ -265,8 +265,8 @@ public class PictorialBarSeries : CartesianSeries
         // a label string — into StreamGeometry.Parse and making the
         // throw/catch path the common case.
         string trimmed = s.TrimStart();
-        // The check is case-sensitive, so path data that starts with a lowercase 'm' is rejected.
-        return trimmed.StartsWith("M", StringComparison.Ordinal) || trimmed.StartsWith("F", StringComparison.Ordinal);
+        // The moveTo check accepts both the absolute 'M' and the relative 'm' command.
+        return trimmed.StartsWith("M", StringComparison.OrdinalIgnoreCase) || trimmed.StartsWith("F", StringComparison.Ordinal);
     }
 
     private static bool HasPositiveSize(Rect rect)
