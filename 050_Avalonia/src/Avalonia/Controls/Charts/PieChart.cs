@@ -730,7 +730,8 @@ public class PieChart : ChartBase
             return;
         }
 
-        var availableWidth = Math.Max(0, legendBounds.Width);
+        // A floating legend is only as wide as its measured rows, so it wraps at its full width.
+        var availableWidth = Math.Max(0, LegendPosition == LegendPosition.Floating ? legendBounds.Width : legendBounds.Width - 2 * 20);
         var rows = new List<List<(ChartLegendItem Item, FormattedText TextLayout, double ItemWidth, int Index)>>();
         var currentRow = new List<(ChartLegendItem Item, FormattedText TextLayout, double ItemWidth, int Index)>();
         var currentWidth = 0.0;
@@ -744,7 +745,7 @@ public class PieChart : ChartBase
             var extra = currentRow.Count > 0 ? horizontalSpacing : 0.0;
 
             // This wrap has to match MeasureLegendContent, or rows drawn here would not fit the
-            // measured height. Here the limit is the full legend width, with no 20px side margins.
+            // measured height. Here the limit is also the legend width less the 20px side margins.
             if (currentRow.Count > 0 && currentWidth + extra + itemWidth > availableWidth)
             {
                 rows.Add(currentRow);
