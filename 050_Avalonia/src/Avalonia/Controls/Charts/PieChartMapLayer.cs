@@ -261,6 +261,7 @@ public class PieChartMapLayer : MapLayer
                 _boundType = t;
                 _boundLatitudeAccessor = PropertyAccessor.CreateGetter<double>(t, LatitudePath ?? string.Empty);
                 _boundLongitudeAccessor = PropertyAccessor.CreateGetter<double>(t, LongitudePath ?? string.Empty);
+                _boundValuesAccessor = PropertyAccessor.CreateGetter<System.Collections.IEnumerable?>(t, ValuesPath ?? string.Empty);
             }
 
             double lat = GetLatitude(item, t);
