@@ -290,7 +290,7 @@ namespace Avalonia.Controls.Charts
                     else if (low <= state.CurrentLevel - state.BoxSize)
                     {
                         state.IsRising = false;
-                        state.ColLow = RoundToPriceBox(low, state.BoxSize);
+                        state.ColLow = Math.Ceiling(low / state.BoxSize) * state.BoxSize;
                         state.ColDate = point.Date;
                         AddPendingMarker(ref state);
                         AddBoxesForMove(state.CurrentLevel, state.ColLow, false, point, ref state);
@@ -318,10 +318,10 @@ namespace Avalonia.Controls.Charts
                         state.CurrentBoxes.Clear();
                         state.CurrentBoxCount = 0;
                         // After a reversal the new column starts one box below the previous high,
-                        // so its first box sits at ColHigh - 2*BoxSize. The new column never
+                        // so its first box sits at ColHigh - BoxSize. The new column never
                         // repeats the level the old column ended on.
-                        state.CurrentLevel = state.ColHigh - state.BoxSize;
-                        state.ColLow = RoundToPriceBox(low, state.BoxSize);
+                        state.CurrentLevel = state.ColHigh;
+                        state.ColLow = Math.Ceiling(low / state.BoxSize) * state.BoxSize;
                         state.ColDate = point.Date;
                         AddPendingMarker(ref state);
                         AddBoxesForMove(state.CurrentLevel, state.ColLow, false, point, ref state);
@@ -329,7 +329,7 @@ namespace Avalonia.Controls.Charts
                 }
                 else if (low <= state.ColLow - state.BoxSize)
                 {
-                    double newLow = RoundToPriceBox(low, state.BoxSize);
+                    double newLow = Math.Ceiling(low / state.BoxSize) * state.BoxSize;
                     AddPendingMarker(ref state);
                     AddBoxesForMove(state.ColLow, newLow, false, point, ref state);
                     state.ColLow = newLow;
@@ -343,7 +343,7 @@ namespace Avalonia.Controls.Charts
                     state.CurrentMarkers.Clear();
                     state.CurrentBoxes.Clear();
                     state.CurrentBoxCount = 0;
-                    state.CurrentLevel = state.ColLow + state.BoxSize;
+                    state.CurrentLevel = state.ColLow;
                     state.ColHigh = RoundToPriceBox(high, state.BoxSize);
                     state.ColDate = point.Date;
                     AddPendingMarker(ref state);
@@ -517,9 +517,9 @@ namespace Avalonia.Controls.Charts
 
         private static double RoundToPriceBox(double value, double boxSize)
         {
-            // Floors to the box grid for falling moves and rising moves alike, so a rising high
-            // only counts the boxes it has fully reached. With a box of 2, a value of 7.9 becomes
-            // 6 and -0.5 becomes -2.
+            // Floors to the box grid, so a rising high only counts the boxes it has fully reached;
+            // a falling low is rounded up instead. With a box of 2, a value of 7.9 becomes 6 and
+            // -0.5 becomes -2.
             return Math.Floor(value / boxSize) * boxSize;
         }
 
@@ -561,14 +561,16 @@ namespace Avalonia.Controls.Charts
 
             double step = boxSize;
             double stepsCount = range / boxSize;
+            double firstGridPrice = minPrice;
             // With more than 100 boxes in the range, grid lines switch to a nice step aiming at
             // about five intervals, so each box no longer gets its own line.
             if (stepsCount > 100)
             {
                 step = NumericalAxis.CalculateNiceStep(range, 5);
+                firstGridPrice = Math.Ceiling(minPrice / step) * step;
             }
 
-            for (double price = minPrice; price <= maxPrice; price += step)
+            for (double price = firstGridPrice; price <= maxPrice; price += step)
             {
                 double y = plotArea.Bottom - ((price - minPrice) / range) * plotArea.Height;
                 context.DrawLine(gridPen, new Point(plotArea.Left, y), new Point(plotArea.Right, y));
