@@ -254,7 +254,7 @@ namespace Avalonia.Controls.Charts
             var maxValue = data.Max(x => x.Value);
             // An all-zero series would divide by zero below; using 1 keeps every radius at 0
             // instead of NaN.
-            if (maxValue == 0) maxValue = 1;
+            if (maxValue <= 0) maxValue = 1;
 
             // Every wedge gets the same angle regardless of value; five items give 72 degrees
             // each.
