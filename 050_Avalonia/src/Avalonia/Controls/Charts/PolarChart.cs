@@ -345,10 +345,13 @@ public class PolarChart : HighlightableGridLineChartBase
             }
 
             var pointsWithItems = series.GetDataPointsWithItems().ToList();
-            // An empty series skips the index increment, so the series after it takes its palette
-            // colour.
+            // An empty series still advances the colour index, so the series after it keeps its
+            // palette colour.
             if (pointsWithItems.Count == 0)
+            {
+                index++;
                 continue;
+            }
 
             // Map to screen
             var mappedPoints = new List<(Point Point, object? Item, double X, double Y)>(pointsWithItems.Count);
