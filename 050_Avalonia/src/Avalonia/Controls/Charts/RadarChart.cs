@@ -265,7 +265,7 @@ namespace Avalonia.Controls.Charts
             var center = new Point(bounds.Width / 2, bounds.Height / 2);
             // The 40-pixel margin leaves room for axis labels drawn 15 pixels beyond the rim; on a
             // 300x200 control the radius is 100 - 40 = 60. A control smaller than 80 pixels gives
-            // a negative radius.
+            // a negative value, which is clamped to zero below.
             var radius = Math.Min(bounds.Width, bounds.Height) / 2 - 40;
 
             if (!string.IsNullOrEmpty(Title))
@@ -275,6 +275,8 @@ namespace Avalonia.Controls.Charts
                 // than overlapping it.
                 radius -= 15;
             }
+
+            radius = Math.Max(0, radius);
 
             if (ShowGridLines)
             {
