@@ -371,6 +371,7 @@ namespace Avalonia.Controls.Charts
             // example a 300 x 330 area with a 30 title gives min(300, 300) / 2 - 40 = 110.
             var radius = Math.Min(bounds.Width, bounds.Height - titleHeight) / 2 - 40; // Padding for labels
             var innerRadius = radius * InnerRadiusFactor;
+            HitRegions.Clear();
 
             // With InnerRadiusFactor at 1, or when the margin makes the radius zero or negative,
             // no ring has positive width, so nothing is drawn.
