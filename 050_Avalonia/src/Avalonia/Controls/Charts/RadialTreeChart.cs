@@ -424,7 +424,7 @@ namespace Avalonia.Controls.Charts
         private TreeNode? CreateHierarchicalData(object? item, HashSet<object> visited)
         {
             if (item == null)
-                return new TreeNode();
+                return null;
 
             // Guard against circular references
             if (!visited.Add(item))
