@@ -61,9 +61,9 @@ public class ScatterSeries : CartesianSeries
             if (areRenderDiagnosticsEnabled)
             {
                 chart.RecordRenderedDataPoints(assignments.Count);
-                // Decimation is recorded as the source count against the assignment count, for
+                // Decimation is recorded as the effective count against the assignment count, for
                 // example 50000 items grouped into 1200 assignments.
-                chart.RecordDecimatedDataPoints(dataSourceCount, assignments.Count);
+                chart.RecordDecimatedDataPoints(effectiveCategoryCount, assignments.Count);
                 chart.RecordRenderGeometry(assignments.Count);
             }
             var assignmentDashStyle = StrokeDashStyle;
