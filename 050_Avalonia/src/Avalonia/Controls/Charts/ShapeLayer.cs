@@ -979,10 +979,10 @@ public class ShapeLayer : MapLayer, IItemSelectableChart, ISelectableChart
                 // Draw selection highlight
                 if (selectedFeatureIds.Contains(feature.Id) && SelectionBrush != null)
                 {
-                    // Unlike the base stroke, this pen width is not divided by scale, so it is in
-                    // map units and becomes thicker as the map grows.
+                    // Like the base stroke, this pen width is divided by scale, so the outline
+                    // stays at SelectionStrokeThickness screen pixels.
                     Pen? selectionPen = SelectionStroke != null
-                        ? PenCache.GetPen(SelectionStroke, SelectionStrokeThickness, null, PenLineCap.Flat, PenLineJoin.Miter)
+                        ? PenCache.GetPen(SelectionStroke, SelectionStrokeThickness / scale, null, PenLineCap.Flat, PenLineJoin.Miter)
                         : null;
                     context.DrawGeometry(SelectionBrush, selectionPen, feature.Geometry);
                 }
