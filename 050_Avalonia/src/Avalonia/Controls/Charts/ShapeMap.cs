@@ -74,7 +74,7 @@ public class ShapeMap : ChartBase
         UpdateSharedLayerStatistics();
 
         // Hit test from top to bottom.
-        foreach (var layer in Layers.Reverse())
+        foreach (var layer in (Layers ?? Array.Empty<MapLayer>()).Reverse())
         {
             if (!layer.IsVisible)
                 continue;
@@ -98,13 +98,6 @@ public class ShapeMap : ChartBase
         _lastHoveredItemData = null;
         ToolTip.SetIsOpen(this, false);
         ToolTip.SetTip(this, null);
-        // Restore the default tooltip chrome.
-        ClearValue(BackgroundProperty);
-        ClearValue(BorderBrushProperty);
-        ClearValue(BorderThicknessProperty);
-        ClearValue(PaddingProperty);
-        ClearValue(CornerRadiusProperty);
-        ClearValue(Border.BoxShadowProperty);
     }
 
     protected override void OnPointerMoved(PointerEventArgs e)
@@ -118,7 +111,7 @@ public class ShapeMap : ChartBase
         bool pointerOverItem = false;
 
         // Hit test from top to bottom.
-        foreach (var layer in Layers.Reverse())
+        foreach (var layer in (Layers ?? Array.Empty<MapLayer>()).Reverse())
         {
             if (!layer.IsVisible)
                 continue;
@@ -146,13 +139,6 @@ public class ShapeMap : ChartBase
                     }
                     else
                     {
-                        // Restore the default tooltip chrome for plain content.
-                        ClearValue(BackgroundProperty);
-                        ClearValue(BorderBrushProperty);
-                        ClearValue(BorderThicknessProperty);
-                        ClearValue(PaddingProperty);
-                        ClearValue(CornerRadiusProperty);
-                        ClearValue(Border.BoxShadowProperty);
                         ToolTip.SetTip(this, CreateTooltipContent(data));
                     }
 
@@ -181,7 +167,7 @@ public class ShapeMap : ChartBase
         ClearLastHoveredItem();
 
         // Every layer is told, hidden ones too, so none keeps a stale hover highlight.
-        foreach (var layer in Layers)
+        foreach (var layer in Layers ?? Array.Empty<MapLayer>())
             layer.OnPointerExited();
     }
 
@@ -440,7 +426,7 @@ public class ShapeMap : ChartBase
         // Share the union of the visible layers' bounds with every layer before drawing.
         UpdateSharedLayerStatistics();
 
-        foreach (var layer in Layers)
+        foreach (var layer in Layers ?? Array.Empty<MapLayer>())
         {
             // Without animation each layer renders fully at progress 1.
             double animationProgress = 1.0;
@@ -461,7 +447,7 @@ public class ShapeMap : ChartBase
     {
         // Stays null when no visible layer reports bounds, and null is then handed to every layer.
         Rect? union = null;
-        foreach (var layer in Layers)
+        foreach (var layer in Layers ?? Array.Empty<MapLayer>())
         {
             if (!layer.IsVisible) continue;
             var layerBounds = layer.GetLayerBounds();
@@ -470,7 +456,7 @@ public class ShapeMap : ChartBase
         }
 
         // Hidden layers get the union too, so they line up with the rest once shown again.
-        foreach (var layer in Layers)
+        foreach (var layer in Layers ?? Array.Empty<MapLayer>())
             layer.CachedBounds = union;
     }
 
@@ -486,7 +472,7 @@ public class ShapeMap : ChartBase
     // The first shape layer supplies the legend content.
     private ShapeLayer? GetLegendLayer()
     {
-        foreach (var layer in Layers)
+        foreach (var layer in Layers ?? Array.Empty<MapLayer>())
         {
             if (layer is ShapeLayer sl)
                 return sl;
