@@ -215,7 +215,11 @@ namespace Avalonia.Controls.Charts
                 DrawTitle(context, bounds);
             }
 
-            if (ItemsSource == null) return;
+            if (ItemsSource == null)
+            {
+                HitRegions.Clear();
+                return;
+            }
 
             // Collect data points with caching
             List<(string Label, double StartValue, double EndValue)> dataPoints;
@@ -327,10 +331,11 @@ namespace Avalonia.Controls.Charts
             // markerRadius padding prevents endpoint markers from being clipped at the starting line.
             var clipWidth = chartArea.Width * AnimationProgress;
 
-            // The clip widens with AnimationProgress. It is padded by markerRadius on both sides,
-            // and by 30 above and below so that side labels and markers near the edges stay
-            // visible.
-            using (context.PushClip(new Rect(chartArea.Left - markerRadius, chartArea.Top - 30, clipWidth + markerRadius * 2, chartArea.Height + 60)))
+            // The clip widens with AnimationProgress. It starts at the left edge so start-side labels
+            // stay visible, reaches the right edge once the animation completes so end-side labels
+            // appear, and is padded by 30 above and below so markers near the edges stay visible.
+            var clipRight = AnimationProgress >= 1 ? bounds.Width : chartArea.Left + clipWidth + markerRadius;
+            using (context.PushClip(new Rect(0, chartArea.Top - 30, clipRight, chartArea.Height + 60)))
             {
                 for (int i = 0; i < dataPoints.Count; i++)
                 {
