@@ -85,7 +85,7 @@ public class StepLineSeries : CartesianSeries
             int segmentCount = Math.Max(0, sourceRows - 1);
             // Each segment draws 2 lines, or 3 in Center mode. For example, 5 points give 4
             // segments, which is 12 lines in Center mode.
-            chart.RecordSeriesDiagnostics(points.Count, segmentCount * (StepMode == StepLineMode.Center ? 3 : 2));
+            chart.RecordSeriesDiagnostics(sourceRows, segmentCount * (StepMode == StepLineMode.Center ? 3 : 2));
         }
 
         int? effectiveSize = default;
