@@ -301,6 +301,7 @@ public class SwimlaneChart : ChartBase
 
 		var plotBounds = ApplyPlotMargin(GetPlotBoundsWithTitle(outerBounds));
 
+		HitRegions.Clear();
 		if (ItemsSource is null) return;
 
 		var swimlanes = GetCachedSwimlanes();
