@@ -526,6 +526,8 @@ public class TableChart : GridLineChartBase
 
         DrawTitle(context, themedBounds);
 
+        HitRegions.Clear();
+
         if (ItemsSource == null || Columns == null)
         {
             return;
