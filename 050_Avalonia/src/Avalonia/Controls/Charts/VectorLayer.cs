@@ -484,9 +484,10 @@ public class VectorLayer : MapLayer
             double currentEndX = (1 - t) * (1 - t) * start.X + 2 * (1 - t) * t * controlPoint.X + t * t * end.X;
             double currentEndY = (1 - t) * (1 - t) * start.Y + 2 * (1 - t) * t * controlPoint.Y + t * t * end.Y;
 
-            // The full control point is kept while only the end moves, so partial arcs trace a
-            // path that bends differently from the final curve rather than a trimmed copy of it.
-            streamContext.QuadraticBezierTo(controlPoint, new Point(currentEndX, currentEndY), true);
+            // The control point is scaled toward the start by t, so partial arcs trace a
+            // trimmed copy of the final curve.
+            var partialControl = new Point(start.X + t * (controlPoint.X - start.X), start.Y + t * (controlPoint.Y - start.Y));
+            streamContext.QuadraticBezierTo(partialControl, new Point(currentEndX, currentEndY), true);
         }
 
         context.DrawGeometry(null, pen, geometry);
