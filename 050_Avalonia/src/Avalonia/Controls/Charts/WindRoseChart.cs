@@ -22,7 +22,7 @@ public class WindRoseChart : ChartBase
     private readonly List<ChartLegendItem> _legendItems = new();
     /// <summary>
     /// Starts dirty so the first legend query builds the item list; InvalidateLegendItems sets it
-    /// again whenever the source or SpeedPath changes.
+    /// again whenever the source, SpeedPath or ValuePath changes.
     /// </summary>
     private bool _legendItemsDirty = true;
 
@@ -57,8 +57,8 @@ public class WindRoseChart : ChartBase
         AvaloniaProperty.Register<WindRoseChart, double>(nameof(StartAngle), -90);
 
     /// <summary>
-    /// Changing any data or path property repaints the chart, but only ItemsSource and SpeedPath
-    /// changes rebuild the cached legend items.
+    /// Changing any data or path property repaints the chart, but only ItemsSource, SpeedPath and
+    /// ValuePath changes rebuild the cached legend items.
     /// </summary>
     static WindRoseChart()
     {
@@ -73,6 +73,9 @@ public class WindRoseChart : ChartBase
             (x, e) => x.HandleItemsSourceChanged(e));
 
         SpeedPathProperty.Changed.AddClassHandler<WindRoseChart>(
+            (x, _) => x.InvalidateLegendItems());
+
+        ValuePathProperty.Changed.AddClassHandler<WindRoseChart>(
             (x, _) => x.InvalidateLegendItems());
     }
 
@@ -262,7 +265,7 @@ public class WindRoseChart : ChartBase
         var foreground = GetEffectiveLabelForeground();
 
         // Speeds are ordered the same way as the legend, so the index used for colours matches the
-        // legend entries. A null speed sorts first and moves every other index up by one.
+        // legend entries. A null speed takes the index after all named speeds, so it shifts none.
         var sortedSpeeds = speeds.OrderBy(x => x).ToList();
         var speedIndexMap = new Dictionary<string, int>(sortedSpeeds.Count);
         int? nullSpeedIndex = null;
@@ -272,8 +275,9 @@ public class WindRoseChart : ChartBase
             if (speed == null)
                 nullSpeedIndex = i;
             else
-                speedIndexMap[speed] = i;
+                speedIndexMap[speed] = nullSpeedIndex == null ? i : i - 1;
         }
+        if (nullSpeedIndex != null) nullSpeedIndex = speedIndexMap.Count;
         // An unknown speed falls back to index 0 rather than throwing.
         int GetSpeedIndex(string? speed) =>
             speed == null ? (nullSpeedIndex ?? 0) : (speedIndexMap.TryGetValue(speed, out var idx) ? idx : 0);
