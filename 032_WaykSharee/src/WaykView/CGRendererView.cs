@@ -60,11 +60,12 @@ namespace WaykView
 
          using (CGImage image = bmpContext.ToImage())
          {
+            CGContext context = NSGraphicsContext.CurrentContext.CGContext;
             // SaveState and RestoreState keep the clip from carrying over to later calls.
-            bmpContext.SaveState();
-            bmpContext.ClipToRect(new CGRect(dirtyRect.X, dirtyRect.Y, dirtyRect.Width, dirtyRect.Height));
-            bmpContext.DrawImage(new CGRect(0, 0, Bounds.Width, Bounds.Height), image);
-            bmpContext.RestoreState();
+            context.SaveState();
+            context.ClipToRect(new CGRect(dirtyRect.X, dirtyRect.Y, dirtyRect.Width, dirtyRect.Height));
+            context.DrawImage(new CGRect(0, 0, Bounds.Width, Bounds.Height), image);
+            context.RestoreState();
          }
       }
 
