@@ -14,7 +14,7 @@ namespace Daldevel.RemoteConnections
 		public static readonly int kCFNumberSInt32Type = 3;
 
 		[DllImport ("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFNumberGetValue")]
-		public static extern int CFNumberGetValue (IntPtr number, int type, out int val);
+		public static extern byte CFNumberGetValue (IntPtr number, int type, out int val);
 
 		[DllImport ("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFRelease")]
 		public static extern int CFRelease (IntPtr obj);
