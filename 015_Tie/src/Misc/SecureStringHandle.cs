@@ -34,7 +34,10 @@ namespace Tie.Misc
         {
             // The caller owns the returned buffer and must free it with
             // ZeroFreeGlobalAllocUnicode, because Dispose does not track it.
-            return Marshal.SecureStringToGlobalAllocUnicode(SecureString.Copy());
+            using (var copy = SecureString.Copy())
+            {
+                return Marshal.SecureStringToGlobalAllocUnicode(copy);
+            }
         }
 
         private IntPtr InitializeHandle()
