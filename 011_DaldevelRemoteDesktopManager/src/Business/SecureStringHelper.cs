@@ -28,7 +28,10 @@ namespace Daldevel.RemoteDesktopManager.Business
         /// </summary>
         public IntPtr CreateCopy()
         {
-            return Marshal.SecureStringToGlobalAllocUnicode(SecureString.Copy());
+            using (var copy = SecureString.Copy())
+            {
+                return Marshal.SecureStringToGlobalAllocUnicode(copy);
+            }
         }
 
         private IntPtr InitializeHandle()
