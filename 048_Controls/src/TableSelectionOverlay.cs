@@ -260,7 +260,7 @@ internal sealed partial class TableSelectionOverlay : Panel
         _toolbarFlyout.PlacementAnchor = hasRoomAbove ? PopupAnchor.TopLeft : PopupAnchor.BottomLeft;
         _toolbarFlyout.PlacementGravity = hasRoomAbove ? PopupGravity.Top : PopupGravity.Bottom;
         _toolbarFlyout.HorizontalOffset = -6;
-        _toolbarFlyout.VerticalOffset = hasRoomAbove ? ToolbarVerticalOffset : -ToolbarVerticalOffset;
+        _toolbarFlyout.VerticalOffset = hasRoomAbove ? -ToolbarVerticalOffset : ToolbarVerticalOffset;
         _toolbarFlyout.PlacementConstraintAdjustment = PopupPositionerConstraintAdjustment.FlipY;
         _toolbarFlyout.OverlayInputPassThroughElement = uiScope;
         // ShowAt can throw when the target is not in a visual tree yet; the toolbar then simply
