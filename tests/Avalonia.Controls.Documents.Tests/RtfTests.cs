@@ -89,5 +89,13 @@ public class RtfTests
     }
 
     [AvaloniaFact]
+    public void AUnicodeFallbackCountEndsWithItsGroup()
+    {
+        var (read, _) = Read(@"{\rtf1\ansi {\uc2 \u233??}\u233?x\par}");
+
+        Assert.Equal("\u00e9\u00e9x", read.GetText(Assert.Single(read.EnumerateParagraphs())));
+    }
+
+    [AvaloniaFact]
     public void TextWithoutAnRtfHeaderIsNotADocument() => Assert.False(Read("plain text").Finished);
 }
