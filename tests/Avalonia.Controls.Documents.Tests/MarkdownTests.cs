@@ -56,6 +56,15 @@ public class MarkdownTests
     }
 
     [AvaloniaFact]
+    public void CodeBlocksKeepEachLineWithoutTheQuoteMarkers()
+    {
+        var snapshot = Read("```\n\nfirst\n```\n\n> ```\n> a\n> b\n> ```\n");
+
+        var code = snapshot.EnumerateNodes().Where(node => node.Kind == MarkdownNodeKinds.CodeBlock).Select(snapshot.GetText).ToArray();
+        Assert.Equal(new[] { "\nfirst", "a\nb" }, code);
+    }
+
+    [AvaloniaFact]
     public void EmphasisLinksAndCodeNestInTheParagraph()
     {
         var snapshot = Read("Some **bold *both*** and `code`, ~~gone~~, ==marked== and a [link](http://x.org \"t\").");
