@@ -58,6 +58,18 @@ public class SerializationTests
     }
 
     [AvaloniaFact]
+    public void AListStartIndexThatIsNoIntegerFallsBackToOne()
+    {
+        using var reader = XmlReader.Create(new StringReader(
+            "<FlowDocument><List MarkerStyle=\"Decimal\" StartIndex=\"2.5\"><ListItem><Paragraph><RichRun Text=\"one\"/></Paragraph></ListItem></List><Paragraph><RichRun Text=\"after\"/></Paragraph></FlowDocument>"));
+        var read = new FlowDocumentReader(reader, new DocumentSerializerOptions()).ReadDocument(CancellationToken.None);
+
+        var list = Assert.IsType<ListSnapshotNode>(read.EnumerateNodes().Single(node => node.Kind == TextDocumentNodeKind.List));
+        Assert.Equal(1, list.ListFormatting.StartIndex);
+        Assert.Equal(new[] { "one", "after" }, read.EnumerateParagraphs().Select(read.GetText).ToArray());
+    }
+
+    [AvaloniaFact]
     public void XamlWithoutADocumentRootIsRejected()
     {
         using var reader = XmlReader.Create(new StringReader("<Other/>"));
