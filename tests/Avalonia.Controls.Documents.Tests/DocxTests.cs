@@ -88,6 +88,25 @@ public class DocxTests
     }
 
     [AvaloniaFact]
+    public void NestedListItemsUseADefinedLevelWithTheirOwnNumber()
+    {
+        var snapshot = DocumentSnapshotBuilder.Create()
+            .StartList(TextMarkerStyle.Decimal)
+            .AddListItem("outer")
+            .StartNestedList(TextMarkerStyle.Decimal).AddListItem("inner").EndList()
+            .EndList()
+            .Build();
+
+        using var stream = new MemoryStream(Write(snapshot));
+        using var document = WordprocessingDocument.Open(stream, false);
+        var inner = document.MainDocumentPart!.Document.Body!.Descendants<W.Paragraph>().Single(paragraph => paragraph.InnerText == "inner");
+        var ilvl = inner.ParagraphProperties!.NumberingProperties!.NumberingLevelReference!.Val!.Value;
+        var level = document.MainDocumentPart.NumberingDefinitionsPart!.Numbering.Descendants<W.Level>().Single(level => level.LevelIndex!.Value == ilvl);
+        Assert.Equal(1, ilvl);
+        Assert.Equal("%2.", level.LevelText!.Val!.Value);
+    }
+
+    [AvaloniaFact]
     public void RunPropertiesConvertBothWays()
     {
         var formatting = new InlineFormatting { TextDecorations = TextDecorationFlags.Underline | TextDecorationFlags.Strikethrough, IsSuperscript = true };
