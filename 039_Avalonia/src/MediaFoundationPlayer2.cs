@@ -335,7 +335,7 @@ internal class MediaFoundationPlayer2 : IDisposable
                 case UriSource uri:
                     // The address is URL-decoded before use, so escaped characters reach the
                     // engine unescaped.
-                    var url = WebUtility.UrlDecode(uri.Source.OriginalString);
+                    var url = Uri.UnescapeDataString(uri.Source.OriginalString);
                     _mediaEngineEx?.SetSource(url);
                     _mediaEngineEx?.Load();
                     break;
