@@ -30,8 +30,9 @@ internal class TimeSpanToStringConverter : IValueConverter
         if (value is not string text)
             return TimeSpan.Zero;
 
-        // Accepts any of the three shapes. Text that fails to parse falls back to zero.
-        return TimeSpan.TryParseExact(text, new[] { @"d\:hh\:mm\:ss", @"hh\:mm\:ss", @"mm\:ss" }, culture, out var result)
+        // Accepts any of the three shapes, the hour with or without its leading zero. Text that
+        // fails to parse falls back to zero.
+        return TimeSpan.TryParseExact(text, new[] { @"d\:hh\:mm\:ss", @"hh\:mm\:ss", @"h\:mm\:ss", @"mm\:ss" }, culture, out var result)
             ? result
             : TimeSpan.Zero;
     }
