@@ -32,6 +32,17 @@ public class FramePoolTests
         Assert.Same(large, Next(pool));
     }
 
+    [AvaloniaFact]
+    public void OneAdvanceTakesTheFirstFinishedFrame()
+    {
+        // The bitmap renderer advances once per tick; slots that never held a frame are not taken.
+        var pool = new FrameSink(PixelFormats.Bgra8888);
+        pool.Producer.BeginFrame(new PixelSize(2, 2), out var first).Dispose();
+
+        Assert.True(pool.Consumer.TryAdvance());
+        Assert.Same(first, pool.Consumer.Current);
+    }
+
     /// <summary>The renderers' way to take a frame: advance past slots that never held one.</summary>
     private static WriteableBitmap? Next(FrameSink pool)
     {
