@@ -777,7 +777,15 @@ public class MediaPlayerControl : TemplatedControl
         // Playback is stopped and the source cleared when the control leaves the tree. Reattaching
         // sets the source again through OnAttachedToVisualTree.
         if (Player is not null) await Player.StopAsync();
-        await SetPlayerSourceAsync(null);
+        try
+        {
+            await SetPlayerSourceAsync(null);
+        }
+        catch (Exception ex)
+        {
+            Logger.TryGet(LogEventLevel.Error, "Control")?
+                .Log(this, "Failed to clear the media source: {Message}", ex.Message);
+        }
 
         _idleTimer.Tick -= IdleTimer_Tick;
         RemoveHandler(PointerMovedEvent, OnPointerIdleActivity);
