@@ -314,4 +314,78 @@ public class ChartJobTests
         Assert.Equal(path, failed.Target);
         Assert.False(completed);
     }
+
+    // Issue 95, lane 6: charts that failed to draw, or drew in the wrong place, on plain data.
+
+    public record Day(DateTime Date, double Value);
+
+    public record TimelineEvent(DateTime Date, string Label, string Colour);
+
+    [AvaloniaFact]
+    public void CalendarHeatmapAddsUpTwoEntriesOfOneDay()
+    {
+        var day = new DateTime(2024, 3, 6);
+        var heatmap = new CalendarHeatmapChart
+        {
+            IsAnimationEnabled = false, ReferenceDate = day, WeeksToShow = 4, DatePath = "Date", ValuePath = "Value",
+            ItemsSource = new[] { new Day(day.AddHours(9), 1), new Day(day.AddHours(17), 3), new Day(day.AddDays(-1), 2) },
+        };
+
+        Show(heatmap);
+
+        var cells = heatmap.HitRegions.Where(r => r.Category is not "LEGEND_ITEM").ToList();
+        Assert.NotEmpty(cells);
+        Assert.Contains(cells, r => r.Value == 4);
+    }
+
+    [AvaloniaFact]
+    public void FlameGraphDrawsAStackTooDeepForItsLabels()
+    {
+        var root = new FlameItem { Label = "main", Value = 10 };
+        var frame = root;
+        for (var depth = 1; depth < 200; depth++)
+        {
+            var child = new FlameItem { Label = $"f{depth}", Value = 10 };
+            frame.Children.Add(child);
+            frame = child;
+        }
+
+        var flame = new FlameGraph { IsAnimationEnabled = false, LabelPath = "Label", ValuePath = "Value", ChildrenPath = "Children", ItemsSource = new[] { root } };
+        Show(flame);
+
+        Assert.Equal(200, flame.HitRegions.Count);
+    }
+
+    [AvaloniaFact]
+    public void TimelineDrawsAnEventWhoseColourItCannotRead()
+    {
+        var day = new DateTime(2024, 1, 1);
+        var timeline = new EventTimelineChart
+        {
+            IsAnimationEnabled = false, DatePath = "Date", LabelPath = "Label", BrushPath = "Colour",
+            ItemsSource = new[] { new TimelineEvent(day, "Start", "Red"), new TimelineEvent(day.AddDays(10), "End", "not a colour") },
+        };
+
+        Show(timeline);
+
+        Assert.Equal(2, timeline.HitRegions.Count(r => r.Category is not "LEGEND_ITEM"));
+    }
+
+    [AvaloniaFact]
+    public void AlluvialNodesStayBelowTheTitle()
+    {
+        var chart = new AlluvialChart
+        {
+            IsAnimationEnabled = false, Title = "Flows",
+            Nodes = new[] { new AlluvialNode { Id = "a", Step = 0, Value = 5 }, new AlluvialNode { Id = "b", Step = 1, Value = 5 } },
+            Links = new[] { new AlluvialLink { Source = "a", Target = "b", Value = 5 } },
+        };
+        var window = Show(chart);
+
+        // The 16 px title takes the top 30 px or so; the nodes fill the height below it, less 20 px padding.
+        var nodes = chart.HitRegions.Where(r => r.DataItem is AlluvialNode).ToList();
+        Assert.Equal(2, nodes.Count);
+        Assert.All(nodes, r => Assert.True(r.Bounds.Top >= 45, $"node top at {r.Bounds.Top}"));
+        Assert.All(nodes, r => Assert.InRange(r.Bounds.Bottom, window.Height - 21, window.Height - 19));
+    }
 }
