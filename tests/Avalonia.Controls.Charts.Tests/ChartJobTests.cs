@@ -388,4 +388,17 @@ public class ChartJobTests
         Assert.All(nodes, r => Assert.True(r.Bounds.Top >= 45, $"node top at {r.Bounds.Top}"));
         Assert.All(nodes, r => Assert.InRange(r.Bounds.Bottom, window.Height - 21, window.Height - 19));
     }
+
+    [AvaloniaFact]
+    public void BeeswarmDotsTakeANewFill()
+    {
+        var chart = new BeeswarmPlotChart { IsAnimationEnabled = false, ItemsSource = Sales, CategoryPath = "Month", ValuePath = "Amount", Fill = Brushes.Red, PointRadius = 8 };
+        var window = Show(chart);
+        Assert.True(CountPixels(window, Colors.Red) > 50);
+
+        chart.Fill = Brushes.Blue;
+
+        Assert.True(CountPixels(window, Colors.Blue) > 50);
+        Assert.Equal(0, CountPixels(window, Colors.Red));
+    }
 }
