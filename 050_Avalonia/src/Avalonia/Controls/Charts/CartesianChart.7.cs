@@ -446,7 +446,7 @@ namespace Avalonia.Controls.Charts
                         foreach (var cumulativeValue in StackedTotals.Values)
                         {
                             seriesBuilder.maxY = Math.Max(seriesBuilder.maxY, cumulativeValue);
-                            seriesBuilder.minY = Math.Min(seriesBuilder.minY, 0);
+                            seriesBuilder.minY = Math.Min(seriesBuilder.minY, Math.Min(0, cumulativeValue));
                             seriesBuilder.hasDataY = true;
                         }
                     }
