@@ -191,6 +191,7 @@ public class ContourPlot : AxisChartBase
             _needsRecalculation = false;
         }
 
+        HitRegions.Clear();
         if (_dataPoints == null || _dataPoints.Count < 3 || _gridValues == null)
             return;
 
