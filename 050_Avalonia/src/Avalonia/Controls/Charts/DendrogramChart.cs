@@ -170,6 +170,7 @@ public class DendrogramChart : ChartBase
             DrawTitle(context, availableSize);
         }
 
+        HitRegions.Clear();
         if (ItemsSource == null)
         {
             return;
