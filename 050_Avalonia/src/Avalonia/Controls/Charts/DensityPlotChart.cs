@@ -198,6 +198,7 @@ public class DensityPlotChart : ChartBase
         if (!string.IsNullOrEmpty(Title))
             DrawTitle(context, bounds);
 
+        HitRegions.Clear();
         if (ItemsSource == null)
             return;
 
