@@ -188,6 +188,7 @@ public class DivergingBarChart : HighlightableChartBase
         if (!string.IsNullOrEmpty(Title))
             DrawTitle(context, bounds);
 
+        HitRegions.Clear();
         if (ItemsSource == null) return;
 
         // Extraction runs only after an invalidation or on first render. This means hover and
