@@ -195,6 +195,7 @@ namespace Avalonia.Controls.Charts
             if (!string.IsNullOrEmpty(Title))
                 DrawTitle(context, bounds);
 
+            HitRegions.Clear();
             // The title is still drawn when there is no data source.
             if (ItemsSource == null) return;
 
