@@ -310,6 +310,7 @@ namespace Avalonia.Controls.Charts
             if (!string.IsNullOrEmpty(Title))
                 DrawTitle(context, bounds);
 
+            HitRegions.Clear();
             if (ItemsSource == null) return;
 
             // Use cached tasks
