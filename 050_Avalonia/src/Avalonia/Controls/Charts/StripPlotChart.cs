@@ -331,6 +331,7 @@ public class StripPlotChart : ChartBase
         // The title is drawn before the data checks, so it still shows when there is no data.
         var plotRect = ChartLayoutHelper.SnapToPixels(GetPlotBoundsWithTitle(fullBounds));
 
+        HitRegions.Clear();
         if (ItemsSource == null)
         {
             return;
