@@ -206,6 +206,7 @@ public class TornadoChart : HighlightableChartBase
             DrawTitle(context, bounds);
         }
         
+        HitRegions.Clear();
         // Nothing to plot without a data source
         if (ItemsSource == null)
             return;
