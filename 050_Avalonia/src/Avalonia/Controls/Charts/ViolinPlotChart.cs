@@ -246,6 +246,7 @@ namespace Avalonia.Controls.Charts
                 DrawTitle(context, bounds);
             }
 
+            HitRegions.Clear();
             if (ItemsSource == null) return;
 
             // A null cache is retried on every frame, so a source that later gains usable items
