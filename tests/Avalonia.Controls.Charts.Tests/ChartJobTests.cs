@@ -321,6 +321,8 @@ public class ChartJobTests
 
     public record TimelineEvent(DateTime Date, string Label, string Colour);
 
+    public record Flow(string From, string To, double Amount);
+
     [AvaloniaFact]
     public void CalendarHeatmapAddsUpTwoEntriesOfOneDay()
     {
@@ -400,5 +402,23 @@ public class ChartJobTests
 
         Assert.True(CountPixels(window, Colors.Blue) > 50);
         Assert.Equal(0, CountPixels(window, Colors.Red));
+    }
+
+    [AvaloniaFact]
+    public void ChordDiagramAnswersNoHitOnceItsDataIsGone()
+    {
+        var chart = new ChordDiagramChart
+        {
+            IsAnimationEnabled = false, SourcePath = "From", TargetPath = "To", ValuePath = "Amount",
+            ItemsSource = new[] { new Flow("A", "B", 5), new Flow("B", "C", 3) },
+        };
+        var window = Show(chart);
+        var node = chart.HitRegions.First().Bounds.Center;
+        Assert.NotNull(chart.HitTest(node));
+
+        chart.ItemsSource = null;
+        window.CaptureRenderedFrame()?.Dispose();
+
+        Assert.Null(chart.HitTest(node));
     }
 }
