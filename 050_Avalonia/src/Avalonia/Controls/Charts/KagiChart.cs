@@ -148,6 +148,8 @@ public partial class KagiChart : ChartBase
             DrawTitle(context, rect);
         }
 
+        HitRegions.Clear();
+
         // A zero or negative ReversalAmount could never be exceeded, so no reversal would ever
         // happen and nothing is drawn.
         if (ItemsSource == null || ReversalAmount <= 0)
