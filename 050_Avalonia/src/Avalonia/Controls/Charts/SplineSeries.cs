@@ -63,7 +63,10 @@ public class SplineSeries : CartesianSeries
 		if (state.points.Count < 2)
 		{
 			state.chart.IncrementSkippedSeriesRenderCounter();
-			return;
+			if (state.points.Count == 0)
+			{
+				return;
+			}
 		}
 		state.isMultiColored = !string.IsNullOrEmpty(PointBrushPath);
 		state.dashStyle = StrokeDashStyle;
@@ -86,7 +89,7 @@ public class SplineSeries : CartesianSeries
 				RenderGeometryContent(ref state);
 			}
 		}
-		if (state.chart.AreRenderDiagnosticsEnabled)
+		if (state.chart.AreRenderDiagnosticsEnabled && state.points.Count >= 2)
 		{
 			state.chart.IncrementRenderDiagnosticsCounter(state.points.Count, state.isMultiColored ? Math.Max(1, (state.geometryResolvedPoints?.Count ?? state.points.Count) - 1) : 1);
 		}
