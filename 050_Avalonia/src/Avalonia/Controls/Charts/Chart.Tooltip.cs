@@ -297,14 +297,7 @@ namespace Avalonia.Controls.Charts
             else
             {
                 // Standard text tooltip
-                // Clear any custom styling if we are reverting to text
                 ToolTip.SetTip(_chart, null);
-                _chart.ClearValue(Avalonia.Controls.Primitives.TemplatedControl.BackgroundProperty);
-                _chart.ClearValue(Avalonia.Controls.Primitives.TemplatedControl.BorderBrushProperty);
-                _chart.ClearValue(Avalonia.Controls.Primitives.TemplatedControl.BorderThicknessProperty);
-                _chart.ClearValue(Avalonia.Controls.Primitives.TemplatedControl.PaddingProperty);
-                _chart.ClearValue(Avalonia.Controls.Primitives.TemplatedControl.CornerRadiusProperty);
-                _chart.ClearValue(Border.BoxShadowProperty);
 
                 var text = BuildTooltipText(hit, series, indicator);
                 ToolTip.SetTip(_chart, text);
@@ -495,12 +488,6 @@ namespace Avalonia.Controls.Charts
             _currentHit = null;
             ToolTip.SetIsOpen(_chart, false);
             ToolTip.SetTip(_chart, null);
-            _chart.ClearValue(Avalonia.Controls.Primitives.TemplatedControl.BackgroundProperty);
-            _chart.ClearValue(Avalonia.Controls.Primitives.TemplatedControl.BorderBrushProperty);
-            _chart.ClearValue(Avalonia.Controls.Primitives.TemplatedControl.BorderThicknessProperty);
-            _chart.ClearValue(Avalonia.Controls.Primitives.TemplatedControl.PaddingProperty);
-            _chart.ClearValue(Avalonia.Controls.Primitives.TemplatedControl.CornerRadiusProperty);
-            _chart.ClearValue(Border.BoxShadowProperty);
 
             // The static slot is reset only when its target is gone or is this instance, so
             // clearing one chart never drops another chart's claim to the open tooltip.
