@@ -353,7 +353,7 @@ public class IndentedTreeChart : ChartBase
         foreach (var item in ItemsSource)
         {
             var node = CreateTreeNode(item);
-            // A null result means the item closed a cycle, and it is dropped.
+            // A null result means the item was null or closed a cycle, and it is dropped.
             if (node != null) roots.Add(node);
         }
         return roots;
@@ -375,9 +375,8 @@ public class IndentedTreeChart : ChartBase
 
     private TreeNode? CreateTreeNode(object? item, HashSet<object> path)
     {
-        // A null root item still produces an empty row, while null children are skipped further
-        // down.
-        if (item == null) return new TreeNode();
+        // A null root item is skipped, as null children are further down.
+        if (item == null) return null;
 
         // Prevent StackOverflow on circular references
         if (!path.Add(item))
