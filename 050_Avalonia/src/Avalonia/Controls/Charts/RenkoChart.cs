@@ -131,6 +131,7 @@ public partial class RenkoChart : ChartBase
             DrawTitle(context, bounds);
         }
 
+        HitRegions.Clear();
         if (ItemsSource == null || BrickSize <= 0)
         {
             return;
