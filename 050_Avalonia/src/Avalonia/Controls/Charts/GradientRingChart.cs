@@ -259,6 +259,7 @@ public class GradientRingChart : ChartBase
         }
         var items = _extractedItems;
 
+        HitRegions.Clear();
         if (items.Count == 0) return;
 
         // The legend height is estimated before layout so the rings can be sized around it; this
