@@ -364,6 +364,7 @@ public class MatrixChart : HighlightableChartBase
         // Get plot bounds
         var plotBounds = GetPlotBoundsWithTitle(containerBounds);
 
+        HitRegions.Clear();
         // Validate data
         if (ItemsSource == null || ColumnLabels == null)
             return;
