@@ -226,6 +226,7 @@ public class BeeswarmPlotChart : ChartBase
 
         DrawTitle(context, bounds);
 
+        HitRegions.Clear();
         if (ItemsSource is null)
             return;
 
