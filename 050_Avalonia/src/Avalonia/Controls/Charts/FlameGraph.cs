@@ -130,6 +130,7 @@ namespace Avalonia.Controls.Charts
                 DrawTitle(context, bounds);
             }
 
+            HitRegions.Clear();
             if (ItemsSource == null)
             {
                 return;
