@@ -200,11 +200,6 @@ namespace Daldevel.RemoteDesktopManager
 			// Items are rebuilt from scratch, so a second awake does not duplicate entries.
 			this.cbType.RemoveAllItems();
 	
-			// Used below as a filter: a translated label appears only when, with spaces removed,
-			// it equals a WaykExecType name, so a translation whose words differ from the enum
-			// name drops that option from the menu.
-			string[] status = Enum.GetNames(typeof(WaykExecType));
-
 			var items = new[]
 			{
 				sharee.T("Wayk.ConnectOption.RunInConsole"),
@@ -216,8 +211,7 @@ namespace Daldevel.RemoteDesktopManager
 
 			foreach (var item in items)
 			{
-				if (status.Contains(item.Replace(" ",string.Empty)))
-					this.cbType.AddItem(item);
+				this.cbType.AddItem(item);
 			}
 
 			// Matches the first menu entry, whose console types use the single text field.
@@ -281,12 +275,8 @@ namespace Daldevel.RemoteDesktopManager
 				// the remote run.
 				command.Session = sharee.SendRun(txtCommand.StringValue);
 				
-				this.embeddedWaykViewController.Commands.Add(command);
-
-				// Reverses the whole list after each add, so the order flips on every call rather
-				// than keeping newest first; with entries A, B then adding C gives C, B, A, and
-				// adding D then gives A, B, C, D.
-				this.embeddedWaykViewController.Commands.Reverse();
+				// Inserted at the front so the list keeps the newest command first.
+				this.embeddedWaykViewController.Commands.Insert(0, command);
 			}
 			else if (cbType.TitleOfSelectedItem == sharee.T("Wayk.ConnectOption.RunCommandInConsole"))
 			{
@@ -296,9 +286,7 @@ namespace Daldevel.RemoteDesktopManager
 				command.Command = txtCommand.StringValue;				
 				command.Session = sharee.SendCommand(txtCommand.StringValue);
 
-				this.embeddedWaykViewController.Commands.Add(command);
-
-				this.embeddedWaykViewController.Commands.Reverse();
+				this.embeddedWaykViewController.Commands.Insert(0, command);
 			}
 			else if (cbType.TitleOfSelectedItem == sharee.T("Wayk.ConnectOption.StartProcess"))
 			{
@@ -310,9 +298,7 @@ namespace Daldevel.RemoteDesktopManager
 				// the file name sent.
 				command.Session = sharee.SendStartProcess(txtFilename.StringValue, txtParams.StringValue, txtDirectory.StringValue);
 
-				this.embeddedWaykViewController.Commands.Add(command);
-				
-				this.embeddedWaykViewController.Commands.Reverse();
+				this.embeddedWaykViewController.Commands.Insert(0, command);
 			}
 			else if (cbType.TitleOfSelectedItem == sharee.T("Wayk.ConnectOption.RunBatch"))
 			{
@@ -323,9 +309,7 @@ namespace Daldevel.RemoteDesktopManager
 				// Batch and PowerShell both send the path chosen in the batch panel's file field.
 				command.Session = sharee.SendBatch(txtFilenameBatch.StringValue);
 
-				this.embeddedWaykViewController.Commands.Add(command);
-				
-				this.embeddedWaykViewController.Commands.Reverse();
+				this.embeddedWaykViewController.Commands.Insert(0, command);
 			}
 			else if (cbType.TitleOfSelectedItem == sharee.T("Wayk.ConnectOption.RunPowerShell"))
 			{
@@ -335,9 +319,7 @@ namespace Daldevel.RemoteDesktopManager
 				command.Command = txtFilenameBatch.StringValue;
 				command.Session = sharee.SendPowerShell(txtFilenameBatch.StringValue);
 
-				this.embeddedWaykViewController.Commands.Add(command);
-
-				this.embeddedWaykViewController.Commands.Reverse();
+				this.embeddedWaykViewController.Commands.Insert(0, command);
 			}
 		}
 
@@ -389,6 +371,8 @@ namespace Daldevel.RemoteDesktopManager
 
 		void RbCommand_Activated(object sender, EventArgs e)
 		{
+			if (rbCommand.State == NSCellStateValue.On)
+				rbScript.State = NSCellStateValue.Off;
 			RadioButtonUpdateUI();
 		}
 
