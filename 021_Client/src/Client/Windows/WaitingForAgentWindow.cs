@@ -99,6 +99,7 @@ public class WaitingForAgentWindow : Window, IWaitingForAgent
 
     void IWaitingForAgent.Hide()
     {
+        this.delayTimer.Enabled = false;
         this.Hide();
     }
 
