@@ -52,9 +52,9 @@ namespace Daldevel.RemoteDesktopManager
 		public string FriendlyText {
 			get { return _friendlyText; }
 			set {
-				WillChangeValue ("FriendlyText");
+				WillChangeValue ("friendlyText");
 				_friendlyText = value;
-				DidChangeValue ("FriendlyText");
+				DidChangeValue ("friendlyText");
 			}
 		}
 
