@@ -360,10 +360,10 @@ namespace Daldevel.RemoteDesktopManager
 			// sees the restored checkbox state.
 			UseDueDate = OptionManager.Options.TodoFilterOption.DueDateChecked;
 			SelectedDateFilter = dateFilters.FirstOrDefault(m => m.Value == (int) OptionManager.Options.TodoFilterOption.DueDateFilter);
-			if (OptionManager.Options.TodoFilterOption.DueDateChecked)
+			if (OptionManager.Options.TodoFilterOption.DueDateChecked || OptionManager.Options.TodoFilterOption.DueDateFilter == DateFilter.CustomDate)
 			{
-				// Saved dates are restored only if the due date filter was checked. A missing
-				// bound defaults to now.
+				// Saved dates are restored if the due date filter was checked or a custom range
+				// was saved. A missing bound defaults to now.
 				StartDateTime = (OptionManager.Options.TodoFilterOption.DueStartDateTime ?? DateTime.Now).ToNSDate();
 				EndDateTime = (OptionManager.Options.TodoFilterOption.DueEndDateTime ?? DateTime.Now).ToNSDate();
 			}
