@@ -257,6 +257,52 @@ public class ScreensTestsMU : IClassFixture<StartedProgram>
         Assert.True(shown);
     }
 
+    [Fact]
+    public void TheTodoFilterWorksOutThePresetPickedOverASavedCustomRange()
+    {
+        var start = WithTodoOptions(new Daldevel.RemoteDesktopManager.Business.DataSources.TodoFilterOption { DueDateChecked = true, DueDateFilter = DateFilter.Custom, DueStartDateTime = new DateTime(2020, 3, 2), DueEndDateTime = new DateTime(2020, 3, 9) }, () =>
+        {
+            var filter = new TodoFilterViewController();
+            _ = filter.View;
+            // The user picks Today in the date filter.
+            filter.SelectedDateFilter = filter.DateFilters.ToManagedArray<EnumValueModel>().Single(m => m.Value == (int)DateFilter.Today);
+            return filter.StartDateTime.ToDateTime();
+        });
+
+        Assert.Equal(BusinessHelper.GetStartDate(DateFilter.Today).Value.ToNSDate().ToDateTime(), start);
+    }
+
+    [Fact]
+    public void TheTodoListRestoresASavedCustomRangeAndRunsItsFirstRefresh()
+    {
+        var (start, refreshed) = WithTodoOptions(new Daldevel.RemoteDesktopManager.Business.DataSources.TodoFilterOption { DueDateFilter = DateFilter.Custom, DueStartDateTime = new DateTime(2020, 3, 2), DueEndDateTime = new DateTime(2020, 3, 9) }, () =>
+        {
+            var list = new TodoGlobalListViewController();
+            _ = list.View;
+            // The first refresh, sent through its selector, fills the table's cache of entry names.
+            var table = typeof(TodoGlobalListViewController).GetField("todoTableViewController", Private)!.GetValue(list)!;
+            return (list.StartDateTime.ToDateTime(), typeof(TodoTableViewController).GetField("_connectionNames", Private)!.GetValue(table) != null);
+        });
+
+        Assert.Equal(new DateTime(2020, 3, 2).ToNSDate().ToDateTime(), start);
+        Assert.True(refreshed);
+    }
+
+    /// <summary>Runs open on the main loop with the to-do filter saved in the options, then puts the saved one back.</summary>
+    static T WithTodoOptions<T>(Daldevel.RemoteDesktopManager.Business.DataSources.TodoFilterOption saved, Func<T> open)
+    {
+        var before = Kernel.OptionService.Options.TodoFilterOption;
+        Kernel.OptionService.Options.TodoFilterOption = saved;
+        try
+        {
+            return StartedProgram.OnMain(open);
+        }
+        finally
+        {
+            Kernel.OptionService.Options.TodoFilterOption = before;
+        }
+    }
+
     /// <summary>Runs action; each dialog that becomes key is handed to user (the first one also to read).</summary>
     static TResult WhileShown<TResult>(Action<DialogWindowController, BaseViewController> user, Func<TResult> action) => Run(user, action, _ => 0).Item1;
 
