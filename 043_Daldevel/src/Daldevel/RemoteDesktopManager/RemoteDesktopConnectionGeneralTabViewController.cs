@@ -48,9 +48,8 @@ namespace Daldevel.RemoteDesktopManager
 			{
 				WillChangeValue("editLogonInBatch");
 				_editLogonInBatch = value;
-				// Turning batch logon editing on re-enables the login fields straight away;
-				// turning it off disables them even if the credential mode would allow login.
-				LoginEnabled = value;
+				// Batch logon editing follows the same rule as the credential mode observer.
+				LoginEnabled = ConnectionModel.CredentialSourceModeValue != null && ConnectionModel.CredentialSourceModeValue.Value == 0 && (!BatchEdit || value);
 				DidChangeValue("editLogonInBatch");
 			}
 		}
@@ -165,9 +164,9 @@ namespace Daldevel.RemoteDesktopManager
 			pvDatabasePassword.ShowToggleButton = true;
 
 			pvDatabasePassword.TextField.Bind(new NSString("value"), ConnectionModel.RDPConnection, "Password", NSDictionary.FromObjectAndKey(NSNumber.FromInt32(1), AppkitConstants.NSContinuouslyUpdatesValueBindingOption));
-			// The password field's "secure" state follows loginEnabled, so it changes with
+			// The password field's "enabled" state follows loginEnabled, so it changes with
 			// credential mode and batch editing.
-			pvDatabasePassword.Bind("secure", this, "loginEnabled", null);
+			pvDatabasePassword.TextField.Bind(new NSString("enabled"), this, "loginEnabled", null);
 			pvDatabasePassword.Bind("toggleSecure", ConnectionModel, "allowViewPasswordAction", null);
 
 			InitializeHostValue();
