@@ -104,7 +104,7 @@ namespace Daldevel.RemoteDesktopManager
             pvPassword.ShowToggleButton = true;
             // Binds the password text to the "vmWarePassword" key, so typing updates the model
             // through the property setter.
-            pvPassword.TextField.Bind(new NSString("_value"), this, "vmWarePassword", ObjectHelper.NSDictionaryEmpty);
+            pvPassword.TextField.Bind(new NSString("value"), this, "vmWarePassword", ObjectHelper.NSDictionaryEmpty);
             // The negate transformer enables the password field only while always-prompt is off.
             pvPassword.Bind(new NSString("enabled"), this, "vmWareAlwaysPrompt", NSDictionary.FromObjectAndKey((NSObject)AppkitConstants.NSNegateBooleanTransformerName, (NSObject)AppkitConstants.NSValueTransformerNameBindingOption));
         }
