@@ -29,9 +29,8 @@ namespace Daldevel.RemoteDesktopManager
 			{
                 this.WillChangeValue("editLogonInBatch");
                 _editLogon = value;
-				// Turning batch logon editing on or off also enables or disables the login fields
-				// directly, without rechecking the credential source.
-				LoginEnabled = value;
+				// Batch logon editing follows the same rule as the credential source observer.
+				LoginEnabled = ConnectionModel.CredentialSourceModeValue is object && ConnectionModel.CredentialSourceModeValue.Value == (int)UserPasswordSourceType.Custom && (!BatchEdit || value);
                 this.DidChangeValue("editLogonInBatch");
 			}
 		}
