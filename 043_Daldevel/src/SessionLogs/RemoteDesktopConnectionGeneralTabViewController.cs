@@ -46,7 +46,7 @@ namespace SessionLogs
 	        {
 	            WillChangeValue("editLogonInBatch");
 	            _editLogonInBatch = value;
-	            this.LoginEnabled = value;
+	            this.LoginEnabled = DataContext.CredentialConnectionModeCore != null && DataContext.CredentialConnectionModeCore.Mode == DefaultCredentialMode && (!IsBatchEdit || value);
 	            DidChangeValue("editLogonInBatch");
 	        }
 	    }
