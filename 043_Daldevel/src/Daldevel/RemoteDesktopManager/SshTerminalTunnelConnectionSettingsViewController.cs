@@ -694,7 +694,7 @@ namespace Daldevel.RemoteDesktopManager
             {
                 this.VpnConfiguration = this.ConnectionModel.VPNMac;
                 this.VpnTerminalConfiguration = this.ConnectionModel.TerminalMac;
-                this.PortForward = PortForwardMac;
+                this.PortForward = this.IsVpn ? PortForwardMac : PortForwardUnified;
             }
 
             // The smartcard PIN field is bound to this value as its enabled state. It is true only
