@@ -269,7 +269,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     VpnConfiguration = ConnectionModel.VPNMac;
                     VpnTerminalConfiguration = ConnectionModel.TerminalMac;
-                    PortForward = PortForwardMac;
+                    PortForward = IsVpn ? PortForwardMac : PortForwardUnified;
                 }
 
                 UnifiedPrivakeKeyHidden = !ConnectionModel.VPN.UseUnifiedVPN && IsVpn;
