@@ -17,8 +17,7 @@ public class UpdateProcessSessionTests
         public int Connects;
         public readonly SemaphoreSlim Ticked = new(0);
 
-        /// <summary>Connects and waits for the loop's first tick: a disconnect before the loop has made its
-        /// cancellation source is not seen by it (UpdateProcessThreadMain says so).</summary>
+        /// <summary>Connects and waits for the loop's first tick.</summary>
         public void ConnectAndWait()
         {
             Assert.True(this.Connect());
@@ -104,6 +103,24 @@ public class UpdateProcessSessionTests
         Assert.True(session.Ticked.Wait(5000));
         session.Disconnect(true);
         Assert.True(events.TryTake(out _, 5000));
+    }
+
+    [Fact]
+    public void DisconnectAfterALoopThatEndedByItselfStillWaitsForTheNextLoop()
+    {
+        using var session = new TickSession();
+        var events = Watch(session);
+
+        // The first loop ends by itself and signals its end (just after the event) to no one.
+        session.ConnectAndWait();
+        session.TickResult = false;
+        Assert.True(events.TryTake(out _, 5000));
+        Thread.Sleep(100);
+        session.TickResult = true;
+        session.ConnectAndWait();
+        session.Disconnect(true);
+        Assert.True(events.TryTake(out var user, 0));
+        Assert.True(user);
     }
 
     [Fact]
