@@ -64,7 +64,9 @@ public sealed class TeamPassServer : StubServer
       case "add/user":
       {
         // login;name;lastname;pw;email;administrated_by;read_only;roles;is_admin;is_manager;personal_folder
-        var login = Fields(payload)[0];
+        var f = Fields(payload);
+        if (f.Length != 11) return Error(400, "User fields missing");
+        var login = f[0];
         if (_users.ContainsKey(login)) return Error(409, "User already exists");
         var id = NextId();
         _users[login] = id;

@@ -59,6 +59,12 @@ public class TeamPassHelperTests : IDisposable
   }
 
   [Fact]
+  public async Task AddsAUserWithAnEmptyRolesList()
+  {
+    Assert.NotEmpty(await TeamPassHelper.AddUser("bob", "Bob", "Smith", "pw", "bob@example.org", "0", false, [], true, false, false));
+  }
+
+  [Fact]
   public async Task RefusedRequestsGiveEmptyResults()
   {
     Assert.NotEmpty(await TeamPassHelper.AddUser("bob", "Bob", "Smith", "pw", "", "0", true, null, false, false, false));
