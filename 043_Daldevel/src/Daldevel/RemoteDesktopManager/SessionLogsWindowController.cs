@@ -805,7 +805,17 @@ namespace Daldevel.RemoteDesktopManager
                                 else
                                     message = $"{message} - ";
 
-                                var bytes = File.ReadAllBytes(url.Path);
+                                byte[] bytes;
+                                try
+                                {
+                                    bytes = File.ReadAllBytes(url.Path);
+                                }
+                                catch (Exception e)
+                                {
+                                    LogManager.LogError(e);
+                                    message = string.Empty;
+                                    continue;
+                                }
 
                                 // The cap of 20,000,000 bytes applies to the running total of all
                                 // attachments. For example, 12 MB plus 9 MB stops the send at the
