@@ -69,6 +69,50 @@ public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
     }
 
     [Fact]
+    public void TheSshTerminalPageTurnsTheLoginOffWhenTheCredentialSourceChanges()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.SSHShell };
+        var page = Assert.IsType<SshTerminalConnectionSettingsViewController>(Open(new NativeSshShellConnectionTypeDescriptor(), entry));
+        Assert.True(LoginEnabled(page));
+
+        StartedProgram.OnMain(() => page.ConnectionModel.CredentialSourceMode = CredentialSourceMode.None);
+
+        Assert.False(LoginEnabled(page));
+    }
+
+    [Fact]
+    public void TheSshTunnelPageHidesThePortFieldsOfAStoredDynamicForward()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.SSHTunnel };
+        (entry.Terminal.Host, entry.Terminal.PortForwards) = ("ssh.example", [new PortForward("localhost", 1080, string.Empty, 0, PortForwardMode.Dynamic, string.Empty)]);
+
+        var page = Assert.IsType<SshTerminalTunnelConnectionSettingsViewController>(Open(new NativeSshTunnelConnectionTypeDescriptor(), entry));
+
+        Assert.True(page.IsDynamic);
+    }
+
+    [Fact]
+    public void TheRdpGeneralTabLetsABatchEditTheLogonOnlyInTheLoginCredentialMode()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.RDPConfigured };
+        var tab = StartedProgram.OnMain(() =>
+        {
+            var created = new RemoteDesktopConnectionGeneralTabViewController(new RDPConnectionTypeDescriptor()) { BatchEdit = true };
+            created.ConnectionModel = new ConnectionModel(entry);
+            created.LoadConnectionInControls(entry);
+            _ = created.View;
+            return created;
+        });
+        StartedProgram.OnMain(() => tab.EditLogonInBatch = true);
+        Assert.True(tab.LoginEnabled);
+
+        StartedProgram.OnMain(() => (tab.EditLogonInBatch, tab.ConnectionModel.CredentialSourceMode) = (false, CredentialSourceMode.None));
+        StartedProgram.OnMain(() => tab.EditLogonInBatch = true);
+
+        Assert.False(tab.LoginEnabled);
+    }
+
+    [Fact]
     public void ThePortForwardPageWantsAForwardAndDropsAPasswordAskedEachTime()
     {
         var entry = new Connection { ConnectionType = ConnectionType.PortForward };
@@ -133,6 +177,8 @@ public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
 
         Assert.Equal((GoToAssistOpenSessionModes.Classic, false), (page.ConnectionModel.GoToAssist.OpenSessionMode, page.ShowComputerSelection));
     }
+
+    static bool LoginEnabled(NSObject page) => StartedProgram.OnMain(() => ((NSNumber)page.ValueForKey(new NSString("loginEnabled"))).BoolValue);
 
     static BaseSettingsViewController Open(object descriptor, Connection entry) => StartedProgram.OnMain(() =>
     {
