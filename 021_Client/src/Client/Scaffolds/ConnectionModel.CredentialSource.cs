@@ -60,12 +60,14 @@ namespace Client.Scaffolds
 				WillChangeValue("credentialSourceMode");
 				WillChangeValue("credentialSourceModeValue");
 				WillChangeValue("CredentialSourceMode");
+				WillChangeValue("CredentialSourceModeValue");
 				var id = ToCredentialConnectionID(value, ConnectionDefinitionManager.GetCredentialConnectionId(_connection));
 				if (_connection.ConnectionType == ConnectionType.DataEntry)
 					_connection.DataEntry.CredentialConnectionID = id;
 				else
 					_connection.CredentialConnectionID = id;
 				_chosenCredentialSourceMode = value;
+				DidChangeValue("CredentialSourceModeValue");
 				DidChangeValue("CredentialSourceMode");
 				DidChangeValue("credentialSourceModeValue");
 				DidChangeValue("credentialSourceMode");
@@ -85,6 +87,10 @@ namespace Client.Scaffolds
 		// The same choice under the key other editors observe.
 		[Export("credentialSourceModeValue")]
 		private EnumValueModel CredentialSourceModeValueKey => CredentialSourceModeValue;
+
+		// And under its own name, which most settings pages observe.
+		[Export("CredentialSourceModeValue")]
+		private EnumValueModel CredentialSourceModeValueName => CredentialSourceModeValue;
 	}
 
 	/// <summary>The VPN's credential source, over VPNCredentialConnectionID, with the entry's choices.</summary>
