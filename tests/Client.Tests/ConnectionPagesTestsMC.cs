@@ -81,6 +81,18 @@ public class ConnectionPagesTestsMC : IClassFixture<StartedProgram>
     }
 
     [Fact]
+    public void TheWebDavPageTurnsTheLoginOffWhenTheCredentialSourceChanges()
+    {
+        var entry = new Connection { ConnectionType = ConnectionType.WebDav };
+        var page = Assert.IsType<WebDavConnectionSettingsViewController>(Open(new WebDavConnectionTypeDescriptor(), entry));
+        Assert.True(LoginEnabled(page));
+
+        StartedProgram.OnMain(() => page.ConnectionModel.CredentialSourceMode = CredentialSourceMode.None);
+
+        Assert.False(LoginEnabled(page));
+    }
+
+    [Fact]
     public void TheSshTunnelPageHidesThePortFieldsOfAStoredDynamicForward()
     {
         var entry = new Connection { ConnectionType = ConnectionType.SSHTunnel };
