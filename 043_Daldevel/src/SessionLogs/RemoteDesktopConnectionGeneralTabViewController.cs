@@ -46,7 +46,7 @@ namespace SessionLogs
 	        {
 	            WillChangeValue("editLogonInBatch");
 	            _editLogonInBatch = value;
-	            this.LoginEnabled = value;
+	            this.LoginEnabled = DataContext.CredentialConnectionModeCore != null && DataContext.CredentialConnectionModeCore.Mode == DefaultCredentialMode && (!IsBatchEdit || value);
 	            DidChangeValue("editLogonInBatch");
 	        }
 	    }
@@ -165,7 +165,7 @@ namespace SessionLogs
             {
                 if ((string)keyPath == "UseCurrentCredential")
                 {
-                    var newValue = change[ChangeKeys.NewKey] as CandidateSession;
+                    var newValue = DataContext.CredentialConnectionModeCore;
 
                     // Login is enabled only in the default credential mode; in batch edit it
                     // additionally requires EditLogonInBatch. A null value disables it.

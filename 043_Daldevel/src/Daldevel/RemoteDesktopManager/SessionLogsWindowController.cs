@@ -38,6 +38,7 @@ namespace Daldevel.RemoteDesktopManager
         bool recordingEnabled;
         bool recordingSelected;
         CancellationTokenSource cancellationTokenSource;
+        readonly object cancellationLock = new object();
         SessionLogsManager.SessionFile[] allLogs;
 
         #region Constructors
@@ -447,9 +448,9 @@ namespace Daldevel.RemoteDesktopManager
             {
                 // Cancel the load still running for the previous selection so that its text is
                 // never written into txtLog after the newer one.
-                lock (cancellationTokenSource)
+                lock (cancellationLock)
                 {
-                    cancellationTokenSource.Cancel();
+                    cancellationTokenSource?.Cancel();
                     cancellationTokenSource = null;
                 }
             }
@@ -537,7 +538,7 @@ namespace Daldevel.RemoteDesktopManager
                         // Only the run that is still current clears the busy flag and publishes
                         // isRecording and tooLarge; a cancelled, older run leaves the flags to the
                         // newer one.
-                        lock (cancellationTokenSource)
+                        lock (cancellationLock)
                         {
                             if (cancellationTokenSource == currentCancellationToken)
                             {
@@ -701,7 +702,7 @@ namespace Daldevel.RemoteDesktopManager
             }
             else
             {
-                popover.Show(butSettings.View.Frame, butSettings.View, NSRectEdge.MaxYEdge);
+                popover.Show(butSettings.View.Bounds, butSettings.View, NSRectEdge.MaxYEdge);
             }
         }
 
@@ -804,7 +805,17 @@ namespace Daldevel.RemoteDesktopManager
                                 else
                                     message = $"{message} - ";
 
-                                var bytes = File.ReadAllBytes(url.Path);
+                                byte[] bytes;
+                                try
+                                {
+                                    bytes = File.ReadAllBytes(url.Path);
+                                }
+                                catch (Exception e)
+                                {
+                                    LogManager.LogError(e);
+                                    message = string.Empty;
+                                    continue;
+                                }
 
                                 // The cap of 20,000,000 bytes applies to the running total of all
                                 // attachments. For example, 12 MB plus 9 MB stops the send at the
