@@ -305,23 +305,6 @@ internal sealed partial class RtfWriter
         return false;
     }
 
-    private static IEnumerable<SnapshotNode> FlattenParagraphs(SnapshotNode block)
-    {
-        if (block.Kind == TextDocumentNodeKind.Paragraph)
-        {
-            yield return block;
-            yield break;
-        }
-
-        foreach (SnapshotNode child in block.Children)
-        {
-            foreach (SnapshotNode flattened in FlattenParagraphs(child))
-            {
-                yield return flattened;
-            }
-        }
-    }
-
     /// <summary>
     /// Paragraphs are separated by a leading \par, so only paragraphs after the first start with
     /// one.
