@@ -505,6 +505,10 @@ namespace Avalonia.Controls.Charts
                         // A slot centre sits half a slot to the right of its left edge. With slMin
                         // 2 and slot width 50, index 3 lands at Left + 75.
                         xPos = plotArea.Left + ((point.Index - slMin + 0.5) * slotWidth);
+                        // Slots whose centre lies outside the plot area belong to categories
+                        // outside the current slice and are skipped.
+                        if (xPos < plotArea.Left || xPos > plotArea.Right)
+                            continue;
                     }
 
                     double normalizedY = GetNormalizedY(series, point.Value, axisMin, axisMax, visibleMin, visibleMax);
