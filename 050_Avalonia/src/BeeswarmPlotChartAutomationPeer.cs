@@ -11,5 +11,5 @@ internal class BeeswarmPlotChartAutomationPeer : ChartAutomationPeer
     /// <summary>
     /// Screen readers fall back to a fixed name when no Title is set.
     /// </summary>
-    protected override string GetNameCore() => ((BeeswarmPlotChart)Owner).Title ?? "Beeswarm Plot Chart";
+    protected override string GetNameCore() => string.IsNullOrEmpty(((BeeswarmPlotChart)Owner).Title) ? "Beeswarm Plot Chart" : ((BeeswarmPlotChart)Owner).Title;
 }
