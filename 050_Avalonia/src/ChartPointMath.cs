@@ -953,13 +953,15 @@ internal static class ChartPointMath
             return new List<PointInfo>();
 
         // When there is no valid visible range (max not above min), the whole category map is
-        // taken as visible; an empty map then gives a width divided by zero, which is infinite,
-        // and points land in the clamped edge cells.
+        // taken as visible; an empty map then gives no usable width per point, and an empty
+        // list is returned.
         double visibleCount = visibleMaxIndex > visibleMinIndex
             ? Math.Max(1, visibleMaxIndex - visibleMinIndex + 1)
             : categoryIndexMap.Count;
 
         double pixelsPerPoint = plot.Width / visibleCount;
+        if (pixelsPerPoint <= 0 || !double.IsFinite(pixelsPerPoint))
+            return new List<PointInfo>();
 
         // The cell is at least the marker size and at least 2 / offset pixels; with the default
         // offset 0.5 that is 4 pixels, so a 3 px marker still merges points that are less than 4
