@@ -20,7 +20,7 @@ internal readonly record struct CacheCheckResult(
     public override string ToString()
     {
         var builder = new StringBuilder();
-        builder.Append("GeneratedNumericSourceChange");
+        builder.Append(nameof(CacheCheckResult));
         builder.Append(" { ");
         if (PrintMembers(builder))
         {
