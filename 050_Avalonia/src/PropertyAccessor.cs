@@ -551,7 +551,7 @@ internal static class PropertyAccessor
         {
             // Invariant culture keeps a string like "1.5" parsing the same on every machine
             // locale. If a string fails to parse, a warning is logged once per context.
-            value = (T)Convert.ChangeType(rawValue, targetType, CultureInfo.InvariantCulture)!;
+            value = (T)Convert.ChangeType(rawValue, Nullable.GetUnderlyingType(targetType) ?? targetType, CultureInfo.InvariantCulture)!;
             return true;
         }
         catch (Exception ex)
