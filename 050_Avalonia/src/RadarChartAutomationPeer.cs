@@ -1,3 +1,4 @@
+using System;
 using Avalonia.Automation.Peers;
 using Avalonia.Controls.Charts;
 
@@ -36,7 +37,7 @@ internal class RadarChartAutomationPeer : ChartAutomationPeer
     protected override string? GetHelpTextCore()
     {
         var chart = (RadarChart)Owner;
-        // Reports AxisCount as set, not the clamped minimum of three that is actually drawn.
-        return $"Radar chart with {chart.AxisCount} axes and {chart.Series.Count} series";
+        // Reports the axis count actually drawn, clamped to a minimum of three.
+        return $"Radar chart with {Math.Max(3, chart.AxisCount)} axes and {chart.Series.Count} series";
     }
 }
