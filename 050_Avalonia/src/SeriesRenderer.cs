@@ -263,8 +263,8 @@ internal static partial class SeriesRenderer
         double axisMax = context.AxisMax;
         List<Rect> positiveRects = context.Chart.agy;
         List<Rect> negativeRects = context.Chart.agz;
-        double baselineValue = axisMin;
-        double baselineY = plotArea.Bottom;
+        double baselineValue = Math.Max(axisMin, Math.Min(axisMax, 0.0));
+        double baselineY = plotArea.Bottom - chart.ValueToNormalizedPosition(baselineValue, axisMin, axisMax) * plotArea.Height;
         if (!ChartPointMath.TryBuildRangeRects(items, positiveRects, negativeRects, plotArea.Width, plotArea.Left, plotArea.Bottom, plotArea.Height, categoryWidth, context.MinX, axisMin, axisMax, baselineValue, baselineY, barOffset, drawnWidth, 1.0, CreateValueNormalizer(chart, axisMin, axisMax)))
         {
             return false;
