@@ -228,6 +228,8 @@ public sealed class FlowDocumentBuilder
         _currentTableRowGroup = new TableRowGroup();
         _currentTable.RowGroups.Add(_currentTableRowGroup);
 
+        _currentTableRow = null;
+        _currentTableCell = null;
         _currentParagraph = null;
         return this;
     }
