@@ -22,12 +22,15 @@ namespace Avalonia.Controls.Documents.Primitives.Components
     /// </remarks>
     public sealed class TextViewContextMenu : TextViewComponentBase
     {
+        private Interactive? _attachedScope;
+
         /// <summary>
         /// Tunnel routing lets these handlers see the events before child elements inside the scope
         /// can mark them handled.
         /// </summary>
         protected override void OnAttached()
         {
+            _attachedScope = Host!.UIScope as Interactive;
             Host!.UIScope?.AddHandler(InputElement.PointerReleasedEvent, HandlePointerReleased, RoutingStrategies.Tunnel);
             // A null UIScope attaches nothing, and the matching removals in OnDetached do nothing
             // in that case too.
@@ -36,10 +39,11 @@ namespace Avalonia.Controls.Documents.Primitives.Components
 
         protected override void OnDetached()
         {
-            // Handlers are removed from the scope as it stands at detach time; if UIScope changed
-            // since attach, the original handlers stay registered.
-            Host!.UIScope?.RemoveHandler(InputElement.PointerReleasedEvent, HandlePointerReleased);
-            Host!.UIScope?.RemoveHandler(InputElement.KeyDownEvent, HandleKeyDown);
+            // Handlers are removed from the scope they were attached to, even if UIScope changed
+            // since attach.
+            _attachedScope?.RemoveHandler(InputElement.PointerReleasedEvent, HandlePointerReleased);
+            _attachedScope?.RemoveHandler(InputElement.KeyDownEvent, HandleKeyDown);
+            _attachedScope = null;
             HideContextMenu();
         }
 
