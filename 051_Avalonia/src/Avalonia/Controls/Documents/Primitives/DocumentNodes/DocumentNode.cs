@@ -230,7 +230,7 @@ public abstract class DocumentNode : InputElement
 
         var pad = ThicknessExtensions.Sum(new[] { LayoutBorderThickness, Padding });
 
-        return new Rect(pad.Left, pad.Top, 0d, DesiredSize.Height - pad.Top - pad.Bottom);
+        return new Rect(pad.Left, pad.Top, 0d, DesiredSize.Height - Margin.Top - Margin.Bottom - pad.Top - pad.Bottom);
     }
 
     internal virtual double GetMiddleOffset()
