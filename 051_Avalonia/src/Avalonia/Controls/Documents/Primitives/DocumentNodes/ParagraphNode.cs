@@ -18,6 +18,7 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
         private double _cachedAvailableWidth = double.NaN;
         private double[]? _lineTops;
         private double[]? _lineBottoms;
+        private RichHyperlink? _hoveredHyperlink;
 
         internal const double ScriptSizeRatio = 2.0 / 3;
 
@@ -122,9 +123,9 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
 
             for (int i = 0; i < lines.Count; i++)
             {
-                // Lines are reported at their unpadded tops, so page breaking sees only the glyph
-                // heights and not the extra line spacing.
-                dc.AddLine(yTop + _lineTops![i], yTop + _lineTops![i] + lines[i].Height, i, paragraphFlags);
+                // Lines are reported at their padded tops, the same positions Render draws them
+                // at.
+                dc.AddLine(yTop + _lineBottoms![i], yTop + _lineBottoms![i] + lines[i].Height, i, paragraphFlags);
 
                 if (footnoteReferences is not null)
                 {
@@ -891,6 +892,7 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
             }
 
             hyperlink.OnPointerEnter(this, e);
+            _hoveredHyperlink = hyperlink;
             SetCurrentValue(CursorProperty, new Cursor(StandardCursorType.Hand));
         }
 
@@ -899,6 +901,14 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
             base.OnPointerMoved(e);
 
             var hyperlink = GetInlineAt<RichHyperlink>(e.GetPosition(this));
+
+            if (_hoveredHyperlink is not null && !ReferenceEquals(_hoveredHyperlink, hyperlink))
+            {
+                _hoveredHyperlink.OnPointerExit(this, e);
+                ClearValue(CursorProperty);
+            }
+
+            _hoveredHyperlink = hyperlink;
 
             // we aren't interested in the event otherwise
             if (hyperlink == null)
@@ -913,6 +923,7 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
         protected override void OnPointerExited(PointerEventArgs e)
         {
             base.OnPointerExited(e);
+            _hoveredHyperlink = null;
 
             var inlines = Paragraph.Inlines;
             if (inlines == null)
@@ -1097,7 +1108,10 @@ namespace Avalonia.Controls.Documents.Primitives.DocumentNodes
                 return default;
             }
 
-            var fixedPoint = p.WithY(GetPositionAdjusted(p.Y));
+            var fixedPoint = new Point(
+                p.X - BorderThickness.Left - Padding.Left,
+                p.Y - BorderThickness.Top - Padding.Top);
+            fixedPoint = fixedPoint.WithY(GetPositionAdjusted(fixedPoint.Y));
             var characterIndex = TextLayout.HitTestPoint(fixedPoint).TextPosition;
 
             if (characterIndex < 0 || characterIndex >= ContentLength)
