@@ -230,6 +230,8 @@ public abstract class StackLayoutNode : ContainerNode
         {
             var child = children[index];
 
+            childLeading += LayoutOwnerProperty?.ParagraphSpacing(index) ?? 0;
+
             // Each DpiScope is paired with the Restore below. Without that pairing, one child's
             // scope would leak into its siblings.
             context.DpiScope(index);
