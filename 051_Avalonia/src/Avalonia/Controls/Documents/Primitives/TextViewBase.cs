@@ -294,7 +294,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
         {
             InvalidateVisual();
         }
-        else if (change.Property == PageBreakMarkerBrushProperty)
+        else if (change.Property == PageBreakMarkerBrushProperty || change.Property == ShowPageBreakMarkersProperty)
         {
             if (lLineNodes is not null)
             {
@@ -844,7 +844,7 @@ public class TextViewBase : TemplatedControl, ITextView, ILogicalScrollable, ISc
             var emptyHeight = contentHeight + padding.Top + padding.Bottom;
             MeasureVisualChild(new Size(emptyWidth, infiniteHeight ? emptyHeight : availableSize.Height));
             lMeasuredOffsetY = lScrollOffset.Y;
-            return new Size(infiniteWidth ? emptyWidth : padding.Left + padding.Right, emptyHeight);
+            return new Size(emptyWidth, emptyHeight);
         }
 
         var maxWidth = 0.0;
