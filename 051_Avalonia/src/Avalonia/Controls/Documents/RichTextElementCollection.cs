@@ -89,6 +89,8 @@ namespace Avalonia.Controls.Documents
             {
                 // Setting an index is a removal followed by an insert, so the old element is fully
                 // detached and the new one goes through validation and host transfer.
+                if ((uint)index >= (uint)Count)
+                    throw new ArgumentOutOfRangeException(nameof(index));
                 RemoveAt(index);
                 Insert(index, value);
             }
@@ -107,9 +109,9 @@ namespace Avalonia.Controls.Documents
 
         private void AddItem(T item)
         {
-            // True when the item already lives in the same document as the owner; its node is then
-            // left in place rather than removed and re-inserted.
-            var sameDocument = item is RichTextElement { IsAttachedToDocument: true } && _attachment?.IsAttachedToDocument == true && ReferenceEquals(((RichTextElement)item).TextDocument, _attachment.TextDocument);
+            // True when the item's node is already a child of the caret in the owner's document; its
+            // node is then left in place rather than removed and re-inserted.
+            var sameDocument = item is RichTextElement { IsAttachedToDocument: true } && _attachment?.IsAttachedToDocument == true && ReferenceEquals(((RichTextElement)item).TextDocument, _attachment.TextDocument) && item.Model?.Parent == _attachment.Caret;
             DetachFromCurrentHost(item, sameDocument);
 
             // Takes the item out of a different parent's logical children first, so one element is
@@ -122,8 +124,8 @@ namespace Avalonia.Controls.Documents
 
             if (_attachment?.IsAttachedToDocument == true && _attachment.TextDocument is { } document)
             {
-                // When the item is already in this document, only the logical children change and
-                // the node tree is left alone.
+                // When the item's node is already under the caret, only the logical children change
+                // and the node tree is left alone.
                 if (!sameDocument && _attachment.Caret is { } node)
                 {
                     using (document.BeginNodeChange(node))
@@ -195,7 +197,7 @@ namespace Avalonia.Controls.Documents
             ValidateChild(item);
             ValidateChildAt(item, index);
 
-            var sameDocument = item is RichTextElement { IsAttachedToDocument: true } && _attachment?.IsAttachedToDocument == true && ReferenceEquals(item.TextDocument, _attachment.TextDocument);
+            var sameDocument = item is RichTextElement { IsAttachedToDocument: true } && _attachment?.IsAttachedToDocument == true && ReferenceEquals(item.TextDocument, _attachment.TextDocument) && item.Model?.Parent == _attachment.Caret;
             DetachFromCurrentHost(item, sameDocument);
 
             if (((StyledElement)item).Parent is not null && !ReferenceEquals(((StyledElement)item).Parent, _owner) && ((StyledElement)item).Parent is IHasLogicalChildren previousParent)
