@@ -420,7 +420,7 @@ public sealed class PlainTextSerializer : IDocumentSerializer
     {
         if (index < 1)
         {
-            return "i";
+            return "I";
         }
 
         // Values above 3999 fall back to decimal digits, because standard numerals have no symbol
