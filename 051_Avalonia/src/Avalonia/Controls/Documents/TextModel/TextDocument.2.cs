@@ -886,9 +886,9 @@ namespace Avalonia.Controls.Documents.TextModel
                 undoTargetSnapshot = FormatState.Capture(this, targetBlock);
             }
 
-            // The source is captured whenever it has text or children, even without undo, because
-            // that snapshot rebuilds the moved child nodes under the target.
-            if (sourceLength > 0 || sourceBlock.Children.Count > 0)
+            // The source is captured for undo, and whenever it has text or children even without
+            // undo, because that snapshot rebuilds the moved child nodes under the target.
+            if (shouldCreateUndo || sourceLength > 0 || sourceBlock.Children.Count > 0)
             {
                 undoSourceSnapshot = FormatState.Capture(this, sourceBlock);
             }
@@ -946,8 +946,7 @@ namespace Avalonia.Controls.Documents.TextModel
 
             RecordChange(change);
 
-            // An empty source with no children has no source snapshot, so the merge is recorded
-            // without an undo unit.
+            // When undo is active both snapshots exist, so the merge records an undo unit.
             if (shouldCreateUndo && undoTargetSnapshot != null && undoSourceSnapshot != null)
             {
                 UndoManager!.Record(new MergeBlocksUndoUnit(
