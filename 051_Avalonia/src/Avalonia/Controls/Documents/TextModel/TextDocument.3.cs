@@ -288,6 +288,7 @@ public sealed partial class TextDocument
 
     FlowDocument document = RootNode.Owner as FlowDocument;
     int num = 0;
+    HashSet<int> counted = new();
     foreach (TextNode item in this.EnumerateNodes())
     {
       int noteId = GetNoteId(item);
@@ -306,7 +307,8 @@ public sealed partial class TextDocument
         }
       }
 
-      num++;
+      if (noteId != 0 && Footnotes.Find(noteId) != null && counted.Add(noteId))
+        num++;
     }
   }
 
