@@ -619,7 +619,7 @@ public sealed partial class TextDocument
         var deletionRoot = FindDeletionRoot(tableNode);
         using (TemporaryChildIndexing(deletionRoot))
         {
-            for (int rgIdx = 0; rgIdx < tableNode.Children.Count; rgIdx++)
+            for (int rgIdx = tableNode.Children.Count - 1; rgIdx >= 0; rgIdx--)
             {
                 var rgDoc = tableNode.Children[rgIdx];
                 if (rgDoc.Kind != TextDocumentNodeKind.TableRowGroup) continue;
@@ -952,8 +952,8 @@ public sealed partial class TextDocument
                     // The new cell inherits formatting from its left neighbour, or from the first
                     // cell when inserting at column 0. Only an empty row falls back to the default
                     // formatting.
-                    int sourceIndex = colIndex > 0
-                        ? colIndex - 1
+                    int sourceIndex = effectiveColIndex > 0
+                        ? effectiveColIndex - 1
                         : (rowCellCount > 0 ? 0 : -1);
 
                     BlockFormatting inheritedFormatting = sourceIndex >= 0
