@@ -234,6 +234,7 @@ namespace Avalonia.Controls.Documents.TextModel
                     if (parent.Children.Count <= 0 ||
                         !IsBlock(parent.Children[0]))
                     {
+                        parent = null;
                         return;
                     }
 
