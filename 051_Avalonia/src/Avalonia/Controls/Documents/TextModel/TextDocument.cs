@@ -844,9 +844,9 @@ public sealed partial class TextDocument
         bool isFirst = listItemIndex == 0;
         bool isLast = listItemIndex == listItemCount - 1;
 
-        // A middle item splits the list; the trailing items keep the list's marker style.
+        // When items follow this one, the trailing items keep the list's marker style.
         TextMarkerStyle? markerStyle = null;
-        if (!isFirst && !isLast)
+        if (!isLast)
         {
             markerStyle = (listNode.Owner as List)?.MarkerStyle;
             if (!markerStyle.HasValue)
