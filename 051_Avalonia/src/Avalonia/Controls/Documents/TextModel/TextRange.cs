@@ -1111,8 +1111,9 @@ public class TextRange
     {
         if (IsEmpty || TextDocument == null) return;
 
-        // This method does not refresh stale pointers before reading offsets, unlike
-        // ClearPropertyValue.
+        // Stale pointers are refreshed before reading offsets, as in ClearPropertyValue.
+        RefreshStalePointers();
+
         using (TextDocument.BeginChange())
         {
             var affectedRanges = new List<FormatChangeUndoUnit.ChangeEntry>();
