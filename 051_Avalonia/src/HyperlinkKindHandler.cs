@@ -56,7 +56,8 @@ internal sealed class HyperlinkKindHandler : InlineNodeKindHandler
         if (sourceNode is HyperlinkSnapshotNode hy && element is ProjDocs.RichHyperlink richLink)
         {
             // A target that cannot be parsed leaves NavigateUri as it was instead of throwing.
-            if (System.Uri.TryCreate(hy.HyperlinkUri, System.UriKind.RelativeOrAbsolute, out var uri))
+            if (!string.IsNullOrEmpty(hy.HyperlinkUri)
+                && System.Uri.TryCreate(hy.HyperlinkUri, System.UriKind.RelativeOrAbsolute, out var uri))
                 richLink.NavigateUri = uri;
             // A null title leaves any existing ToolTip in place instead of clearing it.
             if (hy.HyperlinkTitle is not null)
