@@ -159,7 +159,8 @@ internal static class ImageFormatDetector
                 return false;
             w = System.Buffers.Binary.BinaryPrimitives.ReadInt32LittleEndian(c.Slice(18, 4));
             // Height may be negative for top-down bitmaps, so its absolute value is used.
-            h = Math.Abs(System.Buffers.Binary.BinaryPrimitives.ReadInt32LittleEndian(c.Slice(22, 4)));
+            var rawHeight = System.Buffers.Binary.BinaryPrimitives.ReadInt32LittleEndian(c.Slice(22, 4));
+            h = rawHeight == int.MinValue ? 0 : Math.Abs(rawHeight);
         }
         else
             return false;
