@@ -8,7 +8,7 @@ using Avalonia.LogicalTree;
 internal static class RichTextRules
 {
     /// <summary>
-    /// With throwOnFailure false, a type or footnote mismatch returns false instead of throwing.
+    /// With throwOnFailure false, a type, hyperlink nesting or footnote mismatch returns false instead of throwing.
     /// </summary>
     internal static bool ValidateInsertion(RichTextElement parent, RichTextElement child, bool throwOnFailure, bool rejectNestedHyperlink)
     {
@@ -22,7 +22,11 @@ internal static class RichTextRules
         // Nesting is checked through both the direct parent and its ancestors, so a hyperlink
         // placed in a span inside another hyperlink is caught too.
         if (rejectNestedHyperlink && child is RichHyperlink && (parent is RichHyperlink || IsInHyperlink(parent)))
-            throw new InvalidOperationException("Hyperlinks cannot be nested.");
+        {
+            if (throwOnFailure)
+                throw new InvalidOperationException("Hyperlinks cannot be nested.");
+            return false;
+        }
         // Footnote references may not go into a band or footnote document, since their anchor must
         // sit in the main body.
         if (child is RichFootnoteReference && IsInPageBand(parent))
