@@ -99,10 +99,10 @@ internal sealed partial class TextStore
     {
         if (text.IsEmpty)
             return;
-        // If no pending data, build the node directly and go straight to the leaf path.
+        // If no pending data and the text fills a leaf, build the node directly and go straight to the leaf path.
         // This avoids a double-copy: without this, text would be buffered into _pending (copy #1)
         // and then copied again into a leaf (copy #2).
-        if (_pendingLength == 0)
+        if (_pendingLength == 0 && text.Length >= LeafCapacity)
         {
             FlushPending();
             RopeNode node = BuildFromString(text);
