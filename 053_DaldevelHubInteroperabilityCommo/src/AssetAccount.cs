@@ -67,6 +67,7 @@ namespace Daldevel.Hub.Interoperability.Common
                 ForceResetPassword = this.ForceResetPassword,
                 InvitationState = this.InvitationState,
                 IsEnabled = this.IsEnabled,
+                EmergencyIsEnabled = this.EmergencyIsEnabled,
                 Locale = this.Locale,
                 GravatarUrl = this.GravatarUrl,
                 DefaultRepositoryID = this.DefaultRepositoryID,
