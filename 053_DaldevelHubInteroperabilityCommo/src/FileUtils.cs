@@ -119,8 +119,8 @@ namespace Daldevel.Hub.Interoperability.Common
 
                 foreach (string sourceFileSystemEntry in Directory.GetFileSystemEntries(sourceFileOrDirectoryPath))
                 {
-                    // Children are joined with a backslash rather than the platform separator.
-                    CopyFiles(sourceFileSystemEntry, destinationFileOrDirectoryPath + "\\" + Path.GetFileName(sourceFileSystemEntry));
+                    // Children are joined with the platform separator.
+                    CopyFiles(sourceFileSystemEntry, destinationFileOrDirectoryPath + Path.DirectorySeparatorChar + Path.GetFileName(sourceFileSystemEntry));
                 }
             }
 
@@ -313,7 +313,7 @@ namespace Daldevel.Hub.Interoperability.Common
         /// <returns>False if the directory already existed before the call; otherwise True</returns>
         public static bool EnsureDirectoryExists(string folder)
         {
-            if (Directory.Exists(folder))
+            if (!string.IsNullOrEmpty(folder) && Directory.Exists(Environment.ExpandEnvironmentVariables(folder)))
             {
                 return false;
             }
