@@ -214,9 +214,18 @@ namespace Daldevel.Hub.Interoperability.Common
             }
             stream.Position = 0;
             byte[] buffer = new byte[stream.Length];
-            // A single Read call may return fewer bytes than requested, and its return value is
-            // ignored.
-            stream.Read(buffer, 0, (int)stream.Length);
+            // A single Read call may return fewer bytes than requested, so reading repeats until
+            // the buffer is full or the stream ends.
+            int offset = 0;
+            while (offset < buffer.Length)
+            {
+                int read = stream.Read(buffer, offset, buffer.Length - offset);
+                if (read <= 0)
+                {
+                    break;
+                }
+                offset += read;
+            }
 
             return buffer;
         }
