@@ -107,7 +107,7 @@ namespace Daldevel.Protocols.Core
                 result = Capi.NCryptGetProperty(hProvider, Capi.NCRYPT_USER_CERTSTORE_PROPERTY, out h, Marshal.SizeOf(typeof(IntPtr)), out resultLength, Capi.NCRYPT_SILENT_FLAG);
                 if (result == 0)
                 {
-                    X509Store store = new X509Store(h);
+                    using X509Store store = new X509Store(h);
                     foreach (X509Certificate2 cert in store.Certificates)
                     {
                         ParseCertificate(cert, provider, keys);
@@ -137,7 +137,7 @@ namespace Daldevel.Protocols.Core
                                 return;
                             }
                             Capi.NCryptKeyName structure = Marshal.PtrToStructure<Capi.NCryptKeyName>(ppKeyName);
-                            CngKey cngKey = CngKey.Open(structure.pszName, new CngProvider(provider));
+                            using CngKey cngKey = CngKey.Open(structure.pszName, new CngProvider(provider));
 
                             ParseRawKey(cngKey, provider, keys);
 
@@ -187,7 +187,7 @@ namespace Daldevel.Protocols.Core
                 result = Capi.NCryptGetProperty(hProvider, Capi.NCRYPT_USER_CERTSTORE_PROPERTY, out h, Marshal.SizeOf(typeof(IntPtr)), out resultLength, Capi.NCRYPT_SILENT_FLAG);
                 if (result == 0)
                 {
-                    X509Store store = new X509Store(h);
+                    using X509Store store = new X509Store(h);
                     foreach (X509Certificate2 cert in store.Certificates)
                     {
                         certificates.Add(cert);
