@@ -71,6 +71,7 @@ class CapiKey : PublicKey, IComparable<CapiKey>
     {
         string algo = cert.GetKeyAlgorithm();
         CngKey capiKey;
+        AsymmetricAlgorithm privateKey;
 
         switch (algo)
         {
@@ -78,11 +79,13 @@ class CapiKey : PublicKey, IComparable<CapiKey>
             case "1.2.840.113549.1.1.1":
                 if (cert.GetRSAPrivateKey() is not RSACng rsa)
                     throw new Exception("Unable to get RSA public key from certificate");
+                privateKey = rsa;
                 capiKey = rsa.Key;
                 break;
             case "1.2.840.10045.2.1":
                 if (cert.GetECDsaPrivateKey() is not ECDsaCng ecdsa)
                     throw new Exception("Unable to get ECDSA public key from certificate");
+                privateKey = ecdsa;
                 capiKey = ecdsa.Key;
                 break;
             default:
@@ -90,22 +93,24 @@ class CapiKey : PublicKey, IComparable<CapiKey>
         }
 
         // Signing reopens the key by name, so a key without one cannot be used later.
-        if (capiKey.KeyName == null)
+        string? capiKeyName = capiKey.KeyName;
+        privateKey.Dispose();
+        if (capiKeyName == null)
             throw new Exception("Unable to get key name for CAPI certificate key: " + algo);
-        keyName = capiKey.KeyName;
+        keyName = capiKeyName;
 
         this.key = key;
         this.state = State.RAW;
         this.provider = provider;
 
-        // NotBefore and NotAfter are local times while now is UTC, so the state can be off by the
-        // local UTC offset.
+        // NotBefore and NotAfter are local times, so they are converted to UTC before comparing
+        // with now.
         DateTime now = DateTime.UtcNow;
-        if (now < cert.NotBefore)
+        if (now < cert.NotBefore.ToUniversalTime())
         {
             state = State.INACTIVE;
         }
-        else if (now > cert.NotAfter)
+        else if (now > cert.NotAfter.ToUniversalTime())
         {
             state = State.EXPIRED;
         }
@@ -225,8 +230,8 @@ class CapiKey : PublicKey, IComparable<CapiKey>
         }
 
         // Silent open: no provider UI is shown here, and PIN entry is handled below through Upper.
-        CngKey? capiKey = CngKey.Open(keyName, new CngProvider(provider), CngKeyOpenOptions.Silent);
-        SafeNCryptKeyHandle keyHandle = capiKey.Handle;
+        using CngKey? capiKey = CngKey.Open(keyName, new CngProvider(provider), CngKeyOpenOptions.Silent);
+        using SafeNCryptKeyHandle keyHandle = capiKey.Handle;
 
         // 512 bytes holds an RSA signature of up to 4096 bits; larger keys make NCryptSignHash
         // fail.
