@@ -52,13 +52,13 @@ namespace Daldevel.Protocols.Core
         {
             encoding = GetEncodingSafe(codepage);
 
-            // Matched case-sensitively, unlike the name map, so "cp932" gets the encoding but the
-            // single-byte length table.
-            byteCounts = codepage switch
+            // Matched on the resolved code page number, so any name or number for the same
+            // encoding gets the same length table.
+            byteCounts = encoding.CodePage switch
             {
-                "CP932" => shiftjisByteCount,
-                "EUCJP" => eucjpByteCount,
-                "CP936" => cp936ByteCount,
+                932 => shiftjisByteCount,
+                51932 => eucjpByteCount,
+                936 => cp936ByteCount,
                 _ => standardByteCount
             };
         }
