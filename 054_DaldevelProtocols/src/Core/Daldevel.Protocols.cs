@@ -1551,7 +1551,7 @@ namespace Daldevel.Protocols.Core {
             }
 
             if (upper.IsAuthOnTerminal && ((!auth.userauthFlags.HasFlag(Userauth.INTERACTIVE) || auth.isInteractiveBroken))) {
-                if (auth.userauthFlags.HasFlag(Userauth.PASSWORD)) {
+                if (auth.tryAuthPassword && auth.userauthFlags.HasFlag(Userauth.PASSWORD)) {
                     await TryAuthPseudoInteractiveAsync(auth).ConfigureAwait(false);
                     return;
                 }
