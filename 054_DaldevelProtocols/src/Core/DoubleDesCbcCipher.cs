@@ -8,7 +8,7 @@ namespace Daldevel.Protocols.Core
     {
         protected override IBlockCipher GetCipher()
         {
-            return new CbcBlockCipher(new DesEngine());
+            return new CbcBlockCipher(new DesEdeEngine());
         }
     }
 }
