@@ -319,7 +319,6 @@ namespace Daldevel.Protocols.Core {
             }
 
             var all = new Asn1EncodableVector {
-                new DerInteger(0),
                 new DerSequence(new Asn1EncodableVector {
                     new DerObjectIdentifier("1.2.840.10040.4.1"),
                     new DerSequence(new Asn1EncodableVector {
@@ -328,7 +327,7 @@ namespace Daldevel.Protocols.Core {
                         new DerInteger(pub.Parameters.G),
                     })
                 }),
-                new DerOctetString(pub.Y.ToByteArray())
+                new DerBitString(new DerInteger(pub.Y).GetEncoded())
             };
             var seq = new DerSequence(all);
             return SavePublicPkcs8Common(seq.GetEncoded(), upper);
