@@ -139,11 +139,11 @@ internal class EcdsaKey : PublicKey
         var curve = ecPublicKeyParameters.Parameters.Curve;
         // Named NIST curves are compared first; any other curve must have an OID that Oid.NistName
         // knows, or loading fails.
-        if (curve.Equals(Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-256")))
+        if (curve.Equals(Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-256").Curve))
             key.nistName = "nistp256";
-        else if (curve.Equals(Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-384")))
+        else if (curve.Equals(Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-384").Curve))
             key.nistName = "nistp384";
-        else if (curve.Equals(Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-521")))
+        else if (curve.Equals(Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-521").Curve))
             key.nistName = "nistp521";
         else
         {
