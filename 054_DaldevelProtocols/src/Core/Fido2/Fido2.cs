@@ -182,6 +182,12 @@ class Fido2
                 
                 Upper.LogMessage("FIDO2 PIN validation failed.");
                 Upper.ResetString(55, 0);
+
+                if (!UserVerification)
+                {
+                    // Without a prompt the same PIN would be sent again on the next pass.
+                    throw new Exception($"FIDO2 PIN validation failed: {pinResult}");
+                }
             }
             else {
                 // Without a PIN, the assertion is sent with no authParam.
