@@ -128,7 +128,8 @@ public class PinUvAuthProtocol2
         var agreement = new ECDHBasicAgreement();
         agreement.Init(_privateKey);
         // The shared secret is the x coordinate of the agreed point.
-        var sharedSecret = agreement.CalculateAgreement(authPublicKey).ToByteArrayUnsigned();
+        var sharedSecret = Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(
+            agreement.GetFieldSize(), agreement.CalculateAgreement(authPublicKey));
 
         // Derive AES key using HKDF
         var hkdf = new HkdfBytesGenerator(new Sha256Digest());
