@@ -234,9 +234,14 @@ class Ftp
 
             // The session stays up until both loops have ended, so Disconnect must stop both
             // queues.
-            await Task.WhenAll(tasks);
-
-            connection.Close();
+            try
+            {
+                await Task.WhenAll(tasks);
+            }
+            finally
+            {
+                connection.Close();
+            }
         }
         catch (Exception e)
         {
