@@ -323,8 +323,7 @@ internal partial class GssapiMit : Gssapi
 
     /// <summary>
     /// Builds an error text from the major and minor status. The OID passed in skips the first two
-    /// bytes of selectedOid, so that array must be at least two bytes long or the length goes
-    /// negative.
+    /// bytes of selectedOid; when that array is shorter than two bytes no OID is passed.
     /// </summary>
     private unsafe string LogStatus(string message, uint status, uint minStatus)
     {
@@ -336,13 +335,15 @@ internal partial class GssapiMit : Gssapi
                 elements = oidElements + 2
             };
 
+            gss_OID* oidPtr = selectedOid.Length >= 2 ? &oidObj : null;
+
             gss_buffer_desc majorBuf = default, minorBuf = default;
 
             try
             {
                 // Status type 1 formats a major (GSS) code and 2 formats a minor (mechanism) code.
-                display_status(out uint _, status, 1, &oidObj, out uint _, &majorBuf);
-                display_status(out uint _, minStatus, 2, &oidObj, out uint _, &minorBuf);
+                display_status(out uint _, status, 1, oidPtr, out uint _, &majorBuf);
+                display_status(out uint _, minStatus, 2, oidPtr, out uint _, &minorBuf);
                 return $"{message}: {SafeGetString(majorBuf.value, (int)majorBuf.length)} ({SafeGetString(minorBuf.value, (int)minorBuf.length)})";
             }
             finally
@@ -423,11 +424,19 @@ internal partial class GssapiMit : Gssapi
                 // elem->elements holds the raw OID content bytes, with no tag or length header.
                 string oidStr = Oid.ToString(oidData);
 
-                // Mechanism names are looked up only in verbose mode, because GetMechName throws
-                // when the lookup fails.
+                // Mechanism names are looked up only in verbose mode; a failed lookup logs the
+                // OID alone.
                 if (upper.VerboseLevel > 0)
                 {
-                    (string mechName, string mechDesc) = GetMechName(elem);
+                    (string mechName, string mechDesc) = (string.Empty, string.Empty);
+
+                    try
+                    {
+                        (mechName, mechDesc) = GetMechName(elem);
+                    }
+                    catch (Exception)
+                    {
+                    }
 
                     if (mechName.Length > 0)
                     {
