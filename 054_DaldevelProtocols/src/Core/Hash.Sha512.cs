@@ -14,6 +14,7 @@ internal class Sha512(): Hash
 
     public override void Init()
     {
+        hash?.Dispose();
         hash = SHA512.Create();
         hash.Initialize();
     }
@@ -30,7 +31,10 @@ internal class Sha512(): Hash
     {
         ArgumentNullException.ThrowIfNull(this.hash);
         hash.TransformFinalBlock([], 0, 0);
-        return hash.Hash ?? throw new Exception();
+        var result = hash.Hash ?? throw new Exception();
+        hash.Dispose();
+        hash = null;
+        return result;
     }
 
     public override byte[] Compute(ReadOnlySpan<byte> data)
