@@ -173,11 +173,10 @@ internal static class Helper
                     }
                     else
                     {
-                        // Copies the backslashes, then the character that ended the run. The for
-                        // loop's i++ then moves past that character.
+                        // Copies the backslashes, then steps back so the for loop's i++ lands on
+                        // the character that ended the run.
                         current.Append(commandLine.AsSpan(start, i - start));
-                        if (i < commandLine.Length)
-                            current.Append(commandLine[i]);
+                        i--;
                     }
                 }
                 else if (!inQuotes && char.IsWhiteSpace(c))
