@@ -632,6 +632,10 @@ namespace Daldevel.Protocols.Core
 
                             mMEFTelnet = (int)eTelnetMEF.cMefData;
                         }
+                        else
+                        {
+                            mMEFTelnet = (int)eTelnetMEF.cMefData;
+                        }
                     }
                     else if (TELNET_DO == mMEFTelnet)
                     {
@@ -985,6 +989,10 @@ namespace Daldevel.Protocols.Core
 
                             mMEFTelnet = (int)eTelnetMEF.cMefData;
                         }
+                        else
+                        {
+                            mMEFTelnet = (int)eTelnetMEF.cMefData;
+                        }
 
                         // Each state other than data consumes exactly one byte per pass.
                         i += 1;
@@ -1004,6 +1012,27 @@ namespace Daldevel.Protocols.Core
                         PerformTelnetWillOption(bc);
 
                         mMEFTelnet = (int)eTelnetMEF.cMefData;
+
+                        i += 1;
+                    }
+                    else if (TELNET_DONT == mMEFTelnet || TELNET_WONT == mMEFTelnet)
+                    {
+                        mMEFTelnet = (int)eTelnetMEF.cMefData;
+
+                        i += 1;
+                    }
+                    else if (TELNET_SB == mMEFTelnet)
+                    {
+                        if (TELNET_IAC == mBufferTelnet[i])
+                        {
+                            mMEFTelnet = (int)eTelnetMEF.cMefSbIac;
+                        }
+
+                        i += 1;
+                    }
+                    else if ((int)eTelnetMEF.cMefSbIac == mMEFTelnet)
+                    {
+                        mMEFTelnet = TELNET_SE == mBufferTelnet[i] ? (byte)eTelnetMEF.cMefData : (byte)TELNET_SB;
 
                         i += 1;
                     }
