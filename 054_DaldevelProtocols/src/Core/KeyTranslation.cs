@@ -954,7 +954,7 @@ namespace Daldevel.Protocols.Core
             new KeyTranslator(TerminalKeys.TERMINAL_KEY_F12, Tristate.SHIFT_1,
                 Tristate.CTRL_0, Tristate.SHIFT_X, Tristate.SHIFT_X, Tristate.SHIFT_X, CSI("j")),
             new KeyTranslator(TerminalKeys.TERMINAL_KEY_F12, Tristate.SHIFT_0,
-                Tristate.CTRL_1, Tristate.SHIFT_X, Tristate.SHIFT_X, Tristate.SHIFT_X, CSI("P")),
+                Tristate.CTRL_1, Tristate.SHIFT_X, Tristate.SHIFT_X, Tristate.SHIFT_X, CSI("v")),
             new KeyTranslator(TerminalKeys.TERMINAL_KEY_F12, Tristate.SHIFT_1,
                 Tristate.CTRL_1, Tristate.SHIFT_X, Tristate.SHIFT_X, Tristate.SHIFT_X, CSI("{")),
 
