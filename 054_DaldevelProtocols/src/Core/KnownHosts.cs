@@ -39,18 +39,26 @@ namespace Daldevel.Protocols.Core
             FileStream fileStream = await CreateFileStreamAsync(path, cancel).ConfigureAwait(false);
 
             KnownHosts knownHosts = new KnownHosts(fileStream);
-            if (fileStream.Length > 0)
+            try
             {
-                // leaveOpen is true so the reader does not close the stream that WriteAsync later
-                // reuses.
-                using (StreamReader r = new StreamReader(fileStream, null, true, -1, true))
+                if (fileStream.Length > 0)
                 {
-                    string? l;
-                    while ((l = await r.ReadLineAsync(cancel).ConfigureAwait(false)) != null)
+                    // leaveOpen is true so the reader does not close the stream that WriteAsync later
+                    // reuses.
+                    using (StreamReader r = new StreamReader(fileStream, null, true, -1, true))
                     {
-                        knownHosts.lines.Add(l);
+                        string? l;
+                        while ((l = await r.ReadLineAsync(cancel).ConfigureAwait(false)) != null)
+                        {
+                            knownHosts.lines.Add(l);
+                        }
                     }
                 }
+            }
+            catch
+            {
+                await fileStream.DisposeAsync().ConfigureAwait(false);
+                throw;
             }
 
             return knownHosts;
