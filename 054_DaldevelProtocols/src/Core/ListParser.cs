@@ -281,11 +281,22 @@ internal static class ListParser
                     int month = getMonth(m.Groups[2].Value);
                     int day = int.Parse(m.Groups[3].Value);
                     TimeOnly time = TimeOnly.Parse(m.Groups[4].Value);
-                    // This format has no year, so the current year is used.
-                    item.Modify = new DateTime(DateTime.Now.Year, month, day, time.Hour, time.Minute, time.Second);
+                    // This format has no year, so the current year is used, or the previous one for a date
+                    // more than a day ahead (a day is allowed for a server in a later time zone).
+                    DateTime tomorrow = DateTime.Now.AddDays(1);
+                    int year = tomorrow.Year;
+                    if (month > tomorrow.Month || (month == tomorrow.Month && day > tomorrow.Day))
+                    {
+                        year--;
+                    }
+                    item.Modify = new DateTime(year, month, day, time.Hour, time.Minute, time.Second);
                     dateParsed = true;
                 }
                 catch (FormatException)
+                {
+                    // Failure is fine, will try other formats.
+                }
+                catch (ArgumentOutOfRangeException)
                 {
                     // Failure is fine, will try other formats.
                 }
@@ -306,7 +317,7 @@ internal static class ListParser
                     int day = int.Parse(m.Groups[3].Value);
                     int year = int.Parse(m.Groups[4].Value);
                     // An unknown month gives 0 here, and DateTime throws
-                    // ArgumentOutOfRangeException, which this catch does not handle.
+                    // ArgumentOutOfRangeException, which is handled below.
                     item.Modify = new DateTime(year, month, day);
                     dateParsed = true;
                 }
@@ -314,10 +325,19 @@ internal static class ListParser
                 {
                     return null;
                 }
+                catch (ArgumentOutOfRangeException)
+                {
+                    return null;
+                }
             }
         }
 
-        // If no pattern matched, m is the last failed match and the name starts at position 0.
+        // If no pattern matched, the line is skipped.
+        if (!dateParsed)
+        {
+            return null;
+        }
+
         int nameIndex = m.Groups[0].Index + m.Groups[0].Length;
         string nameString = input.Substring(nameIndex);
 
