@@ -137,7 +137,7 @@ namespace Daldevel.Protocols.Core
             }
 
             // Shifts the tail by sizeIncrement, which is negative when the new data is shorter.
-            this.SegmentMove(this.startOffset + replaceIndex + replaceSize, this.Count - replaceIndex, sizeIncrement);
+            this.SegmentMove(this.startOffset + replaceIndex + replaceSize, this.Count - replaceIndex - replaceSize, sizeIncrement);
             this.AddData(this.startOffset + replaceIndex, data);
             this.Count += sizeIncrement;
         }
