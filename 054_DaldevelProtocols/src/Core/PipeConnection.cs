@@ -48,24 +48,34 @@ namespace Daldevel.Protocols.Core
             using var localCancel = new CancellationTokenSource();
             using var linked = CancellationTokenSource.CreateLinkedTokenSource(localCancel.Token, cancellationToken);
 
-            // The pipe is assigned before connecting, so Connected is true even if the connect
-            // then fails or times out.
-            this.pipe = new NamedPipeClientStream(
+            // The pipe is assigned only after connecting, so Connected stays false if the connect
+            // fails or times out; the unconnected pipe is disposed in that case.
+            var newPipe = new NamedPipeClientStream(
                 ".", host, PipeDirection.InOut, PipeOptions.Asynchronous);
 
-            var connectTask = this.pipe.ConnectAsync(linked.Token);
-            var delayTask = Task.Delay(this.Timeout, linked.Token);
+            try
+            {
+                var connectTask = newPipe.ConnectAsync(linked.Token);
+                var delayTask = Task.Delay(this.Timeout, linked.Token);
 
-            var readyTask = await Task.WhenAny(connectTask, delayTask);
+                var readyTask = await Task.WhenAny(connectTask, delayTask);
 
-            // Cancels whichever of the connect and delay tasks is still pending.
-            localCancel.Cancel();
+                // Cancels whichever of the connect and delay tasks is still pending.
+                localCancel.Cancel();
 
-            if (readyTask == delayTask)
-                throw new TimeoutException("Pipe connection timed out");
+                if (readyTask == delayTask)
+                    throw new TimeoutException("Pipe connection timed out");
 
-            // Awaiting rethrows any connect fault or cancellation.
-            await readyTask;
+                // Awaiting rethrows any connect fault or cancellation.
+                await readyTask;
+            }
+            catch
+            {
+                newPipe.Dispose();
+                throw;
+            }
+
+            this.pipe = newPipe;
         }
 
         public override Task ConnectAsync(EndPoint address, CancellationToken cancellationToken)
