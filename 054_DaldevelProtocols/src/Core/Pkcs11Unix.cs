@@ -692,7 +692,7 @@ internal class Pkcs11Unix : Pkcs11
                     parameterLen = 0
                 };
 
-                var ret = call.C_SignInit(session, mechanism, privKeyHandle);
+                var ret = call.C_SignInit(session, ref mechanism, privKeyHandle);
 
                 if (ret != CKR_OK)
                     throw new Exception("Failed to initiate PKCS11 ECDSA signing");
@@ -765,7 +765,7 @@ internal class Pkcs11Unix : Pkcs11
     public delegate ulong C_LogoutDelegate(ulong hSession);
 
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    public delegate ulong C_SignInitDelegate(ulong session, CK_MECHANISM mechanism, ulong keyHandle);
+    public delegate ulong C_SignInitDelegate(ulong session, ref CK_MECHANISM mechanism, ulong keyHandle);
 
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate ulong C_SignDelegate(ulong session, byte[] data, ulong dataLen, [Out] byte[] signature, out ulong signatureLen);
