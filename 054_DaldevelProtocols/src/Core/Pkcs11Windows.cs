@@ -33,6 +33,7 @@ internal class Pkcs11Windows : Pkcs11
 
     private CK_FUNCTION_LIST call = new();
     private nint libHandle = nint.Zero;
+    private bool initialized;
     private readonly Upper upper;
     private readonly object mutex = new();
 
@@ -42,17 +43,28 @@ internal class Pkcs11Windows : Pkcs11
     }
 
     /// <summary>
-    /// Finalizes the module and unloads the library only if Open loaded it. libHandle is reset so
+    /// Finalizes the module only if Open initialized it, and unloads the library only if Open loaded it. libHandle is reset so
     /// this cannot run twice.
     /// </summary>
     ~Pkcs11Windows()
     {
         if (libHandle != nint.Zero)
         {
-            call.C_Finalize?.Invoke(nint.Zero);
+            if (initialized)
+            {
+                call.C_Finalize?.Invoke(nint.Zero);
+            }
+
             NativeLibrary.Free(libHandle);
             libHandle = nint.Zero;
         }
+    }
+
+    private void FreeLibrary()
+    {
+        call = new();
+        NativeLibrary.Free(libHandle);
+        libHandle = nint.Zero;
     }
 
     /// <summary>
@@ -506,12 +518,14 @@ internal class Pkcs11Windows : Pkcs11
 
         if (rv != CKR_OK)
         {
+            FreeLibrary();
             throw new Exception($"Unable to get PKCS11 function list: {rv}");
         }
 
         call = Marshal.PtrToStructure<CK_FUNCTION_LIST>(p);
         // Initialized with null arguments, so the module uses its own default locking rules.
         rv = call.C_Initialize.Invoke(nint.Zero);
+        initialized = rv == CKR_OK;
 
         switch (rv)
         {
@@ -541,6 +555,7 @@ internal class Pkcs11Windows : Pkcs11
 
                 break;
             default:
+                FreeLibrary();
                 throw new Exception($"Error initializing PKCS11 module: {rv}");
         }
     }
