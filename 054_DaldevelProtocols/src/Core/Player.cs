@@ -258,6 +258,7 @@ internal class PlayerAsciinemaData : PlayerData
 			this.SizeChanged = true;
 
 			terminal.AsciinemaSetup();
+			AdvanceTime();
 			return;
 		}
 		else
@@ -318,12 +319,13 @@ internal class PlayerAsciinemaData : PlayerData
 	}
 
 	/// <summary>
-	/// playBuffer is not cleared here, so any leftover partial output stays for the next pass.
+	/// playBuffer is cleared here, so leftover partial output does not carry into the next pass.
 	/// </summary>
 	public override void Reset()
 	{
 		index = 0;
 		this.Time = 0;
+		playBuffer.Clear();
 	}
 
 	/// <summary>
@@ -753,6 +755,11 @@ internal class Player
 						}
 						while (data.Time <= playTime)
 						{
+							if (data.IsEnd)
+							{
+								isPlaying = false;
+								break;
+							}
 							lastPlayTime = data.Time;
 							data.ParseChunk(terminal);
 							if (data.IsEnd)
