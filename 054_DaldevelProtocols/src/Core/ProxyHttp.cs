@@ -122,9 +122,8 @@ namespace Daldevel.Protocols.Core
             for (int attempt = 0; attempt < 3; attempt++)
             {
                 this.upper.ResetString(Conf.Type.PROXY_PASS);
-                // hasPassword is still the value from the first attempt, so when none was
-                // configured the retries send no password.
-                await SendRequestAsync(host, hasPassword, cancellationToken);
+                // Retries always ask for a password, whether or not one was configured.
+                await SendRequestAsync(host, true, cancellationToken);
 
                 result = await ReceiveReply(cancellationToken);
                 if (result == Result.Connected)
@@ -153,13 +152,12 @@ namespace Daldevel.Protocols.Core
 
         private async Task<Result> ReceiveReply(CancellationToken cancellationToken)
         {
-            // The reader buffers ahead and is discarded, so bytes past the header may be lost from
-            // the stream.
-            StreamReader reader = new StreamReader(this.next.Stream, Encoding.UTF8);
+            // Header lines are read one byte at a time, so bytes past the header stay in the
+            // stream.
             List<string> headerLines = new List<string>();
             while (true)
             {
-                var line = await reader.ReadLineAsync(cancellationToken);
+                var line = await ReadHeaderLineAsync(cancellationToken);
                 // An empty line ends the header; end of stream also ends it as null.
                 if (string.IsNullOrEmpty(line))
                     break;
@@ -222,6 +220,24 @@ namespace Daldevel.Protocols.Core
                 }
             }
             return result;
+        }
+
+        private async Task<string?> ReadHeaderLineAsync(CancellationToken cancellationToken)
+        {
+            var bytes = new List<byte>();
+            var one = new byte[1];
+            while (true)
+            {
+                int n = await this.next.Stream.ReadAsync(one, 0, 1, cancellationToken);
+                if (n == 0)
+                    return bytes.Count == 0 ? null : Encoding.UTF8.GetString(bytes.ToArray());
+                if (one[0] == (byte)'\n')
+                    break;
+                bytes.Add(one[0]);
+            }
+            if (bytes.Count > 0 && bytes[bytes.Count - 1] == (byte)'\r')
+                bytes.RemoveAt(bytes.Count - 1);
+            return Encoding.UTF8.GetString(bytes.ToArray());
         }
 
         public override async Task SendEofAsync(CancellationToken cancellationToken)
