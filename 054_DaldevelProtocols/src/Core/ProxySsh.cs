@@ -117,12 +117,21 @@ internal class ProxySsh : Connection
             int proxyPort = (int)upper.Value(this.portId, this.index);
             await next.ConnectAsync(proxyHost, proxyPort, NetworkFamilyHint.IPV_ANY, cancellationToken);
 
-            this.ssh = new Ssh(proxyHost, proxyPort, next.Stream, upper, false);
-            await this.ssh.ConnectAsync();
-            await this.ssh.AuthenticateUserAsync(this.isJumpHost ?  SshTransport.PROXY_JUMP : SshTransport.PROXY_SSH, index);
-            // The message loop must run before a forward channel can be opened and its answer
-            // received.
-            this.ssh.StartProcessLoop();
+            try
+            {
+                this.ssh = new Ssh(proxyHost, proxyPort, next.Stream, upper, false);
+                await this.ssh.ConnectAsync();
+                await this.ssh.AuthenticateUserAsync(this.isJumpHost ?  SshTransport.PROXY_JUMP : SshTransport.PROXY_SSH, index);
+                // The message loop must run before a forward channel can be opened and its answer
+                // received.
+                this.ssh.StartProcessLoop();
+            }
+            catch
+            {
+                this.ssh = null;
+                next.Close();
+                throw;
+            }
         }
 
         // If we are connecting a jump host, then a dedicated forward channel is used to 
