@@ -54,7 +54,7 @@ internal class ProxyTelnet : Connection
 
         if ( upper.Value(4, 0) == 1 )
         {
-            this.ipAddress = await StringExtensions.GetIPAddressAsync(host, NetworkFamilyHint.IPV_ANY);
+            this.ipAddress = await StringExtensions.GetIPAddressAsync(host, hint);
         }
 
         if ( this.ipAddress == null )
