@@ -101,9 +101,10 @@ internal class ProxyTunnelCore
 			// A trial connection through the proxy is made before reporting Connected, so a bad
 			// proxy fails the session. Cancelling also stops the listen loops that were already
 			// started.
+			Connection? test = null;
 			try
 			{
-				var test = ConnectionNew();
+				test = ConnectionNew();
 				await test.ConnectAsync(host, port, NetworkFamilyHint.IPV_ANY, upper.Cancel.Token);
 				await test.SendEofAsync(upper.Cancel.Token);
 			}
@@ -116,6 +117,10 @@ internal class ProxyTunnelCore
 				upper.Cancel.Cancel();
 				throw;
 			}
+			finally
+			{
+				test?.Close();
+			}
 
 			upper.Connected();
 
@@ -123,6 +128,7 @@ internal class ProxyTunnelCore
 		}
 		catch (Exception ex)
 		{
+			upper.Cancel.Cancel();
 			upper.LogMessage(ex.Message);
 			upper.SendResult(ex);
 		}
@@ -156,6 +162,8 @@ internal class ProxyTunnelCore
 			}
 		}
 		upper.LogMessage($"Closed tunnel: {local.GetPeerEndpoint()}|{proxy.GetPeerEndpoint()}");
+		local.Close();
+		proxy.Close();
 	}
 
 	static async Task DoTunnelInLoopAsync(Connection local, Connection proxy, Upper upper)
@@ -198,9 +206,10 @@ internal class ProxyTunnelCore
 			{
 				var local = await listener.AcceptAsync(upper.Cancel.Token);
 				upper.LogMessage($"New connection from: {local.GetPeerEndpoint()}");
+				Connection? proxy = null;
 				try
 				{
-					var proxy = ConnectionNew();
+					proxy = ConnectionNew();
 					await proxy.ConnectAsync(host, port, NetworkFamilyHint.IPV_ANY, upper.Cancel.Token);
 					// Not awaited, so the accept loop can continue while the tunnel runs.
 					_ = DoTunnelAsync(local, proxy, upper);
@@ -208,6 +217,8 @@ internal class ProxyTunnelCore
 				catch (Exception ex)
 				{
 					upper.LogMessage("Failed creating tunnel: " + ex.Message);
+					local.Close();
+					proxy?.Close();
 					// One failed tunnel only drops that client. The listener keeps accepting.
 					continue;
 				}
@@ -223,7 +234,7 @@ internal class ProxyTunnelCore
 			var endPoint = listener.GetSocket()?.LocalEndPoint;
 			if (endPoint != null)
 			{
-				upper.LogMessage($"Stopped listening on: {() => endPoint.ToString()}");
+				upper.LogMessage($"Stopped listening on: {endPoint}");
 			}
 			listener.Close();
 		}
