@@ -373,10 +373,7 @@ class RsaKey : PublicKey
         // identifiers.
         idAlgVector.Add(new DerObjectIdentifier("1.2.840.113549.1.1.1"));
         Asn1EncodableVector securityPrivateAttributes = idAlgVector;
-        Asn1EncodableVector algAttributes = new Asn1EncodableVector();
-        algAttributes.Add(new DerObjectIdentifier("1.2.840.113549.1.1.1"));
-        algAttributes.Add(DerNull.Instance);
-        securityPrivateAttributes.Add(new DerSequence(algAttributes));
+        securityPrivateAttributes.Add(DerNull.Instance);
         rootVector.Add(new DerSequence(idAlgVector));
 
         Asn1EncodableVector pubevctr = new Asn1EncodableVector();
@@ -419,8 +416,6 @@ class RsaKey : PublicKey
         if (pub is null) {
             throw new Exception();
         }
-        Asn1EncodableVector rootVector = new Asn1EncodableVector();
-
         Asn1EncodableVector algVector = new Asn1EncodableVector();
         Asn1EncodableVector idAlgVector = new Asn1EncodableVector();
         idAlgVector.Add(new DerObjectIdentifier("1.2.840.113549.1.1.1"));
@@ -432,9 +427,8 @@ class RsaKey : PublicKey
         publstVector.Add(new DerInteger(pub.Exponent));
         // SubjectPublicKeyInfo holds the DER-encoded PKCS#1 public key as a BIT STRING.
         algVector.Add(new DerBitString(new DerSequence(publstVector).GetEncoded()));
-        rootVector.Add(new DerSequence(algVector));
 
-        DerSequence derSeq = new DerSequence(rootVector);
+        DerSequence derSeq = new DerSequence(algVector);
         byte[] ret = derSeq.GetEncoded();
         return SavePublicPkcs8Common(ret, upper);
     }
