@@ -68,7 +68,11 @@ namespace Daldevel.Protocols.Core
                         // Returns true when the item must be skipped or the transfer was aborted.
                         // Either way, item.result is already set.
                         if (await RemoteFileExistAsync(transfer, item, item.destPath, channel))
+                        {
+                            if (transfer.result == CompletionCode.FAIL_ABORTED)
+                                break;
                             continue;
+                        }
 
                         await CopyMoveItemAsync(transfer, item, item.destPath, channel);
                     }
@@ -565,8 +569,14 @@ namespace Daldevel.Protocols.Core
                             throw new Exception();
                     }
 
-                    await GetItemAsync(transfer, item, file, channel);
-                    file.Close();
+                    try
+                    {
+                        await GetItemAsync(transfer, item, file, channel);
+                    }
+                    finally
+                    {
+                        file.Close();
+                    }
                 }
                 item.isCompleted = true;
             }
@@ -988,7 +998,11 @@ namespace Daldevel.Protocols.Core
                 else
                 {
                     if (await RemoteFileExistAsync(transfer, item, item.destPath, channel))
+                    {
+                        if (transfer.result == CompletionCode.FAIL_ABORTED)
+                            break;
                         continue;
+                    }
 
                     using (var file = new FileStream(item.sourcePath, FileMode.Open, FileAccess.Read))
                     {
@@ -1040,6 +1054,11 @@ namespace Daldevel.Protocols.Core
                     await channel.WriteAsync(request.Memory);
 
                     reply = await channel.ReadCommandOutputAsync(1);
+                    if (reply.IsEmpty || reply.Span[0] != 0)
+                    {
+                        item.result = CompletionCode.FAIL;
+                        return;
+                    }
                     channel.AckCommandOutput(1);
 
                     while (true)
