@@ -199,6 +199,16 @@ class SerialClient
             port.BaseStream.Flush();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                port.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+
         public override void Open(Upper upper)
         {
             var portName = upper.String((int)CallbackId.GET_SERIAL_PORT_NAME, 0) ?? string.Empty;
@@ -349,6 +359,8 @@ class SerialClient
         Microsoft.Win32.SafeHandles.SafeFileHandle? handle;
         ThreadPoolBoundHandle? boundHandle;
         int pendingCount;
+        readonly object writeLock = new();
+        Task writeTail = Task.CompletedTask;
 
         public override bool CanRead => true;
 
@@ -574,6 +586,8 @@ class SerialClient
             // is freed exactly once, either here or on the synchronous failure path below.
             var overlapped = boundHandle.AllocateNativeOverlapped((errorCode, numBytes, overlappedPtr) =>
             {
+                boundHandle.FreeNativeOverlapped(overlappedPtr);
+
                 if (errorCode != 0)
                 {
                     tcs.SetException(new IOException("Read failed", new Win32Exception((int)errorCode)));
@@ -582,8 +596,6 @@ class SerialClient
                 {
                     tcs.SetResult((int)numBytes);
                 }
-
-                boundHandle.FreeNativeOverlapped(overlappedPtr);
             }, state: null, pinData: null); // No per-IO state needed
 
             fixed (byte* bufPtr = &buffer.Span.GetPinnableReference())
@@ -616,9 +628,13 @@ class SerialClient
 
         public override void Write(byte[] buffer, int offset, int count)
         {
-            // Returns at once. The bytes are written on a pool thread, and any error there is not
-            // seen by this caller.
-            _ = Task.Run(() => WriteAsync(buffer.AsMemory(offset, count)).GetAwaiter().GetResult());
+            // Returns at once. The bytes are copied and written in call order on a pool thread, and
+            // any error there is not seen by this caller.
+            var data = buffer.AsSpan(offset, count).ToArray();
+            lock (writeLock)
+            {
+                writeTail = writeTail.ContinueWith(_ => WriteAsync(data).AsTask(), TaskScheduler.Default).Unwrap();
+            }
         }
 
         public override async ValueTask WriteAsync(ReadOnlyMemory<byte> buffer, CancellationToken cancellationToken = default)
@@ -664,6 +680,8 @@ class SerialClient
             // Same completion and free-once rule as ReadBufferAsync.
             var overlapped = boundHandle.AllocateNativeOverlapped((errorCode, numBytes, overlappedPtr) =>
             {
+                boundHandle.FreeNativeOverlapped(overlappedPtr);
+
                 if (errorCode != 0)
                 {
                     tcs.SetException(new IOException("Read failed", new Win32Exception((int)errorCode)));
@@ -672,8 +690,6 @@ class SerialClient
                 {
                     tcs.SetResult((int)numBytes);
                 }
-
-                boundHandle.FreeNativeOverlapped(overlappedPtr);
             }, state: null, pinData: null); // No per-IO state needed
 
             fixed (byte* bufPtr = &buffer.Span.GetPinnableReference())
