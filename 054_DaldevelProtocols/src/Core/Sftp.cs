@@ -114,6 +114,7 @@ internal class Sftp
         readonly ConcurrentDictionary<int, TaskCompletionSource<WorkBuffer>> pendingRequests = [];
         readonly WorkBufferPool readBuffers = new WorkBufferPool();
         readonly Upper upper;
+        volatile Exception? readFailure;
 
         public Channel(Ssh.SessionChannel channel, Upper upper)
         {
@@ -201,10 +202,22 @@ internal class Sftp
             }
             catch (Exception e)
             {
+                readFailure = e;
                 foreach (var pair in pendingRequests)
                 {
-                    pair.Value.SetException(e);
+                    _ = pair.Value.TrySetException(e);
                 }
+            }
+        }
+
+        void AddPending(int id, TaskCompletionSource<WorkBuffer> tcs)
+        {
+            pendingRequests[id] = tcs;
+            var failure = readFailure;
+            if (failure != null)
+            {
+                _ = pendingRequests.TryRemove(id, out _);
+                _ = tcs.TrySetException(failure);
             }
         }
 
@@ -323,7 +336,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(SSH_FXP_CLOSE);
@@ -364,7 +377,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(SSH_FXP_MKDIR);
@@ -407,7 +420,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(SSH_FXP_OPEN);
@@ -455,7 +468,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(SSH_FXP_OPENDIR);
@@ -499,7 +512,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new ReadCompletionSource();
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(SSH_FXP_READ);
@@ -526,7 +539,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(SSH_FXP_READDIR);
@@ -571,7 +584,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(SSH_FXP_REALPATH);
@@ -621,7 +634,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(isDir ? (byte)SSH_FXP_RMDIR : (byte)SSH_FXP_REMOVE);
@@ -664,7 +677,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(SSH_FXP_RENAME);
@@ -709,7 +722,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(SSH_FXP_SETSTAT);
@@ -755,7 +768,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(followLink ? (byte)SSH_FXP_STAT : (byte)SSH_FXP_LSTAT);
@@ -798,7 +811,7 @@ internal class Sftp
                 await mutex.WaitAsync(upper.Cancel.Token).ConfigureAwait(false);
                 currentId += 1;
                 var tcs = new TaskCompletionSource<WorkBuffer>(TaskCreationOptions.RunContinuationsAsynchronously);
-                pendingRequests[currentId] = tcs;
+                AddPending(currentId, tcs);
                 var request = new WorkBuffer(100);
                 var index = request.StartString();
                 request.WriteSshInt8(SSH_FXP_WRITE);
@@ -912,6 +925,10 @@ internal class Sftp
                     var (conflict, overwrite) = await ManageRemoteConflict(transfer, item, channel).ConfigureAwait(false);
                     if (conflict && !overwrite)
                     {
+                        if (transfer.result == CompletionCode.FAIL_ABORTED)
+                        {
+                            break;
+                        }
                         continue;
                     }
                     await CopyItemAsync(transfer, item, commandChannel).ConfigureAwait(false);
@@ -966,7 +983,7 @@ internal class Sftp
             AppendPathToRequest(request, item.sourcePath);
             request.Append(" "u8);
             AppendPathToRequest(request, item.destPath);
-            request.Append(" (echo T) else (echo F)"u8);
+            request.Append(" && (echo T) || (echo F)"u8);
         }
 
         _ = await channel.ExecuteCommandAsync(request, null).ConfigureAwait(false);
@@ -1495,8 +1512,14 @@ internal class Sftp
                         throw new Exception();
                     }
                 }
-                await GetItemAsync(transfer, item, file, channel).ConfigureAwait(false);
-                file.Close();
+                try
+                {
+                    await GetItemAsync(transfer, item, file, channel).ConfigureAwait(false);
+                }
+                finally
+                {
+                    file.Close();
+                }
                 if (transfer.isPreserveTime)
                 {
                     File.SetLastAccessTime(item.destPath, item.modify.DateTime);
@@ -1658,6 +1681,10 @@ internal class Sftp
                     (code, var list) = await channel.RequestReadsDirAsync(handle).ConfigureAwait(false);
                     if (list == null)
                     {
+                        if (code != SSH_FX_EOF)
+                        {
+                            transfer.result = FailCodeFromSftpError(code);
+                        }
                         break;
                     }
                     foreach (var item in list)
@@ -1777,6 +1804,10 @@ internal class Sftp
                     var (conflict, overwrite) = await ManageRemoteConflict(transfer, item, channel).ConfigureAwait(false);
                     if (conflict && !overwrite)
                     {
+                        if (transfer.result == CompletionCode.FAIL_ABORTED)
+                        {
+                            break;
+                        }
                         continue;
                     }
                     if (overwrite)
@@ -1864,6 +1895,10 @@ internal class Sftp
                 var (conflict, overwrite) = await ManageRemoteConflict(transfer, item, channel).ConfigureAwait(false);
                 if (conflict && !overwrite)
                 {
+                    if (transfer.result == CompletionCode.FAIL_ABORTED)
+                    {
+                        break;
+                    }
                     continue;
                 }
                 using var file = new FileStream(item.sourcePath, FileMode.Open, FileAccess.Read);
@@ -2077,7 +2112,7 @@ internal class Sftp
             var (code, attr) = await channel.RequestStatAsync(item.destPath).ConfigureAwait(false);
             if (attr != null)
             {
-                transfer.result = FailCodeFromSftpError(code);
+                transfer.result = CompletionCode.FAIL_FILE_DOES_EXIST;
             }
             item.isCompleted = true;
             return;
