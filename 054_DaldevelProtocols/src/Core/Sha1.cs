@@ -13,6 +13,7 @@ internal class Sha1 : Hash
     public override void Init()
     {
         // A fresh hasher is created on every Init, so nothing carries over from a previous run.
+        hash?.Dispose();
         hash = System.Security.Cryptography.SHA1.Create();
         hash.Initialize();
     }
