@@ -199,6 +199,8 @@ class Certificate
         if (algo != key.AlgoSignatureName)
             throw new InvalidDataException("Key/signature algo mismatch");
 
-        return key.Verify(sig, data);
+        // A security-key signature carries its flags and counter after the signature string, so
+        // the bytes that follow it are passed on too.
+        return key.Verify(sigBlob[(k - sig.Length)..], data);
     }
 }

@@ -5,6 +5,7 @@ using Daldevel.Protocols.Core.Fido2;
 namespace Daldevel.Protocols.Core
 {
     using System;
+    using System.Text;
     using System.Threading.Tasks;
 
     using Org.BouncyCastle.Asn1;
@@ -302,14 +303,30 @@ namespace Daldevel.Protocols.Core
         }
 
         /// <summary>
-        /// Only r and s are read from the signature; flags and counter are not checked here.
+        /// Reads r and s, then the authenticator flags and counter that follow them, and checks the
+        /// signature over the application hash, flags, counter and message hash.
         /// </summary>
         public override bool Verify(Span<byte> signature, Span<byte> data)
         {
-            var digest = this.hash.Compute(data);
             var i = 0;
             var r = signature.ReadSshMpint(ref i);
             var s = signature.ReadSshMpint(ref i);
+            var sigFlags = signature.ReadSshInt8(ref i);
+            var counter = signature.Slice(i, 4).ToArray();
+            if (((this.flags & 0x01) != 0 && (sigFlags & 0x01) == 0) ||
+                ((this.flags & 0x04) != 0 && (sigFlags & 0x04) == 0))
+            {
+                return false;
+            }
+
+            var appHash = this.hash.Compute(Encoding.UTF8.GetBytes(this.application));
+            var dataHash = this.hash.Compute(data);
+            var message = new byte[appHash.Length + 5 + dataHash.Length];
+            appHash.CopyTo(message, 0);
+            message[appHash.Length] = sigFlags;
+            counter.CopyTo(message, appHash.Length + 1);
+            dataHash.CopyTo(message, appHash.Length + 5);
+            var digest = this.hash.Compute(message);
             var verifier = new ECDsaSigner();
             verifier.Init(false, this.pub);
             return verifier.VerifySignature(digest, r, s);
