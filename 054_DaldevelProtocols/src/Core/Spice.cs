@@ -287,6 +287,7 @@ internal class Spice
         this.port = port;
         this.password = password;
         cancelSource = new CancellationTokenSource();
+        _disconnecting = false;
         channelsListReceived = new TaskCompletionSource<bool>();
         availableChannels.Clear();
         
@@ -413,6 +414,7 @@ internal class Spice
                 foreach (var s in surfaces.Values) s.Dispose();
                 surfaces.Clear();
                 primarySurface = null;
+                ClearImageCache();
             }
             foreach (var (bmp, _, _) in cursorCache.Values) bmp.Dispose();
             cursorCache.Clear();
@@ -500,6 +502,8 @@ internal class Spice
             catch (Exception ex)
             {
                 LogImportant("Erreur canal Inputs: {0}", ex.Message);
+                inputsConnection?.Close();
+                inputsConnection = null;
             }
         }
         
@@ -532,6 +536,8 @@ internal class Spice
             catch (Exception ex)
             {
                 LogImportant("Erreur canal Cursor: {0}", ex.Message);
+                cursorConnection?.Close();
+                cursorConnection = null;
             }
         }
         
@@ -583,6 +589,7 @@ internal class Spice
             catch (Exception ex)
             {
                 LogImportant("Erreur canal Playback: {0}", ex.Message);
+                playbackConnection?.Close();
                 playbackConnection = null;
             }
         }
@@ -615,6 +622,7 @@ internal class Spice
             catch (Exception ex)
             {
                 LogImportant("Erreur canal Record: {0}", ex.Message);
+                recordConnection?.Close();
                 recordConnection = null;
             }
         }
@@ -647,6 +655,7 @@ internal class Spice
             catch (Exception ex)
             {
                 LogImportant("Erreur canal WebDAV: {0}", ex.Message);
+                webdavConnection?.Close();
                 webdavConnection = null;
             }
         }
@@ -1837,10 +1846,10 @@ internal class Spice
     
     private void ProcessMouseMode(ReadOnlySpan<byte> data)
     {
-        if (data.Length >= 8)
+        if (data.Length >= 4)
         {
-            uint supported = BinaryPrimitives.ReadUInt32LittleEndian(data);
-            uint current = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(4));
+            uint supported = BinaryPrimitives.ReadUInt16LittleEndian(data);
+            uint current = BinaryPrimitives.ReadUInt16LittleEndian(data.Slice(2));
             uint oldMode = mouseMode;
             mouseMode = current;
             Log($"Mode souris changé: {(oldMode == 2 ? "client" : "serveur")} → {(mouseMode == 2 ? "client" : "serveur")} (supportés=0x{supported:X})");
@@ -2262,10 +2271,10 @@ internal class Spice
         Log($"Invalidation de {count} images du cache");
         
         int offset = 2;
-        for (int i = 0; i < count && offset + 8 <= data.Length; i++)
+        for (int i = 0; i < count && offset + 9 <= data.Length; i++)
         {
-            ulong id = BinaryPrimitives.ReadUInt64LittleEndian(data.Slice(offset));
-            offset += 8;
+            ulong id = BinaryPrimitives.ReadUInt64LittleEndian(data.Slice(offset + 1));
+            offset += 9;
             
             var key = id & 0xFFFFFFFFUL;
             if (imageCache.TryGetValue(key, out var bitmap))
