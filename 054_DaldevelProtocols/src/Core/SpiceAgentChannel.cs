@@ -588,7 +588,7 @@ internal class SpiceAgentChannel
     internal void SendMonitorsConfig( int width, int height )
     {
         // The flags field is set to 1 and depth to 32; each monitor entry is 20 bytes: height,
-        // width, depth, x and y as uint32 each, in the written order width at 16, height at 20.
+        // width, depth, x and y as uint32 each, in that order.
         if ( !CanSend() )
             return;
 
@@ -598,11 +598,11 @@ internal class SpiceAgentChannel
         BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 0.. ], 1u ); // num_of_monitors
         BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 4.. ], 1u ); // flags
 
-        BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 8.. ], 0u ); // x
-        BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 12.. ], 0u ); // y
-        BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 16.. ], (uint)width ); // width
-        BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 20.. ], (uint)height ); // height
-        BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 24.. ], 32u ); // depth
+        BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 8.. ], (uint)height ); // height
+        BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 12.. ], (uint)width ); // width
+        BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 16.. ], 32u ); // depth
+        BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 20.. ], 0u ); // x
+        BinaryPrimitives.WriteUInt32LittleEndian( agentData[ 24.. ], 0u ); // y
 
         SendAgentMessage( VD_AGENT_MONITORS_CONFIG, agentData );
         spice.Log( "[Agent] MONITORS_CONFIG envoyé : {0}x{1}", width, height );
