@@ -251,15 +251,16 @@ internal partial class SpiceCodecs
             uint rawPaletteOffset = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(14));
             pixelDataOffset = 18;
 
-            int palStart = (rawPaletteOffset > 0 && rawPaletteOffset < (uint)data.Length)
-                ? (int)rawPaletteOffset
-                : pixelDataOffset + headerStride * height;  // fallback: end of pixel data
+            long palStartLong = (rawPaletteOffset > 0 && rawPaletteOffset < (uint)data.Length)
+                ? rawPaletteOffset
+                : pixelDataOffset + (long)headerStride * height;  // fallback: end of pixel data
 
-            if (palStart + 10 > data.Length)
+            if (palStartLong < 0 || palStartLong + 10 > data.Length)
             {
                 Log?.Invoke("[Codecs] DecodePaletteBitmap: palette absente (palPtr={0}, taille={1})", new object[] { rawPaletteOffset, data.Length });
                 return null;
             }
+            int palStart = (int)palStartLong;
 
             // Palette uniqueID is stored at palStart.
             // Num entries stored at palStart + 8.
@@ -377,7 +378,15 @@ internal partial class SpiceCodecs
         if (width == 0 || height == 0 || stride == 0)
             return null;
 
-        if (!DimensionsLzPlausibles(width, height, stride))
+        uint rowBytes = lzType switch
+        {
+            LZ_IMAGE_TYPE_PLT1_LE or LZ_IMAGE_TYPE_PLT1_BE => (width + 7) / 8,
+            LZ_IMAGE_TYPE_PLT4_LE or LZ_IMAGE_TYPE_PLT4_BE => (width + 1) / 2,
+            LZ_IMAGE_TYPE_PLT8 => width,
+            _ => 0
+        };
+
+        if (!DimensionsLzPlausibles(width, height, stride) || stride < rowBytes)
         {
             Log?.Invoke("[Codecs] DecodeLzPlt: dimensions invalides ({0}x{1}, stride={2})", new object[] { width, height, stride });
             return null;
@@ -590,17 +599,8 @@ internal partial class SpiceCodecs
                     len += distBias;
                     oflow++;          // ofs++
 
-                    // Conversion pour les formats sous-octet : PLT4 ×2, PLT1 ×8
-                    if (lzType == 3 || lzType == 4) // PLT4: ×2
-                    {
-                        oflow *= 2;
-                        len *= 2;
-                    }
-                    else if (lzType == 1 || lzType == 2) // PLT1: ×8
-                    {
-                        oflow *= 8;
-                        len *= 8;
-                    }
+                    // Formats sous-octet (PLT4, PLT1) : la sortie reste en octets compactés,
+                    // distance et longueur sont donc déjà exprimées en octets.
 
                     int distBytes = oflow * pixelSize;
                     int srcPos = outPos - distBytes;
