@@ -926,11 +926,11 @@ internal class SpiceDisplayChannel
                 canvas.DrawRect(backArea.left, backArea.top, backArea.Width, backArea.Height, backPaint);
             }
 
-            if (strPtr == 0 || strPtr >= data.Length) return;
+            if (strPtr == 0 || strPtr >= data.Length) { spice.NotifyFrameReady(); return; }
             var strData = data[(int)strPtr..];
 
             // SPICE_STRING: uint16 length + uint8 flags + glyphs
-            if (strData.Length < 3) return;
+            if (strData.Length < 3) { spice.NotifyFrameReady(); return; }
             ushort strLen = BinaryPrimitives.ReadUInt16LittleEndian(strData);
             byte strFlags = strData[2];
             int gOff = 3;
@@ -940,7 +940,7 @@ internal class SpiceDisplayChannel
             if ((strFlags & 0x1) != 0) bytesPerGlyphPixel = 1;       // SPICE_STRING_FLAGS_RASTER_A1: 1bpp
             else if ((strFlags & 0x2) != 0) bytesPerGlyphPixel = 4;  // SPICE_STRING_FLAGS_RASTER_A4: 4bpp
             else if ((strFlags & 0x4) != 0) bytesPerGlyphPixel = 8;  // SPICE_STRING_FLAGS_RASTER_A8: 8bpp
-            else return; // vectorial - not supported
+            else { spice.NotifyFrameReady(); return; } // vectorial - not supported
             bool glyphTopDown = (strFlags & 0x8) != 0; // SPICE_STRING_FLAGS_TOP_DOWN
 
             var fgColor = forBrushType == 1 ? ColorFromUint32(forBrushColor) : SKColors.Black;
