@@ -546,10 +546,10 @@ namespace Daldevel.Protocols.Core
             for (int ch = 0; ch < numCh; ch++)
             {
                 var channel = channels[ch];
-                byte decoded = DecodeRawSymbol(channel, channel.CorrelateRow[0]);
+                byte decoded = DecodeRawSymbol(channel, 0);
                 channel.CorrelateRow[0] = decoded;
                 // The first pixel of a later row is predicted from the pixel above. Its context is
-                // this channel's CorrelateRow[0], which still holds the previous row's value.
+                // 0, as for the first pixel of row 0.
                 curRows[ch][0] = (byte)(channel.Family.XlatL2U[decoded] + prevRows[ch][0] & channel.BpcMask);
             }
             HandlePixelModelUpdate(state, channels, numCh, 0);
@@ -648,7 +648,7 @@ namespace Daldevel.Protocols.Core
         {
             if (width <= 0) return;
             Channel[] single = { ch };
-            byte decoded = DecodeRawSymbol(ch, ch.CorrelateRow[0]);
+            byte decoded = DecodeRawSymbol(ch, 0);
             ch.CorrelateRow[0] = decoded;
             curRow[0] = (byte)(ch.Family.XlatL2U[decoded] + prevRow[0] & ch.BpcMask);
             HandlePixelModelUpdate(state, single, 1, 0);
@@ -736,8 +736,8 @@ namespace Daldevel.Protocols.Core
 
             var commonState = new CommonState();
             commonState.Init();
-            // Alpha has its own adaptive and run-length state. Its row is decoded from the same
-            // bit stream right after the colour row of each line, so that order must match the
+            // Alpha has its own adaptive and run-length state. Its rows are decoded from the same
+            // bit stream after all colour rows, so that order must match the
             // encoder.
             CommonState? alphaState = hasAlpha ? new CommonState() : null;
             alphaState?.Init();
@@ -785,11 +785,6 @@ namespace Daldevel.Protocols.Core
                     {
                         if (y == 0) UncompressRow0Multi(chanChannels, colorChannels, chanCurRows, width_, commonState);
                         else UncompressRowMulti(chanChannels, colorChannels, chanPrevRows, chanCurRows, width_, commonState);
-                        if (hasAlpha)
-                        {
-                            if (y == 0) UncompressRow0Single(channels[3], curRows[3], width_, alphaState!);
-                            else UncompressRowSingle(channels[3], prevRows[3], curRows[3], width_, alphaState!);
-                        }
                     }
                 }
                 catch (Exception ex)
@@ -837,6 +832,28 @@ namespace Daldevel.Protocols.Core
                     // data.
                     chanPrevRows[ch] = prevRows[ch];
                     chanCurRows[ch] = curRows[ch];
+                }
+            }
+
+            if (hasAlpha)
+            {
+                for (int y = 0; y < height_; y++)
+                {
+                    try
+                    {
+                        if (y == 0) UncompressRow0Single(channels[3], curRows[3], width_, alphaState!);
+                        else UncompressRowSingle(channels[3], prevRows[3], curRows[3], width_, alphaState!);
+                    }
+                    catch (Exception ex)
+                    {
+                        bmp.Dispose();
+                        throw new InvalidOperationException($"QUIC: erreur de décodage à la ligne {y}/{height_}: {ex.Message}", ex);
+                    }
+
+                    long dstRowOffset = (long)y * width_ * 4;
+                    for (int x = 0; x < width_; x++)
+                        dst[dstRowOffset + (long)x * 4 + 3] = curRows[3][x];
+                    (prevRows[3], curRows[3]) = (curRows[3], prevRows[3]);
                 }
             }
 
