@@ -16,6 +16,7 @@ internal class SpiceRecordChannel
     private byte[]? frameBuffer;
     private int frameBufferPosition;
     private ushort mode = 1; // SPICE_AUDIO_DATA_MODE_RAW default; switched to OPUS for Opus-capable rates
+    private readonly object captureLock = new object();
 
     internal bool AudioRecordEnabled { get; set; } = true;
 
@@ -113,9 +114,6 @@ internal class SpiceRecordChannel
         {
             audioInput.DataAvailable += OnAudioCaptured;
             audioInput.Initialize((int)frequency, (int)channels, 16);
-            audioInput.Start();
-            isRecording = true;
-            started = false;
 
             // Opus accepts only the rates listed in IsOpusCapable. Any other rate falls back to
             // RAW, with no codec and no frame buffer.
@@ -125,9 +123,9 @@ internal class SpiceRecordChannel
                 opusCodec?.Dispose();
                 opusCodec = new SpiceOpusCodec((int)frequency, (int)channels,
                     isEncoder: true, isDecoder: false);
-                // 1920 bytes of 16-bit samples make 960 samples across all channels. At 48000 Hz
-                // stereo that is 480 per channel, or 10 ms.
-                frameBuffer = new byte[1920];
+                // One frame holds 10 ms of 16-bit samples across all channels, a length Opus
+                // accepts at every rate in IsOpusCapable. At 48000 Hz stereo that is 1920 bytes.
+                frameBuffer = new byte[(int)frequency / 100 * (int)channels * 2];
                 frameBufferPosition = 0;
                 LogImportant("[Record] Encodeur OPUS créé ({0} Hz, {1} canaux)", frequency, channels);
             }
@@ -139,6 +137,10 @@ internal class SpiceRecordChannel
                 frameBuffer = null;
                 frameBufferPosition = 0;
             }
+
+            audioInput.Start();
+            isRecording = true;
+            started = false;
 
             LogImportant("[Record] Capture démarrée ({0} Hz, {1} canaux)", frequency, channels);
             spice.OnAudioRecordStarted();
@@ -166,6 +168,14 @@ internal class SpiceRecordChannel
     /// sent without data behind them.
     /// </summary>
     private void OnAudioCaptured(byte[] samples)
+    {
+        lock (captureLock)
+        {
+            ProcessCapturedSamples(samples);
+        }
+    }
+
+    private void ProcessCapturedSamples(byte[] samples)
     {
         if (!isRecording || samples.Length == 0)
         {
@@ -316,13 +326,16 @@ internal class SpiceRecordChannel
             audioInput = null;
         }
 
-        opusCodec?.Dispose();
-        opusCodec = null;
-        frameBuffer = null;
-        frameBufferPosition = 0;
+        lock (captureLock)
+        {
+            opusCodec?.Dispose();
+            opusCodec = null;
+            frameBuffer = null;
+            frameBufferPosition = 0;
 
-        isRecording = false;
-        started = false;
+            isRecording = false;
+            started = false;
+        }
     }
 
     private static bool IsOpusCapable(int frequency) => frequency switch
