@@ -158,10 +158,13 @@ internal class SpiceStreamChannel
         // On ne conserve que la trame la plus récente : le JPEG est un format trame par trame,
         // inutile d'empiler des trames intermédiaires que la boucle de lecture produirait plus vite
         // qu'on ne peut les décoder.
-        stream.PendingJpegData = jpeg.ToArray();
-        // The decoder reads PendingDest after taking the buffer, so a frame and a destination from
-        // two different messages can pair up.
-        stream.PendingDest = dest;
+        // The frame and its destination are stored together under the stream lock, and the decoder
+        // takes both under the same lock, so they always come from the same message.
+        lock (stream)
+        {
+            stream.PendingJpegData = jpeg.ToArray();
+            stream.PendingDest = dest;
+        }
 
         // Un seul tâche de décodage à la fois par flux : CompareExchange(0 -> 1) l'active,
         // sans jamais la démarrer en double.
@@ -176,28 +179,37 @@ internal class SpiceStreamChannel
     // jusqu'à ce qu'il n'y ait plus rien à décoder.
     private void DecoderLoop(SpiceStream stream)
     {
+        bool ownsState = true;
         try
         {
             while (!spice.IsDisconnecting)
             {
                 // Taking the buffer and clearing it in one step means each frame is decoded at
                 // most once, even when a newer frame arrives during decoding.
-                byte[]? jpegBuffer = Interlocked.Exchange(ref stream.PendingJpegData, null);
+                byte[]? jpegBuffer;
+                SpiceRect takenDest;
+                lock (stream)
+                {
+                    jpegBuffer = Interlocked.Exchange(ref stream.PendingJpegData, null);
+                    takenDest = stream.PendingDest;
+                }
                 if (jpegBuffer is null)
                 {
                     // Rien en attente : on libère le drapeau, puis on vérifie une dernière fois
                     // (trame arrivée entre le Exchange ci-dessus et cette libération).
                     Interlocked.Exchange(ref stream.DecoderState, 0);
+                    ownsState = false;
                     // Without this recheck, a frame stored after the Exchange above but before the
                     // state was reset would wait until the next message arrived.
                     if (stream.PendingJpegData is not null && !spice.IsDisconnecting
                         && Interlocked.CompareExchange(ref stream.DecoderState, 1, 0) == 0)
                     {
+                        ownsState = true;
                         continue;
                     }
                     return;
                 }
-                SpiceRect dest = stream.PendingDest;
+                SpiceRect dest = takenDest;
 
                 using SKBitmap? frame = codecs.DecodeJpeg(jpegBuffer);
                 if (frame is null)
@@ -234,7 +246,10 @@ internal class SpiceStreamChannel
         {
             // Resetting the state here means an exception still lets the next data message start a
             // fresh decoder.
-            Interlocked.Exchange(ref stream.DecoderState, 0);
+            if (ownsState)
+            {
+                Interlocked.Exchange(ref stream.DecoderState, 0);
+            }
         }
     }
 
@@ -245,6 +260,10 @@ internal class SpiceStreamChannel
     {
         // Partage la même surface que les commandes DRAW classiques (Spice.GetOrCreateSurface) :
         // crée la surface et son bitmap si besoin.
+        if (stream.Destroyed)
+        {
+            return;
+        }
         int destWidth = Math.Max(dest.right, 1);
         int destHeight = Math.Max(dest.bottom, 1);
         SpiceSurface? surface = spice.GetOrCreateSurface(stream.SurfaceId, destWidth, destHeight);
@@ -308,6 +327,7 @@ internal class SpiceStreamChannel
         {
             // The canvas is disposed before the entry is removed so that it does not keep the
             // surface bitmap referenced.
+            stream.Destroyed = true;
             stream.Canvas?.Dispose();
             stream.Canvas = null;
             stream.CanvasBitmap = null;
@@ -320,6 +340,7 @@ internal class SpiceStreamChannel
     {
         foreach (SpiceStream stream in streams.Values)
         {
+            stream.Destroyed = true;
             stream.Canvas?.Dispose();
             stream.Canvas = null;
             stream.CanvasBitmap = null;
@@ -357,5 +378,8 @@ internal class SpiceStreamChannel
         // assurent qu'une seule tâche vit par flux et qu'aucune trame n'est perdue au moment où elle
         // se termine (voir DecoderLoop).
         public int DecoderState;
+
+        // Vrai une fois le flux détruit : plus aucune trame n'est dessinée pour lui.
+        public volatile bool Destroyed;
     }
 }
