@@ -52,7 +52,7 @@ namespace Daldevel.Protocols.Core
         private byte[]? x11RealCookie;
         private int x11ScreenNumber;
         private Ssh? ssh;
-        private readonly Tunnel[] remoteTunnels = Array.Empty<Tunnel>();
+        private Tunnel[] remoteTunnels = Array.Empty<Tunnel>();
 
         /// <summary>
         /// Initializes a new instance of <see cref="SshClient"/> using the given terminal and context.
@@ -794,9 +794,8 @@ namespace Daldevel.Protocols.Core
             if (await channel.GetResult(upper.Cancel.Token).ConfigureAwait(false) == 0)
             {
                 upper.LogMessage($"Error, server unable to create tunnel {channel}");
-                // On failure the local connection is closed here, and the caller sees
-                // IsRemoteConnected false and closes the channel.
-                connection.Close();
+                // On failure the caller sees IsRemoteConnected false, can still reply on the local
+                // connection, and closes the channel; the local connection is closed afterwards.
                 return channel;
             }
 
@@ -1136,6 +1135,7 @@ namespace Daldevel.Protocols.Core
                             if (result != CompletionCode.SUCCESS)
                             {
                                 upper.LogMessage("X11 cookie swap failed, closing X11 forwwarding");
+                                connection.Close();
                                 await channel.RequestCloseAsync().ConfigureAwait(false);
                                 continue;
                             }
@@ -1151,6 +1151,7 @@ namespace Daldevel.Protocols.Core
                     catch (Exception exception)
                     {
                         upper.LogMessage($"Failed local connection to X server ({exception.Message})");
+                        connection.Close();
 
                         // After confirmation the channel exists on both ends and must be closed;
                         // before it only an open failure is a valid reply.
@@ -1386,7 +1387,8 @@ namespace Daldevel.Protocols.Core
                         }
                     }
 
-                    _ = DoRemoteTunnelListenAsync(ssh, reverseTunnels.ToArray(), upper);
+                    remoteTunnels = reverseTunnels.ToArray();
+                    _ = DoRemoteTunnelListenAsync(ssh, remoteTunnels, upper);
                 }
             }
 
@@ -1564,6 +1566,7 @@ namespace Daldevel.Protocols.Core
             if (result == 0)
             {
                 upper.LogMessage("Unable to execute command, closing channel");
+                await channel.RequestCloseAsync().ConfigureAwait(false);
                 return;
             }
 
