@@ -92,6 +92,7 @@ namespace Daldevel.Protocols.Core
             // The reply buffer is reused, so output from an earlier command must not leak into
             // this one.
             reply.Clear();
+            bool isNewChannel = channel == null;
             if (channel == null)
             {
                 channel = ssh.NewSessionChannel();
@@ -99,6 +100,8 @@ namespace Daldevel.Protocols.Core
                 await channel.RequestOpenAsync();
                 if (await channel.GetResult(upper.Cancel.Token) == 0)
                 {
+                    channel.Close();
+                    channel = null;
                     throw new Exception("Unable to open channel for command execution");
                 }
                 // A failed LANG request is only logged, because the command can still run without
@@ -109,7 +112,7 @@ namespace Daldevel.Protocols.Core
                     upper.LogVerbose("Unable to set language variable, unicode support may be affected");
                 }
             }
-            if (isShell)
+            if (isShell && isNewChannel)
             {
                 if (shell == null)
                 {
@@ -121,12 +124,17 @@ namespace Daldevel.Protocols.Core
                 }
                 if (await channel.GetResult(upper.Cancel.Token) == 0)
                 {
+                    await channel.RequestCloseAsync();
+                    channel = null;
                     throw new Exception("Unable to start shell, closing channel");
                 }
                 if (prologue != null)
                 {
                     await channel.WriteAsync(prologue.GetUtf8());
                 }
+            }
+            if (isShell)
+            {
                 // Echoing the ready marker before the command lets everything printed by shell
                 // startup and the prologue be discarded up to that marker.
                 await channel.WriteAsync(readyForExecutionRequest);
@@ -164,7 +172,7 @@ namespace Daldevel.Protocols.Core
                     // something to look at.
                     while (i + readyForExecution.Length < reply.Size)
                     {
-                        if (reply.AsSpan(i).SequenceEqual(readyForExecution))
+                        if (reply.AsSpan(i, readyForExecution.Length).SequenceEqual(readyForExecution))
                         {
                             // Skips the marker and the line break after it, so the reply starts at
                             // the command's first output byte.
@@ -180,6 +188,9 @@ namespace Daldevel.Protocols.Core
                 if (isRun) return;
                 while (true)
                 {
+                    // The read that held the ready marker may already hold the end marker too.
+                    i = FindEndOfExecution();
+                    if (i >= 0) break;
                     int n = await channel.ReadAsync(reply.AvailableMemory());
                     if (n == 0)
                     {
@@ -188,8 +199,6 @@ namespace Daldevel.Protocols.Core
                         return;
                     }
                     reply.AvailableCommit(n);
-                    i = FindEndOfExecution();
-                    if (i >= 0) break;
                 }
                 // Cuts the end marker and everything after it from the reply.
                 reply.Delete(i);
