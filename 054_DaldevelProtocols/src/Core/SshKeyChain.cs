@@ -190,7 +190,12 @@ namespace Daldevel.Protocols.Core
                 }
                 if (upper.Value(57, 0) != 0)
                 {
-                    upper.String(54, 0);
+                    // String 54 holds the smartcard provider list, one per line.
+                    string providers = upper.String(54, 0);
+                    if (providers != null)
+                    {
+                        AddSmartcard(providers.Split('\n', StringSplitOptions.RemoveEmptyEntries));
+                    }
                 }
             }
             lastActivity = Environment.TickCount;
