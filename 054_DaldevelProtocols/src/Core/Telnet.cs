@@ -76,6 +76,7 @@ internal class Telnet
     private readonly Terminal terminal;
     private readonly Upper upper;
     private WorkBuffer output;
+    private readonly object outputLock = new();
     private int rowCount;
     public bool hasPassword;
     public bool hasReceivedTerminalData;
@@ -131,9 +132,9 @@ internal class Telnet
 
             buffer.Delete(0, consumed);
 
-            // The current output buffer is swapped out under its lock so that writers on other
-            // threads never append to a buffer already queued.
-            lock (output)
+            // The current output buffer is swapped out under the output lock so that writers on
+            // other threads never append to a buffer already queued.
+            lock (outputLock)
             {
                 if (output.Size > 0)
                 {
@@ -662,6 +663,11 @@ internal class Telnet
     {
         var pos = 0;
 
+        if (input.Length == 0)
+        {
+            return;
+        }
+
         if (input.Span[pos] == optionNewEnvironmentSend)
         {
             if (isConnectedSent == false && isUserNameSent == false && noAutoFill == false && userPrompt == null)
@@ -835,7 +841,7 @@ internal class Telnet
     /// </summary>
     private void ParseTerminalSpeed(Span<byte> input)
     {
-        if (input[0] == optionTerminalSpeedSend)
+        if (input.Length > 0 && input[0] == optionTerminalSpeedSend)
         {
             if (upper.VerboseLevel > 0)
             {
@@ -860,7 +866,7 @@ internal class Telnet
 
     private void ParseTerminalType(Span<byte> input)
     {
-        if (input[0] == optionTerminalTypeSend)
+        if (input.Length > 0 && input[0] == optionTerminalTypeSend)
         {
             WriteTerminalType();
         }
@@ -868,7 +874,7 @@ internal class Telnet
 
     private void Send(Span<byte> buffer)
     {
-        lock (output)
+        lock (outputLock)
         {
             output.Append(buffer);
         }
@@ -1174,7 +1180,7 @@ internal class Telnet
         // be queued here, because otherwise it would wait for the next server data.
         if (isWriteNow)
         {
-            lock (output)
+            lock (outputLock)
             {
                 outputQueue.Enqueue(output);
                 output = outputBuffers.Get();
@@ -1279,7 +1285,7 @@ internal class Telnet
         {
             var newBuffer = MakeIacEscape(buffer.AsSpan(offset, count));
 
-            lock (telnet.output)
+            lock (telnet.outputLock)
             {
                 telnet.output.Append(newBuffer);
 
