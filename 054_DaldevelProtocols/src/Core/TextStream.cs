@@ -79,6 +79,12 @@ internal class TextStream : Stream
         // Only the j bytes consumed are removed; the rest are converted on the next read.
         this.readBuffer.Delete(0, j);
 
+        if (i == 0 && j > 0)
+        {
+            // Only a dropped LF was consumed; read again so 0 still means end of stream.
+            return await this.ReadAsync(output, cancellationToken).ConfigureAwait(false);
+        }
+
         return i;
 
         bool AppendLineEnd()
