@@ -389,7 +389,7 @@ namespace Daldevel.Protocols.Core
                         i += 2;
                         last = i;
                         Task<string> task = this.InteractiveStringAsync(1, "User:", Interactive.Type.ECHO_ON | Interactive.Type.OPTIONAL, "");
-                        sb.Append(task);
+                        sb.Append(task.GetAwaiter().GetResult());
                         break;
                     }
 
