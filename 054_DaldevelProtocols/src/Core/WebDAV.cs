@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -123,7 +124,7 @@ namespace Daldevel.Protocols.Core
                 for (int itemIndex = transfer.items.Count - 1; itemIndex >= 0; itemIndex--)
                 {
                     Transfer.Item item = transfer.items[itemIndex];
-                    if (item.isDirectory)
+                    if (item.isDirectory && !transfer.items.Any(other => other.sourcePath.StartsWith(item.sourcePath + "/", StringComparison.Ordinal) && (!other.isCompleted || other.result != CompletionCode.SUCCESS)))
                     {
                         try
                         {
@@ -352,23 +353,28 @@ namespace Daldevel.Protocols.Core
 
                 upper.Connected();
 
-                await Task.WhenAll([quickTask, detectTask, operationTask]);
-
-                // Transfers still queued after the workers stop are reported as completed without
-                // being run, so every caller gets exactly one completion.
-                foreach (Transfer transfer in quickQueue.DequeAll())
+                try
                 {
-                    upper.TransferCompleted(transfer);
+                    await Task.WhenAll([quickTask, detectTask, operationTask]);
                 }
-
-                foreach (Transfer transfer in detectQueue.DequeAll())
+                finally
                 {
-                    upper.TransferCompleted(transfer);
-                }
+                    // Transfers still queued after the workers stop are reported as completed without
+                    // being run, so every caller gets exactly one completion.
+                    foreach (Transfer transfer in quickQueue.DequeAll())
+                    {
+                        upper.TransferCompleted(transfer);
+                    }
 
-                foreach (Transfer transfer in operationQueue.DequeAll())
-                {
-                    upper.TransferCompleted(transfer);
+                    foreach (Transfer transfer in detectQueue.DequeAll())
+                    {
+                        upper.TransferCompleted(transfer);
+                    }
+
+                    foreach (Transfer transfer in operationQueue.DequeAll())
+                    {
+                        upper.TransferCompleted(transfer);
+                    }
                 }
             }
             catch (Exception e)
@@ -557,9 +563,14 @@ namespace Daldevel.Protocols.Core
                             }
                         }
 
-                        await GetItemAsync(transfer, item, file, channel);
-
-                        file.Close();
+                        try
+                        {
+                            await GetItemAsync(transfer, item, file, channel);
+                        }
+                        finally
+                        {
+                            file.Close();
+                        }
 
                         if (transfer.isPreserveTime)
                         {
@@ -768,7 +779,7 @@ namespace Daldevel.Protocols.Core
 
                             replyCode = await channel.RequestPutAsync(item.destPath, item.size, true);
                         }
-                        else if (replyCode[0] == '2') // item is already stored
+                        if (replyCode[0] == '2') // item is already stored
                         {
                             item.isCompleted = true;
                             continue;
@@ -829,13 +840,17 @@ namespace Daldevel.Protocols.Core
             {
                 WorkBuffer buffer = new (TRANSFER_SIZE);
                 // The loop ends when the declared size is sent or the status task has stored a
-                // failure; a source shorter than item.size would give zero-byte reads.
+                // failure; a source shorter than item.size ends the item with an error.
                 while (item.progress < item.size && item.result == CompletionCode.SUCCESS)
                 {
                     Memory<byte> available = buffer.AvailableMemory();
-                    // Reads use only the session token, while pausing waits on the linked token so
-                    // cancelling just this transfer also ends a pause.
-                    int readCount = await stream.ReadAsync(available, upper.Cancel.Token);
+                    // Reads and pausing both use the linked token so cancelling just this transfer
+                    // ends the upload and also ends a pause.
+                    int readCount = await stream.ReadAsync(available, cancel.Token);
+                    if (readCount == 0)
+                    {
+                        throw new EndOfStreamException();
+                    }
 
                     buffer.AvailableCommit(readCount);
 
@@ -857,6 +872,10 @@ namespace Daldevel.Protocols.Core
                 // The body is complete at this point, so waiting for the status task yields the
                 // server's final reply for the item.
                 await statusTask;
+            }
+            catch (OperationCanceledException)
+            {
+                throw;
             }
             catch (Exception exception)
             {
