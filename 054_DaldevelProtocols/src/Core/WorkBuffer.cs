@@ -266,7 +266,11 @@ internal class WorkBuffer : Stream
       // Caps the copy at the bytes left between pos and Size.
       if (pos + count > Size)
       {
-         count = Size - pos;
+         count = Math.Max(0, Size - pos);
+         if (count == 0)
+         {
+            return 0;
+         }
       }
 
       // only `count` bytes are copied from this buffer to the target buffer.
@@ -280,7 +284,7 @@ internal class WorkBuffer : Stream
       // Short read: copies what remains from pos and returns that count.
       if (pos + buffer.Length > Size)
       {
-         var count = Size - pos;
+         var count = Math.Max(0, Size - pos);
          AsSpan(pos).CopyTo(buffer);
          pos += count;
          return count;
@@ -303,7 +307,7 @@ internal class WorkBuffer : Stream
             pos += (int) offset;
             break;
          case SeekOrigin.End:
-            pos = Size - (int) offset;
+            pos = Size + (int) offset;
             break;
       }
 
