@@ -169,8 +169,9 @@ internal class LocalTerminal
 
 		var winSize = new Winsize() { ws_row = (ushort)terminal.InitialSize.H, ws_col = (ushort)terminal.InitialSize.W };
 		var utf8CurrentDirectory = AllocNativeString(directory);
-		// execvp gets this same name as the file to run, so the program is looked up through PATH
-		// by its file name alone.
+		// execvp gets the configured name as the file to run, while argv[0] holds its file name
+		// alone.
+		var utf8File = AllocNativeString(processWithArgs[0]);
 		processWithArgs[0] = Path.GetFileName(processWithArgs[0]);
 		var utf8CommandLineArgsArray = AllocNativeStringArray(processWithArgs.Count + 1);
 		for (var i = 0; i < processWithArgs.Count; ++i) {
@@ -201,7 +202,7 @@ internal class LocalTerminal
 				setenv(name, value, 1);
 				++i;
 			}
-            execvp(utf8CommandLineArgsArray[0], utf8CommandLineArgsArray);
+            execvp(utf8File, utf8CommandLineArgsArray);
 			// Reached only if execvp fails. _exit ends the child without running the parent's
 			// runtime shutdown.
 			_exit(-1);
@@ -215,6 +216,7 @@ internal class LocalTerminal
 		    return (pid, master);
 		} finally {
 			free(utf8CurrentDirectory);
+			free(utf8File);
 			for (var i = 0; i < variables.Count; ++i) {
 				free((byte*)variablesArray[i * 2]);
 				free((byte*)variablesArray[i * 2 + 1]);
