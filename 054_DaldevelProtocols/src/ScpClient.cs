@@ -259,12 +259,11 @@ namespace Daldevel.Protocols
                 // Setup reads destination, so destination must be assigned first. Setup also
                 // clears earlier settings on the shared upper before the connection starts.
                 Setup(upper);
-                scp.Connect(sshRequested);
                 
-                // The state becomes Connecting only after the connect request is issued. A
-                // CONNECTED callback that arrives earlier could therefore be overwritten by this
-                // assignment.
+                // The state becomes Connecting before the connect request is issued, so a
+                // CONNECTED callback that arrives early is not overwritten by this assignment.
                 state = ConnectionState.Connecting;
+                scp.Connect(sshRequested);
             }
         }
 
@@ -421,11 +420,11 @@ namespace Daldevel.Protocols
                     if (transfer.Id == transferId)
                     {
                         completedTransfers.RemoveAt(i);
-                        // Unlike the CompletedTransfers property, this path leaves the in-progress
-                        // entry in place and removes only the id mapping, and only when the result
-                        // is not resumable.
+                        // Like the CompletedTransfers property, this path removes the in-progress
+                        // entry and the id mapping, and only when the result is not resumable.
                         if (idTransferMap.TryGetValue(transferId, out var scpTransfer) && !transfer.IsResumable)
                         {
+                            inProgressTransfers.Remove(transferId);
                             idTransferMap.Remove(transferId);    
                         }
 
