@@ -278,7 +278,12 @@ public class SftpClient: IDaldevelProtocolsRemoteCopyClient
 	{
 		// Continuations run asynchronously so that SetResult, called from the callback in
 		// OnConnected, does not run the awaiting caller's code inline on the callback thread.
-		connectionCompletion = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+		var completion = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+
+		if (Interlocked.CompareExchange(ref connectionCompletion, completion, null) != null)
+		{
+			throw new InvalidOperationException();
+		}
 
 		try
 		{
@@ -291,13 +296,13 @@ public class SftpClient: IDaldevelProtocolsRemoteCopyClient
 			// This completes through OnConnected, or fails with upper.LastException through
 			// OnDisconnected. While it is pending, the Connected and Disconnected events are not
 			// raised.
-			await connectionCompletion.Task;
+			await completion.Task;
 		}
 		finally
 		{
 			// Clearing the source makes later connects and disconnects raise the Connected and
 			// Disconnected events again.
-			connectionCompletion = null;
+			Interlocked.CompareExchange(ref connectionCompletion, null, completion);
 		}	
 	}
 
@@ -1257,8 +1262,14 @@ public class SftpClient: IDaldevelProtocolsRemoteCopyClient
 
 	private void OnConnected()
 	{
-		// This is set without taking the mutex, unlike OnDisconnected.
-		state = ConnectionState.Connected;
+		// This is set under the mutex, like OnDisconnected, and only while still Connecting.
+		lock (mutex)
+		{
+			if (state == ConnectionState.Connecting)
+			{
+				state = ConnectionState.Connected;
+			}
+		}
 
 		if (connectionCompletion == null)
 		{
@@ -1283,15 +1294,13 @@ public class SftpClient: IDaldevelProtocolsRemoteCopyClient
 
 		// Events are raised outside the lock so handlers can call back into this client without
 		// deadlocking.
-		if (connectionCompletion == null)
+		var completion = connectionCompletion;
+
+		// A disconnect during ConnectAsync faults the awaiting task. When the core recorded no
+		// exception, a plain Exception is used, so the await never completes without an error.
+		if (completion == null || !completion.TrySetException(upper.LastException ?? new Exception()))
 		{
 			Disconnected?.Invoke(this, EventArgs.Empty);
-		}
-		else
-		{
-			// A disconnect during ConnectAsync faults the awaiting task. When the core recorded no
-			// exception, a plain Exception is used, so the await never completes without an error.
-			connectionCompletion.TrySetException(upper.LastException ?? new Exception());
 		}
 	}
 
