@@ -16,6 +16,7 @@ public class ShellStream
     private readonly StringBuilder data = new StringBuilder();
 
     private bool doRemoveNL;
+    private bool channelEnded;
 
     public ShellStream( Stream sessionChannel )
     {
@@ -23,7 +24,7 @@ public class ShellStream
     }
 
     /// <summary>
-    /// Returns null on timeout; text read so far stays buffered.
+    /// Returns null on timeout or when the channel has ended; text read so far stays buffered.
     /// </summary>
     public string? Expect( Regex regex, int timeout )
     {
@@ -36,18 +37,22 @@ public class ShellStream
         {
             return null;
         }
+        catch (EndOfStreamException)
+        {
+            return null;
+        }
     }
 
     public async Task<string> ExpectAsync(Regex regex, CancellationToken token = default)
     {
-        // Loops until a match; if the channel has ended, ReadDataAsync returns without data and
-        // this keeps spinning until the token is cancelled.
+        // Loops until a match; if the channel has ended, EndOfStreamException is thrown.
         while( true )
         {
-            await ReadDataAsync(token);
-
             if( data.Length == 0 )
+            {
+                await ReadMoreAsync(token);
                 continue;
+            }
 
             // A previous ReadLine ended at CR, so a LF at the front is the rest of that CRLF and
             // is dropped once.
@@ -61,7 +66,10 @@ public class ShellStream
 
             var match = regex.Match(data.ToString() ?? string.Empty);
             if( !match.Success )
+            {
+                await ReadMoreAsync(token);
                 continue;
+            }
 
             // Everything up to the end of the match is returned and removed, including any text
             // before the match. Example: data "abc$ x" with match "$ " at 3 returns "abc$ " and
@@ -86,6 +94,10 @@ public class ShellStream
         {
             return null;
         }
+        catch (EndOfStreamException)
+        {
+            return null;
+        }
     }
 
     /// <summary>
@@ -97,7 +109,10 @@ public class ShellStream
         var mem = buffer.AvailableMemory();
         var len = await channel.ReadAsync( mem, token );
         if( len == 0 )
+        {
+            channelEnded = true;
             return;
+        }
 
         buffer.AvailableCommit( len );
 
@@ -128,10 +143,11 @@ public class ShellStream
 
         while( true )
         {
-            await ReadDataAsync( token );
-
             if( data.Length == 0 )
+            {
+                await ReadMoreAsync( token );
                 continue;
+            }
 
             if( doRemoveNL )
             {
@@ -153,7 +169,16 @@ public class ShellStream
 
                 return line;
             }
+
+            await ReadMoreAsync( token );
         }
+    }
+
+    private async Task ReadMoreAsync( CancellationToken token )
+    {
+        await ReadDataAsync( token );
+        if( channelEnded )
+            throw new EndOfStreamException();
     }
 
     public void WriteLine( string line )
