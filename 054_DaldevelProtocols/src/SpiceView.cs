@@ -199,7 +199,10 @@ public class SpiceView : Control
         if (writeA) { dest = _bufferA ??= new byte[needed]; if (dest.Length < needed) dest = _bufferA = new byte[needed]; }
         else { dest = _bufferB ??= new byte[needed]; if (dest.Length < needed) dest = _bufferB = new byte[needed]; }
 
-        Buffer.BlockCopy(sourcePixels, 0, dest, 0, needed);
+        lock (_lock)
+        {
+            Buffer.BlockCopy(sourcePixels, 0, dest, 0, needed);
+        }
 
         _lastWroteA = writeA;
         _pendingFrame = new FrameData(dest, width, height, stride);
@@ -337,12 +340,15 @@ public class SpiceView : Control
 
             using (var fb = _renderBitmap.Lock())
             {
+                lock (_lock)
                 fixed (byte* pixPtr = f.Pixels)
                 {
-                    // Copy up to the frame's byte footprint but never past the
-                    // source buffer end.
-                    int totalBytes = Math.Min(f.Stride * f.Height, f.Pixels.Length);
-                    Buffer.MemoryCopy(pixPtr, fb.Address.ToPointer(), totalBytes, totalBytes);
+                    // Copy row by row, never past the source row or the
+                    // bitmap's row.
+                    int rowBytes = Math.Min(f.Stride, fb.RowBytes);
+                    byte* dstPtr = (byte*)fb.Address.ToPointer();
+                    for (int y = 0; y < f.Height; y++)
+                        Buffer.MemoryCopy(pixPtr + (long)y * f.Stride, dstPtr + (long)y * fb.RowBytes, fb.RowBytes, rowBytes);
                 }
             }
 
