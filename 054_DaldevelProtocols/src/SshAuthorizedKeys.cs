@@ -558,13 +558,13 @@ public class SshAuthorizedKeys : IDisposable
                 {
                     // The file is left alone only when the count and every line match the cache; a
                     // user path with no cache entry is always written.
-                    if (newItems.Count == items.Count)
+                    if (clonedItems.Count == items.Count)
                     {
                         saveFile = false;
 
                         for (var i = 0; i < items.Count; ++i)
                         {
-                            if (newItems[i].OriginalLine != items[i].OriginalLine)
+                            if (clonedItems[i].OriginalLine != items[i].OriginalLine)
                             {
                                 saveFile = true;
                                 break;
@@ -732,8 +732,7 @@ public class SshAuthorizedKeys : IDisposable
     }
 
     /// <summary>
-    /// Exceptions are caught but CompletedList is raised only on success, so a failure produces no
-    /// callback.
+    /// Exceptions are caught and reported through CompletedList with an empty list.
     /// </summary>
     public void ListKeysAsync()
     {
@@ -798,6 +797,8 @@ public class SshAuthorizedKeys : IDisposable
 
                     if (result == CompletionCode.SUCCESS)
                         result = CompletionCode.FAIL;
+
+                    CompletedList?.Invoke(new List<Item>(), result, resultException);
                 }
             }
         );
@@ -855,7 +856,7 @@ public class SshAuthorizedKeys : IDisposable
     /// <summary>
     /// The folder to list defaults to the parent of the home folder. "/home/alice/" becomes
     /// "/home/", and a home of "/" becomes "/". The resolved folder is returned at once; the names
-    /// arrive through CompletedUserList. A failure throws inside the task, so no callback is made.
+    /// arrive through CompletedUserList. A failed listing is reported there with an empty list.
     /// </summary>
     public string ListUsersAsync(string? usersDirectory)
     {
@@ -863,7 +864,7 @@ public class SshAuthorizedKeys : IDisposable
         {
             if (sftp.HomeDir == null)
             {
-                usersDirectory = "/";
+                usersDirectory = "";
             }
             else
             {
@@ -878,7 +879,7 @@ public class SshAuthorizedKeys : IDisposable
                     usersDirectory = usersDirectory.TrimEnd('/');
                     var i = usersDirectory.LastIndexOf('/');
 
-                    if (i > 0)
+                    if (i >= 0)
                         usersDirectory = usersDirectory.Substring(0, i);
                 }
             }
@@ -895,7 +896,9 @@ public class SshAuthorizedKeys : IDisposable
                 if (sftpItem.Result != CompletionCode.SUCCESS)
                 {
                     result = sftpItem.Result;
-                    throw new Exception($"Getting users list result: {sftpItem.Result}");
+                    resultException = new Exception($"Getting users list result: {sftpItem.Result}");
+                    CompletedUserList?.Invoke(new List<string>(), result, resultException);
+                    return;
                 }
 
                 var users = new List<string>();
