@@ -30,9 +30,8 @@ public class SshMonitoring
             FileSystems = monitoring.FileSystems.ToArray();
             MemTotal = monitoring.MemTotal;
             MemUsed = monitoring.MemUsed;
-            // Computed in integer arithmetic before the conversion to float, so 3 of 8 gives 37
-            // rather than 37.5. A MemTotal of zero makes the division throw.
-            RamLoad = monitoring.MemUsed * 100 / monitoring.MemTotal;
+            // Computed in floating point, so 3 of 8 gives 37.5. A MemTotal of zero gives NaN.
+            RamLoad = monitoring.MemTotal == 0 ? Single.NaN : (float)monitoring.MemUsed * 100 / monitoring.MemTotal;
             SwapLoad = monitoring.SwapLoad * 100;
             Uptime = (long)monitoring.Uptime;
             Users = monitoring.Users.ToArray();
