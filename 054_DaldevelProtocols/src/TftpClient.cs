@@ -572,11 +572,16 @@ namespace Daldevel.Protocols
         }
 
         /// <summary>
-        /// Runs outside mutex, unlike the other state changes.
+        /// Changes the state under mutex, only while still Connecting; the event is raised outside it.
         /// </summary>
         private void OnConnected()
         {
-            state = ConnectionState.Connected;
+            lock (mutex)
+            {
+                if (state != ConnectionState.Connecting)
+                    return;
+                state = ConnectionState.Connected;
+            }
             Connected?.Invoke(this, EventArgs.Empty);
         }
 
