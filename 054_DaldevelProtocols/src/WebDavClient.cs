@@ -187,10 +187,10 @@ public class WebDavClient : IDaldevelProtocolsRemoteCopyClient
             // rather than the previous ones.
             webdav = new Core.WebDav(upper);
             Setup(upper);
-            webdav.Connect();
-            // This assignment happens under the lock. A CONNECTED callback sets Connected in
-            // OnConnected without the lock.
+            // This assignment happens under the lock and before webdav.Connect, so a CONNECTED
+            // callback setting Connected in OnConnected is never overwritten.
             state = ConnectionState.Connecting;
+            webdav.Connect();
         }
         return CompletionCode.SUCCESS;
     }
@@ -272,7 +272,7 @@ public class WebDavClient : IDaldevelProtocolsRemoteCopyClient
     }
     /// <summary>
     /// Removes only the matching result, so it does not drain other pending results as
-    /// CompletedTransfers does. The progress entry stays either way.
+    /// CompletedTransfers does. The progress entry stays only for resumable results.
     /// </summary>
     public IDaldevelProtocolsResult? GetCompletedTransfer(nint transferId)
     {
@@ -290,6 +290,7 @@ public class WebDavClient : IDaldevelProtocolsRemoteCopyClient
                         if (!item.IsResumable)
                         {
                             idTransferMap.Remove(transferId);
+                            inProgressTransfers.Remove(transferId);
                         }
                     }
                     return item;
