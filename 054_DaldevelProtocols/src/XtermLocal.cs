@@ -78,6 +78,7 @@ public class XtermLocal : Xterm
         {
             // A throwing connect leaves no session object, so a later Connect is allowed again.
             nativeLocal = null;
+            connectionState = ConnectionState.Disconnected;
             return false;
         }
 
@@ -140,7 +141,7 @@ public class XtermLocal : Xterm
 
             if (string.IsNullOrEmpty(value))
             {
-                value = "=\r\n";
+                value = string.Empty;
             }
 
             env += key + "=" + value + "\r\n";
