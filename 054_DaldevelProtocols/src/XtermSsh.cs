@@ -592,7 +592,7 @@ namespace Daldevel.Protocols
             upper.SetString(ParameterId.XAUTH_DISPLAY, X11Display);
 
             upper.SetValue(ParameterId.ALLOW_COMPRESSION, Compression);
-            upper.SetValue(ParameterId.GSSAPI_TRUST_DNS, GssapiDelegation);
+            upper.SetValue(Property.GSSAPI_DELEGATION, GssapiDelegation);
             upper.SetValue(ParameterId.INTERNET_PROTOCOL, (int)InternetProtocol);
             upper.IsAuthOnTerminal = InteractiveAuthOnTerminal;
             // A session with tunnels always logs to the terminal, whatever LogToTerminal says.
