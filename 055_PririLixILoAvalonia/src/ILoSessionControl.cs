@@ -42,13 +42,18 @@ public class ILoSessionControl : SessionViewBase
     public async Task ConnectAsync(ILoSessionSettings settings, CancellationToken cancellationToken = default)
     {
         // Any earlier session is fully torn down before a new renderer and session replace it.
-        await DisconnectAsync();
-
-        // Clearing the finished disconnect task lets the next DisconnectAsync tear down this new
-        // session, not return the old completed task.
-        lock (_disconnectGate)
+        try
         {
-            _disconnectTask = null;
+            await DisconnectAsync();
+        }
+        finally
+        {
+            // Clearing the finished disconnect task lets the next DisconnectAsync tear down this new
+            // session, not return the old completed task.
+            lock (_disconnectGate)
+            {
+                _disconnectTask = null;
+            }
         }
 
         ClearSuspendedState();
@@ -89,35 +94,46 @@ public class ILoSessionControl : SessionViewBase
         // Taking the session with an atomic swap means only one caller unsubscribes, disconnects
         // and disposes it, even if two disconnects overlap.
         var session = Interlocked.Exchange(ref _session, null);
-        if (session is not null)
+        try
         {
-            session.StateChanged -= OnSessionStateChanged;
-            session.ErrorOccurred -= OnSessionErrorOccurred;
-            session.DisplaySizeChanged -= OnDisplaySizeChanged;
-            session.PowerStateChanged -= OnSessionPowerStateChanged;
-            session.HealthStateChanged -= OnSessionHealthStateChanged;
-            session.PostCodeReceived -= OnSessionPostCodeReceived;
-            session.PostCompleted -= OnSessionPostCompleted;
-            session.StatusTextChanged -= OnSessionStatusTextChanged;
-            session.NoVideo -= OnSessionNoVideo;
-            session.UnsupportedVideoMode -= OnSessionUnsupportedVideoMode;
-            session.SessionDisconnected -= OnSessionDisconnected;
-            await session.DisconnectAsync();
-            session.Dispose();
+            if (session is not null)
+            {
+                session.StateChanged -= OnSessionStateChanged;
+                session.ErrorOccurred -= OnSessionErrorOccurred;
+                session.DisplaySizeChanged -= OnDisplaySizeChanged;
+                session.PowerStateChanged -= OnSessionPowerStateChanged;
+                session.HealthStateChanged -= OnSessionHealthStateChanged;
+                session.PostCodeReceived -= OnSessionPostCodeReceived;
+                session.PostCompleted -= OnSessionPostCompleted;
+                session.StatusTextChanged -= OnSessionStatusTextChanged;
+                session.NoVideo -= OnSessionNoVideo;
+                session.UnsupportedVideoMode -= OnSessionUnsupportedVideoMode;
+                session.SessionDisconnected -= OnSessionDisconnected;
+                try
+                {
+                    await session.DisconnectAsync();
+                }
+                finally
+                {
+                    session.Dispose();
+                }
+            }
         }
-
-        // Renderer and image teardown runs on the UI thread, because the disconnect may finish on
-        // a worker thread.
-        await Dispatcher.UIThread.InvokeAsync(() =>
+        finally
         {
-            StopPresentLoop();
-            Renderer?.Dispose();
-            Renderer = null;
-            ResetPointerState();
-            // Resetting the carry keeps leftover scroll from one connection out of the next.
-            _wheelAccumulator = 0;
-            DisplayImage.Source = null;
-        });
+            // Renderer and image teardown runs on the UI thread, because the disconnect may finish on
+            // a worker thread.
+            await Dispatcher.UIThread.InvokeAsync(() =>
+            {
+                StopPresentLoop();
+                Renderer?.Dispose();
+                Renderer = null;
+                ResetPointerState();
+                // Resetting the carry keeps leftover scroll from one connection out of the next.
+                _wheelAccumulator = 0;
+                DisplayImage.Source = null;
+            });
+        }
     }
 
     public void SendPowerCommand(ILoPowerCommand command)
