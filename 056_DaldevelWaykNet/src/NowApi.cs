@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Text;
 
 using Daldevel.Wayk.Native;
 
@@ -56,7 +57,7 @@ namespace Daldevel.Wayk.Net
                     if (!string.IsNullOrEmpty(productName))
                     {
                         // Example: productName "Foo" gives { "wayk": { "productName": "Foo" } }.
-                        string json = $"{{ \"wayk\": {{ \"productName\": \"{productName}\" }} }}";
+                        string json = $"{{ \"wayk\": {{ \"productName\": \"{EscapeJson(productName)}\" }} }}";
                         i18n.InsertLanguage("override", json);
                     }
 
@@ -68,6 +69,21 @@ namespace Daldevel.Wayk.Net
             }
 
             return initialized;
+        }
+
+        private static string EscapeJson(string value)
+        {
+            var sb = new StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                if (c == '"' || c == '\\')
+                    sb.Append('\\').Append(c);
+                else if (c < 0x20)
+                    sb.Append("\\u").Append(((int)c).ToString("x4"));
+                else
+                    sb.Append(c);
+            }
+            return sb.ToString();
         }
 
         /// <summary>
