@@ -97,6 +97,7 @@ namespace Daldevel.Wayk.Net {
             // The base is disposed before the native app is released.
             base.Dispose();
             NativeNow.NowApp_Release();
+            if (instance == this) instance = null;
         }
 
         public void InitLog(uint loggingLevel, string filter) {
