@@ -182,10 +182,13 @@ namespace Daldevel.Wayk.Net
             var ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(Guid)));
             Marshal.StructureToPtr(guid, ptr,false);
 
-            // True only means the id parsed. The wrapper holds whatever pointer the lookup
-            // returns.
-            nowBookmark = new NowBookmark( NativeNow.NowBookmarkList_FindById(head, ptr));
+            // True only when the lookup returns a node; the wrapper holds that node.
+            var found = NativeNow.NowBookmarkList_FindById(head, ptr);
             Marshal.FreeHGlobal(ptr);
+            if (found == IntPtr.Zero) {
+                return false;
+            }
+            nowBookmark = new NowBookmark(found);
             return true;
         }
     
