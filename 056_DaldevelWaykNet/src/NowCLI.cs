@@ -1,4 +1,6 @@
 using System;
+using System.Runtime.InteropServices;
+using System.Text;
 using Daldevel.Wayk.Native;
 
 namespace Daldevel.Wayk.Net {
@@ -11,9 +13,23 @@ namespace Daldevel.Wayk.Net {
             if (argv.Length == 0) {
                 return new NowCLI(0, IntPtr.Zero);
             }
-            unsafe {
-                fixed (char* ptr = argv[0]) {
-                    return new NowCLI(argv.Length, new IntPtr(ptr));
+            IntPtr[] argPtrs = new IntPtr[argv.Length + 1];
+            try {
+                for (int i = 0; i < argv.Length; i++) {
+                    byte[] bytes = Encoding.UTF8.GetBytes(argv[i] + "\0");
+                    argPtrs[i] = Marshal.AllocHGlobal(bytes.Length);
+                    Marshal.Copy(bytes, 0, argPtrs[i], bytes.Length);
+                }
+                unsafe {
+                    fixed (IntPtr* ptr = argPtrs) {
+                        return new NowCLI(argv.Length, new IntPtr(ptr));
+                    }
+                }
+            } finally {
+                foreach (IntPtr argPtr in argPtrs) {
+                    if (argPtr != IntPtr.Zero) {
+                        Marshal.FreeHGlobal(argPtr);
+                    }
                 }
             }
         }
