@@ -165,7 +165,7 @@ namespace Daldevel.Wayk.Net {
 
         /// <summary>
         /// Writes the master password as UTF-8 followed by a zero byte into the native buffer.
-        /// Returns false when no handler supplies a password or its byte count exceeds cchPassword.
+        /// Returns false when no handler supplies a password or its byte count leaves no room for the zero byte in cchPassword.
         /// </summary>
         private static bool OnGetMasterPassword(IntPtr ctx, IntPtr pszPassword, int cchPassword, IntPtr param) {
             var credStore = (NowCredStore)ctx;
@@ -178,7 +178,7 @@ namespace Daldevel.Wayk.Net {
             // Only the array's length is used; it is the UTF-8 byte count of the password.
             var buffer = new byte[System.Text.Encoding.UTF8.GetByteCount(password)];
 
-            if (buffer.Length > cchPassword) {
+            if (buffer.Length >= cchPassword) {
                 return false;
             }
 
