@@ -78,6 +78,7 @@ namespace Daldevel.Wayk.Net
             SetCallback("OnRetryRsp", fileTransferOnRetryRsp);
             SetCallback("OnRetryReq", fileTransferOnRetryReq);
             SetCallback("OnSuspendRsp", fileTransferOnSuspendRsp);
+            SetCallback("OnSuspendReq", fileTransferOnSuspendReq);
             SetCallback("OnCreateRsp", fileTransferOnCreateRsp);
             SetCallback("OnCreateReq", fileTransferOnCreateReq);
         }
@@ -94,6 +95,7 @@ namespace Daldevel.Wayk.Net
             RemoveCallback("OnRetryRsp");
             RemoveCallback("OnRetryReq");
             RemoveCallback("OnSuspendRsp");
+            RemoveCallback("OnSuspendReq");
             RemoveCallback("OnCreateRsp");
             RemoveCallback("OnCreateReq");
         }
