@@ -40,7 +40,8 @@ namespace Daldevel.Wayk.Net
 
         public virtual void Dispose()
         {
-            contexts.Remove(Context);
+            if (contexts.TryGetValue(Context, out NowObject refObj) && ReferenceEquals(refObj, this))
+                contexts.Remove(Context);
         }
     }
 }
