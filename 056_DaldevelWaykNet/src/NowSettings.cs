@@ -1,6 +1,7 @@
 namespace Daldevel.Wayk.Net
 {
     using System;
+    using System.Runtime.InteropServices;
     using Daldevel.Wayk.Native;
 
     /// <summary>
@@ -41,16 +42,31 @@ namespace Daldevel.Wayk.Net
                 return new NowSettings();
             }
 
-            var argvPtr = argv[0];
+            var argvPtrs = new IntPtr[argv.Length + 1];
 
-            // Only the first string is pinned, and argc is still the full array length.
-            unsafe
+            // Each argument is copied to native UTF-8 memory, and the pointer array is pinned.
+            try
             {
-                // The pinned pointer stays valid only inside this block, so the native constructor
-                // must take what it needs during the call.
-                fixed (char* nativeArgVPtr = argvPtr)
+                for (int i = 0; i < argv.Length; i++)
                 {
-                    instance = new NowSettings(argv.Length, new IntPtr(nativeArgVPtr));
+                    argvPtrs[i] = Marshal.StringToCoTaskMemUTF8(argv[i]);
+                }
+
+                unsafe
+                {
+                    // The pinned pointer stays valid only inside this block, so the native constructor
+                    // must take what it needs during the call.
+                    fixed (IntPtr* nativeArgVPtr = argvPtrs)
+                    {
+                        instance = new NowSettings(argv.Length, new IntPtr(nativeArgVPtr));
+                    }
+                }
+            }
+            finally
+            {
+                foreach (var ptr in argvPtrs)
+                {
+                    Marshal.FreeCoTaskMem(ptr);
                 }
             }
 
