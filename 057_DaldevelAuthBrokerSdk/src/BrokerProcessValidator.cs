@@ -20,7 +20,7 @@ public static class BrokerProcessValidator
     /// This status means no guest matched the attributes yet; it is the only status that triggers a
     /// retry.
     /// </summary>
-    private const int ErrSecCSNoSuchCode = -67062;
+    private const int ErrSecCSNoSuchCode = -67065;
     /// <summary>
     /// Ten attempts with 50 ms pauses give roughly 450 ms of waiting in total, covering a
     /// just-spawned process that is not yet visible.
