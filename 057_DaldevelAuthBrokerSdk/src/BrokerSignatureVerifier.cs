@@ -43,9 +43,15 @@ public static class BrokerSignatureVerifier
         }
 
         var key = BuildCacheKey(brokerExecutablePath);
-        // The verdict is cached per key, including false results, until the file's size or
-        // timestamp changes.
-        return VerifiedPaths.GetOrAdd(key, static k => VerifyOnMacOS(k.Path));
+        // A true verdict is cached per key until the file's size or timestamp changes; a false
+        // verdict is dropped so the next call verifies again.
+        var trusted = VerifiedPaths.GetOrAdd(key, static k => VerifyOnMacOS(k.Path));
+        if (!trusted)
+        {
+            VerifiedPaths.TryRemove(key, out _);
+        }
+
+        return trusted;
     }
 
     private static (string Path, long Length, long LastWriteUtcTicks) BuildCacheKey(string brokerExecutablePath)
