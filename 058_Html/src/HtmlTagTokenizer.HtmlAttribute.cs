@@ -90,7 +90,7 @@ internal readonly record struct HtmlAttribute(ReadOnlyMemory<char> Name, ReadOnl
                     {
                         // URL or unquoted value
                         valueStartIndex = i;
-                        while (i < attrSpan.Length && !char.IsWhiteSpace(attrSpan[i]) && attrSpan[i] != '>' && attrSpan[i] != '/')
+                        while (i < attrSpan.Length && !char.IsWhiteSpace(attrSpan[i]) && attrSpan[i] != '>')
                             i++;
 
                         valueLengthIndex = i;
