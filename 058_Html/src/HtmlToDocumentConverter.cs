@@ -823,7 +823,7 @@ internal sealed class HtmlToDocumentConverter
     }
 
     /// <summary>
-    /// Returns the first run of characters up to a space, tab, '&gt;' or '/'; an empty result makes
+    /// Returns the first run of characters up to whitespace, '&gt;' or '/'; an empty result makes
     /// the callers ignore the tag.
     /// </summary>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -839,7 +839,7 @@ internal sealed class HtmlToDocumentConverter
         while (end < tag.Length)
         {
             var ch = tag[end];
-            if (ch is ' ' or '\t' or '>' or '/')
+            if (char.IsWhiteSpace(ch) || ch is '>' or '/')
             {
                 break;
             }
