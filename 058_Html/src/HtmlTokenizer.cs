@@ -93,18 +93,20 @@ internal sealed class HtmlTokenizer : IDisposable
             return false;
         }
 
-        var next = _reader!.Read();
-        if (next < 0)
+        while (true)
         {
-            _eof = true;
-            token = default;
-            return false;
+            var next = _reader!.Read();
+            if (next < 0)
+            {
+                _eof = true;
+                token = default;
+                return false;
+            }
+
+            // Empty tags and text runs that decode to nothing yield no token; reading continues.
+            if (next == (int)'<' ? ReadAfterLessThanSign(out token) : ReadText((char)next, out token))
+                return true;
         }
-
-        if (next == (int)'<')
-            return ReadAfterLessThanSign(out token);
-
-        return ReadText((char)next, out token);
     }
 
     /// <summary>
