@@ -88,10 +88,16 @@ public class VncSessionControl : SessionViewBase
     public async Task ConnectAsync(VncSessionSettings settings, CancellationToken cancellationToken = default)
     {
         // Any earlier session is fully torn down before a new renderer and session replace it.
-        await DisconnectAsync();
-        lock (_disconnectGate)
+        try
         {
-            _disconnectTask = null;
+            await DisconnectAsync();
+        }
+        finally
+        {
+            lock (_disconnectGate)
+            {
+                _disconnectTask = null;
+            }
         }
 
         ClearSuspendedState();
@@ -128,10 +134,16 @@ public class VncSessionControl : SessionViewBase
     /// <summary>Shows a session handed off by another view, as that view presented it.</summary>
     public async Task AdoptAsync(VncSessionHandoff handoff)
     {
-        await DisconnectAsync();
-        lock (_disconnectGate)
+        try
         {
-            _disconnectTask = null;
+            await DisconnectAsync();
+        }
+        finally
+        {
+            lock (_disconnectGate)
+            {
+                _disconnectTask = null;
+            }
         }
 
         var (session, renderer, presentation) = handoff.Take();
@@ -156,23 +168,34 @@ public class VncSessionControl : SessionViewBase
     private async Task DisconnectCoreAsync()
     {
         var session = Interlocked.Exchange(ref _session, null);
-        if (session is not null)
+        try
         {
-            Detach(session);
-            await session.DisconnectAsync();
-            session.Dispose();
+            if (session is not null)
+            {
+                Detach(session);
+                try
+                {
+                    await session.DisconnectAsync();
+                }
+                finally
+                {
+                    session.Dispose();
+                }
+            }
         }
-
-        await Dispatcher.UIThread.InvokeAsync(() =>
+        finally
         {
-            StopPresentLoop();
-            Renderer?.Dispose();
-            Renderer = null;
-            ResetPointerState();
-            _textInput.Reset();
-            DisplayImage.Source = null;
-            Cursor = null;
-        });
+            await Dispatcher.UIThread.InvokeAsync(() =>
+            {
+                StopPresentLoop();
+                Renderer?.Dispose();
+                Renderer = null;
+                ResetPointerState();
+                _textInput.Reset();
+                DisplayImage.Source = null;
+                Cursor = null;
+            });
+        }
     }
 
     public void SendCtrlAltDelete()
