@@ -129,6 +129,28 @@ public class ChartJobTests
     }
 
     [AvaloniaFact]
+    public void LargeBarSeriesGrowsItsBarsFromZero()
+    {
+        // 2000 bars take the fast path; the first half stands at 1, the second hangs at -1.
+        var chart = new CartesianChart { IsAnimationEnabled = false };
+        chart.Series.Add(new BarSeries { ItemsSource = Enumerable.Range(0, 2000).Select(i => i < 1000 ? 1.0 : -1.0).ToArray(), Fill = Brushes.Blue });
+        var image = Capture(Show(chart));
+
+        var rising = Enumerable.Range(0, 300).Where(y => CountPixels(image, new Rect(100, y, 60, 1), Colors.Blue) > 0).ToList();
+        var falling = Enumerable.Range(0, 300).Where(y => CountPixels(image, new Rect(260, y, 60, 1), Colors.Blue) > 0).ToList();
+        Assert.NotEmpty(rising);
+        Assert.NotEmpty(falling);
+        Assert.True(rising.Max() <= falling.Min() + 1, $"rising bars reach row {rising.Max()}, falling bars start at row {falling.Min()}");
+    }
+
+    [Fact]
+    public void PathValueReadsAnIntAsANullableDouble()
+    {
+        Assert.True(PropertyAccessor.TryGetPropertyValue<double?>(new { Count = 3 }, "Count", out var count));
+        Assert.Equal(3.0, count);
+    }
+
+    [AvaloniaFact]
     public void PieChartDrawsASlicePerValueAndTheHoveredSliceIsReported()
     {
         var series = new PieSeries { ItemsSource = Sales, ValuePath = "Amount" };
