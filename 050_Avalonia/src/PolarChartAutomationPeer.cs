@@ -12,13 +12,13 @@ internal class PolarChartAutomationPeer : ChartAutomationPeer
     protected override AutomationControlType GetAutomationControlTypeCore() => AutomationControlType.Custom;
 
     /// <summary>
-    /// The chart title is the accessible name when one is set. A null title falls back to the base
-    /// peer's name, but an empty title is returned as it is.
+    /// The chart title is the accessible name when one is set. A null or empty title falls back to
+    /// the base peer's name.
     /// </summary>
     protected override string? GetNameCore()
     {
         var chart = (PolarChart)Owner;
-        return chart.Title ?? base.GetNameCore();
+        return !string.IsNullOrEmpty(chart.Title) ? chart.Title : base.GetNameCore();
     }
 
     protected override string? GetHelpTextCore()

@@ -14,6 +14,6 @@ internal class SwimlaneChartAutomationPeer : ChartAutomationPeer
 	protected override string GetNameCore()
 	{
 		// Uses the chart title, or a fixed label when none is set.
-		return ((SwimlaneChart)Owner).Title ?? "Swimlane Chart";
+		return string.IsNullOrEmpty(((SwimlaneChart)Owner).Title) ? "Swimlane Chart" : ((SwimlaneChart)Owner).Title;
 	}
 }

@@ -391,7 +391,7 @@ internal class DivergingBarChartAutomationPeer : ChartAutomationPeer
         => AutomationControlType.Custom;
 
     protected override string? GetNameCore()
-        => ((DivergingBarChart)Owner).Title ?? base.GetNameCore();
+        => string.IsNullOrEmpty(((DivergingBarChart)Owner).Title) ? base.GetNameCore() : ((DivergingBarChart)Owner).Title;
 
     protected override string? GetHelpTextCore()
         => "Diverging bar chart comparing values against a baseline";
