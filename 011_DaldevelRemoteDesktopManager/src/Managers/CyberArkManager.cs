@@ -2243,9 +2243,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         webRequest.CookieContainer = context.CookieContainer;
 
                         // The buffer is sized from the stream's Length, so the stream must be
-                        // seekable. Only one Read call is made.
+                        // seekable. Reading repeats until the buffer is full or the stream ends.
                         var fileBytes = new byte[zipStream.Length];
-                        zipStream.Read(fileBytes, 0, fileBytes.Length);
+                        zipStream.ReadAtLeast(fileBytes, fileBytes.Length, throwOnEndOfStream: false);
                         var byteArray = System.Text.Encoding.UTF8.GetBytes("{\"ImportFile\":\"" + Convert.ToBase64String(fileBytes) + "\"}");
                         webRequest.ContentLength = byteArray.Length;
                         webRequest.ContentType = CONTENT_TYPE_JSON_UTF8;
