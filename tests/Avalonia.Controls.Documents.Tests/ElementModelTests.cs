@@ -46,6 +46,16 @@ public class ElementModelTests
     }
 
     [AvaloniaFact]
+    public void SettingAnInlinePastTheLastIndexThrows()
+    {
+        var paragraph = new Paragraph();
+        paragraph.Inlines.Add(new RichRun("one"));
+
+        Assert.Throws<ArgumentOutOfRangeException>(() => paragraph.Inlines[1] = new RichRun("two"));
+        Assert.Single(paragraph.Inlines);
+    }
+
+    [AvaloniaFact]
     public void HyperlinksCannotBeNested()
     {
         var outer = InlineFactory.Hyperlink("outer", new Uri("https://example.invalid/a"));

@@ -37,6 +37,21 @@ public class SerializationTests
     }
 
     [AvaloniaFact]
+    public void AnUpperRomanListStartingAtZeroKeepsUpperCaseMarkers()
+    {
+        var snapshot = DocumentSnapshotBuilder.Create()
+            .StartList(Primitives.DocumentNodes.TextMarkerStyle.UpperRoman, startIndex: 0)
+            .AddListItem("zero")
+            .AddListItem("one")
+            .EndList()
+            .Build();
+
+        var lines = new PlainTextSerializer().Serialize(snapshot).Split('\n', StringSplitOptions.RemoveEmptyEntries);
+        Assert.StartsWith("I. zero", lines[0]);
+        Assert.StartsWith("I. one", lines[1]);
+    }
+
+    [AvaloniaFact]
     public void XamlKeepsTextAndFormattingAcrossARoundTrip()
     {
         var snapshot = BuildSample();

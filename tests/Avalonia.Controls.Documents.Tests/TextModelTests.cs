@@ -35,6 +35,19 @@ public class TextModelTests
         Assert.Equal(new string('x', 3000), copy.GetString(0, copy.Length));
     }
 
+    [Fact]
+    public void TextTypedOneCharacterAtATimeIsPackedIntoFullLeaves()
+    {
+        var store = new TextStore();
+        for (var i = 0; i < 2 * TextStore.LeafCapacity; i++)
+            store.Append("x".AsMemory());
+
+        var leaves = new System.Collections.Generic.List<TextStore.RopeNode>();
+        TextStore.RopeNode.CollectLeaves(store.GetRoot(), leaves);
+        Assert.Equal(2, leaves.Count);
+        Assert.Equal(new string('x', 2 * TextStore.LeafCapacity), store.GetString(0, store.Length));
+    }
+
     [Theory]
     [InlineData(4, FootnoteNumberFormat.Decimal, "4")]
     [InlineData(4, FootnoteNumberFormat.LowerRoman, "iv")]
