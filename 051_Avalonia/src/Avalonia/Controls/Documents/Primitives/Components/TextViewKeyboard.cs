@@ -23,6 +23,10 @@ public class TextViewKeyboard : TextViewComponentBase
     /// the cached column it relies on.
     /// </summary>
     private bool suppressCacheInvalidation = false;
+    /// <summary>
+    /// The scope the key handler was added to, so it is removed from there even if UIScope changed.
+    /// </summary>
+    private Interactive? attachedScope;
 
     /// <summary>
     /// Gets the text selection component for the host TextBox.
@@ -48,14 +52,16 @@ public class TextViewKeyboard : TextViewComponentBase
     /// <inheritdoc />
     protected override void OnAttached()
     {
-        ((Interactive?)Host.UIScope)?.AddHandler(InputElement.KeyDownEvent, HandleKeyDown, RoutingStrategies.Direct | RoutingStrategies.Bubble);
+        attachedScope = Host.UIScope;
+        attachedScope?.AddHandler(InputElement.KeyDownEvent, HandleKeyDown, RoutingStrategies.Direct | RoutingStrategies.Bubble);
         Host.SelectionChanged += OnHostSelectionChanged;
     }
 
     /// <inheritdoc />
     protected override void OnDetached()
     {
-        ((Interactive?)Host.UIScope)?.RemoveHandler(InputElement.KeyDownEvent, HandleKeyDown);
+        attachedScope?.RemoveHandler(InputElement.KeyDownEvent, HandleKeyDown);
+        attachedScope = null;
         Host.SelectionChanged -= OnHostSelectionChanged;
     }
 
