@@ -106,6 +106,35 @@ public class SerializationTests
     }
 
     [AvaloniaFact]
+    public void HtmlReadingGoesOnAfterAnEmptyTag()
+    {
+        using var tokenizer = new HtmlTokenizer("<p>one</p><><p>two</p>");
+        var snapshot = new HtmlToDocumentConverter(tokenizer, HtmlSerializerOptions.Default).ReadDocument(CancellationToken.None);
+
+        Assert.Equal(new[] { "one", "two" }, snapshot.EnumerateParagraphs().Select(snapshot.GetText).ToArray());
+    }
+
+    [AvaloniaFact]
+    public void HtmlTagsKeepTheirNameAndAttributesAcrossLinesAndSlashes()
+    {
+        using var tokenizer = new HtmlTokenizer("<p><b\nclass=\"x\">bold</b> <a href=docs/page.html title=Docs>link</a></p>");
+        var snapshot = new HtmlToDocumentConverter(tokenizer, HtmlSerializerOptions.Default).ReadDocument(CancellationToken.None);
+
+        Assert.Contains(snapshot.EnumerateNodes(), node => node.Kind == TextDocumentNodeKind.Bold && snapshot.GetText(node) == "bold");
+        var link = Assert.IsType<HyperlinkSnapshotNode>(Assert.Single(snapshot.EnumerateNodes(), node => node.Kind == TextDocumentNodeKind.Hyperlink));
+        Assert.Equal("docs/page.html", link.HyperlinkUri);
+    }
+
+    [AvaloniaFact]
+    public void AHyperlinkStoredWithoutATargetIsRestoredWithoutOne()
+    {
+        var link = new RichHyperlink();
+        HyperlinkKindHandler.Instance.ApplyFormatting(link, new HyperlinkSnapshotNode(0, 0, default, SnapshotNode.EmptyChildren, string.Empty));
+
+        Assert.Null(link.NavigateUri);
+    }
+
+    [AvaloniaFact]
     public void ARunIsNestedInItsFormattingLayers()
     {
         var snapshot = DocumentSnapshotBuilder.Create()
