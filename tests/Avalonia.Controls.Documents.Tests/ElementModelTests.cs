@@ -82,4 +82,18 @@ public class ElementModelTests
         Assert.Equal(1, bandsChanged);
         Assert.Throws<InvalidOperationException>(() => new FlowDocument().PageBands.Add(header));
     }
+
+    [AvaloniaFact]
+    public void ABuilderPutsCellsIntoTheTableStartedLast()
+    {
+        var document = FlowDocumentBuilder.Create()
+            .StartTable().AddTableCell("first")
+            .StartTable().AddTableCell("second")
+            .GetDocument();
+
+        var tables = document.Blocks.OfType<Table>().ToArray();
+        Assert.Equal(2, tables.Length);
+        Assert.Single(tables[0].RowGroups[0].Rows[0].Cells);
+        Assert.Single(tables[1].RowGroups[0].Rows[0].Cells);
+    }
 }
