@@ -25,6 +25,17 @@ public class WrapperTests
     }
 
     [Fact]
+    public void DisposingALaterWrapperKeepsTheFirstRegistered()
+    {
+        var handle = (IntPtr)0x7A110002;
+        using var first = new NowFileTransferSession(handle);
+        var second = new NowFileTransferSession(handle);
+
+        second.Dispose();
+        Assert.Same(first, (NowObject)handle);
+    }
+
+    [Fact]
     public void PeerRequestsReachTheChannelThatTheNativePointerNames()
     {
         using var channel = new NowFileTransferChannel((IntPtr)0x7A110010);
