@@ -926,7 +926,7 @@ public class SshAuthorizedKeys : IDisposable
         {
             if (sftp.HomeDir == null)
             {
-                usersDirectory = "/";
+                usersDirectory = "";
             }
             else
             {
@@ -941,7 +941,7 @@ public class SshAuthorizedKeys : IDisposable
                     usersDirectory = usersDirectory.TrimEnd('/');
                     var i = usersDirectory.LastIndexOf('/');
 
-                    if (i > 0)
+                    if (i >= 0)
                         usersDirectory = usersDirectory.Substring(0, i);
                 }
             }
