@@ -562,7 +562,11 @@ namespace Daldevel.Protocols.Core
                         // The file could not be created without overwriting. LocalFileExist
                         // decides whether to skip it or retry with overwrite.
                         if (await transfer.LocalFileExist(item, upper) == true)
+                        {
+                            if (transfer.result == CompletionCode.FAIL_ABORTED)
+                                break;
                             continue; // skip
+                        }
 
                         file = Helper.FileNew(item.destPath, true);
                         if (file == null)
