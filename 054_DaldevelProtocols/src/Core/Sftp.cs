@@ -1504,6 +1504,10 @@ internal class Sftp
                 {
                     if (await transfer.LocalFileExist(item, upper).ConfigureAwait(false))
                     {
+                        if (transfer.result == CompletionCode.FAIL_ABORTED)
+                        {
+                            break;
+                        }
                         continue;
                     }
                     file = Helper.FileNew(item.destPath, true);
