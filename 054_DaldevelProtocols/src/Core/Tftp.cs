@@ -206,6 +206,11 @@ internal partial class Tftp
                         bool exist = await transfer.LocalFileExist(item, this.upper);
                         if (exist)
                         {
+                            if (transfer.result == CompletionCode.FAIL_ABORTED)
+                            {
+                                break;
+                            }
+
                             // An existing local file that is kept is skipped and not marked
                             // completed.
                             ++i;
