@@ -84,4 +84,55 @@ public class SftpTests(Servers servers)
         Assert.False(File.Exists(dir + "/b.txt"));
         scp.Disconnect();
     }
+
+    [Fact]
+    public async Task SftpDownloadOfFolderKeepsFileNames()
+    {
+        string dir = servers.Home + "/tree";
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(dir + "/x.txt", "x");
+        File.WriteAllText(dir + "/y.txt", "y");
+        string local = Directory.CreateTempSubdirectory("dptest-get-").FullName;
+        SftpClient sftp = new() { Host = "127.0.0.1", Port = servers.SshPort, User = Servers.User, SshKeyPath = servers.KeyPath };
+        sftp.SshServerAuthentication += (_, _, _) => SshServerAuthenticationResponse.AuthorizeOneTime;
+        await sftp.ConnectAsync();
+        SftpResult download = await sftp.DownloadAsync([dir], local, null, Cancel(), new PauseSource());
+        Assert.Equal(CompletionCode.SUCCESS, download.Result);
+        Assert.Equal("x", File.ReadAllText(local + "/tree/x.txt"));
+        Assert.Equal("y", File.ReadAllText(local + "/tree/y.txt"));
+        sftp.Disconnect();
+    }
+
+    [Fact]
+    public async Task ScpUploadIntoFolderWithoutWriteAccessFails()
+    {
+        // Created by root, so the test account may not write in it.
+        string dir = servers.Home + "/scp-readonly";
+        Directory.CreateDirectory(dir);
+        string local = Path.Combine(servers.Dir, "refused.txt");
+        File.WriteAllText(local, "refused");
+        ScpClient scp = new() { Host = "127.0.0.1", Port = servers.SshPort, User = Servers.User, SshKeyPath = servers.KeyPath };
+        await Wait.ConnectedAsync(scp, scp.Connect);
+        Assert.NotEqual(CompletionCode.SUCCESS, (await Wait.ResultAsync(scp, scp.Upload(local, dir + "/"))).Result);
+        Assert.False(File.Exists(dir + "/refused.txt"));
+        scp.Disconnect();
+    }
+
+    [Fact]
+    public async Task ScpThroughShellRunsEachCommand()
+    {
+        string dir = servers.Home + "/scp-shell";
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(dir + "/s.txt", "shell");
+        ScpClient scp = new() { Host = "127.0.0.1", Port = servers.SshPort, User = Servers.User, SshKeyPath = servers.KeyPath, Shell = "/bin/sh" };
+        await Wait.ConnectedAsync(scp, scp.Connect);
+        for (int i = 0; i < 2; i++)
+        {
+            IDaldevelProtocolsResult list = await Wait.ResultAsync(scp, scp.List(dir + "/"));
+            Assert.Equal(CompletionCode.SUCCESS, list.Result);
+            Assert.Single(list.GetList(), item => item.Name == "s.txt");
+        }
+
+        scp.Disconnect();
+    }
 }
