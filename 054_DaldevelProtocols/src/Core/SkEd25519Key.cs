@@ -7,6 +7,8 @@ using System.Threading.Tasks;
 namespace Daldevel.Protocols.Core
 {
     using System;
+    using System.Security.Cryptography;
+    using System.Text;
 
     /// <summary>
     /// Ed25519 public key held on a hardware security key; signatures are produced by the device
@@ -238,15 +240,24 @@ namespace Daldevel.Protocols.Core
         }
 
         /// <summary>
-        /// The signature must be the raw 64-byte Ed25519 value, not the SSH wrapper with flags and
-        /// counter.
+        /// The signature is the raw 64-byte Ed25519 value followed by the authenticator flags and
+        /// counter; the device signs the application hash, flags, counter and message hash.
         /// </summary>
         public override bool Verify(Span<byte> signature, Span<byte> data)
         {
+            var sigFlags = signature[64];
+            if (((this.flags & 0x01) != 0 && (sigFlags & 0x01) == 0) ||
+                ((this.flags & 0x04) != 0 && (sigFlags & 0x04) == 0))
+            {
+                return false;
+            }
+
             var verifier = new Ed25519Signer();
             verifier.Init(false, this.pub);
-            verifier.BlockUpdate(data);
-            return verifier.VerifySignature(signature.ToArray());
+            verifier.BlockUpdate(SHA256.HashData(Encoding.UTF8.GetBytes(this.application)));
+            verifier.BlockUpdate(signature.Slice(64, 5));
+            verifier.BlockUpdate(SHA256.HashData(data));
+            return verifier.VerifySignature(signature[..64].ToArray());
         }
     }
 }
