@@ -1,3 +1,6 @@
+using System.Security.Cryptography;
+using Daldevel.Protocols.Core;
+
 namespace Daldevel.Protocols.Tests;
 
 /// <summary>
@@ -154,5 +157,84 @@ public class KeyTests(Servers servers)
             DAgent.Stop();
             Environment.SetEnvironmentVariable("SSH_AUTH_SOCK", null);
         }
+    }
+
+    [Fact]
+    public void RsaKeyWrittenAsPkcs8IsReadBySystemCryptography()
+    {
+        string key = NewFile("id_rsa");
+        Servers.Run("ssh-keygen", $"-q -t rsa -b 2048 -N \"\" -C pkcs8-key -f {key}");
+        using KeyConverter converter = new();
+        Assert.Equal(CompletionCode.SUCCESS, converter.Set(File.ReadAllText(key), null));
+
+        Assert.Equal(CompletionCode.SUCCESS, converter.MakePkcs8Text(null));
+        using RSA rsa = RSA.Create();
+        rsa.ImportFromPem(converter.GetKeyText());
+        Assert.Equal(CompletionCode.SUCCESS, converter.MakePublicPkcs8PemText());
+        using RSA pub = RSA.Create();
+        pub.ImportFromPem(converter.GetKeyText());
+        Assert.Equal(rsa.ExportParameters(false).Modulus, pub.ExportParameters(false).Modulus);
+    }
+
+    [Fact]
+    public void DsaPublicKeyWrittenAsPkcs8IsReadBySystemCryptography()
+    {
+        string key = NewFile("id_dsa");
+        Servers.Run("ssh-keygen", $"-q -t dsa -N \"\" -C pkcs8-key -f {key}");
+        using KeyConverter converter = new();
+        Assert.Equal(CompletionCode.SUCCESS, converter.Set(File.ReadAllText(key), null));
+
+        Assert.Equal(CompletionCode.SUCCESS, converter.MakePkcs8Text(null));
+        using DSA dsa = DSA.Create();
+        dsa.ImportFromPem(converter.GetKeyText());
+        Assert.Equal(CompletionCode.SUCCESS, converter.MakePublicPkcs8PemText());
+        using DSA pub = DSA.Create();
+        pub.ImportFromPem(converter.GetKeyText());
+        Assert.Equal(dsa.ExportParameters(false).Y, pub.ExportParameters(false).Y);
+    }
+
+    [Fact]
+    public void CertificateSignedBySecurityKeyIsValid()
+    {
+        // A security key as CA signs SHA-256 of the application hash, its flags and counter, and the data hash.
+        var curve = Org.BouncyCastle.Asn1.Nist.NistNamedCurves.GetByName("P-256");
+        var domain = new Org.BouncyCastle.Crypto.Parameters.ECDomainParameters(curve);
+        var ca = new Org.BouncyCastle.Crypto.Parameters.ECPrivateKeyParameters(new Org.BouncyCastle.Math.BigInteger(1, RandomNumberGenerator.GetBytes(31)), domain);
+        WorkBuffer caBlob = new();
+        caBlob.WriteSshString("sk-ecdsa-sha2-nistp256@openssh.com");
+        caBlob.WriteSshString("nistp256");
+        caBlob.WriteSshEcpoint(domain.G.Multiply(ca.D).Normalize());
+        caBlob.WriteSshString("ssh:");
+
+        WorkBuffer cert = new();
+        cert.WriteSshString("ssh-ed25519-cert-v01@openssh.com");
+        cert.WriteSshString(RandomNumberGenerator.GetBytes(32));
+        cert.WriteSshString(Convert.FromHexString("D75A980182B10AB7D54BFED3C964073A0EE172F3DAA62325AF021A68F707511A"));
+        cert.WriteSshUint64(1);
+        cert.WriteSshUint32(1);
+        cert.WriteSshString("user-cert");
+        cert.WriteSshString();
+        cert.WriteSshUint64(0);
+        cert.WriteSshUint64(ulong.MaxValue);
+        cert.WriteSshString();
+        cert.WriteSshString();
+        cert.WriteSshString();
+        cert.WriteSshString(caBlob.Span);
+
+        byte[] signed = [.. SHA256.HashData("ssh:"u8), 0x01, 0, 0, 0, 7, .. SHA256.HashData(cert.Span)];
+        var signer = new Org.BouncyCastle.Crypto.Signers.ECDsaSigner();
+        signer.Init(true, ca);
+        var rs = signer.GenerateSignature(SHA256.HashData(signed));
+        WorkBuffer sig = new();
+        sig.WriteSshString("sk-ecdsa-sha2-nistp256@openssh.com");
+        int inner = sig.StartString();
+        sig.WriteSshMpint(rs[0]);
+        sig.WriteSshMpint(rs[1]);
+        sig.CompleteString(inner);
+        sig.WriteSshInt8(0x01);
+        sig.WriteSshInt32(7);
+        cert.WriteSshString(sig.Span);
+
+        Assert.True(PublicKey.PublicFromBlob(cert.Span, null).IsCert);
     }
 }
