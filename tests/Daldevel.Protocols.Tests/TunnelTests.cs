@@ -55,4 +55,63 @@ public class TunnelTests(Servers servers)
         Assert.Equal("through the tunnel", System.Text.Encoding.ASCII.GetString(reply));
         tunnel.Disconnect();
     }
+
+    [Fact]
+    public async Task HttpProxyKeepsDataSentWithItsReply()
+    {
+        // A proxy that answers CONNECT and sends the server's first bytes in the same write.
+        using TcpListener proxy = new(IPAddress.Loopback, 0);
+        proxy.Start();
+        _ = Task.Run(async () =>
+        {
+            while (true)
+            {
+                TcpClient client = await proxy.AcceptTcpClientAsync();
+                _ = Task.Run(async () =>
+                {
+                    using (client)
+                    {
+                        NetworkStream stream = client.GetStream();
+                        string request = string.Empty;
+                        byte[] buffer = new byte[1024];
+                        while (!request.Contains("\r\n\r\n"))
+                        {
+                            int count = await stream.ReadAsync(buffer);
+                            if (count == 0)
+                            {
+                                return;
+                            }
+                            request += System.Text.Encoding.ASCII.GetString(buffer, 0, count);
+                        }
+                        await stream.WriteAsync("HTTP/1.1 200 Connection established\r\n\r\nhello from server\n"u8.ToArray());
+                        while (await stream.ReadAsync(buffer) > 0)
+                        {
+                        }
+                    }
+                });
+            }
+        });
+
+        ProxyTunnel tunnel = new()
+        {
+            Host = "127.0.0.1",
+            Port = 22,
+            LocalHost = "127.0.0.1",
+            LocalPort = 0,
+            ProxyType = ProxyType.PROXY_TYPE_HTTP,
+            ProxyHost = "127.0.0.1",
+            ProxyPort = ((IPEndPoint)proxy.LocalEndpoint).Port,
+        };
+        TaskCompletionSource<CompletionCode> completed = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        tunnel.Completed += (_, code) => completed.TrySetResult(code);
+        Assert.Equal(CompletionCode.SUCCESS, tunnel.Connect());
+        Assert.Equal(CompletionCode.SUCCESS, await completed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+
+        using TcpClient local = new();
+        await local.ConnectAsync(IPAddress.Loopback, tunnel.LocalPort);
+        byte[] reply = new byte[18];
+        await local.GetStream().ReadExactlyAsync(reply).AsTask().WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal("hello from server\n", System.Text.Encoding.ASCII.GetString(reply));
+        tunnel.Disconnect();
+    }
 }
