@@ -87,6 +87,16 @@ public class TransferTests(Servers servers)
     }
 
     [Fact]
+    public async Task WebDavCollectedTransferIsNoLongerCurrent()
+    {
+        WebDavClient dav = new() { Host = "127.0.0.1", Port = servers.WebDavPort, User = Servers.User, Password = new SecretString(servers.Password) };
+        await Wait.ConnectedAsync(dav, dav.Connect);
+        Assert.Equal(CompletionCode.SUCCESS, (await Wait.ResultAsync(dav, dav.List("/"))).Result);
+        Assert.Equal(0, dav.CurrentTransfers);
+        dav.Disconnect();
+    }
+
+    [Fact]
     public async Task WebDavWrongPasswordIsRefused()
     {
         WebDavClient dav = new() { Host = "127.0.0.1", Port = servers.WebDavPort, User = Servers.User, Password = new SecretString("wrong") };
