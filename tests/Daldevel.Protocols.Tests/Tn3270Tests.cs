@@ -143,4 +143,23 @@ public class Tn3270Tests(Servers servers)
         Assert.Equal(new byte[] { 0xF5, 0x40, 0xC9 }, (await ReadRecordAsync(stream))[..3]);
         client.Disconnect();
     }
+
+    [Fact]
+    public async Task RecordAfterNoOperationIsShown()
+    {
+        using System.Net.Sockets.TcpListener listener = new(IPAddress.Loopback, 0);
+        listener.Start();
+        (Terminal terminal, IBM3270Client client) = Connect(((IPEndPoint)listener.LocalEndpoint).Port);
+        using TcpClient peer = await listener.AcceptTcpClientAsync();
+        NetworkStream stream = peer.GetStream();
+
+        // The negotiation, IAC NOP, then an erase/write of "HELLO" at row 1 column 1.
+        List<byte> screen = new() { 0xFF, 0xFD, 0x18, 0xFF, 0xFD, 0x19, 0xFF, 0xFB, 0x19, 0xFF, 0xF1, 0xF5, 0xC3, 0x11, 0x40, 0x40 };
+        screen.AddRange(Ebcdic.GetBytes("HELLO"));
+        screen.AddRange(new byte[] { 0xFF, 0xEF });
+        await stream.WriteAsync(screen.ToArray());
+        string text = await ScreenAsync(terminal, "HELLO");
+        client.Disconnect();
+        Assert.Contains("HELLO", text);
+    }
 }
