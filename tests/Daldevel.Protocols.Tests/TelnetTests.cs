@@ -84,4 +84,34 @@ public class TelnetTests(Servers servers)
         Assert.Contains("Login incorrect", text);
         Assert.DoesNotContain("-shell$", text);
     }
+
+    [Fact]
+    public async Task EmptyTerminalTypeSubOptionKeepsTheSession()
+    {
+        using System.Net.Sockets.TcpListener listener = new(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        Upper upper = new(args => { });
+        upper.SetString(StringId.HOST, "127.0.0.1");
+        upper.SetValue(ValueId.PORT, ((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        upper.SetValue(ValueId.INTERNET_PROTOCOL, (long)NetworkFamilyHint.IPV_ANY);
+        Terminal terminal = new(new TerminalBuffer(), upper);
+        Telnet telnet = new(terminal, upper);
+        telnet.Connect();
+        using System.Net.Sockets.TcpClient peer = await listener.AcceptTcpClientAsync().WaitAsync(TimeSpan.FromSeconds(10));
+
+        // IAC SB TERMINAL-TYPE IAC SE with no body, then a line of text.
+        await peer.GetStream().WriteAsync(new byte[] { 0xFF, 0xFA, 0x18, 0xFF, 0xF0, (byte)'H', (byte)'i', (byte)'!' });
+        string text = string.Empty;
+        for (int i = 0; i < 100 && !text.Contains("Hi!"); i++)
+        {
+            await Task.Delay(100);
+            lock (terminal.Buffer)
+            {
+                text = Wait.Screen(terminal);
+            }
+        }
+
+        telnet.Disconnect();
+        Assert.Contains("Hi!", text);
+    }
 }
