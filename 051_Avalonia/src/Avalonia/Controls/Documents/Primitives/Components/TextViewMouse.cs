@@ -37,6 +37,10 @@ public sealed class TextViewMouse : TextViewComponentBase
     /// </summary>
     private Point _autoscrollTextPoint;
     private const double AutoscrollPixelsPerTick = 16d;
+    /// <summary>
+    /// The scope the pointer handlers were added to, so they are removed from there even if UIScope changed.
+    /// </summary>
+    private Interactive? _attachedScope;
 
     /// <summary>
     /// Throws rather than returning null, so callers may assume a document is present.
@@ -85,7 +89,7 @@ public sealed class TextViewMouse : TextViewComponentBase
 
     protected override void OnAttached()
     {
-        var view = Host.UIScope;
+        var view = _attachedScope = Host.UIScope;
         view?.AddHandler(InputElement.PointerPressedEvent, OnPressed,
             RoutingStrategies.Direct | RoutingStrategies.Bubble);
         view?.AddHandler(InputElement.PointerMovedEvent, OnMoved,
@@ -102,7 +106,8 @@ public sealed class TextViewMouse : TextViewComponentBase
 
     protected override void OnDetached()
     {
-        var view = Host.UIScope;
+        var view = _attachedScope;
+        _attachedScope = null;
         view?.RemoveHandler(InputElement.PointerPressedEvent, OnPressed);
         view?.RemoveHandler(InputElement.PointerMovedEvent, OnMoved);
 
