@@ -75,7 +75,7 @@ namespace Daldevel.Protocols.Core
             // an address instead of a name.
             if (this.upper.Value(Conf.Type.PROXY_LOOKUP) == 1)
             {
-                this.ipAddress = await host.GetIPAddressAsync(NetworkFamilyHint.IPV_ANY);
+                this.ipAddress = await host.GetIPAddressAsync(hint);
             }
             if (this.ipAddress == null)
             {
