@@ -256,6 +256,7 @@ namespace Daldevel.Protocols
             // Setup copies every credential and option into upper before ftp.Connect, because the
             // connection reads them from there.
             Setup(upper);
+            state = ConnectionState.Connecting;
             ftp.Connect();
 
             return CompletionCode.SUCCESS;
@@ -735,11 +736,20 @@ namespace Daldevel.Protocols
         }
 
         /// <summary>
-        /// Changes state without taking the lock, unlike OnDisconnected.
+        /// Changes state under the lock, like OnDisconnected, and only while still Connecting.
         /// </summary>
         private void OnConnected()
         {
-            state = ConnectionState.Connected;
+            using (var scope = mutex.EnterScope())
+            {
+                if (state != ConnectionState.Connecting)
+                {
+                    return;
+                }
+
+                state = ConnectionState.Connected;
+            }
+
             Connected?.Invoke(this, EventArgs.Empty);
         }
 
