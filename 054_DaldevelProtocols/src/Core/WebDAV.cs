@@ -551,6 +551,10 @@ namespace Daldevel.Protocols.Core
                         {
                             if (await transfer.LocalFileExist(item, upper))
                             {
+                                if (transfer.result == CompletionCode.FAIL_ABORTED)
+                                {
+                                    break;
+                                }
                                 continue;
                             }
 
