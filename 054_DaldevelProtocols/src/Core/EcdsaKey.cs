@@ -613,19 +613,14 @@ internal class EcdsaKey : PublicKey
         if (pub is null)
             throw new Exception();
 
-        var v1 = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
-        v1.Add(new Org.BouncyCastle.Asn1.DerInteger(0));
-
         var v2 = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
         var v3 = new Org.BouncyCastle.Asn1.Asn1EncodableVector();
         v3.Add(new Org.BouncyCastle.Asn1.DerObjectIdentifier("1.2.840.10045.2.1"));
         v3.Add(new Org.BouncyCastle.Asn1.DerObjectIdentifier(GetOid(curveType)));
         v2.Add(new Org.BouncyCastle.Asn1.DerSequence(v3));
-        v2.Add(new Org.BouncyCastle.Asn1.DerBitString(
-                        new byte[] { 0x00 }.Concat(pub.Q.Normalize().GetEncoded()).ToArray()));
-        v1.Add(new Org.BouncyCastle.Asn1.DerSequence(v2));
+        v2.Add(new Org.BouncyCastle.Asn1.DerBitString(pub.Q.Normalize().GetEncoded()));
 
-        var der = new Org.BouncyCastle.Asn1.DerSequence(v1);
+        var der = new Org.BouncyCastle.Asn1.DerSequence(v2);
 
         return SavePublicPkcs8Common(der.GetEncoded(), upper);
     }
