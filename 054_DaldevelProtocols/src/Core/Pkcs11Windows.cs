@@ -608,7 +608,7 @@ internal class Pkcs11Windows : Pkcs11
                     parameterLen = 0
                 };
 
-                rv = call.C_SignInit(session, mechanism, privateKeyHandle);
+                rv = call.C_SignInit(session, ref mechanism, privateKeyHandle);
 
                 if (rv != CKR_OK)
                 {
@@ -763,7 +763,7 @@ internal class Pkcs11Windows : Pkcs11
     public delegate uint C_FindObjectsFinalDelegate(uint hSession);
 
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-    public delegate uint C_SignInitDelegate(uint session, CK_MECHANISM mechanism, uint keyHandle);
+    public delegate uint C_SignInitDelegate(uint session, ref CK_MECHANISM mechanism, uint keyHandle);
 
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     public delegate uint C_SignDelegate(uint session, byte[] data, uint dataLen,
