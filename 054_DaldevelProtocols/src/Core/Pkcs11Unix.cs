@@ -176,6 +176,7 @@ internal class Pkcs11Unix : Pkcs11
     /// </summary>
     private CK_FUNCTION_LIST call;
     private nint libHandle;
+    private bool initialized;
     private readonly Upper upper;
     /// <summary>
     /// Serialises all access to the module. Login briefly releases it while the user types a PIN.
@@ -188,17 +189,25 @@ internal class Pkcs11Unix : Pkcs11
     }
 
     /// <summary>
-    /// The finalizer shuts down the module before unloading it. Freeing the library first would
-    /// leave C_Finalize pointing into unmapped code.
+    /// The finalizer shuts down the module, if Open initialized it, before unloading it. Freeing the
+    /// library first would leave C_Finalize pointing into unmapped code.
     /// </summary>
     ~Pkcs11Unix()
     {
         if (libHandle != IntPtr.Zero)
         {
-            call.C_Finalize?.Invoke(IntPtr.Zero);
+            if (initialized)
+                call.C_Finalize?.Invoke(IntPtr.Zero);
             NativeLibrary.Free(libHandle);
             libHandle = IntPtr.Zero;
         }
+    }
+
+    private void FreeLibrary()
+    {
+        call = new();
+        NativeLibrary.Free(libHandle);
+        libHandle = IntPtr.Zero;
     }
 
     /// <summary>
@@ -621,15 +630,20 @@ internal class Pkcs11Unix : Pkcs11
         var res = C_GetFunctionList(out var p);
 
         if (res != CKR_OK)
+        {
+            FreeLibrary();
             throw new Exception($"Unable to get PKCS11 function list: {res}");
+        }
 
         call = Marshal.PtrToStructure<CK_FUNCTION_LIST>(p);
         res = call.C_Initialize(nint.Zero);
+        initialized = res == CKR_OK;
 
         // CKR_CRYPTOKI_ALREADY_INITIALIZED is accepted because some other code in the same process
         // may already have initialised the module.
         if (res != CKR_OK && res != CKR_CRYPTOKI_ALREADY_INITIALIZED)
         {
+            FreeLibrary();
             throw new Exception($"Error initializing PKCS11 module: {res}");
         }
 
