@@ -194,6 +194,22 @@ public class KeyTests(Servers servers)
     }
 
     [Fact]
+    public void EcdsaPublicKeyWrittenAsPkcs8IsReadBySystemCryptography()
+    {
+        string key = NewFile("id_ecdsa");
+        Servers.Run("ssh-keygen", $"-q -t ecdsa -b 256 -N \"\" -C pkcs8-key -f {key}");
+        using KeyConverter converter = new();
+        Assert.Equal(CompletionCode.SUCCESS, converter.Set(File.ReadAllText(key), null));
+
+        using ECDsa expected = ECDsa.Create();
+        expected.ImportFromPem(Servers.Output("ssh-keygen", $"-e -m PKCS8 -f {key}.pub"));
+        Assert.Equal(CompletionCode.SUCCESS, converter.MakePublicPkcs8PemText());
+        using ECDsa pub = ECDsa.Create();
+        pub.ImportFromPem(converter.GetKeyText());
+        Assert.Equal(expected.ExportParameters(false).Q.X, pub.ExportParameters(false).Q.X);
+    }
+
+    [Fact]
     public void CertificateSignedBySecurityKeyIsValid()
     {
         // A security key as CA signs SHA-256 of the application hash, its flags and counter, and the data hash.
