@@ -46,6 +46,16 @@ public class ElementModelTests
     }
 
     [AvaloniaFact]
+    public void SettingAnInlinePastTheLastIndexThrows()
+    {
+        var paragraph = new Paragraph();
+        paragraph.Inlines.Add(new RichRun("one"));
+
+        Assert.Throws<ArgumentOutOfRangeException>(() => paragraph.Inlines[1] = new RichRun("two"));
+        Assert.Single(paragraph.Inlines);
+    }
+
+    [AvaloniaFact]
     public void HyperlinksCannotBeNested()
     {
         var outer = InlineFactory.Hyperlink("outer", new Uri("https://example.invalid/a"));
@@ -71,5 +81,19 @@ public class ElementModelTests
         Assert.Same(document, header.Parent);
         Assert.Equal(1, bandsChanged);
         Assert.Throws<InvalidOperationException>(() => new FlowDocument().PageBands.Add(header));
+    }
+
+    [AvaloniaFact]
+    public void ABuilderPutsCellsIntoTheTableStartedLast()
+    {
+        var document = FlowDocumentBuilder.Create()
+            .StartTable().AddTableCell("first")
+            .StartTable().AddTableCell("second")
+            .GetDocument();
+
+        var tables = document.Blocks.OfType<Table>().ToArray();
+        Assert.Equal(2, tables.Length);
+        Assert.Single(tables[0].RowGroups[0].Rows[0].Cells);
+        Assert.Single(tables[1].RowGroups[0].Rows[0].Cells);
     }
 }

@@ -37,6 +37,21 @@ public class SerializationTests
     }
 
     [AvaloniaFact]
+    public void AnUpperRomanListStartingAtZeroKeepsUpperCaseMarkers()
+    {
+        var snapshot = DocumentSnapshotBuilder.Create()
+            .StartList(Primitives.DocumentNodes.TextMarkerStyle.UpperRoman, startIndex: 0)
+            .AddListItem("zero")
+            .AddListItem("one")
+            .EndList()
+            .Build();
+
+        var lines = new PlainTextSerializer().Serialize(snapshot).Split('\n', StringSplitOptions.RemoveEmptyEntries);
+        Assert.StartsWith("I. zero", lines[0]);
+        Assert.StartsWith("I. one", lines[1]);
+    }
+
+    [AvaloniaFact]
     public void XamlKeepsTextAndFormattingAcrossARoundTrip()
     {
         var snapshot = BuildSample();
@@ -88,6 +103,35 @@ public class SerializationTests
         Assert.Equal(new[] { "Hello world", "one", "two", "a&b" }, paragraphs);
         Assert.Contains(snapshot.EnumerateNodes(), node => node.Kind == TextDocumentNodeKind.Bold);
         Assert.Contains(snapshot.EnumerateNodes(), node => node.Kind == TextDocumentNodeKind.List);
+    }
+
+    [AvaloniaFact]
+    public void HtmlReadingGoesOnAfterAnEmptyTag()
+    {
+        using var tokenizer = new HtmlTokenizer("<p>one</p><><p>two</p>");
+        var snapshot = new HtmlToDocumentConverter(tokenizer, HtmlSerializerOptions.Default).ReadDocument(CancellationToken.None);
+
+        Assert.Equal(new[] { "one", "two" }, snapshot.EnumerateParagraphs().Select(snapshot.GetText).ToArray());
+    }
+
+    [AvaloniaFact]
+    public void HtmlTagsKeepTheirNameAndAttributesAcrossLinesAndSlashes()
+    {
+        using var tokenizer = new HtmlTokenizer("<p><b\nclass=\"x\">bold</b> <a href=docs/page.html title=Docs>link</a></p>");
+        var snapshot = new HtmlToDocumentConverter(tokenizer, HtmlSerializerOptions.Default).ReadDocument(CancellationToken.None);
+
+        Assert.Contains(snapshot.EnumerateNodes(), node => node.Kind == TextDocumentNodeKind.Bold && snapshot.GetText(node) == "bold");
+        var link = Assert.IsType<HyperlinkSnapshotNode>(Assert.Single(snapshot.EnumerateNodes(), node => node.Kind == TextDocumentNodeKind.Hyperlink));
+        Assert.Equal("docs/page.html", link.HyperlinkUri);
+    }
+
+    [AvaloniaFact]
+    public void AHyperlinkStoredWithoutATargetIsRestoredWithoutOne()
+    {
+        var link = new RichHyperlink();
+        HyperlinkKindHandler.Instance.ApplyFormatting(link, new HyperlinkSnapshotNode(0, 0, default, SnapshotNode.EmptyChildren, string.Empty));
+
+        Assert.Null(link.NavigateUri);
     }
 
     [AvaloniaFact]
