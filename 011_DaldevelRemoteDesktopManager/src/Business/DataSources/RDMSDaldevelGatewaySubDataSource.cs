@@ -57,9 +57,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
             LogManager.LogDebug("BRAROVAN could not generate a netscan token for the Daldevel Gateway connection.",
                 DebugLevel.Debug_1);
-            // The format string has no host argument, so a message with a {0} placeholder throws
-            // FormatException here.
-            return (null, string.Format(errorMessage));
+            // There is no host to fill in here, so the message is returned as is.
+            return (null, errorMessage);
         }
 
         public override (DaldevelRecordingToken token, string server) GenerateRecordingToken(Connection connection, Guid sessionId)
