@@ -312,7 +312,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override void LogTemporaryAccessRequestSent(AccessRequestEntity request)
         {
-            if (this.currentBRAROVANVersion >= BRAROVANLoggingMaxVersion)
+            if (this.currentBRAROVANVersion > BRAROVANLoggingMaxVersion)
             {
                 return;
             }
