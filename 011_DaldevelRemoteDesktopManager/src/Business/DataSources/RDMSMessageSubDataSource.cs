@@ -226,13 +226,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return;
             }
 
-            try
-            {
-                DataSource.Client.DeleteSecureMessage(messageId.ToString());
-            }
-            catch (ApiException)
-            {
-            }
+            DataSource.Client.DeleteSecureMessage(messageId.ToString());
         }
 
         public override string GetAttachmentContent(string id, string password)
@@ -248,16 +242,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return Array.Empty<DataSourceMessage>();
             }
 
-            try
-            {
-                return GetSecureMessage();
-            }
-            catch (Exception)
-            {
-                // ignore
-            }
-
-            return Array.Empty<DataSourceMessage>();
+            return GetSecureMessage();
         }
 
 		public override void MarkUnreadMessage(DataSourceMessage message)
@@ -287,15 +272,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 return;
             }
 
-            try
-            {
-                SecureMessageSaveModel secureMessage = ConvertToSecureMessageSaveModel(message);
+            SecureMessageSaveModel secureMessage = ConvertToSecureMessageSaveModel(message);
 
-                DataSource.Client.SendSecureMessage(secureMessage);
-            }
-            catch (ApiException)
-            {
-            }
+            DataSource.Client.SendSecureMessage(secureMessage);
         }
 
 		public override void UpdateMessage(DataSourceMessage message)
