@@ -402,11 +402,11 @@ public class RDMSSecuritySubDataSource : SecuritySubDataSource
             }
             return SaveDataRowResult.Updated;
         }
-        // A duplicate login email shows an error but returns Updated, not Failed.
+        // A duplicate login email shows its own error and returns Failed.
         if (baseResultEntity.Result == SaveResult.DuplicateLoginEmail)
         {
             UIManager.ShowErrorMessage(MsgResources.UnableToSaveUserDuplicateLoginEmail);
-            return SaveDataRowResult.Updated;
+            return SaveDataRowResult.Failed;
         }
         UIManager.ShowErrorMessage(MsgResources.UnableToSaveTheUser, (string)baseResultEntity);
         return SaveDataRowResult.Failed;
