@@ -255,7 +255,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 });
 
                 // A null result from ExecuteAction gives null rather than an empty array.
-                return checkoutsData?.Data.Select(RDMSPamHelper.ConvertToPamCheckout).ToArray();
+                return checkoutsData?.Data.OrEmpty().Select(RDMSPamHelper.ConvertToPamCheckout).ToArray();
             }
         }
 
@@ -404,6 +404,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 {
                     return WebClient.GetConnectionFromHistory(connectionID, historyID);
                 });
+
+                if (connectionData == null)
+                    return null;
 
                 // The entry history holds the connection as a serialized string, so it must be
                 // deserialized into a Connection before use.
