@@ -90,7 +90,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             using (DebugStopwatchManager.Create(nameof(GetPamCheckoutForCredential), true, prefix: DEBUG_PREFIX))
             {
                 return ExecuteActionData(() => WebClient.GetPamCheckoutForCredential(pamAccountId))
-                    .Select(RDMSPamHelper.ConvertToPamCheckout).ToArray();
+                    .OrEmpty().Select(RDMSPamHelper.ConvertToPamCheckout).ToArray();
             }
         }
 
@@ -109,7 +109,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             using (DebugStopwatchManager.Create(nameof(GetPamCheckoutSummary), true, prefix: DEBUG_PREFIX))
             {
                 return ExecuteActionData(() => WebClient.GetPamCheckoutSummary(pamVaultId))
-                    .Select(RDMSPamHelper.ConvertToPamCheckout).ToArray();
+                    .OrEmpty().Select(RDMSPamHelper.ConvertToPamCheckout).ToArray();
             }
         }
 
