@@ -28,6 +28,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         #region Fields
 
         private IAmazonS3 amazonS3Client;
+        private bool lastSaveFailed;
 
         #endregion FIelds
 
@@ -143,7 +144,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         /// <summary>
         /// Read, modify and rewrite of the whole list; two clients saving at the same time can
-        /// overwrite each other's changes. Always returns true, even when the load or save failed.
+        /// overwrite each other's changes. Returns false when the save failed.
         /// </summary>
         public override bool DeleteConnection(Connection connection)
         {
@@ -159,13 +160,13 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             DoRemove(list, connection);
             this.Save(SerializationManager.SaveObjectToString(list.ToArray()));
 
-            return true;
+            return !this.lastSaveFailed;
         }
 
         public override Connection[] GetConnections(ConnectionEngine engine = null)
         {
-            // Load returns null or empty on failure or a missing object, and both give an empty
-            // array here.
+            // Load returns null or empty when no client is available or an error was handled,
+            // and both give an empty array here.
             var connections = this.Load();
 
             if (string.IsNullOrEmpty(connections))
@@ -197,7 +198,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             list.Add(connection);
             this.Save(SerializationManager.SaveObjectToString(list.ToArray()));
 
-            return true;
+            return !this.lastSaveFailed;
         }
 
         public override void SetDefaultSettings()
@@ -258,7 +259,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     }
 
                     amazonS3Client = new AmazonS3Client(this.AccessKeyId, this.SecretAccessKey, config);
-                    amazonS3Client.ListBucketsAsync().Wait();
+                    amazonS3Client.ListBucketsAsync().GetAwaiter().GetResult();
 
                     return amazonS3Client;
                 }
@@ -309,7 +310,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                         LogManager.LogDebug($"About to get '{this.KeyName}' from bucket '{this.BucketName}", DebugLevel.Application_NetworkTraffic);
                     }
 
-                    using (var response = amazonS3Client.GetObjectAsync(request).Result)
+                    using (var response = amazonS3Client.GetObjectAsync(request).GetAwaiter().GetResult())
                     {
                         using (var responseStream = response.ResponseStream)
                         {
@@ -336,7 +337,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
                 catch (Exception)
                 {
-                    return null;
+                    throw;
                 }
 
                 // Reached only after ManageAmazonS3Exception handled the error, for example a
@@ -398,14 +399,15 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         }
 
         /// <summary>
-        /// Errors are reported or logged but never thrown, so callers cannot tell whether the write
-        /// succeeded.
+        /// Errors are reported or logged but never thrown; a failed write is recorded in
+        /// lastSaveFailed.
         /// </summary>
         void Save(string content)
         {
             // GetService may return null; the resulting null reference is caught by the general
             // handler and logged.
             amazonS3Client = this.GetService();
+            this.lastSaveFailed = false;
 
             using (new WaitCursor())
             {
@@ -423,10 +425,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 }
                 catch (AmazonS3Exception ex)
                 {
+                    this.lastSaveFailed = true;
                     this.ManageAmazonS3Exception(ex, "writing an object");
                 }
                 catch (Exception ex)
                 {
+                    this.lastSaveFailed = true;
                     LogManager.LogSilentError(ex);
                 }
             }
