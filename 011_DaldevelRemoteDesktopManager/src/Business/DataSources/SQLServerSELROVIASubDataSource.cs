@@ -60,6 +60,6 @@ public class SQLServerSELROVIASubDataSource : SELROVIASubDataSource
             return [];
 
         // Do not execute if server is unavailable, to avoid calling server when using SELROVIA for offline.
-        return DataSource.IsOffline ? [] : Context.UserSettings.SELROVIAConnectionArray.OrderByDescending(c => c.Date).ToList();
+        return DataSource.IsOffline ? [] : (Context.UserSettings.SELROVIAConnectionArray ?? Array.Empty<SELROVIAConnection>()).OrderByDescending(c => c.Date).ToList();
     }
 }
