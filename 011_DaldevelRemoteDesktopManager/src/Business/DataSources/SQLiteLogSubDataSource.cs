@@ -470,7 +470,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             // from GetOpenedConnections and GetOpenedConnectionInfo.
             if (info.CloseMode != LogConnectionClosedMode.None)
             {
-                manualTime = info.StartDateTime;
+                manualTime = info.EndDateTime;
                 closeBy = SecurityManager.CurrentWindowsUserName;
             }
 
@@ -806,6 +806,7 @@ WHERE [ID] = ?", parameters);
                 this.DataSource.CreateParameter("@ConnectionName", DBNull.Value),
                 this.DataSource.CreateParameter("@ConnectionTypeName", DBNull.Value),
                 this.DataSource.CreateParameter("@ConnectionID", DBNull.Value),
+                this.DataSource.CreateParameter("@ConnectionUserName", DBNull.Value),
                 this.DataSource.CreateParameter("@StartDateTime", info.StartDateTime),
                 this.DataSource.CreateParameter("@EndDateTime", DBNull.Value),
                 this.DataSource.CreateParameter("@StartDateTimeUTC", info.StartDateTimeUtc),
@@ -813,7 +814,6 @@ WHERE [ID] = ?", parameters);
                 this.DataSource.CreateParameter("@GroupName", DBNull.Value),
                 this.DataSource.CreateParameter("@Comment", ToDBString(info.Comment)),
                 this.DataSource.CreateParameter("@LoggedUserName", ToDBString(this.DataSource.Context.User.CurrentLoggedUserName, 256)),
-                this.DataSource.CreateParameter("@ConnectionUserName", DBNull.Value),
                 this.DataSource.CreateParameter("@Prompt", DBNull.Value),
                 this.DataSource.CreateParameter("@TicketNumber", DBNull.Value),
                 this.DataSource.CreateParameter("@Cost", DBNull.Value),
