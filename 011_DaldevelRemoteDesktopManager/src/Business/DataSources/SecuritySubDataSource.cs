@@ -1177,7 +1177,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			}
 			else
 			{
-				serials.Where(s => s.Serial == item.Serial).ForEach(s =>
+				serials.Where(s => s.Serial == item.Serial).ToList().ForEach(s =>
 				{
 					changed = true;
 					serials.Remove(s);
