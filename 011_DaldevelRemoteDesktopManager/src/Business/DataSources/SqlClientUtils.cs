@@ -94,8 +94,8 @@ public static class SqlClientUtils
         var sb = new System.Text.StringBuilder();
         foreach (var keyValue in connectionString.Split(';'))
         {
-            if (keyValue.StartsWith("Database", StringComparison.OrdinalIgnoreCase)
-                || keyValue.StartsWith("Initial Catalog", StringComparison.OrdinalIgnoreCase))
+            if (keyValue.TrimStart().StartsWith("Database", StringComparison.OrdinalIgnoreCase)
+                || keyValue.TrimStart().StartsWith("Initial Catalog", StringComparison.OrdinalIgnoreCase))
             {
                 sb.Append($"Database={databaseName}");
             }
@@ -824,13 +824,12 @@ Order By Keyno", new IDbDataParameter[] { param }, false, connectionString);
             return false;
         }
 
-        // Sessions are killed from master, but the restore itself runs on the supplied connection
-        // string. If that string points at the target database, the restore fails because the
-        // database is in use.
+        // Sessions are killed from master, and the restore itself also runs on master, so this
+        // session does not hold the target database.
         var originalMasterConnectionString = ChangeConnectionStringDatabaseToMaster(connectionString);
         KillDatabaseConnections(databaseName, originalMasterConnectionString);
 
-        using var sqlConnection = CreateSqlConnection(connectionString);
+        using var sqlConnection = CreateSqlConnection(originalMasterConnectionString);
         sqlConnection.Open();
 
         try
