@@ -317,7 +317,7 @@ public class XmlConnectionDataSource : BaseXmlConnectionDataSource
     {
         string strXml;
 
-        string ext = Path.GetExtension(FullFileName);
+        string ext = Path.GetExtension(FullFileName.ToLower());
         if (ext == ".rts" || ext == ".rtsx" || ext == ".rtsz")
         {
             return this.LoadDataRoyalTS();
@@ -446,7 +446,7 @@ public class XmlConnectionDataSource : BaseXmlConnectionDataSource
     {
         // Imported formats are always read-only, and their cache size stays untouched.
         IsReadOnly = true;
-        switch (Path.GetExtension(FullFileName))
+        switch (Path.GetExtension(FullFileName.ToLower()))
         {
             case ".rts":
                 return RoyalTSImporter.Import(FullFileName);
