@@ -153,7 +153,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
-                return ".pptx";
+                return ".rdd";
             }
         }
     }
