@@ -78,9 +78,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities.Database
             this.CreatedByLoggedUserName = row.GetValueEx<string>("CreatedByLoggedUserName");
             this.CreatedByUserName = row.GetValueEx<string>("CreatedByUserName");
             this.CreationDate = row.GetValueEx<DateTime>("CreationDate");
-            // Read as a non-nullable DateTime, so a missing value comes back as whatever
-            // GetValueEx yields, not null.
-            this.ModifiedDate = row.GetValueEx<DateTime>("ModifiedDate");
+            // A missing value stays null, so an unmodified setting has no modified date.
+            this.ModifiedDate = row.GetValueEx<DateTime?>("ModifiedDate");
             this.ModifiedLoggedUserName = row.GetValueEx<string>("ModifiedLoggedUserName");
             this.ModifiedUserName = row.GetValueEx<string>("ModifiedUserName");
             // CacheID, SettingType and UserID are not read here and keep their defaults after a
