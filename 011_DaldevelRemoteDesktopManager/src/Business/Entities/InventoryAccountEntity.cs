@@ -95,7 +95,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
       Domain = ListUtils.GetValue<string>(row, "Domain");
       // Stored values are UTC and are converted to local time when loaded; FromSource converts the
       // other way.
-      InstallDateTime = DateUtils.ConvertUtcToLocalTime((DateTime?)ListUtils.GetValue<DateTime>(row, "InstallDateTime"));
+      InstallDateTime = DateUtils.ConvertUtcToLocalTime(ListUtils.GetValue<DateTime?>(row, "InstallDateTime"));
       LocalAccount = ListUtils.GetValue<bool>(row, "LocalAccount", false);
       Name = ListUtils.GetValue<string>(row, "Name");
       SID = ListUtils.GetValue<string>(row, "SID");
