@@ -44,6 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 			ScanID = DataHelper.GetGuid(row, "ScanID");
 			BankLabel = DataHelper.GetString(row, "BankLabel");
 			Capacity = DataHelper.GetString(row, "Capacity");
+			Description = DataHelper.GetString(row, "Description");
 			DeviceLocator = DataHelper.GetString(row, "DeviceLocator");
 			FormFactor = DataHelper.GetInt32(row, "FormFactor", 0);
 			InterleaveDataDepth = DataHelper.GetInt32(row, "InterleaveDataDepth", 0);
