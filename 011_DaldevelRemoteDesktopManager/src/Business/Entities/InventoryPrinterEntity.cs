@@ -87,6 +87,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             Availability = (int) row.GetDBValue("Availability", 0);
             AveragePagesPerMinute = (int) row.GetDBValue("AveragePagesPerMinute", 0);
             Caption = (string) row.GetDBValue("Caption", string.Empty);
+            Comment = (string) row.GetDBValue("Comment", string.Empty);
             ConfigManagerErrorCode = (int) row.GetDBValue("ConfigManagerErrorCode", 0);
             ConfigManagerUserConfig = (string) row.GetDBValue("ConfigManagerUserConfig", string.Empty);
             CreationClassName = (string) row.GetDBValue("CreationClassName", string.Empty);
