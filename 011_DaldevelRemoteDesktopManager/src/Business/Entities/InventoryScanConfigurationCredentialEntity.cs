@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
         public string Password { get; set; }
         [DefaultValue(0)]
         public int PriorityLevel { get; set; }
-        public string TableName { get { return "InventoryScanConfiguration"; } }
+        public string TableName { get { return "InventoryScanConfigurationCredential"; } }
         [DefaultValue("")]
         public string Username { get; set; }
 
@@ -102,7 +102,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             
             Domain = row.GetString("Domain");
             
-            ModifiedDate = DateUtils.ConvertUtcToLocalTime(row.GetDateTime("ModifiedDate")).Value;
+            ModifiedDate = DateUtils.ConvertUtcToLocalTime(row.GetDateTime("ModifiedDate"));
             
             ModifiedLoggedUsername = row.GetString("ModifiedLoggedUsername");
             
