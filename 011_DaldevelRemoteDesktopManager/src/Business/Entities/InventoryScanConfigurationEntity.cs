@@ -119,7 +119,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 			
 			FrequencyUnit = row.GetInt("FrequencyUnit", 0);
 			
-			ModifiedDate = DateUtils.ConvertUtcToLocalTime(row.GetDateTime("ModifiedDate")).Value;
+			ModifiedDate = DateUtils.ConvertUtcToLocalTime(row.GetDateTime("ModifiedDate"));
 			
 			ModifiedLoggedUsername = row.GetString("ModifiedLoggedUsername");
 			
