@@ -30,8 +30,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 		{
 			get
 			{
-				// This is the same table name the video adapter entity returns.
-				return "InventoryVideoAdapter"; //NOCONSTLOCCHK
+				// Installed drivers are stored in their own table, linked to the adapter by InventoryVideoAdapterID.
+				return "InventoryVideoInstalledDriver"; //NOCONSTLOCCHK
 			}
 		}
 
