@@ -319,9 +319,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             var clone = MemberwiseClone() as RDMOConnectionMetaData;
             if (clone == null)
                 return null;
-            // Security is replaced with its own copy so the clone does not share it; the
-            // permissions list and browser extension data stay shared with the original.
+            // Security and the permissions list are replaced with their own copies so the clone
+            // does not share them; browser extension data stays shared with the original.
             clone.Security = Security.Clone();
+            if (permissions != null)
+                clone.permissions = new List<DataSourcePermission>(permissions);
             return clone;
         }
 
