@@ -851,6 +851,15 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
             AllowConnectionLogs = true;
             AllowConnectionStates = true;
             AllowAttachments = true;
+            AllowAccessAndroidPVM = true;
+            AllowAccessAndroidRDM = true;
+            AllowAccessIOSPVM = true;
+            AllowAccessIOSRDM = true;
+            AllowAccessMacPVM = true;
+            AllowAccessMacRDM = true;
+            AllowAccessWindowsPVM = true;
+            AllowAccessWindowsRDM = true;
+            AllowDatabaseCleanUp = true;
             SecurityProviderName = string.Empty;
             SecurityProviderSettings = string.Empty;
             ConnectionUnsafePassword = string.Empty;
