@@ -51,6 +51,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 			ClientPlatform = string.Empty;
 			ClientVersion = string.Empty;
 			IsPartial = false;
+			LocalMachineName = string.Empty;
+			LocalUserName = string.Empty;
+			LoginName = string.Empty;
 			PublicIPAddress = string.Empty;
 			RepositoryID = null;
 			SafeSessionKey = string.Empty;
