@@ -162,12 +162,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 				return;
 			}
 
-			// Without an ID column, the UserID column value becomes ID and UserID gets a fresh
+			// Without an ID column, the UserID column value becomes UserID and ID gets a fresh
 			// Guid. new Guid throws if that value is empty or not a Guid.
 			if (!row.Table.Columns.Contains("ID"))
 			{
-				this.UserID = Guid.NewGuid();
-				this.ID = new Guid(row.TryGetString("UserID"));
+				this.UserID = new Guid(row.TryGetString("UserID"));
+				this.ID = Guid.NewGuid();
 				return;
 			}
 
@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Entities
 			// Empty strings become null rather than reaching new Guid, which would throw on them.
 			Guid? id = (string.IsNullOrEmpty(strID)) ? (Guid?)null : new Guid(strID);
 
-			String strUserID = row.TryGetString("ID");
+			String strUserID = row.TryGetString("UserID");
 			Guid? userID = (string.IsNullOrEmpty(strUserID)) ? (Guid?)null : new Guid(strUserID);
 
 			String strUserFKID = row.TryGetString("UserID");
