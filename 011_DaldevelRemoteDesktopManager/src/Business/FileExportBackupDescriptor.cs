@@ -277,7 +277,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (!Directory.Exists(directory))
             {
-                return Array.Empty<Lazy<BackupHistory>>();
+                return result.ToArray();
             }
 
             var directoryInfo = new DirectoryInfo(directory);
@@ -296,10 +296,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (!Directory.Exists(directory))
             {
-                return Array.Empty<FileBackupHistory>();
+                return result.ToArray();
             }
 
-            FileBackupHistory[] dataSourceBackups = Directory.GetFiles(directory, $"*{BackupExtension}", SearchOption.AllDirectories).Select(GetBackupHistoryFromFile).ToArray();
+            FileBackupHistory[] dataSourceBackups = Directory.GetFiles(directory, $"*{BackupExtension}", SearchOption.AllDirectories).Where(file => !result.Any(history => string.Equals(Path.GetFullPath(history.Path), Path.GetFullPath(file), StringComparison.OrdinalIgnoreCase))).Select(GetBackupHistoryFromFile).Where(history => history != null).ToArray();
 
             result.AddRange(dataSourceBackups);
 
@@ -558,7 +558,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return false;
             }
 
-            string directory = GetDirectoryName(dataSource.BackupDirectory);
+            string directory = GetDirectoryName(dataSource.BackupDirectory, true);
             string file = GetFileName(dataSource.BackupFileName, true);
 
             if (!Directory.Exists(directory))
