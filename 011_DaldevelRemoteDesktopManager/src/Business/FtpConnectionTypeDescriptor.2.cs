@@ -380,9 +380,15 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
             }
 
-            // Only Port is written, in every sub-mode. In the SCP sub-mode, GetHostPort reads
-            // ScpPort instead.
-            connection.Ftp.Port = port;
+            // Only the built-in SCP sub-mode writes ScpPort. Every other sub-mode writes Port.
+            if (connection.SubMode != SubModeNativeSCPIndex)
+            {
+                connection.Ftp.Port = port;
+            }
+            else
+            {
+                connection.Ftp.ScpPort = port;
+            }
         }
 
         /// <summary>Sets the host user name.</summary>
