@@ -345,9 +345,16 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
             }
 
-            // Writes Ftp.Port in every sub-mode, and ScpPort is not changed. A negative port is
+            // SCP writes ScpPort, and every other sub-mode writes Ftp.Port. A negative port is
             // ignored.
-            connection.Ftp.Port = port;
+            if (connection.SubMode == SubModeNativeSCPIndex)
+            {
+                connection.Ftp.ScpPort = port;
+            }
+            else
+            {
+                connection.Ftp.Port = port;
+            }
         }
 
         public override void SetHostUserName(Connection connection, string userName)
