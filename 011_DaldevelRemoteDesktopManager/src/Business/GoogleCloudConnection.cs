@@ -186,6 +186,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             base.CleanPasswords();
             UserName = string.Empty;
             SafeRefreshToken = string.Empty;
+            SafePassword = string.Empty;
+            SafeProxyPassword = string.Empty;
+            SafeRefreshTokenAndroid = string.Empty;
         }
         /// <summary>
         /// MemberwiseClone copies references, so the copy shares any reference-type members with
