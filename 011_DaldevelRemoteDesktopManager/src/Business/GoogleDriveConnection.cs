@@ -186,13 +186,14 @@ namespace Daldevel.RemoteDesktopManager.Business
         [DefaultValue(0)]
         public int VerboseLevel { get; set; }
         /// <summary>
-        /// After the base cleanup this also clears the user name and the stored refresh token.
+        /// After the base cleanup this also clears the user name and the stored refresh tokens.
         /// </summary>
         public override void CleanPasswords()
         {
             base.CleanPasswords();
             UserName = string.Empty;
             SafeRefreshToken = string.Empty;
+            SafeRefreshTokenAndroid = string.Empty;
         }
         /// <summary>
         /// MemberwiseClone copies references, so the copy shares any reference-type members with
