@@ -902,6 +902,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                 entryId = StringUtils.FromHexString(entryId).ToString();
                 var connection = EngineCurrencyManager.DataSourceEngine.FindConnection(entryId);
 
+                // Private vault entries are looked up under the same condition that lets
+                // SearchEntries list them.
+                if (connection == null && !OptionManager.Options.DisableHttpLinkerPrivateVault && PrivateConnectionManager.IsSupported())
+                {
+                    connection = EngineCurrencyManager.PrivateVaultEngine.FindConnection(entryId);
+                }
+
                 // An unknown id yields an empty entries array rather than an error status.
                 if (connection == null)
                 {
@@ -1748,6 +1755,8 @@ namespace Daldevel.RemoteDesktopManager.Business
                     listener.Start();
 
                     LogManager.LogDebug($"HttpListener listing at {listener.Prefixes.FirstOrDefault()}", DebugLevel.BrowserExtension);
+
+                    stopped = false;
 
                     httpThread = new Thread(Run)
                     {
