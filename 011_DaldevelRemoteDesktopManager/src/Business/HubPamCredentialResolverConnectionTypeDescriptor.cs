@@ -56,10 +56,13 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             try
             {
-                HttpClient httpClient = new HttpClient();
-                HubClient hubClient = new HubClient(credentialsConnection.DaldevelHubServer, httpClient);
-                // The server configuration is fetched first because sign-in needs it.
-                ServerConfiguration serverConfiguration = hubClient.GetServerConfiguration();
+                ServerConfiguration serverConfiguration;
+                using (HttpClient httpClient = new HttpClient())
+                {
+                    HubClient hubClient = new HubClient(credentialsConnection.DaldevelHubServer, httpClient);
+                    // The server configuration is fetched first because sign-in needs it.
+                    serverConfiguration = hubClient.GetServerConfiguration();
+                }
 
                 HubCredentialWebAuthentication authentication = new HubCredentialWebAuthentication(
                     credentialsConnection.DaldevelHubServer,
