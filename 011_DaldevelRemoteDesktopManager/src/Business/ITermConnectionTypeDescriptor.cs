@@ -71,12 +71,12 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// Rebuilds the Url from the current host with the new port and passes it through SetHost,
-        /// which trims the port again, so the port set here does not survive in the Url.
+        /// Rebuilds the Url from the current host with the new port and passes it through SetHostWithPort,
+        /// which keeps the port in the Url.
         /// </summary>
         public override void SetHostPort(Connection connection, int port)
         {
-            SetHost(connection, ConnectionBusinessHelper.BuildHost(ConnectionBusinessHelper.TrimPort(connection.Url), port));
+            SetHostWithPort(connection, ConnectionBusinessHelper.BuildHost(ConnectionBusinessHelper.TrimPort(connection.Url), port));
         }
 
         public override void SetHostUserName(Connection connection, string userName)
