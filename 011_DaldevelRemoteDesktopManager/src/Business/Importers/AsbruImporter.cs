@@ -138,10 +138,33 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                 {
                     if (IsEncrypted)
                     {
-                        // Decryption happens after conversion and covers only the host password
-                        // and the key passphrase. Proxy and jump passwords are copied as stored.
+                        // Decryption happens after conversion and covers the host password, the
+                        // key passphrase and the proxy and jump passwords.
                         cnx.HostPassword = AsbruDecryptor.DecryptHex(cnx.HostPassword);
                         cnx.Terminal.PrivateKeyPassPhrase = AsbruDecryptor.DecryptHex(cnx.Terminal.PrivateKeyPassPhrase);
+                        if (!string.IsNullOrEmpty(asbruConnection.ProxyHost))
+                        {
+                            if (cnx.ConnectionType == ConnectionType.SSHShell)
+                            {
+                                cnx.Terminal.ProxyPassword = AsbruDecryptor.DecryptHex(cnx.Terminal.ProxyPassword);
+                            }
+                            else
+                            {
+                                cnx.ProxyTunnel.Password = AsbruDecryptor.DecryptHex(cnx.ProxyTunnel.Password);
+                            }
+                        }
+
+                        if (!string.IsNullOrEmpty(asbruConnection.JumpHost))
+                        {
+                            if (cnx.ConnectionType is ConnectionType.SSHShell or ConnectionType.Telnet)
+                            {
+                                cnx.Terminal.SSHGateways[0].Password = AsbruDecryptor.DecryptHex(cnx.Terminal.SSHGateways[0].Password);
+                            }
+                            else if (cnx.ConnectionType is ConnectionType.SFTP)
+                            {
+                                cnx.Ftp.SSHGateways[0].Password = AsbruDecryptor.DecryptHex(cnx.Ftp.SSHGateways[0].Password);
+                            }
+                        }
                     }
 
                     if (!string.IsNullOrEmpty(group))
@@ -335,7 +358,9 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                                 // This reads the single character after "-LowColourLevel " in the
                                 // raw Options string. The level is a separate token, so the split
                                 // array cannot be used. E.g. "-LowColourLevel 1" gives 64 colours.
-                                if (int.TryParse(Options.AsSpan(Options.IndexOf(colorLookup) + colorLookup.Length, 1), out value))
+                                var colorIndex = Options.IndexOf(colorLookup);
+                                if (colorIndex >= 0 && colorIndex + colorLookup.Length < Options.Length &&
+                                    int.TryParse(Options.AsSpan(colorIndex + colorLookup.Length, 1), out value))
                                 {
                                     vncColorDepth = value switch
                                     {
