@@ -174,9 +174,10 @@ public class GenericLoginCsvImporter : CsvPasswordImporter
             name = Names.Any(x => x.Contains(strFind)) ? header : name;
             // "name" is a substring of "username" and "user name", so without this check a plain
             // Name column would become the user name.
-            username = UserNames.Any(x => x.Contains(strFind)) && header.ToLower() != "name" ? header : username;
+            username = UserNames.Any(x => x.Contains(strFind)) && header.ToLower() != "name" &&
+                       !hostAndUrls.Contains(strFind) ? header : username;
             domain = Domains.Any(x => x.Contains(strFind)) ? header : domain;
-            password = Passwords.Any(x => x.Contains(strFind)) ? header : password;
+            password = Passwords.Any(x => x.Contains(strFind)) && !hostAndUrls.Contains(strFind) ? header : password;
             // The same guard applies because "name" is contained in "machinename" and "machine
             // name".
             host = hostAndUrls.Any(x => x.Contains(strFind)) && header.ToLower() != "name" ? header : host;
@@ -318,8 +319,8 @@ public class GenericLoginCsvImporter : CsvPasswordImporter
             return DescriptionField;
         }
 
-        // GetMapping has no case for HostField, so a header that maps to Host sets none of its
-        // fields.
+        // GetMapping treats HostField like UrlField, so a header that maps to Host sets the URL
+        // field.
         if (Array.IndexOf(Hosts, strNameLower) >= 0)
         {
             return HostField;
@@ -374,6 +375,7 @@ public class GenericLoginCsvImporter : CsvPasswordImporter
                         nameField = AssignHeaderIfNotFuzzyOrByFuzzyIfEmpty(nameField, s, isFuzzyMatch);
                         break;
                     case UrlField:
+                    case HostField:
                         urlField = AssignHeaderIfNotFuzzyOrByFuzzyIfEmpty(urlField, s, isFuzzyMatch);
                         break;
                     case UserNameField:
