@@ -268,7 +268,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                     case "notes":
                         if (fieldsToSynchronize.Any(f => f?.Field == SyncFieldName.Description && f.Enabled))
                         {
-                            newConnection.Description = value;
+                            newConnection.Description = string.IsNullOrEmpty(newConnection.Description) ? value : string.IsNullOrEmpty(value) ? newConnection.Description : value + Environment.NewLine + newConnection.Description;
                         }
                         break;
                     case "url":
