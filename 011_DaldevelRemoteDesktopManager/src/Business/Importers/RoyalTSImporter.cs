@@ -78,7 +78,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             result.Url = connectionTS.Host;
             // The standard RDP port is left out of the URL. For example, host "srv" with port
             // "3390" becomes "srv:3390".
-            if (connectionTS.RdpPort != "3389")
+            if (!string.IsNullOrEmpty(connectionTS.RdpPort) && connectionTS.RdpPort != "3389")
             {
                 result.Url = result.Url + ":" + connectionTS.RdpPort;
             }
