@@ -353,11 +353,11 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             // was created with.
             if (sshConnection.IsTelnetConnection.ToBool())
             {
-                connection.ConnectionType = ConnectionType.SSHShell;
+                connection.ConnectionType = ConnectionType.Telnet;
             }
             else
             {
-                connection.ConnectionType = ConnectionType.SSHChain;
+                connection.ConnectionType = ConnectionType.SSHShell;
             }
 
             connection.Name = sshConnection.Name;
