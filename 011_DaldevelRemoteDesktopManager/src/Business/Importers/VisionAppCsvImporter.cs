@@ -105,7 +105,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
 			{
 				// Rows with fewer than 11 values are skipped, since indexes up to 10 are read
 				// below.
-				if (row.Values.Count() < 11)
+				if (row.Values.Count() < 11 || row.Values.Count() > 12)
 				{
 					continue;
 				}
@@ -121,8 +121,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
 				visionAppConnection.IpAddress = row.Values[8];
 
 				// An 11-value row has no MAC column, so protocol and folder move one place left. A
-				// row with more than 12 values sets neither, leaves Protocol null and fails in
-				// ConvertToConnection.
+				// row with more than 12 values was skipped above.
 				if (row.Values.Count() == 11)
 				{
 					visionAppConnection.Protocol = row.Values[9];
