@@ -91,6 +91,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             if (connection == null) return;
             this.SetHost(connection, connection.Intel.Host.TrimPort().BuildHost(port));
+            connection.Intel.Port = port;
         }
 
         public override void SetHostUserName(Connection connection, string userName)
