@@ -103,9 +103,13 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 try
                                 {
                                     // A value such as "host:3389" may parse as a URI with "host"
-                                    // as its scheme, so the catch only covers strings that cannot
-                                    // be parsed at all.
+                                    // as its scheme and no host, so it is parsed again with a tcp
+                                    // scheme; the catch covers strings that cannot be parsed at all.
                                     uri = new Uri(this.primaryDestination);
+                                    if (string.IsNullOrEmpty(uri.Host))
+                                    {
+                                        uri = new Uri("tcp://" + this.primaryDestination);
+                                    }
                                 }
                                 catch (UriFormatException)
                                 {
