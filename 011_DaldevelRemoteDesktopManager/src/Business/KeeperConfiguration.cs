@@ -58,7 +58,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             get
             {
                 var list = new List<KeeperJsonServerConfiguration>();
-                foreach (var item in Servers)
+                foreach (var item in Servers ?? Enumerable.Empty<IServerConfiguration>())
                 {
                     list.Add(item as KeeperJsonServerConfiguration);
                 }
@@ -94,7 +94,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             get
             {
                 var list = new List<KeeperJsonUserConfiguration>();
-                foreach (var item in Users)
+                foreach (var item in Users ?? Enumerable.Empty<IUserConfiguration>())
                 {
                     list.Add(item as KeeperJsonUserConfiguration);
                 }
