@@ -168,7 +168,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             autoFillInfo.PasswordControlId = "input-pwd";
             autoFillInfo.AutoSubmit = !this.DisableAutoSubmit;
 
-            if (cn.LogMeIn.WebBrowserApplication == WebBrowserApplication.GoogleChrome)
+            if (cn != null && cn.LogMeIn.WebBrowserApplication == WebBrowserApplication.GoogleChrome)
             {
                 autoFillInfo.SubmitControlId = "input-signin";
             }
