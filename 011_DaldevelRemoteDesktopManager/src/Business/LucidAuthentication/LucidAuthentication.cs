@@ -220,6 +220,11 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
                         }
                         catch (Exception e)
                         {
+                            if (!AuthenticationCancelled)
+                            {
+                                DeviceTimeoutHit = true;
+                            }
+
                             ThreadManager.Invoke(() =>
                             {
                                 LogManager.LogSilentError(e.Message);
@@ -409,15 +414,16 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
 
                     var endpoints = GetEndpoints(useStaging, proxy);
 
-                    var client = GetClient(proxy);
-
-                    var resp = client.GetUserInfoAsync(new UserInfoRequest()
+                    using (var client = GetClient(proxy))
                     {
-                        Address = endpoints.UserInfoEndpoint,
-                        Token = token,
-                    });
+                        var resp = client.GetUserInfoAsync(new UserInfoRequest()
+                        {
+                            Address = endpoints.UserInfoEndpoint,
+                            Token = token,
+                        });
 
-                    return resp.Result;
+                        return resp.Result;
+                    }
                 }
                 catch (Exception ex)
                 {
