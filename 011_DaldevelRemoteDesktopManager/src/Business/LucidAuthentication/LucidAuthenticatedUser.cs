@@ -146,7 +146,7 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
 					}
 					else if (!string.IsNullOrEmpty(refreshTokenResult.AccessToken))
 					{
-						var claims = UserClaims.FromIdentityToken(refreshTokenResult.AccessToken, clientId, endpoints);
+						var claims = UserClaims.FromIdentityToken(refreshTokenResult.AccessToken, null, endpoints);
 						this.RefreshSSOStatusFromClaims(claims);
 					}
 

@@ -54,7 +54,8 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
                 NameClaimType = JwtClaimTypes.Name,
                 RoleClaimType = JwtClaimTypes.Role,
                 ClockSkew = TimeSpan.FromMinutes(5),
-                ValidateAudience = false
+                // An access token is read without a client id: its audience need not be this client.
+                ValidateAudience = clientId != null
             };
 
             JwtSecurityToken jwtToken;
