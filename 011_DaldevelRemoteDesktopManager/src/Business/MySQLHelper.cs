@@ -205,7 +205,7 @@ order by CONSTRAINT_NAME, ORDINAL_POSITION;
                 connection.Dispose();
             } while ((currentRetryCount < retryCount) && ((dataSource == null) || !dataSource.ConnectViaSSH));
 
-            return connection;
+            return null;
         }
 
         /// <summary>
@@ -382,6 +382,7 @@ order by CONSTRAINT_NAME, ORDINAL_POSITION;
             {
                 try
                 {
+                    statement.Dispose();
                     statement = new MySqlDataAdapter(MYSQL_SCHEMA_DUMP.Replace("{DatabaseInfo}", "databaseinfo"), connection);
                     statement.Fill(reader);
                 }
@@ -391,6 +392,9 @@ order by CONSTRAINT_NAME, ORDINAL_POSITION;
                 }
             }
 
+            statement.Dispose();
+            connection?.Dispose();
+
             var databaseVersion = string.Empty;
             var databaseName = string.Empty;
             var databaseServerName = string.Empty;
@@ -399,7 +403,7 @@ order by CONSTRAINT_NAME, ORDINAL_POSITION;
             var databaseServerVersion = string.Empty;
             // The first result set has at most one row; positions 0 to 5 follow the order of its
             // SELECT list.
-            if (reader.Tables[0].Rows.Count > 0)
+            if (reader.Tables.Count > 0 && reader.Tables[0].Rows.Count > 0)
             {
                 DataRow row = reader.Tables[0].Rows[0];
                 databaseVersion = GetValue(row, 0);
