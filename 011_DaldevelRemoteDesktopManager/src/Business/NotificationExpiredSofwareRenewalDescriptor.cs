@@ -68,7 +68,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             foreach (var conn in connections)
             {
-                if (conn is null || !conn.HasDataEntry)
+                if (conn is null)
                 {
                     continue;
                 }
@@ -77,7 +77,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 // The expired state comes from the connection's own flag. It is tested before the
                 // warning so one entry never gets both.
-                if (conn.IsExpiredSoftwareRenewal)
+                if (conn.HasDataEntry && conn.IsExpiredSoftwareRenewal)
                 {
                     ni = CreateNotificationInfo(MsgResources.NotiticationExpiredRenewal, NotificationInfoType.Expiration, NotificationInfoLevel.Error, SvgNames.Software);
                 }
@@ -97,8 +97,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
 
                 // Legacy children are checked after their parent, so the parent's notice comes
-                // first. Because of the skip at the top, children of an entry without a data entry
-                // are never visited.
+                // first. Children of an entry without a data entry are visited as well.
                 if (conn.HasChildrenLegacy)
                 {
                     this.Process(conn.Children, destination, result);
