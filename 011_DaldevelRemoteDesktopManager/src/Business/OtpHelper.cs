@@ -333,7 +333,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                                 return null;
                             }
 
-                            return SelectUserVaultCredential(EngineCurrencyManager.DataSourceEngine.OTPCredentials);
+                            return SelectCredential(EngineCurrencyManager.DataSourceEngine.OTPCredentials);
                         }
                         else
                         {
@@ -990,6 +990,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         // Google Authenticator will not recognize it correctly
         private static string? ScrubAccountName(string? identity)
         {
+            if (identity == null)
+            {
+                return null;
+            }
+
             // A trailing backslash leaves an empty name. For example, "CORP\" becomes "".
             int lastSlashIndex = identity!.LastIndexOf('\\');
             if (lastSlashIndex >= 0 && lastSlashIndex < identity.Length)
