@@ -24,7 +24,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             LogManager.LogDebug(string.Format(DEBUG_LINE, "GetAuthenticationToken called"));
             var authUrl = string.Format("/api/auth?key={0}&secret={1}&app={2}",
-                key, secret, "YOUR_APP_ID");
+                WebUtility.UrlEncode(key), WebUtility.UrlEncode(secret), "YOUR_APP_ID");
             var webRequest = (HttpWebRequest)WebRequest.Create(CombineWebPath(url, authUrl));
             webRequest.Method = "GET";
             string result;
@@ -184,9 +184,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             var credentialTypesResult = GetCredentialTypes(url, token);
 
-            if (!credentialTypesResult.Response)
+            if (credentialTypesResult == null || !credentialTypesResult.Response)
             {
-                passwordsResult.Message = parsedResult["errors"]?[0]?["error_text"]?.Value<string>() ?? MsgResources.AnErrorOccured;
+                passwordsResult.Message = credentialTypesResult?.Message ?? MsgResources.AnErrorOccured;
                 return passwordsResult;
             }
             passPortalCredentials.Clear();
