@@ -141,8 +141,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             try
             {
-                // Reuse the result of an earlier request_user on this instance; only
-                // SetOrganizationPassphrase replaces it.
+                // Reuse the result of an earlier request_user on this instance;
+                // SetOrganizationPassphrase replaces it and a failed auth or password view clears it.
                 if (this.requestUserResultCache == null)
                 {
                     requestUserResultCache = PassPortalHelper.RequestUser(this.Url, Username, Password, OrganizationPassphrase, DuoMFABypassCode);
@@ -166,6 +166,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     UIService.ShowErrorMessage(authResult.Message);
                     userResultCache.Remove(this.Username);
+                    this.requestUserResultCache = null;
                     return null;
                 }
 
@@ -176,6 +177,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     UIService.ShowErrorMessage(passwordresult.Message);
                     userResultCache.Remove(this.Username);
+                    this.requestUserResultCache = null;
                     return null;
                 }
 
