@@ -348,6 +348,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             _passwordStrength = null;
             _passwordApearance = null;
             _passwordRetrieved = false;
+            _pwnedPassword = null;
         }
 
         #endregion
