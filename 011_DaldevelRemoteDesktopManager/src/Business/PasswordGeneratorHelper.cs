@@ -325,9 +325,19 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 // The filler is drawn from the full configured set, not from the last class set.
                 charset = passwordConfiguration.BuildCharSet();
+                if (noRepeatingCharacters)
+                {
+                    charset.Remove(new string(temporaryCharacterList.ToArray()));
+                }
                 for (int i = 0; i < passwordConfiguration.Length - passwordConfiguration.RequiredChars; i++)
                 {
                     temporaryCharacterList.Add(GetRandomChar(noRepeatingCharacters, charset));
+                }
+
+                // A class or filler set that ran out yields '\0'; as in the other path, null is returned.
+                if (temporaryCharacterList.Contains('\0'))
+                {
+                    return null;
                 }
 
                 char[] temporaryPassword = temporaryCharacterList.ToArray();
@@ -532,7 +542,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                             // For example, "ab{0}c" becomes "ac".
                             password = password.Remove(indexOpenBracket - 1, 1);
                         }
-                        else
+                        else if (characterCount > 0)
                         {
                             // The character before the braces already appears once, so count-1
                             // more copies are inserted. For example, "ab{3}c" first becomes "abc"
