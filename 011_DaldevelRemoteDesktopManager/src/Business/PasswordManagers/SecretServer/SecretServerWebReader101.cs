@@ -43,7 +43,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
 
             // A URL containing "secretserver.com" leaves the reader with no service and no
             // sign-in, so every reader returns its empty value.
-            if (credentialConnection.SecretServerWebUrl.ToLower().Contains("secretserver.com"))
+            if (!string.IsNullOrEmpty(credentialConnection.SecretServerWebUrl) && credentialConnection.SecretServerWebUrl.ToLower().Contains("secretserver.com"))
             {
                 this.SsAuth = null;
                 return;
