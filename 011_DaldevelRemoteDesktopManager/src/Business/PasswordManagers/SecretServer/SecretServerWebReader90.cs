@@ -27,7 +27,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
 
             // The URL is lowercased only for the host check. The service itself gets the URL
             // exactly as configured.
-            var serverUrl = credentialConnection.SecretServerWebUrl.ToLower();
+            var serverUrl = (credentialConnection.SecretServerWebUrl ?? string.Empty).ToLower();
             // For this host no service is created and no sign-in is tried, so the reader stays
             // disconnected and every lookup returns its empty value.
             if (serverUrl.Contains("cs.sysaza.com"))
@@ -441,6 +441,9 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
 
             var result = this.service.SearchSecrets(this.serverToken.Token, string.Empty, false, true);
 
+            if (result.SecretSummaries == null)
+                return null;
+
             // An exact name match, ignoring case, is preferred. Only when none exists is the first
             // secret whose name contains the text used.
             foreach (var ss in result.SecretSummaries)
@@ -472,6 +475,9 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 return string.Empty;
 
             var result = this.service.SearchSecrets(this.serverToken.Token, string.Empty, false, true);
+
+            if (result.SecretSummaries == null)
+                return string.Empty;
 
             foreach (var secret in result.SecretSummaries)
             {
@@ -529,6 +535,9 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 return string.Empty;
 
             var result = this.service.SearchSecrets(this.serverToken.Token, string.Empty, false, true);
+
+            if (result.SecretSummaries == null)
+                return string.Empty;
 
             foreach (var secret in result.SecretSummaries)
             {
@@ -593,6 +602,9 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 return false;
 
             var result = this.service.SearchSecrets(this.serverToken.Token, string.Empty, false, true);
+
+            if (result.SecretSummaries == null)
+                return false;
 
             foreach (var secret in result.SecretSummaries)
             {
