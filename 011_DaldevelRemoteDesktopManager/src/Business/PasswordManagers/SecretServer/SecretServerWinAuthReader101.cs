@@ -212,10 +212,10 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
             }
 
             // Rewrites each Folder.Name into a path by prefixing ancestor names, e.g. "A", "B"
-            // under A, "C" under B becomes "A\B\C". Because names are changed in place, a folder
-            // handled after its parent picks up the parent's already-prefixed name, so the result
-            // depends on folder order. The walk stops at a negative parent id or an unknown
-            // parent.
+            // under A, "C" under B becomes "A\B\C". Ancestor names are read from a copy taken
+            // before any rewrite, so the result does not depend on folder order. The walk stops
+            // at a negative parent id or an unknown parent.
+            var originalNames = folderDic.ToDictionary(f => f.Key, f => f.Value.Name);
             foreach (var folder in folderResult.Folders)
             {
                 var parent = folder.ParentFolderId;
@@ -224,7 +224,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                     if (folderDic.ContainsKey(parent))
                     {
                         var relatedFolder = folderDic[parent];
-                        folder.Name = relatedFolder.Name + Path.DirectorySeparatorChar + folder.Name;
+                        folder.Name = originalNames[parent] + Path.DirectorySeparatorChar + folder.Name;
                         parent = relatedFolder.ParentFolderId;
                     }
                     else
