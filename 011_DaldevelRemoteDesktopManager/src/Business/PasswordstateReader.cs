@@ -293,7 +293,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             try
             {
-                var response = (HttpWebResponse)request.GetResponse();
+                using var response = (HttpWebResponse)request.GetResponse();
 
                 // GetResponse throws for error statuses, so those land in the catch. Any other
                 // non-OK status falls through to the empty result.
