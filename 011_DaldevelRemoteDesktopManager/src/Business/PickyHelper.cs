@@ -67,7 +67,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 // A null or empty password both parse as an unprotected bundle, so an empty
                 // password can't be told apart from none.
-                using var pfx = Pfx.FromDer(der, string.IsNullOrEmpty(password) ? Pkcs12CryptoContext.NoPassword() : Pkcs12CryptoContext.WithPassword(password), Pkcs12ParsingParams.New());
+                using var ctx = string.IsNullOrEmpty(password) ? Pkcs12CryptoContext.NoPassword() : Pkcs12CryptoContext.WithPassword(password);
+                using var parsingParams = Pkcs12ParsingParams.New();
+                using var pfx = Pfx.FromDer(der, ctx, parsingParams);
                 pfx.Decompose(certificates, ref privateKey);
 
                 // Returns null rather than throwing when rebuilding fails, since Recompose logs
