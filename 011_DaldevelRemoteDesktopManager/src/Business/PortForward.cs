@@ -74,7 +74,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             // Dynamic forwards have no destination, e.g. "localhost:1080".
             if (this.Mode == PortForwardMode.Dynamic)
-                return this.Source + ":" + this.SourcePort.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                return (string.IsNullOrEmpty(this.Source) ? string.Empty : this.Source + ":") + this.SourcePort.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
 			// Local and remote forwards need both destination host and port.
 			if (string.IsNullOrEmpty(this.Destination) || this.DestinationPort < 1)
