@@ -246,7 +246,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// This applies only to a shell script parent. The argument value is written into Domain,
+        /// This applies only to a shell script parent. The argument value is written into Arguments,
         /// and null is ignored with a false result.
         /// </summary>
         protected internal override bool OnUpdateArgument(Connection parent, ConnectionType parentType, string name, string value)
@@ -257,7 +257,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (value == null)
                 return false;
 
-            Domain = value;
+            Arguments = value;
             return true;
         }
 
