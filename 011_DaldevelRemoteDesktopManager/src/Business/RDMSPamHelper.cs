@@ -339,7 +339,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                     CanUpdateAccount = permissions.CanUpdateAccount,
                     CanUpdatePermission = permissions.CanUpdatePermission,
                     CanUpdateSensitiveData = permissions.CanUpdateSensitiveData,
-                    CanUpdateTeamFolder = permissions.CanUpdateTeamFolder
+                    CanUpdateTeamFolder = permissions.CanUpdateTeamFolder,
+                    CanMove = permissions.CanMove,
+                    CanManageAttachment = permissions.CanManageAttachment,
+                    CanViewPasswordHistory = permissions.CanViewPasswordHistory,
+                    CanViewAttachment = permissions.CanViewAttachment,
+                    CanViewHandbook = permissions.CanViewHandbook,
+                    CanEditHandbook = permissions.CanEditHandbook,
+                    CanDeleteHandbook = permissions.CanDeleteHandbook
                 };
             }
 
