@@ -49,8 +49,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 if (!ds.PreValidateImportedIDsForMoveVaultViolations(engine, list.Select(x => x.ID).ToList(),
                         engine.Context.IsAdministrator))
                 {
-                    UIManager.ShowMessage(Properties.MsgResources
-                        .WeAreUnableToSynchronizingTheseEntriesDueToTheIDsAlreadyExisting);
+                    LogManager.LogSilentErrorWithoutErrorHandling(new InvalidOperationException(Properties.MsgResources
+                        .WeAreUnableToSynchronizingTheseEntriesDueToTheIDsAlreadyExisting));
+
+                    if (!connection.Sync.IsSilent)
+                    {
+                        UIManager.ShowMessage(Properties.MsgResources
+                            .WeAreUnableToSynchronizingTheseEntriesDueToTheIDsAlreadyExisting);
+                    }
 
                     return;
                 }
