@@ -133,8 +133,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 		}
 
 		// Combines the fields by multiplying by 421 and adding each field's hash, with overflow
-		// wrapping under unchecked. The arrays add their reference hash, not a hash of their
-		// contents.
+		// wrapping under unchecked. The arrays add a hash of their contents, not their reference
+		// hash.
 		public override int GetHashCode()
 		{
 			unchecked
@@ -149,7 +149,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				// This call has no null guard, so a null DriverVersion throws here; the same holds
 				// for ScreenInfo below.
 				hashCode = hashCode * 421 + DriverVersion.GetHashCode();
-				hashCode = (hashCode * 421 + InstalledDisplayDrivers?.GetHashCode()) ?? 0;
+				hashCode = (hashCode * 421 + InstalledDisplayDrivers?.Aggregate(17, (h, s) => h * 31 + (s?.GetHashCode() ?? 0))) ?? 0;
 				hashCode = (hashCode * 421 + Name?.GetHashCode()) ?? 0;
 				hashCode = hashCode * 421 + RefreshRate.GetHashCode();
 				hashCode = hashCode * 421 + ScreenInfo.GetHashCode();
@@ -157,7 +157,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 				hashCode = (hashCode * 421 + DriverVersion?.GetHashCode()) ?? 0;
 				hashCode = hashCode * 421 + VideoArchitecture.GetHashCode();
 				hashCode = hashCode * 421 + VideoMemoryType.GetHashCode();
-				hashCode = (hashCode * 421 + InstalledDisplayDrivers?.GetHashCode()) ?? 0;
+				hashCode = (hashCode * 421 + InstalledDisplayDrivers?.Aggregate(17, (h, s) => h * 31 + (s?.GetHashCode() ?? 0))) ?? 0;
 				return hashCode;
 			}
 		}
