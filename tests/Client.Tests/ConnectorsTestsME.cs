@@ -108,7 +108,7 @@ public class ConnectorsTestsME : IClassFixture<StartedProgram>
                 context.Response.Close();
             }
         });
-        var connection = new Connection { ConnectionType = ConnectionType.S3Browser };
+        var connection = new Connection { ConnectionType = ConnectionType.S3 };
         connection.S3.S3Provider = S3ProviderType.CreditCloud;
         connection.S3.ServiceURL = $"http://127.0.0.1:{port}";
         connection.S3.ForcePathStyle = true;

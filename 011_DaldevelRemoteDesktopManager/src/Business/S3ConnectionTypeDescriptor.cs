@@ -7,7 +7,7 @@ namespace Daldevel.RemoteDesktopManager.Business
     public class S3ConnectionTypeDescriptor : ConnectionTypeDescriptor
     {
         public S3ConnectionTypeDescriptor() :
-            base(Daldevel.RemoteDesktopManager.Properties.BusinessResources.ConnectionType_S3, ConnectionType.S3Browser, Managers.SvgNames.S3)
+            base(Daldevel.RemoteDesktopManager.Properties.BusinessResources.ConnectionType_S3, ConnectionType.S3, Managers.SvgNames.S3)
         {
             this.ConnectionCategory = ConnectionCategory.CloudStorage;
             this.SupportEmbedded = true;
