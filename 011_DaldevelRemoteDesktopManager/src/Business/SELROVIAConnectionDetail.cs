@@ -60,6 +60,11 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             get
             {
+                if (this.Connection is null)
+                {
+                    return ImageResources.Blank;
+                }
+
                 if (DpiManager.IsHDPI)
                 {
                     // The cached image keeps whichever size was picked on first read.
