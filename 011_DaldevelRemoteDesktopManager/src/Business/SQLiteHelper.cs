@@ -345,7 +345,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 var returnValue = command.ExecuteScalar();
                 // A NULL column value maps to default(T), for example 0 for long.
-                if (returnValue == DBNull.Value)
+                if (returnValue == null || returnValue == DBNull.Value)
                 {
                     return default;
                 }
@@ -750,14 +750,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                         new SQLiteParameter("@Key", key),
                         new SQLiteParameter("@Value", value)
                     };
-                    ExecuteNonQuery(connectionString, "replace into [Properties] ([Key], [Value]) values (?, ?);", parameters);
+                    ExecuteNonQuery(connectionString, "replace into [Properties] ([Key], [Value]) values (?, ?);", parameters, true);
                     if(noKey)
                     {
                         var parametersForDelete = new[]
                         {
                             new SQLiteParameter("@Key", key)
                         };
-                        ExecuteNonQuery(connectionString, "delete from [Properties] where [Key] = ?;", parametersForDelete);
+                        ExecuteNonQuery(connectionString, "delete from [Properties] where [Key] = ?;", parametersForDelete, true);
                     }
                     report.Invoke("Successful");
                 }
@@ -843,7 +843,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             report.Invoke("Loaded Assemblies");
             report.Invoke("=================");
             var assemblies = AppDomain.CurrentDomain.GetAssemblies()
-                                      .Where(a => a.FullName.Contains("Sqlite"))
+                                      .Where(a => a.FullName.IndexOf("Sqlite", StringComparison.OrdinalIgnoreCase) >= 0)
                                       .Select(
                                           l => new
                                               {
@@ -860,7 +860,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             report.Invoke(string.Format("{0,-14} {1,-12} {2}", "Assembly Cache", "File Version", "File"));
             report.Invoke(string.Format("{0,-14} {1,-12} {2}", new string('-', 14), new string('-', 12),
-                                        new string('-', assemblies.Max(t => t.Location.Length))));
+                                        new string('-', assemblies.Select(t => t.Location.Length).DefaultIfEmpty(0).Max())));
 
             foreach (var assembly in assemblies)
             {
