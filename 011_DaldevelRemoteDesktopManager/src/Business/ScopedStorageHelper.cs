@@ -453,12 +453,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 using (var fileStream = context.ContentResolver.OpenInputStream(uri))
                 {
-                    // The single read assumes a seekable stream delivers its whole length at once;
+                    // A seekable stream is read until its whole length is filled;
                     // readByChunk forces the 32 KB loop instead.
                     if (fileStream.CanSeek && !readByChunk)
                     {
                         bytes = new byte[fileStream.Length];
-                        fileStream.Read(bytes);
+                        int offset = 0, count;
+                        while (offset < bytes.Length && (count = fileStream.Read(bytes, offset, bytes.Length - offset)) > 0)
+                        {
+                            offset += count;
+                        }
                     }
                     else
                     {
@@ -497,7 +501,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
 
             // Splitting on "\n" drops blank lines and leaves a trailing "\r" on CRLF lines.
-            return uri.ReadAllTextFromUri().Split("\n", StringSplitOptions.RemoveEmptyEntries);
+            return uri.ReadAllTextFromUri()?.Split("\n", StringSplitOptions.RemoveEmptyEntries);
         }
 
         public static string ReadAllTextFromUri(this Uri uri)
@@ -548,7 +552,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         }
 
         /// <summary>
-        /// Content URIs are written through a file descriptor in "w" mode; other URIs are treated
+        /// Content URIs are written through a file descriptor in "wt" mode; other URIs are treated
         /// as local paths and overwritten.
         /// </summary>
         public static void WriteAllBytes(this Uri fileUri, byte[] data, bool writeAsChunk = false)
@@ -557,7 +561,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 if (IsLocatedInSharedStorage(fileUri.ToString()))
                 {
-                    using (var pfd = context.ContentResolver.OpenFileDescriptor(fileUri, "w"))
+                    using (var pfd = context.ContentResolver.OpenFileDescriptor(fileUri, "wt"))
                     {
                         using (var fileOutputStream = new Java.IO.FileOutputStream(pfd.FileDescriptor))
                         {
@@ -619,10 +623,8 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             try
             {
-                using (var pfd = context.ContentResolver.OpenFileDescriptor(fileUri, "w"))
-                {
-                    return new Java.IO.FileOutputStream(pfd.FileDescriptor);
-                }
+                var pfd = context.ContentResolver.OpenFileDescriptor(fileUri, "w");
+                return new ParcelFileDescriptor.AutoCloseOutputStream(pfd);
             }
             catch (Java.IO.IOException e)
             {
@@ -639,7 +641,7 @@ namespace Daldevel.RemoteDesktopManager.Business
         {
             try
             {
-                using (var pfd = context.ContentResolver.OpenFileDescriptor(fileUri, "w"))
+                using (var pfd = context.ContentResolver.OpenFileDescriptor(fileUri, "wt"))
                 {
                     using (var fileOutputStream = new Java.IO.FileOutputStream(pfd.FileDescriptor))
                     {
