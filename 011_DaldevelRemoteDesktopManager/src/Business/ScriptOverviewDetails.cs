@@ -89,7 +89,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             return new ActionButton
             {
-                Url = ProtocolHandlerManager.GenerateDaldevelSendUri(connection, propertyName, listId, ""),
+                Url = ProtocolHandlerManager.GenerateDaldevelSendUri(connection, propertyName, listId, pamAccountId),
                 LinkMessage = UIResources.mnuSendViaMessage,
                 SVGData = DaldevelSendSvg
             };
