@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Security;
 using System.Windows.Forms;
@@ -311,10 +312,10 @@ namespace Daldevel.RemoteDesktopManager.Business.SecretServer
                             throw new UserCancelConnectionException();
                         }
 
-                        // Both timestamps are sent as UTC strings with an unpadded 24-hour hour
-                        // ("H"). For example, 9:05:07 on the first of March becomes
-                        // "...-01T9:05:07Z".
-                        RequestApproval(secretID, result.Reason, DateTime.UtcNow.ToString("yyyy-MM-ddTH:mm:ssZ"), result.ExpirationDate.ToString("yyyy-MM-ddTH:mm:ssZ"));
+                        // Both timestamps are sent as UTC strings with a two-digit 24-hour hour
+                        // ("HH"). For example, 9:05:07 on the first of March becomes
+                        // "...-01T09:05:07Z".
+                        RequestApproval(secretID, result.Reason, DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture), result.ExpirationDate.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture));
 
                         // Throws even when the approval request succeeds. The secret stays closed
                         // until the request is approved, so this connection attempt always ends
