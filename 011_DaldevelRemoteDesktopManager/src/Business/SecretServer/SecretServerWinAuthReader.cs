@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using Newtonsoft.Json;
@@ -58,9 +59,9 @@ namespace Daldevel.RemoteDesktopManager.Business.SecretServer
                         throw new UserCancelConnectionException();
                     }
 
-                    // Both times are formatted in the same pattern, with a literal Z suffix and an
-                    // hour without padding, so 9 AM gives "9:00:00Z".
-                    RequestApproval(secretID, promptResult2.Reason, DateTime.UtcNow.ToString("yyyy-MM-ddTH:mm:ssZ"), promptResult2.ExpirationDate.ToString("yyyy-MM-ddTH:mm:ssZ"));
+                    // Both times are formatted in the same pattern, with a literal Z suffix and a
+                    // two-digit hour, so 9 AM gives "09:00:00Z".
+                    RequestApproval(secretID, promptResult2.Reason, DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture), promptResult2.ExpirationDate.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture));
                     throw new UserCancelConnectionException();
 
                 // A comment is required, so the reason is passed with an empty double lock
