@@ -46,7 +46,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public void Dispose()
         {
-            Proxy.Dispose();
+            if (Proxy != null)
+            {
+                Proxy.Dispose();
+            }
         }
     }
 }
