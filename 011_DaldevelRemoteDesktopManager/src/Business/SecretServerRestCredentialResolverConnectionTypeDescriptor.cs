@@ -143,12 +143,12 @@ public class SecretServerRestCredentialResolverConnectionTypeDescriptor
     }
 
     /// <summary>
-    /// The picker is opened with the reader alone; a cancel gives an unsuccessful result, otherwise
+    /// The picker is opened with the reader and any folder listing; a cancel gives an unsuccessful result, otherwise
     /// the chosen ID and name are returned.
     /// </summary>
     public CredentialDynamicParameterBrowseResult GetCredentialDynamicParameterBrowseResult(ISecretServerReader reader, SecretSummary[] secrets)
     {
-        var res = UIService.ShowSelectSecretServerRestEntry(reader, null);
+        var res = UIService.ShowSelectSecretServerRestEntry(reader, secrets);
         if (res.Canceled)
         {
             return new CredentialDynamicParameterBrowseResult(false);
