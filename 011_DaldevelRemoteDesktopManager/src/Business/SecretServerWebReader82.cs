@@ -23,13 +23,13 @@ namespace Daldevel.RemoteDesktopManager.Business
             _credentialConnection = credentialConnection;
 
             //cloud disable
-            if (credentialConnection.SecretServerWebUrl.ToLower().Contains(Daldevel.RemoteDesktopManager.Business.SecretServer.SecretServerDataSource.IsCloudDisabledUrl))
+            if (credentialConnection.SecretServerWebUrl != null && credentialConnection.SecretServerWebUrl.ToLower().Contains(Daldevel.RemoteDesktopManager.Business.SecretServer.SecretServerDataSource.IsCloudDisabledUrl))
             {
                 _authenticateResult = null;
                 return;
             }
 
-            // Checked after the cloud test, so a null URL throws at ToLower before reaching this
+            // Checked after the cloud test; a null URL skips the cloud test and is caught by this
             // check.
             if (string.IsNullOrEmpty(credentialConnection.SecretServerWebUrl) ||
                 !Uri.IsWellFormedUriString(credentialConnection.SecretServerWebUrl, UriKind.RelativeOrAbsolute))
@@ -251,6 +251,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             var result = _ssWebService.GetSecret(_authenticateResult.Token, id);
 
+            if (result.Secret == null)
+                return string.Empty;
+
             foreach (var item in result.Secret.Items)
             {
                 if (item.FieldName.ToUpper() == "DOMAIN" || item.FieldName.ToUpper() == "DOMAIN NAME")
@@ -369,6 +372,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return null;
             SearchSecretsResult searchSecretsResult = _ssWebService.SearchSecrets(_authenticateResult.Token, string.Empty);
 
+            if (searchSecretsResult.SecretSummaries == null)
+                return null;
+
             foreach (SecretSummary secretSummary in searchSecretsResult.SecretSummaries)
             {
                 if (secretSummary.SecretName.ToUpper() == secretName.ToUpper())
@@ -430,6 +436,9 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             var result = _ssWebService.GetSecret(_authenticateResult.Token, id);
 
+            if (result.Secret == null)
+                return string.Empty;
+
             foreach (var item in result.Secret.Items)
             {
                 if (item.IsPassword)
@@ -479,6 +488,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return string.Empty;
 
             var result = _ssWebService.GetSecret(_authenticateResult.Token, id);
+
+            if (result.Secret == null)
+                return string.Empty;
 
             foreach (var item in result.Secret.Items)
             {
