@@ -213,15 +213,16 @@ namespace Daldevel.RemoteDesktopManager.Business
             }
             // Keyed by folder id; Add throws if the service returns the same id twice.
             var foldersHash = new Dictionary<int, Folder>();
+            var folderNames = new Dictionary<int, string>();
 
             foreach (var folder in foldersSearch.Folders)
             {
                 foldersHash.Add(folder.Id, folder);
+                folderNames.Add(folder.Id, folder.Name);
             }
 
             // Builds full paths such as "Root\Servers\Web" by walking up the parents. Names are
-            // rewritten in place, so a folder visited after its parent gets the parent's
-            // already-expanded name added again for each level above.
+            // rewritten in place, using each parent's original name for every level above.
             foreach (var folder in foldersSearch.Folders)
             {
                 var parentId = folder.ParentFolderId;
@@ -233,7 +234,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     if (foldersHash.ContainsKey(parentId))
                     {
                         var parentFolder = foldersHash[parentId];
-                        folder.Name = parentFolder.Name + Path.DirectorySeparatorChar + folder.Name;
+                        folder.Name = folderNames[parentId] + Path.DirectorySeparatorChar + folder.Name;
                         parentId = parentFolder.ParentFolderId;
                     }
                     else
@@ -299,6 +300,9 @@ namespace Daldevel.RemoteDesktopManager.Business
             // the first name containing the text.
             var searchSecretResult = m_ssWinAuthWebService82.SearchSecrets(string.Empty);
 
+            if (searchSecretResult?.SecretSummaries == null)
+                return null;
+
             foreach (var secretSummary in searchSecretResult.SecretSummaries)
             {
                 if (secretSummary.SecretName.ToUpper() == secretName.ToUpper())
@@ -328,6 +332,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return string.Empty;
 
             var result = m_ssWinAuthWebService82.SearchSecrets(string.Empty);
+
+            if (result?.SecretSummaries == null)
+                return string.Empty;
 
             foreach (var secretSummary in result.SecretSummaries)
             {
@@ -374,6 +381,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return string.Empty;
 
             var result = m_ssWinAuthWebService82.SearchSecrets(string.Empty);
+
+            if (result?.SecretSummaries == null)
+                return string.Empty;
 
             foreach (var secretSummary in result.SecretSummaries)
             {
@@ -423,6 +433,8 @@ namespace Daldevel.RemoteDesktopManager.Business
  
             // Existence is checked against the full secret search, one web call per check.
             var result = m_ssWinAuthWebService82.SearchSecrets(string.Empty);
+            if (result?.SecretSummaries == null)
+                return false;
             foreach (var secretSummary in result.SecretSummaries)
             {
                 if (secretSummary.SecretId == id)
