@@ -145,6 +145,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 return;
 
             ConnectionID = info.ConnectionID;
+            RepositoryID = info.RepositoryID;
             ConnectionLogID = info.ConnectionLogID;
             Duration = info.Duration;
             FileSize = info.FileSize;
