@@ -140,12 +140,12 @@ namespace Daldevel.RemoteDesktopManager.Business
                 // non-empty. An empty override keeps the existing credentials.
                 if (!string.IsNullOrEmpty(connectionPrivateKey.Credentials.PrivateKeyOverrideUsername))
                 {
-                    connection.HostUserName = connectionPrivateKey.Credentials.PrivateKeyOverrideUsername;
+                    connection.Terminal.Username = connectionPrivateKey.Credentials.PrivateKeyOverrideUsername;
                 }
 
                 if (!string.IsNullOrEmpty(connectionPrivateKey.Credentials.PrivateKeyOverridePassword))
                 {
-                    connection.HostPassword = connectionPrivateKey.Credentials.PrivateKeyOverridePassword;
+                    connection.Terminal.Password = connectionPrivateKey.Credentials.PrivateKeyOverridePassword;
                 }
 
                 return;
@@ -169,12 +169,12 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                 if (!string.IsNullOrEmpty(myPersonalPrivateKeyConnection.Credentials.PrivateKeyOverrideUsername))
                 {
-                    connection.HostUserName = myPersonalPrivateKeyConnection.Credentials.PrivateKeyOverrideUsername;
+                    connection.Terminal.Username = myPersonalPrivateKeyConnection.Credentials.PrivateKeyOverrideUsername;
                 }
 
                 if (!string.IsNullOrEmpty(myPersonalPrivateKeyConnection.Credentials.PrivateKeyOverridePassword))
                 {
-                    connection.HostPassword = myPersonalPrivateKeyConnection.Credentials.PrivateKeyOverridePassword;
+                    connection.Terminal.Password = myPersonalPrivateKeyConnection.Credentials.PrivateKeyOverridePassword;
                 }
             }
         }
