@@ -163,6 +163,9 @@ namespace Daldevel.RemoteDesktopManager.Business
                     var existsTuple = AlreadyExists(connection, connectionFromSynchronizer, connectionWithAlreadyAppliedVariables, hasItemIDs, fields);
                     if (existsTuple.result)
                     {
+                        if (existsTuple.foundConnection is null)
+                            continue;
+
                         // Each existing entry can be claimed by one synchronizer entry only. Once
                         // it is removed here, a second synchronizer entry with the same name and
                         // host finds no match and is added as new, so two entries never update the
@@ -568,7 +571,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             // Special case for ID matching - the situation it's NOT an ID update,
             // it's an ID assignment
-            if (string.IsNullOrEmpty(matchingConnection.SynchronizedItemID))
+            if (string.IsNullOrEmpty(matchingConnection.SynchronizedItemID) && !string.IsNullOrEmpty(createdConnection.SynchronizedItemID))
             {
                 // matchingConnection is the stored entry, not the variable-resolved clone, so the
                 // ID lands on the real entry.
