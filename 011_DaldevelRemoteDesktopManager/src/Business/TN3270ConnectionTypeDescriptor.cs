@@ -176,13 +176,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             if (customAction == null)
                 return false;
 
-            // The entry is refreshed before copying so the copied value and the touch record use
-            // the refreshed connection.
-            connection =
-                ActionManager.DoRefreshBeforeCopyFromEntry(null, connection);
-
-            // The copied value is the one passed in, read before the refresh, and not read again
-            // from the refreshed entry.
+            // The caller passes the entry already refreshed and the value read from it.
             ClipboardManager.Copy(value, isSensitive);
             DataEntryConnectionTypeManager.TouchCopyCustomData(connection, customAction.Text, prompt);
 
@@ -205,7 +199,8 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         private static bool OnClipboardCopyAccountExecute(object sender, Connection connection)
         {
-            // The account is copied as non-sensitive data.
+            // The account is copied as non-sensitive data, read from the refreshed entry.
+            connection = ActionManager.DoRefreshBeforeCopyFromEntry(null, connection);
             return CopyToClipboardCustomData(sender, connection, connection.Terminal.Account, false);
         }
     }
