@@ -204,7 +204,7 @@ namespace Daldevel.RemoteDesktopManager.Business.TicketingSystems
                     return tickets.ToArray();
                 }
 
-                tickets.AddRange(result);
+                tickets.AddRange(maxResult == -1 ? result : result.Take(maxResult - tickets.Count));
 
                 // Dont wait for the maxResult if -1;
                 int totalResults = tasks.Result.ItemsPerPage + tasks.Result.StartAt;
