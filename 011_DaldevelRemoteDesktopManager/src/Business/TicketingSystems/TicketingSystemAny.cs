@@ -2,6 +2,7 @@ using Daldevel.RemoteDesktopManager.Business.PowerShellRun;
 using Daldevel.RemoteDesktopManager.Managers;
 using RemoteDesktopManager.Business.Shared.Ticketing;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 
 namespace Daldevel.RemoteDesktopManager.Business.TicketingSystems
@@ -101,9 +102,9 @@ namespace Daldevel.RemoteDesktopManager.Business.TicketingSystems
             // those three always come from the invocation info.
             var updatedParameterPairs = new Dictionary<string, object>(invocationInfo.ParameterPairs ?? new Dictionary<string, object>())
             {
-                { Arguments.BaseUri, invocationInfo.BaseUri},
-                { Arguments.Creds, invocationInfo.ScriptCreds },
-                { Arguments.ApiCreds, invocationInfo.ApiCreds },
+                [Arguments.BaseUri] = invocationInfo.BaseUri,
+                [Arguments.Creds] = invocationInfo.ScriptCreds,
+                [Arguments.ApiCreds] = invocationInfo.ApiCreds,
             };
 
             // Read parameterPairs to update properties allowing for a dynamic clause setup 
@@ -162,9 +163,10 @@ namespace Daldevel.RemoteDesktopManager.Business.TicketingSystems
                 {
                     try
                     {
-                        var output = JsonSerializer.Deserialize<TicketingSystemPSOutput>(jsonString);
+                        var output = JsonSerializer.Deserialize<TicketingSystemPSOutput>(jsonString)
+                            ?? throw new JsonException("JSON output is null.");
 
-                        executionResultsTS.Tickets = new List<TicketingServiceTicket>(output.Tickets);
+                        executionResultsTS.Tickets = new List<TicketingServiceTicket>(output.Tickets ?? Enumerable.Empty<TicketingServiceTicket>());
 
                         executionResultsTS.ExecutionInfo.HttpStatusCode = output.HttpStatusCode;
                         executionResultsTS.ExecutionInfo.HttpStatusMessage = output.HttpStatusMessage;
