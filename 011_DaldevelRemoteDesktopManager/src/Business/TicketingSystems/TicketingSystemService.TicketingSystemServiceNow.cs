@@ -76,10 +76,10 @@ namespace Daldevel.RemoteDesktopManager.Business.TicketingSystems
             }
          
             if (this.ShortDescriptionContains != null) {
-                query += "^short_descriptionLIKE" + this.ShortDescriptionContains;
+                query += "^short_descriptionLIKE" + this.ShortDescriptionContains.Replace("^", "^^");
             }
             if (this.LongDescriptionContains != null) {
-                query += "^descriptionLIKE" + this.LongDescriptionContains;
+                query += "^descriptionLIKE" + this.LongDescriptionContains.Replace("^", "^^");
             }
 
             parameters["query"] = query;
@@ -232,6 +232,7 @@ function Get-Ticket {
     return $ticketDTO
 }
 
+$baseuri = $baseuri.TrimEnd("/")
 $TokenEndpoint = "$baseuri/oauth_token.do"
 $headers = @{}
 
@@ -277,7 +278,7 @@ else {
     }
 
     # Construct the URI with query parameters
-    $queryString = ($queryParams.GetEnumerator() | ForEach-Object { "$($_.Key)=$($_.Value)" }) -join "&"
+    $queryString = ($queryParams.GetEnumerator() | ForEach-Object { "$($_.Key)=$([uri]::EscapeDataString([string]$_.Value))" }) -join "&"
 
     if ($baseuri.EndsWith("/")) {
         $baseuri = $BaseUri.TrimEnd("/")
