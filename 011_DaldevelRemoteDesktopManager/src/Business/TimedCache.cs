@@ -46,7 +46,7 @@ namespace Daldevel.RemoteDesktopManager.Business
             {
                 // Expired when age exceeds duration, e.g. stored at 1000 with duration 200 stays
                 // fresh through tick 1200.
-                return TimedCache<T>.killSwitch || !enabled || TimedCache<T>.tickCount - lastRefresh > duration;
+                return TimedCache<T>.killSwitch || !enabled || (unchecked(TimedCache<T>.tickCount - lastRefresh) & int.MaxValue) > duration;
             }
         }
 
