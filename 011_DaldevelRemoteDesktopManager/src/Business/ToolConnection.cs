@@ -689,9 +689,14 @@ namespace Daldevel.RemoteDesktopManager.Business
                 }
                 else if (!string.IsNullOrEmpty(this.UserName))
                 {
-                    // If all three are empty, CredentialSource keeps its previous value even
-                    // though the fields were cleared.
                     this.CredentialSource = ToolCredentialSource.Custom;
+                }
+                else if (this.CredentialSource == ToolCredentialSource.Personal
+                    || this.CredentialSource == ToolCredentialSource.CredentialRepository)
+                {
+                    // If all three are empty, a source that relied on the cleared fields falls
+                    // back to None.
+                    this.CredentialSource = ToolCredentialSource.None;
                 }
             }
 
