@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -103,14 +104,16 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             var vpnConnection = vpn.VPN;
 
             var scriptApple = new StringBuilder();
-            scriptApple.Append(@"#!/usr/bin/env /usr/bin/python");
-            scriptApple.Append(@"# coding=utf-8");
+            scriptApple.AppendLine(@"#!/usr/bin/env /usr/bin/python");
+            scriptApple.AppendLine(@"# coding=utf-8");
+            scriptApple.AppendLine(@"import subprocess");
+            scriptApple.AppendLine(@"import sys");
 
-            scriptApple.Append(string.Format(@"shellCMD = 'osascript -e \'tell application ""System Events"" to connect \""{0}\""\''", GetScriptString(vpnName)));
+            scriptApple.AppendLine(string.Format(@"shellCMD = 'osascript -e \'tell application ""System Events"" to disconnect \""{0}\""\''", GetScriptString(vpnName)));
 
-            scriptApple.Append(@"ret = subprocess.call(shellCMD, shell=True)");
-            scriptApple.Append(@"sys.exit(ret)");
-            scriptApple.Append(@"sys.exit(ret)");
+            scriptApple.AppendLine(@"ret = subprocess.call(shellCMD, shell=True)");
+            scriptApple.AppendLine(@"sys.exit(ret)");
+            scriptApple.AppendLine(@"sys.exit(ret)");
 
             var process = new ProcessStartInfo();
             process.FileName = @"/usr/bin/python";
@@ -132,13 +135,13 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             var password = vpnConnection.Password;
 
             var scriptApple = new StringBuilder();
-            scriptApple.Append(@"#!/usr/bin/env /usr/bin/python");
-            scriptApple.Append(@"# coding=utf-8");
+            scriptApple.AppendLine(@"#!/usr/bin/env /usr/bin/python");
+            scriptApple.AppendLine(@"# coding=utf-8");
 
-            scriptApple.Append(string.Format(@"shellCMD = 'osascript -e \'tell application ""System Events"" to connect \""{0}\""\''", GetScriptString(name)));
-            scriptApple.Append(@"shellCMD = shellCMD + ' > /dev/null 2>&1; exit $?'");
-            scriptApple.Append(@"sys.exit(ret)");
-            scriptApple.Append(@"sys.exit(ret)");
+            scriptApple.AppendLine(string.Format(@"shellCMD = 'osascript -e \'tell application ""System Events"" to connect \""{0}\""\''", GetScriptString(name)));
+            scriptApple.AppendLine(@"shellCMD = shellCMD + ' > /dev/null 2>&1; exit $?'");
+            scriptApple.AppendLine(@"import subprocess");
+            scriptApple.AppendLine(@"import sys");
 
             if (vpnConnection.SendCredentialsThroughKeystrokes)
             {
@@ -149,24 +152,26 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 
                 if (sendUserName || sendPassword)
                 {
-                    scriptApple.Append(string.Format(@"shellCMD = shellCMD.replace('connect', 'connect with timeout {0} seconds')", delay));
-                    scriptApple.Append(@"#!/usr/bin/env /usr/bin/python");
+                    scriptApple.AppendLine(string.Format(CultureInfo.InvariantCulture, @"shellCMD = shellCMD.replace('connect', 'connect with timeout {0} seconds')", delay));
+                    scriptApple.AppendLine(@"#!/usr/bin/env /usr/bin/python");
 
                     if (sendUserName)
                     {
                         // Key code 48 is Tab on macOS, which moves focus to the next field before
                         // the value is typed.
-                        scriptApple.Append(string.Format(@"shellCMD = shellCMD.replace('\'), ', '\'), \'delay""25"",\'key code 48, \'keystroke \""{0}\""\', ')", GetScriptString(user)));
-                        scriptApple.Append(@"shellCMD = shellCMD.replace('-e', '-e [\'activate\',')");
+                        scriptApple.AppendLine(string.Format(@"shellCMD = shellCMD.replace('\'), ', '\'), \'delay""25"",\'key code 48, \'keystroke \""{0}\""\', ')", GetScriptString(user)));
+                        scriptApple.AppendLine(@"shellCMD = shellCMD.replace('-e', '-e [\'activate\',')");
                     }
 
-                    scriptApple.Append(string.Format(@"shellCMD = shellCMD.replace('\'), ', '\'), \'delay""25"",\'key code 48, \'keystroke \""{0}\""\', ')", GetScriptString(password)));
+                    scriptApple.AppendLine(string.Format(@"shellCMD = shellCMD.replace('\'), ', '\'), \'delay""25"",\'key code 48, \'keystroke \""{0}\""\', ')", GetScriptString(password)));
                     // Key code 36 is Return, which submits the dialog after the last field is
                     // filled.
-                    scriptApple.Append(@"shellCMD = shellCMD.replace('\'); end tell', '\'), \'key code 36\']); end tell')");
-                    scriptApple.Append(@"sys.exit(ret)");
+                    scriptApple.AppendLine(@"shellCMD = shellCMD.replace('\'); end tell', '\'), \'key code 36\']); end tell')");
                 }
             }
+
+            scriptApple.AppendLine(@"ret = subprocess.call(shellCMD, shell=True)");
+            scriptApple.AppendLine(@"sys.exit(ret)");
 
             var process = new ProcessStartInfo();
             process.FileName = @"/usr/bin/python";
@@ -194,16 +199,18 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 Kernel.UIService.ShowWaitProgress(MsgResources.ClosingVPNConnection, delegate ()
                 {
                     Kernel.UIService.Sleep(200);
-                    var proc = Process.Start(process);
-                    var bTest = proc.WaitForExit(10000);
+                    using (var proc = Process.Start(process))
+                    {
+                        var bTest = proc.WaitForExit(10000);
 
-                    if (forceExit)
-                    {
-                        bRet = true;
-                    }
-                    else
-                    {
-                        bRet = proc.ExitCode == 0;
+                        if (forceExit)
+                        {
+                            bRet = true;
+                        }
+                        else
+                        {
+                            bRet = bTest && proc.ExitCode == 0;
+                        }
                     }
 
                 }, null);
