@@ -57,13 +57,15 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 			sourceConnection = sourceConnection.Copy();
 			sourceConnection.VPN.ExistingSessionWaitTime = vpn.VPN.ExistingSessionWaitTime;
 
+			bool chainingCounted = false;
+
 			try
             {
 				// The post-increment compares the old value, so levels 0 to 4 keep the source's
 				// VPN. On the sixth nested call 5 < 5 fails, the counter becomes 6, and the debug
 				// message below is logged. Because of short-circuiting, the counter is incremented
 				// only when a root connection exists and allows chaining.
-				if (!(RootConnectionManager.RootConnection != null && RootConnectionManager.RootConnection.Root.AllowVPNChaining && VPNChainingLevel++ < 5))
+				if (!(RootConnectionManager.RootConnection != null && RootConnectionManager.RootConnection.Root.AllowVPNChaining && (chainingCounted = true) && VPNChainingLevel++ < 5))
 				{
 					if (VPNChainingLevel >= 5)
 					{
@@ -217,8 +219,9 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
 			finally
 			{
 				// This runs on every return inside the try, including the reuse returns. Each Open
-				// therefore ends with one decrement.
-				VPNChainingLevel--;
+				// that incremented the counter therefore ends with one decrement.
+				if (chainingCounted)
+					VPNChainingLevel--;
 			}
         }
 
