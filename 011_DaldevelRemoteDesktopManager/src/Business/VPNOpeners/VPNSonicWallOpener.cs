@@ -133,7 +133,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             var process = new ProcessStartInfo();
             try
             {
-                process.FileName = @"killall";
+                process.FileName = program;
                 process.Arguments = uri.AbsoluteUri;
                 process.UseShellExecute = true;
 
@@ -145,6 +145,10 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                         // The arguments hold the escaped URI, so the password is matched in its
                         // URI-escaped form.
                         LogManager.LogInfo(log.Replace(Uri.EscapeUriString(vpnConnection.SonicPassword), "******"));
+                    }
+                    else
+                    {
+                        LogManager.LogInfo(log);
                     }
                 }
 
