@@ -39,7 +39,9 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
                 return false;
             }
 
-            Process process = Process.Start(strOpenVPNExe, vpnconnection.CloseArguments);
+            using (Process process = Process.Start(strOpenVPNExe, vpnconnection.CloseArguments))
+            {
+            }
 
             return true;
         }
@@ -57,7 +59,9 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNOpeners
             }
 
             // Execute the specified process with the specified arguments
-            Process process = Process.Start(strOpenVPNExe, vpnconnection.OpenArguments);
+            using (Process process = Process.Start(strOpenVPNExe, vpnconnection.OpenArguments))
+            {
+            }
 
             // WaitInterval is in seconds and converted to milliseconds (5 becomes 5000). Zero or
             // negative skips the wait.
