@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Drawing.Design;
 using Daldevel.RemoteDesktopManager.Business.VPNOpeners;
 using Daldevel.RemoteDesktopManager.Managers;
@@ -43,7 +44,7 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors
 
             return GetTerminalConnection(connection).Host;
         }
-        public override OpenedConnection[] GetOpenedConnections()
+        public override OpenedConnection[] GetOpenedConnections(Process[] processes = null)
         {
             return new OpenedConnection[0];
         }
@@ -65,11 +66,12 @@ namespace Daldevel.RemoteDesktopManager.Business.VPNTypeDescriptors
             if (port <= 0)
                 return;
 
-            // This always uses Terminal, even when the getters and setters would pick TerminalMac.
-            if (ArrayUtils.IsNullOrEmpty(vpn.Terminal.PortForwards))
+            // This uses the same terminal that the getters and setters pick.
+            TerminalConnection terminal = GetTerminalConnection(vpn);
+            if (ArrayUtils.IsNullOrEmpty(terminal.PortForwards))
                 return;
 
-            vpn.Terminal.PortForwards[0].SourcePort = port;
+            terminal.PortForwards[0].SourcePort = port;
         }
 
         public override void SetHost(Connection connection, string host)
