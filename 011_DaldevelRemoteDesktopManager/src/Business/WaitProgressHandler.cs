@@ -20,7 +20,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
         public void Dispose()
         {
-            UIService.HideWaitProgress();
+            this.Hide();
         }
 
         public void Hide()
