@@ -183,7 +183,7 @@ namespace Daldevel.RemoteDesktopManager.Business.WaykDen
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Id.GetHashCode();
         }
     }
 }
