@@ -150,7 +150,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
                     // The password node is left out unless revealing is permitted, so an exported
                     // Credential may hold only user name and domain.
-                    if (!engine.Context.RevealPasswordDisabled && engine.Security.AllowRevealPassword(connection, false))
+                    if (allowPassword && !engine.Context.RevealPasswordDisabled && engine.Security.AllowRevealPassword(connection, false))
                     {
                         ExportXmlManager.AddXmlNode(builder, "Password", ConnectionTypeManager.GetHostPassword(connection, engine: engine), true);
                     }
@@ -191,7 +191,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 domain = ConnectionTypeManager.GetHostDomain(connection, false, engine);
                 // The password is exported only when revealing is enabled in the context and the
                 // security check allows it for this connection. Otherwise the cell stays empty.
-                if (!engine.Context.RevealPasswordDisabled && engine.Security.AllowRevealPassword(connection, false))
+                if (allowPassword && !engine.Context.RevealPasswordDisabled && engine.Security.AllowRevealPassword(connection, false))
                 {
                     password = ConnectionTypeManager.GetHostPassword(connection, engine: engine);
                 }
