@@ -36,7 +36,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             if (!Kernel.ApplicationService.IsInternetConnected)
             {
-                return true;
+                return false;
             }
 
             return ValidateKey(otp);
