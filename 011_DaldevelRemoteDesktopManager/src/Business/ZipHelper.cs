@@ -182,8 +182,11 @@ namespace Daldevel.RemoteDesktopManager.Business
 
             var zipFile = new ZipFile(dataStream);
             var index = zipFile.GetEntry(archiveFilename);
+            if (index == null)
+            {
+                return null;
+            }
 
-            using (var reader = new BinaryReader(zipFile.GetInputStream(index.ZipFileIndex)))
             {
                 var bufferSize = 2048;
                 var data = new byte[bufferSize];
@@ -198,6 +201,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     {
                         int bytesRead;
 
+                        using (var reader = new BinaryReader(zipFile.GetInputStream(index.ZipFileIndex)))
                         using (var s = new MemoryStream())
                         {
                             do
@@ -323,7 +327,7 @@ namespace Daldevel.RemoteDesktopManager.Business
 		                    byte[] buffer = new byte[bufferSize];
 		                    // Applies the same cap as GetFileInZipStream: the declared size
 		                    // rounded up to whole 2048-byte buffers.
-		                    long maximumFileSize = (long)Math.Ceiling((float)zipEntry.Size / bufferSize) * bufferSize;
+		                    long maximumFileSize = zipEntry.Size < 0 ? long.MaxValue : (long)Math.Ceiling((float)zipEntry.Size / bufferSize) * bufferSize;
 		                    using (var outputStream = File.Open(entryPath, FileMode.Create, FileAccess.ReadWrite))
 		                    {
 		                        int size;
@@ -361,9 +365,10 @@ namespace Daldevel.RemoteDesktopManager.Business
 		            }
 		        }
 
-		        if (deleteZip) File.Delete(zipFile);
-				return true;
 		    }
+
+		    if (deleteZip) File.Delete(zipFile);
+			return true;
 		}
 
 		/// <summary>
