@@ -38,9 +38,8 @@ namespace Core
 
                 CredentialsConnection credentialsConnection = credConnection.Credentials;
 
-                // Starts as the client secret field; it is only replaced by the vault URL in the
-                // else branch.
-                string url = credentialsConnection.AzureKeyVaultClientSecret;
+                // Starts as the connection's vault URL; the else branch sets the same value.
+                string url = credentialsConnection.AzureKeyVaultURL;
                 string clientId;
                 string secret;
 
