@@ -223,7 +223,7 @@ namespace Core
                         {
 	                        using (html.PushTag("div", null, null))
 	                        {
-		                        var linkExternImage = ImageResources.GetSvgRaw(Daldevel.RemoteDesktopManager.Managers.SvgNames.LinkExternal, UIService.Theme.Equals(Theme.Light) ? "White" : "Black");
+		                        var linkExternImage = ImageResources.GetSvgRaw(Daldevel.RemoteDesktopManager.Managers.SvgNames.LinkExternal, UIService.Theme.Equals(Theme.Dark) ? "White" : "Black");
 
 		                        this.WriteQuickConnectButton(html, panel.Url, linkExternImage);
 	                        }
@@ -412,7 +412,6 @@ namespace Core
 						        using (html.PushTag("div", null, null))
 						        {
 							        html.WriteLine("<span>" + HtmlEncode(value.Value) + "</span>");
-							        html.WriteLine("</span>");
 						        }
 					        }
 				        }
