@@ -27,7 +27,7 @@ namespace Core
 			{
 				// The listener is started before the browser opens, so the redirect cannot arrive
 				// before anyone is listening.
-				httpListener.Prefixes.Add(OneDriveAuthenticationRedirectUrl);
+				httpListener.Prefixes.Add(OneDriveAuthenticationRedirectUrl.Substring(0, OneDriveAuthenticationRedirectUrl.LastIndexOf('/') + 1));
 				httpListener.Start();
 
 				var oneDriveApi = OneDriveHelper.GetOneDriveApi();
