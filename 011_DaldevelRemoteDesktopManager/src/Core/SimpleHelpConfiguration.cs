@@ -33,6 +33,7 @@ namespace Core
         /// the fixed Key(), so the two always describe the same value.
         /// </summary>
         [DefaultValue("")]
+        [XmlIgnore]
         public string Password { get { return AddOnService.Decrypt(SafePassword, Key()); } set { SafePassword = AddOnService.Encrypt(value, Key()); } }
 
         [DefaultValue("")]
