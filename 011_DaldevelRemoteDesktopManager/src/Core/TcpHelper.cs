@@ -13,6 +13,8 @@ namespace Core
                 var result = tcpClient.BeginConnect(host, port, null, null);
                 // WaitOne returns false when the timeout runs out first.
                 var success = result.AsyncWaitHandle.WaitOne(timeout);
+                if (!success)
+                    return false;
                 // If the connection was refused, EndConnect throws and the catch returns false.
                 tcpClient.EndConnect(result);
                 return success;
