@@ -47,6 +47,7 @@ namespace Daldevel.RemoteDesktopManager
             if (IsLoading)
                 return;
 
+            IsLoading = true;
 
             Thread thread = new Thread((o) =>
             {
@@ -55,16 +56,28 @@ namespace Daldevel.RemoteDesktopManager
                     IsLoading = true;
                     // This path ignores BatchSize. Each item is reported as its own BatchLoaded
                     // with a one-element Items.
-                    foreach (var item in LoadFunc!())
+                    try
                     {
-                        var value = item.Value;
-                        InvokeBatchLoaded(new BatchLoadedEventArgs() { Items = new[] { value } });
+                        foreach (var item in LoadFunc!())
+                        {
+                            var value = item.Value;
+                            InvokeBatchLoaded(new BatchLoadedEventArgs() { Items = new[] { value } });
+                        }
                     }
-                    IsLoading = false;
+                    finally
+                    {
+                        IsLoading = false;
+                    }
                 });
                 
                 // Waiting here means Finished is raised only after every item has been reported.
-                task.Wait();
+                try
+                {
+                    task.Wait();
+                }
+                catch (AggregateException)
+                {
+                }
                 Finished?.Invoke(this, EventArgs.Empty);
             });
             thread.Start();
@@ -75,11 +88,21 @@ namespace Daldevel.RemoteDesktopManager
             if (IsLoading)
                 return;
 
+            IsLoading = true;
             Task.Run(() =>
             {
                 IsLoading = true;
-                var items = LoadNext();
-                IsLoading = false;
+                IEnumerable<T>? items;
+                try
+                {
+                    items = LoadNext();
+                }
+                finally
+                {
+                    IsLoading = false;
+                }
+                if (items == null)
+                    return;
                 InvokeBatchLoaded(new BatchLoadedEventArgs() { Items = items });
 
                 if (EndReached)
