@@ -88,7 +88,8 @@ namespace Daldevel.RemoteDesktopManager.Localizations
                 code.StartsWith("but", StringComparison.Ordinal) ||
                 code.StartsWith("mnu", StringComparison.Ordinal) ||
                 code.StartsWith("col", StringComparison.Ordinal) ||
-                code.StartsWith("chk", StringComparison.Ordinal))
+                code.StartsWith("chk", StringComparison.Ordinal) ||
+                code.StartsWith("pnl", StringComparison.Ordinal))
             {
                 nameWithoutPrefix = code[3..];
                 return code[..3];
@@ -132,13 +133,13 @@ namespace Daldevel.RemoteDesktopManager.Localizations
             {
                 translationErrorItems = translationErrorItems.Distinct().ToArray();
 
-                // Every item is renamed to the "lbl" form, so the same text found under "butX" and
+                // Every item with a recognised prefix is renamed to the "lbl" form, so the same text found under "butX" and
                 // "lblX" can collapse into one entry on the second Distinct.
                 translationErrorItems.ForEach(e =>
                 {
                     var prefix = GetNameWithoutPrefix(e.ControlName);
 
-                    e.ControlName = "lbl" + prefix;
+                    e.ControlName = prefix == null ? e.ControlName : "lbl" + prefix;
                 });
 
                 translationErrorItems = translationErrorItems.Distinct().ToArray();
@@ -424,7 +425,7 @@ namespace Daldevel.RemoteDesktopManager.Localizations
 
         protected virtual bool CanTranslateControl(IControlWrapper control)
         {
-            return control is ITranslateControl;
+            return !IsExcluded(control);
         }
 
         protected virtual bool CanTranslateControlText(IControlWrapper control)
