@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Localizations
 
         public override string ToString()
         {
-            return string.Format("  <data name=\"{0}\" xml:space=\"preserve\">\n    <value>{1}</value>\n  </data>", ControlName, DefaultText.Replace("&", "&amp;"));
+            return string.Format("  <data name=\"{0}\" xml:space=\"preserve\">\n    <value>{1}</value>\n  </data>", ControlName, DefaultText.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;"));
         }
     }
 }
