@@ -538,7 +538,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         using (var cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
                         {
                             var buffer = new byte[cipherData.Length - rgbIV.Length];
-                            var decryptedByteCount = cs.Read(buffer, 0, buffer.Length);
+                            var decryptedByteCount = 0;
+                            int bytesRead;
+                            while ((bytesRead = cs.Read(buffer, decryptedByteCount, buffer.Length - decryptedByteCount)) > 0)
+                                decryptedByteCount += bytesRead;
                             var plainData = new byte[decryptedByteCount];
                             Buffer.BlockCopy(buffer, 0, plainData, 0, decryptedByteCount);
 
