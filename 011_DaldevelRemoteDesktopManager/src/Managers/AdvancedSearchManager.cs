@@ -105,6 +105,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             bool inParenthesis = false;
             bool parenthesisFound = false;
             bool moveIndex = false;
+            int shift = 0;
             int openingParenthesisIndex = -1;
             int closingParenthesisIndex = 0;
             int numberOfOpeningParenthesis = 0;
@@ -171,8 +172,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         // After an earlier group has collapsed into one token, the copy is shorter
                         // than chars. The indexes are shifted back so they point into
                         // callStackCopy.
-                        openingParenthesisIndex -= count;
-                        closingParenthesisIndex -= count;
+                        openingParenthesisIndex -= shift;
+                        closingParenthesisIndex -= shift;
                     }
 
                     //remove from previously analysed until closing parenthesis index
@@ -183,7 +184,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     // Must be set to true in every condition or the program will loop infinitely if only 2 conditions are present and uses parentheses
                     moveIndex = true;
-                    index = closingParenthesisIndex + 1;
+                    index = closingParenthesisIndex + shift + 1;
+                    shift += count;
 
                     //reset string to empty because the current parenthesis has been parsed
                     subUserCondition = string.Empty;
@@ -202,11 +204,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// left. Other tokens are 1-based condition numbers into parameters.Data, or the operators
         /// "|" and "&amp;". There is no operator precedence, so evaluation runs strictly left to
         /// right. For example, ["1","&amp;","2","|","3"] becomes ["T","|","3"] and then ["T"]. The
-        /// list must hold at least three tokens unless it is already a single T or F.
+        /// list must hold at least three tokens unless it holds a single token.
         /// </summary>
         public static bool ExecuteCondition(List<string> expression, Connection connection, SearchItemParameters parameters)
         {
             bool isParanthesisFound = false;
+
+            if (expression.Count == 1 && !Regex.IsMatch(expression.ElementAt(0), "[T]|[F]"))
+                return parameters.Data[int.Parse(expression.ElementAt(0)) - 1].IsIncluded(connection);
 
             while (true)
             {
@@ -424,8 +429,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// Validates the stripped expression with a state machine and returns it together with the
         /// remaining parenthesis depth. Any character that is not expected at its position is
         /// silently dropped. An unknown condition number, unbalanced parentheses, or an ending
-        /// other than '}' or ')' makes it return an empty string. Each digit is checked on its own,
-        /// so only single-digit condition IDs can pass.
+        /// other than '}' or ')' makes it return an empty string. The digits of a number are
+        /// checked together, so only existing condition IDs can pass.
         /// </summary>
         public static (string, int) InterpretCondition(string stripedCondition, int[] existingConditionsID)
         {
@@ -531,7 +536,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     default:
 
                         // Check if the number is an existing condition / return error if not
-                        if (!existingConditionsID.Contains(int.Parse(stringChar.ToString())))
+                        if (!existingConditionsID.Contains(int.Parse(Regex.Match(result + stringChar, @"\d+$").Value)))
                             return (string.Empty, 0);
 
                         if (expectedCharacter is ExpectedNextCharacter.Number or ExpectedNextCharacter.NumberOrClosingBraces)
