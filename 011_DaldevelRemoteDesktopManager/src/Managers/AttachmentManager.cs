@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			connection.OfflineEmbeddedDataInfo.SubType = attachmentItem.PrivateSubType;
 			// A zero-length document leaves Data empty, so this flag is what keeps the early
 			// return above from fetching it again on every call.
-			connection.OfflineEmbeddedDataInfo.IsEmptyBytes = bytes.Length == 0;
+			connection.OfflineEmbeddedDataInfo.IsEmptyBytes = bytes?.Length == 0;
 		}
 
 		public static (byte[], AttachmentItem) ExportEmbeddedAttachment(ConnectionEngine engine, string connectionID, PrivateAttachmentType privateSubType, bool offlineCacheSync = false)
@@ -352,7 +352,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 			var dataSource = engine.DataSource ?? ConnectionManager.DataSource;
 			var bytesFromDocument = dataSource.Attachment.GetDocument(attachmentItem);
-			return Encoding.UTF8.GetString(bytesFromDocument);
+			return bytesFromDocument == null ? null : Encoding.UTF8.GetString(bytesFromDocument);
 		}
 
 		public static SortableBindingList<AttachmentItem> GetAttachments(Connection connection, ConnectionEngine engine)
