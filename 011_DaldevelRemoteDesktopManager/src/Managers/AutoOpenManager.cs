@@ -428,6 +428,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			CustomField4 = string.Empty;
 			CustomField5 = string.Empty;
 			OpenConnectionMode = OpenConnectionMode.Normal;
+			TabPage = TabPageFocusType.None;
+			TabTitle = string.Empty;
+			OpeningAttributes = null;
 		}
 
 		/// <summary>
