@@ -184,9 +184,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static bool BackupForce(BaseConnectionDataSource dataSource, bool isManual = true)
         {
-            // Bypasses the queue and writes immediately; a null task from PrepareBackup is passed
-            // on to ProcessTask as it stands.
-            return (ProcessTask(PrepareBackup(EngineCurrencyManager.Engine(dataSource), isManual)) == RDMOSaveBackupResult.Success);
+            // Bypasses the queue and writes immediately; a null task from PrepareBackup means
+            // nothing is backed up and the call reports failure.
+            var task = PrepareBackup(EngineCurrencyManager.Engine(dataSource), isManual);
+
+            return task != null && (ProcessTask(task) == RDMOSaveBackupResult.Success);
         }
 
         public static async System.Threading.Tasks.Task<bool> BackupForceAsync(BaseConnectionDataSource dataSource, bool isManualBackup = true)
