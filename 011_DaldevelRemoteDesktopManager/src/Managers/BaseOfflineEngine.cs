@@ -778,6 +778,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
 
                 DashboardInfo.IsModifiedOffline = true;
+                DashboardInfo = DashboardInfo;
             }
         }
 
