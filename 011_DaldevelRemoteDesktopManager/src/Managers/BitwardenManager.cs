@@ -189,7 +189,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 				foreach (string item in rememberMeList)
 				{
-					if (item.StartsWith(prefix, StringComparison.Ordinal))
+					if (item.StartsWith(prefix + "|", StringComparison.Ordinal))
 					{
 						// Entries that do not split into exactly two non-empty parts are skipped.
 						string[] t = item.Split(new[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
@@ -214,7 +214,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				for (int index = rememberMeList.Count - 1; index >= 0; index--)
 				{
 					string item = rememberMeList[index];
-					if (item.StartsWith(prefix, StringComparison.Ordinal))
+					if (item.StartsWith(prefix + "|", StringComparison.Ordinal))
 					{
 						rememberMeList[index] = prefix + "|" + Managers.EncryptionManager.EncryptBasic(value, BitwardenManager.encryptionKey);
 						return;
