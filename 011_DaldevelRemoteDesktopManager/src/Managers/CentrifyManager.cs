@@ -31,7 +31,7 @@
 				Dictionary<string, dynamic> parameters = new Dictionary<string, dynamic>();
 				parameters["TenantId"] = restClient.TenantId;
 				parameters["SessionId"] = restClient.SessionId;
-				parameters["PersistentLogin"] = false;
+				parameters["PersistentLogin"] = persistantLogin;
 				var action = String.Empty;
 				if (!reset)
 				{
@@ -77,15 +77,16 @@
 							do
 							{
 								// Polls once a second while the challenge stays pending, at most
-								// 91 times. Reaching the limit shows a timeout message and returns
-								// null instead of the last poll result.
+								// 91 times. Reaching the limit while still pending shows a timeout
+								// message and returns null instead of the last poll result.
 								oob = restClient.CallApi("/security/advanceauthentication", parameters);
 								Thread.Sleep(1000);
 								polState++;
 							} while (oob["success"] && oob["Result"]["Summary"] == "OobPending" &&
 							         polState <= maxPasswordValidSeconds);
 
-							if (polState > maxPasswordValidSeconds)
+							if (polState > maxPasswordValidSeconds && oob["success"] &&
+							    oob["Result"]["Summary"] == "OobPending")
 							{
 								UIManager.ShowErrorMessage(MsgResources.AuthenticationTimedOut);
 								return null;
