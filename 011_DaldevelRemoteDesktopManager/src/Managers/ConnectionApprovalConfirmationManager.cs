@@ -34,11 +34,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         return ConnectionApprovalConfirmationMode.Never;
 
                     var rootConnection = engine.RootConnection;
-                    if (rootConnection.Security.ConnectionApprovalConfirmationMode != ConnectionApprovalConfirmationMode.Default)
+                    if (rootConnection.Security.ConnectionApprovalConfirmationMode != ConnectionApprovalConfirmationMode.Default
+                        && rootConnection.Security.ConnectionApprovalConfirmationMode != ConnectionApprovalConfirmationMode.Inherit)
                         return rootConnection.Security.ConnectionApprovalConfirmationMode;
 
-                    // Default on the root does not resolve any further, so the result falls back
-                    // to Never.
+                    // Default or Inherit on the root does not resolve any further, so the result
+                    // falls back to Never.
                     return ConnectionApprovalConfirmationMode.Never;
 
                 // inherit
