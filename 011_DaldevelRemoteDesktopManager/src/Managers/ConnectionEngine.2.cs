@@ -261,7 +261,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 
 
                 return this.DataSource.VaultMode != VaultMode.Global
-                    ? this.DataSource.GlobalVaultDataSource.Engine.GlobalMacroScriptTools
+                    ? this.DataSource.GlobalVaultDataSource.Engine.GlobalMacroScriptToolsWithGroups
                     : this.InjectGlobalGroups(this.GlobalMacroScriptTools.ToList());
             }
         }
@@ -325,7 +325,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
 
                 return this.DataSource.VaultMode != VaultMode.Global
-                    ? this.DataSource.GlobalVaultDataSource.Engine.GlobalVPNs
+                    ? this.DataSource.GlobalVaultDataSource.Engine.GlobalVPNsWithGroups
                     : this.InjectGlobalGroups(this.GlobalVPNs.ToList());
             }
         }
