@@ -301,13 +301,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             templates = null;
 
-            // The global-vault engine is reached only when the data source does not support a
-            // global vault itself; otherwise only this engine's cache is cleared.
-            if (DataSource.IsGlobalVaultSupported)
-            {
-                return;
-            }
-
+            // The global-vault engine's cache is cleared as well, whether or not the data source
+            // supports a global vault, because non-global engines read their templates from it.
             var engine = DataSource?.GlobalVaultDataSource?.Engine;
 
             if (engine != null)
@@ -340,7 +335,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// A standard vault is a background vault when repositories are unsupported, or when its
+        /// A standard vault is a background vault when repositories are supported and its
         /// repository differs from the one currently selected on the data source. Private and
         /// global vaults never are.
         /// </summary>
@@ -355,7 +350,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (dataSource.Security.IsRepositorySupported == false)
             {
-                return true;
+                return false;
             }
 
             return string.Equals(RepositoryID, dataSource.RepositoryID, StringComparison.OrdinalIgnoreCase) == false;
