@@ -132,15 +132,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var connectionOverride = Context.UserOverride.GetConnectionOverride(originalConnection);
             var linkedConnectionId = linkedToConnection.IDString;
 
-            // On an override match, the entry recorded is originalConnection with Override origin.
-            // The Direct branches below record linkedToConnection instead.
+            // On an override match, the entry recorded is linkedToConnection with Override origin.
+            // The Direct branches below record linkedToConnection as well.
             if (connectionOverride != null && connectionOverride.OverrideCredential == true)
             {
 
                 if (linkedConnectionId.AreCaseInsensitiveEquals(connectionOverride.CredentialConnectionID) ||
                     linkedConnectionId.AreCaseInsensitiveEquals(connectionOverride.PersonalCredentialConnectionID))
                 {
-                    connectionInfoList.Add(new LinkedConnectionInfo(originalConnection, LinkedConnectionInfoOrigin.Override));
+                    connectionInfoList.Add(new LinkedConnectionInfo(linkedToConnection, LinkedConnectionInfoOrigin.Override));
                     return;
                 }
             }
@@ -369,8 +369,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
         
         /// <summary>
-        /// The null check outside the lock is not repeated inside it. Two callers racing here can
-        /// each create a root, and the second one wins.
+        /// The null check outside the lock is repeated inside it. Two callers racing here create
+        /// only one root.
         /// </summary>
         public void InitRootConnection()
         {
@@ -378,6 +378,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             
             lock (rootConnectionLock)
             {
+                if (rootConnection != null) return;
+
                 // This marks the root as not yet stored, so the first SaveRoot adds it rather than
                 // updating it.
                 isNew = true;
