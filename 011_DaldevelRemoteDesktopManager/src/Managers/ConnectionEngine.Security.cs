@@ -475,7 +475,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 if (!shouldReturn)
                 {
-                    return connections.All(c => this.HasAccessRaw(c, right, defaultValue) || PostHasAccessCheck(c, right));
+                    return connections.All(c => c == null ? defaultValue : this.HasAccessRaw(c, right, defaultValue) || PostHasAccessCheck(c, right));
                 }
 
                 return returnValue;
