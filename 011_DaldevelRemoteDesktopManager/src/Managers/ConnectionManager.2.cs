@@ -372,7 +372,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
       {
         // When a credential is resolved, a comment is asked for if either the entry or the
         // credential wants one.
-        if (!logOption.PromptComment && !LogManager.GetViewLogOptions(credentialConnection).PromptComment)
+        if (!logOption.PromptComment && !(LogManager.GetViewLogOptions(credentialConnection)?.PromptComment ?? false))
           return null;
 
         OpenSessionComment openSessionComment;
