@@ -234,6 +234,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 else
                 {
                     UIManager.ShowErrorMessage(string.Format(MsgResources.UnableToConnectWithDaldevelGatewayX, MsgResources.WebsiteViaGatewayNeedsChrome));
+                    jet.Kill();
                     return false;
                 }
 
