@@ -238,13 +238,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		    if (connection.ConnectionType == ConnectionType.WebConnection)
 		    {
-			    // Port 0 lets the OS pick a free local port. The address actually bound is read
-			    // back from Listeners[0] below.
-			    var jetsocat = new JetsocatRunner(gatewayToken.GatewayUrl)
-				    .WithListener(new JetsocatListener(JetsocatListenerMode.Rdp, "127.0.0.1:0"))
-				    .WithToken(gatewayToken)
-				    .RunJmuxProxy();
-
 			    // Default is resolved to the system default browser before the Chrome check.
 			    var webBrowserApplication = connection.WebBrowserApplication == WebBrowserApplication.Default
 				    ? WebBrowserManager.GetDefaultWebBrowserApplication()
@@ -257,6 +250,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				    UIManager.ShowErrorMessage(string.Format(MsgResources.UnableToConnectWithDaldevelGatewayX, MsgResources.WebsiteViaGatewayNeedsChrome));
 				    return false;
 			    }
+
+			    // Port 0 lets the OS pick a free local port. The address actually bound is read
+			    // back from Listeners[0] below.
+			    var jetsocat = new JetsocatRunner(gatewayToken.GatewayUrl)
+				    .WithListener(new JetsocatListener(JetsocatListenerMode.Socks5, "127.0.0.1:0"))
+				    .WithToken(gatewayToken)
+				    .RunJmuxProxy();
 
 			    connection.Web.ChromeProxyType = ChromeProxyType.SOCKS5;
 			    connection.Web.ProxyUrl = jetsocat.Listeners[0].BindAddrHost;
