@@ -577,7 +577,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     connection.ClearTextPassword = string.Empty;
                     break;
                 case ClearTextPasswordMode.AlwaysSaveClearText:                   
-                    connection.ClearTextPassword = StringUtils.NullToEmpty(ConnectionTypeManager.GetHostPassword(connection, CredentialResolveMode.EncryptedPassword, null));                  
+                    connection.ClearTextPassword = StringUtils.NullToEmpty(ConnectionTypeManager.GetHostPassword(connection, CredentialResolveMode.ClearTextPassword, null));                  
                     break;
                 case ClearTextPasswordMode.UseExternalSource:
                     connection.ClearTextPassword = StringUtils.NullToEmpty(dataSource.GetClearTextPassword(connection));
