@@ -153,7 +153,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     if (engine.Context.Repositories.Any(x => !RepositoryConsts.IsNoneRepositoryID(x.ID)))
                     {
-                        RepositoryEntity repositoryEntity = engine.Context.Repositories.OrderBy(r => r.Name).First();
+                        RepositoryEntity repositoryEntity = engine.Context.Repositories.Where(x => !RepositoryConsts.IsNoneRepositoryID(x.ID)).OrderBy(r => r.Name).First();
 
                         //Need to reload because we need to calculate security for user vault using the repo
                         ChangeDataSourceRepository(dataSource.ID, repositoryEntity.ID);
