@@ -93,7 +93,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					// Pick the first vault by name, but only when at least one real vault exists.
 					if(engine.Context.Repositories.Any(x => !RepositoryConsts.IsNoneRepositoryID(x.ID)))
 					{
-						var repo = engine.Context.Repositories.OrderBy(r => r.Name).First();
+						var repo = engine.Context.Repositories.Where(x => !RepositoryConsts.IsNoneRepositoryID(x.ID)).OrderBy(r => r.Name).First();
 						SelectRepository(dataSource.ID, repo.ID);
 					}
 				}
