@@ -425,7 +425,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         connection.OfflineAction = OfflineAction.Add;
 
                         // Offline private entries that are not shared templates are held back and
-                        // added to the end of connections, so the batch save gets them.
+                        // stay in connections, so the batch save gets them.
                         if (PrivateConnectionManager.IsCurrent && !connection.SharedTemplate)
                         {
                             addPrivateConnections.Add(connection);
@@ -477,10 +477,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            // Appends to the caller's list. Any entry collected here was already in connections,
-            // so it now appears twice.
-            connections.AddRange(addPrivateConnections);
-            DoSaveConnections(engine, connections);
+            // Builds a copy of the caller's list. Entries collected here are already in
+            // connections, so only ones not yet present are appended.
+            var connectionsToSave = connections.Concat(addPrivateConnections.Where(p => !connections.Any(c => ReferenceEquals(c, p)))).ToList();
+            DoSaveConnections(engine, connectionsToSave);
             UIManager.FrmMain.RefreshView();
         }
 
