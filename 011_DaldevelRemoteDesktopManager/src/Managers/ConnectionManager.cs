@@ -481,6 +481,7 @@ public static partial class ConnectionManager
     public static void AddConnections(Business.DataSources.BaseConnectionDataSource dataSource, List<Business.Connection> connections)
     {
         var transferedToPrivateConnections = new List<Business.Connection>();
+        var connectionsToSave = new List<Business.Connection>();
 
         var engine = dataSource.Engine;
 
@@ -502,6 +503,7 @@ public static partial class ConnectionManager
                     }
                     else
                     {
+                        connectionsToSave.Add(connection);
                         OfflineManager.SynchronizeToOffline(dataSource, connection);
                         engine.InternalConnectionList.Add(connection);
                         // Refresh of the view must be done after the add connection.
@@ -532,6 +534,8 @@ public static partial class ConnectionManager
             connection.CreatedBy = dataSource.Context.User.FormatConnectionLogUser(engine.Context.DataSourceSettings.ConnectionLogUserType);
             connection.CreationDateTime = DateTime.UtcNow;
 
+            connectionsToSave.Add(connection);
+
             if (!PrivateConnectionManager.IsCurrent)
             {
                 if (!connection.SharedTemplate)
@@ -543,11 +547,10 @@ public static partial class ConnectionManager
             }
         }
 
-        // This mutates the caller's list in place.
-        connections.AddRange(transferedToPrivateConnections);
-        // Every entry in the list is passed here, whichever branch it took in the loop, including
-        // entries skipped for not ready or expired.
-        DoSaveConnections(engine, connections);
+        // Entries transferred to the private vault are saved after the others.
+        connectionsToSave.AddRange(transferedToPrivateConnections);
+        // Only entries that were not skipped in the loop are passed here.
+        DoSaveConnections(engine, connectionsToSave);
 
         // A single view refresh covers the whole batch.
         UIManager.FrmMain.RefreshView(false);
