@@ -180,9 +180,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 engine = EngineCurrencyManager.CurrentUIEngine;
 
             // Local overrides are never enabled while a PAM vault is current or for the global
-            // engine; support is read from the default engine's data source. Unlike the user check
-            // below, a null engine is not guarded here.
-            return !PamVaultManager.IsCurrent && !engine.IsGlobal && engine.DefaultEngine.DataSource.Feature.LocalOverride.IsSupported;
+            // engine; support is read from the default engine's data source. Like the user check
+            // below, it returns false when no UI engine exists.
+            return engine != null && !PamVaultManager.IsCurrent && !engine.IsGlobal && engine.DefaultEngine.DataSource.Feature.LocalOverride.IsSupported;
         }
 
         /// <summary>
@@ -462,6 +462,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 case OverrideMode.LocalOverride:
                     // Logging is off here, so an explicit removal never writes the
                     // removed-settings log entry.
+                    if (dataSource == null)
+                        dataSource = ConnectionManager.DataSource;
                     DoRemoveConnectionOverride(dataSource, currentConnection.ID, currentConnection.RepositoryID.ToGuid(), connectionLocalOverrides, mode, false);
                     SaveConnectionLocalOverrides();
                     break;
