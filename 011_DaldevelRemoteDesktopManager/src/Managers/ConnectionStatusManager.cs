@@ -154,7 +154,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		public static Core.Graphics.IImage GetConnectionStatusLargeImage(Connection connection, bool defaultEmpty = false)
 		{
 			ConnectionStatusDescriptor desciptor = null;
-			if (connection != null)
+			if (connection != null && connection.Status != null)
 				desciptor = FindConnectionStatusDescriptor(connection.Status);
 
 			if (desciptor == null)
@@ -175,7 +175,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		public static Core.Graphics.IImage GetConnectionStatusSmallImage(Connection connection, bool defaultEmpty = false)
 		{
 			ConnectionStatusDescriptor desciptor = null;
-			if (connection != null)
+			if (connection != null && connection.Status != null)
 				desciptor = FindConnectionStatusDescriptor(connection.Status);
 
 			if (desciptor == null)
