@@ -205,12 +205,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var connectionAndEngine = EngineCurrencyManager.EngineOrDefault(connection);
 
             // Personal credentials, linked or not, need a prompt only while the personal ID for
-            // this destination is still the empty GUID string. VPN and data entries keep their own
-            // personal ID; every other destination reads the entry-level one.
+            // this destination is still the empty GUID string. VPN, gateway and data entries keep
+            // their own personal ID; every other destination reads the entry-level one.
             switch (destination)
             {
                 case CredentialRepositoryDestination.VPN:
                     promptForUserVaultSearch = (credentialConnectionID == ConnectionGuid.CredPersonalCredentials || isLinkedUserVaultWithEmptyCredentials) && connection.VPN.PersonalConnectionID == GuidExtensions.EmptyGuidString;
+                    break;
+                case CredentialRepositoryDestination.Gateway:
+                    promptForUserVaultSearch = (credentialConnectionID == ConnectionGuid.CredPersonalCredentials || isLinkedUserVaultWithEmptyCredentials) && connection.RDP.GatewayPersonalConnectionID == GuidExtensions.EmptyGuidString;
                     break;
                 case CredentialRepositoryDestination.DataEntry:
                     promptForUserVaultSearch = (credentialConnectionID == ConnectionGuid.CredPersonalCredentials || isLinkedUserVaultWithEmptyCredentials) && connection.DataEntry.PersonalConnectionID == GuidExtensions.EmptyGuidString;
