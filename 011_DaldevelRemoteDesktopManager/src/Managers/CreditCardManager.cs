@@ -475,7 +475,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var sb = new StringBuilder(cardNumber.Length);
 
             foreach (var c in cardNumber.Where(Char.IsDigit))
-                sb.Append(c);
+                sb.Append((char)('0' + (int)Char.GetNumericValue(c)));
 
             return sb.ToString();
         }
