@@ -47,10 +47,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 parameters.AimUrl,
                 string.IsNullOrEmpty(parameters.ApplicationName) ? $"AIMWebService" : parameters.ApplicationName, // when ApplicationName is null, then we use the default
                 parameters.AppID,
-                Uri.EscapeUriString(parameters.Safe),
-                string.IsNullOrEmpty(parameters.Folder) ? "Root" : Uri.EscapeUriString(parameters.Folder),
-                Uri.EscapeUriString(parameters.Object),
-                !string.IsNullOrEmpty(reason) ? "&Reason=" + Uri.EscapeUriString(reason) : string.Empty);
+                Uri.EscapeDataString(parameters.Safe),
+                string.IsNullOrEmpty(parameters.Folder) ? "Root" : Uri.EscapeDataString(parameters.Folder),
+                Uri.EscapeDataString(parameters.Object),
+                !string.IsNullOrEmpty(reason) ? "&Reason=" + Uri.EscapeDataString(reason) : string.Empty);
 
             try
             {
@@ -69,6 +69,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         LogManager.LogDebug("CyberArkAIM: No matching certificate found.");
                         return null;
                     }
+                    clientHandler.ClientCertificates.Add(certificate);
                 }
                 else
                 {
