@@ -125,7 +125,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     cookieRequest.Method = "GET";
                     cookieRequest.ContentType = CONTENT_TYPE_JSON_UTF8;
                     cookieRequest.CookieContainer = context.CookieContainer;
-                    cookieRequest.GetResponse();
+                    cookieRequest.GetResponse().Dispose();
 
                     LogManager.LogDebug($"CyberArk cookie count: {context.CookieContainer.Count}");
                 }
@@ -521,7 +521,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                             using (var response = (HttpWebResponse)webRequest.GetResponse())
                             {
-                                if (response.StatusCode != HttpStatusCode.Created)
+                                if (response.StatusCode != HttpStatusCode.NoContent && response.StatusCode != HttpStatusCode.OK)
                                 {
                                     LogManager.LogDebug(string.Format(MsgResources.LogOutFailedX, response.StatusCode));
                                     return false;
@@ -673,9 +673,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                         // The Authorization header is set on the HttpClient itself, since it does
                         // not go through SetRequestDefaultHeader.
-                        var httpClient = new HttpClient() { DefaultRequestHeaders = { { "Authorization", context.Token } } };
+                        using var httpClient = new HttpClient() { DefaultRequestHeaders = { { "Authorization", context.Token } } };
 
-                        var response = httpClient.PostAsync(url, null).Result;
+                        using var response = httpClient.PostAsync(url, null).Result;
 
                         if (!ValidateStatusCode(response.StatusCode, url))
                             return null;
@@ -989,7 +989,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                                 JObject.Parse(extendedResponseReader.ReadToEnd()),
                                                 string.Empty);
 
-                                            if (string.IsNullOrEmpty(account.ID))
+                                            if (string.IsNullOrEmpty(extendedAccount.ID))
                                             {
                                                 LogManager.LogDebug("CyberArk GetFavoritesExtended::Account ID not found", DebugLevel.Info);
                                                 return account;
@@ -1465,8 +1465,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Pages through every account in steps of 1000 until the number kept plus the number
-        /// excluded equals the server's count. Accounts skipped for a null ID count toward neither,
-        /// so any such skip stops the totals from matching.
+        /// excluded equals the server's count, or a page comes back empty. Accounts skipped for a
+        /// null ID count toward neither, so after any such skip only the empty page ends it.
         /// </summary>
         public static (List<CyberArkAccountV10>, int) GetAllAccounts(CyberArkContext context, string safeName, bool throwOnError = false, bool force = false)
         {
@@ -1544,7 +1544,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                                     startOffset += limit;
 
-                                    if (result.Count + excludedSafeCount == totalFetched)
+                                    if (result.Count + excludedSafeCount == totalFetched || !resultObject["value"].HasValues)
                                         mustFetch = false;
                                 }
                             }
@@ -2304,9 +2304,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Returns a cached context when one exists for this URL, virtual directory, user and mode
         /// and it still holds a token. Otherwise it signs in again, reusing the cached context if
-        /// there is one, so its cookies and identity carry over. A successful sign-in replaces any
-        /// cached entry with the same key. On failure it returns null and the cache is left as it
-        /// was.
+        /// there is one with the same password, so its cookies and identity carry over. A
+        /// successful sign-in replaces any cached entry with the same key. On failure it returns
+        /// null and the cache is left as it was.
         /// </summary>
         public static CyberArkContext Login(
             string url,
@@ -2322,8 +2322,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return result;
             }
 
-            // A context is created only when none is cached. A cached one with an empty token is
-            // reused as is, including its old password, and the password argument is then ignored.
+            // A context is created when none is cached or the cached one holds another password. A
+            // cached one with an empty token and the same password is reused as is.
+            if (result != null && result.Password.FromSecureString() != (password ?? string.Empty))
+                result = null;
+
             result ??= new CyberArkContext(
                 url,
                 virtualAppName,
@@ -3029,12 +3032,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                     }
                             }.PostAsync(uri, null).Result;
 
-                            // As in the default branch, a non-OK status only shows an error. The
-                            // response content still becomes the token and the context is
-                            // returned.
+                            // A non-OK status shows an error and the sign-in fails.
                             if (response.StatusCode != HttpStatusCode.OK)
                             {
                                 UIManager.ShowErrorMessage(string.Format(MsgResources.LoginFailedX, response.StatusCode));
+                                return null;
                             }
 
                             context.Token = response.Content.ReadAsStringAsync().Result;
@@ -3170,7 +3172,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 store.Open(OpenFlags.OpenExistingOnly);
                 var collection = new X509Certificate2Collection(store.Certificates);
                 if (collection.Count == 0)
+                {
+                    store.Close();
                     return false;
+                }
 
                 var cert = collection[0];
 
