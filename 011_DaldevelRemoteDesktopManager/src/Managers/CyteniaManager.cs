@@ -177,7 +177,7 @@ public static class CyteniaManager
     /// </summary>
     private static bool Initialize(string workspace)
     {
-        if (cyteniaClient != null && cyteniaClient.Workspace == workspace)
+        if (cyteniaClient != null && cyteniaClient.Workspace == (!string.IsNullOrEmpty(workspace) ? workspace : "https://app.cytenia.com"))
         {
             return true;
         }
