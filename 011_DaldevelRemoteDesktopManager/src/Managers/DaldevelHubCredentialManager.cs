@@ -86,14 +86,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             // Login is called only after the hub key has been unlocked, so a session is never
             // stored without its key.
-            FileResponse response = hubClient.Login();
-
-            if (response.StatusCode == 200)
+            using (FileResponse response = hubClient.Login())
             {
-                HubClients.Add((key2, host, username, hubClient, resPreLogin.AuthenticatedUser.Id, hubVersion ));
-            }
+                if (response.StatusCode == 200)
+                {
+                    HubClients.Add((key2, host, username, hubClient, resPreLogin.AuthenticatedUser.Id, hubVersion ));
+                }
 
-            return (response.StatusCode == 200, username);
+                return (response.StatusCode == 200, username);
+            }
         }
 
         /// <summary>
@@ -170,14 +171,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 UIManager.ShowMessage(MsgResources.UnknownError);
                 return false;
             }
-            FileResponse response = hubClient.Login();
-
-            if (response.StatusCode == 200)
+            using (FileResponse response = hubClient.Login())
             {
-                HubClients.Add((key, host, username, hubClient, resPreLogin.AuthenticatedUser.Id, hubVersion));
-            }
+                if (response.StatusCode == 200)
+                {
+                    HubClients.Add((key, host, username, hubClient, resPreLogin.AuthenticatedUser.Id, hubVersion));
+                }
 
-            return response.StatusCode == 200;
+                return response.StatusCode == 200;
+            }
         }
 
         /// <summary>
@@ -277,12 +279,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static EncryptionContext GetLucidEncryptionContext(HubCredentialWebAuthentication webAuthentication, string host)
         {
-            var httpClient = new HttpClient(new HubClientCredentialDelegate(webAuthentication));
-            
-            // The authority is chosen by whether the host contains ".xyz". When no device key is
-            // stored, a null id is passed.
-            var lucidClient = new LucidClient(LucidAuthenticationConstants.GetAuthority(host.Contains(".xyz")), httpClient);
-            return lucidClient.ApiV1AccountEncryptionContext(OptionManager.OptionSensitive.DeviceKey?.Id);
+            using (var httpClient = new HttpClient(new HubClientCredentialDelegate(webAuthentication)))
+            {
+                // The authority is chosen by whether the host contains ".xyz". When no device key is
+                // stored, a null id is passed.
+                var lucidClient = new LucidClient(LucidAuthenticationConstants.GetAuthority(host.Contains(".xyz")), httpClient);
+                return lucidClient.ApiV1AccountEncryptionContext(OptionManager.OptionSensitive.DeviceKey?.Id);
+            }
         }
 
         public static DataSourceLicense[] GetUserLicenses(string host, string username)
