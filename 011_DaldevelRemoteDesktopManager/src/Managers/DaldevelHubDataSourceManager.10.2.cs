@@ -27,6 +27,8 @@ public static partial class DaldevelHubDataSourceManager
     private static readonly HubConnectionCache<Daldevel.Hub.Clients.EntryPassword> passwordKeys = new();
     private static readonly HubConnectionCache<Daldevel.Hub.Clients.EntrySensitive> sensitiveKeys = new();
     private static TimestampTransactionStates timestampTransactionStates = new();
+    private static Guid timestampTransactionStatesDataSourceId;
+    private static readonly object timestampTransactionStatesLock = new();
     private static readonly HubCache<Daldevel.Hub.Clients.TransactionStates> transactionStatesCache = new();
     private static readonly HubCache<List<BaseConnectionOverride>> userConnectionOverrideCache = new();
     private static readonly HubCache<Dictionary<Guid, Daldevel.Hub.Clients.UserHistory>> userHistoryCache = new();
@@ -634,25 +636,34 @@ public static partial class DaldevelHubDataSourceManager
     private static Daldevel.Hub.Clients.TransactionStates GetTransactionStates(Guid dataSourceId)
     {
         var transactionStates = GetClient(dataSourceId).GetTransactionStates();
-        // This single static snapshot is shared by all data sources, so a refresh for one data
-        // source replaces the states seen by every other caller of HasSystemChanged.
-        timestampTransactionStates.System = transactionStates.System;
-        timestampTransactionStates.Vaults = transactionStates.Vaults;
-        timestampTransactionStates.UpdatedOn = DateTime.Now;
+        // This single static snapshot records which data source it was taken for, so other data
+        // sources do not read it as their own.
+        lock (timestampTransactionStatesLock)
+        {
+            timestampTransactionStates.System = transactionStates.System;
+            timestampTransactionStates.Vaults = transactionStates.Vaults;
+            timestampTransactionStates.UpdatedOn = DateTime.Now;
+            timestampTransactionStatesDataSourceId = dataSourceId;
+        }
 
         return transactionStates;
     }
 
     public static bool HasSystemChanged(Guid dataSourceID, Guid dataSourceVersionId)
     {
-        // Transaction states are refetched only when the shared snapshot is more than one second
-        // old; within that second every data source reads the same snapshot, whichever one last
-        // refreshed it.
-        var currentTransactionStates = (DateTime.Now - timestampTransactionStates.UpdatedOn).TotalMilliseconds > 1000 ? GetTransactionStates(dataSourceID) : timestampTransactionStates;
-
+        // Transaction states are refetched when the shared snapshot is more than one second old
+        // or was taken for another data source.
         // A change is reported whenever the server's system transaction id differs from the
         // version id the caller last saw; equal ids mean nothing changed.
-        return !currentTransactionStates.System.Id.Equals(dataSourceVersionId);
+        lock (timestampTransactionStatesLock)
+        {
+            if (timestampTransactionStatesDataSourceId == dataSourceID && (DateTime.Now - timestampTransactionStates.UpdatedOn).TotalMilliseconds <= 1000)
+            {
+                return !timestampTransactionStates.System.Id.Equals(dataSourceVersionId);
+            }
+        }
+
+        return !GetTransactionStates(dataSourceID).System.Id.Equals(dataSourceVersionId);
     }
 
     public static bool IsSupportedByServerSince(Guid dataSourceID, System.Version sinceVersion)
