@@ -86,7 +86,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 			entryState.EntryId = connectionId;
 			entryState.VaultId = repositoryId;
 			entryState.CheckoutAudit = new Audit();
-			entryState.EntryName = connection.Name;
+			entryState.EntryName = connection?.Name;
 			entryState.Comment = comment;
 			entryState.ExpirationDate = expirationDate;
 			client.PutEntryStateCheckout(repositoryId, connectionId, entryState);
@@ -446,7 +446,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 					convertedPasswordHistoryItem.IsRevealed = false;
 					// The entry version number serves as the history item id.
 					convertedPasswordHistoryItem.ItemID = history.Metadata.Version.ToString();
-					convertedPasswordHistoryItem.LoggedModifiedBy = userHistory.First(u => u.Id.Equals(history.Audit.ModifiedBy)).Name;
+					convertedPasswordHistoryItem.LoggedModifiedBy = userHistory.FirstOrDefault(u => u.Id.Equals(history.Audit.ModifiedBy))?.Name;
 					convertedPasswordHistoryItem.ModifiedDateTime = history.Audit.ModifiedDate;
 					convertedPasswordHistoryItem.Password = passwordListItem.Password;
 					convertedPasswordHistory.Add(convertedPasswordHistoryItem);
