@@ -143,9 +143,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // to hold only approvers common to the main entry and its linked ones.
             foreach (var c in linkedConnections)
             {
-                var connections = GetAuthorizersFromEntry(c, vaultAndSystem, usersInVaultAndSystem, entry, groups, entries);
+                entries.TryGetValue(c.ID, out var linkedEntry);
+                var connections = GetAuthorizersFromEntry(c, vaultAndSystem, usersInVaultAndSystem, linkedEntry, groups, entries);
 
-                union = authorizers.Intersect(connections);
+                union = union.Intersect(connections);
             }
 
             return union.ToArray();
