@@ -41,11 +41,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             var hubClient = GetClient(dataSourceId);
 
-            // A template without an Id gets a fresh one here. The caller's template object keeps
-            // its null Id, so the serialized Data also carries a null Id.
+            // A template without an Id gets a fresh one here. It is set on the caller's template
+            // object, so the serialized Data carries the same Id.
+            template.Id = template.Id ?? Guid.NewGuid();
             var modelTemplate = new PamAnyIdentityTemplate
             {
-                Id = template.Id ?? Guid.NewGuid(),
+                Id = template.Id.Value,
                 Name = template.Name,
                 Data = JsonManager.SaveObjectToString(template, Formatting.None),
             };
