@@ -223,22 +223,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
             TemporaryEntryPermission approver = entry.AggregatedUserTemporaryPermissions;
 
             // Each flag is the vault-level user permission OR the temporary grant. Because ||
-            // short-circuits, a temporary flag's Value is read only when the user permission is
-            // false.
+            // short-circuits, a temporary flag is checked only when the user permission is
+            // false, and a null temporary flag counts as false.
             return new PamPermissions()
             {
-                CanReadAccount = user.ViewEntries || approver.ViewEntries.Value,
-                CanListAccount = user.ViewEntries || approver.ViewEntries.Value,
-                CanUpdateAccount = user.EditEntries || approver.EditEntries.Value,
-                CanUpdateSensitiveData = user.EditEntries || approver.EditEntries.Value,
-                CanRotateSensitiveData = user.EditEntries || approver.EditEntries.Value,
-                CanDeleteAccount = user.DeleteEntries || approver.DeleteEntries.Value,
+                CanReadAccount = user.ViewEntries || approver.ViewEntries == true,
+                CanListAccount = user.ViewEntries || approver.ViewEntries == true,
+                CanUpdateAccount = user.EditEntries || approver.EditEntries == true,
+                CanUpdateSensitiveData = user.EditEntries || approver.EditEntries == true,
+                CanRotateSensitiveData = user.EditEntries || approver.EditEntries == true,
+                CanDeleteAccount = user.DeleteEntries || approver.DeleteEntries == true,
                 CanExportAccount = vaultPermission.ExportEntries,
-                CanReadSensitiveData = user.ViewPassword || approver.ViewPassword.Value,
-                CanExecuteSensitiveData = user.ExecuteEntries || approver.ExecuteEntries.Value,
-                CanReadLog = user.ViewEntryLogs || approver.ViewEntryLogs.Value,
-                CanApproveCheckoutRequest = user.ApproveCheckout || approver.ApproveCheckout.Value,
-                CanForceCheckin = user.ForceCheckin || approver.ForceCheckin.Value,
+                CanReadSensitiveData = user.ViewPassword || approver.ViewPassword == true,
+                CanExecuteSensitiveData = user.ExecuteEntries || approver.ExecuteEntries == true,
+                CanReadLog = user.ViewEntryLogs || approver.ViewEntryLogs == true,
+                CanApproveCheckoutRequest = user.ApproveCheckout || approver.ApproveCheckout == true,
+                CanForceCheckin = user.ForceCheckin || approver.ForceCheckin == true,
                 CanApproveOwnCheckout = canApproveOwnCheckout
             };
         }
@@ -274,7 +274,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 UserID = log.UserId,
                 DateTime = log.DateTime,
                 Message = log.Arguments.Count == 0 ? messageInBusinessResource : string.Format(messageInBusinessResource, log.Arguments.ToArray()),
-                Username = users[log.UserId].Name,
+                Username = users.TryGetValue(log.UserId, out UserHistory logUser) ? logUser.Name : string.Empty,
                 Credential = credential
             };
         }
