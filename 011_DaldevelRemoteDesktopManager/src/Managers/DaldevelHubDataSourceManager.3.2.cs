@@ -58,11 +58,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static VaultAllowAccessRequestRole ConvertVaultVisibilityToVaultAllowAccessRequestRole(VaultVisibility vaultVisibility)
         {
-            // Visibility Disabled maps to Guest and Reader maps to Reader; every other visibility
-            // maps to None.
+            // Visibility Reader maps to Reader; every other visibility, Disabled included, maps to
+            // None.
             return vaultVisibility switch
             {
-                VaultVisibility.Disabled => VaultAllowAccessRequestRole.Guest,
                 VaultVisibility.Reader => VaultAllowAccessRequestRole.Reader,
                 _ => VaultAllowAccessRequestRole.None
             };
