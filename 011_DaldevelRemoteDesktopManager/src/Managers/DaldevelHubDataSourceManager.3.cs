@@ -283,23 +283,23 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var userTemporaryPermissions = entry.AggregatedUserTemporaryPermissions;
 
             // Each flag reads the temporary permission only when the permanent one is false. A
-            // null temporary value at that point makes .Value throw InvalidOperationException.
+            // null temporary value at that point counts as false.
             // Edit rights grant update, sensitive-data update and rotation together. Export comes
             // from the vault, not the entry.
             return new PamPermissions
             {
-                CanReadAccount = userPermissions.ViewEntries || userTemporaryPermissions.ViewEntries.Value,
-                CanListAccount = userPermissions.ViewEntries || userTemporaryPermissions.ViewEntries.Value,
-                CanUpdateAccount = userPermissions.EditEntries || userTemporaryPermissions.EditEntries.Value,
-                CanUpdateSensitiveData = userPermissions.EditEntries || userTemporaryPermissions.EditEntries.Value,
-                CanRotateSensitiveData = userPermissions.EditEntries || userTemporaryPermissions.EditEntries.Value,
-                CanDeleteAccount = userPermissions.DeleteEntries || userTemporaryPermissions.DeleteEntries.Value,
+                CanReadAccount = userPermissions.ViewEntries || userTemporaryPermissions.ViewEntries == true,
+                CanListAccount = userPermissions.ViewEntries || userTemporaryPermissions.ViewEntries == true,
+                CanUpdateAccount = userPermissions.EditEntries || userTemporaryPermissions.EditEntries == true,
+                CanUpdateSensitiveData = userPermissions.EditEntries || userTemporaryPermissions.EditEntries == true,
+                CanRotateSensitiveData = userPermissions.EditEntries || userTemporaryPermissions.EditEntries == true,
+                CanDeleteAccount = userPermissions.DeleteEntries || userTemporaryPermissions.DeleteEntries == true,
                 CanExportAccount = vaultPermission.ExportEntries,
-                CanReadSensitiveData = userPermissions.ViewPassword || userTemporaryPermissions.ViewPassword.Value,
-                CanExecuteSensitiveData = userPermissions.ExecuteEntries || userTemporaryPermissions.ExecuteEntries.Value,
-                CanReadLog = userPermissions.ViewEntryLogs || userTemporaryPermissions.ViewEntryLogs.Value,
-                CanApproveCheckoutRequest = userPermissions.ApproveCheckout || userTemporaryPermissions.ApproveCheckout.Value,
-                CanForceCheckin = userPermissions.ForceCheckin || userTemporaryPermissions.ForceCheckin.Value,
+                CanReadSensitiveData = userPermissions.ViewPassword || userTemporaryPermissions.ViewPassword == true,
+                CanExecuteSensitiveData = userPermissions.ExecuteEntries || userTemporaryPermissions.ExecuteEntries == true,
+                CanReadLog = userPermissions.ViewEntryLogs || userTemporaryPermissions.ViewEntryLogs == true,
+                CanApproveCheckoutRequest = userPermissions.ApproveCheckout || userTemporaryPermissions.ApproveCheckout == true,
+                CanForceCheckin = userPermissions.ForceCheckin || userTemporaryPermissions.ForceCheckin == true,
                 CanApproveOwnCheckout = canApproveOwnCheckout
             };
         }
