@@ -549,18 +549,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var serverVersion = Version.Parse(version);
 
+            if (hubClient.Login().StatusCode != (int)HttpStatusCode.OK)
+            {
+                return false;
+            }
+
             dataSource.UserVaultId = authenticationResult.AuthenticatedUser.VaultId;
 
             SetClient(dataSource.ID, hubClient);
-            // The client, hub key and version are cached before Login is called, and they stay
-            // cached whatever status Login returns.
+            // The client, hub key and version are cached only after Login returns OK.
             SetClient(dataSource.UserVaultId, hubClient);
             SetHubKey(dataSource.ID, decryptedHubKey);
             SetHubKey(dataSource.UserVaultId, decryptedHubKey);
             SetVersion(dataSource.ID, serverVersion);
             SetVersion(dataSource.UserVaultId, serverVersion);
 
-            return hubClient.Login().StatusCode == (int)HttpStatusCode.OK;
+            return true;
         }
 
         /// <summary>
