@@ -265,6 +265,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     var root = rootCons.First();
                     LogManager.LogInfo($"Deleting root {root.ID}");
                     DeleteConnection(dataSourceID, repositoryID, root.ID);
+                    connectionsByEntriesId.Remove(root.ID);
                     rootCons.Remove(root);
                 }
 
@@ -468,8 +469,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             return
                 recentEntries
-                .Take(OptionManager.Options.SELROVIAMaxItem)
                 .Where(recentEntry => !string.IsNullOrEmpty(recentEntry.Entry.Data))
+                .Take(OptionManager.Options.SELROVIAMaxItem)
                 .Select(recentEntry => ConvertRecentEntryToSELROVIAConnection(dataSourceID, recentEntry))
                 .ToList();
         }
