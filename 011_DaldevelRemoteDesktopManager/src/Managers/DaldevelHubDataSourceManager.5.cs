@@ -627,15 +627,26 @@ namespace Daldevel.RemoteDesktopManager.Managers
             var serverVersion = Version.Parse(versionResult);
 
             dataSource.UserVaultId = preLoginResult.AuthenticatedUser.VaultId;
-            // Clients, keys and versions are registered before Login, so they stay cached even
-            // when this returns false.
+            // Clients, keys and versions are registered before Login and are removed again when
+            // Login fails.
             SetClient(dataSource.ID, hubClient);
             SetClient(dataSource.UserVaultId, hubClient);
             SetHubKey(dataSource.ID, decryptHubKey);
             SetHubKey(dataSource.UserVaultId, decryptHubKey);
             SetVersion(dataSource.ID, serverVersion);
             SetVersion(dataSource.UserVaultId, serverVersion);
-            return hubClient.Login().StatusCode == 200;
+            var loggedIn = hubClient.Login().StatusCode == 200;
+            if (!loggedIn)
+            {
+                hubClients.Remove(dataSource.ID);
+                hubClients.Remove(dataSource.UserVaultId);
+                hubKeys.Remove(dataSource.ID);
+                hubKeys.Remove(dataSource.UserVaultId);
+                hubVersions.Remove(dataSource.ID);
+                hubVersions.Remove(dataSource.UserVaultId);
+            }
+
+            return loggedIn;
         }
 
         public static void LogOff(Guid dataSourceId, Guid userVaultId)
