@@ -294,14 +294,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Vaults at version 1 or lower keep the group stored on the connection.
             if ((int)entry.Metadata.VaultVersion <= 1) return originalGroup;
 
-            // Root-level entries have no group.
-            if (!entry.Metadata.ParentId.HasValue) return string.Empty;
+            // Root-level entries have no group, except folders, which take their own name.
+            if (!entry.Metadata.ParentId.HasValue) return entry.Metadata.Type == EntryType.Folder ? entry.Metadata.Name : string.Empty;
 
             var group = connections.TryGetValue(entry.Metadata.ParentId.Value, out var connectionParent) ? connectionParent.Group : string.Empty;
 
             // A folder appends its own name to its parent's group. For example, parent group "A"
             // plus folder "B" gives "A\B". Other entry types just take the parent's group.
-            return group + (entry.Metadata.Type == EntryType.Folder ? $"\\{entry.Metadata.Name}" : string.Empty);
+            if (entry.Metadata.Type != EntryType.Folder) return group;
+            return string.IsNullOrEmpty(group) ? entry.Metadata.Name : $"{group}\\{entry.Metadata.Name}";
         }
 
 
