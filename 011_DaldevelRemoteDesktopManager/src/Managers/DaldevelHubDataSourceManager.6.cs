@@ -449,7 +449,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // far.
                 if (parentEntry is null)
                 {
-                    return newGroup;
+                    return newGroup.Replace(";", "");
                 }
 
                 parentId = parentEntry.Metadata.ParentId;
