@@ -176,7 +176,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return password;
         }
         /// <summary>
-        /// Returns null when no connect wait is in progress (resetEvent is null).
+        /// Prompts through the connect wait when one is in progress, otherwise directly.
         /// </summary>
         private string PromptPrivateKeyPassphrase(string privateKey)
         {
@@ -189,6 +189,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     var result = UIService.ShowPrivateKeyPassphrase(privateKey, FtpConnection.Host);
                     password = result.Passphrase;   
                 }));
+            }
+            else
+            {
+                ThreadManager.Invoke(() =>
+                {
+                    var result = UIService.ShowPrivateKeyPassphrase(privateKey, FtpConnection.Host);
+                    password = result.Passphrase;
+                });
             }
             return password;
         }
@@ -258,14 +266,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             var remoteFile = GetFileDirectory + Path.GetFileName(Filename);
 
             var action = client.Upload(Encoding.UTF8.GetBytes(data), remoteFile);
-            WaitUntilActionCompleted(action);
+            var ansa = WaitUntilActionCompleted(action);
 
-            return true;
+            return ansa?.Result?.Result == CompletionCode.Success;
         }
         /// <summary>
-        /// Returns null only when there is no client or it is not connected. A missing, zero-size
-        /// or zero-filled file gives an empty array. Save and delete treat null as failure and
-        /// empty as a file to rewrite.
+        /// Returns null when there is no client, it is not connected, or the download does not
+        /// succeed. A missing, zero-size or zero-filled file gives an empty array. Save and delete
+        /// treat null as failure and empty as a file to rewrite.
         /// </summary>
         public override Connection[] GetConnections(ConnectionEngine engine = null)
         {
@@ -296,7 +304,12 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             string server_filename = GetFileDirectory + Path.GetFileName(Filename);
 
             var goAction = client.Download(server_filename, buffer);
-            WaitUntilActionCompleted(goAction);
+            var goResult = WaitUntilActionCompleted(goAction);
+
+            if (goResult?.Result?.Result != CompletionCode.Success)
+            {
+                return null;
+            }
 
             if (buffer.Length == 0 || buffer.All(x => x == 0))
             {
@@ -441,6 +454,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         #region Client events
         private readonly List<SFTPAction> currentActions = new List<SFTPAction>();
         private readonly object currentActionsLock = new object();
+        private readonly List<SftpResult> earlyResults = new List<SftpResult>();
 
         private Core.InterruptibleResetEvent resetEvent;
         private SftpClient client;
@@ -523,7 +537,16 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             foreach (var result in client.CompletedTransfers)
             {
-                currentActions.Where(x => x.Id == result.Id).ForEach((x) => { x.Result = result;});
+                lock (currentActionsLock)
+                {
+                    // A result that comes before its action is added is kept for that action.
+                    if (!currentActions.Any(x => x.Id == result.Id))
+                    {
+                        earlyResults.Add(result);
+                    }
+
+                    currentActions.Where(x => x.Id == result.Id).ForEach((x) => { x.Result = result;});
+                }
                 if (result.Result != CompletionCode.Success)
                 {
                     LogManager.LogSilentError("SFTP Error - " + result.Result, true);
@@ -652,23 +675,23 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             lock (currentActionsLock)
             {
                 currentActions.Add(sftpAction);
+                sftpAction.Result = earlyResults.FirstOrDefault(x => x.Id == action);
+                earlyResults.Remove(sftpAction.Result);
             }
 
             int iterations = 0;
-            while (currentActions.Any(x => x.Id == action && x.Result == null) && iterations < 10000)
+            while (sftpAction.Result == null && iterations < 10000)
             {
                 iterations = iterations + 100;
                 Task.Delay(100).Wait();
             }
 
-            var result = currentActions.FirstOrDefault(x => x.Id == action);
-            
             lock (currentActionsLock)
             {
-                currentActions.Remove(result);
+                currentActions.Remove(sftpAction);
             }
 
-            return result;
+            return sftpAction;
         }
 
         #endregion
