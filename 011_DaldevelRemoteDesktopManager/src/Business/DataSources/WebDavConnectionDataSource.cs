@@ -273,8 +273,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 
         public override Connection[] GetConnections(ConnectionEngine engine = null)
         {
-            // Null here means there is no session, and SaveConnection and DeleteConnection stop on
-            // it. An empty array, by contrast, means connected but nothing readable.
+            // Null here means there is no session or the server could not be read, and
+            // SaveConnection and DeleteConnection stop on it. An empty array, by contrast, means
+            // connected but no stored file.
             if (client == null || !isConnected)
             {
                 return null;
@@ -305,7 +306,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     LogMessage($"Error code: {action.Result.Result}\r\n");
                 }
 
-                return [];
+                return null;
             }
             else if (action.Result.List.Length == 0)
             {
@@ -313,6 +314,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 if (action.Result.Result != CompletionCode.Success)
                 {
                     LogMessage($"Error code: {action.Result.Result}\r\n");
+                    return null;
                 }
 
                 return [];
@@ -351,7 +353,11 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 newFilePath = Path.Combine(FormatedDirectory, FileUtils.GetFileName(Filename)).Replace('\\', '/');
             }
             var downloadId = client.Download(newFilePath, communicationData);
-            WaitUntilActionCompleted(downloadId);
+            var download = WaitUntilActionCompleted(downloadId);
+            if (download == null || download.Result == null || download.Result.Result != CompletionCode.Success)
+            {
+                return null;
+            }
 
             connections = ReadXml(Encoding.UTF8.GetString(communicationData));
             return connections;
@@ -501,21 +507,27 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
 
             var waitAction = new WebDavAction(action);
-            currentActions.Add(waitAction);
+            lock (currentActions)
+            {
+                currentActions.Add(waitAction);
+            }
 
             // The loop counter counts milliseconds, so the wait is about 100 polls of 100 ms, or
             // roughly 10 seconds. If the wait times out, the action is still returned, but with a
             // null Result.
-            for (int i = 0; currentActions.Any(x => x.Id == action && x.Result == null) && i < 10000; i += 100)
+            for (int i = 0; waitAction.Result == null && i < 10000; i += 100)
             {
                 Task.Delay(100).Wait();
             }
 
             // The entry is removed even when no result arrived, so a result that comes in later
             // finds no matching action in OnCompleted.
-            var item = currentActions.FirstOrDefault(x => x.Id == action);
-            currentActions.Remove(item);
-            return item;
+            lock (currentActions)
+            {
+                currentActions.Remove(waitAction);
+            }
+
+            return waitAction;
         }
 
         private void InitializeClient()
@@ -749,7 +761,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             {
                 // Results are matched to waiting actions by Id. WaitUntilActionCompleted polls for
                 // Result to become non-null, so setting it here ends that wait.
-                currentActions.Where(x => x.Id == result.Id).ForEach(x => x.Result = result);
+                lock (currentActions)
+                {
+                    currentActions.Where(x => x.Id == result.Id).ForEach(x => x.Result = result);
+                }
                 if (result.Result != CompletionCode.Success)
                 {
                     LogManager.LogSilentError("Error - " + result.Result, true);
@@ -776,8 +791,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
         {
             string password = null;
 
-            // The prompt runs only while a connection wait is in progress. Otherwise null is
-            // returned.
+            // While a connection wait is in progress, the prompt runs through its Interrupt.
+            // Otherwise it is shown directly.
             if (resetEvent != null)
             {
                 resetEvent.Interrupt(() =>
@@ -785,6 +800,14 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                     var share = UIService.ShowPrivateKeyPassphrase(privateKey, client.Host);
                     password = share.Passphrase;
                 });
+            }
+            else
+            {
+                ThreadManager.Invoke(() =>
+                {
+                    var share = UIService.ShowPrivateKeyPassphrase(privateKey, client.Host);
+                    password = share.Passphrase;
+                }, false, false);
             }
 
             return password;
