@@ -271,9 +271,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             return ansa?.Result?.Result == CompletionCode.Success;
         }
         /// <summary>
-        /// Returns null when there is no client, it is not connected, or the download does not
-        /// succeed. A missing, zero-size or zero-filled file gives an empty array. Save and delete
-        /// treat null as failure and empty as a file to rewrite.
+        /// Returns null when there is no client, it is not connected, or the listing or download
+        /// does not succeed. A missing, zero-size or zero-filled file gives an empty array. Save
+        /// and delete treat null as failure and empty as a file to rewrite.
         /// </summary>
         public override Connection[] GetConnections(ConnectionEngine engine = null)
         {
@@ -286,9 +286,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             var getDetailsAction = WaitUntilActionCompleted(action);
 
 
-            if (getDetailsAction?.Result?.List == null)
+            if (getDetailsAction?.Result?.List == null || getDetailsAction.Result.Result != CompletionCode.Success)
             {
-                return Array.Empty<Connection>();
+                return null;
             }
 
             var entry = getDetailsAction.Result.List.FirstOrDefault((x) => x.Name == Path.GetFileName(Filename));
