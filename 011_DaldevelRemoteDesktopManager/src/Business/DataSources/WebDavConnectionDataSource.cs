@@ -266,9 +266,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
                 newFilePath = Path.Combine(FormatedDirectory, FileUtils.GetFileName(Filename)).Replace('\\', '/');
             }
             var actionId = client.Upload(Encoding.UTF8.GetBytes(xml), newFilePath);
-            WaitUntilActionCompleted(actionId);
+            var upload = WaitUntilActionCompleted(actionId);
 
-            return true;
+            return upload?.Result?.Result == CompletionCode.Success;
         }
 
         public override Connection[] GetConnections(ConnectionEngine engine = null)
@@ -429,9 +429,9 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
             
             var action = client.Upload(Encoding.UTF8.GetBytes(xml), newFilePath);
-            WaitUntilActionCompleted(action);
+            var upload = WaitUntilActionCompleted(action);
 
-            return true;
+            return upload?.Result?.Result == CompletionCode.Success;
         }
 
         public override bool ShouldSerializeAutoRefreshInterval()
