@@ -259,8 +259,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 		}
 
 		/// <summary>
-		/// Removes every entry with the same ID and rewrites the whole file; returns true once the
-		/// upload was started and waited for, whatever its completion code.
+		/// Removes every entry with the same ID and rewrites the whole file; returns true only when
+		/// the upload reports Success.
 		/// </summary>
 		public override bool DeleteConnection(Connection connection)
 		{
@@ -297,8 +297,8 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			var filename = GetFileDirectory + Path.GetFileName(Filename);
 			var actionId = client.Upload(Encoding.UTF8.GetBytes(content), filename);
 
-			WaitUntilActionCompleted(actionId);
-			return true;
+			var res = WaitUntilActionCompleted(actionId);
+			return res?.Result != null && res.Result.Result == CompletionCode.Success;
 		}
 
 		public override Connection[] GetConnections(ConnectionEngine engine = null)
