@@ -310,7 +310,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			var action = client.List(GetFileDirectory);
 			var code = WaitUntilActionCompleted(action);
 
-			if (code?.Result?.List == null) return Array.Empty<Connection>();
+			if (code?.Result?.List == null || code.Result.Result != CompletionCode.Success) return null;
 
 			// verify file exists
 			var file = code.Result.List.FirstOrDefault(x => x.Name == Path.GetFileName(Filename));
