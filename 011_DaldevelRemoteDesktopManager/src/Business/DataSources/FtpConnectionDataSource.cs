@@ -25,6 +25,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 		/// </summary>
 		private readonly List<FTPAction> currentActions = new List<FTPAction>();
 		private readonly object currentActionsLock = new object();
+		private readonly List<FtpResult> earlyResults = new List<FtpResult>();
 		/// <summary>
 		/// FTP's standard port 21 is the default.
 		/// </summary>
@@ -492,6 +493,10 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 				// action Id, and failed results are logged even when nobody waits on them.
 				lock (currentActionsLock)
 				{
+					// A result that comes before its action is added is kept for that action.
+					if (!currentActions.Any(x => x.Id == result.Id))
+						earlyResults.Add(result);
+
 					currentActions.Where(x => x.Id == result.Id).ForEach(x => { x.Result = result; });
 				}
 				if (result.Result != CompletionCode.Success)
@@ -586,25 +591,25 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
 			lock (currentActionsLock)
 			{
 				currentActions.Add(temp);
+				temp.Result = earlyResults.FirstOrDefault(x => x.Id == action);
+				earlyResults.Remove(temp.Result);
 			}
 
 			var i = 0;
 			// Polls every 100 ms, and i counts milliseconds, so the wait ends after about 10 s
 			// (100 polls); the returned action may then still have a null Result.
-			while (currentActions.Any(x => x.Id == action && x.Result == null) && i < 10000)
+			while (temp.Result == null && i < 10000)
 			{
 				Task.Delay(100).Wait();
 				i += 100;
 			}
 
-			var result = currentActions.FirstOrDefault(x => x.Id == action);
-
 			lock (currentActionsLock)
 			{
-				currentActions.Remove(result);
+				currentActions.Remove(temp);
 			}
 
-			return result;
+			return temp;
 		}
 
 		private class FTPAction
