@@ -882,7 +882,7 @@ ORDER BY StartDateTime DESC", this.DataSource.SQLTablePrefix);
             // EndDateTime or ManualEndDateTime is set.
             if (info.CloseMode != LogConnectionClosedMode.ClosedNormally)
             {
-                closedBy = info.StartDateTime;
+                closedBy = info.EndDateTime;
                 manualClosedBy = SecurityManager.CurrentWindowsUserName;
             }
 
