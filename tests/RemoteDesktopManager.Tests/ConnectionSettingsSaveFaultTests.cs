@@ -1,5 +1,6 @@
 using Daldevel.RemoteDesktopManager;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 using Daldevel.RemoteDesktopManager.Managers;
 
 namespace RemoteDesktopManager.Tests;
@@ -47,5 +48,16 @@ public class ConnectionSettingsSaveFaultTests
         connection.DisplayMode = ConnectionDisplayMode.External;
 
         Assert.Equal(ConnectionDisplayMode.External, connection.DisplayMode);
+    }
+
+    [Fact]
+    public void DataSourceSettingsKeepTheirPlatformAccessAfterSaveAndLoad()
+    {
+        var settings = new RDMODataSourceSettings { AllowAccessWindowsRDM = true, AllowDatabaseCleanUp = true };
+
+        var loaded = SerializationManager.LoadObjectFromString<RDMODataSourceSettings>(SerializationManager.SaveObjectToString(settings), false);
+
+        Assert.True(loaded.AllowAccessWindowsRDM);
+        Assert.True(loaded.AllowDatabaseCleanUp);
     }
 }
