@@ -1,4 +1,5 @@
 using System.Data;
+using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.Utils;
 
 namespace RemoteDesktopManager.Tests;
@@ -73,5 +74,11 @@ public class UtilsTests
         Assert.Null("".ToGuidNullable());
         Assert.Equal(Kind.Rdp, "rdp".ToEnum(Kind.None));
         Assert.Equal(Kind.None, "telnet".ToEnum(Kind.None));
+    }
+
+    [Fact]
+    public void TheDatabaseIsReplacedWhenKeysFollowASpace()
+    {
+        Assert.Equal("Server=srv;Database=master;", SqlClientUtils.ChangeConnectionStringDatabase("Server=srv; Database=App", "master"));
     }
 }
