@@ -1,5 +1,6 @@
 using System.Data;
 using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Business.Entities;
 
 namespace RemoteDesktopManager.Tests;
 
@@ -25,5 +26,16 @@ public class DataRowHelperFaultTests
         Assert.Null(DataRowHelper.GetNullableIntField(row, "Count"));
         Assert.Equal(DateTime.MinValue, DataRowHelper.GetDateTimeField(row, "When"));
         Assert.Null(DataRowHelper.GetNullableDateTimeField(row, "When"));
+    }
+
+    [Fact]
+    public void AScanConfigurationNeverModifiedLoadsWithoutAModifiedDate()
+    {
+        var table = new DataTable();
+        table.Columns.Add("CreatedDate", typeof(DateTime));
+        table.Columns.Add("ModifiedDate", typeof(DateTime));
+        var row = table.Rows.Add(new DateTime(2020, 1, 2, 0, 0, 0, DateTimeKind.Utc), DBNull.Value);
+
+        Assert.Null(new InventoryScanConfigurationEntity(row).ModifiedDate);
     }
 }
