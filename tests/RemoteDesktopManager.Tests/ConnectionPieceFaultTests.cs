@@ -24,4 +24,26 @@ public class ConnectionPieceFaultTests
 
         Assert.Equal(MacroExecutionMode.Local, clone.MacroExecutionMode);
     }
+
+    [Fact]
+    public void ANewPortSetThroughTheITermDescriptorIsKept()
+    {
+        var connection = new Connection { Url = "srv.local:22" };
+
+        new ITermConnectionTypeDescriptor().SetHostPort(connection, 2222);
+
+        Assert.Equal("srv.local:2222", connection.Url);
+    }
+
+    [Fact]
+    public void ANewPortSetThroughTheIntelAMTDescriptorIsKeptApartFromTheHost()
+    {
+        var connection = new Connection();
+        connection.Intel.Host = "amt.local";
+        var descriptor = new IntelAMTConnectionTypeDescriptor();
+
+        descriptor.SetHostPort(connection, 16993);
+
+        Assert.Equal((16993, "amt.local", "amt.local:16993"), (descriptor.GetHostPort(connection), connection.Intel.Host, descriptor.GetHostWithPort(connection)));
+    }
 }
