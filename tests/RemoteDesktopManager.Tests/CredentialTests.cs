@@ -32,4 +32,10 @@ public class CredentialTests
         Assert.DoesNotContain("password", updater.UpdateCredential("Server=db;Password=x", updater.PasswordKey, "", ConnectionStringDataProviderType.SqlDataProvider));
         Assert.Equal(string.Empty, updater.UpdateCredential("Server", updater.PasswordKey, "x", ConnectionStringDataProviderType.SqlDataProvider));
     }
+
+    [Fact]
+    public void AQrImageIsMadeForAnOtpWithoutAnAccountName()
+    {
+        Assert.NotNull(OtpHelper.GetQRCodeImage("App", null, "JBSWY3DPEHPK3PXP"));
+    }
 }
