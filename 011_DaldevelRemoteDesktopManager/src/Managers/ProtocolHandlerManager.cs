@@ -131,7 +131,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // The "&?" separators are removed again when the link is read, and the extractor
             // depends on this parameter order.
-            return $"rdm://daldevelSend?Session={connection.ID}&?Property={propertyName}&?PasswordListId={passwordListId}&?PamAccountId=";
+            return $"rdm://daldevelSend?Session={connection.ID}&?Property={propertyName}&?PasswordListId={passwordListId}&?PamAccountId={pamAccountId}";
         }
 
         public static string GenerateFilterUri(string value)
