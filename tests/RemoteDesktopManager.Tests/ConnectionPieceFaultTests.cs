@@ -46,4 +46,13 @@ public class ConnectionPieceFaultTests
 
         Assert.Equal((16993, "amt.local", "amt.local:16993"), (descriptor.GetHostPort(connection), connection.Intel.Host, descriptor.GetHostWithPort(connection)));
     }
+
+    [Fact]
+    public void VideoAdaptersWithTheSameDriversAreOneInASet()
+    {
+        var first = new RemoteVideo { Name = "GPU", InstalledDisplayDrivers = ["a.dll", "b.dll"] };
+        var second = new RemoteVideo { Name = "GPU", InstalledDisplayDrivers = ["a.dll", "b.dll"] };
+
+        Assert.Single(new HashSet<RemoteVideo> { first, second });
+    }
 }
