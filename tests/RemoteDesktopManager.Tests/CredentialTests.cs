@@ -38,4 +38,15 @@ public class CredentialTests
     {
         Assert.NotNull(OtpHelper.GetQRCodeImage("App", null, "JBSWY3DPEHPK3PXP"));
     }
+
+    [Fact]
+    public void AnEmptyToolCredentialOverrideDropsTheRepositorySourceItCleared()
+    {
+        var tool = new ToolConnection { CredentialSource = ToolCredentialSource.CredentialRepository, CredentialConnectionID = "cred-1" };
+
+        tool.ApplyOverride(null, new BaseConnectionOverride { OverrideToolCredential = true }, true);
+
+        Assert.True(string.IsNullOrEmpty(tool.CredentialConnectionID));
+        Assert.Equal(ToolCredentialSource.None, tool.CredentialSource);
+    }
 }
