@@ -81,6 +81,17 @@ public class SecretServerSoapTests : IDisposable
         Assert.Equal(3, _errors.Count);
     }
 
+    [Fact]
+    public void AReaderForAVersionWithNoAdapterIsDisposedWithoutError()
+    {
+        Kernel.OptionService.Options.SecretServerVersion = SecretServerVersion.Cloud;
+
+        var secretServer = new SecretServerReader(Connection("alice", "s3cret"));
+
+        Assert.Null(secretServer.Proxy);
+        secretServer.Dispose();
+    }
+
     /// <summary>The services the reader reaches (user interface, errors, options, the local log's files, profiler): records the errors shown or handled and answers every prompt with its default.</summary>
     public class Recorder : DispatchProxy
     {
