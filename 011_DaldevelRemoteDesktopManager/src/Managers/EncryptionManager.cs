@@ -140,7 +140,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     using (CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
                     {
                         byte[] plainTextBytes = new byte[cipherTextBytes.Length];
-                        int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+                        int decryptedByteCount = cryptoStream.ReadAtLeast(plainTextBytes, plainTextBytes.Length, false);
                         byte[] outputBytes = new byte[decryptedByteCount];
                         Array.Copy(plainTextBytes, outputBytes, decryptedByteCount);
                         return outputBytes;
