@@ -1,0 +1,24 @@
+using Daldevel.RemoteDesktopManager;
+using Daldevel.RemoteDesktopManager.Business;
+using Daldevel.RemoteDesktopManager.Managers;
+
+namespace RemoteDesktopManager.Tests;
+
+public class AdvancedSearchManagerTests
+{
+    [Fact]
+    public void TwoGroupsOfDifferentLengthAreBothEvaluated()
+    {
+        var parameters = new SearchItemParameters
+        {
+            Data =
+            [
+                new SearchItemData { SearchItemType = SearchItemType.Name, Value = "web" },
+                new SearchItemData { SearchItemType = SearchItemType.Name, Value = "db" },
+            ],
+        };
+        var condition = "(2|2|1)&(1|2)";
+
+        Assert.True(AdvancedSearchManager.Execute(condition, parameters, new Connection { Name = "web01" }, condition.Select(c => c.ToString()).ToList()));
+    }
+}
