@@ -366,7 +366,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // A prompt is still shown when only the linked credential entry asks for a
                     // comment. This means viewing a password through an entry still honours the
                     // credential's own audit rule.
-                    if (!LogManager.GetViewLogOptions(credentialConnection).PromptComment) return null;
+                    if (!(LogManager.GetViewLogOptions(credentialConnection)?.PromptComment ?? false)) return null;
                 }
 
                 if (TryPromptConnectionLogOpenConnectionComment(out OpenSessionComment prompt, connectionLogOptions, connection.GetNameFormatted(), null, null, connection.Events.CredentialViewedPrompt))
