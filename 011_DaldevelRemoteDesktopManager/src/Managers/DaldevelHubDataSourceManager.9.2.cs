@@ -627,13 +627,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         public static void CheckOut(Guid dataSourceId, Guid repositoryId, Guid connectionId, string comment, DateTime? expirationDate)
         {
             var hubClient = GetClient(dataSourceId);
-            // The connection must be resolvable locally, because its name is copied into the
-            // checkout state. A null expirationDate is passed through unchanged.
+            // The connection's name is copied into the checkout state; a connection that is not
+            // found locally leaves it null. A null expirationDate is passed through unchanged.
             var connection = FindConnectionFromId(connectionId);
             var entryState = new EntryState { EntryId = connectionId, 
                 VaultId = repositoryId, 
                 CheckoutAudit = new Audit(), 
-                EntryName = connection.Name, 
+                EntryName = connection?.Name, 
                 Comment = comment,
                 ExpirationDate = expirationDate
             };
