@@ -203,8 +203,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             IEnumerable<string> desc = authorizers;
             foreach (var linkedConnection in linkedConnections)
             {
-                // Linked connections are evaluated with the main connection's hubEntry.
-                var linkedConnectionAuthorizers = GetAuthorizersFromEntry(linkedConnection, usedInExpr, peopleInExpr, hubEntry, groups, entries);
+                // Each linked connection is evaluated with its own hub entry.
+                entries.TryGetValue(linkedConnection.ID, out Entry linkedHubEntry);
+                var linkedConnectionAuthorizers = GetAuthorizersFromEntry(linkedConnection, usedInExpr, peopleInExpr, linkedHubEntry, groups, entries);
                 desc = desc.Intersect(linkedConnectionAuthorizers);
             }
 
