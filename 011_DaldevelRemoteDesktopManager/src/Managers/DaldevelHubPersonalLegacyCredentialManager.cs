@@ -225,7 +225,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         public static Daldevel.Hub.Lucid.Clients.EncryptionContext GetLucidEncryptionContext(HubPersonalLegacyCredentialWebAuthentication webAuthentication, string host)
         {
-            HttpClient httpClient = new HttpClient(new HubPersonalLegacyClientDelegate(webAuthentication));
+            using HttpClient httpClient = new HttpClient(new HubPersonalLegacyClientDelegate(webAuthentication));
 
 
             // Whether the host contains ".xyz" decides which authority is used.
