@@ -308,6 +308,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             DeleteConnection(dataSourceID, repositoryID, root.ID);
 
+            connectionCache.Remove(root.ID);
             rootConnections.Remove(root);
           }
         }
