@@ -390,10 +390,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
       // Newest first. Dates are compared after conversion to local time.
       recentEntries.Sort((a, b) => DateTime.Compare(b.Date.ToLocalTime(), a.Date.ToLocalTime()));
 
-      // Take runs before Where, so entries with empty data still use up slots. The list can be
-      // shorter than SELROVIAMaxItem even when more recent entries exist.
-      return recentEntries.Take(OptionManager.Options.SELROVIAMaxItem)
-        .Where(recentEntry => !string.IsNullOrEmpty(recentEntry.Entry.Data))
+      // Entries with empty data are dropped before Take, so they use up no slots.
+      return recentEntries.Where(recentEntry => !string.IsNullOrEmpty(recentEntry.Entry.Data))
+        .Take(OptionManager.Options.SELROVIAMaxItem)
         .Select(recentEntry => ConvertRecentEntryToSELROVIAConnection(dataSourceID, recentEntry))
         .ToList();
     }
