@@ -152,16 +152,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         .Select(history =>
         {
           var connection = ConvertEntryToConnection(dataSourceID: dataSourceID, repositoryID: repositoryID, entry: history, allEntriesCache: connections);
-          // First throws InvalidOperationException if the modifying user is not in the users
-          // history.
-          var user = users.First(u => u.Id.Equals(history.Audit.ModifiedBy));
+          // A modifying user missing from the users history leaves the names null.
+          var user = users.FirstOrDefault(u => u.Id.Equals(history.Audit.ModifiedBy));
 
           return new PasswordHistory
           {
             IsRevealed = false,
             ItemID = history.Metadata.Version.ToString(),
-            LoggedModifiedBy = user.Email,
-            ModifiedBy = user.Name,
+            LoggedModifiedBy = user?.Email,
+            ModifiedBy = user?.Name,
             ModifiedDateTime = history.Audit.ModifiedDate.ToUniversalTime(),
             Password = ConnectionManager.ExtractPassword(connection, CredentialResolveMode.TailSource, false)
           };
