@@ -19,8 +19,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         /// <summary>
         /// Builds an insert or update history record from the previous state of an entry. The
-        /// record's ID is the entry version. users must contain the entry's last modifier, or First
-        /// throws InvalidOperationException.
+        /// record's ID is the entry version. A last modifier missing from users leaves the names
+        /// null.
         /// </summary>
         private static ConnectionHistoryEntity ConvertConnectionToConnectionHistoryEntity(Entry previousEntry, Connection connection, ICollection<UserHistory> users)
         {
@@ -38,8 +38,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 Name = connection.Name,
                 CreationDate = connection.CreationDateTime,
                 ModifiedDate = previousEntry.Audit.ModifiedDate.ToLocalTime(),
-                ModifiedUsername = users.First(u => u.Id.Equals(previousEntry.Audit.ModifiedBy)).Name,
-                ModifiedLoggedUserName = users.First(u => u.Id.Equals(previousEntry.Audit.ModifiedBy)).Name,
+                ModifiedUsername = users.FirstOrDefault(u => u.Id.Equals(previousEntry.Audit.ModifiedBy))?.Name,
+                ModifiedLoggedUserName = users.FirstOrDefault(u => u.Id.Equals(previousEntry.Audit.ModifiedBy))?.Name,
                 Data = SerializationManager.SaveObjectToString(connection),
                 ParentID = Guid.TryParse(connection.ParentID, out Guid parentId) ? parentId : null
             };
