@@ -470,8 +470,8 @@ public static partial class DaldevelHubDataSourceManager
             result.HistoryType = history.Version == 1 ? "i" : "u";
             result.IsRevertable = true;
             result.ModifiedDate = history.Audit.ModifiedDate.ToLocalTime();
-            // First throws if the modifying user is absent from the user history list.
-            result.ModifiedUsername = result.ModifiedLoggedUsername = users.First(u => u.Id.Equals(history.Audit.ModifiedBy)).Email;
+            // A modifying user absent from the user history list leaves the names null.
+            result.ModifiedUsername = result.ModifiedLoggedUsername = users.FirstOrDefault(u => u.Id.Equals(history.Audit.ModifiedBy))?.Email;
 
             result.Data = history.Data.DecryptWithKeyAsUtf8String(GetHubKey(dataSourceID));
             // History stores the whole serialized page; only its inner data is kept for display.
