@@ -549,8 +549,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         Name = history.Name,
                         ModifiedDate = history.Audit.ModifiedDate.ToLocalTime()
                     };
-                    // Throws if no user in the history list matches the modifier's ID.
-                    pageHistory.ModifiedUsername = pageHistory.ModifiedLoggedUsername = usersHistory.First(u => u.Id.Equals(history.Audit.ModifiedBy)).Email;
+                    // A modifier missing from the history list leaves the names null.
+                    pageHistory.ModifiedUsername = pageHistory.ModifiedLoggedUsername = usersHistory.FirstOrDefault(u => u.Id.Equals(history.Audit.ModifiedBy))?.Email;
                     // History data is the encrypted JSON of a whole page; only its inner Data is
                     // kept.
                     pageHistory.Data = Managed.DecryptWithKeyAsUtf8String(history.Data, GetHubKey(dataSourceID));
