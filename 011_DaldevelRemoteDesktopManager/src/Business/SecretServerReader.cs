@@ -23,7 +23,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                     {
                         // A web URL containing "windowsauth", in any case, selects the
                         // Windows-authentication reader. Any other URL gets the web reader.
-                        if (credentialConnection.SecretServerWebUrl.ToLower().Contains("windowsauth"))
+                        if (!string.IsNullOrEmpty(credentialConnection.SecretServerWebUrl) && credentialConnection.SecretServerWebUrl.ToLower().Contains("windowsauth"))
                         {
                             Proxy = new PasswordManagers.SecretServer.SecretServerWinAuthReader101(credentialConnection);
                         }
