@@ -240,8 +240,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             connection.Name = rdsConnection.Name;
             connection.Url = rdsConnection.URI;
 
-            // Any port text other than exactly "3389" is appended to the URL as ":port".
-            if (rdsConnection.RDPPort != "3389")
+            // Any port text other than empty or exactly "3389" is appended to the URL as ":port".
+            if (!string.IsNullOrEmpty(rdsConnection.RDPPort) && rdsConnection.RDPPort != "3389")
             {
                 connection.Url += ":" + rdsConnection.RDPPort;
             }
