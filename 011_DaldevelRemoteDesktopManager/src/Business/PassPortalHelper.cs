@@ -388,7 +388,7 @@ namespace Daldevel.RemoteDesktopManager.Business
                 {
                     twoFactorCode = mfaBypassCode;
                 }
-                requestUserUrl = string.Format("/api/auth/twofactor?key={0}&code={1}", key, twoFactorCode);
+                requestUserUrl = string.Format("/api/auth/twofactor?key={0}&code={1}", WebUtility.UrlEncode(key), WebUtility.UrlEncode(twoFactorCode));
 
                 webRequest = (HttpWebRequest)WebRequest.Create(CombineWebPath(url, requestUserUrl));
                 webRequest.Method = "GET";
