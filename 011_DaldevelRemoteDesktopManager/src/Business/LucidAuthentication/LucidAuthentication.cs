@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
 
                     var endpoints = GetEndpoints(useStaging, proxy);
 
-                    var client = GetClient(proxy);
+                    using var client = GetClient(proxy);
 
                     var tokenResponse = client.RequestPasswordTokenAsync(new PasswordTokenRequest
                     {
@@ -322,7 +322,7 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
                 return endpoints;
             }
             
-            var client = GetClient(webProxy);
+            using var client = GetClient(webProxy);
 
             // Closing the connection keeps the discovery call off a reused socket.
             client.DefaultRequestHeaders.ConnectionClose = true;
@@ -484,7 +484,7 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
 
                 var endpoints = GetEndpoints(user.IsStaging, proxy);
 
-                var client = GetClient(proxy);
+                using var client = GetClient(proxy);
 
                 var deviceKey = GetOrSetDeviceKey();
 
