@@ -152,8 +152,8 @@ namespace Daldevel.RemoteDesktopManager.Localizations
                     // follow, after a separator line.
                     if (translationError.ControlName != translationError.DefaultText)
                     {
-                        // "&" is escaped so the value stays valid XML inside the resx entry.
-                        var value = string.Format("  <data name=\"{0}\" xml:space=\"preserve\">\n  <value>{1}</value>\n</data>", translationError.ControlName, translationError.DefaultText.Replace("&", "&amp;"));
+                        // "&", "<", ">" and quotes are escaped so the value stays valid XML inside the resx entry.
+                        var value = string.Format("  <data name=\"{0}\" xml:space=\"preserve\">\n  <value>{1}</value>\n</data>", translationError.ControlName, translationError.DefaultText.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;"));
                         sb.AppendLine(value);
                     }
                 }
