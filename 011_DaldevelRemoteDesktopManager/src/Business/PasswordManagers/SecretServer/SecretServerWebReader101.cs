@@ -395,7 +395,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
             }
 
             SearchSecretsResult searchItems = this._ssService.SearchSecrets(this.SsAuth.Token, string.Empty, false, true);
-            foreach (SecretSummary summary in searchItems.SecretSummaries)
+            foreach (SecretSummary summary in searchItems.SecretSummaries ?? new SecretSummary[0])
             {
                 // The second pass runs only when no name matched exactly.
                 if (summary.SecretName.ToUpper() == secretName.ToUpper())
@@ -404,7 +404,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 }
             }
 
-            foreach (SecretSummary summary in searchItems.SecretSummaries)
+            foreach (SecretSummary summary in searchItems.SecretSummaries ?? new SecretSummary[0])
             {
                 if (summary.SecretName.ToUpper().Contains(secretName.ToUpper()))
                 {
@@ -436,7 +436,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
             // The secret is found by scanning the empty-term search result for a matching id.
             // GetTemplate and IsSecretIdExists do the same.
             SearchSecretsResult searchItems = this._ssService.SearchSecrets(this.SsAuth.Token, string.Empty, false, true);
-            foreach (SecretSummary summary in searchItems.SecretSummaries)
+            foreach (SecretSummary summary in searchItems.SecretSummaries ?? new SecretSummary[0])
             {
                 if (summary.SecretId == id)
                 {
@@ -501,7 +501,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
 
         
             SearchSecretsResult searchItems = this._ssService.SearchSecrets(this.SsAuth.Token, string.Empty, false, true);
-            foreach (SecretSummary summary in searchItems.SecretSummaries)
+            foreach (SecretSummary summary in searchItems.SecretSummaries ?? new SecretSummary[0])
             {
                 if (summary.SecretId == id)
                 {
@@ -576,7 +576,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
             }
             
             SearchSecretsResult searchItems = this._ssService.SearchSecrets(this.SsAuth.Token, string.Empty, false, true);
-            foreach (SecretSummary summary in searchItems.SecretSummaries)
+            foreach (SecretSummary summary in searchItems.SecretSummaries ?? new SecretSummary[0])
             {
                 if (summary.SecretId == id)
                 {
