@@ -277,7 +277,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
             var result = this._webService.SearchSecrets(string.Empty, false, true);
             // An exact case-insensitive name match is preferred. Only when none exists does the
             // second pass return the first partial match.
-            foreach (var item in result.SecretSummaries)
+            foreach (var item in result.SecretSummaries ?? new SecretSummary[0])
             {
                 if (item.SecretName.ToUpper() == secretName.ToUpper())
                 {
@@ -285,7 +285,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 }
             }
 
-            foreach (var item in result.SecretSummaries)
+            foreach (var item in result.SecretSummaries ?? new SecretSummary[0])
             {
                 if (item.SecretName.ToUpper().Contains(secretName.ToUpper()))
                 {
@@ -306,7 +306,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 return string.Empty;
 
             var result = this._webService.SearchSecrets(string.Empty, false, true);
-            foreach (var item in result.SecretSummaries)
+            foreach (var item in result.SecretSummaries ?? new SecretSummary[0])
             {
                 if (item.SecretId == secretIdInt)
                 {
@@ -352,7 +352,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 return string.Empty;
 
             var result = this._webService.SearchSecrets(string.Empty, false, true);
-            foreach (var item in result.SecretSummaries)
+            foreach (var item in result.SecretSummaries ?? new SecretSummary[0])
             {
                 if (item.SecretId == secretIdInt)
                 {
@@ -405,7 +405,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 return false;
 
             var result = this._webService.SearchSecrets(string.Empty, false, true);
-            foreach (var item in result.SecretSummaries)
+            foreach (var item in result.SecretSummaries ?? new SecretSummary[0])
             {
                 if (item.SecretId == secretIdInt)
                     return true;
