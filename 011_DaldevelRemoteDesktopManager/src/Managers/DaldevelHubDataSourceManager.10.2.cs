@@ -430,7 +430,7 @@ public static partial class DaldevelHubDataSourceManager
                 {
                     IsRevealed = false,
                     ItemID = item.Metadata.Version.ToString(),
-                    LoggedModifiedBy = users.First(u => u.Id.Equals(item.Audit.ModifiedBy)).Name,
+                    LoggedModifiedBy = users.FirstOrDefault(u => u.Id.Equals(item.Audit.ModifiedBy))?.Name,
                     ModifiedDateTime = item.Audit.ModifiedDate,
                     Password = listItem.Password
                 });
