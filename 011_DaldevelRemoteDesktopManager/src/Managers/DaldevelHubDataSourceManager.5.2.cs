@@ -95,9 +95,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     var con = ConvertEntryToConnection(dataSourceID, repositoryID, history, cons);
 
-                    // First throws if the user who made a version is missing from the user
-                    // history.
-                    var user = users.First(u => u.Id.Equals(history.Audit.ModifiedBy));
+                    // A user who made a version but is missing from the user history leaves the
+                    // names null.
+                    var user = users.FirstOrDefault(u => u.Id.Equals(history.Audit.ModifiedBy));
 
                     // With decrypt false, the password is taken as stored, not in clear text, and
                     // the row starts hidden. ItemID is the entry version number.
@@ -105,8 +105,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     {
                         IsRevealed = false,
                         ItemID = history.Metadata.Version.ToString(),
-                        LoggedModifiedBy = user.Email,
-                        ModifiedBy = user.Name,
+                        LoggedModifiedBy = user?.Email,
+                        ModifiedBy = user?.Name,
                         ModifiedDateTime =
                             history
                             .Audit
