@@ -470,9 +470,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // History dates are local time, while the audit fields on connections are stored as
             // UTC.
             connectionHistoryEntity.ModifiedDate = previousEntry.Audit.ModifiedDate.ToLocalTime();
-            // First throws if the modifying user is not in users, so the list must contain every
-            // modifier.
-            connectionHistoryEntity.ModifiedUsername = users.First(u => u.Id.Equals(previousEntry.Audit.ModifiedBy)).Name;
+            // A modifying user missing from users leaves the names null.
+            connectionHistoryEntity.ModifiedUsername = users.FirstOrDefault(u => u.Id.Equals(previousEntry.Audit.ModifiedBy))?.Name;
             connectionHistoryEntity.ModifiedLoggedUserName = connectionHistoryEntity.ModifiedUsername;
             connectionHistoryEntity.Data = SerializationManager.SaveObjectToString(connection);
             // A ParentID that is not a GUID is stored as null.
