@@ -334,7 +334,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // A parent missing from the dictionary stops the walk. The partial path built
                     // so far is returned.
-                    return groupBuilder;
+                    return groupBuilder.Replace(";", "");
                 }
 
                 parentID = parent.Metadata.ParentId;
