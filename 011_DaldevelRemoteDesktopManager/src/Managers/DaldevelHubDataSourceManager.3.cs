@@ -328,8 +328,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             CredentialLogEntry credential = (!string.IsNullOrEmpty(credentialName)) ? new() { Name = credentialName } : null;
 
             // Format runs only when there are arguments, so a message without arguments is used as
-            // is. Username requires every log user to be in the user history, or the indexer
-            // throws KeyNotFoundException.
+            // is. A log user missing from the user history gets an empty Username.
             return new LogDto
             {
                 ID = log.Id,
@@ -337,7 +336,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 UserID = log.UserId,
                 DateTime = log.DateTime,
                 Message = log.Arguments.Count == 0 ? message : string.Format(message, log.Arguments.ToArray<object>()),
-                Username = users[log.UserId].Name,
+                Username = users.TryGetValue(log.UserId, out UserHistory logUser) ? logUser.Name : string.Empty,
 
                 Credential = credential
             };
