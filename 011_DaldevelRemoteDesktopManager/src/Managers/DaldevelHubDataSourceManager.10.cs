@@ -503,13 +503,18 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		public static bool HasSystemChanged(Guid dataSourceID, Guid dataSourceVersionId)
 		{
 			// The server is queried at most about once per second. For example, a check 400 ms
-			// after the last refresh reuses timestampTransactionStates, while one 1500 ms after
-			// calls GetTransactionStates, which also updates that timestamp.
-			var timestamp = (DateTime.Now - timestampTransactionStates.UpdatedOn).TotalMilliseconds > 1000 ?
-				GetTransactionStates(dataSourceID) :
-				timestampTransactionStates;
+			// after the last refresh for the same data source reuses timestampTransactionStates,
+			// while one 1500 ms after, or one for another data source, calls GetTransactionStates,
+			// which also updates that timestamp.
+			lock (timestampTransactionStatesLock)
+			{
+				if (timestampTransactionStatesDataSourceId == dataSourceID && (DateTime.Now - timestampTransactionStates.UpdatedOn).TotalMilliseconds <= 1000)
+				{
+					return !timestampTransactionStates.System.Id.Equals(dataSourceVersionId);
+				}
+			}
 
-			return !timestamp.System.Id.Equals(dataSourceVersionId);
+			return !GetTransactionStates(dataSourceID).System.Id.Equals(dataSourceVersionId);
 		}
 
 		public static bool IsPropertyEncrypted(string value)
@@ -595,11 +600,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		{
 			var client = GetClient(dataSourceId);
 			var transactionStates = client.GetTransactionStates();
-			// This refreshes the shared timestamp snapshot used by HasSystemChanged, in addition
-			// to returning the fresh states.
-			timestampTransactionStates.System = transactionStates.System;
-			timestampTransactionStates.Vaults = transactionStates.Vaults;
-			timestampTransactionStates.UpdatedOn = DateTime.Now;
+			// This refreshes the shared timestamp snapshot used by HasSystemChanged, and records
+			// which data source it was taken for, in addition to returning the fresh states.
+			lock (timestampTransactionStatesLock)
+			{
+				timestampTransactionStates.System = transactionStates.System;
+				timestampTransactionStates.Vaults = transactionStates.Vaults;
+				timestampTransactionStates.UpdatedOn = DateTime.Now;
+				timestampTransactionStatesDataSourceId = dataSourceId;
+			}
 			return transactionStates;
 		}
 		#region Private methods
@@ -630,6 +639,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 		private static readonly HubConnectionCache<EntryPassword> passwordKeys = new ();
 		private static readonly HubConnectionCache<EntrySensitive> sensitiveKeys = new ();
 		private static readonly TimestampTransactionStates timestampTransactionStates = new ();
+		private static Guid timestampTransactionStatesDataSourceId;
+		private static readonly object timestampTransactionStatesLock = new ();
 		private static readonly HubCache<TransactionStates> transactionStatesCache = new ();
 		private static readonly HubCache<List<BaseConnectionOverride>> userConnectionOverrideCache = new ();
 		private static readonly HubCache<Dictionary<Guid, UserHistory>> userHistoryCache = new ();
