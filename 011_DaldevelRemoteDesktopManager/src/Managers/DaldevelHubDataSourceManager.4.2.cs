@@ -549,9 +549,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var serverVersion = Version.Parse(version);
 
-            if (hubClient.Login().StatusCode != (int)HttpStatusCode.OK)
+            using (var logInResponse = hubClient.Login())
             {
-                return false;
+                if (logInResponse.StatusCode != (int)HttpStatusCode.OK)
+                {
+                    return false;
+                }
             }
 
             dataSource.UserVaultId = authenticationResult.AuthenticatedUser.VaultId;
