@@ -635,7 +635,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             SetHubKey(dataSource.UserVaultId, decryptHubKey);
             SetVersion(dataSource.ID, serverVersion);
             SetVersion(dataSource.UserVaultId, serverVersion);
-            var loggedIn = hubClient.Login().StatusCode == 200;
+            using var loginResult = hubClient.Login();
+            var loggedIn = loginResult.StatusCode == 200;
             if (!loggedIn)
             {
                 hubClients.Remove(dataSource.ID);
