@@ -120,7 +120,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 						{
 							if (isCurrent)
 								IsReady = true;
-							RepositoryEntity repo = repositories.OrderBy(r => r.Name).First();
+							RepositoryEntity repo = repositories.Where(x => !RepositoryConsts.IsNoneRepositoryID(x.ID)).OrderBy(r => r.Name).First();
 							var repoId = repo.ID;
 							var dataSourceId = engine.DataSourceID;
 							engine.DataSource.RepositoryID = repo.IDString;
