@@ -184,7 +184,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             IsReady = true; //This will allow to continue with the current engine when the user will cancel the connection
                         
                         //Auto switch repo
-                        RepositoryEntity repositoryEntity = repos.OrderBy(r => r.Name).First();
+                        RepositoryEntity repositoryEntity = repos.Where(x => !RepositoryConsts.IsNoneRepositoryID(x.ID)).OrderBy(r => r.Name).First();
 
                         var repoID = repositoryEntity.ID;
                         var dataSourceId = engine.DataSourceID;
