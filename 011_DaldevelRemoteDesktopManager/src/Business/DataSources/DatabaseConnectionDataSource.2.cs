@@ -452,7 +452,7 @@ SELECT {CacheFieldName} FROM {SQLTablePrefix}DatabaseInfo;";
 					else
 					{
 						//There are repos but none are available for us.
-						DoChangeRepository(repos.OrderBy(r => r.Name).First());
+						DoChangeRepository(repos.OrderBy(r => RepositoryConsts.IsNoneRepositoryID(r.ID)).ThenBy(r => r.Name).First());
 					}
 
 					throw new UserCancelConnectionException();
