@@ -405,12 +405,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
         }
 
         /// <summary>
-        /// Runs the per-entry checks, then saves the whole list in one batch. Entries skipped for
-        /// not ready or expired stay in connections and are still passed to DoSaveConnections.
+        /// Runs the per-entry checks, then saves the entries that passed them in one batch. Entries
+        /// skipped for not ready or expired are not passed to DoSaveConnections.
         /// </summary>
         public static void AddConnections(BaseConnectionDataSource dataSource, List<Connection> connections)
         {
             List<Connection> addPrivateConnections = new();
+            List<Connection> connectionsToSave = new();
 
             var engine = dataSource.Engine;
 
@@ -425,13 +426,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         connection.OfflineAction = OfflineAction.Add;
 
                         // Offline private entries that are not shared templates are held back and
-                        // stay in connections, so the batch save gets them.
+                        // added to the end of the batch save.
                         if (PrivateConnectionManager.IsCurrent && !connection.SharedTemplate)
                         {
                             addPrivateConnections.Add(connection);
                         }
                         else
                         {
+                            connectionsToSave.Add(connection);
                             OfflineManager.SynchronizeToOffline(dataSource, connection);
                             engine.InternalConnectionList.Add(connection);
                             // Refreshes the view once for every offline entry added, and once more
@@ -463,6 +465,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 connection.CreatedBy = dataSource.Context.User.FormatConnectionLogUser(engine.Context.DataSourceSettings.ConnectionLogUserType);
                 connection.CreationDateTime = DateTime.UtcNow;
+                connectionsToSave.Add(connection);
 
                 // When the private vault is current, online entries only reach the list through
                 // the batch save. Shared templates never go into the in-memory list.
@@ -477,9 +480,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 }
             }
 
-            // Builds a copy of the caller's list. Entries collected here are already in
-            // connections, so only ones not yet present are appended.
-            var connectionsToSave = connections.Concat(addPrivateConnections.Where(p => !connections.Any(c => ReferenceEquals(c, p)))).ToList();
+            connectionsToSave.AddRange(addPrivateConnections);
             DoSaveConnections(engine, connectionsToSave);
             UIManager.FrmMain.RefreshView();
         }
