@@ -32,4 +32,21 @@ public class CredentialTests
         Assert.DoesNotContain("password", updater.UpdateCredential("Server=db;Password=x", updater.PasswordKey, "", ConnectionStringDataProviderType.SqlDataProvider));
         Assert.Equal(string.Empty, updater.UpdateCredential("Server", updater.PasswordKey, "x", ConnectionStringDataProviderType.SqlDataProvider));
     }
+
+    [Fact]
+    public void AQrImageIsMadeForAnOtpWithoutAnAccountName()
+    {
+        Assert.NotNull(OtpHelper.GetQRCodeImage("App", null, "JBSWY3DPEHPK3PXP"));
+    }
+
+    [Fact]
+    public void AnEmptyToolCredentialOverrideDropsTheRepositorySourceItCleared()
+    {
+        var tool = new ToolConnection { CredentialSource = ToolCredentialSource.CredentialRepository, CredentialConnectionID = "cred-1" };
+
+        tool.ApplyOverride(null, new BaseConnectionOverride { OverrideToolCredential = true }, true);
+
+        Assert.True(string.IsNullOrEmpty(tool.CredentialConnectionID));
+        Assert.Equal(ToolCredentialSource.None, tool.CredentialSource);
+    }
 }

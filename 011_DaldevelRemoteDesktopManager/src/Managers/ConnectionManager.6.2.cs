@@ -153,7 +153,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     if (engine.Context.Repositories.Any(x => !RepositoryConsts.IsNoneRepositoryID(x.ID)))
                     {
-                        RepositoryEntity repositoryEntity = engine.Context.Repositories.OrderBy(r => r.Name).First();
+                        RepositoryEntity repositoryEntity = engine.Context.Repositories.Where(x => !RepositoryConsts.IsNoneRepositoryID(x.ID)).OrderBy(r => r.Name).First();
 
                         //Need to reload because we need to calculate security for user vault using the repo
                         ChangeDataSourceRepository(dataSource.ID, repositoryEntity.ID);
@@ -184,7 +184,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             IsReady = true; //This will allow to continue with the current engine when the user will cancel the connection
                         
                         //Auto switch repo
-                        RepositoryEntity repositoryEntity = repos.OrderBy(r => r.Name).First();
+                        RepositoryEntity repositoryEntity = repos.Where(x => !RepositoryConsts.IsNoneRepositoryID(x.ID)).OrderBy(r => r.Name).First();
 
                         var repoID = repositoryEntity.ID;
                         var dataSourceId = engine.DataSourceID;

@@ -294,14 +294,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Vaults at version 1 or lower keep the group stored on the connection.
             if ((int)entry.Metadata.VaultVersion <= 1) return originalGroup;
 
-            // Root-level entries have no group.
-            if (!entry.Metadata.ParentId.HasValue) return string.Empty;
+            // Root-level entries have no group, except folders, which take their own name.
+            if (!entry.Metadata.ParentId.HasValue) return entry.Metadata.Type == EntryType.Folder ? entry.Metadata.Name : string.Empty;
 
             var group = connections.TryGetValue(entry.Metadata.ParentId.Value, out var connectionParent) ? connectionParent.Group : string.Empty;
 
             // A folder appends its own name to its parent's group. For example, parent group "A"
             // plus folder "B" gives "A\B". Other entry types just take the parent's group.
-            return group + (entry.Metadata.Type == EntryType.Folder ? $"\\{entry.Metadata.Name}" : string.Empty);
+            if (entry.Metadata.Type != EntryType.Folder) return group;
+            return string.IsNullOrEmpty(group) ? entry.Metadata.Name : $"{group}\\{entry.Metadata.Name}";
         }
 
 
@@ -333,7 +334,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     // A parent missing from the dictionary stops the walk. The partial path built
                     // so far is returned.
-                    return groupBuilder;
+                    return groupBuilder.Replace(";", "");
                 }
 
                 parentID = parent.Metadata.ParentId;
@@ -469,9 +470,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // History dates are local time, while the audit fields on connections are stored as
             // UTC.
             connectionHistoryEntity.ModifiedDate = previousEntry.Audit.ModifiedDate.ToLocalTime();
-            // First throws if the modifying user is not in users, so the list must contain every
-            // modifier.
-            connectionHistoryEntity.ModifiedUsername = users.First(u => u.Id.Equals(previousEntry.Audit.ModifiedBy)).Name;
+            // A modifying user missing from users leaves the names null.
+            connectionHistoryEntity.ModifiedUsername = users.FirstOrDefault(u => u.Id.Equals(previousEntry.Audit.ModifiedBy))?.Name;
             connectionHistoryEntity.ModifiedLoggedUserName = connectionHistoryEntity.ModifiedUsername;
             connectionHistoryEntity.Data = SerializationManager.SaveObjectToString(connection);
             // A ParentID that is not a GUID is stored as null.

@@ -152,16 +152,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
         .Select(history =>
         {
           var connection = ConvertEntryToConnection(dataSourceID: dataSourceID, repositoryID: repositoryID, entry: history, allEntriesCache: connections);
-          // First throws InvalidOperationException if the modifying user is not in the users
-          // history.
-          var user = users.First(u => u.Id.Equals(history.Audit.ModifiedBy));
+          // A modifying user missing from the users history leaves the names null.
+          var user = users.FirstOrDefault(u => u.Id.Equals(history.Audit.ModifiedBy));
 
           return new PasswordHistory
           {
             IsRevealed = false,
             ItemID = history.Metadata.Version.ToString(),
-            LoggedModifiedBy = user.Email,
-            ModifiedBy = user.Name,
+            LoggedModifiedBy = user?.Email,
+            ModifiedBy = user?.Name,
             ModifiedDateTime = history.Audit.ModifiedDate.ToUniversalTime(),
             Password = ConnectionManager.ExtractPassword(connection, CredentialResolveMode.TailSource, false)
           };
@@ -308,6 +307,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             DeleteConnection(dataSourceID, repositoryID, root.ID);
 
+            connectionCache.Remove(root.ID);
             rootConnections.Remove(root);
           }
         }
@@ -389,10 +389,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
       // Newest first. Dates are compared after conversion to local time.
       recentEntries.Sort((a, b) => DateTime.Compare(b.Date.ToLocalTime(), a.Date.ToLocalTime()));
 
-      // Take runs before Where, so entries with empty data still use up slots. The list can be
-      // shorter than SELROVIAMaxItem even when more recent entries exist.
-      return recentEntries.Take(OptionManager.Options.SELROVIAMaxItem)
-        .Where(recentEntry => !string.IsNullOrEmpty(recentEntry.Entry.Data))
+      // Entries with empty data are dropped before Take, so they use up no slots.
+      return recentEntries.Where(recentEntry => !string.IsNullOrEmpty(recentEntry.Entry.Data))
+        .Take(OptionManager.Options.SELROVIAMaxItem)
         .Select(recentEntry => ConvertRecentEntryToSELROVIAConnection(dataSourceID, recentEntry))
         .ToList();
     }

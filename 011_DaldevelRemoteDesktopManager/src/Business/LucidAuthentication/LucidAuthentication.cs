@@ -54,7 +54,7 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
 
                     var endpoints = GetEndpoints(useStaging, proxy);
 
-                    var client = GetClient(proxy);
+                    using var client = GetClient(proxy);
 
                     var tokenResponse = client.RequestPasswordTokenAsync(new PasswordTokenRequest
                     {
@@ -220,6 +220,11 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
                         }
                         catch (Exception e)
                         {
+                            if (!AuthenticationCancelled)
+                            {
+                                DeviceTimeoutHit = true;
+                            }
+
                             ThreadManager.Invoke(() =>
                             {
                                 LogManager.LogSilentError(e.Message);
@@ -317,7 +322,7 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
                 return endpoints;
             }
             
-            var client = GetClient(webProxy);
+            using var client = GetClient(webProxy);
 
             // Closing the connection keeps the discovery call off a reused socket.
             client.DefaultRequestHeaders.ConnectionClose = true;
@@ -409,15 +414,16 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
 
                     var endpoints = GetEndpoints(useStaging, proxy);
 
-                    var client = GetClient(proxy);
-
-                    var resp = client.GetUserInfoAsync(new UserInfoRequest()
+                    using (var client = GetClient(proxy))
                     {
-                        Address = endpoints.UserInfoEndpoint,
-                        Token = token,
-                    });
+                        var resp = client.GetUserInfoAsync(new UserInfoRequest()
+                        {
+                            Address = endpoints.UserInfoEndpoint,
+                            Token = token,
+                        });
 
-                    return resp.Result;
+                        return resp.Result;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -478,7 +484,7 @@ namespace Daldevel.RemoteDesktopManager.Business.LucidAuthentication
 
                 var endpoints = GetEndpoints(user.IsStaging, proxy);
 
-                var client = GetClient(proxy);
+                using var client = GetClient(proxy);
 
                 var deviceKey = GetOrSetDeviceKey();
 

@@ -212,10 +212,10 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
             }
 
             // Rewrites each Folder.Name into a path by prefixing ancestor names, e.g. "A", "B"
-            // under A, "C" under B becomes "A\B\C". Because names are changed in place, a folder
-            // handled after its parent picks up the parent's already-prefixed name, so the result
-            // depends on folder order. The walk stops at a negative parent id or an unknown
-            // parent.
+            // under A, "C" under B becomes "A\B\C". Ancestor names are read from a copy taken
+            // before any rewrite, so the result does not depend on folder order. The walk stops
+            // at a negative parent id or an unknown parent.
+            var originalNames = folderDic.ToDictionary(f => f.Key, f => f.Value.Name);
             foreach (var folder in folderResult.Folders)
             {
                 var parent = folder.ParentFolderId;
@@ -224,7 +224,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                     if (folderDic.ContainsKey(parent))
                     {
                         var relatedFolder = folderDic[parent];
-                        folder.Name = relatedFolder.Name + Path.DirectorySeparatorChar + folder.Name;
+                        folder.Name = originalNames[parent] + Path.DirectorySeparatorChar + folder.Name;
                         parent = relatedFolder.ParentFolderId;
                     }
                     else
@@ -277,7 +277,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
             var result = this._webService.SearchSecrets(string.Empty, false, true);
             // An exact case-insensitive name match is preferred. Only when none exists does the
             // second pass return the first partial match.
-            foreach (var item in result.SecretSummaries)
+            foreach (var item in result.SecretSummaries ?? new SecretSummary[0])
             {
                 if (item.SecretName.ToUpper() == secretName.ToUpper())
                 {
@@ -285,7 +285,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 }
             }
 
-            foreach (var item in result.SecretSummaries)
+            foreach (var item in result.SecretSummaries ?? new SecretSummary[0])
             {
                 if (item.SecretName.ToUpper().Contains(secretName.ToUpper()))
                 {
@@ -306,7 +306,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 return string.Empty;
 
             var result = this._webService.SearchSecrets(string.Empty, false, true);
-            foreach (var item in result.SecretSummaries)
+            foreach (var item in result.SecretSummaries ?? new SecretSummary[0])
             {
                 if (item.SecretId == secretIdInt)
                 {
@@ -352,7 +352,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 return string.Empty;
 
             var result = this._webService.SearchSecrets(string.Empty, false, true);
-            foreach (var item in result.SecretSummaries)
+            foreach (var item in result.SecretSummaries ?? new SecretSummary[0])
             {
                 if (item.SecretId == secretIdInt)
                 {
@@ -405,7 +405,7 @@ namespace Daldevel.RemoteDesktopManager.Business.PasswordManagers.SecretServer
                 return false;
 
             var result = this._webService.SearchSecrets(string.Empty, false, true);
-            foreach (var item in result.SecretSummaries)
+            foreach (var item in result.SecretSummaries ?? new SecretSummary[0])
             {
                 if (item.SecretId == secretIdInt)
                     return true;
