@@ -354,7 +354,7 @@ namespace Daldevel.RemoteDesktopManager.Business.DataSources
             }
             var downloadId = client.Download(newFilePath, communicationData);
             var download = WaitUntilActionCompleted(downloadId);
-            if (download == null || download.Result == null || download.Result.Result != CompletionCode.Success)
+            if (download?.Result?.Result != CompletionCode.Success)
             {
                 return null;
             }
