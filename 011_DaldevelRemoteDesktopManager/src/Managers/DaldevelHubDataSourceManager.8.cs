@@ -503,9 +503,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var result = client.GetHandbookPagesFromVaultV3(repositoryID);
 
-            // Pages whose connection is not in the cached vault connections are dropped after
-            // decryption.
-            var connections = connectionsCache.Get(dataSourceId, repositoryID);
+            // Pages whose connection is not among the vault connections (cached, or else current)
+            // are dropped after decryption.
+            var connections = connectionsCache.Contains(dataSourceId, repositoryID)
+                ? connectionsCache.Get(dataSourceId, repositoryID).Keys.ToHashSet()
+                : GetCurrentConnections(dataSourceId, repositoryID).Select(c => c.ID).ToHashSet();
 
             var handbooks = new List<ConnectionHandbookPage>();
             foreach (var page in result)
@@ -513,7 +515,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // Pages are decrypted with the hub key, not the per-entry sensitive key.
                 var handbook = JsonManager.LoadObjectFromString<ConnectionHandbookPage>(Managed.DecryptWithKeyAsUtf8String(page.Data, GetHubKey(dataSourceId)));
 
-                if (connections.ContainsKey(handbook.ConnectionID.ToGuid()))
+                if (connections.Contains(handbook.ConnectionID.ToGuid()))
                 {
                     handbooks.Add(handbook);
                 }
