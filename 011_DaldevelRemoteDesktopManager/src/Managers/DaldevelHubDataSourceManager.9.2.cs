@@ -186,7 +186,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     : UIResources.lblUnknown;
             dataSourceMessage.SentOn = hubMessage.Audit.CreatedDate;
             dataSourceMessage.IsRead = hubMessage.IsRead;
-            dataSourceMessage.IsReadLabel = (hubMessage.IsRead) ? string.Empty : "✓";
+            dataSourceMessage.IsReadLabel = (hubMessage.IsRead) ? "✓" : string.Empty;
             // ExpiresOn is set only for temporary messages, matching how ConvertToNewHubMessage
             // sets IsTemporary.
             dataSourceMessage.ExpiresOn = hubMessage.IsTemporary ? hubMessage.ExpirationDate : (DateTime?)null;
@@ -289,7 +289,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 Id = Guid.Parse(configuration.ID),
                 Name = configuration.Name,
-                MinPasswordLength = configuration.Length,
+                MaxPasswordLength = configuration.Length,
                 LowercaseCharUsage = configuration.IncludeLowerCase,
                 MinLowercaseLetterCount = !configuration.IncludeLowerCase ? null : configuration.LowerCaseMin,
                 UppercaseCharUsage = configuration.IncludeUpperCase,
