@@ -251,6 +251,7 @@ public static partial class DaldevelHubDataSourceManager
             SymbolCharUsage = configuration.IncludeSpecialChar,
             CustomCharUsage = configuration.CustomCharactersMin > 0,
             ExcludedChars = configuration.CustomExcludeCharacters,
+            PasswordGeneratorMode = configuration.Mode,
         };
 
         if (template.PasswordGeneratorMode == PasswordGeneratorMode.Passphrase)
