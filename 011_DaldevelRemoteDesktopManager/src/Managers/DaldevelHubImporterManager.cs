@@ -216,9 +216,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             failedImportConnections.Add(connection);
                             connectionsToImport.Remove(connection);
                         }
-                        else
+                        else if (!connectionsFromHub.Any(h => h != null && connection.ID == h.ID))
                         {
-                            // Runs once per hub entry without a matching ID; duplicate paths are
+                            // Runs once per hub entry while no hub entry shares the ID; duplicate paths are
                             // filtered out by AddGroupAndGroupPath.
                             AddGroupAndGroupPath(connection.Group, folderToCreate, folderInHub);
                         }
