@@ -243,7 +243,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var newDataSource = new HubConnectionDataSource(true);
 
-            var httpClient = new HttpClient(new HubPersonalLegacyClientDelegate(webAuthentication));
+            using var httpClient = new HttpClient(new HubPersonalLegacyClientDelegate(webAuthentication));
             var hubClient = new HubClient(newDataSource.HubHost, httpClient);
 
             try
