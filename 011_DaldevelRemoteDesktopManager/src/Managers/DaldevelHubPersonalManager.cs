@@ -69,13 +69,18 @@ public static class DaldevelHubPersonalManager
 
         var decodedPrivateKey = Daldevel.Cryptography.Utils.DecodeFromBase64Url(privateKeyBase64Url);
         var innerPrivateKey = Managed.DecryptAsymmetric(decodedPrivateKey, privateKeyBytes);
+        if (innerPrivateKey == null)
+        {
+            UIManager.ShowMessage(MsgResources.UnableToDecryptTheData);
+            return (false, daldevelAvatarClient, null, null);
+        }
         // The device key must be decrypted before the vault key, since it is the key that unlocks
         // user.DkPrivateKey.
         webAuthentication.ReEncryptWithDeviceKey(innerPrivateKey!);
         
         var privateKey = Managed.DecryptAsymmetric(Daldevel.Cryptography.Utils.DecodeFromBase64(user.DkPrivateKey), innerPrivateKey!);
-        // Only the vault key's result is checked; a failed device-key decryption surfaces here as
-        // a thrown exception.
+        // The vault key's result is checked here; a failed device-key decryption was reported
+        // above.
         if (privateKey == null)
         {
             UIManager.ShowMessage(MsgResources.UnableToDecryptTheData);
