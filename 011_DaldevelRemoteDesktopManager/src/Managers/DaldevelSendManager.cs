@@ -220,17 +220,22 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     {
                         UIService.ShowWaitProgress(MsgResources.SendingMessage);
 
-                        foreach (var recipient in dialogResult.Recipients)
+                        try
                         {
-                            // The same message object is reused for every recipient, changing only
-                            // the target user before each send.
-                            dialogResult.Message.ToUserId = recipient.ToGuid();
-                            DataSourceMessageManager.SendMessage(dialogResult.Message);
+                            foreach (var recipient in dialogResult.Recipients)
+                            {
+                                // The same message object is reused for every recipient, changing only
+                                // the target user before each send.
+                                dialogResult.Message.ToUserId = recipient.ToGuid();
+                                DataSourceMessageManager.SendMessage(dialogResult.Message);
+                            }
                         }
-
-                        // Not in a finally block, so an exception from SendMessage leaves the wait
-                        // progress visible.
-                        UIService.HideWaitProgress();
+                        finally
+                        {
+                            // In a finally block, so an exception from SendMessage still hides the
+                            // wait progress.
+                            UIService.HideWaitProgress();
+                        }
                         UIService.ShowValidationMessage(MsgResources.MessageSent);
 
                         LogManager.LogConnectionPasswordSentByInAppMessage(connection, dialogResult.Recipients);
