@@ -42,7 +42,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // Server and user are matched ignoring case and surrounding spaces before
             // authentication is copied onto the loaded data source.
-            if (!cachedDataSource.Server.ToUpperInvariant().Trim().Equals(server.ToUpperInvariant().Trim()) || !cachedDataSource.UserName.ToUpperInvariant().Trim().Equals(username.ToUpperInvariant().Trim()))
+            if (!(cachedDataSource.Server?.ToUpperInvariant().Trim().Equals(server.ToUpperInvariant().Trim()) ?? false) || !(cachedDataSource.UserName?.ToUpperInvariant().Trim().Equals(username.ToUpperInvariant().Trim()) ?? false))
                 return;
 
             cachedDataSource.AssignAuthentication(dataSource);
