@@ -2113,7 +2113,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 case TerminalLocalEcho.On:
                     return TriState.True;
                 case TerminalLocalEcho.Off:
-                    return TriState.Auto;
+                    return TriState.False;
                 default:
                     return TriState.False;
             }
@@ -2124,11 +2124,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
             switch (connection.Terminal.ProxyDnsLookupType)
             {
                 case TelnetTerminalDnsLookupType.Local:
-                    return ProxyResolveHint.Remote;
+                    return ProxyResolveHint.Local;
                 case TelnetTerminalDnsLookupType.Auto:
                     return ProxyResolveHint.Local;
                 case TelnetTerminalDnsLookupType.Remote:
-                    return ProxyResolveHint.Local;
+                    return ProxyResolveHint.Remote;
                 default:
                     return ProxyResolveHint.Local;
             }
@@ -2154,13 +2154,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
             switch (connection.Terminal.SerialFlowControl)
             {
                 case SerialFlowControlMode.Xon_Xoff:
-                    return SerialFlowControl.None;
-                case SerialFlowControlMode.None:
                     return SerialFlowControl.Xon_Xoff;
-                case SerialFlowControlMode.CST_CTS:
+                case SerialFlowControlMode.None:
                     return SerialFlowControl.None;
-                case SerialFlowControlMode.CST_DSR:
+                case SerialFlowControlMode.CST_CTS:
                     return SerialFlowControl.CST_CTS;
+                case SerialFlowControlMode.CST_DSR:
+                    return SerialFlowControl.CST_DSR;
                 case SerialFlowControlMode.CST_DTR:
                     return SerialFlowControl.CST_DSR;
                 default:
