@@ -3,6 +3,7 @@ using Daldevel.RemoteDesktopManager.Business.DataSources;
 using Daldevel.Utils;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -164,7 +165,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 			// The width has one decimal, so 37.46 becomes 37.5%. At 100 or more the bar also gets
 			// the full class.
-			sb.AppendFormat(@"<div class=""col green{2}"" style=""width: {0:0.0}%; ""><span style=""white-space: pre;"">{1}</span></div>", percent, description, percent >= 100 ? " full" : string.Empty);
+			sb.AppendFormat(CultureInfo.InvariantCulture, @"<div class=""col green{2}"" style=""width: {0:0.0}%; ""><span style=""white-space: pre;"">{1}</span></div>", percent, description, percent >= 100 ? " full" : string.Empty);
 			sb.AppendLine();
 
 			sb.AppendLine(@"</div>");
