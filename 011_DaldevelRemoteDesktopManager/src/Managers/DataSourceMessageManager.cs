@@ -498,13 +498,14 @@ public static class DataSourceMessageManager
                         string message2 = isPrivateVault ? string.Format(MsgResources.ImportedXEntriesToUserVault, attachmentsWithPassword.Count) : string.Format(MsgResources.ImportedXEntriesToVaultY, attachmentsWithPassword.Count, selectedEngine.Repository.Name);
                         TrayNotifierManager.ShowStatusToolTip(MsgResources.MessageNotification, message2, ImageResources.GetRibbonLarge(SvgNames.Credentials), false);
                     }
+
+                    needRefresh = true;
                 }
             }
             else
             {
-                // This branch doesn't set needRefresh, so the connection list isn't refreshed
-                // after credentials are imported through the dialog unless the connection import
-                // above set it.
+                // Like the dialog branch above, this branch sets needRefresh, so the connection
+                // list is refreshed after credentials are imported.
                 selectedGroup ??= StringUtils.NullToEmpty(selectedGroup);
 
                 try
