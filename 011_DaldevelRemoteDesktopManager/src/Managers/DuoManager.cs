@@ -395,9 +395,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // Response.
             DataContractJsonSerializer dataContractJsonSerializer = new DataContractJsonSerializer(typeof(T));
 
-            // The reply text is turned into bytes as ASCII before parsing, so any non-ASCII
-            // character in the reply reaches the serializer as '?'.
-            using (MemoryStream stream = new MemoryStream(Encoding.ASCII.GetBytes(text)))
+            // The reply text is turned into bytes as UTF-8 before parsing, so non-ASCII
+            // characters in the reply reach the serializer intact.
+            using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(text)))
             {
                 // Deserialization replaces the instance built above, so the status code has to be
                 // copied onto the new object again or callers would see it unset.
