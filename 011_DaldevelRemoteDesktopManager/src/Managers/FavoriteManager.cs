@@ -482,13 +482,13 @@ public static class FavoriteManager
         // the old name.
         foreach (var subFolder in Folders)
         {
-            if (subFolder.Name != folder.Name && subFolder.Name.StartsWith(folder.Name, StringComparison.Ordinal))
+            if (subFolder.Name != folder.Name && subFolder.Name.StartsWith(StringUtils.EnsureTraillingSlash(folder.Name), StringComparison.Ordinal))
             {
                 // The old name is escaped so that regex characters in folder names match
                 // literally. Only its first occurrence is replaced, e.g. "A\B" renamed to "C"
                 // turns "A\B\D" into "C\B\D".
                 Regex pattern = new Regex(Regex.Escape(folder.Name));
-                subFolder.Name = pattern.Replace(subFolder.Name, name, 1);
+                subFolder.Name = pattern.Replace(subFolder.Name, _ => name, 1);
             }
         }
 
@@ -638,12 +638,12 @@ public static class FavoriteManager
         }
 
         // Example: "A\B\" becomes "A\B", whose parent is "A". A name without a separator has the
-        // root "" as parent. The parent is never created here.
+        // root "" as parent. Only the root parent is created here when missing.
         var folderContainerName = folder.Name.TrimEnd('\\');
 
         if (!folderContainerName.Contains('\\'))
         {
-            return GetFolder(string.Empty, false);
+            return GetFolder(string.Empty);
         }
 
         return GetFolder(folderContainerName.Remove(folderContainerName.LastIndexOf('\\')), false);
