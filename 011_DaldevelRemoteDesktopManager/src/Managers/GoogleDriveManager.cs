@@ -103,6 +103,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // The browser is sent on before the reply is checked, so it leaves the local page
                 // whatever the outcome.
                 context.Response.Redirect("https://login.example/op/success");
+                context.Response.Close();
 
                 // The finally block stops and closes the listener again, so every early return
                 // also releases the port.
@@ -221,7 +222,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 case WORD_EXPORT_MIMETYPE:
                     return ".docx";
                 case "application/vnd.oasis.opendocument.text":
-                    return ".odf";
+                    return ".odt";
                 case "image/svg+xml":
                     return ".svg";
                 case "text/plain":
@@ -295,10 +296,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     Dictionary<string, string> tokenEndpointDecoded =
                         JsonConvert.DeserializeObject<Dictionary<string, string>>(reader.ReadToEnd());
-                    // A reply without either key throws KeyNotFoundException, and the handler
+                    // A reply without an access token throws KeyNotFoundException, and the handler
                     // below only catches WebException.
                     var _access_token = tokenEndpointDecoded["access_token"];
-                    var _refresh_token = tokenEndpointDecoded["refresh_token"];
+                    tokenEndpointDecoded.TryGetValue("refresh_token", out var _refresh_token);
                     return (_access_token, _refresh_token);
                 }
             }
