@@ -89,7 +89,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             try
             {
-                var gravatar = Image.FromStream(WebBrowserManager.HttpClient.GetStreamAsync(url).Result);
+                var stream = WebBrowserManager.HttpClient.GetStreamAsync(url).Result;
+                var gravatar = Image.FromStream(stream);
 
                 lock (cache)
                 {
@@ -97,6 +98,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // image is returned so all callers share one instance.
                     if (cache.TryGetValue(url, out var result))
                     {
+                        gravatar.Dispose();
+                        stream.Dispose();
                         return result;
                     }
 
@@ -139,12 +142,15 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             try
             {
-                var gravatar = Image.FromStream(await WebBrowserManager.HttpClient.GetStreamAsync(url));
+                var stream = await WebBrowserManager.HttpClient.GetStreamAsync(url);
+                var gravatar = Image.FromStream(stream);
 
                 lock (cache)
                 {
                     if (cache.TryGetValue(url, out var result))
                     {
+                        gravatar.Dispose();
+                        stream.Dispose();
                         return result;
                     }
 
