@@ -118,12 +118,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                 //error already handled
                                 LogManager.LogDebug(ex, false, true);
                             }
-
-                            // The text has already been rewritten at this position, so the search
-                            // moves on by one instead of matching the same place again.
-                            index++; // Move to the last index and avoid string comparison on already modified string
                         }
                     }
+
+                    // The search moves on by one so the same place is not matched again.
+                    index++; // Move to the last index and avoid string comparison on already modified string
                 }
             } while (index != -1);
 
@@ -524,7 +523,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             dataSource.Handbook.UpdateHandbookPage(handbookPage);
 
             // The summaries are only sent when the data source supports them.
-            if (ConnectionManager.DataSource.SupportHandbookPageSummaries)
+            if (dataSource.SupportHandbookPageSummaries)
             {
                 dataSource.Handbook.UpdateHandbookPageSummaries(new[] { new ConnectionHandbookPageSummary(handbookPage) });
             }
