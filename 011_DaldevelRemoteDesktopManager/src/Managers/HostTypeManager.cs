@@ -27,6 +27,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 engine = EngineCurrencyManager.EngineOrDefault(connection);
             }
 
+            if (connection.HostSourceMode == HostSourceMode.Value)
+            {
+                return connection.Host;
+            }
+
             var hostConnection = GetInheritedHostConnection(connection, engine);
             if (hostConnection == null)
             {
