@@ -145,11 +145,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 embed = true;
             }
 
+            var resourceName = fileName;
             fileName = FileUtils.Combine(FileManager.HtmlAssetPath, fileName);
 
             var widthAttribute = string.IsNullOrWhiteSpace(width) ? string.Empty : $"width=\"{width}\"";
             // The data URI always declares PNG, whatever the image format.
-            var src = embed ? "data:image/png;base64, " + (content ?? ManifestManager.GetText(fileName))
+            var src = embed ? "data:image/png;base64, " + (content ?? Convert.ToBase64String(ManifestManager.GetBytes(resourceName) ?? Array.Empty<byte>()))
                 : ConvertToFileUri(fileName);
 
             return $"<img src=\"{src}\" {widthAttribute}/>";
