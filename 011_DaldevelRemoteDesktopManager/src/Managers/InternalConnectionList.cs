@@ -183,7 +183,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             }
             lock (groupsLock)
             {
-                groups?.Clear();
                 groups = null;
             }
             lock (parentsLegacyLock)
@@ -271,7 +270,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public Connection[] ToArray()
         {
-            return array ?? (array = List.ToArray());
+            lock (ListLock)
+                return array ?? (array = List.ToArray());
         }
 
         #region PrivateMethods
