@@ -59,7 +59,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 // "Daldevel". Exceptions raised entirely outside that code are dropped without any
                 // log.
                 if (exception is InvalidOperationException && exception.Message.Contains("Operation is not valid because it results in a reentrant call to the SetCurrentCellAddressCore function.")
-                    || exception.StackTrace.Contains("Daldevel") == false)
+                    || exception.StackTrace?.Contains("Daldevel") == false)
                 {
                     return;
                 }
@@ -688,7 +688,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             WriteLocalLog($"{BusinessResources.ConnectionLogMessage_PasswordHistoryCleared} - '{connection.GetNameExpanded()}' ({GetTypeName(connection)})");
             var info = new LogConnectionPasswordHistoryClearedInfo(connection, engine.DataSource.IDString, connection.RepositoryID);
-            ConnectionManager.DataSource.Log.LogConnectionPasswordHistoryCleared(info);
+            engine.DataSource.Log.LogConnectionPasswordHistoryCleared(info);
         }
 
         public static void LogConnectionPasswordSentByEmailWithDaldevelSend(Connection connection, string[] recipients = null)
