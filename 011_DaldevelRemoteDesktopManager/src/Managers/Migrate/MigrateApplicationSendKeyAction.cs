@@ -19,7 +19,7 @@ namespace Daldevel.RemoteDesktopManager.Managers.Migrate
             }
 
             //In the next bloc, the type was wrongly UI
-            if (connection.ConnectionType == ConnectionType.UIEmbedded && connection.DataEntry.HasType(DataEntryConnectionType.ApplicationEmbedded) && connection.ConnectionType == ConnectionType.ApplicationSendKey)
+            if (connection.ConnectionType == ConnectionType.UIEmbedded && connection.DataEntry.HasType(DataEntryConnectionType.ApplicationEmbedded))
             {
 	            connection.DataEntry.ConnectionTypes.Clear();
 
