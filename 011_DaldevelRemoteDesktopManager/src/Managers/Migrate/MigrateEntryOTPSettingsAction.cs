@@ -116,8 +116,8 @@ namespace Daldevel.RemoteDesktopManager.Managers.Migrate
                     // skips the block instead of throwing.
                     if (!string.IsNullOrEmpty(connection.VPN?.AddOn?.Properties))
                     {
-                        // Variables are expanded before the type check and parse, so the text
-                        // checked and parsed is the resolved one.
+                        // Variables are expanded for the type check only; the stored text is
+                        // parsed as-is so variable references survive re-serialization.
                         var propertiesAsString = VariableManager.ReplaceVariables(connection.VPN?.AddOn?.Properties,
                             connection);
                         // Sophos is checked first because "SophosVPNConfiguration" does not
@@ -126,7 +126,7 @@ namespace Daldevel.RemoteDesktopManager.Managers.Migrate
                         // second.
                         if (propertiesAsString.Contains("SophosVPNConfiguration"))
                         {
-                            var addOn = global::RemoteDesktopManager.AddOn.SophosVPNConfiguration.FromXml(propertiesAsString);
+                            var addOn = global::RemoteDesktopManager.AddOn.SophosVPNConfiguration.FromXml(connection.VPN.AddOn.Properties);
                             // Only OTP two-factor with stored user/password credentials is
                             // migrated; other combinations keep their add-on settings.
                             if (addOn.TwoFactorAuthenticatorType == OpenVPNTwoFactorAuthenticatorType.OTP &&
@@ -145,15 +145,15 @@ namespace Daldevel.RemoteDesktopManager.Managers.Migrate
                                 }
 
                                 connection.OTP.CombineMode = OTPCombineMode.BeforePassword;
-                                // The add-on is re-serialized with OTP turned off, which also
-                                // writes the variable-expanded text back into Properties.
+                                // The add-on is re-serialized with OTP turned off and written
+                                // back into Properties.
                                 ClearOTPSettings(connection, addOn);
                                 return true;
                             }
                         }
                         else if (propertiesAsString.Contains("OpenVPNConfiguration"))
                         {
-                            var addOn = global::RemoteDesktopManager.AddOn.OpenVPNConfiguration.FromXml(propertiesAsString);
+                            var addOn = global::RemoteDesktopManager.AddOn.OpenVPNConfiguration.FromXml(connection.VPN.AddOn.Properties);
                             if (addOn.TwoFactorAuthenticatorType == OpenVPNTwoFactorAuthenticatorType.OTP &&
                                 addOn.AuthUserPass && addOn.AuthStoreCredentials)
                             {
