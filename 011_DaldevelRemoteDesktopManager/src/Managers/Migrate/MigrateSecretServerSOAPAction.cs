@@ -92,7 +92,6 @@ namespace Daldevel.RemoteDesktopManager.Managers.Migrate
             {
                 connection.Credentials.SecretServerCredentialMethod = SecretServerCredentialMethod.Name;
                 connection.Credentials.SecretServerSecretId = string.Empty;
-                connection.Credentials.SecretServerName = string.Empty;
                 connection.Credentials.SecretServerFilter = string.Empty;
             }
         }
