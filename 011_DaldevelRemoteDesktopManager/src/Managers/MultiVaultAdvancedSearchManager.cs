@@ -76,7 +76,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
 		/// <summary>
 		/// The name-prefix term is always included. Username, host and description terms are added
-		/// only when their options are on, and every term uses the same search text with And.
+		/// only when their options are on with Or, and every term uses the same search text.
 		/// </summary>
 		public static MultiVaultSearchItemParameters CreateFilterSearchParameters(string searchTerm)
 		{
@@ -96,7 +96,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				{
 					Value = searchTerm,
 					SearchItemType = SearchItemType.UserName,
-					ExpressionLogicalOperator = SearchItemLogicalOperator.And
+					ExpressionLogicalOperator = SearchItemLogicalOperator.Or
 				};
 				dataList.Add(searchUserName);
 			}
@@ -107,7 +107,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				{
 					Value = searchTerm,
 					SearchItemType = SearchItemType.Host,
-					ExpressionLogicalOperator = SearchItemLogicalOperator.And
+					ExpressionLogicalOperator = SearchItemLogicalOperator.Or
 				};
 				
 				dataList.Add(searchHost);
@@ -119,7 +119,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 				{
 					Value = searchTerm,
 					SearchItemType = SearchItemType.Description,
-					ExpressionLogicalOperator = SearchItemLogicalOperator.And
+					ExpressionLogicalOperator = SearchItemLogicalOperator.Or
 				};
 				dataList.Add(searchDesc);
 			}
