@@ -219,7 +219,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 // Iterates over a snapshot because the loop appends to instances. Instances added
                 // inside the loop are therefore never expanded themselves.
-                foreach (DataSourceOfflineInstance instance in instances.ToArray())
+                DataSourceOfflineInstance[] clonedInstances = instances.ToArray();
+                foreach (DataSourceOfflineInstance instance in clonedInstances)
                 {
                     // An instance whose engine does not allow offline is dropped from the list,
                     // but it is still expanded below. Its private, global and repository caches
@@ -343,6 +344,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                     return;
                 });
+
+                foreach (DataSourceOfflineInstance clonedInstance in clonedInstances)
+                {
+                    clonedInstance.DataSource.Dispose();
+                }
             }
             finally
             {
@@ -944,7 +950,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// </summary>
         public static Boolean HasAtLeastOneSyncDocumentationToOffline(ConnectionEngine engine)
         {
-            if (!engine.HasConnections || !engine.HasRootConnection)
+            if (!engine.HasConnections)
             {
                 return false;
             }
