@@ -53,10 +53,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             var result = CloudManager.WebProxy.SaveBackupHistory(backupInfo, protectedData);
 
-            // Retries exactly once, because the second call passes tokenRefreshed = true and
-            // cannot recurse again.
-            if (result == RDMOSaveBackupResult.Failure && !tokenRefreshed)
-                return Backup(dataSource, connections, entryCount, itemCount, manualBackup, true);
+            // Retries the save exactly once, without running the clean-up again.
+            if (result == RDMOSaveBackupResult.Failure && !tokenRefreshed && CloudManager.EnsureLogged())
+                result = CloudManager.WebProxy.SaveBackupHistory(backupInfo, protectedData);
 
             return result;
         }
@@ -346,7 +345,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 case SaveResult.OverStorageQuota:
                     return RDMODeleteResult.OverStorageQuota;
                 case SaveResult.Success:
-                    return RDMODeleteResult.Failure;
+                    return RDMODeleteResult.Success;
                 case SaveResult.VersionInvalid:
                     return RDMODeleteResult.Failure;
                 default:
@@ -392,7 +391,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 try
                 {
-                    CloudManager.WebProxy.DeleteBackupHistory(dataSourceName, backup.ID);
+                    var result = CloudManager.WebProxy.DeleteBackupHistory(dataSourceName, backup.ID).Result;
+
+                    if (result != SaveResult.Success)
+                        throw new InvalidOperationException(result.ToString());
                 }
                 catch (Exception e)
                 {
