@@ -246,11 +246,16 @@ namespace Daldevel.RemoteDesktopManager.Managers.PamDashboard
 
                 // The saved checkout is appended to the view model so the UI reflects it without a
                 // reload.
-                pa.SetCheckouts([.. pa.Checkouts, check]);
+                pa.SetCheckouts([.. pa.Checkouts ?? Array.Empty<PamCheckout>(), check]);
                 return null;
             }
-            catch
+            catch (UserCancelConnectionException)
             {
+                return null;
+            }
+            catch (Exception ex)
+            {
+                UIManager.ShowMessage(ex.Message);
                 return null;
             }
         }
