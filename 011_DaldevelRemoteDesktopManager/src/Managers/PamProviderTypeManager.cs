@@ -39,7 +39,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         /// <summary>
         /// Returns a copy, so callers can enumerate it while a reload changes the list.
         /// </summary>
-        public static PamProviderTypeDescriptor[] Descriptors => descriptors.ToArray();
+        public static PamProviderTypeDescriptor[] Descriptors
+        {
+            get
+            {
+                lock (descriptors)
+                    return descriptors.ToArray();
+            }
+        }
 
         /// <summary>
         /// Reloads only when no descriptor matches the connection, so a known type costs no reload.
@@ -102,11 +109,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             // Clears first, then Load puts the built-in descriptors back, so each call starts from
             // the same base list.
-            descriptors.Clear();
-            Load();
-            foreach (PamProviderTemplateSummary pamProviderTemplate in pamProviderTemplates)
+            lock (descriptors)
             {
-                descriptors.Add(new AnyIdentityPamProviderTypeDescriptor(pamProviderTemplate));
+                descriptors.Clear();
+                Load();
+                foreach (PamProviderTemplateSummary pamProviderTemplate in pamProviderTemplates)
+                {
+                    descriptors.Add(new AnyIdentityPamProviderTypeDescriptor(pamProviderTemplate));
+                }
             }
         }
 
