@@ -558,7 +558,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             {
                 parameters.PageNumber++;
                 var nextVaults = EngineCurrencyManager.DataSourceEngine.DataSource.Pam?.GetTeamFolders(parameters);
-                if (nextVaults?.Data is null || nextVaults.TotalCount < 1)
+                if (nextVaults?.Data is null || nextVaults.TotalCount < 1 || !nextVaults.Data.Any())
                 {
                     break;
                 }
