@@ -379,7 +379,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // later call returns it from the cache until the entry is removed or cleared.
             if (!dataSource.Security.IsPrivateVaultSupported ||
                 dataSource.Context.DataSourceSettings.DisablePrivateVault ||
-                dataSource.Context.User?.UserEntity.UserSecurity?.HasUserVaultAccess != true)
+                dataSource.Context.User?.UserEntity?.UserSecurity?.HasUserVaultAccess != true)
             {
                 var noUserVaultDataSource = new NoUserVaultConnectionDataSource();
                 noUserVaultDataSource.ConfigureVaultMode(dataSource, dataSource.ID);
