@@ -152,7 +152,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 return ConnectionTypeManager.GetPrivateKey(connection);
             }
 
-            var newConnection = EngineCurrencyManager.DataSourceEngine.FindConnection(connection.PrivateKeyConnectionID).Copy(null);
+            var newConnection = EngineCurrencyManager.DataSourceEngine.FindConnection(connection.PrivateKeyConnectionID)?.Copy(null);
+            if (newConnection is null)
+            {
+                return null;
+            }
+
             ConnectionOverrideManager.ApplyOverride(newConnection, OverrideMode.ClearAndApplyIfNotEmpty, true, null);
             return ResolvePrivateKey(newConnection);
         }
