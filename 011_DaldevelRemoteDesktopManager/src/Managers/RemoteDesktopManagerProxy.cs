@@ -114,8 +114,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 LogService.LogDebug(string.Format("Parameter {0}: {1}", index, parameters[index]), DebugLevel.ChannelListener);
             }
 
-            publicConsoleParameters = parameters;
-            Execute(ProcessConsoleParameters);
+            Execute(() =>
+            {
+                publicConsoleParameters = parameters;
+                ProcessConsoleParameters();
+            });
         }
 
         public void Open()
@@ -131,8 +134,11 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 LogService.LogDebug(string.Format("Parameter {0}: {1}", index, parameters[index]), DebugLevel.ChannelListener);
             }
 
-            publicConsoleParameters = parameters;
-            Execute(ProcessConsoleParameters);
+            Execute(() =>
+            {
+                publicConsoleParameters = parameters;
+                ProcessConsoleParameters();
+            });
         }
 
         public void RefreshConnections()
