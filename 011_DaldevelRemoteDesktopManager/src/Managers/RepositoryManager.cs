@@ -442,7 +442,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             repositoryId ??= Guid.Empty;
 
-            if (repositoryId.ToString() == "B9107443-6A28-4410-A13F-A8845E12431A")
+            if (string.Equals(repositoryId.ToString(), "B9107443-6A28-4410-A13F-A8845E12431A", StringComparison.OrdinalIgnoreCase))
                 return Properties.UIResources.lblPrivateVault;
 
             if (repositoryId == GlobalRepositoryID)
@@ -814,7 +814,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     // loop. Only the first occurrence of the old prefix is replaced. Example:
                     // after "A" becomes "A2", an entry in "A\Web" is saved in "A2\Web". With no
                     // match both prefixes are null.
-                    var pair = newPath.FirstOrDefault(x => c.Group.StartsWith(x.Item1, StringComparison.Ordinal));
+                    var pair = newPath.FirstOrDefault(x => c.Group == x.Item1 || c.Group.StartsWith(x.Item1 + "\\", StringComparison.Ordinal));
                     var oldPrefix = pair.Item1;
                     var newPrefix = pair.Item2;
 
@@ -908,7 +908,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             // If the vault's master password hash changed since the last successful entry, the
             // vault locks again even if it was unlocked before.
-            if (!security.LastConfirmedPasswordHash.SequenceEqual(entity.RepositorySettings.MasterPasswordHash))
+            if (!security.LastConfirmedPasswordHash.SequenceEqual(entity.RepositorySettings.MasterPasswordHash ?? Array.Empty<byte>()))
                 security.Locked = true;
 
             if (!security.Locked)
