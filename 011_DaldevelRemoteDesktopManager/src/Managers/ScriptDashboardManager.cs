@@ -102,11 +102,17 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             connection.PowerShell.CustomParameters = customParameters;
                             connection.PowerShell.CustomParameters.PromptForParametersOnOpen = false;
                         }
+                        else if (connection.Tools.ConnectionType == SessionToolConnectionType.CommandPrompt)
+                        {
+                            connection.Cmd.CustomParameters = customParameters;
+                            connection.Cmd.CustomParameters.PromptForParametersOnOpen = false;
+                            connection.Cmd.PromptForParametersOnOpen = false;
+                        }
                         else
                         {
-                            // Session tools other than PowerShell and script, command prompt
-                            // included, receive parameters here, although GetCustomParameters
-                            // reads command prompt parameters from Cmd.
+                            // Session tools other than PowerShell, script and command prompt
+                            // receive parameters here; command prompt parameters go to Cmd, where
+                            // GetCustomParameters reads them.
                             connection.Tools.CustomParameters = customParameters;
                             connection.Tools.CustomParameters.PromptForParametersOnOpen = false;
                         }
