@@ -123,9 +123,16 @@ public class SearchTextDescriptor : SearchDescriptor
                 return text.IndexOf(filter, stringComparision) == -1;
             case SearchItemText.RegularExpression:
                 // The regex is built from the raw filter with no options, so the comparison rule
-                // does not apply. An invalid pattern throws ArgumentException.
-                var regex = new Regex(filter);
-                return regex.IsMatch(text);
+                // does not apply. An invalid pattern matches nothing.
+                try
+                {
+                    var regex = new Regex(filter);
+                    return regex.IsMatch(text);
+                }
+                catch (ArgumentException)
+                {
+                    return false;
+                }
             default:
                 // Two blank strings count as equal even when their whitespace differs. Otherwise
                 // the check is ordinal and case-sensitive, whatever comparison rule is set.
