@@ -1,8 +1,8 @@
 // Stand-in for the maker's server (the server data source's), which can't be had: its web API as the core's client
 // stand-in calls it (011 src/Daldevel/Server/ApiWrapper/RDMSWebClient.cs): one JSON POST to api/<call name> with the
 // call's arguments as the body, answered with the call's result. Only the calls a server data source makes to sign in
-// and to list, add, edit and delete its entries (and the entry states, data source information, user and application
-// lists and sign-out its load asks for, the edit lock and check-out an edit reads and the lock it takes and releases,
+// and to list, add, edit and delete its entries (and the entry states, data source information, user, role and
+// application lists and sign-out its load asks for, the edit lock and check-out an edit reads and the lock it takes and releases,
 // the entry states a delete clears and the log entry it writes). One account (--user, --password), one vault, Default,
 // the entries' edit locks and the log entries written, kept in memory.
 // Sign-in: LoginOAuth with a refresh token the server gave answers new tokens; without one it answers a code and the
@@ -92,6 +92,7 @@ public static class RDMSServer
         app.MapPost("/api/LogOut", (HttpRequest r) => Answer(accessTokens.TryRemove(r.Headers.Authorization.ToString().Replace("Bearer ", ""), out _) ? Success : NotFound));
         app.MapPost("/api/GetUsersList", () => Answer(Success, new JsonArray(new JsonObject { ["ID"] = userID, ["Name"] = user, ["IsAdministrator"] = true, ["IsEnabled"] = true })));
         app.MapPost("/api/GetApplicationsList", () => Answer(Success, new JsonArray()));
+        app.MapPost("/api/GetRoles", () => Answer(Success, new JsonArray()));
         app.MapPost("/api/GetRepositories", () => Answer(Success, new JsonArray(vault.DeepClone())));
         app.MapPost("/api/GetRepository", () => Answer(Success, vault.DeepClone()));
         app.MapPost("/api/GetCacheValues", () => Answer(Success, new JsonObject { ["ConnectionCacheID"] = cacheID }));

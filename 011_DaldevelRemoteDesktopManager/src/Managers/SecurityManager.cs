@@ -16,13 +16,12 @@ namespace Daldevel.RemoteDesktopManager.Managers
         #region Variables
 
         /// <summary>
-        /// These three fields are read once, when the class is first used. Members that go through
-        /// them see that data source, while members that read ConnectionManager.DataSource get the
-        /// current one on every call.
+        /// These three members read ConnectionManager.DataSource on every call, so members that go
+        /// through them always see the current data source.
         /// </summary>
-        private static readonly Business.DataSources.BaseConnectionDataSource datasource = ConnectionManager.DataSource;
-        private static readonly Business.DataSources.ContextSubDataSource context = datasource.Context;
-        private static readonly Business.DataSources.SecuritySubDataSource security = datasource.Security;
+        private static Business.DataSources.BaseConnectionDataSource datasource => ConnectionManager.DataSource;
+        private static Business.DataSources.ContextSubDataSource context => datasource.Context;
+        private static Business.DataSources.SecuritySubDataSource security => datasource.Security;
 
         #endregion
         public static bool DelayedAccessCheckActivated { get; set; }
@@ -714,10 +713,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     hasAccessForDays = currentDayOfWeek == DayOfWeek.Saturday || currentDayOfWeek == DayOfWeek.Sunday;
                     break;
                 case TimeBasedConnectionUsageDays.Specific:
-                    // SelectedDayOfWeek is a bit mask tested against the numeric DayOfWeek value.
-                    // The day passes only when every bit of that value is set, so Tuesday (2)
-                    // passes with a mask of 6 and fails with a mask of 5.
-                    hasAccessForDays = (settings.SelectedDayOfWeek & (int)currentTime.DayOfWeek) == (int)currentTime.DayOfWeek;
+                    // SelectedDayOfWeek holds Days flags (Monday 1 to Sunday 64). The day passes
+                    // only when its flag is set.
+                    hasAccessForDays = (settings.SelectedDayOfWeek & (1 << (((int)currentTime.DayOfWeek + 6) % 7))) != 0;
                     break;
             }
 
@@ -729,10 +727,10 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 case TimeBasedConnectionUsageHours.Specific:
                     try
                     {
-                        // When the stored values hold only a time of day, Parse puts them on
-                        // today's date. The comparisons below then act on the time of day.
-                        DateTime startTime = DateTime.Parse(settings.TimeBasedUsageStartTime);
-                        DateTime endTime = DateTime.Parse(settings.TimeBasedUsageEndTime);
+                        // Only the time of day of the stored values is kept, placed on the current
+                        // date. The comparisons below then act on the time of day.
+                        DateTime startTime = currentTime.Date + DateTime.Parse(settings.TimeBasedUsageStartTime).TimeOfDay;
+                        DateTime endTime = currentTime.Date + DateTime.Parse(settings.TimeBasedUsageEndTime).TimeOfDay;
 
                         // Same-day window: from 09:00 to 17:00 allows 12:30 and denies 18:00, and
                         // both ends are inclusive.
