@@ -8,14 +8,14 @@ namespace Daldevel.RemoteDesktopManager.Managers
     static class SendKeyManager
     {
         /// <summary>
-        /// Whether the password is included comes from the current data source context together
-        /// with the entry's AllowPasswordVariable, so both must allow it.
+        /// Whether the password is included comes from the caller, the current data source context
+        /// and the entry's AllowPasswordVariable, so all must allow it.
         /// </summary>
         internal static void Send(string sequence, int delay, int commandDelay, Connection connection, bool includePassword) => Kernel.SendKeyService.Send(sequence,
                                                                                                                                                         delay,
                                                                                                                                                         commandDelay,
                                                                                                                                                         connection,
-                                                                                                                                                        ConnectionManager.DataSource.Context.AllowSendKeyPassword && connection.AllowPasswordVariable);
+                                                                                                                                                        includePassword && ConnectionManager.DataSource.Context.AllowSendKeyPassword && connection.AllowPasswordVariable);
 
         /// <summary>Types the clipboard text into the focused session.</summary>
         internal static void SendClipboard() => Kernel.SendKeyService.Send(ClipboardManager.GetText());
