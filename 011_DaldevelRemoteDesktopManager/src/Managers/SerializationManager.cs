@@ -365,7 +365,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (str.StartsWith("<Credentials xmlns:xsi="))
             {
-                str = str.Replace("<Credentials xmlns:xsi=", string.Empty);
+                str = str.Replace("<Credentials xmlns:xsi=", "<Credentials>");
             }
 
             // One retry only. The first failure strips characters XML cannot hold and parses
