@@ -111,7 +111,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             // the template branch, even when its host is filled in.
             if (string.IsNullOrEmpty(connection.Host) && connection.ConnectionType == ConnectionType.PowerShell || useTemplate)
             {
-                if (!connection.HostDetails.PromptForHost)
+                if (connection.HostDetails.PromptForHost)
                 {
                     return Kernel.UIService.PromptForHostName();
                 }
@@ -311,8 +311,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 visibility = Kernel.SessionToolTypeService.GetDefaultVisibility(sessionToolConnection);
             }
 
-            // VisibleMacWindows has no case in this switch, so it reaches the final return and
-            // counts as visible for every OS.
+            // VisibleMacWindows is shown only for Mac or Windows entries, as in the native-tool
+            // check.
             switch (visibility)
             {
                 case MacroScriptToolVisibility.Visible:
@@ -325,6 +325,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     return connection.IsMac();
                 case MacroScriptToolVisibility.VisibleLinux:
                     return connection.IsLinux();
+                case MacroScriptToolVisibility.VisibleMacWindows:
+                    return connection.IsMac() || connection.IsWindows();
             }
             return true;
         }
@@ -1054,7 +1056,6 @@ namespace Daldevel.RemoteDesktopManager.Managers
             sessionTools.Add(new SessionTool(UIResources.mnuPortScanConnection, NativeSessionToolPortScan, SvgNames.PortScan, MacroScriptToolVisibility.Hidden, true));
             sessionTools.Add(new SessionTool(UIResources.mnuTraceRouteConnection, NativeSessionToolTraceRoute, SvgNames.TraceRoute, MacroScriptToolVisibility.Visible, true));
 
-            sessionTools.Add(new SessionTool(UIResources.lblCheckIsOnline, NativeSessionToolCheckIsOnline, SvgNames.CheckIsOnline, MacroScriptToolVisibility.Visible, true));
             sessionTools.Add(new SessionTool(UIResources.mnuNetStatConnection, NativeSessionToolNetStat, SvgNames.Network, MacroScriptToolVisibility.Hidden, true));
         }
 
