@@ -106,9 +106,9 @@ public static class SharedSettingsManager
             }
             else
             {
-                // Only enums and bools are parsed from stored text; every other T always yields
-                // the Options default, even when a setting is stored.
-                return GetDefaultValue<T>(name);
+                // Other types are converted from the stored text; a failed conversion falls to the
+                // catch below and yields the Options default.
+                result = (T)Convert.ChangeType(value, typeof(T));
             }
         }
         catch
