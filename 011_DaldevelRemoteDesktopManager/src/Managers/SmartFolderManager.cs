@@ -74,10 +74,9 @@ namespace Daldevel.RemoteDesktopManager.Managers
                         // When operators run short of terms, the missing join is treated as "and".
                         if (operators.Length < i)
                         {
-                            // An empty result is treated as not yet started, so a term pair that
-                            // matched nothing is evaluated again from the full list rather than
-                            // staying empty.
-                            if (sortedConnections.Count == 0)
+                            // Only the first join is evaluated from the full list; later joins
+                            // narrow the running result, even when it is empty.
+                            if (i == 1)
                             {
                                 sortedConnections = distinctConnections.Where(
                                     c =>
@@ -97,7 +96,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                             switch (operators[i - 1])
                             {
                                 case "&&":
-                                    if (sortedConnections.Count == 0)
+                                    if (i == 1)
                                     {
                                         // The first join tests both of its terms; later joins only
                                         // need the new term because earlier terms are already
@@ -115,7 +114,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                                     }
                                     break;
                                 case "||":
-                                    if (sortedConnections.Count == 0)
+                                    if (i == 1)
                                     {
                                         // For "or", the first join keeps names containing either
                                         // term.
