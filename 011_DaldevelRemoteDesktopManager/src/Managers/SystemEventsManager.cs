@@ -12,7 +12,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
         private static readonly Dictionary<Guid, TimeSpan> timeOffset = new Dictionary<Guid, TimeSpan>();
         private static readonly object timeOffsetLock = new object();
 
-        private static bool needTimeChangedRegistration = false;
+        private static bool needTimeChangedRegistration = true;
 
         /// <summary>
         /// Gives null when no offset is stored for the key, so callers can tell that case from a
@@ -38,6 +38,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
         {
             if (needTimeChangedRegistration)
             {
+                if (OperatingSystem.IsWindows())
+                    Microsoft.Win32.SystemEvents.TimeChanged += SystemEvents_TimeChanged;
                 needTimeChangedRegistration = false;
             }
 
