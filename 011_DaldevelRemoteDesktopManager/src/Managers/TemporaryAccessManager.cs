@@ -457,7 +457,12 @@ public static class TemporaryAccessManager
     /// </summary>
     public static Daldevel.RemoteDesktopManager.Business.Connection[] GetLinkedConnections(Daldevel.RemoteDesktopManager.Business.Connection? connection, ConnectionEngine engine)
     {
-	    if (connection == null)
+        return GetLinkedConnections(connection, engine, new HashSet<System.Guid>()).Where(c => c.ID != connection?.ID).ToArray();
+    }
+
+    private static Daldevel.RemoteDesktopManager.Business.Connection[] GetLinkedConnections(Daldevel.RemoteDesktopManager.Business.Connection? connection, ConnectionEngine engine, HashSet<System.Guid> visited)
+    {
+	    if (connection == null || !visited.Add(connection.ID))
 	    {
 		    return Array.Empty<Daldevel.RemoteDesktopManager.Business.Connection>();
 	    }
@@ -507,7 +512,7 @@ public static class TemporaryAccessManager
         // by ID at the end.
         foreach (var linkedConnection in allLinkedConnections.ToList().DistinctBy(c => c.ID))
         {
-            allLinkedConnections.AddRange(GetLinkedConnections(linkedConnection, engine));
+            allLinkedConnections.AddRange(GetLinkedConnections(linkedConnection, engine, visited));
         }
 
         return allLinkedConnections.DistinctBy(c => c.ID).ToArray();
@@ -911,9 +916,8 @@ public static class TemporaryAccessManager
             
             if (engine.DataSource.IsHub)
             {
-                // On a hub only the connection argument is checked, so a null argument gives false
-                // even when cnx was found.
-                return connection is not null && connection.Hub.AggregatedUserPermissions.TemporaryAccessApprover;
+                // On a hub the entry's aggregated hub permissions decide.
+                return cnx is not null && cnx.Hub.AggregatedUserPermissions.TemporaryAccessApprover;
             }
 
             requestedTos = GetTemporaryAccessCustomAuthorizers(cnx, null, engine).ToList();
@@ -1081,12 +1085,12 @@ public static class TemporaryAccessManager
 
     public static bool RequestPreviouslyDenied(System.Guid connectionID, Daldevel.RemoteDesktopManager.AccessRequestAction action, ConnectionEngine engine)
     {
-        // Only the latest matching request by AuthorizationDate decides. An older denial followed
+        // Only the latest matching request by CreationDate decides. An older denial followed
         // by a newer request does not count.
         var request = GetAccessRequests(engine: engine)
             .Where(request => request.RequestedUserID.ToGuid() == engine.DataSource.Context.User.UserID
                 && request.ConnectionID.ToGuid() == connectionID && request.RequestedAction == action)
-            .MaxBy(r => r.AuthorizationDate);
+            .MaxBy(r => r.CreationDate);
 
         return request is not null && request.Status == AccessRequestStatus.Denied;
     }
