@@ -66,7 +66,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     if (pushActions.Count < 1)
                         return;
 
-                    pushTimer.Stop();
+                    if (pushTimer.Enabled)
+                        return;
                     if (!pushTimer.Enabled)
                     {
                         pushTimer.Start();
@@ -214,10 +215,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     }
                     catch (Exception e)
                     {
-                        if (propagateException)
-                            propagatedException = e;
-                        else
-                            LogManager.LogSilentError(e);
+                        LogManager.LogSilentError(e);
                     }
                 }, propagateException);
 
@@ -331,13 +329,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
         private static void FetchConnections(bool checkOnline)
         {
+            if (backgroundRefreshDataSource == null)
+                backgroundRefreshDataSource = ConnectionManager.DataSource.IDString;
+            else
+                return;
+
             try
             {
-                if (backgroundRefreshDataSource == null)
-                    backgroundRefreshDataSource = ConnectionManager.DataSource.IDString;
-                else
-                    return;
-
                 var engine = ConnectionManager.DataSource.Engine;
                 // The view is refreshed on the main thread only when LoadConnections reports
                 // success.
