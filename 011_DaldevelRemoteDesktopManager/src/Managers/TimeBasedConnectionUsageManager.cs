@@ -28,7 +28,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             bool daysOK = true;
             bool hoursOK = true;
 
-            DayOfWeek localDayOfWeek = currentUtcTime.DayOfWeek;
+            DayOfWeek localDayOfWeek = currentUtcTime.ToLocalTime().DayOfWeek;
 
             if (days == TimeBasedConnectionUsageDays.Datasource)
             {
@@ -51,7 +51,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                     var localDays = (Days)localSetting.SelectedDayOfWeek;
                     Days currentDayOfWeek = (Days) 0;
 
-                    switch (currentUtcTime.DayOfWeek)
+                    switch (localDayOfWeek)
                     {
                         case DayOfWeek.Monday:
                             currentDayOfWeek = Days.Monday;
@@ -101,12 +101,13 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 case TimeBasedConnectionUsageHours.Custom:
                     try
                     {
-                        int timeZoneHoursDifference = currentUtcTime.Hour - DateTime.Now.Hour;
+                        var localNow = currentUtcTime.ToLocalTime();
+                        double timeZoneHoursDifference = (currentUtcTime - localNow).TotalHours;
 
-                        var start = DateTime.Parse(timeSetting.TimeBasedUsageStartTime)
+                        var start = localNow.Date.Add(DateTime.Parse(timeSetting.TimeBasedUsageStartTime).TimeOfDay)
                             .AddHours(timeZoneHoursDifference);
 
-                        var end = DateTime.Parse(timeSetting.TimeBasedUsageEndTime)
+                        var end = localNow.Date.Add(DateTime.Parse(timeSetting.TimeBasedUsageEndTime).TimeOfDay)
                             .AddHours(timeZoneHoursDifference);
 
                         var currentTime = currentUtcTime;
