@@ -40,9 +40,8 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 dataSource = ConnectionManager.DataSource;
             }
 
-            // Context.User is dereferenced without a null check, so a context without a user
-            // throws here.
-            var user = dataSource.Context.User.UserEntity;
+            // A context without a logged-in user falls back to the local option below.
+            var user = dataSource.Context.User?.UserEntity;
             UsageProfile profile;
             
             if (dataSource.IsUsageProfileSupported && user != null)
