@@ -190,7 +190,7 @@ namespace PassMan.Client
 
 						var cert = new X509Certificate2(certificate);
 
-						if (!cert.Verify())
+						if (!cert.Verify() && !IsTrustedPeer(cert))
 						{
 							//cert was self-issued or otherwise not trusted.
 							//Prompt the user to accept the untrusted issuer.
@@ -199,14 +199,34 @@ namespace PassMan.Client
 								throw new Exception("Certificate was not issued by a trusted issuer.");
 							}
 							//cert has been accepted, so import it into the local cert store.
-							var store = IsWinXp() ? new X509Store(StoreName.Root, StoreLocation.CurrentUser) : new X509Store(StoreName.TrustedPeople, StoreLocation.CurrentUser);
-							store.Open(OpenFlags.ReadWrite);
-							store.Add(cert);
-							store.Close();
+							var store = new X509Store(StoreName.TrustedPeople, StoreLocation.CurrentUser);
+							try
+							{
+								store.Open(OpenFlags.ReadWrite);
+								store.Add(cert);
+							}
+							finally
+							{
+								store.Close();
+							}
 						}
 
 						return true;
 					});
+				}
+			}
+
+			private static bool IsTrustedPeer(X509Certificate2 cert)
+			{
+				var store = new X509Store(StoreName.TrustedPeople, StoreLocation.CurrentUser);
+				try
+				{
+					store.Open(OpenFlags.ReadOnly);
+					return store.Certificates.Find(X509FindType.FindByThumbprint, cert.Thumbprint, false).Count > 0;
+				}
+				finally
+				{
+					store.Close();
 				}
 			}
 
