@@ -16,12 +16,11 @@ namespace RemoteDesktopManager.AddOn.NoMachineAddOn
         public enum StartingMethodType
         {
             /// <summary>
-            /// Both values share one description text, so they cannot be told apart by description
-            /// alone.
+            /// Each value has its own description text, so they can be told apart by description.
             /// </summary>
             [Description("WAS_STARTING_PROFILE_FILE")]
             ProfileOnDisk = 0,
-            [Description("WAS_STARTING_PROFILE_FILE")]
+            [Description("WAS_STARTING_PROFILE_IN_SESSION")]
             ProfileInSession = 1
         }
 
