@@ -28,6 +28,8 @@ namespace RemoteDesktopManager.AddOn
             // set before saving.
             this.WaitTime = 15;
             this.UseClientMode = true;
+            this.OTPSource = OpenVPNOTPSource.Fixed;
+            this.TwoFactorAuthenticatorType = OpenVPNTwoFactorAuthenticatorType.Soft;
         }
 
         #region Properties
@@ -136,7 +138,7 @@ namespace RemoteDesktopManager.AddOn
 
         /// <summary>
         /// The attribute only tells the serializer when to skip writing the value; it does not set
-        /// it, so a new entry holds the enum's zero value.
+        /// it, so the constructor sets the same value.
         /// </summary>
         [DefaultValue(OpenVPNOTPSource.Fixed)]
         public Daldevel.RemoteDesktopManager.OpenVPNOTPSource OTPSource { get; set; }
