@@ -29,10 +29,10 @@ namespace RemoteDesktopManager.AddOn
         private const string GET_USER_INFO_API = "/api/open/v1/users/basic_info";
 
         /// <summary>
-        /// The "$" before each placeholder stays in the output, so account=bob gives
-        /// "account=$bob".
+        /// Takes the account as {0} and the computer UUID as {1}, so account=bob gives
+        /// "account=bob".
         /// </summary>
-        private const string PROTOCOL_HANDLER = "st-business://com.splashtop.business/?account=${0}&uuid=${1}";
+        private const string PROTOCOL_HANDLER = "st-business://com.splashtop.business/?account={0}&uuid={1}";
 
         private const string PROTOCOL_HANDLER_LEGACY = "st-business://com.splashtop.business/?account={0}&mac={1}";
 
