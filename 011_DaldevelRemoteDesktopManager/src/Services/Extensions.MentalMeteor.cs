@@ -17,20 +17,24 @@ namespace Daldevel.RemoteDesktopManager.Services
     {
         public static void ChangePassword(this SqliteConnection sqliteConnection, string secretString)
         {
-            DbCommand command = sqliteConnection.CreateCommand();
-            // rekey changes the key of a database already unlocked on this connection, so the
-            // current key must be set first.
-            command.CommandText = "PRAGMA rekey = " + QuoteLiteral(sqliteConnection, secretString);
-            command.ExecuteNonQuery();
+            using (DbCommand command = sqliteConnection.CreateCommand())
+            {
+                // rekey changes the key of a database already unlocked on this connection, so the
+                // current key must be set first.
+                command.CommandText = "PRAGMA rekey = " + QuoteLiteral(sqliteConnection, secretString);
+                command.ExecuteNonQuery();
+            }
         }
 
         public static void SetPassword(this SqliteConnection sqliteConnection, string secretString)
         {
-            DbCommand command = sqliteConnection.CreateCommand();
-            // The key has to be set before anything reads the database, or the encrypted file
-            // cannot be read.
-            command.CommandText = "PRAGMA key = " + QuoteLiteral(sqliteConnection, secretString);
-            command.ExecuteNonQuery();
+            using (DbCommand command = sqliteConnection.CreateCommand())
+            {
+                // The key has to be set before anything reads the database, or the encrypted file
+                // cannot be read.
+                command.CommandText = "PRAGMA key = " + QuoteLiteral(sqliteConnection, secretString);
+                command.ExecuteNonQuery();
+            }
         }
 
         private static string QuoteLiteral(SqliteConnection sqliteConnection, string value)
