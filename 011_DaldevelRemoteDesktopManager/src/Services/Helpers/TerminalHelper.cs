@@ -184,7 +184,9 @@ public static class TerminalHelper
         {
             // x-terminal-emulator is a link, so it is resolved to the real program to choose its
             // argument style.
-            emulator = File.ResolveLinkTarget(GetCommandPath(emulator), true)?.FullName;
+            var commandPath = GetCommandPath(emulator);
+            var linkTarget = string.IsNullOrEmpty(commandPath) ? null : File.ResolveLinkTarget(commandPath, true)?.FullName;
+            emulator = linkTarget ?? emulator;
             if (Path.GetFileName(emulator) == "gnome-terminal.wrapper")
             {
                 emulator = "gnome-terminal";
@@ -195,7 +197,7 @@ public static class TerminalHelper
         command = "bash -c '" + command.Replace("'", "'\\''") + "'";
         var result = string.Empty;
 
-        switch (emulator)
+        switch (Path.GetFileName(emulator))
         {
             case "tilda":
                 result = "-c \"" + EscapeForDoubleQuotes(command) + "\"";
