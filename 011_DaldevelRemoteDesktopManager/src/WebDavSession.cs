@@ -23,6 +23,7 @@ namespace Daldevel.RemoteDesktopManager
         private readonly AutoResetEvent getConnectionsWaitHandle = new AutoResetEvent(false);
         private readonly AutoResetEvent saveConnectionsWaitHandle = new AutoResetEvent(false);
         private bool listSuccess;
+        private bool saveSuccess;
         public bool CommandReplyLogEnabled { get; set; }
 
         public byte[] DownloadedItem { get; set; }
@@ -109,8 +110,11 @@ namespace Daldevel.RemoteDesktopManager
                 }
 
                 client.Password = SecretStringUtils.FromString(StringUtils.FromSecureString(password));
-                // Handlers are added on every new connect attempt on this instance, so repeat
-                // attempts stack duplicate subscriptions.
+                // Handlers are removed before being added, so repeat connect attempts on this
+                // instance keep a single subscription.
+                client.Connected -= OnConnected;
+                client.Completed -= OnCompleted;
+                client.SslCertificateVerify -= OnSslCertificateVerify;
                 client.Connected += OnConnected;
                 client.Completed += OnCompleted;
                 client.SslCertificateVerify += OnSslCertificateVerify;
@@ -118,6 +122,7 @@ namespace Daldevel.RemoteDesktopManager
                 {
                     client.IsCommandReplyLogEnabled = CommandReplyLogEnabled;
                     client.VerboseLevel = (short)VerboseLevel;
+                    client.Log -= OnLog;
                     client.Log += OnLog;
                 }
 
@@ -171,14 +176,15 @@ namespace Daldevel.RemoteDesktopManager
         }
 
         /// <summary>
-        /// Waits up to 5 seconds for the upload result but reports true regardless of outcome.
+        /// Waits up to 5 seconds for the upload result and reports true only if it succeeded.
         /// </summary>
         public bool SaveConnection(byte[] byteArray)
         {
+            saveSuccess = false;
             client.Upload(byteArray, FileUtils.Combine(CompletePath, filename));
-            saveConnectionsWaitHandle.WaitOne(5000);
+            bool signalled = saveConnectionsWaitHandle.WaitOne(5000);
 
-            return true;
+            return signalled && saveSuccess;
         }
 
         private void OnCompleted(object sender, EventArgs e)
@@ -218,6 +224,7 @@ namespace Daldevel.RemoteDesktopManager
                 }
                 else if (completedTransfer.DaldevelProtocolsCommandType == ResultType.Upload)
                 {
+                    saveSuccess = completedTransfer.Result == CompletionCode.Success;
                     saveConnectionsWaitHandle.Set();
                 }
                 else if (completedTransfer.DaldevelProtocolsCommandType == ResultType.Location)
