@@ -46,7 +46,7 @@ public sealed class ActiveDirectoryEntryObject
 
     public string DistinguishedName => Entry.DistinguishedName;
 
-    public string? Email => Entry.Properties["email"][0].StringValue;
+    public string? Email => Entry.Properties["mail"][0].StringValue;
 
     public required LDAPEntry Entry { get; set; }
 
