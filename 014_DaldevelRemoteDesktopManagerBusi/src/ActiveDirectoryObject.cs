@@ -102,6 +102,10 @@ public class ActiveDirectoryObject : IDisposable
             errorLogger?.Invoke(ex);
             return group;
         }
+        finally
+        {
+            de?.Dispose();
+        }
     }
 
     #region Implementation of IDisposable
