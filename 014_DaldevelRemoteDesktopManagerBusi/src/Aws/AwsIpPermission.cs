@@ -22,7 +22,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Aws
             IpProtocol = permission.IpProtocol;
             // A FromPort of -1, or a missing FromPort, is shown as all ports; otherwise the range
             // reads e.g. "22 - 22".
-            Ports = permission.FromPort.GetValueOrDefault() == -1 ? Properties.UIResources.lblAll : $"{permission.FromPort} - {permission.ToPort}";
+            Ports = permission.FromPort.GetValueOrDefault(-1) == -1 ? Properties.UIResources.lblAll : $"{permission.FromPort} - {permission.ToPort}";
             // Missing IPv4 ranges give an empty string, and present ones are joined by single
             // spaces.
             IpRanges = permission.Ipv4Ranges != null ? 
@@ -32,7 +32,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Aws
                         .Select(range => range.CidrIp)
                         .ToArray()) :
                 string.Empty;
-            UserIdGroupPairs = string.Join(" ", permission.UserIdGroupPairs);
+            UserIdGroupPairs = string.Join(" ", permission.UserIdGroupPairs.Select(pair => pair.GroupId));
         }
     }
 }
