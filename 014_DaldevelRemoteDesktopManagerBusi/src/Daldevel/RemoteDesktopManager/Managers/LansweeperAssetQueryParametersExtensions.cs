@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -27,15 +28,16 @@ public static class LansweeperAssetQueryParametersExtensions
         
         // Each chunk repeats every condition and takes only the types that fit. For example, 30
         // conditions and 150 types give chunks of 70, 70 and 10 types.
-        while (conditionCount + types.Count > MAX_FILTERS_ALLOWED)
+        var chunkSize = Math.Max(1, MAX_FILTERS_ALLOWED - conditionCount);
+        while (types.Count > chunkSize)
         {
             output.Add(new Business.LansweeperAssetQueryParameters
             {
                 Conditions = parameters.Conditions,
-                Types = types.Take(MAX_FILTERS_ALLOWED - conditionCount).ToArray()
+                Types = types.Take(chunkSize).ToArray()
             });
             
-            types.RemoveRange(0, MAX_FILTERS_ALLOWED - conditionCount);
+            types.RemoveRange(0, chunkSize);
         }
         
         output.Add(new Business.LansweeperAssetQueryParameters
