@@ -310,9 +310,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             {
                 string[] titleValue = customFields[i].Split(new[] { ':' }, 2);
                 string title = titleValue[0];
-                // A line without a colon has no second part, so it throws here and the whole row
-                // is counted as an import error.
-                string value = titleValue[1];
+                // A line without a colon has no second part, so its value is left empty.
+                string value = titleValue.Length > 1 ? titleValue[1] : string.Empty;
 
                 switch (i)
                 {
