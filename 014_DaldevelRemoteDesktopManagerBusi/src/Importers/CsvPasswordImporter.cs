@@ -295,7 +295,10 @@ public abstract class CsvPasswordImporter
 				}
 
 				if (connection != null)
+				{
 					connection.Credentials.PasswordList = ArrayUtils.AddToArray(connection.Credentials.PasswordList, passwordListItem);
+					ParseCount++;
+				}
 			}
 			catch (System.Exception ex)
 			{
