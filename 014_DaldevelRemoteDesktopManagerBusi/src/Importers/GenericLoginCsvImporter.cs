@@ -47,8 +47,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
         };
 
         /// <summary>
-        /// A header such as "name" is in this list and also passes the UserNames and Hosts checks
-        /// in GenerateMapping, so those checks exclude "name" explicitly.
+        /// A header such as "name" is in this list, and the UserNames and Hosts checks in
+        /// GenerateMapping also exclude "name" explicitly.
         /// </summary>
         private static readonly string[] Names = new[]
         {
@@ -162,24 +162,22 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
             foreach (var name1 in headers.Where(x => !string.IsNullOrWhiteSpace(x))) {
                 var strFind = name1.ToLower();
 
-                // The test is reversed compared with MapNameToStandardField: a header matches when
-                // it appears inside a keyword. For example, "pass" matches because it is contained
-                // in "password".
-                desc = Descriptions.Any(x => x.Contains(strFind)) ? name1 : desc;
-                group = Groups.Any(x => x.Contains(strFind)) ? name1 : group;
-                name = Names.Any(x => x.Contains(strFind)) ? name1 : name;
-                // "name" is also contained in "username", so without this exclusion a plain Name
-                // column would be taken as the user name.
-                username = UserNames.Any(x => x.Contains(strFind))
+                // As in MapNameToStandardField, a header matches only when it equals a keyword,
+                // ignoring case.
+                desc = Descriptions.Contains(strFind) ? name1 : desc;
+                group = Groups.Contains(strFind) ? name1 : group;
+                name = Names.Contains(strFind) ? name1 : name;
+                // A plain Name column is never taken as the user name.
+                username = UserNames.Contains(strFind)
                     && !name1.Equals("name", StringComparison.OrdinalIgnoreCase) ? name1 : username;
-                domain = Domains.Any(x => x.Contains(strFind)) ? name1 : domain;
-                password = Passwords.Any(x => x.Contains(strFind)) ? name1 : password;
-                host = allowedHosts.Any(x => x.Contains(strFind))
+                domain = Domains.Contains(strFind) ? name1 : domain;
+                password = Passwords.Contains(strFind) ? name1 : password;
+                host = allowedHosts.Contains(strFind)
                     && !name1.Equals("name", StringComparison.OrdinalIgnoreCase) ? name1 : host;
-                port = Ports.Any(x => x.Contains(strFind)) ? name1 : port;
-                entryType = EntryTypes.Any(x => x.Contains(strFind)) ? name1 : entryType;
-                entrySubType = EntrySubTypes.Any(x => x.Contains(strFind)) ? name1 : entrySubType;
-                tags = Tags.Any(x => x.Contains(strFind)) ? name1 : tags;
+                port = Ports.Contains(strFind) ? name1 : port;
+                entryType = EntryTypes.Contains(strFind) ? name1 : entryType;
+                entrySubType = EntrySubTypes.Contains(strFind) ? name1 : entrySubType;
+                tags = Tags.Contains(strFind) ? name1 : tags;
                 // The OTP secret column is matched only by its exact name, ignoring case, because
                 // short fragments would collide with password keywords.
                 otpSecret = strFind == OtpSecretField.ToLowerInvariant() ? name1 : otpSecret;
