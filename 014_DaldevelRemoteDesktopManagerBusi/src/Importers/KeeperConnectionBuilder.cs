@@ -190,10 +190,10 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
                 return CreateSshKey(context, record);
             }
 
-            // Any schema containing "card" or "payment" is tried as a card first. CreateCreditCard
-            // returns null when there is no card number, and the record then falls through to the
-            // switch below.
-            if (schema.Contains("card", StringComparison.Ordinal) || schema.Contains("payment", StringComparison.Ordinal))
+            // Any schema other than "ssncard" containing "card" or "payment" is tried as a card
+            // first. CreateCreditCard returns null when there is no card number, and the record
+            // then falls through to the switch below.
+            if (schema != "ssncard" && (schema.Contains("card", StringComparison.Ordinal) || schema.Contains("payment", StringComparison.Ordinal)))
             {
                 var card = CreateCreditCard(context, record);
                 if (card != null)
