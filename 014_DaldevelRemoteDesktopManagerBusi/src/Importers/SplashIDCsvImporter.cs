@@ -26,12 +26,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Importers
         protected override CsvImportMapping GetMapping(string[] csvHeader)
         {
             return new CsvImportMapping(
-                groupFieldName: "Name",
-                nameFieldName: "Url",
-                urlFieldName: "UserName",
-                userNameFieldName: "Password",
+                groupFieldName: "PlashIDType",
+                nameFieldName: "Name",
+                urlFieldName: "Url",
+                userNameFieldName: "Username",
                 domainFieldName: string.Empty,
-                passwordFieldName: string.Empty,
+                passwordFieldName: "Password",
                 descriptionFieldName: null);
         }
     }
