@@ -100,11 +100,11 @@ public class NetBoxApiClient
             // given when they start with "http".
             var fullUrl = url.StartsWith("http", StringComparison.OrdinalIgnoreCase) ? url : baseUrl + url;
 
-            var request = new HttpRequestMessage(HttpMethod.Get, fullUrl);
+            using var request = new HttpRequestMessage(HttpMethod.Get, fullUrl);
             request.Headers.Authorization = new AuthenticationHeaderValue("Token", token);
             request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue(MEDIA_TYPE_APPLICATION_JSON));
 
-            var response = await httpClient.SendAsync(request);
+            using var response = await httpClient.SendAsync(request);
             // A non-success status throws, and results already gathered from earlier pages are
             // discarded.
             response.EnsureSuccessStatusCode();
