@@ -140,7 +140,7 @@ public class ActiveDirectoryManager
             return builder.ToString();
         }
 
-        if (!string.IsNullOrEmpty(activeDirectoryFilter.OtherFilter))
+        if (!string.IsNullOrWhiteSpace(activeDirectoryFilter.OtherFilter))
         {
             // Index 1 is checked because a wrapped filter starts with "(&"; an empty builder skips
             // the check, since indexing it would throw, and is then left without a leading "(&".
@@ -149,8 +149,8 @@ public class ActiveDirectoryManager
                 builder.Insert(0, "(&");
             }
 
-            // Trim()[0] throws on an all-whitespace OtherFilter, because IsNullOrEmpty above lets
-            // whitespace through.
+            // Trim()[0] has a character to read, because IsNullOrWhiteSpace above rejects an
+            // all-whitespace OtherFilter.
             if (activeDirectoryFilter.OtherFilter!.Trim()[0] == '(')
             {
                 builder.Append(activeDirectoryFilter.OtherFilter.Trim());
@@ -239,7 +239,7 @@ public class ActiveDirectoryManager
     /// <summary>Root naming context via <c>RootDSE</c>.</summary>
     public static string GetDomainComponent()
     {
-        DirectoryEntry myLdapConnection = new DirectoryEntry("LDAP://RootDSE");
+        using DirectoryEntry myLdapConnection = new DirectoryEntry("LDAP://RootDSE");
         return myLdapConnection.Properties["defaultNamingContext"].Value?.ToString() ?? string.Empty;
     }
 
@@ -840,21 +840,22 @@ public class ActiveDirectoryManager
         var listObject = new List<Forest>();
         try
         {
-            var entry = new DirectoryEntry($"LDAP://{domainName}/rootDSE", username, unsafePassword);
+            using var entry = new DirectoryEntry($"LDAP://{domainName}/rootDSE", username, unsafePassword);
             var configurationNamingContext = entry.Properties["configurationNamingContext"].Value?.ToString();
 
             // Partitions lives under the configuration naming context read from rootDSE; a null
             // context yields an invalid path and ends in the catch.
-            var ldapConnection = new DirectoryEntry($"LDAP://{domainName}/CN=Partitions,{configurationNamingContext}", username, unsafePassword);
+            using var ldapConnection = new DirectoryEntry($"LDAP://{domainName}/CN=Partitions,{configurationNamingContext}", username, unsafePassword);
             // systemFlags=3 selects crossRef entries for domain naming contexts, giving one row
             // per domain in the forest.
-            var ds = new DirectorySearcher(ldapConnection)
+            using var ds = new DirectorySearcher(ldapConnection)
             { SearchScope = SearchScope.OneLevel, Filter = "(&(objectClass=crossRef)(systemFlags=3))" };
 
             ds.PropertiesToLoad.Add("netBiosName");
             ds.PropertiesToLoad.Add("dnsRoot");
 
-            foreach (SearchResult sr in ds.FindAll())
+            using var results = ds.FindAll();
+            foreach (SearchResult sr in results)
             {
                 var forest = new ActiveDirectoryManager.Forest();
                 // Indexing [0] assumes both attributes are present; a missing one throws and ends
@@ -997,7 +998,7 @@ public class ActiveDirectoryManager
 
         try
         {
-            var tempRoot = new DirectoryEntry(ldapDomain, credential.LoginName, StringUtils.FromSecureString(credential.Password));
+            using var tempRoot = new DirectoryEntry(ldapDomain, credential.LoginName, StringUtils.FromSecureString(credential.Password));
             // NativeObject forces the bind, which is when bad credentials throw.
             var domainObject = tempRoot.NativeObject;
             if (domainObject != null)
@@ -1038,9 +1039,12 @@ public class ActiveDirectoryManager
                 entry = new DirectoryEntry(ldapDomain);
             }
 
-            // ReSharper disable once UnusedVariable
-            var _ = entry.NativeObject;
-            return true;
+            using (entry)
+            {
+                // ReSharper disable once UnusedVariable
+                var _ = entry.NativeObject;
+                return true;
+            }
         }
         catch (Exception ex)
         {
@@ -1126,11 +1130,15 @@ public class ActiveDirectoryManager
         catch (Exception ex)
         {
             context.LogSilentError(ex);
+            ldapConnection?.Dispose();
             return (null, false);
         }
 
         // A null connection makes the searcher fall back to the default domain root.
-        return (new DirectorySearcher(ldapConnection), true);
+        var searcher = new DirectorySearcher(ldapConnection);
+        // A supplied root entry is not owned by the searcher, so it is released with it.
+        searcher.Disposed += (_, _) => ldapConnection?.Dispose();
+        return (searcher, true);
     }
 
     private bool DisableUser(string usernameToDisable, string ldapDomain, bool isLDAPS, string adminUserName, SecureString? adminPassword)
