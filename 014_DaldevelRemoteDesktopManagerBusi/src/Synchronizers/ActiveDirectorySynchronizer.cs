@@ -299,6 +299,8 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
                     ldap.Port = ldapsCustomPort;
                 }
 
+                try
+                {
                 var connectionResult = ldap.Connect();
 
                 if (connectionResult.ResultCode != 0)
@@ -378,9 +380,12 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
                 var groups = groupsResult.Entries;
                 syncedConnections.AddRange(CreateConnections(syncConnection, template, groupTemplate, computers, groups, descriptionAttribute, distinctGroups));
 
-                // This is only reached on success. Every early return above leaves the connection
-                // unclosed.
-                ldap.Close();
+                }
+                finally
+                {
+                    // Runs on success, on every early return above and on exceptions.
+                    ldap.Close();
+                }
             }
 
             return (syncedConnections.ToArray(), false);
@@ -614,7 +619,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
 
                                             if (entryName == groupConnection.Name && entryGroups == ouName)
                                             {
-                                                groupConnection.Description = searchEntry.Properties["Description"].First().StringValue;
+                                                groupConnection.Description = searchEntry.Properties[descriptionAttribute].First().StringValue;
                                                 break;
                                             }
                                         }
