@@ -82,7 +82,7 @@ public class AwsSynchronizerManager
         foreach (var propertyInfo in instance.GetType().GetProperties().Where(x => typeof(string).IsAssignableFrom(x.PropertyType)))
         {
             string propertyValue = (string)propertyInfo.GetValue(instance) ?? string.Empty;
-            returnValue = Regex.Replace(returnValue, $"\\${propertyInfo.Name}\\$", propertyValue, RegexOptions.IgnoreCase);
+            returnValue = Regex.Replace(returnValue, $"\\${propertyInfo.Name}\\$", match => propertyValue, RegexOptions.IgnoreCase);
         }
         return returnValue;
     }
