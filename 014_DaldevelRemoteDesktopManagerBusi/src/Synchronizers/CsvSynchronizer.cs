@@ -61,11 +61,11 @@ public class CsvSynchronizer : SynchronizerBase
                     }
                     else
                     {
-                        // For group entries, the entry's own name is appended after each level
-                        // past the first.
+                        // For group entries, each level past the first is appended to the
+                        // ancestor path.
                         if (connection.ConnectionType == ConnectionType.Group)
                         {
-                            currentGroup = currentGroup + $"\\{subGroup}\\{connection.Name}";
+                            currentGroup = currentGroup + $"\\{subGroup}";
                         }
                         else
                         {
