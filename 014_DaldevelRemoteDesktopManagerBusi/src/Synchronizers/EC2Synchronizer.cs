@@ -242,7 +242,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
                     connection.HostPort = 22;
                     SetPuttyLoginName(connection, connectionFields, GetOptionValue(awsInstance, syncConnection.Sync.ImportUsername, "ec2-user", syncConnection.Sync.CustomImportUsername));
                 }
-                else if (!"windows".Equals(awsInstance.Platform, StringComparison.OrdinalIgnoreCase))
+                else if (awsInstance.Platform != "" && !"windows".Equals(awsInstance.Platform, StringComparison.OrdinalIgnoreCase))
                 {
                     ((ICsvPasswordImporterExecutionContext)Context).LogSilentError("Received unknown platform from AWS EC2");
                     return null;
