@@ -112,6 +112,7 @@ public class KeePassXmlSynchronizer : SynchronizerBase
         }
         catch (Exception ex)
         {
+            Context.HideProgress();
             Context.LogSilentError(ex);
 
             if (!syncConnection.Sync.IsSilent)
