@@ -12,6 +12,8 @@ public class RDMSynchronizer : SynchronizerBase
 {
     private readonly IRDMSynchronizerExecutionContext rdmSynchronizerExecutionContext;
 
+    private bool lastImportFailed;
+
     public RDMSynchronizer(IRDMSynchronizerExecutionContext rdmSynchronizerExecutionContext)
         : base(rdmSynchronizerExecutionContext, SyncConnectionType.RDMFile)
     {
@@ -35,16 +37,18 @@ public class RDMSynchronizer : SynchronizerBase
             return (createdConnections.ToArray(), false);
         }
 
-        // Only files reached before a failure are added to paths, so the move or delete below
+        // Only files that were imported without error are added to paths, so the move or delete below
         // touches only those files.
         var paths = new List<string>();
         try
         {
             foreach (var srcPath in Directory.GetFiles(path, "*.rdm"))
             {
-                paths.Add(srcPath);
-
                 this.ImportFromRdm(srcPath, syncConnection, createdConnections);
+                if (!this.lastImportFailed)
+                {
+                    paths.Add(srcPath);
+                }
             }
         }
         catch (Exception ex)
@@ -115,6 +119,7 @@ public class RDMSynchronizer : SynchronizerBase
     /// </summary>
     public void ImportFromRdm(string fileName, Connection connection, List<Connection> connections)
     {
+        this.lastImportFailed = false;
         try
         {
             this.Context.ShowWaitProgress(string.Format(MsgResources.FetchingX, UIResources.lblEntries.ToInlineLower()));
@@ -124,6 +129,7 @@ public class RDMSynchronizer : SynchronizerBase
 
             if (ArrayUtils.IsNullOrEmpty(resultConnections))
             {
+                this.Context.HideProgress();
                 return;
             }
 
@@ -132,6 +138,8 @@ public class RDMSynchronizer : SynchronizerBase
             // added.
             if (!this.rdmSynchronizerExecutionContext.PreValidateImportedIDsForMoveVaultViolations(connectionIds))
             {
+                this.Context.HideProgress();
+                this.lastImportFailed = true;
                 this.Context.ShowErrorMessage(MsgResources.WeAreUnableToSynchronizingTheseEntriesDueToTheIDsAlreadyExisting);
 
                 return;
@@ -155,8 +163,7 @@ public class RDMSynchronizer : SynchronizerBase
             }
             finally
             {
-                // Progress is hidden only in this finally block. The early returns above leave it
-                // showing.
+                // Progress is hidden here; the early returns above hide it themselves.
                 this.Context.HideProgress();
                 this.Context.EndBatch();
             }
@@ -165,6 +172,8 @@ public class RDMSynchronizer : SynchronizerBase
         }
         catch (Exception ex)
         {
+            this.Context.HideProgress();
+            this.lastImportFailed = true;
             this.Context.LogSilentError(ex);
             if (!connection.Sync.IsSilent)
             {
