@@ -1076,8 +1076,8 @@ public abstract class SynchronizerBase : ISynchronizer
 	}
 
 	/// <summary>
-	/// This changes the shared field descriptor's matching target, which stays changed for later
-	/// users of the same array.
+	/// This changes the shared field descriptor's matching target for PuTTY entries only while the
+	/// value is written, then restores it for later users of the same array.
 	/// </summary>
 	protected static void SetPuttyLoginName(Connection connection, SyncField[] fieldsToSynchronize, string username)
 	{
@@ -1088,9 +1088,13 @@ public abstract class SynchronizerBase : ISynchronizer
 			return;
 		}
 
+		var matchingField = field.MatchingField;
 		field.MatchingField = SyncMatchingField.PuttyLoginName;
 
-		if (SetValue(connection, field, username))
+		var isSet = connection.ConnectionType == ConnectionType.Putty && SetValue(connection, field, username);
+		field.MatchingField = matchingField;
+
+		if (isSet)
 		{
 			return;
 		}
