@@ -135,9 +135,9 @@ public class SynchronizerResultsProcessor
                     context.SaveConnection(moved);
 
                     var msg = string.Format(Properties.MsgResources.SyncMovedTo, context.GetNameExpanded(moved), action.Source.Sync.EntryMismatchDestinationGroup);
-                    // Formatted a second time so any placeholder left by the destination group
+                    // Any placeholder left by the destination group
                     // text is filled with the name.
-                    msg = string.Format(msg, context.GetNameExpanded(moved));
+                    msg = msg.Replace("{0}", context.GetNameExpanded(moved));
                     context.AddLog(action.Source, msg);
                     log.AddMessage(msg);
                 }
