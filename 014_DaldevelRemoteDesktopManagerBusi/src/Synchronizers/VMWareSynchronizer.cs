@@ -337,7 +337,7 @@ namespace Daldevel.RemoteDesktopManager.Business.Synchronizers
                                     hostValue = virtualMachine.Name;
                                     break;
                                 case SyncHostSource.IPAddress:
-                                    hostValue = virtualMachine.Name;
+                                    hostValue = !string.IsNullOrWhiteSpace(virtualMachine.PrimaryIpAddress) ? virtualMachine.PrimaryIpAddress : virtualMachine.Name;
                                     break;
                                 case SyncHostSource.DNS:
                                     // When the machine reports no DNS name, this falls back to the
