@@ -60,10 +60,10 @@ namespace Tie.FreeVnc
         public const int ArdMouseRight = 2;
 
         /// <summary>
-        /// Wheel steps go in the same button mask byte, as bits 4 and 8, and are usually sent as a
+        /// Wheel steps go in the same button mask byte, as bits 8 and 16, and are usually sent as a
         /// press followed by a release.
         /// </summary>
-        public const int MouseWheelDown = 4;
+        public const int MouseWheelDown = 16;
         public const int MouseWheelUp = 8;
 
         public const string LibName = "DaldevelARD";
