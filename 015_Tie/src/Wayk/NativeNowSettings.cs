@@ -25,8 +25,13 @@ namespace Tie.Wayk
         /// Only one string is passed even though argc can be larger than one, so native code
         /// reading more arguments would go past it.
         /// </summary>
+        public static IntPtr New(int argc, string argv)
+        {
+            return NewNative(argc, new string[] { argv });
+        }
+
         [DllImport("libDaldevelWayk", EntryPoint = "NowSettings_New", CallingConvention = CallingConvention.Cdecl)]
-        public static extern IntPtr New(int argc, string argv);
+        private static extern IntPtr NewNative(int argc, string[] argv);
 
         [DllImport("libDaldevelWayk", EntryPoint = "NowSettings_GetTargetUsername", CallingConvention = CallingConvention.Cdecl)]
         public static extern String GetTargetUsername(IntPtr settings);
