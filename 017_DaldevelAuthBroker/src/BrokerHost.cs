@@ -103,6 +103,33 @@ internal sealed class BrokerHost
 
             this.window?.Navigate(this.request.Url);
         };
+        this.window.Closing += (_, e) =>
+        {
+            // A close before any hook resolved is a cancel. The main window's close ends the app
+            // before an await in Closed returns, so the close waits here for the cookie cleanup.
+            if (this.resolved)
+            {
+                return;
+            }
+
+            this.resolved = true;
+            e.Cancel = true;
+            Avalonia.Threading.Dispatcher.UIThread.Post(async () =>
+            {
+                try
+                {
+                    await this.ClearManagedSessionCookiesAsync().ConfigureAwait(true);
+                }
+                catch
+                {
+                    // best-effort cleanup
+                }
+                finally
+                {
+                    this.window?.Close();
+                }
+            });
+        };
         this.window.Closed += (_, _) =>
         {
             // Closing the window ends the application. Result keeps "user-cancelled" unless a hook
