@@ -11,7 +11,7 @@ internal sealed class AsyncLock
     private readonly SemaphoreSlim _locker = new SemaphoreSlim(1, 1);
 
     // Records which async flow currently holds the lock
-    private static readonly AsyncLocal<object?> _lockerTag = new();
+    private readonly AsyncLocal<object?> _lockerTag = new();
     private volatile object? _exclusiveHolder = null;
 
     // Completed and replaced on every Release() so that pending lock awaiters can retry.
