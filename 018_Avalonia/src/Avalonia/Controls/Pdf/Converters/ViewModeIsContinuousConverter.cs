@@ -25,9 +25,9 @@ public sealed class ViewModeIsContinuousConverter : IValueConverter {
 	/// Converts a bool back into a PdfViewMode: true gives Continuous, anything else SinglePage.
 	/// </summary>
 	public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture) {
-		// This ignores the "invert" parameter, so an inverted binding that writes back gets the
-		// opposite mode.
-		return value is bool isChecked && isChecked
+		// The "invert" parameter negates the checked state, matching Convert.
+		bool invert = parameter is string p && p.Equals("invert", StringComparison.OrdinalIgnoreCase);
+		return value is bool isChecked && isChecked != invert
 			? PdfViewMode.Continuous
 			: PdfViewMode.SinglePage;
 	}
