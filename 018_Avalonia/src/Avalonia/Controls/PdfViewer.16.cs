@@ -190,6 +190,8 @@ public partial class PdfViewer : TemplatedControl
                 return;
 
             formHandler.ReplaceSelection(page.PageHandle, text);
+            MarkDirty();
+            TaskExtensions.ObserveTaskFaults(ReloadFormStateAsync(), "HandleFormFieldAccelerator");
             _ = RenderFocusedPageAsync();
         }
         catch (Exception ex) when (ex is not OperationCanceledException)
