@@ -315,7 +315,7 @@ public partial class PdfViewer : TemplatedControl
             }
             else if (e.Key == Key.Down)
             {
-                ScrollVerticallyBy(MaxZoomLimit);
+                ScrollVerticallyBy(100);
                 e.Handled = true;
             }
             return;
