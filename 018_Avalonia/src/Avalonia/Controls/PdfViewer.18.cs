@@ -133,8 +133,8 @@ public partial class PdfViewer : global::Avalonia.Controls.Primitives.TemplatedC
         if (scrollViewer != null)
         {
             gestureController.ScrollOffset = scrollViewer.Offset;
-            gestureController.ViewportSize = scrollViewer.Extent;
-            gestureController.ExtentSize = scrollViewer.Viewport;
+            gestureController.ViewportSize = scrollViewer.Viewport;
+            gestureController.ExtentSize = scrollViewer.Extent;
         }
 
         // In page-by-page modes the scroll gesture is always consumed. In other modes the
