@@ -408,6 +408,15 @@ public partial class PdfViewer : TemplatedControl
             HighlightSearchResults(results);
         }
         catch (OperationCanceledException) { }
+        catch (Exception ex)
+        {
+            if (ct.IsCancellationRequested) return;
+
+            SetErrorMessage(string.Format(Strings.SearchFailedFormat, ex.Message));
+            pageCache.Clear();
+            SearchResults = null;
+            UpdateSearchUi();
+        }
     }
 
     /// <summary>
