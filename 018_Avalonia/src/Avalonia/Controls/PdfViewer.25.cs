@@ -432,6 +432,26 @@ public partial class PdfViewer : TemplatedControl
         // anchorPanel, previousButton and nextButton hold the go-to-page overlay and its Cancel
         // and OK buttons. They are wired to the page navigator handlers. The detach block at the
         // top does not name these fields.
+        if (previousButton != null)
+        {
+            previousButton.Click -= OnPageNavigatorCancelClick;
+        }
+
+        if (nextButton != null)
+        {
+            nextButton.Click -= OnPageNavigatorOkClick;
+        }
+
+        if (goToPageBackdrop != null)
+        {
+            goToPageBackdrop.PointerPressed -= OnPageNavigatorBackdropPressed;
+        }
+
+        if (pageNumberBox != null)
+        {
+            pageNumberBox.KeyDown -= OnPageNavigatorKeyDown;
+        }
+
         anchorPanel = e.NameScope.Find<Panel>("PART_GoToPageOverlay");
         pageCountLabel = e.NameScope.Find<TextBlock>("PART_GoToPageRangeLabel");
         pageNumberBox = e.NameScope.Find<TextBox>("PART_GoToPageTextBox");
@@ -646,6 +666,66 @@ public partial class PdfViewer : TemplatedControl
         // SyncZoomDisplay runs after the stroke parts are found, so the display it updates belongs
         // to the new template.
         SyncZoomDisplay();
+        if (fontComboBox != null)
+        {
+            fontComboBox.SelectionChanged -= OnFontFamilyChanged;
+        }
+
+        if (fontSizeComboBox != null)
+        {
+            fontSizeComboBox.SelectionChanged -= OnFontSizeChanged;
+        }
+
+        if (boldToggle != null)
+        {
+            boldToggle.IsCheckedChanged -= OnBoldClicked;
+        }
+
+        if (italicToggle != null)
+        {
+            italicToggle.IsCheckedChanged -= OnItalicClicked;
+        }
+
+        if (underlineToggle != null)
+        {
+            underlineToggle.IsCheckedChanged -= OnUnderlineClicked;
+        }
+
+        if (alignLeftToggle != null)
+        {
+            alignLeftToggle.IsCheckedChanged -= OnTextAlignClicked;
+        }
+
+        if (alignCenterToggle != null)
+        {
+            alignCenterToggle.IsCheckedChanged -= OnTextAlignClicked;
+        }
+
+        if (alignRightToggle != null)
+        {
+            alignRightToggle.IsCheckedChanged -= OnTextAlignClicked;
+        }
+
+        if (noColorButton != null)
+        {
+            noColorButton.Click -= SelectSecondCarouselItem;
+        }
+
+        if (colorBackButton != null)
+        {
+            colorBackButton.Click -= SelectFirstCarouselItemOnClick;
+        }
+
+        if (hexColorInput != null)
+        {
+            hexColorInput.KeyDown -= OnHexColorInputKeyDown;
+        }
+
+        if (ExtraDropDown?.Flyout is PopupFlyoutBase oldFormatFlyout)
+        {
+            oldFormatFlyout.Opening -= SelectFirstCarouselItem;
+        }
+
         ExtraDropDown = e.NameScope.Find<DropDownButton>("PART_TextFormatDropDown");
         fontComboBox = e.NameScope.Find<ComboBox>("PART_TextFontComboBox");
         fontSizeComboBox = e.NameScope.Find<ComboBox>("PART_TextFontSizeComboBox");
@@ -662,8 +742,8 @@ public partial class PdfViewer : TemplatedControl
         colorBackButton = e.NameScope.Find<Button>("PART_TextColorBackButton");
         colorSwatchPanel = e.NameScope.Find<WrapPanel>("PART_TextColorSwatchPanel");
         hexColorInput = e.NameScope.Find<TextBox>("PART_TextColorHexInput");
-        // The text-format handlers are attached here with no matching detach in this method.
-        // Applying the template again leaves the old parts subscribed.
+        // The text-format handlers are attached here; the old parts were detached before the
+        // lookups above.
         if (fontComboBox != null)
         {
             fontComboBox.SelectionChanged += OnFontFamilyChanged;
@@ -719,7 +799,7 @@ public partial class PdfViewer : TemplatedControl
             hexColorInput.KeyDown += OnHexColorInputKeyDown;
         }
 
-        // Opening is subscribed here for the format flyout without a prior unsubscribe.
+        // Opening is subscribed here for the format flyout.
         if (ExtraDropDown?.Flyout is PopupFlyoutBase popupFlyoutBase3)
         {
             popupFlyoutBase3.Opening += SelectFirstCarouselItem;
