@@ -312,7 +312,8 @@ namespace Avalonia.Controls
                     {
                         // The highlighter keeps its own alpha, so any alpha typed in an 8-digit
                         // value is dropped here. This matches the swatch path.
-                        SetCurrentColor(new PdfAnnotationColor(r, g, b, HighlightColor.A));
+                        a = HighlightColor.A;
+                        SetCurrentColor(new PdfAnnotationColor(r, g, b, a));
                     }
                     else
                     {
