@@ -337,6 +337,8 @@ public partial class PdfViewer : TemplatedControl
         {
             // Rebuilding clears the visible stacks first.
             Owner.rightCluster.Children.Clear();
+            Owner.pageBorders.Clear();
+            Owner.thumbnailImages.Clear();
             dpiScale = Math.Min(1.5, TopLevel.GetTopLevel(Owner)?.RenderScaling ?? 1.0);
             maxThumbnailWidthDips = Owner.SidebarWidth - 32;
             double thumbnailWidth = Math.Max(80.0, maxThumbnailWidthDips);
