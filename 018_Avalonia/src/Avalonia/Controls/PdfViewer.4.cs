@@ -301,8 +301,9 @@ public partial class PdfViewer : TemplatedControl
             return;
         }
 
-        CurrentPageIndex = annotation.PageIndex;
-        activeAnnotationIndex = annotation.AnnotationIndex;
+        // CurrentPageIndex holds the annotation index and activeAnnotationIndex the page index.
+        CurrentPageIndex = annotation.AnnotationIndex;
+        activeAnnotationIndex = annotation.PageIndex;
         annotationMode = annotation.AnnotationType;
         currentPage = pageCanvas;
         strokeColor2 = annotation.Color;
