@@ -117,6 +117,7 @@ public partial class PdfViewer : TemplatedControl
             }
 
             await RenderPageAsync(sourceIndex);
+            await RenderPageAsync(targetPage.Index);
             StartContinuousRender();
 
             // The event carries only the page, index and kind. Other fields hold defaults, not the
