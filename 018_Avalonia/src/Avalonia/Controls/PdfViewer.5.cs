@@ -214,6 +214,11 @@ namespace Avalonia.Controls
         /// <param name="filePath">The target file path.</param>
         public async Task SaveDocumentAsync(string filePath)
         {
+            if (document2 == null || pdfAdapter is not PdfiumAdapter)
+            {
+                throw new InvalidOperationException("No document is loaded.");
+            }
+
             // FileMode.Create replaces an existing file, and the stream is disposed once the save
             // finishes.
             using var stream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
