@@ -63,10 +63,14 @@ public partial class PdfViewer
                         // original line.
                         before = BuildAnnotationEntry(pdfiumPage, pageIndex, annotationIndex);
                         var info = before?.Model ?? FindPageById(pdfiumPage, annotationIndex);
-                        pdfiumPage.RemoveAnnotation(annotationIndex);
                         // Removing and re-adding can change the annotation's index, so the
                         // returned index replaces the current one.
                         int newIndex = pdfiumPage.AddLineAnnotation(start, end, color, width, hasArrowHead, control, 0d);
+                        if (newIndex < 0)
+                            throw new InvalidOperationException("The line annotation could not be added.");
+                        pdfiumPage.RemoveAnnotation(annotationIndex);
+                        if (annotationIndex >= 0 && annotationIndex < newIndex)
+                            newIndex--;
                         CurrentPageIndex = newIndex;
                         PdfAnnotationHelper.WriteAnnotationProperties(pdfiumPage.PageHandle, newIndex, info);
                         // The name is restored only when a snapshot exists and the add returned a
