@@ -255,9 +255,10 @@ public partial class PdfViewer : TemplatedControl
             }
             catch
             {
-                // On failure or cancel the page is disposed here because the UI update that would
-                // take ownership of it never runs; the exception is then passed on to the handlers
-                // below.
+                // On failure or cancel the page and any rendered bitmap are disposed here because
+                // the UI update that would take ownership of them never runs; the exception is then
+                // passed on to the handlers below.
+                context.newBitmap?.Dispose();
                 pdfPage.Dispose();
                 throw;
             }
