@@ -202,12 +202,12 @@ public partial class PdfViewer : TemplatedControl
         var renderScale = ComputeRenderScale();
         context.page = await LoadPageFromDocumentAsync(document, pageIndex, context.cancellation);
         context.pdfiumPage = context.page as PdfiumPage;
-        // Cancellation is checked right after the page loads so a superseded render stops before
-        // the costly bitmap step.
-        context.cancellation.ThrowIfCancellationRequested();
-
         try
         {
+            // Cancellation is checked right after the page loads so a superseded render stops before
+            // the costly bitmap step.
+            context.cancellation.ThrowIfCancellationRequested();
+
             // Only the Pdfium adapter can return annotation objects alongside the bitmap; they are
             // drawn as an overlay.
             if (bitmapAdapter is PdfiumAdapter pdfiumAdapter)
@@ -234,7 +234,8 @@ public partial class PdfViewer : TemplatedControl
         {
             // If loading the bitmap fails or is cancelled, the page loaded above would otherwise
             // leak, so it is disposed here and the exception is rethrown unchanged; a bitmap from
-            // a render that completed before cancellation is not disposed on this path.
+            // a render that completed before cancellation is disposed as well.
+            context.bitmap?.Dispose();
             context.page.Dispose();
             throw;
         }
