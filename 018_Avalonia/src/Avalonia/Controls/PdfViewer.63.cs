@@ -42,9 +42,9 @@ namespace Avalonia.Controls
             // nothing to free. Any failure after this point must dispose page1.
             context.page1 = await LoadPageFromDocumentAsync(document3, context.leftIndex, context.cancellationToken3);
             context.pdfiumPage1 = context.page1 as PdfiumPage;
-            context.cancellationToken3.ThrowIfCancellationRequested();
             try
             {
+                context.cancellationToken3.ThrowIfCancellationRequested();
                 if (bitmapAdapter is PdfiumAdapter pdfiumAdapter)
                 {
                     var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(context.page1, ZoomLevel, renderScale, context.cancellationToken3);
@@ -60,6 +60,7 @@ namespace Avalonia.Controls
             }
             catch
             {
+                context.bitmap1?.Dispose();
                 context.page1.Dispose();
                 throw;
             }
@@ -69,13 +70,14 @@ namespace Avalonia.Controls
             context.pdfiumPage2 = null;
             context.bitmap2 = null;
             context.overlayAnnotations2 = Array.Empty<AnnotationInfo>();
+            IPdfPage rightPage = null;
             if (context.rightIndex >= 0 && context.rightIndex < document3.PageCount)
             {
-                IPdfPage rightPage = await LoadPageFromDocumentAsync(document3, context.rightIndex, context.cancellationToken3);
+                rightPage = await LoadPageFromDocumentAsync(document3, context.rightIndex, context.cancellationToken3);
                 context.pdfiumPage2 = rightPage as PdfiumPage;
-                context.cancellationToken3.ThrowIfCancellationRequested();
                 try
                 {
+                    context.cancellationToken3.ThrowIfCancellationRequested();
                     if (bitmapAdapter is PdfiumAdapter pdfiumAdapter)
                     {
                         var (bitmap, overlayAnnotations) = await pdfiumAdapter.RenderPageWithObjectsAsync(rightPage, ZoomLevel, renderScale, context.cancellationToken3);
@@ -107,7 +109,7 @@ namespace Avalonia.Controls
                 context.bitmap1.Dispose();
                 context.page1.Dispose();
                 context.bitmap2?.Dispose();
-                context.pdfiumPage2?.Dispose();
+                rightPage?.Dispose();
                 return;
             }
 
