@@ -359,6 +359,7 @@ public partial class PdfViewer
     private void ClearStampLabelSelection()
     {
         selectedStampLabel = null;
+        SelectedStampLabel = null;
         // Removing the class has no effect when it is absent, so this is safe to call when nothing
         // is armed.
         stampDropDown?.Classes.Remove("shape-active");
