@@ -21,9 +21,10 @@ internal sealed class MappedFileMemory : MemoryManager<byte>
         if (OperatingSystem.IsBrowser())
             return null;
 
+        FileStream? stream = null;
         try
         {
-            var stream = new FileStream(
+            stream = new FileStream(
                 path,
                 FileMode.Open,
                 FileAccess.Read,
@@ -43,6 +44,7 @@ internal sealed class MappedFileMemory : MemoryManager<byte>
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or NotSupportedException)
         {
+            stream?.Dispose();
             return null;
         }
     }
@@ -59,7 +61,15 @@ internal sealed class MappedFileMemory : MemoryManager<byte>
             HandleInheritability.None,
             leaveOpen: true);
         // Size 0 maps the view to the end of the file.
-        _accessor = _mappedFile.CreateViewAccessor(0, 0, MemoryMappedFileAccess.Read);
+        try
+        {
+            _accessor = _mappedFile.CreateViewAccessor(0, 0, MemoryMappedFileAccess.Read);
+        }
+        catch
+        {
+            _mappedFile.Dispose();
+            throw;
+        }
         _accessor.SafeMemoryMappedViewHandle.AcquirePointer(ref _pointer);
         // The view may start before the requested offset on a page boundary; adding the offset
         // makes the pointer land on byte 0 of the file.
