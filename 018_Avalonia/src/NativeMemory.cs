@@ -1,6 +1,7 @@
 using System;
 using System.Buffers;
 using System.Text;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 internal static class NativeMemory
@@ -60,9 +61,9 @@ internal static class NativeMemory
 
     public static T ReadStruct<T>(IntPtr source) where T : unmanaged
     {
-        // The buffer takes the marshalled size, which is assumed to match the blittable size
+        // The buffer takes the in-memory size
         // MemoryMarshal.Read needs for T.
-        Span<byte> buffer = stackalloc byte[Marshal.SizeOf<T>()];
+        Span<byte> buffer = stackalloc byte[Unsafe.SizeOf<T>()];
         ReadBytes(source, buffer);
         return MemoryMarshal.Read<T>(buffer);
     }
