@@ -188,6 +188,7 @@ internal static class PdfAnnotationHelper
             SetString(annotation, "SH", "FT");
             SetString(annotation, "TTA", ((int)alignment).ToString(CultureInfo.InvariantCulture));
             SetString(annotation, "TFA", ((int)fontAttributes).ToString(CultureInfo.InvariantCulture));
+            WriteTextStyleKeys(annotation, fontFamily, fontSize, fontAttributes, alignment, fontColor);
 
             // Objects are removed from the last index down, so removing one does not shift the
             // indices still to visit.
