@@ -179,11 +179,11 @@ internal sealed class PdfGestureController
     private void HandleEdgeScroll(Vector delta, Func<bool> canNavigate)
     {
         bool atTop = ScrollOffset.Y <= 0d;
-        // The bounds compare against Viewport minus Extent, so for content larger than the
-        // viewport this value is negative.
-        bool atBottom = ScrollOffset.Y >= ViewportSize.Height - ExtentSize.Height - 1d;
+        // The bounds compare against Extent minus Viewport, which is the largest scroll
+        // offset for content larger than the viewport.
+        bool atBottom = ScrollOffset.Y >= ExtentSize.Height - ViewportSize.Height - 1d;
         bool atLeft = ScrollOffset.X <= 0d;
-        bool atRight = ScrollOffset.X >= ViewportSize.Width - ExtentSize.Width - 1d;
+        bool atRight = ScrollOffset.X >= ExtentSize.Width - ViewportSize.Width - 1d;
 
         EdgeDirection edge = EdgeDirection.None;
         if (atTop && delta.Y > 0d)
