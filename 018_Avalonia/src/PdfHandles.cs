@@ -53,7 +53,7 @@ internal sealed class PdfDocumentHandle : SafeHandle
     {
         get
         {
-            if (IsInvalid)
+            if (IsClosed || IsInvalid)
             {
                 throw new ObjectDisposedException("PdfDocumentHandle");
             }
@@ -69,7 +69,7 @@ internal sealed class PdfDocumentHandle : SafeHandle
     {
         get
         {
-            if (IsInvalid)
+            if (IsClosed || IsInvalid)
             {
                 throw new ObjectDisposedException("PdfDocumentHandle");
             }
