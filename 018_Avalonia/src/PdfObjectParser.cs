@@ -213,10 +213,10 @@ internal static class PdfObjectParser
     {
         PdfLexer.SkipWhitespaceAndComments(d, ref pos);
         int objStart = pos;
-        if (!PdfLexer.IsDigit(d[pos])) throw new PdfException2($"Expected object number at offset {pos}");
+        if (pos >= d.Length || !PdfLexer.IsDigit(d[pos])) throw new PdfException2($"Expected object number at offset {pos}");
         var num = PdfLexer.ReadNumber(d, ref pos);
         PdfLexer.SkipWhitespaceAndComments(d, ref pos);
-        if (!PdfLexer.IsDigit(d[pos])) throw new PdfException2($"Expected generation at offset {pos}");
+        if (pos >= d.Length || !PdfLexer.IsDigit(d[pos])) throw new PdfException2($"Expected generation at offset {pos}");
         var gen = PdfLexer.ReadNumber(d, ref pos);
         PdfLexer.SkipWhitespaceAndComments(d, ref pos);
         if (!PdfLexer.MatchesKeyword(d, pos, "obj"u8)) throw new PdfException2($"Expected 'obj' keyword at offset {pos}");
@@ -237,7 +237,7 @@ internal static class PdfObjectParser
             int contentEnd;
             // A /Length that is missing, indirect, negative or past the end falls back to scanning
             // for "endstream".
-            if (len >= 0 && contentStart + len <= d.Length)
+            if (len >= 0 && len <= d.Length - contentStart)
             {
                 contentEnd = contentStart + len;
                 pos = contentEnd;
