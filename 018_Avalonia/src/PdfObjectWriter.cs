@@ -92,9 +92,11 @@ internal sealed class PdfObjectWriter(Stream stream, ReadOnlyMemory<byte> origin
         // temp[0] stays '#' across iterations; only the two hex digits change.
         Span<byte> temp = stackalloc byte[3];
         temp[0] = (byte)'#';
-        foreach (char c in name)
+        // Parsed names hold one char per byte and are written back byte for byte; a name with a
+        // char above 0xFF is written as UTF-8.
+        bool wide = name.AsSpan().IndexOfAnyExceptInRange('\0', '\u00FF') >= 0;
+        foreach (byte c in wide ? Encoding.UTF8.GetBytes(name) : Encoding.Latin1.GetBytes(name))
         {
-            // Each char is cast to one byte, so characters above 0xFF lose their high bits.
             byte b = (byte)c;
             if (UseEscape(b))
             {
