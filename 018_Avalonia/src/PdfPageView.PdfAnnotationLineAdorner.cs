@@ -92,7 +92,7 @@ internal sealed partial class LineAdornerControl : Control
     /// </summary>
     private Avalonia.Vector ClampToPageBounds(Avalonia.Vector delta)
     {
-        if (ClipBounds is not { } page)
+        if (!_clampToBounds || ClipBounds is not { } page)
             return delta;
 
         // The bounds are taken from the positions at the start of the drag, not the live ones, so
