@@ -176,7 +176,7 @@ internal static class PdfiumLoader
 
         // An unlisted architecture falls back to x64, so such a machine probes the x64 folder
         // instead of failing here.
-        var arch = RuntimeInformation.OSArchitecture switch
+        var arch = RuntimeInformation.ProcessArchitecture switch
         {
             Architecture.X64 => "x64",
             Architecture.X86 => "x86",
