@@ -53,7 +53,7 @@ internal sealed partial class TrueTypeFont
 			int tableLength = (int)ReadUInt32(entry + 12);
 			// A uint offset or length above int.MaxValue turns negative on the cast, so the sign
 			// checks drop such entries.
-			if (tableOffset >= 0 && tableLength >= 0 && tableOffset + tableLength <= data.Length)
+			if (tableOffset >= 0 && tableLength >= 0 && tableLength <= data.Length - tableOffset)
 			{
 				tables[tag] = (tableOffset, tableLength);
 			}
