@@ -254,6 +254,7 @@ public class PassManClient : IDisposable
   {
     // After this every later request from this instance gets no headers.
     _headers = null;
+    _password?.Dispose();
   }
 
   /// <summary>
