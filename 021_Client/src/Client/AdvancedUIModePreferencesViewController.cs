@@ -62,8 +62,9 @@ namespace Client
                 categories.Add(model.Entity);
             }
 
-            // Only customizable categories were loaded into the tables, so the others are left out
-            // of the stored array.
+            // Only customizable categories were loaded into the tables, so the others are carried
+            // over from the current options into the stored array.
+            categories.AddRange(OptionManager.Options.ConnectionSettingsCategories.Where(c => !c.IsCustomizable));
             OptionManager.Options.ConnectionSettingsCategories = categories.ToArray();
         }
 
