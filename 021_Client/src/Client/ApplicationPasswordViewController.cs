@@ -89,8 +89,8 @@ namespace Client
 			this.clearButton.Activated += this.ClearButton_Activated;
 
 			this.previousUserName = this.Username;
-			// The saved password comes from the sensitive options, but OK and Cancel write to
-			// Options, a different store.
+			// The saved password comes from the sensitive options, which OK and Cancel write to
+			// along with Options, whose value the menus check.
 			this.previousPassword = OptionManager.OptionSensitive.DaldevelAccountApplicationPassword;
 		}
 
@@ -102,6 +102,7 @@ namespace Client
 			}
 
 			OptionManager.Options.DaldevelAccountApplicationPassword = this.ApplicationPassword;
+			OptionManager.OptionSensitive.DaldevelAccountApplicationPassword = this.ApplicationPassword;
 
 			// The handler is removed only on OK, not on Cancel.
 			this.clearButton.Activated -= this.ClearButton_Activated;
@@ -119,6 +120,7 @@ namespace Client
 			this.Username = this.previousUserName;
 			this.ApplicationPassword = this.previousPassword;
 			OptionManager.Options.DaldevelAccountApplicationPassword = this.ApplicationPassword;
+			OptionManager.OptionSensitive.DaldevelAccountApplicationPassword = this.ApplicationPassword;
 
 			return true;
 		}
