@@ -291,6 +291,7 @@ namespace Client
             // When the right-clicked row is already part of the selection, the multi-selection is
             // kept so the context menu acts on all selected rows. Otherwise the selection is
             // replaced by the clicked row alone.
+            if (historyTableView.ClickedRow < 0) { return; }
             foreach (var row in historyTableView.SelectedRows)
             {
                 if ((int)row == historyTableView.ClickedRow) { return; }
