@@ -46,10 +46,11 @@ namespace Client
                 }
             }
 
-            // On a null or empty result the controller's content is left unchanged, so rows from
+            // On a null or empty result the controller's content is cleared, so no rows from
             // an earlier load stay visible.
             if (resourceRuleCollection == null || resourceRuleCollection.Count <= 0)
             {
+                acRules.Content = new NSMutableArray();
                 return;
             }
 
