@@ -38,8 +38,8 @@ namespace Client {
 		#region Methods
 
 		/// <summary>
-		/// An error, an empty list or a null list all return early, leaving whatever content the
-		/// controller already had.
+		/// An error returns early, leaving whatever content the controller already had; an empty
+		/// or null list clears that content.
 		/// </summary>
 		public void LoadDataInControls(AwsManager.AwsApiCallInfo awsApiCallInfo)
 		{
@@ -53,6 +53,7 @@ namespace Client {
 			}
 
 			if (trafficPolicies == null || trafficPolicies.Count <= 0) {
+				acTrafficPolicies.Content = new NSMutableArray();
 				return;
 			}
 			var result = new List<AwsTrafficPolicy>();
