@@ -119,14 +119,14 @@ namespace Client
         }
 
         /// <summary>
-        /// The Clear button turns every option on, whereas ClearSettings writes false into the
-        /// stored settings.
+        /// The Clear button turns every option off, matching the false values ClearSettings writes
+        /// into the stored settings.
         /// </summary>
         protected override void ClearFields()
         {
-            PowershellLogin = true;
-            AzCliLogin = true;
-            UsePromptCred = true;
+            PowershellLogin = false;
+            AzCliLogin = false;
+            UsePromptCred = false;
             Username = string.Empty;
         }
 
