@@ -137,7 +137,7 @@ namespace Client
 
 			this.ServerProxy.Dispose();
 			
-			if (this.externalProcess.Running)
+			if (this.externalProcess != null && this.externalProcess.Running)
 			{
 				try
 				{
@@ -149,9 +149,12 @@ namespace Client
 				}
 			}
 
-            this.externalProcess.Exited -= this.HandleExited;
-            this.externalProcess.OutputDataReceived -= this.HandleOutputDataReceived;
-			this.externalProcess.Dispose();
+			if (this.externalProcess != null)
+			{
+	            this.externalProcess.Exited -= this.HandleExited;
+	            this.externalProcess.OutputDataReceived -= this.HandleOutputDataReceived;
+				this.externalProcess.Dispose();
+			}
 
 			this.Connected = false;
 		}
