@@ -102,6 +102,20 @@ namespace Client
         [Export("selectedSaveLocation")]
         private EnumValueModel SelectedSaveLocation
         {
+            get
+            {
+                var locations = AvailableSaveLocations;
+                for (nuint i = 0; i < locations.Count; i++)
+                {
+                    var item = locations.GetItem<EnumValueModel>(i);
+                    if (item != null && (MyAccountSettingsSaveLocation)item.Value == saveLocation)
+                    {
+                        return item;
+                    }
+                }
+
+                return null;
+            }
             set
             {
                 WillChangeValue("selectedSaveLocation");
