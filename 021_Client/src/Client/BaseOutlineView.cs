@@ -36,7 +36,7 @@ namespace Client
 
             //selection part
             var rowHovered = GetRow(pos);
-            if (!SelectedRows.Contains((nuint)rowHovered))
+            if (rowHovered >= 0 && !SelectedRows.Contains((nuint)rowHovered))
             {
                 SelectRow(rowHovered, false);
             }
