@@ -119,6 +119,8 @@ namespace Client
 		{
 			this.CategoryImages.Images.Clear();
 			this.ActionImages.Images.Clear();
+			this.actions.Clear();
+			this.batchActionCategories.Clear();
 
 			// Add specific images
 			this.CategoryImages.Images.Add(ImageResources.NavAllSmall);
