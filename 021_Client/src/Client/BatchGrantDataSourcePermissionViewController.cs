@@ -642,7 +642,7 @@ namespace Client
             var srcSource = ConnectionManager.DataSource.Context;
             var roles = srcSource.Role.GetAllRoles(false, false);
             // GetUsersList may yield null, and the ?. only guards the ToArray call. The loop below
-            // still expects a non-null array.
+            // is skipped when there is no array.
             var users = srcSource.User.GetUsersList(true)?.ToArray();
             var apps = srcSource.User.GetApplications(true);
 
@@ -651,6 +651,7 @@ namespace Client
                 this.availableList.Add(new UnifiedEntityModel(role));
             }
 
+            if (users != null)
             foreach (var user in users)
             {
                 this.availableList.Add(new UnifiedEntityModel(user, false));
@@ -688,7 +689,7 @@ namespace Client
 
         void tvSelected_DoubleClick(object sender, EventArgs e)
         {
-            if (acAssigned.SelectedObjects == null && acAssigned.SelectedObjects.Length == 0)
+            if (acAssigned.SelectedObjects == null || acAssigned.SelectedObjects.Length == 0)
             {
                 return;
             }
@@ -715,7 +716,7 @@ namespace Client
 
         void tvUsersAndRoles_DoubleClick(object sender, EventArgs e)
         {
-            if (acAvailable.SelectedObjects == null && acAvailable.SelectedObjects.Length == 0)
+            if (acAvailable.SelectedObjects == null || acAvailable.SelectedObjects.Length == 0)
             {
                 return;
             }
