@@ -196,12 +196,12 @@ namespace Client
 
                 if (string.IsNullOrEmpty(userSettings.CentrifyUsername))
                 {
-                    // If no stored username exists the settings dialog is shown; cancelling throws
-                    // instead of returning.
+                    // If no stored username exists the settings dialog is shown; cancelling ends
+                    // browsing.
                     var cancel = !UIService.ShowMyAccountSettings(Engine, MyAccountSettingsType.CentrifyCredentialProvider);
 
                     if (cancel)
-                        throw new UserCancelConnectionException();
+                        return;
                 }
 
                 // userSettings was read before the dialog, so values entered there may not appear
