@@ -55,6 +55,7 @@ namespace Client
 
                 if (results == null || results["Result"] == null)
                 {
+                    StopTextOobTimer();
                     DialogHost?.Close(DialogResult.Abort);                    
                     LogManager.LogDebug("Centrify : Advance authentication. result dictionnary is empty");
                 }
