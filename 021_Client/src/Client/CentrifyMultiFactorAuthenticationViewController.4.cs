@@ -27,6 +27,7 @@ namespace Client
 
                 if (results == null || results["Result"] == null)
                 {
+                    this.StopTextOobTimer();
                     this.DialogHost?.Close(DialogResult.Cancel);
                     return;
                 }
