@@ -101,7 +101,7 @@ namespace Client
                 // The transformer turns the password into a bool, so OK is disabled while it is
                 // null or empty.
                 DialogHost.OKButton.Bind("enabled", this, "password", new NSObjectExtensions.BindingOptions() { ValueTransformer = transformer });
-                DialogHost.OKButton.Bind("enabled1", this, "passwordConfirm", new NSObjectExtensions.BindingOptions() { ValueTransformer = transformer });
+                DialogHost.OKButton.Bind("enabled2", this, "passwordConfirm", new NSObjectExtensions.BindingOptions() { ValueTransformer = transformer });
             }
         }
 
