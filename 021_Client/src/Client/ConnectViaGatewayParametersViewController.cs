@@ -86,12 +86,22 @@ namespace Client
 		}
 
 		/// <summary>
-		/// Write-only so the pop-up can push its choice; null or a value outside
+		/// Read and written by the pop-up's selection binding; null or a value outside
 		/// BRAROVANApplicationProtocol falls back to the enum default.
 		/// </summary>
 		[Export("selectedProtocol")]
 		private EnumValueModel SelectedProtocol
 		{
+			get
+			{
+				for (nuint i = 0; i < AvailableProtocols.Count; i++)
+				{
+					var item = AvailableProtocols.GetItem<EnumValueModel>(i);
+					if (item != null && IsSelectedProtocol(item))
+						return item;
+				}
+				return null;
+			}
 			set
 			{
 				WillChangeValue("selectedProtocol");
