@@ -63,14 +63,16 @@ namespace Client
 			PreferredSize = new CGSize(640, 680);
 
 			var configuration = new WKWebViewConfiguration();
-			// A new web view is sized to the current frame and resizes with this view.
-			webView = new DashboardWebView(Frame, configuration);
+			webView?.RemoveFromSuperview();
+			// A new web view replaces any previous one, is sized to the current bounds and resizes with this view.
+			webView = new DashboardWebView(Bounds, configuration);
 			webView.AutoresizingMask = NSViewResizingMask.WidthSizable | NSViewResizingMask.HeightSizable;
 			webView.CustomUserAgent = WebViewUtils.UserAgent;
 			AddSubview(webView);
-			// Only absolute, well-formed addresses are requested; relative, empty or null values
+			// Only absolute, well-formed http or https addresses are requested; other, relative, empty or null values
 			// fall to the message page.
-			if (Uri.IsWellFormedUriString(url, UriKind.Absolute))
+			if (Uri.IsWellFormedUriString(url, UriKind.Absolute) && Uri.TryCreate(url, UriKind.Absolute, out var uri)
+				&& (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
 			{
 				webView.LoadRequest(NSUrlRequest.FromUrl(new NSUrl(url)));
 			}
