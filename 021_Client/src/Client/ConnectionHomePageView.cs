@@ -91,7 +91,7 @@ namespace Client
 
 			UIButtonCell btn = new UIButtonCell(Resources.NavWebTemplate, true);
 			btn.Activated += UrlHomeText_Click;
-			txtCell.RightPadding = 1;
+			btn.RightPadding = 1;
 			line.AddCell(btn);
 
 			return grid;
