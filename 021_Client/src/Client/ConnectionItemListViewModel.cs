@@ -303,7 +303,6 @@ namespace Client
                 item.ItemType != ItemTypeEnum.Contact &&
                 item.ItemType != ItemTypeEnum.DataEntryTemplateWebPage &&
                 item.ItemType != ItemTypeEnum.ConnectionTemplate &&
-                item.ItemType != ItemTypeEnum.SyncConnection &&
                 item.ItemType != ItemTypeEnum.ScriptTool &&
                 item.ItemType != ItemTypeEnum.Credential)
                 return true;
