@@ -323,7 +323,7 @@ namespace Client
                         // The comparison with the default root name ignores letter case. A root
                         // still named as the default, or with no name, is shown under the data
                         // source name.
-                        if (groupName.ToUpper() == RootConnectionManager.DEFAULT_ROOT_NAME.ToUpper() || string.IsNullOrEmpty(groupName))
+                        if (string.IsNullOrEmpty(groupName) || groupName.ToUpper() == RootConnectionManager.DEFAULT_ROOT_NAME.ToUpper())
                             groupName = ConnectionManager.DataSource.Name;
                         group_text = groupName;
                     }
@@ -356,7 +356,7 @@ namespace Client
                     {
                         isLoadGroup = true;
                         groupName = RootConnectionManager.RootConnection.Name;
-                        if (groupName.ToUpper() == RootConnectionManager.DEFAULT_ROOT_NAME.ToUpper() || string.IsNullOrEmpty(groupName))
+                        if (string.IsNullOrEmpty(groupName) || groupName.ToUpper() == RootConnectionManager.DEFAULT_ROOT_NAME.ToUpper())
                             groupName = ConnectionManager.DataSource.Name;
                     }
                     else
