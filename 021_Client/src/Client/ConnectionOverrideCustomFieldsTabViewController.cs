@@ -351,8 +351,9 @@ namespace Client
             lblCustomField4.NativeLabel.TextColor = Color.DashboardColor;
 
             UITextViewCell customField4 = new UITextViewCell(70, true);
-            // Without continuous updates, this text view commits its value only when editing ends.
-            customField4.NativeTextView.Bind("value", this, "customField4Value", null);
+            // Updating continuously keeps the value current while typing, so OK saves text even if
+            // the text view never lost focus.
+            customField4.NativeTextView.Bind("value", this, "customField4Value", bindingContinuously);
             // Text views bind editable rather than enabled, so when the override is off they still
             // show their text but cannot be changed.
             customField4.NativeTextView.Bind("editable", this, "overrideCustomFields", null);
@@ -365,7 +366,7 @@ namespace Client
             lblCustomField5.NativeLabel.TextColor = Color.DashboardColor;
 
             UITextViewCell customField5 = new UITextViewCell(130, true);
-            customField5.NativeTextView.Bind("value", this, "customField5Value", null);
+            customField5.NativeTextView.Bind("value", this, "customField5Value", bindingContinuously);
             customField5.NativeTextView.Bind("editable", this, "overrideCustomFields", null);
             tableCheckboxes.CreateRow(customField5.GetMinimumRowHeight(), lblCustomField5, customField5);
 
