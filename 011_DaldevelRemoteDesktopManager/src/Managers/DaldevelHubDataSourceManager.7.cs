@@ -39,7 +39,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 CreationDate = connection.CreationDateTime,
                 ModifiedDate = previousEntry.Audit.ModifiedDate.ToLocalTime(),
                 ModifiedUsername = users.FirstOrDefault(u => u.Id.Equals(previousEntry.Audit.ModifiedBy))?.Name,
-                ModifiedLoggedUserName = users.FirstOrDefault(u => u.Id.Equals(previousEntry.Audit.ModifiedBy))?.Name,
+                ModifiedLoggedUserName = users.FirstOrDefault(u => u.Id.Equals(previousEntry.Audit.ModifiedBy))?.Email,
                 Data = SerializationManager.SaveObjectToString(connection),
                 ParentID = Guid.TryParse(connection.ParentID, out Guid parentId) ? parentId : null
             };
