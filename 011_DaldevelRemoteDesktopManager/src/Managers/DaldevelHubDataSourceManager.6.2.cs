@@ -472,7 +472,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
             connectionHistoryEntity.ModifiedDate = previousEntry.Audit.ModifiedDate.ToLocalTime();
             // A modifying user missing from users leaves the names null.
             connectionHistoryEntity.ModifiedUsername = users.FirstOrDefault(u => u.Id.Equals(previousEntry.Audit.ModifiedBy))?.Name;
-            connectionHistoryEntity.ModifiedLoggedUserName = connectionHistoryEntity.ModifiedUsername;
+            connectionHistoryEntity.ModifiedLoggedUserName = users.FirstOrDefault(u => u.Id.Equals(previousEntry.Audit.ModifiedBy))?.Email;
             connectionHistoryEntity.Data = SerializationManager.SaveObjectToString(connection);
             // A ParentID that is not a GUID is stored as null.
             connectionHistoryEntity.ParentID = Guid.TryParse(connection.ParentID, out var parentID) ? parentID : null;
