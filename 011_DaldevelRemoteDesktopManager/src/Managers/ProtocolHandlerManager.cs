@@ -88,6 +88,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
             if (param.Length < 2)
             {
+                checkoutID = param[0].Contains("=") ? param[0].Split('=')[1] : null;
                 return;
             }
 
