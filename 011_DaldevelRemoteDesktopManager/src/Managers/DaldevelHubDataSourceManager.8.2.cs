@@ -424,7 +424,9 @@ public static partial class DaldevelHubDataSourceManager
         var vaultHandbooks = IsSupportedByServerSince(dataSourceId, new Version(2024, 3))
             ? client.GetHandbookPagesFromVault(repositoryID)
             : client.GetHandbookPagesFromVaultObsolete(repositoryID);
-        var connections = connectionsCache.Get(dataSourceId, repositoryID);
+        var connections = connectionsCache.Contains(dataSourceId, repositoryID)
+            ? connectionsCache.Get(dataSourceId, repositoryID).Keys.ToHashSet()
+            : GetCurrentConnections(dataSourceId, repositoryID).Select(c => c.ID).ToHashSet();
 
         var decryptedHandbooks = new List<ConnectionHandbookPage>();
 
@@ -432,9 +434,9 @@ public static partial class DaldevelHubDataSourceManager
         {
             var decryptedData = handbook.Data.DecryptWithKeyAsUtf8String(GetHubKey(dataSourceId));
             var serializedHandbook = JsonManager.LoadObjectFromString<ConnectionHandbookPage>(decryptedData);
-            // Pages whose connection is not in the cached vault are dropped, so only pages of
-            // known entries are returned.
-            if (connections.ContainsKey(Utils.ExtensionUtils.ToGuid(serializedHandbook.ConnectionID)))
+            // Pages whose connection is not in the vault (cached, or else current) are dropped, so
+            // only pages of known entries are returned.
+            if (connections.Contains(Utils.ExtensionUtils.ToGuid(serializedHandbook.ConnectionID)))
             {
                 decryptedHandbooks.Add(serializedHandbook);
             }
