@@ -305,6 +305,7 @@ namespace Daldevel.RemoteDesktopManager.Managers
 
                 CustomCharUsage = configuration.CustomCharactersMin > 0,
                 ExcludedChars = configuration.CustomExcludeCharacters,
+                PasswordGeneratorMode = (int)configuration.Mode,
             };
 
             if ((PasswordGeneratorMode)template.PasswordGeneratorMode == PasswordGeneratorMode.DiceWeb)
