@@ -197,7 +197,7 @@ public static partial class DaldevelHubDataSourceManager
             FromName = userHistories.TryGetValue(hubMessage.Audit.CreatedBy, out var userHistory) ? userHistory.Name : UIResources.lblUnknown,
             SentOn = hubMessage.Audit.CreatedDate,
             IsRead = hubMessage.IsRead,
-            IsReadLabel = hubMessage.IsRead ? string.Empty : "✓",
+            IsReadLabel = hubMessage.IsRead ? "✓" : string.Empty,
             ExpiresOn = hubMessage.IsTemporary ? hubMessage.ExpirationDate : null,
             Connections = sourcePortableEntries.Select(entry => ConvertEntryToConnection(dataSourceID, entry.SourceVaultId, entry.Entry, entries.ToDictionary(e => e.Id))).ToList(),
             Priority = hubMessage.IsHighPriority ? SecureMessagePriority.High : SecureMessagePriority.Normal,
