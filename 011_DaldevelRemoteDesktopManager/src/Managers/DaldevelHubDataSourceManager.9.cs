@@ -238,7 +238,7 @@ public static partial class DaldevelHubDataSourceManager
         {
             Id = Guid.Parse(configuration.ID),
             Name = configuration.Name,
-            MinPasswordLength = configuration.Length,
+            MaxPasswordLength = configuration.Length,
             LowercaseCharUsage = configuration.IncludeLowerCase,
             MinLowercaseLetterCount = configuration.IncludeLowerCase ? configuration.LowerCaseMin : null,
             UppercaseCharUsage = configuration.IncludeUpperCase,
