@@ -67,15 +67,20 @@ namespace Daldevel.RemoteDesktopManager.Managers
                 {
                     UIManager.ShowWaitProgress(MsgResources.SendingMessage);
 
-                    // The same message object is sent once per recipient, with only the recipient
-                    // ID changed each time.
-                    foreach (var recipient in win.Recipients)
+                    try
                     {
-                        win.Message.ToUserId = recipient.ToGuid();
-                        DataSourceMessageManager.SendMessage(win.Message);
+                        // The same message object is sent once per recipient, with only the recipient
+                        // ID changed each time.
+                        foreach (var recipient in win.Recipients)
+                        {
+                            win.Message.ToUserId = recipient.ToGuid();
+                            DataSourceMessageManager.SendMessage(win.Message);
+                        }
                     }
-
-                    UIManager.HideWaitProgress();
+                    finally
+                    {
+                        UIManager.HideWaitProgress();
+                    }
 
                     UIManager.ShowValidationMessage(MsgResources.MessageSent);
                 }
